@@ -31,7 +31,7 @@ namespace ComponentPro.Pdf.Annotations
     public partial class PdfAppearance
     {
         /// <summary>The normal appearance, if one was drawn.</summary>
-        internal PdfTemplate c_WEN()
+        internal PdfTemplate GetDrawnNormal()
         {
             return m_normal;
         }

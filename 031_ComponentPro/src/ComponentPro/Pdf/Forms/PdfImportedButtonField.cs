@@ -154,12 +154,12 @@ namespace ComponentPro.Pdf.Forms
         {
             PdfImportedStyledField.WidgetGraphicsProperties properties;
             GetGraphicsProperties(out properties, item);
-            if (!Flatten) { properties.c_OSS.Location = new PointF(0, 0); }
-            FieldPaintParams itemProperties = new FieldPaintParams(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
+            if (!Flatten) { properties.Bounds.Location = new PointF(0, 0); }
+            FieldPaintParams itemProperties = new FieldPaintParams(properties.Bounds, properties.BackBrush, properties.ForeBrush, properties.BorderPen, properties.BorderStyle, properties.BorderWidth, properties.ShadowBrush, properties.Rotation);
             // Centered alignment is applied only when flattening and only after the properties are
             // copied, so it affects the string format passed separately.
-            if (Flatten) { properties.c_QGP.Alignment = PdfTextAlignment.Center; }
-            FieldAppearancePainter.c_NEP(graphics, itemProperties, Text, properties.c_JRG, properties.c_QGP);
+            if (Flatten) { properties.StringFormat.Alignment = PdfTextAlignment.Center; }
+            FieldAppearancePainter.c_NEP(graphics, itemProperties, Text, properties.Font, properties.StringFormat);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         /// <param name="fontFamily">Font family.</param>
         /// <returns>Font size.</returns>
-        internal override float c_R0S(PdfFontFamily fontFamily)
+        internal override float GetFittingFontSize(PdfFontFamily fontFamily)
         {
             // Scales a 12 pt measurement linearly to the usable width, capped at 12. Example: text
             // 200 wide at 12 pt, box width 104, border 2 gives 12*(104-8)/200 = 5.76.
@@ -198,7 +198,7 @@ namespace ComponentPro.Pdf.Forms
                 if ((eFieldFlags.ReadOnly & (eFieldFlags)Flags) == 0)
                 {
                     // Marks the whole form as changed before the caption is written.
-                    Form.c_V6O = true;
+                    Form.Changed = true;
                     SetText(value);
                 }
             }

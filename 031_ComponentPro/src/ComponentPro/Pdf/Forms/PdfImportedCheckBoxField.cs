@@ -27,9 +27,9 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 bool isChecked = false;
-                // Reads the item at c_M1S, which is assumed to be in range; with no items, the
+                // Reads the item at DefaultWidgetIndex, which is assumed to be in range; with no items, the
                 // result is false.
-                if (Items.Count > 0) { isChecked = Items[c_M1S].Checked; }
+                if (Items.Count > 0) { isChecked = Items[DefaultWidgetIndex].Checked; }
                 return isChecked;
             }
             set
@@ -38,7 +38,7 @@ namespace ComponentPro.Pdf.Forms
                 {
                     // With items present, the item's setter also syncs the siblings; otherwise the
                     // field dictionary is edited directly.
-                    if (Items.Count > 0) { Items[c_M1S].Checked = value; }
+                    if (Items.Count > 0) { Items[DefaultWidgetIndex].Checked = value; }
                     else { SetCheckedStatus(value); }
                 }
             }
@@ -54,7 +54,7 @@ namespace ComponentPro.Pdf.Forms
             : base(dictionary, crossTable, new PdfImportedCheckBoxItemCollection())
         { }
 
-        internal override PdfImportedStateItem c_DVF(int index, PdfDictionaryObject widget)
+        internal override PdfImportedStateItem CreateItem(int index, PdfDictionaryObject widget)
         {
             PdfImportedCheckBoxItem item = new PdfImportedCheckBoxItem(this, index, widget); return item;
         }
@@ -73,13 +73,13 @@ namespace ComponentPro.Pdf.Forms
                 {
                     PdfImportedCheckBoxItem item = Items[i];
                     CheckBoxState state = (item.Checked ? CheckBoxState.Checked : CheckBoxState.Unchecked);
-                    c_T0S(item.Page.Graphics, state, item);
+                    DrawStateAppearance(item.Page.Graphics, state, item);
                 }
             }
             else
             {
                 CheckBoxState fieldState = (Checked ? CheckBoxState.Checked : CheckBoxState.Unchecked);
-                c_T0S(Page.Graphics, fieldState, null);
+                DrawStateAppearance(Page.Graphics, fieldState, null);
             }
         }
 
@@ -95,13 +95,13 @@ namespace ComponentPro.Pdf.Forms
                 for (int i = 0; i < kids.Count; i++)
                 {
                     PdfDictionaryObject kidWidget = CrossTable.GetObject(kids[i]) as PdfDictionaryObject;
-                    c_K0S(kidWidget, Items[i]);
+                    EnsureAppearanceDictionaries(kidWidget, Items[i]);
                 }
             }
             else
             {
                 PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
-                c_K0S(widget, null);
+                EnsureAppearanceDictionaries(widget, null);
             }
         }
     }//end_class PdfImportedCheckBoxField

@@ -19,21 +19,21 @@ namespace ComponentPro.Pdf.Forms
         private void SetChecked(bool value)
         {
             bool isChecked = value;
-            string stateName = PdfImportedStateField.c_S0S(DictionaryObject, CrossTable);
+            string stateName = PdfImportedStateField.GetOnStateName(DictionaryObject, CrossTable);
             if (isChecked)
             {
-                (c_LAC as PdfImportedCheckBoxField).c_B1S(this, stateName, value);
+                (OwnerField as PdfImportedCheckBoxField).SyncSiblingItems(this, stateName, value);
                 // There is no Yes fallback here, so an empty state name is written as it is.
-                c_LAC.DictionaryObject.SetName("V", stateName);
+                OwnerField.DictionaryObject.SetName("V", stateName);
                 DictionaryObject.SetEntry("AS", new PdfNameObject(stateName));
             }
             else
             {
-                PdfNameObject fieldValue = PdfCrossTable.Resolve(c_LAC.DictionaryObject["V"]) as PdfNameObject;
-                if (fieldValue != null && stateName == fieldValue.Value) { c_LAC.DictionaryObject.RemoveEntry("V"); }
+                PdfNameObject fieldValue = PdfCrossTable.Resolve(OwnerField.DictionaryObject["V"]) as PdfNameObject;
+                if (fieldValue != null && stateName == fieldValue.Value) { OwnerField.DictionaryObject.RemoveEntry("V"); }
                 DictionaryObject.SetEntry("AS", new PdfNameObject("Off"));
             }
-            c_LAC.Changed = true;
+            OwnerField.Changed = true;
         }
     }//end_class PdfImportedCheckBoxItem
     #endregion

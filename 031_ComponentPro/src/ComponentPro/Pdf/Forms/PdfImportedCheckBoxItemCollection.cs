@@ -16,7 +16,7 @@ namespace ComponentPro.Pdf.Forms
             get { return base[index] as PdfImportedCheckBoxItem; }
         }
 
-        internal int c_TJK(PdfImportedCheckBoxItem item) { return base.c_TJK(item); }
+        internal int IndexOf(PdfImportedCheckBoxItem item) { return base.IndexOf(item); }
         internal void Add(PdfImportedCheckBoxItem item) { base.Add(item); }
     }//end_class PdfImportedCheckBoxItemCollection
 }//end_namespace ComponentPro.Pdf.Forms

@@ -284,7 +284,7 @@ namespace ComponentPro.Pdf.Forms
                     PdfStringObject displayText = CrossTable.GetObject(pair[1]) as PdfStringObject;
                     newItem = new PdfImportedListItem(displayText.Value, exportValue.Value, this, CrossTable);
                 }
-                items.c_T0L(newItem);
+                items.AddItem(newItem);
             }
             return items;
         }

@@ -16,18 +16,18 @@ namespace ComponentPro.Pdf.Forms
             if (created) { appearance = new PdfDictionaryObject(); }
             PdfImportedStyledField.WidgetGraphicsProperties properties;
             GetGraphicsProperties(out properties, null);
-            PdfTemplate normal = new PdfTemplate(properties.c_OSS.Size);
-            RectangleF area = new RectangleF(PointF.Empty, properties.c_OSS.Size);
-            if (properties.c_UEP != null) { normal.Graphics.DrawRectangle(properties.c_UEP, area); }
-            if (properties.c_F2Q != null) { normal.Graphics.DrawRectangle(properties.c_F2Q, area); }
+            PdfTemplate normal = new PdfTemplate(properties.Bounds.Size);
+            RectangleF area = new RectangleF(PointF.Empty, properties.Bounds.Size);
+            if (properties.BackBrush != null) { normal.Graphics.DrawRectangle(properties.BackBrush, area); }
+            if (properties.BorderPen != null) { normal.Graphics.DrawRectangle(properties.BorderPen, area); }
             // A combo box shows its choice in the middle; a list box its chosen options from the top, a line each.
-            PdfFont font = properties.c_JRG;
+            PdfFont font = properties.Font;
             float lineHeight = font.Size * 1.2f;
             bool combo = (Flags & (1 << 17)) != 0;
             float y = combo ? (area.Height - lineHeight) / 2 : 2;
             foreach (PdfImportedListItem item in SelectedItem)
             {
-                normal.Graphics.DrawString(item.Text, font, properties.c_PEP, new RectangleF(2, y, area.Width - 4, lineHeight), properties.c_QGP);
+                normal.Graphics.DrawString(item.Text, font, properties.ForeBrush, new RectangleF(2, y, area.Width - 4, lineHeight), properties.StringFormat);
                 y += lineHeight;
             }
             appearance.SetEntry("N", new PdfReferenceHolderObject(normal));

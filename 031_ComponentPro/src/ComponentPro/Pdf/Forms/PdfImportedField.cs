@@ -157,13 +157,13 @@ namespace ComponentPro.Pdf.Forms
     {
         internal struct WidgetGraphicsProperties
         {
-            internal RectangleF c_OSS;
-            internal PdfBrush c_UEP, c_PEP, c_TEP;
-            internal PdfPen c_F2Q;
-            internal PdfBorderStyle c_TJN;
-            internal int c_WEP, c_GFP;
-            internal PdfFont c_JRG;
-            internal PdfStringFormat c_QGP;
+            internal RectangleF Bounds;
+            internal PdfBrush BackBrush, ForeBrush, ShadowBrush;
+            internal PdfPen BorderPen;
+            internal PdfBorderStyle BorderStyle;
+            internal int BorderWidth, Rotation;
+            internal PdfFont Font;
+            internal PdfStringFormat StringFormat;
         }
 
         internal PdfImportedStyledField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
@@ -174,7 +174,7 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>The index of the widget that the field's widget properties read and write.</summary>
         public int DefaultIndex { get; set; }
 
-        internal int c_M1S { get { return DefaultIndex; } }
+        internal int DefaultWidgetIndex { get { return DefaultIndex; } }
 
         private PdfDictionaryObject Widget
         {
@@ -245,7 +245,7 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>The dash pattern of a dashed border.</summary>
-        internal float[] c_O2S
+        internal float[] DashPattern
         {
             get
             {
@@ -265,18 +265,18 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>The border pen (MK's BC), or null.</summary>
-        internal PdfPen c_VEP { get { Color? c = Colour("/BC"); return c.HasValue ? new PdfPen(c.Value, BorderWidth) : null; } }
+        internal PdfPen BorderPen { get { Color? c = Colour("/BC"); return c.HasValue ? new PdfPen(c.Value, BorderWidth) : null; } }
 
         /// <summary>The background brush (MK's BG), or null.</summary>
-        internal PdfBrush c_UEP { get { Color? c = Colour("/BG"); return c.HasValue ? new PdfSolidBrush(c.Value) : null; } }
+        internal PdfBrush BackBrush { get { Color? c = Colour("/BG"); return c.HasValue ? new PdfSolidBrush(c.Value) : null; } }
 
         /// <summary>The text brush.</summary>
-        internal PdfBrush c_PEP { get { return new PdfSolidBrush(Color.Black); } }
+        internal PdfBrush ForeBrush { get { return new PdfSolidBrush(Color.Black); } }
 
         /// <summary>The shadow brush of beveled and inset borders.</summary>
-        internal PdfBrush c_TEP { get { return new PdfSolidBrush(Color.Gray); } }
+        internal PdfBrush ShadowBrush { get { return new PdfSolidBrush(Color.Gray); } }
 
-        internal PdfStringFormat c_QGP { get { return new PdfStringFormat(); } }
+        internal PdfStringFormat StringFormat { get { return new PdfStringFormat(); } }
 
         /// <summary>The font of the default appearance (DA), in its size (12 when automatic).</summary>
         public PdfFont Font
@@ -294,19 +294,19 @@ namespace ComponentPro.Pdf.Forms
         internal void GetGraphicsProperties(out WidgetGraphicsProperties properties, PdfImportedFieldItem item)
         {
             properties = new WidgetGraphicsProperties();
-            properties.c_OSS = item == null ? Bounds : item.Bounds;
-            properties.c_UEP = item == null ? c_UEP : item.c_UEP;
-            properties.c_PEP = item == null ? c_PEP : item.c_PEP;
-            properties.c_TEP = item == null ? c_TEP : item.c_TEP;
-            properties.c_F2Q = item == null ? c_VEP : item.c_VEP;
-            properties.c_TJN = item == null ? BorderStyle : item.c_SEP;
-            properties.c_WEP = item == null ? BorderWidth : item.c_WEP;
-            properties.c_JRG = item == null ? Font : item.c_JRG;
-            properties.c_QGP = item == null ? c_QGP : item.c_QGP;
+            properties.Bounds = item == null ? Bounds : item.Bounds;
+            properties.BackBrush = item == null ? BackBrush : item.BackBrush;
+            properties.ForeBrush = item == null ? ForeBrush : item.ForeBrush;
+            properties.ShadowBrush = item == null ? ShadowBrush : item.ShadowBrush;
+            properties.BorderPen = item == null ? BorderPen : item.BorderPen;
+            properties.BorderStyle = item == null ? BorderStyle : item.BorderStyle;
+            properties.BorderWidth = item == null ? BorderWidth : item.BorderWidth;
+            properties.Font = item == null ? Font : item.Font;
+            properties.StringFormat = item == null ? StringFormat : item.StringFormat;
         }
 
         /// <summary>The largest font size at which the field's text fits its widget.</summary>
-        internal virtual float c_R0S(PdfFontFamily fontFamily)
+        internal virtual float GetFittingFontSize(PdfFontFamily fontFamily)
         {
             return Font.Size;
         }
@@ -402,7 +402,7 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>Set when a field of the form was changed.</summary>
-        internal bool c_V6O { get; set; }
+        internal bool Changed { get; set; }
 
         /// <summary>Whether the form asks the reader to draw the fields' appearances.</summary>
         public bool NeedAppearances

@@ -27,12 +27,12 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         /// <value>A <see cref="PdfImportedStyledField"/> that represents field of the item.</value>
         protected PdfImportedStyledField Field { get { return ownerField; } }
-        internal PdfImportedStyledField c_LAC { get { return ownerField; } }
+        internal PdfImportedStyledField OwnerField { get { return ownerField; } }
 
         /// <summary>
         /// Gets PDF cross table instance.
         /// </summary>
-        internal PdfCrossTable CrossTable { get { return c_LAC.CrossTable; } }
+        internal PdfCrossTable CrossTable { get { return OwnerField.CrossTable; } }
         internal PdfDictionaryObject DictionaryObject { get { return itemDictionary; } }
 
         #endregion
@@ -93,13 +93,13 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field item's outline pen.
         /// </summary>
-        internal PdfPen c_VEP
+        internal PdfPen BorderPen
         {
             get
             {
                 int previousIndex = ownerField.DefaultIndex;
                 ownerField.DefaultIndex = itemIndex;
-                PdfPen pen = ownerField.c_VEP;
+                PdfPen pen = ownerField.BorderPen;
                 ownerField.DefaultIndex = previousIndex;
                 return pen;
             }
@@ -108,7 +108,7 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field item's border style.
         /// </summary>
-        internal PdfBorderStyle c_SEP
+        internal PdfBorderStyle BorderStyle
         {
             get
             {
@@ -123,13 +123,13 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field item's dash pattern.
         /// </summary>
-        internal float[] c_O2S
+        internal float[] DashPattern
         {
             get
             {
                 int previousIndex = ownerField.DefaultIndex;
                 ownerField.DefaultIndex = itemIndex;
-                float[] dashPattern = ownerField.c_O2S;
+                float[] dashPattern = ownerField.DashPattern;
                 ownerField.DefaultIndex = previousIndex;
                 return dashPattern;
             }
@@ -138,7 +138,7 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field item's outline width.
         /// </summary>
-        internal int c_WEP
+        internal int BorderWidth
         {
             get
             {
@@ -153,13 +153,13 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field's string format setting.
         /// </summary>
-        internal PdfStringFormat c_QGP
+        internal PdfStringFormat StringFormat
         {
             get
             {
                 int previousIndex = ownerField.DefaultIndex;
                 ownerField.DefaultIndex = itemIndex;
-                PdfStringFormat format = ownerField.c_QGP;
+                PdfStringFormat format = ownerField.StringFormat;
                 ownerField.DefaultIndex = previousIndex;
                 return format;
             }
@@ -168,13 +168,13 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field item's brush for background.
         /// </summary>
-        internal PdfBrush c_UEP
+        internal PdfBrush BackBrush
         {
             get
             {
                 int previousIndex = ownerField.DefaultIndex;
                 ownerField.DefaultIndex = itemIndex;
-                PdfBrush brush = ownerField.c_UEP;
+                PdfBrush brush = ownerField.BackBrush;
                 ownerField.DefaultIndex = previousIndex;
                 return brush;
             }
@@ -183,13 +183,13 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field item's brush for light border line.
         /// </summary>
-        internal PdfBrush c_PEP
+        internal PdfBrush ForeBrush
         {
             get
             {
                 int previousIndex = ownerField.DefaultIndex;
                 ownerField.DefaultIndex = itemIndex;
-                PdfBrush brush = ownerField.c_PEP;
+                PdfBrush brush = ownerField.ForeBrush;
                 ownerField.DefaultIndex = previousIndex;
                 return brush;
             }
@@ -198,13 +198,13 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field item's brush for dark border line.
         /// </summary>
-        internal PdfBrush c_TEP
+        internal PdfBrush ShadowBrush
         {
             get
             {
                 int previousIndex = ownerField.DefaultIndex;
                 ownerField.DefaultIndex = itemIndex;
-                PdfBrush brush = ownerField.c_TEP;
+                PdfBrush brush = ownerField.ShadowBrush;
                 ownerField.DefaultIndex = previousIndex;
                 return brush;
             }
@@ -213,7 +213,7 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Gets field item's font type.
         /// </summary>
-        internal PdfFont c_JRG
+        internal PdfFont Font
         {
             get
             {

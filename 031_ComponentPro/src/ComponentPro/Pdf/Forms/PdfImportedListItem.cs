@@ -55,7 +55,7 @@ namespace ComponentPro.Pdf.Forms
             List.Add(item);
         }
 
-        internal void c_T0L(PdfImportedListItem item)
+        internal void AddItem(PdfImportedListItem item)
         {
             Add(item);
         }

@@ -16,14 +16,14 @@ namespace ComponentPro.Pdf.Forms
         #region Fields
         private PdfImportedStateItemCollection stateItems;
         /// <summary>
-        /// Set while c_B1S updates sibling items, so that Checked setters called from inside the
+        /// Set while SyncSiblingItems updates sibling items, so that Checked setters called from inside the
         /// loop do not start another pass.
         /// </summary>
         private bool isSyncingItems; // no recursive calls for internal itteration and changing state
         #endregion
 
         #region Abstract Methods
-        internal abstract PdfImportedStateItem c_DVF(int index, PdfDictionaryObject widget);
+        internal abstract PdfImportedStateItem CreateItem(int index, PdfDictionaryObject widget);
         #endregion
 
         #region Public/Protected Properties
@@ -57,13 +57,13 @@ namespace ComponentPro.Pdf.Forms
                 for (int i = 0; i < kids.Count; i++)
                 {
                     PdfDictionaryObject kidWidget = crossTable.GetObject(kids[i]) as PdfDictionaryObject;
-                    PdfImportedStateItem item = c_DVF(i, kidWidget);
+                    PdfImportedStateItem item = CreateItem(i, kidWidget);
                     stateItems.Add(item);
                 }
             }
             else
             {
-                PdfImportedStateItem singleItem = c_DVF(0, dictionary);
+                PdfImportedStateItem singleItem = CreateItem(0, dictionary);
                 stateItems.Add(singleItem);
             }
         }//end_ctor
@@ -79,7 +79,7 @@ namespace ComponentPro.Pdf.Forms
         {
             PdfDictionaryObject widget = (item != null ? item.DictionaryObject : DictionaryObject);
             // Only Checked selects the on-state name; every other state draws the Off stream.
-            string stateName = (state == CheckBoxState.Checked ? c_S0S(widget, CrossTable) : "Off");
+            string stateName = (state == CheckBoxState.Checked ? GetOnStateName(widget, CrossTable) : "Off");
             PdfDictionaryObject appearance = PdfCrossTable.Resolve(widget["AP"]) as PdfDictionaryObject;
             PdfDictionaryObject normal = PdfCrossTable.Resolve(appearance["N"]) as PdfDictionaryObject;
             PdfStreamObject stream = (normal != null ? PdfCrossTable.Resolve(normal[stateName]) as PdfStreamObject : null);
@@ -99,7 +99,7 @@ namespace ComponentPro.Pdf.Forms
             bool isChecked = value;
             if (isChecked)
             {
-                string stateName = c_S0S(DictionaryObject, CrossTable);
+                string stateName = GetOnStateName(DictionaryObject, CrossTable);
                 DictionaryObject.SetName("V", stateName);
                 DictionaryObject.SetEntry("AS", new PdfNameObject(stateName));
             }
@@ -115,7 +115,7 @@ namespace ComponentPro.Pdf.Forms
         /// Finds the widget's on-state name: first a non-Off AS, then the first non-Off key of the
         /// normal appearance dictionary. Returns an empty string when neither exists.
         /// </summary>
-        internal static string c_S0S(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
+        internal static string GetOnStateName(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
         {
             string stateName = string.Empty;
             PdfNameObject name = null;
@@ -149,7 +149,7 @@ namespace ComponentPro.Pdf.Forms
         /// Keeps sibling widgets in step: those sharing the on-state name take the new checked
         /// value, and all others are unchecked.
         /// </summary>
-        internal void c_B1S(PdfImportedStateItem source, string stateName, bool isChecked)
+        internal void SyncSiblingItems(PdfImportedStateItem source, string stateName, bool isChecked)
         {
             if (!isSyncingItems)
             {
@@ -159,7 +159,7 @@ namespace ComponentPro.Pdf.Forms
                     PdfImportedStateItem item = Items[i];
                     if (item != source)
                     {
-                        bool sameState = (c_S0S(item.DictionaryObject, CrossTable) == stateName);
+                        bool sameState = (GetOnStateName(item.DictionaryObject, CrossTable) == stateName);
                         // Sibling setters respect ReadOnly and skip the change when the value is
                         // already equal.
                         item.Checked = !sameState ? false : isChecked;
@@ -173,7 +173,7 @@ namespace ComponentPro.Pdf.Forms
         /// Builds the N and D appearance dictionaries only when they are missing; existing ones are
         /// kept. The pair is keyed as Off plus the widget's on-state name.
         /// </summary>
-        internal void c_K0S(PdfDictionaryObject widget, PdfImportedCheckBoxItem item)
+        internal void EnsureAppearanceDictionaries(PdfDictionaryObject widget, PdfImportedCheckBoxItem item)
         {
             if (widget != null && widget.ContainsKey("AP"))
             {
@@ -183,11 +183,11 @@ namespace ComponentPro.Pdf.Forms
                     string stateName = string.Empty;
                     if (item != null)
                     {
-                        stateName = c_S0S(item.DictionaryObject, item.CrossTable);
+                        stateName = GetOnStateName(item.DictionaryObject, item.CrossTable);
                     }
                     else
                     {
-                        stateName = c_S0S(DictionaryObject, CrossTable);
+                        stateName = GetOnStateName(DictionaryObject, CrossTable);
                     }
 
                     RectangleF bounds = (item == null ? Bounds : item.Bounds);
@@ -198,8 +198,8 @@ namespace ComponentPro.Pdf.Forms
                         normal = new PdfDictionaryObject();
                         normalOn = new PdfTemplate(bounds.Size);
                         normalOff = new PdfTemplate(bounds.Size);
-                        c_T0S(normalOn.Graphics, CheckBoxState.Checked, item);
-                        c_T0S(normalOff.Graphics, CheckBoxState.Unchecked, item);
+                        DrawStateAppearance(normalOn.Graphics, CheckBoxState.Checked, item);
+                        DrawStateAppearance(normalOff.Graphics, CheckBoxState.Unchecked, item);
                         normal.SetEntry("Off", new PdfReferenceHolderObject(normalOff));
                         // With an empty on-state name, the on appearance is stored under an empty
                         // key.
@@ -213,8 +213,8 @@ namespace ComponentPro.Pdf.Forms
                         down = new PdfDictionaryObject();
                         PdfTemplate downOn = new PdfTemplate(bounds.Size);
                         PdfTemplate downOff = new PdfTemplate(bounds.Size);
-                        c_T0S(downOn.Graphics, CheckBoxState.PressedChecked, item);
-                        c_T0S(downOff.Graphics, CheckBoxState.PressedUnchecked, item);
+                        DrawStateAppearance(downOn.Graphics, CheckBoxState.PressedChecked, item);
+                        DrawStateAppearance(downOff.Graphics, CheckBoxState.PressedUnchecked, item);
                         down.SetEntry("Off", new PdfReferenceHolderObject(downOff));
                         down.SetEntry(stateName, new PdfReferenceHolderObject(downOn));
                         appearance["D"] = new PdfReferenceHolderObject(down);
@@ -230,17 +230,17 @@ namespace ComponentPro.Pdf.Forms
         /// Draws the stored appearance stream for the given state onto the graphics at the item's
         /// or field's location. Nothing is drawn when the state has no stream.
         /// </summary>
-        internal void c_T0S(PdfGraphics graphics, CheckBoxState state, PdfImportedStateItem item)
+        internal void DrawStateAppearance(PdfGraphics graphics, CheckBoxState state, PdfImportedStateItem item)
         {
             PdfImportedStyledField.WidgetGraphicsProperties properties; GetGraphicsProperties(out properties, item);
-            if (!Flatten) { properties.c_OSS.Location = PointF.Empty; }
-            FieldPaintParams itemProperties = new FieldPaintParams(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
-            graphics.c_G1S.c_V0S(FieldGraphicsMode.c_APB);
+            if (!Flatten) { properties.Bounds.Location = PointF.Empty; }
+            FieldPaintParams itemProperties = new FieldPaintParams(properties.Bounds, properties.BackBrush, properties.ForeBrush, properties.BorderPen, properties.BorderStyle, properties.BorderWidth, properties.ShadowBrush, properties.Rotation);
+            graphics.DrawingState.SetMode(FieldGraphicsMode.c_APB);
             PdfTemplate template = GetStateTemplate(state, item);
             if (template != null)
             {
                 RectangleF bounds = (item == null ? Bounds : item.Bounds);
-                graphics.DrawPdfTemplate(template, properties.c_OSS.Location);
+                graphics.DrawPdfTemplate(template, properties.Bounds.Location);
             }
         }
         #endregion
@@ -271,8 +271,8 @@ namespace ComponentPro.Pdf.Forms
                 PdfNameObject appearanceState = PdfCrossTable.Resolve(DictionaryObject["AS"]) as PdfNameObject;
                 if (appearanceState == null)
                 {
-                    PdfNameObject fieldValue = PdfImportedField.GetFieldEntry(c_LAC.DictionaryObject, c_LAC.CrossTable, "V", false) as PdfNameObject;
-                    if (fieldValue != null) { isChecked = fieldValue.Value == PdfImportedStateField.c_S0S(DictionaryObject, CrossTable); }
+                    PdfNameObject fieldValue = PdfImportedField.GetFieldEntry(OwnerField.DictionaryObject, OwnerField.CrossTable, "V", false) as PdfNameObject;
+                    if (fieldValue != null) { isChecked = fieldValue.Value == PdfImportedStateField.GetOnStateName(DictionaryObject, CrossTable); }
                 }
                 else { isChecked = appearanceState.Value != "Off"; }
                 return isChecked;
@@ -297,26 +297,26 @@ namespace ComponentPro.Pdf.Forms
         private void SetChecked(bool value)
         {
             bool isChecked = value;
-            string stateName = PdfImportedStateField.c_S0S(DictionaryObject, CrossTable);
-            (c_LAC as PdfImportedStateField).c_B1S(this, stateName, value);
+            string stateName = PdfImportedStateField.GetOnStateName(DictionaryObject, CrossTable);
+            (OwnerField as PdfImportedStateField).SyncSiblingItems(this, stateName, value);
             if (isChecked)
             {
-                // The fallback only applies to AS and V here; c_B1S has already been given the
+                // The fallback only applies to AS and V here; SyncSiblingItems has already been given the
                 // empty name.
                 if (stateName == null || stateName == string.Empty) { stateName = "Yes"; }
-                c_LAC.DictionaryObject.SetName("V", stateName);
+                OwnerField.DictionaryObject.SetName("V", stateName);
                 DictionaryObject.SetEntry("AS", new PdfNameObject(stateName));
                 DictionaryObject.SetEntry("V", new PdfNameObject(stateName));
             }
             else
             {
-                PdfNameObject fieldValue = PdfCrossTable.Resolve(c_LAC.DictionaryObject["V"]) as PdfNameObject;
+                PdfNameObject fieldValue = PdfCrossTable.Resolve(OwnerField.DictionaryObject["V"]) as PdfNameObject;
                 // Clears the field V only when it names this widget's state, so a sibling that is
                 // still checked keeps its value.
-                if (fieldValue != null && stateName == fieldValue.Value) { c_LAC.DictionaryObject.RemoveEntry("V"); }
+                if (fieldValue != null && stateName == fieldValue.Value) { OwnerField.DictionaryObject.RemoveEntry("V"); }
                 DictionaryObject.SetEntry("AS", new PdfNameObject("Off"));
             }
-            c_LAC.Changed = true;
+            OwnerField.Changed = true;
         }
     }//end_class PdfImportedStateItem
 
@@ -342,7 +342,7 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         /// <param name="item"><see cref="PdfImportedStateItem"/> to locate.</param>
         /// <returns>The index of <paramref name="item"/> if found in the collection; otherwise, -1.</returns>
-        internal int c_TJK(PdfImportedStateItem item) { return List.IndexOf(item); }
+        internal int IndexOf(PdfImportedStateItem item) { return List.IndexOf(item); }
         /// <summary>
         /// Null items are rejected in the same way as in the button collection.
         /// </summary>

@@ -293,27 +293,27 @@ namespace ComponentPro.Pdf.Graphics
         /// <summary>
         /// The text left over when the rectangle is too low for all lines.
         /// </summary>
-        internal string c_RWP;
+        internal string RemainderText;
 
         /// <summary>
         /// The size the laid-out lines take.
         /// </summary>
-        internal SizeF c_MGQ;
+        internal SizeF LaidOutSize;
 
         public string Remainder
         {
-            get { return c_RWP; }
+            get { return RemainderText; }
         }
 
         public SizeF ActualSize
         {
-            get { return c_MGQ; }
+            get { return LaidOutSize; }
         }
 
         /// <summary>
         /// True when no line was laid out.
         /// </summary>
-        internal bool c_OUE
+        internal bool IsEmpty
         {
             get { return Lines.Count == 0; }
         }
@@ -349,8 +349,8 @@ namespace ComponentPro.Pdf.Graphics
                         {
                             remainder.Append('\n').Append(paragraphs[q]);
                         }
-                        result.c_RWP = remainder.ToString();
-                        result.c_MGQ = new SizeF(width, height);
+                        result.RemainderText = remainder.ToString();
+                        result.LaidOutSize = new SizeF(width, height);
                         return result;
                     }
                     string line = size.Width > 0 ? FitLine(rest, font, size.Width) : rest;
@@ -363,7 +363,7 @@ namespace ComponentPro.Pdf.Graphics
                 }
                 while (rest.Length > 0);
             }
-            result.c_MGQ = new SizeF(width, height);
+            result.LaidOutSize = new SizeF(width, height);
             return result;
         }
 

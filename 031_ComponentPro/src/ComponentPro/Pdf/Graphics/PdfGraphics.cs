@@ -41,12 +41,12 @@ namespace ComponentPro.Pdf.Graphics
         private readonly Stack<PdfGraphicsState> m_states = new Stack<PdfGraphicsState>();
 
         /// <summary>The drawing state that 031's fields set a mode on; the modes change nothing here.</summary>
-        internal PdfGraphics c_G1S
+        internal PdfGraphics DrawingState
         {
             get { return this; }
         }
 
-        internal void c_V0S(Forms.FieldGraphicsMode mode)
+        internal void SetMode(Forms.FieldGraphicsMode mode)
         {
         }
 
@@ -221,14 +221,14 @@ namespace ComponentPro.Pdf.Graphics
                 brush = PdfBrushes.Black;
             }
             PdfStringLayoutResult result = new PdfStringLayouter().Layout(s, font, format, layoutRectangle.Size);
-            c_XVP(result, font, pen, brush, layoutRectangle, format);
+            DrawStringLayoutResult(result, font, pen, brush, layoutRectangle, format);
         }
 
         /// <summary>
         /// The text as the font shows it. The writer encodes the text for each font itself, so
         /// the text is kept as it is.
         /// </summary>
-        internal static string c_CYT(PdfFont font, string text)
+        internal static string ShownText(PdfFont font, string text)
         {
             return text;
         }
@@ -237,7 +237,7 @@ namespace ComponentPro.Pdf.Graphics
         /// The bounds of text of the given size placed at (x, y) as the format aligns it: centred
         /// text is centred on x, right-aligned text ends at x, and likewise for the line alignment.
         /// </summary>
-        internal RectangleF c_BWP(SizeF size, float x, float y, PdfStringFormat format)
+        internal RectangleF GetAlignedBounds(SizeF size, float x, float y, PdfStringFormat format)
         {
             if (format != null)
             {
@@ -264,7 +264,7 @@ namespace ComponentPro.Pdf.Graphics
         /// <summary>
         /// Draws text laid out by <see cref="PdfStringLayouter"/> in the rectangle.
         /// </summary>
-        internal void c_XVP(PdfStringLayoutResult result, PdfFont font, PdfPen pen, PdfBrush brush,
+        internal void DrawStringLayoutResult(PdfStringLayoutResult result, PdfFont font, PdfPen pen, PdfBrush brush,
             RectangleF layoutRectangle, PdfStringFormat format)
         {
             if (pen == null && brush == null)

@@ -276,42 +276,42 @@ namespace ComponentPro.Pdf.Tables
             return set != null && set.Tables.Count > 0 ? set.Tables[0] : null;
         }
 
-        internal bool c_YRV
+        internal bool HasBeforeRowLayout
         {
             get { return BeforeRowLayout != null; }
         }
 
-        internal bool c_GSV
+        internal bool HasAfterRowLayout
         {
             get { return AfterRowLayout != null; }
         }
 
-        internal bool c_DSV
+        internal bool HasBeforeCellLayout
         {
             get { return BeforeCellLayout != null; }
         }
 
-        internal bool c_FSV
+        internal bool HasAfterCellLayout
         {
             get { return AfterCellLayout != null; }
         }
 
-        internal void c_LSV(BeforeRowLayoutEventArgs args)
+        internal void OnBeforeRowLayout(BeforeRowLayoutEventArgs args)
         {
             BeforeRowLayout(this, args);
         }
 
-        internal void c_NSV(AfterRowLayoutEventArgs args)
+        internal void OnAfterRowLayout(AfterRowLayoutEventArgs args)
         {
             AfterRowLayout(this, args);
         }
 
-        internal void c_OSV(BeforeCellLayoutEventArgs args)
+        internal void OnBeforeCellLayout(BeforeCellLayoutEventArgs args)
         {
             BeforeCellLayout(this, args);
         }
 
-        internal void c_PSV(AfterCellLayoutEventArgs args)
+        internal void OnAfterCellLayout(AfterCellLayoutEventArgs args)
         {
             AfterCellLayout(this, args);
         }
@@ -319,7 +319,7 @@ namespace ComponentPro.Pdf.Tables
         /// <summary>
         /// The header row made of the column names; null when the table has no columns.
         /// </summary>
-        internal string[] c_VRV()
+        internal string[] GetHeaderRow()
         {
             if (m_columns.Count == 0)
             {
@@ -336,7 +336,7 @@ namespace ComponentPro.Pdf.Tables
         /// <summary>
         /// The texts of the row at the index; null past the last row.
         /// </summary>
-        internal string[] c_MSV(ref int rowIndex)
+        internal string[] GetRow(ref int rowIndex)
         {
             object[] values = null;
             DataTable table = GetTable(m_dataSource);

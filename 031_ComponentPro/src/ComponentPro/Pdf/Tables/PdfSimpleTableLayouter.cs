@@ -279,7 +279,7 @@ namespace ComponentPro.Pdf.Tables
                     // The column header uses row index -1 so events and styles can tell it apart
                     // from data rows.
                     rowIndex = -1;
-                    row = Table.c_VRV();
+                    row = Table.GetHeaderRow();
                     if (row == null)
                     {
                         // With no column header text, skip the header and go straight to the body
@@ -350,7 +350,7 @@ namespace ComponentPro.Pdf.Tables
                         borderBounds = ShrinkByBorder(borderBounds, borderPen, PdfBorderOverlapStyle.Overlap);
                         // The pen's alpha byte, from 0 to 255, is scaled to the 0–1 transparency
                         // that SetTransparency takes.
-                        var alpha = borderPen.Color.c_XHB/255.0f;
+                        var alpha = borderPen.Color.A/255.0f;
                         graphics.Save();
                         graphics.SetTransparency(alpha);
                         graphics.DrawRectangle(borderPen, borderBounds);
@@ -549,7 +549,7 @@ namespace ComponentPro.Pdf.Tables
                     }
 
                     var result = results[columnIndex];
-                    if (!skipRow && !skipCell && !result.c_OUE)
+                    if (!skipRow && !skipCell && !result.IsEmpty)
                     {
                         var ignoreColumnFormat = false;
                         if (rowArgs != null)
@@ -709,7 +709,7 @@ namespace ComponentPro.Pdf.Tables
                 PdfStringLayoutResult result = null;
                 if (m_spanMap != null && m_spanMap[columnIndex] < 0)
                 {
-                    result = new PdfStringLayoutResult {c_MGQ = SizeF.Empty};
+                    result = new PdfStringLayoutResult {LaidOutSize = SizeF.Empty};
                 }
                 else
                 {
@@ -735,7 +735,7 @@ namespace ComponentPro.Pdf.Tables
                         // table. Leftover text that is measured again is already converted.
                         if (row != m_remainderCells)
                         {
-                            text = PdfGraphics.c_CYT(cellStyle.Font, text);
+                            text = PdfGraphics.ShownText(cellStyle.Font, text);
                         }
                     }
                     else
@@ -772,7 +772,7 @@ namespace ComponentPro.Pdf.Tables
                     {
                         // With no vertical room, the cell's text is kept whole as its leftover
                         // text.
-                        result = new PdfStringLayoutResult {c_RWP = text, c_MGQ = SizeF.Empty};
+                        result = new PdfStringLayoutResult {RemainderText = text, LaidOutSize = SizeF.Empty};
                     }
                 }
 
@@ -807,8 +807,8 @@ namespace ComponentPro.Pdf.Tables
             for (index = 0; index < count; index++)
             {
                 var result = new PdfStringLayoutResult {
-                                                         c_RWP = row[index],
-                                                         c_MGQ = SizeF.Empty
+                                                         RemainderText = row[index],
+                                                         LaidOutSize = SizeF.Empty
                                                       };
                 results[index] = result;
             }
@@ -904,7 +904,7 @@ namespace ComponentPro.Pdf.Tables
             float borderAlpha;
             if (borderPen != null)
             {
-                borderAlpha = borderPen.Color.c_XHB/255.0f;
+                borderAlpha = borderPen.Color.A/255.0f;
                 graphics.Save();
                 graphics.SetTransparency(borderAlpha);
                 graphics.DrawRectangle(borderPen, null, bounds);
@@ -920,7 +920,7 @@ namespace ComponentPro.Pdf.Tables
                 bounds.Height -= padding*2;
             }
 
-            if (!result.c_OUE)
+            if (!result.IsEmpty)
             {
                 var column = Table.Columns[columnIndex + m_startColumn];
                 var format = ignoreColumnFormat ? cellStyle.StringFormat : column.StringFormat;
@@ -932,7 +932,7 @@ namespace ComponentPro.Pdf.Tables
                 var textBounds = bounds;
                 // Any dimension of the text box that is zero or negative is replaced by the size
                 // the text actually needs, aligned by the format.
-                var fittedBounds = graphics.c_BWP(result.ActualSize, textBounds.X, textBounds.Y, format);
+                var fittedBounds = graphics.GetAlignedBounds(result.ActualSize, textBounds.X, textBounds.Y, format);
                 if (textBounds.Width <= 0)
                 {
                     textBounds.X = fittedBounds.X;
@@ -944,7 +944,7 @@ namespace ComponentPro.Pdf.Tables
                     textBounds.Height = fittedBounds.Height;
                 }
 
-                graphics.c_XVP(result, cellStyle.Font, cellStyle.TextPen, cellStyle.TextBrush, textBounds, format);
+                graphics.DrawStringLayoutResult(result, cellStyle.Font, cellStyle.TextPen, cellStyle.TextBrush, textBounds, format);
             }
 
             return result;
@@ -1003,7 +1003,7 @@ namespace ComponentPro.Pdf.Tables
             var row = m_remainderCells;
             if (row == null)
             {
-                row = Table.c_MSV(ref rowIndex);
+                row = Table.GetRow(ref rowIndex);
                 row = CropRow(row);
             }
             return row;
@@ -1017,7 +1017,7 @@ namespace ComponentPro.Pdf.Tables
 
             if (solidBrush != null)
             {
-                transparency = solidBrush.Color.c_XHB/255.0f;
+                transparency = solidBrush.Color.A/255.0f;
             }
             else if (gradientBrush != null)
             {
@@ -1034,13 +1034,13 @@ namespace ComponentPro.Pdf.Tables
 
                 // When both linear colours are empty or fully transparent, the transparency comes
                 // from the first interpolation colour instead.
-                if ((startColor.IsEmpty && endColor.IsEmpty) || (startColor.c_XHB == 0 && endColor.c_XHB == 0))
+                if ((startColor.IsEmpty && endColor.IsEmpty) || (startColor.A == 0 && endColor.A == 0))
                 {
                     blend = gradientBrush.InterpolationColors;
                     startColor = blend.Colors[0];
                 }
 
-                transparency = startColor.c_XHB/255.0f;
+                transparency = startColor.A/255.0f;
             }
 
             return transparency;
@@ -1082,10 +1082,10 @@ namespace ComponentPro.Pdf.Tables
         private BeforeRowLayoutEventArgs RaiseBeforeRowLayout(int rowIndex, PdfCellStyle cellStyle)
         {
             BeforeRowLayoutEventArgs args = null;
-            if (Table.c_YRV)
+            if (Table.HasBeforeRowLayout)
             {
                 args = new BeforeRowLayoutEventArgs(rowIndex, cellStyle);
-                Table.c_LSV(args);
+                Table.OnBeforeRowLayout(args);
             }
             return args;
         }
@@ -1093,10 +1093,10 @@ namespace ComponentPro.Pdf.Tables
         private bool RaiseAfterRowLayout(int rowIndex, bool isComplete, RectangleF rowBounds)
         {
             var cancel = false;
-            if (Table.c_GSV)
+            if (Table.HasAfterRowLayout)
             {
                 var args = new AfterRowLayoutEventArgs(rowIndex, isComplete, rowBounds);
-                Table.c_NSV(args);
+                Table.OnAfterRowLayout(args);
                 cancel = args.Cancel;
             }
             return cancel;
@@ -1111,20 +1111,20 @@ namespace ComponentPro.Pdf.Tables
         )
         {
             BeforeCellLayoutEventArgs args = null;
-            if (Table.c_DSV)
+            if (Table.HasBeforeCellLayout)
             {
                 args = new BeforeCellLayoutEventArgs(graphics, rowIndex, columnIndex, bounds, value);
-                Table.c_OSV(args);
+                Table.OnBeforeCellLayout(args);
             }
             return args;
         }
 
         private void RaiseAfterCellLayout(PdfGraphics graphics, int rowIndex, int columnIndex, RectangleF bounds, string value)
         {
-            if (Table.c_FSV)
+            if (Table.HasAfterCellLayout)
             {
                 var args = new AfterCellLayoutEventArgs(graphics, rowIndex, columnIndex, bounds, value);
-                Table.c_PSV(args);
+                Table.OnAfterCellLayout(args);
             }
         }
 

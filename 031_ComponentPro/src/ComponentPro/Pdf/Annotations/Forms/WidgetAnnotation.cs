@@ -244,8 +244,8 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			}
 			else
 			{
-				// A created appearance whose c_WEN() gives null is written as a null AP.
-				if(_appearance != null && _appearance.c_WEN() != null)
+				// A created appearance whose GetDrawnNormal() gives null is written as a null AP.
+				if(_appearance != null && _appearance.GetDrawnNormal() != null)
 					DictionaryObject.SetEntry("AP",_appearance);
 				else
 					DictionaryObject.SetEntry("AP",(PdfObject)null);

@@ -26,7 +26,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_borderColor != value)
 				{
 					_borderColor = value;
-					_dictionary.SetEntry("BC",_borderColor.c_YEA());
+					_dictionary.SetEntry("BC",_borderColor.ToPdfArray());
 				}
 			}
 		}
@@ -42,7 +42,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_backgroundColor != value)
 				{
 					_backgroundColor = value;
-					_dictionary.SetEntry("BG",_backgroundColor.c_YEA());
+					_dictionary.SetEntry("BG",_backgroundColor.ToPdfArray());
 				}
 			}
 		}
@@ -68,8 +68,8 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		{
 			// Setters write only on a change. The default black border and white background are
 			// therefore written here so they are present from the start.
-			_dictionary.SetEntry("BC",_borderColor.c_YEA());
-			_dictionary.SetEntry("BG",_backgroundColor.c_YEA());
+			_dictionary.SetEntry("BC",_borderColor.ToPdfArray());
+			_dictionary.SetEntry("BG",_backgroundColor.ToPdfArray());
 		}
 		
 		#region IPdfObjectHolder Members

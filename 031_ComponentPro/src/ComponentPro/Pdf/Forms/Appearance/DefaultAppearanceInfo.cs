@@ -78,7 +78,7 @@ namespace ComponentPro.Pdf.Forms.Appearance
             builder.Append(" ");
             // The colour is always written in RGB, whatever space it was created in; the default
             // is black (0, 0, 0).
-            builder.Append(_fontColor.c_ASA(Graphics.PdfColorSpace.RGB, false));
+            builder.Append(_fontColor.GetColorOperator(Graphics.PdfColorSpace.RGB, false));
            
             return builder.ToString();
         }
