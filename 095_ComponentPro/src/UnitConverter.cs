@@ -56,7 +56,7 @@ internal class UnitConverter
 
         // Query it
         HorizontalResolution = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 88);
-        // Capability indices 88 and 90 are passed to c_h.c_e79fa02a for the horizontal and
+        // Capability indices 88 and 90 are passed to GetDeviceCaps for the horizontal and
         // vertical values.
         VerticalResolution = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 90);
         Planes = ComponentPro.HtmlToPdf.NativeMethods.GetDeviceCaps(dc, 4);

@@ -80,7 +80,7 @@ namespace ComponentPro.Saml2
         /// <returns></returns>
         protected override PrefixSignedXml CreateSignedXml()
         {
-            // The document is built once and cached in base.a, so later signing and checking work
+            // The document is built once and cached in OwnerDocument, so later signing and checking work
             // on the same DOM. Changes made after the first call are not reflected in that cached
             // document.
             if(OwnerDocument == null)
