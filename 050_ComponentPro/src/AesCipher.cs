@@ -13,7 +13,7 @@ internal class AesCipher : EntryCipher
     /// Length of the stored authentication code. The HMAC-SHA1 hash is 20 bytes, and only its first
     /// 10 are kept.
     /// </summary>
-    public const int a = 10;
+    public const int AuthenticationCodeLength = 10;
 
     private PasswordKeyDerivation keyDerivation;
 
