@@ -113,7 +113,7 @@ internal class AesCipher : EntryCipher
         // Finishes the HMAC over all ciphertext seen, so this only gives a meaningful result after
         // the whole entry has passed through Decrypt.
         this.hmac.TransformFinalBlock(new byte[0], 0, 0);
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < AuthenticationCodeLength; i++)
         {
             if (this.hmac.Hash[i] != this.authenticationCode[i])
             {
@@ -232,8 +232,8 @@ internal class AesCipher : EntryCipher
         if (this.version != 1)
         {
             this.hmac.TransformFinalBlock(new byte[0], 0, 0);
-            this.authenticationCode = new byte[10];
-            System.Array.Copy(this.hmac.Hash, 0, this.authenticationCode, 0, 10);
+            this.authenticationCode = new byte[AuthenticationCodeLength];
+            System.Array.Copy(this.hmac.Hash, 0, this.authenticationCode, 0, AuthenticationCodeLength);
             return (byte[])this.authenticationCode.Clone();
         }
         return new byte[0];
@@ -245,7 +245,7 @@ internal class AesCipher : EntryCipher
         {
             stream.Position = position;
             BinaryReader binaryReader = new BinaryReader(stream);
-            this.authenticationCode = binaryReader.ReadBytes(10);
+            this.authenticationCode = binaryReader.ReadBytes(AuthenticationCodeLength);
         }
     }
 
@@ -254,7 +254,7 @@ internal class AesCipher : EntryCipher
         // Trailer length, kept consistent with GetTrailer and ReadTrailer.
         if (this.version != 1)
         {
-            return 10;
+            return AuthenticationCodeLength;
         }
         return 0;
     }
