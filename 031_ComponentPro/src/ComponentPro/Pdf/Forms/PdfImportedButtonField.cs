@@ -159,7 +159,7 @@ namespace ComponentPro.Pdf.Forms
             // Centered alignment is applied only when flattening and only after the properties are
             // copied, so it affects the string format passed separately.
             if (Flatten) { properties.StringFormat.Alignment = PdfTextAlignment.Center; }
-            FieldAppearancePainter.c_NEP(graphics, itemProperties, Text, properties.Font, properties.StringFormat);
+            FieldAppearancePainter.DrawButton(graphics, itemProperties, Text, properties.Font, properties.StringFormat);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace ComponentPro.Pdf.Forms
     internal class FieldAppearancePainter
     {
         /// <summary>Draws a push button: its background, border and the caption centred.</summary>
-        internal static void c_NEP(PdfGraphics graphics, FieldPaintParams properties, string text, PdfFont font, PdfStringFormat format)
+        internal static void DrawButton(PdfGraphics graphics, FieldPaintParams properties, string text, PdfFont font, PdfStringFormat format)
         {
             RectangleF bounds = properties.Bounds;
             if (properties.BackBrush != null) { graphics.DrawRectangle(properties.BackBrush, bounds); }
