@@ -3,8 +3,8 @@ using System.ComponentModel;
 namespace ComponentPro.IO
 {
     /// <summary>
-    /// The useFullPath flag selects between creating from the full path with c_ACM, and the base
-    /// working-directory handling followed by c_KGM.
+    /// The useFullPath flag selects between creating from the full path with EnsuresDirectoryCreatedSync, and the base
+    /// working-directory handling followed by CreateDirectorySync.
     /// </summary>
     internal sealed class CreateDirectoryOperation : SinglePathOperation
     {

@@ -14,7 +14,7 @@ namespace ComponentPro.IO
 
         public override bool Execute()
         {
-            // The base step must run first so that workingPath is set for the call to c_HFM.
+            // The base step must run first so that workingPath is set for the call to DeleteDirectorySync.
             base.Execute();
             OwnerFileSystem.DeleteDirectorySync(workingPath, ProgressItem, AsyncOperation);
             return true;
