@@ -355,7 +355,7 @@ internal abstract class PathOperation : FileOperation
     {
         // Resolves OriginalPath, not FullPath, into resolvedPath. Subclasses must call this before
         // using resolvedPath, which is null until then.
-        resolvedPath = TargetFileSystem.c_U3K(this, Item, OriginalPath, AsyncOperation);
+        resolvedPath = TargetFileSystem.TransformForMappedTransfers(this, Item, OriginalPath, AsyncOperation);
         return FileOperation.Result.Succeeded;
     }
     /// <summary>
@@ -384,7 +384,7 @@ internal abstract class PathOperation : FileOperation
     public override void Rename(string newName)
     {
         string directory, name;
-        ComponentPro.IO.FileSystemPath.c_V3K(FullPath, TargetFileSystem.DirectorySeparators, out directory, out name);
+        ComponentPro.IO.FileSystemPath.SplitPath(FullPath, TargetFileSystem.DirectorySeparators, out directory, out name);
         path = TargetFileSystem.CombinePath(directory, newName);
     }
     public override string GetErrorMessage()
@@ -424,18 +424,18 @@ internal sealed class CreateDirectoryOperation : PathOperation
     /// </summary>
     public override void Rename(string newName)
     {
-        ComponentPro.IO.FileSystem.c_A4K(Item, isSource, newName);
+        ComponentPro.IO.FileSystem.RenameItem(Item, isSource, newName);
     }
     public override FileOperation.Result Execute()
     {
-        // A false result from c_B4K ends the operation as Failed before anything is created.
-        if (!ComponentPro.IO.FileSystem.c_B4K(Item, isSource, AsyncOperation))
+        // A false result from ValidateItemName ends the operation as Failed before anything is created.
+        if (!ComponentPro.IO.FileSystem.ValidateItemName(Item, isSource, AsyncOperation))
         {
             return FileOperation.Result.Failed;
         }
         if (mode == CreateDirectoryOperation.Mode.EnsureCreated)
         {
-            // EnsureCreated uses FullPath directly and skips the c_U3K resolution done by
+            // EnsureCreated uses FullPath directly and skips the TransformForMappedTransfers resolution done by
             // base.Execute.
             resolvedPath = FullPath;
             // A true result is reported as Skipped rather than Succeeded.
@@ -486,25 +486,25 @@ internal sealed class MoveOperation : FileOperation
         ComponentPro.IO.FileSystemTransferStatistics statistics;
         if (overwrite)
         {
-            // When overwriting a directory, the statistics returned by c_T2K decide success. If 2
+            // When overwriting a directory, the statistics returned by DeleteInternal decide success. If 2
             // directories and 5 files were counted but only 1 and 5 processed (6 < 7), the move
             // fails before any rename.
             if (Item.SourceFileInfo.IsDirectory)
             {
-                statistics = TargetFileSystem.c_T2K(Item.DestinationFileInfo.FullName, true, null, true, new ComponentPro.IO.MultiFileOperationOptions(), 0, false, AsyncOperation);
+                statistics = TargetFileSystem.DeleteInternal(Item.DestinationFileInfo.FullName, true, null, true, new ComponentPro.IO.MultiFileOperationOptions(), 0, false, AsyncOperation);
                 if (statistics.TotalDirectories + statistics.TotalFiles > statistics.DirectoriesProcessed + statistics.FilesProcessed)
                 {
                     return FileOperation.Result.Failed;
                 }
             }
-            else if (!ComponentPro.IO.FileSystem.c_D4K(new DeleteFileOperation(Item.DestinationFileInfo.FullName, false, AsyncOperation, TargetFileSystem, Item)))
+            else if (!ComponentPro.IO.FileSystem.ExecCommand(new DeleteFileOperation(Item.DestinationFileInfo.FullName, false, AsyncOperation, TargetFileSystem, Item)))
             {
                 return FileOperation.Result.Failed;
             }
         }
-        // Only the source path goes through c_U3K. The destination is passed to RenameSync as
+        // Only the source path goes through TransformForMappedTransfers. The destination is passed to RenameSync as
         // given.
-        string resolvedSource = TargetFileSystem.c_U3K(this, Item, sourcePath, AsyncOperation);
+        string resolvedSource = TargetFileSystem.TransformForMappedTransfers(this, Item, sourcePath, AsyncOperation);
         string destination = destinationPath;
         // RenameSync takes no overwrite flag, so the existing destination has to be removed first,
         // as done above.
