@@ -174,29 +174,29 @@ namespace ComponentPro.Compression
             {
                 throw new FileSystemItemNotFoundException(sourceFileInfo);
             }
-            long num = entry.UncompressedSize;
+            long remaining = entry.UncompressedSize;
             // The entry's data begins right after its header.
             this.m_mainStream.Seek(entry.RelativeLocalHeaderOffset + entry.GetLocalHeaderLength(), SeekOrigin.Begin);
             byte[] buffer = new byte[0x200];
             // Data is read in 512-byte blocks, capped by the bytes left so the block padding is
             // never copied. A 1000-byte entry reads 512 and then 488.
-            long count = Math.Min((long) buffer.Length, num);
+            long count = Math.Min((long) buffer.Length, remaining);
             while (!currentProgressFileItem.CheckForCancellation() && ((count > 0L) && !this.m_canceled))
             {
-                int num2;
-                if (!ArchiverCommon.ReadFromStream(buffer, 0, (int) count, out num2, this.m_mainStream))
+                int bytesRead;
+                if (!ArchiverCommon.ReadFromStream(buffer, 0, (int) count, out bytesRead, this.m_mainStream))
                 {
                     throw new ZipException("Read from stream failed.");
                 }
-                num -= num2;
+                remaining -= bytesRead;
                 if (!ArchiverCommon.WriteToStream(buffer, 0, (int) count, output))
                 {
                     throw new ZipException("Cannot write to stream.");
                 }
-                count = Math.Min((long) buffer.Length, num);
+                count = Math.Min((long) buffer.Length, remaining);
                 // Progress reports the bytes done so far, which is the entry size minus what
                 // remains.
-                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.Comparing : TransferState.Copying, entry.UncompressedSize - num, (long) num2, currentProgressFileItem));
+                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.Comparing : TransferState.Copying, entry.UncompressedSize - remaining, (long) bytesRead, currentProgressFileItem));
             }
             return entry.UncompressedSize;
         }
