@@ -263,7 +263,7 @@ namespace ComponentPro.HtmlToPdf
       }
       // Runs outside the lock, so other instances can create or destroy converters during a long
       // conversion. A non-zero result means failure.
-      int num1 = NativeMethods.pdfcnvt_Convert(converter, url, htmlString, baseUrl, image ? 1 : 0, outputFile);
+      int resultCode = NativeMethods.pdfcnvt_Convert(converter, url, htmlString, baseUrl, image ? 1 : 0, outputFile);
       lock (HtmlToPdfConverter.conversionLockObject)
       {
         // The converter is destroyed only here, after convert returns. An exception thrown between
@@ -275,7 +275,7 @@ namespace ComponentPro.HtmlToPdf
       }
       // A failed conversion must not leave a partial file behind. The delete is best-effort, so an
       // error here never hides the conversion error that is thrown below.
-      if (num1 != 0 && File.Exists(outputFile))
+      if (resultCode != 0 && File.Exists(outputFile))
       {
         try
         {
@@ -288,7 +288,7 @@ namespace ComponentPro.HtmlToPdf
       // Known result codes map to messages. Other non-zero codes throw only when a crash message
       // was recorded, so such a code with no message returns without an exception, after the
       // output file has already been deleted.
-      switch (num1)
+      switch (resultCode)
       {
         case 2:
           throw new HtmlToPdfException("The operation has timed out.");
