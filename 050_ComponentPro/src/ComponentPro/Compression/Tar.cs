@@ -180,7 +180,7 @@ namespace ComponentPro.Compression
             byte[] buffer = new byte[0x200];
             // Data is read in 512-byte blocks, capped by the bytes left so the block padding is
             // never copied. A 1000-byte entry reads 512 and then 488.
-            long count = Math.Min((long) buffer.Length, remaining);
+            long count = Math.Min(buffer.Length, remaining);
             while (!currentProgressFileItem.CheckForCancellation() && ((count > 0L) && !this.m_canceled))
             {
                 int bytesRead;
@@ -193,10 +193,10 @@ namespace ComponentPro.Compression
                 {
                     throw new ZipException("Cannot write to stream.");
                 }
-                count = Math.Min((long) buffer.Length, remaining);
+                count = Math.Min(buffer.Length, remaining);
                 // Progress reports the bytes done so far, which is the entry size minus what
                 // remains.
-                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.Comparing : TransferState.Copying, entry.UncompressedSize - remaining, (long) bytesRead, currentProgressFileItem));
+                FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(this.AsyncOperation, forComparison ? TransferState.Comparing : TransferState.Copying, entry.UncompressedSize - remaining, bytesRead, currentProgressFileItem));
             }
             return entry.UncompressedSize;
         }
