@@ -902,11 +902,11 @@ namespace ComponentPro
 			System.Type type = types[ name ];
 			if(type.Equals(typeof(int)))
 			{
-				int val = (int) values[ name ];
-				int val2;
+				int current = (int) values[ name ];
+				int operand;
 				try 
 				{
-					val2 = Convert.ToInt32(value);
+					operand = Convert.ToInt32(value);
 				}
 				catch(Exception)
 				{
@@ -916,42 +916,42 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.AndAssign:
-						val &= val2;
+						current &= operand;
 						break;
 					case AssignmentOperator.DivideAssign:
-						val /= val2;
+						current /= operand;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val -= val2;
+						current -= operand;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val %= val2;
+						current %= operand;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val *= val2;
+						current *= operand;
 						break;
 					case AssignmentOperator.OrAssign:
-						val |= val2;
+						current |= operand;
 						break;
 					case AssignmentOperator.AddAssign:
-						val += val2;
+						current += operand;
 						break;
 					case AssignmentOperator.ShiftLeftAssign:
-						val <<= val2;
+						current <<= operand;
 						break;
 					case AssignmentOperator.ShiftRightAssign:
-						val >>= val2;
+						current >>= operand;
 						break;
 					case AssignmentOperator.XorAssign:
-						val ^= val2;
+						current ^= operand;
 						break;
 				}
-				SetValue(name, val);
-				return val;
+				SetValue(name, current);
+				return current;
 			} 
 			else if(type.Equals(typeof(string)))
 			{
-				string val3 = (string) values[ name ];
+				string current = (string) values[ name ];
 				string strValue;
 				try
 				{
@@ -965,19 +965,19 @@ namespace ComponentPro
 
 				if(token == AssignmentOperator.AddAssign)
 				{
-					val3 = val3 + strValue;
+					current = current + strValue;
 				} 
 				else
 				{
 					SetParsingError(curPos.Position, curPos.Line, curPos.Column, "Invalid casting");
 					return null;
 				}
-				SetValue(name, val3);
-				return val3;
+				SetValue(name, current);
+				return current;
 			} 
 			else if(type.Equals(typeof(bool)))
 			{
-				bool val4 = (bool) values[name];
+				bool current = (bool) values[name];
 				bool boolValue;
 				try 
 				{
@@ -991,24 +991,24 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.AndAssign:
-						val4 &= boolValue;
+						current &= boolValue;
 						break;
 					case AssignmentOperator.OrAssign:
-						val4 |= boolValue;
+						current |= boolValue;
 						break;
 					case AssignmentOperator.XorAssign:
-						val4 ^= boolValue;
+						current ^= boolValue;
 						break;
 					default:
 						SetParsingError(curPos.Position, curPos.Line, curPos.Column, "Invalid casting");
 						return null;
 				}
-				SetValue(name, val4);
-				return val4;
+				SetValue(name, current);
+				return current;
 			} 
 			else if(type.Equals(typeof(char)))
 			{
-				char val5 = (char) values[name];
+				char current = (char) values[name];
 				char ch;
 				try 
 				{
@@ -1021,42 +1021,42 @@ namespace ComponentPro
 				}
 				switch(token) {
 					case AssignmentOperator.AndAssign: 
-						val5 &= ch;
+						current &= ch;
 						break;
 					case AssignmentOperator.DivideAssign:
-						val5 /= ch;
+						current /= ch;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val5 -= ch;
+						current -= ch;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val5 %= ch;
+						current %= ch;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val5 *= ch;
+						current *= ch;
 						break;
 					case AssignmentOperator.OrAssign:
-						val5 |= ch;
+						current |= ch;
 						break;
 					case AssignmentOperator.AddAssign:
-						val5 += ch;
+						current += ch;
 						break;
 					case AssignmentOperator.ShiftLeftAssign:
-						val5 <<= (int) ch;
+						current <<= (int) ch;
 						break;
 					case AssignmentOperator.ShiftRightAssign:
-						val5 >>= (int) ch;
+						current >>= (int) ch;
 						break;
 					case AssignmentOperator.XorAssign:
-						val5 ^= ch;
+						current ^= ch;
 						break;
 				}
-				SetValue(name, val5);
-				return val5;
+				SetValue(name, current);
+				return current;
 			} 
 			else if(type.Equals(typeof(byte)))
 			{
-				byte val6 = (byte) values[name];
+				byte current = (byte) values[name];
 				byte b;
 				try 
 				{
@@ -1070,46 +1070,46 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.AndAssign:
-						val6 &= b;
+						current &= b;
 						break;
 					case AssignmentOperator.DivideAssign:
-						val6 /= b;
+						current /= b;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val6 -= b;
+						current -= b;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val6 %= b;
+						current %= b;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val6 *= b;
+						current *= b;
 						break;
 					case AssignmentOperator.OrAssign:
-						val6 |= b;
+						current |= b;
 						break;
 					case AssignmentOperator.AddAssign:
-						val6 += b;
+						current += b;
 						break;
 					case AssignmentOperator.ShiftLeftAssign:
-						val6 <<= b;
+						current <<= b;
 						break;
 					case AssignmentOperator.ShiftRightAssign:
-						val6 >>= b;
+						current >>= b;
 						break;
 					case AssignmentOperator.XorAssign:
-						val6 ^= b;
+						current ^= b;
 						break;
 				}
-				SetValue(name, val6);
-				return val6;
+				SetValue(name, current);
+				return current;
 			}
 			else if(type.Equals(typeof(double)))
 			{
-				double val7 = (double) values[name];
-				double num;
+				double current = (double) values[name];
+				double operand;
 				try 
 				{
-					num = Convert.ToDouble(value);
+					operand = Convert.ToDouble(value);
 				}
 				catch(Exception)
 				{
@@ -1119,34 +1119,34 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.DivideAssign:
-						val7 /= num;
+						current /= operand;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val7 -= num;
+						current -= operand;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val7 %= num;
+						current %= operand;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val7 *= num;
+						current *= operand;
 						break;
 					case AssignmentOperator.AddAssign:
-						val7 += num;
+						current += operand;
 						break;
 					default:
 						SetParsingError(curPos.Position, curPos.Line, curPos.Column, "Invalid casting");
 						return null;
 				}
-				SetValue(name, val7);
-				return val7;
+				SetValue(name, current);
+				return current;
 			}
 			else if(type.Equals(typeof(float)))
 			{
-				float val8 = (float) values[name];
-				float num2;
+				float current = (float) values[name];
+				float operand;
 				try 
 				{
-					num2 = Convert.ToSingle(value);
+					operand = Convert.ToSingle(value);
 				}
 				catch(Exception)
 				{
@@ -1156,34 +1156,34 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.DivideAssign:
-						val8 /= num2;
+						current /= operand;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val8 -= num2;
+						current -= operand;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val8 %= num2;
+						current %= operand;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val8 *= num2;
+						current *= operand;
 						break;
 					case AssignmentOperator.AddAssign:
-						val8 += num2;
+						current += operand;
 						break;
 					default:
 						SetParsingError(curPos.Position, curPos.Line, curPos.Column, "Invalid casting");
 						return null;
 				}
-				SetValue(name, val8);
-				return val8;
+				SetValue(name, current);
+				return current;
 			}
 			else if(type.Equals(typeof(long)))
 			{
-				long val9 = (long) values[ name ];
-				long num3;
+				long current = (long) values[ name ];
+				long operand;
 				try 
 				{
-					num3 = Convert.ToInt64(value);
+					operand = Convert.ToInt64(value);
 				}
 				catch(Exception)
 				{
@@ -1193,42 +1193,42 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.AndAssign:
-						val9 &= num3;
+						current &= operand;
 						break;
 					case AssignmentOperator.DivideAssign:
-						val9 /= num3;
+						current /= operand;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val9 -= num3;
+						current -= operand;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val9 %= num3;
+						current %= operand;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val9 *= num3;
+						current *= operand;
 						break;
 					case AssignmentOperator.OrAssign:
-						val9 |= num3;
+						current |= operand;
 						break;
 					case AssignmentOperator.AddAssign:
-						val9 += num3;
+						current += operand;
 						break;
 					case AssignmentOperator.ShiftLeftAssign:
-						val9 <<=(int) num3;
+						current <<=(int) operand;
 						break;
 					case AssignmentOperator.ShiftRightAssign:
-						val9 >>=(int) num3;
+						current >>=(int) operand;
 						break;
 					case AssignmentOperator.XorAssign:
-						val9 ^= num3;
+						current ^= operand;
 						break;
 				}
-				SetValue(name, val9);
-				return val9;
+				SetValue(name, current);
+				return current;
 			} 
 			else if(type.Equals(typeof(short)))
 			{
-				short val10 = (short) values[ name ];
+				short current = (short) values[ name ];
 				short operand;
 				try 
 				{
@@ -1242,46 +1242,46 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.AndAssign:
-						val10 = (short) ((int) val10 & (int) operand);
+						current = (short) ((int) current & (int) operand);
 						break;
 					case AssignmentOperator.DivideAssign:
-						val10 = (short) ((int) val10 / (int) operand);
+						current = (short) ((int) current / (int) operand);
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val10 = (short) ((int) val10 - (int) operand);
+						current = (short) ((int) current - (int) operand);
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val10 = (short) ((int) val10 % (int) operand);
+						current = (short) ((int) current % (int) operand);
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val10 = (short) ((int) val10 * (int) operand);
+						current = (short) ((int) current * (int) operand);
 						break;
 					case AssignmentOperator.OrAssign:
-						val10 = (short) ((int) val10 | (int) operand);
+						current = (short) ((int) current | (int) operand);
 						break;
 					case AssignmentOperator.AddAssign:
-						val10 = (short) ((int) val10 + (int) operand);
+						current = (short) ((int) current + (int) operand);
 						break;
 					case AssignmentOperator.ShiftLeftAssign:
-						val10 = (short) ((int) val10 << (int) operand);
+						current = (short) ((int) current << (int) operand);
 						break;
 					case AssignmentOperator.ShiftRightAssign:
-						val10 = (short) ((int) val10 >> (int) operand);
+						current = (short) ((int) current >> (int) operand);
 						break;
 					case AssignmentOperator.XorAssign:
-						val10 = (short) ((int) val10 ^ (int) operand);
+						current = (short) ((int) current ^ (int) operand);
 						break;
 				}
-				SetValue(name, val10);
-				return val10;
+				SetValue(name, current);
+				return current;
 			} 
 			else if(type.Equals(typeof(uint)))
 			{
-				uint val11 = (uint) values[ name ];
-				uint num4;
+				uint current = (uint) values[ name ];
+				uint operand;
 				try 
 				{
-					num4 = Convert.ToUInt32(value);
+					operand = Convert.ToUInt32(value);
 				}
 				catch(Exception)
 				{
@@ -1291,46 +1291,46 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.AndAssign:
-						val11 &= num4;
+						current &= operand;
 						break;
 					case AssignmentOperator.DivideAssign:
-						val11 /= num4;
+						current /= operand;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val11 -= num4;
+						current -= operand;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val11 %= num4;
+						current %= operand;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val11 *= num4;
+						current *= operand;
 						break;
 					case AssignmentOperator.OrAssign:
-						val11 |= num4;
+						current |= operand;
 						break;
 					case AssignmentOperator.AddAssign:
-						val11 += num4;
+						current += operand;
 						break;
 					case AssignmentOperator.ShiftLeftAssign:
-						val11 <<=(int) num4;
+						current <<=(int) operand;
 						break;
 					case AssignmentOperator.ShiftRightAssign:
-						val11 >>=(int) num4;
+						current >>=(int) operand;
 						break;
 					case AssignmentOperator.XorAssign:
-						val11 ^= num4;
+						current ^= operand;
 						break;
 				}
-				SetValue(name, val11);
-				return val11;
+				SetValue(name, current);
+				return current;
 			} 
 			else if(type.Equals(typeof(ulong)))
 			{
-				ulong val12 = (ulong) values[ name ];
-				ulong num5;
+				ulong current = (ulong) values[ name ];
+				ulong operand;
 				try 
 				{
-					num5 = Convert.ToUInt64(value);
+					operand = Convert.ToUInt64(value);
 				}
 				catch(Exception)
 				{
@@ -1340,42 +1340,42 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.AndAssign:
-						val12 &= num5;
+						current &= operand;
 						break;
 					case AssignmentOperator.DivideAssign:
-						val12 /= num5;
+						current /= operand;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val12 -= num5;
+						current -= operand;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val12 %= num5;
+						current %= operand;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val12 *= num5;
+						current *= operand;
 						break;
 					case AssignmentOperator.OrAssign:
-						val12 |= num5;
+						current |= operand;
 						break;
 					case AssignmentOperator.AddAssign:
-						val12 += num5;
+						current += operand;
 						break;
 					case AssignmentOperator.ShiftLeftAssign:
-						val12 <<=(int) num5;
+						current <<=(int) operand;
 						break;
 					case AssignmentOperator.ShiftRightAssign:
-						val12 >>=(int) num5;
+						current >>=(int) operand;
 						break;
 					case AssignmentOperator.XorAssign:
-						val12 ^= num5;
+						current ^= operand;
 						break;
 				}
-				SetValue(name, val12);
-				return val12;
+				SetValue(name, current);
+				return current;
 			} 
 			else if(type.Equals(typeof(ushort)))
 			{
-				ushort val13 = (ushort) values[name];
+				ushort current = (ushort) values[name];
 				ushort operand;
 				try 
 				{
@@ -1389,38 +1389,38 @@ namespace ComponentPro
 				switch(token)
 				{
 					case AssignmentOperator.AndAssign:
-						val13 &= operand;
+						current &= operand;
 						break;
 					case AssignmentOperator.DivideAssign:
-						val13 /= operand;
+						current /= operand;
 						break;
 					case AssignmentOperator.SubtractAssign:
-						val13 -= operand;
+						current -= operand;
 						break;
 					case AssignmentOperator.ModuloAssign:
-						val13 %= operand;
+						current %= operand;
 						break;
 					case AssignmentOperator.MultiplyAssign:
-						val13 *= operand;
+						current *= operand;
 						break;
 					case AssignmentOperator.OrAssign:
-						val13 |= operand;
+						current |= operand;
 						break;
 					case AssignmentOperator.AddAssign:
-						val13 += operand;
+						current += operand;
 						break;
 					case AssignmentOperator.ShiftLeftAssign:
-						val13 <<= (int) operand;
+						current <<= (int) operand;
 						break;
 					case AssignmentOperator.ShiftRightAssign:
-						val13 >>= (int) operand;
+						current >>= (int) operand;
 						break;
 					case AssignmentOperator.XorAssign:
-						val13 ^= operand;
+						current ^= operand;
 						break;
 				}
-				SetValue(name, val13);
-				return val13;
+				SetValue(name, current);
+				return current;
 			} 
 			else
 			{
