@@ -44,22 +44,22 @@ internal class ZipCentralDirectory
 			ZipEntry header = (ZipEntry)(object)Entries[i];
 			// Each header records the position at which it is written in the central directory.
 			header.RelativeCentralDirectoryOffset = position;
-			byte[] array = header.GetCentralDirectoryEntryData();
-			stream.Write(array, 0, ZipEntry.GetCentralDirectoryEntryFixedLength());
+			byte[] entryData = header.GetCentralDirectoryEntryData();
+			stream.Write(entryData, 0, ZipEntry.GetCentralDirectoryEntryFixedLength());
 			position += ZipEntry.GetCentralDirectoryEntryFixedLength();
 			// Flag bit 11 marks the name and the note as UTF-8. Without it, the configured code
 			// page is used for both.
-			byte[] array2 = ((!header.DecodeBit(11)) ? System.Text.Encoding.GetEncoding(CodePage).GetBytes(header.Name) : System.Text.Encoding.UTF8.GetBytes(header.Name));
+			byte[] nameBytes = ((!header.DecodeBit(11)) ? System.Text.Encoding.GetEncoding(CodePage).GetBytes(header.Name) : System.Text.Encoding.UTF8.GetBytes(header.Name));
 			// The byte count written comes from the stored name length, not from the encoded
 			// array. The two must agree.
-			stream.Write(array2, 0, (int)header.NameLength);
+			stream.Write(nameBytes, 0, (int)header.NameLength);
 			position += header.NameLength;
 			WriteExtraFields(stream, i, ref position);
 			if (!string.IsNullOrEmpty(header.Comment))
 			{
-				byte[] array3 = ((!header.DecodeBit(11)) ? System.Text.Encoding.GetEncoding(CodePage).GetBytes(header.Comment) : System.Text.Encoding.UTF8.GetBytes(header.Comment));
-				stream.Write(array3, 0, array3.Length);
-				position += array3.Length;
+				byte[] commentBytes = ((!header.DecodeBit(11)) ? System.Text.Encoding.GetEncoding(CodePage).GetBytes(header.Comment) : System.Text.Encoding.UTF8.GetBytes(header.Comment));
+				stream.Write(commentBytes, 0, commentBytes.Length);
+				position += commentBytes.Length;
 			}
 		}
 		long cdLength = position - longPos;
@@ -114,15 +114,15 @@ internal class ZipCentralDirectory
 			WriteZip64EndOfCentralDirectory(stream, longPos, ref position);
 			WriteZip64Locator(stream, ref position);
 		}
-		byte[] array4 = EndOfCentralDirectory.ToByteArray();
-		stream.Write(array4, 0, ZipConstants.EndOfCentralDirectorySize);
+		byte[] endRecord = EndOfCentralDirectory.ToByteArray();
+		stream.Write(endRecord, 0, ZipConstants.EndOfCentralDirectorySize);
 		position += ZipConstants.EndOfCentralDirectorySize;
 		if (!string.IsNullOrEmpty(Comment))
 		{
 			// The buffer size is the comment's length in encoded bytes.
-			byte[] array5 = new byte[EndOfCentralDirectory.CommentLength];
-			Array.Copy(ZipUtil.EncodeName(Comment, CodePage), 0, array5, 0, array5.Length);
-			stream.Write(array5, 0, (int)EndOfCentralDirectory.CommentLength);
+			byte[] commentBytes = new byte[EndOfCentralDirectory.CommentLength];
+			Array.Copy(ZipUtil.EncodeName(Comment, CodePage), 0, commentBytes, 0, commentBytes.Length);
+			stream.Write(commentBytes, 0, (int)EndOfCentralDirectory.CommentLength);
 			position += EndOfCentralDirectory.CommentLength;
 		}
 	}
