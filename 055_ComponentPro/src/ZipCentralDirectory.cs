@@ -65,7 +65,7 @@ internal class ZipCentralDirectory
 		long cdLength = position - longPos;
 		// When a count, size or offset does not fit, the classic record holds all-ones and the
 		// true value is found only in the large-archive record.
-		if (Entries.Count < 65535)
+		if (Entries.Count < ushort.MaxValue)
 		{
 			EndOfCentralDirectory.EntriesOnDisk = (ushort)Entries.Count;
 		}
@@ -73,7 +73,7 @@ internal class ZipCentralDirectory
 		{
 			EndOfCentralDirectory.EntriesOnDisk = ushort.MaxValue;
 		}
-		if (Entries.Count < 65535)
+		if (Entries.Count < ushort.MaxValue)
 		{
 			EndOfCentralDirectory.EntriesCentralDir = (ushort)Entries.Count;
 		}
@@ -109,7 +109,7 @@ internal class ZipCentralDirectory
 		// The large-archive end record and its locator go before the classic end record, because
 		// readers find the classic record at the end and step back to the locator. Its offset is
 		// taken at this point, before either is written. They are needed from 4 GB or 65535 entries.
-		if (position >= uint.MaxValue || Entries.Count >= 65535)
+		if (position >= uint.MaxValue || Entries.Count >= ushort.MaxValue)
 		{
 			WriteZip64EndOfCentralDirectory(stream, longPos, ref position);
 			WriteZip64Locator(stream, ref position);
