@@ -788,7 +788,7 @@ namespace ComponentPro.Pdf
             }
         }
 
-        internal static byte[] c_CLT(string data)
+        internal static byte[] GetRawBytes(string data)
         {
             return ToRawBytes(data);
         }
@@ -800,7 +800,7 @@ namespace ComponentPro.Pdf
         /// </summary>
         private void Unescape(ref string text, Encoding encoding)
         {
-            byte[] encodedBytes = c_CLT(text.Substring(2));
+            byte[] encodedBytes = GetRawBytes(text.Substring(2));
             for (int i = 0; i < encodedBytes.Length - 1; i++)
             {
                 if (encodedBytes[i] == '\\')
