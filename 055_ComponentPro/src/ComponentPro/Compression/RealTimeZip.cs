@@ -1323,11 +1323,11 @@ namespace ComponentPro.Compression
                 // one to the compressor (cB != bufferSize) and ends the loop.
                 while (bufferSize - cB > 0)
                 {
-                    int c3 = sourceStream.Read(writeBuf, (int)cB, (int)(bufferSize - cB));
-                    if (c3 == 0)
+                    int bytesRead = sourceStream.Read(writeBuf, (int)cB, (int)(bufferSize - cB));
+                    if (bytesRead == 0)
                         break;
 
-                    cB = cB + c3;
+                    cB = cB + bytesRead;
                 }
                 total = total + cB;
                 FileSystemProgressEventArgs.RaiseEvent(new FileSystemProgressEventArgs(
