@@ -1,6 +1,6 @@
-internal class AttributeValueCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
+internal class AttributeValueCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-    internal AttributeValueCollection() : base(c_B1B.c_HSA)
+    internal AttributeValueCollection() : base(Asn1ElementTag.c_HSA)
     {
     }
 
@@ -13,9 +13,9 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     /// <summary>
     /// Each parsed value is kept as raw encoded bytes.
     /// </summary>
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_A1B value = new c_LXB();
+        IAsn1Node value = new c_LXB();
         this.c_OE(value);
         return value;
     }

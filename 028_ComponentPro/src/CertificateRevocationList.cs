@@ -2,7 +2,7 @@ using ComponentPro.Security.Cryptography;
 
 using System;
 
-internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pkcs.PkcsCore, c_A1B
+internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pkcs.PkcsCore, IAsn1Node
 {
     [NonSerialized]
     private int? crlNumber;
@@ -27,12 +27,12 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     }
 
     /// <summary>
-    /// Parses DER bytes into this object; the parser calls back through the c_A1B members below to
+    /// Parses DER bytes into this object; the parser calls back through the IAsn1Node members below to
     /// fill the three top-level fields.
     /// </summary>
     public CertificateRevocationList(byte[] data)
     {
-        c_LYB.c_NYB(this, data);
+        Asn1Decoder.Decode(this, data);
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         byte[] keyIdentifier = issuerCertificate.GetSubjectKeyIdentifier();
         if (keyIdentifier != null && keyIdentifier.Length > 0)
         {
-            content.c_AKG.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, c_E1B.c_Z1E(new AuthorityKeyIdentifier(keyIdentifier))));
+            content.c_AKG.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, Asn1Writer.Encode(new AuthorityKeyIdentifier(keyIdentifier))));
         }
 
         // Certificates passed in directly are stamped with the current local time truncated to the
@@ -79,11 +79,11 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         // afterwards.
         content.c_Q5H.c_FWD();
         System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-        c_E1B writer = new c_E1B(memoryStream);
-        writer.c_E7C();
-        writer.c_JW(content);
-        writer.c_F7C();
-        writer.c_E0C();
+        Asn1Writer writer = new Asn1Writer(memoryStream);
+        writer.BeginGroup();
+        writer.Write(content);
+        writer.EndGroup();
+        writer.Flush();
         // These exact bytes are both signed and kept as tbsCertList, so the signature covers
         // precisely what GetEncoded writes out.
         byte[] tbsData = memoryStream.ToArray();
@@ -115,16 +115,16 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         return (byte[])this.signature.c_ZEA.Clone();
     }
 
-    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+    void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
     }
 
     /// <summary>
     /// Child order follows the CRL structure: 0 is the to-be-signed bytes, 1 the algorithm, 2 the
     /// signature; any further element is ignored.
     /// </summary>
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         switch (index)
         {
@@ -146,7 +146,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// Runs after parsing: all three parts must be present, then the to-be-signed bytes are decoded
     /// and frozen.
     /// </summary>
-    void c_A1B.c_KLB()
+    void IAsn1Node.EndElement()
     {
         if (this.tbsCertList == null)
         {
@@ -161,26 +161,26 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certificate.");
         }
         this.content = new c_K5H();
-        c_LYB.c_NYB(this.content, this.tbsCertList.c_ZEA);
+        Asn1Decoder.Decode(this.content, this.tbsCertList.c_ZEA);
         this.content.c_AKG.c_FWD();
         this.content.c_Q5H.c_FWD();
         // The outer algorithm must encode byte-for-byte the same as the one inside the signed
         // content, otherwise the CRL is rejected.
-        byte[] outerAlgorithm = c_E1B.c_Z1E(this.signatureAlgorithm);
-        byte[] innerAlgorithm = c_E1B.c_Z1E(this.content.c_G6D);
+        byte[] outerAlgorithm = Asn1Writer.Encode(this.signatureAlgorithm);
+        byte[] innerAlgorithm = Asn1Writer.Encode(this.content.c_G6D);
         if (!DerInteger.ArrayEquals(outerAlgorithm, innerAlgorithm))
         {
             throw new System.Security.Cryptography.CryptographicException("Signature algorithms do not match.");
         }
     }
 
-    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+    void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_A1B.c_H1B(c_E1B writer)
+    void IAsn1Node.WriteTo(Asn1Writer writer)
     {
-        writer.c_B9B(new c_A1B[]
+        writer.WriteSequence(new IAsn1Node[]
         {
             this.tbsCertList,
             this.signatureAlgorithm,
@@ -200,7 +200,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
 
     public byte[] GetEncoded()
     {
-        return c_E1B.c_Z1E(this);
+        return Asn1Writer.Encode(this);
     }
 
     public int? CrlNumber

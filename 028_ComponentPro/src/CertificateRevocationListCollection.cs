@@ -1,9 +1,9 @@
-internal class CertificateRevocationListCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
+internal class CertificateRevocationListCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
     /// <summary>
     /// Encoded as a SET of CRLs.
     /// </summary>
-    internal CertificateRevocationListCollection() : base(c_B1B.c_HSA)
+    internal CertificateRevocationListCollection() : base(Asn1ElementTag.c_HSA)
     {
     }
 
@@ -24,14 +24,14 @@ internal class CertificateRevocationListCollection : ComponentPro.Security.Crypt
     /// <summary>
     /// Each parsed element becomes a new CRL appended to this collection.
     /// </summary>
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_A1B crl = new CertificateRevocationList();
+        IAsn1Node crl = new CertificateRevocationList();
         base.c_OE(crl);
         return crl;
     }
 
-    void c_A1B.c_KLB()
+    void IAsn1Node.EndElement()
     {
         for (int i = 0; i < this.Count; i++)
         {

@@ -1,6 +1,6 @@
 using ComponentPro.Security.Cryptography;
 
-internal class CertificationRequest : c_A1B
+internal class CertificationRequest : IAsn1Node
 {
     private ComponentPro.Security.Certificates.CertificateExtensionCollection extensions;
 
@@ -32,7 +32,7 @@ internal class CertificationRequest : c_A1B
         {
             request = CertificationRequest.DecodePem(request);
         }
-        c_LYB.c_NYB(this, request);
+        Asn1Decoder.Decode(this, request);
     }
 
     public CertificationRequest(DistinguishedName subject, c_LCH publicKey)
@@ -101,7 +101,7 @@ internal class CertificationRequest : c_A1B
         {
             throw new System.InvalidOperationException("The request has not been signed yet.");
         }
-        return c_E1B.c_Z1E(this);
+        return Asn1Writer.Encode(this);
     }
 
     public string[] GetSubjectAlternativeNames()
@@ -124,7 +124,7 @@ internal class CertificationRequest : c_A1B
             return null;
         }
         AlternativeName names = new AlternativeName();
-        c_LYB.c_NYB(names, extension.RawData);
+        Asn1Decoder.Decode(names, extension.RawData);
         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
         string[] values = names.GetNames(AlternativeNameType.Dns);
         foreach (string value in values)
@@ -154,12 +154,12 @@ internal class CertificationRequest : c_A1B
         return hash;
     }
 
-    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+    void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
     }
 
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         switch (index)
         {
@@ -181,7 +181,7 @@ internal class CertificationRequest : c_A1B
     /// After parsing, the request info is decoded from its exact bytes, and extensions come from
     /// the first value of the 1.2.840.113549.1.9.14 attribute.
     /// </summary>
-    void c_A1B.c_KLB()
+    void IAsn1Node.EndElement()
     {
         if (this.requestInfoData == null)
         {
@@ -196,7 +196,7 @@ internal class CertificationRequest : c_A1B
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certification request.");
         }
         this.requestInfo = new CertificationRequestInfo();
-        c_LYB.c_NYB(this.requestInfo, this.requestInfoData.c_ZEA);
+        Asn1Decoder.Decode(this.requestInfo, this.requestInfoData.c_ZEA);
         this.subject = this.requestInfo.Subject.Clone();
         foreach (CryptographicAttribute attribute in this.requestInfo.Attributes)
         {
@@ -209,13 +209,13 @@ internal class CertificationRequest : c_A1B
         }
     }
 
-    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+    void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_A1B.c_H1B(c_E1B writer)
+    void IAsn1Node.WriteTo(Asn1Writer writer)
     {
-        writer.c_B9B(new c_A1B[]
+        writer.WriteSequence(new IAsn1Node[]
         {
             this.requestInfoData,
             this.signatureAlgorithm,
@@ -233,7 +233,7 @@ internal class CertificationRequest : c_A1B
         System.Security.Cryptography.HashAlgorithm hash = this.GetHashAlgorithm(out hashAlgorithm);
         if (this.extensions.Count > 0)
         {
-            byte[] encodedExtensions = c_E1B.c_Z1E(this.extensions);
+            byte[] encodedExtensions = Asn1Writer.Encode(this.extensions);
             CryptographicAttribute item = new CryptographicAttribute(new ComponentPro.Security.Cryptography.ObjectIdentifier("1.2.840.113549.1.9.14"), new byte[][]
             {
                 encodedExtensions
@@ -242,7 +242,7 @@ internal class CertificationRequest : c_A1B
         }
         this.extensions.c_FWD();
         this.requestInfo.Attributes.c_FWD();
-        byte[] encoded = c_E1B.c_Z1E(this.requestInfo);
+        byte[] encoded = Asn1Writer.Encode(this.requestInfo);
         // The encoded bytes are kept so that verification later hashes exactly what was signed.
         this.requestInfoData = new c_LXB(encoded);
         byte[] digest = hash.ComputeHash(encoded);

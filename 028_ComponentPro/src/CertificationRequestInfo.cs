@@ -1,6 +1,6 @@
 using ComponentPro.Security.Cryptography;
 
-internal class CertificationRequestInfo : c_A1B
+internal class CertificationRequestInfo : IAsn1Node
 {
     private c_LCH publicKey;
 
@@ -16,12 +16,12 @@ internal class CertificationRequestInfo : c_A1B
         this.version = new DerInteger(1);
     }
 
-    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+    void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
     }
 
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         switch (index)
         {
@@ -36,7 +36,7 @@ internal class CertificationRequestInfo : c_A1B
                 return this.publicKey;
             // 65536 denotes the context-specific [0] element holding the attribute set.
             case 65536:
-                return new c_DAD(this.attributes, 0, c_B1B.c_HSA);
+                return new c_DAD(this.attributes, 0, Asn1ElementTag.c_HSA);
             default:
                 return null;
         }
@@ -45,7 +45,7 @@ internal class CertificationRequestInfo : c_A1B
     /// <summary>
     /// Version, subject and public key are required; attributes may be empty.
     /// </summary>
-    void c_A1B.c_KLB()
+    void IAsn1Node.EndElement()
     {
         if (this.version == null)
         {
@@ -63,19 +63,19 @@ internal class CertificationRequestInfo : c_A1B
         this.attributes.c_FWD();
     }
 
-    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+    void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_A1B.c_H1B(c_E1B writer)
+    void IAsn1Node.WriteTo(Asn1Writer writer)
     {
         // Attributes are always written as the [0] set, even when the set is empty.
-        writer.c_B9B(new c_A1B[]
+        writer.WriteSequence(new IAsn1Node[]
         {
             version,
             this.subject,
             this.publicKey,
-            new c_DAD(this.attributes, 0, c_B1B.c_HSA)
+            new c_DAD(this.attributes, 0, Asn1ElementTag.c_HSA)
         });
     }
 

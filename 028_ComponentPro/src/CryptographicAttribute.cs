@@ -1,6 +1,6 @@
 using ComponentPro.Security.Cryptography;
 
-internal class CryptographicAttribute : c_A1B
+internal class CryptographicAttribute : IAsn1Node
 {
     private c_V6G attributeType;
 
@@ -32,7 +32,7 @@ internal class CryptographicAttribute : c_A1B
         for (int i = 0; i < values.Length; i++)
         {
             c_LXB item = new c_LXB();
-            c_LYB.c_NYB(item, values[i]);
+            Asn1Decoder.Decode(item, values[i]);
             this.values.c_OE(item);
         }
     }
@@ -52,12 +52,12 @@ internal class CryptographicAttribute : c_A1B
         return copy;
     }
 
-    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+    void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
     }
 
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         switch (index)
         {
@@ -71,7 +71,7 @@ internal class CryptographicAttribute : c_A1B
         }
     }
 
-    void c_A1B.c_KLB()
+    void IAsn1Node.EndElement()
     {
         if (this.attributeType == null)
         {
@@ -79,13 +79,13 @@ internal class CryptographicAttribute : c_A1B
         }
     }
 
-    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+    void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_A1B.c_H1B(c_E1B writer)
+    void IAsn1Node.WriteTo(Asn1Writer writer)
     {
-        writer.c_B9B(new c_A1B[]
+        writer.WriteSequence(new IAsn1Node[]
         {
             this.attributeType,
             this.values

@@ -1,6 +1,6 @@
-internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
+internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-    internal CryptographicAttributeCollection() : base(c_B1B.c_HSA)
+    internal CryptographicAttributeCollection() : base(Asn1ElementTag.c_HSA)
     {
     }
 
@@ -18,9 +18,9 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         base.CopyTo(array, index);
     }
 
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_A1B attribute = new CryptographicAttribute();
+        IAsn1Node attribute = new CryptographicAttribute();
         base.c_OE(attribute);
         return attribute;
     }

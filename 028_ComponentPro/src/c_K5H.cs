@@ -5,7 +5,7 @@ using ComponentPro.Security.Cryptography.Pkcs;
 /// TBSCertList, the signed part of a CRL (RFC 5280 5.1): version, signature algorithm, issuer,
 /// thisUpdate, nextUpdate, the revoked certificates and the [0] extensions.
 /// </summary>
-internal sealed class c_K5H : c_A1B
+internal sealed class c_K5H : IAsn1Node
 {
 	private ComponentPro.Security.Cryptography.DerInteger _version;
 	private AlgorithmIdentifier _signature;
@@ -68,12 +68,12 @@ internal sealed class c_K5H : c_A1B
 		get { return _nextUpdate == null ? System.DateTime.MinValue : _nextUpdate.c_DSD(); }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		// The optional members are told apart by their tags.
 		if (index == 65536)
@@ -82,11 +82,11 @@ internal sealed class c_K5H : c_A1B
 		}
 		switch (tag)
 		{
-			case c_B1B.Integer:
+			case Asn1ElementTag.Integer:
 				_version = new ComponentPro.Security.Cryptography.DerInteger();
 				return _version;
-			case c_B1B.UtcTime:
-			case c_B1B.c_U8C:
+			case Asn1ElementTag.UtcTime:
+			case Asn1ElementTag.c_U8C:
 				if (_thisUpdate == null)
 				{
 					_thisUpdate = new c_TRD();
@@ -94,7 +94,7 @@ internal sealed class c_K5H : c_A1B
 				}
 				_nextUpdate = new c_TRD();
 				return _nextUpdate;
-			case c_B1B.c_Y8B:
+			case Asn1ElementTag.c_Y8B:
 				if (_signature == null)
 				{
 					_signature = new AlgorithmIdentifier();
@@ -111,11 +111,11 @@ internal sealed class c_K5H : c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	void IAsn1Node.SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		if (_signature == null || _issuer == null || _thisUpdate == null)
 		{
@@ -128,9 +128,9 @@ internal sealed class c_K5H : c_A1B
 		}
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_B9B(new c_A1B[]
+		writer.WriteSequence(new IAsn1Node[]
 		{
 			_version,
 			_signature,
@@ -145,7 +145,7 @@ internal sealed class c_K5H : c_A1B
 	/// <summary>
 	/// [0] EXPLICIT around the extensions.
 	/// </summary>
-	private sealed class ExplicitExtensions : c_A1B
+	private sealed class ExplicitExtensions : IAsn1Node
 	{
 		private readonly CertificateExtensionCollection _extensions;
 
@@ -154,30 +154,30 @@ internal sealed class c_K5H : c_A1B
 			_extensions = extensions;
 		}
 
-		public void c_XRA(c_B1B tag, bool constructed, int index)
+		public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
 		{
-			if (tag != c_B1B.ContextSpecific || !constructed)
+			if (tag != Asn1ElementTag.ContextSpecific || !constructed)
 			{
 				throw new System.Security.Cryptography.CryptographicException("Invalid CRL extensions.");
 			}
 		}
 
-		public c_A1B c_C1B(c_B1B tag, bool constructed, int index)
+		public IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index)
 		{
 			return index == 0 ? _extensions : null;
 		}
 
-		public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+		public void SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 		{
 		}
 
-		public void c_KLB()
+		public void EndElement()
 		{
 		}
 
-		public void c_H1B(c_E1B writer)
+		public void WriteTo(Asn1Writer writer)
 		{
-			writer.c_K0C(c_B1B.ContextSpecific, new c_A1B[] { _extensions });
+			writer.WriteConstructed(Asn1ElementTag.ContextSpecific, new IAsn1Node[] { _extensions });
 		}
 	}
 }

@@ -1,7 +1,7 @@
 /// <summary>
 /// A Name (distinguished name) element, kept in its DER encoding.
 /// </summary>
-internal sealed class c_Y6H : c_JXB
+internal sealed class c_Y6H : IAsn1RawNode
 {
 	private System.IO.MemoryStream _stream;
 	private DistinguishedName _value;
@@ -20,38 +20,38 @@ internal sealed class c_Y6H : c_JXB
 		get { return _value; }
 	}
 
-	public void c_XRA(c_B1B tag, bool constructed, int index)
+	public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 		_stream = new System.IO.MemoryStream();
 	}
 
-	public c_A1B c_C1B(c_B1B tag, bool constructed, int index)
+	public IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	public void SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 		_stream.Write(buffer, offset, count);
 	}
 
-	public void c_KLB()
+	public void EndElement()
 	{
 		_value = new DistinguishedName(_stream.ToArray());
 		_stream = null;
 	}
 
-	public void c_H1B(c_E1B writer)
+	public void WriteTo(Asn1Writer writer)
 	{
-		writer.c_BAD(_value.GetEncoded());
+		writer.WriteEncoded(_value.GetEncoded());
 	}
 }
 
 /// <summary>
 /// SubjectPublicKeyInfo of an RSA or DSA key, kept in its DER encoding.
 /// </summary>
-internal sealed class c_LCH : c_JXB
+internal sealed class c_LCH : IAsn1RawNode
 {
 	private System.IO.MemoryStream _stream;
 	private System.Byte[] _encoded;
@@ -67,31 +67,31 @@ internal sealed class c_LCH : c_JXB
 		c_FWD();
 	}
 
-	public void c_XRA(c_B1B tag, bool constructed, int index)
+	public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 		_stream = new System.IO.MemoryStream();
 	}
 
-	public c_A1B c_C1B(c_B1B tag, bool constructed, int index)
+	public IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	public void SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 		_stream.Write(buffer, offset, count);
 	}
 
-	public void c_KLB()
+	public void EndElement()
 	{
 		_encoded = _stream.ToArray();
 		_stream = null;
 	}
 
-	public void c_H1B(c_E1B writer)
+	public void WriteTo(Asn1Writer writer)
 	{
-		writer.c_BAD(_encoded);
+		writer.WriteEncoded(_encoded);
 	}
 
 	/// <summary>

@@ -12,7 +12,7 @@ using X509Certificate = ComponentPro.Security.Certificates.X509Certificate;
 /// (content type, signing time, message digest) by the private key of its certificate, and
 /// verifies them. The element is read and written through BouncyCastle's SignerInfo.
 /// </summary>
-internal class c_KTD : c_A1B, c_JXB
+internal class c_KTD : IAsn1Node, IAsn1RawNode
 {
 	private const string RsaEncryption = "1.2.840.113549.1.1.1";
 	private SignedMessage _owner;
@@ -178,17 +178,17 @@ internal class c_KTD : c_A1B, c_JXB
 		return result;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 		byte[] encoded = new byte[count];
 		Array.Copy(buffer, offset, encoded, 0, count);
@@ -199,7 +199,7 @@ internal class c_KTD : c_A1B, c_JXB
 		else
 		{
 			_identifier = new SubjectIdentifier(SubjectIdentifierType.IssuerAndSerialNumber);
-			c_LYB.c_NYB(_identifier.c_ULD(), id.GetDerEncoded());
+			Asn1Decoder.Decode(_identifier.c_ULD(), id.GetDerEncoded());
 		}
 		_digestAlgorithm = AlgorithmIdentifier.FromStructure(info.DigestAlgorithm);
 		_signedAttributes = info.SignedAttrs;
@@ -208,30 +208,30 @@ internal class c_KTD : c_A1B, c_JXB
 		_unsignedAttributes = info.UnsignedAttrs;
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		Bc.Cms.SignerIdentifier id;
 		if (_identifier.Type == SubjectIdentifierType.SubjectKeyIdentifier)
 			id = new Bc.Cms.SignerIdentifier(new Bc.DerOctetString(_identifier.KeyIdentifier));
 		else
 			id = new Bc.Cms.SignerIdentifier(Bc.Cms.IssuerAndSerialNumber.GetInstance(Bc.Asn1Object.FromByteArray(_identifier.IssuerAndSerialNumber)));
-		Bc.X509.AlgorithmIdentifier digest = Bc.X509.AlgorithmIdentifier.GetInstance(Bc.Asn1Object.FromByteArray(c_E1B.c_Z1E(_digestAlgorithm)));
+		Bc.X509.AlgorithmIdentifier digest = Bc.X509.AlgorithmIdentifier.GetInstance(Bc.Asn1Object.FromByteArray(Asn1Writer.Encode(_digestAlgorithm)));
 		Bc.Cms.SignerInfo info = new Bc.Cms.SignerInfo(id, digest, _signedAttributes, _signatureAlgorithm,
 			new Bc.DerOctetString(_signature), _unsignedAttributes);
-		writer.c_BAD(info.GetEncoded(Bc.Asn1Encodable.Der));
+		writer.WriteEncoded(info.GetEncoded(Bc.Asn1Encodable.Der));
 	}
 }
 
 /// <summary>The signers of a SignedMessage.</summary>
-internal class c_JTD : c_P8B, c_A1B
+internal class c_JTD : c_P8B, IAsn1Node
 {
 	private readonly SignedMessage _owner;
 
-	internal c_JTD(SignedMessage owner) : base(c_B1B.c_HSA)
+	internal c_JTD(SignedMessage owner) : base(Asn1ElementTag.c_HSA)
 	{
 		_owner = owner;
 	}
@@ -251,7 +251,7 @@ internal class c_JTD : c_P8B, c_A1B
 		signer.c_XJD(null, _owner.SignerIdentifierType);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		c_KTD signer = new c_KTD();
 		c_KE(signer);
@@ -264,7 +264,7 @@ internal class c_JTD : c_P8B, c_A1B
 /// with the RSA key of the recipient's certificate (PKCS#1 v1.5). The element is read and
 /// written through BouncyCastle's KeyTransRecipientInfo.
 /// </summary>
-internal class c_TLD : c_NJD, c_A1B, c_JXB
+internal class c_TLD : c_NJD, IAsn1Node, IAsn1RawNode
 {
 	private const string RsaEncryption = "1.2.840.113549.1.1.1";
 	private X509Certificate _certificate;
@@ -388,17 +388,17 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		get { return _identifier != null && _identifier.Type == SubjectIdentifierType.SubjectKeyIdentifier ? 2 : 0; }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 		byte[] encoded = new byte[count];
 		Array.Copy(buffer, offset, encoded, 0, count);
@@ -409,18 +409,18 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		else
 		{
 			_identifier = new SubjectIdentifier(SubjectIdentifierType.IssuerAndSerialNumber);
-			c_LYB.c_NYB(_identifier.c_ULD(), id.GetDerEncoded());
+			Asn1Decoder.Decode(_identifier.c_ULD(), id.GetDerEncoded());
 		}
 		_algorithm = AlgorithmIdentifier.FromStructure(info.KeyEncryptionAlgorithm);
 		_encryptedKey = info.EncryptedKey.GetOctets();
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
 	/// <summary>Writes the entry; a new recipient encrypts the message's content key first.</summary>
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		if (_encryptedKey == null)
 		{
@@ -435,9 +435,9 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		else
 			id = new Bc.Cms.RecipientIdentifier(Bc.Cms.IssuerAndSerialNumber.GetInstance(Bc.Asn1Object.FromByteArray(_identifier.IssuerAndSerialNumber)));
 		Bc.Cms.KeyTransRecipientInfo info = new Bc.Cms.KeyTransRecipientInfo(id,
-			Bc.X509.AlgorithmIdentifier.GetInstance(Bc.Asn1Object.FromByteArray(c_E1B.c_Z1E(_algorithm))),
+			Bc.X509.AlgorithmIdentifier.GetInstance(Bc.Asn1Object.FromByteArray(Asn1Writer.Encode(_algorithm))),
 			new Bc.DerOctetString(_encryptedKey));
-		writer.c_BAD(info.GetEncoded(Bc.Asn1Encodable.Der));
+		writer.WriteEncoded(info.GetEncoded(Bc.Asn1Encodable.Der));
 	}
 }
 
@@ -445,7 +445,7 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 /// A key-agreement recipient ([1] KeyAgreeRecipientInfo). This build keeps it as read and writes
 /// it back; it yields no key.
 /// </summary>
-internal class c_VMD : c_NJD, c_A1B, c_JXB
+internal class c_VMD : c_NJD, IAsn1Node, IAsn1RawNode
 {
 	private byte[] _encoded;
 
@@ -505,16 +505,16 @@ internal class c_VMD : c_NJD, c_A1B, c_JXB
 		get { return 3; }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 		_encoded = new byte[count];
 		Array.Copy(buffer, offset, _encoded, 0, count);
@@ -522,12 +522,12 @@ internal class c_VMD : c_NJD, c_A1B, c_JXB
 		_encoded[0] = 0x30;
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_BAD(_encoded);
+		writer.WriteEncoded(_encoded);
 	}
 }

@@ -14,12 +14,12 @@ using X509Certificate = ComponentPro.Security.Certificates.X509Certificate;
 /// <summary>
 /// The decoder as a stream: the bytes written to it are decoded into the node when it is closed.
 /// </summary>
-internal partial class c_LYB
+internal partial class Asn1Decoder
 {
-	private readonly c_A1B _node;
+	private readonly IAsn1Node _node;
 	private bool _decoded;
 
-	public c_LYB(c_A1B node)
+	public Asn1Decoder(IAsn1Node node)
 	{
 		_node = node;
 	}
@@ -51,7 +51,7 @@ internal partial class c_LYB
 		if (disposing && !_decoded && _node != null)
 		{
 			_decoded = true;
-			c_NYB(_node, ToArray());
+			Decode(_node, ToArray());
 		}
 		base.Dispose(disposing);
 	}
@@ -79,39 +79,39 @@ internal class c_C7C
 /// <summary>
 /// An EXPLICIT context-specific tag [n]: a constructed element holding one inner element.
 /// </summary>
-internal sealed class ExplicitTag : c_A1B
+internal sealed class ExplicitTag : IAsn1Node
 {
-	private readonly c_A1B _inner;
+	private readonly IAsn1Node _inner;
 	private readonly int _tagNumber;
 
-	public ExplicitTag(c_A1B inner, int tagNumber)
+	public ExplicitTag(IAsn1Node inner, int tagNumber)
 	{
 		_inner = inner;
 		_tagNumber = tagNumber;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
 		if ((int)tag != (0x80 | _tagNumber) || !constructed)
 			throw new CryptographicException(string.Format("Expected the context-specific tag [{0}].", _tagNumber));
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return index == 0 ? _inner : null;
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_K0C((c_B1B)(0x80 | _tagNumber), new c_A1B[] { _inner });
+		writer.WriteConstructed((Asn1ElementTag)(0x80 | _tagNumber), new IAsn1Node[] { _inner });
 	}
 }
 
@@ -151,13 +151,13 @@ internal class c_MFD
 /// ContentInfo: the content type and, tagged [0], the content of that type. Made with
 /// typeOnly, it reads the type and skips the content.
 /// </summary>
-internal class c_KJD : c_A1B
+internal class c_KJD : IAsn1Node
 {
-	private readonly c_A1B _content;
+	private readonly IAsn1Node _content;
 	private readonly bool _typeOnly;
 	private c_V6G _type;
 
-	public c_KJD(c_A1B content, ObjectIdentifier type)
+	public c_KJD(IAsn1Node content, ObjectIdentifier type)
 	{
 		_content = content;
 		_type = new c_V6G(type);
@@ -173,12 +173,12 @@ internal class c_KJD : c_A1B
 		get { return _type == null ? null : _type.c_N7G; }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
@@ -192,19 +192,19 @@ internal class c_KJD : c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		if (_type == null)
 			throw new CryptographicException("Content info without a content type.");
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_B9B(new c_A1B[] { _type, new ExplicitTag(_content, 0) });
+		writer.WriteSequence(new IAsn1Node[] { _type, new ExplicitTag(_content, 0) });
 	}
 }
 
@@ -212,7 +212,7 @@ internal class c_KJD : c_A1B
 /// EncapsulatedContentInfo: the content type and, unless detached, the content as an OCTET
 /// STRING tagged [0].
 /// </summary>
-internal class c_SGD : c_A1B
+internal class c_SGD : IAsn1Node
 {
 	private c_V6G _type;
 	private byte[] _data;
@@ -247,12 +247,12 @@ internal class c_SGD : c_A1B
 		return copy;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
@@ -266,24 +266,24 @@ internal class c_SGD : c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		if (_data == null)
-			writer.c_B9B(new c_A1B[] { _type });
+			writer.WriteSequence(new IAsn1Node[] { _type });
 		else
-			writer.c_B9B(new c_A1B[] { _type, new ExplicitTag(new DerOctetString(_data), 0) });
+			writer.WriteSequence(new IAsn1Node[] { _type, new ExplicitTag(new DerOctetString(_data), 0) });
 	}
 
 	/// <summary>Takes the OCTET STRING content into c_TQA (a constructed string is joined).</summary>
-	private sealed class OctetStringTarget : c_A1B
+	private sealed class OctetStringTarget : IAsn1Node
 	{
 		private readonly c_SGD _owner;
 		private readonly MemoryStream _bytes = new MemoryStream();
@@ -293,29 +293,29 @@ internal class c_SGD : c_A1B
 			_owner = owner;
 		}
 
-		void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+		void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 		{
-			c_LYB.c_Z8B(c_B1B.OctetString, tag, false);
+			Asn1Decoder.CheckTag(Asn1ElementTag.OctetString, tag, false);
 		}
 
-		c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+		IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 		{
 			return this;
 		}
 
-		void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+		void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 		{
 			_bytes.Write(buffer, offset, count);
 		}
 
-		void c_A1B.c_KLB()
+		void IAsn1Node.EndElement()
 		{
 			_owner._data = _bytes.ToArray();
 		}
 
-		void c_A1B.c_H1B(c_E1B writer)
+		void IAsn1Node.WriteTo(Asn1Writer writer)
 		{
-			writer.WritePrimitive(c_B1B.OctetString, _bytes.ToArray());
+			writer.WritePrimitive(Asn1ElementTag.OctetString, _bytes.ToArray());
 		}
 	}
 }
@@ -324,7 +324,7 @@ internal class c_SGD : c_A1B
 /// EncryptedContentInfo: content type, content-encryption algorithm and, tagged [0], the
 /// (encrypted) content.
 /// </summary>
-internal class c_WGD : c_A1B
+internal class c_WGD : IAsn1Node
 {
 	private c_V6G _type;
 	private AlgorithmIdentifier _algorithm;
@@ -372,12 +372,12 @@ internal class c_WGD : c_A1B
 		return copy;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
@@ -394,23 +394,23 @@ internal class c_WGD : c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		if (_data == null)
 			_data = new byte[0];
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_B9B(new c_A1B[] { _type, _algorithm, new c_DAD(new DerOctetString(_data), 0, c_B1B.OctetString) });
+		writer.WriteSequence(new IAsn1Node[] { _type, _algorithm, new c_DAD(new DerOctetString(_data), 0, Asn1ElementTag.OctetString) });
 	}
 
 	/// <summary>The [0] IMPLICIT OCTET STRING (primitive or constructed) of the encrypted content.</summary>
-	private sealed class EncryptedContent : c_A1B
+	private sealed class EncryptedContent : IAsn1Node
 	{
 		private readonly c_WGD _owner;
 		private readonly MemoryStream _bytes = new MemoryStream();
@@ -420,26 +420,26 @@ internal class c_WGD : c_A1B
 			_owner = owner;
 		}
 
-		void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+		void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 		{
 		}
 
-		c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+		IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 		{
 			return this;
 		}
 
-		void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+		void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 		{
 			_bytes.Write(buffer, offset, count);
 		}
 
-		void c_A1B.c_KLB()
+		void IAsn1Node.EndElement()
 		{
 			_owner._data = _bytes.ToArray();
 		}
 
-		void c_A1B.c_H1B(c_E1B writer)
+		void IAsn1Node.WriteTo(Asn1Writer writer)
 		{
 		}
 	}
@@ -530,7 +530,7 @@ internal class c_T6C : IDisposable
 	/// <summary>The DER of the algorithm parameters: the IV as an OCTET STRING.</summary>
 	public byte[] GetParameters()
 	{
-		return c_E1B.c_Z1E(new DerOctetString(_algorithm.IV));
+		return Asn1Writer.Encode(new DerOctetString(_algorithm.IV));
 	}
 
 	public ICryptoTransform c_RJD()
@@ -558,7 +558,7 @@ internal class c_T6C : IDisposable
 /// </summary>
 internal abstract class c_P8B : CryptographicCollection
 {
-	protected c_P8B(c_B1B tag) : base(tag)
+	protected c_P8B(Asn1ElementTag tag) : base(tag)
 	{
 	}
 
@@ -594,15 +594,15 @@ internal abstract class c_P8B : CryptographicCollection
 }
 
 /// <summary>The certificate set of a message.</summary>
-internal class c_O8B : c_P8B, c_A1B
+internal class c_O8B : c_P8B, IAsn1Node
 {
-	public c_O8B() : base(c_B1B.c_HSA)
+	public c_O8B() : base(Asn1ElementTag.c_HSA)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		if (tag != c_B1B.c_Y8B)
+		if (tag != Asn1ElementTag.c_Y8B)
 			return null;
 		X509Certificate certificate = new X509Certificate();
 		c_KE(certificate);
@@ -611,13 +611,13 @@ internal class c_O8B : c_P8B, c_A1B
 }
 
 /// <summary>The CRL set of a message; the CRLs are kept as their encodings.</summary>
-internal class c_GED : c_P8B, c_A1B
+internal class c_GED : c_P8B, IAsn1Node
 {
-	public c_GED() : base(c_B1B.c_HSA)
+	public c_GED() : base(Asn1ElementTag.c_HSA)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		c_LXB crl = new c_LXB();
 		c_KE(crl);
@@ -634,9 +634,9 @@ internal class c_GED : c_P8B, c_A1B
 }
 
 /// <summary>The digest algorithm set of a signed message.</summary>
-internal class c_Z7C : c_P8B, c_A1B
+internal class c_Z7C : c_P8B, IAsn1Node
 {
-	public c_Z7C() : base(c_B1B.c_HSA)
+	public c_Z7C() : base(Asn1ElementTag.c_HSA)
 	{
 	}
 
@@ -650,7 +650,7 @@ internal class c_Z7C : c_P8B, c_A1B
 		c_NCC(index);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		AlgorithmIdentifier algorithm = new AlgorithmIdentifier();
 		c_KE(algorithm);
@@ -659,13 +659,13 @@ internal class c_Z7C : c_P8B, c_A1B
 }
 
 /// <summary>An attribute set (kept as the attributes' encodings).</summary>
-internal class c_RED : c_P8B, c_A1B
+internal class c_RED : c_P8B, IAsn1Node
 {
-	public c_RED() : base(c_B1B.c_HSA)
+	public c_RED() : base(Asn1ElementTag.c_HSA)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		c_LXB attribute = new c_LXB();
 		c_KE(attribute);
@@ -674,7 +674,7 @@ internal class c_RED : c_P8B, c_A1B
 }
 
 /// <summary>OriginatorInfo: certificates [0] and CRLs [1] of an enveloped message.</summary>
-internal class c_MJD : c_A1B
+internal class c_MJD : IAsn1Node
 {
 	private readonly c_O8B _certificates = new c_O8B();
 	private readonly c_GED _crls = new c_GED();
@@ -695,36 +695,36 @@ internal class c_MJD : c_A1B
 		get { return _certificates.Count == 0 && _crls.Count == 0; }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
-			case 65536: return new c_DAD(_certificates, 0, c_B1B.c_HSA);
-			case 65537: return new c_DAD(_crls, 1, c_B1B.c_HSA);
+			case 65536: return new c_DAD(_certificates, 0, Asn1ElementTag.c_HSA);
+			case 65537: return new c_DAD(_crls, 1, Asn1ElementTag.c_HSA);
 			default: return null;
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		ArrayList members = new ArrayList();
 		if (_certificates.Count > 0)
-			members.Add(new c_DAD(_certificates, 0, c_B1B.c_HSA));
+			members.Add(new c_DAD(_certificates, 0, Asn1ElementTag.c_HSA));
 		if (_crls.Count > 0)
-			members.Add(new c_DAD(_crls, 1, c_B1B.c_HSA));
-		writer.c_K0C(c_B1B.c_Y8B, members);
+			members.Add(new c_DAD(_crls, 1, Asn1ElementTag.c_HSA));
+		writer.WriteConstructed(Asn1ElementTag.c_Y8B, members);
 	}
 }
 
@@ -852,7 +852,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 		}
 
 		/// <summary>The IssuerAndSerialNumber element, to read or to write.</summary>
-		public c_A1B c_ULD()
+		public IAsn1Node c_ULD()
 		{
 			if (_issuerAndSerialNumber == null)
 				_issuerAndSerialNumber = new c_LXB();

@@ -8,7 +8,7 @@ using ComponentPro.Security.Cryptography;
 using ComponentPro.Security.Cryptography.Pkcs;
 using ComponentPro;
 
-internal class EnvelopedMessage: PkcsCore, c_A1B {
+internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       [NonSerialized]
       private c_MFD content;
       [NonSerialized]
@@ -124,14 +124,14 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             // Decoding always starts from a cleared message, dropping recipients, keys and
             // attributes from the previous one.
             Reset(null);
-            return new c_LYB(contentInfo);
+            return new Asn1Decoder(contentInfo);
       }
 
       public void Decode(byte[] encodedMessage) {
             if (encodedMessage == null)
                   throw new ArgumentNullException("encodedMessage");
             Stream stream = CreateDecoderStream();
-            // Closing the stream finishes parsing and triggers the final checks in c_KLB.
+            // Closing the stream finishes parsing and triggers the final checks in EndElement.
             stream.Write(encodedMessage, 0, encodedMessage.Length);
             stream.Close();
       }
@@ -256,10 +256,10 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                                  int offset, 
                                  int count) {
             // Data that fails this check returns false before any parsing is tried.
-            if (!c_LYB.c_L9C (data, offset, count))
+            if (!Asn1Decoder.c_L9C (data, offset, count))
                   return false;
             c_KJD info = new c_KJD(true);
-            c_LYB.c_NYB(info, data, offset, count);
+            Asn1Decoder.Decode(info, data, offset, count);
             return info.c_PFD.Value ==
                                "1.2.840.113549.1.7.3";
       }
@@ -274,13 +274,13 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             input.Close();
       }
 
-      void c_A1B.c_XRA(c_B1B tag, 
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, 
                        bool constructed, 
                        int index) {
-            c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+            Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, 
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, 
                         bool constructed, 
                         int index) {
             // Indexes 0 to 2 are the untagged fields in order. 0x10000 and 0x10001 are the fields
@@ -288,19 +288,19 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             switch(index) {
                   case 0 : return version;
                   case 1 : return recipients;
-                  // A new instance is made on each decode, so c_KLB can tell whether the field was
+                  // A new instance is made on each decode, so EndElement can tell whether the field was
                   // present at all.
                   case 2 :encryptedContentInfo = new c_WGD();
                                return encryptedContentInfo;
                   case 0x10000 : return originatorInfo;
                   case 0x10001 :
                         return new c_DAD(unprotectedAttributes, 1, 
-                              c_B1B.c_HSA);
+                              Asn1ElementTag.c_HSA);
                   default: return null;
             }
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
             if (encryptedContentInfo == null)
                   throw new 
                     CryptographicException(
@@ -327,12 +327,12 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             }
       }
 
-      void c_A1B.c_D1B(byte[] data, 
+      void IAsn1Node.SetContent(byte[] data, 
                          int offset, 
                          int count) {
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
             int versionNumber;
             // Version is 3 if the recipient list reports c_WKD. It is 2 when originator info is
             // written, unprotected attributes exist or some recipient has a nonzero c_TA.
@@ -359,14 +359,14 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             array.Add(version);
             if (!originatorInfo.c_XKD)
                   array.Add(new c_DAD(originatorInfo, 0, 
-                        c_B1B.c_Y8B));
+                        Asn1ElementTag.c_Y8B));
             array.Add(recipients);
             array.Add(encryptedContentInfo);
             if (unprotectedAttributes.Count > 0)
                   array.Add(new c_DAD(unprotectedAttributes, 1, 
-                        c_B1B.c_HSA));
+                        Asn1ElementTag.c_HSA));
             
-            writer.c_K0C(c_B1B.c_Y8B, array);
+            writer.WriteConstructed(Asn1ElementTag.c_Y8B, array);
       }
 
       public void Save(Stream output) {
@@ -377,9 +377,9 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                   throw new CryptographicException(
                     "The message is not encrypted. " +
                     "Call the Encrypt method first.");
-            c_E1B writer = new c_E1B(output);
-            writer.c_JW(contentInfo);
-            writer.c_E0C();
+            Asn1Writer writer = new Asn1Writer(output);
+            writer.Write(contentInfo);
+            writer.Flush();
       }
 
       // 

@@ -9,7 +9,7 @@ using ComponentPro.Security.Cryptography.Pkcs;
 /// <summary>
 /// Signed message; the constructors use WholeChain as the certificate include option.
 /// </summary>
-internal class SignedMessage : PkcsCore, c_A1B
+internal class SignedMessage : PkcsCore, IAsn1Node
 {
 	[NonSerialized]
 	private c_O8B certificates;
@@ -105,7 +105,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// Decoding always starts from a fresh state, so nothing from an earlier decode or build
 		// survives.
 		Reset(null);
-		return new c_LYB(contentInfo);
+		return new Asn1Decoder(contentInfo);
 	}
 
 	public void Decode(byte[] encodedMessage)
@@ -184,14 +184,14 @@ internal class SignedMessage : PkcsCore, c_A1B
 
 	public static bool IsSignedData(byte[] data, int offset, int count)
 	{
-		if (!c_LYB.c_L9C(data, offset, count))
+		if (!Asn1Decoder.c_L9C(data, offset, count))
 		{
 			return false;
 		}
 		// Only the outer content type is decoded and compared; the inner signed data is not
 		// parsed.
 		c_KJD info = new c_KJD(true);
-		c_LYB.c_NYB(info, data, offset, count);
+		Asn1Decoder.Decode(info, data, offset, count);
 		return info.c_PFD.Value == "1.2.840.113549.1.7.2";
 	}
 
@@ -208,12 +208,12 @@ internal class SignedMessage : PkcsCore, c_A1B
 		input.Close();
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
@@ -231,16 +231,16 @@ internal class SignedMessage : PkcsCore, c_A1B
 			// These indexes carry the certificate and CRL sets, tagged 0 and 1 as Encode writes
 			// them; the CRL set is replaced, while certificates are filled in place.
 			case 65536:
-				return new c_DAD(certificates, 0, c_B1B.c_HSA);
+				return new c_DAD(certificates, 0, Asn1ElementTag.c_HSA);
 			case 65537:
-				return new c_DAD(crls = new c_GED(), 1, c_B1B.c_HSA);
+				return new c_DAD(crls = new c_GED(), 1, Asn1ElementTag.c_HSA);
 			default:
 				return null;
 			}
 		}
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		// Empty encapsulated content means detached: content set beforehand is kept (empty if
 		// none) and its type must match the encapsulated type.
@@ -288,11 +288,11 @@ internal class SignedMessage : PkcsCore, c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		int versionNumber;
 		// Version is 1 only for plain data content with no signer reporting version 3; otherwise
@@ -342,14 +342,14 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// Empty certificate or CRL sets are left out of the encoding entirely.
 		if (certificates != null && certificates.Count > 0)
 		{
-			arrayList.Add(new c_DAD(certificates, 0, c_B1B.c_HSA));
+			arrayList.Add(new c_DAD(certificates, 0, Asn1ElementTag.c_HSA));
 		}
 		if (crls != null && crls.Count > 0)
 		{
-			arrayList.Add(new c_DAD(crls, 1, c_B1B.c_HSA));
+			arrayList.Add(new c_DAD(crls, 1, Asn1ElementTag.c_HSA));
 		}
 		arrayList.Add(signers);
-		writer.c_K0C(c_B1B.c_Y8B, arrayList);
+		writer.WriteConstructed(Asn1ElementTag.c_Y8B, arrayList);
 	}
 
 	public void Encode(Stream output)
@@ -400,9 +400,9 @@ internal class SignedMessage : PkcsCore, c_A1B
 				k--;
 			}
 		}
-		c_E1B writer = new c_E1B(output);
-		writer.c_JW(contentInfo);
-		writer.c_E0C();
+		Asn1Writer writer = new Asn1Writer(output);
+		writer.Write(contentInfo);
+		writer.Flush();
 	}
 
 	public void Sign() { Sign(SigningFlags.None); }

@@ -2,14 +2,14 @@
 /// Recipient list for one message. Recipients are created per index while reading; entries of
 /// unknown kinds are kept raw in _others so they can be written back.
 /// </summary>
-internal class c_LJD : c_P8B, c_A1B
+internal class c_LJD : c_P8B, IAsn1Node
 {
-	public c_LJD() : base(c_B1B.c_HSA)
+	public c_LJD() : base(Asn1ElementTag.c_HSA)
 	{
 		c_UYB();
 	}
 
-	internal c_LJD(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner) : base(c_B1B.c_HSA)
+	internal c_LJD(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner) : base(Asn1ElementTag.c_HSA)
 	{
 		_owner = owner;
 	}
@@ -38,9 +38,9 @@ internal class c_LJD : c_P8B, c_A1B
 		CopyTo(array, index);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_A1B result;
+		IAsn1Node result;
 		if (index < 65536)
 		{
 			result = new c_TLD();
@@ -68,24 +68,24 @@ internal class c_LJD : c_P8B, c_A1B
 		return result;
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_E7C();
+		writer.BeginGroup();
 		// Known recipients come first and raw entries after, so on write the raw entries move
 		// after all known ones whatever their original order.
-		c_A1B[] array = new c_A1B[Count + _others.Count];
+		IAsn1Node[] array = new IAsn1Node[Count + _others.Count];
 		CopyTo(array, 0);
 		for (int i = 0; i < Count; i++)
 		{
 			if (array[i] is c_VMD)
 			{
 				// Replaces only the array slot, and the stored recipient stays unwrapped.
-				array[i] = new c_DAD(array[i], 1, c_B1B.c_Y8B);
+				array[i] = new c_DAD(array[i], 1, Asn1ElementTag.c_Y8B);
 			}
 		}
 		_others.CopyTo(array, Count);
-		writer.c_K0C(c_B1B.c_HSA, array);
-		writer.c_F7C();
+		writer.WriteConstructed(Asn1ElementTag.c_HSA, array);
+		writer.EndGroup();
 	}
 
 	public void c_AF(c_NJD recipientInfo)

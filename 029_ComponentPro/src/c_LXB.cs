@@ -2,9 +2,9 @@
 /// Keeps an element as raw bytes without interpreting it. While it is being read, content goes into
 /// a stream; once it ends, the stream becomes the stored array.
 /// </summary>
-internal class c_LXB : System.IComparable<c_LXB>, c_A1B, c_JXB
+internal class c_LXB : System.IComparable<c_LXB>, IAsn1Node, IAsn1RawNode
 {
-	public void c_XRA(c_B1B tag, bool constructed, int index)
+	public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
 		// Each read starts a fresh stream, so bytes from an earlier read are dropped.
 		_stream = new System.IO.MemoryStream();
@@ -18,7 +18,7 @@ internal class c_LXB : System.IComparable<c_LXB>, c_A1B, c_JXB
 		return copy;
 	}
 
-	public virtual void c_KLB()
+	public virtual void EndElement()
 	{
 		// Freezes the collected bytes and releases the stream and handler. After this, c_ZEA
 		// returns the stored array.
@@ -31,21 +31,21 @@ internal class c_LXB : System.IComparable<c_LXB>, c_A1B, c_JXB
 	/// One shared handler serves every nested level, so all inner bytes land in this element's
 	/// single stream, in arrival order.
 	/// </summary>
-	public c_A1B c_C1B(c_B1B tag, bool constructed, int index)
+	public IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		if (_handler == null)
 			_handler = new PassThroughHandler(this);
 		return _handler;
 	}
 
-	public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	public void SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 		_stream.Write(buffer, offset, count);
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_BAD(_data);
+		writer.WriteEncoded(_data);
 	}
 
 	/// <summary>
@@ -107,34 +107,34 @@ internal class c_LXB : System.IComparable<c_LXB>, c_A1B, c_JXB
 	}
 
 	private System.IO.MemoryStream _stream;
-	private c_JXB _handler;
+	private IAsn1RawNode _handler;
 	private System.Byte[] _data;
 
 	/// <summary>
 	/// Accepts any nested element and forwards its bytes to the owner, so nested content is
 	/// captured without being parsed.
 	/// </summary>
-	private class PassThroughHandler : c_A1B, c_JXB
+	private class PassThroughHandler : IAsn1Node, IAsn1RawNode
 	{
-		public void c_XRA(c_B1B tag, System.Boolean constructed, System.Int32 index)
+		public void BeginElement(Asn1ElementTag tag, System.Boolean constructed, System.Int32 index)
 		{
 		}
 
-		public c_A1B c_C1B(c_B1B tag, System.Boolean constructed, System.Int32 index)
+		public IAsn1Node GetChild(Asn1ElementTag tag, System.Boolean constructed, System.Int32 index)
 		{
 			return this;
 		}
 
-		public void c_KLB()
+		public void EndElement()
 		{
 		}
 
-		public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+		public void SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 		{
-			_owner.c_D1B(buffer, offset, count);
+			_owner.SetContent(buffer, offset, count);
 		}
 
-		void c_A1B.c_H1B(c_E1B writer)
+		void IAsn1Node.WriteTo(Asn1Writer writer)
 		{
 		}
 

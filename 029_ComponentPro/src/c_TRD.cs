@@ -2,7 +2,7 @@
 /// An ASN.1 Time: UTCTime for the years 1950 to 2049, GeneralizedTime otherwise (RFC 5280); both
 /// are read.
 /// </summary>
-internal sealed class c_TRD : c_A1B
+internal sealed class c_TRD : IAsn1Node
 {
 	private System.DateTime _value;
 
@@ -23,49 +23,49 @@ internal sealed class c_TRD : c_A1B
 		return _value;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		if (constructed || (tag != c_B1B.UtcTime && tag != c_B1B.c_U8C))
+		if (constructed || (tag != Asn1ElementTag.UtcTime && tag != Asn1ElementTag.c_U8C))
 		{
 			throw new System.Security.Cryptography.CryptographicException("Expected an ASN.1 time.");
 		}
 		_tag = tag;
 	}
 
-	private c_B1B _tag;
+	private Asn1ElementTag _tag;
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	void IAsn1Node.SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 		System.Byte[] content = new System.Byte[count];
 		System.Array.Copy(buffer, offset, content, 0, count);
 		System.IO.MemoryStream encoded = new System.IO.MemoryStream();
-		new c_E1B(encoded).WritePrimitive(_tag, content);
+		new Asn1Writer(encoded).WritePrimitive(_tag, content);
 		Org.BouncyCastle.Asn1.Asn1Object time = Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(encoded.ToArray());
-		_value = _tag == c_B1B.UtcTime
+		_value = _tag == Asn1ElementTag.UtcTime
 			? ((Org.BouncyCastle.Asn1.Asn1UtcTime)time).ToDateTime(2049)
 			: ((Org.BouncyCastle.Asn1.Asn1GeneralizedTime)time).ToDateTime();
 		_value = System.DateTime.SpecifyKind(_value.ToUniversalTime(), System.DateTimeKind.Utc);
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		System.DateTime time = new System.DateTime(_value.Year, _value.Month, _value.Day, _value.Hour, _value.Minute, _value.Second, System.DateTimeKind.Utc);
 		if (time.Year >= 1950 && time.Year < 2050)
 		{
-			writer.c_BAD(new Org.BouncyCastle.Asn1.DerUtcTime(time, 2049).GetDerEncoded());
+			writer.WriteEncoded(new Org.BouncyCastle.Asn1.DerUtcTime(time, 2049).GetDerEncoded());
 		}
 		else
 		{
-			writer.c_BAD(new Org.BouncyCastle.Asn1.DerGeneralizedTime(time).GetDerEncoded());
+			writer.WriteEncoded(new Org.BouncyCastle.Asn1.DerGeneralizedTime(time).GetDerEncoded());
 		}
 	}
 }
@@ -73,7 +73,7 @@ internal sealed class c_TRD : c_A1B
 /// <summary>
 /// ASN.1 ENUMERATED given by its content octets.
 /// </summary>
-internal sealed class c_GJD : c_A1B
+internal sealed class c_GJD : IAsn1Node
 {
 	private System.Byte[] _value;
 
@@ -87,32 +87,32 @@ internal sealed class c_GJD : c_A1B
 	/// </summary>
 	public System.Byte[] c_X8B()
 	{
-		return c_E1B.c_Z1E(this);
+		return Asn1Writer.Encode(this);
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.Enumerated, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Enumerated, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	void IAsn1Node.SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 		_value = new System.Byte[count];
 		System.Array.Copy(buffer, offset, _value, 0, count);
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.WritePrimitive(c_B1B.Enumerated, _value);
+		writer.WritePrimitive(Asn1ElementTag.Enumerated, _value);
 	}
 }
 

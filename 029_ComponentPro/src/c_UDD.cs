@@ -1,14 +1,14 @@
 /// <summary>
 /// One revoked certificate entry: serial number, revocation date and optional extensions.
 /// </summary>
-internal class c_UDD : c_A1B
+internal class c_UDD : IAsn1Node
 {
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
@@ -29,7 +29,7 @@ internal class c_UDD : c_A1B
 	/// <summary>
 	/// Serial number and date are required; extensions may be absent.
 	/// </summary>
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		if (_serialNumber == null)
 			throw new System.Security.Cryptography.CryptographicException(
@@ -39,19 +39,19 @@ internal class c_UDD : c_A1B
 				"Revocation date not found in revoked certificate.");
 	}
 
-	void c_A1B.c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	void IAsn1Node.SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		// An empty extension list is left out instead of being written as an empty element.
 		if (_extensions.Count == 0)
 		{
-			writer.c_B9B(new c_A1B[] { _serialNumber, _revocationDate });
+			writer.WriteSequence(new IAsn1Node[] { _serialNumber, _revocationDate });
 			return;
 		}
-		writer.c_B9B(new c_A1B[] { _serialNumber, _revocationDate, _extensions });
+		writer.WriteSequence(new IAsn1Node[] { _serialNumber, _revocationDate, _extensions });
 	}
 
 	internal c_UDD()

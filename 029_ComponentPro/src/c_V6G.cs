@@ -3,7 +3,7 @@ using ComponentPro.Security.Cryptography;
 /// <summary>
 /// ASN.1 OBJECT IDENTIFIER as a node.
 /// </summary>
-internal sealed class c_V6G : c_A1B
+internal sealed class c_V6G : IAsn1Node
 {
 	private ObjectIdentifier _value;
 
@@ -51,80 +51,80 @@ internal sealed class c_V6G : c_A1B
 	public static c_V6G Decode(System.Byte[] encoded)
 	{
 		c_V6G result = new c_V6G();
-		c_LYB.c_NYB(result, encoded);
+		Asn1Decoder.Decode(result, encoded);
 		return result;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.ObjectIdentifier, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.ObjectIdentifier, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	void IAsn1Node.SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 		System.Byte[] content = new System.Byte[count];
 		System.Array.Copy(buffer, offset, content, 0, count);
 		System.IO.MemoryStream encoded = new System.IO.MemoryStream();
-		new c_E1B(encoded).WritePrimitive(c_B1B.ObjectIdentifier, content);
+		new Asn1Writer(encoded).WritePrimitive(Asn1ElementTag.ObjectIdentifier, content);
 		_value = new ObjectIdentifier(Org.BouncyCastle.Asn1.DerObjectIdentifier.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(encoded.ToArray())).Id);
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.WritePrimitive(c_B1B.ObjectIdentifier, c_NNA(_value.Value));
+		writer.WritePrimitive(Asn1ElementTag.ObjectIdentifier, c_NNA(_value.Value));
 	}
 }
 
 /// <summary>
 /// An IMPLICIT context-specific tag [n] over an element of a universal type.
 /// </summary>
-internal sealed class c_DAD : c_A1B
+internal sealed class c_DAD : IAsn1Node
 {
-	private readonly c_A1B _inner;
+	private readonly IAsn1Node _inner;
 	private readonly int _tagNumber;
-	private readonly c_B1B _type;
+	private readonly Asn1ElementTag _type;
 
-	public c_DAD(c_A1B inner, int tagNumber, c_B1B type)
+	public c_DAD(IAsn1Node inner, int tagNumber, Asn1ElementTag type)
 	{
 		_inner = inner;
 		_tagNumber = tagNumber;
 		_type = type;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
 		if ((int)tag != (0x80 | _tagNumber))
 		{
 			throw new System.Security.Cryptography.CryptographicException(string.Format("Expected the context-specific tag [{0}].", _tagNumber));
 		}
-		_inner.c_XRA(_type, constructed, index);
+		_inner.BeginElement(_type, constructed, index);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		return _inner.c_C1B(tag, constructed, index);
+		return _inner.GetChild(tag, constructed, index);
 	}
 
-	void c_A1B.c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	void IAsn1Node.SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
-		_inner.c_D1B(buffer, offset, count);
+		_inner.SetContent(buffer, offset, count);
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
-		_inner.c_KLB();
+		_inner.EndElement();
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		writer.WriteImplicit(0x80 | _tagNumber, _inner);
 	}

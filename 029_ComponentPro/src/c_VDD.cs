@@ -2,9 +2,9 @@
 /// Revocation entry list. Public add and remove reject null; reading adds each child as a new entry
 /// without that check.
 /// </summary>
-internal class c_VDD : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
+internal class c_VDD : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-	public c_VDD() : base(c_B1B.c_Y8B)
+	public c_VDD() : base(Asn1ElementTag.c_Y8B)
 	{
 	}
 
@@ -28,9 +28,9 @@ internal class c_VDD : ComponentPro.Security.Cryptography.CryptographicCollectio
 		CopyTo(array, index);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_A1B value = new c_UDD();
+		IAsn1Node value = new c_UDD();
 		base.c_OE(value);
 		return value;
 	}

@@ -2,14 +2,14 @@
 /// One recipient with its encrypted key. The recipient is named either by issuer and serial number
 /// or by a key identifier.
 /// </summary>
-internal class c_XMD : c_A1B
+internal class c_XMD : IAsn1Node
 {
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
@@ -34,13 +34,13 @@ internal class c_XMD : c_A1B
 			return null;
 		case 65536:
 			_recipientKeyIdentifier = new RecipientKeyIdentifier();
-			return new c_DAD(_recipientKeyIdentifier, 0, c_B1B.c_Y8B);
+			return new c_DAD(_recipientKeyIdentifier, 0, Asn1ElementTag.c_Y8B);
 		default:
 			return null;
 		}
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		// The subject identifier is only derived from the key identifier after reading ends, so
 		// c_NLD is unset until then.
@@ -50,22 +50,22 @@ internal class c_XMD : c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+	void IAsn1Node.SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		// Writing mirrors reading: the key-identifier form is wrapped the same way it was
 		// unwrapped.
 		if (_recipientKeyIdentifier == null)
 		{
-			writer.c_B9B(new c_A1B[] { _subjectIdentifier.c_ULD(), _encryptedKey });
+			writer.WriteSequence(new IAsn1Node[] { _subjectIdentifier.c_ULD(), _encryptedKey });
 			return;
 		}
-		writer.c_B9B(new c_A1B[]
+		writer.WriteSequence(new IAsn1Node[]
 		{
-			new c_DAD(_recipientKeyIdentifier, 0, c_B1B.c_Y8B), _encryptedKey
+			new c_DAD(_recipientKeyIdentifier, 0, Asn1ElementTag.c_Y8B), _encryptedKey
 		});
 	}
 
@@ -93,14 +93,14 @@ internal class c_XMD : c_A1B
 	/// Key identifier, then an optional date, then an optional raw element. A raw element at index
 	/// 2 is accepted only after a date.
 	/// </summary>
-	private class RecipientKeyIdentifier : c_A1B
+	private class RecipientKeyIdentifier : IAsn1Node
 	{
-		void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+		void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 		{
-			c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+			Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
 		}
 
-		c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+		IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 		{
 			switch (index)
 			{
@@ -109,14 +109,14 @@ internal class c_XMD : c_A1B
 				case 1:
 					// At index 1 the tag decides: a date tag reads a date, a c_Y8B tag reads the
 					// raw element, and anything else is skipped.
-					if (tag == c_B1B.c_U8C)
+					if (tag == Asn1ElementTag.c_U8C)
 					{
 						_date = new c_TRD();
 						return _date;
 					}
 					else
 					{
-						if (tag == c_B1B.c_Y8B)
+						if (tag == Asn1ElementTag.c_Y8B)
 						{
 							_other = new c_LXB();
 							return _other;
@@ -124,7 +124,7 @@ internal class c_XMD : c_A1B
 						return null;
 					}
 				case 2:
-					if (_date != null && tag == c_B1B.c_Y8B)
+					if (_date != null && tag == Asn1ElementTag.c_Y8B)
 					{
 						_other = new c_LXB();
 						return _other;
@@ -135,15 +135,15 @@ internal class c_XMD : c_A1B
 			}
 		}
 
-		void c_A1B.c_KLB()
+		void IAsn1Node.EndElement()
 		{
 		}
 
-		void c_A1B.c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+		void IAsn1Node.SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 		{
 		}
 
-		void c_A1B.c_H1B(c_E1B writer)
+		void IAsn1Node.WriteTo(Asn1Writer writer)
 		{
 			// Absent optional parts are left out rather than written empty.
 			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
@@ -156,7 +156,7 @@ internal class c_XMD : c_A1B
 			{
 				arrayList.Add(_other);
 			}
-			writer.c_K0C(c_B1B.c_Y8B, arrayList);
+			writer.WriteConstructed(Asn1ElementTag.c_Y8B, arrayList);
 		}
 
 		public ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier c_ZMD()

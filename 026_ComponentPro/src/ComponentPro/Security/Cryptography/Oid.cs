@@ -108,7 +108,7 @@ namespace ComponentPro.Security.Cryptography
             if (!encapsulated)
                 return c_V6G.c_NNA(m_value);
 
-            return c_E1B.c_Z1E(new c_V6G(this));
+            return Asn1Writer.Encode(new c_V6G(this));
         }
 
         /// <summary>

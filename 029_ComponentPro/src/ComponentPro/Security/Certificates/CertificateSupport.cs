@@ -69,7 +69,7 @@ namespace ComponentPro.Security.Certificates {
    /// One extension of a certificate, request or CRL: Extension ::= SEQUENCE { extnID, critical
    /// BOOLEAN DEFAULT FALSE, extnValue OCTET STRING }.
    /// </summary>
-   internal sealed class CertificateExtension : c_A1B {
+   internal sealed class CertificateExtension : IAsn1Node {
       private c_V6G oid;
       private bool critical;
       private DerOctetString value;
@@ -99,63 +99,63 @@ namespace ComponentPro.Security.Certificates {
          get { return value.c_ZEA; }
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          if (index == 0) {
             oid = new c_V6G();
             return oid;
          }
-         if (tag == c_B1B.Boolean) {
+         if (tag == Asn1ElementTag.Boolean) {
             return new CriticalFlag(this);
          }
          value = new DerOctetString();
          return value;
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
          if (oid == null || value == null) {
             throw new CryptographicException("Invalid certificate extension.");
          }
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
          // DER leaves out critical when it has its default, false.
-         writer.c_B9B(new c_A1B[] { oid, critical ? new CriticalFlag(this) : null, value });
+         writer.WriteSequence(new IAsn1Node[] { oid, critical ? new CriticalFlag(this) : null, value });
       }
 
-      private sealed class CriticalFlag : c_A1B {
+      private sealed class CriticalFlag : IAsn1Node {
          private readonly CertificateExtension owner;
 
          public CriticalFlag(CertificateExtension owner) {
             this.owner = owner;
          }
 
-         public void c_XRA(c_B1B tag, bool constructed, int index) {
-            c_LYB.c_Z8B(c_B1B.Boolean, tag, constructed);
+         public void BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+            Asn1Decoder.CheckTag(Asn1ElementTag.Boolean, tag, constructed);
          }
 
-         public c_A1B c_C1B(c_B1B tag, bool constructed, int index) {
+         public IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index) {
             return null;
          }
 
-         public void c_D1B(byte[] buffer, int offset, int count) {
+         public void SetContent(byte[] buffer, int offset, int count) {
             if (count != 1) {
                throw new CryptographicException("Invalid BOOLEAN.");
             }
             owner.critical = buffer[offset] != 0;
          }
 
-         public void c_KLB() {
+         public void EndElement() {
          }
 
-         public void c_H1B(c_E1B writer) {
-            writer.WritePrimitive(c_B1B.Boolean, new byte[] { 0xFF });
+         public void WriteTo(Asn1Writer writer) {
+            writer.WritePrimitive(Asn1ElementTag.Boolean, new byte[] { 0xFF });
          }
       }
    }
@@ -163,13 +163,13 @@ namespace ComponentPro.Security.Certificates {
    /// <summary>
    /// The extensions of a certificate, request or CRL (a SEQUENCE OF Extension).
    /// </summary>
-   internal sealed class CertificateExtensionCollection : CryptographicCollection, c_A1B {
-      public CertificateExtensionCollection() : base(c_B1B.c_Y8B) {
+   internal sealed class CertificateExtensionCollection : CryptographicCollection, IAsn1Node {
+      public CertificateExtensionCollection() : base(Asn1ElementTag.c_Y8B) {
       }
 
       /// <summary>Reads the DER of a SEQUENCE OF Extension.</summary>
       public CertificateExtensionCollection(byte[] encoded) : this() {
-         c_LYB.c_NYB(this, encoded);
+         Asn1Decoder.Decode(this, encoded);
       }
 
       public new CertificateExtension this[int index] {
@@ -188,7 +188,7 @@ namespace ComponentPro.Security.Certificates {
          }
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          CertificateExtension extension = new CertificateExtension();
          c_OE(extension);
          return extension;

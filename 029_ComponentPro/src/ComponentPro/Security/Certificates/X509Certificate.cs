@@ -18,7 +18,7 @@ namespace ComponentPro.Security.Certificates {
    /// <summary>
    /// Represents an X.509 digital certificate.
    /// </summary>
-   internal sealed class X509Certificate : IDisposable, ICertificate, c_A1B, c_JXB {
+   internal sealed class X509Certificate : IDisposable, ICertificate, IAsn1Node, IAsn1RawNode {
       #region - Initialization section -
 
       /// <summary>
@@ -842,7 +842,7 @@ namespace ComponentPro.Security.Certificates {
             return null;
          }
          AuthorityKeyIdentifier der = new AuthorityKeyIdentifier();
-         c_LYB.c_NYB(der, authorityKeyIdentifier.RawData);
+         Asn1Decoder.Decode(der, authorityKeyIdentifier.RawData);
          return der.KeyIdentifier;
       }
 
@@ -910,7 +910,7 @@ namespace ComponentPro.Security.Certificates {
             return null;
          }
          CrlDistributionPoints der = new CrlDistributionPoints();
-         c_LYB.c_NYB(der, crlDistributionPoints.RawData);
+         Asn1Decoder.Decode(der, crlDistributionPoints.RawData);
          der.Initialize();
          return der;
       }
@@ -978,7 +978,7 @@ namespace ComponentPro.Security.Certificates {
       /// <returns><see cref="System.Security.Cryptography.DSAParameters"/></returns>
       internal System.Security.Cryptography.DSAParameters GetDSAPublicKey(byte[] parameters) {
          DssParameters dssParameters = new DssParameters();
-         c_LYB.c_NYB(dssParameters, parameters);
+         Asn1Decoder.Decode(dssParameters, parameters);
 
          System.Security.Cryptography.DSAParameters result = dssParameters.GetParameters();
          // calculate J = (P-1)/Q
@@ -1044,7 +1044,7 @@ namespace ComponentPro.Security.Certificates {
                                 KeyUsageFlags.CrlSign | KeyUsageFlags.EncipherOnly | KeyUsageFlags.DecipherOnly;
             return allUsages;
          }
-         c_LYB.c_NYB(der, keyUsage.RawData);
+         Asn1Decoder.Decode(der, keyUsage.RawData);
          if (der.Value.Length == 0) {
             return 0;
          }
@@ -1072,7 +1072,7 @@ namespace ComponentPro.Security.Certificates {
          }
       
          RsaKey rsa = new RsaKey();
-         c_LYB.c_NYB(rsa, publicKey);
+         Asn1Decoder.Decode(rsa, publicKey);
          return rsa.GetKey();
       }
 
@@ -1148,7 +1148,7 @@ namespace ComponentPro.Security.Certificates {
          CertificateExtension altSubject = GetExtension("2.5.29.17");
          if (altSubject != null) {
             AlternativeName names = new AlternativeName();
-            c_LYB.c_NYB(names, altSubject.RawData);
+            Asn1Decoder.Decode(names, altSubject.RawData);
             ArrayList values = new ArrayList();
             foreach (string value in names.GetNames(type)) {
                values.Add(value);
@@ -1196,7 +1196,7 @@ namespace ComponentPro.Security.Certificates {
          CertificateExtension altSubject = GetExtension("2.5.29.17");
          if (altSubject != null) {
             AlternativeName names = new AlternativeName();
-            c_LYB.c_NYB(names, altSubject.RawData);
+            Asn1Decoder.Decode(names, altSubject.RawData);
             foreach (string value in names.GetNames(AlternativeNameType.Email)) {
                // Alternative-name addresses are compared ordinally and without regard to case.
                if (string.Compare(value, email, StringComparison.OrdinalIgnoreCase) == 0) {
@@ -1544,7 +1544,7 @@ namespace ComponentPro.Security.Certificates {
          if (enhancedKeyUsage == null) {
             return null;
          }
-         c_LYB.c_NYB(der, enhancedKeyUsage.RawData);
+         Asn1Decoder.Decode(der, enhancedKeyUsage.RawData);
          // An extension that is present but holds no OIDs yields an empty array, while a missing
          // one yields null.
          string[] result = new string[der.Count];
@@ -1801,23 +1801,23 @@ namespace ComponentPro.Security.Certificates {
 
       #region - ICodable interface -
 
-      void c_A1B.c_XRA(c_B1B codec, bool implicitly, int tag) {
+      void IAsn1Node.BeginElement(Asn1ElementTag codec, bool implicitly, int tag) {
          // Encode creates the blob that Decode, ReadFromDerBlob and TerminateRead use, so it must
          // be called first.
          decodingBlob = new c_LXB();
-         decodingBlob.c_XRA(codec, implicitly, tag);
+         decodingBlob.BeginElement(codec, implicitly, tag);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B codec, bool implicitly, int tag) {
-         return decodingBlob.c_C1B(codec, implicitly, tag);
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag codec, bool implicitly, int tag) {
+         return decodingBlob.GetChild(codec, implicitly, tag);
       }
 
-      void c_A1B.c_D1B(byte[] buf, int offset, int len) {
-         decodingBlob.c_D1B(buf, offset, len);
+      void IAsn1Node.SetContent(byte[] buf, int offset, int len) {
+         decodingBlob.SetContent(buf, offset, len);
       }
 
-      void c_A1B.c_KLB() {
-         decodingBlob.c_KLB();
+      void IAsn1Node.EndElement() {
+         decodingBlob.EndElement();
          byte[] buf = decodingBlob.c_ZEA;
          // A first byte with bit 0x80 set is a context-specific or private tag, never the
          // universal SEQUENCE that starts a certificate. An empty blob is refused as well.
@@ -1833,10 +1833,10 @@ namespace ComponentPro.Security.Certificates {
       /// Write encoded value of this object.
       /// </summary>
       /// <param name="writer">Output writer.</param>
-      void c_A1B.c_H1B(c_E1B writer) {
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
          // Only the raw DER certificate is written; the private key is not saved.
-         c_A1B blob = new c_LXB(GetRawCertData());
-         blob.c_H1B(writer);
+         IAsn1Node blob = new c_LXB(GetRawCertData());
+         blob.WriteTo(writer);
       }
       #endregion
 

@@ -4,12 +4,12 @@ namespace ComponentPro.Security.Cryptography {
    using System.Security.Cryptography;
 
    // The universal ASN.1 values the certificate, request and CRL structures are built from, as
-   // c_A1B nodes. The content octets are checked and converted by BouncyCastle's ASN.1 classes.
+   // IAsn1Node nodes. The content octets are checked and converted by BouncyCastle's ASN.1 classes.
 
    /// <summary>
    /// ASN.1 INTEGER.
    /// </summary>
-   internal sealed class DerInteger : c_A1B {
+   internal sealed class DerInteger : IAsn1Node {
       private byte[] value;
 
       public DerInteger() {
@@ -39,7 +39,7 @@ namespace ComponentPro.Security.Cryptography {
 
       public static DerInteger Decode(byte[] encoded) {
          DerInteger result = new DerInteger();
-         c_LYB.c_NYB(result, encoded);
+         Asn1Decoder.Decode(result, encoded);
          return result;
       }
 
@@ -69,33 +69,33 @@ namespace ComponentPro.Security.Cryptography {
          return true;
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.Integer, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.Integer, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          return null;
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
          value = new byte[count];
          Array.Copy(buffer, offset, value, 0, count);
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
          // Rejects empty and non-minimal encodings.
          new Org.BouncyCastle.Asn1.DerInteger(value);
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
-         writer.WritePrimitive(c_B1B.Integer, value);
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
+         writer.WritePrimitive(Asn1ElementTag.Integer, value);
       }
    }
 
    /// <summary>
    /// ASN.1 OCTET STRING.
    /// </summary>
-   internal sealed class DerOctetString : c_A1B {
+   internal sealed class DerOctetString : IAsn1Node {
       private byte[] value;
 
       public DerOctetString() {
@@ -114,35 +114,35 @@ namespace ComponentPro.Security.Cryptography {
 
       public static DerOctetString Decode(byte[] encoded) {
          DerOctetString result = new DerOctetString();
-         c_LYB.c_NYB(result, encoded);
+         Asn1Decoder.Decode(result, encoded);
          return result;
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.OctetString, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.OctetString, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          return null;
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
          value = new byte[count];
          Array.Copy(buffer, offset, value, 0, count);
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
-         writer.WritePrimitive(c_B1B.OctetString, value);
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
+         writer.WritePrimitive(Asn1ElementTag.OctetString, value);
       }
    }
 
    /// <summary>
    /// ASN.1 BIT STRING of whole octets (the unused-bits count is written first).
    /// </summary>
-   internal sealed class AsnBitString : c_A1B {
+   internal sealed class AsnBitString : IAsn1Node {
       private byte[] value;
       private int unusedBits;
 
@@ -165,15 +165,15 @@ namespace ComponentPro.Security.Cryptography {
          get { return value; }
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.BitString, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.BitString, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          return null;
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
          if (count == 0 || buffer[offset] > 7) {
             throw new CryptographicException("Invalid BIT STRING.");
          }
@@ -182,25 +182,25 @@ namespace ComponentPro.Security.Cryptography {
          Array.Copy(buffer, offset + 1, value, 0, value.Length);
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
          byte[] content = new byte[value.Length + 1];
          content[0] = (byte) unusedBits;
          Array.Copy(value, 0, content, 1, value.Length);
-         writer.WritePrimitive(c_B1B.BitString, content);
+         writer.WritePrimitive(Asn1ElementTag.BitString, content);
       }
    }
 
    /// <summary>
    /// A SET OF or SEQUENCE OF elements. c_FWD puts a SET into DER order.
    /// </summary>
-   internal abstract class CryptographicCollection : c_A1B, IEnumerable {
+   internal abstract class CryptographicCollection : IAsn1Node, IEnumerable {
       private readonly ArrayList items = new ArrayList();
-      private readonly c_B1B tag;
+      private readonly Asn1ElementTag tag;
 
-      protected CryptographicCollection(c_B1B tag) {
+      protected CryptographicCollection(Asn1ElementTag tag) {
          this.tag = tag;
       }
 
@@ -242,13 +242,13 @@ namespace ComponentPro.Security.Cryptography {
       /// requires.
       /// </summary>
       public void c_FWD() {
-         if (tag != c_B1B.c_HSA) {
+         if (tag != Asn1ElementTag.c_HSA) {
             return;
          }
          object[] sorted = items.ToArray();
          byte[][] keys = new byte[sorted.Length][];
          for (int i = 0; i < sorted.Length; i++) {
-            keys[i] = c_E1B.c_Z1E((c_A1B) sorted[i]);
+            keys[i] = Asn1Writer.Encode((IAsn1Node) sorted[i]);
          }
          Array.Sort(keys, sorted, new EncodingComparer());
          items.Clear();
@@ -263,22 +263,22 @@ namespace ComponentPro.Security.Cryptography {
          return items.GetEnumerator();
       }
 
-      public void c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(this.tag, tag, constructed);
+      public void BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(this.tag, tag, constructed);
       }
 
-      public c_A1B c_C1B(c_B1B tag, bool constructed, int index) {
+      public IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index) {
          return null;
       }
 
-      public void c_D1B(byte[] buffer, int offset, int count) {
+      public void SetContent(byte[] buffer, int offset, int count) {
       }
 
-      public void c_KLB() {
+      public void EndElement() {
       }
 
-      public void c_H1B(c_E1B writer) {
-         writer.c_K0C(tag, items);
+      public void WriteTo(Asn1Writer writer) {
+         writer.WriteConstructed(tag, items);
       }
 
       private sealed class EncodingComparer : IComparer {
@@ -305,7 +305,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
    /// <summary>
    /// AlgorithmIdentifier: the algorithm OID and the DER encoding of its parameters.
    /// </summary>
-   internal sealed class AlgorithmIdentifier : c_A1B {
+   internal sealed class AlgorithmIdentifier : IAsn1Node {
       private c_V6G algorithm;
       private c_LXB parameters;
 
@@ -453,11 +453,11 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
          }
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          switch (index) {
             case 0:
                algorithm = new c_V6G();
@@ -470,17 +470,17 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
          }
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
          if (algorithm == null) {
             throw new CryptographicException("Algorithm identifier without an algorithm.");
          }
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
-         writer.c_B9B(new c_A1B[] { algorithm, parameters });
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
+         writer.WriteSequence(new IAsn1Node[] { algorithm, parameters });
       }
    }
 }

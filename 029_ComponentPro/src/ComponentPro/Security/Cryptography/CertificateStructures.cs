@@ -24,8 +24,8 @@ namespace ComponentPro.Security.Cryptography {
 
       public byte[] KeyIdentifier { get; private set; }
 
-      public override void c_KLB() {
-         base.c_KLB();
+      public override void EndElement() {
+         base.EndElement();
          KeyIdentifier = Org.BouncyCastle.Asn1.X509.AuthorityKeyIdentifier.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetKeyIdentifier();
       }
    }
@@ -67,8 +67,8 @@ namespace ComponentPro.Security.Cryptography {
    internal sealed class DssParameters : c_LXB {
       private DsaParameter parameters;
 
-      public override void c_KLB() {
-         base.c_KLB();
+      public override void EndElement() {
+         base.EndElement();
          parameters = DsaParameter.GetInstance(Asn1Object.FromByteArray(c_ZEA));
       }
 
@@ -87,8 +87,8 @@ namespace ComponentPro.Security.Cryptography {
    internal sealed class KeyUsage : c_LXB {
       public byte[] Value { get; private set; }
 
-      public override void c_KLB() {
-         base.c_KLB();
+      public override void EndElement() {
+         base.EndElement();
          Value = DerBitString.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetBytes();
       }
    }
@@ -99,8 +99,8 @@ namespace ComponentPro.Security.Cryptography {
    internal sealed class RsaKey : c_LXB {
       private RsaPublicKeyStructure key;
 
-      public override void c_KLB() {
-         base.c_KLB();
+      public override void EndElement() {
+         base.EndElement();
          key = RsaPublicKeyStructure.GetInstance(Asn1Object.FromByteArray(c_ZEA));
       }
 
@@ -126,8 +126,8 @@ namespace ComponentPro.Security.Cryptography {
    internal sealed class AlternativeName : c_LXB {
       private GeneralName[] names;
 
-      public override void c_KLB() {
-         base.c_KLB();
+      public override void EndElement() {
+         base.EndElement();
          names = GeneralNames.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetNames();
       }
 
@@ -148,8 +148,8 @@ namespace ComponentPro.Security.Cryptography {
    internal sealed class EnhancedKeyUsage : c_LXB {
       private readonly List<Oid> usages = new List<Oid>();
 
-      public override void c_KLB() {
-         base.c_KLB();
+      public override void EndElement() {
+         base.EndElement();
          foreach (Asn1Encodable usage in Asn1Sequence.GetInstance(Asn1Object.FromByteArray(c_ZEA))) {
             usages.Add(new Oid(DerObjectIdentifier.GetInstance(usage).Id));
          }

@@ -1,27 +1,27 @@
 /// <summary>
-/// An ASN.1 element as the decoder walks it: the decoder announces the element (c_XRA), asks it
-/// for the node of each child (c_C1B), hands it the content octets of a primitive element (c_D1B)
-/// and closes it (c_KLB). c_H1B writes the element. A child's index is its position among its
+/// An ASN.1 element as the decoder walks it: the decoder announces the element (BeginElement), asks it
+/// for the node of each child (GetChild), hands it the content octets of a primitive element (SetContent)
+/// and closes it (EndElement). WriteTo writes the element. A child's index is its position among its
 /// untagged siblings, or 65536 + n for a context-specific tag [n].
 /// </summary>
-internal interface c_A1B
+internal interface IAsn1Node
 {
-	void c_XRA(c_B1B tag, bool constructed, int index);
+	void BeginElement(Asn1ElementTag tag, bool constructed, int index);
 
-	c_A1B c_C1B(c_B1B tag, bool constructed, int index);
+	IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index);
 
-	void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count);
+	void SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count);
 
-	void c_KLB();
+	void EndElement();
 
-	void c_H1B(c_E1B writer);
+	void WriteTo(Asn1Writer writer);
 }
 
 /// <summary>
 /// An element that takes its whole encoding (identifier, length and contents) as raw bytes
-/// through c_D1B instead of being walked child by child.
+/// through SetContent instead of being walked child by child.
 /// </summary>
-internal interface c_JXB : c_A1B
+internal interface IAsn1RawNode : IAsn1Node
 {
 }
 
@@ -29,7 +29,7 @@ internal interface c_JXB : c_A1B
 /// The tag of an ASN.1 element: the identifier octet without its constructed bit (0x10 is a
 /// universal SEQUENCE, 0x80 | n the context-specific tag [n]).
 /// </summary>
-internal enum c_B1B
+internal enum Asn1ElementTag
 {
 	Boolean = 0x01,
 	Integer = 0x02,
@@ -49,15 +49,15 @@ internal enum c_B1B
 }
 
 /// <summary>
-/// DER output of the elements written through c_A1B.c_H1B. Constructed elements are gathered in
+/// DER output of the elements written through IAsn1Node.WriteTo. Constructed elements are gathered in
 /// memory until their length is known.
 /// </summary>
-internal class c_E1B
+internal class Asn1Writer
 {
 	private readonly System.IO.Stream _output;
 	private readonly System.Collections.Generic.Stack<System.IO.MemoryStream> _groups = new System.Collections.Generic.Stack<System.IO.MemoryStream>();
 
-	public c_E1B(System.IO.Stream output)
+	public Asn1Writer(System.IO.Stream output)
 	{
 		if (output == null)
 		{
@@ -69,12 +69,12 @@ internal class c_E1B
 	/// <summary>
 	/// The DER encoding of a node.
 	/// </summary>
-	public static System.Byte[] c_Z1E(c_A1B node)
+	public static System.Byte[] Encode(IAsn1Node node)
 	{
 		System.IO.MemoryStream output = new System.IO.MemoryStream();
-		c_E1B writer = new c_E1B(output);
-		writer.c_JW(node);
-		writer.c_E0C();
+		Asn1Writer writer = new Asn1Writer(output);
+		writer.Write(node);
+		writer.Flush();
 		return output.ToArray();
 	}
 
@@ -86,15 +86,15 @@ internal class c_E1B
 	/// <summary>
 	/// Writes a node.
 	/// </summary>
-	public void c_JW(c_A1B node)
+	public void Write(IAsn1Node node)
 	{
-		node.c_H1B(this);
+		node.WriteTo(this);
 	}
 
 	/// <summary>
 	/// Writes an element that is already encoded.
 	/// </summary>
-	public void c_BAD(System.Byte[] encoded)
+	public void WriteEncoded(System.Byte[] encoded)
 	{
 		Target.Write(encoded, 0, encoded.Length);
 	}
@@ -102,22 +102,22 @@ internal class c_E1B
 	/// <summary>
 	/// Writes a SEQUENCE of the members.
 	/// </summary>
-	public void c_B9B(c_A1B[] members)
+	public void WriteSequence(IAsn1Node[] members)
 	{
-		c_K0C(c_B1B.c_Y8B, members);
+		WriteConstructed(Asn1ElementTag.c_Y8B, members);
 	}
 
 	/// <summary>
 	/// Writes a constructed element of the given tag holding the members; null members are left out.
 	/// </summary>
-	public void c_K0C(c_B1B tag, System.Collections.IEnumerable members)
+	public void WriteConstructed(Asn1ElementTag tag, System.Collections.IEnumerable members)
 	{
-		c_E7C();
-		foreach (c_A1B member in members)
+		BeginGroup();
+		foreach (IAsn1Node member in members)
 		{
 			if (member != null)
 			{
-				member.c_H1B(this);
+				member.WriteTo(this);
 			}
 		}
 		System.IO.MemoryStream content = _groups.Pop();
@@ -127,23 +127,23 @@ internal class c_E1B
 	/// <summary>
 	/// Writes a primitive element.
 	/// </summary>
-	public void WritePrimitive(c_B1B tag, System.Byte[] content)
+	public void WritePrimitive(Asn1ElementTag tag, System.Byte[] content)
 	{
 		WriteElement((int)tag, content, 0, content.Length);
 	}
 
 	/// <summary>
-	/// Starts a group: what is written up to c_F7C reaches the output as one block.
+	/// Starts a group: what is written up to EndGroup reaches the output as one block.
 	/// </summary>
-	public void c_E7C()
+	public void BeginGroup()
 	{
 		_groups.Push(new System.IO.MemoryStream());
 	}
 
 	/// <summary>
-	/// Ends the group started by c_E7C.
+	/// Ends the group started by BeginGroup.
 	/// </summary>
-	public void c_F7C()
+	public void EndGroup()
 	{
 		System.IO.MemoryStream group = _groups.Pop();
 		Target.Write(group.GetBuffer(), 0, (int)group.Length);
@@ -152,7 +152,7 @@ internal class c_E1B
 	/// <summary>
 	/// Flushes the output.
 	/// </summary>
-	public void c_E0C()
+	public void Flush()
 	{
 		if (_groups.Count != 0)
 		{
@@ -165,11 +165,11 @@ internal class c_E1B
 	/// Writes the encoding of <paramref name="node"/> with its identifier octet replaced by
 	/// <paramref name="identifier"/> (IMPLICIT tagging); the constructed bit is kept.
 	/// </summary>
-	internal void WriteImplicit(int identifier, c_A1B node)
+	internal void WriteImplicit(int identifier, IAsn1Node node)
 	{
-		System.Byte[] encoded = c_Z1E(node);
+		System.Byte[] encoded = Encode(node);
 		encoded[0] = (System.Byte)(identifier | (encoded[0] & 0x20));
-		c_BAD(encoded);
+		WriteEncoded(encoded);
 	}
 
 	private void WriteElement(int identifier, System.Byte[] content, int offset, int count)
@@ -194,34 +194,34 @@ internal class c_E1B
 }
 
 /// <summary>
-/// The ASN.1 decoder: walks a DER blob and raises the c_A1B events of the element tree on a node.
+/// The ASN.1 decoder: walks a DER blob and raises the IAsn1Node events of the element tree on a node.
 /// </summary>
-internal partial class c_LYB : System.IO.MemoryStream
+internal partial class Asn1Decoder : System.IO.MemoryStream
 {
 	/// <summary>
 	/// Checks that an element has the expected tag (and, for SEQUENCE and SET, is constructed).
 	/// </summary>
-	public static void c_Z8B(c_B1B expected, c_B1B tag, bool constructed)
+	public static void CheckTag(Asn1ElementTag expected, Asn1ElementTag tag, bool constructed)
 	{
-		if (tag != expected || ((expected == c_B1B.c_Y8B || expected == c_B1B.c_HSA) && !constructed))
+		if (tag != expected || ((expected == Asn1ElementTag.c_Y8B || expected == Asn1ElementTag.c_HSA) && !constructed))
 		{
 			throw new System.Security.Cryptography.CryptographicException(string.Format("Unexpected ASN.1 element: {0} instead of {1}.", tag, expected));
 		}
 	}
 
-	public static void c_NYB(c_A1B node, System.Byte[] data)
+	public static void Decode(IAsn1Node node, System.Byte[] data)
 	{
 		if (data == null)
 		{
 			throw new System.ArgumentNullException("data");
 		}
-		c_NYB(node, data, 0, data.Length);
+		Decode(node, data, 0, data.Length);
 	}
 
 	/// <summary>
 	/// Decodes one element from <paramref name="data"/> into <paramref name="node"/>.
 	/// </summary>
-	public static void c_NYB(c_A1B node, System.Byte[] data, int offset, int count)
+	public static void Decode(IAsn1Node node, System.Byte[] data, int offset, int count)
 	{
 		if (node == null)
 		{
@@ -238,7 +238,7 @@ internal partial class c_LYB : System.IO.MemoryStream
 		}
 	}
 
-	private static int ReadElement(c_A1B node, System.Byte[] data, int offset, int limit, int index)
+	private static int ReadElement(IAsn1Node node, System.Byte[] data, int offset, int limit, int index)
 	{
 		int start = offset;
 		if (offset >= limit)
@@ -251,7 +251,7 @@ internal partial class c_LYB : System.IO.MemoryStream
 			throw new System.Security.Cryptography.CryptographicException("High tag numbers are not supported.");
 		}
 		bool constructed = (identifier & 0x20) != 0;
-		c_B1B tag = (c_B1B)(identifier & ~0x20);
+		Asn1ElementTag tag = (Asn1ElementTag)(identifier & ~0x20);
 		if (offset >= limit)
 		{
 			throw new System.Security.Cryptography.CryptographicException("Truncated ASN.1 length.");
@@ -279,15 +279,15 @@ internal partial class c_LYB : System.IO.MemoryStream
 			throw new System.Security.Cryptography.CryptographicException("ASN.1 length exceeds the data.");
 		}
 		int end = offset + length;
-		node.c_XRA(tag, constructed, index);
-		if (node is c_JXB)
+		node.BeginElement(tag, constructed, index);
+		if (node is IAsn1RawNode)
 		{
 			// A raw node keeps the whole encoding.
-			node.c_D1B(data, start, end - start);
+			node.SetContent(data, start, end - start);
 		}
 		else if (!constructed)
 		{
-			node.c_D1B(data, offset, length);
+			node.SetContent(data, offset, length);
 		}
 		else
 		{
@@ -296,7 +296,7 @@ internal partial class c_LYB : System.IO.MemoryStream
 			{
 				System.Byte childIdentifier = data[offset];
 				int childIndex = (childIdentifier & 0xC0) == 0x80 ? 65536 + (childIdentifier & 0x1f) : position;
-				c_A1B child = node.c_C1B((c_B1B)(childIdentifier & ~0x20), (childIdentifier & 0x20) != 0, childIndex);
+				IAsn1Node child = node.GetChild((Asn1ElementTag)(childIdentifier & ~0x20), (childIdentifier & 0x20) != 0, childIndex);
 				offset = ReadElement(child ?? SkippedElement.Instance, data, offset, end, childIndex);
 				if (childIndex == position)
 				{
@@ -304,35 +304,35 @@ internal partial class c_LYB : System.IO.MemoryStream
 				}
 			}
 		}
-		node.c_KLB();
+		node.EndElement();
 		return end;
 	}
 
 	/// <summary>
 	/// Takes the children a node does not ask for.
 	/// </summary>
-	private sealed class SkippedElement : c_JXB
+	private sealed class SkippedElement : IAsn1RawNode
 	{
 		internal static readonly SkippedElement Instance = new SkippedElement();
 
-		public void c_XRA(c_B1B tag, bool constructed, int index)
+		public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
 		{
 		}
 
-		public c_A1B c_C1B(c_B1B tag, bool constructed, int index)
+		public IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index)
 		{
 			return this;
 		}
 
-		public void c_D1B(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
+		public void SetContent(System.Byte[] buffer, System.Int32 offset, System.Int32 count)
 		{
 		}
 
-		public void c_KLB()
+		public void EndElement()
 		{
 		}
 
-		public void c_H1B(c_E1B writer)
+		public void WriteTo(Asn1Writer writer)
 		{
 		}
 	}
