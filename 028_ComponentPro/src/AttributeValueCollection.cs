@@ -15,7 +15,7 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     /// </summary>
     IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
-        IAsn1Node value = new c_LXB();
+        IAsn1Node value = new Asn1RawElement();
         this.c_OE(value);
         return value;
     }
@@ -24,7 +24,7 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     {
         get
         {
-            return ((c_LXB)base[index]).c_ZEA;
+            return ((Asn1RawElement)base[index]).c_ZEA;
         }
     }
 }

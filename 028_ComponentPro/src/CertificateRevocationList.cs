@@ -17,10 +17,10 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     private ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier signatureAlgorithm;
 
     [NonSerialized]
-    private c_LXB tbsCertList;
+    private Asn1RawElement tbsCertList;
 
     [NonSerialized]
-    private c_K5H content;
+    private TbsCertificateList content;
 
     internal CertificateRevocationList()
     {
@@ -42,7 +42,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     internal CertificateRevocationList(Signer signer, ComponentPro.Security.Certificates.X509Certificate issuerCertificate, DateTime thisUpdate, DateTime nextUpdate, System.Collections.IEnumerable revokedCertificates)
     {
         signatureAlgorithm = signer.Algorithm;
-        content = new c_K5H(issuerCertificate, signatureAlgorithm, thisUpdate, nextUpdate);
+        content = new TbsCertificateList(issuerCertificate, signatureAlgorithm, thisUpdate, nextUpdate);
 
         byte[] keyIdentifier = issuerCertificate.GetSubjectKeyIdentifier();
         if (keyIdentifier != null && keyIdentifier.Length > 0)
@@ -55,11 +55,11 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         DateTime now = DateTime.Now;
         now = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
 
-        // Items may be ready-made c_UDD entries, which are added as is, or ComponentPro.Security.Certificates.X509Certificate certificates,
+        // Items may be ready-made RevokedCertificate entries, which are added as is, or ComponentPro.Security.Certificates.X509Certificate certificates,
         // which get an entry with reason Unspecified; any other type throws.
         foreach (object item in revokedCertificates)
         {
-            c_UDD entry = item as c_UDD;
+            RevokedCertificate entry = item as RevokedCertificate;
             if (entry != null)
             {
                 content.c_Q5H.c_OE(entry);
@@ -71,7 +71,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
             {
                 throw new System.Security.Cryptography.CryptographicException("Invalid object in revoked certificates collection.");
             }
-            entry = new c_UDD(certificate.GetSerialNumber(), now, ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason.Unspecified);
+            entry = new RevokedCertificate(certificate.GetSerialNumber(), now, ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason.Unspecified);
             content.c_Q5H.c_OE(entry);
         }
 
@@ -91,7 +91,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         // The raw signature is re-encoded for the key algorithm before it is stored as the
         // signature value.
         signatureValue = ComponentPro.Security.SecuritySettings.EncodeSignature(signatureValue, signer.Algorithm.c_NCH());
-        tbsCertList = new c_LXB(tbsData);
+        tbsCertList = new Asn1RawElement(tbsData);
         signature = new AsnBitString(signatureValue, 0);
     }
 
@@ -129,7 +129,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         switch (index)
         {
             case 0:
-                this.tbsCertList = new c_LXB();
+                this.tbsCertList = new Asn1RawElement();
                 return this.tbsCertList;
             case 1:
                 this.signatureAlgorithm = new ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier();
@@ -160,7 +160,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         {
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certificate.");
         }
-        this.content = new c_K5H();
+        this.content = new TbsCertificateList();
         Asn1Decoder.Decode(this.content, this.tbsCertList.c_ZEA);
         this.content.c_AKG.c_FWD();
         this.content.c_Q5H.c_FWD();
@@ -256,7 +256,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         }
     }
 
-    public c_VDD RevokedCertificates
+    public RevokedCertificateCollection RevokedCertificates
     {
         get
         {

@@ -4,7 +4,7 @@ internal class CertificationRequest : IAsn1Node
 {
     private ComponentPro.Security.Certificates.CertificateExtensionCollection extensions;
 
-    private c_LXB requestInfoData;
+    private Asn1RawElement requestInfoData;
 
     private CertificationRequestInfo requestInfo;
 
@@ -35,7 +35,7 @@ internal class CertificationRequest : IAsn1Node
         Asn1Decoder.Decode(this, request);
     }
 
-    public CertificationRequest(DistinguishedName subject, c_LCH publicKey)
+    public CertificationRequest(DistinguishedName subject, Asn1SubjectPublicKeyInfo publicKey)
     {
         if (subject == null)
         {
@@ -164,7 +164,7 @@ internal class CertificationRequest : IAsn1Node
         switch (index)
         {
             case 0:
-                this.requestInfoData = new c_LXB();
+                this.requestInfoData = new Asn1RawElement();
                 return this.requestInfoData;
             case 1:
                 this.signatureAlgorithm = new ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier();
@@ -244,7 +244,7 @@ internal class CertificationRequest : IAsn1Node
         this.requestInfo.Attributes.c_FWD();
         byte[] encoded = Asn1Writer.Encode(this.requestInfo);
         // The encoded bytes are kept so that verification later hashes exactly what was signed.
-        this.requestInfoData = new c_LXB(encoded);
+        this.requestInfoData = new Asn1RawElement(encoded);
         byte[] digest = hash.ComputeHash(encoded);
         byte[] signatureValue = key.SignHash(digest, hashAlgorithm);
         this.signature = new AsnBitString(signatureValue, 0);

@@ -2,9 +2,9 @@ using ComponentPro.Security.Cryptography;
 
 internal class CertificationRequestInfo : IAsn1Node
 {
-    private c_LCH publicKey;
+    private Asn1SubjectPublicKeyInfo publicKey;
 
-    private c_Y6H subject;
+    private Asn1DistinguishedName subject;
 
     private DerInteger version;
 
@@ -29,14 +29,14 @@ internal class CertificationRequestInfo : IAsn1Node
                 this.version = new DerInteger();
                 return this.version;
             case 1:
-                this.subject = new c_Y6H();
+                this.subject = new Asn1DistinguishedName();
                 return this.subject;
             case 2:
-                this.publicKey = new c_LCH();
+                this.publicKey = new Asn1SubjectPublicKeyInfo();
                 return this.publicKey;
             // 65536 denotes the context-specific [0] element holding the attribute set.
             case 65536:
-                return new c_DAD(this.attributes, 0, Asn1ElementTag.c_HSA);
+                return new Asn1ImplicitTag(this.attributes, 0, Asn1ElementTag.c_HSA);
             default:
                 return null;
         }
@@ -75,7 +75,7 @@ internal class CertificationRequestInfo : IAsn1Node
             version,
             this.subject,
             this.publicKey,
-            new c_DAD(this.attributes, 0, Asn1ElementTag.c_HSA)
+            new Asn1ImplicitTag(this.attributes, 0, Asn1ElementTag.c_HSA)
         });
     }
 
@@ -87,7 +87,7 @@ internal class CertificationRequestInfo : IAsn1Node
         }
     }
 
-    public c_LCH PublicKey
+    public Asn1SubjectPublicKeyInfo PublicKey
     {
         get
         {
@@ -113,7 +113,7 @@ internal class CertificationRequestInfo : IAsn1Node
                 this.subject = null;
                 return;
             }
-            this.subject = new c_Y6H(value);
+            this.subject = new Asn1DistinguishedName(value);
         }
     }
 }

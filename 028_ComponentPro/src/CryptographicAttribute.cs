@@ -2,7 +2,7 @@ using ComponentPro.Security.Cryptography;
 
 internal class CryptographicAttribute : IAsn1Node
 {
-    private c_V6G attributeType;
+    private Asn1Oid attributeType;
 
     private readonly AttributeValueCollection values = new AttributeValueCollection();
 
@@ -28,10 +28,10 @@ internal class CryptographicAttribute : IAsn1Node
         {
             throw new System.ArgumentNullException("values");
         }
-        this.attributeType = new c_V6G(oid);
+        this.attributeType = new Asn1Oid(oid);
         for (int i = 0; i < values.Length; i++)
         {
-            c_LXB item = new c_LXB();
+            Asn1RawElement item = new Asn1RawElement();
             Asn1Decoder.Decode(item, values[i]);
             this.values.c_OE(item);
         }
@@ -47,7 +47,7 @@ internal class CryptographicAttribute : IAsn1Node
         for (int i = 0; i < this.values.Count; i++)
         {
             byte[] value = this.values[i];
-            copy.values.c_OE(new c_LXB(value));
+            copy.values.c_OE(new Asn1RawElement(value));
         }
         return copy;
     }
@@ -62,7 +62,7 @@ internal class CryptographicAttribute : IAsn1Node
         switch (index)
         {
             case 0:
-                this.attributeType = new c_V6G();
+                this.attributeType = new Asn1Oid();
                 return this.attributeType;
             case 1:
                 return this.values;

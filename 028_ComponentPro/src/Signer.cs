@@ -36,14 +36,14 @@ internal class Signer
     public Signer(ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm, int keySize) : this(hashAlgorithm, keyAlgorithm)
     {
         this.key = new RSADSAKeyPair();
-        c_RBH algorithmKind;
+        KeyAlgorithmKind algorithmKind;
         switch (keyAlgorithm)
         {
             case ComponentPro.Security.Certificates.KeyAlgorithm.RSA:
-                algorithmKind = c_RBH.c_FCH;
+                algorithmKind = KeyAlgorithmKind.c_FCH;
                 break;
             case ComponentPro.Security.Certificates.KeyAlgorithm.DSA:
-                algorithmKind = c_RBH.c_ECH;
+                algorithmKind = KeyAlgorithmKind.c_ECH;
                 break;
             default:
                 throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");
@@ -59,9 +59,9 @@ internal class Signer
         }
         switch (key.c_UDH)
         {
-            case c_RBH.c_FCH:
+            case KeyAlgorithmKind.c_FCH:
                 return ComponentPro.Security.Certificates.KeyAlgorithm.RSA;
-            case c_RBH.c_ECH:
+            case KeyAlgorithmKind.c_ECH:
                 return ComponentPro.Security.Certificates.KeyAlgorithm.DSA;
             default:
                 throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");
@@ -90,7 +90,7 @@ internal class Signer
         return this.key.c_HZG();
     }
 
-    public c_LCH GetPublicKey()
+    public Asn1SubjectPublicKeyInfo GetPublicKey()
     {
         return this.key.c_VJG();
     }

@@ -12,7 +12,7 @@ using X509Certificate = ComponentPro.Security.Certificates.X509Certificate;
 /// (content type, signing time, message digest) by the private key of its certificate, and
 /// verifies them. The element is read and written through BouncyCastle's SignerInfo.
 /// </summary>
-internal class c_KTD : IAsn1Node, IAsn1RawNode
+internal class CmsSigner : IAsn1Node, IAsn1RawNode
 {
 	private const string RsaEncryption = "1.2.840.113549.1.1.1";
 	private SignedMessage _owner;
@@ -24,16 +24,16 @@ internal class c_KTD : IAsn1Node, IAsn1RawNode
 	private byte[] _signature;
 	private Bc.Asn1Set _unsignedAttributes;
 
-	internal c_KTD()
+	internal CmsSigner()
 	{
 	}
 
 	/// <summary>A signer with the certificate (and its private key), digesting with SHA-256.</summary>
-	public c_KTD(X509Certificate certificate) : this(certificate, HashAlgorithmType.SHA256)
+	public CmsSigner(X509Certificate certificate) : this(certificate, HashAlgorithmType.SHA256)
 	{
 	}
 
-	public c_KTD(X509Certificate certificate, HashAlgorithmType hashAlgorithm)
+	public CmsSigner(X509Certificate certificate, HashAlgorithmType hashAlgorithm)
 	{
 		if (certificate == null)
 			throw new ArgumentNullException("certificate");
@@ -47,9 +47,9 @@ internal class c_KTD : IAsn1Node, IAsn1RawNode
 	}
 
 	/// <summary>A copy bound to another message.</summary>
-	internal c_KTD c_L7C(SignedMessage owner)
+	internal CmsSigner c_L7C(SignedMessage owner)
 	{
-		c_KTD copy = (c_KTD)MemberwiseClone();
+		CmsSigner copy = (CmsSigner)MemberwiseClone();
 		copy._owner = owner;
 		return copy;
 	}
@@ -64,7 +64,7 @@ internal class c_KTD : IAsn1Node, IAsn1RawNode
 	/// Finds the signer's certificate in the message's certificates when it is not known, and
 	/// names an unsigned signer's certificate the given way.
 	/// </summary>
-	internal void c_XJD(c_NXB certificates, c_LBD identifierType)
+	internal void c_XJD(CmsCertificateLookup certificates, SubjectIdentifierKind identifierType)
 	{
 		if (_certificate == null && certificates != null && _identifier != null)
 			_certificate = certificates.Find(_identifier);
@@ -85,7 +85,7 @@ internal class c_KTD : IAsn1Node, IAsn1RawNode
 	}
 
 	/// <summary>Adds the signer's certificate to the message's certificates.</summary>
-	internal void c_MTD(c_O8B certificates, CertIncludeOption option)
+	internal void c_MTD(CmsCertificateSet certificates, CertIncludeOption option)
 	{
 		if (_certificate == null)
 			return;
@@ -227,22 +227,22 @@ internal class c_KTD : IAsn1Node, IAsn1RawNode
 }
 
 /// <summary>The signers of a SignedMessage.</summary>
-internal class c_JTD : c_P8B, IAsn1Node
+internal class CmsSignerCollection : Asn1NodeCollection, IAsn1Node
 {
 	private readonly SignedMessage _owner;
 
-	internal c_JTD(SignedMessage owner) : base(Asn1ElementTag.c_HSA)
+	internal CmsSignerCollection(SignedMessage owner) : base(Asn1ElementTag.c_HSA)
 	{
 		_owner = owner;
 	}
 
-	public new c_KTD this[int index]
+	public new CmsSigner this[int index]
 	{
-		get { return (c_KTD)base[index]; }
+		get { return (CmsSigner)base[index]; }
 	}
 
 	/// <summary>Adds a signer and binds it to the message.</summary>
-	public void Add(c_KTD signer)
+	public void Add(CmsSigner signer)
 	{
 		if (signer == null)
 			throw new ArgumentNullException("signer");
@@ -253,7 +253,7 @@ internal class c_JTD : c_P8B, IAsn1Node
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_KTD signer = new c_KTD();
+		CmsSigner signer = new CmsSigner();
 		c_KE(signer);
 		return signer;
 	}
@@ -264,7 +264,7 @@ internal class c_JTD : c_P8B, IAsn1Node
 /// with the RSA key of the recipient's certificate (PKCS#1 v1.5). The element is read and
 /// written through BouncyCastle's KeyTransRecipientInfo.
 /// </summary>
-internal class c_TLD : c_NJD, IAsn1Node, IAsn1RawNode
+internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 {
 	private const string RsaEncryption = "1.2.840.113549.1.1.1";
 	private X509Certificate _certificate;
@@ -272,18 +272,18 @@ internal class c_TLD : c_NJD, IAsn1Node, IAsn1RawNode
 	private AlgorithmIdentifier _algorithm;
 	private byte[] _encryptedKey;
 
-	internal c_TLD()
+	internal CmsKeyTransRecipient()
 	{
 	}
 
 	/// <summary>A recipient for the certificate, named by issuer and serial number.</summary>
-	public c_TLD(X509Certificate certificate)
+	public CmsKeyTransRecipient(X509Certificate certificate)
 	{
 		if (certificate == null)
 			throw new ArgumentNullException("certificate");
 		_certificate = certificate;
 		_identifier = new SubjectIdentifier(certificate, SubjectIdentifierType.IssuerAndSerialNumber);
-		_algorithm = new AlgorithmIdentifier(new ObjectIdentifier(RsaEncryption), new c_C7C().c_X8B());
+		_algorithm = new AlgorithmIdentifier(new ObjectIdentifier(RsaEncryption), new Asn1Null().c_X8B());
 	}
 
 	/// <summary>
@@ -327,9 +327,9 @@ internal class c_TLD : c_NJD, IAsn1Node, IAsn1RawNode
 		return FindKeyCertificate(useKeyStore) != null;
 	}
 
-	internal override c_NJD c_L7C()
+	internal override CmsRecipient c_L7C()
 	{
-		c_TLD copy = new c_TLD();
+		CmsKeyTransRecipient copy = new CmsKeyTransRecipient();
 		copy._certificate = _certificate;
 		copy._identifier = _identifier;
 		copy._algorithm = _algorithm;
@@ -337,7 +337,7 @@ internal class c_TLD : c_NJD, IAsn1Node, IAsn1RawNode
 		return copy;
 	}
 
-	internal override void c_XJD(c_NXB certificates, c_LBD settings)
+	internal override void c_XJD(CmsCertificateLookup certificates, SubjectIdentifierKind settings)
 	{
 		if (_certificate == null && certificates != null && _identifier != null)
 			_certificate = certificates.Find(_identifier);
@@ -445,7 +445,7 @@ internal class c_TLD : c_NJD, IAsn1Node, IAsn1RawNode
 /// A key-agreement recipient ([1] KeyAgreeRecipientInfo). This build keeps it as read and writes
 /// it back; it yields no key.
 /// </summary>
-internal class c_VMD : c_NJD, IAsn1Node, IAsn1RawNode
+internal class CmsKeyAgreeRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 {
 	private byte[] _encoded;
 
@@ -454,14 +454,14 @@ internal class c_VMD : c_NJD, IAsn1Node, IAsn1RawNode
 		return false;
 	}
 
-	internal override c_NJD c_L7C()
+	internal override CmsRecipient c_L7C()
 	{
-		c_VMD copy = new c_VMD();
+		CmsKeyAgreeRecipient copy = new CmsKeyAgreeRecipient();
 		copy._encoded = _encoded;
 		return copy;
 	}
 
-	internal override void c_XJD(c_NXB certificates, c_LBD settings)
+	internal override void c_XJD(CmsCertificateLookup certificates, SubjectIdentifierKind settings)
 	{
 	}
 
@@ -518,7 +518,7 @@ internal class c_VMD : c_NJD, IAsn1Node, IAsn1RawNode
 	{
 		_encoded = new byte[count];
 		Array.Copy(buffer, offset, _encoded, 0, count);
-		// Kept with its SEQUENCE identifier; c_LJD writes it under the [1] tag again.
+		// Kept with its SEQUENCE identifier; CmsRecipientCollection writes it under the [1] tag again.
 		_encoded[0] = 0x30;
 	}
 

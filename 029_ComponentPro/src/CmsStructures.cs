@@ -58,7 +58,7 @@ internal partial class Asn1Decoder
 }
 
 /// <summary>The encoder's output: a memory stream whose bytes c_TJD returns.</summary>
-internal class c_SJD : MemoryStream
+internal class Asn1OutputStream : MemoryStream
 {
 	public byte[] c_TJD()
 	{
@@ -67,7 +67,7 @@ internal class c_SJD : MemoryStream
 }
 
 /// <summary>The ASN.1 NULL value.</summary>
-internal class c_C7C
+internal class Asn1Null
 {
 	/// <summary>The DER encoding of NULL.</summary>
 	public byte[] c_X8B()
@@ -116,17 +116,17 @@ internal sealed class ExplicitTag : IAsn1Node
 }
 
 /// <summary>Message content: its content type and bytes.</summary>
-internal class c_MFD
+internal class CmsContent
 {
 	private readonly ObjectIdentifier _type;
 	private readonly byte[] _data;
 
 	/// <summary>Plain data content (id-data).</summary>
-	public c_MFD(byte[] data) : this(new ObjectIdentifier("1.2.840.113549.1.7.1"), data)
+	public CmsContent(byte[] data) : this(new ObjectIdentifier("1.2.840.113549.1.7.1"), data)
 	{
 	}
 
-	public c_MFD(ObjectIdentifier type, byte[] data)
+	public CmsContent(ObjectIdentifier type, byte[] data)
 	{
 		if (type == null)
 			throw new ArgumentNullException("type");
@@ -151,19 +151,19 @@ internal class c_MFD
 /// ContentInfo: the content type and, tagged [0], the content of that type. Made with
 /// typeOnly, it reads the type and skips the content.
 /// </summary>
-internal class c_KJD : IAsn1Node
+internal class CmsContentInfo : IAsn1Node
 {
 	private readonly IAsn1Node _content;
 	private readonly bool _typeOnly;
-	private c_V6G _type;
+	private Asn1Oid _type;
 
-	public c_KJD(IAsn1Node content, ObjectIdentifier type)
+	public CmsContentInfo(IAsn1Node content, ObjectIdentifier type)
 	{
 		_content = content;
-		_type = new c_V6G(type);
+		_type = new Asn1Oid(type);
 	}
 
-	public c_KJD(bool typeOnly)
+	public CmsContentInfo(bool typeOnly)
 	{
 		_typeOnly = typeOnly;
 	}
@@ -183,7 +183,7 @@ internal class c_KJD : IAsn1Node
 		switch (index)
 		{
 			case 0:
-				_type = new c_V6G();
+				_type = new Asn1Oid();
 				return _type;
 			case 65536:
 				return _typeOnly ? null : new ExplicitTag(_content, 0);
@@ -212,22 +212,22 @@ internal class c_KJD : IAsn1Node
 /// EncapsulatedContentInfo: the content type and, unless detached, the content as an OCTET
 /// STRING tagged [0].
 /// </summary>
-internal class c_SGD : IAsn1Node
+internal class CmsEncapsulatedContentInfo : IAsn1Node
 {
-	private c_V6G _type;
+	private Asn1Oid _type;
 	private byte[] _data;
 
-	public c_SGD()
+	public CmsEncapsulatedContentInfo()
 	{
 	}
 
-	public c_SGD(c_MFD content, bool detached)
+	public CmsEncapsulatedContentInfo(CmsContent content, bool detached)
 	{
-		_type = new c_V6G(content == null ? new ObjectIdentifier("1.2.840.113549.1.7.1") : content.c_PFD);
+		_type = new Asn1Oid(content == null ? new ObjectIdentifier("1.2.840.113549.1.7.1") : content.c_PFD);
 		_data = content == null || detached ? null : content.c_TQA;
 	}
 
-	public c_V6G c_PFD
+	public Asn1Oid c_PFD
 	{
 		get { return _type; }
 	}
@@ -239,9 +239,9 @@ internal class c_SGD : IAsn1Node
 		set { _data = value; }
 	}
 
-	public c_SGD c_L7C()
+	public CmsEncapsulatedContentInfo c_L7C()
 	{
-		c_SGD copy = new c_SGD();
+		CmsEncapsulatedContentInfo copy = new CmsEncapsulatedContentInfo();
 		copy._type = _type;
 		copy._data = _data == null ? null : (byte[])_data.Clone();
 		return copy;
@@ -257,7 +257,7 @@ internal class c_SGD : IAsn1Node
 		switch (index)
 		{
 			case 0:
-				_type = new c_V6G();
+				_type = new Asn1Oid();
 				return _type;
 			case 65536:
 				return new ExplicitTag(new OctetStringTarget(this), 0);
@@ -285,10 +285,10 @@ internal class c_SGD : IAsn1Node
 	/// <summary>Takes the OCTET STRING content into c_TQA (a constructed string is joined).</summary>
 	private sealed class OctetStringTarget : IAsn1Node
 	{
-		private readonly c_SGD _owner;
+		private readonly CmsEncapsulatedContentInfo _owner;
 		private readonly MemoryStream _bytes = new MemoryStream();
 
-		public OctetStringTarget(c_SGD owner)
+		public OctetStringTarget(CmsEncapsulatedContentInfo owner)
 		{
 			_owner = owner;
 		}
@@ -324,24 +324,24 @@ internal class c_SGD : IAsn1Node
 /// EncryptedContentInfo: content type, content-encryption algorithm and, tagged [0], the
 /// (encrypted) content.
 /// </summary>
-internal class c_WGD : IAsn1Node
+internal class CmsEncryptedContentInfo : IAsn1Node
 {
-	private c_V6G _type;
+	private Asn1Oid _type;
 	private AlgorithmIdentifier _algorithm;
 	private byte[] _data;
 
-	public c_WGD()
+	public CmsEncryptedContentInfo()
 	{
 	}
 
-	public c_WGD(c_MFD content, AlgorithmIdentifier algorithm)
+	public CmsEncryptedContentInfo(CmsContent content, AlgorithmIdentifier algorithm)
 	{
-		_type = new c_V6G(content.c_PFD);
+		_type = new Asn1Oid(content.c_PFD);
 		_data = content.c_TQA;
 		_algorithm = algorithm;
 	}
 
-	public c_V6G c_PFD
+	public Asn1Oid c_PFD
 	{
 		get { return _type; }
 	}
@@ -358,14 +358,14 @@ internal class c_WGD : IAsn1Node
 	}
 
 	/// <summary>The cipher of the content-encryption algorithm, its IV taken from the parameters.</summary>
-	public c_T6C c_BHD()
+	public CmsContentCipher c_BHD()
 	{
-		return c_T6C.FromAlgorithm(_algorithm);
+		return CmsContentCipher.FromAlgorithm(_algorithm);
 	}
 
-	public c_WGD c_L7C()
+	public CmsEncryptedContentInfo c_L7C()
 	{
-		c_WGD copy = new c_WGD();
+		CmsEncryptedContentInfo copy = new CmsEncryptedContentInfo();
 		copy._type = _type;
 		copy._algorithm = _algorithm == null ? null : _algorithm.c_L7C();
 		copy._data = _data == null ? null : (byte[])_data.Clone();
@@ -382,7 +382,7 @@ internal class c_WGD : IAsn1Node
 		switch (index)
 		{
 			case 0:
-				_type = new c_V6G();
+				_type = new Asn1Oid();
 				return _type;
 			case 1:
 				_algorithm = new AlgorithmIdentifier();
@@ -406,16 +406,16 @@ internal class c_WGD : IAsn1Node
 
 	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.WriteSequence(new IAsn1Node[] { _type, _algorithm, new c_DAD(new DerOctetString(_data), 0, Asn1ElementTag.OctetString) });
+		writer.WriteSequence(new IAsn1Node[] { _type, _algorithm, new Asn1ImplicitTag(new DerOctetString(_data), 0, Asn1ElementTag.OctetString) });
 	}
 
 	/// <summary>The [0] IMPLICIT OCTET STRING (primitive or constructed) of the encrypted content.</summary>
 	private sealed class EncryptedContent : IAsn1Node
 	{
-		private readonly c_WGD _owner;
+		private readonly CmsEncryptedContentInfo _owner;
 		private readonly MemoryStream _bytes = new MemoryStream();
 
-		public EncryptedContent(c_WGD owner)
+		public EncryptedContent(CmsEncryptedContentInfo owner)
 		{
 			_owner = owner;
 		}
@@ -448,13 +448,13 @@ internal class c_WGD : IAsn1Node
 /// <summary>
 /// A content-encryption cipher named by its OID: DES-EDE3-CBC or AES-CBC (128, 192, 256).
 /// </summary>
-internal class c_T6C : IDisposable
+internal class CmsContentCipher : IDisposable
 {
 	private readonly string _oid;
 	private readonly SymmetricAlgorithm _algorithm;
 	private int _keyLength;
 
-	public c_T6C(string oid)
+	public CmsContentCipher(string oid)
 	{
 		_oid = oid;
 		switch (oid)
@@ -482,9 +482,9 @@ internal class c_T6C : IDisposable
 		_algorithm.Padding = PaddingMode.PKCS7;
 	}
 
-	internal static c_T6C FromAlgorithm(AlgorithmIdentifier algorithm)
+	internal static CmsContentCipher FromAlgorithm(AlgorithmIdentifier algorithm)
 	{
-		c_T6C cipher = new c_T6C(algorithm.Oid.Value);
+		CmsContentCipher cipher = new CmsContentCipher(algorithm.Oid.Value);
 		byte[] parameters = algorithm.Parameters;
 		if (parameters.Length == 0)
 			throw new CryptographicException("The content encryption algorithm has no IV.");
@@ -556,9 +556,9 @@ internal class c_T6C : IDisposable
 /// <summary>
 /// The list base of this build's SET OF and SEQUENCE OF structures, in its member names.
 /// </summary>
-internal abstract class c_P8B : CryptographicCollection
+internal abstract class Asn1NodeCollection : CryptographicCollection
 {
-	protected c_P8B(Asn1ElementTag tag) : base(tag)
+	protected Asn1NodeCollection(Asn1ElementTag tag) : base(tag)
 	{
 	}
 
@@ -594,9 +594,9 @@ internal abstract class c_P8B : CryptographicCollection
 }
 
 /// <summary>The certificate set of a message.</summary>
-internal class c_O8B : c_P8B, IAsn1Node
+internal class CmsCertificateSet : Asn1NodeCollection, IAsn1Node
 {
-	public c_O8B() : base(Asn1ElementTag.c_HSA)
+	public CmsCertificateSet() : base(Asn1ElementTag.c_HSA)
 	{
 	}
 
@@ -611,32 +611,32 @@ internal class c_O8B : c_P8B, IAsn1Node
 }
 
 /// <summary>The CRL set of a message; the CRLs are kept as their encodings.</summary>
-internal class c_GED : c_P8B, IAsn1Node
+internal class CmsCrlSet : Asn1NodeCollection, IAsn1Node
 {
-	public c_GED() : base(Asn1ElementTag.c_HSA)
+	public CmsCrlSet() : base(Asn1ElementTag.c_HSA)
 	{
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LXB crl = new c_LXB();
+		Asn1RawElement crl = new Asn1RawElement();
 		c_KE(crl);
 		return crl;
 	}
 
-	public c_GED c_L7C()
+	public CmsCrlSet c_L7C()
 	{
-		c_GED copy = new c_GED();
-		foreach (c_LXB crl in this)
+		CmsCrlSet copy = new CmsCrlSet();
+		foreach (Asn1RawElement crl in this)
 			copy.c_KE(crl.c_L7C());
 		return copy;
 	}
 }
 
 /// <summary>The digest algorithm set of a signed message.</summary>
-internal class c_Z7C : c_P8B, IAsn1Node
+internal class CmsDigestAlgorithmSet : Asn1NodeCollection, IAsn1Node
 {
-	public c_Z7C() : base(Asn1ElementTag.c_HSA)
+	public CmsDigestAlgorithmSet() : base(Asn1ElementTag.c_HSA)
 	{
 	}
 
@@ -659,32 +659,32 @@ internal class c_Z7C : c_P8B, IAsn1Node
 }
 
 /// <summary>An attribute set (kept as the attributes' encodings).</summary>
-internal class c_RED : c_P8B, IAsn1Node
+internal class CmsAttributeSet : Asn1NodeCollection, IAsn1Node
 {
-	public c_RED() : base(Asn1ElementTag.c_HSA)
+	public CmsAttributeSet() : base(Asn1ElementTag.c_HSA)
 	{
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LXB attribute = new c_LXB();
+		Asn1RawElement attribute = new Asn1RawElement();
 		c_KE(attribute);
 		return attribute;
 	}
 }
 
 /// <summary>OriginatorInfo: certificates [0] and CRLs [1] of an enveloped message.</summary>
-internal class c_MJD : IAsn1Node
+internal class CmsOriginatorInfo : IAsn1Node
 {
-	private readonly c_O8B _certificates = new c_O8B();
-	private readonly c_GED _crls = new c_GED();
+	private readonly CmsCertificateSet _certificates = new CmsCertificateSet();
+	private readonly CmsCrlSet _crls = new CmsCrlSet();
 
-	public c_O8B c_V7B
+	public CmsCertificateSet c_V7B
 	{
 		get { return _certificates; }
 	}
 
-	public c_GED c_BKD
+	public CmsCrlSet c_BKD
 	{
 		get { return _crls; }
 	}
@@ -703,8 +703,8 @@ internal class c_MJD : IAsn1Node
 	{
 		switch (index)
 		{
-			case 65536: return new c_DAD(_certificates, 0, Asn1ElementTag.c_HSA);
-			case 65537: return new c_DAD(_crls, 1, Asn1ElementTag.c_HSA);
+			case 65536: return new Asn1ImplicitTag(_certificates, 0, Asn1ElementTag.c_HSA);
+			case 65537: return new Asn1ImplicitTag(_crls, 1, Asn1ElementTag.c_HSA);
 			default: return null;
 		}
 	}
@@ -721,19 +721,19 @@ internal class c_MJD : IAsn1Node
 	{
 		ArrayList members = new ArrayList();
 		if (_certificates.Count > 0)
-			members.Add(new c_DAD(_certificates, 0, Asn1ElementTag.c_HSA));
+			members.Add(new Asn1ImplicitTag(_certificates, 0, Asn1ElementTag.c_HSA));
 		if (_crls.Count > 0)
-			members.Add(new c_DAD(_crls, 1, Asn1ElementTag.c_HSA));
+			members.Add(new Asn1ImplicitTag(_crls, 1, Asn1ElementTag.c_HSA));
 		writer.WriteConstructed(Asn1ElementTag.c_Y8B, members);
 	}
 }
 
 /// <summary>How a signer or recipient names its certificate.</summary>
-internal sealed class c_LBD
+internal sealed class SubjectIdentifierKind
 {
 	private readonly SubjectIdentifierType _type;
 
-	internal c_LBD(SubjectIdentifierType type)
+	internal SubjectIdentifierKind(SubjectIdentifierType type)
 	{
 		_type = type;
 	}
@@ -744,21 +744,21 @@ internal sealed class c_LBD
 	}
 }
 
-internal static class c_KBD
+internal static class SubjectIdentifierKinds
 {
 	/// <summary>By issuer and serial number.</summary>
-	internal static readonly c_LBD c_XYA = new c_LBD(SubjectIdentifierType.IssuerAndSerialNumber);
+	internal static readonly SubjectIdentifierKind c_XYA = new SubjectIdentifierKind(SubjectIdentifierType.IssuerAndSerialNumber);
 
 	/// <summary>By subject key identifier.</summary>
-	internal static readonly c_LBD c_YYA = new c_LBD(SubjectIdentifierType.SubjectKeyIdentifier);
+	internal static readonly SubjectIdentifierKind c_YYA = new SubjectIdentifierKind(SubjectIdentifierType.SubjectKeyIdentifier);
 }
 
 /// <summary>The certificates of a message, searched by subject identifier.</summary>
-internal class c_NXB : IDisposable
+internal class CmsCertificateLookup : IDisposable
 {
 	private readonly ArrayList _certificates = new ArrayList();
 
-	public c_NXB(c_O8B certificates)
+	public CmsCertificateLookup(CmsCertificateSet certificates)
 	{
 		foreach (X509Certificate certificate in certificates)
 			_certificates.Add(certificate);
@@ -810,7 +810,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 	internal sealed class SubjectIdentifier
 	{
 		private readonly SubjectIdentifierType _type;
-		private c_LXB _issuerAndSerialNumber;
+		private Asn1RawElement _issuerAndSerialNumber;
 		private readonly byte[] _keyIdentifier;
 
 		public SubjectIdentifier(SubjectIdentifierType type)
@@ -837,7 +837,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 			else
 			{
 				Org.BouncyCastle.Asn1.X509.X509CertificateStructure structure = Parse(certificate);
-				_issuerAndSerialNumber = new c_LXB(new Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber(structure.Issuer, structure.SerialNumber.Value).GetDerEncoded());
+				_issuerAndSerialNumber = new Asn1RawElement(new Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber(structure.Issuer, structure.SerialNumber.Value).GetDerEncoded());
 			}
 		}
 
@@ -855,7 +855,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 		public IAsn1Node c_ULD()
 		{
 			if (_issuerAndSerialNumber == null)
-				_issuerAndSerialNumber = new c_LXB();
+				_issuerAndSerialNumber = new Asn1RawElement();
 			return _issuerAndSerialNumber;
 		}
 

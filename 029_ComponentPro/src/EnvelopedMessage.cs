@@ -10,27 +10,27 @@ using ComponentPro;
 
 internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       [NonSerialized]
-      private c_MFD content;
+      private CmsContent content;
       [NonSerialized]
       private bool encrypted;
       [NonSerialized]
-      private c_WGD encryptedContentInfo;
+      private CmsEncryptedContentInfo encryptedContentInfo;
       [NonSerialized]
       private AlgorithmIdentifier contentEncryptionAlgorithm;
       [NonSerialized]
-      private c_LBD recipientMatching;
+      private SubjectIdentifierKind recipientMatching;
       [NonSerialized]
-      private c_MJD originatorInfo;
+      private CmsOriginatorInfo originatorInfo;
       [NonSerialized]
-      private c_KJD contentInfo;
+      private CmsContentInfo contentInfo;
       [NonSerialized]
       private byte[] contentEncryptionKey;
       [NonSerialized]
-      private c_LJD recipients;
+      private CmsRecipientCollection recipients;
       [NonSerialized]
       private bool useKeyStore;
       [NonSerialized]
-      private c_RED unprotectedAttributes;
+      private CmsAttributeSet unprotectedAttributes;
       [NonSerialized]
       private DerInteger version;
 
@@ -49,19 +49,19 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       /// </summary>
       private EnvelopedMessage(EnvelopedMessage source) {
             version = new DerInteger(0);
-            contentInfo = new c_KJD (this, new ObjectIdentifier("1.2.840.113549.1.7.3"));
-            originatorInfo = new c_MJD();
+            contentInfo = new CmsContentInfo (this, new ObjectIdentifier("1.2.840.113549.1.7.3"));
+            originatorInfo = new CmsOriginatorInfo();
             foreach(ComponentPro.Security.Certificates.X509Certificate certificate in source.originatorInfo.c_V7B)
                   originatorInfo.c_V7B.c_KE(certificate);
-            foreach(c_LXB crl in source.originatorInfo.c_BKD)
+            foreach(Asn1RawElement crl in source.originatorInfo.c_BKD)
                   originatorInfo.c_BKD.c_KE(crl);
-            recipients = new c_LJD(this);
-            foreach(c_NJD recipient in source.recipients)
+            recipients = new CmsRecipientCollection(this);
+            foreach(CmsRecipient recipient in source.recipients)
                   recipients.c_KE(recipient.c_L7C());
             if (source.encryptedContentInfo != null)
                   encryptedContentInfo = source.encryptedContentInfo.c_L7C();
-            unprotectedAttributes = new c_RED();
-            foreach(c_LXB attribute in source.unprotectedAttributes)
+            unprotectedAttributes = new CmsAttributeSet();
+            foreach(Asn1RawElement attribute in source.unprotectedAttributes)
                   unprotectedAttributes.c_KE(attribute.c_L7C());
             if (source.contentEncryptionKey != null)
                   contentEncryptionKey = (byte[]) source.contentEncryptionKey.Clone();
@@ -71,30 +71,30 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             useKeyStore = source.useKeyStore;
       }
 
-      public EnvelopedMessage(c_MFD content) : this(content,
+      public EnvelopedMessage(CmsContent content) : this(content,
                                  new ObjectIdentifier (
                                  "1.2.840.113549.3.7")) {
       }
 
-      public EnvelopedMessage(c_MFD content, 
+      public EnvelopedMessage(CmsContent content, 
                      ObjectIdentifier algorithm) : this(content, 
                                               algorithm, 0) {
       }
 
-      public EnvelopedMessage(c_MFD content, 
+      public EnvelopedMessage(CmsContent content, 
             ObjectIdentifier algorithm, 
             int keyLength) {
             // These two fields are set before Reset because Reset leaves them alone and
             // initialises everything else.
             useKeyStore = true;
-            recipientMatching = c_KBD.c_XYA;
+            recipientMatching = SubjectIdentifierKinds.c_XYA;
             Reset(null);
             if (content == null)
-                  content = new c_MFD(new byte[0]);
+                  content = new CmsContent(new byte[0]);
             if (algorithm == null)
                   algorithm = new ObjectIdentifier("1.2.840.113549.3.7");
             string algorithmOid = algorithm.Value;
-            using(c_T6C cipher = new c_T6C(algorithmOid)) {
+            using(CmsContentCipher cipher = new CmsContentCipher(algorithmOid)) {
                   // Only this cipher takes the key length. For any other cipher keyLength is
                   // ignored, and 0 keeps the cipher's default.
                   if (algorithmOid == "1.2.840.113549.3.2" && 
@@ -107,12 +107,12 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   // stays unencrypted until Encrypt is called.
                   contentEncryptionKey = cipher.c_W3C();
                   this.content = content;
-                  encryptedContentInfo = new c_WGD(this.content, algorithmIdentifier);
+                  encryptedContentInfo = new CmsEncryptedContentInfo(this.content, algorithmIdentifier);
             }
       }
       public bool CanDecryptKey() {
             foreach(Object item in recipients)
-                  if (((c_NJD) item).c_OJD(useKeyStore))
+                  if (((CmsRecipient) item).c_OJD(useKeyStore))
                         return true;
             return false;
       }
@@ -141,7 +141,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   throw new CryptographicException(
                   "The message is already decrypted.");
             byte[] data;
-            using(c_T6C cipher = GetCipher()) {
+            using(CmsContentCipher cipher = GetCipher()) {
                   if (cipher == null)
                         throw new CryptographicException(
                         "Cannot retrieve the symmetric key.");
@@ -160,7 +160,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       }
 
       public byte[] GetEncoded() {
-            c_SJD stream = new c_SJD();
+            Asn1OutputStream stream = new Asn1OutputStream();
             Save(stream);
             return stream.c_TJD();
       }
@@ -169,7 +169,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             if (encrypted)
                   throw new CryptographicException(
                     "The message is already encrypted.");
-            using(c_T6C cipher = GetCipher()) {
+            using(CmsContentCipher cipher = GetCipher()) {
                   if (cipher == null)
                         throw new CryptographicException(
                           "Cannot retrieve the symmetric key.");
@@ -188,7 +188,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       }
 
       public SymmetricAlgorithm GetSymmetricAlgorithm() {
-            c_T6C cipher = GetCipher();
+            CmsContentCipher cipher = GetCipher();
             if (cipher == null)
                   return null;
             return cipher.c_UJD();
@@ -201,7 +201,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   return contentEncryptionKey;
             foreach(Object item in recipients) {
                   byte[] key =
-                  ((c_NJD) item).c_CZB(useKeyStore);
+                  ((CmsRecipient) item).c_CZB(useKeyStore);
                   if (key != null) {
                         contentEncryptionKey = key;
                         return key;
@@ -210,7 +210,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             return null;
       }
 
-      internal c_T6C GetCipher() {
+      internal CmsContentCipher GetCipher() {
             // The key is checked first, so no key gives null, while a key with no loaded content
             // info throws.
             byte[] key = GetContentEncryptionKey();
@@ -220,14 +220,14 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   throw new 
                     CryptographicException(
                     "No message has been loaded yet.");
-            c_T6C cipher = encryptedContentInfo.c_BHD();
+            CmsContentCipher cipher = encryptedContentInfo.c_BHD();
             cipher.c_Z3C(key);
             return cipher;
       }
 
-      internal void Reset(c_KJD info) {
+      internal void Reset(CmsContentInfo info) {
             if (info == null) {
-                  info = new c_KJD(this,
+                  info = new CmsContentInfo(this,
                         new ObjectIdentifier("1.2.840.113549.1.7.3"));
             }
             if (recipients != null) {
@@ -240,11 +240,11 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             }
             
             version = new DerInteger(0);
-            originatorInfo = new c_MJD();
-            recipients = new c_LJD(this);
+            originatorInfo = new CmsOriginatorInfo();
+            recipients = new CmsRecipientCollection(this);
             encryptedContentInfo = null;
             contentEncryptionAlgorithm = null;
-            unprotectedAttributes = new c_RED();
+            unprotectedAttributes = new CmsAttributeSet();
             contentEncryptionKey = null;
             encrypted = false;
             content = null;
@@ -258,7 +258,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             // Data that fails this check returns false before any parsing is tried.
             if (!Asn1Decoder.c_L9C (data, offset, count))
                   return false;
-            c_KJD info = new c_KJD(true);
+            CmsContentInfo info = new CmsContentInfo(true);
             Asn1Decoder.Decode(info, data, offset, count);
             return info.c_PFD.Value ==
                                "1.2.840.113549.1.7.3";
@@ -290,11 +290,11 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   case 1 : return recipients;
                   // A new instance is made on each decode, so EndElement can tell whether the field was
                   // present at all.
-                  case 2 :encryptedContentInfo = new c_WGD();
+                  case 2 :encryptedContentInfo = new CmsEncryptedContentInfo();
                                return encryptedContentInfo;
                   case 0x10000 : return originatorInfo;
                   case 0x10001 :
-                        return new c_DAD(unprotectedAttributes, 1, 
+                        return new Asn1ImplicitTag(unprotectedAttributes, 1, 
                               Asn1ElementTag.c_HSA);
                   default: return null;
             }
@@ -318,9 +318,9 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   encrypted = true;
             // Recipients are attached to this message and matched against the originator
             // certificates only after the whole structure is decoded.
-            using(c_NXB certificates = new 
-                  c_NXB(originatorInfo.c_V7B)) {
-                  foreach(c_NJD recipient in recipients) {
+            using(CmsCertificateLookup certificates = new 
+                  CmsCertificateLookup(originatorInfo.c_V7B)) {
+                  foreach(CmsRecipient recipient in recipients) {
                         recipient.c_SVB(this);
                         recipient.c_XJD(certificates, recipientMatching);
                   }
@@ -345,7 +345,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   versionNumber = 0;
                   IEnumerator enumerator = recipients.GetEnumerator();
                   while(enumerator.MoveNext() )
-                        if(((c_NJD) enumerator.Current).c_TA != 0) {
+                        if(((CmsRecipient) enumerator.Current).c_TA != 0) {
                               versionNumber = 2;
                               break;
                         }
@@ -358,12 +358,12 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             ArrayList array = new ArrayList();
             array.Add(version);
             if (!originatorInfo.c_XKD)
-                  array.Add(new c_DAD(originatorInfo, 0, 
+                  array.Add(new Asn1ImplicitTag(originatorInfo, 0, 
                         Asn1ElementTag.c_Y8B));
             array.Add(recipients);
             array.Add(encryptedContentInfo);
             if (unprotectedAttributes.Count > 0)
-                  array.Add(new c_DAD(unprotectedAttributes, 1, 
+                  array.Add(new Asn1ImplicitTag(unprotectedAttributes, 1, 
                         Asn1ElementTag.c_HSA));
             
             writer.WriteConstructed(Asn1ElementTag.c_Y8B, array);
@@ -385,7 +385,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       // 
       // public properties
       //
-      public c_LBD RecipientMatching {
+      public SubjectIdentifierKind RecipientMatching {
             get {
                   return recipientMatching;
             }
@@ -395,23 +395,23 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   if ((object)recipientMatching == (object)value)
                         return;
                   recipientMatching = value;
-                  using(c_NXB certificates = new 
-                        c_NXB(originatorInfo.c_V7B)) {
+                  using(CmsCertificateLookup certificates = new 
+                        CmsCertificateLookup(originatorInfo.c_V7B)) {
                         foreach(Object item in recipients) {
-                              ((c_NJD) item).
+                              ((CmsRecipient) item).
                                     c_XJD(certificates, recipientMatching);
                         }
                   }
             }
       }
 
-      public c_GED Crls {
+      public CmsCrlSet Crls {
             get {
                   return originatorInfo.c_BKD;
             }
       }
 
-      public c_O8B Certificates {
+      public CmsCertificateSet Certificates {
             get {
                   return originatorInfo.c_V7B;
             }
@@ -429,13 +429,13 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             }
       }
 
-      public c_MFD Content {
+      public CmsContent Content {
             get {
                   if (encryptedContentInfo == null)
                         return null;
                   if (content == null) {
                         content = new 
-                              c_MFD(encryptedContentInfo.c_PFD.c_N7G,
+                              CmsContent(encryptedContentInfo.c_PFD.c_N7G,
                               encryptedContentInfo.c_TQA);
                   }
                   return content;
@@ -449,14 +449,14 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   // New content keeps the current cipher algorithm and is stored unencrypted.
                   AlgorithmIdentifier algorithm =
                         encryptedContentInfo.c_HZC;
-                  encryptedContentInfo = new c_WGD(content, algorithm);
+                  encryptedContentInfo = new CmsEncryptedContentInfo(content, algorithm);
             }
       }
 
       public bool IsKeyAvailable {
             get {
                   foreach(Object item in recipients)
-                        if (((c_NJD) item).c_W0B)
+                        if (((CmsRecipient) item).c_W0B)
                               return true;
                   return false;
             }
@@ -468,7 +468,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             }
       }
 
-      public c_LJD Recipients {
+      public CmsRecipientCollection Recipients {
             get {
                   return recipients;
             }
@@ -483,7 +483,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             }
       }
 
-      public c_RED UnprotectedAttributes {
+      public CmsAttributeSet UnprotectedAttributes {
             get {
                   return unprotectedAttributes;
             }

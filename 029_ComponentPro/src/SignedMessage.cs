@@ -12,27 +12,27 @@ using ComponentPro.Security.Cryptography.Pkcs;
 internal class SignedMessage : PkcsCore, IAsn1Node
 {
 	[NonSerialized]
-	private c_O8B certificates;
+	private CmsCertificateSet certificates;
 	[NonSerialized]
-	private c_MFD content;
+	private CmsContent content;
 	[NonSerialized]
-	private c_GED crls;
+	private CmsCrlSet crls;
 	[NonSerialized]
 	private bool detached;
 	[NonSerialized]
-	private c_Z7C digestAlgorithms;
+	private CmsDigestAlgorithmSet digestAlgorithms;
 	[NonSerialized]
 	private ArrayList digests;
 	[NonSerialized]
-	private c_SGD encapsulatedContent;
+	private CmsEncapsulatedContentInfo encapsulatedContent;
 	[NonSerialized]
-	private c_LBD signerIdentifierType;
+	private SubjectIdentifierKind signerIdentifierType;
 	[NonSerialized]
 	private CertIncludeOption includeOption;
 	[NonSerialized]
-	private c_KJD contentInfo;
+	private CmsContentInfo contentInfo;
 	[NonSerialized]
-	private c_JTD signers;
+	private CmsSignerCollection signers;
 	[NonSerialized]
 	private bool extendedMode;
 	[NonSerialized]
@@ -42,18 +42,18 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 	{
 	}
 
-	public SignedMessage(c_MFD messageContent) : this(messageContent, false)
+	public SignedMessage(CmsContent messageContent) : this(messageContent, false)
 	{
 	}
 
-	public SignedMessage(c_MFD messageContent, bool isDetached)
+	public SignedMessage(CmsContent messageContent, bool isDetached)
 	{
 		includeOption = CertIncludeOption.WholeChain;
-		signerIdentifierType = c_KBD.c_XYA;
+		signerIdentifierType = SubjectIdentifierKinds.c_XYA;
 		// Reset leaves content untouched, so content is assigned after it.
 		Reset(null);
 		content = messageContent;
-		encapsulatedContent = new c_SGD(content, isDetached);
+		encapsulatedContent = new CmsEncapsulatedContentInfo(content, isDetached);
 		detached = isDetached;
 	}
 
@@ -75,14 +75,14 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			{
 				// Encapsulated bytes come from the copy's own encapsulated content; detached bytes
 				// are cloned.
-				copy.content = new c_MFD(content.c_PFD, copy.encapsulatedContent.c_TQA);
+				copy.content = new CmsContent(content.c_PFD, copy.encapsulatedContent.c_TQA);
 			}
 			else
 			{
-				copy.content = new c_MFD(content.c_PFD, (byte[])content.c_TQA.Clone());
+				copy.content = new CmsContent(content.c_PFD, (byte[])content.c_TQA.Clone());
 			}
 		}
-		foreach (c_KTD signer in signers)
+		foreach (CmsSigner signer in signers)
 		{
 			copy.signers.c_FK.Add(signer.c_L7C(copy));
 		}
@@ -121,7 +121,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 
 	public byte[] Encode()
 	{
-		c_SJD output = new c_SJD();
+		Asn1OutputStream output = new Asn1OutputStream();
 		Encode(output);
 		return output.c_TJD();
 	}
@@ -140,7 +140,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			}
 			return (byte[])digests[i];
 		}
-		algorithm = new AlgorithmIdentifier(algorithm.Oid, new c_C7C().c_X8B());
+		algorithm = new AlgorithmIdentifier(algorithm.Oid, new Asn1Null().c_X8B());
 		HashAlgorithm hashAlgorithm = algorithm.c_WJG();
 		byte[] result;
 		// No hash implementation gives a null digest, which is still cached so the two lists stay
@@ -159,11 +159,11 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		return result;
 	}
 
-	internal void Reset(c_KJD info)
+	internal void Reset(CmsContentInfo info)
 	{
 		if (info == null)
 		{
-			info = new c_KJD(this, new ObjectIdentifier("1.2.840.113549.1.7.2"));
+			info = new CmsContentInfo(this, new ObjectIdentifier("1.2.840.113549.1.7.2"));
 		}
 		// Signers being replaced are unbound from this message first.
 		if (signers != null)
@@ -174,11 +174,11 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			}
 		}
 		version = new DerInteger(0);
-		signers = new c_JTD(this);
-		digestAlgorithms = new c_Z7C();
+		signers = new CmsSignerCollection(this);
+		digestAlgorithms = new CmsDigestAlgorithmSet();
 		digests = new ArrayList();
-		crls = new c_GED();
-		certificates = new c_O8B();
+		crls = new CmsCrlSet();
+		certificates = new CmsCertificateSet();
 		contentInfo = info;
 	}
 
@@ -190,7 +190,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		}
 		// Only the outer content type is decoded and compared; the inner signed data is not
 		// parsed.
-		c_KJD info = new c_KJD(true);
+		CmsContentInfo info = new CmsContentInfo(true);
 		Asn1Decoder.Decode(info, data, offset, count);
 		return info.c_PFD.Value == "1.2.840.113549.1.7.2";
 	}
@@ -222,7 +222,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		case 1:
 			return digestAlgorithms;
 		case 2:
-			return encapsulatedContent = new c_SGD();
+			return encapsulatedContent = new CmsEncapsulatedContentInfo();
 		case 3:
 			return signers;
 		default:
@@ -231,9 +231,9 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			// These indexes carry the certificate and CRL sets, tagged 0 and 1 as Encode writes
 			// them; the CRL set is replaced, while certificates are filled in place.
 			case 65536:
-				return new c_DAD(certificates, 0, Asn1ElementTag.c_HSA);
+				return new Asn1ImplicitTag(certificates, 0, Asn1ElementTag.c_HSA);
 			case 65537:
-				return new c_DAD(crls = new c_GED(), 1, Asn1ElementTag.c_HSA);
+				return new Asn1ImplicitTag(crls = new CmsCrlSet(), 1, Asn1ElementTag.c_HSA);
 			default:
 				return null;
 			}
@@ -248,7 +248,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		{
 			if (content == null)
 			{
-				content = new c_MFD(new byte[0]);
+				content = new CmsContent(new byte[0]);
 			}
 			if (content.c_PFD.Value != encapsulatedContent.c_PFD.c_N7G.Value)
 			{
@@ -259,7 +259,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		else
 		{
 			detached = false;
-			content = new c_MFD(encapsulatedContent.c_PFD.c_N7G, encapsulatedContent.c_TQA);
+			content = new CmsContent(encapsulatedContent.c_PFD.c_N7G, encapsulatedContent.c_TQA);
 		}
 		// Digests are computed in digestAlgorithms order so their indexes line up.
 		for (int i = 0; i < digestAlgorithms.Count; i++)
@@ -278,9 +278,9 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			digests.Add(value);
 		}
 		// Signers are bound to this message and resolved against the message's own certificates.
-		using (c_NXB certificateStore = new c_NXB(certificates))
+		using (CmsCertificateLookup certificateStore = new CmsCertificateLookup(certificates))
 		{
-			foreach (c_KTD signer in signers)
+			foreach (CmsSigner signer in signers)
 			{
 				signer.c_SVB(this);
 				signer.c_XJD(certificateStore, signerIdentifierType);
@@ -309,7 +309,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			{
 				while (enumerator.MoveNext())
 				{
-					if (((c_KTD)enumerator.Current).c_TA == 3)
+					if (((CmsSigner)enumerator.Current).c_TA == 3)
 					{
 						versionNumber = 3;
 						break;
@@ -342,11 +342,11 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		// Empty certificate or CRL sets are left out of the encoding entirely.
 		if (certificates != null && certificates.Count > 0)
 		{
-			arrayList.Add(new c_DAD(certificates, 0, Asn1ElementTag.c_HSA));
+			arrayList.Add(new Asn1ImplicitTag(certificates, 0, Asn1ElementTag.c_HSA));
 		}
 		if (crls != null && crls.Count > 0)
 		{
-			arrayList.Add(new c_DAD(crls, 1, Asn1ElementTag.c_HSA));
+			arrayList.Add(new Asn1ImplicitTag(crls, 1, Asn1ElementTag.c_HSA));
 		}
 		arrayList.Add(signers);
 		writer.WriteConstructed(Asn1ElementTag.c_Y8B, arrayList);
@@ -361,7 +361,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		// Every signer must be signed before anything, including the certificate set, is changed.
 		for (int i = 0; i < signers.Count; i++)
 		{
-			c_KTD signer = signers[i];
+			CmsSigner signer = signers[i];
 			if (!signer.c_VTD)
 			{
 				throw new CryptographicException("Some of the signers don't have a signature. Please call the Sign method prior to encoding the data.");
@@ -411,7 +411,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		// Already-signed signers are skipped, so a second call signs only those added since.
 		for (int i = 0; i < signers.Count; i++)
 		{
-			c_KTD signer = signers[i];
+			CmsSigner signer = signers[i];
 			if (!signer.c_VTD)
 			{
 				signer.c_OAD(flags);
@@ -442,7 +442,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		{
 			while (enumerator.MoveNext())
 			{
-				c_KTD signer = (c_KTD)enumerator.Current;
+				CmsSigner signer = (CmsSigner)enumerator.Current;
 				SignatureValidationResult signatureValidationResult2 = signer.c_JJB(signatureOnly, flags, chainEngine);
 				signatureValidationResult.Merge(signatureValidationResult2);
 			}
@@ -458,7 +458,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		return signatureValidationResult;
 	}
 
-	public c_LBD SignerIdentifierType
+	public SubjectIdentifierKind SignerIdentifierType
 	{
 		get { return signerIdentifierType; }
 		set
@@ -470,9 +470,9 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 				return;
 			}
 			signerIdentifierType = value;
-			using (c_NXB certificateStore = new c_NXB(certificates))
+			using (CmsCertificateLookup certificateStore = new CmsCertificateLookup(certificates))
 			{
-				foreach (c_KTD signer in signers)
+				foreach (CmsSigner signer in signers)
 				{
 					signer.c_XJD(certificateStore, signerIdentifierType);
 				}
@@ -480,17 +480,17 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		}
 	}
 
-	public c_GED Crls
+	public CmsCrlSet Crls
 	{
 		get { return crls; }
 	}
 
-	public c_O8B Certificates
+	public CmsCertificateSet Certificates
 	{
 		get { return certificates; }
 	}
 
-	public c_MFD Content
+	public CmsContent Content
 	{
 		get { return content; }
 		set
@@ -499,13 +499,13 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			// they belonged to the old content.
 			for (int i = 0; i < signers.Count; i++)
 			{
-				c_KTD signer = signers[i];
+				CmsSigner signer = signers[i];
 				if (signer.c_VTD)
 				{
 					throw new CryptographicException("Cannot change content of a message that was already signed.");
 				}
 			}
-			encapsulatedContent = new c_SGD(value, detached);
+			encapsulatedContent = new CmsEncapsulatedContentInfo(value, detached);
 			content = value;
 			digestAlgorithms.c_FK.Clear();
 			digests.Clear();
@@ -530,7 +530,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		set { includeOption = value; }
 	}
 
-	public c_JTD Signers
+	public CmsSignerCollection Signers
 	{
 		get { return signers; }
 	}

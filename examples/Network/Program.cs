@@ -202,7 +202,7 @@ namespace NetworkExample
                 for (int i = 4; i < args.Length; i++)
                 {
                     byte[] serial = new Org.BouncyCastle.Math.BigInteger(args[i], 16).ToByteArray();
-                    revoked[i - 4] = new c_UDD(serial, DateTime.UtcNow, CertificateRevocationReason.Unspecified);
+                    revoked[i - 4] = new RevokedCertificate(serial, DateTime.UtcNow, CertificateRevocationReason.Unspecified);
                 }
                 DateTime now = DateTime.UtcNow;
                 CertificateRevocationList crl = new CertificateRevocationList(new Signer(HashAlgorithmType.SHA256, ca), ca, now, now.AddDays(30), revoked);
@@ -286,8 +286,8 @@ namespace NetworkExample
 
         static int Sign(string pfx, string password, string inFile, string outFile)
         {
-            SignedMessage message = new SignedMessage(new c_MFD(File.ReadAllBytes(inFile)));
-            message.Signers.Add(new c_KTD(Certificate.FromPFX(pfx, password)));
+            SignedMessage message = new SignedMessage(new CmsContent(File.ReadAllBytes(inFile)));
+            message.Signers.Add(new CmsSigner(Certificate.FromPFX(pfx, password)));
             message.Sign();
             File.WriteAllBytes(outFile, message.Encode());
             Console.WriteLine("Wrote the signed message to " + outFile);
@@ -308,8 +308,8 @@ namespace NetworkExample
 
         static int Encrypt(string certFile, string inFile, string outFile)
         {
-            EnvelopedMessage message = new EnvelopedMessage(new c_MFD(File.ReadAllBytes(inFile)), new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
-            message.Recipients.c_KE(new c_TLD(Certificate.FromCER(certFile)));
+            EnvelopedMessage message = new EnvelopedMessage(new CmsContent(File.ReadAllBytes(inFile)), new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
+            message.Recipients.c_KE(new CmsKeyTransRecipient(Certificate.FromCER(certFile)));
             message.Encrypt();
             File.WriteAllBytes(outFile, message.GetEncoded());
             Console.WriteLine("Wrote the enveloped message to " + outFile);
@@ -320,11 +320,11 @@ namespace NetworkExample
         {
             EnvelopedMessage message = new EnvelopedMessage();
             message.Decode(File.ReadAllBytes(inFile));
-            c_O8B keys = new c_O8B();
+            CmsCertificateSet keys = new CmsCertificateSet();
             keys.c_KE(Certificate.FromPFX(pfx, password));
-            using (c_NXB store = new c_NXB(keys))
+            using (CmsCertificateLookup store = new CmsCertificateLookup(keys))
             {
-                foreach (c_NJD recipient in message.Recipients)
+                foreach (CmsRecipient recipient in message.Recipients)
                 {
                     recipient.c_XJD(store, message.RecipientMatching);
                 }

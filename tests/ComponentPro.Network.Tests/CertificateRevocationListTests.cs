@@ -29,7 +29,7 @@ namespace ComponentPro.Network.Tests
                 DateTime thisUpdate = DateTime.UtcNow;
                 CertificateRevocationList crl = new CertificateRevocationList(new Signer(HashAlgorithmType.SHA256, ca), ca,
                     thisUpdate, thisUpdate.AddDays(7),
-                    new object[] { new c_UDD(4242, thisUpdate, CertificateRevocationReason.KeyCompromise), server });
+                    new object[] { new RevokedCertificate(4242, thisUpdate, CertificateRevocationReason.KeyCompromise), server });
                 File.WriteAllBytes(files["made.crl"], crl.GetEncoded());
 
                 string text = files.OpenSsl("crl -inform DER -in made.crl -CAfile ca.pem -noout -text");

@@ -29,8 +29,8 @@ namespace ComponentPro.Network.Tests
         [Fact]
         public void SignedMessageIsVerifiedByOpenSslAndVerifiesOpenSslSignatures()
         {
-            SignedMessage message = new SignedMessage(new c_MFD(Encoding.ASCII.GetBytes("signed text")));
-            message.Signers.Add(new c_KTD(LoadWithKey()));
+            SignedMessage message = new SignedMessage(new CmsContent(Encoding.ASCII.GetBytes("signed text")));
+            message.Signers.Add(new CmsSigner(LoadWithKey()));
             message.Sign();
             File.WriteAllBytes(files["signed.der"], message.Encode());
             files.OpenSsl("cms -verify -inform DER -in signed.der -CAfile ca.pem -purpose any -out verified.txt");
@@ -75,9 +75,9 @@ namespace ComponentPro.Network.Tests
         [Fact]
         public void EnvelopedMessageIsDecryptedByOpenSsl()
         {
-            EnvelopedMessage message = new EnvelopedMessage(new c_MFD(Encoding.ASCII.GetBytes("secret text")),
+            EnvelopedMessage message = new EnvelopedMessage(new CmsContent(Encoding.ASCII.GetBytes("secret text")),
                 new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
-            message.Recipients.c_KE(new c_TLD(X509Certificate.FromCER(files["server.pem"])));
+            message.Recipients.c_KE(new CmsKeyTransRecipient(X509Certificate.FromCER(files["server.pem"])));
             message.Encrypt();
             File.WriteAllBytes(files["enveloped.der"], message.GetEncoded());
             files.OpenSsl("cms -decrypt -inform DER -in enveloped.der -recip server.pem -inkey server.plain.key -out decrypted.txt");
@@ -95,9 +95,9 @@ namespace ComponentPro.Network.Tests
             Assert.True(message.IsEncrypted);
             Assert.False(message.CanDecryptKey());
 
-            c_O8B certificates = new c_O8B();
+            CmsCertificateSet certificates = new CmsCertificateSet();
             certificates.c_KE(LoadWithKey());
-            using (c_NXB store = new c_NXB(certificates))
+            using (CmsCertificateLookup store = new CmsCertificateLookup(certificates))
             {
                 message.Recipients[0].c_XJD(store, message.RecipientMatching);
             }

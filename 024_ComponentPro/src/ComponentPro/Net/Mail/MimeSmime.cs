@@ -134,9 +134,9 @@ namespace ComponentPro.Net.Mail
         {
             byte[] data = Serialize(contentToProtect);
             bool detached = signatureStyle == MailSignatureStyle.Detached;
-            SignedMessage signed = new SignedMessage(new c_MFD(data), detached);
+            SignedMessage signed = new SignedMessage(new CmsContent(data), detached);
             foreach (CmsCertificate signer in certificates)
-                signed.Signers.Add(new c_KTD(signer, hashAlgorithm));
+                signed.Signers.Add(new CmsSigner(signer, hashAlgorithm));
             signed.Sign();
             byte[] signature = signed.Encode();
             Parts.Clear();
@@ -177,9 +177,9 @@ namespace ComponentPro.Net.Mail
         /// <summary>Encrypts the content for its recipients into application/pkcs7-mime enveloped-data (MailMessage's c_DPB).</summary>
         internal void EncodeEnveloped()
         {
-            EnvelopedMessage enveloped = new EnvelopedMessage(new c_MFD(Serialize(contentToProtect)), new ObjectIdentifier(envelopedAlgorithm));
+            EnvelopedMessage enveloped = new EnvelopedMessage(new CmsContent(Serialize(contentToProtect)), new ObjectIdentifier(envelopedAlgorithm));
             foreach (CmsCertificate recipient in certificates)
-                enveloped.Recipients.c_KE(new c_TLD(recipient));
+                enveloped.Recipients.c_KE(new CmsKeyTransRecipient(recipient));
             enveloped.Encrypt();
             SetOpaque(enveloped.GetEncoded(), "enveloped-data");
             innerContent = contentToProtect;
@@ -192,7 +192,7 @@ namespace ComponentPro.Net.Mail
         {
             EnvelopedMessage enveloped = new EnvelopedMessage();
             enveloped.Decode(GetContent());
-            c_O8B keys = new c_O8B();
+            CmsCertificateSet keys = new CmsCertificateSet();
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadOnly);
             try
@@ -207,9 +207,9 @@ namespace ComponentPro.Net.Mail
             {
                 store.Close();
             }
-            using (c_NXB keyStore = new c_NXB(keys))
+            using (CmsCertificateLookup keyStore = new CmsCertificateLookup(keys))
             {
-                foreach (c_NJD recipient in enveloped.Recipients)
+                foreach (CmsRecipient recipient in enveloped.Recipients)
                     recipient.c_XJD(keyStore, enveloped.RecipientMatching);
             }
             return enveloped;

@@ -70,7 +70,7 @@ namespace ComponentPro.Security.Certificates {
    /// BOOLEAN DEFAULT FALSE, extnValue OCTET STRING }.
    /// </summary>
    internal sealed class CertificateExtension : IAsn1Node {
-      private c_V6G oid;
+      private Asn1Oid oid;
       private bool critical;
       private DerOctetString value;
 
@@ -81,7 +81,7 @@ namespace ComponentPro.Security.Certificates {
       }
 
       public CertificateExtension(ObjectIdentifier oid, bool critical, byte[] rawData) {
-         this.oid = new c_V6G(oid);
+         this.oid = new Asn1Oid(oid);
          this.critical = critical;
          value = new DerOctetString(rawData);
       }
@@ -105,7 +105,7 @@ namespace ComponentPro.Security.Certificates {
 
       IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          if (index == 0) {
-            oid = new c_V6G();
+            oid = new Asn1Oid();
             return oid;
          }
          if (tag == Asn1ElementTag.Boolean) {

@@ -1804,7 +1804,7 @@ namespace ComponentPro.Security.Certificates {
       void IAsn1Node.BeginElement(Asn1ElementTag codec, bool implicitly, int tag) {
          // Encode creates the blob that Decode, ReadFromDerBlob and TerminateRead use, so it must
          // be called first.
-         decodingBlob = new c_LXB();
+         decodingBlob = new Asn1RawElement();
          decodingBlob.BeginElement(codec, implicitly, tag);
       }
 
@@ -1835,7 +1835,7 @@ namespace ComponentPro.Security.Certificates {
       /// <param name="writer">Output writer.</param>
       void IAsn1Node.WriteTo(Asn1Writer writer) {
          // Only the raw DER certificate is written; the private key is not saved.
-         IAsn1Node blob = new c_LXB(GetRawCertData());
+         IAsn1Node blob = new Asn1RawElement(GetRawCertData());
          blob.WriteTo(writer);
       }
       #endregion
@@ -2514,7 +2514,7 @@ namespace ComponentPro.Security.Certificates {
       /// Blob used while decoding.
       /// </summary>
       [NonSerialized]
-      private c_LXB decodingBlob;
+      private Asn1RawElement decodingBlob;
 
       #endregion
 

@@ -306,19 +306,19 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
    /// AlgorithmIdentifier: the algorithm OID and the DER encoding of its parameters.
    /// </summary>
    internal sealed class AlgorithmIdentifier : IAsn1Node {
-      private c_V6G algorithm;
-      private c_LXB parameters;
+      private Asn1Oid algorithm;
+      private Asn1RawElement parameters;
 
       public AlgorithmIdentifier() {
       }
 
       public AlgorithmIdentifier(ObjectIdentifier oid, byte[] parameters) {
-         algorithm = new c_V6G(oid);
-         this.parameters = parameters == null || parameters.Length == 0 ? null : new c_LXB(parameters);
+         algorithm = new Asn1Oid(oid);
+         this.parameters = parameters == null || parameters.Length == 0 ? null : new Asn1RawElement(parameters);
       }
 
       /// <summary>The identifier of a content-encryption cipher, with its IV as parameters.</summary>
-      public AlgorithmIdentifier(c_T6C cipher) : this(new ObjectIdentifier(cipher.Oid), cipher.GetParameters()) {
+      public AlgorithmIdentifier(CmsContentCipher cipher) : this(new ObjectIdentifier(cipher.Oid), cipher.GetParameters()) {
       }
 
       public ObjectIdentifier Oid {
@@ -460,10 +460,10 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          switch (index) {
             case 0:
-               algorithm = new c_V6G();
+               algorithm = new Asn1Oid();
                return algorithm;
             case 1:
-               parameters = new c_LXB();
+               parameters = new Asn1RawElement();
                return parameters;
             default:
                return null;

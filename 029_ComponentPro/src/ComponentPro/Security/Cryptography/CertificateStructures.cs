@@ -7,12 +7,12 @@ namespace ComponentPro.Security.Cryptography {
    using AlgorithmIdentifier = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier;
 
    // The certificate structures read by X509Certificate. Each one collects the raw encoding of its
-   // element (c_LXB) and parses it with BouncyCastle's ASN.1 classes when the element ends.
+   // element (Asn1RawElement) and parses it with BouncyCastle's ASN.1 classes when the element ends.
 
    /// <summary>
    /// The AuthorityKeyIdentifier extension (2.5.29.35).
    /// </summary>
-   internal sealed class AuthorityKeyIdentifier : c_LXB {
+   internal sealed class AuthorityKeyIdentifier : Asn1RawElement {
       internal AuthorityKeyIdentifier() {
       }
 
@@ -33,7 +33,7 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// The CRLDistributionPoints extension (2.5.29.31): the URIs of the full names of its points.
    /// </summary>
-   internal sealed class CrlDistributionPoints : c_LXB {
+   internal sealed class CrlDistributionPoints : Asn1RawElement {
       private readonly List<string> uris = new List<string>();
 
       /// <summary>Reads the distribution point names from the collected encoding.</summary>
@@ -64,7 +64,7 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// Dss-Parms of a DSA public key: P, Q and G.
    /// </summary>
-   internal sealed class DssParameters : c_LXB {
+   internal sealed class DssParameters : Asn1RawElement {
       private DsaParameter parameters;
 
       public override void EndElement() {
@@ -84,7 +84,7 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// The KeyUsage extension (2.5.29.15): the octets of its BIT STRING.
    /// </summary>
-   internal sealed class KeyUsage : c_LXB {
+   internal sealed class KeyUsage : Asn1RawElement {
       public byte[] Value { get; private set; }
 
       public override void EndElement() {
@@ -96,7 +96,7 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// RSAPublicKey: modulus and public exponent.
    /// </summary>
-   internal sealed class RsaKey : c_LXB {
+   internal sealed class RsaKey : Asn1RawElement {
       private RsaPublicKeyStructure key;
 
       public override void EndElement() {
@@ -123,7 +123,7 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// The SubjectAltName extension (2.5.29.17).
    /// </summary>
-   internal sealed class AlternativeName : c_LXB {
+   internal sealed class AlternativeName : Asn1RawElement {
       private GeneralName[] names;
 
       public override void EndElement() {
@@ -145,7 +145,7 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// The ExtKeyUsage extension (2.5.29.37): a list of purpose OIDs.
    /// </summary>
-   internal sealed class EnhancedKeyUsage : c_LXB {
+   internal sealed class EnhancedKeyUsage : Asn1RawElement {
       private readonly List<Oid> usages = new List<Oid>();
 
       public override void EndElement() {

@@ -67,8 +67,8 @@ namespace ComponentPro.Security.Cryptography {
       /// <summary>
       /// Makes a new key of the kind and size.
       /// </summary>
-      public void c_QDH(c_RBH kind, int keySize) {
-         if (kind == c_RBH.c_FCH) {
+      public void c_QDH(KeyAlgorithmKind kind, int keySize) {
+         if (kind == KeyAlgorithmKind.c_FCH) {
             Replace(new RSACryptoServiceProvider(keySize));
          }
          else {
@@ -79,8 +79,8 @@ namespace ComponentPro.Security.Cryptography {
       /// <summary>
       /// The kind of the key.
       /// </summary>
-      public c_RBH c_UDH {
-         get { return innerKey is DSA ? c_RBH.c_ECH : c_RBH.c_FCH; }
+      public KeyAlgorithmKind c_UDH {
+         get { return innerKey is DSA ? KeyAlgorithmKind.c_ECH : KeyAlgorithmKind.c_FCH; }
       }
 
       /// <summary>
@@ -97,7 +97,7 @@ namespace ComponentPro.Security.Cryptography {
       /// <summary>
       /// Takes the public key of a SubjectPublicKeyInfo.
       /// </summary>
-      public void SetKey(c_LCH publicKey) {
+      public void SetKey(Asn1SubjectPublicKeyInfo publicKey) {
          AsymmetricKeyParameter key = publicKey.GetKey();
          Org.BouncyCastle.Crypto.Parameters.DsaPublicKeyParameters dsa = key as Org.BouncyCastle.Crypto.Parameters.DsaPublicKeyParameters;
          if (dsa != null) {
@@ -115,7 +115,7 @@ namespace ComponentPro.Security.Cryptography {
       /// <summary>
       /// The SubjectPublicKeyInfo of the key.
       /// </summary>
-      public c_LCH c_VJG() {
+      public Asn1SubjectPublicKeyInfo c_VJG() {
          AsymmetricKeyParameter key;
          DSA dsa = innerKey as DSA;
          if (dsa != null) {
@@ -124,7 +124,7 @@ namespace ComponentPro.Security.Cryptography {
          else {
             key = DotNetUtilities.GetRsaPublicKey(GetRsa().ExportParameters(false));
          }
-         return new c_LCH(Org.BouncyCastle.X509.SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(key).GetDerEncoded());
+         return new Asn1SubjectPublicKeyInfo(Org.BouncyCastle.X509.SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(key).GetDerEncoded());
       }
 
       /// <summary>

@@ -2,13 +2,13 @@
 /// Revocation entry list. Public add and remove reject null; reading adds each child as a new entry
 /// without that check.
 /// </summary>
-internal class c_VDD : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
+internal class RevokedCertificateCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-	public c_VDD() : base(Asn1ElementTag.c_Y8B)
+	public RevokedCertificateCollection() : base(Asn1ElementTag.c_Y8B)
 	{
 	}
 
-	public void c_KE(c_UDD certificate)
+	public void c_KE(RevokedCertificate certificate)
 	{
 		if (certificate == null)
 		{
@@ -23,19 +23,19 @@ internal class c_VDD : ComponentPro.Security.Cryptography.CryptographicCollectio
 		c_Q8B();
 	}
 
-	public void c_GYB(c_UDD[] array, int index)
+	public void c_GYB(RevokedCertificate[] array, int index)
 	{
 		CopyTo(array, index);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		IAsn1Node value = new c_UDD();
+		IAsn1Node value = new RevokedCertificate();
 		base.c_OE(value);
 		return value;
 	}
 
-	public void c_AF(c_UDD certificate)
+	public void c_AF(RevokedCertificate certificate)
 	{
 		if (certificate == null)
 		{
@@ -44,11 +44,11 @@ internal class c_VDD : ComponentPro.Security.Cryptography.CryptographicCollectio
 		base.c_EF(certificate);
 	}
 
-	public c_UDD this[int index]
+	public RevokedCertificate this[int index]
 	{
 		get
 		{
-			return (c_UDD)base[index];
+			return (RevokedCertificate)base[index];
 		}
 	}
 }

@@ -2,19 +2,19 @@
 /// Recipient list for one message. Recipients are created per index while reading; entries of
 /// unknown kinds are kept raw in _others so they can be written back.
 /// </summary>
-internal class c_LJD : c_P8B, IAsn1Node
+internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 {
-	public c_LJD() : base(Asn1ElementTag.c_HSA)
+	public CmsRecipientCollection() : base(Asn1ElementTag.c_HSA)
 	{
 		c_UYB();
 	}
 
-	internal c_LJD(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner) : base(Asn1ElementTag.c_HSA)
+	internal CmsRecipientCollection(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner) : base(Asn1ElementTag.c_HSA)
 	{
 		_owner = owner;
 	}
 
-	public void c_KE(c_NJD recipientInfo)
+	public void c_KE(CmsRecipient recipientInfo)
 	{
 		if (recipientInfo == null)
 		{
@@ -33,7 +33,7 @@ internal class c_LJD : c_P8B, IAsn1Node
 		recipientInfo.c_SVB(_owner);
 	}
 
-	public void c_GYB(c_NJD[] array, int index)
+	public void c_GYB(CmsRecipient[] array, int index)
 	{
 		CopyTo(array, index);
 	}
@@ -43,7 +43,7 @@ internal class c_LJD : c_P8B, IAsn1Node
 		IAsn1Node result;
 		if (index < 65536)
 		{
-			result = new c_TLD();
+			result = new CmsKeyTransRecipient();
 			
 			// Reading adds through the base list, so the owner check and owner assignment are
 			// skipped.
@@ -51,7 +51,7 @@ internal class c_LJD : c_P8B, IAsn1Node
 		}
 		else if (index == 65537)
 		{
-			result = new c_VMD();
+			result = new CmsKeyAgreeRecipient();
 			
 			base.c_KE(result);
 		}
@@ -62,7 +62,7 @@ internal class c_LJD : c_P8B, IAsn1Node
 			{
 				_hasSpecialRecipients = true;
 			}
-			result = new c_LXB();
+			result = new Asn1RawElement();
 			_others.Add(result);
 		}
 		return result;
@@ -77,10 +77,10 @@ internal class c_LJD : c_P8B, IAsn1Node
 		CopyTo(array, 0);
 		for (int i = 0; i < Count; i++)
 		{
-			if (array[i] is c_VMD)
+			if (array[i] is CmsKeyAgreeRecipient)
 			{
 				// Replaces only the array slot, and the stored recipient stays unwrapped.
-				array[i] = new c_DAD(array[i], 1, Asn1ElementTag.c_Y8B);
+				array[i] = new Asn1ImplicitTag(array[i], 1, Asn1ElementTag.c_Y8B);
 			}
 		}
 		_others.CopyTo(array, Count);
@@ -88,7 +88,7 @@ internal class c_LJD : c_P8B, IAsn1Node
 		writer.EndGroup();
 	}
 
-	public void c_AF(c_NJD recipientInfo)
+	public void c_AF(CmsRecipient recipientInfo)
 	{
 		if (recipientInfo == null)
 			throw new System.ArgumentNullException("recipientInfo");
@@ -112,7 +112,7 @@ internal class c_LJD : c_P8B, IAsn1Node
 	public void c_A8C(int index)
 	{
 		// An index out of range throws here, before anything is removed.
-		c_NJD recipientInfo = this[index];
+		CmsRecipient recipientInfo = this[index];
 		c_NCC(index);
 
 		recipientInfo.c_SVB(null);
@@ -126,11 +126,11 @@ internal class c_LJD : c_P8B, IAsn1Node
 		}
 	}
 
-	public c_NJD this[int index]
+	public CmsRecipient this[int index]
 	{
 		get
 		{
-			return (c_NJD)base[index];
+			return (CmsRecipient)base[index];
 		}
 	}
 

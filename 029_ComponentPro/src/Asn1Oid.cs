@@ -3,15 +3,15 @@ using ComponentPro.Security.Cryptography;
 /// <summary>
 /// ASN.1 OBJECT IDENTIFIER as a node.
 /// </summary>
-internal sealed class c_V6G : IAsn1Node
+internal sealed class Asn1Oid : IAsn1Node
 {
 	private ObjectIdentifier _value;
 
-	public c_V6G()
+	public Asn1Oid()
 	{
 	}
 
-	public c_V6G(ObjectIdentifier value)
+	public Asn1Oid(ObjectIdentifier value)
 	{
 		if (value == null)
 		{
@@ -48,9 +48,9 @@ internal sealed class c_V6G : IAsn1Node
 		return content;
 	}
 
-	public static c_V6G Decode(System.Byte[] encoded)
+	public static Asn1Oid Decode(System.Byte[] encoded)
 	{
-		c_V6G result = new c_V6G();
+		Asn1Oid result = new Asn1Oid();
 		Asn1Decoder.Decode(result, encoded);
 		return result;
 	}
@@ -87,13 +87,13 @@ internal sealed class c_V6G : IAsn1Node
 /// <summary>
 /// An IMPLICIT context-specific tag [n] over an element of a universal type.
 /// </summary>
-internal sealed class c_DAD : IAsn1Node
+internal sealed class Asn1ImplicitTag : IAsn1Node
 {
 	private readonly IAsn1Node _inner;
 	private readonly int _tagNumber;
 	private readonly Asn1ElementTag _type;
 
-	public c_DAD(IAsn1Node inner, int tagNumber, Asn1ElementTag type)
+	public Asn1ImplicitTag(IAsn1Node inner, int tagNumber, Asn1ElementTag type)
 	{
 		_inner = inner;
 		_tagNumber = tagNumber;

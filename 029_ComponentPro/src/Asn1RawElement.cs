@@ -2,7 +2,7 @@
 /// Keeps an element as raw bytes without interpreting it. While it is being read, content goes into
 /// a stream; once it ends, the stream becomes the stored array.
 /// </summary>
-internal class c_LXB : System.IComparable<c_LXB>, IAsn1Node, IAsn1RawNode
+internal class Asn1RawElement : System.IComparable<Asn1RawElement>, IAsn1Node, IAsn1RawNode
 {
 	public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
@@ -10,9 +10,9 @@ internal class c_LXB : System.IComparable<c_LXB>, IAsn1Node, IAsn1RawNode
 		_stream = new System.IO.MemoryStream();
 	}
 
-	public c_LXB c_L7C()
+	public Asn1RawElement c_L7C()
 	{
-		c_LXB copy = new c_LXB();
+		Asn1RawElement copy = new Asn1RawElement();
 		if (_data != null)
 			copy._data = (System.Byte[])_data.Clone();
 		return copy;
@@ -51,7 +51,7 @@ internal class c_LXB : System.IComparable<c_LXB>, IAsn1Node, IAsn1RawNode
 	/// <summary>
 	/// The array is kept, not copied, so later changes by the caller show through.
 	/// </summary>
-	public c_LXB(System.Byte[] data)
+	public Asn1RawElement(System.Byte[] data)
 	{
 		if (data == null)
 		{
@@ -64,7 +64,7 @@ internal class c_LXB : System.IComparable<c_LXB>, IAsn1Node, IAsn1RawNode
 	/// Null sorts first, then bytes compare one by one and a shorter prefix sorts first. For
 	/// example, {1,2} is below {1,2,0}, and {2} is above {1,9}.
 	/// </summary>
-	int System.IComparable<c_LXB>.CompareTo(c_LXB other)
+	int System.IComparable<Asn1RawElement>.CompareTo(Asn1RawElement other)
 	{
 		byte[] thisArray = this.c_ZEA;
 		byte[] otherArray = other?.c_ZEA;
@@ -90,7 +90,7 @@ internal class c_LXB : System.IComparable<c_LXB>, IAsn1Node, IAsn1RawNode
 		return thisLength.CompareTo(otherLength);
 	}
 
-	internal c_LXB()
+	internal Asn1RawElement()
 	{
 	}
 
@@ -138,11 +138,11 @@ internal class c_LXB : System.IComparable<c_LXB>, IAsn1Node, IAsn1RawNode
 		{
 		}
 
-		public PassThroughHandler(c_LXB owner)
+		public PassThroughHandler(Asn1RawElement owner)
 		{
 			_owner = owner;
 		}
 
-		private readonly c_LXB _owner;
+		private readonly Asn1RawElement _owner;
 	}
 }

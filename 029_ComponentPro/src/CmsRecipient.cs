@@ -1,11 +1,11 @@
 /// <summary>
 /// Base for recipient entries tied to at most one message.
 /// </summary>
-internal abstract class c_NJD
+internal abstract class CmsRecipient
 {
 	internal abstract bool c_OJD(bool flag);
 
-	internal abstract c_NJD c_L7C();
+	internal abstract CmsRecipient c_L7C();
 
 	/// <summary>
 	/// A non-null owner can be set only once, and a second one throws. Passing null clears the
@@ -37,7 +37,7 @@ internal abstract class c_NJD
 		}
 	}
 
-	internal abstract void c_XJD(c_NXB input, c_LBD settings);
+	internal abstract void c_XJD(CmsCertificateLookup input, SubjectIdentifierKind settings);
 
 	internal abstract byte[] c_CZB(bool flag);
 

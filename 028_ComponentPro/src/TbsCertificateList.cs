@@ -5,21 +5,21 @@ using ComponentPro.Security.Cryptography.Pkcs;
 /// TBSCertList, the signed part of a CRL (RFC 5280 5.1): version, signature algorithm, issuer,
 /// thisUpdate, nextUpdate, the revoked certificates and the [0] extensions.
 /// </summary>
-internal sealed class c_K5H : IAsn1Node
+internal sealed class TbsCertificateList : IAsn1Node
 {
 	private ComponentPro.Security.Cryptography.DerInteger _version;
 	private AlgorithmIdentifier _signature;
-	private c_Y6H _issuer;
-	private c_TRD _thisUpdate;
-	private c_TRD _nextUpdate;
-	private c_VDD _revoked = new c_VDD();
+	private Asn1DistinguishedName _issuer;
+	private Asn1Time _thisUpdate;
+	private Asn1Time _nextUpdate;
+	private RevokedCertificateCollection _revoked = new RevokedCertificateCollection();
 	private CertificateExtensionCollection _extensions = new CertificateExtensionCollection();
 
-	public c_K5H()
+	public TbsCertificateList()
 	{
 	}
 
-	public c_K5H(X509Certificate issuerCertificate, AlgorithmIdentifier signature, System.DateTime thisUpdate, System.DateTime nextUpdate)
+	public TbsCertificateList(X509Certificate issuerCertificate, AlgorithmIdentifier signature, System.DateTime thisUpdate, System.DateTime nextUpdate)
 	{
 		if (issuerCertificate == null)
 		{
@@ -27,9 +27,9 @@ internal sealed class c_K5H : IAsn1Node
 		}
 		_version = new ComponentPro.Security.Cryptography.DerInteger(1);
 		_signature = signature;
-		_issuer = new c_Y6H(issuerCertificate.GetSubjectName());
-		_thisUpdate = new c_TRD(thisUpdate);
-		_nextUpdate = new c_TRD(nextUpdate);
+		_issuer = new Asn1DistinguishedName(issuerCertificate.GetSubjectName());
+		_thisUpdate = new Asn1Time(thisUpdate);
+		_nextUpdate = new Asn1Time(nextUpdate);
 	}
 
 	/// <summary>The CRL extensions.</summary>
@@ -39,7 +39,7 @@ internal sealed class c_K5H : IAsn1Node
 	}
 
 	/// <summary>The revoked certificates.</summary>
-	public c_VDD c_Q5H
+	public RevokedCertificateCollection c_Q5H
 	{
 		get { return _revoked; }
 	}
@@ -89,10 +89,10 @@ internal sealed class c_K5H : IAsn1Node
 			case Asn1ElementTag.c_U8C:
 				if (_thisUpdate == null)
 				{
-					_thisUpdate = new c_TRD();
+					_thisUpdate = new Asn1Time();
 					return _thisUpdate;
 				}
-				_nextUpdate = new c_TRD();
+				_nextUpdate = new Asn1Time();
 				return _nextUpdate;
 			case Asn1ElementTag.c_Y8B:
 				if (_signature == null)
@@ -102,7 +102,7 @@ internal sealed class c_K5H : IAsn1Node
 				}
 				if (_issuer == null)
 				{
-					_issuer = new c_Y6H();
+					_issuer = new Asn1DistinguishedName();
 					return _issuer;
 				}
 				return _revoked;

@@ -2,7 +2,7 @@
 /// One recipient with its encrypted key. The recipient is named either by issuer and serial number
 /// or by a key identifier.
 /// </summary>
-internal class c_XMD : IAsn1Node
+internal class CmsRecipientEncryptedKey : IAsn1Node
 {
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
@@ -34,7 +34,7 @@ internal class c_XMD : IAsn1Node
 			return null;
 		case 65536:
 			_recipientKeyIdentifier = new RecipientKeyIdentifier();
-			return new c_DAD(_recipientKeyIdentifier, 0, Asn1ElementTag.c_Y8B);
+			return new Asn1ImplicitTag(_recipientKeyIdentifier, 0, Asn1ElementTag.c_Y8B);
 		default:
 			return null;
 		}
@@ -65,7 +65,7 @@ internal class c_XMD : IAsn1Node
 		}
 		writer.WriteSequence(new IAsn1Node[]
 		{
-			new c_DAD(_recipientKeyIdentifier, 0, Asn1ElementTag.c_Y8B), _encryptedKey
+			new Asn1ImplicitTag(_recipientKeyIdentifier, 0, Asn1ElementTag.c_Y8B), _encryptedKey
 		});
 	}
 
@@ -87,7 +87,7 @@ internal class c_XMD : IAsn1Node
 
 	private ComponentPro.Security.Cryptography.DerOctetString _encryptedKey;
 	private ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier _subjectIdentifier;
-	private c_XMD.RecipientKeyIdentifier _recipientKeyIdentifier;
+	private CmsRecipientEncryptedKey.RecipientKeyIdentifier _recipientKeyIdentifier;
 
 	/// <summary>
 	/// Key identifier, then an optional date, then an optional raw element. A raw element at index
@@ -111,14 +111,14 @@ internal class c_XMD : IAsn1Node
 					// raw element, and anything else is skipped.
 					if (tag == Asn1ElementTag.c_U8C)
 					{
-						_date = new c_TRD();
+						_date = new Asn1Time();
 						return _date;
 					}
 					else
 					{
 						if (tag == Asn1ElementTag.c_Y8B)
 						{
-							_other = new c_LXB();
+							_other = new Asn1RawElement();
 							return _other;
 						}
 						return null;
@@ -126,7 +126,7 @@ internal class c_XMD : IAsn1Node
 				case 2:
 					if (_date != null && tag == Asn1ElementTag.c_Y8B)
 					{
-						_other = new c_LXB();
+						_other = new Asn1RawElement();
 						return _other;
 					}
 					return null;
@@ -164,8 +164,8 @@ internal class c_XMD : IAsn1Node
 			return new ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier(_subjectKeyIdentifier);
 		}
 
-		private c_TRD _date;
-		private c_LXB _other;
+		private Asn1Time _date;
+		private Asn1RawElement _other;
 		private readonly ComponentPro.Security.Cryptography.DerOctetString _subjectKeyIdentifier = new ComponentPro.Security.Cryptography.DerOctetString();
 	}
 }

@@ -2,15 +2,15 @@
 /// An ASN.1 Time: UTCTime for the years 1950 to 2049, GeneralizedTime otherwise (RFC 5280); both
 /// are read.
 /// </summary>
-internal sealed class c_TRD : IAsn1Node
+internal sealed class Asn1Time : IAsn1Node
 {
 	private System.DateTime _value;
 
-	public c_TRD()
+	public Asn1Time()
 	{
 	}
 
-	public c_TRD(System.DateTime value)
+	public Asn1Time(System.DateTime value)
 	{
 		_value = value.ToUniversalTime();
 	}
@@ -73,11 +73,11 @@ internal sealed class c_TRD : IAsn1Node
 /// <summary>
 /// ASN.1 ENUMERATED given by its content octets.
 /// </summary>
-internal sealed class c_GJD : IAsn1Node
+internal sealed class Asn1Enumerated : IAsn1Node
 {
 	private System.Byte[] _value;
 
-	public c_GJD(System.Byte[] value)
+	public Asn1Enumerated(System.Byte[] value)
 	{
 		_value = value;
 	}
@@ -119,7 +119,7 @@ internal sealed class c_GJD : IAsn1Node
 /// <summary>
 /// The key algorithms a key pair can be made for.
 /// </summary>
-internal enum c_RBH
+internal enum KeyAlgorithmKind
 {
 	/// <summary>DSA.</summary>
 	c_ECH,

@@ -1,7 +1,7 @@
 /// <summary>
 /// One revoked certificate entry: serial number, revocation date and optional extensions.
 /// </summary>
-internal class c_UDD : IAsn1Node
+internal class RevokedCertificate : IAsn1Node
 {
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
@@ -16,7 +16,7 @@ internal class c_UDD : IAsn1Node
 				_serialNumber = new ComponentPro.Security.Cryptography.DerInteger();
 				return _serialNumber;
 			case 1:
-				_revocationDate = new c_TRD();
+				_revocationDate = new Asn1Time();
 				return _revocationDate;
 			case 2:
 				_extensions = new ComponentPro.Security.Certificates.CertificateExtensionCollection();
@@ -54,26 +54,26 @@ internal class c_UDD : IAsn1Node
 		writer.WriteSequence(new IAsn1Node[] { _serialNumber, _revocationDate, _extensions });
 	}
 
-	internal c_UDD()
+	internal RevokedCertificate()
 	{
 	}
 
-	public c_UDD(
+	public RevokedCertificate(
 		System.Byte[] serialNumber,
 		System.DateTime revocationDate,
 		ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason reason)
 	{
 		_serialNumber = new ComponentPro.Security.Cryptography.DerInteger(serialNumber);
-		_revocationDate = new c_TRD(revocationDate);
+		_revocationDate = new Asn1Time(revocationDate);
 		// The reason goes into a non-critical extension as one byte. The enum value is cast to a
 		// byte, so only its low 8 bits are kept.
 		_extensions.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(
 			new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.21"),
 			false,
-			new c_GJD(new System.Byte[] { (System.Byte)reason }).c_X8B()));
+			new Asn1Enumerated(new System.Byte[] { (System.Byte)reason }).c_X8B()));
 	}
 
-	public c_UDD(
+	public RevokedCertificate(
 		System.Int32 serialNumber,
 		System.DateTime revocationDate,
 		ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason reason)
@@ -103,7 +103,7 @@ internal class c_UDD : IAsn1Node
 		}
 	}
 
-	private c_TRD _revocationDate;
+	private Asn1Time _revocationDate;
 	private ComponentPro.Security.Cryptography.DerInteger _serialNumber;
 	private ComponentPro.Security.Certificates.CertificateExtensionCollection _extensions = new ComponentPro.Security.Certificates.CertificateExtensionCollection();
 }

@@ -1,16 +1,16 @@
 /// <summary>
 /// A Name (distinguished name) element, kept in its DER encoding.
 /// </summary>
-internal sealed class c_Y6H : IAsn1RawNode
+internal sealed class Asn1DistinguishedName : IAsn1RawNode
 {
 	private System.IO.MemoryStream _stream;
 	private DistinguishedName _value;
 
-	public c_Y6H()
+	public Asn1DistinguishedName()
 	{
 	}
 
-	public c_Y6H(DistinguishedName value)
+	public Asn1DistinguishedName(DistinguishedName value)
 	{
 		_value = value;
 	}
@@ -51,17 +51,17 @@ internal sealed class c_Y6H : IAsn1RawNode
 /// <summary>
 /// SubjectPublicKeyInfo of an RSA or DSA key, kept in its DER encoding.
 /// </summary>
-internal sealed class c_LCH : IAsn1RawNode
+internal sealed class Asn1SubjectPublicKeyInfo : IAsn1RawNode
 {
 	private System.IO.MemoryStream _stream;
 	private System.Byte[] _encoded;
 	private Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo _info;
 
-	public c_LCH()
+	public Asn1SubjectPublicKeyInfo()
 	{
 	}
 
-	public c_LCH(System.Byte[] encoded)
+	public Asn1SubjectPublicKeyInfo(System.Byte[] encoded)
 	{
 		_encoded = encoded;
 		c_FWD();
