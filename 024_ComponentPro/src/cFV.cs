@@ -15,7 +15,7 @@ internal class ImapChannel
 	public ImapChannel(Imap ownerImap, c_RA connectionParams, string server, int port)
 	{
 		// The parameters are replaced by the result of c_P3C before a socket is made from them.
-		connectionParams = c_QG.c_P3C(connectionParams);
+		connectionParams = NetworkHelpers.c_P3C(connectionParams);
 		
 		owner = ownerImap;
 		

@@ -17,7 +17,7 @@ internal abstract class TlsRecordLayer {
 	private TlsSocket owner;
 	private c_SA socket;
 	private int timeout;
-	private ComponentPro.Net.c_GD state;
+	private ComponentPro.Net.TlsRecordLayerState state;
 	private ComponentPro.Net.SslConfig config;
 	private RecordCipher pendingReadCipher;
 	private RecordCipher pendingWriteCipher;
@@ -30,15 +30,15 @@ internal abstract class TlsRecordLayer {
 	private int protocolVersion;
 	private bool closeNotified;
 
-	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, c_TF category, string message) {
+	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message) {
 		XTrace.WriteLine(this.TraceOwner, eventType, category.ToString(), message);
 	}
 	
-	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, c_TF category, string message, byte[] buffer, int offset, int count) {
+	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message, byte[] buffer, int offset, int count) {
 		XTrace.WriteLine(this.TraceOwner, eventType, category.ToString(), message, buffer, offset, count);
 	}
 	
-	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, c_TF category, string format, params object[] args) {
+	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, SocketTraceCategory category, string format, params object[] args) {
 		XTrace.WriteLine(this.TraceOwner, eventType, category.ToString(), format, args);
 	}
 	
@@ -61,7 +61,7 @@ internal abstract class TlsRecordLayer {
 			return this.config;
 		}
 	}
-	public ComponentPro.Net.c_GD State {
+	public ComponentPro.Net.TlsRecordLayerState State {
 		get {
 			return this.state;
 		}
@@ -69,17 +69,17 @@ internal abstract class TlsRecordLayer {
 	
 	protected bool BeginNegotiation() {
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.c_GD.B) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.B) {
 				return false;
 			}
-			this.state = ComponentPro.Net.c_GD.B;
+			this.state = ComponentPro.Net.TlsRecordLayerState.B;
 			return true;
 		}
 	}
 	public bool CanRead {
 		get {
 			lock (this.syncRoot) {
-				return (this.state == ComponentPro.Net.c_GD.D) ? (this.applicationData.Length > 0) : true;
+				return (this.state == ComponentPro.Net.TlsRecordLayerState.D) ? (this.applicationData.Length > 0) : true;
 			}
 		}
 	}
@@ -162,7 +162,7 @@ internal abstract class TlsRecordLayer {
 		}
 		this.readCipher = this.pendingReadCipher;
 		this.pendingReadCipher = null;
-		this.owner.OnEvent(c_KB.T, c_MB.C, c_LB.C, buffer, offset, count);
+		this.owner.OnEvent(TlsRecordEvent.T, TlsEventDirection.C, TlsEventLevel.C, buffer, offset, count);
 	}
 	
 	private void ProcessSsl2Handshake(byte[] buffer, int offset, int count) {
@@ -217,7 +217,7 @@ internal abstract class TlsRecordLayer {
 		if (this.receivedLength >= minLength) {
 			return true;
 		}
-		if (this.state == ComponentPro.Net.c_GD.D) {
+		if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
 			return false;
 		}
 		int start = System.Environment.TickCount;
@@ -247,7 +247,7 @@ internal abstract class TlsRecordLayer {
 	}
 	
 	private int ReadRecord() {
-		if (!this.FillReceiveBuffer(5, this.state == ComponentPro.Net.c_GD.C)) {
+		if (!this.FillReceiveBuffer(5, this.state == ComponentPro.Net.TlsRecordLayerState.C)) {
 			return 0;
 		}
 		int length = 0;
@@ -256,7 +256,7 @@ internal abstract class TlsRecordLayer {
 			length = (this.receiveBuffer[3] << 8) + this.receiveBuffer[4] + 5;
 		}
 		else {
-			if (this.state == ComponentPro.Net.c_GD.B) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.B) {
 				length = ((this.receiveBuffer[0] & 63) << 8) + this.receiveBuffer[1];
 				if (length > 0) {
 					byte messageType;
@@ -287,7 +287,7 @@ internal abstract class TlsRecordLayer {
 				}
 			}
 			if (length == 0) {
-				string data = c_BB.c_GHB.GetString(this.receiveBuffer, 0, 4);
+				string data = ProtocolEncoding.Latin1.GetString(this.receiveBuffer, 0, 4);
 				TlsException error = new TlsException(AlertDescription.ProtocolVersion);
 				error.Data["TlsData"] = data;
 				throw error;
@@ -298,7 +298,7 @@ internal abstract class TlsRecordLayer {
 		}
 		lock (this.syncRoot) {
 			if (this.protocolVersion != version) {
-				if (this.state != ComponentPro.Net.c_GD.B) {
+				if (this.state != ComponentPro.Net.TlsRecordLayerState.B) {
 					throw new TlsException(AlertDescription.ProtocolVersion);
 				}
 				if (version < 768) {
@@ -328,7 +328,7 @@ internal abstract class TlsRecordLayer {
 				return ;
 			}
 			int length = this.ReadRecord();
-			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, c_TF.Info, "<- packet", this.recordBuffer, 0, length);
+			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, SocketTraceCategory.Info, "<- packet", this.recordBuffer, 0, length);
 			if (length == 0) {
 				return ;
 			}
@@ -350,7 +350,7 @@ internal abstract class TlsRecordLayer {
 						this.ProcessApplicationData(this.recordBuffer, 5, length - 5);
 						break;
 					default:
-						this.owner.OnEvent(c_KB.B, c_MB.C, c_LB.C, this.recordBuffer, 5, length - 5);
+						this.owner.OnEvent(TlsRecordEvent.B, TlsEventDirection.C, TlsEventLevel.C, this.recordBuffer, 5, length - 5);
 						break;
 				}
 			}
@@ -386,11 +386,11 @@ internal abstract class TlsRecordLayer {
 				this.emptyRecordBuffer[2] = this.sendBuffer[2];
 				this.emptyRecordBuffer[3] = 0;
 				this.emptyRecordBuffer[4] = 0;
-				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, c_TF.Info, "-> packet", this.emptyRecordBuffer, 0, 5);
+				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, SocketTraceCategory.Info, "-> packet", this.emptyRecordBuffer, 0, 5);
 				int emptyLength = this.writeCipher.Process(this.emptyRecordBuffer, 5);
 				this.outgoing.Write(this.emptyRecordBuffer, 0, emptyLength);
 			}
-			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, c_TF.Info, "-> packet", this.sendBuffer, 0, count + 5);
+			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, SocketTraceCategory.Info, "-> packet", this.sendBuffer, 0, count + 5);
 			count = this.writeCipher.Process(this.sendBuffer, count + 5);
 			if (contentType == ContentType.ChangeCipherSpec) {
 				this.writeCipher = this.pendingWriteCipher;
@@ -422,12 +422,12 @@ internal abstract class TlsRecordLayer {
 	
 	internal void CompleteNegotiation() {
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.c_GD.B) {
-				this.state = ComponentPro.Net.c_GD.C;
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.B) {
+				this.state = ComponentPro.Net.TlsRecordLayerState.C;
 			}
 			this.negotiating = false;
 		}
-		this.owner.OnEvent(c_KB.R, c_MB.A, c_LB.B);
+		this.owner.OnEvent(TlsRecordEvent.R, TlsEventDirection.A, TlsEventLevel.B);
 	}
 	
 	protected void SendAlert(byte level, byte description, bool keepOpen) {
@@ -437,12 +437,12 @@ internal abstract class TlsRecordLayer {
 		bool closing = fatal || description == 0;
 		if (this.unprotecting) {
 			if (!keepOpen) {
-				this.state = ComponentPro.Net.c_GD.A;
+				this.state = ComponentPro.Net.TlsRecordLayerState.A;
 				return;
 			}
 			closing = false;
 		}
-		this.owner.OnEvent(c_KB.P, c_MB.B, c_LB.B, data, 0, data.Length);
+		this.owner.OnEvent(TlsRecordEvent.P, TlsEventDirection.B, TlsEventLevel.B, data, 0, data.Length);
 		if (closing) {
 			this.NotifyClosed();
 		}
@@ -451,7 +451,7 @@ internal abstract class TlsRecordLayer {
 			this.Flush();
 			if (closing) {
 				lock (this.syncRoot) {
-					this.state = ComponentPro.Net.c_GD.D;
+					this.state = ComponentPro.Net.TlsRecordLayerState.D;
 					this.socket.c_XDB(SocketShutdown.Send);
 				}
 				if (!keepOpen) {
@@ -477,7 +477,7 @@ internal abstract class TlsRecordLayer {
 				if (this.state == 0) {
 					throw new TlsException("Socket has not been secured yet.");
 				}
-				if (this.state == ComponentPro.Net.c_GD.D) {
+				if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
 					throw new System.InvalidOperationException("Socket was closed.");
 				}
 				busy = this.negotiating;
@@ -504,7 +504,7 @@ internal abstract class TlsRecordLayer {
 				if (this.state == 0) {
 					throw new TlsException("Socket has not been secured yet.");
 				}
-				if (this.applicationData.Length == 0L && this.state == ComponentPro.Net.c_GD.D) {
+				if (this.applicationData.Length == 0L && this.state == ComponentPro.Net.TlsRecordLayerState.D) {
 					return 0;
 				}
 			}
@@ -514,7 +514,7 @@ internal abstract class TlsRecordLayer {
 						if (this.applicationData.Length > 0L) {
 							break;
 						}
-						if (this.state == ComponentPro.Net.c_GD.D) {
+						if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
 							return 0;
 						}
 					}
@@ -545,12 +545,12 @@ internal abstract class TlsRecordLayer {
 		try {
 		while (this.negotiating) {
 			this.ReceiveRecord();
-			if (this.state == ComponentPro.Net.c_GD.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
 				if ((this.Config.Flags & ComponentPro.Net.SslFlags.IgnoreClosureDuringNegotiation) != 0) {
 					this.negotiating = false;
 					return;
 				}
-				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, c_TF.Info, "Negotiation canceled due to TLS socket closure.");
+				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, SocketTraceCategory.Info, "Negotiation canceled due to TLS socket closure.");
 				throw new TlsException("Secure connection was closed by the remote connection end.");
 			}
 		}
@@ -588,7 +588,7 @@ internal abstract class TlsRecordLayer {
 			if (this.negotiating || this.unprotecting) {
 				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
-			if (this.state != ComponentPro.Net.c_GD.C) {
+			if (this.state != ComponentPro.Net.TlsRecordLayerState.C) {
 				return ;
 			}
 			this.unprotecting = true;
@@ -597,14 +597,14 @@ internal abstract class TlsRecordLayer {
 			if (this.receiving || this.sendPending) {
 				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
-			this.state = ComponentPro.Net.c_GD.A;
+			this.state = ComponentPro.Net.TlsRecordLayerState.A;
 		}
 		else {
 			this.SendAlert(1, 0, true);
-			while (this.state == ComponentPro.Net.c_GD.C) {
+			while (this.state == ComponentPro.Net.TlsRecordLayerState.C) {
 				this.ReceiveRecord();
 			}
-			if (this.state == ComponentPro.Net.c_GD.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
 				throw new TlsException("Secure connection was closed by the remote connection end.");
 			}
 		}
@@ -613,12 +613,12 @@ internal abstract class TlsRecordLayer {
 	private void NotifyClosed() {
 		if (!this.closeNotified) {
 			this.closeNotified = true;
-			this.owner.OnEvent(c_KB.S, c_MB.A, c_LB.B);
+			this.owner.OnEvent(TlsRecordEvent.S, TlsEventDirection.A, TlsEventLevel.B);
 		}
 	}
 	
 	private System.Exception HandleError(System.Exception ex, string message) {
-		this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, c_TF.Info, message + ": {0}", new object[] { ex });
+		this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, SocketTraceCategory.Info, message + ": {0}", new object[] { ex });
 		bool wrap = true;
 		TlsException tlsError = ex as TlsException;
 		SocketException socketError = ex as SocketException;
@@ -630,15 +630,15 @@ internal abstract class TlsRecordLayer {
 				ex = tlsError;
 			}
 		}
-		if (this.state != ComponentPro.Net.c_GD.D) {
-			this.state = ComponentPro.Net.c_GD.D;
+		if (this.state != ComponentPro.Net.TlsRecordLayerState.D) {
+			this.state = ComponentPro.Net.TlsRecordLayerState.D;
 			if (tlsError != null && tlsError.IsRemote) {
 				this.CloseSocket();
 			}
 			else {
 				byte description;
 				if (tlsError != null && tlsError.Alert != null) {
-					description = tlsError.Alert.c_MLE;
+					description = tlsError.Alert.DescriptionCode;
 				}
 				else {
 					description = 80;
@@ -659,7 +659,7 @@ internal abstract class TlsRecordLayer {
 	
 	private void CloseSocket() {
 		lock (this.syncRoot) {
-			this.state = ComponentPro.Net.c_GD.D;
+			this.state = ComponentPro.Net.TlsRecordLayerState.D;
 			try {
 				this.socket.c_ZDB();
 			}
@@ -669,14 +669,14 @@ internal abstract class TlsRecordLayer {
 	}
 	
 	public void Close() {
-		ComponentPro.Net.c_GD previousState;
+		ComponentPro.Net.TlsRecordLayerState previousState;
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.c_GD.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
 				this.CloseSocket();
 				return ;
 			}
 			previousState = this.state;
-			this.state = ComponentPro.Net.c_GD.D;
+			this.state = ComponentPro.Net.TlsRecordLayerState.D;
 		}
 		try {
 			if (previousState != 0 && (this.Config.Flags & ComponentPro.Net.SslFlags.NoCloseNotify) == 0) {

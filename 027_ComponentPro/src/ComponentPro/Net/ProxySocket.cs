@@ -338,10 +338,10 @@ namespace ComponentPro.Net {
             return hostName;
         }
         public static bool c_W3C(string hostName) {
-            return c_QG.c_W3C(hostName);
+            return NetworkHelpers.c_W3C(hostName);
         }
         public static IPEndPoint c_S3C(string hostName, int port) {
-            return c_QG.c_S3C(hostName, port);
+            return NetworkHelpers.c_S3C(hostName, port);
         }
         public static IPEndPoint c_S3C(IPHostEntry hostEntry, int port) {
             foreach (IPAddress address in hostEntry.AddressList) {
@@ -468,13 +468,13 @@ namespace ComponentPro.Net {
             innerSocket= proxyChannel.c_OUB;
             return endPoint;
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string message) {
+        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), message);
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string message, byte[] buffer, int offset, int length) {
+        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message, byte[] buffer, int offset, int length) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), message, buffer, offset, length);
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string format, params object[] args) {
+        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string format, params object[] args) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), format, args);
         }
     }

@@ -132,13 +132,13 @@ namespace ComponentPro.Net
 			{
 				return this._inner.c_ODB(microSeconds, mode);
 			}
-			// Returns false only when polling the inner socket fails. The c_GD.D break returns
+			// Returns false only when polling the inner socket fails. The TlsRecordLayerState.D break returns
 			// true even if core.Available is still not positive.
 			while (core.Available <= 0)
 			{
 				if (!core.HasBufferedData)
 				{
-					if (core.State == c_GD.D)
+					if (core.State == TlsRecordLayerState.D)
 					{
 						break;
 					}
@@ -220,11 +220,11 @@ namespace ComponentPro.Net
 			}
 		}
 
-		public c_ED Mode
+		public TlsSocketMode Mode
 		{
 			get
 			{
-				return c_ED.A;
+				return TlsSocketMode.A;
 			}
 		}
 
@@ -256,20 +256,20 @@ namespace ComponentPro.Net
 			}
 		}
 
-		private void FormatEvent(c_KB eventId, c_MB direction, c_LB level)
+		private void FormatEvent(TlsRecordEvent eventId, TlsEventDirection direction, TlsEventLevel level)
 		{
 			// The upper 16 bits of an event id carry its category, so 0x00020001 gives category 2.
-			c_JB category = (c_JB)((int)eventId >> 16);
+			TlsEventCategory category = (TlsEventCategory)((int)eventId >> 16);
 			StringBuilder stringBuilder = new StringBuilder();
 			switch (category)
 			{
-			case c_JB.A:
+			case TlsEventCategory.A:
 				stringBuilder.Append("Info ");
 				break;
-			case c_JB.C:
+			case TlsEventCategory.C:
 				stringBuilder.Append("Alert ");
 				break;
-			case c_JB.D:
+			case TlsEventCategory.D:
 				stringBuilder.Append("State ");
 				break;
 			}
@@ -280,30 +280,30 @@ namespace ComponentPro.Net
 			});
 			switch (direction)
 			{
-			case c_MB.B:
+			case TlsEventDirection.B:
 				stringBuilder.Append(" was sent.");
 				break;
-			case c_MB.C:
+			case TlsEventDirection.C:
 				stringBuilder.Append(" was received.");
 				break;
 			}
-			c_KB current = eventId;
-			if (current != c_KB.R)
+			TlsRecordEvent current = eventId;
+			if (current != TlsRecordEvent.R)
 			{
 				return;
 			}
 			_ = this._core.CipherSuiteData;
 		}
 
-		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level)
+		internal void OnEvent(TlsRecordEvent eventId, TlsEventDirection direction, TlsEventLevel level)
 		{
 		}
 
-		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level, TlsMessage message)
+		internal void OnEvent(TlsRecordEvent eventId, TlsEventDirection direction, TlsEventLevel level, TlsMessage message)
 		{
 		}
 
-		internal void OnEvent(c_KB eventId, c_MB direction, c_LB level, byte[] buffer, int offset, int count)
+		internal void OnEvent(TlsRecordEvent eventId, TlsEventDirection direction, TlsEventLevel level, byte[] buffer, int offset, int count)
 		{
 		}
 

@@ -125,7 +125,7 @@ namespace ComponentPro.Net
                 int num_of_certs = chain.Count;
                 if (num_of_certs > 0)
                 {
-                    WriteTrace(TraceEventType.Verbose, c_TF.Info,
+                    WriteTrace(TraceEventType.Verbose, SocketTraceCategory.Info,
                         "Verifying server certificate (\'{0}\').",
                         new object[] { chain[0].GetSubjectName() });
                 }
@@ -135,12 +135,12 @@ namespace ComponentPro.Net
             }
             catch (Exception e)
             {
-                WriteTrace(TraceEventType.Verbose, c_TF.Info,
+                WriteTrace(TraceEventType.Verbose, SocketTraceCategory.Info,
                     "Certificate verification failed: {0}", new object[] { e });
                 throw new TlsException("An exception occurred in certificate verifier.", e);
             }
 
-            WriteTrace(TraceEventType.Verbose, c_TF.Info,
+            WriteTrace(TraceEventType.Verbose, SocketTraceCategory.Info,
                 "Certificate verification result: {0}", new object[] { result });
             if (TlsCertificateAcceptance.Accept != result)
             {
@@ -767,7 +767,7 @@ namespace ComponentPro.Net
                         Pkcs7CertChain chain = null;
                         try
                         {
-                            WriteTrace(TraceEventType.Verbose, c_TF.Info,
+                            WriteTrace(TraceEventType.Verbose, SocketTraceCategory.Info,
                                 "Client certificate authentication was requested.");
                             chain = Config.CertificateRequestHandler.SelectCertificate(
                                 link, cert_request.Authorities);
@@ -780,13 +780,13 @@ namespace ComponentPro.Net
                         if ((chain == null) || (chain.Count == 0))
                         {
                             client_cert = new Certificate(new Pkcs7CertChain());
-                            WriteTrace(TraceEventType.Verbose, c_TF.Info,
+                            WriteTrace(TraceEventType.Verbose, SocketTraceCategory.Info,
                                 "No suitable client certificate found.");
                         }
                         else
                         {
                             client_cert = new Certificate(chain);
-                            WriteTrace(TraceEventType.Verbose, c_TF.Info,
+                            WriteTrace(TraceEventType.Verbose, SocketTraceCategory.Info,
                                 "Suitable client certificate found (\'{0}\').",
                                 new object[]{ chain[0].GetSubjectName() });
                         }
@@ -831,7 +831,7 @@ namespace ComponentPro.Net
 
                 if ((client_cert != null) && (client_cert.Chain.Count > 0))
                 {
-                    WriteTrace(TraceEventType.Information, c_TF.Info,
+                    WriteTrace(TraceEventType.Information, SocketTraceCategory.Info,
                         "Start client certificate authentication.");
 
                     byte[] md5_sha_handshake = protocol_params.CreateCertificateVerifyHash(

@@ -178,7 +178,7 @@ namespace ComponentPro.Net
 			: base(message, inner)
 		{
 			// Set protocol error information.
-			this.Alert = new c_ELE(level, description);
+			this.Alert = new TlsAlertInfo(level, description);
 
 			// Test whether the exception has been caused by the remote end.
 			this.IsRemote = false;
@@ -286,11 +286,11 @@ namespace ComponentPro.Net
 		}
 
 		// Protocol information.
-		internal c_ELE Alert
+		internal TlsAlertInfo Alert
 		{
 			get
 			{
-				return this.Data[AlertKey] as c_ELE;
+				return this.Data[AlertKey] as TlsAlertInfo;
 			}
 
 			set
@@ -298,12 +298,12 @@ namespace ComponentPro.Net
 				if (value != null)
 				{
 					this.Data[AlertKey] = value;
-					this.Data[IsFatalKey] = value.c_NLE;
+					this.Data[IsFatalKey] = value.IsFatal;
 
 					// The numeric alert value is formatted with the invariant culture so the code
 					// string does not vary with the device locale.
-					this.ProtocolCode = value.c_MLE.ToString(CultureInfo.InvariantCulture);
-					this.ProtocolMessage = TlsException.GetAlertName((AlertDescription)value.c_MLE);
+					this.ProtocolCode = value.DescriptionCode.ToString(CultureInfo.InvariantCulture);
+					this.ProtocolMessage = TlsException.GetAlertName((AlertDescription)value.DescriptionCode);
 				}
 				else
 				{

@@ -762,7 +762,7 @@ namespace ComponentPro.Net.Mail
                         if (value.Length == 0)
                             continue;
                         uint
-                            number = ImapUtil.GetUintValue(ImapList.ToText(value, c_BB.c_GHB), 0);
+                            number = ImapUtil.GetUintValue(ImapList.ToText(value, ProtocolEncoding.Latin1), 0);
                         // A result of 0 is treated as a parse failure, since neither sequence
                         // numbers nor UIDs can be zero.
                         if (number == 0)

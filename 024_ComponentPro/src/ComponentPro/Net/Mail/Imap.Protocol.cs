@@ -545,7 +545,7 @@ namespace ComponentPro.Net.Mail{
 						object value = list.GetItem(i + 1);
 						switch(name) {
 						case "UID":
-							uint uid = ImapUtil.GetUintValue(ImapList.ToText(value, c_BB.c_GHB), 0);
+							uint uid = ImapUtil.GetUintValue(ImapList.ToText(value, ProtocolEncoding.Latin1), 0);
 							// A UID of 0 is invalid in IMAP, so it also signals a failed parse.
 							if(uid == 0) {
 								throw new ImapException("Unable to parse server response.", MailClientExceptionStatus.ParsingError);

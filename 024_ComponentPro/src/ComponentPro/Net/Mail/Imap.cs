@@ -888,7 +888,7 @@ namespace ComponentPro.Net.Mail {
 				else
 					port = DefaultImplicitSslPort;
 			}
-			if ( !c_QG.c_W3C(host))
+			if ( !NetworkHelpers.c_W3C(host))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 			if (port < 1 || port > 65535)
 				throw new ArgumentOutOfRangeException("serverPort", port, "Port is out of range of valid values.");

@@ -2124,7 +2124,7 @@ namespace ComponentPro.Net.Mail
         {
             // The synthetic header block is placed in front of the secured bytes. The binary CMS
             // data can then be parsed as a MIME part.
-            byte[] headerBytes = c_BB.c_GHB.GetBytes(headers);
+            byte[] headerBytes = ProtocolEncoding.Latin1.GetBytes(headers);
             PrefixedStream stream = new PrefixedStream(headerBytes, new MemoryStream(data, false), 0L);
             MimeEntity part = this.ParseMimePart(stream);
             // Base64 is used unless the MSG gives a transfer encoding the parser recognizes.

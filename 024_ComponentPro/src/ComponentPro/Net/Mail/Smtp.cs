@@ -863,7 +863,7 @@ namespace ComponentPro.Net.Mail
 						break;
 				} // switch
 			} // if
-			if (!c_QG.c_W3C(serverName))
+			if (!NetworkHelpers.c_W3C(serverName))
 			{
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 			} // if

@@ -1,7 +1,7 @@
 /// <summary>
 /// Trace categories written by the socket layers.
 /// </summary>
-internal enum c_TF
+internal enum SocketTraceCategory
 {
     Info,
 }

@@ -1,25 +1,25 @@
 /// <summary>
 /// A TLS alert: its level and description.
 /// </summary>
-internal class c_ELE
+internal class TlsAlertInfo
 {
 	private readonly AlertLevel level;
 	private readonly AlertDescription description;
 
-	internal c_ELE(AlertLevel level, AlertDescription description)
+	internal TlsAlertInfo(AlertLevel level, AlertDescription description)
 	{
 		this.level = level;
 		this.description = description;
 	}
 
 	/// <summary>True for a fatal alert.</summary>
-	internal bool c_NLE
+	internal bool IsFatal
 	{
 		get { return level == AlertLevel.Fatal; }
 	}
 
 	/// <summary>The description byte as carried in the alert message.</summary>
-	internal byte c_MLE
+	internal byte DescriptionCode
 	{
 		get { return (byte)description; }
 	}

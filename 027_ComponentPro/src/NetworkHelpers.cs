@@ -3,7 +3,7 @@ using System.Net;
 /// <summary>
 /// Static network helpers: numeric host names are turned into end points without a DNS lookup.
 /// </summary>
-internal static class c_QG
+internal static class NetworkHelpers
 {
     /// <summary>Whether the name is a valid host name or IP address (the clients check a server name with it).</summary>
     public static bool c_W3C(string hostName)
