@@ -69,17 +69,17 @@ internal abstract class TlsRecordLayer {
 	
 	protected bool BeginNegotiation() {
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.TlsRecordLayerState.B) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Negotiating) {
 				return false;
 			}
-			this.state = ComponentPro.Net.TlsRecordLayerState.B;
+			this.state = ComponentPro.Net.TlsRecordLayerState.Negotiating;
 			return true;
 		}
 	}
 	public bool CanRead {
 		get {
 			lock (this.syncRoot) {
-				return (this.state == ComponentPro.Net.TlsRecordLayerState.D) ? (this.applicationData.Length > 0) : true;
+				return (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) ? (this.applicationData.Length > 0) : true;
 			}
 		}
 	}
@@ -162,7 +162,7 @@ internal abstract class TlsRecordLayer {
 		}
 		this.readCipher = this.pendingReadCipher;
 		this.pendingReadCipher = null;
-		this.owner.OnEvent(TlsRecordEvent.T, TlsEventDirection.C, TlsEventLevel.C, buffer, offset, count);
+		this.owner.OnEvent(TlsRecordEvent.T, TlsEventDirection.Received, TlsEventLevel.Verbose, buffer, offset, count);
 	}
 	
 	private void ProcessSsl2Handshake(byte[] buffer, int offset, int count) {
@@ -217,7 +217,7 @@ internal abstract class TlsRecordLayer {
 		if (this.receivedLength >= minLength) {
 			return true;
 		}
-		if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
+		if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 			return false;
 		}
 		int start = System.Environment.TickCount;
@@ -247,7 +247,7 @@ internal abstract class TlsRecordLayer {
 	}
 	
 	private int ReadRecord() {
-		if (!this.FillReceiveBuffer(5, this.state == ComponentPro.Net.TlsRecordLayerState.C)) {
+		if (!this.FillReceiveBuffer(5, this.state == ComponentPro.Net.TlsRecordLayerState.Secured)) {
 			return 0;
 		}
 		int length = 0;
@@ -256,7 +256,7 @@ internal abstract class TlsRecordLayer {
 			length = (this.receiveBuffer[3] << 8) + this.receiveBuffer[4] + 5;
 		}
 		else {
-			if (this.state == ComponentPro.Net.TlsRecordLayerState.B) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Negotiating) {
 				length = ((this.receiveBuffer[0] & 63) << 8) + this.receiveBuffer[1];
 				if (length > 0) {
 					byte messageType;
@@ -298,7 +298,7 @@ internal abstract class TlsRecordLayer {
 		}
 		lock (this.syncRoot) {
 			if (this.protocolVersion != version) {
-				if (this.state != ComponentPro.Net.TlsRecordLayerState.B) {
+				if (this.state != ComponentPro.Net.TlsRecordLayerState.Negotiating) {
 					throw new TlsException(AlertDescription.ProtocolVersion);
 				}
 				if (version < 768) {
@@ -350,7 +350,7 @@ internal abstract class TlsRecordLayer {
 						this.ProcessApplicationData(this.recordBuffer, 5, length - 5);
 						break;
 					default:
-						this.owner.OnEvent(TlsRecordEvent.B, TlsEventDirection.C, TlsEventLevel.C, this.recordBuffer, 5, length - 5);
+						this.owner.OnEvent(TlsRecordEvent.B, TlsEventDirection.Received, TlsEventLevel.Verbose, this.recordBuffer, 5, length - 5);
 						break;
 				}
 			}
@@ -422,12 +422,12 @@ internal abstract class TlsRecordLayer {
 	
 	internal void CompleteNegotiation() {
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.TlsRecordLayerState.B) {
-				this.state = ComponentPro.Net.TlsRecordLayerState.C;
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Negotiating) {
+				this.state = ComponentPro.Net.TlsRecordLayerState.Secured;
 			}
 			this.negotiating = false;
 		}
-		this.owner.OnEvent(TlsRecordEvent.R, TlsEventDirection.A, TlsEventLevel.B);
+		this.owner.OnEvent(TlsRecordEvent.R, TlsEventDirection.None, TlsEventLevel.Information);
 	}
 	
 	protected void SendAlert(byte level, byte description, bool keepOpen) {
@@ -437,12 +437,12 @@ internal abstract class TlsRecordLayer {
 		bool closing = fatal || description == 0;
 		if (this.unprotecting) {
 			if (!keepOpen) {
-				this.state = ComponentPro.Net.TlsRecordLayerState.A;
+				this.state = ComponentPro.Net.TlsRecordLayerState.NotSecured;
 				return;
 			}
 			closing = false;
 		}
-		this.owner.OnEvent(TlsRecordEvent.P, TlsEventDirection.B, TlsEventLevel.B, data, 0, data.Length);
+		this.owner.OnEvent(TlsRecordEvent.P, TlsEventDirection.Sent, TlsEventLevel.Information, data, 0, data.Length);
 		if (closing) {
 			this.NotifyClosed();
 		}
@@ -451,7 +451,7 @@ internal abstract class TlsRecordLayer {
 			this.Flush();
 			if (closing) {
 				lock (this.syncRoot) {
-					this.state = ComponentPro.Net.TlsRecordLayerState.D;
+					this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
 					this.socket.c_XDB(SocketShutdown.Send);
 				}
 				if (!keepOpen) {
@@ -477,7 +477,7 @@ internal abstract class TlsRecordLayer {
 				if (this.state == 0) {
 					throw new TlsException("Socket has not been secured yet.");
 				}
-				if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
+				if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 					throw new System.InvalidOperationException("Socket was closed.");
 				}
 				busy = this.negotiating;
@@ -504,7 +504,7 @@ internal abstract class TlsRecordLayer {
 				if (this.state == 0) {
 					throw new TlsException("Socket has not been secured yet.");
 				}
-				if (this.applicationData.Length == 0L && this.state == ComponentPro.Net.TlsRecordLayerState.D) {
+				if (this.applicationData.Length == 0L && this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 					return 0;
 				}
 			}
@@ -514,7 +514,7 @@ internal abstract class TlsRecordLayer {
 						if (this.applicationData.Length > 0L) {
 							break;
 						}
-						if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
+						if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 							return 0;
 						}
 					}
@@ -545,7 +545,7 @@ internal abstract class TlsRecordLayer {
 		try {
 		while (this.negotiating) {
 			this.ReceiveRecord();
-			if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 				if ((this.Config.Flags & ComponentPro.Net.SslFlags.IgnoreClosureDuringNegotiation) != 0) {
 					this.negotiating = false;
 					return;
@@ -588,7 +588,7 @@ internal abstract class TlsRecordLayer {
 			if (this.negotiating || this.unprotecting) {
 				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
-			if (this.state != ComponentPro.Net.TlsRecordLayerState.C) {
+			if (this.state != ComponentPro.Net.TlsRecordLayerState.Secured) {
 				return ;
 			}
 			this.unprotecting = true;
@@ -597,14 +597,14 @@ internal abstract class TlsRecordLayer {
 			if (this.receiving || this.sendPending) {
 				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
-			this.state = ComponentPro.Net.TlsRecordLayerState.A;
+			this.state = ComponentPro.Net.TlsRecordLayerState.NotSecured;
 		}
 		else {
 			this.SendAlert(1, 0, true);
-			while (this.state == ComponentPro.Net.TlsRecordLayerState.C) {
+			while (this.state == ComponentPro.Net.TlsRecordLayerState.Secured) {
 				this.ReceiveRecord();
 			}
-			if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 				throw new TlsException("Secure connection was closed by the remote connection end.");
 			}
 		}
@@ -613,7 +613,7 @@ internal abstract class TlsRecordLayer {
 	private void NotifyClosed() {
 		if (!this.closeNotified) {
 			this.closeNotified = true;
-			this.owner.OnEvent(TlsRecordEvent.S, TlsEventDirection.A, TlsEventLevel.B);
+			this.owner.OnEvent(TlsRecordEvent.S, TlsEventDirection.None, TlsEventLevel.Information);
 		}
 	}
 	
@@ -630,8 +630,8 @@ internal abstract class TlsRecordLayer {
 				ex = tlsError;
 			}
 		}
-		if (this.state != ComponentPro.Net.TlsRecordLayerState.D) {
-			this.state = ComponentPro.Net.TlsRecordLayerState.D;
+		if (this.state != ComponentPro.Net.TlsRecordLayerState.Closed) {
+			this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
 			if (tlsError != null && tlsError.IsRemote) {
 				this.CloseSocket();
 			}
@@ -659,7 +659,7 @@ internal abstract class TlsRecordLayer {
 	
 	private void CloseSocket() {
 		lock (this.syncRoot) {
-			this.state = ComponentPro.Net.TlsRecordLayerState.D;
+			this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
 			try {
 				this.socket.c_ZDB();
 			}
@@ -671,12 +671,12 @@ internal abstract class TlsRecordLayer {
 	public void Close() {
 		ComponentPro.Net.TlsRecordLayerState previousState;
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.TlsRecordLayerState.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 				this.CloseSocket();
 				return ;
 			}
 			previousState = this.state;
-			this.state = ComponentPro.Net.TlsRecordLayerState.D;
+			this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
 		}
 		try {
 			if (previousState != 0 && (this.Config.Flags & ComponentPro.Net.SslFlags.NoCloseNotify) == 0) {

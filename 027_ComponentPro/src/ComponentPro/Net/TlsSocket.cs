@@ -132,13 +132,13 @@ namespace ComponentPro.Net
 			{
 				return this._inner.c_ODB(microSeconds, mode);
 			}
-			// Returns false only when polling the inner socket fails. The TlsRecordLayerState.D break returns
+			// Returns false only when polling the inner socket fails. The TlsRecordLayerState.Closed break returns
 			// true even if core.Available is still not positive.
 			while (core.Available <= 0)
 			{
 				if (!core.HasBufferedData)
 				{
-					if (core.State == TlsRecordLayerState.D)
+					if (core.State == TlsRecordLayerState.Closed)
 					{
 						break;
 					}
@@ -224,7 +224,7 @@ namespace ComponentPro.Net
 		{
 			get
 			{
-				return TlsSocketMode.A;
+				return TlsSocketMode.Explicit;
 			}
 		}
 
@@ -280,10 +280,10 @@ namespace ComponentPro.Net
 			});
 			switch (direction)
 			{
-			case TlsEventDirection.B:
+			case TlsEventDirection.Sent:
 				stringBuilder.Append(" was sent.");
 				break;
-			case TlsEventDirection.C:
+			case TlsEventDirection.Received:
 				stringBuilder.Append(" was received.");
 				break;
 			}
