@@ -10,7 +10,7 @@ using ComponentPro.Net;
 /// HTTP proxy channel: tunnels the connection with a CONNECT request (Basic credentials when a user
 /// name is set). Listen and Accept are not available through an HTTP proxy.
 /// </summary>
-internal class HttpConnectProxySocket : c_CH
+internal class HttpConnectProxySocket : ProxyChannel
 {
     public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state)
     {
@@ -27,31 +27,31 @@ internal class HttpConnectProxySocket : c_CH
         return c_E8C;
     }
 
-    public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state)
+    public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state)
     {
-        throw new NotSupportedException(c_LH.c_RAD);
+        throw new NotSupportedException(ProxyMessages.c_RAD);
     }
 
     public override IAsyncResult c_W8C(AsyncCallback callback, object state)
     {
-        throw new NotSupportedException(c_LH.c_RAD);
+        throw new NotSupportedException(ProxyMessages.c_RAD);
     }
 
     private void Run(string host, int port)
     {
         try
         {
-            IPEndPoint proxyEndPoint = ProxySocket.c_S3C(c_Z7C, c_A8C);
+            IPEndPoint proxyEndPoint = ProxySocket.c_S3C(ProxyHost, c_A8C);
             if (proxyEndPoint == null)
             {
                 IPHostEntry hostEntry;
                 try
                 {
-                    hostEntry = Dns.GetHostEntry(ProxySocket.c_S9C(c_Z7C));
+                    hostEntry = Dns.GetHostEntry(ProxySocket.c_S9C(ProxyHost));
                 }
                 catch (SocketException ex)
                 {
-                    throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, ex);
+                    throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, ex);
                 }
                 proxyEndPoint = ProxySocket.c_S3C(hostEntry, c_A8C);
             }
@@ -82,11 +82,11 @@ internal class HttpConnectProxySocket : c_CH
         StringBuilder request = new StringBuilder();
         request.Append("CONNECT ").Append(authority).Append(" HTTP/1.1\r\n");
         request.Append("Host: ").Append(authority).Append("\r\n");
-        if (!string.IsNullOrEmpty(c_W7C))
+        if (!string.IsNullOrEmpty(UserName))
         {
             if (AuthenticationMethod != ProxyHttpConnectAuthMethod.Basic && AuthenticationMethod != ProxyHttpConnectAuthMethod.Any)
-                throw new NotSupportedException(c_LH.c_RAD);
-            string credentials = Convert.ToBase64String(c_M9B.GetBytes(c_W7C + ":" + Password));
+                throw new NotSupportedException(ProxyMessages.c_RAD);
+            string credentials = Convert.ToBase64String(c_M9B.GetBytes(UserName + ":" + Password));
             request.Append("Proxy-Authorization: Basic ").Append(credentials).Append("\r\n");
         }
         request.Append("\r\n");
@@ -104,15 +104,15 @@ internal class HttpConnectProxySocket : c_CH
         while (!head.ToString().EndsWith("\r\n\r\n", StringComparison.Ordinal))
         {
             if (c_OUB.Receive(one, 0, 1, SocketFlags.None) == 0 || head.Length > 16384)
-                throw new ProxySocketException(c_LH.c_BAD, ProxySocketExceptionStatus.InvalidResponse);
+                throw new ProxySocketException(ProxyMessages.c_BAD, ProxySocketExceptionStatus.InvalidResponse);
             head.Append((char)one[0]);
         }
         string statusLine = head.ToString(0, head.ToString().IndexOf("\r\n", StringComparison.Ordinal));
         string[] parts = statusLine.Split(new[] { ' ' }, 3);
         int code;
         if (parts.Length < 2 || !parts[0].StartsWith("HTTP/", StringComparison.Ordinal) || !int.TryParse(parts[1], NumberStyles.None, CultureInfo.InvariantCulture, out code))
-            throw new ProxySocketException(c_LH.c_BAD, ProxySocketExceptionStatus.InvalidResponse);
+            throw new ProxySocketException(ProxyMessages.c_BAD, ProxySocketExceptionStatus.InvalidResponse);
         if (code / 100 != 2)
-            throw new ProxySocketException(string.Format(c_LH.c_QAD, parts.Length > 2 ? parts[2] : string.Empty, code), ProxySocketExceptionStatus.ProtocolError, code);
+            throw new ProxySocketException(string.Format(ProxyMessages.c_QAD, parts.Length > 2 ? parts[2] : string.Empty, code), ProxySocketExceptionStatus.ProtocolError, code);
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using ComponentPro.Net;
-internal class Socks5ProxySocket : c_CH {
+internal class Socks5ProxySocket : ProxyChannel {
     private byte command;
     private int destinationPort;
     private string destinationHost;
@@ -11,13 +11,13 @@ internal class Socks5ProxySocket : c_CH {
         destinationHost = host;
         c_P8C("Connect", callback, state);
         try {
-            var proxyEndPoint = ProxySocket.c_S3C(c_Z7C, c_A8C);
+            var proxyEndPoint = ProxySocket.c_S3C(ProxyHost, c_A8C);
             if ((object)proxyEndPoint != null) {
                 c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
             }
             else {
-                string proxyHost = c_Z7C;
+                string proxyHost = ProxyHost;
                 proxyHost = ProxySocket.c_S9C(proxyHost);
                 System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
             }
@@ -37,13 +37,13 @@ internal class Socks5ProxySocket : c_CH {
         destinationHost = null;
         c_P8C("Connect", callback, state);
         try {
-            var proxyEndPoint = ProxySocket.c_S3C(c_Z7C, c_A8C);
+            var proxyEndPoint = ProxySocket.c_S3C(ProxyHost, c_A8C);
             if ((object)proxyEndPoint != null) {
                 c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
             }
             else {
-                string proxyHost = c_Z7C;
+                string proxyHost = ProxyHost;
                 proxyHost = ProxySocket.c_S9C(proxyHost);
                 System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
             }
@@ -53,7 +53,7 @@ internal class Socks5ProxySocket : c_CH {
             throw c_R8C(ex);
         }
     }
-    public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state) {
+    public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) {
         var control = (Socks5ProxySocket)controlSocket;
         command = 2;
         destinationAddress = control.destinationAddress;
@@ -136,12 +136,12 @@ internal class Socks5ProxySocket : c_CH {
             case 0x05:
                 switch (response[1]) {
                     case 0x02: {
-                        var authRequest = new byte[3 + c_W7C.Length + Password.Length];
-                        c_M9B.GetBytes(c_W7C, 0, c_W7C.Length, authRequest, 2);
-                        c_M9B.GetBytes(Password, 0, Password.Length, authRequest, 3 + c_W7C.Length);
+                        var authRequest = new byte[3 + UserName.Length + Password.Length];
+                        c_M9B.GetBytes(UserName, 0, UserName.Length, authRequest, 2);
+                        c_M9B.GetBytes(Password, 0, Password.Length, authRequest, 3 + UserName.Length);
                         authRequest[0] = 0x01;
-                        authRequest[1] = (byte)c_W7C.Length;
-                        authRequest[2 + c_W7C.Length] = (byte)Password.Length;
+                        authRequest[1] = (byte)UserName.Length;
+                        authRequest[2 + UserName.Length] = (byte)Password.Length;
                         c_OUB.Send(authRequest);
                         var authResponse = new byte[2];
                         ReceiveExact(authResponse, 0, 2);

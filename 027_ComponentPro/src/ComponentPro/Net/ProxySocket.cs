@@ -8,7 +8,7 @@ using System.Diagnostics;
 
 namespace ComponentPro.Net {
     internal partial class ProxySocket: c_SA, ISocket {
-        private c_CH proxyChannel;
+        private ProxyChannel proxyChannel;
         private Socket innerSocket;
         private int receiveBufferSize= 8192;
         private int sendBufferSize= 8192;
@@ -69,7 +69,7 @@ namespace ComponentPro.Net {
                     socket.SendTimeout= socketTimeout;
                     socket.ReceiveTimeout= socketTimeout;
                 }
-                c_CH controlChannel= proxyChannel;
+                ProxyChannel controlChannel= proxyChannel;
                 if (controlChannel != null) {
                     controlChannel.c_Q7A= socketTimeout;
                 }
@@ -180,10 +180,10 @@ namespace ComponentPro.Net {
             proxy.Encoding= proxySettings.Encoding;
             proxy.SendRetryTimeout= proxySettings.SendRetryTimeout;
             proxy.LocalPortRange= proxySettings.LocalPortRange;
-            proxyChannel= c_CH.c_OCB(proxySettings, socketTimeout, false);
+            proxyChannel= ProxyChannel.Create(proxySettings, socketTimeout, false);
             InitBufferSizes();
         }
-        private ProxySocket(WebProxyEx proxySettings, c_CH channel) {
+        private ProxySocket(WebProxyEx proxySettings, ProxyChannel channel) {
             proxy= new WebProxyEx();
             proxy.ProxyType= proxySettings.ProxyType;
             proxy.AuthenticationMethod= proxySettings.AuthenticationMethod;
@@ -212,13 +212,13 @@ namespace ComponentPro.Net {
             proxy.Password= password;
             proxy.Domain= domain;
             proxy.AuthenticationMethod= authMethod;
-            proxyChannel= c_CH.c_OCB(proxy, socketTimeout, false);
+            proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
             innerSocket= proxyChannel.c_OUB;
             InitBufferSizes();
         }
         private void CheckConnected() {
             if (innerSocket == null) {
-                throw new InvalidOperationException(c_LH.c_QBD);
+                throw new InvalidOperationException(ProxyMessages.c_QBD);
             }
         }
         private void CheckNotDisposed() {
@@ -232,7 +232,7 @@ namespace ComponentPro.Net {
                 proxySettings.SendRetryTimeout= proxy.SendRetryTimeout;
                 proxySettings.LocalPortRange= proxy.LocalPortRange;
                 proxy= proxySettings;
-                proxyChannel= c_CH.c_OCB(proxy, socketTimeout, true);
+                proxyChannel= ProxyChannel.Create(proxy, socketTimeout, true);
             }
         }
         public int c_UDB(byte[] buffer) {
@@ -278,7 +278,7 @@ namespace ComponentPro.Net {
                 }
             }
             // Throw an exception to indicate that not all data has been sent.
-            throw new ProxySocketException(c_LH.c_UBD, ProxySocketExceptionStatus.SendRetryTimeout);
+            throw new ProxySocketException(ProxyMessages.c_UBD, ProxySocketExceptionStatus.SendRetryTimeout);
         }
         public IAsyncResult c_V9C(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
             CheckConnected();
@@ -350,7 +350,7 @@ namespace ComponentPro.Net {
                 }
             }
             if (hostEntry.AddressList[0].AddressFamily != AddressFamily.InterNetworkV6) {
-                throw new InvalidOperationException(c_LH.c_YBD);
+                throw new InvalidOperationException(ProxyMessages.c_YBD);
             }
             return new IPEndPoint(hostEntry.AddressList[0], port);
         }
@@ -391,7 +391,7 @@ namespace ComponentPro.Net {
             IAsyncResult ar= c_W8C(null, null);
             proxyChannel.c_Z8C(ar);
             ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
-            proxyChannel= c_CH.c_OCB(proxy, socketTimeout, false);
+            proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
             proxyChannel.c_G8C= sendBufferSize;
             proxyChannel.c_F8C= receiveBufferSize;
             return passiveInfo;
@@ -403,7 +403,7 @@ namespace ComponentPro.Net {
             CheckNotDisposed();
             ProxySocket controlInfo= controlSocket as ProxySocket;
             if (controlInfo == null || controlInfo.c_KBD != c_KBD) {
-                throw new ProxySocketException(c_LH.c_CCD, ProxySocketExceptionStatus.UnknownError);
+                throw new ProxySocketException(ProxyMessages.c_CCD, ProxySocketExceptionStatus.UnknownError);
             }
             return proxyChannel.c_V8C(controlInfo.proxyChannel, callback, state);
         }
@@ -435,7 +435,7 @@ namespace ComponentPro.Net {
             }
             IPEndPoint remoteEP= remoteEndPoint as IPEndPoint;
             if (remoteEP == null) {
-                throw new ProxySocketException(c_LH.c_NNB, ProxySocketExceptionStatus.UnknownError);
+                throw new ProxySocketException(ProxyMessages.c_NNB, ProxySocketExceptionStatus.UnknownError);
             }
             CheckNotDisposed();
             ApplyBypass(remoteEP.Address.ToString(), remoteEP.Port);
@@ -458,7 +458,7 @@ namespace ComponentPro.Net {
                     break;
                 }
             }
-            proxyChannel= c_CH.c_OCB(proxy, socketTimeout, false);
+            proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
             proxyChannel.c_G8C= sendBufferSize;
             proxyChannel.c_F8C= receiveBufferSize;
             return passiveInfo;

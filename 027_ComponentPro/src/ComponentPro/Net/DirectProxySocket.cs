@@ -3,7 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ComponentModel;
 namespace ComponentPro.Net {
-    class c_GH : c_CH, ComponentPro.IAsyncOperationOwner {
+    class DirectProxySocket : ProxyChannel, ComponentPro.IAsyncOperationOwner {
         Socket listenerSocket;
         AsyncOperation ComponentPro.IAsyncOperationOwner.CurrentOperation {
             get {
@@ -47,11 +47,11 @@ namespace ComponentPro.Net {
         /// </summary>
         public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Connect", new ConnectHandler(c_QDB), new object[] { host, IPAddress.None, port }); } public override IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Connect", new ConnectHandler(c_QDB), new object[] { null, remoteEndPoint.Address, remoteEndPoint.Port }); }
         public override IAsyncResult c_W8C(AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Accept", new AcceptHandler(c_CKC)); }
-        public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Listen", new ListenHandler(c_AKC), new object[] { controlSocket }); }
+        public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Listen", new ListenHandler(c_AKC), new object[] { controlSocket }); }
         public override void c_X8C(IAsyncResult asyncResult) { EndAsyncCall(asyncResult, "Connect"); }
         public override void c_Z8C(IAsyncResult asyncResult) { EndAsyncCall(asyncResult, "Accept"); }
         public override IPEndPoint c_Y8C(IAsyncResult asyncResult) { return (IPEndPoint)EndAsyncCall(asyncResult, "Listen"); }
-        delegate void ConnectHandler(string host, IPAddress address, int port); delegate void AcceptHandler(); delegate IPEndPoint ListenHandler(c_CH controlSocket);
+        delegate void ConnectHandler(string host, IPAddress address, int port); delegate void AcceptHandler(); delegate IPEndPoint ListenHandler(ProxyChannel controlSocket);
         internal void c_QDB(string host, IPAddress address, int port) {
             IPEndPoint endPoint;
             if (host != null) {
@@ -79,7 +79,7 @@ namespace ComponentPro.Net {
                 throw new ProxySocketException(ex.Message, ProxySocketExceptionStatus.ConnectionFailed, ex);
             }
         }
-        public IPEndPoint c_AKC(c_CH controlSocket) {
+        public IPEndPoint c_AKC(ProxyChannel controlSocket) {
             try {
                 // The listener uses the same local address as the control socket.
                 IPEndPoint localEndPoint = (IPEndPoint)controlSocket.c_OUB.LocalEndPoint;

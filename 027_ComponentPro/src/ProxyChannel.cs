@@ -9,7 +9,7 @@ using ComponentPro.Net;
 /// Base of the proxy channels (direct, SOCKS4/4a, SOCKS5, HTTP CONNECT): holds the proxy settings
 /// and the inner socket, and runs one Begin/End operation at a time.
 /// </summary>
-internal abstract class c_CH
+internal abstract class ProxyChannel
 {
     private Socket innerSocket;
     private OperationResult currentResult;
@@ -17,9 +17,9 @@ internal abstract class c_CH
     private int sendBufferSize = 8192;
     private int receiveBufferSize = 8192;
 
-    public string c_Z7C;                  // proxy host
+    public string ProxyHost;                  // proxy host
     public int c_A8C;                     // proxy port
-    public string c_W7C = string.Empty;   // user name
+    public string UserName = string.Empty;   // user name
     public string Password = string.Empty;
     public string Domain;
     public ProxyHttpConnectAuthMethod AuthenticationMethod;
@@ -29,21 +29,21 @@ internal abstract class c_CH
     /// <summary>
     /// Creates the channel for the proxy type; a bypassed destination gets a direct channel.
     /// </summary>
-    public static c_CH c_OCB(WebProxyEx proxy, int timeout, bool bypassed)
+    public static ProxyChannel Create(WebProxyEx proxy, int timeout, bool bypassed)
     {
-        c_CH channel;
+        ProxyChannel channel;
         switch (bypassed ? ProxyType.None : proxy.ProxyType)
         {
-            case ProxyType.None: channel = new c_GH(); break;
-            case ProxyType.Socks4: channel = new c_NH(); break;
-            case ProxyType.Socks4A: channel = new c_OH(); break;
+            case ProxyType.None: channel = new DirectProxySocket(); break;
+            case ProxyType.Socks4: channel = new Socks4ProxySocket(); break;
+            case ProxyType.Socks4A: channel = new Socks4aProxySocket(); break;
             case ProxyType.Socks5: channel = new Socks5ProxySocket(); break;
             case ProxyType.HttpConnect: channel = new HttpConnectProxySocket(); break;
-            default: throw new ProxySocketException(c_LH.c_NNB, ProxySocketExceptionStatus.UnknownError);
+            default: throw new ProxySocketException(ProxyMessages.c_NNB, ProxySocketExceptionStatus.UnknownError);
         }
-        channel.c_Z7C = proxy.Server;
+        channel.ProxyHost = proxy.Server;
         channel.c_A8C = proxy.Port;
-        channel.c_W7C = proxy.UserName ?? string.Empty;
+        channel.UserName = proxy.UserName ?? string.Empty;
         channel.Password = proxy.Password ?? string.Empty;
         channel.Domain = proxy.Domain;
         channel.AuthenticationMethod = proxy.AuthenticationMethod;
@@ -141,7 +141,7 @@ internal abstract class c_CH
 
     public abstract IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state);
     public abstract IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state);
-    public abstract IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state);
+    public abstract IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state);
     public abstract IAsyncResult c_W8C(AsyncCallback callback, object state);
 
     public virtual void c_X8C(IAsyncResult asyncResult)
@@ -210,7 +210,7 @@ internal abstract class c_CH
         if (!asyncResult.IsCompleted && !asyncResult.AsyncWaitHandle.WaitOne(wait, false))
         {
             c_ZDB();
-            throw new ProxySocketException(c_LH.c_Q7A, ProxySocketExceptionStatus.Timeout);
+            throw new ProxySocketException(ProxyMessages.c_Q7A, ProxySocketExceptionStatus.Timeout);
         }
     }
 

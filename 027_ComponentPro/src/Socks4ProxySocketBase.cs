@@ -4,14 +4,14 @@ using System.Threading;
 using System.Net.Sockets;
 using ComponentPro.Net;
 
-internal abstract class c_PH: c_CH {
+internal abstract class Socks4ProxySocketBase: ProxyChannel {
     private IPEndPoint boundEndPoint;
     private bool resolveRemotely;
     private byte command;
     private int destinationPort;
     private long destinationAddress= 0x1000000;
     private string destinationHost;
-    public c_PH(bool resolveOnServer): base() {
+    public Socks4ProxySocketBase(bool resolveOnServer): base() {
         resolveRemotely= resolveOnServer;
     }
     public override IAsyncResult c_T8C(string serverName, int serverPort, AsyncCallback callback, object state) {
@@ -24,7 +24,7 @@ internal abstract class c_PH: c_CH {
         destinationHost= serverName;
         c_P8C("Connect", callback, state);
         try {
-            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(c_Z7C, c_A8C);
+            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, c_A8C);
             if (proxyEndPoint != null) {
                 if (!resolveRemotely) {
                     // Resolve IDN punycode before calling DNS methods.
@@ -37,7 +37,7 @@ internal abstract class c_PH: c_CH {
                 }
             } else {
                 // Resolve IDN punycode before calling DNS methods.
-                string hostNameToResolve= c_Z7C;
+                string hostNameToResolve= ProxyHost;
                 hostNameToResolve= ProxySocket.c_S9C(hostNameToResolve);
                 // Resolve the hostname of the proxy.
                 Dns.BeginGetHostEntry(hostNameToResolve, OnProxyHostResolved, null);
@@ -49,7 +49,7 @@ internal abstract class c_PH: c_CH {
     }
     public override IAsyncResult c_T8C(IPEndPoint remoteEP, AsyncCallback callback, object state) {
         if (remoteEP.AddressFamily != AddressFamily.InterNetwork) {
-            throw new NotSupportedException(c_LH.c_FCD);
+            throw new NotSupportedException(ProxyMessages.c_FCD);
         }
         command= 0x01;
         destinationAddress= ProxySocket.c_ACD(remoteEP.Address);
@@ -57,13 +57,13 @@ internal abstract class c_PH: c_CH {
         destinationHost= null;
         c_P8C("Connect", callback, state);
         try {
-            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(c_Z7C, c_A8C);
+            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, c_A8C);
             if (proxyEndPoint != null) {
                 c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
             } else {
                 // Resolve IDN punycode before calling DNS methods.
-                string hostNameToResolve= c_Z7C;
+                string hostNameToResolve= ProxyHost;
                 hostNameToResolve= ProxySocket.c_S9C(hostNameToResolve);
                 // Resolve the hostname of the proxy.
                 Dns.BeginGetHostEntry(hostNameToResolve, OnProxyHostResolved, null);
@@ -73,10 +73,10 @@ internal abstract class c_PH: c_CH {
             throw c_R8C(excp);
         }
     }
-    public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state) {
-        c_PH controlChannel= (c_PH) controlSocket;
+    public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) {
+        Socks4ProxySocketBase controlChannel= (Socks4ProxySocketBase) controlSocket;
         if (controlChannel.boundEndPoint.AddressFamily != AddressFamily.InterNetwork) {
-            throw new NotSupportedException(c_LH.c_FCD);
+            throw new NotSupportedException(ProxyMessages.c_FCD);
         }
         long serverAddress= ProxySocket.c_ACD(controlChannel.boundEndPoint.Address);
         if ((serverAddress & 0xFFFFFF) != 0) {
@@ -115,7 +115,7 @@ internal abstract class c_PH: c_CH {
             try {
                 hostEntry= Dns.EndGetHostEntry(asyncResult);
             } catch (SocketException excp) {
-                throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, excp);
+                throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, excp);
             }
             IPEndPoint proxyEndPoint= ProxySocket.c_S3C(hostEntry, c_A8C);
             if (!resolveRemotely && destinationHost != null) {
@@ -125,7 +125,7 @@ internal abstract class c_PH: c_CH {
                     serverName= ProxySocket.c_S9C(serverName);
                     Dns.BeginGetHostEntry(serverName, OnServerHostResolved, proxyEndPoint);
                 } catch (SocketException excp) {
-                    throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
+                    throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
                 }
                 return;
             }
@@ -143,11 +143,11 @@ internal abstract class c_PH: c_CH {
             try {
                 hostEntry= Dns.EndGetHostEntry(asyncResult);
             } catch (SocketException excp) {
-                throw new ProxySocketException(c_LH.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
+                throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
             }
             IPEndPoint serverEndPoint= ProxySocket.c_S3C(hostEntry, 1);
             if (serverEndPoint.AddressFamily != AddressFamily.InterNetwork) {
-                throw new NotSupportedException(c_LH.c_FCD);
+                throw new NotSupportedException(ProxyMessages.c_FCD);
             }
             destinationAddress= ProxySocket.c_ACD(serverEndPoint.Address);
             destinationHost= null;
@@ -173,7 +173,7 @@ internal abstract class c_PH: c_CH {
         }
     }
     private void SendRequest() {
-        int packetLength= 9 + c_W7C.Length;
+        int packetLength= 9 + UserName.Length;
         if (destinationHost != null) {
             packetLength+= destinationHost.Length + 1;
         }
@@ -189,9 +189,9 @@ internal abstract class c_PH: c_CH {
         packet[5]= (byte) ((destinationAddress >> 8) & 255);
         packet[6]= (byte) ((destinationAddress >> 16) & 255);
         packet[7]= (byte) ((destinationAddress >> 24) & 255);
-        c_M9B.GetBytes(c_W7C, 0, c_W7C.Length, packet, 8);
+        c_M9B.GetBytes(UserName, 0, UserName.Length, packet, 8);
         if (destinationHost != null) {
-            c_M9B.GetBytes(destinationHost, 0, destinationHost.Length, packet, c_W7C.Length + 9);
+            c_M9B.GetBytes(destinationHost, 0, destinationHost.Length, packet, UserName.Length + 9);
         }
         c_OUB.Send(packet);
     }
@@ -206,7 +206,7 @@ internal abstract class c_PH: c_CH {
                 int dataRead= c_OUB.EndReceive(asyncResult);
                 ReceiveExact(packet, dataRead, 8 - dataRead);
                 if (packet[1] != 0x5A) {
-                    throw new ProxySocketException(string.Format(c_LH.c_GCD, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);
+                    throw new ProxySocketException(string.Format(ProxyMessages.c_GCD, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);
                 }
                 boundEndPoint= ParseEndPoint(packet, 2);
                 c_U7C(boundEndPoint);

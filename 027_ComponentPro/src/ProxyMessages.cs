@@ -1,4 +1,4 @@
-internal class c_LH {
+internal class ProxyMessages {
     public const string c_DCD= "Control socket is not connected.";
     public const string c_QBD= "Socket is not connected.";
     public const string c_NNB= "Unsupported protocol.";
