@@ -41,7 +41,7 @@ internal class HttpConnectProxySocket : ProxyChannel
     {
         try
         {
-            IPEndPoint proxyEndPoint = ProxySocket.c_S3C(ProxyHost, c_A8C);
+            IPEndPoint proxyEndPoint = ProxySocket.c_S3C(ProxyHost, ProxyPort);
             if (proxyEndPoint == null)
             {
                 IPHostEntry hostEntry;
@@ -53,7 +53,7 @@ internal class HttpConnectProxySocket : ProxyChannel
                 {
                     throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, ex);
                 }
-                proxyEndPoint = ProxySocket.c_S3C(hostEntry, c_A8C);
+                proxyEndPoint = ProxySocket.c_S3C(hostEntry, ProxyPort);
             }
             c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
             try

@@ -18,7 +18,7 @@ internal abstract class ProxyChannel
     private int receiveBufferSize = 8192;
 
     public string ProxyHost;                  // proxy host
-    public int c_A8C;                     // proxy port
+    public int ProxyPort;                     // proxy port
     public string UserName = string.Empty;   // user name
     public string Password = string.Empty;
     public string Domain;
@@ -42,7 +42,7 @@ internal abstract class ProxyChannel
             default: throw new ProxySocketException(ProxyMessages.c_NNB, ProxySocketExceptionStatus.UnknownError);
         }
         channel.ProxyHost = proxy.Server;
-        channel.c_A8C = proxy.Port;
+        channel.ProxyPort = proxy.Port;
         channel.UserName = proxy.UserName ?? string.Empty;
         channel.Password = proxy.Password ?? string.Empty;
         channel.Domain = proxy.Domain;

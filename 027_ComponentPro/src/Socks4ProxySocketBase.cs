@@ -24,7 +24,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         destinationHost= serverName;
         c_P8C("Connect", callback, state);
         try {
-            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, c_A8C);
+            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, ProxyPort);
             if (proxyEndPoint != null) {
                 if (!resolveRemotely) {
                     // Resolve IDN punycode before calling DNS methods.
@@ -57,7 +57,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         destinationHost= null;
         c_P8C("Connect", callback, state);
         try {
-            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, c_A8C);
+            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, ProxyPort);
             if (proxyEndPoint != null) {
                 c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
@@ -117,7 +117,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             } catch (SocketException excp) {
                 throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, excp);
             }
-            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(hostEntry, c_A8C);
+            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(hostEntry, ProxyPort);
             if (!resolveRemotely && destinationHost != null) {
                 try {
                     // Resolve IDN punycode before calling DNS methods.
