@@ -179,16 +179,16 @@ internal class ImapChannel
 	private Imap owner;
 	private TlsSocket secureSocket;
 
-	c_WF outputFilter;
-	c_YF inputFilter;
+	DeflatingFilter outputFilter;
+	InflatingFilter inputFilter;
 	
 	byte[] inputFilterBuffer;
 	byte[] outputFilterBuffer;
 	
 	public void EnableFilters()
 	{
-		this.outputFilter = new c_WF();
-		this.inputFilter = new c_YF();
+		this.outputFilter = new DeflatingFilter();
+		this.inputFilter = new InflatingFilter();
 		this.inputFilterBuffer = new byte[6 * 0x2000];
 		this.outputFilterBuffer = new byte[0x1000];
 	}
@@ -217,7 +217,7 @@ internal class ImapChannel
 		while (true) {
 			// Polling is skipped while the input filter already reports state c_FM, so data it
 			// holds is returned without waiting on the socket.
-			if (this.inputFilter == null || this.inputFilter.c_EM != c_DG.c_FM) {
+			if (this.inputFilter == null || this.inputFilter.c_EM != DeflateFilterState.c_FM) {
 				bool readReady;
 				while (true) {
 					// Polls in one-second steps, calling owner.CheckTimeout between them, until data is
@@ -237,7 +237,7 @@ internal class ImapChannel
 					received = this.socket.c_WDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
 				}
 				break;
-			} else if (this.inputFilter.c_EM == c_DG.c_TM) {
+			} else if (this.inputFilter.c_EM == DeflateFilterState.c_TM) {
 				// Feeds raw socket data to the filter until its state leaves c_TM or the socket
 				// reports 0 bytes.
 				while (true) {
@@ -250,9 +250,9 @@ internal class ImapChannel
 					if (received == 0) 
 						break;
 					
-					this.inputFilter.c_B3B(this.inputFilterBuffer, 0, received, c_CG.c_AN);
+					this.inputFilter.c_B3B(this.inputFilterBuffer, 0, received, DeflateFilterMode.c_AN);
 					
-					if (this.inputFilter.c_EM != c_DG.c_TM) {
+					if (this.inputFilter.c_EM != DeflateFilterState.c_TM) {
 						break;
 					}
 					owner.CheckTimeout();
@@ -261,13 +261,13 @@ internal class ImapChannel
 			
 			// In the else-if branch the filter is non-null here, since the null case has already
 			// left the loop.
-			if (this.inputFilter.c_EM == c_DG.c_FM) {
+			if (this.inputFilter.c_EM == DeflateFilterState.c_FM) {
 				received = this.inputFilter.c_CZA(data, offset, count);
 				break;
 			}
 			// A filter still in c_TM means the socket returned 0; this becomes the
 			// connection-closed error below.
-			if (this.inputFilter.c_EM == c_DG.c_TM) {
+			if (this.inputFilter.c_EM == DeflateFilterState.c_TM) {
 				received = 0;
 				break;
 			}
@@ -295,10 +295,10 @@ internal class ImapChannel
 			return;
 		}
 		
-		this.outputFilter.c_B3B(data, offset, count, c_CG.c_DH);
+		this.outputFilter.c_B3B(data, offset, count, DeflateFilterMode.c_DH);
 		// Drains every output the filter can produce in outputFilterBuffer-sized chunks before
 		// returning.
-		while (this.outputFilter.c_EM == c_DG.c_FM) {
+		while (this.outputFilter.c_EM == DeflateFilterState.c_FM) {
 			int numRead = this.outputFilter.c_CZA(this.outputFilterBuffer, 0, this.outputFilterBuffer.Length);
 			Send(this.outputFilterBuffer, 0, numRead);
 		}

@@ -330,7 +330,7 @@ namespace ComponentPro.Net.Mail
 
 		private void ReportResponse(string response)
 		{
-			WriteTrace(TraceEventType.Verbose, c_TF.C, response);
+			WriteTrace(TraceEventType.Verbose, MailTraceSource.C, response);
 
 			OnCommandResponse(this, new CommandResponseEventArgs(null, response, asyncOperation));
 		}
@@ -339,14 +339,14 @@ namespace ComponentPro.Net.Mail
 		{
 			string response = ImapUtil.FormatLength(id);
 
-			WriteTrace(TraceEventType.Verbose, c_TF.C, response);
+			WriteTrace(TraceEventType.Verbose, MailTraceSource.C, response);
 
 			OnCommandResponse(this, new CommandResponseEventArgs(null, response, asyncOperation));
 		}
 
 		private void ReportCommand(string command)
 		{
-			WriteTrace(TraceEventType.Verbose, c_TF.B, command);
+			WriteTrace(TraceEventType.Verbose, MailTraceSource.B, command);
 
 			OnCommandResponse(this, new CommandResponseEventArgs(command, null, asyncOperation));
 		}
@@ -355,14 +355,14 @@ namespace ComponentPro.Net.Mail
 		{
 			string command = ImapUtil.FormatLength(id);
 
-			WriteTrace(TraceEventType.Verbose, c_TF.B, command);
+			WriteTrace(TraceEventType.Verbose, MailTraceSource.B, command);
 
 			OnCommandResponse(this, new CommandResponseEventArgs(command, null, asyncOperation));
 		}
 
 		private void ReportStateChange(MailClientState oldState, MailClientState newState)
 		{
-			WriteTrace(TraceEventType.Verbose, c_TF.A,
+			WriteTrace(TraceEventType.Verbose, MailTraceSource.A,
 				  "State changed from '{0}' to '{1}'.",
 				  oldState, newState);
 

@@ -279,8 +279,8 @@ namespace ComponentPro.Net.Mail{
 			if(sslConfig.CommonName == null || sslConfig.CommonName.Length == 0) {
 				sslConfig.CommonName = ServerName;
 			}
-			sslConfig.CertificateRequestHandler = new c_QC(asyncOperation, this, this.OnCertificateRequired);
-			sslConfig.CertificateVerifier = new c_PC(asyncOperation, this, this.OnCertificateReceived);
+			sslConfig.CertificateRequestHandler = new MailClientCertificateSelector(asyncOperation, this, this.OnCertificateRequired);
+			sslConfig.CertificateVerifier = new MailCertificateVerifier(asyncOperation, this, this.OnCertificateReceived);
 			return sslConfig;
 		}
 
@@ -796,7 +796,7 @@ namespace ComponentPro.Net.Mail{
 			return AppendMessage(folder, stream, flags, message.Date, keywords);
 		}
 
-		private void Authenticate(string userName, string password, ImapAuthenticationMethod method, c_QA state) {
+		private void Authenticate(string userName, string password, ImapAuthenticationMethod method, IntegratedLoginContext state) {
 			ImapResponse response;
 			switch(method) {
 			case ImapAuthenticationMethod.Plain:

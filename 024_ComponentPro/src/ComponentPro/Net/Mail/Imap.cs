@@ -106,13 +106,13 @@ namespace ComponentPro.Net.Mail {
 
 		bool idleActive = false;
 		#region Debugging
-		internal void WriteTrace(TraceEventType eventType, c_TF category, string message) {
+		internal void WriteTrace(TraceEventType eventType, MailTraceSource category, string message) {
 			XTrace.Default.WriteLine(this, eventType, category.ToString(), message);
 		}
-		internal void WriteTrace(TraceEventType eventType, c_TF category, string message, byte[] data, int offset, int count) {
+		internal void WriteTrace(TraceEventType eventType, MailTraceSource category, string message, byte[] data, int offset, int count) {
 			XTrace.Default.WriteLine(this, eventType, category.ToString(), message, data, offset, count);
 		}
-		internal void WriteTrace(TraceEventType eventType, c_TF category, string format, params object[] args) {
+		internal void WriteTrace(TraceEventType eventType, MailTraceSource category, string format, params object[] args) {
 			XTrace.Default.WriteLine(this, eventType, category.ToString(), format, args);
 		}
 		#endregion
@@ -122,7 +122,7 @@ namespace ComponentPro.Net.Mail {
 			{
 				if (operationPending) // another operation is being performed. - throw exception
 				{
-					WriteTrace(TraceEventType.Warning, c_TF.A, "Another operation is pending.");
+					WriteTrace(TraceEventType.Warning, MailTraceSource.A, "Another operation is pending.");
 					throw new ImapException("Another operation is pending.", MailClientExceptionStatus.NotFinished);
 				}
 
@@ -140,7 +140,7 @@ namespace ComponentPro.Net.Mail {
 				// and ResetState may already have cleared operationPending during the operation.
 				if (!operationPending && state != MailClientState.Disconnected)
 				{
-					WriteTrace(TraceEventType.Warning, c_TF.A, "Pop3 object is not locked.");
+					WriteTrace(TraceEventType.Warning, MailTraceSource.A, "Pop3 object is not locked.");
 					throw new System.InvalidOperationException("Pop3 object is not locked.");
 				}
 				operationPending = false;
@@ -308,7 +308,7 @@ namespace ComponentPro.Net.Mail {
 		}
 
 		void HandleException(Exception exception) {
-			WriteTrace(TraceEventType.Warning, c_TF.A, exception.ToString());
+			WriteTrace(TraceEventType.Warning, MailTraceSource.A, exception.ToString());
 			// If an operation fails because the object was disposed mid-call, the error is
 			// rethrown as an OperationFailure. Otherwise the original exception is rethrown by the
 			// caller.

@@ -397,32 +397,32 @@ namespace ComponentPro.Net.Mail
 }
 
 /// <summary>The state of a COMPRESS=DEFLATE filter: output waiting (c_FM) or input needed (c_TM).</summary>
-internal enum c_DG
+internal enum DeflateFilterState
 {
     c_TM,
     c_FM,
 }
 
 /// <summary>How a filter takes its input: inflate what arrived (c_AN), or deflate and flush a command (c_DH).</summary>
-internal enum c_CG
+internal enum DeflateFilterMode
 {
     c_AN,
     c_DH,
 }
 
 /// <summary>The deflating (outgoing) filter of COMPRESS=DEFLATE (RFC 4978): raw deflate, flushed per write.</summary>
-internal class c_WF
+internal class DeflatingFilter
 {
     private readonly ICSharpCode.SharpZipLib.Zip.Compression.Deflater deflater = new ICSharpCode.SharpZipLib.Zip.Compression.Deflater(6, true);
     private readonly MemoryStream output = new MemoryStream();
     private int readPosition;
 
-    public c_DG c_EM
+    public DeflateFilterState c_EM
     {
-        get { return readPosition < output.Length ? c_DG.c_FM : c_DG.c_TM; }
+        get { return readPosition < output.Length ? DeflateFilterState.c_FM : DeflateFilterState.c_TM; }
     }
 
-    public void c_B3B(byte[] data, int offset, int count, c_CG mode)
+    public void c_B3B(byte[] data, int offset, int count, DeflateFilterMode mode)
     {
         output.SetLength(0);
         readPosition = 0;
@@ -444,26 +444,26 @@ internal class c_WF
 }
 
 /// <summary>The inflating (incoming) filter of COMPRESS=DEFLATE.</summary>
-internal class c_YF
+internal class InflatingFilter
 {
     private readonly ICSharpCode.SharpZipLib.Zip.Compression.Inflater inflater = new ICSharpCode.SharpZipLib.Zip.Compression.Inflater(true);
     private readonly byte[] pending = new byte[16384];
     private int pendingCount;
     private int pendingOffset;
 
-    public c_DG c_EM
+    public DeflateFilterState c_EM
     {
         get
         {
             if (pendingOffset < pendingCount)
-                return c_DG.c_FM;
+                return DeflateFilterState.c_FM;
             pendingCount = inflater.IsNeedingInput ? 0 : inflater.Inflate(pending);
             pendingOffset = 0;
-            return pendingCount > 0 ? c_DG.c_FM : c_DG.c_TM;
+            return pendingCount > 0 ? DeflateFilterState.c_FM : DeflateFilterState.c_TM;
         }
     }
 
-    public void c_B3B(byte[] data, int offset, int count, c_CG mode)
+    public void c_B3B(byte[] data, int offset, int count, DeflateFilterMode mode)
     {
         byte[] copy = new byte[count];
         Array.Copy(data, offset, copy, 0, count);

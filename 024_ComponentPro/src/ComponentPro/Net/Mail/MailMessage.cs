@@ -1111,7 +1111,7 @@ namespace ComponentPro.Net.Mail
             // signature used by MSG files. Shorter input always takes the MIME path.
             if ((offset == buffer.Length) && (BitConverter.ToInt64(buffer, 0) == -2226271756974174256L))
             {
-                c_YZ msg = new c_YZ();
+                MsgFile msg = new MsgFile();
                 // The MSG reader starts again at position 0, so the stream must support seeking.
                 // The bytes already peeked are not replayed here.
                 if (!input.CanSeek)
@@ -1445,7 +1445,7 @@ namespace ComponentPro.Net.Mail
             {
                 Encoding rtfEncoding = CharsetMap.GetEncoding("eightbit");
                 string rtfText = rtf.Entity.GetText(rtfEncoding);
-                c_Q0 rtfParser = new c_Q0(rtfText);
+                MsgRtfBody rtfParser = new MsgRtfBody(rtfText);
                 // RTF that carries encapsulated HTML is unwrapped directly. That result is then
                 // scanned for cid references like any HTML body.
                 if (rtfParser.c_G6G)
@@ -1475,7 +1475,7 @@ namespace ComponentPro.Net.Mail
                             bool wrappedByOleStream;
                             using (Stream stream = attachment.GetContentStream())
                             {
-                                wrappedByOleStream = c_VY.c_M6G(stream);
+                                wrappedByOleStream = MsgAttachment.c_M6G(stream);
                             }
 
                             if (wrappedByOleStream)
@@ -1532,7 +1532,7 @@ namespace ComponentPro.Net.Mail
                             bool wrappedByOleStream;
                             using (Stream stream = attachment.GetContentStream())
                             {
-                                wrappedByOleStream = c_VY.c_M6G(stream);
+                                wrappedByOleStream = MsgAttachment.c_M6G(stream);
                             }
 
                             if (wrappedByOleStream)
@@ -1733,7 +1733,7 @@ namespace ComponentPro.Net.Mail
 
             // The file is opened only after the format has been checked. An invalid format
             // therefore never creates or truncates the file.
-            Stream output = c_OA.c_U4A(fileName, (message, error) => new MailException(message, error));
+            Stream output = MailFileHelper.c_U4A(fileName, (message, error) => new MailException(message, error));
             try
             {
                 if (parentPart == null)
@@ -1750,10 +1750,10 @@ namespace ComponentPro.Net.Mail
 
         private void SaveMsg(Stream output, MailFormat format)
         {
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (MsgFile, MapiPropertyId, MsgPropertyCollection, MsgAttachment, ...) is not written (see README, Mail)
             try
             {
-                c_YZ msg = this.CreateMsg(format);
+                MsgFile msg = this.CreateMsg(format);
                 msg.Save(output);
             }
             catch (OpenMcdf.FileFormatException exception)
@@ -1769,10 +1769,10 @@ namespace ComponentPro.Net.Mail
 #endif
         }
 
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
-        private c_YZ CreateMsg(MailFormat format)
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (MsgFile, MapiPropertyId, MsgPropertyCollection, MsgAttachment, ...) is not written (see README, Mail)
+        private MsgFile CreateMsg(MailFormat format)
         {
-            c_YZ msg = new c_YZ();
+            MsgFile msg = new MsgFile();
             if (format == MailFormat.OutlookMsg)
                 msg.c_S6G = true;
 
@@ -1840,17 +1840,17 @@ namespace ComponentPro.Net.Mail
                     SetMsgCharset(msg, textPart.Charset);
 
                 if (htmlPart != null && htmlPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.DD, htmlPart.ContentIdentifier.Id);
+                    msg.c_A7G.c_B7G<string>(MapiPropertyId.DD, htmlPart.ContentIdentifier.Id);
                 else if (rtfPart != null && rtfPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.DD, rtfPart.ContentIdentifier.Id);
+                    msg.c_A7G.c_B7G<string>(MapiPropertyId.DD, rtfPart.ContentIdentifier.Id);
                 else if (textPart != null && textPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.DD, textPart.ContentIdentifier.Id);
+                    msg.c_A7G.c_B7G<string>(MapiPropertyId.DD, textPart.ContentIdentifier.Id);
                 if (htmlPart != null && htmlPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.ED, htmlPart.ContentLocation);
+                    msg.c_A7G.c_B7G<string>(MapiPropertyId.ED, htmlPart.ContentLocation);
                 else if (rtfPart != null && rtfPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.ED, rtfPart.ContentLocation);
+                    msg.c_A7G.c_B7G<string>(MapiPropertyId.ED, rtfPart.ContentLocation);
                 else if (textPart != null && textPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.ED, textPart.ContentLocation);
+                    msg.c_A7G.c_B7G<string>(MapiPropertyId.ED, textPart.ContentLocation);
 
                 if (textPart != null)
                 {
@@ -1908,16 +1908,16 @@ namespace ComponentPro.Net.Mail
                         {
                             // Attached messages are converted recursively. Their title falls back
                             // to the name, then the subject, then the description.
-                            c_YZ embeddedPstMsg = embeddedMsg.CreateMsg(format);
+                            MsgFile embeddedPstMsg = embeddedMsg.CreateMsg(format);
                             if (String.IsNullOrEmpty(title))
                             {
                                 title = embeddedPstMsg.Subject;
                                 if (String.IsNullOrEmpty(title))
                                     title = at.ContentDescription;
                             }
-                            c_VY embeddedMessage = msg.c_K7G.Add(embeddedPstMsg, title);
+                            MsgAttachment embeddedMessage = msg.c_K7G.Add(embeddedPstMsg, title);
                             if (!at.c_S0G)
-                                embeddedMessage.c_A7G.Add(c_GZ.AC, at.FileName);
+                                embeddedMessage.c_A7G.Add(MapiPropertyId.AC, at.FileName);
                         }
                         else
                         {
@@ -1936,7 +1936,7 @@ namespace ComponentPro.Net.Mail
                 msg.c_N7G = this.Date.UniversalTime;
             // Delivery time comes from X-Outlook-MessageDeliveryDate when that parses. Otherwise
             // the Received date is used.
-            if (!CopyDateHeaderToProperty(msg, c_GZ.GL, "X-Outlook-MessageDeliveryDate")
+            if (!CopyDateHeaderToProperty(msg, MapiPropertyId.GL, "X-Outlook-MessageDeliveryDate")
                 && (this.Headers["received"] != null) && (this.ReceivedDate != null))
                 msg.c_P7G = this.ReceivedDate.UniversalTime;
             if (this.Sender != null)
@@ -1953,9 +1953,9 @@ namespace ComponentPro.Net.Mail
             }
             else
             {
-                this.CopyHeaderToProperty(msg, c_GZ.MV, "X-Outlook-SenderName");
-                this.CopyHeaderToProperty(msg, c_GZ.FV, "X-Outlook-SenderAddressType");
-                this.CopyHeaderToProperty(msg, c_GZ.GV, "X-Outlook-SenderEmailAddress");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.MV, "X-Outlook-SenderName");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.FV, "X-Outlook-SenderAddressType");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.GV, "X-Outlook-SenderEmailAddress");
             }
             if (this.From.Count > 0)
             {
@@ -1964,21 +1964,21 @@ namespace ComponentPro.Net.Mail
             }
             else
             {
-                this.CopyHeaderToProperty(msg, c_GZ.YV, "X-Outlook-SentRepresentingName");
-                this.CopyHeaderToProperty(msg, c_GZ.UV, "X-Outlook-SentRepresentingAddressType");
-                this.CopyHeaderToProperty(msg, c_GZ.VV, "X-Outlook-SentRepresentingEmailAddress");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.YV, "X-Outlook-SentRepresentingName");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.UV, "X-Outlook-SentRepresentingAddressType");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.VV, "X-Outlook-SentRepresentingEmailAddress");
             }
             for (int i = 0; i < this.To.Count; i++)
             {
-                msg.c_V7G.Add(c_EZ.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
+                msg.c_V7G.Add(MapiRecipientType.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
             }
             for (int i = 0; i < this.Cc.Count; i++)
             {
-                msg.c_V7G.Add(c_EZ.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
+                msg.c_V7G.Add(MapiRecipientType.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
             }
             for (int i = 0; i < this.Bcc.Count; i++)
             {
-                msg.c_V7G.Add(c_EZ.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
+                msg.c_V7G.Add(MapiRecipientType.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
             }
 
             MemoryStream memory = new MemoryStream();
@@ -2018,24 +2018,24 @@ namespace ComponentPro.Net.Mail
             msg.c_V3G = (c_SZ)this.c_V3G;
             msg.c_Z7G = (this.Headers.GetRaw("X-Unsent") == "1");
 
-            this.CopyIntHeaderToProperty(msg, c_GZ.MM, "X-Outlook-LastVerbExecuted");
-            this.CopyDateHeaderToProperty(msg, c_GZ.LM, "X-Outlook-LastVerbExecutionTime");
-            this.CopyIntHeaderToProperty(msg, c_GZ.HJ, "X-Outlook-IconIndex");
-            this.CopyHeaderToProperty(msg, c_GZ.PO, "X-Outlook-OriginalSubject");
-            this.CopyHeaderToProperty(msg, c_GZ.AS, "X-Outlook-ReportText");
-            this.CopyDateHeaderToProperty(msg, c_GZ.BS, "X-Outlook-ReportTime");
-            this.CopyDateHeaderToProperty(msg, c_GZ.QO, "X-Outlook-OriginalSubmitTime");
-            this.CopyDateHeaderToProperty(msg, c_GZ.UN, "X-Outlook-OriginalDeliveryTime");
-            this.CopyHeaderToProperty(msg, c_GZ.YN, "X-Outlook-OriginalDisplayTo");
-            this.CopyHeaderToProperty(msg, c_GZ.WN, "X-Outlook-OriginalDisplayCc");
-            this.CopyHeaderToProperty(msg, c_GZ.VN, "X-Outlook-OriginalDisplayBcc");
-            this.CopyHeaderToProperty(msg, c_GZ.XN, "X-Outlook-OriginalDisplayName");
-            this.CopyHeaderToProperty(msg, c_GZ.NO, "X-Outlook-OriginalSentRepresentingName");
-            this.CopyHeaderToProperty(msg, c_GZ.KO, "X-Outlook-OriginalRepresentingAddressType");
-            this.CopyHeaderToProperty(msg, c_GZ.MO, "X-Outlook-OriginalRepresentingEmailAddress");
-            this.CopyHeaderToProperty(msg, c_GZ.GO, "X-Outlook-OriginalSenderName");
-            this.CopyHeaderToProperty(msg, c_GZ.DO, "X-Outlook-OriginalSenderAddressType");
-            this.CopyHeaderToProperty(msg, c_GZ.EO, "X-Outlook-OriginalSenderEmailAddress");
+            this.CopyIntHeaderToProperty(msg, MapiPropertyId.MM, "X-Outlook-LastVerbExecuted");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.LM, "X-Outlook-LastVerbExecutionTime");
+            this.CopyIntHeaderToProperty(msg, MapiPropertyId.HJ, "X-Outlook-IconIndex");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.PO, "X-Outlook-OriginalSubject");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.AS, "X-Outlook-ReportText");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.BS, "X-Outlook-ReportTime");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.QO, "X-Outlook-OriginalSubmitTime");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.UN, "X-Outlook-OriginalDeliveryTime");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.YN, "X-Outlook-OriginalDisplayTo");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.WN, "X-Outlook-OriginalDisplayCc");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.VN, "X-Outlook-OriginalDisplayBcc");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.XN, "X-Outlook-OriginalDisplayName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.NO, "X-Outlook-OriginalSentRepresentingName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.KO, "X-Outlook-OriginalRepresentingAddressType");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.MO, "X-Outlook-OriginalRepresentingEmailAddress");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.GO, "X-Outlook-OriginalSenderName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.DO, "X-Outlook-OriginalSenderAddressType");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.EO, "X-Outlook-OriginalSenderEmailAddress");
 
             if (this.Headers["Keywords"] != null && this.Headers["Keywords"].Value != null)
             {
@@ -2044,19 +2044,19 @@ namespace ComponentPro.Net.Mail
                 // "a, b,,c" gives [a, b, c].
                 string[] keywords = keywordText.Split(new string[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
                 if (keywords.Length > 0)
-                    msg.c_B8G("Keywords", c_KZ.C, keywords);
+                    msg.c_B8G("Keywords", MapiNameKind.C, keywords);
             }
             return msg;
         }
 
-        private void CopyHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        private void CopyHeaderToProperty(MsgFile msg, MapiPropertyId tag, string headerName)
         {
             string value = this.Headers.GetRaw(headerName);
             if (value != null)
                 msg.c_A7G.Add(tag, value);
         }
 
-        private void CopyIntHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        private void CopyIntHeaderToProperty(MsgFile msg, MapiPropertyId tag, string headerName)
         {
             int value;
             // A missing or non-numeric header is skipped. TryParse returns false for null.
@@ -2064,7 +2064,7 @@ namespace ComponentPro.Net.Mail
                 msg.c_A7G.Add(tag, value);
         }
 
-        private bool CopyDateHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        private bool CopyDateHeaderToProperty(MsgFile msg, MapiPropertyId tag, string headerName)
         {
             DateTime value;
             if (DateTime.TryParse(this.Headers.GetRaw(headerName), out value))
@@ -2075,7 +2075,7 @@ namespace ComponentPro.Net.Mail
             return false;
         }
 
-        private void AddMsgAttachment(c_YZ msg, AttachmentBase attachment, string fileName, string displayName)
+        private void AddMsgAttachment(MsgFile msg, AttachmentBase attachment, string fileName, string displayName)
         {
             string mediaType = attachment.MediaType;
             string charset = attachment.ContentType.CharSet;
@@ -2100,7 +2100,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-        private void SetMsgCharset(c_YZ msg, Encoding charset)
+        private void SetMsgCharset(MsgFile msg, Encoding charset)
         {
             // For the Outlook MSG format the charset is stored as a code page, and for TNEF as an
             // Encoding.
@@ -2154,7 +2154,7 @@ namespace ComponentPro.Net.Mail
             return part;
         }
 
-        private void LoadFrom(c_YZ msg)
+        private void LoadFrom(MsgFile msg)
         {
             this.Initialize();
             string messageClass = null;
@@ -2163,7 +2163,7 @@ namespace ComponentPro.Net.Mail
 
             if (lowerClass == "ipm.note.smime" || lowerClass == "ipm.note.secure")
             {
-                c_VY securedAttachment = this.FindSecuredAttachment(msg);
+                MsgAttachment securedAttachment = this.FindSecuredAttachment(msg);
                 byte[] securedData = (byte[])securedAttachment.c_PUD;
                 string transferEncoding = msg.c_A7G.c_Q8G<string>("content-transfer-encoding");
                 // The attachment is checked for signed data first and then for enveloped data.
@@ -2196,7 +2196,7 @@ namespace ComponentPro.Net.Mail
             }
             else if (lowerClass == "ipm.note.secure.sign" || lowerClass == "ipm.note.smime.multipartsigned")
             {
-                c_VY signedAttachment = this.FindSecuredAttachment(msg);
+                MsgAttachment signedAttachment = this.FindSecuredAttachment(msg);
                 MemoryStream signedStream = new MemoryStream((byte[])signedAttachment.c_PUD, false);
                 MimeEntity signedContent = this.ParseMimePart(signedStream);
                 this.ProcessContent(signedContent);
@@ -2206,21 +2206,21 @@ namespace ComponentPro.Net.Mail
             {
                 if (lowerClass == "report.ipm.note.ipnrn" && (this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
                 {
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.PO, "X-Outlook-OriginalSubject");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.AS, "X-Outlook-ReportText");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.BS, "X-Outlook-ReportTime");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.QO, "X-Outlook-OriginalSubmitTime");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.UN, "X-Outlook-OriginalDeliveryTime");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.YN, "X-Outlook-OriginalDisplayTo");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.WN, "X-Outlook-OriginalDisplayCc");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.VN, "X-Outlook-OriginalDisplayBcc");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.XN, "X-Outlook-OriginalDisplayName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.NO, "X-Outlook-OriginalSentRepresentingName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.KO, "X-Outlook-OriginalRepresentingAddressType");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.MO, "X-Outlook-OriginalRepresentingEmailAddress");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.GO, "X-Outlook-OriginalSenderName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.DO, "X-Outlook-OriginalSenderAddressType");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.EO, "X-Outlook-OriginalSenderEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.PO, "X-Outlook-OriginalSubject");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.AS, "X-Outlook-ReportText");
+                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.BS, "X-Outlook-ReportTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.QO, "X-Outlook-OriginalSubmitTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.UN, "X-Outlook-OriginalDeliveryTime");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.YN, "X-Outlook-OriginalDisplayTo");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.WN, "X-Outlook-OriginalDisplayCc");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.VN, "X-Outlook-OriginalDisplayBcc");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.XN, "X-Outlook-OriginalDisplayName");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.NO, "X-Outlook-OriginalSentRepresentingName");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.KO, "X-Outlook-OriginalRepresentingAddressType");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.MO, "X-Outlook-OriginalRepresentingEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.GO, "X-Outlook-OriginalSenderName");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.DO, "X-Outlook-OriginalSenderAddressType");
+                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.EO, "X-Outlook-OriginalSenderEmailAddress");
                 }
                 if (lowerClass != "ipm.note")
                     messageClass = msg.c_X6G;
@@ -2236,7 +2236,7 @@ namespace ComponentPro.Net.Mail
                 // Fallbacks run when the plain text is missing or when the format is not MSG.
                 if (!msg.c_S6G || text == null)
                 {
-                    if (msg.c_A7G.c_V8G<bool>(c_GZ.QS) && msg.c_W8G() != null)
+                    if (msg.c_A7G.c_V8G<bool>(MapiPropertyId.QS) && msg.c_W8G() != null)
                     {
                         text = msg.c_W8G();
                     }
@@ -2258,7 +2258,7 @@ namespace ComponentPro.Net.Mail
                 }
                 else if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && (this.config & MimeOptions.NoRtfConversion) == 0)
                 {
-                    html = msg.c_Q0.c_J6G();
+                    html = msg.MsgRtfBody.c_J6G();
                     if (html == null)
                         html = string.Empty;
                     else
@@ -2267,21 +2267,21 @@ namespace ComponentPro.Net.Mail
 
                 if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && msg.c_C9G() == null)
                 {
-                    if (msg.c_Q0.c_D9G)
+                    if (msg.MsgRtfBody.c_D9G)
                     {
                         // RTF is kept as an application/rtf attachment unless flag X asks for it
                         // as an alternate view.
                         if ((this.config & MimeOptions.RtfBodyAsAlternateView) == 0)
                         {
-                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.c_A7G.c_V8G<string>(c_GZ.DD), msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.c_A7G.c_V8G<string>(MapiPropertyId.DD), msg.c_A7G.c_V8G<string>(MapiPropertyId.ED));
                         }
                         else
                         {
                             AlternateView rtfView = new AlternateView(new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), "application/rtf");
-                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.DD)))
-                                rtfView.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(c_GZ.DD));
-                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.ED)))
-                                rtfView.ContentLocation = (msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(MapiPropertyId.DD)))
+                                rtfView.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(MapiPropertyId.DD));
+                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(MapiPropertyId.ED)))
+                                rtfView.ContentLocation = (msg.c_A7G.c_V8G<string>(MapiPropertyId.ED));
                             this.alternateViews.Add(rtfView);
                         }
                     }
@@ -2294,26 +2294,26 @@ namespace ComponentPro.Net.Mail
                 int attachmentIndex = 0;
                 for (int i = 0; i < msg.c_K7G.Count; i++)
                 {
-                    c_VY item = msg.c_K7G[i];
+                    MsgAttachment item = msg.c_K7G[i];
                     if (!item.c_G9G)
                     {
-                        if (item.c_H9G != c_JZ.U)
+                        if (item.c_H9G != MapiValueType.U)
                         {
                             // Attachments of type B, or of type M with no data, are skipped. Any
                             // other non-binary attachment is an error.
-                            if (item.c_H9G == c_JZ.B || (item.c_H9G == c_JZ.M && item.c_PUD == null))
+                            if (item.c_H9G == MapiValueType.B || (item.c_H9G == MapiValueType.M && item.c_PUD == null))
                                 continue;
-                            if (item.c_H9G != c_JZ.M || !(item.c_PUD is byte[]))
+                            if (item.c_H9G != MapiValueType.M || !(item.c_PUD is byte[]))
                                 throw new MailException("Attachment content is not binary.");
                         }
 
                         byte[] data = (byte[])item.c_PUD;
-                        bool inline = item.c_A7G.c_V8G<bool>(c_GZ.GC);
-                        string contentId = item.c_A7G.c_V8G<string>(c_GZ.UB);
-                        string contentLocation = item.c_A7G.c_V8G<string>(c_GZ.VB);
+                        bool inline = item.c_A7G.c_V8G<bool>(MapiPropertyId.GC);
+                        string contentId = item.c_A7G.c_V8G<string>(MapiPropertyId.UB);
+                        string contentLocation = item.c_A7G.c_V8G<string>(MapiPropertyId.VB);
                         if (contentLocation != null)
                             contentLocation = (contentLocation);
-                        string mimeTag = item.c_A7G.c_V8G<string>(c_GZ.MC);
+                        string mimeTag = item.c_A7G.c_V8G<string>(MapiPropertyId.MC);
                         ContentType contentType = mimeTag == null ? null : new Header("Content-type", mimeTag).Value as ContentType;
                         // A missing or invalid MIME tag becomes application/octet-stream.
                         if (contentType == null)
@@ -2322,7 +2322,7 @@ namespace ComponentPro.Net.Mail
                             contentType = new ContentType("application/octet-stream");
 
                         string mediaType = contentType.MediaType;
-                        string charset = item.c_A7G.c_V8G<string>(c_GZ.KX);
+                        string charset = item.c_A7G.c_V8G<string>(MapiPropertyId.KX);
                         if (charset != null)
                         {
                             contentType.CharSet = charset;
@@ -2436,31 +2436,31 @@ namespace ComponentPro.Net.Mail
             else
                 this.Headers.Remove("X-Unsent");
 
-            this.CopyPropertyToHeader<int?>(msg.c_A7G, c_GZ.MM, "X-Outlook-LastVerbExecuted");
-            this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.LM, "X-Outlook-LastVerbExecutionTime", "{0:r}");
+            this.CopyPropertyToHeader<int?>(msg.c_A7G, MapiPropertyId.MM, "X-Outlook-LastVerbExecuted");
+            this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.LM, "X-Outlook-LastVerbExecutionTime", "{0:r}");
             // An icon index of -1 is treated as absent and produces no header.
-            this.CopyPropertyToHeader<int?>(msg.c_A7G, c_GZ.HJ, "X-Outlook-IconIndex", (object)(-1));
+            this.CopyPropertyToHeader<int?>(msg.c_A7G, MapiPropertyId.HJ, "X-Outlook-IconIndex", (object)(-1));
 
             if ((this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
             {
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.YV, "X-Outlook-SentRepresentingName");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.UV, "X-Outlook-SentRepresentingAddressType");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.VV, "X-Outlook-SentRepresentingEmailAddress");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.MV, "X-Outlook-SenderName");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.FV, "X-Outlook-SenderAddressType");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.GV, "X-Outlook-SenderEmailAddress");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.OV, "X-Outlook-SenderSmtpAddress");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.YV, "X-Outlook-SentRepresentingName");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.UV, "X-Outlook-SentRepresentingAddressType");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.VV, "X-Outlook-SentRepresentingEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.MV, "X-Outlook-SenderName");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.FV, "X-Outlook-SenderAddressType");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.GV, "X-Outlook-SenderEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.OV, "X-Outlook-SenderSmtpAddress");
 
                 for (int i = 0; i < msg.c_V7G.Count; i++)
                 {
-                    c_F0 recipient = msg.c_V7G[i];
+                    MsgRecipient recipient = msg.c_V7G[i];
                     string key = string.Format("X-Outlook-Recipient{0}-Type", i);
-                    this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.c_EZ)));
+                    this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.MapiRecipientType)));
 
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.WF, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.QP, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.c_A7G, MapiPropertyId.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
+                    this.CopyPropertyToHeader<string>(recipient.c_A7G, MapiPropertyId.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
+                    this.CopyPropertyToHeader<string>(recipient.c_A7G, MapiPropertyId.WF, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.c_A7G, MapiPropertyId.QP, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
                 }
             }
 
@@ -2483,17 +2483,17 @@ namespace ComponentPro.Net.Mail
             // Named string properties that do not clash with existing or content headers become
             // headers. Names containing ':' are skipped, because they cannot form a valid header
             // line.
-            foreach (c_D0 property in msg.c_A7G)
+            foreach (MsgProperty property in msg.c_A7G)
             {
-                if ((property.Kind == c_FZ.C) && (property.c_S9G.c_T9G == c_KZ.D))
+                if ((property.Kind == MapiPropertyKind.C) && (property.MapiPropertyName.c_T9G == MapiNameKind.D))
                 {
                     string header = property.FileName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                     if ((this.Headers[header] == null) && (header.IndexOf(':') < 0) && !header.StartsWith("content-"))
                     {
                         switch (property.c_H9G)
                         {
-                            case c_JZ.N:
-                            case c_JZ.O:
+                            case MapiValueType.N:
+                            case MapiValueType.O:
                                 this.Headers[header] = new Header(header, (object)(property.c_ZNC.ToString()));
                                 break;
                         }
@@ -2507,14 +2507,14 @@ namespace ComponentPro.Net.Mail
         /// with 3 attachments the keys are MaxValue-3 to MaxValue-1, which never overflows. If two
         /// attachments share a key, the later one replaces the earlier.
         /// </summary>
-        private static Dictionary<int, int> GetRtfAttachmentOrder(c_YZ msg)
+        private static Dictionary<int, int> GetRtfAttachmentOrder(MsgFile msg)
         {
             int defaultPosition = int.MaxValue - msg.c_K7G.Count;
             SortedList<int, int> list = new SortedList<int, int>();
             for (int j = 0; j < msg.c_K7G.Count; j++)
             {
-                c_VY item = msg.c_K7G[j];
-                int key = item.c_A7G.c_V8G<int>(c_GZ.PR, defaultPosition++);
+                MsgAttachment item = msg.c_K7G[j];
+                int key = item.c_A7G.c_V8G<int>(MapiPropertyId.PR, defaultPosition++);
                 list[key] = j;
             }
             Dictionary<int, int> dictionary = new Dictionary<int, int>();
@@ -2526,7 +2526,7 @@ namespace ComponentPro.Net.Mail
             }
             return dictionary;
         }
-        private void ApplyMsgHeaders(c_YZ msg)
+        private void ApplyMsgHeaders(MsgFile msg)
         {
             if (msg.c_Y7G != null)
             {
@@ -2555,7 +2555,7 @@ namespace ComponentPro.Net.Mail
                     }
                     else
                     {
-                        string owner = msg.c_A7G.c_V8G<string>(c_GZ.JM);
+                        string owner = msg.c_A7G.c_V8G<string>(MapiPropertyId.JM);
                         if ((owner != null) && (owner.IndexOf('@') > 0))
                             this.From = new MailAddress(owner);
                     }
@@ -2575,23 +2575,23 @@ namespace ComponentPro.Net.Mail
             bool hasCc = Headers["cc"] != null;
             bool hasBcc = Headers["bcc"] != null;
 
-            foreach (c_F0 recipient in msg.c_V7G)
+            foreach (MsgRecipient recipient in msg.c_V7G)
             {
                 MailAddress address = new MailAddress(recipient.c_DAH, recipient.c_EAH);
 
-                switch (recipient.c_EZ)
+                switch (recipient.MapiRecipientType)
                 {
-                    case c_EZ.B:
+                    case MapiRecipientType.B:
                         if (!hasTo)
                             this.To.Add(address);
                         break;
 
-                    case c_EZ.C:
+                    case MapiRecipientType.C:
                         if (!hasCc)
                             this.Cc.Add(address);
                         break;
 
-                    case c_EZ.D:
+                    case MapiRecipientType.D:
                         if (!hasBcc)
                             this.Bcc.Add(address);
                         break;
@@ -2603,7 +2603,7 @@ namespace ComponentPro.Net.Mail
             if ((Headers["date"] == null) && (msg.c_N7G != null))
                 this.Date = new MailDateTime(msg.c_N7G.Value.ToLocalTime());
             if ((Headers["received"] == null) && (msg.c_P7G != null))
-                this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
+                this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
             if ((Headers["message-id"] == null) && (msg.MessageId != null))
                 this.MessageIdentifier = new MessageIdentifier(msg.MessageId);
             this.Priority = (MailPriority)msg.Priority;
@@ -2626,42 +2626,42 @@ namespace ComponentPro.Net.Mail
             }
             return builder.ToString().Trim();
         }
-        private string RecipientTypeName(c_EZ type)
+        private string RecipientTypeName(MapiRecipientType type)
         {
             switch (type)
             {
-                case c_EZ.B:
+                case MapiRecipientType.B:
                     return "To";
 
-                case c_EZ.C:
+                case MapiRecipientType.C:
                     return "Cc";
 
-                case c_EZ.D:
+                case MapiRecipientType.D:
                     return "Bcc";
             }
             // An unknown recipient type is written as its number.
             return ((int)type).ToString();
         }
-        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName)
+        private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName)
         {
             this.CopyPropertyToHeader<T>(properties, tag, headerName, "{0}", null);
         }
-        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, object ignoredValue)
+        private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName, object ignoredValue)
         {
             this.CopyPropertyToHeader<T>(properties, tag, headerName, "{0}", ignoredValue);
         }
-        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, string format)
+        private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName, string format)
         {
             this.CopyPropertyToHeader<T>(properties, tag, headerName, format, null);
         }
-        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, string format, object ignoredValue)
+        private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName, string format, object ignoredValue)
         {
             T local = properties.c_V8G<T>(tag);
             // A missing value, or one equal to ignoredValue, adds no header.
             if ((local != null) && !local.Equals(ignoredValue))
                 this.Headers[headerName] = new Header(headerName, (object)(string.Format(format, local)));
         }
-        private AlternateView AddAlternateView(AlternateViewCollection views, c_YZ msg, string content, string mediaType, Encoding encoding)
+        private AlternateView AddAlternateView(AlternateViewCollection views, MsgFile msg, string content, string mediaType, Encoding encoding)
         {
             AlternateView item = new AlternateView();
             // Trailing NUL characters from the MSG string are removed.
@@ -2670,10 +2670,10 @@ namespace ComponentPro.Net.Mail
             // is present, because they belong to the HTML view.
             if ((mediaType != "text/plain") || (msg.c_A9G == null))
             {
-                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.DD)))
-                    item.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(c_GZ.DD));
-                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.ED)))
-                    item.ContentLocation = (msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(MapiPropertyId.DD)))
+                    item.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(MapiPropertyId.DD));
+                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(MapiPropertyId.ED)))
+                    item.ContentLocation = (msg.c_A7G.c_V8G<string>(MapiPropertyId.ED));
             }
             views.Add(item);
             return item;
@@ -2690,11 +2690,11 @@ namespace ComponentPro.Net.Mail
                 item.ContentLocation = contentLocation;
             collection.Add(item);
         }
-        private c_VY FindSecuredAttachment(c_YZ msg)
+        private MsgAttachment FindSecuredAttachment(MsgFile msg)
         {
             if (msg.c_K7G.Count == 0)
                 throw new MailException("Secured content not found.");
-            c_VY item = null;
+            MsgAttachment item = null;
             // A single attachment is taken as the secured part. Among several, the first binary
             // part tagged pkcs7-mime or multipart/signed wins. Failing that, the last binary part
             // with no tag is used.
@@ -2704,11 +2704,11 @@ namespace ComponentPro.Net.Mail
             }
             else
             {
-                foreach (c_VY candidate in msg.c_K7G)
+                foreach (MsgAttachment candidate in msg.c_K7G)
                 {
-                    if (candidate.c_H9G == c_JZ.U)
+                    if (candidate.c_H9G == MapiValueType.U)
                     {
-                        string mimeTag = candidate.c_A7G.c_V8G<string>(c_GZ.MC);
+                        string mimeTag = candidate.c_A7G.c_V8G<string>(MapiPropertyId.MC);
                         if (mimeTag != null)
                         {
                             if (mimeTag.Equals("application/pkcs7-mime", StringComparison.InvariantCultureIgnoreCase) || mimeTag.Equals("multipart/signed", StringComparison.InvariantCultureIgnoreCase))
@@ -2726,48 +2726,48 @@ namespace ComponentPro.Net.Mail
                 if (item == null)
                     throw new MailException("Secured content not found.");
             }
-            if (item.c_H9G != c_JZ.U)
+            if (item.c_H9G != MapiValueType.U)
                 throw new MailException("Secured content is not binary.");
             return item;
         }
-        private static string GetAttachmentFileName(c_C0 properties, bool useDisplayName)
+        private static string GetAttachmentFileName(MsgPropertyCollection properties, bool useDisplayName)
         {
             string fileName = MailMessage.GetRawAttachmentFileName(properties, useDisplayName);
             if (fileName == null)
                 return null;
             return fileName.Trim();
         }
-        private static string GetRawAttachmentFileName(c_C0 properties, bool useDisplayName)
+        private static string GetRawAttachmentFileName(MsgPropertyCollection properties, bool useDisplayName)
         {
-            c_D0 prop = properties[c_GZ.CC];
+            MsgProperty prop = properties[MapiPropertyId.CC];
             if (prop != null)
                 return (string)prop.c_ZNC;
-            prop = properties[c_GZ.DC];
+            prop = properties[MapiPropertyId.DC];
             if (prop != null)
                 return Path.GetFileName((string)prop.c_ZNC);
-            prop = properties[c_GZ.AC];
+            prop = properties[MapiPropertyId.AC];
             if (prop != null)
                 return (string)prop.c_ZNC;
-            prop = properties[c_GZ.NC];
+            prop = properties[MapiPropertyId.NC];
             if (prop != null)
                 return Path.GetFileName((string)prop.c_ZNC);
-            prop = properties[c_GZ.TC];
+            prop = properties[MapiPropertyId.TC];
             if (prop != null)
                 return Path.GetFileName((string)prop.c_ZNC);
             if (useDisplayName)
                 return MailMessage.GetAttachmentDisplayName(properties);
             return null;
         }
-        private static string GetAttachmentDisplayName(c_C0 properties)
+        private static string GetAttachmentDisplayName(MsgPropertyCollection properties)
         {
             string attachmentFriendlyName = MailMessage.GetRawAttachmentDisplayName(properties);
             if (attachmentFriendlyName == null)
                 return null;
             return attachmentFriendlyName.Trim();
         }
-        private static string GetRawAttachmentDisplayName(c_C0 properties)
+        private static string GetRawAttachmentDisplayName(MsgPropertyCollection properties)
         {
-            c_D0 prop = properties[c_GZ.QF];
+            MsgProperty prop = properties[MapiPropertyId.QF];
             if (prop == null)
                 return null;
             string name = ((string)prop.c_ZNC).Trim();

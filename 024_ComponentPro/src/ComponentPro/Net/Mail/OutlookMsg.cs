@@ -4,15 +4,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
-// The Outlook .msg reader MailMessage.Load calls (its c_YZ message with the property bag c_C0, properties c_D0,
-// attachments c_VY, recipients c_F0 and the enums of tags, types and kinds), written from MailMessage's calls: an .msg
+// The Outlook .msg reader MailMessage.Load calls (its MsgFile message with the property bag MsgPropertyCollection, properties MsgProperty,
+// attachments MsgAttachment, recipients MsgRecipient and the enums of tags, types and kinds), written from MailMessage's calls: an .msg
 // file is an OLE compound file (read with OpenMcdf) whose MAPI properties stand in "__properties_version1.0" and
 // "__substg1.0_TTTTPPPP" streams, with storages for recipients, attachments and named properties ([MS-OXMSG]). The
 // property ids are those of [MS-OXPROPS].
 namespace ComponentPro.Net.Mail
 {
     /// <summary>The MAPI properties MailMessage reads (their 16-bit ids).</summary>
-    internal enum c_GZ
+    internal enum MapiPropertyId
     {
         PO = 0x0049,  // original subject
         AS = 0x1001,  // report text
@@ -62,7 +62,7 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>The value types of properties and attachment data: none, object, 8-bit and Unicode string, binary.</summary>
-    internal enum c_JZ
+    internal enum MapiValueType
     {
         A,
         B,
@@ -73,21 +73,21 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>Whether a property is a tagged or a named one.</summary>
-    internal enum c_FZ
+    internal enum MapiPropertyKind
     {
         A,
         C,
     }
 
     /// <summary>The kind of a property name: a number or a string.</summary>
-    internal enum c_KZ
+    internal enum MapiNameKind
     {
         A,
         D,
     }
 
     /// <summary>The recipient types: originator, To, Cc, Bcc.</summary>
-    internal enum c_EZ
+    internal enum MapiRecipientType
     {
         A,
         B,
@@ -96,49 +96,49 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>The name of a named property.</summary>
-    internal class c_S9G
+    internal class MapiPropertyName
     {
-        public c_KZ c_T9G;
+        public MapiNameKind c_T9G;
     }
 
     /// <summary>One property: its id, type and value; a named property has its name.</summary>
-    internal class c_D0
+    internal class MsgProperty
     {
         public int Id;
-        public c_FZ Kind;
-        public c_S9G c_S9G = new c_S9G();
+        public MapiPropertyKind Kind;
+        public MapiPropertyName MapiPropertyName = new MapiPropertyName();
         public string FileName;
-        public c_JZ c_H9G;
+        public MapiValueType c_H9G;
         public object c_ZNC;
     }
 
     /// <summary>The properties of a message, attachment or recipient.</summary>
-    internal class c_C0 : IEnumerable<c_D0>
+    internal class MsgPropertyCollection : IEnumerable<MsgProperty>
     {
-        private readonly Dictionary<int, c_D0> properties = new Dictionary<int, c_D0>();
+        private readonly Dictionary<int, MsgProperty> properties = new Dictionary<int, MsgProperty>();
 
-        public c_D0 this[c_GZ tag]
+        public MsgProperty this[MapiPropertyId tag]
         {
-            get { c_D0 property; return properties.TryGetValue((int)tag, out property) ? property : null; }
+            get { MsgProperty property; return properties.TryGetValue((int)tag, out property) ? property : null; }
         }
 
-        internal void Add(c_D0 property)
+        internal void Add(MsgProperty property)
         {
             properties[property.Id] = property;
         }
 
         internal object Get(int id)
         {
-            c_D0 property;
+            MsgProperty property;
             return properties.TryGetValue(id, out property) ? property.c_ZNC : null;
         }
 
-        public T c_V8G<T>(c_GZ tag)
+        public T c_V8G<T>(MapiPropertyId tag)
         {
             return c_V8G<T>(tag, default(T));
         }
 
-        public T c_V8G<T>(c_GZ tag, T defaultValue)
+        public T c_V8G<T>(MapiPropertyId tag, T defaultValue)
         {
             object value = Get((int)tag);
             return value is T ? (T)value : defaultValue;
@@ -147,15 +147,15 @@ namespace ComponentPro.Net.Mail
         /// <summary>The value of a named property with a string name.</summary>
         public T c_Q8G<T>(string name)
         {
-            foreach (c_D0 property in properties.Values)
+            foreach (MsgProperty property in properties.Values)
             {
-                if (property.Kind == c_FZ.C && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.c_ZNC is T)
+                if (property.Kind == MapiPropertyKind.C && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.c_ZNC is T)
                     return (T)property.c_ZNC;
             }
             return default(T);
         }
 
-        public IEnumerator<c_D0> GetEnumerator()
+        public IEnumerator<MsgProperty> GetEnumerator()
         {
             return properties.Values.GetEnumerator();
         }
@@ -167,19 +167,19 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>The reader options of an .msg file.</summary>
-    internal class c_LY
+    internal class MsgReaderOptions
     {
         public bool c_F5G;
         public bool c_G5G;
     }
 
     /// <summary>An attachment of an .msg file.</summary>
-    internal class c_VY
+    internal class MsgAttachment
     {
-        public c_C0 c_A7G = new c_C0();
+        public MsgPropertyCollection c_A7G = new MsgPropertyCollection();
         /// <summary>The data: a byte array, or the embedded message.</summary>
         public object c_PUD;
-        internal c_YZ embedded;
+        internal MsgFile embedded;
 
         /// <summary>Whether the attachment is an embedded message (attach method 5).</summary>
         public bool c_G9G
@@ -188,18 +188,18 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>The type of the data.</summary>
-        public c_JZ c_H9G
+        public MapiValueType c_H9G
         {
-            get { return c_PUD is byte[] ? c_JZ.U : embedded != null ? c_JZ.M : c_JZ.B; }
+            get { return c_PUD is byte[] ? MapiValueType.U : embedded != null ? MapiValueType.M : MapiValueType.B; }
         }
 
         /// <summary>Whether the attachment is a picture.</summary>
         public bool c_N9G
         {
-            get { string tag = c_A7G.c_V8G<string>(c_GZ.MC); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
+            get { string tag = c_A7G.c_V8G<string>(MapiPropertyId.MC); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
         }
 
-        public c_YZ c_P9G()
+        public MsgFile c_P9G()
         {
             return embedded;
         }
@@ -216,23 +216,23 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>A recipient of an .msg file.</summary>
-    internal class c_F0
+    internal class MsgRecipient
     {
-        public c_C0 c_A7G = new c_C0();
+        public MsgPropertyCollection c_A7G = new MsgPropertyCollection();
 
         public string c_DAH
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.QP) ?? c_A7G.c_V8G<string>(c_GZ.WF); }
+            get { return c_A7G.c_V8G<string>(MapiPropertyId.QP) ?? c_A7G.c_V8G<string>(MapiPropertyId.WF); }
         }
 
         public string c_EAH
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.QF); }
+            get { return c_A7G.c_V8G<string>(MapiPropertyId.QF); }
         }
 
-        public c_EZ c_EZ
+        public MapiRecipientType MapiRecipientType
         {
-            get { return (c_EZ)c_A7G.c_V8G<int>((c_GZ)0x0C15, 1); }
+            get { return (MapiRecipientType)c_A7G.c_V8G<int>((MapiPropertyId)0x0C15, 1); }
         }
     }
 
@@ -240,11 +240,11 @@ namespace ComponentPro.Net.Mail
     /// The RTF body of a message: the HTML or plain text it encapsulates (\fromhtml1, \fromtext; [MS-OXRTFEX]) is taken
     /// out of it; RTF made in a word processor is not converted (c_J6G gives none then).
     /// </summary>
-    internal class c_Q0
+    internal class MsgRtfBody
     {
         private readonly string text;
 
-        public c_Q0(string text)
+        public MsgRtfBody(string text)
         {
             this.text = text ?? string.Empty;
         }
@@ -407,15 +407,15 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>An .msg file read into its properties, recipients and attachments.</summary>
-    internal class c_YZ
+    internal class MsgFile
     {
         private const int Message = 0x0001;
-        public c_C0 c_A7G = new c_C0();
-        public c_LY Options = new c_LY();
-        public List<c_VY> c_K7G = new List<c_VY>();
-        public List<c_F0> c_V7G = new List<c_F0>();
+        public MsgPropertyCollection c_A7G = new MsgPropertyCollection();
+        public MsgReaderOptions Options = new MsgReaderOptions();
+        public List<MsgAttachment> c_K7G = new List<MsgAttachment>();
+        public List<MsgRecipient> c_V7G = new List<MsgRecipient>();
         public bool c_S6G = true;
-        private c_Q0 rtf;
+        private MsgRtfBody rtf;
 
         public void Load(Stream input)
         {
@@ -432,20 +432,20 @@ namespace ComponentPro.Net.Mail
             {
                 if (entry.Name.StartsWith("__recip_version1.0_", StringComparison.Ordinal))
                 {
-                    c_F0 recipient = new c_F0();
+                    MsgRecipient recipient = new MsgRecipient();
                     ReadProperties(storage.OpenStorage(entry.Name), recipient.c_A7G, names, 8);
                     c_V7G.Add(recipient);
                 }
                 else if (entry.Name.StartsWith("__attach_version1.0_", StringComparison.Ordinal))
                 {
                     OpenMcdf.Storage attachStorage = storage.OpenStorage(entry.Name);
-                    c_VY attachment = new c_VY();
+                    MsgAttachment attachment = new MsgAttachment();
                     ReadProperties(attachStorage, attachment.c_A7G, names, 8);
                     attachment.c_PUD = attachment.c_A7G.Get(0x3701) as byte[];
                     OpenMcdf.Storage embedded;
-                    if (attachStorage.TryOpenStorage("__substg1.0_3701000D", out embedded) && attachment.c_A7G.c_V8G<int>((c_GZ)0x3705) == 5)
+                    if (attachStorage.TryOpenStorage("__substg1.0_3701000D", out embedded) && attachment.c_A7G.c_V8G<int>((MapiPropertyId)0x3705) == 5)
                     {
-                        attachment.embedded = new c_YZ();
+                        attachment.embedded = new MsgFile();
                         attachment.embedded.Read(embedded, names, 24);
                     }
                     c_K7G.Add(attachment);
@@ -493,7 +493,7 @@ namespace ComponentPro.Net.Mail
 
         /// <summary>Reads the property stream: 16-byte entries (tag, flags, value or size) after the header; strings and
         /// binaries stand in their own streams.</summary>
-        private static void ReadProperties(OpenMcdf.Storage storage, c_C0 bag, Dictionary<int, string> names, int headerSize)
+        private static void ReadProperties(OpenMcdf.Storage storage, MsgPropertyCollection bag, Dictionary<int, string> names, int headerSize)
         {
             byte[] table = ReadStream(storage, "__properties_version1.0");
             if (table == null)
@@ -502,13 +502,13 @@ namespace ComponentPro.Net.Mail
             {
                 int type = BitConverter.ToUInt16(table, i);
                 int id = BitConverter.ToUInt16(table, i + 2);
-                c_D0 property = new c_D0();
+                MsgProperty property = new MsgProperty();
                 property.Id = id;
                 string name;
                 if (id >= 0x8000 && names.TryGetValue(id, out name))
                 {
-                    property.Kind = c_FZ.C;
-                    property.c_S9G.c_T9G = c_KZ.D;
+                    property.Kind = MapiPropertyKind.C;
+                    property.MapiPropertyName.c_T9G = MapiNameKind.D;
                     property.FileName = name;
                 }
                 string streamName = string.Format("__substg1.0_{0:X4}{1:X4}", id, type);
@@ -520,17 +520,17 @@ namespace ComponentPro.Net.Mail
                     case 0x0014: property.c_ZNC = BitConverter.ToInt64(table, i + 8); break;
                     case 0x0040: property.c_ZNC = DateTime.FromFileTimeUtc(BitConverter.ToInt64(table, i + 8)); break;
                     case 0x001E:
-                        property.c_H9G = c_JZ.N;
+                        property.c_H9G = MapiValueType.N;
                         byte[] ansi = ReadStream(storage, streamName);
                         property.c_ZNC = ansi == null ? null : Encoding.Default.GetString(ansi).TrimEnd('\0');
                         break;
                     case 0x001F:
-                        property.c_H9G = c_JZ.O;
+                        property.c_H9G = MapiValueType.O;
                         byte[] unicode = ReadStream(storage, streamName);
                         property.c_ZNC = unicode == null ? null : Encoding.Unicode.GetString(unicode).TrimEnd('\0');
                         break;
                     case 0x0102:
-                        property.c_H9G = c_JZ.U;
+                        property.c_H9G = MapiValueType.U;
                         property.c_ZNC = ReadStream(storage, streamName);
                         break;
                     case 0x101F:
@@ -554,18 +554,18 @@ namespace ComponentPro.Net.Mail
         /// <summary>The message class (IPM.Note, ...).</summary>
         public string c_X6G
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x001A) ?? "IPM.Note"; }
+            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x001A) ?? "IPM.Note"; }
         }
 
         public string Subject
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x0037); }
+            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x0037); }
         }
 
         /// <summary>The plain text body.</summary>
         public string c_D7G
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x1000); }
+            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x1000); }
         }
 
         /// <summary>The HTML body (a string or the bytes in the body's charset).</summary>
@@ -591,54 +591,54 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-        public c_Q0 c_Q0
+        public MsgRtfBody MsgRtfBody
         {
-            get { return rtf ?? (rtf = new c_Q0(c_F7G ?? string.Empty)); }
+            get { return rtf ?? (rtf = new MsgRtfBody(c_F7G ?? string.Empty)); }
         }
 
         /// <summary>The plain text encapsulated in the RTF body, or null.</summary>
         public string c_W8G()
         {
-            return c_F7G != null && c_Q0.FromText ? c_Q0.Decapsulate() : null;
+            return c_F7G != null && MsgRtfBody.FromText ? MsgRtfBody.Decapsulate() : null;
         }
 
         /// <summary>The HTML encapsulated in the RTF body, or null.</summary>
         public string c_C9G()
         {
-            return c_F7G != null && c_Q0.c_G6G ? c_Q0.Decapsulate() : null;
+            return c_F7G != null && MsgRtfBody.c_G6G ? MsgRtfBody.Decapsulate() : null;
         }
 
         /// <summary>The charset of the body: the Internet code page, else the message code page, else UTF-8.</summary>
         public Encoding c_T8G(bool forText)
         {
-            int codePage = c_A7G.c_V8G<int>((c_GZ)0x3FDE, c_A7G.c_V8G<int>((c_GZ)0x3FFD, 65001));
+            int codePage = c_A7G.c_V8G<int>((MapiPropertyId)0x3FDE, c_A7G.c_V8G<int>((MapiPropertyId)0x3FFD, 65001));
             return CharsetMap.GetEncoding(codePage);
         }
 
         public string c_Q7G
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.OV) ?? c_A7G.c_V8G<string>(c_GZ.GV); }
+            get { return c_A7G.c_V8G<string>(MapiPropertyId.OV) ?? c_A7G.c_V8G<string>(MapiPropertyId.GV); }
         }
 
         public string c_R7G
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.MV); }
+            get { return c_A7G.c_V8G<string>(MapiPropertyId.MV); }
         }
 
         public string c_T7G
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x5D02) ?? c_A7G.c_V8G<string>(c_GZ.VV); }
+            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x5D02) ?? c_A7G.c_V8G<string>(MapiPropertyId.VV); }
         }
 
         public string c_U7G
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.YV); }
+            get { return c_A7G.c_V8G<string>(MapiPropertyId.YV); }
         }
 
         /// <summary>The transport headers the message arrived with.</summary>
         public string c_Y7G
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x007D); }
+            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x007D); }
         }
 
         public DateTime? c_N7G
@@ -653,14 +653,14 @@ namespace ComponentPro.Net.Mail
 
         public string MessageId
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x1035); }
+            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x1035); }
         }
 
         public MailPriority Priority
         {
             get
             {
-                int priority = c_A7G.c_V8G<int>((c_GZ)0x0026);
+                int priority = c_A7G.c_V8G<int>((MapiPropertyId)0x0026);
                 return priority > 0 ? MailPriority.High : priority < 0 ? MailPriority.Low : MailPriority.Normal;
             }
         }
@@ -668,13 +668,13 @@ namespace ComponentPro.Net.Mail
         /// <summary>The importance: 0 low, 1 normal, 2 high.</summary>
         public int c_V3G
         {
-            get { return c_A7G.c_V8G<int>((c_GZ)0x0017, 1); }
+            get { return c_A7G.c_V8G<int>((MapiPropertyId)0x0017, 1); }
         }
 
         /// <summary>Whether the message was never sent (MSGFLAG_UNSENT).</summary>
         public bool c_Z7G
         {
-            get { return (c_A7G.c_V8G<int>((c_GZ)0x0E07) & 8) != 0; }
+            get { return (c_A7G.c_V8G<int>((MapiPropertyId)0x0E07) & 8) != 0; }
         }
     }
 }

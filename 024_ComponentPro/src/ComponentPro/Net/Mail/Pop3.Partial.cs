@@ -392,7 +392,7 @@ namespace ComponentPro.Net.Mail
         private Encoding encoding = Encoding.UTF8;
         private Pop3Config config;
         private c_RA proxy;
-        private c_N2 connection;
+        private Pop3Channel connection;
         private int timeout = 60000;
         private int abortTimeout = 3000;
         private MailClientState state;
@@ -753,15 +753,15 @@ namespace ComponentPro.Net.Mail
             {
                 if ( !busy )
                 {
-                    c_TUB( TraceEventType.Information, c_TF.A, "Not aborting operation, nothing to abort." );
+                    c_TUB( TraceEventType.Information, MailTraceSource.A, "Not aborting operation, nothing to abort." );
                     return;
                 }
                 if ( aborting )
                 {
-                    c_TUB( TraceEventType.Information, c_TF.A, "Already aborting operation." );
+                    c_TUB( TraceEventType.Information, MailTraceSource.A, "Already aborting operation." );
                     return;
                 }
-                c_TUB( TraceEventType.Information, c_TF.A, "Aborting operation." );
+                c_TUB( TraceEventType.Information, MailTraceSource.A, "Aborting operation." );
                 ResetActivity();
                 aborting = true;
             }

@@ -24,20 +24,20 @@ namespace ComponentPro.Net.Mail
 
         private void RaiseStateChanged( MailClientState oldState, MailClientState newState )
         {
-            c_TUB( TraceEventType.Verbose, c_TF.A, "State changed from '{0}' to '{1}'.", oldState, newState );
+            c_TUB( TraceEventType.Verbose, MailTraceSource.A, "State changed from '{0}' to '{1}'.", oldState, newState );
             OnStateChanged( this, new MailClientStateChangedEventArgs( asyncOp, oldState, newState ) );
 
 		}
 
         private void RaiseCommandSent( string command )
         {
-            c_TUB( TraceEventType.Information, c_TF.B, command );
+            c_TUB( TraceEventType.Information, MailTraceSource.B, command );
             OnCommandResponse( this, new CommandResponseEventArgs( command, null, asyncOp ) );
         }
 
         internal void c_NSE( string response )
         {
-            c_TUB( TraceEventType.Information, c_TF.C, response );
+            c_TUB( TraceEventType.Information, MailTraceSource.C, response );
             OnCommandResponse( this, new CommandResponseEventArgs( null, response, asyncOp ) );
         }
 
@@ -45,17 +45,17 @@ namespace ComponentPro.Net.Mail
 
         #region XTrace Methods
 
-        internal void c_TUB( TraceEventType eventType, c_TF source, string message )
+        internal void c_TUB( TraceEventType eventType, MailTraceSource source, string message )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), message );
         }
 
-        internal void c_TUB( TraceEventType eventType, c_TF source, string message, byte[] data, int offset, int count )
+        internal void c_TUB( TraceEventType eventType, MailTraceSource source, string message, byte[] data, int offset, int count )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), message, data, offset, count );
         }
 
-        internal void c_TUB( TraceEventType eventType, c_TF source, string format, params object[] args )
+        internal void c_TUB( TraceEventType eventType, MailTraceSource source, string format, params object[] args )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), format, args );
         }
@@ -72,7 +72,7 @@ namespace ComponentPro.Net.Mail
 	            Monitor.Enter( syncRoot, ref taken );
 	            if ( busy )
 	            {
-	                c_TUB( TraceEventType.Error, c_TF.A, "Another operation is pending." );
+	                c_TUB( TraceEventType.Error, MailTraceSource.A, "Another operation is pending." );
 	                throw new Pop3Exception( "Another operation is pending.", MailClientExceptionStatus.NotFinished );
 	            }
 	            if ( state == MailClientState.Disposed )
@@ -93,7 +93,7 @@ namespace ComponentPro.Net.Mail
 	            Monitor.Enter( syncRoot, ref taken );
 	            if ( ( !busy ) && ( state != MailClientState.Disconnected ) )
 	            {
-	                c_TUB( TraceEventType.Error, c_TF.A, "Pop3 object is not locked." );
+	                c_TUB( TraceEventType.Error, MailTraceSource.A, "Pop3 object is not locked." );
 	                throw new InvalidOperationException( "Pop3 object is not locked." );
 	            }
 	            busy = false;
@@ -212,7 +212,7 @@ namespace ComponentPro.Net.Mail
 
 		private void CloseConnection()
 		{
-			c_N2 current = connection;
+			Pop3Channel current = connection;
 			if ( current != null )
 				current.c_KPC();
 			connected = false;
@@ -304,7 +304,7 @@ namespace ComponentPro.Net.Mail
 
 		private void HandleException( Exception exception )
 		{
-			c_TUB( TraceEventType.Error, c_TF.A, exception.ToString() );
+			c_TUB( TraceEventType.Error, MailTraceSource.A, exception.ToString() );
 
 			if ( ( state == MailClientState.Disposed ) && ( !( exception is ObjectDisposedException ) ) )
 				throw new Pop3Exception( "The object was disposed while an operation was in progress.", exception, MailClientExceptionStatus.OperationFailure );
@@ -435,7 +435,7 @@ namespace ComponentPro.Net.Mail
 			try
 			{
 				line = connection.c_HOG( out length );
-                c_TUB( TraceEventType.Verbose, c_TF.C, "{0}", line );
+                c_TUB( TraceEventType.Verbose, MailTraceSource.C, "{0}", line );
 
 			}
 			catch ( Pop3Exception ex ) when ( ex.Status == MailClientExceptionStatus.ConnectionClosed )
@@ -468,7 +468,7 @@ namespace ComponentPro.Net.Mail
 			try
 			{
 				SetTransferState( MailClientTransferState.Downloading );
-				var stream = new c_J2( outerStream );
+				var stream = new Pop3DownloadStream( outerStream );
 				stream.c_ZUJ = isExchange2000;
 				long count = 0;
 				do
@@ -537,8 +537,8 @@ namespace ComponentPro.Net.Mail
 				{
 					SetState( MailClientState.Connecting );
 					ResetActivity();
-					c_TUB( TraceEventType.Information, c_TF.A, "Connecting to {0}:{1} through proxy {4} [{2} v{3} (Evaluation Version)].", serverName, serverPort, "UltimateMail", GetType().Assembly.GetName().Version, proxy != null ? proxy.ToString() : "NONE" );
-					connection = new c_N2( this, proxy, serverName, serverPort );
+					c_TUB( TraceEventType.Information, MailTraceSource.A, "Connecting to {0}:{1} through proxy {4} [{2} v{3} (Evaluation Version)].", serverName, serverPort, "UltimateMail", GetType().Assembly.GetName().Version, proxy != null ? proxy.ToString() : "NONE" );
+					connection = new Pop3Channel( this, proxy, serverName, serverPort );
 	                host = serverName;
 	                port = serverPort;
 
@@ -710,8 +710,8 @@ namespace ComponentPro.Net.Mail
 			else sslConfig = sslConfig.GetSslConfig();
 			if ( ( sslConfig.CommonName == null ) || ( sslConfig.CommonName.Length == 0 ) )
 			    sslConfig.CommonName = ServerName;
-            sslConfig.CertificateRequestHandler = new c_QC( operation, this, OnCertificateRequired );
-            sslConfig.CertificateVerifier = new c_PC( operation, this, OnCertificateReceived );
+            sslConfig.CertificateRequestHandler = new MailClientCertificateSelector( operation, this, OnCertificateRequired );
+            sslConfig.CertificateVerifier = new MailCertificateVerifier( operation, this, OnCertificateReceived );
 			return sslConfig;
         }
 
@@ -740,7 +740,7 @@ namespace ComponentPro.Net.Mail
 			}
 		}
 
-		private void Login( string userName, string password, Pop3AuthenticationMethod method, c_QA context )
+		private void Login( string userName, string password, Pop3AuthenticationMethod method, IntegratedLoginContext context )
 		{
 			string digest;
 			string response;
@@ -1202,7 +1202,7 @@ namespace ComponentPro.Net.Mail
 
 		#region Support functions
 
-		private long DownloadMessageInternal( int messageIndex, string fileName ) { using ( Stream output = c_OA.c_U4A( fileName, CreateFileException ) ) return DownloadMessageInternal( messageIndex, (output) ); }
+		private long DownloadMessageInternal( int messageIndex, string fileName ) { using ( Stream output = MailFileHelper.c_U4A( fileName, CreateFileException ) ) return DownloadMessageInternal( messageIndex, (output) ); }
 
         #region Helper Functions
 

@@ -1204,8 +1204,8 @@ namespace ComponentPro.Net.Mail
 				// used to connect.
 				sslConfig.CommonName = ServerName;
 			} // if
-			sslConfig.CertificateRequestHandler = new c_QC(asyncOp, this, OnCertificateRequired);
-			sslConfig.CertificateVerifier = new c_PC(asyncOp, this, OnCertificateReceived);
+			sslConfig.CertificateRequestHandler = new MailClientCertificateSelector(asyncOp, this, OnCertificateRequired);
+			sslConfig.CertificateVerifier = new MailCertificateVerifier(asyncOp, this, OnCertificateReceived);
 			return sslConfig;
 		} // PrepareSslConfig
 

@@ -122,45 +122,45 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>
-        /// Stored as bit c_D2.B in _flags. The setter skips CheckReadOnly.
+        /// Stored as bit SmtpSendFlags.B in _flags. The setter skips CheckReadOnly.
         /// </summary>
         public bool AllowNullSender
         {
             get
             {
-                return (_flags & c_D2.B) != 0;
+                return (_flags & SmtpSendFlags.B) != 0;
             }
             set
             {
                 if (value)
                 {
-                    _flags |= c_D2.B;
+                    _flags |= SmtpSendFlags.B;
                 }
                 else
                 {
-                    _flags &= ~c_D2.B;
+                    _flags &= ~SmtpSendFlags.B;
                 }
             }
         }
 
         /// <summary>
-        /// Stored as bit c_D2.C in _flags. The setter skips CheckReadOnly.
+        /// Stored as bit SmtpSendFlags.C in _flags. The setter skips CheckReadOnly.
         /// </summary>
         public bool SendWithNoBuffer
         {
             get
             {
-                return (_flags & c_D2.C) != 0;
+                return (_flags & SmtpSendFlags.C) != 0;
             }
             set
             {
                 if (value)
                 {
-                    _flags |= c_D2.C;
+                    _flags |= SmtpSendFlags.C;
                 }
                 else
                 {
-                    _flags &= ~c_D2.C;
+                    _flags &= ~SmtpSendFlags.C;
                 }
             }
         }
@@ -255,7 +255,7 @@ namespace ComponentPro.Net.Mail
 
 		private int _serverPort = 25;
 
-		private c_D2 _flags;
+		private SmtpSendFlags _flags;
 
 		private string _from;
 

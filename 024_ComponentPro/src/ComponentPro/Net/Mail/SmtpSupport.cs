@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 // The SMTP types that no part holds, written from their callers (024's Smtp, SmtpChannel, SmtpRejectedRecipient,
 // SmtpSendOptions and 025's UnstructuredHeader): the reply SmtpResponse, the error SmtpException, the AUTH methods,
-// the trace categories, the progress event args, the send-option flags c_D2, and the header text helpers
+// the trace categories, the progress event args, the send-option flags SmtpSendFlags, and the header text helpers
 // StringChecker, MailEncoding and MimeStringReader.
 namespace ComponentPro.Net.Mail
 {
@@ -339,7 +339,7 @@ namespace ComponentPro.Net.Mail
 
 /// <summary>The flags of SmtpSendOptions (written from its calls): B and C are two of its boolean options.</summary>
 [Flags]
-internal enum c_D2
+internal enum SmtpSendFlags
 {
     A = 1,
     B = 2,

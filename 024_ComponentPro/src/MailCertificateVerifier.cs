@@ -7,12 +7,12 @@ using ComponentPro.Security;
 /// unit's CertificateReceivedValidator, whose CertificateReceived event args carry the client's async operation so
 /// that the client raises the event on the operation's context.
 /// </summary>
-internal class c_PC : ICertificateVerifier
+internal class MailCertificateVerifier : ICertificateVerifier
 {
     private readonly AsyncOperation operation;
     private readonly CertificateReceivedValidator validator;
 
-    public c_PC(AsyncOperation operation, object sender, CertificateReceivedEventHandler handler)
+    public MailCertificateVerifier(AsyncOperation operation, object sender, CertificateReceivedEventHandler handler)
     {
         this.operation = operation;
         validator = new CertificateReceivedValidator(sender, delegate(object s, CertificateReceivedEventArgs e)
@@ -32,13 +32,13 @@ internal class c_PC : ICertificateVerifier
 /// The client-certificate choice of a mail client's TLS handshake (written from its callers): it raises the client's
 /// CertificateRequired event and presents the certificate the handler sets, or none.
 /// </summary>
-internal class c_QC : IClientCertificateSelector
+internal class MailClientCertificateSelector : IClientCertificateSelector
 {
     private readonly AsyncOperation operation;
     private readonly object sender;
     private readonly CertificateRequiredEventHandler handler;
 
-    public c_QC(AsyncOperation operation, object sender, CertificateRequiredEventHandler handler)
+    public MailClientCertificateSelector(AsyncOperation operation, object sender, CertificateRequiredEventHandler handler)
     {
         this.operation = operation;
         this.sender = sender;

@@ -9,7 +9,7 @@ using ComponentPro.Net.Mail;
 /// settings' factory, secured in place by TLS on request; it sends command lines and reads response lines and message
 /// data with its own buffer. Once c_DXE succeeds all I/O goes through the TLS socket.
 /// </summary>
-internal class c_N2
+internal class Pop3Channel
 {
     private const int BufferSize = 8192;
 
@@ -21,7 +21,7 @@ internal class c_N2
     private int bufferCount;
     private bool closed;
 
-    public c_N2(Pop3 client, c_RA proxy, string host, int port)
+    public Pop3Channel(Pop3 client, c_RA proxy, string host, int port)
     {
         this.client = client;
         c_RA factory = proxy ?? new WebProxyEx();
@@ -140,7 +140,7 @@ internal class c_N2
     /// notes the block's end. A line ending with a bare line feed is taken as ending with CRLF when
     /// acceptInvalidEndings is set. Returns the bytes read.
     /// </summary>
-    public int c_KVB(c_J2 stream, bool acceptInvalidEndings)
+    public int c_KVB(Pop3DownloadStream stream, bool acceptInvalidEndings)
     {
         MemoryStream line = new MemoryStream();
         int length = ReadRawLine(line);

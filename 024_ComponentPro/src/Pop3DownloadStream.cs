@@ -7,12 +7,12 @@ using System.IO;
 /// (c_BVJ). c_ZUJ notes an Exchange 2000 server (the client sets it; no call reads it); the closing c_DVJ call
 /// flushes the output without closing it.
 /// </summary>
-internal class c_J2 : Stream
+internal class Pop3DownloadStream : Stream
 {
     private readonly Stream output;
     private bool finished;
 
-    public c_J2(Stream output)
+    public Pop3DownloadStream(Stream output)
     {
         this.output = output;
     }

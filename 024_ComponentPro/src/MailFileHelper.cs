@@ -5,7 +5,7 @@ using System.IO;
 /// File helpers of the mail clients (written from their calls): c_U4A creates (or overwrites) a file for a download
 /// and turns a failure into the client's own exception through the given factory.
 /// </summary>
-internal static class c_OA
+internal static class MailFileHelper
 {
     public static Stream c_U4A(string fileName, Func<string, Exception, Exception> createException)
     {

@@ -2,6 +2,6 @@
 /// The security context of an integrated (SSPI/GSSAPI) login, which Pop3.Login takes; no authentication method of the
 /// built clients uses one, and every call passes null. Written from its caller.
 /// </summary>
-internal class c_QA
+internal class IntegratedLoginContext
 {
 }
