@@ -42,8 +42,8 @@ namespace ComponentPro.Mail.Tests
         [Fact]
         public void HtmlEncapsulatedInRtfIsTakenOut()
         {
-            Assert.Equal("<p>Grüße</p>\r\n", new MsgRtfBody(EncapsulatedHtml).c_J6G());
-            Assert.Null(new MsgRtfBody("{\\rtf1\\ansi Plain {\\b RTF}\\par }").c_J6G());
+            Assert.Equal("<p>Grüße</p>\r\n", new MsgRtfBody(EncapsulatedHtml).GetHtml());
+            Assert.Null(new MsgRtfBody("{\\rtf1\\ansi Plain {\\b RTF}\\par }").GetHtml());
 
             // An .msg whose only body is the compressed RTF gets its HTML view from it.
             MemoryStream msg = new MemoryStream();

@@ -1448,14 +1448,14 @@ namespace ComponentPro.Net.Mail
                 MsgRtfBody rtfParser = new MsgRtfBody(rtfText);
                 // RTF that carries encapsulated HTML is unwrapped directly. That result is then
                 // scanned for cid references like any HTML body.
-                if (rtfParser.c_G6G)
+                if (rtfParser.FromHtml)
                 {
-                    body = rtfParser.c_H6G();
+                    body = rtfParser.GetEncapsulatedHtml();
                     rtfBody = true;
                 }
                 else if ((config & MimeOptions.NoRtfConversion) == 0)
                 {
-                    body = rtfParser.c_J6G();
+                    body = rtfParser.GetHtml();
                     if (body == null)
                         return;
 
@@ -1475,7 +1475,7 @@ namespace ComponentPro.Net.Mail
                             bool wrappedByOleStream;
                             using (Stream stream = attachment.GetContentStream())
                             {
-                                wrappedByOleStream = MsgAttachment.c_M6G(stream);
+                                wrappedByOleStream = MsgAttachment.IsOleStream(stream);
                             }
 
                             if (wrappedByOleStream)
@@ -1532,7 +1532,7 @@ namespace ComponentPro.Net.Mail
                             bool wrappedByOleStream;
                             using (Stream stream = attachment.GetContentStream())
                             {
-                                wrappedByOleStream = MsgAttachment.c_M6G(stream);
+                                wrappedByOleStream = MsgAttachment.IsOleStream(stream);
                             }
 
                             if (wrappedByOleStream)
@@ -1822,7 +1822,7 @@ namespace ComponentPro.Net.Mail
                     if (messageClass.Equals("IPM.Post", StringComparison.InvariantCultureIgnoreCase)
                         || messageClass.Equals("REPORT.IPM.Note.IPNRN", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        msg.c_X6G = messageClass;
+                        msg.MessageClass = messageClass;
                     }
                 }
 
@@ -1840,17 +1840,17 @@ namespace ComponentPro.Net.Mail
                     SetMsgCharset(msg, textPart.Charset);
 
                 if (htmlPart != null && htmlPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(MapiPropertyId.DD, htmlPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.DD, htmlPart.ContentIdentifier.Id);
                 else if (rtfPart != null && rtfPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(MapiPropertyId.DD, rtfPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.DD, rtfPart.ContentIdentifier.Id);
                 else if (textPart != null && textPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(MapiPropertyId.DD, textPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.DD, textPart.ContentIdentifier.Id);
                 if (htmlPart != null && htmlPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(MapiPropertyId.ED, htmlPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.ED, htmlPart.ContentLocation);
                 else if (rtfPart != null && rtfPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(MapiPropertyId.ED, rtfPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.ED, rtfPart.ContentLocation);
                 else if (textPart != null && textPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(MapiPropertyId.ED, textPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.ED, textPart.ContentLocation);
 
                 if (textPart != null)
                 {
@@ -1859,22 +1859,22 @@ namespace ComponentPro.Net.Mail
                     if (htmlPart == null && rtfPart == null)
                         msg.c_C7G(textPart.ContentString);
                     else
-                        msg.c_D7G = textPart.ContentString;
+                        msg.TextBody = textPart.ContentString;
                 }
                 if (htmlPart != null)
                     msg.c_E7G(htmlPart.ContentString);
 
                 if ((this.config & NoOutlookPlainText) != 0)
-                    msg.c_D7G = null;
+                    msg.TextBody = null;
 
                 if (rtfPart != null)
                 {
                     if (htmlPart == null)
                     {
                         if (textPart == null)
-                            msg.c_D7G = String.Empty;
+                            msg.TextBody = String.Empty;
                         if (rtfPart.MediaType == "text/rtf")
-                            msg.c_F7G = rtfPart.ContentString;
+                            msg.RtfText = rtfPart.ContentString;
                         else
                         {
                             // application/rtf bytes are read fully and decoded byte for byte.
@@ -1885,7 +1885,7 @@ namespace ComponentPro.Net.Mail
                                 byte[] rtfText = new byte[rtfTextLength];
                                 while (rtfTextLength > 0)
                                     rtfTextLength -= stream.Read(rtfText, rtfText.Length - rtfTextLength, rtfTextLength);
-                                msg.c_F7G = CharsetMap.GetEncoding("eightbit").GetString(rtfText, 0, rtfText.Length);
+                                msg.RtfText = CharsetMap.GetEncoding("eightbit").GetString(rtfText, 0, rtfText.Length);
                             }
                         }
                     }
@@ -1915,9 +1915,9 @@ namespace ComponentPro.Net.Mail
                                 if (String.IsNullOrEmpty(title))
                                     title = at.ContentDescription;
                             }
-                            MsgAttachment embeddedMessage = msg.c_K7G.Add(embeddedPstMsg, title);
+                            MsgAttachment embeddedMessage = msg.Attachments.Add(embeddedPstMsg, title);
                             if (!at.c_S0G)
-                                embeddedMessage.c_A7G.Add(MapiPropertyId.AC, at.FileName);
+                                embeddedMessage.Properties.Add(MapiPropertyId.AC, at.FileName);
                         }
                         else
                         {
@@ -1970,15 +1970,15 @@ namespace ComponentPro.Net.Mail
             }
             for (int i = 0; i < this.To.Count; i++)
             {
-                msg.c_V7G.Add(MapiRecipientType.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
             }
             for (int i = 0; i < this.Cc.Count; i++)
             {
-                msg.c_V7G.Add(MapiRecipientType.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
             }
             for (int i = 0; i < this.Bcc.Count; i++)
             {
-                msg.c_V7G.Add(MapiRecipientType.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
             }
 
             MemoryStream memory = new MemoryStream();
@@ -2053,7 +2053,7 @@ namespace ComponentPro.Net.Mail
         {
             string value = this.Headers.GetRaw(headerName);
             if (value != null)
-                msg.c_A7G.Add(tag, value);
+                msg.Properties.Add(tag, value);
         }
 
         private void CopyIntHeaderToProperty(MsgFile msg, MapiPropertyId tag, string headerName)
@@ -2061,7 +2061,7 @@ namespace ComponentPro.Net.Mail
             int value;
             // A missing or non-numeric header is skipped. TryParse returns false for null.
             if (int.TryParse(this.Headers.GetRaw(headerName), out value))
-                msg.c_A7G.Add(tag, value);
+                msg.Properties.Add(tag, value);
         }
 
         private bool CopyDateHeaderToProperty(MsgFile msg, MapiPropertyId tag, string headerName)
@@ -2069,7 +2069,7 @@ namespace ComponentPro.Net.Mail
             DateTime value;
             if (DateTime.TryParse(this.Headers.GetRaw(headerName), out value))
             {
-                msg.c_A7G.c_C8G(tag, value);
+                msg.Properties.c_C8G(tag, value);
                 return true;
             }
             return false;
@@ -2092,11 +2092,11 @@ namespace ComponentPro.Net.Mail
                         || mediaType.Equals("text/javascript", StringComparison.OrdinalIgnoreCase)
                         || mediaType.Equals("application/javascript", StringComparison.OrdinalIgnoreCase))
                     {
-                        msg.c_K7G.c_F8G(stream, fileName, mediaType, charset, contentId, contentLocation);
+                        msg.Attachments.c_F8G(stream, fileName, mediaType, charset, contentId, contentLocation);
                         return;
                     }
                 }
-                msg.c_K7G.Add(stream, fileName, displayName, mediaType, charset, contentId, contentLocation);
+                msg.Attachments.Add(stream, fileName, displayName, mediaType, charset, contentId, contentLocation);
             }
         }
 
@@ -2159,13 +2159,13 @@ namespace ComponentPro.Net.Mail
             this.Initialize();
             string messageClass = null;
             // The message class decides the loading path, compared case-insensitively.
-            string lowerClass = msg.c_X6G.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+            string lowerClass = msg.MessageClass.ToLower(System.Globalization.CultureInfo.InvariantCulture);
 
             if (lowerClass == "ipm.note.smime" || lowerClass == "ipm.note.secure")
             {
                 MsgAttachment securedAttachment = this.FindSecuredAttachment(msg);
-                byte[] securedData = (byte[])securedAttachment.c_PUD;
-                string transferEncoding = msg.c_A7G.c_Q8G<string>("content-transfer-encoding");
+                byte[] securedData = (byte[])securedAttachment.Data;
+                string transferEncoding = msg.Properties.GetNamedValue<string>("content-transfer-encoding");
                 // The attachment is checked for signed data first and then for enveloped data.
                 // Anything else is rejected.
                 if (SignedMessage.IsSignedData(securedData, 0, securedData.Length))
@@ -2197,7 +2197,7 @@ namespace ComponentPro.Net.Mail
             else if (lowerClass == "ipm.note.secure.sign" || lowerClass == "ipm.note.smime.multipartsigned")
             {
                 MsgAttachment signedAttachment = this.FindSecuredAttachment(msg);
-                MemoryStream signedStream = new MemoryStream((byte[])signedAttachment.c_PUD, false);
+                MemoryStream signedStream = new MemoryStream((byte[])signedAttachment.Data, false);
                 MimeEntity signedContent = this.ParseMimePart(signedStream);
                 this.ProcessContent(signedContent);
                 this.ApplyMsgHeaders(msg);
@@ -2206,45 +2206,45 @@ namespace ComponentPro.Net.Mail
             {
                 if (lowerClass == "report.ipm.note.ipnrn" && (this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
                 {
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.PO, "X-Outlook-OriginalSubject");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.AS, "X-Outlook-ReportText");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.BS, "X-Outlook-ReportTime");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.QO, "X-Outlook-OriginalSubmitTime");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.UN, "X-Outlook-OriginalDeliveryTime");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.YN, "X-Outlook-OriginalDisplayTo");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.WN, "X-Outlook-OriginalDisplayCc");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.VN, "X-Outlook-OriginalDisplayBcc");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.XN, "X-Outlook-OriginalDisplayName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.NO, "X-Outlook-OriginalSentRepresentingName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.KO, "X-Outlook-OriginalRepresentingAddressType");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.MO, "X-Outlook-OriginalRepresentingEmailAddress");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.GO, "X-Outlook-OriginalSenderName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.DO, "X-Outlook-OriginalSenderAddressType");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.EO, "X-Outlook-OriginalSenderEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.PO, "X-Outlook-OriginalSubject");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.AS, "X-Outlook-ReportText");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.BS, "X-Outlook-ReportTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.QO, "X-Outlook-OriginalSubmitTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.UN, "X-Outlook-OriginalDeliveryTime");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.YN, "X-Outlook-OriginalDisplayTo");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.WN, "X-Outlook-OriginalDisplayCc");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.VN, "X-Outlook-OriginalDisplayBcc");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.XN, "X-Outlook-OriginalDisplayName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.NO, "X-Outlook-OriginalSentRepresentingName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.KO, "X-Outlook-OriginalRepresentingAddressType");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.MO, "X-Outlook-OriginalRepresentingEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.GO, "X-Outlook-OriginalSenderName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.DO, "X-Outlook-OriginalSenderAddressType");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.EO, "X-Outlook-OriginalSenderEmailAddress");
                 }
                 if (lowerClass != "ipm.note")
-                    messageClass = msg.c_X6G;
+                    messageClass = msg.MessageClass;
 
                 // Body text uses the MSG's body encoding. UTF-8 is used when that encoding fails
                 // the c_U8G check.
-                Encoding bodyEncoding = msg.c_T8G(true);
+                Encoding bodyEncoding = msg.GetBodyEncoding(true);
                 if (bodyEncoding == null)
                     bodyEncoding = Encoding.UTF8;
                 this.ApplyMsgHeaders(msg);
 
-                string text = msg.c_D7G;
+                string text = msg.TextBody;
                 // Fallbacks run when the plain text is missing or when the format is not MSG.
                 if (!msg.c_S6G || text == null)
                 {
-                    if (msg.c_A7G.c_V8G<bool>(MapiPropertyId.QS) && msg.c_W8G() != null)
+                    if (msg.Properties.GetValue<bool>(MapiPropertyId.QS) && msg.GetRtfEncapsulatedText() != null)
                     {
-                        text = msg.c_W8G();
+                        text = msg.GetRtfEncapsulatedText();
                     }
                     else
                     {
-                        byte[] internetBody = msg.c_A7G.c_Q8G<byte[]>("Internet Charset Body");
+                        byte[] internetBody = msg.Properties.GetNamedValue<byte[]>("Internet Charset Body");
                         if (internetBody != null)
-                            text = msg.c_T8G(false).GetString(internetBody, 0, internetBody.Length);
+                            text = msg.GetBodyEncoding(false).GetString(internetBody, 0, internetBody.Length);
                     }
                 }
                 if (text != null)
@@ -2252,68 +2252,68 @@ namespace ComponentPro.Net.Mail
 
                 Dictionary<int, int> rtfOrder = null;
                 string html = string.Empty;
-                if (msg.c_A9G != null)
+                if (msg.HtmlBody != null)
                 {
-                    html = msg.c_A9G;
+                    html = msg.HtmlBody;
                 }
-                else if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && (this.config & MimeOptions.NoRtfConversion) == 0)
+                else if (!string.IsNullOrEmpty(msg.RtfText) && msg.GetRtfEncapsulatedText() == null && (this.config & MimeOptions.NoRtfConversion) == 0)
                 {
-                    html = msg.MsgRtfBody.c_J6G();
+                    html = msg.MsgRtfBody.GetHtml();
                     if (html == null)
                         html = string.Empty;
                     else
                         rtfOrder = GetRtfAttachmentOrder(msg);
                 }
 
-                if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && msg.c_C9G() == null)
+                if (!string.IsNullOrEmpty(msg.RtfText) && msg.GetRtfEncapsulatedText() == null && msg.GetRtfEncapsulatedHtml() == null)
                 {
-                    if (msg.MsgRtfBody.c_D9G)
+                    if (msg.MsgRtfBody.IsRichText)
                     {
                         // RTF is kept as an application/rtf attachment unless flag X asks for it
                         // as an alternate view.
                         if ((this.config & MimeOptions.RtfBodyAsAlternateView) == 0)
                         {
-                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.c_A7G.c_V8G<string>(MapiPropertyId.DD), msg.c_A7G.c_V8G<string>(MapiPropertyId.ED));
+                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.RtfText), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.Properties.GetValue<string>(MapiPropertyId.DD), msg.Properties.GetValue<string>(MapiPropertyId.ED));
                         }
                         else
                         {
-                            AlternateView rtfView = new AlternateView(new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), "application/rtf");
-                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(MapiPropertyId.DD)))
-                                rtfView.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(MapiPropertyId.DD));
-                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(MapiPropertyId.ED)))
-                                rtfView.ContentLocation = (msg.c_A7G.c_V8G<string>(MapiPropertyId.ED));
+                            AlternateView rtfView = new AlternateView(new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.RtfText), false), "application/rtf");
+                            if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.DD)))
+                                rtfView.ContentIdentifier = new MessageIdentifier(msg.Properties.GetValue<string>(MapiPropertyId.DD));
+                            if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.ED)))
+                                rtfView.ContentLocation = (msg.Properties.GetValue<string>(MapiPropertyId.ED));
                             this.alternateViews.Add(rtfView);
                         }
                     }
                     else
                     {
-                        this.AddAlternateView(this.alternateViews, msg, msg.c_F7G, "text/rtf", bodyEncoding);
+                        this.AddAlternateView(this.alternateViews, msg, msg.RtfText, "text/rtf", bodyEncoding);
                     }
                 }
 
                 int attachmentIndex = 0;
-                for (int i = 0; i < msg.c_K7G.Count; i++)
+                for (int i = 0; i < msg.Attachments.Count; i++)
                 {
-                    MsgAttachment item = msg.c_K7G[i];
-                    if (!item.c_G9G)
+                    MsgAttachment item = msg.Attachments[i];
+                    if (!item.IsEmbeddedMessage)
                     {
-                        if (item.c_H9G != MapiValueType.U)
+                        if (item.DataType != MapiValueType.U)
                         {
                             // Attachments of type B, or of type M with no data, are skipped. Any
                             // other non-binary attachment is an error.
-                            if (item.c_H9G == MapiValueType.B || (item.c_H9G == MapiValueType.M && item.c_PUD == null))
+                            if (item.DataType == MapiValueType.B || (item.DataType == MapiValueType.M && item.Data == null))
                                 continue;
-                            if (item.c_H9G != MapiValueType.M || !(item.c_PUD is byte[]))
+                            if (item.DataType != MapiValueType.M || !(item.Data is byte[]))
                                 throw new MailException("Attachment content is not binary.");
                         }
 
-                        byte[] data = (byte[])item.c_PUD;
-                        bool inline = item.c_A7G.c_V8G<bool>(MapiPropertyId.GC);
-                        string contentId = item.c_A7G.c_V8G<string>(MapiPropertyId.UB);
-                        string contentLocation = item.c_A7G.c_V8G<string>(MapiPropertyId.VB);
+                        byte[] data = (byte[])item.Data;
+                        bool inline = item.Properties.GetValue<bool>(MapiPropertyId.GC);
+                        string contentId = item.Properties.GetValue<string>(MapiPropertyId.UB);
+                        string contentLocation = item.Properties.GetValue<string>(MapiPropertyId.VB);
                         if (contentLocation != null)
                             contentLocation = (contentLocation);
-                        string mimeTag = item.c_A7G.c_V8G<string>(MapiPropertyId.MC);
+                        string mimeTag = item.Properties.GetValue<string>(MapiPropertyId.MC);
                         ContentType contentType = mimeTag == null ? null : new Header("Content-type", mimeTag).Value as ContentType;
                         // A missing or invalid MIME tag becomes application/octet-stream.
                         if (contentType == null)
@@ -2322,7 +2322,7 @@ namespace ComponentPro.Net.Mail
                             contentType = new ContentType("application/octet-stream");
 
                         string mediaType = contentType.MediaType;
-                        string charset = item.c_A7G.c_V8G<string>(MapiPropertyId.KX);
+                        string charset = item.Properties.GetValue<string>(MapiPropertyId.KX);
                         if (charset != null)
                         {
                             contentType.CharSet = charset;
@@ -2353,7 +2353,7 @@ namespace ComponentPro.Net.Mail
                             }
                         }
 
-                        string fileName = GetAttachmentFileName(item.c_A7G, true);
+                        string fileName = GetAttachmentFileName(item.Properties, true);
                         if (string.IsNullOrEmpty(fileName))
                             fileName = "Untitled";
                         else
@@ -2362,7 +2362,7 @@ namespace ComponentPro.Net.Mail
                         if (rtfOrder != null)
                         {
                             contentId = string.Format("embedded-rtf-attachment-id{0}@componentpro.net", rtfOrder[i]);
-                            if (!item.c_N9G)
+                            if (!item.IsPicture)
                                 html = html.Replace(string.Format(RtfImageFormat, contentId), string.Format(" &lt;&lt;{0}&gt;&gt; ", fileName));
                         }
                         else if (string.IsNullOrEmpty(contentId))
@@ -2402,8 +2402,8 @@ namespace ComponentPro.Net.Mail
                     else
                     {
                         MailMessage embeddedMessage = new MailMessage();
-                        embeddedMessage.LoadFrom(item.c_P9G());
-                        string displayName = GetAttachmentDisplayName(item.c_A7G);
+                        embeddedMessage.LoadFrom(item.GetEmbeddedMessage());
+                        string displayName = GetAttachmentDisplayName(item.Properties);
                         if (displayName != null)
                         {
                             string baseName = displayName;
@@ -2436,37 +2436,37 @@ namespace ComponentPro.Net.Mail
             else
                 this.Headers.Remove("X-Unsent");
 
-            this.CopyPropertyToHeader<int?>(msg.c_A7G, MapiPropertyId.MM, "X-Outlook-LastVerbExecuted");
-            this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.LM, "X-Outlook-LastVerbExecutionTime", "{0:r}");
+            this.CopyPropertyToHeader<int?>(msg.Properties, MapiPropertyId.MM, "X-Outlook-LastVerbExecuted");
+            this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.LM, "X-Outlook-LastVerbExecutionTime", "{0:r}");
             // An icon index of -1 is treated as absent and produces no header.
-            this.CopyPropertyToHeader<int?>(msg.c_A7G, MapiPropertyId.HJ, "X-Outlook-IconIndex", (object)(-1));
+            this.CopyPropertyToHeader<int?>(msg.Properties, MapiPropertyId.HJ, "X-Outlook-IconIndex", (object)(-1));
 
             if ((this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
             {
-                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.YV, "X-Outlook-SentRepresentingName");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.UV, "X-Outlook-SentRepresentingAddressType");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.VV, "X-Outlook-SentRepresentingEmailAddress");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.MV, "X-Outlook-SenderName");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.FV, "X-Outlook-SenderAddressType");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.GV, "X-Outlook-SenderEmailAddress");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, MapiPropertyId.OV, "X-Outlook-SenderSmtpAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.YV, "X-Outlook-SentRepresentingName");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.UV, "X-Outlook-SentRepresentingAddressType");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.VV, "X-Outlook-SentRepresentingEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.MV, "X-Outlook-SenderName");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.FV, "X-Outlook-SenderAddressType");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.GV, "X-Outlook-SenderEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OV, "X-Outlook-SenderSmtpAddress");
 
-                for (int i = 0; i < msg.c_V7G.Count; i++)
+                for (int i = 0; i < msg.Recipients.Count; i++)
                 {
-                    MsgRecipient recipient = msg.c_V7G[i];
+                    MsgRecipient recipient = msg.Recipients[i];
                     string key = string.Format("X-Outlook-Recipient{0}-Type", i);
                     this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.MapiRecipientType)));
 
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, MapiPropertyId.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, MapiPropertyId.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, MapiPropertyId.WF, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, MapiPropertyId.QP, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.WF, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.QP, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
                 }
             }
 
             if (this.Headers["Keywords"] == null)
             {
-                string[] keywords = msg.c_A7G.c_Q8G<string[]>("Keywords");
+                string[] keywords = msg.Properties.GetNamedValue<string[]>("Keywords");
                 if (keywords != null)
                 {
                     StringBuilder headerValue = new StringBuilder();
@@ -2483,18 +2483,18 @@ namespace ComponentPro.Net.Mail
             // Named string properties that do not clash with existing or content headers become
             // headers. Names containing ':' are skipped, because they cannot form a valid header
             // line.
-            foreach (MsgProperty property in msg.c_A7G)
+            foreach (MsgProperty property in msg.Properties)
             {
-                if ((property.Kind == MapiPropertyKind.C) && (property.MapiPropertyName.c_T9G == MapiNameKind.D))
+                if ((property.Kind == MapiPropertyKind.C) && (property.MapiPropertyName.Kind == MapiNameKind.D))
                 {
                     string header = property.FileName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                     if ((this.Headers[header] == null) && (header.IndexOf(':') < 0) && !header.StartsWith("content-"))
                     {
-                        switch (property.c_H9G)
+                        switch (property.DataType)
                         {
                             case MapiValueType.N:
                             case MapiValueType.O:
-                                this.Headers[header] = new Header(header, (object)(property.c_ZNC.ToString()));
+                                this.Headers[header] = new Header(header, (object)(property.Value.ToString()));
                                 break;
                         }
                     }
@@ -2509,12 +2509,12 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         private static Dictionary<int, int> GetRtfAttachmentOrder(MsgFile msg)
         {
-            int defaultPosition = int.MaxValue - msg.c_K7G.Count;
+            int defaultPosition = int.MaxValue - msg.Attachments.Count;
             SortedList<int, int> list = new SortedList<int, int>();
-            for (int j = 0; j < msg.c_K7G.Count; j++)
+            for (int j = 0; j < msg.Attachments.Count; j++)
             {
-                MsgAttachment item = msg.c_K7G[j];
-                int key = item.c_A7G.c_V8G<int>(MapiPropertyId.PR, defaultPosition++);
+                MsgAttachment item = msg.Attachments[j];
+                int key = item.Properties.GetValue<int>(MapiPropertyId.PR, defaultPosition++);
                 list[key] = j;
             }
             Dictionary<int, int> dictionary = new Dictionary<int, int>();
@@ -2555,7 +2555,7 @@ namespace ComponentPro.Net.Mail
                     }
                     else
                     {
-                        string owner = msg.c_A7G.c_V8G<string>(MapiPropertyId.JM);
+                        string owner = msg.Properties.GetValue<string>(MapiPropertyId.JM);
                         if ((owner != null) && (owner.IndexOf('@') > 0))
                             this.From = new MailAddress(owner);
                     }
@@ -2575,7 +2575,7 @@ namespace ComponentPro.Net.Mail
             bool hasCc = Headers["cc"] != null;
             bool hasBcc = Headers["bcc"] != null;
 
-            foreach (MsgRecipient recipient in msg.c_V7G)
+            foreach (MsgRecipient recipient in msg.Recipients)
             {
                 MailAddress address = new MailAddress(recipient.c_DAH, recipient.c_EAH);
 
@@ -2603,7 +2603,7 @@ namespace ComponentPro.Net.Mail
             if ((Headers["date"] == null) && (msg.c_N7G != null))
                 this.Date = new MailDateTime(msg.c_N7G.Value.ToLocalTime());
             if ((Headers["received"] == null) && (msg.c_P7G != null))
-                this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, MapiPropertyId.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
+                this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
             if ((Headers["message-id"] == null) && (msg.MessageId != null))
                 this.MessageIdentifier = new MessageIdentifier(msg.MessageId);
             this.Priority = (MailPriority)msg.Priority;
@@ -2656,7 +2656,7 @@ namespace ComponentPro.Net.Mail
         }
         private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName, string format, object ignoredValue)
         {
-            T local = properties.c_V8G<T>(tag);
+            T local = properties.GetValue<T>(tag);
             // A missing value, or one equal to ignoredValue, adds no header.
             if ((local != null) && !local.Equals(ignoredValue))
                 this.Headers[headerName] = new Header(headerName, (object)(string.Format(format, local)));
@@ -2668,12 +2668,12 @@ namespace ComponentPro.Net.Mail
             item.SetContent(content.TrimEnd(new char[1]), mediaType, encoding);
             // A plain view does not take the body Content-ID or Content-Location when an HTML body
             // is present, because they belong to the HTML view.
-            if ((mediaType != "text/plain") || (msg.c_A9G == null))
+            if ((mediaType != "text/plain") || (msg.HtmlBody == null))
             {
-                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(MapiPropertyId.DD)))
-                    item.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(MapiPropertyId.DD));
-                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(MapiPropertyId.ED)))
-                    item.ContentLocation = (msg.c_A7G.c_V8G<string>(MapiPropertyId.ED));
+                if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.DD)))
+                    item.ContentIdentifier = new MessageIdentifier(msg.Properties.GetValue<string>(MapiPropertyId.DD));
+                if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.ED)))
+                    item.ContentLocation = (msg.Properties.GetValue<string>(MapiPropertyId.ED));
             }
             views.Add(item);
             return item;
@@ -2692,23 +2692,23 @@ namespace ComponentPro.Net.Mail
         }
         private MsgAttachment FindSecuredAttachment(MsgFile msg)
         {
-            if (msg.c_K7G.Count == 0)
+            if (msg.Attachments.Count == 0)
                 throw new MailException("Secured content not found.");
             MsgAttachment item = null;
             // A single attachment is taken as the secured part. Among several, the first binary
             // part tagged pkcs7-mime or multipart/signed wins. Failing that, the last binary part
             // with no tag is used.
-            if (msg.c_K7G.Count == 1)
+            if (msg.Attachments.Count == 1)
             {
-                item = msg.c_K7G[0];
+                item = msg.Attachments[0];
             }
             else
             {
-                foreach (MsgAttachment candidate in msg.c_K7G)
+                foreach (MsgAttachment candidate in msg.Attachments)
                 {
-                    if (candidate.c_H9G == MapiValueType.U)
+                    if (candidate.DataType == MapiValueType.U)
                     {
-                        string mimeTag = candidate.c_A7G.c_V8G<string>(MapiPropertyId.MC);
+                        string mimeTag = candidate.Properties.GetValue<string>(MapiPropertyId.MC);
                         if (mimeTag != null)
                         {
                             if (mimeTag.Equals("application/pkcs7-mime", StringComparison.InvariantCultureIgnoreCase) || mimeTag.Equals("multipart/signed", StringComparison.InvariantCultureIgnoreCase))
@@ -2726,7 +2726,7 @@ namespace ComponentPro.Net.Mail
                 if (item == null)
                     throw new MailException("Secured content not found.");
             }
-            if (item.c_H9G != MapiValueType.U)
+            if (item.DataType != MapiValueType.U)
                 throw new MailException("Secured content is not binary.");
             return item;
         }
@@ -2741,19 +2741,19 @@ namespace ComponentPro.Net.Mail
         {
             MsgProperty prop = properties[MapiPropertyId.CC];
             if (prop != null)
-                return (string)prop.c_ZNC;
+                return (string)prop.Value;
             prop = properties[MapiPropertyId.DC];
             if (prop != null)
-                return Path.GetFileName((string)prop.c_ZNC);
+                return Path.GetFileName((string)prop.Value);
             prop = properties[MapiPropertyId.AC];
             if (prop != null)
-                return (string)prop.c_ZNC;
+                return (string)prop.Value;
             prop = properties[MapiPropertyId.NC];
             if (prop != null)
-                return Path.GetFileName((string)prop.c_ZNC);
+                return Path.GetFileName((string)prop.Value);
             prop = properties[MapiPropertyId.TC];
             if (prop != null)
-                return Path.GetFileName((string)prop.c_ZNC);
+                return Path.GetFileName((string)prop.Value);
             if (useDisplayName)
                 return MailMessage.GetAttachmentDisplayName(properties);
             return null;
@@ -2770,7 +2770,7 @@ namespace ComponentPro.Net.Mail
             MsgProperty prop = properties[MapiPropertyId.QF];
             if (prop == null)
                 return null;
-            string name = ((string)prop.c_ZNC).Trim();
+            string name = ((string)prop.Value).Trim();
             // A trailing size such as " (12 kB)" is removed. For example, "report.pdf (12 kB)"
             // becomes "report.pdf". A result of only whitespace becomes null.
             if (name.EndsWith(" B)") || name.EndsWith(" kB)") || name.EndsWith(" KB)") || name.EndsWith(" MB)"))

@@ -98,7 +98,7 @@ namespace ComponentPro.Net.Mail
     /// <summary>The name of a named property.</summary>
     internal class MapiPropertyName
     {
-        public MapiNameKind c_T9G;
+        public MapiNameKind Kind;
     }
 
     /// <summary>One property: its id, type and value; a named property has its name.</summary>
@@ -108,8 +108,8 @@ namespace ComponentPro.Net.Mail
         public MapiPropertyKind Kind;
         public MapiPropertyName MapiPropertyName = new MapiPropertyName();
         public string FileName;
-        public MapiValueType c_H9G;
-        public object c_ZNC;
+        public MapiValueType DataType;
+        public object Value;
     }
 
     /// <summary>The properties of a message, attachment or recipient.</summary>
@@ -130,27 +130,27 @@ namespace ComponentPro.Net.Mail
         internal object Get(int id)
         {
             MsgProperty property;
-            return properties.TryGetValue(id, out property) ? property.c_ZNC : null;
+            return properties.TryGetValue(id, out property) ? property.Value : null;
         }
 
-        public T c_V8G<T>(MapiPropertyId tag)
+        public T GetValue<T>(MapiPropertyId tag)
         {
-            return c_V8G<T>(tag, default(T));
+            return GetValue<T>(tag, default(T));
         }
 
-        public T c_V8G<T>(MapiPropertyId tag, T defaultValue)
+        public T GetValue<T>(MapiPropertyId tag, T defaultValue)
         {
             object value = Get((int)tag);
             return value is T ? (T)value : defaultValue;
         }
 
         /// <summary>The value of a named property with a string name.</summary>
-        public T c_Q8G<T>(string name)
+        public T GetNamedValue<T>(string name)
         {
             foreach (MsgProperty property in properties.Values)
             {
-                if (property.Kind == MapiPropertyKind.C && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.c_ZNC is T)
-                    return (T)property.c_ZNC;
+                if (property.Kind == MapiPropertyKind.C && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.Value is T)
+                    return (T)property.Value;
             }
             return default(T);
         }
@@ -176,36 +176,36 @@ namespace ComponentPro.Net.Mail
     /// <summary>An attachment of an .msg file.</summary>
     internal class MsgAttachment
     {
-        public MsgPropertyCollection c_A7G = new MsgPropertyCollection();
+        public MsgPropertyCollection Properties = new MsgPropertyCollection();
         /// <summary>The data: a byte array, or the embedded message.</summary>
-        public object c_PUD;
+        public object Data;
         internal MsgFile embedded;
 
         /// <summary>Whether the attachment is an embedded message (attach method 5).</summary>
-        public bool c_G9G
+        public bool IsEmbeddedMessage
         {
             get { return embedded != null; }
         }
 
         /// <summary>The type of the data.</summary>
-        public MapiValueType c_H9G
+        public MapiValueType DataType
         {
-            get { return c_PUD is byte[] ? MapiValueType.U : embedded != null ? MapiValueType.M : MapiValueType.B; }
+            get { return Data is byte[] ? MapiValueType.U : embedded != null ? MapiValueType.M : MapiValueType.B; }
         }
 
         /// <summary>Whether the attachment is a picture.</summary>
-        public bool c_N9G
+        public bool IsPicture
         {
-            get { string tag = c_A7G.c_V8G<string>(MapiPropertyId.MC); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
+            get { string tag = Properties.GetValue<string>(MapiPropertyId.MC); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
         }
 
-        public MsgFile c_P9G()
+        public MsgFile GetEmbeddedMessage()
         {
             return embedded;
         }
 
         /// <summary>Whether attachment content is an OLE-wrapped stream (a compound file), as RTF pictures are.</summary>
-        public static bool c_M6G(Stream content)
+        public static bool IsOleStream(Stream content)
         {
             byte[] head = new byte[8];
             int read = 0, n;
@@ -218,27 +218,27 @@ namespace ComponentPro.Net.Mail
     /// <summary>A recipient of an .msg file.</summary>
     internal class MsgRecipient
     {
-        public MsgPropertyCollection c_A7G = new MsgPropertyCollection();
+        public MsgPropertyCollection Properties = new MsgPropertyCollection();
 
         public string c_DAH
         {
-            get { return c_A7G.c_V8G<string>(MapiPropertyId.QP) ?? c_A7G.c_V8G<string>(MapiPropertyId.WF); }
+            get { return Properties.GetValue<string>(MapiPropertyId.QP) ?? Properties.GetValue<string>(MapiPropertyId.WF); }
         }
 
         public string c_EAH
         {
-            get { return c_A7G.c_V8G<string>(MapiPropertyId.QF); }
+            get { return Properties.GetValue<string>(MapiPropertyId.QF); }
         }
 
         public MapiRecipientType MapiRecipientType
         {
-            get { return (MapiRecipientType)c_A7G.c_V8G<int>((MapiPropertyId)0x0C15, 1); }
+            get { return (MapiRecipientType)Properties.GetValue<int>((MapiPropertyId)0x0C15, 1); }
         }
     }
 
     /// <summary>
     /// The RTF body of a message: the HTML or plain text it encapsulates (\fromhtml1, \fromtext; [MS-OXRTFEX]) is taken
-    /// out of it; RTF made in a word processor is not converted (c_J6G gives none then).
+    /// out of it; RTF made in a word processor is not converted (GetHtml gives none then).
     /// </summary>
     internal class MsgRtfBody
     {
@@ -250,7 +250,7 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>Whether the RTF encapsulates HTML.</summary>
-        public bool c_G6G
+        public bool FromHtml
         {
             get { return text.IndexOf("\\fromhtml1", StringComparison.Ordinal) >= 0; }
         }
@@ -262,19 +262,19 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>The encapsulated HTML.</summary>
-        public string c_H6G()
+        public string GetEncapsulatedHtml()
         {
             return Decapsulate();
         }
 
         /// <summary>HTML of the RTF body: the encapsulated HTML, or none.</summary>
-        public string c_J6G()
+        public string GetHtml()
         {
-            return c_G6G ? Decapsulate() : null;
+            return FromHtml ? Decapsulate() : null;
         }
 
         /// <summary>Whether the RTF holds more than the plain text it was made from: it is then kept as a file.</summary>
-        public bool c_D9G
+        public bool IsRichText
         {
             get { return !FromText; }
         }
@@ -410,10 +410,10 @@ namespace ComponentPro.Net.Mail
     internal class MsgFile
     {
         private const int Message = 0x0001;
-        public MsgPropertyCollection c_A7G = new MsgPropertyCollection();
+        public MsgPropertyCollection Properties = new MsgPropertyCollection();
         public MsgReaderOptions Options = new MsgReaderOptions();
-        public List<MsgAttachment> c_K7G = new List<MsgAttachment>();
-        public List<MsgRecipient> c_V7G = new List<MsgRecipient>();
+        public List<MsgAttachment> Attachments = new List<MsgAttachment>();
+        public List<MsgRecipient> Recipients = new List<MsgRecipient>();
         public bool c_S6G = true;
         private MsgRtfBody rtf;
 
@@ -427,28 +427,28 @@ namespace ComponentPro.Net.Mail
         {
             if (names == null)
                 names = ReadNames(storage);
-            ReadProperties(storage, c_A7G, names, headerSize);
+            ReadProperties(storage, Properties, names, headerSize);
             foreach (OpenMcdf.EntryInfo entry in storage.EnumerateEntries())
             {
                 if (entry.Name.StartsWith("__recip_version1.0_", StringComparison.Ordinal))
                 {
                     MsgRecipient recipient = new MsgRecipient();
-                    ReadProperties(storage.OpenStorage(entry.Name), recipient.c_A7G, names, 8);
-                    c_V7G.Add(recipient);
+                    ReadProperties(storage.OpenStorage(entry.Name), recipient.Properties, names, 8);
+                    Recipients.Add(recipient);
                 }
                 else if (entry.Name.StartsWith("__attach_version1.0_", StringComparison.Ordinal))
                 {
                     OpenMcdf.Storage attachStorage = storage.OpenStorage(entry.Name);
                     MsgAttachment attachment = new MsgAttachment();
-                    ReadProperties(attachStorage, attachment.c_A7G, names, 8);
-                    attachment.c_PUD = attachment.c_A7G.Get(0x3701) as byte[];
+                    ReadProperties(attachStorage, attachment.Properties, names, 8);
+                    attachment.Data = attachment.Properties.Get(0x3701) as byte[];
                     OpenMcdf.Storage embedded;
-                    if (attachStorage.TryOpenStorage("__substg1.0_3701000D", out embedded) && attachment.c_A7G.c_V8G<int>((MapiPropertyId)0x3705) == 5)
+                    if (attachStorage.TryOpenStorage("__substg1.0_3701000D", out embedded) && attachment.Properties.GetValue<int>((MapiPropertyId)0x3705) == 5)
                     {
                         attachment.embedded = new MsgFile();
                         attachment.embedded.Read(embedded, names, 24);
                     }
-                    c_K7G.Add(attachment);
+                    Attachments.Add(attachment);
                 }
             }
         }
@@ -508,30 +508,30 @@ namespace ComponentPro.Net.Mail
                 if (id >= 0x8000 && names.TryGetValue(id, out name))
                 {
                     property.Kind = MapiPropertyKind.C;
-                    property.MapiPropertyName.c_T9G = MapiNameKind.D;
+                    property.MapiPropertyName.Kind = MapiNameKind.D;
                     property.FileName = name;
                 }
                 string streamName = string.Format("__substg1.0_{0:X4}{1:X4}", id, type);
                 switch (type)
                 {
-                    case 0x0002: property.c_ZNC = (int)BitConverter.ToInt16(table, i + 8); break;
-                    case 0x0003: property.c_ZNC = BitConverter.ToInt32(table, i + 8); break;
-                    case 0x000B: property.c_ZNC = BitConverter.ToInt16(table, i + 8) != 0; break;
-                    case 0x0014: property.c_ZNC = BitConverter.ToInt64(table, i + 8); break;
-                    case 0x0040: property.c_ZNC = DateTime.FromFileTimeUtc(BitConverter.ToInt64(table, i + 8)); break;
+                    case 0x0002: property.Value = (int)BitConverter.ToInt16(table, i + 8); break;
+                    case 0x0003: property.Value = BitConverter.ToInt32(table, i + 8); break;
+                    case 0x000B: property.Value = BitConverter.ToInt16(table, i + 8) != 0; break;
+                    case 0x0014: property.Value = BitConverter.ToInt64(table, i + 8); break;
+                    case 0x0040: property.Value = DateTime.FromFileTimeUtc(BitConverter.ToInt64(table, i + 8)); break;
                     case 0x001E:
-                        property.c_H9G = MapiValueType.N;
+                        property.DataType = MapiValueType.N;
                         byte[] ansi = ReadStream(storage, streamName);
-                        property.c_ZNC = ansi == null ? null : Encoding.Default.GetString(ansi).TrimEnd('\0');
+                        property.Value = ansi == null ? null : Encoding.Default.GetString(ansi).TrimEnd('\0');
                         break;
                     case 0x001F:
-                        property.c_H9G = MapiValueType.O;
+                        property.DataType = MapiValueType.O;
                         byte[] unicode = ReadStream(storage, streamName);
-                        property.c_ZNC = unicode == null ? null : Encoding.Unicode.GetString(unicode).TrimEnd('\0');
+                        property.Value = unicode == null ? null : Encoding.Unicode.GetString(unicode).TrimEnd('\0');
                         break;
                     case 0x0102:
-                        property.c_H9G = MapiValueType.U;
-                        property.c_ZNC = ReadStream(storage, streamName);
+                        property.DataType = MapiValueType.U;
+                        property.Value = ReadStream(storage, streamName);
                         break;
                     case 0x101F:
                         byte[] lengths = ReadStream(storage, streamName);
@@ -542,7 +542,7 @@ namespace ComponentPro.Net.Mail
                             if (item != null)
                                 values.Add(Encoding.Unicode.GetString(item).TrimEnd('\0'));
                         }
-                        property.c_ZNC = values.ToArray();
+                        property.Value = values.ToArray();
                         break;
                     default:
                         continue;
@@ -552,39 +552,39 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>The message class (IPM.Note, ...).</summary>
-        public string c_X6G
+        public string MessageClass
         {
-            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x001A) ?? "IPM.Note"; }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x001A) ?? "IPM.Note"; }
         }
 
         public string Subject
         {
-            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x0037); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x0037); }
         }
 
         /// <summary>The plain text body.</summary>
-        public string c_D7G
+        public string TextBody
         {
-            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x1000); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x1000); }
         }
 
         /// <summary>The HTML body (a string or the bytes in the body's charset).</summary>
-        public string c_A9G
+        public string HtmlBody
         {
             get
             {
-                object html = c_A7G.Get(0x1013);
+                object html = Properties.Get(0x1013);
                 byte[] bytes = html as byte[];
-                return bytes != null ? c_T8G(false).GetString(bytes) : html as string;
+                return bytes != null ? GetBodyEncoding(false).GetString(bytes) : html as string;
             }
         }
 
         /// <summary>The RTF body, decompressed.</summary>
-        public string c_F7G
+        public string RtfText
         {
             get
             {
-                byte[] compressed = c_A7G.Get(0x1009) as byte[];
+                byte[] compressed = Properties.Get(0x1009) as byte[];
                 if (compressed == null)
                     return null;
                 return Encoding.GetEncoding(28591).GetString(CompressedRtf.Decode(new BinaryReader(new MemoryStream(compressed))));
@@ -593,74 +593,74 @@ namespace ComponentPro.Net.Mail
 
         public MsgRtfBody MsgRtfBody
         {
-            get { return rtf ?? (rtf = new MsgRtfBody(c_F7G ?? string.Empty)); }
+            get { return rtf ?? (rtf = new MsgRtfBody(RtfText ?? string.Empty)); }
         }
 
         /// <summary>The plain text encapsulated in the RTF body, or null.</summary>
-        public string c_W8G()
+        public string GetRtfEncapsulatedText()
         {
-            return c_F7G != null && MsgRtfBody.FromText ? MsgRtfBody.Decapsulate() : null;
+            return RtfText != null && MsgRtfBody.FromText ? MsgRtfBody.Decapsulate() : null;
         }
 
         /// <summary>The HTML encapsulated in the RTF body, or null.</summary>
-        public string c_C9G()
+        public string GetRtfEncapsulatedHtml()
         {
-            return c_F7G != null && MsgRtfBody.c_G6G ? MsgRtfBody.Decapsulate() : null;
+            return RtfText != null && MsgRtfBody.FromHtml ? MsgRtfBody.Decapsulate() : null;
         }
 
         /// <summary>The charset of the body: the Internet code page, else the message code page, else UTF-8.</summary>
-        public Encoding c_T8G(bool forText)
+        public Encoding GetBodyEncoding(bool forText)
         {
-            int codePage = c_A7G.c_V8G<int>((MapiPropertyId)0x3FDE, c_A7G.c_V8G<int>((MapiPropertyId)0x3FFD, 65001));
+            int codePage = Properties.GetValue<int>((MapiPropertyId)0x3FDE, Properties.GetValue<int>((MapiPropertyId)0x3FFD, 65001));
             return CharsetMap.GetEncoding(codePage);
         }
 
         public string c_Q7G
         {
-            get { return c_A7G.c_V8G<string>(MapiPropertyId.OV) ?? c_A7G.c_V8G<string>(MapiPropertyId.GV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.OV) ?? Properties.GetValue<string>(MapiPropertyId.GV); }
         }
 
         public string c_R7G
         {
-            get { return c_A7G.c_V8G<string>(MapiPropertyId.MV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.MV); }
         }
 
         public string c_T7G
         {
-            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x5D02) ?? c_A7G.c_V8G<string>(MapiPropertyId.VV); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x5D02) ?? Properties.GetValue<string>(MapiPropertyId.VV); }
         }
 
         public string c_U7G
         {
-            get { return c_A7G.c_V8G<string>(MapiPropertyId.YV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.YV); }
         }
 
         /// <summary>The transport headers the message arrived with.</summary>
         public string c_Y7G
         {
-            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x007D); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x007D); }
         }
 
         public DateTime? c_N7G
         {
-            get { object value = c_A7G.Get(0x0039); return value as DateTime?; }
+            get { object value = Properties.Get(0x0039); return value as DateTime?; }
         }
 
         public DateTime? c_P7G
         {
-            get { object value = c_A7G.Get(0x0E06); return value as DateTime?; }
+            get { object value = Properties.Get(0x0E06); return value as DateTime?; }
         }
 
         public string MessageId
         {
-            get { return c_A7G.c_V8G<string>((MapiPropertyId)0x1035); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x1035); }
         }
 
         public MailPriority Priority
         {
             get
             {
-                int priority = c_A7G.c_V8G<int>((MapiPropertyId)0x0026);
+                int priority = Properties.GetValue<int>((MapiPropertyId)0x0026);
                 return priority > 0 ? MailPriority.High : priority < 0 ? MailPriority.Low : MailPriority.Normal;
             }
         }
@@ -668,13 +668,13 @@ namespace ComponentPro.Net.Mail
         /// <summary>The importance: 0 low, 1 normal, 2 high.</summary>
         public int c_V3G
         {
-            get { return c_A7G.c_V8G<int>((MapiPropertyId)0x0017, 1); }
+            get { return Properties.GetValue<int>((MapiPropertyId)0x0017, 1); }
         }
 
         /// <summary>Whether the message was never sent (MSGFLAG_UNSENT).</summary>
         public bool c_Z7G
         {
-            get { return (c_A7G.c_V8G<int>((MapiPropertyId)0x0E07) & 8) != 0; }
+            get { return (Properties.GetValue<int>((MapiPropertyId)0x0E07) & 8) != 0; }
         }
     }
 }
