@@ -2258,7 +2258,7 @@ namespace ComponentPro.Net.Mail
                 }
                 else if (!string.IsNullOrEmpty(msg.RtfText) && msg.GetRtfEncapsulatedText() == null && (this.config & MimeOptions.NoRtfConversion) == 0)
                 {
-                    html = msg.MsgRtfBody.GetHtml();
+                    html = msg.RtfBody.GetHtml();
                     if (html == null)
                         html = string.Empty;
                     else
@@ -2267,7 +2267,7 @@ namespace ComponentPro.Net.Mail
 
                 if (!string.IsNullOrEmpty(msg.RtfText) && msg.GetRtfEncapsulatedText() == null && msg.GetRtfEncapsulatedHtml() == null)
                 {
-                    if (msg.MsgRtfBody.IsRichText)
+                    if (msg.RtfBody.IsRichText)
                     {
                         // RTF is kept as an application/rtf attachment unless flag X asks for it
                         // as an alternate view.
@@ -2455,7 +2455,7 @@ namespace ComponentPro.Net.Mail
                 {
                     MsgRecipient recipient = msg.Recipients[i];
                     string key = string.Format("X-Outlook-Recipient{0}-Type", i);
-                    this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.MapiRecipientType)));
+                    this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.RecipientType)));
 
                     this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
                     this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
@@ -2485,7 +2485,7 @@ namespace ComponentPro.Net.Mail
             // line.
             foreach (MsgProperty property in msg.Properties)
             {
-                if ((property.Kind == MapiPropertyKind.C) && (property.MapiPropertyName.Kind == MapiNameKind.D))
+                if ((property.Kind == MapiPropertyKind.C) && (property.Name.Kind == MapiNameKind.D))
                 {
                     string header = property.FileName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                     if ((this.Headers[header] == null) && (header.IndexOf(':') < 0) && !header.StartsWith("content-"))
@@ -2579,7 +2579,7 @@ namespace ComponentPro.Net.Mail
             {
                 MailAddress address = new MailAddress(recipient.c_DAH, recipient.c_EAH);
 
-                switch (recipient.MapiRecipientType)
+                switch (recipient.RecipientType)
                 {
                     case MapiRecipientType.B:
                         if (!hasTo)

@@ -106,7 +106,7 @@ namespace ComponentPro.Net.Mail
     {
         public int Id;
         public MapiPropertyKind Kind;
-        public MapiPropertyName MapiPropertyName = new MapiPropertyName();
+        public MapiPropertyName Name = new MapiPropertyName();
         public string FileName;
         public MapiValueType DataType;
         public object Value;
@@ -230,7 +230,7 @@ namespace ComponentPro.Net.Mail
             get { return Properties.GetValue<string>(MapiPropertyId.QF); }
         }
 
-        public MapiRecipientType MapiRecipientType
+        public MapiRecipientType RecipientType
         {
             get { return (MapiRecipientType)Properties.GetValue<int>((MapiPropertyId)0x0C15, 1); }
         }
@@ -508,7 +508,7 @@ namespace ComponentPro.Net.Mail
                 if (id >= 0x8000 && names.TryGetValue(id, out name))
                 {
                     property.Kind = MapiPropertyKind.C;
-                    property.MapiPropertyName.Kind = MapiNameKind.D;
+                    property.Name.Kind = MapiNameKind.D;
                     property.FileName = name;
                 }
                 string streamName = string.Format("__substg1.0_{0:X4}{1:X4}", id, type);
@@ -591,7 +591,7 @@ namespace ComponentPro.Net.Mail
             }
         }
 
-        public MsgRtfBody MsgRtfBody
+        public MsgRtfBody RtfBody
         {
             get { return rtf ?? (rtf = new MsgRtfBody(RtfText ?? string.Empty)); }
         }
@@ -599,13 +599,13 @@ namespace ComponentPro.Net.Mail
         /// <summary>The plain text encapsulated in the RTF body, or null.</summary>
         public string GetRtfEncapsulatedText()
         {
-            return RtfText != null && MsgRtfBody.FromText ? MsgRtfBody.Decapsulate() : null;
+            return RtfText != null && RtfBody.FromText ? RtfBody.Decapsulate() : null;
         }
 
         /// <summary>The HTML encapsulated in the RTF body, or null.</summary>
         public string GetRtfEncapsulatedHtml()
         {
-            return RtfText != null && MsgRtfBody.FromHtml ? MsgRtfBody.Decapsulate() : null;
+            return RtfText != null && RtfBody.FromHtml ? RtfBody.Decapsulate() : null;
         }
 
         /// <summary>The charset of the body: the Internet code page, else the message code page, else UTF-8.</summary>
