@@ -108,7 +108,7 @@ internal sealed class Asn1SubjectPublicKeyInfo : IAsn1RawNode
 		{
 			throw new System.Security.Cryptography.CryptographicException("Invalid public key info.", e);
 		}
-		if (c_G6H() == ComponentPro.Security.Certificates.KeyAlgorithm.Unsupported)
+		if (GetKeyAlgorithm() == ComponentPro.Security.Certificates.KeyAlgorithm.Unsupported)
 		{
 			throw new System.Security.Cryptography.CryptographicException("Unsupported public key algorithm.");
 		}
@@ -117,7 +117,7 @@ internal sealed class Asn1SubjectPublicKeyInfo : IAsn1RawNode
 	/// <summary>
 	/// The algorithm of the key.
 	/// </summary>
-	public ComponentPro.Security.Certificates.KeyAlgorithm c_G6H()
+	public ComponentPro.Security.Certificates.KeyAlgorithm GetKeyAlgorithm()
 	{
 		switch (_info.Algorithm.Algorithm.Id)
 		{

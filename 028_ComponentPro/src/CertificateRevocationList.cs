@@ -47,7 +47,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         byte[] keyIdentifier = issuerCertificate.GetSubjectKeyIdentifier();
         if (keyIdentifier != null && keyIdentifier.Length > 0)
         {
-            content.c_AKG.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, Asn1Writer.Encode(new AuthorityKeyIdentifier(keyIdentifier))));
+            content.Extensions.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, Asn1Writer.Encode(new AuthorityKeyIdentifier(keyIdentifier))));
         }
 
         // Certificates passed in directly are stamped with the current local time truncated to the
@@ -62,7 +62,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
             RevokedCertificate entry = item as RevokedCertificate;
             if (entry != null)
             {
-                content.c_Q5H.c_OE(entry);
+                content.RevokedCertificates.c_OE(entry);
                 continue;
             }
 
@@ -72,12 +72,12 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
                 throw new System.Security.Cryptography.CryptographicException("Invalid object in revoked certificates collection.");
             }
             entry = new RevokedCertificate(certificate.GetSerialNumber(), now, ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason.Unspecified);
-            content.c_Q5H.c_OE(entry);
+            content.RevokedCertificates.c_OE(entry);
         }
 
         // The entry list is frozen before encoding so the signed bytes match what is stored
         // afterwards.
-        content.c_Q5H.c_FWD();
+        content.RevokedCertificates.c_FWD();
         System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
         Asn1Writer writer = new Asn1Writer(memoryStream);
         writer.BeginGroup();
@@ -90,7 +90,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         byte[] signatureValue = signer.Sign(tbsData);
         // The raw signature is re-encoded for the key algorithm before it is stored as the
         // signature value.
-        signatureValue = ComponentPro.Security.SecuritySettings.EncodeSignature(signatureValue, signer.Algorithm.c_NCH());
+        signatureValue = ComponentPro.Security.SecuritySettings.EncodeSignature(signatureValue, signer.Algorithm.GetKeyAlgorithm());
         tbsCertList = new Asn1RawElement(tbsData);
         signature = new AsnBitString(signatureValue, 0);
     }
@@ -101,7 +101,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// </summary>
     public byte[] ComputeTbsHash()
     {
-        System.Security.Cryptography.HashAlgorithm hash = this.signatureAlgorithm.c_WJG();
+        System.Security.Cryptography.HashAlgorithm hash = this.signatureAlgorithm.CreateHashAlgorithm();
         if (hash == null)
         {
             throw new System.Security.Cryptography.CryptographicException("Unsupported hash algorithm.");
@@ -162,12 +162,12 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         }
         this.content = new TbsCertificateList();
         Asn1Decoder.Decode(this.content, this.tbsCertList.c_ZEA);
-        this.content.c_AKG.c_FWD();
-        this.content.c_Q5H.c_FWD();
+        this.content.Extensions.c_FWD();
+        this.content.RevokedCertificates.c_FWD();
         // The outer algorithm must encode byte-for-byte the same as the one inside the signed
         // content, otherwise the CRL is rejected.
         byte[] outerAlgorithm = Asn1Writer.Encode(this.signatureAlgorithm);
-        byte[] innerAlgorithm = Asn1Writer.Encode(this.content.c_G6D);
+        byte[] innerAlgorithm = Asn1Writer.Encode(this.content.SignatureAlgorithm);
         if (!DerInteger.ArrayEquals(outerAlgorithm, innerAlgorithm))
         {
             throw new System.Security.Cryptography.CryptographicException("Signature algorithms do not match.");
@@ -194,8 +194,8 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// </summary>
     internal void Freeze()
     {
-        this.content.c_AKG.c_FWD();
-        this.content.c_Q5H.c_FWD();
+        this.content.Extensions.c_FWD();
+        this.content.RevokedCertificates.c_FWD();
     }
 
     public byte[] GetEncoded()
@@ -209,14 +209,14 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         {
             if (!this.crlNumberLoaded)
             {
-                ComponentPro.Security.Certificates.CertificateExtension extension = this.content.c_AKG["2.5.29.20"];
+                ComponentPro.Security.Certificates.CertificateExtension extension = this.content.Extensions["2.5.29.20"];
                 if (extension == null)
                 {
                     this.crlNumber = null;
                 }
                 else
                 {
-                    this.crlNumber = new int?(DerInteger.Decode(extension.RawData).c_LKC());
+                    this.crlNumber = new int?(DerInteger.Decode(extension.RawData).ToInt32());
                 }
                 this.crlNumberLoaded = true;
             }
@@ -228,7 +228,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_AKG;
+            return this.content.Extensions;
         }
     }
 
@@ -236,7 +236,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_NKG;
+            return this.content.Issuer;
         }
     }
 
@@ -244,7 +244,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.signatureAlgorithm.c_NCH();
+            return this.signatureAlgorithm.GetKeyAlgorithm();
         }
     }
 
@@ -252,7 +252,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_J5H;
+            return this.content.NextUpdate;
         }
     }
 
@@ -260,7 +260,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_Q5H;
+            return this.content.RevokedCertificates;
         }
     }
 
@@ -268,7 +268,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.signatureAlgorithm.c_VVE();
+            return this.signatureAlgorithm.GetHashAlgorithm();
         }
     }
 
@@ -276,7 +276,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_G5H;
+            return this.content.ThisUpdate;
         }
     }
 }

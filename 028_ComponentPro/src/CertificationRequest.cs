@@ -144,9 +144,9 @@ internal class CertificationRequest : IAsn1Node
     /// </summary>
     private System.Security.Cryptography.HashAlgorithm GetHashAlgorithm(out ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm)
     {
-        hashAlgorithm = this.signatureAlgorithm.c_VVE();
-        ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier hashIdentifier = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_K0H(hashAlgorithm);
-        System.Security.Cryptography.HashAlgorithm hash = hashIdentifier.c_WJG();
+        hashAlgorithm = this.signatureAlgorithm.GetHashAlgorithm();
+        ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier hashIdentifier = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForDigest(hashAlgorithm);
+        System.Security.Cryptography.HashAlgorithm hash = hashIdentifier.CreateHashAlgorithm();
         if (hash == null)
         {
             throw new System.Security.Cryptography.CryptographicException("Unsupported hash algorithm.");
@@ -264,7 +264,7 @@ internal class CertificationRequest : IAsn1Node
         {
             throw new System.InvalidOperationException("The request has already been signed.");
         }
-        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, this.requestInfo.PublicKey.c_G6H());
+        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForSignature(hashAlgorithm, this.requestInfo.PublicKey.GetKeyAlgorithm());
         using (RSADSAKeyPair key = new RSADSAKeyPair())
         {
             key.SetKey(privateKey);
@@ -282,7 +282,7 @@ internal class CertificationRequest : IAsn1Node
         {
             throw new System.InvalidOperationException("The request has already been signed.");
         }
-        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, this.requestInfo.PublicKey.c_G6H());
+        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForSignature(hashAlgorithm, this.requestInfo.PublicKey.GetKeyAlgorithm());
         this.Sign(algorithm);
     }
 
@@ -296,7 +296,7 @@ internal class CertificationRequest : IAsn1Node
         {
             throw new System.InvalidOperationException("The request has already been signed.");
         }
-        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, this.requestInfo.PublicKey.c_G6H());
+        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForSignature(hashAlgorithm, this.requestInfo.PublicKey.GetKeyAlgorithm());
         using (RSADSAKeyPair key = RSADSAKeyPair.GetKeyPair(algorithm, false))
         {
             this.Sign(key);
@@ -352,7 +352,7 @@ internal class CertificationRequest : IAsn1Node
     {
         get
         {
-            return this.signatureAlgorithm.c_VVE();
+            return this.signatureAlgorithm.GetHashAlgorithm();
         }
     }
 

@@ -132,7 +132,7 @@ internal class CryptographicAttribute : IAsn1Node
             {
                 return null;
             }
-            return this.attributeType.c_N7G;
+            return this.attributeType.Value;
         }
     }
 

@@ -14,7 +14,7 @@ internal class Signer
 
     private Signer(ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm)
     {
-        this.algorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, keyAlgorithm);
+        this.algorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForSignature(hashAlgorithm, keyAlgorithm);
     }
 
     /// <summary>
@@ -48,7 +48,7 @@ internal class Signer
             default:
                 throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");
         }
-        this.key.c_QDH(algorithmKind, keySize);
+        this.key.Generate(algorithmKind, keySize);
     }
 
     private static ComponentPro.Security.Certificates.KeyAlgorithm GetKeyAlgorithm(RSADSAKeyPair key)
@@ -57,7 +57,7 @@ internal class Signer
         {
             throw new System.ArgumentNullException("key");
         }
-        switch (key.c_UDH)
+        switch (key.Kind)
         {
             case KeyAlgorithmKind.c_FCH:
                 return ComponentPro.Security.Certificates.KeyAlgorithm.RSA;
@@ -73,8 +73,8 @@ internal class Signer
     /// </summary>
     public byte[] Sign(byte[] data)
     {
-        byte[] hash = this.algorithm.c_C0H().c_WJG().ComputeHash(data);
-        ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm = this.algorithm.c_VVE();
+        byte[] hash = this.algorithm.GetDigestAlgorithm().CreateHashAlgorithm().ComputeHash(data);
+        ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm = this.algorithm.GetHashAlgorithm();
         if (this.certificate != null)
         {
             return this.certificate.SignDigest(hash, hashAlgorithm, true);
@@ -87,12 +87,12 @@ internal class Signer
     /// </summary>
     public RSADSAPrivateKey GetPrivateKey()
     {
-        return this.key.c_HZG();
+        return this.key.GetPrivateKey();
     }
 
     public Asn1SubjectPublicKeyInfo GetPublicKey()
     {
-        return this.key.c_VJG();
+        return this.key.GetPublicKeyInfo();
     }
 
     public ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier Algorithm

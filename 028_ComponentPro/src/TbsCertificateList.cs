@@ -33,39 +33,39 @@ internal sealed class TbsCertificateList : IAsn1Node
 	}
 
 	/// <summary>The CRL extensions.</summary>
-	public CertificateExtensionCollection c_AKG
+	public CertificateExtensionCollection Extensions
 	{
 		get { return _extensions; }
 	}
 
 	/// <summary>The revoked certificates.</summary>
-	public RevokedCertificateCollection c_Q5H
+	public RevokedCertificateCollection RevokedCertificates
 	{
 		get { return _revoked; }
 	}
 
 	/// <summary>The signature algorithm named inside the signed part.</summary>
-	public AlgorithmIdentifier c_G6D
+	public AlgorithmIdentifier SignatureAlgorithm
 	{
 		get { return _signature; }
 	}
 
 	/// <summary>The issuer name.</summary>
-	public DistinguishedName c_NKG
+	public DistinguishedName Issuer
 	{
 		get { return _issuer.c_ZEA; }
 	}
 
 	/// <summary>thisUpdate, in UTC.</summary>
-	public System.DateTime c_G5H
+	public System.DateTime ThisUpdate
 	{
-		get { return _thisUpdate.c_DSD(); }
+		get { return _thisUpdate.ToDateTime(); }
 	}
 
 	/// <summary>nextUpdate in UTC, or DateTime.MinValue when the list has none.</summary>
-	public System.DateTime c_J5H
+	public System.DateTime NextUpdate
 	{
-		get { return _nextUpdate == null ? System.DateTime.MinValue : _nextUpdate.c_DSD(); }
+		get { return _nextUpdate == null ? System.DateTime.MinValue : _nextUpdate.ToDateTime(); }
 	}
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
@@ -122,7 +122,7 @@ internal sealed class TbsCertificateList : IAsn1Node
 			throw new System.Security.Cryptography.CryptographicException("Invalid TBSCertList.");
 		}
 		// Only v2 (1) is written in the version field; v1 lists leave it out.
-		if (_version != null && _version.c_LKC() != 1)
+		if (_version != null && _version.ToInt32() != 1)
 		{
 			throw new System.Security.Cryptography.CryptographicException("Unsupported CRL version.");
 		}

@@ -20,7 +20,7 @@ internal sealed class Asn1Oid : IAsn1Node
 		_value = value;
 	}
 
-	public ObjectIdentifier c_N7G
+	public ObjectIdentifier Value
 	{
 		get { return _value; }
 	}
@@ -28,7 +28,7 @@ internal sealed class Asn1Oid : IAsn1Node
 	/// <summary>
 	/// The content octets of a dotted OID string; a string not in dotted form is rejected.
 	/// </summary>
-	public static System.Byte[] c_NNA(string oid)
+	public static System.Byte[] GetContentOctets(string oid)
 	{
 		System.Byte[] encoded;
 		try
@@ -80,7 +80,7 @@ internal sealed class Asn1Oid : IAsn1Node
 
 	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.WritePrimitive(Asn1ElementTag.ObjectIdentifier, c_NNA(_value.Value));
+		writer.WritePrimitive(Asn1ElementTag.ObjectIdentifier, GetContentOctets(_value.Value));
 	}
 }
 

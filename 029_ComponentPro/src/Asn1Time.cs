@@ -18,7 +18,7 @@ internal sealed class Asn1Time : IAsn1Node
 	/// <summary>
 	/// The time, in UTC.
 	/// </summary>
-	public System.DateTime c_DSD()
+	public System.DateTime ToDateTime()
 	{
 		return _value;
 	}
@@ -85,7 +85,7 @@ internal sealed class Asn1Enumerated : IAsn1Node
 	/// <summary>
 	/// The DER encoding of the element.
 	/// </summary>
-	public System.Byte[] c_X8B()
+	public System.Byte[] ToDer()
 	{
 		return Asn1Writer.Encode(this);
 	}

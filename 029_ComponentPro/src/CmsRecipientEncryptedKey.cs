@@ -21,7 +21,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 			{
 				_subjectIdentifier = new ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier(
 					ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifierType.IssuerAndSerialNumber);
-				return _subjectIdentifier.c_ULD();
+				return _subjectIdentifier.GetIssuerAndSerialNumber();
 			}
 			_encryptedKey = new ComponentPro.Security.Cryptography.DerOctetString();
 			return _encryptedKey;
@@ -60,7 +60,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 		// unwrapped.
 		if (_recipientKeyIdentifier == null)
 		{
-			writer.WriteSequence(new IAsn1Node[] { _subjectIdentifier.c_ULD(), _encryptedKey });
+			writer.WriteSequence(new IAsn1Node[] { _subjectIdentifier.GetIssuerAndSerialNumber(), _encryptedKey });
 			return;
 		}
 		writer.WriteSequence(new IAsn1Node[]

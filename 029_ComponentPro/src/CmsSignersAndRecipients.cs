@@ -38,7 +38,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 		if (certificate == null)
 			throw new ArgumentNullException("certificate");
 		_certificate = certificate;
-		_digestAlgorithm = AlgorithmIdentifier.c_K0H(hashAlgorithm);
+		_digestAlgorithm = AlgorithmIdentifier.ForDigest(hashAlgorithm);
 	}
 
 	public X509Certificate Certificate
@@ -79,13 +79,13 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 	}
 
 	/// <summary>True once signed (or read from a message).</summary>
-	internal bool c_VTD
+	internal bool IsSigned
 	{
 		get { return _signature != null; }
 	}
 
 	/// <summary>Adds the signer's certificate to the message's certificates.</summary>
-	internal void c_MTD(CmsCertificateSet certificates, CertIncludeOption option)
+	internal void AddCertificate(CmsCertificateSet certificates, CertIncludeOption option)
 	{
 		if (_certificate == null)
 			return;
@@ -97,24 +97,24 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 	}
 
 	/// <summary>True when the signer digests with the algorithm.</summary>
-	internal bool c_LTD(AlgorithmIdentifier algorithm)
+	internal bool DigestsWith(AlgorithmIdentifier algorithm)
 	{
 		return _digestAlgorithm != null && _digestAlgorithm.Oid.Value == algorithm.Oid.Value;
 	}
 
 	private HashAlgorithmType HashType
 	{
-		get { return _digestAlgorithm.c_VVE(); }
+		get { return _digestAlgorithm.GetHashAlgorithm(); }
 	}
 
 	private byte[] Hash(byte[] data)
 	{
-		using (HashAlgorithm hash = _digestAlgorithm.c_WJG())
+		using (HashAlgorithm hash = _digestAlgorithm.CreateHashAlgorithm())
 			return hash.ComputeHash(data);
 	}
 
 	/// <summary>Signs the message content.</summary>
-	internal void c_OAD(SigningFlags flags)
+	internal void Sign(SigningFlags flags)
 	{
 		if (_owner == null)
 			throw new CryptographicException("The signer is not associated with a message.");
@@ -137,7 +137,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 	/// Checks the signature over the content digest (through the signed attributes when there
 	/// are any) and, unless signatureOnly, the certificate's chain.
 	/// </summary>
-	internal SignatureValidationResult c_JJB(bool signatureOnly, ChainPolicyFlags flags, CertificateChainEngine chainEngine)
+	internal SignatureValidationResult CheckSignature(bool signatureOnly, ChainPolicyFlags flags, CertificateChainEngine chainEngine)
 	{
 		SignatureValidationResult result = new SignatureValidationResult();
 		if (_certificate == null)
@@ -199,7 +199,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 		else
 		{
 			_identifier = new SubjectIdentifier(SubjectIdentifierType.IssuerAndSerialNumber);
-			Asn1Decoder.Decode(_identifier.c_ULD(), id.GetDerEncoded());
+			Asn1Decoder.Decode(_identifier.GetIssuerAndSerialNumber(), id.GetDerEncoded());
 		}
 		_digestAlgorithm = AlgorithmIdentifier.FromStructure(info.DigestAlgorithm);
 		_signedAttributes = info.SignedAttrs;
@@ -283,7 +283,7 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 			throw new ArgumentNullException("certificate");
 		_certificate = certificate;
 		_identifier = new SubjectIdentifier(certificate, SubjectIdentifierType.IssuerAndSerialNumber);
-		_algorithm = new AlgorithmIdentifier(new ObjectIdentifier(RsaEncryption), new Asn1Null().c_X8B());
+		_algorithm = new AlgorithmIdentifier(new ObjectIdentifier(RsaEncryption), new Asn1Null().ToDer());
 	}
 
 	/// <summary>
@@ -409,7 +409,7 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		else
 		{
 			_identifier = new SubjectIdentifier(SubjectIdentifierType.IssuerAndSerialNumber);
-			Asn1Decoder.Decode(_identifier.c_ULD(), id.GetDerEncoded());
+			Asn1Decoder.Decode(_identifier.GetIssuerAndSerialNumber(), id.GetDerEncoded());
 		}
 		_algorithm = AlgorithmIdentifier.FromStructure(info.KeyEncryptionAlgorithm);
 		_encryptedKey = info.EncryptedKey.GetOctets();

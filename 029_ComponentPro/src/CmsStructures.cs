@@ -27,7 +27,7 @@ internal partial class Asn1Decoder
 	/// <summary>
 	/// True when the bytes hold exactly one DER element (identifier, length, contents).
 	/// </summary>
-	public static bool c_L9C(byte[] data, int offset, int count)
+	public static bool IsSingleElement(byte[] data, int offset, int count)
 	{
 		if (data == null || count < 2 || offset < 0 || offset + count > data.Length)
 			return false;
@@ -57,10 +57,10 @@ internal partial class Asn1Decoder
 	}
 }
 
-/// <summary>The encoder's output: a memory stream whose bytes c_TJD returns.</summary>
+/// <summary>The encoder's output: a memory stream whose bytes GetBytes returns.</summary>
 internal class Asn1OutputStream : MemoryStream
 {
-	public byte[] c_TJD()
+	public byte[] GetBytes()
 	{
 		return ToArray();
 	}
@@ -70,7 +70,7 @@ internal class Asn1OutputStream : MemoryStream
 internal class Asn1Null
 {
 	/// <summary>The DER encoding of NULL.</summary>
-	public byte[] c_X8B()
+	public byte[] ToDer()
 	{
 		return new byte[] { 0x05, 0x00 };
 	}
@@ -135,13 +135,13 @@ internal class CmsContent
 	}
 
 	/// <summary>The content type.</summary>
-	public ObjectIdentifier c_PFD
+	public ObjectIdentifier ContentType
 	{
 		get { return _type; }
 	}
 
 	/// <summary>The content bytes.</summary>
-	public byte[] c_TQA
+	public byte[] Bytes
 	{
 		get { return _data; }
 	}
@@ -168,9 +168,9 @@ internal class CmsContentInfo : IAsn1Node
 		_typeOnly = typeOnly;
 	}
 
-	public ObjectIdentifier c_PFD
+	public ObjectIdentifier ContentType
 	{
-		get { return _type == null ? null : _type.c_N7G; }
+		get { return _type == null ? null : _type.Value; }
 	}
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
@@ -223,17 +223,17 @@ internal class CmsEncapsulatedContentInfo : IAsn1Node
 
 	public CmsEncapsulatedContentInfo(CmsContent content, bool detached)
 	{
-		_type = new Asn1Oid(content == null ? new ObjectIdentifier("1.2.840.113549.1.7.1") : content.c_PFD);
-		_data = content == null || detached ? null : content.c_TQA;
+		_type = new Asn1Oid(content == null ? new ObjectIdentifier("1.2.840.113549.1.7.1") : content.ContentType);
+		_data = content == null || detached ? null : content.Bytes;
 	}
 
-	public Asn1Oid c_PFD
+	public Asn1Oid ContentType
 	{
 		get { return _type; }
 	}
 
 	/// <summary>The encapsulated bytes; null when detached.</summary>
-	public byte[] c_TQA
+	public byte[] Bytes
 	{
 		get { return _data; }
 		set { _data = value; }
@@ -282,7 +282,7 @@ internal class CmsEncapsulatedContentInfo : IAsn1Node
 			writer.WriteSequence(new IAsn1Node[] { _type, new ExplicitTag(new DerOctetString(_data), 0) });
 	}
 
-	/// <summary>Takes the OCTET STRING content into c_TQA (a constructed string is joined).</summary>
+	/// <summary>Takes the OCTET STRING content into Bytes (a constructed string is joined).</summary>
 	private sealed class OctetStringTarget : IAsn1Node
 	{
 		private readonly CmsEncapsulatedContentInfo _owner;
@@ -336,29 +336,29 @@ internal class CmsEncryptedContentInfo : IAsn1Node
 
 	public CmsEncryptedContentInfo(CmsContent content, AlgorithmIdentifier algorithm)
 	{
-		_type = new Asn1Oid(content.c_PFD);
-		_data = content.c_TQA;
+		_type = new Asn1Oid(content.ContentType);
+		_data = content.Bytes;
 		_algorithm = algorithm;
 	}
 
-	public Asn1Oid c_PFD
+	public Asn1Oid ContentType
 	{
 		get { return _type; }
 	}
 
-	public AlgorithmIdentifier c_HZC
+	public AlgorithmIdentifier ContentEncryptionAlgorithm
 	{
 		get { return _algorithm; }
 	}
 
-	public byte[] c_TQA
+	public byte[] Bytes
 	{
 		get { return _data; }
 		set { _data = value; }
 	}
 
 	/// <summary>The cipher of the content-encryption algorithm, its IV taken from the parameters.</summary>
-	public CmsContentCipher c_BHD()
+	public CmsContentCipher CreateCipher()
 	{
 		return CmsContentCipher.FromAlgorithm(_algorithm);
 	}
@@ -498,21 +498,21 @@ internal class CmsContentCipher : IDisposable
 	}
 
 	/// <summary>The key length in bits.</summary>
-	public int c_J7C
+	public int KeyLength
 	{
 		get { return _keyLength; }
 		set { _keyLength = value; }
 	}
 
 	/// <summary>Makes a random key of the key length.</summary>
-	public void c_EHD()
+	public void GenerateKey()
 	{
 		_algorithm.KeySize = _keyLength;
 		_algorithm.GenerateKey();
 	}
 
 	/// <summary>Makes a random IV.</summary>
-	public void c_VGC()
+	public void GenerateIV()
 	{
 		_algorithm.GenerateIV();
 	}
@@ -679,18 +679,18 @@ internal class CmsOriginatorInfo : IAsn1Node
 	private readonly CmsCertificateSet _certificates = new CmsCertificateSet();
 	private readonly CmsCrlSet _crls = new CmsCrlSet();
 
-	public CmsCertificateSet c_V7B
+	public CmsCertificateSet Certificates
 	{
 		get { return _certificates; }
 	}
 
-	public CmsCrlSet c_BKD
+	public CmsCrlSet Crls
 	{
 		get { return _crls; }
 	}
 
 	/// <summary>True when there is neither a certificate nor a CRL.</summary>
-	public bool c_XKD
+	public bool IsEmpty
 	{
 		get { return _certificates.Count == 0 && _crls.Count == 0; }
 	}
@@ -747,10 +747,10 @@ internal sealed class SubjectIdentifierKind
 internal static class SubjectIdentifierKinds
 {
 	/// <summary>By issuer and serial number.</summary>
-	internal static readonly SubjectIdentifierKind c_XYA = new SubjectIdentifierKind(SubjectIdentifierType.IssuerAndSerialNumber);
+	internal static readonly SubjectIdentifierKind IssuerAndSerialNumber = new SubjectIdentifierKind(SubjectIdentifierType.IssuerAndSerialNumber);
 
 	/// <summary>By subject key identifier.</summary>
-	internal static readonly SubjectIdentifierKind c_YYA = new SubjectIdentifierKind(SubjectIdentifierType.SubjectKeyIdentifier);
+	internal static readonly SubjectIdentifierKind SubjectKeyIdentifier = new SubjectIdentifierKind(SubjectIdentifierType.SubjectKeyIdentifier);
 }
 
 /// <summary>The certificates of a message, searched by subject identifier.</summary>
@@ -852,7 +852,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 		}
 
 		/// <summary>The IssuerAndSerialNumber element, to read or to write.</summary>
-		public IAsn1Node c_ULD()
+		public IAsn1Node GetIssuerAndSerialNumber()
 		{
 			if (_issuerAndSerialNumber == null)
 				_issuerAndSerialNumber = new Asn1RawElement();

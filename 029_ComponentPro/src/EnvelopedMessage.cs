@@ -51,10 +51,10 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             version = new DerInteger(0);
             contentInfo = new CmsContentInfo (this, new ObjectIdentifier("1.2.840.113549.1.7.3"));
             originatorInfo = new CmsOriginatorInfo();
-            foreach(ComponentPro.Security.Certificates.X509Certificate certificate in source.originatorInfo.c_V7B)
-                  originatorInfo.c_V7B.c_KE(certificate);
-            foreach(Asn1RawElement crl in source.originatorInfo.c_BKD)
-                  originatorInfo.c_BKD.c_KE(crl);
+            foreach(ComponentPro.Security.Certificates.X509Certificate certificate in source.originatorInfo.Certificates)
+                  originatorInfo.Certificates.c_KE(certificate);
+            foreach(Asn1RawElement crl in source.originatorInfo.Crls)
+                  originatorInfo.Crls.c_KE(crl);
             recipients = new CmsRecipientCollection(this);
             foreach(CmsRecipient recipient in source.recipients)
                   recipients.c_KE(recipient.c_L7C());
@@ -87,7 +87,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             // These two fields are set before Reset because Reset leaves them alone and
             // initialises everything else.
             useKeyStore = true;
-            recipientMatching = SubjectIdentifierKinds.c_XYA;
+            recipientMatching = SubjectIdentifierKinds.IssuerAndSerialNumber;
             Reset(null);
             if (content == null)
                   content = new CmsContent(new byte[0]);
@@ -99,9 +99,9 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   // ignored, and 0 keeps the cipher's default.
                   if (algorithmOid == "1.2.840.113549.3.2" && 
                   keyLength > 0)
-                        cipher.c_J7C = keyLength;
-                  cipher.c_EHD();
-                  cipher.c_VGC();
+                        cipher.KeyLength = keyLength;
+                  cipher.GenerateKey();
+                  cipher.GenerateIV();
                   AlgorithmIdentifier algorithmIdentifier = new AlgorithmIdentifier(cipher);
                   // The key is taken out before the using block disposes the cipher. The message
                   // stays unencrypted until Encrypt is called.
@@ -148,12 +148,12 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   using(ICryptoTransform transform = cipher.c_RJD()) {
                         // If the transform throws, the stored data and the encrypted flag stay as
                         // they were.
-                        data = encryptedContentInfo.c_TQA;
+                        data = encryptedContentInfo.Bytes;
                         data = transform.TransformFinalBlock(
                         data, 0, data.Length);
                   }
             }
-            encryptedContentInfo.c_TQA = data;
+            encryptedContentInfo.Bytes = data;
             // Clearing content makes the Content getter rebuild it from the plaintext bytes.
             content = null;
             encrypted = false;
@@ -162,7 +162,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       public byte[] GetEncoded() {
             Asn1OutputStream stream = new Asn1OutputStream();
             Save(stream);
-            return stream.c_TJD();
+            return stream.GetBytes();
       }
 
       public void Encrypt() {
@@ -174,10 +174,10 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                         throw new CryptographicException(
                           "Cannot retrieve the symmetric key.");
                   using(ICryptoTransform transform = cipher.c_HHD()) {
-                        byte[] data = encryptedContentInfo.c_TQA;
+                        byte[] data = encryptedContentInfo.Bytes;
                         data = transform.TransformFinalBlock(data,
                                  0, data.Length);
-                        encryptedContentInfo.c_TQA = data;
+                        encryptedContentInfo.Bytes = data;
                         // Clearing content makes the Content getter rebuild it from the
                         // ciphertext.
                         content = null;
@@ -220,7 +220,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   throw new 
                     CryptographicException(
                     "No message has been loaded yet.");
-            CmsContentCipher cipher = encryptedContentInfo.c_BHD();
+            CmsContentCipher cipher = encryptedContentInfo.CreateCipher();
             cipher.c_Z3C(key);
             return cipher;
       }
@@ -256,11 +256,11 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                                  int offset, 
                                  int count) {
             // Data that fails this check returns false before any parsing is tried.
-            if (!Asn1Decoder.c_L9C (data, offset, count))
+            if (!Asn1Decoder.IsSingleElement (data, offset, count))
                   return false;
             CmsContentInfo info = new CmsContentInfo(true);
             Asn1Decoder.Decode(info, data, offset, count);
-            return info.c_PFD.Value ==
+            return info.ContentType.Value ==
                                "1.2.840.113549.1.7.3";
       }
 
@@ -268,7 +268,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             if (input == null)
                   throw new ArgumentNullException("input");
             Stream stream = CreateDecoderStream();
-            c_WJD(input, stream);
+            CopyStream(input, stream);
             stream.Close();
             // The caller's stream is closed here as well.
             input.Close();
@@ -308,7 +308,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                     "an encrypted content info.");
             // Negative versions mark content saved unencrypted, using the same folding as the
             // writer. For example, -3 gives -1 - (-3) = 2.
-            int versionNumber = version.c_LKC();
+            int versionNumber = version.ToInt32();
             if (versionNumber < 0) {
                   versionNumber = -1 - versionNumber;
                   version = new DerInteger(versionNumber);
@@ -319,7 +319,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             // Recipients are attached to this message and matched against the originator
             // certificates only after the whole structure is decoded.
             using(CmsCertificateLookup certificates = new 
-                  CmsCertificateLookup(originatorInfo.c_V7B)) {
+                  CmsCertificateLookup(originatorInfo.Certificates)) {
                   foreach(CmsRecipient recipient in recipients) {
                         recipient.c_SVB(this);
                         recipient.c_XJD(certificates, recipientMatching);
@@ -339,7 +339,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             // Otherwise it is 0.
             if (recipients.c_WKD)
                   versionNumber = 3;
-            else if (!(originatorInfo.c_XKD && unprotectedAttributes.Count == 0))
+            else if (!(originatorInfo.IsEmpty && unprotectedAttributes.Count == 0))
                   versionNumber = 2;
             else {
                   versionNumber = 0;
@@ -357,7 +357,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             version = new DerInteger(versionNumber);
             ArrayList array = new ArrayList();
             array.Add(version);
-            if (!originatorInfo.c_XKD)
+            if (!originatorInfo.IsEmpty)
                   array.Add(new Asn1ImplicitTag(originatorInfo, 0, 
                         Asn1ElementTag.c_Y8B));
             array.Add(recipients);
@@ -396,7 +396,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                         return;
                   recipientMatching = value;
                   using(CmsCertificateLookup certificates = new 
-                        CmsCertificateLookup(originatorInfo.c_V7B)) {
+                        CmsCertificateLookup(originatorInfo.Certificates)) {
                         foreach(Object item in recipients) {
                               ((CmsRecipient) item).
                                     c_XJD(certificates, recipientMatching);
@@ -407,13 +407,13 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
 
       public CmsCrlSet Crls {
             get {
-                  return originatorInfo.c_BKD;
+                  return originatorInfo.Crls;
             }
       }
 
       public CmsCertificateSet Certificates {
             get {
-                  return originatorInfo.c_V7B;
+                  return originatorInfo.Certificates;
             }
       }
 
@@ -421,8 +421,8 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             get {
                   // This returns null until some content info with an algorithm exists.
                   if (encryptedContentInfo != null &&
-                        encryptedContentInfo.c_HZC != null) {
-                        contentEncryptionAlgorithm = encryptedContentInfo.c_HZC.c_L7C();
+                        encryptedContentInfo.ContentEncryptionAlgorithm != null) {
+                        contentEncryptionAlgorithm = encryptedContentInfo.ContentEncryptionAlgorithm.c_L7C();
                         return contentEncryptionAlgorithm;
                   }
                   return null;
@@ -435,8 +435,8 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                         return null;
                   if (content == null) {
                         content = new 
-                              CmsContent(encryptedContentInfo.c_PFD.c_N7G,
-                              encryptedContentInfo.c_TQA);
+                              CmsContent(encryptedContentInfo.ContentType.Value,
+                              encryptedContentInfo.Bytes);
                   }
                   return content;
             }
@@ -448,7 +448,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   content = value;
                   // New content keeps the current cipher algorithm and is stored unencrypted.
                   AlgorithmIdentifier algorithm =
-                        encryptedContentInfo.c_HZC;
+                        encryptedContentInfo.ContentEncryptionAlgorithm;
                   encryptedContentInfo = new CmsEncryptedContentInfo(content, algorithm);
             }
       }

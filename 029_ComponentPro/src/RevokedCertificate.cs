@@ -70,7 +70,7 @@ internal class RevokedCertificate : IAsn1Node
 		_extensions.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(
 			new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.21"),
 			false,
-			new Asn1Enumerated(new System.Byte[] { (System.Byte)reason }).c_X8B()));
+			new Asn1Enumerated(new System.Byte[] { (System.Byte)reason }).ToDer()));
 	}
 
 	public RevokedCertificate(
@@ -99,7 +99,7 @@ internal class RevokedCertificate : IAsn1Node
 		get
 		{
 			// Throws if no revocation date has been read or set.
-			return _revocationDate.c_DSD();
+			return _revocationDate.ToDateTime();
 		}
 	}
 

@@ -49,7 +49,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 	public SignedMessage(CmsContent messageContent, bool isDetached)
 	{
 		includeOption = CertIncludeOption.WholeChain;
-		signerIdentifierType = SubjectIdentifierKinds.c_XYA;
+		signerIdentifierType = SubjectIdentifierKinds.IssuerAndSerialNumber;
 		// Reset leaves content untouched, so content is assigned after it.
 		Reset(null);
 		content = messageContent;
@@ -71,15 +71,15 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		copy.encapsulatedContent = encapsulatedContent.c_L7C();
 		if (content != null)
 		{
-			if (encapsulatedContent.c_TQA != null)
+			if (encapsulatedContent.Bytes != null)
 			{
 				// Encapsulated bytes come from the copy's own encapsulated content; detached bytes
 				// are cloned.
-				copy.content = new CmsContent(content.c_PFD, copy.encapsulatedContent.c_TQA);
+				copy.content = new CmsContent(content.ContentType, copy.encapsulatedContent.Bytes);
 			}
 			else
 			{
-				copy.content = new CmsContent(content.c_PFD, (byte[])content.c_TQA.Clone());
+				copy.content = new CmsContent(content.ContentType, (byte[])content.Bytes.Clone());
 			}
 		}
 		foreach (CmsSigner signer in signers)
@@ -123,7 +123,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 	{
 		Asn1OutputStream output = new Asn1OutputStream();
 		Encode(output);
-		return output.c_TJD();
+		return output.GetBytes();
 	}
 
 	internal byte[] GetContentDigest(AlgorithmIdentifier algorithm)
@@ -140,14 +140,14 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			}
 			return (byte[])digests[i];
 		}
-		algorithm = new AlgorithmIdentifier(algorithm.Oid, new Asn1Null().c_X8B());
-		HashAlgorithm hashAlgorithm = algorithm.c_WJG();
+		algorithm = new AlgorithmIdentifier(algorithm.Oid, new Asn1Null().ToDer());
+		HashAlgorithm hashAlgorithm = algorithm.CreateHashAlgorithm();
 		byte[] result;
 		// No hash implementation gives a null digest, which is still cached so the two lists stay
 		// the same length.
 		if (hashAlgorithm != null)
 		{
-			byte[] data = content.c_TQA;
+			byte[] data = content.Bytes;
 			result = hashAlgorithm.ComputeHash(data, 0, data.Length);
 		}
 		else
@@ -184,7 +184,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 
 	public static bool IsSignedData(byte[] data, int offset, int count)
 	{
-		if (!Asn1Decoder.c_L9C(data, offset, count))
+		if (!Asn1Decoder.IsSingleElement(data, offset, count))
 		{
 			return false;
 		}
@@ -192,7 +192,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		// parsed.
 		CmsContentInfo info = new CmsContentInfo(true);
 		Asn1Decoder.Decode(info, data, offset, count);
-		return info.c_PFD.Value == "1.2.840.113549.1.7.2";
+		return info.ContentType.Value == "1.2.840.113549.1.7.2";
 	}
 
 	public void Decode(Stream input)
@@ -202,7 +202,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			throw new ArgumentNullException("input");
 		}
 		Stream stream = CreateDecodingStream();
-		PkcsCore.c_WJD(input, stream);
+		PkcsCore.CopyStream(input, stream);
 		stream.Close();
 		// The caller's input stream is closed as well.
 		input.Close();
@@ -244,13 +244,13 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 	{
 		// Empty encapsulated content means detached: content set beforehand is kept (empty if
 		// none) and its type must match the encapsulated type.
-		if (encapsulatedContent.c_TQA == null)
+		if (encapsulatedContent.Bytes == null)
 		{
 			if (content == null)
 			{
 				content = new CmsContent(new byte[0]);
 			}
-			if (content.c_PFD.Value != encapsulatedContent.c_PFD.c_N7G.Value)
+			if (content.ContentType.Value != encapsulatedContent.ContentType.Value.Value)
 			{
 				throw new CryptographicException("Detached content type does not correspond to encapsulated content type.");
 			}
@@ -259,16 +259,16 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		else
 		{
 			detached = false;
-			content = new CmsContent(encapsulatedContent.c_PFD.c_N7G, encapsulatedContent.c_TQA);
+			content = new CmsContent(encapsulatedContent.ContentType.Value, encapsulatedContent.Bytes);
 		}
 		// Digests are computed in digestAlgorithms order so their indexes line up.
 		for (int i = 0; i < digestAlgorithms.Count; i++)
 		{
-			HashAlgorithm hashAlgorithm = digestAlgorithms[i].c_WJG();
+			HashAlgorithm hashAlgorithm = digestAlgorithms[i].CreateHashAlgorithm();
 			byte[] value;
 			if (hashAlgorithm != null)
 			{
-				byte[] data = content.c_TQA;
+				byte[] data = content.Bytes;
 				value = hashAlgorithm.ComputeHash(data, 0, data.Length);
 			}
 			else
@@ -297,7 +297,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		int versionNumber;
 		// Version is 1 only for plain data content with no signer reporting version 3; otherwise
 		// 3.
-		if (encapsulatedContent.c_PFD.c_N7G.Value != "1.2.840.113549.1.7.1")
+		if (encapsulatedContent.ContentType.Value.Value != "1.2.840.113549.1.7.1")
 		{
 			versionNumber = 3;
 		}
@@ -329,11 +329,11 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		// Encapsulated bytes are written only when the message is not detached and has content.
 		if (!detached && content != null)
 		{
-			encapsulatedContent.c_TQA = content.c_TQA;
+			encapsulatedContent.Bytes = content.Bytes;
 		}
 		else
 		{
-			encapsulatedContent.c_TQA = null;
+			encapsulatedContent.Bytes = null;
 		}
 		ArrayList arrayList = new ArrayList();
 		arrayList.Add(version);
@@ -362,7 +362,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		for (int i = 0; i < signers.Count; i++)
 		{
 			CmsSigner signer = signers[i];
-			if (!signer.c_VTD)
+			if (!signer.IsSigned)
 			{
 				throw new CryptographicException("Some of the signers don't have a signature. Please call the Sign method prior to encoding the data.");
 			}
@@ -375,7 +375,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			{
 				for (int j = 0; j < signers.Count; j++)
 				{
-					signers[j].c_MTD(certificates, includeOption);
+					signers[j].AddCertificate(certificates, includeOption);
 				}
 			}
 		}
@@ -387,7 +387,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			bool flag = false;
 			for (int l = 0; l < signers.Count; l++)
 			{
-				if (signers[l].c_LTD(algorithm))
+				if (signers[l].DigestsWith(algorithm))
 				{
 					flag = true;
 					break;
@@ -412,9 +412,9 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		for (int i = 0; i < signers.Count; i++)
 		{
 			CmsSigner signer = signers[i];
-			if (!signer.c_VTD)
+			if (!signer.IsSigned)
 			{
-				signer.c_OAD(flags);
+				signer.Sign(flags);
 			}
 		}
 	}
@@ -443,7 +443,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			while (enumerator.MoveNext())
 			{
 				CmsSigner signer = (CmsSigner)enumerator.Current;
-				SignatureValidationResult signatureValidationResult2 = signer.c_JJB(signatureOnly, flags, chainEngine);
+				SignatureValidationResult signatureValidationResult2 = signer.CheckSignature(signatureOnly, flags, chainEngine);
 				signatureValidationResult.Merge(signatureValidationResult2);
 			}
 		}
@@ -500,7 +500,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			for (int i = 0; i < signers.Count; i++)
 			{
 				CmsSigner signer = signers[i];
-				if (signer.c_VTD)
+				if (signer.IsSigned)
 				{
 					throw new CryptographicException("Cannot change content of a message that was already signed.");
 				}
@@ -514,7 +514,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 
 	internal ObjectIdentifier ContentType
 	{
-		get { return encapsulatedContent.c_PFD.c_N7G; }
+		get { return encapsulatedContent.ContentType.Value; }
 	}
 
 	public bool Detached

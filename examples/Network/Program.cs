@@ -187,7 +187,7 @@ namespace NetworkExample
             RSADSAPrivateKey key = ReadKey(keyFile, password);
             RSADSAKeyPair pair = new RSADSAKeyPair();
             pair.SetKey(key);
-            CertificationRequest request = new CertificationRequest(new DistinguishedName(subject), pair.c_VJG());
+            CertificationRequest request = new CertificationRequest(new DistinguishedName(subject), pair.GetPublicKeyInfo());
             request.Sign(key, HashAlgorithmType.SHA256);
             File.WriteAllBytes(outFile, request.GetEncoded());
             Console.WriteLine("Wrote a request for " + request.Subject + " to " + outFile);
@@ -302,7 +302,7 @@ namespace NetworkExample
             SignatureValidationResult chain = message.Verify(false, ChainPolicyFlags.None);
             Console.WriteLine("Signature: " + (signature.IsValid ? "valid" : signature.Status.ToString()));
             Console.WriteLine("Chain:     " + (chain.IsValid ? "valid" : chain.CertificateStatus.ToString()));
-            Console.WriteLine("Content:   " + Encoding.UTF8.GetString(message.Content.c_TQA));
+            Console.WriteLine("Content:   " + Encoding.UTF8.GetString(message.Content.Bytes));
             return signature.IsValid ? 0 : 1;
         }
 
@@ -330,7 +330,7 @@ namespace NetworkExample
                 }
             }
             message.Decrypt();
-            Console.WriteLine(Encoding.UTF8.GetString(message.Content.c_TQA));
+            Console.WriteLine(Encoding.UTF8.GetString(message.Content.Bytes));
             return 0;
         }
     }

@@ -35,7 +35,7 @@ namespace ComponentPro.Network.Tests
             RSADSAPrivateKey key = ReadKey();
             RSADSAKeyPair pair = new RSADSAKeyPair();
             pair.SetKey(key);
-            CertificationRequest request = new CertificationRequest(new DistinguishedName("CN=made.test, O=Tests"), pair.c_VJG());
+            CertificationRequest request = new CertificationRequest(new DistinguishedName("CN=made.test, O=Tests"), pair.GetPublicKeyInfo());
             request.Sign(key, HashAlgorithmType.SHA256);
             byte[] encoded = request.GetEncoded();
 
@@ -64,7 +64,7 @@ namespace ComponentPro.Network.Tests
             }
             RSADSAKeyPair pair = new RSADSAKeyPair();
             pair.SetKey(key);
-            CertificationRequest request = new CertificationRequest(new DistinguishedName("CN=plain.test"), pair.c_VJG());
+            CertificationRequest request = new CertificationRequest(new DistinguishedName("CN=plain.test"), pair.GetPublicKeyInfo());
             request.Sign(key, HashAlgorithmType.SHA256);
             File.WriteAllBytes(files["plain.der"], request.GetEncoded());
             files.OpenSsl("req -inform DER -in plain.der -verify -noout");

@@ -40,7 +40,7 @@ namespace ComponentPro.Network.Tests
             files.OpenSsl("cms -sign -binary -in data.txt -signer server.pem -inkey server.plain.key -outform DER -nodetach -out openssl.der");
             SignedMessage read = new SignedMessage();
             read.Decode(File.ReadAllBytes(files["openssl.der"]));
-            Assert.Equal("from openssl", Encoding.ASCII.GetString(read.Content.c_TQA));
+            Assert.Equal("from openssl", Encoding.ASCII.GetString(read.Content.Bytes));
             Assert.True(read.Verify(true, ChainPolicyFlags.None).IsValid);
             SignatureValidationResult chained = read.Verify(false, ChainPolicyFlags.None);
             Assert.Equal(SignatureValidationStatus.CertificateNotValid, chained.Status);
@@ -104,7 +104,7 @@ namespace ComponentPro.Network.Tests
             Assert.True(message.CanDecryptKey());
             message.Decrypt();
             Assert.False(message.IsEncrypted);
-            Assert.Equal("for the recipient", Encoding.ASCII.GetString(message.Content.c_TQA));
+            Assert.Equal("for the recipient", Encoding.ASCII.GetString(message.Content.Bytes));
         }
     }
 }

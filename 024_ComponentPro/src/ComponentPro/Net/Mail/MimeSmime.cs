@@ -62,7 +62,7 @@ namespace ComponentPro.Net.Mail
                     {
                         SignedMessage signed = new SignedMessage();
                         signed.Decode(GetContent());
-                        innerContent = Parse(signed.Content.c_TQA);
+                        innerContent = Parse(signed.Content.Bytes);
                     }
                 }
                 return innerContent;
@@ -229,7 +229,7 @@ namespace ComponentPro.Net.Mail
             if (!enveloped.IsKeyAvailable)
                 throw new MailException("No certificate with a private key for any recipient of the message was found.");
             enveloped.Decrypt();
-            innerContent = Parse(enveloped.Content.c_TQA);
+            innerContent = Parse(enveloped.Content.Bytes);
         }
 
         private void SetOpaque(byte[] data, string smimeType)

@@ -51,7 +51,7 @@ namespace ComponentPro.Security.Cryptography
         /// <returns>Returns Oid object using DER encoded ID.</returns> 
         public static ObjectIdentifier FromDer(byte[] der)
         {
-            return Asn1Oid.Decode(der).c_N7G;
+            return Asn1Oid.Decode(der).Value;
         }
 
         internal ObjectIdentifier(string oid, string friendlyName)
@@ -106,7 +106,7 @@ namespace ComponentPro.Security.Cryptography
         public byte[] ToDer(bool encapsulated)
         {
             if (!encapsulated)
-                return Asn1Oid.c_NNA(m_value);
+                return Asn1Oid.GetContentOctets(m_value);
 
             return Asn1Writer.Encode(new Asn1Oid(this));
         }
@@ -118,7 +118,7 @@ namespace ComponentPro.Security.Cryptography
         private static void Validate(string oid)
         {
             // verify the oid is in dotted number format
-            Asn1Oid.c_NNA(oid);
+            Asn1Oid.GetContentOctets(oid);
         }
 
         /// <summary>Returns a string representation of the current object</summary>

@@ -87,7 +87,7 @@ namespace ComponentPro.Security.Certificates {
       }
 
       public string Oid {
-         get { return oid.c_N7G.Value; }
+         get { return oid.Value.Value; }
       }
 
       public bool Critical {

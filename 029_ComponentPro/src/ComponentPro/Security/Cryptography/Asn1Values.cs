@@ -33,7 +33,7 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>The value as a 32-bit integer.</summary>
-      public int c_LKC() {
+      public int ToInt32() {
          return new Org.BouncyCastle.Math.BigInteger(value).IntValueExact;
       }
 
@@ -322,7 +322,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       }
 
       public ObjectIdentifier Oid {
-         get { return algorithm.c_N7G; }
+         get { return algorithm.Value; }
       }
 
       /// <summary>A copy.</summary>
@@ -345,7 +345,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// The hash algorithm of a digest or signature algorithm identifier.
       /// </summary>
-      public HashAlgorithmType c_VVE() {
+      public HashAlgorithmType GetHashAlgorithm() {
          switch (Oid.Value) {
             case "1.2.840.113549.2.5":
             case "1.2.840.113549.1.1.4":
@@ -372,7 +372,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// The digest algorithm identifier of a hash algorithm.
       /// </summary>
-      public static AlgorithmIdentifier c_K0H(HashAlgorithmType hashAlgorithm) {
+      public static AlgorithmIdentifier ForDigest(HashAlgorithmType hashAlgorithm) {
          switch (hashAlgorithm) {
             case HashAlgorithmType.MD5:
                return new AlgorithmIdentifier(new ObjectIdentifier("1.2.840.113549.2.5"), NullParameters);
@@ -392,7 +392,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// The signature algorithm identifier of a hash and key algorithm.
       /// </summary>
-      public static AlgorithmIdentifier c_L0H(HashAlgorithmType hashAlgorithm, KeyAlgorithm keyAlgorithm) {
+      public static AlgorithmIdentifier ForSignature(HashAlgorithmType hashAlgorithm, KeyAlgorithm keyAlgorithm) {
          string oid = null;
          if (keyAlgorithm == KeyAlgorithm.RSA) {
             switch (hashAlgorithm) {
@@ -421,14 +421,14 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// The digest algorithm identifier of this signature algorithm.
       /// </summary>
-      public AlgorithmIdentifier c_C0H() {
-         return c_K0H(c_VVE());
+      public AlgorithmIdentifier GetDigestAlgorithm() {
+         return ForDigest(GetHashAlgorithm());
       }
 
       /// <summary>
       /// The key algorithm of a signature algorithm identifier.
       /// </summary>
-      public KeyAlgorithm c_NCH() {
+      public KeyAlgorithm GetKeyAlgorithm() {
          string oid = Oid.Value;
          if (oid.StartsWith("1.2.840.113549.1.1.", StringComparison.Ordinal)) {
             return KeyAlgorithm.RSA;
@@ -442,8 +442,8 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// A hash object of this algorithm, or null when it is not supported.
       /// </summary>
-      public HashAlgorithm c_WJG() {
-         switch (c_VVE()) {
+      public HashAlgorithm CreateHashAlgorithm() {
+         switch (GetHashAlgorithm()) {
             case HashAlgorithmType.MD5: return MD5.Create();
             case HashAlgorithmType.SHA1: return SHA1.Create();
             case HashAlgorithmType.SHA256: return SHA256.Create();
@@ -491,7 +491,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
    /// </summary>
    internal abstract class PkcsCore {
       /// <summary>Copies a stream into another.</summary>
-      internal static void c_WJD(System.IO.Stream input, System.IO.Stream output) {
+      internal static void CopyStream(System.IO.Stream input, System.IO.Stream output) {
          input.CopyTo(output);
       }
    }

@@ -67,7 +67,7 @@ namespace ComponentPro.Security.Cryptography {
       /// <summary>
       /// Makes a new key of the kind and size.
       /// </summary>
-      public void c_QDH(KeyAlgorithmKind kind, int keySize) {
+      public void Generate(KeyAlgorithmKind kind, int keySize) {
          if (kind == KeyAlgorithmKind.c_FCH) {
             Replace(new RSACryptoServiceProvider(keySize));
          }
@@ -79,14 +79,14 @@ namespace ComponentPro.Security.Cryptography {
       /// <summary>
       /// The kind of the key.
       /// </summary>
-      public KeyAlgorithmKind c_UDH {
+      public KeyAlgorithmKind Kind {
          get { return innerKey is DSA ? KeyAlgorithmKind.c_ECH : KeyAlgorithmKind.c_FCH; }
       }
 
       /// <summary>
       /// The private key.
       /// </summary>
-      public RSADSAPrivateKey c_HZG() {
+      public RSADSAPrivateKey GetPrivateKey() {
          DSA dsa = innerKey as DSA;
          if (dsa != null) {
             return new RSADSAPrivateKey(dsa.ExportParameters(true));
@@ -115,7 +115,7 @@ namespace ComponentPro.Security.Cryptography {
       /// <summary>
       /// The SubjectPublicKeyInfo of the key.
       /// </summary>
-      public Asn1SubjectPublicKeyInfo c_VJG() {
+      public Asn1SubjectPublicKeyInfo GetPublicKeyInfo() {
          AsymmetricKeyParameter key;
          DSA dsa = innerKey as DSA;
          if (dsa != null) {
