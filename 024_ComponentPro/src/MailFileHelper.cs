@@ -2,12 +2,12 @@ using System;
 using System.IO;
 
 /// <summary>
-/// File helpers of the mail clients (written from their calls): c_U4A creates (or overwrites) a file for a download
+/// File helpers of the mail clients (written from their calls): CreateFile creates (or overwrites) a file for a download
 /// and turns a failure into the client's own exception through the given factory.
 /// </summary>
 internal static class MailFileHelper
 {
-    public static Stream c_U4A(string fileName, Func<string, Exception, Exception> createException)
+    public static Stream CreateFile(string fileName, Func<string, Exception, Exception> createException)
     {
         if (fileName == null)
             throw new ArgumentNullException("fileName");

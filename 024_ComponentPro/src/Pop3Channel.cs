@@ -7,7 +7,7 @@ using ComponentPro.Net.Mail;
 /// <summary>
 /// One POP3 connection (written from Pop3's calls, in the manner of 024's SmtpChannel): a socket made by the proxy
 /// settings' factory, secured in place by TLS on request; it sends command lines and reads response lines and message
-/// data with its own buffer. Once c_DXE succeeds all I/O goes through the TLS socket.
+/// data with its own buffer. Once Secure succeeds all I/O goes through the TLS socket.
 /// </summary>
 internal class Pop3Channel
 {
@@ -49,7 +49,7 @@ internal class Pop3Channel
     }
 
     /// <summary>Secures the connection with TLS, with the given settings.</summary>
-    public void c_DXE(SslConfig sslConfig)
+    public void Secure(SslConfig sslConfig)
     {
         TlsSocket tls = new TlsSocket(socket);
         tls.Parameters = sslConfig;
@@ -59,7 +59,7 @@ internal class Pop3Channel
     }
 
     /// <summary>Closes the connection; a second call does nothing.</summary>
-    public void c_KPC()
+    public void Close()
     {
         if (closed)
             return;
@@ -74,7 +74,7 @@ internal class Pop3Channel
     }
 
     /// <summary>Sends the whole buffer.</summary>
-    public void c_SVJ(byte[] data)
+    public void Send(byte[] data)
     {
         int offset = 0;
         while (offset < data.Length)
@@ -122,7 +122,7 @@ internal class Pop3Channel
     /// <summary>
     /// Reads a response or data line; returns it without its line ending, with the bytes read in length.
     /// </summary>
-    public string c_HOG(out int length)
+    public string ReadLine(out int length)
     {
         MemoryStream line = new MemoryStream();
         length = ReadRawLine(line);
@@ -140,7 +140,7 @@ internal class Pop3Channel
     /// notes the block's end. A line ending with a bare line feed is taken as ending with CRLF when
     /// acceptInvalidEndings is set. Returns the bytes read.
     /// </summary>
-    public int c_KVB(Pop3DownloadStream stream, bool acceptInvalidEndings)
+    public int ReadDataLine(Pop3DownloadStream stream, bool acceptInvalidEndings)
     {
         MemoryStream line = new MemoryStream();
         int length = ReadRawLine(line);

@@ -4,7 +4,7 @@ using System.IO;
 /// <summary>
 /// The stream a POP3 data block is downloaded through (written from Pop3's calls): it takes each received line,
 /// removes the leading dot of dot-stuffed lines, writes the line to the output and notes the terminating "." line
-/// (c_BVJ). c_ZUJ notes an Exchange 2000 server (the client sets it; no call reads it); the closing c_DVJ call
+/// (Terminated). IsExchange2000 notes an Exchange 2000 server (the client sets it; no call reads it); the closing Finish call
 /// flushes the output without closing it.
 /// </summary>
 internal class Pop3DownloadStream : Stream
@@ -18,10 +18,10 @@ internal class Pop3DownloadStream : Stream
     }
 
     /// <summary>Set for an Exchange 2000 server.</summary>
-    public bool c_ZUJ { get; set; }
+    public bool IsExchange2000 { get; set; }
 
     /// <summary>Whether the terminating line has been read.</summary>
-    public bool c_BVJ
+    public bool Terminated
     {
         get { return finished; }
     }
@@ -43,7 +43,7 @@ internal class Pop3DownloadStream : Stream
     }
 
     /// <summary>Ends the download: flushes the output, which stays open.</summary>
-    public void c_DVJ()
+    public void Finish()
     {
         output.Flush();
     }

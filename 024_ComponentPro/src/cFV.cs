@@ -215,9 +215,9 @@ internal class ImapChannel
 		int received;			
 		
 		while (true) {
-			// Polling is skipped while the input filter already reports state c_FM, so data it
+			// Polling is skipped while the input filter already reports state OutputReady, so data it
 			// holds is returned without waiting on the socket.
-			if (this.inputFilter == null || this.inputFilter.c_EM != DeflateFilterState.c_FM) {
+			if (this.inputFilter == null || this.inputFilter.State != DeflateFilterState.OutputReady) {
 				bool readReady;
 				while (true) {
 					// Polls in one-second steps, calling owner.CheckTimeout between them, until data is
@@ -237,8 +237,8 @@ internal class ImapChannel
 					received = this.socket.c_WDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
 				}
 				break;
-			} else if (this.inputFilter.c_EM == DeflateFilterState.c_TM) {
-				// Feeds raw socket data to the filter until its state leaves c_TM or the socket
+			} else if (this.inputFilter.State == DeflateFilterState.NeedsInput) {
+				// Feeds raw socket data to the filter until its state leaves NeedsInput or the socket
 				// reports 0 bytes.
 				while (true) {
 					if (this.secureSocket != null) {
@@ -250,9 +250,9 @@ internal class ImapChannel
 					if (received == 0) 
 						break;
 					
-					this.inputFilter.c_B3B(this.inputFilterBuffer, 0, received, DeflateFilterMode.c_AN);
+					this.inputFilter.Input(this.inputFilterBuffer, 0, received, DeflateFilterMode.Inflate);
 					
-					if (this.inputFilter.c_EM != DeflateFilterState.c_TM) {
+					if (this.inputFilter.State != DeflateFilterState.NeedsInput) {
 						break;
 					}
 					owner.CheckTimeout();
@@ -261,13 +261,13 @@ internal class ImapChannel
 			
 			// In the else-if branch the filter is non-null here, since the null case has already
 			// left the loop.
-			if (this.inputFilter.c_EM == DeflateFilterState.c_FM) {
-				received = this.inputFilter.c_CZA(data, offset, count);
+			if (this.inputFilter.State == DeflateFilterState.OutputReady) {
+				received = this.inputFilter.Read(data, offset, count);
 				break;
 			}
-			// A filter still in c_TM means the socket returned 0; this becomes the
+			// A filter still in NeedsInput means the socket returned 0; this becomes the
 			// connection-closed error below.
-			if (this.inputFilter.c_EM == DeflateFilterState.c_TM) {
+			if (this.inputFilter.State == DeflateFilterState.NeedsInput) {
 				received = 0;
 				break;
 			}
@@ -295,11 +295,11 @@ internal class ImapChannel
 			return;
 		}
 		
-		this.outputFilter.c_B3B(data, offset, count, DeflateFilterMode.c_DH);
+		this.outputFilter.Input(data, offset, count, DeflateFilterMode.DeflateFlush);
 		// Drains every output the filter can produce in outputFilterBuffer-sized chunks before
 		// returning.
-		while (this.outputFilter.c_EM == DeflateFilterState.c_FM) {
-			int numRead = this.outputFilter.c_CZA(this.outputFilterBuffer, 0, this.outputFilterBuffer.Length);
+		while (this.outputFilter.State == DeflateFilterState.OutputReady) {
+			int numRead = this.outputFilter.Read(this.outputFilterBuffer, 0, this.outputFilterBuffer.Length);
 			Send(this.outputFilterBuffer, 0, numRead);
 		}
 	}

@@ -36,13 +36,13 @@ namespace ComponentPro.Net.Mail {
 		/// truncated file behind.
 		/// </summary>
 		long DownloadMessageCore(int sequenceNumber, string fileName, long offset, int length) {
-			using (Stream stream = MailFileHelper.c_U4A(fileName, (text, error) => new ImapException(text, error, MailClientExceptionStatus.OperationFailure))) {
+			using (Stream stream = MailFileHelper.CreateFile(fileName, (text, error) => new ImapException(text, error, MailClientExceptionStatus.OperationFailure))) {
 				return DownloadMessageCore(sequenceNumber, stream, offset, length);
 			}
 		}
 
 		long DownloadMessageCore(string uniqueId, string fileName, long offset, int length) {
-			using (Stream stream = MailFileHelper.c_U4A(fileName, (text, error) => new ImapException(text, error, MailClientExceptionStatus.OperationFailure))) {
+			using (Stream stream = MailFileHelper.CreateFile(fileName, (text, error) => new ImapException(text, error, MailClientExceptionStatus.OperationFailure))) {
 				return DownloadMessageCore(uniqueId, stream, offset, length);
 			}
 		}

@@ -396,18 +396,18 @@ namespace ComponentPro.Net.Mail
     }
 }
 
-/// <summary>The state of a COMPRESS=DEFLATE filter: output waiting (c_FM) or input needed (c_TM).</summary>
+/// <summary>The state of a COMPRESS=DEFLATE filter: output waiting (OutputReady) or input needed (NeedsInput).</summary>
 internal enum DeflateFilterState
 {
-    c_TM,
-    c_FM,
+    NeedsInput,
+    OutputReady,
 }
 
-/// <summary>How a filter takes its input: inflate what arrived (c_AN), or deflate and flush a command (c_DH).</summary>
+/// <summary>How a filter takes its input: inflate what arrived (Inflate), or deflate and flush a command (DeflateFlush).</summary>
 internal enum DeflateFilterMode
 {
-    c_AN,
-    c_DH,
+    Inflate,
+    DeflateFlush,
 }
 
 /// <summary>The deflating (outgoing) filter of COMPRESS=DEFLATE (RFC 4978): raw deflate, flushed per write.</summary>
@@ -417,12 +417,12 @@ internal class DeflatingFilter
     private readonly MemoryStream output = new MemoryStream();
     private int readPosition;
 
-    public DeflateFilterState c_EM
+    public DeflateFilterState State
     {
-        get { return readPosition < output.Length ? DeflateFilterState.c_FM : DeflateFilterState.c_TM; }
+        get { return readPosition < output.Length ? DeflateFilterState.OutputReady : DeflateFilterState.NeedsInput; }
     }
 
-    public void c_B3B(byte[] data, int offset, int count, DeflateFilterMode mode)
+    public void Input(byte[] data, int offset, int count, DeflateFilterMode mode)
     {
         output.SetLength(0);
         readPosition = 0;
@@ -434,7 +434,7 @@ internal class DeflatingFilter
             output.Write(buffer, 0, produced);
     }
 
-    public int c_CZA(byte[] buffer, int offset, int count)
+    public int Read(byte[] buffer, int offset, int count)
     {
         int n = (int)Math.Min(count, output.Length - readPosition);
         Array.Copy(output.GetBuffer(), readPosition, buffer, offset, n);
@@ -451,26 +451,26 @@ internal class InflatingFilter
     private int pendingCount;
     private int pendingOffset;
 
-    public DeflateFilterState c_EM
+    public DeflateFilterState State
     {
         get
         {
             if (pendingOffset < pendingCount)
-                return DeflateFilterState.c_FM;
+                return DeflateFilterState.OutputReady;
             pendingCount = inflater.IsNeedingInput ? 0 : inflater.Inflate(pending);
             pendingOffset = 0;
-            return pendingCount > 0 ? DeflateFilterState.c_FM : DeflateFilterState.c_TM;
+            return pendingCount > 0 ? DeflateFilterState.OutputReady : DeflateFilterState.NeedsInput;
         }
     }
 
-    public void c_B3B(byte[] data, int offset, int count, DeflateFilterMode mode)
+    public void Input(byte[] data, int offset, int count, DeflateFilterMode mode)
     {
         byte[] copy = new byte[count];
         Array.Copy(data, offset, copy, 0, count);
         inflater.SetInput(copy);
     }
 
-    public int c_CZA(byte[] buffer, int offset, int count)
+    public int Read(byte[] buffer, int offset, int count)
     {
         int n = Math.Min(count, pendingCount - pendingOffset);
         Array.Copy(pending, pendingOffset, buffer, offset, n);

@@ -1733,7 +1733,7 @@ namespace ComponentPro.Net.Mail
 
             // The file is opened only after the format has been checked. An invalid format
             // therefore never creates or truncates the file.
-            Stream output = MailFileHelper.c_U4A(fileName, (message, error) => new MailException(message, error));
+            Stream output = MailFileHelper.CreateFile(fileName, (message, error) => new MailException(message, error));
             try
             {
                 if (parentPart == null)
@@ -1933,12 +1933,12 @@ namespace ComponentPro.Net.Mail
             if (this.Headers["subject"] != null)
                 msg.Subject = this.Subject;
             if ((this.Headers["date"] != null) && (this.Date != null))
-                msg.c_N7G = this.Date.UniversalTime;
+                msg.SubmitTime = this.Date.UniversalTime;
             // Delivery time comes from X-Outlook-MessageDeliveryDate when that parses. Otherwise
             // the Received date is used.
             if (!CopyDateHeaderToProperty(msg, MapiPropertyId.GL, "X-Outlook-MessageDeliveryDate")
                 && (this.Headers["received"] != null) && (this.ReceivedDate != null))
-                msg.c_P7G = this.ReceivedDate.UniversalTime;
+                msg.DeliveryTime = this.ReceivedDate.UniversalTime;
             if (this.Sender != null)
             {
                 msg.c_Q7G = this.Sender.Address;
@@ -2013,10 +2013,10 @@ namespace ComponentPro.Net.Mail
             // Only the header block is kept. index + 4 keeps the closing CRLF CRLF.
             if (index >= 0)
                 transportMessageHeaders = transportMessageHeaders.Substring(0, index + 4);
-            msg.c_Y7G = transportMessageHeaders;
+            msg.TransportHeaders = transportMessageHeaders;
             msg.Priority = (c_RZ)this.Priority;
             msg.c_V3G = (c_SZ)this.c_V3G;
-            msg.c_Z7G = (this.Headers.GetRaw("X-Unsent") == "1");
+            msg.IsUnsent = (this.Headers.GetRaw("X-Unsent") == "1");
 
             this.CopyIntHeaderToProperty(msg, MapiPropertyId.MM, "X-Outlook-LastVerbExecuted");
             this.CopyDateHeaderToProperty(msg, MapiPropertyId.LM, "X-Outlook-LastVerbExecutionTime");
@@ -2431,7 +2431,7 @@ namespace ComponentPro.Net.Mail
             if (this.Headers["X-Outlook-MessageClass"] == null && messageClass != null)
                 this.Headers["X-Outlook-MessageClass"] = new Header("X-Outlook-MessageClass", (object)(messageClass));
 
-            if (msg.c_Z7G)
+            if (msg.IsUnsent)
                 this.Headers["X-Unsent"] = new Header("X-Unsent", "1");
             else
                 this.Headers.Remove("X-Unsent");
@@ -2528,11 +2528,11 @@ namespace ComponentPro.Net.Mail
         }
         private void ApplyMsgHeaders(MsgFile msg)
         {
-            if (msg.c_Y7G != null)
+            if (msg.TransportHeaders != null)
             {
                 // Transport headers are parsed as UTF-8 in header-only mode, and only non-content
                 // headers are taken over.
-                byte[] bytes = CharsetMap.GetEncoding("utf-8").GetBytes(msg.c_Y7G);
+                byte[] bytes = CharsetMap.GetEncoding("utf-8").GetBytes(msg.TransportHeaders);
                 MimeMessage headerMessage = new MimeMessage();
                 headerMessage.Silent = this.silent;
                 headerMessage.Logger = this.logger;
@@ -2600,9 +2600,9 @@ namespace ComponentPro.Net.Mail
 
             if ((Headers["subject"] == null) && (msg.Subject != null))
                 this.Subject = CleanSubject(msg.Subject);
-            if ((Headers["date"] == null) && (msg.c_N7G != null))
-                this.Date = new MailDateTime(msg.c_N7G.Value.ToLocalTime());
-            if ((Headers["received"] == null) && (msg.c_P7G != null))
+            if ((Headers["date"] == null) && (msg.SubmitTime != null))
+                this.Date = new MailDateTime(msg.SubmitTime.Value.ToLocalTime());
+            if ((Headers["received"] == null) && (msg.DeliveryTime != null))
                 this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
             if ((Headers["message-id"] == null) && (msg.MessageId != null))
                 this.MessageIdentifier = new MessageIdentifier(msg.MessageId);

@@ -636,17 +636,17 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>The transport headers the message arrived with.</summary>
-        public string c_Y7G
+        public string TransportHeaders
         {
             get { return Properties.GetValue<string>((MapiPropertyId)0x007D); }
         }
 
-        public DateTime? c_N7G
+        public DateTime? SubmitTime
         {
             get { object value = Properties.Get(0x0039); return value as DateTime?; }
         }
 
-        public DateTime? c_P7G
+        public DateTime? DeliveryTime
         {
             get { object value = Properties.Get(0x0E06); return value as DateTime?; }
         }
@@ -672,7 +672,7 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>Whether the message was never sent (MSGFLAG_UNSENT).</summary>
-        public bool c_Z7G
+        public bool IsUnsent
         {
             get { return (Properties.GetValue<int>((MapiPropertyId)0x0E07) & 8) != 0; }
         }

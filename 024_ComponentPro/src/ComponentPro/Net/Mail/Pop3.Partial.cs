@@ -753,15 +753,15 @@ namespace ComponentPro.Net.Mail
             {
                 if ( !busy )
                 {
-                    c_TUB( TraceEventType.Information, MailTraceSource.A, "Not aborting operation, nothing to abort." );
+                    WriteTrace( TraceEventType.Information, MailTraceSource.A, "Not aborting operation, nothing to abort." );
                     return;
                 }
                 if ( aborting )
                 {
-                    c_TUB( TraceEventType.Information, MailTraceSource.A, "Already aborting operation." );
+                    WriteTrace( TraceEventType.Information, MailTraceSource.A, "Already aborting operation." );
                     return;
                 }
-                c_TUB( TraceEventType.Information, MailTraceSource.A, "Aborting operation." );
+                WriteTrace( TraceEventType.Information, MailTraceSource.A, "Aborting operation." );
                 ResetActivity();
                 aborting = true;
             }

@@ -24,20 +24,20 @@ namespace ComponentPro.Net.Mail
 
         private void RaiseStateChanged( MailClientState oldState, MailClientState newState )
         {
-            c_TUB( TraceEventType.Verbose, MailTraceSource.A, "State changed from '{0}' to '{1}'.", oldState, newState );
+            WriteTrace( TraceEventType.Verbose, MailTraceSource.A, "State changed from '{0}' to '{1}'.", oldState, newState );
             OnStateChanged( this, new MailClientStateChangedEventArgs( asyncOp, oldState, newState ) );
 
 		}
 
         private void RaiseCommandSent( string command )
         {
-            c_TUB( TraceEventType.Information, MailTraceSource.B, command );
+            WriteTrace( TraceEventType.Information, MailTraceSource.B, command );
             OnCommandResponse( this, new CommandResponseEventArgs( command, null, asyncOp ) );
         }
 
         internal void c_NSE( string response )
         {
-            c_TUB( TraceEventType.Information, MailTraceSource.C, response );
+            WriteTrace( TraceEventType.Information, MailTraceSource.C, response );
             OnCommandResponse( this, new CommandResponseEventArgs( null, response, asyncOp ) );
         }
 
@@ -45,17 +45,17 @@ namespace ComponentPro.Net.Mail
 
         #region XTrace Methods
 
-        internal void c_TUB( TraceEventType eventType, MailTraceSource source, string message )
+        internal void WriteTrace( TraceEventType eventType, MailTraceSource source, string message )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), message );
         }
 
-        internal void c_TUB( TraceEventType eventType, MailTraceSource source, string message, byte[] data, int offset, int count )
+        internal void WriteTrace( TraceEventType eventType, MailTraceSource source, string message, byte[] data, int offset, int count )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), message, data, offset, count );
         }
 
-        internal void c_TUB( TraceEventType eventType, MailTraceSource source, string format, params object[] args )
+        internal void WriteTrace( TraceEventType eventType, MailTraceSource source, string format, params object[] args )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), format, args );
         }
@@ -72,7 +72,7 @@ namespace ComponentPro.Net.Mail
 	            Monitor.Enter( syncRoot, ref taken );
 	            if ( busy )
 	            {
-	                c_TUB( TraceEventType.Error, MailTraceSource.A, "Another operation is pending." );
+	                WriteTrace( TraceEventType.Error, MailTraceSource.A, "Another operation is pending." );
 	                throw new Pop3Exception( "Another operation is pending.", MailClientExceptionStatus.NotFinished );
 	            }
 	            if ( state == MailClientState.Disposed )
@@ -93,7 +93,7 @@ namespace ComponentPro.Net.Mail
 	            Monitor.Enter( syncRoot, ref taken );
 	            if ( ( !busy ) && ( state != MailClientState.Disconnected ) )
 	            {
-	                c_TUB( TraceEventType.Error, MailTraceSource.A, "Pop3 object is not locked." );
+	                WriteTrace( TraceEventType.Error, MailTraceSource.A, "Pop3 object is not locked." );
 	                throw new InvalidOperationException( "Pop3 object is not locked." );
 	            }
 	            busy = false;
@@ -214,7 +214,7 @@ namespace ComponentPro.Net.Mail
 		{
 			Pop3Channel current = connection;
 			if ( current != null )
-				current.c_KPC();
+				current.Close();
 			connected = false;
 			SetTransferState( MailClientTransferState.None );
 			if ( state != MailClientState.Disposed )
@@ -304,7 +304,7 @@ namespace ComponentPro.Net.Mail
 
 		private void HandleException( Exception exception )
 		{
-			c_TUB( TraceEventType.Error, MailTraceSource.A, exception.ToString() );
+			WriteTrace( TraceEventType.Error, MailTraceSource.A, exception.ToString() );
 
 			if ( ( state == MailClientState.Disposed ) && ( !( exception is ObjectDisposedException ) ) )
 				throw new Pop3Exception( "The object was disposed while an operation was in progress.", exception, MailClientExceptionStatus.OperationFailure );
@@ -342,7 +342,7 @@ namespace ComponentPro.Net.Mail
 				SetState( MailClientState.Sending );
 				ResetActivity();
 				byte[] data = encoding.GetBytes( command + "\r\n" );
-				connection.c_SVJ( data );
+				connection.Send( data );
 				if ( logText == null )
                     RaiseCommandSent( command );
 				else RaiseCommandSent( logText );
@@ -368,7 +368,7 @@ namespace ComponentPro.Net.Mail
 		            throw new ObjectDisposedException( c_MS );
 	            ResetActivity();
 				int length;
-				string line = connection.c_HOG( out length );
+				string line = connection.ReadLine( out length );
 	            return ( line );
 			}
 			catch ( Pop3Exception ex ) when ( ex.Status == MailClientExceptionStatus.ConnectionClosed )
@@ -434,8 +434,8 @@ namespace ComponentPro.Net.Mail
 			string line;
 			try
 			{
-				line = connection.c_HOG( out length );
-                c_TUB( TraceEventType.Verbose, MailTraceSource.C, "{0}", line );
+				line = connection.ReadLine( out length );
+                WriteTrace( TraceEventType.Verbose, MailTraceSource.C, "{0}", line );
 
 			}
 			catch ( Pop3Exception ex ) when ( ex.Status == MailClientExceptionStatus.ConnectionClosed )
@@ -469,23 +469,23 @@ namespace ComponentPro.Net.Mail
 			{
 				SetTransferState( MailClientTransferState.Downloading );
 				var stream = new Pop3DownloadStream( outerStream );
-				stream.c_ZUJ = isExchange2000;
+				stream.IsExchange2000 = isExchange2000;
 				long count = 0;
 				do
 				{
 					if ( state == MailClientState.Disposed )
 						throw new ObjectDisposedException( c_MS );
 					ResetActivity();
-					int localCount = connection.c_KVB( stream, isExchangeServer || Config.AcceptInvalidEndings );
+					int localCount = connection.ReadDataLine( stream, isExchangeServer || Config.AcceptInvalidEndings );
 		            count += localCount;
 		            if ( localCount > 0 )
 				        OnProgress( this, new Pop3ProgressEventArgs( asyncOp, transferState, count, localCount ) );
 				}
-				while ( !stream.c_BVJ );
+				while ( !stream.Terminated );
 				SetTransferState( MailClientTransferState.None );
 				SetState( MailClientState.Ready );
 				stream.Flush();
-                stream.c_DVJ();
+                stream.Finish();
                 return ( count );
 			}
 			catch ( Pop3Exception ex ) when ( ex.Status == MailClientExceptionStatus.ConnectionClosed )
@@ -537,7 +537,7 @@ namespace ComponentPro.Net.Mail
 				{
 					SetState( MailClientState.Connecting );
 					ResetActivity();
-					c_TUB( TraceEventType.Information, MailTraceSource.A, "Connecting to {0}:{1} through proxy {4} [{2} v{3} (Evaluation Version)].", serverName, serverPort, "UltimateMail", GetType().Assembly.GetName().Version, proxy != null ? proxy.ToString() : "NONE" );
+					WriteTrace( TraceEventType.Information, MailTraceSource.A, "Connecting to {0}:{1} through proxy {4} [{2} v{3} (Evaluation Version)].", serverName, serverPort, "UltimateMail", GetType().Assembly.GetName().Version, proxy != null ? proxy.ToString() : "NONE" );
 					connection = new Pop3Channel( this, proxy, serverName, serverPort );
 	                host = serverName;
 	                port = serverPort;
@@ -545,7 +545,7 @@ namespace ComponentPro.Net.Mail
 					if ( security == SecurityMode.Implicit )
 					{
 						sslConfig = PrepareSslConfig( sslConfig, asyncOp );
-						connection.c_DXE( sslConfig );
+						connection.Secure( sslConfig );
                         secured = true;
                     }
 
@@ -719,7 +719,7 @@ namespace ComponentPro.Net.Mail
         {
 			sslConfig = PrepareSslConfig( sslConfig, asyncOp );
 	        Execute( "STLS", false, false );
-	        connection.c_DXE( sslConfig );
+	        connection.Secure( sslConfig );
 	        DetectCapabilities();
 	        secured = true;
         }
@@ -1202,7 +1202,7 @@ namespace ComponentPro.Net.Mail
 
 		#region Support functions
 
-		private long DownloadMessageInternal( int messageIndex, string fileName ) { using ( Stream output = MailFileHelper.c_U4A( fileName, CreateFileException ) ) return DownloadMessageInternal( messageIndex, (output) ); }
+		private long DownloadMessageInternal( int messageIndex, string fileName ) { using ( Stream output = MailFileHelper.CreateFile( fileName, CreateFileException ) ) return DownloadMessageInternal( messageIndex, (output) ); }
 
         #region Helper Functions
 
