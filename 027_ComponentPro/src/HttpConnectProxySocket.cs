@@ -14,17 +14,17 @@ internal class HttpConnectProxySocket : ProxyChannel
 {
     public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state)
     {
-        c_P8C("Connect", callback, state);
-        ThreadPool.QueueUserWorkItem(delegate { Run(ProxySocket.c_S9C(host), port); });
-        return c_E8C;
+        StartOperation("Connect", callback, state);
+        ThreadPool.QueueUserWorkItem(delegate { Run(ProxySocket.ToAsciiHostName(host), port); });
+        return CurrentResult;
     }
 
     public override IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state)
     {
         string host = remoteEndPoint.AddressFamily == AddressFamily.InterNetworkV6 ? "[" + remoteEndPoint.Address + "]" : remoteEndPoint.Address.ToString();
-        c_P8C("Connect", callback, state);
+        StartOperation("Connect", callback, state);
         ThreadPool.QueueUserWorkItem(delegate { Run(host, remoteEndPoint.Port); });
-        return c_E8C;
+        return CurrentResult;
     }
 
     public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state)
@@ -47,7 +47,7 @@ internal class HttpConnectProxySocket : ProxyChannel
                 IPHostEntry hostEntry;
                 try
                 {
-                    hostEntry = Dns.GetHostEntry(ProxySocket.c_S9C(ProxyHost));
+                    hostEntry = Dns.GetHostEntry(ProxySocket.ToAsciiHostName(ProxyHost));
                 }
                 catch (SocketException ex)
                 {
@@ -55,7 +55,7 @@ internal class HttpConnectProxySocket : ProxyChannel
                 }
                 proxyEndPoint = ProxySocket.c_S3C(hostEntry, ProxyPort);
             }
-            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
             try
             {
                 c_OUB.Connect(proxyEndPoint);
@@ -69,11 +69,11 @@ internal class HttpConnectProxySocket : ProxyChannel
         }
         catch (Exception ex)
         {
-            c_V7C(ex);
+            SetError(ex);
         }
         finally
         {
-            c_ZBB();
+            CompleteOperation();
         }
     }
 
@@ -86,7 +86,7 @@ internal class HttpConnectProxySocket : ProxyChannel
         {
             if (AuthenticationMethod != ProxyHttpConnectAuthMethod.Basic && AuthenticationMethod != ProxyHttpConnectAuthMethod.Any)
                 throw new NotSupportedException(ProxyMessages.c_RAD);
-            string credentials = Convert.ToBase64String(c_M9B.GetBytes(UserName + ":" + Password));
+            string credentials = Convert.ToBase64String(TextEncoding.GetBytes(UserName + ":" + Password));
             request.Append("Proxy-Authorization: Basic ").Append(credentials).Append("\r\n");
         }
         request.Append("\r\n");

@@ -23,8 +23,8 @@ internal abstract class ProxyChannel
     public string Password = string.Empty;
     public string Domain;
     public ProxyHttpConnectAuthMethod AuthenticationMethod;
-    public Encoding c_M9B = Encoding.Default;
-    public PortRange c_B8C = PortRange.Any;
+    public Encoding TextEncoding = Encoding.Default;
+    public PortRange LocalPortRange = PortRange.Any;
 
     /// <summary>
     /// Creates the channel for the proxy type; a bypassed destination gets a direct channel.
@@ -48,9 +48,9 @@ internal abstract class ProxyChannel
         channel.Domain = proxy.Domain;
         channel.AuthenticationMethod = proxy.AuthenticationMethod;
         if (proxy.Encoding != null)
-            channel.c_M9B = proxy.Encoding;
+            channel.TextEncoding = proxy.Encoding;
         if (proxy.LocalPortRange != null)
-            channel.c_B8C = proxy.LocalPortRange;
+            channel.LocalPortRange = proxy.LocalPortRange;
         channel.c_Q7A = timeout;
         return channel;
     }
@@ -92,19 +92,19 @@ internal abstract class ProxyChannel
         }
     }
 
-    public int c_G8C
+    public int SendBufferSize
     {
         get { return sendBufferSize; }
         set { sendBufferSize = value; }
     }
 
-    public int c_F8C
+    public int ReceiveBufferSize
     {
         get { return receiveBufferSize; }
         set { receiveBufferSize = value; }
     }
 
-    public IAsyncResult c_E8C
+    public IAsyncResult CurrentResult
     {
         get { return currentResult; }
     }
@@ -121,22 +121,22 @@ internal abstract class ProxyChannel
         return new Socket(family, SocketType.Stream, ProtocolType.Tcp);
     }
 
-    public void c_J8C(Socket socket)
+    public void AttachSocket(Socket socket)
     {
-        c_J8C(socket, false);
+        AttachSocket(socket, false);
     }
 
     /// <summary>
     /// Takes the socket as the inner socket; a new outgoing socket is bound within the local port range.
     /// </summary>
-    public void c_J8C(Socket socket, bool bind)
+    public void AttachSocket(Socket socket, bool bind)
     {
         innerSocket = socket;
         socket.SendBufferSize = sendBufferSize;
         socket.ReceiveBufferSize = receiveBufferSize;
         ApplyTimeout(socket);
-        if (bind && !c_B8C.IsAny)
-            c_B8C.c_M8C(socket, socket.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any);
+        if (bind && !LocalPortRange.IsAny)
+            LocalPortRange.Bind(socket, socket.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any);
     }
 
     public abstract IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state);
@@ -169,29 +169,29 @@ internal abstract class ProxyChannel
     }
 
     /// <summary>
-    /// Starts an operation: its result is returned by c_E8C until the next one starts.
+    /// Starts an operation: its result is returned by CurrentResult until the next one starts.
     /// </summary>
-    protected void c_P8C(string methodName, AsyncCallback callback, object state)
+    protected void StartOperation(string methodName, AsyncCallback callback, object state)
     {
         currentResult = new OperationResult(methodName, callback, state);
     }
 
-    protected void c_V7C(Exception error)
+    protected void SetError(Exception error)
     {
         currentResult.Error = error;
     }
 
-    protected void c_U7C(IPEndPoint boundEndPoint)
+    protected void SetBoundEndPoint(IPEndPoint boundEndPoint)
     {
         currentResult.BoundEndPoint = boundEndPoint;
     }
 
-    protected void c_ZBB()
+    protected void CompleteOperation()
     {
         currentResult.Complete();
     }
 
-    protected Exception c_R8C(Exception error)
+    protected Exception WrapError(Exception error)
     {
         if (error is ProxySocketException)
             return error;
@@ -204,7 +204,7 @@ internal abstract class ProxyChannel
     /// <summary>
     /// Waits for the operation within the timeout.
     /// </summary>
-    protected void c_Q8C(IAsyncResult asyncResult)
+    protected void WaitForOperation(IAsyncResult asyncResult)
     {
         int wait = (timeout <= 0 || timeout == int.MaxValue) ? Timeout.Infinite : timeout;
         if (!asyncResult.IsCompleted && !asyncResult.AsyncWaitHandle.WaitOne(wait, false))
@@ -219,9 +219,9 @@ internal abstract class ProxyChannel
         OperationResult result = asyncResult as OperationResult;
         if (result == null || result.MethodName != methodName)
             throw new ArgumentException(string.Format("The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", methodName), "asyncResult");
-        c_Q8C(result);
+        WaitForOperation(result);
         if (result.Error != null)
-            throw c_R8C(result.Error);
+            throw WrapError(result.Error);
         return result;
     }
 

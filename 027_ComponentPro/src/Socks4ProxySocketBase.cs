@@ -22,29 +22,29 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         destinationAddress= 0x1000000;
         destinationPort= serverPort;
         destinationHost= serverName;
-        c_P8C("Connect", callback, state);
+        StartOperation("Connect", callback, state);
         try {
             IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, ProxyPort);
             if (proxyEndPoint != null) {
                 if (!resolveRemotely) {
                     // Resolve IDN punycode before calling DNS methods.
                     string hostNameToResolve= serverName;
-                    hostNameToResolve= ProxySocket.c_S9C(hostNameToResolve);
+                    hostNameToResolve= ProxySocket.ToAsciiHostName(hostNameToResolve);
                     Dns.BeginGetHostEntry(hostNameToResolve, OnServerHostResolved, proxyEndPoint);
                 } else {
-                    c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+                    AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
                     c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
                 }
             } else {
                 // Resolve IDN punycode before calling DNS methods.
                 string hostNameToResolve= ProxyHost;
-                hostNameToResolve= ProxySocket.c_S9C(hostNameToResolve);
+                hostNameToResolve= ProxySocket.ToAsciiHostName(hostNameToResolve);
                 // Resolve the hostname of the proxy.
                 Dns.BeginGetHostEntry(hostNameToResolve, OnProxyHostResolved, null);
             }
-            return c_E8C;
+            return CurrentResult;
         } catch (Exception excp) {
-            throw c_R8C(excp);
+            throw WrapError(excp);
         }
     }
     public override IAsyncResult c_T8C(IPEndPoint remoteEP, AsyncCallback callback, object state) {
@@ -52,25 +52,25 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             throw new NotSupportedException(ProxyMessages.c_FCD);
         }
         command= 0x01;
-        destinationAddress= ProxySocket.c_ACD(remoteEP.Address);
+        destinationAddress= ProxySocket.ToAddressLong(remoteEP.Address);
         destinationPort= remoteEP.Port;
         destinationHost= null;
-        c_P8C("Connect", callback, state);
+        StartOperation("Connect", callback, state);
         try {
             IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, ProxyPort);
             if (proxyEndPoint != null) {
-                c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+                AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
             } else {
                 // Resolve IDN punycode before calling DNS methods.
                 string hostNameToResolve= ProxyHost;
-                hostNameToResolve= ProxySocket.c_S9C(hostNameToResolve);
+                hostNameToResolve= ProxySocket.ToAsciiHostName(hostNameToResolve);
                 // Resolve the hostname of the proxy.
                 Dns.BeginGetHostEntry(hostNameToResolve, OnProxyHostResolved, null);
             }
-            return c_E8C;
+            return CurrentResult;
         } catch (Exception excp) {
-            throw c_R8C(excp);
+            throw WrapError(excp);
         }
     }
     public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) {
@@ -78,7 +78,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         if (controlChannel.boundEndPoint.AddressFamily != AddressFamily.InterNetwork) {
             throw new NotSupportedException(ProxyMessages.c_FCD);
         }
-        long serverAddress= ProxySocket.c_ACD(controlChannel.boundEndPoint.Address);
+        long serverAddress= ProxySocket.ToAddressLong(controlChannel.boundEndPoint.Address);
         if ((serverAddress & 0xFFFFFF) != 0) {
             command= 0x02;
             destinationAddress= serverAddress;
@@ -90,23 +90,23 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             destinationPort= controlChannel.boundEndPoint.Port;
             destinationHost= controlChannel.destinationHost;
         }
-        c_P8C("Listen", callback, state);
+        StartOperation("Listen", callback, state);
         try {
             IPEndPoint proxyEndPoint= (IPEndPoint) controlSocket.c_OUB.RemoteEndPoint;
-            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
             c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
-            return c_E8C;
+            return CurrentResult;
         } catch (Exception excp) {
-            throw c_R8C(excp);
+            throw WrapError(excp);
         }
     }
     public override IAsyncResult c_W8C(AsyncCallback callback, object state) {
-        c_P8C("Accept", callback, state);
+        StartOperation("Accept", callback, state);
         try {
             BeginReceiveReply();
-            return c_E8C;
+            return CurrentResult;
         } catch (Exception excp) {
-            throw c_R8C(excp);
+            throw WrapError(excp);
         }
     }
     private void OnProxyHostResolved(IAsyncResult asyncResult) {
@@ -122,18 +122,18 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
                 try {
                     // Resolve IDN punycode before calling DNS methods.
                     string serverName= destinationHost;
-                    serverName= ProxySocket.c_S9C(serverName);
+                    serverName= ProxySocket.ToAsciiHostName(serverName);
                     Dns.BeginGetHostEntry(serverName, OnServerHostResolved, proxyEndPoint);
                 } catch (SocketException excp) {
                     throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
                 }
                 return;
             }
-            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
             c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
         } catch (Exception excp) {
-            c_V7C(excp);
-            c_ZBB();
+            SetError(excp);
+            CompleteOperation();
         }
     }
     private void OnServerHostResolved(IAsyncResult asyncResult) {
@@ -149,13 +149,13 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             if (serverEndPoint.AddressFamily != AddressFamily.InterNetwork) {
                 throw new NotSupportedException(ProxyMessages.c_FCD);
             }
-            destinationAddress= ProxySocket.c_ACD(serverEndPoint.Address);
+            destinationAddress= ProxySocket.ToAddressLong(serverEndPoint.Address);
             destinationHost= null;
-            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
             c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
         } catch (Exception excp) {
-            c_V7C(excp);
-            c_ZBB();
+            SetError(excp);
+            CompleteOperation();
         }
     }
     private void OnConnected(IAsyncResult asyncResult) {
@@ -168,8 +168,8 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             SendRequest();
             BeginReceiveReply();
         } catch (Exception excp) {
-            c_V7C(excp);
-            c_ZBB();
+            SetError(excp);
+            CompleteOperation();
         }
     }
     private void SendRequest() {
@@ -189,9 +189,9 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         packet[5]= (byte) ((destinationAddress >> 8) & 255);
         packet[6]= (byte) ((destinationAddress >> 16) & 255);
         packet[7]= (byte) ((destinationAddress >> 24) & 255);
-        c_M9B.GetBytes(UserName, 0, UserName.Length, packet, 8);
+        TextEncoding.GetBytes(UserName, 0, UserName.Length, packet, 8);
         if (destinationHost != null) {
-            c_M9B.GetBytes(destinationHost, 0, destinationHost.Length, packet, UserName.Length + 9);
+            TextEncoding.GetBytes(destinationHost, 0, destinationHost.Length, packet, UserName.Length + 9);
         }
         c_OUB.Send(packet);
     }
@@ -209,12 +209,12 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
                     throw new ProxySocketException(string.Format(ProxyMessages.c_GCD, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);
                 }
                 boundEndPoint= ParseEndPoint(packet, 2);
-                c_U7C(boundEndPoint);
+                SetBoundEndPoint(boundEndPoint);
             } catch (Exception excp) {
-                c_V7C(excp);
+                SetError(excp);
             }
         } finally {
-            c_ZBB();
+            CompleteOperation();
         }
     }
     private IPEndPoint ParseEndPoint(byte[] buffer, int offset) {

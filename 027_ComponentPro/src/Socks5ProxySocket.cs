@@ -9,22 +9,22 @@ internal class Socks5ProxySocket : ProxyChannel {
         destinationAddress = 16777216;
         destinationPort = port;
         destinationHost = host;
-        c_P8C("Connect", callback, state);
+        StartOperation("Connect", callback, state);
         try {
             var proxyEndPoint = ProxySocket.c_S3C(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
-                c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+                AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
             }
             else {
                 string proxyHost = ProxyHost;
-                proxyHost = ProxySocket.c_S9C(proxyHost);
+                proxyHost = ProxySocket.ToAsciiHostName(proxyHost);
                 System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
             }
-            return c_E8C;
+            return CurrentResult;
         }
         catch (Exception ex) {
-            throw c_R8C(ex);
+            throw WrapError(ex);
         }
     }
     public override IAsyncResult c_T8C(System.Net.IPEndPoint remoteEndPoint, AsyncCallback callback, object state) {
@@ -32,25 +32,25 @@ internal class Socks5ProxySocket : ProxyChannel {
             throw new NotSupportedException("Socks4/Socks5 does not support IPv6 protocol.");
         }
         command = 1;
-        destinationAddress = ProxySocket.c_ACD(remoteEndPoint.Address);
+        destinationAddress = ProxySocket.ToAddressLong(remoteEndPoint.Address);
         destinationPort = remoteEndPoint.Port;
         destinationHost = null;
-        c_P8C("Connect", callback, state);
+        StartOperation("Connect", callback, state);
         try {
             var proxyEndPoint = ProxySocket.c_S3C(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
-                c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+                AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
             }
             else {
                 string proxyHost = ProxyHost;
-                proxyHost = ProxySocket.c_S9C(proxyHost);
+                proxyHost = ProxySocket.ToAsciiHostName(proxyHost);
                 System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
             }
-            return c_E8C;
+            return CurrentResult;
         }
         catch (Exception ex) {
-            throw c_R8C(ex);
+            throw WrapError(ex);
         }
     }
     public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) {
@@ -59,25 +59,25 @@ internal class Socks5ProxySocket : ProxyChannel {
         destinationAddress = control.destinationAddress;
         destinationPort = control.destinationPort;
         destinationHost = control.destinationHost;
-        c_P8C("Listen", callback, state);
+        StartOperation("Listen", callback, state);
         try {
             var remoteEndPoint = (System.Net.IPEndPoint)control.c_OUB.RemoteEndPoint;
-            c_J8C(c_NDB(remoteEndPoint.AddressFamily), true);
+            AttachSocket(c_NDB(remoteEndPoint.AddressFamily), true);
             c_OUB.BeginConnect(remoteEndPoint, OnConnected, (object)null);
-            return c_E8C;
+            return CurrentResult;
         }
         catch (Exception ex) {
-            throw c_R8C(ex);
+            throw WrapError(ex);
         }
     }
     public override IAsyncResult c_W8C(AsyncCallback callback, object state) {
-        c_P8C("Accept", callback, state);
+        StartOperation("Accept", callback, state);
         try {
             BeginReceiveReply();
-            return c_E8C;
+            return CurrentResult;
         }
         catch (Exception ex) {
-            throw c_R8C(ex);
+            throw WrapError(ex);
         }
     }
     private void OnHostResolved(IAsyncResult result) {
@@ -90,12 +90,12 @@ internal class Socks5ProxySocket : ProxyChannel {
                 throw new ComponentPro.Net.ProxySocketException("Unable to resolve hostname.", ComponentPro.Net.ProxySocketExceptionStatus.UnknownProxyHost, socketException);
             }
             var proxyEndPoint = ProxySocket.c_S3C(hostEntry, ProxyPort);
-            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
+            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
             c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
         }
         catch (Exception ex) {
-            c_V7C(ex);
-            c_ZBB();
+            SetError(ex);
+            CompleteOperation();
         }
     }
     private void OnConnected(IAsyncResult result) {
@@ -103,8 +103,8 @@ internal class Socks5ProxySocket : ProxyChannel {
             c_OUB.EndConnect(result);
         }
         catch (Exception e) {
-            c_V7C(new ComponentPro.Net.ProxySocketException(e.Message, ComponentPro.Net.ProxySocketExceptionStatus.ConnectionFailed, e));
-            c_ZBB();
+            SetError(new ComponentPro.Net.ProxySocketException(e.Message, ComponentPro.Net.ProxySocketExceptionStatus.ConnectionFailed, e));
+            CompleteOperation();
             return;
         }
         try {
@@ -113,8 +113,8 @@ internal class Socks5ProxySocket : ProxyChannel {
             BeginReceiveReply();
         }
         catch (Exception ex) {
-            c_V7C(ex);
-            c_ZBB();
+            SetError(ex);
+            CompleteOperation();
         }
     }
     private void NegotiateAuthentication() {
@@ -137,8 +137,8 @@ internal class Socks5ProxySocket : ProxyChannel {
                 switch (response[1]) {
                     case 0x02: {
                         var authRequest = new byte[3 + UserName.Length + Password.Length];
-                        c_M9B.GetBytes(UserName, 0, UserName.Length, authRequest, 2);
-                        c_M9B.GetBytes(Password, 0, Password.Length, authRequest, 3 + UserName.Length);
+                        TextEncoding.GetBytes(UserName, 0, UserName.Length, authRequest, 2);
+                        TextEncoding.GetBytes(Password, 0, Password.Length, authRequest, 3 + UserName.Length);
                         authRequest[0] = 0x01;
                         authRequest[1] = (byte)UserName.Length;
                         authRequest[2 + UserName.Length] = (byte)Password.Length;
@@ -176,7 +176,7 @@ internal class Socks5ProxySocket : ProxyChannel {
             request = new byte[7 + destinationHost.Length];
             request[3] = (byte)0x03;
             request[4] = (byte)destinationHost.Length;
-            c_M9B.GetBytes(destinationHost, 0, destinationHost.Length, request, 5);
+            TextEncoding.GetBytes(destinationHost, 0, destinationHost.Length, request, 5);
         }
         request[0] = (byte)0x05;
         request[1] = command;
@@ -232,7 +232,7 @@ internal class Socks5ProxySocket : ProxyChannel {
                                 var addressBytes = new byte[6];
                                 ReceiveExact(addressBytes, 0, 6);
                                 var boundEndPoint = ParseEndPoint(addressBytes, 0);
-                                c_U7C(boundEndPoint);
+                                SetBoundEndPoint(boundEndPoint);
                                 break;
                             }
                         }
@@ -240,11 +240,11 @@ internal class Socks5ProxySocket : ProxyChannel {
                 }
             }
             catch (Exception ex) {
-                c_V7C(ex);
+                SetError(ex);
             }
         }
         finally {
-            c_ZBB();
+            CompleteOperation();
         }
     }
     private System.Net.IPEndPoint ParseEndPoint(byte[] buffer, int offset) {

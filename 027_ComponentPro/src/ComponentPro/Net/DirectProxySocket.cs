@@ -26,7 +26,7 @@ namespace ComponentPro.Net {
             // by another End call.
             if (result == null || result.MethodName != methodName)
                 throw new ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", methodName), "asyncResult");
-            c_Q8C(result);
+            WaitForOperation(result);
             object returnValue = result.End();
             Exception error = returnValue as Exception;
             if (error != null) {
@@ -56,10 +56,10 @@ namespace ComponentPro.Net {
             IPEndPoint endPoint;
             if (host != null) {
                 IPHostEntry hostEntry;
-                // Failures from ProxySocket.c_S9C and from the DNS lookup are both reported as
+                // Failures from ProxySocket.ToAsciiHostName and from the DNS lookup are both reported as
                 // UnknownHost.
                 try {
-                    host = ProxySocket.c_S9C(host);
+                    host = ProxySocket.ToAsciiHostName(host);
                     hostEntry = Dns.GetHostEntry(host);
                 } catch (Exception ex) {
                     throw new ProxySocketException(ex.Message, ProxySocketExceptionStatus.UnknownHost, ex);
@@ -70,7 +70,7 @@ namespace ComponentPro.Net {
             }
             // The socket is created only after resolution, so its address family matches the
             // endpoint being connected.
-            c_J8C(c_NDB(endPoint.AddressFamily), true);
+            AttachSocket(c_NDB(endPoint.AddressFamily), true);
             try {
                 c_OUB.Connect(endPoint);
             } catch (SocketException socketError) {
@@ -84,7 +84,7 @@ namespace ComponentPro.Net {
                 // The listener uses the same local address as the control socket.
                 IPEndPoint localEndPoint = (IPEndPoint)controlSocket.c_OUB.LocalEndPoint;
                 listenerSocket = c_NDB(localEndPoint.AddressFamily);
-                c_B8C.c_M8C(listenerSocket, localEndPoint.Address);
+                LocalPortRange.Bind(listenerSocket, localEndPoint.Address);
                 listenerSocket.Listen(0);
                 // The bound endpoint is returned, so the caller learns the port in use.
                 return (IPEndPoint)listenerSocket.LocalEndPoint;
@@ -97,7 +97,7 @@ namespace ComponentPro.Net {
                 // c_AKC must run first to set listenerSocket; only one connection is accepted,
                 // then the listener is closed.
                 Socket acceptedSocket = listenerSocket.Accept();
-                c_J8C(acceptedSocket, false);
+                AttachSocket(acceptedSocket, false);
                 listenerSocket.Close();
             } catch (SocketException socketError) {
                 throw new ProxySocketException(socketError);

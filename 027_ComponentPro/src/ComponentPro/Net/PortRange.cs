@@ -31,7 +31,7 @@ namespace ComponentPro.Net
 		/// <summary>
 		/// Binds the socket to the address on the first free port of the range.
 		/// </summary>
-		internal void c_M8C(Socket socket, IPAddress address)
+		internal void Bind(Socket socket, IPAddress address)
 		{
 			if (IsAny)
 			{

@@ -14,35 +14,35 @@ namespace ComponentPro.Net {
         private int sendBufferSize= 8192;
         private int socketTimeout= int.MaxValue;
         private WebProxyEx proxy;
-        public string c_GBD {
+        public string ProxyHost {
             get { return proxy.Server; }
         }
-        public int c_HBD {
+        public int ProxyPort {
             get { return proxy.Port; }
         }
-        public PortRange c_JBD {
+        public PortRange LocalPortRange {
             get { return proxy.LocalPortRange; }
         }
-        public ProxyType c_KBD {
+        public ProxyType ProxyType {
             get { return proxy.ProxyType; }
         }
-        public ProxyHttpConnectAuthMethod c_MBD {
+        public ProxyHttpConnectAuthMethod AuthenticationMethod {
             get { return proxy.AuthenticationMethod; }
         }
-        public string c_EDB {
+        public string UserName {
             get { return proxy.UserName; }
         }
-        public string c_FDB {
+        public string Password {
             get { return proxy.Password; }
         }
-        public string c_U4 {
+        public string Domain {
             get { return proxy.Domain; }
         }
-        public int c_F8C {
+        public int ReceiveBufferSize {
             get { return receiveBufferSize; }
             set { receiveBufferSize= Math.Max(1024, value); }
         }
-        public int c_G8C {
+        public int SendBufferSize {
             get { return sendBufferSize; }
             set { sendBufferSize= Math.Max(1024, value); }
         }
@@ -165,7 +165,7 @@ namespace ComponentPro.Net {
             if (socket.ProtocolType != ProtocolType.Tcp) {
                 throw new ArgumentException("Only TCP sockets are supported.", "socket");
             }
-            proxyChannel.c_J8C(socket);
+            proxyChannel.AttachSocket(socket);
             innerSocket= socket;
         }
         public ProxySocket(WebProxyEx proxySettings) {
@@ -326,7 +326,7 @@ namespace ComponentPro.Net {
             CheckConnected();
             innerSocket.Shutdown(how);
         }
-        internal static string c_S9C(string hostName) {
+        internal static string ToAsciiHostName(string hostName) {
             // Return the hostname if it doesn't contain non-ASCII characters.
             for (int i= 0; i < hostName.Length; i++) {
                 int charCode= hostName[i];
@@ -355,17 +355,17 @@ namespace ComponentPro.Net {
             return new IPEndPoint(hostEntry.AddressList[0], port);
         }
         [Obsolete("The GetAddressLong method is obsolete, use GetAddressBytes instead.")]
-        public static long c_ZBD(IPAddress address) {
-            return c_ACD(address);
+        public static long GetAddressLong(IPAddress address) {
+            return ToAddressLong(address);
         }
-        internal static long c_ACD(IPAddress address) {
+        internal static long ToAddressLong(IPAddress address) {
             byte[] addressBytes= address.GetAddressBytes();
             if (addressBytes.Length != 4) {
                 throw new ArgumentOutOfRangeException("address");
             }
             return ((uint)addressBytes[0] + ((uint)addressBytes[1] << 8) + ((uint)addressBytes[2] << 16) + ((uint)addressBytes[3] << 24));
         }
-        public static byte[] c_BCD(IPAddress address) {
+        public static byte[] GetAddressBytes(IPAddress address) {
             return address.GetAddressBytes();
         }
         public EndPoint c_AKC(c_SA controlSocket) {
@@ -392,8 +392,8 @@ namespace ComponentPro.Net {
             proxyChannel.c_Z8C(ar);
             ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
             proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
-            proxyChannel.c_G8C= sendBufferSize;
-            proxyChannel.c_F8C= receiveBufferSize;
+            proxyChannel.SendBufferSize= sendBufferSize;
+            proxyChannel.ReceiveBufferSize= receiveBufferSize;
             return passiveInfo;
         }
         public IAsyncResult c_V8C(c_SA controlSocket, AsyncCallback callback, Object state) {
@@ -402,7 +402,7 @@ namespace ComponentPro.Net {
             }
             CheckNotDisposed();
             ProxySocket controlInfo= controlSocket as ProxySocket;
-            if (controlInfo == null || controlInfo.c_KBD != c_KBD) {
+            if (controlInfo == null || controlInfo.ProxyType != ProxyType) {
                 throw new ProxySocketException(ProxyMessages.c_CCD, ProxySocketExceptionStatus.UnknownError);
             }
             return proxyChannel.c_V8C(controlInfo.proxyChannel, callback, state);
@@ -420,8 +420,8 @@ namespace ComponentPro.Net {
             }
             CheckNotDisposed();
             ApplyBypass(serverName, serverPort);
-            proxyChannel.c_G8C= sendBufferSize;
-            proxyChannel.c_F8C= receiveBufferSize;
+            proxyChannel.SendBufferSize= sendBufferSize;
+            proxyChannel.ReceiveBufferSize= receiveBufferSize;
             IPEndPoint remoteEP= c_S3C(serverName, serverPort);
             if (remoteEP != null) {
                 return proxyChannel.c_T8C(remoteEP, callback, state);
@@ -439,8 +439,8 @@ namespace ComponentPro.Net {
             }
             CheckNotDisposed();
             ApplyBypass(remoteEP.Address.ToString(), remoteEP.Port);
-            proxyChannel.c_G8C= sendBufferSize;
-            proxyChannel.c_F8C= receiveBufferSize;
+            proxyChannel.SendBufferSize= sendBufferSize;
+            proxyChannel.ReceiveBufferSize= receiveBufferSize;
             return proxyChannel.c_T8C(remoteEP, callback, state);
         }
         public void c_X8C(IAsyncResult asyncResult) {
@@ -459,8 +459,8 @@ namespace ComponentPro.Net {
                 }
             }
             proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
-            proxyChannel.c_G8C= sendBufferSize;
-            proxyChannel.c_F8C= receiveBufferSize;
+            proxyChannel.SendBufferSize= sendBufferSize;
+            proxyChannel.ReceiveBufferSize= receiveBufferSize;
             return passiveInfo;
         }
         public EndPoint c_Y8C(IAsyncResult asyncResult) {
