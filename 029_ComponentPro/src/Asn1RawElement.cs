@@ -10,7 +10,7 @@ internal class Asn1RawElement : System.IComparable<Asn1RawElement>, IAsn1Node, I
 		_stream = new System.IO.MemoryStream();
 	}
 
-	public Asn1RawElement c_L7C()
+	public Asn1RawElement Clone()
 	{
 		Asn1RawElement copy = new Asn1RawElement();
 		if (_data != null)

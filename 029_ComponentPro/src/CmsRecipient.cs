@@ -5,13 +5,13 @@ internal abstract class CmsRecipient
 {
 	internal abstract bool c_OJD(bool flag);
 
-	internal abstract CmsRecipient c_L7C();
+	internal abstract CmsRecipient Clone();
 
 	/// <summary>
 	/// A non-null owner can be set only once, and a second one throws. Passing null clears the
 	/// current owner.
 	/// </summary>
-	internal virtual void c_SVB(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner)
+	internal virtual void SetOwner(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner)
 	{
 		if (owner != null)
 		{
@@ -29,7 +29,7 @@ internal abstract class CmsRecipient
 		}
 	}
 
-	internal ComponentPro.Security.Cryptography.Pkcs.PkcsCore c_YRD
+	internal ComponentPro.Security.Cryptography.Pkcs.PkcsCore Owner
 	{
 		get
 		{
@@ -37,23 +37,23 @@ internal abstract class CmsRecipient
 		}
 	}
 
-	internal abstract void c_XJD(CmsCertificateLookup input, SubjectIdentifierKind settings);
+	internal abstract void ResolveCertificate(CmsCertificateLookup input, SubjectIdentifierKind settings);
 
-	internal abstract byte[] c_CZB(bool flag);
+	internal abstract byte[] GetContentEncryptionKey(bool flag);
 
-	public abstract ComponentPro.Security.Certificates.X509Certificate c_OLD { get; }
+	public abstract ComponentPro.Security.Certificates.X509Certificate Certificate { get; }
 
-	public abstract ComponentPro.Security.Certificates.CertificateChainEngine c_BLD { get; }
+	public abstract ComponentPro.Security.Certificates.CertificateChainEngine ChainEngine { get; }
 
-	public abstract byte[] c_QLD { get; }
+	public abstract byte[] EncryptedKey { get; }
 
 	internal abstract bool c_W0B { get; }
 
-	public abstract ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier c_RLD { get; }
+	public abstract ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier KeyEncryptionAlgorithm { get; }
 
-	public abstract ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier c_NLD { get; }
+	public abstract ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier RecipientIdentifier { get; }
 
-	internal abstract int c_TA { get; }
+	internal abstract int Version { get; }
 
 	private ComponentPro.Security.Cryptography.Pkcs.PkcsCore _owner;
 }

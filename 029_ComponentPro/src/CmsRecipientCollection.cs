@@ -22,7 +22,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		}
 		// Rejects recipients already tied to a message. With the public constructor, _owner is
 		// null, so added recipients stay unowned.
-		if (recipientInfo.c_YRD != null)
+		if (recipientInfo.Owner != null)
 		{
 			throw new System.Security.Cryptography.CryptographicException(
 				"The recipient was already associated with another message.");
@@ -30,7 +30,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		
 		base.c_KE(recipientInfo);
 		
-		recipientInfo.c_SVB(_owner);
+		recipientInfo.SetOwner(_owner);
 	}
 
 	public void c_GYB(CmsRecipient[] array, int index)
@@ -93,7 +93,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		if (recipientInfo == null)
 			throw new System.ArgumentNullException("recipientInfo");
 		
-		if (recipientInfo.c_YRD != _owner)
+		if (recipientInfo.Owner != _owner)
 			throw new System.Security.Cryptography.CryptographicException("The signer info is associated with another message.");
 		
 		for (int i = 0; i < Count; i++)
@@ -104,7 +104,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 				// Steps back after removing, so the element that shifted into this slot is still
 				// checked. Every occurrence gets removed.
 				i--;
-				recipientInfo.c_SVB(null);
+				recipientInfo.SetOwner(null);
 			}
 		}
 	}
@@ -115,7 +115,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		CmsRecipient recipientInfo = this[index];
 		c_NCC(index);
 
-		recipientInfo.c_SVB(null);
+		recipientInfo.SetOwner(null);
 	}
 
 	internal bool c_WKD

@@ -43,7 +43,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 	void IAsn1Node.EndElement()
 	{
 		// The subject identifier is only derived from the key identifier after reading ends, so
-		// c_NLD is unset until then.
+		// RecipientIdentifier is unset until then.
 		if (_recipientKeyIdentifier != null)
 		{
 			_subjectIdentifier = _recipientKeyIdentifier.c_ZMD();
@@ -69,7 +69,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 		});
 	}
 
-	public System.Byte[] c_QLD
+	public System.Byte[] EncryptedKey
 	{
 		get
 		{
@@ -77,7 +77,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 		}
 	}
 
-	public ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier c_NLD
+	public ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier RecipientIdentifier
 	{
 		get
 		{

@@ -47,7 +47,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 	}
 
 	/// <summary>A copy bound to another message.</summary>
-	internal CmsSigner c_L7C(SignedMessage owner)
+	internal CmsSigner Clone(SignedMessage owner)
 	{
 		CmsSigner copy = (CmsSigner)MemberwiseClone();
 		copy._owner = owner;
@@ -55,7 +55,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 	}
 
 	/// <summary>Binds the signer to a message (null unbinds it).</summary>
-	internal void c_SVB(SignedMessage owner)
+	internal void SetOwner(SignedMessage owner)
 	{
 		_owner = owner;
 	}
@@ -64,7 +64,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 	/// Finds the signer's certificate in the message's certificates when it is not known, and
 	/// names an unsigned signer's certificate the given way.
 	/// </summary>
-	internal void c_XJD(CmsCertificateLookup certificates, SubjectIdentifierKind identifierType)
+	internal void ResolveCertificate(CmsCertificateLookup certificates, SubjectIdentifierKind identifierType)
 	{
 		if (_certificate == null && certificates != null && _identifier != null)
 			_certificate = certificates.Find(_identifier);
@@ -73,7 +73,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 	}
 
 	/// <summary>The SignerInfo version: 3 for a key identifier, 1 otherwise.</summary>
-	internal int c_TA
+	internal int Version
 	{
 		get { return _identifier != null && _identifier.Type == SubjectIdentifierType.SubjectKeyIdentifier ? 3 : 1; }
 	}
@@ -247,8 +247,8 @@ internal class CmsSignerCollection : Asn1NodeCollection, IAsn1Node
 		if (signer == null)
 			throw new ArgumentNullException("signer");
 		c_KE(signer);
-		signer.c_SVB(_owner);
-		signer.c_XJD(null, _owner.SignerIdentifierType);
+		signer.SetOwner(_owner);
+		signer.ResolveCertificate(null, _owner.SignerIdentifierType);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -327,7 +327,7 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		return FindKeyCertificate(useKeyStore) != null;
 	}
 
-	internal override CmsRecipient c_L7C()
+	internal override CmsRecipient Clone()
 	{
 		CmsKeyTransRecipient copy = new CmsKeyTransRecipient();
 		copy._certificate = _certificate;
@@ -337,14 +337,14 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		return copy;
 	}
 
-	internal override void c_XJD(CmsCertificateLookup certificates, SubjectIdentifierKind settings)
+	internal override void ResolveCertificate(CmsCertificateLookup certificates, SubjectIdentifierKind settings)
 	{
 		if (_certificate == null && certificates != null && _identifier != null)
 			_certificate = certificates.Find(_identifier);
 	}
 
 	/// <summary>The decrypted content-encryption key, or null without the private key.</summary>
-	internal override byte[] c_CZB(bool useKeyStore)
+	internal override byte[] GetContentEncryptionKey(bool useKeyStore)
 	{
 		X509Certificate certificate = FindKeyCertificate(useKeyStore);
 		if (certificate == null || _encryptedKey == null)
@@ -352,18 +352,18 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		return certificate.DecryptRawData(_encryptedKey, false);
 	}
 
-	public override X509Certificate c_OLD
+	public override X509Certificate Certificate
 	{
 		get { return _certificate; }
 	}
 
 	/// <summary>The engine the recipient certificate is checked with.</summary>
-	public override CertificateChainEngine c_BLD
+	public override CertificateChainEngine ChainEngine
 	{
 		get { return CertificateValidator.DefaultEngine; }
 	}
 
-	public override byte[] c_QLD
+	public override byte[] EncryptedKey
 	{
 		get { return _encryptedKey; }
 	}
@@ -373,17 +373,17 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		get { return FindKeyCertificate(false) != null; }
 	}
 
-	public override AlgorithmIdentifier c_RLD
+	public override AlgorithmIdentifier KeyEncryptionAlgorithm
 	{
 		get { return _algorithm; }
 	}
 
-	public override SubjectIdentifier c_NLD
+	public override SubjectIdentifier RecipientIdentifier
 	{
 		get { return _identifier; }
 	}
 
-	internal override int c_TA
+	internal override int Version
 	{
 		get { return _identifier != null && _identifier.Type == SubjectIdentifierType.SubjectKeyIdentifier ? 2 : 0; }
 	}
@@ -424,7 +424,7 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 	{
 		if (_encryptedKey == null)
 		{
-			EnvelopedMessage message = c_YRD as EnvelopedMessage;
+			EnvelopedMessage message = Owner as EnvelopedMessage;
 			if (message == null)
 				throw new CryptographicException("The recipient is not associated with a message.");
 			_encryptedKey = _certificate.EncryptRawData(message.GetContentEncryptionKey());
@@ -454,33 +454,33 @@ internal class CmsKeyAgreeRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		return false;
 	}
 
-	internal override CmsRecipient c_L7C()
+	internal override CmsRecipient Clone()
 	{
 		CmsKeyAgreeRecipient copy = new CmsKeyAgreeRecipient();
 		copy._encoded = _encoded;
 		return copy;
 	}
 
-	internal override void c_XJD(CmsCertificateLookup certificates, SubjectIdentifierKind settings)
+	internal override void ResolveCertificate(CmsCertificateLookup certificates, SubjectIdentifierKind settings)
 	{
 	}
 
-	internal override byte[] c_CZB(bool useKeyStore)
+	internal override byte[] GetContentEncryptionKey(bool useKeyStore)
 	{
 		return null;
 	}
 
-	public override X509Certificate c_OLD
+	public override X509Certificate Certificate
 	{
 		get { return null; }
 	}
 
-	public override CertificateChainEngine c_BLD
+	public override CertificateChainEngine ChainEngine
 	{
 		get { return CertificateValidator.DefaultEngine; }
 	}
 
-	public override byte[] c_QLD
+	public override byte[] EncryptedKey
 	{
 		get { return null; }
 	}
@@ -490,17 +490,17 @@ internal class CmsKeyAgreeRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		get { return false; }
 	}
 
-	public override AlgorithmIdentifier c_RLD
+	public override AlgorithmIdentifier KeyEncryptionAlgorithm
 	{
 		get { return null; }
 	}
 
-	public override SubjectIdentifier c_NLD
+	public override SubjectIdentifier RecipientIdentifier
 	{
 		get { return null; }
 	}
 
-	internal override int c_TA
+	internal override int Version
 	{
 		get { return 3; }
 	}

@@ -239,7 +239,7 @@ internal class CmsEncapsulatedContentInfo : IAsn1Node
 		set { _data = value; }
 	}
 
-	public CmsEncapsulatedContentInfo c_L7C()
+	public CmsEncapsulatedContentInfo Clone()
 	{
 		CmsEncapsulatedContentInfo copy = new CmsEncapsulatedContentInfo();
 		copy._type = _type;
@@ -363,11 +363,11 @@ internal class CmsEncryptedContentInfo : IAsn1Node
 		return CmsContentCipher.FromAlgorithm(_algorithm);
 	}
 
-	public CmsEncryptedContentInfo c_L7C()
+	public CmsEncryptedContentInfo Clone()
 	{
 		CmsEncryptedContentInfo copy = new CmsEncryptedContentInfo();
 		copy._type = _type;
-		copy._algorithm = _algorithm == null ? null : _algorithm.c_L7C();
+		copy._algorithm = _algorithm == null ? null : _algorithm.Clone();
 		copy._data = _data == null ? null : (byte[])_data.Clone();
 		return copy;
 	}
@@ -624,11 +624,11 @@ internal class CmsCrlSet : Asn1NodeCollection, IAsn1Node
 		return crl;
 	}
 
-	public CmsCrlSet c_L7C()
+	public CmsCrlSet Clone()
 	{
 		CmsCrlSet copy = new CmsCrlSet();
 		foreach (Asn1RawElement crl in this)
-			copy.c_KE(crl.c_L7C());
+			copy.c_KE(crl.Clone());
 		return copy;
 	}
 }

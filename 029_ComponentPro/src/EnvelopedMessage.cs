@@ -57,12 +57,12 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   originatorInfo.Crls.c_KE(crl);
             recipients = new CmsRecipientCollection(this);
             foreach(CmsRecipient recipient in source.recipients)
-                  recipients.c_KE(recipient.c_L7C());
+                  recipients.c_KE(recipient.Clone());
             if (source.encryptedContentInfo != null)
-                  encryptedContentInfo = source.encryptedContentInfo.c_L7C();
+                  encryptedContentInfo = source.encryptedContentInfo.Clone();
             unprotectedAttributes = new CmsAttributeSet();
             foreach(Asn1RawElement attribute in source.unprotectedAttributes)
-                  unprotectedAttributes.c_KE(attribute.c_L7C());
+                  unprotectedAttributes.c_KE(attribute.Clone());
             if (source.contentEncryptionKey != null)
                   contentEncryptionKey = (byte[]) source.contentEncryptionKey.Clone();
             encrypted = source.encrypted;
@@ -201,7 +201,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   return contentEncryptionKey;
             foreach(Object item in recipients) {
                   byte[] key =
-                  ((CmsRecipient) item).c_CZB(useKeyStore);
+                  ((CmsRecipient) item).GetContentEncryptionKey(useKeyStore);
                   if (key != null) {
                         contentEncryptionKey = key;
                         return key;
@@ -232,11 +232,11 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             }
             if (recipients != null) {
                   // Old recipients are detached from this message before the list is replaced.
-                  // Reading sets c_SVB(this) again.
+                  // Reading sets SetOwner(this) again.
                   for(int i = 0; 
                         i < recipients.Count; 
                         i++)
-                        recipients[i].c_SVB(null);
+                        recipients[i].SetOwner(null);
             }
             
             version = new DerInteger(0);
@@ -321,8 +321,8 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             using(CmsCertificateLookup certificates = new 
                   CmsCertificateLookup(originatorInfo.Certificates)) {
                   foreach(CmsRecipient recipient in recipients) {
-                        recipient.c_SVB(this);
-                        recipient.c_XJD(certificates, recipientMatching);
+                        recipient.SetOwner(this);
+                        recipient.ResolveCertificate(certificates, recipientMatching);
                   }
             }
       }
@@ -335,7 +335,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       void IAsn1Node.WriteTo(Asn1Writer writer) {
             int versionNumber;
             // Version is 3 if the recipient list reports c_WKD. It is 2 when originator info is
-            // written, unprotected attributes exist or some recipient has a nonzero c_TA.
+            // written, unprotected attributes exist or some recipient has a nonzero Version.
             // Otherwise it is 0.
             if (recipients.c_WKD)
                   versionNumber = 3;
@@ -345,7 +345,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   versionNumber = 0;
                   IEnumerator enumerator = recipients.GetEnumerator();
                   while(enumerator.MoveNext() )
-                        if(((CmsRecipient) enumerator.Current).c_TA != 0) {
+                        if(((CmsRecipient) enumerator.Current).Version != 0) {
                               versionNumber = 2;
                               break;
                         }
@@ -399,7 +399,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                         CmsCertificateLookup(originatorInfo.Certificates)) {
                         foreach(Object item in recipients) {
                               ((CmsRecipient) item).
-                                    c_XJD(certificates, recipientMatching);
+                                    ResolveCertificate(certificates, recipientMatching);
                         }
                   }
             }
@@ -422,7 +422,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   // This returns null until some content info with an algorithm exists.
                   if (encryptedContentInfo != null &&
                         encryptedContentInfo.ContentEncryptionAlgorithm != null) {
-                        contentEncryptionAlgorithm = encryptedContentInfo.ContentEncryptionAlgorithm.c_L7C();
+                        contentEncryptionAlgorithm = encryptedContentInfo.ContentEncryptionAlgorithm.Clone();
                         return contentEncryptionAlgorithm;
                   }
                   return null;

@@ -67,8 +67,8 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			copy.certificates.c_KE(certificate);
 		}
 		copy.includeOption = includeOption;
-		copy.crls = crls.c_L7C();
-		copy.encapsulatedContent = encapsulatedContent.c_L7C();
+		copy.crls = crls.Clone();
+		copy.encapsulatedContent = encapsulatedContent.Clone();
 		if (content != null)
 		{
 			if (encapsulatedContent.Bytes != null)
@@ -84,7 +84,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		}
 		foreach (CmsSigner signer in signers)
 		{
-			copy.signers.c_FK.Add(signer.c_L7C(copy));
+			copy.signers.c_FK.Add(signer.Clone(copy));
 		}
 		copy.detached = detached;
 		copy.signerIdentifierType = signerIdentifierType;
@@ -170,7 +170,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		{
 			for (int i = 0; i < signers.Count; i++)
 			{
-				signers[i].c_SVB(null);
+				signers[i].SetOwner(null);
 			}
 		}
 		version = new DerInteger(0);
@@ -282,8 +282,8 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		{
 			foreach (CmsSigner signer in signers)
 			{
-				signer.c_SVB(this);
-				signer.c_XJD(certificateStore, signerIdentifierType);
+				signer.SetOwner(this);
+				signer.ResolveCertificate(certificateStore, signerIdentifierType);
 			}
 		}
 	}
@@ -309,7 +309,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			{
 				while (enumerator.MoveNext())
 				{
-					if (((CmsSigner)enumerator.Current).c_TA == 3)
+					if (((CmsSigner)enumerator.Current).Version == 3)
 					{
 						versionNumber = 3;
 						break;
@@ -474,7 +474,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			{
 				foreach (CmsSigner signer in signers)
 				{
-					signer.c_XJD(certificateStore, signerIdentifierType);
+					signer.ResolveCertificate(certificateStore, signerIdentifierType);
 				}
 			}
 		}

@@ -326,7 +326,7 @@ namespace NetworkExample
             {
                 foreach (CmsRecipient recipient in message.Recipients)
                 {
-                    recipient.c_XJD(store, message.RecipientMatching);
+                    recipient.ResolveCertificate(store, message.RecipientMatching);
                 }
             }
             message.Decrypt();

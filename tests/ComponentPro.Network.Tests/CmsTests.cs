@@ -99,7 +99,7 @@ namespace ComponentPro.Network.Tests
             certificates.c_KE(LoadWithKey());
             using (CmsCertificateLookup store = new CmsCertificateLookup(certificates))
             {
-                message.Recipients[0].c_XJD(store, message.RecipientMatching);
+                message.Recipients[0].ResolveCertificate(store, message.RecipientMatching);
             }
             Assert.True(message.CanDecryptKey());
             message.Decrypt();

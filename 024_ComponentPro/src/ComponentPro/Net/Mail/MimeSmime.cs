@@ -210,7 +210,7 @@ namespace ComponentPro.Net.Mail
             using (CmsCertificateLookup keyStore = new CmsCertificateLookup(keys))
             {
                 foreach (CmsRecipient recipient in enveloped.Recipients)
-                    recipient.c_XJD(keyStore, enveloped.RecipientMatching);
+                    recipient.ResolveCertificate(keyStore, enveloped.RecipientMatching);
             }
             return enveloped;
         }

@@ -326,7 +326,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       }
 
       /// <summary>A copy.</summary>
-      public AlgorithmIdentifier c_L7C() {
+      public AlgorithmIdentifier Clone() {
          return new AlgorithmIdentifier(Oid, Parameters);
       }
 
