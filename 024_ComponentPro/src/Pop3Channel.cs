@@ -144,7 +144,7 @@ internal class Pop3Channel
     {
         MemoryStream line = new MemoryStream();
         int length = ReadRawLine(line);
-        stream.c_WriteLine(line.GetBuffer(), (int)line.Length, acceptInvalidEndings);
+        stream.WriteLine(line.GetBuffer(), (int)line.Length, acceptInvalidEndings);
         return length;
     }
 }

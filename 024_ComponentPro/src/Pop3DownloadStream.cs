@@ -26,7 +26,7 @@ internal class Pop3DownloadStream : Stream
         get { return finished; }
     }
 
-    internal void c_WriteLine(byte[] line, int count, bool acceptInvalidEndings)
+    internal void WriteLine(byte[] line, int count, bool acceptInvalidEndings)
     {
         bool crlf = count >= 2 && line[count - 2] == '\r' && line[count - 1] == '\n';
         bool lf = !crlf && count >= 1 && line[count - 1] == '\n';
