@@ -336,7 +336,7 @@ namespace ComponentPro.Net.Mail
         /// Importance is read from Importance or else from X-Importance. Any value containing "low"
         /// maps to A, and any containing "hi" maps to C. Otherwise the value maps to B.
         /// </summary>
-        internal c_WV c_V3G
+        internal ImportanceLevel Importance
         {
             get
             {
@@ -345,37 +345,37 @@ namespace ComponentPro.Net.Mail
                     header = this.headerPart.Headers["X-Importance"];
 
                 if (header == null)
-                    return c_WV.B;
+                    return ImportanceLevel.B;
 
                 string value = header.Raw.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                 if (value.IndexOf("low") >= 0)
-                    return c_WV.A;
+                    return ImportanceLevel.A;
                 else if (value.IndexOf("hi") >= 0)
-                    return c_WV.C;
+                    return ImportanceLevel.C;
                 else if (value.Length == 1)
                 {
                     // A single-character value is read as a numeric importance code.
                     int importance = value[0];
                     if (importance == '2')
-                        return c_WV.C;
+                        return ImportanceLevel.C;
                     else if (importance == '1')
-                        return c_WV.C;
+                        return ImportanceLevel.C;
                 }
 
-                return c_WV.B;
+                return ImportanceLevel.B;
             }
             set
             {
                 string importanceValue;
                 switch (value)
                 {
-                    case c_WV.A:
+                    case ImportanceLevel.A:
                         importanceValue = "Low";
                         break;
-                    case c_WV.B:
+                    case ImportanceLevel.B:
                         importanceValue = "Normal";
                         break;
-                    case c_WV.C:
+                    case ImportanceLevel.C:
                         importanceValue = "High";
                         break;
                     default:
@@ -2015,7 +2015,7 @@ namespace ComponentPro.Net.Mail
                 transportMessageHeaders = transportMessageHeaders.Substring(0, index + 4);
             msg.TransportHeaders = transportMessageHeaders;
             msg.Priority = (c_RZ)this.Priority;
-            msg.c_V3G = (c_SZ)this.c_V3G;
+            msg.Importance = (c_SZ)this.Importance;
             msg.IsUnsent = (this.Headers.GetRaw("X-Unsent") == "1");
 
             this.CopyIntHeaderToProperty(msg, MapiPropertyId.MM, "X-Outlook-LastVerbExecuted");
@@ -2607,7 +2607,7 @@ namespace ComponentPro.Net.Mail
             if ((Headers["message-id"] == null) && (msg.MessageId != null))
                 this.MessageIdentifier = new MessageIdentifier(msg.MessageId);
             this.Priority = (MailPriority)msg.Priority;
-            this.c_V3G = (c_WV)msg.c_V3G;
+            this.Importance = (ImportanceLevel)msg.Importance;
         }
         private string CleanSubject(string subject)
         {
@@ -3185,7 +3185,7 @@ namespace ComponentPro.Net.Mail
         [NonSerialized]
         private bool silent;
 
-        internal enum c_WV
+        internal enum ImportanceLevel
         {
             A = 0,
             B = 1,

@@ -666,7 +666,7 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>The importance: 0 low, 1 normal, 2 high.</summary>
-        public int c_V3G
+        public int Importance
         {
             get { return Properties.GetValue<int>((MapiPropertyId)0x0017, 1); }
         }
