@@ -334,7 +334,7 @@ namespace ComponentPro.Net.Mail
 
         /// <summary>
         /// Importance is read from Importance or else from X-Importance. Any value containing "low"
-        /// maps to A, and any containing "hi" maps to C. Otherwise the value maps to B.
+        /// maps to Low, and any containing "hi" maps to High. Otherwise the value maps to Normal.
         /// </summary>
         internal ImportanceLevel Importance
         {
@@ -345,37 +345,37 @@ namespace ComponentPro.Net.Mail
                     header = this.headerPart.Headers["X-Importance"];
 
                 if (header == null)
-                    return ImportanceLevel.B;
+                    return ImportanceLevel.Normal;
 
                 string value = header.Raw.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                 if (value.IndexOf("low") >= 0)
-                    return ImportanceLevel.A;
+                    return ImportanceLevel.Low;
                 else if (value.IndexOf("hi") >= 0)
-                    return ImportanceLevel.C;
+                    return ImportanceLevel.High;
                 else if (value.Length == 1)
                 {
                     // A single-character value is read as a numeric importance code.
                     int importance = value[0];
                     if (importance == '2')
-                        return ImportanceLevel.C;
+                        return ImportanceLevel.High;
                     else if (importance == '1')
-                        return ImportanceLevel.C;
+                        return ImportanceLevel.High;
                 }
 
-                return ImportanceLevel.B;
+                return ImportanceLevel.Normal;
             }
             set
             {
                 string importanceValue;
                 switch (value)
                 {
-                    case ImportanceLevel.A:
+                    case ImportanceLevel.Low:
                         importanceValue = "Low";
                         break;
-                    case ImportanceLevel.B:
+                    case ImportanceLevel.Normal:
                         importanceValue = "Normal";
                         break;
-                    case ImportanceLevel.C:
+                    case ImportanceLevel.High:
                         importanceValue = "High";
                         break;
                     default:
@@ -3187,9 +3187,9 @@ namespace ComponentPro.Net.Mail
 
         internal enum ImportanceLevel
         {
-            A = 0,
-            B = 1,
-            C = 2
+            Low = 0,
+            Normal = 1,
+            High = 2
         }
 
         private enum SecurityState
