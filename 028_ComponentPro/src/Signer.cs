@@ -40,10 +40,10 @@ internal class Signer
         switch (keyAlgorithm)
         {
             case ComponentPro.Security.Certificates.KeyAlgorithm.RSA:
-                algorithmKind = KeyAlgorithmKind.c_FCH;
+                algorithmKind = KeyAlgorithmKind.Rsa;
                 break;
             case ComponentPro.Security.Certificates.KeyAlgorithm.DSA:
-                algorithmKind = KeyAlgorithmKind.c_ECH;
+                algorithmKind = KeyAlgorithmKind.Dsa;
                 break;
             default:
                 throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");
@@ -59,9 +59,9 @@ internal class Signer
         }
         switch (key.Kind)
         {
-            case KeyAlgorithmKind.c_FCH:
+            case KeyAlgorithmKind.Rsa:
                 return ComponentPro.Security.Certificates.KeyAlgorithm.RSA;
-            case KeyAlgorithmKind.c_ECH:
+            case KeyAlgorithmKind.Dsa:
                 return ComponentPro.Security.Certificates.KeyAlgorithm.DSA;
             default:
                 throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");

@@ -122,7 +122,7 @@ internal sealed class Asn1Enumerated : IAsn1Node
 internal enum KeyAlgorithmKind
 {
 	/// <summary>DSA.</summary>
-	c_ECH,
+	Dsa,
 	/// <summary>RSA.</summary>
-	c_FCH,
+	Rsa,
 }

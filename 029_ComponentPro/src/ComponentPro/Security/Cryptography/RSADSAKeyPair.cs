@@ -68,7 +68,7 @@ namespace ComponentPro.Security.Cryptography {
       /// Makes a new key of the kind and size.
       /// </summary>
       public void Generate(KeyAlgorithmKind kind, int keySize) {
-         if (kind == KeyAlgorithmKind.c_FCH) {
+         if (kind == KeyAlgorithmKind.Rsa) {
             Replace(new RSACryptoServiceProvider(keySize));
          }
          else {
@@ -80,7 +80,7 @@ namespace ComponentPro.Security.Cryptography {
       /// The kind of the key.
       /// </summary>
       public KeyAlgorithmKind Kind {
-         get { return innerKey is DSA ? KeyAlgorithmKind.c_ECH : KeyAlgorithmKind.c_FCH; }
+         get { return innerKey is DSA ? KeyAlgorithmKind.Dsa : KeyAlgorithmKind.Rsa; }
       }
 
       /// <summary>
