@@ -1970,15 +1970,15 @@ namespace ComponentPro.Net.Mail
             }
             for (int i = 0; i < this.To.Count; i++)
             {
-                msg.Recipients.Add(MapiRecipientType.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.To, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
             }
             for (int i = 0; i < this.Cc.Count; i++)
             {
-                msg.Recipients.Add(MapiRecipientType.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.Cc, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
             }
             for (int i = 0; i < this.Bcc.Count; i++)
             {
-                msg.Recipients.Add(MapiRecipientType.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.Bcc, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
             }
 
             MemoryStream memory = new MemoryStream();
@@ -2485,7 +2485,7 @@ namespace ComponentPro.Net.Mail
             // line.
             foreach (MsgProperty property in msg.Properties)
             {
-                if ((property.Kind == MapiPropertyKind.C) && (property.Name.Kind == MapiNameKind.D))
+                if ((property.Kind == MapiPropertyKind.Named) && (property.Name.Kind == MapiNameKind.String))
                 {
                     string header = property.FileName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                     if ((this.Headers[header] == null) && (header.IndexOf(':') < 0) && !header.StartsWith("content-"))
@@ -2581,17 +2581,17 @@ namespace ComponentPro.Net.Mail
 
                 switch (recipient.RecipientType)
                 {
-                    case MapiRecipientType.B:
+                    case MapiRecipientType.To:
                         if (!hasTo)
                             this.To.Add(address);
                         break;
 
-                    case MapiRecipientType.C:
+                    case MapiRecipientType.Cc:
                         if (!hasCc)
                             this.Cc.Add(address);
                         break;
 
-                    case MapiRecipientType.D:
+                    case MapiRecipientType.Bcc:
                         if (!hasBcc)
                             this.Bcc.Add(address);
                         break;
@@ -2630,13 +2630,13 @@ namespace ComponentPro.Net.Mail
         {
             switch (type)
             {
-                case MapiRecipientType.B:
+                case MapiRecipientType.To:
                     return "To";
 
-                case MapiRecipientType.C:
+                case MapiRecipientType.Cc:
                     return "Cc";
 
-                case MapiRecipientType.D:
+                case MapiRecipientType.Bcc:
                     return "Bcc";
             }
             // An unknown recipient type is written as its number.

@@ -75,24 +75,24 @@ namespace ComponentPro.Net.Mail
     /// <summary>Whether a property is a tagged or a named one.</summary>
     internal enum MapiPropertyKind
     {
-        A,
-        C,
+        Tagged,
+        Named,
     }
 
     /// <summary>The kind of a property name: a number or a string.</summary>
     internal enum MapiNameKind
     {
-        A,
-        D,
+        Number,
+        String,
     }
 
     /// <summary>The recipient types: originator, To, Cc, Bcc.</summary>
     internal enum MapiRecipientType
     {
-        A,
-        B,
-        C,
-        D,
+        Originator,
+        To,
+        Cc,
+        Bcc,
     }
 
     /// <summary>The name of a named property.</summary>
@@ -149,7 +149,7 @@ namespace ComponentPro.Net.Mail
         {
             foreach (MsgProperty property in properties.Values)
             {
-                if (property.Kind == MapiPropertyKind.C && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.Value is T)
+                if (property.Kind == MapiPropertyKind.Named && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.Value is T)
                     return (T)property.Value;
             }
             return default(T);
@@ -507,8 +507,8 @@ namespace ComponentPro.Net.Mail
                 string name;
                 if (id >= 0x8000 && names.TryGetValue(id, out name))
                 {
-                    property.Kind = MapiPropertyKind.C;
-                    property.Name.Kind = MapiNameKind.D;
+                    property.Kind = MapiPropertyKind.Named;
+                    property.Name.Kind = MapiNameKind.String;
                     property.FileName = name;
                 }
                 string streamName = string.Format("__substg1.0_{0:X4}{1:X4}", id, type);
