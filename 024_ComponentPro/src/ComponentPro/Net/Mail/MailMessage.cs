@@ -1840,17 +1840,17 @@ namespace ComponentPro.Net.Mail
                     SetMsgCharset(msg, textPart.Charset);
 
                 if (htmlPart != null && htmlPart.ContentIdentifier != null)
-                    msg.Properties.c_B7G<string>(MapiPropertyId.DD, htmlPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentId, htmlPart.ContentIdentifier.Id);
                 else if (rtfPart != null && rtfPart.ContentIdentifier != null)
-                    msg.Properties.c_B7G<string>(MapiPropertyId.DD, rtfPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentId, rtfPart.ContentIdentifier.Id);
                 else if (textPart != null && textPart.ContentIdentifier != null)
-                    msg.Properties.c_B7G<string>(MapiPropertyId.DD, textPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentId, textPart.ContentIdentifier.Id);
                 if (htmlPart != null && htmlPart.ContentLocation != null)
-                    msg.Properties.c_B7G<string>(MapiPropertyId.ED, htmlPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentLocation, htmlPart.ContentLocation);
                 else if (rtfPart != null && rtfPart.ContentLocation != null)
-                    msg.Properties.c_B7G<string>(MapiPropertyId.ED, rtfPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentLocation, rtfPart.ContentLocation);
                 else if (textPart != null && textPart.ContentLocation != null)
-                    msg.Properties.c_B7G<string>(MapiPropertyId.ED, textPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentLocation, textPart.ContentLocation);
 
                 if (textPart != null)
                 {
@@ -1917,7 +1917,7 @@ namespace ComponentPro.Net.Mail
                             }
                             MsgAttachment embeddedMessage = msg.Attachments.Add(embeddedPstMsg, title);
                             if (!at.c_S0G)
-                                embeddedMessage.Properties.Add(MapiPropertyId.AC, at.FileName);
+                                embeddedMessage.Properties.Add(MapiPropertyId.AttachFileName, at.FileName);
                         }
                         else
                         {
@@ -1936,7 +1936,7 @@ namespace ComponentPro.Net.Mail
                 msg.SubmitTime = this.Date.UniversalTime;
             // Delivery time comes from X-Outlook-MessageDeliveryDate when that parses. Otherwise
             // the Received date is used.
-            if (!CopyDateHeaderToProperty(msg, MapiPropertyId.GL, "X-Outlook-MessageDeliveryDate")
+            if (!CopyDateHeaderToProperty(msg, MapiPropertyId.MessageDeliveryTime, "X-Outlook-MessageDeliveryDate")
                 && (this.Headers["received"] != null) && (this.ReceivedDate != null))
                 msg.DeliveryTime = this.ReceivedDate.UniversalTime;
             if (this.Sender != null)
@@ -1953,9 +1953,9 @@ namespace ComponentPro.Net.Mail
             }
             else
             {
-                this.CopyHeaderToProperty(msg, MapiPropertyId.MV, "X-Outlook-SenderName");
-                this.CopyHeaderToProperty(msg, MapiPropertyId.FV, "X-Outlook-SenderAddressType");
-                this.CopyHeaderToProperty(msg, MapiPropertyId.GV, "X-Outlook-SenderEmailAddress");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SenderName, "X-Outlook-SenderName");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SenderAddressType, "X-Outlook-SenderAddressType");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SenderEmailAddress, "X-Outlook-SenderEmailAddress");
             }
             if (this.From.Count > 0)
             {
@@ -1964,9 +1964,9 @@ namespace ComponentPro.Net.Mail
             }
             else
             {
-                this.CopyHeaderToProperty(msg, MapiPropertyId.YV, "X-Outlook-SentRepresentingName");
-                this.CopyHeaderToProperty(msg, MapiPropertyId.UV, "X-Outlook-SentRepresentingAddressType");
-                this.CopyHeaderToProperty(msg, MapiPropertyId.VV, "X-Outlook-SentRepresentingEmailAddress");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SentRepresentingName, "X-Outlook-SentRepresentingName");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SentRepresentingAddressType, "X-Outlook-SentRepresentingAddressType");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SentRepresentingEmailAddress, "X-Outlook-SentRepresentingEmailAddress");
             }
             for (int i = 0; i < this.To.Count; i++)
             {
@@ -2018,24 +2018,24 @@ namespace ComponentPro.Net.Mail
             msg.Importance = (c_SZ)this.Importance;
             msg.IsUnsent = (this.Headers.GetRaw("X-Unsent") == "1");
 
-            this.CopyIntHeaderToProperty(msg, MapiPropertyId.MM, "X-Outlook-LastVerbExecuted");
-            this.CopyDateHeaderToProperty(msg, MapiPropertyId.LM, "X-Outlook-LastVerbExecutionTime");
-            this.CopyIntHeaderToProperty(msg, MapiPropertyId.HJ, "X-Outlook-IconIndex");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.PO, "X-Outlook-OriginalSubject");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.AS, "X-Outlook-ReportText");
-            this.CopyDateHeaderToProperty(msg, MapiPropertyId.BS, "X-Outlook-ReportTime");
-            this.CopyDateHeaderToProperty(msg, MapiPropertyId.QO, "X-Outlook-OriginalSubmitTime");
-            this.CopyDateHeaderToProperty(msg, MapiPropertyId.UN, "X-Outlook-OriginalDeliveryTime");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.YN, "X-Outlook-OriginalDisplayTo");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.WN, "X-Outlook-OriginalDisplayCc");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.VN, "X-Outlook-OriginalDisplayBcc");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.XN, "X-Outlook-OriginalDisplayName");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.NO, "X-Outlook-OriginalSentRepresentingName");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.KO, "X-Outlook-OriginalRepresentingAddressType");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.MO, "X-Outlook-OriginalRepresentingEmailAddress");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.GO, "X-Outlook-OriginalSenderName");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.DO, "X-Outlook-OriginalSenderAddressType");
-            this.CopyHeaderToProperty(msg, MapiPropertyId.EO, "X-Outlook-OriginalSenderEmailAddress");
+            this.CopyIntHeaderToProperty(msg, MapiPropertyId.LastVerbExecuted, "X-Outlook-LastVerbExecuted");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.LastVerbExecutionTime, "X-Outlook-LastVerbExecutionTime");
+            this.CopyIntHeaderToProperty(msg, MapiPropertyId.IconIndex, "X-Outlook-IconIndex");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSubject, "X-Outlook-OriginalSubject");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.ReportText, "X-Outlook-ReportText");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.ReportTime, "X-Outlook-ReportTime");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.OriginalSubmitTime, "X-Outlook-OriginalSubmitTime");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.OriginalDeliveryTime, "X-Outlook-OriginalDeliveryTime");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalDisplayTo, "X-Outlook-OriginalDisplayTo");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalDisplayCc, "X-Outlook-OriginalDisplayCc");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalDisplayBcc, "X-Outlook-OriginalDisplayBcc");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalDisplayName, "X-Outlook-OriginalDisplayName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSentRepresentingName, "X-Outlook-OriginalSentRepresentingName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSentRepresentingAddressType, "X-Outlook-OriginalRepresentingAddressType");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSentRepresentingEmailAddress, "X-Outlook-OriginalRepresentingEmailAddress");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSenderName, "X-Outlook-OriginalSenderName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSenderAddressType, "X-Outlook-OriginalSenderAddressType");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSenderEmailAddress, "X-Outlook-OriginalSenderEmailAddress");
 
             if (this.Headers["Keywords"] != null && this.Headers["Keywords"].Value != null)
             {
@@ -2206,21 +2206,21 @@ namespace ComponentPro.Net.Mail
             {
                 if (lowerClass == "report.ipm.note.ipnrn" && (this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
                 {
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.PO, "X-Outlook-OriginalSubject");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.AS, "X-Outlook-ReportText");
-                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.BS, "X-Outlook-ReportTime");
-                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.QO, "X-Outlook-OriginalSubmitTime");
-                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.UN, "X-Outlook-OriginalDeliveryTime");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.YN, "X-Outlook-OriginalDisplayTo");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.WN, "X-Outlook-OriginalDisplayCc");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.VN, "X-Outlook-OriginalDisplayBcc");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.XN, "X-Outlook-OriginalDisplayName");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.NO, "X-Outlook-OriginalSentRepresentingName");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.KO, "X-Outlook-OriginalRepresentingAddressType");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.MO, "X-Outlook-OriginalRepresentingEmailAddress");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.GO, "X-Outlook-OriginalSenderName");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.DO, "X-Outlook-OriginalSenderAddressType");
-                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.EO, "X-Outlook-OriginalSenderEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSubject, "X-Outlook-OriginalSubject");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.ReportText, "X-Outlook-ReportText");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.ReportTime, "X-Outlook-ReportTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.OriginalSubmitTime, "X-Outlook-OriginalSubmitTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.OriginalDeliveryTime, "X-Outlook-OriginalDeliveryTime");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalDisplayTo, "X-Outlook-OriginalDisplayTo");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalDisplayCc, "X-Outlook-OriginalDisplayCc");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalDisplayBcc, "X-Outlook-OriginalDisplayBcc");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalDisplayName, "X-Outlook-OriginalDisplayName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSentRepresentingName, "X-Outlook-OriginalSentRepresentingName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSentRepresentingAddressType, "X-Outlook-OriginalRepresentingAddressType");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSentRepresentingEmailAddress, "X-Outlook-OriginalRepresentingEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSenderName, "X-Outlook-OriginalSenderName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSenderAddressType, "X-Outlook-OriginalSenderAddressType");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSenderEmailAddress, "X-Outlook-OriginalSenderEmailAddress");
                 }
                 if (lowerClass != "ipm.note")
                     messageClass = msg.MessageClass;
@@ -2236,7 +2236,7 @@ namespace ComponentPro.Net.Mail
                 // Fallbacks run when the plain text is missing or when the format is not MSG.
                 if (!msg.c_S6G || text == null)
                 {
-                    if (msg.Properties.GetValue<bool>(MapiPropertyId.QS) && msg.GetRtfEncapsulatedText() != null)
+                    if (msg.Properties.GetValue<bool>(MapiPropertyId.RtfInSync) && msg.GetRtfEncapsulatedText() != null)
                     {
                         text = msg.GetRtfEncapsulatedText();
                     }
@@ -2273,15 +2273,15 @@ namespace ComponentPro.Net.Mail
                         // as an alternate view.
                         if ((this.config & MimeOptions.RtfBodyAsAlternateView) == 0)
                         {
-                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.RtfText), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.Properties.GetValue<string>(MapiPropertyId.DD), msg.Properties.GetValue<string>(MapiPropertyId.ED));
+                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.RtfText), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId), msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation));
                         }
                         else
                         {
                             AlternateView rtfView = new AlternateView(new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.RtfText), false), "application/rtf");
-                            if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.DD)))
-                                rtfView.ContentIdentifier = new MessageIdentifier(msg.Properties.GetValue<string>(MapiPropertyId.DD));
-                            if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.ED)))
-                                rtfView.ContentLocation = (msg.Properties.GetValue<string>(MapiPropertyId.ED));
+                            if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId)))
+                                rtfView.ContentIdentifier = new MessageIdentifier(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId));
+                            if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation)))
+                                rtfView.ContentLocation = (msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation));
                             this.alternateViews.Add(rtfView);
                         }
                     }
@@ -2308,12 +2308,12 @@ namespace ComponentPro.Net.Mail
                         }
 
                         byte[] data = (byte[])item.Data;
-                        bool inline = item.Properties.GetValue<bool>(MapiPropertyId.GC);
-                        string contentId = item.Properties.GetValue<string>(MapiPropertyId.UB);
-                        string contentLocation = item.Properties.GetValue<string>(MapiPropertyId.VB);
+                        bool inline = item.Properties.GetValue<bool>(MapiPropertyId.AttachmentHidden);
+                        string contentId = item.Properties.GetValue<string>(MapiPropertyId.AttachContentId);
+                        string contentLocation = item.Properties.GetValue<string>(MapiPropertyId.AttachContentLocation);
                         if (contentLocation != null)
                             contentLocation = (contentLocation);
-                        string mimeTag = item.Properties.GetValue<string>(MapiPropertyId.MC);
+                        string mimeTag = item.Properties.GetValue<string>(MapiPropertyId.AttachMimeTag);
                         ContentType contentType = mimeTag == null ? null : new Header("Content-type", mimeTag).Value as ContentType;
                         // A missing or invalid MIME tag becomes application/octet-stream.
                         if (contentType == null)
@@ -2322,7 +2322,7 @@ namespace ComponentPro.Net.Mail
                             contentType = new ContentType("application/octet-stream");
 
                         string mediaType = contentType.MediaType;
-                        string charset = item.Properties.GetValue<string>(MapiPropertyId.KX);
+                        string charset = item.Properties.GetValue<string>(MapiPropertyId.TextAttachmentCharset);
                         if (charset != null)
                         {
                             contentType.CharSet = charset;
@@ -2436,20 +2436,20 @@ namespace ComponentPro.Net.Mail
             else
                 this.Headers.Remove("X-Unsent");
 
-            this.CopyPropertyToHeader<int?>(msg.Properties, MapiPropertyId.MM, "X-Outlook-LastVerbExecuted");
-            this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.LM, "X-Outlook-LastVerbExecutionTime", "{0:r}");
+            this.CopyPropertyToHeader<int?>(msg.Properties, MapiPropertyId.LastVerbExecuted, "X-Outlook-LastVerbExecuted");
+            this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.LastVerbExecutionTime, "X-Outlook-LastVerbExecutionTime", "{0:r}");
             // An icon index of -1 is treated as absent and produces no header.
-            this.CopyPropertyToHeader<int?>(msg.Properties, MapiPropertyId.HJ, "X-Outlook-IconIndex", (object)(-1));
+            this.CopyPropertyToHeader<int?>(msg.Properties, MapiPropertyId.IconIndex, "X-Outlook-IconIndex", (object)(-1));
 
             if ((this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
             {
-                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.YV, "X-Outlook-SentRepresentingName");
-                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.UV, "X-Outlook-SentRepresentingAddressType");
-                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.VV, "X-Outlook-SentRepresentingEmailAddress");
-                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.MV, "X-Outlook-SenderName");
-                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.FV, "X-Outlook-SenderAddressType");
-                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.GV, "X-Outlook-SenderEmailAddress");
-                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OV, "X-Outlook-SenderSmtpAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SentRepresentingName, "X-Outlook-SentRepresentingName");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SentRepresentingAddressType, "X-Outlook-SentRepresentingAddressType");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SentRepresentingEmailAddress, "X-Outlook-SentRepresentingEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SenderName, "X-Outlook-SenderName");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SenderAddressType, "X-Outlook-SenderAddressType");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SenderEmailAddress, "X-Outlook-SenderEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SenderSmtpAddress, "X-Outlook-SenderSmtpAddress");
 
                 for (int i = 0; i < msg.Recipients.Count; i++)
                 {
@@ -2457,10 +2457,10 @@ namespace ComponentPro.Net.Mail
                     string key = string.Format("X-Outlook-Recipient{0}-Type", i);
                     this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.RecipientType)));
 
-                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
-                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
-                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.WF, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
-                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.QP, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.DisplayName, string.Format("X-Outlook-Recipient{0}-Name", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.AddressType, string.Format("X-Outlook-Recipient{0}-AddressType", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.EmailAddress, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.SmtpAddress, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
                 }
             }
 
@@ -2514,7 +2514,7 @@ namespace ComponentPro.Net.Mail
             for (int j = 0; j < msg.Attachments.Count; j++)
             {
                 MsgAttachment item = msg.Attachments[j];
-                int key = item.Properties.GetValue<int>(MapiPropertyId.PR, defaultPosition++);
+                int key = item.Properties.GetValue<int>(MapiPropertyId.RenderingPosition, defaultPosition++);
                 list[key] = j;
             }
             Dictionary<int, int> dictionary = new Dictionary<int, int>();
@@ -2555,7 +2555,7 @@ namespace ComponentPro.Net.Mail
                     }
                     else
                     {
-                        string owner = msg.Properties.GetValue<string>(MapiPropertyId.JM);
+                        string owner = msg.Properties.GetValue<string>(MapiPropertyId.CreatorName);
                         if ((owner != null) && (owner.IndexOf('@') > 0))
                             this.From = new MailAddress(owner);
                     }
@@ -2603,7 +2603,7 @@ namespace ComponentPro.Net.Mail
             if ((Headers["date"] == null) && (msg.SubmitTime != null))
                 this.Date = new MailDateTime(msg.SubmitTime.Value.ToLocalTime());
             if ((Headers["received"] == null) && (msg.DeliveryTime != null))
-                this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
+                this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.MessageDeliveryTime, "X-Outlook-MessageDeliveryDate", "{0:r}");
             if ((Headers["message-id"] == null) && (msg.MessageId != null))
                 this.MessageIdentifier = new MessageIdentifier(msg.MessageId);
             this.Priority = (MailPriority)msg.Priority;
@@ -2670,10 +2670,10 @@ namespace ComponentPro.Net.Mail
             // is present, because they belong to the HTML view.
             if ((mediaType != "text/plain") || (msg.HtmlBody == null))
             {
-                if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.DD)))
-                    item.ContentIdentifier = new MessageIdentifier(msg.Properties.GetValue<string>(MapiPropertyId.DD));
-                if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.ED)))
-                    item.ContentLocation = (msg.Properties.GetValue<string>(MapiPropertyId.ED));
+                if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId)))
+                    item.ContentIdentifier = new MessageIdentifier(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId));
+                if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation)))
+                    item.ContentLocation = (msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation));
             }
             views.Add(item);
             return item;
@@ -2708,7 +2708,7 @@ namespace ComponentPro.Net.Mail
                 {
                     if (candidate.DataType == MapiValueType.U)
                     {
-                        string mimeTag = candidate.Properties.GetValue<string>(MapiPropertyId.MC);
+                        string mimeTag = candidate.Properties.GetValue<string>(MapiPropertyId.AttachMimeTag);
                         if (mimeTag != null)
                         {
                             if (mimeTag.Equals("application/pkcs7-mime", StringComparison.InvariantCultureIgnoreCase) || mimeTag.Equals("multipart/signed", StringComparison.InvariantCultureIgnoreCase))
@@ -2739,19 +2739,19 @@ namespace ComponentPro.Net.Mail
         }
         private static string GetRawAttachmentFileName(MsgPropertyCollection properties, bool useDisplayName)
         {
-            MsgProperty prop = properties[MapiPropertyId.CC];
+            MsgProperty prop = properties[MapiPropertyId.AttachLongFileName];
             if (prop != null)
                 return (string)prop.Value;
-            prop = properties[MapiPropertyId.DC];
+            prop = properties[MapiPropertyId.AttachLongPathName];
             if (prop != null)
                 return Path.GetFileName((string)prop.Value);
-            prop = properties[MapiPropertyId.AC];
+            prop = properties[MapiPropertyId.AttachFileName];
             if (prop != null)
                 return (string)prop.Value;
-            prop = properties[MapiPropertyId.NC];
+            prop = properties[MapiPropertyId.AttachPathName];
             if (prop != null)
                 return Path.GetFileName((string)prop.Value);
-            prop = properties[MapiPropertyId.TC];
+            prop = properties[MapiPropertyId.AttachTransportName];
             if (prop != null)
                 return Path.GetFileName((string)prop.Value);
             if (useDisplayName)
@@ -2767,7 +2767,7 @@ namespace ComponentPro.Net.Mail
         }
         private static string GetRawAttachmentDisplayName(MsgPropertyCollection properties)
         {
-            MsgProperty prop = properties[MapiPropertyId.QF];
+            MsgProperty prop = properties[MapiPropertyId.DisplayName];
             if (prop == null)
                 return null;
             string name = ((string)prop.Value).Trim();

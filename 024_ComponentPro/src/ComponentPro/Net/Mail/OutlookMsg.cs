@@ -14,51 +14,51 @@ namespace ComponentPro.Net.Mail
     /// <summary>The MAPI properties MailMessage reads (their 16-bit ids).</summary>
     internal enum MapiPropertyId
     {
-        PO = 0x0049,  // original subject
-        AS = 0x1001,  // report text
-        BS = 0x0032,  // report time
-        QO = 0x004E,  // original submit time
-        UN = 0x0055,  // original delivery time
-        YN = 0x0074,  // original display to
-        WN = 0x0073,  // original display cc
-        VN = 0x0072,  // original display bcc
-        XN = 0x3A13,  // original display name
-        NO = 0x005D,  // original sent representing name
-        KO = 0x0068,  // original sent representing address type
-        MO = 0x0069,  // original sent representing e-mail address
-        GO = 0x005A,  // original sender name
-        DO = 0x0066,  // original sender address type
-        EO = 0x0067,  // original sender e-mail address
-        QS = 0x0E1F,  // RTF in sync
-        DD = 0x1015,  // body content id
-        ED = 0x1014,  // body content location
-        GC = 0x7FFE,  // attachment hidden
-        UB = 0x3712,  // attach content id
-        VB = 0x3713,  // attach content location
-        MC = 0x370E,  // attach mime tag
-        KX = 0x371B,  // text attachment charset
-        MM = 0x1081,  // last verb executed
-        LM = 0x1082,  // last verb execution time
-        HJ = 0x1080,  // icon index
-        YV = 0x0042,  // sent representing name
-        UV = 0x0064,  // sent representing address type
-        VV = 0x0065,  // sent representing e-mail address
-        MV = 0x0C1A,  // sender name
-        FV = 0x0C1E,  // sender address type
-        GV = 0x0C1F,  // sender e-mail address
-        OV = 0x5D01,  // sender SMTP address
-        QF = 0x3001,  // display name
-        JB = 0x3002,  // address type
-        WF = 0x3003,  // e-mail address
-        QP = 0x39FE,  // SMTP address
-        PR = 0x370B,  // rendering position
-        JM = 0x3FF8,  // creator name
-        GL = 0x0E06,  // message delivery time
-        CC = 0x3707,  // attach long file name
-        DC = 0x370D,  // attach long path name
-        AC = 0x3704,  // attach file name
-        NC = 0x3708,  // attach path name
-        TC = 0x370C,  // attach transport name
+        OriginalSubject = 0x0049,  // original subject
+        ReportText = 0x1001,  // report text
+        ReportTime = 0x0032,  // report time
+        OriginalSubmitTime = 0x004E,  // original submit time
+        OriginalDeliveryTime = 0x0055,  // original delivery time
+        OriginalDisplayTo = 0x0074,  // original display to
+        OriginalDisplayCc = 0x0073,  // original display cc
+        OriginalDisplayBcc = 0x0072,  // original display bcc
+        OriginalDisplayName = 0x3A13,  // original display name
+        OriginalSentRepresentingName = 0x005D,  // original sent representing name
+        OriginalSentRepresentingAddressType = 0x0068,  // original sent representing address type
+        OriginalSentRepresentingEmailAddress = 0x0069,  // original sent representing e-mail address
+        OriginalSenderName = 0x005A,  // original sender name
+        OriginalSenderAddressType = 0x0066,  // original sender address type
+        OriginalSenderEmailAddress = 0x0067,  // original sender e-mail address
+        RtfInSync = 0x0E1F,  // RTF in sync
+        BodyContentId = 0x1015,  // body content id
+        BodyContentLocation = 0x1014,  // body content location
+        AttachmentHidden = 0x7FFE,  // attachment hidden
+        AttachContentId = 0x3712,  // attach content id
+        AttachContentLocation = 0x3713,  // attach content location
+        AttachMimeTag = 0x370E,  // attach mime tag
+        TextAttachmentCharset = 0x371B,  // text attachment charset
+        LastVerbExecuted = 0x1081,  // last verb executed
+        LastVerbExecutionTime = 0x1082,  // last verb execution time
+        IconIndex = 0x1080,  // icon index
+        SentRepresentingName = 0x0042,  // sent representing name
+        SentRepresentingAddressType = 0x0064,  // sent representing address type
+        SentRepresentingEmailAddress = 0x0065,  // sent representing e-mail address
+        SenderName = 0x0C1A,  // sender name
+        SenderAddressType = 0x0C1E,  // sender address type
+        SenderEmailAddress = 0x0C1F,  // sender e-mail address
+        SenderSmtpAddress = 0x5D01,  // sender SMTP address
+        DisplayName = 0x3001,  // display name
+        AddressType = 0x3002,  // address type
+        EmailAddress = 0x3003,  // e-mail address
+        SmtpAddress = 0x39FE,  // SMTP address
+        RenderingPosition = 0x370B,  // rendering position
+        CreatorName = 0x3FF8,  // creator name
+        MessageDeliveryTime = 0x0E06,  // message delivery time
+        AttachLongFileName = 0x3707,  // attach long file name
+        AttachLongPathName = 0x370D,  // attach long path name
+        AttachFileName = 0x3704,  // attach file name
+        AttachPathName = 0x3708,  // attach path name
+        AttachTransportName = 0x370C,  // attach transport name
     }
 
     /// <summary>The value types of properties and attachment data: none, object, 8-bit and Unicode string, binary.</summary>
@@ -196,7 +196,7 @@ namespace ComponentPro.Net.Mail
         /// <summary>Whether the attachment is a picture.</summary>
         public bool IsPicture
         {
-            get { string tag = Properties.GetValue<string>(MapiPropertyId.MC); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
+            get { string tag = Properties.GetValue<string>(MapiPropertyId.AttachMimeTag); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
         }
 
         public MsgFile GetEmbeddedMessage()
@@ -222,12 +222,12 @@ namespace ComponentPro.Net.Mail
 
         public string c_DAH
         {
-            get { return Properties.GetValue<string>(MapiPropertyId.QP) ?? Properties.GetValue<string>(MapiPropertyId.WF); }
+            get { return Properties.GetValue<string>(MapiPropertyId.SmtpAddress) ?? Properties.GetValue<string>(MapiPropertyId.EmailAddress); }
         }
 
         public string c_EAH
         {
-            get { return Properties.GetValue<string>(MapiPropertyId.QF); }
+            get { return Properties.GetValue<string>(MapiPropertyId.DisplayName); }
         }
 
         public MapiRecipientType RecipientType
@@ -617,22 +617,22 @@ namespace ComponentPro.Net.Mail
 
         public string c_Q7G
         {
-            get { return Properties.GetValue<string>(MapiPropertyId.OV) ?? Properties.GetValue<string>(MapiPropertyId.GV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.SenderSmtpAddress) ?? Properties.GetValue<string>(MapiPropertyId.SenderEmailAddress); }
         }
 
         public string c_R7G
         {
-            get { return Properties.GetValue<string>(MapiPropertyId.MV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.SenderName); }
         }
 
         public string c_T7G
         {
-            get { return Properties.GetValue<string>((MapiPropertyId)0x5D02) ?? Properties.GetValue<string>(MapiPropertyId.VV); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x5D02) ?? Properties.GetValue<string>(MapiPropertyId.SentRepresentingEmailAddress); }
         }
 
         public string c_U7G
         {
-            get { return Properties.GetValue<string>(MapiPropertyId.YV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.SentRepresentingName); }
         }
 
         /// <summary>The transport headers the message arrived with.</summary>
