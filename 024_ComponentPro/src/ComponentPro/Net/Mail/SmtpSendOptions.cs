@@ -122,45 +122,45 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>
-        /// Stored as bit SmtpSendFlags.B in _flags. The setter skips CheckReadOnly.
+        /// Stored as bit SmtpSendFlags.AllowNullSender in _flags. The setter skips CheckReadOnly.
         /// </summary>
         public bool AllowNullSender
         {
             get
             {
-                return (_flags & SmtpSendFlags.B) != 0;
+                return (_flags & SmtpSendFlags.AllowNullSender) != 0;
             }
             set
             {
                 if (value)
                 {
-                    _flags |= SmtpSendFlags.B;
+                    _flags |= SmtpSendFlags.AllowNullSender;
                 }
                 else
                 {
-                    _flags &= ~SmtpSendFlags.B;
+                    _flags &= ~SmtpSendFlags.AllowNullSender;
                 }
             }
         }
 
         /// <summary>
-        /// Stored as bit SmtpSendFlags.C in _flags. The setter skips CheckReadOnly.
+        /// Stored as bit SmtpSendFlags.SendWithNoBuffer in _flags. The setter skips CheckReadOnly.
         /// </summary>
         public bool SendWithNoBuffer
         {
             get
             {
-                return (_flags & SmtpSendFlags.C) != 0;
+                return (_flags & SmtpSendFlags.SendWithNoBuffer) != 0;
             }
             set
             {
                 if (value)
                 {
-                    _flags |= SmtpSendFlags.C;
+                    _flags |= SmtpSendFlags.SendWithNoBuffer;
                 }
                 else
                 {
-                    _flags &= ~SmtpSendFlags.C;
+                    _flags &= ~SmtpSendFlags.SendWithNoBuffer;
                 }
             }
         }

@@ -337,11 +337,11 @@ namespace ComponentPro.Net.Mail
     }
 }
 
-/// <summary>The flags of SmtpSendOptions (written from its calls): B and C are two of its boolean options.</summary>
+/// <summary>The flags of SmtpSendOptions (written from its calls): AllowNullSender and SendWithNoBuffer are two of its boolean options.</summary>
 [Flags]
 internal enum SmtpSendFlags
 {
     A = 1,
-    B = 2,
-    C = 4,
+    AllowNullSender = 2,
+    SendWithNoBuffer = 4,
 }
