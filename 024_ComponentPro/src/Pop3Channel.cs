@@ -90,7 +90,7 @@ internal class Pop3Channel
     {
         if (bufferCount > 0)
             return true;
-        client.c_VBC();
+        client.CheckTimeout();
         int read = Channel.c_WDB(buffer, 0, buffer.Length, System.Net.Sockets.SocketFlags.None);
         if (read <= 0)
             throw new Pop3Exception("The connection was closed by the server.", MailClientExceptionStatus.ConnectionClosed);

@@ -140,7 +140,7 @@ internal class SmtpChannel
     }
 
     /// <summary>
-    /// Checks for completion about once a millisecond and calls the client's c_VBC each time.
+    /// Checks for completion about once a millisecond and calls the client's CheckTimeout each time.
     /// </summary>
     private void WaitForCompletion(IAsyncResult asyncResult)
     {
@@ -247,7 +247,7 @@ internal class SmtpChannel
             _responseText = "";
             _firstLineEnd = 0;
             _lastLinePrefix = null;
-            _response.c_AZA();
+            _response.Reset();
         }
         int lastLineStart;
         while (true)
@@ -264,7 +264,7 @@ internal class SmtpChannel
                 {
                     throw new ComponentPro.Net.Mail.SmtpException("Invalid response.", MailClientExceptionStatus.InvalidResponse);
                 }
-                _response.c_C7E(_responseText, _firstLineEnd);
+                _response.ParseFirstLine(_responseText, _firstLineEnd);
                 // "250 " ends the reply. "250-" means more lines follow, and the reply ends at the
                 // first line starting "250 ".
                 switch (_responseText[3])
@@ -298,7 +298,7 @@ internal class SmtpChannel
             }
         }
         _state = 0;
-        _response.c_E7E(_responseText, lastLineStart + 2);
+        _response.Complete(_responseText, lastLineStart + 2);
         return _response;
     }
 }

@@ -315,7 +315,7 @@ namespace ComponentPro.Net.Mail
             this.envelopedPart = null;
         }
 
-        internal static MailMessage c_K4G(MimeMessage message)
+        internal static MailMessage FromMimeMessage(MimeMessage message)
         {
             return new MailMessage(message);
         }
@@ -1329,7 +1329,7 @@ namespace ComponentPro.Net.Mail
                 // name.
                 if (part.Kind != MimeEntityKind.Simple)
                 {
-                    Attachment attachment = new Attachment(c_K4G(part.CloneMessage()), part.FileName, this.attachments);
+                    Attachment attachment = new Attachment(FromMimeMessage(part.CloneMessage()), part.FileName, this.attachments);
                     this.Attachments.Add(attachment);
                 }
                 else
@@ -1401,7 +1401,7 @@ namespace ComponentPro.Net.Mail
                 try { TnefDecoder.Check(this, false); }
                 catch (Exception exception) { if ((this.config & MimeOptions.IgnoreInvalidMime) == 0) { throw new MailException("Invalid TNEF message.", exception); } }
 
-                this.c_W5G(false);
+                this.BuildHtmlViewFromRtf(false);
                 this.ExpandUuencodedAttachments();
 
                 if (wasReadOnly)
@@ -1421,7 +1421,7 @@ namespace ComponentPro.Net.Mail
         /// re-scans an existing HTML view for attachments it references. Either way, referenced
         /// attachments that hold an OLE-wrapped stream are moved into LinkedResources.
         /// </summary>
-        internal void c_W5G(bool force)
+        internal void BuildHtmlViewFromRtf(bool force)
         {
             int pos;
             AlternateView plain;
@@ -1916,12 +1916,12 @@ namespace ComponentPro.Net.Mail
                                     title = at.ContentDescription;
                             }
                             MsgAttachment embeddedMessage = msg.Attachments.Add(embeddedPstMsg, title);
-                            if (!at.c_S0G)
+                            if (!at.WritesFileName)
                                 embeddedMessage.Properties.Add(MapiPropertyId.AttachFileName, at.FileName);
                         }
                         else
                         {
-                            if (at.c_S0G || String.IsNullOrEmpty(title))
+                            if (at.WritesFileName || String.IsNullOrEmpty(title))
                                 title = null;
                             this.AddMsgAttachment(msg, at, at.FileName, title);
                         }
@@ -1941,15 +1941,15 @@ namespace ComponentPro.Net.Mail
                 msg.DeliveryTime = this.ReceivedDate.UniversalTime;
             if (this.Sender != null)
             {
-                msg.c_Q7G = this.Sender.Address;
+                msg.SenderAddress = this.Sender.Address;
                 // An empty display name is replaced by the address, so the property is never
                 // blank.
-                msg.c_R7G = (this.Sender.DisplayName.Length == 0) ? this.Sender.Address : this.Sender.DisplayName;
+                msg.SenderName = (this.Sender.DisplayName.Length == 0) ? this.Sender.Address : this.Sender.DisplayName;
             }
             else if (this.From.Count > 0)
             {
-                msg.c_Q7G = this.From[0].Address;
-                msg.c_R7G = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
+                msg.SenderAddress = this.From[0].Address;
+                msg.SenderName = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
             }
             else
             {
@@ -1959,8 +1959,8 @@ namespace ComponentPro.Net.Mail
             }
             if (this.From.Count > 0)
             {
-                msg.c_T7G = this.From[0].Address;
-                msg.c_U7G = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
+                msg.SentRepresentingAddress = this.From[0].Address;
+                msg.SentRepresentingName = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
             }
             else
             {
@@ -2415,7 +2415,7 @@ namespace ComponentPro.Net.Mail
                                 displayName = null;
                         }
                         Attachment embeddedAttachment = new Attachment(embeddedMessage, displayName, this.attachments);
-                        if (!embeddedAttachment.c_S0G)
+                        if (!embeddedAttachment.WritesFileName)
                             embeddedAttachment.Entity.FileName = embeddedAttachment.FileName;
                         this.attachments.Add(embeddedAttachment);
                     }
@@ -2545,13 +2545,13 @@ namespace ComponentPro.Net.Mail
             // When the represented sender is missing or equal to the sender, only From is set.
             // Otherwise both From and Sender are set. Headers already present are never
             // overwritten.
-            if ((msg.c_T7G == null) || msg.c_T7G.Equals(msg.c_Q7G, StringComparison.InvariantCultureIgnoreCase))
+            if ((msg.SentRepresentingAddress == null) || msg.SentRepresentingAddress.Equals(msg.SenderAddress, StringComparison.InvariantCultureIgnoreCase))
             {
                 if (this.Headers["from"] == null)
                 {
-                    if (msg.c_Q7G != null)
+                    if (msg.SenderAddress != null)
                     {
-                        this.From = new MailAddress(msg.c_Q7G, msg.c_R7G);
+                        this.From = new MailAddress(msg.SenderAddress, msg.SenderName);
                     }
                     else
                     {
@@ -2564,9 +2564,9 @@ namespace ComponentPro.Net.Mail
             else
             {
                 if (this.Headers["from"] == null)
-                    this.From = new MailAddress(msg.c_T7G, msg.c_U7G);
+                    this.From = new MailAddress(msg.SentRepresentingAddress, msg.SentRepresentingName);
                 if (this.Headers["sender"] == null)
-                    this.Sender = new MailAddress(msg.c_Q7G, msg.c_R7G);
+                    this.Sender = new MailAddress(msg.SenderAddress, msg.SenderName);
             }
 
             // Recipients from the MSG fill only the address headers that the transport headers did
@@ -2577,7 +2577,7 @@ namespace ComponentPro.Net.Mail
 
             foreach (MsgRecipient recipient in msg.Recipients)
             {
-                MailAddress address = new MailAddress(recipient.c_DAH, recipient.c_EAH);
+                MailAddress address = new MailAddress(recipient.Address, recipient.DisplayName);
 
                 switch (recipient.RecipientType)
                 {

@@ -295,7 +295,7 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>Whether the file name is written in the entity's Content-Disposition.</summary>
-        internal bool c_S0G
+        internal bool WritesFileName
         {
             get { return Entity.ContentDisposition != null && Entity.ContentDisposition.FileName != null; }
         }

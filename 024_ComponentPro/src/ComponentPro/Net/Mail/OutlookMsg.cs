@@ -220,12 +220,12 @@ namespace ComponentPro.Net.Mail
     {
         public MsgPropertyCollection Properties = new MsgPropertyCollection();
 
-        public string c_DAH
+        public string Address
         {
             get { return Properties.GetValue<string>(MapiPropertyId.SmtpAddress) ?? Properties.GetValue<string>(MapiPropertyId.EmailAddress); }
         }
 
-        public string c_EAH
+        public string DisplayName
         {
             get { return Properties.GetValue<string>(MapiPropertyId.DisplayName); }
         }
@@ -615,22 +615,22 @@ namespace ComponentPro.Net.Mail
             return CharsetMap.GetEncoding(codePage);
         }
 
-        public string c_Q7G
+        public string SenderAddress
         {
             get { return Properties.GetValue<string>(MapiPropertyId.SenderSmtpAddress) ?? Properties.GetValue<string>(MapiPropertyId.SenderEmailAddress); }
         }
 
-        public string c_R7G
+        public string SenderName
         {
             get { return Properties.GetValue<string>(MapiPropertyId.SenderName); }
         }
 
-        public string c_T7G
+        public string SentRepresentingAddress
         {
             get { return Properties.GetValue<string>((MapiPropertyId)0x5D02) ?? Properties.GetValue<string>(MapiPropertyId.SentRepresentingEmailAddress); }
         }
 
-        public string c_U7G
+        public string SentRepresentingName
         {
             get { return Properties.GetValue<string>(MapiPropertyId.SentRepresentingName); }
         }

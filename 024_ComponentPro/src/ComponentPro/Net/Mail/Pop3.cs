@@ -35,7 +35,7 @@ namespace ComponentPro.Net.Mail
             OnCommandResponse( this, new CommandResponseEventArgs( command, null, asyncOp ) );
         }
 
-        internal void c_NSE( string response )
+        internal void RaiseResponseReceived( string response )
         {
             WriteTrace( TraceEventType.Information, MailTraceSource.C, response );
             OnCommandResponse( this, new CommandResponseEventArgs( null, response, asyncOp ) );
@@ -269,7 +269,7 @@ namespace ComponentPro.Net.Mail
 				lastActivity = Environment.TickCount;
 		}
 
-		internal void c_VBC()
+		internal void CheckTimeout()
 		{
 			bool taken = false;
 			int elapsed;
@@ -288,7 +288,7 @@ namespace ComponentPro.Net.Mail
 			}
 		}
 
-		internal bool c_EVJ
+		internal bool IsAborting
 		{
 			get
 			{
@@ -296,10 +296,10 @@ namespace ComponentPro.Net.Mail
 			}
 		}
 
-		internal void c_W6E( IAsyncResult asyncResult )
+		internal void WaitForCompletion( IAsyncResult asyncResult )
 		{
 			while ( !asyncResult.AsyncWaitHandle.WaitOne( 50, true ) )
-				c_VBC();
+				CheckTimeout();
 		}
 
 		private void HandleException( Exception exception )
@@ -386,7 +386,7 @@ namespace ComponentPro.Net.Mail
         private string ReadResponseLine( bool multiline, bool allowError, out string status )
         {
 			string response = ReadLine();
-			c_NSE(response);
+			RaiseResponseReceived(response);
 			if ( response.Length < 2 )
 			    throw new Pop3Exception( "Invalid response.", MailClientExceptionStatus.InvalidResponse );
 			if ( response[ 0 ] == '+' )
@@ -1188,8 +1188,8 @@ namespace ComponentPro.Net.Mail
 				switch ( responseState )
 				{
 					case 2: responseBytes += line.Length + 2; OnProgress( this, new Pop3ProgressEventArgs( asyncOp, transferState, responseBytes, line.Length + 2 ) ); break;
-					case 1: c_NSE( line ); if ( ( line.Length > 2 ) && ( line[ 0 ] == '+' ) ) { SetState( MailClientState.Downloading ); SetTransferState( MailClientTransferState.Downloading ); responseState = 2; } else { SetState( MailClientState.Ready ); responseState = 3; } return line;
-					case 0: c_NSE( line ); SetState( MailClientState.Ready ); responseState = -1; return line;
+					case 1: RaiseResponseReceived( line ); if ( ( line.Length > 2 ) && ( line[ 0 ] == '+' ) ) { SetState( MailClientState.Downloading ); SetTransferState( MailClientTransferState.Downloading ); responseState = 2; } else { SetState( MailClientState.Ready ); responseState = 3; } return line;
+					case 0: RaiseResponseReceived( line ); SetState( MailClientState.Ready ); responseState = -1; return line;
 					default: break;
 				}
 				if ( ( line.Length > 0 ) && ( line[ 0 ] == '.' ) ) { if ( line.Length == 1 ) { SetTransferState( MailClientTransferState.None ); SetState( MailClientState.Ready ); responseState = -1; return null; } else line = line.Substring( 1 ); }

@@ -32,7 +32,7 @@ namespace ComponentPro.Net.Mail
 
     /// <summary>
     /// One SMTP reply: its code, the text of its lines without the codes, and the raw reply. The channel fills
-    /// it in steps (c_AZA clears it, c_C7E reads the first line, c_E7E the whole of a multi-line reply).
+    /// it in steps (Reset clears it, ParseFirstLine reads the first line, Complete the whole of a multi-line reply).
     /// </summary>
     public class SmtpResponse
     {
@@ -82,7 +82,7 @@ namespace ComponentPro.Net.Mail
             get { return enhancedStatusCode; }
         }
 
-        internal void c_AZA()
+        internal void Reset()
         {
             code = 0;
             rawResponse = null;
@@ -90,15 +90,15 @@ namespace ComponentPro.Net.Mail
             enhancedStatusCode = null;
         }
 
-        internal void c_C7E(string text, int firstLineEnd)
+        internal void ParseFirstLine(string text, int firstLineEnd)
         {
             if (!int.TryParse(text.Substring(0, 3), NumberStyles.None, CultureInfo.InvariantCulture, out code) || code < 100)
                 throw new SmtpException("Invalid response.", MailClientExceptionStatus.InvalidResponse);
-            // A one-line reply is complete here; c_E7E completes a multi-line one.
-            c_E7E(text, firstLineEnd);
+            // A one-line reply is complete here; Complete completes a multi-line one.
+            Complete(text, firstLineEnd);
         }
 
-        internal void c_E7E(string text, int end)
+        internal void Complete(string text, int end)
         {
             rawResponse = text;
             description = SmtpResponseText.GetText(this).TrimEnd('\n');
