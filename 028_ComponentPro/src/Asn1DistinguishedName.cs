@@ -64,7 +64,7 @@ internal sealed class Asn1SubjectPublicKeyInfo : IAsn1RawNode
 	public Asn1SubjectPublicKeyInfo(System.Byte[] encoded)
 	{
 		_encoded = encoded;
-		c_FWD();
+		Complete();
 	}
 
 	public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
@@ -97,7 +97,7 @@ internal sealed class Asn1SubjectPublicKeyInfo : IAsn1RawNode
 	/// <summary>
 	/// Checks the key once the element is read: it must be an RSA or DSA public key.
 	/// </summary>
-	public void c_FWD()
+	public void Complete()
 	{
 		try
 		{

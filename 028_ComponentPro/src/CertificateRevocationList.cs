@@ -77,7 +77,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
 
         // The entry list is frozen before encoding so the signed bytes match what is stored
         // afterwards.
-        content.RevokedCertificates.c_FWD();
+        content.RevokedCertificates.Complete();
         System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
         Asn1Writer writer = new Asn1Writer(memoryStream);
         writer.BeginGroup();
@@ -162,8 +162,8 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         }
         this.content = new TbsCertificateList();
         Asn1Decoder.Decode(this.content, this.tbsCertList.Value);
-        this.content.Extensions.c_FWD();
-        this.content.RevokedCertificates.c_FWD();
+        this.content.Extensions.Complete();
+        this.content.RevokedCertificates.Complete();
         // The outer algorithm must encode byte-for-byte the same as the one inside the signed
         // content, otherwise the CRL is rejected.
         byte[] outerAlgorithm = Asn1Writer.Encode(this.signatureAlgorithm);
@@ -194,8 +194,8 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// </summary>
     internal void Freeze()
     {
-        this.content.Extensions.c_FWD();
-        this.content.RevokedCertificates.c_FWD();
+        this.content.Extensions.Complete();
+        this.content.RevokedCertificates.Complete();
     }
 
     public byte[] GetEncoded()

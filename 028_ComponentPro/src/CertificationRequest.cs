@@ -204,7 +204,7 @@ internal class CertificationRequest : IAsn1Node
             {
                 byte[] encodedExtensions = attribute.Values[0];
                 this.extensions = new ComponentPro.Security.Certificates.CertificateExtensionCollection(encodedExtensions);
-                this.extensions.c_FWD();
+                this.extensions.Complete();
             }
         }
     }
@@ -240,8 +240,8 @@ internal class CertificationRequest : IAsn1Node
             });
             this.requestInfo.Attributes.Add(item);
         }
-        this.extensions.c_FWD();
-        this.requestInfo.Attributes.c_FWD();
+        this.extensions.Complete();
+        this.requestInfo.Attributes.Complete();
         byte[] encoded = Asn1Writer.Encode(this.requestInfo);
         // The encoded bytes are kept so that verification later hashes exactly what was signed.
         this.requestInfoData = new Asn1RawElement(encoded);

@@ -59,8 +59,8 @@ internal class CertificationRequestInfo : IAsn1Node
         {
             throw new System.Security.Cryptography.CryptographicException("Public key info not found in public key and challenge.");
         }
-        this.publicKey.c_FWD();
-        this.attributes.c_FWD();
+        this.publicKey.Complete();
+        this.attributes.Complete();
     }
 
     void IAsn1Node.SetContent(byte[] buffer, int offset, int count)

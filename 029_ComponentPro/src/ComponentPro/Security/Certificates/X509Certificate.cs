@@ -2330,7 +2330,7 @@ namespace ComponentPro.Security.Certificates {
                   certificateExtensions.c_OE(certExtension);
                }
 
-               certificateExtensions.c_FWD();
+               certificateExtensions.Complete();
             }
 
             return certificateExtensions;

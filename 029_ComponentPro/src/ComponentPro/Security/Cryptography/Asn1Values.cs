@@ -194,7 +194,7 @@ namespace ComponentPro.Security.Cryptography {
    }
 
    /// <summary>
-   /// A SET OF or SEQUENCE OF elements. c_FWD puts a SET into DER order.
+   /// A SET OF or SEQUENCE OF elements. Complete puts a SET into DER order.
    /// </summary>
    internal abstract class CryptographicCollection : IAsn1Node, IEnumerable {
       private readonly ArrayList items = new ArrayList();
@@ -241,7 +241,7 @@ namespace ComponentPro.Security.Cryptography {
       /// Completes the collection: the members of a SET are sorted by their encodings, as DER
       /// requires.
       /// </summary>
-      public void c_FWD() {
+      public void Complete() {
          if (tag != Asn1ElementTag.c_HSA) {
             return;
          }
