@@ -29,12 +29,12 @@ internal class HttpConnectProxySocket : ProxyChannel
 
     public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state)
     {
-        throw new NotSupportedException(ProxyMessages.c_RAD);
+        throw new NotSupportedException(ProxyMessages.NotSupportedByHttpProxy);
     }
 
     public override IAsyncResult c_W8C(AsyncCallback callback, object state)
     {
-        throw new NotSupportedException(ProxyMessages.c_RAD);
+        throw new NotSupportedException(ProxyMessages.NotSupportedByHttpProxy);
     }
 
     private void Run(string host, int port)
@@ -51,7 +51,7 @@ internal class HttpConnectProxySocket : ProxyChannel
                 }
                 catch (SocketException ex)
                 {
-                    throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, ex);
+                    throw new ProxySocketException(ProxyMessages.UnableToResolveHostName, ProxySocketExceptionStatus.UnknownProxyHost, ex);
                 }
                 proxyEndPoint = ProxySocket.c_S3C(hostEntry, ProxyPort);
             }
@@ -85,7 +85,7 @@ internal class HttpConnectProxySocket : ProxyChannel
         if (!string.IsNullOrEmpty(UserName))
         {
             if (AuthenticationMethod != ProxyHttpConnectAuthMethod.Basic && AuthenticationMethod != ProxyHttpConnectAuthMethod.Any)
-                throw new NotSupportedException(ProxyMessages.c_RAD);
+                throw new NotSupportedException(ProxyMessages.NotSupportedByHttpProxy);
             string credentials = Convert.ToBase64String(TextEncoding.GetBytes(UserName + ":" + Password));
             request.Append("Proxy-Authorization: Basic ").Append(credentials).Append("\r\n");
         }
@@ -104,15 +104,15 @@ internal class HttpConnectProxySocket : ProxyChannel
         while (!head.ToString().EndsWith("\r\n\r\n", StringComparison.Ordinal))
         {
             if (c_OUB.Receive(one, 0, 1, SocketFlags.None) == 0 || head.Length > 16384)
-                throw new ProxySocketException(ProxyMessages.c_BAD, ProxySocketExceptionStatus.InvalidResponse);
+                throw new ProxySocketException(ProxyMessages.InvalidHttpResponse, ProxySocketExceptionStatus.InvalidResponse);
             head.Append((char)one[0]);
         }
         string statusLine = head.ToString(0, head.ToString().IndexOf("\r\n", StringComparison.Ordinal));
         string[] parts = statusLine.Split(new[] { ' ' }, 3);
         int code;
         if (parts.Length < 2 || !parts[0].StartsWith("HTTP/", StringComparison.Ordinal) || !int.TryParse(parts[1], NumberStyles.None, CultureInfo.InvariantCulture, out code))
-            throw new ProxySocketException(ProxyMessages.c_BAD, ProxySocketExceptionStatus.InvalidResponse);
+            throw new ProxySocketException(ProxyMessages.InvalidHttpResponse, ProxySocketExceptionStatus.InvalidResponse);
         if (code / 100 != 2)
-            throw new ProxySocketException(string.Format(ProxyMessages.c_QAD, parts.Length > 2 ? parts[2] : string.Empty, code), ProxySocketExceptionStatus.ProtocolError, code);
+            throw new ProxySocketException(string.Format(ProxyMessages.HttpProxyError, parts.Length > 2 ? parts[2] : string.Empty, code), ProxySocketExceptionStatus.ProtocolError, code);
     }
 }

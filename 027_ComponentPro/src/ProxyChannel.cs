@@ -39,7 +39,7 @@ internal abstract class ProxyChannel
             case ProxyType.Socks4A: channel = new Socks4aProxySocket(); break;
             case ProxyType.Socks5: channel = new Socks5ProxySocket(); break;
             case ProxyType.HttpConnect: channel = new HttpConnectProxySocket(); break;
-            default: throw new ProxySocketException(ProxyMessages.c_NNB, ProxySocketExceptionStatus.UnknownError);
+            default: throw new ProxySocketException(ProxyMessages.UnsupportedProtocol, ProxySocketExceptionStatus.UnknownError);
         }
         channel.ProxyHost = proxy.Server;
         channel.ProxyPort = proxy.Port;

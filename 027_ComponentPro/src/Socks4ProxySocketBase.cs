@@ -49,7 +49,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
     }
     public override IAsyncResult c_T8C(IPEndPoint remoteEP, AsyncCallback callback, object state) {
         if (remoteEP.AddressFamily != AddressFamily.InterNetwork) {
-            throw new NotSupportedException(ProxyMessages.c_FCD);
+            throw new NotSupportedException(ProxyMessages.SocksIPv6NotSupported);
         }
         command= 0x01;
         destinationAddress= ProxySocket.ToAddressLong(remoteEP.Address);
@@ -76,7 +76,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
     public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) {
         Socks4ProxySocketBase controlChannel= (Socks4ProxySocketBase) controlSocket;
         if (controlChannel.boundEndPoint.AddressFamily != AddressFamily.InterNetwork) {
-            throw new NotSupportedException(ProxyMessages.c_FCD);
+            throw new NotSupportedException(ProxyMessages.SocksIPv6NotSupported);
         }
         long serverAddress= ProxySocket.ToAddressLong(controlChannel.boundEndPoint.Address);
         if ((serverAddress & 0xFFFFFF) != 0) {
@@ -115,7 +115,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             try {
                 hostEntry= Dns.EndGetHostEntry(asyncResult);
             } catch (SocketException excp) {
-                throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownProxyHost, excp);
+                throw new ProxySocketException(ProxyMessages.UnableToResolveHostName, ProxySocketExceptionStatus.UnknownProxyHost, excp);
             }
             IPEndPoint proxyEndPoint= ProxySocket.c_S3C(hostEntry, ProxyPort);
             if (!resolveRemotely && destinationHost != null) {
@@ -125,7 +125,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
                     serverName= ProxySocket.ToAsciiHostName(serverName);
                     Dns.BeginGetHostEntry(serverName, OnServerHostResolved, proxyEndPoint);
                 } catch (SocketException excp) {
-                    throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
+                    throw new ProxySocketException(ProxyMessages.UnableToResolveHostName, ProxySocketExceptionStatus.UnknownHost, excp);
                 }
                 return;
             }
@@ -143,11 +143,11 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             try {
                 hostEntry= Dns.EndGetHostEntry(asyncResult);
             } catch (SocketException excp) {
-                throw new ProxySocketException(ProxyMessages.c_Y9C, ProxySocketExceptionStatus.UnknownHost, excp);
+                throw new ProxySocketException(ProxyMessages.UnableToResolveHostName, ProxySocketExceptionStatus.UnknownHost, excp);
             }
             IPEndPoint serverEndPoint= ProxySocket.c_S3C(hostEntry, 1);
             if (serverEndPoint.AddressFamily != AddressFamily.InterNetwork) {
-                throw new NotSupportedException(ProxyMessages.c_FCD);
+                throw new NotSupportedException(ProxyMessages.SocksIPv6NotSupported);
             }
             destinationAddress= ProxySocket.ToAddressLong(serverEndPoint.Address);
             destinationHost= null;
@@ -206,7 +206,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
                 int dataRead= c_OUB.EndReceive(asyncResult);
                 ReceiveExact(packet, dataRead, 8 - dataRead);
                 if (packet[1] != 0x5A) {
-                    throw new ProxySocketException(string.Format(ProxyMessages.c_GCD, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);
+                    throw new ProxySocketException(string.Format(ProxyMessages.Socks4RequestFailed, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);
                 }
                 boundEndPoint= ParseEndPoint(packet, 2);
                 SetBoundEndPoint(boundEndPoint);

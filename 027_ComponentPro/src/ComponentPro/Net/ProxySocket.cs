@@ -218,7 +218,7 @@ namespace ComponentPro.Net {
         }
         private void CheckConnected() {
             if (innerSocket == null) {
-                throw new InvalidOperationException(ProxyMessages.c_QBD);
+                throw new InvalidOperationException(ProxyMessages.SocketNotConnected);
             }
         }
         private void CheckNotDisposed() {
@@ -278,7 +278,7 @@ namespace ComponentPro.Net {
                 }
             }
             // Throw an exception to indicate that not all data has been sent.
-            throw new ProxySocketException(ProxyMessages.c_UBD, ProxySocketExceptionStatus.SendRetryTimeout);
+            throw new ProxySocketException(ProxyMessages.IncompleteBlockSent, ProxySocketExceptionStatus.SendRetryTimeout);
         }
         public IAsyncResult c_V9C(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
             CheckConnected();
@@ -350,7 +350,7 @@ namespace ComponentPro.Net {
                 }
             }
             if (hostEntry.AddressList[0].AddressFamily != AddressFamily.InterNetworkV6) {
-                throw new InvalidOperationException(ProxyMessages.c_YBD);
+                throw new InvalidOperationException(ProxyMessages.UnsupportedAddressFamily);
             }
             return new IPEndPoint(hostEntry.AddressList[0], port);
         }
@@ -403,7 +403,7 @@ namespace ComponentPro.Net {
             CheckNotDisposed();
             ProxySocket controlInfo= controlSocket as ProxySocket;
             if (controlInfo == null || controlInfo.ProxyType != ProxyType) {
-                throw new ProxySocketException(ProxyMessages.c_CCD, ProxySocketExceptionStatus.UnknownError);
+                throw new ProxySocketException(ProxyMessages.ControlSocketMismatch, ProxySocketExceptionStatus.UnknownError);
             }
             return proxyChannel.c_V8C(controlInfo.proxyChannel, callback, state);
         }
@@ -435,7 +435,7 @@ namespace ComponentPro.Net {
             }
             IPEndPoint remoteEP= remoteEndPoint as IPEndPoint;
             if (remoteEP == null) {
-                throw new ProxySocketException(ProxyMessages.c_NNB, ProxySocketExceptionStatus.UnknownError);
+                throw new ProxySocketException(ProxyMessages.UnsupportedProtocol, ProxySocketExceptionStatus.UnknownError);
             }
             CheckNotDisposed();
             ApplyBypass(remoteEP.Address.ToString(), remoteEP.Port);
