@@ -210,7 +210,7 @@ internal abstract class ProxyChannel
         if (!asyncResult.IsCompleted && !asyncResult.AsyncWaitHandle.WaitOne(wait, false))
         {
             c_ZDB();
-            throw new ProxySocketException(ProxyMessages.c_Q7A, ProxySocketExceptionStatus.Timeout);
+            throw new ProxySocketException(ProxyMessages.OperationTimedOut, ProxySocketExceptionStatus.Timeout);
         }
     }
 

@@ -32,5 +32,5 @@ internal class ProxyMessages {
     public const string InvalidHttpResponse= "Invalid HTTP response.";
     public const string HttpProxyError= "Error {1} returned by a HTTP proxy ({0}).";
     public const string IncompleteBlockSent= "An incomplete block of data was sent.";
-    public const string c_Q7A= "An operation timed out.";
+    public const string OperationTimedOut= "An operation timed out.";
 }
