@@ -85,7 +85,7 @@ internal class SmtpChannel
     /// </summary>
     public SmtpChannel(ComponentPro.Net.Mail.Smtp client, c_RA socketFactory, string host, int port)
     {
-        socketFactory = NetworkHelpers.c_P3C(socketFactory);
+        socketFactory = NetworkHelpers.GetSocketFactory(socketFactory);
         _client = client;
         c_SA socket = socketFactory.c_NDB();
         socket.c_Q7A = _client.Timeout;

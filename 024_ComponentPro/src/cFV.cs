@@ -14,8 +14,8 @@ internal class ImapChannel
 	/// <param name="port">The port of the server to connect to.</param>
 	public ImapChannel(Imap ownerImap, c_RA connectionParams, string server, int port)
 	{
-		// The parameters are replaced by the result of c_P3C before a socket is made from them.
-		connectionParams = NetworkHelpers.c_P3C(connectionParams);
+		// The parameters are replaced by the result of GetSocketFactory before a socket is made from them.
+		connectionParams = NetworkHelpers.GetSocketFactory(connectionParams);
 		
 		owner = ownerImap;
 		

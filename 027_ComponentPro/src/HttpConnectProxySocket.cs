@@ -41,7 +41,7 @@ internal class HttpConnectProxySocket : ProxyChannel
     {
         try
         {
-            IPEndPoint proxyEndPoint = ProxySocket.c_S3C(ProxyHost, ProxyPort);
+            IPEndPoint proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if (proxyEndPoint == null)
             {
                 IPHostEntry hostEntry;
@@ -53,7 +53,7 @@ internal class HttpConnectProxySocket : ProxyChannel
                 {
                     throw new ProxySocketException(ProxyMessages.UnableToResolveHostName, ProxySocketExceptionStatus.UnknownProxyHost, ex);
                 }
-                proxyEndPoint = ProxySocket.c_S3C(hostEntry, ProxyPort);
+                proxyEndPoint = ProxySocket.GetEndPoint(hostEntry, ProxyPort);
             }
             AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
             try

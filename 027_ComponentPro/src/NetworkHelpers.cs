@@ -14,7 +14,7 @@ internal static class NetworkHelpers
     /// <summary>
     /// Returns null when the host is a name rather than an address.
     /// </summary>
-    public static IPEndPoint c_S3C(string hostName, int port)
+    public static IPEndPoint GetEndPoint(string hostName, int port)
     {
         IPAddress address;
         if (hostName == null || !IPAddress.TryParse(hostName.Trim('[', ']'), out address))
@@ -23,7 +23,7 @@ internal static class NetworkHelpers
     }
 
     /// <summary>The socket factory to use: the given one, or a direct connection (the mail channels call it).</summary>
-    public static c_RA c_P3C(c_RA factory)
+    public static c_RA GetSocketFactory(c_RA factory)
     {
         return factory ?? new ComponentPro.Net.WebProxyEx();
     }

@@ -24,7 +24,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         destinationHost= serverName;
         StartOperation("Connect", callback, state);
         try {
-            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, ProxyPort);
+            IPEndPoint proxyEndPoint= ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if (proxyEndPoint != null) {
                 if (!resolveRemotely) {
                     // Resolve IDN punycode before calling DNS methods.
@@ -57,7 +57,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         destinationHost= null;
         StartOperation("Connect", callback, state);
         try {
-            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(ProxyHost, ProxyPort);
+            IPEndPoint proxyEndPoint= ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if (proxyEndPoint != null) {
                 AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
@@ -117,7 +117,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             } catch (SocketException excp) {
                 throw new ProxySocketException(ProxyMessages.UnableToResolveHostName, ProxySocketExceptionStatus.UnknownProxyHost, excp);
             }
-            IPEndPoint proxyEndPoint= ProxySocket.c_S3C(hostEntry, ProxyPort);
+            IPEndPoint proxyEndPoint= ProxySocket.GetEndPoint(hostEntry, ProxyPort);
             if (!resolveRemotely && destinationHost != null) {
                 try {
                     // Resolve IDN punycode before calling DNS methods.
@@ -145,7 +145,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             } catch (SocketException excp) {
                 throw new ProxySocketException(ProxyMessages.UnableToResolveHostName, ProxySocketExceptionStatus.UnknownHost, excp);
             }
-            IPEndPoint serverEndPoint= ProxySocket.c_S3C(hostEntry, 1);
+            IPEndPoint serverEndPoint= ProxySocket.GetEndPoint(hostEntry, 1);
             if (serverEndPoint.AddressFamily != AddressFamily.InterNetwork) {
                 throw new NotSupportedException(ProxyMessages.SocksIPv6NotSupported);
             }

@@ -11,7 +11,7 @@ internal class Socks5ProxySocket : ProxyChannel {
         destinationHost = host;
         StartOperation("Connect", callback, state);
         try {
-            var proxyEndPoint = ProxySocket.c_S3C(ProxyHost, ProxyPort);
+            var proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
                 AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
@@ -37,7 +37,7 @@ internal class Socks5ProxySocket : ProxyChannel {
         destinationHost = null;
         StartOperation("Connect", callback, state);
         try {
-            var proxyEndPoint = ProxySocket.c_S3C(ProxyHost, ProxyPort);
+            var proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
                 AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
                 c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
@@ -89,7 +89,7 @@ internal class Socks5ProxySocket : ProxyChannel {
             catch (System.Net.Sockets.SocketException socketException) {
                 throw new ComponentPro.Net.ProxySocketException("Unable to resolve hostname.", ComponentPro.Net.ProxySocketExceptionStatus.UnknownProxyHost, socketException);
             }
-            var proxyEndPoint = ProxySocket.c_S3C(hostEntry, ProxyPort);
+            var proxyEndPoint = ProxySocket.GetEndPoint(hostEntry, ProxyPort);
             AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
             c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
         }

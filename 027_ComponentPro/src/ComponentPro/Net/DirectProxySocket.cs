@@ -64,7 +64,7 @@ namespace ComponentPro.Net {
                 } catch (Exception ex) {
                     throw new ProxySocketException(ex.Message, ProxySocketExceptionStatus.UnknownHost, ex);
                 }
-                endPoint = ProxySocket.c_S3C(hostEntry, port);
+                endPoint = ProxySocket.GetEndPoint(hostEntry, port);
             } else {
                 endPoint = new IPEndPoint(address, port);
             }

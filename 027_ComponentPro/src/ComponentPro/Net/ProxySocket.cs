@@ -340,10 +340,10 @@ namespace ComponentPro.Net {
         public static bool c_W3C(string hostName) {
             return NetworkHelpers.c_W3C(hostName);
         }
-        public static IPEndPoint c_S3C(string hostName, int port) {
-            return NetworkHelpers.c_S3C(hostName, port);
+        public static IPEndPoint GetEndPoint(string hostName, int port) {
+            return NetworkHelpers.GetEndPoint(hostName, port);
         }
-        public static IPEndPoint c_S3C(IPHostEntry hostEntry, int port) {
+        public static IPEndPoint GetEndPoint(IPHostEntry hostEntry, int port) {
             foreach (IPAddress address in hostEntry.AddressList) {
                 if (address.AddressFamily == AddressFamily.InterNetwork) {
                     return new IPEndPoint(address, port);
@@ -422,7 +422,7 @@ namespace ComponentPro.Net {
             ApplyBypass(serverName, serverPort);
             proxyChannel.SendBufferSize= sendBufferSize;
             proxyChannel.ReceiveBufferSize= receiveBufferSize;
-            IPEndPoint remoteEP= c_S3C(serverName, serverPort);
+            IPEndPoint remoteEP= GetEndPoint(serverName, serverPort);
             if (remoteEP != null) {
                 return proxyChannel.c_T8C(remoteEP, callback, state);
             } else {

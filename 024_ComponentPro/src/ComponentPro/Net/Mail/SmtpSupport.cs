@@ -290,7 +290,7 @@ namespace ComponentPro.Net.Mail
         /// <summary>The end point of an IP address literal, or null for a host name.</summary>
         public static System.Net.IPEndPoint GetEndPoint(string host, int port)
         {
-            return NetworkHelpers.c_S3C(host, port);
+            return NetworkHelpers.GetEndPoint(host, port);
         }
 
         public static System.Net.IPEndPoint GetEndPoint(System.Net.IPHostEntry entry, int port)
