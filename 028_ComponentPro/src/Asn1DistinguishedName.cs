@@ -15,7 +15,7 @@ internal sealed class Asn1DistinguishedName : IAsn1RawNode
 		_value = value;
 	}
 
-	public DistinguishedName Value
+	public DistinguishedName c_ZEA
 	{
 		get { return _value; }
 	}

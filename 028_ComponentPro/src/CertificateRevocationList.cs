@@ -106,13 +106,13 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         {
             throw new System.Security.Cryptography.CryptographicException("Unsupported hash algorithm.");
         }
-        return hash.ComputeHash(this.tbsCertList.Value);
+        return hash.ComputeHash(this.tbsCertList.c_ZEA);
     }
 
     public byte[] GetSignature()
     {
         // Returns a copy so callers cannot alter the stored signature.
-        return (byte[])this.signature.Value.Clone();
+        return (byte[])this.signature.c_ZEA.Clone();
     }
 
     void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
@@ -161,7 +161,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certificate.");
         }
         this.content = new TbsCertificateList();
-        Asn1Decoder.Decode(this.content, this.tbsCertList.Value);
+        Asn1Decoder.Decode(this.content, this.tbsCertList.c_ZEA);
         this.content.Extensions.Complete();
         this.content.RevokedCertificates.Complete();
         // The outer algorithm must encode byte-for-byte the same as the one inside the signed

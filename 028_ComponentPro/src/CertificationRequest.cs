@@ -196,7 +196,7 @@ internal class CertificationRequest : IAsn1Node
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certification request.");
         }
         this.requestInfo = new CertificationRequestInfo();
-        Asn1Decoder.Decode(this.requestInfo, this.requestInfoData.Value);
+        Asn1Decoder.Decode(this.requestInfo, this.requestInfoData.c_ZEA);
         this.subject = this.requestInfo.Subject.Clone();
         foreach (CryptographicAttribute attribute in this.requestInfo.Attributes)
         {
@@ -320,11 +320,11 @@ internal class CertificationRequest : IAsn1Node
         }
         ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm;
         System.Security.Cryptography.HashAlgorithm hash = this.GetHashAlgorithm(out hashAlgorithm);
-        byte[] digest = hash.ComputeHash(this.requestInfoData.Value);
+        byte[] digest = hash.ComputeHash(this.requestInfoData.c_ZEA);
         using (RSADSAKeyPair key = new RSADSAKeyPair())
         {
             key.SetKey(this.requestInfo.PublicKey);
-            if (!key.VerifySignatureData(digest, hashAlgorithm, this.signature.Value))
+            if (!key.VerifySignatureData(digest, hashAlgorithm, this.signature.c_ZEA))
             {
                 return false;
             }

@@ -488,7 +488,7 @@ internal class CmsContentCipher : IDisposable
 		byte[] parameters = algorithm.Parameters;
 		if (parameters.Length == 0)
 			throw new CryptographicException("The content encryption algorithm has no IV.");
-		cipher._algorithm.IV = DerOctetString.Decode(parameters).Value;
+		cipher._algorithm.IV = DerOctetString.Decode(parameters).c_ZEA;
 		return cipher;
 	}
 
@@ -821,7 +821,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 		public SubjectIdentifier(DerOctetString keyIdentifier)
 		{
 			_type = SubjectIdentifierType.SubjectKeyIdentifier;
-			_keyIdentifier = keyIdentifier.Value;
+			_keyIdentifier = keyIdentifier.c_ZEA;
 		}
 
 		/// <summary>The identifier of a certificate.</summary>
@@ -861,7 +861,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 
 		internal byte[] IssuerAndSerialNumber
 		{
-			get { return _issuerAndSerialNumber == null ? null : _issuerAndSerialNumber.Value; }
+			get { return _issuerAndSerialNumber == null ? null : _issuerAndSerialNumber.c_ZEA; }
 		}
 
 		private static Org.BouncyCastle.Asn1.X509.X509CertificateStructure Parse(X509Certificate certificate)

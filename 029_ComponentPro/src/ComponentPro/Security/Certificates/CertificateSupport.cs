@@ -96,7 +96,7 @@ namespace ComponentPro.Security.Certificates {
 
       /// <summary>DER of the extension value.</summary>
       public byte[] RawData {
-         get { return value.Value; }
+         get { return value.c_ZEA; }
       }
 
       void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {

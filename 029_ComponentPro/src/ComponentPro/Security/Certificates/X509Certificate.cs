@@ -994,7 +994,7 @@ namespace ComponentPro.Security.Certificates {
          if (publicKey == null || publicKey.Length == 0) {
             throw new CertificateException("Certificate does not contain DSA parameters.");
          }
-         result.Y = DerInteger.ToUnsignedBytes(DerInteger.Decode(publicKey).Value);
+         result.Y = DerInteger.ToUnsignedBytes(DerInteger.Decode(publicKey).c_ZEA);
          return result;
       }
 
@@ -1177,7 +1177,7 @@ namespace ComponentPro.Security.Certificates {
             return null;
          }
          // The extension value is a DER OCTET STRING whose content is the identifier.
-         return DerOctetString.Decode(subjectKeyIdentifier.RawData).Value;
+         return DerOctetString.Decode(subjectKeyIdentifier.RawData).c_ZEA;
       }
       /// <summary>
       /// Returns the distinguished name of the subject as a string.
@@ -1818,7 +1818,7 @@ namespace ComponentPro.Security.Certificates {
 
       void IAsn1Node.EndElement() {
          decodingBlob.EndElement();
-         byte[] buf = decodingBlob.Value;
+         byte[] buf = decodingBlob.c_ZEA;
          // A first byte with bit 0x80 set is a context-specific or private tag, never the
          // universal SEQUENCE that starts a certificate. An empty blob is refused as well.
          if (buf.Length == 0 || (buf[0] & 0x80) != 0) {

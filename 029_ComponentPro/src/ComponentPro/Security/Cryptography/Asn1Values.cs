@@ -28,7 +28,7 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>Two's complement content octets.</summary>
-      public byte[] Value {
+      public byte[] c_ZEA {
          get { return value; }
       }
 
@@ -108,7 +108,7 @@ namespace ComponentPro.Security.Cryptography {
          this.value = value;
       }
 
-      public byte[] Value {
+      public byte[] c_ZEA {
          get { return value; }
       }
 
@@ -161,7 +161,7 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>The octets after the unused-bits count.</summary>
-      public byte[] Value {
+      public byte[] c_ZEA {
          get { return value; }
       }
 
@@ -332,7 +332,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
 
       /// <summary>DER of the parameters; empty when the algorithm has none.</summary>
       public byte[] Parameters {
-         get { return parameters == null ? new byte[0] : parameters.Value; }
+         get { return parameters == null ? new byte[0] : parameters.c_ZEA; }
       }
 
       internal static AlgorithmIdentifier FromStructure(Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier algorithm) {
