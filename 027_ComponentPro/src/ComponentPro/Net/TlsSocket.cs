@@ -287,8 +287,7 @@ namespace ComponentPro.Net
 				stringBuilder.Append(" was received.");
 				break;
 			}
-			TlsRecordEvent current = eventId;
-			if (current != TlsRecordEvent.R)
+			if (eventId != TlsRecordEvent.R)
 			{
 				return;
 			}
