@@ -24,7 +24,7 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     {
         get
         {
-            return ((Asn1RawElement)base[index]).c_ZEA;
+            return ((Asn1RawElement)base[index]).Encoded;
         }
     }
 }

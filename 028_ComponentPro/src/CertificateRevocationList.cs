@@ -106,7 +106,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         {
             throw new System.Security.Cryptography.CryptographicException("Unsupported hash algorithm.");
         }
-        return hash.ComputeHash(this.tbsCertList.c_ZEA);
+        return hash.ComputeHash(this.tbsCertList.Encoded);
     }
 
     public byte[] GetSignature()
@@ -161,7 +161,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certificate.");
         }
         this.content = new TbsCertificateList();
-        Asn1Decoder.Decode(this.content, this.tbsCertList.c_ZEA);
+        Asn1Decoder.Decode(this.content, this.tbsCertList.Encoded);
         this.content.Extensions.Complete();
         this.content.RevokedCertificates.Complete();
         // The outer algorithm must encode byte-for-byte the same as the one inside the signed

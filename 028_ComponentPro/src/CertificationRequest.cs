@@ -196,7 +196,7 @@ internal class CertificationRequest : IAsn1Node
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certification request.");
         }
         this.requestInfo = new CertificationRequestInfo();
-        Asn1Decoder.Decode(this.requestInfo, this.requestInfoData.c_ZEA);
+        Asn1Decoder.Decode(this.requestInfo, this.requestInfoData.Encoded);
         this.subject = this.requestInfo.Subject.Clone();
         foreach (CryptographicAttribute attribute in this.requestInfo.Attributes)
         {
@@ -320,7 +320,7 @@ internal class CertificationRequest : IAsn1Node
         }
         ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm;
         System.Security.Cryptography.HashAlgorithm hash = this.GetHashAlgorithm(out hashAlgorithm);
-        byte[] digest = hash.ComputeHash(this.requestInfoData.c_ZEA);
+        byte[] digest = hash.ComputeHash(this.requestInfoData.Encoded);
         using (RSADSAKeyPair key = new RSADSAKeyPair())
         {
             key.SetKey(this.requestInfo.PublicKey);

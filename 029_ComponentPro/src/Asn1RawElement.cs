@@ -20,7 +20,7 @@ internal class Asn1RawElement : System.IComparable<Asn1RawElement>, IAsn1Node, I
 
 	public virtual void EndElement()
 	{
-		// Freezes the collected bytes and releases the stream and handler. After this, c_ZEA
+		// Freezes the collected bytes and releases the stream and handler. After this, Encoded
 		// returns the stored array.
 		_data = _stream.ToArray();
 		_stream = null;
@@ -66,8 +66,8 @@ internal class Asn1RawElement : System.IComparable<Asn1RawElement>, IAsn1Node, I
 	/// </summary>
 	int System.IComparable<Asn1RawElement>.CompareTo(Asn1RawElement other)
 	{
-		byte[] thisArray = this.c_ZEA;
-		byte[] otherArray = other?.c_ZEA;
+		byte[] thisArray = this.Encoded;
+		byte[] otherArray = other?.Encoded;
 
 		if (thisArray == null)
 			return otherArray == null ? 0 : -1;
@@ -94,7 +94,7 @@ internal class Asn1RawElement : System.IComparable<Asn1RawElement>, IAsn1Node, I
 	{
 	}
 
-	public System.Byte[] c_ZEA
+	public System.Byte[] Encoded
 	{
 		get
 		{

@@ -861,7 +861,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 
 		internal byte[] IssuerAndSerialNumber
 		{
-			get { return _issuerAndSerialNumber == null ? null : _issuerAndSerialNumber.c_ZEA; }
+			get { return _issuerAndSerialNumber == null ? null : _issuerAndSerialNumber.Encoded; }
 		}
 
 		private static Org.BouncyCastle.Asn1.X509.X509CertificateStructure Parse(X509Certificate certificate)

@@ -1818,7 +1818,7 @@ namespace ComponentPro.Security.Certificates {
 
       void IAsn1Node.EndElement() {
          decodingBlob.EndElement();
-         byte[] buf = decodingBlob.c_ZEA;
+         byte[] buf = decodingBlob.Encoded;
          // A first byte with bit 0x80 set is a context-specific or private tag, never the
          // universal SEQUENCE that starts a certificate. An empty blob is refused as well.
          if (buf.Length == 0 || (buf[0] & 0x80) != 0) {

@@ -332,7 +332,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
 
       /// <summary>DER of the parameters; empty when the algorithm has none.</summary>
       public byte[] Parameters {
-         get { return parameters == null ? new byte[0] : parameters.c_ZEA; }
+         get { return parameters == null ? new byte[0] : parameters.Encoded; }
       }
 
       internal static AlgorithmIdentifier FromStructure(Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier algorithm) {

@@ -26,7 +26,7 @@ namespace ComponentPro.Security.Cryptography {
 
       public override void EndElement() {
          base.EndElement();
-         KeyIdentifier = Org.BouncyCastle.Asn1.X509.AuthorityKeyIdentifier.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetKeyIdentifier();
+         KeyIdentifier = Org.BouncyCastle.Asn1.X509.AuthorityKeyIdentifier.GetInstance(Asn1Object.FromByteArray(Encoded)).GetKeyIdentifier();
       }
    }
 
@@ -39,7 +39,7 @@ namespace ComponentPro.Security.Cryptography {
       /// <summary>Reads the distribution point names from the collected encoding.</summary>
       public void Initialize() {
          uris.Clear();
-         foreach (DistributionPoint point in CrlDistPoint.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetDistributionPoints()) {
+         foreach (DistributionPoint point in CrlDistPoint.GetInstance(Asn1Object.FromByteArray(Encoded)).GetDistributionPoints()) {
             DistributionPointName name = point.DistributionPointName;
             if (name == null || name.Type != DistributionPointName.FullName) {
                continue;
@@ -69,7 +69,7 @@ namespace ComponentPro.Security.Cryptography {
 
       public override void EndElement() {
          base.EndElement();
-         parameters = DsaParameter.GetInstance(Asn1Object.FromByteArray(c_ZEA));
+         parameters = DsaParameter.GetInstance(Asn1Object.FromByteArray(Encoded));
       }
 
       public DSAParameters GetParameters() {
@@ -89,7 +89,7 @@ namespace ComponentPro.Security.Cryptography {
 
       public override void EndElement() {
          base.EndElement();
-         Value = DerBitString.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetBytes();
+         Value = DerBitString.GetInstance(Asn1Object.FromByteArray(Encoded)).GetBytes();
       }
    }
 
@@ -101,7 +101,7 @@ namespace ComponentPro.Security.Cryptography {
 
       public override void EndElement() {
          base.EndElement();
-         key = RsaPublicKeyStructure.GetInstance(Asn1Object.FromByteArray(c_ZEA));
+         key = RsaPublicKeyStructure.GetInstance(Asn1Object.FromByteArray(Encoded));
       }
 
       public RSAParameters GetKey() {
@@ -128,7 +128,7 @@ namespace ComponentPro.Security.Cryptography {
 
       public override void EndElement() {
          base.EndElement();
-         names = GeneralNames.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetNames();
+         names = GeneralNames.GetInstance(Asn1Object.FromByteArray(Encoded)).GetNames();
       }
 
       public string[] GetNames(AlternativeNameType type) {
@@ -150,7 +150,7 @@ namespace ComponentPro.Security.Cryptography {
 
       public override void EndElement() {
          base.EndElement();
-         foreach (Asn1Encodable usage in Asn1Sequence.GetInstance(Asn1Object.FromByteArray(c_ZEA))) {
+         foreach (Asn1Encodable usage in Asn1Sequence.GetInstance(Asn1Object.FromByteArray(Encoded))) {
             usages.Add(new Oid(DerObjectIdentifier.GetInstance(usage).Id));
          }
       }
