@@ -15,7 +15,7 @@ internal sealed class Asn1DistinguishedName : IAsn1RawNode
 		_value = value;
 	}
 
-	public DistinguishedName c_ZEA
+	public DistinguishedName Value
 	{
 		get { return _value; }
 	}

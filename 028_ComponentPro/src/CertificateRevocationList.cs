@@ -112,7 +112,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     public byte[] GetSignature()
     {
         // Returns a copy so callers cannot alter the stored signature.
-        return (byte[])this.signature.c_ZEA.Clone();
+        return (byte[])this.signature.Value.Clone();
     }
 
     void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)

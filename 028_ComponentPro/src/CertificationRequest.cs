@@ -324,7 +324,7 @@ internal class CertificationRequest : IAsn1Node
         using (RSADSAKeyPair key = new RSADSAKeyPair())
         {
             key.SetKey(this.requestInfo.PublicKey);
-            if (!key.VerifySignatureData(digest, hashAlgorithm, this.signature.c_ZEA))
+            if (!key.VerifySignatureData(digest, hashAlgorithm, this.signature.Value))
             {
                 return false;
             }

@@ -104,7 +104,7 @@ internal class CertificationRequestInfo : IAsn1Node
         get
         {
             // Throws NullReferenceException if no subject has been set.
-            return this.subject.c_ZEA;
+            return this.subject.Value;
         }
         set
         {

@@ -53,7 +53,7 @@ internal sealed class TbsCertificateList : IAsn1Node
 	/// <summary>The issuer name.</summary>
 	public DistinguishedName Issuer
 	{
-		get { return _issuer.c_ZEA; }
+		get { return _issuer.Value; }
 	}
 
 	/// <summary>thisUpdate, in UTC.</summary>

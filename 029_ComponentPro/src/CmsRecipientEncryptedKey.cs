@@ -73,7 +73,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 	{
 		get
 		{
-			return _encryptedKey.c_ZEA;
+			return _encryptedKey.Value;
 		}
 	}
 

@@ -488,7 +488,7 @@ internal class CmsContentCipher : IDisposable
 		byte[] parameters = algorithm.Parameters;
 		if (parameters.Length == 0)
 			throw new CryptographicException("The content encryption algorithm has no IV.");
-		cipher._algorithm.IV = DerOctetString.Decode(parameters).c_ZEA;
+		cipher._algorithm.IV = DerOctetString.Decode(parameters).Value;
 		return cipher;
 	}
 
@@ -821,7 +821,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 		public SubjectIdentifier(DerOctetString keyIdentifier)
 		{
 			_type = SubjectIdentifierType.SubjectKeyIdentifier;
-			_keyIdentifier = keyIdentifier.c_ZEA;
+			_keyIdentifier = keyIdentifier.Value;
 		}
 
 		/// <summary>The identifier of a certificate.</summary>

@@ -77,13 +77,13 @@ internal class RevokedCertificate : IAsn1Node
 		System.Int32 serialNumber,
 		System.DateTime revocationDate,
 		ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason reason)
-	: this(new ComponentPro.Security.Cryptography.DerInteger(serialNumber).c_ZEA, revocationDate, reason)
+	: this(new ComponentPro.Security.Cryptography.DerInteger(serialNumber).Value, revocationDate, reason)
 	{
 	}
 
 	public System.Byte[] c_O5B()
 	{
-		return _serialNumber.c_ZEA;
+		return _serialNumber.Value;
 	}
 
 	public ComponentPro.Security.Certificates.CertificateExtensionCollection c_L4B

@@ -96,7 +96,7 @@ namespace ComponentPro.Security.Certificates {
 
       /// <summary>DER of the extension value.</summary>
       public byte[] RawData {
-         get { return value.c_ZEA; }
+         get { return value.Value; }
       }
 
       void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {

@@ -994,7 +994,7 @@ namespace ComponentPro.Security.Certificates {
          if (publicKey == null || publicKey.Length == 0) {
             throw new CertificateException("Certificate does not contain DSA parameters.");
          }
-         result.Y = DerInteger.ToUnsignedBytes(DerInteger.Decode(publicKey).c_ZEA);
+         result.Y = DerInteger.ToUnsignedBytes(DerInteger.Decode(publicKey).Value);
          return result;
       }
 
@@ -1177,7 +1177,7 @@ namespace ComponentPro.Security.Certificates {
             return null;
          }
          // The extension value is a DER OCTET STRING whose content is the identifier.
-         return DerOctetString.Decode(subjectKeyIdentifier.RawData).c_ZEA;
+         return DerOctetString.Decode(subjectKeyIdentifier.RawData).Value;
       }
       /// <summary>
       /// Returns the distinguished name of the subject as a string.

@@ -28,7 +28,7 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>Two's complement content octets.</summary>
-      public byte[] c_ZEA {
+      public byte[] Value {
          get { return value; }
       }
 
@@ -108,7 +108,7 @@ namespace ComponentPro.Security.Cryptography {
          this.value = value;
       }
 
-      public byte[] c_ZEA {
+      public byte[] Value {
          get { return value; }
       }
 
@@ -161,7 +161,7 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>The octets after the unused-bits count.</summary>
-      public byte[] c_ZEA {
+      public byte[] Value {
          get { return value; }
       }
 
