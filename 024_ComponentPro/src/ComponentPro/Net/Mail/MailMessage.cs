@@ -1774,7 +1774,7 @@ namespace ComponentPro.Net.Mail
         {
             MsgFile msg = new MsgFile();
             if (format == MailFormat.OutlookMsg)
-                msg.c_S6G = true;
+                msg.IsMsgFormat = true;
 
             MimeMessage entityModel = this.GetMimeMessage(false);
 
@@ -2104,7 +2104,7 @@ namespace ComponentPro.Net.Mail
         {
             // For the Outlook MSG format the charset is stored as a code page, and for TNEF as an
             // Encoding.
-            if (msg.c_S6G)
+            if (msg.IsMsgFormat)
             {
                 msg.c_G8G(charset.CodePage);
                 return;
@@ -2234,7 +2234,7 @@ namespace ComponentPro.Net.Mail
 
                 string text = msg.TextBody;
                 // Fallbacks run when the plain text is missing or when the format is not MSG.
-                if (!msg.c_S6G || text == null)
+                if (!msg.IsMsgFormat || text == null)
                 {
                     if (msg.Properties.GetValue<bool>(MapiPropertyId.RtfInSync) && msg.GetRtfEncapsulatedText() != null)
                     {

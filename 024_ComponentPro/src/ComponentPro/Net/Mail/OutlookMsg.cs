@@ -414,7 +414,7 @@ namespace ComponentPro.Net.Mail
         public MsgReaderOptions Options = new MsgReaderOptions();
         public List<MsgAttachment> Attachments = new List<MsgAttachment>();
         public List<MsgRecipient> Recipients = new List<MsgRecipient>();
-        public bool c_S6G = true;
+        public bool IsMsgFormat = true;
         private MsgRtfBody rtf;
 
         public void Load(Stream input)

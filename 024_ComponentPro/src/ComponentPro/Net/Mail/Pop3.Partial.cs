@@ -68,7 +68,7 @@ namespace ComponentPro.Net.Mail
     {
         #region Name
 
-        internal const string c_MS = "Pop3";
+        internal const string ObjectName = "Pop3";
         private static int instanceCount;
         private int instanceId;
 
@@ -699,7 +699,7 @@ namespace ComponentPro.Net.Mail
             get
             {
                 if ( state == MailClientState.Disposed )
-                    throw new ObjectDisposedException( c_MS );
+                    throw new ObjectDisposedException( ObjectName );
                 return connected;
             }
         }
@@ -981,7 +981,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public override string ToString()
         {
-            return string.Format( "{0}: {1}", c_MS, instanceId );
+            return string.Format( "{0}: {1}", ObjectName, instanceId );
         }
 
         /// <summary>
@@ -1059,7 +1059,7 @@ namespace ComponentPro.Net.Mail
                 case AsyncMethod.GetMailboxStat:
                     return pop.GetMailboxStat();
             }
-            throw new ArgumentException( string.Format( "Unexpected async method id: {0} of {1}.", methodId, c_MS ) );
+            throw new ArgumentException( string.Format( "Unexpected async method id: {0} of {1}.", methodId, ObjectName ) );
         }
 
         private enum AsyncMethod

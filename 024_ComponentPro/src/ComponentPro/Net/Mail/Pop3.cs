@@ -76,7 +76,7 @@ namespace ComponentPro.Net.Mail
 	                throw new Pop3Exception( "Another operation is pending.", MailClientExceptionStatus.NotFinished );
 	            }
 	            if ( state == MailClientState.Disposed )
-	                throw new ObjectDisposedException( c_MS, "Object was disposed." );
+	                throw new ObjectDisposedException( ObjectName, "Object was disposed." );
 	            busy = true;
             }
 			finally
@@ -146,7 +146,7 @@ namespace ComponentPro.Net.Mail
 					break;
 				}
 				case MailClientState.Disposed:
-					throw new ObjectDisposedException( c_MS );
+					throw new ObjectDisposedException( ObjectName );
                 default:
                     switch ( newState )
                     {
@@ -365,7 +365,7 @@ namespace ComponentPro.Net.Mail
 			try
 			{
 	            if ( state == MailClientState.Disposed )
-		            throw new ObjectDisposedException( c_MS );
+		            throw new ObjectDisposedException( ObjectName );
 	            ResetActivity();
 				int length;
 				string line = connection.ReadLine( out length );
@@ -429,7 +429,7 @@ namespace ComponentPro.Net.Mail
         private string ReadDataLine(out int length)
         {
 			if ( state == MailClientState.Disposed )
-				throw new ObjectDisposedException( c_MS );
+				throw new ObjectDisposedException( ObjectName );
 			ResetActivity();
 			string line;
 			try
@@ -474,7 +474,7 @@ namespace ComponentPro.Net.Mail
 				do
 				{
 					if ( state == MailClientState.Disposed )
-						throw new ObjectDisposedException( c_MS );
+						throw new ObjectDisposedException( ObjectName );
 					ResetActivity();
 					int localCount = connection.ReadDataLine( stream, isExchangeServer || Config.AcceptInvalidEndings );
 		            count += localCount;
