@@ -3,7 +3,7 @@
 /// </summary>
 internal abstract class CmsRecipient
 {
-	internal abstract bool c_OJD(bool flag);
+	internal abstract bool CanDecryptKey(bool flag);
 
 	internal abstract CmsRecipient Clone();
 
@@ -47,7 +47,7 @@ internal abstract class CmsRecipient
 
 	public abstract byte[] EncryptedKey { get; }
 
-	internal abstract bool c_W0B { get; }
+	internal abstract bool IsKeyAvailable { get; }
 
 	public abstract ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier KeyEncryptionAlgorithm { get; }
 

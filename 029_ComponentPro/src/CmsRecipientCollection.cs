@@ -57,7 +57,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		}
 		else
 		{
-			// These two indexes raise c_WKD but are still stored raw.
+			// These two indexes raise HasSpecialRecipients but are still stored raw.
 			if (index == 65539 || index == 65540)
 			{
 				_hasSpecialRecipients = true;
@@ -118,7 +118,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		recipientInfo.SetOwner(null);
 	}
 
-	internal bool c_WKD
+	internal bool HasSpecialRecipients
 	{
 		get
 		{

@@ -322,7 +322,7 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		return null;
 	}
 
-	internal override bool c_OJD(bool useKeyStore)
+	internal override bool CanDecryptKey(bool useKeyStore)
 	{
 		return FindKeyCertificate(useKeyStore) != null;
 	}
@@ -368,7 +368,7 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		get { return _encryptedKey; }
 	}
 
-	internal override bool c_W0B
+	internal override bool IsKeyAvailable
 	{
 		get { return FindKeyCertificate(false) != null; }
 	}
@@ -449,7 +449,7 @@ internal class CmsKeyAgreeRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 {
 	private byte[] _encoded;
 
-	internal override bool c_OJD(bool useKeyStore)
+	internal override bool CanDecryptKey(bool useKeyStore)
 	{
 		return false;
 	}
@@ -485,7 +485,7 @@ internal class CmsKeyAgreeRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 		get { return null; }
 	}
 
-	internal override bool c_W0B
+	internal override bool IsKeyAvailable
 	{
 		get { return false; }
 	}

@@ -522,7 +522,7 @@ internal class CmsContentCipher : IDisposable
 		return _algorithm.Key;
 	}
 
-	public void c_Z3C(byte[] key)
+	public void SetKey(byte[] key)
 	{
 		_algorithm.Key = key;
 	}
@@ -533,17 +533,17 @@ internal class CmsContentCipher : IDisposable
 		return Asn1Writer.Encode(new DerOctetString(_algorithm.IV));
 	}
 
-	public ICryptoTransform c_RJD()
+	public ICryptoTransform CreateDecryptor()
 	{
 		return _algorithm.CreateDecryptor();
 	}
 
-	public ICryptoTransform c_HHD()
+	public ICryptoTransform CreateEncryptor()
 	{
 		return _algorithm.CreateEncryptor();
 	}
 
-	public SymmetricAlgorithm c_UJD()
+	public SymmetricAlgorithm GetAlgorithm()
 	{
 		return _algorithm;
 	}

@@ -112,7 +112,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       }
       public bool CanDecryptKey() {
             foreach(Object item in recipients)
-                  if (((CmsRecipient) item).c_OJD(useKeyStore))
+                  if (((CmsRecipient) item).CanDecryptKey(useKeyStore))
                         return true;
             return false;
       }
@@ -145,7 +145,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   if (cipher == null)
                         throw new CryptographicException(
                         "Cannot retrieve the symmetric key.");
-                  using(ICryptoTransform transform = cipher.c_RJD()) {
+                  using(ICryptoTransform transform = cipher.CreateDecryptor()) {
                         // If the transform throws, the stored data and the encrypted flag stay as
                         // they were.
                         data = encryptedContentInfo.Bytes;
@@ -173,7 +173,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   if (cipher == null)
                         throw new CryptographicException(
                           "Cannot retrieve the symmetric key.");
-                  using(ICryptoTransform transform = cipher.c_HHD()) {
+                  using(ICryptoTransform transform = cipher.CreateEncryptor()) {
                         byte[] data = encryptedContentInfo.Bytes;
                         data = transform.TransformFinalBlock(data,
                                  0, data.Length);
@@ -191,7 +191,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             CmsContentCipher cipher = GetCipher();
             if (cipher == null)
                   return null;
-            return cipher.c_UJD();
+            return cipher.GetAlgorithm();
       }
 
       public byte[] GetContentEncryptionKey() {
@@ -221,7 +221,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                     CryptographicException(
                     "No message has been loaded yet.");
             CmsContentCipher cipher = encryptedContentInfo.CreateCipher();
-            cipher.c_Z3C(key);
+            cipher.SetKey(key);
             return cipher;
       }
 
@@ -334,10 +334,10 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
 
       void IAsn1Node.WriteTo(Asn1Writer writer) {
             int versionNumber;
-            // Version is 3 if the recipient list reports c_WKD. It is 2 when originator info is
+            // Version is 3 if the recipient list reports HasSpecialRecipients. It is 2 when originator info is
             // written, unprotected attributes exist or some recipient has a nonzero Version.
             // Otherwise it is 0.
-            if (recipients.c_WKD)
+            if (recipients.HasSpecialRecipients)
                   versionNumber = 3;
             else if (!(originatorInfo.IsEmpty && unprotectedAttributes.Count == 0))
                   versionNumber = 2;
@@ -456,7 +456,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       public bool IsKeyAvailable {
             get {
                   foreach(Object item in recipients)
-                        if (((CmsRecipient) item).c_W0B)
+                        if (((CmsRecipient) item).IsKeyAvailable)
                               return true;
                   return false;
             }
