@@ -517,7 +517,7 @@ internal class CmsContentCipher : IDisposable
 		_algorithm.GenerateIV();
 	}
 
-	public byte[] c_W3C()
+	public byte[] GetKey()
 	{
 		return _algorithm.Key;
 	}

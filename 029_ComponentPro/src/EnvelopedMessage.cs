@@ -105,7 +105,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   AlgorithmIdentifier algorithmIdentifier = new AlgorithmIdentifier(cipher);
                   // The key is taken out before the using block disposes the cipher. The message
                   // stays unencrypted until Encrypt is called.
-                  contentEncryptionKey = cipher.c_W3C();
+                  contentEncryptionKey = cipher.GetKey();
                   this.content = content;
                   encryptedContentInfo = new CmsEncryptedContentInfo(this.content, algorithmIdentifier);
             }
