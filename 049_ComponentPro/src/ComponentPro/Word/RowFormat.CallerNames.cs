@@ -1,5 +1,5 @@
 // Written from its callers in 048 and 049: names the row format's readers and writers give members that
-// RowFormat.3.cs declares under other names.
+// RowFormat.Properties.cs declares under other names.
 namespace ComponentPro.Word
 {
     public partial class RowFormat

@@ -1,5 +1,5 @@
 // Written from their callers (the parts of the DOCX reader c_EXA: 049's c_EXA.cs, ComponentPro/Word/c_EXA.cs,
-// WP.WordReader.cs, c_EXA.3.cs and the 048 copy's c_EXA.cs, c_UXA files and DOCXDocumentReader): the members its
+// WP.WordReader.cs, c_EXA.Styles.cs and the 048 copy's c_EXA.cs, c_UXA files and DOCXDocumentReader): the members its
 // parts call and no part holds, with the 048 copy's per-child handlers over 049's readers.
 using System.Globalization;
 using System.IO;
