@@ -21,8 +21,8 @@ partial class c_K8A : c_H8A {
 		int flags = c_QZB;
 		flags |= c_EM7 ? 16384 : 0;
 		flags |= 32768;
-		c_J7A.c_TKE (stream, (short) flags);
-		c_J7A.c_KRC (stream, data.Length);
+		BinaryRecord.c_TKE (stream, (short) flags);
+		BinaryRecord.c_KRC (stream, data.Length);
 	}
 
 	internal void c_F9V (System.IO.Stream stream) {
@@ -203,11 +203,11 @@ partial class c_P8A : c_B8A {
 	}
 
 	protected override void c_YE7 (System.IO.Stream stream) {
-		value = c_J7A.c_SKE (stream);
+		value = BinaryRecord.c_SKE (stream);
 	}
 
 	protected override void c_ZE7 (System.IO.Stream stream) {
-		c_J7A.c_KRC (stream, value);
+		BinaryRecord.c_KRC (stream, value);
 	}
 
 	internal override c_B8A c_HBC () {
@@ -240,13 +240,13 @@ partial class c_Q8A : c_B8A {
 	}
 
 	protected override void c_YE7 (System.IO.Stream stream) {
-		shapeCount = c_J7A.c_SKE (stream);
-		lastShapeId = c_J7A.c_SKE (stream);
+		shapeCount = BinaryRecord.c_SKE (stream);
+		lastShapeId = BinaryRecord.c_SKE (stream);
 	}
 
 	protected override void c_ZE7 (System.IO.Stream stream) {
-		c_J7A.c_KRC (stream, shapeCount);
-		c_J7A.c_KRC (stream, lastShapeId);
+		BinaryRecord.c_KRC (stream, shapeCount);
+		BinaryRecord.c_KRC (stream, lastShapeId);
 	}
 
 	internal override c_B8A c_HBC () {
@@ -334,20 +334,20 @@ class c_S8A : c_B8A {
 	}
 
 	protected override void c_YE7 (System.IO.Stream stream) {
-		maxShapeId = c_J7A.c_SKE (stream);
-		int clusterCount = c_J7A.c_SKE (stream) - 1;
-		shapesSaved = c_J7A.c_SKE (stream);
-		drawingsSaved = c_J7A.c_SKE (stream);
+		maxShapeId = BinaryRecord.c_SKE (stream);
+		int clusterCount = BinaryRecord.c_SKE (stream) - 1;
+		shapesSaved = BinaryRecord.c_SKE (stream);
+		drawingsSaved = BinaryRecord.c_SKE (stream);
 		for (int i = 0; i < clusterCount; i++) {
 			clusters.Add (new c_F8A (stream));
 		}
 	}
 
 	protected override void c_ZE7 (System.IO.Stream stream) {
-		c_J7A.c_KRC (stream, maxShapeId);
-		c_J7A.c_KRC (stream, clusters.Count + 1);
-		c_J7A.c_KRC (stream, shapesSaved);
-		c_J7A.c_KRC (stream, drawingsSaved);
+		BinaryRecord.c_KRC (stream, maxShapeId);
+		BinaryRecord.c_KRC (stream, clusters.Count + 1);
+		BinaryRecord.c_KRC (stream, shapesSaved);
+		BinaryRecord.c_KRC (stream, drawingsSaved);
 		for (int i = 0; i < clusters.Count; i++) {
 			c_F8A x = clusters[i];
 			x.c_FOB (stream);
@@ -684,14 +684,14 @@ class c_W8A : c_AAB {
 	protected override void c_YE7 (System.IO.Stream stream) {
 		int start = (int)stream.Position;
 		c_WB7 = c_AAB.c_ML7 (stream);
-		savedSize = c_J7A.c_SKE (stream);
-		boundsLeft = c_J7A.c_SKE (stream);
-		boundsTop = c_J7A.c_SKE (stream);
-		boundsRight = c_J7A.c_SKE (stream);
-		boundsBottom = c_J7A.c_SKE (stream);
-		sizeWidth = c_J7A.c_SKE (stream);
-		sizeHeight = c_J7A.c_SKE (stream);
-		int length = c_J7A.c_SKE (stream);
+		savedSize = BinaryRecord.c_SKE (stream);
+		boundsLeft = BinaryRecord.c_SKE (stream);
+		boundsTop = BinaryRecord.c_SKE (stream);
+		boundsRight = BinaryRecord.c_SKE (stream);
+		boundsBottom = BinaryRecord.c_SKE (stream);
+		sizeWidth = BinaryRecord.c_SKE (stream);
+		sizeHeight = BinaryRecord.c_SKE (stream);
+		int length = BinaryRecord.c_SKE (stream);
 		compression = (c_HBB)stream.ReadByte ();
 		filter = (byte)stream.ReadByte ();
 		if (length < 0 || length > stream.Length - stream.Position) {
@@ -705,14 +705,14 @@ class c_W8A : c_AAB {
 	protected override void c_ZE7 (System.IO.Stream stream) {
 		byte[] x = c_WB7.ToByteArray ();
 		stream.Write (x, 0, x.Length);
-		c_J7A.c_KRC (stream, savedSize);
-		c_J7A.c_KRC (stream, boundsLeft);
-		c_J7A.c_KRC (stream, boundsTop);
-		c_J7A.c_KRC (stream, boundsRight);
-		c_J7A.c_KRC (stream, boundsBottom);
-		c_J7A.c_KRC (stream, sizeWidth);
-		c_J7A.c_KRC (stream, sizeHeight);
-		c_J7A.c_KRC (stream, savedData.Length);
+		BinaryRecord.c_KRC (stream, savedSize);
+		BinaryRecord.c_KRC (stream, boundsLeft);
+		BinaryRecord.c_KRC (stream, boundsTop);
+		BinaryRecord.c_KRC (stream, boundsRight);
+		BinaryRecord.c_KRC (stream, boundsBottom);
+		BinaryRecord.c_KRC (stream, sizeWidth);
+		BinaryRecord.c_KRC (stream, sizeHeight);
+		BinaryRecord.c_KRC (stream, savedData.Length);
 		stream.WriteByte ((byte)compression);
 		stream.WriteByte (filter);
 		stream.Write (savedData, 0, savedData.Length);

@@ -906,7 +906,7 @@ internal class ShapeContainer : c_A8A
 		c_J8A property = (c_J8A)this.Options.c_SMG[319];
 		if (property != null)
 		{
-			property.c_GBC = (uint)c_J7A.c_D7W((int)property.c_GBC, 1, 1, 0);
+			property.c_GBC = (uint)BinaryRecord.c_D7W((int)property.c_GBC, 1, 1, 0);
 		}
 	}
 	/// <summary>
@@ -1054,10 +1054,10 @@ internal class ShapeContainer : c_A8A
 			return;
 		}
 		c_J8A property = (c_J8A)properties[propertyId];
-		int num = (int)c_J7A.c_L65(property.c_GBC, mask, shift);
+		int num = (int)BinaryRecord.c_L65(property.c_GBC, mask, shift);
 		if (num != bitValue)
 		{
-			property.c_GBC = (uint)c_J7A.c_D7W((int)property.c_GBC, mask, shift, bitValue);
+			property.c_GBC = (uint)BinaryRecord.c_D7W((int)property.c_GBC, mask, shift, bitValue);
 		}
 	}
 	/// <summary>

@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class c_GAB : c_J7A
+internal class c_GAB : BinaryRecord
 {
     // Properties
     internal int c_XBG
@@ -86,11 +86,11 @@ internal class c_GAB : c_J7A
     
     internal void c_TYB(System.IO.Stream stream)
     {
-        int value = c_J7A.c_SKE(stream);
+        int value = BinaryRecord.c_SKE(stream);
         this.version = value & 15;
         this.instance = (value & 65520) >> 4;
         this.type = (int)((value & 4294901760L) >> 16);
-        this.length = c_J7A.c_SKE(stream);
+        this.length = BinaryRecord.c_SKE(stream);
         return;
     }
     
@@ -100,8 +100,8 @@ internal class c_GAB : c_J7A
         value |= this.version;
         value |= this.instance << 4;
         value |= this.type << 16;
-        c_J7A.c_KRC(stream, value);
-        c_J7A.c_KRC(stream, this.length);
+        BinaryRecord.c_KRC(stream, value);
+        BinaryRecord.c_KRC(stream, this.length);
         return;
     }
     

@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class c_HAB : c_J7A
+internal class c_HAB : BinaryRecord
 {
     // Fields
     private c_DBB windowsBlipType;
@@ -163,10 +163,10 @@ internal class c_HAB : c_J7A
         this.windowsBlipType = (c_DBB)stream.ReadByte();
         this.macBlipType = (c_DBB)stream.ReadByte();
         this.uid = c_VHE(stream, 16);
-        this.tag = c_J7A.c_DEG(stream);
-        this.size = c_J7A.c_THE(stream);
-        this.referenceCount = c_J7A.c_THE(stream);
-        this.delayOffset = c_J7A.c_THE(stream);
+        this.tag = BinaryRecord.c_DEG(stream);
+        this.size = BinaryRecord.c_THE(stream);
+        this.referenceCount = BinaryRecord.c_THE(stream);
+        this.delayOffset = BinaryRecord.c_THE(stream);
         this.usage = (c_EBB)stream.ReadByte();
         this.nameLength = (byte)stream.ReadByte();
         this.unused1 = (byte)stream.ReadByte();
@@ -184,10 +184,10 @@ internal class c_HAB : c_J7A
             stream.WriteByte(this.uid[index]);
         }
         
-        c_J7A.c_HDG(stream, this.tag);
-        c_J7A.c_UED(stream, this.size);
-        c_J7A.c_UED(stream, this.referenceCount);
-        c_J7A.c_UED(stream, this.delayOffset);
+        BinaryRecord.c_HDG(stream, this.tag);
+        BinaryRecord.c_UED(stream, this.size);
+        BinaryRecord.c_UED(stream, this.referenceCount);
+        BinaryRecord.c_UED(stream, this.delayOffset);
         stream.WriteByte((byte)((int)this.usage));
         stream.WriteByte(this.nameLength);
         stream.WriteByte(this.unused1);

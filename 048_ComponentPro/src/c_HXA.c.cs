@@ -888,13 +888,13 @@ internal partial class c_JXA
     {
         // The storage entry "_" plus the storage name is copied stream by stream into a new
         // storage of the same name. The new storage is then saved to memory.
-        c_QQ sourceStorage = new c_QQ(oleObject.Container);
+        OleCompoundFile sourceStorage = new OleCompoundFile(oleObject.Container);
         c_ETA sourceEntry = sourceStorage.c_YUV.c_EVV("_" + oleObject.OleStorageName);
-        c_QQ targetStorage = new c_QQ("_" + oleObject.OleStorageName, true);
+        OleCompoundFile targetStorage = new OleCompoundFile("_" + oleObject.OleStorageName, true);
         targetStorage.c_NVA.c_O7V[0].c_T7V = c_UAB.c_O4Y(oleObject.c_O2X);
         for (int i = 0, length = sourceEntry.c_MVV.Length; i < length; i++)
         {
-            c_CTA targetStream = targetStorage.c_YUV.c_NZQ(sourceEntry.c_MVV[i]);
+            CompoundFileStream targetStream = targetStorage.c_YUV.c_NZQ(sourceEntry.c_MVV[i]);
             Stream stream = sourceEntry.c_ZUV(sourceEntry.c_MVV[i]);
             // Each source stream is read whole with a single Read call of its full length.
             byte[] buffer = new byte[stream.Length];

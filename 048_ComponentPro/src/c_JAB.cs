@@ -1,4 +1,4 @@
-internal class c_JAB : c_J7A
+internal class c_JAB : BinaryRecord
 {
     // Fields
     private ushort propertyId;
@@ -99,11 +99,11 @@ internal class c_JAB : c_J7A
     public int c_TYB(System.IO.Stream stream)
     {
         int bytesRead;
-        ushort header = c_J7A.c_DEG(stream);
+        ushort header = BinaryRecord.c_DEG(stream);
         this.propertyId = (ushort)(header & 16383);
         this.blipIdFlag = (ushort)((header & 16384) >> 14);
         this.complexFlag = (ushort)((header & 32768) >> 15);
-        this.propertyValue = c_J7A.c_THE(stream);
+        this.propertyValue = BinaryRecord.c_THE(stream);
         bytesRead = 6;
         if (this.c_HFZ)
         {
@@ -120,8 +120,8 @@ internal class c_JAB : c_J7A
         int header = this.propertyId;
         header = header + (this.blipIdFlag << 14);
         header = header + (this.complexFlag << 15);
-        c_J7A.c_HDG(stream, (ushort)header);
-        c_J7A.c_UED(stream, this.propertyValue);
+        BinaryRecord.c_HDG(stream, (ushort)header);
+        BinaryRecord.c_UED(stream, this.propertyValue);
         return;
     }
 }

@@ -1,4 +1,4 @@
-internal class c_KAB : c_J7A
+internal class c_KAB : BinaryRecord
 {
     // Fields
     private uint shapeId;
@@ -136,15 +136,15 @@ internal class c_KAB : c_J7A
     
     public void c_TYB(System.IO.Stream stream)
     {
-        this.shapeId = c_J7A.c_THE(stream);
-        this.flags = c_J7A.c_THE(stream);
+        this.shapeId = BinaryRecord.c_THE(stream);
+        this.flags = BinaryRecord.c_THE(stream);
         return;
     }
     
     public void c_FOB(System.IO.Stream stream)
     {
-        c_J7A.c_UED(stream, this.shapeId);
-        c_J7A.c_UED(stream, this.flags);
+        BinaryRecord.c_UED(stream, this.shapeId);
+        BinaryRecord.c_UED(stream, this.flags);
         return;
     }
 }

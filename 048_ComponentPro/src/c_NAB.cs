@@ -31,14 +31,14 @@ internal class c_NAB : c_W7A
             this.uid[index] = (byte)stream.ReadByte();
         }
         
-        this.uncompressedSize = c_J7A.c_SKE(stream);
-        this.boundsLeft = c_J7A.c_SKE(stream);
-        this.boundsTop = c_J7A.c_SKE(stream);
-        this.boundsRight = c_J7A.c_SKE(stream);
-        this.boundsBottom = c_J7A.c_SKE(stream);
-        this.widthEmu = c_J7A.c_SKE(stream);
-        this.heightEmu = c_J7A.c_SKE(stream);
-        this.compressedSize = c_J7A.c_THE(stream);
+        this.uncompressedSize = BinaryRecord.c_SKE(stream);
+        this.boundsLeft = BinaryRecord.c_SKE(stream);
+        this.boundsTop = BinaryRecord.c_SKE(stream);
+        this.boundsRight = BinaryRecord.c_SKE(stream);
+        this.boundsBottom = BinaryRecord.c_SKE(stream);
+        this.widthEmu = BinaryRecord.c_SKE(stream);
+        this.heightEmu = BinaryRecord.c_SKE(stream);
+        this.compressedSize = BinaryRecord.c_THE(stream);
         this.compression = (byte)stream.ReadByte();
         this.filter = (byte)stream.ReadByte();
         long available = stream.CanSeek ? System.Math.Max(0L, stream.Length - stream.Position) : (long)this.compressedSize;
@@ -90,14 +90,14 @@ internal class c_NAB : c_W7A
         this.filter = 254;
         this.c_PB7(stream, this.uncompressedSize, uidBytes);
         stream.Write(uidBytes, 0, uidBytes.Length);
-        c_J7A.c_KRC(stream, this.uncompressedSize);
-        c_J7A.c_KRC(stream, this.boundsLeft);
-        c_J7A.c_KRC(stream, this.boundsTop);
-        c_J7A.c_KRC(stream, this.boundsRight);
-        c_J7A.c_KRC(stream, this.boundsBottom);
-        c_J7A.c_KRC(stream, this.widthEmu);
-        c_J7A.c_KRC(stream, this.heightEmu);
-        c_J7A.c_KRC(stream, this.savedData.Length);
+        BinaryRecord.c_KRC(stream, this.uncompressedSize);
+        BinaryRecord.c_KRC(stream, this.boundsLeft);
+        BinaryRecord.c_KRC(stream, this.boundsTop);
+        BinaryRecord.c_KRC(stream, this.boundsRight);
+        BinaryRecord.c_KRC(stream, this.boundsBottom);
+        BinaryRecord.c_KRC(stream, this.widthEmu);
+        BinaryRecord.c_KRC(stream, this.heightEmu);
+        BinaryRecord.c_KRC(stream, this.savedData.Length);
         stream.WriteByte((byte)((int)this.compressionKind));
         stream.WriteByte(this.filter);
         stream.Write(this.savedData, 0, this.savedData.Length);

@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class c_OAB : c_J7A
+internal class c_OAB : BinaryRecord
 {
     // Fields
     private uint version;
@@ -69,11 +69,11 @@ internal class c_OAB : c_J7A
     
     public void c_TYB(System.IO.Stream stream)
     {
-        uint value = c_J7A.c_THE(stream);
+        uint value = BinaryRecord.c_THE(stream);
         this.version = value & 15;
         this.instance = (value & 65520) >> 4;
         this.type = (c_GBB)((int)((value & 4294901760) >> 16));
-        this.length = c_J7A.c_THE(stream);
+        this.length = BinaryRecord.c_THE(stream);
         return;
     }
     
@@ -82,8 +82,8 @@ internal class c_OAB : c_J7A
         uint value = this.version;
         value = value + (this.instance << 4);
         value = value + (((uint)((int)this.type)) << 16);
-        c_J7A.c_UED(stream, value);
-        c_J7A.c_UED(stream, this.length);
+        BinaryRecord.c_UED(stream, value);
+        BinaryRecord.c_UED(stream, this.length);
         return;
     }
 }

@@ -9,19 +9,19 @@ internal class c_T9A : c_B8A
     
     protected override void c_YE7(System.IO.Stream stream)
     {
-        this.left = c_J7A.c_SKE(stream);
-        this.top = c_J7A.c_SKE(stream);
-        this.right = c_J7A.c_SKE(stream);
-        this.bottom = c_J7A.c_SKE(stream);
+        this.left = BinaryRecord.c_SKE(stream);
+        this.top = BinaryRecord.c_SKE(stream);
+        this.right = BinaryRecord.c_SKE(stream);
+        this.bottom = BinaryRecord.c_SKE(stream);
         return;
     }
     
     protected override void c_ZE7(System.IO.Stream stream)
     {
-        c_J7A.c_KRC(stream, this.left);
-        c_J7A.c_KRC(stream, this.top);
-        c_J7A.c_KRC(stream, this.right);
-        c_J7A.c_KRC(stream, this.bottom);
+        BinaryRecord.c_KRC(stream, this.left);
+        BinaryRecord.c_KRC(stream, this.top);
+        BinaryRecord.c_KRC(stream, this.right);
+        BinaryRecord.c_KRC(stream, this.bottom);
         return;
     }
     

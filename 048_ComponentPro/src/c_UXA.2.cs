@@ -394,8 +394,8 @@ internal partial class c_EXA
             }
             else
             {
-                c_QQ csf = null;
-                csf = new c_QQ(zipEntry.c_ZCG);
+                OleCompoundFile csf = null;
+                csf = new OleCompoundFile(zipEntry.c_ZCG);
                 c_TAB format = new c_TAB();
                 format.c_ZCC(csf.c_YUV);
                 rawData = format.c_R2X;
@@ -537,11 +537,11 @@ internal partial class c_EXA
     private void c_D1Z(System.Xml.XmlReader reader, CharacterFormat format)
     {
         format.c_ZEY = true;
-        c_W5A extObj = null;
+        SprmList extObj = null;
 
         if (format.c_CUW != null && format.c_CUW.Count > 0)
         {
-            extObj = new c_W5A();
+            extObj = new SprmList();
             foreach (c_Y5A obj in format.c_CUW)
             {
                 extObj.c_JEC(obj);
@@ -578,11 +578,11 @@ internal partial class c_EXA
     private void c_S1Z(System.Xml.XmlReader reader, ParagraphFormat format)
     {
         format.c_ZEY = true;
-        c_W5A extObj = null;
+        SprmList extObj = null;
 
         if (format.c_CUW != null && format.c_CUW.Count > 0)
         {
-            extObj = new c_W5A();
+            extObj = new SprmList();
             foreach (c_Y5A obj in format.c_CUW)
             {
                 extObj.c_JEC(obj);

@@ -418,7 +418,7 @@ class CharacterFormatMapper
 		}
 	}
 	
-	private static void RemoveObsoleteAttribute(c_W5A attributes)
+	private static void RemoveObsoleteAttribute(SprmList attributes)
 	{
 		lock (SyncRoot)
 		{
@@ -434,11 +434,11 @@ class CharacterFormatMapper
 	/// <summary>
 	/// Removes unnecessary attributes.
 	/// </summary>
-	private static void RemoveUnsupportedAttributes(c_W5A attributes)
+	private static void RemoveUnsupportedAttributes(SprmList attributes)
 	{
 		lock (SyncRoot)
 		{
-			c_W5A copy;
+			SprmList copy;
 			int i;
 			int count;
 			c_Y5A attribute;

@@ -27,12 +27,12 @@ internal static class DocTableRowConverter
             int val = spArr[1] + (spArr[2] << 8);
             if (Convert.ToInt32(sprm.c_X23[0]) == 2)
             {
-                ((Table)format.c_KWY.Owner).c_RWY.c_E30 = c_UDB.B;
+                ((Table)format.c_KWY.Owner).c_RWY.c_E30 = TableWidthUnit.B;
                 ((Table)format.c_KWY.Owner).c_RWY.c_VQH = val;
             }
             else if (Convert.ToInt32(sprm.c_X23[0]) == 3)
             {
-                ((Table)format.c_KWY.Owner).c_RWY.c_E30 = c_UDB.A;
+                ((Table)format.c_KWY.Owner).c_RWY.c_E30 = TableWidthUnit.A;
                 ((Table)format.c_KWY.Owner).c_RWY.c_VQH = val;
             }
         }
@@ -63,7 +63,7 @@ internal static class DocTableRowConverter
         ExportBorder(descriptor.c_F33, borders.Vertical);
     }
 
-    internal static void ImportProperty(int key, RowFormat format, c_W5A sprms)
+    internal static void ImportProperty(int key, RowFormat format, SprmList sprms)
     {
         switch (key)
         {
@@ -489,7 +489,7 @@ internal static class DocTableRowConverter
     
     #region ** Sprm methods
 
-    private static void ImportCellSpacing(float spacing, c_W5A sprms)
+    private static void ImportCellSpacing(float spacing, SprmList sprms)
     {
         unchecked
         {
@@ -507,7 +507,7 @@ internal static class DocTableRowConverter
         }
     }
 
-    private static void ImportLeftIndent(float indent, c_W5A sprms)
+    private static void ImportLeftIndent(float indent, SprmList sprms)
     {
         unchecked
         {
@@ -521,7 +521,7 @@ internal static class DocTableRowConverter
         }
     }
 
-    private static void ImportRowHeight(RowFormat format, c_W5A sprms)
+    private static void ImportRowHeight(RowFormat format, SprmList sprms)
     {
         TableRow row = format.c_NLW as TableRow;
         unchecked
@@ -537,7 +537,7 @@ internal static class DocTableRowConverter
     /// <summary>
     /// Returns the sprm with this code, creating and adding it first when the list lacks it.
     /// </summary>
-    private static c_Y5A GetOrAddSprm(int code, c_W5A sprms)
+    private static c_Y5A GetOrAddSprm(int code, SprmList sprms)
     {
         c_Y5A prop = sprms[code];
         if (prop == null)

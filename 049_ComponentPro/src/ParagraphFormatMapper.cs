@@ -93,7 +93,7 @@ class ParagraphFormatMapper
 	{
 		if (format.c_CUW == null)
 		{
-			format.c_CUW = new c_W5A();
+			format.c_CUW = new SprmList();
 		}
 		c_Y5A attribute = null;
 		// Code 25703 is handled before the attributes are copied, so it is never copied into the
@@ -184,7 +184,7 @@ class ParagraphFormatMapper
 		// only the explicit row properties below apply.
 		if (row.c_AM2 != null && row.c_AM2.Length < 400 && row.c_AM2.Length > 0)
 		{
-			c_W5A attributes = new c_W5A(row.c_AM2, 0);
+			SprmList attributes = new SprmList(row.c_AM2, 0);
 			for (int i = 0, loopTo = attributes.Count; i < loopTo; i++)
 			{
 				if (!(target.c_QZ3(attributes[i].c_WTY)))

@@ -9,32 +9,32 @@ using System.Collections.Generic;
 	private const string NotReadMessage = "You can not get \"table\" object without calling the Read() method!";
 	internal c_D8A officeArt;
 	private c_DDB fileInfo;
-	private c_S5A sections;
-	private c_N5A pieceTable;
+	private SectionTable sections;
+	private PieceTable pieceTable;
 	private c_U4A fonts;
 	private c_B4A bookmarkNames;
 	private c_Z3A bookmarkPositions;
-	private c_Y3A characterBins;
-	private c_Y3A paragraphBins;
+	private BinTable characterBins;
+	private BinTable paragraphBins;
 	private c_KNA lists;
-	private c_K4A headers;
-	private c_Z6A[] styles;
+	private HeaderStoryTable headers;
+	private StyleDefinition[] styles;
 	private c_Z7A textBoxes;
-	private c_R7A endnotes;
+	private AnnotationTables endnotes;
 	private c_X9A footnotes;
 	private c_Y7A comments;
 	private c_R4A fields;
 	private byte[] documentOptions;
 	private byte[] extraBlock;
 	private byte[] trailingBlock;
-	private c_W5A propertyModifiers;
+	private SprmList propertyModifiers;
 	private int[] headerPositions;
 	private string defaultAsciiFont;
 	private string defaultEastAsianFont;
 	private string defaultOtherFont;
 	private string defaultComplexFont;
 	private c_KBB headerStories;
-	private c_A7A styleSheetInfo = new c_A7A((ushort)18);
+	private StyleSheetInformation styleSheetInfo = new StyleSheetInformation((ushort)18);
 	private List<uint> pieceOffsets = new List<uint>();
 	private List<Encoding> pieceEncodings = new List<Encoding>();
 	private c_O4A referenceData = new c_O4A();
@@ -55,10 +55,10 @@ using System.Collections.Generic;
 			return textBoxes;
 		}
 	}
-	internal c_R7A Endnotes {
+	internal AnnotationTables Endnotes {
 		get {
 			if(endnotes == null) {
-				endnotes = new c_R7A();
+				endnotes = new AnnotationTables();
 			}
 			return endnotes;
 		}
@@ -79,7 +79,7 @@ using System.Collections.Generic;
 			return comments;
 		}
 	}
-	internal c_S5A Sections {
+	internal SectionTable Sections {
 		get {
 			if(sections == null) {
 				throw new InvalidOperationException(NotReadMessage);
@@ -97,31 +97,31 @@ using System.Collections.Generic;
 			fonts = value;
 		}
 	}
-	internal c_A7A StyleSheetInfo {
+	internal StyleSheetInformation StyleSheetInfo {
 		get {
 			return styleSheetInfo;
 		} set {
 			styleSheetInfo = value;
 		}
 	}
-	internal c_Z6A[] Styles {
+	internal StyleDefinition[] Styles {
 		get {
 			return styles;
 		} set {
 			styles = value;
 		}
 	}
-	internal c_K4A Headers {
+	internal HeaderStoryTable Headers {
 		get {
 			return headers;
 		}
 	}
-	internal c_Y3A CharacterBins {
+	internal BinTable CharacterBins {
 		get {
 			return characterBins;
 		}
 	}
-	internal c_Y3A ParagraphBins {
+	internal BinTable ParagraphBins {
 		get {
 			return paragraphBins;
 		}
@@ -268,19 +268,19 @@ using System.Collections.Generic;
 		}
 		c_DDB fib = fileInfo;
 		stream.Position = fib.c_O95;
-		sections = new c_S5A(stream,fib.c_P95);
+		sections = new SectionTable(stream,fib.c_P95);
 		ReadFonts(stream,fib);
 		ReadBookmarks(fib,stream);
 		stream.Position = fib.c_HD6;
 		ReadFields(fib,stream);
 		stream.Position = fib.c_AA6;
-		characterBins = new c_Y3A(stream,fib.c_BA6);
+		characterBins = new BinTable(stream,fib.c_BA6);
 		stream.Position = fib.c_CA6;
-		paragraphBins = new c_Y3A(stream,fib.c_DA6);
+		paragraphBins = new BinTable(stream,fib.c_DA6);
 		ReadStyleSheet(stream);
 		if(fib.c_Z95 > 0) {
 			stream.Position = fib.c_Y95;
-			headers = new c_K4A(stream,fib.c_Z95);
+			headers = new HeaderStoryTable(stream,fib.c_Z95);
 		}
 		ReadLists(fib,stream);
 		ReadReferenceData(fib,stream);
@@ -339,7 +339,7 @@ using System.Collections.Generic;
 	}
 	internal uint GetFileOffset(uint cp) {
 		uint offset = uint.MaxValue;
-		c_N5A pieces = pieceTable;
+		PieceTable pieces = pieceTable;
 		for(int i = 0,count = pieces.c_EQ5;i < count;i++) {
 			if(cp >= pieces.c_DQ5[i] && cp < pieces.c_DQ5[i + 1]) {
 				bool isUnicode;
@@ -397,14 +397,14 @@ using System.Collections.Generic;
 	internal void ApplyStyles(c_LCB source) {
 		int count = source.c_D4W;
 		StyleSheetInfo.c_D4W = (ushort)count;
-		c_Z6A[] result = new c_Z6A[count];
+		StyleDefinition[] result = new StyleDefinition[count];
 		ushort defaultId = 4094;
 		for(int i = 0;i < count;i++) {
 			c_MCB sourceStyle = source.c_F4W(i);
-			c_Z6A style = null;
+			StyleDefinition style = null;
 			if(sourceStyle != c_MCB.c_WOE) {
 				ushort styleId = (ushort)(sourceStyle.c_PMF > - 1?sourceStyle.c_PMF:defaultId);
-				style = new c_Z6A(sourceStyle.c_OZ,styleId,StyleSheetInfo);
+				style = new StyleDefinition(sourceStyle.c_OZ,styleId,StyleSheetInfo);
 				if(styleId > 0 && styleId < 10) {
 					style.c_SZ6 = true;
 					style.c_N4W = true;
@@ -512,18 +512,18 @@ using System.Collections.Generic;
 		}
 		return cp;
 	}
-	internal bool HasStory(c_RDB story) {
-		c_RDB kind = story;
+	internal bool HasStory(StoryType story) {
+		StoryType kind = story;
 		switch(kind) {
-			case c_RDB.E:
+			case StoryType.E:
 				return endnotes != null && endnotes.c_WLC > 0;
-			case c_RDB.D:
+			case StoryType.D:
 				return comments != null && comments.c_WLC > 0;
-			case c_RDB.B:
+			case StoryType.B:
 				return footnotes != null && footnotes.c_WLC > 0;
-			case c_RDB.F:
+			case StoryType.F:
 				return textBoxes != null && textBoxes.c_ZMX != null && textBoxes.c_ZMX.Count > 0;
-			case c_RDB.G:
+			case StoryType.G:
 				return textBoxes != null && textBoxes.c_ELX != null && textBoxes.c_ELX.Count > 0;
 			default:
 				return true;
@@ -563,7 +563,7 @@ using System.Collections.Generic;
 		styleSheetInfo.c_D4W = styleCount;
 		styleSheetInfo.c_CBC(stream);
 		for(int i = 0,count = styles.Length;i < count;i++) {
-			c_Z6A style = styles[i];
+			StyleDefinition style = styles[i];
 			if(style == null || style.c_TWX == null) {
 				stream.Write(new byte[] {0,0},0,2);
 			} else {
@@ -615,17 +615,17 @@ using System.Collections.Generic;
 			throw new Exception("Length of StyleSheetInfo record can not be less 0!");
 		}
 		stream.Position = start;
-		ushort infoLength = c_J7A.c_DEG(stream);
-		styleSheetInfo = new c_A7A(stream,infoLength);
+		ushort infoLength = BinaryRecord.c_DEG(stream);
+		styleSheetInfo = new StyleSheetInformation(stream,infoLength);
 		return start + length;
 	}
 	private void ReadStyles(Stream stream,long end) {
 		int count = styleSheetInfo.c_D4W;
 		ushort styleLength;
-		c_Z6A[] result = new c_Z6A[count];
+		StyleDefinition[] result = new StyleDefinition[count];
 		for(int i = 0;i < count;i++) {
-			styleLength = c_J7A.c_DEG(stream);
-			c_Z6A style = new c_Z6A(stream,styleLength,styleSheetInfo);
+			styleLength = BinaryRecord.c_DEG(stream);
+			StyleDefinition style = new StyleDefinition(stream,styleLength,styleSheetInfo);
 			result[i] = style;
 			if(stream.Position > end) {
 				throw new Exception("Stream position is too big.");
@@ -634,7 +634,7 @@ using System.Collections.Generic;
 		styles = result;
 	}
 	private void PrepareTables(bool includeStories) {
-		sections = new c_S5A();
+		sections = new SectionTable();
 		sections.c_EQ5 = sectionPositions.Count;
 		int i, count;
 		for(i = 0,count = sectionPositions.Count;i < count;i++) {
@@ -644,32 +644,32 @@ using System.Collections.Generic;
 		}
 		int textLength = fileInfo.c_E85 + fileInfo.c_F85 + fileInfo.c_G85 + fileInfo.c_J85 + fileInfo.c_K85 + fileInfo.c_M85 + fileInfo.c_L85;
 		sections.c_EZ5[sectionPositions.Count] = textLength;
-		characterBins = new c_Y3A();
+		characterBins = new BinTable();
 		characterBins.c_EQ5 = characterBinOffsets.Count;
 		for(int j = 0,binCount = characterBinOffsets.Count;j < binCount;j++) {
 			characterBins.c_DQ5[j] = characterBinOffsets[j];
-			c_G6A characterEntry = new c_G6A();
+			BinTableEntry characterEntry = new BinTableEntry();
 			characterEntry.c_GBC = characterBinPages[j];
 			characterBins.c_O7V[j] = characterEntry;
 		}
 		characterBins.c_DQ5[characterBins.c_EQ5] = (uint)fileInfo.c_H75;
-		paragraphBins = new c_Y3A();
+		paragraphBins = new BinTable();
 		paragraphBins.c_EQ5 = paragraphBinOffsets.Count;
 		for(int k = 0,binCount = paragraphBinOffsets.Count;k < binCount;k++) {
 			paragraphBins.c_DQ5[k] = paragraphBinOffsets[k];
-			c_G6A paragraphEntry = new c_G6A();
+			BinTableEntry paragraphEntry = new BinTableEntry();
 			paragraphEntry.c_GBC = paragraphBinPages[k];
 			paragraphBins.c_O7V[k] = paragraphEntry;
 		}
 		paragraphBins.c_DQ5[paragraphBins.c_EQ5] = (uint)fileInfo.c_H75;
-		pieceTable = new c_N5A();
+		pieceTable = new PieceTable();
 		pieceTable.c_EQ5 = 1;
 		pieceTable.c_DQ5[0] = 0;
 		pieceTable.c_DQ5[1] = (uint)textLength;
 		pieceTable.c_O7V[0].c_QR6 = (uint)(fileInfo.c_D3B == Encoding.Unicode?0x800:0x40001000);
 		pieceTable.c_O7V[0].c_PR6 = true;
 		if(includeStories) {
-			headers = new c_K4A();
+			headers = new HeaderStoryTable();
 			headers.c_EZ5 = headerPositions;
 		}
 	}
@@ -699,7 +699,7 @@ using System.Collections.Generic;
 					if(read != size) {
 						throw new Exception("Was unable to read specified number of bytes");
 					}
-					propertyModifiers = new c_W5A();
+					propertyModifiers = new SprmList();
 					propertyModifiers.c_ZCC(buffer,0,size);
 					break;
 				case c_O7A.B:
@@ -716,7 +716,7 @@ using System.Collections.Generic;
 					if(size != stream.Read(buffer,0,size)) {
 						throw new Exception("Was unable to read bytes from the stream");
 					}
-					pieceTable = new c_N5A(buffer);
+					pieceTable = new PieceTable(buffer);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException("Unknown block type.");
@@ -823,7 +823,7 @@ using System.Collections.Generic;
 	}
 	private void ReadEndnotes(c_DDB fib,Stream stream) {
 		if(fib.c_N95 > 0 || fib.c_M95 > 0) {
-			endnotes = new c_R7A(stream,fib);
+			endnotes = new AnnotationTables(stream,fib);
 		}
 	}
 	private void ReadFootnotes(c_DDB fib,Stream stream) {

@@ -1024,7 +1024,7 @@ internal class WordChunkWriter
     /// </summary>
     private void BeginField(c_HCB reader)
     {
-        c_Q4A fieldInfo = reader.c_WEX();
+        FieldCharacter fieldInfo = reader.c_WEX();
         BeginField(reader, fieldInfo);
     }
     private void AppendFieldSeparator(c_HCB reader)
@@ -1083,7 +1083,7 @@ internal class WordChunkWriter
     /// Merge, next, TOC, link and embed fields are inserted by ProcessFieldByType; every other
     /// field is inserted here. A form field without a name is not inserted and is never pushed.
     /// </summary>
-    private void BeginField(c_HCB reader, c_Q4A fieldInfo)
+    private void BeginField(c_HCB reader, FieldCharacter fieldInfo)
     {
         c_V4A formFieldProperties = null;
         string fieldCode = ReadFieldCode(reader, fieldInfo, ref formFieldProperties);
@@ -1121,7 +1121,7 @@ internal class WordChunkWriter
     /// special chunk. Form-field property chunks are read as properties and are not added to the
     /// code.
     /// </summary>
-    private string ReadFieldCode(c_HCB reader, c_Q4A fieldInfo, ref c_V4A formFieldProperties)
+    private string ReadFieldCode(c_HCB reader, FieldCharacter fieldInfo, ref c_V4A formFieldProperties)
     {
         bool isFormField = c_S4A.c_HFX(fieldInfo);
 
@@ -1161,7 +1161,7 @@ internal class WordChunkWriter
 
         return fieldCode;
     }
-    private void ProcessFieldByType(c_HCB reader, c_Q4A fieldInfo, string fieldCode)
+    private void ProcessFieldByType(c_HCB reader, FieldCharacter fieldInfo, string fieldCode)
     {
 
         switch (currentField.FieldType)
@@ -1210,7 +1210,7 @@ internal class WordChunkWriter
 
         c_YZA.c_MEX(reader, currentField.CharacterFormat);
     }
-    private void ApplyExpressionField(string fieldCode, c_Q4A fieldInfo)
+    private void ApplyExpressionField(string fieldCode, FieldCharacter fieldInfo)
     {
         if ((fieldInfo.c_RJA == ComponentPro.Word.FieldType.FieldExpression) || (fieldInfo.c_RJA == ComponentPro.Word.FieldType.FieldFormula))
         {

@@ -11,7 +11,7 @@ internal class c_ADB : c_ZCB
     internal c_ADB(c_BDB writer)
         : base(writer)
     {
-        c_Z1M = c_RDB.G;
+        c_Z1M = StoryType.G;
     }
 
     internal void c_XUW(int position)
@@ -26,12 +26,12 @@ internal class c_ADB : c_ZCB
     }
 
     /// <summary>
-    /// This matches the text box version but registers under c_RDB.C, tracks the c_L85 length, and
+    /// This matches the text box version but registers under StoryType.C, tracks the c_L85 length, and
     /// leaves the final record's c_A66 at its default.
     /// </summary>
     protected override void c_NO8(bool isLast, int position)
     {
-        c_G7A cpRecord = new c_G7A();
+        TextBoxEntry cpRecord = new TextBoxEntry();
         c_D4A tbfRecord = new c_D4A();
         //增加CP记录
         cpRecord.c_X56 = 1;
@@ -47,7 +47,7 @@ internal class c_ADB : c_ZCB
             tbfRecord.c_DT5 = -1;
             tbfRecord.c_XFB = 0;
         }
-        c_PE8.c_VGX.c_YMX.c_WC7(c_RDB.C, cpRecord, tbfRecord, c_JO8);
+        c_PE8.c_VGX.c_YMX.c_WC7(StoryType.C, cpRecord, tbfRecord, c_JO8);
 
         c_JO8 = c_PE8.c_V07.c_L85; //设置此索引为下一个CP值的偏移量
         c_KO8++;

@@ -83,7 +83,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
     }
 
 
-    public c_RBB c_JUW(c_RDB documentType)
+    public c_RBB c_JUW(StoryType documentType)
     {
         if (!headerWritten)
         {
@@ -98,17 +98,17 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
 
         switch (documentType)
         {
-            case c_RDB.B:
+            case StoryType.B:
                 return currentSubDocument = new c_VCB(this);
-            case c_RDB.C:
+            case StoryType.C:
                 return currentSubDocument = new c_WCB(this);
-            case c_RDB.E:
+            case StoryType.E:
                 return currentSubDocument = new c_XCB(this);
-            case c_RDB.D:
+            case StoryType.D:
                 return currentSubDocument = new c_YCB(this);
-            case c_RDB.F:
+            case StoryType.F:
                 return currentSubDocument = new c_ZCB(this);
-            case c_RDB.G:
+            case StoryType.G:
                 return currentSubDocument = new c_ADB(this);
         }
        
@@ -189,7 +189,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         {
             if (sign)
             {
-                c_UBB signer = new c_UBB(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.c_V07);
+                DocRc4Encryption signer = new DocRc4Encryption(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.c_V07);
                 signer.c_AMC(signatureInfo);
                 c_LE8.c_WB8(signer.c_D57, signer.c_C57, signer.c_ZCG);
             }
@@ -384,7 +384,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
     protected override void c_NE8()
     {
         base.c_NE8();
-        c_Z1M = c_RDB.A;
+        c_Z1M = StoryType.A;
 
         currentLayout = new c_T5A();
         c_PE8 = new c_JBB(c_LE8);

@@ -68,7 +68,7 @@ internal class c_EYA
     }
 
     /// <summary>The borders of the table sprm 0xD605 (six four-byte borders), empty ones where it is absent.</summary>
-    internal c_EYA(c_W5A properties) : this()
+    internal c_EYA(SprmList properties) : this()
     {
         byte[] data = properties == null ? null : properties.c_HC3(0xd605);
         if (data == null) return;
@@ -213,7 +213,7 @@ internal class c_F7A
         c_KZ3 = new c_C7A[count];
     }
 
-    internal c_F7A(c_W5A properties, int sprmCode) : this(properties == null ? null : properties.c_HC3(sprmCode), sprmCode == 0xC615)
+    internal c_F7A(SprmList properties, int sprmCode) : this(properties == null ? null : properties.c_HC3(sprmCode), sprmCode == 0xC615)
     {
     }
 
@@ -245,7 +245,7 @@ internal class c_F7A
     }
 
     /// <summary>Stores the tab stops as the operand of the sprm (its first byte the operand's length).</summary>
-    internal void c_CBC(c_W5A properties, int sprmCode)
+    internal void c_CBC(SprmList properties, int sprmCode)
     {
         int deleted = c_NZ3 == null ? 0 : c_NZ3.Length;
         byte[] data = new byte[1 + 1 + deleted * 2 + 1 + c_LZ3 * 3];

@@ -96,7 +96,7 @@ internal class c_D8A
       return (uint)(stream.Position - start);
    }
 
-   internal void c_MG7(c_RDB documentType, c_B8A record)
+   internal void c_MG7(StoryType documentType, c_B8A record)
    {
       if (c_T6W == null) { InitializeRecords(); }
       c_W6W();
@@ -181,7 +181,7 @@ internal class c_D8A
       return shape.c_K0W.c_GXA;
    }
 
-   internal int c_BC2(ComponentPro.Word.WordDocument document, c_RDB documentType, int shapeId, int newShapeId)
+   internal int c_BC2(ComponentPro.Word.WordDocument document, StoryType documentType, int shapeId, int newShapeId)
    {
       c_A8A existing = null;
 
@@ -438,11 +438,11 @@ internal class c_D8A
       }
    }
 
-   internal static c_CAB c_OG7(c_RDB documentType)
+   internal static c_CAB c_OG7(StoryType documentType)
    {
       switch (documentType) {
-      case c_RDB.A:return c_CAB.A;
-      case c_RDB.C:return c_CAB.B;
+      case StoryType.A:return c_CAB.A;
+      case StoryType.C:return c_CAB.B;
       default:throw new System.Exception("Windows.Media for " + documentType.ToString() + " document is not available");
     }
 

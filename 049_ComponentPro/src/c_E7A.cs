@@ -45,7 +45,7 @@ internal class c_E7A
     }
 
     /// <summary>The row properties that the sprms hold.</summary>
-    internal c_E7A(c_W5A sprms)
+    internal c_E7A(SprmList sprms)
     {
         c_N43(sprms);
     }
@@ -92,7 +92,7 @@ internal class c_E7A
     }
 
     /// <summary>Reads the row properties from the sprms.</summary>
-    internal void c_N43(c_W5A sprms)
+    internal void c_N43(SprmList sprms)
     {
         if (sprms == null) return;
         byte[] table = sprms.c_HC3(0xD608);
@@ -117,7 +117,7 @@ internal class c_E7A
     }
 
     /// <summary>Reads the positioning of the table from the sprms.</summary>
-    internal void c_NC3(c_W5A sprms)
+    internal void c_NC3(SprmList sprms)
     {
         if (sprms == null) return;
         c_RD1 = (short)sprms.c_TU5(0x940E, (ushort)c_RD1);
@@ -132,7 +132,7 @@ internal class c_E7A
     }
 
     /// <summary>Reads the cell paddings from the sprms: the row's default (0xD634) and each cell's (0xD632, first cell and end cell first).</summary>
-    internal void c_MC3(c_W5A sprms)
+    internal void c_MC3(SprmList sprms)
     {
         if (sprms == null) return;
         foreach (c_Y5A sprm in sprms)
@@ -150,12 +150,12 @@ internal class c_E7A
     }
 
     /// <summary>Writes the row properties into the sprms.</summary>
-    internal void c_O43(c_W5A sprms)
+    internal void c_O43(SprmList sprms)
     {
         c_CBC(sprms);
     }
 
-    internal void c_CBC(c_W5A sprms)
+    internal void c_CBC(SprmList sprms)
     {
         if (sprms == null) return;
         byte[] table = new byte[1 + boundaries.Length * 2 + cells.Length * c_D7A.Size];

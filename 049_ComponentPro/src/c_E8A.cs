@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-internal class c_E8A : c_J7A
+internal class c_E8A : BinaryRecord
 {
    public const int c_KK7 = 16;
    public const int c_MK7 = 36;

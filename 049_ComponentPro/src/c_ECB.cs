@@ -24,7 +24,7 @@ internal class c_ECB : IDisposable
     private readonly bool writing;
     private readonly Stream output;
     private readonly bool ownsOutput;
-    private readonly c_QQ file;
+    private readonly OleCompoundFile file;
     private readonly NativeStorage storage = new NativeStorage();
     private BinaryWriter writer;
 
@@ -51,7 +51,7 @@ internal class c_ECB : IDisposable
         }
         else
         {
-            file = new c_QQ(stream);
+            file = new OleCompoundFile(stream);
             c_D57 = ReadStream(DocumentStreamName) ?? new MemoryStream();
             c_ZCG = ReadStream(DataStreamName) ?? new MemoryStream();
         }
@@ -130,7 +130,7 @@ internal class c_ECB : IDisposable
     {
         if (!writing) return;
         if (writer != null) writer.Flush();
-        c_QQ result = new c_QQ("Root Entry", true);
+        OleCompoundFile result = new OleCompoundFile("Root Entry", true);
         c_ETA root = result.c_YUV;
         WriteStream(root, DocumentStreamName, c_D57);
         WriteStream(root, "1Table", c_C57);

@@ -25,7 +25,7 @@ internal class c_EWA<TKey, TValue> : SortedList<TKey, TValue>
 /// C headers and footers, D comments, E endnotes, F text boxes, G header text boxes; H and M the other parts the
 /// readers name.
 /// </summary>
-internal enum c_RDB
+internal enum StoryType
 {
     A,
     B,

@@ -366,9 +366,9 @@ internal partial class c_EXA {
 		}
 		bool isStyle = false;
 		c_Y5A property = new c_Y5A (9738);
-		c_W5A properties;
+		SprmList properties;
 		if (paragraphFormat.c_CUW == null) {
-			properties = new c_W5A ();
+			properties = new SprmList ();
 			paragraphFormat.c_CUW = properties;
 		}
 		// Marks the format as carrying numbering before the list format is read.

@@ -145,16 +145,16 @@ internal class c_H4A
 
 /// <summary>A section's properties (SEPX): the byte count and the sprms, at the offset the section table gives.</summary>
 [CLSCompliant(false)]
-internal class c_U5A : c_J7A
+internal class c_U5A : BinaryRecord
 {
-    private c_W5A sprms = new c_W5A();
+    private SprmList sprms = new SprmList();
 
     /// <summary>Empty section properties (a section whose descriptor has none).</summary>
     internal c_U5A(bool empty)
     {
     }
 
-    internal c_U5A(c_W5A properties)
+    internal c_U5A(SprmList properties)
     {
         if (properties != null) sprms = properties;
     }
@@ -167,7 +167,7 @@ internal class c_U5A : c_J7A
         if (data.Length > 0) sprms.c_ZCC(data, 0, data.Length);
     }
 
-    internal c_W5A c_NY2 { get { return sprms; } }
+    internal SprmList c_NY2 { get { return sprms; } }
 
     internal override int c_QYB { get { return 2 + sprms.c_QYB; } }
 

@@ -1,6 +1,6 @@
 using System.IO;
 
-internal class c_F8A : c_J7A
+internal class c_F8A : BinaryRecord
 {
    internal int c_YJ7;
    internal int c_LK7;

@@ -14,7 +14,7 @@ internal class c_FDB : TableStream
     internal c_X9A c_OMX { get { return Footnotes; } }
     /// <summary>The endnotes' tables. TableStream's names of the two note tables are the other way round from the
     /// FIB fields they read: its Comments (c_Y7A, two-byte entries at fcPlcfendRef/Txt) holds the endnotes, its
-    /// Endnotes (c_R7A, 30-byte entries at fcPlcfandRef/Txt) the comments.</summary>
+    /// Endnotes (AnnotationTables, 30-byte entries at fcPlcfandRef/Txt) the comments.</summary>
     internal c_Y7A c_QMX { get { return Comments; } }
     /// <summary>The comments' tables (author names, one c_X3A per comment, the commented ranges): the readers and
     /// writers of the comment story ask them by these names. TableStream's own Comments (a c_Y7A, which has no
@@ -22,8 +22,8 @@ internal class c_FDB : TableStream
     internal c_FDB.Annotations c_PFQ { get { if (annotations == null) annotations = new Annotations(); return annotations; } }
     private Annotations annotations;
     internal c_U4A c_MG8 { get { return Fonts; } }
-    internal c_A7A c_JG8 { get { return StyleSheetInfo; } set { StyleSheetInfo = value; } }
-    internal c_Z6A[] c_RG8 { get { return Styles; } set { Styles = value; } }
+    internal StyleSheetInformation c_JG8 { get { return StyleSheetInfo; } set { StyleSheetInfo = value; } }
+    internal StyleDefinition[] c_RG8 { get { return Styles; } set { Styles = value; } }
     internal c_O4A c_Q5W { get { return ReferenceData; } set { ReferenceData = value; } }
     internal c_KNA c_KNA { get { return Lists; } set { Lists = value; } }
     internal c_D8A c_QWW { get { return OfficeArt; } set { OfficeArt = value; } }
@@ -53,11 +53,11 @@ internal class c_FDB : TableStream
             annotations.Write(stream, c_WGX);
     }
     internal void c_GP8(c_LCB styles) { ApplyStyles(styles); }
-    // c_RDB.E is the comment story and c_RDB.D the endnotes' (as the story readers c_QCB and c_RCB set them);
+    // StoryType.E is the comment story and StoryType.D the endnotes' (as the story readers c_QCB and c_RCB set them);
     // TableStream.HasStory answers them from the tables at the matching FIB fields (see c_QMX).
-    internal bool c_KJX(c_RDB story)
+    internal bool c_KJX(StoryType story)
     {
-        if (story == c_RDB.E && annotations != null) return annotations.c_WLC > 0;
+        if (story == StoryType.E && annotations != null) return annotations.c_WLC > 0;
         return HasStory(story);
     }
     internal uint c_L77(uint cp) { return GetFileOffset(cp); }
@@ -65,10 +65,10 @@ internal class c_FDB : TableStream
     internal Encoding c_XH8(long position) { return GetEncoding(position); }
     internal c_A4A[] c_D27() { return GetBookmarks(); }
 
-    internal c_Y3A c_D97 { get { return CharacterBins; } }
-    internal c_Y3A c_F97 { get { return ParagraphBins; } }
-    internal c_S5A c_J77 { get { return Sections; } }
-    internal c_K4A c_B87 { get { return Headers; } }
+    internal BinTable c_D97 { get { return CharacterBins; } }
+    internal BinTable c_F97 { get { return ParagraphBins; } }
+    internal SectionTable c_J77 { get { return Sections; } }
+    internal HeaderStoryTable c_B87 { get { return Headers; } }
     internal c_Z7A c_YMX { get { return TextBoxes; } }
     internal c_Z7A c_CG8 { get { return ExistingTextBoxes; } }
 

@@ -4,17 +4,17 @@ using ComponentPro.Word;
 
 internal class c_GVA : c_ETA, System.IDisposable, c_FVA
 {
-  private c_QQ parentFile;
+  private OleCompoundFile parentFile;
   
   private c_OVA entry;
   
-  private ComponentPro.CompoundFile.DocIO.Net.SortedList<string, c_FVA> items = new ComponentPro.CompoundFile.DocIO.Net.SortedList<string, c_FVA>((System.Collections.Generic.IComparer<string>) new c_UVA());
+  private ComponentPro.CompoundFile.DocIO.Net.SortedList<string, c_FVA> items = new ComponentPro.CompoundFile.DocIO.Net.SortedList<string, c_FVA>((System.Collections.Generic.IComparer<string>) new CompoundFileNameComparer());
   
   private System.Collections.Generic.List<string> storageNames = new System.Collections.Generic.List<string>();
   
   private System.Collections.Generic.List<string> streamNames = new System.Collections.Generic.List<string>();
   
-  public c_GVA(c_QQ parent, string name, int index)
+  public c_GVA(OleCompoundFile parent, string name, int index)
   {
     if (parent == null)
       throw new System.ArgumentNullException("parent");
@@ -23,12 +23,12 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     entry = new c_OVA(name, c_OVA.c_PVA.B, index);
   }
   
-  public c_GVA(c_QQ parentFile, c_OVA entry)
+  public c_GVA(OleCompoundFile parentFile, c_OVA entry)
     : this(parentFile, entry, null)
   {
   }
   
-  private c_GVA(c_QQ parentFile, c_OVA entry, bool[] visited)
+  private c_GVA(OleCompoundFile parentFile, c_OVA entry, bool[] visited)
   {
     if (parentFile == null)
       throw new System.ArgumentNullException("parentFile");
@@ -120,7 +120,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     }
   }
   
-  public c_CTA c_NZQ(string streamName)
+  public CompoundFileStream c_NZQ(string streamName)
   {
     
     // Streams and storages share one name table, so both checks look in the same list.
@@ -138,7 +138,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     return new c_MVA(stream);
   }
   
-  public c_CTA c_ZUV(string streamName)
+  public CompoundFileStream c_ZUV(string streamName)
   {
     c_KVA stream = items[streamName] as c_KVA;
     if (stream != null)
@@ -310,7 +310,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     string[] streams = storageToCopy.c_MVV;
     for (int i = 0, count = streams.Length; i < count; i++)
     {
-      using (c_CTA stream = storageToCopy.c_ZUV(streams[i]))
+      using (CompoundFileStream stream = storageToCopy.c_ZUV(streams[i]))
         target.c_HVV(stream);
     }
     
@@ -327,12 +327,12 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
   /// <summary>
   /// Copies from the start in 32768-byte chunks and restores the source position afterwards.
   /// </summary>
-  public void c_HVV(c_CTA streamToCopy)
+  public void c_HVV(CompoundFileStream streamToCopy)
   {
     if (streamToCopy == null)
       throw new System.ArgumentNullException("streamToCopy");
     
-    c_CTA target = c_NZQ(streamToCopy.c_OZ);
+    CompoundFileStream target = c_NZQ(streamToCopy.c_OZ);
     
     byte[] buffer = new byte[32768];
     long position = streamToCopy.Position;

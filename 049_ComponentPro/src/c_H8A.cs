@@ -3,7 +3,7 @@ using System.IO;
 
 using ComponentPro.Word;
 
-internal abstract class c_H8A : c_J7A
+internal abstract class c_H8A : BinaryRecord
 {
    private int _propertyId;
    private bool _isBlipId;

@@ -23,7 +23,7 @@ internal class c_K5A : GrpprlRecord
     {
     }
 
-    internal c_W5A c_NY2
+    internal SprmList c_NY2
     {
         get { return Grpprl; }
         set { Grpprl = value; }

@@ -20,7 +20,7 @@ internal class c_KBB
     /// </summary>
     /// <param name="header">O header da tabela.</param>
     /// <param name="stream">O stream da tabela atual.</param>
-    internal c_KBB(c_DDB header, Stream stream, c_K4A reference)
+    internal c_KBB(c_DDB header, Stream stream, HeaderStoryTable reference)
     {
         int descriptorLength = header.c_GD6;
         int plcfLength = header.c_ZF6;
@@ -126,7 +126,7 @@ internal class c_KBB
             throw new IOException("Invalid table data range.");
         }
     }
-    private void AdjustOffsets(c_K4A reference, c_DDB header, Stream stream)
+    private void AdjustOffsets(HeaderStoryTable reference, c_DDB header, Stream stream)
     {
         if (header.c_G85 > 0 && reference != null)
         {
@@ -138,7 +138,7 @@ internal class c_KBB
         }
     }
 
-    private bool UpdateOffsets(c_K4A reference, c_DDB header)
+    private bool UpdateOffsets(HeaderStoryTable reference, c_DDB header)
     {
         bool updated = false;
         if (header.c_G85 > 0 && reference != null)

@@ -200,7 +200,7 @@ internal class c_G4A : c_J4A
         c_MTW = styleSheet;
     }
 
-    internal c_G4A(c_W5A sprms, c_LCB styleSheet) : this(styleSheet)
+    internal c_G4A(SprmList sprms, c_LCB styleSheet) : this(styleSheet)
     {
         if (sprms != null) c_NY2 = sprms;
     }
@@ -209,7 +209,7 @@ internal class c_G4A : c_J4A
     {
     }
 
-    internal c_W5A c_CUW { get { return c_NY2; } }
+    internal SprmList c_CUW { get { return c_NY2; } }
 
     internal c_J4A c_J4A { get { return this; } }
 
@@ -221,7 +221,7 @@ internal class c_G4A : c_J4A
     {
         c_J4A result = new c_J4A();
         result.c_NY2 = c_NY2;
-        c_W5A next = new c_W5A();
+        SprmList next = new SprmList();
         if (c_NTW)
         {
             byte[] data = new byte[c_NY2.c_QYB];

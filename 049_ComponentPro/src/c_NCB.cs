@@ -34,7 +34,7 @@ internal abstract class c_NCB : c_HCB, c_NBB, c_MBB
         c_NE8();
     }
 
-	public c_RDB c_RJA
+	public StoryType c_RJA
 	{
 		get
 		{
@@ -42,7 +42,7 @@ internal abstract class c_NCB : c_HCB, c_NBB, c_MBB
 		}
 	}
 
-	public override c_Q4A c_WEX()
+	public override FieldCharacter c_WEX()
 	{
         int index = c_BG8(c_QE8.c_Q87, 1);
 
@@ -97,7 +97,7 @@ internal abstract class c_NCB : c_HCB, c_NBB, c_MBB
     {
         advancedToNext = false;
         base.c_GG8(position);
-        if (c_Z1M == c_RDB.C)
+        if (c_Z1M == StoryType.C)
         {
             if (((c_YBB)c_QE8).c_D87(position, c_JN8))
             {

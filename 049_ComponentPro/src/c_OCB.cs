@@ -10,7 +10,7 @@ internal class c_OCB : c_NCB
 	public c_OCB(c_GCB context)
         : base(context)
     {
-        c_Z1M = c_RDB.C;
+        c_Z1M = StoryType.C;
     }
 
     public override void c_YXB()

@@ -48,7 +48,7 @@ internal class c_PCB : c_NCB
 
     protected virtual void c_AEC()
     {
-        c_Z1M = c_RDB.B;
+        c_Z1M = StoryType.B;
     }
 
     protected virtual void c_UN8()

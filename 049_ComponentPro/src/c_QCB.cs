@@ -16,7 +16,7 @@ internal class c_QCB : c_NCB
     public c_QCB(c_GCB context)
         : base(context)
     {
-        c_Z1M = c_RDB.E;
+        c_Z1M = StoryType.E;
     }
 
     public c_X3A c_GMX

@@ -8,7 +8,7 @@ using ComponentPro.Word;
 /// field type at a begin, c_KG6 the field is nested in another (bit 0x40) and c_GG6 it has a separator (bit 0x80)
 /// at an end.
 /// </summary>
-internal class c_Q4A
+internal class FieldCharacter
 {
     private const byte NestedFlag = 0x40;
     private const byte SeparatorFlag = 0x80;
@@ -20,9 +20,9 @@ internal class c_Q4A
     // The end's other flags (differ, zombie embed, result dirty or edited, locked, private result), kept as read.
     internal byte OtherFlags;
 
-    internal static c_Q4A Read(byte character, byte value)
+    internal static FieldCharacter Read(byte character, byte value)
     {
-        c_Q4A field = new c_Q4A();
+        FieldCharacter field = new FieldCharacter();
         field.c_MG6 = (byte)(character & 0x1F);
         if (field.c_MG6 == 19)
         {
@@ -54,7 +54,7 @@ internal class c_Q4A
 /// </summary>
 internal class c_R4A
 {
-    private readonly c_EWA<c_RDB, c_EWA<int, c_Q4A>> stories = new c_EWA<c_RDB, c_EWA<int, c_Q4A>>();
+    private readonly c_EWA<StoryType, c_EWA<int, FieldCharacter>> stories = new c_EWA<StoryType, c_EWA<int, FieldCharacter>>();
 
     internal c_R4A()
     {
@@ -65,23 +65,23 @@ internal class c_R4A
     /// </summary>
     internal c_R4A(c_DDB fib, BinaryReader reader)
     {
-        foreach (c_RDB story in Stories)
+        foreach (StoryType story in Stories)
         {
             int length = GetLength(fib, story);
             if (length <= 0)
                 continue;
             if ((length - 4) % 6 != 0)
-                throw new c_S3A("Invalid field table size");
+                throw new InvalidTableException("Invalid field table size");
             int count = (length - 4) / 6;
             reader.BaseStream.Position = GetOffset(fib, story);
             int[] positions = new int[count + 1];
             for (int i = 0; i <= count; i++)
                 positions[i] = reader.ReadInt32();
-            c_EWA<int, c_Q4A> fields = new c_EWA<int, c_Q4A>();
+            c_EWA<int, FieldCharacter> fields = new c_EWA<int, FieldCharacter>();
             for (int i = 0; i < count; i++)
             {
                 byte character = reader.ReadByte();
-                fields[positions[i]] = c_Q4A.Read(character, reader.ReadByte());
+                fields[positions[i]] = FieldCharacter.Read(character, reader.ReadByte());
             }
             stories[story] = fields;
         }
@@ -90,30 +90,30 @@ internal class c_R4A
     /// <summary>
     /// Gets a story's field characters by position, or null when it has none.
     /// </summary>
-    internal c_EWA<int, c_Q4A> c_CH6(c_RDB story)
+    internal c_EWA<int, FieldCharacter> c_CH6(StoryType story)
     {
-        c_EWA<int, c_Q4A> fields;
+        c_EWA<int, FieldCharacter> fields;
         return stories.TryGetValue(story, out fields) ? fields : null;
     }
 
     /// <summary>
     /// Gets the field character at a position of a story, or null.
     /// </summary>
-    internal c_Q4A c_FH6(c_RDB story, int position)
+    internal FieldCharacter c_FH6(StoryType story, int position)
     {
-        c_EWA<int, c_Q4A> fields = c_CH6(story);
-        c_Q4A field;
+        c_EWA<int, FieldCharacter> fields = c_CH6(story);
+        FieldCharacter field;
         return fields != null && fields.TryGetValue(position, out field) ? field : null;
     }
 
     /// <summary>
     /// Sets the field character at a position of a story.
     /// </summary>
-    internal void c_BH6(c_RDB story, c_Q4A field, int position)
+    internal void c_BH6(StoryType story, FieldCharacter field, int position)
     {
-        c_EWA<int, c_Q4A> fields = c_CH6(story);
+        c_EWA<int, FieldCharacter> fields = c_CH6(story);
         if (fields == null)
-            stories[story] = fields = new c_EWA<int, c_Q4A>();
+            stories[story] = fields = new c_EWA<int, FieldCharacter>();
         fields[position] = field;
     }
 
@@ -124,16 +124,16 @@ internal class c_R4A
     internal void c_FOB(Stream stream, c_DDB fib, int textEnd)
     {
         BinaryWriter writer = new BinaryWriter(stream);
-        foreach (c_RDB story in Stories)
+        foreach (StoryType story in Stories)
         {
-            c_EWA<int, c_Q4A> fields = c_CH6(story);
+            c_EWA<int, FieldCharacter> fields = c_CH6(story);
             int start = (int)stream.Position;
             if (fields != null && fields.Count > 0)
             {
                 foreach (int position in fields.Keys)
                     writer.Write(position);
                 writer.Write(textEnd);
-                foreach (c_Q4A field in fields.Values)
+                foreach (FieldCharacter field in fields.Values)
                     field.Write(writer);
                 writer.Flush();
             }
@@ -141,46 +141,46 @@ internal class c_R4A
         }
     }
 
-    private static readonly c_RDB[] Stories = { c_RDB.A, c_RDB.C, c_RDB.B, c_RDB.D, c_RDB.E, c_RDB.F, c_RDB.G };
+    private static readonly StoryType[] Stories = { StoryType.A, StoryType.C, StoryType.B, StoryType.D, StoryType.E, StoryType.F, StoryType.G };
 
-    private static int GetOffset(c_DDB fib, c_RDB story)
+    private static int GetOffset(c_DDB fib, StoryType story)
     {
         switch (story)
         {
-            case c_RDB.A: return fib.c_QG6;
-            case c_RDB.B: return fib.c_NA6;
-            case c_RDB.C: return fib.c_SG6;
-            case c_RDB.D: return fib.c_PA6;
-            case c_RDB.E: return fib.c_RC6;
-            case c_RDB.F: return fib.c_KD6;
+            case StoryType.A: return fib.c_QG6;
+            case StoryType.B: return fib.c_NA6;
+            case StoryType.C: return fib.c_SG6;
+            case StoryType.D: return fib.c_PA6;
+            case StoryType.E: return fib.c_RC6;
+            case StoryType.F: return fib.c_KD6;
             default: return fib.c_OD6;
         }
     }
 
-    private static int GetLength(c_DDB fib, c_RDB story)
+    private static int GetLength(c_DDB fib, StoryType story)
     {
         switch (story)
         {
-            case c_RDB.A: return fib.c_RG6;
-            case c_RDB.B: return fib.c_OA6;
-            case c_RDB.C: return fib.c_TG6;
-            case c_RDB.D: return fib.c_QA6;
-            case c_RDB.E: return fib.c_SC6;
-            case c_RDB.F: return fib.c_MD6;
+            case StoryType.A: return fib.c_RG6;
+            case StoryType.B: return fib.c_OA6;
+            case StoryType.C: return fib.c_TG6;
+            case StoryType.D: return fib.c_QA6;
+            case StoryType.E: return fib.c_SC6;
+            case StoryType.F: return fib.c_MD6;
             default: return fib.c_PD6;
         }
     }
 
-    private static void SetTable(c_DDB fib, c_RDB story, int offset, int length)
+    private static void SetTable(c_DDB fib, StoryType story, int offset, int length)
     {
         switch (story)
         {
-            case c_RDB.A: fib.c_QG6 = offset; fib.c_RG6 = length; break;
-            case c_RDB.B: fib.c_NA6 = offset; fib.c_OA6 = length; break;
-            case c_RDB.C: fib.c_SG6 = offset; fib.c_TG6 = length; break;
-            case c_RDB.D: fib.c_PA6 = offset; fib.c_QA6 = length; break;
-            case c_RDB.E: fib.c_RC6 = offset; fib.c_SC6 = length; break;
-            case c_RDB.F: fib.c_KD6 = offset; fib.c_MD6 = length; break;
+            case StoryType.A: fib.c_QG6 = offset; fib.c_RG6 = length; break;
+            case StoryType.B: fib.c_NA6 = offset; fib.c_OA6 = length; break;
+            case StoryType.C: fib.c_SG6 = offset; fib.c_TG6 = length; break;
+            case StoryType.D: fib.c_PA6 = offset; fib.c_QA6 = length; break;
+            case StoryType.E: fib.c_RC6 = offset; fib.c_SC6 = length; break;
+            case StoryType.F: fib.c_KD6 = offset; fib.c_MD6 = length; break;
             default: fib.c_OD6 = offset; fib.c_PD6 = length; break;
         }
     }

@@ -18,7 +18,7 @@ internal class c_RCB : c_PCB
 
     protected override void c_AEC()
     {
-        c_Z1M = c_RDB.D;
+        c_Z1M = StoryType.D;
     }
 
     protected override void c_UN8()

@@ -80,7 +80,7 @@ internal static class c_S4A
     }
 
     /// <summary>Whether a .doc field's begin character marks a form field (text input, check box, drop-down).</summary>
-    internal static bool c_HFX(c_Q4A field)
+    internal static bool c_HFX(FieldCharacter field)
     {
         if (field == null)
             return false;

@@ -7,7 +7,7 @@ internal class c_SCB : c_NCB
 	public c_SCB(c_GCB context)
         : base(context)
     {
-        c_Z1M = c_RDB.F;
+        c_Z1M = StoryType.F;
     }
 
     /// <summary>

@@ -14,10 +14,10 @@ internal class c_T5A
     /// <summary>The columns of a section (sprmSCcolumns, sprmSDxaColumns, sprmSDxaColWidth, sprmSDxaColSpacing, sprmSFEvenlySpaced).</summary>
     internal class Columns : List<c_L4A>
     {
-        private readonly c_W5A sprms;
+        private readonly SprmList sprms;
         private bool evenlySpaced = true;
 
-        internal Columns(c_W5A sprms)
+        internal Columns(SprmList sprms)
         {
             this.sprms = sprms;
         }
@@ -83,7 +83,7 @@ internal class c_T5A
         }
     }
 
-    private c_W5A sprms;
+    private SprmList sprms;
 
     internal ushort c_KG1 = 720;
     internal bool c_T5W;
@@ -91,25 +91,25 @@ internal class c_T5A
 
     internal c_T5A()
     {
-        sprms = new c_W5A();
+        sprms = new SprmList();
     }
 
     internal c_T5A(c_U5A properties)
     {
-        sprms = properties == null ? new c_W5A() : properties.c_NY2;
+        sprms = properties == null ? new SprmList() : properties.c_NY2;
     }
 
-    internal c_W5A c_CUW { get { return sprms; } }
+    internal SprmList c_CUW { get { return sprms; } }
 
     /// <summary>Whether the sprm is set.</summary>
     internal bool c_QZ3(int sprmCode) { return sprms.c_S3W(sprmCode); }
 
     /// <summary>A copy of the sprms.</summary>
-    internal c_W5A c_R23()
+    internal SprmList c_R23()
     {
         byte[] data = new byte[sprms.c_QYB];
         sprms.c_CBC(data, 0);
-        c_W5A copy = new c_W5A();
+        SprmList copy = new SprmList();
         if (data.Length > 0) copy.c_ZCC(data, 0, data.Length);
         return copy;
     }

@@ -8,7 +8,7 @@ internal class c_TCB : c_NCB
 	public c_TCB(c_GCB context)
         : base(context)
     {
-        c_Z1M = c_RDB.G;
+        c_Z1M = StoryType.G;
     }
     
 	/// <summary>

@@ -56,7 +56,7 @@ internal class c_U1A
 
                 // Get the 1st range contains the 1st char of match.
                 TextRange oldRange;
-                int oldStart = c_S1A.c_Z84(paragraph, matchIndex + 1, out oldRange);
+                int oldStart = TextSearchHelper.c_Z84(paragraph, matchIndex + 1, out oldRange);
 
                 int oldRangeCursor = oldRange.c_DCX + oldRange.c_EH2;
                 oldRange.c_YWW = false;

@@ -34,20 +34,20 @@ internal class c_U4A
     internal void c_ZCC(Stream stream, int length)
     {
         if (length < 4)
-            throw new c_S3A("Invalid font table size");
+            throw new InvalidTableException("Invalid font table size");
         byte[] data = new byte[length];
         if (stream.Read(data, 0, length) != length)
-            throw new c_S3A("Font table beyond the end of the stream");
+            throw new InvalidTableException("Font table beyond the end of the stream");
         int count = BitConverter.ToUInt16(data, 0);
         fonts = new c_T4A[count];
         int offset = 4;
         for (int i = 0; i < count; i++)
         {
             if (offset >= length)
-                throw new c_S3A("Font table shorter than its count");
+                throw new InvalidTableException("Font table shorter than its count");
             int size = data[offset] + 1;
             if (offset + size > length)
-                throw new c_S3A("Font record beyond the font table");
+                throw new InvalidTableException("Font record beyond the font table");
             fonts[i] = new c_T4A();
             fonts[i].c_ZCC(data, offset, size);
             offset += size;
@@ -103,7 +103,7 @@ internal class c_T4A
     internal void c_ZCC(byte[] data, int offset, int size)
     {
         if (size < FixedSize)
-            throw new c_S3A("Font record too short");
+            throw new InvalidTableException("Font record too short");
         byte flags = data[offset + 1];
         c_DJ6 = flags & 0x03;
         c_XOO = (flags & 0x04) != 0;

@@ -15,7 +15,7 @@ internal class c_WCB : c_UCB
     internal c_WCB(c_BDB writer)
         : base(writer)
     {
-        c_Z1M = c_RDB.C;
+        c_Z1M = StoryType.C;
     }
     internal c_PDB c_PDB
     {

@@ -31,7 +31,7 @@ internal class RedBlackTree : IEnumerable
     {
         // The header is a black sentinel whose links all point at itself, so the empty tree needs
         // no null checks: every loop stops on c_ABW.
-        header = new c_VVA(null, null, null, null, null, c_ZVA.B);
+        header = new RedBlackTreeNode(null, null, null, null, null, RedBlackNodeColor.B);
         header.c_ABW = true;
         header.c_B0D = header.c_YBG = header.c_ZBG = header;
         count = 0;
@@ -54,8 +54,8 @@ internal class RedBlackTree : IEnumerable
     /// </summary>
     public void Add(object key, object value)
     {
-        c_VVA current = header.c_B0D;
-        c_VVA parent = header;
+        RedBlackTreeNode current = header.c_B0D;
+        RedBlackTreeNode parent = header;
         bool goLeft = true;
         while (!current.c_ABW)
         {
@@ -66,7 +66,7 @@ internal class RedBlackTree : IEnumerable
 
         // previous is worked out but never passed on; InsertNode receives only parent and the
         // direction.
-        c_VVA previous = parent;
+        RedBlackTreeNode previous = parent;
         if (goLeft)
         {
             if ((object)parent == (object)GetLeftmost())
@@ -85,22 +85,22 @@ internal class RedBlackTree : IEnumerable
     {
         // LowerBound returns the first node whose key is not less than key, or the header when
         // there is none, so one comparison then settles whether key is present.
-        c_VVA node = LowerBound(key);
+        RedBlackTreeNode node = LowerBound(key);
         return (object)node != (object)header && comparer.Compare(node.c_TZB, key) == 0;
     }
 
     public void Remove(object key)
     {
         // The first node with a matching key is removed; if key is missing nothing is removed.
-        c_VVA node = LowerBound(key);
+        RedBlackTreeNode node = LowerBound(key);
         if (node.c_ABW || comparer.Compare(node.c_TZB, key) != 0)
         {
             return;
         }
 
-        c_VVA child;
-        c_VVA parent;
-        c_VVA other = node;
+        RedBlackTreeNode child;
+        RedBlackTreeNode parent;
+        RedBlackTreeNode other = node;
         if (other.c_YBG.c_ABW)
         {
             child = other.c_ZBG;
@@ -186,27 +186,27 @@ internal class RedBlackTree : IEnumerable
             }
 
             other.c_B0D = node.c_B0D;
-            c_ZVA color = node.c_AXU;
+            RedBlackNodeColor color = node.c_AXU;
             node.c_AXU = other.c_AXU;
             other.c_AXU = color;
         }
 
         // Only removing a black node breaks the equal-black-height rule; removing a red node needs
         // no rebalancing.
-        if (node.c_AXU == c_ZVA.B)
+        if (node.c_AXU == RedBlackNodeColor.B)
         {
             // Deletion fix-up: child carries an extra black; the loop pushes it upward or ends it
             // by recolouring and rotating around the sibling, stopping at the root or at a red
             // node.
-            while ((object)child != (object)header.c_B0D && child.c_AXU == c_ZVA.B)
+            while ((object)child != (object)header.c_B0D && child.c_AXU == RedBlackNodeColor.B)
             {
                 if ((object)child == (object)parent.c_YBG)
                 {
                     other = parent.c_ZBG;
-                    if (other.c_AXU == c_ZVA.A)
+                    if (other.c_AXU == RedBlackNodeColor.A)
                     {
-                        other.c_AXU = c_ZVA.B;
-                        parent.c_AXU = c_ZVA.A;
+                        other.c_AXU = RedBlackNodeColor.B;
+                        parent.c_AXU = RedBlackNodeColor.A;
                         RotateLeft(parent);
                         other = parent.c_ZBG;
                     }
@@ -217,24 +217,24 @@ internal class RedBlackTree : IEnumerable
                     {
                         child = parent;
                     }
-                    else if (other.c_YBG.c_AXU == c_ZVA.B && other.c_ZBG.c_AXU == c_ZVA.B)
+                    else if (other.c_YBG.c_AXU == RedBlackNodeColor.B && other.c_ZBG.c_AXU == RedBlackNodeColor.B)
                     {
-                        other.c_AXU = c_ZVA.A;
+                        other.c_AXU = RedBlackNodeColor.A;
                         child = parent;
                     }
                     else
                     {
-                        if (other.c_ZBG.c_AXU == c_ZVA.B)
+                        if (other.c_ZBG.c_AXU == RedBlackNodeColor.B)
                         {
-                            other.c_YBG.c_AXU = c_ZVA.B;
-                            other.c_AXU = c_ZVA.A;
+                            other.c_YBG.c_AXU = RedBlackNodeColor.B;
+                            other.c_AXU = RedBlackNodeColor.A;
                             RotateRight(other);
                             other = parent.c_ZBG;
                         }
 
                         other.c_AXU = parent.c_AXU;
-                        parent.c_AXU = c_ZVA.B;
-                        other.c_ZBG.c_AXU = c_ZVA.B;
+                        parent.c_AXU = RedBlackNodeColor.B;
+                        other.c_ZBG.c_AXU = RedBlackNodeColor.B;
                         RotateLeft(parent);
                         break;
                     }
@@ -242,10 +242,10 @@ internal class RedBlackTree : IEnumerable
                 else
                 {
                     other = parent.c_YBG;
-                    if (other.c_AXU == c_ZVA.A)
+                    if (other.c_AXU == RedBlackNodeColor.A)
                     {
-                        other.c_AXU = c_ZVA.B;
-                        parent.c_AXU = c_ZVA.A;
+                        other.c_AXU = RedBlackNodeColor.B;
+                        parent.c_AXU = RedBlackNodeColor.A;
                         RotateRight(parent);
                         other = parent.c_YBG;
                     }
@@ -254,24 +254,24 @@ internal class RedBlackTree : IEnumerable
                     {
                         child = parent;
                     }
-                    else if (other.c_ZBG.c_AXU == c_ZVA.B && other.c_YBG.c_AXU == c_ZVA.B)
+                    else if (other.c_ZBG.c_AXU == RedBlackNodeColor.B && other.c_YBG.c_AXU == RedBlackNodeColor.B)
                     {
-                        other.c_AXU = c_ZVA.A;
+                        other.c_AXU = RedBlackNodeColor.A;
                         child = parent;
                     }
                     else
                     {
-                        if (other.c_YBG.c_AXU == c_ZVA.B)
+                        if (other.c_YBG.c_AXU == RedBlackNodeColor.B)
                         {
-                            other.c_ZBG.c_AXU = c_ZVA.B;
-                            other.c_AXU = c_ZVA.A;
+                            other.c_ZBG.c_AXU = RedBlackNodeColor.B;
+                            other.c_AXU = RedBlackNodeColor.A;
                             RotateLeft(other);
                             other = parent.c_YBG;
                         }
 
                         other.c_AXU = parent.c_AXU;
-                        parent.c_AXU = c_ZVA.B;
-                        other.c_YBG.c_AXU = c_ZVA.B;
+                        parent.c_AXU = RedBlackNodeColor.B;
+                        other.c_YBG.c_AXU = RedBlackNodeColor.B;
                         RotateRight(parent);
                         break;
                     }
@@ -280,7 +280,7 @@ internal class RedBlackTree : IEnumerable
                 parent = child.c_B0D;
             }
 
-            child.c_AXU = c_ZVA.B;
+            child.c_AXU = RedBlackNodeColor.B;
         }
 
         // Guard keeps count from going below zero.
@@ -292,12 +292,12 @@ internal class RedBlackTree : IEnumerable
         return;
     }
 
-    private c_VVA GetLeftmost()
+    private RedBlackTreeNode GetLeftmost()
     {
         return header.c_YBG;
     }
 
-    public static c_VVA Minimum(c_VVA node)
+    public static RedBlackTreeNode Minimum(RedBlackTreeNode node)
     {
         while (!node.c_YBG.c_ABW)
         {
@@ -307,7 +307,7 @@ internal class RedBlackTree : IEnumerable
         return node;
     }
 
-    public static c_VVA Maximum(c_VVA node)
+    public static RedBlackTreeNode Maximum(RedBlackTreeNode node)
     {
         while (!node.c_ZBG.c_ABW)
         {
@@ -317,7 +317,7 @@ internal class RedBlackTree : IEnumerable
         return node;
     }
 
-    public static c_VVA Successor(c_VVA node)
+    public static RedBlackTreeNode Successor(RedBlackTreeNode node)
     {
         if (node == null)
         {
@@ -337,7 +337,7 @@ internal class RedBlackTree : IEnumerable
         }
         else
         {
-            c_VVA parent = node.c_B0D;
+            RedBlackTreeNode parent = node.c_B0D;
             while (!parent.c_ABW && (object)node == (object)parent.c_ZBG)
             {
                 node = parent;
@@ -350,7 +350,7 @@ internal class RedBlackTree : IEnumerable
         return node;
     }
 
-    public static c_VVA Predecessor(c_VVA node)
+    public static RedBlackTreeNode Predecessor(RedBlackTreeNode node)
     {
         if (node == null)
         {
@@ -365,7 +365,7 @@ internal class RedBlackTree : IEnumerable
             }
             else
             {
-                c_VVA parent = node.c_B0D;
+                RedBlackTreeNode parent = node.c_B0D;
                 while (!parent.c_ABW && (object)node == (object)parent.c_YBG)
                 {
                     node = parent;
@@ -390,10 +390,10 @@ internal class RedBlackTree : IEnumerable
         return node;
     }
 
-    protected c_VVA LowerBound(object key)
+    protected RedBlackTreeNode LowerBound(object key)
     {
-        c_VVA current = header.c_B0D;
-        c_VVA result = header;
+        RedBlackTreeNode current = header.c_B0D;
+        RedBlackTreeNode result = header;
         while (!current.c_ABW)
         {
             if (comparer.Compare(current.c_TZB, key) < 0)
@@ -410,10 +410,10 @@ internal class RedBlackTree : IEnumerable
         return result;
     }
 
-    protected c_VVA UpperBound(object key)
+    protected RedBlackTreeNode UpperBound(object key)
     {
-        c_VVA current = header.c_B0D;
-        c_VVA result = header;
+        RedBlackTreeNode current = header.c_B0D;
+        RedBlackTreeNode result = header;
         while (!current.c_ABW)
         {
             if (comparer.Compare(key, current.c_TZB) < 0)
@@ -434,7 +434,7 @@ internal class RedBlackTree : IEnumerable
     {
         get
         {
-            c_VVA node = LowerBound(key);
+            RedBlackTreeNode node = LowerBound(key);
             // A miss compares the header's key against key; the getter returns null both for a
             // missing key and for a stored null value.
             if (comparer.Compare(node.c_TZB, key) == 0)
@@ -447,7 +447,7 @@ internal class RedBlackTree : IEnumerable
 
         set
         {
-            c_VVA node = LowerBound(key);
+            RedBlackTreeNode node = LowerBound(key);
             // Replaces the value of the first matching entry in place; otherwise inserts a new
             // entry.
             if (node.c_ABW || comparer.Compare(node.c_TZB, key) != 0)
@@ -463,9 +463,9 @@ internal class RedBlackTree : IEnumerable
         }
     }
 
-    protected void RotateLeft(c_VVA node)
+    protected void RotateLeft(RedBlackTreeNode node)
     {
-        c_VVA pivot = node.c_ZBG;
+        RedBlackTreeNode pivot = node.c_ZBG;
         node.c_ZBG = pivot.c_YBG;
         if (!pivot.c_YBG.c_ABW)
         {
@@ -493,9 +493,9 @@ internal class RedBlackTree : IEnumerable
         return;
     }
 
-    protected void RotateRight(c_VVA node)
+    protected void RotateRight(RedBlackTreeNode node)
     {
-        c_VVA pivot = node.c_YBG;
+        RedBlackTreeNode pivot = node.c_YBG;
         node.c_YBG = pivot.c_ZBG;
         if (!pivot.c_ZBG.c_ABW)
         {
@@ -521,9 +521,9 @@ internal class RedBlackTree : IEnumerable
         return;
     }
 
-    protected void EraseSubtree(c_VVA node)
+    protected void EraseSubtree(RedBlackTreeNode node)
     {
-        c_VVA current = node;
+        RedBlackTreeNode current = node;
         while (!current.c_ABW)
         {
             EraseSubtree(current.c_ZBG);
@@ -534,11 +534,11 @@ internal class RedBlackTree : IEnumerable
         return;
     }
 
-    protected void InsertNode(bool insertLeft, c_VVA parent, object key, object value)
+    protected void InsertNode(bool insertLeft, RedBlackTreeNode parent, object key, object value)
     {
         // A new node starts with both children set to the header, so it is a leaf; it is assumed
-        // to start red (c_ZVA.A) for the fix-up below to hold.
-        c_VVA newNode = new c_VVA(header, parent, header, key, value);
+        // to start red (RedBlackNodeColor.A) for the fix-up below to hold.
+        RedBlackTreeNode newNode = new RedBlackTreeNode(header, parent, header, key, value);
         count++;
         if ((object)parent == (object)header)
         {
@@ -561,19 +561,19 @@ internal class RedBlackTree : IEnumerable
             }
         }
 
-        c_VVA current = newNode;
+        RedBlackTreeNode current = newNode;
         // Insertion fix-up: repeats while a red node has a red parent. A red uncle is recoloured
         // and the check moves up two levels; a black uncle ends it with one or two rotations.
-        while (current.c_B0D.c_AXU == c_ZVA.A)
+        while (current.c_B0D.c_AXU == RedBlackNodeColor.A)
         {
             if ((object)current.c_B0D == (object)(current.c_B0D.c_B0D.c_YBG))
             {
                 parent = current.c_B0D.c_B0D.c_ZBG;
-                if (parent.c_AXU == c_ZVA.A)
+                if (parent.c_AXU == RedBlackNodeColor.A)
                 {
-                    current.c_B0D.c_AXU = c_ZVA.B;
-                    parent.c_AXU = c_ZVA.B;
-                    current.c_B0D.c_B0D.c_AXU = c_ZVA.A;
+                    current.c_B0D.c_AXU = RedBlackNodeColor.B;
+                    parent.c_AXU = RedBlackNodeColor.B;
+                    current.c_B0D.c_B0D.c_AXU = RedBlackNodeColor.A;
                     current = current.c_B0D.c_B0D;
                 }
                 else
@@ -584,19 +584,19 @@ internal class RedBlackTree : IEnumerable
                         RotateLeft(current);
                     }
 
-                    current.c_B0D.c_AXU = c_ZVA.B;
-                    current.c_B0D.c_B0D.c_AXU = c_ZVA.A;
+                    current.c_B0D.c_AXU = RedBlackNodeColor.B;
+                    current.c_B0D.c_B0D.c_AXU = RedBlackNodeColor.A;
                     RotateRight(current.c_B0D.c_B0D);
                 }
             }
             else
             {
                 parent = current.c_B0D.c_B0D.c_YBG;
-                if (parent.c_AXU == c_ZVA.A)
+                if (parent.c_AXU == RedBlackNodeColor.A)
                 {
-                    current.c_B0D.c_AXU = c_ZVA.B;
-                    parent.c_AXU = c_ZVA.B;
-                    current.c_B0D.c_B0D.c_AXU = c_ZVA.A;
+                    current.c_B0D.c_AXU = RedBlackNodeColor.B;
+                    parent.c_AXU = RedBlackNodeColor.B;
+                    current.c_B0D.c_B0D.c_AXU = RedBlackNodeColor.A;
                     current = current.c_B0D.c_B0D;
                 }
                 else
@@ -607,15 +607,15 @@ internal class RedBlackTree : IEnumerable
                         RotateRight(current);
                     }
 
-                    current.c_B0D.c_AXU = c_ZVA.B;
-                    current.c_B0D.c_B0D.c_AXU = c_ZVA.A;
+                    current.c_B0D.c_AXU = RedBlackNodeColor.B;
+                    current.c_B0D.c_B0D.c_AXU = RedBlackNodeColor.A;
                     RotateLeft(current.c_B0D.c_B0D);
                 }
             }
         }
 
         // The root is always made black, which also covers recolouring that reached the top.
-        header.c_B0D.c_AXU = c_ZVA.B;
+        header.c_B0D.c_AXU = RedBlackNodeColor.B;
         return;
     }
 
@@ -626,9 +626,9 @@ internal class RedBlackTree : IEnumerable
         return new RedBlackTreeEnumerator(header.c_YBG);
     }
 
-    c_VVA header;
+    RedBlackTreeNode header;
     int count;
-    public c_VVA Header
+    public RedBlackTreeNode Header
     {
         get
         {
@@ -644,7 +644,7 @@ internal class RedBlackTree : IEnumerable
         }
     }
 
-    internal delegate void NodeVisitor(c_VVA node);
+    internal delegate void NodeVisitor(RedBlackTreeNode node);
     internal void Traverse(NodeVisitor visitor)
     {
         Traverse(header.c_B0D, visitor);
@@ -654,7 +654,7 @@ internal class RedBlackTree : IEnumerable
     /// Pre-order walk of the real nodes starting at the root; it returns at once on reaching the
     /// header, which stands for every empty child and for the root of an empty tree.
     /// </summary>
-    void Traverse(c_VVA node, NodeVisitor visitor)
+    void Traverse(RedBlackTreeNode node, NodeVisitor visitor)
     {
         if (node == null)
         {
@@ -680,8 +680,8 @@ internal class RedBlackTree : IEnumerable
 
 internal class RedBlackTreeEnumerator : IEnumerator
 {
-    private c_VVA first;
-    public RedBlackTreeEnumerator(c_VVA parent)
+    private RedBlackTreeNode first;
+    public RedBlackTreeEnumerator(RedBlackTreeNode parent)
     {
         if (parent == null)
         {
@@ -692,7 +692,7 @@ internal class RedBlackTreeEnumerator : IEnumerator
         return;
     }
 
-    public c_VVA Current
+    public RedBlackTreeNode Current
     {
         get
         {
@@ -708,7 +708,7 @@ internal class RedBlackTreeEnumerator : IEnumerator
         }
     }
 
-    c_VVA current;
+    RedBlackTreeNode current;
     public void Reset()
     {
         current = null;

@@ -9,7 +9,7 @@ internal class c_XCB : c_UCB
     internal c_XCB(c_BDB writer)
         : base(writer)
     {
-        c_Z1M = c_RDB.E;
+        c_Z1M = StoryType.E;
     }
     public override void c_JTW()
     {

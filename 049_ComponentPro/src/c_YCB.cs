@@ -9,7 +9,7 @@ internal class c_YCB : c_UCB
     internal c_YCB(c_BDB writer)
         : base(writer)
     {
-        c_Z1M = c_RDB.D;
+        c_Z1M = StoryType.D;
     }
 
     public override void c_FVW()

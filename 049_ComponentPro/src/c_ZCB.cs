@@ -18,7 +18,7 @@ internal class c_ZCB : c_UCB
     internal c_ZCB(c_BDB writer)
         : base(writer)
     {
-        c_Z1M = c_RDB.F;
+        c_Z1M = StoryType.F;
     }
 
 
@@ -64,7 +64,7 @@ internal class c_ZCB : c_UCB
     /// </summary>
     protected virtual void c_NO8(bool isLast, int position)
     {
-        c_G7A cpRecord = new c_G7A();
+        TextBoxEntry cpRecord = new TextBoxEntry();
         c_D4A tbfRecord = new c_D4A();
         //增加CP记录
         cpRecord.c_X56 = 1;
@@ -83,7 +83,7 @@ internal class c_ZCB : c_UCB
             tbfRecord.c_XFB = 0;
             cpRecord.c_A66 = 0;
         }
-        c_PE8.c_VGX.c_YMX.c_WC7(c_RDB.A, cpRecord, tbfRecord, c_JO8);
+        c_PE8.c_VGX.c_YMX.c_WC7(StoryType.A, cpRecord, tbfRecord, c_JO8);
 
         c_JO8 = c_PE8.c_V07.c_M85; //设置此索引为下一个CP值的偏移量
         c_KO8++;

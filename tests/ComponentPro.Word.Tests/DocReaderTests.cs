@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The .doc reader's structures: the compound file a .doc lives in (c_QQ, its root storage c_GVA and streams) and
+    // The .doc reader's structures: the compound file a .doc lives in (OleCompoundFile, its root storage c_GVA and streams) and
     // the file information block (c_DDB) at the start of its WordDocument stream. Data/hello.doc was written by
     // LibreOffice from the text "Hello Word unit." and "Second paragraph.".
     public class DocReaderTests
@@ -32,7 +32,7 @@ namespace ComponentPro.Word.Tests
         }
 
         // The document's text, piece by piece (bit 30 of a piece's offset: 8-bit text at half the offset).
-        internal static string PieceText(c_N5A pieces, byte[] wordDocument)
+        internal static string PieceText(PieceTable pieces, byte[] wordDocument)
         {
             var text = new StringBuilder();
             for (int i = 0; i < pieces.c_EQ5; i++)
@@ -47,12 +47,12 @@ namespace ComponentPro.Word.Tests
             return text.ToString();
         }
 
-        internal static c_N5A ReadPieces(c_DDB fib, byte[] table)
+        internal static PieceTable ReadPieces(c_DDB fib, byte[] table)
         {
             Assert.Equal(2, table[fib.c_LB6]);
             byte[] plc = new byte[BitConverter.ToInt32(table, fib.c_LB6 + 1)];
             Array.Copy(table, fib.c_LB6 + 5, plc, 0, plc.Length);
-            return new c_N5A(plc);
+            return new PieceTable(plc);
         }
 
         // Data/header.doc (LibreOffice, from RTF): body "Body text", header "Head text", footer "Foot text". The header
@@ -61,7 +61,7 @@ namespace ComponentPro.Word.Tests
         public void HeaderTablePlacesTheHeaderAndFooterStories()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "header.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -69,7 +69,7 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream tableStream = new MemoryStream(table);
                 tableStream.Position = fib.c_Y95;
-                c_K4A headers = new c_K4A(tableStream, fib.c_Z95);
+                HeaderStoryTable headers = new HeaderStoryTable(tableStream, fib.c_Z95);
                 string text = PieceText(ReadPieces(fib, table), wordDocument);
                 int headerText = fib.c_E85 + fib.c_F85;
                 Func<int, string> story = i => text.Substring(headerText + headers.c_EZ5[i], headers.c_EZ5[i + 1] - headers.c_EZ5[i]);
@@ -89,7 +89,7 @@ namespace ComponentPro.Word.Tests
         public void ReadsTheFibOfADocFromItsCompoundFile()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 c_ETA root = compound.c_YUV;
                 Assert.Contains("WordDocument", root.c_MVV);
@@ -114,7 +114,7 @@ namespace ComponentPro.Word.Tests
         public void ReadsTheBookmarkTablesThroughTheFib()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "bookmarks.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 c_DDB fib = new c_DDB();
                 using (Stream s = compound.c_YUV.c_ZUV("WordDocument"))
@@ -131,7 +131,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(positions.c_AR5(1), positions.c_DR5(1));
                 // A names table shorter than its count needs is refused.
                 table.Position = fib.c_RS5;
-                Assert.Throws<c_S3A>(() => new c_B4A(table, 8));
+                Assert.Throws<InvalidTableException>(() => new c_B4A(table, 8));
             }
         }
 
@@ -141,7 +141,7 @@ namespace ComponentPro.Word.Tests
         public void PieceTableMapsTheTextAndIsWrittenBackAsTheSameClx()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 c_DDB fib = new c_DDB();
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
@@ -153,7 +153,7 @@ namespace ComponentPro.Word.Tests
                 byte[] plc = new byte[BitConverter.ToInt32(clx, 1)];
                 Array.Copy(clx, 5, plc, 0, plc.Length);
 
-                c_N5A pieces = new c_N5A(plc);
+                PieceTable pieces = new PieceTable(plc);
                 Assert.StartsWith(Text, PieceText(pieces, wordDocument));
                 Assert.Equal(0u, pieces.c_DQ5[0]);
 
@@ -161,7 +161,7 @@ namespace ComponentPro.Word.Tests
                 pieces.c_CBC(written);
                 Assert.Equal(clx, written.ToArray());
                 Assert.Equal(clx.Length, pieces.c_QYB);
-                Assert.Throws<c_S3A>(() => new c_N5A(new byte[10]));
+                Assert.Throws<InvalidTableException>(() => new PieceTable(new byte[10]));
             }
         }
 
@@ -171,7 +171,7 @@ namespace ComponentPro.Word.Tests
         public void BinTablesPointAtTheFormattingPagesOfTheirRuns()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -181,7 +181,7 @@ namespace ComponentPro.Word.Tests
                 {
                     MemoryStream tableStream = new MemoryStream(table);
                     tableStream.Position = place[0];
-                    c_Y3A bins = new c_Y3A(tableStream, place[1]);
+                    BinTable bins = new BinTable(tableStream, place[1]);
                     Assert.True(bins.c_EQ5 > 0);
                     for (int i = 0; i < bins.c_EQ5; i++)
                     {
@@ -195,7 +195,7 @@ namespace ComponentPro.Word.Tests
                     bins.c_CBC(written);
                     Assert.Equal(table.Skip(place[0]).Take(place[1]).ToArray(), written.ToArray());
                 }
-                Assert.Throws<c_S3A>(() => new c_Y3A(new MemoryStream(new byte[10]), 10));
+                Assert.Throws<InvalidTableException>(() => new BinTable(new MemoryStream(new byte[10]), 10));
             }
         }
 
@@ -205,19 +205,19 @@ namespace ComponentPro.Word.Tests
         public void StyleSheetInformationCountsTheStylesThatFillTheStyleSheet()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
                 stream.Position = fib.c_D95;
-                ushort length = c_J7A.c_DEG(stream);
-                c_A7A info = new c_A7A(stream, length);
+                ushort length = BinaryRecord.c_DEG(stream);
+                StyleSheetInformation info = new StyleSheetInformation(stream, length);
                 Assert.True(info.c_D4W > 0);
                 for (int i = 0; i < info.c_D4W; i++)
                 {
-                    int styleLength = c_J7A.c_DEG(stream);
+                    int styleLength = BinaryRecord.c_DEG(stream);
                     stream.Position += styleLength;
                 }
                 Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
@@ -235,7 +235,7 @@ namespace ComponentPro.Word.Tests
         public void FontTableNamesTheFontsTheStyleSheetRefersTo()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
@@ -250,15 +250,15 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(400, serif.c_NCE);
 
                 stream.Position = fib.c_D95;
-                ushort length = c_J7A.c_DEG(stream);
-                c_A7A info = new c_A7A(stream, length);
+                ushort length = BinaryRecord.c_DEG(stream);
+                StyleSheetInformation info = new StyleSheetInformation(stream, length);
                 Assert.Equal("Times New Roman", fonts.c_TJ6[info.c_G06[0]].c_VUN);
 
                 MemoryStream written = new MemoryStream();
                 fonts.c_CBC(written);
                 Assert.Equal(table.Skip(fib.c_GA6).Take(fib.c_HA6).ToArray(), written.ToArray());
                 stream.Position = fib.c_GA6;
-                Assert.Throws<c_S3A>(() => new c_U4A().c_ZCC(stream, 40));
+                Assert.Throws<InvalidTableException>(() => new c_U4A().c_ZCC(stream, 40));
             }
         }
 
@@ -269,7 +269,7 @@ namespace ComponentPro.Word.Tests
         public void FieldTableMarksBeginSeparatorAndEndOfEachField()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "fields.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -278,8 +278,8 @@ namespace ComponentPro.Word.Tests
                 c_R4A fields = new c_R4A(fib, new BinaryReader(new MemoryStream(table)));
                 string text = PieceText(ReadPieces(fib, table), wordDocument);
 
-                var main = fields.c_CH6(c_RDB.A).ToList();
-                Assert.Null(fields.c_CH6(c_RDB.C));
+                var main = fields.c_CH6(StoryType.A).ToList();
+                Assert.Null(fields.c_CH6(StoryType.C));
                 Assert.Equal(new byte[] { 19, 20, 21, 19, 20, 21 }, main.Select(f => f.Value.c_MG6).ToArray());
                 Assert.Equal(FieldType.FieldMergeField, main[0].Value.c_RJA);
                 Assert.Equal(FieldType.FieldPage, main[3].Value.c_RJA);
@@ -288,8 +288,8 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal("Name", text.Substring(main[1].Key + 1, main[2].Key - main[1].Key - 1));
                 Assert.True(main[2].Value.c_GG6);
                 Assert.False(main[2].Value.c_KG6);
-                Assert.Same(main[3].Value, fields.c_FH6(c_RDB.A, main[3].Key));
-                Assert.Null(fields.c_FH6(c_RDB.A, main[3].Key + 1));
+                Assert.Same(main[3].Value, fields.c_FH6(StoryType.A, main[3].Key));
+                Assert.Null(fields.c_FH6(StoryType.A, main[3].Key + 1));
 
                 // Written back with the table's own closing position, the main story's table is the same bytes.
                 int end = BitConverter.ToInt32(table, fib.c_QG6 + main.Count * 4);
@@ -308,7 +308,7 @@ namespace ComponentPro.Word.Tests
         public void SectionTableCoversTheTextAndPointsAtTheSectionProperties()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -316,10 +316,10 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
                 stream.Position = fib.c_O95;
-                c_S5A sections = new c_S5A(stream, fib.c_P95);
+                SectionTable sections = new SectionTable(stream, fib.c_P95);
                 Assert.Equal(1, sections.c_EQ5);
                 Assert.Equal(new[] { 0, fib.c_E85 }, sections.c_EZ5);
-                c_R5A section = sections.c_KZ3[0];
+                SectionDescriptor section = sections.c_KZ3[0];
                 Assert.Equal(0u, section.c_AS6 % 512);
                 short sepxLength = BitConverter.ToInt16(wordDocument, (int)section.c_AS6);
                 Assert.InRange(sepxLength, 1, wordDocument.Length - (int)section.c_AS6 - 2);
@@ -357,7 +357,7 @@ namespace ComponentPro.Word.Tests
             string target = Path.Combine(dir, "rewritten.doc");
             byte[] extra = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
             using (FileStream file = File.OpenRead(source))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 using (Stream s = compound.c_YUV.c_NZQ("Extra"))
                     s.Write(extra, 0, extra.Length);
@@ -366,9 +366,9 @@ namespace ComponentPro.Word.Tests
             }
 
             using (FileStream original = File.OpenRead(source))
-            using (c_QQ before = new c_QQ(original))
+            using (OleCompoundFile before = new OleCompoundFile(original))
             using (FileStream rewritten = File.OpenRead(target))
-            using (c_QQ after = new c_QQ(rewritten))
+            using (OleCompoundFile after = new OleCompoundFile(rewritten))
             {
                 foreach (string name in before.c_YUV.c_MVV)
                     Assert.Equal(ReadStream(before.c_YUV, name), ReadStream(after.c_YUV, name));

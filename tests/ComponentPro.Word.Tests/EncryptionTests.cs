@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The RC4 encryption of a .doc (c_UBB, which the .doc writer encrypts with and the .doc reader decrypts with):
+    // The RC4 encryption of a .doc (DocRc4Encryption, which the .doc writer encrypts with and the .doc reader decrypts with):
     // Data/hello.doc's streams are encrypted the way the writer lays them out (the table stream starting with 52 free
     // bytes for the header, the FIB marked encrypted), then read back with the password, and decrypted by another
     // implementation (msoffcrypto-tool), whose output LibreOffice reads as the same document.
@@ -36,7 +36,7 @@ namespace ComponentPro.Word.Tests
             string tableName;
             c_DDB fib = new c_DDB();
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 main = ReadStream(compound.c_YUV, "WordDocument");
                 fib.c_TYB(new MemoryStream(main));
@@ -56,13 +56,13 @@ namespace ComponentPro.Word.Tests
                 BitConverter.GetBytes((ushort)((BitConverter.ToUInt16(main, 0x0A) | 0x0100) & ~0x8000)).CopyTo(main, 0x0A);
                 BitConverter.GetBytes(52u).CopyTo(main, 0x0E);
 
-                c_UBB encryptor = new c_UBB(new MemoryStream(table), new MemoryStream(main), null, fib);
+                DocRc4Encryption encryptor = new DocRc4Encryption(new MemoryStream(table), new MemoryStream(main), null, fib);
                 encryptor.c_AMC("secret");
                 Assert.Equal(main.Take(68), encryptor.c_D57.ToArray().Take(68));
                 Assert.NotEqual(main.Skip(68), encryptor.c_D57.ToArray().Skip(68));
 
                 // Read back: a wrong password is refused, the right one gives the streams as they were.
-                c_UBB decryptor = new c_UBB(encryptor.c_C57, encryptor.c_D57, null, fib);
+                DocRc4Encryption decryptor = new DocRc4Encryption(encryptor.c_C57, encryptor.c_D57, null, fib);
                 Assert.False(decryptor.c_UHN("Secret"));
                 Assert.True(decryptor.c_UHN("secret"));
                 decryptor.c_CMC();

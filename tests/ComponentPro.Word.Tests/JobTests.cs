@@ -134,7 +134,7 @@ namespace ComponentPro.Word.Tests
             document.Save(decrypted, WordDocumentFormat.Doc);
             document.Close();
             using (FileStream file = File.OpenRead(decrypted))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             using (Stream main = compound.c_YUV.c_ZUV("WordDocument"))
             {
                 c_DDB fib = new c_DDB();

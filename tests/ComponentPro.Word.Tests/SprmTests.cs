@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The sprms (property modifiers) of the .doc format: c_Y5A/Sprm one opcode and operand, c_W5A a run's or
+    // The sprms (property modifiers) of the .doc format: c_Y5A/Sprm one opcode and operand, SprmList a run's or
     // paragraph's list of them (grpprl), c_J4A a run's character properties (CHPX) read from the formatting pages
     // the character bin table points at.
     public class SprmTests
@@ -35,7 +35,7 @@ namespace ComponentPro.Word.Tests
         public void CharacterPropertiesOfEachRunAreReadAsSprmsAndWrittenBack()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -46,7 +46,7 @@ namespace ComponentPro.Word.Tests
                 c_U4A fonts = new c_U4A();
                 fonts.c_ZCC(tableStream, fib.c_HA6);
                 tableStream.Position = fib.c_AA6;
-                c_Y3A bins = new c_Y3A(tableStream, fib.c_BA6);
+                BinTable bins = new BinTable(tableStream, fib.c_BA6);
 
                 var fontNames = new List<string>();
                 int boldRuns = 0;
@@ -94,7 +94,7 @@ namespace ComponentPro.Word.Tests
                 0x08, 0xD6, 0x03, 0x00, 0xAA, 0xBB, // sprmTDefTable: length 3 = 2 operand bytes
                 0x34, 0xC6, 0x02, 0x05, 0x06        // variable: one length byte
             };
-            c_W5A sprms = new c_W5A();
+            SprmList sprms = new SprmList();
             sprms.c_ZCC(grpprl, 0, grpprl.Length);
             Assert.Equal(5, sprms.Count);
             Assert.True(sprms.c_AC3(0x835, false));
@@ -132,14 +132,14 @@ namespace ComponentPro.Word.Tests
         public void SectionPropertiesAreReadAsAGrpprlRecord()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 MemoryStream tableStream = new MemoryStream(ReadStream(compound.c_YUV, fib.c_TE8));
                 tableStream.Position = fib.c_O95;
-                int offset = (int)new c_S5A(tableStream, fib.c_P95).c_KZ3[0].c_AS6;
+                int offset = (int)new SectionTable(tableStream, fib.c_P95).c_KZ3[0].c_AS6;
                 int length = BitConverter.ToUInt16(wordDocument, offset);
                 byte[] sepx = wordDocument.Skip(offset).Take(length + 2).ToArray();
 
@@ -161,7 +161,7 @@ namespace ComponentPro.Word.Tests
         public void FontRecordsAreReadAndWrittenBackOneByOne()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
@@ -190,7 +190,7 @@ namespace ComponentPro.Word.Tests
             }
         }
     
-        // The style sheet of Data/runs.doc read style by style (c_Z6A, each behind its length, after the style sheet
+        // The style sheet of Data/runs.doc read style by style (StyleDefinition, each behind its length, after the style sheet
         // information): the Normal style (identifier 0) is a paragraph style based on none whose paragraph properties
         // carry its own index and whose character properties its 12 pt size; the Heading style is based on Normal and
         // followed by Text Body; every style's base is a style of the sheet; each style is written back as read.
@@ -198,20 +198,20 @@ namespace ComponentPro.Word.Tests
         public void StylesAreReadWithTheirFormattingAndWrittenBack()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
                 stream.Position = fib.c_D95;
-                c_A7A info = new c_A7A(stream, c_J7A.c_DEG(stream));
-                var styles = new List<c_Z6A>();
+                StyleSheetInformation info = new StyleSheetInformation(stream, BinaryRecord.c_DEG(stream));
+                var styles = new List<StyleDefinition>();
                 for (int i = 0; i < info.c_D4W; i++)
                 {
-                    ushort length = c_J7A.c_DEG(stream);
+                    ushort length = BinaryRecord.c_DEG(stream);
                     long start = stream.Position;
-                    c_Z6A style = new c_Z6A(stream, length, info);
+                    StyleDefinition style = new StyleDefinition(stream, length, info);
                     styles.Add(style);
                     if (style.c_TWX == null)
                         continue;
@@ -222,13 +222,13 @@ namespace ComponentPro.Word.Tests
                     Assert.True(style.c_P4W == 0xFFF || style.c_P4W < info.c_D4W);
                 }
                 Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
-                c_Z6A normal = styles[0];
+                StyleDefinition normal = styles[0];
                 Assert.Equal(0, normal.c_OQW);
                 Assert.Equal(c_P7A.A, normal.c_GYE);
                 Assert.Equal(0xFFF, normal.c_P4W);
                 Assert.Equal(0, normal.c_B16.c_AN6);
                 Assert.Equal((ushort)24, normal.c_A16.c_NY2.c_TU5(0x4A43, 0));
-                c_Z6A heading = styles.Single(s => s.c_TWX == "Heading");
+                StyleDefinition heading = styles.Single(s => s.c_TWX == "Heading");
                 Assert.Equal(0, heading.c_P4W);
                 Assert.Equal("Text Body", styles[heading.c_PZ6].c_TWX);
             }
@@ -243,7 +243,7 @@ namespace ComponentPro.Word.Tests
         public void FootnoteTablesPlaceTheReferencesAndTheNotes()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "notes.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -282,7 +282,7 @@ namespace ComponentPro.Word.Tests
         public void AnnotationTablesPlaceTheCommentAndItsAuthor()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -290,7 +290,7 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
 
-                c_R7A comments = new c_R7A(new MemoryStream(table), fib);
+                AnnotationTables comments = new AnnotationTables(new MemoryStream(table), fib);
                 // The one comment and the end.
                 Assert.Equal(2, comments.c_WLC);
                 byte[] references = table.Skip(fib.c_K95).Take(fib.c_M95).ToArray();
@@ -314,7 +314,7 @@ namespace ComponentPro.Word.Tests
         public void CommentTableGivesTheAuthorAndInitials()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -344,7 +344,7 @@ namespace ComponentPro.Word.Tests
         public void FibRecordIsWrittenBackAsRead()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 c_DDB fib = new c_DDB();
@@ -380,7 +380,7 @@ namespace ComponentPro.Word.Tests
         public void TextBoxTablesJoinTheTextBoxToItsShape()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "box.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
@@ -389,7 +389,7 @@ namespace ComponentPro.Word.Tests
                 c_Z7A boxes = new c_Z7A(fib, new MemoryStream(table));
                 Assert.Equal(new[] { 0, 10 }, boxes.c_ZMX.Keys);
                 Assert.Single(boxes.c_QC7);
-                Assert.Equal(boxes.c_QC7.Values[0].c_RZW, boxes.c_CLX(c_RDB.F, 0));
+                Assert.Equal(boxes.c_QC7.Values[0].c_RZW, boxes.c_CLX(StoryType.F, 0));
 
                 byte[] boxTable = table.Skip(fib.c_HD6).Take(fib.c_JD6).ToArray();
                 c_DDB written = new c_DDB();

@@ -307,7 +307,7 @@ namespace ComponentPro.Word
           TextRange range;
           // start+1 looks up the range holding the first replaced character, so a range that ends
           // exactly at start is not picked.
-          int rangeIndex=c_S1A.c_Z84(paragraph,start+1,out range);
+          int rangeIndex=TextSearchHelper.c_Z84(paragraph,start+1,out range);
           int rangeEnd=range.c_DCX+range.c_EH2;
           range.c_YWW=false;
           // If this range already covers the whole match, only its length changes, by delta.

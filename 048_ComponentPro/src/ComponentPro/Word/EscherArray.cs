@@ -278,7 +278,7 @@ namespace ComponentPro.Word
 				e = this.children[c];
 				if (e is EscherContainer) (e as EscherContainer).c_ZNB();
 				else if (e is c_B8A) (e as c_B8A).c_ZNB();
-				else if (e is c_J7A) (e as c_J7A).c_ZNB();
+				else if (e is BinaryRecord) (e as BinaryRecord).c_ZNB();
 			}
 		}
 	}
@@ -426,7 +426,7 @@ namespace ComponentPro.Word
 			return (uint)(stream.Position - pos);
 		}
 
-		internal void AddShape(c_RDB documentPart, c_B8A shape)
+		internal void AddShape(StoryType documentPart, c_B8A shape)
 		{
 			// init drawing_dgg if its not set once
 			if (this.GroupContainer == null) this.CreateDgg();
@@ -527,7 +527,7 @@ namespace ComponentPro.Word
 			return shape.c_K0W.c_GXA;
 		}
 
-		internal int CopyShape(WordDocument wb, c_RDB pt, int ID, int MasterIDNew)
+		internal int CopyShape(WordDocument wb, StoryType pt, int ID, int MasterIDNew)
 		{
 			EscherContainer original = null;
 			if (wb.c_QWW.c_N6W.ContainsKey(MasterIDNew))
@@ -846,13 +846,13 @@ namespace ComponentPro.Word
 			}
 		}
 
-		internal static c_CAB GetDrawingType(c_RDB documentPart)
+		internal static c_CAB GetDrawingType(StoryType documentPart)
 		{
             switch(documentPart)
             {
-                case c_RDB.A:
+                case StoryType.A:
                 return c_CAB.A;
-                case c_RDB.C:
+                case StoryType.C:
                 return c_CAB.B;
                 default:
                 throw new Exception("Windows.Media for " + documentPart.ToString() +" document is not available");
@@ -998,7 +998,7 @@ namespace ComponentPro.Word
 		}
 	}
 
-	internal class EscherBlipHeader : c_J7A
+	internal class EscherBlipHeader : BinaryRecord
 	{
 		public const int UidLength = 16;
 		/// <summary>
@@ -1021,10 +1021,10 @@ namespace ComponentPro.Word
 			BlipTypeWin32 = stream.ReadByte();
 			BlipTypeMac = stream.ReadByte();
 			Uid = this.c_VHE(stream, UidLength);
-			Tag = c_J7A.c_UKE(stream);
-			Size = c_J7A.c_SKE(stream);
-			RefCount = c_J7A.c_SKE(stream);
-			Offset = c_J7A.c_SKE(stream);
+			Tag = BinaryRecord.c_UKE(stream);
+			Size = BinaryRecord.c_SKE(stream);
+			RefCount = BinaryRecord.c_SKE(stream);
+			Offset = BinaryRecord.c_SKE(stream);
 			Usage = stream.ReadByte();
 			NameLength = stream.ReadByte();
 			Unused2 = stream.ReadByte();
@@ -1040,10 +1040,10 @@ namespace ComponentPro.Word
 			stream.WriteByte((byte)BlipTypeMac);
 			stream.Write(Uid, 0, UidLength);
 			// Tag is written as 16 bits, matching the 2-byte read.
-			c_J7A.c_TKE(stream, (short)Tag);
-			c_J7A.c_KRC(stream, Size);
-			c_J7A.c_KRC(stream, RefCount);
-			c_J7A.c_KRC(stream, Offset);
+			BinaryRecord.c_TKE(stream, (short)Tag);
+			BinaryRecord.c_KRC(stream, Size);
+			BinaryRecord.c_KRC(stream, RefCount);
+			BinaryRecord.c_KRC(stream, Offset);
 			stream.WriteByte((byte)Usage);
 			stream.WriteByte((byte)NameLength);
 			stream.WriteByte((byte)Unused2);
@@ -1060,7 +1060,7 @@ namespace ComponentPro.Word
 		}
 	}
 
-	internal class EscherFileIdCluster : c_J7A
+	internal class EscherFileIdCluster : BinaryRecord
 	{
 		internal int DrawingId;
 		internal int ShapeIdCount;
@@ -1077,18 +1077,18 @@ namespace ComponentPro.Word
 
 		internal void Write(Stream stream)
 		{
-			c_J7A.c_KRC(stream, this.DrawingId);
-			c_J7A.c_KRC(stream, this.ShapeIdCount);
+			BinaryRecord.c_KRC(stream, this.DrawingId);
+			BinaryRecord.c_KRC(stream, this.ShapeIdCount);
 		}
 
 		internal void Read(Stream stream)
 		{
-			this.DrawingId = c_J7A.c_SKE(stream);
-			this.ShapeIdCount = c_J7A.c_SKE(stream);
+			this.DrawingId = BinaryRecord.c_SKE(stream);
+			this.ShapeIdCount = BinaryRecord.c_SKE(stream);
 		}
 	}
 
-	internal abstract class EscherProperty : c_J7A
+	internal abstract class EscherProperty : BinaryRecord
 	{
 		private int propertyId;
 		private bool isBlip;
@@ -1121,8 +1121,8 @@ namespace ComponentPro.Word
 			int prop_flags = this.PropertyId;
 			// Bit 0x4000 marks a property whose value refers to a picture.
 			prop_flags |= (this.IsBlip == (bool)true) ? 0x4000 : 0x0000;
-			c_J7A.c_TKE(stream, (short)prop_flags);
-			c_J7A.c_UED(stream, this.value);
+			BinaryRecord.c_TKE(stream, (short)prop_flags);
+			BinaryRecord.c_UED(stream, this.value);
 		}
 
 		internal override EscherProperty Clone()

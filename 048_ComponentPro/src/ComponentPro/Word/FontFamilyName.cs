@@ -7,7 +7,7 @@ using ComponentPro.Word;
 namespace ComponentPro.Word
 {
 	[CLSCompliant(false)]
-	internal class FontFamilyName : c_J7A
+	internal class FontFamilyName : BinaryRecord
 	{
 		/// <summary>
 		/// Font name and alternate name together may hold at most 65 characters.
@@ -21,7 +21,7 @@ namespace ComponentPro.Word
 		byte[] rawName = null;
 		c_L6A header = new c_L6A();
 
-		protected override c_N4A c_DU5
+		protected override FixedSizeStructure c_DU5
 		{
 			get
 			{

@@ -405,7 +405,7 @@ namespace ComponentPro.Word
         private byte[] CreateObjectStorage(string storageName)
         {
             MemoryStream ms = null;
-            c_QQ eo2 = null;
+            OleCompoundFile eo2 = null;
             c_BVA doc = null;
             c_BVA root = null;
             // Without pool bytes, a new document with an empty "ObjectPool" is created. Otherwise
@@ -424,7 +424,7 @@ namespace ComponentPro.Word
             }
             // Builds a one-storage document named storageName, then passes that storage to
             // c_BVA.c_L3V with the pool.
-            eo2 = new c_QQ("Storage", true);
+            eo2 = new OleCompoundFile("Storage", true);
             eo2.c_YUV.c_CVV(storageName);
             eo2.c_NVA.c_O7V[1].c_T7V = c_UAB.c_O4Y(this.c_O2X);
             MemoryStream mms = new MemoryStream();

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// https://docs.microsoft.com/zh-cn/openspecs/office_file_formats/ms-rtf/1781822f-77b2-457b-9e3c-296ce69e23f9
     /// </summary>
     [System.CLSCompliant(false)]
-    internal class c_G8A : c_J7A
+    internal class c_G8A : BinaryRecord
     {
         /// <summary>
         /// Size in bytes of one anchor record on disk: five 4-byte ints, a 2-byte flag word and a

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
 	/// Stores table borders information.
 	/// </summary>
 	[CLSCompliant(false)]
-	internal class TableBorderRecord : c_J7A
+	internal class TableBorderRecord : BinaryRecord
 	{
 		int offsetX = 0;
 		int offsetY = 0;

@@ -2451,7 +2451,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            c_RDB blip = picture.c_AZW ? c_RDB.C : c_RDB.A;
+            StoryType blip = picture.c_AZW ? StoryType.C : StoryType.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {
@@ -2466,7 +2466,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            c_RDB blip = textBox.TextBoxFormat.c_M1W ? c_RDB.C : c_RDB.A;
+            StoryType blip = textBox.TextBoxFormat.c_M1W ? StoryType.C : StoryType.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {
@@ -2480,7 +2480,7 @@ namespace ComponentPro.Word
         private void ImportShape(WordDocument targetDoc, ShapeObject shape)
         {
             int num = shape.c_WDX.c_RZW;
-            c_RDB blip = shape.c_XDX ? c_RDB.C : c_RDB.A;
+            StoryType blip = shape.c_XDX ? StoryType.C : StoryType.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {

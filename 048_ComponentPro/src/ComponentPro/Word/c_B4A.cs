@@ -49,7 +49,7 @@ namespace ComponentPro.Word
             // Each name needs at least its 2-byte length prefix, so a count above (length-6)/2
             // cannot fit.
             if (_count < 0 || (long)_count * 2 > (long)length - headerSize)
-                throw new c_S3A("");
+                throw new InvalidTableException("");
             _names = new List<string>(_count);
             for (i = 0; i < _count; i++)
             {
@@ -58,7 +58,7 @@ namespace ComponentPro.Word
                 // The prefix counts UTF-16 code units, so the name takes charCount*2 bytes. This
                 // is checked before the buffer is allocated.
                 if (charCount < 0 || stream.Position - startPosition + charCount * 2L > length)
-                    throw new c_S3A("");
+                    throw new InvalidTableException("");
                 byte[] nameBytes = new byte[charCount * 2];
                 stream.Read(nameBytes, 0, nameBytes.Length);
                 name = Encoding.Unicode.GetString(nameBytes);
@@ -66,7 +66,7 @@ namespace ComponentPro.Word
             }
             long endPosition = stream.Position;
             if (endPosition - startPosition > length)
-                throw new c_S3A("");
+                throw new InvalidTableException("");
         }
 
         internal c_B4A()

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// Base for records with a header; the length in the header is checked on read and filled in on
     /// write.
     /// </summary>
-    internal abstract class c_B8A : c_J7A
+    internal abstract class c_B8A : BinaryRecord
     {
         #region Property
         c_GAB header;

@@ -12,11 +12,11 @@ using ComponentPro.Word;
 /// </summary>
 internal class c_BVA : Stream
 {
-    private readonly c_QQ file;
+    private readonly OleCompoundFile file;
     private readonly c_ETA storage;
     private readonly Stream stream;
 
-    private c_BVA(c_QQ file, c_ETA storage, Stream stream)
+    private c_BVA(OleCompoundFile file, c_ETA storage, Stream stream)
     {
         this.file = file;
         this.storage = storage;
@@ -24,7 +24,7 @@ internal class c_BVA : Stream
     }
 
     /// <summary>Opens the compound document in the stream.</summary>
-    internal c_BVA(Stream data) : this(new c_QQ(data), null, null)
+    internal c_BVA(Stream data) : this(new OleCompoundFile(data), null, null)
     {
     }
 
@@ -37,7 +37,7 @@ internal class c_BVA : Stream
     /// <summary>A new empty compound document.</summary>
     internal static c_BVA c_CWV()
     {
-        return new c_BVA(new c_QQ("Root Entry", true), null, null);
+        return new c_BVA(new OleCompoundFile("Root Entry", true), null, null);
     }
 
     /// <summary>The storage with the name inside this one.</summary>
@@ -100,7 +100,7 @@ internal class c_BVA : Stream
     internal static void c_L3V(c_BVA source, c_BVA target)
     {
         foreach (string name in source.StreamNames)
-            using (c_CTA data = source.Storage.c_ZUV(name))
+            using (CompoundFileStream data = source.Storage.c_ZUV(name))
                 ((c_HVA)target.AsStorage()).c_HVV(data);
         foreach (string name in source.c_LVV)
             using (c_ETA child = ((c_HVA)source.AsStorage()).c_EVV(name))
@@ -165,11 +165,11 @@ internal class c_TAB
     internal void c_ZCC(c_ETA root)
     {
         if (root.c_BVV(CompObjStreamName))
-            using (c_CTA compObj = root.c_ZUV(CompObjStreamName)) SetKind(new c_PAB(compObj).c_DV7);
+            using (CompoundFileStream compObj = root.c_ZUV(CompObjStreamName)) SetKind(new c_PAB(compObj).c_DV7);
         foreach (string name in new[] { NativeStreamName, "CONTENTS", "Package" })
         {
             if (!root.c_BVV(name)) continue;
-            using (c_CTA data = root.c_ZUV(name)) ReadNative(name, data);
+            using (CompoundFileStream data = root.c_ZUV(name)) ReadNative(name, data);
             break;
         }
     }

@@ -13,14 +13,14 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="name">The name of the part.</param>
         /// <returns>The part.</returns>
-        c_CTA c_NZQ(string name);
+        CompoundFileStream c_NZQ(string name);
 
         /// <summary>
         /// Gets or creates an part.
         /// </summary>
         /// <param name="name">The name of the part.</param>
         /// <returns>The part.</returns>
-        c_CTA c_ZUV(string name);
+        CompoundFileStream c_ZUV(string name);
 
         /// <summary>
         /// Removes a part.
@@ -104,6 +104,6 @@ namespace ComponentPro.Word
         /// Copys all parts and sub containers to another container in the specified part.
         /// </summary>
         /// <param name="part">The part.</param>
-        void c_HVV(c_CTA part);
+        void c_HVV(CompoundFileStream part);
     }
 }

@@ -20,7 +20,7 @@ namespace ComponentPro.Word
 		protected string            c_CH8  = string.Empty;		
 
 		protected c_DCB  c_RE8;
-		protected c_RDB     c_Z1M;
+		protected StoryType     c_Z1M;
 	
 		protected int        c_EG8;
 		protected int        c_FG8;
@@ -237,7 +237,7 @@ namespace ComponentPro.Word
         }
 
 		// The field character at the reading position, read by the story readers from their story's field table.
-		public virtual c_Q4A c_WEX() {
+		public virtual FieldCharacter c_WEX() {
 			return null;
 		}
 
@@ -1000,7 +1000,7 @@ namespace ComponentPro.Word
         private int GetControlLength(int start, int end)
         {
             int length = end - start;
-            c_EWA<int, c_Q4A> plcf = c_PE8.c_VGX.c_R4A.c_CH6(c_Z1M);
+            c_EWA<int, FieldCharacter> plcf = c_PE8.c_VGX.c_R4A.c_CH6(c_Z1M);
             if (plcf != null)
             {
                 int cp = c_BCX;

@@ -54,7 +54,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="index">The index of the section to get. Index starts with 0.</param>
         /// <returns>The related section.</returns>
-        c_NBB c_SKX(c_RDB index);
+        c_NBB c_SKX(StoryType index);
 
         /// <summary>
         /// Accepts all changes.

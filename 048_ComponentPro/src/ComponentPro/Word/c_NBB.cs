@@ -12,7 +12,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the type of the section.
         /// </summary>
-        c_RDB c_RJA { get; }
+        StoryType c_RJA { get; }
 
         /// <summary>
         /// Gets the section properties.

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents the OLE compound object stream
 	/// </summary>
-	internal class c_PAB : c_N4A
+	internal class c_PAB : FixedSizeStructure
 	{
 		/// <summary>
 		/// Size reported by c_QYB while nothing has been parsed yet, so a freshly built object
@@ -41,7 +41,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Creates the object from a stream
 		/// </summary>
-		internal c_PAB(c_CTA stream)
+		internal c_PAB(CompoundFileStream stream)
 		{
 			// The whole stream is read into memory and parsed from offset 0, so the stream is
 			// assumed to be positioned at its start.
@@ -162,19 +162,19 @@ namespace ComponentPro.Word
 			this.header.c_ZCC(buffer, offset);
 			offset += this.header.c_QYB;
 
-			length = c_N4A.c_SKE(buffer, ref offset);
+			length = FixedSizeStructure.c_SKE(buffer, ref offset);
 
 			if (length > 0)
 			{
 				// Lengths come from the data itself, so each one is checked against the bytes left
 				// before they are copied.
 				CheckLength(buffer, offset, length);
-				Byte[] userTypeBytes = c_N4A.c_VHE(buffer, (int)length, ref offset);
+				Byte[] userTypeBytes = FixedSizeStructure.c_VHE(buffer, (int)length, ref offset);
 				this.userType = ascii.GetString(userTypeBytes);
 			}
 			// This four-byte value is read even when the user type was empty, which keeps the
 			// offsets aligned with the layout.
-			uint marker = c_N4A.c_THE(buffer, ref offset);
+			uint marker = FixedSizeStructure.c_THE(buffer, ref offset);
 
 			if (length > 0)
 			{
@@ -182,7 +182,7 @@ namespace ComponentPro.Word
 				// length-prefixed name.
 				if (marker == 0xFFFFFFFF || marker == 0xFFFFFFFE)
 				{
-					Byte[] formatBytes = c_N4A.c_VHE(buffer, 0x04, ref offset);
+					Byte[] formatBytes = FixedSizeStructure.c_VHE(buffer, 0x04, ref offset);
 					this.clipboardFormat = ascii.GetString(formatBytes) ;
 				}
 				else if (marker > MaxClipboardFormatLength)
@@ -191,39 +191,39 @@ namespace ComponentPro.Word
 				}
 			}
 
-			length = c_N4A.c_SKE(buffer, ref offset);
+			length = FixedSizeStructure.c_SKE(buffer, ref offset);
 
 			// A prog id longer than 40 bytes is not read, and its bytes are not skipped, so the
 			// reads that follow start inside that text.
 			if (length > 0 && length <= MaxProgIdLength)
 			{
 				CheckLength(buffer, offset, length);
-				Byte[] progIdBytes = c_N4A.c_VHE(buffer, (int)length, ref offset);
+				Byte[] progIdBytes = FixedSizeStructure.c_VHE(buffer, (int)length, ref offset);
 				this.progId = ascii.GetString(progIdBytes);
 
 			}
 
-			this.unicodeMarker = c_N4A.c_THE(buffer, ref offset);
+			this.unicodeMarker = FixedSizeStructure.c_THE(buffer, ref offset);
 
 			// Streams without the marker keep the Unicode fields as empty strings.
 			if (this.unicodeMarker == UnicodeMarker)
 			{
-				length = c_N4A.c_SKE(buffer, ref offset);
+				length = FixedSizeStructure.c_SKE(buffer, ref offset);
 
 				if (length > 0)
 				{
 					CheckLength(buffer, offset, length);
-					Byte[] unicodeUserTypeBytes = c_N4A.c_VHE(buffer, (int)length, ref offset);
+					Byte[] unicodeUserTypeBytes = FixedSizeStructure.c_VHE(buffer, (int)length, ref offset);
 					this.unicodeUserType = unicode.GetString(unicodeUserTypeBytes);
 				}
 
-				marker = c_N4A.c_THE(buffer, ref offset);
+				marker = FixedSizeStructure.c_THE(buffer, ref offset);
 
 				if (marker > 0)
 				{
 					if (marker == 0xFFFFFFFF || marker == 0xFFFFFFFE)
 					{
-						Byte[] unicodeFormatBytes = c_N4A.c_VHE(buffer, 0x04, ref offset);
+						Byte[] unicodeFormatBytes = FixedSizeStructure.c_VHE(buffer, 0x04, ref offset);
 						this.unicodeClipboardFormat = unicode.GetString(unicodeFormatBytes);
 					}
 					else if (marker > MaxClipboardFormatLength)
@@ -232,12 +232,12 @@ namespace ComponentPro.Word
 					}
 				}
 
-				length = c_N4A.c_SKE(buffer, ref offset);
+				length = FixedSizeStructure.c_SKE(buffer, ref offset);
 
 				if (length > 0 && length <= MaxProgIdLength)
 				{
 					CheckLength(buffer, offset, length);
-					Byte[] unicodeProgIdBytes = c_N4A.c_VHE(buffer, (int)length, ref offset);
+					Byte[] unicodeProgIdBytes = FixedSizeStructure.c_VHE(buffer, (int)length, ref offset);
 					this.unicodeProgId = unicode.GetString(unicodeProgIdBytes);
 
 				}
@@ -275,7 +275,7 @@ namespace ComponentPro.Word
 
 			// The length prefix counts the encoded bytes, and an empty string writes only the
 			// four-byte zero prefix.
-			c_N4A.c_KRC(lengthBytes, ref position, textBytes.Length);
+			FixedSizeStructure.c_KRC(lengthBytes, ref position, textBytes.Length);
 			writer.Write(lengthBytes, 0, lengthBytes.Length);
 			if (textBytes.Length > 0)
 			{
@@ -303,7 +303,7 @@ namespace ComponentPro.Word
 
 		#region CompObjHeader
 
-		class CompObjHeader : c_N4A
+		class CompObjHeader : FixedSizeStructure
 		{
 
 			#region Constants
@@ -347,20 +347,20 @@ namespace ComponentPro.Word
 
 			internal override void c_ZCC(Byte[] buffer, int offset)
 			{
-				this.signature = c_N4A.c_SKE(buffer, ref offset);
-				this.version = c_N4A.c_SKE(buffer, ref offset);
+				this.signature = FixedSizeStructure.c_SKE(buffer, ref offset);
+				this.version = FixedSizeStructure.c_SKE(buffer, ref offset);
 				// The reserved bytes are kept so that Write can return them unchanged.
-				this.reserved = c_N4A.c_VHE(buffer, ReservedSize, ref offset);
+				this.reserved = FixedSizeStructure.c_VHE(buffer, ReservedSize, ref offset);
 			}
 
 			internal override int c_CBC(byte[] buffer, int offset)
 			{
 				// Serializes constant values instead of the fields, and also overwrites the
 				// reserved bytes that Write uses later.
-				c_N4A.c_KRC(buffer, ref offset, -0x1FFFF);
-				c_N4A.c_KRC(buffer, ref offset, 0xA03);
+				FixedSizeStructure.c_KRC(buffer, ref offset, -0x1FFFF);
+				FixedSizeStructure.c_KRC(buffer, ref offset, 0xA03);
 				this.reserved = new Byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0x65, 0xca, 0x1, 0xb8, 0xFC, 0xA1, 0xD0, 0x11, 0x85, 0xad, 0x44, 0x45, 0x53, 0x54, 0, 0 };
-				c_N4A.c_B05(buffer, ref offset, this.reserved);
+				FixedSizeStructure.c_B05(buffer, ref offset, this.reserved);
 				
 
 				return offset;

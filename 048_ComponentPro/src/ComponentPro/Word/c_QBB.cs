@@ -46,7 +46,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="index">The index of the character at which to split the paragraph.</param>
         /// <returns>Split paragraph.</returns>
-        c_RBB c_JUW(c_RDB index);
+        c_RBB c_JUW(StoryType index);
 
         /// <summary>
         /// Adds numbering.

@@ -12,7 +12,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets type of next paragraph.
         /// </summary>
-        c_RDB c_RJA { get; }
+        StoryType c_RJA { get; }
 
         /// <summary>
         /// Accepts all changes made to the paragraph.

@@ -149,14 +149,14 @@ internal class c_R9A : c_B8A
 
     protected override void c_YE7(Stream stream)
     {
-        c_SZW = c_J7A.c_SKE(stream);
-        flags = c_J7A.c_SKE(stream);
+        c_SZW = BinaryRecord.c_SKE(stream);
+        flags = BinaryRecord.c_SKE(stream);
     }
 
     protected override void c_ZE7(Stream stream)
     {
-        c_J7A.c_KRC(stream, c_SZW);
-        c_J7A.c_KRC(stream, flags);
+        BinaryRecord.c_KRC(stream, c_SZW);
+        BinaryRecord.c_KRC(stream, flags);
     }
 
     internal override c_B8A c_HBC()
@@ -201,8 +201,8 @@ internal partial class c_P9A : c_B8A
         long end = stream.Position + c_J5O.c_QYB;
         while (stream.Position + 6 <= end)
         {
-            ushort id = c_J7A.c_DEG(stream);
-            values[(ushort)(id & 0x3FFF)] = c_J7A.c_THE(stream);
+            ushort id = BinaryRecord.c_DEG(stream);
+            values[(ushort)(id & 0x3FFF)] = BinaryRecord.c_THE(stream);
         }
         stream.Position = end;
     }
@@ -211,8 +211,8 @@ internal partial class c_P9A : c_B8A
     {
         foreach (KeyValuePair<ushort, uint> entry in values)
         {
-            c_J7A.c_HDG(stream, entry.Key);
-            c_J7A.c_UED(stream, entry.Value);
+            BinaryRecord.c_HDG(stream, entry.Key);
+            BinaryRecord.c_UED(stream, entry.Value);
         }
     }
 

@@ -2,7 +2,7 @@ using System;
 
 namespace ComponentPro.Word
 {
-	internal class c_SAB : c_N4A
+	internal class c_SAB : FixedSizeStructure
 	{
 		#region Constants
 
@@ -25,7 +25,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Creates the object from a stream
 		/// </summary>
-		internal c_SAB(c_CTA stream)
+		internal c_SAB(CompoundFileStream stream)
 		{
 			Byte[] bytes = new Byte[stream.Length];
 			stream.Read(bytes, 0, bytes.Length);

@@ -529,7 +529,7 @@ namespace ComponentPro.Word
             c_Y5A entry = new c_Y5A(9738);
             if (paragraphFormat.c_CUW == null)
             {
-                paragraphFormat.c_CUW = new c_W5A();
+                paragraphFormat.c_CUW = new SprmList();
             }
             // The entry is added before the list properties are read.
             paragraphFormat.c_CUW.c_JEC(entry);

@@ -11,9 +11,9 @@ namespace ComponentPro.Word
 {
 	#region OleObjectHeader
 
-	internal class OleObjectHeader : c_N4A
+	internal class OleObjectHeader : FixedSizeStructure
 	{
-		class MonikerData : c_N4A
+		class MonikerData : FixedSizeStructure
 		{
 			internal MonikerData(string path)
 			{
@@ -113,7 +113,7 @@ namespace ComponentPro.Word
 			public static extern int GetShortPathName([MarshalAs(UnmanagedType.LPTStr)] string path, [MarshalAs(UnmanagedType.LPTStr)] StringBuilder shortPath, int shortPathLength);
 
 		}
-		class ClassId : c_N4A
+		class ClassId : FixedSizeStructure
 		{
 			internal override int c_QYB
 			{
@@ -169,7 +169,7 @@ namespace ComponentPro.Word
 
 
 
-		internal OleObjectHeader(c_CTA stream)
+		internal OleObjectHeader(CompoundFileStream stream)
 		{
 			byte[] data = new byte[stream.Length];
 			stream.Read(data, 0, data.Length);
@@ -318,7 +318,7 @@ namespace ComponentPro.Word
 			return data.Length;
 		}
 
-		internal void Save(c_CTA stream)
+		internal void Save(CompoundFileStream stream)
 		{
 			int offset = 0;
 			byte[] data = new byte[HeaderSize];
@@ -494,7 +494,7 @@ namespace ComponentPro.Word
 	#endregion
 
 	#region ByteQuad
-	internal class ByteQuad : c_J7A
+	internal class ByteQuad : BinaryRecord
 	{
 		#region Constructors
 

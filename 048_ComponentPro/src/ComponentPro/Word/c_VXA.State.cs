@@ -439,8 +439,8 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_YSY(CharacterFormat paragraphMarkFormat, CharacterFormat cellFormat)
         {
-            c_W5A markRevisions = paragraphMarkFormat.c_NTW;
-            c_W5A cellRevisions = cellFormat == null ? null : cellFormat.c_NTW;
+            SprmList markRevisions = paragraphMarkFormat.c_NTW;
+            SprmList cellRevisions = cellFormat == null ? null : cellFormat.c_NTW;
             if (markRevisions == null || cellRevisions == null)
                 return;
             for (int i = 0, count = cellRevisions.Count; i < count; i++)

@@ -6,7 +6,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// OfficeArtBlip类型PictureData的基类
     /// </summary>
-    internal abstract class c_W7A : c_J7A
+    internal abstract class c_W7A : BinaryRecord
     {
         public c_W7A()
         {

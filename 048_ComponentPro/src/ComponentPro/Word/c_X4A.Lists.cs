@@ -140,7 +140,7 @@ internal class c_C5A
 
     internal c_C5A(Stream stream)
     {
-        c_DV2 = c_J7A.c_SKE(stream);
+        c_DV2 = BinaryRecord.c_SKE(stream);
         c_F73 = (ListNumberType)stream.ReadByte();
         int flags = stream.ReadByte();
         c_Y11 = (ListNumberAlignment)(flags & 3);
@@ -151,8 +151,8 @@ internal class c_C5A
         c_O73 = (flags & 0x80) != 0;
         stream.Read(c_T73, 0, 9);
         c_H73 = (FollowCharacterType)stream.ReadByte();
-        c_N73 = c_J7A.c_SKE(stream);
-        c_J7A.c_SKE(stream);
+        c_N73 = BinaryRecord.c_SKE(stream);
+        BinaryRecord.c_SKE(stream);
         int chpxLength = stream.ReadByte();
         int papxLength = stream.ReadByte();
         c_RestartLimit = (byte)stream.ReadByte();
@@ -163,35 +163,35 @@ internal class c_C5A
         c_R73.c_CUW.c_ZCC(papx, 0, papxLength);
         byte[] chpx = new byte[chpxLength];
         stream.Read(chpx, 0, chpxLength);
-        c_W5A chpSprms = new c_W5A();
+        SprmList chpSprms = new SprmList();
         chpSprms.c_ZCC(chpx, 0, chpxLength);
         c_PW2 = new c_G4A(chpSprms, null);
-        c_P73 = c_J7A.c_YHE(stream);
+        c_P73 = BinaryRecord.c_YHE(stream);
     }
 
     /// <summary>Writes the level as the constructor reads it.</summary>
     internal void c_FOB(Stream stream)
     {
-        c_W5A papx = c_R73 == null ? new c_W5A() : c_R73.c_CUW;
-        c_W5A chpx = c_PW2 == null ? new c_W5A() : c_PW2.c_CUW;
+        SprmList papx = c_R73 == null ? new SprmList() : c_R73.c_CUW;
+        SprmList chpx = c_PW2 == null ? new SprmList() : c_PW2.c_CUW;
         byte[] papxData = new byte[papx.c_QYB];
         papx.c_CBC(papxData, 0);
         byte[] chpxData = new byte[chpx.c_QYB];
         chpx.c_CBC(chpxData, 0);
-        c_J7A.c_KRC(stream, c_DV2);
+        BinaryRecord.c_KRC(stream, c_DV2);
         stream.WriteByte((byte)c_F73);
         int flags = ((int)c_Y11 & 3) | (c_J73 ? 4 : 0) | (c_K73 ? 8 : 0) | (c_L73 ? 0x10 : 0) | (c_G73 ? 0x20 : 0) | (c_O73 ? 0x80 : 0);
         stream.WriteByte((byte)flags);
         stream.Write(c_T73, 0, 9);
         stream.WriteByte((byte)c_H73);
-        c_J7A.c_KRC(stream, c_N73);
-        c_J7A.c_KRC(stream, 0);
+        BinaryRecord.c_KRC(stream, c_N73);
+        BinaryRecord.c_KRC(stream, 0);
         stream.WriteByte((byte)chpxData.Length);
         stream.WriteByte((byte)papxData.Length);
         stream.WriteByte(c_RestartLimit);
         stream.WriteByte(c_Hic);
         stream.Write(papxData, 0, papxData.Length);
         stream.Write(chpxData, 0, chpxData.Length);
-        c_J7A.c_QKW(stream, c_P73);
+        BinaryRecord.c_QKW(stream, c_P73);
     }
 }

@@ -6,7 +6,7 @@ using System.Drawing.Imaging;
 
 namespace ComponentPro.Word
 {
-	internal class ListData : c_J7A
+	internal class ListData : BinaryRecord
 	{
 		private const int LevelCount = 9;
 		private const int NoStyle = 0x0FFF;
@@ -145,7 +145,7 @@ namespace ComponentPro.Word
 		}
 	}
 
-	internal class ListFormatOverride : c_J7A
+	internal class ListFormatOverride : BinaryRecord
 	{
 		int id;
 		int reserved1;
@@ -228,7 +228,7 @@ namespace ComponentPro.Word
 		}
 	}
 
-	internal class ListFormatOverrideLevel : c_J7A
+	internal class ListFormatOverrideLevel : BinaryRecord
 	{
 		internal int StartAt;
 		internal int Level;
@@ -336,7 +336,7 @@ namespace ComponentPro.Word
 	}
 
 	[CLSCompliant(false)]
-	internal partial class FontTable : c_J7A
+	internal partial class FontTable : BinaryRecord
 	{
 		ushort storedCount;
 		ushort fontCount;

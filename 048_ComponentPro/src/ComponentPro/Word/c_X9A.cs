@@ -4,7 +4,7 @@ using System;
 using System.IO;
 
 [CLSCompliant(false)]
-internal class c_X9A : c_Y9A
+internal class c_X9A : NoteTables
 {
     internal int c_QS7
     {

@@ -773,8 +773,8 @@ namespace ComponentPro.Word
     private void c_OTY(CharacterFormat target, CharacterFormat source)
     {
 
-      c_W5A targetProperties = target.c_CUW;
-      c_W5A sourceProperties = source.c_CUW;
+      SprmList targetProperties = target.c_CUW;
+      SprmList sourceProperties = source.c_CUW;
       c_Y5A property = null;
 
       if(sourceProperties == null || targetProperties == null)

@@ -174,9 +174,9 @@ namespace ComponentPro.Word
         /// </summary>
         private Stream c_L4Y(OleObject oleObject)
         {
-            var container = new c_QQ(oleObject.Container);
+            var container = new OleCompoundFile(oleObject.Container);
             var sourceStorage = container.c_YUV.c_EVV("_" + oleObject.OleStorageName);
-            var targetContainer = new c_QQ("_" + oleObject.OleStorageName, true);
+            var targetContainer = new OleCompoundFile("_" + oleObject.OleStorageName, true);
             targetContainer.c_NVA.c_O7V[0].c_T7V = c_UAB.c_O4Y(oleObject.c_O2X);
             for (int i = 0, n = sourceStorage.c_MVV.Length; i < n; i++)
             {

@@ -36,7 +36,7 @@ namespace ComponentPro.Word
         internal c_Z3A(Stream stream, int count, int firstOffset, int firstLength, int limOffset, int limLength)
         {
             if (count < 0 || (long)count * _descriptorSize * 2 + 4 > firstLength || (long)count * sizeof(Int32) > limLength)
-                throw new c_S3A("Invalid bookmark count");
+                throw new InvalidTableException("Invalid bookmark count");
             _count = count;
             _firstDescriptors = new List<c_H6A>(_count);
             _limPositions = new List<int>(_count);
@@ -128,9 +128,9 @@ namespace ComponentPro.Word
                 return;
 
             if (flag)
-                FirstDescriptors[index].c_T33 = (short)(c_J7A.c_D7W(FirstDescriptors[index].c_T33, (int)0X8000, 15, 1));
+                FirstDescriptors[index].c_T33 = (short)(BinaryRecord.c_D7W(FirstDescriptors[index].c_T33, (int)0X8000, 15, 1));
             else
-                FirstDescriptors[index].c_T33 = (short)(c_J7A.c_D7W(FirstDescriptors[index].c_T33, (int)0X8000, 15, 0));
+                FirstDescriptors[index].c_T33 = (short)(BinaryRecord.c_D7W(FirstDescriptors[index].c_T33, (int)0X8000, 15, 0));
         }
 
         internal int c_PR5(int index)
@@ -141,7 +141,7 @@ namespace ComponentPro.Word
         {
             if (FirstDescriptors.Length <= index)
                 return;
-            FirstDescriptors[index].c_T33 = (short)(c_J7A.c_D7W(FirstDescriptors[index].c_T33, 0X7f, value));
+            FirstDescriptors[index].c_T33 = (short)(BinaryRecord.c_D7W(FirstDescriptors[index].c_T33, 0X7f, value));
         }
 
         internal int c_RR5(int index)
@@ -152,7 +152,7 @@ namespace ComponentPro.Word
         {
             if (FirstDescriptors.Length <= index)
                 return;
-            FirstDescriptors[index].c_T33 = (short)(c_J7A.c_D7W(FirstDescriptors[index].c_T33, (int)0X7f00, 8, value));
+            FirstDescriptors[index].c_T33 = (short)(BinaryRecord.c_D7W(FirstDescriptors[index].c_T33, (int)0X7f00, 8, value));
         }
 
         private void ReadLimDescriptors(int offset, Stream stream, int length)
@@ -167,7 +167,7 @@ namespace ComponentPro.Word
             _limPositions.AddRange(values);
             // This is checked after reading, so it reports an overrun but does not prevent it.
             if (stream.Position > offset + (long)length)
-                throw new c_S3A("Too many bytes read for BookmarkLimDescriptor");
+                throw new InvalidTableException("Too many bytes read for BookmarkLimDescriptor");
         }
 
         private void ReadFirstDescriptors(int offset, Stream stream, int length)
@@ -200,7 +200,7 @@ namespace ComponentPro.Word
                 FirstDescriptors[i].c_T33 = (short)words[i * 2 + 1];
             }
             if (stream.Position > offset + (long)length)
-                throw new c_S3A("To many bytes read for BookmarkFirstDescriptor");
+                throw new InvalidTableException("To many bytes read for BookmarkFirstDescriptor");
         }
 
         private void WriteFirstDescriptors(Stream stream, c_DDB fib, int endPosition)

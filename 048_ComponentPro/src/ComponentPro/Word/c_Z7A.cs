@@ -9,12 +9,12 @@ namespace ComponentPro.Word
     /// https://msdn.microsoft.com/en-us/library/dd926369(v=office.12).aspx
     /// </summary>
     [System.CLSCompliant(false)]
-    internal class c_Z7A : c_J7A
+    internal class c_Z7A : BinaryRecord
     {
         Stream documentStream;//文档流
-        c_EWA<c_RDB, c_EWA<int, c_G8A>> shapeAnchors;
-        c_EWA<c_RDB, c_EWA<int, c_G7A>> textBoxes;
-        c_EWA<c_RDB, c_EWA<int, c_D4A>> textBoxBreaks;
+        c_EWA<StoryType, c_EWA<int, c_G8A>> shapeAnchors;
+        c_EWA<StoryType, c_EWA<int, TextBoxEntry>> textBoxes;
+        c_EWA<StoryType, c_EWA<int, c_D4A>> textBoxBreaks;
         int mainLastPosition;
         int headerLastPosition;
         int headerTextBoxEnd;
@@ -23,21 +23,21 @@ namespace ComponentPro.Word
         {
             get
             {
-                if (shapeAnchors.ContainsKey(c_RDB.A))
+                if (shapeAnchors.ContainsKey(StoryType.A))
                 {
-                    return shapeAnchors[c_RDB.A];
+                    return shapeAnchors[StoryType.A];
                 }
                 return null;
             }
         }
 
-        internal c_EWA<int, c_G7A> c_ZMX
+        internal c_EWA<int, TextBoxEntry> c_ZMX
         {
             get
             {
-                if (textBoxes.ContainsKey(c_RDB.A))
+                if (textBoxes.ContainsKey(StoryType.A))
                 {
-                    return textBoxes[c_RDB.A];
+                    return textBoxes[StoryType.A];
                 }
                 return null;
             }
@@ -47,9 +47,9 @@ namespace ComponentPro.Word
         {
             get
             {
-                if (textBoxBreaks.ContainsKey(c_RDB.A))
+                if (textBoxBreaks.ContainsKey(StoryType.A))
                 {
-                    return textBoxBreaks[c_RDB.A];
+                    return textBoxBreaks[StoryType.A];
                 }
                 return null;
             }
@@ -59,21 +59,21 @@ namespace ComponentPro.Word
         {
             get
             {
-                if (shapeAnchors.ContainsKey(c_RDB.C))
+                if (shapeAnchors.ContainsKey(StoryType.C))
                 {
-                    return shapeAnchors[c_RDB.C];
+                    return shapeAnchors[StoryType.C];
                 }
                 return null;
             }
         }
 
-        internal c_EWA<int, c_G7A> c_ELX
+        internal c_EWA<int, TextBoxEntry> c_ELX
         {
             get
             {
-                if (textBoxes.ContainsKey(c_RDB.C))
+                if (textBoxes.ContainsKey(StoryType.C))
                 {
-                    return textBoxes[c_RDB.C];
+                    return textBoxes[StoryType.C];
                 }
                 return null;
             }
@@ -83,9 +83,9 @@ namespace ComponentPro.Word
         {
             get
             {
-                if (textBoxBreaks.ContainsKey(c_RDB.C))
+                if (textBoxBreaks.ContainsKey(StoryType.C))
                 {
-                    return textBoxBreaks[c_RDB.C];
+                    return textBoxBreaks[StoryType.C];
                 }
                 return null;
             }
@@ -115,9 +115,9 @@ namespace ComponentPro.Word
 
         internal c_Z7A()
         {
-            shapeAnchors = new c_EWA<c_RDB, c_EWA<int, c_G8A>>();
-            textBoxBreaks = new c_EWA<c_RDB, c_EWA<int, c_D4A>>();
-            textBoxes = new c_EWA<c_RDB, c_EWA<int, c_G7A>>();
+            shapeAnchors = new c_EWA<StoryType, c_EWA<int, c_G8A>>();
+            textBoxBreaks = new c_EWA<StoryType, c_EWA<int, c_D4A>>();
+            textBoxes = new c_EWA<StoryType, c_EWA<int, TextBoxEntry>>();
         }
 
         #region count
@@ -125,7 +125,7 @@ namespace ComponentPro.Word
         /// Throws if this part already has an anchor at the same position, because keys must be
         /// unique.
         /// </summary>
-        internal void c_VC7(c_G8A anchor, c_RDB documentPart, int position)
+        internal void c_VC7(c_G8A anchor, StoryType documentPart, int position)
         {
             if (!shapeAnchors.ContainsKey(documentPart))
             {
@@ -135,11 +135,11 @@ namespace ComponentPro.Word
             shapeAnchors[documentPart].Add(position, anchor);
         }
 
-        internal void c_WC7(c_RDB documentPart, c_G7A textBox, c_D4A textBoxBreak, int position)
+        internal void c_WC7(StoryType documentPart, TextBoxEntry textBox, c_D4A textBoxBreak, int position)
         {
             if (!textBoxes.ContainsKey(documentPart))
             {
-                c_EWA<int, c_G7A> shps = new c_EWA<int, c_G7A>();
+                c_EWA<int, TextBoxEntry> shps = new c_EWA<int, TextBoxEntry>();
                 textBoxes.Add(documentPart, shps);
             }
             textBoxes[documentPart].Add(position, textBox);
@@ -149,13 +149,13 @@ namespace ComponentPro.Word
                 textBoxBreaks.Add(documentPart, shps);
             }
             textBoxBreaks[documentPart].Add(position, textBoxBreak);
-            if (documentPart == c_RDB.A)
+            if (documentPart == StoryType.A)
             {
                 // The closing position of a table is the last position added plus 3; this assumes
                 // text boxes are added in ascending position order.
                 mainLastPosition = position + 3;
             }
-            if (documentPart == c_RDB.C)
+            if (documentPart == StoryType.C)
             {
                 headerLastPosition = position + 3;
             }
@@ -170,12 +170,12 @@ namespace ComponentPro.Word
         internal void c_TYB(Stream stream, c_DDB fib)
         {
             documentStream = stream;
-            ReadShapeAnchors(c_RDB.A, fib.c_AC6, fib.c_BC6);
-            ReadShapeAnchors(c_RDB.C, fib.c_CC6, fib.c_DC6);
-            ReadTextBoxes(c_RDB.A, fib.c_HD6, fib.c_JD6);
-            ReadTextBoxes(c_RDB.C, fib.c_BD7, fib.c_CD7);
-            ReadTextBoxBreaks(c_RDB.A, fib.c_VE6, fib.c_WE6);
-            ReadTextBoxBreaks(c_RDB.C, fib.c_ED7, fib.c_FD7);
+            ReadShapeAnchors(StoryType.A, fib.c_AC6, fib.c_BC6);
+            ReadShapeAnchors(StoryType.C, fib.c_CC6, fib.c_DC6);
+            ReadTextBoxes(StoryType.A, fib.c_HD6, fib.c_JD6);
+            ReadTextBoxes(StoryType.C, fib.c_BD7, fib.c_CD7);
+            ReadTextBoxBreaks(StoryType.A, fib.c_VE6, fib.c_WE6);
+            ReadTextBoxBreaks(StoryType.C, fib.c_ED7, fib.c_FD7);
         }
         #endregion
 
@@ -219,10 +219,10 @@ namespace ComponentPro.Word
             }
             return 0;
         }
-        internal int c_CLX(c_RDB documentPart, int index)
+        internal int c_CLX(StoryType documentPart, int index)
         {
-            c_G7A textBox;
-            if(documentPart == c_RDB.F)
+            TextBoxEntry textBox;
+            if(documentPart == StoryType.F)
             {
                 textBox = GetTextBox(c_ZMX, index);
             }
@@ -233,13 +233,13 @@ namespace ComponentPro.Word
             // Throws when the index is out of range, because GetTextBox returns null.
             return textBox.c_A66;
         }
-        internal c_G8A c_QD7(c_RDB documentPart,int key)
+        internal c_G8A c_QD7(StoryType documentPart,int key)
         {
             c_EWA<int, c_G8A> anchors = shapeAnchors[documentPart];
             c_G8A anchor = anchors[key];
             return anchor;
         }
-        private void ReadShapeAnchors(c_RDB documentPart, int offset, int length)
+        private void ReadShapeAnchors(StoryType documentPart, int offset, int length)
         {
             documentStream.Position = offset;
             c_EWA<int, c_G8A> shps = new c_EWA<int, c_G8A>();
@@ -258,22 +258,22 @@ namespace ComponentPro.Word
                 }
             }
         }
-        private void ReadTextBoxes(c_RDB documentPart, int offset, int length)
+        private void ReadTextBoxes(StoryType documentPart, int offset, int length)
         {
             if (length > 0)
             {
-                c_EWA<int, c_G7A> items = new c_EWA<int, c_G7A>();
+                c_EWA<int, TextBoxEntry> items = new c_EWA<int, TextBoxEntry>();
                 textBoxes[documentPart] = items;
                 documentStream.Position = offset;
-                int[] shpIds = ReadPositions(c_G7A.c_R56, length);
+                int[] shpIds = ReadPositions(TextBoxEntry.c_R56, length);
                 for (int i = 0; i < shpIds.Length - 1; i++)
                 {
-                    c_G7A textBox = new c_G7A(documentStream);
+                    TextBoxEntry textBox = new TextBoxEntry(documentStream);
                     items.Add(shpIds[i], textBox);
                 }
             }
         }
-        private void ReadTextBoxBreaks(c_RDB documentPart, int offset, int length)
+        private void ReadTextBoxBreaks(StoryType documentPart, int offset, int length)
         {
             if (length > 0)
             {
@@ -375,14 +375,14 @@ namespace ComponentPro.Word
                 obj.c_FOB(documentStream);
             }
         }
-        private void WriteTextBoxTable(c_EWA<int, c_G7A> items, int lastPosition)
+        private void WriteTextBoxTable(c_EWA<int, TextBoxEntry> items, int lastPosition)
         {
             foreach (int key in items.Keys)
             {
                 c_KRC(documentStream, key);
             }
             c_KRC(documentStream, lastPosition);
-            foreach (c_G7A obj in items.Values)
+            foreach (TextBoxEntry obj in items.Values)
             {
                 obj.c_FOB(documentStream);
             }
@@ -401,7 +401,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private c_G7A GetTextBox(c_EWA<int, c_G7A> items, int index)
+        private TextBoxEntry GetTextBox(c_EWA<int, TextBoxEntry> items, int index)
         {
             if (index > items.Count - 1 || index < 0)
             {
@@ -410,7 +410,7 @@ namespace ComponentPro.Word
             return items.Values[index];
         }
 
-        private int GetTextBoxKey(c_EWA<int, c_G7A> items, int index)
+        private int GetTextBoxKey(c_EWA<int, TextBoxEntry> items, int index)
         {
             if (index > items.Count - 1 || index < 0)
             {

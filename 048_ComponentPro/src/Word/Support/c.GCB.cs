@@ -160,22 +160,22 @@ namespace Word.Support {
         /// Creates the reader for one document part and remembers it so c_DG8 and c_LKX can release
         /// it; an unknown part value returns null and leaves the previous part in place.
         /// </summary>
-        public c_NBB c_SKX(c_RDB part) {
+        public c_NBB c_SKX(StoryType part) {
             if (!headerRead) {
                 throw new InvalidOperationException("Call ReadDocumentHeader() before this method");
             }
             switch (part) {
-                case c_RDB.B:
+                case StoryType.B:
                     return currentPart = new c_PCB(this);
-                case c_RDB.C:
+                case StoryType.C:
                     return currentPart = new c_OCB(this);
-                case c_RDB.E:
+                case StoryType.E:
                     return currentPart = new c_QCB(this);
-                case c_RDB.D:
+                case StoryType.D:
                     return currentPart = new c_RCB(this);
-                case c_RDB.F:
+                case StoryType.F:
                     return currentPart = new c_SCB(this);
-                case c_RDB.G:
+                case StoryType.G:
                     return currentPart = new c_TCB(this);
                 default:
                     return null;
@@ -208,7 +208,7 @@ namespace Word.Support {
                 }
                 // With several subscribers, only the return value of the last handler is used.
                 string password = needPassword();
-                c_UBB decryptor = new c_UBB(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.c_V07);
+                DocRc4Encryption decryptor = new DocRc4Encryption(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.c_V07);
                 bool passwordValid = decryptor.c_UHN(password);
                 if (passwordValid) {
                     decryptor.c_CMC();
@@ -573,7 +573,7 @@ namespace Word.Support {
             c_LE8.c_BC8();
         }
 
-        public override c_Q4A c_WEX() {
+        public override FieldCharacter c_WEX() {
             int position = c_BG8(c_QE8.c_T87, 1);
             return c_PE8.c_VGX.c_R4A.c_FH6(c_Z1M, position);
         }
@@ -607,7 +607,7 @@ namespace Word.Support {
             base.c_NE8();
             c_PE8 = new c_JBB(c_LE8);
             c_RE8 = new c_WBB(c_PE8.c_W07);
-            c_Z1M = c_RDB.A;
+            c_Z1M = StoryType.A;
             c_EG8 = 0;
             c_FG8 = 0;
         }
@@ -634,7 +634,7 @@ namespace Word.Support {
 
         private void ReadFontsAndStyles() {
             c_FDB info = c_PE8.c_VGX;
-            c_A7A defaults = info.c_JG8;
+            StyleSheetInformation defaults = info.c_JG8;
             c_T4A[] fonts = info.c_MG8.c_TJ6;
             string[] fontNames = new string[fonts.Length];
             for (int i = 0, count = fontNames.Length; i < count; i++) {
@@ -643,11 +643,11 @@ namespace Word.Support {
             }
             c_MTW.c_OG8();
             c_MTW.c_PG8(fontNames);
-            c_Z6A[] styles = info.c_RG8;
+            StyleDefinition[] styles = info.c_RG8;
             // The first 15 slots are fixed-index styles; only these are replaced in place by
             // index.
             for (int i = 0, count = styles.Length; i < 15 && i < count; i++) {
-                c_Z6A source = styles[i];
+                StyleDefinition source = styles[i];
                 // A character format whose font is 65535 (with c_P4W at 4095) uses the defaults;
                 // all three font slots are taken from c_JG8.
                 if (source.c_A16 != null && source.c_A16.c_QU5 == 65535 && source.c_P4W == 4095) {
@@ -676,7 +676,7 @@ namespace Word.Support {
             // The remaining styles are appended in order starting at c_D4W; empty slots are still
             // added as placeholders so that style indices stay aligned.
             for (int i = c_MTW.c_D4W, count = styles.Length; i < count; i++) {
-                c_Z6A source = styles[i];
+                StyleDefinition source = styles[i];
                 if (source.c_TWX == null) {
                     c_MTW.c_WG8();
                 } else {
@@ -703,7 +703,7 @@ namespace Word.Support {
             info.c_JG8 = null;
         }
 
-        private void ApplyStyleFormatting(c_MCB style, c_Z6A source) {
+        private void ApplyStyleFormatting(c_MCB style, StyleDefinition source) {
             c_G4A characterFormat = new c_G4A(source.c_A16, c_MTW);
             style.c_YG8(characterFormat);
             if (source.c_B16 != null) {

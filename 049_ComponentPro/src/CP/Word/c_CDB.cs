@@ -84,7 +84,7 @@ namespace CP.Word
         /// </summary>
         protected int c_U77;
         protected BinaryWriter c_ZP8;
-        protected c_RDB c_Z1M;
+        protected StoryType c_Z1M;
         #endregion
 
         /// <summary>
@@ -484,19 +484,19 @@ namespace CP.Word
             // The position is taken before c_MQ8 writes the 0x13, so the field-begin record points
             // at that character.
             int position = c_L2W();
-            c_Q4A fieldBegin = c_MQ8(c_S4A.c_JVQ(fieldCode));
+            FieldCharacter fieldBegin = c_MQ8(c_S4A.c_JVQ(fieldCode));
             c_LQ8(fieldBegin, position);
             this.c_BXW(fieldCode);
             this.c_G4A.c_NTW = oldFlag;
             if (closeField)
             {
                 position = c_L2W();
-                c_Q4A separator = c_U1W();
+                FieldCharacter separator = c_U1W();
                 c_LQ8(separator, position);
             }
             // The end record is pushed now and popped by c_QXW, which lets fields nest. Each start
             // must be matched by exactly one c_QXW.
-            c_Q4A fieldEnd = new c_Q4A();
+            FieldCharacter fieldEnd = new FieldCharacter();
             fieldEnd.c_GG6 = closeField;
             this.m_fieldStack.Push(fieldEnd);
         }
@@ -516,7 +516,7 @@ namespace CP.Word
             this.c_G4A.c_NTW = true;
 
             int position = c_L2W();
-            c_Q4A fieldBegin = c_MQ8(field.FieldType);
+            FieldCharacter fieldBegin = c_MQ8(field.FieldType);
             if (field.FieldType == FieldType.FieldUnknown)
                 fieldBegin.c_RJA = (FieldType)field.c_EFX;
             c_LQ8(fieldBegin, position);
@@ -532,10 +532,10 @@ namespace CP.Word
             if (closeField)
             {
                 position = this.c_L2W();
-                c_Q4A separator = this.c_U1W();
+                FieldCharacter separator = this.c_U1W();
                 this.c_LQ8(separator, position);
             }
-            c_Q4A fieldEnd = new c_Q4A();
+            FieldCharacter fieldEnd = new FieldCharacter();
             // Unlike the overload without a field, this always sets c_GG6 to true, whatever the
             // value of closeField.
             fieldEnd.c_GG6 = true;
@@ -548,7 +548,7 @@ namespace CP.Word
         public void c_X1W()
         {
             int position = this.c_L2W();
-            c_Q4A separator = this.c_U1W();
+            FieldCharacter separator = this.c_U1W();
             this.c_LQ8(separator, position);
         }
 
@@ -560,7 +560,7 @@ namespace CP.Word
             // Ignored when no field is open, so an extra call writes nothing.
             if ((this.m_fieldStack.Count > 0))
             {
-                c_Q4A fieldEnd = this.m_fieldStack.Pop();
+                FieldCharacter fieldEnd = this.m_fieldStack.Pop();
                 fieldEnd.c_MG6 = 0x15;
                 // c_KG6 is true when the field is nested inside another field that is still open.
                 fieldEnd.c_KG6 = (this.m_fieldStack.Count != 0);
@@ -630,7 +630,7 @@ namespace CP.Word
             }
 
             int position = c_L2W();
-            c_Q4A fieldBegin = c_MQ8(c_S4A.c_JVQ(fieldCode));
+            FieldCharacter fieldBegin = c_MQ8(c_S4A.c_JVQ(fieldCode));
             c_LQ8(fieldBegin, position);
             c_BXW(fieldCode);
 
@@ -649,7 +649,7 @@ namespace CP.Word
             // Sets c_NTW to true and then straight away back to the saved value. Only the restore
             // has any effect.
             this.c_G4A.c_NTW = oldFlag;
-            c_Q4A fieldEnd = new c_Q4A();
+            FieldCharacter fieldEnd = new FieldCharacter();
             fieldEnd.c_GG6 = locked;
             this.m_fieldStack.Push(fieldEnd);
         }
@@ -906,7 +906,7 @@ namespace CP.Word
             {
                 watermarkData = CreatePictureWatermark(watermark, shape, convertor, resolution);
             }
-            this.c_QWW.c_MG7(c_RDB.C, watermarkData);
+            this.c_QWW.c_MG7(StoryType.C, watermarkData);
 
             int position = c_L2W();
             this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
@@ -914,7 +914,7 @@ namespace CP.Word
             // The value 0x08 after the para chr is used to insert a watermark
             c_EVW(c_QDB.H);
         }
-        private Stack<c_Q4A> m_fieldStack = new Stack<c_Q4A>();
+        private Stack<FieldCharacter> m_fieldStack = new Stack<FieldCharacter>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="c_CDB"/> class.
@@ -1029,9 +1029,9 @@ namespace CP.Word
             }
         }
 
-        protected c_Q4A c_MQ8(FieldType fieldType)
+        protected FieldCharacter c_MQ8(FieldType fieldType)
         {
-            c_Q4A fieldBegin = new c_Q4A();
+            FieldCharacter fieldBegin = new FieldCharacter();
             fieldBegin.c_MG6 = 19;
             if (fieldType == FieldType.FieldShape)
                  fieldBegin.c_RJA = (FieldType)2;
@@ -1040,9 +1040,9 @@ namespace CP.Word
             this.c_EVW(c_QDB.N);
             return fieldBegin;
         }
-        protected c_Q4A c_U1W()
+        protected FieldCharacter c_U1W()
         {
-            c_Q4A separator = new c_Q4A();
+            FieldCharacter separator = new FieldCharacter();
             separator.c_MG6 = 20;
             separator.c_KG6 = (this.m_fieldStack.Count > 1);
             this.c_EVW(c_QDB.O);
@@ -1053,7 +1053,7 @@ namespace CP.Word
             this.c_EVW(c_QDB.P);
         }
 
-        protected void c_LQ8(c_Q4A fieldChar, int position)
+        protected void c_LQ8(FieldCharacter fieldChar, int position)
         {
             this.c_PE8.c_VGX.c_R4A.c_BH6(this.c_Z1M, fieldChar, position);
         }

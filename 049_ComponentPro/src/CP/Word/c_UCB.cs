@@ -23,7 +23,7 @@ namespace CP.Word
         public abstract void c_JTW();
         #region c_PBB Members
 
-        public c_RDB c_RJA
+        public StoryType c_RJA
         {
             get
             {

@@ -12,7 +12,7 @@ namespace CP.Word
         internal c_VCB(c_BDB parent)
             : base(parent)
         {
-            this.c_Z1M = c_RDB.B;
+            this.c_Z1M = StoryType.B;
         }
 
         public override void c_JTW()

@@ -9,9 +9,9 @@ using ComponentPro.Word;
 
 namespace ComponentPro.IO
 {
-    internal class c_KVA : c_CTA, c_FVA
+    internal class c_KVA : CompoundFileStream, c_FVA
     {
-        private c_QQ _file;
+        private OleCompoundFile _file;
         private c_OVA _entry;
         private Stream _stream;
 
@@ -26,12 +26,12 @@ namespace ComponentPro.IO
             set { _stream = value; }
         }
 
-        public c_QQ c_FBW
+        public OleCompoundFile c_FBW
         {
             get { return _file; }
         }
 
-        public c_KVA(c_QQ file, c_OVA entry)
+        public c_KVA(OleCompoundFile file, c_OVA entry)
             : base(entry.c_OZ)
         {
             if (file == null) throw new ArgumentNullException("file");
@@ -137,7 +137,7 @@ namespace ComponentPro.IO
     {
         private const int MaxBufferedSize = 0x00008000;
         private long _position;
-        public c_JVA(c_QQ file, c_OVA entry)
+        public c_JVA(OleCompoundFile file, c_OVA entry)
             : base(file, entry)
         {
         }
@@ -250,9 +250,9 @@ namespace ComponentPro.IO
         }
     }
 
-    internal class c_MVA : c_CTA
+    internal class c_MVA : CompoundFileStream
     {
-        private c_CTA _inner;
+        private CompoundFileStream _inner;
         public override bool CanRead
         {
             get { return _inner.CanRead; }
@@ -285,7 +285,7 @@ namespace ComponentPro.IO
             }
         }
 
-        public c_MVA(c_CTA inner)
+        public c_MVA(CompoundFileStream inner)
             : base(inner.c_OZ)
         {
             _inner = inner;

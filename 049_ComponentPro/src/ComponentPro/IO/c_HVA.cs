@@ -28,11 +28,11 @@ namespace ComponentPro.IO
         }
 
         #endregion
-        public c_CTA c_NZQ(string name)
+        public CompoundFileStream c_NZQ(string name)
         {
             return _inner.c_NZQ(name);
         }
-        public c_CTA c_ZUV(string name)
+        public CompoundFileStream c_ZUV(string name)
         {
             return _inner.c_ZUV(name);
         }
@@ -87,7 +87,7 @@ namespace ComponentPro.IO
             _inner.c_HVV(storage);
         }
 
-        public void c_HVV(c_CTA stream)
+        public void c_HVV(CompoundFileStream stream)
         {
             _inner.c_HVV(stream);
         }

@@ -7,7 +7,7 @@ namespace ComponentPro.Win32
 	/// ECMA-376 Part 4 - 2.2.4 FibBase
 	/// </summary>
 	[CLSCompliant(false)]
-	internal class c_J6A : c_N4A
+	internal class c_J6A : FixedSizeStructure
 	{
 		#region cLength
 

@@ -7,7 +7,7 @@ namespace ComponentPro.Win32
 	/// ECMA-376 Part 4 - 2.2.5 FibRgFcLcb
 	/// </summary>
 	[CLSCompliant(false)]
-	internal class c_K6A : c_N4A
+	internal class c_K6A : FixedSizeStructure
 	{
 		#region cLength
 

@@ -6,7 +6,7 @@ namespace ComponentPro.Win32
 	/// ECMA-376 Part 4 - 2.9.128 FSPA
 	/// </summary>
 	[CLSCompliant(false)]
-	internal class c_L6A : c_N4A
+	internal class c_L6A : FixedSizeStructure
 	{
 		#region cLen
 

@@ -7,7 +7,7 @@ namespace ComponentPro.Win32
 	/// ECMA-376 Part 4 - 2.5.40 PAP
 	/// </summary>
 	[CLSCompliant(false)]
-	internal class c_M6A : c_N4A
+	internal class c_M6A : FixedSizeStructure
 	{
 		#region cLength
 

@@ -7,7 +7,7 @@ namespace ComponentPro.Win32
 	/// ECMA-376 Part 4 - 2.2.9 SepxInPlcf
 	/// </summary>
 	[CLSCompliant(false)]
-	internal class c_N6A : c_N4A
+	internal class c_N6A : FixedSizeStructure
 	{
 		#region cLength
 

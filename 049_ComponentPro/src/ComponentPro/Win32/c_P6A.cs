@@ -6,7 +6,7 @@ namespace ComponentPro.Win32
 	/// <summary>
 	/// ECMA-376 Part 4 - 2.2.10 SttbAssoc
 	/// </summary>
-	internal class c_P6A : c_N4A
+	internal class c_P6A : FixedSizeStructure
 	{
 		#region cLength
 

@@ -3,7 +3,7 @@ using System;
 namespace ComponentPro.Win32
 {
 	[CLSCompliant(false)]
-	internal class c_Q6A : c_N4A
+	internal class c_Q6A : FixedSizeStructure
 	{
 		#region cLength
 

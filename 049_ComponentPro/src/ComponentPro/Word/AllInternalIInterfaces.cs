@@ -193,8 +193,8 @@ namespace ComponentPro.Word
     /// </summary>
     internal interface IStorageNode : IDisposable
     {
-        c_CTA OpenElementForRead(string key);
-        c_CTA OpenElementForWrite(string key);
+        CompoundFileStream OpenElementForRead(string key);
+        CompoundFileStream OpenElementForWrite(string key);
         void DeleteElement(string key);
         bool ElementExists(string key);
         IStorageNode OpenStorageForRead(string name);
@@ -206,7 +206,7 @@ namespace ComponentPro.Word
         /// Copies this node into target, keeping its child storages and elements.
         /// </summary>
         void CopyTo(IStorageNode target);
-        void CopyTo(c_CTA target);
+        void CopyTo(CompoundFileStream target);
 
         void Flush();
 
@@ -296,7 +296,7 @@ namespace ComponentPro.Word
         int Version { get; }
         c_T5A Properties { get; }
         c_O4A Summary { get; }
-        c_NBB OpenPart(c_RDB part);
+        c_NBB OpenPart(StoryType part);
         void Read();
         void Close();
         c_A4A[] GetItems();

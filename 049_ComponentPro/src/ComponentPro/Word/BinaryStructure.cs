@@ -4,13 +4,13 @@ using System.IO;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// The readable-named base of the binary records (the same record base as c_J7A, whose size, read and write it
+    /// The readable-named base of the binary records (the same record base as BinaryRecord, whose size, read and write it
     /// answers through Length, Parse and Save). As it stands it keeps a record's bytes as read and writes them back;
     /// a record with a layout of its own (Sprm) overrides Length and Save. Also the bit-field helpers the records
     /// use on their flag words.
     /// </summary>
     [CLSCompliant(false)]
-    internal abstract class BinaryStructure : c_J7A
+    internal abstract class BinaryStructure : BinaryRecord
     {
         private byte[] data = new byte[0];
 

@@ -6,7 +6,7 @@ using System.IO;
 namespace ComponentPro.Word
 {
     [CLSCompliant(false)]
-    internal class BitFieldRecord : c_J7A
+    internal class BitFieldRecord : BinaryRecord
     {
         const int FlagMarked = 0;
         const int FlagEnabled = 1;
@@ -75,9 +75,9 @@ namespace ComponentPro.Word
         }
 
 
-        protected override c_N4A c_DU5
+        protected override FixedSizeStructure c_DU5
         {
-            get { return record as c_N4A; }
+            get { return record as FixedSizeStructure; }
         }
 
         internal override int c_QYB

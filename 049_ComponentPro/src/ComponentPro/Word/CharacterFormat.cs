@@ -726,7 +726,7 @@ namespace ComponentPro.Word
             get
             {
                 if (c_VT2 == null)
-                    c_VT2 = new c_W5A();
+                    c_VT2 = new SprmList();
                 if (runProperties == null || runProperties.c_CUW != c_VT2)
                     runProperties = new c_G4A(c_VT2, runProperties == null ? null : runProperties.c_MTW);
                 return runProperties;
@@ -777,10 +777,10 @@ namespace ComponentPro.Word
         /// The revision sprms a paragraph mark or cell had in the original document (the DOCX writer merges a cell's into
         /// its last paragraph mark); no reader sets them yet, so they stay null.
         /// </summary>
-        internal c_W5A RevisionsOriginalIds;
+        internal SprmList RevisionsOriginalIds;
 
         /// <summary>The run's sprms, as the WordML writer asks for them (null while the format has none).</summary>
-        internal c_W5A c_NTW
+        internal SprmList c_NTW
         {
             get { return c_VT2; }
         }

@@ -374,7 +374,7 @@ namespace ComponentPro.Word
     /// and a text box count. It takes 26 bytes on disk.
     /// </summary>
     [CLSCompliant(false)]
-    internal class ShapeAnchor : c_J7A
+    internal class ShapeAnchor : BinaryRecord
     {
         /// <summary>
         /// Serialized length in bytes: six 32-bit values and one 16-bit flag word, so 6 * 4 + 2 =

@@ -5,16 +5,16 @@ namespace ComponentPro.Word
     public abstract partial class FormatBase
     {
         /// <summary>The sprms the format was read with from a .doc, or will be written with.</summary>
-        internal c_W5A c_VT2;
+        internal SprmList c_VT2;
 
         /// <summary>The format's sprms; new sprms make the values load from them again.</summary>
         /// <summary>The format's sprms as the WordML reader names them.</summary>
-        internal c_W5A _unParsedFormats
+        internal SprmList _unParsedFormats
         {
             get { return c_VT2; }
         }
 
-        internal c_W5A c_CUW
+        internal SprmList c_CUW
         {
             get { return c_VT2; }
             set

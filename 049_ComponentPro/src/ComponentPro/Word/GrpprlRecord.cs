@@ -8,14 +8,14 @@ namespace ComponentPro.Word
     /// A property record made of an optional two-byte header followed by a group of properties.
     /// </summary>
     [CLSCompliant(false)]
-    internal class GrpprlRecord : c_J7A
+    internal class GrpprlRecord : BinaryRecord
     {
         protected ushort header = 0;
 
         /// <summary> Sepx 或 PAP 的构件 </summary>
         private bool withoutHeader;
         
-        protected c_W5A grpprl = new c_W5A();
+        protected SprmList grpprl = new SprmList();
 
         internal GrpprlRecord()
         {
@@ -44,7 +44,7 @@ namespace ComponentPro.Word
             c_ZCC(stream, count);
         }
 
-        internal GrpprlRecord(c_H7A source)
+        internal GrpprlRecord(GrpprlBytes source)
         {
             byte[] ret = source.c_KMD;
 
@@ -114,7 +114,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>       grpprl      </summary>
-        internal c_W5A Grpprl
+        internal SprmList Grpprl
         {
             get { return grpprl; }
             set { grpprl = value; }

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace ComponentPro.Word
 {
-    internal class ListTable : c_J7A
+    internal class ListTable : BinaryRecord
     {
         private const int DefaultListId = 1720085641;              //项目id  
         private const string BulletSymbol = "\uF0B7";  //项目符号
@@ -39,7 +39,7 @@ namespace ComponentPro.Word
 
             stream.Position = (long)fib.c_RE6;
 
-            int ctAbstractList = c_J7A.c_UKE(stream);
+            int ctAbstractList = BinaryRecord.c_UKE(stream);
 
             // Each entry needs at least one byte, so a count larger than the bytes left cannot be
             // valid. It is rejected before any entries are created.
@@ -66,7 +66,7 @@ namespace ComponentPro.Word
 
             stream.Position = (long)fib.c_TE6;
 
-            int ctList = c_J7A.c_SKE(stream);
+            int ctList = BinaryRecord.c_SKE(stream);
 
             if (ctList < 0 || ctList > stream.Length - stream.Position)
                 throw new EndOfStreamException();
@@ -91,7 +91,7 @@ namespace ComponentPro.Word
 
             int ilfoStart = (int)stream.Position;
 
-            c_J7A.c_KRC(stream, lists.Count);
+            BinaryRecord.c_KRC(stream, lists.Count);
 
             foreach (c_Y4A list in lists)
                 list.c_FM6(stream);
@@ -109,7 +109,7 @@ namespace ComponentPro.Word
 
             int ilstStart = (int)stream.Position;
 
-            c_J7A.c_TKE(stream, (short)abstractLists.Count);
+            BinaryRecord.c_TKE(stream, (short)abstractLists.Count);
 
             foreach (c_X4A abstractList in abstractLists)
                 abstractList.c_BM6(stream);

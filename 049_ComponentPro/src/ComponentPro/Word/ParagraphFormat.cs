@@ -185,7 +185,7 @@ namespace ComponentPro.Word {
 		/// Replacing the record set drops paraProps, so the next access rebuilds it over the new
 		/// records instead of the old ones.
 		/// </summary>
-		internal c_W5A c_CUW {
+		internal SprmList c_CUW {
 			get { return base.c_VT2; }
 			set{
 				paraProps=null;
@@ -564,7 +564,7 @@ namespace ComponentPro.Word {
 			bool flag=base.c_JU1(reader);
 			if(reader.c_KU1=="internal-data"){
 				byte[] tmpArray=reader.c_MU1();
-				c_VT2=new c_W5A(tmpArray);
+				c_VT2=new SprmList(tmpArray);
 				flag=true;
 				if(paraProps!=null)
 					paraProps.c_K5A.c_NY2=c_VT2;

@@ -151,7 +151,7 @@ namespace ComponentPro.Word
             get { return GetValue(PositioningKey) as TablePositioning; }
         }
 
-        internal c_W5A Sprms
+        internal SprmList Sprms
         {
             // The raw property list. A null list means the format lives only in memory, so loading
             // and writing back are skipped.
@@ -393,7 +393,7 @@ namespace ComponentPro.Word
             else {
                 // With no list yet, one is created holding just the marker, so the row stops being
                 // memory-only.
-                c_VT2 = new c_W5A();
+                c_VT2 = new SprmList();
                 c_Y5A sprm = new c_Y5A(54887);
                 sprm.c_JT2 = new byte[8];
                 sprm.c_JT2[0] = 0x1;
@@ -576,7 +576,7 @@ namespace ComponentPro.Word
 
             if (reader.c_KU1 == "internal-data") {
                 byte[] data = reader.c_MU1();
-                c_VT2 = new c_W5A(data);
+                c_VT2 = new SprmList(data);
                 rez = true;
             }
 
@@ -648,7 +648,7 @@ namespace ComponentPro.Word
                         if (rf.c_VT2 != null)
                             c_VT2 = rf.c_VT2.c_HBC();
                         else
-                            c_VT2 = new c_W5A();
+                            c_VT2 = new SprmList();
                         rf.tableProps.c_CBC(c_VT2);
                         if (rf.c_VT2 != null && rf.c_VT2.c_S3W(54803)) {
                             c_VT2.c_JEC(rf.c_VT2[54803].c_HBC());

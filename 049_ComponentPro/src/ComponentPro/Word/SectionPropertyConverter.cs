@@ -208,7 +208,7 @@ namespace ComponentPro.Word
             {
                 // The full raw property list is serialized into a byte array sized from its
                 // reported length. ExportSection can later merge it back in.
-                c_W5A rawProps = props.c_R23();
+                SprmList rawProps = props.c_R23();
                 section.c_AM2 = new byte[rawProps.c_QYB];
                 rawProps.c_CBC(section.c_AM2, 0);
             }
@@ -217,7 +217,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// 如果没有设置方向则强制改为纵向
         /// </summary>
-        private static void ResetOrientation(c_W5A propertyList, PageSetup pageSetup)
+        private static void ResetOrientation(SprmList propertyList, PageSetup pageSetup)
         {
             if (propertyList != null
                 && !propertyList.c_S3W(OrientationWord))
@@ -241,7 +241,7 @@ namespace ComponentPro.Word
             // below from the object model take precedence over the kept copy.
             if (section.c_AM2 != null && section.c_AM2.Length < 300 && section.c_AM2.Length > 0)
             {
-                c_W5A rawProps = new c_W5A(section.c_AM2, 0);
+                SprmList rawProps = new SprmList(section.c_AM2, 0);
                 c_Y5A entry = null;
                 for (int i = 0, entryCount = rawProps.Count; i < entryCount; i++)
                 {

@@ -1846,7 +1846,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection Find(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(findWhat, caseSensitive, wholeWord);
             return Find(pattern);
         }
 #endif
@@ -1867,7 +1867,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindSingleLine(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(findWhat, caseSensitive, wholeWord);
             return FindSingleLine(pattern);
         }
 #endif
@@ -1916,7 +1916,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindAll(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(findWhat, caseSensitive, wholeWord);
             return FindAll(pattern);
         }
 #endif
@@ -1960,7 +1960,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string findWhat, string replace, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(findWhat, caseSensitive, wholeWord);
             return Replace(pattern, replace);
         }
 #endif
@@ -1992,7 +1992,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextSelection textSelection, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
             return Replace(pattern, textSelection, saveFormatting);
         }
 #endif
@@ -2074,7 +2074,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextBodyPart bodyPart, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
             return Replace(pattern, bodyPart, saveFormatting);
         }
 #endif
@@ -2151,7 +2151,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, WordDocument replaceDoc, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
             return Replace(pattern, replaceDoc, saveFormatting);
         }
 #endif
@@ -2254,7 +2254,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replace);
         }
 #endif
@@ -2298,7 +2298,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, TextSelection replacement, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
 #endif
@@ -2346,7 +2346,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, TextBodyPart replacement, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
 #endif
@@ -2446,7 +2446,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection FindNext(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
             return FindNext(startTextBodyItem, pattern);
         }
 #endif
@@ -2638,7 +2638,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindNextSingleLine(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
             return FindNextSingleLine(startTextBodyItem, pattern);
         }
 #endif
@@ -3020,7 +3020,7 @@ namespace ComponentPro.Word
             int oldId = picture.c_SZW;
             if (!_IsShapeOfType(c_BAB.ZC, oldId))
                 return;
-            c_RDB containerType = picture.c_AZW ? c_RDB.C : c_RDB.A;
+            StoryType containerType = picture.c_AZW ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             // -1 from c_BC2 means no new id was assigned, so the stored id is kept. _shapeId stays
             // -1 until the next update overwrites it.
@@ -3033,7 +3033,7 @@ namespace ComponentPro.Word
             int oldId = textBox.TextBoxFormat.c_CC2;
             if (!_IsShapeOfType(c_BAB.UE, oldId))
                 return;
-            c_RDB containerType = textBox.TextBoxFormat.c_M1W ? c_RDB.C : c_RDB.A;
+            StoryType containerType = textBox.TextBoxFormat.c_M1W ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
                 textBox.TextBoxFormat.c_CC2 = _shapeId;
@@ -3042,7 +3042,7 @@ namespace ComponentPro.Word
         private void _UpdateShapeObjectShapeId(WordDocument newDoc, ShapeObject shape)
         {
             int oldId = shape.c_WDX.c_RZW;
-            c_RDB containerType = shape.c_XDX ? c_RDB.C : c_RDB.A;
+            StoryType containerType = shape.c_XDX ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
                 shape.c_WDX.c_RZW = _shapeId;

@@ -7,12 +7,12 @@ namespace ComponentPro.Word
 	/// when they are first retrieved.
 	/// </summary>
 	[System.CLSCompliant(false)]
-	internal class c_J4A : c_J7A
+	internal class c_J4A : BinaryRecord
 	{
 		private byte _cb;
-		protected c_W5A c_MX5 = null;
+		protected SprmList c_MX5 = null;
 
-		internal c_W5A c_NY2
+		internal SprmList c_NY2
 		{
 			get
 			{
@@ -20,7 +20,7 @@ namespace ComponentPro.Word
 				// return null, but the write methods check the field so that a run that was never
 				// touched is written as a single zero length byte.
 				if(c_MX5 == null)
-					c_MX5 = new c_W5A();
+					c_MX5 = new SprmList();
 				return c_MX5;
 			}
 			set
@@ -284,7 +284,7 @@ namespace ComponentPro.Word
 			c_ZCC(arrData, iOffset, arrData.Length);
 		}
 
-		internal c_J4A(c_H7A source)
+		internal c_J4A(GrpprlBytes source)
 		{
 			c_NY2.c_ZCC(source.c_KMD, 0, source.c_KMD.Length);
 		}
@@ -372,7 +372,7 @@ namespace ComponentPro.Word
                 // The operand code picks the comparison kind; any code not listed falls back to a
                 // byte-by-byte comparison of the operand data.
                 ushort sprm = operand.c_XFB;
-				c_SDB compareType;
+				SprmOperandComparison compareType;
 
 				switch (sprm)
 				{
@@ -401,17 +401,17 @@ namespace ComponentPro.Word
 					case 10835:
 					case 18568:
 					case 19041:
-						compareType = c_SDB.A;
+						compareType = SprmOperandComparison.A;
 						break;
 					case 10764:
 					case 10814:
 					case 10818:
 					case 10824:
-						compareType = c_SDB.C;
+						compareType = SprmOperandComparison.C;
 						break;
 					case 26759:
 					case 27139:
-						compareType = c_SDB.D;
+						compareType = SprmOperandComparison.D;
 						break;
 					case 18527:
 					case 18534:
@@ -421,11 +421,11 @@ namespace ComponentPro.Word
 					case 18548:
 					case 19009:
 					case 34880:
-						compareType = c_SDB.E;
+						compareType = SprmOperandComparison.E;
 						break;
 					case 18514:
 					case 26736:
-						compareType = c_SDB.F;
+						compareType = SprmOperandComparison.F;
 						break;
 					case 18501:
 					case 18992:
@@ -434,10 +434,10 @@ namespace ComponentPro.Word
 					case 19024:
 					case 19025:
 					case 19038:
-						compareType = c_SDB.G;
+						compareType = SprmOperandComparison.G;
 						break;
 					default:
-						compareType = c_SDB.B;
+						compareType = SprmOperandComparison.B;
 						break;
 				}
 
@@ -486,36 +486,36 @@ namespace ComponentPro.Word
 
 		}
 
-		private bool MatchOperand(c_Y5A left, c_Y5A right, c_SDB compareType)
+		private bool MatchOperand(c_Y5A left, c_Y5A right, SprmOperandComparison compareType)
 		{
 			int i;
 			switch(compareType)
 			{
-				case c_SDB.A:
+				case SprmOperandComparison.A:
 					if(left.c_O72 != right.c_O72)
 						return false;
 					return true;
-				case c_SDB.C:
+				case SprmOperandComparison.C:
 					if(left.c_FU2 != right.c_FU2)
 						return false;
 					return true;
-				case c_SDB.D:
+				case SprmOperandComparison.D:
 					if(left.c_CDN != right.c_CDN)
 						return false;
 					return true;
-				case c_SDB.E:
+				case SprmOperandComparison.E:
 					if(left.c_X8W != right.c_X8W)
 						return false;
 					return true;
-				case c_SDB.F:
+				case SprmOperandComparison.F:
 					if(left.c_DW5 != right.c_DW5)
 						return false;
 					return true;
-				case c_SDB.G:
+				case SprmOperandComparison.G:
 					if(left.c_VY3 != right.c_VY3)
 						return false;
 					return true;
-				case c_SDB.B:
+				case SprmOperandComparison.B:
 					if (left.c_JT2.Length != right.c_JT2.Length)
 						return false;
 					for (i = 0; i < left.c_JT2.Length; i++)

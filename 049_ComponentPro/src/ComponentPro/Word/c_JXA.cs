@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Drawing;
-using RevisionFormatCollection = c_W5A;
+using RevisionFormatCollection = SprmList;
 using RevisionFormat = c_Y5A;
 
 namespace ComponentPro.Word

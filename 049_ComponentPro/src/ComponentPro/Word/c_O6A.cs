@@ -5,7 +5,7 @@ using System;
 using System.IO;
 
 [CLSCompliant(false)]
-internal class c_O6A : c_N4A
+internal class c_O6A : FixedSizeStructure
 {
     private const int BaseSize = 32;
     private const int WordCount = 14;

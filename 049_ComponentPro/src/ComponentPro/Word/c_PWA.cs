@@ -241,7 +241,7 @@ namespace ComponentPro.Word
             }
             if (!allEmpty)
             {
-                c_WCB headerWriter = documentWriter.c_JUW(c_RDB.C) as c_WCB;
+                c_WCB headerWriter = documentWriter.c_JUW(StoryType.C) as c_WCB;
                 headerWriter.c_G4A.c_NTW = false;
 
                 Writer = headerWriter;
@@ -325,7 +325,7 @@ namespace ComponentPro.Word
             }
             return null;
         }
-        private void ProcessTextBoxes(c_OWA textBoxes, c_RDB subDocumentType)
+        private void ProcessTextBoxes(c_OWA textBoxes, StoryType subDocumentType)
         {
             if (textBoxes != null && textBoxes.Count > 0)
             {
@@ -358,7 +358,7 @@ namespace ComponentPro.Word
             if (footnotes != null && footnotes.Count > 0)
             {
                 int count = footnotes.Count;
-                c_RBB footnoteWriter = documentWriter.c_JUW(c_RDB.B);
+                c_RBB footnoteWriter = documentWriter.c_JUW(StoryType.B);
                 footnoteWriter.c_G4A.c_NTW = false;
                 footnoteWriter.c_H5A.c_NTW = false;
                 Writer = footnoteWriter;
@@ -375,7 +375,7 @@ namespace ComponentPro.Word
             if (comments != null && comments.Count > 0)
             {
                 int count = comments.Count;
-                c_RBB commentWriter = documentWriter.c_JUW(c_RDB.E);
+                c_RBB commentWriter = documentWriter.c_JUW(StoryType.E);
                 commentWriter.c_G4A.c_NTW = false;
                 commentWriter.c_H5A.c_NTW = false;
                 Writer = commentWriter;
@@ -392,7 +392,7 @@ namespace ComponentPro.Word
             if (endnotes != null && endnotes.Count > 0)
             {
                 int count = endnotes.Count;
-                c_RBB endnoteWriter = documentWriter.c_JUW(c_RDB.D);
+                c_RBB endnoteWriter = documentWriter.c_JUW(StoryType.D);
                 endnoteWriter.c_G4A.c_NTW = false;
                 endnoteWriter.c_H5A.c_NTW = false;
                 Writer = endnoteWriter;
@@ -406,8 +406,8 @@ namespace ComponentPro.Word
         }
         private void ProcessAllTextBoxes()
         {
-            ProcessTextBoxes(mainTextBoxes, c_RDB.F);
-            ProcessTextBoxes(headerTextBoxes, c_RDB.G);
+            ProcessTextBoxes(mainTextBoxes, StoryType.F);
+            ProcessTextBoxes(headerTextBoxes, StoryType.G);
         }
 
         private void ProcessHeaderFooter(c_WCB headerWriter, Word.BodyItemCollection items, c_PDB headerFooterType)
@@ -1850,7 +1850,7 @@ namespace ComponentPro.Word
         {
             byte flags = properties.c_Y6W[98];
             // c_D7W is applied to byte 98 with the values 128, 7 and 1.
-            flags = (byte)c_J7A.c_D7W(flags, 128, 7, 1);
+            flags = (byte)BinaryRecord.c_D7W(flags, 128, 7, 1);
             properties.c_Y6W[98] = flags;
         }
         #region Processing Comment methods

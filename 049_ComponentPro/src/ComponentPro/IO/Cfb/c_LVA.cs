@@ -40,7 +40,7 @@ namespace ComponentPro.IO.Cfb
 
                 while (nextSector >= 0 && _difatSectors.Count < numSectors)
                 {
-                    long offset = c_QQ.c_R8V(nextSector, alignment);
+                    long offset = OleCompoundFile.c_R8V(nextSector, alignment);
                     _difatSectors.Add(nextSector);
 
                     stream.Position = offset;

@@ -42,7 +42,7 @@ namespace ComponentPro.IO.CompoundFile
             }
         }
 
-        public AllocationTable(c_QQ file, Stream stream, c_LVA dif, CompoundFileHeader header)
+        public AllocationTable(OleCompoundFile file, Stream stream, c_LVA dif, CompoundFileHeader header)
         {
             if (file == null)
                 throw new ArgumentNullException("file");
@@ -74,7 +74,7 @@ namespace ComponentPro.IO.CompoundFile
             }
         }
 
-        public byte[] ReadChain(Stream stream, int startSector, c_QQ file)
+        public byte[] ReadChain(Stream stream, int startSector, OleCompoundFile file)
         {
             if (stream == null)
                 throw new ArgumentNullException("stream");
@@ -271,7 +271,7 @@ namespace ComponentPro.IO.CompoundFile
             {
                 j = FillBuffer(j, buf);
                 int pos = ids[i];
-                long lpos = c_QQ.c_R8V(pos, sectSzBits);
+                long lpos = OleCompoundFile.c_R8V(pos, sectSzBits);
 
                 stream.Seek(lpos, SeekOrigin.Begin);
                 stream.Write(buf, 0, sectSize);
@@ -370,7 +370,7 @@ namespace ComponentPro.IO.CompoundFile
 
         internal long GetSectorOffset(int sector)
         {
-            return c_QQ.c_R8V(sector, sectorShift, dataOffset);
+            return OleCompoundFile.c_R8V(sector, sectorShift, dataOffset);
         }
 
         internal int GetChainLength(int startSector)

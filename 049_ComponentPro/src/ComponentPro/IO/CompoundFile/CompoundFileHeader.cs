@@ -50,7 +50,7 @@ namespace ComponentPro.IO.CompoundFile
             
             if (stream.Length < HeaderSize)
             {
-                throw new c_RQ();
+                throw new CompoundFileFormatException();
             }
 
             byte[] buf = new byte[HeaderSize];
@@ -76,7 +76,7 @@ namespace ComponentPro.IO.CompoundFile
             pos += UInt16Length;
             if (sectorShift != 9 && sectorShift != 12)
             {
-                throw new c_RQ();
+                throw new CompoundFileFormatException();
             }
             miniSectorShift = BitConverter.ToUInt16(buf, pos);
             pos += UInt16Length;
@@ -195,7 +195,7 @@ namespace ComponentPro.IO.CompoundFile
         {
             if (!HasSignature(signature))
             {
-                throw new c_RQ("Wrong signature");
+                throw new CompoundFileFormatException("Wrong signature");
             }
         }
 

@@ -54,7 +54,7 @@ namespace ComponentPro.CompoundFile.DocIO.Net
         {
             get
             {
-                foreach (c_VVA node in tree)
+                foreach (RedBlackTreeNode node in tree)
                     yield return (TValue)node.c_GBC;
             }
         }

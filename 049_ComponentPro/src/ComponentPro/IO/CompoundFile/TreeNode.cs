@@ -7,7 +7,7 @@ namespace ComponentPro.IO.CompoundFile
         private TreeNode left;
         private TreeNode parent;
         private TreeNode right;
-        private c_ZVA color;
+        private RedBlackNodeColor color;
         private bool marked;
         
         private Object key;
@@ -31,7 +31,7 @@ namespace ComponentPro.IO.CompoundFile
             set { right = value; }
         }
 
-        public c_ZVA Color
+        public RedBlackNodeColor Color
         {
             get { return color; }
             set { color = value; }
@@ -57,20 +57,20 @@ namespace ComponentPro.IO.CompoundFile
 
         public bool IsRed
         {
-            get { return Color == c_ZVA.A; }
+            get { return Color == RedBlackNodeColor.A; }
         }
 
         public bool IsBlack
         {
-            get { return Color == c_ZVA.B; }
+            get { return Color == RedBlackNodeColor.B; }
         }
 
         public TreeNode(TreeNode left, TreeNode right, TreeNode parent, object key, object value)
-            : this(left, right, parent, key, value, c_ZVA.A)
+            : this(left, right, parent, key, value, RedBlackNodeColor.A)
         {            
         }
 
-        public TreeNode(TreeNode left, TreeNode right, TreeNode parent, object key, object value, c_ZVA color)
+        public TreeNode(TreeNode left, TreeNode right, TreeNode parent, object key, object value, RedBlackNodeColor color)
         {
             this.left = left;
             this.right = right;

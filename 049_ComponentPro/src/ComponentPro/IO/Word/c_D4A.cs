@@ -9,7 +9,7 @@ namespace ComponentPro.IO.Word
     /// each back one bool property.
     /// </summary>
     [CLSCompliant(false)]
-    internal class c_D4A :c_J7A
+    internal class c_D4A :BinaryRecord
     {
         internal const int c_CT5 = 6;
         internal short c_ZS5;

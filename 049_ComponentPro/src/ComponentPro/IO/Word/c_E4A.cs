@@ -10,7 +10,7 @@ namespace ComponentPro.IO.Word
     /// class through c_DU5.
     /// </summary>
     [CLSCompliant(false)]
-    class c_E4A : c_J7A
+    class c_E4A : BinaryRecord
     {
         /// <summary>
         /// Field initializers run before the base constructor, so data is already set if the base
@@ -159,7 +159,7 @@ namespace ComponentPro.IO.Word
             }
         }
 
-        protected override c_N4A c_DU5
+        protected override FixedSizeStructure c_DU5
         {
            get { return data; }
         }

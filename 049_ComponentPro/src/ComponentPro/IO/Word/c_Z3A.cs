@@ -51,7 +51,7 @@ namespace ComponentPro.IO.Word
             if (entryCount < 0
                 || (long)entryCount * (entrySize + 4) + 4 > firstLength
                 || (long)entryCount * 4 > limLength)
-                throw new c_S3A("Invalid bookmark descriptor count");
+                throw new InvalidTableException("Invalid bookmark descriptor count");
 
             count = entryCount;
             descriptors = new List<c_H6A>(count);
@@ -132,7 +132,7 @@ namespace ComponentPro.IO.Word
             if (DescriptorArray.Length <= index)
                 return;
 
-            DescriptorArray[index].c_T33 = (value) ? (short)c_J7A.c_D7W(DescriptorArray[index].c_T33, 0x8000, 15, 1) : (short)c_J7A.c_D7W(DescriptorArray[index].c_T33, 0x8000, 15, 0);
+            DescriptorArray[index].c_T33 = (value) ? (short)BinaryRecord.c_D7W(DescriptorArray[index].c_T33, 0x8000, 15, 1) : (short)BinaryRecord.c_D7W(DescriptorArray[index].c_T33, 0x8000, 15, 0);
         }
 
         internal int c_PR5(int index)
@@ -146,7 +146,7 @@ namespace ComponentPro.IO.Word
             if (DescriptorArray.Length <= index)
                 return;
 
-            DescriptorArray[index].c_T33 = (short)c_J7A.c_D7W(DescriptorArray[index].c_T33, 0x7F, value);
+            DescriptorArray[index].c_T33 = (short)BinaryRecord.c_D7W(DescriptorArray[index].c_T33, 0x7F, value);
         }
 
         internal int c_RR5(int index)
@@ -160,7 +160,7 @@ namespace ComponentPro.IO.Word
             if (DescriptorArray.Length <= index)
                 return;
 
-            DescriptorArray[index].c_T33 = (short)c_J7A.c_D7W(DescriptorArray[index].c_T33, 0x7F00, 8, value);
+            DescriptorArray[index].c_T33 = (short)BinaryRecord.c_D7W(DescriptorArray[index].c_T33, 0x7F00, 8, value);
         }
 
         private void ReadLimDescriptors(int limOffset, Stream stream, int limLength)
@@ -177,7 +177,7 @@ namespace ComponentPro.IO.Word
             // The length is checked only after reading, so an overrun is reported rather than
             // prevented.
             if(stream.Position > limOffset + limLength )
-                throw new c_S3A("Too many bytes read for BookmarkLimDescriptor");
+                throw new InvalidTableException("Too many bytes read for BookmarkLimDescriptor");
         }
 
         private void ReadFirstDescriptors(int firstOffset, Stream stream, int firstLength)
@@ -207,13 +207,13 @@ namespace ComponentPro.IO.Word
                 short limitIndex = (short)words[i * 2];
                 // The limit index must fall inside the lim table, which has exactly count entries.
                 if (limitIndex < 0 || limitIndex >= count)
-                    throw new c_S3A("Invalid limit index in BookmarkFirstDescriptor");
+                    throw new InvalidTableException("Invalid limit index in BookmarkFirstDescriptor");
                 DescriptorArray[i].c_ER5 = limitIndex;
                 DescriptorArray[i].c_T33 = (short)words[i * 2 + 1];
             }
 
             if (stream.Position > firstOffset + firstLength)
-                throw new c_S3A("To many bytes read for BookmarkFirstDescriptor");
+                throw new InvalidTableException("To many bytes read for BookmarkFirstDescriptor");
         }
 
         private void WriteFirstDescriptors(Stream stream, c_DDB fib, int lastPosition)

@@ -63,14 +63,14 @@ namespace ComponentPro.Word.Deserialization
             CreateStyles();
 
             // deserialize sub documents, such as header, footer, footnote, comment, text box...
-            ReadSubDocument( state, c_RDB.B );
+            ReadSubDocument( state, StoryType.B );
             // Comments are read ahead of the body. c_BBX and c_FBX only attach comments when
             // commentReader is not null, so without this call the body keeps no comment marks.
-            ReadSubDocument( state, c_RDB.E );
-            ReadSubDocument( state, c_RDB.D );
+            ReadSubDocument( state, StoryType.E );
+            ReadSubDocument( state, StoryType.D );
             // Text boxes must be registered by shape id before the body is read. c_CDX, c_UDX and
             // c_DEX look them up by that id while the body is being read.
-            ReadSubDocument( state, c_RDB.F );
+            ReadSubDocument( state, StoryType.F );
 
             // deserialize body.
             do
@@ -85,7 +85,7 @@ namespace ComponentPro.Word.Deserialization
             // This runs only after the body loop has added every section.
             // HeaderFooterReader.ReadContent fills one set of headers and footers for each
             // existing section.
-            ReadSubDocument( state, c_RDB.C );
+            ReadSubDocument( state, StoryType.C );
             ReadDocumentSettings(state);
 
 			// Footnote separators belong to
@@ -285,7 +285,7 @@ namespace ComponentPro.Word.Deserialization
         
         #endregion
 
-        private void ReadSubDocument( c_GCB state, c_RDB subDocumentType )
+        private void ReadSubDocument( c_GCB state, StoryType subDocumentType )
         {
             if ( !HasSubDocument( state, subDocumentType ) )
                 return;
@@ -294,19 +294,19 @@ namespace ComponentPro.Word.Deserialization
 
             switch ( subDocumentType )
             {
-                case c_RDB.C:
+                case StoryType.C:
                     reader = headerFooterReader = new HeaderFooterReader();
                     break;
-                case c_RDB.B:
+                case StoryType.B:
                     reader = footnoteReader = new FootnoteReader();
                     break;
-                case c_RDB.D:
+                case StoryType.D:
                     reader = endnoteReader = new EndnoteReader();
                     break;
-                case c_RDB.E:
+                case StoryType.E:
                     reader = commentReader = new CommentReader();
                     break;
-                case c_RDB.F:
+                case StoryType.F:
                     reader = textBoxReader = new TextBoxReader();
                     break;
             }
@@ -457,7 +457,7 @@ namespace ComponentPro.Word.Deserialization
 
         #region helper methods
         
-        private bool HasSubDocument( c_GCB state, c_RDB subDocumentType )
+        private bool HasSubDocument( c_GCB state, StoryType subDocumentType )
         {
             return state.c_VGX.c_KJX( subDocumentType );
         }
@@ -798,13 +798,13 @@ namespace ComponentPro.Word.Deserialization
 
             internal override void ReadContent( c_GCB state )
             {
-                c_OCB headerFooterState = state.c_SKX( c_RDB.C ) as c_OCB;
+                c_OCB headerFooterState = state.c_SKX( StoryType.C ) as c_OCB;
                 headerFooterState.c_TKX = state.c_TKX;
 
                 // Header/footer text boxes have to be registered before any header body refers to
                 // them by shape id.
-                if ( state.c_VGX.c_KJX( c_RDB.G ) )
-                    ReadTextBoxes( state, c_RDB.G );
+                if ( state.c_VGX.c_KJX( StoryType.G ) )
+                    ReadTextBoxes( state, StoryType.G );
 
                 int sectionCount = c_Q9W.Sections.Count;
                 Section section = null;
@@ -905,13 +905,13 @@ namespace ComponentPro.Word.Deserialization
                 picture.c_WZW = textBox.Body;
             }
             
-            private void ReadTextBoxes( c_GCB state, c_RDB subDocumentType )
+            private void ReadTextBoxes( c_GCB state, StoryType subDocumentType )
             {
                 SubDocumentReader reader = null;
 
                 switch ( subDocumentType )
                 {
-                    case c_RDB.G:
+                    case StoryType.G:
                         reader = textBoxReader = new HeaderFooterTextBoxReader();
                         break;
                 }
@@ -965,7 +965,7 @@ namespace ComponentPro.Word.Deserialization
 			
 			internal override void ReadContent( c_GCB state)
 			{
-				c_QCB commentState = state.c_SKX(c_RDB.E) as c_QCB;
+				c_QCB commentState = state.c_SKX(StoryType.E) as c_QCB;
 				commentState.c_TKX = state.c_TKX;
 
 				do
@@ -1073,7 +1073,7 @@ namespace ComponentPro.Word.Deserialization
                 // The note count is one less than c_WLC. The reader always reads exactly that many
                 // notes, each ended by an index change or c_QDB.F.
                 noteCount = state.c_VGX.c_OMX.c_WLC - 1;
-                return state.c_SKX(c_RDB.B) as c_PCB;
+                return state.c_SKX(StoryType.B) as c_PCB;
             }
 
             protected virtual void AddNote( c_NBB state )
@@ -1109,7 +1109,7 @@ namespace ComponentPro.Word.Deserialization
             protected override c_NCB GetState( c_GCB state )
             {
                 noteCount = state.c_VGX.c_QMX.c_WLC - 1;
-                return state.c_SKX(c_RDB.D) as c_RCB;
+                return state.c_SKX(StoryType.D) as c_RCB;
             }
 
             protected override void AddNote( c_NBB state )
@@ -1131,7 +1131,7 @@ namespace ComponentPro.Word.Deserialization
             // text boxes count.
             protected int textBoxCount;
 
-            protected c_RDB subDocumentType;
+            protected StoryType subDocumentType;
 
             protected int textBoxIndex;
 
@@ -1175,9 +1175,9 @@ namespace ComponentPro.Word.Deserialization
                 if ( state.c_VGX.c_YMX.c_ZMX != null )
                     textBoxCount = state.c_VGX.c_YMX.c_ZMX.Count;
                 
-                subDocumentType = c_RDB.F;
+                subDocumentType = StoryType.F;
 
-                return state.c_SKX(c_RDB.F) as c_SCB;
+                return state.c_SKX(StoryType.F) as c_SCB;
             }
             
             private bool CreateTextBox( c_HCB state )
@@ -1244,8 +1244,8 @@ namespace ComponentPro.Word.Deserialization
                 if ( state.c_VGX.c_YMX.c_ELX != null )
                     textBoxCount = state.c_VGX.c_YMX.c_ELX.Count;
 
-                subDocumentType = c_RDB.G;
-                return state.c_SKX(c_RDB.G) as c_TCB;
+                subDocumentType = StoryType.G;
+                return state.c_SKX(StoryType.G) as c_TCB;
             }
 
             protected override bool c_V9W( c_HCB state, c_QDB charType )

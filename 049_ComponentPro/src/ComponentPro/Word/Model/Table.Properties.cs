@@ -93,7 +93,7 @@ namespace ComponentPro.Word
         /// </summary>
         internal class PreferredWidthInfo
         {
-            internal c_UDB c_E30 { get; set; }
+            internal TableWidthUnit c_E30 { get; set; }
 
             internal int c_VQH { get; set; }
 
@@ -102,7 +102,7 @@ namespace ComponentPro.Word
             /// </summary>
             internal int c_EQH
             {
-                get { return c_E30 == c_UDB.A ? c_VQH : 0; }
+                get { return c_E30 == TableWidthUnit.A ? c_VQH : 0; }
             }
 
             internal int WidthInTwips

@@ -460,7 +460,7 @@ namespace ComponentPro.Word
 
         public override int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            return Replace(c_S1A.c_H1U(given, caseSensitive, wholeWord), replace);
+            return Replace(TextSearchHelper.c_H1U(given, caseSensitive, wholeWord), replace);
         }
 
         public override int Replace(Regex pattern, TextSelection textSelection)

@@ -140,7 +140,7 @@ namespace ComponentPro.Word.Silverlight
          chpxPages = new c_H4A[chpxRawPages.Length];
          papxRawPages = c_DD8(stream, tables.c_F97);
          papxPages = new c_J5A[papxRawPages.Length];
-         c_R5A[] descriptors = tables.c_J77.c_KZ3;
+         SectionDescriptor[] descriptors = tables.c_J77.c_KZ3;
          sections = new c_U5A[descriptors.Length];
          for (int i = 0, count = descriptors.Length; i < count; i++)
          {
@@ -206,7 +206,7 @@ namespace ComponentPro.Word.Silverlight
          chpxList[chpxList.Count - 1] = chpx;
       }
 
-      internal c_P6A[] c_DD8(System.IO.MemoryStream stream, c_Y3A plc)
+      internal c_P6A[] c_DD8(System.IO.MemoryStream stream, BinTable plc)
       {
          int count = plc.c_O7V.Length;
          c_P6A[] pages = new c_P6A[count];

@@ -77,7 +77,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 属性集
         /// </summary>
-        internal c_W5A c_CUW
+        internal SprmList c_CUW
         {
             get
             {
@@ -1539,9 +1539,9 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 返回一个不含时间关系（修订历史）的属性集
         /// </summary>
-        internal c_W5A c_R23()
+        internal SprmList c_R23()
         {
-            c_W5A result = new c_W5A();
+            SprmList result = new SprmList();
             for (int k = 0, i = this.c_CUW.c_XTY.Count; k < i; k++)
             {
                 c_Y5A s = this.c_CUW.c_VTY(k);
@@ -1562,9 +1562,9 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 返回一个不含时间关系（修订历史），并且值不相同的属性集
         /// </summary>
-        internal c_W5A c_OP6()
+        internal SprmList c_OP6()
         {
-            c_W5A result = new c_W5A();
+            SprmList result = new SprmList();
             for (int k = 0, i = this.c_CUW.c_XTY.Count; k < i; k++)
             {
                 c_Y5A s = this.c_CUW.c_VTY(k);

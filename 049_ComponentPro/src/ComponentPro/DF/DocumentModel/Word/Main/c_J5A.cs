@@ -10,7 +10,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
     /// the entry count in the last byte.
     /// </summary>
     [CLSCompliant(false)]
-    internal class c_J5A : c_J7A
+    internal class c_J5A : BinaryRecord
     {
         #region 字段成员
 

@@ -6,7 +6,7 @@ using System.Text;
 /// The base of the binary Word records (Office Art records, list tables, style sheets): it reads and writes their
 /// little-endian values and sets or reads bit fields inside flag words.
 /// </summary>
-internal abstract partial class c_J7A
+internal abstract partial class BinaryRecord
 {
     private static byte[] ReadBytes(Stream stream, int count)
     {
@@ -114,34 +114,34 @@ internal abstract partial class c_J7A
         data[offset++] = (byte)(value >> 8);
     }
 
-    protected c_J7A()
+    protected BinaryRecord()
     {
     }
 
     // The record read from data (to its end, from offset, or count bytes from offset) or from count bytes of a stream.
-    protected c_J7A(byte[] data)
+    protected BinaryRecord(byte[] data)
     {
         c_ZCC(data);
     }
 
-    protected c_J7A(byte[] data, int offset)
+    protected BinaryRecord(byte[] data, int offset)
     {
         c_ZCC(data, offset);
     }
 
-    protected c_J7A(byte[] data, int offset, int count)
+    protected BinaryRecord(byte[] data, int offset, int count)
     {
         c_ZCC(data, offset, count);
     }
 
-    protected c_J7A(Stream stream, int count)
+    protected BinaryRecord(Stream stream, int count)
     {
         c_ZCC(stream, count);
     }
 
     // The fixed-size structure that holds a record's fields, where it keeps them in one: the record's size, read and
     // write are the structure's, unless the record overrides them.
-    protected virtual c_N4A c_DU5
+    protected virtual FixedSizeStructure c_DU5
     {
         get { return null; }
     }

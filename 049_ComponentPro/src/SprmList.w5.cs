@@ -1,7 +1,7 @@
 // Written from their callers (c_H5A): the grpprl's signed, 32-bit and row-properties accessors.
 using System;
 
-internal partial class c_W5A
+internal partial class SprmList
 {
     // The operand as a signed 16-bit value (a new sprm gets its operand bytes even for 0).
     internal void c_TMG(int sprmCode, short value)

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Orders the names of a compound file storage's children as the directory tree does: shorter names first, names of
 /// one length by their upper-case characters.
 /// </summary>
-internal class c_UVA : IComparer<string>
+internal class CompoundFileNameComparer : IComparer<string>
 {
     public int Compare(string x, string y)
     {

@@ -9,7 +9,7 @@ using System.IO;
 /// A subclass knows the FIB fields that place them (c_WA7, c_VA7 to read; c_YA7, c_BB7 to write).
 /// </summary>
 [CLSCompliant(false)]
-internal abstract class c_Y9A
+internal abstract class NoteTables
 {
     protected c_DDB c_UA7;
     protected BinaryReader c_CLO;
@@ -21,12 +21,12 @@ internal abstract class c_Y9A
     protected int c_RS7;
     protected int c_US7;
 
-    protected c_Y9A()
+    protected NoteTables()
     {
     }
 
     // Reads the tables from the table stream at the FIB's offsets.
-    protected c_Y9A(Stream stream, c_DDB header)
+    protected NoteTables(Stream stream, c_DDB header)
     {
         c_UA7 = header;
         c_CLO = new BinaryReader(stream);

@@ -12,7 +12,7 @@ using System.Text;
 /// the block number). Each stream is encrypted from its start, block by block; the first 68 bytes of the WordDocument
 /// stream (the FIB's base) and the header of the table stream stay plain.
 /// </summary>
-internal class c_UBB
+internal class DocRc4Encryption
 {
     private const int HeaderLength = 52;
     private const int PlainMainLength = 68;
@@ -24,7 +24,7 @@ internal class c_UBB
     private readonly c_DDB fib;
     private byte[] keyBase;
 
-    internal c_UBB(Stream tableStream, Stream mainStream, Stream dataStream, c_DDB fib)
+    internal DocRc4Encryption(Stream tableStream, Stream mainStream, Stream dataStream, c_DDB fib)
     {
         table = tableStream;
         main = mainStream;

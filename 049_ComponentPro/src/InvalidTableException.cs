@@ -4,9 +4,9 @@ using System;
 /// Thrown when a table of a .doc file does not hold what its FIB entry says (a count or length beyond the bytes
 /// given), as the bookmark tables (c_B4A, c_Z3A) read them.
 /// </summary>
-internal class c_S3A : Exception
+internal class InvalidTableException : Exception
 {
-    internal c_S3A(string message)
+    internal InvalidTableException(string message)
         : base(string.IsNullOrEmpty(message) ? "The document's binary data is corrupt." : message)
     {
     }

@@ -6,7 +6,7 @@ using System;
 /// the bytes written. The helpers read or write one little-endian value and move the offset past it.
 /// </summary>
 [CLSCompliant(false)]
-internal abstract class c_N4A
+internal abstract class FixedSizeStructure
 {
     internal abstract int c_QYB { get; }
 

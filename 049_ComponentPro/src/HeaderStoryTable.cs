@@ -5,26 +5,26 @@ using System.IO;
 /// The header story positions of a .doc file (PlcfHdd, at the FIB's fcPlcfHdd in the table stream): the character
 /// positions, within the header text, where each header, footer and separator story starts, and one more for the end.
 /// </summary>
-internal class c_K4A
+internal class HeaderStoryTable
 {
     private int[] positions;
 
-    internal c_K4A()
+    internal HeaderStoryTable()
     {
     }
 
     /// <summary>
     /// Reads the positions from the stream's position.
     /// </summary>
-    internal c_K4A(Stream stream, int length)
+    internal HeaderStoryTable(Stream stream, int length)
     {
         if (stream == null)
             throw new ArgumentNullException("stream");
         if (length < 0 || length % 4 != 0)
-            throw new c_S3A("Invalid header table size");
+            throw new InvalidTableException("Invalid header table size");
         byte[] data = new byte[length];
         if (stream.Read(data, 0, length) != length)
-            throw new c_S3A("Header table beyond the end of the stream");
+            throw new InvalidTableException("Header table beyond the end of the stream");
         positions = new int[length / 4];
         Buffer.BlockCopy(data, 0, positions, 0, length);
     }

@@ -9,7 +9,7 @@ namespace ComponentPro.IO.Word
     /// shape identifier of the text box (c_A66) and the undo identifier. Read and written field by field.
     /// </summary>
     [CLSCompliant(false)]
-    internal class c_G7A : c_J7A
+    internal class TextBoxEntry : BinaryRecord
     {
         internal const int c_R56 = 22;
 
@@ -20,11 +20,11 @@ namespace ComponentPro.IO.Word
         private int shapeId;
         private int undoId;
 
-        internal c_G7A()
+        internal TextBoxEntry()
         {
         }
 
-        internal c_G7A(Stream stream)
+        internal TextBoxEntry(Stream stream)
         {
             chainCount = c_SKE(stream);
             reuseCount = c_SKE(stream);

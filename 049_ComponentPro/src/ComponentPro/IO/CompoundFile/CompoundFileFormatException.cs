@@ -3,14 +3,14 @@ using System;
 /// <summary>
 /// Thrown when a compound file is malformed (short header, wrong signature, bad sector size).
 /// </summary>
-internal class c_RQ : Exception
+internal class CompoundFileFormatException : Exception
 {
-    public c_RQ()
+    public CompoundFileFormatException()
         : base("The compound file is corrupt.")
     {
     }
 
-    public c_RQ(string message)
+    public CompoundFileFormatException(string message)
         : base(message)
     {
     }

@@ -4,11 +4,11 @@ using System.IO;
 /// A named stream inside a compound file storage (<see cref="c_ETA"/>): the stream classes of ComponentPro.IO
 /// (c_KVA, c_JVA, c_MVA) derive from it and give it the entry's name.
 /// </summary>
-internal abstract class c_CTA : Stream
+internal abstract class CompoundFileStream : Stream
 {
     private readonly string name;
 
-    protected c_CTA(string name)
+    protected CompoundFileStream(string name)
     {
         this.name = name;
     }

@@ -7,14 +7,14 @@ using System.IO;
 /// piece's descriptor (c_O7V) with its file offset (c_QR6, as stored: bit 30 set for 8-bit text at half the
 /// offset). It is read from the PlcPcd's bytes and written as a whole Clx (one Pcdt block); c_QYB is that size.
 /// </summary>
-internal class c_N5A
+internal class PieceTable
 {
     private const int PositionSize = 4;
     private const int DescriptorSize = 8;
     private const byte PcdtType = 2;
 
     private uint[] positions = new uint[1];
-    private c_N5A.Piece[] pieces = new c_N5A.Piece[0];
+    private PieceTable.Piece[] pieces = new PieceTable.Piece[0];
 
     /// <summary>
     /// One piece descriptor (PCD): the flags word, the file offset and the property modifier.
@@ -35,19 +35,19 @@ internal class c_N5A
         }
     }
 
-    internal c_N5A()
+    internal PieceTable()
     {
     }
 
     /// <summary>
     /// Reads a PlcPcd: (n + 1) character positions, then n 8-byte descriptors.
     /// </summary>
-    internal c_N5A(byte[] data)
+    internal PieceTable(byte[] data)
     {
         if (data == null)
             throw new ArgumentNullException("data");
         if (data.Length < PositionSize || (data.Length - PositionSize) % (PositionSize + DescriptorSize) != 0)
-            throw new c_S3A("Invalid piece table size");
+            throw new InvalidTableException("Invalid piece table size");
         c_EQ5 = (data.Length - PositionSize) / (PositionSize + DescriptorSize);
         int offset = 0;
         for (int i = 0; i <= pieces.Length; i++, offset += PositionSize)
@@ -75,7 +75,7 @@ internal class c_N5A
             Array.Resize(ref pieces, value);
             Array.Resize(ref positions, value + 1);
             for (int i = old; i < value; i++)
-                pieces[i] = new c_N5A.Piece();
+                pieces[i] = new PieceTable.Piece();
         }
     }
 
@@ -90,7 +90,7 @@ internal class c_N5A
     /// <summary>
     /// Gets the piece descriptors.
     /// </summary>
-    internal c_N5A.Piece[] c_O7V
+    internal PieceTable.Piece[] c_O7V
     {
         get { return pieces; }
     }
@@ -118,7 +118,7 @@ internal class c_N5A
         writer.Write(PlcSize);
         foreach (uint position in positions)
             writer.Write(position);
-        foreach (c_N5A.Piece piece in pieces)
+        foreach (PieceTable.Piece piece in pieces)
         {
             writer.Write(piece.Flags);
             writer.Write(piece.c_QR6);

@@ -8,17 +8,17 @@ using System.IO;
 /// initials, the author's index, the bookmark tag; kept as read), and the positions of their texts.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_R7A : c_Y9A
+internal class AnnotationTables : NoteTables
 {
     private const int EntrySize = 30;
 
     private readonly List<byte[]> entries = new List<byte[]>();
 
-    internal c_R7A()
+    internal AnnotationTables()
     {
     }
 
-    internal c_R7A(Stream stream, c_DDB header)
+    internal AnnotationTables(Stream stream, c_DDB header)
         : base(stream, header)
     {
     }

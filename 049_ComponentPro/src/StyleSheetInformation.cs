@@ -6,7 +6,7 @@ using System.IO;
 /// table stream): the number of styles (c_D4W), the default fonts for ASCII, East Asian and other text (c_G06) and
 /// for complex scripts (c_H06), and the rest of the record kept as read, so that it is written back unchanged.
 /// </summary>
-internal class c_A7A
+internal class StyleSheetInformation
 {
     // cstd, cbSTDBaseInFile, flags, stiMaxWhenSaved, istdMaxFixedWhenSaved, nVerBuiltInNamesWhenSaved, then the
     // three default fonts and the complex-script font.
@@ -19,9 +19,9 @@ internal class c_A7A
 
     /// <summary>
     /// Creates an empty record of the given length, its styles' fixed part 10 bytes long (the length new styles,
-    /// c_Z6A, are written with).
+    /// StyleDefinition, are written with).
     /// </summary>
-    internal c_A7A(ushort length)
+    internal StyleSheetInformation(ushort length)
     {
         data = new byte[length];
         data[2] = 10;
@@ -30,15 +30,15 @@ internal class c_A7A
     /// <summary>
     /// Reads a record of the given length from the stream's position.
     /// </summary>
-    internal c_A7A(Stream stream, int length)
+    internal StyleSheetInformation(Stream stream, int length)
     {
         if (stream == null)
             throw new ArgumentNullException("stream");
         if (length < FontsOffset + 6)
-            throw new c_S3A("Invalid style sheet information size");
+            throw new InvalidTableException("Invalid style sheet information size");
         data = new byte[length];
         if (stream.Read(data, 0, length) != length)
-            throw new c_S3A("Style sheet information beyond the end of the stream");
+            throw new InvalidTableException("Style sheet information beyond the end of the stream");
         for (int i = 0; i < fonts.Length; i++)
             fonts[i] = BitConverter.ToUInt16(data, FontsOffset + i * 2);
     }

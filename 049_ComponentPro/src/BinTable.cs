@@ -6,7 +6,7 @@ using System.IO;
 /// stream): c_EQ5 entries, the file offsets where their runs start (c_DQ5, one more than the entries: the last is the
 /// end of the text) and for each the 512-byte page of the WordDocument stream that holds its formatting (c_O7V).
 /// </summary>
-internal class c_Y3A
+internal class BinTable
 {
     private const int PositionSize = 4;
     private const int PageEntrySize = 4;
@@ -14,24 +14,24 @@ internal class c_Y3A
     private const int PageMask = 0x3FFFFF;
 
     private uint[] positions = new uint[1];
-    private c_G6A[] pages = new c_G6A[0];
+    private BinTableEntry[] pages = new BinTableEntry[0];
 
-    internal c_Y3A()
+    internal BinTable()
     {
     }
 
     /// <summary>
     /// Reads a bin table of the given length from the stream's position.
     /// </summary>
-    internal c_Y3A(Stream stream, int length)
+    internal BinTable(Stream stream, int length)
     {
         if (stream == null)
             throw new ArgumentNullException("stream");
         if (length < PositionSize || (length - PositionSize) % (PositionSize + PageEntrySize) != 0)
-            throw new c_S3A("Invalid bin table size");
+            throw new InvalidTableException("Invalid bin table size");
         byte[] data = new byte[length];
         if (stream.Read(data, 0, length) != length)
-            throw new c_S3A("Bin table beyond the end of the stream");
+            throw new InvalidTableException("Bin table beyond the end of the stream");
         c_EQ5 = (length - PositionSize) / (PositionSize + PageEntrySize);
         int offset = 0;
         for (int i = 0; i <= pages.Length; i++, offset += PositionSize)
@@ -55,7 +55,7 @@ internal class c_Y3A
             Array.Resize(ref pages, value);
             Array.Resize(ref positions, value + 1);
             for (int i = old; i < value; i++)
-                pages[i] = new c_G6A();
+                pages[i] = new BinTableEntry();
         }
     }
 
@@ -70,7 +70,7 @@ internal class c_Y3A
     /// <summary>
     /// Gets the entries' pages.
     /// </summary>
-    internal c_G6A[] c_O7V
+    internal BinTableEntry[] c_O7V
     {
         get { return pages; }
     }
@@ -91,7 +91,7 @@ internal class c_Y3A
         BinaryWriter writer = new BinaryWriter(stream);
         foreach (uint position in positions)
             writer.Write(position);
-        foreach (c_G6A page in pages)
+        foreach (BinTableEntry page in pages)
             writer.Write(page.c_GBC & PageMask);
         writer.Flush();
     }
@@ -100,7 +100,7 @@ internal class c_Y3A
 /// <summary>
 /// One entry of a bin table: the number of the 512-byte page (FKP) in the WordDocument stream.
 /// </summary>
-internal class c_G6A
+internal class BinTableEntry
 {
     internal int c_GBC;
 }

@@ -8,22 +8,22 @@ using System.IO;
 /// set. A sprm is looked up by its opcode; setting a value for an opcode the list lacks appends a new sprm.
 /// </summary>
 [CLSCompliant(false)]
-internal partial class c_W5A : c_J7A, IEnumerable
+internal partial class SprmList : BinaryRecord, IEnumerable
 {
     private readonly List<c_Y5A> sprms = new List<c_Y5A>();
 
-    internal c_W5A()
+    internal SprmList()
     {
     }
 
     // The sprms that fill the bytes.
-    internal c_W5A(byte[] data)
+    internal SprmList(byte[] data)
     {
         c_ZCC(data, 0, data.Length);
     }
 
     // The sprms that fill the bytes from the offset on.
-    internal c_W5A(byte[] data, int offset)
+    internal SprmList(byte[] data, int offset)
     {
         c_ZCC(data, offset, data.Length - offset);
     }
@@ -56,11 +56,11 @@ internal partial class c_W5A : c_J7A, IEnumerable
     }
 
     // A copy whose sprms are read anew from these sprms' bytes.
-    internal c_W5A c_HBC()
+    internal SprmList c_HBC()
     {
         byte[] data = new byte[c_QYB];
         c_CBC(data, 0);
-        return new c_W5A(data);
+        return new SprmList(data);
     }
 
     // The operand as a signed 16-bit value, or the default when the sprm is absent.

@@ -7,7 +7,7 @@ using ComponentPro.Word;
 /// The text search helpers: the pattern of a plain search text, and the text range a character position of a
 /// paragraph falls in.
 /// </summary>
-internal class c_S1A
+internal class TextSearchHelper
 {
     /// <summary>
     /// The pattern that finds the text as it stands (its regular expression characters escaped), as a whole
@@ -46,7 +46,7 @@ internal class c_S1A
 /// <summary>
 /// 048's name for the same helpers.
 /// </summary>
-internal class SearchPatternTranslator : c_S1A
+internal class SearchPatternTranslator : TextSearchHelper
 {
 }
 

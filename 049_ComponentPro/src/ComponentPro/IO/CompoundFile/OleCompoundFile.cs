@@ -10,7 +10,7 @@ using ComponentPro.Word;
 /// its table, opened from a stream or created empty. Its root storage (c_YUV, a c_GVA) hands out the streams; a stream
 /// reads its entry's data through c_S8V and gives it back through c_W8V on Flush; c_CBC writes the whole file anew.
 /// </summary>
-internal class c_QQ : IDisposable
+internal class OleCompoundFile : IDisposable
 {
     private const int EndOfChain = -2;
     private const int FreeSect = -1;
@@ -34,7 +34,7 @@ internal class c_QQ : IDisposable
     /// <summary>
     /// Opens a compound file from a seekable stream.
     /// </summary>
-    public c_QQ(Stream stream)
+    public OleCompoundFile(Stream stream)
     {
         if (stream == null)
             throw new ArgumentNullException("stream");
@@ -56,7 +56,7 @@ internal class c_QQ : IDisposable
     /// <summary>
     /// Creates an empty compound file whose root entry has the given name.
     /// </summary>
-    public c_QQ(string rootName, bool create)
+    public OleCompoundFile(string rootName, bool create)
     {
         header = new CompoundFileHeader();
         data = new MemoryStream();
@@ -132,7 +132,7 @@ internal class c_QQ : IDisposable
         {
             int n = data.Read(buffer, offset + read, fileHeader.SectorSize - read);
             if (n <= 0)
-                throw new c_RQ("Unexpected end of the compound file.");
+                throw new CompoundFileFormatException("Unexpected end of the compound file.");
             read += n;
         }
     }

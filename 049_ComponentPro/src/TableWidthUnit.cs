@@ -2,7 +2,7 @@
 /// <summary>
 /// The unit of a table's preferred width (sprmTTableWidth's ftsWidth): A twips (3), B fiftieths of a percent (2).
 /// </summary>
-internal enum c_UDB
+internal enum TableWidthUnit
 {
     A,
     B

@@ -4,33 +4,33 @@ using System.IO;
 /// <summary>
 /// The section table of a .doc file (PlcfSed, at the FIB's fcPlcfSed in the table stream): c_EQ5 sections, the
 /// character positions where they start (c_EZ5, one more than the sections: the last is the end of the text) and a
-/// descriptor for each (c_KZ3). (048's CharacterFormatConverter.cs names a shading record c_S5A too; this is the
+/// descriptor for each (c_KZ3). (048's CharacterFormatConverter.cs names a shading record SectionTable too; this is the
 /// table TableStream reads and writes.)
 /// </summary>
-internal class c_S5A
+internal class SectionTable
 {
     private const int PositionSize = 4;
     private const int DescriptorSize = 12;
 
     private int[] positions = new int[1];
-    private c_R5A[] descriptors = new c_R5A[0];
+    private SectionDescriptor[] descriptors = new SectionDescriptor[0];
 
-    internal c_S5A()
+    internal SectionTable()
     {
     }
 
     /// <summary>
     /// Reads a section table of the given length from the stream's position.
     /// </summary>
-    internal c_S5A(Stream stream, int length)
+    internal SectionTable(Stream stream, int length)
     {
         if (stream == null)
             throw new ArgumentNullException("stream");
         if (length < PositionSize || (length - PositionSize) % (PositionSize + DescriptorSize) != 0)
-            throw new c_S3A("Invalid section table size");
+            throw new InvalidTableException("Invalid section table size");
         byte[] data = new byte[length];
         if (stream.Read(data, 0, length) != length)
-            throw new c_S3A("Section table beyond the end of the stream");
+            throw new InvalidTableException("Section table beyond the end of the stream");
         c_EQ5 = (length - PositionSize) / (PositionSize + DescriptorSize);
         int offset = 0;
         for (int i = 0; i <= descriptors.Length; i++, offset += PositionSize)
@@ -59,7 +59,7 @@ internal class c_S5A
             Array.Resize(ref descriptors, value);
             Array.Resize(ref positions, value + 1);
             for (int i = old; i < value; i++)
-                descriptors[i] = new c_R5A();
+                descriptors[i] = new SectionDescriptor();
         }
     }
 
@@ -74,7 +74,7 @@ internal class c_S5A
     /// <summary>
     /// Gets the section descriptors.
     /// </summary>
-    internal c_R5A[] c_KZ3
+    internal SectionDescriptor[] c_KZ3
     {
         get { return descriptors; }
     }
@@ -87,7 +87,7 @@ internal class c_S5A
         BinaryWriter writer = new BinaryWriter(stream);
         foreach (int position in positions)
             writer.Write(position);
-        foreach (c_R5A descriptor in descriptors)
+        foreach (SectionDescriptor descriptor in descriptors)
         {
             writer.Write(descriptor.Unused);
             writer.Write(descriptor.c_AS6);
@@ -103,7 +103,7 @@ internal class c_S5A
 /// A section descriptor (SED): c_AS6 the offset of the section's properties in the WordDocument stream
 /// (uint.MaxValue for none), c_BS6 the printer data offset (-1 when there is none); the other two words kept as read.
 /// </summary>
-internal class c_R5A
+internal class SectionDescriptor
 {
     internal short Unused;
     internal uint c_AS6 = uint.MaxValue;

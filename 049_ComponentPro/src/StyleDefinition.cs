@@ -13,14 +13,14 @@ using ComponentPro.Word;
 /// What the reader does not use is kept as read and written back.
 /// </summary>
 [CLSCompliant(false)]
-internal partial class c_Z6A
+internal partial class StyleDefinition
 {
     private const int NoStyle = 0xFFF;
     private const int QFormatBit = 12;
     private const int SemiHiddenBit = 8;
     private const int UnhideWhenUsedBit = 11;
 
-    private readonly c_A7A info;
+    private readonly StyleSheetInformation info;
     private ushort identifierWord;
     private ushort kindWord;
     private ushort nextWord;
@@ -35,7 +35,7 @@ internal partial class c_Z6A
     internal int c_OZ6;
 
     // A new style to write, with its name and style identifier.
-    internal c_Z6A(string name, ushort styleId, c_A7A info)
+    internal StyleDefinition(string name, ushort styleId, StyleSheetInformation info)
     {
         this.info = info;
         c_TWX = name;
@@ -50,17 +50,17 @@ internal partial class c_Z6A
     }
 
     // Reads a style of the given length from the stream's position.
-    internal c_Z6A(Stream stream, ushort length, c_A7A info)
+    internal StyleDefinition(Stream stream, ushort length, StyleSheetInformation info)
     {
         this.info = info;
         if (length == 0)
             return;
         byte[] data = new byte[length];
         if (stream.Read(data, 0, length) != length)
-            throw new c_S3A("Style beyond the end of the style sheet");
+            throw new InvalidTableException("Style beyond the end of the style sheet");
         int baseLength = info.StdBaseLength;
         if (baseLength < 10 || length < baseLength + 2)
-            throw new c_S3A("Invalid style length");
+            throw new InvalidTableException("Invalid style length");
         identifierWord = BitConverter.ToUInt16(data, 0);
         kindWord = BitConverter.ToUInt16(data, 2);
         nextWord = BitConverter.ToUInt16(data, 4);
@@ -73,7 +73,7 @@ internal partial class c_Z6A
         int offset = baseLength;
         int nameLength = BitConverter.ToUInt16(data, offset);
         if (offset + 2 + nameLength * 2 + 2 > length)
-            throw new c_S3A("Style name beyond the style");
+            throw new InvalidTableException("Style name beyond the style");
         c_TWX = Encoding.Unicode.GetString(data, offset + 2, nameLength * 2);
         offset += 2 + nameLength * 2 + 2;
 
@@ -82,7 +82,7 @@ internal partial class c_Z6A
             int upxLength = BitConverter.ToUInt16(data, offset);
             offset += 2;
             if (offset + upxLength > length)
-                throw new c_S3A("Style formatting beyond the style");
+                throw new InvalidTableException("Style formatting beyond the style");
             byte[] upx = new byte[upxLength];
             Array.Copy(data, offset, upx, 0, upxLength);
             offset += upxLength + (upxLength & 1);
