@@ -4,7 +4,7 @@ using System.IO;
 /// <summary>
 /// The section table of a .doc file (PlcfSed, at the FIB's fcPlcfSed in the table stream): c_EQ5 sections, the
 /// character positions where they start (c_EZ5, one more than the sections: the last is the end of the text) and a
-/// descriptor for each (c_KZ3). (048's CharacterFormatConverter.cs names a shading record SectionTable too; this is the
+/// descriptor for each (c_KZ3). (048's CharacterFormatConverter.cs names a shading record c_S5A too; this is the
 /// table TableStream reads and writes.)
 /// </summary>
 internal class SectionTable
