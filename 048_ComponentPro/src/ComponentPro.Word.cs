@@ -382,23 +382,23 @@ abstract class c_AAB : c_B8A {
 	System.Guid uid;
 	byte[] hash;
 
-	internal c_DBB c_RJA {
-		get { return (c_DBB) ((int)c_J5O.c_RJA - 61464); }
+	internal BlipType c_RJA {
+		get { return (BlipType) ((int)c_J5O.c_RJA - 61464); }
 	}
 
-	internal c_YYA c_FKB {
+	internal BlipImageKind c_FKB {
 		get {
 		    switch (c_RJA) {
-		    case c_DBB.C:
-		        return c_YYA.C;
-		    case c_DBB.D:
-		        return c_YYA.G;
-		    case c_DBB.F:
-		        return c_YYA.E;
-		    case c_DBB.G:
-		        return c_YYA.F;
-		    case c_DBB.H:
-		        return c_YYA.B;
+		    case BlipType.C:
+		        return BlipImageKind.C;
+		    case BlipType.D:
+		        return BlipImageKind.G;
+		    case BlipType.F:
+		        return BlipImageKind.E;
+		    case BlipType.G:
+		        return BlipImageKind.F;
+		    case BlipType.H:
+		        return BlipImageKind.B;
 		    default:
 		        throw new System.Exception (c_RJA + "is not supported");
 		    }
@@ -424,7 +424,7 @@ abstract class c_AAB : c_B8A {
 	}
 
 	internal bool c_L0W {
-		get { return (c_RJA != c_DBB.H) ? false : true; }
+		get { return (c_RJA != BlipType.H) ? false : true; }
 	}
 
 	protected c_AAB () {

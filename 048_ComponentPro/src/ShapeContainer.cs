@@ -152,16 +152,16 @@ internal class ShapeContainer : c_A8A
 		return result;
 	}
 	/// <summary>
-	/// With no fill-type property, this falls back to c_EAB.A.
+	/// With no fill-type property, this falls back to EscherFillType.A.
 	/// </summary>
-	internal c_EAB GetFillType()
+	internal EscherFillType GetFillType()
 	{
 		uint num = this.GetPropertyValue(384);
 		if (num != 4294967295u)
 		{
-			return (c_EAB)num;
+			return (EscherFillType)num;
 		}
-		return c_EAB.A;
+		return EscherFillType.A;
 	}
 	/// <summary>
 	/// Any fill type other than C, D or B, including the gradient codes, reads back as Gradient. A
@@ -172,14 +172,14 @@ internal class ShapeContainer : c_A8A
 		uint num = this.GetPropertyValue(384);
 		if (num != 4294967295u)
 		{
-			c_EAB fillType = (c_EAB)num;
+			EscherFillType fillType = (EscherFillType)num;
 			switch (fillType)
 			{
-			case c_EAB.C:
+			case EscherFillType.C:
 				return ComponentPro.Word.BackgroundType.Texture;
-			case c_EAB.D:
+			case EscherFillType.D:
 				return ComponentPro.Word.BackgroundType.Picture;
-			case c_EAB.B:
+			case EscherFillType.B:
 				return ComponentPro.Word.BackgroundType.NoBackground;
 			default:
 				return ComponentPro.Word.BackgroundType.Gradient;
@@ -244,7 +244,7 @@ internal class ShapeContainer : c_A8A
 		uint num = this.GetPropertyValue(propertyId);
 		if (num != 4294967295u)
 		{
-			result = c_KDB.c_A43(num);
+			result = DocColors.c_A43(num);
 		}
 		return result;
 	}
@@ -253,13 +253,13 @@ internal class ShapeContainer : c_A8A
 	/// angle in property 395, using the same three values that ApplyShadingAngle writes, with
 	/// Horizontal as the fallback.
 	/// </summary>
-	internal ComponentPro.Word.GradientShadingStyle GetGradientShadingStyle(c_EAB fillType)
+	internal ComponentPro.Word.GradientShadingStyle GetGradientShadingStyle(EscherFillType fillType)
 	{
-		if (fillType == c_EAB.F)
+		if (fillType == EscherFillType.F)
 		{
 			return ComponentPro.Word.GradientShadingStyle.FromCorner;
 		}
-		if (fillType == c_EAB.G)
+		if (fillType == EscherFillType.G)
 		{
 			return ComponentPro.Word.GradientShadingStyle.FromCenter;
 		}
@@ -408,12 +408,12 @@ internal class ShapeContainer : c_A8A
 	{
 		if (gradient.Color1 != System.Drawing.Color.White)
 		{
-			uint value = c_KDB.c_AZ3(gradient.Color1);
+			uint value = DocColors.c_AZ3(gradient.Color1);
 			this.SetProperty(this.Options.c_SMG, value, 385, false);
 		}
 		if (gradient.Color2 != System.Drawing.Color.White)
 		{
-			uint value2 = c_KDB.c_AZ3(gradient.Color2);
+			uint value2 = DocColors.c_AZ3(gradient.Color2);
 			this.SetProperty(this.Options.c_SMG, value2, 387, false);
 		}
 		this.ApplyShadingAngle(gradient.ShadingStyle);
@@ -437,7 +437,7 @@ internal class ShapeContainer : c_A8A
 		}
 		if (background.c_WT1 != System.Drawing.Color.White)
 		{
-			uint value = c_KDB.c_AZ3(background.c_WT1);
+			uint value = DocColors.c_AZ3(background.c_WT1);
 			this.SetProperty(this.Options.c_SMG, value, 387, false);
 		}
 		this.SetProperty(this.Options.c_SMG, (uint)blipIndex, 390, true);
@@ -450,13 +450,13 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	internal void ApplyColor(System.Drawing.Color color)
 	{
-		uint num = c_KDB.c_AZ3(color);
+		uint num = DocColors.c_AZ3(color);
 		if (num == 4278190080u)
 		{
 			this.SetPropertyBit(this.Options.c_SMG, 447, 16, 4, 0, 1048576u);
 			return;
 		}
-		uint num2 = c_KDB.c_AZ3(System.Drawing.Color.White, true);
+		uint num2 = DocColors.c_AZ3(System.Drawing.Color.White, true);
 		this.SetPropertyBit(this.Options.c_SMG, 447, 16, 4, 1, 1048592u);
 		if (num != num2)
 		{
@@ -499,7 +499,7 @@ internal class ShapeContainer : c_A8A
 		c_K8A fontProperty = new c_K8A(197, false, bytes2.Length);
 		fontProperty.c_GBC = bytes2;
 		options.c_SMG.c_JEC(fontProperty);
-		uint num2 = c_KDB.c_AZ3(watermark.Color);
+		uint num2 = DocColors.c_AZ3(watermark.Color);
 		options.c_SMG.c_JEC(new c_J8A(385, false, num2));
 		if (watermark.Semitransparent)
 		{
@@ -624,7 +624,7 @@ internal class ShapeContainer : c_A8A
 	/// Options are added to c_YCG before ApplyPictureFormat, because that method reaches them
 	/// through this.Options. The count in c_XBG is taken after formatting for the same reason.
 	/// </summary>
-	public ShapeContainer CreatePicture(ComponentPro.Word.Picture picture, c_YAB format)
+	public ShapeContainer CreatePicture(ComponentPro.Word.Picture picture, PictureAnchorLayout format)
 	{
 		c_AAB blip;
 		if (this.IsMetafile(picture.Image.RawFormat))
@@ -945,11 +945,11 @@ internal class ShapeContainer : c_A8A
 		{
 			this.SetProperty(properties, (uint)format.LineStyle, 461, false);
 		}
-		uint num2 = c_KDB.c_AZ3(format.LineColor);
-		uint num3 = c_KDB.c_AZ3(System.Drawing.Color.Black);
+		uint num2 = DocColors.c_AZ3(format.LineColor);
+		uint num3 = DocColors.c_AZ3(System.Drawing.Color.Black);
 		if (num2 != num3)
 		{
-			num2 = c_KDB.c_AZ3(format.LineColor, true);
+			num2 = DocColors.c_AZ3(format.LineColor, true);
 			this.SetProperty(properties, num2, 448, false);
 			uint num4 = this.GetOpacity(format.LineColor.A);
 			if (num4 != 4294967295u)
@@ -998,7 +998,7 @@ internal class ShapeContainer : c_A8A
 			this.ApplyBackground(format.Document, format.FillEfects);
 		}
 	}
-	internal void ApplyPictureFormat(c_YAB format)
+	internal void ApplyPictureFormat(PictureAnchorLayout format)
 	{
 		c_O9A properties = this.Options.c_SMG;
 		if (!properties.ContainsKey(260))

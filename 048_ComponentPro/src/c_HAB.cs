@@ -2,8 +2,8 @@ using ComponentPro.Word;
 internal class c_HAB : BinaryRecord
 {
     // Fields
-    private c_DBB windowsBlipType;
-    private c_DBB macBlipType;
+    private BlipType windowsBlipType;
+    private BlipType macBlipType;
     private byte[] uid;
     private ushort tag;
     private uint size;
@@ -15,7 +15,7 @@ internal class c_HAB : BinaryRecord
     private byte unused2;
     
     // Properties
-    public c_DBB c_UB7
+    public BlipType c_UB7
     {
         get
         {
@@ -28,7 +28,7 @@ internal class c_HAB : BinaryRecord
         }
     }
     
-    public c_DBB c_VB7
+    public BlipType c_VB7
     {
         get
         {
@@ -160,8 +160,8 @@ internal class c_HAB : BinaryRecord
 
     public void c_TYB(System.IO.Stream stream)
     {
-        this.windowsBlipType = (c_DBB)stream.ReadByte();
-        this.macBlipType = (c_DBB)stream.ReadByte();
+        this.windowsBlipType = (BlipType)stream.ReadByte();
+        this.macBlipType = (BlipType)stream.ReadByte();
         this.uid = c_VHE(stream, 16);
         this.tag = BinaryRecord.c_DEG(stream);
         this.size = BinaryRecord.c_THE(stream);

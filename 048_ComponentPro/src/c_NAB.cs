@@ -73,7 +73,7 @@ internal class c_NAB : c_W7A
         return new System.Drawing.Imaging.Metafile(dataStream);
     }
     
-    internal override void c_FOB(System.IO.Stream stream, System.IO.MemoryStream data, c_DBB blipType, byte[] uidBytes)
+    internal override void c_FOB(System.IO.Stream stream, System.IO.MemoryStream data, BlipType blipType, byte[] uidBytes)
     {
         System.Drawing.Rectangle bounds;
         this.sourceData = data.ToArray();
@@ -115,8 +115,8 @@ internal class c_NAB : c_W7A
         recordHeader.c_QYB = (uint)(size + ((long)94));
         recordHeader.c_FOB(stream);
         blipEntry = new c_HAB();
-        blipEntry.c_UB7 = c_DBB.C;
-        blipEntry.c_VB7 = c_DBB.E;
+        blipEntry.c_UB7 = BlipType.C;
+        blipEntry.c_VB7 = BlipType.E;
         for (int index = 0; index < 16; index++)
         {
             blipEntry.c_WB7[index] = uidBytes[index];

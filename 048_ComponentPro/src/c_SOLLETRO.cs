@@ -3,7 +3,7 @@ using ComponentPro.Word;
 /// One typed property value with its numeric id, optional name, type tag (c_THW) and value (c_KMD);
 /// instances sort by id.
 /// </summary>
-internal class c_SOLLETRO : c_TVA, System.IComparable {
+internal class c_SOLLETRO : IDocumentProperty, System.IComparable {
 	#region Constructors
 
 	internal c_SOLLETRO(){

@@ -7,7 +7,7 @@ using System.Globalization;
 using System.Drawing;
 using ComponentPro.Word;
 
-#region c_CUA
+#region IEnumSTATPROPSETSTG
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
 internal partial class c_EXA

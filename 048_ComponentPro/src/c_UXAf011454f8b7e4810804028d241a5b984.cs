@@ -3,61 +3,61 @@ namespace ComponentPro.Word // one class with its part declared in ComponentPro.
 internal partial class c_EXA
 {
     /// <summary>
-    /// Maps a conditional table-style type name to its c_O1A value. Any name not listed, including
-    /// null, falls back to c_O1A.A, the same value as "firstRow".
+    /// Maps a conditional table-style type name to its TableStyleOverrideType value. Any name not listed, including
+    /// null, falls back to TableStyleOverrideType.A, the same value as "firstRow".
     /// </summary>
-    private ComponentPro.Word.c_O1A GetConditionalStyleType(string typeName)
+    private ComponentPro.Word.TableStyleOverrideType GetConditionalStyleType(string typeName)
     {
-        ComponentPro.Word.c_O1A styleType = ComponentPro.Word.c_O1A.A;
+        ComponentPro.Word.TableStyleOverrideType styleType = ComponentPro.Word.TableStyleOverrideType.A;
         string name = typeName;
 
         switch (name)
         {
             case "firstRow":
                 {
-                    styleType = ComponentPro.Word.c_O1A.A;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.A;
                     break;
                 }
 
             case "lastRow":
                 {
-                    styleType = ComponentPro.Word.c_O1A.B;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.B;
                     break;
                 }
 
             case "band1Horz":
                 {
-                    styleType = ComponentPro.Word.c_O1A.C;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.C;
                     break;
                 }
 
             case "band2Horz":
                 {
-                    styleType = ComponentPro.Word.c_O1A.D;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.D;
                     break;
                 }
 
             case "firstCol":
                 {
-                    styleType = ComponentPro.Word.c_O1A.E;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.E;
                     break;
                 }
 
             case "lastCol":
                 {
-                    styleType = ComponentPro.Word.c_O1A.F;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.F;
                     break;
                 }
 
             case "band1Vert":
                 {
-                    styleType = ComponentPro.Word.c_O1A.G;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.G;
                     break;
                 }
 
             case "band2Vert":
                 {
-                    styleType = ComponentPro.Word.c_O1A.H;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.H;
                     break;
                 }
 
@@ -65,25 +65,25 @@ internal partial class c_EXA
             // to M and swCell to L, so keep these pairs as written when editing.
             case "neCell":
                 {
-                    styleType = ComponentPro.Word.c_O1A.J;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.J;
                     break;
                 }
 
             case "nwCell":
                 {
-                    styleType = ComponentPro.Word.c_O1A.K;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.K;
                     break;
                 }
 
             case "seCell":
                 {
-                    styleType = ComponentPro.Word.c_O1A.M;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.M;
                     break;
                 }
 
             case "swCell":
                 {
-                    styleType = ComponentPro.Word.c_O1A.L;
+                    styleType = ComponentPro.Word.TableStyleOverrideType.L;
                     break;
                 }
         }
@@ -96,7 +96,7 @@ internal partial class c_EXA
     /// no children, so nothing is read and tableFormat keeps its values.
     /// </summary>
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
-    private void ReadTableProperties(System.Xml.XmlReader reader, c_OZA tableFormat)
+    private void ReadTableProperties(System.Xml.XmlReader reader, TableStyleTableFormat tableFormat)
     {
         if (reader.IsEmptyElement) {
             return;
@@ -194,7 +194,7 @@ internal partial class c_EXA
     /// are stepped over without being stored.
     /// </summary>
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
-    private void ReadRowProperties(System.Xml.XmlReader reader, c_NZA rowFormat)
+    private void ReadRowProperties(System.Xml.XmlReader reader, TableStyleRowFormat rowFormat)
     {
         if (reader.IsEmptyElement) {
             return;
@@ -269,7 +269,7 @@ internal partial class c_EXA
     /// table and row readers.
     /// </summary>
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
-    private void ReadCellProperties(System.Xml.XmlReader reader, c_LZA cellFormat)
+    private void ReadCellProperties(System.Xml.XmlReader reader, TableStyleCellFormat cellFormat)
     {
         if (reader.IsEmptyElement) {
             return;
@@ -391,7 +391,7 @@ internal partial class c_EXA
     /// that is absent leaves its property unchanged.
     /// </summary>
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
-    private void ReadShading(System.Xml.XmlReader reader, c_OZA tableFormat)
+    private void ReadShading(System.Xml.XmlReader reader, TableStyleTableFormat tableFormat)
     {
         string value = c_W0Z(reader, "fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value != null) {
@@ -427,7 +427,7 @@ internal partial class c_EXA
     /// white, so change them together.
     /// </summary>
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
-    private void ReadShading(System.Xml.XmlReader reader, c_LZA cellFormat)
+    private void ReadShading(System.Xml.XmlReader reader, TableStyleCellFormat cellFormat)
     {
         string value = c_W0Z(reader, "fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value != null) {

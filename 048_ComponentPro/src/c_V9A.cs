@@ -10,11 +10,11 @@ internal class c_V9A : c_W9A
         }
     }
     
-    internal c_YAB c_QDX
+    internal PictureAnchorLayout c_QDX
     {
         get
         {
-            return (c_YAB)(this.c_NDX as c_YAB);
+            return (PictureAnchorLayout)(this.c_NDX as PictureAnchorLayout);
         }
     }
     
@@ -73,7 +73,7 @@ internal class c_V9A : c_W9A
     
     protected internal override void c_OS7()
     {
-        this.c_PS7 = new c_YAB();
+        this.c_PS7 = new PictureAnchorLayout();
         return;
     }
     

@@ -635,7 +635,7 @@ internal partial class c_VXA
 		{
 			c_HE0(tableStyle.c_QCY);
 		}
-		foreach (KeyValuePair<c_O1A, c_Y0A> entry in tableStyle.c_EVY)
+		foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> entry in tableStyle.c_EVY)
 		{
 			c_JE0(entry.Key, entry.Value);
 		}

@@ -327,8 +327,8 @@ class CharacterFormatMapper
 					// One colour sets two fields, a byte from c_BZ3 and the full packed value.
 					// Both come from the same c_AZ3 result, so they cannot disagree.
 					System.Drawing.Color color = ((System.Drawing.Color)(value));
-					uint colorValue = c_KDB.c_AZ3(color);
-					target.c_ERH = (byte)(c_KDB.c_BZ3(colorValue));
+					uint colorValue = DocColors.c_AZ3(color);
+					target.c_ERH = (byte)(DocColors.c_BZ3(colorValue));
 					target.c_CZ3 = colorValue;
 					break;
 				case 3:
@@ -343,7 +343,7 @@ class CharacterFormatMapper
 				// 80/101, 81/102), so setting one part keeps the others.
 				case 80: 
 				case 81: 
-					c_V5A shading = new c_V5A();
+					ShadingDescriptor shading = new ShadingDescriptor();
 					if (format.HasKey(9) || format.HasKey(100)) 
 					{
 						shading.c_AAL = format.TextBackgroundColor;
@@ -378,10 +378,10 @@ class CharacterFormatMapper
 					target.c_J42 = ((ushort)((float)(value)));
 					break;
 				case 63:
-					target.c_M42 = (byte)(c_KDB.c_EZ3(((System.Drawing.Color)(value))));
+					target.c_M42 = (byte)(DocColors.c_EZ3(((System.Drawing.Color)(value))));
 					break;
 				case 67:
-					c_C4A border = new c_C4A();
+					BorderRecord border = new BorderRecord();
 					// A new border is built each time, so the target never shares a border object
 					// with an earlier call.
 					ParagraphFormatMapper.WriteBorder(border, ((ComponentPro.Word.Border)(value)));

@@ -19,7 +19,7 @@ internal static class c_A0A
     }
 }
 
-/// <summary>A table row's properties (the table definition c_E7A, the row's c_EYA, the paragraph run's c_H5A) and
+/// <summary>A table row's properties (the table definition TableRowProperties, the row's BorderSet, the paragraph run's c_H5A) and
 /// the model's row, row format and positioning. c_TFX reads into the model, c_QTW writes out of it.</summary>
 internal static class c_B0A
 {
@@ -28,12 +28,12 @@ internal static class c_B0A
         DocTableRowConverter.Export(source, format);
     }
 
-    internal static void c_TFX(c_E7A source, TableRow row, bool option)
+    internal static void c_TFX(TableRowProperties source, TableRow row, bool option)
     {
         DocTableRowConverter.Export(source, row, option);
     }
 
-    internal static void c_JP2(c_E7A source, TableRow row)
+    internal static void c_JP2(TableRowProperties source, TableRow row)
     {
         DocTableRowConverter.ExportCellWidths(source, row);
     }
@@ -43,42 +43,42 @@ internal static class c_B0A
         DocTableRowConverter.Import(target, format);
     }
 
-    internal static void c_QTW(c_E7A target, TableRow row)
+    internal static void c_QTW(TableRowProperties target, TableRow row)
     {
         DocTableRowConverter.Import(target, row);
     }
 
-    internal static void c_QTW(c_EYA target, RowFormat format)
+    internal static void c_QTW(BorderSet target, RowFormat format)
     {
         DocTableRowConverter.Import(target, format);
     }
 
-    internal static void c_H3W(c_E7A target, TableRow row, Section section)
+    internal static void c_H3W(TableRowProperties target, TableRow row, Section section)
     {
         DocTableRowConverter.ImportCellWidths(target, row, section);
     }
 
-    internal static void c_JS2(int key, RowFormat format, c_E7A target)
+    internal static void c_JS2(int key, RowFormat format, TableRowProperties target)
     {
         DocTableRowConverter.ImportProperty(key, format, target);
     }
 
-    internal static void c_SC3(c_E7A target, TablePositioning positioning)
+    internal static void c_SC3(TableRowProperties target, TablePositioning positioning)
     {
         DocTableRowConverter.ImportPositioning(target, positioning);
     }
 
-    internal static void c_OC3(c_E7A source, TablePositioning positioning)
+    internal static void c_OC3(TableRowProperties source, TablePositioning positioning)
     {
         DocTableRowConverter.ExportPositioning(source, positioning);
     }
 
-    internal static void c_KC3(c_EYA source, BorderCollection borders)
+    internal static void c_KC3(BorderSet source, BorderCollection borders)
     {
         DocTableRowConverter.CopyBorders(source, borders);
     }
 
-    internal static void c_BT2(c_Z5A source, Paddings paddings)
+    internal static void c_BT2(CellPaddings source, Paddings paddings)
     {
         DocTableRowConverter.ExportPaddings(source, paddings);
     }

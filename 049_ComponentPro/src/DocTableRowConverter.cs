@@ -52,7 +52,7 @@ internal static class DocTableRowConverter
         target.c_CUW.c_XTY.AddRange(format.c_CUW.c_XTY);
     }
 
-    internal static void CopyBorders(c_EYA descriptor, BorderCollection borders)
+    internal static void CopyBorders(BorderSet descriptor, BorderCollection borders)
     {
         ExportBorder(descriptor.c_QQH, borders.Left);
         ExportBorder(descriptor.c_OQH, borders.Right);
@@ -93,7 +93,7 @@ internal static class DocTableRowConverter
                 break;
         }
     }
-    internal static void ImportProperty(int key, RowFormat format, c_E7A descriptor)
+    internal static void ImportProperty(int key, RowFormat format, TableRowProperties descriptor)
     {
         switch (key)
         {
@@ -135,7 +135,7 @@ internal static class DocTableRowConverter
         }
     }
 
-    internal static void ImportProperty(int key, CellFormat format, c_E7A descriptor, int index)
+    internal static void ImportProperty(int key, CellFormat format, TableRowProperties descriptor, int index)
     {
         TableCell cell = null;
         TableRow row;
@@ -213,7 +213,7 @@ internal static class DocTableRowConverter
     #endregion
 
     #region ** Cell width methods
-    public static void ImportCellWidths(c_E7A descriptor, TableRow row, Section section)
+    public static void ImportCellWidths(TableRowProperties descriptor, TableRow row, Section section)
     {
         short gridPointer = 0;
         bool isFirstSpan = false;
@@ -264,7 +264,7 @@ internal static class DocTableRowConverter
 
     #region ** Border and padding methods
 
-    private static void ImportBorder(Border border, c_C4A target)
+    private static void ImportBorder(Border border, BorderRecord target)
     {
         // A cleared border is written as Single while keeping its colour and width. A None border
         // without c_WWX, and a Hairline border, are also written as Single.
@@ -284,7 +284,7 @@ internal static class DocTableRowConverter
         if (!border.c_LVX && border.BorderType != BorderStyle.None)
         {
             target.c_RYA = (byte)border.BorderType;
-            target.c_JZ3 = (byte)c_KDB.c_EZ3(border.Color);
+            target.c_JZ3 = (byte)DocColors.c_EZ3(border.Color);
             target.c_GZ3 = border.Color;
             // Line width is stored in eighths of a point. Example: 1.5pt gives 12. The cast to
             // byte wraps for widths of 32pt or more.
@@ -316,11 +316,11 @@ internal static class DocTableRowConverter
             target.c_RYA = (byte)border.BorderType;
             target.c_HZ3 = (byte)(8 * border.LineWidth);
             target.c_PF1 = border.Shadow;
-            target.c_JZ3 = (byte)c_KDB.c_U33(border.Color);
+            target.c_JZ3 = (byte)DocColors.c_U33(border.Color);
         }
     }
 
-    internal static void ExportBorder(c_C4A source, Border border)
+    internal static void ExportBorder(BorderRecord source, Border border)
     {
         System.Drawing.Color color = source.c_GZ3;
         // Converts eighths of a point back to points. Example: 12 gives 1.5pt.
@@ -336,7 +336,7 @@ internal static class DocTableRowConverter
             border.c_WWX = true;
         else if (source.c_V33 == false)
         {
-            System.Drawing.Color color = c_KDB.c_W33(source.c_JZ3);
+            System.Drawing.Color color = DocColors.c_W33(source.c_JZ3);
             float lineWidth = source.c_HZ3 / 8.0f;
             BorderStyle borderType = (BorderStyle)source.c_RYA;
             bool shadow = source.c_PF1;
@@ -359,7 +359,7 @@ internal static class DocTableRowConverter
         return false;
     }
 
-    public static void ImportPaddings(c_Z5A target, Paddings paddings)
+    public static void ImportPaddings(CellPaddings target, Paddings paddings)
     {
         // unchecked lets paddings beyond the short range wrap instead of throwing.
         unchecked
@@ -370,7 +370,7 @@ internal static class DocTableRowConverter
             target.c_P5L = (short)Math.Round(paddings.Bottom * 20);
         }
     }
-    public static void ExportPaddings(c_Z5A source, Paddings paddings)
+    public static void ExportPaddings(CellPaddings source, Paddings paddings)
     {
         if (source != null)
         {
@@ -381,24 +381,24 @@ internal static class DocTableRowConverter
         }
     }
 
-    private static void ExportBorderColors(c_D7A cell, BorderCollection borders)
+    private static void ExportBorderColors(CellDescriptor cell, BorderCollection borders)
     {
         // 0xFF000000 serves as the "no colour set" value, and such entries leave the border colour
         // unchanged.
         if (cell.c_Z33 != 0xFF000000)
-            borders.Bottom.Color = (c_KDB.c_A43(cell.c_Z33));
+            borders.Bottom.Color = (DocColors.c_A43(cell.c_Z33));
 
         if (cell.c_B43 != 0xFF000000)
-            borders.Left.Color = (c_KDB.c_A43(cell.c_B43));
+            borders.Left.Color = (DocColors.c_A43(cell.c_B43));
 
         if (cell.c_C43 != 0xFF000000)
-            borders.Top.Color = (c_KDB.c_A43(cell.c_C43));
+            borders.Top.Color = (DocColors.c_A43(cell.c_C43));
 
         if (cell.c_D43 != 0xFF000000)
-            borders.Right.Color = (c_KDB.c_A43(cell.c_D43));
+            borders.Right.Color = (DocColors.c_A43(cell.c_D43));
     }
 
-    internal static void ExportCellBorders(c_D7A cell, BorderCollection borders)
+    internal static void ExportCellBorders(CellDescriptor cell, BorderCollection borders)
     {
         ExportBorder(cell.c_E43, borders.Left);
         ExportBorder(cell.c_F43, borders.Top);
@@ -420,7 +420,7 @@ internal static class DocTableRowConverter
         }
     }
 
-    private static void ImportCellBorders(c_D7A cell, BorderCollection borders)
+    private static void ImportCellBorders(CellDescriptor cell, BorderCollection borders)
     {
         // When no side has a border, only a white colour marker is written for sides flagged
         // c_WWX. This happens only where the side has a colour that is non-empty and not black.
@@ -446,42 +446,42 @@ internal static class DocTableRowConverter
             {
                 System.Drawing.Color res1 = borders.Left.Color;
                 if (!res1.IsEmpty && borders.Left.Color != System.Drawing.Color.Black)
-                    cell.c_B43 = c_KDB.c_AZ3(System.Drawing.Color.White);
+                    cell.c_B43 = DocColors.c_AZ3(System.Drawing.Color.White);
             }
 
             if (borders.Right.c_WWX == true && borders.Right.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res2 = borders.Right.Color;
                 if (!res2.IsEmpty && borders.Right.Color != System.Drawing.Color.Black)
-                    cell.c_D43 = c_KDB.c_AZ3(System.Drawing.Color.White);
+                    cell.c_D43 = DocColors.c_AZ3(System.Drawing.Color.White);
             }
 
             if (borders.Top.c_WWX == true && borders.Top.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res3 = borders.Top.Color;
                 if (!res3.IsEmpty && borders.Top.Color != System.Drawing.Color.Black)
-                    cell.c_C43 = c_KDB.c_AZ3(System.Drawing.Color.White);
+                    cell.c_C43 = DocColors.c_AZ3(System.Drawing.Color.White);
             }
 
             if (borders.Bottom.c_WWX == true && borders.Bottom.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res4 = borders.Bottom.Color;
                 if (!res4.IsEmpty && borders.Bottom.Color != System.Drawing.Color.Black)
-                    cell.c_Z33 = c_KDB.c_AZ3(System.Drawing.Color.White);
+                    cell.c_Z33 = DocColors.c_AZ3(System.Drawing.Color.White);
             }
         }
     }
 
-    private static void ImportBorderColors(c_D7A cell, BorderCollection borders)
+    private static void ImportBorderColors(CellDescriptor cell, BorderCollection borders)
     {
         if (borders.Bottom.HasKey(1))
-            cell.c_Z33 = (c_KDB.c_AZ3(borders.Bottom.Color));
+            cell.c_Z33 = (DocColors.c_AZ3(borders.Bottom.Color));
         if (borders.Left.HasKey(1))
-            cell.c_B43 = (c_KDB.c_AZ3(borders.Left.Color));
+            cell.c_B43 = (DocColors.c_AZ3(borders.Left.Color));
         if (borders.Top.HasKey(1))
-            cell.c_C43 = (c_KDB.c_AZ3(borders.Top.Color));
+            cell.c_C43 = (DocColors.c_AZ3(borders.Top.Color));
         if (borders.Right.HasKey(1))
-            cell.c_D43 = (c_KDB.c_AZ3(borders.Right.Color));
+            cell.c_D43 = (DocColors.c_AZ3(borders.Right.Color));
     }
 
     #endregion
@@ -512,7 +512,7 @@ internal static class DocTableRowConverter
         unchecked
         {
             short r = (short)Math.Round(indent * 20);
-            c_E7A prop = new c_E7A();
+            TableRowProperties prop = new TableRowProperties();
             // Loads the existing sprms into a temporary descriptor, sets the indent on it, and
             // writes it back. This preserves the other properties already in the list.
             prop.c_N43(sprms);
@@ -550,7 +550,7 @@ internal static class DocTableRowConverter
     #endregion
 
     #region ** Positioning
-    internal static void ImportPositioning(c_E7A descriptor, TablePositioning positioning)
+    internal static void ImportPositioning(TableRowProperties descriptor, TablePositioning positioning)
     {
         descriptor.c_R43 = positioning.c_RR2.WrapTextAround;
         // These casts truncate toward zero, whereas other lengths in this class are rounded.
@@ -566,7 +566,7 @@ internal static class DocTableRowConverter
         descriptor.c_Z43 = positioning.VertRelationTo;
     }
 
-    internal static void ExportPositioning(c_E7A descriptor, TablePositioning positioning)
+    internal static void ExportPositioning(TableRowProperties descriptor, TablePositioning positioning)
     {
         positioning.c_RR2.WrapTextAround = descriptor.c_R43;
         positioning.DistanceFromTop = descriptor.c_S43 / 20f;
@@ -584,7 +584,7 @@ internal static class DocTableRowConverter
 
     #region ** Export method's
 
-    public static void Export(c_E7A descriptor, TableRow row, bool option)
+    public static void Export(TableRowProperties descriptor, TableRow row, bool option)
     {
         for (int count = 0; count < descriptor.c_M33; count++)
         {
@@ -602,7 +602,7 @@ internal static class DocTableRowConverter
             CellFormat format = cell.CellFormat;
             BorderCollection borders = format.Borders;
 
-            c_D7A descr = descriptor[count];
+            CellDescriptor descr = descriptor[count];
 
             if (descriptor.c_WS2[count].c_AAL != System.Drawing.Color.Empty)
                 format.BackColor = descriptor.c_WS2[count].c_AAL;
@@ -613,7 +613,7 @@ internal static class DocTableRowConverter
             // copy borders.
             ExportCellBorders(descr, borders);
 
-            c_Z5A paddings = descriptor.c_YL2[count];
+            CellPaddings paddings = descriptor.c_YL2[count];
 
             if (paddings != null)
             {
@@ -666,7 +666,7 @@ internal static class DocTableRowConverter
         row.RowFormat.Bidi = descriptor.c_OF1;
     }
 
-    public static void Export(c_EYA descriptor, RowFormat format, TableRow row)
+    public static void Export(BorderSet descriptor, RowFormat format, TableRow row)
     {
         BorderCollection borders = format.Borders;
 
@@ -688,7 +688,7 @@ internal static class DocTableRowConverter
     /// </summary>
     /// <param name="descriptor">TAPX of the row.</param>
     /// <param name="row">Row.</param>
-    public static void ExportCellWidths(c_E7A descriptor, TableRow row)
+    public static void ExportCellWidths(TableRowProperties descriptor, TableRow row)
     {
         // TAPX contain table grid width with another widtn than cells.
         // So need to set cell width to TAPX grid.
@@ -697,7 +697,7 @@ internal static class DocTableRowConverter
             row.Cells[i].Width = descriptor.c_ZCT(i) / 20f;
     }
 
-    public static void Import(c_E7A descriptor, TableRow row)
+    public static void Import(TableRowProperties descriptor, TableRow row)
     {
         for (int i = 0; i < row.Cells.Count; i++)
         {
@@ -705,7 +705,7 @@ internal static class DocTableRowConverter
             CellFormat format = cell.CellFormat;
             BorderCollection borders = format.Borders;
 
-            c_D7A descr = descriptor[i];
+            CellDescriptor descr = descriptor[i];
             // Cell shading takes precedence over row shading, which in turn takes precedence over
             // table shading. Cells without any of these keep the descriptor's existing shading.
             if (format.HasKey(4))
@@ -788,7 +788,7 @@ internal static class DocTableRowConverter
         descriptor.c_OF1 = row.RowFormat.Bidi;
     }
 
-    public static void Import(c_EYA descriptor, RowFormat format)
+    public static void Import(BorderSet descriptor, RowFormat format)
     {
         BorderCollection border = format.Borders;
 

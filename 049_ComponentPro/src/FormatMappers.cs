@@ -22,7 +22,7 @@ internal static class c_ZZA
         ParagraphFormatMapper.WriteFormat(target, row);
     }
 
-    internal static void c_N42(c_C4A source, Border border)
+    internal static void c_N42(BorderRecord source, Border border)
     {
         ParagraphFormatMapper.ReadBorder(source, border);
     }
@@ -32,7 +32,7 @@ internal static class c_ZZA
         ParagraphFormatMapper.SetProperty(key, value, target, format);
     }
 
-    internal static void c_T92(c_F7A source, TabCollection tabs)
+    internal static void c_T92(TabStopChanges source, TabCollection tabs)
     {
         ParagraphFormatMapper.ReadTabs(source, tabs);
     }

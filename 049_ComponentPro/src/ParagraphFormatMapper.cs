@@ -6,7 +6,7 @@ using ComponentPro.Word;
 /// </summary>
 class ParagraphFormatMapper
 {
-	internal static void ReadBorder(c_C4A source, ComponentPro.Word.Border border)
+	internal static void ReadBorder(BorderRecord source, ComponentPro.Word.Border border)
 	{
 		border.BorderType = (ComponentPro.Word.BorderStyle)(source.c_RYA);
 		border.Color = source.c_GZ3;
@@ -16,13 +16,13 @@ class ParagraphFormatMapper
 		border.Shadow = source.c_PF1;
 	}
 	
-	internal static void WriteBorder(c_C4A target, ComponentPro.Word.Border border)
+	internal static void WriteBorder(BorderRecord target, ComponentPro.Word.Border border)
 	{
 		// When c_LVX is set, every field is reset to zero or Empty. This stops values left from an
 		// earlier border written into the same target from leaking through.
 		if (!border.c_LVX)
 		{
-			target.c_JZ3 = (byte)(c_KDB.c_EZ3(border.Color));
+			target.c_JZ3 = (byte)(DocColors.c_EZ3(border.Color));
 			target.c_GZ3 = border.Color;
 			target.c_RYA = (byte)((int)border.BorderType);
 			// The byte casts cap the range. A width of 12.75 points gives 255, and anything larger
@@ -42,16 +42,16 @@ class ParagraphFormatMapper
 		}
 	}
 	
-	internal static void ReadTabs(c_F7A source, ComponentPro.Word.TabCollection tabs)
+	internal static void ReadTabs(TabStopChanges source, ComponentPro.Word.TabCollection tabs)
 	{
 		for (int i = 0; i < source.c_LZ3; i++)
 		{
-			c_C7A descriptor = source.c_KZ3[i];
+			TabStopDescriptor descriptor = source.c_KZ3[i];
 			if (descriptor == null)
 			{
 				// A tab stop with no descriptor is given a default one built from 0, so each
 				// position still yields a tab.
-				descriptor = new c_C7A((byte)0);
+				descriptor = new TabStopDescriptor((byte)0);
 			}
 			ComponentPro.Word.Tab tab = tabs.AddTab();
 			tab.Position = source.c_MZ3[i] / 20f;
@@ -224,8 +224,8 @@ class ParagraphFormatMapper
 	/// </remarks>
 	internal static void SetProperty(int propertyId, object value, c_H5A target, ComponentPro.Word.ParagraphFormat format)
 	{
-		c_W4A spacing;
-		c_W4A ruleSpacing;
+		LineSpacingDescriptor spacing;
+		LineSpacingDescriptor ruleSpacing;
 		switch (propertyId)
 		{
 			case 0:
@@ -302,21 +302,21 @@ class ParagraphFormatMapper
 				target.c_G92 = (ushort)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 52:
-				spacing = new c_W4A();
+				spacing = new LineSpacingDescriptor();
 				spacing.c_MK2 = (short)(System.Math.Round((double)((float)value * 20f)));
 				spacing.c_P92 = format.LineSpacingRule;
-				target.c_W4A = spacing;
+				target.LineSpacingDescriptor = spacing;
 				break;
 			case 56:
 				target.c_L92 = (byte)(value);
 				break;
 			case 53:
-				ruleSpacing = new c_W4A();
+				ruleSpacing = new LineSpacingDescriptor();
 				// Both the spacing value and the rule live in one object, so changing either one
 				// rebuilds it from the format's current value of the other.
 				ruleSpacing.c_MK2 = (short)(System.Math.Round((double)((float)format.LineSpacing * 20f)));
 				ruleSpacing.c_P92 = ((ComponentPro.Word.LineSpacingRule)value);
-				target.c_W4A = ruleSpacing;
+				target.LineSpacingDescriptor = ruleSpacing;
 				break;
 			case 30:
 				WriteTabs(value as ComponentPro.Word.TabCollection, target);
@@ -344,7 +344,7 @@ class ParagraphFormatMapper
 				WriteBorders(value as ComponentPro.Word.BorderCollection, target);
 				break;
 			case 33:
-				var shading = new c_V5A();
+				var shading = new ShadingDescriptor();
 				shading.c_AAL = format.BackColor;
 				shading.c_WUN = format.c_WUN;
 				shading.c_LWR = format.c_AWX;
@@ -371,7 +371,7 @@ class ParagraphFormatMapper
 				}
 			}
 			
-			c_F7A tabStops = new c_F7A((byte)tabCount);
+			TabStopChanges tabStops = new TabStopChanges((byte)tabCount);
 			// The (byte) cast applies to tabs.Count alone, so a count above 255 wraps before
 			// tabCount is subtracted.
 			short[] deletedPositions = new short[(byte)tabs.Count - tabCount];
@@ -388,7 +388,7 @@ class ParagraphFormatMapper
 				{
 					// Positions are rounded to twentieths. For example, 36 points becomes 720.
 					tabStops.c_MZ3[tabIndex] = (short)((System.Math.Round((double)((tab.Position) * 20f))));
-					tabStops.c_KZ3[tabIndex] = new c_C7A(tab.Justification, tab.TabLeader);
+					tabStops.c_KZ3[tabIndex] = new TabStopDescriptor(tab.Justification, tab.TabLeader);
 					tabIndex++;
 				}
 			}
@@ -397,7 +397,7 @@ class ParagraphFormatMapper
 			{
 				tabStops.c_NZ3 = deletedPositions;
 			}
-			target.c_F7A = tabStops;
+			target.TabStopChanges = tabStops;
 		}
 	}
 
@@ -406,7 +406,7 @@ class ParagraphFormatMapper
 		// When the colour is Empty, nothing is written and any existing shading is left as it is.
 		if (format.BackColor != System.Drawing.Color.Empty)
 		{
-			var shading = new c_V5A();
+			var shading = new ShadingDescriptor();
 			shading.c_AAL = format.BackColor;
 			shading.c_WUN = format.c_WUN;
 			shading.c_LWR = format.c_AWX;
@@ -420,7 +420,7 @@ class ParagraphFormatMapper
 		// A single border object is reused across all sides and assigned to each one by reference,
 		// so every side ends up pointing at the same object. That object holds the values from the
 		// last WriteBorder call, Vertical.
-		c_C4A border = new c_C4A();
+		BorderRecord border = new BorderRecord();
 		WriteBorder(border, borders.Top);
 		target.c_NQH = border;
 		target.c_J03 = border;

@@ -30,13 +30,13 @@ internal partial class SprmList
     }
 
     // The table row properties (TAP) the sprms hold.
-    internal c_E7A c_KO6()
+    internal TableRowProperties c_KO6()
     {
-        return new c_E7A(this);
+        return new TableRowProperties(this);
     }
 
     // Writes the table row properties into the sprms.
-    internal void c_MO6(c_E7A value)
+    internal void c_MO6(TableRowProperties value)
     {
         if (value != null) value.c_CBC(this);
     }

@@ -138,12 +138,12 @@ internal class TextBoxFormatConverter {
         // is not replaced by a plain color.
         if (val != uint.MaxValue && format.FillEfects.Type == ComponentPro.Word.BackgroundType.NoBackground)
         {
-            format.FillColor = c_KDB.c_A43(val);
+            format.FillColor = DocColors.c_A43(val);
         }
         val = shape.c_R6W(448);
         if (val != uint.MaxValue)
         {
-            format.LineColor = c_KDB.c_A43(val);
+            format.LineColor = DocColors.c_A43(val);
         }
         // This check has no uint.MaxValue guard. An absent property (all bits set) has the 0x10
         // bit set and counts as filled. When the bit is clear, the fill color is removed even if

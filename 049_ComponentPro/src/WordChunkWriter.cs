@@ -642,7 +642,7 @@ internal class WordChunkWriter
     }
     private void AppendSymbolChunk(c_HCB reader)
     {
-        c_B7A symbolInfo = reader.c_G4A.c_VAL;
+        SymbolCharacter symbolInfo = reader.c_G4A.c_VAL;
 
         ComponentPro.Word.Symbol symbol = CurrentParagraph.AppendSymbol(symbolInfo.c_XKO);
         symbol.c_G1W = symbolInfo.c_G1W;

@@ -46,12 +46,12 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
 
     public c_BDB(Stream stream)
     {
-        c_LE8 = new c_ECB(stream, true);
+        c_LE8 = new WordBinaryFile(stream, true);
         c_NE8();
     }
     public c_BDB(string fileName)
     {
-        c_LE8 = new c_ECB(fileName, true);
+        c_LE8 = new WordBinaryFile(fileName, true);
         c_NE8();
     }
 
@@ -235,7 +235,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         {
             //使用符号作为脚注标记
             this.c_G4A.c_E1W = footnote.c_RJX;
-            c_B7A symbol = new c_B7A();
+            SymbolCharacter symbol = new SymbolCharacter();
             symbol.c_XKO = footnote.SymbolCode;
             symbol.c_H1W = (short)c_MTW.c_J1W(footnote.c_RJX);
             this.c_G4A.c_VAL = symbol;
@@ -250,7 +250,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
     public void c_D1W()
     {
         System.IO.Stream stream = c_LE8.c_D57;
-        byte[] bytes = c_PE8.c_V07.c_D3B.GetBytes(ComponentPro.Word.c_ODB.c_CP8);
+        byte[] bytes = c_PE8.c_V07.c_D3B.GetBytes(ComponentPro.Word.DocSpecialCharacters.c_CP8);
         stream.Write(bytes, 0, bytes.Length);
         c_YC8(false);
         c_ZN8(1);
@@ -327,10 +327,10 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         Guid documentSummaryGuid = new Guid("D5CDD502-2E9C-101B-9397-08002B2CF9AE");
         Guid userDefinedGuid = new Guid("D5CDD505-2E9C-101B-9397-08002B2CF9AE");
 
-        c_QVA summaryStream = new c_QVA();
+        PropertySetStream summaryStream = new PropertySetStream();
         c_BWA summarySection = new c_BWA(summaryGuid, -1);
         summaryStream.c_JDW.Add(summarySection);
-        c_QVA documentSummaryStream = new c_QVA();
+        PropertySetStream documentSummaryStream = new PropertySetStream();
         c_BWA userDefinedSection = new c_BWA(userDefinedGuid, -1);
         c_BWA documentSummarySection = new c_BWA(documentSummaryGuid, -1);
         documentSummaryStream.c_JDW.Add(documentSummarySection);
@@ -340,8 +340,8 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         AddProperties(documentSummarySection, builtinProperties.c_YV1.Values);
         AddProperties(userDefinedSection, customProperties.c_F9X.Values);
 
-        summaryStream.c_HPC(this.c_ECB.c_UA8);
-        documentSummaryStream.c_HPC(this.c_ECB.c_VA8);
+        summaryStream.c_HPC(this.WordBinaryFile.c_UA8);
+        documentSummaryStream.c_HPC(this.WordBinaryFile.c_VA8);
     }
 
     private void AddProperties(c_BWA section, ICollection properties)
@@ -376,7 +376,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         int position = c_L2W();
         // A fresh layout replaces the old one after saving, so later changes apply only to the
         // next section.
-        c_U5A layout = c_T5A.c_NS6();
+        SectionPropertiesRecord layout = c_T5A.c_NS6();
         c_PE8.c_W07.c_CD8(position, layout);
         currentLayout = new c_T5A();
     }

@@ -56,7 +56,7 @@ internal class c_WBB : SectionIterator
 
     internal int c_B77 { get { return SectionIndex; } }
     internal bool c_K77(long position) { return AdvanceSection(position); }
-    internal c_U5A c_C77 { get { return CurrentSection; } }
+    internal SectionPropertiesRecord c_C77 { get { return CurrentSection; } }
 }
 
 /// <summary>The headers and footers story's iterator: the readable HeaderFooterIterator.</summary>

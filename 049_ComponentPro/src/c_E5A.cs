@@ -51,7 +51,7 @@ internal class c_E5A
 
 /// <summary>A paragraph's height in a formatted disk page's entry (PHE, twelve bytes).</summary>
 [CLSCompliant(false)]
-internal class c_G5A
+internal class ParagraphHeight
 {
     internal c_Q6A c_MN6 = new c_Q6A();
 

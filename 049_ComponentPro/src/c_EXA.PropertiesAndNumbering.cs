@@ -317,15 +317,15 @@ internal partial class c_EXA {
 					value = c_G9X (reader);
 					// Counts are parsed with the invariant culture and plain integer style; a
 					// non-numeric value throws.
-					properties.c_H9X (c_VTA.N, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					properties.c_H9X (SummaryInformationPropertyId.N, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Words" :
 					value = c_G9X (reader);
-					properties.c_H9X (c_VTA.O, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					properties.c_H9X (SummaryInformationPropertyId.O, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Characters" :
 					value = c_G9X (reader);
-					properties.c_H9X (c_VTA.P, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					properties.c_H9X (SummaryInformationPropertyId.P, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Application" :
 					properties.ApplicationName = c_G9X (reader);
@@ -336,11 +336,11 @@ internal partial class c_EXA {
 					break;
 				case "Lines" :
 					value = c_G9X (reader);
-					properties.c_H9X (c_WTA.D, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					properties.c_H9X (DocumentSummaryPropertyIds.D, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Paragraphs" :
 					value = c_G9X (reader);
-					properties.c_H9X (c_WTA.E, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					properties.c_H9X (DocumentSummaryPropertyIds.E, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Company" :
 					properties.Company = c_G9X (reader);

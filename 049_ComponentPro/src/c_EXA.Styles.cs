@@ -623,9 +623,9 @@ internal partial class c_EXA
                 return;
 
             string typeName = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_O1A formattingType = GetConditionalFormattingType(typeName);
+            TableStyleOverrideType formattingType = GetConditionalFormattingType(typeName);
 
-            c_Y0A conditionalStyle = (style as c_A1A).c_ZCY(formattingType);
+            ConditionalTableStyle conditionalStyle = (style as c_A1A).c_ZCY(formattingType);
 
 
             reader.Read();
@@ -666,49 +666,49 @@ internal partial class c_EXA
         }
 
         /// <summary>
-        /// Maps a conditional formatting type name to c_O1A. Unknown or missing names map to
-        /// c_O1A.A, the same value as firstRow.
+        /// Maps a conditional formatting type name to TableStyleOverrideType. Unknown or missing names map to
+        /// TableStyleOverrideType.A, the same value as firstRow.
         /// </summary>
-        private c_O1A GetConditionalFormattingType(string type)
+        private TableStyleOverrideType GetConditionalFormattingType(string type)
         {
-            c_O1A formattingType = c_O1A.A;
+            TableStyleOverrideType formattingType = TableStyleOverrideType.A;
             switch (type)
             {
                 case "firstRow":
-                    formattingType = c_O1A.A;
+                    formattingType = TableStyleOverrideType.A;
                     break;
                 case "lastRow":
-                    formattingType = c_O1A.B;
+                    formattingType = TableStyleOverrideType.B;
                     break;
                 case "band1Horz":
-                    formattingType = c_O1A.C;
+                    formattingType = TableStyleOverrideType.C;
                     break;
                 case "band2Horz":
-                    formattingType = c_O1A.D;
+                    formattingType = TableStyleOverrideType.D;
                     break;
                 case "firstCol":
-                    formattingType = c_O1A.E;
+                    formattingType = TableStyleOverrideType.E;
                     break;
                 case "lastCol":
-                    formattingType = c_O1A.F;
+                    formattingType = TableStyleOverrideType.F;
                     break;
                 case "band1Vert":
-                    formattingType = c_O1A.G;
+                    formattingType = TableStyleOverrideType.G;
                     break;
                 case "band2Vert":
-                    formattingType = c_O1A.H;
+                    formattingType = TableStyleOverrideType.H;
                     break;
                 case "neCell":
-                    formattingType = c_O1A.J;
+                    formattingType = TableStyleOverrideType.J;
                     break;
                 case "nwCell":
-                    formattingType = c_O1A.K;
+                    formattingType = TableStyleOverrideType.K;
                     break;
                 case "seCell":
-                    formattingType = c_O1A.M;
+                    formattingType = TableStyleOverrideType.M;
                     break;
                 case "swCell":
-                    formattingType = c_O1A.L;
+                    formattingType = TableStyleOverrideType.L;
                     break;
             }
 
@@ -720,7 +720,7 @@ internal partial class c_EXA
         /// started on, so it works whether that element is tblPr or another wrapper with the same
         /// child layout.
         /// </summary>
-        private void ReadTableProperties(XmlReader reader, c_OZA format)
+        private void ReadTableProperties(XmlReader reader, TableStyleTableFormat format)
         {
             if (true == reader.IsEmptyElement)
                 return;
@@ -787,7 +787,7 @@ internal partial class c_EXA
             }
         }
 
-        private void ReadRowProperties(XmlReader reader, c_NZA format)
+        private void ReadRowProperties(XmlReader reader, TableStyleRowFormat format)
         {
             if (true == reader.IsEmptyElement)
                 return;
@@ -834,7 +834,7 @@ internal partial class c_EXA
             }
         }
 
-        private void ReadCellProperties(XmlReader reader, c_LZA format)
+        private void ReadCellProperties(XmlReader reader, TableStyleCellFormat format)
         {
             if (true == reader.IsEmptyElement)
                 return;
@@ -882,7 +882,7 @@ internal partial class c_EXA
         /// The table-format and cell-format overloads read shading the same way. "auto" maps to
         /// fully transparent white, and absent attributes leave the existing values untouched.
         /// </summary>
-        private void ReadShading(XmlReader reader, c_OZA format)
+        private void ReadShading(XmlReader reader, TableStyleTableFormat format)
         {
             string colorValue = reader.GetAttribute("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (colorValue != null)
@@ -915,7 +915,7 @@ internal partial class c_EXA
                 format.c_AWX = c_BWX(pattern);
         }
 
-        private void ReadShading(XmlReader reader, c_LZA format)
+        private void ReadShading(XmlReader reader, TableStyleCellFormat format)
         {
             string colorValue = reader.GetAttribute("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (colorValue != null)

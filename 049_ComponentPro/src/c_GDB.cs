@@ -11,11 +11,11 @@ internal class c_GDB : List<TextSelection>
 }
 
 /// <summary>The text boxes of a document part, in the order a writer meets them.</summary>
-internal class c_OWA : List<TextBox>
+internal class TextBoxList : List<TextBox>
 {
     private readonly WordDocument document;
 
-    internal c_OWA(WordDocument document)
+    internal TextBoxList(WordDocument document)
     {
         this.document = document;
     }
@@ -29,7 +29,7 @@ internal class c_OWA : List<TextBox>
 }
 
 /// <summary>A floating picture's layout as the .doc shape anchor holds it, with its alternative text.</summary>
-internal class c_YAB : c_U7A
+internal class PictureAnchorLayout : c_U7A
 {
     internal string c_UZW;
 }

@@ -27,7 +27,7 @@ internal interface c_T0A
 }
 
 /// <summary>A document property as a property set holds it: id, name, type and value.</summary>
-internal interface c_TVA
+internal interface IDocumentProperty
 {
     object c_GBC { get; }
     VarEnum c_RJA { get; }
@@ -57,7 +57,7 @@ internal abstract class c_F6A
 namespace ComponentPro.Word
 {
     /// <summary>A table style: the style whose conditional formats are kept apart.</summary>
-    internal interface c_TZA
+    internal interface ITableStyle
     {
     }
 
@@ -70,7 +70,7 @@ namespace ComponentPro.Word
 
     /// <summary>How a property storage commits (STGC).</summary>
     [Flags]
-    internal enum c_UTA : uint
+    internal enum STGC : uint
     {
         A = 0,
         B = 1,
@@ -102,7 +102,7 @@ namespace ComponentPro.Word
     /// <summary>A property as a property storage enumerates it (STATPROPSTG): its name, id and variant type.</summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     [CLSCompliant(false)]
-    internal struct c_MUA
+    internal struct STATPROPSTG
     {
         [MarshalAs(UnmanagedType.LPWStr)]
         public string c_D0V;
@@ -115,12 +115,12 @@ namespace ComponentPro.Word
     [CLSCompliant(false)]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [Guid("00000139-0000-0000-C000-000000000046")]
-    internal interface c_DUA
+    internal interface IEnumSTATPROPSTG
     {
-        void c_S(int count, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] c_MUA[] elements, out int fetched);
+        void c_S(int count, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] STATPROPSTG[] elements, out int fetched);
         void Skip(uint count);
         void Reset();
-        void Clone(out c_DUA clone);
+        void Clone(out IEnumSTATPROPSTG clone);
     }
 
     /// <summary>Enumerates the property sets of a property storage (IEnumSTATPROPSETSTG).</summary>
@@ -128,12 +128,12 @@ namespace ComponentPro.Word
     [CLSCompliant(false)]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [Guid("0000013B-0000-0000-C000-000000000046")]
-    internal interface c_CUA
+    internal interface IEnumSTATPROPSETSTG
     {
         void c_S(int count, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] ComStatPropSetStg[] elements, out int fetched);
         void Skip(uint count);
         void Reset();
-        void Clone(out c_CUA clone);
+        void Clone(out IEnumSTATPROPSETSTG clone);
     }
 
     /// <summary>A list override style: the readable ListOverrideStyle under the name its callers use.</summary>

@@ -14,7 +14,7 @@ internal class c_JBB
     /// Construtor default da classe.
     /// </summary>
     /// <param name="document">O documento atual (ou outro, onde a tabela será carregada).</param>
-    internal c_JBB(c_ECB document)
+    internal c_JBB(WordBinaryFile document)
     {
         _header = new c_DDB();
         _data = new c_FDB(_header);
@@ -67,7 +67,7 @@ internal class c_JBB
     /// </summary>
     /// <param name="document">O documento atual (ou outro, onde a tabela será carregada).</param>
     /// <param name="length">O tamanho a ser lido.</param>
-    internal c_LAB c_HEX(c_ECB document, int length)
+    internal c_LAB c_HEX(WordBinaryFile document, int length)
     {
         return new c_LAB(document.c_ZCG, length);
     }

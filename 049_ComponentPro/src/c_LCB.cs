@@ -320,13 +320,13 @@ internal class c_G4A : c_J4A
     }
 
     /// <summary>The run's symbol (sprmCSymbol: the font index, then the character).</summary>
-    internal c_B7A c_VAL
+    internal SymbolCharacter c_VAL
     {
         get
         {
             byte[] data = c_NY2.c_HC3(0x6A09);
             if (data == null || data.Length < 4) return null;
-            return new c_B7A { c_H1W = BitConverter.ToInt16(data, 0), c_XKO = (byte)BitConverter.ToUInt16(data, 2) };
+            return new SymbolCharacter { c_H1W = BitConverter.ToInt16(data, 0), c_XKO = (byte)BitConverter.ToUInt16(data, 2) };
         }
         set
         {
@@ -338,11 +338,11 @@ internal class c_G4A : c_J4A
     }
 
     /// <summary>The run's shading (sprmCShd: foreground, background, pattern).</summary>
-    internal c_V5A c_V92
+    internal ShadingDescriptor c_V92
     {
         get
         {
-            c_V5A shading = new c_V5A();
+            ShadingDescriptor shading = new ShadingDescriptor();
             byte[] data = c_NY2.c_HC3(0xCA71);
             if (data != null && data.Length >= 10) shading.c_DV5(data, data.Length - 10);
             return shading;
@@ -351,9 +351,9 @@ internal class c_G4A : c_J4A
     }
 
     /// <summary>The run's border (sprmCBrc80).</summary>
-    internal c_C4A c_O7M
+    internal BorderRecord c_O7M
     {
-        get { byte[] data = c_NY2.c_HC3(0x6865); return data == null || data.Length < 4 ? null : new c_C4A(data, 0); }
+        get { byte[] data = c_NY2.c_HC3(0x6865); return data == null || data.Length < 4 ? null : new BorderRecord(data, 0); }
         set
         {
             byte[] data = new byte[4];
@@ -364,7 +364,7 @@ internal class c_G4A : c_J4A
 }
 
 /// <summary>A symbol character: the index of its font and its character code.</summary>
-internal class c_B7A
+internal class SymbolCharacter
 {
     internal short c_H1W;
     internal byte c_XKO;

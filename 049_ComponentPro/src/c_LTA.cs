@@ -1,5 +1,5 @@
 // Written from its callers (c.GCB, c_EXA): the Windows property storage API (c_LTA) and the document summary's
-// property ids (c_WTA).
+// property ids (DocumentSummaryPropertyIds).
 using System;
 using ComponentPro.Word;
 
@@ -18,8 +18,8 @@ internal static class c_LTA
 
 /// <summary>The document summary's property ids (PIDDSI: 5 lines, 6 paragraphs), as the ids BuiltinDocumentProperties
 /// .c_H9X takes (it stores id as BuiltInProperty, whose document summary values are 998 + the PIDDSI).</summary>
-internal static class c_WTA
+internal static class DocumentSummaryPropertyIds
 {
-    internal const c_VTA D = (c_VTA)(998 + 5);
-    internal const c_VTA E = (c_VTA)(998 + 6);
+    internal const SummaryInformationPropertyId D = (SummaryInformationPropertyId)(998 + 5);
+    internal const SummaryInformationPropertyId E = (SummaryInformationPropertyId)(998 + 6);
 }

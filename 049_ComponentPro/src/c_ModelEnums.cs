@@ -7,13 +7,13 @@ internal enum c_QDB { A, B, C, D, E, F, G, H, J, K, L, M, N, O, P, Q, R, S, T, U
 internal enum c_CAB { A, B }
 
 /// <summary>The fill types of an Escher shape (property 384): A solid, B pattern, C texture, D picture, E-J shades, K background.</summary>
-internal enum c_EAB { A, B, C, D, E, F, G, H, J, K }
+internal enum EscherFillType { A, B, C, D, E, F, G, H, J, K }
 
 /// <summary>The blip record types, counted from 0xF018: C EMF, D WMF, E PICT, F JPEG, G PNG, H DIB.</summary>
-internal enum c_DBB { A, B, C, D, E, F, G, H, J, K }
+internal enum BlipType { A, B, C, D, E, F, G, H, J, K }
 
 /// <summary>The image kinds of a blip.</summary>
-internal enum c_YYA { None, A, B, C, D, E, F, G, H, J }
+internal enum BlipImageKind { None, A, B, C, D, E, F, G, H, J }
 
 /// <summary>
 /// The Escher shape types the model tells apart: OD a group (not primitive), AE and YC rectangles, ZC a
@@ -22,16 +22,16 @@ internal enum c_YYA { None, A, B, C, D, E, F, G, H, J }
 internal enum c_BAB { OD = 0, AE = 1, YC = 1, ZC = 75, DG = 136, EB = 201, UE = 202 }
 
 /// <summary>The sides of a paragraph border: A top, B left, C bottom, D right, E between, F bar.</summary>
-internal enum c_P1A { A, B, C, D, E, F }
+internal enum ParagraphBorderSide { A, B, C, D, E, F }
 
 /// <summary>The row information a row format keeps.</summary>
 internal enum c_Q1A { A, B, C }
 
 /// <summary>Deflate compression levels (A none ... D default ... F best).</summary>
-internal enum c_X3 { A, B, C, D, E, F }
+internal enum DeflateLevel { A, B, C, D, E, F }
 
 namespace ComponentPro.Word
 {
     /// <summary>The conditional parts of a table style (A whole table, B-M first/last rows and columns, bands and corners).</summary>
-    internal enum c_O1A { A, B, C, D, E, F, G, H, J, K, L, M }
+    internal enum TableStyleOverrideType { A, B, C, D, E, F, G, H, J, K, L, M }
 }

@@ -94,7 +94,7 @@ internal class c_T5A
         sprms = new SprmList();
     }
 
-    internal c_T5A(c_U5A properties)
+    internal c_T5A(SectionPropertiesRecord properties)
     {
         sprms = properties == null ? new SprmList() : properties.c_NY2;
     }
@@ -115,23 +115,23 @@ internal class c_T5A
     }
 
     /// <summary>The section properties record to store.</summary>
-    internal c_U5A c_NS6() { return new c_U5A(sprms); }
+    internal SectionPropertiesRecord c_NS6() { return new SectionPropertiesRecord(sprms); }
 
     /// <summary>A border sprm's border: four bytes in the older form, eight in the newer.</summary>
-    internal c_C4A c_FQQ(c_Y5A sprm)
+    internal BorderRecord c_FQQ(c_Y5A sprm)
     {
         byte[] data = sprm.c_JT2;
-        if (data.Length == 4) return new c_C4A(data, 0);
-        c_C4A border = new c_C4A();
+        if (data.Length == 4) return new BorderRecord(data, 0);
+        BorderRecord border = new BorderRecord();
         if (data.Length >= 8) border.c_JC3(data, 0);
         return border;
     }
 
     private short Short(int code, short defaultValue) { return (short)sprms.c_TU5(code, (ushort)defaultValue); }
     private void SetShort(int code, short value) { sprms.c_TMG(code, (ushort)value); }
-    private c_C4A Border(int code) { byte[] d = sprms.c_HC3(code); return d == null ? new c_C4A() : d.Length == 4 ? new c_C4A(d, 0) : c_FQQ(sprms[code]); }
-    private void Border80(int code, c_C4A value) { byte[] d = new byte[4]; value.c_CBC(d, 0); sprms.c_TMG(code, d); }
-    private void Border(int code, c_C4A value) { byte[] d = new byte[8]; value.c_YS5(d, 0); sprms.c_TMG(code, d); }
+    private BorderRecord Border(int code) { byte[] d = sprms.c_HC3(code); return d == null ? new BorderRecord() : d.Length == 4 ? new BorderRecord(d, 0) : c_FQQ(sprms[code]); }
+    private void Border80(int code, BorderRecord value) { byte[] d = new byte[4]; value.c_CBC(d, 0); sprms.c_TMG(code, d); }
+    private void Border(int code, BorderRecord value) { byte[] d = new byte[8]; value.c_YS5(d, 0); sprms.c_TMG(code, d); }
 
     internal byte c_H13 { get { return sprms.c_BQG(0x3009, 2); } set { sprms.c_TMG(0x3009, value); } }
     internal bool c_K13 { get { return sprms.c_AC3(0x300A, false); } set { sprms.c_TMG(0x300A, value); } }
@@ -165,14 +165,14 @@ internal class c_T5A
     internal bool c_V13 { get { return (PageBorderOptions & 0x18) == 0; } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0x18) | (value ? 0 : 0x08)); } }
     internal PageBorderDistanceFrom c_W13 { get { return (PageBorderDistanceFrom)((PageBorderOptions >> 5) & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0xE0) | (((int)value & 7) << 5)); } }
 
-    internal c_C4A c_NQH { get { return Border(0x702B); } set { Border80(0x702B, value); } }
-    internal c_C4A c_QQH { get { return Border(0x702C); } set { Border80(0x702C, value); } }
-    internal c_C4A c_PQH { get { return Border(0x702D); } set { Border80(0x702D, value); } }
-    internal c_C4A c_OQH { get { return Border(0x702E); } set { Border80(0x702E, value); } }
-    internal c_C4A c_J03 { get { return Border(0xD234); } set { Border(0xD234, value); } }
-    internal c_C4A c_K03 { get { return Border(0xD235); } set { Border(0xD235, value); } }
-    internal c_C4A c_M03 { get { return Border(0xD236); } set { Border(0xD236, value); } }
-    internal c_C4A c_L03 { get { return Border(0xD237); } set { Border(0xD237, value); } }
+    internal BorderRecord c_NQH { get { return Border(0x702B); } set { Border80(0x702B, value); } }
+    internal BorderRecord c_QQH { get { return Border(0x702C); } set { Border80(0x702C, value); } }
+    internal BorderRecord c_PQH { get { return Border(0x702D); } set { Border80(0x702D, value); } }
+    internal BorderRecord c_OQH { get { return Border(0x702E); } set { Border80(0x702E, value); } }
+    internal BorderRecord c_J03 { get { return Border(0xD234); } set { Border(0xD234, value); } }
+    internal BorderRecord c_K03 { get { return Border(0xD235); } set { Border(0xD235, value); } }
+    internal BorderRecord c_M03 { get { return Border(0xD236); } set { Border(0xD236, value); } }
+    internal BorderRecord c_L03 { get { return Border(0xD237); } set { Border(0xD237, value); } }
 
     /// <summary>The columns the sprms set: their count, the even spacing, and each column's width and space.</summary>
     private Columns columns;

@@ -10,7 +10,7 @@ using System.IO;
 internal class c_XYA
 {
     private readonly byte[] data;
-    private readonly c_YYA kind;
+    private readonly BlipImageKind kind;
     private readonly int width;
     private readonly int height;
 
@@ -21,7 +21,7 @@ internal class c_XYA
         stream.CopyTo(copy);
         data = copy.ToArray();
         kind = Detect(data);
-        if (kind == c_YYA.None) throw new ArgumentException("The given image stream is either unsupported or not a valid image stream");
+        if (kind == BlipImageKind.None) throw new ArgumentException("The given image stream is either unsupported or not a valid image stream");
         using (Image image = Image.FromStream(new MemoryStream(data)))
         {
             width = image.Width;
@@ -61,10 +61,10 @@ internal class c_XYA
     /// <summary>The width in pixels.</summary>
     internal int c_VQH { get { return width; } }
 
-    internal c_YYA Kind { get { return kind; } }
+    internal BlipImageKind Kind { get { return kind; } }
 
     /// <summary>Whether the image is a metafile (EMF or WMF).</summary>
-    internal bool c_MDX { get { return kind == c_YYA.C || kind == c_YYA.G; } }
+    internal bool c_MDX { get { return kind == BlipImageKind.C || kind == BlipImageKind.G; } }
 
     private static bool StartsWith(byte[] data, params byte[] signature)
     {
@@ -73,16 +73,16 @@ internal class c_XYA
         return true;
     }
 
-    private static c_YYA Detect(byte[] data)
+    private static BlipImageKind Detect(byte[] data)
     {
-        if (StartsWith(data, 137, 80, 78, 71, 13, 10, 26, 10)) return c_YYA.F;
-        if (StartsWith(data, 255, 216)) return c_YYA.E;
-        if (StartsWith(data, 71, 73, 70, 56)) return c_YYA.D;
-        if (data.Length >= 44 && BitConverter.ToUInt32(data, 0) == 1 && BitConverter.ToUInt32(data, 40) == 0x464D4520) return c_YYA.C;
-        if (StartsWith(data, 0xD7, 0xCD, 0xC6, 0x9A) || StartsWith(data, 1, 0, 9, 0) || StartsWith(data, 2, 0, 9, 0)) return c_YYA.G;
-        if (StartsWith(data, 0, 0, 1, 0)) return c_YYA.H;
-        if (StartsWith(data, 66, 77)) return c_YYA.B;
-        if (StartsWith(data, 73, 73, 42, 0) || StartsWith(data, 77, 77, 0, 42)) return c_YYA.J;
-        return c_YYA.None;
+        if (StartsWith(data, 137, 80, 78, 71, 13, 10, 26, 10)) return BlipImageKind.F;
+        if (StartsWith(data, 255, 216)) return BlipImageKind.E;
+        if (StartsWith(data, 71, 73, 70, 56)) return BlipImageKind.D;
+        if (data.Length >= 44 && BitConverter.ToUInt32(data, 0) == 1 && BitConverter.ToUInt32(data, 40) == 0x464D4520) return BlipImageKind.C;
+        if (StartsWith(data, 0xD7, 0xCD, 0xC6, 0x9A) || StartsWith(data, 1, 0, 9, 0) || StartsWith(data, 2, 0, 9, 0)) return BlipImageKind.G;
+        if (StartsWith(data, 0, 0, 1, 0)) return BlipImageKind.H;
+        if (StartsWith(data, 66, 77)) return BlipImageKind.B;
+        if (StartsWith(data, 73, 73, 42, 0) || StartsWith(data, 77, 77, 0, 42)) return BlipImageKind.J;
+        return BlipImageKind.None;
     }
 }

@@ -15,15 +15,15 @@ namespace ComponentPro.Word
     /// <summary>Colours as Word stores and shows them.</summary>
     internal static class WordColor
     {
-        /// <summary>The colour of a stored 0x00BBGGRR value (the .doc records' form, read by c_KDB).</summary>
+        /// <summary>The colour of a stored 0x00BBGGRR value (the .doc records' form, read by DocColors).</summary>
         internal static Color ConvertRGBToColor(uint value)
         {
-            return c_KDB.c_A43(value);
+            return DocColors.c_A43(value);
         }
 
         internal static Color ConvertRGBToColor(int value)
         {
-            return c_KDB.c_A43((uint)value);
+            return DocColors.c_A43((uint)value);
         }
 
         /// <summary>True for a light colour, on which automatic text is black (white on a dark one): its

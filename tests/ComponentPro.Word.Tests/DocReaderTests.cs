@@ -400,7 +400,7 @@ namespace ComponentPro.Word.Tests
             ComponentPro.Win32.c_P6A page = new ComponentPro.Win32.c_P6A();
             page.c_ZCC(data, 0);
 
-            byte[] written = new ComponentPro.DF.DocumentModel.Word.Main.c_J5A(page).c_CBC().c_VW5;
+            byte[] written = new ComponentPro.DF.DocumentModel.Word.Main.ParagraphFkp(page).c_CBC().c_VW5;
             Assert.Equal(0xFC, written[8]);
             Assert.Equal(data.Skip(9).Take(12).ToArray(), written.Skip(9).Take(12).ToArray());
         }

@@ -56,10 +56,10 @@ internal class c_Y3
     private readonly Stream baseStream;
     private readonly DeflateStream deflater;
 
-    internal c_Y3(Stream baseStream, bool noHeader, c_X3 level, bool leaveOpen)
+    internal c_Y3(Stream baseStream, bool noHeader, DeflateLevel level, bool leaveOpen)
     {
         this.baseStream = baseStream;
-        CompressionLevel compression = level == c_X3.A ? CompressionLevel.NoCompression : level < c_X3.D ? CompressionLevel.Fastest : CompressionLevel.Optimal;
+        CompressionLevel compression = level == DeflateLevel.A ? CompressionLevel.NoCompression : level < DeflateLevel.D ? CompressionLevel.Fastest : CompressionLevel.Optimal;
         deflater = new DeflateStream(baseStream, compression, true);
     }
 

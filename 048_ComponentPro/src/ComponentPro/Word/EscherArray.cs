@@ -48,7 +48,7 @@ namespace ComponentPro.Word
             return found;
         }
 
-		internal void RenumberShapes(c_OWA bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int drawing_ptr, ref int bookmark_recno)
+		internal void RenumberShapes(TextBoxList bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int drawing_ptr, ref int bookmark_recno)
 		{
 			c_B8A e = null;
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
@@ -238,7 +238,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void AssignShapeId(c_R9A data, c_OWA bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int bookmark_recno)
+		private void AssignShapeId(c_R9A data, TextBoxList bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int bookmark_recno)
 		{
             // Shapes of type ZC draw ids from their own counter and never consume a bookmark slot.
             if (data.c_GXA == c_BAB.ZC)

@@ -432,7 +432,7 @@ namespace ComponentPro.Word
 			byte[] bytes = reader.ReadBytes(length);
 			String text = string.Empty;
 			if (!isExtended)
-				text = c_HDB.c_BEH(bytes);
+				text = Windows1252Text.c_BEH(bytes);
 			else text = System.Text.Encoding.Unicode.GetString(bytes);
 
 			if (hasTerminator)

@@ -551,9 +551,9 @@ namespace ComponentPro.Word
             int storgeId = int.Parse(this.OleStorageName);
             if (this.Container != null)
             {
-                // The container is handed to c_ECB.c_GG2 with the storage id, then closed.
+                // The container is handed to WordBinaryFile.c_GG2 with the storage id, then closed.
                 // Container later re-reads from the pool bytes.
-                c_ECB.c_GG2(this.Container, storgeId, doc);
+                WordBinaryFile.c_GG2(this.Container, storgeId, doc);
                 m_Container.Close();
                 m_Container = null;
             }

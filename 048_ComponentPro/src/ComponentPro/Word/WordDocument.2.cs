@@ -720,7 +720,7 @@ namespace ComponentPro.Word
                         if (obj != -1)
                         {
                             byte[] bytes = c_U7Q.c_N5W;
-                            c_ECB.c_O81(new MemoryStream(sourceDoc.c_N5W), obj, new MemoryStream(c_U7Q.c_N5W), out bytes);
+                            WordBinaryFile.c_O81(new MemoryStream(sourceDoc.c_N5W), obj, new MemoryStream(c_U7Q.c_N5W), out bytes);
                             c_U7Q.c_N5W = bytes;
                         }
                     }
@@ -901,7 +901,7 @@ namespace ComponentPro.Word
             DeserializeXml(reader);
         }
         /// <summary>
-        /// Warnings are ignored. An error stops reading with c_JZA, whose message starts with a tab
+        /// Warnings are ignored. An error stops reading with WordSerializationException, whose message starts with a tab
         /// and "Validation error: ".
         /// </summary>
         private static void OnValidation(object sender, System.Xml.Schema.ValidationEventArgs args)
@@ -910,7 +910,7 @@ namespace ComponentPro.Word
             if (args.Severity == System.Xml.Schema.XmlSeverityType.Warning) { return; }
 
             string message = "\tValidation error: " + args.Message;
-            throw new c_JZA(message);
+            throw new WordSerializationException(message);
         }
         internal void c_B91(string fileName)
         {
@@ -2344,7 +2344,7 @@ namespace ComponentPro.Word
                 case ParagraphItemType.MergeField:
                     return new MergeField(this);
                 case ParagraphItemType.EmbedField:
-                    return new c_UZA(this);
+                    return new EmbeddedField(this);
                 case ParagraphItemType.Symbol:
                     return new Symbol(this);
                 case ParagraphItemType.FieldMark:
@@ -2415,7 +2415,7 @@ namespace ComponentPro.Word
             return new TextBoxFormat();
         }
 
-        internal c_OWA c_OB2() { return new c_OWA(this); }
+        internal TextBoxList c_OB2() { return new TextBoxList(this); }
         internal ListFormat c_PB2(Paragraph paragraph) { return new ListFormat(paragraph); }
         #endregion
         /// <summary>

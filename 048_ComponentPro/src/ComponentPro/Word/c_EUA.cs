@@ -43,7 +43,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The enumerator is handed back through the out parameter.
         /// </summary>
-        void c_NZV(out c_DUA enumerator);
+        void c_NZV(out IEnumSTATPROPSTG enumerator);
         /// <summary>
         /// The three FILETIME values are passed by reference and follow the creation, access,
         /// modification order of the parameter names.
@@ -56,6 +56,6 @@ namespace ComponentPro.Word
         void c_SGU(ref c_KUA statistics);
         void c_ZYV(uint count, ref c_LUA specs, IntPtr values);
         void c_DZV(uint count, ref c_LUA specs, IntPtr values, c_XTA firstPropertyId);
-        void c_EXV(c_UTA commitFlags);
+        void c_EXV(STGC commitFlags);
     }
 }

@@ -34,6 +34,6 @@ namespace ComponentPro.Word
 
         void c_T9H(ref Guid formatId);
 
-        void c_NZV(out c_CUA enumerator);
+        void c_NZV(out IEnumSTATPROPSETSTG enumerator);
     }
 }

@@ -12,7 +12,7 @@ namespace ComponentPro.Word
 	[CLSCompliant(false)]
     abstract internal partial class c_HCB : c_MBB
 	{
-		public c_ECB   c_LE8;
+		public WordBinaryFile   c_LE8;
 		public c_JBB   c_PE8;
 		protected c_LCB    c_NZ0;
 		protected c_QDB  c_DH8;
@@ -46,7 +46,7 @@ namespace ComponentPro.Word
 		private int   tableLevel;
 		private bool   isRowEnd;
 
-		public c_HCB( c_ECB c_U07 )
+		public c_HCB( WordBinaryFile c_U07 )
 		{
 			c_LE8  = c_U07;
 		}
@@ -640,7 +640,7 @@ namespace ComponentPro.Word
 					} else {
 						picture = new c_V9A( blip.c_T0W ) ;
 					}
-                    picture.c_MDX = blip.c_FKB.Equals(c_YYA.C) || blip.c_FKB.Equals(c_YYA.G);
+                    picture.c_MDX = blip.c_FKB.Equals(BlipImageKind.C) || blip.c_FKB.Equals(BlipImageKind.G);
 				} catch(ArgumentException) {
 					throw new ArgumentException("Document image format is incorrect.");
 				}
@@ -727,12 +727,12 @@ namespace ComponentPro.Word
             value = sdp.c_R6W(385);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.c_N53 = c_KDB.c_A43(value);
+                shape.c_BBB.c_N53 = DocColors.c_A43(value);
             }
             value = sdp.c_R6W(448);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.c_JZ3 = c_KDB.c_A43(value);
+                shape.c_BBB.c_JZ3 = DocColors.c_A43(value);
             }
             value = sdp.c_R6W(447);
             // A missing property returns uint.MaxValue, which has bit 0x10 set, so a shape with no
@@ -818,7 +818,7 @@ namespace ComponentPro.Word
             wTemp = sdp.c_R6W(385);
             if (wTemp != uint.MaxValue)
             {
-                wwTextWatermark.Color = c_KDB.c_A43(wTemp);
+                wwTextWatermark.Color = DocColors.c_A43(wTemp);
             }
             //<!--Semitransparent-->
             wTemp = sdp.c_R6W(386);
@@ -894,7 +894,7 @@ namespace ComponentPro.Word
 				
 				int leading = c_CH8.Length - c_CH8.TrimStart( '\0' ).Length ;
 				c_CH8 = c_CH8.Trim( '\0' ) ;
-				if ( ( index = c_CH8.IndexOfAny( c_ODB.c_KK8 ) ) > NotFound ) {
+				if ( ( index = c_CH8.IndexOfAny( DocSpecialCharacters.c_KK8 ) ) > NotFound ) {
 					// A terminator in first place is kept as a one-character piece, so every call
 					// consumes at least one character and the walk always moves forward.
 					if( index == 0 ) {
@@ -919,7 +919,7 @@ namespace ComponentPro.Word
         private int TrimAtTerminator(int length)
         {
             int index = NotFound;
-            if ((index = c_CH8.IndexOfAny(c_ODB.c_KK8)) > NotFound)
+            if ((index = c_CH8.IndexOfAny(DocSpecialCharacters.c_KK8)) > NotFound)
             {
                 if (index == 0)
                 {

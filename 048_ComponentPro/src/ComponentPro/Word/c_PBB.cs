@@ -109,7 +109,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="picture">The picture to add.</param>
         /// <param name="floating">Floating format of the picture.</param>
-        void c_VZW(Picture picture, c_YAB floating);
+        void c_VZW(Picture picture, PictureAnchorLayout floating);
 
         /// <summary>
         /// Adds an anchored text box.

@@ -63,7 +63,7 @@ internal class c_A8A : EscherContainer
     internal static bool c_FE7(c_A8A container, int shapeId) { return RemoveShape(container, shapeId); }
 
     /// <summary>Numbers the shapes below the container anew.</summary>
-    internal void c_HE7(c_OWA bookmarks, ref int shapeId, ref int textBoxId, ref int drawingPointer, ref int bookmarkIndex)
+    internal void c_HE7(TextBoxList bookmarks, ref int shapeId, ref int textBoxId, ref int drawingPointer, ref int bookmarkIndex)
     {
         RenumberShapes(bookmarks, ref shapeId, ref textBoxId, ref drawingPointer, ref bookmarkIndex);
     }
@@ -96,7 +96,7 @@ internal class c_S9A : ShapeContainer
     internal uint c_R6W(int propertyId) { return GetPropertyValue(propertyId); }
     internal byte[] c_WN7(int propertyId) { return GetComplexPropertyData(propertyId); }
     internal bool c_PU1() { return IsFilled(); }
-    internal c_EAB c_QU1() { return GetFillType(); }
+    internal EscherFillType c_QU1() { return GetFillType(); }
     internal BackgroundType c_RU1() { return GetBackgroundType(); }
     internal System.Drawing.Color c_TU1(bool backColor) { return GetFillColor(backColor); }
     internal System.Drawing.Image c_UU1(c_D8A escherData) { return GetFillImage(escherData); }
@@ -106,11 +106,11 @@ internal class c_S9A : ShapeContainer
     internal void c_U6W(Background background, int blipIndex) { ApplyPictureFill(background, blipIndex); }
     internal void c_ER7(int index, TextWatermark watermark) { CreateTextWatermark(index, watermark); }
     internal void c_NR7(int index, PictureWatermark watermark) { CreatePictureWatermark(index, watermark); }
-    internal ShapeContainer c_PR7(Picture picture, c_YAB format) { return CreatePicture(picture, format); }
+    internal ShapeContainer c_PR7(Picture picture, PictureAnchorLayout format) { return CreatePicture(picture, format); }
     internal ShapeContainer c_QR7(Picture picture) { return CreateInlinePicture(picture); }
     internal ShapeContainer c_RR7(TextBoxFormat format) { return CreateTextBox(format); }
     internal void c_SR7(TextBoxFormat format) { ApplyTextBoxFormat(format); }
-    internal void c_Q0W(c_YAB format) { ApplyPictureFormat(format); }
+    internal void c_Q0W(PictureAnchorLayout format) { ApplyPictureFormat(format); }
     internal void c_P0W() { ResetPictureProperties(); }
     internal void c_GF7() { ResetPictureProperties(); }
     internal void c_TR7(Stream stream) { WriteTo(stream); }

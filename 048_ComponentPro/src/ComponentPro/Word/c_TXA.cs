@@ -65,7 +65,7 @@ namespace ComponentPro.Word
         internal void c_FOB(Stream stream, WordDocument document)
         {
             zipFile = new c_K4();
-            zipFile.c_YSB = c_X3.D;
+            zipFile.c_YSB = DeflateLevel.D;
             WordDocument doc = document;
             // Every partWriter flag and collection used below is filled while producing the main
             // document, so this call must come before the other checks.

@@ -19,7 +19,7 @@ internal class c_K4
 
     private readonly List<Entry> entries = new List<Entry>();
 
-    internal c_X3 c_YSB = c_X3.D;
+    internal DeflateLevel c_YSB = DeflateLevel.D;
 
     internal List<Entry> Entries { get { return entries; } }
 
@@ -70,7 +70,7 @@ internal class c_K4
     /// <summary>Writes the archive to the stream.</summary>
     internal void c_CBC(Stream stream, bool closeStream)
     {
-        CompressionLevel level = c_YSB == c_X3.A ? CompressionLevel.NoCompression : c_YSB < c_X3.D ? CompressionLevel.Fastest : CompressionLevel.Optimal;
+        CompressionLevel level = c_YSB == DeflateLevel.A ? CompressionLevel.NoCompression : c_YSB < DeflateLevel.D ? CompressionLevel.Fastest : CompressionLevel.Optimal;
         using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
         {
             foreach (Entry entry in entries)

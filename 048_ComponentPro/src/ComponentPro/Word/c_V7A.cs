@@ -91,7 +91,7 @@ namespace ComponentPro.Word
         }
         #endregion
         #region 写入
-        internal override void c_FOB(Stream stream, MemoryStream imageStream, c_DBB blipType, byte[] hash)
+        internal override void c_FOB(Stream stream, MemoryStream imageStream, BlipType blipType, byte[] hash)
         {
             WriteHeaders(stream, imageStream.Length, blipType, hash);
             byte[] buffer = new byte[imageStream.Length];
@@ -104,7 +104,7 @@ namespace ComponentPro.Word
         /// Writes a store entry header, the store entry, then the picture record header, followed
         /// by one hash and one signature byte.
         /// </summary>
-        private void WriteHeaders(Stream stream, long dataLength, c_DBB blipType, byte[] hash)
+        private void WriteHeaders(Stream stream, long dataLength, BlipType blipType, byte[] hash)
         {
             c_OAB recordHeader = new c_OAB();
             recordHeader.c_RB7 = c_GBB.H;

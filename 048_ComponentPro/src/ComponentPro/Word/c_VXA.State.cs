@@ -531,15 +531,15 @@ namespace ComponentPro.Word
             int rowIndex = row.GetRowIndex();
             int last = table.Rows.Count - 1;
             bool firstRow = false, lastRow = false, oddBand = false, evenBand = false;
-            foreach (c_O1A type in style.c_EVY.Keys)
+            foreach (TableStyleOverrideType type in style.c_EVY.Keys)
             {
                 switch (type)
                 {
-                    case c_O1A.A: firstRow = rowIndex == 0 && table.c_QXX; break;
+                    case TableStyleOverrideType.A: firstRow = rowIndex == 0 && table.c_QXX; break;
                     // A one-row table's row is a first row, never a last row.
-                    case c_O1A.B: lastRow = rowIndex != 0 && rowIndex == last && table.c_RXX; break;
-                    case c_O1A.C: oddBand = rowIndex != last && rowIndex % 2 == 1 && table.c_UXX; break;
-                    case c_O1A.D: evenBand = rowIndex != 0 && rowIndex != last && rowIndex % 2 == 0 && table.c_UXX; break;
+                    case TableStyleOverrideType.B: lastRow = rowIndex != 0 && rowIndex == last && table.c_RXX; break;
+                    case TableStyleOverrideType.C: oddBand = rowIndex != last && rowIndex % 2 == 1 && table.c_UXX; break;
+                    case TableStyleOverrideType.D: evenBand = rowIndex != 0 && rowIndex != last && rowIndex % 2 == 0 && table.c_UXX; break;
                 }
             }
             if (!firstRow && !lastRow && !oddBand && !evenBand)
@@ -613,7 +613,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A table style's table properties (tblPr): band sizes, alignment, spacing, indent, borders, shading, margins.</summary>
-        private void c_FE0(c_OZA format)
+        private void c_FE0(TableStyleTableFormat format)
         {
             c_FGR.WriteStartElement("tblPr", WordprocessingNamespace);
             if (format.c_VFX(5))
@@ -644,7 +644,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A table style's row properties (trPr): hidden, header, cannot split, cell spacing, alignment.</summary>
-        private void c_GE0(c_NZA format)
+        private void c_GE0(TableStyleRowFormat format)
         {
             c_FGR.WriteStartElement("trPr", WordprocessingNamespace);
             WriteToggle("hidden", format.c_KDY);
@@ -661,13 +661,13 @@ namespace ComponentPro.Word
         /// A table style's cell properties (tcPr): shading, no-wrap, margins, vertical alignment; the schema gives the
         /// whole style's tcPr no borders (the table's borders are its tblBorders).
         /// </summary>
-        private void c_HE0(c_LZA format)
+        private void c_HE0(TableStyleCellFormat format)
         {
             WriteStyleCellProperties(format, false);
         }
 
         // A table style's or one of its conditional formats' cell properties; only the latter take borders.
-        private void WriteStyleCellProperties(c_LZA format, bool borders)
+        private void WriteStyleCellProperties(TableStyleCellFormat format, bool borders)
         {
             c_FGR.WriteStartElement("tcPr", WordprocessingNamespace);
             if (borders && format.c_VFX(1) && !format.c_N4X.c_LVX)
@@ -690,7 +690,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>One conditional format of a table style (tblStylePr): the part it formats and its properties.</summary>
-        private void c_JE0(c_O1A type, c_Y0A conditionalStyle)
+        private void c_JE0(TableStyleOverrideType type, ConditionalTableStyle conditionalStyle)
         {
             c_FGR.WriteStartElement("w", "tblStylePr", WordprocessingNamespace);
             c_FGR.WriteAttributeString("type", WordprocessingNamespace, ConditionText(type));
@@ -712,22 +712,22 @@ namespace ComponentPro.Word
         }
 
         // ST_TblStyleOverrideType of a table part; an unknown one gives an empty type.
-        private static string ConditionText(c_O1A type)
+        private static string ConditionText(TableStyleOverrideType type)
         {
             switch (type)
             {
-                case c_O1A.A: return "firstRow";
-                case c_O1A.B: return "lastRow";
-                case c_O1A.C: return "band1Horz";
-                case c_O1A.D: return "band2Horz";
-                case c_O1A.E: return "firstCol";
-                case c_O1A.F: return "lastCol";
-                case c_O1A.G: return "band1Vert";
-                case c_O1A.H: return "band2Vert";
-                case c_O1A.J: return "neCell";
-                case c_O1A.K: return "nwCell";
-                case c_O1A.L: return "swCell";
-                case c_O1A.M: return "seCell";
+                case TableStyleOverrideType.A: return "firstRow";
+                case TableStyleOverrideType.B: return "lastRow";
+                case TableStyleOverrideType.C: return "band1Horz";
+                case TableStyleOverrideType.D: return "band2Horz";
+                case TableStyleOverrideType.E: return "firstCol";
+                case TableStyleOverrideType.F: return "lastCol";
+                case TableStyleOverrideType.G: return "band1Vert";
+                case TableStyleOverrideType.H: return "band2Vert";
+                case TableStyleOverrideType.J: return "neCell";
+                case TableStyleOverrideType.K: return "nwCell";
+                case TableStyleOverrideType.L: return "swCell";
+                case TableStyleOverrideType.M: return "seCell";
             }
             return string.Empty;
         }

@@ -29,6 +29,6 @@ namespace ComponentPro.Word
         /// <param name="imageStream"></param>
         /// <param name="blipType"></param>
         /// <param name="hash"></param>
-        internal abstract void c_FOB(System.IO.Stream stream, System.IO.MemoryStream imageStream, c_DBB blipType, byte[] hash);
+        internal abstract void c_FOB(System.IO.Stream stream, System.IO.MemoryStream imageStream, BlipType blipType, byte[] hash);
     }
 }

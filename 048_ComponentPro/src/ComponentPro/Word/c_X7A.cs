@@ -41,44 +41,44 @@ namespace ComponentPro.Word
             // The record type minus the picture base type gives the blip type. Each blip type has
             // its own instance value, and that value plus one (XOR yields 1) means a second
             // 16-byte hash is present.
-            switch ((c_DBB)((int)recordHeader.c_RB7 - 0xF018))
+            switch ((BlipType)((int)recordHeader.c_RB7 - 0xF018))
             {
-                case c_DBB.G:
+                case BlipType.G:
                     if ((recordHeader.c_SB7 ^ 1760u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new c_V7A();
                     break;
-                case c_DBB.F:
+                case BlipType.F:
                     if ((recordHeader.c_SB7 ^ 1130u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new c_V7A();
                     break;
-                case c_DBB.H:
+                case BlipType.H:
                     if ((recordHeader.c_SB7 ^ 1960u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new c_V7A();
                     break;
-                case c_DBB.D:
+                case BlipType.D:
                     if ((recordHeader.c_SB7 ^ 534u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new c_NAB();
                     break;
-                case c_DBB.C:
+                case BlipType.C:
                     if ((recordHeader.c_SB7 ^ 980u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new c_NAB();
                     break;
-                case c_DBB.E:
+                case BlipType.E:
                     if ((recordHeader.c_SB7 ^ 1346u) == 1u)
                     {
                         hasSecondHash = true;
@@ -107,12 +107,12 @@ namespace ComponentPro.Word
             {
                 blip = new c_NAB();
                 ((c_NAB)blip).c_ZYA = (Image)picture as System.Drawing.Imaging.Metafile;
-                blip.c_FOB(stream, imageStream, c_DBB.C, hash);
+                blip.c_FOB(stream, imageStream, BlipType.C, hash);
             }
             else
             {
                 blip = new c_V7A();
-                blip.c_FOB(stream, imageStream, c_DBB.G, hash);
+                blip.c_FOB(stream, imageStream, BlipType.G, hash);
             }
         }
         #endregion

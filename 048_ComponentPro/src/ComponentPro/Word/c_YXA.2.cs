@@ -41,18 +41,18 @@ namespace ComponentPro.Word
 
         // Only keys that exist in the style's condition map can set a flag, so a table switch with
         // no matching style condition has no effect.
-        foreach(c_O1A conditionType in (style as c_A1A).c_EVY.Keys)
+        foreach(TableStyleOverrideType conditionType in (style as c_A1A).c_EVY.Keys)
         {
           switch(conditionType)
           {
-            case c_O1A.A:
+            case TableStyleOverrideType.A:
               if(rowIndex == 0 && table.c_QXX == true)
               {
                 firstRow = "1";
               }
               break;
             // A one-row table counts only as a first row, never as a last row.
-            case c_O1A.B:
+            case TableStyleOverrideType.B:
               if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.c_RXX == true )
               {
                 lastRow = "1";
@@ -61,13 +61,13 @@ namespace ComponentPro.Word
             // Odd bands are rows 1, 3, 5 and so on, never the last row. Even bands are rows 2, 4
             // and so on, never the first or last. Example with 5 rows: rows 1 and 3 are odd, row 2
             // is even, row 0 is the first row and row 4 is the last.
-            case c_O1A.C:
+            case TableStyleOverrideType.C:
               if(rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 1 && table.c_UXX == true)
               {
                 oddHBand = "1";
               }
               break;
-            case c_O1A.D:
+            case TableStyleOverrideType.D:
               if(rowIndex != 0 && rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 0 && table.c_UXX == true)
               {
                 evenHBand = "1";
@@ -141,17 +141,17 @@ namespace ComponentPro.Word
         string lastRowFirstColumn = "0";
         string lastRowLastColumn = "0";
 
-        foreach(c_O1A conditionType in (style as c_A1A).c_EVY.Keys)
+        foreach(TableStyleOverrideType conditionType in (style as c_A1A).c_EVY.Keys)
         {
           switch(conditionType)
           {
-            case c_O1A.E:
+            case TableStyleOverrideType.E:
               if(cellIndex == 0 && table.c_SXX == true)
               {
                 firstColumn = "1";
               }
               break;
-            case c_O1A.F:
+            case TableStyleOverrideType.F:
               // A single-cell row counts only as a first column. The same cellIndex != 0 rule
               // keeps the last-column corners off in that case.
               if(cellIndex != 0 && cellIndex ==  cell.OwnerRow.Cells.Count - 1 && table.c_TXX == true)
@@ -159,37 +159,37 @@ namespace ComponentPro.Word
                 lastColumn = "1";
               }
               break;
-            case c_O1A.G:
+            case TableStyleOverrideType.G:
               if(cellIndex != cell.OwnerRow.Cells.Count - 1 && (cellIndex % 2) == 1 && table.c_VXX == true)
               {
                 oddVBand = "1";
               }
               break;
-            case c_O1A.H:
+            case TableStyleOverrideType.H:
               if(cellIndex != 0 && cellIndex != cell.OwnerRow.Cells.Count - 1 && (cellIndex % 2) == 0 && table.c_VXX == true)
               {
                 evenVBand = "1";
               }
               break;
-            case c_O1A.J:
+            case TableStyleOverrideType.J:
               if(rowIndex == 0 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1 && table.c_QXX == true && table.c_TXX == true)
               {
                 firstRowLastColumn = "1";
               }
               break;
-            case c_O1A.K:
+            case TableStyleOverrideType.K:
               if(rowIndex == 0 && cellIndex == 0 && table.c_QXX == true && table.c_SXX == true)
               {
                 firstRowFirstColumn = "1";
               }
               break;
-            case c_O1A.M:
+            case TableStyleOverrideType.M:
               if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1 && table.c_RXX == true && table.c_TXX == true)
               {
                 lastRowLastColumn = "1";
               }
               break;
-            case c_O1A.L:
+            case TableStyleOverrideType.L:
               if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && cellIndex == 0 && table.c_RXX == true && table.c_SXX == true)
               {
                 lastRowFirstColumn = "1";
@@ -275,29 +275,29 @@ namespace ComponentPro.Word
           string lastRowFirstColumn = "0";
           string lastRowLastColumn = "0";
 
-          foreach(c_O1A conditionType in (style as c_A1A).c_EVY.Keys)
+          foreach(TableStyleOverrideType conditionType in (style as c_A1A).c_EVY.Keys)
           {
             switch(conditionType)
             {
-              case c_O1A.A:
+              case TableStyleOverrideType.A:
                 if(rowIndex == 0 && table.c_QXX == true)
                 {
                   firstRow = "1";
                 }
                 break;
-              case c_O1A.B:
+              case TableStyleOverrideType.B:
                 if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.c_RXX == true )
                 {
                   lastRow = "1";
                 }
                 break;
-              case c_O1A.C:
+              case TableStyleOverrideType.C:
                 if(rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 1 && table.c_UXX == true)
                 {
                   oddHBand = "1";
                 }
                 break;
-              case c_O1A.D:
+              case TableStyleOverrideType.D:
                 if(rowIndex != 0 && rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 0 && table.c_UXX == true)
                 {
                   evenHBand = "1";
@@ -347,32 +347,32 @@ namespace ComponentPro.Word
     /// </summary>
     private bool c_SVY(IStyle style, int rowIndex, Table table) 
     {
-      if((style as c_A1A).c_EVY.ContainsKey(c_O1A.E) == true && table.c_SXX == true)
+      if((style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.E) == true && table.c_SXX == true)
       {
         return true;
       }
 
-      if((style as c_A1A).c_EVY.ContainsKey(c_O1A.F) == true && table.c_TXX == true)
+      if((style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.F) == true && table.c_TXX == true)
       {
         return true;
       }
 
-      if((style as c_A1A).c_EVY.ContainsKey(c_O1A.G) == true && table.c_VXX == true)
+      if((style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.G) == true && table.c_VXX == true)
       {
         return true;
       }
 
-      if((style as c_A1A).c_EVY.ContainsKey(c_O1A.H) == true && table.c_VXX == true)
+      if((style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.H) == true && table.c_VXX == true)
       {
         return true;
       }
 
-      if(rowIndex == 0 && (style as c_A1A).c_EVY.ContainsKey(c_O1A.K) == true && table.c_QXX == true && table.c_SXX == true)
+      if(rowIndex == 0 && (style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.K) == true && table.c_QXX == true && table.c_SXX == true)
       {
         return true;
       }
 
-      if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && (style as c_A1A).c_EVY.ContainsKey(c_O1A.L) == true && table.c_RXX == true && table.c_SXX == true)
+      if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && (style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.L) == true && table.c_RXX == true && table.c_SXX == true)
       {
         return true;
       }

@@ -173,7 +173,7 @@ namespace ComponentPro.Word
                 {
                     WriteCellFormat(tableStyle.c_QCY);
                 }
-                foreach (KeyValuePair<c_O1A, c_Y0A> condition in tableStyle.c_EVY)
+                foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> condition in tableStyle.c_EVY)
                 {
                     WriteStyle(condition.Key, condition.Value);
                 }

@@ -14,7 +14,7 @@ namespace ComponentPro.Word
     /// the WordprocessingML schema expects inside tblStylePr, so reordering these blocks can
     /// produce a file that strict readers reject.
     /// </summary>
-    private void WriteStyle(c_O1A p_Type, c_Y0A p_Style)
+    private void WriteStyle(TableStyleOverrideType p_Type, ConditionalTableStyle p_Style)
     {
       c_VGR.WriteStartElement("w", "tblStylePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -57,71 +57,71 @@ namespace ComponentPro.Word
     }
 
     /// <summary>
-    /// Maps the variant kind to the schema's type token. Any c_O1A value not listed here falls
+    /// Maps the variant kind to the schema's type token. Any TableStyleOverrideType value not listed here falls
     /// through and yields an empty string, which the caller writes as the type attribute unchanged.
     /// </summary>
-    private string GetType(c_O1A p_Type)
+    private string GetType(TableStyleOverrideType p_Type)
     {
       string type = "";
 
       switch (p_Type)
       {
-        case c_O1A.A:
+        case TableStyleOverrideType.A:
           {
             type = "firstRow";
           }
           break;
-        case c_O1A.B:
+        case TableStyleOverrideType.B:
           {
             type = "lastRow";
           }
           break;
-        case c_O1A.C:
+        case TableStyleOverrideType.C:
           {
             type = "band1Horz";
           }
           break;
-        case c_O1A.D:
+        case TableStyleOverrideType.D:
           {
             type = "band2Horz";
           }
           break;
-        case c_O1A.E:
+        case TableStyleOverrideType.E:
           {
             type = "firstCol";
           }
           break;
-        case c_O1A.F:
+        case TableStyleOverrideType.F:
           {
             type = "lastCol";
           }
           break;
-        case c_O1A.G:
+        case TableStyleOverrideType.G:
           {
             type = "band1Vert";
           }
           break;
-        case c_O1A.H:
+        case TableStyleOverrideType.H:
           {
             type = "band2Vert";
           }
           break;
-        case c_O1A.J:
+        case TableStyleOverrideType.J:
           {
             type = "neCell";
           }
           break;
-        case c_O1A.K:
+        case TableStyleOverrideType.K:
           {
             type = "nwCell";
           }
           break;
-        case c_O1A.M:
+        case TableStyleOverrideType.M:
           {
             type = "seCell";
           }
           break;
-        case c_O1A.L:
+        case TableStyleOverrideType.L:
           {
             type = "swCell";
           }
@@ -131,7 +131,7 @@ namespace ComponentPro.Word
       return type;
     }
 
-    private void WriteTableFormat(c_OZA p_Pr)
+    private void WriteTableFormat(TableStyleTableFormat p_Pr)
     {
       c_VGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -223,7 +223,7 @@ namespace ComponentPro.Word
       c_VGR.WriteEndElement();
     }
 
-    private void WriteRowFormat(c_NZA p_Pr)
+    private void WriteRowFormat(TableStyleRowFormat p_Pr)
     {
       c_VGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -287,7 +287,7 @@ namespace ComponentPro.Word
       c_VGR.WriteEndElement();
     }
 
-    private void WriteCellFormat(c_LZA p_Pr)
+    private void WriteCellFormat(TableStyleCellFormat p_Pr)
     {
       c_VGR.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -345,7 +345,7 @@ namespace ComponentPro.Word
       c_VGR.WriteEndElement();
     }
 
-    private void WriteShading(c_OZA p_Pr)
+    private void WriteShading(TableStyleTableFormat p_Pr)
     {
       // Shading is written when any of the three shading keys is set. The pattern value is always
       // written, while color and fill are added only when they have something to say.
@@ -378,7 +378,7 @@ namespace ComponentPro.Word
       }
     }
 
-    private void WriteShading(c_LZA p_Pr)
+    private void WriteShading(TableStyleCellFormat p_Pr)
     {
       // Same rules as the table shading above, but checked against the cell format's own keys 6, 7
       // and 8.

@@ -38,7 +38,7 @@ namespace Word.Support {
         /// </summary>
         /// <param name="stream">Поток открытого документа</param>
         public c_GCB(Stream stream) {
-            c_LE8 = new c_ECB(stream, false);
+            c_LE8 = new WordBinaryFile(stream, false);
             c_NE8();
         }
 
@@ -47,7 +47,7 @@ namespace Word.Support {
         /// </summary>
         /// <param name="fileName">Имя открытого документа файловой системы</param>
         public c_GCB(string fileName) {
-            c_LE8 = new c_ECB(fileName, false);
+            c_LE8 = new WordBinaryFile(fileName, false);
             c_NE8();
         }
 
@@ -278,7 +278,7 @@ namespace Word.Support {
         /// </summary>
         private void ReadPropertySet(c_FUA storage, Guid formatId, IDictionary target, PropertyType propertyType) {
             c_EUA propertyStorage = null;
-            c_DUA enumerator = null;
+            IEnumSTATPROPSTG enumerator = null;
             try {
                 try {
                     int result = storage.c_FBG(ref formatId, c_RTA.G, out propertyStorage);
@@ -300,7 +300,7 @@ namespace Word.Support {
                     propertyStorage.c_NZV(out enumerator);
                     while (true) {
                         int fetched;
-                        c_MUA[] stat = new c_MUA[1];
+                        STATPROPSTG[] stat = new STATPROPSTG[1];
                         // Fetches one entry per call; zero fetched marks the end of the set.
                         enumerator.c_S(1, stat, out fetched);
                         if (fetched == 0) {
@@ -364,42 +364,42 @@ namespace Word.Support {
         }
 
         private BuiltInProperty MapSummaryProperty(int id) {
-            switch ((c_VTA)id) {
-                case c_VTA.R:
+            switch ((SummaryInformationPropertyId)id) {
+                case SummaryInformationPropertyId.R:
                     return BuiltInProperty.ApplicationName;
-                case c_VTA.C:
+                case SummaryInformationPropertyId.C:
                     return BuiltInProperty.Author;
-                case c_VTA.P:
+                case SummaryInformationPropertyId.P:
                     return BuiltInProperty.CharCount;
-                case c_VTA.E:
+                case SummaryInformationPropertyId.E:
                     return BuiltInProperty.Comments;
-                case c_VTA.M:
+                case SummaryInformationPropertyId.M:
                     return BuiltInProperty.CreationDate;
-                case c_VTA.S:
+                case SummaryInformationPropertyId.S:
                     return BuiltInProperty.Security;
-                case c_VTA.J:
+                case SummaryInformationPropertyId.J:
                     return BuiltInProperty.EditTime;
-                case c_VTA.D:
+                case SummaryInformationPropertyId.D:
                     return BuiltInProperty.Keywords;
-                case c_VTA.G:
+                case SummaryInformationPropertyId.G:
                     return BuiltInProperty.LastAuthor;
-                case c_VTA.K:
+                case SummaryInformationPropertyId.K:
                     return BuiltInProperty.LastPrinted;
-                case c_VTA.L:
+                case SummaryInformationPropertyId.L:
                     return BuiltInProperty.LastSaveDate;
-                case c_VTA.N:
+                case SummaryInformationPropertyId.N:
                     return BuiltInProperty.PageCount;
-                case c_VTA.H:
+                case SummaryInformationPropertyId.H:
                     return BuiltInProperty.RevisionNumber;
-                case c_VTA.B:
+                case SummaryInformationPropertyId.B:
                     return BuiltInProperty.Subject;
-                case c_VTA.F:
+                case SummaryInformationPropertyId.F:
                     return BuiltInProperty.Template;
-                case c_VTA.Q:
+                case SummaryInformationPropertyId.Q:
                     return BuiltInProperty.Thumbnail;
-                case c_VTA.A:
+                case SummaryInformationPropertyId.A:
                     return BuiltInProperty.Title;
-                case c_VTA.O:
+                case SummaryInformationPropertyId.O:
                     return BuiltInProperty.WordCount;
                 default:
                     // IDs with no listed case are cast straight to the enum value.
@@ -500,17 +500,17 @@ namespace Word.Support {
         private void ReadPropertyStreams() {
             c_LE8.c_UB8();
             if (c_LE8.c_UA8 != null && c_LE8.c_UA8.Length > 0L) {
-                c_QVA summaryStream = new c_QVA(c_LE8.c_UA8);
+                PropertySetStream summaryStream = new PropertySetStream(c_LE8.c_UA8);
                 ReadPropertySets(summaryStream);
             }
             c_LE8.c_VB8();
             if (c_LE8.c_VA8 != null && c_LE8.c_VA8.Length > 0L) {
-                c_QVA documentSummaryStream = new c_QVA(c_LE8.c_VA8);
+                PropertySetStream documentSummaryStream = new PropertySetStream(c_LE8.c_VA8);
                 ReadPropertySets(documentSummaryStream);
             }
         }
 
-        private void ReadPropertySets(c_QVA propertyStream) {
+        private void ReadPropertySets(PropertySetStream propertyStream) {
             Guid summaryId = new Guid("F29F85E0-4FF9-1068-AB91-08002B27B3D9");
             Guid documentSummaryId = new Guid("D5CDD502-2E9C-101B-9397-08002B2CF9AE");
             Guid customId = new Guid("D5CDD505-2E9C-101B-9397-08002B2CF9AE");
@@ -547,7 +547,7 @@ namespace Word.Support {
                     DocumentProperty owner = propertiesById[ownerId];
                     owner.c_EY1(entry);
                 } else {
-                    DocumentProperty property = new DocumentProperty((c_TVA)entry, usePrimaryIds);
+                    DocumentProperty property = new DocumentProperty((IDocumentProperty)entry, usePrimaryIds);
                     object key = keyById ? (object)(int)property.c_QX1 : property.Name;
                     if (!keyById) {
                         propertiesById.Add(entry.c_QZB, property);

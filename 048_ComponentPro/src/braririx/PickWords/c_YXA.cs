@@ -357,7 +357,7 @@ namespace ComponentPro.Word
                         c_VNY = (this.c_CYY(item.OwnerParagraph) as HeaderFooter).c_RJA;
                         c_WNY = true;
                     }
-                    c_OWA a_shapes = (item as mod.ShapeObject).c_Z0W;
+                    TextBoxList a_shapes = (item as mod.ShapeObject).c_Z0W;
                     this.c_RB0(a_shapes);
                     c_WNY = false;
                     break;
@@ -861,7 +861,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_RB0(c_OWA shapes)
+        private void c_RB0(TextBoxList shapes)
         {
             foreach (TextBox textbox in shapes)
             {

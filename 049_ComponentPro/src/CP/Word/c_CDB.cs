@@ -18,7 +18,7 @@ namespace CP.Word
         /// <summary>
         /// Gets the stream and its content as bytes.
         /// </summary>
-        public c_ECB c_LE8;
+        public WordBinaryFile c_LE8;
 
         /// <summary>
         /// The document will be saved.
@@ -182,7 +182,7 @@ namespace CP.Word
                 this.c_PE8.c_VGX.c_QWW = value;
             }
         }
-        public c_ECB c_ECB
+        public WordBinaryFile WordBinaryFile
         {
             get
             {
@@ -342,7 +342,7 @@ namespace CP.Word
                     this.c_H5A.c_N3W = c_G3W(tableWidth);
 
                 if (!this.c_H5A.c_CP6)
-                    this.c_H5A.c_EYA = c_K3W();
+                    this.c_H5A.BorderSet = c_K3W();
 
                 this.c_H5A.c_LVW = true;
                 this.c_H5A.c_JVW = breakType;
@@ -386,7 +386,7 @@ namespace CP.Word
                     if (!this.c_H5A.c_AP6)
                         this.c_H5A.c_N3W = c_G3W();
                     if (!this.c_H5A.c_CP6)
-                        this.c_H5A.c_EYA = c_K3W();
+                        this.c_H5A.BorderSet = c_K3W();
 
                     this.c_H5A.c_LVW = true;
                     this.c_H5A.c_JYW = true;
@@ -450,27 +450,27 @@ namespace CP.Word
         /// <summary>
         /// Gets new baseline properties with the default values.
         /// </summary>
-        public c_E7A c_G3W()
+        public TableRowProperties c_G3W()
         {
-            c_E7A properties = new c_E7A(m_tableWidth);
+            TableRowProperties properties = new TableRowProperties(m_tableWidth);
             return properties;
         }
 
         /// <summary>
         /// Gets new table header properties with the specified values.
         /// </summary>
-        public c_E7A c_G3W(int tableWidth)
+        public TableRowProperties c_G3W(int tableWidth)
         {
-            c_E7A properties = new c_E7A(tableWidth);
+            TableRowProperties properties = new TableRowProperties(tableWidth);
             return properties;
         }
 
         /// <summary>
         /// Gets new new table header boolean properties.
         /// </summary>
-        public c_EYA c_K3W()
+        public BorderSet c_K3W()
         {
-            c_EYA properties = new c_EYA();
+            BorderSet properties = new BorderSet();
             return properties;
         }
 
@@ -701,7 +701,7 @@ namespace CP.Word
         /// <summary>
         /// Writes the new watermark in the watermark header.
         /// </summary>
-        public void c_VZW(Picture picture, c_YAB watermarkShape)
+        public void c_VZW(Picture picture, PictureAnchorLayout watermarkShape)
         {
             bool found = false;
 
@@ -815,7 +815,7 @@ namespace CP.Word
             if (this.c_QWW.c_N6W.ContainsKey(shapeObject.c_WDX.c_RZW))
             {
                 shape = this.c_QWW.c_N6W[shapeObject.c_WDX.c_RZW];
-                c_OWA shapeData = shapeObject.c_Z0W;
+                TextBoxList shapeData = shapeObject.c_Z0W;
                 this.c_YP8 = 0;
                 // The id counters are passed by ref, so the copied shape takes fresh ids and the
                 // counters move past them.
@@ -919,7 +919,7 @@ namespace CP.Word
         /// <summary>
         /// Initializes a new instance of the <see cref="c_CDB"/> class.
         /// </summary>
-        public c_CDB(c_ECB stream)
+        public c_CDB(WordBinaryFile stream)
         {
             this.c_LE8 = stream;
         }
@@ -975,7 +975,7 @@ namespace CP.Word
         protected void c_ZC8()
         {
             MemoryStream stream = this.c_LE8.c_D57;
-            c_F5A paragraphFormat = new c_F5A(this.c_PL8.c_SP6());
+            FkpParagraphProperties paragraphFormat = new FkpParagraphProperties(this.c_PL8.c_SP6());
             paragraphFormat.c_AN6 = (ushort)this.c_DUW;
             this.c_PE8.c_W07.c_ZC8((uint)(stream.Position), paragraphFormat, this.c_LE8.c_ZCG);
         }
@@ -1019,7 +1019,7 @@ namespace CP.Word
 
         private void AssignShapeId(c_U7A shape)
         {
-            if (shape is c_YAB)
+            if (shape is PictureAnchorLayout)
             {
                 shape.c_RZW = this.c_HO8;
             }
@@ -1088,7 +1088,7 @@ namespace CP.Word
             }
         }
 
-        internal void c_VQ8(Picture picture, c_S9A existing, c_YAB watermarkShape)
+        internal void c_VQ8(Picture picture, c_S9A existing, PictureAnchorLayout watermarkShape)
         {
             if (existing == null || existing.c_M0W == null
                 || (picture.c_YVM && existing.c_M0W.c_W7A is c_V8A || (existing != null && existing.c_M0W.c_W7A.c_L0W == true)
@@ -1107,7 +1107,7 @@ namespace CP.Word
             }
         }
 
-        internal void c_HR8(c_S9A existing, c_YAB watermarkShape)
+        internal void c_HR8(c_S9A existing, PictureAnchorLayout watermarkShape)
         {
             RegisterShape(existing.c_K0W.c_SZW, c_HO8, existing);
             existing.c_K0W.c_WP7 = true;

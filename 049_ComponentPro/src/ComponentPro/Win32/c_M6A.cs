@@ -21,7 +21,7 @@ namespace ComponentPro.Win32
 		#region c_stc
 
 		private byte stc;
-		private c_G5A grpPrl = new c_G5A();
+		private ParagraphHeight grpPrl = new ParagraphHeight();
 
 		#endregion
 		#region Constructors
@@ -50,7 +50,7 @@ namespace ComponentPro.Win32
 		/// <summary>
 		/// c_GrpPrl
 		/// </summary>
-		internal c_G5A c_PYL
+		internal ParagraphHeight c_PYL
 		{
 			get { return grpPrl; }
 		}

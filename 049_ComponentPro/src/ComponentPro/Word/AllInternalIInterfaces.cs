@@ -37,7 +37,7 @@ namespace ComponentPro.Word
         /// </summary>
         void ReadMultiple(uint count, ref ComPropSpec specs, IntPtr values);
         void WriteMultiple(uint count, ref ComPropSpec specs, IntPtr values, c_XTA firstPropertyId);
-        void Commit(c_UTA commitFlags);
+        void Commit(STGC commitFlags);
     }
 
     [CLSCompliant(false)]

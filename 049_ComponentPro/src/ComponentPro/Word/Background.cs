@@ -76,7 +76,7 @@ namespace ComponentPro.Word
             set
             {
                 // A null array makes the MemoryStream constructor throw ArgumentNullException.
-                blipType = c_EAB.D;
+                blipType = EscherFillType.D;
                 c_XYA image = new c_XYA(new MemoryStream(value));
                 SetPicture(image);
             }
@@ -337,7 +337,7 @@ namespace ComponentPro.Word
 
         private c_XYA picture;
 
-        private c_EAB blipType;
+        private EscherFillType blipType;
 
         private byte[] pictureBytes;
 
@@ -360,7 +360,7 @@ namespace ComponentPro.Word
             set { pictureBytes = value; }
         }
 
-        internal c_EAB c_VT1 {
+        internal EscherFillType c_VT1 {
             get { return blipType; }
             set { blipType = value; }
         }

@@ -551,7 +551,7 @@ namespace ComponentPro.Word
 
         private static Color IcoColor(byte ico)
         {
-            return c_KDB.c_W33(ico);
+            return DocColors.c_W33(ico);
         }
 
         internal object GetPropertyValue(int key)

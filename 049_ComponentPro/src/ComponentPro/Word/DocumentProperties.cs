@@ -143,7 +143,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Sets a summary property by its property set id.</summary>
-        internal void c_H9X(c_VTA id, int value)
+        internal void c_H9X(SummaryInformationPropertyId id, int value)
         {
             Set((BuiltInProperty)(int)id, value);
         }
@@ -242,7 +242,7 @@ namespace ComponentPro.Word
 
         /// <summary>A property read from a property set entry: its name if it has one, and its id (as the summary and
         /// custom sets give it when usePrimaryIds, else a document summary id, which BuiltInProperty holds as 998 + it).</summary>
-        internal DocumentProperty(c_TVA entry, bool usePrimaryIds)
+        internal DocumentProperty(IDocumentProperty entry, bool usePrimaryIds)
         {
             c_SOLLETRO property = (c_SOLLETRO)entry;
             value = property.c_GBC;
@@ -499,7 +499,7 @@ namespace ComponentPro.Word
 }
 
 /// <summary>The ids of the summary information property set (PIDSI), as the .doc and XML readers name them.</summary>
-internal enum c_VTA
+internal enum SummaryInformationPropertyId
 {
     A = 2,
     B = 3,

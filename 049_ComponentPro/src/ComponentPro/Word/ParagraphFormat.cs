@@ -967,7 +967,7 @@ namespace ComponentPro.Word {
 					FindStyleLineSpacing(pStyle,out sprm);
 			}
 			if(sprm!=null){
-				c_W4A lineSpacing=paraProps.c_O92(sprm);
+				LineSpacingDescriptor lineSpacing=paraProps.c_O92(sprm);
 				this[ParagraphFormat.c_EEZ]=lineSpacing.c_MK2/20f;
 				this[ParagraphFormat.c_H62]=lineSpacing.c_P92;
 			}
@@ -985,7 +985,7 @@ namespace ComponentPro.Word {
 				flag=true;
 			}
 			if(sprm!=null){
-				c_F7A tabData=flag?paraProps.c_DZA:paraProps.c_F7A;
+				TabStopChanges tabData=flag?paraProps.c_DZA:paraProps.TabStopChanges;
 				TabCollection tabs=new TabCollection(Document,this);
 				// c_QQW stays true only while the collection is filled from record data, and is
 				// reset before returning.
@@ -1001,7 +1001,7 @@ namespace ComponentPro.Word {
 		/// record, so loading any of them fills the others.
 		/// </summary>
 		private void LoadShading() {
-			c_V5A shading=null;
+			ShadingDescriptor shading=null;
 			if(paraProps.c_U92!=null){
 				shading=paraProps.c_V92;
 			}
@@ -1021,12 +1021,12 @@ namespace ComponentPro.Word {
 		/// </summary>
 		private void LoadBorders() {
 			suppressChange=true;
-			LoadBorder(0x6424,0xC64E,c_P1A.A);
-			LoadBorder(0x6426,0xC650,c_P1A.B);
-			LoadBorder(0x6427,0xC651,c_P1A.D);
-			LoadBorder(0x6425,0xC64F,c_P1A.C);
-			LoadBorder(0x6428,0x4620,c_P1A.E);
-			LoadBorder(0x6629,0x4621,c_P1A.F);
+			LoadBorder(0x6424,0xC64E,ParagraphBorderSide.A);
+			LoadBorder(0x6426,0xC650,ParagraphBorderSide.B);
+			LoadBorder(0x6427,0xC651,ParagraphBorderSide.D);
+			LoadBorder(0x6425,0xC64F,ParagraphBorderSide.C);
+			LoadBorder(0x6428,0x4620,ParagraphBorderSide.E);
+			LoadBorder(0x6629,0x4621,ParagraphBorderSide.F);
 			suppressChange=false;
 		}
 
@@ -1034,31 +1034,31 @@ namespace ComponentPro.Word {
 		/// The alternate code is checked first, and the primary code is used only when the
 		/// alternate is absent.
 		/// </summary>
-		private void LoadBorder(int sprmCode, int altSprmCode, c_P1A side) {
+		private void LoadBorder(int sprmCode, int altSprmCode, ParagraphBorderSide side) {
 			BorderCollection borders=null;
 			c_Y5A sprm=paraProps.c_CUW[altSprmCode];
 			if(sprm==null)
 				sprm=paraProps.c_CUW[sprmCode];
 			if(sprm!=null){
 				borders=this[(int)ParagraphFormat.c_PBZ] as BorderCollection;
-				c_C4A border=paraProps.c_FQQ(sprm);
+				BorderRecord border=paraProps.c_FQQ(sprm);
 				switch(side){
-					case c_P1A.A:
+					case ParagraphBorderSide.A:
 						c_ZZA.c_N42(border,borders.Top);
 						break;
-					case c_P1A.B:
+					case ParagraphBorderSide.B:
 						c_ZZA.c_N42(border,borders.Bottom);
 						break;
-					case c_P1A.C:
+					case ParagraphBorderSide.C:
 						c_ZZA.c_N42(border,borders.Left);
 						break;
-					case c_P1A.D:
+					case ParagraphBorderSide.D:
 						c_ZZA.c_N42(border,borders.Right);
 						break;
-					case c_P1A.E:
+					case ParagraphBorderSide.E:
 						c_ZZA.c_N42(border,borders.Horizontal);
 						break;
-					case c_P1A.F:
+					case ParagraphBorderSide.F:
 						c_ZZA.c_N42(border,borders.Vertical);
 						break;
 				}

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     public partial class RowFormat
     {
         /// <summary>The row's table properties (TAP) as parsed from its sprms.</summary>
-        internal c_E7A c_QYW
+        internal TableRowProperties c_QYW
         {
             get { return TableProperties; }
             set { TableProperties = value; }

@@ -48,7 +48,7 @@ namespace ComponentPro.Word
 
         #endregion
         #region Fields
-        private c_E7A tableProps;
+        private TableRowProperties tableProps;
         private bool isChanged;
         private bool isUpdating;
         private bool isSharedSprms;
@@ -158,7 +158,7 @@ namespace ComponentPro.Word
             get { return c_VT2; }
             set { c_VT2 = value; }
         }
-        internal c_E7A TableProperties
+        internal TableRowProperties TableProperties
         {
             get
             {
@@ -246,7 +246,7 @@ namespace ComponentPro.Word
                 return;
             if (tableProps != null)
                 return;
-            tableProps = new c_E7A(c_VT2);
+            tableProps = new TableRowProperties(c_VT2);
         }
 
         internal object GetValue(int key)
@@ -734,7 +734,7 @@ namespace ComponentPro.Word
         {
             byte[] arr = Sprms.c_HC3(54803);
 
-            c_EYA arrBrds = new c_EYA();
+            BorderSet arrBrds = new BorderSet();
 
             // No stored borders reads as 48 zero bytes, which is six 8-byte entries.
             if (arr == null) {
@@ -743,7 +743,7 @@ namespace ComponentPro.Word
 
             for (int i = 0; i < 6; i++)
             {
-                arrBrds[i] = new c_C4A();
+                arrBrds[i] = new BorderRecord();
                 arrBrds[i].c_JC3(arr, i * 8);
             }
             // Stops OnChange from marking the row as changed while the composite is filled; an

@@ -94,22 +94,22 @@ namespace ComponentPro.Word
                         break;
                     case PageBordersTopWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A topBorder = props.c_FQQ(entry);
+                        BorderRecord topBorder = props.c_FQQ(entry);
                         ApplyBorder(topBorder, borders.Top);
                         break;
                     case PageBordersBottomWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A bottomBorder = props.c_FQQ(entry);
+                        BorderRecord bottomBorder = props.c_FQQ(entry);
                         ApplyBorder(bottomBorder, borders.Bottom);
                         break;
                     case PageBordersLeftWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A leftBorder = props.c_FQQ(entry);
+                        BorderRecord leftBorder = props.c_FQQ(entry);
                         ApplyBorder(leftBorder, borders.Left);
                         break;
                     case PageBordersRightWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A rightBorder = props.c_FQQ(entry);
+                        BorderRecord rightBorder = props.c_FQQ(entry);
                         ApplyBorder(rightBorder, borders.Right);
                         break;
                     case OrientationWord:
@@ -154,22 +154,22 @@ namespace ComponentPro.Word
                     // Whichever entry comes later in the list wins.
                     case AltPageBordersTopWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A altTopBorder = props.c_FQQ(entry);
+                        BorderRecord altTopBorder = props.c_FQQ(entry);
                         ApplyBorder(altTopBorder, borders.Top);
                         break;
                     case AltPageBordersBottomWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A altBottomBorder = props.c_FQQ(entry);
+                        BorderRecord altBottomBorder = props.c_FQQ(entry);
                         ApplyBorder(altBottomBorder, borders.Bottom);
                         break;
                     case AltPageBordersLeftWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A altLeftBorder = props.c_FQQ(entry);
+                        BorderRecord altLeftBorder = props.c_FQQ(entry);
                         ApplyBorder(altLeftBorder, borders.Left);
                         break;
                     case AltPageBordersRightWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A altRightBorder = props.c_FQQ(entry);
+                        BorderRecord altRightBorder = props.c_FQQ(entry);
                         ApplyBorder(altRightBorder, borders.Right);
                         break;
                     case DefaultTableGridWidthWord:
@@ -254,7 +254,7 @@ namespace ComponentPro.Word
             }
 
             BorderCollection borders = null;
-            c_C4A borderInfo = null;
+            BorderRecord borderInfo = null;
 
             //处理页面大小
             if (section.PageSetup.PageSize.Width != 0)
@@ -316,14 +316,14 @@ namespace ComponentPro.Word
                 props.c_OF1 = section.PageSetup.Bidi;
             }
 
-            // One c_C4A instance is reused for all four sides and assigned to both property pairs
+            // One BorderRecord instance is reused for all four sides and assigned to both property pairs
             // after each side. Each StoreBorder call overwrites every field of it, so the order
             // Top, Left, Bottom, Right decides what each assignment receives at the moment it is
             // made.
             if (!section.PageSetup.Borders.c_LVX)
             {
                 borders = section.PageSetup.Borders;
-                borderInfo = new c_C4A();
+                borderInfo = new BorderRecord();
                 StoreBorder(borderInfo, borders.Top);
                 props.c_NQH = borderInfo;
                 props.c_J03 = borderInfo;
@@ -387,7 +387,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// 用内部边框信息设置边框对象的值
         /// </summary>
-        private static void ApplyBorder(c_C4A info, Border border)
+        private static void ApplyBorder(BorderRecord info, Border border)
         {
             // A border whose c_LVX flag is set is ignored, and the target border keeps its current
             // values.
@@ -403,11 +403,11 @@ namespace ComponentPro.Word
         /// <summary>
         /// 利用客户端页面边框的属性信息设置内部页面边框的属性信息
         /// </summary>
-        private static void StoreBorder(c_C4A info, Border border)
+        private static void StoreBorder(BorderRecord info, Border border)
         {
             if (!border.c_LVX)
             {
-                info.c_JZ3 = (byte)c_KDB.c_EZ3(border.Color);
+                info.c_JZ3 = (byte)DocColors.c_EZ3(border.Color);
                 info.c_GZ3 = border.Color;
                 info.c_RYA = (byte)(border.BorderType);
                 // Width and space are stored as bytes in twips, so values above 12.75 points,

@@ -6,7 +6,7 @@ namespace ComponentPro.Word
 {
 	// Summary:
 	//     Represents a style object in the table style collection.
-	internal partial class TableStyle : Style, c_TZA, IStyle
+	internal partial class TableStyle : Style, ITableStyle, IStyle
 	{
 		private ParagraphFormat _pf;
 		private TablePropertiesEditor _tpe;
@@ -68,14 +68,14 @@ namespace ComponentPro.Word
 			}
 		}
 
-        internal Dictionary<c_O1A, c_Y0A> ConditionalStyles
+        internal Dictionary<TableStyleOverrideType, ConditionalTableStyle> ConditionalStyles
         {
             get { return _conditionalStyles; }
         }
 
 		#region Member Variables
 
-		private Dictionary<c_O1A, c_Y0A> _conditionalStyles = new Dictionary<c_O1A, c_Y0A>();
+		private Dictionary<TableStyleOverrideType, ConditionalTableStyle> _conditionalStyles = new Dictionary<TableStyleOverrideType, ConditionalTableStyle>();
 
 		#endregion
 
@@ -97,9 +97,9 @@ namespace ComponentPro.Word
 			_trpe._SetParent(this);
 		}
 
-		internal c_Y0A AddConditionalStyle(c_O1A type)
+		internal ConditionalTableStyle AddConditionalStyle(TableStyleOverrideType type)
 		{
-			c_Y0A conditionalStyle = new c_Y0A(type, Document);
+			ConditionalTableStyle conditionalStyle = new ConditionalTableStyle(type, Document);
 			// Dictionary.Add throws ArgumentException if this type already has a conditional
 			// style, so each type can be added only once.
 			_conditionalStyles.Add(type, conditionalStyle);
@@ -132,7 +132,7 @@ namespace ComponentPro.Word
             // Each settings object is rebuilt and re-parented below, so the clone never shares
             // them with this style and edits to one stay out of the other.
             TableStyle clone = (TableStyle)base.c_NV1();
-            clone._conditionalStyles = new Dictionary<c_O1A, c_Y0A>(_conditionalStyles);
+            clone._conditionalStyles = new Dictionary<TableStyleOverrideType, ConditionalTableStyle>(_conditionalStyles);
 
             clone._pf = new ParagraphFormat(Document);
             clone._pf.c_KZX(_pf);

@@ -4,10 +4,10 @@ namespace ComponentPro.Word
     internal partial class TableStyle : Style
     {
         private ParagraphFormat _paragraphFormat;
-        private c_LZA _lzaFormat;
-        private c_NZA _nzaFormat;
-        private c_OZA _ozaFormat;
-        private c_O1A _definition;
+        private TableStyleCellFormat _lzaFormat;
+        private TableStyleRowFormat _nzaFormat;
+        private TableStyleTableFormat _ozaFormat;
+        private TableStyleOverrideType _definition;
 
         internal ParagraphFormat c_VCY
         {
@@ -17,7 +17,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_LZA c_QCY
+        internal TableStyleCellFormat c_QCY
         {
             get
             {
@@ -25,7 +25,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_NZA c_OCY
+        internal TableStyleRowFormat c_OCY
         {
             get
             {
@@ -33,7 +33,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_OZA c_LCY
+        internal TableStyleTableFormat c_LCY
         {
             get
             {
@@ -41,7 +41,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_O1A c_HT4
+        internal TableStyleOverrideType c_HT4
         {
             get
             {
@@ -63,17 +63,17 @@ namespace ComponentPro.Word
         /// Each of the four formats is created on the same document and given this style through
         /// c_DNW.
         /// </summary>
-        internal TableStyle(c_O1A definition, WordDocument doc)
+        internal TableStyle(TableStyleOverrideType definition, WordDocument doc)
             : base(doc)
         {
             _definition = definition;
             _paragraphFormat = new ParagraphFormat(Document);
             _paragraphFormat.c_DNW(this);
-            _lzaFormat = new c_LZA(Document);
+            _lzaFormat = new TableStyleCellFormat(Document);
             _lzaFormat.c_DNW(this);
-            _nzaFormat = new c_NZA(Document);
+            _nzaFormat = new TableStyleRowFormat(Document);
             _nzaFormat.c_DNW(this);
-            _ozaFormat = new c_OZA(Document);
+            _ozaFormat = new TableStyleTableFormat(Document);
             _ozaFormat.c_DNW(this);
         }
 
@@ -94,13 +94,13 @@ namespace ComponentPro.Word
             style._paragraphFormat = new ParagraphFormat(Document);
             style._paragraphFormat.c_MMW(c_VCY);
             style._paragraphFormat.c_DNW(style);
-            style._lzaFormat = new c_LZA(Document);
+            style._lzaFormat = new TableStyleCellFormat(Document);
             style._lzaFormat.c_MMW(c_QCY);
             style._lzaFormat.c_DNW(style);
-            style._nzaFormat = new c_NZA(Document);
+            style._nzaFormat = new TableStyleRowFormat(Document);
             style._nzaFormat.c_MMW(c_OCY);
             style._nzaFormat.c_DNW(style);
-            style._ozaFormat = new c_OZA(Document);
+            style._ozaFormat = new TableStyleTableFormat(Document);
             style._ozaFormat.c_MMW(c_LCY);
             style._ozaFormat.c_DNW(style);
             return style;

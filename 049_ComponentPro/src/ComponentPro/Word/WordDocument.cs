@@ -2775,7 +2775,7 @@ namespace ComponentPro.Word
 				case ParagraphItemType.MergeField:
 					return new MergeField( this );
 				case ParagraphItemType.EmbedField:
-					return new c_UZA( this );
+					return new EmbeddedField( this );
 				case ParagraphItemType.Symbol:
 					return new Symbol( this );
 				case ParagraphItemType.FieldMark:
@@ -2862,12 +2862,12 @@ namespace ComponentPro.Word
         /// <summary>
         /// Creates a MailMerger instance
         /// </summary>
-        /// <returns>Returns c_OWA type object</returns>
+        /// <returns>Returns TextBoxList type object</returns>
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_OWA c_OB2()
+        internal TextBoxList c_OB2()
         {
-            return new c_OWA(this);
+            return new TextBoxList(this);
         }
 #endif
 		

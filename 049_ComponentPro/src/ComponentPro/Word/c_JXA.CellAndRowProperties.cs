@@ -442,20 +442,20 @@ internal partial class c_JXA
                 {
                     switch (item)
                     {
-                        case c_O1A.A: //FirstRow
+                        case TableStyleOverrideType.A: //FirstRow
                             if (rowIndex == 0 && table.c_QXX) fRow = "1";
                             break;
-                        case c_O1A.B: //LastRow
+                        case TableStyleOverrideType.B: //LastRow
                             // A single-row table counts as a first row, never as a last row,
                             // because index 0 is excluded here.
                             if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.c_RXX) lRow = "1";
                             break;
-                        case c_O1A.C: //OddHBand
+                        case TableStyleOverrideType.C: //OddHBand
                             // Odd bands use the 0-based index, so rows 1, 3 and so on are odd. The
                             // last row is excluded from banding.
                             if (rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 1 && table.c_UXX) hBand = "1";
                             break;
-                        case c_O1A.D: //EvenHBand
+                        case TableStyleOverrideType.D: //EvenHBand
                             // Even bands leave out both the first row and the last row, so in a
                             // five-row table only row 2 qualifies.
                             if (rowIndex != 0 && rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 0 && table.c_UXX) evenHBand = "1";
@@ -513,44 +513,44 @@ internal partial class c_JXA
                     switch (item)
                     {
 
-                        case c_O1A.E://FirstCol
+                        case TableStyleOverrideType.E://FirstCol
                             if (cellIndex == 0 && table.c_SXX) fColumn = "1";
                             break;
-                        case c_O1A.F://LastCol
+                        case TableStyleOverrideType.F://LastCol
                             if (cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1  
                                     && table.c_TXX)
                                 lColumn = "1";  
                             break;
-                        case c_O1A.G://OddVband
+                        case TableStyleOverrideType.G://OddVband
                             if (cellIndex != cell.OwnerRow.Cells.Count - 1 
                                 && cellIndex % 2 == 1
                                 && table.c_VXX)
                                 vBand = "1";
                             break;
-                        case c_O1A.H://EvenVband
+                        case TableStyleOverrideType.H://EvenVband
                             if (cellIndex != 0 && cellIndex != cell.OwnerRow.Cells.Count - 1   
                                 && cellIndex % 2 == 0
                                 && table.c_VXX)
                                 evenVBand = "1";
                             break;
-                        case c_O1A.J://FirstRow_LastCol
+                        case TableStyleOverrideType.J://FirstRow_LastCol
                             if (rowIndex == 0 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1 
                                     && table.c_QXX  && table.c_TXX)
                                 fRowLColumn = "1";
                             break;
-                        case c_O1A.K://FirstRow_FirstCol
+                        case TableStyleOverrideType.K://FirstRow_FirstCol
                             if (rowIndex == 0 && cellIndex == 0
                                     && table.c_QXX  && table.c_SXX)
                                 fRowFColumn = "1";
                             break;
-                        case c_O1A.M://LastRow_LastCol
+                        case TableStyleOverrideType.M://LastRow_LastCol
                             if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 
                                 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1
                                 && table.c_RXX && table.c_TXX)
                                 lRowLColumn = "1";
                             break;
 
-                        case c_O1A.L://LastRow_FirstCol
+                        case TableStyleOverrideType.L://LastRow_FirstCol
                             if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 && cellIndex == 0   
                                 && table.c_RXX  && table.c_SXX)
                                 lRowFColumn = "1";
@@ -620,16 +620,16 @@ internal partial class c_JXA
                     {
                         switch (item)
                         {
-                            case c_O1A.A: //FirstRow
+                            case TableStyleOverrideType.A: //FirstRow
                                 if (rowIndex == 0 && table.c_QXX) fRow = "1";
                                 break;
-                            case c_O1A.B: //LastRow
+                            case TableStyleOverrideType.B: //LastRow
                                 if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.c_RXX) lRow = "1";
                                 break;
-                            case c_O1A.C: //OddHBand
+                            case TableStyleOverrideType.C: //OddHBand
                                 if (rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 1 && table.c_UXX) hBand = "1";
                                 break;
-                            case c_O1A.D: //EvenHBand
+                            case TableStyleOverrideType.D: //EvenHBand
                                 if (rowIndex != 0 && rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 0 && table.c_UXX) evenHBand = "1";
                                 break;
  
@@ -661,14 +661,14 @@ internal partial class c_JXA
         /// </summary>
         private bool c_SVY(IStyle style, int rowIndex, ComponentPro.Word.Table table)
         {
-            if (((c_A1A)style).c_EVY.ContainsKey(c_O1A.E) && table.c_SXX) return true;
-            if (((c_A1A)style).c_EVY.ContainsKey(c_O1A.F) && table.c_TXX) return true;
-            if (((c_A1A)style).c_EVY.ContainsKey(c_O1A.G) && table.c_VXX) return true;
-            if (((c_A1A)style).c_EVY.ContainsKey(c_O1A.H) && table.c_VXX) return true;
+            if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.E) && table.c_SXX) return true;
+            if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.F) && table.c_TXX) return true;
+            if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.G) && table.c_VXX) return true;
+            if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.H) && table.c_VXX) return true;
             // The first-row-first-column check needs both the first-row switch and the
             // first-column switch on the table.
-            if (rowIndex == 0 && ((c_A1A)style).c_EVY.ContainsKey(c_O1A.K) && table.c_QXX && table.c_SXX) return true;
-            if (rowIndex != 0  && rowIndex == table.Rows.Count - 1 && ((c_A1A)style).c_EVY.ContainsKey(c_O1A.L)
+            if (rowIndex == 0 && ((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.K) && table.c_QXX && table.c_SXX) return true;
+            if (rowIndex != 0  && rowIndex == table.Rows.Count - 1 && ((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.L)
              && table.c_RXX && table.c_SXX) return true;
             return false;
 

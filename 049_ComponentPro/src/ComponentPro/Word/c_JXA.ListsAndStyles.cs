@@ -445,13 +445,13 @@ namespace ComponentPro.Word
 			{
 				c_MBZ(tableStyle.c_QCY);
 			}
-			foreach (KeyValuePair<c_O1A, c_Y0A> current in tableStyle.c_EVY)
+			foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> current in tableStyle.c_EVY)
 			{
 				c_NBZ(current.Key, current.Value);
 			}
 		}
 
-		private void c_NBZ(c_O1A conditionType, c_Y0A conditionalStyle)
+		private void c_NBZ(TableStyleOverrideType conditionType, ConditionalTableStyle conditionalStyle)
 		{
 			c_VGR.WriteStartElement("w", "tblStylePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_OBZ(conditionType));
@@ -483,53 +483,53 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Unmapped condition types return an empty string, which produces an empty type attribute.
 		/// </summary>
-		private string c_OBZ(c_O1A conditionType)
+		private string c_OBZ(TableStyleOverrideType conditionType)
 		{
 			string result = "";
-			c_O1A type = conditionType;
+			TableStyleOverrideType type = conditionType;
 			switch (type)
 			{
-				case c_O1A.A:
+				case TableStyleOverrideType.A:
 					result = "firstRow";
 					break;
-				case c_O1A.B:
+				case TableStyleOverrideType.B:
 					result = "lastRow";
 					break;
-				case c_O1A.C:
+				case TableStyleOverrideType.C:
 					result = "band1Horz";
 					break;
-				case c_O1A.D:
+				case TableStyleOverrideType.D:
 					result = "band2Horz";
 					break;
-				case c_O1A.E:
+				case TableStyleOverrideType.E:
 					result = "firstCol";
 					break;
-				case c_O1A.F:
+				case TableStyleOverrideType.F:
 					result = "lastCol";
 					break;
-				case c_O1A.G:
+				case TableStyleOverrideType.G:
 					result = "band1Vert";
 					break;
-				case c_O1A.H:
+				case TableStyleOverrideType.H:
 					result = "band2Vert";
 					break;
-				case c_O1A.J:
+				case TableStyleOverrideType.J:
 					result = "neCell";
 					break;
-				case c_O1A.K:
+				case TableStyleOverrideType.K:
 					result = "nwCell";
 					break;
-				case c_O1A.M:
+				case TableStyleOverrideType.M:
 					result = "seCell";
 					break;
-				case c_O1A.L:
+				case TableStyleOverrideType.L:
 					result = "swCell";
 					break;
 			}
 			return result;
 		}
 
-		private void c_MBZ(c_LZA format)
+		private void c_MBZ(TableStyleCellFormat format)
 		{
 			c_VGR.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (!format.c_N4X.c_LVX && format.c_VFX(1))
@@ -556,7 +556,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 		}
 
-		private void c_KBZ(c_NZA format)
+		private void c_KBZ(TableStyleRowFormat format)
 		{
 			c_VGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (format.c_KDY)
@@ -603,7 +603,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 		}
 
-		private void c_JBZ(c_OZA format)
+		private void c_JBZ(TableStyleTableFormat format)
 		{
 			c_VGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// Band sizes are written only for formats owned by a table style.
@@ -667,7 +667,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 		}
 
-		private void c_QBZ(c_LZA format)
+		private void c_QBZ(TableStyleCellFormat format)
 		{
 			if (format.c_VFX(6) || format.c_VFX(7) || format.c_VFX(8))
 			{
@@ -698,7 +698,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void c_QBZ(c_OZA format)
+		private void c_QBZ(TableStyleTableFormat format)
 		{
 			// This overload checks keys 10 to 12 for table formats, while the cell overload checks
 			// 6 to 8.

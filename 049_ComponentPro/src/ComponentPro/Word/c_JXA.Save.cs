@@ -474,7 +474,7 @@ namespace ComponentPro.Word
 		public c_JXA()
 		{
 			c_SVM = new c_K4();
-			c_SVM.c_YSB = c_X3.D;
+			c_SVM.c_YSB = DeflateLevel.D;
 		}
 		/// <summary>
 		/// Opens the file with FileMode.Create, so an existing file is truncated. The stream is

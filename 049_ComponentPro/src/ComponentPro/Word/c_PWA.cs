@@ -51,8 +51,8 @@ namespace ComponentPro.Word
         private c_PBB currentWriter;
         private WordDocument document;
         private Section currentSection;
-        private c_OWA mainTextBoxes;
-        private c_OWA headerTextBoxes;
+        private TextBoxList mainTextBoxes;
+        private TextBoxList headerTextBoxes;
         private List<Comment> comments;
         private List<Footnote> footnotes;
         private List<Footnote> endnotes;
@@ -133,24 +133,24 @@ namespace ComponentPro.Word
                 return endnotes;
             }
         }
-        private c_OWA HeaderTextBoxes
+        private TextBoxList HeaderTextBoxes
         {
             get
             {
                 if (headerTextBoxes == null)
                 {
-                    headerTextBoxes = new c_OWA(document);
+                    headerTextBoxes = new TextBoxList(document);
                 }
                 return headerTextBoxes;
             }
         }
-        private c_OWA MainTextBoxes
+        private TextBoxList MainTextBoxes
         {
             get
             {
                 if (mainTextBoxes == null)
                 {
-                    mainTextBoxes = new c_OWA(document);
+                    mainTextBoxes = new TextBoxList(document);
                 }
                 return mainTextBoxes;
             }
@@ -325,7 +325,7 @@ namespace ComponentPro.Word
             }
             return null;
         }
-        private void ProcessTextBoxes(c_OWA textBoxes, StoryType subDocumentType)
+        private void ProcessTextBoxes(TextBoxList textBoxes, StoryType subDocumentType)
         {
             if (textBoxes != null && textBoxes.Count > 0)
             {
@@ -652,7 +652,7 @@ namespace ComponentPro.Word
             {
                 if (WriteUpdatedField(textRange))
                     return;
-                if (textRange.Text != c_ODB.c_WWW)
+                if (textRange.Text != DocSpecialCharacters.c_WWW)
                 {
                     WriteText(textRange.Text, textRange.c_YWW);
                 }
@@ -986,7 +986,7 @@ namespace ComponentPro.Word
             PrepareItem(picture);
             int top = (int)Math.Round(c_VSW.ConvertToPixels(picture.VerticalPosition, PrintUnits.Point) * scale);
             int left = (int)Math.Round(c_VSW.ConvertToPixels(picture.HorizontalPosition, PrintUnits.Point) * scale);
-            c_YAB layout = new c_YAB();
+            PictureAnchorLayout layout = new PictureAnchorLayout();
             layout.c_HZW = picture.HorizontalOrigin;
             layout.c_JZW = picture.VerticalOrigin;
             layout.c_KZW = left;
@@ -1069,7 +1069,7 @@ namespace ComponentPro.Word
             else
             {
                 picture.c_V9A.c_J0W.c_P0W();
-                c_YAB layout = new c_YAB();
+                PictureAnchorLayout layout = new PictureAnchorLayout();
                 layout.c_UZW = picture.AlternativeText;
                 picture.c_V9A.c_J0W.c_Q0W(layout);
                 picture.c_V9A.c_R0W.c_S0W(height, width, picture.HeightScale, picture.WidthScale);
@@ -1166,7 +1166,7 @@ namespace ComponentPro.Word
             Writer.c_G4A.c_E1W = symbol.FontName;
             ApplyCharacterStyle(symbol.CharacterFormat.CharStyleName, false);
             c_YZA.c_TWW(symbol.CharacterFormat, Writer.c_G4A);
-            c_B7A symbolData = new c_B7A();
+            SymbolCharacter symbolData = new SymbolCharacter();
             symbolData.c_XKO = symbol.CharacterCode;
             symbolData.c_G1W = symbol.c_G1W;
             symbolData.c_H1W = (short)Writer.c_MTW.c_J1W(symbol.FontName);
@@ -1395,7 +1395,7 @@ namespace ComponentPro.Word
         }
         private void ApplyTableRowFormat(c_PBB writer, Word.TableRow row, Word.Table table, bool hasTableProperties)
         {
-            c_E7A tableProperties = null;
+            TableRowProperties tableProperties = null;
             if (hasTableProperties)
             {
                 tableProperties = row.RowFormat.c_QYW;
@@ -1410,10 +1410,10 @@ namespace ComponentPro.Word
                 c_B0A.c_QTW(tableProperties, row);
                 c_B0A.c_H3W(tableProperties, row, currentSection);
             }
-            c_EYA rowProperties = (writer as c_CDB).c_K3W();
+            BorderSet rowProperties = (writer as c_CDB).c_K3W();
             CopyRowProperty(writer.c_H5A, row.RowFormat);
             c_B0A.c_QTW(rowProperties, row.RowFormat);
-            writer.c_H5A.c_EYA = rowProperties;
+            writer.c_H5A.BorderSet = rowProperties;
             writer.c_H5A.c_L3W = rowProperties;
             writer.c_H5A.c_N3W = tableProperties;
             if (row.c_O3W)

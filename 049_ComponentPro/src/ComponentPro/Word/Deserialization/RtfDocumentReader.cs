@@ -528,7 +528,7 @@ namespace ComponentPro.Word.Deserialization
                     // style sheet's c_QCX, indexed by the symbol's c_H1W.
                     if (state.c_EBX == c_QDB.T)
                     {
-                        c_B7A symbol = state.c_G4A.c_VAL;
+                        SymbolCharacter symbol = state.c_G4A.c_VAL;
                         note.SymbolCode = symbol.c_XKO;
                         note.c_RJX = state.c_MTW.
                             c_QCX[( int ) symbol.c_H1W];

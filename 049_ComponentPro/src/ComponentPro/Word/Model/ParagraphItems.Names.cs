@@ -94,7 +94,7 @@ namespace ComponentPro.Word
     {
         /// <summary>
         /// The symbol's 16-bit character code as the .doc reader and writer hand it (sprmCSymbol's xchar, as
-        /// c_B7A.c_G1W): the extended code (SymChar2) in the high byte, the character code in the low.
+        /// SymbolCharacter.c_G1W): the extended code (SymChar2) in the high byte, the character code in the low.
         /// </summary>
         internal ushort c_G1W
         {

@@ -33,15 +33,15 @@ namespace ComponentPro.Word
         /// </summary>
         internal bool c_XDX { get; set; }
 
-        private c_OWA textBoxes;
+        private TextBoxList textBoxes;
 
         /// <summary>
         /// The text boxes the shape holds (the RTF reader adds them as it meets them; the writers walk them), made
         /// when first asked for.
         /// </summary>
-        internal c_OWA c_Z0W
+        internal TextBoxList c_Z0W
         {
-            get { return textBoxes ?? (textBoxes = new c_OWA(Document)); }
+            get { return textBoxes ?? (textBoxes = new TextBoxList(Document)); }
         }
     }
 }

@@ -4,7 +4,7 @@ namespace ComponentPro.Word.Silverlight {
     private int _nextSectionBoundary;
     private int _sectionIndex;
     internal int SectionIndex { get { return _sectionIndex; } }
-    internal c_U5A CurrentSection { get { return _document.c_E77(_sectionIndex); } }
+    internal SectionPropertiesRecord CurrentSection { get { return _document.c_E77(_sectionIndex); } }
     internal SectionIterator(c_FCB document)
       : base(document) { }
     /// <summary>

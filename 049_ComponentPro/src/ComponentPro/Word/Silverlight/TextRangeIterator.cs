@@ -45,7 +45,7 @@ namespace ComponentPro.Word.Silverlight {
     /// </summary>
     protected bool IsInParagraph {
       get {
-        c_J5A page = this.ParagraphPage;
+        ParagraphFkp page = this.ParagraphPage;
         uint start = page.c_TW5[_paragraphIndex];
         uint end = page.c_TW5[_paragraphIndex + 1];
         if (_rangeStart < (System.Int64)start || _rangeStart > (System.Int64)end) {
@@ -57,7 +57,7 @@ namespace ComponentPro.Word.Silverlight {
     }
     protected bool IsInCharacterRun {
       get {
-        c_H4A page = this.CharacterPage;
+        CharacterFkp page = this.CharacterPage;
         uint start = page.c_TW5[_characterIndex];
         uint end = page.c_TW5[_characterIndex + 1];
         if (_rangeStart < (System.Int64)start || _rangeStart > (System.Int64)end) {
@@ -67,8 +67,8 @@ namespace ComponentPro.Word.Silverlight {
         }
       }
     }
-    private c_H4A CharacterPage { get { return _document.c_V87(_characterPage); } }
-    private c_J5A ParagraphPage { get { return _document.c_X87(_paragraphPage); } }
+    private CharacterFkp CharacterPage { get { return _document.c_V87(_characterPage); } }
+    private ParagraphFkp ParagraphPage { get { return _document.c_X87(_paragraphPage); } }
     internal TextRangeIterator(c_FCB document) {
       this._document = document;
     }
@@ -87,7 +87,7 @@ namespace ComponentPro.Word.Silverlight {
     /// page it sets the boundary to -1 and returns false without changing the indexes.
     /// </summary>
     internal bool MoveToNextCharacterRun() {
-      c_H4A page = this.CharacterPage;
+      CharacterFkp page = this.CharacterPage;
       if (_characterIndex < page.c_UW5 - 1) {
         _characterIndex = _characterIndex + 1;
       } else if (_characterPage + 1 > _document.c_H77.c_D97.c_EQ5 - 1) {
@@ -102,7 +102,7 @@ namespace ComponentPro.Word.Silverlight {
       return true;
     }
     internal bool MoveToNextParagraph() {
-      c_J5A page = this.ParagraphPage;
+      ParagraphFkp page = this.ParagraphPage;
       if (_paragraphIndex < page.c_UW5 - 1) {
         _paragraphIndex = _paragraphIndex + 1;
       } else if (_paragraphPage + 1 > _document.c_H77.c_F97.c_EQ5 - 1) {

@@ -10,22 +10,22 @@ namespace ComponentPro.Word.Silverlight
       #region fields
       c_DDB fib;
       c_FDB tables;
-      c_J5A[] papxPages;
-      c_H4A[] chpxPages;
-      c_U5A[] sections;
+      ParagraphFkp[] papxPages;
+      CharacterFkp[] chpxPages;
+      SectionPropertiesRecord[] sections;
       long endPosition;
       System.Collections.Generic.List<uint> papxPositions =
          new System.Collections.Generic.List<uint>();
-      System.Collections.Generic.List<c_F5A> papxList =
-         new System.Collections.Generic.List<c_F5A>();
+      System.Collections.Generic.List<FkpParagraphProperties> papxList =
+         new System.Collections.Generic.List<FkpParagraphProperties>();
       System.Collections.Generic.List<uint> chpxPositions =
          new System.Collections.Generic.List<uint>();
       System.Collections.Generic.List<c_J4A> chpxList =
          new System.Collections.Generic.List<c_J4A>();
       System.Collections.Generic.List<int> sectionPositions =
          new System.Collections.Generic.List<int>();
-      System.Collections.Generic.List<c_U5A> sectionList =
-         new System.Collections.Generic.List<c_U5A>();
+      System.Collections.Generic.List<SectionPropertiesRecord> sectionList =
+         new System.Collections.Generic.List<SectionPropertiesRecord>();
       c_P6A[] chpxRawPages = new c_P6A[0];
       c_P6A[] papxRawPages = new c_P6A[0];
       #endregion
@@ -68,7 +68,7 @@ namespace ComponentPro.Word.Silverlight
          }
       }
 
-      internal c_U5A c_E77(int index)
+      internal SectionPropertiesRecord c_E77(int index)
       {
          return sections[index];
       }
@@ -91,7 +91,7 @@ namespace ComponentPro.Word.Silverlight
       #endregion
 
       #region c_ZC8
-      internal void c_ZC8(uint pos, c_F5A papx,
+      internal void c_ZC8(uint pos, FkpParagraphProperties papx,
         System.IO.MemoryStream dataStream)
       {
          if (pos < 0)
@@ -100,7 +100,7 @@ namespace ComponentPro.Word.Silverlight
          }
          if (papx == null)
          {
-            papx = new c_F5A();
+            papx = new FkpParagraphProperties();
          }
          papxPositions.Add(pos);
          // Formatting of 485 bytes or more cannot be placed in a 512-byte page. It is written to
@@ -119,14 +119,14 @@ namespace ComponentPro.Word.Silverlight
             byte[] bytes = System.BitConverter.GetBytes(length);
             dataStream.Write(bytes, 0, bytes.Length);
             papx.c_BQ6(dataStream);
-            papx = new c_F5A();
+            papx = new FkpParagraphProperties();
             papx.c_NY2.c_TMG(26182, System.BitConverter.GetBytes(offset));
             papxList.Add(papx);
          }
       }
       #endregion
 
-      internal void c_CD8(int pos, c_U5A section)
+      internal void c_CD8(int pos, SectionPropertiesRecord section)
       {
          sectionPositions.Add(pos);
          sectionList.Add(section);
@@ -137,11 +137,11 @@ namespace ComponentPro.Word.Silverlight
          // Character pages are read before paragraph pages. Each raw page is parsed into a typed
          // page only on first access, in c_V87 or c_X87.
          chpxRawPages = c_DD8(stream, tables.c_D97);
-         chpxPages = new c_H4A[chpxRawPages.Length];
+         chpxPages = new CharacterFkp[chpxRawPages.Length];
          papxRawPages = c_DD8(stream, tables.c_F97);
-         papxPages = new c_J5A[papxRawPages.Length];
+         papxPages = new ParagraphFkp[papxRawPages.Length];
          SectionDescriptor[] descriptors = tables.c_J77.c_KZ3;
-         sections = new c_U5A[descriptors.Length];
+         sections = new SectionPropertiesRecord[descriptors.Length];
          for (int i = 0, count = descriptors.Length; i < count; i++)
          {
             uint sepxOffset = descriptors[i].c_AS6;
@@ -150,11 +150,11 @@ namespace ComponentPro.Word.Silverlight
             if (sepxOffset != uint.MaxValue)
             {
                stream.Position = sepxOffset;
-               sections[i] = new c_U5A(stream);
+               sections[i] = new SectionPropertiesRecord(stream);
             }
             else
             {
-               sections[i] = new c_U5A(true);
+               sections[i] = new SectionPropertiesRecord(true);
             }
          }
          // Afterwards, c_WC8 gives the stream position where the last section read ended.
@@ -171,21 +171,21 @@ namespace ComponentPro.Word.Silverlight
       }
 
       #region c_X87
-      internal c_J5A c_X87(int index)
+      internal ParagraphFkp c_X87(int index)
       {
          if (papxPages[index] == null)
          {
-            papxPages[index] = new c_J5A(papxRawPages[index]);
+            papxPages[index] = new ParagraphFkp(papxRawPages[index]);
          }
          return papxPages[index];
       }
       #endregion
       #region c_V87
-      internal c_H4A c_V87(int index)
+      internal CharacterFkp c_V87(int index)
       {
          if (chpxPages[index] == null)
          {
-            chpxPages[index] = new c_H4A(chpxRawPages[index]);
+            chpxPages[index] = new CharacterFkp(chpxRawPages[index]);
          }
          return chpxPages[index];
       }
@@ -193,7 +193,7 @@ namespace ComponentPro.Word.Silverlight
       internal void c_JD8(uint pos)
       {
          int index = papxPositions.IndexOf(pos);
-         c_F5A papx = papxList[index];
+         FkpParagraphProperties papx = papxList[index];
          // Overwrites the last entry with the entry stored at pos. If pos was never added, IndexOf
          // returns -1 and the indexer throws.
          papxList[papxList.Count - 1] = papx;
@@ -229,7 +229,7 @@ namespace ComponentPro.Word.Silverlight
          System.IO.BinaryWriter writer = new System.IO.BinaryWriter(stream);
          while (next < count)
          {
-            c_J5A page = new c_J5A();
+            ParagraphFkp page = new ParagraphFkp();
             next = FillPapxPage(page, startPos, next);
             int pageNumber = PadToPage(stream);
             tables.c_UD8(startPos, pageNumber);
@@ -240,7 +240,7 @@ namespace ComponentPro.Word.Silverlight
          }
       }
 
-      int FillPapxPage(c_J5A page, uint startPos, int index)
+      int FillPapxPage(ParagraphFkp page, uint startPos, int index)
       {
          page.c_UW5 = CountPapxFitting(index);
          // A single paragraph run that does not fit on an empty page would make no progress, so
@@ -266,7 +266,7 @@ namespace ComponentPro.Word.Silverlight
          int total = papxPositions.Count;
          for (i = index; i < total; i++)
          {
-            c_F5A papx = papxList[i];
+            FkpParagraphProperties papx = papxList[i];
             // A run is accepted only while its bytes, the 13 added to it and 8 more still fit in
             // 511 bytes. The 8 is reserved above the 4 that each accepted run adds to the running
             // total.
@@ -290,7 +290,7 @@ namespace ComponentPro.Word.Silverlight
          System.IO.BinaryWriter writer = new System.IO.BinaryWriter(stream);
          while (next < count)
          {
-            c_H4A page = new c_H4A();
+            CharacterFkp page = new CharacterFkp();
             next = FillChpxPage(page, startPos, next);
             int pageNumber = PadToPage(stream);
             tables.c_BE8(startPos, pageNumber);
@@ -299,7 +299,7 @@ namespace ComponentPro.Word.Silverlight
          }
       }
 
-      int FillChpxPage(c_H4A page, uint startPos, int index)
+      int FillChpxPage(CharacterFkp page, uint startPos, int index)
       {
          page.c_UW5 = CountChpxFitting(index);
          page.c_TW5[0] = startPos;
@@ -372,11 +372,11 @@ namespace ComponentPro.Word.Silverlight
       {
          // The sections array is rebuilt from the sections added through c_CD8. Any sections read
          // earlier are discarded.
-         sections = new c_U5A[sectionPositions.Count];
+         sections = new SectionPropertiesRecord[sectionPositions.Count];
          for (int i = 0, count = sectionPositions.Count; i < count; i++)
          {
             int pos = sectionPositions[i];
-            c_U5A section = sectionList[i];
+            SectionPropertiesRecord section = sectionList[i];
             int pageNumber = PadToPage(stream);
             tables.c_EE8(pos, pageNumber);
             sections[i] = section;

@@ -34,12 +34,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// Cache of the last indent object returned or set; the getters overwrite it on every read,
         /// so it never holds state that outlives a call.
         /// </summary>
-        private c_C4A c_RN6;
-        private c_C4A c_SN6;
-        private c_C4A c_TN6;
-        private c_C4A c_UN6;
-        private c_C4A c_VN6;
-        private c_C4A c_WN6;
+        private BorderRecord c_RN6;
+        private BorderRecord c_SN6;
+        private BorderRecord c_TN6;
+        private BorderRecord c_UN6;
+        private BorderRecord c_VN6;
+        private BorderRecord c_WN6;
         private bool c_GU5 = true;
 
 
@@ -262,14 +262,14 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 首行缩进
         /// </summary>
-        internal c_V5A c_OWR
+        internal ShadingDescriptor c_OWR
         {
             get
             {
                 // Built from the inheriting getter, so the result can reflect a parent's value;
                 // the setter writes only to this object.
                 Int16 toGet = this.c_W92;
-                return new c_V5A(toGet);
+                return new ShadingDescriptor(toGet);
             }
             set
             {
@@ -300,12 +300,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 完整边框描述
         /// </summary>
-        internal c_V5A c_V92
+        internal ShadingDescriptor c_V92
         {
             get
             {
                 Byte[] arr = this.c_U92;
-                c_V5A d = new c_V5A();
+                ShadingDescriptor d = new ShadingDescriptor();
                 if (arr != null)
                 {
                     d.c_DV5(arr, 0);
@@ -480,11 +480,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 精确制表符起始位置集合
         /// </summary>
-        internal c_F7A c_F7A
+        internal TabStopChanges TabStopChanges
         {
             get
             {
-                return new c_F7A(c_CUW, 0xc60d);
+                return new TabStopChanges(c_CUW, 0xc60d);
             }
             set
             {
@@ -495,23 +495,23 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 精确制表符结束位置集合
         /// </summary>
-        internal c_F7A c_DZA
+        internal TabStopChanges c_DZA
         {
             get
             {
-                return new c_F7A(c_CUW, 0xc615);
+                return new TabStopChanges(c_CUW, 0xc615);
             }
         }
 
         /// <summary>
         /// 边框和线描述
         /// </summary>
-        internal c_W4A c_W4A
+        internal LineSpacingDescriptor LineSpacingDescriptor
         {
             get
             {
                 Byte[] arr = this.c_CUW.c_HC3(0x6412);
-                c_W4A d = new c_W4A();
+                LineSpacingDescriptor d = new LineSpacingDescriptor();
                 if (arr != null)
                 {
                     d.c_ZCC(arr);
@@ -699,7 +699,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 左缩进 “0x6424”
         /// </summary>
-        internal c_C4A c_NQH
+        internal BorderRecord c_NQH
         {
             get
             {
@@ -710,11 +710,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 value = this.c_CUW.c_HC3(0x6424);     //“0x6424”
                 if (value != null)
                 {
-                    c_RN6 = new c_C4A(value, 0);
+                    c_RN6 = new BorderRecord(value, 0);
                 }
                 else
                 {
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                 }
                 return c_RN6;
             }
@@ -735,7 +735,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 右缩进 “0x6428”
         /// </summary>
-        internal c_C4A c_N03
+        internal BorderRecord c_N03
         {
             get
             {
@@ -743,11 +743,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 value = this.c_CUW.c_HC3(0x6428);      // “0x6428”
                 if (value != null)
                 {
-                    c_VN6 = new c_C4A(value, 0);
+                    c_VN6 = new BorderRecord(value, 0);
                 }
                 else
                 {
-                    c_VN6 = new c_C4A();
+                    c_VN6 = new BorderRecord();
                 }
                 return c_VN6;
             }
@@ -766,7 +766,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 首行缩进 “0x6629”
         /// </summary>
-        internal c_C4A c_O03
+        internal BorderRecord c_O03
         {
             get
             {
@@ -774,11 +774,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 value = this.c_CUW.c_HC3(0x6629); // “0x6629”
                 if (value != null)
                 {
-                    c_WN6 = new c_C4A(value, 0);
+                    c_WN6 = new BorderRecord(value, 0);
                 }
                 else
                 {
-                    c_WN6 = new c_C4A();
+                    c_WN6 = new BorderRecord();
                 }
                 return c_WN6;
             }
@@ -797,7 +797,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 左缩进偏移 “0x6426”
         /// </summary>
-        internal c_C4A c_PQH
+        internal BorderRecord c_PQH
         {
             get
             {
@@ -805,11 +805,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 value = this.c_CUW.c_HC3(0x6426);// “0x6426”
                 if (value != null)
                 {
-                    c_TN6 = new c_C4A(value, 0);
+                    c_TN6 = new BorderRecord(value, 0);
                 }
                 else
                 {
-                    c_TN6 = new c_C4A();
+                    c_TN6 = new BorderRecord();
                 }
                 return c_TN6;
             }
@@ -828,7 +828,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 右缩进偏移 “0x6425”
         /// </summary>
-        internal c_C4A c_QQH
+        internal BorderRecord c_QQH
         {
             get
             {
@@ -836,11 +836,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 value = this.c_CUW.c_HC3(0x6425); // “0x6425”
                 if (value != null)
                 {
-                    c_SN6 = new c_C4A(value, 0);
+                    c_SN6 = new BorderRecord(value, 0);
                 }
                 else
                 {
-                    c_SN6 = new c_C4A();
+                    c_SN6 = new BorderRecord();
                 }
                 return c_SN6;
             }
@@ -859,7 +859,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 首行缩进偏移   “0x6427”
         /// </summary>
-        internal c_C4A c_OQH
+        internal BorderRecord c_OQH
         {
             get
             {
@@ -867,11 +867,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 value = this.c_CUW.c_HC3(0x6427);   // “0x6427”
                 if (value != null)
                 {
-                    c_UN6 = new c_C4A(value, 0);
+                    c_UN6 = new BorderRecord(value, 0);
                 }
                 else
                 {
-                    c_UN6 = new c_C4A();
+                    c_UN6 = new BorderRecord();
                 }
                 return c_UN6;
             }
@@ -890,7 +890,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 左缩进 “0xC64E”
         /// </summary>
-        internal c_C4A c_J03
+        internal BorderRecord c_J03
         {
             get
             {
@@ -899,12 +899,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 {
                     // This group of getters shares the c_RN6 cache field with the 0x6424 getter,
                     // so reading any of them replaces what that field holds.
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                     c_RN6.c_JC3(value, 0);
                 }
                 else
                 {
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                 }
                 return c_RN6;
             }
@@ -925,19 +925,19 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 右缩进 “0xC650”
         /// </summary>
-        internal c_C4A c_M03
+        internal BorderRecord c_M03
         {
             get
             {
                 Byte[] value = this.c_CUW.c_HC3(0xc650); //“0xC650”
                 if (value != null)
                 {
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                     c_RN6.c_JC3(value, 0);
                 }
                 else
                 {
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                 }
                 return c_RN6;
             }
@@ -956,19 +956,19 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 首行缩进 “0xC64F”
         /// </summary>
-        internal c_C4A c_K03
+        internal BorderRecord c_K03
         {
             get
             {
                 Byte[] value = this.c_CUW.c_HC3(0xc64f); // "0xC64F"
                 if (value != null)
                 {
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                     c_RN6.c_JC3(value, 0);
                 }
                 else
                 {
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                 }
                 return c_RN6;
             }
@@ -987,19 +987,19 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 左右缩进偏移 “0xC651”
         /// </summary>
-        internal c_C4A c_L03
+        internal BorderRecord c_L03
         {
             get
             {
                 Byte[] value = this.c_CUW.c_HC3(0xc651);   // "0xC651"
                 if (value != null)
                 {
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                     c_RN6.c_JC3(value, 0);
                 }
                 else
                 {
-                    c_RN6 = new c_C4A();
+                    c_RN6 = new BorderRecord();
                 }
                 return c_RN6;
             }
@@ -1111,18 +1111,18 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// pointer to 6 bytes of tap descriptor, in essence an array[0..5] of dup in rgdxaTab
         /// </summary>
-        internal c_EYA c_EYA
+        internal BorderSet BorderSet
         {
             get
             {
-                return new c_EYA(this.c_CUW);
+                return new BorderSet(this.c_CUW);
             }
             set
             {
                 // Six slots of 4 bytes each (24 bytes); the assigned value must provide all six
                 // entries.
                 Byte[] toSet = new Byte[6 * 4];
-                c_EYA src = value;
+                BorderSet src = value;
                 for (int i = 0; i < 6; i++)
                 {
                     src[i].c_CBC(toSet, i * 4);
@@ -1134,12 +1134,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// Tab properties.
         /// </summary>
-        internal c_EYA c_L3W
+        internal BorderSet c_L3W
         {
             get
             {
                 Byte[] src = this.c_CUW.c_HC3(0xd613);
-                c_EYA toGet = new c_EYA();
+                BorderSet toGet = new BorderSet();
                 if (src == null)
                 {
                     // When the entry is absent, six zero-filled 8-byte slots are decoded, so the
@@ -1148,7 +1148,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 }
                 for (int i = 0; i < 6; i++)
                 {
-                    toGet[i] = new c_C4A();
+                    toGet[i] = new BorderRecord();
                     toGet[i].c_JC3(src, i * 8);
                 }
                 return toGet;
@@ -1156,7 +1156,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             set
             {
                 Byte[] toSet = new Byte[6 * 8];
-                c_EYA src = value;
+                BorderSet src = value;
                 for (int i = 0; i < 6; i++)
                 {
                     src[i].c_YS5(toSet, i * 8);
@@ -1165,7 +1165,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             }
         }
 
-        internal c_E7A c_N3W
+        internal TableRowProperties c_N3W
         {
             get
             {
@@ -1587,9 +1587,9 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// 将属性转换到属性集合
         /// </summary>
         /// <param name="c_G4H">属性值</param>
-        internal c_F7A c_RP6(c_Y5A c_G4H)
+        internal TabStopChanges c_RP6(c_Y5A c_G4H)
         {
-            return new c_F7A(c_G4H);
+            return new TabStopChanges(c_G4H);
         }
 
 
@@ -1597,20 +1597,20 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// 将属性转换到精确制表符起始位置集合
         /// </summary>
         /// <param name="c_G4H">属性</param>
-        internal c_C4A c_FQQ(c_Y5A c_G4H)
+        internal BorderRecord c_FQQ(c_Y5A c_G4H)
         {
-            c_C4A toGet;
+            BorderRecord toGet;
             Byte[] sprmValue = c_G4H.c_JT2;
             // A 4-byte value uses the short constructor; any other length is decoded through
             // c_JC3.
             if (sprmValue.Length == 4)
             {
 
-                toGet = new c_C4A(c_G4H.c_JT2, 0);
+                toGet = new BorderRecord(c_G4H.c_JT2, 0);
             }
             else
             {
-                toGet = new c_C4A();
+                toGet = new BorderRecord();
                 toGet.c_JC3(sprmValue, 0);
             }
             return toGet;
@@ -1620,19 +1620,19 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// 将属性转换到缩进
         /// </summary>
         /// <param name="c_G4H">属性</param>
-        internal c_V5A c_G42(c_Y5A c_G4H)
+        internal ShadingDescriptor c_G42(c_Y5A c_G4H)
         {
-            c_V5A toGet;
+            ShadingDescriptor toGet;
             Byte[] sprmValue = c_G4H.c_JT2;
             // A 2-byte value is taken as a single short; longer values are decoded through c_DV5.
             if (sprmValue.Length == 2)
             {
-                toGet = new c_V5A(c_G4H.c_X8W);
+                toGet = new ShadingDescriptor(c_G4H.c_X8W);
             }
             else
             {
 
-                toGet = new c_V5A();
+                toGet = new ShadingDescriptor();
                 toGet.c_DV5(sprmValue, 0);
             }
             return toGet;
@@ -1642,10 +1642,10 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// 将属性转换到边框描述集合
         /// </summary>
         /// <param name="c_G4H">属性</param>
-        internal c_W4A c_O92(c_Y5A c_G4H)
+        internal LineSpacingDescriptor c_O92(c_Y5A c_G4H)
         {
             Byte[] arr = c_G4H.c_JT2;
-            c_W4A d = new c_W4A();
+            LineSpacingDescriptor d = new LineSpacingDescriptor();
             if (arr != null)
             {
                 d.c_ZCC(arr);

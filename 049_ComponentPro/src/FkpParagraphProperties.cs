@@ -1,4 +1,4 @@
-// Written from their callers (the text stream c_FCB, c_J5A, c_CDB, c_BDB, c_T5A): the formatting exceptions of the .doc format as its formatted disk pages and section table hold them.
+// Written from their callers (the text stream c_FCB, ParagraphFkp, c_CDB, c_BDB, c_T5A): the formatting exceptions of the .doc format as its formatted disk pages and section table hold them.
 using System;
 using System.IO;
 using ComponentPro.DF.DocumentModel.Word.Main;
@@ -10,13 +10,13 @@ using ComponentPro.Word;
 /// data, or 0 and a second count byte), then the style index and the sprms.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_F5A : c_K5A
+internal class FkpParagraphProperties : c_K5A
 {
-    internal c_F5A()
+    internal FkpParagraphProperties()
     {
     }
 
-    internal c_F5A(c_K5A source)
+    internal FkpParagraphProperties(c_K5A source)
     {
         if (source == null) return;
         c_AN6 = source.c_AN6;
@@ -72,16 +72,16 @@ internal class c_F5A : c_K5A
 /// and each run's properties (a count byte and the sprms), the run count in the last byte.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_H4A
+internal class CharacterFkp
 {
     private uint[] limits = new uint[1];
     private c_J4A[] runs = new c_J4A[0];
 
-    internal c_H4A()
+    internal CharacterFkp()
     {
     }
 
-    internal c_H4A(c_P6A page)
+    internal CharacterFkp(c_P6A page)
     {
         byte[] data = page.c_VW5;
         int count = page.c_WLC;
@@ -145,21 +145,21 @@ internal class c_H4A
 
 /// <summary>A section's properties (SEPX): the byte count and the sprms, at the offset the section table gives.</summary>
 [CLSCompliant(false)]
-internal class c_U5A : BinaryRecord
+internal class SectionPropertiesRecord : BinaryRecord
 {
     private SprmList sprms = new SprmList();
 
     /// <summary>Empty section properties (a section whose descriptor has none).</summary>
-    internal c_U5A(bool empty)
+    internal SectionPropertiesRecord(bool empty)
     {
     }
 
-    internal c_U5A(SprmList properties)
+    internal SectionPropertiesRecord(SprmList properties)
     {
         if (properties != null) sprms = properties;
     }
 
-    internal c_U5A(Stream stream)
+    internal SectionPropertiesRecord(Stream stream)
     {
         int length = c_UKE(stream);
         byte[] data = new byte[Math.Max(0, length)];

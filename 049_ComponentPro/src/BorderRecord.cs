@@ -9,22 +9,22 @@ using ComponentPro.Word;
 /// colour value first.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_C4A : ComponentPro.Win32.c_J6A
+internal class BorderRecord : ComponentPro.Win32.c_J6A
 {
     private Color color = Color.Empty;
 
-    internal c_C4A()
+    internal BorderRecord()
     {
     }
 
-    internal c_C4A(byte[] data, int offset) : base(data, offset)
+    internal BorderRecord(byte[] data, int offset) : base(data, offset)
     {
     }
 
     /// <summary>The border's colour: the stored colour value, else the colour of the index.</summary>
     internal Color c_GZ3
     {
-        get { return color.IsEmpty ? c_KDB.c_W33(c_JZ3) : color; }
+        get { return color.IsEmpty ? DocColors.c_W33(c_JZ3) : color; }
         set { color = value; }
     }
 
@@ -41,13 +41,13 @@ internal class c_C4A : ComponentPro.Win32.c_J6A
         c_HZ3 = data[offset + 4];
         c_RYA = data[offset + 5];
         c_T33 = data[offset + 6];
-        c_JZ3 = (byte)c_KDB.c_EZ3(c_GZ3);
+        c_JZ3 = (byte)DocColors.c_EZ3(c_GZ3);
     }
 
     /// <summary>Writes the eight-byte form.</summary>
     internal void c_YS5(byte[] data, int offset)
     {
-        uint value = c_KDB.c_AZ3(c_GZ3);
+        uint value = DocColors.c_AZ3(c_GZ3);
         BitConverter.GetBytes(value).CopyTo(data, offset);
         data[offset + 4] = c_HZ3;
         data[offset + 5] = c_RYA;
@@ -58,55 +58,55 @@ internal class c_C4A : ComponentPro.Win32.c_J6A
 
 /// <summary>The six borders of a table or paragraph (top, left, bottom, right, inside horizontal, inside vertical).</summary>
 [CLSCompliant(false)]
-internal class c_EYA
+internal class BorderSet
 {
-    private readonly c_C4A[] borders = new c_C4A[6];
+    private readonly BorderRecord[] borders = new BorderRecord[6];
 
-    internal c_EYA()
+    internal BorderSet()
     {
-        for (int i = 0; i < 6; i++) borders[i] = new c_C4A();
+        for (int i = 0; i < 6; i++) borders[i] = new BorderRecord();
     }
 
     /// <summary>The borders of the table sprm 0xD605 (six four-byte borders), empty ones where it is absent.</summary>
-    internal c_EYA(SprmList properties) : this()
+    internal BorderSet(SprmList properties) : this()
     {
         byte[] data = properties == null ? null : properties.c_HC3(0xd605);
         if (data == null) return;
-        for (int i = 0; i < 6 && (i + 1) * 4 <= data.Length; i++) borders[i] = new c_C4A(data, i * 4);
+        for (int i = 0; i < 6 && (i + 1) * 4 <= data.Length; i++) borders[i] = new BorderRecord(data, i * 4);
     }
 
-    internal c_C4A this[int index]
+    internal BorderRecord this[int index]
     {
         get { return borders[index]; }
         set { borders[index] = value; }
     }
 
-    internal c_C4A c_NQH { get { return borders[0]; } set { borders[0] = value; } }
-    internal c_C4A c_QQH { get { return borders[1]; } set { borders[1] = value; } }
-    internal c_C4A c_PQH { get { return borders[2]; } set { borders[2] = value; } }
-    internal c_C4A c_OQH { get { return borders[3]; } set { borders[3] = value; } }
-    internal c_C4A c_E33 { get { return borders[4]; } set { borders[4] = value; } }
-    internal c_C4A c_F33 { get { return borders[5]; } set { borders[5] = value; } }
+    internal BorderRecord c_NQH { get { return borders[0]; } set { borders[0] = value; } }
+    internal BorderRecord c_QQH { get { return borders[1]; } set { borders[1] = value; } }
+    internal BorderRecord c_PQH { get { return borders[2]; } set { borders[2] = value; } }
+    internal BorderRecord c_OQH { get { return borders[3]; } set { borders[3] = value; } }
+    internal BorderRecord c_E33 { get { return borders[4]; } set { borders[4] = value; } }
+    internal BorderRecord c_F33 { get { return borders[5]; } set { borders[5] = value; } }
 }
 
 /// <summary>
 /// A shading (SHD): foreground and background colours and the pattern; two bytes in the older form
 /// (five-bit colour indexes and a six-bit pattern), ten in the newer (two colour values and the pattern).
 /// </summary>
-internal class c_V5A
+internal class ShadingDescriptor
 {
     internal Color c_WUN = Color.Empty;
     internal Color c_AAL = Color.Empty;
     internal TextureStyle c_LWR;
 
-    internal c_V5A()
+    internal ShadingDescriptor()
     {
     }
 
-    internal c_V5A(short value)
+    internal ShadingDescriptor(short value)
     {
-        c_WUN = c_KDB.c_W33((byte)(value & 0x1F));
-        c_AAL = c_KDB.c_W33((byte)((value >> 5) & 0x1F));
+        c_WUN = DocColors.c_W33((byte)(value & 0x1F));
+        c_AAL = DocColors.c_W33((byte)((value >> 5) & 0x1F));
         c_LWR = (TextureStyle)((value >> 10) & 0x3F);
     }
 
@@ -120,7 +120,7 @@ internal class c_V5A
     /// <summary>The two-byte form.</summary>
     internal short c_CBC()
     {
-        return (short)((c_KDB.c_EZ3(c_WUN) & 0x1F) | ((c_KDB.c_EZ3(c_AAL) & 0x1F) << 5) | (((int)c_LWR & 0x3F) << 10));
+        return (short)((DocColors.c_EZ3(c_WUN) & 0x1F) | ((DocColors.c_EZ3(c_AAL) & 0x1F) << 5) | (((int)c_LWR & 0x3F) << 10));
     }
 
     /// <summary>The ten-byte form.</summary>
@@ -140,12 +140,12 @@ internal class c_V5A
 
     private static void WriteColor(Color color, byte[] data, int offset)
     {
-        BitConverter.GetBytes(color.IsEmpty ? 0xFF000000u : c_KDB.c_AZ3(color)).CopyTo(data, offset);
+        BitConverter.GetBytes(color.IsEmpty ? 0xFF000000u : DocColors.c_AZ3(color)).CopyTo(data, offset);
     }
 }
 
 /// <summary>Line spacing (LSPD): the spacing in twips and its rule.</summary>
-internal class c_W4A
+internal class LineSpacingDescriptor
 {
     internal short c_MK2 = 240;
     internal LineSpacingRule c_P92 = LineSpacingRule.Multiple;
@@ -171,7 +171,7 @@ internal class c_W4A
 }
 
 /// <summary>A tab stop's descriptor (TBD): justification in the low three bits, leader in the next three.</summary>
-internal class c_C7A
+internal class TabStopDescriptor
 {
     /// <summary>The size of a descriptor in bytes.</summary>
     internal const int c_G26 = 1;
@@ -179,13 +179,13 @@ internal class c_C7A
     internal TabJustification c_LK2;
     internal TabLeader c_ZF1;
 
-    internal c_C7A(byte value)
+    internal TabStopDescriptor(byte value)
     {
         c_LK2 = (TabJustification)(value & 7);
         c_ZF1 = (TabLeader)((value >> 3) & 7);
     }
 
-    internal c_C7A(TabJustification justification, TabLeader leader)
+    internal TabStopDescriptor(TabJustification justification, TabLeader leader)
     {
         c_LK2 = justification;
         c_ZF1 = leader;
@@ -201,28 +201,28 @@ internal class c_C7A
 /// The tab stops a paragraph sprm changes (sprmPChgTabsPapx 0xC60D, sprmPChgTabs 0xC615): the deleted
 /// positions, then the added positions with their descriptors.
 /// </summary>
-internal class c_F7A
+internal class TabStopChanges
 {
     internal short[] c_NZ3;
     internal short[] c_MZ3;
-    internal c_C7A[] c_KZ3;
+    internal TabStopDescriptor[] c_KZ3;
 
-    internal c_F7A(byte count)
+    internal TabStopChanges(byte count)
     {
         c_MZ3 = new short[count];
-        c_KZ3 = new c_C7A[count];
+        c_KZ3 = new TabStopDescriptor[count];
     }
 
-    internal c_F7A(SprmList properties, int sprmCode) : this(properties == null ? null : properties.c_HC3(sprmCode), sprmCode == 0xC615)
+    internal TabStopChanges(SprmList properties, int sprmCode) : this(properties == null ? null : properties.c_HC3(sprmCode), sprmCode == 0xC615)
     {
     }
 
-    internal c_F7A(c_Y5A sprm) : this(sprm.c_JT2, sprm.c_XFB == 0xC615)
+    internal TabStopChanges(c_Y5A sprm) : this(sprm.c_JT2, sprm.c_XFB == 0xC615)
     {
     }
 
     /// <summary>Reads the operand; sprmPChgTabs (withClose) gives a close distance after each deleted position.</summary>
-    private c_F7A(byte[] data, bool withClose) : this((byte)0)
+    private TabStopChanges(byte[] data, bool withClose) : this((byte)0)
     {
         if (data == null || data.Length < 2) return;
         int offset = data.Length > 0 && data[0] + 1 == data.Length ? 1 : 0;
@@ -233,9 +233,9 @@ internal class c_F7A
         if (offset >= data.Length) return;
         int added = data[offset++];
         c_MZ3 = new short[added];
-        c_KZ3 = new c_C7A[added];
+        c_KZ3 = new TabStopDescriptor[added];
         for (int i = 0; i < added && offset + 1 < data.Length; i++, offset += 2) c_MZ3[i] = BitConverter.ToInt16(data, offset);
-        for (int i = 0; i < added && offset < data.Length; i++, offset++) c_KZ3[i] = new c_C7A(data[offset]);
+        for (int i = 0; i < added && offset < data.Length; i++, offset++) c_KZ3[i] = new TabStopDescriptor(data[offset]);
     }
 
     /// <summary>The count of added tab stops.</summary>
@@ -261,7 +261,7 @@ internal class c_F7A
 }
 
 /// <summary>Colours of the .doc format: the sixteen indexed colours (ico) and colour values (COLORREF, red in the low byte).</summary>
-internal static class c_KDB
+internal static class DocColors
 {
     private static readonly Color[] indexed =
     {

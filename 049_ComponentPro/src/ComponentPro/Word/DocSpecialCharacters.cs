@@ -2,7 +2,7 @@
 // them.
 namespace ComponentPro.Word
 {
-    internal static class c_ODB
+    internal static class DocSpecialCharacters
     {
         /// <summary>The characters the reader cuts a run of text at, each classified on its own (c_HCB.c_CJ8):
         /// picture, auto-numbered note mark, annotation mark, cell end, drawn object, line break, page break,

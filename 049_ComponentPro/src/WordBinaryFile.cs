@@ -8,7 +8,7 @@ using ComponentPro.Word;
 /// A Word binary file: the compound file and the streams a reader uses or a writer fills (WordDocument,
 /// the 0Table or 1Table stream, Data, the summary information streams, the object pool and macros).
 /// </summary>
-internal class c_ECB : IDisposable
+internal class WordBinaryFile : IDisposable
 {
     internal const string DocumentStreamName = "WordDocument";
     internal const string DataStreamName = "Data";
@@ -37,7 +37,7 @@ internal class c_ECB : IDisposable
     internal MemoryStream c_O5W;
 
     /// <summary>Opens a file to read (writing false), or gets ready to write one to the stream.</summary>
-    internal c_ECB(Stream stream, bool writing)
+    internal WordBinaryFile(Stream stream, bool writing)
     {
         this.writing = writing;
         if (writing)
@@ -57,7 +57,7 @@ internal class c_ECB : IDisposable
         }
     }
 
-    internal c_ECB(string fileName, bool writing)
+    internal WordBinaryFile(string fileName, bool writing)
         : this(writing ? (Stream)new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite) : new FileStream(fileName, FileMode.Open, FileAccess.Read), writing)
     {
         ownsOutput = true;
@@ -201,15 +201,15 @@ internal class c_ECB : IDisposable
 }
 
 /// <summary>An OLE property set stream (the summary information streams): the header, then the sections by format id and offset.</summary>
-internal class c_QVA
+internal class PropertySetStream
 {
     private readonly List<c_BWA> sections = new List<c_BWA>();
 
-    internal c_QVA()
+    internal PropertySetStream()
     {
     }
 
-    internal c_QVA(Stream stream)
+    internal PropertySetStream(Stream stream)
     {
         stream.Position = 0;
         byte[] buffer = new byte[16];

@@ -5,25 +5,25 @@ using ComponentPro.Word;
 /// Serialization error type. It derives from WordException, so handlers catching that also catch
 /// this.
 /// </summary>
-internal class c_JZA : WordException
+internal class WordSerializationException : WordException
 {
     private const string c_NVV = "Exception during xml serialization";
-    public c_JZA()
+    public WordSerializationException()
         : base(c_NVV)
     {
     }
 
-    public c_JZA(Exception innerException)
+    public WordSerializationException(Exception innerException)
         : this(c_NVV, innerException)
     {
     }
 
-    public c_JZA(string message)
+    public WordSerializationException(string message)
         : base(message)
     {
     }
 
-    public c_JZA(string message, Exception innerException)
+    public WordSerializationException(string message, Exception innerException)
         : base(message, innerException)
     {
     }

@@ -1,11 +1,11 @@
-// Written from its callers (FormFieldData, WordDocument): ANSI text (c_HDB) and the document's XML schema (c_JDB).
+// Written from its callers (FormFieldData, WordDocument): ANSI text (Windows1252Text) and the document's XML schema (c_JDB).
 using System;
 using System.Text;
 using System.Xml.Schema;
 using ComponentPro.Word;
 
 /// <summary>Text stored in the Windows ANSI code page (1252), as the short form field strings are.</summary>
-internal static class c_HDB
+internal static class Windows1252Text
 {
     internal static string c_BEH(byte[] bytes)
     {

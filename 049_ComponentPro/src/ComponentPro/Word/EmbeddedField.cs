@@ -1,6 +1,6 @@
 namespace ComponentPro.Word
 {
-    internal class c_UZA : WordField
+    internal class EmbeddedField : WordField
     {
         /// <summary>
         /// Only positive values are saved, so 0 or less is treated as no stored picture.
@@ -24,7 +24,7 @@ namespace ComponentPro.Word
             set { c_KP3 = value; }
         }
 
-        internal c_UZA(WordDocument doc):base(doc)
+        internal EmbeddedField(WordDocument doc):base(doc)
         {
             parentItemType = ParagraphItemType.EmbedField;
         }
@@ -61,7 +61,7 @@ namespace ComponentPro.Word
 
         internal override object c_NV1()
         {
-            c_UZA ff = (c_UZA)base.c_NV1();
+            EmbeddedField ff = (EmbeddedField)base.c_NV1();
             return ff;
         }
     }

@@ -6,9 +6,9 @@ using System.Drawing;
 namespace ComponentPro.Word
 {
     /// <summary>The cell format of a table style: the readable CellFormat under the names its callers use.</summary>
-    internal class c_LZA : CellFormat
+    internal class TableStyleCellFormat : CellFormat
     {
-        internal c_LZA(WordDocument document) : base(document) { }
+        internal TableStyleCellFormat(WordDocument document) : base(document) { }
 
         internal BorderCollection c_N4X { get { return Borders; } }
         internal Paddings c_GDY { get { return Paddings; } }
@@ -20,9 +20,9 @@ namespace ComponentPro.Word
     }
 
     /// <summary>The row format of a table style: cell spacing (1), alignment (5), hidden (2), header (3) and whether the row may break across pages (4).</summary>
-    internal class c_NZA : FormatBase
+    internal class TableStyleRowFormat : FormatBase
     {
-        internal c_NZA(WordDocument document) : base(document) { }
+        internal TableStyleRowFormat(WordDocument document) : base(document) { }
 
         internal float c_EDY { get { return (float)this[1]; } set { this[1] = value; } }
         internal bool c_KDY { get { return (bool)this[2]; } set { this[2] = value; } }
@@ -50,9 +50,9 @@ namespace ComponentPro.Word
     /// The table format of a table style: borders (1), paddings (3), column and row band sizes (4, 5),
     /// cell spacing (6), left indent (7), alignment (9) and shading (fore 10, back 11, texture 12).
     /// </summary>
-    internal class c_OZA : FormatBase
+    internal class TableStyleTableFormat : FormatBase
     {
-        internal c_OZA(WordDocument document) : base(document) { }
+        internal TableStyleTableFormat(WordDocument document) : base(document) { }
 
         internal BorderCollection c_N4X { get { return this[1] as BorderCollection; } }
         internal Paddings c_GDY { get { return this[3] as Paddings; } }
@@ -106,20 +106,20 @@ namespace ComponentPro.Word
         internal c_A1A(WordDocument document) : base(document) { }
 
         /// <summary>The conditional styles by the part of the table they format.</summary>
-        internal Dictionary<c_O1A, c_Y0A> c_EVY { get { return ConditionalStyles; } }
+        internal Dictionary<TableStyleOverrideType, ConditionalTableStyle> c_EVY { get { return ConditionalStyles; } }
 
         /// <summary>The conditional style of the part, added when the style has none.</summary>
-        internal c_Y0A c_ZCY(c_O1A type)
+        internal ConditionalTableStyle c_ZCY(TableStyleOverrideType type)
         {
-            c_Y0A style;
+            ConditionalTableStyle style;
             return ConditionalStyles.TryGetValue(type, out style) ? style : AddConditionalStyle(type);
         }
     }
 
     /// <summary>The style of one part of a table (a conditional format of a table style).</summary>
-    internal class c_Y0A : TableStyle
+    internal class ConditionalTableStyle : TableStyle
     {
-        internal c_Y0A(c_O1A type, WordDocument document) : base(type, document) { }
+        internal ConditionalTableStyle(TableStyleOverrideType type, WordDocument document) : base(type, document) { }
     }
 
     /// <summary>A character style: the readable CharacterStyle under the name its callers use.</summary>

@@ -10,7 +10,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
     /// the entry count in the last byte.
     /// </summary>
     [CLSCompliant(false)]
-    internal class c_J5A : BinaryRecord
+    internal class ParagraphFkp : BinaryRecord
     {
         #region 字段成员
 
@@ -21,7 +21,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
 
         private uint[] c_BQ5;              // 后半段偏移的地址
         private c_M6A[] c_UP6;             //  rgbx 表
-        private c_F5A[] c_VP6;             // 表
+        private FkpParagraphProperties[] c_VP6;             // 表
 
         #endregion
 
@@ -43,7 +43,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             }
         }
 
-        internal c_F5A[] c_H5A
+        internal FkpParagraphProperties[] c_H5A
         {
             get
             {
@@ -69,7 +69,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 }
                 if (c_UW5 != value)
                 {
-                    c_VP6 = new c_F5A[value];
+                    c_VP6 = new FkpParagraphProperties[value];
                     // The offset array always has one more element than the entry count. Any
                     // change of count reallocates all three arrays and drops their contents.
                     c_BQ5 = new UInt32[value + 1];
@@ -92,11 +92,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
 
         #region 构造函数
 
-        internal c_J5A()
+        internal ParagraphFkp()
         {
 
         }
-        internal c_J5A(c_P6A c_A0O)
+        internal ParagraphFkp(c_P6A c_A0O)
         {
             c_ZCC(c_A0O);
         }
@@ -112,7 +112,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             // rgbx slots start there.
             Int32 index = ((c_A0O.c_WLC + 1) * 4);
             System.Buffer.BlockCopy(value, 0, c_BQ5, 0, index);
-            c_VP6 = new c_F5A[c_A0O.c_WLC];
+            c_VP6 = new FkpParagraphProperties[c_A0O.c_WLC];
             c_UP6 = new c_M6A[c_A0O.c_WLC];
 
             Int32 rgb = index;
@@ -129,7 +129,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // The stored offset counts in 2-byte words, so a value of 0xF0 locates the data at
                 // byte 0x1E0 of the page.
                 offset = c_UP6[i].c_YSO * 2;
-                c_VP6[i] = new c_F5A();
+                c_VP6[i] = new FkpParagraphProperties();
                 c_VP6[i].c_ZCC(value, offset);
             }
         }

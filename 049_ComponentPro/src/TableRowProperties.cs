@@ -9,10 +9,10 @@ using ComponentPro.Word;
 /// shadings, paddings and positioning.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_E7A
+internal class TableRowProperties
 {
     private short[] boundaries = new short[1];
-    private c_D7A[] cells = new c_D7A[0];
+    private CellDescriptor[] cells = new CellDescriptor[0];
 
     internal short c_FDY;        // left boundary (sprmTDxaLeft 0x9601)
     internal short c_BSH;        // row height (sprmTDyaRowHeight 0x9407)
@@ -21,10 +21,10 @@ internal class c_E7A
     internal bool c_GWX = true;  // auto fit (sprmTFAutofit 0x3615)
     internal int c_K33;          // cell spacing in twips
     internal short c_TW0;        // preferred table width
-    internal c_V5A c_FC3;        // row shading
-    internal c_V5A[] c_WS2 = new c_V5A[0];
-    internal c_Z5A c_LC3 = new c_Z5A();
-    internal c_Z5A[] c_YL2 = new c_Z5A[0];
+    internal ShadingDescriptor c_FC3;        // row shading
+    internal ShadingDescriptor[] c_WS2 = new ShadingDescriptor[0];
+    internal CellPaddings c_LC3 = new CellPaddings();
+    internal CellPaddings[] c_YL2 = new CellPaddings[0];
     internal bool c_R43;
     internal short c_RD1, c_QD1, c_S43, c_T43, c_U43, c_V43;
     internal AbsoluteHorizontalPosition c_W43;
@@ -32,20 +32,20 @@ internal class c_E7A
     internal RelativeHorizontalPosition c_Y43;
     internal RelativeVerticalPosition c_Z43;
 
-    internal c_E7A()
+    internal TableRowProperties()
     {
     }
 
     /// <summary>A new row of the given count of cells (c_CDB's callers pass the row's cell count), with its row
     /// shading (DocTableRowConverter.Import fills it).</summary>
-    internal c_E7A(int cellCount)
+    internal TableRowProperties(int cellCount)
     {
         SetCellCount(cellCount);
-        c_FC3 = new c_V5A();
+        c_FC3 = new ShadingDescriptor();
     }
 
     /// <summary>The row properties that the sprms hold.</summary>
-    internal c_E7A(SprmList sprms)
+    internal TableRowProperties(SprmList sprms)
     {
         c_N43(sprms);
     }
@@ -56,7 +56,7 @@ internal class c_E7A
         get { return cells.Length; }
     }
 
-    internal c_D7A this[int index]
+    internal CellDescriptor this[int index]
     {
         get { return cells[index]; }
     }
@@ -79,15 +79,15 @@ internal class c_E7A
         short[] oldBoundaries = boundaries;
         boundaries = new short[count + 1];
         Array.Copy(oldBoundaries, boundaries, Math.Min(oldBoundaries.Length, boundaries.Length));
-        c_D7A[] oldCells = cells;
-        cells = new c_D7A[count];
-        c_WS2 = new c_V5A[count];
-        c_YL2 = new c_Z5A[count];
+        CellDescriptor[] oldCells = cells;
+        cells = new CellDescriptor[count];
+        c_WS2 = new ShadingDescriptor[count];
+        c_YL2 = new CellPaddings[count];
         for (int i = 0; i < count; i++)
         {
-            cells[i] = i < oldCells.Length ? oldCells[i] : new c_D7A();
-            c_WS2[i] = new c_V5A();
-            c_YL2[i] = new c_Z5A();
+            cells[i] = i < oldCells.Length ? oldCells[i] : new CellDescriptor();
+            c_WS2[i] = new ShadingDescriptor();
+            c_YL2[i] = new CellPaddings();
         }
     }
 
@@ -104,8 +104,8 @@ internal class c_E7A
             SetCellCount(count);
             int position = offset + 1;
             for (int i = 0; i <= count && position + 1 < table.Length; i++, position += 2) boundaries[i] = BitConverter.ToInt16(table, position);
-            for (int i = 0; i < count; i++, position += c_D7A.Size)
-                if (position + c_D7A.Size <= table.Length) cells[i] = new c_D7A(table, position);
+            for (int i = 0; i < count; i++, position += CellDescriptor.Size)
+                if (position + CellDescriptor.Size <= table.Length) cells[i] = new CellDescriptor(table, position);
         }
         c_FDY = (short)sprms.c_TU5(0x9601, (ushort)c_FDY);
         c_BSH = (short)sprms.c_TU5(0x9407, (ushort)c_BSH);
@@ -158,11 +158,11 @@ internal class c_E7A
     internal void c_CBC(SprmList sprms)
     {
         if (sprms == null) return;
-        byte[] table = new byte[1 + boundaries.Length * 2 + cells.Length * c_D7A.Size];
+        byte[] table = new byte[1 + boundaries.Length * 2 + cells.Length * CellDescriptor.Size];
         table[0] = (byte)cells.Length;
         int position = 1;
         for (int i = 0; i < boundaries.Length; i++, position += 2) BitConverter.GetBytes(boundaries[i]).CopyTo(table, position);
-        for (int i = 0; i < cells.Length; i++, position += c_D7A.Size) cells[i].c_CBC(table, position);
+        for (int i = 0; i < cells.Length; i++, position += CellDescriptor.Size) cells[i].c_CBC(table, position);
         sprms.c_TMG(0xD608, table);
         sprms.c_TMG(0x9601, (ushort)c_FDY);
         sprms.c_TMG(0x9407, (ushort)c_BSH);
@@ -171,11 +171,11 @@ internal class c_E7A
         sprms.c_TMG(0x3615, c_GWX);
     }
 
-    internal c_E7A c_HBC()
+    internal TableRowProperties c_HBC()
     {
-        c_E7A copy = (c_E7A)MemberwiseClone();
+        TableRowProperties copy = (TableRowProperties)MemberwiseClone();
         copy.boundaries = (short[])boundaries.Clone();
-        copy.cells = new c_D7A[cells.Length];
+        copy.cells = new CellDescriptor[cells.Length];
         for (int i = 0; i < cells.Length; i++) copy.cells[i] = cells[i].c_HBC();
         return copy;
     }
@@ -186,7 +186,7 @@ internal class c_E7A
 /// text), the preferred width and four borders (top, left, bottom, right); the border colours beside.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_D7A
+internal class CellDescriptor
 {
     internal const int Size = 20;
 
@@ -198,14 +198,14 @@ internal class c_D7A
     internal byte c_VS2;   // vertical alignment
     internal bool c_ZS2;   // fit text
     internal short c_FX0;  // preferred width
-    internal c_C4A c_F43 = new c_C4A(), c_E43 = new c_C4A(), c_H43 = new c_C4A(), c_G43 = new c_C4A();
+    internal BorderRecord c_F43 = new BorderRecord(), c_E43 = new BorderRecord(), c_H43 = new BorderRecord(), c_G43 = new BorderRecord();
     internal uint c_C43 = 0xFF000000, c_B43 = 0xFF000000, c_Z33 = 0xFF000000, c_D43 = 0xFF000000;
 
-    internal c_D7A()
+    internal CellDescriptor()
     {
     }
 
-    internal c_D7A(byte[] data, int offset)
+    internal CellDescriptor(byte[] data, int offset)
     {
         ushort flags = BitConverter.ToUInt16(data, offset);
         c_ET2 = (flags & 1) != 0;
@@ -216,10 +216,10 @@ internal class c_D7A
         c_VS2 = (byte)((flags >> 7) & 3);
         c_ZS2 = (flags & 0x1000) != 0;
         c_FX0 = BitConverter.ToInt16(data, offset + 2);
-        c_F43 = new c_C4A(data, offset + 4);
-        c_E43 = new c_C4A(data, offset + 8);
-        c_H43 = new c_C4A(data, offset + 12);
-        c_G43 = new c_C4A(data, offset + 16);
+        c_F43 = new BorderRecord(data, offset + 4);
+        c_E43 = new BorderRecord(data, offset + 8);
+        c_H43 = new BorderRecord(data, offset + 12);
+        c_G43 = new BorderRecord(data, offset + 16);
     }
 
     internal void c_CBC(byte[] data, int offset)
@@ -233,9 +233,9 @@ internal class c_D7A
         c_G43.c_CBC(data, offset + 16);
     }
 
-    internal c_D7A c_HBC()
+    internal CellDescriptor c_HBC()
     {
-        return (c_D7A)MemberwiseClone();
+        return (CellDescriptor)MemberwiseClone();
     }
 }
 
@@ -244,15 +244,15 @@ internal class c_D7A
 /// the sides as bits top 1, left 2, bottom 4, right 8, the width type and the width in twips).
 /// </summary>
 [CLSCompliant(false)]
-internal class c_Z5A
+internal class CellPaddings
 {
     internal short c_O5L, c_YBG, c_P5L, c_ZBG;
 
-    internal c_Z5A()
+    internal CellPaddings()
     {
     }
 
-    internal c_Z5A(c_Y5A sprm)
+    internal CellPaddings(c_Y5A sprm)
     {
         c_ZCC(sprm);
     }
@@ -271,8 +271,8 @@ internal class c_Z5A
         if ((sides & 8) != 0) c_ZBG = width;
     }
 
-    internal c_Z5A c_HBC()
+    internal CellPaddings c_HBC()
     {
-        return (c_Z5A)MemberwiseClone();
+        return (CellPaddings)MemberwiseClone();
     }
 }
