@@ -14,7 +14,7 @@ using System.Drawing.Imaging;
 internal class NamedPositionTable : PositionTableBase {
 	private List<string> names;
 	private RangeTable rangeTable;
-	private c_X3A cachedEntry;
+	private AnnotationRecord cachedEntry;
 	private int cachedIndex = -1;
 
 	internal NamedPositionTable(Stream stream, c_DDB info)
@@ -42,7 +42,7 @@ internal class NamedPositionTable : PositionTableBase {
 		rangeTable.Write(writer, info);
 	}
 
-	internal void AddEntry(c_X3A entry, int position, int rangeStart, int rangeEnd) {
+	internal void AddEntry(AnnotationRecord entry, int position, int rangeStart, int rangeEnd) {
 		AddEntry(entry, position);
 		// An id of -1 means the entry has no range, so nothing is added to the range table.
 		int rangeId = entry.c_K7W;
@@ -51,7 +51,7 @@ internal class NamedPositionTable : PositionTableBase {
 		}
 	}
 
-	internal void AddEntry(c_X3A entry, int position) {
+	internal void AddEntry(AnnotationRecord entry, int position) {
 		entries.Add(entry);
 		AddStart(position);
 	}
@@ -69,7 +69,7 @@ internal class NamedPositionTable : PositionTableBase {
 		return nameIndex;
 	}
 
-	internal c_X3A GetEntry(int index) {
+	internal AnnotationRecord GetEntry(int index) {
 		// An index at or past the end leaves the cache alone. The previous entry, or null before
 		// any hit, is returned instead.
 		if ((index != cachedIndex)
@@ -81,7 +81,7 @@ internal class NamedPositionTable : PositionTableBase {
 	}
 
 	internal string GetName(int index) {
-		c_X3A entry = GetEntry(index);
+		AnnotationRecord entry = GetEntry(index);
 
 		if (entry == null) {
 			return "";
@@ -95,7 +95,7 @@ internal class NamedPositionTable : PositionTableBase {
 	}
 
 	internal int GetStartOffset(int index) {
-		c_X3A entry = GetEntry(index);
+		AnnotationRecord entry = GetEntry(index);
 		if (entry.c_K7W == -1) {
 			return 0;
 		}
@@ -109,7 +109,7 @@ internal class NamedPositionTable : PositionTableBase {
 	}
 
 	internal int GetEndOffset(int index) {
-		c_X3A entry = GetEntry(index);
+		AnnotationRecord entry = GetEntry(index);
 		if (entry.c_K7W == -1) {
 			return 0;
 		}
@@ -186,14 +186,14 @@ internal class NamedPositionTable : PositionTableBase {
 
 	protected override void OnEntryRead(BinaryReader entryReader, int position, int nextPosition) {
 		base.OnEntryRead(entryReader, position, nextPosition);
-		entries.Add(new c_X3A(entryReader));
+		entries.Add(new AnnotationRecord(entryReader));
 	}
 
 	protected override void WriteEntries() {
 		fileInfo.c_K95 = (int)writer.BaseStream.Position;
 		// The start list is closed with totalLength, which Write computed from info beforehand.
 		WriteStarts(totalLength);
-		foreach (c_X3A entry in entries) {
+		foreach (AnnotationRecord entry in entries) {
 			entry.c_FOB(writer);
 		}
 		// This length covers both the start positions and the entry records.

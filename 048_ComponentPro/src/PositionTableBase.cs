@@ -13,7 +13,7 @@ internal abstract class PositionTableBase  {
 	protected c_DDB fileInfo;
 	protected List<int> endPositions;
 	protected List<int> startPositions;
-	protected List<c_X3A> entries;
+	protected List<AnnotationRecord> entries;
 	protected List<short> shortValues;
 
 	protected BinaryReader reader;
@@ -83,7 +83,7 @@ internal abstract class PositionTableBase  {
 	}
 
 	protected void ReadEntries(int length, int entrySize) {
-		c_O5A.c_TYB(reader, length, entrySize, new c_P5A(OnEntryRead));
+		PlcReader.c_TYB(reader, length, entrySize, new c_P5A(OnEntryRead));
 	}
 
 	protected void AddStart(int position) {
@@ -93,7 +93,7 @@ internal abstract class PositionTableBase  {
 	protected virtual void Initialize() {
 		endPositions = new List<int>();
 		startPositions = new List<int>();
-		entries = new List<c_X3A>();
+		entries = new List<AnnotationRecord>();
 		shortValues = new List<short>();
 	}
 

@@ -6,7 +6,7 @@ internal struct ValueComparison
 
 	internal int Reference;
 
-	internal c_RWA.c_SWA Result;
+	internal c_RWA.CompareResult Result;
 
 	internal ValueComparison(bool flag, int current, int reference)
 	{
@@ -17,15 +17,15 @@ internal struct ValueComparison
 		// equal. Flag is stored unchanged.
 		if (Current > Reference)
 		{
-			Result = c_RWA.c_SWA.B;
+			Result = c_RWA.CompareResult.B;
 		}
 		else if (Current < Reference)
 		{
-			Result = c_RWA.c_SWA.C;
+			Result = c_RWA.CompareResult.C;
 		}
 		else
 		{
-			Result = c_RWA.c_SWA.A;
+			Result = c_RWA.CompareResult.A;
 		}
 	}
 }

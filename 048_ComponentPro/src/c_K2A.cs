@@ -47,7 +47,7 @@ internal class c_K2A : c_U2A
     #region Public Static Methods
     public static void c_EB4()
     {
-        c_A3A.c_XBG.c_GC5();
+        TextMeasureCache.c_XBG.c_GC5();
         if (ComponentPro.Word.c_J0A.c_TY0 != null) ComponentPro.Word.c_J0A.c_TY0.Clear();
     }
     #endregion

@@ -772,7 +772,7 @@ internal partial class c_YXA
         string id = null;
         if (mark.Type == CommentMarkType.CommentBegin)
         {
-            c_PZA.c_A7Y.Add(mark.c_N2W);
+            CommentIds.c_A7Y.Add(mark.c_N2W);
             id = c_RNZ().ToString();
             c_KOY.Add(mark.c_N2W, id);
             c_FG0(id);

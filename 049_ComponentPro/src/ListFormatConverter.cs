@@ -50,7 +50,7 @@ internal class ListFormatConverter {
     /// <param name="style"></param>
     /// <param name="listData"></param>
     /// <param name="writer"></param>
-    public static void FromListStyle(ComponentPro.Word.ListStyle style, c_X4A listData, c_LCB writer) {
+    public static void FromListStyle(ComponentPro.Word.ListStyle style, c_X4A listData, StyleSheet writer) {
         int num = 0;
         int num2 = style.Levels.Count;
         while (num < num2) {
@@ -113,7 +113,7 @@ internal class ListFormatConverter {
     private static string GetListStyleName(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, c_X4A listData) {
         // Each list id is converted only once. Later paragraphs get the cached name, and only the
         // first one turns on RestartNumbering.
-        if (!c_QWA.c_XBG.c_TSW.ContainsKey(listId)) {
+        if (!DocListStyles.c_XBG.c_TSW.ContainsKey(listId)) {
             bool bulleted = IsBulleted(listData.c_H63);
             ComponentPro.Word.ListType lstType = bulleted ? ComponentPro.Word.ListType.Bulleted : ComponentPro.Word.ListType.Numbered;
             ComponentPro.Word.ListStyle lstStyle = ComponentPro.Word.ListStyle.CreateEmptyListStyle(listFormat.Document, lstType, listData.c_Z63);
@@ -123,7 +123,7 @@ internal class ListFormatConverter {
             listFormat.RestartNumbering = true;
             // The name is cached before the style is added to the document. If the add throws, a
             // cache entry is left that RemoveMissingListStyle later discards.
-            c_QWA.c_XBG.c_TSW.Add(listId, lstStyle.Name);
+            DocListStyles.c_XBG.c_TSW.Add(listId, lstStyle.Name);
             listFormat.Document.ListStyles.Add(lstStyle);
             lstStyle.c_U8W = listData.c_B73;
             if (listData.c_Z63) {
@@ -131,7 +131,7 @@ internal class ListFormatConverter {
             }
             return lstStyle.Name;
         }
-        return c_QWA.c_XBG.c_TSW[listId];
+        return DocListStyles.c_XBG.c_TSW[listId];
     }
     private static void CopyLevels(c_D5A levels, ComponentPro.Word.ListLevelCollection targetLevels, c_HCB  source) {
         int num = 0;
@@ -188,7 +188,7 @@ internal class ListFormatConverter {
     /// <param name="levelData"></param>
     /// <param name="writer"></param>
     /// <param name="levelNumber"></param>
-    internal static void FromListLevel(ComponentPro.Word.ListLevel  level,c_C5A levelData,c_LCB  writer,int levelNumber){
+    internal static void FromListLevel(ComponentPro.Word.ListLevel  level,c_C5A levelData,StyleSheet  writer,int levelNumber){
         levelData.c_F73 = level.PatternType;
         levelData.c_G73 = level.UsePrevLevelPattern;
         levelData.c_DV2 = level.StartAt;
@@ -277,11 +277,11 @@ internal class ListFormatConverter {
     /// <param name="listId">istd</param>
     /// <param name="listFormat"></param>
     private static void RemoveMissingListStyle(int listId, ComponentPro.Word.ListFormat listFormat) {
-        if (c_QWA.c_XBG.c_TSW.ContainsKey(listId)) {
-            string lstStyleName = c_QWA.c_XBG.c_TSW[(int)listId];
+        if (DocListStyles.c_XBG.c_TSW.ContainsKey(listId)) {
+            string lstStyleName = DocListStyles.c_XBG.c_TSW[(int)listId];
             ComponentPro.Word.ListStyle lstStyle = listFormat.Document.ListStyles.FindByName(lstStyleName);
             if (lstStyle == null) {
-                c_QWA.c_XBG.c_TSW.Remove(listId);
+                DocListStyles.c_XBG.c_TSW.Remove(listId);
             }
         }
     }
@@ -296,15 +296,15 @@ internal class ListFormatConverter {
 
     private static string GetOverrideStyleName(int overrideIndex,c_HCB source,c_Y4A overrideData,ComponentPro. Word.ListFormat listFormat) {
         // The override cache key is 0-based, one less than the 1-based override index.
-        if (!c_QWA.c_XBG.c_B9W.ContainsKey(overrideIndex - 1)) {
+        if (!DocListStyles.c_XBG.c_B9W.ContainsKey(overrideIndex - 1)) {
             c_MZA lf0Style = new c_MZA(listFormat.Document);
             ToOverrideStyle(overrideData, lf0Style, source, listFormat.Document);
             lf0Style.Name = "LfoStyle_" + Guid.NewGuid().ToString();
             listFormat.Document.c_CAY.c_JEC(lf0Style);
-            c_QWA.c_XBG.c_B9W.Add(overrideIndex - 1, lf0Style.Name);
+            DocListStyles.c_XBG.c_B9W.Add(overrideIndex - 1, lf0Style.Name);
             return lf0Style.Name;
         }
-        return c_QWA.c_XBG.c_B9W[overrideIndex - 1];
+        return DocListStyles.c_XBG.c_B9W[overrideIndex - 1];
     }
 
     internal static void ToOverrideStyle(c_Y4A overrideData,c_MZA overrideStyle,c_HCB source,ComponentPro. Word.WordDocument document) {
@@ -327,7 +327,7 @@ internal class ListFormatConverter {
                 overrideStyle.c_FAY.c_JEC(OverRideLevel);
             }
         }
-    internal static void FromOverrideStyle(c_MZA overrideStyle,c_Y4A overrideData,c_LCB  writer) {
+    internal static void FromOverrideStyle(c_MZA overrideStyle,c_Y4A overrideData,StyleSheet  writer) {
             overrideData.c_TU2 = overrideStyle.c_TU2;
             overrideData.c_UU2 = overrideStyle.c_UU2;
             for (int ilvl = 0; ilvl < overrideStyle.c_FAY.Count; ilvl++) {

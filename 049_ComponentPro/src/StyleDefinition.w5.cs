@@ -1,4 +1,4 @@
-// Written from its caller (TableStream.ApplyStyles, which copies it from the writer's style c_MCB, where nothing
+// Written from its caller (TableStream.ApplyStyles, which copies it from the writer's style StyleSheetStyle, where nothing
 // sets it yet): the style's flag that the STD's flag word holds first, before fSemiHidden (c_L4W) and
 // fUnhideWhenUsed (c_N4W) as TableStream copies them: fAutoRedef, the style redefined from the paragraphs using it.
 internal partial class StyleDefinition

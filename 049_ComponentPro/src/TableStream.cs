@@ -37,7 +37,7 @@ using System.Collections.Generic;
 	private StyleSheetInformation styleSheetInfo = new StyleSheetInformation((ushort)18);
 	private List<uint> pieceOffsets = new List<uint>();
 	private List<Encoding> pieceEncodings = new List<Encoding>();
-	private c_O4A referenceData = new c_O4A();
+	private DocumentPropertiesRecord referenceData = new DocumentPropertiesRecord();
 	private List<int> sectionPositions = new List<int>();
 	private List<int> sectionPages = new List<int>();
 	private List<uint> paragraphBinOffsets = new List<uint>();
@@ -154,7 +154,7 @@ using System.Collections.Generic;
 			return bookmarkPositions;
 		}
 	}
-	internal c_O4A ReferenceData {
+	internal DocumentPropertiesRecord ReferenceData {
 		get {
 			return referenceData;
 		} set {
@@ -394,15 +394,15 @@ using System.Collections.Generic;
 		characterBinOffsets.Add(fc);
 		characterBinPages.Add(page);
 	}
-	internal void ApplyStyles(c_LCB source) {
+	internal void ApplyStyles(StyleSheet source) {
 		int count = source.c_D4W;
 		StyleSheetInfo.c_D4W = (ushort)count;
 		StyleDefinition[] result = new StyleDefinition[count];
 		ushort defaultId = 4094;
 		for(int i = 0;i < count;i++) {
-			c_MCB sourceStyle = source.c_F4W(i);
+			StyleSheetStyle sourceStyle = source.c_F4W(i);
 			StyleDefinition style = null;
-			if(sourceStyle != c_MCB.c_WOE) {
+			if(sourceStyle != StyleSheetStyle.c_WOE) {
 				ushort styleId = (ushort)(sourceStyle.c_PMF > - 1?sourceStyle.c_PMF:defaultId);
 				style = new StyleDefinition(sourceStyle.c_OZ,styleId,StyleSheetInfo);
 				if(styleId > 0 && styleId < 10) {
@@ -535,7 +535,7 @@ using System.Collections.Generic;
 		}
 		return false;
 	}
-	private void BuildFontTable(c_LCB source) {
+	private void BuildFontTable(StyleSheet source) {
 		c_U4A table = new c_U4A();
 		table.c_VUO = source.c_QCX.Count;
 		for(int i = 0,count = table.c_TJ6.Length;i < count;i++) {
@@ -768,7 +768,7 @@ using System.Collections.Generic;
 	private void ReadReferenceData(c_DDB fib,Stream stream) {
 		stream.Position = fib.c_HB6;
 		int length = fib.c_JB6;
-		referenceData = new c_O4A(stream,fib.c_HB6,length,fib.c_WO8);
+		referenceData = new DocumentPropertiesRecord(stream,fib.c_HB6,length,fib.c_WO8);
 	}
 	private void WriteFields(Stream stream,c_DDB fib) {
 		if(fields == null) {

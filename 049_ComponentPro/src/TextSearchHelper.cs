@@ -1,4 +1,4 @@
-// Written from its callers (TextSelection, the replacers c_U1A and 048's TextReplacer, WordDocument's Find and
+// Written from its callers (TextSelection, the replacers RegexReplacer and 048's TextReplacer, WordDocument's Find and
 // Replace): no part holds it.
 using System.Text.RegularExpressions;
 using ComponentPro.Word;

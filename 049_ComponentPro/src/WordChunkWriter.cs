@@ -1363,7 +1363,7 @@ internal class WordChunkWriter
     {
         int styleIndex = reader.c_DUW;
 
-        c_MCB styleInfo = reader.c_MTW.c_F4W(styleIndex);
+        StyleSheetStyle styleInfo = reader.c_MTW.c_F4W(styleIndex);
 
         ComponentPro.Word.ParagraphStyle style = null;
         //prestyle is indicated by a pl_ but from the conversion side we do not care what

@@ -29,7 +29,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
     public c_T5A c_T5A { get { return currentLayout; } }
     public ComponentPro.Word.BuiltinDocumentProperties c_F5W { get { return builtinProperties; } set { builtinProperties = value; } }
     public ComponentPro.Word.CustomDocumentProperties c_G5W { get { return customProperties; } set { customProperties = value; } }
-    public c_O4A c_Q5W { get { return c_PE8.c_VGX.c_Q5W; } set { c_PE8.c_VGX.c_Q5W = value; } }
+    public DocumentPropertiesRecord c_Q5W { get { return c_PE8.c_VGX.c_Q5W; } set { c_PE8.c_VGX.c_Q5W = value; } }
     public c_KBB c_P5W { get { return c_PE8.c_VGX.c_P5W; } set { c_PE8.c_VGX.c_P5W = value; } }
     public System.IO.MemoryStream c_M5W { get { return c_LE8.c_M5W; } set { c_LE8.c_M5W = value; } }
     public System.IO.MemoryStream c_O5W { get { return c_LE8.c_O5W; } set { c_LE8.c_O5W = value; } }
@@ -200,7 +200,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
 
     public void c_C2W(ComponentPro.Word.CommentFormat comment)
     {
-        c_X3A annotation = new c_X3A();
+        AnnotationRecord annotation = new AnnotationRecord();
         int authorIndex = c_PE8.c_VGX.c_PFQ.c_LA7(comment.User);
         int pos = c_L2W();
         annotation.c_HMX = comment.UserInitials;
@@ -387,7 +387,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         c_Z1M = StoryType.A;
 
         currentLayout = new c_T5A();
-        c_PE8 = new c_JBB(c_LE8);
+        c_PE8 = new TableLoadData(c_LE8);
         // Writing begins at offset c_G75, which leaves room for the FIB, and c_U77 records where
         // the text starts.
         c_LE8.c_D57.Seek(c_PE8.c_V07.c_G75, System.IO.SeekOrigin.Begin);

@@ -432,7 +432,7 @@ internal class c_D8A
          }
          else
          {
-            c_J8A blipId = shape.c_H0W.c_SMG[c_C2U.c_GBC] as c_J8A;
+            c_J8A blipId = shape.c_H0W.c_SMG[PictureShapePropertyIds.c_GBC] as c_J8A;
             if (blipId != null) { blipId.c_GBC = (uint)c_T6W.c_X7A.c_YCG.Count; }
          }
       }
@@ -502,11 +502,11 @@ internal class c_D8A
    //again header numbering from 1
    private int GetBlipIndex(c_S9A shape)
    {
-      uint blipId = shape.c_R6W(c_C2U.c_GBC);
+      uint blipId = shape.c_R6W(PictureShapePropertyIds.c_GBC);
       if (blipId != uint.MaxValue)
       { return (int)(blipId - 1); }
 
-      blipId = shape.c_R6W(c_C2U.R);
+      blipId = shape.c_R6W(PictureShapePropertyIds.R);
       if (blipId != uint.MaxValue)
       { return (int)(blipId - 1); }
       return -1;

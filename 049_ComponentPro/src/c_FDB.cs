@@ -1,4 +1,4 @@
-// Written from its callers (c_JBB, c_HCB, c_GCB, c_BDB, c_CDB, the story readers, RtfDocumentReader): the .doc table stream, the readable TableStream under the names the obfuscated callers use.
+// Written from its callers (TableLoadData, c_HCB, c_GCB, c_BDB, c_CDB, the story readers, RtfDocumentReader): the .doc table stream, the readable TableStream under the names the obfuscated callers use.
 using System.IO;
 using ComponentPro.Word;
 using System.Text;
@@ -16,7 +16,7 @@ internal class c_FDB : TableStream
     /// FIB fields they read: its Comments (c_Y7A, two-byte entries at fcPlcfendRef/Txt) holds the endnotes, its
     /// Endnotes (AnnotationTables, 30-byte entries at fcPlcfandRef/Txt) the comments.</summary>
     internal c_Y7A c_QMX { get { return Comments; } }
-    /// <summary>The comments' tables (author names, one c_X3A per comment, the commented ranges): the readers and
+    /// <summary>The comments' tables (author names, one AnnotationRecord per comment, the commented ranges): the readers and
     /// writers of the comment story ask them by these names. TableStream's own Comments (a c_Y7A, which has no
     /// authors) stays unused by them.</summary>
     internal c_FDB.Annotations c_PFQ { get { if (annotations == null) annotations = new Annotations(); return annotations; } }
@@ -24,7 +24,7 @@ internal class c_FDB : TableStream
     internal c_U4A c_MG8 { get { return Fonts; } }
     internal StyleSheetInformation c_JG8 { get { return StyleSheetInfo; } set { StyleSheetInfo = value; } }
     internal StyleDefinition[] c_RG8 { get { return Styles; } set { Styles = value; } }
-    internal c_O4A c_Q5W { get { return ReferenceData; } set { ReferenceData = value; } }
+    internal DocumentPropertiesRecord c_Q5W { get { return ReferenceData; } set { ReferenceData = value; } }
     internal c_KNA c_KNA { get { return Lists; } set { Lists = value; } }
     internal c_D8A c_QWW { get { return OfficeArt; } set { OfficeArt = value; } }
     internal c_R4A c_R4A { get { return Fields; } set { Fields = value; } }
@@ -52,7 +52,7 @@ internal class c_FDB : TableStream
         if (includeStories && annotations != null && annotations.c_WLC > 0)
             annotations.Write(stream, c_WGX);
     }
-    internal void c_GP8(c_LCB styles) { ApplyStyles(styles); }
+    internal void c_GP8(StyleSheet styles) { ApplyStyles(styles); }
     // StoryType.E is the comment story and StoryType.D the endnotes' (as the story readers c_QCB and c_RCB set them);
     // TableStream.HasStory answers them from the tables at the matching FIB fields (see c_QMX).
     internal bool c_KJX(StoryType story)
@@ -99,11 +99,11 @@ internal class c_FDB : TableStream
         /// <summary>A position where a comment's text starts (or, last, where the story ends).</summary>
         internal void c_ZS7(int position) { AddEnd(position); }
         internal int c_AT7(int index) { return GetEnd(index); }
-        internal c_X3A c_OA7(int index) { return GetEntry(index); }
+        internal AnnotationRecord c_OA7(int index) { return GetEntry(index); }
         internal string c_PA7(int index) { return GetName(index); }
         internal int c_QA7(int index) { return GetStartOffset(index); }
         internal int c_TA7(int index) { return GetEndOffset(index); }
         internal int c_LA7(string author) { return GetOrAddName(author); }
-        internal void c_HA7(c_X3A entry, int position, int rangeStart, int rangeEnd) { AddEntry(entry, position, rangeStart, rangeEnd); }
+        internal void c_HA7(AnnotationRecord entry, int position, int rangeStart, int rangeEnd) { AddEntry(entry, position, rangeStart, rangeEnd); }
     }
 }

@@ -1,4 +1,4 @@
-// Written from their callers (the text finder and replacer, c_T1A, WordDocument, the .doc and DOCX writers, NamedPositionTable, c_V9A): the text selections a search finds, the text boxes a writer collects and a picture's floating layout (the annotation record c_X3A is in c_X3A.cs).
+// Written from their callers (the text finder and replacer, RegexFinder, WordDocument, the .doc and DOCX writers, NamedPositionTable, c_V9A): the text selections a search finds, the text boxes a writer collects and a picture's floating layout (the annotation record AnnotationRecord is in AnnotationRecord.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;

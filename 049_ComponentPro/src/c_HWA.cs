@@ -36,7 +36,7 @@ internal interface IDocumentProperty
 }
 
 /// <summary>A block of 32-bit values of the FIB, resized with c_NDJ.</summary>
-internal abstract class c_F6A
+internal abstract class FibInt32Block
 {
     internal int[] c_FV6 = new int[0];
 
@@ -86,14 +86,14 @@ namespace ComponentPro.Word
     }
 
     /// <summary>The header part of a native entry.</summary>
-    internal struct c_RUA
+    internal struct NativeEntryHeader
     {
         public int Size;
         public int Flags;
     }
 
     /// <summary>The extra part of a native entry.</summary>
-    internal struct c_TUA
+    internal struct NativeEntryExtra
     {
         public IntPtr Data;
         public int Size;

@@ -16,7 +16,7 @@ internal abstract class c_NCB : c_HCB, c_NBB, c_MBB
     protected int c_S04 = -1;
     public int c_FMX { get { return c_S04; } }
 
-    public c_DCB c_QE8 { get { return c_RE8; } }
+    public StoryTextIterator c_QE8 { get { return c_RE8; } }
 
     /// <summary>
     /// The constructor runs c_NE8, which calls the virtual c_YXB, so subclass overrides run before
@@ -99,7 +99,7 @@ internal abstract class c_NCB : c_HCB, c_NBB, c_MBB
         base.c_GG8(position);
         if (c_Z1M == StoryType.C)
         {
-            if (((c_YBB)c_QE8).c_D87(position, c_JN8))
+            if (((HeaderFooterStoryIterator)c_QE8).c_D87(position, c_JN8))
             {
                 c_JN8++;
             }

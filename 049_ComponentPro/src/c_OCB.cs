@@ -5,7 +5,7 @@ using System;
 [System.CLSCompliantAttribute(false)]
 internal class c_OCB : c_NCB
 {
-    public c_YBB c_QE8 { get { return (c_YBB)c_RE8; } }
+    public HeaderFooterStoryIterator c_QE8 { get { return (HeaderFooterStoryIterator)c_RE8; } }
 
 	public c_OCB(c_GCB context)
         : base(context)
@@ -71,7 +71,7 @@ internal class c_OCB : c_NCB
         // Keeps an existing c_RE8 so repeated c_YXB calls reuse it.
         if (c_RE8 == null)
         {
-            c_RE8 = new c_YBB(c_PE8.c_W07);
+            c_RE8 = new HeaderFooterStoryIterator(c_PE8.c_W07);
         }
     }
 

@@ -53,7 +53,7 @@ internal class c_PCB : c_NCB
 
     protected virtual void c_UN8()
     {
-        c_RE8 = new c_XBB(c_PE8.c_W07);
+        c_RE8 = new FootnoteStoryIterator(c_PE8.c_W07);
     }
 
     /// <summary>

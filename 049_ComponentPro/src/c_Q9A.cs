@@ -11,7 +11,7 @@ internal class c_Q9A : c_A8A
 
 /// <summary>The ids of the shape properties the drawing's picture store reads and sets (the picture's store
 /// index: 0x0104 the picture (pib), 0x0186 the fill's picture (fillBlip)).</summary>
-internal static class c_C2U
+internal static class PictureShapePropertyIds
 {
     internal const int R = 0x0104;
     internal const int c_GBC = 0x0186;

@@ -19,7 +19,7 @@ internal class c_QCB : c_NCB
         c_Z1M = StoryType.E;
     }
 
-    public c_X3A c_GMX
+    public AnnotationRecord c_GMX
     {
         get
         {
@@ -72,7 +72,7 @@ internal class c_QCB : c_NCB
     /// </summary>
     protected override void c_LN8()
     {
-        c_RE8 = new c_ZBB(c_PE8.c_W07);
+        c_RE8 = new CommentStoryIterator(c_PE8.c_W07);
         base.c_LN8();
     }
 

@@ -23,7 +23,7 @@ internal class c_RCB : c_PCB
 
     protected override void c_UN8()
     {
-        c_RE8 = new c_ACB(c_PE8.c_W07);
+        c_RE8 = new EndnoteStoryIterator(c_PE8.c_W07);
     }
 
     protected override bool c_VN8()

@@ -5,7 +5,7 @@ using ComponentPro.Word;
 internal partial class c_RWA : WordChunkWriter
 {
     /// <summary>How two values compare.</summary>
-    internal enum c_SWA { A, B, C }
+    internal enum CompareResult { A, B, C }
 
     internal static UnitsConvertor c_S9W { get { return Units; } }
 

@@ -15,7 +15,7 @@ internal class c_SCB : c_NCB
     /// </summary>
     protected override void c_LN8()
     {
-        c_RE8 = new c_BCB(c_PE8.c_W07);
+        c_RE8 = new TextBoxStoryIterator(c_PE8.c_W07);
         base.c_LN8();
     }
 

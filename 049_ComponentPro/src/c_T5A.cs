@@ -12,7 +12,7 @@ using ComponentPro.Word;
 internal class c_T5A
 {
     /// <summary>The columns of a section (sprmSCcolumns, sprmSDxaColumns, sprmSDxaColWidth, sprmSDxaColSpacing, sprmSFEvenlySpaced).</summary>
-    internal class Columns : List<c_L4A>
+    internal class Columns : List<SectionColumn>
     {
         private readonly SprmList sprms;
         private bool evenlySpaced = true;
@@ -37,9 +37,9 @@ internal class c_T5A
         }
 
         /// <summary>A new last column, whose width and spacing the caller sets.</summary>
-        internal c_L4A c_ZV0()
+        internal SectionColumn c_ZV0()
         {
-            c_L4A column = new c_L4A(this);
+            SectionColumn column = new SectionColumn(this);
             Add(column);
             Store();
             return column;
@@ -72,7 +72,7 @@ internal class c_T5A
         }
 
         // Reading fills the list without writing it back.
-        internal void Load(c_L4A column)
+        internal void Load(SectionColumn column)
         {
             Add(column);
         }
@@ -198,7 +198,7 @@ internal class c_T5A
                 if (sprm.c_XFB == 0xF203) widths[data[0]] = BitConverter.ToUInt16(data, 1);
                 else if (sprm.c_XFB == 0xF204) spaces[data[0]] = BitConverter.ToUInt16(data, 1);
             }
-            for (int i = 0; i < count; i++) columns.Load(new c_L4A(columns, widths[i], spaces[i]));
+            for (int i = 0; i < count; i++) columns.Load(new SectionColumn(columns, widths[i], spaces[i]));
             this.columns = columns;
             return columns;
         }
@@ -207,20 +207,20 @@ internal class c_T5A
 
 /// <summary>One column of a section: its width (c_VQH) and the space after it (c_ATH), in twips; a change is
 /// written back into its section's sprms.</summary>
-internal class c_L4A
+internal class SectionColumn
 {
     private readonly c_T5A.Columns owner;
     private ushort width;
     private ushort space;
 
-    internal c_L4A() { }
+    internal SectionColumn() { }
 
-    internal c_L4A(c_T5A.Columns owner)
+    internal SectionColumn(c_T5A.Columns owner)
     {
         this.owner = owner;
     }
 
-    internal c_L4A(c_T5A.Columns owner, ushort width, ushort space)
+    internal SectionColumn(c_T5A.Columns owner, ushort width, ushort space)
     {
         this.owner = owner;
         this.width = width;

@@ -16,7 +16,7 @@ internal class c_TCB : c_NCB
 	/// </summary>
 	protected override void c_LN8()
     {
-        c_RE8 = new c_CCB(c_PE8.c_W07);
+        c_RE8 = new HeaderTextBoxStoryIterator(c_PE8.c_W07);
         base.c_LN8();
     }
 

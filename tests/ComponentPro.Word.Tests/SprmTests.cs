@@ -308,7 +308,7 @@ namespace ComponentPro.Word.Tests
         }
     
         // Data/comment.doc again, through the table the comment story's reader and writer ask (c_FDB.c_PFQ, a
-        // NamedPositionTable read entry by entry through c_O5A): the comment's author, initials and reference; a
+        // NamedPositionTable read entry by entry through PlcReader): the comment's author, initials and reference; a
         // table written out and read again gives the same.
         [Fact]
         public void CommentTableGivesTheAuthorAndInitials()

@@ -3346,7 +3346,7 @@ namespace ComponentPro.Word
             }
             ValueComparison tableState = new ValueComparison(m_inTable, m_nestingLevel, m_tableLevel);
             ComponentPro.Word.Body currentBody = (m_body != null) ? m_body : CurrentSection.Body;
-            if (tableState.Flag && tableState.Result != c_RWA.c_SWA.C)
+            if (tableState.Flag && tableState.Result != c_RWA.CompareResult.C)
             {
                 if (m_row == null)
                 {
@@ -3370,14 +3370,14 @@ namespace ComponentPro.Word
             }
             switch (tableState.Result)
             {
-                case c_RWA.c_SWA.B:
+                case c_RWA.CompareResult.B:
                     if (tableState.Reference == 0)
                     {
                         m_bodyStack.Push(currentBody);
                     }
                     OpenNestedTables(tableState.Current);
                     break;
-                case c_RWA.c_SWA.C:
+                case c_RWA.CompareResult.C:
                     CloseNestedTables(tableState.Current);
                     break;
             }

@@ -716,7 +716,7 @@ namespace ComponentPro.Word
             {
                 // Only levels whose style differs from the default name at that index are written.
                 // The pairs are written as name, separator, level, separator.
-                if (this.c_O50.ContainsKey(i) && Style.c_Z0A.c_PM3[i] != c_O50[i].Name)
+                if (this.c_O50.ContainsKey(i) && Style.TocStyleNames.c_PM3[i] != c_O50[i].Name)
                 {
                     this.c_K2W.c_NFX += (this.c_O50[i].Name + separator + i + separator);
                 }

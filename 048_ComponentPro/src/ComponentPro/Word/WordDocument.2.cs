@@ -178,7 +178,7 @@ namespace ComponentPro.Word
         internal Dictionary<string, string> c_LTW { get { return attributeMap ?? (attributeMap = new Dictionary<string, string>()); } set { attributeMap = value; } }
         internal c_KWA c_CAY { get { return listOverrides; } }
         internal c_KBB c_P5W { get { return proofingData; } set { proofingData = value; } }
-        internal c_O4A c_Q5W { get { return documentOptions; } set { documentOptions = value; properties = null; } }
+        internal DocumentPropertiesRecord c_Q5W { get { return documentOptions; } set { documentOptions = value; properties = null; } }
         internal c_D8A c_QWW { get { return drawingData; } set { drawingData = value; } }
         internal Section c_V71 { get { return currentSection; } set { currentSection = value; } }
         internal byte[] c_N5W { get { return objectPool; } set { objectPool = value; } }
@@ -217,7 +217,7 @@ namespace ComponentPro.Word
         ViewSetup viewSetup;
         Watermark watermark;
         Background background;
-        c_O4A documentOptions;
+        DocumentPropertiesRecord documentOptions;
         c_KBB proofingData;
         c_D8A drawingData;
         internal string c_HNL;
@@ -1940,7 +1940,7 @@ namespace ComponentPro.Word
             TextSelection[] found = FindNextSingleLine(startItem, pattern);
             while (found != null)
             {
-                c_U1A.c_XBG.c_OA2(found, replacement);
+                RegexReplacer.c_XBG.c_OA2(found, replacement);
                 result++;                 
                 if (ReplaceFirst)
                     break;
@@ -1961,7 +1961,7 @@ namespace ComponentPro.Word
             TextSelection[] found = FindNextSingleLine(startItem, pattern);
             while (found != null)
             {
-                c_U1A.c_XBG.c_OA2(found, replacement);
+                RegexReplacer.c_XBG.c_OA2(found, replacement);
                 result++;                
                 if (ReplaceFirst)
                     break;
@@ -2010,7 +2010,7 @@ namespace ComponentPro.Word
             TextSelection[] finds = FindNextSingleLine(startItem, pattern);
             while (finds != null)
             {
-                c_U1A.c_XBG.c_OA2(finds, replace);
+                RegexReplacer.c_XBG.c_OA2(finds, replace);
                 result++;                
                 if (ReplaceFirst)
                     break;
@@ -2584,7 +2584,7 @@ namespace ComponentPro.Word
         {
             mailMerge = new MailMerge(this);
             viewSetup = new ViewSetup(this);
-            documentOptions = new c_O4A();
+            documentOptions = new DocumentPropertiesRecord();
             this.c_BFR = new SectionCollection(this);
             c_YGZ = new StyleCollection(this);
             c_SRX = new ListStyleCollection(this);
@@ -2909,7 +2909,7 @@ namespace ComponentPro.Word
             {
                 byte[] objBuffer = reader.c_MU1();
                 MemoryStream dopStream = new MemoryStream(objBuffer);
-                documentOptions = new c_O4A(dopStream, 0, (int)dopStream.Length, false);
+                documentOptions = new DocumentPropertiesRecord(dopStream, 0, (int)dopStream.Length, false);
                 properties = null;
                 dopStream.Close();
                 dopStream = null;

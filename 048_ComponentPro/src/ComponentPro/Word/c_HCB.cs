@@ -13,13 +13,13 @@ namespace ComponentPro.Word
     abstract internal partial class c_HCB : c_MBB
 	{
 		public WordBinaryFile   c_LE8;
-		public c_JBB   c_PE8;
-		protected c_LCB    c_NZ0;
+		public TableLoadData   c_PE8;
+		protected StyleSheet    c_NZ0;
 		protected c_QDB  c_DH8;
 		protected int        c_EH8;
 		protected string            c_CH8  = string.Empty;		
 
-		protected c_DCB  c_RE8;
+		protected StoryTextIterator  c_RE8;
 		protected StoryType     c_Z1M;
 	
 		protected int        c_EG8;
@@ -63,7 +63,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// District 段落特性表的所有PHE(即复杂文件中的bin 表)
 		/// </summary>
-		public c_LCB c_MTW { get { return c_NZ0; } }
+		public StyleSheet c_MTW { get { return c_NZ0; } }
 
 		/// <summary>
 		/// 返回内容类型
@@ -195,7 +195,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// 获取当前段落对应的FRSID.
         /// </summary>
-        protected c_MCB c_ZH8
+        protected StyleSheetStyle c_ZH8
         {
 			get { return c_MTW.c_F4W( c_DUW ); }
 		}
@@ -389,7 +389,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		protected virtual void c_NE8() {
 			if ( c_NZ0 == null ) {
-				c_NZ0 = new c_LCB() ;
+				c_NZ0 = new StyleSheet() ;
 			}
 			c_EH8 = c_NZ0.c_MJ8 ;
 		}
@@ -457,7 +457,7 @@ namespace ComponentPro.Word
 					int[] fcClx = c_PE8.c_W07.c_H77.c_J77.c_EZ5;
 					// The '\f' is classed as C when the next piece boundary, converted back,
 					// equals the stream position. Otherwise it is D.
-					int pos = fcClx[ ( c_RE8 as c_WBB ).c_B77 + 1 ];
+					int pos = fcClx[ ( c_RE8 as MainSectionIterator ).c_B77 + 1 ];
 					uint cpPos = c_PE8.c_W07.c_H77.c_L77( ( uint )pos );
 					
 					if( cpPos == c_LE8.c_D57.Position ) {
@@ -564,7 +564,7 @@ namespace ComponentPro.Word
 				hugeSprms = pieceSprms ;
 			}
 			c_EH8 = pieceSprms.c_AN6 ;
-			c_MCB fsFRSID = c_ZH8;
+			StyleSheetStyle fsFRSID = c_ZH8;
 			//piece格式表
 			pieceProperties = new c_H5A(hugeSprms);
 			//新建一个FRSID格式表的piece

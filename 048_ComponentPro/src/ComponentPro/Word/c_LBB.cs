@@ -47,7 +47,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets a collection of document bookmarks.
         /// </summary>
-        c_O4A c_Q5W { get; }
+        DocumentPropertiesRecord c_Q5W { get; }
 
         /// <summary>
         /// Gets the section of the specified index.

@@ -12,7 +12,7 @@ namespace ComponentPro.Word
         /// </summary>
         bool c_FGX { get; }
 
-        c_LCB c_MTW { get; }
+        StyleSheet c_MTW { get; }
 
         int c_DUW { get; }
 

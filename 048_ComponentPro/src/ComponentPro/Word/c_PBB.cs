@@ -13,7 +13,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the font information.
         /// </summary>
-        c_LCB c_MTW { get; }
+        StyleSheet c_MTW { get; }
 
         /// <summary>
         /// Gets or sets font size in half-points.

@@ -12,7 +12,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets document bookmarks.
         /// </summary>
-        c_O4A c_Q5W { get; }
+        DocumentPropertiesRecord c_Q5W { get; }
 
         /// <summary>
         /// Gets ActiveX controls.

@@ -77,12 +77,12 @@ namespace Word.Support {
             }
         }
 
-        public c_O4A c_Q5W {
+        public DocumentPropertiesRecord c_Q5W {
             get { return c_PE8.c_VGX.c_Q5W; }
         }
 
-        public c_WBB c_QE8 {
-            get { return (c_WBB)c_RE8; }
+        public MainSectionIterator c_QE8 {
+            get { return (MainSectionIterator)c_RE8; }
         }
 
         public int c_E27 {
@@ -246,7 +246,7 @@ namespace Word.Support {
         private void ReadDocumentProperties() {
             c_FUA storage = null;
             try {
-                int result = c_LTA.c_JXV(c_LE8.c_DVA.c_O2V, 0u, out storage);
+                int result = NativePropertyStorage.c_JXV(c_LE8.c_DVA.c_O2V, 0u, out storage);
                 if (result != 0) {
                     throw new ExternalException("Cannot create Storage properties stream", result);
                 }
@@ -605,8 +605,8 @@ namespace Word.Support {
         protected override void c_NE8() {
             sectionProperties = new c_T5A();
             base.c_NE8();
-            c_PE8 = new c_JBB(c_LE8);
-            c_RE8 = new c_WBB(c_PE8.c_W07);
+            c_PE8 = new TableLoadData(c_LE8);
+            c_RE8 = new MainSectionIterator(c_PE8.c_W07);
             c_Z1M = StoryType.A;
             c_EG8 = 0;
             c_FG8 = 0;
@@ -656,7 +656,7 @@ namespace Word.Support {
                     source.c_A16.c_V73 = defaults.c_G06[2];
                 }
                 if (source.c_TWX != null) {
-                    c_MCB style = c_MTW.c_UG8(i, source.c_TWX);
+                    StyleSheetStyle style = c_MTW.c_UG8(i, source.c_TWX);
                     style.c_PMF = source.c_OQW;
                     style.c_R4W = source.c_P4W;
                     style.c_U4W = source.c_PZ6;
@@ -680,7 +680,7 @@ namespace Word.Support {
                 if (source.c_TWX == null) {
                     c_MTW.c_WG8();
                 } else {
-                    c_MCB style = c_MTW.c_E4W(source.c_TWX, false);
+                    StyleSheetStyle style = c_MTW.c_E4W(source.c_TWX, false);
                     style.c_PMF = source.c_OQW;
                     style.c_R4W = source.c_P4W;
                     style.c_U4W = source.c_PZ6;
@@ -703,7 +703,7 @@ namespace Word.Support {
             info.c_JG8 = null;
         }
 
-        private void ApplyStyleFormatting(c_MCB style, StyleDefinition source) {
+        private void ApplyStyleFormatting(StyleSheetStyle style, StyleDefinition source) {
             c_G4A characterFormat = new c_G4A(source.c_A16, c_MTW);
             style.c_YG8(characterFormat);
             if (source.c_B16 != null) {

@@ -23,11 +23,11 @@ namespace CP.Word
         /// <summary>
         /// The document will be saved.
         /// </summary>
-        public c_JBB c_PE8;
+        public TableLoadData c_PE8;
         #endregion
 
         #region protected variables...
-        protected c_LCB c_NZ0;
+        protected StyleSheet c_NZ0;
         /// <summary>
         /// For the new inserted image the bookmarkid should be unique.
         /// Coz different images will be inserted by the same object.
@@ -94,7 +94,7 @@ namespace CP.Word
         protected abstract void c_ZN8(int count);
 
         #region public properties...
-        public c_LCB c_MTW
+        public StyleSheet c_MTW
         {
             get
             {
@@ -935,7 +935,7 @@ namespace CP.Word
             this.c_HO8 = 17000;
 
             if (c_NZ0 == null)
-                c_NZ0 = new c_LCB(true);
+                c_NZ0 = new StyleSheet(true);
             this.c_PW2 = new c_G4A(c_NZ0);
             this.c_SP8 = new c_G4A(c_NZ0);
             this.c_PL8 = new c_H5A();

@@ -295,7 +295,7 @@ namespace ComponentPro.Word
         event PasswordRequestHandler NeedPassword;
         int Version { get; }
         c_T5A Properties { get; }
-        c_O4A Summary { get; }
+        DocumentPropertiesRecord Summary { get; }
         c_NBB OpenPart(StoryType part);
         void Read();
         void Close();
@@ -306,7 +306,7 @@ namespace ComponentPro.Word
     internal interface IDocumentSource
     {
         bool IsEmpty { get; }
-        c_LCB Settings { get; }
+        StyleSheet Settings { get; }
         int ItemCount { get; }
         c_QDB Body { get; }
         string Title { get; set; }

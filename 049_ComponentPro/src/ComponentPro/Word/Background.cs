@@ -310,7 +310,7 @@ namespace ComponentPro.Word
         /// Arrays of 98 bytes or fewer give NoBackground. Otherwise bit 0x80 of byte 98 selects
         /// Color.
         /// </summary>
-        private BackgroundType GetDefaultType(c_O4A source)
+        private BackgroundType GetDefaultType(DocumentPropertiesRecord source)
         {
             if (source.c_Y6W == null || source.c_Y6W.Length <= 98)
             {

@@ -737,7 +737,7 @@ namespace ComponentPro.Word
         /// Readies the format for the .doc writer: the values set on it (not the toggles kept as a .doc stored them)
         /// become sprms of its run record, whose fonts go into the writer's style sheet.
         /// </summary>
-        internal void c_FZ2(c_LCB styleSheet)
+        internal void c_FZ2(StyleSheet styleSheet)
         {
             c_E50.c_MTW = styleSheet;
             foreach (int key in new List<int>(Properties.Keys))

@@ -449,10 +449,10 @@ namespace ComponentPro.Word
     /// <summary>The document options (the .doc DOP) seen as document properties, and the Word version that wrote it.</summary>
     public partial class DocumentProperties
     {
-        private readonly c_O4A options;
+        private readonly DocumentPropertiesRecord options;
         private DocumentVersion version = DocumentVersion.Word2007;
 
-        internal DocumentProperties(c_O4A options)
+        internal DocumentProperties(DocumentPropertiesRecord options)
         {
             this.options = options;
         }

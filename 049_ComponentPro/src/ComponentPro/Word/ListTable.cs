@@ -222,13 +222,13 @@ namespace ComponentPro.Word
         /// Adds both the definition and an override for it. AddListOverride alone reuses a
         /// definition that is already present.
         /// </summary>
-        internal short AddList(c_X4A abstractList, ListFormat listFormat, c_LCB node)
+        internal short AddList(c_X4A abstractList, ListFormat listFormat, StyleSheet node)
         {
             abstractLists.Add(abstractList);
             return AddListOverride(abstractList, listFormat, node);
         }
 
-        internal short AddListOverride(c_X4A abstractList, ListFormat listFormat, c_LCB node)
+        internal short AddListOverride(c_X4A abstractList, ListFormat listFormat, StyleSheet node)
         {
             #region 创建 c_Y4A 序列
             c_Y4A lst = new c_Y4A();

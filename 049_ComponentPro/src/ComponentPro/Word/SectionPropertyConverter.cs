@@ -192,7 +192,7 @@ namespace ComponentPro.Word
             {
                 section.PageSetup.PageStartingNumber = props.c_P23;
             }
-            c_L4A columnInfo = null;
+            SectionColumn columnInfo = null;
             for (int i = 0, columnCount = props.c_MVH.Count; i < columnCount; i++)
             {
                 columnInfo = props.c_MVH[i];
@@ -363,7 +363,7 @@ namespace ComponentPro.Word
                 for (int i = 0, columnCount = section.Columns.Count; i < columnCount; i++)
                 {
                     column = section.Columns[i];
-                    c_L4A columnInfo = props.c_MVH.c_ZV0();
+                    SectionColumn columnInfo = props.c_MVH.c_ZV0();
                     columnInfo.c_VQH = (ushort)Math.Round(column.Width * 20);
                     columnInfo.c_ATH = (ushort)Math.Round(column.Space * 20);
                 }

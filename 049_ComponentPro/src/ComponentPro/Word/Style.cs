@@ -23,7 +23,7 @@ namespace ComponentPro.Word
     public abstract partial class Style : SerializableNode, IStyle
     {
         /// <summary>The default names of the built-in styles the table of contents uses, by level.</summary>
-        internal static class c_Z0A
+        internal static class TocStyleNames
         {
             internal static readonly string[] c_PM3 = new string[]
             {
@@ -196,8 +196,8 @@ namespace ComponentPro.Word
         internal static string c_R81(StyleIdentifier identifier)
         {
             int index = (int)identifier;
-            if (index >= 0 && index < c_Z0A.c_PM3.Length)
-                return c_Z0A.c_PM3[index];
+            if (index >= 0 && index < TocStyleNames.c_PM3.Length)
+                return TocStyleNames.c_PM3[index];
             switch (identifier)
             {
                 case ComponentPro.Word.StyleIdentifier.MacroText:

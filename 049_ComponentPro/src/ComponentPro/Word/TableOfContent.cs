@@ -552,7 +552,7 @@ namespace ComponentPro.Word
             c_K2W.c_NFX += "\\" + StylesSwitch + " \"";
             for (int i = lowerHeadingLevel; i <= upperHeadingLevel; i++)
             {
-                if (c_O50.ContainsKey(i) && Style.c_Z0A.c_PM3[i] != c_O50[i].Name)
+                if (c_O50.ContainsKey(i) && Style.TocStyleNames.c_PM3[i] != c_O50[i].Name)
                     c_K2W.c_NFX += c_O50[i].Name + listSeparator + i + listSeparator;
             }
 

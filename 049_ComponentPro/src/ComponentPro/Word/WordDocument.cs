@@ -78,7 +78,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_O4A c_Q5W
+        internal DocumentPropertiesRecord c_Q5W
         {
             get { return _documentOptions; }
             set { _documentOptions = value; _properties = null; }
@@ -89,7 +89,7 @@ namespace ComponentPro.Word
         private ViewSetup _viewSetup;
         private Watermark _watermark;
         private Background _background;
-        private c_O4A _documentOptions;
+        private DocumentPropertiesRecord _documentOptions;
         private c_KBB _proofingData;
         private c_D8A _drawingData;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
@@ -1825,7 +1825,7 @@ namespace ComponentPro.Word
             TextSelection[] result = null;
             foreach (Section section in Sections)
             {
-                result = c_T1A.c_XBG.c_CA2(section.Body, pattern);
+                result = RegexFinder.c_XBG.c_CA2(section.Body, pattern);
                 if (result != null)
                 {
                     break;
@@ -2323,7 +2323,7 @@ namespace ComponentPro.Word
             // when the cursor runs past the last match.
             while (matches != null)
             {
-                c_U1A.c_XBG.c_OA2(matches, replacement);
+                RegexReplacer.c_XBG.c_OA2(matches, replacement);
                 replaceCount++;
                 if (ReplaceFirst)
                 {
@@ -2366,7 +2366,7 @@ namespace ComponentPro.Word
 
             while (matches != null)
             {
-                c_U1A.c_XBG.c_OA2(matches, replacement);
+                RegexReplacer.c_XBG.c_OA2(matches, replacement);
                 replaceCount++;
                 if (ReplaceFirst)
                 {
@@ -2380,7 +2380,7 @@ namespace ComponentPro.Word
 
 
         /// <summary>
-        /// Clears the find-next cursor and the c_T1A buffer before the pass, so body search state
+        /// Clears the find-next cursor and the RegexFinder buffer before the pass, so body search state
         /// does not leak into header searches. It clears them again after, so the headers do not
         /// leak into later body searches.
         /// </summary>
@@ -2408,7 +2408,7 @@ namespace ComponentPro.Word
         private void _clearBufferForCtxBroder()
         {
             ResetFindNext();
-            c_T1A.c_XBG.c_QA2.Clear();
+            RegexFinder.c_XBG.c_QA2.Clear();
         }
 
         private int _ReplaceFirstSingleLineBodyItem(Regex byregex, string replaceWith, BodyItem bodyItem)
@@ -2417,7 +2417,7 @@ namespace ComponentPro.Word
             for (TextSelection[] matches = FindNextSingleLine(bodyItem, byregex); matches != null;
                     matches = FindNextSingleLine(bodyItem, byregex))
             {
-                c_U1A.c_XBG.c_OA2(matches, replaceWith);
+                RegexReplacer.c_XBG.c_OA2(matches, replaceWith);
                 replaceCount++;
                 if (ReplaceFirst)
                 {
@@ -2689,7 +2689,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Searches from the cursor item to the end of its paragraph, then through the rest of the
-        /// body. After that it moves across body boundaries through c_N21 and recurses. The c_T1A
+        /// body. After that it moves across body boundaries through c_N21 and recurses. The RegexFinder
         /// buffer is cleared whenever the search enters the first item of a body.
         /// </summary>
         private TextSelection[] _FindNextInSameLine(Regex pattern)
@@ -2700,16 +2700,16 @@ namespace ComponentPro.Word
             int itemBodyPosStart = paragraph.c_WMW();
             if (itemBodyPosStart == 0)
             {
-                c_T1A.c_XBG.c_QA2.Clear();
+                RegexFinder.c_XBG.c_QA2.Clear();
             }
             int itemParaPosStart = _findNextItem.c_WMW();
-            TextSelection[] textSelection = c_T1A.c_XBG.c_DB2(paragraph, pattern, itemParaPosStart, paragraph.Items.Count - 1);
+            TextSelection[] textSelection = RegexFinder.c_XBG.c_DB2(paragraph, pattern, itemParaPosStart, paragraph.Items.Count - 1);
             if (textSelection == null)
             {
                 Body body = paragraph.OwnerBody;
                 if (body != null)
                 {
-                    textSelection = c_T1A.c_XBG.c_CA2(body, pattern, itemBodyPosStart + 1, body.c_FTD.Count - 1);
+                    textSelection = RegexFinder.c_XBG.c_CA2(body, pattern, itemBodyPosStart + 1, body.c_FTD.Count - 1);
                 }
                 // body is used without a null check here, although it was checked above. A
                 // paragraph without an owner body throws at this point.
@@ -2721,7 +2721,7 @@ namespace ComponentPro.Word
                     {
                         if (nextBodyItem.c_WMW() == 0)
                         {
-                            c_T1A.c_XBG.c_QA2.Clear();
+                            RegexFinder.c_XBG.c_QA2.Clear();
                         }
                         _findNextItem = _GetFirstParagraphItem(nextBodyItem);
                         if (_findNextItem != null)
@@ -2964,7 +2964,7 @@ namespace ComponentPro.Word
         {
             _mailMerge = new MailMerge(this);
             _viewSetup = new ViewSetup(this);
-            _documentOptions = new c_O4A();
+            _documentOptions = new DocumentPropertiesRecord();
             c_BFR = new SectionCollection(this);
             c_YGZ = new StyleCollection(this);
             c_SRX = new ListStyleCollection(this);
@@ -3162,7 +3162,7 @@ namespace ComponentPro.Word
             {
                 byte[] dopData = reader.c_MU1();
                 MemoryStream dopStream = new MemoryStream(dopData);
-                _documentOptions = new c_O4A(dopStream, 0, (int)dopStream.Length, false);
+                _documentOptions = new DocumentPropertiesRecord(dopStream, 0, (int)dopStream.Length, false);
                 _properties = null;
                 dopStream.Close();
                 dopStream = null;

@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         {
             // The static list registry is cleared per instance, so list ids from an earlier save
             // are not reused.
-            c_QWA.c_XBG.c_TSW.Clear();
+            DocListStyles.c_XBG.c_TSW.Clear();
         }
 
         //Main method can be invoked by reader.
@@ -1436,7 +1436,7 @@ namespace ComponentPro.Word
         }
         void ProcessStyles(c_QBB writer)
         {
-            c_LCB styleTable = writer.c_MTW;
+            StyleSheet styleTable = writer.c_MTW;
             // Document-wide default formats are merged into "Normal" first, so the style table is
             // built from the merged formats.
             MergeDefaultFormatsIntoNormal();
@@ -1466,13 +1466,13 @@ namespace ComponentPro.Word
                 // also treated as a duplicate.
                 styleName.Add(style.Name);
 
-                c_MCB targetStyle;
+                StyleSheetStyle targetStyle;
                 // normal char style is stored in other place.
                 if (((style.c_OQW > 0 && style.c_OQW < 10) ||
                     (style.c_OQW == HyperlinkStyleId) ||
                     (style.c_OQW == FollowedHyperlinkStyleId)) && !fixedId.Contains(style.c_OQW))
                 {
-                    targetStyle = new c_MCB(styleTable, style.Name);
+                    targetStyle = new StyleSheetStyle(styleTable, style.Name);
                     targetStyle.c_PMF = style.c_OQW;
                     if (style.c_OQW > 0 && style.c_OQW < 10 && !fixedId.Contains(style.c_OQW))
                     {
@@ -1509,7 +1509,7 @@ namespace ComponentPro.Word
                         }
                         else // hasn't then use index 13 as the Normal style
                         {
-                            targetStyle = c_MCB.c_WOE;
+                            targetStyle = StyleSheetStyle.c_WOE;
                             styleTable.c_C4W(FixedIndex13, targetStyle);
                             styleIndex = styleTable.c_D4W;
                             if (document.Styles.FixedIndex14HasStyle && !String.IsNullOrEmpty(document.Styles.FixedIndex14StyleName))
@@ -1521,7 +1521,7 @@ namespace ComponentPro.Word
                             }
                             else
                             {
-                                targetStyle = c_MCB.c_WOE;
+                                targetStyle = StyleSheetStyle.c_WOE;
                                 styleTable.c_C4W(FixedIndex14, targetStyle);
                                 styleIndex = styleTable.c_D4W;
                                 // Must update with the right style
@@ -1542,7 +1542,7 @@ namespace ComponentPro.Word
                         }
                         else // hasn't then use index 14 as the Normal style
                         {
-                            targetStyle = c_MCB.c_WOE;
+                            targetStyle = StyleSheetStyle.c_WOE;
                             styleTable.c_C4W(FixedIndex14, targetStyle);
                             styleIndex = styleTable.c_D4W;
                             // Must update with the right style
@@ -1824,7 +1824,7 @@ namespace ComponentPro.Word
                     drawingGroup.c_T6W.c_YCG.Add(new c_L8A());
             }
         }
-        private void UpdateDocumentPropertyData(c_O4A properties)
+        private void UpdateDocumentPropertyData(DocumentPropertiesRecord properties)
         {
             if (properties.c_Y6W == null)
             {
@@ -1846,7 +1846,7 @@ namespace ComponentPro.Word
                 SetPropertyFlag(properties);
             }
         }
-        private void SetPropertyFlag(c_O4A properties)
+        private void SetPropertyFlag(DocumentPropertiesRecord properties)
         {
             byte flags = properties.c_Y6W[98];
             // c_D7W is applied to byte 98 with the values 128, 7 and 1.
@@ -2114,7 +2114,7 @@ namespace ComponentPro.Word
                 // c_D8W checks the static registry of list ids filled by CreateList. Because it is
                 // static, it is cleared in the constructor and in ResetLists so runs do not see
                 // each other's lists.
-                if (!listFormat.RestartNumbering && c_QWA.c_XBG.c_D8W(listStyleName))
+                if (!listFormat.RestartNumbering && DocListStyles.c_XBG.c_D8W(listStyleName))
                 {
                     ContinueList(writer, listFormat);
                 }
@@ -2171,7 +2171,7 @@ namespace ComponentPro.Word
         private void UpdateStyleListId(int listId, c_PBB writer)
         {
             int styleIndex = writer.c_DUW;
-            c_MCB paragraphStyle = writer.c_MTW.c_F4W(styleIndex);
+            StyleSheetStyle paragraphStyle = writer.c_MTW.c_F4W(styleIndex);
             short currentListId = -1;
             currentListId = paragraphStyle.c_H5A.c_R8W;
             // The style's list id is replaced only when the style already has one (not -1) and it
@@ -2182,12 +2182,12 @@ namespace ComponentPro.Word
             }
         }
 
-        private c_X4A CreateList(Word.ListStyle listStyle, c_LCB styleTable, Word.ListFormat listFormat)
+        private c_X4A CreateList(Word.ListStyle listStyle, StyleSheet styleTable, Word.ListFormat listFormat)
         {
             // Each created list takes a fresh, increasing id. The counter starts at 1720085641 and
             // is shared by style lists and paragraph lists within one run.
             c_X4A list = new c_X4A(nextListId, listStyle.c_U8W, listStyle.c_V8W);
-            c_QWA.c_XBG.c_TSW.Add(nextListId, listStyle.Name);
+            DocListStyles.c_XBG.c_TSW.Add(nextListId, listStyle.Name);
             c_D0A.c_QTW(listStyle, list, styleTable);
             nextListId++;
             return list;
@@ -2201,7 +2201,7 @@ namespace ComponentPro.Word
                 return;
             }
             string listStyleName = paragraphStyle.ListFormat.CurrentListStyle.Name;
-            if (c_QWA.c_XBG.c_D8W(listStyleName))
+            if (DocListStyles.c_XBG.c_D8W(listStyleName))
             {
                 int existingIndex = 0;
                 // For a list style already registered, the style's property 17931 is set to the
@@ -2232,7 +2232,7 @@ namespace ComponentPro.Word
             // List style name must be cleared first
             lastListStyleName = null;
 
-            c_QWA.c_XBG.c_TSW.Clear();
+            DocListStyles.c_XBG.c_TSW.Clear();
             if (listStyleCache != null && listStyleCache.Count > 0)
             {
                 listStyleCache.Clear();

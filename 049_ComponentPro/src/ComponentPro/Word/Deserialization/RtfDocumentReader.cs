@@ -27,10 +27,10 @@ namespace ComponentPro.Word.Deserialization
         public void Read( c_GCB state, WordDocument document )
         {
             // release something used at last time.
-            c_QWA.c_XBG.c_B9W.Clear();
+            DocListStyles.c_XBG.c_B9W.Clear();
             // These shared collections are cleared first so that entries from an earlier read do
             // not carry over into this document.
-            c_QWA.c_XBG.c_TSW.Clear();
+            DocListStyles.c_XBG.c_TSW.Clear();
 
             base.c_AEC( document );
 
@@ -120,11 +120,11 @@ namespace ComponentPro.Word.Deserialization
         /// <param name="state">Rtf deserialization state.</param>
         private void ReadStyleSheet( c_GCB state )
         {
-            c_LCB styleSheet = state.c_MTW;
+            StyleSheet styleSheet = state.c_MTW;
 
             for ( int count = styleSheet.c_D4W, i = 0; i < count; i++ )
             {
-                c_MCB styleInfo = styleSheet.c_F4W( i );
+                StyleSheetStyle styleInfo = styleSheet.c_F4W( i );
 
                 // remember the styles at the fixed indices 13 and 14.
                 if ( i == 13 )
@@ -229,7 +229,7 @@ namespace ComponentPro.Word.Deserialization
                     int baseIndex = styleSheet.c_F4W( infoIndex ).c_R4W;
                     if ( baseIndex != 4095 )
                     {
-                        c_MCB baseInfo = styleSheet.c_F4W( baseIndex );
+                        StyleSheetStyle baseInfo = styleSheet.c_F4W( baseIndex );
                         if ( baseInfo.c_OZ != null )
                             current.ApplyBaseStyle( baseInfo.c_OZ );
                     }
@@ -247,7 +247,7 @@ namespace ComponentPro.Word.Deserialization
                     int linkedIndex = styleSheet.c_F4W( infoIndex ).c_U4W;
                     if ( linkedIndex != 4095 )
                     {
-                        c_MCB linkedInfo = styleSheet.c_F4W( linkedIndex );
+                        StyleSheetStyle linkedInfo = styleSheet.c_F4W( linkedIndex );
                         if ( linkedInfo != null )
                             current.c_S4W = linkedInfo.c_OZ;
                     }
@@ -255,7 +255,7 @@ namespace ComponentPro.Word.Deserialization
                     int nextIndex = styleSheet.c_F4W( infoIndex ).c_X4W;
                     if ( nextIndex != 4095 && nextIndex != 0 )
                     {
-                        c_MCB nextInfo = styleSheet.c_F4W( nextIndex );
+                        StyleSheetStyle nextInfo = styleSheet.c_F4W( nextIndex );
                         if ( nextInfo != null )
                             current.c_V4W = nextInfo.c_OZ;
                     }
@@ -1016,7 +1016,7 @@ namespace ComponentPro.Word.Deserialization
 			/// <param name="format">Comment info.</param>
 			private void ReadCommentFormat( c_QCB state, CommentFormat format )
 			{
-				c_X3A info = state.c_GMX;
+				AnnotationRecord info = state.c_GMX;
 				if ( info != null )
 				{
                     format.UserInitials = info.c_HMX;

@@ -286,7 +286,7 @@ namespace ComponentPro.Word
         /// </summary>
         internal c_GDB c_P21(Regex pattern)
         {
-            return c_T1A.c_XBG.c_UUD(this, pattern, false);
+            return RegexFinder.c_XBG.c_UUD(this, pattern, false);
         }
 
         /// <summary>
@@ -620,7 +620,7 @@ namespace ComponentPro.Word
 
         public override int Replace(Regex pattern, string replace)
         {
-            return c_U1A.c_XBG.c_MZG(this, pattern, replace);
+            return RegexReplacer.c_XBG.c_MZG(this, pattern, replace);
         }
 
         public override int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
@@ -635,18 +635,18 @@ namespace ComponentPro.Word
 
         public override int Replace(Regex pattern, TextSelection textSelection, bool saveFormatting)
         {
-            c_GDB selections = c_T1A.c_XBG.c_UUD(this, pattern, false);
+            c_GDB selections = RegexFinder.c_XBG.c_UUD(this, pattern, false);
             int count = selections.Count;
             for (int i = count - 1; i >= 0; i--)
             {
-                c_U1A.c_XBG.c_OA2(new TextSelection[] { selections[i] }, textSelection);
+                RegexReplacer.c_XBG.c_OA2(new TextSelection[] { selections[i] }, textSelection);
             }
             return count;
         }
 
         internal override c_GDB FindFirst(Regex pattern)
         {
-            return c_T1A.c_XBG.c_UUD(this, pattern, true);
+            return RegexFinder.c_XBG.c_UUD(this, pattern, true);
         }
 
         internal override BodyItem GetNextItem()

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class CommentIterator : c_DCB {
+  internal class CommentIterator : StoryTextIterator {
     internal CommentIterator(c_FCB document)
       : base(document) {
     }

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class EndnoteIterator : c_DCB {
+  internal class EndnoteIterator : StoryTextIterator {
     internal EndnoteIterator(c_FCB document)
       : base(document) {
     }

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class FootnoteIterator : c_DCB {
+  internal class FootnoteIterator : StoryTextIterator {
     internal FootnoteIterator(c_FCB document)
       : base(document) {
     }

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class HeaderFooterIterator : c_DCB {
+  internal class HeaderFooterIterator : StoryTextIterator {
     private int _sectionIndex;
     private bool _continued;
     internal int SectionIndex { get { return _sectionIndex; } set { _sectionIndex = value; } }

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class SectionIterator : c_DCB {
+  internal class SectionIterator : StoryTextIterator {
     private int _nextSectionBoundary;
     private int _sectionIndex;
     internal int SectionIndex { get { return _sectionIndex; } }

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
-  internal class TextBoxIterator : c_DCB {
+  internal class TextBoxIterator : StoryTextIterator {
     internal TextBoxIterator(c_FCB document)
       : base(document) {
     }
@@ -25,9 +25,9 @@ namespace ComponentPro.Word.Silverlight {
     internal override bool AdvanceRange(long position) {
       if (position >= _rangeEnd) {
         System.UInt32 storyOffset = (System.UInt32)(_document.c_WGX.c_E85 + _document.c_WGX.c_F85 + _document.c_WGX.c_J85 + _document.c_WGX.c_G85 + _document.c_WGX.c_K85);
-        // For c_CCB, the header text-box story follows the main text-box story, so its length
+        // For HeaderTextBoxStoryIterator, the header text-box story follows the main text-box story, so its length
         // c_M85 is added and the header table is read.
-        System.Boolean isHeaderTextBox = this is c_CCB;
+        System.Boolean isHeaderTextBox = this is HeaderTextBoxStoryIterator;
         if (isHeaderTextBox) {
           storyOffset = storyOffset + (System.UInt32)_document.c_WGX.c_M85;
         }

@@ -10,7 +10,7 @@ using ComponentPro.Word;
 /// others (view, zoom, compatibility flags) are kept beside.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_O4A
+internal class DocumentPropertiesRecord
 {
     /// <summary>The size of the record written for a new document (the Word 2000 form).</summary>
     private const int DefaultLength = 544;
@@ -42,12 +42,12 @@ internal class c_O4A
     internal bool c_H9Y;                 // adjust line height in tables
     internal bool c_J9Y;                 // no HTML paragraph auto spacing
 
-    internal c_O4A()
+    internal DocumentPropertiesRecord()
     {
     }
 
     /// <summary>Reads length bytes of the record from the stream at offset.</summary>
-    internal c_O4A(Stream stream, int offset, int length, bool extended)
+    internal DocumentPropertiesRecord(Stream stream, int offset, int length, bool extended)
     {
         stream.Position = offset;
         c_Y6W = new byte[Math.Max(0, length)];
@@ -115,9 +115,9 @@ internal class c_O4A
         Password = password;
     }
 
-    internal c_O4A c_HBC()
+    internal DocumentPropertiesRecord c_HBC()
     {
-        c_O4A copy = (c_O4A)MemberwiseClone();
+        DocumentPropertiesRecord copy = (DocumentPropertiesRecord)MemberwiseClone();
         if (c_Y6W != null) copy.c_Y6W = (byte[])c_Y6W.Clone();
         return copy;
     }

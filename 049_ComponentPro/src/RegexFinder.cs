@@ -10,7 +10,7 @@ using ComponentPro.Word;
 /// <remarks>
 /// One instance is kept per thread.
 /// </remarks>
-internal class c_T1A
+internal class RegexFinder
 {
     /// <summary>
     /// Holds the paragraphs visited by c_DB2 across calls, in visit order, until a match over their
@@ -22,14 +22,14 @@ internal class c_T1A
     /// instance on first use.
     /// </summary>
     [ThreadStatic]
-    public static c_T1A c_Y8W = null;
-    public static c_T1A c_XBG
+    public static RegexFinder c_Y8W = null;
+    public static RegexFinder c_XBG
     {
         get
         {
-            if (c_T1A.c_Y8W == null)
-                c_T1A.c_Y8W = new c_T1A();
-            return c_T1A.c_Y8W;
+            if (RegexFinder.c_Y8W == null)
+                RegexFinder.c_Y8W = new RegexFinder();
+            return RegexFinder.c_Y8W;
         }
     }
 

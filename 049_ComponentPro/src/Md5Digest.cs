@@ -4,10 +4,10 @@ using System;
 /// MD5 digest, processed in 64-byte blocks with a 64-bit bit count kept as two 32-bit words.
 /// </summary>
 [System.CLSCompliantAttribute(false)]
-internal class c_TBB
+internal class Md5Digest
 {
     private static byte[] Padding;
-    static c_TBB()
+    static Md5Digest()
     {
         byte[] padding = new byte[64];
         // MD5 padding is one 0x80 byte followed by zeros.
@@ -50,7 +50,7 @@ internal class c_TBB
             return _digest;
         }
     }
-    public c_TBB()
+    public Md5Digest()
     {
     }
     internal void c_FSB(byte[] input, uint length)

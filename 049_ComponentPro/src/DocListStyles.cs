@@ -1,13 +1,13 @@
 // Written from its callers (c_PWA, ListFormatConverter, RtfDocumentReader, CommentMark, c_YXA, c_K2A): registries
-// the .doc reader and writer share across one run: list ids and override indexes by list style name (c_QWA), the
-// comment ids of copied comment marks (c_PZA), and the layouter's cache (c_A3A).
+// the .doc reader and writer share across one run: list ids and override indexes by list style name (DocListStyles), the
+// comment ids of copied comment marks (CommentIds), and the layouter's cache (TextMeasureCache).
 using System.Collections.Generic;
 
 /// <summary>The list styles the .doc reader and writer made, by list id (c_TSW) and by list override index
 /// (c_B9W); both are cleared when a document is read or written.</summary>
-internal class c_QWA
+internal class DocListStyles
 {
-    internal static readonly c_QWA c_XBG = new c_QWA();
+    internal static readonly DocListStyles c_XBG = new DocListStyles();
 
     internal readonly Dictionary<int, string> c_TSW = new Dictionary<int, string>();
     internal readonly Dictionary<int, string> c_B9W = new Dictionary<int, string>();
@@ -21,7 +21,7 @@ internal class c_QWA
 
 /// <summary>Comment ids: the ids the DOCX writer has written (c_A7Y), and new ids for copied comment marks, so a
 /// copied start and end mark pair up with each other and not with the original's.</summary>
-internal static class c_PZA
+internal static class CommentIds
 {
     internal static readonly List<int> c_A7Y = new List<int>();
     private static readonly Dictionary<int, int> openStarts = new Dictionary<int, int>();
@@ -50,9 +50,9 @@ internal static class c_PZA
 }
 
 /// <summary>The layouter's cache of measured text, which c_K2A.c_EB4 empties before a new layout.</summary>
-internal class c_A3A
+internal class TextMeasureCache
 {
-    internal static readonly c_A3A c_XBG = new c_A3A();
+    internal static readonly TextMeasureCache c_XBG = new TextMeasureCache();
 
     private readonly Dictionary<string, float> widths = new Dictionary<string, float>();
 

@@ -2,9 +2,9 @@ using System;
 namespace ComponentPro.Word.Silverlight
 {
    [CLSCompliant(false)]
-   class c_CCB : c_BCB
+   class HeaderTextBoxStoryIterator : TextBoxStoryIterator
    {
-      internal c_CCB(c_FCB owner) : base(owner)
+      internal HeaderTextBoxStoryIterator(c_FCB owner) : base(owner)
       {
       }
 

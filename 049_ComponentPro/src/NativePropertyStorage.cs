@@ -1,11 +1,11 @@
-// Written from its callers (c.GCB, c_EXA): the Windows property storage API (c_LTA) and the document summary's
+// Written from its callers (c.GCB, c_EXA): the Windows property storage API (NativePropertyStorage) and the document summary's
 // property ids (DocumentSummaryPropertyIds).
 using System;
 using ComponentPro.Word;
 
 /// <summary>The Windows property storage API (StgCreatePropSetStg) the .doc reader tries first. It is not called:
 /// the result is E_NOTIMPL, so the reader parses the property streams itself, as it does when the API fails.</summary>
-internal static class c_LTA
+internal static class NativePropertyStorage
 {
     private const int NotImplemented = unchecked((int)0x80004001);
 

@@ -5,13 +5,13 @@ using ComponentPro.DF.DocumentModel.Word.Main;
 using ComponentPro.Word;
 
 /// <summary>
-/// The styles of a document by their index in the style sheet (empty slots hold c_MCB.c_WOE), with the
+/// The styles of a document by their index in the style sheet (empty slots hold StyleSheetStyle.c_WOE), with the
 /// font names the runs use by index, and the two fixed style slots (13, 14) the document names.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_LCB
+internal class StyleSheet
 {
-    private readonly List<c_MCB> styles = new List<c_MCB>();
+    private readonly List<StyleSheetStyle> styles = new List<StyleSheetStyle>();
     internal readonly List<string> c_QCX = new List<string>();
     internal Dictionary<string, string> c_LTW = new Dictionary<string, string>();
     internal string c_LHX;
@@ -19,12 +19,12 @@ internal class c_LCB
     internal bool c_MHX;
     internal bool c_NHX;
 
-    internal c_LCB()
+    internal StyleSheet()
     {
     }
 
     /// <summary>A style sheet for writing: the first font is the default Times New Roman.</summary>
-    internal c_LCB(bool forWriting) : this()
+    internal StyleSheet(bool forWriting) : this()
     {
         if (forWriting) c_J1W("Times New Roman");
     }
@@ -32,17 +32,17 @@ internal class c_LCB
     /// <summary>The count of style slots.</summary>
     internal int c_D4W { get { return styles.Count; } }
 
-    /// <summary>The style in the slot, or c_MCB.c_WOE when the slot is empty or beyond the table.</summary>
-    internal c_MCB c_F4W(int index)
+    /// <summary>The style in the slot, or StyleSheetStyle.c_WOE when the slot is empty or beyond the table.</summary>
+    internal StyleSheetStyle c_F4W(int index)
     {
-        return index >= 0 && index < styles.Count && styles[index] != null ? styles[index] : c_MCB.c_WOE;
+        return index >= 0 && index < styles.Count && styles[index] != null ? styles[index] : StyleSheetStyle.c_WOE;
     }
 
     /// <summary>The index of the style with the name and kind, or -1.</summary>
     internal int c_C3W(string name, bool characterStyle)
     {
         for (int i = 0; i < styles.Count; i++)
-            if (styles[i] != c_MCB.c_WOE && styles[i].c_OZ == name && styles[i].c_CGX == characterStyle) return i;
+            if (styles[i] != StyleSheetStyle.c_WOE && styles[i].c_OZ == name && styles[i].c_CGX == characterStyle) return i;
         return -1;
     }
 
@@ -50,18 +50,18 @@ internal class c_LCB
     internal int c_C3W(string name)
     {
         for (int i = 0; i < styles.Count; i++)
-            if (styles[i] != c_MCB.c_WOE && styles[i].c_OZ == name) return i;
+            if (styles[i] != StyleSheetStyle.c_WOE && styles[i].c_OZ == name) return i;
         return -1;
     }
 
     /// <summary>Makes the table long enough to hold the slot.</summary>
     internal void c_B4W(int index)
     {
-        while (styles.Count <= index) styles.Add(c_MCB.c_WOE);
+        while (styles.Count <= index) styles.Add(StyleSheetStyle.c_WOE);
     }
 
     /// <summary>Puts the style into the slot (appending it at the end).</summary>
-    internal void c_C4W(int index, c_MCB style)
+    internal void c_C4W(int index, StyleSheetStyle style)
     {
         c_B4W(index - 1);
         if (index < styles.Count) styles[index] = style;
@@ -69,18 +69,18 @@ internal class c_LCB
     }
 
     /// <summary>A new style with the name, appended.</summary>
-    internal c_MCB c_E4W(string name, bool characterStyle)
+    internal StyleSheetStyle c_E4W(string name, bool characterStyle)
     {
-        c_MCB style = new c_MCB(this, name);
+        StyleSheetStyle style = new StyleSheetStyle(this, name);
         style.c_CGX = characterStyle;
         styles.Add(style);
         return style;
     }
 
     /// <summary>A new style with the name, in the slot.</summary>
-    internal c_MCB c_UG8(int index, string name)
+    internal StyleSheetStyle c_UG8(int index, string name)
     {
-        c_MCB style = new c_MCB(this, name);
+        StyleSheetStyle style = new StyleSheetStyle(this, name);
         c_C4W(index, style);
         return style;
     }
@@ -88,7 +88,7 @@ internal class c_LCB
     /// <summary>Appends an empty slot.</summary>
     internal void c_WG8()
     {
-        styles.Add(c_MCB.c_WOE);
+        styles.Add(StyleSheetStyle.c_WOE);
     }
 
     /// <summary>The index of the font, added when the list lacks it.</summary>
@@ -136,12 +136,12 @@ internal class c_LCB
 
 /// <summary>A style of the style sheet: name, identifier, base, next and linked styles, kind, and its character and paragraph properties.</summary>
 [CLSCompliant(false)]
-internal class c_MCB
+internal class StyleSheetStyle
 {
     /// <summary>The empty slot.</summary>
-    internal static readonly c_MCB c_WOE = new c_MCB(null, null);
+    internal static readonly StyleSheetStyle c_WOE = new StyleSheetStyle(null, null);
 
-    private readonly c_LCB owner;
+    private readonly StyleSheet owner;
     internal string c_OZ;
     internal int c_PMF = -1;
     internal int c_R4W = 4095;
@@ -157,7 +157,7 @@ internal class c_MCB
     private c_G4A characterProperties;
     private c_H5A paragraphProperties;
 
-    internal c_MCB(c_LCB styleSheet, string name)
+    internal StyleSheetStyle(StyleSheet styleSheet, string name)
     {
         owner = styleSheet;
         c_OZ = name;
@@ -193,19 +193,19 @@ internal class c_MCB
 [CLSCompliant(false)]
 internal class c_G4A : c_J4A
 {
-    internal c_LCB c_MTW;
+    internal StyleSheet c_MTW;
 
-    internal c_G4A(c_LCB styleSheet)
+    internal c_G4A(StyleSheet styleSheet)
     {
         c_MTW = styleSheet;
     }
 
-    internal c_G4A(SprmList sprms, c_LCB styleSheet) : this(styleSheet)
+    internal c_G4A(SprmList sprms, StyleSheet styleSheet) : this(styleSheet)
     {
         if (sprms != null) c_NY2 = sprms;
     }
 
-    internal c_G4A(c_J4A source, c_LCB styleSheet) : this(source == null ? null : source.c_NY2, styleSheet)
+    internal c_G4A(c_J4A source, StyleSheet styleSheet) : this(source == null ? null : source.c_NY2, styleSheet)
     {
     }
 

@@ -8,18 +8,18 @@ using System.Text;
 /// A comment's annotation record (ATRD, 30 bytes): the author's initials (a length and up to nine characters),
 /// the author's index, two unused words and the index of the comment's bookmark (-1 for none).
 /// </summary>
-internal class c_X3A
+internal class AnnotationRecord
 {
     internal string c_HMX = string.Empty;
     internal short c_XP5;
     internal int c_K7W = -1;
     private short unused1, unused2;
 
-    internal c_X3A()
+    internal AnnotationRecord()
     {
     }
 
-    internal c_X3A(BinaryReader reader)
+    internal AnnotationRecord(BinaryReader reader)
     {
         int length = Math.Min((int)reader.ReadUInt16(), 9);
         byte[] initials = reader.ReadBytes(18);

@@ -4,7 +4,7 @@ using ComponentPro.Word;
 
 /// <summary>Reads a PLC (n+1 character positions, then n entries of entrySize bytes) and hands each entry to the
 /// callback, with its position and the next one; the callback reads the entry from a reader over its bytes.</summary>
-internal static class c_O5A
+internal static class PlcReader
 {
     internal static void c_TYB(BinaryReader reader, int length, int entrySize, c_P5A onEntry)
     {

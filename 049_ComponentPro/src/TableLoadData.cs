@@ -4,7 +4,7 @@ using System;
 /// Bundles the table header, data, table list and PLCF that belong to one table load.
 /// </summary>
 [System.CLSCompliantAttribute(false)]
-internal class c_JBB
+internal class TableLoadData
 {
     private c_DDB _header;
     private c_FDB _data;
@@ -14,7 +14,7 @@ internal class c_JBB
     /// Construtor default da classe.
     /// </summary>
     /// <param name="document">O documento atual (ou outro, onde a tabela será carregada).</param>
-    internal c_JBB(WordBinaryFile document)
+    internal TableLoadData(WordBinaryFile document)
     {
         _header = new c_DDB();
         _data = new c_FDB(_header);

@@ -5,24 +5,24 @@ using ComponentPro.Word;
 /// <summary>
 /// Replace Helper for regex query.
 /// </summary>
-internal class c_U1A
+internal class RegexReplacer
 {
     /// <summary>
     /// One instance per thread, created lazily by c_XBG.
     /// </summary>
     [ThreadStatic]
-    public static c_U1A c_Y8W = null;
-    public static c_U1A c_XBG
+    public static RegexReplacer c_Y8W = null;
+    public static RegexReplacer c_XBG
     {
         get
         {
-            if (c_U1A.c_Y8W == null)
-                c_U1A.c_Y8W = new c_U1A();
-            return c_U1A.c_Y8W;
+            if (RegexReplacer.c_Y8W == null)
+                RegexReplacer.c_Y8W = new RegexReplacer();
+            return RegexReplacer.c_Y8W;
         }
     }
 
-    public c_U1A()
+    public RegexReplacer()
     {
     }
 

@@ -1,4 +1,4 @@
-// Written from their callers (the story readers c_HCB, c_GCB, c_NCB, c_OCB, c_PCB, c_QCB, c_RCB, c_SCB, c_TCB and 049's c_CCB): the iterators over a .doc story's text ranges, the readable TextRangeIterator and its subclasses under the names the obfuscated readers use.
+// Written from their callers (the story readers c_HCB, c_GCB, c_NCB, c_OCB, c_PCB, c_QCB, c_RCB, c_SCB, c_TCB and 049's HeaderTextBoxStoryIterator): the iterators over a .doc story's text ranges, the readable TextRangeIterator and its subclasses under the names the obfuscated readers use.
 using System;
 using ComponentPro.DF.DocumentModel.Word.Main;
 using ComponentPro.Word;
@@ -9,9 +9,9 @@ using ComponentPro.Word.Silverlight;
 /// piece boundaries. The readable TextRangeIterator under the names the readers use.
 /// </summary>
 [CLSCompliant(false)]
-internal abstract class c_DCB : TextRangeIterator
+internal abstract class StoryTextIterator : TextRangeIterator
 {
-    protected c_DCB(c_FCB document) : base(document)
+    protected StoryTextIterator(c_FCB document) : base(document)
     {
     }
 
@@ -50,9 +50,9 @@ internal abstract class c_DCB : TextRangeIterator
 
 /// <summary>The main story's iterator over sections: the readable SectionIterator.</summary>
 [CLSCompliant(false)]
-internal class c_WBB : SectionIterator
+internal class MainSectionIterator : SectionIterator
 {
-    internal c_WBB(c_FCB document) : base(document) { }
+    internal MainSectionIterator(c_FCB document) : base(document) { }
 
     internal int c_B77 { get { return SectionIndex; } }
     internal bool c_K77(long position) { return AdvanceSection(position); }
@@ -61,9 +61,9 @@ internal class c_WBB : SectionIterator
 
 /// <summary>The headers and footers story's iterator: the readable HeaderFooterIterator.</summary>
 [CLSCompliant(false)]
-internal class c_YBB : HeaderFooterIterator
+internal class HeaderFooterStoryIterator : HeaderFooterIterator
 {
-    internal c_YBB(c_FCB document) : base(document) { }
+    internal HeaderFooterStoryIterator(c_FCB document) : base(document) { }
 
     internal int c_B77 { get { return SectionIndex; } set { SectionIndex = value; } }
     internal bool c_D87(long position, c_PDB kind) { return TryContinueRange(position, kind); }
@@ -71,16 +71,16 @@ internal class c_YBB : HeaderFooterIterator
 
 /// <summary>The footnotes story's iterator.</summary>
 [CLSCompliant(false)]
-internal class c_XBB : FootnoteIterator { internal c_XBB(c_FCB document) : base(document) { } }
+internal class FootnoteStoryIterator : FootnoteIterator { internal FootnoteStoryIterator(c_FCB document) : base(document) { } }
 
 /// <summary>The comments story's iterator.</summary>
 [CLSCompliant(false)]
-internal class c_ZBB : CommentIterator { internal c_ZBB(c_FCB document) : base(document) { } }
+internal class CommentStoryIterator : CommentIterator { internal CommentStoryIterator(c_FCB document) : base(document) { } }
 
 /// <summary>The endnotes story's iterator.</summary>
 [CLSCompliant(false)]
-internal class c_ACB : EndnoteIterator { internal c_ACB(c_FCB document) : base(document) { } }
+internal class EndnoteStoryIterator : EndnoteIterator { internal EndnoteStoryIterator(c_FCB document) : base(document) { } }
 
-/// <summary>The text boxes story's iterator (049's c_CCB, the header text boxes, derives from it).</summary>
+/// <summary>The text boxes story's iterator (049's HeaderTextBoxStoryIterator, the header text boxes, derives from it).</summary>
 [CLSCompliant(false)]
-internal class c_BCB : TextBoxIterator { internal c_BCB(c_FCB document) : base(document) { } }
+internal class TextBoxStoryIterator : TextBoxIterator { internal TextBoxStoryIterator(c_FCB document) : base(document) { } }
