@@ -633,7 +633,7 @@ internal partial class c_JXA
             case TextWrappingStyle.Through:
                 c_VGR.WriteStartElement("wrapSquare",
                                         "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-                c_VGR.WriteAttributeString("wrapText", c_V5Y(picture.TextWrappingType));
+                c_VGR.WriteAttributeString("wrapText", GetWrapSide(picture.TextWrappingType));
                 c_VGR.WriteEndElement();
                 break;
             case TextWrappingStyle.TopAndBottom:
@@ -837,7 +837,7 @@ internal partial class c_JXA
     
     private string c_SZY(Picture picture, bool isOleObject, OleObject oleObject)
     {
-        string id = c_HSY();
+        string id = NextRelationshipId();
 
         INode ownerNode = null;
         // The owner is resolved from the OLE object's paragraph when isOleObject is set, otherwise

@@ -398,7 +398,7 @@ internal partial class c_JXA
                     // pair new ids with old ones.
                     if (xmlId != null)
                     {
-                        xmlId.Value = this.c_HSY();
+                        xmlId.Value = this.NextRelationshipId();
                         relationshipIds.Add(xmlId.Value);
                     }
                     if (xmlHref != null)
@@ -408,7 +408,7 @@ internal partial class c_JXA
                         // that is not recorded.
                         if (item.c_Y7X == xmlHref.Value)
                         {
-                            xmlHref.Value = this.c_HSY();
+                            xmlHref.Value = this.NextRelationshipId();
                             relationshipIds.Add(xmlHref.Value);
                         }
                         else
@@ -534,7 +534,7 @@ internal partial class c_JXA
                     // added to the list, so the list only counts values that were present.
                     if (reader.Value != null && reader.Value.Length > 0)
                     {
-                        string value = this.c_HSY();
+                        string value = this.NextRelationshipId();
                         writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, value);
                         relationshipIds.Add(value);
 
@@ -560,7 +560,7 @@ internal partial class c_JXA
                 case "embed":
                     if (reader.Value != null && reader.Value.Length > 0)
                     {
-                        string value = this.c_HSY();
+                        string value = this.NextRelationshipId();
                         writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, value);
                         relationshipIds.Add(value);
                     }
@@ -588,7 +588,7 @@ internal partial class c_JXA
                 case "cs":
                     if (reader.Value != null && reader.Value.Length > 0)
                     {
-                        string value = c_HSY();
+                        string value = NextRelationshipId();
                         writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, value);
                         relationshipIds.Add(value);
                     }
@@ -657,7 +657,7 @@ internal partial class c_JXA
 
             if (xmlAttribute != null)
             {
-                xmlAttribute.Value = this.c_HSY();
+                xmlAttribute.Value = this.NextRelationshipId();
                 relationshipIds.Add(xmlAttribute.Value);
             }
         }
@@ -781,7 +781,7 @@ internal partial class c_JXA
         }
         else
         {
-            text = this.c_HSY();
+            text = this.NextRelationshipId();
             this.c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
             if (oleObject.LinkType == OleLinkType.Embed)
             {

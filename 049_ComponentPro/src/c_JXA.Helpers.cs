@@ -32,7 +32,7 @@ internal partial class c_JXA
     /// <summary>
     /// Any style not listed here, including new enum members, is written as "decimal".
     /// </summary>
-    private string c_M8Y(PageNumberStyle style)
+    private string GetPageNumberFormat(PageNumberStyle style)
     {
         PageNumberStyle pageNumberStyle = style;
         switch (pageNumberStyle)

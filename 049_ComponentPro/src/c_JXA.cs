@@ -291,7 +291,7 @@ internal partial class c_JXA
 	/// <summary>
 	/// Leader types not listed here, including None, become "none".
 	/// </summary>
-	private string c_SGY(ComponentPro.Word.TabLeader leader)
+	private string GetTabLeaderValue(ComponentPro.Word.TabLeader leader)
 	{
 		switch (leader)
 		{
@@ -310,7 +310,7 @@ internal partial class c_JXA
 	/// <summary>
 	/// List tabs are written as "num". Unlisted justifications become "clear".
 	/// </summary>
-	private string c_GEZ(ComponentPro.Word.TabJustification justification)
+	private string GetTabJustificationValue(ComponentPro.Word.TabJustification justification)
 	{
 		switch (justification)
 		{
@@ -483,15 +483,15 @@ internal partial class c_JXA
 		}
 		return reader;
 	}
-	private void c_SFZ()
+	private void ResetRelationshipIds()
 	{
 		c_LMY = 0;
 	}
 	/// <summary>
-	/// Relationship ids are numbered from 1 after each reset through c_SFZ, giving "rId1", "rId2"
+	/// Relationship ids are numbered from 1 after each reset through ResetRelationshipIds, giving "rId1", "rId2"
 	/// and so on. Calls that share one relationships part must not reset the counter in between.
 	/// </summary>
-	private string c_HSY()
+	private string NextRelationshipId()
 	{
 		c_LMY++;
 		return string.Format("rId{0}", c_LMY);
@@ -510,7 +510,7 @@ internal partial class c_JXA
 	/// 2.5% and 7.5% both become pct5, 27.5% becomes pct25, and 17.5% becomes pct15. Unlisted
 	/// textures become "clear".
 	/// </summary>
-	private string c_LUY(ComponentPro.Word.TextureStyle texture)
+	private string GetShadingPatternValue(ComponentPro.Word.TextureStyle texture)
 	{
 		switch (texture)
 		{
@@ -675,7 +675,7 @@ internal partial class c_JXA
 				return "single";
 		}
 	}
-	private string c_UCZ(ComponentPro.Word.UnderlineStyle underline)
+	private string GetUnderlineValue(ComponentPro.Word.UnderlineStyle underline)
 	{
 		switch (underline)
 		{
@@ -807,7 +807,7 @@ internal partial class c_JXA
 	/// Writes RRGGBB in uppercase hex and drops alpha. For example, R=255, G=0, B=128 gives
 	/// "FF0080".
 	/// </summary>
-	private string c_SSY(System.Drawing.Color color)
+	private string ToHexColor(System.Drawing.Color color)
 	{
 		return color.R.ToString("X2") + color.G.ToString("X2") + color.B.ToString("X2");
 	}
@@ -881,7 +881,7 @@ internal partial class c_JXA
 	/// Number types not listed here, including any with no markup counterpart, are written as
 	/// "none".
 	/// </summary>
-	private string c_FAZ(ComponentPro.Word.ListLevel listLevel)
+	private string GetNumberFormatValue(ComponentPro.Word.ListLevel listLevel)
 	{
 		string format = string.Empty;
 		switch (listLevel.PatternType)

@@ -28,7 +28,7 @@ internal partial class c_JXA
                 }
                 else if (cellFormat.BackColor != Color.Empty)
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(cellFormat.BackColor));
+                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(cellFormat.BackColor));
                 }
                 if (cell.c_WUN.Name == "ffffff")
                 {
@@ -36,12 +36,12 @@ internal partial class c_JXA
                 }
                 else if (cell.c_WUN != Color.Empty)
                 {
-                    this.c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(cell.c_WUN));
+                    this.c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(cell.c_WUN));
                 }
 
                 // The pattern value is always written, even when the only thing that triggered the
                 // element is a non-direct blend mode.
-                string str = this.c_LUY(cell.c_AWX);
+                string str = this.GetShadingPatternValue(cell.c_AWX);
                 this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str);
 
                 this.c_VGR.WriteEndElement();
@@ -55,10 +55,10 @@ internal partial class c_JXA
                 }
                 else if (rowFormat.BackColor != Color.Empty)
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(rowFormat.BackColor));
+                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(rowFormat.BackColor));
                 }
 
-                string str2 = this.c_LUY(rowFormat.c_AWX);
+                string str2 = this.GetShadingPatternValue(rowFormat.c_AWX);
                 this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str2);
 
                 this.c_VGR.WriteEndElement();
@@ -72,11 +72,11 @@ internal partial class c_JXA
                 }
                 else if (tableFormat.BackColor != Color.Empty)
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(tableFormat.BackColor));
+                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(tableFormat.BackColor));
                 }
 
 
-                string str3 = this.c_LUY(tableFormat.c_AWX);
+                string str3 = this.GetShadingPatternValue(tableFormat.c_AWX);
                 this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str3);
 
                 this.c_VGR.WriteEndElement();
@@ -142,7 +142,7 @@ internal partial class c_JXA
             if (cell.GridSpan <= 1 && cell != null && cell.OwnerRow != null && cell.OwnerRow.c_APW != null 
                 && !cell.OwnerRow.c_APW.c_BVX.c_SWX)
             {
-                var span = c_QUY(cell);
+                var span = CalculateGridSpan(cell);
                 if (span > 1)
                 {
                     this.c_VGR.WriteStartElement("gridSpan", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -158,7 +158,7 @@ internal partial class c_JXA
         /// across the table grid. The result is also stored in c_VUY, so later cells in the same
         /// row start from the correct grid column.
         /// </summary>
-        private int c_QUY(ComponentPro.Word.TableCell cell)
+        private int CalculateGridSpan(ComponentPro.Word.TableCell cell)
         {
             var width = cell.Width;
             var index = cell.c_WMW();

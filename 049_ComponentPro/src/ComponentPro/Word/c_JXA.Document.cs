@@ -223,11 +223,11 @@ namespace ComponentPro.Word
             }
             else
             {
-                c_VGR.WriteAttributeString("fillcolor", "#" + c_SSY(format.FillColor));
+                c_VGR.WriteAttributeString("fillcolor", "#" + ToHexColor(format.FillColor));
             }
             if (format.LineColor != Color.Empty)
             {
-                c_VGR.WriteAttributeString("strokecolor", "#" + c_SSY(format.LineColor));
+                c_VGR.WriteAttributeString("strokecolor", "#" + ToHexColor(format.LineColor));
             }
             if (format.LineWidth > 0)
             {
@@ -382,7 +382,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// A comment's reference run. The comment takes the id its begin mark was given (c_KOY, by the comment's
-        /// id), else the next one; it is kept under that id in c_ATW, which the comments part (c_QPY) writes.
+        /// id), else the next one; it is kept under that id in c_ATW, which the comments part (SaveComments) writes.
         /// </summary>
         private void saveCommentReference(Comment comment)
         {
@@ -443,7 +443,7 @@ namespace ComponentPro.Word
                 }
                 HeaderFooterType type = headerFooter.c_RJA;
                 bool isHeader = type == HeaderFooterType.EvenHeader || type == HeaderFooterType.OddHeader || type == HeaderFooterType.FirstPageHeader;
-                string id = c_HSY();
+                string id = NextRelationshipId();
                 if (!c_YNY.ContainsKey(type))
                 {
                     c_YNY.Add(type, new Dictionary<string, HeaderFooter>());
@@ -500,7 +500,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
 
             c_VGR.WriteStartElement("pgNumType", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("fmt", WordprocessingNamespace, c_M8Y(pageSetup.PageNumberStyle));
+            c_VGR.WriteAttributeString("fmt", WordprocessingNamespace, GetPageNumberFormat(pageSetup.PageNumberStyle));
             if (pageSetup.RestartPageNumbering)
             {
                 c_VGR.WriteAttributeString("start", WordprocessingNamespace, pageSetup.PageStartingNumber.ToString(CultureInfo.InvariantCulture));

@@ -9,13 +9,13 @@ namespace ComponentPro.Word
     {
         // A field code's word for the type, between spaces (" PAGE "), as the field writers write the words they
         // know (" NEXT ", " ADVANCE ").
-        private string c_LZY(FieldType fieldType)
+        private string GetFieldCodeWord(FieldType fieldType)
         {
             return " " + c_S4A.c_AYW(fieldType) + " ";
         }
 
         // A field code's text-case switch (\* Upper, \* Lower, \* Caps, \* FirstCap), or nothing.
-        private string c_OZY(TextFormat textFormat)
+        private string GetTextCaseSwitch(TextFormat textFormat)
         {
             if (textFormat == TextFormat.None)
             {
@@ -86,7 +86,7 @@ namespace ComponentPro.Word
                 c_VGR.WriteAttributeString("type", wrap);
                 if (picture.TextWrappingType == TextWrappingType.Left || picture.TextWrappingType == TextWrappingType.Right)
                 {
-                    c_VGR.WriteAttributeString("side", c_V5Y(picture.TextWrappingType));
+                    c_VGR.WriteAttributeString("side", GetWrapSide(picture.TextWrappingType));
                 }
                 c_VGR.WriteEndElement();
             }
@@ -114,7 +114,7 @@ namespace ComponentPro.Word
         }
 
         // The side text wraps on (wp:wrapSquare's wrapText).
-        private string c_V5Y(TextWrappingType type)
+        private string GetWrapSide(TextWrappingType type)
         {
             switch (type)
             {

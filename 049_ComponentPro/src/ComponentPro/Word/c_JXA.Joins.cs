@@ -10,8 +10,8 @@ namespace ComponentPro.Word
     {
         // c_HPC's steps.
 
-        // The body of the main document part (c_EPY writes it after the background).
-        private void c_CQY()
+        // The body of the main document part (SaveMainDocument writes it after the background).
+        private void SaveBody()
         {
             saveBody();
         }
@@ -22,13 +22,13 @@ namespace ComponentPro.Word
         }
 
         // The word/_rels/document.xml.rels part: written after the body, headers and notes filled its maps.
-        private void c_VPY()
+        private void SaveDocumentRelations()
         {
             saveDocumentRels();
         }
 
         // The numbering part's relationships: the list levels' picture bullets (c_ROY).
-        private void c_OPY()
+        private void SaveNumberingRelations()
         {
             saveNumberingRelations();
         }

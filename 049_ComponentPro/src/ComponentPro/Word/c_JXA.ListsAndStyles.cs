@@ -21,7 +21,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.StartAt.ToString());
 			c_VGR.WriteEndElement();
 			c_VGR.WriteStartElement("numFmt", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_FAZ(level));
+			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetNumberFormatValue(level));
 			c_VGR.WriteEndElement();
 			// A lvlRestart value of "0" keeps this level from restarting its count when a higher
 			// level advances.
@@ -45,7 +45,7 @@ namespace ComponentPro.Word
 				c_VGR.WriteStartElement("isLgl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				c_VGR.WriteEndElement();
 			}
-			c_GAZ(level);
+			SaveLevelSuffix(level);
 			// The placeholder uses a 1-based level number, so level index 0 is written as "%1".
 			c_HAZ(level, levelIndex + 1);
 			// A positive value is a picture bullet id, assigned by c_TAZ. c_P9Y must therefore run
@@ -79,7 +79,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Any follow character other than Space or Tab is written as "nothing".
 		/// </summary>
-		private void c_GAZ(ListLevel level)
+		private void SaveLevelSuffix(ListLevel level)
 		{
 			string value = string.Empty;
 
@@ -159,7 +159,7 @@ namespace ComponentPro.Word
 			Picture picture = level.c_S2W;
 			// Registers the picture under a new relationship id and sets c_RMY, which marks that
 			// image parts must be saved. The same id is referenced by imagedata below.
-			string text = c_HSY();
+			string text = NextRelationshipId();
 			this.c_ROY.Add(text, picture);
 			this.c_RMY = true;
 			int num = c_T4Y();
@@ -209,8 +209,8 @@ namespace ComponentPro.Word
 			c_VGR.WriteAttributeString("xmlns", "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			c_VGR.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
 			c_VGR.WriteAttributeString("mc", "Ignorable", null, "w14");
-			c_WAZ();
-			c_XAZ();
+			SaveDocDefaults();
+			MakeStyleNamesUnique();
 			c_VGR.WriteEndElement();
 			c_VGR.Flush();
 			
@@ -224,7 +224,7 @@ namespace ComponentPro.Word
 		/// Later duplicates are renamed with a counter and marked custom. For example, three styles
 		/// named "Heading" become "Heading", "Heading_0" and "Heading_1".
 		/// </summary>
-		private void c_XAZ()
+		private void MakeStyleNamesUnique()
 		{
 			Dictionary<string, int> dictionary = new Dictionary<string, int>();
 			foreach (Style current in this.c_SKL.Styles)
@@ -454,7 +454,7 @@ namespace ComponentPro.Word
 		private void c_NBZ(TableStyleOverrideType conditionType, ConditionalTableStyle conditionalStyle)
 		{
 			c_VGR.WriteStartElement("w", "tblStylePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_OBZ(conditionType));
+			c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTableStyleOverrideTypeName(conditionType));
 			if (!conditionalStyle.c_VCY.c_LVX)
 			{
 				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -483,7 +483,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Unmapped condition types return an empty string, which produces an empty type attribute.
 		/// </summary>
-		private string c_OBZ(TableStyleOverrideType conditionType)
+		private string GetTableStyleOverrideTypeName(TableStyleOverrideType conditionType)
 		{
 			string result = "";
 			TableStyleOverrideType type = conditionType;
@@ -672,7 +672,7 @@ namespace ComponentPro.Word
 			if (format.c_VFX(6) || format.c_VFX(7) || format.c_VFX(8))
 			{
 				c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				string value = c_LUY(format.c_AWX);
+				string value = GetShadingPatternValue(format.c_AWX);
 				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
 				Color foreColor = format.c_WUN;
 				// A white color is written as "auto" rather than as hex. An empty color leaves the
@@ -683,7 +683,7 @@ namespace ComponentPro.Word
 				}
 				else if (format.c_WUN != Color.Empty)
 				{
-					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(format.c_WUN));
+					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_WUN));
 				}
 				Color backColor = format.c_AAL;
 				if (backColor.Name == "ffffff")
@@ -692,7 +692,7 @@ namespace ComponentPro.Word
 				}
 				else if (format.c_AAL != Color.Empty)
 				{
-					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(format.c_AAL));
+					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_AAL));
 				}
 				c_VGR.WriteEndElement();
 			}
@@ -705,7 +705,7 @@ namespace ComponentPro.Word
 			if (format.c_VFX(10) || format.c_VFX(11) || format.c_VFX(12))
 			{
 				c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				string value = c_LUY(format.c_AWX);
+				string value = GetShadingPatternValue(format.c_AWX);
 				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
 				Color foreColor = format.c_WUN;
 				if (foreColor.Name == "ffffff")
@@ -714,7 +714,7 @@ namespace ComponentPro.Word
 				}
 				else if (format.c_WUN != Color.Empty)
 				{
-					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(format.c_WUN));
+					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_WUN));
 				}
 				Color backColor = format.c_AAL;
 				if (backColor.Name == "ffffff")
@@ -723,7 +723,7 @@ namespace ComponentPro.Word
 				}
 				else if (format.c_AAL != Color.Empty)
 				{
-					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_SSY(format.c_AAL));
+					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_AAL));
 				}
 				c_VGR.WriteEndElement();
 			}

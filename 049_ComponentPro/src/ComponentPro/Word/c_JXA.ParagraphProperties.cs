@@ -130,9 +130,9 @@ namespace ComponentPro.Word
             {
                 Tab tab = tabs[i];
                 c_VGR.WriteStartElement("tab", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("val", WordprocessingNamespace, c_GEZ(tab.Justification));
+                c_VGR.WriteAttributeString("val", WordprocessingNamespace, GetTabJustificationValue(tab.Justification));
                 if (tab.TabLeader != TabLeader.NoLeader)
-                    c_VGR.WriteAttributeString("leader", WordprocessingNamespace, c_SGY(tab.TabLeader));
+                    c_VGR.WriteAttributeString("leader", WordprocessingNamespace, GetTabLeaderValue(tab.TabLeader));
                 c_VGR.WriteAttributeString("pos", WordprocessingNamespace, Twips(tab.Position));
                 c_VGR.WriteEndElement();
             }

@@ -23,7 +23,7 @@ namespace ComponentPro.Word
         /// generated compatibility settings and the document variables. It runs after the body, which sets the note
         /// flags.
         /// </summary>
-        private void c_GPY()
+        private void SaveSettings()
         {
             WordDocument document = c_SKL;
             MemoryStream stream = new MemoryStream();
@@ -152,7 +152,7 @@ namespace ComponentPro.Word
         /// The settings' relationships of the document read (word/_rels/settings.xml.rels: an attached template, a
         /// mail merge data source), copied as they are.
         /// </summary>
-        private void c_HPY()
+        private void SaveSettingsRelations()
         {
             c_TYA package = c_SKL.c_CTX;
             if (package == null)
@@ -177,7 +177,7 @@ namespace ComponentPro.Word
         /// list style, a numbering instance numId i+1 for abstract i, and the override instances c_FBZ gave ids to
         /// (c_QOY), each with its level overrides.
         /// </summary>
-        private void c_NPY()
+        private void SaveNumbering()
         {
             WordDocument document = c_SKL;
             if (document.ListStyles.Count == 0 && document.c_CAY.Count == 0)
@@ -255,7 +255,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// word/comments.xml: each comment the body referred to (c_ATW), with its author, initials and text.
         /// </summary>
-        private void c_QPY()
+        private void SaveComments()
         {
             MemoryStream stream = new MemoryStream();
             c_VGR = c_CMY(stream);
@@ -292,7 +292,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Opens the notes part's root (w:footnotes or w:endnotes) and writes its separator (id 0) and
-        /// continuation separator (id 1) notes; c_SPY closes the root.
+        /// continuation separator (id 1) notes; SaveNotes closes the root.
         /// </summary>
         private void c_Y0Y(string rootName, string itemName)
         {
@@ -361,7 +361,7 @@ namespace ComponentPro.Word
         /// _rels/.rels: the main document, the core and extended properties, and the custom properties when the
         /// document has them.
         /// </summary>
-        private void c_YPY()
+        private void SavePackageRelations()
         {
             MemoryStream stream = new MemoryStream();
             c_VGR = c_CMY(stream);
@@ -384,7 +384,7 @@ namespace ComponentPro.Word
         /// document, styles, settings, numbering, fonts, comments, notes, headers and footers (c_YNY), properties,
         /// charts (c_AOY), their drawings (c_UNY), ActiveX controls (c_ZNY).
         /// </summary>
-        private void c_ZPY()
+        private void SaveContentTypes()
         {
             MemoryStream stream = new MemoryStream();
             c_VGR = c_CMY(stream);
@@ -562,7 +562,7 @@ namespace ComponentPro.Word
         /// the Default Paragraph Font style's sizes; its default paragraph format; then the latent styles the
         /// reader kept (c_YBZ). As 048's twin c_VXA writes them.
         /// </summary>
-        private void c_WAZ()
+        private void SaveDocDefaults()
         {
             WordDocument document = c_SKL;
             c_VGR.WriteStartElement("docDefaults", WordprocessingNamespace);
@@ -616,7 +616,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The watermark in a header's paragraph: a text or a picture watermark.
         /// </summary>
-        private void c_OQY(Watermark watermark)
+        private void SaveWatermark(Watermark watermark)
         {
             if (watermark is TextWatermark)
             {

@@ -6,11 +6,11 @@ namespace ComponentPro.Word
 {
     internal partial class c_JXA
     {
-        // The next relationship id: the counter (c_HSY) every other relationship of the document's parts takes its
+        // The next relationship id: the counter (NextRelationshipId) every other relationship of the document's parts takes its
         // id from (pictures, hyperlinks, headers and footers), so the ids of document.xml.rels never meet.
         private string getNextRelationshipId()
         {
-            return c_HSY();
+            return NextRelationshipId();
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace ComponentPro.Word
         /// Writes the run's properties (w:rPr) the format itself sets (c_VFX; inherited values are left to the style
         /// and defaults they come from), in the schema's order: character style, fonts, the toggles (written off as
         /// well, where the format turns off what it would inherit), colour, spacing, position, size (in half points),
-        /// highlight (c_TCZ's name), underline (c_UCZ), shading, vertical alignment.
+        /// highlight (c_TCZ's name), underline (GetUnderlineValue), shading, vertical alignment.
         /// </summary>
         private void c_PTY(CharacterFormat format)
         {
@@ -52,7 +52,7 @@ namespace ComponentPro.Word
             WriteSetToggle(format, 52, "imprint", format.Engrave);
             WriteSetToggle(format, 53, "vanish", format.Hidden);
             if (format.c_VFX(1))
-                WriteValue("color", format.TextColor.IsEmpty ? "auto" : c_SSY(format.TextColor));
+                WriteValue("color", format.TextColor.IsEmpty ? "auto" : ToHexColor(format.TextColor));
             if (format.c_VFX(18))
                 WriteValue("spacing", ((int)Math.Round(format.CharacterSpacing * 20)).ToString(CultureInfo.InvariantCulture));
             if (format.c_VFX(11))
@@ -64,9 +64,9 @@ namespace ComponentPro.Word
             if (format.c_VFX(63) && !format.HighlightColor.IsEmpty)
                 WriteValue("highlight", c_TCZ(format.HighlightColor));
             if (format.c_VFX(7))
-                WriteValue("u", c_UCZ(format.UnderlineStyle));
+                WriteValue("u", GetUnderlineValue(format.UnderlineStyle));
             if (format.c_VFX(9) && !format.TextBackgroundColor.IsEmpty)
-                WriteValue("shd", null, c_SSY(format.TextBackgroundColor));
+                WriteValue("shd", null, ToHexColor(format.TextBackgroundColor));
             if (format.c_VFX(10))
             {
                 switch (format.SubSuperScript)

@@ -496,30 +496,30 @@ namespace ComponentPro.Word
 		internal void c_HPC(Stream stream, WordDocument document)
 		{
 			c_SKL = document;
-			c_EPY();
+			SaveMainDocument();
 			c_FPY();
-			c_GPY();
-			c_HPY();
+			SaveSettings();
+			SaveSettingsRelations();
 			c_JPY();
 			c_KPY();
-			c_MPY();
+			SaveFontTable();
 			if (c_SKL.CustomDocumentProperties != null && c_SKL.CustomDocumentProperties.Count > 0)
 			{
 				c_LPY();
 			}
-			c_NPY();
+			SaveNumbering();
 			// The picture parts are written only when the body referenced pictures.
 			if (c_ROY.Count > 0)
 			{
-				c_OPY();
+				SaveNumberingRelations();
 			}
-			c_PPY();
+			SaveHeadersFooters();
 			// Each group of header and footer pictures is written only when its flag was set
 			// during the body pass, and its relationship step only when it collected pictures or
 			// entries.
 			if (c_ALY)
 			{
-				c_QPY();
+				SaveComments();
 				if (c_BPY.Count > 0 || c_EOY.Count > 0)
 				{
 					saveCommentRelations();
@@ -527,7 +527,7 @@ namespace ComponentPro.Word
 			}
 			if (c_UOY)
 			{
-				c_SPY(true);
+				SaveNotes(true);
 				if (c_APY.Count > 0 || c_HOY.Count > 0)
 				{
 					saveEndnoteRelations();
@@ -535,13 +535,13 @@ namespace ComponentPro.Word
 			}
 			if (c_TOY)
 			{
-				c_SPY(false);
+				SaveNotes(false);
 				if (c_ZOY.Count > 0 || c_GOY.Count > 0)
 				{
 					saveFootnoteRelations();
 				}
 			}
-			c_VPY();
+			SaveDocumentRelations();
 			// Chart and control parts are copied from the source package only when the body
 			// recorded any, under the "word/charts/" and "word/activeX/" folders.
 			if (c_AOY.Count > 0)
@@ -552,8 +552,8 @@ namespace ComponentPro.Word
 			{
 				c_XPY(c_SKL.c_CTX);
 			}
-			c_YPY();
-			c_ZPY();
+			SavePackageRelations();
+			SaveContentTypes();
 			// The package goes to the caller's stream in one call after every part is queued. A
 			// failure in any earlier step leaves the stream untouched.
 			c_SVM.c_CBC(stream, false);
@@ -562,7 +562,7 @@ namespace ComponentPro.Word
 		/// Writes the font table only when the body collected font names. Every font gets charset
 		/// "02". Setting the flag first marks that a font table part exists.
 		/// </summary>
-		private void c_MPY()
+		private void SaveFontTable()
 		{
 			if (c_MLY == null)
 			{
@@ -593,7 +593,7 @@ namespace ComponentPro.Word
 		/// Writes the main document part. The background is written before the body, as the element
 		/// order requires.
 		/// </summary>
-		private void c_EPY()
+		private void SaveMainDocument()
 		{
 			MemoryStream memoryStream = new MemoryStream();
 			c_VGR = c_CMY(memoryStream);
@@ -614,7 +614,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteAttributeString("xmlns", "wps", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingShape");
 			c_VGR.WriteAttributeString("mc", "Ignorable", null, "w14 wp14");
 			c_BQY(c_SKL.Background);
-			c_CQY();
+			SaveBody();
 			c_VGR.WriteEndElement();
 			c_VGR.Flush();
 			c_SVM.c_WTM("word\\document.xml", memoryStream, false, FileAttributes.Archive);
@@ -623,21 +623,21 @@ namespace ComponentPro.Word
 		/// Each header and footer type is handled on its own. The order only sets the order in
 		/// which parts are queued.
 		/// </summary>
-		private void c_PPY()
+		private void SaveHeadersFooters()
 		{
-			c_DQY(HeaderFooterType.EvenFooter, c_SKL);
-			c_DQY(HeaderFooterType.EvenHeader, c_SKL);
-			c_DQY(HeaderFooterType.FirstPageFooter, c_SKL);
-			c_DQY(HeaderFooterType.FirstPageHeader, c_SKL);
-			c_DQY(HeaderFooterType.OddFooter, c_SKL);
-			c_DQY(HeaderFooterType.OddHeader, c_SKL);
+			SaveHeaderFooterParts(HeaderFooterType.EvenFooter, c_SKL);
+			SaveHeaderFooterParts(HeaderFooterType.EvenHeader, c_SKL);
+			SaveHeaderFooterParts(HeaderFooterType.FirstPageFooter, c_SKL);
+			SaveHeaderFooterParts(HeaderFooterType.FirstPageHeader, c_SKL);
+			SaveHeaderFooterParts(HeaderFooterType.OddFooter, c_SKL);
+			SaveHeaderFooterParts(HeaderFooterType.OddHeader, c_SKL);
 		}
 		/// <summary>
 		/// Writes one header or footer part for each relationship id filed under the given type.
 		/// The file number comes from the id with "rId" removed, so "rId7" gives "word\header7.xml"
 		/// and "word\_rels\header7.xml.rels".
 		/// </summary>
-		private void c_DQY(HeaderFooterType type, WordDocument document)
+		private void SaveHeaderFooterParts(HeaderFooterType type, WordDocument document)
 		{
 			// Nothing is written when the body registered no headers or footers, or none of this
 			// type.
@@ -665,14 +665,14 @@ namespace ComponentPro.Word
 				{
 					string partPath = "word\\header" + key.Replace("rId", "") + ".xml";
 					string relsPath = "word\\_rels\\header" + key.Replace("rId", "") + ".xml.rels";
-					c_KQY(headerFooter, key, partPath, relsPath);
+					SaveHeader(headerFooter, key, partPath, relsPath);
 					break;
 				}
 				default:
 				{
 					string partPath = "word\\footer" + key.Replace("rId", "") + ".xml";
 					string relsPath = "word\\_rels\\footer" + key.Replace("rId", "") + ".xml.rels";
-					c_MQY(headerFooter, key, partPath, relsPath);
+					SaveFooter(headerFooter, key, partPath, relsPath);
 					break;
 				}
 				}
@@ -683,7 +683,7 @@ namespace ComponentPro.Word
 		/// the watermark goes in a paragraph of its own, and for a picture watermark the picture is
 		/// recorded under this header's relationship id so the relationship file can point at it.
 		/// </summary>
-		private void c_KQY(HeaderFooter headerFooter, string relationId, string partPath, string relsPath)
+		private void SaveHeader(HeaderFooter headerFooter, string relationId, string partPath, string relsPath)
 		{
 			MemoryStream memoryStream = new MemoryStream();
 			c_VGR = c_CMY(memoryStream);
@@ -729,7 +729,7 @@ namespace ComponentPro.Word
 						{
 							if (headerFooter.c_MUW)
 							{
-								c_OQY(headerFooter.Document.Watermark);
+								SaveWatermark(headerFooter.Document.Watermark);
 							}
 						}
 					}
@@ -791,9 +791,9 @@ namespace ComponentPro.Word
 			c_SVM.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
 			// The relationship file is written after the part itself, so it reflects the pictures
 			// and other entries the content writing just registered.
-			c_VQY(relationId, relsPath);
+			SaveHeaderFooterRelations(relationId, relsPath);
 		}
-		private void c_MQY(HeaderFooter footer, string relationId, string partPath, string relsPath)
+		private void SaveFooter(HeaderFooter footer, string relationId, string partPath, string relsPath)
 		{
 			MemoryStream memoryStream = new MemoryStream();
 			c_VGR = c_CMY(memoryStream);
@@ -812,14 +812,14 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 			c_VGR.Flush();
 			c_SVM.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
-			c_VQY(relationId, relsPath);
+			SaveHeaderFooterRelations(relationId, relsPath);
 		}
 		/// <summary>
 		/// Writes the relationship file for one header or footer. It is written only when that part
 		/// has pictures or entries in the second string map. Entries in the other maps are written
 		/// only when one of those two is present, and are otherwise dropped with no file.
 		/// </summary>
-		private void c_VQY(string relationId, string relsPath)
+		private void SaveHeaderFooterRelations(string relationId, string relsPath)
 		{
 			bool flag = c_CPY.ContainsKey(relationId);
 			bool flag2 = c_JOY.ContainsKey(relationId);

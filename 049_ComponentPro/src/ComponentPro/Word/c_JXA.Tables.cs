@@ -123,9 +123,9 @@ namespace ComponentPro.Word
             if (format.BackColor != Color.Empty || format.c_AWX != TextureStyle.TextureNone)
             {
                 c_VGR.WriteStartElement("shd", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("val", WordprocessingNamespace, c_LUY(format.c_AWX));
+                c_VGR.WriteAttributeString("val", WordprocessingNamespace, GetShadingPatternValue(format.c_AWX));
                 c_VGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
-                c_VGR.WriteAttributeString("fill", WordprocessingNamespace, format.BackColor == Color.Empty ? "auto" : c_SSY(format.BackColor));
+                c_VGR.WriteAttributeString("fill", WordprocessingNamespace, format.BackColor == Color.Empty ? "auto" : ToHexColor(format.BackColor));
                 c_VGR.WriteEndElement();
             }
             c_VGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
@@ -170,7 +170,7 @@ namespace ComponentPro.Word
             c_VGR.WriteAttributeString("val", WordprocessingNamespace, c_NPQ(border.BorderType));
             c_VGR.WriteAttributeString("sz", WordprocessingNamespace, ((int)Math.Round(border.LineWidth * widthFactor)).ToString(CultureInfo.InvariantCulture));
             c_VGR.WriteAttributeString("space", WordprocessingNamespace, ((int)Math.Round(border.Space)).ToString(CultureInfo.InvariantCulture));
-            c_VGR.WriteAttributeString("color", WordprocessingNamespace, border.Color == Color.Empty ? "auto" : c_SSY(border.Color));
+            c_VGR.WriteAttributeString("color", WordprocessingNamespace, border.Color == Color.Empty ? "auto" : ToHexColor(border.Color));
             if (border.Shadow)
             {
                 c_VGR.WriteAttributeString("shadow", WordprocessingNamespace, "1");

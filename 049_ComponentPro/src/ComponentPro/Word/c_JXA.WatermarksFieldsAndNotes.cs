@@ -27,12 +27,12 @@ namespace ComponentPro.Word
             c_VGR.WriteAttributeString("type", "#_x0000_t136");
             c_VGR.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
 
-            string style = c_VYY(watermark);
+            string style = GetTextWatermarkStyle(watermark);
             c_VGR.WriteAttributeString("style", style);
 
             StringBuilder builder = new StringBuilder();
 
-            c_VGR.WriteAttributeString("fillcolor", "#" + c_SSY(watermark.Color));
+            c_VGR.WriteAttributeString("fillcolor", "#" + ToHexColor(watermark.Color));
             c_VGR.WriteAttributeString("stroked", "f");
 
             if (watermark.Semitransparent)
@@ -95,7 +95,7 @@ namespace ComponentPro.Word
             c_VGR.WriteAttributeString("type", "#_x0000_t75");
             c_VGR.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
 
-            string style = c_YYY(watermark);
+            string style = GetPictureWatermarkStyle(watermark);
             c_VGR.WriteAttributeString("style", style);
 
             c_VGR.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
@@ -103,7 +103,7 @@ namespace ComponentPro.Word
             // Every picture watermark in this writer shares one relationship id, which is created
             // the first time it is needed.
             if (c_ONY == string.Empty)
-                c_ONY = c_HSY();
+                c_ONY = NextRelationshipId();
             c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", c_ONY);
 
             if (watermark.Washout == true)
@@ -123,7 +123,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Create watermark tag attributes.
         /// </summary>
-        private string c_VYY(TextWatermark watermark)
+        private string GetTextWatermarkStyle(TextWatermark watermark)
         {
             StringBuilder builder = new StringBuilder();
             builder.Append("position:absolute;margin-left:0;margin-top:0;width:");
@@ -165,7 +165,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Create watermark tag attributes.
         /// </summary>
-        private string c_YYY(PictureWatermark watermark)
+        private string GetPictureWatermarkStyle(PictureWatermark watermark)
         {
             StringBuilder builder = new StringBuilder();
             builder.Append("position:absolute;margin-left:0;margin-top:0;width:");
@@ -276,9 +276,9 @@ namespace ComponentPro.Word
                             c_VGR.WriteString(c_JXW(field.c_KXW));
                     else
                     {
-                        string fieldName = c_LZY(field.FieldType);
+                        string fieldName = GetFieldCodeWord(field.FieldType);
                         c_VGR.WriteString(fieldName);
-                        string formatSwitch = c_OZY(field.TextFormat);
+                        string formatSwitch = GetTextCaseSwitch(field.TextFormat);
                         c_VGR.WriteString(formatSwitch);
 
                         // A value of a single space becomes c_KMY. A multi-word value is wrapped
@@ -373,7 +373,7 @@ namespace ComponentPro.Word
 
         private string c_UZY(string target, WordField field)
         {
-            string id = c_HSY();
+            string id = NextRelationshipId();
 
             if (field.OwnerParagraph.OwnerBody is HeaderFooter)
             {
@@ -593,13 +593,13 @@ namespace ComponentPro.Word
 
         private void c_K0Y(WordField field)
         {
-            string id = c_HSY();
+            string id = NextRelationshipId();
             string target = field.FieldValue.Replace(c_KMY, string.Empty);
             Node owner = field.OwnerParagraph.OwnerBody.Owner;
 
             target = target.Replace(" ", "%20");
             // A target starting with "_Toc" is written as w:anchor with the raw value, not an
-            // r:id. Its id is still drawn from c_HSY but is never registered.
+            // r:id. Its id is still drawn from NextRelationshipId but is never registered.
             bool isAnchor = target.StartsWith("_Toc");//link to a anchor in the doc.
 
             if (!target.Contains("http") && !target.Contains("www") && !target.Contains("mailto")
@@ -776,7 +776,7 @@ namespace ComponentPro.Word
         /// Writes endnote or footnote files.
         /// </summary>
         /// <param name="isEndnote">True to write the endnotes, false to write the footnotes</param>
-        private void c_SPY(bool isEndnote)
+        private void SaveNotes(bool isEndnote)
         {
             MemoryStream stream = new MemoryStream();
             string rootName = string.Empty;
