@@ -988,12 +988,12 @@ namespace ComponentPro.Word
         void SaveWord2010(string fileName)
         {
             c_JXA writer = new c_JXA();
-            writer.c_HPC(fileName, this);
+            writer.Save(fileName, this);
         }
         void SaveWord2010(Stream stream)
         {
             c_JXA writer = new c_JXA();
-            writer.c_HPC(stream, this);
+            writer.Save(stream, this);
         }
         /// <summary>
         /// Closing the StreamReader also closes the caller's stream.

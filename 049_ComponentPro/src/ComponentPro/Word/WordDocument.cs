@@ -1514,13 +1514,13 @@ namespace ComponentPro.Word
 		private void _WriteDocxByFilePath(string filePath)
 		{
 			c_JXA writer = new c_JXA();
-			writer.c_HPC( filePath, this );
+			writer.Save( filePath, this );
 		}
 		
 		private void _WriteDocxByStream(Stream stream)
 		{
 			c_JXA writer = new c_JXA();
-			writer.c_HPC( stream, this );
+			writer.Save( stream, this );
 		}
 		
         /// <summary>

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
 {
     internal partial class c_JXA
     {
-        // c_HPC's steps.
+        // Save's steps.
 
         // The body of the main document part (SaveMainDocument writes it after the background).
         private void SaveBody()

@@ -1,4 +1,4 @@
-// Written from their callers (c_HPC, the Word 2010 writer c_JXA's entry, and its style, header and note writers):
+// Written from their callers (Save, the Word 2010 writer c_JXA's entry, and its style, header and note writers):
 // the package parts no part of c_JXA writes: settings, the settings' relationships of the source package,
 // numbering, comments, the notes' separators and notes, the package relationships and the content types, and the
 // styles' defaults. The numbering, settings and comments parts follow 048's twin c_YXA (CreateNumberingStream,

@@ -480,10 +480,10 @@ namespace ComponentPro.Word
 		/// Opens the file with FileMode.Create, so an existing file is truncated. The stream is
 		/// closed only after a normal return, so it stays open if saving throws.
 		/// </summary>
-		internal void c_HPC(string path, WordDocument document)
+		internal void Save(string path, WordDocument document)
 		{
 			FileStream fileStream = new FileStream(path, FileMode.Create);
-			c_HPC(fileStream, document);
+			Save(fileStream, document);
 			fileStream.Close();
 		}
 		/// <summary>
@@ -493,7 +493,7 @@ namespace ComponentPro.Word
 		/// relationship files are built from them. Moving a step ahead of the one that fills its
 		/// collection leaves that part missing.
 		/// </summary>
-		internal void c_HPC(Stream stream, WordDocument document)
+		internal void Save(Stream stream, WordDocument document)
 		{
 			c_SKL = document;
 			SaveMainDocument();
