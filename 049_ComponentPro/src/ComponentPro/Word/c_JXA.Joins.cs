@@ -10,27 +10,9 @@ namespace ComponentPro.Word
     {
         // Save's steps.
 
-        // The body of the main document part (SaveMainDocument writes it after the background).
-        private void SaveBody()
-        {
-            saveBody();
-        }
-
         private void c_BQY(Background background)
         {
             saveBackground(background);
-        }
-
-        // The word/_rels/document.xml.rels part: written after the body, headers and notes filled its maps.
-        private void SaveDocumentRelations()
-        {
-            saveDocumentRels();
-        }
-
-        // The numbering part's relationships: the list levels' picture bullets (c_ROY).
-        private void SaveNumberingRelations()
-        {
-            saveNumberingRelations();
         }
 
         // The parts of a folder of the source package (charts, ActiveX controls) and the parts they name.

@@ -511,7 +511,7 @@ namespace ComponentPro.Word
 			// The picture parts are written only when the body referenced pictures.
 			if (c_ROY.Count > 0)
 			{
-				SaveNumberingRelations();
+				saveNumberingRelations();
 			}
 			SaveHeadersFooters();
 			// Each group of header and footer pictures is written only when its flag was set
@@ -541,7 +541,7 @@ namespace ComponentPro.Word
 					saveFootnoteRelations();
 				}
 			}
-			SaveDocumentRelations();
+			saveDocumentRels();
 			// Chart and control parts are copied from the source package only when the body
 			// recorded any, under the "word/charts/" and "word/activeX/" folders.
 			if (c_AOY.Count > 0)
@@ -614,7 +614,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteAttributeString("xmlns", "wps", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingShape");
 			c_VGR.WriteAttributeString("mc", "Ignorable", null, "w14 wp14");
 			c_BQY(c_SKL.Background);
-			SaveBody();
+			saveBody();
 			c_VGR.WriteEndElement();
 			c_VGR.Flush();
 			c_SVM.c_WTM("word\\document.xml", memoryStream, false, FileAttributes.Archive);
