@@ -244,7 +244,7 @@ internal class ShapeContainer : c_A8A
 		uint num = this.GetPropertyValue(propertyId);
 		if (num != 4294967295u)
 		{
-			result = DocColors.c_A43(num);
+			result = DocColors.FromColorRef(num);
 		}
 		return result;
 	}
@@ -1054,7 +1054,7 @@ internal class ShapeContainer : c_A8A
 			return;
 		}
 		c_J8A property = (c_J8A)properties[propertyId];
-		int num = (int)BinaryRecord.c_L65(property.c_GBC, mask, shift);
+		int num = (int)BinaryRecord.ExtractBits(property.c_GBC, mask, shift);
 		if (num != bitValue)
 		{
 			property.c_GBC = (uint)BinaryRecord.c_D7W((int)property.c_GBC, mask, shift, bitValue);

@@ -417,7 +417,7 @@ internal partial class c_EXA
 
         value = c_W0Z(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value != null) {
-            tableFormat.c_AWX = c_BWX(value);
+            tableFormat.c_AWX = ParseShadingPattern(value);
         }
     }
 #endif
@@ -451,7 +451,7 @@ internal partial class c_EXA
 
         value = c_W0Z(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         if (value != null) {
-            cellFormat.c_AWX = c_BWX(value);
+            cellFormat.c_AWX = ParseShadingPattern(value);
         }
     }
 #endif
@@ -690,7 +690,7 @@ internal partial class c_EXA
                     // The pattern is stored before the fill is checked, so a pattern with no fill
                     // attribute is still kept.
                     if (pattern != null) {
-                        format.c_AWX = c_BWX(pattern);
+                        format.c_AWX = ParseShadingPattern(pattern);
                     }
 
                     if (fill == null) {
@@ -766,7 +766,7 @@ internal partial class c_EXA
     /// </summary>
     private void RegisterUsedFont(ComponentPro.Word.CharacterFormat format)
     {
-        string fontName = format.c_VFX(68) ? format.c_YOO(68) : null;
+        string fontName = format.c_VFX(68) ? format.GetStringValue(68) : null;
         if (string.IsNullOrEmpty(fontName)) {
             return;
         }
@@ -1092,7 +1092,7 @@ internal partial class c_EXA
 
         // A zero toggle, which only occurs for list levels, is never stored.
         if (toggle != 0) {
-            formatBase.c_YEY(propertyKey, toggle);
+            formatBase.SetToggle(propertyKey, toggle);
         }
     }
 

@@ -430,7 +430,7 @@ internal partial class c_VXA
 					dictionary[name]++;
 					text = name + "_" + dictionary[name].ToString();
 				}
-				style.c_CE0(text);
+				style.Rename(text);
 				dictionary[name]++;
 			}
 			WriteStyle(style, document);

@@ -737,7 +737,7 @@ internal partial class c_YXA
 
                 // A key with no overrides still produces a num element that points only to its
                 // abstract index.
-                c_MZA formats = overrides.c_LPW(curKey);
+                c_MZA formats = overrides.FindOverrideStyle(curKey);
                 if (formats != null)
                 {
                     WriteLevelOverrides(formats);

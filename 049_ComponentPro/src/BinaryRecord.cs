@@ -259,7 +259,7 @@ internal abstract partial class BinaryRecord
     }
 
     // Returns the bits of value under mask, shifted right by shift.
-    internal static uint c_L65(uint value, int mask, int shift)
+    internal static uint ExtractBits(uint value, int mask, int shift)
     {
         return (value & (uint)mask) >> shift;
     }

@@ -24,7 +24,7 @@ internal class BorderRecord : ComponentPro.Win32.c_J6A
     /// <summary>The border's colour: the stored colour value, else the colour of the index.</summary>
     internal Color c_GZ3
     {
-        get { return color.IsEmpty ? DocColors.c_W33(c_JZ3) : color; }
+        get { return color.IsEmpty ? DocColors.GetIndexedColor(c_JZ3) : color; }
         set { color = value; }
     }
 
@@ -41,7 +41,7 @@ internal class BorderRecord : ComponentPro.Win32.c_J6A
         c_HZ3 = data[offset + 4];
         c_RYA = data[offset + 5];
         c_T33 = data[offset + 6];
-        c_JZ3 = (byte)DocColors.c_EZ3(c_GZ3);
+        c_JZ3 = (byte)DocColors.GetNearestColorIndex(c_GZ3);
     }
 
     /// <summary>Writes the eight-byte form.</summary>
@@ -70,7 +70,7 @@ internal class BorderSet
     /// <summary>The borders of the table sprm 0xD605 (six four-byte borders), empty ones where it is absent.</summary>
     internal BorderSet(SprmList properties) : this()
     {
-        byte[] data = properties == null ? null : properties.c_HC3(0xd605);
+        byte[] data = properties == null ? null : properties.GetOperand(0xd605);
         if (data == null) return;
         for (int i = 0; i < 6 && (i + 1) * 4 <= data.Length; i++) borders[i] = new BorderRecord(data, i * 4);
     }
@@ -105,8 +105,8 @@ internal class ShadingDescriptor
 
     internal ShadingDescriptor(short value)
     {
-        c_WUN = DocColors.c_W33((byte)(value & 0x1F));
-        c_AAL = DocColors.c_W33((byte)((value >> 5) & 0x1F));
+        c_WUN = DocColors.GetIndexedColor((byte)(value & 0x1F));
+        c_AAL = DocColors.GetIndexedColor((byte)((value >> 5) & 0x1F));
         c_LWR = (TextureStyle)((value >> 10) & 0x3F);
     }
 
@@ -120,7 +120,7 @@ internal class ShadingDescriptor
     /// <summary>The two-byte form.</summary>
     internal short c_CBC()
     {
-        return (short)((DocColors.c_EZ3(c_WUN) & 0x1F) | ((DocColors.c_EZ3(c_AAL) & 0x1F) << 5) | (((int)c_LWR & 0x3F) << 10));
+        return (short)((DocColors.GetNearestColorIndex(c_WUN) & 0x1F) | ((DocColors.GetNearestColorIndex(c_AAL) & 0x1F) << 5) | (((int)c_LWR & 0x3F) << 10));
     }
 
     /// <summary>The ten-byte form.</summary>
@@ -213,7 +213,7 @@ internal class TabStopChanges
         c_KZ3 = new TabStopDescriptor[count];
     }
 
-    internal TabStopChanges(SprmList properties, int sprmCode) : this(properties == null ? null : properties.c_HC3(sprmCode), sprmCode == 0xC615)
+    internal TabStopChanges(SprmList properties, int sprmCode) : this(properties == null ? null : properties.GetOperand(sprmCode), sprmCode == 0xC615)
     {
     }
 
@@ -270,13 +270,13 @@ internal static class DocColors
     };
 
     /// <summary>The colour of an index; an unknown index is automatic (empty).</summary>
-    internal static Color c_W33(byte ico)
+    internal static Color GetIndexedColor(byte ico)
     {
         return ico < indexed.Length ? indexed[ico] : Color.Empty;
     }
 
     /// <summary>The nearest indexed colour; 0 (automatic) for an empty one.</summary>
-    internal static int c_EZ3(Color color)
+    internal static int GetNearestColorIndex(Color color)
     {
         if (color.IsEmpty) return 0;
         int best = 1, distance = int.MaxValue;
@@ -291,18 +291,18 @@ internal static class DocColors
 
     internal static int c_BZ3(Color color)
     {
-        return c_EZ3(color);
+        return GetNearestColorIndex(color);
     }
 
     /// <summary>The nearest indexed colour of a colour value.</summary>
     internal static int c_BZ3(uint value)
     {
-        return c_EZ3(c_A43(value));
+        return GetNearestColorIndex(FromColorRef(value));
     }
 
     internal static int c_U33(Color color)
     {
-        return c_EZ3(color);
+        return GetNearestColorIndex(color);
     }
 
     /// <summary>The colour value of a colour.</summary>
@@ -318,7 +318,7 @@ internal static class DocColors
     }
 
     /// <summary>The colour of a colour value.</summary>
-    internal static Color c_A43(uint value)
+    internal static Color FromColorRef(uint value)
     {
         return Color.FromArgb((int)(value & 0xFF), (int)((value >> 8) & 0xFF), (int)((value >> 16) & 0xFF));
     }

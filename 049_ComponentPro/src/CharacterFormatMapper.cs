@@ -378,7 +378,7 @@ class CharacterFormatMapper
 					target.c_J42 = ((ushort)((float)(value)));
 					break;
 				case 63:
-					target.c_M42 = (byte)(DocColors.c_EZ3(((System.Drawing.Color)(value))));
+					target.c_M42 = (byte)(DocColors.GetNearestColorIndex(((System.Drawing.Color)(value))));
 					break;
 				case 67:
 					BorderRecord border = new BorderRecord();

@@ -13,7 +13,7 @@ internal class DocListStyles
     internal readonly Dictionary<int, string> c_B9W = new Dictionary<int, string>();
 
     /// <summary>Whether a list id was made for this list style.</summary>
-    internal bool c_D8W(string listStyleName)
+    internal bool HasListId(string listStyleName)
     {
         return c_TSW.ContainsValue(listStyleName);
     }
@@ -29,7 +29,7 @@ internal static class CommentIds
 
     /// <summary>The id a copy of a mark takes: a start mark draws a new id, above any seen so far; the end mark of
     /// the same comment then takes the id its start drew (or keeps its own when none was drawn).</summary>
-    internal static int c_L52(int index, bool start)
+    internal static int GetCopiedMarkId(int index, bool start)
     {
         if (index >= nextId)
             nextId = index + 1;

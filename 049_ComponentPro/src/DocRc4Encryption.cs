@@ -32,15 +32,15 @@ internal class DocRc4Encryption
         this.fib = fib;
     }
 
-    // The streams decrypted (c_CMC) or encrypted (c_AMC).
+    // The streams decrypted (Decrypt) or encrypted (Encrypt).
     internal MemoryStream c_C57 { get; private set; }
     internal MemoryStream c_D57 { get; private set; }
     internal MemoryStream c_ZCG { get; private set; }
 
     /// <summary>
-    /// Checks the password against the verifier of the table stream's header; when it fits, c_CMC decrypts with it.
+    /// Checks the password against the verifier of the table stream's header; when it fits, Decrypt decrypts with it.
     /// </summary>
-    internal bool c_UHN(string password)
+    internal bool CheckPassword(string password)
     {
         byte[] header = ReadAll(table);
         if (header.Length < HeaderLength || BitConverter.ToUInt16(header, 0) != 1 || BitConverter.ToUInt16(header, 2) != 1)
@@ -64,9 +64,9 @@ internal class DocRc4Encryption
         return true;
     }
 
-    // Decrypts the three streams with the key c_UHN accepted; the FIB, read while its part past the first 68 bytes
+    // Decrypts the three streams with the key CheckPassword accepted; the FIB, read while its part past the first 68 bytes
     // was still encrypted, is read again from the decrypted WordDocument stream.
-    internal void c_CMC()
+    internal void Decrypt()
     {
         if (keyBase == null)
             throw new InvalidOperationException("The password has not been verified");
@@ -81,7 +81,7 @@ internal class DocRc4Encryption
     /// Encrypts the three streams with the password: the writer left the first 52 bytes of the table stream free,
     /// and the header goes there.
     /// </summary>
-    internal void c_AMC(string password)
+    internal void Encrypt(string password)
     {
         byte[] salt = new byte[16];
         byte[] verifier = new byte[32];

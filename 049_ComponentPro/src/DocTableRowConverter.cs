@@ -205,7 +205,7 @@ internal static class DocTableRowConverter
                 // row are rewritten.
                 row = cell.OwnerRow;
                 for (int i = 0; i < descriptor.c_M33; i++)
-                    descriptor.c_N33(i, (short)(Math.Round(row.Cells[i].Width * 20)));
+                    descriptor.SetCellWidth(i, (short)(Math.Round(row.Cells[i].Width * 20)));
                 break;
         }
     }
@@ -225,7 +225,7 @@ internal static class DocTableRowConverter
             if (width > 1638f)
             {
                 gridPointer++;
-                descriptor.c_N33(i, (short)Math.Round(row.Cells[i].Width));
+                descriptor.SetCellWidth(i, (short)Math.Round(row.Cells[i].Width));
             }
             else if ((width == 0 || row.Cells[i].GridSpan > 1) && row.c_APW.c_QXA.Count != 0)
             {
@@ -250,12 +250,12 @@ internal static class DocTableRowConverter
                 // Moves the pointer by the span so the next cell starts at the correct grid
                 // column.
                 gridPointer += row.Cells[i].GridSpan;
-                descriptor.c_N33(i, w);
+                descriptor.SetCellWidth(i, w);
             }
             else
             {
                 gridPointer++;
-                descriptor.c_N33(i, (short)Math.Round(width * 20));
+                descriptor.SetCellWidth(i, (short)Math.Round(width * 20));
             }
         }
     }
@@ -284,7 +284,7 @@ internal static class DocTableRowConverter
         if (!border.c_LVX && border.BorderType != BorderStyle.None)
         {
             target.c_RYA = (byte)border.BorderType;
-            target.c_JZ3 = (byte)DocColors.c_EZ3(border.Color);
+            target.c_JZ3 = (byte)DocColors.GetNearestColorIndex(border.Color);
             target.c_GZ3 = border.Color;
             // Line width is stored in eighths of a point. Example: 1.5pt gives 12. The cast to
             // byte wraps for widths of 32pt or more.
@@ -336,7 +336,7 @@ internal static class DocTableRowConverter
             border.c_WWX = true;
         else if (source.c_V33 == false)
         {
-            System.Drawing.Color color = DocColors.c_W33(source.c_JZ3);
+            System.Drawing.Color color = DocColors.GetIndexedColor(source.c_JZ3);
             float lineWidth = source.c_HZ3 / 8.0f;
             BorderStyle borderType = (BorderStyle)source.c_RYA;
             bool shadow = source.c_PF1;
@@ -386,16 +386,16 @@ internal static class DocTableRowConverter
         // 0xFF000000 serves as the "no colour set" value, and such entries leave the border colour
         // unchanged.
         if (cell.c_Z33 != 0xFF000000)
-            borders.Bottom.Color = (DocColors.c_A43(cell.c_Z33));
+            borders.Bottom.Color = (DocColors.FromColorRef(cell.c_Z33));
 
         if (cell.c_B43 != 0xFF000000)
-            borders.Left.Color = (DocColors.c_A43(cell.c_B43));
+            borders.Left.Color = (DocColors.FromColorRef(cell.c_B43));
 
         if (cell.c_C43 != 0xFF000000)
-            borders.Top.Color = (DocColors.c_A43(cell.c_C43));
+            borders.Top.Color = (DocColors.FromColorRef(cell.c_C43));
 
         if (cell.c_D43 != 0xFF000000)
-            borders.Right.Color = (DocColors.c_A43(cell.c_D43));
+            borders.Right.Color = (DocColors.FromColorRef(cell.c_D43));
     }
 
     internal static void ExportCellBorders(CellDescriptor cell, BorderCollection borders)
@@ -517,7 +517,7 @@ internal static class DocTableRowConverter
             // writes it back. This preserves the other properties already in the list.
             prop.c_N43(sprms);
             prop.c_FDY = r;
-            prop.c_O43(sprms);
+            prop.WriteToSprms(sprms);
         }
     }
 
@@ -694,7 +694,7 @@ internal static class DocTableRowConverter
         // So need to set cell width to TAPX grid.
         
         for (int i = 0; i < row.Cells.Count && i < descriptor.c_M33; i++)
-            row.Cells[i].Width = descriptor.c_ZCT(i) / 20f;
+            row.Cells[i].Width = descriptor.GetCellWidth(i) / 20f;
     }
 
     public static void Import(TableRowProperties descriptor, TableRow row)

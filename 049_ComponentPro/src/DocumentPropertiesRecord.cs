@@ -100,7 +100,7 @@ internal class DocumentPropertiesRecord
     private int words, characters, pages;
 
     /// <summary>Takes the statistics of the document's built-in properties (words, characters, pages), written at their offsets of the base part.</summary>
-    internal void c_R5W(BuiltinDocumentProperties properties)
+    internal void SetStatistics(BuiltinDocumentProperties properties)
     {
         if (properties == null) return;
         words = properties.WordCount;
@@ -109,7 +109,7 @@ internal class DocumentPropertiesRecord
     }
 
     /// <summary>Sets the protection and its password.</summary>
-    internal void c_T81(ProtectionType type, string password)
+    internal void SetProtection(ProtectionType type, string password)
     {
         c_GJX = type;
         Password = password;

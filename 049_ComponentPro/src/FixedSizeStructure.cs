@@ -47,7 +47,7 @@ internal abstract class FixedSizeStructure
     }
 
     // Reads an Int64.
-    internal static long c_UHE(byte[] data, ref int offset)
+    internal static long ReadInt64(byte[] data, ref int offset)
     {
         long value = BitConverter.ToInt64(data, offset);
         offset += 8;
@@ -82,7 +82,7 @@ internal abstract class FixedSizeStructure
     }
 
     // Writes an Int64.
-    internal static void c_RKE(byte[] data, ref int offset, long value)
+    internal static void WriteInt64(byte[] data, ref int offset, long value)
     {
         c_B05(data, ref offset, BitConverter.GetBytes(value));
     }

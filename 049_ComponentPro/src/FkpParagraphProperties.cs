@@ -61,7 +61,7 @@ internal class FkpParagraphProperties : c_K5A
     }
 
     /// <summary>Writes the sprms alone (as the data stream holds a paragraph's huge property list).</summary>
-    internal void c_BQ6(Stream stream)
+    internal void WriteSprms(Stream stream)
     {
         WriteGrpprl(stream);
     }

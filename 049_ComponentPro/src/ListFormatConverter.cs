@@ -227,7 +227,7 @@ internal class ListFormatConverter {
         if (level.CharacterFormat.HasKey(2)) {
             // A font set on the level is stored as a font index, and both font index fields take
             // the same value.
-            ushort val16 = (ushort)levelData.c_PW2.c_MTW.c_J1W(level.CharacterFormat.FontName);
+            ushort val16 = (ushort)levelData.c_PW2.c_MTW.GetFontIndex(level.CharacterFormat.FontName);
             levelData.c_PW2.c_U73 = val16;
             levelData.c_PW2.c_V73 = val16;
         }

@@ -17,7 +17,7 @@ internal static class NativePropertyStorage
 }
 
 /// <summary>The document summary's property ids (PIDDSI: 5 lines, 6 paragraphs), as the ids BuiltinDocumentProperties
-/// .c_H9X takes (it stores id as BuiltInProperty, whose document summary values are 998 + the PIDDSI).</summary>
+/// .SetSummaryProperty takes (it stores id as BuiltInProperty, whose document summary values are 998 + the PIDDSI).</summary>
 internal static class DocumentSummaryPropertyIds
 {
     internal const SummaryInformationPropertyId D = (SummaryInformationPropertyId)(998 + 5);

@@ -48,7 +48,7 @@ internal abstract class NoteTables
     }
 
     // Whether the reference at this position is auto-numbered (its entry is not 0).
-    internal bool c_XS7(int position)
+    internal bool IsAutoNumbered(int position)
     {
         int index = c_SA7.IndexOf(position);
         return index >= 0 && index < c_KC7.Count && c_KC7[index] != 0;

@@ -22,7 +22,7 @@ class ParagraphFormatMapper
 		// earlier border written into the same target from leaking through.
 		if (!border.c_LVX)
 		{
-			target.c_JZ3 = (byte)(DocColors.c_EZ3(border.Color));
+			target.c_JZ3 = (byte)(DocColors.GetNearestColorIndex(border.Color));
 			target.c_GZ3 = border.Color;
 			target.c_RYA = (byte)((int)border.BorderType);
 			// The byte casts cap the range. A width of 12.75 points gives 255, and anything larger

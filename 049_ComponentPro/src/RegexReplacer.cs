@@ -56,7 +56,7 @@ internal class RegexReplacer
 
                 // Get the 1st range contains the 1st char of match.
                 TextRange oldRange;
-                int oldStart = TextSearchHelper.c_Z84(paragraph, matchIndex + 1, out oldRange);
+                int oldStart = TextSearchHelper.FindTextRange(paragraph, matchIndex + 1, out oldRange);
 
                 int oldRangeCursor = oldRange.c_DCX + oldRange.c_EH2;
                 oldRange.c_YWW = false;
@@ -137,7 +137,7 @@ internal class RegexReplacer
     }
 
     /// <summary>
-    /// Selections after the first are handled last-to-first. Each is run through c_UG2, and its
+    /// Selections after the first are handled last-to-first. Each is run through CutSelectedText, and its
     /// paragraph goes to c_BLW if it is left empty. Only selection 0 receives the replacement, as
     /// one range.
     /// </summary>
@@ -152,7 +152,7 @@ internal class RegexReplacer
         for (int i = end; i > 0; i--)
         {
             selection = selections[i];
-            selection.c_UG2();
+            selection.CutSelectedText();
             this.CleanupParagraph(selection);
         }
         selection = selections[0];
@@ -161,7 +161,7 @@ internal class RegexReplacer
     }
 
     /// <summary>
-    /// The value c_UG2 returns for selection 0 is the position where the replacement is inserted in
+    /// The value CutSelectedText returns for selection 0 is the position where the replacement is inserted in
     /// that paragraph.
     /// </summary>
     internal void c_OA2(TextSelection[] selections, TextSelection replacement)
@@ -173,11 +173,11 @@ internal class RegexReplacer
         for (int i = end; i >= 0; i--)
         {
             selection = selections[i];
-            int start = selection.c_UG2();
+            int start = selection.CutSelectedText();
             if (i == 0)
             {
                 Paragraph ownerPara = selection.c_VEZ as Paragraph;
-                replacement.c_HLC(ownerPara, start, false, null);
+                replacement.InsertSelectedCopies(ownerPara, start, false, null);
             }
             else
                 this.CleanupParagraph(selection);
@@ -185,7 +185,7 @@ internal class RegexReplacer
     }
 
     /// <summary>
-    /// Pastes the part into the owning body at the paragraph's index, at the position c_UG2
+    /// Pastes the part into the owning body at the paragraph's index, at the position CutSelectedText
     /// returned for selection 0.
     /// </summary>
     internal void c_OA2(TextSelection[] selections, ComponentPro.Word.TextBodyPart replacement)
@@ -197,7 +197,7 @@ internal class RegexReplacer
         for (int i = end; i >= 0; i--)
         {
             selection = selections[i];
-            int start = selection.c_UG2();
+            int start = selection.CutSelectedText();
             if (i == 0)
             {
                 Paragraph ownerPara = selection.c_VEZ as Paragraph;
@@ -235,7 +235,7 @@ internal class RegexReplacer
                 if (cursor == end)
                     isEqual = true;
             }
-            paragraph.Items.c_SPW(i);
+            paragraph.Items.RemoveItemAt(i);
             if (isEqual)
             {
                 range = i < paragraph.Items.Count ? paragraph[i] as TextRange : null;

@@ -64,7 +64,7 @@ internal partial class SprmList : BinaryRecord, IEnumerable
     }
 
     // The operand as a signed 16-bit value, or the default when the sprm is absent.
-    internal short c_DC3(int sprmCode, short defaultValue)
+    internal short GetInt16(int sprmCode, short defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
         return sprm == null ? defaultValue : sprm.c_X8W;
@@ -157,21 +157,21 @@ internal partial class SprmList : BinaryRecord, IEnumerable
     }
 
     // The operand as an unsigned 16-bit value, or the default when the sprm is absent.
-    internal ushort c_TU5(int sprmCode, ushort defaultValue)
+    internal ushort GetUInt16(int sprmCode, ushort defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
         return sprm == null ? defaultValue : sprm.c_VY3;
     }
 
     // The operand as a toggle, or the default when the sprm is absent.
-    internal bool c_AC3(int sprmCode, bool defaultValue)
+    internal bool GetToggle(int sprmCode, bool defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
         return sprm == null ? defaultValue : sprm.c_O72;
     }
 
     // The operand as a byte, or the default when the sprm is absent.
-    internal byte c_BQG(int sprmCode, byte defaultValue)
+    internal byte GetByte(int sprmCode, byte defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
         return sprm == null ? defaultValue : sprm.c_FU2;
@@ -210,7 +210,7 @@ internal partial class SprmList : BinaryRecord, IEnumerable
     }
 
     // The operand bytes of the sprm, or null when it is absent.
-    internal byte[] c_HC3(int sprmCode)
+    internal byte[] GetOperand(int sprmCode)
     {
         c_Y5A sprm = this[sprmCode];
         return sprm == null ? null : sprm.c_JT2;

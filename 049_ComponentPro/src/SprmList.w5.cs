@@ -23,20 +23,20 @@ internal partial class SprmList
     }
 
     // The operand as a 32-bit value, or the default when the sprm is absent.
-    internal int c_R7K(int sprmCode, int defaultValue)
+    internal int GetInt32(int sprmCode, int defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
         return sprm == null ? defaultValue : sprm.c_CDN;
     }
 
     // The table row properties (TAP) the sprms hold.
-    internal TableRowProperties c_KO6()
+    internal TableRowProperties GetTableRowProperties()
     {
         return new TableRowProperties(this);
     }
 
     // Writes the table row properties into the sprms.
-    internal void c_MO6(TableRowProperties value)
+    internal void SetTableRowProperties(TableRowProperties value)
     {
         if (value != null) value.c_CBC(this);
     }

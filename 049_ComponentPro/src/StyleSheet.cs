@@ -26,7 +26,7 @@ internal class StyleSheet
     /// <summary>A style sheet for writing: the first font is the default Times New Roman.</summary>
     internal StyleSheet(bool forWriting) : this()
     {
-        if (forWriting) c_J1W("Times New Roman");
+        if (forWriting) GetFontIndex("Times New Roman");
     }
 
     /// <summary>The count of style slots.</summary>
@@ -69,7 +69,7 @@ internal class StyleSheet
     }
 
     /// <summary>A new style with the name, appended.</summary>
-    internal StyleSheetStyle c_E4W(string name, bool characterStyle)
+    internal StyleSheetStyle AddStyle(string name, bool characterStyle)
     {
         StyleSheetStyle style = new StyleSheetStyle(this, name);
         style.c_CGX = characterStyle;
@@ -78,7 +78,7 @@ internal class StyleSheet
     }
 
     /// <summary>A new style with the name, in the slot.</summary>
-    internal StyleSheetStyle c_UG8(int index, string name)
+    internal StyleSheetStyle AddStyleAt(int index, string name)
     {
         StyleSheetStyle style = new StyleSheetStyle(this, name);
         c_C4W(index, style);
@@ -86,13 +86,13 @@ internal class StyleSheet
     }
 
     /// <summary>Appends an empty slot.</summary>
-    internal void c_WG8()
+    internal void AddEmptySlot()
     {
         styles.Add(StyleSheetStyle.c_WOE);
     }
 
     /// <summary>The index of the font, added when the list lacks it.</summary>
-    internal int c_J1W(string fontName)
+    internal int GetFontIndex(string fontName)
     {
         if (fontName == null) return 0;
         int index = c_QCX.IndexOf(fontName);
@@ -108,27 +108,27 @@ internal class StyleSheet
     internal int c_MJ8 = 0;
 
     /// <summary>Keeps a font of the file's font table: its name, and its alternative name where it has one.</summary>
-    internal void c_NG8(c_T4A font)
+    internal void AddFont(c_T4A font)
     {
         if (font == null || font.c_VUN == null) return;
         if (!string.IsNullOrEmpty(font.c_KJ6)) c_LTW[font.c_VUN] = font.c_KJ6;
     }
 
     /// <summary>Drops the fonts kept so far.</summary>
-    internal void c_OG8()
+    internal void ClearFonts()
     {
         c_QCX.Clear();
     }
 
     /// <summary>Takes the font names in the order of the file's font table, so indexes read from runs name them.</summary>
-    internal void c_PG8(string[] fontNames)
+    internal void SetFontNames(string[] fontNames)
     {
         c_QCX.Clear();
         c_QCX.AddRange(fontNames);
     }
 
     /// <summary>The name of the font at the index, or null.</summary>
-    internal string c_K1W(int index)
+    internal string GetFontName(int index)
     {
         return index >= 0 && index < c_QCX.Count ? c_QCX[index] : null;
     }
@@ -238,15 +238,15 @@ internal class c_G4A : c_J4A
     private string Font(int sprmCode)
     {
         c_Y5A sprm = c_NY2[sprmCode];
-        return sprm == null || c_MTW == null ? null : c_MTW.c_K1W(sprm.c_VY3);
+        return sprm == null || c_MTW == null ? null : c_MTW.GetFontName(sprm.c_VY3);
     }
 
     private void Font(int sprmCode, string name)
     {
-        if (c_MTW != null) c_NY2.c_TMG(sprmCode, (ushort)c_MTW.c_J1W(name));
+        if (c_MTW != null) c_NY2.c_TMG(sprmCode, (ushort)c_MTW.GetFontIndex(name));
     }
 
-    private short Short(int sprmCode, short defaultValue) { return (short)c_NY2.c_TU5(sprmCode, (ushort)defaultValue); }
+    private short Short(int sprmCode, short defaultValue) { return (short)c_NY2.GetUInt16(sprmCode, (ushort)defaultValue); }
     private void SetShort(int sprmCode, short value) { c_NY2.c_TMG(sprmCode, (ushort)value); }
 
     internal string c_VUN { get { return Font(0x4A4F); } set { Font(0x4A4F, value); } }
@@ -255,26 +255,26 @@ internal class c_G4A : c_J4A
     internal string c_E5W { get { return Font(0x4A51); } set { Font(0x4A51, value); } }
     internal string c_VCX { get { return Font(0x4A5E); } set { Font(0x4A5E, value); } }
 
-    internal bool c_V32 { get { return c_NY2.c_AC3(0x0858, false); } set { c_NY2.c_TMG(0x0858, value); } }
-    internal bool c_W32 { get { return c_NY2.c_AC3(0x0854, false); } set { c_NY2.c_TMG(0x0854, value); } }
-    internal bool c_OEX { get { return c_NY2.c_AC3(0x083C, false); } set { c_NY2.c_TMG(0x083C, value); } }
-    internal bool c_X32 { get { return c_NY2.c_AC3(0x083B, false); } set { c_NY2.c_TMG(0x083B, value); } }
-    internal bool c_Y32 { get { return c_NY2.c_AC3(0x083A, false); } set { c_NY2.c_TMG(0x083A, value); } }
-    internal bool c_OF1 { get { return c_NY2.c_AC3(0x085A, false); } set { c_NY2.c_TMG(0x085A, value); } }
-    internal bool c_Z32 { get { return c_NY2.c_AC3(0x085C, false); } set { c_NY2.c_TMG(0x085C, value); } }
-    internal bool c_A42 { get { return c_NY2.c_AC3(0x085D, false); } set { c_NY2.c_TMG(0x085D, value); } }
-    internal bool c_YX2 { get { return c_NY2.c_AC3(0x0875, false); } set { c_NY2.c_TMG(0x0875, value); } }
-    internal bool c_O3W { get { return c_NY2.c_AC3(0x0800, false); } set { c_NY2.c_TMG(0x0800, value); } }
-    internal bool c_P3W { get { return c_NY2.c_AC3(0x0801, false); } set { c_NY2.c_TMG(0x0801, value); } }
-    internal bool c_ZEY { get { return c_NY2.c_AC3(0x0802, false); } set { c_NY2.c_TMG(0x0802, value); } }
-    internal bool c_D42 { get { return c_NY2.c_AC3(0x0856, false); } set { c_NY2.c_TMG(0x0856, value); } }
-    internal bool c_VXW { get { return c_NY2.c_AC3(0x080A, false); } set { c_NY2.c_TMG(0x080A, value); } }
+    internal bool c_V32 { get { return c_NY2.GetToggle(0x0858, false); } set { c_NY2.c_TMG(0x0858, value); } }
+    internal bool c_W32 { get { return c_NY2.GetToggle(0x0854, false); } set { c_NY2.c_TMG(0x0854, value); } }
+    internal bool c_OEX { get { return c_NY2.GetToggle(0x083C, false); } set { c_NY2.c_TMG(0x083C, value); } }
+    internal bool c_X32 { get { return c_NY2.GetToggle(0x083B, false); } set { c_NY2.c_TMG(0x083B, value); } }
+    internal bool c_Y32 { get { return c_NY2.GetToggle(0x083A, false); } set { c_NY2.c_TMG(0x083A, value); } }
+    internal bool c_OF1 { get { return c_NY2.GetToggle(0x085A, false); } set { c_NY2.c_TMG(0x085A, value); } }
+    internal bool c_Z32 { get { return c_NY2.GetToggle(0x085C, false); } set { c_NY2.c_TMG(0x085C, value); } }
+    internal bool c_A42 { get { return c_NY2.GetToggle(0x085D, false); } set { c_NY2.c_TMG(0x085D, value); } }
+    internal bool c_YX2 { get { return c_NY2.GetToggle(0x0875, false); } set { c_NY2.c_TMG(0x0875, value); } }
+    internal bool c_O3W { get { return c_NY2.GetToggle(0x0800, false); } set { c_NY2.c_TMG(0x0800, value); } }
+    internal bool c_P3W { get { return c_NY2.GetToggle(0x0801, false); } set { c_NY2.c_TMG(0x0801, value); } }
+    internal bool c_ZEY { get { return c_NY2.GetToggle(0x0802, false); } set { c_NY2.c_TMG(0x0802, value); } }
+    internal bool c_D42 { get { return c_NY2.GetToggle(0x0856, false); } set { c_NY2.c_TMG(0x0856, value); } }
+    internal bool c_VXW { get { return c_NY2.GetToggle(0x080A, false); } set { c_NY2.c_TMG(0x080A, value); } }
     /// <summary>The run's mark has data in the data stream (sprmCFData: a form field's data), over c_J4A's stand-in.</summary>
-    internal new bool c_ZJV { get { return c_NY2.c_AC3(0x0806, false); } set { c_NY2.c_TMG(0x0806, value); } }
+    internal new bool c_ZJV { get { return c_NY2.GetToggle(0x0806, false); } set { c_NY2.c_TMG(0x0806, value); } }
     /// <summary>The run's character is a special one (sprmCFSpec: field marks, pictures, note references), over c_J4A's stand-in.</summary>
-    internal new bool c_DY2 { get { return c_NY2.c_AC3(0x0855, false); } set { c_NY2.c_TMG(0x0855, value); } }
-    internal bool c_ZY2 { get { return c_NY2.c_AC3(0x0882, false); } set { c_NY2.c_TMG(0x0882, value); } }
-    internal bool c_H42 { get { return c_NY2.c_AC3(0x2A53, false); } set { c_NY2.c_TMG(0x2A53, value); } }
+    internal new bool c_DY2 { get { return c_NY2.GetToggle(0x0855, false); } set { c_NY2.c_TMG(0x0855, value); } }
+    internal bool c_ZY2 { get { return c_NY2.GetToggle(0x0882, false); } set { c_NY2.c_TMG(0x0882, value); } }
+    internal bool c_H42 { get { return c_NY2.GetToggle(0x2A53, false); } set { c_NY2.c_TMG(0x2A53, value); } }
 
     /// <summary>The position of the picture's data (sprmCPicLocation).</summary>
     internal int c_UXW
@@ -293,16 +293,16 @@ internal class c_G4A : c_J4A
     /// <summary>The font size in points (sprmCHps, half-points).</summary>
     internal float c_JRH
     {
-        get { return c_NY2.c_TU5(0x4A43, 20) / 2f; }
+        get { return c_NY2.GetUInt16(0x4A43, 20) / 2f; }
         set { c_NY2.c_TMG(0x4A43, (ushort)Math.Round(value * 2)); }
     }
 
-    internal byte c_LS0 { get { return c_NY2.c_BQG(0x2A48, 0); } set { c_NY2.c_TMG(0x2A48, value); } }
-    internal byte c_M42 { get { return c_NY2.c_BQG(0x2A0C, 0); } set { c_NY2.c_TMG(0x2A0C, value); } }
-    internal byte c_Q42 { get { return c_NY2.c_BQG(0x286F, 0); } set { c_NY2.c_TMG(0x286F, value); } }
+    internal byte c_LS0 { get { return c_NY2.GetByte(0x2A48, 0); } set { c_NY2.c_TMG(0x2A48, value); } }
+    internal byte c_M42 { get { return c_NY2.GetByte(0x2A0C, 0); } set { c_NY2.c_TMG(0x2A0C, value); } }
+    internal byte c_Q42 { get { return c_NY2.GetByte(0x286F, 0); } set { c_NY2.c_TMG(0x286F, value); } }
     internal short c_FCC { get { return Short(0x4845, 0); } set { SetShort(0x4845, value); } }
     internal short c_MK2 { get { return Short(0x8840, 0); } set { SetShort(0x8840, value); } }
-    internal ushort c_J42 { get { return c_NY2.c_TU5(0x4A61, 20); } set { c_NY2.c_TMG(0x4A61, value); } }
+    internal ushort c_J42 { get { return c_NY2.GetUInt16(0x4A61, 20); } set { c_NY2.c_TMG(0x4A61, value); } }
     internal short c_O42 { get { return Short(0x486D, 32767); } set { SetShort(0x486D, value); } }
     internal short c_P42 { get { return Short(0x486E, 32767); } set { SetShort(0x486E, value); } }
     internal short c_AY2 { get { return Short(0x4873, 32767); } set { SetShort(0x4873, value); } }
@@ -310,8 +310,8 @@ internal class c_G4A : c_J4A
 
     internal short c_KGH { get { return Short(0x484B, 0); } set { SetShort(0x484B, value); } }
     internal short c_CY2 { get { return Short(0x4852, 100); } set { SetShort(0x4852, value); } }
-    internal bool c_MEY { get { return c_NY2.c_AC3(0x0811, false); } set { c_NY2.c_TMG(0x0811, value); } }
-    internal bool c_C42 { get { return c_NY2.c_AC3(0x0818, false); } set { c_NY2.c_TMG(0x0818, value); } }
+    internal bool c_MEY { get { return c_NY2.GetToggle(0x0811, false); } set { c_NY2.c_TMG(0x0811, value); } }
+    internal bool c_C42 { get { return c_NY2.GetToggle(0x0818, false); } set { c_NY2.c_TMG(0x0818, value); } }
 
     internal int c_T2W
     {
@@ -324,7 +324,7 @@ internal class c_G4A : c_J4A
     {
         get
         {
-            byte[] data = c_NY2.c_HC3(0x6A09);
+            byte[] data = c_NY2.GetOperand(0x6A09);
             if (data == null || data.Length < 4) return null;
             return new SymbolCharacter { c_H1W = BitConverter.ToInt16(data, 0), c_XKO = (byte)BitConverter.ToUInt16(data, 2) };
         }
@@ -343,7 +343,7 @@ internal class c_G4A : c_J4A
         get
         {
             ShadingDescriptor shading = new ShadingDescriptor();
-            byte[] data = c_NY2.c_HC3(0xCA71);
+            byte[] data = c_NY2.GetOperand(0xCA71);
             if (data != null && data.Length >= 10) shading.c_DV5(data, data.Length - 10);
             return shading;
         }
@@ -353,7 +353,7 @@ internal class c_G4A : c_J4A
     /// <summary>The run's border (sprmCBrc80).</summary>
     internal BorderRecord c_O7M
     {
-        get { byte[] data = c_NY2.c_HC3(0x6865); return data == null || data.Length < 4 ? null : new BorderRecord(data, 0); }
+        get { byte[] data = c_NY2.GetOperand(0x6865); return data == null || data.Length < 4 ? null : new BorderRecord(data, 0); }
         set
         {
             byte[] data = new byte[4];

@@ -62,14 +62,14 @@ internal class TableRowProperties
     }
 
     /// <summary>Sets the width of cell i (its right boundary moves, and those after it with it).</summary>
-    internal void c_N33(int index, short width)
+    internal void SetCellWidth(int index, short width)
     {
-        int delta = width - c_ZCT(index);
+        int delta = width - GetCellWidth(index);
         for (int i = index + 1; i < boundaries.Length; i++) boundaries[i] = (short)(boundaries[i] + delta);
     }
 
     /// <summary>The width of cell i.</summary>
-    internal short c_ZCT(int index)
+    internal short GetCellWidth(int index)
     {
         return (short)(boundaries[index + 1] - boundaries[index]);
     }
@@ -95,7 +95,7 @@ internal class TableRowProperties
     internal void c_N43(SprmList sprms)
     {
         if (sprms == null) return;
-        byte[] table = sprms.c_HC3(0xD608);
+        byte[] table = sprms.GetOperand(0xD608);
         if (table != null && table.Length > 0)
         {
             // The operand may come with its two-byte length first.
@@ -107,11 +107,11 @@ internal class TableRowProperties
             for (int i = 0; i < count; i++, position += CellDescriptor.Size)
                 if (position + CellDescriptor.Size <= table.Length) cells[i] = new CellDescriptor(table, position);
         }
-        c_FDY = (short)sprms.c_TU5(0x9601, (ushort)c_FDY);
-        c_BSH = (short)sprms.c_TU5(0x9407, (ushort)c_BSH);
-        c_YUY = sprms.c_AC3(0x3404, c_YUY);
-        c_OF1 = sprms.c_TU5(0x560B, (ushort)(c_OF1 ? 1 : 0)) != 0;
-        c_GWX = sprms.c_AC3(0x3615, c_GWX);
+        c_FDY = (short)sprms.GetUInt16(0x9601, (ushort)c_FDY);
+        c_BSH = (short)sprms.GetUInt16(0x9407, (ushort)c_BSH);
+        c_YUY = sprms.GetToggle(0x3404, c_YUY);
+        c_OF1 = sprms.GetUInt16(0x560B, (ushort)(c_OF1 ? 1 : 0)) != 0;
+        c_GWX = sprms.GetToggle(0x3615, c_GWX);
         c_NC3(sprms);
         c_MC3(sprms);
     }
@@ -120,13 +120,13 @@ internal class TableRowProperties
     internal void c_NC3(SprmList sprms)
     {
         if (sprms == null) return;
-        c_RD1 = (short)sprms.c_TU5(0x940E, (ushort)c_RD1);
-        c_QD1 = (short)sprms.c_TU5(0x940F, (ushort)c_QD1);
-        c_U43 = (short)sprms.c_TU5(0x9410, (ushort)c_U43);
-        c_S43 = (short)sprms.c_TU5(0x9411, (ushort)c_S43);
-        c_V43 = (short)sprms.c_TU5(0x941E, (ushort)c_V43);
-        c_T43 = (short)sprms.c_TU5(0x941F, (ushort)c_T43);
-        byte pc = sprms.c_BQG(0x360D, (byte)(((int)c_Z43 << 4) | ((int)c_Y43 << 6)));
+        c_RD1 = (short)sprms.GetUInt16(0x940E, (ushort)c_RD1);
+        c_QD1 = (short)sprms.GetUInt16(0x940F, (ushort)c_QD1);
+        c_U43 = (short)sprms.GetUInt16(0x9410, (ushort)c_U43);
+        c_S43 = (short)sprms.GetUInt16(0x9411, (ushort)c_S43);
+        c_V43 = (short)sprms.GetUInt16(0x941E, (ushort)c_V43);
+        c_T43 = (short)sprms.GetUInt16(0x941F, (ushort)c_T43);
+        byte pc = sprms.GetByte(0x360D, (byte)(((int)c_Z43 << 4) | ((int)c_Y43 << 6)));
         c_Z43 = (RelativeVerticalPosition)((pc >> 4) & 3);
         c_Y43 = (RelativeHorizontalPosition)((pc >> 6) & 3);
     }
@@ -150,7 +150,7 @@ internal class TableRowProperties
     }
 
     /// <summary>Writes the row properties into the sprms.</summary>
-    internal void c_O43(SprmList sprms)
+    internal void WriteToSprms(SprmList sprms)
     {
         c_CBC(sprms);
     }

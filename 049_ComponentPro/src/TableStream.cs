@@ -439,16 +439,16 @@ using System.Collections.Generic;
 		Styles = result;
 		ushort[] defaultFonts = new ushort[3];
 		if(defaultAsciiFont != null) {
-			defaultFonts[0] = (ushort)source.c_J1W(defaultAsciiFont);
+			defaultFonts[0] = (ushort)source.GetFontIndex(defaultAsciiFont);
 		}
 		if(defaultEastAsianFont != null) {
-			defaultFonts[1] = (ushort)source.c_J1W(defaultEastAsianFont);
+			defaultFonts[1] = (ushort)source.GetFontIndex(defaultEastAsianFont);
 		}
 		if(defaultOtherFont != null) {
-			defaultFonts[2] = (ushort)source.c_J1W(defaultOtherFont);
+			defaultFonts[2] = (ushort)source.GetFontIndex(defaultOtherFont);
 		}
 		if(defaultComplexFont != null) {
-			StyleSheetInfo.c_H06 = (ushort)source.c_J1W(defaultComplexFont);
+			StyleSheetInfo.c_H06 = (ushort)source.GetFontIndex(defaultComplexFont);
 		}
 		StyleSheetInfo.c_G06 = defaultFonts;
 		BuildFontTable(source);

@@ -109,7 +109,7 @@ internal class TextBoxFormatConverter {
 
         // This call runs before the shape properties below. FillColor at 124 depends on the fill
         // effect type, so that type has to be set first.
-        format.c_OE3(shape, format.Document);
+        format.TakeShapeFill(shape, format.Document);
 
         // Each numbered property returns uint.MaxValue when the shape does not have it. An absent
         // property leaves the field at its current value.
@@ -138,12 +138,12 @@ internal class TextBoxFormatConverter {
         // is not replaced by a plain color.
         if (val != uint.MaxValue && format.FillEfects.Type == ComponentPro.Word.BackgroundType.NoBackground)
         {
-            format.FillColor = DocColors.c_A43(val);
+            format.FillColor = DocColors.FromColorRef(val);
         }
         val = shape.c_R6W(448);
         if (val != uint.MaxValue)
         {
-            format.LineColor = DocColors.c_A43(val);
+            format.LineColor = DocColors.FromColorRef(val);
         }
         // This check has no uint.MaxValue guard. An absent property (all bits set) has the 0x10
         // bit set and counts as filled. When the bit is clear, the fill color is removed even if

@@ -13,7 +13,7 @@ internal class TextSearchHelper
     /// The pattern that finds the text as it stands (its regular expression characters escaped), as a whole
     /// word only where asked, ignoring case unless asked not to.
     /// </summary>
-    internal static Regex c_H1U(string text, bool caseSensitive, bool wholeWord)
+    internal static Regex CreateSearchPattern(string text, bool caseSensitive, bool wholeWord)
     {
         string pattern = Regex.Escape(text ?? string.Empty);
         if (wholeWord)
@@ -27,7 +27,7 @@ internal class TextSearchHelper
     /// The index of the paragraph's text range that holds the character at the position (counted from 1, so a
     /// range ending just before it is not taken), with the range; -1 and null where no range holds it.
     /// </summary>
-    internal static int c_Z84(Paragraph paragraph, int position, out TextRange range)
+    internal static int FindTextRange(Paragraph paragraph, int position, out TextRange range)
     {
         for (int i = 0; i < paragraph.Items.Count; i++)
         {

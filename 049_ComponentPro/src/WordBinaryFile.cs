@@ -105,7 +105,7 @@ internal class WordBinaryFile : IDisposable
     }
 
     /// <summary>Puts the streams in place of the current ones (after decryption or encryption).</summary>
-    internal void c_WB8(MemoryStream document, MemoryStream table, MemoryStream data)
+    internal void ReplaceStreams(MemoryStream document, MemoryStream table, MemoryStream data)
     {
         c_D57 = document;
         c_C57 = table;
@@ -114,19 +114,19 @@ internal class WordBinaryFile : IDisposable
     }
 
     /// <summary>Reads the summary information stream.</summary>
-    internal void c_UB8()
+    internal void ReadSummaryInformation()
     {
         if (c_UA8 == null && file != null) c_UA8 = ReadStream(SummaryStreamName);
     }
 
     /// <summary>Reads the document summary information stream.</summary>
-    internal void c_VB8()
+    internal void ReadDocumentSummaryInformation()
     {
         if (c_VA8 == null && file != null) c_VA8 = ReadStream(DocumentSummaryStreamName);
     }
 
     /// <summary>Writes the compound file with all its streams to the output.</summary>
-    internal void c_YB8()
+    internal void SaveFile()
     {
         if (!writing) return;
         if (writer != null) writer.Flush();
@@ -151,7 +151,7 @@ internal class WordBinaryFile : IDisposable
     }
 
     /// <summary>Puts the OLE object held as a compound document in the container into the document's object pool, as storage "_" and the id.</summary>
-    internal static void c_GG2(Stream container, int storageId, WordDocument document)
+    internal static void AddObjectToPool(Stream container, int storageId, WordDocument document)
     {
         container.Position = 0;
         using (c_BVA source = new c_BVA(container))
@@ -169,7 +169,7 @@ internal class WordBinaryFile : IDisposable
     }
 
     /// <summary>Copies the object stored as "_" and the id in the source pool into the target pool; bytes is the target pool written anew.</summary>
-    internal static void c_O81(MemoryStream sourcePool, int objectId, MemoryStream targetPool, out byte[] bytes)
+    internal static void CopyPoolObject(MemoryStream sourcePool, int objectId, MemoryStream targetPool, out byte[] bytes)
     {
         string name = "_" + objectId;
         using (c_BVA source = new c_BVA(sourcePool))
@@ -188,7 +188,7 @@ internal class WordBinaryFile : IDisposable
     }
 
     /// <summary>Closes the file.</summary>
-    internal void c_BC8()
+    internal void Close()
     {
         Dispose();
     }

@@ -737,7 +737,7 @@ internal class WordChunkWriter
         ComponentPro.Word.Break wordBreak = null;
 
         if (breakType == ComponentPro.Word.BreakType.LineBreak)
-            wordBreak = CurrentParagraph.c_XCX(reader.c_KBX);
+            wordBreak = CurrentParagraph.AppendReadLineBreak(reader.c_KBX);
         else
             wordBreak = CurrentParagraph.AppendBreak(breakType);
 
@@ -805,7 +805,7 @@ internal class WordChunkWriter
         if (pictureShape.c_T0W != null)
         {
 
-            ComponentPro.Word.Picture picture = CurrentParagraph.c_JDX(pictureShape.c_T0W, pictureShape.c_KDX, pictureShape.c_MDX);
+            ComponentPro.Word.Picture picture = CurrentParagraph.AppendImagePicture(pictureShape.c_T0W, pictureShape.c_KDX, pictureShape.c_MDX);
 
 
             // Shape geometry arrives in units of 1/20 or 1/15 of a pixel, depending on c_MDX. For
@@ -936,7 +936,7 @@ internal class WordChunkWriter
         if (ActiveField is ComponentPro.Word.MergeField)
         {
             fieldProperties = reader.c_EEX(ActiveField.FieldType);
-            c_E0A.c_FEX((ActiveField as ComponentPro.Word.FormField), fieldProperties);
+            c_E0A.ReadFormFieldData((ActiveField as ComponentPro.Word.FormField), fieldProperties);
             return;
         }
 
@@ -944,7 +944,7 @@ internal class WordChunkWriter
         if (ActiveField is FormField && reader.c_G4A.c_ZJV == true)
         {
             fieldProperties = reader.c_EEX(ActiveField.FieldType);
-            c_E0A.c_FEX((ActiveField as ComponentPro.Word.FormField), fieldProperties);
+            c_E0A.ReadFormFieldData((ActiveField as ComponentPro.Word.FormField), fieldProperties);
             return;
         }
 
@@ -987,7 +987,7 @@ internal class WordChunkWriter
             }
             else
             {
-                picture = CurrentParagraph.c_JDX(fieldShape.c_T0W, fieldShape.c_KDX, fieldShape.c_MDX);
+                picture = CurrentParagraph.AppendImagePicture(fieldShape.c_T0W, fieldShape.c_KDX, fieldShape.c_MDX);
             }
             // Same divisor rule as for picture shapes. The scale values arrive as tenths, so 1000
             // becomes 100.
@@ -1037,7 +1037,7 @@ internal class WordChunkWriter
         {
             (ActiveField as ComponentPro.Word.ControlField).c_W1W = reader.c_G4A.c_UXW;
         }
-        ComponentPro.Word.FieldMark fieldMark = CurrentParagraph.c_YEX(ComponentPro.Word.ParagraphItemType.FieldMark) as ComponentPro.Word.FieldMark;
+        ComponentPro.Word.FieldMark fieldMark = CurrentParagraph.AppendItemOfType(ComponentPro.Word.ParagraphItemType.FieldMark) as ComponentPro.Word.FieldMark;
         fieldMark.Type = ComponentPro.Word.FieldMarkType.FieldSeparator;
         c_YZA.c_MEX(reader, fieldMark.c_FLW);
     }
@@ -1067,7 +1067,7 @@ internal class WordChunkWriter
             // A TOC entry field gets no end mark.
             if (ActiveField.FieldType != ComponentPro.Word.FieldType.FieldTOCEntry)
             {
-                ComponentPro.Word.FieldMark fieldMark = CurrentParagraph.c_YEX(ComponentPro.Word.ParagraphItemType.FieldMark) as ComponentPro.Word.FieldMark;
+                ComponentPro.Word.FieldMark fieldMark = CurrentParagraph.AppendItemOfType(ComponentPro.Word.ParagraphItemType.FieldMark) as ComponentPro.Word.FieldMark;
                 fieldMark.Type = ComponentPro.Word.FieldMarkType.FieldEnd;
                 c_YZA.c_MEX(reader, fieldMark.c_FLW);
             }
@@ -1101,7 +1101,7 @@ internal class WordChunkWriter
         {
             if (formFieldProperties != null)
             {
-                c_E0A.c_FEX((currentField as ComponentPro.Word.FormField), formFieldProperties);
+                c_E0A.ReadFormFieldData((currentField as ComponentPro.Word.FormField), formFieldProperties);
                 if ((currentField as ComponentPro.Word.FormField).Name == null)
                 {
                     return;
@@ -1283,7 +1283,7 @@ internal class WordChunkWriter
         string originalFieldCode = fieldCode;
         fieldCode = fieldCode.Trim();
 
-        ComponentPro.Word.FieldType fieldType = c_S4A.c_JVQ(fieldCode);
+        ComponentPro.Word.FieldType fieldType = c_S4A.GetFieldType(fieldCode);
         switch (fieldType)
         {
             case ComponentPro.Word.FieldType.FieldMergeField:

@@ -190,12 +190,12 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
             if (sign)
             {
                 DocRc4Encryption signer = new DocRc4Encryption(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.c_V07);
-                signer.c_AMC(signatureInfo);
-                c_LE8.c_WB8(signer.c_D57, signer.c_C57, signer.c_ZCG);
+                signer.Encrypt(signatureInfo);
+                c_LE8.ReplaceStreams(signer.c_D57, signer.c_C57, signer.c_ZCG);
             }
         }
 
-        c_LE8.c_YB8();
+        c_LE8.SaveFile();
     }
 
     public void c_C2W(ComponentPro.Word.CommentFormat comment)
@@ -237,7 +237,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
             this.c_G4A.c_E1W = footnote.c_RJX;
             SymbolCharacter symbol = new SymbolCharacter();
             symbol.c_XKO = footnote.SymbolCode;
-            symbol.c_H1W = (short)c_MTW.c_J1W(footnote.c_RJX);
+            symbol.c_H1W = (short)c_MTW.GetFontIndex(footnote.c_RJX);
             this.c_G4A.c_VAL = symbol;
             c_EVW(c_QDB.T);
         }

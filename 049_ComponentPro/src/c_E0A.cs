@@ -7,7 +7,7 @@ internal static class c_E0A
 {
     /// <summary>Reads the data into the field: name, help and status texts, macros, and what its kind holds (a text
     /// field's kind, default text and length, a check box's states and size, a drop-down's items and choice).</summary>
-    internal static void c_FEX(FormField field, c_V4A data)
+    internal static void ReadFormFieldData(FormField field, c_V4A data)
     {
         if (field == null || data == null)
             return;
@@ -44,8 +44,8 @@ internal static class c_E0A
         }
     }
 
-    /// <summary>Writes the field into the data, the other way round from c_FEX.</summary>
-    internal static void c_ZXW(c_V4A data, FormField field)
+    /// <summary>Writes the field into the data, the other way round from ReadFormFieldData.</summary>
+    internal static void WriteFormFieldData(c_V4A data, FormField field)
     {
         if (field == null || data == null)
             return;
@@ -85,7 +85,7 @@ internal static class c_E0A
 
     /// <summary>The text a regular text field shows for text under its format: "hello world" is "HELLO WORLD"
     /// upper case, "Hello world" first capital, "Hello World" title case.</summary>
-    internal static string c_M1Y(TextFormat format, string text)
+    internal static string ApplyTextFormat(TextFormat format, string text)
     {
         if (string.IsNullOrEmpty(text))
             return text;

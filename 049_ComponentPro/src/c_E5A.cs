@@ -33,7 +33,7 @@ internal class c_E5A
     }
 
     /// <summary>The current paragraph continues the list added before under the list format's style name.</summary>
-    internal void c_E8W(c_X4A list, ListFormat listFormat, StyleSheet styles)
+    internal void ContinueList(c_X4A list, ListFormat listFormat, StyleSheet styles)
     {
         short index;
         if (listFormat.CustomStyleName == null || !c_M8W.TryGetValue(listFormat.CustomStyleName, out index))
@@ -69,7 +69,7 @@ namespace ComponentPro.Word
         internal void c_JEC(c_MZA overrides) { Add(overrides); }
 
         /// <summary>The override style with the name, or null.</summary>
-        internal c_MZA c_LPW(string name)
+        internal c_MZA FindOverrideStyle(string name)
         {
             foreach (c_MZA item in this)
                 if (item.Name == name) return item;

@@ -241,39 +241,39 @@ internal partial class c_EXA {
 			if (reader.NodeType == System.Xml.XmlNodeType.Element) {
 				switch (reader.LocalName) {
 				case "category" :
-					properties.Category = c_G9X (reader);
+					properties.Category = ReadElementText (reader);
 					break;
 				case "created" :
 					// Dates are parsed with the current culture rules, so a value the culture
 					// cannot read throws.
-					properties.CreateDate = System.DateTime.Parse (c_G9X (reader));
+					properties.CreateDate = System.DateTime.Parse (ReadElementText (reader));
 					break;
 				case "creator" :
-					properties.Author = c_G9X (reader);
+					properties.Author = ReadElementText (reader);
 					break;
 				case "description" :
-					properties.Comments = c_G9X (reader);
+					properties.Comments = ReadElementText (reader);
 					break;
 				case "keywords" :
-					properties.Keywords = c_G9X (reader);
+					properties.Keywords = ReadElementText (reader);
 					break;
 				case "lastModifiedBy" :
-					properties.LastAuthor = c_G9X (reader);
+					properties.LastAuthor = ReadElementText (reader);
 					break;
 				case "lastPrinted" :
-					properties.LastPrinted = System.DateTime.Parse (c_G9X (reader));
+					properties.LastPrinted = System.DateTime.Parse (ReadElementText (reader));
 					break;
 				case "modified" :
-					properties.LastSaveDate = System.DateTime.Parse (c_G9X (reader));
+					properties.LastSaveDate = System.DateTime.Parse (ReadElementText (reader));
 					break;
 				case "subject" :
-					properties.Subject = c_G9X (reader);
+					properties.Subject = ReadElementText (reader);
 					break;
 				case "title" :
-					properties.Title = c_G9X (reader);
+					properties.Title = ReadElementText (reader);
 					break;
 				case "revision" :
-					properties.RevisionNumber = c_G9X (reader);
+					properties.RevisionNumber = ReadElementText (reader);
 					break;
 				default :
 					reader.Skip ();
@@ -305,48 +305,48 @@ internal partial class c_EXA {
 				string value = null;
 				switch (reader.LocalName) {
 				case "Template" :
-					properties.Template = c_G9X (reader);
+					properties.Template = ReadElementText (reader);
 					break;
 				case "TotalTime" :
 					// Commas are removed before parsing, so "1,234" is read as 1234 minutes; the
 					// minutes are rounded to a whole number.
-					value = c_G9X (reader).Replace (",", string.Empty);
+					value = ReadElementText (reader).Replace (",", string.Empty);
 					properties.TotalEditingTime = System.TimeSpan.FromMinutes (System.Math.Round ((double)System.Xml.XmlConvert.ToSingle (value)));
 					break;
 				case "Pages" :
-					value = c_G9X (reader);
+					value = ReadElementText (reader);
 					// Counts are parsed with the invariant culture and plain integer style; a
 					// non-numeric value throws.
-					properties.c_H9X (SummaryInformationPropertyId.N, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					properties.SetSummaryProperty (SummaryInformationPropertyId.N, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Words" :
-					value = c_G9X (reader);
-					properties.c_H9X (SummaryInformationPropertyId.O, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					value = ReadElementText (reader);
+					properties.SetSummaryProperty (SummaryInformationPropertyId.O, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Characters" :
-					value = c_G9X (reader);
-					properties.c_H9X (SummaryInformationPropertyId.P, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					value = ReadElementText (reader);
+					properties.SetSummaryProperty (SummaryInformationPropertyId.P, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Application" :
-					properties.ApplicationName = c_G9X (reader);
+					properties.ApplicationName = ReadElementText (reader);
 					break;
 				case "DocSecurity" :
-					value = c_G9X (reader);
+					value = ReadElementText (reader);
 					properties.DocSecurity = int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case "Lines" :
-					value = c_G9X (reader);
-					properties.c_H9X (DocumentSummaryPropertyIds.D, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					value = ReadElementText (reader);
+					properties.SetSummaryProperty (DocumentSummaryPropertyIds.D, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Paragraphs" :
-					value = c_G9X (reader);
-					properties.c_H9X (DocumentSummaryPropertyIds.E, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
+					value = ReadElementText (reader);
+					properties.SetSummaryProperty (DocumentSummaryPropertyIds.E, int.Parse (value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "Company" :
-					properties.Company = c_G9X (reader);
+					properties.Company = ReadElementText (reader);
 					break;
 				case "Manager" :
-					properties.Manager = c_G9X (reader);
+					properties.Manager = ReadElementText (reader);
 					break;
 				default :
 					reader.Skip ();
@@ -562,7 +562,7 @@ internal partial class c_EXA {
 			c_PSX.Add (numId, overrideStyle.Name);
 			c_U7Q.c_CAY.c_JEC (overrideStyle);
 		} else {
-			overrideStyle = c_U7Q.c_CAY.c_LPW (c_PSX[numId]);
+			overrideStyle = c_U7Q.c_CAY.FindOverrideStyle (c_PSX[numId]);
 		}
 		string levelText = reader.GetAttribute ("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		ComponentPro.Word.OverrideLevelFormat levelFormat = new ComponentPro.Word.OverrideLevelFormat (c_U7Q);

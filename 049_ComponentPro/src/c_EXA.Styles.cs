@@ -385,13 +385,13 @@ internal partial class c_EXA
                             ReadConditionalFormatting(reader, style);
                             break;
                         case "semiHidden":
-                            style.c_L4W = c_T0X(reader);
+                            style.c_L4W = ReadToggle(reader);
                             break;
                         case "unhideWhenUsed":
-                            style.c_N4W = c_T0X(reader);
+                            style.c_N4W = ReadToggle(reader);
                             break;
                         case "qFormat":
-                            style.c_M4W = c_T0X(reader);
+                            style.c_M4W = ReadToggle(reader);
                             break;
                         case "link":
                             string linkName = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -746,8 +746,8 @@ internal partial class c_EXA
                             format.c_DDY = long.Parse(colBandSize, NumberStyles.Integer, CultureInfo.InvariantCulture);
                             break;
                         case "tblCellSpacing":
-                            float spacing = this.c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                            // float.MaxValue from c_PWX marks a missing or unreadable value, and
+                            float spacing = this.ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            // float.MaxValue from ReadTwipsAsPoints marks a missing or unreadable value, and
                             // the current setting is kept in that case.
                             if (spacing != float.MaxValue)
                             {
@@ -803,16 +803,16 @@ internal partial class c_EXA
                     switch (reader.LocalName)
                     {
                         case "hidden":
-                            format.c_KDY = c_T0X(reader);
+                            format.c_KDY = ReadToggle(reader);
                             break;
                         case "tblHeader":
-                            format.c_MDY = c_T0X(reader);
+                            format.c_MDY = ReadToggle(reader);
                             break;
                         case "cantSplit":
-                            format.c_LDY = c_T0X(reader);
+                            format.c_LDY = ReadToggle(reader);
                             break;
                         case "tblCellSpacing":
-                            float spacing = this.c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            float spacing = this.ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (spacing != float.MaxValue)
                                 format.c_EDY = spacing;
                             break;
@@ -851,7 +851,7 @@ internal partial class c_EXA
                     {
                         case "noWrap":
                             // The stored flag is the opposite of the noWrap element's value.
-                            format.c_NDY = !c_T0X(reader);
+                            format.c_NDY = !ReadToggle(reader);
                             break;
                         case "vAlign":
                             format.c_QZW = this.c_SVX(reader);
@@ -912,7 +912,7 @@ internal partial class c_EXA
 
             string pattern = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (pattern != null)
-                format.c_AWX = c_BWX(pattern);
+                format.c_AWX = ParseShadingPattern(pattern);
         }
 
         private void ReadShading(XmlReader reader, TableStyleCellFormat format)
@@ -945,7 +945,7 @@ internal partial class c_EXA
 
             string pattern = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (pattern != null)
-                format.c_AWX = c_BWX(pattern);
+                format.c_AWX = ParseShadingPattern(pattern);
         }
 
         /// <summary>
@@ -979,7 +979,7 @@ internal partial class c_EXA
                         case "cs":
                             if (reader.NodeType != XmlNodeType.Element)
                                 break;
-                            format.ComplexScript = c_T0X(reader);
+                            format.ComplexScript = ReadToggle(reader);
                             SetToggleProperty(format, 99, format.ComplexScript, reader);
                             break;
                         case "sz":
@@ -1029,11 +1029,11 @@ internal partial class c_EXA
                             this.ReadHighlight(format, reader);
                             break;
                         case "outline":
-                            format.OutLine = c_T0X(reader);
+                            format.OutLine = ReadToggle(reader);
                             SetToggleProperty(format, 71, format.OutLine, reader);
                             break;
                         case "position":
-                            float posValue = c_PWX(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            float posValue = ReadTwipsAsPoints(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
                             if (posValue == float.MaxValue)
                                 break;
@@ -1041,7 +1041,7 @@ internal partial class c_EXA
                             format.Position = posValue;
                             break;
                         case "spacing":
-                            float spaceValue = c_PWX(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            float spaceValue = ReadTwipsAsPoints(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (spaceValue == float.MaxValue)
                                 break;
 
@@ -1058,7 +1058,7 @@ internal partial class c_EXA
                             format.CharStyleName = c_YSX[styleName];
                             break;
                         case "shd":
-                            this.c_ZDY(reader, format);
+                            this.ReadRunShading(reader, format);
                             break;
                         case "bdr":
                             this.ReadBorderCollection(reader, format.Border);
@@ -1067,62 +1067,62 @@ internal partial class c_EXA
                             this.c_D1Z(reader, format);
                             break;
                         case "b":
-                            format.Bold = c_T0X(reader);
+                            format.Bold = ReadToggle(reader);
                             SetToggleProperty(format, 4, format.Bold, reader);
                             break;
                         case "bCs":
-                            format.BoldBidi = c_T0X(reader);
+                            format.BoldBidi = ReadToggle(reader);
                             SetToggleProperty(format, 59, format.BoldBidi, reader);
                             break;
                         case "caps":
-                            format.AllCaps = c_T0X(reader);
+                            format.AllCaps = ReadToggle(reader);
                             SetToggleProperty(format, 54, format.AllCaps, reader);
                             break;
                         case "dstrike":
-                            format.DoubleStrike = c_T0X(reader);
+                            format.DoubleStrike = ReadToggle(reader);
                             SetToggleProperty(format, 14, format.DoubleStrike, reader);
                             break;
                         case "vanish":
-                            format.Hidden = c_T0X(reader);
+                            format.Hidden = ReadToggle(reader);
                             SetToggleProperty(format, 53, format.Hidden, reader);
                             break;
                         case "smallCaps":
-                            format.SmallCaps = c_T0X(reader);
+                            format.SmallCaps = ReadToggle(reader);
                             SetToggleProperty(format, 55, format.SmallCaps, reader);
                             break;
                         case "imprint":
-                            format.Engrave = c_T0X(reader);
+                            format.Engrave = ReadToggle(reader);
                             SetToggleProperty(format, 52, format.Engrave, reader);
 
                             break;
                         case "emboss":
-                            format.Emboss = c_T0X(reader);
+                            format.Emboss = ReadToggle(reader);
                             SetToggleProperty(format, 51, format.Emboss, reader);
                             break;
 
                         case "i":
-                            format.Italic = c_T0X(reader);
+                            format.Italic = ReadToggle(reader);
                             SetToggleProperty(format, 5, format.Italic, reader);
                             break;
                         case "iCs":
-                            format.ItalicBidi = c_T0X(reader);
+                            format.ItalicBidi = ReadToggle(reader);
                             SetToggleProperty(format, 60, format.ItalicBidi, reader);
                             break;
                         case "strike":
-                            format.Strikeout = c_T0X(reader);
+                            format.Strikeout = ReadToggle(reader);
                             SetToggleProperty(format, 6, format.Strikeout, reader);
                             break;
 
                         case "shadow":
-                            format.Shadow = c_T0X(reader);
+                            format.Shadow = ReadToggle(reader);
                             SetToggleProperty(format, 50, format.Shadow, reader);
                             break;
                         case "noProof":
-                            format.c_MEY = c_T0X(reader);
+                            format.c_MEY = ReadToggle(reader);
                             SetToggleProperty(format, 79, format.c_MEY, reader);
                             break;
                         case "rtl":
-                            format.Bidi = c_T0X(reader);
+                            format.Bidi = ReadToggle(reader);
                             SetToggleProperty(format, 58, format.Bidi, reader);
                             break;
 

@@ -1201,11 +1201,11 @@ internal partial class c_EXA
 
         if (c_FRX)
         {
-            cell.c_PVX.c_AWX = c_BWX(pattern);
+            cell.c_PVX.c_AWX = ParseShadingPattern(pattern);
         }
         else
         {
-            cell.CellFormat.c_AWX = c_BWX(pattern);
+            cell.CellFormat.c_AWX = ParseShadingPattern(pattern);
         }
 
         string fill = reader.GetAttribute("fill",

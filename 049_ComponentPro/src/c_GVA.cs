@@ -128,7 +128,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
       throw new System.ArgumentOutOfRangeException("streamName", "Object with such name already exists");
     
     
-    c_OVA newEntry = parentFile.c_S9V(streamName, c_OVA.c_PVA.C);
+    c_OVA newEntry = parentFile.AddEntry(streamName, c_OVA.c_PVA.C);
     c_KVA stream = parentFile.c_H7V ? new c_JVA(parentFile, newEntry) : new c_KVA(parentFile, newEntry);
     streamNames.Add(streamName);
     items.Add(streamName, (c_FVA) stream);
@@ -152,7 +152,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     c_KVA stream = items[streamName] as c_KVA;
     if (stream != null)
     {
-      parentFile.c_FSK(stream.c_ZX);
+      parentFile.RemoveStreamEntry(stream.c_ZX);
       
       stream.Dispose();
       
@@ -171,7 +171,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     if (c_BVV(storageName) || c_GVV(storageName))
       throw new System.ArgumentOutOfRangeException("streamName", "Object with such name already exists");
     
-    c_OVA newEntry = parentFile.c_S9V(storageName, c_OVA.c_PVA.B);
+    c_OVA newEntry = parentFile.AddEntry(storageName, c_OVA.c_PVA.B);
     newEntry.c_U7V = newEntry.c_V7V = System.DateTime.Now;
     c_GVA storage = new c_GVA(parentFile, newEntry);
     

@@ -90,7 +90,7 @@ internal class c_R4A
     /// <summary>
     /// Gets a story's field characters by position, or null when it has none.
     /// </summary>
-    internal c_EWA<int, FieldCharacter> c_CH6(StoryType story)
+    internal c_EWA<int, FieldCharacter> GetFieldCharacters(StoryType story)
     {
         c_EWA<int, FieldCharacter> fields;
         return stories.TryGetValue(story, out fields) ? fields : null;
@@ -99,9 +99,9 @@ internal class c_R4A
     /// <summary>
     /// Gets the field character at a position of a story, or null.
     /// </summary>
-    internal FieldCharacter c_FH6(StoryType story, int position)
+    internal FieldCharacter GetFieldCharacter(StoryType story, int position)
     {
-        c_EWA<int, FieldCharacter> fields = c_CH6(story);
+        c_EWA<int, FieldCharacter> fields = GetFieldCharacters(story);
         FieldCharacter field;
         return fields != null && fields.TryGetValue(position, out field) ? field : null;
     }
@@ -109,9 +109,9 @@ internal class c_R4A
     /// <summary>
     /// Sets the field character at a position of a story.
     /// </summary>
-    internal void c_BH6(StoryType story, FieldCharacter field, int position)
+    internal void SetFieldCharacter(StoryType story, FieldCharacter field, int position)
     {
-        c_EWA<int, FieldCharacter> fields = c_CH6(story);
+        c_EWA<int, FieldCharacter> fields = GetFieldCharacters(story);
         if (fields == null)
             stories[story] = fields = new c_EWA<int, FieldCharacter>();
         fields[position] = field;
@@ -126,7 +126,7 @@ internal class c_R4A
         BinaryWriter writer = new BinaryWriter(stream);
         foreach (StoryType story in Stories)
         {
-            c_EWA<int, FieldCharacter> fields = c_CH6(story);
+            c_EWA<int, FieldCharacter> fields = GetFieldCharacters(story);
             int start = (int)stream.Position;
             if (fields != null && fields.Count > 0)
             {

@@ -1,5 +1,5 @@
 // Written from its callers (c_UXA, WordField, WordChunkWriter, c_CDB, C_JXA, c_PWA, WP.WordReader): a field's type
-// from its code's first word (c_JVQ), the code word of a type (c_AYW), and whether a .doc field is a form field.
+// from its code's first word (GetFieldType), the code word of a type (GetCodeWord), and whether a .doc field is a form field.
 using System;
 using System.Collections.Generic;
 using ComponentPro.Word;
@@ -52,7 +52,7 @@ internal static class c_S4A
 
     /// <summary>The type a field code names by its first word ("PAGE \* MERGEFORMAT" is FieldPage, "=2+3" an
     /// expression); an empty code is FieldFieldEmpty and an unknown word FieldUnknown.</summary>
-    internal static FieldType c_JVQ(string fieldCode)
+    internal static FieldType GetFieldType(string fieldCode)
     {
         string code = fieldCode == null ? string.Empty : fieldCode.Trim();
         if (code.Length == 0)
@@ -71,7 +71,7 @@ internal static class c_S4A
 
     /// <summary>The code word of a field type (FieldFormula, which shares FieldEquation's value, gives "EQ");
     /// none for a type without one.</summary>
-    internal static string c_AYW(FieldType type)
+    internal static string GetCodeWord(FieldType type)
     {
         foreach (KeyValuePair<string, FieldType> pair in Codes)
             if (pair.Value == type)

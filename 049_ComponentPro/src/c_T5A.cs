@@ -37,7 +37,7 @@ internal class c_T5A
         }
 
         /// <summary>A new last column, whose width and spacing the caller sets.</summary>
-        internal SectionColumn c_ZV0()
+        internal SectionColumn AddColumn()
         {
             SectionColumn column = new SectionColumn(this);
             Add(column);
@@ -127,26 +127,26 @@ internal class c_T5A
         return border;
     }
 
-    private short Short(int code, short defaultValue) { return (short)sprms.c_TU5(code, (ushort)defaultValue); }
+    private short Short(int code, short defaultValue) { return (short)sprms.GetUInt16(code, (ushort)defaultValue); }
     private void SetShort(int code, short value) { sprms.c_TMG(code, (ushort)value); }
-    private BorderRecord Border(int code) { byte[] d = sprms.c_HC3(code); return d == null ? new BorderRecord() : d.Length == 4 ? new BorderRecord(d, 0) : c_FQQ(sprms[code]); }
+    private BorderRecord Border(int code) { byte[] d = sprms.GetOperand(code); return d == null ? new BorderRecord() : d.Length == 4 ? new BorderRecord(d, 0) : c_FQQ(sprms[code]); }
     private void Border80(int code, BorderRecord value) { byte[] d = new byte[4]; value.c_CBC(d, 0); sprms.c_TMG(code, d); }
     private void Border(int code, BorderRecord value) { byte[] d = new byte[8]; value.c_YS5(d, 0); sprms.c_TMG(code, d); }
 
-    internal byte c_H13 { get { return sprms.c_BQG(0x3009, 2); } set { sprms.c_TMG(0x3009, value); } }
-    internal bool c_K13 { get { return sprms.c_AC3(0x300A, false); } set { sprms.c_TMG(0x300A, value); } }
-    internal bool c_M23 { get { return sprms.c_AC3(0x3006, false); } set { sprms.c_TMG(0x3006, value); } }
-    internal byte c_N23 { get { return sprms.c_BQG(0x300E, 0); } set { sprms.c_TMG(0x300E, value); } }
-    internal bool c_O23 { get { return sprms.c_AC3(0x3011, false); } set { sprms.c_TMG(0x3011, value); } }
-    internal int c_P23 { get { return sprms.c_TU5(0x501C, 1); } set { sprms.c_TMG(0x501C, (ushort)value); } }
-    internal LineNumberRestartMode c_P13 { get { return (LineNumberRestartMode)sprms.c_BQG(0x3013, 0); } set { sprms.c_TMG(0x3013, (byte)value); } }
-    internal ushort c_Q13 { get { return sprms.c_TU5(0x5015, 0); } set { sprms.c_TMG(0x5015, value); } }
+    internal byte c_H13 { get { return sprms.GetByte(0x3009, 2); } set { sprms.c_TMG(0x3009, value); } }
+    internal bool c_K13 { get { return sprms.GetToggle(0x300A, false); } set { sprms.c_TMG(0x300A, value); } }
+    internal bool c_M23 { get { return sprms.GetToggle(0x3006, false); } set { sprms.c_TMG(0x3006, value); } }
+    internal byte c_N23 { get { return sprms.GetByte(0x300E, 0); } set { sprms.c_TMG(0x300E, value); } }
+    internal bool c_O23 { get { return sprms.GetToggle(0x3011, false); } set { sprms.c_TMG(0x3011, value); } }
+    internal int c_P23 { get { return sprms.GetUInt16(0x501C, 1); } set { sprms.c_TMG(0x501C, (ushort)value); } }
+    internal LineNumberRestartMode c_P13 { get { return (LineNumberRestartMode)sprms.GetByte(0x3013, 0); } set { sprms.c_TMG(0x3013, (byte)value); } }
+    internal ushort c_Q13 { get { return sprms.GetUInt16(0x5015, 0); } set { sprms.c_TMG(0x5015, value); } }
     internal short c_R13 { get { return Short(0x501B, 0); } set { SetShort(0x501B, value); } }
     internal short c_S13 { get { return Short(0x9016, 0); } set { SetShort(0x9016, value); } }
-    internal byte c_QZW { get { return sprms.c_BQG(0x301A, 0); } set { sprms.c_TMG(0x301A, value); } }
-    internal byte c_SFQ { get { return sprms.c_BQG(0x301D, 1); } set { sprms.c_TMG(0x301D, value); } }
-    internal ushort c_S03 { get { return sprms.c_TU5(0xB01F, 12240); } set { sprms.c_TMG(0xB01F, value); } }
-    internal ushort c_U03 { get { return sprms.c_TU5(0xB020, 15840); } set { sprms.c_TMG(0xB020, value); } }
+    internal byte c_QZW { get { return sprms.GetByte(0x301A, 0); } set { sprms.c_TMG(0x301A, value); } }
+    internal byte c_SFQ { get { return sprms.GetByte(0x301D, 1); } set { sprms.c_TMG(0x301D, value); } }
+    internal ushort c_S03 { get { return sprms.GetUInt16(0xB01F, 12240); } set { sprms.c_TMG(0xB01F, value); } }
+    internal ushort c_U03 { get { return sprms.GetUInt16(0xB020, 15840); } set { sprms.c_TMG(0xB020, value); } }
     internal short c_M2Y { get { return Short(0xB021, 1800); } set { SetShort(0xB021, value); } }
     internal short c_L2Y { get { return Short(0xB022, 1800); } set { SetShort(0xB022, value); } }
     internal short c_N2Y { get { return Short(0x9023, 1440); } set { SetShort(0x9023, value); } }
@@ -154,13 +154,13 @@ internal class c_T5A
     internal short c_W03 { get { return Short(0xB017, 720); } set { SetShort(0xB017, value); } }
     internal short c_Y03 { get { return Short(0xB018, 720); } set { SetShort(0xB018, value); } }
     internal short c_RJY { get { return Short(0xB025, 0); } set { SetShort(0xB025, value); } }
-    internal bool c_OF1 { get { return sprms.c_AC3(0x3228, false); } set { sprms.c_TMG(0x3228, value); } }
-    internal bool c_HJY { get { return sprms.c_AC3(0x3019, false); } set { sprms.c_TMG(0x3019, value); } }
+    internal bool c_OF1 { get { return sprms.GetToggle(0x3228, false); } set { sprms.c_TMG(0x3228, value); } }
+    internal bool c_HJY { get { return sprms.GetToggle(0x3019, false); } set { sprms.c_TMG(0x3019, value); } }
     internal short c_CJY { get { return Short(0x9031, 0); } set { SetShort(0x9031, value); } }
-    internal byte c_DJY { get { return (byte)sprms.c_TU5(0x5032, 0); } set { sprms.c_TMG(0x5032, (ushort)value); } }
+    internal byte c_DJY { get { return (byte)sprms.GetUInt16(0x5032, 0); } set { sprms.c_TMG(0x5032, (ushort)value); } }
 
     /// <summary>The page border options (sprmSPgbProp): applies to (3 bits), in front (bits 3-4), measured from (bits 5-7).</summary>
-    private ushort PageBorderOptions { get { return sprms.c_TU5(0x522F, 0); } set { sprms.c_TMG(0x522F, value); } }
+    private ushort PageBorderOptions { get { return sprms.GetUInt16(0x522F, 0); } set { sprms.c_TMG(0x522F, value); } }
     internal PageBorderAppliesTo c_U13 { get { return (PageBorderAppliesTo)(PageBorderOptions & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~7) | ((int)value & 7)); } }
     internal bool c_V13 { get { return (PageBorderOptions & 0x18) == 0; } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0x18) | (value ? 0 : 0x08)); } }
     internal PageBorderDistanceFrom c_W13 { get { return (PageBorderDistanceFrom)((PageBorderOptions >> 5) & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0xE0) | (((int)value & 7) << 5)); } }
@@ -185,9 +185,9 @@ internal class c_T5A
             if (this.columns != null)
                 return this.columns;
             Columns columns = new Columns(sprms);
-            int count = sprms.c_TU5(0x500B, 0) + 1;
-            ushort spacing = sprms.c_TU5(0x900C, 720);
-            columns.LoadFlag(sprms.c_AC3(0x3005, true));
+            int count = sprms.GetUInt16(0x500B, 0) + 1;
+            ushort spacing = sprms.GetUInt16(0x900C, 720);
+            columns.LoadFlag(sprms.GetToggle(0x3005, true));
             ushort[] widths = new ushort[count];
             ushort[] spaces = new ushort[count];
             for (int i = 0; i < count; i++) spaces[i] = spacing;

@@ -69,7 +69,7 @@ internal static class c_UAB
     }
 
     /// <summary>The type a program id names (case ignored); Unknown for another.</summary>
-    internal static OleObjectType c_KH3(string progId)
+    internal static OleObjectType GetTypeByProgId(string progId)
     {
         if (progId != null)
         {
@@ -82,7 +82,7 @@ internal static class c_UAB
     }
 
     /// <summary>The class id of a type, written into the object's storage; empty where none is known.</summary>
-    internal static Guid c_O4Y(OleObjectType type)
+    internal static Guid GetClassId(OleObjectType type)
     {
         foreach (Entry entry in Entries)
             if (entry.Type == type)

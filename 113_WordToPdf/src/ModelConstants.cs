@@ -18,12 +18,12 @@ namespace ComponentPro.Word
         /// <summary>The colour of a stored 0x00BBGGRR value (the .doc records' form, read by DocColors).</summary>
         internal static Color ConvertRGBToColor(uint value)
         {
-            return DocColors.c_A43(value);
+            return DocColors.FromColorRef(value);
         }
 
         internal static Color ConvertRGBToColor(int value)
         {
-            return DocColors.c_A43((uint)value);
+            return DocColors.FromColorRef((uint)value);
         }
 
         /// <summary>True for a light colour, on which automatic text is black (white on a dark one): its

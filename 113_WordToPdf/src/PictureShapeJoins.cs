@@ -19,7 +19,7 @@ internal partial class c_M5A
         BorderFormat border = new BorderFormat();
         border.LineWidth = data[offset];
         border.BorderLineStyle = (BorderStyle)data[offset + 1];
-        border.LineColorExt = DocColors.c_W33(data[offset + 2]);
+        border.LineColorExt = DocColors.GetIndexedColor(data[offset + 2]);
         return border;
     }
 }

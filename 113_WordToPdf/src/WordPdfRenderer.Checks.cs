@@ -555,7 +555,7 @@ internal partial class WordPdfRenderer : RendererBase
 				ComponentPro.Word.WordField field = child.Widget as ComponentPro.Word.WordField;
 				if (field.FieldType == ComponentPro.Word.FieldType.FieldEquation)
 				{
-					ComponentPro.Word.CharacterFormat characterFormat = field.c_YZ2();
+					ComponentPro.Word.CharacterFormat characterFormat = field.GetFieldCharacterFormat();
 					System.Drawing.SizeF sizeF = this.MeasureText(" ", characterFormat.Font, null, characterFormat, false);
 					float extraHeight = sizeF.Height - this.GetFontHeight(characterFormat.Font);
 					// The baseline offset is the field's height less its equation offset and the

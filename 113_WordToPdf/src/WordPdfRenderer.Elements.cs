@@ -353,7 +353,7 @@ internal partial class WordPdfRenderer : RendererBase
 				if (field.FieldEnd == null)
 				{
 					CurrentTextRange = field;
-					DrawTextRun(field.FieldPattern, field.c_YZ2(), field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
+					DrawTextRun(field.FieldPattern, field.GetFieldCharacterFormat(), field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
 				}
 				return;
 		}
@@ -362,7 +362,7 @@ internal partial class WordPdfRenderer : RendererBase
 		if (field != null && field.FieldType != FieldType.FieldHyperlink && field.Range.Count == 0)
 		{
 			CurrentTextRange = field;
-			DrawTextRun(field.FieldPattern, field.c_YZ2(), field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
+			DrawTextRun(field.FieldPattern, field.GetFieldCharacterFormat(), field.OwnerParagraph.ParagraphFormat, widget.Bounds, widget.Bounds.Width, widget);
 		}
 	}
 	

@@ -454,7 +454,7 @@ shape.FlipHorizantal)
 
     internal float GetEquationFieldOffset(Field field)
     {
-        var format = field.c_YZ2();
+        var format = field.GetFieldCharacterFormat();
         var offset = GetFontHeight(format.Font);           
         // The font height is the default. A laid-out equation for this field overrides it with the
         // negated top of its bounds.

@@ -278,8 +278,8 @@ namespace ComponentPro.Word.Tests
                 c_R4A fields = new c_R4A(fib, new BinaryReader(new MemoryStream(table)));
                 string text = PieceText(ReadPieces(fib, table), wordDocument);
 
-                var main = fields.c_CH6(StoryType.A).ToList();
-                Assert.Null(fields.c_CH6(StoryType.C));
+                var main = fields.GetFieldCharacters(StoryType.A).ToList();
+                Assert.Null(fields.GetFieldCharacters(StoryType.C));
                 Assert.Equal(new byte[] { 19, 20, 21, 19, 20, 21 }, main.Select(f => f.Value.c_MG6).ToArray());
                 Assert.Equal(FieldType.FieldMergeField, main[0].Value.c_RJA);
                 Assert.Equal(FieldType.FieldPage, main[3].Value.c_RJA);
@@ -288,8 +288,8 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal("Name", text.Substring(main[1].Key + 1, main[2].Key - main[1].Key - 1));
                 Assert.True(main[2].Value.c_GG6);
                 Assert.False(main[2].Value.c_KG6);
-                Assert.Same(main[3].Value, fields.c_FH6(StoryType.A, main[3].Key));
-                Assert.Null(fields.c_FH6(StoryType.A, main[3].Key + 1));
+                Assert.Same(main[3].Value, fields.GetFieldCharacter(StoryType.A, main[3].Key));
+                Assert.Null(fields.GetFieldCharacter(StoryType.A, main[3].Key + 1));
 
                 // Written back with the table's own closing position, the main story's table is the same bytes.
                 int end = BitConverter.ToInt32(table, fib.c_QG6 + main.Count * 4);

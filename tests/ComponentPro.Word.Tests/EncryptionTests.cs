@@ -57,15 +57,15 @@ namespace ComponentPro.Word.Tests
                 BitConverter.GetBytes(52u).CopyTo(main, 0x0E);
 
                 DocRc4Encryption encryptor = new DocRc4Encryption(new MemoryStream(table), new MemoryStream(main), null, fib);
-                encryptor.c_AMC("secret");
+                encryptor.Encrypt("secret");
                 Assert.Equal(main.Take(68), encryptor.c_D57.ToArray().Take(68));
                 Assert.NotEqual(main.Skip(68), encryptor.c_D57.ToArray().Skip(68));
 
                 // Read back: a wrong password is refused, the right one gives the streams as they were.
                 DocRc4Encryption decryptor = new DocRc4Encryption(encryptor.c_C57, encryptor.c_D57, null, fib);
-                Assert.False(decryptor.c_UHN("Secret"));
-                Assert.True(decryptor.c_UHN("secret"));
-                decryptor.c_CMC();
+                Assert.False(decryptor.CheckPassword("Secret"));
+                Assert.True(decryptor.CheckPassword("secret"));
+                decryptor.Decrypt();
                 Assert.Equal(main, decryptor.c_D57.ToArray());
                 Assert.Equal(table.Skip(52), decryptor.c_C57.ToArray().Skip(52));
 

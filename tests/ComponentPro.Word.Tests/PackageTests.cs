@@ -90,9 +90,9 @@ namespace ComponentPro.Word.Tests
         public void OleObjectTypeAndProgramIdMatch()
         {
             Assert.Equal("Excel.Sheet.12", c_UAB.c_EQC(OleObjectType.ExcelWorksheet, false));
-            Assert.Equal(OleObjectType.Word_97_2003_Document, c_UAB.c_KH3("word.document.8"));
-            Assert.Equal(OleObjectType.Unknown, c_UAB.c_KH3("No.Such.Program"));
-            Assert.Equal(new System.Guid("00020906-0000-0000-C000-000000000046"), c_UAB.c_O4Y(OleObjectType.Word_97_2003_Document));
+            Assert.Equal(OleObjectType.Word_97_2003_Document, c_UAB.GetTypeByProgId("word.document.8"));
+            Assert.Equal(OleObjectType.Unknown, c_UAB.GetTypeByProgId("No.Such.Program"));
+            Assert.Equal(new System.Guid("00020906-0000-0000-C000-000000000046"), c_UAB.GetClassId(OleObjectType.Word_97_2003_Document));
         }
     }
 }

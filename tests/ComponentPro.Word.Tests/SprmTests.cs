@@ -72,7 +72,7 @@ namespace ComponentPro.Word.Tests
                         if (chpx.c_NY2.c_S3W(0x4A4F))
                         {
                             fontNames.Add(fonts.c_TJ6[chpx.c_QU5].c_VUN);
-                            Assert.Equal((ushort)32, chpx.c_NY2.c_TU5(0x4A43, 0));
+                            Assert.Equal((ushort)32, chpx.c_NY2.GetUInt16(0x4A43, 0));
                         }
                     }
                 }
@@ -97,8 +97,8 @@ namespace ComponentPro.Word.Tests
             SprmList sprms = new SprmList();
             sprms.c_ZCC(grpprl, 0, grpprl.Length);
             Assert.Equal(5, sprms.Count);
-            Assert.True(sprms.c_AC3(0x835, false));
-            Assert.Equal((ushort)24, sprms.c_TU5(0x4A43, 0));
+            Assert.True(sprms.GetToggle(0x835, false));
+            Assert.Equal((ushort)24, sprms.GetUInt16(0x4A43, 0));
             Assert.Equal(0x332211, sprms[0x6870].c_CDN);
             Assert.Equal(new byte[] { 0xAA, 0xBB }, sprms[0xD608].c_JT2);
             Assert.Equal(new byte[] { 0x05, 0x06 }, sprms[0xC634].c_JT2);
@@ -146,7 +146,7 @@ namespace ComponentPro.Word.Tests
                 GrpprlRecord record = new GrpprlRecord(sepx);
                 Assert.Equal(length, record.Header);
                 Assert.Equal(length + 2, record.c_QYB);
-                ushort width = record.Grpprl.c_TU5(0xB01F, 0), height = record.Grpprl.c_TU5(0xB020, 0);
+                ushort width = record.Grpprl.GetUInt16(0xB01F, 0), height = record.Grpprl.GetUInt16(0xB020, 0);
                 Assert.Contains(new[] { (int)width, height }, new[] { new[] { 11906, 16838 }, new[] { 12240, 15840 } });
                 MemoryStream written = new MemoryStream();
                 Assert.Equal(length + 2, record.c_CBC(written));
@@ -227,7 +227,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(c_P7A.A, normal.c_GYE);
                 Assert.Equal(0xFFF, normal.c_P4W);
                 Assert.Equal(0, normal.c_B16.c_AN6);
-                Assert.Equal((ushort)24, normal.c_A16.c_NY2.c_TU5(0x4A43, 0));
+                Assert.Equal((ushort)24, normal.c_A16.c_NY2.GetUInt16(0x4A43, 0));
                 StyleDefinition heading = styles.Single(s => s.c_TWX == "Heading");
                 Assert.Equal(0, heading.c_P4W);
                 Assert.Equal("Text Body", styles[heading.c_PZ6].c_TWX);
@@ -237,7 +237,7 @@ namespace ComponentPro.Word.Tests
         // Data/notes.doc (LibreOffice, from RTF): "Text" and " more" each followed by an auto-numbered footnote. The
         // footnote tables at the FIB's offsets give two references, each at the reference mark (character 2) in the
         // main text and auto-numbered, and the positions of the notes' texts in the footnote story (two notes, the
-        // end, and one more), which the story readers ask by position (c_YS7, c_XS7) and index (c_AT7); both
+        // end, and one more), which the story readers ask by position (c_YS7, IsAutoNumbered) and index (c_AT7); both
         // tables are written back as read, at offsets the FIB is given.
         [Fact]
         public void FootnoteTablesPlaceTheReferencesAndTheNotes()
@@ -260,7 +260,7 @@ namespace ComponentPro.Word.Tests
                     Assert.Equal('\x02', text[BitConverter.ToInt32(references, i * 4)]);
                     Assert.NotEqual(0, footnotes.c_OA7(i));
                     Assert.True(footnotes.c_YS7(BitConverter.ToInt32(references, i * 4)));
-                    Assert.True(footnotes.c_XS7(BitConverter.ToInt32(references, i * 4)));
+                    Assert.True(footnotes.IsAutoNumbered(BitConverter.ToInt32(references, i * 4)));
                     Assert.Equal(BitConverter.ToInt32(table, fib.c_H95 + i * 4), footnotes.c_AT7(i));
                 }
                 Assert.False(footnotes.c_YS7(0));
@@ -365,11 +365,11 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void FieldCodeNamesItsType()
         {
-            Assert.Equal(ComponentPro.Word.FieldType.FieldPage, c_S4A.c_JVQ(" PAGE \\* MERGEFORMAT "));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldPageRef, c_S4A.c_JVQ("PAGEREF _Toc1 \\h"));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldExpression, c_S4A.c_JVQ("=2+3"));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldUnknown, c_S4A.c_JVQ("NOSUCHFIELD"));
-            Assert.Equal("MERGEFIELD", c_S4A.c_AYW(ComponentPro.Word.FieldType.FieldMergeField));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldPage, c_S4A.GetFieldType(" PAGE \\* MERGEFORMAT "));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldPageRef, c_S4A.GetFieldType("PAGEREF _Toc1 \\h"));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldExpression, c_S4A.GetFieldType("=2+3"));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldUnknown, c_S4A.GetFieldType("NOSUCHFIELD"));
+            Assert.Equal("MERGEFIELD", c_S4A.GetCodeWord(ComponentPro.Word.FieldType.FieldMergeField));
         }
 
         // Data/box.doc (LibreOffice, from RTF): "Before", a text box holding "Box text", " After". The text box tables

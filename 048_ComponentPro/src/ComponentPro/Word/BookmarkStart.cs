@@ -92,7 +92,7 @@ namespace ComponentPro.Word
             base.c_VPW(owner, index);
             if (!c_UNW)
             {
-                Document.Bookmarks.c_VLW(this);
+                Document.Bookmarks.OnBookmarkStartAdded(this);
                 m_pendingRegistration = false;
             }
             else
@@ -126,7 +126,7 @@ namespace ComponentPro.Word
         {
             if (m_pendingRegistration)
             {
-                Document.Bookmarks.c_VLW(this);
+                Document.Bookmarks.OnBookmarkStartAdded(this);
                 m_pendingRegistration = false;
             }
         }
@@ -159,7 +159,7 @@ namespace ComponentPro.Word
             // The stored name is taken as it is, without going through c_YYM again. It is
             // registered right away, whatever c_UNW says.
             m_name = reader.c_YHE("BookmarkName");
-            Document.Bookmarks.c_VLW(this);
+            Document.Bookmarks.OnBookmarkStartAdded(this);
             // The flag is written only when true, so a missing key leaves it false.
             if (reader.c_YT1("IsCellGroupBkmk")) { c_TVW = reader.c_SHE("IsCellGroupBkmk"); }
         }

@@ -307,7 +307,7 @@ namespace ComponentPro.Word
           TextRange range;
           // start+1 looks up the range holding the first replaced character, so a range that ends
           // exactly at start is not picked.
-          int rangeIndex=TextSearchHelper.c_Z84(paragraph,start+1,out range);
+          int rangeIndex=TextSearchHelper.FindTextRange(paragraph,start+1,out range);
           int rangeEnd=range.c_DCX+range.c_EH2;
           range.c_YWW=false;
           // If this range already covers the whole match, only its length changes, by delta.
@@ -391,7 +391,7 @@ namespace ComponentPro.Word
       // replaced as one range.
       for(int i=last;i>0;i--) {
         selection=selections[i];
-        selection.c_UG2();
+        selection.CutSelectedText();
         RemoveParagraphIfEmpty(selection);
       }
       selection=selections[0];
@@ -410,10 +410,10 @@ namespace ComponentPro.Word
         selection=selections[i];
         // Each selection is cleared, and the position it returns marks where the first selection's
         // replacement goes.
-        int position=selection.c_UG2();
+        int position=selection.CutSelectedText();
         if (i==0) {
           Paragraph paragraph=selection.c_VEZ;
-          replacement.c_HLC(paragraph,position,false,null);
+          replacement.InsertSelectedCopies(paragraph,position,false,null);
         }
         else {
           RemoveParagraphIfEmpty(selection);
@@ -430,7 +430,7 @@ namespace ComponentPro.Word
       int last=selections.Length-1;
       for(int i=last;i>=0;i--) {
         selection=selections[i];
-        int position=selection.c_UG2();
+        int position=selection.CutSelectedText();
         if (i==0) {
           Paragraph paragraph=selection.c_VEZ;
           replacement.PasteAt(paragraph.OwnerBody,paragraph.c_WMW(),position);
@@ -470,7 +470,7 @@ namespace ComponentPro.Word
             reachedEnd=true;
           }
         }
-        paragraph.Items.c_SPW(i);
+        paragraph.Items.RemoveItemAt(i);
         if (reachedEnd) {
           // After removing the range that ended exactly at endPosition, the item now at index i is
           // the one after it, or there is none.

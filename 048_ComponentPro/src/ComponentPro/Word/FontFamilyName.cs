@@ -45,7 +45,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return (byte)c_L65(header.c_XFB, 0x3, 0);
+				return (byte)ExtractBits(header.c_XFB, 0x3, 0);
 			}
 			set
 			{
@@ -71,7 +71,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return (byte)c_L65(header.c_XFB, FamilyMask, 4);
+				return (byte)ExtractBits(header.c_XFB, FamilyMask, 4);
 			}
 			set
 			{

@@ -182,7 +182,7 @@ namespace ComponentPro.Word
             {
                 // Also updates the stored type, so c_O2X agrees with the new name.
                 type = value;
-                this.m_OleType = c_UAB.c_KH3(value);
+                this.m_OleType = c_UAB.GetTypeByProgId(value);
             }
         }
 
@@ -342,7 +342,7 @@ namespace ComponentPro.Word
                 string[] nodeArray = fieldDataStr.Split(splitor);
                 if (this.m_OleType == OleObjectType.Unknown)
                 {
-                    this.m_OleType = c_UAB.c_KH3(nodeArray[0].Trim());
+                    this.m_OleType = c_UAB.GetTypeByProgId(nodeArray[0].Trim());
                 }
                 if (string.IsNullOrEmpty(this.linkPath))
                     if (nodeArray.Length > 1)
@@ -426,7 +426,7 @@ namespace ComponentPro.Word
             // c_BVA.c_L3V with the pool.
             eo2 = new OleCompoundFile("Storage", true);
             eo2.c_YUV.c_CVV(storageName);
-            eo2.c_NVA.c_O7V[1].c_T7V = c_UAB.c_O4Y(this.c_O2X);
+            eo2.c_NVA.c_O7V[1].c_T7V = c_UAB.GetClassId(this.c_O2X);
             MemoryStream mms = new MemoryStream();
             eo2.c_BOB();
             eo2.c_CBC(mms);
@@ -551,9 +551,9 @@ namespace ComponentPro.Word
             int storgeId = int.Parse(this.OleStorageName);
             if (this.Container != null)
             {
-                // The container is handed to WordBinaryFile.c_GG2 with the storage id, then closed.
+                // The container is handed to WordBinaryFile.AddObjectToPool with the storage id, then closed.
                 // Container later re-reads from the pool bytes.
-                WordBinaryFile.c_GG2(this.Container, storgeId, doc);
+                WordBinaryFile.AddObjectToPool(this.Container, storgeId, doc);
                 m_Container.Close();
                 m_Container = null;
             }

@@ -587,7 +587,7 @@ namespace ComponentPro.Word
         /// </summary>
         private ParagraphStyle GetBuiltinParagraphStyle(StyleIdentifier builtInStyle)
         {
-            string name = Style.c_R81(builtInStyle);
+            string name = Style.GetBuiltInStyleName(builtInStyle);
             ParagraphStyle paragraphStyle = this.c_U7Q.Styles.FindByName(name, StyleType.ParagraphStyle)
                 as ParagraphStyle;
             if (paragraphStyle == null)
@@ -1379,7 +1379,7 @@ namespace ComponentPro.Word
             WordField wordField = new WordField(this.Document);
             wordField.FieldType = FieldType.FieldHyperlink;
             entryParagraph.Items.Add(wordField);
-            entryParagraph.c_VF2(FieldMarkType.FieldSeparator);
+            entryParagraph.AppendFieldMarkOfType(FieldMarkType.FieldSeparator);
             TextRange range;
             if (!string.IsNullOrEmpty(entryText))
             {
@@ -1650,7 +1650,7 @@ namespace ComponentPro.Word
             c_MZA oTC = null;
             if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
             {
-                oTC = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
+                oTC = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
             if (oTC == null || oTC.c_FAY.Count == 0)
@@ -1697,7 +1697,7 @@ namespace ComponentPro.Word
             c_MZA oTC = null;
             if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
             {
-                oTC = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
+                oTC = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
             if (oTC == null || oTC.c_FAY.Count == 0)

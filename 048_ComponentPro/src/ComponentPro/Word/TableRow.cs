@@ -283,7 +283,7 @@ namespace ComponentPro.Word
             }
             clone.cells = new CellCollection(clone);
             // The cells are copied into a new collection owned by the clone.
-            Cells.c_ENW(clone.cells);
+            Cells.CopyNodesTo(clone.cells);
             return clone;
         }
 #endif

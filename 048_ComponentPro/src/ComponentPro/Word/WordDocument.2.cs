@@ -556,7 +556,7 @@ namespace ComponentPro.Word
 
                 PageSetup pageSetup = section.PageSetup;
                 pageSetup.Margins = sectionPageSetup.Margins.Clone();
-                pageSetup.PageSize = sectionPageSetup.c_C81();
+                pageSetup.PageSize = sectionPageSetup.GetPageSize();
                 pageSetup.Orientation = sectionPageSetup.Orientation;
             }
             c_BFR.Add(section);
@@ -605,7 +605,7 @@ namespace ComponentPro.Word
         }
         /// <summary>
         /// Merges doc into this document, and doc's sections are passed to this document's
-        /// collection through c_ENW. On a conflict the existing entry wins for nameMap, for styles
+        /// collection through CopyNodesTo. On a conflict the existing entry wins for nameMap, for styles
         /// (matched by name and type), and for list styles and list overrides (matched by name).
         /// For c_LTW the entry from doc wins. Macros, macro commands and additionalSettings are
         /// replaced by copies from doc whenever doc has them. The importStyles value is stored in
@@ -617,7 +617,7 @@ namespace ComponentPro.Word
             // the end.
             doc.c_X41 = true;
             c_W71 = importStyles;
-            doc.Sections.c_ENW(c_BFR);
+            doc.Sections.CopyNodesTo(c_BFR);
             if (nameMap == null) nameMap = new Dictionary<string, string>();
             foreach (KeyValuePair<string, string> pair in doc.c_ZSX)
             {
@@ -659,7 +659,7 @@ namespace ComponentPro.Word
             for (int i = 0, count = doc.c_CAY.Count; i < count; i++)
             {
                 lstOverride = doc.c_CAY[i];
-                if (c_CAY.c_LPW(lstOverride.Name) == null)
+                if (c_CAY.FindOverrideStyle(lstOverride.Name) == null)
                     c_CAY.c_JEC((c_MZA)lstOverride.Clone());
             }
             CopyBytes(doc.c_K5W, ref macros);
@@ -692,7 +692,7 @@ namespace ComponentPro.Word
         /// Merges the object-pool entries of sourceDoc into this document's pool. Entry names have
         /// underscores removed before they are compared and parsed; for example "_12" becomes "12"
         /// and then 12. Each name is also recorded in c_X71. A new stream over c_N5W is made for
-        /// every entry, so each c_O81 call sees the pool as the previous call left it. Any
+        /// every entry, so each CopyPoolObject call sees the pool as the previous call left it. Any
         /// exception, including a name that int.Parse rejects, ends the merge silently, and entries
         /// merged before it remain.
         /// </summary>
@@ -720,7 +720,7 @@ namespace ComponentPro.Word
                         if (obj != -1)
                         {
                             byte[] bytes = c_U7Q.c_N5W;
-                            WordBinaryFile.c_O81(new MemoryStream(sourceDoc.c_N5W), obj, new MemoryStream(c_U7Q.c_N5W), out bytes);
+                            WordBinaryFile.CopyPoolObject(new MemoryStream(sourceDoc.c_N5W), obj, new MemoryStream(c_U7Q.c_N5W), out bytes);
                             c_U7Q.c_N5W = bytes;
                         }
                     }
@@ -744,7 +744,7 @@ namespace ComponentPro.Word
         public IStyle AddStyle(StyleIdentifier builtinStyle)
         {
             EnsureNormalStyle();
-            string name = Style.c_R81(builtinStyle);
+            string name = Style.GetBuiltInStyleName(builtinStyle);
             IStyle style = this.Document.Styles.FindByName(name);
             if (style == null)
             {
@@ -767,7 +767,7 @@ namespace ComponentPro.Word
         {
             foreach (Section section in this.Sections)
             {
-                section.c_Q21(true);
+                section.ApplyTrackedChanges(true);
             }
         }
 
@@ -775,7 +775,7 @@ namespace ComponentPro.Word
         {
             foreach (Section section in this.Sections)
             {
-                section.c_Q21(false);
+                section.ApplyTrackedChanges(false);
             }
         }
 
@@ -786,7 +786,7 @@ namespace ComponentPro.Word
 
         public void Protect(ProtectionType type, string password)
         {
-            documentOptions.c_T81(type, password);
+            documentOptions.SetProtection(type, password);
         }
 
         /// <summary>
@@ -1657,12 +1657,12 @@ namespace ComponentPro.Word
 
         public TextSelection Find(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(findWhat, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return Find(pattern);
         }
         public TextSelection[] FindSingleLine(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(findWhat, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return FindSingleLine(pattern);
         }
 
@@ -1694,7 +1694,7 @@ namespace ComponentPro.Word
         }
         public TextSelection[] FindAll(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(findWhat, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return FindAll(pattern);
         }
         #endregion
@@ -1720,7 +1720,7 @@ namespace ComponentPro.Word
 
         public int Replace(string findWhat, string replace, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(findWhat, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return Replace(pattern, replace);
         }
         public int Replace(string given, TextSelection textSelection, bool caseSensitive, bool wholeWord)
@@ -1729,7 +1729,7 @@ namespace ComponentPro.Word
         }
         public int Replace(string given, TextSelection textSelection, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(given, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, textSelection, saveFormatting);
         }
 
@@ -1738,11 +1738,11 @@ namespace ComponentPro.Word
             return Replace(pattern, textSelection, false);
         }
         /// <summary>
-        /// c_FA2 runs once on the replacement before any body is visited.
+        /// CopySelectedRanges runs once on the replacement before any body is visited.
         /// </summary>
         public int Replace(System.Text.RegularExpressions.Regex pattern, TextSelection textSelection, bool saveFormatting)
         {
-            textSelection.c_FA2();
+            textSelection.CopySelectedRanges();
             int result = 0;
             foreach (Section section in Sections)
             {
@@ -1762,7 +1762,7 @@ namespace ComponentPro.Word
         }
         public int Replace(string given, TextBodyPart bodyPart, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(given, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, bodyPart, saveFormatting);
         }
         // replace textSelection with body part of another document 
@@ -1790,7 +1790,7 @@ namespace ComponentPro.Word
         }
         public int Replace(string given, WordDocument replaceDoc, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(given, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, replaceDoc, saveFormatting);
         }
         /// <summary>
@@ -1905,7 +1905,7 @@ namespace ComponentPro.Word
         #region ReplaceSingleLine
         public int ReplaceSingleLine(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(given, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replace);
         }
         /// <summary>
@@ -1925,7 +1925,7 @@ namespace ComponentPro.Word
 
         public int ReplaceSingleLine(string given, TextSelection replacement, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(given, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
         /// <summary>
@@ -1951,7 +1951,7 @@ namespace ComponentPro.Word
 
         public int ReplaceSingleLine(string given, TextBodyPart replacement, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(given, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
         public int ReplaceSingleLine(System.Text.RegularExpressions.Regex pattern, TextBodyPart replacement)
@@ -2024,7 +2024,7 @@ namespace ComponentPro.Word
         #region FindNext
         public TextSelection FindNext(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(given, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(given, caseSensitive, wholeWord);
             return FindNext(startTextBodyItem, pattern);
         }
         /// <summary>
@@ -2209,7 +2209,7 @@ namespace ComponentPro.Word
         }
         public TextSelection[] FindNextSingleLine(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
-            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.c_H1U(given, caseSensitive, wholeWord);
+            System.Text.RegularExpressions.Regex pattern = SearchPatternTranslator.CreateSearchPattern(given, caseSensitive, wholeWord);
             return FindNextSingleLine(startTextBodyItem, pattern);
         }
 
@@ -2624,7 +2624,7 @@ namespace ComponentPro.Word
         }
         /// <summary>
         /// False when there are no sections; otherwise true as soon as one section reports changes
-        /// through c_W21.
+        /// through HasTrackedChanges.
         /// </summary>
         bool HasTrackedChanges()
         {
@@ -2633,7 +2633,7 @@ namespace ComponentPro.Word
 
             foreach (Section section in c_BFR)
             {
-                if (section.c_W21())
+                if (section.HasTrackedChanges())
                 {
                     return true;
                 }

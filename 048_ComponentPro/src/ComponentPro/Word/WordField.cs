@@ -370,7 +370,7 @@ namespace ComponentPro.Word
         /// <param name="fieldCode">Field Code</param>
         protected internal virtual void ParseFieldCode(string fieldCode)
         {
-            fieldtype = c_S4A.c_JVQ(fieldCode);
+            fieldtype = c_S4A.GetFieldType(fieldCode);
 
             switch (fieldtype)
             {
@@ -1062,7 +1062,7 @@ namespace ComponentPro.Word
                             }
                             else
                             {
-                                charFormat = this.c_YZ2();
+                                charFormat = this.GetFieldCharacterFormat();
                             }
 
                             size = helper.c_GF3(link.TextToDisplay, charFormat.Font, null);
@@ -1075,12 +1075,12 @@ namespace ComponentPro.Word
                 case FieldType.FieldMergeField:
                     // A merge field with an empty FieldValue is measured by its own Text.
                     text = FieldValue == string.Empty ? Text : FieldValue;
-                    size = helper.c_GF3(text, this.c_YZ2().Font, null);
+                    size = helper.c_GF3(text, this.GetFieldCharacterFormat().Font, null);
                     break;
 
                 case FieldType.FieldDocVariable:
                     text = Document.Variables[FieldValue];
-                    size = helper.c_GF3(text, this.c_YZ2().Font, null);
+                    size = helper.c_GF3(text, this.GetFieldCharacterFormat().Font, null);
                     break;
                 case FieldType.FieldNumPages:
                     {
@@ -1096,7 +1096,7 @@ namespace ComponentPro.Word
                         else
                             resultText = Text;
 
-                        size = helper.c_GF3(resultText, this.c_YZ2().Font, null);
+                        size = helper.c_GF3(resultText, this.GetFieldCharacterFormat().Font, null);
 
                         break;
                     }

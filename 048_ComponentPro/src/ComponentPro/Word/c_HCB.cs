@@ -471,7 +471,7 @@ namespace ComponentPro.Word
 					break ;
 				case '\x007' :
 					//由于可能存在字段内嵌套的问题，因此不能判断字段的开始和结束 
-					if( this.c_H5A.c_JYW || this.c_H5A.c_CUW.c_HC3(29706)!=null ) {
+					if( this.c_H5A.c_JYW || this.c_H5A.c_CUW.GetOperand(29706)!=null ) {
 						//目录中有TOC域类型URL需要特别处理 
 						c_DH8 = c_QDB.K ;
 					} else if( this.c_H5A.c_LVW ) {
@@ -535,9 +535,9 @@ namespace ComponentPro.Word
                 int sepxOffset;
                 short sepxLengthTemp;
 				{
-					bufPiecesGrpprl = pieceSprms.c_NY2.c_HC3(26182);
+					bufPiecesGrpprl = pieceSprms.c_NY2.GetOperand(26182);
 					if ( bufPiecesGrpprl == null ) {
-						bufPiecesGrpprl = pieceSprms.c_NY2.c_HC3(26181);
+						bufPiecesGrpprl = pieceSprms.c_NY2.GetOperand(26181);
 					}					
 					if ( bufPiecesGrpprl != null && bufPiecesGrpprl.Length >= 4 ) {
 						sepxOffset  = BitConverter.ToInt32(bufPiecesGrpprl, 0);
@@ -727,12 +727,12 @@ namespace ComponentPro.Word
             value = sdp.c_R6W(385);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.c_N53 = DocColors.c_A43(value);
+                shape.c_BBB.c_N53 = DocColors.FromColorRef(value);
             }
             value = sdp.c_R6W(448);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.c_JZ3 = DocColors.c_A43(value);
+                shape.c_BBB.c_JZ3 = DocColors.FromColorRef(value);
             }
             value = sdp.c_R6W(447);
             // A missing property returns uint.MaxValue, which has bit 0x10 set, so a shape with no
@@ -818,7 +818,7 @@ namespace ComponentPro.Word
             wTemp = sdp.c_R6W(385);
             if (wTemp != uint.MaxValue)
             {
-                wwTextWatermark.Color = DocColors.c_A43(wTemp);
+                wwTextWatermark.Color = DocColors.FromColorRef(wTemp);
             }
             //<!--Semitransparent-->
             wTemp = sdp.c_R6W(386);
@@ -1000,7 +1000,7 @@ namespace ComponentPro.Word
         private int GetControlLength(int start, int end)
         {
             int length = end - start;
-            c_EWA<int, FieldCharacter> plcf = c_PE8.c_VGX.c_R4A.c_CH6(c_Z1M);
+            c_EWA<int, FieldCharacter> plcf = c_PE8.c_VGX.c_R4A.GetFieldCharacters(c_Z1M);
             if (plcf != null)
             {
                 int cp = c_BCX;

@@ -803,7 +803,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                overrides = c_U7Q.c_CAY.c_LPW(c_PSX[numId]);
+                overrides = c_U7Q.c_CAY.FindOverrideStyle(c_PSX[numId]);
             }
 
             OverrideLevelFormat overrideLevel = new OverrideLevelFormat(c_U7Q);

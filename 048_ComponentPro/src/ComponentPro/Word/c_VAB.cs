@@ -132,7 +132,7 @@ namespace ComponentPro.Word
 				Data1 = c_SKE(data, ref offset);
 				Data2 = c_UKE(data, ref offset);
 				Data3 = c_UKE(data, ref offset);
-				Data4 = c_UHE(data, ref offset);
+				Data4 = ReadInt64(data, ref offset);
 			}
 
 			internal override int c_CBC(byte[] data, int offset)
@@ -140,7 +140,7 @@ namespace ComponentPro.Word
 				c_KRC(data, ref offset, Data1);
 				c_TKE(data, ref offset, Data2);
 				c_TKE(data, ref offset, Data3);
-				c_RKE(data, ref offset, Data4);
+				WriteInt64(data, ref offset, Data4);
 				// 4 + 2 + 2 + 8 bytes from Data1 to Data4 make 16.
 				return Size;
 			}

@@ -751,7 +751,7 @@ namespace ComponentPro.Word
     private void c_CF0(short key, string elementName, CharacterFormat characterFormat)
     {
       bool isSet = false;
-      isSet = characterFormat.c_GFZ(key);
+      isSet = characterFormat.IsToggleOn(key);
       if(isSet == true)
       { 
         c_VGR.WriteStartElement(elementName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");

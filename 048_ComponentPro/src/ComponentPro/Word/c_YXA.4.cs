@@ -353,9 +353,9 @@ namespace ComponentPro.Word
 				}
 				if (textField.Type == ComponentPro.Word.TextFormFieldType.Regular)
 				{
-					// Regular fields apply the text format through c_M1Y to the default text.
+					// Regular fields apply the text format through ApplyTextFormat to the default text.
 					// Number and date defaults are used unchanged.
-					textField.TextRange.Text = c_E0A.c_M1Y(textField.TextFormat, textField.DefaultText);
+					textField.TextRange.Text = c_E0A.ApplyTextFormat(textField.TextFormat, textField.DefaultText);
 					return;
 				}
 				textField.TextRange.Text = textField.DefaultText;
@@ -367,7 +367,7 @@ namespace ComponentPro.Word
 				{
 					// An existing regular result is reformatted as well, so the saved text always
 					// matches TextFormat.
-					textField.TextRange.Text = c_E0A.c_M1Y(textField.TextFormat, textField.TextRange.Text);
+					textField.TextRange.Text = c_E0A.ApplyTextFormat(textField.TextFormat, textField.TextRange.Text);
 					return;
 				}
 				return;

@@ -177,7 +177,7 @@ namespace ComponentPro.Word
             var container = new OleCompoundFile(oleObject.Container);
             var sourceStorage = container.c_YUV.c_EVV("_" + oleObject.OleStorageName);
             var targetContainer = new OleCompoundFile("_" + oleObject.OleStorageName, true);
-            targetContainer.c_NVA.c_O7V[0].c_T7V = c_UAB.c_O4Y(oleObject.c_O2X);
+            targetContainer.c_NVA.c_O7V[0].c_T7V = c_UAB.GetClassId(oleObject.c_O2X);
             for (int i = 0, n = sourceStorage.c_MVV.Length; i < n; i++)
             {
                 var output = targetContainer.c_YUV.c_NZQ(sourceStorage.c_MVV[i]);

@@ -124,11 +124,11 @@ namespace Word.Support {
         }
 
         public bool c_JAX {
-            get { return c_PE8.c_VGX.c_OMX.c_XS7(c_BCX - c_KBX.Length); }
+            get { return c_PE8.c_VGX.c_OMX.IsAutoNumbered(c_BCX - c_KBX.Length); }
         }
 
         public bool c_HAX {
-            get { return c_PE8.c_VGX.c_QMX.c_XS7(c_BCX - c_KBX.Length); }
+            get { return c_PE8.c_VGX.c_QMX.IsAutoNumbered(c_BCX - c_KBX.Length); }
         }
 
         public string c_U5W {
@@ -209,12 +209,12 @@ namespace Word.Support {
                 // With several subscribers, only the return value of the last handler is used.
                 string password = needPassword();
                 DocRc4Encryption decryptor = new DocRc4Encryption(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.c_V07);
-                bool passwordValid = decryptor.c_UHN(password);
+                bool passwordValid = decryptor.CheckPassword(password);
                 if (passwordValid) {
-                    decryptor.c_CMC();
+                    decryptor.Decrypt();
                     // Replaces the reader's streams with their decrypted copies, so every read
                     // after this point sees plain data.
-                    c_LE8.c_WB8(decryptor.c_D57, decryptor.c_C57, decryptor.c_ZCG);
+                    c_LE8.ReplaceStreams(decryptor.c_D57, decryptor.c_C57, decryptor.c_ZCG);
                 } else {
                     throw new Exception("Specified password is incorrect!");
                 }
@@ -498,12 +498,12 @@ namespace Word.Support {
         /// is skipped.
         /// </summary>
         private void ReadPropertyStreams() {
-            c_LE8.c_UB8();
+            c_LE8.ReadSummaryInformation();
             if (c_LE8.c_UA8 != null && c_LE8.c_UA8.Length > 0L) {
                 PropertySetStream summaryStream = new PropertySetStream(c_LE8.c_UA8);
                 ReadPropertySets(summaryStream);
             }
-            c_LE8.c_VB8();
+            c_LE8.ReadDocumentSummaryInformation();
             if (c_LE8.c_VA8 != null && c_LE8.c_VA8.Length > 0L) {
                 PropertySetStream documentSummaryStream = new PropertySetStream(c_LE8.c_VA8);
                 ReadPropertySets(documentSummaryStream);
@@ -570,12 +570,12 @@ namespace Word.Support {
         }
 
         public void c_OAX() {
-            c_LE8.c_BC8();
+            c_LE8.Close();
         }
 
         public override FieldCharacter c_WEX() {
             int position = c_BG8(c_QE8.c_T87, 1);
-            return c_PE8.c_VGX.c_R4A.c_FH6(c_Z1M, position);
+            return c_PE8.c_VGX.c_R4A.GetFieldCharacter(c_Z1M, position);
         }
 
         public override c_G8A c_ADX() {
@@ -639,10 +639,10 @@ namespace Word.Support {
             string[] fontNames = new string[fonts.Length];
             for (int i = 0, count = fontNames.Length; i < count; i++) {
                 fontNames[i] = fonts[i].c_VUN;
-                c_MTW.c_NG8(fonts[i]);
+                c_MTW.AddFont(fonts[i]);
             }
-            c_MTW.c_OG8();
-            c_MTW.c_PG8(fontNames);
+            c_MTW.ClearFonts();
+            c_MTW.SetFontNames(fontNames);
             StyleDefinition[] styles = info.c_RG8;
             // The first 15 slots are fixed-index styles; only these are replaced in place by
             // index.
@@ -656,7 +656,7 @@ namespace Word.Support {
                     source.c_A16.c_V73 = defaults.c_G06[2];
                 }
                 if (source.c_TWX != null) {
-                    StyleSheetStyle style = c_MTW.c_UG8(i, source.c_TWX);
+                    StyleSheetStyle style = c_MTW.AddStyleAt(i, source.c_TWX);
                     style.c_PMF = source.c_OQW;
                     style.c_R4W = source.c_P4W;
                     style.c_U4W = source.c_PZ6;
@@ -678,9 +678,9 @@ namespace Word.Support {
             for (int i = c_MTW.c_D4W, count = styles.Length; i < count; i++) {
                 StyleDefinition source = styles[i];
                 if (source.c_TWX == null) {
-                    c_MTW.c_WG8();
+                    c_MTW.AddEmptySlot();
                 } else {
-                    StyleSheetStyle style = c_MTW.c_E4W(source.c_TWX, false);
+                    StyleSheetStyle style = c_MTW.AddStyle(source.c_TWX, false);
                     style.c_PMF = source.c_OQW;
                     style.c_R4W = source.c_P4W;
                     style.c_U4W = source.c_PZ6;

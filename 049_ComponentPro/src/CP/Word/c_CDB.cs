@@ -484,7 +484,7 @@ namespace CP.Word
             // The position is taken before c_MQ8 writes the 0x13, so the field-begin record points
             // at that character.
             int position = c_L2W();
-            FieldCharacter fieldBegin = c_MQ8(c_S4A.c_JVQ(fieldCode));
+            FieldCharacter fieldBegin = c_MQ8(c_S4A.GetFieldType(fieldCode));
             c_LQ8(fieldBegin, position);
             this.c_BXW(fieldCode);
             this.c_G4A.c_NTW = oldFlag;
@@ -630,7 +630,7 @@ namespace CP.Word
             }
 
             int position = c_L2W();
-            FieldCharacter fieldBegin = c_MQ8(c_S4A.c_JVQ(fieldCode));
+            FieldCharacter fieldBegin = c_MQ8(c_S4A.GetFieldType(fieldCode));
             c_LQ8(fieldBegin, position);
             c_BXW(fieldCode);
 
@@ -1055,7 +1055,7 @@ namespace CP.Word
 
         protected void c_LQ8(FieldCharacter fieldChar, int position)
         {
-            this.c_PE8.c_VGX.c_R4A.c_BH6(this.c_Z1M, fieldChar, position);
+            this.c_PE8.c_VGX.c_R4A.SetFieldCharacter(this.c_Z1M, fieldChar, position);
         }
 
         /// <summary>

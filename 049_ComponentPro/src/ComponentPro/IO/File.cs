@@ -45,7 +45,7 @@ namespace ComponentPro.IO
         public virtual void c_FBG()
         {
             if (_stream == null)
-                _stream = _file.c_S8V(_entry);
+                _stream = _file.GetStreamData(_entry);
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -101,7 +101,7 @@ namespace ComponentPro.IO
         public override void Flush()
         {
             if (_stream != null)
-                _file.c_W8V(_entry, _stream);
+                _file.SetStreamData(_entry, _stream);
         }
 
 
@@ -178,7 +178,7 @@ namespace ComponentPro.IO
                 base.Write(buffer, offset, count);
                 if (c_O2M.Length > MaxBufferedSize)
                 {
-                    c_FBW.c_W8V(c_ZX, c_O2M);
+                    c_FBW.SetStreamData(c_ZX, c_O2M);
                     c_O2M = null;
                 }
             }

@@ -70,7 +70,7 @@ namespace ComponentPro.Word
         /// </summary>
         internal int Index
         {
-            get { return (int)c_L65(record.c_XFB, IndexMask, IndexShift); }
+            get { return (int)ExtractBits(record.c_XFB, IndexMask, IndexShift); }
             set { record.c_XFB = c_D7W(record.c_XFB, IndexMask, value << 2); }
         }
 

@@ -70,7 +70,7 @@ namespace ComponentPro.Word
             // insertion.
             if (!c_UNW)
             {
-                Document.Bookmarks.c_XLW(this);
+                Document.Bookmarks.OnBookmarkEndAdded(this);
                 pendingRegistration = false;
             }
             else
@@ -99,7 +99,7 @@ namespace ComponentPro.Word
             // The flag is cleared after registering, so repeated calls register only once.
             if (pendingRegistration)
             {
-                Document.Bookmarks.c_XLW(this);
+                Document.Bookmarks.OnBookmarkEndAdded(this);
                 pendingRegistration = false;
             }
         }
@@ -133,7 +133,7 @@ namespace ComponentPro.Word
             // This sets the name directly, so no hyphen replacement is applied to loaded names.
             bookmarkName = reader.c_YHE("BookmarkName");
             // Loading registers immediately, whatever the state of c_UNW.
-            Document.Bookmarks.c_XLW(this);
+            Document.Bookmarks.OnBookmarkEndAdded(this);
             if (reader.c_YT1("IsCellGroupBkmk"))
             {
                 c_TVW = reader.c_SHE("IsCellGroupBkmk");

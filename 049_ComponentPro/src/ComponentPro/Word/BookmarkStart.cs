@@ -83,7 +83,7 @@ namespace ComponentPro.Word
             // When c_UNW is set, registration waits for c_XNW instead of happening on insertion.
             if (!c_UNW)
             {
-                Document.Bookmarks.c_VLW(this);
+                Document.Bookmarks.OnBookmarkStartAdded(this);
                 pendingRegistration = false;
             }
             else
@@ -114,7 +114,7 @@ namespace ComponentPro.Word
             // The flag is cleared after registering, so repeated calls add the start only once.
             if (pendingRegistration)
             {
-                Document.Bookmarks.c_VLW(this);
+                Document.Bookmarks.OnBookmarkStartAdded(this);
                 pendingRegistration = false;
             }
         }
@@ -149,7 +149,7 @@ namespace ComponentPro.Word
             // The loaded name bypasses c_YYM, so hyphens are kept as read.
             bookmarkName = reader.c_YHE("BookmarkName");
             // Loading registers immediately, whatever the state of c_UNW.
-            Document.Bookmarks.c_VLW(this);
+            Document.Bookmarks.OnBookmarkStartAdded(this);
             if (reader.c_YT1("IsCellGroupBkmk"))
             {
                 c_TVW = reader.c_SHE("IsCellGroupBkmk");

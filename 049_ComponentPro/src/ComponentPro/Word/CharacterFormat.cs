@@ -551,7 +551,7 @@ namespace ComponentPro.Word
 
         private static Color IcoColor(byte ico)
         {
-            return DocColors.c_W33(ico);
+            return DocColors.GetIndexedColor(ico);
         }
 
         internal object GetPropertyValue(int key)
@@ -582,13 +582,13 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A string value of the key, or null.</summary>
-        internal string c_YOO(int key)
+        internal string GetStringValue(int key)
         {
             return this[key] as string;
         }
 
         /// <summary>True when the toggle is set on in this format.</summary>
-        internal bool c_GFZ(int key)
+        internal bool IsToggleOn(int key)
         {
             return HasKey(key) && GetBoolValue(key);
         }
@@ -814,7 +814,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Rejects the format's tracked changes.</summary>
-        internal void c_BJ2()
+        internal void RejectChanges()
         {
             c_O3W = false;
             c_P3W = false;

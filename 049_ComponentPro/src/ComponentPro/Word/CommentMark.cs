@@ -34,15 +34,15 @@ namespace ComponentPro.Word
 			CommentMark cmk = (CommentMark)base.c_NV1();
 			if (index_ != -1)
 			{
-				// The copy takes a new index from CommentIds.c_L52, flagged by whether this is a start
+				// The copy takes a new index from CommentIds.GetCopiedMarkId, flagged by whether this is a start
 				// mark, instead of reusing index_ as is.
 				if (type_ == CommentMarkType.Start)
 				{
-					cmk.c_N2W = CommentIds.c_L52(index_, true);
+					cmk.c_N2W = CommentIds.GetCopiedMarkId(index_, true);
 				}
 				else
 				{
-					cmk.c_N2W = CommentIds.c_L52(index_, false);
+					cmk.c_N2W = CommentIds.GetCopiedMarkId(index_, false);
 				}
 			}
 			return cmk;

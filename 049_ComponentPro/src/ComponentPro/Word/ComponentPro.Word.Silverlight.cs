@@ -158,8 +158,8 @@ namespace ComponentPro.Word
                             c_OWX(reader, row);
                             break;
                         case "tblCellSpacing":
-                            float spacing = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                            // c_PWX returns float.MaxValue when the attribute is missing. The
+                            float spacing = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            // ReadTwipsAsPoints returns float.MaxValue when the attribute is missing. The
                             // existing spacing is kept in that case.
                             if (spacing == float.MaxValue)
                                 break;
@@ -203,7 +203,7 @@ namespace ComponentPro.Word
 
         private void c_OWX(XmlReader reader, TableRow row)
         {
-            float height = c_PWX(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            float height = ReadTwipsAsPoints(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (height != float.MaxValue)
                 row.Height = height;
 
@@ -327,7 +327,7 @@ namespace ComponentPro.Word
                             ReadBorders(reader, node);
                             break;
                         case "tblCellSpacing":
-                            float spacing = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            float spacing = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (spacing == float.MaxValue)
                                 break;
                             format.CellSpacing = spacing;
@@ -505,22 +505,22 @@ namespace ComponentPro.Word
                     switch (reader.LocalName)
                     {
                         case "top":
-                            top = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            top = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (top != float.MaxValue)
                                 paddings.Top = top;
                             break;
                         case "left":
-                            left = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            left = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (left != float.MaxValue)
                                 paddings.Left = left;
                             break;
                         case "bottom":
-                            bottom = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            bottom = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (bottom != float.MaxValue)
                                 paddings.Bottom = bottom;
                             break;
                         case "right":
-                            right = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            right = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (right != float.MaxValue)
                                 paddings.Right = right;
                             break;
@@ -554,22 +554,22 @@ namespace ComponentPro.Word
                     switch (reader.LocalName)
                     {
                         case "top":
-                            top = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            top = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (top != float.MaxValue)
                                 paddings.Top = top;
                             break;
                         case "left":
-                            left = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            left = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (left != float.MaxValue)
                                 paddings.Left = left;
                             break;
                         case "bottom":
-                            bottom = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            bottom = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (bottom != float.MaxValue)
                                 paddings.Bottom = bottom;
                             break;
                         case "right":
-                            right = c_PWX(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                            right = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             if (right != float.MaxValue)
                                 paddings.Right = right;
                             break;
@@ -784,7 +784,7 @@ namespace ComponentPro.Word
             // The shading pattern in val is stored separately from the fill colour, and each is
             // applied only when present.
             if (val != null)
-                format.c_AWX = c_BWX(val);
+                format.c_AWX = ParseShadingPattern(val);
 
             if (color != null)
             {
@@ -819,7 +819,7 @@ namespace ComponentPro.Word
             // The style is applied only when its name appears in c_YSX. The name is still
             // recorded, even when it is unknown or null.
             if (!string.IsNullOrEmpty(type) && c_YSX.ContainsKey(type))
-                table.c_F8W(c_YSX[type]);
+                table.SetStyleByName(c_YSX[type]);
 
             if (c_GRX)
                 table.c_NXX.c_TWX = type;

@@ -582,7 +582,7 @@ namespace ComponentPro.Word
             }
 
             row.cells = new CellCollection(row);
-            Cells.c_ENW(row.cells);
+            Cells.CopyNodesTo(row.cells);
             return row;
         }
 

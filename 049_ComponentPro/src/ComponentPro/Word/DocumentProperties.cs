@@ -143,7 +143,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Sets a summary property by its property set id.</summary>
-        internal void c_H9X(SummaryInformationPropertyId id, int value)
+        internal void SetSummaryProperty(SummaryInformationPropertyId id, int value)
         {
             Set((BuiltInProperty)(int)id, value);
         }
@@ -388,7 +388,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Reads the variables from their .doc form (as c_QYJ writes it); other bytes leave them as they are.</summary>
-        internal void c_FJX(byte[] data)
+        internal void ReadVariables(byte[] data)
         {
             if (data == null || data.Length < 6 || data[0] != 0xFF || data[1] != 0xFF)
                 return;

@@ -61,7 +61,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Stores a toggle as the .doc does: 128 when it equals the inherited value, 129 when not.</summary>
-        internal void c_YEY(int key, byte toggle)
+        internal void SetToggle(int key, byte toggle)
         {
             this[key] = toggle;
         }

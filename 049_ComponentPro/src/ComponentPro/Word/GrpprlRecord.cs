@@ -138,7 +138,7 @@ namespace ComponentPro.Word
         {
             get
             {
-                return grpprl.c_TU5(0x4600, 0);
+                return grpprl.GetUInt16(0x4600, 0);
             }
             set { }
         }
@@ -147,7 +147,7 @@ namespace ComponentPro.Word
         {
             get
             {
-                return (c_Q7A)grpprl.c_BQG(0x2403, 0);
+                return (c_Q7A)grpprl.GetByte(0x2403, 0);
             }
             set { grpprl.c_TMG(0x2403, (byte)value); }
         }
@@ -156,7 +156,7 @@ namespace ComponentPro.Word
         {
             get
             {
-                return grpprl.c_AC3(0x2405, false);
+                return grpprl.GetToggle(0x2405, false);
             }
             set { grpprl.c_TMG(0x2405, value); }
         }
@@ -165,7 +165,7 @@ namespace ComponentPro.Word
         {
           get
           {
-            return grpprl.c_AC3(0x2406, false);
+            return grpprl.GetToggle(0x2406, false);
           }
           set { grpprl.c_TMG(0x2406, value); }
         }
@@ -175,7 +175,7 @@ namespace ComponentPro.Word
         {
           get
           {
-            return grpprl.c_AC3(0x2406, false);
+            return grpprl.GetToggle(0x2406, false);
           }
           set { grpprl.c_TMG(0x2406, value); }
         }

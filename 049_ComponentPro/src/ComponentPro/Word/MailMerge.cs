@@ -644,9 +644,9 @@ namespace ComponentPro.Word
 												this.ClearField(mergeField);
 											}
 
-											// c_UP4 on TempDataSet is called with the group name
+											// RemoveTables on TempDataSet is called with the group name
 											// once its nested merge is done.
-											this.TempDataSet.c_UP4(groupName);
+											this.TempDataSet.RemoveTables(groupName);
 
 											this.m_EntityCommand = this.EntityCommandStack.Pop();
 
@@ -727,7 +727,7 @@ namespace ComponentPro.Word
 
 						this.m_EntityCommand.Locate(table, fromRowIndex, lastRowIndex, subCommand);
 
-						this.TempDataSet.c_UP4(groupName);
+						this.TempDataSet.RemoveTables(groupName);
 
 						this.m_EntityCommand = this.EntityCommandStack.Pop();
 					}
@@ -777,7 +777,7 @@ namespace ComponentPro.Word
 				this.ExecuteGroupCommand(section, command);
 			}
 
-			this.TempDataSet.c_UP4(groupName);
+			this.TempDataSet.RemoveTables(groupName);
 		}
 		#endregion
 
@@ -814,7 +814,7 @@ namespace ComponentPro.Word
 		#region GetGroupTable(string groupName)
 		private MailMergeDataTable GetGroupTable(string groupName)
 		{
-			MailMergeDataTable dataSource = m_ExecuteNestedGroup_MmDataSet.c_BQ4(groupName);
+			MailMergeDataTable dataSource = m_ExecuteNestedGroup_MmDataSet.FindTable(groupName);
 
 			if (dataSource == null)
 			{
@@ -1478,7 +1478,7 @@ namespace ComponentPro.Word
 
 			this.m_TempCollection_Sections.Clear();
 
-			document.Sections.c_ENW(this.m_TempCollection_Sections);
+			document.Sections.CopyNodesTo(this.m_TempCollection_Sections);
 		}
 		#endregion
 

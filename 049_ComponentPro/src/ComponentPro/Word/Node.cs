@@ -34,7 +34,7 @@ namespace ComponentPro.Word
                 {
                     return null;
                 }
-                return cpn.ChildNodes.c_KNW(this);
+                return cpn.ChildNodes.GetNextNode(this);
             }
         }
 
@@ -48,7 +48,7 @@ namespace ComponentPro.Word
                 {
                     return null;
                 }
-                return cpn.ChildNodes.c_MNW(this);
+                return cpn.ChildNodes.GetPreviousNode(this);
             }
         }
 
@@ -152,7 +152,7 @@ namespace ComponentPro.Word
         /// True only when this node is a strict ancestor of the given node; a node is not counted
         /// as its own ancestor.
         /// </summary>
-        internal bool c_HY1(Node node)
+        internal bool IsAncestorOf(Node node)
         {
             bool isold = false;
             OwnerHolder owner;

@@ -109,7 +109,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The page size.</summary>
-        internal SizeF c_C81()
+        internal SizeF GetPageSize()
         {
             return pageSize;
         }

@@ -184,7 +184,7 @@ namespace ComponentPro.Word
 		internal void RejectFormatChanges()
 		{
 			if (CharFormat != null) {
-				CharFormat.c_BJ2();
+				CharFormat.RejectChanges();
 			}
 		}
 

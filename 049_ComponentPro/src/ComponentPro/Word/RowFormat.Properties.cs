@@ -596,7 +596,7 @@ namespace ComponentPro.Word
                 return;
             }
             if (c_NLW != null && c_NLW is Table) {
-                (c_NLW as Table).c_FL2(format, propKey);
+                (c_NLW as Table).OnFormatChanged(format, propKey);
             }
             if (c_VT2 == null) {
                 return;
@@ -703,20 +703,20 @@ namespace ComponentPro.Word
                     this[LeftIndentKey] = tableProps.c_FDY / 20f;
                     break;
                 case HeightKey:
-                    this[HeightKey] = c_VT2.c_DC3(37895, 0) / 20f;
+                    this[HeightKey] = c_VT2.GetInt16(37895, 0) / 20f;
                     break;
                 case IsAutoResizedKey:
-                    this[IsAutoResizedKey] = c_VT2.c_AC3(13845, false);
+                    this[IsAutoResizedKey] = c_VT2.GetToggle(13845, false);
                     break;
                 case IsBreakAcrossPagesKey:
                     // The stored flag means "do not break", hence the negation.
-                    this[IsBreakAcrossPagesKey] = !c_VT2.c_AC3(13315, false);
+                    this[IsBreakAcrossPagesKey] = !c_VT2.GetToggle(13315, false);
                     break;
                 case BidiKey:
-                    this[BidiKey] = c_VT2.c_AC3(22027, false);
+                    this[BidiKey] = c_VT2.GetToggle(22027, false);
                     break;
                 case HorizontalAlignmentKey:
-                    this[HorizontalAlignmentKey] = (RowAlignment)c_VT2.c_DC3(21504, 0);
+                    this[HorizontalAlignmentKey] = (RowAlignment)c_VT2.GetInt16(21504, 0);
                     break;
                 case BackColorKey:
                     // No stored shading leaves the default Color.Empty in place.
@@ -732,7 +732,7 @@ namespace ComponentPro.Word
         }
         internal void LoadBorders()
         {
-            byte[] arr = Sprms.c_HC3(54803);
+            byte[] arr = Sprms.GetOperand(54803);
 
             BorderSet arrBrds = new BorderSet();
 
@@ -772,7 +772,7 @@ namespace ComponentPro.Word
 
         private void LoadCellSpacing()
         {
-            byte[] data = c_VT2.c_HC3(54835);
+            byte[] data = c_VT2.GetOperand(54835);
 
             // Only a 6-byte payload is used; the spacing is the unsigned 16-bit value at byte
             // offset 4, in twentieths, e.g. 108 gives 5.4.

@@ -363,7 +363,7 @@ namespace ComponentPro.Word
                 for (int i = 0, columnCount = section.Columns.Count; i < columnCount; i++)
                 {
                     column = section.Columns[i];
-                    SectionColumn columnInfo = props.c_MVH.c_ZV0();
+                    SectionColumn columnInfo = props.c_MVH.AddColumn();
                     columnInfo.c_VQH = (ushort)Math.Round(column.Width * 20);
                     columnInfo.c_ATH = (ushort)Math.Round(column.Space * 20);
                 }
@@ -407,7 +407,7 @@ namespace ComponentPro.Word
         {
             if (!border.c_LVX)
             {
-                info.c_JZ3 = (byte)DocColors.c_EZ3(border.Color);
+                info.c_JZ3 = (byte)DocColors.GetNearestColorIndex(border.Color);
                 info.c_GZ3 = border.Color;
                 info.c_RYA = (byte)(border.BorderType);
                 // Width and space are stored as bytes in twips, so values above 12.75 points,

@@ -153,7 +153,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Renames the style.</summary>
-        internal void c_CE0(string newName)
+        internal void Rename(string newName)
         {
             name = newName;
         }
@@ -193,7 +193,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The name of a built-in style.</summary>
-        internal static string c_R81(StyleIdentifier identifier)
+        internal static string GetBuiltInStyleName(StyleIdentifier identifier)
         {
             int index = (int)identifier;
             if (index >= 0 && index < TocStyleNames.c_PM3.Length)
@@ -218,7 +218,7 @@ namespace ComponentPro.Word
         {
             foreach (StyleIdentifier identifier in Enum.GetValues(typeof(StyleIdentifier)))
                 if (identifier != ComponentPro.Word.StyleIdentifier.User &&
-                    string.Equals(c_R81(identifier), styleName, StringComparison.OrdinalIgnoreCase))
+                    string.Equals(GetBuiltInStyleName(identifier), styleName, StringComparison.OrdinalIgnoreCase))
                     return identifier;
             return ComponentPro.Word.StyleIdentifier.User;
         }
@@ -245,7 +245,7 @@ namespace ComponentPro.Word
                 else if (identifier == ComponentPro.Word.StyleIdentifier.Title)
                     style.CharacterFormat.FontSize = 26f;
             }
-            style.name = c_R81(identifier);
+            style.name = GetBuiltInStyleName(identifier);
             style.identifier = (int)identifier;
             return style;
         }

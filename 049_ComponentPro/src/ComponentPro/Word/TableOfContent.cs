@@ -442,7 +442,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         private ParagraphStyle GetBuiltinParagraphStyle(StyleIdentifier styleId)
         {
-            string builtinStyle = Style.c_R81(styleId);
+            string builtinStyle = Style.GetBuiltInStyleName(styleId);
 
             ParagraphStyle p = c_U7Q.Styles.FindByName(builtinStyle,
                 StyleType.ParagraphStyle) as ParagraphStyle;

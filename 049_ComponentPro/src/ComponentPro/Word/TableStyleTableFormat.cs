@@ -141,7 +141,7 @@ namespace ComponentPro.Word
             string name = existing.Name;
             for (int i = 1; doc.Styles.FindByName(name, StyleType.CharacterStyle) != null; i++)
                 name = existing.Name + "_" + i;
-            copy.c_CE0(name);
+            copy.Rename(name);
             doc.Styles.Add(copy);
             return copy;
         }

@@ -147,7 +147,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Takes the fill of a .doc shape.</summary>
-        internal void c_OE3(c_S9A shape, WordDocument doc)
+        internal void TakeShapeFill(c_S9A shape, WordDocument doc)
         {
             fillEffects = new Background(doc, shape);
         }

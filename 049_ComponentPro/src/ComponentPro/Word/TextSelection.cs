@@ -110,7 +110,7 @@ namespace ComponentPro.Word
             TextRange range;
 
             // get the first paragraph item index and its offset in the text selection result
-            startIndex = TextSearchHelper.c_Z84(paragraph, startCharPos + 1, out range);
+            startIndex = TextSearchHelper.FindTextRange(paragraph, startCharPos + 1, out range);
             if (range == null)
             {
                 return;
@@ -119,7 +119,7 @@ namespace ComponentPro.Word
             startOffset = startCharPos - range.c_DCX;
             startRange = range;
 
-            endIndex = TextSearchHelper.c_Z84(paragraph, endCharPos, out range);
+            endIndex = TextSearchHelper.FindTextRange(paragraph, endCharPos, out range);
             // If the end lies before the start or no range is found, the end is anchored at the
             // last TextRange of the paragraph. In that case endOffset is one less than for a found
             // range.

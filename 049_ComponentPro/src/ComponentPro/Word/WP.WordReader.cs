@@ -414,7 +414,7 @@ namespace ComponentPro.Word
                             c_VZX(item as TextRange, '\x0009'.ToString(), c_URX);
                             break;
                         case "sym":
-                            item = c_WZX(reader, paragraph);
+                            item = ReadSymbolItem(reader, paragraph);
                             break;
                         case "noBreakHyphen":
                             item = new TextRange(c_U7Q);
@@ -789,9 +789,9 @@ namespace ComponentPro.Word
             WordField field = null;
 
             string trimmedCode = fieldCode.Trim();
-            // c_JVQ decides the type from the trimmed code. The full code, including surrounding
+            // GetFieldType decides the type from the trimmed code. The full code, including surrounding
             // spaces, is what ParseFieldCode receives.
-            FieldType fieldType = c_S4A.c_JVQ(trimmedCode);
+            FieldType fieldType = c_S4A.GetFieldType(trimmedCode);
             switch (fieldType)
             {
                 case FieldType.FieldIf:
@@ -931,10 +931,10 @@ namespace ComponentPro.Word
                             formField.Name = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             break;
                         case "enabled":
-                            formField.Enabled = c_T0X(reader);
+                            formField.Enabled = ReadToggle(reader);
                             break;
                         case "calcOnExit":
-                            formField.CalculateOnExit = c_T0X(reader);
+                            formField.CalculateOnExit = ReadToggle(reader);
                             break;
                         case "helpText":
                             {
@@ -1133,14 +1133,14 @@ namespace ComponentPro.Word
                     switch (reader.LocalName)
                     {
                         case "sizeAuto":
-                            sizeAuto = c_T0X(reader);
+                            sizeAuto = ReadToggle(reader);
                             checkBox.SizeType = !sizeAuto ? CheckBoxSizeType.Exactly : CheckBoxSizeType.Automatic;
                             break;
                         case "default":
-                            checkBox.DefaultCheckBoxValue = c_T0X(reader);
+                            checkBox.DefaultCheckBoxValue = ReadToggle(reader);
                             break;
                         case "checked":
-                            checkBox.Checked = c_T0X(reader);
+                            checkBox.Checked = ReadToggle(reader);
                             break;
                         case "size":
                             // The stored value is half the attribute value, with integer division,

@@ -1259,7 +1259,7 @@ namespace ComponentPro.Word
             // This setting is stored on this document and outlives the call. Later operations that
             // read c_W71 see the last value passed here.
             _importStyles = importStyles;
-            doc.Sections.c_ENW(c_BFR);
+            doc.Sections.CopyNodesTo(c_BFR);
 
             // Shared entries from the source are added only when their key is absent. On a
             // duplicate key this document's existing value wins.
@@ -1308,7 +1308,7 @@ namespace ComponentPro.Word
             for (int i = 0, iSize = doc.c_CAY.Count; i < iSize; i++)
             {
                 list = doc.c_CAY[i];
-                if (c_CAY.c_LPW(list.Name) == null)
+                if (c_CAY.FindOverrideStyle(list.Name) == null)
                     c_CAY.c_JEC((c_MZA)list.Clone());
             }
 
@@ -1359,7 +1359,7 @@ namespace ComponentPro.Word
             _EnsureNormalStyle();
             // An existing style with the built-in name is returned as is. Its base style is not
             // reapplied and it is not replaced.
-            string sname = Style.c_R81(builtinStyle);
+            string sname = Style.GetBuiltInStyleName(builtinStyle);
             IStyle st = Document.Styles.FindByName(sname);
             if (st == null)
             {
@@ -1383,7 +1383,7 @@ namespace ComponentPro.Word
         {
             foreach (Section section in Sections)
             {
-                section.c_Q21(true);
+                section.ApplyTrackedChanges(true);
             }
         }
 #endif
@@ -1396,7 +1396,7 @@ namespace ComponentPro.Word
         {
             foreach (Section section in Sections)
             {
-                section.c_Q21(false);
+                section.ApplyTrackedChanges(false);
             }
         }
 #endif
@@ -1424,7 +1424,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Protect(ProtectionType type, string password)
         {
-            _documentOptions.c_T81(type, password);
+            _documentOptions.SetProtection(type, password);
         }
 #endif
 
@@ -1846,7 +1846,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection Find(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return Find(pattern);
         }
 #endif
@@ -1867,7 +1867,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindSingleLine(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return FindSingleLine(pattern);
         }
 #endif
@@ -1916,7 +1916,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindAll(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return FindAll(pattern);
         }
 #endif
@@ -1960,7 +1960,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string findWhat, string replace, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return Replace(pattern, replace);
         }
 #endif
@@ -1992,7 +1992,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextSelection textSelection, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, textSelection, saveFormatting);
         }
 #endif
@@ -2030,7 +2030,7 @@ namespace ComponentPro.Word
         {
             // The replacement selection is prepared once before any body is processed. Every match
             // reuses the same prepared selection.
-            textSelection.c_FA2();
+            textSelection.CopySelectedRanges();
             int positionCount = 0;
             foreach (Section section in Sections)
             {
@@ -2074,7 +2074,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextBodyPart bodyPart, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, bodyPart, saveFormatting);
         }
 #endif
@@ -2151,7 +2151,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, WordDocument replaceDoc, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, replaceDoc, saveFormatting);
         }
 #endif
@@ -2254,7 +2254,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replace);
         }
 #endif
@@ -2298,7 +2298,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, TextSelection replacement, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
 #endif
@@ -2346,7 +2346,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, TextBodyPart replacement, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
 #endif
@@ -2446,7 +2446,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection FindNext(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return FindNext(startTextBodyItem, pattern);
         }
 #endif
@@ -2638,7 +2638,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindNextSingleLine(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = TextSearchHelper.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return FindNextSingleLine(startTextBodyItem, pattern);
         }
 #endif
@@ -3289,7 +3289,7 @@ namespace ComponentPro.Word
             }
             foreach (Section sec in c_BFR)
             {
-                if (sec.c_W21())
+                if (sec.HasTrackedChanges())
                 {
                     return true;
                 }

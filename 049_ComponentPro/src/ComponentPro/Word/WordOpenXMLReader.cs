@@ -60,9 +60,9 @@ namespace ComponentPro.Word {
         }
         void ReadSpacing(XmlReader reader, ParagraphFormat format) {
             if (reader.AttributeCount == 0) return;
-            float value = c_PWX(reader, "before", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            float value = ReadTwipsAsPoints(reader, "before", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != float.MaxValue) format.BeforeSpacing = value;
-            value = c_PWX(reader, "after", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            value = ReadTwipsAsPoints(reader, "after", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != float.MaxValue) format.AfterSpacing = value;
             string autoSpacing = reader.GetAttribute("beforeAutospacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (autoSpacing != null) format.SpaceBeforeAuto = autoSpacing == "1";
@@ -71,7 +71,7 @@ namespace ComponentPro.Word {
             ReadLineSpacing(reader, format);
         }
         void ReadLineSpacing(XmlReader reader, ParagraphFormat format) {
-            float lineSpacing =c_PWX (reader, "line", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            float lineSpacing =ReadTwipsAsPoints (reader, "line", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (lineSpacing!=float.MaxValue) {
                 format.LineSpacing = 0;
                 format.LineSpacing = lineSpacing;
@@ -87,13 +87,13 @@ namespace ComponentPro.Word {
         }
         void ReadIndentation(XmlReader reader, ParagraphFormat format) {
             if (reader.AttributeCount == 0) return;
-            float value = c_PWX(reader, "left", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            float value = ReadTwipsAsPoints(reader, "left", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != float.MaxValue) format.LeftIndent = value;
-            value = c_PWX(reader, "right", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            value = ReadTwipsAsPoints(reader, "right", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != float.MaxValue) format.RightIndent = value;
-            value = c_PWX(reader, "firstLine", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            value = ReadTwipsAsPoints(reader, "firstLine", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != float.MaxValue) format.FirstLineIndent = value;
-            value = c_PWX(reader, "hanging", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            value = ReadTwipsAsPoints(reader, "hanging", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != float.MaxValue) format.FirstLineIndent = -value;
         }
         void ReadJustification(XmlReader reader, ParagraphFormat format) {
@@ -122,7 +122,7 @@ namespace ComponentPro.Word {
             }
             value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != null)
-                format.c_AWX = c_BWX(value);
+                format.c_AWX = ParseShadingPattern(value);
         }
         void ReadSectionProperties(XmlReader reader, INode section) {
             if (reader.LocalName != "sectPr") throw new XmlException("Section properties");
@@ -166,14 +166,14 @@ namespace ComponentPro.Word {
                         case "endnotePr": ReadNoteProperties(reader, false); break;
                         case "textDirection":
                             ReadTextDirection(reader, section as Section); break;
-                        case "formProt":(section as Section).ProtectedForForms = c_T0X(reader); break;
+                        case "formProt":(section as Section).ProtectedForForms = ReadToggle(reader); break;
                         case "rtlGutter":
-                            if (c_T0X(reader)) (section as Section).PageSetup.Margins.Right += c_HRX;
+                            if (ReadToggle(reader)) (section as Section).PageSetup.Margins.Right += c_HRX;
                             break;
                         case "pgNumType":
                             ReadPageNumbering(reader, section as Section); break;
                         case "bidi":
-                            (section as Section).PageSetup.Bidi = c_T0X(reader); break;
+                            (section as Section).PageSetup.Bidi = ReadToggle(reader); break;
                     }
                     reader.Read();
                 } else reader.Read();
@@ -311,7 +311,7 @@ namespace ComponentPro.Word {
             value = reader.GetAttribute("start", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != null)
                 pageSetup.LineNumberingStartValue = int.Parse(value, System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture) + 1;
-            float distance = c_PWX(reader, "distance", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            float distance = ReadTwipsAsPoints(reader, "distance", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (distance != float.MaxValue)
                 pageSetup.LineNumberingDistanceFromText = distance;
             value = reader.GetAttribute("restart", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -341,7 +341,7 @@ namespace ComponentPro.Word {
             }
         }
         void ReadDocumentGrid(XmlReader reader, Section section) {
-            float linePitch = c_PWX(reader, "linePitch", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            float linePitch = ReadTwipsAsPoints(reader, "linePitch", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (linePitch == float.MaxValue) return;
             section.PageSetup.c_CJY = linePitch;
             string gridType = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");

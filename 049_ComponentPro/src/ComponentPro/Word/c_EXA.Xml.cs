@@ -55,7 +55,7 @@ namespace ComponentPro.Word
         }
 
         // The text of the element the reader is on; the reader is left after it.
-        private string c_G9X(XmlReader reader)
+        private string ReadElementText(XmlReader reader)
         {
             return reader.ReadElementContentAsString();
         }
@@ -70,7 +70,7 @@ namespace ComponentPro.Word
         }
 
         // A measure in twentieths of a point (twips) as points; float.MaxValue when the attribute is missing or no number.
-        private float c_PWX(XmlReader reader, string name, string ns)
+        private float ReadTwipsAsPoints(XmlReader reader, string name, string ns)
         {
             string value = reader.GetAttribute(name, ns);
             float twips;
@@ -80,7 +80,7 @@ namespace ComponentPro.Word
         }
 
         // A toggle property: on unless its val says off ("false", "0", "off").
-        private bool c_T0X(XmlReader reader)
+        private bool ReadToggle(XmlReader reader)
         {
             string value = reader.GetAttribute("val", WordNamespace);
             return value == null || (value != "false" && value != "0" && value != "off");
@@ -180,7 +180,7 @@ namespace ComponentPro.Word
             if (format == null || reader.LocalName != "tab")
                 return;
             string kind = reader.GetAttribute("val", WordNamespace);
-            float position = c_PWX(reader, "pos", WordNamespace);
+            float position = ReadTwipsAsPoints(reader, "pos", WordNamespace);
             if (kind == "clear" || position == float.MaxValue)
                 return;
             TabJustification justification = TabJustification.Left;
@@ -241,7 +241,7 @@ namespace ComponentPro.Word
         }
 
         // A shading pattern (w:shd's val) as the texture it names.
-        private TextureStyle c_BWX(string pattern)
+        private TextureStyle ParseShadingPattern(string pattern)
         {
             switch (pattern)
             {

@@ -151,7 +151,7 @@ namespace ComponentPro.Word
         /// A symbol (w:sym: its font and character code, "F0" and the code in hex) in the run's format, for the run
         /// reader to add; none when either is missing.
         /// </summary>
-        private ParagraphItem c_WZX(XmlReader reader, Paragraph paragraph)
+        private ParagraphItem ReadSymbolItem(XmlReader reader, Paragraph paragraph)
         {
             string fontName = reader.GetAttribute("font", WordNamespace);
             string charCode = reader.GetAttribute("char", WordNamespace);
@@ -170,12 +170,12 @@ namespace ComponentPro.Word
         /// A run's shading (w:shd): the pattern (val) as its texture, the fill as its background colour ("auto"
         /// white), as the 048 copy's ReadCharacterProperty reads it.
         /// </summary>
-        private void c_ZDY(XmlReader reader, CharacterFormat format)
+        private void ReadRunShading(XmlReader reader, CharacterFormat format)
         {
             string fill = reader.GetAttribute("fill", WordNamespace);
             string pattern = reader.GetAttribute("val", WordNamespace);
             if (pattern != null)
-                format.c_AWX = c_BWX(pattern);
+                format.c_AWX = ParseShadingPattern(pattern);
             if (fill == null)
                 return;
             format.TextBackgroundColor = fill == "auto" ? System.Drawing.Color.White : c_CWX(fill);
@@ -270,25 +270,25 @@ namespace ComponentPro.Word
                             break;
                         case "evenAndOddHeaders":
                             if (c_U7Q.Sections.Count > 0)
-                                c_U7Q.Sections[0].PageSetup.DifferentOddAndEvenPages = c_T0X(reader);
+                                c_U7Q.Sections[0].PageSetup.DifferentOddAndEvenPages = ReadToggle(reader);
                             break;
                         case "trackRevisions":
-                            c_U7Q.TrackChanges = c_T0X(reader);
+                            c_U7Q.TrackChanges = ReadToggle(reader);
                             break;
                         case "autoHyphenation":
-                            if (c_U7Q.c_Q5W != null) c_U7Q.c_Q5W.c_A9Y = c_T0X(reader);
+                            if (c_U7Q.c_Q5W != null) c_U7Q.c_Q5W.c_A9Y = ReadToggle(reader);
                             break;
                         case "mirrorMargins":
-                            if (c_U7Q.c_Q5W != null) c_U7Q.c_Q5W.c_YJY = c_T0X(reader);
+                            if (c_U7Q.c_Q5W != null) c_U7Q.c_Q5W.c_YJY = ReadToggle(reader);
                             break;
                         case "doNotShadeFormData":
-                            if (c_U7Q.c_Q5W != null) c_U7Q.c_Q5W.c_B9Y = !c_T0X(reader);
+                            if (c_U7Q.c_Q5W != null) c_U7Q.c_Q5W.c_B9Y = !ReadToggle(reader);
                             break;
                         case "doNotDisplayPageBoundaries":
-                            if (c_U7Q.c_Q5W != null) c_U7Q.c_Q5W.c_ZJY = c_T0X(reader);
+                            if (c_U7Q.c_Q5W != null) c_U7Q.c_Q5W.c_ZJY = ReadToggle(reader);
                             break;
                         case "defaultTabStop":
-                            float width = c_PWX(reader, "val", WordNamespace);
+                            float width = ReadTwipsAsPoints(reader, "val", WordNamespace);
                             if (width != float.MaxValue)
                                 foreach (Section section in c_U7Q.Sections)
                                     section.PageSetup.DefaultTabWidth = width;

@@ -87,7 +87,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return(c_NY2.c_TU5(18992, 0));
+				return(c_NY2.GetUInt16(18992, 0));
 			}
 			set
 			{
@@ -101,7 +101,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_AC3(2101, false);
+				return c_NY2.GetToggle(2101, false);
 			}
 			set
 			{
@@ -113,7 +113,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_AC3(2102, false);
+				return c_NY2.GetToggle(2102, false);
 			}
 			set
 			{
@@ -125,7 +125,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_AC3(2103, false);
+				return c_NY2.GetToggle(2103, false);
 			}
 			set
 			{
@@ -137,7 +137,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_BQG(0x2A3E, 0);
+				return c_NY2.GetByte(0x2A3E, 0);
 			}
 			set
 			{
@@ -150,7 +150,7 @@ namespace ComponentPro.Word
 			get
 			{
 				// When the operand is absent this reads as 0xFFFF, not zero.
-				return c_NY2.c_TU5(0x4A4F, 0xFFFF);
+				return c_NY2.GetUInt16(0x4A4F, 0xFFFF);
 			}
 			set
 			{
@@ -162,7 +162,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_TU5(0x4A50, 0);
+				return c_NY2.GetUInt16(0x4A50, 0);
 			}
 			set
 			{
@@ -174,7 +174,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_TU5(0x4A51, 0);
+				return c_NY2.GetUInt16(0x4A51, 0);
 			}
 			set
 			{
@@ -187,7 +187,7 @@ namespace ComponentPro.Word
 			get
 			{
 				// When the operand is absent this reads as 1.
-				return c_NY2.c_TU5(19011, 1);
+				return c_NY2.GetUInt16(19011, 1);
 			}
 			set
 			{
@@ -199,7 +199,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_BQG(0x2A42, 0);
+				return c_NY2.GetByte(0x2A42, 0);
 			}
 			set
 			{
@@ -250,7 +250,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_AC3(0x838, false);
+				return c_NY2.GetToggle(0x838, false);
 			}
 			set
 			{
@@ -262,7 +262,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.c_AC3(0x839, false);
+				return c_NY2.GetToggle(0x839, false);
 			}
 			set
 			{

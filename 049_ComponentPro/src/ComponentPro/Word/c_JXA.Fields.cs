@@ -11,7 +11,7 @@ namespace ComponentPro.Word
         // know (" NEXT ", " ADVANCE ").
         private string GetFieldCodeWord(FieldType fieldType)
         {
-            return " " + c_S4A.c_AYW(fieldType) + " ";
+            return " " + c_S4A.GetCodeWord(fieldType) + " ";
         }
 
         // A field code's text-case switch (\* Upper, \* Lower, \* Caps, \* FirstCap), or nothing.
@@ -38,12 +38,12 @@ namespace ComponentPro.Word
             {
                 if (field.DefaultText.Length > 0)
                 {
-                    text = field.Type == TextFormFieldType.Regular ? c_E0A.c_M1Y(field.TextFormat, field.DefaultText) : field.DefaultText;
+                    text = field.Type == TextFormFieldType.Regular ? c_E0A.ApplyTextFormat(field.TextFormat, field.DefaultText) : field.DefaultText;
                 }
             }
             else if (field.Type == TextFormFieldType.Regular)
             {
-                text = c_E0A.c_M1Y(field.TextFormat, text);
+                text = c_E0A.ApplyTextFormat(field.TextFormat, text);
             }
             result.Text = text;
             c_VGR.WriteStartElement("r", WordprocessingNamespace);

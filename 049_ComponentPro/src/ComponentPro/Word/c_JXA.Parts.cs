@@ -215,7 +215,7 @@ namespace ComponentPro.Word
                     Dictionary<int, string> overrides = c_QOY[listIndex];
                     foreach (int id in overrides.Keys)
                     {
-                        saveNumberingInstance(id, listIndex, document.c_CAY.c_LPW(overrides[id]));
+                        saveNumberingInstance(id, listIndex, document.c_CAY.FindOverrideStyle(overrides[id]));
                     }
                 }
             }

@@ -873,8 +873,8 @@ namespace ComponentPro.Word
             //记录FORMFIELD存在于field栈里
             fieldStack.Push(formField);
             c_V4A fieldData = new c_V4A(formField.FieldType);
-            c_E0A.c_ZXW(fieldData, formField);
-            string fieldCode = c_S4A.c_AYW(formField.FieldType);
+            c_E0A.WriteFormFieldData(fieldData, formField);
+            string fieldCode = c_S4A.GetCodeWord(formField.FieldType);
             c_YZA.c_TWW(formField.CharacterFormat, Writer.c_G4A);
             string switches = formField.ConvertSwitchesToString();
 
@@ -1169,7 +1169,7 @@ namespace ComponentPro.Word
             SymbolCharacter symbolData = new SymbolCharacter();
             symbolData.c_XKO = symbol.CharacterCode;
             symbolData.c_G1W = symbol.c_G1W;
-            symbolData.c_H1W = (short)Writer.c_MTW.c_J1W(symbol.FontName);
+            symbolData.c_H1W = (short)Writer.c_MTW.GetFontIndex(symbol.FontName);
             Writer.c_G4A.c_VAL = symbolData;
             Writer.c_EVW(c_QDB.T);
         }
@@ -1504,7 +1504,7 @@ namespace ComponentPro.Word
                         // if the fixed index has style as it was add, use it
                         if (document.Styles.FixedIndex13HasStyle && !String.IsNullOrEmpty(document.Styles.FixedIndex13StyleName))
                         {
-                            targetStyle = styleTable.c_E4W(document.Styles.FixedIndex13StyleName, isCharacterStyle);
+                            targetStyle = styleTable.AddStyle(document.Styles.FixedIndex13StyleName, isCharacterStyle);
                             targetStyle.c_PMF = style.c_OQW;
                         }
                         else // hasn't then use index 13 as the Normal style
@@ -1525,7 +1525,7 @@ namespace ComponentPro.Word
                                 styleTable.c_C4W(FixedIndex14, targetStyle);
                                 styleIndex = styleTable.c_D4W;
                                 // Must update with the right style
-                                targetStyle = styleTable.c_E4W(style.Name, isCharacterStyle);
+                                targetStyle = styleTable.AddStyle(style.Name, isCharacterStyle);
                                 targetStyle.c_PMF = style.c_OQW;
                             }
                         }
@@ -1534,7 +1534,7 @@ namespace ComponentPro.Word
                     {
                         if (document.Styles.FixedIndex14HasStyle && !String.IsNullOrEmpty(document.Styles.FixedIndex14StyleName))
                         {
-                            targetStyle = styleTable.c_E4W(document.Styles.FixedIndex14StyleName, isCharacterStyle);
+                            targetStyle = styleTable.AddStyle(document.Styles.FixedIndex14StyleName, isCharacterStyle);
                             targetStyle.c_PMF = style.c_OQW;
                             // move back to Index 14 (because index 14 is used for normal style)
                             if (document.Styles.FixedIndex14StyleName != style.Name)
@@ -1546,14 +1546,14 @@ namespace ComponentPro.Word
                             styleTable.c_C4W(FixedIndex14, targetStyle);
                             styleIndex = styleTable.c_D4W;
                             // Must update with the right style
-                            targetStyle = styleTable.c_E4W(style.Name, isCharacterStyle);
+                            targetStyle = styleTable.AddStyle(style.Name, isCharacterStyle);
                             targetStyle.c_PMF = style.c_OQW;
                         }
                     }
                     else
                     {
                         styleIndex = styleTable.c_D4W;
-                        targetStyle = styleTable.c_E4W(style.Name, isCharacterStyle);
+                        targetStyle = styleTable.AddStyle(style.Name, isCharacterStyle);
                         targetStyle.c_PMF = style.c_OQW;
                     }
                 }
@@ -1728,7 +1728,7 @@ namespace ComponentPro.Word
             if (document.c_Q5W != null)
             {
                 documentWriter.c_Q5W = document.c_Q5W;
-                documentWriter.c_Q5W.c_R5W(documentWriter.c_F5W);
+                documentWriter.c_Q5W.SetStatistics(documentWriter.c_F5W);
             }
             if (document.c_S5W != null)
             {
@@ -2011,7 +2011,7 @@ namespace ComponentPro.Word
         {
             // Codes are space-padded, for example " HYPERLINK " plus value, switches and target.
             // Expression fields start empty.
-            string code = " " + c_S4A.c_AYW(field.FieldType) + " ";
+            string code = " " + c_S4A.GetCodeWord(field.FieldType) + " ";
             if (field.FieldType == Word.FieldType.FieldExpression)
             {
                 code = "";
@@ -2111,10 +2111,10 @@ namespace ComponentPro.Word
             if (lastListStyleName != listFormat.CustomStyleName || listFormat.RestartNumbering) // restart even at same level
             {
                 string listStyleName = listFormat.CurrentListStyle.Name;
-                // c_D8W checks the static registry of list ids filled by CreateList. Because it is
+                // HasListId checks the static registry of list ids filled by CreateList. Because it is
                 // static, it is cleared in the constructor and in ResetLists so runs do not see
                 // each other's lists.
-                if (!listFormat.RestartNumbering && DocListStyles.c_XBG.c_D8W(listStyleName))
+                if (!listFormat.RestartNumbering && DocListStyles.c_XBG.HasListId(listStyleName))
                 {
                     ContinueList(writer, listFormat);
                 }
@@ -2135,7 +2135,7 @@ namespace ComponentPro.Word
             // The indexer throws if no list was cached for this name. The cache is filled by
             // RestartList and ApplyStyleList before any continuation.
             c_X4A list = listStyleCache[listFormat.CustomStyleName];
-            writer.c_E5A.c_E8W(list, listFormat, writer.c_MTW);
+            writer.c_E5A.ContinueList(list, listFormat, writer.c_MTW);
             lastListStyleName = listFormat.CustomStyleName;
         }
 
@@ -2201,7 +2201,7 @@ namespace ComponentPro.Word
                 return;
             }
             string listStyleName = paragraphStyle.ListFormat.CurrentListStyle.Name;
-            if (DocListStyles.c_XBG.c_D8W(listStyleName))
+            if (DocListStyles.c_XBG.HasListId(listStyleName))
             {
                 int existingIndex = 0;
                 // For a list style already registered, the style's property 17931 is set to the

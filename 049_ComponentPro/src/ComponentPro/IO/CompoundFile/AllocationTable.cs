@@ -67,7 +67,7 @@ namespace ComponentPro.IO.CompoundFile
                 int sectId = sectIds[i];
                 if (sectId >= 0)
                 {
-                    file.c_L8V(buf, 0, sectId, header);
+                    file.ReadSector(buf, 0, sectId, header);
                     Buffer.BlockCopy(buf, 0, sects, 0, sectSize);
                     entries.AddRange(sects);
                 }

@@ -8,7 +8,7 @@ using ComponentPro.Word;
 /// <summary>
 /// A compound file (OLE structured storage): the header, the DIF and FAT tables, the directory, the mini stream and
 /// its table, opened from a stream or created empty. Its root storage (c_YUV, a c_GVA) hands out the streams; a stream
-/// reads its entry's data through c_S8V and gives it back through c_W8V on Flush; c_CBC writes the whole file anew.
+/// reads its entry's data through GetStreamData and gives it back through SetStreamData on Flush; c_CBC writes the whole file anew.
 /// </summary>
 internal class OleCompoundFile : IDisposable
 {
@@ -124,7 +124,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Reads one sector into a buffer.
     /// </summary>
-    public void c_L8V(byte[] buffer, int offset, int sector, CompoundFileHeader fileHeader)
+    public void ReadSector(byte[] buffer, int offset, int sector, CompoundFileHeader fileHeader)
     {
         data.Position = c_R8V(sector, fileHeader.SectorShift);
         int read = 0;
@@ -140,7 +140,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Returns the data of a stream entry in a new memory stream.
     /// </summary>
-    public Stream c_S8V(c_OVA entry)
+    public Stream GetStreamData(c_OVA entry)
     {
         MemoryStream result = new MemoryStream();
         byte[] bytes = ReadEntry(entry);
@@ -152,7 +152,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Keeps the data of a stream entry, to be written by c_CBC.
     /// </summary>
-    public void c_W8V(c_OVA entry, Stream stream)
+    public void SetStreamData(c_OVA entry, Stream stream)
     {
         long position = stream.Position;
         byte[] bytes = new byte[stream.Length];
@@ -194,7 +194,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Adds a directory entry of the given kind (the caller links it into its storage).
     /// </summary>
-    public c_OVA c_S9V(string name, c_OVA.c_PVA type)
+    public c_OVA AddEntry(string name, c_OVA.c_PVA type)
     {
         c_OVA entry = new c_OVA(name, type, directory.c_O7V.Count);
         entry.c_W7V = EndOfChain;
@@ -207,7 +207,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Removes a stream entry: its slot in the directory becomes unused.
     /// </summary>
-    public void c_FSK(c_OVA entry)
+    public void RemoveStreamEntry(c_OVA entry)
     {
         written.Remove(entry);
         int id = entry.c_P7V;

@@ -347,7 +347,7 @@ namespace ComponentPro.Word.Deserialization
             if ( state.c_M5W != null )
                 c_Q9W.c_K5W = state.c_M5W.GetBuffer();
             if ( state.c_B6W != null )
-                c_Q9W.Variables.c_FJX( state.c_B6W );
+                c_Q9W.Variables.ReadVariables( state.c_B6W );
             if ( state.c_L5W != null )
                 c_Q9W.c_L5W = state.c_L5W;
             if ( state.c_S5W != null )

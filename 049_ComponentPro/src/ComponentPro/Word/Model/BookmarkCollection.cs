@@ -81,7 +81,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// A bookmark start joined the document: its bookmark is made, or takes the start.
         /// </summary>
-        internal void c_VLW(BookmarkStart start)
+        internal void OnBookmarkStartAdded(BookmarkStart start)
         {
             Bookmark bookmark = FindByName(start.Name);
             if (bookmark == null)
@@ -97,7 +97,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// A bookmark end joined the document: the bookmark of its name takes it.
         /// </summary>
-        internal void c_XLW(BookmarkEnd end)
+        internal void OnBookmarkEndAdded(BookmarkEnd end)
         {
             Bookmark bookmark = FindByName(end.Name);
             if (bookmark != null)

@@ -161,13 +161,13 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The table of the group name, or null.</summary>
-        internal MailMergeDataTable c_BQ4(string groupName)
+        internal MailMergeDataTable FindTable(string groupName)
         {
             return tables.Find(delegate(MailMergeDataTable t) { return t.GroupName == groupName; });
         }
 
         /// <summary>Removes the tables of the group name.</summary>
-        internal void c_UP4(string groupName)
+        internal void RemoveTables(string groupName)
         {
             tables.RemoveAll(delegate(MailMergeDataTable t) { return t.GroupName == groupName; });
         }

@@ -219,7 +219,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The node after the given one, or null.
         /// </summary>
-        internal Node c_KNW(Node node)
+        internal Node GetNextNode(Node node)
         {
             int index = IndexOf(node);
             return index >= 0 && index < Count - 1 ? this[index + 1] : null;
@@ -228,7 +228,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The node before the given one, or null.
         /// </summary>
-        internal Node c_MNW(Node node)
+        internal Node GetPreviousNode(Node node)
         {
             int index = IndexOf(node);
             return index > 0 ? this[index - 1] : null;
@@ -264,7 +264,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Adds copies of the nodes to another collection (of this document or another one).
         /// </summary>
-        internal void c_ENW(NodeCollection target)
+        internal void CopyNodesTo(NodeCollection target)
         {
             AddToCollection(target);
         }

@@ -292,7 +292,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Creates an item of the type, appends it, and returns it.
         /// </summary>
-        internal ParagraphItem c_YEX(ParagraphItemType type)
+        internal ParagraphItem AppendItemOfType(ParagraphItemType type)
         {
             ParagraphItem item = Document.CreateParagraphItem(type);
             items.Add(item);
@@ -328,7 +328,7 @@ namespace ComponentPro.Word
                     itemType = ParagraphItemType.Field;
                     break;
             }
-            WordField field = (WordField)c_YEX(itemType);
+            WordField field = (WordField)AppendItemOfType(itemType);
             field.FieldType = type;
             if (type == FieldType.FieldMergeField || type == FieldType.FieldNext)
             {
@@ -344,7 +344,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Appends a field mark of the type, and returns it.
         /// </summary>
-        internal FieldMark c_VF2(FieldMarkType type)
+        internal FieldMark AppendFieldMarkOfType(FieldMarkType type)
         {
             FieldMark mark = new FieldMark(Document, type);
             items.Add(mark);
@@ -364,7 +364,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Appends a line break whose text is the text the .doc reader found for it, and returns it.
         /// </summary>
-        internal Break c_XCX(string text)
+        internal Break AppendReadLineBreak(string text)
         {
             Break item = new Break(Document, BreakType.LineBreak);
             item.c_C1W.Text = text ?? string.Empty;
@@ -502,7 +502,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Appends a picture of an image (the .doc reader's picture data), and returns it.
         /// </summary>
-        internal Picture c_JDX(byte[] imageBytes, bool isMetafile, bool isBitmap)
+        internal Picture AppendImagePicture(byte[] imageBytes, bool isMetafile, bool isBitmap)
         {
             return AppendPicture(imageBytes);
         }
@@ -625,7 +625,7 @@ namespace ComponentPro.Word
 
         public override int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            return Replace(TextSearchHelper.c_H1U(given, caseSensitive, wholeWord), replace);
+            return Replace(TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord), replace);
         }
 
         public override int Replace(Regex pattern, TextSelection textSelection)

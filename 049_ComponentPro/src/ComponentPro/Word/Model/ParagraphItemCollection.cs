@@ -25,7 +25,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Removes the item at the index.
         /// </summary>
-        internal void c_SPW(int index)
+        internal void RemoveItemAt(int index)
         {
             RemoveAt(index);
         }

@@ -145,7 +145,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Accepts (true) or rejects the tracked changes of the body.
         /// </summary>
-        internal void c_Q21(bool accept)
+        internal void ApplyTrackedChanges(bool accept)
         {
             for (int i = body.ChildNodes.Count - 1; i >= 0; i--)
             {
@@ -156,7 +156,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Tells whether the body has tracked changes.
         /// </summary>
-        internal bool c_W21()
+        internal bool HasTrackedChanges()
         {
             foreach (BodyItem item in body.ChildNodes)
             {

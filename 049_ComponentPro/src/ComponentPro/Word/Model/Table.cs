@@ -289,7 +289,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gives the table the style of the name.
         /// </summary>
-        internal void c_F8W(string styleName)
+        internal void SetStyleByName(string styleName)
         {
             StyleName = styleName;
         }
@@ -298,7 +298,7 @@ namespace ComponentPro.Word
         /// Hears of a change of the table's format (the rows read the table's format where they have none of
         /// their own).
         /// </summary>
-        internal void c_FL2(FormatBase format, int propKey)
+        internal void OnFormatChanged(FormatBase format, int propKey)
         {
         }
 
@@ -460,7 +460,7 @@ namespace ComponentPro.Word
 
         public override int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            return Replace(TextSearchHelper.c_H1U(given, caseSensitive, wholeWord), replace);
+            return Replace(TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord), replace);
         }
 
         public override int Replace(Regex pattern, TextSelection textSelection)

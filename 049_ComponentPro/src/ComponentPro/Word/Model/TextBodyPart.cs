@@ -84,7 +84,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Pastes copies of the items into the paragraph at the body's index, at the paragraph item index (the
-        /// position the replacers get back from c_UG2, as TextSelection.InsertCopy takes it): one paragraph's
+        /// position the replacers get back from CutSelectedText, as TextSelection.InsertCopy takes it): one paragraph's
         /// items go into that paragraph; more items split it there, the first's items joining its head and the
         /// last's its tail. At a body item that is not a paragraph, the copies go in after it.
         /// </summary>

@@ -54,7 +54,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Takes the selected text out of its paragraph, and returns the index of the item it started at.
         /// </summary>
-        internal int c_UG2()
+        internal int CutSelectedText()
         {
             return Delete();
         }
@@ -62,7 +62,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Inserts copies of the selected ranges into a paragraph at the item index.
         /// </summary>
-        internal void c_HLC(Paragraph target, int index, bool applyFormat, CharacterFormat format)
+        internal void InsertSelectedCopies(Paragraph target, int index, bool applyFormat, CharacterFormat format)
         {
             InsertCopy(target, index, applyFormat, format);
         }
@@ -70,7 +70,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Keeps copies of the selected ranges, before the text they came from changes.
         /// </summary>
-        internal void c_FA2()
+        internal void CopySelectedRanges()
         {
             CacheRanges();
         }

@@ -25,7 +25,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The field's character format.
         /// </summary>
-        internal CharacterFormat c_YZ2()
+        internal CharacterFormat GetFieldCharacterFormat()
         {
             return CharacterFormat;
         }

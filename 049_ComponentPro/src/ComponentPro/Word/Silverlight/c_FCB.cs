@@ -118,7 +118,7 @@ namespace ComponentPro.Word.Silverlight
             short length = (short)papx.c_NY2.c_QYB;
             byte[] bytes = System.BitConverter.GetBytes(length);
             dataStream.Write(bytes, 0, bytes.Length);
-            papx.c_BQ6(dataStream);
+            papx.WriteSprms(dataStream);
             papx = new FkpParagraphProperties();
             papx.c_NY2.c_TMG(26182, System.BitConverter.GetBytes(offset));
             papxList.Add(papx);

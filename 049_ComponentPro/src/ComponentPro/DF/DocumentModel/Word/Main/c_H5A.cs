@@ -108,7 +108,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // Unset alignment falls back to the parent's value, or 0 at the top of the chain;
                 // the value goes through a byte, so only the low 8 bits of the enum are kept.
                 byte toGet = this.c_FU5 != null ? (byte)this.c_FU5.c_LK2 : (byte)0;
-                return (c_Q7A)this.c_CUW.c_BQG(0x2403, toGet);
+                return (c_Q7A)this.c_CUW.GetByte(0x2403, toGet);
             }
             set
             {
@@ -124,7 +124,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_S82 : false;
-                return this.c_CUW.c_AC3(0x2405, toGet);
+                return this.c_CUW.GetToggle(0x2405, toGet);
             }
             set
             {
@@ -140,7 +140,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_T82 : false;
-                return this.c_CUW.c_AC3(0x2406, toGet);
+                return this.c_CUW.GetToggle(0x2406, toGet);
             }
             set
             {
@@ -156,7 +156,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_U82 : false;
-                return this.c_CUW.c_AC3(0x2407, toGet);
+                return this.c_CUW.GetToggle(0x2407, toGet);
             }
             set
             {
@@ -172,7 +172,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_D92 : (Int16)0;
-                return this.c_CUW.c_DC3(0x8411, toGet);
+                return this.c_CUW.GetInt16(0x8411, toGet);
             }
             set
             {
@@ -190,7 +190,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_Z82 : (Int16)0;
-                return this.c_CUW.c_DC3(0x840f, toGet);
+                return this.c_CUW.GetInt16(0x840f, toGet);
             }
             set
             {
@@ -206,7 +206,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_B92 : (Int16)0;
-                Int16 result = this.c_CUW.c_DC3(0x840e, toGet);
+                Int16 result = this.c_CUW.GetInt16(0x840e, toGet);
                 return result;
             }
             set
@@ -223,7 +223,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_F92 : (UInt16)0;
-                return this.c_CUW.c_TU5(0xa413, toGet);
+                return this.c_CUW.GetUInt16(0xa413, toGet);
             }
             set
             {
@@ -239,7 +239,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_G92 : (UInt16)0;
-                return this.c_CUW.c_TU5(0xa414, toGet);
+                return this.c_CUW.GetUInt16(0xa414, toGet);
             }
             set
             {
@@ -255,7 +255,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_W92 : (Int16)0;
-                return this.c_CUW.c_DC3(0x442d, toGet);
+                return this.c_CUW.GetInt16(0x442d, toGet);
             }
         }
 
@@ -288,7 +288,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 Byte[] toGet = this.c_FU5 != null ? this.c_FU5.c_U92 : null;
                 // A stored byte array replaces the parent's array as a whole; the two are never
                 // merged.
-                Byte[] result = this.c_CUW.c_HC3(0xc64d);
+                Byte[] result = this.c_CUW.GetOperand(0xc64d);
                 if (result == null)
                 {
                     return toGet;
@@ -327,7 +327,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_V82 : false;
-                return this.c_CUW.c_AC3(0x2431, toGet);
+                return this.c_CUW.GetToggle(0x2431, toGet);
             }
             set
             {
@@ -359,7 +359,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // -1 marks "no list" when nothing is set on this object or any parent.
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_R8W : (Int16)(-1);
-                return this.c_CUW.c_DC3(0x460b, toGet);
+                return this.c_CUW.GetInt16(0x460b, toGet);
             }
             set
             {
@@ -394,7 +394,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // The "not set" default is 255, and the same property ID 0x2640 is read by a
                 // second getter further down.
                 byte toGet = this.c_FU5 != null ? this.c_FU5.c_YN6 : (byte)255;
-                return this.c_CUW.c_BQG(0x2640, toGet);
+                return this.c_CUW.GetByte(0x2640, toGet);
             }
         }
 
@@ -406,7 +406,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.c_FU5 != null ? this.c_FU5.c_THX : (byte)0;
-                return this.c_CUW.c_BQG(0x260a, toGet);
+                return this.c_CUW.GetByte(0x260a, toGet);
             }
             set
             {
@@ -454,7 +454,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // Not inherited: returns null when this object has no entry, even if a parent has
                 // one.
-                return this.c_CUW.c_HC3(0xc60d);
+                return this.c_CUW.GetOperand(0xc60d);
             }
             set
             {
@@ -469,7 +469,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW.c_HC3(0xc615);
+                return this.c_CUW.GetOperand(0xc615);
             }
             set
             {
@@ -510,7 +510,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] arr = this.c_CUW.c_HC3(0x6412);
+                Byte[] arr = this.c_CUW.GetOperand(0x6412);
                 LineSpacingDescriptor d = new LineSpacingDescriptor();
                 if (arr != null)
                 {
@@ -533,7 +533,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.c_FU5 != null ? this.c_FU5.c_W82 : (byte)0;
-                return this.c_CUW.c_BQG(0x245b, toGet);
+                return this.c_CUW.GetByte(0x245b, toGet);
             }
             set
             {
@@ -549,7 +549,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.c_FU5 != null ? this.c_FU5.c_X82 : (byte)0;
-                return this.c_CUW.c_BQG(0x245c, toGet);
+                return this.c_CUW.GetByte(0x245c, toGet);
             }
             set
             {
@@ -565,7 +565,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.c_FU5 != null ? this.c_FU5.c_L92 : (byte)255;
-                return this.c_CUW.c_BQG(0x2640, toGet);
+                return this.c_CUW.GetByte(0x2640, toGet);
             }
             set
             {
@@ -582,10 +582,10 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // Either entry ID counts; 0xc63f is checked first. The setter writes only 0xc66f
                 // as a 7-byte value whose first byte is 1, and does so whatever value is assigned.
-                byte[] arr = this.c_CUW.c_HC3(0xc63f);
+                byte[] arr = this.c_CUW.GetOperand(0xc63f);
                 if (arr == null)
                 {
-                    arr = this.c_CUW.c_HC3(0xc66f);
+                    arr = this.c_CUW.GetOperand(0xc66f);
                 }
                 return (arr != null && (arr[0] == 0x01));
             }
@@ -605,7 +605,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_YFY : false;
-                return this.c_CUW.c_AC3(0x246d, toGet);
+                return this.c_CUW.GetToggle(0x246d, toGet);
             }
             set
             {
@@ -621,7 +621,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_OF1 : false;
-                return this.c_CUW.c_AC3(0x2441, toGet);
+                return this.c_CUW.GetToggle(0x2441, toGet);
             }
             set
             {
@@ -638,7 +638,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // The top-of-chain default is 2, not 0 as for most other properties here.
                 byte toGet = this.c_FU5 != null ? (byte)this.c_FU5.c_QF0 : (byte)2;
-                return (c_Q7A)this.c_CUW.c_BQG(0x2461, toGet);
+                return (c_Q7A)this.c_CUW.GetByte(0x2461, toGet);
             }
             set
             {
@@ -654,7 +654,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_E92 : (Int16)0;
-                return this.c_CUW.c_DC3(0x8460, toGet);
+                return this.c_CUW.GetInt16(0x8460, toGet);
             }
             set
             {
@@ -670,7 +670,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_A92 : (Int16)0;
-                return this.c_CUW.c_DC3(0x845e, toGet);
+                return this.c_CUW.GetInt16(0x845e, toGet);
             }
             set
             {
@@ -686,7 +686,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_C92 : (Int16)0;
-                Int16 result = this.c_CUW.c_DC3(0x845d, toGet);
+                Int16 result = this.c_CUW.GetInt16(0x845d, toGet);
                 return result;
             }
             set
@@ -707,7 +707,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // result means the property is absent, and the getter then returns a
                 // default-constructed indent.
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.c_HC3(0x6424);     //“0x6424”
+                value = this.c_CUW.GetOperand(0x6424);     //“0x6424”
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord(value, 0);
@@ -740,7 +740,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.c_HC3(0x6428);      // “0x6428”
+                value = this.c_CUW.GetOperand(0x6428);      // “0x6428”
                 if (value != null)
                 {
                     c_VN6 = new BorderRecord(value, 0);
@@ -771,7 +771,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.c_HC3(0x6629); // “0x6629”
+                value = this.c_CUW.GetOperand(0x6629); // “0x6629”
                 if (value != null)
                 {
                     c_WN6 = new BorderRecord(value, 0);
@@ -802,7 +802,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.c_HC3(0x6426);// “0x6426”
+                value = this.c_CUW.GetOperand(0x6426);// “0x6426”
                 if (value != null)
                 {
                     c_TN6 = new BorderRecord(value, 0);
@@ -833,7 +833,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.c_HC3(0x6425); // “0x6425”
+                value = this.c_CUW.GetOperand(0x6425); // “0x6425”
                 if (value != null)
                 {
                     c_SN6 = new BorderRecord(value, 0);
@@ -864,7 +864,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.c_HC3(0x6427);   // “0x6427”
+                value = this.c_CUW.GetOperand(0x6427);   // “0x6427”
                 if (value != null)
                 {
                     c_UN6 = new BorderRecord(value, 0);
@@ -894,7 +894,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] value = this.c_CUW.c_HC3(0xc64e); // “0xC64E”
+                Byte[] value = this.c_CUW.GetOperand(0xc64e); // “0xC64E”
                 if (value != null)
                 {
                     // This group of getters shares the c_RN6 cache field with the 0x6424 getter,
@@ -929,7 +929,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] value = this.c_CUW.c_HC3(0xc650); //“0xC650”
+                Byte[] value = this.c_CUW.GetOperand(0xc650); //“0xC650”
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
@@ -960,7 +960,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] value = this.c_CUW.c_HC3(0xc64f); // "0xC64F"
+                Byte[] value = this.c_CUW.GetOperand(0xc64f); // "0xC64F"
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
@@ -991,7 +991,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] value = this.c_CUW.c_HC3(0xc651);   // "0xC651"
+                Byte[] value = this.c_CUW.GetOperand(0xc651);   // "0xC651"
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
@@ -1024,7 +1024,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_LVW : false;
-                return this.c_CUW.c_AC3(0x2416, toGet);
+                return this.c_CUW.GetToggle(0x2416, toGet);
             }
             set
             {
@@ -1048,7 +1048,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // Both entries fall back to the same inherited value, and the result is true only
                 // when 0x2417 and 0x2416 are both in effect; setting 0x2417 alone can still read
                 // back false.
-                return this.c_CUW.c_AC3(0x2417, toGet) && this.c_CUW.c_AC3(0x2416, toGet);
+                return this.c_CUW.GetToggle(0x2417, toGet) && this.c_CUW.GetToggle(0x2416, toGet);
             }
             set
             {
@@ -1064,7 +1064,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_EO6 : (UInt16)0;
-                return this.c_CUW.c_TU5(0x9601, toGet);
+                return this.c_CUW.GetUInt16(0x9601, toGet);
             }
             set
             {
@@ -1083,7 +1083,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // The stored unsigned value is read as signed and its magnitude returned; for
                 // example a stored 0xFFF6 (-10) reads back as 10. A stored 0x8000 overflows the
                 // negation and comes back as 0x8000.
-                Int16 result = (Int16)this.c_CUW.c_TU5(0x9407, toGet);
+                Int16 result = (Int16)this.c_CUW.GetUInt16(0x9407, toGet);
                 return (UInt16)((result < 0) ? (-result) : (result));
             }
             set
@@ -1100,7 +1100,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_GO6 : (UInt16)0;
-                return this.c_CUW.c_TU5(0x9602, toGet);
+                return this.c_CUW.GetUInt16(0x9602, toGet);
             }
             set
             {
@@ -1138,7 +1138,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] src = this.c_CUW.c_HC3(0xd613);
+                Byte[] src = this.c_CUW.GetOperand(0xd613);
                 BorderSet toGet = new BorderSet();
                 if (src == null)
                 {
@@ -1169,11 +1169,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW.c_KO6();
+                return this.c_CUW.GetTableRowProperties();
             }
             set
             {
-                this.c_CUW.c_MO6(value);
+                this.c_CUW.SetTableRowProperties(value);
             }
         }
 
@@ -1185,7 +1185,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 int toGet = (int)1;
-                return this.c_CUW.c_R7K(0x6649, toGet);
+                return this.c_CUW.GetInt32(0x6649, toGet);
             }
             set
             {
@@ -1205,7 +1205,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = (byte)0;
-                return this.c_CUW.c_BQG(0x244b, toGet) == (byte)1;
+                return this.c_CUW.GetByte(0x244b, toGet) == (byte)1;
             }
             set
             {
@@ -1220,7 +1220,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW.c_AC3(0x244c, false);
+                return this.c_CUW.GetToggle(0x244c, false);
             }
             set
             {
@@ -1236,7 +1236,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_VZ3 : false;
-                return this.c_CUW.c_AC3(0x3403, toGet);
+                return this.c_CUW.GetToggle(0x3403, toGet);
             }
 
             set
@@ -1253,7 +1253,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.c_FU5 != null ? this.c_FU5.c_WZ3 : false;
-                return this.c_CUW.c_AC3(0x3466, toGet);
+                return this.c_CUW.GetToggle(0x3466, toGet);
             }
 
             set
@@ -1270,7 +1270,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = (Int16)(this.c_FU5 != null ? (int)this.c_FU5.c_UZ3 : 0);
-                return (c_Q7A)this.c_CUW.c_DC3(0x5400, toGet);
+                return (c_Q7A)this.c_CUW.GetInt16(0x5400, toGet);
             }
             set
             {
@@ -1286,7 +1286,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = (Int16)0;
-                Byte[] sprmRawValue = this.c_CUW.c_HC3(0xf661);
+                Byte[] sprmRawValue = this.c_CUW.GetOperand(0xf661);
                 // The stored form is 3 bytes: a length byte of 3 followed by the Int16 in
                 // BitConverter byte order. Any other length counts as absent and falls back to the
                 // parent, then to 0.
@@ -1320,7 +1320,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_K62 : (Int16)0;
-                return this.c_CUW.c_DC3(0x8418, toGet);
+                return this.c_CUW.GetInt16(0x8418, toGet);
             }
             set
             {
@@ -1336,7 +1336,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_M62 : (Int16)0;
-                return this.c_CUW.c_DC3(0x8419, toGet);
+                return this.c_CUW.GetInt16(0x8419, toGet);
             }
             set
             {
@@ -1352,7 +1352,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_RO6 : (Int16)0;
-                return this.c_CUW.c_DC3(0x841a, toGet);
+                return this.c_CUW.GetInt16(0x841a, toGet);
             }
             set
             {
@@ -1368,7 +1368,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.c_FU5 != null ? this.c_FU5.c_TO6 : (byte)0;
-                return this.c_CUW.c_BQG(0x261b, toGet);
+                return this.c_CUW.GetByte(0x261b, toGet);
             }
             set
             {
@@ -1425,7 +1425,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 byte toGet = (byte)0;
                 // Only the stored byte 2 means true; a 1 or any other value reads as false.
-                return (this.c_CUW.c_BQG(0x2423, toGet) == (byte)2);
+                return (this.c_CUW.GetByte(0x2423, toGet) == (byte)2);
             }
             set
             {
@@ -1442,7 +1442,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 short toGet = this.c_FU5 != null ? this.c_FU5.c_VO6 : (short)0;
-                return this.c_CUW.c_DC3(0x442b, toGet);
+                return this.c_CUW.GetInt16(0x442b, toGet);
             }
             set
             {
@@ -1458,7 +1458,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 short toGet = this.c_FU5 != null ? this.c_FU5.c_XO6 : (short)0;
-                return this.c_CUW.c_DC3(0x842f, toGet);
+                return this.c_CUW.GetInt16(0x842f, toGet);
             }
             set
             {
@@ -1473,7 +1473,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW.c_TU5(0x4600, 0);
+                return this.c_CUW.GetUInt16(0x4600, 0);
 
             }
             set
@@ -1515,7 +1515,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // int.MaxValue is the "absent" sentinel, so the setter rejects it to keep a stored
                 // value from being read as missing.
-                return this.c_CUW.c_R7K(0x646b, int.MaxValue);
+                return this.c_CUW.GetInt32(0x646b, int.MaxValue);
             }
             set
             {
