@@ -891,7 +891,7 @@ internal partial class c_JXA
         OleCompoundFile sourceStorage = new OleCompoundFile(oleObject.Container);
         c_ETA sourceEntry = sourceStorage.c_YUV.c_EVV("_" + oleObject.OleStorageName);
         OleCompoundFile targetStorage = new OleCompoundFile("_" + oleObject.OleStorageName, true);
-        targetStorage.c_NVA.c_O7V[0].c_T7V = c_UAB.GetClassId(oleObject.c_O2X);
+        targetStorage.CompoundFileDirectory.c_O7V[0].c_T7V = OleProgIds.GetClassId(oleObject.c_O2X);
         for (int i = 0, length = sourceEntry.c_MVV.Length; i < length; i++)
         {
             CompoundFileStream targetStream = targetStorage.c_YUV.c_NZQ(sourceEntry.c_MVV[i]);
@@ -929,7 +929,7 @@ internal partial class c_JXA
     private string c_F4Y(OleObjectType objectType)
     {
         string text = null;
-        string progId = c_UAB.c_EQC(objectType, false);
+        string progId = OleProgIds.c_EQC(objectType, false);
         string key = progId;
         switch (key)
         {
@@ -989,7 +989,7 @@ internal partial class c_JXA
     private string c_K4Y(OleObjectType objectType)
     {
         string text = null;
-        string progId = c_UAB.c_EQC(objectType, false);
+        string progId = OleProgIds.c_EQC(objectType, false);
         string key = progId;
         switch (key)
         {

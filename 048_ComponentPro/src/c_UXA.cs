@@ -1035,7 +1035,7 @@ internal partial class c_EXA
         {
             WordField field = null;
             string instruction = fieldCode.Trim();
-            FieldType type = c_S4A.GetFieldType(instruction);
+            FieldType type = FieldCodes.GetFieldType(instruction);
 
             switch (type)
             {

@@ -162,7 +162,7 @@ class CharacterFormatMapper
 		lock (SyncRoot)
 		{
 			// Without both lists there is nothing to read, and the format is left untouched.
-			if (source.c_J4A == null || source.c_CUW == null)
+			if (source.Chpx == null || source.c_CUW == null)
 			{
 				return;
 			}

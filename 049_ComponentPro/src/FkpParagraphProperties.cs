@@ -10,13 +10,13 @@ using ComponentPro.Word;
 /// data, or 0 and a second count byte), then the style index and the sprms.
 /// </summary>
 [CLSCompliant(false)]
-internal class FkpParagraphProperties : c_K5A
+internal class FkpParagraphProperties : Papx
 {
     internal FkpParagraphProperties()
     {
     }
 
-    internal FkpParagraphProperties(c_K5A source)
+    internal FkpParagraphProperties(Papx source)
     {
         if (source == null) return;
         c_AN6 = source.c_AN6;
@@ -75,7 +75,7 @@ internal class FkpParagraphProperties : c_K5A
 internal class CharacterFkp
 {
     private uint[] limits = new uint[1];
-    private c_J4A[] runs = new c_J4A[0];
+    private Chpx[] runs = new Chpx[0];
 
     internal CharacterFkp()
     {
@@ -90,13 +90,13 @@ internal class CharacterFkp
         for (int i = 0; i < count; i++)
         {
             int offset = data[(count + 1) * 4 + i] * 2;
-            runs[i] = offset == 0 ? new c_J4A() : new c_J4A(data, offset);
+            runs[i] = offset == 0 ? new Chpx() : new Chpx(data, offset);
         }
     }
 
     internal uint[] c_TW5 { get { return limits; } }
 
-    internal c_J4A[] c_G4A { get { return runs; } }
+    internal Chpx[] c_G4A { get { return runs; } }
 
     /// <summary>The count of runs; setting it makes the page empty with room for that many.</summary>
     internal int c_UW5
@@ -104,7 +104,7 @@ internal class CharacterFkp
         get { return runs.Length; }
         set
         {
-            runs = new c_J4A[value];
+            runs = new Chpx[value];
             limits = new uint[value + 1];
         }
     }
@@ -118,7 +118,7 @@ internal class CharacterFkp
         int top = c_P6A.c_OT5 - 1;
         for (int i = 0; i < count; i++)
         {
-            c_J4A run = runs[i];
+            Chpx run = runs[i];
             int shared = -1;
             for (int j = 0; j < i; j++)
                 if (runs[j] != null && run != null && run.c_QYB == runs[j].c_QYB && run.c_JW5 == runs[j].c_JW5 && run.c_YRG(runs[j])) { shared = j; break; }

@@ -29,8 +29,8 @@ internal abstract class StoryTextIterator : TextRangeIterator
     internal int c_T87 { get { return RangeStart; } }
     internal int c_Q87 { get { return StoryStart; } }
     internal int c_R87 { get { return RangeEnd; } }
-    internal c_J4A c_U87 { get { return CurrentCharacterRun; } }
-    internal c_K5A c_W87 { get { return CurrentParagraph; } }
+    internal Chpx c_U87 { get { return CurrentCharacterRun; } }
+    internal Papx c_W87 { get { return CurrentParagraph; } }
 
     internal void c_N77()
     {

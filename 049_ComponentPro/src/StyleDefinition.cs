@@ -29,8 +29,8 @@ internal partial class StyleDefinition
     private byte[] post2000 = new byte[0];
 
     internal string c_TWX;
-    internal c_J4A c_A16;
-    internal c_K5A c_B16;
+    internal Chpx c_A16;
+    internal Papx c_B16;
     internal byte[] c_Y06;
     internal int c_OZ6;
 
@@ -111,9 +111,9 @@ internal partial class StyleDefinition
         if (kind == 0)
             c_Y06 = upx;
         else if (kind == 1)
-            c_B16 = upx.Length >= 2 ? new c_K5A(upx) : new c_K5A();
+            c_B16 = upx.Length >= 2 ? new Papx(upx) : new Papx();
         else
-            c_A16 = new c_J4A(upx);
+            c_A16 = new Chpx(upx);
     }
 
     private byte[] WriteUpx(int kind)

@@ -187,11 +187,11 @@ internal class StyleSheetStyle
 }
 
 /// <summary>
-/// The character properties of a run or style: the readable sprm list of c_J4A with the properties the
+/// The character properties of a run or style: the readable sprm list of Chpx with the properties the
 /// format mappers read and write, the fonts looked up in the style sheet's font list.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_G4A : c_J4A
+internal class c_G4A : Chpx
 {
     internal StyleSheet c_MTW;
 
@@ -205,21 +205,21 @@ internal class c_G4A : c_J4A
         if (sprms != null) c_NY2 = sprms;
     }
 
-    internal c_G4A(c_J4A source, StyleSheet styleSheet) : this(source == null ? null : source.c_NY2, styleSheet)
+    internal c_G4A(Chpx source, StyleSheet styleSheet) : this(source == null ? null : source.c_NY2, styleSheet)
     {
     }
 
     internal SprmList c_CUW { get { return c_NY2; } }
 
-    internal c_J4A c_J4A { get { return this; } }
+    internal Chpx Chpx { get { return this; } }
 
     /// <summary>Whether the properties carry over to the next run when a writer takes them.</summary>
     internal bool c_NTW = true;
 
     /// <summary>Takes the properties set so far as the record a writer stores for the run; the next run starts with copies of them when c_NTW is set, else empty.</summary>
-    internal c_J4A c_GW5()
+    internal Chpx c_GW5()
     {
-        c_J4A result = new c_J4A();
+        Chpx result = new Chpx();
         result.c_NY2 = c_NY2;
         SprmList next = new SprmList();
         if (c_NTW)
@@ -269,9 +269,9 @@ internal class c_G4A : c_J4A
     internal bool c_ZEY { get { return c_NY2.GetToggle(0x0802, false); } set { c_NY2.c_TMG(0x0802, value); } }
     internal bool c_D42 { get { return c_NY2.GetToggle(0x0856, false); } set { c_NY2.c_TMG(0x0856, value); } }
     internal bool c_VXW { get { return c_NY2.GetToggle(0x080A, false); } set { c_NY2.c_TMG(0x080A, value); } }
-    /// <summary>The run's mark has data in the data stream (sprmCFData: a form field's data), over c_J4A's stand-in.</summary>
+    /// <summary>The run's mark has data in the data stream (sprmCFData: a form field's data), over Chpx's stand-in.</summary>
     internal new bool c_ZJV { get { return c_NY2.GetToggle(0x0806, false); } set { c_NY2.c_TMG(0x0806, value); } }
-    /// <summary>The run's character is a special one (sprmCFSpec: field marks, pictures, note references), over c_J4A's stand-in.</summary>
+    /// <summary>The run's character is a special one (sprmCFSpec: field marks, pictures, note references), over Chpx's stand-in.</summary>
     internal new bool c_DY2 { get { return c_NY2.GetToggle(0x0855, false); } set { c_NY2.c_TMG(0x0855, value); } }
     internal bool c_ZY2 { get { return c_NY2.GetToggle(0x0882, false); } set { c_NY2.c_TMG(0x0882, value); } }
     internal bool c_H42 { get { return c_NY2.GetToggle(0x2A53, false); } set { c_NY2.c_TMG(0x2A53, value); } }

@@ -23,7 +23,7 @@ using System.Collections.Generic;
 	private AnnotationTables endnotes;
 	private c_X9A footnotes;
 	private c_Y7A comments;
-	private c_R4A fields;
+	private FieldTables fields;
 	private byte[] documentOptions;
 	private byte[] extraBlock;
 	private byte[] trailingBlock;
@@ -191,10 +191,10 @@ using System.Collections.Generic;
 			officeArt = value;
 		}
 	}
-	internal c_R4A Fields {
+	internal FieldTables Fields {
 		get {
 			if(fields == null) {
-				fields = new c_R4A();
+				fields = new FieldTables();
 			}
 			return fields;
 		} set {
@@ -422,7 +422,7 @@ using System.Collections.Generic;
 				}
 				if(sourceStyle.c_CGX) {
 					style.c_GYE = c_P7A.B;
-					style.c_A16 = sourceStyle.c_G4A.c_J4A;
+					style.c_A16 = sourceStyle.c_G4A.Chpx;
 					style.c_B16 = null;
 				} else if(style.c_GYE == c_P7A.C && sourceStyle.c_O4W != null) {
 					style.c_OZ6 = 3;
@@ -430,8 +430,8 @@ using System.Collections.Generic;
 					Buffer.BlockCopy(sourceStyle.c_O4W,0,style.c_Y06,0,sourceStyle.c_O4W.Length);
 				} else {
 					style.c_GYE = c_P7A.A;
-					style.c_B16 = sourceStyle.c_H5A.c_K5A;
-					style.c_A16 = sourceStyle.c_G4A.c_J4A;
+					style.c_B16 = sourceStyle.c_H5A.Papx;
+					style.c_A16 = sourceStyle.c_G4A.Chpx;
 				}
 			}
 			result[i] = style;
@@ -779,7 +779,7 @@ using System.Collections.Generic;
 		fields.c_FOB(stream,fib,textEnd);
 	}
 	private void ReadFields(c_DDB fib,Stream stream) {
-		fields = new c_R4A(fib,new BinaryReader(stream));
+		fields = new FieldTables(fib,new BinaryReader(stream));
 	}
 	private void WriteBookmarks(Stream stream,c_DDB fib) {
 		if(bookmarkNames == null) {

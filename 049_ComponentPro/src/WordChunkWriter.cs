@@ -68,7 +68,7 @@ internal class WordChunkWriter
         Deeper,
         Shallower,
     }
-    private c_QDB previousChunkType;
+    private ReaderElementType previousChunkType;
     private bool skipField = false;
     protected WordField ActiveField
     {
@@ -135,7 +135,7 @@ internal class WordChunkWriter
             FinishBody(reader);
         }
     }
-    protected virtual bool IsEndOfBody(c_HCB reader, c_QDB chunkType)
+    protected virtual bool IsEndOfBody(c_HCB reader, ReaderElementType chunkType)
     {
         throw new Exception("The method or operation is not implemented.");
     }
@@ -147,7 +147,7 @@ internal class WordChunkWriter
         // Raises the reader's table depth to the current depth so a chunk never closes tables it
         // is still inside; after an end-of-row chunk the reader's own depth is kept, which lets
         // the row end close tables.
-        if (previousChunkType != c_QDB.K &&  level > reader.c_H5A.c_JVW)
+        if (previousChunkType != ReaderElementType.K &&  level > reader.c_H5A.c_JVW)
             reader.c_H5A.c_JVW = level;
 
         TableLevelInfo levelInfo = new TableLevelInfo(reader, level);
@@ -164,7 +164,7 @@ internal class WordChunkWriter
         FlushPendingBookmark(reader);
         switch (reader.c_EBX)
         {
-            case c_QDB.A:
+            case ReaderElementType.A:
                 {
                     if (reader is c_LBB)
                     {
@@ -179,57 +179,57 @@ internal class WordChunkWriter
                     AppendText(reader);
                     break;
                 }
-            case c_QDB.B:
+            case ReaderElementType.B:
                 {
                     EndParagraph(reader);
                     break;
                 }
-            case c_QDB.D:
+            case ReaderElementType.D:
                 {
                     AppendBreak(reader, ComponentPro.Word.BreakType.PageBreak);
                     break;
                 }
-            case c_QDB.E:
+            case ReaderElementType.E:
                 {
                     AppendBreak(reader, ComponentPro.Word.BreakType.ColumnBreak);
                     break;
                 }
-            case c_QDB.S:
+            case ReaderElementType.S:
                 {
                     AppendBreak(reader, ComponentPro.Word.BreakType.LineBreak);
                     break;
                 }
-            case c_QDB.F:
+            case ReaderElementType.F:
                 {
                     ProcessSpecialChunk(reader);
                     break;
                 }
-            case c_QDB.G:
+            case ReaderElementType.G:
                 {
                     ProcessFormFieldChunk(reader);
                     break;
                 }
-            case c_QDB.H:
+            case ReaderElementType.H:
                 {
                     ProcessShapeChunk(reader);
                     break;
                 }
-            case c_QDB.J:
+            case ReaderElementType.J:
                 {
                     EndTableRow(reader);
                     break;
                 }
-            case c_QDB.K:
+            case ReaderElementType.K:
                 {
                     EndRow(reader);
                     break;
                 }
-            case c_QDB.M:
+            case ReaderElementType.M:
                 {
                     EndCell(reader);
                     break;
                 }
-            case c_QDB.L:
+            case ReaderElementType.L:
                 {
                     if (reader is c_PCB || reader is c_RCB)
                     {
@@ -241,7 +241,7 @@ internal class WordChunkWriter
                     }
                     break;
                 }
-            case c_QDB.N:
+            case ReaderElementType.N:
                 {
                     if (reader.c_UAX != null)
                     {
@@ -250,27 +250,27 @@ internal class WordChunkWriter
                     BeginField(reader);
                     break;
                 }
-            case c_QDB.O:
+            case ReaderElementType.O:
                 {
                     AppendFieldSeparator(reader);
                     break;
                 }
-            case c_QDB.P:
+            case ReaderElementType.P:
                 {
                     EndField(reader);
                     break;
                 }
-            case c_QDB.Q:
+            case ReaderElementType.Q:
                 {
                     ProcessIgnoredChunk(reader);
                     break;
                 }
-            case c_QDB.R:
+            case ReaderElementType.R:
                 {
                     ProcessCustomChunk(reader);
                     break;
                 }
-            case c_QDB.T:
+            case ReaderElementType.T:
                 {
                     if (reader is c_LBB)
                     {
@@ -284,7 +284,7 @@ internal class WordChunkWriter
                     AppendSymbolChunk(reader);
                     break;
                 }
-            case c_QDB.U:
+            case ReaderElementType.U:
                 {
                     AppendPageNumber(reader);
                     break;
@@ -325,7 +325,7 @@ internal class WordChunkWriter
         {
             // The end-of-row chunk is excluded because the row end itself closes the row, so a new
             // cell here would leave an empty trailing cell.
-            if (cellEnded && reader.c_EBX != c_QDB.K)
+            if (cellEnded && reader.c_EBX != ReaderElementType.K)
             {
                 StartNewCell(ref levelInfo);
             }
@@ -379,7 +379,7 @@ internal class WordChunkWriter
     /// the saved main body; otherwise the inner table is added to the last cell of its parent
     /// table, and writing continues in that cell.
     /// </summary>
-    private void CloseTables(int level, c_QDB chunkType)
+    private void CloseTables(int level, ReaderElementType chunkType)
     {
         // The loop leaves tableStack.Count equal to level; at level 0 it empties the stack.
         while (tableStack.Count > level)
@@ -412,7 +412,7 @@ internal class WordChunkWriter
     /// it creates the outer table, pushes it, creates the middle one, pushes it, then creates the
     /// inner one, and stops once tableStack.Count is 2.
     /// </summary>
-    private void OpenTables(int level, c_QDB chunkType)
+    private void OpenTables(int level, ReaderElementType chunkType)
     {
         // A do-while so that at least one table is always opened, even when level is 1 and the
         // stack is empty.
@@ -445,7 +445,7 @@ internal class WordChunkWriter
         int level = (bodyStack.Count == 0) ? 0 : (tableStack.Count + 1);
         TableLevelInfo levelInfo = new TableLevelInfo(reader, level);
         UpdateTableLevel(reader, ref levelInfo);
-        if ((reader is c_SCB) || (reader.c_EBX == c_QDB.C))
+        if ((reader is c_SCB) || (reader.c_EBX == ReaderElementType.C))
         {
             reader.c_SBX();
 
@@ -477,11 +477,11 @@ internal class WordChunkWriter
         if ((reader.c_UAX != null) && reader.c_UAX.c_OZ != "_PictureBullets")
         {
             bool bulletStart = reader.c_UAX.c_UBX;
-            if ((reader.c_EBX == c_QDB.B) && IsBookmarkOnParagraphMark(reader) ||
-                    ((reader.c_EBX == c_QDB.M) || (reader.c_EBX == c_QDB.K)))
+            if ((reader.c_EBX == ReaderElementType.B) && IsBookmarkOnParagraphMark(reader) ||
+                    ((reader.c_EBX == ReaderElementType.M) || (reader.c_EBX == ReaderElementType.K)))
             {
                 // This bookmark is not placed; the reader is told to do its own handling instead.
-                if (((reader is c_SCB) && reader.c_EBX == c_QDB.B) || (reader.c_UAX.c_UBX && !reader.c_WAX && (reader.c_UAX.c_UPW > reader.c_WBX)))
+                if (((reader is c_SCB) && reader.c_EBX == ReaderElementType.B) || (reader.c_UAX.c_UBX && !reader.c_WAX && (reader.c_UAX.c_UPW > reader.c_WBX)))
                 {
 
                     reader.c_SBX();
@@ -494,7 +494,7 @@ internal class WordChunkWriter
                             // paragraph of the cell it names. If that index is past the last cell,
                             // the last cell is used, and a paragraph is added if the cell has
                             // none.
-                            if (reader.c_EBX == c_QDB.M || reader.c_EBX == c_QDB.K)
+                            if (reader.c_EBX == ReaderElementType.M || reader.c_EBX == ReaderElementType.K)
                             {
                                 ComponentPro.Word.TableRow lastRow = currentTable.LastRow;
                                 ComponentPro.Word.TableCell cell = null;
@@ -518,9 +518,9 @@ internal class WordChunkWriter
                         pendingBookmarkIsStart = reader.c_WAX;
                     }
             }
-            else if (reader.c_EBX != c_QDB.N)
+            else if (reader.c_EBX != ReaderElementType.N)
             {
-                if (reader.c_EBX != c_QDB.B)
+                if (reader.c_EBX != ReaderElementType.B)
                 {
                     AppendBookmark(reader.c_UAX, reader.c_WAX);
                     reader.c_HBX = null;
@@ -674,7 +674,7 @@ internal class WordChunkWriter
 
         // Paragraph and list format are applied only when a paragraph is open or was just closed.
         // The format goes to CurrentParagraph, which creates a paragraph if needed.
-        if (currentItem != null || previousChunkType == c_QDB.B || previousChunkType == c_QDB.K || previousChunkType == c_QDB.M)
+        if (currentItem != null || previousChunkType == ReaderElementType.B || previousChunkType == ReaderElementType.K || previousChunkType == ReaderElementType.M)
         {
             ApplyListFormat(reader, CurrentParagraph.ListFormat);
             ApplyParagraphFormat(reader, CurrentParagraph);
@@ -695,7 +695,7 @@ internal class WordChunkWriter
 
 
         // A row end right after a cell end keeps the cell, because that cell was closed properly.
-        if ((previousChunkType != c_QDB.M) && currentTable != null)
+        if ((previousChunkType != ReaderElementType.M) && currentTable != null)
         {
 
             currentTable.LastRow.Cells.RemoveAt(currentTable.LastRow.Cells.Count - 1);
@@ -1093,7 +1093,7 @@ internal class WordChunkWriter
             currentField.c_EFX = (int)fieldInfo.c_RJA;
         }
 
-        c_QDB chunkType = reader.c_EBX;
+        ReaderElementType chunkType = reader.c_EBX;
         ProcessFieldByType(reader, fieldInfo, fieldCode);
         if (currentField.FieldType != ComponentPro.Word.FieldType.FieldMergeField && currentField.FieldType != ComponentPro.Word.FieldType.FieldNext
             && currentField.FieldType != ComponentPro.Word.FieldType.FieldTOC && currentField.FieldType != ComponentPro.Word.FieldType.FieldLink
@@ -1110,7 +1110,7 @@ internal class WordChunkWriter
             InsertField(reader);
             // The chunk that stopped the field code (a separator, a nested field start or the end)
             // has not been processed yet, so it is handled now.
-            if (chunkType == c_QDB.O || chunkType == c_QDB.N || chunkType == c_QDB.P)
+            if (chunkType == ReaderElementType.O || chunkType == ReaderElementType.N || chunkType == ReaderElementType.P)
             {
                 ProcessChunk(reader);
             }
@@ -1123,24 +1123,24 @@ internal class WordChunkWriter
     /// </summary>
     private string ReadFieldCode(c_HCB reader, FieldCharacter fieldInfo, ref c_V4A formFieldProperties)
     {
-        bool isFormField = c_S4A.c_HFX(fieldInfo);
+        bool isFormField = FieldCodes.c_HFX(fieldInfo);
 
         string fieldCode = string.Empty;
-        c_QDB chunkType;
+        ReaderElementType chunkType;
         do
         {
             chunkType = reader.c_W9W();
-            if ((chunkType == c_QDB.O) || (chunkType == c_QDB.N) || (chunkType == c_QDB.P) || (chunkType == c_QDB.F))
+            if ((chunkType == ReaderElementType.O) || (chunkType == ReaderElementType.N) || (chunkType == ReaderElementType.P) || (chunkType == ReaderElementType.F))
             {
                 break;
             }
-            if (isFormField && chunkType == c_QDB.G && reader.c_G4A.c_ZJV)
+            if (isFormField && chunkType == ReaderElementType.G && reader.c_G4A.c_ZJV)
             {
                 formFieldProperties = reader.c_EEX(fieldInfo.c_RJA);
             }
             else
             {
-                if (chunkType != c_QDB.G)
+                if (chunkType != ReaderElementType.G)
                 {
                     fieldCode += reader.c_KBX;
                 }
@@ -1157,7 +1157,7 @@ internal class WordChunkWriter
                 AppendBookmark(reader.c_UAX, reader.c_WAX);
             }
         }
-        while (chunkType != c_QDB.P);
+        while (chunkType != ReaderElementType.P);
 
         return fieldCode;
     }
@@ -1235,7 +1235,7 @@ internal class WordChunkWriter
         CurrentParagraph.Items.Insert(CurrentParagraph.Items.Count, currentField);
 
         string fieldText = string.Empty;
-        while ((reader.c_EBX != c_QDB.P) && (reader.c_W9W() != c_QDB.P))
+        while ((reader.c_EBX != ReaderElementType.P) && (reader.c_W9W() != ReaderElementType.P))
         {
             if ((fieldText == string.Empty) || (fieldText == "�"))
             {
@@ -1243,7 +1243,7 @@ internal class WordChunkWriter
             }
             fieldText += reader.c_KBX;
 
-            if (reader.c_EBX == c_QDB.A && currentField is ComponentPro.Word.MergeField)
+            if (reader.c_EBX == ReaderElementType.A && currentField is ComponentPro.Word.MergeField)
             {
                 ComponentPro.Word.TextRange textRange = new ComponentPro.Word.TextRange(document);
                 textRange.Text = reader.c_KBX;
@@ -1283,7 +1283,7 @@ internal class WordChunkWriter
         string originalFieldCode = fieldCode;
         fieldCode = fieldCode.Trim();
 
-        ComponentPro.Word.FieldType fieldType = c_S4A.GetFieldType(fieldCode);
+        ComponentPro.Word.FieldType fieldType = FieldCodes.GetFieldType(fieldCode);
         switch (fieldType)
         {
             case ComponentPro.Word.FieldType.FieldMergeField:

@@ -16,7 +16,7 @@ internal class c_ADB : c_ZCB
 
     internal void c_XUW(int position)
     {
-        base.c_EVW(c_QDB.B);
+        base.c_EVW(ReaderElementType.B);
         c_NO8(false, position);
     }
 

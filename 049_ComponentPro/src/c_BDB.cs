@@ -92,7 +92,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         //写完文档头后必须写入主体文档内容
         if (!mainDocumentStarted)
         {
-            c_EVW(c_QDB.B);
+            c_EVW(ReaderElementType.B);
             mainDocumentStarted = true;
         }
 
@@ -133,7 +133,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         }
         base.c_BXW(text);
     }
-    public override void c_EVW(c_QDB mark)
+    public override void c_EVW(ReaderElementType mark)
     {
         if (!headerWritten)
         {
@@ -142,14 +142,14 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         base.c_EVW(mark);
         switch (mark)
         {
-            case c_QDB.C:
+            case ReaderElementType.C:
                 // A section break also writes a form feed into the text and commits the current
                 // layout at that position, so each section keeps the layout that was active before
                 // it.
                 c_YN8('\f');//分页
                 SaveSectionLayout();
                 break;
-            case c_QDB.E:
+            case ReaderElementType.E:
                 c_YN8('\u000E');
                 break;
         }
@@ -212,7 +212,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
         // The comment's range runs from c_H7W characters before the current position to c_J7W
         // characters after it.
         c_PE8.c_VGX.c_PFQ.c_HA7(annotation, pos, pos - comment.c_H7W, pos + comment.c_J7W);
-        c_EVW(c_QDB.R);
+        c_EVW(ReaderElementType.R);
     }
 
     public void c_E2W(ComponentPro.Word.Footnote footnote)
@@ -229,7 +229,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
 
         if (footnote.IsAutoNumbered)
         {
-            c_EVW(c_QDB.L);
+            c_EVW(ReaderElementType.L);
         }
         else if (footnote.c_BP1)
         {
@@ -239,7 +239,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
             symbol.c_XKO = footnote.SymbolCode;
             symbol.c_H1W = (short)c_MTW.GetFontIndex(footnote.c_RJX);
             this.c_G4A.c_VAL = symbol;
-            c_EVW(c_QDB.T);
+            c_EVW(ReaderElementType.T);
         }
         else
         {
@@ -262,12 +262,12 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
     {
         if (currentSubDocument != null)
         {
-            currentSubDocument.c_EVW(c_QDB.B);
+            currentSubDocument.c_EVW(ReaderElementType.B);
         }
         //写sect
         if (!mainDocumentStarted)
         {
-            c_EVW(c_QDB.B);
+            c_EVW(ReaderElementType.B);
             mainDocumentStarted = true;
         }
 

@@ -27,7 +27,7 @@ internal class c_FDB : TableStream
     internal DocumentPropertiesRecord c_Q5W { get { return ReferenceData; } set { ReferenceData = value; } }
     internal c_KNA c_KNA { get { return Lists; } set { Lists = value; } }
     internal c_D8A c_QWW { get { return OfficeArt; } set { OfficeArt = value; } }
-    internal c_R4A c_R4A { get { return Fields; } set { Fields = value; } }
+    internal FieldTables FieldTables { get { return Fields; } set { Fields = value; } }
     internal c_KBB c_P5W { get { return HeaderStories; } set { HeaderStories = value; } }
     internal c_Z3A c_Z3A { get { return BookmarkPositions; } }
     internal c_B4A c_ZQ8 { get { return BookmarkNames; } }

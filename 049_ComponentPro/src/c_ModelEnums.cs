@@ -1,7 +1,7 @@
 // Written from their callers: the obfuscated enums of the Word model (values in declared order, as the readers cast stored numbers to them).
 
 /// <summary>The kinds of element the .doc and RTF readers step through (D page break, E column break, F end of document, V end of the runs).</summary>
-internal enum c_QDB { A, B, C, D, E, F, G, H, J, K, L, M, N, O, P, Q, R, S, T, U, V }
+internal enum ReaderElementType { A, B, C, D, E, F, G, H, J, K, L, M, N, O, P, Q, R, S, T, U, V }
 
 /// <summary>The drawing a shape belongs to: A main document, B headers and footers (the byte before each drawing).</summary>
 internal enum c_CAB { A, B }

@@ -46,7 +46,7 @@ internal abstract class c_NCB : c_HCB, c_NBB, c_MBB
 	{
         int index = c_BG8(c_QE8.c_Q87, 1);
 
-        return c_PE8.c_VGX.c_R4A.GetFieldCharacter(c_Z1M, index);
+        return c_PE8.c_VGX.FieldTables.GetFieldCharacter(c_Z1M, index);
 	}
 
     /// <summary>

@@ -57,12 +57,12 @@ internal class c_OCB : c_NCB
         // untouched.
         if (c_PE8.c_VGX.c_B87 == null)
         {
-            c_DH8 = c_QDB.F;
+            c_DH8 = ReaderElementType.F;
             c_JN8 = c_PDB.A;
             return;
         }
         c_LKX();
-        c_DH8 = c_QDB.A;
+        c_DH8 = ReaderElementType.A;
         c_LE8.c_D57.Position = c_QE8.c_XMX((int)c_JN8);
     }
 

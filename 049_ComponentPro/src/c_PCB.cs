@@ -68,12 +68,12 @@ internal class c_PCB : c_NCB
         return true;
     }
 
-    public override c_QDB c_W9W()
+    public override ReaderElementType c_W9W()
     {
-        c_QDB state = base.c_W9W();
+        ReaderElementType state = base.c_W9W();
         if (c_VN8())
         {
-            state = c_QDB.F;
+            state = ReaderElementType.F;
         }
         return state;
     }

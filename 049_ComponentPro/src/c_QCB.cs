@@ -48,13 +48,13 @@ internal class c_QCB : c_NCB
         }
     }
 
-    public override c_QDB c_W9W()
+    public override ReaderElementType c_W9W()
     {
         base.c_W9W();
         // State F is forced at the last entry: with c_WLC = 4, c_S04 = 3 ends the section.
         if (c_PE8.c_W07.c_H77.c_PFQ.c_WLC == c_S04 + 1)
         {
-            c_DH8 = c_QDB.F;
+            c_DH8 = ReaderElementType.F;
         }
         return c_DH8;
     }

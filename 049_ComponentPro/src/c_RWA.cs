@@ -26,8 +26,8 @@ internal partial class c_RWA : WordChunkWriter
     protected void c_NCX(Paragraph paragraph, c_HCB reader) { ApplyParagraphStyle(paragraph, reader); }
 
     // The hooks the readers override, under their names; the readable hooks call them.
-    protected virtual bool c_V9W(c_HCB reader, c_QDB chunkType) { return base.IsEndOfBody(reader, chunkType); }
-    protected sealed override bool IsEndOfBody(c_HCB reader, c_QDB chunkType) { return c_V9W(reader, chunkType); }
+    protected virtual bool c_V9W(c_HCB reader, ReaderElementType chunkType) { return base.IsEndOfBody(reader, chunkType); }
+    protected sealed override bool IsEndOfBody(c_HCB reader, ReaderElementType chunkType) { return c_V9W(reader, chunkType); }
 
     protected virtual void c_BBX(c_HCB reader) { base.ProcessCustomChunk(reader); }
     protected sealed override void ProcessCustomChunk(c_HCB reader) { c_BBX(reader); }

@@ -22,7 +22,7 @@ internal class c_XCB : c_UCB
     public override void c_FVW()
     {
         c_PE8.c_VGX.c_PFQ.c_ZS7(c_PE8.c_V07.c_J85);
-        c_EVW(c_QDB.R);
+        c_EVW(ReaderElementType.R);
     }
 
     //在当前文件结构中增加指定的长度

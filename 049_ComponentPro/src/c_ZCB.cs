@@ -46,7 +46,7 @@ internal class c_ZCB : c_UCB
 
     internal void c_ZUW(int position)
     {
-        base.c_EVW(c_QDB.B);
+        base.c_EVW(ReaderElementType.B);
         c_NO8(false, position);
     }
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The .doc reader's structures: the compound file a .doc lives in (OleCompoundFile, its root storage c_GVA and streams) and
+    // The .doc reader's structures: the compound file a .doc lives in (OleCompoundFile, its root storage CompoundFileStorage and streams) and
     // the file information block (c_DDB) at the start of its WordDocument stream. Data/hello.doc was written by
     // LibreOffice from the text "Hello Word unit." and "Second paragraph.".
     public class DocReaderTests
@@ -275,7 +275,7 @@ namespace ComponentPro.Word.Tests
                 c_DDB fib = new c_DDB();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
-                c_R4A fields = new c_R4A(fib, new BinaryReader(new MemoryStream(table)));
+                FieldTables fields = new FieldTables(fib, new BinaryReader(new MemoryStream(table)));
                 string text = PieceText(ReadPieces(fib, table), wordDocument);
 
                 var main = fields.GetFieldCharacters(StoryType.A).ToList();

@@ -7,7 +7,7 @@ using Xunit;
 namespace ComponentPro.Word.Tests
 {
     // The DOCX package under the names the DOCX reader and writer use (c_K4 the zip, c_TYA its folders and parts),
-    // the zlib inflater c_W3, the OLE object types' program ids (c_UAB) and a form field's data (c_V4A).
+    // the zlib inflater c_W3, the OLE object types' program ids (OleProgIds) and a form field's data (c_V4A).
     public class PackageTests
     {
         private static MemoryStream Text(string text)
@@ -89,10 +89,10 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void OleObjectTypeAndProgramIdMatch()
         {
-            Assert.Equal("Excel.Sheet.12", c_UAB.c_EQC(OleObjectType.ExcelWorksheet, false));
-            Assert.Equal(OleObjectType.Word_97_2003_Document, c_UAB.GetTypeByProgId("word.document.8"));
-            Assert.Equal(OleObjectType.Unknown, c_UAB.GetTypeByProgId("No.Such.Program"));
-            Assert.Equal(new System.Guid("00020906-0000-0000-C000-000000000046"), c_UAB.GetClassId(OleObjectType.Word_97_2003_Document));
+            Assert.Equal("Excel.Sheet.12", OleProgIds.c_EQC(OleObjectType.ExcelWorksheet, false));
+            Assert.Equal(OleObjectType.Word_97_2003_Document, OleProgIds.GetTypeByProgId("word.document.8"));
+            Assert.Equal(OleObjectType.Unknown, OleProgIds.GetTypeByProgId("No.Such.Program"));
+            Assert.Equal(new System.Guid("00020906-0000-0000-C000-000000000046"), OleProgIds.GetClassId(OleObjectType.Word_97_2003_Document));
         }
     }
 }

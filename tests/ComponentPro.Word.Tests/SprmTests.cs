@@ -8,7 +8,7 @@ using Xunit;
 namespace ComponentPro.Word.Tests
 {
     // The sprms (property modifiers) of the .doc format: c_Y5A/Sprm one opcode and operand, SprmList a run's or
-    // paragraph's list of them (grpprl), c_J4A a run's character properties (CHPX) read from the formatting pages
+    // paragraph's list of them (grpprl), Chpx a run's character properties (CHPX) read from the formatting pages
     // the character bin table points at.
     public class SprmTests
     {
@@ -61,7 +61,7 @@ namespace ComponentPro.Word.Tests
                         if (offset == 0)
                             continue;
                         int length = page[offset];
-                        c_J4A chpx = new c_J4A(page, offset);
+                        Chpx chpx = new Chpx(page, offset);
                         Assert.Equal(length + 1, chpx.c_QYB);
                         Assert.Equal(length, chpx.c_NY2.Cast<c_Y5A>().Sum(s => s.Length));
                         byte[] written = new byte[chpx.c_QYB];
@@ -113,7 +113,7 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void SettingAnAbsentSprmAppendsItAndAbsentOnesReadAsTheDefault()
         {
-            c_J4A chpx = new c_J4A(new byte[] { 0 }, 0);
+            Chpx chpx = new Chpx(new byte[] { 0 }, 0);
             Assert.Equal((ushort)0xFFFF, chpx.c_QU5);
             Assert.False(chpx.c_NRH);
             chpx.c_QU5 = 3;
@@ -365,11 +365,11 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void FieldCodeNamesItsType()
         {
-            Assert.Equal(ComponentPro.Word.FieldType.FieldPage, c_S4A.GetFieldType(" PAGE \\* MERGEFORMAT "));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldPageRef, c_S4A.GetFieldType("PAGEREF _Toc1 \\h"));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldExpression, c_S4A.GetFieldType("=2+3"));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldUnknown, c_S4A.GetFieldType("NOSUCHFIELD"));
-            Assert.Equal("MERGEFIELD", c_S4A.GetCodeWord(ComponentPro.Word.FieldType.FieldMergeField));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldPage, FieldCodes.GetFieldType(" PAGE \\* MERGEFORMAT "));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldPageRef, FieldCodes.GetFieldType("PAGEREF _Toc1 \\h"));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldExpression, FieldCodes.GetFieldType("=2+3"));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldUnknown, FieldCodes.GetFieldType("NOSUCHFIELD"));
+            Assert.Equal("MERGEFIELD", FieldCodes.GetCodeWord(ComponentPro.Word.FieldType.FieldMergeField));
         }
 
         // Data/box.doc (LibreOffice, from RTF): "Before", a text box holding "Box text", " After". The text box tables

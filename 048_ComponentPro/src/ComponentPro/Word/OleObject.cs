@@ -176,13 +176,13 @@ namespace ComponentPro.Word
                 if (type != null)
                     return type;
 
-                return c_UAB.c_EQC(this.c_O2X, false);
+                return OleProgIds.c_EQC(this.c_O2X, false);
             }
             set
             {
                 // Also updates the stored type, so c_O2X agrees with the new name.
                 type = value;
-                this.m_OleType = c_UAB.GetTypeByProgId(value);
+                this.m_OleType = OleProgIds.GetTypeByProgId(value);
             }
         }
 
@@ -342,7 +342,7 @@ namespace ComponentPro.Word
                 string[] nodeArray = fieldDataStr.Split(splitor);
                 if (this.m_OleType == OleObjectType.Unknown)
                 {
-                    this.m_OleType = c_UAB.GetTypeByProgId(nodeArray[0].Trim());
+                    this.m_OleType = OleProgIds.GetTypeByProgId(nodeArray[0].Trim());
                 }
                 if (string.IsNullOrEmpty(this.linkPath))
                     if (nodeArray.Length > 1)
@@ -426,7 +426,7 @@ namespace ComponentPro.Word
             // c_BVA.c_L3V with the pool.
             eo2 = new OleCompoundFile("Storage", true);
             eo2.c_YUV.c_CVV(storageName);
-            eo2.c_NVA.c_O7V[1].c_T7V = c_UAB.GetClassId(this.c_O2X);
+            eo2.CompoundFileDirectory.c_O7V[1].c_T7V = OleProgIds.GetClassId(this.c_O2X);
             MemoryStream mms = new MemoryStream();
             eo2.c_BOB();
             eo2.c_CBC(mms);

@@ -370,7 +370,7 @@ namespace ComponentPro.Word
         /// <param name="fieldCode">Field Code</param>
         protected internal virtual void ParseFieldCode(string fieldCode)
         {
-            fieldtype = c_S4A.GetFieldType(fieldCode);
+            fieldtype = FieldCodes.GetFieldType(fieldCode);
 
             switch (fieldtype)
             {

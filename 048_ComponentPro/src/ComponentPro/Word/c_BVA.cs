@@ -73,7 +73,7 @@ internal class c_BVA : Stream
     {
         c_ETA s = Storage;
         if (s is c_HVA) return s;
-        return new c_HVA((c_GVA)s);
+        return new c_HVA((CompoundFileStorage)s);
     }
 
     /// <summary>The names of the storages inside this one.</summary>
@@ -82,7 +82,7 @@ internal class c_BVA : Stream
         get
         {
             c_ETA s = Storage;
-            return s is c_GVA ? ((c_GVA)s).c_LVV : ((c_HVA)s).c_LVV;
+            return s is CompoundFileStorage ? ((CompoundFileStorage)s).c_LVV : ((c_HVA)s).c_LVV;
         }
     }
 
@@ -92,7 +92,7 @@ internal class c_BVA : Stream
         get
         {
             c_ETA s = Storage;
-            return s is c_GVA ? ((c_GVA)s).c_MVV : ((c_HVA)s).c_MVV;
+            return s is CompoundFileStorage ? ((CompoundFileStorage)s).c_MVV : ((c_HVA)s).c_MVV;
         }
     }
 

@@ -10,7 +10,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Flush is declared alongside c_ZX on this internal object.
         /// </summary>
-        c_OVA c_ZX { get; }
+        DirectoryEntry c_ZX { get; }
 
         void Flush();
     }

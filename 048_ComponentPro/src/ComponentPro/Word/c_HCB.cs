@@ -15,7 +15,7 @@ namespace ComponentPro.Word
 		public WordBinaryFile   c_LE8;
 		public TableLoadData   c_PE8;
 		protected StyleSheet    c_NZ0;
-		protected c_QDB  c_DH8;
+		protected ReaderElementType  c_DH8;
 		protected int        c_EH8;
 		protected string            c_CH8  = string.Empty;		
 
@@ -68,7 +68,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// 返回内容类型
 		/// </summary>
-		public c_QDB c_EBX  { get { return c_DH8;   } }
+		public ReaderElementType c_EBX  { get { return c_DH8;   } }
 
 		/// <summary>
 		/// 段落的文本.
@@ -109,8 +109,8 @@ namespace ComponentPro.Word
                              set { c_PE8.c_VGX.c_QWW = value; }
         }
 
-		public c_R4A c_R4A {
-			get { return c_PE8.c_VGX.c_R4A; }
+		public FieldTables FieldTables {
+			get { return c_PE8.c_VGX.FieldTables; }
 		}
 
         /// <summary>
@@ -216,16 +216,16 @@ namespace ComponentPro.Word
 		/// <returns>返回当前piece的类型.
 		/// <para>如果返回DocEnd则表示没有找到文档.</para>
 		/// <para>如果返回piece，piece则表示无法找到下一个段落块.</para></returns>
-        public virtual c_QDB c_W9W() {
+        public virtual ReaderElementType c_W9W() {
             // Undoes any position saved by c_DG8 before reading, so the text is always read from
             // the saved position.
             c_LKX() ;		
-			c_DH8  = c_QDB.A ;
+			c_DH8  = ReaderElementType.A ;
 			c_CH8  = string.Empty ;
 			int length = GetTextLength() ;
 			// A document end (F) or the end of the character runs (V) produces no read. The type
 			// set by GetTextLength is then returned as it is.
-			if ( c_DH8 != c_QDB.F && c_DH8 != c_QDB.V && length > 0 ) {
+			if ( c_DH8 != ReaderElementType.F && c_DH8 != ReaderElementType.V && length > 0 ) {
 				c_EG8 = c_FG8 ;
 				c_RE8.c_BCX += ReadText( length ) ;
 				// c_EG8 and c_FG8 bracket this text in character units. The end of one call
@@ -417,12 +417,12 @@ namespace ComponentPro.Word
 			// Text of more than one character is always plain text. Only a single character is
 			// classified.
 			if ( c_CH8.Length > 1 ) {
-				c_DH8 = c_QDB.A ;
+				c_DH8 = ReaderElementType.A ;
 				return ;
 			} else if ( c_CH8.Length == 1 ) {
 				switch ( c_CH8[ 0 ] ) {
 				case '\x005' :
-					c_DH8 = c_QDB.R ;
+					c_DH8 = ReaderElementType.R ;
 					break ;
 				case '\r' :
 					// When c_JVW is above 1, the flags on the piece decide between row end without
@@ -430,28 +430,28 @@ namespace ComponentPro.Word
 					if ( this.c_H5A.c_JVW > 1 ) {
 						if( this.c_H5A.c_MYW ) {
 							//当前piece是一个无结束符的单元格行 
-							c_DH8 = c_QDB.K ;
+							c_DH8 = ReaderElementType.K ;
 						} else if( this.c_H5A.c_KYW ) {
-							c_DH8 = c_QDB.M ;
+							c_DH8 = ReaderElementType.M ;
 						} else {
-							c_DH8 = c_QDB.B ;
+							c_DH8 = ReaderElementType.B ;
 						}
 					} else {
 						//是单元内的段落 
 						if( Array.BinarySearch( c_PE8.c_VGX.c_J77.c_EZ5 , c_BCX ) > 0 && c_BCX != c_PE8.c_V07.c_E85 ) {
 							//是单元
 							//最后一个单元跟后续结束符是在同一个PCE中 
-							c_DH8 = c_QDB.C ;
+							c_DH8 = ReaderElementType.C ;
 						} else {
-							c_DH8 = c_QDB.B ;
+							c_DH8 = ReaderElementType.B ;
 						}
 					}
 					break ;
 				case '\x001' :
-					c_DH8 = c_QDB.G ;
+					c_DH8 = ReaderElementType.G ;
 					break ;
 				case '\x008' :
-					c_DH8 = c_QDB.H ;
+					c_DH8 = ReaderElementType.H ;
 					break ;
 				case '\f':
 					int[] fcClx = c_PE8.c_W07.c_H77.c_J77.c_EZ5;
@@ -461,72 +461,72 @@ namespace ComponentPro.Word
 					uint cpPos = c_PE8.c_W07.c_H77.c_L77( ( uint )pos );
 					
 					if( cpPos == c_LE8.c_D57.Position ) {
-						c_DH8 = c_QDB.C ;
+						c_DH8 = ReaderElementType.C ;
 					} else {
-						c_DH8 = c_QDB.D ;
+						c_DH8 = ReaderElementType.D ;
 					}
 					break ;
 				case '\x00E' :    //14
-					c_DH8 = c_QDB.E ;
+					c_DH8 = ReaderElementType.E ;
 					break ;
 				case '\x007' :
 					//由于可能存在字段内嵌套的问题，因此不能判断字段的开始和结束 
 					if( this.c_H5A.c_JYW || this.c_H5A.c_CUW.GetOperand(29706)!=null ) {
 						//目录中有TOC域类型URL需要特别处理 
-						c_DH8 = c_QDB.K ;
+						c_DH8 = ReaderElementType.K ;
 					} else if( this.c_H5A.c_LVW ) {
 						//域尾包含表格尾的情况 
-						c_DH8 = c_QDB.M ;
+						c_DH8 = ReaderElementType.M ;
 					} else {
-						c_DH8 = c_QDB.J ;
+						c_DH8 = ReaderElementType.J ;
 					}
 					break ;
 				case '\x002' :
 					//自动编号 
-					c_DH8 = c_QDB.L ;
+					c_DH8 = ReaderElementType.L ;
 					break ;
 				case '\x013' :
-					c_DH8 = c_QDB.N ;
+					c_DH8 = ReaderElementType.N ;
 					break ;
 				case '\x014' :
-					c_DH8 = c_QDB.O ;
+					c_DH8 = ReaderElementType.O ;
 					break ;
 				case '\x015' :
-					c_DH8 = c_QDB.P ;
+					c_DH8 = ReaderElementType.P ;
 					break ;
 				case '\v':
-					c_DH8 = c_QDB.S ;
+					c_DH8 = ReaderElementType.S ;
 					break ;
 				case '\x028' :
 					//doc的注释问题 
 					if( this.c_G4A.c_CUW[27145] != null ) {
-						c_DH8 = c_QDB.T ;
+						c_DH8 = ReaderElementType.T ;
 					} else {
-						c_DH8 = c_QDB.A ;
+						c_DH8 = ReaderElementType.A ;
 					}
 					break ;
 				case '\0' :
-					c_DH8 = c_QDB.U ;
+					c_DH8 = ReaderElementType.U ;
 					break ;
 				default :
-					c_DH8 = c_QDB.A ;
+					c_DH8 = ReaderElementType.A ;
 					break ;
 				}
 			} else if( c_CH8.Length == 0  ) {
-                c_DH8  = c_QDB.A ;
+                c_DH8  = ReaderElementType.A ;
             }			
 		}
 
         #endregion
         #region 帧处理
 		protected void c_YE8() {
-			c_J4A sprms = c_RE8.c_U87 ;
+			Chpx sprms = c_RE8.c_U87 ;
 			paragraphProperties = new c_G4A( sprms, c_MTW);
 		}
 
 		protected void c_ZE8() {
-			c_K5A pieceSprms = c_RE8.c_W87 ;
-			c_K5A hugeSprms = null ;
+			Papx pieceSprms = c_RE8.c_W87 ;
+			Papx hugeSprms = null ;
 			_ = pieceSprms.c_NY2.c_XTY;
 
             if (pieceSprms.c_NY2[26181] != null || pieceSprms.c_NY2[26182] != null )
@@ -550,7 +550,7 @@ namespace ComponentPro.Word
 							if ( read == bufPiecesGrpprl.Length ) {
 								sepxLengthTemp = BitConverter.ToInt16(bufPiecesGrpprl, 0);
 								if ( sepxLengthTemp >= 0 && sepxLengthTemp <= c_LE8.c_ZCG.Length - c_LE8.c_ZCG.Position ) {
-									hugeSprms = new c_K5A( c_LE8.c_ZCG , ( int )sepxLengthTemp , true ) ;
+									hugeSprms = new Papx( c_LE8.c_ZCG , ( int )sepxLengthTemp , true ) ;
 								}
 							}
 						}
@@ -957,7 +957,7 @@ namespace ComponentPro.Word
             lCurPos = c_LE8.c_D57.Position ;
             //如果判断开始位置为文档的末尾则返回，并判断类型为到达文档结尾，则开始尾和结束位置相等即数长度为0
             if ( c_RE8.c_O97( lCurPos ) ) {
-				c_DH8  = c_QDB.F ;
+				c_DH8  = ReaderElementType.F ;
                 return 0 ;
 			}
             //取对应c_LE8开始位置的CP范围
@@ -965,11 +965,11 @@ namespace ComponentPro.Word
             //当前CP范围文件开始位置为文档中CHP的末尾则返回，并判断类型为到达文档结尾，则开始尾和结束位置相等即数长度为0
             if (c_RE8.c_E87(lCurPos))
             {
-				c_DH8  = c_QDB.V ;
+				c_DH8  = ReaderElementType.V ;
                 return 0 ;
 			}
 			if ( lFCPos < 0L ) {
-				c_DH8  = c_QDB.F ;
+				c_DH8  = ReaderElementType.F ;
                 return 0 ;
 			}
 
@@ -977,7 +977,7 @@ namespace ComponentPro.Word
             if ((object)this is c_NCB && ((object)this as c_NCB).c_LK8)
             {
                 // detect whether this pce is the TOC-field end.
-                c_DH8 = c_QDB.A;
+                c_DH8 = ReaderElementType.A;
                 return 0;
             }
 			
@@ -1000,7 +1000,7 @@ namespace ComponentPro.Word
         private int GetControlLength(int start, int end)
         {
             int length = end - start;
-            c_EWA<int, FieldCharacter> plcf = c_PE8.c_VGX.c_R4A.GetFieldCharacters(c_Z1M);
+            c_EWA<int, FieldCharacter> plcf = c_PE8.c_VGX.FieldTables.GetFieldCharacters(c_Z1M);
             if (plcf != null)
             {
                 int cp = c_BCX;
@@ -1028,10 +1028,10 @@ namespace ComponentPro.Word
 			if( length < 0 ) {
 				return false ;
 			}
-			if ( c_DH8 == c_QDB.M ) {
+			if ( c_DH8 == ReaderElementType.M ) {
 				tableLevel ++ ;
 				isRowEnd  = true ;
-			} else if ( c_DH8 == c_QDB.K ) {
+			} else if ( c_DH8 == ReaderElementType.K ) {
 				tableLevel  = 0 ;
 			}
 			if ( c_CH8 == string.Empty || IsRepeatedFiller() || ( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.c_CUW[27139]==null) ) {
@@ -1172,10 +1172,10 @@ namespace ComponentPro.Word
 			long lInitPos = c_LE8.c_D57.Position ;
 			c_AK8( length ) ;
 			c_CJ8() ;
-			if ( c_DH8 == c_QDB.M ) {
+			if ( c_DH8 == ReaderElementType.M ) {
 				tableLevel ++ ;
 				isRowEnd  = true ;
-			} else if( c_DH8 == c_QDB.K ) {
+			} else if( c_DH8 == ReaderElementType.K ) {
 				tableLevel  = 0 ;
 			}
 			if ( c_CH8 == string.Empty || IsRepeatedFiller()
@@ -1186,7 +1186,7 @@ namespace ComponentPro.Word
 				textLength  = c_CH8.Length ;
 			}
 			c_CH8  = string.Empty ;
-			c_DH8  = c_QDB.A ;
+			c_DH8  = ReaderElementType.A ;
 			// The peek restores the stream position and clears the text and type, so the read that
 			// follows starts from the same place. tableLevel and isRowEnd, however, keep the
 			// values set during the peek.

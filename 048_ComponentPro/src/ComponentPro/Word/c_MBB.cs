@@ -16,7 +16,7 @@ namespace ComponentPro.Word
 
         int c_DUW { get; }
 
-        c_QDB c_EBX { get; }
+        ReaderElementType c_EBX { get; }
 
         string c_KBX { get; set; }
 
@@ -30,7 +30,7 @@ namespace ComponentPro.Word
 
         c_A4A[] c_TKX { get; }
 
-        c_QDB c_W9W();
+        ReaderElementType c_W9W();
 
         c_OBB c_HEX();
 

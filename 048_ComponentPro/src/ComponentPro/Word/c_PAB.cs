@@ -99,7 +99,7 @@ namespace ComponentPro.Word
 					{
 						// The ANSI writer emits no terminator of its own, so the trailing NUL is
 						// kept inside the string and counted in the written length.
-						this.userType = c_UAB.c_EQC(objectType, true) + '\0';
+						this.userType = OleProgIds.c_EQC(objectType, true) + '\0';
 						break;
 					}
 				case OleObjectType.VisioDrawing:

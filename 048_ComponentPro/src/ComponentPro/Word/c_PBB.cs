@@ -50,7 +50,7 @@ namespace ComponentPro.Word
         /// Applies font information.
         /// </summary>
         /// <param name="font">The font information to apply.</param>
-        void c_EVW(c_QDB font);
+        void c_EVW(ReaderElementType font);
 
         /// <summary>
         /// Superscripts the specified text.

@@ -177,7 +177,7 @@ namespace ComponentPro.Word
             var container = new OleCompoundFile(oleObject.Container);
             var sourceStorage = container.c_YUV.c_EVV("_" + oleObject.OleStorageName);
             var targetContainer = new OleCompoundFile("_" + oleObject.OleStorageName, true);
-            targetContainer.c_NVA.c_O7V[0].c_T7V = c_UAB.GetClassId(oleObject.c_O2X);
+            targetContainer.CompoundFileDirectory.c_O7V[0].c_T7V = OleProgIds.GetClassId(oleObject.c_O2X);
             for (int i = 0, n = sourceStorage.c_MVV.Length; i < n; i++)
             {
                 var output = targetContainer.c_YUV.c_NZQ(sourceStorage.c_MVV[i]);
@@ -216,7 +216,7 @@ namespace ComponentPro.Word
         private string c_F4Y(OleObjectType objectType)
         {
             string result = null;
-            string progId = c_UAB.c_EQC(objectType, false);
+            string progId = OleProgIds.c_EQC(objectType, false);
             // The file name carries the c_RNZ() value, so it changes with each embedding. Any type
             // not listed falls back to oleObjectN.bin.
             switch (progId)
@@ -269,7 +269,7 @@ namespace ComponentPro.Word
         private string c_K4Y(OleObjectType objectType)
         {
             string result = null;
-            string progId = c_UAB.c_EQC(objectType, false);
+            string progId = OleProgIds.c_EQC(objectType, false);
             // Types with a ".12" ProgID are packaged and get the package relationship type. All
             // others get the oleObject relationship type.
             switch (progId)

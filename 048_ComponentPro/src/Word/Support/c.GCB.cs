@@ -561,11 +561,11 @@ namespace Word.Support {
             }
         }
 
-        public override c_QDB c_W9W() {
+        public override ReaderElementType c_W9W() {
             if (!headerRead) {
                 throw new InvalidOperationException("Call ReadDocumentHeader() before this method");
             }
-            c_QDB elementType = base.c_W9W();
+            ReaderElementType elementType = base.c_W9W();
             return elementType;
         }
 
@@ -575,7 +575,7 @@ namespace Word.Support {
 
         public override FieldCharacter c_WEX() {
             int position = c_BG8(c_QE8.c_T87, 1);
-            return c_PE8.c_VGX.c_R4A.GetFieldCharacter(c_Z1M, position);
+            return c_PE8.c_VGX.FieldTables.GetFieldCharacter(c_Z1M, position);
         }
 
         public override c_G8A c_ADX() {

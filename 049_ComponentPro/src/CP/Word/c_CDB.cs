@@ -305,11 +305,11 @@ namespace CP.Word
         /// </summary>
         public void c_GYW(int breakType)
         {
-            // Type 1 is handled as c_QDB.M, which writes a 0x07 mark and adds one to m_tableWidth.
+            // Type 1 is handled as ReaderElementType.M, which writes a 0x07 mark and adds one to m_tableWidth.
             // Any other type writes a section mark with c_JVW set to that type.
             if (breakType == 1)
             {
-                c_EVW(c_QDB.M);
+                c_EVW(ReaderElementType.M);
             }
             else
             {
@@ -329,10 +329,10 @@ namespace CP.Word
         {
             if (breakType == 1)
             {
-                // Type 1 stores the width first so that c_QDB.K builds its properties from it.
-                // c_QDB.K then resets the width to 0.
+                // Type 1 stores the width first so that ReaderElementType.K builds its properties from it.
+                // ReaderElementType.K then resets the width to 0.
                 m_tableWidth = tableWidth;
-                c_EVW(c_QDB.K);
+                c_EVW(ReaderElementType.K);
             }
             else
             {
@@ -360,29 +360,29 @@ namespace CP.Word
         /// Control the page breaks inside the Word document.
         /// </summary>
         /// <param name="controlType">Control chr type.</param>
-        public virtual void c_EVW(c_QDB controlType)
+        public virtual void c_EVW(ReaderElementType controlType)
         {
             switch (controlType)
             {
-                case c_QDB.B:
+                case ReaderElementType.B:
                     c_YN8('\r');
                     break;
-                case c_QDB.D:
+                case ReaderElementType.D:
                     //0x0C indicates end of page.
                     c_YN8((char)0x0C);
                     break;
-                case c_QDB.J:
+                case ReaderElementType.J:
                     //0x07 indicates end of table row.
                     c_YN8((char)0x07);
                     break;
-                case c_QDB.M:
+                case ReaderElementType.M:
                     this.c_H5A.c_LVW = true;
                     c_YN8((char)0x07);
-                    // Counts each mark of this kind until c_QDB.K uses the count for the width and
+                    // Counts each mark of this kind until ReaderElementType.K uses the count for the width and
                     // resets it to 0.
                     this.m_tableWidth++;
                     break;
-                case c_QDB.K:
+                case ReaderElementType.K:
                     if (!this.c_H5A.c_AP6)
                         this.c_H5A.c_N3W = c_G3W();
                     if (!this.c_H5A.c_CP6)
@@ -394,7 +394,7 @@ namespace CP.Word
                     this.c_H5A.c_LVW = false;
                     this.m_tableWidth = 0;
                     break;
-                case c_QDB.N:
+                case ReaderElementType.N:
                     // The 0x13, 0x14 and 0x15 field marks and the other special characters are
                     // written with c_DY2 set. It is cleared again straight after, so ordinary text
                     // after them does not get that setting.
@@ -402,31 +402,31 @@ namespace CP.Word
                     c_YN8((char)0x13);
                     this.c_G4A.c_DY2 = false;
                     break;
-                case c_QDB.O:
+                case ReaderElementType.O:
                     this.c_G4A.c_DY2 = true;
                     c_YN8((char)0x14);
                     this.c_G4A.c_DY2 = false;
                     break;
-                case c_QDB.P:
+                case ReaderElementType.P:
                     this.c_G4A.c_DY2 = true;
                     c_YN8((char)0x15);
                     this.c_G4A.c_DY2 = false;
                     break;
-                case c_QDB.Q:
+                case ReaderElementType.Q:
                     c_YN8((char)0x09);
                     break;
-                case c_QDB.R:
+                case ReaderElementType.R:
                     this.c_G4A.c_DY2 = true;
                     c_YN8((char)0x05);
                     this.c_G4A.c_DY2 = false;
                     break;
-                case c_QDB.S:
+                case ReaderElementType.S:
                     c_YN8((char)0x0B);
                     break;
-                case c_QDB.G:
+                case ReaderElementType.G:
                     c_YN8((char)0x01);
                     break;
-                case c_QDB.H:
+                case ReaderElementType.H:
                     // The 0x08 shape anchor carries 0 in c_UXW, so that no data offset is left
                     // over from an earlier picture or form field.
                     this.c_G4A.c_UXW = 0;
@@ -434,12 +434,12 @@ namespace CP.Word
                     c_YN8((char)0x08);//specical chr for word:"0x08"
                     this.c_G4A.c_DY2 = false;
                     break;
-                case c_QDB.T:
+                case ReaderElementType.T:
                     this.c_G4A.c_DY2 = true;
                     c_YN8((char)0x28);
                     this.c_G4A.c_DY2 = false;
                     break;
-                case c_QDB.L:
+                case ReaderElementType.L:
                     this.c_G4A.c_DY2 = true;
                     c_YN8((char)0x02);
                     this.c_G4A.c_DY2 = false;
@@ -484,7 +484,7 @@ namespace CP.Word
             // The position is taken before c_MQ8 writes the 0x13, so the field-begin record points
             // at that character.
             int position = c_L2W();
-            FieldCharacter fieldBegin = c_MQ8(c_S4A.GetFieldType(fieldCode));
+            FieldCharacter fieldBegin = c_MQ8(FieldCodes.GetFieldType(fieldCode));
             c_LQ8(fieldBegin, position);
             this.c_BXW(fieldCode);
             this.c_G4A.c_NTW = oldFlag;
@@ -578,9 +578,9 @@ namespace CP.Word
         {
             bool oldFlag = this.c_G4A.c_NTW;
             this.c_G4A.c_NTW = true;
-            this.c_EVW(c_QDB.N);
+            this.c_EVW(ReaderElementType.N);
             this.c_BXW(hiddenText);
-            this.c_EVW(c_QDB.P);
+            this.c_EVW(ReaderElementType.P);
             this.c_G4A.c_CUW.c_KXB();
             this.c_G4A.c_NTW = oldFlag;
         }
@@ -630,7 +630,7 @@ namespace CP.Word
             }
 
             int position = c_L2W();
-            FieldCharacter fieldBegin = c_MQ8(c_S4A.GetFieldType(fieldCode));
+            FieldCharacter fieldBegin = c_MQ8(FieldCodes.GetFieldType(fieldCode));
             c_LQ8(fieldBegin, position);
             c_BXW(fieldCode);
 
@@ -643,7 +643,7 @@ namespace CP.Word
             this.c_G4A.c_UXW = dataPosition;
             this.c_G4A.c_ZJV = true;
             this.c_G4A.c_DY2 = true;
-            c_EVW(c_QDB.G);
+            c_EVW(ReaderElementType.G);
             this.c_G4A.c_NTW = true;
 
             // Sets c_NTW to true and then straight away back to the saved value. Only the restore
@@ -693,7 +693,7 @@ namespace CP.Word
                 this.c_G4A.c_UXW = this.c_UP8;
                 this.c_G4A.c_DY2 = true;
                 this.c_PE8.c_X07.c_CWW(picture, height, width);
-                c_EVW(c_QDB.G);
+                c_EVW(ReaderElementType.G);
                 this.c_G4A.c_DY2 = false;
             }
         }
@@ -708,7 +708,7 @@ namespace CP.Word
             int position = c_L2W();
             // The value 0x08 after the para chr is used to insert an inline shape-
             // currently sidelog,watermark and others.
-            c_EVW(c_QDB.H);
+            c_EVW(ReaderElementType.H);
 
             c_S9A existing = null;
 
@@ -775,7 +775,7 @@ namespace CP.Word
             c_G8A shape = new c_G8A();
             c_C0A.c_QTW(shape, format);
             this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
-            c_EVW(c_QDB.H);
+            c_EVW(ReaderElementType.H);
 
             return format.c_CC2;
         }
@@ -794,14 +794,14 @@ namespace CP.Word
             shape.c_BM7 = true;//don't have fill in copy since textbock has a fill element
             shape.c_OZW = TextWrappingStyle.InFrontOfText;
             this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
-            c_EVW(c_QDB.H);
+            c_EVW(ReaderElementType.H);
             this.c_UP8 = (int)c_LE8.c_ZCG.Position;
             this.c_G4A.c_UXW = this.c_UP8;
             this.c_G4A.c_DY2 = true;
             // c_UP8 now holds the value returned by c_ZT7, not the stream offset that was stored
             // in c_UXW.
             this.c_UP8 = this.c_PE8.c_X07.c_ZT7(format);
-            c_EVW(c_QDB.G);
+            c_EVW(ReaderElementType.G);
             this.c_G4A.c_DY2 = false;
             this.c_QXW();
 
@@ -830,7 +830,7 @@ namespace CP.Word
             this.c_PE8.c_VGX.c_YMX.c_VC7(shapeObject.c_WDX, c_Z1M, position);
             // The value 0x08 after the para chr is used to insert an inline shape-
             // currently sidelog,watermark and others.
-            c_EVW(c_QDB.H);
+            c_EVW(ReaderElementType.H);
         }
 
 
@@ -854,7 +854,7 @@ namespace CP.Word
                     c_LE8.c_ZCG.Position = c_LE8.c_ZCG.Position + 1;
             }
             this.c_G4A.c_DY2 = true;
-            c_EVW(c_QDB.G);
+            c_EVW(ReaderElementType.G);
         }
 
         /// <summary>
@@ -912,7 +912,7 @@ namespace CP.Word
             this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
 
             // The value 0x08 after the para chr is used to insert a watermark
-            c_EVW(c_QDB.H);
+            c_EVW(ReaderElementType.H);
         }
         private Stack<FieldCharacter> m_fieldStack = new Stack<FieldCharacter>();
 
@@ -958,7 +958,7 @@ namespace CP.Word
         }
         protected void c_YC8(bool paragraphMark)
         {
-            c_J4A format = null;
+            Chpx format = null;
             if (paragraphMark)
             {
                 format = this.c_SP8.c_GW5();
@@ -1037,7 +1037,7 @@ namespace CP.Word
                  fieldBegin.c_RJA = (FieldType)2;
             else
                 fieldBegin.c_RJA = fieldType;
-            this.c_EVW(c_QDB.N);
+            this.c_EVW(ReaderElementType.N);
             return fieldBegin;
         }
         protected FieldCharacter c_U1W()
@@ -1045,17 +1045,17 @@ namespace CP.Word
             FieldCharacter separator = new FieldCharacter();
             separator.c_MG6 = 20;
             separator.c_KG6 = (this.m_fieldStack.Count > 1);
-            this.c_EVW(c_QDB.O);
+            this.c_EVW(ReaderElementType.O);
             return separator;
         }
         protected void c_V1W()
         {
-            this.c_EVW(c_QDB.P);
+            this.c_EVW(ReaderElementType.P);
         }
 
         protected void c_LQ8(FieldCharacter fieldChar, int position)
         {
-            this.c_PE8.c_VGX.c_R4A.SetFieldCharacter(this.c_Z1M, fieldChar, position);
+            this.c_PE8.c_VGX.FieldTables.SetFieldCharacter(this.c_Z1M, fieldChar, position);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace CP.Word
         public virtual void c_GVW()
         {
             // Ends the content with a paragraph mark.
-            c_EVW(c_QDB.B);
+            c_EVW(ReaderElementType.B);
         }
 
         protected override void c_NE8()

@@ -12,10 +12,10 @@ namespace ComponentPro.IO
     internal class c_KVA : CompoundFileStream, c_FVA
     {
         private OleCompoundFile _file;
-        private c_OVA _entry;
+        private DirectoryEntry _entry;
         private Stream _stream;
 
-        public c_OVA c_ZX
+        public DirectoryEntry c_ZX
         {
             get { return _entry; }
         }
@@ -31,12 +31,12 @@ namespace ComponentPro.IO
             get { return _file; }
         }
 
-        public c_KVA(OleCompoundFile file, c_OVA entry)
+        public c_KVA(OleCompoundFile file, DirectoryEntry entry)
             : base(entry.c_OZ)
         {
             if (file == null) throw new ArgumentNullException("file");
             if (entry == null) throw new ArgumentNullException("entry");
-            if (entry.c_RJA != c_OVA.c_PVA.C)
+            if (entry.c_RJA != DirectoryEntry.EntryType.C)
                 throw new ArgumentOutOfRangeException("entry");
             _file = file;
             _entry = entry;
@@ -137,7 +137,7 @@ namespace ComponentPro.IO
     {
         private const int MaxBufferedSize = 0x00008000;
         private long _position;
-        public c_JVA(OleCompoundFile file, c_OVA entry)
+        public c_JVA(OleCompoundFile file, DirectoryEntry entry)
             : base(file, entry)
         {
         }

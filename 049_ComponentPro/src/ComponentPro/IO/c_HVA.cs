@@ -7,9 +7,9 @@ namespace ComponentPro.IO
 {
     internal class c_HVA : c_ETA, IDisposable
     {
-        private c_GVA _inner;
+        private CompoundFileStorage _inner;
 
-        public c_HVA(c_GVA inner)
+        public c_HVA(CompoundFileStorage inner)
         {
             _inner = inner;
         }

@@ -170,7 +170,7 @@ namespace ComponentPro.Word
 
     internal interface IPartWriter
     {
-        c_OVA Part {get;} 
+        DirectoryEntry Part {get;} 
 
         void Flush();
     }
@@ -182,7 +182,7 @@ namespace ComponentPro.Word
     internal interface IStorageFile : IDisposable
     {
         IStorageNode RootStorage {get;}
-        c_NVA Properties {get;}
+        CompoundFileDirectory Properties {get;}
         void Flush();
         void Save(string path);
         void Save(Stream stream);
@@ -308,14 +308,14 @@ namespace ComponentPro.Word
         bool IsEmpty { get; }
         StyleSheet Settings { get; }
         int ItemCount { get; }
-        c_QDB Body { get; }
+        ReaderElementType Body { get; }
         string Title { get; set; }
         c_G4A Info { get; }
         c_H5A PrimaryList { get; }
         c_H5A SecondaryList { get; }
         int CurrentIndex { get; set; }
         c_A4A[] Items { get; }
-        c_QDB CreateBody();
+        ReaderElementType CreateBody();
         c_OBB CreateReader();
         c_W9A CreateTable();
         c_V4A CreateField(FieldType fieldType);

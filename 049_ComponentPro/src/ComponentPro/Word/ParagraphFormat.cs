@@ -326,7 +326,7 @@ namespace ComponentPro.Word {
 				}
 				else{
 					paraProps=new c_H5A();
-					paraProps.c_K5A.c_NY2=c_VT2;
+					paraProps.Papx.c_NY2=c_VT2;
 				}
 			}
 		}
@@ -346,7 +346,7 @@ namespace ComponentPro.Word {
 				c_VT2=c_VT2.c_HBC();
 				copySprmsOnWrite=false;
 				if(paraProps!=null)
-					paraProps.c_K5A.c_NY2=c_VT2;
+					paraProps.Papx.c_NY2=c_VT2;
 			}
 			EnsureParaProps();
 			this.SetPropUpdateFlag(key);
@@ -567,7 +567,7 @@ namespace ComponentPro.Word {
 				c_VT2=new SprmList(tmpArray);
 				flag=true;
 				if(paraProps!=null)
-					paraProps.c_K5A.c_NY2=c_VT2;
+					paraProps.Papx.c_NY2=c_VT2;
 			}
 			return flag;
 		}

@@ -791,7 +791,7 @@ namespace ComponentPro.Word
             string trimmedCode = fieldCode.Trim();
             // GetFieldType decides the type from the trimmed code. The full code, including surrounding
             // spaces, is what ParseFieldCode receives.
-            FieldType fieldType = c_S4A.GetFieldType(trimmedCode);
+            FieldType fieldType = FieldCodes.GetFieldType(trimmedCode);
             switch (fieldType)
             {
                 case FieldType.FieldIf:

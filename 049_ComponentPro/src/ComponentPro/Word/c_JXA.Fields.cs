@@ -11,7 +11,7 @@ namespace ComponentPro.Word
         // know (" NEXT ", " ADVANCE ").
         private string GetFieldCodeWord(FieldType fieldType)
         {
-            return " " + c_S4A.GetCodeWord(fieldType) + " ";
+            return " " + FieldCodes.GetCodeWord(fieldType) + " ";
         }
 
         // A field code's text-case switch (\* Upper, \* Lower, \* Caps, \* FirstCap), or nothing.

@@ -464,7 +464,7 @@ namespace ComponentPro.Word
         private void c_GZY(WordField field)
         {
             c_VGR.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            string instruction = string.IsNullOrEmpty(field.c_KXW) ? c_S4A.GetCodeWord(field.FieldType) : field.c_KXW;
+            string instruction = string.IsNullOrEmpty(field.c_KXW) ? FieldCodes.GetCodeWord(field.FieldType) : field.c_KXW;
             c_VGR.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", instruction);           
 
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");

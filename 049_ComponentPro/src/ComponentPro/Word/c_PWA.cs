@@ -417,7 +417,7 @@ namespace ComponentPro.Word
             // A header or footer story that does not end in a table gets a closing paragraph mark.
             if (items.Count >= 1 && !(items[items.Count - 1] is Table))
             {
-                headerWriter.c_EVW(c_QDB.B);
+                headerWriter.c_EVW(ReaderElementType.B);
             }
         }
 
@@ -448,7 +448,7 @@ namespace ComponentPro.Word
                         // the next item.
                         if (!paragraph.c_KVW || !(paragraph.Text == string.Empty))//if not Empty
                         {
-                            writer.c_EVW(c_QDB.B);
+                            writer.c_EVW(ReaderElementType.B);
                         }
                     }
                     // Handle PageBreakAfter
@@ -483,8 +483,8 @@ namespace ComponentPro.Word
                         // here, because no later item exists to trigger the break above.
                         if (paragraph.ParagraphFormat.PageBreakAfter && items.Count == i + 1)
                         {
-                            writer.c_EVW(c_QDB.B);
-                            documentWriter.c_EVW(c_QDB.D);
+                            writer.c_EVW(ReaderElementType.B);
+                            documentWriter.c_EVW(ReaderElementType.D);
                         }
                     }
                 }
@@ -657,7 +657,7 @@ namespace ComponentPro.Word
                     WriteText(textRange.Text, textRange.c_YWW);
                 }
                 else
-                    Writer.c_EVW(c_QDB.L);
+                    Writer.c_EVW(ReaderElementType.L);
             }
             Writer.c_G4A.c_CUW.c_KXB();
         }
@@ -874,7 +874,7 @@ namespace ComponentPro.Word
             fieldStack.Push(formField);
             c_V4A fieldData = new c_V4A(formField.FieldType);
             c_E0A.WriteFormFieldData(fieldData, formField);
-            string fieldCode = c_S4A.GetCodeWord(formField.FieldType);
+            string fieldCode = FieldCodes.GetCodeWord(formField.FieldType);
             c_YZA.c_TWW(formField.CharacterFormat, Writer.c_G4A);
             string switches = formField.ConvertSwitchesToString();
 
@@ -1117,7 +1117,7 @@ namespace ComponentPro.Word
                 if (sectionIndex != 0)
                 {
                     c_A0A.c_QTW(documentWriter.c_T5A, section);
-                    documentWriter.c_EVW(c_QDB.C);
+                    documentWriter.c_EVW(ReaderElementType.C);
                 }
                 currentSection = section;
                 sectionIndex++;
@@ -1148,7 +1148,7 @@ namespace ComponentPro.Word
             c_YZA.c_TWW(breakItem.c_C1W.CharacterFormat, Writer.c_G4A);
             if (breakItem.BreakType == BreakType.ColumnBreak)
             {
-                documentWriter.c_EVW(c_QDB.E);
+                documentWriter.c_EVW(ReaderElementType.E);
             }
             else if (breakItem.BreakType == BreakType.PageBreak)
             {
@@ -1159,7 +1159,7 @@ namespace ComponentPro.Word
                 }
             }
             else
-                Writer.c_EVW(c_QDB.S);
+                Writer.c_EVW(ReaderElementType.S);
         }
         private void ProcessSymbol(Word.Symbol symbol)
         {
@@ -1171,7 +1171,7 @@ namespace ComponentPro.Word
             symbolData.c_G1W = symbol.c_G1W;
             symbolData.c_H1W = (short)Writer.c_MTW.GetFontIndex(symbol.FontName);
             Writer.c_G4A.c_VAL = symbolData;
-            Writer.c_EVW(c_QDB.T);
+            Writer.c_EVW(ReaderElementType.T);
         }
         private void ProcessTextBoxItem(Word.TextBox textBox)
         {
@@ -1310,10 +1310,10 @@ namespace ComponentPro.Word
         private void WriteTocEntry(string entry)
         {
             Writer.c_G4A.c_NTW = true;
-            Writer.c_EVW(c_QDB.N);
+            Writer.c_EVW(ReaderElementType.N);
             Writer.c_BXW(entry);
             Writer.c_G4A.c_NTW = false;
-            Writer.c_EVW(c_QDB.P);
+            Writer.c_EVW(ReaderElementType.P);
         }
         private void ProcessCommentMark(Word.CommentMark commentMark)
         {
@@ -1862,7 +1862,7 @@ namespace ComponentPro.Word
             {
                 //Format paragraph
                 ApplyParagraphFormat(comment.OwnerParagraph);
-                Writer.c_EVW(c_QDB.B);
+                Writer.c_EVW(ReaderElementType.B);
                 start = (Writer as c_BDB).c_L2W();
                 ProcessBodyItems(comment.c_F7W.BodyItems, false);
             }
@@ -2011,7 +2011,7 @@ namespace ComponentPro.Word
         {
             // Codes are space-padded, for example " HYPERLINK " plus value, switches and target.
             // Expression fields start empty.
-            string code = " " + c_S4A.GetCodeWord(field.FieldType) + " ";
+            string code = " " + FieldCodes.GetCodeWord(field.FieldType) + " ";
             if (field.FieldType == Word.FieldType.FieldExpression)
             {
                 code = "";
@@ -2062,11 +2062,11 @@ namespace ComponentPro.Word
             }
             if (breakType == Word.BreakType.PageBreak)
             {
-                documentWriter.c_EVW(c_QDB.D);
+                documentWriter.c_EVW(ReaderElementType.D);
             }
             else if (breakType == Word.BreakType.ColumnBreak)
             {
-                documentWriter.c_EVW(c_QDB.E);
+                documentWriter.c_EVW(ReaderElementType.E);
             }
         }
         private void ApplyListFormat(Word.ListFormat listFormat, c_PBB writer)

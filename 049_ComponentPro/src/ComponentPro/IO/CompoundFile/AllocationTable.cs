@@ -42,7 +42,7 @@ namespace ComponentPro.IO.CompoundFile
             }
         }
 
-        public AllocationTable(OleCompoundFile file, Stream stream, c_LVA dif, CompoundFileHeader header)
+        public AllocationTable(OleCompoundFile file, Stream stream, DifTable dif, CompoundFileHeader header)
         {
             if (file == null)
                 throw new ArgumentNullException("file");
@@ -250,7 +250,7 @@ namespace ComponentPro.IO.CompoundFile
             return ret;
         }
 
-        public void Write(Stream stream, c_LVA dif, CompoundFileHeader header)
+        public void Write(Stream stream, DifTable dif, CompoundFileHeader header)
         {
             int idCnt = entries.Count;
             int sectSize = header.SectorSize;
@@ -278,7 +278,7 @@ namespace ComponentPro.IO.CompoundFile
             }
         }
 
-        private void EnsureFatSectors(int count, c_LVA dif)
+        private void EnsureFatSectors(int count, DifTable dif)
         {
             if (dif == null)
                 throw new ArgumentNullException("dif");

@@ -7,7 +7,7 @@ using ComponentPro.Word;
 
 /// <summary>
 /// A compound file (OLE structured storage): the header, the DIF and FAT tables, the directory, the mini stream and
-/// its table, opened from a stream or created empty. Its root storage (c_YUV, a c_GVA) hands out the streams; a stream
+/// its table, opened from a stream or created empty. Its root storage (c_YUV, a CompoundFileStorage) hands out the streams; a stream
 /// reads its entry's data through GetStreamData and gives it back through SetStreamData on Flush; c_CBC writes the whole file anew.
 /// </summary>
 internal class OleCompoundFile : IDisposable
@@ -26,10 +26,10 @@ internal class OleCompoundFile : IDisposable
     private AllocationTable fat;
     private AllocationTable miniFat;
     private Stream miniStream;
-    private c_NVA directory;
-    private c_GVA root;
+    private CompoundFileDirectory directory;
+    private CompoundFileStorage root;
     // The streams written since the file was opened, by directory entry.
-    private readonly Dictionary<c_OVA, byte[]> written = new Dictionary<c_OVA, byte[]>();
+    private readonly Dictionary<DirectoryEntry, byte[]> written = new Dictionary<DirectoryEntry, byte[]>();
 
     /// <summary>
     /// Opens a compound file from a seekable stream.
@@ -41,16 +41,16 @@ internal class OleCompoundFile : IDisposable
         data = stream;
         data.Position = 0;
         header = new CompoundFileHeader(data);
-        c_LVA dif = new c_LVA(data, header);
+        DifTable dif = new DifTable(data, header);
         fat = new AllocationTable(this, data, dif, header);
-        directory = new c_NVA(Trim(fat.ReadChain(data, header.FirstDirectorySector, this), -1));
-        c_OVA rootEntry = directory.c_O7V[0];
+        directory = new CompoundFileDirectory(Trim(fat.ReadChain(data, header.FirstDirectorySector, this), -1));
+        DirectoryEntry rootEntry = directory.c_O7V[0];
         miniStream = new MemoryStream(rootEntry.c_W7V >= 0
             ? Trim(fat.ReadChain(data, rootEntry.c_W7V, this), rootEntry.c_RYL)
             : new byte[0]);
         byte[] miniTable = header.MiniFatSectorCount > 0 ? fat.ReadChain(data, header.FirstMiniFatSector, this) : new byte[0];
         miniFat = new AllocationTable(miniStream, 6, new MemoryStream(miniTable), 0);
-        root = new c_GVA(this, rootEntry);
+        root = new CompoundFileStorage(this, rootEntry);
     }
 
     /// <summary>
@@ -60,12 +60,12 @@ internal class OleCompoundFile : IDisposable
     {
         header = new CompoundFileHeader();
         data = new MemoryStream();
-        directory = new c_NVA();
-        c_OVA rootEntry = new c_OVA(rootName, c_OVA.c_PVA.F, 0);
+        directory = new CompoundFileDirectory();
+        DirectoryEntry rootEntry = new DirectoryEntry(rootName, DirectoryEntry.EntryType.F, 0);
         rootEntry.c_W7V = EndOfChain;
         directory.c_O7V.Add(rootEntry);
         miniStream = new MemoryStream();
-        root = new c_GVA(this, rootEntry);
+        root = new CompoundFileStorage(this, rootEntry);
     }
 
     /// <summary>
@@ -79,7 +79,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Gets the directory.
     /// </summary>
-    public c_NVA c_NVA
+    public CompoundFileDirectory CompoundFileDirectory
     {
         get { return directory; }
     }
@@ -140,7 +140,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Returns the data of a stream entry in a new memory stream.
     /// </summary>
-    public Stream GetStreamData(c_OVA entry)
+    public Stream GetStreamData(DirectoryEntry entry)
     {
         MemoryStream result = new MemoryStream();
         byte[] bytes = ReadEntry(entry);
@@ -152,7 +152,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Keeps the data of a stream entry, to be written by c_CBC.
     /// </summary>
-    public void SetStreamData(c_OVA entry, Stream stream)
+    public void SetStreamData(DirectoryEntry entry, Stream stream)
     {
         long position = stream.Position;
         byte[] bytes = new byte[stream.Length];
@@ -168,7 +168,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Reads from a stream entry at a position (the unbuffered stream, c_JVA).
     /// </summary>
-    public int c_AYD(c_OVA entry, long position, byte[] buffer, int count)
+    public int c_AYD(DirectoryEntry entry, long position, byte[] buffer, int count)
     {
         byte[] bytes = ReadEntry(entry);
         if (position >= bytes.Length)
@@ -181,7 +181,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Writes to a stream entry at a position (the unbuffered stream, c_JVA).
     /// </summary>
-    public void c_F9V(c_OVA entry, long position, byte[] buffer, int offset, int count)
+    public void c_F9V(DirectoryEntry entry, long position, byte[] buffer, int offset, int count)
     {
         byte[] bytes = ReadEntry(entry);
         if (position + count > bytes.Length)
@@ -194,12 +194,12 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Adds a directory entry of the given kind (the caller links it into its storage).
     /// </summary>
-    public c_OVA AddEntry(string name, c_OVA.c_PVA type)
+    public DirectoryEntry AddEntry(string name, DirectoryEntry.EntryType type)
     {
-        c_OVA entry = new c_OVA(name, type, directory.c_O7V.Count);
+        DirectoryEntry entry = new DirectoryEntry(name, type, directory.c_O7V.Count);
         entry.c_W7V = EndOfChain;
         directory.c_JEC(entry);
-        if (type == c_OVA.c_PVA.C)
+        if (type == DirectoryEntry.EntryType.C)
             written[entry] = new byte[0];
         return entry;
     }
@@ -207,11 +207,11 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Removes a stream entry: its slot in the directory becomes unused.
     /// </summary>
-    public void RemoveStreamEntry(c_OVA entry)
+    public void RemoveStreamEntry(DirectoryEntry entry)
     {
         written.Remove(entry);
         int id = entry.c_P7V;
-        c_OVA unused = new c_OVA(string.Empty, c_OVA.c_PVA.A, id);
+        DirectoryEntry unused = new DirectoryEntry(string.Empty, DirectoryEntry.EntryType.A, id);
         directory.c_O7V[id] = unused;
     }
 
@@ -230,7 +230,7 @@ internal class OleCompoundFile : IDisposable
     public void c_CBC(Stream output)
     {
         root.Flush();
-        List<c_OVA> entries = directory.c_O7V;
+        List<DirectoryEntry> entries = directory.c_O7V;
         List<int> table = new List<int>();
         List<byte[]> sectors = new List<byte[]>();
         MemoryStream mini = new MemoryStream();
@@ -238,8 +238,8 @@ internal class OleCompoundFile : IDisposable
 
         for (int i = 1; i < entries.Count; i++)
         {
-            c_OVA entry = entries[i];
-            if (entry.c_RJA != c_OVA.c_PVA.C)
+            DirectoryEntry entry = entries[i];
+            if (entry.c_RJA != DirectoryEntry.EntryType.C)
                 continue;
             byte[] bytes = ReadEntry(entry);
             entry.c_RYL = (uint)bytes.Length;
@@ -251,7 +251,7 @@ internal class OleCompoundFile : IDisposable
                 entry.c_W7V = AppendSectors(table, sectors, bytes);
         }
 
-        c_OVA rootEntry = entries[0];
+        DirectoryEntry rootEntry = entries[0];
         rootEntry.c_RYL = (uint)mini.Length;
         rootEntry.c_W7V = mini.Length > 0 ? AppendSectors(table, sectors, mini.ToArray()) : EndOfChain;
 
@@ -267,7 +267,7 @@ internal class OleCompoundFile : IDisposable
         MemoryStream dir = new MemoryStream();
         directory.c_FOB(dir);
         for (int id = entries.Count; dir.Length % SectorSize != 0; id++)
-            new c_OVA(string.Empty, c_OVA.c_PVA.A, id).c_FOB(dir);
+            new DirectoryEntry(string.Empty, DirectoryEntry.EntryType.A, id).c_FOB(dir);
         int directoryStart = AppendSectors(table, sectors, dir.ToArray());
 
         // The FAT covers every sector, its own included.
@@ -319,7 +319,7 @@ internal class OleCompoundFile : IDisposable
         }
     }
 
-    private byte[] ReadEntry(c_OVA entry)
+    private byte[] ReadEntry(DirectoryEntry entry)
     {
         byte[] bytes;
         if (written.TryGetValue(entry, out bytes))

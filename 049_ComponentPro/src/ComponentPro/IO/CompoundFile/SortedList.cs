@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace ComponentPro.CompoundFile.DocIO.Net
 {
     /// <summary>
-    /// A map kept in key order on <see cref="RedBlackTree"/> (c_GVA holds a storage's children in it). A missing key
+    /// A map kept in key order on <see cref="RedBlackTree"/> (CompoundFileStorage holds a storage's children in it). A missing key
     /// reads as the default value.
     /// </summary>
     internal class SortedList<TKey, TValue>

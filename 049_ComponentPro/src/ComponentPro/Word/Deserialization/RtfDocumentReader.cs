@@ -80,7 +80,7 @@ namespace ComponentPro.Word.Deserialization
 
                 FinishSection( state, section );
             }
-            while ( state.c_EBX != c_QDB.F );
+            while ( state.c_EBX != ReaderElementType.F );
 
             // This runs only after the body loop has added every section.
             // HeaderFooterReader.ReadContent fills one set of headers and footers for each
@@ -318,7 +318,7 @@ namespace ComponentPro.Word.Deserialization
         private void FinishSection( c_GCB state, Section section )
         {
             // paragraph property.
-            if ( state.c_EBX != c_QDB.F )
+            if ( state.c_EBX != ReaderElementType.F )
             {
                 // list format.
                 c_MCX( state, c_R9W.ListFormat );
@@ -466,11 +466,11 @@ namespace ComponentPro.Word.Deserialization
 
         #region base implementation      
 
-        protected override bool c_V9W( c_HCB state, c_QDB charType )
+        protected override bool c_V9W( c_HCB state, ReaderElementType charType )
         {
-            // The main body treats c_QDB.C as a section end and c_QDB.F as the document end. Read
-            // keeps creating sections until c_QDB.F is seen.
-            return charType == c_QDB.C || charType == c_QDB.F;
+            // The main body treats ReaderElementType.C as a section end and ReaderElementType.F as the document end. Read
+            // keeps creating sections until ReaderElementType.F is seen.
+            return charType == ReaderElementType.C || charType == ReaderElementType.F;
         }
 
         /// <summary>
@@ -516,9 +516,9 @@ namespace ComponentPro.Word.Deserialization
                 {
                     c_R9W.Items.Add(note);
 
-                    // Any marker type other than c_QDB.L turns off auto numbering and keeps the
+                    // Any marker type other than ReaderElementType.L turns off auto numbering and keeps the
                     // text of state.c_KBX as a custom marker.
-                    if (state.c_EBX != c_QDB.L)
+                    if (state.c_EBX != ReaderElementType.L)
                     {
                         note.CustomMarker = state.c_KBX;
                         note.IsAutoNumbered = false;
@@ -526,7 +526,7 @@ namespace ComponentPro.Word.Deserialization
 
                     // A symbol marker also takes its symbol code, and c_RJX is looked up from the
                     // style sheet's c_QCX, indexed by the symbol's c_H1W.
-                    if (state.c_EBX == c_QDB.T)
+                    if (state.c_EBX == ReaderElementType.T)
                     {
                         SymbolCharacter symbol = state.c_G4A.c_VAL;
                         note.SymbolCode = symbol.c_XKO;
@@ -818,7 +818,7 @@ namespace ComponentPro.Word.Deserialization
                 {
                     headerFooterState.c_WKX( i + 1 );
 
-                    // Reads slot after slot into the same section until c_QDB.F. The slot index
+                    // Reads slot after slot into the same section until ReaderElementType.F. The slot index
                     // and flag are then reset for the next section.
                     while ( !sectionEnded )
                     {
@@ -837,15 +837,15 @@ namespace ComponentPro.Word.Deserialization
             /// <summary>
             /// Judge if end of this section.
             /// </summary>
-            protected override bool c_V9W( c_HCB state, c_QDB charType )
+            protected override bool c_V9W( c_HCB state, ReaderElementType charType )
             {
-                // A c_QDB.V mark moves to the next header/footer slot, capped at index 5. That
-                // gives six slots, 0..5, which RemoveEmptyLastParagraphs walks. c_QDB.F ends the
+                // A ReaderElementType.V mark moves to the next header/footer slot, capped at index 5. That
+                // gives six slots, 0..5, which RemoveEmptyLastParagraphs walks. ReaderElementType.F ends the
                 // whole section's set.
-                headerFooterIndex += ( charType == c_QDB.V && headerFooterIndex < 5 ) ? 1 : 0;
-                sectionEnded = ( charType == c_QDB.F ) ? true : false;
+                headerFooterIndex += ( charType == ReaderElementType.V && headerFooterIndex < 5 ) ? 1 : 0;
+                sectionEnded = ( charType == ReaderElementType.F ) ? true : false;
 
-                return charType == c_QDB.F || charType == c_QDB.V;
+                return charType == ReaderElementType.F || charType == ReaderElementType.V;
             }
 
             /// <summary>
@@ -973,7 +973,7 @@ namespace ComponentPro.Word.Deserialization
 					AddComment(commentState);
 					c_U9W(commentState, currentComment.Body);
 					commentIndex++;
-				}while(commentState.c_EBX != c_QDB.F);
+				}while(commentState.c_EBX != ReaderElementType.F);
 
 				// The index is reset after reading so that NextComment and CurrentComment hand out
 				// the comments from the first one on.
@@ -1001,12 +1001,12 @@ namespace ComponentPro.Word.Deserialization
 			/// <param name="state">Rtf deserialization state.</param>
 			/// <param name="charType">Character type.</param>
 			/// <returns>Judge if end of this comment.</returns>
-			protected override bool c_V9W( c_HCB state, c_QDB charType )
+			protected override bool c_V9W( c_HCB state, ReaderElementType charType )
 			{
 				// A comment body ends when the state's c_FMX moves away from the current comment's
-				// index, that is, when the next comment begins, or at c_QDB.F.
+				// index, that is, when the next comment begins, or at ReaderElementType.F.
 				return ( ( c_QCB ) ( state ) ).c_FMX != commentIndex
-					|| charType == c_QDB.F;
+					|| charType == ReaderElementType.F;
 			}
 
 			/// <summary>
@@ -1071,7 +1071,7 @@ namespace ComponentPro.Word.Deserialization
             protected virtual c_NCB GetState( c_GCB state )
             {
                 // The note count is one less than c_WLC. The reader always reads exactly that many
-                // notes, each ended by an index change or c_QDB.F.
+                // notes, each ended by an index change or ReaderElementType.F.
                 noteCount = state.c_VGX.c_OMX.c_WLC - 1;
                 return state.c_SKX(StoryType.B) as c_PCB;
             }
@@ -1089,10 +1089,10 @@ namespace ComponentPro.Word.Deserialization
             /// <param name="state">Rtf deserialization state.</param>
             /// <param name="charType">Character type.</param>
             /// <returns>Judge if end of this foot note.</returns>
-            protected override bool c_V9W( c_HCB state, c_QDB charType )
+            protected override bool c_V9W( c_HCB state, ReaderElementType charType )
             {
                 return ( ( c_PCB ) ( state ) ).c_FMX != noteIndex
-                    || charType == c_QDB.F;
+                    || charType == ReaderElementType.F;
             }
 
             #region member
@@ -1162,11 +1162,11 @@ namespace ComponentPro.Word.Deserialization
             /// <summary>
             /// Judge if end of this section.
             /// </summary>
-            protected override bool c_V9W( c_HCB state, c_QDB charType )
+            protected override bool c_V9W( c_HCB state, ReaderElementType charType )
             {
-                // A text box body ends at c_QDB.F or when the state's c_FMX no longer matches the
+                // A text box body ends at ReaderElementType.F or when the state's c_FMX no longer matches the
                 // text box being read.
-                return charType == c_QDB.F ||
+                return charType == ReaderElementType.F ||
                     ! ( textBoxIndex == ( ( c_SCB ) ( state ) ).c_FMX );
             }
 
@@ -1248,9 +1248,9 @@ namespace ComponentPro.Word.Deserialization
                 return state.c_SKX(StoryType.G) as c_TCB;
             }
 
-            protected override bool c_V9W( c_HCB state, c_QDB charType )
+            protected override bool c_V9W( c_HCB state, ReaderElementType charType )
             {
-                return charType == c_QDB.F ||
+                return charType == ReaderElementType.F ||
                     ! ( textBoxIndex == ( ( c_TCB ) ( state ) ).c_FMX );
             }
 

@@ -28,10 +28,10 @@ namespace ComponentPro.Word.Silverlight {
     internal int RangeEnd { get { return _rangeEnd; } }
     internal int RangeIndex { get { return _rangeIndex; } set { _rangeIndex = value; } }
     internal int RangeStart { get { return _rangeStart; } set { _rangeStart = value; } }
-    internal c_J4A CurrentCharacterRun { get { return _document.c_V87(_characterPage).c_G4A[_characterIndex]; } }
-    internal c_K5A CurrentParagraph {
+    internal Chpx CurrentCharacterRun { get { return _document.c_V87(_characterPage).c_G4A[_characterIndex]; } }
+    internal Papx CurrentParagraph {
       get {
-        c_K5A paragraph = _document.c_X87(_paragraphPage).c_H5A[_paragraphIndex];
+        Papx paragraph = _document.c_X87(_paragraphPage).c_H5A[_paragraphIndex];
         return paragraph;
       }
     }

@@ -20,8 +20,8 @@ namespace ComponentPro.Word.Silverlight
          new System.Collections.Generic.List<FkpParagraphProperties>();
       System.Collections.Generic.List<uint> chpxPositions =
          new System.Collections.Generic.List<uint>();
-      System.Collections.Generic.List<c_J4A> chpxList =
-         new System.Collections.Generic.List<c_J4A>();
+      System.Collections.Generic.List<Chpx> chpxList =
+         new System.Collections.Generic.List<Chpx>();
       System.Collections.Generic.List<int> sectionPositions =
          new System.Collections.Generic.List<int>();
       System.Collections.Generic.List<SectionPropertiesRecord> sectionList =
@@ -74,7 +74,7 @@ namespace ComponentPro.Word.Silverlight
       }
 
       #region c_YC8
-      internal void c_YC8(uint pos, c_J4A chpx)
+      internal void c_YC8(uint pos, Chpx chpx)
       {
          if (pos < 0)
          {
@@ -82,7 +82,7 @@ namespace ComponentPro.Word.Silverlight
          }
          if (chpx == null)
          {
-            chpx = new c_J4A();
+            chpx = new Chpx();
          }
          chpxPositions.Add(pos);
          chpxList.Add(chpx);
@@ -202,7 +202,7 @@ namespace ComponentPro.Word.Silverlight
       internal void c_KD8(uint pos)
       {
          int index = chpxPositions.IndexOf(pos);
-         c_J4A chpx = chpxList[index];
+         Chpx chpx = chpxList[index];
          chpxList[chpxList.Count - 1] = chpx;
       }
 
@@ -318,7 +318,7 @@ namespace ComponentPro.Word.Silverlight
          int total = chpxPositions.Count;
          for (i = index; i < total; i++)
          {
-            c_J4A chpx = chpxList[i];
+            Chpx chpx = chpxList[i];
             // The stored size is rounded up to an even byte count, so 7 becomes 8.
             size = chpx.c_QYB % 2 != 0 ? chpx.c_QYB + 1 : chpx.c_QYB;
             // A run whose formatting equals an earlier run on the same page costs only 5 bytes,
@@ -351,8 +351,8 @@ namespace ComponentPro.Word.Silverlight
 
       internal bool c_EX5(int first, int current)
       {
-         c_J4A chpx = chpxList[current];
-         c_J4A other;
+         Chpx chpx = chpxList[current];
+         Chpx other;
          bool found = false;
          for (int i = first; i < current; i++)
          {

@@ -29,7 +29,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// constructor gives a fresh empty one, so nothing is inherited unless a parent is
         /// assigned.
         /// </summary>
-        private c_K5A c_QN6;//fake c_K5A, used for record change
+        private Papx c_QN6;//fake Papx, used for record change
         /// <summary>
         /// Cache of the last indent object returned or set; the getters overwrite it on every read,
         /// so it never holds state that outlives a call.
@@ -45,15 +45,15 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
 
         internal c_H5A()
         {
-            c_QN6 = new c_K5A();
+            c_QN6 = new Papx();
         }
 
-        internal c_H5A(c_K5A c_YL6)
+        internal c_H5A(Papx c_YL6)
         {
             c_QN6 = c_YL6;
         }
 
-        internal c_H5A(c_K5A c_YL6, c_H5A c_XN6)
+        internal c_H5A(Papx c_YL6, c_H5A c_XN6)
         {
             c_QN6 = c_YL6;
             this.c_FU5 = c_XN6;
@@ -88,7 +88,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 包含所有修改的段落格式修改缓存对象
         /// </summary>
-        internal c_K5A c_K5A
+        internal Papx Papx
         {
             get
             {
@@ -1699,12 +1699,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 将当前出于修改状态的修改缓存剪切下来
         /// </summary>
-        internal c_K5A c_SP6()
+        internal Papx c_SP6()
         {
-            c_K5A result = this.c_QN6;
+            Papx result = this.c_QN6;
             // The caller takes ownership of the old change set; this object continues with a fresh
             // one.
-            this.c_QN6 = new c_K5A();
+            this.c_QN6 = new Papx();
             // When c_NTW is true, clones of the detached entries are carried into the new set,
             // apart from the listed IDs; any clone that comes back null is skipped.
             if (c_NTW && result != null)

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
 	/// when they are first retrieved.
 	/// </summary>
 	[System.CLSCompliant(false)]
-	internal class c_J4A : BinaryRecord
+	internal class Chpx : BinaryRecord
 	{
 		private byte _cb;
 		protected SprmList c_MX5 = null;
@@ -274,22 +274,22 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Default ctor
 		/// </summary>
-		internal c_J4A()
+		internal Chpx()
 			: base()
 		{
 		}
 
-		internal c_J4A(byte[] arrData, int iOffset)
+		internal Chpx(byte[] arrData, int iOffset)
 		{
 			c_ZCC(arrData, iOffset, arrData.Length);
 		}
 
-		internal c_J4A(GrpprlBytes source)
+		internal Chpx(GrpprlBytes source)
 		{
 			c_NY2.c_ZCC(source.c_KMD, 0, source.c_KMD.Length);
 		}
 
-        internal c_J4A(byte[] arrData)
+        internal Chpx(byte[] arrData)
 		{
 				c_NY2.c_ZCC(arrData, 0, arrData.Length);
 		}
@@ -364,7 +364,7 @@ namespace ComponentPro.Word
 		/// the other run with an equal value, then MatchProperties compares the common settings and
 		/// the total size and operand count.
 		/// </summary>
-		public bool c_YRG(c_J4A otherChpx)
+		public bool c_YRG(Chpx otherChpx)
 		{
 			bool matches = false;
             foreach (c_Y5A operand in c_NY2)
@@ -459,7 +459,7 @@ namespace ComponentPro.Word
 			return matches;
 
 		}
-		private bool MatchProperties(c_J4A otherChpx)
+		private bool MatchProperties(Chpx otherChpx)
 		{
 			if (this.c_NRH == otherChpx.c_NRH &&
 				this.c_P7W == otherChpx.c_P7W &&

@@ -5,17 +5,17 @@ using System.IO;
 
 namespace ComponentPro.IO.Cfb
 {
-    internal class c_LVA
+    internal class DifTable
     {
         public const int c_MBW = 109;
         private List<int> _difat;
         private List<int> _difatSectors = new List<int>();
 
-        public c_LVA()
+        public DifTable()
         {
             _difat = new List<int>();
         }
-        public c_LVA(Stream stream, c_SVA header)
+        public DifTable(Stream stream, ICompoundFileHeader header)
         {
             int numSectors = header.c_KBW;
             int sectorSize = header.c_YAG;
@@ -59,14 +59,14 @@ namespace ComponentPro.IO.Cfb
             get { return _difat; }
         }
 
-        internal void c_FOB(Stream stream, c_SVA header)
+        internal void c_FOB(Stream stream, ICompoundFileHeader header)
         {
             if (stream == null) throw new ArgumentNullException("stream");
 
             int count = _difat.Count;
             var list = header.c_LBW;
             //write difat sector into header
-            for (var i = 0; i < count && i < c_LVA.c_MBW; i++)
+            for (var i = 0; i < count && i < DifTable.c_MBW; i++)
             {
                 list[i] = _difat[i];
             }
@@ -108,7 +108,7 @@ namespace ComponentPro.IO.Cfb
             }
         }
 
-        internal void c_E9V(int fatSectorCount, c_RVA fat)
+        internal void c_E9V(int fatSectorCount, ISectorAllocationTable fat)
         {
             var difatCount = fatSectorCount - c_MBW;
             if (difatCount > 0)
@@ -118,7 +118,7 @@ namespace ComponentPro.IO.Cfb
             }
         }
 
-        private void ResizeDifatSectors(int count, c_RVA fat)
+        private void ResizeDifatSectors(int count, ISectorAllocationTable fat)
         {
             var sectorCount = _difatSectors.Count;
             if (sectorCount == count) return;
@@ -133,7 +133,7 @@ namespace ComponentPro.IO.Cfb
             }
         }
 
-        private void RemoveDifatSectors(int sectorCount, c_RVA fat)
+        private void RemoveDifatSectors(int sectorCount, ISectorAllocationTable fat)
         {
             if (sectorCount < 0) throw new ArgumentOutOfRangeException("sectorCount");
             if (sectorCount == 0) return;
@@ -151,7 +151,7 @@ namespace ComponentPro.IO.Cfb
             _difatSectors.RemoveRange(_difatSectors.Count - sectorCount, sectorCount);
         }
 
-        private void AddDifatSectors(int sectorCount, c_RVA fat)
+        private void AddDifatSectors(int sectorCount, ISectorAllocationTable fat)
         {
             if (sectorCount < 0) throw new ArgumentOutOfRangeException("sectorCount");
             if (fat == null) throw new ArgumentNullException("fat");

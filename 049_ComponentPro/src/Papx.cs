@@ -7,18 +7,18 @@ using ComponentPro.Word;
 /// header (c_AN6), then its sprms (c_NY2). The same thing as 049's GrpprlRecord, which reads and writes it.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_K5A : GrpprlRecord
+internal class Papx : GrpprlRecord
 {
-    internal c_K5A()
+    internal Papx()
     {
     }
 
-    internal c_K5A(byte[] data)
+    internal Papx(byte[] data)
         : base(data)
     {
     }
 
-    internal c_K5A(Stream stream, int count, bool noHeader)
+    internal Papx(Stream stream, int count, bool noHeader)
         : base(stream, count, noHeader)
     {
     }

@@ -52,18 +52,18 @@ internal class FieldCharacter
 /// ...Edn, ...Txbx, ...HdrTxbx in the table stream): for each story the field characters by character position
 /// within the story.
 /// </summary>
-internal class c_R4A
+internal class FieldTables
 {
     private readonly c_EWA<StoryType, c_EWA<int, FieldCharacter>> stories = new c_EWA<StoryType, c_EWA<int, FieldCharacter>>();
 
-    internal c_R4A()
+    internal FieldTables()
     {
     }
 
     /// <summary>
     /// Reads the field table of each story the FIB gives.
     /// </summary>
-    internal c_R4A(c_DDB fib, BinaryReader reader)
+    internal FieldTables(c_DDB fib, BinaryReader reader)
     {
         foreach (StoryType story in Stories)
         {

@@ -3,7 +3,7 @@
 using System;
 using ComponentPro.Word;
 
-internal static class c_UAB
+internal static class OleProgIds
 {
     private struct Entry
     {

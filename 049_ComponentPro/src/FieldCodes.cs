@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using ComponentPro.Word;
 
-internal static class c_S4A
+internal static class FieldCodes
 {
     // The field codes Word writes, by the type they name (FieldType's values are Word's field type numbers).
     private static readonly KeyValuePair<string, FieldType>[] Codes =

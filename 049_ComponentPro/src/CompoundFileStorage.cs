@@ -2,11 +2,11 @@ using ComponentPro.IO;
 using ComponentPro.IO.Cfb;
 using ComponentPro.Word;
 
-internal class c_GVA : c_ETA, System.IDisposable, c_FVA
+internal class CompoundFileStorage : c_ETA, System.IDisposable, c_FVA
 {
   private OleCompoundFile parentFile;
   
-  private c_OVA entry;
+  private DirectoryEntry entry;
   
   private ComponentPro.CompoundFile.DocIO.Net.SortedList<string, c_FVA> items = new ComponentPro.CompoundFile.DocIO.Net.SortedList<string, c_FVA>((System.Collections.Generic.IComparer<string>) new CompoundFileNameComparer());
   
@@ -14,21 +14,21 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
   
   private System.Collections.Generic.List<string> streamNames = new System.Collections.Generic.List<string>();
   
-  public c_GVA(OleCompoundFile parent, string name, int index)
+  public CompoundFileStorage(OleCompoundFile parent, string name, int index)
   {
     if (parent == null)
       throw new System.ArgumentNullException("parent");
     
     parentFile = parent;
-    entry = new c_OVA(name, c_OVA.c_PVA.B, index);
+    entry = new DirectoryEntry(name, DirectoryEntry.EntryType.B, index);
   }
   
-  public c_GVA(OleCompoundFile parentFile, c_OVA entry)
+  public CompoundFileStorage(OleCompoundFile parentFile, DirectoryEntry entry)
     : this(parentFile, entry, null)
   {
   }
   
-  private c_GVA(OleCompoundFile parentFile, c_OVA entry, bool[] visited)
+  private CompoundFileStorage(OleCompoundFile parentFile, DirectoryEntry entry, bool[] visited)
   {
     if (parentFile == null)
       throw new System.ArgumentNullException("parentFile");
@@ -37,7 +37,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
       throw new System.ArgumentNullException("entry");
     
     // Only entries of kind B or F can be opened as a storage.
-    if (entry.c_RJA != c_OVA.c_PVA.B && entry.c_RJA != c_OVA.c_PVA.F)
+    if (entry.c_RJA != DirectoryEntry.EntryType.B && entry.c_RJA != DirectoryEntry.EntryType.F)
       throw new System.ArgumentOutOfRangeException("entry");
     
     this.entry = entry;
@@ -56,7 +56,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     if (index < 0)
       return;
     
-    System.Collections.Generic.List<c_OVA> entries = parentFile.c_NVA.c_O7V;
+    System.Collections.Generic.List<DirectoryEntry> entries = parentFile.CompoundFileDirectory.c_O7V;
     
     if (visited == null)
       visited = new bool[entries.Count];
@@ -83,7 +83,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
       if (pending.Count == 0)
         break;
       
-      c_OVA childEntry = entries[pending[pending.Count - 1]];
+      DirectoryEntry childEntry = entries[pending[pending.Count - 1]];
       pending.RemoveAt(pending.Count - 1);
       
       string childName = childEntry.c_OZ;
@@ -91,15 +91,15 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
       c_KVA stream;
       switch (childEntry.c_RJA)
       {
-        case c_OVA.c_PVA.B:
+        case DirectoryEntry.EntryType.B:
           
           // The visited array is passed down, so one array covers every nested storage and no
           // entry is loaded twice.
-          items.Add(childName, (c_FVA) new c_GVA(parentFile, childEntry, visited));
+          items.Add(childName, (c_FVA) new CompoundFileStorage(parentFile, childEntry, visited));
           storageNames.Add(childName);
           break;
         
-        case c_OVA.c_PVA.C:
+        case DirectoryEntry.EntryType.C:
           
           // When two stream entries share a name, only the first one reached is kept.
           if (!streamNames.Contains(childName))
@@ -128,7 +128,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
       throw new System.ArgumentOutOfRangeException("streamName", "Object with such name already exists");
     
     
-    c_OVA newEntry = parentFile.AddEntry(streamName, c_OVA.c_PVA.C);
+    DirectoryEntry newEntry = parentFile.AddEntry(streamName, DirectoryEntry.EntryType.C);
     c_KVA stream = parentFile.c_H7V ? new c_JVA(parentFile, newEntry) : new c_KVA(parentFile, newEntry);
     streamNames.Add(streamName);
     items.Add(streamName, (c_FVA) stream);
@@ -171,9 +171,9 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     if (c_BVV(storageName) || c_GVV(storageName))
       throw new System.ArgumentOutOfRangeException("streamName", "Object with such name already exists");
     
-    c_OVA newEntry = parentFile.AddEntry(storageName, c_OVA.c_PVA.B);
+    DirectoryEntry newEntry = parentFile.AddEntry(storageName, DirectoryEntry.EntryType.B);
     newEntry.c_U7V = newEntry.c_V7V = System.DateTime.Now;
-    c_GVA storage = new c_GVA(parentFile, newEntry);
+    CompoundFileStorage storage = new CompoundFileStorage(parentFile, newEntry);
     
     storageNames.Add(storageName);
     items.Add(storageName, (c_FVA) storage);
@@ -185,7 +185,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
   
   public c_ETA c_EVV(string storageName)
   {
-    c_GVA storage = items[storageName] as c_GVA;
+    CompoundFileStorage storage = items[storageName] as CompoundFileStorage;
     if (storage != null)
       storage.Open();
     
@@ -198,7 +198,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
   
   public void c_FVV(string storageName)
   {
-    c_GVA storage = items[storageName] as c_GVA;
+    CompoundFileStorage storage = items[storageName] as CompoundFileStorage;
     if (storage != null)
     {
       storage.Dispose();
@@ -291,7 +291,7 @@ internal class c_GVA : c_ETA, System.IDisposable, c_FVA
     }
   }
   
-  public c_OVA c_ZX
+  public DirectoryEntry c_ZX
   {
     get
     {

@@ -4,30 +4,30 @@ using System.IO;
 
 namespace ComponentPro.IO.Cfb
 {
-    internal class c_NVA
+    internal class CompoundFileDirectory
     {
-        private List<c_OVA> _entries = new List<c_OVA>();
-        public c_NVA()
+        private List<DirectoryEntry> _entries = new List<DirectoryEntry>();
+        public CompoundFileDirectory()
         {
         }
 
-        public c_NVA(byte[] data)
+        public CompoundFileDirectory(byte[] data)
         {
             if (data == null) throw new ArgumentNullException("data");
 
             var offset = 0;
             var length = data.Length;
-            _entries = new List<c_OVA>();
+            _entries = new List<DirectoryEntry>();
             var realId = 0;
             while (offset < length)
             {
-                _entries.Add(new c_OVA(data, offset, realId));
-                offset += c_OVA.c_KCW;
+                _entries.Add(new DirectoryEntry(data, offset, realId));
+                offset += DirectoryEntry.c_KCW;
                 realId++;
             }
         }
 
-        public List<c_OVA> c_O7V { get { return _entries; } }
+        public List<DirectoryEntry> c_O7V { get { return _entries; } }
 
         public int c_MCW()
         {
@@ -35,7 +35,7 @@ namespace ComponentPro.IO.Cfb
             for (int i = 0, c = _entries.Count; i < c; i++)
             {
                 var item = _entries[i];
-                if (item.c_RJA == c_OVA.c_PVA.A)
+                if (item.c_RJA == DirectoryEntry.EntryType.A)
                 {
                     id = i;
                     break;
@@ -44,7 +44,7 @@ namespace ComponentPro.IO.Cfb
             return id;
         }
 
-        public void c_JEC(c_OVA entry)
+        public void c_JEC(DirectoryEntry entry)
         {
             var id = c_MCW();
             if (id >= 0)

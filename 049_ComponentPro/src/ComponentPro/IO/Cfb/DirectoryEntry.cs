@@ -4,9 +4,9 @@ using System.Text;
 
 namespace ComponentPro.IO.Cfb
 {
-    internal class c_OVA
+    internal class DirectoryEntry
     {
-        public enum c_PVA
+        public enum EntryType
         {
             A = 0,
             B = 1,
@@ -20,7 +20,7 @@ namespace ComponentPro.IO.Cfb
         private const int NameLengthOffset = 64;
 
         private string _name;
-        private c_PVA _type;
+        private EntryType _type;
         private byte _color = 1;
         private Guid _classId;
         private int _leftSiblingId = -1;
@@ -45,7 +45,7 @@ namespace ComponentPro.IO.Cfb
                 _name = value;
             }
         }
-        public c_PVA c_RJA
+        public EntryType c_RJA
         {
             get
             {
@@ -191,7 +191,7 @@ namespace ComponentPro.IO.Cfb
         public int c_M9V = -1;
         public int c_Y9V = -1;
 
-        public c_OVA(string name, c_PVA type, int id)
+        public DirectoryEntry(string name, EntryType type, int id)
         {
             _name = name;
             _type = type;
@@ -199,7 +199,7 @@ namespace ComponentPro.IO.Cfb
             _modifiedTime = _creationTime = DateTime.Now;
         }
 
-        public c_OVA(byte[] data, int offset, int id)
+        public DirectoryEntry(byte[] data, int offset, int id)
         {
             if (data == null) throw new ArgumentNullException("data");
             if (offset < 0 || offset >= data.Length)
@@ -213,7 +213,7 @@ namespace ComponentPro.IO.Cfb
                 _name = _name.Substring(0, nameSize - 1);
             offset += 66;
 
-            _type = (c_PVA)data[offset];
+            _type = (EntryType)data[offset];
             offset++;
 
             _color = data[offset];
@@ -259,7 +259,7 @@ namespace ComponentPro.IO.Cfb
         {
             if (stream == null) throw new ArgumentNullException("stream");
             var position = stream.Position;
-            if (_type == c_PVA.A)
+            if (_type == EntryType.A)
             {
                 _leftSiblingId = _rightSiblingId = _childId = -1;
             }
@@ -286,7 +286,7 @@ namespace ComponentPro.IO.Cfb
             nameBytes = BitConverter.GetBytes(_childId);
             stream.Write(nameBytes, 0, 4);
 
-            if (c_RJA == c_PVA.F && _classId.CompareTo(Guid.Empty) == 0)
+            if (c_RJA == EntryType.F && _classId.CompareTo(Guid.Empty) == 0)
             {
                 _classId = new Guid("00020820-0000-0000-c000-000000000046");
             }
