@@ -35,7 +35,7 @@ internal class BorderRecord : ComponentPro.Win32.c_J6A
     }
 
     /// <summary>Reads the eight-byte form: colour (red, green, blue, flag), width, type, space and shadow, two spare bytes.</summary>
-    internal void c_JC3(byte[] data, int offset)
+    internal void ReadBrc(byte[] data, int offset)
     {
         color = data[offset + 3] == 0xFF ? Color.Empty : Color.FromArgb(data[offset], data[offset + 1], data[offset + 2]);
         c_HZ3 = data[offset + 4];
@@ -45,7 +45,7 @@ internal class BorderRecord : ComponentPro.Win32.c_J6A
     }
 
     /// <summary>Writes the eight-byte form.</summary>
-    internal void c_YS5(byte[] data, int offset)
+    internal void WriteBrc(byte[] data, int offset)
     {
         uint value = DocColors.c_AZ3(c_GZ3);
         BitConverter.GetBytes(value).CopyTo(data, offset);
@@ -124,7 +124,7 @@ internal class ShadingDescriptor
     }
 
     /// <summary>The ten-byte form.</summary>
-    internal byte[] c_EV5()
+    internal byte[] ToBytes()
     {
         byte[] data = new byte[10];
         WriteColor(c_WUN, data, 0);

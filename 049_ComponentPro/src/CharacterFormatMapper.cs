@@ -206,7 +206,7 @@ class CharacterFormatMapper
 		lock (SyncRoot)
 		{
 			// This runs first so that the removal steps below act on the list it produces.
-			format.c_FZ2(target.c_MTW);
+			format.PrepareForDocWriter(target.c_MTW);
 			
 			if (format.c_CUW != null)
 			{

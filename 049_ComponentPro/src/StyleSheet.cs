@@ -347,7 +347,7 @@ internal class c_G4A : Chpx
             if (data != null && data.Length >= 10) shading.c_DV5(data, data.Length - 10);
             return shading;
         }
-        set { c_NY2.c_TMG(0xCA71, value.c_EV5()); }
+        set { c_NY2.c_TMG(0xCA71, value.ToBytes()); }
     }
 
     /// <summary>The run's border (sprmCBrc80).</summary>

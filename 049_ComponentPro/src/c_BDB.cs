@@ -347,7 +347,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
     private void AddProperties(c_BWA section, ICollection properties)
     {
         // The seed starts at 2 in every section and rises by one per property in collection
-        // order; c_BY1 gives it to custom properties, built-in ones keep their own IDs.
+        // order; FillEntry gives it to custom properties, built-in ones keep their own IDs.
         int seed = 0x02; //从2开始编号
         foreach (ComponentPro.Word.DocumentProperty property in properties)
         {
@@ -360,7 +360,7 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
     private c_SOLLETRO CreateProperty(ComponentPro.Word.DocumentProperty property, int id)
     {
         c_SOLLETRO ret = new c_SOLLETRO();
-        property.c_BY1(ret, id);
+        property.FillEntry(ret, id);
 
         if (property.c_YX1 != null)
         {

@@ -1244,7 +1244,7 @@ internal class c_DDB
     /// <summary>
     /// Rereads a header but keeps the two ushorts captured by an earlier read.
     /// </summary>
-    internal void c_S57(Stream c_OUB)
+    internal void RereadHeader(Stream c_OUB)
     {
         c_TYB(c_OUB, true);
     }
@@ -1362,7 +1362,7 @@ internal class c_DDB
 
         c_KS8 = wnb.ReadUInt16();
         // When c_WX6 is true, the values captured by an earlier read replace the ones just read.
-        // When it is false, this read records them. So c_S57 should only follow a c_TYB call on
+        // When it is false, this read records them. So RereadHeader should only follow a c_TYB call on
         // this instance; otherwise the fields fall back to zero.
         if (c_WX6)
         {

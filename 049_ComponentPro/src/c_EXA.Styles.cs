@@ -625,7 +625,7 @@ internal partial class c_EXA
             string typeName = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             TableStyleOverrideType formattingType = GetConditionalFormattingType(typeName);
 
-            ConditionalTableStyle conditionalStyle = (style as c_A1A).c_ZCY(formattingType);
+            ConditionalTableStyle conditionalStyle = (style as c_A1A).GetOrAddConditionalStyle(formattingType);
 
 
             reader.Read();

@@ -569,7 +569,7 @@ internal partial class c_EXA
 
                         break;
                     case "tbl":
-                        Table table = c_HUX(parent);
+                        Table table = CreateTableNode(parent);
                         c_JUX(reader, table);
                         break;
                     case "sectPr":

@@ -275,7 +275,7 @@ internal partial class c_JXA
 	/// Default styles (Normal, Default Paragraph Font, Table Normal or Normal Table, No List) count
 	/// as true only when their type also matches. Any style whose c_OQW is 0 is true as well.
 	/// </summary>
-	private bool c_ABZ(ComponentPro.Word.Style style)
+	private bool IsDefaultStyle(ComponentPro.Word.Style style)
 	{
 		string name = style.Name;
 		if ((name == "Normal" && style.StyleType == ComponentPro.Word.StyleType.ParagraphStyle) || (name == "Default Paragraph Font" && style.StyleType == ComponentPro.Word.StyleType.CharacterStyle) || ((name == "Table Normal" || name == "Normal Table") && style.StyleType == ComponentPro.Word.StyleType.TableStyle) || (name == "No List" && style.c_GYE == c_P7A.D))
@@ -866,7 +866,7 @@ internal partial class c_JXA
 	/// <summary>
 	/// Returns 0 when the "Default Paragraph Font" style is missing or does not set the given key.
 	/// </summary>
-	private float c_ACZ(ComponentPro.Word.WordDocument document, short key)
+	private float GetDefaultParagraphFontValue(ComponentPro.Word.WordDocument document, short key)
 	{
 		ComponentPro.Word.Style defaultFont = document.Styles.FindByName("Default Paragraph Font") as ComponentPro.Word.Style;
 		document.Styles.FindByName("Normal");

@@ -123,7 +123,7 @@ internal class c_T5A
         byte[] data = sprm.c_JT2;
         if (data.Length == 4) return new BorderRecord(data, 0);
         BorderRecord border = new BorderRecord();
-        if (data.Length >= 8) border.c_JC3(data, 0);
+        if (data.Length >= 8) border.ReadBrc(data, 0);
         return border;
     }
 
@@ -131,7 +131,7 @@ internal class c_T5A
     private void SetShort(int code, short value) { sprms.c_TMG(code, (ushort)value); }
     private BorderRecord Border(int code) { byte[] d = sprms.GetOperand(code); return d == null ? new BorderRecord() : d.Length == 4 ? new BorderRecord(d, 0) : c_FQQ(sprms[code]); }
     private void Border80(int code, BorderRecord value) { byte[] d = new byte[4]; value.c_CBC(d, 0); sprms.c_TMG(code, d); }
-    private void Border(int code, BorderRecord value) { byte[] d = new byte[8]; value.c_YS5(d, 0); sprms.c_TMG(code, d); }
+    private void Border(int code, BorderRecord value) { byte[] d = new byte[8]; value.WriteBrc(d, 0); sprms.c_TMG(code, d); }
 
     internal byte c_H13 { get { return sprms.GetByte(0x3009, 2); } set { sprms.c_TMG(0x3009, value); } }
     internal bool c_K13 { get { return sprms.GetToggle(0x300A, false); } set { sprms.c_TMG(0x300A, value); } }

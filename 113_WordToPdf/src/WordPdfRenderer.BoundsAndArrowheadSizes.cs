@@ -220,7 +220,7 @@ internal partial class WordPdfRenderer : RendererBase
                 // A zero frame width falls back to the widget's own width.
                 float frameWidth = p_paragraph.ParagraphFormat.FrameWidth != 0 ? p_paragraph.ParagraphFormat.FrameWidth : p_boundsOfParagraph.Bounds.Width;
 
-                float space = p_paragraph.ParagraphFormat.c_5f142db3() ? 0 : p_paragraph.ParagraphFormat.Borders.Bottom.c_d5ea256b();
+                float space = p_paragraph.ParagraphFormat.c_5f142db3() ? 0 : p_paragraph.ParagraphFormat.Borders.Bottom.GetLineWidth();
 
                 float y = firChildrenBounds.Y;
                 boundsOfContent = new System.Drawing.RectangleF(p_boundsOfParagraph.Bounds.X, y, frameWidth, p_boundsOfParagraph.Bounds.Height - space);

@@ -512,7 +512,7 @@ internal partial class WordPdfRenderer : RendererBase
 					float topSpacing = 0f;
 					if (preBorders != null)
 					{
-						topSpacing = preBorders.Horizontal.c_d5ea256b() + preBorders.Horizontal.Space;
+						topSpacing = preBorders.Horizontal.GetLineWidth() + preBorders.Horizontal.Space;
 					}
 
 					RectangleF childWidgetBounds = parentWidget.ChildWidgets[0].Bounds;
@@ -520,7 +520,7 @@ internal partial class WordPdfRenderer : RendererBase
 					// whichever border sits there: this paragraph's own top border when it is
 					// drawn, the previous paragraph's horizontal border when the top is skipped
 					// but the shared border is kept, or nothing when both are skipped.
-					paragraphRecBounds.Y = childWidgetBounds.Y - (paragraphLayoutInfo.SkipTopBorder ? paragraphLayoutInfo.SkipHorizonatalBorder ? 0 : topSpacing : paragraphFormat.Borders.Top.c_d5ea256b() +
+					paragraphRecBounds.Y = childWidgetBounds.Y - (paragraphLayoutInfo.SkipTopBorder ? paragraphLayoutInfo.SkipHorizonatalBorder ? 0 : topSpacing : paragraphFormat.Borders.Top.GetLineWidth() +
 						paragraphFormat.Borders.Top.Space);
 					RectangleF parentWidgetBounds = parentWidget.Bounds;
 					// Height is recomputed from the parent's bottom so that moving Y up grows the
@@ -685,23 +685,23 @@ internal partial class WordPdfRenderer : RendererBase
 					existLeftBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
 					// Half the line width is used because a stroke is centred on its path; an edge
 					// must move in by this much to meet the next edge.
-					leftOffset = borderItem.c_d5ea256b() / 2f;
+					leftOffset = borderItem.GetLineWidth() / 2f;
 					break;
 				case Border.c_a.Top:
 					existTopBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
-					topOffset = borderItem.c_d5ea256b() / 2f;
+					topOffset = borderItem.GetLineWidth() / 2f;
 					break;
 				case Border.c_a.Right:
 					existRightBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
-					rightOffset = borderItem.c_d5ea256b() / 2f;
+					rightOffset = borderItem.GetLineWidth() / 2f;
 					break;
 				case Border.c_a.Bottom:
 					existBottomBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
-					bottomOffset = borderItem.c_d5ea256b() / 2f;
+					bottomOffset = borderItem.GetLineWidth() / 2f;
 					break;
 				case Border.c_a.Horizontal:
 					existHorizontalBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
-					horizontalOffset = borderItem.c_d5ea256b() / 2f;
+					horizontalOffset = borderItem.GetLineWidth() / 2f;
 					break;
 			}
 		}

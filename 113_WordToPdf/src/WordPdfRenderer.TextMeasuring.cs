@@ -740,7 +740,7 @@ internal partial class WordPdfRenderer : RendererBase
             // Joining stops at the first widget that is not a text range, has a different
             // character format, belongs to another paragraph, or is not underlined; index then
             // points at the last joined widget.
-            if (next == null || (!next.CharacterFormat.c_2533c14(textRange.CharacterFormat) || next.OwnerParagraph != textRange.OwnerParagraph || !this.ShouldUnderlineWidget(line.ChildWidgets[index])))
+            if (next == null || (!next.CharacterFormat.HasSameUnderline(textRange.CharacterFormat) || next.OwnerParagraph != textRange.OwnerParagraph || !this.ShouldUnderlineWidget(line.ChildWidgets[index])))
             {
                 index = index - 1;
                 break;

@@ -114,7 +114,7 @@ namespace ComponentPro.Word
                 {
                     // The start is detached and the whole bookmark is removed from the collection.
                     // Any end that is still present then has no entry to find.
-                    bookmark.c_UV1(null);
+                    bookmark.ReplaceStartUnchecked(null);
                     bookmarks.Remove(bookmark);
                 }
             }

@@ -320,7 +320,7 @@ namespace ComponentPro.Word
              {
                  c_B0A.c_JP2(this.RowFormat.c_QYW, this);
                  c_B0A.c_TFX(this.RowFormat.c_QYW, this, true);
-                 this.RowFormat.c_KP2();
+                 this.RowFormat.LoadAllSprmValues();
                  this.RowFormat.c_OYW = true;
                  this.RowFormat.c_CUW = null;
                  this.RowFormat.c_QYW = null;

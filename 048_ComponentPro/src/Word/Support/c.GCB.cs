@@ -331,7 +331,7 @@ namespace Word.Support {
                         } else if (propertyType == PropertyType.Summary && name == null) {
                             property = new DocumentProperty(MapSummaryProperty(id), value);
                         } else {
-                            property = new DocumentProperty(name, value, DocumentProperty.c_UW1(value));
+                            property = new DocumentProperty(name, value, DocumentProperty.GetStoredType(value));
                         }
                         // Values with no converted form (VT_R4, VT_CF, unknown types) are skipped.
                         // A repeated key makes Add throw, which sends control to the fallback.
@@ -545,7 +545,7 @@ namespace Word.Support {
                 if (entry.c_U5V) {
                     int ownerId = entry.c_V5V;
                     DocumentProperty owner = propertiesById[ownerId];
-                    owner.c_EY1(entry);
+                    owner.SetLinkSource(entry);
                 } else {
                     DocumentProperty property = new DocumentProperty((IDocumentProperty)entry, usePrimaryIds);
                     object key = keyById ? (object)(int)property.c_QX1 : property.Name;

@@ -594,7 +594,7 @@ namespace CP.Word
         /// </remarks>
         /// <param name="fieldCode">Field instructions</param>
         /// <param name="result">Field result</param>
-        public void c_PQ8(string fieldCode, string result)
+        public void InsertField(string fieldCode, string result)
         {
             // A null result starts the field without a separator, and no result text is written.
             if ((result != null))
@@ -662,7 +662,7 @@ namespace CP.Word
         /// <param name="displayedText">Text to display instead of the hyperlink.</param>
         /// <param name="hyperlink">URL or Bookmark to jump to.</param>
         /// <param name="isExternal">If false, the hyperlink is written as a bookmark link.</param>
-        public void c_RQ8(string displayedText, string hyperlink, bool isExternal)
+        public void InsertHyperlink(string displayedText, string hyperlink, bool isExternal)
         {
             // The "\l" switch marks a bookmark target. For example, an internal link to "top"
             // gives HYPERLINK \l "top".

@@ -67,7 +67,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Replaces the node without checking that its name matches the current one.
         /// </summary>
-        internal void c_UV1(BookmarkStart start)
+        internal void ReplaceStartUnchecked(BookmarkStart start)
         {
             this.start = start;
         }

@@ -103,7 +103,7 @@ namespace ComponentPro.Word
                 Bookmark bookmark = bookmarks.FindByName(Name);
                 if (bookmark != null)
                 {
-                    bookmark.c_UV1(null);
+                    bookmark.ReplaceStartUnchecked(null);
                     bookmarks.Remove(bookmark);
                 }
             }

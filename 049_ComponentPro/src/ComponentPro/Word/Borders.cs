@@ -62,7 +62,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The line's width in points.</summary>
-        internal float c_d5ea256b()
+        internal float GetLineWidth()
         {
             return LineWidth;
         }

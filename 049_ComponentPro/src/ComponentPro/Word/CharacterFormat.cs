@@ -328,7 +328,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>True when a run with the other format is underlined the same way (one underline goes on).</summary>
-        internal bool c_2533c14(CharacterFormat other)
+        internal bool HasSameUnderline(CharacterFormat other)
         {
             return other != null && UnderlineStyle == other.UnderlineStyle && TextColor == other.TextColor
                 && SubSuperScript == other.SubSuperScript && Position == other.Position;
@@ -719,7 +719,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// The run record of the format for the .doc writer: its sprms are the format's (c_VT2), its fonts are looked up
-        /// in the style sheet c_FZ2 gives it.
+        /// in the style sheet PrepareForDocWriter gives it.
         /// </summary>
         internal c_G4A c_E50
         {
@@ -737,7 +737,7 @@ namespace ComponentPro.Word
         /// Readies the format for the .doc writer: the values set on it (not the toggles kept as a .doc stored them)
         /// become sprms of its run record, whose fonts go into the writer's style sheet.
         /// </summary>
-        internal void c_FZ2(StyleSheet styleSheet)
+        internal void PrepareForDocWriter(StyleSheet styleSheet)
         {
             c_E50.c_MTW = styleSheet;
             foreach (int key in new List<int>(Properties.Keys))

@@ -45,7 +45,7 @@ namespace ComponentPro.Word
             // 设置表格单元格的固定宽度
             float w = unit / 20f;
             // While c_FRX is set, widths go to c_PVX instead of the live CellFormat. The same
-            // switch is used in c_HWX and c_ZXX.
+            // switch is used in c_HWX and GetNodePaddings.
             if (c_FRX)
             {
                 cell.c_PVX.c_Q8U = w;
@@ -281,7 +281,7 @@ namespace ComponentPro.Word
             if (reader.IsEmptyElement)
                 return;
             string label = reader.LocalName;
-            RowFormat format = c_YWX(node);
+            RowFormat format = GetNodeRowFormat(node);
             bool mc = false;
 
             reader.Read();
@@ -480,7 +480,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// This overload writes into a caller-supplied Paddings. The INode overload looks the
-        /// target up through c_ZXX.
+        /// target up through GetNodePaddings.
         /// </summary>
         private void c_VVX(XmlReader reader, Paddings paddings)
         {
@@ -538,7 +538,7 @@ namespace ComponentPro.Word
 
             // The target depends on the node type and on the c_GRX, c_ERX and c_FRX switches. For
             // any other node type, paddings is null.
-            Paddings paddings = c_ZXX(node);
+            Paddings paddings = GetNodePaddings(node);
             if (reader.LocalName != "tblCellMar" && reader.LocalName != "tcMar")
                 throw new XmlException("Table margins");
             string label = reader.LocalName;
@@ -585,7 +585,7 @@ namespace ComponentPro.Word
         /// Table, row and cell nodes each have a live format and an alternate one. The matching
         /// switch chooses which is written.
         /// </summary>
-        private Paddings c_ZXX(INode node)
+        private Paddings GetNodePaddings(INode node)
         {
             Paddings paddings = null;
 
@@ -831,7 +831,7 @@ namespace ComponentPro.Word
         /// This returns null for nodes that are neither a table nor a row. Callers then fail on the
         /// first property they set.
         /// </summary>
-        private RowFormat c_YWX(INode node)
+        private RowFormat GetNodeRowFormat(INode node)
         {
             RowFormat format = null;
             Table table = null;
@@ -927,7 +927,7 @@ namespace ComponentPro.Word
         /// 创建表格节点
         /// </summary>
         /// <param name="node"></param>
-        private Table c_HUX(INode node)
+        private Table CreateTableNode(INode node)
         {
             // 根据父节点类型创建表格
             Table table = null;

@@ -226,10 +226,10 @@ namespace ComponentPro.Word
         {
             this.id = id;
             this.value = value;
-            type = c_UW1(value);
+            type = GetStoredType(value);
         }
 
-        public DocumentProperty(string name, object value) : this(name, value, c_UW1(value))
+        public DocumentProperty(string name, object value) : this(name, value, GetStoredType(value))
         {
         }
 
@@ -261,7 +261,7 @@ namespace ComponentPro.Word
         public object Value
         {
             get { return value; }
-            set { this.value = value; type = c_UW1(value); }
+            set { this.value = value; type = GetStoredType(value); }
         }
 
         internal BuiltInProperty c_QX1
@@ -310,8 +310,8 @@ namespace ComponentPro.Word
             return Convert.ToDateTime(value);
         }
 
-        /// <summary>The type a value is stored as: 4-byte integer, double (a time span as its minutes, as c_BY1 writes it), bool, date or (by default) a string.</summary>
-        internal static c_LU c_UW1(object value)
+        /// <summary>The type a value is stored as: 4-byte integer, double (a time span as its minutes, as FillEntry writes it), bool, date or (by default) a string.</summary>
+        internal static c_LU GetStoredType(object value)
         {
             if (value is int || value is short || value is byte)
                 return c_LU.C;
@@ -327,14 +327,14 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A link entry that follows the property: the name of its source.</summary>
-        internal void c_EY1(c_SOLLETRO entry)
+        internal void SetLinkSource(c_SOLLETRO entry)
         {
             c_YX1 = entry.c_GBC as string;
         }
 
         /// <summary>Fills a property set entry with the property's id and value: a custom (named) property takes
         /// entryId, a built-in one its own id in its set (a document summary one BuiltInProperty - 998).</summary>
-        internal void c_BY1(c_SOLLETRO entry, int entryId)
+        internal void FillEntry(c_SOLLETRO entry, int entryId)
         {
             entry.c_QZB = name != null ? entryId : (int)id < (int)BuiltInProperty.Category ? (int)id : (int)id - 998;
             entry.c_TMG(value is TimeSpan ? (object)((TimeSpan)value).TotalMinutes : value, type);
@@ -387,7 +387,7 @@ namespace ComponentPro.Word
             set { variables[name] = value; }
         }
 
-        /// <summary>Reads the variables from their .doc form (as c_QYJ writes it); other bytes leave them as they are.</summary>
+        /// <summary>Reads the variables from their .doc form (as GetStwUserBytes writes it); other bytes leave them as they are.</summary>
         internal void ReadVariables(byte[] data)
         {
             if (data == null || data.Length < 6 || data[0] != 0xFF || data[1] != 0xFF)
@@ -423,7 +423,7 @@ namespace ComponentPro.Word
         /// The variables as a .doc stores them (StwUser): an extended string table of the names (0xFFFF, count,
         /// no extra data, each name with its UTF-16 length), then each value with its length.
         /// </summary>
-        internal byte[] c_QYJ()
+        internal byte[] GetStwUserBytes()
         {
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream, Encoding.Unicode);
@@ -482,7 +482,7 @@ namespace ComponentPro.Word
         /// <summary>The character positions where the commented text starts and ends.</summary>
         internal int c_WJX;
         internal int c_FCC;
-        /// <summary>The comment's identifier (-1: none yet; c_NJX gives one).</summary>
+        /// <summary>The comment's identifier (-1: none yet; AssignUniqueId gives one).</summary>
         internal int c_K7W = -1;
 
         internal int Id
@@ -491,7 +491,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Gives the comment an identifier no other comment has.</summary>
-        internal void c_NJX()
+        internal void AssignUniqueId()
         {
             c_K7W = System.Threading.Interlocked.Increment(ref lastId);
         }

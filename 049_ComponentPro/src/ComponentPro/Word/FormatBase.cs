@@ -625,7 +625,7 @@ namespace ComponentPro.Word
 
             if ((paraFormat = (this as ParagraphFormat)) != null && key != (int)ParagraphPropertyKey.StyleName)
             {
-                paraFormat.c_DT0(key);
+                paraFormat.LoadPropertyOnce(key);
                 return;
             }
         }

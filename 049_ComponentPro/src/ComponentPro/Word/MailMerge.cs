@@ -458,7 +458,7 @@ namespace ComponentPro.Word
 				{
 					paragraphItemIndex = (bodyData.BodyItems[0] as Paragraph).Items.Count - 1;
 				}
-				bodySelecton.c_AP4(bodyData.BodyItems.Count - 1, paragraphItemIndex);
+				bodySelecton.MoveEndPastPasted(bodyData.BodyItems.Count - 1, paragraphItemIndex);
 			}
 		}
 		#endregion
@@ -823,13 +823,13 @@ namespace ComponentPro.Word
 
 			string relation = this.GetRelation(groupName);
 			// An empty relation returns the unfiltered table. A non-empty one filters it through
-			// c_FQ4.
+			// FilterByRelation.
 			if (relation == string.Empty)
 			{
 				return dataSource;
 			}
 
-			return dataSource.c_FQ4(relation);
+			return dataSource.FilterByRelation(relation);
 		}
 		#endregion
 

@@ -296,7 +296,7 @@ namespace ComponentPro.Word {
 		public ParagraphFormat(WordDocument document) : base(document) {}
 
 		private object GetPropValue(int key) {
-			c_DT0(key);
+			LoadPropertyOnce(key);
 			return this[key];
 		}
 
@@ -305,7 +305,7 @@ namespace ComponentPro.Word {
 		/// exists for the key, nothing is stored, and the record lookup is still not repeated on
 		/// later reads.
 		/// </summary>
-		internal void c_DT0(int key){
+		internal void LoadPropertyOnce(int key){
 			if(IsPropertyUpdated(key))
 				return;
 			EnsureParaProps();

@@ -33,7 +33,7 @@ namespace ComponentPro.Word
 
         /// <summary>Loads every value the sprms hold into memory, so that the row keeps them when its sprms are
         /// dropped.</summary>
-        internal void c_KP2()
+        internal void LoadAllSprmValues()
         {
             if (c_VT2 == null)
                 return;

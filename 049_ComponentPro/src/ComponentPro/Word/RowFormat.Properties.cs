@@ -744,7 +744,7 @@ namespace ComponentPro.Word
             for (int i = 0; i < 6; i++)
             {
                 arrBrds[i] = new BorderRecord();
-                arrBrds[i].c_JC3(arr, i * 8);
+                arrBrds[i].ReadBrc(arr, i * 8);
             }
             // Stops OnChange from marking the row as changed while the composite is filled; an
             // exception here would leave the flag set.

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
         /// Fills the table's grid (column positions in twips, from 0) from the row's cell widths when the table
         /// has none, as the .doc writer reads the grid for the cells' widths.
         /// </summary>
-        internal void c_F3W()
+        internal void FillGridFromCellWidths()
         {
             TableRow row = Row;
             if (row == null || row.c_APW == null || row.c_APW.c_QXA.Count != 0)

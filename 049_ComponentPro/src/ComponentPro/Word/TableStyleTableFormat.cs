@@ -109,7 +109,7 @@ namespace ComponentPro.Word
         internal Dictionary<TableStyleOverrideType, ConditionalTableStyle> c_EVY { get { return ConditionalStyles; } }
 
         /// <summary>The conditional style of the part, added when the style has none.</summary>
-        internal ConditionalTableStyle c_ZCY(TableStyleOverrideType type)
+        internal ConditionalTableStyle GetOrAddConditionalStyle(TableStyleOverrideType type)
         {
             ConditionalTableStyle style;
             return ConditionalStyles.TryGetValue(type, out style) ? style : AddConditionalStyle(type);

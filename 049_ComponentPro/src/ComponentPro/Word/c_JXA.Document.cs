@@ -435,7 +435,7 @@ namespace ComponentPro.Word
         {
             c_VGR.WriteStartElement("sectPr", WordprocessingNamespace);
             PageSetup pageSetup = section.PageSetup;
-            foreach (HeaderFooter headerFooter in section.HeadersFooters.c_Existing())
+            foreach (HeaderFooter headerFooter in section.HeadersFooters.Existing())
             {
                 if (headerFooter.c_FTD.Count == 0 && !headerFooter.c_MUW)
                 {

@@ -306,7 +306,7 @@ namespace ComponentPro.Word
 			{
 				c_VGR.WriteAttributeString("customStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 			}
-			else if (c_ABZ(style))
+			else if (IsDefaultStyle(style))
 			{
 				c_VGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 			}

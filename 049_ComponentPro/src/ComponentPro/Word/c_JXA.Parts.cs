@@ -588,12 +588,12 @@ namespace ComponentPro.Word
                     c_VGR.WriteAttributeString("hAnsi", WordprocessingNamespace, document.c_G5W);
                 }
                 c_VGR.WriteEndElement();
-                float size = c_ACZ(document, 3);
+                float size = GetDefaultParagraphFontValue(document, 3);
                 if (size != 0f)
                 {
                     WriteValue("sz", (size * 2f).ToString(CultureInfo.InvariantCulture));
                 }
-                size = c_ACZ(document, 62);
+                size = GetDefaultParagraphFontValue(document, 62);
                 if (size != 0f)
                 {
                     WriteValue("szCs", (size * 2f).ToString(CultureInfo.InvariantCulture));

@@ -1403,7 +1403,7 @@ namespace ComponentPro.Word
             else
             {
                 //取TableGrid Of Table
-                row.RowFormat.c_F3W();
+                row.RowFormat.FillGridFromCellWidths();
                 // With no table properties, a new set is built for the row's cell count and filled
                 // from the row and the current section.
                 tableProperties = (writer as c_CDB).c_G3W(row.Cells.Count);
@@ -1750,7 +1750,7 @@ namespace ComponentPro.Word
 
             //Set Word field variables
             if (document.Variables.Count > 0)
-                documentWriter.c_B6W = document.Variables.c_QYJ();
+                documentWriter.c_B6W = document.Variables.GetStwUserBytes();
         }
 
         private void ProcessBackground()

@@ -484,10 +484,10 @@ namespace ComponentPro.Word.Deserialization
                 Comment comment = commentReader.NextComment();
                 if (comment != null)
                 {
-                    // When a comment has no c_K7W (-1), c_NJX is called before the marks are
+                    // When a comment has no c_K7W (-1), AssignUniqueId is called before the marks are
                     // built, because both marks take c_K7W.
                     if (comment.Format.c_K7W == -1)
-                        comment.Format.c_NJX();
+                        comment.Format.AssignUniqueId();
 
                     InsertCommentMarks(comment);
                     c_R9W.Items.Add(comment);

@@ -115,7 +115,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// A manager of copies of the headers and footers made so far, for a copy of the section.
         /// </summary>
-        internal HeaderFooterManager c_CloneFor(Section owner)
+        internal HeaderFooterManager CloneFor(Section owner)
         {
             HeaderFooterManager copy = new HeaderFooterManager(owner);
             copy.linkToPrevious = linkToPrevious;
@@ -133,7 +133,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The headers and footers made so far.
         /// </summary>
-        internal System.Collections.Generic.IEnumerable<HeaderFooter> c_Existing()
+        internal System.Collections.Generic.IEnumerable<HeaderFooter> Existing()
         {
             foreach (HeaderFooter item in items)
             {
@@ -149,7 +149,7 @@ namespace ComponentPro.Word
         /// </summary>
         public IEnumerator GetEnumerator()
         {
-            return c_Existing().GetEnumerator();
+            return Existing().GetEnumerator();
         }
 
         /// <summary>

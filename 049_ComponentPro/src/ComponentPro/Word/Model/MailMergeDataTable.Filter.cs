@@ -14,7 +14,7 @@ namespace ComponentPro.Word
         /// stands for the row's value, any other side for itself. The rows (none where no row matches) keep
         /// this table's group name.
         /// </summary>
-        internal MailMergeDataTable c_FQ4(string relation)
+        internal MailMergeDataTable FilterByRelation(string relation)
         {
             string[] conditions = relation.Split(new string[] { " AND ", " and " }, StringSplitOptions.RemoveEmptyEntries);
             List<object> rows = new List<object>();

@@ -193,7 +193,7 @@ namespace ComponentPro.Word
             section.childNodes = new NodeCollection(Document, section);
             section.body = (Body)body.c_NV1();
             section.childNodes.Add(section.body);
-            section.headersFooters = headersFooters != null ? headersFooters.c_CloneFor(section) : null;
+            section.headersFooters = headersFooters != null ? headersFooters.CloneFor(section) : null;
             section.pageSetup = null;
             if (pageSetup != null)
             {
@@ -220,7 +220,7 @@ namespace ComponentPro.Word
             body.c_WNW(document, this);
             if (headersFooters != null)
             {
-                foreach (HeaderFooter item in headersFooters.c_Existing())
+                foreach (HeaderFooter item in headersFooters.Existing())
                 {
                     item.c_WNW(document, this);
                     NodeCollection.SetDocument(item, document);

@@ -39,7 +39,7 @@ namespace ComponentPro.Word
         /// item, at the same indexes: the end keeps its item index (plus paragraphItemIndex, which the merge passes
         /// as 0) and moves on by the body items added.
         /// </summary>
-        internal void c_AP4(int itemCount, int paragraphItemIndex)
+        internal void MoveEndPastPasted(int itemCount, int paragraphItemIndex)
         {
             if (itemCount == 0)
             {

@@ -314,7 +314,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             }
             set
             {
-                Byte[] arr = value.c_EV5();
+                Byte[] arr = value.ToBytes();
                 this.c_CUW.c_TMG(0xc64d, arr);
             }
         }
@@ -900,7 +900,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     // This group of getters shares the c_RN6 cache field with the 0x6424 getter,
                     // so reading any of them replaces what that field holds.
                     c_RN6 = new BorderRecord();
-                    c_RN6.c_JC3(value, 0);
+                    c_RN6.ReadBrc(value, 0);
                 }
                 else
                 {
@@ -916,7 +916,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     // These IDs take an 8-byte encoding, against 4 bytes for the 0x64xx indent IDs
                     // above.
                     Byte[] toSet = new byte[8];
-                    value.c_YS5(toSet, 0);
+                    value.WriteBrc(toSet, 0);
                     this.c_CUW.c_TMG(0xc64e, toSet); //“0xC64E”
                 }
             }
@@ -933,7 +933,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
-                    c_RN6.c_JC3(value, 0);
+                    c_RN6.ReadBrc(value, 0);
                 }
                 else
                 {
@@ -947,7 +947,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 {
                     c_RN6 = value;
                     Byte[] toSet = new byte[8];
-                    value.c_YS5(toSet, 0);
+                    value.WriteBrc(toSet, 0);
                     this.c_CUW.c_TMG(0xc650, toSet); //“0xC650”
                 }
             }
@@ -964,7 +964,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
-                    c_RN6.c_JC3(value, 0);
+                    c_RN6.ReadBrc(value, 0);
                 }
                 else
                 {
@@ -978,7 +978,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 {
                     c_RN6 = value;
                     Byte[] toSet = new byte[8];
-                    value.c_YS5(toSet, 0);
+                    value.WriteBrc(toSet, 0);
                     this.c_CUW.c_TMG(0xc64f, toSet); // "0xC64F"
                 }
             }
@@ -995,7 +995,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
-                    c_RN6.c_JC3(value, 0);
+                    c_RN6.ReadBrc(value, 0);
                 }
                 else
                 {
@@ -1009,7 +1009,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 {
                     c_RN6 = value;
                     Byte[] toSet = new byte[8];
-                    value.c_YS5(toSet, 0);
+                    value.WriteBrc(toSet, 0);
                     this.c_CUW.c_TMG(0xc651, toSet); // "0xC651"
                 }
             }
@@ -1149,7 +1149,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 for (int i = 0; i < 6; i++)
                 {
                     toGet[i] = new BorderRecord();
-                    toGet[i].c_JC3(src, i * 8);
+                    toGet[i].ReadBrc(src, i * 8);
                 }
                 return toGet;
             }
@@ -1159,7 +1159,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 BorderSet src = value;
                 for (int i = 0; i < 6; i++)
                 {
-                    src[i].c_YS5(toSet, i * 8);
+                    src[i].WriteBrc(toSet, i * 8);
                 }
                 this.c_CUW.c_TMG(0xd613, toSet);
             }
@@ -1602,7 +1602,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             BorderRecord toGet;
             Byte[] sprmValue = c_G4H.c_JT2;
             // A 4-byte value uses the short constructor; any other length is decoded through
-            // c_JC3.
+            // ReadBrc.
             if (sprmValue.Length == 4)
             {
 
@@ -1611,7 +1611,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             else
             {
                 toGet = new BorderRecord();
-                toGet.c_JC3(sprmValue, 0);
+                toGet.ReadBrc(sprmValue, 0);
             }
             return toGet;
         }
