@@ -256,7 +256,7 @@ partial class c_Q8A : c_B8A {
 }
 
 class c_R8A : c_A8A {
-	c_CAB attachedData;
+	DrawingPart attachedData;
 
 	internal c_Q8A c_VH7 {
 		get { return c_WE7 (typeof (c_Q8A)) as c_Q8A; }
@@ -266,7 +266,7 @@ class c_R8A : c_A8A {
 		get { return c_WE7 (typeof (c_U9A)) as c_U9A; }
 	}
 
-	internal c_CAB c_CAB {
+	internal DrawingPart DrawingPart {
 		get { return attachedData; }
 		set { attachedData = value; }
 	}

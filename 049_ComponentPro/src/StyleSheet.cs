@@ -108,7 +108,7 @@ internal class StyleSheet
     internal int c_MJ8 = 0;
 
     /// <summary>Keeps a font of the file's font table: its name, and its alternative name where it has one.</summary>
-    internal void AddFont(c_T4A font)
+    internal void AddFont(Ffn font)
     {
         if (font == null || font.c_VUN == null) return;
         if (!string.IsNullOrEmpty(font.c_KJ6)) c_LTW[font.c_VUN] = font.c_KJ6;

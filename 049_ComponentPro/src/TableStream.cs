@@ -11,7 +11,7 @@ using System.Collections.Generic;
 	private c_DDB fileInfo;
 	private SectionTable sections;
 	private PieceTable pieceTable;
-	private c_U4A fonts;
+	private SttbfFfn fonts;
 	private c_B4A bookmarkNames;
 	private c_Z3A bookmarkPositions;
 	private BinTable characterBins;
@@ -87,7 +87,7 @@ using System.Collections.Generic;
 			return sections;
 		}
 	}
-	internal c_U4A Fonts {
+	internal SttbfFfn Fonts {
 		get {
 			if(fonts == null) {
 				throw new InvalidOperationException(NotReadMessage);
@@ -485,7 +485,7 @@ using System.Collections.Generic;
 		headerStories = null;
 	}
 	private void ReadFonts(Stream stream,c_DDB fib) {
-		fonts = new c_U4A();
+		fonts = new SttbfFfn();
 		stream.Position = fib.c_GA6;
 		fonts.c_ZCC(stream,fib.c_HA6);
 	}
@@ -536,10 +536,10 @@ using System.Collections.Generic;
 		return false;
 	}
 	private void BuildFontTable(StyleSheet source) {
-		c_U4A table = new c_U4A();
+		SttbfFfn table = new SttbfFfn();
 		table.c_VUO = source.c_QCX.Count;
 		for(int i = 0,count = table.c_TJ6.Length;i < count;i++) {
-			c_T4A font = new c_T4A();
+			Ffn font = new Ffn();
 			if(source.c_LTW.ContainsKey(source.c_QCX[i])) {
 				font.c_KJ6 = source.c_LTW[source.c_QCX[i]];
 			}
@@ -837,8 +837,8 @@ using System.Collections.Generic;
 		}
 	}
 	private void WriteOfficeArt(Stream stream,c_DDB fib) {
-		c_R8A mainDrawing = officeArt.c_L6W(c_CAB.A);
-		c_R8A headerDrawing = officeArt.c_L6W(c_CAB.B);
+		c_R8A mainDrawing = officeArt.c_L6W(DrawingPart.A);
+		c_R8A headerDrawing = officeArt.c_L6W(DrawingPart.B);
 		if(mainDrawing == null && headerDrawing == null) {
 			return;
 		}

@@ -56,7 +56,7 @@ internal class c_D8A
          int kind = stream.ReadByte();
          c_R8A drawing = c_GAB.c_RF7(stream) as c_R8A;
          if (drawing == null) { throw new System.ArgumentException("Expected DgContainer records only."); }
-         drawing.c_CAB = (c_CAB)kind;
+         drawing.DrawingPart = (DrawingPart)kind;
          c_V6W.Add(drawing);
       }
 
@@ -100,18 +100,18 @@ internal class c_D8A
    {
       if (c_T6W == null) { InitializeRecords(); }
       c_W6W();
-      c_CAB kind = c_OG7(documentType);
+      DrawingPart kind = c_OG7(documentType);
       c_R8A drawing = c_L6W(kind);
       drawing.c_PG7.c_YCG.Add(record);
       RegisterBlips(record as c_A8A);
       c_EG7(record as c_A8A);
    }
 
-   internal c_R8A c_L6W(c_CAB kind)
+   internal c_R8A c_L6W(DrawingPart kind)
    {
       foreach (c_R8A drawing in c_V6W)
       {
-         if (drawing.c_CAB == kind) { return drawing; }
+         if (drawing.DrawingPart == kind) { return drawing; }
       }
 
       return null;
@@ -126,7 +126,7 @@ internal class c_D8A
       if (c_V6W.Count > 1)
       {
          c_R8A drawing = c_V6W[1] as c_R8A;
-         if (drawing.c_CAB == c_CAB.B)
+         if (drawing.DrawingPart == DrawingPart.B)
          { c_V6W.RemoveAt(1); }
          else
          { throw new System.ArgumentException("Expected header drawing, but got something else."); }
@@ -217,7 +217,7 @@ internal class c_D8A
 
    internal void c_FE7(int shapeId, bool isHeader)
    {
-      c_R8A drawing = c_L6W(isHeader ? c_CAB.B : c_CAB.A);
+      c_R8A drawing = c_L6W(isHeader ? DrawingPart.B : DrawingPart.A);
       bool removed = false;
       c_B8A record = null;
       c_N6W.Remove(shapeId);
@@ -259,7 +259,7 @@ internal class c_D8A
    }
    internal c_S9A c_H6W()
    {
-      c_R8A drawing = c_L6W(c_CAB.A);
+      c_R8A drawing = c_L6W(DrawingPart.A);
       if (drawing != null) {
          foreach (c_B8A record in drawing.c_YCG) {
             if (record is c_S9A) { return record as c_S9A; }
@@ -316,7 +316,7 @@ internal class c_D8A
       {
          c_R8A drawing = c_V6W[i] as c_R8A;
          drawing.c_HG7();
-         if (drawing.c_CAB == c_CAB.B && drawing.c_VH7.c_WH7 <= 1)
+         if (drawing.DrawingPart == DrawingPart.B && drawing.c_VH7.c_WH7 <= 1)
          {
             c_FE7(HeaderShapeIdBase, true);
             c_V6W.RemoveAt(i);
@@ -345,18 +345,18 @@ internal class c_D8A
    {
       foreach (c_R8A drawing in c_V6W)
       {
-         stream.WriteByte((byte)drawing.c_CAB);
+         stream.WriteByte((byte)drawing.DrawingPart);
          drawing.c_CG3(stream);
       }
    }
 
    internal void c_W6W()
    {
-      if (c_L6W(c_CAB.A) == null)
-      { CreateDrawing(c_CAB.A, MainDrawingId, MainShapeIdBase); }
+      if (c_L6W(DrawingPart.A) == null)
+      { CreateDrawing(DrawingPart.A, MainDrawingId, MainShapeIdBase); }
 
-      if (c_L6W(c_CAB.B) == null)
-      { CreateDrawing(c_CAB.B, HeaderDrawingId, HeaderShapeIdBase); }
+      if (c_L6W(DrawingPart.B) == null)
+      { CreateDrawing(DrawingPart.B, HeaderDrawingId, HeaderShapeIdBase); }
    }
 
    private void InitializeRecords()
@@ -367,10 +367,10 @@ internal class c_D8A
       c_T6W.c_YCG.Add(new c_L8A());
    }
 
-   private void CreateDrawing(c_CAB kind, int drawingId, int shapeId)
+   private void CreateDrawing(DrawingPart kind, int drawingId, int shapeId)
    {
       c_R8A drawing = new c_R8A();
-      drawing.c_CAB = kind;
+      drawing.DrawingPart = kind;
       c_V6W.Add(drawing);
       c_Q8A drawingRecord = new c_Q8A();
       drawingRecord.c_ZH7 = drawingId;
@@ -390,7 +390,7 @@ internal class c_D8A
       shapeRecord.c_GXA = c_BAB.OD;
       groupShape.c_YCG.Add(shapeRecord);
       c_N6W.Add(groupShape.c_K0W.c_SZW, groupShape);
-      if (kind == c_CAB.A) {
+      if (kind == DrawingPart.A) {
          c_S9A background = new c_S9A();
          drawing.c_YCG.Add(background.c_F6W());
          c_N6W.Add(background.c_K0W.c_SZW, background);
@@ -438,11 +438,11 @@ internal class c_D8A
       }
    }
 
-   internal static c_CAB c_OG7(StoryType documentType)
+   internal static DrawingPart c_OG7(StoryType documentType)
    {
       switch (documentType) {
-      case StoryType.A:return c_CAB.A;
-      case StoryType.C:return c_CAB.B;
+      case StoryType.A:return DrawingPart.A;
+      case StoryType.C:return DrawingPart.B;
       default:throw new System.Exception("Windows.Media for " + documentType.ToString() + " document is not available");
     }
 

@@ -21,7 +21,7 @@ internal class c_FDB : TableStream
     /// authors) stays unused by them.</summary>
     internal c_FDB.Annotations c_PFQ { get { if (annotations == null) annotations = new Annotations(); return annotations; } }
     private Annotations annotations;
-    internal c_U4A c_MG8 { get { return Fonts; } }
+    internal SttbfFfn c_MG8 { get { return Fonts; } }
     internal StyleSheetInformation c_JG8 { get { return StyleSheetInfo; } set { StyleSheetInfo = value; } }
     internal StyleDefinition[] c_RG8 { get { return Styles; } set { Styles = value; } }
     internal DocumentPropertiesRecord c_Q5W { get { return ReferenceData; } set { ReferenceData = value; } }

@@ -4,7 +4,7 @@
 internal enum ReaderElementType { A, B, C, D, E, F, G, H, J, K, L, M, N, O, P, Q, R, S, T, U, V }
 
 /// <summary>The drawing a shape belongs to: A main document, B headers and footers (the byte before each drawing).</summary>
-internal enum c_CAB { A, B }
+internal enum DrawingPart { A, B }
 
 /// <summary>The fill types of an Escher shape (property 384): A solid, B pattern, C texture, D picture, E-J shades, K background.</summary>
 internal enum EscherFillType { A, B, C, D, E, F, G, H, J, K }

@@ -242,9 +242,9 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
                 stream.Position = fib.c_GA6;
-                c_U4A fonts = new c_U4A();
+                SttbfFfn fonts = new SttbfFfn();
                 fonts.c_ZCC(stream, fib.c_HA6);
-                c_T4A serif = fonts.c_TJ6.Single(f => f.c_VUN == "Liberation Serif");
+                Ffn serif = fonts.c_TJ6.Single(f => f.c_VUN == "Liberation Serif");
                 Assert.Equal("Times New Roman", serif.c_KJ6);
                 Assert.True(serif.c_XOO);
                 Assert.Equal(400, serif.c_NCE);
@@ -258,7 +258,7 @@ namespace ComponentPro.Word.Tests
                 fonts.c_CBC(written);
                 Assert.Equal(table.Skip(fib.c_GA6).Take(fib.c_HA6).ToArray(), written.ToArray());
                 stream.Position = fib.c_GA6;
-                Assert.Throws<InvalidTableException>(() => new c_U4A().c_ZCC(stream, 40));
+                Assert.Throws<InvalidTableException>(() => new SttbfFfn().c_ZCC(stream, 40));
             }
         }
 

@@ -43,7 +43,7 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream tableStream = new MemoryStream(table);
                 tableStream.Position = fib.c_GA6;
-                c_U4A fonts = new c_U4A();
+                SttbfFfn fonts = new SttbfFfn();
                 fonts.c_ZCC(tableStream, fib.c_HA6);
                 tableStream.Position = fib.c_AA6;
                 BinTable bins = new BinTable(tableStream, fib.c_BA6);
@@ -168,7 +168,7 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream tableStream = new MemoryStream(table);
                 tableStream.Position = fib.c_GA6;
-                c_U4A fonts = new c_U4A();
+                SttbfFfn fonts = new SttbfFfn();
                 fonts.c_ZCC(tableStream, fib.c_HA6);
 
                 int position = fib.c_GA6 + 4;
@@ -400,7 +400,7 @@ namespace ComponentPro.Word.Tests
         }
 
         // A font record given an alternative name after its name and the TrueType flag is written twice alike, and
-        // the font table's reader (c_T4A) and FontFamilyName read both names and the flag back from it.
+        // the font table's reader (Ffn) and FontFamilyName read both names and the flag back from it.
         [Fact]
         public void FontRecordWithAnAlternativeNameAndTheTrueTypeFlagIsWrittenAndReadBack()
         {
@@ -414,7 +414,7 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(second.Length, font.c_CBC(second, 0));
             Assert.Equal(first, second);
 
-            c_T4A record = new c_T4A();
+            Ffn record = new Ffn();
             record.c_ZCC(first, 0, first.Length);
             Assert.Equal("Liberation Serif", record.c_VUN);
             Assert.Equal("Times New Roman", record.c_KJ6);

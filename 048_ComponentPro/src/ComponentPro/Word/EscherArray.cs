@@ -382,7 +382,7 @@ namespace ComponentPro.Word
 				if (dg == null)
 					throw new ArgumentException("Expected DgContainer records only.");
 
-				dg.c_CAB = (c_CAB)di;
+				dg.DrawingPart = (DrawingPart)di;
 				this.Drawings.Add(dg);
 			}
 
@@ -431,20 +431,20 @@ namespace ComponentPro.Word
 			// init drawing_dgg if its not set once
 			if (this.GroupContainer == null) this.CreateDgg();
 			this.EnsureDrawings();
-			c_CAB drawingType = GetDrawingType(documentPart);
+			DrawingPart drawingType = GetDrawingType(documentPart);
 			c_R8A drawing = GetDrawing(drawingType);
             drawing.c_PG7.Children.Add(shape);
 			this.RegisterBlips(shape as EscherContainer);
             this.IndexShapes(shape as EscherContainer);
         }
 
-        internal c_R8A GetDrawing(c_CAB drawingType)
+        internal c_R8A GetDrawing(DrawingPart drawingType)
 		{
 			c_R8A draw = null;
 			// iterate over all subordinated Drawings to find desired one
 			foreach (c_R8A drawing in this.Drawings)
 			{
-				if (drawing.c_CAB == drawingType)
+				if (drawing.DrawingPart == drawingType)
 				{
 					draw = drawing;
 					break;
@@ -463,7 +463,7 @@ namespace ComponentPro.Word
 			if (this.Drawings.Count > 1)
 			{
 				c_R8A draw = Drawings[1] as c_R8A;
-				if (draw.c_CAB == c_CAB.B)
+				if (draw.DrawingPart == DrawingPart.B)
 				{
 					this.Drawings.RemoveAt(1);
 				}
@@ -566,7 +566,7 @@ namespace ComponentPro.Word
 		// Unlink external drawing object
 		internal void RemoveShape(int id, bool headers)
 		{
-			c_R8A draw = GetDrawing((headers == false) ? c_CAB.A : c_CAB.B);
+			c_R8A draw = GetDrawing((headers == false) ? DrawingPart.A : DrawingPart.B);
 			bool found = false;
 			c_B8A shape = null;
 			ShapesById.Remove(id);
@@ -618,7 +618,7 @@ namespace ComponentPro.Word
 		// Return the first top-level shape of the main drawing
 		internal c_S9A GetFirstShape()
 		{
-			c_R8A draw = GetDrawing(c_CAB.A);
+			c_R8A draw = GetDrawing(DrawingPart.A);
 			if (draw != null)
 			{
 				foreach (c_B8A shape in draw.Children)
@@ -695,7 +695,7 @@ namespace ComponentPro.Word
 				draw.c_HG7();
 				// Depends on the dg record having just been refreshed by the call above, so its
 				// shape count reflects the current children.
-				if (draw.c_CAB == c_CAB.B && draw.c_VH7.c_WH7 <= 1) // header drawing
+				if (draw.DrawingPart == DrawingPart.B && draw.c_VH7.c_WH7 <= 1) // header drawing
 				{
 					RemoveShape(SPID_HEAD_DG, true);// remove from DG1
 					Drawings.RemoveAt(i);// table empty - don't save
@@ -731,17 +731,17 @@ namespace ComponentPro.Word
 		{
 			foreach (c_R8A MainDrawing in this.Drawings)
 			{
-				stream.WriteByte((byte)MainDrawing.c_CAB);
+				stream.WriteByte((byte)MainDrawing.DrawingPart);
 				MainDrawing.c_CG3(stream);
 			}
 		}
 
 		internal void EnsureDrawings()
 		{
-			if (GetDrawing(c_CAB.A) == null)
-				CreateDrawing(c_CAB.A, 1, SPID_BLOCK);
-			if (GetDrawing(c_CAB.B) == null)
-				CreateDrawing(c_CAB.B, 2, SPID_HEAD_DG);
+			if (GetDrawing(DrawingPart.A) == null)
+				CreateDrawing(DrawingPart.A, 1, SPID_BLOCK);
+			if (GetDrawing(DrawingPart.B) == null)
+				CreateDrawing(DrawingPart.B, 2, SPID_HEAD_DG);
 		}
 
 		private void CreateDgg()
@@ -753,10 +753,10 @@ namespace ComponentPro.Word
 		}
 
 		// New minimal drawing container
-		private void CreateDrawing(c_CAB drawingType, int count, int master_id)
+		private void CreateDrawing(DrawingPart drawingType, int count, int master_id)
 		{
 			c_R8A drawing = new c_R8A();
-			drawing.c_CAB = drawingType;
+			drawing.DrawingPart = drawingType;
 			this.Drawings.Add(drawing);
 
 			c_Q8A dg = new c_Q8A();
@@ -846,14 +846,14 @@ namespace ComponentPro.Word
 			}
 		}
 
-		internal static c_CAB GetDrawingType(StoryType documentPart)
+		internal static DrawingPart GetDrawingType(StoryType documentPart)
 		{
             switch(documentPart)
             {
                 case StoryType.A:
-                return c_CAB.A;
+                return DrawingPart.A;
                 case StoryType.C:
-                return c_CAB.B;
+                return DrawingPart.B;
                 default:
                 throw new Exception("Windows.Media for " + documentPart.ToString() +" document is not available");
 			}

@@ -38,7 +38,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the watermark setting of the OMath.
         /// </summary>
-        c_E5A c_E5A { get; }
+        ListTableBuilder ListTableBuilder { get; }
 
         /// <summary>
         /// Adds text.

@@ -635,7 +635,7 @@ namespace Word.Support {
         private void ReadFontsAndStyles() {
             c_FDB info = c_PE8.c_VGX;
             StyleSheetInformation defaults = info.c_JG8;
-            c_T4A[] fonts = info.c_MG8.c_TJ6;
+            Ffn[] fonts = info.c_MG8.c_TJ6;
             string[] fontNames = new string[fonts.Length];
             for (int i = 0, count = fontNames.Length; i < count; i++) {
                 fontNames[i] = fonts[i].c_VUN;

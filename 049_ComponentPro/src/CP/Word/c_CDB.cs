@@ -49,7 +49,7 @@ namespace CP.Word
         /// <summary>
         /// The tabstop proporties.
         /// </summary>
-        protected c_E5A c_TP8;
+        protected ListTableBuilder c_TP8;
         #endregion
 
         #region private variables...
@@ -159,13 +159,13 @@ namespace CP.Word
         /// <summary>
         /// Gets the TabStopProperties used to render tabs.
         /// </summary>
-        public c_E5A c_E5A
+        public ListTableBuilder ListTableBuilder
         {
             get
             {
                 if (this.c_TP8 == null)
                 {
-                    this.c_TP8 = new c_E5A(this.c_PE8.c_VGX.c_KNA, c_PL8);
+                    this.c_TP8 = new ListTableBuilder(this.c_PE8.c_VGX.c_KNA, c_PL8);
                 }
                 return this.c_TP8;
             }

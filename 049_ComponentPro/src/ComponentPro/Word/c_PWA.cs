@@ -1771,7 +1771,7 @@ namespace ComponentPro.Word
                 c_S9A oldShape = drawingGroup.c_H6W();
                 int shapeId = oldShape.c_K0W.c_SZW;
                 backgroundShape.c_K6W(document, background);
-                c_R8A container = drawingGroup.c_L6W(c_CAB.A);
+                c_R8A container = drawingGroup.c_L6W(DrawingPart.A);
                 // The first shape of the drawing group is replaced by the background shape under
                 // the same shape id. Both the container list and the id map are updated, so
                 // lookups by id find the new shape.
@@ -2135,7 +2135,7 @@ namespace ComponentPro.Word
             // The indexer throws if no list was cached for this name. The cache is filled by
             // RestartList and ApplyStyleList before any continuation.
             c_X4A list = listStyleCache[listFormat.CustomStyleName];
-            writer.c_E5A.ContinueList(list, listFormat, writer.c_MTW);
+            writer.ListTableBuilder.ContinueList(list, listFormat, writer.c_MTW);
             lastListStyleName = listFormat.CustomStyleName;
         }
 
@@ -2156,11 +2156,11 @@ namespace ComponentPro.Word
                 if (isSpecialList)
                 {
                     int listIndex = 0;
-                    short listId = writer.c_E5A.c_M8W[listFormat.CustomStyleName];
-                    listIndex = writer.c_E5A.c_M8W[listFormat.CustomStyleName];
+                    short listId = writer.ListTableBuilder.c_M8W[listFormat.CustomStyleName];
+                    listIndex = writer.ListTableBuilder.c_M8W[listFormat.CustomStyleName];
                     UpdateStyleListId(listIndex, writer);
                 }
-                writer.c_E5A.c_O8W(list, listFormat, writer.c_MTW, true);
+                writer.ListTableBuilder.c_O8W(list, listFormat, writer.c_MTW, true);
                 lastListStyleName = listFormat.CustomStyleName;
                 // The restart flag is cleared after use, so the next paragraph in the same list
                 // continues numbering instead of restarting again.
@@ -2206,8 +2206,8 @@ namespace ComponentPro.Word
                 int existingIndex = 0;
                 // For a list style already registered, the style's property 17931 is set to the
                 // existing id from c_M8W, and no new list is created.
-                short listId = writer.c_E5A.c_M8W[listStyleName];
-                existingIndex = writer.c_E5A.c_M8W[listStyleName];
+                short listId = writer.ListTableBuilder.c_M8W[listStyleName];
+                existingIndex = writer.ListTableBuilder.c_M8W[listStyleName];
                 if (paragraphStyle.ParagraphFormat.c_CUW[17931] == null)
                     paragraphStyle.ParagraphFormat.c_CUW.c_JEC(new c_Y5A(17931));
                 paragraphStyle.ParagraphFormat.c_CUW[17931].c_X8W = listId;
@@ -2221,7 +2221,7 @@ namespace ComponentPro.Word
             listStyleCache.Add(listFormat.CustomStyleName, list);
             // The index returned by c_O8W is written into property 17931 of the style, so the
             // style refers to this list.
-            int listIndex = writer.c_E5A.c_O8W(list, listFormat, writer.c_MTW, false);
+            int listIndex = writer.ListTableBuilder.c_O8W(list, listFormat, writer.c_MTW, false);
             if (paragraphStyle.ParagraphFormat.c_CUW[17931] == null)
                 paragraphStyle.ParagraphFormat.c_CUW.c_JEC(new c_Y5A(17931));
             paragraphStyle.ParagraphFormat.c_CUW[17931].c_X8W = (short)listIndex;

@@ -4,11 +4,11 @@ using System.Text;
 
 /// <summary>
 /// The font table of a .doc file (SttbfFfn, at the FIB's fcSttbfFfn in the table stream): a count, then one FFN
-/// record (c_T4A) per font.
+/// record (Ffn) per font.
 /// </summary>
-internal class c_U4A
+internal class SttbfFfn
 {
-    private c_T4A[] fonts = new c_T4A[0];
+    private Ffn[] fonts = new Ffn[0];
 
     /// <summary>
     /// Gets or sets the number of fonts; setting it makes room for as many records, keeping those that fit.
@@ -22,7 +22,7 @@ internal class c_U4A
     /// <summary>
     /// Gets the fonts.
     /// </summary>
-    internal c_T4A[] c_TJ6
+    internal Ffn[] c_TJ6
     {
         get { return fonts; }
     }
@@ -39,7 +39,7 @@ internal class c_U4A
         if (stream.Read(data, 0, length) != length)
             throw new InvalidTableException("Font table beyond the end of the stream");
         int count = BitConverter.ToUInt16(data, 0);
-        fonts = new c_T4A[count];
+        fonts = new Ffn[count];
         int offset = 4;
         for (int i = 0; i < count; i++)
         {
@@ -48,7 +48,7 @@ internal class c_U4A
             int size = data[offset] + 1;
             if (offset + size > length)
                 throw new InvalidTableException("Font record beyond the font table");
-            fonts[i] = new c_T4A();
+            fonts[i] = new Ffn();
             fonts[i].c_ZCC(data, offset, size);
             offset += size;
         }
@@ -61,7 +61,7 @@ internal class c_U4A
     {
         stream.Write(BitConverter.GetBytes((ushort)fonts.Length), 0, 2);
         stream.Write(new byte[2], 0, 2);
-        foreach (c_T4A font in fonts)
+        foreach (Ffn font in fonts)
             font.c_CBC(stream);
     }
 }
@@ -70,7 +70,7 @@ internal class c_U4A
 /// One font of the font table (FFN): pitch (c_DJ6), TrueType flag (c_XOO), family (c_EJ6), weight (c_NCE),
 /// character set, PANOSE and signature bytes, the name (c_VUN) and the alternative name (c_KJ6).
 /// </summary>
-internal class c_T4A
+internal class Ffn
 {
     private const int FixedSize = 40;
 

@@ -10,13 +10,13 @@ using ComponentPro.Word;
 /// at them (sprmPIlfo, sprmPIlvl); the override index of each list style is kept by name.
 /// </summary>
 [CLSCompliant(false)]
-internal class c_E5A
+internal class ListTableBuilder
 {
     private readonly c_KNA lists;
     private readonly c_H5A paragraph;
     internal readonly Dictionary<string, short> c_M8W = new Dictionary<string, short>();
 
-    internal c_E5A(c_KNA lists, c_H5A paragraphProperties)
+    internal ListTableBuilder(c_KNA lists, c_H5A paragraphProperties)
     {
         this.lists = lists;
         paragraph = paragraphProperties;
