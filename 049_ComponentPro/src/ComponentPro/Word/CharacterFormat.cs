@@ -806,11 +806,11 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Accepts the format's tracked changes: the deletion and insertion marks go.</summary>
-        internal override void c_CJ2()
+        internal override void AcceptChanges()
         {
             c_O3W = false;
             c_P3W = false;
-            base.c_CJ2();
+            base.AcceptChanges();
         }
 
         /// <summary>Rejects the format's tracked changes.</summary>

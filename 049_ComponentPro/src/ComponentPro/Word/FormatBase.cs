@@ -491,7 +491,7 @@ namespace ComponentPro.Word
 
        #region internal methods
 
-        internal virtual void c_CJ2()
+        internal virtual void AcceptChanges()
         {
             if (sprms == null)// sprms not initialised, do nothing.
                 return;

@@ -601,16 +601,16 @@ namespace ComponentPro.Word {
 		}
 
 		/// <summary>
-		/// Key 65 is c_QX2 and is reset to false. The records are edited, and base.c_CJ2 runs, only
+		/// Key 65 is c_QX2 and is reset to false. The records are edited, and base.AcceptChanges runs, only
 		/// when a non-empty record set exists.
 		/// </summary>
-		internal override void c_CJ2() {
+		internal override void AcceptChanges() {
 			this[65]=false;
 			if(c_VT2!=null && c_VT2.c_QYB>0){
 				c_VT2.c_K4W(0x2664);
 				c_VT2.c_K4W(0xC63F);
 				c_VT2.c_K4W(0xC66F);
-				base.c_CJ2();
+				base.AcceptChanges();
 			}
 		}
 

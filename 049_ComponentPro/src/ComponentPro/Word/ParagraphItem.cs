@@ -177,7 +177,7 @@ namespace ComponentPro.Word
 		internal void AcceptFormatChanges()
 		{
 			if (CharFormat != null) {
-				CharFormat.c_CJ2();
+				CharFormat.AcceptChanges();
 			}
 		}
 

@@ -199,7 +199,7 @@ namespace ComponentPro.Word
         {
             get { return ReadRowMarker(); }
             // Setting false does nothing; the marker can only be added here, and cleared through
-            // c_CJ2.
+            // AcceptChanges.
             set
             {
                 if (value) {
@@ -401,13 +401,13 @@ namespace ComponentPro.Word
             }
         }
         /// <summary>clear the formatting settings in the collection</summary>
-        internal override void c_CJ2()
+        internal override void AcceptChanges()
         {
             // Only runs when the list holds data; an empty or missing list is left unchanged.
             if (c_VT2 != null && this.c_VT2.c_QYB > 0) {
                 c_VT2.c_K4W(54887);
                 c_VT2.c_K4W(13928);
-                base.c_CJ2();
+                base.AcceptChanges();
             }
         }
         #endregion
@@ -563,7 +563,7 @@ namespace ComponentPro.Word
         {
             base.c_GU1(writer);
             if (this.c_VT2 != null) {
-                // The buffer is sized from c_QYB, the same size that c_CJ2 checks before clearing.
+                // The buffer is sized from c_QYB, the same size that AcceptChanges checks before clearing.
                 byte[] arr = new byte[c_VT2.c_QYB];
                 c_VT2.c_CBC(arr, 0);
                 writer.c_HU1("internal-data", arr);

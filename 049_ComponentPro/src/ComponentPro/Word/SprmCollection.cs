@@ -1,4 +1,4 @@
-// Written from its callers (FormatBase's UpdateSprmOperand, c_CJ2 and RemoveTrailingSprms): a format's sprms in
+// Written from its callers (FormatBase's UpdateSprmOperand, AcceptChanges and RemoveTrailingSprms): a format's sprms in
 // order, with a lookup by opcode.
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 // Written from their callers (the Word 2010 writer c_JXA: its body, cell, header, footer, comment and note writers):
 // a paragraph with its properties and items, the text of a run, the section properties, which no part of c_JXA
-// holds. The item writers it hands each item to are c_JXA's own (c_VXY pictures, c_NYY fields, c_XXY field marks,
+// holds. The item writers it hands each item to are c_JXA's own (c_VXY pictures, SaveField fields, c_XXY field marks,
 // c_YXY merge fields, c_ZXY symbols, c_LYY notes, c_AYY OLE objects, c_OYY kept XML items); a text box is written
 // here as a VML text box, with c_Q1Y its margins and c_G2Y its line.
 using System;
@@ -130,7 +130,7 @@ namespace ComponentPro.Word
                 {
                     c_WZY(field);
                 }
-                c_NYY(field);
+                SaveField(field);
             }
             else if (item is TableOfContent)
             {
@@ -138,7 +138,7 @@ namespace ComponentPro.Word
                 WordField field = (item as TableOfContent).c_K2W;
                 if (field != null)
                 {
-                    c_NYY(field);
+                    SaveField(field);
                 }
             }
             else if (item is FieldMark)
@@ -317,7 +317,7 @@ namespace ComponentPro.Word
             }
             c_VGR.WriteStartElement("r", WordprocessingNamespace);
             c_PTY(textRange.CharacterFormat);
-            c_G0Y(textRange.Text, textRange.CharacterFormat != null && textRange.CharacterFormat.c_O3W);
+            SaveRunText(textRange.Text, textRange.CharacterFormat != null && textRange.CharacterFormat.c_O3W);
             c_VGR.WriteEndElement();
         }
 
@@ -326,7 +326,7 @@ namespace ComponentPro.Word
         /// break (vertical tab or line feed) as w:br; carriage returns and a note's number mark (U+0002, which the
         /// note's footnoteRef or endnoteRef run stands for; c_YXA drops it too) are left out.
         /// </summary>
-        private void c_G0Y(string text, bool deleted)
+        private void SaveRunText(string text, bool deleted)
         {
             if (string.IsNullOrEmpty(text))
             {

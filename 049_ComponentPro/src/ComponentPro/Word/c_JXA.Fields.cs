@@ -48,7 +48,7 @@ namespace ComponentPro.Word
             result.Text = text;
             c_VGR.WriteStartElement("r", WordprocessingNamespace);
             c_PTY(result.CharacterFormat);
-            c_G0Y(text, result.CharacterFormat != null && result.CharacterFormat.c_O3W);
+            SaveRunText(text, result.CharacterFormat != null && result.CharacterFormat.c_O3W);
             c_VGR.WriteEndElement();
         }
 

@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// word/settings.xml: write protection, view and zoom, proofing state, protection, revisions, tab stop,
         /// hyphenation, odd and even headers, form shading, the note ids (footnotePr, endnotePr: the separators 0
-        /// and 1 and an id for each note part the reader kept, recorded in c_WOY/c_XOY for c_Z0Y), the kept or
+        /// and 1 and an id for each note part the reader kept, recorded in c_WOY/c_XOY for CopyCapturedNotes), the kept or
         /// generated compatibility settings and the document variables. It runs after the body, which sets the note
         /// flags.
         /// </summary>
@@ -294,7 +294,7 @@ namespace ComponentPro.Word
         /// Opens the notes part's root (w:footnotes or w:endnotes) and writes its separator (id 0) and
         /// continuation separator (id 1) notes; SaveNotes closes the root.
         /// </summary>
-        private void c_Y0Y(string rootName, string itemName)
+        private void SaveNoteSeparators(string rootName, string itemName)
         {
             c_VGR.WriteStartElement("w", rootName, WordprocessingNamespace);
             saveStoryNamespaces();
@@ -327,7 +327,7 @@ namespace ComponentPro.Word
         /// One note (w:footnote or w:endnote) under the id its reference was written with, with its text; an
         /// auto-numbered note's first paragraph begins with the note's number (footnoteRef or endnoteRef).
         /// </summary>
-        private void c_A1Y(Footnote note, bool isEndnote, int id)
+        private void SaveNote(Footnote note, bool isEndnote, int id)
         {
             c_VGR.WriteStartElement(isEndnote ? "endnote" : "footnote", WordprocessingNamespace);
             c_VGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
@@ -339,7 +339,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        // The note number run the next paragraph of a note begins with (set by c_A1Y, written by save(Paragraph)).
+        // The note number run the next paragraph of a note begins with (set by SaveNote, written by save(Paragraph)).
         private string pendingNoteReference;
         private CharacterFormat pendingNoteFormat;
 
@@ -620,11 +620,11 @@ namespace ComponentPro.Word
         {
             if (watermark is TextWatermark)
             {
-                c_RYY(watermark as TextWatermark);
+                SaveTextWatermark(watermark as TextWatermark);
             }
             else if (watermark is PictureWatermark)
             {
-                c_SYY(watermark as PictureWatermark);
+                SavePictureWatermark(watermark as PictureWatermark);
             }
         }
     }

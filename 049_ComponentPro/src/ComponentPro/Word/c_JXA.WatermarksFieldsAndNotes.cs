@@ -16,7 +16,7 @@ namespace ComponentPro.Word
         ///Writes text watermark.
         /// </summary>
         /// <param name="watermark">TextWatermark object</param>
-        private void c_RYY(TextWatermark watermark)
+        private void SaveTextWatermark(TextWatermark watermark)
         {
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -84,7 +84,7 @@ namespace ComponentPro.Word
         ///Writes picture watermark.
         /// </summary>
         /// <param name="watermark">PictureWatermark object</param>
-        private void c_SYY(PictureWatermark watermark)
+        private void SavePictureWatermark(PictureWatermark watermark)
         {
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -207,7 +207,7 @@ namespace ComponentPro.Word
         /// Writes fields.
         /// </summary>
         /// <param name="field">WordField object</param>
-        private void c_NYY(WordField field)
+        private void SaveField(WordField field)
         {
             // These field types are not written here. They are deferred on c_DPY, and no runs are
             // written for them.
@@ -472,7 +472,7 @@ namespace ComponentPro.Word
             // be a TextRange, or this line fails.
             TextRange textRange = (field.NextSibling.NextSibling as TextRange);
             c_PTY(textRange.CharacterFormat);
-            c_G0Y(textRange.Text, textRange.CharacterFormat.c_O3W);
+            SaveRunText(textRange.Text, textRange.CharacterFormat.c_O3W);
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
         }
@@ -544,7 +544,7 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("hyperlink", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_K0Y(field);
             c_VGR.WriteAttributeString("history", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-            c_M0Y(field.NextSibling as ParagraphItem);
+            SaveHyperlinkContent(field.NextSibling as ParagraphItem);
 
             c_VGR.WriteEndElement();
         }
@@ -554,12 +554,12 @@ namespace ComponentPro.Word
         /// carried through the walk to count nested fields, so the walk ends at the FieldEnd that
         /// closes the hyperlink.
         /// </summary>
-        private void c_M0Y(ParagraphItem item)
+        private void SaveHyperlinkContent(ParagraphItem item)
         {
-            c_M0Y(item, 0);
+            SaveHyperlinkContent(item, 0);
         }
 
-        private void c_M0Y(ParagraphItem item, int fieldCount)
+        private void SaveHyperlinkContent(ParagraphItem item, int fieldCount)
         {
             if (item == null)
                 return;
@@ -567,7 +567,7 @@ namespace ComponentPro.Word
             if (item is WordField)
             {
                 fieldCount++;
-                c_NYY(item as WordField);
+                SaveField(item as WordField);
             }
             else if (item is FieldMark)
             {
@@ -584,11 +584,11 @@ namespace ComponentPro.Word
                 TextRange textRange = item as TextRange;
                 c_VGR.WriteStartElement("w", "r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_PTY(textRange.CharacterFormat);
-                c_G0Y(textRange.Text, textRange.CharacterFormat.c_O3W);
+                SaveRunText(textRange.Text, textRange.CharacterFormat.c_O3W);
                 c_VGR.WriteEndElement();
             }
 
-            c_M0Y(item.NextSibling as ParagraphItem, fieldCount);
+            SaveHyperlinkContent(item.NextSibling as ParagraphItem, fieldCount);
         }
 
         private void c_K0Y(WordField field)
@@ -807,18 +807,18 @@ namespace ComponentPro.Word
                     rootName = "footnotes";
                     itemName = "footnote";
                 }
-                c_Y0Y(rootName, itemName);
+                SaveNoteSeparators(rootName, itemName);
                 // Captured note parts are written before the notes collected while writing, so
                 // their ids come first in the part.
                 if ((c_SKL.FootnoteNodes.Count > 0 || c_SKL.EndnoteNodes.Count > 0
                 || c_SKL.c_M1X.Count > 0 || c_SKL.c_L1X.Count > 0 ))
-                    c_Z0Y(isEndnote);
+                    CopyCapturedNotes(isEndnote);
 
                 foreach (int id in notes.Keys)
-                    c_A1Y(notes[id], isEndnote, id);
+                    SaveNote(notes[id], isEndnote, id);
             }
 
-            // Closes the root element opened by c_Y0Y. When notes is null no root is opened, so
+            // Closes the root element opened by SaveNoteSeparators. When notes is null no root is opened, so
             // this call runs with no open element.
             c_VGR.WriteEndElement();
             c_VGR.Flush();
@@ -833,7 +833,7 @@ namespace ComponentPro.Word
         /// Copies captured note parts into the output in list order. Entry n gets id c_BLY[n]
         /// (endnotes) or c_CLY[n] (footnotes). Entries past the end of the id list are skipped.
         /// </summary>
-        private void c_Z0Y(bool isEndnote)
+        private void CopyCapturedNotes(bool isEndnote)
         {
             int index, count;
 

@@ -40,7 +40,7 @@ namespace ComponentPro.IO.Cfb
 
                 while (nextSector >= 0 && _difatSectors.Count < numSectors)
                 {
-                    long offset = OleCompoundFile.c_R8V(nextSector, alignment);
+                    long offset = OleCompoundFile.GetSectorOffset(nextSector, alignment);
                     _difatSectors.Add(nextSector);
 
                     stream.Position = offset;
@@ -87,7 +87,7 @@ namespace ComponentPro.IO.Cfb
             for (int i = 0, c = _difatSectors.Count; i < c; i++)
             {
                 int nextId = _difatSectors[i];
-                long offset = header.c_R8V(nextId);
+                long offset = header.GetSectorOffset(nextId);
                 int j = 0;
                 int copyOffset = 0;
                 while (j < bufferCount)

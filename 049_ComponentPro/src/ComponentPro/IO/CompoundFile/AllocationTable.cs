@@ -271,7 +271,7 @@ namespace ComponentPro.IO.CompoundFile
             {
                 j = FillBuffer(j, buf);
                 int pos = ids[i];
-                long lpos = OleCompoundFile.c_R8V(pos, sectSzBits);
+                long lpos = OleCompoundFile.GetSectorOffset(pos, sectSzBits);
 
                 stream.Seek(lpos, SeekOrigin.Begin);
                 stream.Write(buf, 0, sectSize);
@@ -370,7 +370,7 @@ namespace ComponentPro.IO.CompoundFile
 
         internal long GetSectorOffset(int sector)
         {
-            return OleCompoundFile.c_R8V(sector, sectorShift, dataOffset);
+            return OleCompoundFile.GetSectorOffset(sector, sectorShift, dataOffset);
         }
 
         internal int GetChainLength(int startSector)

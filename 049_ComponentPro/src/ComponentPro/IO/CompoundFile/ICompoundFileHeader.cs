@@ -10,7 +10,7 @@ namespace ComponentPro.IO.CompoundFile
         ushort c_M8V { get; }
         int[] c_LBW { get; }
         int c_OBW { get; set; }
-        long c_R8V(int sector);
+        long GetSectorOffset(int sector);
     }
 
     internal partial class CompoundFileHeader : ICompoundFileHeader
@@ -20,7 +20,7 @@ namespace ComponentPro.IO.CompoundFile
         ushort ICompoundFileHeader.c_M8V { get { return SectorShift; } }
         int[] ICompoundFileHeader.c_LBW { get { return DifEntries; } }
         int ICompoundFileHeader.c_OBW { get { return FirstDifSector; } set { FirstDifSector = value; } }
-        long ICompoundFileHeader.c_R8V(int sector) { return GetSectorOffset(sector); }
+        long ICompoundFileHeader.GetSectorOffset(int sector) { return GetSectorOffset(sector); }
     }
 
     /// <summary>

@@ -111,12 +111,12 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Gets the file offset of a sector (sectors follow the 512-byte header).
     /// </summary>
-    public static long c_R8V(int sector, ushort sectorShift)
+    public static long GetSectorOffset(int sector, ushort sectorShift)
     {
-        return c_R8V(sector, sectorShift, CompoundFileHeader.HeaderSize);
+        return GetSectorOffset(sector, sectorShift, CompoundFileHeader.HeaderSize);
     }
 
-    public static long c_R8V(int sector, ushort sectorShift, int offset)
+    public static long GetSectorOffset(int sector, ushort sectorShift, int offset)
     {
         return ((long)sector << sectorShift) + offset;
     }
@@ -126,7 +126,7 @@ internal class OleCompoundFile : IDisposable
     /// </summary>
     public void ReadSector(byte[] buffer, int offset, int sector, CompoundFileHeader fileHeader)
     {
-        data.Position = c_R8V(sector, fileHeader.SectorShift);
+        data.Position = GetSectorOffset(sector, fileHeader.SectorShift);
         int read = 0;
         while (read < fileHeader.SectorSize)
         {
