@@ -13,7 +13,7 @@ internal partial class c_JXA
         /// Writes shd for a cell using the first source that has shading: the cell first, then its
         /// row, then its table. Only the cell level writes a pattern color.
         /// </summary>
-        private void c_EUY(TableCell cell, RowFormat tableFormat, ComponentPro.Word.RowFormat rowFormat)
+        private void SaveCellShading(TableCell cell, RowFormat tableFormat, ComponentPro.Word.RowFormat rowFormat)
         {
             CellFormat cellFormat = cell.CellFormat;
             if ((cellFormat.BackColor != System.Drawing.Color.Empty) || (cell.c_WUN != Color.Empty)
@@ -87,7 +87,7 @@ internal partial class c_JXA
         /// hMerge and vMerge are written independently, so a cell can carry both. A merge value
         /// other than Start or Continue produces the element with no val attribute.
         /// </summary>
-        private void c_CUY(CellFormat cellFormat)
+        private void SaveCellMerge(CellFormat cellFormat)
         {
             if (cellFormat.HorizontalMerge != CellMerge.None)
             {
@@ -126,7 +126,7 @@ internal partial class c_JXA
         /// When the cell index is larger than gridBefore, nothing is taken off, because the
         /// difference is clamped to 0.
         /// </summary>
-        private void c_BUY(ComponentPro.Word.TableCell cell)
+        private void SaveGridSpan(ComponentPro.Word.TableCell cell)
         {
             var skipped = c_OUY(cell.OwnerRow) - cell.GetCellIndex();
             skipped = skipped < 0 ? 0 : skipped;
@@ -232,7 +232,7 @@ internal partial class c_JXA
         /// in fiftieths of a percent, so 40% becomes 2000. Otherwise a nonzero width is written in
         /// twentieths of a point, so 72.4pt becomes 1448.
         /// </summary>
-        private void c_AUY(ComponentPro.Word.TableCell cell)
+        private void SaveCellWidth(ComponentPro.Word.TableCell cell)
         {
             // When c_SNY is set, the width is read from c_PVX instead of CellFormat, both for the
             // auto check and for the dxa value.
@@ -276,7 +276,7 @@ internal partial class c_JXA
             this.c_VGR.WriteEndElement();
         }
 
-        private void c_KTY(TableRow row)
+        private void SaveRowProperties(TableRow row)
         {
             // Rows in nested tables, or rows that have c_SCX set, get a table-level property
             // exception block built from their own RowFormat.
@@ -287,7 +287,7 @@ internal partial class c_JXA
                 this.c_VGR.WriteEndElement();
             }
             this.c_VGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            this.c_ZTY(row);
+            this.SaveCnfStyle(row);
             if (row.Height != 0.0)
             {
                 this.c_VGR.WriteStartElement("trHeight", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -419,7 +419,7 @@ internal partial class c_JXA
         /// It sets only the row flags (first row, last row and the horizontal bands), and each one
         /// is also gated by the matching option switch on the table.
         /// </summary>
-        private void c_ZTY(TableRow row)
+        private void SaveCnfStyle(TableRow row)
         {
             IStyle style = this.c_SKL.Styles.FindByName(row.c_APW.StyleName);
             if (style != null && ((c_A1A)style).c_EVY.Count > 0)
@@ -488,7 +488,7 @@ internal partial class c_JXA
         /// Writes the cell's cnfStyle, using the column and corner flags worked out from the cell
         /// and row indices. A single-cell row counts as a first column, never as a last column.
         /// </summary>
-        private void c_ZTY(TableCell cell)
+        private void SaveCnfStyle(TableCell cell)
         {
             IStyle style = this.c_SKL.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
             if (style != null && ((c_A1A)style).c_EVY.Count > 0)
@@ -593,7 +593,7 @@ internal partial class c_JXA
         /// is emitted it is written even if every flag is zero. The paragraph's owner must be a
         /// TableCell.
         /// </summary>
-        private void c_ZTY(Paragraph paragraph)
+        private void SaveCnfStyle(Paragraph paragraph)
         {
             var cell = paragraph.OwnerBody as TableCell;
             IStyle style = this.c_SKL.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);

@@ -28,7 +28,7 @@ namespace ComponentPro.Word
             c_NQY(paragraph.ParagraphFormat, paragraph);
             if (paragraph.OwnerBody is TableCell)
             {
-                c_ZTY(paragraph);
+                SaveCnfStyle(paragraph);
             }
             setParagraphBreakFormat(paragraph.ParagraphBreakFormat);
             if (!hasSection && paragraph.NextSibling == null && paragraph.OwnerBody != null)

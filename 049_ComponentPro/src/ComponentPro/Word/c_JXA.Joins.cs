@@ -41,7 +41,7 @@ namespace ComponentPro.Word
         // A table row's properties (tblPrEx and trPr).
         private void setRow(TableRow row)
         {
-            c_KTY(row);
+            SaveRowProperties(row);
         }
 
         // A border set (the width factor given is the markup's eighths of a point).

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
 {
 	internal partial class c_JXA
 	{
-		private void c_BAZ(ListLevel level, int levelIndex)
+		private void SaveListLevel(ListLevel level, int levelIndex)
 		{
 			string s = string.Empty;
 			string s2 = string.Empty;
@@ -47,8 +47,8 @@ namespace ComponentPro.Word
 			}
 			SaveLevelSuffix(level);
 			// The placeholder uses a 1-based level number, so level index 0 is written as "%1".
-			c_HAZ(level, levelIndex + 1);
-			// A positive value is a picture bullet id, assigned by c_TAZ. c_P9Y must therefore run
+			SaveLevelText(level, levelIndex + 1);
+			// A positive value is a picture bullet id, assigned by SavePictureBullet. SavePictureBullets must therefore run
 			// before the levels are written, or lvlPicBulletId is never emitted.
 			if (level.c_JAZ > 0)
 			{
@@ -95,7 +95,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 		}
 
-		private void c_HAZ(ListLevel level, int levelNumber)
+		private void SaveLevelText(ListLevel level, int levelNumber)
 		{
 			c_VGR.WriteStartElement("lvlText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -136,7 +136,7 @@ namespace ComponentPro.Word
 		/// Writes a numPicBullet for every list level that has a picture, across all list styles,
 		/// so that each of those levels receives an id before its lvl element is written.
 		/// </summary>
-		private void c_P9Y(ListStyleCollection listStyles)
+		private void SavePictureBullets(ListStyleCollection listStyles)
 		{
 			foreach (ListStyle current in listStyles)
 			{
@@ -147,14 +147,14 @@ namespace ComponentPro.Word
 					ListLevel listLevel = current.Levels[num];
 					if (listLevel.c_S2W != null)
 					{
-						c_TAZ(listLevel);
+						SavePictureBullet(listLevel);
 					}
 					num++;
 				}
 			}
 		}
 
-		private void c_TAZ(ListLevel level)
+		private void SavePictureBullet(ListLevel level)
 		{
 			Picture picture = level.c_S2W;
 			// Registers the picture under a new relationship id and sets c_RMY, which marks that
@@ -196,7 +196,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 		}
 
-		private void c_FPY()
+		private void SaveStyles()
 		{
 			var ms = new MemoryStream();
 			c_VGR = c_CMY(ms);
@@ -241,14 +241,14 @@ namespace ComponentPro.Word
 					string text2 = text;
 					dictionary[text] = dictionary[text2] + 1;
 				}
-				this.c_ZAZ(current, this.c_SKL);
+				this.SaveStyle(current, this.c_SKL);
 				// The renamed name is added here as well; a generated name skips any name already
 				// taken, such as an earlier style's own "Heading_0".
 				dictionary.Add(current.Name, 0);
 			}
 		}
 
-		private void c_ZAZ(Style style, WordDocument document)
+		private void SaveStyle(Style style, WordDocument document)
 		{
 			string name = style.Name;
 			string empty = string.Empty;
@@ -376,7 +376,7 @@ namespace ComponentPro.Word
 			}
             else if (style is c_A1A)
             {
-					c_HBZ(style as c_A1A);
+					SaveTableStyleProperties(style as c_A1A);
             }
 			else
 			{
@@ -418,7 +418,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void c_HBZ(c_A1A tableStyle)
+		private void SaveTableStyleProperties(c_A1A tableStyle)
 		{
 			// Each part is written only when its c_LVX flag is clear, which avoids empty property
 			// elements. The order is pPr, rPr, tblPr, trPr, tcPr, followed by the conditional
@@ -435,7 +435,7 @@ namespace ComponentPro.Word
 			}
 			if (!tableStyle.c_LCY.c_LVX)
 			{
-				c_JBZ(tableStyle.c_LCY);
+				SaveTableStyleTableProperties(tableStyle.c_LCY);
 			}
 			if (!tableStyle.c_OCY.c_LVX)
 			{
@@ -443,15 +443,15 @@ namespace ComponentPro.Word
 			}
 			if (!tableStyle.c_QCY.c_LVX)
 			{
-				c_MBZ(tableStyle.c_QCY);
+				SaveTableStyleCellProperties(tableStyle.c_QCY);
 			}
 			foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> current in tableStyle.c_EVY)
 			{
-				c_NBZ(current.Key, current.Value);
+				SaveTableStyleOverride(current.Key, current.Value);
 			}
 		}
 
-		private void c_NBZ(TableStyleOverrideType conditionType, ConditionalTableStyle conditionalStyle)
+		private void SaveTableStyleOverride(TableStyleOverrideType conditionType, ConditionalTableStyle conditionalStyle)
 		{
 			c_VGR.WriteStartElement("w", "tblStylePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTableStyleOverrideTypeName(conditionType));
@@ -467,7 +467,7 @@ namespace ComponentPro.Word
 			}
 			if (!conditionalStyle.c_LCY.c_LVX)
 			{
-				c_JBZ(conditionalStyle.c_LCY);
+				SaveTableStyleTableProperties(conditionalStyle.c_LCY);
 			}
 			if (!conditionalStyle.c_OCY.c_LVX)
 			{
@@ -475,7 +475,7 @@ namespace ComponentPro.Word
 			}
 			if (!conditionalStyle.c_QCY.c_LVX)
 			{
-				c_MBZ(conditionalStyle.c_QCY);
+				SaveTableStyleCellProperties(conditionalStyle.c_QCY);
 			}
 			c_VGR.WriteEndElement();
 		}
@@ -529,7 +529,7 @@ namespace ComponentPro.Word
 			return result;
 		}
 
-		private void c_MBZ(TableStyleCellFormat format)
+		private void SaveTableStyleCellProperties(TableStyleCellFormat format)
 		{
 			c_VGR.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (!format.c_N4X.c_LVX && format.c_VFX(1))
@@ -538,7 +538,7 @@ namespace ComponentPro.Word
 				c_DUY(format.c_N4X, 8);
 				c_VGR.WriteEndElement();
 			}
-			c_QBZ(format);
+			SaveTableStyleShading(format);
 			// noWrap is written when c_NDY is false, and cantSplit below is written when c_LDY is
 			// false. Both flags have inverted meaning.
 			if (!format.c_NDY)
@@ -603,7 +603,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 		}
 
-		private void c_JBZ(TableStyleTableFormat format)
+		private void SaveTableStyleTableProperties(TableStyleTableFormat format)
 		{
 			c_VGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// Band sizes are written only for formats owned by a table style.
@@ -657,7 +657,7 @@ namespace ComponentPro.Word
 				c_VGR.WriteEndElement();
 			}
 			// The shading precedes the cell margins in tblPr.
-			c_QBZ(format);
+			SaveTableStyleShading(format);
 			if (!format.c_GDY.c_LVX && format.c_VFX(3))
 			{
 				c_VGR.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -667,7 +667,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 		}
 
-		private void c_QBZ(TableStyleCellFormat format)
+		private void SaveTableStyleShading(TableStyleCellFormat format)
 		{
 			if (format.c_VFX(6) || format.c_VFX(7) || format.c_VFX(8))
 			{
@@ -698,7 +698,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void c_QBZ(TableStyleTableFormat format)
+		private void SaveTableStyleShading(TableStyleTableFormat format)
 		{
 			// This overload checks keys 10 to 12 for table formats, while the cell overload checks
 			// 6 to 8.

@@ -9,7 +9,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Writes the paragraph properties the format itself sets (c_VFX; inherited values are left to the style and
         /// defaults they come from) in the order the schema wants them: keep with next, keep lines, page break before,
-        /// widow control, the paragraph's (or the style's, c_ZAZ's numberingStyle) list numbering, tab stops, right-to-left, spacing (before, after and line,
+        /// widow control, the paragraph's (or the style's, SaveStyle's numberingStyle) list numbering, tab stops, right-to-left, spacing (before, after and line,
         /// in twips; a multiple line spacing in 240ths of a line), indentation (left, right, first line or hanging)
         /// and alignment.
         /// </summary>
@@ -107,7 +107,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        // The paragraph style whose properties c_ZAZ has c_NQY write (with its numbering), or null.
+        // The paragraph style whose properties SaveStyle has c_NQY write (with its numbering), or null.
         private ParagraphStyle numberingStyle;
 
         // A list paragraph's numbering (w:numPr): the numbering instance c_FBZ gives its list, its level.

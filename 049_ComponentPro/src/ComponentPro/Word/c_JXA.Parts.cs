@@ -172,7 +172,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// word/numbering.xml, when the document has list styles or list overrides: the picture bullets (c_P9Y,
+        /// word/numbering.xml, when the document has list styles or list overrides: the picture bullets (SavePictureBullets,
         /// which records their pictures in c_ROY for the numbering relationships), an abstract numbering for each
         /// list style, a numbering instance numId i+1 for abstract i, and the override instances c_FBZ gave ids to
         /// (c_QOY), each with its level overrides.
@@ -193,7 +193,7 @@ namespace ComponentPro.Word
             c_VGR.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
             if (document.ListStyles.Count > 0)
             {
-                c_P9Y(document.ListStyles);
+                SavePictureBullets(document.ListStyles);
                 int abstractId = 0;
                 foreach (ListStyle listStyle in document.ListStyles)
                 {
@@ -201,7 +201,7 @@ namespace ComponentPro.Word
                     c_VGR.WriteAttributeString("abstractNumId", WordprocessingNamespace, abstractId.ToString(CultureInfo.InvariantCulture));
                     for (int i = 0; i < listStyle.Levels.Count; i++)
                     {
-                        c_BAZ(listStyle.Levels[i], i);
+                        SaveListLevel(listStyle.Levels[i], i);
                     }
                     c_VGR.WriteEndElement();
                     abstractId++;
@@ -244,7 +244,7 @@ namespace ComponentPro.Word
                     }
                     if (format.c_KAY)
                     {
-                        c_BAZ(format.c_LAY, i);
+                        SaveListLevel(format.c_LAY, i);
                     }
                     c_VGR.WriteEndElement();
                 }

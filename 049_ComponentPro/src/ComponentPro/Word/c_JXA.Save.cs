@@ -497,7 +497,7 @@ namespace ComponentPro.Word
 		{
 			c_SKL = document;
 			SaveMainDocument();
-			c_FPY();
+			SaveStyles();
 			SaveSettings();
 			SaveSettingsRelations();
 			c_JPY();

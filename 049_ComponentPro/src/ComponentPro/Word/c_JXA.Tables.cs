@@ -1,5 +1,5 @@
 // Written from their callers (the table writer of the Word 2010 writer c_JXA, its readable part save(Table),
-// saveTableRow and setCellFormat, and its obfuscated row writer c_KTY): the table properties, grid, borders,
+// saveTableRow and setCellFormat, and its obfuscated row writer SaveRowProperties): the table properties, grid, borders,
 // margins, a cell's conditional format, width, span, merge and shading, and the revision marks, which no part of
 // c_JXA holds. Their order and choices follow 048's twin writer c_VXA (tblPr from the first row's format or, where
 // c_LUX.c_CWX selects it, the table's; the kept tblPr elements; tblW).
@@ -208,14 +208,14 @@ namespace ComponentPro.Word
         /// <summary>
         /// The first of a cell's properties, which its place in its table and row gives: the table style's conditional
         /// format that applies (cnfStyle), the width, the grid span and the merges. (Its shading, the cell's, else its
-        /// row's, else its table's, c_EUY, follows the borders.)
+        /// row's, else its table's, SaveCellShading, follows the borders.)
         /// </summary>
         private void setConditionalFormat(TableCell cell, RowFormat tableFormat, RowFormat rowFormat)
         {
-            c_ZTY(cell);
-            c_AUY(cell);
-            c_BUY(cell);
-            c_CUY(cell.CellFormat);
+            SaveCnfStyle(cell);
+            SaveCellWidth(cell);
+            SaveGridSpan(cell);
+            SaveCellMerge(cell.CellFormat);
         }
 
         /// <summary>

@@ -964,7 +964,7 @@ namespace ComponentPro.Word
             setBorders(format.Borders, 8);
             c_VGR.WriteEndElement();
 
-            c_EUY(c, tableFormat, rowFormat);
+            SaveCellShading(c, tableFormat, rowFormat);
             //write nowrap attribute
             if (!format.TextWrap)
             {
