@@ -128,7 +128,7 @@ internal partial class c_JXA
         /// </summary>
         private void SaveGridSpan(ComponentPro.Word.TableCell cell)
         {
-            var skipped = c_OUY(cell.OwnerRow) - cell.GetCellIndex();
+            var skipped = CountGridBefore(cell.OwnerRow) - cell.GetCellIndex();
             skipped = skipped < 0 ? 0 : skipped;
             if (cell.GridSpan > 1)
             {
@@ -337,7 +337,7 @@ internal partial class c_JXA
                     this.c_VGR.WriteEndElement();
                 }
             }
-            var gridBefore =c_OUY(row);
+            var gridBefore =CountGridBefore(row);
             if (gridBefore > 0)
             {
                 this.c_VGR.WriteStartElement("gridBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -589,7 +589,7 @@ internal partial class c_JXA
 
         /// <summary>
         /// Writes a paragraph-level cnfStyle inside a table cell, limited to row flags. It is
-        /// emitted only when c_SVY finds a column-based or corner format that applies, and when it
+        /// emitted only when HasColumnConditionalFormat finds a column-based or corner format that applies, and when it
         /// is emitted it is written even if every flag is zero. The paragraph's owner must be a
         /// TableCell.
         /// </summary>
@@ -602,7 +602,7 @@ internal partial class c_JXA
                 var cellIndex = cell.GetCellIndex();
                 var rowIndex = cell.OwnerRow.GetRowIndex();
                 var table = cell.OwnerRow.c_APW;
-                if (c_SVY(style, rowIndex, table))
+                if (HasColumnConditionalFormat(style, rowIndex, table))
                 {
                     string fRow = "0"; //None = 0
                     string lRow = "0"; //None = 0
@@ -659,7 +659,7 @@ internal partial class c_JXA
         /// format and the table's matching option is on. The corner checks also depend on whether
         /// the row is the first row or the last row.
         /// </summary>
-        private bool c_SVY(IStyle style, int rowIndex, ComponentPro.Word.Table table)
+        private bool HasColumnConditionalFormat(IStyle style, int rowIndex, ComponentPro.Word.Table table)
         {
             if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.E) && table.c_SXX) return true;
             if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.F) && table.c_TXX) return true;
@@ -680,7 +680,7 @@ internal partial class c_JXA
         /// example, with grid positions 0, 1440, 2880 and a 72pt indent (1440), the loop stops at
         /// i=1 with result 0. With a 144pt indent (2880), it stops at i=2 with result 1.
         /// </summary>
-        private int c_OUY(TableRow row)
+        private int CountGridBefore(TableRow row)
         {
             var target = 0f;
             var result = 0;

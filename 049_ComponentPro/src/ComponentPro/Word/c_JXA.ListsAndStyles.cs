@@ -439,7 +439,7 @@ namespace ComponentPro.Word
 			}
 			if (!tableStyle.c_OCY.c_LVX)
 			{
-				c_KBZ(tableStyle.c_OCY);
+				SaveTableStyleRowProperties(tableStyle.c_OCY);
 			}
 			if (!tableStyle.c_QCY.c_LVX)
 			{
@@ -471,7 +471,7 @@ namespace ComponentPro.Word
 			}
 			if (!conditionalStyle.c_OCY.c_LVX)
 			{
-				c_KBZ(conditionalStyle.c_OCY);
+				SaveTableStyleRowProperties(conditionalStyle.c_OCY);
 			}
 			if (!conditionalStyle.c_QCY.c_LVX)
 			{
@@ -556,7 +556,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteEndElement();
 		}
 
-		private void c_KBZ(TableStyleRowFormat format)
+		private void SaveTableStyleRowProperties(TableStyleRowFormat format)
 		{
 			c_VGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (format.c_KDY)
