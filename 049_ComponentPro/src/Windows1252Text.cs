@@ -1,4 +1,4 @@
-// Written from its callers (FormFieldData, WordDocument): ANSI text (Windows1252Text) and the document's XML schema (c_JDB).
+// Written from its callers (FormFieldData, WordDocument): ANSI text (Windows1252Text) and the document's XML schema (WordDocumentSchema).
 using System;
 using System.Text;
 using System.Xml.Schema;
@@ -14,7 +14,7 @@ internal static class Windows1252Text
 }
 
 /// <summary>The schema WordDocument's IXmlSerializable gives: none, as IXmlSerializable asks.</summary>
-internal static class c_JDB
+internal static class WordDocumentSchema
 {
     internal static XmlSchema c_HC2()
     {

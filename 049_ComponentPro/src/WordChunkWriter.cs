@@ -936,7 +936,7 @@ internal class WordChunkWriter
         if (ActiveField is ComponentPro.Word.MergeField)
         {
             fieldProperties = reader.c_EEX(ActiveField.FieldType);
-            c_E0A.ReadFormFieldData((ActiveField as ComponentPro.Word.FormField), fieldProperties);
+            FormFieldDataConverter.ReadFormFieldData((ActiveField as ComponentPro.Word.FormField), fieldProperties);
             return;
         }
 
@@ -944,7 +944,7 @@ internal class WordChunkWriter
         if (ActiveField is FormField && reader.c_G4A.c_ZJV == true)
         {
             fieldProperties = reader.c_EEX(ActiveField.FieldType);
-            c_E0A.ReadFormFieldData((ActiveField as ComponentPro.Word.FormField), fieldProperties);
+            FormFieldDataConverter.ReadFormFieldData((ActiveField as ComponentPro.Word.FormField), fieldProperties);
             return;
         }
 
@@ -1101,7 +1101,7 @@ internal class WordChunkWriter
         {
             if (formFieldProperties != null)
             {
-                c_E0A.ReadFormFieldData((currentField as ComponentPro.Word.FormField), formFieldProperties);
+                FormFieldDataConverter.ReadFormFieldData((currentField as ComponentPro.Word.FormField), formFieldProperties);
                 if ((currentField as ComponentPro.Word.FormField).Name == null)
                 {
                     return;

@@ -80,7 +80,7 @@ namespace ComponentPro.Word
     }
 
     /// <summary>The variant type of a property (VARTYPE).</summary>
-    internal enum c_ZTA : ushort
+    internal enum VARTYPE : ushort
     {
         A = 0
     }
@@ -107,7 +107,7 @@ namespace ComponentPro.Word
         [MarshalAs(UnmanagedType.LPWStr)]
         public string c_D0V;
         public uint c_E0V;
-        public c_ZTA VarType;
+        public VARTYPE VarType;
     }
 
     /// <summary>Enumerates the properties of a property storage (IEnumSTATPROPSTG).</summary>

@@ -681,25 +681,25 @@ internal partial class WordPdfRenderer : RendererBase
 		{
 			switch (borderItem.BorderPosition)
 			{
-				case Border.c_a.Left:
+				case Border.Side.Left:
 					existLeftBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
 					// Half the line width is used because a stroke is centred on its path; an edge
 					// must move in by this much to meet the next edge.
 					leftOffset = borderItem.GetLineWidth() / 2f;
 					break;
-				case Border.c_a.Top:
+				case Border.Side.Top:
 					existTopBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
 					topOffset = borderItem.GetLineWidth() / 2f;
 					break;
-				case Border.c_a.Right:
+				case Border.Side.Right:
 					existRightBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
 					rightOffset = borderItem.GetLineWidth() / 2f;
 					break;
-				case Border.c_a.Bottom:
+				case Border.Side.Bottom:
 					existBottomBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
 					bottomOffset = borderItem.GetLineWidth() / 2f;
 					break;
-				case Border.c_a.Horizontal:
+				case Border.Side.Horizontal:
 					existHorizontalBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
 					horizontalOffset = borderItem.GetLineWidth() / 2f;
 					break;
@@ -710,19 +710,19 @@ internal partial class WordPdfRenderer : RendererBase
 		{
 			switch (boderItem.BorderPosition)
 			{
-				case Border.c_a.Left:
+				case Border.Side.Left:
 					this.DrawLeftBorderEdge(listBorder, widgetBoundsRec, border, boderItem, preBorders, existTopBorder, existBottomBorder, existLeftBorder, existHorizontalBorder, leftOffset, topOffset, horizontalOffset, bottomOffset);
 					break;
-				case Border.c_a.Top:
+				case Border.Side.Top:
 					this.DrawTopBorder(listBorder, widgetBoundsRec, border, boderItem, existTopBorder, topOffset, leftOffset, rightOffset);
 					break;
-				case Border.c_a.Right:
+				case Border.Side.Right:
 					this.DrawRightBorder(listBorder, widgetBoundsRec, border, boderItem, preBorders, existTopBorder, existHorizontalBorder, existRightBorder, existBottomBorder, rightOffset, topOffset, horizontalOffset, bottomOffset);
 					break;
-				case Border.c_a.Bottom:
+				case Border.Side.Bottom:
 					this.DrawBorderJoin(listBorder, widgetBoundsRec, border, boderItem, existBottomBorder, leftOffset, bottomOffset, rightOffset);
 					break;
-				case Border.c_a.Horizontal:
+				case Border.Side.Horizontal:
 					this.DrawHorizontalBorderSegment(listBorder, widgetBoundsRec, border, boderItem, existLeftBorder, existRightBorder, existHorizontalBorder, horizontalOffset, leftOffset, rightOffset);
 					break;
 			}

@@ -2785,7 +2785,7 @@ namespace ComponentPro.Word
 
         private XmlSchema GetXmlSchema()
         {
-            return c_JDB.c_HC2();
+            return WordDocumentSchema.c_HC2();
         }
         #endregion
         #region OMPIURI

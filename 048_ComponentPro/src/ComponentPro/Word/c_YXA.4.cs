@@ -355,7 +355,7 @@ namespace ComponentPro.Word
 				{
 					// Regular fields apply the text format through ApplyTextFormat to the default text.
 					// Number and date defaults are used unchanged.
-					textField.TextRange.Text = c_E0A.ApplyTextFormat(textField.TextFormat, textField.DefaultText);
+					textField.TextRange.Text = FormFieldDataConverter.ApplyTextFormat(textField.TextFormat, textField.DefaultText);
 					return;
 				}
 				textField.TextRange.Text = textField.DefaultText;
@@ -367,7 +367,7 @@ namespace ComponentPro.Word
 				{
 					// An existing regular result is reformatted as well, so the saved text always
 					// matches TextFormat.
-					textField.TextRange.Text = c_E0A.ApplyTextFormat(textField.TextFormat, textField.TextRange.Text);
+					textField.TextRange.Text = FormFieldDataConverter.ApplyTextFormat(textField.TextFormat, textField.TextRange.Text);
 					return;
 				}
 				return;

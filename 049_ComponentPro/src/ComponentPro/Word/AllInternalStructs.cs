@@ -15,7 +15,7 @@ namespace ComponentPro.Word
         [MarshalAs(UnmanagedType.LPWStr)]
         public string Name;
         public uint PropertyId;
-        public c_ZTA VarType;
+        public VARTYPE VarType;
     }
 
     /// <summary>

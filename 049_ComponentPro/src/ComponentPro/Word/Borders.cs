@@ -17,7 +17,7 @@ namespace ComponentPro.Word
         internal const int ExplicitKey = 6;
 
         /// <summary>The side of its collection a border stands on (the collection's keys).</summary>
-        internal enum c_a
+        internal enum Side
         {
             None = 0,
             Left = 1,
@@ -33,14 +33,14 @@ namespace ComponentPro.Word
         /// <summary>Set while a reader fills the border.</summary>
         internal bool IsReading;
 
-        private readonly c_a position;
+        private readonly Side position;
 
         internal Border(FormatBase parent, int key) : base(parent, key)
         {
-            position = parent is BorderCollection ? (c_a)key : c_a.None;
+            position = parent is BorderCollection ? (Side)key : Side.None;
         }
 
-        internal c_a BorderPosition
+        internal Side BorderPosition
         {
             get { return position; }
         }

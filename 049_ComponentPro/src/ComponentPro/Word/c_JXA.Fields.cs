@@ -38,12 +38,12 @@ namespace ComponentPro.Word
             {
                 if (field.DefaultText.Length > 0)
                 {
-                    text = field.Type == TextFormFieldType.Regular ? c_E0A.ApplyTextFormat(field.TextFormat, field.DefaultText) : field.DefaultText;
+                    text = field.Type == TextFormFieldType.Regular ? FormFieldDataConverter.ApplyTextFormat(field.TextFormat, field.DefaultText) : field.DefaultText;
                 }
             }
             else if (field.Type == TextFormFieldType.Regular)
             {
-                text = c_E0A.ApplyTextFormat(field.TextFormat, text);
+                text = FormFieldDataConverter.ApplyTextFormat(field.TextFormat, text);
             }
             result.Text = text;
             c_VGR.WriteStartElement("r", WordprocessingNamespace);

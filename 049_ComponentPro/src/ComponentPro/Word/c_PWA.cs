@@ -873,7 +873,7 @@ namespace ComponentPro.Word
             //记录FORMFIELD存在于field栈里
             fieldStack.Push(formField);
             c_V4A fieldData = new c_V4A(formField.FieldType);
-            c_E0A.WriteFormFieldData(fieldData, formField);
+            FormFieldDataConverter.WriteFormFieldData(fieldData, formField);
             string fieldCode = FieldCodes.GetCodeWord(formField.FieldType);
             c_YZA.c_TWW(formField.CharacterFormat, Writer.c_G4A);
             string switches = formField.ConvertSwitchesToString();

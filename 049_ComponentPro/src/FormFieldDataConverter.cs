@@ -3,7 +3,7 @@
 using System.Globalization;
 using ComponentPro.Word;
 
-internal static class c_E0A
+internal static class FormFieldDataConverter
 {
     /// <summary>Reads the data into the field: name, help and status texts, macros, and what its kind holds (a text
     /// field's kind, default text and length, a check box's states and size, a drop-down's items and choice).</summary>
