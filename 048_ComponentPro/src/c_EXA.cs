@@ -75,7 +75,7 @@ internal partial class c_EXA
         bool bIsNextNodeRead = false;
         do
         {
-            // c_H1X reads the whole note subtree through c_ZVX, which leaves the reader already on
+            // c_H1X reads the whole note subtree through ReadElementStream, which leaves the reader already on
             // the next node; reading again would skip a sibling.
             if (!bIsNextNodeRead)
             {
@@ -135,7 +135,7 @@ internal partial class c_EXA
 
     private void c_H1X(XmlReader reader, bool isFootnote)
     {
-        Stream note = c_ZVX(reader);
+        Stream note = ReadElementStream(reader);
 
         XmlReader xtr = c_FXA.c_OTX(note);
         // An empty note element holds no separator content, so nothing is stored for it.
@@ -257,7 +257,7 @@ internal partial class c_EXA
 
     private ParagraphItem c_NZX(XmlReader reader)
     {
-        System.IO.Stream objStream = c_ZVX(reader);
+        System.IO.Stream objStream = ReadElementStream(reader);
         // Both scans rewind the stream, so the order of the two checks does not matter; an OLE
         // object wins when both elements are present.
         bool isVmlObj = c_W1X(objStream, "control");
@@ -269,9 +269,9 @@ internal partial class c_EXA
         }
         else if (isVmlObj)
         {
-            // Rewinds again because c_Z1X expects to read from the start.
+            // Rewinds again because ReadKeptShape expects to read from the start.
             objStream.Position = 0;
-            return c_Z1X(objStream);
+            return ReadKeptShape(objStream);
         }
 
         return null;
@@ -526,11 +526,11 @@ internal partial class c_EXA
         if (reader.LocalName != "pict")
             throw new XmlException("picture shape element");
 
-        MemoryStream objMemory = c_ZVX(reader);
+        MemoryStream objMemory = ReadElementStream(reader);
         objMemory.Position = 0;
         // The kind of shape decides the result: A gives a text box, C a picture, D a watermark
         // that adds no item, and anything else a VML control.
-        c_GXA shapeElementType = c_E3X(objMemory);
+        c_GXA shapeElementType = GetPictShapeKind(objMemory);
         
         objMemory.Position = 0;
         XmlReader xtr = c_FXA.c_OTX(objMemory);
@@ -549,7 +549,7 @@ internal partial class c_EXA
                 break;
             default:
                 objMemory.Position = 0;
-                return c_Z1X(objMemory);
+                return ReadKeptShape(objMemory);
         }
         return null;
     }

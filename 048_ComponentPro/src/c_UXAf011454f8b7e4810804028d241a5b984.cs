@@ -1169,7 +1169,7 @@ internal partial class c_EXA
                         break;
                     }
 
-                    c_J0Z(reader, new c_EXA.c_WXA(c_O1Z), format);
+                    c_J0Z(reader, new c_EXA.c_WXA(ReadTab), format);
                     break;
                 }
 
@@ -1243,7 +1243,7 @@ internal partial class c_EXA
 
             case "pBdr":
                 {
-                    // The border set of the paragraph's or the style's format, as c_RUX reads it.
+                    // The border set of the paragraph's or the style's format, as ReadParagraphProperties reads it.
                     ReadBorderCollection(reader, format.Borders);
                     break;
                 }

@@ -74,7 +74,7 @@ internal partial class c_EXA {
 		// The background element is read from its own stream; the color attribute from the
 		// WordprocessingML namespace is applied first and then may be replaced by the fillcolor of
 		// a nested background element.
-		System.IO.Stream stream = c_ZVX (reader);
+		System.IO.Stream stream = ReadElementStream (reader);
 		System.Xml.XmlReader backgroundReader = c_FXA.c_OTX (stream);
 		System.Drawing.Color color = c_CWX (backgroundReader.GetAttribute ("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
 		c_U7Q.Background.Color = color;
@@ -703,7 +703,7 @@ internal partial class c_EXA {
 					level.StartAt = int.Parse (reader.GetAttribute ("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
 					break;
 				case "pPr" :
-					c_RUX (reader, level.ParagraphFormat);
+					ReadParagraphProperties (reader, level.ParagraphFormat);
 					break;
 				case "rPr" :
 					ReadRunProperties(reader, level.CharacterFormat);

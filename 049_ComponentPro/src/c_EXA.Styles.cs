@@ -312,7 +312,7 @@ internal partial class c_EXA
             string styleType = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main").ToLower();
             if (styleType == "numbering")
             {
-                c_ZVX(reader);
+                ReadElementStream(reader);
                 return true;
             }
             // The type is one of character, paragraph or table; for any other value CreateStyle
@@ -370,7 +370,7 @@ internal partial class c_EXA
                             break;
                         case "pPr":
                             ParagraphFormat paragraphFormat = this.GetParagraphFormat(style);
-                            this.c_RUX(reader, paragraphFormat);
+                            this.ReadParagraphProperties(reader, paragraphFormat);
                             break;
                         case "tblPr":
                             ReadTableProperties(reader, (style as c_A1A).c_LCY);
@@ -509,7 +509,7 @@ internal partial class c_EXA
 
         private void ReadLatentStyles(XmlReader reader)
         {
-            c_U7Q.c_UCY = c_ZVX(reader);
+            c_U7Q.c_UCY = ReadElementStream(reader);
         }
         /// <summary>
         /// Reads default run and paragraph formats into new objects on the document. Each replaces
@@ -552,7 +552,7 @@ internal partial class c_EXA
                                 reader.Read();
                                 this.c_AUX(reader);
                                 c_U7Q.c_Y4W = new ParagraphFormat(c_U7Q);
-                                this.c_RUX(reader, c_U7Q.c_Y4W);
+                                this.ReadParagraphProperties(reader, c_U7Q.c_Y4W);
 
                                 reader.Read();
                             }
@@ -641,7 +641,7 @@ internal partial class c_EXA
                             ReadRunProperties(reader, conditionalStyle.CharacterFormat);
                             break;
                         case "pPr":
-                            c_RUX(reader, conditionalStyle.c_VCY);
+                            ReadParagraphProperties(reader, conditionalStyle.c_VCY);
                             break;
                         case "tblPr":
                             ReadTableProperties(reader, conditionalStyle.c_LCY);
@@ -1133,12 +1133,12 @@ internal partial class c_EXA
                             format.c_P3W = true;
                             break;
                         default:
-                            // Unrecognised elements are handed to c_ZVX and added to c_YVX, and
+                            // Unrecognised elements are handed to ReadElementStream and added to c_YVX, and
                             // that call leaves the reader past them, which is why no extra Read
                             // follows.
                             if (reader.LocalName != string.Empty && reader.LocalName != "rPr")
                             {
-                                format.c_YVX.Add(this.c_ZVX(reader));
+                                format.c_YVX.Add(this.ReadElementStream(reader));
                                 readed = true;
                             }
 

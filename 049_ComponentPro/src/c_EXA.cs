@@ -365,7 +365,7 @@ internal partial class c_EXA
 
         if (folder.c_JTX.ContainsKey("settings.xml"))
         {
-            c_STX(folder.c_JTX["settings.xml"].c_ZCG);
+            ReadSettings(folder.c_JTX["settings.xml"].c_ZCG);
         }
     }
 
@@ -586,10 +586,10 @@ internal partial class c_EXA
                         c_NUX(reader);
                         break;
                     case "commentRangeStart":
-                        c_OUX(reader, null);
+                        ReadCommentStart(reader, null);
                         break;
                     case "commentRangeEnd":
-                        c_PUX(reader, null);
+                        ReadCommentEnd(reader, null);
                         break;
                 }
 
@@ -686,7 +686,7 @@ internal partial class c_EXA
                 switch (reader.LocalName)
                 {
                     case "pPr":
-                        c_RUX(reader, paragraph.ParagraphFormat);
+                        ReadParagraphProperties(reader, paragraph.ParagraphFormat);
 
                         // The Normal style is applied only when pPr named no style and the
                         // document defines Normal.
@@ -711,10 +711,10 @@ internal partial class c_EXA
                         c_LUX(reader, paragraph);
                         break;
                     case "commentRangeStart":
-                        c_OUX(reader, paragraph);
+                        ReadCommentStart(reader, paragraph);
                         break;
                     case "commentRangeEnd":
-                        c_PUX(reader, paragraph);
+                        ReadCommentEnd(reader, paragraph);
                         break;
                     // c_BSX marks runs read inside del or ins as tracked changes; it is reset to
                     // c_HXA.A after the nested read, so nested del/ins inside each other end as A
@@ -823,7 +823,7 @@ internal partial class c_EXA
     /// until the matching end are added to its CommentedItems through c_AVX. The id must be an
     /// integer.
     /// </summary>
-    private void c_OUX(System.Xml.XmlReader reader, Paragraph paragraph)
+    private void ReadCommentStart(System.Xml.XmlReader reader, Paragraph paragraph)
     {
         string id = reader.GetAttribute("id",
         "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -846,7 +846,7 @@ internal partial class c_EXA
         }
     }
 
-    private void c_PUX(System.Xml.XmlReader reader, Paragraph paragraph)
+    private void ReadCommentEnd(System.Xml.XmlReader reader, Paragraph paragraph)
     {
         int id = int.Parse(reader.GetAttribute("id",
         "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
@@ -1152,13 +1152,13 @@ internal partial class c_EXA
                         break;
                     case "gridSpan":
                         // gridSpan must be an integer that fits in a short. The element is also
-                        // stored raw through c_ZVX, which consumes it, so handled stops the extra
+                        // stored raw through ReadElementStream, which consumes it, so handled stops the extra
                         // Read.
                         short span = short.Parse(
                         reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
                         cell.GridSpan = span;
                         reader.MoveToContent();
-                        format.c_YVX.Add(c_ZVX(reader));
+                        format.c_YVX.Add(ReadElementStream(reader));
                         handled = true;
                         break;
                     case "tcPrChange":
@@ -1172,10 +1172,10 @@ internal partial class c_EXA
                         break;
                     case "cnfStyle":
                         break;
-                    // Unknown elements are kept raw in c_YVX; c_ZVX consumes them, so no extra
+                    // Unknown elements are kept raw in c_YVX; ReadElementStream consumes them, so no extra
                     // Read follows.
                     default:
-                        format.c_YVX.Add(c_ZVX(reader));
+                        format.c_YVX.Add(ReadElementStream(reader));
                         handled = true;
                         break;
                 }

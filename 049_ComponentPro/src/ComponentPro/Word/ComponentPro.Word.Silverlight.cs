@@ -147,7 +147,7 @@ namespace ComponentPro.Word
             RowFormat format = row.RowFormat;
             while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != "trPr")
             {
-                // mc records that a handler has already advanced the reader. c_ZVX consumes the
+                // mc records that a handler has already advanced the reader. ReadElementStream consumes the
                 // unknown element itself, so calling Read again would skip a sibling.
                 mc = false;
                 if (reader.NodeType == XmlNodeType.Element)
@@ -182,11 +182,11 @@ namespace ComponentPro.Word
                             // among the unknown properties.
                             break;
                         default:
-                            // Unrecognised row properties are kept through c_ZVX in c_YVX rather
+                            // Unrecognised row properties are kept through ReadElementStream in c_YVX rather
                             // than being discarded.
                             if (reader.LocalName != string.Empty)
                             {
-                                format.c_YVX.Add(c_ZVX(reader));
+                                format.c_YVX.Add(ReadElementStream(reader));
                                 mc = true;
                             }
                             break;
@@ -380,12 +380,12 @@ namespace ComponentPro.Word
                             {
                                 if (c_GRX)
                                 {
-                                    table.c_NXX.c_OXX.Add(c_ZVX(reader));
+                                    table.c_NXX.c_OXX.Add(ReadElementStream(reader));
                                     mc = true;
                                 }
                                 else
                                 {
-                                    table.c_BVX.c_OXX.Add(c_ZVX(reader));
+                                    table.c_BVX.c_OXX.Add(ReadElementStream(reader));
                                     mc = true;
                                 }
                             }

@@ -660,10 +660,10 @@ namespace ComponentPro.Word
             Paragraph paragraph = node as Paragraph;
             // When the fldChar holds ffData, it starts a form field and is parsed as one. The
             // begin, separate and end states are then not updated for this element.
-            System.IO.Stream stream = c_ZVX(reader);
+            System.IO.Stream stream = ReadElementStream(reader);
             if (HasFormFieldData(stream))
             {
-                // c_ZVX's stream is scanned once by HasFormFieldData and then read again here. The
+                // ReadElementStream's stream is scanned once by HasFormFieldData and then read again here. The
                 // second reader depends on the stream being positioned where c_OTX can read it
                 // from.
                 System.Xml.XmlReader dataReader = c_FXA.c_OTX(stream);
@@ -873,7 +873,7 @@ namespace ComponentPro.Word
                         case "ffData":
                             if (!reader.IsEmptyElement)
                             {
-                                System.IO.Stream dataStream = c_ZVX(reader);
+                                System.IO.Stream dataStream = ReadElementStream(reader);
                                 FormField formField = c_EEX(dataStream);
                                 c_MSX.Push(formField);
                                 // The stream is rewound because c_EEX has already read it to pick

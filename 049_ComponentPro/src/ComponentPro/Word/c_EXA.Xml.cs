@@ -45,7 +45,7 @@ namespace ComponentPro.Word
         /// format, spacing, indentation, alignment, shading, borders, the toggles). The reader is left on the closing
         /// tag, as ReadRunProperties leaves it on its own.
         /// </summary>
-        private void c_RUX(XmlReader reader, ParagraphFormat format)
+        private void ReadParagraphProperties(XmlReader reader, ParagraphFormat format)
         {
             if (reader.LocalName != "pPr")
                 throw new XmlException("Paragraph properties");
@@ -106,7 +106,7 @@ namespace ComponentPro.Word
         }
 
         // The element the reader is on, whole, as XML in a stream; the reader is left after it.
-        private MemoryStream c_ZVX(XmlReader reader)
+        private MemoryStream ReadElementStream(XmlReader reader)
         {
             MemoryStream stream = new MemoryStream();
             XmlWriterSettings settings = new XmlWriterSettings();
@@ -174,7 +174,7 @@ namespace ComponentPro.Word
         /// One w:tab of a paragraph's w:tabs (c_J0Z hands each): its alignment (val), position in twips (pos) and
         /// leader, added to the paragraph's tabs; a cleared tab adds none.
         /// </summary>
-        private void c_O1Z(XmlReader reader, FormatBase formatBase)
+        private void ReadTab(XmlReader reader, FormatBase formatBase)
         {
             ParagraphFormat format = formatBase as ParagraphFormat;
             if (format == null || reader.LocalName != "tab")

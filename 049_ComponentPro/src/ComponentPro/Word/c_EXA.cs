@@ -125,7 +125,7 @@ namespace ComponentPro.Word
         {
             // The copied element is stored as a stream and must stay unread by others, because the
             // stream itself is what gets stored.
-            MemoryStream content = c_ZVX(reader);
+            MemoryStream content = ReadElementStream(reader);
             XmlReader noteReader = c_FXA.c_OTX(content);
             // An empty separator element adds nothing, so it is not stored.
             if (noteReader.IsEmptyElement)
@@ -254,11 +254,11 @@ namespace ComponentPro.Word
 
             // The whole picture element is copied to a stream so it can be scanned more than once:
             // first to find the shape kind, then to read it.
-            MemoryStream content = c_ZVX(reader);
+            MemoryStream content = ReadElementStream(reader);
 
             // Each scan needs the stream rewound to the start.
             content.Position = 0;
-            c_GXA shapeKind = c_E3X(content);
+            c_GXA shapeKind = GetPictShapeKind(content);
 
             content.Position = 0;
 
@@ -280,7 +280,7 @@ namespace ComponentPro.Word
                 // Any other kind is read again from the start by the general shape reader.
                 default:
                     content.Position = 0;
-                    return c_Z1X(content);
+                    return ReadKeptShape(content);
             }
         }
 

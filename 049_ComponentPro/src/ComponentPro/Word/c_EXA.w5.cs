@@ -36,7 +36,7 @@ namespace ComponentPro.Word
             switch (reader.LocalName)
             {
                 case "pPr":
-                    c_RUX(reader, paragraph.ParagraphFormat);
+                    ReadParagraphProperties(reader, paragraph.ParagraphFormat);
                     if (string.IsNullOrEmpty(paragraph.StyleName) && c_U7Q.Styles.FindByName("Normal") != null)
                         paragraph.ApplyStyle("Normal");
                     break;
@@ -51,10 +51,10 @@ namespace ComponentPro.Word
                     c_LUX(reader, paragraph);
                     break;
                 case "commentRangeStart":
-                    c_OUX(reader, paragraph);
+                    ReadCommentStart(reader, paragraph);
                     break;
                 case "commentRangeEnd":
-                    c_PUX(reader, paragraph);
+                    ReadCommentEnd(reader, paragraph);
                     break;
                 case "hyperlink":
                     c_TUX(reader, paragraph);
@@ -70,7 +70,7 @@ namespace ComponentPro.Word
         /// (kept as its XML, B), a text box (A), a watermark (D), a picture (C), anything else kept as its XML (B).
         /// The stream is left where the element ends.
         /// </summary>
-        private c_GXA c_E3X(Stream stream)
+        private c_GXA GetPictShapeKind(Stream stream)
         {
             XmlReader reader = c_FXA.c_OTX(stream);
             reader.MoveToContent();
@@ -90,7 +90,7 @@ namespace ComponentPro.Word
         /// A shape or control the reader keeps as its XML (with the relationships it refers to), from the stream
         /// holding its element.
         /// </summary>
-        private ParagraphItem c_Z1X(Stream stream)
+        private ParagraphItem ReadKeptShape(Stream stream)
         {
             XmlReader reader = c_FXA.c_OTX(stream);
             reader.MoveToContent();
@@ -248,7 +248,7 @@ namespace ComponentPro.Word
         /// hyphenation, mirror margins, form field shading, page boundaries) and the default tab stop of every
         /// section, as the DOCX writer writes them.
         /// </summary>
-        private void c_STX(Stream stream)
+        private void ReadSettings(Stream stream)
         {
             XmlReader reader = c_FXA.c_OTX(stream);
             reader.MoveToContent();
