@@ -400,16 +400,16 @@ internal partial class c_JXA
                     this.c_VGR.WriteEndElement();
                 }
             }
-            // c_GUY opens the ins/del element. The WriteEndElement that follows closes it, so each
+            // startRevision opens the ins/del element. The WriteEndElement that follows closes it, so each
             // call must stay paired with one.
             if (row.c_P3W)
             {
-                this.c_GUY("ins");
+                this.startRevision("ins");
                 this.c_VGR.WriteEndElement();
             }
             if (row.c_O3W)
             {
-                this.c_GUY("del");
+                this.startRevision("del");
                 this.c_VGR.WriteEndElement();
             }
             this.c_VGR.WriteEndElement();

@@ -251,7 +251,7 @@ namespace ComponentPro.Word
                 c_Q1Y(textBox);
             }
             c_VGR.WriteStartElement("txbxContent", WordprocessingNamespace);
-            c_UQY(textBox.Body.BodyItems, true);
+            body(textBox.Body.BodyItems, true);
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
             string wrap = vmlWrapTypeOf(format.TextWrappingStyle);

@@ -535,7 +535,7 @@ namespace ComponentPro.Word
 			if (!format.c_N4X.c_LVX && format.c_VFX(1))
 			{
 				c_VGR.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_DUY(format.c_N4X, 8);
+				setBorders(format.c_N4X, 8);
 				c_VGR.WriteEndElement();
 			}
 			SaveTableStyleShading(format);
@@ -549,10 +549,10 @@ namespace ComponentPro.Word
 			if (!format.c_GDY.c_LVX && format.c_VFX(3))
 			{
 				c_VGR.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_JUY(format.c_GDY);
+				setTablePaddings(format.c_GDY);
 				c_VGR.WriteEndElement();
 			}
-			c_MUY(format.c_QZW);
+			setVerticalAlignment(format.c_QZW);
 			c_VGR.WriteEndElement();
 		}
 
@@ -653,7 +653,7 @@ namespace ComponentPro.Word
 			if (!format.c_N4X.c_LVX && format.c_VFX(1))
 			{
 				c_VGR.WriteStartElement("tblBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_DUY(format.c_N4X, 8);
+				setBorders(format.c_N4X, 8);
 				c_VGR.WriteEndElement();
 			}
 			// The shading precedes the cell margins in tblPr.
@@ -661,7 +661,7 @@ namespace ComponentPro.Word
 			if (!format.c_GDY.c_LVX && format.c_VFX(3))
 			{
 				c_VGR.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_JUY(format.c_GDY);
+				setTablePaddings(format.c_GDY);
 				c_VGR.WriteEndElement();
 			}
 			c_VGR.WriteEndElement();

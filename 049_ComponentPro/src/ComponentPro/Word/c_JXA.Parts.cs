@@ -268,7 +268,7 @@ namespace ComponentPro.Word
                 c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
                 c_VGR.WriteAttributeString("author", WordprocessingNamespace, comment.Format.User ?? string.Empty);
                 c_VGR.WriteAttributeString("initials", WordprocessingNamespace, comment.Format.UserInitials ?? string.Empty);
-                c_UQY(comment.Body.BodyItems, true);
+                body(comment.Body.BodyItems, true);
                 c_VGR.WriteEndElement();
             }
             c_VGR.WriteEndElement();
@@ -333,7 +333,7 @@ namespace ComponentPro.Word
             c_VGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
             pendingNoteReference = note.IsAutoNumbered ? (isEndnote ? "endnoteRef" : "footnoteRef") : null;
             pendingNoteFormat = note.MarkerCharacterFormat;
-            c_UQY(note.Body.BodyItems, true);
+            body(note.Body.BodyItems, true);
             pendingNoteReference = null;
             pendingNoteFormat = null;
             c_VGR.WriteEndElement();

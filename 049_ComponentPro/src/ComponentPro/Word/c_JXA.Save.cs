@@ -613,7 +613,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingInk");
 			c_VGR.WriteAttributeString("xmlns", "wps", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingShape");
 			c_VGR.WriteAttributeString("mc", "Ignorable", null, "w14 wp14");
-			c_BQY(c_SKL.Background);
+			saveBackground(c_SKL.Background);
 			saveBody();
 			c_VGR.WriteEndElement();
 			c_VGR.Flush();
@@ -744,7 +744,7 @@ namespace ComponentPro.Word
 						// A paragraph that only holds a page field is skipped here.
 						if (!c_PQY(current))
 						{
-							c_QQY(current, true);
+							body(current, true);
 						}
 					}
 				}
@@ -784,7 +784,7 @@ namespace ComponentPro.Word
 			else
 			{
 				// Headers without a watermark are written the same way as footers.
-				c_UQY(headerFooter.c_FTD, true);
+				body(headerFooter.c_FTD, true);
 			}
 			c_VGR.WriteEndElement();
 			c_VGR.Flush();
@@ -808,7 +808,7 @@ namespace ComponentPro.Word
 			c_VGR.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
 			c_VGR.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
 			c_VGR.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-			c_UQY(footer.c_FTD, true);
+			body(footer.c_FTD, true);
 			c_VGR.WriteEndElement();
 			c_VGR.Flush();
 			c_SVM.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
@@ -831,19 +831,19 @@ namespace ComponentPro.Word
 				c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 				if (flag)
 				{
-					c_BRY(stream, c_CPY[relationId]);
+					saveImageRelations(stream, c_CPY[relationId]);
 				}
 				if (flag2)
 				{
-					c_CRY(stream, c_JOY[relationId]);
+					saveHyperlinkRelations(stream, c_JOY[relationId]);
 				}
 				if (flag3)
 				{
-					c_DRY(stream, c_BOY[relationId]);
+					saveRelsIds(stream, c_BOY[relationId]);
 				}
 				if (c_LOY.ContainsKey(relationId))
 				{
-					c_ERY(c_LOY[relationId]);
+					saveEmbeddings(c_LOY[relationId]);
 				}
 				if (c_WSX.ContainsKey(relationId))
 				{
@@ -864,7 +864,7 @@ namespace ComponentPro.Word
 				dictionaryEntry = current.Value;
 				string entryKey = (string)dictionaryEntry.Key;
 				string entryValue = (string)dictionaryEntry.Value;
-				c_JRY(stream, relationId, entryKey, entryValue);
+				saveRelationship(stream, relationId, entryKey, entryValue);
 			}
 		}
 		/// <summary>
@@ -896,11 +896,11 @@ namespace ComponentPro.Word
 		}
 		private void c_WPY(c_TYA package)
 		{
-			c_LRY(package, "word/charts/");
+			saveResourceFromRel(package, "word/charts/");
 		}
 		private void c_XPY(c_TYA package)
 		{
-			c_LRY(package, "word/activeX/");
+			saveResourceFromRel(package, "word/activeX/");
 		}
 	}
 }

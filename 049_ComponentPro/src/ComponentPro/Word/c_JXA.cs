@@ -832,7 +832,7 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("tr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             //row definition
-            setRow(tableRow);
+            SaveRowProperties(tableRow);
 
             CellCollection cellCollection = tableRow.Cells;
             saveCellCollection(cellCollection);
