@@ -2,7 +2,7 @@ namespace ComponentPro.Word // one class with its part declared in ComponentPro.
 {
 internal partial class c_JXA
 {
-	private void c_JPY()
+	private void SaveCoreProperties()
 	{
 		System.IO.MemoryStream stream = new System.IO.MemoryStream();
 		c_VGR = c_CMY(stream);
@@ -102,7 +102,7 @@ internal partial class c_JXA
 		// argument is false here, but true for the custom and extended parts.
 		c_SVM.c_WTM("docProps\\core.xml", stream, false, System.IO.FileAttributes.Archive);
 	}
-	private void c_LPY()
+	private void SaveCustomProperties()
 	{
 		System.IO.MemoryStream stream = new System.IO.MemoryStream();
 		c_VGR = c_CMY(stream);
@@ -183,7 +183,7 @@ internal partial class c_JXA
 		c_VGR.Flush();
 		c_SVM.c_WTM("docProps\\custom.xml", stream, true, System.IO.FileAttributes.Archive);
 	}
-	private void c_KPY()
+	private void SaveExtendedProperties()
 	{
 		System.IO.MemoryStream stream = new System.IO.MemoryStream();
 		ComponentPro.Word.BuiltinDocumentProperties props = c_SKL.BuiltinDocumentProperties;

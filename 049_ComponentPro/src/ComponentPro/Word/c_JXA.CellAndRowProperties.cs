@@ -283,7 +283,7 @@ internal partial class c_JXA
             if (((row.c_APW.Owner != null) && ((row.c_APW.Owner.NodeType == NodeType.Table) || (row.c_APW.Owner.NodeType == NodeType.TableRow))) || row.c_SCX)
             {
                 this.c_VGR.WriteStartElement("tblPrEx", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                this.c_DTY(row.RowFormat, null);
+                this.SaveTableLevelProperties(row.RowFormat, null);
                 this.c_VGR.WriteEndElement();
             }
             this.c_VGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");

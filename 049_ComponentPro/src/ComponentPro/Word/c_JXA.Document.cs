@@ -25,7 +25,7 @@ namespace ComponentPro.Word
             {
                 WriteValue("pStyle", styleIdOf(paragraph.StyleName));
             }
-            c_NQY(paragraph.ParagraphFormat, paragraph);
+            SaveParagraphProperties(paragraph.ParagraphFormat, paragraph);
             if (paragraph.OwnerBody is TableCell)
             {
                 SaveCnfStyle(paragraph);
@@ -279,8 +279,8 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// A text run. A text two places after a FILENAME field is that field's result (c_GZY wrote it), the text of a
-        /// hyperlink field is written inside its hyperlink element (c_EZY), and a text form field's result after its
+        /// A text run. A text two places after a FILENAME field is that field's result (SaveSimpleField wrote it), the text of a
+        /// hyperlink field is written inside its hyperlink element (SaveHyperlinkField), and a text form field's result after its
         /// separator (c_K1Y): they are left out here.
         /// </summary>
         private void saveTextRange(TextRange textRange)

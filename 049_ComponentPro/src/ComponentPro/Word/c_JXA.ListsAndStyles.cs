@@ -70,7 +70,7 @@ namespace ComponentPro.Word
 				c_VGR.WriteEndElement();
 			}
 			c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_NQY(level.ParagraphFormat, null);
+			SaveParagraphProperties(level.ParagraphFormat, null);
 			c_VGR.WriteEndElement();
 			c_PTY(level.CharacterFormat);
 			c_VGR.WriteEndElement();
@@ -367,9 +367,9 @@ namespace ComponentPro.Word
 				ParagraphStyle paragraphStyle = style as ParagraphStyle;
 				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-				// The style's numbering is written by c_NQY at its place among the properties.
+				// The style's numbering is written by SaveParagraphProperties at its place among the properties.
 				numberingStyle = paragraphStyle;
-				c_NQY(paragraphStyle.ParagraphFormat, null);
+				SaveParagraphProperties(paragraphStyle.ParagraphFormat, null);
 				numberingStyle = null;
 				c_VGR.WriteEndElement();
 				c_PTY(style.CharacterFormat);
@@ -386,7 +386,7 @@ namespace ComponentPro.Word
 		}
 
 		/// <summary>
-		/// A paragraph style's numbering (w:numPr), which c_NQY writes at its place among the style's paragraph
+		/// A paragraph style's numbering (w:numPr), which SaveParagraphProperties writes at its place among the style's paragraph
 		/// properties.
 		/// </summary>
 		private void saveStyleNumbering(ParagraphStyle paragraphStyle)
@@ -426,7 +426,7 @@ namespace ComponentPro.Word
 			if (!tableStyle.c_VCY.c_LVX)
 			{
 				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_NQY(tableStyle.c_VCY, null);
+				SaveParagraphProperties(tableStyle.c_VCY, null);
 				c_VGR.WriteEndElement();
 			}
 			if (!tableStyle.CharacterFormat.c_LVX)
@@ -458,7 +458,7 @@ namespace ComponentPro.Word
 			if (!conditionalStyle.c_VCY.c_LVX)
 			{
 				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_NQY(conditionalStyle.c_VCY, null);
+				SaveParagraphProperties(conditionalStyle.c_VCY, null);
 				c_VGR.WriteEndElement();
 			}
 			if (!conditionalStyle.CharacterFormat.c_LVX)

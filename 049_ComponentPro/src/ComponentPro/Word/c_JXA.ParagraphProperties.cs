@@ -13,7 +13,7 @@ namespace ComponentPro.Word
         /// in twips; a multiple line spacing in 240ths of a line), indentation (left, right, first line or hanging)
         /// and alignment.
         /// </summary>
-        private void c_NQY(ParagraphFormat format, Paragraph paragraph)
+        private void SaveParagraphProperties(ParagraphFormat format, Paragraph paragraph)
         {
             if (format == null)
                 return;
@@ -107,7 +107,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        // The paragraph style whose properties SaveStyle has c_NQY write (with its numbering), or null.
+        // The paragraph style whose properties SaveStyle has SaveParagraphProperties write (with its numbering), or null.
         private ParagraphStyle numberingStyle;
 
         // A list paragraph's numbering (w:numPr): the numbering instance c_FBZ gives its list, its level.

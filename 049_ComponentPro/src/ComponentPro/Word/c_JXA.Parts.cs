@@ -605,7 +605,7 @@ namespace ComponentPro.Word
             if (document.c_J4W != null)
             {
                 c_VGR.WriteStartElement("pPr", WordprocessingNamespace);
-                c_NQY(document.c_J4W, null);
+                SaveParagraphProperties(document.c_J4W, null);
                 c_VGR.WriteEndElement();
             }
             c_VGR.WriteEndElement();

@@ -500,12 +500,12 @@ namespace ComponentPro.Word
 			SaveStyles();
 			SaveSettings();
 			SaveSettingsRelations();
-			c_JPY();
-			c_KPY();
+			SaveCoreProperties();
+			SaveExtendedProperties();
 			SaveFontTable();
 			if (c_SKL.CustomDocumentProperties != null && c_SKL.CustomDocumentProperties.Count > 0)
 			{
-				c_LPY();
+				SaveCustomProperties();
 			}
 			SaveNumbering();
 			// The picture parts are written only when the body referenced pictures.
@@ -546,11 +546,11 @@ namespace ComponentPro.Word
 			// recorded any, under the "word/charts/" and "word/activeX/" folders.
 			if (c_AOY.Count > 0)
 			{
-				c_WPY(c_SKL.c_CTX);
+				SaveCharts(c_SKL.c_CTX);
 			}
 			if (c_ZNY.Count > 0)
 			{
-				c_XPY(c_SKL.c_CTX);
+				SaveActiveXControls(c_SKL.c_CTX);
 			}
 			SavePackageRelations();
 			SaveContentTypes();
@@ -719,7 +719,7 @@ namespace ComponentPro.Word
 					{
 						// The properties go into the pPr opened above (a pPr in a pPr is not markup).
 						Paragraph paragraph = headerFooter.c_FTD[0] as Paragraph;
-						c_NQY(paragraph.ParagraphFormat, paragraph);
+						SaveParagraphProperties(paragraph.ParagraphFormat, paragraph);
 					}
 					c_VGR.WriteEndElement();
 					if (headerFooter.Document.Watermark.Type != WatermarkType.NoWatermark)
@@ -847,14 +847,14 @@ namespace ComponentPro.Word
 				}
 				if (c_WSX.ContainsKey(relationId))
 				{
-					c_FRY(stream, c_WSX[relationId]);
+					SaveRelationEntries(stream, c_WSX[relationId]);
 				}
 				c_VGR.WriteEndElement();
 				c_VGR.Flush();
 				c_SVM.c_WTM(relsPath, stream, false, FileAttributes.Archive);
 			}
 		}
-		private void c_FRY(MemoryStream stream, Dictionary<string, DictionaryEntry> entries)
+		private void SaveRelationEntries(MemoryStream stream, Dictionary<string, DictionaryEntry> entries)
 		{
 			string relationId;
 			DictionaryEntry dictionaryEntry;
@@ -894,11 +894,11 @@ namespace ComponentPro.Word
 			}
 			return result;
 		}
-		private void c_WPY(c_TYA package)
+		private void SaveCharts(c_TYA package)
 		{
 			saveResourceFromRel(package, "word/charts/");
 		}
-		private void c_XPY(c_TYA package)
+		private void SaveActiveXControls(c_TYA package)
 		{
 			saveResourceFromRel(package, "word/activeX/");
 		}

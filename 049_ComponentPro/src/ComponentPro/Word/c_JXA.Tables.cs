@@ -13,12 +13,12 @@ namespace ComponentPro.Word
     {
         /// <summary>
         /// The table's properties (w:tblPr) from the row format the caller chose: the format's properties with the
-        /// table's width (c_DTY), then the tblPr elements a reader kept.
+        /// table's width (SaveTableLevelProperties), then the tblPr elements a reader kept.
         /// </summary>
         private void saveTableDefinition(RowFormat rowFormat, Table table)
         {
             c_VGR.WriteStartElement("tblPr", WordprocessingNamespace);
-            c_DTY(rowFormat, table);
+            SaveTableLevelProperties(rowFormat, table);
             for (int i = 0; i < table.c_LUX.c_TVY.Count; i++)
             {
                 table.c_LUX.c_TVY[i].WriteTo(c_VGR);
@@ -83,7 +83,7 @@ namespace ComponentPro.Word
         /// for a table its style, right-to-left and width, then the alignment, cell spacing, indent, borders, shading,
         /// cell margins and, for a table, which of its style's conditional formats apply (tblLook).
         /// </summary>
-        private void c_DTY(RowFormat format, Table table)
+        private void SaveTableLevelProperties(RowFormat format, Table table)
         {
             if (table != null && !string.IsNullOrEmpty(table.StyleName))
             {

@@ -227,18 +227,18 @@ namespace ComponentPro.Word
             switch (field.FieldType)
             {
                 case FieldType.FieldHyperlink:
-                    // The flag is set before c_EZY runs, even when c_EZY writes nothing because
+                    // The flag is set before SaveHyperlinkField runs, even when SaveHyperlinkField writes nothing because
                     // the hyperlink wraps a picture.
                     c_ANY = true;
-                    c_EZY(field);
+                    SaveHyperlinkField(field);
                     break;
 
                 case FieldType.FieldNext:
-                    c_FZY(field);
+                    SaveFieldCode(field);
                     break;
 
                 case FieldType.FieldFileName:
-                    c_GZY(field);
+                    SaveSimpleField(field);
                     break;
 
                 case FieldType.FieldAdvance:
@@ -251,7 +251,7 @@ namespace ComponentPro.Word
                     break;
 
                 default:
-                    c_KZY();
+                    SaveFieldBegin();
 
                     c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     c_PTY(field.CharacterFormat);
@@ -335,7 +335,7 @@ namespace ComponentPro.Word
             if (string.IsNullOrEmpty(path))
                 return;
 
-            c_KZY();
+            SaveFieldBegin();
 
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -344,7 +344,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
 
-            c_RZY();
+            SaveFieldEnd();
         }
 
         //Checks if hidden field surrounded by field definition start and a picture field start and ends
@@ -461,7 +461,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        private void c_GZY(WordField field)
+        private void SaveSimpleField(WordField field)
         {
             c_VGR.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string instruction = string.IsNullOrEmpty(field.c_KXW) ? FieldCodes.GetCodeWord(field.FieldType) : field.c_KXW;
@@ -477,7 +477,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        private void c_FZY(WordField field)
+        private void SaveFieldCode(WordField field)
         {
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -504,7 +504,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
 
-             c_RZY();                 
+             SaveFieldEnd();                 
         }
 
         private void c_X1W()
@@ -516,7 +516,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        private void c_RZY()
+        private void SaveFieldEnd()
         {
             //end
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -526,7 +526,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        private void c_KZY()
+        private void SaveFieldBegin()
         {
             //begin
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -536,7 +536,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        private void c_EZY(WordField field)
+        private void SaveHyperlinkField(WordField field)
         {
             if (!c_J0Y(field))
                 return;
