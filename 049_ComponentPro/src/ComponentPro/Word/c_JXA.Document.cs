@@ -1,7 +1,7 @@
 // Written from their callers (the Word 2010 writer c_JXA: its body, cell, header, footer, comment and note writers):
 // a paragraph with its properties and items, the text of a run, the section properties, which no part of c_JXA
 // holds. The item writers it hands each item to are c_JXA's own (c_VXY pictures, SaveField fields, c_XXY field marks,
-// c_YXY merge fields, c_ZXY symbols, c_LYY notes, c_AYY OLE objects, c_OYY kept XML items); a text box is written
+// c_YXY merge fields, c_ZXY symbols, SaveNoteReference notes, c_AYY OLE objects, c_OYY kept XML items); a text box is written
 // here as a VML text box, with c_Q1Y its margins and c_G2Y its line.
 using System;
 using System.Collections.Generic;
@@ -151,7 +151,7 @@ namespace ComponentPro.Word
             }
             else if (item is Footnote)
             {
-                c_LYY(item as Footnote);
+                SaveNoteReference(item as Footnote);
             }
             else if (item is Comment)
             {

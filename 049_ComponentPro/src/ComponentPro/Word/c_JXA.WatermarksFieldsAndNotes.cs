@@ -494,7 +494,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
 
-            c_X1W();
+            SaveFieldSeparator();
 
             //write text. (the placeholder of the next page)
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -507,7 +507,7 @@ namespace ComponentPro.Word
              SaveFieldEnd();                 
         }
 
-        private void c_X1W()
+        private void SaveFieldSeparator()
         {
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -713,7 +713,7 @@ namespace ComponentPro.Word
 
         #region Footnote
 
-        private void c_LYY(Footnote footnote)
+        private void SaveNoteReference(Footnote footnote)
         {
             footnote.c_D2W();
 
@@ -842,7 +842,7 @@ namespace ComponentPro.Word
                 for (index = 0, count = c_SKL.c_L1X.Count; index < count; index++)
                 {
                     if (index < c_BLY.Count)
-                        c_B1Y(c_SKL.c_L1X[index], c_BLY[index].ToString());
+                        CopyNotePart(c_SKL.c_L1X[index], c_BLY[index].ToString());
                 }
             }
             else
@@ -852,12 +852,12 @@ namespace ComponentPro.Word
                 for (footnoteIndex = 0, footnoteCount = c_SKL.c_M1X.Count; footnoteIndex < footnoteCount; footnoteIndex++)
                 {
                     if (footnoteIndex < c_CLY.Count)
-                        c_B1Y(c_SKL.c_M1X[footnoteIndex], c_CLY[footnoteIndex].ToString());
+                        CopyNotePart(c_SKL.c_M1X[footnoteIndex], c_CLY[footnoteIndex].ToString());
                 }
             }
         }
 
-        private void c_B1Y(Stream source, string id)
+        private void CopyNotePart(Stream source, string id)
         {
             // Rewinds the captured note stream so the copy starts at its root element even if the
             // stream was read or written before.
