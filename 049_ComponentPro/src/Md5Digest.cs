@@ -53,7 +53,7 @@ internal class Md5Digest
     public Md5Digest()
     {
     }
-    internal void c_FSB(byte[] input, uint length)
+    internal void Update(byte[] input, uint length)
     {
         uint[] block = new uint[16];
         // Bytes already buffered are the bit count divided by 8, modulo 64.
@@ -84,7 +84,7 @@ internal class Md5Digest
             }
         }
     }
-    internal void c_H37()
+    internal void Finish()
     {
         uint[] block = new uint[16];
         // The bit count is captured before padding, since padding itself updates the count.
@@ -94,7 +94,7 @@ internal class Md5Digest
         // Padding fills up to byte 56 of a block; for example 60 buffered bytes need 120 - 60 = 60
         // bytes, reaching 56 in the next block.
         uint padLength = (index < 56) ? (56 - index) : (120 - index);
-        c_FSB(Padding, padLength);
+        Update(Padding, padLength);
         uint word = 0, offset = 0;
         // Only 14 words are taken from the buffer; words 14 and 15 already hold the original bit
         // length.
@@ -110,9 +110,9 @@ internal class Md5Digest
         Transform(block);
         // After finishing, further updates would continue from the altered state, so a new
         // instance is needed for a new digest.
-        c_M37();
+        StoreDigest();
     }
-    internal void c_M37()
+    internal void StoreDigest()
     {
         uint word = 0, offset = 0;
         while (word < 4)
