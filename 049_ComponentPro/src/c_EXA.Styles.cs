@@ -765,7 +765,7 @@ internal partial class c_EXA
                             format.c_PZW = this.c_CXX(reader);
                             break;
                         case "tblCellMar":
-                            this.c_VVX(reader, format.c_GDY);
+                            this.ReadCellMargins(reader, format.c_GDY);
                             break;
                         case "tblBorders":
                             this.ReadBorderCollection(reader, format.c_N4X);
@@ -857,7 +857,7 @@ internal partial class c_EXA
                             format.c_QZW = this.c_SVX(reader);
                             break;
                         case "tcMar":
-                            this.c_VVX(reader, format.c_GDY);
+                            this.ReadCellMargins(reader, format.c_GDY);
                             break;
                         case "tcBorders":
                             this.ReadBorderCollection(reader, format.c_N4X);

@@ -560,7 +560,7 @@ internal partial class c_EXA
                     case "p":
                         Paragraph paragraph = c_EUX(parent);
                         c_FUX(paragraph);
-                        c_GUX(reader, paragraph);
+                        ReadFieldText(reader, paragraph);
 
                         if (!string.IsNullOrEmpty(paragraph.StyleName))
                         {
@@ -660,7 +660,7 @@ internal partial class c_EXA
     /// that element's end tag. del and ins recurse into it with the same paragraph, so their runs
     /// are added inline.
     /// </summary>
-    private void c_GUX(System.Xml.XmlReader reader, Paragraph paragraph)
+    private void ReadFieldText(System.Xml.XmlReader reader, Paragraph paragraph)
     {
         while (reader.NodeType != System.Xml.XmlNodeType.Element)
         {
@@ -721,12 +721,12 @@ internal partial class c_EXA
                     // rather than the outer kind.
                     case "del":
                         c_BSX = c_HXA.B;
-                        c_GUX(reader, paragraph);
+                        ReadFieldText(reader, paragraph);
                         c_BSX = c_HXA.A;
                         break;
                     case "ins":
                         c_BSX = c_HXA.C;
-                        c_GUX(reader, paragraph);
+                        ReadFieldText(reader, paragraph);
                         c_BSX = c_HXA.A;
                         break;
                     case "hyperlink":
@@ -914,7 +914,7 @@ internal partial class c_EXA
                         // A table with tblPr gets c_Q1A.C before its properties are read, so
                         // values read from tblPr can override it.
                         table.c_BVX.c_OZE.c_Q1A = c_Q1A.C;
-                        c_CVX(reader, table);
+                        ReadNodeTableProperties(reader, table);
                         c_DVX(table.c_BVX);
                         break;
                     case "tblGrid":
@@ -926,7 +926,7 @@ internal partial class c_EXA
                         // A 0 is added before the grid columns, so c_QXA holds one more entry than
                         // there are gridCol elements.
                         table.c_QXA.Add(0);
-                        c_EVX(reader, table, false);
+                        ReadTableGrid(reader, table, false);
                         break;
                     case "tr":
                         TableRow row = table.AddRow(false, false);
@@ -983,13 +983,13 @@ internal partial class c_EXA
                 switch (reader.LocalName)
                 {
                     case "trPr":
-                        c_JVX(reader, row);
+                        ReadTableRowProperties(reader, row);
                         break;
                     case "tblPrEx":
                         // tblPrEx marks the row as overriding table properties, which are read
                         // through the same reader used for tblPr.
                         row.c_SCX = true;
-                        c_CVX(reader, row);
+                        ReadNodeTableProperties(reader, row);
                         break;
                     case "tc":
                         TableCell cell = row.AddCell(false);
@@ -1056,7 +1056,7 @@ internal partial class c_EXA
                     case "p":
                         Paragraph paragraph = cell.AddParagraph();
                         c_FUX(paragraph);
-                        c_GUX(reader, paragraph);
+                        ReadFieldText(reader, paragraph);
 
                         if (!string.IsNullOrEmpty(paragraph.StyleName))
                         {
@@ -1126,7 +1126,7 @@ internal partial class c_EXA
                         format.FitText = true;
                         break;
                     case "tcW":
-                        c_QVX(reader, cell);
+                        ReadCellWidth(reader, cell);
                         break;
                     case "textDirection":
                         c_RVX(reader, format);
@@ -1142,7 +1142,7 @@ internal partial class c_EXA
                         break;
                     case "tcMar":
                         format.SamePaddingsAsTable = false;
-                        c_VVX(reader, cell);
+                        ReadCellMargins(reader, cell);
                         break;
                     case "tcBorders":
                         ReadBorders(reader, cell);

@@ -715,7 +715,7 @@ namespace ComponentPro.Word
 				{
 					case "p":
 						Paragraph pg = tb.Body.AddParagraph();
-						this.c_GUX(reader, pg);
+						this.ReadFieldText(reader, pg);
 						break;
 					case c_FZZ:
 						Table tbl = tb.Body.AddTable();

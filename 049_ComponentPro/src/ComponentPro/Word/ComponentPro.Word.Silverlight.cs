@@ -18,7 +18,7 @@ namespace ComponentPro.Word
 
 
         // 解析表格宽度
-        private void c_QVX(XmlReader reader, TableCell cell)
+        private void ReadCellWidth(XmlReader reader, TableCell cell)
         {
 
             string type = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -26,7 +26,7 @@ namespace ComponentPro.Word
             {
                 // An auto-width cell takes its width from the grid column at index c_FSX.
                 cell.CellFormat.c_GWX = true;
-                c_HWX(cell, c_FSX);
+                CalculatePercentCellWidth(cell, c_FSX);
                 return;
             }
 
@@ -38,14 +38,14 @@ namespace ComponentPro.Word
                 // Percentage widths come in fiftieths of a percent, so 5000 becomes 100 and 2500
                 // becomes 50.
                 cell.c_JWX = unit / 50f;
-                c_HWX(cell);
+                CalculatePercentCellWidth(cell);
                 return;
             }
 
             // 设置表格单元格的固定宽度
             float w = unit / 20f;
             // While c_FRX is set, widths go to c_PVX instead of the live CellFormat. The same
-            // switch is used in c_HWX and GetNodePaddings.
+            // switch is used in CalculatePercentCellWidth and GetNodePaddings.
             if (c_FRX)
             {
                 cell.c_PVX.c_Q8U = w;
@@ -59,7 +59,7 @@ namespace ComponentPro.Word
         /// 创建百分比表格单元格时计算宽度
         /// </summary>
         /// <param name="cell"></param>
-        private void c_HWX(TableCell cell)
+        private void CalculatePercentCellWidth(TableCell cell)
         {
             // Without an owning row or table, no grid exists to measure against, and the width
             // stays unset.
@@ -89,7 +89,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="cell"></param>
         /// <param name="gridIndex"></param>
-        private void c_HWX(TableCell cell, int gridIndex)
+        private void CalculatePercentCellWidth(TableCell cell, int gridIndex)
         {
             if (cell.OwnerRow == null || cell.OwnerRow.c_APW == null)
                 return;
@@ -126,7 +126,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="reader"></param>
         /// <param name="row"></param>
-        private void c_JVX(XmlReader reader, TableRow row)
+        private void ReadTableRowProperties(XmlReader reader, TableRow row)
         {
             // Callers must position the reader on a trPr start element. A self-closing trPr
             // carries nothing and returns before the row is checked.
@@ -274,7 +274,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="reader"></param>
         /// <param name="node"></param>
-        private void c_CVX(XmlReader reader, INode node)
+        private void ReadNodeTableProperties(XmlReader reader, INode node)
         {
             // The closing tag is matched by the element's own name, because the same loop handles
             // more than one properties element.
@@ -336,7 +336,7 @@ namespace ComponentPro.Word
                             format.HorizontalAlignment = c_CXX(reader);
                             break;
                         case "tblCellMar":
-                            c_VVX(reader, node);
+                            ReadCellMargins(reader, node);
                             break;
                         case "tblInd":
                             value = reader.GetAttribute("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -355,7 +355,7 @@ namespace ComponentPro.Word
                             c_GRX = true;
                             reader.Read();
                             c_AUX(reader);
-                            c_CVX(reader, table);
+                            ReadNodeTableProperties(reader, table);
                             c_GRX = false;
                             break;
                         case "del":
@@ -482,7 +482,7 @@ namespace ComponentPro.Word
         /// This overload writes into a caller-supplied Paddings. The INode overload looks the
         /// target up through GetNodePaddings.
         /// </summary>
-        private void c_VVX(XmlReader reader, Paddings paddings)
+        private void ReadCellMargins(XmlReader reader, Paddings paddings)
         {
             // Each margin side is set only when its w attribute is present. Sides not listed keep
             // their previous padding.
@@ -532,7 +532,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_VVX(XmlReader reader, INode node)
+        private void ReadCellMargins(XmlReader reader, INode node)
         {
             float left = float.MaxValue, right = float.MaxValue, top = float.MaxValue, bottom = float.MaxValue;
 
@@ -867,7 +867,7 @@ namespace ComponentPro.Word
         /// <param name="reader"></param>
         /// <param name="table"></param>
         /// <param name="inGridChange"></param>
-        private void c_EVX(XmlReader reader, Table table, bool inGridChange)
+        private void ReadTableGrid(XmlReader reader, Table table, bool inGridChange)
         {
             // Only a tblGrid or tblGridChange element is accepted here. The nested tblGridChange is entered through
             // the recursive call with inGridChange set.
@@ -904,7 +904,7 @@ namespace ComponentPro.Word
                             }
                             break;
                         case "tblGridChange":
-                            c_EVX(reader, table, true);
+                            ReadTableGrid(reader, table, true);
                             break;
                     }
 
@@ -1010,7 +1010,7 @@ namespace ComponentPro.Word
             c_RYX(fieldMark, paragraph);
 
             // 解析域显示的文本及其相关属性
-            c_GUX(reader, paragraph);
+            ReadFieldText(reader, paragraph);
 
             FieldMark end = new FieldMark(c_U7Q, FieldMarkType.FieldEnd);
             c_RYX(end, paragraph);
