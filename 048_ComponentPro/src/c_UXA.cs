@@ -1025,7 +1025,7 @@ internal partial class c_EXA
                 // complex fields.
                 para.Items.Add(
                     new FieldMark(c_U7Q, FieldMarkType.FieldSeparator));
-                c_J0Z(reader, new c_VXA(ReadFieldText), para);
+                c_J0Z(reader, new c_VXA(ReadParagraphContent), para);
                 para.Items.Add(
                     new FieldMark(c_U7Q, FieldMarkType.FieldEnd));
             }

@@ -560,7 +560,7 @@ internal partial class c_EXA
                     case "p":
                         Paragraph paragraph = c_EUX(parent);
                         c_FUX(paragraph);
-                        ReadFieldText(reader, paragraph);
+                        ReadParagraphContent(reader, paragraph);
 
                         if (!string.IsNullOrEmpty(paragraph.StyleName))
                         {
@@ -660,7 +660,7 @@ internal partial class c_EXA
     /// that element's end tag. del and ins recurse into it with the same paragraph, so their runs
     /// are added inline.
     /// </summary>
-    private void ReadFieldText(System.Xml.XmlReader reader, Paragraph paragraph)
+    private void ReadParagraphContent(System.Xml.XmlReader reader, Paragraph paragraph)
     {
         while (reader.NodeType != System.Xml.XmlNodeType.Element)
         {
@@ -721,12 +721,12 @@ internal partial class c_EXA
                     // rather than the outer kind.
                     case "del":
                         c_BSX = c_HXA.B;
-                        ReadFieldText(reader, paragraph);
+                        ReadParagraphContent(reader, paragraph);
                         c_BSX = c_HXA.A;
                         break;
                     case "ins":
                         c_BSX = c_HXA.C;
-                        ReadFieldText(reader, paragraph);
+                        ReadParagraphContent(reader, paragraph);
                         c_BSX = c_HXA.A;
                         break;
                     case "hyperlink":
@@ -1056,7 +1056,7 @@ internal partial class c_EXA
                     case "p":
                         Paragraph paragraph = cell.AddParagraph();
                         c_FUX(paragraph);
-                        ReadFieldText(reader, paragraph);
+                        ReadParagraphContent(reader, paragraph);
 
                         if (!string.IsNullOrEmpty(paragraph.StyleName))
                         {

@@ -715,7 +715,7 @@ namespace ComponentPro.Word
 				{
 					case "p":
 						Paragraph pg = tb.Body.AddParagraph();
-						this.ReadFieldText(reader, pg);
+						this.ReadParagraphContent(reader, pg);
 						break;
 					case c_FZZ:
 						Table tbl = tb.Body.AddTable();

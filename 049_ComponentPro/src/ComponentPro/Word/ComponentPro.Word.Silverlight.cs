@@ -1010,7 +1010,7 @@ namespace ComponentPro.Word
             c_RYX(fieldMark, paragraph);
 
             // 解析域显示的文本及其相关属性
-            ReadFieldText(reader, paragraph);
+            ReadParagraphContent(reader, paragraph);
 
             FieldMark end = new FieldMark(c_U7Q, FieldMarkType.FieldEnd);
             c_RYX(end, paragraph);

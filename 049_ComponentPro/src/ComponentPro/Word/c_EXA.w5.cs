@@ -26,9 +26,9 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// One child of a paragraph, as the 048 copy's c_J0Z hands each (a run, a hyperlink, a simple field, a
-        /// bookmark or comment mark, the paragraph's properties), read as 049's ReadFieldText reads it in a whole paragraph.
+        /// bookmark or comment mark, the paragraph's properties), read as 049's ReadParagraphContent reads it in a whole paragraph.
         /// </summary>
-        private void ReadFieldText(XmlReader reader, INode node)
+        private void ReadParagraphContent(XmlReader reader, INode node)
         {
             Paragraph paragraph = node as Paragraph;
             if (paragraph == null)
@@ -200,7 +200,7 @@ namespace ComponentPro.Word
                     {
                         case "p":
                             Paragraph paragraph = textBox.Body.AddParagraph();
-                            ReadFieldText(reader, paragraph);
+                            ReadParagraphContent(reader, paragraph);
                             if (!string.IsNullOrEmpty(paragraph.StyleName))
                                 paragraph.ApplyStyle(paragraph.StyleName);
                             break;
