@@ -408,12 +408,12 @@ internal class ShapeContainer : c_A8A
 	{
 		if (gradient.Color1 != System.Drawing.Color.White)
 		{
-			uint value = DocColors.c_AZ3(gradient.Color1);
+			uint value = DocColors.ToColorRef(gradient.Color1);
 			this.SetProperty(this.Options.c_SMG, value, 385, false);
 		}
 		if (gradient.Color2 != System.Drawing.Color.White)
 		{
-			uint value2 = DocColors.c_AZ3(gradient.Color2);
+			uint value2 = DocColors.ToColorRef(gradient.Color2);
 			this.SetProperty(this.Options.c_SMG, value2, 387, false);
 		}
 		this.ApplyShadingAngle(gradient.ShadingStyle);
@@ -437,7 +437,7 @@ internal class ShapeContainer : c_A8A
 		}
 		if (background.c_WT1 != System.Drawing.Color.White)
 		{
-			uint value = DocColors.c_AZ3(background.c_WT1);
+			uint value = DocColors.ToColorRef(background.c_WT1);
 			this.SetProperty(this.Options.c_SMG, value, 387, false);
 		}
 		this.SetProperty(this.Options.c_SMG, (uint)blipIndex, 390, true);
@@ -450,13 +450,13 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	internal void ApplyColor(System.Drawing.Color color)
 	{
-		uint num = DocColors.c_AZ3(color);
+		uint num = DocColors.ToColorRef(color);
 		if (num == 4278190080u)
 		{
 			this.SetPropertyBit(this.Options.c_SMG, 447, 16, 4, 0, 1048576u);
 			return;
 		}
-		uint num2 = DocColors.c_AZ3(System.Drawing.Color.White, true);
+		uint num2 = DocColors.ToColorRef(System.Drawing.Color.White, true);
 		this.SetPropertyBit(this.Options.c_SMG, 447, 16, 4, 1, 1048592u);
 		if (num != num2)
 		{
@@ -499,7 +499,7 @@ internal class ShapeContainer : c_A8A
 		c_K8A fontProperty = new c_K8A(197, false, bytes2.Length);
 		fontProperty.c_GBC = bytes2;
 		options.c_SMG.c_JEC(fontProperty);
-		uint num2 = DocColors.c_AZ3(watermark.Color);
+		uint num2 = DocColors.ToColorRef(watermark.Color);
 		options.c_SMG.c_JEC(new c_J8A(385, false, num2));
 		if (watermark.Semitransparent)
 		{
@@ -906,7 +906,7 @@ internal class ShapeContainer : c_A8A
 		c_J8A property = (c_J8A)this.Options.c_SMG[319];
 		if (property != null)
 		{
-			property.c_GBC = (uint)BinaryRecord.c_D7W((int)property.c_GBC, 1, 1, 0);
+			property.c_GBC = (uint)BinaryRecord.ReplaceBits((int)property.c_GBC, 1, 1, 0);
 		}
 	}
 	/// <summary>
@@ -945,11 +945,11 @@ internal class ShapeContainer : c_A8A
 		{
 			this.SetProperty(properties, (uint)format.LineStyle, 461, false);
 		}
-		uint num2 = DocColors.c_AZ3(format.LineColor);
-		uint num3 = DocColors.c_AZ3(System.Drawing.Color.Black);
+		uint num2 = DocColors.ToColorRef(format.LineColor);
+		uint num3 = DocColors.ToColorRef(System.Drawing.Color.Black);
 		if (num2 != num3)
 		{
-			num2 = DocColors.c_AZ3(format.LineColor, true);
+			num2 = DocColors.ToColorRef(format.LineColor, true);
 			this.SetProperty(properties, num2, 448, false);
 			uint num4 = this.GetOpacity(format.LineColor.A);
 			if (num4 != 4294967295u)
@@ -1057,7 +1057,7 @@ internal class ShapeContainer : c_A8A
 		int num = (int)BinaryRecord.ExtractBits(property.c_GBC, mask, shift);
 		if (num != bitValue)
 		{
-			property.c_GBC = (uint)BinaryRecord.c_D7W((int)property.c_GBC, mask, shift, bitValue);
+			property.c_GBC = (uint)BinaryRecord.ReplaceBits((int)property.c_GBC, mask, shift, bitValue);
 		}
 	}
 	/// <summary>

@@ -115,7 +115,7 @@ internal partial class c_EXA
             {
                 Footnote footnote = new Footnote(c_U7Q);
 
-                c_CUX(xtr, footnote);
+                ReadBody(xtr, footnote);
 
                 // Entries keep the id as a string key and are searched in order by c_P1X, so a
                 // duplicate id resolves to the first note added.
@@ -219,9 +219,9 @@ internal partial class c_EXA
     private void c_Q1X(XmlReader reader, Footnote footnote)
     {
         footnote.IsAutoNumbered = false;
-        // c_AUX moves the reader to the run content after the reference, where the sym element or
+        // SkipToContent moves the reader to the run content after the reference, where the sym element or
         // the literal mark text is found.
-        c_AUX(reader);
+        SkipToContent(reader);
 
         string strFont = reader.GetAttribute("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         string strChar = reader.GetAttribute("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -294,7 +294,7 @@ internal partial class c_EXA
         // tag with the same local name.
         xtr.Read();
 
-        c_AUX(xtr);
+        SkipToContent(xtr);
 
         // A nested element sharing the root's local name would end the loop early; truncated input
         // without the closing tag keeps LocalName empty at EOF and loops forever.
@@ -1043,8 +1043,8 @@ internal partial class c_EXA
         string rootNode = reader.LocalName;
         reader.Read();
 
-        // c_AUX moves past the leading markup so the loop starts on the shape element.
-        c_AUX(reader);
+        // SkipToContent moves past the leading markup so the loop starts on the shape element.
+        SkipToContent(reader);
 
         while (reader.LocalName != rootNode)
         {
@@ -1095,7 +1095,7 @@ internal partial class c_EXA
                         // it does not flow into the text box paragraphs.
                         c_URX = null;
 
-                        c_F5X(reader, node);
+                        ReadTextBoxContent(reader, node);
                         break;
                     case "wrap":
                         string type = reader.GetAttribute("type");

@@ -230,7 +230,7 @@ internal partial class c_EXA
         c_K0Z(reader, "comments");
         // Null is passed as the node because the root has no model object. Each child comment
         // creates its own object in c_NUX.
-        c_J0Z(reader, new c_VXA(c_CUX), null);
+        c_J0Z(reader, new c_VXA(ReadBody), null);
     }
 #endif
 
@@ -248,7 +248,7 @@ internal partial class c_EXA
         string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_ZKX.Add(id, comment);
         c_Y6Z(reader, comment);
-        c_J0Z(reader, new c_VXA(c_CUX), comment);
+        c_J0Z(reader, new c_VXA(ReadBody), comment);
     }
 #endif
 
@@ -521,11 +521,11 @@ internal partial class c_EXA
     {
         if (c_BSX == c_HXA.B)
         {
-            item.c_HXX(true);
+            item.SetDeleted(true);
         }
         else if (c_BSX == c_HXA.C)
         {
-            item.c_JXX(true);
+            item.SetInserted(true);
         }
     }
 
@@ -614,10 +614,10 @@ internal partial class c_EXA
     {
         if (isMainDocument)
         {
-            item.c_HXX(true);
+            item.SetDeleted(true);
             return;
         }
-        item.c_JXX(true);
+        item.SetInserted(true);
     }
 
     private System.Xml.XmlNode c_P2Z(System.Xml.XmlReader reader)

@@ -428,7 +428,7 @@ internal partial class c_EXA
                     else
                     {
                         Footnote fn = new Footnote(c_U7Q);
-                        c_J0Z(footnoteReader, new c_VXA(c_CUX), fn);
+                        c_J0Z(footnoteReader, new c_VXA(ReadBody), fn);
                         DictionaryEntry de = new DictionaryEntry(id, fn);
                         if (isFootnote)
                         {

@@ -168,7 +168,7 @@ internal partial class c_EXA
 
                         case "tblBorders":
                             {
-                                c_J0Z(reader, new c_EXA.c_WXA(c_HDY), (ComponentPro.Word.FormatBase)tableFormat.c_N4X);
+                                c_J0Z(reader, new c_EXA.c_WXA(ReadBorderElement), (ComponentPro.Word.FormatBase)tableFormat.c_N4X);
                                 break;
                             }
 
@@ -309,7 +309,7 @@ internal partial class c_EXA
 
                             case "tcBorders":
                                 {
-                                    c_J0Z(reader, new c_EXA.c_WXA(c_HDY), (ComponentPro.Word.FormatBase)cellFormat.c_N4X);
+                                    c_J0Z(reader, new c_EXA.c_WXA(ReadBorderElement), (ComponentPro.Word.FormatBase)cellFormat.c_N4X);
                                     break;
 
                                 }
@@ -710,7 +710,7 @@ internal partial class c_EXA
 
             case "bdr":
                 {
-                    c_HDY(reader, format.Border);
+                    ReadBorderElement(reader, format.Border);
                     break;
                 }
 
@@ -1295,7 +1295,7 @@ internal partial class c_EXA
         // c_AGY is set before the frame attributes are read, so the format is marked as framed
         // even when no anchor is recognised.
         format.c_AGY = true;
-        c_BGY(reader, format);
+        ReadFramePosition(reader, format);
         // get anchor
         ReadFrameAnchors(reader, format);
     }

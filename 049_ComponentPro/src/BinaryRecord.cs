@@ -71,13 +71,13 @@ internal abstract partial class BinaryRecord
     }
 
     // Reads a string stored as a UInt16 character count and that many UTF-16 characters (a list level's number text).
-    internal static string c_YHE(Stream stream)
+    internal static string ReadCountedString(Stream stream)
     {
         int length = c_DEG(stream);
         return Encoding.Unicode.GetString(ReadBytes(stream, length * 2));
     }
 
-    // Writes a string as c_YHE reads it.
+    // Writes a string as ReadCountedString reads it.
     internal static void c_QKW(Stream stream, string value)
     {
         if (value == null)
@@ -207,7 +207,7 @@ internal abstract partial class BinaryRecord
     }
 
     // Reads byteCount bytes of data from offset as UTF-16 text.
-    internal static string c_YHE(byte[] data, int offset, int byteCount)
+    internal static string ReadCountedString(byte[] data, int offset, int byteCount)
     {
         return Encoding.Unicode.GetString(data, offset, byteCount);
     }
@@ -219,43 +219,43 @@ internal abstract partial class BinaryRecord
     }
 
     // Whether the bit is set in value.
-    internal static bool c_XT5(int value, int bit)
+    internal static bool IsBitSet(int value, int bit)
     {
         return (value & (1 << bit)) != 0;
     }
 
-    internal static bool c_XT5(uint value, int bit)
+    internal static bool IsBitSet(uint value, int bit)
     {
         return (value & (1u << bit)) != 0;
     }
 
     // Returns value with the bit set or cleared.
-    internal static int c_YT5(int value, int bit, bool on)
+    internal static int WithBit(int value, int bit, bool on)
     {
         return on ? value | (1 << bit) : value & ~(1 << bit);
     }
 
-    internal static uint c_YT5(uint value, int bit, bool on)
+    internal static uint WithBit(uint value, int bit, bool on)
     {
         return on ? value | (1u << bit) : value & ~(1u << bit);
     }
 
     // Returns value with the bits under mask replaced by bitValue.
-    internal static uint c_D7W(uint value, int mask, int bitValue)
+    internal static uint ReplaceBits(uint value, int mask, int bitValue)
     {
         return (value & ~(uint)mask) | ((uint)bitValue & (uint)mask);
     }
 
     // Returns value with the bits under mask replaced by bitValue shifted left by shift.
-    internal static int c_D7W(int value, int mask, int shift, int bitValue)
+    internal static int ReplaceBits(int value, int mask, int shift, int bitValue)
     {
         return (value & ~mask) | ((bitValue << shift) & mask);
     }
 
     // Returns value with the bits under mask (starting at bit 0) replaced by bitValue.
-    internal static int c_D7W(int value, int mask, int bitValue)
+    internal static int ReplaceBits(int value, int mask, int bitValue)
     {
-        return c_D7W(value, mask, 0, bitValue);
+        return ReplaceBits(value, mask, 0, bitValue);
     }
 
     // Returns the bits of value under mask, shifted right by shift.

@@ -47,7 +47,7 @@ internal class BorderRecord : ComponentPro.Win32.c_J6A
     /// <summary>Writes the eight-byte form.</summary>
     internal void WriteBrc(byte[] data, int offset)
     {
-        uint value = DocColors.c_AZ3(c_GZ3);
+        uint value = DocColors.ToColorRef(c_GZ3);
         BitConverter.GetBytes(value).CopyTo(data, offset);
         data[offset + 4] = c_HZ3;
         data[offset + 5] = c_RYA;
@@ -140,7 +140,7 @@ internal class ShadingDescriptor
 
     private static void WriteColor(Color color, byte[] data, int offset)
     {
-        BitConverter.GetBytes(color.IsEmpty ? 0xFF000000u : DocColors.c_AZ3(color)).CopyTo(data, offset);
+        BitConverter.GetBytes(color.IsEmpty ? 0xFF000000u : DocColors.ToColorRef(color)).CopyTo(data, offset);
     }
 }
 
@@ -306,15 +306,15 @@ internal static class DocColors
     }
 
     /// <summary>The colour value of a colour.</summary>
-    internal static uint c_AZ3(Color color)
+    internal static uint ToColorRef(Color color)
     {
         return (uint)(color.R | (color.G << 8) | (color.B << 16));
     }
 
     /// <summary>The colour value; with systemColor set the value marks a system colour (high byte 0x80).</summary>
-    internal static uint c_AZ3(Color color, bool systemColor)
+    internal static uint ToColorRef(Color color, bool systemColor)
     {
-        return systemColor ? c_AZ3(color) | 0x80000000u : c_AZ3(color);
+        return systemColor ? ToColorRef(color) | 0x80000000u : ToColorRef(color);
     }
 
     /// <summary>The colour of a colour value.</summary>

@@ -325,9 +325,9 @@ class CharacterFormatMapper
 					break;
 				case 1:
 					// One colour sets two fields, a byte from c_BZ3 and the full packed value.
-					// Both come from the same c_AZ3 result, so they cannot disagree.
+					// Both come from the same ToColorRef result, so they cannot disagree.
 					System.Drawing.Color color = ((System.Drawing.Color)(value));
-					uint colorValue = DocColors.c_AZ3(color);
+					uint colorValue = DocColors.ToColorRef(color);
 					target.c_ERH = (byte)(DocColors.c_BZ3(colorValue));
 					target.c_CZ3 = colorValue;
 					break;

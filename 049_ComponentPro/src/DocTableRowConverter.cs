@@ -446,28 +446,28 @@ internal static class DocTableRowConverter
             {
                 System.Drawing.Color res1 = borders.Left.Color;
                 if (!res1.IsEmpty && borders.Left.Color != System.Drawing.Color.Black)
-                    cell.c_B43 = DocColors.c_AZ3(System.Drawing.Color.White);
+                    cell.c_B43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
             if (borders.Right.c_WWX == true && borders.Right.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res2 = borders.Right.Color;
                 if (!res2.IsEmpty && borders.Right.Color != System.Drawing.Color.Black)
-                    cell.c_D43 = DocColors.c_AZ3(System.Drawing.Color.White);
+                    cell.c_D43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
             if (borders.Top.c_WWX == true && borders.Top.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res3 = borders.Top.Color;
                 if (!res3.IsEmpty && borders.Top.Color != System.Drawing.Color.Black)
-                    cell.c_C43 = DocColors.c_AZ3(System.Drawing.Color.White);
+                    cell.c_C43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
             if (borders.Bottom.c_WWX == true && borders.Bottom.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res4 = borders.Bottom.Color;
                 if (!res4.IsEmpty && borders.Bottom.Color != System.Drawing.Color.Black)
-                    cell.c_Z33 = DocColors.c_AZ3(System.Drawing.Color.White);
+                    cell.c_Z33 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
         }
     }
@@ -475,13 +475,13 @@ internal static class DocTableRowConverter
     private static void ImportBorderColors(CellDescriptor cell, BorderCollection borders)
     {
         if (borders.Bottom.HasKey(1))
-            cell.c_Z33 = (DocColors.c_AZ3(borders.Bottom.Color));
+            cell.c_Z33 = (DocColors.ToColorRef(borders.Bottom.Color));
         if (borders.Left.HasKey(1))
-            cell.c_B43 = (DocColors.c_AZ3(borders.Left.Color));
+            cell.c_B43 = (DocColors.ToColorRef(borders.Left.Color));
         if (borders.Top.HasKey(1))
-            cell.c_C43 = (DocColors.c_AZ3(borders.Top.Color));
+            cell.c_C43 = (DocColors.ToColorRef(borders.Top.Color));
         if (borders.Right.HasKey(1))
-            cell.c_D43 = (DocColors.c_AZ3(borders.Right.Color));
+            cell.c_D43 = (DocColors.ToColorRef(borders.Right.Color));
     }
 
     #endregion
@@ -515,7 +515,7 @@ internal static class DocTableRowConverter
             TableRowProperties prop = new TableRowProperties();
             // Loads the existing sprms into a temporary descriptor, sets the indent on it, and
             // writes it back. This preserves the other properties already in the list.
-            prop.c_N43(sprms);
+            prop.ReadFromSprms(sprms);
             prop.c_FDY = r;
             prop.WriteToSprms(sprms);
         }

@@ -100,7 +100,7 @@ internal class RegexFinder
                 }
                 else
                 {
-                    selections = body.c_P21(regex);
+                    selections = body.FindMatches(regex);
                     if (selections != null && selections.Count > 0)
                         result.AddRange(selections);
                 }

@@ -52,7 +52,7 @@ internal class RegexReplacer
                 // Despite its name, this is the net growth. It equals replacement length minus
                 // match length, so a length-5 match replaced by 2 characters gives -3.
                 deleteCount = newCharacterCount - match.Length;
-                paragraph.c_HH2(matchIndex, matchLength, replacement);
+                paragraph.ReplaceCharacters(matchIndex, matchLength, replacement);
 
                 // Get the 1st range contains the 1st char of match.
                 TextRange oldRange;

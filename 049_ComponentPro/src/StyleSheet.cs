@@ -39,7 +39,7 @@ internal class StyleSheet
     }
 
     /// <summary>The index of the style with the name and kind, or -1.</summary>
-    internal int c_C3W(string name, bool characterStyle)
+    internal int FindStyleIndex(string name, bool characterStyle)
     {
         for (int i = 0; i < styles.Count; i++)
             if (styles[i] != StyleSheetStyle.c_WOE && styles[i].c_OZ == name && styles[i].c_CGX == characterStyle) return i;
@@ -47,7 +47,7 @@ internal class StyleSheet
     }
 
     /// <summary>The index of the style with the name, of either kind, or -1.</summary>
-    internal int c_C3W(string name)
+    internal int FindStyleIndex(string name)
     {
         for (int i = 0; i < styles.Count; i++)
             if (styles[i] != StyleSheetStyle.c_WOE && styles[i].c_OZ == name) return i;
@@ -55,15 +55,15 @@ internal class StyleSheet
     }
 
     /// <summary>Makes the table long enough to hold the slot.</summary>
-    internal void c_B4W(int index)
+    internal void EnsureSlot(int index)
     {
         while (styles.Count <= index) styles.Add(StyleSheetStyle.c_WOE);
     }
 
     /// <summary>Puts the style into the slot (appending it at the end).</summary>
-    internal void c_C4W(int index, StyleSheetStyle style)
+    internal void SetStyleAt(int index, StyleSheetStyle style)
     {
-        c_B4W(index - 1);
+        EnsureSlot(index - 1);
         if (index < styles.Count) styles[index] = style;
         else styles.Add(style);
     }
@@ -81,7 +81,7 @@ internal class StyleSheet
     internal StyleSheetStyle AddStyleAt(int index, string name)
     {
         StyleSheetStyle style = new StyleSheetStyle(this, name);
-        c_C4W(index, style);
+        SetStyleAt(index, style);
         return style;
     }
 

@@ -47,7 +47,7 @@ internal class TableRowProperties
     /// <summary>The row properties that the sprms hold.</summary>
     internal TableRowProperties(SprmList sprms)
     {
-        c_N43(sprms);
+        ReadFromSprms(sprms);
     }
 
     /// <summary>The count of cells.</summary>
@@ -92,7 +92,7 @@ internal class TableRowProperties
     }
 
     /// <summary>Reads the row properties from the sprms.</summary>
-    internal void c_N43(SprmList sprms)
+    internal void ReadFromSprms(SprmList sprms)
     {
         if (sprms == null) return;
         byte[] table = sprms.GetOperand(0xD608);
@@ -112,12 +112,12 @@ internal class TableRowProperties
         c_YUY = sprms.GetToggle(0x3404, c_YUY);
         c_OF1 = sprms.GetUInt16(0x560B, (ushort)(c_OF1 ? 1 : 0)) != 0;
         c_GWX = sprms.GetToggle(0x3615, c_GWX);
-        c_NC3(sprms);
-        c_MC3(sprms);
+        ReadPositioning(sprms);
+        ReadCellPaddings(sprms);
     }
 
     /// <summary>Reads the positioning of the table from the sprms.</summary>
-    internal void c_NC3(SprmList sprms)
+    internal void ReadPositioning(SprmList sprms)
     {
         if (sprms == null) return;
         c_RD1 = (short)sprms.GetUInt16(0x940E, (ushort)c_RD1);
@@ -132,7 +132,7 @@ internal class TableRowProperties
     }
 
     /// <summary>Reads the cell paddings from the sprms: the row's default (0xD634) and each cell's (0xD632, first cell and end cell first).</summary>
-    internal void c_MC3(SprmList sprms)
+    internal void ReadCellPaddings(SprmList sprms)
     {
         if (sprms == null) return;
         foreach (c_Y5A sprm in sprms)

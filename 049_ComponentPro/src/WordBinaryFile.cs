@@ -93,13 +93,13 @@ internal class WordBinaryFile : IDisposable
     }
 
     /// <summary>Selects the table stream the FIB names (1Table when set, else 0Table).</summary>
-    internal void c_QB8(bool oneTable)
+    internal void SelectTableStream(bool oneTable)
     {
         c_C57 = ReadStream(oneTable ? "1Table" : "0Table") ?? new MemoryStream();
     }
 
     /// <summary>Selects the table stream of the name the FIB gives (c_DDB.c_TE8).</summary>
-    internal void c_QB8(string tableStreamName)
+    internal void SelectTableStream(string tableStreamName)
     {
         c_C57 = ReadStream(tableStreamName) ?? new MemoryStream();
     }

@@ -479,7 +479,7 @@ internal partial class c_EXA {
 		// handling.
 		bool isRead = false;
 		reader.Read ();
-		c_AUX (reader);
+		SkipToContent (reader);
 		while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != "numbering") {
 			isRead = false;
 			if (reader.NodeType == System.Xml.XmlNodeType.Element) {
@@ -499,7 +499,7 @@ internal partial class c_EXA {
 			} else {
 				reader.Read ();
 			}
-			c_AUX (reader);
+			SkipToContent (reader);
 		}
 	}
 
@@ -516,7 +516,7 @@ internal partial class c_EXA {
 		bool isRead = false;
 		string numId = reader.GetAttribute ("numId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		reader.Read ();
-		c_AUX (reader);
+		SkipToContent (reader);
 		while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != "abstractNum") {
 			isRead = false;
 			if (reader.NodeType == System.Xml.XmlNodeType.Element) {
@@ -585,7 +585,7 @@ internal partial class c_EXA {
 	private void ReadLevelOverride (System.Xml.XmlReader reader, ComponentPro.Word.OverrideLevelFormat levelFormat) {
 		bool isRead = false;
 		reader.Read ();
-		c_AUX (reader);
+		SkipToContent (reader);
 		while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != "lvlOverride") {
 			isRead = false;
 			if (reader.NodeType == System.Xml.XmlNodeType.Element) {
@@ -610,7 +610,7 @@ internal partial class c_EXA {
 			} else {
 				reader.Read ();
 			}
-			c_AUX (reader);
+			SkipToContent (reader);
 		}
 	}
 
@@ -651,7 +651,7 @@ internal partial class c_EXA {
 		}
 		bool isRead = false;
 		reader.Read ();
-		c_AUX (reader);
+		SkipToContent (reader);
 		while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != "abstractNum") {
 			isRead = false;
 			if (reader.NodeType == System.Xml.XmlNodeType.Element) {
@@ -678,7 +678,7 @@ internal partial class c_EXA {
 			} else {
 				reader.Read ();
 			}
-			c_AUX (reader);
+			SkipToContent (reader);
 		}
 	}
 
@@ -694,7 +694,7 @@ internal partial class c_EXA {
 		}
 		bool isRead = false;
 		reader.Read ();
-		c_AUX (reader);
+		SkipToContent (reader);
 		while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != "lvl") {
 			isRead = false;
 			if (reader.NodeType == System.Xml.XmlNodeType.Element) {
@@ -754,7 +754,7 @@ internal partial class c_EXA {
 			} else {
 				reader.Read ();
 			}
-			c_AUX (reader);
+			SkipToContent (reader);
 		}
 	}
 

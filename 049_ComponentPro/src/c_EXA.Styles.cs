@@ -160,7 +160,7 @@ internal partial class c_EXA
             // the loop does not call Read a second time and skip a sibling.
             bool readed = false;
             reader.Read();
-            this.c_AUX(reader);
+            this.SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement
                 && reader.LocalName != "styles")
             {
@@ -197,7 +197,7 @@ internal partial class c_EXA
                 else
                     reader.Skip();
 
-                this.c_AUX(reader);
+                this.SkipToContent(reader);
 
 
             }
@@ -355,7 +355,7 @@ internal partial class c_EXA
             // gets c_XHX applied at the end.
             bool inherited = false;
             reader.Read();
-            this.c_AUX(reader);
+            this.SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement
                 && reader.LocalName != "style")
             {
@@ -455,7 +455,7 @@ internal partial class c_EXA
                 else
                     reader.Read();
 
-                this.c_AUX(reader);
+                this.SkipToContent(reader);
             }
 
             if (!inherited)
@@ -523,7 +523,7 @@ internal partial class c_EXA
                 return;
 
             reader.Read();
-            this.c_AUX(reader);
+            this.SkipToContent(reader);
             // Stops on any node named docDefaults, including the end tag; the caller's Read then
             // moves past it.
             while (reader.LocalName != "docDefaults")
@@ -536,7 +536,7 @@ internal partial class c_EXA
                             if (true != reader.IsEmptyElement)
                             {
                                 reader.Read();
-                                this.c_AUX(reader);
+                                this.SkipToContent(reader);
                                 c_U7Q.c_Z4W = new CharacterFormat(c_U7Q);
                                 this.ReadRunProperties(reader, c_U7Q.c_Z4W);
 
@@ -550,7 +550,7 @@ internal partial class c_EXA
                             if (true != reader.IsEmptyElement)
                             {
                                 reader.Read();
-                                this.c_AUX(reader);
+                                this.SkipToContent(reader);
                                 c_U7Q.c_Y4W = new ParagraphFormat(c_U7Q);
                                 this.ReadParagraphProperties(reader, c_U7Q.c_Y4W);
 
@@ -567,7 +567,7 @@ internal partial class c_EXA
                 else
                     reader.Read();
 
-                this.c_AUX(reader);
+                this.SkipToContent(reader);
             }
         }
 
@@ -629,7 +629,7 @@ internal partial class c_EXA
 
 
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement
                 && reader.LocalName != "tblStylePr")
             {
@@ -661,7 +661,7 @@ internal partial class c_EXA
                 else
                     reader.Read();
 
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
 
@@ -727,7 +727,7 @@ internal partial class c_EXA
 
             string endTag = reader.LocalName;
             reader.Read();
-            this.c_AUX(reader);
+            this.SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement
                 && reader.LocalName != endTag)
             {
@@ -783,7 +783,7 @@ internal partial class c_EXA
                 else
                     reader.Read();
 
-                this.c_AUX(reader);
+                this.SkipToContent(reader);
             }
         }
 
@@ -794,7 +794,7 @@ internal partial class c_EXA
 
             string endTag = reader.LocalName;
             reader.Read();
-            this.c_AUX(reader);
+            this.SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement
                 && reader.LocalName != endTag)
             {
@@ -830,7 +830,7 @@ internal partial class c_EXA
                 else
                     reader.Read();
 
-                this.c_AUX(reader);
+                this.SkipToContent(reader);
             }
         }
 
@@ -841,7 +841,7 @@ internal partial class c_EXA
 
             string endTag = reader.LocalName;
             reader.Read();
-            this.c_AUX(reader);
+            this.SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement
                 && reader.LocalName != endTag)
             {
@@ -874,7 +874,7 @@ internal partial class c_EXA
                 else
                     reader.Read();
 
-                this.c_AUX(reader);
+                this.SkipToContent(reader);
             }
         }
 
@@ -965,7 +965,7 @@ internal partial class c_EXA
                 return;
 
             reader.Read();
-            this.c_AUX(reader);
+            this.SkipToContent(reader);
             while (reader.LocalName != "rPr")
             {
                 readed = false;
@@ -1154,7 +1154,7 @@ internal partial class c_EXA
                 {
                     reader.Read();
                 }
-                c_AUX(reader);
+                SkipToContent(reader);
 
             }
             

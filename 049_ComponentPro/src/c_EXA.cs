@@ -478,7 +478,7 @@ internal partial class c_EXA
         // leaves the reader on its end tag and needs the extra Read to move on.
         bool handled = false;
         reader.Read();
-        c_AUX(reader);
+        SkipToContent(reader);
 
         // The loop stops on the closing document tag; a nested element also named document would
         // end it early.
@@ -498,7 +498,7 @@ internal partial class c_EXA
                         // A section is created before the body is read, because paragraphs with no
                         // parent are appended to LastSection.
                         c_U7Q.AddSection();
-                        c_CUX(reader, null);
+                        ReadBody(reader, null);
                         break;
                 }
 
@@ -512,7 +512,7 @@ internal partial class c_EXA
                 reader.Read();
             }
 
-            c_AUX(reader);
+            SkipToContent(reader);
         }
     }
 
@@ -522,7 +522,7 @@ internal partial class c_EXA
     /// <param name="reader">Xml reader</param>
     /// <param name="parent">The parent node which may be the body of section, or the body of 
     /// foot note, or something else</param>
-    private void c_CUX(System.Xml.XmlReader reader, INode parent)
+    private void ReadBody(System.Xml.XmlReader reader, INode parent)
     {
         if ((object)reader == null)
         {
@@ -546,7 +546,7 @@ internal partial class c_EXA
         bool handled = false;
         reader.Read();
 
-        c_AUX(reader);
+        SkipToContent(reader);
 
         // The loop ends at the first node with the container's local name, which is normally its
         // end tag; each child reader must leave the reader on or inside its own element so this
@@ -559,7 +559,7 @@ internal partial class c_EXA
                 {
                     case "p":
                         Paragraph paragraph = c_EUX(parent);
-                        c_FUX(paragraph);
+                        PlacePendingMarks(paragraph);
                         ReadParagraphContent(reader, paragraph);
 
                         if (!string.IsNullOrEmpty(paragraph.StyleName))
@@ -640,7 +640,7 @@ internal partial class c_EXA
     /// of the next paragraph, so they attach to the following text. Each slot holds one pending
     /// mark; a second one before any paragraph replaces the first.
     /// </summary>
-    private void c_FUX(Paragraph paragraph)
+    private void PlacePendingMarks(Paragraph paragraph)
     {
         if (c_CSX != null)
         {
@@ -675,7 +675,7 @@ internal partial class c_EXA
         bool handled = false;
         string elementName = reader.LocalName;
         reader.Read();
-        c_AUX(reader);
+        SkipToContent(reader);
 
         while (reader.LocalName != elementName)
         {
@@ -795,7 +795,7 @@ internal partial class c_EXA
         }
 
         c_ZKX.Add(id, comment);
-        c_CUX(reader, comment);
+        ReadBody(reader, comment);
     }
 
     /// <summary>
@@ -814,7 +814,7 @@ internal partial class c_EXA
         part.c_ZCG.Position = 0;
         System.Xml.XmlReader reader = c_FXA.c_OTX(part.c_ZCG);
         c_JRX = "comments.xml";
-        c_CUX(reader, null);
+        ReadBody(reader, null);
         c_JRX = string.Empty;
     }
 
@@ -900,7 +900,7 @@ internal partial class c_EXA
 
         bool handled = false;
         reader.Read();
-        c_AUX(reader);
+        SkipToContent(reader);
 
         while (reader.LocalName != "tbl")
         {
@@ -972,7 +972,7 @@ internal partial class c_EXA
 
         bool handled = false;
         reader.Read();
-        c_AUX(reader);
+        SkipToContent(reader);
 
         while (reader.LocalName != "tr")
         {
@@ -1010,7 +1010,7 @@ internal partial class c_EXA
                 reader.Read();
             }
 
-            c_AUX(reader);
+            SkipToContent(reader);
         }
     }
 
@@ -1033,7 +1033,7 @@ internal partial class c_EXA
 
         bool handled = false;
         reader.Read();
-        c_AUX(reader);
+        SkipToContent(reader);
 
         while (reader.LocalName != "tc")
         {
@@ -1055,7 +1055,7 @@ internal partial class c_EXA
                         break;
                     case "p":
                         Paragraph paragraph = cell.AddParagraph();
-                        c_FUX(paragraph);
+                        PlacePendingMarks(paragraph);
                         ReadParagraphContent(reader, paragraph);
 
                         if (!string.IsNullOrEmpty(paragraph.StyleName))
@@ -1082,7 +1082,7 @@ internal partial class c_EXA
                 reader.Read();
             }
 
-            c_AUX(reader);
+            SkipToContent(reader);
         }
     }
 
@@ -1105,7 +1105,7 @@ internal partial class c_EXA
 
         bool handled = false;
         reader.Read();
-        c_AUX(reader);
+        SkipToContent(reader);
         // Inside tcPrChange, c_FRX sends values to c_PVX (the earlier, tracked format) instead of
         // the current CellFormat. tcW, tcMar, tcBorders and shd get the cell and pick the format
         // themselves.
@@ -1166,7 +1166,7 @@ internal partial class c_EXA
                         // Moves the reader into tcPrChange so the recursive call finds the nested
                         // tcPr, whose end tag ends that call.
                         reader.Read();
-                        c_AUX(reader);
+                        SkipToContent(reader);
                         c_NVX(reader, cell);
                         c_FRX = false;
                         break;
@@ -1190,7 +1190,7 @@ internal partial class c_EXA
                 reader.Read();
             }
 
-            c_AUX(reader);
+            SkipToContent(reader);
         }
     }
 

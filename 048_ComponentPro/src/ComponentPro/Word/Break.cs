@@ -36,10 +36,10 @@ namespace ComponentPro.Word {
 
     internal override void c_VPW(Paragraph owner, int index) {
       base.c_VPW(owner, index);
-      // Only line breaks push their text into the paragraph through c_DP1, at offset 0. Page and
+      // Only line breaks push their text into the paragraph through ReplaceRangeText, at offset 0. Page and
       // column breaks contribute nothing.
       if (OwnerParagraph != null && m_breakType == BreakType.LineBreak) {
-        OwnerParagraph.c_DP1(this, 0, m_textRange.Text);
+        OwnerParagraph.ReplaceRangeText(this, 0, m_textRange.Text);
       }
     }
 
@@ -48,7 +48,7 @@ namespace ComponentPro.Word {
       if (OwnerParagraph != null && m_breakType == BreakType.LineBreak) {
         // On removal, the previously inserted length is replaced by an empty string, undoing the
         // insert made in c_VPW.
-        OwnerParagraph.c_DP1(this, m_textRange.Text.Length, string.Empty);
+        OwnerParagraph.ReplaceRangeText(this, m_textRange.Text.Length, string.Empty);
       }
     }
 

@@ -77,7 +77,7 @@ namespace ComponentPro.Word
               break;
             }
             else {
-              c_GDB found=body.c_P21(pattern);
+              c_GDB found=body.FindMatches(pattern);
               if (found!=null&&found.Count>0) {
                 selections.AddRange(found);
               }
@@ -303,7 +303,7 @@ namespace ComponentPro.Word
           start=match.Index+offset;
           length=match.Length;
           delta=replacementLength-match.Length;
-          paragraph.c_HH2(start,length,replacement);
+          paragraph.ReplaceCharacters(start,length,replacement);
           TextRange range;
           // start+1 looks up the range holding the first replaced character, so a range that ends
           // exactly at start is not picked.

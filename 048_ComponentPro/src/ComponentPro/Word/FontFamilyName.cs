@@ -50,7 +50,7 @@ namespace ComponentPro.Word
 			set
 			{
 				if (Pitch != value)
-					header.c_XFB = (byte)c_D7W(header.c_XFB, 0x3, value);
+					header.c_XFB = (byte)ReplaceBits(header.c_XFB, 0x3, value);
 			}
 		}
 
@@ -58,12 +58,12 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_XT5(header.c_XFB, TrueTypeBit) ? true : false;
+				return IsBitSet(header.c_XFB, TrueTypeBit) ? true : false;
 			}
 			set
 			{
 				if (IsTrueType != value)
-					header.c_XFB = (byte)c_YT5(header.c_XFB, TrueTypeBit, value);
+					header.c_XFB = (byte)WithBit(header.c_XFB, TrueTypeBit, value);
 			}
 		}
 
@@ -76,7 +76,7 @@ namespace ComponentPro.Word
 			set
 			{
 				if (Family != value)
-					header.c_XFB = (byte)c_D7W(header.c_XFB, FamilyMask, value);
+					header.c_XFB = (byte)ReplaceBits(header.c_XFB, FamilyMask, value);
 			}
 		}
 
@@ -172,7 +172,7 @@ namespace ComponentPro.Word
 			Array.Copy(c_CVM, c_E6V, rawName, 0, nameLength);
 
 			//String block
-			fontName = c_YHE(c_CVM, c_E6V, (ushort)(nameLength - 2));
+			fontName = ReadCountedString(c_CVM, c_E6V, (ushort)(nameLength - 2));
 
 			// A non-zero header offset gives the start of the alternate name in characters; the
 			// character before it is the separating null.

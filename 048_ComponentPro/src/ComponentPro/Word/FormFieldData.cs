@@ -194,19 +194,19 @@ namespace ComponentPro.Word
 		internal bool CalculateOnExit
 		{
 			get { return ((flags & (int)0x4000) != 0); }
-			set { flags = (ushort)BinaryRecord.c_D7W((int)flags, 0x4000, 14, value ? 1 : 0); }
+			set { flags = (ushort)BinaryRecord.ReplaceBits((int)flags, 0x4000, 14, value ? 1 : 0); }
 		}
 
 		internal bool ExactSize
 		{
 			get { return ((flags & (int)0x0400) != 0); }
-			set { flags = (ushort)BinaryRecord.c_D7W((int)flags, 0x0400, 10, value ? 1 : 0); }
+			set { flags = (ushort)BinaryRecord.ReplaceBits((int)flags, 0x0400, 10, value ? 1 : 0); }
 		}
 
 		internal bool IsProtected
 		{
 			get { return ((flags & (int)0x0200) != 0); }
-			set { flags = (ushort)BinaryRecord.c_D7W((int)flags, 0x0200, 9, value ? 1 : 0); }
+			set { flags = (ushort)BinaryRecord.ReplaceBits((int)flags, 0x0200, 9, value ? 1 : 0); }
 		}
 
 		internal TextFormFieldType TextType

@@ -1680,7 +1680,7 @@ namespace ComponentPro.Word
             {
                 foreach (Body body in section.ChildNodes)
                 {
-                    List<TextSelection> result = body.c_P21(pattern);
+                    List<TextSelection> result = body.FindMatches(pattern);
                     if (result != null && result.Count > 0)
                     {
                         if (selections == null)
@@ -2105,7 +2105,7 @@ namespace ComponentPro.Word
         TextSelection FindInCurrentParagraph(System.Text.RegularExpressions.Regex pattern)
         {
             Paragraph owner = nextSearchItem.OwnerParagraph;
-            List<TextSelection> results = owner.c_P21(pattern);
+            List<TextSelection> results = owner.FindMatches(pattern);
             if (results.Count > 0)
             {
                 int startIndex = nextSearchItem.c_WMW();
@@ -2933,11 +2933,11 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
             if (reader.c_YT1("StandardAscii"))
-                standardAsciiFont = reader.c_YHE("StandardAscii");
+                standardAsciiFont = reader.ReadCountedString("StandardAscii");
             if (reader.c_YT1("StandardFarEast"))
-                standardFarEastFont = reader.c_YHE("StandardFarEast");
+                standardFarEastFont = reader.ReadCountedString("StandardFarEast");
             if (reader.c_YT1("StandardNonFarEast"))
-                standardNonFarEastFont = reader.c_YHE("StandardNonFarEast");
+                standardNonFarEastFont = reader.ReadCountedString("StandardNonFarEast");
             if (reader.c_YT1("WatermarkType"))
             {
                 WatermarkType type = (WatermarkType)reader.c_AU1("WatermarkType", typeof(WatermarkType));

@@ -270,12 +270,12 @@ namespace ComponentPro.Word
 
             if (reader.c_YT1("FieldFormatting"))
             {
-                fieldFormatting = reader.c_YHE("FieldFormatting");
+                fieldFormatting = reader.ReadCountedString("FieldFormatting");
             }
 
             if (reader.c_YT1("FieldValue"))
             {
-                fieldValue = reader.c_YHE("FieldValue");
+                fieldValue = reader.ReadCountedString("FieldValue");
             }
         }
 

@@ -576,7 +576,7 @@ namespace ComponentPro.Word {
 
 			if (headerFooter != null) {
 				reader.MoveToContent();
-				c_J0Z(reader, new c_VXA(c_CUX), headerFooter);
+				c_J0Z(reader, new c_VXA(ReadBody), headerFooter);
 			}
 		}
 #endif

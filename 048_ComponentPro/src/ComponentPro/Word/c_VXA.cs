@@ -783,7 +783,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_PB0(Footnote footnote)
         {
-            footnote.c_O1W();
+            footnote.EnsureParagraph();
 
             bool isEndnote = footnote.FootnoteType == FootnoteType.Endnote ? true : false;
 

@@ -166,7 +166,7 @@ internal class c_C5A
         SprmList chpSprms = new SprmList();
         chpSprms.c_ZCC(chpx, 0, chpxLength);
         c_PW2 = new c_G4A(chpSprms, null);
-        c_P73 = BinaryRecord.c_YHE(stream);
+        c_P73 = BinaryRecord.ReadCountedString(stream);
     }
 
     /// <summary>Writes the level as the constructor reads it.</summary>

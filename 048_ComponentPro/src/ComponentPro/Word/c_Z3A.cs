@@ -128,9 +128,9 @@ namespace ComponentPro.Word
                 return;
 
             if (flag)
-                FirstDescriptors[index].c_T33 = (short)(BinaryRecord.c_D7W(FirstDescriptors[index].c_T33, (int)0X8000, 15, 1));
+                FirstDescriptors[index].c_T33 = (short)(BinaryRecord.ReplaceBits(FirstDescriptors[index].c_T33, (int)0X8000, 15, 1));
             else
-                FirstDescriptors[index].c_T33 = (short)(BinaryRecord.c_D7W(FirstDescriptors[index].c_T33, (int)0X8000, 15, 0));
+                FirstDescriptors[index].c_T33 = (short)(BinaryRecord.ReplaceBits(FirstDescriptors[index].c_T33, (int)0X8000, 15, 0));
         }
 
         internal int c_PR5(int index)
@@ -141,7 +141,7 @@ namespace ComponentPro.Word
         {
             if (FirstDescriptors.Length <= index)
                 return;
-            FirstDescriptors[index].c_T33 = (short)(BinaryRecord.c_D7W(FirstDescriptors[index].c_T33, 0X7f, value));
+            FirstDescriptors[index].c_T33 = (short)(BinaryRecord.ReplaceBits(FirstDescriptors[index].c_T33, 0X7f, value));
         }
 
         internal int c_RR5(int index)
@@ -152,7 +152,7 @@ namespace ComponentPro.Word
         {
             if (FirstDescriptors.Length <= index)
                 return;
-            FirstDescriptors[index].c_T33 = (short)(BinaryRecord.c_D7W(FirstDescriptors[index].c_T33, (int)0X7f00, 8, value));
+            FirstDescriptors[index].c_T33 = (short)(BinaryRecord.ReplaceBits(FirstDescriptors[index].c_T33, (int)0X7f00, 8, value));
         }
 
         private void ReadLimDescriptors(int offset, Stream stream, int length)

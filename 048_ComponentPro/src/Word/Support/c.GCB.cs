@@ -199,7 +199,7 @@ namespace Word.Support {
             }
             // Has to run before the encryption check, because the decryptor below reads the
             // streams that this call prepares.
-            c_LE8.c_QB8(c_PE8.c_V07.c_TE8);
+            c_LE8.SelectTableStream(c_PE8.c_V07.c_TE8);
             if (c_PE8.c_V07.c_T57) {
                 // With no NeedPassword subscriber an encrypted file cannot be opened, so the
                 // failure is reported before any decryption starts.

@@ -23,22 +23,22 @@ namespace ComponentPro.Word
 
         internal bool IsMarked
         {
-            get { return c_XT5(record.c_XFB, 0); }
-            set { record.c_XFB = c_YT5(record.c_XFB, 0, value); }
+            get { return IsBitSet(record.c_XFB, 0); }
+            set { record.c_XFB = WithBit(record.c_XFB, 0, value); }
         }
 
         internal bool IsEnabled
         {
             // The stored bit is inverted: set means disabled, so an all-zero word reads as
             // enabled.
-            get { return !c_XT5(record.c_XFB, 1); }
-            set { record.c_XFB = c_YT5(record.c_XFB, 1, !value); }
+            get { return !IsBitSet(record.c_XFB, 1); }
+            set { record.c_XFB = WithBit(record.c_XFB, 1, !value); }
         }
 
         internal bool IsDirty
         {
-            get { return c_XT5(record.c_XFB, 2); }
-            set { record.c_XFB = c_YT5(record.c_XFB, 2, value); }
+            get { return IsBitSet(record.c_XFB, 2); }
+            set { record.c_XFB = WithBit(record.c_XFB, 2, value); }
         }
 
         internal byte SecondByte
@@ -71,7 +71,7 @@ namespace ComponentPro.Word
         internal int Index
         {
             get { return (int)ExtractBits(record.c_XFB, IndexMask, IndexShift); }
-            set { record.c_XFB = c_D7W(record.c_XFB, IndexMask, value << 2); }
+            set { record.c_XFB = ReplaceBits(record.c_XFB, IndexMask, value << 2); }
         }
 
 

@@ -83,7 +83,7 @@ namespace ComponentPro.Word
             if (OwnerParagraph != null && type == BreakType.LineBreak)
             {
                 // Insertion passes offset 0 and the break's text.
-                OwnerParagraph.c_DP1(this, 0, textRange.Text);
+                OwnerParagraph.ReplaceRangeText(this, 0, textRange.Text);
             }
         }
 #endif
@@ -96,7 +96,7 @@ namespace ComponentPro.Word
             {
                 // Removal passes the length of that same text and an empty string, mirroring the
                 // insertion call.
-                OwnerParagraph.c_DP1(this, textRange.Text.Length, string.Empty);
+                OwnerParagraph.ReplaceRangeText(this, textRange.Text.Length, string.Empty);
             }
         }
 #endif

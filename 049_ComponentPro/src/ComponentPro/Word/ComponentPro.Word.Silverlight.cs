@@ -142,7 +142,7 @@ namespace ComponentPro.Word
 
             // These two steps move past the start tag, then onto the first child before the loop.
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
 
             RowFormat format = row.RowFormat;
             while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != "trPr")
@@ -285,7 +285,7 @@ namespace ComponentPro.Word
             bool mc = false;
 
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
 
             // A row's properties apply to its owning table, so the table used for style, look and
             // position settings comes from the row.
@@ -354,15 +354,15 @@ namespace ComponentPro.Word
                         case "tblPrExChange":
                             c_GRX = true;
                             reader.Read();
-                            c_AUX(reader);
+                            SkipToContent(reader);
                             ReadNodeTableProperties(reader, table);
                             c_GRX = false;
                             break;
                         case "del":
-                            table.c_HXX(true);
+                            table.SetDeleted(true);
                             break;
                         case "ins":
-                            table.c_JXX(true);
+                            table.SetInserted(true);
                             break;
                         case "tblpPr":
                             c_KXX(reader, table);
@@ -497,7 +497,7 @@ namespace ComponentPro.Word
                 return;
 
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != label)
             {
                 if (reader.NodeType == XmlNodeType.Element)
@@ -546,7 +546,7 @@ namespace ComponentPro.Word
                 return;
 
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != label)
             {
                 if (reader.NodeType == XmlNodeType.Element)
@@ -884,7 +884,7 @@ namespace ComponentPro.Word
                 grids.Add(0);
 
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != label)
             {
                 mc = false;
@@ -917,7 +917,7 @@ namespace ComponentPro.Word
 
                 // Whitespace and other skipped nodes are passed over again after every step, so
                 // the loop test sees the next real node.
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
 

@@ -756,7 +756,7 @@ namespace ComponentPro.Word
 
         private void LoadPaddings()
         {
-            tableProps.c_MC3(c_VT2);
+            tableProps.ReadCellPaddings(c_VT2);
             isUpdating = true;
             c_B0A.c_BT2(tableProps.c_LC3, this[PaddingsKey] as Paddings);
             isUpdating = false;
@@ -764,7 +764,7 @@ namespace ComponentPro.Word
 
         private void LoadPositioning()
         {
-            tableProps.c_NC3(c_VT2);
+            tableProps.ReadPositioning(c_VT2);
             isUpdating = true;
             c_B0A.c_OC3(tableProps, Positioning);
             isUpdating = false;

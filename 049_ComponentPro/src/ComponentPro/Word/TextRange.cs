@@ -62,7 +62,7 @@ namespace ComponentPro.Word
 					textValue = value;
 				else if (value != Text)
 				{
-					OwnerParagraph.c_DP1(this, value);
+					OwnerParagraph.ReplaceRangeText(this, value);
 					textLength = value.Length;
 				}
 
@@ -159,7 +159,7 @@ namespace ComponentPro.Word
 			if (OwnerParagraph != null)
 			{
 				textValue = Text;
-				OwnerParagraph.c_DP1(this, string.Empty);
+				OwnerParagraph.ReplaceRangeText(this, string.Empty);
 			}
 		}
 

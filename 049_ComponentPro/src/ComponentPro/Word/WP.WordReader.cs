@@ -66,12 +66,12 @@ namespace ComponentPro.Word
             }
 
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.LocalName != "hyperlink")
             {
                 ParseRun(reader, paragraph);
                 reader.Read();
-                c_AUX(reader);
+                SkipToContent(reader);
             }
 
             // Clearing c_URX here keeps the last run format inside the hyperlink from being
@@ -327,7 +327,7 @@ namespace ComponentPro.Word
             ParagraphItem item = null;
 
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             // The loop walks the run's children until the closing "r". Parsers that leave the
             // reader already positioned set skipRead, so the next node is not skipped.
             while (reader.LocalName != "r")
@@ -462,7 +462,7 @@ namespace ComponentPro.Word
                     reader.Read();
                 }
 
-                c_AUX(reader);
+                SkipToContent(reader);
                 // The item of this step only: it was kept across steps, so each later step added the
                 // same item again, which moved it after the breaks read since.
                 if (item != null)
@@ -860,7 +860,7 @@ namespace ComponentPro.Word
             reader.MoveToContent();
             string elementName = reader.LocalName;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             // The walk ends at the end of the stream or when the wrapper element's name is seen
             // again.
             while (!reader.EOF && reader.LocalName != elementName)
@@ -894,7 +894,7 @@ namespace ComponentPro.Word
                     reader.Read();
                 }
 
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
         #region Form Fields
@@ -909,7 +909,7 @@ namespace ComponentPro.Word
             reader.MoveToContent();
             string elementName = reader.LocalName;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             // This loop stops at the first end element of any name or at any node named like the
             // wrapper. A nested child's closing tag will therefore end it.
             while ((reader.NodeType != System.Xml.XmlNodeType.EndElement) && (reader.LocalName != elementName))
@@ -976,7 +976,7 @@ namespace ComponentPro.Word
                     reader.Read();
                 }
 
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
 
@@ -990,7 +990,7 @@ namespace ComponentPro.Word
             reader.MoveToContent();
             string elementName = reader.LocalName;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while ((reader.NodeType != System.Xml.XmlNodeType.EndElement) && (reader.LocalName != elementName))
             {
                 if (reader.NodeType == System.Xml.XmlNodeType.Element)
@@ -1020,7 +1020,7 @@ namespace ComponentPro.Word
                     reader.Read();
                 }
 
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
 
@@ -1034,7 +1034,7 @@ namespace ComponentPro.Word
             reader.MoveToContent();
             string elementName = reader.LocalName;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while ((reader.NodeType != System.Xml.XmlNodeType.EndElement) && (reader.LocalName != elementName))
             {
                 if (reader.NodeType == System.Xml.XmlNodeType.Element)
@@ -1076,7 +1076,7 @@ namespace ComponentPro.Word
                     reader.Read();
                 }
 
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
 
@@ -1124,7 +1124,7 @@ namespace ComponentPro.Word
             reader.MoveToContent();
             string elementName = reader.LocalName;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while ((reader.NodeType != System.Xml.XmlNodeType.EndElement) && (reader.LocalName != elementName))
             {
                 if (reader.NodeType == System.Xml.XmlNodeType.Element)
@@ -1159,7 +1159,7 @@ namespace ComponentPro.Word
                     reader.Read();
                 }
 
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
 

@@ -1887,7 +1887,7 @@ namespace ComponentPro.Word
             {
                 foreach (Body part in section.ChildNodes)
                 {
-                    c_GDB parts = part.c_P21(pattern);
+                    c_GDB parts = part.FindMatches(pattern);
                     if(parts!=null &&parts.Count>0)
                     {
                      if (list == null)
@@ -2524,7 +2524,7 @@ namespace ComponentPro.Word
         private TextSelection _FindFromLineStart(Regex pattern)
         {
             Paragraph paragraph = _findNextItem.OwnerParagraph;
-            c_GDB textSelections = paragraph.c_P21(pattern);
+            c_GDB textSelections = paragraph.FindMatches(pattern);
             if (textSelections.Count > 0)
             {
                 int itemIndex = _findNextItem.c_WMW();
@@ -3204,11 +3204,11 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
             if (reader.c_YT1("StandardAscii"))
-                _standardAsciiFont = reader.c_YHE("StandardAscii");
+                _standardAsciiFont = reader.ReadCountedString("StandardAscii");
             if (reader.c_YT1("StandardFarEast"))
-                _standardFarEastFont = reader.c_YHE("StandardFarEast");
+                _standardFarEastFont = reader.ReadCountedString("StandardFarEast");
             if (reader.c_YT1("StandardNonFarEast"))
-                _standardNonFarEastFont = reader.c_YHE("StandardNonFarEast"); 
+                _standardNonFarEastFont = reader.ReadCountedString("StandardNonFarEast"); 
             if (reader.c_YT1("WatermarkType"))
             {
                 WatermarkType type = (WatermarkType)reader.c_AU1("WatermarkType", typeof(WatermarkType));

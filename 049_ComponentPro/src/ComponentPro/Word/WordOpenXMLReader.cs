@@ -36,7 +36,7 @@ namespace ComponentPro.Word {
             if (reader.IsEmptyElement) return;
             string elementName = reader.LocalName;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.NodeType != XmlNodeType.EndElement && reader.LocalName != elementName) {
                 if (reader.NodeType == XmlNodeType.Element) {
                     switch (reader.LocalName) {
@@ -55,7 +55,7 @@ namespace ComponentPro.Word {
                     }
                     reader.Read();
                 } else reader.Read();
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
         void ReadSpacing(XmlReader reader, ParagraphFormat format) {
@@ -129,7 +129,7 @@ namespace ComponentPro.Word {
             if (section == null) throw new ArgumentException("Section should not be null");
             if (reader.IsEmptyElement) return;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.LocalName != "sectPr") {
                 if (reader.NodeType == XmlNodeType.Element) {
                     DictionaryEntry relationship;
@@ -177,7 +177,7 @@ namespace ComponentPro.Word {
                     }
                     reader.Read();
                 } else reader.Read();
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
         void ReadHeaderFooter(HeaderFooterManager headersFooters, c_UYA part, string referenceType, bool isHeader) {
@@ -199,14 +199,14 @@ namespace ComponentPro.Word {
             }
             if (target != null) {
                 partReader.MoveToContent();
-                c_CUX(partReader, target);
+                ReadBody(partReader, target);
             }
         }
         void ReadNoteProperties(XmlReader reader, bool isFootnote) {
             string elementName = reader.LocalName;
             if (reader.IsEmptyElement) return;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.LocalName != elementName) {
                 switch (reader.LocalName) {
                     case "pos":
@@ -220,7 +220,7 @@ namespace ComponentPro.Word {
                     case "numStart": ReadNoteStart(reader, isFootnote); break;
                 }
                 reader.Read();
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
         void ReadNoteStart(XmlReader reader, bool isFootnote) {
@@ -403,7 +403,7 @@ namespace ComponentPro.Word {
         void ReadColumnList(XmlReader reader, Section section) {
             string elementName = reader.LocalName;
             reader.Read();
-            c_AUX(reader);
+            SkipToContent(reader);
             while (reader.LocalName != elementName) {
                 switch (reader.LocalName) {
                     case "col":
@@ -422,7 +422,7 @@ namespace ComponentPro.Word {
                         break;
                 }
                 reader.Read();
-                c_AUX(reader);
+                SkipToContent(reader);
             }
         }
         void ReadPageMargins(XmlReader reader, Section section) {

@@ -61,7 +61,7 @@ namespace ComponentPro.Word
         }
 
         // Steps over whitespace, comments and processing instructions to the next element, text or end tag.
-        private void c_AUX(XmlReader reader)
+        private void SkipToContent(XmlReader reader)
         {
             while (!reader.EOF && (reader.NodeType == XmlNodeType.Whitespace || reader.NodeType == XmlNodeType.SignificantWhitespace
                 || reader.NodeType == XmlNodeType.Comment || reader.NodeType == XmlNodeType.ProcessingInstruction
@@ -146,7 +146,7 @@ namespace ComponentPro.Word
         /// A border element into a run's border, or into the border of a set its name picks (top, left, bottom,
         /// right, insideH or between, insideV or bar, tl2br, tr2bl), as c_J0Z hands each child of a border set.
         /// </summary>
-        private void c_HDY(XmlReader reader, FormatBase format)
+        private void ReadBorderElement(XmlReader reader, FormatBase format)
         {
             Border border = format as Border;
             BorderCollection borders = format as BorderCollection;

@@ -100,7 +100,7 @@ namespace ComponentPro.Word
                     else
                     {
                         Footnote note = new Footnote(c_U7Q);
-                        c_CUX(reader, note);
+                        ReadBody(reader, note);
                         // The id is kept as the key so that note references can later find the
                         // note by the same string.
                         DictionaryEntry entry = new DictionaryEntry(id, note);
@@ -210,7 +210,7 @@ namespace ComponentPro.Word
 
             // The reader is moved on to the symbol element before its font and char attributes are
             // read.
-            c_AUX(reader);
+            SkipToContent(reader);
 
             string fontName = reader.GetAttribute("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string symbol = reader.GetAttribute("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -803,7 +803,7 @@ namespace ComponentPro.Word
             reader.Read();
             // The reader is moved on before the loop so the root's own name is not matched
             // straight away.
-            c_AUX(reader);
+            SkipToContent(reader);
 
             while (reader.LocalName != rootName)
             {
@@ -866,7 +866,7 @@ namespace ComponentPro.Word
                             // The pending character format is cleared before the text box content
                             // is read so it does not carry into it.
                             c_URX = null;
-                            c_F5X(reader, node);
+                            ReadTextBoxContent(reader, node);
                             break;
 
                         case "wrap":

@@ -185,7 +185,7 @@ namespace ComponentPro.Word
         /// The content of a text box's v:textbox (its w:txbxContent): paragraphs and tables into the text box's body.
         /// The reader is left on the element's end tag.
         /// </summary>
-        private void c_F5X(XmlReader reader, INode node)
+        private void ReadTextBoxContent(XmlReader reader, INode node)
         {
             TextBox textBox = node as TextBox;
             if (textBox == null || reader.IsEmptyElement)
@@ -218,7 +218,7 @@ namespace ComponentPro.Word
         /// A text frame's position (w:framePr): x, or xAlign as the negative codes of a .doc frame (center -4, right
         /// -8, inside -12, outside -16), and y, in twips.
         /// </summary>
-        private void c_BGY(XmlReader reader, ParagraphFormat format)
+        private void ReadFramePosition(XmlReader reader, ParagraphFormat format)
         {
             string value = reader.GetAttribute("xAlign", WordNamespace);
             if (!string.IsNullOrEmpty(value))

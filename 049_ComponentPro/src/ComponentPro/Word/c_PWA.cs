@@ -1381,7 +1381,7 @@ namespace ComponentPro.Word
             {
                 // A negative lookup keeps the previous paragraph style, while a null name resets
                 // it to 0.
-                int styleIndex = writer.c_MTW.c_C3W(styleName, false);
+                int styleIndex = writer.c_MTW.FindStyleIndex(styleName, false);
                 if (styleIndex > -1)
                 {
                     writer.c_DUW = styleIndex;//set paragraph style
@@ -1455,7 +1455,7 @@ namespace ComponentPro.Word
                 // down the new-slot path below.
                 if (styleName.Contains(style.Name) == false)
                 {
-                    styleIndex = styleTable.c_C3W(style.Name, isCharacterStyle);
+                    styleIndex = styleTable.FindStyleIndex(style.Name, isCharacterStyle);
                 }
                 else
                 {
@@ -1476,18 +1476,18 @@ namespace ComponentPro.Word
                     targetStyle.c_PMF = style.c_OQW;
                     if (style.c_OQW > 0 && style.c_OQW < 10 && !fixedId.Contains(style.c_OQW))
                     {
-                        styleTable.c_B4W((int) style.c_OQW);
-                        styleTable.c_C4W((int) style.c_OQW, targetStyle);
+                        styleTable.EnsureSlot((int) style.c_OQW);
+                        styleTable.SetStyleAt((int) style.c_OQW, targetStyle);
                     }
                     else if ((int) style.c_OQW == HyperlinkStyleId && !fixedId.Contains(style.c_OQW))
                     {
-                        styleTable.c_B4W(FixedHyperlinkIndex);
-                        styleTable.c_C4W(FixedHyperlinkIndex, targetStyle);
+                        styleTable.EnsureSlot(FixedHyperlinkIndex);
+                        styleTable.SetStyleAt(FixedHyperlinkIndex, targetStyle);
                     }
                     else if ((int) style.c_OQW == FollowedHyperlinkStyleId && !fixedId.Contains(style.c_OQW))
                     {
-                        styleTable.c_B4W(FixedFollowedHyperlinkIndex);
-                        styleTable.c_C4W(FixedFollowedHyperlinkIndex, targetStyle);
+                        styleTable.EnsureSlot(FixedFollowedHyperlinkIndex);
+                        styleTable.SetStyleAt(FixedFollowedHyperlinkIndex, targetStyle);
                     }
                     fixedId.Add(style.c_OQW);
                 }
@@ -1510,7 +1510,7 @@ namespace ComponentPro.Word
                         else // hasn't then use index 13 as the Normal style
                         {
                             targetStyle = StyleSheetStyle.c_WOE;
-                            styleTable.c_C4W(FixedIndex13, targetStyle);
+                            styleTable.SetStyleAt(FixedIndex13, targetStyle);
                             styleIndex = styleTable.c_D4W;
                             if (document.Styles.FixedIndex14HasStyle && !String.IsNullOrEmpty(document.Styles.FixedIndex14StyleName))
                             {
@@ -1522,7 +1522,7 @@ namespace ComponentPro.Word
                             else
                             {
                                 targetStyle = StyleSheetStyle.c_WOE;
-                                styleTable.c_C4W(FixedIndex14, targetStyle);
+                                styleTable.SetStyleAt(FixedIndex14, targetStyle);
                                 styleIndex = styleTable.c_D4W;
                                 // Must update with the right style
                                 targetStyle = styleTable.AddStyle(style.Name, isCharacterStyle);
@@ -1543,7 +1543,7 @@ namespace ComponentPro.Word
                         else // hasn't then use index 14 as the Normal style
                         {
                             targetStyle = StyleSheetStyle.c_WOE;
-                            styleTable.c_C4W(FixedIndex14, targetStyle);
+                            styleTable.SetStyleAt(FixedIndex14, targetStyle);
                             styleIndex = styleTable.c_D4W;
                             // Must update with the right style
                             targetStyle = styleTable.AddStyle(style.Name, isCharacterStyle);
@@ -1607,23 +1607,23 @@ namespace ComponentPro.Word
                 if (!String.IsNullOrEmpty(style.Name))
                 {
                     bool isCharacterStyle = style.StyleType == StyleType.CharacterStyle ? true : false;
-                    int currentIndex = styleTable.c_C3W(style.Name, isCharacterStyle);
+                    int currentIndex = styleTable.FindStyleIndex(style.Name, isCharacterStyle);
 
                     if (style.c_P4W != null)
                     {
-                        int relatedIndex = styleTable.c_C3W(style.c_P4W.Name, isCharacterStyle);
+                        int relatedIndex = styleTable.FindStyleIndex(style.c_P4W.Name, isCharacterStyle);
                         styleTable.c_F4W(currentIndex).c_R4W = relatedIndex;
                     }
 
                     if (style.c_S4W != null)
                     {
-                        int relatedIndex = styleTable.c_C3W(style.c_S4W, isCharacterStyle);
+                        int relatedIndex = styleTable.FindStyleIndex(style.c_S4W, isCharacterStyle);
                         styleTable.c_F4W(currentIndex).c_U4W = relatedIndex;
                     }
 
                     if (!String.IsNullOrEmpty(style.c_V4W))
                     {
-                        int relatedIndex = styleTable.c_C3W(style.c_V4W);
+                        int relatedIndex = styleTable.FindStyleIndex(style.c_V4W);
                         styleTable.c_F4W(currentIndex).c_X4W = relatedIndex;
                     }
 
@@ -1849,8 +1849,8 @@ namespace ComponentPro.Word
         private void SetPropertyFlag(DocumentPropertiesRecord properties)
         {
             byte flags = properties.c_Y6W[98];
-            // c_D7W is applied to byte 98 with the values 128, 7 and 1.
-            flags = (byte)BinaryRecord.c_D7W(flags, 128, 7, 1);
+            // ReplaceBits is applied to byte 98 with the values 128, 7 and 1.
+            flags = (byte)BinaryRecord.ReplaceBits(flags, 128, 7, 1);
             properties.c_Y6W[98] = flags;
         }
         #region Processing Comment methods

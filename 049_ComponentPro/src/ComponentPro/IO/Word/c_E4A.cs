@@ -97,12 +97,12 @@ namespace ComponentPro.IO.Word
             get
             {
                 // Bits 0 to 4 of the flag word each back one named bool property.
-                return c_XT5(c_XFB, FlagBit0);
+                return IsBitSet(c_XFB, FlagBit0);
             }
 
             set
             {
-                data.c_XFB = (Byte)(c_YT5(data.c_XFB, FlagBit0, value));
+                data.c_XFB = (Byte)(WithBit(data.c_XFB, FlagBit0, value));
             }
         }
 
@@ -110,12 +110,12 @@ namespace ComponentPro.IO.Word
         {
             get
             {
-                return c_XT5(c_XFB, FlagBit1);
+                return IsBitSet(c_XFB, FlagBit1);
             }
 
             set
             {
-                data.c_XFB = (Byte)(c_YT5(data.c_XFB, FlagBit1, value));
+                data.c_XFB = (Byte)(WithBit(data.c_XFB, FlagBit1, value));
             }
         }
 
@@ -123,12 +123,12 @@ namespace ComponentPro.IO.Word
         {
             get
             {
-                return c_XT5(c_XFB, FlagBit2);
+                return IsBitSet(c_XFB, FlagBit2);
             }
 
             set
             {
-                data.c_XFB = (Byte)(c_YT5(data.c_XFB, FlagBit2, value));
+                data.c_XFB = (Byte)(WithBit(data.c_XFB, FlagBit2, value));
             }
         }
 
@@ -136,12 +136,12 @@ namespace ComponentPro.IO.Word
         {
             get
             {
-                return c_XT5(c_XFB, FlagBit3);
+                return IsBitSet(c_XFB, FlagBit3);
             }
 
             set
             {
-                data.c_XFB = (Byte)(c_YT5(data.c_XFB, FlagBit3, value));
+                data.c_XFB = (Byte)(WithBit(data.c_XFB, FlagBit3, value));
             }
         
         }
@@ -150,12 +150,12 @@ namespace ComponentPro.IO.Word
         {
             get
             {
-                return c_XT5(c_XFB, FlagBit4);
+                return IsBitSet(c_XFB, FlagBit4);
             }
 
             set
             {
-                data.c_XFB = (Byte)(c_YT5(data.c_XFB, FlagBit4, value));
+                data.c_XFB = (Byte)(WithBit(data.c_XFB, FlagBit4, value));
             }
         }
 

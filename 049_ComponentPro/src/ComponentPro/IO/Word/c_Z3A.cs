@@ -132,7 +132,7 @@ namespace ComponentPro.IO.Word
             if (DescriptorArray.Length <= index)
                 return;
 
-            DescriptorArray[index].c_T33 = (value) ? (short)BinaryRecord.c_D7W(DescriptorArray[index].c_T33, 0x8000, 15, 1) : (short)BinaryRecord.c_D7W(DescriptorArray[index].c_T33, 0x8000, 15, 0);
+            DescriptorArray[index].c_T33 = (value) ? (short)BinaryRecord.ReplaceBits(DescriptorArray[index].c_T33, 0x8000, 15, 1) : (short)BinaryRecord.ReplaceBits(DescriptorArray[index].c_T33, 0x8000, 15, 0);
         }
 
         internal int c_PR5(int index)
@@ -146,7 +146,7 @@ namespace ComponentPro.IO.Word
             if (DescriptorArray.Length <= index)
                 return;
 
-            DescriptorArray[index].c_T33 = (short)BinaryRecord.c_D7W(DescriptorArray[index].c_T33, 0x7F, value);
+            DescriptorArray[index].c_T33 = (short)BinaryRecord.ReplaceBits(DescriptorArray[index].c_T33, 0x7F, value);
         }
 
         internal int c_RR5(int index)
@@ -160,7 +160,7 @@ namespace ComponentPro.IO.Word
             if (DescriptorArray.Length <= index)
                 return;
 
-            DescriptorArray[index].c_T33 = (short)BinaryRecord.c_D7W(DescriptorArray[index].c_T33, 0x7F00, 8, value);
+            DescriptorArray[index].c_T33 = (short)BinaryRecord.ReplaceBits(DescriptorArray[index].c_T33, 0x7F00, 8, value);
         }
 
         private void ReadLimDescriptors(int limOffset, Stream stream, int limLength)

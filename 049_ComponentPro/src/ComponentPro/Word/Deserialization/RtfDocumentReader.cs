@@ -221,7 +221,7 @@ namespace ComponentPro.Word.Deserialization
                 ComponentPro.Word.Style current = c_Q9W.Styles[j] as ComponentPro.Word.Style;
                 if ( !String.IsNullOrEmpty( current.Name ) )
                 {
-                    int infoIndex = styleSheet.c_C3W( current.Name,
+                    int infoIndex = styleSheet.FindStyleIndex( current.Name,
                         ( current.StyleType == ComponentPro.Word.StyleType.CharacterStyle ) );
 
                     // In the style sheet, 4095 means no base, linked or next style. For the next

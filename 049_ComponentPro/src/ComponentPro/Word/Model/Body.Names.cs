@@ -99,13 +99,13 @@ namespace ComponentPro.Word
         /// <summary>
         /// Every match of the pattern in the body.
         /// </summary>
-        internal c_GDB c_P21(Regex pattern)
+        internal c_GDB FindMatches(Regex pattern)
         {
             c_GDB result = new c_GDB();
             foreach (BodyItem item in ItemCollection)
             {
                 Paragraph paragraph = item as Paragraph;
-                c_GDB found = paragraph != null ? paragraph.c_P21(pattern) : ((Table)item).c_P21(pattern);
+                c_GDB found = paragraph != null ? paragraph.FindMatches(pattern) : ((Table)item).FindMatches(pattern);
                 if (found != null)
                 {
                     result.AddRange(found);

@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         internal SelectionCollection FindCollection(Regex pattern)
         {
             Paragraph paragraph = this as Paragraph;
-            c_GDB found = paragraph != null ? paragraph.c_P21(pattern) : ((Table)this).c_P21(pattern);
+            c_GDB found = paragraph != null ? paragraph.FindMatches(pattern) : ((Table)this).FindMatches(pattern);
             SelectionCollection selections = new SelectionCollection();
             if (found != null)
             {
@@ -54,7 +54,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Marks the item a deleted revision.
         /// </summary>
-        internal void c_HXX(bool value)
+        internal void SetDeleted(bool value)
         {
             SetDeleteRevision(value);
         }
@@ -62,7 +62,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Marks the item an inserted revision.
         /// </summary>
-        internal void c_JXX(bool value)
+        internal void SetInserted(bool value)
         {
             SetInsertRevision(value);
         }

@@ -96,7 +96,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Makes sure the note's body holds a paragraph before it is written.
         /// </summary>
-        internal void c_O1W()
+        internal void EnsureParagraph()
         {
             if (body.ChildNodes.Count == 0)
             {
@@ -106,7 +106,7 @@ namespace ComponentPro.Word
 
         internal void c_D2W()
         {
-            c_O1W();
+            EnsureParagraph();
         }
 
         /// <summary>

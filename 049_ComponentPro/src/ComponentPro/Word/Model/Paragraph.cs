@@ -284,7 +284,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Every match of the pattern in the paragraph and the bodies its items hold.
         /// </summary>
-        internal c_GDB c_P21(Regex pattern)
+        internal c_GDB FindMatches(Regex pattern)
         {
             return RegexFinder.c_XBG.c_UUD(this, pattern, false);
         }
@@ -543,17 +543,17 @@ namespace ComponentPro.Word
         /// <summary>
         /// Puts new text in place of a text range's slice of the paragraph's text, and moves the later items.
         /// </summary>
-        internal void c_DP1(TextRange range, string value)
+        internal void ReplaceRangeText(TextRange range, string value)
         {
-            c_DP1(range, range.c_EH2, value);
+            ReplaceRangeText(range, range.c_EH2, value);
         }
 
         /// <summary>
         /// Puts new text in place of the given length of text at an item's start, and moves the later items.
         /// </summary>
-        internal void c_DP1(ParagraphItem item, int length, string value)
+        internal void ReplaceRangeText(ParagraphItem item, int length, string value)
         {
-            c_HH2(item.c_DCX, length, value);
+            ReplaceCharacters(item.c_DCX, length, value);
             int delta = value.Length - length;
             int index = items.IndexOf(item);
             for (int i = index + 1; i < items.Count; i++)
@@ -565,7 +565,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Replaces the characters of the text from the index (the items stay where they are).
         /// </summary>
-        internal void c_HH2(int index, int length, string value)
+        internal void ReplaceCharacters(int index, int length, string value)
         {
             text.Remove(index, length);
             text.Insert(index, value);
@@ -801,7 +801,7 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             if (reader.c_YT1("style"))
             {
-                styleName = reader.c_YHE("style");
+                styleName = reader.ReadCountedString("style");
             }
         }
     }

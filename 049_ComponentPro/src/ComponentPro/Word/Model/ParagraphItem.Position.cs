@@ -23,7 +23,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Marks the item a deleted revision.
         /// </summary>
-        internal void c_HXX(bool value)
+        internal void SetDeleted(bool value)
         {
             SetDeleteRevision(value);
         }
@@ -31,7 +31,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Marks the item an inserted revision.
         /// </summary>
-        internal void c_JXX(bool value)
+        internal void SetInserted(bool value)
         {
             SetInsertRevision(value);
         }

@@ -18,16 +18,16 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The readers' marks of a deleted (start boundary) or inserted (end boundary) run, as c_HXX and c_JXX.
+        /// The readers' marks of a deleted (start boundary) or inserted (end boundary) run, as SetDeleted and SetInserted.
         /// </summary>
         internal void SetBoundaryAtStartOfText(bool value)
         {
-            c_HXX(value);
+            SetDeleted(value);
         }
 
         internal void SetBoundaryAtEndOfText(bool value)
         {
-            c_JXX(value);
+            SetInserted(value);
         }
 
         /// <summary>

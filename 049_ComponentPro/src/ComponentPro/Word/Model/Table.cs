@@ -344,14 +344,14 @@ namespace ComponentPro.Word
         /// <summary>
         /// Every match of the pattern in the table's cells.
         /// </summary>
-        internal c_GDB c_P21(Regex pattern)
+        internal c_GDB FindMatches(Regex pattern)
         {
             c_GDB result = new c_GDB();
             foreach (TableRow row in rows)
             {
                 foreach (TableCell cell in row.Cells)
                 {
-                    result.AddRange(cell.c_P21(pattern));
+                    result.AddRange(cell.FindMatches(pattern));
                 }
             }
             return result;
@@ -487,7 +487,7 @@ namespace ComponentPro.Word
             {
                 foreach (TableCell cell in row.Cells)
                 {
-                    c_GDB selections = cell.c_P21(pattern);
+                    c_GDB selections = cell.FindMatches(pattern);
                     if (selections != null && selections.Count > 0)
                     {
                         return selections;
