@@ -52,7 +52,7 @@ internal class AnnotationTables : NoteTables
         if (entries.Count > 0)
         {
             c_UA7.c_K95 = (int)c_VGR.BaseStream.Position;
-            c_ZA7(c_AB7);
+            WriteReferencePositions(c_AB7);
             foreach (byte[] entry in entries)
                 c_VGR.Write(entry);
             c_UA7.c_M95 = (int)(c_VGR.BaseStream.Position - c_UA7.c_K95);
@@ -64,7 +64,7 @@ internal class AnnotationTables : NoteTables
         if (c_CB7.Count > 0)
         {
             c_UA7.c_L95 = (int)c_VGR.BaseStream.Position;
-            c_DB7();
+            WriteTextPositions();
             c_UA7.c_N95 = (int)(c_VGR.BaseStream.Position - c_UA7.c_L95);
         }
     }

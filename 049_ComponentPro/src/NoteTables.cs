@@ -102,7 +102,7 @@ internal abstract class NoteTables
     }
 
     // Writes the references' positions and the closing one (past the last reference where none was read).
-    protected void c_ZA7(int last)
+    protected void WriteReferencePositions(int last)
     {
         foreach (int position in c_SA7)
             c_VGR.Write(position);
@@ -112,7 +112,7 @@ internal abstract class NoteTables
     }
 
     // Writes the text positions.
-    protected void c_DB7()
+    protected void WriteTextPositions()
     {
         foreach (int position in c_CB7)
             c_VGR.Write(position);

@@ -53,10 +53,10 @@ internal class c_X9A : NoteTables
     {
         if (c_CB7.Count > 0)
         {
-            // The start offset is recorded first so the length below is exactly the bytes c_DB7
+            // The start offset is recorded first so the length below is exactly the bytes WriteTextPositions
             // wrote.
             c_UA7.c_H95 = (int)c_VGR.BaseStream.Position;
-            c_DB7();
+            WriteTextPositions();
             c_UA7.c_J95 = (int)(c_VGR.BaseStream.Position - c_UA7.c_H95);
         }
     }
@@ -66,7 +66,7 @@ internal class c_X9A : NoteTables
         if (c_KC7.Count > 0)
         {
             c_UA7.c_F95 = (int)c_VGR.BaseStream.Position;
-            c_ZA7(c_AB7);
+            WriteReferencePositions(c_AB7);
             foreach (short value in c_KC7)
             {
                 c_VGR.Write(value);

@@ -27,7 +27,7 @@ internal class c_Y7A : c_X9A
         if (c_CB7.Count > 0)
         {
             c_UA7.c_PC6 = (int)c_VGR.BaseStream.Position;
-            c_DB7();
+            WriteTextPositions();
             c_UA7.c_QC6 = (int)(c_VGR.BaseStream.Position - c_UA7.c_PC6);
         }
     }
@@ -37,14 +37,14 @@ internal class c_Y7A : c_X9A
         if (c_KC7.Count > 0)
         {
             c_UA7.c_NC6 = (int)c_VGR.BaseStream.Position;
-            c_ZA7(c_AB7);
+            WriteReferencePositions(c_AB7);
             short i = 0;
             for (int count = 0, totalCount = c_KC7.Count; count < totalCount; count++)
             {
                 i = c_KC7[count];
                 c_VGR.Write(i);
             }
-            // The length counts the c_ZA7 output plus two bytes per short value.
+            // The length counts the WriteReferencePositions output plus two bytes per short value.
             c_UA7.c_OC6 = (int)(c_VGR.BaseStream.Position - c_UA7.c_NC6);
         }
     }

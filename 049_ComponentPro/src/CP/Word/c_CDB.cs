@@ -339,7 +339,7 @@ namespace CP.Word
                 // Existing properties are kept. New ones are created only when the c_AP6 and c_CP6
                 // flags are clear.
                 if (!this.c_H5A.c_AP6)
-                    this.c_H5A.c_N3W = c_G3W(tableWidth);
+                    this.c_H5A.c_N3W = CreateTableRowProperties(tableWidth);
 
                 if (!this.c_H5A.c_CP6)
                     this.c_H5A.BorderSet = c_K3W();
@@ -384,7 +384,7 @@ namespace CP.Word
                     break;
                 case ReaderElementType.K:
                     if (!this.c_H5A.c_AP6)
-                        this.c_H5A.c_N3W = c_G3W();
+                        this.c_H5A.c_N3W = CreateTableRowProperties();
                     if (!this.c_H5A.c_CP6)
                         this.c_H5A.BorderSet = c_K3W();
 
@@ -450,7 +450,7 @@ namespace CP.Word
         /// <summary>
         /// Gets new baseline properties with the default values.
         /// </summary>
-        public TableRowProperties c_G3W()
+        public TableRowProperties CreateTableRowProperties()
         {
             TableRowProperties properties = new TableRowProperties(m_tableWidth);
             return properties;
@@ -459,7 +459,7 @@ namespace CP.Word
         /// <summary>
         /// Gets new table header properties with the specified values.
         /// </summary>
-        public TableRowProperties c_G3W(int tableWidth)
+        public TableRowProperties CreateTableRowProperties(int tableWidth)
         {
             TableRowProperties properties = new TableRowProperties(tableWidth);
             return properties;
@@ -767,7 +767,7 @@ namespace CP.Word
                 return c_WQ8(format);
 
             if (textBox == null || textBox.c_H0W.c_QE7 == null)
-                c_XQ8(format);
+                InsertTextBox(format);
             else
                 c_YQ8(textBox, format);
 
@@ -785,7 +785,7 @@ namespace CP.Word
             format.c_CC2 = c_GO8;
             c_G8A shape = new c_G8A();
             c_C0A.c_QTW(shape, format);
-            c_XQ8(format);
+            InsertTextBox(format);
             c_OXW(" SHAPE \\*MERGEFORMAT ", true);
             int position = c_L2W();
             // c_TZW is set to 0 and the wrap is forced to in front of text for the field form of
@@ -1061,7 +1061,7 @@ namespace CP.Word
         /// <summary>
         /// Inserts a new textbox at the current cursor position.
         /// </summary>
-        public void c_XQ8(TextBoxFormat format)
+        public void InsertTextBox(TextBoxFormat format)
         {
             format.c_CC2 = c_GO8;
             format.c_C0W = c_D0W;

@@ -1406,7 +1406,7 @@ namespace ComponentPro.Word
                 row.RowFormat.FillGridFromCellWidths();
                 // With no table properties, a new set is built for the row's cell count and filled
                 // from the row and the current section.
-                tableProperties = (writer as c_CDB).c_G3W(row.Cells.Count);
+                tableProperties = (writer as c_CDB).CreateTableRowProperties(row.Cells.Count);
                 c_B0A.c_QTW(tableProperties, row);
                 c_B0A.c_H3W(tableProperties, row, currentSection);
             }
