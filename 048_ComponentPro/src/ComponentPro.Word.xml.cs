@@ -137,13 +137,13 @@ internal partial class c_JXA
     /// <param name="symbol"></param>
     private void c_ZXY(Symbol symbol)
     {
-        c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_PTY(symbol.CharacterFormat);
         
-        c_VGR.WriteStartElement("sym", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
+        _writer.WriteStartElement("sym", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        _writer.WriteAttributeString("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                                    "F0" + Convert.ToString(symbol.CharacterCode, 16).ToUpper());
-        c_VGR.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
+        _writer.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                                    symbol.FontName);
         
         if (this.c_MLY == null)
@@ -156,8 +156,8 @@ internal partial class c_JXA
             this.c_MLY.Add(symbol.FontName);
         }
 
-        c_VGR.WriteEndElement();
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
+        _writer.WriteEndElement();
     }
 
    
@@ -174,7 +174,7 @@ internal partial class c_JXA
             return;
         }
 
-        c_VGR.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        _writer.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_A5Y(mergeField);
 
         if (mergeField.TextItems.Count > 0)
@@ -186,21 +186,21 @@ internal partial class c_JXA
         }
         else
         {
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
               c_PTY(mergeField.CharacterFormat);
               
-              c_VGR.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+              _writer.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
               char lq = '«';
               char rq = '»';
             // 如果merge field 值为空，则输出 «FieldName» 显示在文档中
               mergeField.Text = mergeField.Text == string.Empty ? lq + mergeField.FieldName + rq : mergeField.Text;
-              c_VGR.WriteString(mergeField.Text);
-              c_VGR.WriteEndElement();
+              _writer.WriteString(mergeField.Text);
+              _writer.WriteEndElement();
 
-              c_VGR.WriteEndElement();
+              _writer.WriteEndElement();
         }
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
     }
 
     
@@ -248,7 +248,7 @@ internal partial class c_JXA
         // if it needs one.
         instruction.Append(mergeField.c_QFX);
         
-        c_VGR.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
+        _writer.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                                    instruction.ToString());
     }
     
@@ -285,16 +285,16 @@ internal partial class c_JXA
         {
             return;
         }
-        c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_PTY(mergeField.CharacterFormat);
         
         if (!string.IsNullOrEmpty(mergeField.TextBefore))
         {
-            c_VGR.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+            _writer.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
 
-            c_VGR.WriteString(mergeField.TextBefore);
-            c_VGR.WriteEndElement();
+            _writer.WriteString(mergeField.TextBefore);
+            _writer.WriteEndElement();
         }
 
         try
@@ -333,20 +333,20 @@ internal partial class c_JXA
         {
         }
 
-        c_VGR.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
-        c_VGR.WriteString(mergeField.Text);
-        c_VGR.WriteEndElement();
+        _writer.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+        _writer.WriteString(mergeField.Text);
+        _writer.WriteEndElement();
 
         if (!string.IsNullOrEmpty(mergeField.TextAfter))
         {
-            c_VGR.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+            _writer.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
 
-            c_VGR.WriteString(mergeField.TextAfter);
-            c_VGR.WriteEndElement();
+            _writer.WriteString(mergeField.TextAfter);
+            _writer.WriteEndElement();
         }
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
     }
 
     
@@ -373,14 +373,14 @@ internal partial class c_JXA
             getField.FieldType != FieldType.FieldFileName &&
             getField.FieldType != FieldType.FieldIncludePicture)))
         {
-            c_VGR.WriteStartElement("w", "r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("w", "fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("w", "r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("w", "fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             // Any mark other than a separator is written as "end".
             string charType = fieldMark.Type == FieldMarkType.FieldSeparator ? "separate" : "end";
-            c_VGR.WriteAttributeString("w", "fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
+            _writer.WriteAttributeString("w", "fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                                        charType);
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
 
 
 
@@ -445,7 +445,7 @@ internal partial class c_JXA
 
         if (!isPictureBullet && picture.Width > 0 && picture.Height > 0)
         {
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_PTY(picture.c_BWW);
 
             if (picture.c_YYW)
@@ -457,7 +457,7 @@ internal partial class c_JXA
                 c_K5Y(picture);
             }
 
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
     }
     
@@ -481,7 +481,7 @@ internal partial class c_JXA
     private void c_K5Y(Picture picture)
     {
         if (picture.ImageBytes == null) { return; }
-        c_VGR.WriteStartElement("drawing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        _writer.WriteStartElement("drawing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // Behind wrapping forces IsBelowText on the model, which drives behindDoc in the anchored
         // output.
         if (picture.TextWrappingStyle == TextWrappingStyle.Behind)
@@ -496,7 +496,7 @@ internal partial class c_JXA
         {
             c_O5Y(picture);
         }
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
     }
     
     private void c_O5Y(Picture picture)
@@ -515,19 +515,19 @@ internal partial class c_JXA
             pxToEmusUnit = picture.c_XYW ? 16910 : 12689;
         }
 
-        c_VGR.WriteStartElement("inline", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-        c_VGR.WriteStartElement("extent", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        _writer.WriteStartElement("inline", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        _writer.WriteStartElement("extent", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
         // 设置大小 磅 * px转换比率
 
         int pixelCount = (int) Math.Round(picture.Width*picture.WidthScale/100f*pxToEmusUnit);
-        c_VGR.WriteAttributeString("cx", pixelCount.ToString());
+        _writer.WriteAttributeString("cx", pixelCount.ToString());
         pixelCount = (int) Math.Round(picture.Height*picture.HeightScale/100f*pxToEmusUnit);
-        c_VGR.WriteAttributeString("cy", pixelCount.ToString());
+        _writer.WriteAttributeString("cy", pixelCount.ToString());
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
         c_Q5Y(picture);
         c_R5Y(picture, pxToEmusUnit);
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
     }
 
     
@@ -545,109 +545,109 @@ internal partial class c_JXA
             pxToEmusUnit = picture.c_XYW ? 16910 : 12689;
         }
 
-        c_VGR.WriteStartElement("anchor", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-        c_VGR.WriteAttributeString("distT", "0");
-        c_VGR.WriteAttributeString("distB", "0");
-        c_VGR.WriteAttributeString("distL", "0");
-        c_VGR.WriteAttributeString("distR", "0");
-        c_VGR.WriteAttributeString("simplePos", "0");
-        c_VGR.WriteAttributeString("relativeHeight", "0");
+        _writer.WriteStartElement("anchor", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        _writer.WriteAttributeString("distT", "0");
+        _writer.WriteAttributeString("distB", "0");
+        _writer.WriteAttributeString("distL", "0");
+        _writer.WriteAttributeString("distR", "0");
+        _writer.WriteAttributeString("simplePos", "0");
+        _writer.WriteAttributeString("relativeHeight", "0");
 
         int flag = picture.IsBelowText ? 1 : 0;
-        c_VGR.WriteAttributeString("behindDoc", flag.ToString());
-        c_VGR.WriteAttributeString("locked", "0");
+        _writer.WriteAttributeString("behindDoc", flag.ToString());
+        _writer.WriteAttributeString("locked", "0");
         if (picture.c_SDX)
         {
-            c_VGR.WriteAttributeString("layoutInCell", "1");
+            _writer.WriteAttributeString("layoutInCell", "1");
         }
         else
         {
-            c_VGR.WriteAttributeString("layoutInCell", "0");
+            _writer.WriteAttributeString("layoutInCell", "0");
         }
-        c_VGR.WriteAttributeString("allowOverlap", "1");
+        _writer.WriteAttributeString("allowOverlap", "1");
 
 
         //设置位置
-        c_VGR.WriteStartElement("simplePos", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-        c_VGR.WriteAttributeString("x", "0");
-        c_VGR.WriteAttributeString("y", "0");
-        c_VGR.WriteEndElement();
+        _writer.WriteStartElement("simplePos", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        _writer.WriteAttributeString("x", "0");
+        _writer.WriteAttributeString("y", "0");
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("positionH", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        _writer.WriteStartElement("positionH", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
         // The enum names are lowercased to match the relativeFrom and align values of the schema.
-        c_VGR.WriteAttributeString("relativeFrom", picture.HorizontalOrigin.ToString().ToLower());
+        _writer.WriteAttributeString("relativeFrom", picture.HorizontalOrigin.ToString().ToLower());
         // Position offsets use a different factor from the extent: 12700 per unit, or 16891 when
         // c_XYW is set. So a HorizontalPosition of 10 gives posOffset 127000 or 168910.
         int realPxToEmusUnit = picture.c_XYW ? 16891 : 12700;
 
         if (picture.HorizontalAlignment == WordHorizontalAlignment.None)
         {
-            c_VGR.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            _writer.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
             int pixelCount = (int) Math.Round(picture.HorizontalPosition*realPxToEmusUnit);
-            c_VGR.WriteString(pixelCount.ToString());
-            c_VGR.WriteEndElement();
+            _writer.WriteString(pixelCount.ToString());
+            _writer.WriteEndElement();
         }
         else
         {
-            c_VGR.WriteStartElement("align", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            _writer.WriteStartElement("align", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
             string wrapStyle = picture.HorizontalAlignment.ToString().ToLower();
-            c_VGR.WriteString(wrapStyle);
-            c_VGR.WriteEndElement();
+            _writer.WriteString(wrapStyle);
+            _writer.WriteEndElement();
         }
 
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("positionV", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-        c_VGR.WriteAttributeString("relativeFrom", picture.VerticalOrigin.ToString().ToLower());
+        _writer.WriteStartElement("positionV", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        _writer.WriteAttributeString("relativeFrom", picture.VerticalOrigin.ToString().ToLower());
         if (picture.VerticalAlignment == WordVerticalAlignment.None)
         {
-            c_VGR.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            _writer.WriteStartElement("posOffset", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
             int pixelCount = (int) Math.Round(picture.VerticalPosition*realPxToEmusUnit);
-            c_VGR.WriteString(pixelCount.ToString());
-            c_VGR.WriteEndElement();
+            _writer.WriteString(pixelCount.ToString());
+            _writer.WriteEndElement();
         }
         else
         {
-            c_VGR.WriteStartElement("align", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            _writer.WriteStartElement("align", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
             string wrapStyle = picture.VerticalAlignment.ToString().ToLower();
-            c_VGR.WriteString(wrapStyle);
-            c_VGR.WriteEndElement();
+            _writer.WriteString(wrapStyle);
+            _writer.WriteEndElement();
         }
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
 
         //图片大小
-        c_VGR.WriteStartElement("extent", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        _writer.WriteStartElement("extent", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
         // 设置大小
         int getPixelCount = (int) Math.Round(picture.Width*picture.WidthScale/100f*pxToEmusUnit);
-        c_VGR.WriteAttributeString("cx", getPixelCount.ToString());
+        _writer.WriteAttributeString("cx", getPixelCount.ToString());
         getPixelCount = (int) Math.Round(picture.Height*picture.HeightScale/100f*pxToEmusUnit);
-        c_VGR.WriteAttributeString("cy", getPixelCount.ToString());
-        c_VGR.WriteEndElement();
+        _writer.WriteAttributeString("cy", getPixelCount.ToString());
+        _writer.WriteEndElement();
         c_Q5Y(picture);
         switch (picture.TextWrappingStyle)
         {
             case TextWrappingStyle.Square:
             case TextWrappingStyle.Tight:
             case TextWrappingStyle.Through:
-                c_VGR.WriteStartElement("wrapSquare",
+                _writer.WriteStartElement("wrapSquare",
                                         "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-                c_VGR.WriteAttributeString("wrapText", GetWrapSide(picture.TextWrappingType));
-                c_VGR.WriteEndElement();
+                _writer.WriteAttributeString("wrapText", GetWrapSide(picture.TextWrappingType));
+                _writer.WriteEndElement();
                 break;
             case TextWrappingStyle.TopAndBottom:
-                c_VGR.WriteStartElement("wrapTopAndBottom",
+                _writer.WriteStartElement("wrapTopAndBottom",
                                         "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
                 break;
             default:
-                c_VGR.WriteStartElement("wrapNone", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("wrapNone", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+                _writer.WriteEndElement();
                 break;
         }
         c_R5Y(picture, pxToEmusUnit);
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
     }
 
     
@@ -659,7 +659,7 @@ internal partial class c_JXA
         {
             foreach (XmlNode node in picture.c_W5Y)
             {
-                node.WriteTo(c_VGR);
+                node.WriteTo(_writer);
             }
         }
         else if (picture.c_B8X.Count > 0)
@@ -667,7 +667,7 @@ internal partial class c_JXA
             foreach (Stream stream in picture.c_B8X)
             {
                 XmlReader reader = c_OTX(stream);
-                c_VGR.WriteNode(reader, false);
+                _writer.WriteNode(reader, false);
             }
         }
     }
@@ -706,94 +706,94 @@ internal partial class c_JXA
             picture.c_SZW = c_T3Y();
         }
 
-        c_VGR.WriteStartElement("wp", "docPr", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-        c_VGR.WriteAttributeString("id", picture.c_SZW.ToString());
+        _writer.WriteStartElement("wp", "docPr", "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        _writer.WriteAttributeString("id", picture.c_SZW.ToString());
         // The docPr name is left empty. descr is written only when alternative text exists, and
         // may be empty.
-        c_VGR.WriteAttributeString("name", "");
+        _writer.WriteAttributeString("name", "");
 
         // 锚文字
         if (picture.AlternativeText != null)
         {
-            c_VGR.WriteAttributeString("descr", picture.AlternativeText);
+            _writer.WriteAttributeString("descr", picture.AlternativeText);
         }
 
         c_Z5Y(picture);
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("a", "graphic", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteStartElement("a", "graphic", "http://schemas.openxmlformats.org/drawingml/2006/main");
 
-        c_VGR.WriteStartElement("a", "graphicData", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteStartElement("a", "graphicData", "http://schemas.openxmlformats.org/drawingml/2006/main");
 
-        c_VGR.WriteAttributeString("uri", "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        _writer.WriteAttributeString("uri", "http://schemas.openxmlformats.org/drawingml/2006/picture");
 
-        c_VGR.WriteStartElement("pic", "pic", "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        _writer.WriteStartElement("pic", "pic", "http://schemas.openxmlformats.org/drawingml/2006/picture");
 
-        c_VGR.WriteStartElement("pic", "nvPicPr", "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        _writer.WriteStartElement("pic", "nvPicPr", "http://schemas.openxmlformats.org/drawingml/2006/picture");
 
-        c_VGR.WriteStartElement("pic", "cNvPr", "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        _writer.WriteStartElement("pic", "cNvPr", "http://schemas.openxmlformats.org/drawingml/2006/picture");
         //id
-        c_VGR.WriteAttributeString("id", "0");
+        _writer.WriteAttributeString("id", "0");
         //image name
-        c_VGR.WriteAttributeString("name", "");
+        _writer.WriteAttributeString("name", "");
         //image description
-        c_VGR.WriteAttributeString("descr", "");
-        c_VGR.WriteEndElement();
+        _writer.WriteAttributeString("descr", "");
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("pic", "cNvPicPr", "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        _writer.WriteStartElement("pic", "cNvPicPr", "http://schemas.openxmlformats.org/drawingml/2006/picture");
 
-        c_VGR.WriteStartElement("a", "picLocks", "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteAttributeString("noChangeAspect", "1");
-        c_VGR.WriteAttributeString("noChangeArrowheads", "1");
-        c_VGR.WriteEndElement();
+        _writer.WriteStartElement("a", "picLocks", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteAttributeString("noChangeAspect", "1");
+        _writer.WriteAttributeString("noChangeArrowheads", "1");
+        _writer.WriteEndElement();
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("pic", "blipFill", "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        _writer.WriteStartElement("pic", "blipFill", "http://schemas.openxmlformats.org/drawingml/2006/picture");
 
-        c_VGR.WriteStartElement("a", "blip", "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteAttributeString("r", "embed", "http://schemas.openxmlformats.org/officeDocument/2006/relationships",
+        _writer.WriteStartElement("a", "blip", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteAttributeString("r", "embed", "http://schemas.openxmlformats.org/officeDocument/2006/relationships",
                                    relID);
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("a", "stretch", "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteStartElement("a", "fillRect", "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteEndElement();
-        c_VGR.WriteEndElement();
+        _writer.WriteStartElement("a", "stretch", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteStartElement("a", "fillRect", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("pic", "spPr", "http://schemas.openxmlformats.org/drawingml/2006/picture");
-        c_VGR.WriteAttributeString("bwMode", "auto");
+        _writer.WriteStartElement("pic", "spPr", "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        _writer.WriteAttributeString("bwMode", "auto");
 
-        c_VGR.WriteStartElement("a", "xfrm", "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteStartElement("a", "off", "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteAttributeString("x", "0");
-        c_VGR.WriteAttributeString("y", "0");
-        c_VGR.WriteEndElement();
+        _writer.WriteStartElement("a", "xfrm", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteStartElement("a", "off", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteAttributeString("x", "0");
+        _writer.WriteAttributeString("y", "0");
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("a", "ext", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteStartElement("a", "ext", "http://schemas.openxmlformats.org/drawingml/2006/main");
         int pixelCount = (int) Math.Round(picture.Width*picture.WidthScale/100f*emuPerUnit);
-        c_VGR.WriteAttributeString("cx", pixelCount.ToString());
+        _writer.WriteAttributeString("cx", pixelCount.ToString());
         pixelCount = (int) Math.Round(picture.Height*picture.HeightScale/100f*emuPerUnit);
-        c_VGR.WriteAttributeString("cy", pixelCount.ToString());
-        c_VGR.WriteEndElement();
+        _writer.WriteAttributeString("cy", pixelCount.ToString());
+        _writer.WriteEndElement();
 
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteStartElement("a", "prstGeom", "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteAttributeString("prst", "rect");
-        c_VGR.WriteStartElement("a", "avLst", "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteEndElement();
-        c_VGR.WriteEndElement();
+        _writer.WriteStartElement("a", "prstGeom", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteAttributeString("prst", "rect");
+        _writer.WriteStartElement("a", "avLst", "http://schemas.openxmlformats.org/drawingml/2006/main");
+        _writer.WriteEndElement();
+        _writer.WriteEndElement();
 
-        c_VGR.WriteEndElement();
-        c_VGR.WriteEndElement();
-        c_VGR.WriteEndElement();
-        c_VGR.WriteEndElement();
+        _writer.WriteEndElement();
+        _writer.WriteEndElement();
+        _writer.WriteEndElement();
+        _writer.WriteEndElement();
     }
 
     
@@ -826,10 +826,10 @@ internal partial class c_JXA
                     return;
                 }
 
-                c_VGR.WriteStartElement("hlinkClick", "http://schemas.openxmlformats.org/drawingml/2006/main");
-                c_VGR.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+                _writer.WriteStartElement("hlinkClick", "http://schemas.openxmlformats.org/drawingml/2006/main");
+                _writer.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
                 c_K0Y(preField);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
         }
     }

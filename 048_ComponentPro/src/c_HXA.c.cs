@@ -21,16 +21,16 @@ internal partial class c_JXA
         // Unmapped styles produce no element.
         if (g != null || @as != null)
         {
-            this.c_VGR.WriteStartElement("stroke", "urn:schemas-microsoft-com:vml");
+            this._writer.WriteStartElement("stroke", "urn:schemas-microsoft-com:vml");
             if (g != null)
             {
-                this.c_VGR.WriteAttributeString("dashstyle", g);
+                this._writer.WriteAttributeString("dashstyle", g);
             }
             if (@as != null)
             {
-                this.c_VGR.WriteAttributeString("linestyle", @as);
+                this._writer.WriteAttributeString("linestyle", @as);
             }
-            this.c_VGR.WriteEndElement();
+            this._writer.WriteEndElement();
         }
     }
     /// <summary>
@@ -108,7 +108,7 @@ internal partial class c_JXA
         str = str + XmlConvert.ToString(top) + "pt,";
         str = str + XmlConvert.ToString(right) + "pt,";
         str = str + XmlConvert.ToString(bottom) + "pt";
-        this.c_VGR.WriteAttributeString("inset", str);
+        this._writer.WriteAttributeString("inset", str);
     }
     /// <summary>
     /// Returns true while the innermost open field is an embed field. A field-end mark inside that
@@ -166,11 +166,11 @@ internal partial class c_JXA
     {
         // With no c_CTX on the document, nothing is written for this item, not even the run
         // element.
-        if (this.c_SKL.c_CTX == null)
+        if (this._document.c_CTX == null)
         {
             return;
         }
-        this.c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        this._writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         this.c_PTY(item.c_FLW);
         this.c_R2Y(item);
 
@@ -183,14 +183,14 @@ internal partial class c_JXA
         if (item.c_XB != null)
         {
 
-            item.c_XB.WriteTo(this.c_VGR);
+            item.c_XB.WriteTo(this._writer);
         }
         else
         {
             XmlReader xmlReader = c_OTX(item.c_U2Y);
-            this.c_VGR.WriteNode(xmlReader, false);
+            this._writer.WriteNode(xmlReader, false);
         }
-        this.c_VGR.WriteEndElement();
+        this._writer.WriteEndElement();
     }
     private void c_R2Y(c_F0A item)
     {
@@ -710,7 +710,7 @@ internal partial class c_JXA
         byte[] array = new byte[num];
         entry.c_ZCG.Position = 0L;
         entry.c_ZCG.Read(array, 0, num);
-        Picture picture = new Picture(this.c_SKL);
+        Picture picture = new Picture(this._document);
         picture.LoadImage(array);
         return picture;
     }
@@ -732,43 +732,43 @@ internal partial class c_JXA
         }
         else
         {
-            WordField wordField = new WordField(this.c_SKL);
+            WordField wordField = new WordField(this._document);
             wordField.FieldType = FieldType.FieldEmbed;
             this.c_DPY.Push(wordField);
             this.c_ZMY = true;
-            this.c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            this.c_VGR.WriteStartElement("object", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            this.c_VGR.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
+            this._writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            this._writer.WriteStartElement("object", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            this._writer.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
             // The shape id is reused as ShapeID on the OLEObject element, so both must get the
             // same string.
             string text = "_x0000_i" + this.c_Z3Y().ToString();
-            this.c_VGR.WriteAttributeString("id", text);
-            this.c_VGR.WriteAttributeString("type", "#_x0000_t75");
+            this._writer.WriteAttributeString("id", text);
+            this._writer.WriteAttributeString("type", "#_x0000_t75");
             string text2 = this.c_A4Y(oleObject.OlePicture);
-            this.c_VGR.WriteAttributeString("style", text2);
-            this.c_VGR.WriteAttributeString("ole", "urn:schemas-microsoft-com:office:office", "");
+            this._writer.WriteAttributeString("style", text2);
+            this._writer.WriteAttributeString("ole", "urn:schemas-microsoft-com:office:office", "");
             this.c_B4Y(oleObject);
-            this.c_VGR.WriteEndElement();
+            this._writer.WriteEndElement();
             this.c_C4Y(oleObject, text);
-            this.c_VGR.WriteEndElement();
-            this.c_VGR.WriteEndElement();
+            this._writer.WriteEndElement();
+            this._writer.WriteEndElement();
         }
 
     }
     private void c_C4Y(OleObject oleObject, string shapeId)
     {
-        this.c_VGR.WriteStartElement("OLEObject", "urn:schemas-microsoft-com:office:office");
+        this._writer.WriteStartElement("OLEObject", "urn:schemas-microsoft-com:office:office");
         string value = oleObject.LinkType == OleLinkType.Embed ? "Embed" : "Link";
-        this.c_VGR.WriteAttributeString("Type", value);
-        this.c_VGR.WriteAttributeString("ProgID", oleObject.ObjectType);
-        this.c_VGR.WriteAttributeString("ShapeID", shapeId);
+        this._writer.WriteAttributeString("Type", value);
+        this._writer.WriteAttributeString("ProgID", oleObject.ObjectType);
+        this._writer.WriteAttributeString("ShapeID", shapeId);
         if (oleObject.DisplayAsIcon)
         {
-            this.c_VGR.WriteAttributeString("DrawAspect", "Icon");
+            this._writer.WriteAttributeString("DrawAspect", "Icon");
         }
         else
         {
-            this.c_VGR.WriteAttributeString("DrawAspect", "Content");
+            this._writer.WriteAttributeString("DrawAspect", "Content");
         }
         string text = null;
         // A stored object whose storage name was already written reuses its relationship id and
@@ -776,13 +776,13 @@ internal partial class c_JXA
         if (this.c_NOY.ContainsKey(oleObject.OleStorageName) && oleObject.LinkType == OleLinkType.Embed)
         {
             text = this.c_NOY[oleObject.OleStorageName];
-            this.c_VGR.WriteAttributeString("ObjectID", "_" + oleObject.OleStorageName);
-            this.c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
+            this._writer.WriteAttributeString("ObjectID", "_" + oleObject.OleStorageName);
+            this._writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
         }
         else
         {
             text = this.NextRelationshipId();
-            this.c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
+            this._writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
             if (oleObject.LinkType == OleLinkType.Embed)
             {
                 this.c_NOY.Add(oleObject.OleStorageName, text);
@@ -790,7 +790,7 @@ internal partial class c_JXA
             string text2 = null;
             if (oleObject.LinkType == OleLinkType.Embed)
             {
-                this.c_VGR.WriteAttributeString("ObjectID", "_" + oleObject.OleStorageName);
+                this._writer.WriteAttributeString("ObjectID", "_" + oleObject.OleStorageName);
                 // The embedded file is kept per header or footer when the object lives in one, and
                 // otherwise with the body. Dictionary.Add throws if the same file name is added
                 // twice to one map.
@@ -817,7 +817,7 @@ internal partial class c_JXA
             }
             else
             {
-                this.c_VGR.WriteAttributeString("UpdateMode", "Always");
+                this._writer.WriteAttributeString("UpdateMode", "Always");
                 this.c_J4Y();
                 text2 = oleObject.LinkPath.Replace(" ", "%20");
                 if (!string.IsNullOrEmpty(text2))
@@ -834,7 +834,7 @@ internal partial class c_JXA
             // The content type is registered from the object's ProgID.
             c_E3Y(oleObject.ObjectType);
         }
-        this.c_VGR.WriteEndElement();
+        this._writer.WriteEndElement();
     }
     private void c_B4Y(OleObject oleObject)
     {
@@ -842,10 +842,10 @@ internal partial class c_JXA
         // c_SZY returns the relationship id of the preview picture, which is referenced by
         // imagedata.
         string relationshipId = this.c_SZY(oleImage, true, oleObject);
-        this.c_VGR.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
-        this.c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", relationshipId);
-        this.c_VGR.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", "");
-        this.c_VGR.WriteEndElement();
+        this._writer.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
+        this._writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", relationshipId);
+        this._writer.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", "");
+        this._writer.WriteEndElement();
         if (oleImage.c_XYW == true)
         {
             this.c_YMY = true;
@@ -911,16 +911,16 @@ internal partial class c_JXA
     }
     private void c_J4Y()
     {
-        this.c_VGR.WriteStartElement("LinkType", "urn:schemas-microsoft-com:office:office");
-        this.c_VGR.WriteString("EnhancedMetaFile");
-        this.c_VGR.WriteEndElement();
-        this.c_VGR.WriteStartElement("LockedField", "urn:schemas-microsoft-com:office:office");
-        this.c_VGR.WriteString("false");
-        this.c_VGR.WriteEndElement();
-        this.c_VGR.WriteStartElement("FieldCodes", "urn:schemas-microsoft-com:office:office");
+        this._writer.WriteStartElement("LinkType", "urn:schemas-microsoft-com:office:office");
+        this._writer.WriteString("EnhancedMetaFile");
+        this._writer.WriteEndElement();
+        this._writer.WriteStartElement("LockedField", "urn:schemas-microsoft-com:office:office");
+        this._writer.WriteString("false");
+        this._writer.WriteEndElement();
+        this._writer.WriteStartElement("FieldCodes", "urn:schemas-microsoft-com:office:office");
         // The field code text is c_JMY written twice, followed by "f 0".
-        this.c_VGR.WriteString(this.c_JMY+this.c_JMY+"f 0");
-        this.c_VGR.WriteEndElement();
+        this._writer.WriteString(this.c_JMY+this.c_JMY+"f 0");
+        this._writer.WriteEndElement();
     }
     /// <summary>
     /// The file name has a counter from c_T4Y before the extension. For example, a counter of 3

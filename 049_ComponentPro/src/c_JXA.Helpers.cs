@@ -202,19 +202,19 @@ internal partial class c_JXA
     /// </summary>
     private bool c_ECZ()
     {
-        var temp = c_SKL.Styles.FindByName("Normal Table") as Style;
+        var temp = _document.Styles.FindByName("Normal Table") as Style;
         Style style = temp;
         if (temp == null || (style != null && style.StyleType != StyleType.TableStyle))
         {
-            temp = c_SKL.Styles.FindByName("NormalTable") as Style;
+            temp = _document.Styles.FindByName("NormalTable") as Style;
             style = temp;
             if (temp == null || (style != null && style.StyleType != StyleType.TableStyle))
             {
-                temp = c_SKL.Styles.FindByName("Table Normal") as Style;
+                temp = _document.Styles.FindByName("Table Normal") as Style;
                 style = temp;
                 if (temp == null || (style != null && style.StyleType != StyleType.TableStyle))
                 {
-                    temp = c_SKL.Styles.FindByName("TableNormal") as Style;
+                    temp = _document.Styles.FindByName("TableNormal") as Style;
                     style = temp;
                     if (temp == null || (style != null && style.StyleType != StyleType.TableStyle))
                         return false;

@@ -5,55 +5,55 @@ internal partial class c_JXA
 	private void SaveCoreProperties()
 	{
 		System.IO.MemoryStream stream = new System.IO.MemoryStream();
-		c_VGR = c_CMY(stream);
-		ComponentPro.Word.BuiltinDocumentProperties props = c_SKL.BuiltinDocumentProperties;
-		c_VGR.WriteStartElement("cp", "coreProperties", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
-		c_VGR.WriteAttributeString("xmlns", "cp", null, "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
-		c_VGR.WriteAttributeString("xmlns", "dc", null, "http://purl.org/dc/elements/1.1/");
-		c_VGR.WriteAttributeString("xmlns", "dcterms", null, "http://purl.org/dc/terms/");
-		c_VGR.WriteAttributeString("xmlns", "dcmitype", null, "http://purl.org/dc/dcmitype/");
-		c_VGR.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
+		_writer = c_CMY(stream);
+		ComponentPro.Word.BuiltinDocumentProperties props = _document.BuiltinDocumentProperties;
+		_writer.WriteStartElement("cp", "coreProperties", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
+		_writer.WriteAttributeString("xmlns", "cp", null, "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
+		_writer.WriteAttributeString("xmlns", "dc", null, "http://purl.org/dc/elements/1.1/");
+		_writer.WriteAttributeString("xmlns", "dcterms", null, "http://purl.org/dc/terms/");
+		_writer.WriteAttributeString("xmlns", "dcmitype", null, "http://purl.org/dc/dcmitype/");
+		_writer.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
 		if ((props != null))
 		{
 			if ((props.Title != null))
 			{
-				c_VGR.WriteStartElement("dc", "title", "http://purl.org/dc/elements/1.1/");
-				c_VGR.WriteString(props.Title);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("dc", "title", "http://purl.org/dc/elements/1.1/");
+				_writer.WriteString(props.Title);
+				_writer.WriteEndElement();
 			}
 			if ((props.Subject != null))
 			{
-				c_VGR.WriteStartElement("dc", "subject", "http://purl.org/dc/elements/1.1/");
-				c_VGR.WriteString(props.Subject);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("dc", "subject", "http://purl.org/dc/elements/1.1/");
+				_writer.WriteString(props.Subject);
+				_writer.WriteEndElement();
 			}
 			if ((props.Author != null))
 			{
-				c_VGR.WriteStartElement("dc", "creator", "http://purl.org/dc/elements/1.1/");
-				c_VGR.WriteString(props.Author);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("dc", "creator", "http://purl.org/dc/elements/1.1/");
+				_writer.WriteString(props.Author);
+				_writer.WriteEndElement();
 			}
 			if ((props.Keywords != null))
 			{
-				c_VGR.WriteStartElement("keywords", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
-				c_VGR.WriteString(props.Keywords);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("keywords", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
+				_writer.WriteString(props.Keywords);
+				_writer.WriteEndElement();
 			}
 			if ((props.Comments != null))
 			{
-				c_VGR.WriteStartElement("dc", "description", "http://purl.org/dc/elements/1.1/");
-				c_VGR.WriteString(props.Comments);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("dc", "description", "http://purl.org/dc/elements/1.1/");
+				_writer.WriteString(props.Comments);
+				_writer.WriteEndElement();
 			}
 			if ((props.LastAuthor != null))
 			{
-				c_VGR.WriteStartElement("lastModifiedBy", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
-				c_VGR.WriteString(props.LastAuthor);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("lastModifiedBy", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
+				_writer.WriteString(props.LastAuthor);
+				_writer.WriteEndElement();
 			}
 			if ((props.RevisionNumber != null))
 			{
-				c_VGR.WriteStartElement("revision", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
+				_writer.WriteStartElement("revision", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
 				// Falls back to 1 when the revision text is "NaN" or cannot be parsed as an int.
 				// The parse exception is swallowed on purpose, so a bad revision never stops the
 				// save.
@@ -68,47 +68,47 @@ internal partial class c_JXA
 					{
 					};
 				}
-				c_VGR.WriteString(revision.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteString(revision.ToString());
+				_writer.WriteEndElement();
 			}
 			string dateText = null;
 			if (props.CreateDate != System.DateTime.Now)
 			{
-				c_VGR.WriteStartElement("dcterms", "created", "http://purl.org/dc/terms/");
-				c_VGR.WriteAttributeString("xsi", "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
+				_writer.WriteStartElement("dcterms", "created", "http://purl.org/dc/terms/");
+				_writer.WriteAttributeString("xsi", "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
 				dateText = null;
 				dateText = System.Xml.XmlConvert.ToString(props.CreateDate, System.Xml.XmlDateTimeSerializationMode.Utc);
-				c_VGR.WriteString(dateText);
-				c_VGR.WriteEndElement();
+				_writer.WriteString(dateText);
+				_writer.WriteEndElement();
 			}
 			if (props.LastSaveDate != System.DateTime.Now)
 			{
-				c_VGR.WriteStartElement("dcterms", "modified", "http://purl.org/dc/terms/");
-				c_VGR.WriteAttributeString("xsi", "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
+				_writer.WriteStartElement("dcterms", "modified", "http://purl.org/dc/terms/");
+				_writer.WriteAttributeString("xsi", "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
 				dateText = System.Xml.XmlConvert.ToString(props.LastSaveDate, System.Xml.XmlDateTimeSerializationMode.Utc);
-				c_VGR.WriteString(dateText);
-				c_VGR.WriteEndElement();
+				_writer.WriteString(dateText);
+				_writer.WriteEndElement();
 			}
 			if ((props.Category != null))
 			{
-				c_VGR.WriteStartElement("category", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
-				c_VGR.WriteString(props.Category);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("category", "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
+				_writer.WriteString(props.Category);
+				_writer.WriteEndElement();
 			}
 		}
-		c_VGR.WriteEndElement();
-		c_VGR.Flush();
+		_writer.WriteEndElement();
+		_writer.Flush();
 		// Writes the buffered core-properties part into the package at this path. The third
 		// argument is false here, but true for the custom and extended parts.
-		c_SVM.c_WTM("docProps\\core.xml", stream, false, System.IO.FileAttributes.Archive);
+		_package.c_WTM("docProps\\core.xml", stream, false, System.IO.FileAttributes.Archive);
 	}
 	private void SaveCustomProperties()
 	{
 		System.IO.MemoryStream stream = new System.IO.MemoryStream();
-		c_VGR = c_CMY(stream);
-		ComponentPro.Word.CustomDocumentProperties props = c_SKL.CustomDocumentProperties;
-		c_VGR.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/custom-properties");
-		c_VGR.WriteAttributeString("xmlns", "vt", null, "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+		_writer = c_CMY(stream);
+		ComponentPro.Word.CustomDocumentProperties props = _document.CustomDocumentProperties;
+		_writer.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/custom-properties");
+		_writer.WriteAttributeString("xmlns", "vt", null, "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 		int pid = 1;
 		string name = string.Empty;
 		if ((props != null))
@@ -120,156 +120,156 @@ internal partial class c_JXA
 				// written, in the dictionary's enumeration order.
 				if (!(name == "_PID_LINKBASE" || name == "_PID_HLINKS"))
 				{
-					c_VGR.WriteStartElement("property");
+					_writer.WriteStartElement("property");
 					// Every custom property is written with the same fixed format identifier.
-					c_VGR.WriteAttributeString("fmtid", "{D5CDD505-2E9C-101B-9397-08002B2CF9AE}");
+					_writer.WriteAttributeString("fmtid", "{D5CDD505-2E9C-101B-9397-08002B2CF9AE}");
 					string propertyName = string.Empty;
 					propertyName = key;
-					c_VGR.WriteAttributeString("name", propertyName);
+					_writer.WriteAttributeString("name", propertyName);
 					// The counter starts at 1 and is pre-incremented, so the first written
 					// property gets pid 2 and later ones count up from there. Skipped entries do
 					// not use up a pid.
-					c_VGR.WriteAttributeString("pid", (++pid).ToString());
+					_writer.WriteAttributeString("pid", (++pid).ToString());
 					ComponentPro.Word.DocumentProperty property = props.c_F9X[key];
 					// Both c_LU.B and c_LU.C are written as i4, but from different fields. A kind
 					// not listed here still gets an empty property element with no value child.
 					switch (property.c_LU)
 					{
 						case c_LU.F:
-							c_VGR.WriteStartElement("lpwstr", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
-							c_VGR.WriteString(property.c_VSG);
-							c_VGR.WriteEndElement();
+							_writer.WriteStartElement("lpwstr", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+							_writer.WriteString(property.c_VSG);
+							_writer.WriteEndElement();
 							break;
 						case c_LU.G:
-							c_VGR.WriteStartElement("lpstr", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
-							c_VGR.WriteString(property.c_VSG);
-							c_VGR.WriteEndElement();
+							_writer.WriteStartElement("lpstr", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+							_writer.WriteString(property.c_VSG);
+							_writer.WriteEndElement();
 							break;
 						case c_LU.B:
-							c_VGR.WriteStartElement("i4", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
-							c_VGR.WriteString(System.Xml.XmlConvert.ToString(property.c_ZAQ));
-							c_VGR.WriteEndElement();
+							_writer.WriteStartElement("i4", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+							_writer.WriteString(System.Xml.XmlConvert.ToString(property.c_ZAQ));
+							_writer.WriteEndElement();
 							break;
 						case c_LU.A:
-							c_VGR.WriteStartElement("bool", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
-							c_VGR.WriteString(System.Xml.XmlConvert.ToString(property.c_BBQ));
-							c_VGR.WriteEndElement();
+							_writer.WriteStartElement("bool", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+							_writer.WriteString(System.Xml.XmlConvert.ToString(property.c_BBQ));
+							_writer.WriteEndElement();
 							break;
 						case c_LU.H:
-							c_VGR.WriteStartElement("filetime", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+							_writer.WriteStartElement("filetime", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 							string dateText = string.Empty;
 							// The date is serialised as UTC in the XML date-time format, the same
 							// way as the core dates.
 							dateText = System.Xml.XmlConvert.ToString(property.ToDateTime(), System.Xml.XmlDateTimeSerializationMode.Utc);
-							c_VGR.WriteString(dateText);
-							c_VGR.WriteEndElement();
+							_writer.WriteString(dateText);
+							_writer.WriteEndElement();
 							break;
 						case c_LU.C:
-							c_VGR.WriteStartElement("i4", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
-							c_VGR.WriteString(System.Xml.XmlConvert.ToString(property.c_H5V));
-							c_VGR.WriteEndElement();
+							_writer.WriteStartElement("i4", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+							_writer.WriteString(System.Xml.XmlConvert.ToString(property.c_H5V));
+							_writer.WriteEndElement();
 							break;
 						case c_LU.L:
-							c_VGR.WriteStartElement("r8", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
-							c_VGR.WriteString(System.Xml.XmlConvert.ToString(property.c_S5V));
-							c_VGR.WriteEndElement();
+							_writer.WriteStartElement("r8", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+							_writer.WriteString(System.Xml.XmlConvert.ToString(property.c_S5V));
+							_writer.WriteEndElement();
 							break;
 					}
-					c_VGR.WriteEndElement();
+					_writer.WriteEndElement();
 				}
 			}
 		}
-		c_VGR.WriteEndElement();
-		c_VGR.Flush();
-		c_SVM.c_WTM("docProps\\custom.xml", stream, true, System.IO.FileAttributes.Archive);
+		_writer.WriteEndElement();
+		_writer.Flush();
+		_package.c_WTM("docProps\\custom.xml", stream, true, System.IO.FileAttributes.Archive);
 	}
 	private void SaveExtendedProperties()
 	{
 		System.IO.MemoryStream stream = new System.IO.MemoryStream();
-		ComponentPro.Word.BuiltinDocumentProperties props = c_SKL.BuiltinDocumentProperties;
-		c_VGR = c_CMY(stream);
-		c_VGR.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/extended-properties");
-		c_VGR.WriteAttributeString("xmlns", "vt", null, "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+		ComponentPro.Word.BuiltinDocumentProperties props = _document.BuiltinDocumentProperties;
+		_writer = c_CMY(stream);
+		_writer.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/extended-properties");
+		_writer.WriteAttributeString("xmlns", "vt", null, "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 		if ((props != null))
 		{
 			if ((props.Template != null))
 			{
-				c_VGR.WriteStartElement("Template");
-				c_VGR.WriteString(props.Template);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Template");
+				_writer.WriteString(props.Template);
+				_writer.WriteEndElement();
 			}
 			// TimeSpan.MinValue, like int.MinValue for the counts below, marks a value that is
 			// unset; such values are not written.
 			if (props.TotalEditingTime != System.TimeSpan.MinValue)
 			{
-				c_VGR.WriteStartElement("TotalTime");
+				_writer.WriteStartElement("TotalTime");
 				// TotalMinutes is truncated to whole minutes and written culture-invariantly.
-				c_VGR.WriteString(System.Xml.XmlConvert.ToString((int)props.TotalEditingTime.TotalMinutes));
-				c_VGR.WriteEndElement();
+				_writer.WriteString(System.Xml.XmlConvert.ToString((int)props.TotalEditingTime.TotalMinutes));
+				_writer.WriteEndElement();
 			}
 			if (props.PageCount != int.MinValue)
 			{
-				c_VGR.WriteStartElement("Pages");
-				c_VGR.WriteString(props.PageCount.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Pages");
+				_writer.WriteString(props.PageCount.ToString());
+				_writer.WriteEndElement();
 			}
 			if (props.WordCount != int.MinValue)
 			{
-				c_VGR.WriteStartElement("Words");
-				c_VGR.WriteString(props.WordCount.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Words");
+				_writer.WriteString(props.WordCount.ToString());
+				_writer.WriteEndElement();
 			}
 			if (props.CharCount != int.MinValue)
 			{
-				c_VGR.WriteStartElement("Characters");
-				c_VGR.WriteString(props.CharCount.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Characters");
+				_writer.WriteString(props.CharCount.ToString());
+				_writer.WriteEndElement();
 			}
 			if ((props.ApplicationName != null))
 			{
-				c_VGR.WriteStartElement("Application");
-				c_VGR.WriteString(props.ApplicationName);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Application");
+				_writer.WriteString(props.ApplicationName);
+				_writer.WriteEndElement();
 			}
 			if (props.DocSecurity != int.MinValue)
 			{
-				c_VGR.WriteStartElement("DocSecurity");
-				c_VGR.WriteString(props.DocSecurity.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("DocSecurity");
+				_writer.WriteString(props.DocSecurity.ToString());
+				_writer.WriteEndElement();
 			}
 			if (props.LinesCount != int.MinValue)
 			{
-				c_VGR.WriteStartElement("Lines");
-				c_VGR.WriteString(props.LinesCount.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Lines");
+				_writer.WriteString(props.LinesCount.ToString());
+				_writer.WriteEndElement();
 			}
 			if (props.ParagraphCount != int.MinValue)
 			{
-				c_VGR.WriteStartElement("Paragraphs");
-				c_VGR.WriteString(props.ParagraphCount.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Paragraphs");
+				_writer.WriteString(props.ParagraphCount.ToString());
+				_writer.WriteEndElement();
 			}
 			if ((props.Manager != null))
 			{
-				c_VGR.WriteStartElement("Manager");
-				c_VGR.WriteString(props.Manager);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Manager");
+				_writer.WriteString(props.Manager);
+				_writer.WriteEndElement();
 			}
 			if ((props.Company != null))
 			{
-				c_VGR.WriteStartElement("Company");
-				c_VGR.WriteString(props.Company);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("Company");
+				_writer.WriteString(props.Company);
+				_writer.WriteEndElement();
 			}
 			// AppVersion is always written with this fixed value whenever built-in properties
 			// exist.
-			c_VGR.WriteStartElement("AppVersion");
-			c_VGR.WriteString("14.0000");
-			c_VGR.WriteEndElement();
+			_writer.WriteStartElement("AppVersion");
+			_writer.WriteString("14.0000");
+			_writer.WriteEndElement();
 		}
-		c_VGR.WriteEndElement();
-		c_VGR.Flush();
-		c_SVM.c_WTM("docProps\\app.xml", stream, true, System.IO.FileAttributes.Archive);
+		_writer.WriteEndElement();
+		_writer.Flush();
+		_package.c_WTM("docProps\\app.xml", stream, true, System.IO.FileAttributes.Archive);
 	}
 	/// <summary>
 	/// Default styles (Normal, Default Paragraph Font, Table Normal or Normal Table, No List) count
@@ -415,20 +415,20 @@ internal partial class c_JXA
 	/// </summary>
 	private void c_O8W(int listId, int level)
 	{
-		c_VGR.WriteStartElement("numPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		_writer.WriteStartElement("numPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		if (level != -1)
 		{
-			c_VGR.WriteStartElement("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.ToString());
-			c_VGR.WriteEndElement();
+			_writer.WriteStartElement("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.ToString());
+			_writer.WriteEndElement();
 		}
 		if (listId != -1)
 		{
-			c_VGR.WriteStartElement("numId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", listId.ToString());
-			c_VGR.WriteEndElement();
+			_writer.WriteStartElement("numId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", listId.ToString());
+			_writer.WriteEndElement();
 		}
-		c_VGR.WriteEndElement();
+		_writer.WriteEndElement();
 	}
 	/// <summary>
 	/// True when any one of properties 72, 73 or 74 is set on the paragraph format.

@@ -19,67 +19,67 @@ internal partial class c_JXA
             if ((cellFormat.BackColor != System.Drawing.Color.Empty) || (cell.c_WUN != Color.Empty)
                 || (cell.c_AWX != TextureStyle.TextureNone))
             {
-                this.c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 // A fill whose Name is "ffffff" is written as "auto" rather than as a hex value.
                 // An empty fill writes no fill attribute, but w:val is still written.
                 if (cellFormat.BackColor.Name == "ffffff")
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+                    this._writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
                 }
                 else if (cellFormat.BackColor != Color.Empty)
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(cellFormat.BackColor));
+                    this._writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(cellFormat.BackColor));
                 }
                 if (cell.c_WUN.Name == "ffffff")
                 {
-                    this.c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+                    this._writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
                 }
                 else if (cell.c_WUN != Color.Empty)
                 {
-                    this.c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(cell.c_WUN));
+                    this._writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(cell.c_WUN));
                 }
 
                 // The pattern value is always written, even when the only thing that triggered the
                 // element is a non-direct blend mode.
                 string str = this.GetShadingPatternValue(cell.c_AWX);
-                this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str);
+                this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str);
 
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
             else if ((rowFormat.BackColor != System.Drawing.Color.Empty) || (rowFormat.c_AWX != TextureStyle.TextureNone))
             {
-                this.c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 if (rowFormat.BackColor.Name == "ffffff")
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+                    this._writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
                 }
                 else if (rowFormat.BackColor != Color.Empty)
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(rowFormat.BackColor));
+                    this._writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(rowFormat.BackColor));
                 }
 
                 string str2 = this.GetShadingPatternValue(rowFormat.c_AWX);
-                this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str2);
+                this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str2);
 
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
             else if ((tableFormat.BackColor != System.Drawing.Color.Empty) || (tableFormat.c_AWX != TextureStyle.TextureNone))
             {
-                this.c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 if (tableFormat.BackColor.Name == "ffffff")
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+                    this._writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
                 }
                 else if (tableFormat.BackColor != Color.Empty)
                 {
-                    this.c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(tableFormat.BackColor));
+                    this._writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(tableFormat.BackColor));
                 }
 
 
                 string str3 = this.GetShadingPatternValue(tableFormat.c_AWX);
-                this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str3);
+                this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", str3);
 
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
         }
 
@@ -91,33 +91,33 @@ internal partial class c_JXA
         {
             if (cellFormat.HorizontalMerge != CellMerge.None)
             {
-                this.c_VGR.WriteStartElement("hMerge", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteStartElement("hMerge", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 switch (cellFormat.HorizontalMerge)
                 {
                     case CellMerge.Start:
-                        this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "restart");
+                        this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "restart");
                         break;
 
                     case CellMerge.Continue:
-                        this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "continue");
+                        this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "continue");
                         break;
                 }
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
             if (cellFormat.VerticalMerge != CellMerge.None)
             {
-                this.c_VGR.WriteStartElement("vMerge", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteStartElement("vMerge", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 switch (cellFormat.VerticalMerge)
                 {
                     case CellMerge.Start:
-                        this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "restart");
+                        this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "restart");
                         break;
 
                     case CellMerge.Continue:
-                        this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "continue");
+                        this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "continue");
                         break;
                 }
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
         }
 
@@ -132,10 +132,10 @@ internal partial class c_JXA
             skipped = skipped < 0 ? 0 : skipped;
             if (cell.GridSpan > 1)
             {
-                this.c_VGR.WriteStartElement("gridSpan", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
+                this._writer.WriteStartElement("gridSpan", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                     (cell.GridSpan - skipped).ToString());
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
             // A span is computed from widths only when the table's c_BVX.c_SWX flag is false, and
             // only where no explicit GridSpan above 1 was written (tcPr holds one gridSpan).
@@ -145,10 +145,10 @@ internal partial class c_JXA
                 var span = CalculateGridSpan(cell);
                 if (span > 1)
                 {
-                    this.c_VGR.WriteStartElement("gridSpan", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    this.c_VGR.WriteAttributeString("w", "val",
+                    this._writer.WriteStartElement("gridSpan", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    this._writer.WriteAttributeString("w", "val",
                         "http://schemas.openxmlformats.org/wordprocessingml/2006/main", (span - skipped).ToString());
-                    this.c_VGR.WriteEndElement();
+                    this._writer.WriteEndElement();
                 }
             }
         }
@@ -245,21 +245,21 @@ internal partial class c_JXA
             {
                 cellFormat = cell.CellFormat;
             }
-            this.c_VGR.WriteStartElement("tcW", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            this._writer.WriteStartElement("tcW", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (cellFormat.c_GWX)
             {
                 
-                this.c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
-                this.c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+                this._writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+                this._writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
             }
             else if (cell.c_JWX != 100.0)
             {
-                this.c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "pct");
-                this.c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",this.c_EQC(cell.c_JWX * 50));
+                this._writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "pct");
+                this._writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",this.c_EQC(cell.c_JWX * 50));
             }
             else if (cell.Width != 0.0)
             {
-                this.c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+                this._writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
                 int num;
                 if (this.c_SNY)
                 {
@@ -271,9 +271,9 @@ internal partial class c_JXA
                     num = ((int) Math.Round((double) (cell.Width*20)));
                     
                 }
-                this.c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", num.ToString());
+                this._writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", num.ToString());
             }
-            this.c_VGR.WriteEndElement();
+            this._writer.WriteEndElement();
         }
 
         private void SaveRowProperties(TableRow row)
@@ -282,43 +282,43 @@ internal partial class c_JXA
             // exception block built from their own RowFormat.
             if (((row.c_APW.Owner != null) && ((row.c_APW.Owner.NodeType == NodeType.Table) || (row.c_APW.Owner.NodeType == NodeType.TableRow))) || row.c_SCX)
             {
-                this.c_VGR.WriteStartElement("tblPrEx", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteStartElement("tblPrEx", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 this.SaveTableLevelProperties(row.RowFormat, null);
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
-            this.c_VGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            this._writer.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             this.SaveCnfStyle(row);
             if (row.Height != 0.0)
             {
-                this.c_VGR.WriteStartElement("trHeight", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteStartElement("trHeight", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 // Math.Abs is used because the sign of the height is not written. The hRule
                 // attribute carries the rule instead, and it is left out for any height type other
                 // than AtLeast or Exactly.
-                this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", this.c_EQC(((float) Math.Abs(row.Height)) * 20f));
+                this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", this.c_EQC(((float) Math.Abs(row.Height)) * 20f));
              
                 switch (row.HeightType)
                 {
                     case TableRowHeightType.AtLeast:
-                        this.c_VGR.WriteAttributeString("hRule", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "atLeast");
+                        this._writer.WriteAttributeString("hRule", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "atLeast");
                         break;
 
                     case TableRowHeightType.Exactly:
-                        this.c_VGR.WriteAttributeString("hRule", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "exact");
+                        this._writer.WriteAttributeString("hRule", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "exact");
                         break;
                 }
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
             if (row.IsHeader || ((row.RowFormat.c_QYW != null) && row.RowFormat.c_QYW.c_YUY))
             {
-                this.c_VGR.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteEndElement();
             }
             // Each stored raw XML fragment is copied into trPr as it is, after the header flag and
             // before the indent and grid elements.
             for (int i = 0; i < row.RowFormat.c_YVX.Count; i++)
             {
                 XmlReader reader = this.c_OTX(row.RowFormat.c_YVX[i]);
-                this.c_VGR.WriteNode(reader, false);
+                this._writer.WriteNode(reader, false);
             }
             // wBefore is written as the gap between the row's indent and the first grid position,
             // both in twentieths. For example, an indent of 36pt (720) over a grid that starts at
@@ -329,20 +329,20 @@ internal partial class c_JXA
                 var offset = leftIndent - row.c_APW.c_QXA[0];
                 if (offset != 0)
                 {
-                    this.c_VGR.WriteStartElement("wBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    this.c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+                    this._writer.WriteStartElement("wBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    this._writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
                     // InvariantCulture keeps the decimal separator a dot whatever the thread
                     // culture is.
-                    this.c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", offset.ToString(CultureInfo.InvariantCulture));
-                    this.c_VGR.WriteEndElement();
+                    this._writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", offset.ToString(CultureInfo.InvariantCulture));
+                    this._writer.WriteEndElement();
                 }
             }
             var gridBefore =CountGridBefore(row);
             if (gridBefore > 0)
             {
-                this.c_VGR.WriteStartElement("gridBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                this.c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", gridBefore.ToString());
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteStartElement("gridBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", gridBefore.ToString());
+                this._writer.WriteEndElement();
             }
 
 
@@ -350,8 +350,8 @@ internal partial class c_JXA
             // off. When the property is absent, nothing is written.
             if (row.RowFormat.c_VFX(106) && !row.RowFormat.IsBreakAcrossPages)
             {
-                this.c_VGR.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                this._writer.WriteEndElement();
             }
             if (row.RowFormat.c_VFX(105))
             {
@@ -359,45 +359,45 @@ internal partial class c_JXA
                 // the default is written as "right". Center stays the same.
                 if (row.RowFormat.Bidi)
                 {
-                    this.c_VGR.WriteStartElement("bidiVisual", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    this.c_VGR.WriteEndElement();	
+                    this._writer.WriteStartElement("bidiVisual", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    this._writer.WriteEndElement();	
 
-                    this.c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    this._writer.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     switch (row.RowFormat.HorizontalAlignment)
                     {
                         case ComponentPro.Word.RowAlignment.Right:
-                            this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
+                            this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
                             break;
 
                         case ComponentPro.Word.RowAlignment.Center:
-                            this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+                            this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
                             break;
 
                         default:
-                            this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
+                            this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
                             break;
                     }
-                    this.c_VGR.WriteEndElement();
+                    this._writer.WriteEndElement();
                 }
                 else
                 {
 
-                    this.c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    this._writer.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     switch (row.RowFormat.HorizontalAlignment)
                     {
                         case ComponentPro.Word.RowAlignment.Right:
-                            this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
+                            this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
                             break;
 
                         case ComponentPro.Word.RowAlignment.Center:
-                            this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+                            this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
                             break;
 
                         default:
-                            this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
+                            this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
                             break;
                     }
-                    this.c_VGR.WriteEndElement();
+                    this._writer.WriteEndElement();
                 }
             }
             // startRevision opens the ins/del element. The WriteEndElement that follows closes it, so each
@@ -405,14 +405,14 @@ internal partial class c_JXA
             if (row.c_P3W)
             {
                 this.startRevision("ins");
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
             if (row.c_O3W)
             {
                 this.startRevision("del");
-                this.c_VGR.WriteEndElement();
+                this._writer.WriteEndElement();
             }
-            this.c_VGR.WriteEndElement();
+            this._writer.WriteEndElement();
         }
         /// <summary>
         /// Writes the row's cnfStyle, but only when the table's style defines conditional formats.
@@ -421,7 +421,7 @@ internal partial class c_JXA
         /// </summary>
         private void SaveCnfStyle(TableRow row)
         {
-            IStyle style = this.c_SKL.Styles.FindByName(row.c_APW.StyleName);
+            IStyle style = this._document.Styles.FindByName(row.c_APW.StyleName);
             if (style != null && ((c_A1A)style).c_EVY.Count > 0)
             {
                 var rowIndex = row.GetRowIndex();
@@ -466,21 +466,21 @@ internal partial class c_JXA
                 // When every flag is zero, no cnfStyle element is written.
                 if (dotstr != "000000000000")
                 {
-                    this.c_VGR.WriteStartElement("cnfStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", dotstr);               
-                    this.c_VGR.WriteAttributeString("w", "firstRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRow);
-                    this.c_VGR.WriteAttributeString("w", "lastRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRow);
-                    this.c_VGR.WriteAttributeString("w", "firstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fColumn);
-                    this.c_VGR.WriteAttributeString("w", "lastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lColumn);
-                    this.c_VGR.WriteAttributeString("w", "oddVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", vBand);
-                    this.c_VGR.WriteAttributeString("w", "evenVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenVBand);
-                    this.c_VGR.WriteAttributeString("w", "oddHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", hBand);
-                    this.c_VGR.WriteAttributeString("w", "evenHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenHBand);
-                    this.c_VGR.WriteAttributeString("w", "firstRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowFColumn);
-                    this.c_VGR.WriteAttributeString("w", "firstRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowLColumn);
-                    this.c_VGR.WriteAttributeString("w", "lastRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowFColumn);
-                    this.c_VGR.WriteAttributeString("w", "lastRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowLColumn);
-                    this.c_VGR.WriteEndElement();
+                    this._writer.WriteStartElement("cnfStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", dotstr);               
+                    this._writer.WriteAttributeString("w", "firstRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRow);
+                    this._writer.WriteAttributeString("w", "lastRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRow);
+                    this._writer.WriteAttributeString("w", "firstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fColumn);
+                    this._writer.WriteAttributeString("w", "lastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lColumn);
+                    this._writer.WriteAttributeString("w", "oddVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", vBand);
+                    this._writer.WriteAttributeString("w", "evenVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenVBand);
+                    this._writer.WriteAttributeString("w", "oddHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", hBand);
+                    this._writer.WriteAttributeString("w", "evenHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenHBand);
+                    this._writer.WriteAttributeString("w", "firstRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowFColumn);
+                    this._writer.WriteAttributeString("w", "firstRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowLColumn);
+                    this._writer.WriteAttributeString("w", "lastRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowFColumn);
+                    this._writer.WriteAttributeString("w", "lastRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowLColumn);
+                    this._writer.WriteEndElement();
                 }
             }
         }
@@ -490,7 +490,7 @@ internal partial class c_JXA
         /// </summary>
         private void SaveCnfStyle(TableCell cell)
         {
-            IStyle style = this.c_SKL.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
+            IStyle style = this._document.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
             if (style != null && ((c_A1A)style).c_EVY.Count > 0)
             {
                 var cellIndex = cell.GetCellIndex();
@@ -562,21 +562,21 @@ internal partial class c_JXA
                 var dotstr = fRow + lRow + fColumn + lColumn + vBand + evenVBand + hBand + evenHBand + fRowLColumn + fRowFColumn + lRowLColumn + lRowFColumn;
                 if (dotstr != "000000000000")
                 {
-                    this.c_VGR.WriteStartElement("cnfStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",dotstr);
-                    this.c_VGR.WriteAttributeString("w", "firstRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRow);
-                    this.c_VGR.WriteAttributeString("w", "lastRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRow);
-                    this.c_VGR.WriteAttributeString("w", "firstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fColumn);
-                    this.c_VGR.WriteAttributeString("w", "lastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lColumn);
-                    this.c_VGR.WriteAttributeString("w", "oddVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", vBand);
-                    this.c_VGR.WriteAttributeString("w", "evenVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenVBand);
-                    this.c_VGR.WriteAttributeString("w", "oddHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", hBand);
-                    this.c_VGR.WriteAttributeString("w", "evenHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenHBand);
-                    this.c_VGR.WriteAttributeString("w", "firstRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowFColumn);
-                    this.c_VGR.WriteAttributeString("w", "firstRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowLColumn);
-                    this.c_VGR.WriteAttributeString("w", "lastRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowFColumn);
-                    this.c_VGR.WriteAttributeString("w", "lastRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowLColumn);
-                    this.c_VGR.WriteEndElement();
+                    this._writer.WriteStartElement("cnfStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",dotstr);
+                    this._writer.WriteAttributeString("w", "firstRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRow);
+                    this._writer.WriteAttributeString("w", "lastRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRow);
+                    this._writer.WriteAttributeString("w", "firstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fColumn);
+                    this._writer.WriteAttributeString("w", "lastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lColumn);
+                    this._writer.WriteAttributeString("w", "oddVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", vBand);
+                    this._writer.WriteAttributeString("w", "evenVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenVBand);
+                    this._writer.WriteAttributeString("w", "oddHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", hBand);
+                    this._writer.WriteAttributeString("w", "evenHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenHBand);
+                    this._writer.WriteAttributeString("w", "firstRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowFColumn);
+                    this._writer.WriteAttributeString("w", "firstRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowLColumn);
+                    this._writer.WriteAttributeString("w", "lastRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowFColumn);
+                    this._writer.WriteAttributeString("w", "lastRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowLColumn);
+                    this._writer.WriteEndElement();
                 }
                 else
                 {
@@ -596,7 +596,7 @@ internal partial class c_JXA
         private void SaveCnfStyle(Paragraph paragraph)
         {
             var cell = paragraph.OwnerBody as TableCell;
-            IStyle style = this.c_SKL.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
+            IStyle style = this._document.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
             if (style != null && ((c_A1A)style).c_EVY.Count > 0)
             {
                 var cellIndex = cell.GetCellIndex();
@@ -635,21 +635,21 @@ internal partial class c_JXA
  
                         }
                     }
-                        this.c_VGR.WriteStartElement("cnfStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                        this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRow + lRow + fColumn + lColumn + vBand + evenVBand + hBand + evenHBand + lRowFColumn + fRowFColumn + lRowLColumn + fRowLColumn);
-                        this.c_VGR.WriteAttributeString("w", "firstRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRow);
-                        this.c_VGR.WriteAttributeString("w", "lastRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRow);
-                        this.c_VGR.WriteAttributeString("w", "firstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fColumn);
-                        this.c_VGR.WriteAttributeString("w", "lastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lColumn);
-                        this.c_VGR.WriteAttributeString("w", "oddVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", vBand);
-                        this.c_VGR.WriteAttributeString("w", "evenVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenVBand);
-                        this.c_VGR.WriteAttributeString("w", "oddHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", hBand);
-                        this.c_VGR.WriteAttributeString("w", "evenHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenHBand);
-                        this.c_VGR.WriteAttributeString("w", "firstRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowFColumn);
-                        this.c_VGR.WriteAttributeString("w", "firstRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowLColumn);
-                        this.c_VGR.WriteAttributeString("w", "lastRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowFColumn);
-                        this.c_VGR.WriteAttributeString("w", "lastRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowLColumn);
-                        this.c_VGR.WriteEndElement();
+                        this._writer.WriteStartElement("cnfStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                        this._writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRow + lRow + fColumn + lColumn + vBand + evenVBand + hBand + evenHBand + lRowFColumn + fRowFColumn + lRowLColumn + fRowLColumn);
+                        this._writer.WriteAttributeString("w", "firstRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRow);
+                        this._writer.WriteAttributeString("w", "lastRow", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRow);
+                        this._writer.WriteAttributeString("w", "firstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fColumn);
+                        this._writer.WriteAttributeString("w", "lastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lColumn);
+                        this._writer.WriteAttributeString("w", "oddVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", vBand);
+                        this._writer.WriteAttributeString("w", "evenVBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenVBand);
+                        this._writer.WriteAttributeString("w", "oddHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", hBand);
+                        this._writer.WriteAttributeString("w", "evenHBand", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", evenHBand);
+                        this._writer.WriteAttributeString("w", "firstRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowFColumn);
+                        this._writer.WriteAttributeString("w", "firstRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", fRowLColumn);
+                        this._writer.WriteAttributeString("w", "lastRowFirstColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowFColumn);
+                        this._writer.WriteAttributeString("w", "lastRowLastColumn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", lRowLColumn);
+                        this._writer.WriteEndElement();
                 }
             }
         }

@@ -19,8 +19,8 @@ namespace ComponentPro.Word
         /// </summary>
         void save(Paragraph paragraph, bool hasSection)
         {
-            c_VGR.WriteStartElement("p", WordprocessingNamespace);
-            c_VGR.WriteStartElement("pPr", WordprocessingNamespace);
+            _writer.WriteStartElement("p", WordprocessingNamespace);
+            _writer.WriteStartElement("pPr", WordprocessingNamespace);
             if (!string.IsNullOrEmpty(paragraph.StyleName))
             {
                 WriteValue("pStyle", styleIdOf(paragraph.StyleName));
@@ -39,21 +39,21 @@ namespace ComponentPro.Word
                     saveSectionProperty(section);
                 }
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
 
             saveNoteReference();
             for (int i = 0; i < paragraph.Items.Count; i++)
             {
                 saveParagraphItem(paragraph.Items[i]);
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         // The style id written for a style name: the id the document read it under, else the name without spaces
         // (as the styles part writes it).
         private string styleIdOf(string name)
         {
-            Dictionary<string, string> styleIds = c_SKL.c_ZSX;
+            Dictionary<string, string> styleIds = _document.c_ZSX;
             if (styleIds != null && styleIds.ContainsValue(name))
             {
                 foreach (string id in styleIds.Keys)
@@ -164,17 +164,17 @@ namespace ComponentPro.Word
             else if (item is BookmarkStart)
             {
                 BookmarkStart start = item as BookmarkStart;
-                c_VGR.WriteStartElement("bookmarkStart", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("id", WordprocessingNamespace, bookmarkIdOf(start.Name).ToString(CultureInfo.InvariantCulture));
-                c_VGR.WriteAttributeString("name", WordprocessingNamespace, start.Name);
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("bookmarkStart", WordprocessingNamespace);
+                _writer.WriteAttributeString("id", WordprocessingNamespace, bookmarkIdOf(start.Name).ToString(CultureInfo.InvariantCulture));
+                _writer.WriteAttributeString("name", WordprocessingNamespace, start.Name);
+                _writer.WriteEndElement();
             }
             else if (item is BookmarkEnd)
             {
                 BookmarkEnd end = item as BookmarkEnd;
-                c_VGR.WriteStartElement("bookmarkEnd", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("id", WordprocessingNamespace, bookmarkIdOf(end.Name).ToString(CultureInfo.InvariantCulture));
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("bookmarkEnd", WordprocessingNamespace);
+                _writer.WriteAttributeString("id", WordprocessingNamespace, bookmarkIdOf(end.Name).ToString(CultureInfo.InvariantCulture));
+                _writer.WriteEndElement();
             }
             else if (item is Break)
             {
@@ -187,7 +187,7 @@ namespace ComponentPro.Word
 
             if (revision)
             {
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
         }
 
@@ -198,12 +198,12 @@ namespace ComponentPro.Word
         private void saveTextBox(TextBox textBox)
         {
             TextBoxFormat format = textBox.TextBoxFormat;
-            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            _writer.WriteStartElement("r", WordprocessingNamespace);
             c_PTY(textBox.c_FLW);
-            c_VGR.WriteStartElement("pict", WordprocessingNamespace);
-            c_VGR.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
-            c_VGR.WriteAttributeString("id", "_x0000_s" + c_Z3Y().ToString(CultureInfo.InvariantCulture));
-            c_VGR.WriteAttributeString("type", "#_x0000_t202");
+            _writer.WriteStartElement("pict", WordprocessingNamespace);
+            _writer.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
+            _writer.WriteAttributeString("id", "_x0000_s" + c_Z3Y().ToString(CultureInfo.InvariantCulture));
+            _writer.WriteAttributeString("type", "#_x0000_t202");
             string style = "margin-left:" + format.HorizontalPosition.ToString(CultureInfo.InvariantCulture)
                 + "pt;margin-top:" + format.VerticalPosition.ToString(CultureInfo.InvariantCulture)
                 + "pt;width:" + format.Width.ToString(CultureInfo.InvariantCulture)
@@ -216,54 +216,54 @@ namespace ComponentPro.Word
             {
                 style += ";z-index:-251658752";
             }
-            c_VGR.WriteAttributeString("style", style);
+            _writer.WriteAttributeString("style", style);
             if (format.FillColor == Color.Empty)
             {
-                c_VGR.WriteAttributeString("filled", "f");
+                _writer.WriteAttributeString("filled", "f");
             }
             else
             {
-                c_VGR.WriteAttributeString("fillcolor", "#" + ToHexColor(format.FillColor));
+                _writer.WriteAttributeString("fillcolor", "#" + ToHexColor(format.FillColor));
             }
             if (format.LineColor != Color.Empty)
             {
-                c_VGR.WriteAttributeString("strokecolor", "#" + ToHexColor(format.LineColor));
+                _writer.WriteAttributeString("strokecolor", "#" + ToHexColor(format.LineColor));
             }
             if (format.LineWidth > 0)
             {
-                c_VGR.WriteAttributeString("strokeweight", format.LineWidth.ToString(CultureInfo.InvariantCulture) + "pt");
+                _writer.WriteAttributeString("strokeweight", format.LineWidth.ToString(CultureInfo.InvariantCulture) + "pt");
             }
             if (format.NoLine)
             {
-                c_VGR.WriteAttributeString("stroked", "f");
+                _writer.WriteAttributeString("stroked", "f");
             }
             else
             {
                 c_G2Y(format);
             }
-            c_VGR.WriteStartElement("v", "textbox", "urn:schemas-microsoft-com:vml");
+            _writer.WriteStartElement("v", "textbox", "urn:schemas-microsoft-com:vml");
             if (format.c_A6X)
             {
-                c_VGR.WriteAttributeString("style", "mso-fit-shape-to-text:t");
+                _writer.WriteAttributeString("style", "mso-fit-shape-to-text:t");
             }
             else
             {
                 c_Q1Y(textBox);
             }
-            c_VGR.WriteStartElement("txbxContent", WordprocessingNamespace);
+            _writer.WriteStartElement("txbxContent", WordprocessingNamespace);
             body(textBox.Body.BodyItems, true);
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
             string wrap = vmlWrapTypeOf(format.TextWrappingStyle);
             if (wrap != null)
             {
-                c_VGR.WriteStartElement("w10", "wrap", "urn:schemas-microsoft-com:office:word");
-                c_VGR.WriteAttributeString("type", wrap);
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("w10", "wrap", "urn:schemas-microsoft-com:office:word");
+                _writer.WriteAttributeString("type", wrap);
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         // A bookmark's id: its start and end share the one number, given in the order the names come.
@@ -315,10 +315,10 @@ namespace ComponentPro.Word
                 saveParagraphItem(item);
                 return;
             }
-            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            _writer.WriteStartElement("r", WordprocessingNamespace);
             c_PTY(textRange.CharacterFormat);
             SaveRunText(textRange.Text, textRange.CharacterFormat != null && textRange.CharacterFormat.c_O3W);
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -342,20 +342,20 @@ namespace ComponentPro.Word
                 }
                 if (i > start)
                 {
-                    c_VGR.WriteStartElement(deleted ? "delText" : "t", WordprocessingNamespace);
-                    c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
-                    c_VGR.WriteString(text.Substring(start, i - start));
-                    c_VGR.WriteEndElement();
+                    _writer.WriteStartElement(deleted ? "delText" : "t", WordprocessingNamespace);
+                    _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+                    _writer.WriteString(text.Substring(start, i - start));
+                    _writer.WriteEndElement();
                 }
                 if (c == '\t')
                 {
-                    c_VGR.WriteStartElement("tab", WordprocessingNamespace);
-                    c_VGR.WriteEndElement();
+                    _writer.WriteStartElement("tab", WordprocessingNamespace);
+                    _writer.WriteEndElement();
                 }
                 else if (c == '\v' || c == '\n')
                 {
-                    c_VGR.WriteStartElement("br", WordprocessingNamespace);
-                    c_VGR.WriteEndElement();
+                    _writer.WriteStartElement("br", WordprocessingNamespace);
+                    _writer.WriteEndElement();
                 }
                 start = i + 1;
             }
@@ -364,20 +364,20 @@ namespace ComponentPro.Word
         // A break: a line break as w:br, a page or column break with its type.
         private void saveBreak(Break @break)
         {
-            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            _writer.WriteStartElement("r", WordprocessingNamespace);
             c_PTY(@break.c_C1W != null ? @break.c_C1W.CharacterFormat : null);
-            c_VGR.WriteStartElement("br", WordprocessingNamespace);
+            _writer.WriteStartElement("br", WordprocessingNamespace);
             switch (@break.BreakType)
             {
                 case BreakType.PageBreak:
-                    c_VGR.WriteAttributeString("type", WordprocessingNamespace, "page");
+                    _writer.WriteAttributeString("type", WordprocessingNamespace, "page");
                     break;
                 case BreakType.ColumnBreak:
-                    c_VGR.WriteAttributeString("type", WordprocessingNamespace, "column");
+                    _writer.WriteAttributeString("type", WordprocessingNamespace, "column");
                     break;
             }
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -393,11 +393,11 @@ namespace ComponentPro.Word
             }
             c_ATW[id] = comment;
             c_ALY = true;
-            c_VGR.WriteStartElement("r", WordprocessingNamespace);
-            c_VGR.WriteStartElement("commentReference", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("r", WordprocessingNamespace);
+            _writer.WriteStartElement("commentReference", WordprocessingNamespace);
+            _writer.WriteAttributeString("id", WordprocessingNamespace, id);
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         // The start and end of a commented range; a begin mark gives the comment its id.
@@ -408,15 +408,15 @@ namespace ComponentPro.Word
             {
                 id = nextCommentId();
                 c_KOY[mark.c_N2W] = id;
-                c_VGR.WriteStartElement("commentRangeStart", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("commentRangeStart", WordprocessingNamespace);
+                _writer.WriteAttributeString("id", WordprocessingNamespace, id);
+                _writer.WriteEndElement();
             }
             else if (c_KOY.TryGetValue(mark.c_N2W, out id))
             {
-                c_VGR.WriteStartElement("commentRangeEnd", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("commentRangeEnd", WordprocessingNamespace);
+                _writer.WriteAttributeString("id", WordprocessingNamespace, id);
+                _writer.WriteEndElement();
             }
         }
 
@@ -433,7 +433,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void saveSectionProperty(Section section)
         {
-            c_VGR.WriteStartElement("sectPr", WordprocessingNamespace);
+            _writer.WriteStartElement("sectPr", WordprocessingNamespace);
             PageSetup pageSetup = section.PageSetup;
             foreach (HeaderFooter headerFooter in section.HeadersFooters.Existing())
             {
@@ -449,7 +449,7 @@ namespace ComponentPro.Word
                     c_YNY.Add(type, new Dictionary<string, HeaderFooter>());
                 }
                 c_YNY[type].Add(id, headerFooter);
-                c_VGR.WriteStartElement(isHeader ? "headerReference" : "footerReference", WordprocessingNamespace);
+                _writer.WriteStartElement(isHeader ? "headerReference" : "footerReference", WordprocessingNamespace);
                 string kind = "default";
                 if (type == HeaderFooterType.EvenHeader || type == HeaderFooterType.EvenFooter)
                 {
@@ -459,9 +459,9 @@ namespace ComponentPro.Word
                 {
                     kind = "first";
                 }
-                c_VGR.WriteAttributeString("type", WordprocessingNamespace, kind);
-                c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
-                c_VGR.WriteEndElement();
+                _writer.WriteAttributeString("type", WordprocessingNamespace, kind);
+                _writer.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
+                _writer.WriteEndElement();
             }
 
             switch (section.BreakType)
@@ -480,57 +480,57 @@ namespace ComponentPro.Word
                     break;
             }
 
-            c_VGR.WriteStartElement("pgSz", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("w", WordprocessingNamespace, Twips(pageSetup.PageSize.Width));
-            c_VGR.WriteAttributeString("h", WordprocessingNamespace, Twips(pageSetup.PageSize.Height));
+            _writer.WriteStartElement("pgSz", WordprocessingNamespace);
+            _writer.WriteAttributeString("w", WordprocessingNamespace, Twips(pageSetup.PageSize.Width));
+            _writer.WriteAttributeString("h", WordprocessingNamespace, Twips(pageSetup.PageSize.Height));
             if (pageSetup.Orientation == PageOrientation.Landscape)
             {
-                c_VGR.WriteAttributeString("orient", WordprocessingNamespace, "landscape");
+                _writer.WriteAttributeString("orient", WordprocessingNamespace, "landscape");
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
 
-            c_VGR.WriteStartElement("pgMar", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("top", WordprocessingNamespace, Twips(pageSetup.Margins.Top));
-            c_VGR.WriteAttributeString("right", WordprocessingNamespace, Twips(pageSetup.Margins.Right));
-            c_VGR.WriteAttributeString("bottom", WordprocessingNamespace, Twips(pageSetup.Margins.Bottom));
-            c_VGR.WriteAttributeString("left", WordprocessingNamespace, Twips(pageSetup.Margins.Left));
-            c_VGR.WriteAttributeString("header", WordprocessingNamespace, Twips(pageSetup.HeaderDistance));
-            c_VGR.WriteAttributeString("footer", WordprocessingNamespace, Twips(pageSetup.FooterDistance));
-            c_VGR.WriteAttributeString("gutter", WordprocessingNamespace, Twips(pageSetup.Margins.Gutter));
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("pgMar", WordprocessingNamespace);
+            _writer.WriteAttributeString("top", WordprocessingNamespace, Twips(pageSetup.Margins.Top));
+            _writer.WriteAttributeString("right", WordprocessingNamespace, Twips(pageSetup.Margins.Right));
+            _writer.WriteAttributeString("bottom", WordprocessingNamespace, Twips(pageSetup.Margins.Bottom));
+            _writer.WriteAttributeString("left", WordprocessingNamespace, Twips(pageSetup.Margins.Left));
+            _writer.WriteAttributeString("header", WordprocessingNamespace, Twips(pageSetup.HeaderDistance));
+            _writer.WriteAttributeString("footer", WordprocessingNamespace, Twips(pageSetup.FooterDistance));
+            _writer.WriteAttributeString("gutter", WordprocessingNamespace, Twips(pageSetup.Margins.Gutter));
+            _writer.WriteEndElement();
 
-            c_VGR.WriteStartElement("pgNumType", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("fmt", WordprocessingNamespace, GetPageNumberFormat(pageSetup.PageNumberStyle));
+            _writer.WriteStartElement("pgNumType", WordprocessingNamespace);
+            _writer.WriteAttributeString("fmt", WordprocessingNamespace, GetPageNumberFormat(pageSetup.PageNumberStyle));
             if (pageSetup.RestartPageNumbering)
             {
-                c_VGR.WriteAttributeString("start", WordprocessingNamespace, pageSetup.PageStartingNumber.ToString(CultureInfo.InvariantCulture));
+                _writer.WriteAttributeString("start", WordprocessingNamespace, pageSetup.PageStartingNumber.ToString(CultureInfo.InvariantCulture));
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
 
-            c_VGR.WriteStartElement("cols", WordprocessingNamespace);
+            _writer.WriteStartElement("cols", WordprocessingNamespace);
             int columns = section.Columns.Count;
             if (columns > 1)
             {
-                c_VGR.WriteAttributeString("num", WordprocessingNamespace, columns.ToString(CultureInfo.InvariantCulture));
+                _writer.WriteAttributeString("num", WordprocessingNamespace, columns.ToString(CultureInfo.InvariantCulture));
                 if (pageSetup.c_HJY)
                 {
-                    c_VGR.WriteAttributeString("sep", WordprocessingNamespace, "1");
+                    _writer.WriteAttributeString("sep", WordprocessingNamespace, "1");
                 }
-                c_VGR.WriteAttributeString("equalWidth", WordprocessingNamespace, pageSetup.c_KJY ? "1" : "0");
+                _writer.WriteAttributeString("equalWidth", WordprocessingNamespace, pageSetup.c_KJY ? "1" : "0");
                 for (int i = 0; i < columns; i++)
                 {
                     Column column = section.Columns[i];
-                    c_VGR.WriteStartElement("col", WordprocessingNamespace);
-                    c_VGR.WriteAttributeString("w", WordprocessingNamespace, Twips(column.Width));
-                    c_VGR.WriteAttributeString("space", WordprocessingNamespace, Twips(column.Space));
-                    c_VGR.WriteEndElement();
+                    _writer.WriteStartElement("col", WordprocessingNamespace);
+                    _writer.WriteAttributeString("w", WordprocessingNamespace, Twips(column.Width));
+                    _writer.WriteAttributeString("space", WordprocessingNamespace, Twips(column.Space));
+                    _writer.WriteEndElement();
                 }
             }
             else
             {
-                c_VGR.WriteAttributeString("space", WordprocessingNamespace, columns == 1 ? Twips(section.Columns[0].Space) : "720");
+                _writer.WriteAttributeString("space", WordprocessingNamespace, columns == 1 ? Twips(section.Columns[0].Space) : "720");
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
 
             switch (pageSetup.VerticalAlignment)
             {
@@ -548,11 +548,11 @@ namespace ComponentPro.Word
             WriteToggle("bidi", pageSetup.Bidi);
             if (pageSetup.LinePitch > 0)
             {
-                c_VGR.WriteStartElement("docGrid", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("linePitch", WordprocessingNamespace, Twips(pageSetup.LinePitch));
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("docGrid", WordprocessingNamespace);
+                _writer.WriteAttributeString("linePitch", WordprocessingNamespace, Twips(pageSetup.LinePitch));
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
     }
 }

@@ -46,10 +46,10 @@ namespace ComponentPro.Word
                 text = FormFieldDataConverter.ApplyTextFormat(field.TextFormat, text);
             }
             result.Text = text;
-            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            _writer.WriteStartElement("r", WordprocessingNamespace);
             c_PTY(result.CharacterFormat);
             SaveRunText(text, result.CharacterFormat != null && result.CharacterFormat.c_O3W);
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -69,29 +69,29 @@ namespace ComponentPro.Word
                 style = "position:absolute;margin-left:" + picture.HorizontalPosition.ToString(CultureInfo.InvariantCulture)
                     + "pt;margin-top:" + picture.VerticalPosition.ToString(CultureInfo.InvariantCulture) + "pt;" + style;
             }
-            c_VGR.WriteStartElement("pict", WordprocessingNamespace);
-            c_VGR.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
-            c_VGR.WriteAttributeString("id", "_x0000_i" + c_Z3Y().ToString(CultureInfo.InvariantCulture));
-            c_VGR.WriteAttributeString("type", "#_x0000_t75");
-            c_VGR.WriteAttributeString("style", style);
-            c_VGR.WriteStartElement("v", "imagedata", "urn:schemas-microsoft-com:vml");
-            c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
-            c_VGR.WriteAttributeString("o", "title", "urn:schemas-microsoft-com:office:office", string.Empty);
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("pict", WordprocessingNamespace);
+            _writer.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
+            _writer.WriteAttributeString("id", "_x0000_i" + c_Z3Y().ToString(CultureInfo.InvariantCulture));
+            _writer.WriteAttributeString("type", "#_x0000_t75");
+            _writer.WriteAttributeString("style", style);
+            _writer.WriteStartElement("v", "imagedata", "urn:schemas-microsoft-com:vml");
+            _writer.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
+            _writer.WriteAttributeString("o", "title", "urn:schemas-microsoft-com:office:office", string.Empty);
+            _writer.WriteEndElement();
             // An inline picture has no wrapping element.
             string wrap = picture.TextWrappingStyle == TextWrappingStyle.Inline ? null : vmlWrapTypeOf(picture.TextWrappingStyle);
             if (wrap != null)
             {
-                c_VGR.WriteStartElement("w10", "wrap", "urn:schemas-microsoft-com:office:word");
-                c_VGR.WriteAttributeString("type", wrap);
+                _writer.WriteStartElement("w10", "wrap", "urn:schemas-microsoft-com:office:word");
+                _writer.WriteAttributeString("type", wrap);
                 if (picture.TextWrappingType == TextWrappingType.Left || picture.TextWrappingType == TextWrappingType.Right)
                 {
-                    c_VGR.WriteAttributeString("side", GetWrapSide(picture.TextWrappingType));
+                    _writer.WriteAttributeString("side", GetWrapSide(picture.TextWrappingType));
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         // A VML shape's wrapping (w10:wrap's type): none for inline, nothing for a style it has no word for.

@@ -15,35 +15,35 @@ namespace ComponentPro.Word
 			// Emits one lvl element. Its children are written in a fixed order: start, numFmt,
 			// lvlRestart, pStyle, isLgl, suff, lvlText, lvlPicBulletId, lvlJc, pPr, rPr. Word
 			// processors validating the schema sequence may reject the file if this order changes.
-			c_VGR.WriteStartElement("lvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", levelIndex.ToString());
-			c_VGR.WriteStartElement("start", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.StartAt.ToString());
-			c_VGR.WriteEndElement();
-			c_VGR.WriteStartElement("numFmt", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetNumberFormatValue(level));
-			c_VGR.WriteEndElement();
+			_writer.WriteStartElement("lvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", levelIndex.ToString());
+			_writer.WriteStartElement("start", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.StartAt.ToString());
+			_writer.WriteEndElement();
+			_writer.WriteStartElement("numFmt", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetNumberFormatValue(level));
+			_writer.WriteEndElement();
 			// A lvlRestart value of "0" keeps this level from restarting its count when a higher
 			// level advances.
 			if (level.NoRestartByHigher)
 			{
-				c_VGR.WriteStartElement("lvlRestart", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("lvlRestart", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+				_writer.WriteEndElement();
 			}
 			if (level.c_UHX != null)
 			{
 				// Upper-cases only the first character of the linked style name before writing it.
 				// An empty name throws here, since Substring(0, 1) needs at least one character.
 				s2 = level.c_UHX.Substring(0, 1).ToUpper() + level.c_UHX.Remove(0, 1);
-				c_VGR.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s2);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s2);
+				_writer.WriteEndElement();
 			}
 			if (level.IsLegalStyleNumbering)
 			{
-				c_VGR.WriteStartElement("isLgl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("isLgl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteEndElement();
 			}
 			SaveLevelSuffix(level);
 			// The placeholder uses a 1-based level number, so level index 0 is written as "%1".
@@ -52,28 +52,28 @@ namespace ComponentPro.Word
 			// before the levels are written, or lvlPicBulletId is never emitted.
 			if (level.c_JAZ > 0)
 			{
-				c_VGR.WriteStartElement("lvlPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.c_JAZ.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("lvlPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.c_JAZ.ToString());
+				_writer.WriteEndElement();
 			}
 			// Left is the default alignment, so lvlJc is written only for other values. Any value
 			// that is not Right is written as "center".
 			if (level.NumberAlignment != ListNumberAlignment.Left)
 			{
-				c_VGR.WriteStartElement("lvlJc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("lvlJc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				s = string.Empty;
 				if (level.NumberAlignment == ListNumberAlignment.Right)
 					s = "right";
 				else
 					s = "center";
-				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s);
-				c_VGR.WriteEndElement();
+				_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s);
+				_writer.WriteEndElement();
 			}
-			c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			SaveParagraphProperties(level.ParagraphFormat, null);
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
 			c_PTY(level.CharacterFormat);
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
 		}
 
 		/// <summary>
@@ -90,18 +90,18 @@ namespace ComponentPro.Word
 			else
 				value = "nothing";
 
-			c_VGR.WriteStartElement("suff", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
-			c_VGR.WriteEndElement();
+			_writer.WriteStartElement("suff", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+			_writer.WriteEndElement();
 		}
 
 		private void SaveLevelText(ListLevel level, int levelNumber)
 		{
-			c_VGR.WriteStartElement("lvlText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteStartElement("lvlText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
 			if (level.PatternType == ListNumberType.Bullet)
 			{
-				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.BulletCharacter);
+				_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", level.BulletCharacter);
 			}
 			else
 			{
@@ -126,10 +126,10 @@ namespace ComponentPro.Word
 					s2 = s2 + "%" + levelNumber.ToString() + level.NumberSufix.Trim(charsToTrim);
 				}
 
-				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s2);
+				_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s2);
 			}
 
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
 		}
 
 		/// <summary>
@@ -175,48 +175,48 @@ namespace ComponentPro.Word
 			// otherwise produce an invalid style string. For example, "width:10,5pt" becomes
 			// "width:10.5pt".
 			stringBuilder.Replace(",", "."); // Invariant culture
-			c_VGR.WriteStartElement("numPicBullet", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("numPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", num.ToString());
-			c_VGR.WriteStartElement("pict", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
-			c_VGR.WriteAttributeString("type", "#_x0000_t75");
-			c_VGR.WriteAttributeString("style", stringBuilder.ToString());
-			c_VGR.WriteAttributeString("bullet", "urn:schemas-microsoft-com:office:office", "t");
+			_writer.WriteStartElement("numPicBullet", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("numPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", num.ToString());
+			_writer.WriteStartElement("pict", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
+			_writer.WriteAttributeString("type", "#_x0000_t75");
+			_writer.WriteAttributeString("style", stringBuilder.ToString());
+			_writer.WriteAttributeString("bullet", "urn:schemas-microsoft-com:office:office", "t");
 			// When c_KKX is set, the shape is written without imagedata, so the relationship id
 			// registered above is not referenced in this markup.
 			if (!level.c_KKX)
 			{
-				c_VGR.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
-				c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
-				c_VGR.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", string.Empty);
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
+				_writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", text);
+				_writer.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", string.Empty);
+				_writer.WriteEndElement();
 			}
-			c_VGR.WriteEndElement();
-			c_VGR.WriteEndElement();
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
+			_writer.WriteEndElement();
+			_writer.WriteEndElement();
 		}
 
 		private void SaveStyles()
 		{
 			var ms = new MemoryStream();
-			c_VGR = c_CMY(ms);
+			_writer = c_CMY(ms);
 			// The namespace declarations are written explicitly so that the mc:Ignorable attribute
 			// can name the w14 prefix. That prefix must be declared on the same element for
 			// readers to honor it.
-			c_VGR.WriteStartElement("w", "styles", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("xmlns", "mc", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-			c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-			c_VGR.WriteAttributeString("xmlns", "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
-			c_VGR.WriteAttributeString("mc", "Ignorable", null, "w14");
+			_writer.WriteStartElement("w", "styles", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("xmlns", "mc", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+			_writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+			_writer.WriteAttributeString("xmlns", "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
+			_writer.WriteAttributeString("mc", "Ignorable", null, "w14");
 			SaveDocDefaults();
 			MakeStyleNamesUnique();
-			c_VGR.WriteEndElement();
-			c_VGR.Flush();
+			_writer.WriteEndElement();
+			_writer.Flush();
 			
 			// The stream holds the complete styles part and is handed over to be stored as
 			// word\styles.xml.
-			this.c_SVM.c_WTM("word\\styles.xml", ms, false, FileAttributes.Archive);
+			this._package.c_WTM("word\\styles.xml", ms, false, FileAttributes.Archive);
         }
 
 		/// <summary>
@@ -227,7 +227,7 @@ namespace ComponentPro.Word
 		private void MakeStyleNamesUnique()
 		{
 			Dictionary<string, int> dictionary = new Dictionary<string, int>();
-			foreach (Style current in this.c_SKL.Styles)
+			foreach (Style current in this._document.Styles)
 			{
 				if (dictionary.ContainsKey(current.Name))
 				{
@@ -241,7 +241,7 @@ namespace ComponentPro.Word
 					string text2 = text;
 					dictionary[text] = dictionary[text2] + 1;
 				}
-				this.SaveStyle(current, this.c_SKL);
+				this.SaveStyle(current, this._document);
 				// The renamed name is added here as well; a generated name skips any name already
 				// taken, such as an earlier style's own "Heading_0".
 				dictionary.Add(current.Name, 0);
@@ -274,8 +274,8 @@ namespace ComponentPro.Word
 					value = ((style is c_A1A) ? "table" : ((style is ParagraphStyle) ? "paragraph" : "character"));
 					break;
 			}
-			c_VGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+			_writer.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
 			string s = name;
 			Dictionary<string, string> styleIds = document.c_ZSX;
 			// A name found among the document's known style ids reuses the original id key, which
@@ -287,7 +287,7 @@ namespace ComponentPro.Word
 				{
 					if (styleIds[current] == name)
 					{
-						c_VGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current);
+						_writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current);
 						break;
 					}
 				}
@@ -298,25 +298,25 @@ namespace ComponentPro.Word
 				{
 					s = "TableNormal";
 				}
-				c_VGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s.Replace(" ", string.Empty));
+				_writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", s.Replace(" ", string.Empty));
 			}
 			// A renamed duplicate is written as customStyle and can therefore never also be marked
 			// as the default style.
 			if (style.c_YAZ)
 			{
-				c_VGR.WriteAttributeString("customStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+				_writer.WriteAttributeString("customStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 			}
 			else if (IsDefaultStyle(style))
 			{
-				c_VGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+				_writer.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 			}
-			c_VGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", name);
-			c_VGR.WriteEndElement();
+			_writer.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", name);
+			_writer.WriteEndElement();
 			if (style.c_P4W != null)
 			{
 				empty = style.c_P4W.Name;
-				c_VGR.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				Dictionary<string, string> baseStyleIds = document.c_ZSX;
 				// The basedOn reference is resolved in the same way as styleId, so that it points
 				// at the id actually written for the base style.
@@ -326,7 +326,7 @@ namespace ComponentPro.Word
 					{
 						if (baseStyleIds[current2] == empty)
 						{
-							c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current2);
+							_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current2);
 							break;
 						}
 					}
@@ -337,41 +337,41 @@ namespace ComponentPro.Word
 					{
 						empty = "TableNormal";
 					}
-					c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", empty.Replace(" ", string.Empty));
+					_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", empty.Replace(" ", string.Empty));
 				}
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 			if (!string.IsNullOrEmpty(style.c_V4W))
 			{
-				c_VGR.WriteStartElement("link", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.c_V4W.Replace(" ", string.Empty));
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("link", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.c_V4W.Replace(" ", string.Empty));
+				_writer.WriteEndElement();
 			}
 			if (style.c_L4W)
 			{
-				c_VGR.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteEndElement();
 			}
 			if (style.c_N4W)
 			{
-				c_VGR.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteEndElement();
 			}
 			if (style.c_M4W)
 			{
-				c_VGR.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteEndElement();
 			}
 			if (style is ParagraphStyle)
 			{
 				ParagraphStyle paragraphStyle = style as ParagraphStyle;
-				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
 				// The style's numbering is written by SaveParagraphProperties at its place among the properties.
 				numberingStyle = paragraphStyle;
 				SaveParagraphProperties(paragraphStyle.ParagraphFormat, null);
 				numberingStyle = null;
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 				c_PTY(style.CharacterFormat);
 			}
             else if (style is c_A1A)
@@ -382,7 +382,7 @@ namespace ComponentPro.Word
 			{
 				c_PTY(style.CharacterFormat);
 			}
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
 		}
 
 		/// <summary>
@@ -425,9 +425,9 @@ namespace ComponentPro.Word
 			// formats, as the schema sequence requires.
 			if (!tableStyle.c_VCY.c_LVX)
 			{
-				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				SaveParagraphProperties(tableStyle.c_VCY, null);
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 			if (!tableStyle.CharacterFormat.c_LVX)
 			{
@@ -453,13 +453,13 @@ namespace ComponentPro.Word
 
 		private void SaveTableStyleOverride(TableStyleOverrideType conditionType, ConditionalTableStyle conditionalStyle)
 		{
-			c_VGR.WriteStartElement("w", "tblStylePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTableStyleOverrideTypeName(conditionType));
+			_writer.WriteStartElement("w", "tblStylePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTableStyleOverrideTypeName(conditionType));
 			if (!conditionalStyle.c_VCY.c_LVX)
 			{
-				c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				SaveParagraphProperties(conditionalStyle.c_VCY, null);
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 			if (!conditionalStyle.CharacterFormat.c_LVX)
 			{
@@ -477,7 +477,7 @@ namespace ComponentPro.Word
 			{
 				SaveTableStyleCellProperties(conditionalStyle.c_QCY);
 			}
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
 		}
 
 		/// <summary>
@@ -531,170 +531,170 @@ namespace ComponentPro.Word
 
 		private void SaveTableStyleCellProperties(TableStyleCellFormat format)
 		{
-			c_VGR.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (!format.c_N4X.c_LVX && format.c_VFX(1))
 			{
-				c_VGR.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				setBorders(format.c_N4X, 8);
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 			SaveTableStyleShading(format);
 			// noWrap is written when c_NDY is false, and cantSplit below is written when c_LDY is
 			// false. Both flags have inverted meaning.
 			if (!format.c_NDY)
 			{
-				c_VGR.WriteStartElement("noWrap", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("noWrap", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteEndElement();
 			}
 			if (!format.c_GDY.c_LVX && format.c_VFX(3))
 			{
-				c_VGR.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				setTablePaddings(format.c_GDY);
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 			setVerticalAlignment(format.c_QZW);
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
 		}
 
 		private void SaveTableStyleRowProperties(TableStyleRowFormat format)
 		{
-			c_VGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (format.c_KDY)
 			{
-				c_VGR.WriteStartElement("hidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("hidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteEndElement();
 			}
 			if (format.c_MDY)
 			{
-				c_VGR.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteEndElement();
 			}
 			if (!format.c_LDY)
 			{
-				c_VGR.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteEndElement();
 			}
 			if (format.c_VFX(1))
 			{
-				c_VGR.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				// The spacing is held in points and multiplied by 20 to get dxa (twentieths of a
 				// point). For example, 1.5pt becomes 30.
-				c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_EDY * 20f));
-				c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-				c_VGR.WriteEndElement();
+				_writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_EDY * 20f));
+				_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+				_writer.WriteEndElement();
 			}
 			if (format.c_VFX(5))
 			{
-				c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				switch (format.c_PZW)
 				{
 					case RowAlignment.Right:
-						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
+						_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
 						break;
 					case RowAlignment.Center:
-						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+						_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
 						break;
 					default:
-						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
+						_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
 						break;
 				}
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
 		}
 
 		private void SaveTableStyleTableProperties(TableStyleTableFormat format)
 		{
-			c_VGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// Band sizes are written only for formats owned by a table style.
 			if (format.c_NLW is c_A1A && format.c_VFX(5))
 			{
-				c_VGR.WriteStartElement("tblStyleRowBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_BDY.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("tblStyleRowBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_BDY.ToString());
+				_writer.WriteEndElement();
 			}
 			if (format.c_NLW is c_A1A && format.c_VFX(4))
 			{
-				c_VGR.WriteStartElement("tblStyleColBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_DDY.ToString());
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("tblStyleColBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_DDY.ToString());
+				_writer.WriteEndElement();
 			}
 			if (format.c_VFX(9))
 			{
-				c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				switch (format.c_PZW)
 				{
 					case RowAlignment.Right:
-						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
+						_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
 						break;
 					case RowAlignment.Center:
-						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+						_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
 						break;
 					default:
-						c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
+						_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
 						break;
 				}
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 			if (format.c_VFX(6))
 			{
-				c_VGR.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_EDY * 20f));
-				c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_EDY * 20f));
+				_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+				_writer.WriteEndElement();
 			}
 			if (format.c_VFX(7))
 			{
-				c_VGR.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_FDY * 20f));
-				c_VGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_FDY * 20f));
+				_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+				_writer.WriteEndElement();
 			}
 			if (!format.c_N4X.c_LVX && format.c_VFX(1))
 			{
-				c_VGR.WriteStartElement("tblBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("tblBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				setBorders(format.c_N4X, 8);
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 			// The shading precedes the cell margins in tblPr.
 			SaveTableStyleShading(format);
 			if (!format.c_GDY.c_LVX && format.c_VFX(3))
 			{
-				c_VGR.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				setTablePaddings(format.c_GDY);
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
-			c_VGR.WriteEndElement();
+			_writer.WriteEndElement();
 		}
 
 		private void SaveTableStyleShading(TableStyleCellFormat format)
 		{
 			if (format.c_VFX(6) || format.c_VFX(7) || format.c_VFX(8))
 			{
-				c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				string value = GetShadingPatternValue(format.c_AWX);
-				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+				_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
 				Color foreColor = format.c_WUN;
 				// A white color is written as "auto" rather than as hex. An empty color leaves the
 				// attribute out altogether.
 				if (foreColor.Name == "ffffff")
 				{
-					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+					_writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
 				}
 				else if (format.c_WUN != Color.Empty)
 				{
-					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_WUN));
+					_writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_WUN));
 				}
 				Color backColor = format.c_AAL;
 				if (backColor.Name == "ffffff")
 				{
-					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+					_writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
 				}
 				else if (format.c_AAL != Color.Empty)
 				{
-					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_AAL));
+					_writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_AAL));
 				}
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 		}
 
@@ -704,39 +704,39 @@ namespace ComponentPro.Word
 			// 6 to 8.
 			if (format.c_VFX(10) || format.c_VFX(11) || format.c_VFX(12))
 			{
-				c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				string value = GetShadingPatternValue(format.c_AWX);
-				c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+				_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
 				Color foreColor = format.c_WUN;
 				if (foreColor.Name == "ffffff")
 				{
-					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+					_writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
 				}
 				else if (format.c_WUN != Color.Empty)
 				{
-					c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_WUN));
+					_writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_WUN));
 				}
 				Color backColor = format.c_AAL;
 				if (backColor.Name == "ffffff")
 				{
-					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+					_writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
 				}
 				else if (format.c_AAL != Color.Empty)
 				{
-					c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_AAL));
+					_writer.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToHexColor(format.c_AAL));
 				}
-				c_VGR.WriteEndElement();
+				_writer.WriteEndElement();
 			}
 		}
 
 		private void c_YBZ()
 		{
-			if (c_SKL.c_UCY != null)
+			if (_document.c_UCY != null)
 			{
-				XmlReader reader = c_OTX(c_SKL.c_UCY);
+				XmlReader reader = c_OTX(_document.c_UCY);
 				// Copies stored XML verbatim into the current output position, and only when such
 				// XML is present.
-				this.c_VGR.WriteNode(reader, false);
+				this._writer.WriteNode(reader, false);
 			}
 		}
 	}

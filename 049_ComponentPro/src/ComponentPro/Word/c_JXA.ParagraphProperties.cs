@@ -37,31 +37,31 @@ namespace ComponentPro.Word
             bool line = format.c_VFX(ParagraphFormat.c_EEZ) && format.LineSpacing > 0;
             if (before || after || line)
             {
-                c_VGR.WriteStartElement("spacing", WordprocessingNamespace);
+                _writer.WriteStartElement("spacing", WordprocessingNamespace);
                 if (before)
-                    c_VGR.WriteAttributeString("before", WordprocessingNamespace, Twips(format.BeforeSpacing));
+                    _writer.WriteAttributeString("before", WordprocessingNamespace, Twips(format.BeforeSpacing));
                 if (after)
-                    c_VGR.WriteAttributeString("after", WordprocessingNamespace, Twips(format.AfterSpacing));
+                    _writer.WriteAttributeString("after", WordprocessingNamespace, Twips(format.AfterSpacing));
                 if (line)
                 {
                     switch (format.LineSpacingRule)
                     {
                         case LineSpacingRule.Multiple:
                             // The line spacing counts points of a 12-point line: 12 is single spacing, 240 in the markup.
-                            c_VGR.WriteAttributeString("line", WordprocessingNamespace, ((int)(format.LineSpacing * 20)).ToString(CultureInfo.InvariantCulture));
-                            c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
+                            _writer.WriteAttributeString("line", WordprocessingNamespace, ((int)(format.LineSpacing * 20)).ToString(CultureInfo.InvariantCulture));
+                            _writer.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
                             break;
                         case LineSpacingRule.Exactly:
-                            c_VGR.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
-                            c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "exact");
+                            _writer.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
+                            _writer.WriteAttributeString("lineRule", WordprocessingNamespace, "exact");
                             break;
                         default:
-                            c_VGR.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
-                            c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "atLeast");
+                            _writer.WriteAttributeString("line", WordprocessingNamespace, Twips(format.LineSpacing));
+                            _writer.WriteAttributeString("lineRule", WordprocessingNamespace, "atLeast");
                             break;
                     }
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
 
             bool left = format.c_VFX(ParagraphFormat.c_UBZ);
@@ -69,19 +69,19 @@ namespace ComponentPro.Word
             bool first = format.c_VFX(ParagraphFormat.c_ZDZ);
             if (left || right || first)
             {
-                c_VGR.WriteStartElement("ind", WordprocessingNamespace);
+                _writer.WriteStartElement("ind", WordprocessingNamespace);
                 if (left)
-                    c_VGR.WriteAttributeString("left", WordprocessingNamespace, Twips(format.LeftIndent));
+                    _writer.WriteAttributeString("left", WordprocessingNamespace, Twips(format.LeftIndent));
                 if (right)
-                    c_VGR.WriteAttributeString("right", WordprocessingNamespace, Twips(format.RightIndent));
+                    _writer.WriteAttributeString("right", WordprocessingNamespace, Twips(format.RightIndent));
                 if (first)
                 {
                     if (format.FirstLineIndent >= 0)
-                        c_VGR.WriteAttributeString("firstLine", WordprocessingNamespace, Twips(format.FirstLineIndent));
+                        _writer.WriteAttributeString("firstLine", WordprocessingNamespace, Twips(format.FirstLineIndent));
                     else
-                        c_VGR.WriteAttributeString("hanging", WordprocessingNamespace, Twips(-format.FirstLineIndent));
+                        _writer.WriteAttributeString("hanging", WordprocessingNamespace, Twips(-format.FirstLineIndent));
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
 
             if (format.c_VFX(ParagraphFormat.c_WDZ))
@@ -101,10 +101,10 @@ namespace ComponentPro.Word
         {
             if (!format.c_VFX(key))
                 return;
-            c_VGR.WriteStartElement(name, WordprocessingNamespace);
+            _writer.WriteStartElement(name, WordprocessingNamespace);
             if (!on)
-                c_VGR.WriteAttributeString("val", WordprocessingNamespace, "0");
-            c_VGR.WriteEndElement();
+                _writer.WriteAttributeString("val", WordprocessingNamespace, "0");
+            _writer.WriteEndElement();
         }
 
         // The paragraph style whose properties SaveStyle has SaveParagraphProperties write (with its numbering), or null.
@@ -125,18 +125,18 @@ namespace ComponentPro.Word
         {
             if (tabs == null || tabs.Count == 0)
                 return;
-            c_VGR.WriteStartElement("tabs", WordprocessingNamespace);
+            _writer.WriteStartElement("tabs", WordprocessingNamespace);
             for (int i = 0; i < tabs.Count; i++)
             {
                 Tab tab = tabs[i];
-                c_VGR.WriteStartElement("tab", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("val", WordprocessingNamespace, GetTabJustificationValue(tab.Justification));
+                _writer.WriteStartElement("tab", WordprocessingNamespace);
+                _writer.WriteAttributeString("val", WordprocessingNamespace, GetTabJustificationValue(tab.Justification));
                 if (tab.TabLeader != TabLeader.NoLeader)
-                    c_VGR.WriteAttributeString("leader", WordprocessingNamespace, GetTabLeaderValue(tab.TabLeader));
-                c_VGR.WriteAttributeString("pos", WordprocessingNamespace, Twips(tab.Position));
-                c_VGR.WriteEndElement();
+                    _writer.WriteAttributeString("leader", WordprocessingNamespace, GetTabLeaderValue(tab.TabLeader));
+                _writer.WriteAttributeString("pos", WordprocessingNamespace, Twips(tab.Position));
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         // Points as twentieths of a point.

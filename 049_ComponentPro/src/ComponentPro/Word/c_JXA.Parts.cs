@@ -25,16 +25,16 @@ namespace ComponentPro.Word
         /// </summary>
         private void SaveSettings()
         {
-            WordDocument document = c_SKL;
+            WordDocument document = _document;
             MemoryStream stream = new MemoryStream();
-            c_VGR = c_CMY(stream);
-            c_VGR.WriteStartElement("w", "settings", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            _writer = c_CMY(stream);
+            _writer.WriteStartElement("w", "settings", WordprocessingNamespace);
+            _writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
             if (document.c_H5W)
             {
-                c_VGR.WriteStartElement("writeProtection", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("recommended", WordprocessingNamespace, "1");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("writeProtection", WordprocessingNamespace);
+                _writer.WriteAttributeString("recommended", WordprocessingNamespace, "1");
+                _writer.WriteEndElement();
             }
             if (document.ViewSetup.DocumentViewType == DocumentLayout.OutlineLayout)
             {
@@ -44,18 +44,18 @@ namespace ComponentPro.Word
             {
                 WriteValue("view", "web");
             }
-            c_VGR.WriteStartElement("zoom", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("percent", WordprocessingNamespace, document.ViewSetup.ZoomPercent.ToString(CultureInfo.InvariantCulture));
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("zoom", WordprocessingNamespace);
+            _writer.WriteAttributeString("percent", WordprocessingNamespace, document.ViewSetup.ZoomPercent.ToString(CultureInfo.InvariantCulture));
+            _writer.WriteEndElement();
             WriteToggle("doNotDisplayPageBoundaries", document.c_Q5W.c_ZJY);
             WriteToggle("displayBackgroundShape", document.Background.Type != BackgroundType.None);
             WriteToggle("mirrorMargins", document.c_Q5W.c_YJY);
             if (document.c_P5W == null || (document.c_P5W.c_W8Y == null && document.c_P5W.c_X8Y == null))
             {
-                c_VGR.WriteStartElement("proofState", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("spelling", WordprocessingNamespace, "clean");
-                c_VGR.WriteAttributeString("grammar", WordprocessingNamespace, "clean");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("proofState", WordprocessingNamespace);
+                _writer.WriteAttributeString("spelling", WordprocessingNamespace, "clean");
+                _writer.WriteAttributeString("grammar", WordprocessingNamespace, "clean");
+                _writer.WriteEndElement();
             }
             WriteToggle("trackRevisions", document.TrackChanges);
             string protection = null;
@@ -73,10 +73,10 @@ namespace ComponentPro.Word
             }
             if (protection != null)
             {
-                c_VGR.WriteStartElement("documentProtection", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("edit", WordprocessingNamespace, protection);
-                c_VGR.WriteAttributeString("enforcement", WordprocessingNamespace, "1");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("documentProtection", WordprocessingNamespace);
+                _writer.WriteAttributeString("edit", WordprocessingNamespace, protection);
+                _writer.WriteAttributeString("enforcement", WordprocessingNamespace, "1");
+                _writer.WriteEndElement();
             }
             WriteValue("defaultTabStop", ((int)Math.Round(document.Sections[0].PageSetup.DefaultTabWidth * 20)).ToString(CultureInfo.InvariantCulture));
             WriteToggle("autoHyphenation", document.c_Q5W.c_A9Y);
@@ -84,48 +84,48 @@ namespace ComponentPro.Word
             WriteToggle("doNotShadeFormData", !document.c_Q5W.c_B9Y);
             if (c_TOY)
             {
-                c_VGR.WriteStartElement("footnotePr", WordprocessingNamespace);
+                _writer.WriteStartElement("footnotePr", WordprocessingNamespace);
                 saveNoteIds("footnote", document.c_M1X.Count, c_WOY);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
             if (c_UOY)
             {
-                c_VGR.WriteStartElement("endnotePr", WordprocessingNamespace);
+                _writer.WriteStartElement("endnotePr", WordprocessingNamespace);
                 saveNoteIds("endnote", document.c_L1X.Count, c_XOY);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
             if (document.c_E2Y)
             {
                 foreach (XmlNode node in document.c_W5Y)
                 {
-                    node.WriteTo(c_VGR);
+                    node.WriteTo(_writer);
                 }
             }
             else
             {
-                c_VGR.WriteStartElement("compat", WordprocessingNamespace);
+                _writer.WriteStartElement("compat", WordprocessingNamespace);
                 WriteToggle("doNotExpandShiftReturn", document.c_Q5W.c_G9Y);
                 WriteToggle("balanceSingleByteDoubleByteWidth", document.c_Q5W.c_F9Y);
                 WriteToggle("adjustLineHeightInTable", document.c_Q5W.c_H9Y);
                 WriteToggle("doNotUseHTMLParagraphAutoSpacing", document.c_Q5W.c_J9Y);
                 WriteToggle("splitPgBreakAndParaMark", true);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
             if (document.Variables.Count > 0)
             {
-                c_VGR.WriteStartElement("docVars", WordprocessingNamespace);
+                _writer.WriteStartElement("docVars", WordprocessingNamespace);
                 foreach (string name in document.Variables.c_FTD.Keys)
                 {
-                    c_VGR.WriteStartElement("docVar", WordprocessingNamespace);
-                    c_VGR.WriteAttributeString("name", WordprocessingNamespace, name);
-                    c_VGR.WriteAttributeString("val", WordprocessingNamespace, document.Variables.c_FTD[name]);
-                    c_VGR.WriteEndElement();
+                    _writer.WriteStartElement("docVar", WordprocessingNamespace);
+                    _writer.WriteAttributeString("name", WordprocessingNamespace, name);
+                    _writer.WriteAttributeString("val", WordprocessingNamespace, document.Variables.c_FTD[name]);
+                    _writer.WriteEndElement();
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
-            c_SVM.c_WTM("word\\settings.xml", stream, false, FileAttributes.Archive);
+            _writer.WriteEndElement();
+            _writer.Flush();
+            _package.c_WTM("word\\settings.xml", stream, false, FileAttributes.Archive);
         }
 
         // The separators' ids 0 and 1, then an id (the next note id) for each note part the reader kept.
@@ -143,9 +143,9 @@ namespace ComponentPro.Word
 
         private void saveNoteId(string elementName, int id)
         {
-            c_VGR.WriteStartElement(elementName, WordprocessingNamespace);
-            c_VGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement(elementName, WordprocessingNamespace);
+            _writer.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void SaveSettingsRelations()
         {
-            c_TYA package = c_SKL.c_CTX;
+            c_TYA package = _document.c_CTX;
             if (package == null)
             {
                 return;
@@ -163,10 +163,10 @@ namespace ComponentPro.Word
             if (folder != null && folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
             {
                 c_WYA relationships = folder.c_WYA["word/_rels/settings.xml.rels"];
-                if (relationships.c_ZCG != null && c_SVM.c_UUD("word/_rels/settings.xml.rels") == -1)
+                if (relationships.c_ZCG != null && _package.c_UUD("word/_rels/settings.xml.rels") == -1)
                 {
                     relationships.c_ZCG.Position = 0;
-                    c_SVM.c_WTM("word\\_rels\\settings.xml.rels", relationships.c_ZCG, false, FileAttributes.Archive);
+                    _package.c_WTM("word\\_rels\\settings.xml.rels", relationships.c_ZCG, false, FileAttributes.Archive);
                 }
             }
         }
@@ -179,31 +179,31 @@ namespace ComponentPro.Word
         /// </summary>
         private void SaveNumbering()
         {
-            WordDocument document = c_SKL;
+            WordDocument document = _document;
             if (document.ListStyles.Count == 0 && document.c_CAY.Count == 0)
             {
                 return;
             }
             c_VOY = true;
             MemoryStream stream = new MemoryStream();
-            c_VGR = c_CMY(stream);
-            c_VGR.WriteStartElement("w", "numbering", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
-            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-            c_VGR.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+            _writer = c_CMY(stream);
+            _writer.WriteStartElement("w", "numbering", WordprocessingNamespace);
+            _writer.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+            _writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            _writer.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
             if (document.ListStyles.Count > 0)
             {
                 SavePictureBullets(document.ListStyles);
                 int abstractId = 0;
                 foreach (ListStyle listStyle in document.ListStyles)
                 {
-                    c_VGR.WriteStartElement("abstractNum", WordprocessingNamespace);
-                    c_VGR.WriteAttributeString("abstractNumId", WordprocessingNamespace, abstractId.ToString(CultureInfo.InvariantCulture));
+                    _writer.WriteStartElement("abstractNum", WordprocessingNamespace);
+                    _writer.WriteAttributeString("abstractNumId", WordprocessingNamespace, abstractId.ToString(CultureInfo.InvariantCulture));
                     for (int i = 0; i < listStyle.Levels.Count; i++)
                     {
                         SaveListLevel(listStyle.Levels[i], i);
                     }
-                    c_VGR.WriteEndElement();
+                    _writer.WriteEndElement();
                     abstractId++;
                 }
                 for (int i = 0; i < document.ListStyles.Count; i++)
@@ -219,25 +219,25 @@ namespace ComponentPro.Word
                     }
                 }
             }
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
-            c_SVM.c_WTM("word\\numbering.xml", stream, false, FileAttributes.Archive);
+            _writer.WriteEndElement();
+            _writer.Flush();
+            _package.c_WTM("word\\numbering.xml", stream, false, FileAttributes.Archive);
         }
 
         // A w:num: its id, the abstract numbering it takes, and the levels an override list changes (a new start,
         // a whole level).
         private void saveNumberingInstance(int id, int abstractId, c_MZA overrides)
         {
-            c_VGR.WriteStartElement("num", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("numId", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+            _writer.WriteStartElement("num", WordprocessingNamespace);
+            _writer.WriteAttributeString("numId", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
             WriteValue("abstractNumId", abstractId.ToString(CultureInfo.InvariantCulture));
             if (overrides != null)
             {
                 for (int i = 0; i < overrides.c_FAY.Count; i++)
                 {
                     OverrideLevelFormat format = overrides.c_FAY[i];
-                    c_VGR.WriteStartElement("lvlOverride", WordprocessingNamespace);
-                    c_VGR.WriteAttributeString("ilvl", WordprocessingNamespace, i.ToString(CultureInfo.InvariantCulture));
+                    _writer.WriteStartElement("lvlOverride", WordprocessingNamespace);
+                    _writer.WriteAttributeString("ilvl", WordprocessingNamespace, i.ToString(CultureInfo.InvariantCulture));
                     if (format.c_JAY)
                     {
                         WriteValue("startOverride", format.c_HAY.ToString(CultureInfo.InvariantCulture));
@@ -246,10 +246,10 @@ namespace ComponentPro.Word
                     {
                         SaveListLevel(format.c_LAY, i);
                     }
-                    c_VGR.WriteEndElement();
+                    _writer.WriteEndElement();
                 }
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -258,36 +258,36 @@ namespace ComponentPro.Word
         private void SaveComments()
         {
             MemoryStream stream = new MemoryStream();
-            c_VGR = c_CMY(stream);
-            c_VGR.WriteStartElement("w", "comments", WordprocessingNamespace);
+            _writer = c_CMY(stream);
+            _writer.WriteStartElement("w", "comments", WordprocessingNamespace);
             saveStoryNamespaces();
             foreach (string id in c_ATW.Keys)
             {
                 Comment comment = c_ATW[id];
-                c_VGR.WriteStartElement("comment", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("id", WordprocessingNamespace, id);
-                c_VGR.WriteAttributeString("author", WordprocessingNamespace, comment.Format.User ?? string.Empty);
-                c_VGR.WriteAttributeString("initials", WordprocessingNamespace, comment.Format.UserInitials ?? string.Empty);
+                _writer.WriteStartElement("comment", WordprocessingNamespace);
+                _writer.WriteAttributeString("id", WordprocessingNamespace, id);
+                _writer.WriteAttributeString("author", WordprocessingNamespace, comment.Format.User ?? string.Empty);
+                _writer.WriteAttributeString("initials", WordprocessingNamespace, comment.Format.UserInitials ?? string.Empty);
                 body(comment.Body.BodyItems, true);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
-            c_SVM.c_WTM("word\\comments.xml", stream, false, FileAttributes.Archive);
+            _writer.WriteEndElement();
+            _writer.Flush();
+            _package.c_WTM("word\\comments.xml", stream, false, FileAttributes.Archive);
         }
 
         // The prefixes a story part's content (pictures, VML shapes, relationship ids) is written with, declared on
         // its root as on the header and footer parts'.
         private void saveStoryNamespaces()
         {
-            c_VGR.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
-            c_VGR.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
-            c_VGR.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
-            c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-            c_VGR.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-            c_VGR.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-            c_VGR.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
-            c_VGR.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            _writer.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+            _writer.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
+            _writer.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+            _writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            _writer.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+            _writer.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+            _writer.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+            _writer.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void SaveNoteSeparators(string rootName, string itemName)
         {
-            c_VGR.WriteStartElement("w", rootName, WordprocessingNamespace);
+            _writer.WriteStartElement("w", rootName, WordprocessingNamespace);
             saveStoryNamespaces();
             saveSeparatorNote(itemName, "separator", 0);
             saveSeparatorNote(itemName, "continuationSeparator", 1);
@@ -304,23 +304,23 @@ namespace ComponentPro.Word
 
         private void saveSeparatorNote(string itemName, string kind, int id)
         {
-            c_VGR.WriteStartElement(itemName, WordprocessingNamespace);
-            c_VGR.WriteAttributeString("type", WordprocessingNamespace, kind);
-            c_VGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
-            c_VGR.WriteStartElement("p", WordprocessingNamespace);
-            c_VGR.WriteStartElement("pPr", WordprocessingNamespace);
-            c_VGR.WriteStartElement("spacing", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("after", WordprocessingNamespace, "0");
-            c_VGR.WriteAttributeString("line", WordprocessingNamespace, "240");
-            c_VGR.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
-            c_VGR.WriteStartElement("r", WordprocessingNamespace);
-            c_VGR.WriteStartElement(kind, WordprocessingNamespace);
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement(itemName, WordprocessingNamespace);
+            _writer.WriteAttributeString("type", WordprocessingNamespace, kind);
+            _writer.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+            _writer.WriteStartElement("p", WordprocessingNamespace);
+            _writer.WriteStartElement("pPr", WordprocessingNamespace);
+            _writer.WriteStartElement("spacing", WordprocessingNamespace);
+            _writer.WriteAttributeString("after", WordprocessingNamespace, "0");
+            _writer.WriteAttributeString("line", WordprocessingNamespace, "240");
+            _writer.WriteAttributeString("lineRule", WordprocessingNamespace, "auto");
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteStartElement("r", WordprocessingNamespace);
+            _writer.WriteStartElement(kind, WordprocessingNamespace);
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -329,14 +329,14 @@ namespace ComponentPro.Word
         /// </summary>
         private void SaveNote(Footnote note, bool isEndnote, int id)
         {
-            c_VGR.WriteStartElement(isEndnote ? "endnote" : "footnote", WordprocessingNamespace);
-            c_VGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+            _writer.WriteStartElement(isEndnote ? "endnote" : "footnote", WordprocessingNamespace);
+            _writer.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
             pendingNoteReference = note.IsAutoNumbered ? (isEndnote ? "endnoteRef" : "footnoteRef") : null;
             pendingNoteFormat = note.MarkerCharacterFormat;
             body(note.Body.BodyItems, true);
             pendingNoteReference = null;
             pendingNoteFormat = null;
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         // The note number run the next paragraph of a note begins with (set by SaveNote, written by save(Paragraph)).
@@ -349,11 +349,11 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            c_VGR.WriteStartElement("r", WordprocessingNamespace);
+            _writer.WriteStartElement("r", WordprocessingNamespace);
             c_PTY(pendingNoteFormat);
-            c_VGR.WriteStartElement(pendingNoteReference, WordprocessingNamespace);
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement(pendingNoteReference, WordprocessingNamespace);
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
             pendingNoteReference = null;
         }
 
@@ -364,18 +364,18 @@ namespace ComponentPro.Word
         private void SavePackageRelations()
         {
             MemoryStream stream = new MemoryStream();
-            c_VGR = c_CMY(stream);
-            c_VGR.WriteStartElement("Relationships", RelationshipsNamespace);
+            _writer = c_CMY(stream);
+            _writer.WriteStartElement("Relationships", RelationshipsNamespace);
             saveRelationship(stream, "rId1", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument", "word/document.xml");
             saveRelationship(stream, "rId2", "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties", "docProps/core.xml");
             saveRelationship(stream, "rId3", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/extended-properties", "docProps/app.xml");
-            if (c_SKL.CustomDocumentProperties != null && c_SKL.CustomDocumentProperties.Count > 0)
+            if (_document.CustomDocumentProperties != null && _document.CustomDocumentProperties.Count > 0)
             {
                 saveRelationship(stream, "rId4", "http://schemas.openxmlformats.org/officeDocument/2006/relationships/custom-properties", "docProps/custom.xml");
             }
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
-            c_SVM.c_WTM("_rels\\.rels", stream, false, FileAttributes.Archive);
+            _writer.WriteEndElement();
+            _writer.Flush();
+            _package.c_WTM("_rels\\.rels", stream, false, FileAttributes.Archive);
         }
 
         /// <summary>
@@ -387,8 +387,8 @@ namespace ComponentPro.Word
         private void SaveContentTypes()
         {
             MemoryStream stream = new MemoryStream();
-            c_VGR = c_CMY(stream);
-            c_VGR.WriteStartElement("Types", ContentTypesNamespace);
+            _writer = c_CMY(stream);
+            _writer.WriteStartElement("Types", ContentTypesNamespace);
             saveContentDefault("rels", "application/vnd.openxmlformats-package.relationships+xml");
             saveContentDefault("xml", "application/xml");
             List<string> extensions = new List<string>();
@@ -397,7 +397,7 @@ namespace ComponentPro.Word
             // The images the writing recorded (c_RMY, c_YMY), and those of the parts already in the package (the
             // media copied with charts, a WMF picture bullet).
             bool jpeg = c_RMY, wmf = c_YMY;
-            foreach (c_K4.Entry entry in c_SVM.Entries)
+            foreach (c_K4.Entry entry in _package.Entries)
             {
                 string extension = Path.GetExtension(entry.Name).TrimStart('.').ToLowerInvariant();
                 if (extension == "jpeg")
@@ -480,7 +480,7 @@ namespace ComponentPro.Word
             }
             saveContentOverride("docProps/core.xml", "application/vnd.openxmlformats-package.core-properties+xml");
             saveContentOverride("docProps/app.xml", "application/vnd.openxmlformats-officedocument.extended-properties+xml");
-            if (c_SKL.CustomDocumentProperties != null && c_SKL.CustomDocumentProperties.Count > 0)
+            if (_document.CustomDocumentProperties != null && _document.CustomDocumentProperties.Count > 0)
             {
                 saveContentOverride("docProps/custom.xml", "application/vnd.openxmlformats-officedocument.custom-properties+xml");
             }
@@ -499,25 +499,25 @@ namespace ComponentPro.Word
             {
                 saveContentOverride(control, "application/vnd.ms-office.activeX+xml");
             }
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
-            c_SVM.c_WTM("[Content_Types].xml", stream, false, FileAttributes.Archive);
+            _writer.WriteEndElement();
+            _writer.Flush();
+            _package.c_WTM("[Content_Types].xml", stream, false, FileAttributes.Archive);
         }
 
         private void saveContentDefault(string extension, string contentType)
         {
-            c_VGR.WriteStartElement("Default", ContentTypesNamespace);
-            c_VGR.WriteAttributeString("Extension", extension);
-            c_VGR.WriteAttributeString("ContentType", contentType);
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("Default", ContentTypesNamespace);
+            _writer.WriteAttributeString("Extension", extension);
+            _writer.WriteAttributeString("ContentType", contentType);
+            _writer.WriteEndElement();
         }
 
         private void saveContentOverride(string partName, string contentType)
         {
-            c_VGR.WriteStartElement("Override", ContentTypesNamespace);
-            c_VGR.WriteAttributeString("PartName", "/" + partName.Replace("\\", "/"));
-            c_VGR.WriteAttributeString("ContentType", contentType);
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("Override", ContentTypesNamespace);
+            _writer.WriteAttributeString("PartName", "/" + partName.Replace("\\", "/"));
+            _writer.WriteAttributeString("ContentType", contentType);
+            _writer.WriteEndElement();
         }
 
         // The content type of an image part by its extension, or null for another part.
@@ -564,30 +564,30 @@ namespace ComponentPro.Word
         /// </summary>
         private void SaveDocDefaults()
         {
-            WordDocument document = c_SKL;
-            c_VGR.WriteStartElement("docDefaults", WordprocessingNamespace);
-            c_VGR.WriteStartElement("rPrDefault", WordprocessingNamespace);
+            WordDocument document = _document;
+            _writer.WriteStartElement("docDefaults", WordprocessingNamespace);
+            _writer.WriteStartElement("rPrDefault", WordprocessingNamespace);
             if (document.c_K4W != null)
             {
                 c_PTY(document.c_K4W);
             }
             else
             {
-                c_VGR.WriteStartElement("rPr", WordprocessingNamespace);
-                c_VGR.WriteStartElement("rFonts", WordprocessingNamespace);
+                _writer.WriteStartElement("rPr", WordprocessingNamespace);
+                _writer.WriteStartElement("rFonts", WordprocessingNamespace);
                 if (!string.IsNullOrEmpty(document.c_E5W))
                 {
-                    c_VGR.WriteAttributeString("ascii", WordprocessingNamespace, document.c_E5W);
+                    _writer.WriteAttributeString("ascii", WordprocessingNamespace, document.c_E5W);
                 }
                 if (!string.IsNullOrEmpty(document.c_F5W))
                 {
-                    c_VGR.WriteAttributeString("eastAsia", WordprocessingNamespace, document.c_F5W);
+                    _writer.WriteAttributeString("eastAsia", WordprocessingNamespace, document.c_F5W);
                 }
                 if (!string.IsNullOrEmpty(document.c_G5W))
                 {
-                    c_VGR.WriteAttributeString("hAnsi", WordprocessingNamespace, document.c_G5W);
+                    _writer.WriteAttributeString("hAnsi", WordprocessingNamespace, document.c_G5W);
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
                 float size = GetDefaultParagraphFontValue(document, 3);
                 if (size != 0f)
                 {
@@ -598,18 +598,18 @@ namespace ComponentPro.Word
                 {
                     WriteValue("szCs", (size * 2f).ToString(CultureInfo.InvariantCulture));
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
-            c_VGR.WriteStartElement("pPrDefault", WordprocessingNamespace);
+            _writer.WriteEndElement();
+            _writer.WriteStartElement("pPrDefault", WordprocessingNamespace);
             if (document.c_J4W != null)
             {
-                c_VGR.WriteStartElement("pPr", WordprocessingNamespace);
+                _writer.WriteStartElement("pPr", WordprocessingNamespace);
                 SaveParagraphProperties(document.c_J4W, null);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
             c_YBZ();
         }
 

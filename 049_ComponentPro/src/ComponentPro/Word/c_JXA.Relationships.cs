@@ -14,19 +14,19 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes one Relationship element into the relationships part open on c_VGR (the writer over ms); a
+        /// Writes one Relationship element into the relationships part open on _writer (the writer over ms); a
         /// hyperlink's target is external.
         /// </summary>
         private void saveRelationship(MemoryStream ms, string id, string type, string target)
         {
-            c_VGR.WriteStartElement("Relationship", "http://schemas.openxmlformats.org/package/2006/relationships");
-            c_VGR.WriteAttributeString("Id", id);
-            c_VGR.WriteAttributeString("Type", type);
+            _writer.WriteStartElement("Relationship", "http://schemas.openxmlformats.org/package/2006/relationships");
+            _writer.WriteAttributeString("Id", id);
+            _writer.WriteAttributeString("Type", type);
             // A part's target is a URI: its folders are separated by slashes (media\image1.jpeg is media/image1.jpeg).
-            c_VGR.WriteAttributeString("Target", type.EndsWith("/hyperlink") ? target : target.Replace('\\', '/'));
+            _writer.WriteAttributeString("Target", type.EndsWith("/hyperlink") ? target : target.Replace('\\', '/'));
             if (type.EndsWith("/hyperlink"))
-                c_VGR.WriteAttributeString("TargetMode", "External");
-            c_VGR.WriteEndElement();
+                _writer.WriteAttributeString("TargetMode", "External");
+            _writer.WriteEndElement();
         }
     }
 }

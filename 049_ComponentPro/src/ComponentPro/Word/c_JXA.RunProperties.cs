@@ -19,24 +19,24 @@ namespace ComponentPro.Word
         {
             if (format == null)
                 return;
-            c_VGR.WriteStartElement("rPr", WordprocessingNamespace);
+            _writer.WriteStartElement("rPr", WordprocessingNamespace);
             if (!string.IsNullOrEmpty(format.CharStyleName))
                 WriteValue("rStyle", styleIdOf(format.CharStyleName));
             if (format.c_VFX(2) || format.c_VFX(68) || format.c_VFX(69) || format.c_VFX(61))
             {
-                c_VGR.WriteStartElement("rFonts", WordprocessingNamespace);
+                _writer.WriteStartElement("rFonts", WordprocessingNamespace);
                 string ascii = format.c_VFX(68) ? format.FontNameAscii : format.FontName;
                 if (!string.IsNullOrEmpty(ascii))
                 {
-                    c_VGR.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
-                    c_VGR.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
+                    _writer.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
+                    _writer.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
                 }
                 if (format.c_VFX(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
-                    c_VGR.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
+                    _writer.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
                 string complex = format.c_VFX(61) ? format.FontNameBidi : format.FontName;
                 if (!string.IsNullOrEmpty(complex))
-                    c_VGR.WriteAttributeString("cs", WordprocessingNamespace, complex);
-                c_VGR.WriteEndElement();
+                    _writer.WriteAttributeString("cs", WordprocessingNamespace, complex);
+                _writer.WriteEndElement();
             }
             WriteSetToggle(format, 4, "b", format.Bold);
             WriteSetToggle(format, 59, "bCs", format.BoldBidi);
@@ -78,33 +78,33 @@ namespace ComponentPro.Word
             }
             WriteSetToggle(format, 58, "rtl", format.Bidi);
             WriteSetToggle(format, 99, "cs", format.ComplexScript);
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         private void WriteToggle(string name, bool on)
         {
             if (on)
             {
-                c_VGR.WriteStartElement(name, WordprocessingNamespace);
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement(name, WordprocessingNamespace);
+                _writer.WriteEndElement();
             }
         }
 
         private void WriteValue(string name, string value)
         {
-            c_VGR.WriteStartElement(name, WordprocessingNamespace);
-            c_VGR.WriteAttributeString("val", WordprocessingNamespace, value);
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement(name, WordprocessingNamespace);
+            _writer.WriteAttributeString("val", WordprocessingNamespace, value);
+            _writer.WriteEndElement();
         }
 
         // A shading element: a clear pattern filled with the colour.
         private void WriteValue(string name, string pattern, string fill)
         {
-            c_VGR.WriteStartElement(name, WordprocessingNamespace);
-            c_VGR.WriteAttributeString("val", WordprocessingNamespace, pattern ?? "clear");
-            c_VGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
-            c_VGR.WriteAttributeString("fill", WordprocessingNamespace, fill);
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement(name, WordprocessingNamespace);
+            _writer.WriteAttributeString("val", WordprocessingNamespace, pattern ?? "clear");
+            _writer.WriteAttributeString("color", WordprocessingNamespace, "auto");
+            _writer.WriteAttributeString("fill", WordprocessingNamespace, fill);
+            _writer.WriteEndElement();
         }
     }
 }

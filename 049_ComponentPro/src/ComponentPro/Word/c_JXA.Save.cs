@@ -9,9 +9,9 @@ namespace ComponentPro.Word
 	internal partial class c_JXA
 	{
 		internal const char c_XNY = '\r';
-		private c_K4 c_SVM;
-		private WordDocument c_SKL;
-		private XmlWriter c_VGR;
+		private c_K4 _package;
+		private WordDocument _document;
+		private XmlWriter _writer;
 		private int c_LMY;
 		private int c_OMY;
 		private int c_QMY;
@@ -473,8 +473,8 @@ namespace ComponentPro.Word
 		/// </summary>
 		public c_JXA()
 		{
-			c_SVM = new c_K4();
-			c_SVM.c_YSB = DeflateLevel.D;
+			_package = new c_K4();
+			_package.c_YSB = DeflateLevel.D;
 		}
 		/// <summary>
 		/// Opens the file with FileMode.Create, so an existing file is truncated. The stream is
@@ -495,7 +495,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		internal void Save(Stream stream, WordDocument document)
 		{
-			c_SKL = document;
+			_document = document;
 			SaveMainDocument();
 			SaveStyles();
 			SaveSettings();
@@ -503,7 +503,7 @@ namespace ComponentPro.Word
 			SaveCoreProperties();
 			SaveExtendedProperties();
 			SaveFontTable();
-			if (c_SKL.CustomDocumentProperties != null && c_SKL.CustomDocumentProperties.Count > 0)
+			if (_document.CustomDocumentProperties != null && _document.CustomDocumentProperties.Count > 0)
 			{
 				SaveCustomProperties();
 			}
@@ -546,17 +546,17 @@ namespace ComponentPro.Word
 			// recorded any, under the "word/charts/" and "word/activeX/" folders.
 			if (c_AOY.Count > 0)
 			{
-				SaveCharts(c_SKL.c_CTX);
+				SaveCharts(_document.c_CTX);
 			}
 			if (c_ZNY.Count > 0)
 			{
-				SaveActiveXControls(c_SKL.c_CTX);
+				SaveActiveXControls(_document.c_CTX);
 			}
 			SavePackageRelations();
 			SaveContentTypes();
 			// The package goes to the caller's stream in one call after every part is queued. A
 			// failure in any earlier step leaves the stream untouched.
-			c_SVM.c_CBC(stream, false);
+			_package.c_CBC(stream, false);
 		}
 		/// <summary>
 		/// Writes the font table only when the body collected font names. Every font gets charset
@@ -570,24 +570,24 @@ namespace ComponentPro.Word
 			}
 			c_SOY = true;
 			MemoryStream memoryStream = new MemoryStream();
-			c_VGR = c_CMY(memoryStream);
-			c_VGR.WriteStartElement("w", "fonts", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("xmlns", "mc", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-			c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-			c_VGR.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
-			c_VGR.WriteAttributeString("mc", "Ignorable", null, "w14");
+			_writer = c_CMY(memoryStream);
+			_writer.WriteStartElement("w", "fonts", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("xmlns", "mc", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+			_writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+			_writer.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
+			_writer.WriteAttributeString("mc", "Ignorable", null, "w14");
 			foreach (string current in c_MLY)
 			{
-				c_VGR.WriteStartElement("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current);
-				c_VGR.WriteStartElement("charset", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "02");
-				c_VGR.WriteEndElement();
-				c_VGR.WriteEndElement();
+				_writer.WriteStartElement("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current);
+				_writer.WriteStartElement("charset", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+				_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "02");
+				_writer.WriteEndElement();
+				_writer.WriteEndElement();
 			}
-			c_VGR.WriteEndElement();
-			c_VGR.Flush();
-			c_SVM.c_WTM("word\\fontTable.xml", memoryStream, false, FileAttributes.Archive);
+			_writer.WriteEndElement();
+			_writer.Flush();
+			_package.c_WTM("word\\fontTable.xml", memoryStream, false, FileAttributes.Archive);
 		}
 		/// <summary>
 		/// Writes the main document part. The background is written before the body, as the element
@@ -596,28 +596,28 @@ namespace ComponentPro.Word
 		private void SaveMainDocument()
 		{
 			MemoryStream memoryStream = new MemoryStream();
-			c_VGR = c_CMY(memoryStream);
-			c_VGR.WriteStartElement("w", "document", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("xmlns", "wpc", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingCanvas");
-			c_VGR.WriteAttributeString("xmlns", "mc", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-			c_VGR.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
-			c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-			c_VGR.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-			c_VGR.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
-			c_VGR.WriteAttributeString("xmlns", "wp14", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-			c_VGR.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-			c_VGR.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
-			c_VGR.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
-			c_VGR.WriteAttributeString("xmlns", "wpg", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingGroup");
-			c_VGR.WriteAttributeString("xmlns", "wpi", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingInk");
-			c_VGR.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingInk");
-			c_VGR.WriteAttributeString("xmlns", "wps", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingShape");
-			c_VGR.WriteAttributeString("mc", "Ignorable", null, "w14 wp14");
-			saveBackground(c_SKL.Background);
+			_writer = c_CMY(memoryStream);
+			_writer.WriteStartElement("w", "document", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("xmlns", "wpc", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingCanvas");
+			_writer.WriteAttributeString("xmlns", "mc", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+			_writer.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+			_writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+			_writer.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+			_writer.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+			_writer.WriteAttributeString("xmlns", "wp14", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+			_writer.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+			_writer.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
+			_writer.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
+			_writer.WriteAttributeString("xmlns", "wpg", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingGroup");
+			_writer.WriteAttributeString("xmlns", "wpi", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingInk");
+			_writer.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingInk");
+			_writer.WriteAttributeString("xmlns", "wps", null, "http://schemas.microsoft.com/office/word/2010/wordprocessingShape");
+			_writer.WriteAttributeString("mc", "Ignorable", null, "w14 wp14");
+			saveBackground(_document.Background);
 			saveBody();
-			c_VGR.WriteEndElement();
-			c_VGR.Flush();
-			c_SVM.c_WTM("word\\document.xml", memoryStream, false, FileAttributes.Archive);
+			_writer.WriteEndElement();
+			_writer.Flush();
+			_package.c_WTM("word\\document.xml", memoryStream, false, FileAttributes.Archive);
 		}
 		/// <summary>
 		/// Each header and footer type is handled on its own. The order only sets the order in
@@ -625,12 +625,12 @@ namespace ComponentPro.Word
 		/// </summary>
 		private void SaveHeadersFooters()
 		{
-			SaveHeaderFooterParts(HeaderFooterType.EvenFooter, c_SKL);
-			SaveHeaderFooterParts(HeaderFooterType.EvenHeader, c_SKL);
-			SaveHeaderFooterParts(HeaderFooterType.FirstPageFooter, c_SKL);
-			SaveHeaderFooterParts(HeaderFooterType.FirstPageHeader, c_SKL);
-			SaveHeaderFooterParts(HeaderFooterType.OddFooter, c_SKL);
-			SaveHeaderFooterParts(HeaderFooterType.OddHeader, c_SKL);
+			SaveHeaderFooterParts(HeaderFooterType.EvenFooter, _document);
+			SaveHeaderFooterParts(HeaderFooterType.EvenHeader, _document);
+			SaveHeaderFooterParts(HeaderFooterType.FirstPageFooter, _document);
+			SaveHeaderFooterParts(HeaderFooterType.FirstPageHeader, _document);
+			SaveHeaderFooterParts(HeaderFooterType.OddFooter, _document);
+			SaveHeaderFooterParts(HeaderFooterType.OddHeader, _document);
 		}
 		/// <summary>
 		/// Writes one header or footer part for each relationship id filed under the given type.
@@ -686,34 +686,34 @@ namespace ComponentPro.Word
 		private void SaveHeader(HeaderFooter headerFooter, string relationId, string partPath, string relsPath)
 		{
 			MemoryStream memoryStream = new MemoryStream();
-			c_VGR = c_CMY(memoryStream);
-			c_VGR.WriteStartElement("w", "hdr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
-			c_VGR.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
-			c_VGR.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
-			c_VGR.WriteAttributeString("xmlns", "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-			c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-			c_VGR.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-			c_VGR.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
-			c_VGR.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-			c_VGR.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
-			c_VGR.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-			if (c_SKL.Watermark.Type != WatermarkType.NoWatermark && headerFooter.c_MUW)
+			_writer = c_CMY(memoryStream);
+			_writer.WriteStartElement("w", "hdr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+			_writer.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
+			_writer.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+			_writer.WriteAttributeString("xmlns", "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+			_writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+			_writer.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+			_writer.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+			_writer.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+			_writer.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+			_writer.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+			if (_document.Watermark.Type != WatermarkType.NoWatermark && headerFooter.c_MUW)
 			{
 				// An empty header, or one holding a single empty paragraph, still needs one
 				// paragraph to anchor the watermark shape. Headers with real content skip this
 				// branch and take the next one.
 				if (headerFooter.c_FTD.Count == 0 || (headerFooter.c_FTD.Count == 1 && headerFooter.c_FTD[0] is Paragraph && (headerFooter.c_FTD[0] as Paragraph).Items.Count == 0))
 				{
-					c_VGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-					c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+					_writer.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+					_writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 					// With no content at all the paragraph gets the "Header" style. Otherwise it
 					// copies the format of the existing empty paragraph.
 					if (headerFooter.c_FTD.Count == 0)
 					{
-						c_VGR.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-						c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Header");
-						c_VGR.WriteEndElement();
+						_writer.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+						_writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Header");
+						_writer.WriteEndElement();
 					}
 					else
 					{
@@ -721,7 +721,7 @@ namespace ComponentPro.Word
 						Paragraph paragraph = headerFooter.c_FTD[0] as Paragraph;
 						SaveParagraphProperties(paragraph.ParagraphFormat, paragraph);
 					}
-					c_VGR.WriteEndElement();
+					_writer.WriteEndElement();
 					if (headerFooter.Document.Watermark.Type != WatermarkType.NoWatermark)
 					{
 						Watermark watermark = headerFooter.Document.Watermark;
@@ -733,7 +733,7 @@ namespace ComponentPro.Word
 							}
 						}
 					}
-					c_VGR.WriteEndElement();
+					_writer.WriteEndElement();
 				}
 				// This condition is the opposite of the one above, so exactly one of the two
 				// branches writes the header content.
@@ -748,7 +748,7 @@ namespace ComponentPro.Word
 						}
 					}
 				}
-				if (c_SKL.Watermark.Type == WatermarkType.PictureWatermark)
+				if (_document.Watermark.Type == WatermarkType.PictureWatermark)
 				{
 					c_RMY = true;
 					string ownerId = string.Empty;
@@ -765,18 +765,18 @@ namespace ComponentPro.Word
 							}
 						}
 					}
-					c_TQY((c_SKL.Watermark as PictureWatermark).c_O3X);
+					c_TQY((_document.Watermark as PictureWatermark).c_O3X);
 					if (c_CPY.ContainsKey(ownerId))
 					{
 						Dictionary<string, Picture> dictionary2 = c_HLY[ownerId];
 						// Dictionary.Add throws if the same picture id is added twice for one
 						// header.
-						dictionary2.Add(c_ONY, (c_SKL.Watermark as PictureWatermark).c_O3X);
+						dictionary2.Add(c_ONY, (_document.Watermark as PictureWatermark).c_O3X);
 					}
 					else
 					{
 						Dictionary<string, Picture> dictionary2 = new Dictionary<string, Picture>();
-						dictionary2.Add(c_ONY, (c_SKL.Watermark as PictureWatermark).c_O3X);
+						dictionary2.Add(c_ONY, (_document.Watermark as PictureWatermark).c_O3X);
 						c_CPY.Add(ownerId, dictionary2);
 					}
 				}
@@ -786,9 +786,9 @@ namespace ComponentPro.Word
 				// Headers without a watermark are written the same way as footers.
 				body(headerFooter.c_FTD, true);
 			}
-			c_VGR.WriteEndElement();
-			c_VGR.Flush();
-			c_SVM.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
+			_writer.WriteEndElement();
+			_writer.Flush();
+			_package.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
 			// The relationship file is written after the part itself, so it reflects the pictures
 			// and other entries the content writing just registered.
 			SaveHeaderFooterRelations(relationId, relsPath);
@@ -796,22 +796,22 @@ namespace ComponentPro.Word
 		private void SaveFooter(HeaderFooter footer, string relationId, string partPath, string relsPath)
 		{
 			MemoryStream memoryStream = new MemoryStream();
-			c_VGR = c_CMY(memoryStream);
-			c_VGR.WriteStartElement("w", "ftr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_VGR.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
-			c_VGR.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
-			c_VGR.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
-			c_VGR.WriteAttributeString("xmlns", "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-			c_VGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-			c_VGR.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-			c_VGR.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
-			c_VGR.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-			c_VGR.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
-			c_VGR.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+			_writer = c_CMY(memoryStream);
+			_writer.WriteStartElement("w", "ftr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			_writer.WriteAttributeString("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+			_writer.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
+			_writer.WriteAttributeString("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+			_writer.WriteAttributeString("xmlns", "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+			_writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+			_writer.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+			_writer.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+			_writer.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+			_writer.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+			_writer.WriteAttributeString("xmlns", "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
 			body(footer.c_FTD, true);
-			c_VGR.WriteEndElement();
-			c_VGR.Flush();
-			c_SVM.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
+			_writer.WriteEndElement();
+			_writer.Flush();
+			_package.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
 			SaveHeaderFooterRelations(relationId, relsPath);
 		}
 		/// <summary>
@@ -827,8 +827,8 @@ namespace ComponentPro.Word
 			if (flag || flag2)
 			{
 				MemoryStream stream = new MemoryStream();
-				c_VGR = c_CMY(stream);
-				c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
+				_writer = c_CMY(stream);
+				_writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 				if (flag)
 				{
 					saveImageRelations(stream, c_CPY[relationId]);
@@ -849,9 +849,9 @@ namespace ComponentPro.Word
 				{
 					SaveRelationEntries(stream, c_WSX[relationId]);
 				}
-				c_VGR.WriteEndElement();
-				c_VGR.Flush();
-				c_SVM.c_WTM(relsPath, stream, false, FileAttributes.Archive);
+				_writer.WriteEndElement();
+				_writer.Flush();
+				_package.c_WTM(relsPath, stream, false, FileAttributes.Archive);
 			}
 		}
 		private void SaveRelationEntries(MemoryStream stream, Dictionary<string, DictionaryEntry> entries)

@@ -17,13 +17,13 @@ namespace ComponentPro.Word
         /// </summary>
         private void saveTableDefinition(RowFormat rowFormat, Table table)
         {
-            c_VGR.WriteStartElement("tblPr", WordprocessingNamespace);
+            _writer.WriteStartElement("tblPr", WordprocessingNamespace);
             SaveTableLevelProperties(rowFormat, table);
             for (int i = 0; i < table.c_LUX.c_TVY.Count; i++)
             {
-                table.c_LUX.c_TVY[i].WriteTo(c_VGR);
+                table.c_LUX.c_TVY[i].WriteTo(_writer);
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -33,16 +33,16 @@ namespace ComponentPro.Word
         /// </summary>
         private void saveTableWidth(Table table)
         {
-            c_VGR.WriteStartElement("tblW", WordprocessingNamespace);
+            _writer.WriteStartElement("tblW", WordprocessingNamespace);
             if (table.TableFormat.IsAutoResized && table.c_LUX.c_WYE.IsAutoResized)
             {
-                c_VGR.WriteAttributeString("w", WordprocessingNamespace, "0");
-                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "auto");
+                _writer.WriteAttributeString("w", WordprocessingNamespace, "0");
+                _writer.WriteAttributeString("type", WordprocessingNamespace, "auto");
             }
             else if (table.TableFormat.c_TVX != 100 && table.TableFormat.c_TVX > 0)
             {
-                c_VGR.WriteAttributeString("w", WordprocessingNamespace, c_EQC(table.TableFormat.c_TVX * 50));
-                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "pct");
+                _writer.WriteAttributeString("w", WordprocessingNamespace, c_EQC(table.TableFormat.c_TVX * 50));
+                _writer.WriteAttributeString("type", WordprocessingNamespace, "pct");
             }
             else
             {
@@ -57,10 +57,10 @@ namespace ComponentPro.Word
                 {
                     width = (int)Math.Round(table.Width * 20);
                 }
-                c_VGR.WriteAttributeString("w", WordprocessingNamespace, width.ToString(CultureInfo.InvariantCulture));
-                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                _writer.WriteAttributeString("w", WordprocessingNamespace, width.ToString(CultureInfo.InvariantCulture));
+                _writer.WriteAttributeString("type", WordprocessingNamespace, "dxa");
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -68,14 +68,14 @@ namespace ComponentPro.Word
         /// </summary>
         private void saveTableProperties(Table table)
         {
-            c_VGR.WriteStartElement("tblGrid", WordprocessingNamespace);
+            _writer.WriteStartElement("tblGrid", WordprocessingNamespace);
             for (int i = 1; i < table.c_QXA.Count; i++)
             {
-                c_VGR.WriteStartElement("gridCol", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("w", WordprocessingNamespace, ((int)Math.Round(table.c_QXA[i] - table.c_QXA[i - 1])).ToString(CultureInfo.InvariantCulture));
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("gridCol", WordprocessingNamespace);
+                _writer.WriteAttributeString("w", WordprocessingNamespace, ((int)Math.Round(table.c_QXA[i] - table.c_QXA[i - 1])).ToString(CultureInfo.InvariantCulture));
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -105,39 +105,39 @@ namespace ComponentPro.Word
             }
             if (format.CellSpacing > 0)
             {
-                c_VGR.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("w", WordprocessingNamespace, c_EQC(format.CellSpacing * 20f));
-                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("tblCellSpacing", WordprocessingNamespace);
+                _writer.WriteAttributeString("w", WordprocessingNamespace, c_EQC(format.CellSpacing * 20f));
+                _writer.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                _writer.WriteEndElement();
             }
             if (format.LeftIndent != 0)
             {
-                c_VGR.WriteStartElement("tblInd", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("w", WordprocessingNamespace, c_EQC(format.LeftIndent * 20f));
-                c_VGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("tblInd", WordprocessingNamespace);
+                _writer.WriteAttributeString("w", WordprocessingNamespace, c_EQC(format.LeftIndent * 20f));
+                _writer.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteStartElement("tblBorders", WordprocessingNamespace);
+            _writer.WriteStartElement("tblBorders", WordprocessingNamespace);
             setBorders(format.Borders, 8);
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
             if (format.BackColor != Color.Empty || format.c_AWX != TextureStyle.TextureNone)
             {
-                c_VGR.WriteStartElement("shd", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("val", WordprocessingNamespace, GetShadingPatternValue(format.c_AWX));
-                c_VGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
-                c_VGR.WriteAttributeString("fill", WordprocessingNamespace, format.BackColor == Color.Empty ? "auto" : ToHexColor(format.BackColor));
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("shd", WordprocessingNamespace);
+                _writer.WriteAttributeString("val", WordprocessingNamespace, GetShadingPatternValue(format.c_AWX));
+                _writer.WriteAttributeString("color", WordprocessingNamespace, "auto");
+                _writer.WriteAttributeString("fill", WordprocessingNamespace, format.BackColor == Color.Empty ? "auto" : ToHexColor(format.BackColor));
+                _writer.WriteEndElement();
             }
-            c_VGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
+            _writer.WriteStartElement("tblCellMar", WordprocessingNamespace);
             setTablePaddings(format.Paddings);
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
             if (table != null)
             {
                 int look = (table.c_QXX ? 0x20 : 0) | (table.c_RXX ? 0x40 : 0) | (table.c_SXX ? 0x80 : 0)
                     | (table.c_TXX ? 0x100 : 0) | (table.c_UXX ? 0 : 0x200) | (table.c_VXX ? 0 : 0x400);
-                c_VGR.WriteStartElement("tblLook", WordprocessingNamespace);
-                c_VGR.WriteAttributeString("val", WordprocessingNamespace, look.ToString("X4", CultureInfo.InvariantCulture));
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("tblLook", WordprocessingNamespace);
+                _writer.WriteAttributeString("val", WordprocessingNamespace, look.ToString("X4", CultureInfo.InvariantCulture));
+                _writer.WriteEndElement();
             }
         }
 
@@ -166,16 +166,16 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            c_VGR.WriteStartElement(name, WordprocessingNamespace);
-            c_VGR.WriteAttributeString("val", WordprocessingNamespace, c_NPQ(border.BorderType));
-            c_VGR.WriteAttributeString("sz", WordprocessingNamespace, ((int)Math.Round(border.LineWidth * widthFactor)).ToString(CultureInfo.InvariantCulture));
-            c_VGR.WriteAttributeString("space", WordprocessingNamespace, ((int)Math.Round(border.Space)).ToString(CultureInfo.InvariantCulture));
-            c_VGR.WriteAttributeString("color", WordprocessingNamespace, border.Color == Color.Empty ? "auto" : ToHexColor(border.Color));
+            _writer.WriteStartElement(name, WordprocessingNamespace);
+            _writer.WriteAttributeString("val", WordprocessingNamespace, c_NPQ(border.BorderType));
+            _writer.WriteAttributeString("sz", WordprocessingNamespace, ((int)Math.Round(border.LineWidth * widthFactor)).ToString(CultureInfo.InvariantCulture));
+            _writer.WriteAttributeString("space", WordprocessingNamespace, ((int)Math.Round(border.Space)).ToString(CultureInfo.InvariantCulture));
+            _writer.WriteAttributeString("color", WordprocessingNamespace, border.Color == Color.Empty ? "auto" : ToHexColor(border.Color));
             if (border.Shadow)
             {
-                c_VGR.WriteAttributeString("shadow", WordprocessingNamespace, "1");
+                _writer.WriteAttributeString("shadow", WordprocessingNamespace, "1");
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -199,10 +199,10 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            c_VGR.WriteStartElement(name, WordprocessingNamespace);
-            c_VGR.WriteAttributeString("w", WordprocessingNamespace, c_EQC(value * 20));
-            c_VGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement(name, WordprocessingNamespace);
+            _writer.WriteAttributeString("w", WordprocessingNamespace, c_EQC(value * 20));
+            _writer.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -224,10 +224,10 @@ namespace ComponentPro.Word
         /// </summary>
         private void startRevision(string elementName)
         {
-            c_VGR.WriteStartElement(elementName, WordprocessingNamespace);
-            c_VGR.WriteAttributeString("id", WordprocessingNamespace, (c_NNY++).ToString(CultureInfo.InvariantCulture));
-            string author = c_SKL.BuiltinDocumentProperties != null ? c_SKL.BuiltinDocumentProperties.Author : null;
-            c_VGR.WriteAttributeString("author", WordprocessingNamespace, author ?? string.Empty);
+            _writer.WriteStartElement(elementName, WordprocessingNamespace);
+            _writer.WriteAttributeString("id", WordprocessingNamespace, (c_NNY++).ToString(CultureInfo.InvariantCulture));
+            string author = _document.BuiltinDocumentProperties != null ? _document.BuiltinDocumentProperties.Author : null;
+            _writer.WriteAttributeString("author", WordprocessingNamespace, author ?? string.Empty);
         }
 
         // An inserted cell (its mark's format is an insertion).
@@ -236,7 +236,7 @@ namespace ComponentPro.Word
             if (cell.c_FLW != null && cell.c_FLW.c_P3W)
             {
                 startRevision("cellIns");
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
         }
 
@@ -246,7 +246,7 @@ namespace ComponentPro.Word
             if (cell.c_FLW != null && cell.c_FLW.c_O3W)
             {
                 startRevision("cellDel");
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
         }
 

@@ -18,31 +18,31 @@ namespace ComponentPro.Word
         /// <param name="watermark">TextWatermark object</param>
         private void SaveTextWatermark(TextWatermark watermark)
         {
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-            c_VGR.WriteStartElement("pict", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("pict", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-            c_VGR.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
-            c_VGR.WriteAttributeString("id", "PowerPlusWaterMarkObject31");
-            c_VGR.WriteAttributeString("type", "#_x0000_t136");
-            c_VGR.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
+            _writer.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
+            _writer.WriteAttributeString("id", "PowerPlusWaterMarkObject31");
+            _writer.WriteAttributeString("type", "#_x0000_t136");
+            _writer.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
 
             string style = GetTextWatermarkStyle(watermark);
-            c_VGR.WriteAttributeString("style", style);
+            _writer.WriteAttributeString("style", style);
 
             StringBuilder builder = new StringBuilder();
 
-            c_VGR.WriteAttributeString("fillcolor", "#" + ToHexColor(watermark.Color));
-            c_VGR.WriteAttributeString("stroked", "f");
+            _writer.WriteAttributeString("fillcolor", "#" + ToHexColor(watermark.Color));
+            _writer.WriteAttributeString("stroked", "f");
 
             if (watermark.Semitransparent)
             {
-                c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
-                c_VGR.WriteAttributeString("opacity", ".5");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
+                _writer.WriteAttributeString("opacity", ".5");
+                _writer.WriteEndElement();
             }
             
-            c_VGR.WriteStartElement("textpath", "urn:schemas-microsoft-com:vml");
+            _writer.WriteStartElement("textpath", "urn:schemas-microsoft-com:vml");
            
 
 
@@ -68,16 +68,16 @@ namespace ComponentPro.Word
             }
             
 
-            c_VGR.WriteAttributeString("style", builder.ToString());
-            c_VGR.WriteAttributeString("string", watermark.Text.Replace(c_MMY, string.Empty));
+            _writer.WriteAttributeString("style", builder.ToString());
+            _writer.WriteAttributeString("string", watermark.Text.Replace(c_MMY, string.Empty));
 
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
 
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
 
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
            
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -86,38 +86,38 @@ namespace ComponentPro.Word
         /// <param name="watermark">PictureWatermark object</param>
         private void SavePictureWatermark(PictureWatermark watermark)
         {
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-            c_VGR.WriteStartElement("pict", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("pict", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-            c_VGR.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
-            c_VGR.WriteAttributeString("id", "WordPictureWatermark1");
-            c_VGR.WriteAttributeString("type", "#_x0000_t75");
-            c_VGR.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
+            _writer.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
+            _writer.WriteAttributeString("id", "WordPictureWatermark1");
+            _writer.WriteAttributeString("type", "#_x0000_t75");
+            _writer.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
 
             string style = GetPictureWatermarkStyle(watermark);
-            c_VGR.WriteAttributeString("style", style);
+            _writer.WriteAttributeString("style", style);
 
-            c_VGR.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
+            _writer.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
 
             // Every picture watermark in this writer shares one relationship id, which is created
             // the first time it is needed.
             if (c_ONY == string.Empty)
                 c_ONY = NextRelationshipId();
-            c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", c_ONY);
+            _writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", c_ONY);
 
             if (watermark.Washout == true)
             {
                 // Washout applies fixed gain and black-level values to lighten the image.
-                c_VGR.WriteAttributeString("gain", "19661f");
-                c_VGR.WriteAttributeString("blacklevel", "22938f");
+                _writer.WriteAttributeString("gain", "19661f");
+                _writer.WriteAttributeString("blacklevel", "22938f");
             }
 
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
 
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -253,12 +253,12 @@ namespace ComponentPro.Word
                 default:
                     SaveFieldBegin();
 
-                    c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     c_PTY(field.CharacterFormat);
                     if (field.CharacterFormat.c_O3W)
-                        c_VGR.WriteStartElement("delInstrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                        _writer.WriteStartElement("delInstrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     else
-                        c_VGR.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                        _writer.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     
                     // The listed types get no xml:space attribute, so their instruction text is
                     // written without it.
@@ -269,17 +269,17 @@ namespace ComponentPro.Word
                         field.FieldType != FieldType.FieldPageRef &&
                         field.FieldType != FieldType.FieldMacroButton)
                     {
-                        c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+                        _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
                     }
 
                     if (!string.IsNullOrEmpty(field.c_KXW))
-                            c_VGR.WriteString(c_JXW(field.c_KXW));
+                            _writer.WriteString(c_JXW(field.c_KXW));
                     else
                     {
                         string fieldName = GetFieldCodeWord(field.FieldType);
-                        c_VGR.WriteString(fieldName);
+                        _writer.WriteString(fieldName);
                         string formatSwitch = GetTextCaseSwitch(field.TextFormat);
-                        c_VGR.WriteString(formatSwitch);
+                        _writer.WriteString(formatSwitch);
 
                         // A value of a single space becomes c_KMY. A multi-word value is wrapped
                         // in c_KMY on both sides unless it starts with "_", already contains
@@ -296,8 +296,8 @@ namespace ComponentPro.Word
                         c_PZY(field.c_NFX);
                     }
 
-                    c_VGR.WriteEndElement();
-                    c_VGR.WriteEndElement();
+                    _writer.WriteEndElement();
+                    _writer.WriteEndElement();
                     break;
             }
         }
@@ -317,9 +317,9 @@ namespace ComponentPro.Word
             int separatorIndex = value.IndexOf('\u0001');
 
             if (separatorIndex == -1)
-                c_VGR.WriteString(value);
+                _writer.WriteString(value);
             else
-                c_VGR.WriteString(value.Substring(0, separatorIndex));
+                _writer.WriteString(value.Substring(0, separatorIndex));
         }
 
         private void c_JZY(WordField field)
@@ -337,12 +337,12 @@ namespace ComponentPro.Word
 
             SaveFieldBegin();
 
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
-            c_VGR.WriteString("INCLUDEPICTURE \"" + path + "\"");
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+            _writer.WriteString("INCLUDEPICTURE \"" + path + "\"");
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
 
             SaveFieldEnd();
         }
@@ -444,96 +444,96 @@ namespace ComponentPro.Word
         {
             string keyword = (field.FieldType == FieldType.FieldAddressBlock) ? " ADDRESSBLOCK " : " ADVANCE ";
             //begin
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "begin");
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "begin");
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
 
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
-            c_VGR.WriteString(keyword + field.FieldValue + field.c_QFX);
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+            _writer.WriteString(keyword + field.FieldValue + field.c_QFX);
             // A trailing space is written after the instruction. No separate or end is written
             // here; those come later from the item stream.
-            c_VGR.WriteWhitespace(" ");
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteWhitespace(" ");
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         private void SaveSimpleField(WordField field)
         {
-            c_VGR.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string instruction = string.IsNullOrEmpty(field.c_KXW) ? FieldCodes.GetCodeWord(field.FieldType) : field.c_KXW;
-            c_VGR.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", instruction);           
+            _writer.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", instruction);           
 
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             // The display text is taken from the second sibling after the field. That sibling must
             // be a TextRange, or this line fails.
             TextRange textRange = (field.NextSibling.NextSibling as TextRange);
             c_PTY(textRange.CharacterFormat);
             SaveRunText(textRange.Text, textRange.CharacterFormat.c_O3W);
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         private void SaveFieldCode(WordField field)
         {
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "begin");
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "begin");
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
 
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("instrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
             // Only begin, instruction, separate, result and end are written here, so the result
             // run shows field.Text.
-            c_VGR.WriteString(" NEXT " + field.FieldValue + field.c_QFX);         
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteString(" NEXT " + field.FieldValue + field.c_QFX);         
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
 
             SaveFieldSeparator();
 
             //write text. (the placeholder of the next page)
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("space", "http://www.w3.org/XML/1998/namespace", "preserve");
-            c_VGR.WriteString(field.Text);
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("space", "http://www.w3.org/XML/1998/namespace", "preserve");
+            _writer.WriteString(field.Text);
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
 
              SaveFieldEnd();                 
         }
 
         private void SaveFieldSeparator()
         {
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "separate");
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "separate");
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         private void SaveFieldEnd()
         {
             //end
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "end");
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "end");
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         private void SaveFieldBegin()
         {
             //begin
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_VGR.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "begin");
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteAttributeString("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "begin");
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         private void SaveHyperlinkField(WordField field)
@@ -541,12 +541,12 @@ namespace ComponentPro.Word
             if (!c_J0Y(field))
                 return;
 
-            c_VGR.WriteStartElement("hyperlink", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("hyperlink", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_K0Y(field);
-            c_VGR.WriteAttributeString("history", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+            _writer.WriteAttributeString("history", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
             SaveHyperlinkContent(field.NextSibling as ParagraphItem);
 
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -582,10 +582,10 @@ namespace ComponentPro.Word
             else if (item is TextRange)
             {
                 TextRange textRange = item as TextRange;
-                c_VGR.WriteStartElement("w", "r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteStartElement("w", "r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_PTY(textRange.CharacterFormat);
                 SaveRunText(textRange.Text, textRange.CharacterFormat.c_O3W);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
 
             SaveHyperlinkContent(item.NextSibling as ParagraphItem, fieldCount);
@@ -669,10 +669,10 @@ namespace ComponentPro.Word
 
             if (isAnchor)
             {
-                c_VGR.WriteAttributeString("anchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", field.FieldValue.Replace(c_KMY, string.Empty));
+                _writer.WriteAttributeString("anchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", field.FieldValue.Replace(c_KMY, string.Empty));
             }
             else
-                c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
+                _writer.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", id);
 
         }
 
@@ -732,19 +732,19 @@ namespace ComponentPro.Word
                 c_BTW.Add(c_ZLY, footnote);
             }
 
-            c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_PTY(footnote.MarkerCharacterFormat);
 
             string elementName = isEndnote ? "endnoteReference" : "footnoteReference";
-            c_VGR.WriteStartElement(elementName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement(elementName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             // customMarkFollows is "1" when the note is not auto-numbered. The custom symbol or
             // text run that follows inside this same run supplies the visible mark.
             string customMarkFollows = footnote.IsAutoNumbered == true ? "0" : "1";
-            c_VGR.WriteAttributeString("customMarkFollows", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", customMarkFollows);
+            _writer.WriteAttributeString("customMarkFollows", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", customMarkFollows);
 
-            c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_ZLY.ToString());
-            c_VGR.WriteEndElement();
+            _writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_ZLY.ToString());
+            _writer.WriteEndElement();
             // Each reference takes the next id in turn, so ids are never reused within a save.
             c_ZLY++;
 
@@ -752,20 +752,20 @@ namespace ComponentPro.Word
             {
                 if (footnote.SymbolCode != 0)
                 {
-                    c_VGR.WriteStartElement("sym", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    _writer.WriteStartElement("sym", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     // The symbol is written as "F0" plus the code in upper-case hex. For example,
                     // SymbolCode 0x2A gives "F02A".
-                    c_VGR.WriteAttributeString("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
-                    c_VGR.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.c_RJX);
-                    c_VGR.WriteEndElement();
+                    _writer.WriteAttributeString("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
+                    _writer.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.c_RJX);
+                    _writer.WriteEndElement();
                 }
                 else if (footnote.CustomMarker != string.Empty && footnote.CustomMarker != "(")
                 {
-                    c_VGR.WriteElementString("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.CustomMarker);
+                    _writer.WriteElementString("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.CustomMarker);
                 }
             }
 
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         #endregion
@@ -782,7 +782,7 @@ namespace ComponentPro.Word
             string rootName = string.Empty;
             string itemName = string.Empty;
 
-            c_VGR = c_CMY(stream);
+            _writer = c_CMY(stream);
 
             Dictionary<int, Footnote> notes = null;
 
@@ -810,8 +810,8 @@ namespace ComponentPro.Word
                 SaveNoteSeparators(rootName, itemName);
                 // Captured note parts are written before the notes collected while writing, so
                 // their ids come first in the part.
-                if ((c_SKL.FootnoteNodes.Count > 0 || c_SKL.EndnoteNodes.Count > 0
-                || c_SKL.c_M1X.Count > 0 || c_SKL.c_L1X.Count > 0 ))
+                if ((_document.FootnoteNodes.Count > 0 || _document.EndnoteNodes.Count > 0
+                || _document.c_M1X.Count > 0 || _document.c_L1X.Count > 0 ))
                     CopyCapturedNotes(isEndnote);
 
                 foreach (int id in notes.Keys)
@@ -820,13 +820,13 @@ namespace ComponentPro.Word
 
             // Closes the root element opened by SaveNoteSeparators. When notes is null no root is opened, so
             // this call runs with no open element.
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
+            _writer.WriteEndElement();
+            _writer.Flush();
 
             if (isEndnote)
-                c_SVM.c_WTM(@"word\endnotes.xml", stream, false, FileAttributes.Archive);
+                _package.c_WTM(@"word\endnotes.xml", stream, false, FileAttributes.Archive);
             else
-                c_SVM.c_WTM(@"word\footnotes.xml", stream, false, FileAttributes.Archive);
+                _package.c_WTM(@"word\footnotes.xml", stream, false, FileAttributes.Archive);
         }
 
         /// <summary>
@@ -839,20 +839,20 @@ namespace ComponentPro.Word
 
             if (isEndnote)
             {
-                for (index = 0, count = c_SKL.c_L1X.Count; index < count; index++)
+                for (index = 0, count = _document.c_L1X.Count; index < count; index++)
                 {
                     if (index < c_BLY.Count)
-                        CopyNotePart(c_SKL.c_L1X[index], c_BLY[index].ToString());
+                        CopyNotePart(_document.c_L1X[index], c_BLY[index].ToString());
                 }
             }
             else
             {
                 int footnoteIndex, footnoteCount;
 
-                for (footnoteIndex = 0, footnoteCount = c_SKL.c_M1X.Count; footnoteIndex < footnoteCount; footnoteIndex++)
+                for (footnoteIndex = 0, footnoteCount = _document.c_M1X.Count; footnoteIndex < footnoteCount; footnoteIndex++)
                 {
                     if (footnoteIndex < c_CLY.Count)
-                        CopyNotePart(c_SKL.c_M1X[footnoteIndex], c_CLY[footnoteIndex].ToString());
+                        CopyNotePart(_document.c_M1X[footnoteIndex], c_CLY[footnoteIndex].ToString());
                 }
             }
         }
@@ -870,7 +870,7 @@ namespace ComponentPro.Word
                 {
                     case XmlNodeType.Element:
 
-                        c_VGR.WriteStartElement(reader.Prefix, reader.LocalName, reader.NamespaceURI);
+                        _writer.WriteStartElement(reader.Prefix, reader.LocalName, reader.NamespaceURI);
 
                         // Attributes are copied for every element. The id is replaced only on
                         // footnote and endnote elements.
@@ -888,12 +888,12 @@ namespace ComponentPro.Word
                                         // note lines up with the reference written for it. An
                                         // empty id is dropped rather than written.
                                         if (!isNote)
-                                            c_VGR.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
+                                            _writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
                                         else if (reader.Value != null && reader.Value.Length > 0)
-                                            c_VGR.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, id);
+                                            _writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, id);
                                         break;
                                     default:
-                                        c_VGR.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
+                                        _writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
                                         break;
                                 }
                             }
@@ -903,16 +903,16 @@ namespace ComponentPro.Word
                         // An empty element has no EndElement node in the reader, so it is closed
                         // here. Without this the output nesting would be off by one.
                         if (reader.IsEmptyElement)
-                            c_VGR.WriteEndElement();
+                            _writer.WriteEndElement();
                         break;
                     case XmlNodeType.Text:
-                        c_VGR.WriteString(reader.Value);
+                        _writer.WriteString(reader.Value);
                         break;
                     case XmlNodeType.EndElement:
-                        c_VGR.WriteEndElement();
+                        _writer.WriteEndElement();
                         break;
                     case XmlNodeType.Whitespace:
-                        c_VGR.WriteWhitespace(reader.Value);
+                        _writer.WriteWhitespace(reader.Value);
                         break;
                     case XmlNodeType.Attribute:
                         break;

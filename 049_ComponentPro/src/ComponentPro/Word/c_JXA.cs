@@ -75,7 +75,7 @@ namespace ComponentPro.Word
                     part = source.c_ZUX(target);
                     if (part != null)
                     {
-                        c_SVM.c_WTM(target, part.c_ZCG as MemoryStream, false, FileAttributes.Archive);
+                        _package.c_WTM(target, part.c_ZCG as MemoryStream, false, FileAttributes.Archive);
                     }
                     // Every drawing target counts toward c_UNY and sets c_TNY, whether or not the
                     // part was found in the source.
@@ -141,9 +141,9 @@ namespace ComponentPro.Word
             foreach (c_UYA part in folder.c_JTX.Values)
             {
                 name = path + part.c_OZ;
-                if (c_SVM.c_UUD(name) == -1 && part.c_ZCG != null)
+                if (_package.c_UUD(name) == -1 && part.c_ZCG != null)
                 {
-                    c_SVM.c_WTM(name, part.c_ZCG as MemoryStream, false, FileAttributes.Archive);
+                    _package.c_WTM(name, part.c_ZCG as MemoryStream, false, FileAttributes.Archive);
                 }
             }
 
@@ -151,9 +151,9 @@ namespace ComponentPro.Word
             {
                 // Relationship parts are written under their own full name, not under the folder
                 // path. A part that already exists in the package is never overwritten.
-                if (c_SVM.c_UUD(relation.c_OZ) == -1 && relation.c_ZCG != null && isSavableRelation(relation.c_OZ))
+                if (_package.c_UUD(relation.c_OZ) == -1 && relation.c_ZCG != null && isSavableRelation(relation.c_OZ))
                 {
-                    c_SVM.c_WTM(relation.c_OZ, relation.c_ZCG as MemoryStream, false, FileAttributes.Archive);
+                    _package.c_WTM(relation.c_OZ, relation.c_ZCG as MemoryStream, false, FileAttributes.Archive);
                 }
             }
 
@@ -186,55 +186,55 @@ namespace ComponentPro.Word
         private void saveEndnoteRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = c_CMY(ms);
-            c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
+            _writer = c_CMY(ms);
+            _writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_APY);
             saveHyperlinkRelations(ms, c_HOY);
 
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
+            _writer.WriteEndElement();
+            _writer.Flush();
 
-            // Each relationship writer replaces c_VGR with a new writer over its own stream. Any
+            // Each relationship writer replaces _writer with a new writer over its own stream. Any
             // writer in use before the call is left behind, so these calls must not run while
             // another part is still being written.
-            c_SVM.c_WTM("word\\_rels\\endnotes.xml.rels", ms, false, FileAttributes.Archive);
+            _package.c_WTM("word\\_rels\\endnotes.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         private void saveFootnoteRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = c_CMY(ms);
-            c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
+            _writer = c_CMY(ms);
+            _writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_ZOY);
             saveHyperlinkRelations(ms, c_GOY);
 
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
+            _writer.WriteEndElement();
+            _writer.Flush();
 
-            c_SVM.c_WTM("word\\_rels\\footnotes.xml.rels", ms, false, FileAttributes.Archive);
+            _package.c_WTM("word\\_rels\\footnotes.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         void saveCommentRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = c_CMY(ms);
-            c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
+            _writer = c_CMY(ms);
+            _writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_BPY);
 
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
+            _writer.WriteEndElement();
+            _writer.Flush();
 
-            c_SVM.c_WTM("word\\_rels\\comments.xml.rels", ms, false, FileAttributes.Archive);
+            _package.c_WTM("word\\_rels\\comments.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         void saveDocumentRels()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = c_CMY(ms);
-            c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
+            _writer = c_CMY(ms);
+            _writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             string rel;
             // styles always should be present in word document
@@ -305,24 +305,24 @@ namespace ComponentPro.Word
             //Saving Thumbnails for charts
             saveThumbnails(ms, c_POY);
 
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
+            _writer.WriteEndElement();
+            _writer.Flush();
 
-            c_SVM.c_WTM("word\\_rels\\document.xml.rels", ms, false, FileAttributes.Archive);
+            _package.c_WTM("word\\_rels\\document.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         void saveNumberingRelations()
         {
             MemoryStream ms = new MemoryStream();
-            c_VGR = c_CMY(ms);
-            c_VGR.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
+            _writer = c_CMY(ms);
+            _writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
             saveImageRelations(ms, c_ROY);
 
-            c_VGR.WriteEndElement();
-            c_VGR.Flush();
+            _writer.WriteEndElement();
+            _writer.Flush();
 
-            c_SVM.c_WTM("word\\_rels\\numbering.xml.rels", ms, false, FileAttributes.Archive);
+            _package.c_WTM("word\\_rels\\numbering.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         void saveHyperlinkRelations(MemoryStream ms, Dictionary<string, string> relationIds)
@@ -371,10 +371,10 @@ namespace ComponentPro.Word
                         // The existence check uses forward slashes, while the write uses
                         // backslashes. An image shared by several parts is written once, but its
                         // relationship is still written for each part.
-                        if (c_SVM.c_UUD(relSrc.Replace("\\", "/")) == -1)
+                        if (_package.c_UUD(relSrc.Replace("\\", "/")) == -1)
                         {
                             img = new MemoryStream(dic.ImageBytes);
-                            c_SVM.c_WTM(relSrc, img, false, FileAttributes.Archive);
+                            _package.c_WTM(relSrc, img, false, FileAttributes.Archive);
                         }
                     }
                 }
@@ -467,7 +467,7 @@ namespace ComponentPro.Word
                 {
                     relSrc = "word\\embeddings\\" + storage.Key;
 
-                    c_SVM.c_WTM(relSrc, storage.Value, false, FileAttributes.Archive);
+                    _package.c_WTM(relSrc, storage.Value, false, FileAttributes.Archive);
                 }
             }
         }
@@ -476,17 +476,17 @@ namespace ComponentPro.Word
         {
             if (background.Type != BackgroundType.None)
             {
-                c_VGR.WriteStartElement("background", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteStartElement("background", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 switch (background.Type)
                 {
                     case BackgroundType.Color:
-                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
+                        _writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                             ColorHandler.ConvertFromColor(background.Color));
                         break;
 
                     case BackgroundType.Gradient:
                         BackgroundGradient gradient = background.Gradient;
-                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
+                        _writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                             ColorHandler.ConvertFromColor(gradient.Color1));
                         saveGradient(gradient);
                         break;
@@ -497,18 +497,18 @@ namespace ComponentPro.Word
                         // outer background element, but it gets no color and no fill.
                         if (background.c_T0W != null)
                         {
-                            c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
+                            _writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                             ColorHandler.ConvertFromColor(background.Color));
 
-                            c_VGR.WriteStartElement("background", "urn:schemas-microsoft-com:vml");
+                            _writer.WriteStartElement("background", "urn:schemas-microsoft-com:vml");
 
-                            c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
+                            _writer.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
                             // The fill takes a fresh relationship id, and the picture is
                             // registered under that id in c_YOY. saveDocumentRels later writes it
                             // as an image relationship with a matching media file, so
                             // saveBackground must run before the document relationships are saved.
                             string r = getNextRelationshipId();
-                            c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", r);
+                            _writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", r);
 
                             Picture image = new Picture(background.Document);
                             image.LoadImage(background.c_T0W);
@@ -517,37 +517,37 @@ namespace ComponentPro.Word
                             // flags are kept as state on the writer.
                             checkImageFormat(image);
                             c_YOY.Add(r, image);
-                            c_VGR.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", "");
+                            _writer.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", "");
                             // color2 is written without a namespace and takes a '#' prefix. The
                             // w:color above uses the bare converted value.
-                            c_VGR.WriteAttributeString("color2", "#" + ColorHandler.ConvertFromColor(background.Color));
-                            c_VGR.WriteAttributeString("type",
+                            _writer.WriteAttributeString("color2", "#" + ColorHandler.ConvertFromColor(background.Color));
+                            _writer.WriteAttributeString("type",
                                 background.Type == BackgroundType.Picture ? "frame" : "tile");
-                            c_VGR.WriteEndElement();
+                            _writer.WriteEndElement();
 
-                            c_VGR.WriteEndElement();
+                            _writer.WriteEndElement();
                         }
                         break;
                     default:
                         break;
 
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
         }
 
         void saveGradient(BackgroundGradient gradient)
         {
-            c_VGR.WriteStartElement("background", "urn:schemas-microsoft-com:vml");
+            _writer.WriteStartElement("background", "urn:schemas-microsoft-com:vml");
             if (gradient.Color1 != Color.White)
             {
-                c_VGR.WriteAttributeString("fillcolor", "#" + ColorHandler.ConvertFromColor(gradient.Color1));
+                _writer.WriteAttributeString("fillcolor", "#" + ColorHandler.ConvertFromColor(gradient.Color1));
             }
-            c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
+            _writer.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
             saveColor2(gradient);
             saveTypeAndAngleFill(gradient);
-            c_VGR.WriteEndElement();
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         void saveTypeAndAngleFill(BackgroundGradient gradient)
@@ -559,19 +559,19 @@ namespace ComponentPro.Word
                 switch (gradient.ShadingStyle)
                 {
                     case GradientShadingStyle.Vertical:
-                        c_VGR.WriteAttributeString("angle", "-90");
+                        _writer.WriteAttributeString("angle", "-90");
                         break;
                     case GradientShadingStyle.DiagonalUp:
-                        c_VGR.WriteAttributeString("angle", "-135");
+                        _writer.WriteAttributeString("angle", "-135");
                         break;
                     case GradientShadingStyle.DiagonalDown:
-                        c_VGR.WriteAttributeString("angle", "-45");
+                        _writer.WriteAttributeString("angle", "-45");
                         break;
                     case GradientShadingStyle.FromCorner:
-                        c_VGR.WriteAttributeString("angle", "-45");
+                        _writer.WriteAttributeString("angle", "-45");
                         break;
                     case GradientShadingStyle.FromCenter:
-                        c_VGR.WriteAttributeString("angle", "-45");
+                        _writer.WriteAttributeString("angle", "-45");
                         break;
                     default: break;
                 }
@@ -579,33 +579,33 @@ namespace ComponentPro.Word
 
             // The method attribute is always linear sigma. The shading style and variant only
             // change angle, focus, type and focusposition.
-            c_VGR.WriteAttributeString("method", "linear sigma");
+            _writer.WriteAttributeString("method", "linear sigma");
 
             // FromCorner always gets a focus of 100%, whatever the variant. Other styles take
             // their focus from the variant, and a variant not listed here writes no focus.
             if (gradient.ShadingStyle == GradientShadingStyle.FromCorner)
             {
-                c_VGR.WriteAttributeString("focus", "100%");
+                _writer.WriteAttributeString("focus", "100%");
             }
             else if (gradient.ShadingVariant == GradientShadingVariant.ShadingMiddle)
             {
-                c_VGR.WriteAttributeString("focus", "50%");
+                _writer.WriteAttributeString("focus", "50%");
             }
             else if (gradient.ShadingVariant == GradientShadingVariant.ShadingOut)
             {
-                c_VGR.WriteAttributeString("focus", "-50%");
+                _writer.WriteAttributeString("focus", "-50%");
             }
             else if (gradient.ShadingVariant == GradientShadingVariant.ShadingDown)
             {
-                c_VGR.WriteAttributeString("focus", "100%");
+                _writer.WriteAttributeString("focus", "100%");
             }
             if (gradient.ShadingStyle == GradientShadingStyle.FromCenter)
             {
-                c_VGR.WriteAttributeString("type", "gradientRadial");
+                _writer.WriteAttributeString("type", "gradientRadial");
             }
             else
             {
-                c_VGR.WriteAttributeString("type", "gradient");
+                _writer.WriteAttributeString("type", "gradient");
             }
 
             // This block is entered only for FromCorner without ShadingDown, or for FromCenter.
@@ -618,22 +618,22 @@ namespace ComponentPro.Word
                 {
                     if (gradient.ShadingVariant == GradientShadingVariant.ShadingDown)
                     {
-                        c_VGR.WriteAttributeString("focusposition", "1");
+                        _writer.WriteAttributeString("focusposition", "1");
                     }
                     else if (gradient.ShadingVariant == GradientShadingVariant.ShadingOut)
                     {
-                        c_VGR.WriteAttributeString("focusposition", ",1");
+                        _writer.WriteAttributeString("focusposition", ",1");
                     }
                     else if (gradient.ShadingVariant == GradientShadingVariant.ShadingMiddle)
                     {
-                        c_VGR.WriteAttributeString("focusposition", "1,1");
+                        _writer.WriteAttributeString("focusposition", "1,1");
                     }
                 }
                 else
                 {
-                    c_VGR.WriteAttributeString("focusposition", ".5,.5");
+                    _writer.WriteAttributeString("focusposition", ".5,.5");
                 }
-                c_VGR.WriteAttributeString("focussize", "");
+                _writer.WriteAttributeString("focussize", "");
             }
 
             // The nested Office fill with type gradientCenter goes inside the VML fill. It is
@@ -643,10 +643,10 @@ namespace ComponentPro.Word
                 (gradient.ShadingStyle == GradientShadingStyle.FromCenter && 
                 gradient.ShadingVariant == GradientShadingVariant.ShadingDown))
             {
-                c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:office:office");
-                c_VGR.WriteAttributeString("ext", "view");
-                c_VGR.WriteAttributeString("type", "gradientCenter");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("fill", "urn:schemas-microsoft-com:office:office");
+                _writer.WriteAttributeString("ext", "view");
+                _writer.WriteAttributeString("type", "gradientCenter");
+                _writer.WriteEndElement();
             }
         }
 
@@ -663,16 +663,16 @@ namespace ComponentPro.Word
                     i = int.Parse(gradient.Color2.Name.Substring(6), NumberStyles.HexNumber);
                     if (gradient.Color2.Name[5] == '1')
                     {
-                        c_VGR.WriteAttributeString("color2", "fill darken(" + i + ")");
+                        _writer.WriteAttributeString("color2", "fill darken(" + i + ")");
                     }
                     else
                     {
-                        c_VGR.WriteAttributeString("color2", "fill lighten(" + i + ")");
+                        _writer.WriteAttributeString("color2", "fill lighten(" + i + ")");
                     }
                 }
                 else
                 {
-                    c_VGR.WriteAttributeString("color2", "#" + ColorHandler.ConvertFromColor(gradient.Color2));
+                    _writer.WriteAttributeString("color2", "#" + ColorHandler.ConvertFromColor(gradient.Color2));
                 }
             }
         }
@@ -692,15 +692,15 @@ namespace ComponentPro.Word
         void saveBody()
         {
             // Saving a document without any section throws instead of writing an empty body.
-            if (c_SKL.Sections.Count == 0)
+            if (_document.Sections.Count == 0)
                 throw new Exception("There are no sections present in the document");
 
-            c_VGR.WriteStartElement("body", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            foreach (Section sect in c_SKL.Sections)
+            _writer.WriteStartElement("body", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            foreach (Section sect in _document.Sections)
             {
                 saveSection(sect);
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         void saveSection(Section section)
@@ -770,7 +770,7 @@ namespace ComponentPro.Word
 
         void save(Table table)
         {
-            c_VGR.WriteStartElement("tbl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("tbl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             //table definition
             if (table.Rows.Count > 0)
             {
@@ -804,7 +804,7 @@ namespace ComponentPro.Word
                 saveTableRows(rows);                
                 
             }
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -829,7 +829,7 @@ namespace ComponentPro.Word
 
         void saveTableRow(TableRow tableRow, bool hasInsertRevision, bool hasDeleteRevision)
         {
-            c_VGR.WriteStartElement("tr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("tr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             //row definition
             SaveRowProperties(tableRow);
@@ -837,7 +837,7 @@ namespace ComponentPro.Word
             CellCollection cellCollection = tableRow.Cells;
             saveCellCollection(cellCollection);
 
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -855,7 +855,7 @@ namespace ComponentPro.Word
 
         private void savec(TableCell cell)
         {
-            c_VGR.WriteStartElement("tc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("tc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 //cell format
             setCellFormat(cell.CellFormat);
                 
@@ -888,26 +888,26 @@ namespace ComponentPro.Word
                 // nested table, so the cell still ends with a paragraph.
                 if (cell.BodyItems.LastItem.NodeType == NodeType.Table)
                 {
-                    c_VGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    c_VGR.WriteEndElement();
+                    _writer.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    _writer.WriteEndElement();
                 }
             }
             else
             {
-                c_VGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     //paragraph properties
-                c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     //paragraph style                    
-                c_VGR.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
+                _writer.WriteEndElement();
                 setParagraphBreakFormat(cell.c_FLW);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
                     //paragraph definitions
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
 
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         /// <summary>
@@ -953,40 +953,40 @@ namespace ComponentPro.Word
             RowFormat rowFormat = c.OwnerRow.RowFormat;
 
             //start of cell property intialization
-            c_VGR.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             // The conditional format, width, span and merges come first, then the borders and the
             // shading, in the schema's order of tcPr's children.
             setConditionalFormat(c, tableFormat, rowFormat);
             //borders
-            c_VGR.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            _writer.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             // The value 8 passed with the borders is kept as the code gives it.
             setBorders(format.Borders, 8);
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
 
             SaveCellShading(c, tableFormat, rowFormat);
             //write nowrap attribute
             if (!format.TextWrap)
             {
                 // noWrap on (its val "false" would turn it off, letting the text wrap).
-                c_VGR.WriteStartElement("noWrap", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("noWrap", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteEndElement();
             }
             //cell paddings
             if (!format.SamePaddingsAsTable)
             {
-                c_VGR.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 setTablePaddings(format.Paddings);
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
             //cell textdirection
             setTextDirection(format);
             //configure if text should be fitted
             if (format.FitText)
             {
-                c_VGR.WriteStartElement("tcFitText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "true");
-                c_VGR.WriteEndElement();
+                _writer.WriteStartElement("tcFitText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "true");
+                _writer.WriteEndElement();
             }
             //cell vertical alignment
             setVerticalAlignment(format.VerticalAlignment);
@@ -1001,7 +1001,7 @@ namespace ComponentPro.Word
                     // it here as well would emit the span twice.
                     if (reader.LocalName != "gridSpan")  
                     {
-                        c_VGR.WriteNode(reader, false);
+                        _writer.WriteNode(reader, false);
                     }
                 }
             }
@@ -1022,32 +1022,32 @@ namespace ComponentPro.Word
 
                 setCellFormat(c.PreviousPropertyFormat);
 
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
                 c_SNY = false;
             }
             //end of cell properties
-            c_VGR.WriteEndElement();
+            _writer.WriteEndElement();
         }
 
         void setVerticalAlignment(VerticalAlignment alignment)
         {
             if (alignment != VerticalAlignment.None)
             {
-                c_VGR.WriteStartElement("vAlign", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteStartElement("vAlign", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 switch (alignment)
                 {
                     case VerticalAlignment.Top:
-                        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "top");
+                        _writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "top");
                         break;
                     case VerticalAlignment.Middle:
-                        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+                        _writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
                         break;
                     case VerticalAlignment.Bottom:
-                        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "bottom");
+                        _writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "bottom");
                         break;
                     default: break;
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
         }
 
@@ -1055,21 +1055,21 @@ namespace ComponentPro.Word
         {
             if (f.TextDirection != TextDirection.Horizontal)
             {
-                c_VGR.WriteStartElement("textDirection", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                _writer.WriteStartElement("textDirection", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 switch (f.TextDirection)
                 {
                     case TextDirection.Horizontal:
-                        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "lrTb");
+                        _writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "lrTb");
                         break;
                     case TextDirection.VerticalBottomToTop:
-                        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "btLr");
+                        _writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "btLr");
                         break;
                     case TextDirection.VerticalTopToBottom:
-                        c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "tbRl");
+                        _writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "tbRl");
                         break;
                     default: break;
                 }
-                c_VGR.WriteEndElement();
+                _writer.WriteEndElement();
             }
         }
     }
