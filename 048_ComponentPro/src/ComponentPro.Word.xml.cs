@@ -146,14 +146,14 @@ internal partial class c_JXA
         _writer.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
                                    symbol.FontName);
         
-        if (this.c_MLY == null)
+        if (this._fontNames == null)
         {
-            this.c_MLY = new List<string>();
+            this._fontNames = new List<string>();
         }
         // Collects each symbol font once, for later output.
-        if (!this.c_MLY.Contains(symbol.FontName))
+        if (!this._fontNames.Contains(symbol.FontName))
         {
-            this.c_MLY.Add(symbol.FontName);
+            this._fontNames.Add(symbol.FontName);
         }
 
         _writer.WriteEndElement();
@@ -898,9 +898,9 @@ internal partial class c_JXA
     {
         this.c_TQY(picture);
         string pack = string.Empty;
-        foreach (HeaderFooterType hfType in this.c_KLY.Keys)
+        foreach (HeaderFooterType hfType in this._headerFooterParts.Keys)
         {
-            Dictionary<string, HeaderFooter> list = this.c_KLY[hfType];
+            Dictionary<string, HeaderFooter> list = this._headerFooterParts[hfType];
             foreach (string key in list.Keys)
             {
                 // Matches by reference, not by value, so two equal-looking HeaderFooter instances
@@ -931,9 +931,9 @@ internal partial class c_JXA
     
     private string c_J3Y(HeaderFooter headerFooter)
     {
-        foreach (HeaderFooterType hfType in this.c_KLY.Keys)
+        foreach (HeaderFooterType hfType in this._headerFooterParts.Keys)
         {
-            Dictionary<string, HeaderFooter> list = this.c_KLY[hfType];
+            Dictionary<string, HeaderFooter> list = this._headerFooterParts[hfType];
             foreach (string key in list.Keys)
             {
                 if (object.ReferenceEquals(list[key], headerFooter))

@@ -669,11 +669,11 @@ internal partial class c_JXA
         {
             // Chart and control targets are relative to the word folder, so they get the "word/"
             // prefix to form a package path.
-            this.c_AOY.Add("word/" + target);
+            this.ChartParts.Add("word/" + target);
         }
         else if (relationshipType == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/control")
         {
-            this.c_ZNY.Add("word/" + target);
+            this.ControlParts.Add("word/" + target);
         }
     }
 

@@ -392,7 +392,7 @@ namespace ComponentPro.Word
                 id = nextCommentId();
             }
             c_ATW[id] = comment;
-            c_ALY = true;
+            _hasComments = true;
             _writer.WriteStartElement("r", WordprocessingNamespace);
             _writer.WriteStartElement("commentReference", WordprocessingNamespace);
             _writer.WriteAttributeString("id", WordprocessingNamespace, id);
@@ -426,7 +426,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// A section's properties (w:sectPr): its headers and footers (each registered in c_YNY under a new
+        /// A section's properties (w:sectPr): its headers and footers (each registered in HeaderFooterParts under a new
         /// relationship id, the id the header and footer parts and the document's relationships are written under),
         /// the break type, page size, margins, page numbering, columns, vertical alignment, first-page title page,
         /// right-to-left and the document grid.
@@ -444,11 +444,11 @@ namespace ComponentPro.Word
                 HeaderFooterType type = headerFooter.c_RJA;
                 bool isHeader = type == HeaderFooterType.EvenHeader || type == HeaderFooterType.OddHeader || type == HeaderFooterType.FirstPageHeader;
                 string id = NextRelationshipId();
-                if (!c_YNY.ContainsKey(type))
+                if (!HeaderFooterParts.ContainsKey(type))
                 {
-                    c_YNY.Add(type, new Dictionary<string, HeaderFooter>());
+                    HeaderFooterParts.Add(type, new Dictionary<string, HeaderFooter>());
                 }
-                c_YNY[type].Add(id, headerFooter);
+                HeaderFooterParts[type].Add(id, headerFooter);
                 _writer.WriteStartElement(isHeader ? "headerReference" : "footerReference", WordprocessingNamespace);
                 string kind = "default";
                 if (type == HeaderFooterType.EvenHeader || type == HeaderFooterType.EvenFooter)

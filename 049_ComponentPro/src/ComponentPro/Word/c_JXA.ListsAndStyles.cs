@@ -160,7 +160,7 @@ namespace ComponentPro.Word
 			// Registers the picture under a new relationship id and sets c_RMY, which marks that
 			// image parts must be saved. The same id is referenced by imagedata below.
 			string text = NextRelationshipId();
-			this.c_ROY.Add(text, picture);
+			this.BulletPictures.Add(text, picture);
 			this.c_RMY = true;
 			int num = c_T4Y();
 			// The id is stored as a short on the level. Ids above 32767 would overflow in the

@@ -82,13 +82,13 @@ namespace ComponentPro.Word
             WriteToggle("autoHyphenation", document.c_Q5W.c_A9Y);
             WriteToggle("evenAndOddHeaders", document.Sections[0].PageSetup.DifferentOddAndEvenPages);
             WriteToggle("doNotShadeFormData", !document.c_Q5W.c_B9Y);
-            if (c_TOY)
+            if (HasFootnotes)
             {
                 _writer.WriteStartElement("footnotePr", WordprocessingNamespace);
                 saveNoteIds("footnote", document.c_M1X.Count, c_WOY);
                 _writer.WriteEndElement();
             }
-            if (c_UOY)
+            if (HasEndnotes)
             {
                 _writer.WriteStartElement("endnotePr", WordprocessingNamespace);
                 saveNoteIds("endnote", document.c_L1X.Count, c_XOY);
@@ -173,7 +173,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// word/numbering.xml, when the document has list styles or list overrides: the picture bullets (SavePictureBullets,
-        /// which records their pictures in c_ROY for the numbering relationships), an abstract numbering for each
+        /// which records their pictures in BulletPictures for the numbering relationships), an abstract numbering for each
         /// list style, a numbering instance numId i+1 for abstract i, and the override instances c_FBZ gave ids to
         /// (c_QOY), each with its level overrides.
         /// </summary>
@@ -381,8 +381,8 @@ namespace ComponentPro.Word
         /// <summary>
         /// [Content_Types].xml, from what the writing recorded: the image formats (c_RMY, c_YMY, and those of the
         /// image parts in the package), the embedded objects' types (c_OOY), and an override for each part written:
-        /// document, styles, settings, numbering, fonts, comments, notes, headers and footers (c_YNY), properties,
-        /// charts (c_AOY), their drawings (c_UNY), ActiveX controls (c_ZNY).
+        /// document, styles, settings, numbering, fonts, comments, notes, headers and footers (HeaderFooterParts), properties,
+        /// charts (ChartParts), their drawings (c_UNY), ActiveX controls (ControlParts).
         /// </summary>
         private void SaveContentTypes()
         {
@@ -433,7 +433,7 @@ namespace ComponentPro.Word
                     saveContentDefault(extension, contentType);
                 }
             }
-            if (c_ZNY.Count > 0 && !extensions.Contains("bin"))
+            if (ControlParts.Count > 0 && !extensions.Contains("bin"))
             {
                 saveContentDefault("bin", "application/vnd.ms-office.activeX");
             }
@@ -450,22 +450,22 @@ namespace ComponentPro.Word
             {
                 saveContentOverride("word/fontTable.xml", wordprocessing + "fontTable+xml");
             }
-            if (c_ALY)
+            if (_hasComments)
             {
                 saveContentOverride("word/comments.xml", wordprocessing + "comments+xml");
             }
-            if (c_TOY)
+            if (HasFootnotes)
             {
                 saveContentOverride("word/footnotes.xml", wordprocessing + "footnotes+xml");
             }
-            if (c_UOY)
+            if (HasEndnotes)
             {
                 saveContentOverride("word/endnotes.xml", wordprocessing + "endnotes+xml");
             }
-            foreach (HeaderFooterType type in c_YNY.Keys)
+            foreach (HeaderFooterType type in HeaderFooterParts.Keys)
             {
                 bool isHeader = type == HeaderFooterType.EvenHeader || type == HeaderFooterType.OddHeader || type == HeaderFooterType.FirstPageHeader;
-                foreach (string id in c_YNY[type].Keys)
+                foreach (string id in HeaderFooterParts[type].Keys)
                 {
                     string number = id.Replace("rId", "");
                     if (isHeader)
@@ -484,7 +484,7 @@ namespace ComponentPro.Word
             {
                 saveContentOverride("docProps/custom.xml", "application/vnd.openxmlformats-officedocument.custom-properties+xml");
             }
-            foreach (string chart in c_AOY)
+            foreach (string chart in ChartParts)
             {
                 saveContentOverride(chart, "application/vnd.openxmlformats-officedocument.drawingml.chart+xml");
             }
@@ -495,7 +495,7 @@ namespace ComponentPro.Word
                     saveContentOverride("word/drawings/drawing" + i.ToString(CultureInfo.InvariantCulture) + ".xml", "application/vnd.openxmlformats-officedocument.drawingml.chartshapes+xml");
                 }
             }
-            foreach (string control in c_ZNY)
+            foreach (string control in ControlParts)
             {
                 saveContentOverride(control, "application/vnd.ms-office.activeX+xml");
             }

@@ -27,20 +27,20 @@ namespace ComponentPro.Word
 		internal readonly string c_KMY = '"'.ToString();
 		internal readonly string c_MMY = '\0'.ToString();
 		private Dictionary<int, Dictionary<int, string>> c_UMY;
-		private Dictionary<string, Picture> c_VMY;
-		private bool c_WMY;
-		private bool c_XMY;
+		private Dictionary<string, Picture> _bulletPictures;
+		private bool _hasFootnotes;
+		private bool _hasEndnotes;
 		private bool c_YMY;
 		private bool c_ZMY;
-		private bool c_ALY;
+		private bool _hasComments;
 		private Dictionary<string, int> c_JLY = new Dictionary<string, int>();
 		private Dictionary<string, Picture> c_DLY;
 		private Dictionary<string, Picture> c_ELY;
 		private Dictionary<string, Picture> c_FLY;
 		private Dictionary<string, Picture> c_GLY;
 		private Dictionary<string, Dictionary<string, Picture>> c_HLY;
-		private Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>> c_KLY;
-		private List<string> c_MLY;
+		private Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>> _headerFooterParts;
+		private List<string> _fontNames;
 		private int c_ZLY = 2;
 		private Stack<WordField> c_LLY;
 		private Dictionary<string, string> c_NLY;
@@ -67,8 +67,8 @@ namespace ComponentPro.Word
 		private bool c_KNY;
 		private Dictionary<string, Dictionary<string, DictionaryEntry>> c_PRX;
 		private string c_ONY = string.Empty;
-		private List<string> c_MNY;
-		private List<string> c_LNY;
+		private List<string> _chartParts;
+		private List<string> _controlParts;
 		private int c_NNY;
 		private string[] c_PNY;
 		private TextRange c_QNY;
@@ -83,37 +83,37 @@ namespace ComponentPro.Word
 		/// features the document never touches. Their Count can be read safely before anything is
 		/// added.
 		/// </summary>
-		internal Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>> c_YNY
+		internal Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>> HeaderFooterParts
 		{
 			get
 			{
-				if (c_KLY == null)
+				if (_headerFooterParts == null)
 				{
-					c_KLY = new Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>>();
+					_headerFooterParts = new Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>>();
 				}
-				return c_KLY;
+				return _headerFooterParts;
 			}
 		}
-		internal List<string> c_ZNY
+		internal List<string> ControlParts
 		{
 			get
 			{
-				if (c_LNY == null)
+				if (_controlParts == null)
 				{
-					c_LNY = new List<string>();
+					_controlParts = new List<string>();
 				}
-				return c_LNY;
+				return _controlParts;
 			}
 		}
-		internal List<string> c_AOY
+		internal List<string> ChartParts
 		{
 			get
 			{
-				if (c_MNY == null)
+				if (_chartParts == null)
 				{
-					c_MNY = new List<string>();
+					_chartParts = new List<string>();
 				}
-				return c_MNY;
+				return _chartParts;
 			}
 		}
 		internal Dictionary<string, Dictionary<string, DictionaryEntry>> c_WSX
@@ -303,15 +303,15 @@ namespace ComponentPro.Word
 				return c_UMY;
 			}
 		}
-		private Dictionary<string, Picture> c_ROY
+		private Dictionary<string, Picture> BulletPictures
 		{
 			get
 			{
-				if (c_VMY == null)
+				if (_bulletPictures == null)
 				{
-					c_VMY = new Dictionary<string, Picture>();
+					_bulletPictures = new Dictionary<string, Picture>();
 				}
-				return c_VMY;
+				return _bulletPictures;
 			}
 		}
 		public bool c_SOY
@@ -325,26 +325,26 @@ namespace ComponentPro.Word
 				c_TMY = value;
 			}
 		}
-		public bool c_TOY
+		public bool HasFootnotes
 		{
 			get
 			{
-				return c_WMY;
+				return _hasFootnotes;
 			}
 			set
 			{
-				c_WMY = value;
+				_hasFootnotes = value;
 			}
 		}
-		public bool c_UOY
+		public bool HasEndnotes
 		{
 			get
 			{
-				return c_XMY;
+				return _hasEndnotes;
 			}
 			set
 			{
-				c_XMY = value;
+				_hasEndnotes = value;
 			}
 		}
 		public bool c_VOY
@@ -509,7 +509,7 @@ namespace ComponentPro.Word
 			}
 			SaveNumbering();
 			// The picture parts are written only when the body referenced pictures.
-			if (c_ROY.Count > 0)
+			if (BulletPictures.Count > 0)
 			{
 				saveNumberingRelations();
 			}
@@ -517,7 +517,7 @@ namespace ComponentPro.Word
 			// Each group of header and footer pictures is written only when its flag was set
 			// during the body pass, and its relationship step only when it collected pictures or
 			// entries.
-			if (c_ALY)
+			if (_hasComments)
 			{
 				SaveComments();
 				if (c_BPY.Count > 0 || c_EOY.Count > 0)
@@ -525,7 +525,7 @@ namespace ComponentPro.Word
 					saveCommentRelations();
 				}
 			}
-			if (c_UOY)
+			if (HasEndnotes)
 			{
 				SaveNotes(true);
 				if (c_APY.Count > 0 || c_HOY.Count > 0)
@@ -533,7 +533,7 @@ namespace ComponentPro.Word
 					saveEndnoteRelations();
 				}
 			}
-			if (c_TOY)
+			if (HasFootnotes)
 			{
 				SaveNotes(false);
 				if (c_ZOY.Count > 0 || c_GOY.Count > 0)
@@ -544,11 +544,11 @@ namespace ComponentPro.Word
 			saveDocumentRels();
 			// Chart and control parts are copied from the source package only when the body
 			// recorded any, under the "word/charts/" and "word/activeX/" folders.
-			if (c_AOY.Count > 0)
+			if (ChartParts.Count > 0)
 			{
 				SaveCharts(_document.c_CTX);
 			}
-			if (c_ZNY.Count > 0)
+			if (ControlParts.Count > 0)
 			{
 				SaveActiveXControls(_document.c_CTX);
 			}
@@ -564,7 +564,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		private void SaveFontTable()
 		{
-			if (c_MLY == null)
+			if (_fontNames == null)
 			{
 				return;
 			}
@@ -576,7 +576,7 @@ namespace ComponentPro.Word
 			_writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
 			_writer.WriteAttributeString("xmlns", "w14", null, "http://schemas.microsoft.com/office/word/2010/wordml");
 			_writer.WriteAttributeString("mc", "Ignorable", null, "w14");
-			foreach (string current in c_MLY)
+			foreach (string current in _fontNames)
 			{
 				_writer.WriteStartElement("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				_writer.WriteAttributeString("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", current);
@@ -641,16 +641,16 @@ namespace ComponentPro.Word
 		{
 			// Nothing is written when the body registered no headers or footers, or none of this
 			// type.
-			if (c_YNY.Count == 0)
+			if (HeaderFooterParts.Count == 0)
 			{
 				return;
 			}
 			new MemoryStream();
-			if (!c_YNY.ContainsKey(type))
+			if (!HeaderFooterParts.ContainsKey(type))
 			{
 				return;
 			}
-			Dictionary<string, HeaderFooter> dictionary = c_YNY[type];
+			Dictionary<string, HeaderFooter> dictionary = HeaderFooterParts[type];
 			HeaderFooter headerFooter = null;
 			foreach (string key in dictionary.Keys)
 			{
@@ -754,9 +754,9 @@ namespace ComponentPro.Word
 					string ownerId = string.Empty;
 					// Finds the relationship id under which this header object was filed, by
 					// searching every type. If it is not found, the empty string becomes the key.
-					foreach (HeaderFooterType current2 in c_KLY.Keys)
+					foreach (HeaderFooterType current2 in _headerFooterParts.Keys)
 					{
-						Dictionary<string, HeaderFooter> dictionary = c_KLY[current2];
+						Dictionary<string, HeaderFooter> dictionary = _headerFooterParts[current2];
 						foreach (string current3 in dictionary.Keys)
 						{
 							if (dictionary[current3] == headerFooter)

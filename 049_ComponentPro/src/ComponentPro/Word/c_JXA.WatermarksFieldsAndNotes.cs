@@ -380,9 +380,9 @@ namespace ComponentPro.Word
                
                 string key = string.Empty;
 
-                foreach (HeaderFooterType headerFooterType in c_KLY.Keys)
+                foreach (HeaderFooterType headerFooterType in _headerFooterParts.Keys)
                 {
-                    Dictionary<string, HeaderFooter> headerFooters = c_KLY[headerFooterType];
+                    Dictionary<string, HeaderFooter> headerFooters = _headerFooterParts[headerFooterType];
 
                     foreach (string headerFooterKey in headerFooters.Keys)
                     {
@@ -618,9 +618,9 @@ namespace ComponentPro.Word
             {
                 string key = string.Empty;
 
-                foreach (HeaderFooterType headerFooterType in c_KLY.Keys)
+                foreach (HeaderFooterType headerFooterType in _headerFooterParts.Keys)
                 {
-                    Dictionary<string, HeaderFooter> headerFooters = c_KLY[headerFooterType];
+                    Dictionary<string, HeaderFooter> headerFooters = _headerFooterParts[headerFooterType];
 
                     foreach (string headerFooterKey in headerFooters.Keys)
                     {
@@ -720,7 +720,7 @@ namespace ComponentPro.Word
             bool isEndnote = footnote.FootnoteType == FootnoteType.Endnote;
             if (isEndnote)
             {
-                c_UOY = true; c_WLY = true;
+                HasEndnotes = true; c_WLY = true;
                 // The reference id is the note's key in the map later used to write the note part.
                 // Reference and note must share one c_ZLY value, so c_ZLY is only incremented
                 // after the id attribute is written.
@@ -728,7 +728,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                c_TOY = true; c_XLY = true;
+                HasFootnotes = true; c_XLY = true;
                 c_BTW.Add(c_ZLY, footnote);
             }
 

@@ -159,10 +159,10 @@ namespace ComponentPro.Word
 
             foreach (c_VYA subFolder in folder.c_BSY.Values)
             {
-                // Subfolders are visited only while c_AOY has entries, and then only the word,
+                // Subfolders are visited only while ChartParts has entries, and then only the word,
                 // charts and embeddings folders. The path accumulates, so a chart inside word is
                 // written as word/charts/... relative to the starting prefix.
-                if (c_AOY.Count > 0)
+                if (ChartParts.Count > 0)
                 {
                     if (subFolder.c_OZ == "word/" || subFolder.c_OZ == "charts/" || subFolder.c_OZ == "embeddings/")
                     {
@@ -254,7 +254,7 @@ namespace ComponentPro.Word
                     "http://schemas.openxmlformats.org/officeDocument/2006/relationships/numbering", "numbering.xml");
             }
 
-            if (c_ALY)
+            if (_hasComments)
             {
                 rel = getNextRelationshipId();
 
@@ -262,14 +262,14 @@ namespace ComponentPro.Word
                     "http://schemas.openxmlformats.org/officeDocument/2006/relationships/comments", "comments.xml");
             }
 
-            if (c_UOY)
+            if (HasEndnotes)
             {
                 rel = getNextRelationshipId();
 
                 saveRelationship(ms, rel,
                     "http://schemas.openxmlformats.org/officeDocument/2006/relationships/endnotes", "endnotes.xml");
             }
-            if (c_TOY)
+            if (HasFootnotes)
             {
                 rel = getNextRelationshipId();
 
@@ -277,7 +277,7 @@ namespace ComponentPro.Word
                     "http://schemas.openxmlformats.org/officeDocument/2006/relationships/footnotes", "footnotes.xml");
             }
 
-            // Header and footer relationships use the ids already stored as keys of c_YNY. They do
+            // Header and footer relationships use the ids already stored as keys of HeaderFooterParts. They do
             // not use ids from getNextRelationshipId, so the two sources must not collide.
             saveXmlHeaders(ms);
 
@@ -317,7 +317,7 @@ namespace ComponentPro.Word
             _writer = c_CMY(ms);
             _writer.WriteStartElement("Relationships", "http://schemas.openxmlformats.org/package/2006/relationships");
 
-            saveImageRelations(ms, c_ROY);
+            saveImageRelations(ms, BulletPictures);
 
             _writer.WriteEndElement();
             _writer.Flush();
@@ -383,7 +383,7 @@ namespace ComponentPro.Word
 
         void saveXmlHeaders(MemoryStream ms)
         {
-            // Each header and footer type appears only if c_YNY has an entry for it. The call
+            // Each header and footer type appears only if HeaderFooterParts has an entry for it. The call
             // order only sets the order of the relationships within the file.
             saveHXmlHeadersByType(HeaderFooterType.EvenFooter, ms);
             saveHXmlHeadersByType(HeaderFooterType.EvenHeader, ms);
@@ -398,12 +398,12 @@ namespace ComponentPro.Word
         void saveHXmlHeadersByType(HeaderFooterType type, MemoryStream ms)
         {
             string name = string.Empty;
-            if (!c_YNY.ContainsKey(type))
+            if (!HeaderFooterParts.ContainsKey(type))
                 return;
 
             string rel;
 
-            Dictionary<string, HeaderFooter> dic = c_YNY[type];
+            Dictionary<string, HeaderFooter> dic = HeaderFooterParts[type];
             foreach (string rId in dic.Keys)
             {
                 switch (type)
