@@ -741,7 +741,7 @@ internal partial class c_JXA
             this._writer.WriteStartElement("shape", "urn:schemas-microsoft-com:vml");
             // The shape id is reused as ShapeID on the OLEObject element, so both must get the
             // same string.
-            string text = "_x0000_i" + this.c_Z3Y().ToString();
+            string text = "_x0000_i" + this.NextShapeId().ToString();
             this._writer.WriteAttributeString("id", text);
             this._writer.WriteAttributeString("type", "#_x0000_t75");
             string text2 = this.c_A4Y(oleObject.OlePicture);
@@ -923,7 +923,7 @@ internal partial class c_JXA
         this._writer.WriteEndElement();
     }
     /// <summary>
-    /// The file name has a counter from c_T4Y before the extension. For example, a counter of 3
+    /// The file name has a counter from NextPartNumber before the extension. For example, a counter of 3
     /// with an unknown ProgID gives "oleObject3.bin".
     /// </summary>
     private string c_F4Y(OleObjectType objectType)
@@ -937,45 +937,45 @@ internal partial class c_JXA
             case "Excel.Chart.8":
             case "Excel.Sheet.8":
 
-                text = "Microsoft_Office_Excel_97-2003_Worksheet" + this.c_T4Y().ToString() + ".xls";
+                text = "Microsoft_Office_Excel_97-2003_Worksheet" + this.NextPartNumber().ToString() + ".xls";
                 break;
             case "Excel.Sheet.12":
-                text = "Microsoft_Office_Excel_Worksheet" + this.c_T4Y().ToString() + ".xlsx";
+                text = "Microsoft_Office_Excel_Worksheet" + this.NextPartNumber().ToString() + ".xlsx";
                 break;
             case "Excel.SheetMacroEnabled.12":
-                text = "Microsoft_Office_Excel_Macro-Enabled_Worksheet" + this.c_T4Y().ToString() + ".xlsm";
+                text = "Microsoft_Office_Excel_Macro-Enabled_Worksheet" + this.NextPartNumber().ToString() + ".xlsm";
                 break;
             case "Excel.SheetBinaryMacroEnabled.12":
-                text = "Microsoft_Office_Excel_Binary_Worksheet" + this.c_T4Y().ToString() + ".xlsb";
+                text = "Microsoft_Office_Excel_Binary_Worksheet" + this.NextPartNumber().ToString() + ".xlsb";
                 break;
 
             case "PowerPoint.Show.8":
 
-                text = "Microsoft_Office_PowerPoint_97-2003_Presentation" + this.c_T4Y().ToString() + ".ppt";
+                text = "Microsoft_Office_PowerPoint_97-2003_Presentation" + this.NextPartNumber().ToString() + ".ppt";
                 break;
             case "PowerPoint.Show.12":
-                text = "Microsoft_Office_PowerPoint_Presentation" + this.c_T4Y().ToString() + ".pptx";
+                text = "Microsoft_Office_PowerPoint_Presentation" + this.NextPartNumber().ToString() + ".pptx";
                 break;
             case "Word.Document.8":
-                text = "Microsoft_Office_Word_97-2003_Document" + this.c_T4Y().ToString() + ".doc";
+                text = "Microsoft_Office_Word_97-2003_Document" + this.NextPartNumber().ToString() + ".doc";
                 break;
             case "Word.Document.12":
-                text = "Microsoft_Office_Word_Document" + this.c_T4Y().ToString() + ".docx";
+                text = "Microsoft_Office_Word_Document" + this.NextPartNumber().ToString() + ".docx";
                 break;
             case "Word.DocumentMacroEnabled.12":
-                text = "Microsoft_Office_Word_Macro-Enabled_Document" + this.c_T4Y().ToString() + ".docm";
+                text = "Microsoft_Office_Word_Macro-Enabled_Document" + this.NextPartNumber().ToString() + ".docm";
                 break;
             case "PowerPoint.ShowMacroEnabled.12":
-                text = "Microsoft_Office_PowerPoint_Macro-Enabled_Presentation" + this.c_T4Y().ToString() + ".pptm";
+                text = "Microsoft_Office_PowerPoint_Macro-Enabled_Presentation" + this.NextPartNumber().ToString() + ".pptm";
                 break;
             case "PowerPoint.SlideMacroEnabled.12":
-                text = "Microsoft_Office_PowerPoint_Macro-Enabled_Slide" + this.c_T4Y().ToString() + ".sldm";
+                text = "Microsoft_Office_PowerPoint_Macro-Enabled_Slide" + this.NextPartNumber().ToString() + ".sldm";
                 break;
             case "PowerPoint.Slide.12":
-                text = "Microsoft_Office_PowerPoint_Slide" + this.c_T4Y().ToString() + ".sldx";
+                text = "Microsoft_Office_PowerPoint_Slide" + this.NextPartNumber().ToString() + ".sldx";
                 break;
             default:
-                text = "oleObject" + this.c_T4Y().ToString() + ".bin";
+                text = "oleObject" + this.NextPartNumber().ToString() + ".bin";
                 break;
         }
         return text;

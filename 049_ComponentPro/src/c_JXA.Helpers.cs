@@ -54,7 +54,7 @@ internal partial class c_JXA
     private int c_T3Y()
         => c_OMY = c_OMY + 1;
 
-    private int c_Z3Y()
+    private int NextShapeId()
         => c_PMY = c_PMY + 1;
 
     /// <summary>

@@ -500,7 +500,7 @@ internal partial class c_JXA
 	/// Returns the next value of a counter that only increases. The first call returns the stored
 	/// value plus one.
 	/// </summary>
-	private int c_T4Y()
+	private int NextPartNumber()
 	{
 		++c_SAR;
 		return c_SAR;

@@ -202,7 +202,7 @@ namespace ComponentPro.Word
             c_PTY(textBox.c_FLW);
             _writer.WriteStartElement("pict", WordprocessingNamespace);
             _writer.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
-            _writer.WriteAttributeString("id", "_x0000_s" + c_Z3Y().ToString(CultureInfo.InvariantCulture));
+            _writer.WriteAttributeString("id", "_x0000_s" + NextShapeId().ToString(CultureInfo.InvariantCulture));
             _writer.WriteAttributeString("type", "#_x0000_t202");
             string style = "margin-left:" + format.HorizontalPosition.ToString(CultureInfo.InvariantCulture)
                 + "pt;margin-top:" + format.VerticalPosition.ToString(CultureInfo.InvariantCulture)

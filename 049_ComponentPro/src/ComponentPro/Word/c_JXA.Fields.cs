@@ -71,7 +71,7 @@ namespace ComponentPro.Word
             }
             _writer.WriteStartElement("pict", WordprocessingNamespace);
             _writer.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
-            _writer.WriteAttributeString("id", "_x0000_i" + c_Z3Y().ToString(CultureInfo.InvariantCulture));
+            _writer.WriteAttributeString("id", "_x0000_i" + NextShapeId().ToString(CultureInfo.InvariantCulture));
             _writer.WriteAttributeString("type", "#_x0000_t75");
             _writer.WriteAttributeString("style", style);
             _writer.WriteStartElement("v", "imagedata", "urn:schemas-microsoft-com:vml");

@@ -162,7 +162,7 @@ namespace ComponentPro.Word
 			string text = NextRelationshipId();
 			this.BulletPictures.Add(text, picture);
 			this.c_RMY = true;
-			int num = c_T4Y();
+			int num = NextPartNumber();
 			// The id is stored as a short on the level. Ids above 32767 would overflow in the
 			// cast.
 			level.c_JAZ = (short)num;
