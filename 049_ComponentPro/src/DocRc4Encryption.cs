@@ -1,5 +1,5 @@
 // Written from its callers (the .doc reader c_GCB, which opens an encrypted document with its password, and the .doc
-// writer c_BDB, which encrypts the document it wrote): the RC4 encryption of the .doc binary format.
+// writer DocFileWriter, which encrypts the document it wrote): the RC4 encryption of the .doc binary format.
 using System;
 using System.IO;
 using System.Security.Cryptography;

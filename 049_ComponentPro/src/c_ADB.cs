@@ -8,7 +8,7 @@ using ComponentPro.IO.Word;
 [System.CLSCompliant(false)]
 internal class c_ADB : c_ZCB
 {
-    internal c_ADB(c_BDB writer)
+    internal c_ADB(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.G;

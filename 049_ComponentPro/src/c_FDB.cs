@@ -1,4 +1,4 @@
-// Written from its callers (TableLoadData, c_HCB, c_GCB, c_BDB, c_CDB, the story readers, RtfDocumentReader): the .doc table stream, the readable TableStream under the names the obfuscated callers use.
+// Written from its callers (TableLoadData, c_HCB, c_GCB, DocFileWriter, c_CDB, the story readers, RtfDocumentReader): the .doc table stream, the readable TableStream under the names the obfuscated callers use.
 using System.IO;
 using ComponentPro.Word;
 using System.Text;
@@ -82,7 +82,7 @@ internal class c_FDB : TableStream
     internal void c_BE8(uint position, int page) { AddCharacterBin(position, page); }
     internal void c_EE8(int position, int page) { AddSection(position, page); }
 
-    /// <summary>The comments' tables under the names the comment story's reader (c_QCB), writer (c_XCB, c_BDB)
+    /// <summary>The comments' tables under the names the comment story's reader (c_QCB), writer (c_XCB, DocFileWriter)
     /// and iterator (CommentIterator) use.</summary>
     [System.CLSCompliant(false)]
     internal class Annotations : NamedPositionTable

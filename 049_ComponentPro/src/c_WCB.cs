@@ -12,7 +12,7 @@ internal class c_WCB : c_UCB
     private int columnIndex = 0;
     //当前处理的表格行索引
     private int rowIndex = 0;
-    internal c_WCB(c_BDB writer)
+    internal c_WCB(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.C;

@@ -6,7 +6,7 @@ using ComponentPro.Word;
 [System.CLSCompliant(false)]
 internal class c_XCB : c_UCB
 {
-    internal c_XCB(c_BDB writer)
+    internal c_XCB(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.E;

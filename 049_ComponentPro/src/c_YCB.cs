@@ -6,7 +6,7 @@ using ComponentPro.Word;
 [System.CLSCompliant(false)]
 internal class c_YCB : c_UCB
 {
-    internal c_YCB(c_BDB writer)
+    internal c_YCB(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.D;

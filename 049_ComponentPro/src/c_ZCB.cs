@@ -15,7 +15,7 @@ internal class c_ZCB : c_UCB
     protected int c_KO8; //当前TBF结构数
     protected long c_MO8; //上一个CP记录的起始偏移量
 
-    internal c_ZCB(c_BDB writer)
+    internal c_ZCB(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.F;

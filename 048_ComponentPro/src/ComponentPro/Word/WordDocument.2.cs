@@ -1160,10 +1160,10 @@ namespace ComponentPro.Word
         /// </summary>
         public void Save(string fileName)
         {
-            c_PWA writer = new c_PWA();
+            DocWriter writer = new DocWriter();
             using (FileStream file = new System.IO.FileStream(fileName, FileMode.Create))
             {
-                using (c_BDB stream = new c_BDB(file))
+                using (DocFileWriter stream = new DocFileWriter(file))
                 {
                     writer.c_FOB(stream, this);
                     stream.c_ZNB();
@@ -1237,12 +1237,12 @@ namespace ComponentPro.Word
         public void Save(Stream stream, WordDocumentFormat formatType)
         {
             formatType &= (WordDocumentFormat)0xFF;
-            c_PWA writer = new c_PWA();
+            DocWriter writer = new DocWriter();
             switch (formatType)
             {
                 case WordDocumentFormat.Doc:
                 case WordDocumentFormat.Dot:
-                    using (c_BDB strm = new c_BDB(stream))
+                    using (DocFileWriter strm = new DocFileWriter(stream))
                     {
                         if (formatType == WordDocumentFormat.Dot)
                             strm.c_U91 = true;
@@ -1285,10 +1285,10 @@ namespace ComponentPro.Word
         /// </summary>
         void SaveDot(string fileName)
         {
-            c_PWA writer = new c_PWA();
+            DocWriter writer = new DocWriter();
             using (FileStream file = new System.IO.FileStream(fileName, FileMode.Create))
             {
-                using (c_BDB stream = new c_BDB(file))
+                using (DocFileWriter stream = new DocFileWriter(file))
                 {
 
                     stream.c_U91 = true;

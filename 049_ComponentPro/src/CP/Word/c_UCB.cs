@@ -10,7 +10,7 @@ namespace CP.Word
     [global::System.CLSCompliantAttribute(false)]
     internal abstract class c_UCB : c_CDB, c_RBB, c_PBB
     {
-        internal c_UCB(c_BDB parent)
+        internal c_UCB(DocFileWriter parent)
             : base(parent.c_LE8)
         {
             this.c_PE8 = parent.c_PE8;

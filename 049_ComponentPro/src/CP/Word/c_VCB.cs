@@ -9,7 +9,7 @@ namespace CP.Word
     [global::System.CLSCompliantAttribute(false)]
     internal class c_VCB : c_UCB
     {
-        internal c_VCB(c_BDB parent)
+        internal c_VCB(DocFileWriter parent)
             : base(parent)
         {
             this.c_Z1M = StoryType.B;

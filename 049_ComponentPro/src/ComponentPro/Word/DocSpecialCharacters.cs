@@ -1,4 +1,4 @@
-// Written from its callers (c_HCB, c_PWA, c_BDB): the .doc text's special characters as the reader and writer use
+// Written from its callers (c_HCB, DocWriter, DocFileWriter): the .doc text's special characters as the reader and writer use
 // them.
 namespace ComponentPro.Word
 {

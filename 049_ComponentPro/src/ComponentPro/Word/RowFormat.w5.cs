@@ -1,4 +1,4 @@
-// Written from its caller (the .doc writer c_PWA): the table grid from the row's cell widths.
+// Written from its caller (the .doc writer DocWriter): the table grid from the row's cell widths.
 namespace ComponentPro.Word
 {
     public partial class RowFormat

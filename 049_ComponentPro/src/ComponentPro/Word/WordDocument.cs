@@ -1587,7 +1587,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Save(Stream stream, WordDocumentFormat formatType)
         {
-            c_PWA documentWriter = new c_PWA();
+            DocWriter documentWriter = new DocWriter();
 
             WordDocumentFormat doctype = formatType;
             // Any format outside these cases makes Save return without writing anything and
@@ -1596,7 +1596,7 @@ namespace ComponentPro.Word
             {
                 case WordDocumentFormat.Doc:
                 case WordDocumentFormat.Dot:
-                    using (c_BDB writer = new c_BDB(stream))
+                    using (DocFileWriter writer = new DocFileWriter(stream))
                     {
                         // Dot and Doc share the binary writer. The only difference is the flag set
                         // on the writer for templates.

@@ -9,7 +9,7 @@ using System.Collections;
 /// 负责将Word文档转换为Word格式，必须小心使用，因为印象FIB的偏移量，此类写入操作可能会破坏文档结构
 /// </summary>
 [System.CLSCompliant(false)]
-internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
+internal class DocFileWriter : c_CDB, c_QBB, c_PBB, IDisposable
 {
     private bool headerWritten;
     private ComponentPro.Word.BuiltinDocumentProperties builtinProperties = new ComponentPro.Word.BuiltinDocumentProperties();
@@ -44,12 +44,12 @@ internal class c_BDB : c_CDB, c_QBB, c_PBB, IDisposable
     internal bool c_H5W { get { return hasHeadersFooters; } set { hasHeadersFooters = value; } }
     internal bool c_J5W { get { return hasFootnotes; } set { hasFootnotes = value; } }
 
-    public c_BDB(Stream stream)
+    public DocFileWriter(Stream stream)
     {
         c_LE8 = new WordBinaryFile(stream, true);
         c_NE8();
     }
-    public c_BDB(string fileName)
+    public DocFileWriter(string fileName)
     {
         c_LE8 = new WordBinaryFile(fileName, true);
         c_NE8();

@@ -10,12 +10,12 @@ namespace ComponentPro.Word
     /// <summary>
     /// 
     /// </summary>
-    internal sealed class c_PWA
+    internal sealed class DocWriter
     {
         /// <summary>
         /// 
         /// </summary>
-        internal c_PWA()
+        internal DocWriter()
         {
             // The static list registry is cleared per instance, so list ids from an earlier save
             // are not reused.
@@ -28,7 +28,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="writer"></param>
         /// <param name="wordDocument"></param>
-        public void c_FOB(c_BDB writer, WordDocument wordDocument)
+        public void c_FOB(DocFileWriter writer, WordDocument wordDocument)
         {
             document = wordDocument;
             
@@ -47,7 +47,7 @@ namespace ComponentPro.Word
         private int sectionIndex;
         private int tableNestingLevel;
         private Paragraph lastParagraph;
-        private c_BDB documentWriter;
+        private DocFileWriter documentWriter;
         private c_PBB currentWriter;
         private WordDocument document;
         private Section currentSection;
@@ -165,7 +165,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void Initialize(c_BDB writer)
+        private void Initialize(DocFileWriter writer)
         {
             ResetLists();
             sectionIndex = 0;
@@ -1112,7 +1112,7 @@ namespace ComponentPro.Word
         {
             // Only the main document writer starts sections. Every section after the first writes
             // a section mark.
-            if (Writer is c_BDB)
+            if (Writer is DocFileWriter)
             {
                 if (sectionIndex != 0)
                 {
@@ -1152,10 +1152,10 @@ namespace ComponentPro.Word
             }
             else if (breakItem.BreakType == BreakType.PageBreak)
             {
-                if (Writer is c_BDB)
+                if (Writer is DocFileWriter)
                 {
                     c_ZZA.c_QTW(Writer.c_H5A, paragraph.ParagraphFormat, paragraph);
-                    (Writer as c_BDB).c_D1W();
+                    (Writer as DocFileWriter).c_D1W();
                 }
             }
             else
@@ -1273,7 +1273,7 @@ namespace ComponentPro.Word
             // sub-document, in the same order as the references.
             Comments.Add(comment);
             Word.CommentFormat format = comment.Format;
-            (Writer as c_BDB).c_C2W(format);
+            (Writer as DocFileWriter).c_C2W(format);
         }
         private void ProcessFootnote(Word.Footnote footnote)
         {
@@ -1291,7 +1291,7 @@ namespace ComponentPro.Word
             }
             ApplyCharacterStyle(footnote.MarkerCharacterFormat.CharStyleName, false);
             c_YZA.c_TWW(footnote.MarkerCharacterFormat, Writer.c_G4A);
-            (Writer as c_BDB).c_E2W(footnote);
+            (Writer as DocFileWriter).c_E2W(footnote);
         }
         private void ProcessWatermark(Word.Watermark watermark)
         {
@@ -1321,7 +1321,7 @@ namespace ComponentPro.Word
             {
                 // A comment's start position is recorded as the key, with 0 as a placeholder end.
                 // Only the first start for an id is kept.
-                System.Collections.DictionaryEntry range = new System.Collections.DictionaryEntry((Writer as c_BDB).c_L2W(), 0);
+                System.Collections.DictionaryEntry range = new System.Collections.DictionaryEntry((Writer as DocFileWriter).c_L2W(), 0);
                 if (!CommentRanges.ContainsKey(commentMark.c_N2W))
                     CommentRanges.Add(commentMark.c_N2W, range);
             }
@@ -1330,7 +1330,7 @@ namespace ComponentPro.Word
                 if (CommentRanges.ContainsKey(commentMark.c_N2W))
                 {
                     System.Collections.DictionaryEntry range = CommentRanges[commentMark.c_N2W];
-                    range.Value = (Writer as c_BDB).c_L2W();
+                    range.Value = (Writer as DocFileWriter).c_L2W();
                     CommentRanges[commentMark.c_N2W] = range;
                 }
             }
@@ -1863,12 +1863,12 @@ namespace ComponentPro.Word
                 //Format paragraph
                 ApplyParagraphFormat(comment.OwnerParagraph);
                 Writer.c_EVW(ReaderElementType.B);
-                start = (Writer as c_BDB).c_L2W();
+                start = (Writer as DocFileWriter).c_L2W();
                 ProcessBodyItems(comment.c_F7W.BodyItems, false);
             }
             else if (comment.CommentedItems.Count > 0)
             {
-                start = (Writer as c_BDB).c_L2W();
+                start = (Writer as DocFileWriter).c_L2W();
                 foreach (Word.ParagraphItem item in comment.CommentedItems)
                 {
                     ProcessParagraphItem(item, comment.OwnerParagraph);
@@ -1876,7 +1876,7 @@ namespace ComponentPro.Word
             }
             // Length is the writer position after the commented content minus the position before
             // it. For example, starting at 120 and ending at 135 gives 15.
-            int end = (Writer as c_BDB).c_L2W();
+            int end = (Writer as DocFileWriter).c_L2W();
             comment.Format.c_H7W = end - start;
             comment.Format.c_J7W = 0;
         }
