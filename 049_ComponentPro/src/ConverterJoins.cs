@@ -1,4 +1,4 @@
-// Written from its callers (DocWriter, c_CDB, RtfDocumentReader, RowFormat, TableRow, CompositeNode, TablePositioning,
+// Written from its callers (DocWriter, DocContentWriter, RtfDocumentReader, RowFormat, TableRow, CompositeNode, TablePositioning,
 // WordChunkWriter): the .doc converters of sections, table rows and text boxes under the names the .doc reader and
 // writer call, joined with 049's readable SectionPropertyConverter, DocTableRowConverter and TextBoxFormatConverter,
 // which do the work (as c_ZZA joins ParagraphFormatMapper).

@@ -9,7 +9,7 @@ using System.Collections;
 /// 负责将Word文档转换为Word格式，必须小心使用，因为印象FIB的偏移量，此类写入操作可能会破坏文档结构
 /// </summary>
 [System.CLSCompliant(false)]
-internal class DocFileWriter : c_CDB, c_QBB, c_PBB, IDisposable
+internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
 {
     private bool headerWritten;
     private ComponentPro.Word.BuiltinDocumentProperties builtinProperties = new ComponentPro.Word.BuiltinDocumentProperties();

@@ -1,4 +1,4 @@
-// Written from their callers (the .doc writers c_CDB/DocWriter, WordDocument, the DOCX readers and writers, c_M6A): the lists a .doc writer adds as paragraphs ask for them, the list overrides of a document, and a paragraph's height record in a formatted disk page.
+// Written from their callers (the .doc writers DocContentWriter/DocWriter, WordDocument, the DOCX readers and writers, c_M6A): the lists a .doc writer adds as paragraphs ask for them, the list overrides of a document, and a paragraph's height record in a formatted disk page.
 using System;
 using System.Collections.Generic;
 using ComponentPro.DF.DocumentModel.Word.Main;

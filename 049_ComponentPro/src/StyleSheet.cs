@@ -1,4 +1,4 @@
-// Written from their callers (c_HCB, c_GCB, c_CDB, DocWriter, TableStream, ListTable, ListFormatConverter, CharacterFormatMapper, RtfDocumentReader): the style sheet and font list a .doc reader or writer keeps, its styles, and the character properties of a run.
+// Written from their callers (c_HCB, c_GCB, DocContentWriter, DocWriter, TableStream, ListTable, ListFormatConverter, CharacterFormatMapper, RtfDocumentReader): the style sheet and font list a .doc reader or writer keeps, its styles, and the character properties of a run.
 using System;
 using System.Collections.Generic;
 using ComponentPro.DF.DocumentModel.Word.Main;

@@ -1,4 +1,4 @@
-// Written from their callers (RowFormat, DocTableRowConverter, TableRowInfo, c_CDB): the .doc table row properties (TAP), cell descriptors (TC) and cell paddings.
+// Written from their callers (RowFormat, DocTableRowConverter, TableRowInfo, DocContentWriter): the .doc table row properties (TAP), cell descriptors (TC) and cell paddings.
 using System;
 using System.Collections.Generic;
 using ComponentPro.Word;
@@ -36,7 +36,7 @@ internal class TableRowProperties
     {
     }
 
-    /// <summary>A new row of the given count of cells (c_CDB's callers pass the row's cell count), with its row
+    /// <summary>A new row of the given count of cells (DocContentWriter's callers pass the row's cell count), with its row
     /// shading (DocTableRowConverter.Import fills it).</summary>
     internal TableRowProperties(int cellCount)
     {

@@ -1,4 +1,4 @@
-// Written from their callers (c_GCB reading, DocFileWriter and c_CDB writing, c_HCB, TableLoadData, OleObject, WordDocument): the .doc file as a compound file with its streams, and the property set streams it holds.
+// Written from their callers (c_GCB reading, DocFileWriter and DocContentWriter writing, c_HCB, TableLoadData, OleObject, WordDocument): the .doc file as a compound file with its streams, and the property set streams it holds.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Written from its callers (Background, MailMerge, c_V9A, c_CDB): an image as the model keeps it, its bytes, kind and size.
+// Written from its callers (Background, MailMerge, c_V9A, DocContentWriter): an image as the model keeps it, its bytes, kind and size.
 using System;
 using System.Drawing;
 using System.IO;

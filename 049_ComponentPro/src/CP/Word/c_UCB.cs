@@ -8,7 +8,7 @@ namespace CP.Word
     /// used in the Word document.
     /// </summary>
     [global::System.CLSCompliantAttribute(false)]
-    internal abstract class c_UCB : c_CDB, c_RBB, c_PBB
+    internal abstract class c_UCB : DocContentWriter, c_RBB, c_PBB
     {
         internal c_UCB(DocFileWriter parent)
             : base(parent.c_LE8)

@@ -619,7 +619,7 @@ namespace ComponentPro.Word
             c_D8A drawingGroup = document.c_QWW;
             if (drawingGroup != null)
             {
-                (currentWriter as c_CDB).c_QWW = drawingGroup;
+                (currentWriter as DocContentWriter).c_QWW = drawingGroup;
             }
         }
         private void EnsureHeaderFooterParagraphs()
@@ -1039,7 +1039,7 @@ namespace ComponentPro.Word
                 }
             }
             textBox.c_YUW = shapeId;
-            textBox.TextBoxFormat.c_C0W = (currentWriter as c_CDB).c_D0W;
+            textBox.TextBoxFormat.c_C0W = (currentWriter as DocContentWriter).c_D0W;
 
             AddTextBox(textBox);
             //计算SHAPE ZORDER
@@ -1074,7 +1074,7 @@ namespace ComponentPro.Word
                 picture.c_V9A.c_J0W.c_Q0W(layout);
                 picture.c_V9A.c_R0W.c_S0W(height, width, picture.HeightScale, picture.WidthScale);
                 picture.c_V9A.c_J0W.c_M0W.c_W7A.c_T0W = picture.c_U0W;
-                (currentWriter as c_CDB).c_V0W(picture.c_V9A);
+                (currentWriter as DocContentWriter).c_V0W(picture.c_V9A);
             }
         }
         private void ProcessShape(Word.ShapeObject shape)
@@ -1082,10 +1082,10 @@ namespace ComponentPro.Word
             PrepareItem(shape);
             c_YZA.c_TWW(shape.c_FLW, Writer.c_G4A);
             if (shape is InlineShapeObject)
-                (currentWriter as c_CDB).c_V0W(shape as InlineShapeObject);
+                (currentWriter as DocContentWriter).c_V0W(shape as InlineShapeObject);
             else
             {
-                (currentWriter as c_CDB).c_X0W(shape);
+                (currentWriter as DocContentWriter).c_X0W(shape);
                 CollectShapeTextBoxes(shape);
             }
         }
@@ -1366,7 +1366,7 @@ namespace ComponentPro.Word
         //Set paragraph attribute.
         private void ApplyParagraphFormat(Word.Paragraph paragraph)
         {
-            ApplyListFormat(paragraph.ListFormat, Writer as c_CDB);
+            ApplyListFormat(paragraph.ListFormat, Writer as DocContentWriter);
             c_ZZA.c_QTW(Writer.c_H5A, paragraph.ParagraphFormat, paragraph);
             Writer.c_Y2W.c_CUW.c_KXB();
             ApplyCharacterStyle(paragraph.ParagraphBreakFormat.CharStyleName, true);
@@ -1406,11 +1406,11 @@ namespace ComponentPro.Word
                 row.RowFormat.FillGridFromCellWidths();
                 // With no table properties, a new set is built for the row's cell count and filled
                 // from the row and the current section.
-                tableProperties = (writer as c_CDB).CreateTableRowProperties(row.Cells.Count);
+                tableProperties = (writer as DocContentWriter).CreateTableRowProperties(row.Cells.Count);
                 c_B0A.c_QTW(tableProperties, row);
                 c_B0A.c_H3W(tableProperties, row, currentSection);
             }
-            BorderSet rowProperties = (writer as c_CDB).c_K3W();
+            BorderSet rowProperties = (writer as DocContentWriter).c_K3W();
             CopyRowProperty(writer.c_H5A, row.RowFormat);
             c_B0A.c_QTW(rowProperties, row.RowFormat);
             writer.c_H5A.BorderSet = rowProperties;

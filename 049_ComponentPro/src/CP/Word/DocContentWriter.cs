@@ -12,7 +12,7 @@ namespace CP.Word
     /// used in the Word document.
     /// </summary>
     [global::System.CLSCompliantAttribute(false)]
-    internal abstract class c_CDB : c_PBB
+    internal abstract class DocContentWriter : c_PBB
     {
         #region public variables...
         /// <summary>
@@ -917,13 +917,13 @@ namespace CP.Word
         private Stack<FieldCharacter> m_fieldStack = new Stack<FieldCharacter>();
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="c_CDB"/> class.
+        /// Initializes a new instance of the <see cref="DocContentWriter"/> class.
         /// </summary>
-        public c_CDB(WordBinaryFile stream)
+        public DocContentWriter(WordBinaryFile stream)
         {
             this.c_LE8 = stream;
         }
-        protected c_CDB()
+        protected DocContentWriter()
         {
         }
 
