@@ -1,4 +1,4 @@
-// Written from its callers (NamedPositionTable, PositionTableBase, DocFileWriter, c_QCB, RtfDocumentReader): a comment's
+// Written from its callers (NamedPositionTable, PositionTableBase, DocFileWriter, CommentStoryReader, RtfDocumentReader): a comment's
 // annotation record.
 using System;
 using System.IO;

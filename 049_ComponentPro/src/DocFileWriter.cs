@@ -101,13 +101,13 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
             case StoryType.B:
                 return currentSubDocument = new c_VCB(this);
             case StoryType.C:
-                return currentSubDocument = new c_WCB(this);
+                return currentSubDocument = new HeaderStoryWriter(this);
             case StoryType.E:
                 return currentSubDocument = new c_XCB(this);
             case StoryType.D:
                 return currentSubDocument = new c_YCB(this);
             case StoryType.F:
-                return currentSubDocument = new c_ZCB(this);
+                return currentSubDocument = new TextBoxStoryWriter(this);
             case StoryType.G:
                 return currentSubDocument = new c_ADB(this);
         }

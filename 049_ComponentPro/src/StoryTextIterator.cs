@@ -1,4 +1,4 @@
-// Written from their callers (the story readers c_HCB, c_GCB, c_NCB, c_OCB, c_PCB, c_QCB, c_RCB, c_SCB, c_TCB and 049's HeaderTextBoxStoryIterator): the iterators over a .doc story's text ranges, the readable TextRangeIterator and its subclasses under the names the obfuscated readers use.
+// Written from their callers (the story readers c_HCB, c_GCB, StoryReader, HeaderStoryReader, FootnoteStoryReader, CommentStoryReader, EndnoteStoryReader, TextBoxStoryReader, HeaderTextBoxStoryReader and 049's HeaderTextBoxStoryIterator): the iterators over a .doc story's text ranges, the readable TextRangeIterator and its subclasses under the names the obfuscated readers use.
 using System;
 using ComponentPro.DF.DocumentModel.Word.Main;
 using ComponentPro.Word;

@@ -231,7 +231,7 @@ internal class WordChunkWriter
                 }
             case ReaderElementType.L:
                 {
-                    if (reader is c_PCB || reader is c_RCB)
+                    if (reader is FootnoteStoryReader || reader is EndnoteStoryReader)
                     {
                         AppendPlainText(reader);
                     }
@@ -445,7 +445,7 @@ internal class WordChunkWriter
         int level = (bodyStack.Count == 0) ? 0 : (tableStack.Count + 1);
         TableLevelInfo levelInfo = new TableLevelInfo(reader, level);
         UpdateTableLevel(reader, ref levelInfo);
-        if ((reader is c_SCB) || (reader.c_EBX == ReaderElementType.C))
+        if ((reader is TextBoxStoryReader) || (reader.c_EBX == ReaderElementType.C))
         {
             reader.c_SBX();
 
@@ -481,7 +481,7 @@ internal class WordChunkWriter
                     ((reader.c_EBX == ReaderElementType.M) || (reader.c_EBX == ReaderElementType.K)))
             {
                 // This bookmark is not placed; the reader is told to do its own handling instead.
-                if (((reader is c_SCB) && reader.c_EBX == ReaderElementType.B) || (reader.c_UAX.c_UBX && !reader.c_WAX && (reader.c_UAX.c_UPW > reader.c_WBX)))
+                if (((reader is TextBoxStoryReader) && reader.c_EBX == ReaderElementType.B) || (reader.c_UAX.c_UBX && !reader.c_WAX && (reader.c_UAX.c_UPW > reader.c_WBX)))
                 {
 
                     reader.c_SBX();
@@ -763,7 +763,7 @@ internal class WordChunkWriter
         else
         {
             c_G8A shapeInfo = reader.c_ADX();
-            shapeInfo.c_BDX = reader is c_OCB;
+            shapeInfo.c_BDX = reader is HeaderStoryReader;
 
             c_S9A textBox = null;
             if (document.c_QWW.c_N6W.ContainsKey(shapeInfo.c_RZW))
@@ -867,7 +867,7 @@ internal class WordChunkWriter
         ComponentPro.Word.ShapeObject shapeObject = new ComponentPro.Word.ShapeObject(document);
         shapeObject.c_WDX = reader.c_ADX();
         ApplyCharacterFormat(reader, shapeObject.c_FLW);
-        if (reader is c_OCB)
+        if (reader is HeaderStoryReader)
         {
             shapeObject.c_XDX = true;
         }

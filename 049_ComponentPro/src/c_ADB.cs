@@ -6,7 +6,7 @@ using ComponentPro.IO.Word;
 /// 注释表(ATRDTBL)
 /// </summary>
 [System.CLSCompliant(false)]
-internal class c_ADB : c_ZCB
+internal class c_ADB : TextBoxStoryWriter
 {
     internal c_ADB(DocFileWriter writer)
         : base(writer)

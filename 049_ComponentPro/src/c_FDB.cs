@@ -53,7 +53,7 @@ internal class c_FDB : TableStream
             annotations.Write(stream, c_WGX);
     }
     internal void c_GP8(StyleSheet styles) { ApplyStyles(styles); }
-    // StoryType.E is the comment story and StoryType.D the endnotes' (as the story readers c_QCB and c_RCB set them);
+    // StoryType.E is the comment story and StoryType.D the endnotes' (as the story readers CommentStoryReader and EndnoteStoryReader set them);
     // TableStream.HasStory answers them from the tables at the matching FIB fields (see c_QMX).
     internal bool c_KJX(StoryType story)
     {
@@ -82,7 +82,7 @@ internal class c_FDB : TableStream
     internal void c_BE8(uint position, int page) { AddCharacterBin(position, page); }
     internal void c_EE8(int position, int page) { AddSection(position, page); }
 
-    /// <summary>The comments' tables under the names the comment story's reader (c_QCB), writer (c_XCB, DocFileWriter)
+    /// <summary>The comments' tables under the names the comment story's reader (CommentStoryReader), writer (c_XCB, DocFileWriter)
     /// and iterator (CommentIterator) use.</summary>
     [System.CLSCompliant(false)]
     internal class Annotations : NamedPositionTable

@@ -290,8 +290,8 @@ namespace ComponentPro.Word
         public bool c_YCX(WordDocument c_TDN)
         {
             bool blnSucessful = false;
-            // Only a c_OCB is checked for watermarks. Every other instance returns false.
-            if (this is c_OCB)
+            // Only a HeaderStoryReader is checked for watermarks. Every other instance returns false.
+            if (this is HeaderStoryReader)
             {
                 c_LKX();
                 c_G8A fspa = c_ADX();
@@ -671,7 +671,7 @@ namespace ComponentPro.Word
 			shape.c_NDX.c_ZK7 = fspa.c_ZK7 ;
 			shape.c_NDX.c_MZW = fspa.c_MZW ;
 			shape.c_NDX.c_RZW = fspa.c_RZW ;
-			shape.c_NDX.c_BDX = ( this is c_OCB ) ? true : false ;
+			shape.c_NDX.c_BDX = ( this is HeaderStoryReader ) ? true : false ;
 			if( sdp.c_RDX != null ) {
 				// Values other than 1 to 3 leave the alignment unchanged.
 				switch( sdp.c_RDX.c_A63 ) {
@@ -973,8 +973,8 @@ namespace ComponentPro.Word
                 return 0 ;
 			}
 
-            // A c_NCB with c_LK8 set returns zero length and plain type without reading.
-            if ((object)this is c_NCB && ((object)this as c_NCB).c_LK8)
+            // A StoryReader with c_LK8 set returns zero length and plain type without reading.
+            if ((object)this is StoryReader && ((object)this as StoryReader).c_LK8)
             {
                 // detect whether this pce is the TOC-field end.
                 c_DH8 = ReaderElementType.A;
@@ -992,8 +992,8 @@ namespace ComponentPro.Word
 		}
 
 		private bool IsMarked() {
-			if ( this is c_RCB ) return ( ( c_RCB )this ).c_OK8 ;
-			else return( this is c_PCB && ( ( c_PCB )this ).c_OK8 );
+			if ( this is EndnoteStoryReader ) return ( ( EndnoteStoryReader )this ).c_OK8 ;
+			else return( this is FootnoteStoryReader && ( ( FootnoteStoryReader )this ).c_OK8 );
 		}
 
 		//按钮 

@@ -166,17 +166,17 @@ namespace Word.Support {
             }
             switch (part) {
                 case StoryType.B:
-                    return currentPart = new c_PCB(this);
+                    return currentPart = new FootnoteStoryReader(this);
                 case StoryType.C:
-                    return currentPart = new c_OCB(this);
+                    return currentPart = new HeaderStoryReader(this);
                 case StoryType.E:
-                    return currentPart = new c_QCB(this);
+                    return currentPart = new CommentStoryReader(this);
                 case StoryType.D:
-                    return currentPart = new c_RCB(this);
+                    return currentPart = new EndnoteStoryReader(this);
                 case StoryType.F:
-                    return currentPart = new c_SCB(this);
+                    return currentPart = new TextBoxStoryReader(this);
                 case StoryType.G:
-                    return currentPart = new c_TCB(this);
+                    return currentPart = new HeaderTextBoxStoryReader(this);
                 default:
                     return null;
             }

@@ -1223,8 +1223,8 @@ namespace CP.Word
         {
             int kind = 0;
 
-            // Throws a NullReferenceException when this object is not a c_WCB.
-            c_PDB writerType = (this as c_WCB).c_PDB;
+            // Throws a NullReferenceException when this object is not a HeaderStoryWriter.
+            c_PDB writerType = (this as HeaderStoryWriter).c_PDB;
             switch (writerType)
             {
                 case c_PDB.C:

@@ -241,7 +241,7 @@ namespace ComponentPro.Word
             }
             if (!allEmpty)
             {
-                c_WCB headerWriter = documentWriter.c_JUW(StoryType.C) as c_WCB;
+                HeaderStoryWriter headerWriter = documentWriter.c_JUW(StoryType.C) as HeaderStoryWriter;
                 headerWriter.c_G4A.c_NTW = false;
 
                 Writer = headerWriter;
@@ -350,7 +350,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                (writer as c_ZCB).c_ZUW(textBox.c_YUW);
+                (writer as TextBoxStoryWriter).c_ZUW(textBox.c_YUW);
             }
         }
         private void ProcessFootnotes()
@@ -410,7 +410,7 @@ namespace ComponentPro.Word
             ProcessTextBoxes(headerTextBoxes, StoryType.G);
         }
 
-        private void ProcessHeaderFooter(c_WCB headerWriter, Word.BodyItemCollection items, c_PDB headerFooterType)
+        private void ProcessHeaderFooter(HeaderStoryWriter headerWriter, Word.BodyItemCollection items, c_PDB headerFooterType)
         {
             headerWriter.c_PDB = headerFooterType;
             ProcessBodyItems(items, false);
@@ -972,7 +972,7 @@ namespace ComponentPro.Word
                 scale = 15;
             else
                 scale = (currentPicture.c_YVM || currentPicture.c_XYW) && !currentPicture.c_YYW ? 20 : 15;
-            currentPicture.c_AZW = (Writer is c_WCB || Writer is c_ADB) ? true : false;
+            currentPicture.c_AZW = (Writer is HeaderStoryWriter || Writer is c_ADB) ? true : false;
             // Round to avoid 5.9999999 becoming 5 instead of 6
             int height = (int)Math.Round(c_VSW.ConvertToPixels(picture.Height, PrintUnits.Point) * scale);
             int width = (int)Math.Round(c_VSW.ConvertToPixels(picture.Width, PrintUnits.Point) * scale);
@@ -1093,7 +1093,7 @@ namespace ComponentPro.Word
         {
             // Text boxes found inside header or footer shapes are kept apart from main-text text
             // boxes, because the two go into different sub-documents.
-            if (currentWriter is c_WCB)
+            if (currentWriter is HeaderStoryWriter)
             {
                 for (int i = 0, loopTo = shape.c_Z0W.Count; i < loopTo; i++)
                 {
@@ -1177,7 +1177,7 @@ namespace ComponentPro.Word
         {
             // A text box is flagged as being in a header when the current writer is the header
             // writer.
-            textBox.TextBoxFormat.c_M1W = Writer is c_WCB ? true : false;
+            textBox.TextBoxFormat.c_M1W = Writer is HeaderStoryWriter ? true : false;
             PrepareItem(textBox);
             new c_BBB();
             textBox.c_YUW = Writer.c_N1W(textBox.TextBoxFormat);
@@ -1185,7 +1185,7 @@ namespace ComponentPro.Word
         }
         private void AddTextBox(Word.TextBox textBox)
         {
-            if (currentWriter is c_WCB)
+            if (currentWriter is HeaderStoryWriter)
             {
                 HeaderTextBoxes.c_JEC(textBox);
             }

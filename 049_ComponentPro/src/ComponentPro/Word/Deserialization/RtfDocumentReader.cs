@@ -798,7 +798,7 @@ namespace ComponentPro.Word.Deserialization
 
             internal override void ReadContent( c_GCB state )
             {
-                c_OCB headerFooterState = state.c_SKX( StoryType.C ) as c_OCB;
+                HeaderStoryReader headerFooterState = state.c_SKX( StoryType.C ) as HeaderStoryReader;
                 headerFooterState.c_TKX = state.c_TKX;
 
                 // Header/footer text boxes have to be registered before any header body refers to
@@ -965,7 +965,7 @@ namespace ComponentPro.Word.Deserialization
 			
 			internal override void ReadContent( c_GCB state)
 			{
-				c_QCB commentState = state.c_SKX(StoryType.E) as c_QCB;
+				CommentStoryReader commentState = state.c_SKX(StoryType.E) as CommentStoryReader;
 				commentState.c_TKX = state.c_TKX;
 
 				do
@@ -985,7 +985,7 @@ namespace ComponentPro.Word.Deserialization
 				return commentIndex < comments.Count ? comments[commentIndex++] : null;
 			}
 
-			private void AddComment(c_QCB state)
+			private void AddComment(CommentStoryReader state)
 			{
 				currentComment = new Comment(c_Q9W);
 		
@@ -1005,7 +1005,7 @@ namespace ComponentPro.Word.Deserialization
 			{
 				// A comment body ends when the state's c_FMX moves away from the current comment's
 				// index, that is, when the next comment begins, or at ReaderElementType.F.
-				return ( ( c_QCB ) ( state ) ).c_FMX != commentIndex
+				return ( ( CommentStoryReader ) ( state ) ).c_FMX != commentIndex
 					|| charType == ReaderElementType.F;
 			}
 
@@ -1014,7 +1014,7 @@ namespace ComponentPro.Word.Deserialization
 			/// </summary>
 			/// <param name="state">Rtf deserialization state.</param>
 			/// <param name="format">Comment info.</param>
-			private void ReadCommentFormat( c_QCB state, CommentFormat format )
+			private void ReadCommentFormat( CommentStoryReader state, CommentFormat format )
 			{
 				AnnotationRecord info = state.c_GMX;
 				if ( info != null )
@@ -1048,7 +1048,7 @@ namespace ComponentPro.Word.Deserialization
 
             internal override void ReadContent( c_GCB state )
             {
-                c_NCB noteState = GetState( state );
+                StoryReader noteState = GetState( state );
                 noteState.c_TKX = state.c_TKX;
 
                 for ( int i = 0; i < noteCount; i++ )
@@ -1068,12 +1068,12 @@ namespace ComponentPro.Word.Deserialization
                 return noteIndex < notes.Count ? notes[noteIndex++] : null;
             }
 
-            protected virtual c_NCB GetState( c_GCB state )
+            protected virtual StoryReader GetState( c_GCB state )
             {
                 // The note count is one less than c_WLC. The reader always reads exactly that many
                 // notes, each ended by an index change or ReaderElementType.F.
                 noteCount = state.c_VGX.c_OMX.c_WLC - 1;
-                return state.c_SKX(StoryType.B) as c_PCB;
+                return state.c_SKX(StoryType.B) as FootnoteStoryReader;
             }
 
             protected virtual void AddNote( c_NBB state )
@@ -1091,7 +1091,7 @@ namespace ComponentPro.Word.Deserialization
             /// <returns>Judge if end of this foot note.</returns>
             protected override bool c_V9W( c_HCB state, ReaderElementType charType )
             {
-                return ( ( c_PCB ) ( state ) ).c_FMX != noteIndex
+                return ( ( FootnoteStoryReader ) ( state ) ).c_FMX != noteIndex
                     || charType == ReaderElementType.F;
             }
 
@@ -1106,10 +1106,10 @@ namespace ComponentPro.Word.Deserialization
         {
             #region FootnoteReader implementation
 
-            protected override c_NCB GetState( c_GCB state )
+            protected override StoryReader GetState( c_GCB state )
             {
                 noteCount = state.c_VGX.c_QMX.c_WLC - 1;
-                return state.c_SKX(StoryType.D) as c_RCB;
+                return state.c_SKX(StoryType.D) as EndnoteStoryReader;
             }
 
             protected override void AddNote( c_NBB state )
@@ -1139,7 +1139,7 @@ namespace ComponentPro.Word.Deserialization
 
             internal override void ReadContent( c_GCB state )
             {
-                c_NCB textBoxState = GetState( state );
+                StoryReader textBoxState = GetState( state );
                 textBoxState.c_TKX = state.c_TKX;
 
                 // Runs textBoxCount - 1 times. textBoxCount stays 0 if the shape list is null, and
@@ -1167,17 +1167,17 @@ namespace ComponentPro.Word.Deserialization
                 // A text box body ends at ReaderElementType.F or when the state's c_FMX no longer matches the
                 // text box being read.
                 return charType == ReaderElementType.F ||
-                    ! ( textBoxIndex == ( ( c_SCB ) ( state ) ).c_FMX );
+                    ! ( textBoxIndex == ( ( TextBoxStoryReader ) ( state ) ).c_FMX );
             }
 
-            protected virtual c_NCB GetState( c_GCB state )
+            protected virtual StoryReader GetState( c_GCB state )
             {
                 if ( state.c_VGX.c_YMX.c_ZMX != null )
                     textBoxCount = state.c_VGX.c_YMX.c_ZMX.Count;
                 
                 subDocumentType = StoryType.F;
 
-                return state.c_SKX(StoryType.F) as c_SCB;
+                return state.c_SKX(StoryType.F) as TextBoxStoryReader;
             }
             
             private bool CreateTextBox( c_HCB state )
@@ -1239,19 +1239,19 @@ namespace ComponentPro.Word.Deserialization
         {
             #region TextBoxReader implementation
 
-            protected override c_NCB GetState( c_GCB state )
+            protected override StoryReader GetState( c_GCB state )
             {
                 if ( state.c_VGX.c_YMX.c_ELX != null )
                     textBoxCount = state.c_VGX.c_YMX.c_ELX.Count;
 
                 subDocumentType = StoryType.G;
-                return state.c_SKX(StoryType.G) as c_TCB;
+                return state.c_SKX(StoryType.G) as HeaderTextBoxStoryReader;
             }
 
             protected override bool c_V9W( c_HCB state, ReaderElementType charType )
             {
                 return charType == ReaderElementType.F ||
-                    ! ( textBoxIndex == ( ( c_TCB ) ( state ) ).c_FMX );
+                    ! ( textBoxIndex == ( ( HeaderTextBoxStoryReader ) ( state ) ).c_FMX );
             }
 
             #endregion

@@ -3,9 +3,9 @@ using ComponentPro.Word.Silverlight;
 using System;
 
 [System.CLSCompliantAttribute(false)]
-internal class c_TCB : c_NCB
+internal class HeaderTextBoxStoryReader : StoryReader
 {
-	public c_TCB(c_GCB context)
+	public HeaderTextBoxStoryReader(c_GCB context)
         : base(context)
     {
         c_Z1M = StoryType.G;

@@ -7,7 +7,7 @@ using ComponentPro.IO.Word;
 /// 文本框表(TBL)
 /// </summary>
 [System.CLSCompliant(false)]
-internal class c_ZCB : c_UCB
+internal class TextBoxStoryWriter : c_UCB
 {
     protected const uint c_LO8 = 0xFFFFFFFF;
 
@@ -15,7 +15,7 @@ internal class c_ZCB : c_UCB
     protected int c_KO8; //当前TBF结构数
     protected long c_MO8; //上一个CP记录的起始偏移量
 
-    internal c_ZCB(DocFileWriter writer)
+    internal TextBoxStoryWriter(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.F;

@@ -2,9 +2,9 @@ using Word.Support;
 using System;
 
 [System.CLSCompliantAttribute(false)]
-internal class c_SCB : c_NCB
+internal class TextBoxStoryReader : StoryReader
 {
-	public c_SCB(c_GCB context)
+	public TextBoxStoryReader(c_GCB context)
         : base(context)
     {
         c_Z1M = StoryType.F;

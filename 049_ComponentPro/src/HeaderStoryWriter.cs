@@ -4,7 +4,7 @@ using ComponentPro.IO;
 using ComponentPro.Word;
 
 [System.CLSCompliant(false)]
-internal class c_WCB : c_UCB
+internal class HeaderStoryWriter : c_UCB
 {
     private const int HeaderLength = 7; //表表头文件结构起始长度，字节
     protected c_PDB c_JN8;
@@ -12,7 +12,7 @@ internal class c_WCB : c_UCB
     private int columnIndex = 0;
     //当前处理的表格行索引
     private int rowIndex = 0;
-    internal c_WCB(DocFileWriter writer)
+    internal HeaderStoryWriter(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.C;

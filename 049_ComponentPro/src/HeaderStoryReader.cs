@@ -3,11 +3,11 @@ using Word.Support;
 using System;
 
 [System.CLSCompliantAttribute(false)]
-internal class c_OCB : c_NCB
+internal class HeaderStoryReader : StoryReader
 {
     public HeaderFooterStoryIterator c_QE8 { get { return (HeaderFooterStoryIterator)c_RE8; } }
 
-	public c_OCB(c_GCB context)
+	public HeaderStoryReader(c_GCB context)
         : base(context)
     {
         c_Z1M = StoryType.C;

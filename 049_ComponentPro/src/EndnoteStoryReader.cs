@@ -2,9 +2,9 @@ using Word.Support;
 using System;
 
 [System.CLSCompliantAttribute(false)]
-internal class c_RCB : c_PCB
+internal class EndnoteStoryReader : FootnoteStoryReader
 {
-	public c_RCB(c_GCB context)
+	public EndnoteStoryReader(c_GCB context)
         : base(context)
     {
     }

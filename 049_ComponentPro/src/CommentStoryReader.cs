@@ -2,7 +2,7 @@ using Word.Support;
 using System;
 
 [System.CLSCompliantAttribute(false)]
-internal class c_QCB : c_NCB
+internal class CommentStoryReader : StoryReader
 {	
     public bool c_WN8
     {
@@ -13,7 +13,7 @@ internal class c_QCB : c_NCB
         }
     }
 
-    public c_QCB(c_GCB context)
+    public CommentStoryReader(c_GCB context)
         : base(context)
     {
         c_Z1M = StoryType.E;

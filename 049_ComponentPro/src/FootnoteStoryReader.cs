@@ -2,11 +2,11 @@ using Word.Support;
 using System;
 
 [System.CLSCompliantAttribute(false)]
-internal class c_PCB : c_NCB
+internal class FootnoteStoryReader : StoryReader
 {
     protected int c_RN8 = -1;
 
-	public c_PCB(c_GCB context)
+	public FootnoteStoryReader(c_GCB context)
         : base(context)
     {
         c_AEC();
