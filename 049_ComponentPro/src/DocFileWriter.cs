@@ -99,17 +99,17 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         switch (documentType)
         {
             case StoryType.B:
-                return currentSubDocument = new c_VCB(this);
+                return currentSubDocument = new FootnoteStoryWriter(this);
             case StoryType.C:
                 return currentSubDocument = new HeaderStoryWriter(this);
             case StoryType.E:
-                return currentSubDocument = new c_XCB(this);
+                return currentSubDocument = new CommentStoryWriter(this);
             case StoryType.D:
-                return currentSubDocument = new c_YCB(this);
+                return currentSubDocument = new EndnoteStoryWriter(this);
             case StoryType.F:
                 return currentSubDocument = new TextBoxStoryWriter(this);
             case StoryType.G:
-                return currentSubDocument = new c_ADB(this);
+                return currentSubDocument = new HeaderTextBoxStoryWriter(this);
         }
        
         // Any other document type gives null and leaves currentSubDocument unchanged.

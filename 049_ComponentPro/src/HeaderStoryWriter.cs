@@ -4,7 +4,7 @@ using ComponentPro.IO;
 using ComponentPro.Word;
 
 [System.CLSCompliant(false)]
-internal class HeaderStoryWriter : c_UCB
+internal class HeaderStoryWriter : StoryWriter
 {
     private const int HeaderLength = 7; //表表头文件结构起始长度，字节
     protected c_PDB c_JN8;

@@ -7,7 +7,7 @@ using ComponentPro.IO.Word;
 /// 文本框表(TBL)
 /// </summary>
 [System.CLSCompliant(false)]
-internal class TextBoxStoryWriter : c_UCB
+internal class TextBoxStoryWriter : StoryWriter
 {
     protected const uint c_LO8 = 0xFFFFFFFF;
 

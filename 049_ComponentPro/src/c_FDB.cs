@@ -82,7 +82,7 @@ internal class c_FDB : TableStream
     internal void c_BE8(uint position, int page) { AddCharacterBin(position, page); }
     internal void c_EE8(int position, int page) { AddSection(position, page); }
 
-    /// <summary>The comments' tables under the names the comment story's reader (CommentStoryReader), writer (c_XCB, DocFileWriter)
+    /// <summary>The comments' tables under the names the comment story's reader (CommentStoryReader), writer (CommentStoryWriter, DocFileWriter)
     /// and iterator (CommentIterator) use.</summary>
     [System.CLSCompliant(false)]
     internal class Annotations : NamedPositionTable

@@ -344,9 +344,9 @@ namespace ComponentPro.Word
         private void ProcessTextBox(c_RBB writer, TextBox textBox)
         {
             ProcessBodyItems((BodyItemCollection)textBox.Body.ChildNodes, false);
-            if (writer is c_ADB)
+            if (writer is HeaderTextBoxStoryWriter)
             {
-                (writer as c_ADB).c_XUW(textBox.c_YUW);
+                (writer as HeaderTextBoxStoryWriter).c_XUW(textBox.c_YUW);
             }
             else
             {
@@ -972,7 +972,7 @@ namespace ComponentPro.Word
                 scale = 15;
             else
                 scale = (currentPicture.c_YVM || currentPicture.c_XYW) && !currentPicture.c_YYW ? 20 : 15;
-            currentPicture.c_AZW = (Writer is HeaderStoryWriter || Writer is c_ADB) ? true : false;
+            currentPicture.c_AZW = (Writer is HeaderStoryWriter || Writer is HeaderTextBoxStoryWriter) ? true : false;
             // Round to avoid 5.9999999 becoming 5 instead of 6
             int height = (int)Math.Round(c_VSW.ConvertToPixels(picture.Height, PrintUnits.Point) * scale);
             int width = (int)Math.Round(c_VSW.ConvertToPixels(picture.Width, PrintUnits.Point) * scale);

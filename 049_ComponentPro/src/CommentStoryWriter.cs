@@ -4,9 +4,9 @@ using ComponentPro.IO;
 using ComponentPro.Word;
 
 [System.CLSCompliant(false)]
-internal class c_XCB : c_UCB
+internal class CommentStoryWriter : StoryWriter
 {
-    internal c_XCB(DocFileWriter writer)
+    internal CommentStoryWriter(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.E;

@@ -8,9 +8,9 @@ namespace CP.Word
     /// used in the Word document.
     /// </summary>
     [global::System.CLSCompliantAttribute(false)]
-    internal abstract class c_UCB : DocContentWriter, c_RBB, c_PBB
+    internal abstract class StoryWriter : DocContentWriter, c_RBB, c_PBB
     {
-        internal c_UCB(DocFileWriter parent)
+        internal StoryWriter(DocFileWriter parent)
             : base(parent.c_LE8)
         {
             this.c_PE8 = parent.c_PE8;

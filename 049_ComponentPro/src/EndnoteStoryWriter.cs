@@ -4,9 +4,9 @@ using ComponentPro.IO;
 using ComponentPro.Word;
 
 [System.CLSCompliant(false)]
-internal class c_YCB : c_UCB
+internal class EndnoteStoryWriter : StoryWriter
 {
-    internal c_YCB(DocFileWriter writer)
+    internal EndnoteStoryWriter(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.D;

@@ -7,9 +7,9 @@ namespace CP.Word
     /// an object in the paragraph area of the Word document.
     /// </summary>
     [global::System.CLSCompliantAttribute(false)]
-    internal class c_VCB : c_UCB
+    internal class FootnoteStoryWriter : StoryWriter
     {
-        internal c_VCB(DocFileWriter parent)
+        internal FootnoteStoryWriter(DocFileWriter parent)
             : base(parent)
         {
             this.c_Z1M = StoryType.B;

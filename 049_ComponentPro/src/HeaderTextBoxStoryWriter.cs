@@ -6,9 +6,9 @@ using ComponentPro.IO.Word;
 /// 注释表(ATRDTBL)
 /// </summary>
 [System.CLSCompliant(false)]
-internal class c_ADB : TextBoxStoryWriter
+internal class HeaderTextBoxStoryWriter : TextBoxStoryWriter
 {
-    internal c_ADB(DocFileWriter writer)
+    internal HeaderTextBoxStoryWriter(DocFileWriter writer)
         : base(writer)
     {
         c_Z1M = StoryType.G;
