@@ -17,7 +17,7 @@ internal class NamedPositionTable : PositionTableBase {
 	private AnnotationRecord cachedEntry;
 	private int cachedIndex = -1;
 
-	internal NamedPositionTable(Stream stream, c_DDB info)
+	internal NamedPositionTable(Stream stream, Fib info)
 		: base(stream, info) {
 	}
 
@@ -29,14 +29,14 @@ internal class NamedPositionTable : PositionTableBase {
 		rangeTable = new RangeTable();
 	}
 
-	internal override void Read(Stream stream, c_DDB info) {
+	internal override void Read(Stream stream, Fib info) {
 		base.Read(stream, info);
 		ReadNames(info.c_SB6, info.c_TB6);
 		// The range table is read after the names. It sets its own stream positions from info.
 		rangeTable = new RangeTable(reader, info);
 	}
 
-	internal override void Write(Stream stream, c_DDB info) {
+	internal override void Write(Stream stream, Fib info) {
 		base.Write(stream, info);
 		WriteNames();
 		rangeTable.Write(writer, info);
@@ -233,7 +233,7 @@ internal class NamedPositionTable : PositionTableBase {
 		private int count;
 		private List<int> ids = new List<int>();
 
-		internal RangeTable(BinaryReader reader, c_DDB info) {
+		internal RangeTable(BinaryReader reader, Fib info) {
 			Read(reader, info);
 		}
 
@@ -241,7 +241,7 @@ internal class NamedPositionTable : PositionTableBase {
 			positions = new c_Z3A();
 		}
 
-		internal void Read(BinaryReader reader, c_DDB info) {
+		internal void Read(BinaryReader reader, Fib info) {
 			ReadHeader(reader, info.c_UB6, info.c_VB6);
 			// A table without ranges (comments on a point) still gets its empty position list, which Add and
 			// Write use.
@@ -269,7 +269,7 @@ internal class NamedPositionTable : PositionTableBase {
 			}
 		}
 
-		internal void Write(BinaryWriter writer, c_DDB info) {
+		internal void Write(BinaryWriter writer, Fib info) {
 			if (positions.c_ZQ5 == 0) {
 				return;
 			}

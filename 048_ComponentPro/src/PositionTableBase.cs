@@ -10,7 +10,7 @@ using ComponentPro.Word;
 
 [CLSCompliant(false)]
 internal abstract class PositionTableBase  {
-	protected c_DDB fileInfo;
+	protected Fib fileInfo;
 	protected List<int> endPositions;
 	protected List<int> startPositions;
 	protected List<AnnotationRecord> entries;
@@ -24,7 +24,7 @@ internal abstract class PositionTableBase  {
 	protected int reservedValue2;
 	protected int totalLength;
 
-	internal PositionTableBase(Stream stream, c_DDB info) :this() {
+	internal PositionTableBase(Stream stream, Fib info) :this() {
 		Read(stream, info);
 	}
 
@@ -42,7 +42,7 @@ internal abstract class PositionTableBase  {
 		return endPositions.Contains(position);
 	}
 
-	internal virtual void Read(Stream stream, c_DDB info) {
+	internal virtual void Read(Stream stream, Fib info) {
 		fileInfo = info;
 		reader = new BinaryReader(stream);
 		// Ends are read before entries. Both reads move the shared stream position.
@@ -50,7 +50,7 @@ internal abstract class PositionTableBase  {
 		ReadEntries();
 	}
 
-	internal virtual void Write(Stream stream, c_DDB info) {
+	internal virtual void Write(Stream stream, Fib info) {
 		fileInfo = info;
 		writer = new BinaryWriter(stream);
 		// The sum of these seven lengths becomes the extra position written after the start list.

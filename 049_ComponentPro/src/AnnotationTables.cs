@@ -18,7 +18,7 @@ internal class AnnotationTables : NoteTables
     {
     }
 
-    internal AnnotationTables(Stream stream, c_DDB header)
+    internal AnnotationTables(Stream stream, Fib header)
         : base(stream, header)
     {
     }

@@ -21,10 +21,10 @@ internal class DocRc4Encryption
     private readonly Stream table;
     private readonly Stream main;
     private readonly Stream data;
-    private readonly c_DDB fib;
+    private readonly Fib fib;
     private byte[] keyBase;
 
-    internal DocRc4Encryption(Stream tableStream, Stream mainStream, Stream dataStream, c_DDB fib)
+    internal DocRc4Encryption(Stream tableStream, Stream mainStream, Stream dataStream, Fib fib)
     {
         table = tableStream;
         main = mainStream;

@@ -63,7 +63,7 @@ internal class FieldTables
     /// <summary>
     /// Reads the field table of each story the FIB gives.
     /// </summary>
-    internal FieldTables(c_DDB fib, BinaryReader reader)
+    internal FieldTables(Fib fib, BinaryReader reader)
     {
         foreach (StoryType story in Stories)
         {
@@ -121,7 +121,7 @@ internal class FieldTables
     /// Writes each story's table, the given end position closing it, and sets the FIB's offsets and lengths (0 for a
     /// story without fields).
     /// </summary>
-    internal void c_FOB(Stream stream, c_DDB fib, int textEnd)
+    internal void c_FOB(Stream stream, Fib fib, int textEnd)
     {
         BinaryWriter writer = new BinaryWriter(stream);
         foreach (StoryType story in Stories)
@@ -143,7 +143,7 @@ internal class FieldTables
 
     private static readonly StoryType[] Stories = { StoryType.A, StoryType.C, StoryType.B, StoryType.D, StoryType.E, StoryType.F, StoryType.G };
 
-    private static int GetOffset(c_DDB fib, StoryType story)
+    private static int GetOffset(Fib fib, StoryType story)
     {
         switch (story)
         {
@@ -157,7 +157,7 @@ internal class FieldTables
         }
     }
 
-    private static int GetLength(c_DDB fib, StoryType story)
+    private static int GetLength(Fib fib, StoryType story)
     {
         switch (story)
         {
@@ -171,7 +171,7 @@ internal class FieldTables
         }
     }
 
-    private static void SetTable(c_DDB fib, StoryType story, int offset, int length)
+    private static void SetTable(Fib fib, StoryType story, int offset, int length)
     {
         switch (story)
         {

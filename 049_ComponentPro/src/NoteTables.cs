@@ -11,7 +11,7 @@ using System.IO;
 [CLSCompliant(false)]
 internal abstract class NoteTables
 {
-    protected c_DDB c_UA7;
+    protected Fib c_UA7;
     protected BinaryReader c_CLO;
     protected BinaryWriter c_VGR;
     protected List<int> c_SA7 = new List<int>();
@@ -26,7 +26,7 @@ internal abstract class NoteTables
     }
 
     // Reads the tables from the table stream at the FIB's offsets.
-    protected NoteTables(Stream stream, c_DDB header)
+    protected NoteTables(Stream stream, Fib header)
     {
         c_UA7 = header;
         c_CLO = new BinaryReader(stream);
@@ -67,7 +67,7 @@ internal abstract class NoteTables
     }
 
     // Writes the tables to the table stream, setting the FIB's offsets and lengths.
-    internal void c_FOB(Stream stream, c_DDB header)
+    internal void c_FOB(Stream stream, Fib header)
     {
         c_UA7 = header;
         c_VGR = new BinaryWriter(stream);

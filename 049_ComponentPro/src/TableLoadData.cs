@@ -6,7 +6,7 @@ using System;
 [System.CLSCompliantAttribute(false)]
 internal class TableLoadData
 {
-    private c_DDB _header;
+    private Fib _header;
     private c_FDB _data;
     private c_FCB _tables;
     private c_MAB _plcf;
@@ -16,7 +16,7 @@ internal class TableLoadData
     /// <param name="document">O documento atual (ou outro, onde a tabela será carregada).</param>
     internal TableLoadData(WordBinaryFile document)
     {
-        _header = new c_DDB();
+        _header = new Fib();
         _data = new c_FDB(_header);
         _tables = new c_FCB(_header, _data);
         // The PLCF is tied to the document passed here, which may differ from the one being built.
@@ -25,7 +25,7 @@ internal class TableLoadData
     /// <summary>
     /// Obtém o header da tabela atual.
     /// </summary>
-    internal c_DDB c_V07
+    internal Fib c_V07
     {
         get
         {

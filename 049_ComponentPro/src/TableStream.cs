@@ -8,7 +8,7 @@ using System.Collections.Generic;
 	internal const string StreamName = "1Table";
 	private const string NotReadMessage = "You can not get \"table\" object without calling the Read() method!";
 	internal c_D8A officeArt;
-	private c_DDB fileInfo;
+	private Fib fileInfo;
 	private SectionTable sections;
 	private PieceTable pieceTable;
 	private SttbfFfn fonts;
@@ -44,7 +44,7 @@ using System.Collections.Generic;
 	private List<int> paragraphBinPages = new List<int>();
 	private List<uint> characterBinOffsets = new List<uint>();
 	private List<int> characterBinPages = new List<int>();
-	internal TableStream(c_DDB fib) {
+	internal TableStream(Fib fib) {
 		fileInfo = fib;
 	}
 	internal c_Z7A TextBoxes {
@@ -208,7 +208,7 @@ using System.Collections.Generic;
 			documentOptions = value;
 		}
 	}
-	internal c_DDB FileInfo {
+	internal Fib FileInfo {
 		get {
 			return fileInfo;
 		}
@@ -266,7 +266,7 @@ using System.Collections.Generic;
 		if(stream == null) {
 			throw new ArgumentNullException("stream");
 		}
-		c_DDB fib = fileInfo;
+		Fib fib = fileInfo;
 		stream.Position = fib.c_O95;
 		sections = new SectionTable(stream,fib.c_P95);
 		ReadFonts(stream,fib);
@@ -296,7 +296,7 @@ using System.Collections.Generic;
 		ReadTrailingBlock(fib,stream);
 	}
 	internal void Write(Stream stream,bool includeStories) {
-		c_DDB fib = fileInfo;
+		Fib fib = fileInfo;
 		PrepareTables(includeStories);
 		fib.c_GA6 = (int)stream.Position;
 		WriteFonts(stream);
@@ -484,7 +484,7 @@ using System.Collections.Generic;
 		characterBinPages = null;
 		headerStories = null;
 	}
-	private void ReadFonts(Stream stream,c_DDB fib) {
+	private void ReadFonts(Stream stream,Fib fib) {
 		fonts = new SttbfFfn();
 		stream.Position = fib.c_GA6;
 		fonts.c_ZCC(stream,fib.c_HA6);
@@ -756,21 +756,21 @@ using System.Collections.Generic;
 		fileInfo.c_AG6 = (int)stream.Position;
 		fileInfo.c_BG6 += 2 + lists.c_UM6(stream);
 	}
-	private void ReadLists(c_DDB fib,Stream stream) {
+	private void ReadLists(Fib fib,Stream stream) {
 		if(fib.c_SE6 != 0 && fib.c_UE6 != 0) {
 			lists = new c_KNA(fib,stream);
 		}
 	}
-	private void WriteReferenceData(Stream stream,c_DDB fib) {
+	private void WriteReferenceData(Stream stream,Fib fib) {
 		fib.c_HB6 = (int)stream.Position;
 		fib.c_JB6 = referenceData.c_FOB(stream);
 	}
-	private void ReadReferenceData(c_DDB fib,Stream stream) {
+	private void ReadReferenceData(Fib fib,Stream stream) {
 		stream.Position = fib.c_HB6;
 		int length = fib.c_JB6;
 		referenceData = new DocumentPropertiesRecord(stream,fib.c_HB6,length,fib.c_WO8);
 	}
-	private void WriteFields(Stream stream,c_DDB fib) {
+	private void WriteFields(Stream stream,Fib fib) {
 		if(fields == null) {
 			return;
 		}
@@ -778,10 +778,10 @@ using System.Collections.Generic;
 		int textEnd = (int)pieceTable.c_DQ5[count] + 1;
 		fields.c_FOB(stream,fib,textEnd);
 	}
-	private void ReadFields(c_DDB fib,Stream stream) {
+	private void ReadFields(Fib fib,Stream stream) {
 		fields = new FieldTables(fib,new BinaryReader(stream));
 	}
-	private void WriteBookmarks(Stream stream,c_DDB fib) {
+	private void WriteBookmarks(Stream stream,Fib fib) {
 		if(bookmarkNames == null) {
 			return;
 		}
@@ -793,7 +793,7 @@ using System.Collections.Generic;
 		int textEnd = (int)pieceTable.c_DQ5[count] + 2;
 		bookmarkPositions.c_CBC(stream,fib,textEnd);
 	}
-	private void ReadBookmarks(c_DDB fib,Stream stream) {
+	private void ReadBookmarks(Fib fib,Stream stream) {
 		stream.Position = fib.c_RS5;
 		int namesLength = fib.c_SS5;
 		int startsOffset = fib.c_YR5;
@@ -816,27 +816,27 @@ using System.Collections.Generic;
 		}
 		pieceOffsets.Add(GetFileOffset(pieceTable.c_DQ5[pieceTable.c_EQ5]));
 	}
-	private void ReadTextBoxes(c_DDB fib,Stream stream) {
+	private void ReadTextBoxes(Fib fib,Stream stream) {
 		if(HasTextBoxes(fib)) {
 			textBoxes = new c_Z7A(fib,stream);
 		}
 	}
-	private void ReadEndnotes(c_DDB fib,Stream stream) {
+	private void ReadEndnotes(Fib fib,Stream stream) {
 		if(fib.c_N95 > 0 || fib.c_M95 > 0) {
 			endnotes = new AnnotationTables(stream,fib);
 		}
 	}
-	private void ReadFootnotes(c_DDB fib,Stream stream) {
+	private void ReadFootnotes(Fib fib,Stream stream) {
 		if(fib.c_J95 > 0 || fib.c_G95 > 0) {
 			footnotes = new c_X9A(stream,fib);
 		}
 	}
-	private void ReadComments(c_DDB fib,Stream stream) {
+	private void ReadComments(Fib fib,Stream stream) {
 		if(fib.c_QC6 > 0 || fib.c_OC6 > 0) {
 			comments = new c_Y7A(stream,fib);
 		}
 	}
-	private void WriteOfficeArt(Stream stream,c_DDB fib) {
+	private void WriteOfficeArt(Stream stream,Fib fib) {
 		c_R8A mainDrawing = officeArt.c_L6W(DrawingPart.A);
 		c_R8A headerDrawing = officeArt.c_L6W(DrawingPart.B);
 		if(mainDrawing == null && headerDrawing == null) {
@@ -857,20 +857,20 @@ using System.Collections.Generic;
 		fib.c_VC6 = (int)stream.Position;
 		fib.c_WC6 = (int)officeArt.c_VC2(stream);
 	}
-	private void WriteEndnotes(c_DDB fib,Stream stream) {
+	private void WriteEndnotes(Fib fib,Stream stream) {
 		if(endnotes == null) {
 			return;
 		}
 		endnotes.c_FOB(stream,fib);
 	}
-	private void WriteFootnotes(c_DDB fib,Stream stream) {
+	private void WriteFootnotes(Fib fib,Stream stream) {
 		if(footnotes == null) {
 			return;
 		}
 		footnotes.c_QS7 = ReferenceData.c_P71;
 		footnotes.c_FOB(stream,fib);
 	}
-	private void WriteComments(c_DDB fib,Stream stream) {
+	private void WriteComments(Fib fib,Stream stream) {
 		if(comments == null) {
 			return;
 		}
@@ -887,55 +887,55 @@ using System.Collections.Generic;
 			}
 		}
 	}
-	private void ReadDocumentOptions(c_DDB fib,Stream stream) {
+	private void ReadDocumentOptions(Fib fib,Stream stream) {
 		stream.Position = fib.c_TA6;
 		documentOptions = new byte[fib.c_UA6];
 		stream.Read(documentOptions,0,documentOptions.Length);
 	}
-	private void WriteDocumentOptions(c_DDB fib,Stream stream) {
+	private void WriteDocumentOptions(Fib fib,Stream stream) {
 		if(documentOptions != null) {
 			fib.c_TA6 = (int)stream.Position;
 			stream.Write(documentOptions,0,documentOptions.Length);
 			fib.c_UA6 = documentOptions.Length;
 		}
 	}
-	private void ReadHeaderStories(c_DDB fib,Stream stream) {
+	private void ReadHeaderStories(Fib fib,Stream stream) {
 		headerStories = new c_KBB(fib,stream,headers);
 	}
-	private void WriteHeaderStories(c_DDB fib,Stream stream) {
+	private void WriteHeaderStories(Fib fib,Stream stream) {
 		if(headerStories != null) {
 			headerStories.c_FOB(fib,stream);
 		}
 	}
-	private bool HasTextBoxes(c_DDB fib) {
+	private bool HasTextBoxes(Fib fib) {
 		bool result = false;
 		if(fib.c_BC6 > 0 || fib.c_DC6 > 0 || fib.c_JD6 > 0 || fib.c_CD7 > 0 || fib.c_WE6 > 0 || fib.c_FD7 > 0) {
 			result = true;
 		}
 		return result;
 	}
-	private void ReadExtraBlock(c_DDB fib,Stream stream) {
+	private void ReadExtraBlock(Fib fib,Stream stream) {
 		if(fib.c_RD6 > 0) {
 			stream.Position = fib.c_QD6;
 			extraBlock = new byte[fib.c_RD6];
 			stream.Read(extraBlock,0,extraBlock.Length);
 		}
 	}
-	private void WriteExtraBlock(c_DDB fib,Stream stream) {
+	private void WriteExtraBlock(Fib fib,Stream stream) {
 		if(extraBlock != null) {
 			fib.c_QD6 = (int)stream.Position;
 			stream.Write(extraBlock,0,extraBlock.Length);
 			fib.c_RD6 = extraBlock.Length;
 		}
 	}
-	private void ReadTrailingBlock(c_DDB fib,Stream stream) {
+	private void ReadTrailingBlock(Fib fib,Stream stream) {
 		if(fib.c_MB6 > 0) {
 			stream.Position = fib.c_KB6;
 			trailingBlock = new byte[fib.c_MB6];
 			stream.Read(trailingBlock,0,trailingBlock.Length);
 		}
 	}
-	private void WriteTrailingBlock(c_DDB fib,Stream stream) {
+	private void WriteTrailingBlock(Fib fib,Stream stream) {
 		if(trailingBlock != null) {
 			fib.c_KB6 = (int)stream.Position;
 			stream.Write(trailingBlock,0,trailingBlock.Length);

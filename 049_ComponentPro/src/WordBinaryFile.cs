@@ -98,7 +98,7 @@ internal class WordBinaryFile : IDisposable
         c_C57 = ReadStream(oneTable ? "1Table" : "0Table") ?? new MemoryStream();
     }
 
-    /// <summary>Selects the table stream of the name the FIB gives (c_DDB.c_TE8).</summary>
+    /// <summary>Selects the table stream of the name the FIB gives (Fib.c_TE8).</summary>
     internal void SelectTableStream(string tableStreamName)
     {
         c_C57 = ReadStream(tableStreamName) ?? new MemoryStream();

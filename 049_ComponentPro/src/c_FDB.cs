@@ -6,11 +6,11 @@ using System.Text;
 [System.CLSCompliant(false)]
 internal class c_FDB : TableStream
 {
-    internal c_FDB(c_DDB fib) : base(fib)
+    internal c_FDB(Fib fib) : base(fib)
     {
     }
 
-    internal c_DDB c_WGX { get { return FileInfo; } }
+    internal Fib c_WGX { get { return FileInfo; } }
     internal c_X9A c_OMX { get { return Footnotes; } }
     /// <summary>The endnotes' tables. TableStream's names of the two note tables are the other way round from the
     /// FIB fields they read: its Comments (c_Y7A, two-byte entries at fcPlcfendRef/Txt) holds the endnotes, its
@@ -88,7 +88,7 @@ internal class c_FDB : TableStream
     internal class Annotations : NamedPositionTable
     {
         internal Annotations() { }
-        internal Annotations(Stream stream, c_DDB info) : base(stream, info) { }
+        internal Annotations(Stream stream, Fib info) : base(stream, info) { }
 
         /// <summary>The number of comments.</summary>
         internal int c_WLC { get { return entries.Count; } }

@@ -20,7 +20,7 @@ internal class c_KBB
     /// </summary>
     /// <param name="header">O header da tabela.</param>
     /// <param name="stream">O stream da tabela atual.</param>
-    internal c_KBB(c_DDB header, Stream stream, HeaderStoryTable reference)
+    internal c_KBB(Fib header, Stream stream, HeaderStoryTable reference)
     {
         int descriptorLength = header.c_GD6;
         int plcfLength = header.c_ZF6;
@@ -73,7 +73,7 @@ internal class c_KBB
     /// </summary>
     /// <param name="header">Header da tabela atual.</param>
     /// <param name="stream">O stream do arquivo que contém os registros. </param>
-    internal void c_FOB(c_DDB header, Stream stream)
+    internal void c_FOB(Fib header, Stream stream)
     {
         // Nothing is written, and the header keeps its old positions, unless both arrays are set.
         if (_plcfData != null && _descriptorData != null)
@@ -91,7 +91,7 @@ internal class c_KBB
     /// <summary>
     /// Lê o registro atual a partir da stream do arquivo.
     /// </summary>
-    internal void c_TD7(c_DDB header, Stream stream)
+    internal void c_TD7(Fib header, Stream stream)
     {
         BinaryReader reader = new BinaryReader(stream);
         if (_descriptorData.Length > 0)
@@ -126,7 +126,7 @@ internal class c_KBB
             throw new IOException("Invalid table data range.");
         }
     }
-    private void AdjustOffsets(HeaderStoryTable reference, c_DDB header, Stream stream)
+    private void AdjustOffsets(HeaderStoryTable reference, Fib header, Stream stream)
     {
         if (header.c_G85 > 0 && reference != null)
         {
@@ -138,7 +138,7 @@ internal class c_KBB
         }
     }
 
-    private bool UpdateOffsets(HeaderStoryTable reference, c_DDB header)
+    private bool UpdateOffsets(HeaderStoryTable reference, Fib header)
     {
         bool updated = false;
         if (header.c_G85 > 0 && reference != null)
@@ -205,7 +205,7 @@ internal class c_KBB
             offsets[i] = offsets[i] - shift;
         }
     }
-    private void WriteOffsets(Stream stream, c_DDB header)
+    private void WriteOffsets(Stream stream, Fib header)
     {
         BinaryWriter bw = new BinaryWriter(stream);
         if (_descriptorOffsets != null)

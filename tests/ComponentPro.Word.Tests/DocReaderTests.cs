@@ -9,7 +9,7 @@ using Xunit;
 namespace ComponentPro.Word.Tests
 {
     // The .doc reader's structures: the compound file a .doc lives in (OleCompoundFile, its root storage CompoundFileStorage and streams) and
-    // the file information block (c_DDB) at the start of its WordDocument stream. Data/hello.doc was written by
+    // the file information block (Fib) at the start of its WordDocument stream. Data/hello.doc was written by
     // LibreOffice from the text "Hello Word unit." and "Second paragraph.".
     public class DocReaderTests
     {
@@ -47,7 +47,7 @@ namespace ComponentPro.Word.Tests
             return text.ToString();
         }
 
-        internal static PieceTable ReadPieces(c_DDB fib, byte[] table)
+        internal static PieceTable ReadPieces(Fib fib, byte[] table)
         {
             Assert.Equal(2, table[fib.c_LB6]);
             byte[] plc = new byte[BitConverter.ToInt32(table, fib.c_LB6 + 1)];
@@ -64,7 +64,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream tableStream = new MemoryStream(table);
@@ -93,7 +93,7 @@ namespace ComponentPro.Word.Tests
             {
                 c_ETA root = compound.c_YUV;
                 Assert.Contains("WordDocument", root.c_MVV);
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 using (Stream s = root.c_ZUV("WordDocument"))
                     fib.c_TYB(s);
                 Assert.Equal(0xA5EC, fib.c_D65);
@@ -116,7 +116,7 @@ namespace ComponentPro.Word.Tests
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "bookmarks.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 using (Stream s = compound.c_YUV.c_ZUV("WordDocument"))
                     fib.c_TYB(s);
                 Stream table = compound.c_YUV.c_ZUV(fib.c_TE8);
@@ -143,7 +143,7 @@ namespace ComponentPro.Word.Tests
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
@@ -174,7 +174,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 foreach (int[] place in new[] { new[] { fib.c_AA6, fib.c_BA6 }, new[] { fib.c_CA6, fib.c_DA6 } })
@@ -207,7 +207,7 @@ namespace ComponentPro.Word.Tests
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
@@ -237,7 +237,7 @@ namespace ComponentPro.Word.Tests
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
@@ -272,7 +272,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 FieldTables fields = new FieldTables(fib, new BinaryReader(new MemoryStream(table)));
@@ -311,7 +311,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
@@ -334,13 +334,13 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void FibWrittenAndReadBackKeepsItsFields()
         {
-            c_DDB fib = new c_DDB();
+            Fib fib = new Fib();
             fib.c_E85 = 1234;
             fib.c_T57 = true;
             MemoryStream ms = new MemoryStream();
             fib.c_FOB(ms);
             ms.Position = 0;
-            c_DDB read = new c_DDB();
+            Fib read = new Fib();
             read.c_TYB(ms);
             Assert.Equal(0xA5EC, read.c_D65);
             Assert.Equal(1234, read.c_E85);

@@ -34,7 +34,7 @@ namespace ComponentPro.Word.Tests
             string encrypted = Path.Combine(dir, "encrypted.doc");
             byte[] main, table;
             string tableName;
-            c_DDB fib = new c_DDB();
+            Fib fib = new Fib();
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {

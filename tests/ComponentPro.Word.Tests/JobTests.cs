@@ -137,7 +137,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             using (Stream main = compound.c_YUV.c_ZUV("WordDocument"))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(main);
                 Assert.True(fib.c_T57, "the document opened with its password was saved unencrypted");
             }

@@ -38,7 +38,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream tableStream = new MemoryStream(table);
@@ -135,7 +135,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 MemoryStream tableStream = new MemoryStream(ReadStream(compound.c_YUV, fib.c_TE8));
                 tableStream.Position = fib.c_O95;
@@ -163,7 +163,7 @@ namespace ComponentPro.Word.Tests
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream tableStream = new MemoryStream(table);
@@ -200,7 +200,7 @@ namespace ComponentPro.Word.Tests
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
@@ -246,7 +246,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
@@ -266,7 +266,7 @@ namespace ComponentPro.Word.Tests
                 Assert.False(footnotes.c_YS7(0));
                 Assert.Equal(16, fib.c_J95);
 
-                c_DDB written = new c_DDB();
+                Fib written = new Fib();
                 MemoryStream output = new MemoryStream();
                 footnotes.c_FOB(output, written);
                 byte[] bytes = output.ToArray();
@@ -285,7 +285,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
@@ -298,7 +298,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(2, BitConverter.ToUInt16(references, 8));
                 Assert.Equal("AB", System.Text.Encoding.Unicode.GetString(references, 10, 4));
 
-                c_DDB written = new c_DDB();
+                Fib written = new Fib();
                 MemoryStream output = new MemoryStream();
                 comments.c_FOB(output, written);
                 byte[] bytes = output.ToArray();
@@ -317,7 +317,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
@@ -327,7 +327,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal("AB", comments.GetEntry(0).c_HMX);
                 Assert.Equal('\x05', text[comments.GetStart(0)]);
 
-                c_DDB written = new c_DDB();
+                Fib written = new Fib();
                 written.c_TYB(new MemoryStream(wordDocument));
                 MemoryStream output = new MemoryStream();
                 comments.Write(output, written);
@@ -339,7 +339,7 @@ namespace ComponentPro.Word.Tests
         }
 
         // The FIB record c_O6A (base, words, longs, offset/length pairs, each after its count) reads the WordDocument
-        // stream's FIB and writes it back byte for byte; its pairs are where c_DDB finds the comments' tables.
+        // stream's FIB and writes it back byte for byte; its pairs are where Fib finds the comments' tables.
         [Fact]
         public void FibRecordIsWrittenBackAsRead()
         {
@@ -347,7 +347,7 @@ namespace ComponentPro.Word.Tests
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
 
                 c_O6A record = new c_O6A();
@@ -382,7 +382,7 @@ namespace ComponentPro.Word.Tests
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "box.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
 
@@ -392,7 +392,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(boxes.c_QC7.Values[0].c_RZW, boxes.c_CLX(StoryType.F, 0));
 
                 byte[] boxTable = table.Skip(fib.c_HD6).Take(fib.c_JD6).ToArray();
-                c_DDB written = new c_DDB();
+                Fib written = new Fib();
                 MemoryStream output = new MemoryStream();
                 boxes.c_FOB(output, written, BitConverter.ToInt32(boxTable, 4 * boxes.c_ZMX.Count), 0);
                 Assert.Equal(boxTable, output.ToArray().Skip(written.c_HD6).Take(written.c_JD6).ToArray());

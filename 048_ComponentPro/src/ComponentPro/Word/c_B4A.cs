@@ -79,7 +79,7 @@ namespace ComponentPro.Word
         /// Layout example: the names "A" and "BC" take 6 + (2+2) + (2+4) = 16 bytes, which is
         /// stored in c_SS5.
         /// </summary>
-        internal void c_CBC(Stream stream, c_DDB fib)
+        internal void c_CBC(Stream stream, Fib fib)
         {
             if (_names.Count > 0)
             {

@@ -93,7 +93,7 @@ internal class c_A5A : ListFormatOverrideCollection
 internal class c_KNA : ListTable
 {
     internal c_KNA() { }
-    internal c_KNA(c_DDB fib, Stream stream) : base(fib, stream) { }
+    internal c_KNA(Fib fib, Stream stream) : base(fib, stream) { }
 
     internal c_A5A c_A5A { get { return Lists; } }
 

@@ -23,7 +23,7 @@ internal class c_X9A : NoteTables
     {
     }
 
-    internal c_X9A(Stream stream, c_DDB header)
+    internal c_X9A(Stream stream, Fib header)
         : base(stream, header)
     {
     }

@@ -11,7 +11,7 @@ internal class c_Y7A : c_X9A
     internal c_Y7A()
     {
     }
-    internal c_Y7A(Stream stream, c_DDB header)
+    internal c_Y7A(Stream stream, Fib header)
         : base(stream, header)
     {
     }

@@ -93,7 +93,7 @@ namespace ComponentPro.Word
         /// out the first table's length from the stream position minus c_YR5. Nothing is written,
         /// and the fib is left untouched, when there are no descriptors.
         /// </summary>
-        internal void c_CBC(Stream stream, c_DDB fib, int endPosition)
+        internal void c_CBC(Stream stream, Fib fib, int endPosition)
         {
             if (c_ZQ5 > 0)
             {
@@ -203,7 +203,7 @@ namespace ComponentPro.Word
                 throw new InvalidTableException("To many bytes read for BookmarkFirstDescriptor");
         }
 
-        private void WriteFirstDescriptors(Stream stream, c_DDB fib, int endPosition)
+        private void WriteFirstDescriptors(Stream stream, Fib fib, int endPosition)
         {
             byte[] bytes = null;
             fib.c_YR5 = (int)stream.Position;
@@ -224,7 +224,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void WriteLimDescriptors(Stream stream, c_DDB fib, int endPosition)
+        private void WriteLimDescriptors(Stream stream, Fib fib, int endPosition)
         {
             byte[] bytes = null;
             byte[] buffer = new byte[c_ZQ5 * _descriptorSize];

@@ -107,7 +107,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_Z7A(c_DDB fib, Stream stream)
+        internal c_Z7A(Fib fib, Stream stream)
             : this()
         {
             c_TYB(stream, fib);
@@ -167,7 +167,7 @@ namespace ComponentPro.Word
         /// The tables are read in this order, and each read seeks to the offset stored in the fib,
         /// so the order of these calls does not matter.
         /// </summary>
-        internal void c_TYB(Stream stream, c_DDB fib)
+        internal void c_TYB(Stream stream, Fib fib)
         {
             documentStream = stream;
             ReadShapeAnchors(StoryType.A, fib.c_AC6, fib.c_BC6);
@@ -184,7 +184,7 @@ namespace ComponentPro.Word
         /// Each table is written at the current stream position, and its offset and length are
         /// stored back into the fib, so the fib must be saved after this call.
         /// </summary>
-        internal void c_FOB(Stream stream, c_DDB fib, int mainEnd, int headerEnd)
+        internal void c_FOB(Stream stream, Fib fib, int mainEnd, int headerEnd)
         {
             documentStream = stream;
             WriteShapeAnchors(fib, mainEnd, headerEnd);
@@ -305,7 +305,7 @@ namespace ComponentPro.Word
             }
             return shpIds;
         }
-        private void WriteShapeAnchors(c_DDB fib, int mainEnd, int headerEnd)
+        private void WriteShapeAnchors(Fib fib, int mainEnd, int headerEnd)
         {
             if (c_QC7 != null || c_SC7 != null)
             {
@@ -323,7 +323,7 @@ namespace ComponentPro.Word
                 }
             }
         }
-        private void WriteTextBoxes(c_DDB fib, int lastPosition)
+        private void WriteTextBoxes(Fib fib, int lastPosition)
         {
             if (c_ZMX != null || c_ELX != null)
             {
@@ -341,7 +341,7 @@ namespace ComponentPro.Word
                 }
             }
         }
-        private void WriteTextBoxBreaks(c_DDB fib)
+        private void WriteTextBoxBreaks(Fib fib)
         {
             if (c_RC7 != null || c_TC7 != null)
             {

@@ -20,7 +20,7 @@ namespace ComponentPro.Word
             lists = new c_A5A();
         }
 
-        internal ListTable(c_DDB fib, Stream stream)
+        internal ListTable(Fib fib, Stream stream)
         {
             abstractLists = new c_B5A();
             lists = new c_A5A();
@@ -30,7 +30,7 @@ namespace ComponentPro.Word
             ReadListNames(fib, stream);
         }
 
-        internal void ReadAbstractLists(c_DDB fib, Stream stream)
+        internal void ReadAbstractLists(Fib fib, Stream stream)
         {
             // A zero size in fib means the document has no list definitions, and the collection
             // stays empty.
@@ -59,7 +59,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal void ReadLists(c_DDB fib, Stream stream)
+        internal void ReadLists(Fib fib, Stream stream)
         {
             if (fib.c_UE6 == 0)
                 return;
@@ -79,7 +79,7 @@ namespace ComponentPro.Word
                 list.c_JM6(stream);
         }
 
-        internal void ReadListNames(c_DDB fib, Stream stream)
+        internal void ReadListNames(Fib fib, Stream stream)
         {
             stream.Position = (long)fib.c_AG6;
         }

@@ -98,7 +98,7 @@ namespace ComponentPro.IO.Word
             limits[nextLimit] = value;
             nextLimit++;
         }
-        internal void c_CBC(System.IO.Stream stream, c_DDB fib, int lastPosition)
+        internal void c_CBC(System.IO.Stream stream, Fib fib, int lastPosition)
         {
             // With no bookmarks nothing is written and the fib offsets and lengths stay as they
             // were.
@@ -216,7 +216,7 @@ namespace ComponentPro.IO.Word
                 throw new InvalidTableException("To many bytes read for BookmarkFirstDescriptor");
         }
 
-        private void WriteFirstDescriptors(Stream stream, c_DDB fib, int lastPosition)
+        private void WriteFirstDescriptors(Stream stream, Fib fib, int lastPosition)
         {
             byte[] bytes = null;
             int intSize = c_ZQ5;
@@ -242,7 +242,7 @@ namespace ComponentPro.IO.Word
             }
         }
 
-        private void WriteLimDescriptors(Stream stream, c_DDB fib, int lastPosition)
+        private void WriteLimDescriptors(Stream stream, Fib fib, int lastPosition)
         {
             byte[] bytes = null;
 

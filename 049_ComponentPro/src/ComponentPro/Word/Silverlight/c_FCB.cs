@@ -8,7 +8,7 @@ namespace ComponentPro.Word.Silverlight
    {
       const int Reserved = 1;
       #region fields
-      c_DDB fib;
+      Fib fib;
       c_FDB tables;
       ParagraphFkp[] papxPages;
       CharacterFkp[] chpxPages;
@@ -31,13 +31,13 @@ namespace ComponentPro.Word.Silverlight
       #endregion
 
 
-      internal c_FCB(c_DDB header, c_FDB documentTables)
+      internal c_FCB(Fib header, c_FDB documentTables)
       {
          fib = header;
          tables = documentTables;
       }
 
-      internal c_DDB c_WGX
+      internal Fib c_WGX
       {
          get
          {

@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 
 [System.CLSCompliant(false)]
-internal class c_DDB
+internal class Fib
 {
     /// <summary>
     /// Byte position at which the padded block ends, before the two trailing ushorts are written.
@@ -530,7 +530,7 @@ internal class c_DDB
 
     System.Text.Encoding c_EWN = System.Text.Encoding.Unicode;
 
-    internal c_DDB()
+    internal Fib()
     {
         c_XR8 = 0xA5EC;
         c_TT8 = 0xC1;
