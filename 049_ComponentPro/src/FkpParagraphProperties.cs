@@ -1,4 +1,4 @@
-// Written from their callers (the text stream c_FCB, ParagraphFkp, DocContentWriter, DocFileWriter, c_T5A): the formatting exceptions of the .doc format as its formatted disk pages and section table hold them.
+// Written from their callers (the text stream DocTextStream, ParagraphFkp, DocContentWriter, DocFileWriter, c_T5A): the formatting exceptions of the .doc format as its formatted disk pages and section table hold them.
 using System;
 using System.IO;
 using ComponentPro.DF.DocumentModel.Word.Main;

@@ -11,12 +11,12 @@ using ComponentPro.Word.Silverlight;
 [CLSCompliant(false)]
 internal abstract class StoryTextIterator : TextRangeIterator
 {
-    protected StoryTextIterator(c_FCB document) : base(document)
+    protected StoryTextIterator(DocTextStream document) : base(document)
     {
     }
 
     // The iterator's state under the names 049's text box iterators use.
-    protected c_FCB c_D77 { get { return _document; } }
+    protected DocTextStream c_D77 { get { return _document; } }
     protected int c_P77 { get { return _rangeIndex; } set { _rangeIndex = value; } }
     protected int c_Q77 { get { return _storyStart; } set { _storyStart = value; } }
     protected int c_R77 { get { return _storyEnd; } set { _storyEnd = value; } }
@@ -52,7 +52,7 @@ internal abstract class StoryTextIterator : TextRangeIterator
 [CLSCompliant(false)]
 internal class MainSectionIterator : SectionIterator
 {
-    internal MainSectionIterator(c_FCB document) : base(document) { }
+    internal MainSectionIterator(DocTextStream document) : base(document) { }
 
     internal int c_B77 { get { return SectionIndex; } }
     internal bool c_K77(long position) { return AdvanceSection(position); }
@@ -63,7 +63,7 @@ internal class MainSectionIterator : SectionIterator
 [CLSCompliant(false)]
 internal class HeaderFooterStoryIterator : HeaderFooterIterator
 {
-    internal HeaderFooterStoryIterator(c_FCB document) : base(document) { }
+    internal HeaderFooterStoryIterator(DocTextStream document) : base(document) { }
 
     internal int c_B77 { get { return SectionIndex; } set { SectionIndex = value; } }
     internal bool c_D87(long position, c_PDB kind) { return TryContinueRange(position, kind); }
@@ -71,16 +71,16 @@ internal class HeaderFooterStoryIterator : HeaderFooterIterator
 
 /// <summary>The footnotes story's iterator.</summary>
 [CLSCompliant(false)]
-internal class FootnoteStoryIterator : FootnoteIterator { internal FootnoteStoryIterator(c_FCB document) : base(document) { } }
+internal class FootnoteStoryIterator : FootnoteIterator { internal FootnoteStoryIterator(DocTextStream document) : base(document) { } }
 
 /// <summary>The comments story's iterator.</summary>
 [CLSCompliant(false)]
-internal class CommentStoryIterator : CommentIterator { internal CommentStoryIterator(c_FCB document) : base(document) { } }
+internal class CommentStoryIterator : CommentIterator { internal CommentStoryIterator(DocTextStream document) : base(document) { } }
 
 /// <summary>The endnotes story's iterator.</summary>
 [CLSCompliant(false)]
-internal class EndnoteStoryIterator : EndnoteIterator { internal EndnoteStoryIterator(c_FCB document) : base(document) { } }
+internal class EndnoteStoryIterator : EndnoteIterator { internal EndnoteStoryIterator(DocTextStream document) : base(document) { } }
 
 /// <summary>The text boxes story's iterator (049's HeaderTextBoxStoryIterator, the header text boxes, derives from it).</summary>
 [CLSCompliant(false)]
-internal class TextBoxStoryIterator : TextBoxIterator { internal TextBoxStoryIterator(c_FCB document) : base(document) { } }
+internal class TextBoxStoryIterator : TextBoxIterator { internal TextBoxStoryIterator(DocTextStream document) : base(document) { } }

@@ -8,7 +8,7 @@ internal class TableLoadData
 {
     private Fib _header;
     private c_FDB _data;
-    private c_FCB _tables;
+    private DocTextStream _tables;
     private c_MAB _plcf;
     /// <summary>
     /// Construtor default da classe.
@@ -18,7 +18,7 @@ internal class TableLoadData
     {
         _header = new Fib();
         _data = new c_FDB(_header);
-        _tables = new c_FCB(_header, _data);
+        _tables = new DocTextStream(_header, _data);
         // The PLCF is tied to the document passed here, which may differ from the one being built.
         _plcf = new c_MAB(document.c_ZCG);
     }
@@ -45,7 +45,7 @@ internal class TableLoadData
     /// <summary>
     /// Obtém a lista de tabelas da tabela atual.
     /// </summary>
-    internal c_FCB c_W07
+    internal DocTextStream c_W07
     {
         get
         {

@@ -1,7 +1,7 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
   internal class CommentIterator : StoryTextIterator {
-    internal CommentIterator(c_FCB document)
+    internal CommentIterator(DocTextStream document)
       : base(document) {
     }
     /// <summary>

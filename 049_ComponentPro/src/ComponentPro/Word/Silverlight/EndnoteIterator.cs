@@ -1,7 +1,7 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
   internal class EndnoteIterator : StoryTextIterator {
-    internal EndnoteIterator(c_FCB document)
+    internal EndnoteIterator(DocTextStream document)
       : base(document) {
     }
     /// <summary>

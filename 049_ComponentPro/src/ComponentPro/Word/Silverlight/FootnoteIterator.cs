@@ -1,7 +1,7 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
   internal class FootnoteIterator : StoryTextIterator {
-    internal FootnoteIterator(c_FCB document)
+    internal FootnoteIterator(DocTextStream document)
       : base(document) {
     }
     /// <summary>

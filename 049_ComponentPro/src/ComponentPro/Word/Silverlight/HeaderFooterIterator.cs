@@ -4,7 +4,7 @@ namespace ComponentPro.Word.Silverlight {
     private int _sectionIndex;
     private bool _continued;
     internal int SectionIndex { get { return _sectionIndex; } set { _sectionIndex = value; } }
-    internal HeaderFooterIterator(c_FCB document)
+    internal HeaderFooterIterator(DocTextStream document)
       : base(document) {
     }
     /// <summary>

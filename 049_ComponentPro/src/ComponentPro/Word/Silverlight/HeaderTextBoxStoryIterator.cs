@@ -4,7 +4,7 @@ namespace ComponentPro.Word.Silverlight
    [CLSCompliant(false)]
    class HeaderTextBoxStoryIterator : TextBoxStoryIterator
    {
-      internal HeaderTextBoxStoryIterator(c_FCB owner) : base(owner)
+      internal HeaderTextBoxStoryIterator(DocTextStream owner) : base(owner)
       {
       }
 

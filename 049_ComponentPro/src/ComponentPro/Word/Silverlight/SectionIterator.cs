@@ -5,7 +5,7 @@ namespace ComponentPro.Word.Silverlight {
     private int _sectionIndex;
     internal int SectionIndex { get { return _sectionIndex; } }
     internal SectionPropertiesRecord CurrentSection { get { return _document.c_E77(_sectionIndex); } }
-    internal SectionIterator(c_FCB document)
+    internal SectionIterator(DocTextStream document)
       : base(document) { }
     /// <summary>
     /// Index stops at the last section, c_EZ5.Length - 2, because the table holds one more boundary

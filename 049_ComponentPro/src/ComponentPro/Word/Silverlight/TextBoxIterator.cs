@@ -1,7 +1,7 @@
 namespace ComponentPro.Word.Silverlight {
   [System.CLSCompliant(false)]
   internal class TextBoxIterator : StoryTextIterator {
-    internal TextBoxIterator(c_FCB document)
+    internal TextBoxIterator(DocTextStream document)
       : base(document) {
     }
     /// <summary>

@@ -18,7 +18,7 @@ namespace ComponentPro.Word.Silverlight {
     protected long _nextPieceBoundary;
     protected int _rangeStart;
     protected int _storyEnd;
-    protected c_FCB _document;
+    protected DocTextStream _document;
     private int _state;
     private int _paragraphPage;
     private int _characterPage;
@@ -69,7 +69,7 @@ namespace ComponentPro.Word.Silverlight {
     }
     private CharacterFkp CharacterPage { get { return _document.c_V87(_characterPage); } }
     private ParagraphFkp ParagraphPage { get { return _document.c_X87(_paragraphPage); } }
-    internal TextRangeIterator(c_FCB document) {
+    internal TextRangeIterator(DocTextStream document) {
       this._document = document;
     }
     /// <summary>

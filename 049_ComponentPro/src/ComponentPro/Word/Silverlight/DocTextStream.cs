@@ -4,7 +4,7 @@ using System;
 namespace ComponentPro.Word.Silverlight
 {
    [CLSCompliant(false)]
-   class c_FCB
+   class DocTextStream
    {
       const int Reserved = 1;
       #region fields
@@ -31,7 +31,7 @@ namespace ComponentPro.Word.Silverlight
       #endregion
 
 
-      internal c_FCB(Fib header, c_FDB documentTables)
+      internal DocTextStream(Fib header, c_FDB documentTables)
       {
          fib = header;
          tables = documentTables;
