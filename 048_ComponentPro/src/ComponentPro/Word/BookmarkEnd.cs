@@ -136,7 +136,7 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             // The stored name is taken as it is, without going through c_YYM again. It is
             // registered right away, whatever c_UNW says.
-            m_name = reader.ReadCountedString("BookmarkName");
+            m_name = reader.c_YHE("BookmarkName");
             Document.Bookmarks.OnBookmarkEndAdded(this);
             // The flag is written only when true, so a missing key leaves it false.
             if (reader.c_YT1("IsCellGroupBkmk")) { c_TVW = reader.c_SHE("IsCellGroupBkmk"); }

@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     partial class DefaultXmlDeserializer
     {
         bool c_D1A.c_YT1(string name) { return HasAttribute(name); }
-        string c_D1A.ReadCountedString(string name) { return ReadString(name); }
+        string c_D1A.c_YHE(string name) { return ReadString(name); }
         int c_D1A.c_LW1(string name) { return ReadInt32(name); }
         float c_D1A.c_RW1(string name) { return ReadSingle(name); }
         bool c_D1A.c_SHE(string name) { return ReadBoolean(name); }

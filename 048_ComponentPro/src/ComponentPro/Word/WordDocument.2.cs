@@ -2933,11 +2933,11 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
             if (reader.c_YT1("StandardAscii"))
-                standardAsciiFont = reader.ReadCountedString("StandardAscii");
+                standardAsciiFont = reader.c_YHE("StandardAscii");
             if (reader.c_YT1("StandardFarEast"))
-                standardFarEastFont = reader.ReadCountedString("StandardFarEast");
+                standardFarEastFont = reader.c_YHE("StandardFarEast");
             if (reader.c_YT1("StandardNonFarEast"))
-                standardNonFarEastFont = reader.ReadCountedString("StandardNonFarEast");
+                standardNonFarEastFont = reader.c_YHE("StandardNonFarEast");
             if (reader.c_YT1("WatermarkType"))
             {
                 WatermarkType type = (WatermarkType)reader.c_AU1("WatermarkType", typeof(WatermarkType));

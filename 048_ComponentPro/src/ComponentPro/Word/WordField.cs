@@ -270,12 +270,12 @@ namespace ComponentPro.Word
 
             if (reader.c_YT1("FieldFormatting"))
             {
-                fieldFormatting = reader.ReadCountedString("FieldFormatting");
+                fieldFormatting = reader.c_YHE("FieldFormatting");
             }
 
             if (reader.c_YT1("FieldValue"))
             {
-                fieldValue = reader.ReadCountedString("FieldValue");
+                fieldValue = reader.c_YHE("FieldValue");
             }
         }
 

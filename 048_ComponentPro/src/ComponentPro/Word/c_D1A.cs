@@ -11,7 +11,7 @@ namespace ComponentPro.Word
     {
         bool c_YT1(string name);
 
-        string ReadCountedString(string name);
+        string c_YHE(string name);
 
         int c_LW1(string name);
 

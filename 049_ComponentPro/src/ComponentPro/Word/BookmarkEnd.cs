@@ -131,7 +131,7 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
             // This sets the name directly, so no hyphen replacement is applied to loaded names.
-            bookmarkName = reader.ReadCountedString("BookmarkName");
+            bookmarkName = reader.c_YHE("BookmarkName");
             // Loading registers immediately, whatever the state of c_UNW.
             Document.Bookmarks.OnBookmarkEndAdded(this);
             if (reader.c_YT1("IsCellGroupBkmk"))

@@ -147,7 +147,7 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
             // The loaded name bypasses c_YYM, so hyphens are kept as read.
-            bookmarkName = reader.ReadCountedString("BookmarkName");
+            bookmarkName = reader.c_YHE("BookmarkName");
             // Loading registers immediately, whatever the state of c_UNW.
             Document.Bookmarks.OnBookmarkStartAdded(this);
             if (reader.c_YT1("IsCellGroupBkmk"))

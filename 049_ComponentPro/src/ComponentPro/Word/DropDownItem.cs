@@ -42,7 +42,7 @@ namespace ComponentPro.Word
 		{
 			base.c_XT1(reader);
 			if (reader.c_YT1("itemText")) {
-				text = reader.ReadCountedString("itemText");
+				text = reader.c_YHE("itemText");
 			}
 		}
 

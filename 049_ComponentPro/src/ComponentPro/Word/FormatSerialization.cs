@@ -63,7 +63,7 @@ namespace ComponentPro.Word
                 else if (type == typeof(float)) value = reader.c_RW1(item.Item1);
                 else if (type == typeof(short)) value = (short)reader.c_LW1(item.Item1);
                 else if (type == typeof(Color)) value = reader.c_RLP(item.Item1);
-                else if (type == typeof(string)) value = reader.ReadCountedString(item.Item1);
+                else if (type == typeof(string)) value = reader.c_YHE(item.Item1);
                 else value = reader.c_AU1(item.Item1, type);
                 this[item.Item2] = value;
             }
@@ -156,15 +156,15 @@ namespace ComponentPro.Word
         internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("Name")) name = reader.ReadCountedString("Name");
-            if (reader.c_YT1("LinkedStyle")) c_S4W = reader.ReadCountedString("LinkedStyle");
-            if (reader.c_YT1("NextStyle")) c_V4W = reader.ReadCountedString("NextStyle");
+            if (reader.c_YT1("Name")) name = reader.c_YHE("Name");
+            if (reader.c_YT1("LinkedStyle")) c_S4W = reader.c_YHE("LinkedStyle");
+            if (reader.c_YT1("NextStyle")) c_V4W = reader.c_YHE("NextStyle");
             if (reader.c_YT1("StyleIdentifier")) identifier = reader.c_LW1("StyleIdentifier");
             if (reader.c_YT1("SemiHidden")) c_L4W = reader.c_SHE("SemiHidden");
             if (reader.c_YT1("PrimaryStyle")) c_M4W = reader.c_SHE("PrimaryStyle");
             if (reader.c_YT1("UnhideWhenUsed")) c_N4W = reader.c_SHE("UnhideWhenUsed");
             // The base is read before this style in the collection, so it is found by name.
-            if (reader.c_YT1("BaseStyle")) ApplyBaseStyle(reader.ReadCountedString("BaseStyle"));
+            if (reader.c_YT1("BaseStyle")) ApplyBaseStyle(reader.c_YHE("BaseStyle"));
         }
 
         internal override void c_LU1()
@@ -213,10 +213,10 @@ namespace ComponentPro.Word
         internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("CustomStyleName")) CustomStyleName = reader.ReadCountedString("CustomStyleName");
+            if (reader.c_YT1("CustomStyleName")) CustomStyleName = reader.c_YHE("CustomStyleName");
             if (reader.c_YT1("ListLevelNumber")) ListLevelNumber = reader.c_LW1("ListLevelNumber");
             if (reader.c_YT1("RestartNumbering")) RestartNumbering = reader.c_SHE("RestartNumbering");
-            if (reader.c_YT1("OverrideStyleName")) c_AJ2 = reader.ReadCountedString("OverrideStyleName");
+            if (reader.c_YT1("OverrideStyleName")) c_AJ2 = reader.c_YHE("OverrideStyleName");
             if (reader.c_YT1("NoList")) c_Y7W = reader.c_SHE("NoList");
         }
     }
@@ -248,15 +248,15 @@ namespace ComponentPro.Word
             if (reader.c_YT1("StartAt")) StartAt = reader.c_LW1("StartAt");
             if (reader.c_YT1("NumberAlignment")) NumberAlignment = (ListNumberAlignment)reader.c_AU1("NumberAlignment", typeof(ListNumberAlignment));
             if (reader.c_YT1("FollowCharacter")) FollowCharacter = (FollowCharacterType)reader.c_AU1("FollowCharacter", typeof(FollowCharacterType));
-            if (reader.c_YT1("NumberPrefix")) NumberPrefix = reader.ReadCountedString("NumberPrefix");
-            if (reader.c_YT1("NumberSuffix")) NumberSufix = reader.ReadCountedString("NumberSuffix");
-            if (reader.c_YT1("BulletCharacter")) BulletCharacter = reader.ReadCountedString("BulletCharacter");
+            if (reader.c_YT1("NumberPrefix")) NumberPrefix = reader.c_YHE("NumberPrefix");
+            if (reader.c_YT1("NumberSuffix")) NumberSufix = reader.c_YHE("NumberSuffix");
+            if (reader.c_YT1("BulletCharacter")) BulletCharacter = reader.c_YHE("BulletCharacter");
             if (reader.c_YT1("NumberPosition")) NumberPosition = reader.c_RW1("NumberPosition");
             if (reader.c_YT1("TextPosition")) TextPosition = reader.c_RW1("TextPosition");
             if (reader.c_YT1("TabSpaceAfter")) TabSpaceAfter = reader.c_RW1("TabSpaceAfter");
             if (reader.c_YT1("NoRestartByHigher")) NoRestartByHigher = reader.c_SHE("NoRestartByHigher");
             if (reader.c_YT1("IsLegalStyleNumbering")) IsLegalStyleNumbering = reader.c_SHE("IsLegalStyleNumbering");
-            if (reader.c_YT1("ParagraphStyleName")) ParagraphStyleName = reader.ReadCountedString("ParagraphStyleName");
+            if (reader.c_YT1("ParagraphStyleName")) ParagraphStyleName = reader.c_YHE("ParagraphStyleName");
         }
 
         internal override void c_LU1()
@@ -377,8 +377,8 @@ namespace ComponentPro.Word
         internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("Text")) Text = reader.ReadCountedString("Text");
-            if (reader.c_YT1("FontName")) FontName = reader.ReadCountedString("FontName");
+            if (reader.c_YT1("Text")) Text = reader.c_YHE("Text");
+            if (reader.c_YT1("FontName")) FontName = reader.c_YHE("FontName");
             if (reader.c_YT1("Size")) Size = reader.c_RW1("Size");
             if (reader.c_YT1("Color")) Color = reader.c_RLP("Color");
             if (reader.c_YT1("Layout")) Layout = (WatermarkLayout)reader.c_AU1("Layout", typeof(WatermarkLayout));

@@ -201,7 +201,7 @@ namespace ComponentPro.Word
         internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
-            _name = reader.ReadCountedString("Name");
+            _name = reader.c_YHE("Name");
             this.ListType = (ListType)reader.c_AU1("ListType", typeof(ListType));
         }
 

@@ -131,7 +131,7 @@ namespace ComponentPro.Word
 			// Each attribute is optional. A missing one keeps the constructor default: the font
 			// "Symbol" and codes of 0.
 			if (word.c_YT1("FontName"))
-				FontName = (string)word.ReadCountedString("FontName");
+				FontName = (string)word.c_YHE("FontName");
 			if (word.c_YT1("CharCode"))
 				CharacterCode = (byte)word.c_LW1("CharCode");
 			if (word.c_YT1("CharCodeExt"))

@@ -3204,11 +3204,11 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
             if (reader.c_YT1("StandardAscii"))
-                _standardAsciiFont = reader.ReadCountedString("StandardAscii");
+                _standardAsciiFont = reader.c_YHE("StandardAscii");
             if (reader.c_YT1("StandardFarEast"))
-                _standardFarEastFont = reader.ReadCountedString("StandardFarEast");
+                _standardFarEastFont = reader.c_YHE("StandardFarEast");
             if (reader.c_YT1("StandardNonFarEast"))
-                _standardNonFarEastFont = reader.ReadCountedString("StandardNonFarEast"); 
+                _standardNonFarEastFont = reader.c_YHE("StandardNonFarEast"); 
             if (reader.c_YT1("WatermarkType"))
             {
                 WatermarkType type = (WatermarkType)reader.c_AU1("WatermarkType", typeof(WatermarkType));

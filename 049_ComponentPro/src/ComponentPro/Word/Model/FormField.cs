@@ -29,7 +29,7 @@ namespace ComponentPro.Word
         internal override void c_XT1(c_D1A reader)
         {
             base.c_XT1(reader);
-            name = reader.ReadCountedString("Name");
+            name = reader.c_YHE("Name");
         }
 
         /// <summary>

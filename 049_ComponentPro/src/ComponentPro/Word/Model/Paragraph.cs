@@ -801,7 +801,7 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             if (reader.c_YT1("style"))
             {
-                styleName = reader.ReadCountedString("style");
+                styleName = reader.c_YHE("style");
             }
         }
     }
