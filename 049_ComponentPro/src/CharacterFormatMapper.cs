@@ -170,7 +170,7 @@ class CharacterFormatMapper
 			// The format takes the source's own attribute list rather than a copy, so later edits
 			// through the format reach the source.
 			format.c_CUW = source.c_CUW;
-			format.c_AZ2(source);
+			format.ReadRunFonts(source);
 			format.c_TY2(source);
 			format.c_XY2(source);
 			

@@ -141,7 +141,7 @@ internal class RegexReplacer
     /// paragraph goes to c_BLW if it is left empty. Only selection 0 receives the replacement, as
     /// one range.
     /// </summary>
-    internal void c_OA2(TextSelection[] selections, string replacement)
+    internal void ReplaceSelections(TextSelection[] selections, string replacement)
     {
         if (selections == null || selections.Length == 0)
             return;
@@ -164,7 +164,7 @@ internal class RegexReplacer
     /// The value CutSelectedText returns for selection 0 is the position where the replacement is inserted in
     /// that paragraph.
     /// </summary>
-    internal void c_OA2(TextSelection[] selections, TextSelection replacement)
+    internal void ReplaceSelections(TextSelection[] selections, TextSelection replacement)
     {
         if (selections == null || selections.Length == 0)
             return;
@@ -188,7 +188,7 @@ internal class RegexReplacer
     /// Pastes the part into the owning body at the paragraph's index, at the position CutSelectedText
     /// returned for selection 0.
     /// </summary>
-    internal void c_OA2(TextSelection[] selections, ComponentPro.Word.TextBodyPart replacement)
+    internal void ReplaceSelections(TextSelection[] selections, ComponentPro.Word.TextBodyPart replacement)
     {
         if (selections == null || selections.Length == 0)
             return;

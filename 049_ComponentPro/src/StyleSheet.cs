@@ -217,7 +217,7 @@ internal class c_G4A : Chpx
     internal bool c_NTW = true;
 
     /// <summary>Takes the properties set so far as the record a writer stores for the run; the next run starts with copies of them when c_NTW is set, else empty.</summary>
-    internal Chpx c_GW5()
+    internal Chpx TakeRunRecord()
     {
         Chpx result = new Chpx();
         result.c_NY2 = c_NY2;

@@ -1940,7 +1940,7 @@ namespace ComponentPro.Word
             TextSelection[] found = FindNextSingleLine(startItem, pattern);
             while (found != null)
             {
-                RegexReplacer.c_XBG.c_OA2(found, replacement);
+                RegexReplacer.c_XBG.ReplaceSelections(found, replacement);
                 result++;                 
                 if (ReplaceFirst)
                     break;
@@ -1961,7 +1961,7 @@ namespace ComponentPro.Word
             TextSelection[] found = FindNextSingleLine(startItem, pattern);
             while (found != null)
             {
-                RegexReplacer.c_XBG.c_OA2(found, replacement);
+                RegexReplacer.c_XBG.ReplaceSelections(found, replacement);
                 result++;                
                 if (ReplaceFirst)
                     break;
@@ -2010,7 +2010,7 @@ namespace ComponentPro.Word
             TextSelection[] finds = FindNextSingleLine(startItem, pattern);
             while (finds != null)
             {
-                RegexReplacer.c_XBG.c_OA2(finds, replace);
+                RegexReplacer.c_XBG.ReplaceSelections(finds, replace);
                 result++;                
                 if (ReplaceFirst)
                     break;

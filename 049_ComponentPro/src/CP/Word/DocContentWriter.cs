@@ -961,11 +961,11 @@ namespace CP.Word
             Chpx format = null;
             if (paragraphMark)
             {
-                format = this.c_SP8.c_GW5();
+                format = this.c_SP8.TakeRunRecord();
             }
             else
             {
-                format = this.c_PW2.c_GW5();
+                format = this.c_PW2.TakeRunRecord();
             }
             // The format record is keyed by the stream position after the written text, so it ends
             // the run just written.

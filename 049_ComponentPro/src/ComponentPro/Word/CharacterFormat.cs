@@ -750,7 +750,7 @@ namespace ComponentPro.Word
 
         // The three steps of reading a run record's fonts: the ASCII font, then the East Asian and bidi fonts, then the
         // other (high ANSI) font; a font the record does not give is left unset.
-        internal void c_AZ2(c_G4A source)
+        internal void ReadRunFonts(c_G4A source)
         {
             SetFont(2, source.c_VUN);
             SetFont(68, source.c_E1W);

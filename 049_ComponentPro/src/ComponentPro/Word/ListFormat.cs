@@ -333,8 +333,8 @@ namespace ComponentPro.Word
             set { ParagraphStyleName = value; }
         }
 
-        /// <summary>A numbered level (c_BU4) or a bulleted one (c_AU4) at an indent in points.</summary>
-        internal static ListLevel c_BU4(int indent, int levelIndex, ListNumberType type, ListNumberAlignment alignment, ListStyle owner)
+        /// <summary>A numbered level (CreateNumberedLevel) or a bulleted one (CreateBulletedLevel) at an indent in points.</summary>
+        internal static ListLevel CreateNumberedLevel(int indent, int levelIndex, ListNumberType type, ListNumberAlignment alignment, ListStyle owner)
         {
             ListLevel level = new ListLevel(owner);
             level.levelIndex = levelIndex;
@@ -347,7 +347,7 @@ namespace ComponentPro.Word
             return level;
         }
 
-        internal static ListLevel c_AU4(int indent, string bullet, ListStyle owner)
+        internal static ListLevel CreateBulletedLevel(int indent, string bullet, ListStyle owner)
         {
             ListLevel level = new ListLevel(owner);
             level.PatternType = ListNumberType.Bullet;

@@ -218,9 +218,9 @@ namespace ComponentPro.Word
                 // Bullet levels cycle through the three bullet strings.
                 for (float x = 0.5f; x < 4.5f; x += 1.5f)
                 {
-                    Levels.c_JEC(ListLevel.c_AU4((int)(PointsPerInch * x), BulletSymbol, this));
-                    Levels.c_JEC(ListLevel.c_AU4((int)(PointsPerInch * (x + 0.5)), BulletCircle, this));
-                    Levels.c_JEC(ListLevel.c_AU4((int)(PointsPerInch * (x + 1)), BulletSquare, this));
+                    Levels.c_JEC(ListLevel.CreateBulletedLevel((int)(PointsPerInch * x), BulletSymbol, this));
+                    Levels.c_JEC(ListLevel.CreateBulletedLevel((int)(PointsPerInch * (x + 0.5)), BulletCircle, this));
+                    Levels.c_JEC(ListLevel.CreateBulletedLevel((int)(PointsPerInch * (x + 1)), BulletSquare, this));
                 }
             }
             else
@@ -230,9 +230,9 @@ namespace ComponentPro.Word
                 var id = 0;
                 for (float x = 0.5f; x < 4.5f; x += 1.5f)
                 {
-                    Levels.c_JEC(ListLevel.c_BU4((int)(PointsPerInch * x), id++, ListNumberType.Arabic, ListNumberAlignment.Left, this));
-                    Levels.c_JEC(ListLevel.c_BU4((int)(PointsPerInch * (x + 0.5)), id++, ListNumberType.LowercaseLetter, ListNumberAlignment.Right, this));
-                    Levels.c_JEC(ListLevel.c_BU4((int)(PointsPerInch * (x + 1)), id++, ListNumberType.LowercaseRoman, ListNumberAlignment.Left, this));
+                    Levels.c_JEC(ListLevel.CreateNumberedLevel((int)(PointsPerInch * x), id++, ListNumberType.Arabic, ListNumberAlignment.Left, this));
+                    Levels.c_JEC(ListLevel.CreateNumberedLevel((int)(PointsPerInch * (x + 0.5)), id++, ListNumberType.LowercaseLetter, ListNumberAlignment.Right, this));
+                    Levels.c_JEC(ListLevel.CreateNumberedLevel((int)(PointsPerInch * (x + 1)), id++, ListNumberType.LowercaseRoman, ListNumberAlignment.Left, this));
                 }
             }
         }

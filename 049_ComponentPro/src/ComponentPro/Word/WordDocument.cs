@@ -2323,7 +2323,7 @@ namespace ComponentPro.Word
             // when the cursor runs past the last match.
             while (matches != null)
             {
-                RegexReplacer.c_XBG.c_OA2(matches, replacement);
+                RegexReplacer.c_XBG.ReplaceSelections(matches, replacement);
                 replaceCount++;
                 if (ReplaceFirst)
                 {
@@ -2366,7 +2366,7 @@ namespace ComponentPro.Word
 
             while (matches != null)
             {
-                RegexReplacer.c_XBG.c_OA2(matches, replacement);
+                RegexReplacer.c_XBG.ReplaceSelections(matches, replacement);
                 replaceCount++;
                 if (ReplaceFirst)
                 {
@@ -2417,7 +2417,7 @@ namespace ComponentPro.Word
             for (TextSelection[] matches = FindNextSingleLine(bodyItem, byregex); matches != null;
                     matches = FindNextSingleLine(bodyItem, byregex))
             {
-                RegexReplacer.c_XBG.c_OA2(matches, replaceWith);
+                RegexReplacer.c_XBG.ReplaceSelections(matches, replaceWith);
                 replaceCount++;
                 if (ReplaceFirst)
                 {

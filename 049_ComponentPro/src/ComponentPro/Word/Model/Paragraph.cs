@@ -639,7 +639,7 @@ namespace ComponentPro.Word
             int count = selections.Count;
             for (int i = count - 1; i >= 0; i--)
             {
-                RegexReplacer.c_XBG.c_OA2(new TextSelection[] { selections[i] }, textSelection);
+                RegexReplacer.c_XBG.ReplaceSelections(new TextSelection[] { selections[i] }, textSelection);
             }
             return count;
         }
