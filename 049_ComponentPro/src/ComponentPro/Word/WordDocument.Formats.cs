@@ -1,5 +1,5 @@
 // Written from its callers in 048 and 049: the document defaults (character and paragraph format, fonts, latent
-// styles) under the names the WordML readers and writers use; WordDocument.2.cs keeps the formats as c_Z4W/c_Y4W.
+// styles) under the names the WordML readers and writers use; 048's WordDocument.cs keeps the formats as c_Z4W/c_Y4W.
 using System.Xml;
 
 namespace ComponentPro.Word
