@@ -1,5 +1,5 @@
 // Written from its caller (the package writer c_TXA, which adds each part the writer returns): the part streams
-// under the names c_TXA calls. Where the writer has the part under a readable name (c_YXA.2.cs) it is forwarded;
+// under the names c_TXA calls. Where the writer has the part under a readable name (c_YXA.SettingsAndNumbering.cs) it is forwarded;
 // the main document, the styles and the notes parts are written here, as the twin c_JXA writes them.
 using System.Collections.Generic;
 using System.IO;
