@@ -37,7 +37,7 @@ internal partial class c_JXA
     {
         // Takes the ProgID from the first OLEObject under node, and registers a content type for
         // the embedded object.
-        XmlNode oleNode = c_RXA.c_V4Y(node, "OLEObject");
+        XmlNode oleNode = DocxXmlHelper.FindElement(node, "OLEObject");
         if (node == null || oleNode == null)
         {
             return;

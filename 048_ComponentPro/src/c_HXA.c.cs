@@ -204,7 +204,7 @@ internal partial class c_JXA
         {
             // The old ids must be collected before c_Y2Y runs, because c_Y2Y overwrites the id
             // attributes in place.
-            string2 = c_RXA.c_X2Y(item.c_XB);
+            string2 = DocxXmlHelper.GetRelationshipIds(item.c_XB);
             string1 = new List<string>();
             this.c_Y2Y(item.c_XB, item, string1);
         }

@@ -339,7 +339,7 @@ internal partial class c_EXA
 
     private void c_A7Z(OleObject oleObject, System.Xml.XmlNode xmlNode)
     {
-        System.Xml.XmlNode oleNode = c_RXA.c_V4Y(xmlNode, "OLEObject");
+        System.Xml.XmlNode oleNode = DocxXmlHelper.FindElement(xmlNode, "OLEObject");
         if (oleNode == null)
             return;
 
@@ -440,7 +440,7 @@ internal partial class c_EXA
 
     private void c_B7Z(OleObject oleObject, System.Xml.XmlNode xmlNode)
     {
-        System.Xml.XmlNode node = c_RXA.c_V4Y(xmlNode, "imagedata");
+        System.Xml.XmlNode node = DocxXmlHelper.FindElement(xmlNode, "imagedata");
         if (node == null) return;
 
         // Parts whose name starts with header or footer resolve images and relationships through
@@ -460,7 +460,7 @@ internal partial class c_EXA
         oleObject.c_PEX(picture);
 
         // Style from the shape, if present, sets the picture's size and position.
-        attrib = c_RXA.c_JUZ(xmlNode, "shape", "style", null );
+        attrib = DocxXmlHelper.FindElementAttribute(xmlNode, "shape", "style", null );
         if (attrib != null)
         {
             c_F4Z(picture, attrib.Value);
@@ -732,7 +732,7 @@ internal partial class c_EXA
     private bool c_O3Z(System.Xml.XmlNode xmlNode)
     {
         bool isPicture = false;
-        System.Xml.XmlAttribute attrib = c_RXA.c_JUZ(xmlNode, "graphicData", "uri", null );
+        System.Xml.XmlAttribute attrib = DocxXmlHelper.FindElementAttribute(xmlNode, "graphicData", "uri", null );
         if (attrib != null && attrib.Value == "http://schemas.openxmlformats.org/drawingml/2006/picture")
         {
             isPicture = true;
@@ -1002,7 +1002,7 @@ internal partial class c_EXA
 
     private bool c_D5Z(System.Xml.XmlNode xmlNode)
     {
-        System.Xml.XmlNode node = c_RXA.c_V4Y(xmlNode, "shape");
+        System.Xml.XmlNode node = DocxXmlHelper.FindElement(xmlNode, "shape");
         if (node == null) return false;
 
         System.Xml.XmlAttribute attrib = node.Attributes["type"];
@@ -1013,7 +1013,7 @@ internal partial class c_EXA
             return false;
         }
 
-        node = c_RXA.c_V4Y(xmlNode, "textbox");
+        node = DocxXmlHelper.FindElement(xmlNode, "textbox");
         if (node != null) return true;
         return false;
     }
@@ -1023,7 +1023,7 @@ internal partial class c_EXA
     /// </summary>
     private bool c_F5Z(System.Xml.XmlNode xmlNode)
     {
-        System.Xml.XmlAttribute attrib = c_RXA.c_JUZ(xmlNode, "shape", "id", null );
+        System.Xml.XmlAttribute attrib = DocxXmlHelper.FindElementAttribute(xmlNode, "shape", "id", null );
         if (attrib == null) return false;
 
         if (!attrib.Value.StartsWith("PowerPlusWaterMarkObject") &&

@@ -1,4 +1,4 @@
-// Written from its callers (DocWriter, ListFormatConverter, RtfDocumentReader, CommentMark, c_YXA, c_K2A): registries
+// Written from its callers (DocWriter, ListFormatConverter, RtfDocumentReader, CommentMark, DocxPartWriter, c_K2A): registries
 // the .doc reader and writer share across one run: list ids and override indexes by list style name (DocListStyles), the
 // comment ids of copied comment marks (CommentIds), and the layouter's cache (TextMeasureCache).
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Written from its callers (TableStream, WordDocument, c_GCB, DocFileWriter, DocWriter, c_YXA, RtfDocumentReader): the document properties record (DOP) of a .doc file.
+// Written from its callers (TableStream, WordDocument, c_GCB, DocFileWriter, DocWriter, DocxPartWriter, RtfDocumentReader): the document properties record (DOP) of a .doc file.
 using System;
 using System.IO;
 using ComponentPro.Word;

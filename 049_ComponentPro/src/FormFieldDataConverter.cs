@@ -1,4 +1,4 @@
-// Written from its callers (WordChunkWriter, DocWriter, c_YXA): a form field's .doc data (FFData, c_V4A) and the model's
+// Written from its callers (WordChunkWriter, DocWriter, DocxPartWriter): a form field's .doc data (FFData, c_V4A) and the model's
 // form fields, and the text format a regular text field applies to its text.
 using System.Globalization;
 using ComponentPro.Word;

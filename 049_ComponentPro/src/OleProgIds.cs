@@ -1,4 +1,4 @@
-// Written from its callers (OleObject, c_PAB, c_YXA, c_HXA): an embedded object's type and its program id (the
+// Written from its callers (OleObject, c_PAB, DocxPartWriter, c_HXA): an embedded object's type and its program id (the
 // ProgID DOCX and the OLE field name), its user type (the CompObj stream's name of the kind of object) and its class id.
 using System;
 using ComponentPro.Word;

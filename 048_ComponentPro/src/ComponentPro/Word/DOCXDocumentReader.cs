@@ -121,7 +121,7 @@ namespace ComponentPro.Word
 			private ParagraphItem c_M7X(XmlNode drawingNode)
 			{
 				// a:p>a:r>a:drawing
-				XmlAttribute embed = c_RXA.c_JUZ(drawingNode, "blip", "embed", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+				XmlAttribute embed = DocxXmlHelper.FindElementAttribute(drawingNode, "blip", "embed", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
 				Picture pictureContent = new Picture(this.c_U7Q);
 				Image image;
 
@@ -131,7 +131,7 @@ namespace ComponentPro.Word
 				{
 					// Get alt attribute of pic:cNvPr.
 
-					embed = c_RXA.c_JUZ(drawingNode, "docPr", "descr", null);
+					embed = DocxXmlHelper.FindElementAttribute(drawingNode, "docPr", "descr", null);
 
 					// Alt text is descriptive only and is not used as an image location.
 					image = null;

@@ -7,7 +7,7 @@ using System.Drawing.Imaging;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_YXA
+    internal partial class DocxPartWriter
     {
         private void WritePreservedElements(FormatBase format)
         {

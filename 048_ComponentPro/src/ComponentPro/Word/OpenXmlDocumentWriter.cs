@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Responsible for generating OpenXml documents.
     /// </summary>
-    partial class c_YXA
+    partial class DocxPartWriter
     {
         private const string WordprocessingMainNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 

@@ -966,13 +966,13 @@ namespace ComponentPro.Word
         }
         void SaveDocx(string fileName)
         {
-            c_TXA writer = new c_TXA();
+            DocxPackageWriter writer = new DocxPackageWriter();
             writer.c_FOB(fileName, this);
         }
 
         void SaveDocx(Stream stream)
         {
-            c_TXA writer = new c_TXA();
+            DocxPackageWriter writer = new DocxPackageWriter();
             writer.c_FOB(stream, this);
         }
         void SaveEPub(string fileName)

@@ -1,4 +1,4 @@
-// Written from their callers (the DOCX reader c_EXA/c_UXA, the DOCX writers c_TXA/c_JXA, WordDocument): the zip archive of a DOCX file and the package tree it is read into.
+// Written from their callers (the DOCX reader c_EXA/c_UXA, the DOCX writers DocxPackageWriter/c_JXA, WordDocument): the zip archive of a DOCX file and the package tree it is read into.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -18,23 +18,23 @@ internal partial class c_EXA
 	private bool c_G5Z(XmlNode parentNode)
 	{
 		//Not text box
-		XmlNode node = c_RXA.c_V4Y(parentNode, "textbox");
+		XmlNode node = DocxXmlHelper.FindElement(parentNode, "textbox");
 		if (node != null)
 		{
 			return false;
 		}
 
 		//Not OLEObject
-		node = c_RXA.c_V4Y(parentNode, "OLEObject");
+		node = DocxXmlHelper.FindElement(parentNode, "OLEObject");
 		if (node != null)
 		{
 			return false;
 		}
 
 		bool imageIDOK = false;
-		XmlNode shape = c_RXA.c_V4Y(parentNode, "shape");
-		XmlNode shapetype = c_RXA.c_V4Y(parentNode, "shapetype");
-		XmlNode imageData = c_RXA.c_V4Y(parentNode, "imagedata"); 
+		XmlNode shape = DocxXmlHelper.FindElement(parentNode, "shape");
+		XmlNode shapetype = DocxXmlHelper.FindElement(parentNode, "shapetype");
+		XmlNode imageData = DocxXmlHelper.FindElement(parentNode, "imagedata"); 
 
 		//Check whether there is a correct rid(relationship id)
 		if (imageData != null)
@@ -222,7 +222,7 @@ internal partial class c_EXA
 	/// <returns>Returns whether there is graphic node</returns>
 	private bool c_B5Z(XmlNode parentNode)
 	{
-		XmlNode node = c_RXA.c_V4Y(parentNode, "group");
+		XmlNode node = DocxXmlHelper.FindElement(parentNode, "group");
 		if (node != null)
 		{
 			return true;
@@ -238,7 +238,7 @@ internal partial class c_EXA
 	/// <returns>Returns whether there is OLE object node</returns>
 	private bool c_Q7Z(XmlNode parentNode)
 	{
-		XmlNode node = c_RXA.c_V4Y(parentNode, "OLEObject");
+		XmlNode node = DocxXmlHelper.FindElement(parentNode, "OLEObject");
 		if (node != null)
 		{
 			return true;
@@ -255,7 +255,7 @@ internal partial class c_EXA
 	/// <returns>Whether there is specified node</returns>
 	private bool c_W1X(XmlNode parentNode, string nodeName)
 	{
-		XmlNode node = c_RXA.c_V4Y(parentNode, nodeName);
+		XmlNode node = DocxXmlHelper.FindElement(parentNode, nodeName);
 		if (node != null)
 		{
 			return true;

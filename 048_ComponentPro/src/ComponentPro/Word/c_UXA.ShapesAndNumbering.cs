@@ -197,7 +197,7 @@ namespace ComponentPro.Word
         {
             if (c_U7Q.Watermark.Type == WatermarkType.None)
             {
-                XmlAttribute idAttribute = c_RXA.c_JUZ(node, "shape", "id", null);
+                XmlAttribute idAttribute = DocxXmlHelper.FindElementAttribute(node, "shape", "id", null);
                 if (idAttribute.Value.StartsWith("PowerPlusWaterMarkObject"))
                     c_M3X(node);
                 else if (idAttribute.Value.StartsWith("WordPictureWatermark"))
@@ -221,7 +221,7 @@ namespace ComponentPro.Word
             TextWatermark watermark = c_U7Q.Watermark as TextWatermark;
 
             // A fill with no opacity attribute means the text is drawn opaque.
-            XmlAttribute opacity = c_RXA.c_JUZ(node, "fill", "opacity", null);
+            XmlAttribute opacity = DocxXmlHelper.FindElementAttribute(node, "fill", "opacity", null);
             if (opacity == null)
             {
                 watermark.Semitransparent = false;
@@ -351,7 +351,7 @@ namespace ComponentPro.Word
             // The reader is built from the markup string before the href attribute is removed
             // below, so that later change does not reach it.
             XmlTextReader shapeReader = new XmlTextReader(node.OuterXml, XmlNodeType.Element, null);
-            XmlAttribute idAttribute = c_RXA.c_JUZ(node, "imagedata", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            XmlAttribute idAttribute = DocxXmlHelper.FindElementAttribute(node, "imagedata", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
             if (idAttribute.ParentNode != null && idAttribute.ParentNode.Attributes.Count>0)
             {
                 // Removes the href relationship attribute from the image data node, so only the id
@@ -363,8 +363,8 @@ namespace ComponentPro.Word
             picture.LoadImage(c_F2X(idAttribute.Value, true, false));
             watermark.c_O3X = picture;
 
-            XmlAttribute gain = c_RXA.c_JUZ(node, "imagedata", "gain", null);
-            XmlAttribute blackLevel = c_RXA.c_JUZ(node, "imagedata", "blacklevel", null);
+            XmlAttribute gain = DocxXmlHelper.FindElementAttribute(node, "imagedata", "gain", null);
+            XmlAttribute blackLevel = DocxXmlHelper.FindElementAttribute(node, "imagedata", "blacklevel", null);
             // Washout is turned off only when the image data has neither gain nor black level.
             if (gain == null && blackLevel == null)
             {
@@ -697,14 +697,14 @@ namespace ComponentPro.Word
         {
             string bulletId = reader.GetAttribute("numPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             XmlNode bulletNode = c_H0Z(reader);
-            string imageId = c_RXA.c_NUZ(bulletNode);
+            string imageId = DocxXmlHelper.GetPictureBulletImageId(bulletNode);
             if (imageId == null || imageId == string.Empty)
                 return;
 
             Picture picture = new Picture(c_U7Q);
             picture.LoadImage(c_F2X(imageId, false, true));
 
-            XmlAttribute styleAttribute = c_RXA.c_JUZ(bulletNode, "shape", "style", null);
+            XmlAttribute styleAttribute = DocxXmlHelper.FindElementAttribute(bulletNode, "shape", "style", null);
             // The shape style is applied before the id and image checks below.
             c_F4Z(picture, styleAttribute.Value);
 

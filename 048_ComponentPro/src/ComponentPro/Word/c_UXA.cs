@@ -662,7 +662,7 @@ namespace ComponentPro.Word {
 			c_F0A shape = new c_F0A(xmlNode, c_U7Q);
 			shape.c_S7X(c_OYZ);
 
-			var relationIds = c_RXA.c_X2Y(xmlNode);
+			var relationIds = DocxXmlHelper.GetRelationshipIds(xmlNode);
 			if(relationIds.Count != 0 && c_LRX != null) {
 				SetHyperlinkRelation(shape, relationIds);
 

@@ -324,7 +324,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The text of a run: w:t (or w:delText when deleted) with its spaces kept, a tab character as w:tab, a line
         /// break (vertical tab or line feed) as w:br; carriage returns and a note's number mark (U+0002, which the
-        /// note's footnoteRef or endnoteRef run stands for; c_YXA drops it too) are left out.
+        /// note's footnoteRef or endnoteRef run stands for; DocxPartWriter drops it too) are left out.
         /// </summary>
         private void SaveRunText(string text, bool deleted)
         {

@@ -28,7 +28,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// A text form field's result, after its separator: the entered text, or, when nothing was entered (empty or
         /// the five en spaces Word shows), the default text; a regular field's text in its text case. As 048's twin
-        /// c_YXA writes it (c_UC0, c_AJ0).
+        /// DocxPartWriter writes it (c_UC0, c_AJ0).
         /// </summary>
         private void c_K1Y(TextFormField field)
         {

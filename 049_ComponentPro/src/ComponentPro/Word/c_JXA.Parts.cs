@@ -1,8 +1,8 @@
 // Written from their callers (Save, the Word 2010 writer c_JXA's entry, and its style, header and note writers):
 // the package parts no part of c_JXA writes: settings, the settings' relationships of the source package,
 // numbering, comments, the notes' separators and notes, the package relationships and the content types, and the
-// styles' defaults. The numbering, settings and comments parts follow 048's twin c_YXA (CreateNumberingStream,
-// CreateSettingsStream, c_MWZ, c_HG0) under c_JXA's members; the package's order follows c_TXA, which drives c_YXA.
+// styles' defaults. The numbering, settings and comments parts follow 048's twin DocxPartWriter (CreateNumberingStream,
+// CreateSettingsStream, c_MWZ, c_HG0) under c_JXA's members; the package's order follows DocxPackageWriter, which drives DocxPartWriter.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

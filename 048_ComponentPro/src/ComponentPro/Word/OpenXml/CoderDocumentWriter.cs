@@ -6,7 +6,7 @@ using BorderType = ComponentPro.Word.BorderStyle;
 
 namespace ComponentPro.Word
 {
-	internal partial class c_YXA
+	internal partial class DocxPartWriter
 	{
 		private void WritePicture(Picture pic)
 		{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace ComponentPro.Word
 {
-  internal partial class c_YXA
+  internal partial class DocxPartWriter
   {
     #region Styles
 

@@ -7,7 +7,7 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_YXA
+internal partial class DocxPartWriter
 {
     /// <summary>
     /// Maps an UnderlineStyle to the w:val value of the u element. U_DottedThick and U_DottedThick2

@@ -1,28 +1,28 @@
-// Written from its callers (the DOCX readers c_UXA and writers c_TXA/c_HXA/c_YXA): the XML helpers of the DOCX parts, the base of the DOCX package writer.
+// Written from its callers (the DOCX readers c_UXA and writers DocxPackageWriter/c_HXA/DocxPartWriter): the XML helpers of the DOCX parts, the base of the DOCX package writer.
 using System.Collections.Generic;
 using System.Xml;
 
-internal class c_RXA
+internal class DocxXmlHelper
 {
     internal const string RelationshipNamespace = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
 
     /// <summary>The node itself or its first descendant element with the local name, or null.</summary>
-    internal static XmlNode c_V4Y(XmlNode node, string localName)
+    internal static XmlNode FindElement(XmlNode node, string localName)
     {
         if (node == null) return null;
         if (node.NodeType == XmlNodeType.Element && node.LocalName == localName) return node;
         foreach (XmlNode child in node.ChildNodes)
         {
-            XmlNode found = c_V4Y(child, localName);
+            XmlNode found = FindElement(child, localName);
             if (found != null) return found;
         }
         return null;
     }
 
     /// <summary>The attribute with the local name (and namespace, when one is given) of the element with the local name, or null.</summary>
-    internal static XmlAttribute c_JUZ(XmlNode node, string elementName, string attributeName, string namespaceUri)
+    internal static XmlAttribute FindElementAttribute(XmlNode node, string elementName, string attributeName, string namespaceUri)
     {
-        XmlNode element = c_V4Y(node, elementName);
+        XmlNode element = FindElement(node, elementName);
         if (element == null || element.Attributes == null) return null;
         foreach (XmlAttribute attribute in element.Attributes)
             if (attribute.LocalName == attributeName && (namespaceUri == null || attribute.NamespaceURI == namespaceUri)) return attribute;
@@ -30,14 +30,14 @@ internal class c_RXA
     }
 
     /// <summary>The relationship id of the image a picture bullet shows, or null.</summary>
-    internal static string c_NUZ(XmlNode bulletNode)
+    internal static string GetPictureBulletImageId(XmlNode bulletNode)
     {
-        XmlAttribute id = c_JUZ(bulletNode, "imagedata", "id", RelationshipNamespace);
+        XmlAttribute id = FindElementAttribute(bulletNode, "imagedata", "id", RelationshipNamespace);
         return id == null ? null : id.Value;
     }
 
     /// <summary>The relationship ids the node and its descendants refer to, in document order.</summary>
-    internal static List<string> c_X2Y(XmlNode node)
+    internal static List<string> GetRelationshipIds(XmlNode node)
     {
         List<string> ids = new List<string>();
         Collect(node, ids);

@@ -1,5 +1,5 @@
-// Written from its callers (the DOCX writer's parts c_YXA*.cs): the helpers and element writers they call that no
-// part of c_YXA holds; where the twin c_JXA (049) has the same member, it is written the same way.
+// Written from its callers (the DOCX writer's parts DocxPartWriter*.cs): the helpers and element writers they call that no
+// part of DocxPartWriter holds; where the twin c_JXA (049) has the same member, it is written the same way.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -7,7 +7,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_YXA
+    internal partial class DocxPartWriter
     {
         private const string WordNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 

@@ -8,8 +8,8 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    #region c_YXA
-	partial class c_YXA
+    #region DocxPartWriter
+	partial class DocxPartWriter
 	{
         private readonly string c_NQZ = '\\'.ToString();
         private readonly string c_V7Z = '"'.ToString();
@@ -298,7 +298,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_E3Y(XmlNode node)
         {
-            XmlNode oleNode = c_RXA.c_V4Y(node, "OLEObject");
+            XmlNode oleNode = DocxXmlHelper.FindElement(node, "OLEObject");
             if (oleNode == null)
             {
                 return;

@@ -7,9 +7,9 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    partial class c_TXA : c_RXA
+    partial class DocxPackageWriter : DocxXmlHelper
     {
-        public c_TXA()
+        public DocxPackageWriter()
         {
         }
 
@@ -42,7 +42,7 @@ namespace ComponentPro.Word
 
         int drawingCount;
 
-        c_YXA partWriter = new c_YXA();
+        DocxPartWriter partWriter = new DocxPartWriter();
 
         /// <summary>
         /// Save the word document to the specified file.

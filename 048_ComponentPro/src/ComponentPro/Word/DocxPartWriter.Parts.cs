@@ -1,12 +1,12 @@
-// Written from its caller (the package writer c_TXA, which adds each part the writer returns): the part streams
-// under the names c_TXA calls. Where the writer has the part under a readable name (c_YXA.SettingsAndNumbering.cs) it is forwarded;
+// Written from its caller (the package writer DocxPackageWriter, which adds each part the writer returns): the part streams
+// under the names DocxPackageWriter calls. Where the writer has the part under a readable name (DocxPartWriter.SettingsAndNumbering.cs) it is forwarded;
 // the main document, the styles and the notes parts are written here, as the twin c_JXA writes them.
 using System.Collections.Generic;
 using System.IO;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_YXA
+    internal partial class DocxPartWriter
     {
         internal MemoryStream c_EWZ(WordDocument document) { return CreateNumberingStream(document); }
 

@@ -1,5 +1,5 @@
-// Written from its callers (the DOCX writer's parts c_YXA*.cs and the package writer c_TXA that creates it): the
-// writer's state block, which no part of c_YXA holds. The fields and their lazily made collections stand under the
+// Written from its callers (the DOCX writer's parts DocxPartWriter*.cs and the package writer DocxPackageWriter that creates it): the
+// writer's state block, which no part of DocxPartWriter holds. The fields and their lazily made collections stand under the
 // names of its twin c_JXA (049's c_01/c_JXA.cs), whose callers use the same names.
 using System;
 using System.Collections;
@@ -10,7 +10,7 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_YXA
+    internal partial class DocxPartWriter
     {
         // Prefixes of the namespace declarations and of the core properties' elements.
         private const string c_T8Z = "xmlns";
@@ -499,7 +499,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// The next relationship id: "rId" and the writer's relationship counter, shared by every part the writer and
-        /// c_TXA write, so no two ids clash.
+        /// DocxPackageWriter write, so no two ids clash.
         /// </summary>
         internal string c_UXZ()
         {

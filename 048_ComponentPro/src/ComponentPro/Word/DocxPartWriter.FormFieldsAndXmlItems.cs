@@ -9,7 +9,7 @@ using System.IO;
 
 namespace ComponentPro.Word
 {
-	internal partial class c_YXA
+	internal partial class DocxPartWriter
 	{
 		/// <summary>
 		/// Writes the begin run and then the instruction run of a SEQ field.
@@ -417,7 +417,7 @@ namespace ComponentPro.Word
 			// written, so the output always carries the fresh ids.
 			if (item.c_XB != null)
 			{
-				list2 = c_RXA.c_X2Y(item.c_XB);
+				list2 = DocxXmlHelper.GetRelationshipIds(item.c_XB);
 				list = c_Y2Y(item.c_XB, item, new System.Collections.Generic.List<string>());
 			}
 			else

@@ -1,12 +1,12 @@
-// Written from its callers (the DOCX package writer c_TXA, which WordDocument's SaveDocx creates): the names the
-// package is made of, which no part of c_TXA holds: the part names (in the backslash form its WriteOverride and
+// Written from its callers (the DOCX package writer DocxPackageWriter, which WordDocument's SaveDocx creates): the names the
+// package is made of, which no part of DocxPackageWriter holds: the part names (in the backslash form its WriteOverride and
 // the relationship targets turn into "/"), the relationship types, the content types, and the element and
 // attribute names of the relationship and content type parts. Their values are those the 049 writers (Saver,
 // c_JXA) write for the same parts.
 
 namespace ComponentPro.Word
 {
-    partial class c_TXA
+    partial class DocxPackageWriter
     {
         /// <summary>
         /// The extensions the content types part has a Default element for.

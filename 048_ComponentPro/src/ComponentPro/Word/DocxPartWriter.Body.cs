@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Docx写出类
     /// </summary>
-    internal partial class c_YXA
+    internal partial class DocxPartWriter
     {
         private void c_WA0(Table table)
         {

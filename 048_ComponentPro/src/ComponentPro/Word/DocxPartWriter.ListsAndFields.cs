@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_YXA
+    internal partial class DocxPartWriter
     {
         void c_GH0(ListLevel level)
         {

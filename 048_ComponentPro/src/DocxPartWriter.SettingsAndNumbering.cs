@@ -9,7 +9,7 @@ using c_MZA = ComponentPro.Word.OverrideLevelFormatCollection;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_YXA
+internal partial class DocxPartWriter
 {
     #region DocProps
 

@@ -1,12 +1,12 @@
-// Written from its callers (the DOCX writer's parts c_YXA*.cs): the members they call under one name that the
-// writer holds under another, in its own parts (c_YXA*.cs) and in its readable parts DXmlWriter.cs (runs, text
+// Written from its callers (the DOCX writer's parts DocxPartWriter*.cs): the members they call under one name that the
+// writer holds under another, in its own parts (DocxPartWriter*.cs) and in its readable parts DXmlWriter.cs (runs, text
 // boxes, pictures), OpenXmlDocumentWriter.cs (page setup, borders, shading names) and OpenXml/CoderDocumentWriter.cs
-// (drawings, picture bullets, bookmarks, OLE objects), which are c_YXA.
+// (drawings, picture bullets, bookmarks, OLE objects), which are DocxPartWriter.
 using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_YXA
+    internal partial class DocxPartWriter
     {
         // A run's properties (w:rPr).
         private void c_MB0(CharacterFormat format) { WriteCharacterFormat(format); }

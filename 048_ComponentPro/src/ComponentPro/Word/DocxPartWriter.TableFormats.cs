@@ -11,7 +11,7 @@ using PatternValue = ComponentPro.Word.TextureStyle;
 
 namespace ComponentPro.Word
 {
-  internal partial class c_YXA
+  internal partial class DocxPartWriter
   {
     /// <summary>
     /// Writes the row-level cnfStyle, covering first/last row and horizontal bands. It is only
