@@ -27,7 +27,7 @@ internal class RtfTokenReader
     int secondIndex;
     bool textMode = false;
 
-    ComponentPro.Word.c_R1A owner;
+    ComponentPro.Word.RtfTokenKind owner;
     char currentChar;
 
     #endregion
@@ -52,7 +52,7 @@ internal class RtfTokenReader
         set { tableType = value; }
     }
 
-    public ComponentPro.Word.c_R1A Owner
+    public ComponentPro.Word.RtfTokenKind Owner
     {
         get { return owner; }
         set { owner = value; }

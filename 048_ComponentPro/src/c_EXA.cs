@@ -63,7 +63,7 @@ internal partial class c_EXA
         else
             strFileName = "endnotes.xml";
 
-        c_UYA xtpPart = c_ZUX("word/", strFileName);
+        PackageFile xtpPart = c_ZUX("word/", strFileName);
         if (xtpPart == null)
             return;
 
@@ -400,7 +400,7 @@ internal partial class c_EXA
         // LinkType is read after c_OFX, so the branch follows the Type attribute when present.
         if (oleObject.LinkType == OleLinkType.Embed)
         {
-            c_UYA embedPart = c_M2X(relId);
+            PackageFile embedPart = c_M2X(relId);
             if (embedPart == null)
                 return;
 
@@ -439,7 +439,7 @@ internal partial class c_EXA
 
     }
 
-    private c_UYA c_M2X(string relationId)
+    private PackageFile c_M2X(string relationId)
     {
         bool isHeaderFooter = (c_JRX.StartsWith("header") || c_JRX.StartsWith("footer")) ? true : false;
         string sourcePath = null;

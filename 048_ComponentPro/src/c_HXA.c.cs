@@ -691,7 +691,7 @@ internal partial class c_JXA
         DictionaryEntry dictionaryEntry = item.c_WYA[relationshipId];
         string obj = dictionaryEntry.Value.ToString();
         obj = obj.Replace("media/", null);
-        c_VYA mediaFolder = item.Document.c_CTX.c_HTX("word/media/");
+        PackageFolder mediaFolder = item.Document.c_CTX.c_HTX("word/media/");
         if (mediaFolder != null)
         {
             if (mediaFolder.c_JTX.ContainsKey(obj))
@@ -704,7 +704,7 @@ internal partial class c_JXA
     /// <summary>
     /// The whole entry stream is read from position 0 with a single Read call.
     /// </summary>
-    private Picture c_W3Y(c_UYA entry)
+    private Picture c_W3Y(PackageFile entry)
     {
         int num = (int)entry.c_ZCG.Length;
         byte[] array = new byte[num];

@@ -14,7 +14,7 @@ internal class c_HYA : RtfTokenReader
         return NextToken();
     }
 
-    public ComponentPro.Word.c_R1A c_Q60
+    public ComponentPro.Word.RtfTokenKind c_Q60
     {
         get { return Owner; }
         set { Owner = value; }

@@ -221,7 +221,7 @@ internal partial class c_EXA
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
     private void c_JSX()
     {
-        c_UYA parts = c_ZUX("word/", "comments.xml");
+        PackageFile parts = c_ZUX("word/", "comments.xml");
         if (parts == null || parts.c_ZCG == null || parts.c_ZCG.Length == 0)
             return;
         parts.c_ZCG.Position = 0;
@@ -379,7 +379,7 @@ internal partial class c_EXA
 
         if (oleObject.LinkType == OleLinkType.Embed)
         {
-            c_UYA zipEntry = c_M2X(rsId);
+            PackageFile zipEntry = c_M2X(rsId);
             if (zipEntry == null)
                 return;
             byte[] rawData = null;
@@ -469,7 +469,7 @@ internal partial class c_EXA
     }
 
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
-    private c_UYA c_M2X(string relationshipId)
+    private PackageFile c_M2X(string relationshipId)
     {
         bool isHeaderFooter = c_JRX.StartsWith("header") ||
                                 c_JRX.StartsWith("footer");
@@ -990,10 +990,10 @@ internal partial class c_EXA
     /// Strips the folder prefix from the name and looks it up in that folder's parts. It returns
     /// null when the name is absent.
     /// </summary>
-    private c_UYA c_ZUX(string folder, string fileName)
+    private PackageFile c_ZUX(string folder, string fileName)
     {
         fileName = fileName.Replace(folder, string.Empty);
-        c_VYA relationshipPart = c_U7Q.c_CTX.c_HTX(folder);
+        PackageFolder relationshipPart = c_U7Q.c_CTX.c_HTX(folder);
 
         if (relationshipPart.c_JTX.ContainsKey(fileName))
             return relationshipPart.c_JTX[fileName];

@@ -167,7 +167,7 @@ internal partial class c_EXA
         {
             if (!c_WSX.ContainsKey(partName))
             {
-                c_VYA wordFolder = c_U7Q.c_CTX.c_HTX("word/");
+                PackageFolder wordFolder = c_U7Q.c_CTX.c_HTX("word/");
                 // Returns null, and caches nothing, when the part has no relationship entry or the
                 // entry has no stream, so later calls look again.
                 if (!wordFolder.c_WYA.ContainsKey("word/_rels/" + partName) ||
@@ -381,7 +381,7 @@ internal partial class c_EXA
         {
             string docPath = string.Empty;
             docPath = isFootnote ? "footnotes.xml" : "endnotes.xml";
-            c_UYA srcEntry = c_ZUX("word/", docPath);
+            PackageFile srcEntry = c_ZUX("word/", docPath);
             if (srcEntry == null)
             {
                 return;

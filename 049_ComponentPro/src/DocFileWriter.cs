@@ -328,11 +328,11 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         Guid userDefinedGuid = new Guid("D5CDD505-2E9C-101B-9397-08002B2CF9AE");
 
         PropertySetStream summaryStream = new PropertySetStream();
-        c_BWA summarySection = new c_BWA(summaryGuid, -1);
+        PropertySection summarySection = new PropertySection(summaryGuid, -1);
         summaryStream.c_JDW.Add(summarySection);
         PropertySetStream documentSummaryStream = new PropertySetStream();
-        c_BWA userDefinedSection = new c_BWA(userDefinedGuid, -1);
-        c_BWA documentSummarySection = new c_BWA(documentSummaryGuid, -1);
+        PropertySection userDefinedSection = new PropertySection(userDefinedGuid, -1);
+        PropertySection documentSummarySection = new PropertySection(documentSummaryGuid, -1);
         documentSummaryStream.c_JDW.Add(documentSummarySection);
         documentSummaryStream.c_JDW.Add(userDefinedSection);
 
@@ -344,22 +344,22 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         documentSummaryStream.c_HPC(this.WordBinaryFile.c_VA8);
     }
 
-    private void AddProperties(c_BWA section, ICollection properties)
+    private void AddProperties(PropertySection section, ICollection properties)
     {
         // The seed starts at 2 in every section and rises by one per property in collection
         // order; FillEntry gives it to custom properties, built-in ones keep their own IDs.
         int seed = 0x02; //从2开始编号
         foreach (ComponentPro.Word.DocumentProperty property in properties)
         {
-            c_SOLLETRO entry = CreateProperty(property, seed);
+            TypedPropertyValue entry = CreateProperty(property, seed);
             section.c_SMG.Add(entry);
             seed++;
         }
     }
 
-    private c_SOLLETRO CreateProperty(ComponentPro.Word.DocumentProperty property, int id)
+    private TypedPropertyValue CreateProperty(ComponentPro.Word.DocumentProperty property, int id)
     {
-        c_SOLLETRO ret = new c_SOLLETRO();
+        TypedPropertyValue ret = new TypedPropertyValue();
         property.FillEntry(ret, id);
 
         if (property.c_YX1 != null)

@@ -203,7 +203,7 @@ internal class WordBinaryFile : IDisposable
 /// <summary>An OLE property set stream (the summary information streams): the header, then the sections by format id and offset.</summary>
 internal class PropertySetStream
 {
-    private readonly List<c_BWA> sections = new List<c_BWA>();
+    private readonly List<PropertySection> sections = new List<PropertySection>();
 
     internal PropertySetStream()
     {
@@ -220,12 +220,12 @@ internal class PropertySetStream
             stream.Read(buffer, 0, 16);
             Guid formatId = new Guid(buffer);
             int offset = c_AX.c_SKE(stream, new byte[4]);
-            sections.Add(new c_BWA(formatId, offset));
+            sections.Add(new PropertySection(formatId, offset));
         }
-        foreach (c_BWA section in sections) section.c_ZCC(stream);
+        foreach (PropertySection section in sections) section.c_ZCC(stream);
     }
 
-    internal List<c_BWA> c_JDW { get { return sections; } }
+    internal List<PropertySection> c_JDW { get { return sections; } }
 
     /// <summary>Writes the stream: byte order mark, version 0, the system id (Windows 32), an empty class id, the section list and the sections.</summary>
     internal void c_HPC(Stream stream)
@@ -236,10 +236,10 @@ internal class PropertySetStream
         c_AX.c_KRC(stream, sections.Count);
         long table = stream.Position;
         stream.Position += sections.Count * 20;
-        foreach (c_BWA section in sections) section.c_HPC(stream);
+        foreach (PropertySection section in sections) section.c_HPC(stream);
         long end = stream.Position;
         stream.Position = table;
-        foreach (c_BWA section in sections)
+        foreach (PropertySection section in sections)
         {
             byte[] id = section.c_QZB.ToByteArray();
             stream.Write(id, 0, id.Length);

@@ -6,7 +6,7 @@ internal partial class c_EXA
 {
     private const char c_GSX = '\x1E';
     private const char c_HSX = '\x1F';
-    private c_K4 c_BRX;
+    private MemoryZipArchive c_BRX;
     private System.Xml.XmlReader c_CLO;
     private WordDocument c_U7Q;
     private string c_CRX;
@@ -277,7 +277,7 @@ internal partial class c_EXA
 
     internal WordDocument c_TYB(string path, WordDocument document)
     {
-        c_BRX = new c_K4();
+        c_BRX = new MemoryZipArchive();
         c_BRX.c_FBG(path);
         c_U7Q = document;
         c_BTX(document);
@@ -286,7 +286,7 @@ internal partial class c_EXA
 
     internal WordDocument c_TYB(System.IO.Stream stream, WordDocument document)
     {
-        c_BRX = new c_K4();
+        c_BRX = new MemoryZipArchive();
         c_BRX.c_FBG(stream, false);
         c_U7Q = document;
         c_BTX(document);
@@ -295,7 +295,7 @@ internal partial class c_EXA
 
     private void c_BTX(WordDocument document)
     {
-        c_TYA zip = new c_TYA();
+        DocxPackage zip = new DocxPackage();
         zip.c_CFC(c_BRX);
         document.c_CTX = zip;
         c_DTX(zip);
@@ -303,7 +303,7 @@ internal partial class c_EXA
         c_BRX.c_ZNB();
     }
 
-    internal void c_BTX(c_K4 archive, c_TYA package, WordDocument document)
+    internal void c_BTX(MemoryZipArchive archive, DocxPackage package, WordDocument document)
     {
         c_BRX = archive;
         c_U7Q = document;
@@ -312,9 +312,9 @@ internal partial class c_EXA
         c_BRX.c_ZNB();
     }
 
-    private void c_ETX(c_TYA package)
+    private void c_ETX(DocxPackage package)
     {
-        c_VYA folder = package.c_HTX("word/theme/");
+        PackageFolder folder = package.c_HTX("word/theme/");
 
         // Only theme1.xml is read for theme fonts.
         if (folder.c_JTX.ContainsKey("theme1.xml"))
@@ -334,7 +334,7 @@ internal partial class c_EXA
 
         if (folder.c_JTX.ContainsKey("numbering.xml"))
         {
-            c_UYA numbering = folder.c_JTX["numbering.xml"];
+            PackageFile numbering = folder.c_JTX["numbering.xml"];
 
             if (numbering != null && (object)numbering.c_ZCG != null && numbering.c_ZCG.Length > 0)
             {
@@ -418,9 +418,9 @@ internal partial class c_EXA
         return null;
     }
 
-    private void c_DTX(c_TYA package)
+    private void c_DTX(DocxPackage package)
     {
-        c_VYA folder = package.c_HTX("docProps/");
+        PackageFolder folder = package.c_HTX("docProps/");
 
         foreach (string name in folder.c_JTX.Keys)
         {
@@ -804,7 +804,7 @@ internal partial class c_EXA
     /// </summary>
     private void c_JSX()
     {
-        c_UYA part = c_ZUX("word/", "comments.xml");
+        PackageFile part = c_ZUX("word/", "comments.xml");
 
         if (part == null || (object)part.c_ZCG == null || part.c_ZCG.Length == 0)
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The DOCX package under the names the DOCX reader and writer use (c_K4 the zip, c_TYA its folders and parts),
+    // The DOCX package under the names the DOCX reader and writer use (MemoryZipArchive the zip, DocxPackage its folders and parts),
     // the zlib inflater c_W3, the OLE object types' program ids (OleProgIds) and a form field's data (c_V4A).
     public class PackageTests
     {
@@ -21,7 +21,7 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void ZipPackageGivesItsFoldersAndParts()
         {
-            c_K4 zip = new c_K4();
+            MemoryZipArchive zip = new MemoryZipArchive();
             zip.c_WTM("word\\document.xml", Text("<w:document/>"), true, FileAttributes.Archive);
             zip.c_WTM("word/_rels/document.xml.rels", Text("<Relationships/>"), true, FileAttributes.Archive);
             zip.c_WTM("word/theme/theme1.xml", Text("<theme/>"), true, FileAttributes.Archive);
@@ -29,12 +29,12 @@ namespace ComponentPro.Word.Tests
             zip.c_CBC(archive, false);
             archive.Position = 0;
 
-            c_K4 read = new c_K4();
+            MemoryZipArchive read = new MemoryZipArchive();
             read.c_FBG(archive, true);
             Assert.Equal(3, read.Entries.Count);
             Assert.True(read.c_UUD("word\\theme\\theme1.xml") >= 0);
 
-            c_TYA package = new c_TYA();
+            DocxPackage package = new DocxPackage();
             package.c_CFC(read);
             Assert.Contains("document.xml", package.c_HTX("word/").c_JTX.Keys);
             Assert.Contains("word/_rels/document.xml.rels", package.c_HTX("word/").c_WYA.Keys);

@@ -1,4 +1,4 @@
-// Written from its caller (the property set value c_SOLLETRO, reading and writing a VT_CF value): clipboard data in a
+// Written from its caller (the property set value TypedPropertyValue, reading and writing a VT_CF value): clipboard data in a
 // document property.
 using System;
 using System.IO;

@@ -953,14 +953,14 @@ namespace ComponentPro.Word
             // Passing null to Replace removes "media/" from the relationship target, which leaves
             // the plain file name used as the key in the media folder.
             value = value.Replace("media/", null);
-            c_VYA mediaFolder = writer.Document.c_CTX.c_HTX("word/media/");
+            PackageFolder mediaFolder = writer.Document.c_CTX.c_HTX("word/media/");
             if (mediaFolder != null && mediaFolder.c_JTX.ContainsKey(value))
             {
                 return LoadPicture(mediaFolder.c_JTX[value]);
             }
             return null;
         }
-        private Picture LoadPicture(c_UYA file)
+        private Picture LoadPicture(PackageFile file)
         {
             // The stream is rewound before reading because earlier reads may have left its
             // position at the end.

@@ -1,5 +1,5 @@
 // Written from its callers: the node XML reader under the names the nodes' c_XT1/c_JU1 overrides call (c_D1A,
-// c_F1A), each handed on to the reader's own member; c_M1A, which WordDocument creates to open its XML format.
+// c_F1A), each handed on to the reader's own member; XmlDocumentDeserializer, which WordDocument creates to open its XML format.
 using System;
 using System.Drawing;
 using System.Xml;
@@ -31,9 +31,9 @@ namespace ComponentPro.Word
     /// <summary>
     /// Reads a document (or any serializable node) from the root element of the XML format.
     /// </summary>
-    internal class c_M1A : DefaultXmlDeserializer
+    internal class XmlDocumentDeserializer : DefaultXmlDeserializer
     {
-        internal c_M1A(XmlReader reader) : base(reader)
+        internal XmlDocumentDeserializer(XmlReader reader) : base(reader)
         {
         }
 

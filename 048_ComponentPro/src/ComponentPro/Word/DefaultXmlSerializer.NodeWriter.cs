@@ -1,5 +1,5 @@
 // Written from its callers: the node XML writer under the names the nodes' c_EU1/c_GU1 overrides call (c_C1A,
-// c_E1A), each handed on to the writer's own member; c_L1A, which WordDocument creates to save its XML format.
+// c_E1A), each handed on to the writer's own member; XmlDocumentSerializer, which WordDocument creates to save its XML format.
 using System;
 using System.Drawing;
 using System.Xml;
@@ -23,9 +23,9 @@ namespace ComponentPro.Word
     /// <summary>
     /// Writes a document (or any serializable node) as the root element of the XML format.
     /// </summary>
-    internal class c_L1A : DefaultXmlSerializer
+    internal class XmlDocumentSerializer : DefaultXmlSerializer
     {
-        internal c_L1A(XmlWriter writer) : base(writer)
+        internal XmlDocumentSerializer(XmlWriter writer) : base(writer)
         {
         }
 

@@ -26,7 +26,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The ZIP package being written.
         /// </summary>
-        c_K4 zipFile;
+        MemoryZipArchive zipFile;
 
         /// <summary>
         /// The XmlWrite of current wpml file.
@@ -64,7 +64,7 @@ namespace ComponentPro.Word
         /// <param name="document">Specifies the document structure.</param>	
         internal void c_FOB(Stream stream, WordDocument document)
         {
-            zipFile = new c_K4();
+            zipFile = new MemoryZipArchive();
             zipFile.c_YSB = DeflateLevel.D;
             WordDocument doc = document;
             // Every partWriter flag and collection used below is filled while producing the main
@@ -162,7 +162,7 @@ namespace ComponentPro.Word
             }
             // Unlike the byte[] overload, this overload has no duplicate check, so callers adding
             // streams must not add the same name twice. The streams copied from the source package stay
-            // open: c_K4 copies the data at once, and the package is read again (related parts, later saves).
+            // open: MemoryZipArchive copies the data at once, and the package is read again (related parts, later saves).
             zipFile.c_WTM(entryName, stream, false,
                 FileAttributes.Archive);
         }
@@ -802,17 +802,17 @@ namespace ComponentPro.Word
         }
 
         //word/diagrams/
-        private void CopyDiagrams(c_TYA package)
+        private void CopyDiagrams(DocxPackage package)
         {
             if (package == null)
             {
                 return;
             }
-            c_VYA folder = package.c_HTX(DiagramsFolder);
+            PackageFolder folder = package.c_HTX(DiagramsFolder);
             if (folder != null)
             {
                 string entryName;
-                foreach (c_UYA file in folder.c_JTX.Values)
+                foreach (PackageFile file in folder.c_JTX.Values)
                 {
                     entryName = DiagramsFolder + file.c_OZ;
                     if (zipFile.c_UUD(entryName) == -1 && file.c_ZCG != null)
@@ -823,17 +823,17 @@ namespace ComponentPro.Word
             }
         }
 
-        private void WriteDiagramOverrides(c_TYA package, MemoryStream stream)
+        private void WriteDiagramOverrides(DocxPackage package, MemoryStream stream)
         {
             // package is used without a null check; callers reach this only when diagrams were
             // found.
             if (partWriter.c_OWZ)
             {
-                c_VYA folder = package.c_HTX(DiagramsFolder);
+                PackageFolder folder = package.c_HTX(DiagramsFolder);
                 if (folder != null)
                 {
                     string partName, contentType;
-                    foreach (c_UYA file in folder.c_JTX.Values)
+                    foreach (PackageFile file in folder.c_JTX.Values)
                     {
                         partName = DiagramsFolder + file.c_OZ;
                         contentType = GetDiagramContentType(file.c_OZ);
@@ -863,19 +863,19 @@ namespace ComponentPro.Word
         }
 
         //word/charts/chart?.xml
-        private void CopyCharts(c_TYA package)
+        private void CopyCharts(DocxPackage package)
         {
             CopyPackageFolder(package, ChartsFolder);
         }
 
         //word/activeX/
-        private void CopyActiveX(c_TYA package)
+        private void CopyActiveX(DocxPackage package)
         {
             CopyPackageFolder(package, ActiveXFolder);
         }
 
         //word/embeddings/
-        private void CopyEmbeddings(c_TYA package)
+        private void CopyEmbeddings(DocxPackage package)
         {
             string entryName = null;
             if (partWriter.c_MOY.Count > 0)
@@ -892,13 +892,13 @@ namespace ComponentPro.Word
             CopyPackageFolder(package, EmbeddingsFolder);
         }
 
-        private void CopyPackageFolder(c_TYA package, string folderName)
+        private void CopyPackageFolder(DocxPackage package, string folderName)
         {
             if (package == null)
             {
                 return;
             }
-            c_VYA folder = package.c_HTX(folderName);
+            PackageFolder folder = package.c_HTX(folderName);
             if (folder != null)
             {
                 CopyFolder(folder, "word/");
@@ -910,7 +910,7 @@ namespace ComponentPro.Word
         }
 
         // 相对地址处理
-        private void CopyRelatedParts(c_TYA package, c_VYA folder)
+        private void CopyRelatedParts(DocxPackage package, PackageFolder folder)
         {
             XmlTextReader reader = null;
             Dictionary<string, DictionaryEntry> relationships = null;
@@ -937,9 +937,9 @@ namespace ComponentPro.Word
         }
 
         // 相对地址复制
-        private void CopyRelationshipTargets(c_TYA package, Dictionary<string, DictionaryEntry> relationships)
+        private void CopyRelationshipTargets(DocxPackage package, Dictionary<string, DictionaryEntry> relationships)
         {
-            c_UYA file = null;
+            PackageFile file = null;
             string target;
             foreach (DictionaryEntry entry in relationships.Values)
             {
@@ -996,7 +996,7 @@ namespace ComponentPro.Word
             } while (!reader.EOF && reader.LocalName != c_SRY);
         }
 
-        private void CopyPackage(c_TYA package)
+        private void CopyPackage(DocxPackage package)
         {
             if (package == null)
             {
@@ -1009,11 +1009,11 @@ namespace ComponentPro.Word
         /// Entry names combine the prefix with the folder's own name. Subfolders are copied only
         /// when charts exist, and only the word/, charts/ and embeddings/ subfolders are included.
         /// </summary>
-        private void CopyFolder(c_VYA folder, string prefix)
+        private void CopyFolder(PackageFolder folder, string prefix)
         {
             prefix += folder.c_OZ;
             string entryName;
-            foreach (c_UYA file in folder.c_JTX.Values)
+            foreach (PackageFile file in folder.c_JTX.Values)
             {
                 entryName = prefix + file.c_OZ;
                 if (zipFile.c_UUD(entryName) == -1 && file.c_ZCG != null)
@@ -1030,7 +1030,7 @@ namespace ComponentPro.Word
                     AddEntry(relationshipPart.c_OZ, relationshipPart.c_ZCG as MemoryStream);
                 }
             }
-            foreach (c_VYA subFolder in folder.c_BSY.Values)
+            foreach (PackageFolder subFolder in folder.c_BSY.Values)
             {
                 if (partWriter.c_AOY.Count > 0)
                 {
@@ -1067,22 +1067,22 @@ namespace ComponentPro.Word
             }
         }
 
-        private void WriteExtraRelationships(MemoryStream stream, c_TYA package)
+        private void WriteExtraRelationships(MemoryStream stream, DocxPackage package)
         {
 
         }
 
-        private void WriteExtraOverrides(MemoryStream stream, c_TYA package)
+        private void WriteExtraOverrides(MemoryStream stream, DocxPackage package)
         {
         }
 
         /// <summary>
         /// Returns null when the theme folder is missing or empty.
         /// </summary>
-        private string[] GetThemeFileNames(c_TYA package)
+        private string[] GetThemeFileNames(DocxPackage package)
         {
             string[] fileNames = null;
-            c_VYA folder = package.c_HTX(ThemeFolder);
+            PackageFolder folder = package.c_HTX(ThemeFolder);
             if (folder != null && folder.c_JTX.Count > 0)
             {
                 fileNames = new string[folder.c_JTX.Count];
@@ -1106,13 +1106,13 @@ namespace ComponentPro.Word
         /// last among the source-copied entries, so the two-argument AddEntry overload does not
         /// apply a duplicate check here.
         /// </summary>
-        private void CopySettingsRelationships(c_TYA package)
+        private void CopySettingsRelationships(DocxPackage package)
         {
             if (package == null)
             {
                 return;
             }
-            c_VYA folder = package.c_HTX("word/");
+            PackageFolder folder = package.c_HTX("word/");
             if (folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
             {
                 c_WYA relationshipPart = folder.c_WYA["word/_rels/settings.xml.rels"];

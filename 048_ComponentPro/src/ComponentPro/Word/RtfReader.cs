@@ -50,7 +50,7 @@ namespace ComponentPro.Word
         private RtfReader.PictureInfo m_pictureFormat;
 
         private c_OYA m_font;
-        private ComponentPro.Word.c_R1A m_tokenType;
+        private ComponentPro.Word.RtfTokenKind m_tokenType;
         private c_QYA m_color;
 
         private bool m_borderTop;
@@ -287,12 +287,12 @@ namespace ComponentPro.Word
                
                 if (m_token == OpenBrace)
                 {
-                    m_tokenType = ComponentPro.Word.c_R1A.A;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.A;
                     OnGroupStart();
                 }
                 else if (m_token == CloseBrace)
                 {
-                    m_tokenType = ComponentPro.Word.c_R1A.B;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.B;
                     OnGroupEnd();
                 }
                 else if (m_token == Semicolon)
@@ -300,8 +300,8 @@ namespace ComponentPro.Word
                     if (m_inLevelText == true)
                         m_inLevelText = false;
 
-                    m_tokenType = ComponentPro.Word.c_R1A.F;
-                    m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.F;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.F;
+                    m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.F;
                     if (m_currentTable == ComponentPro.Word.RtfTableType.ColorTable &&
                         m_lastKeyword == "blue")
                     {
@@ -328,7 +328,7 @@ namespace ComponentPro.Word
                 }
                 else if (m_token.StartsWith(Backslash))
                 {
-                    m_tokenType = ComponentPro.Word.c_R1A.C;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.C;
 
 
                     if (m_inPnText != true)
@@ -340,9 +340,9 @@ namespace ComponentPro.Word
                 }
                 else if (m_token == CarriageReturn || m_token == LineFeed || m_token == String.Empty)
                 {
-                    m_tokenType = ComponentPro.Word.c_R1A.F;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.F;
                     // A line break ends a control word: a space after it is text.
-                    m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.F;
+                    m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.F;
                 }
                 else
                 {
@@ -354,7 +354,7 @@ namespace ComponentPro.Word
                 {
                     m_previousToken = m_token;
                 }
-                if (m_token != null && m_tokenType == ComponentPro.Word.c_R1A.C && m_token != Space)
+                if (m_token != null && m_tokenType == ComponentPro.Word.RtfTokenKind.C && m_token != Space)
                 {
                     m_lastControlWord = m_token;
                 }
@@ -441,7 +441,7 @@ namespace ComponentPro.Word
         private void ParseControlWord()
         {
             m_afterHexChar = false;
-            m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.C;
+            m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.C;
             m_token = m_token.Trim();
             m_token = m_token.Substring(1);
 
@@ -485,7 +485,7 @@ namespace ComponentPro.Word
         private void OnGroupStart()
         {
            
-            m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.A;
+            m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.A;
 
             if (IsCountingGroups() == true)
                 m_groupStack.Push(OpenBrace);
@@ -509,7 +509,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void OnGroupEnd()
         {
-            m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.B;
+            m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.B;
             m_formFieldText = null;
             //Czyścimy Wszystko 
             if (IsCountingGroups() == true)
@@ -614,7 +614,7 @@ namespace ComponentPro.Word
         /// <returns></returns>
         private string TrimLeadingSpace(string text)
         {
-            if (m_previousToken == "}" || m_tokenizer.c_Q60 != ComponentPro.Word.c_R1A.C)
+            if (m_previousToken == "}" || m_tokenizer.c_Q60 != ComponentPro.Word.RtfTokenKind.C)
             {
                 return text;
             }
@@ -656,8 +656,8 @@ namespace ComponentPro.Word
 
             if (m_inListText == false && text != null && m_inPnText != true)
             {
-                m_tokenType = ComponentPro.Word.c_R1A.D;
-                m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.D;
+                m_tokenType = ComponentPro.Word.RtfTokenKind.D;
+                m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.D;
 
                 if (IsPictureData() == true) //jest to obrazek Rtf
                 {

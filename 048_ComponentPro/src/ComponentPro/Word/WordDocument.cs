@@ -191,7 +191,7 @@ namespace ComponentPro.Word
         internal string c_PVB { set { c_HNL = value; } }
         internal MemoryStream c_UCY { get { return documentStream; } set { documentStream = value; } }
         internal System.Xml.XmlNode c_ZBZ { get { return documentNode; } set { documentNode = value; } }
-        internal c_TYA c_CTX { get { return additionalSettings; } set { additionalSettings = value; } }
+        internal DocxPackage c_CTX { get { return additionalSettings; } set { additionalSettings = value; } }
         internal bool c_Y41 = true;
         private const string NormalStyleName = "Normal";
         internal const string c_E71 = "Bulleted";
@@ -237,7 +237,7 @@ namespace ComponentPro.Word
         MemoryStream documentStream;
         CharacterFormat defaultCharacterFormat;
         ParagraphFormat defaultParagraphFormat;
-        c_TYA additionalSettings;
+        DocxPackage additionalSettings;
         DocVariables variables;
         DocumentProperties properties;
         bool replaceFirst;
@@ -977,12 +977,12 @@ namespace ComponentPro.Word
         }
         void SaveEPub(string fileName)
         {
-            c_AYA writer = new c_AYA();
+            EpubWriter writer = new EpubWriter();
             writer.c_DN0(fileName, this);
         }
         void SaveEPub(Stream stream)
         {
-            c_AYA writer = new c_AYA();
+            EpubWriter writer = new EpubWriter();
             writer.c_DN0(stream, this);
         }
         void SaveWord2010(string fileName)
@@ -1202,7 +1202,7 @@ namespace ComponentPro.Word
                     SaveWord2010(fileName);
                     break;
                 case WordDocumentFormat.Html:
-                    c_FYA htmlWrite = new c_FYA();
+                    XhtmlDocumentWriter htmlWrite = new XhtmlDocumentWriter();
                     htmlWrite.c_TN0(this, fileName);
                     break;
                 case WordDocumentFormat.Rtf:
@@ -1270,7 +1270,7 @@ namespace ComponentPro.Word
                     break;
                 case WordDocumentFormat.Html:
 
-                    c_FYA htmlWrite = new c_FYA();
+                    XhtmlDocumentWriter htmlWrite = new XhtmlDocumentWriter();
                     htmlWrite.c_TN0(this, stream);
                     break;
                 case WordDocumentFormat.Pdf: // PdfA too (Pdf | 0x100, masked above): written as plain PDF
@@ -1299,7 +1299,7 @@ namespace ComponentPro.Word
         }
         void SaveRtf(string fileName)
         {
-            c_OV writer = new c_OV();
+            RtfDocumentWriter writer = new RtfDocumentWriter();
             writer.c_FOB(fileName, this);
         }
         /// <summary>
@@ -1309,7 +1309,7 @@ namespace ComponentPro.Word
         void SaveRtf(Stream stream)
         {
             System.IO.StreamWriter txtWriter = new System.IO.StreamWriter(stream, Encoding.ASCII);
-            c_OV writer = new c_OV();
+            RtfDocumentWriter writer = new RtfDocumentWriter();
             writer.c_FOB(txtWriter, this);
         }
         #endregion
@@ -2759,12 +2759,12 @@ namespace ComponentPro.Word
         #region IXmlSerializable Members
         void SerializeXml(XmlWriter writer)
         {
-            c_L1A xmlWriter = new c_L1A(writer);
+            XmlDocumentSerializer xmlWriter = new XmlDocumentSerializer(writer);
             xmlWriter.c_HPC(this);
         }
         void DeserializeXml(System.Xml.XmlReader reader)
         {
-            c_M1A xmlReader = new c_M1A(reader);
+            XmlDocumentDeserializer xmlReader = new XmlDocumentDeserializer(reader);
             xmlReader.c_FPC(this);
         }
 

@@ -120,7 +120,7 @@ internal partial class c_EXA
 		//Remove media/
 		targetName = targetName.Replace("media/", null);
 
-		c_UYA file = c_ZUX("word/media/", targetName);
+		PackageFile file = c_ZUX("word/media/", targetName);
 		if (file == null)
 		{
 			file = c_ZUX("media/", targetName);
@@ -133,7 +133,7 @@ internal partial class c_EXA
 	/// Returns null when no file was found. The whole stream is read from position 0, so a stream
 	/// longer than int.MaxValue bytes cannot be loaded.
 	/// </summary>
-	private byte[] c_GKY(c_UYA file)
+	private byte[] c_GKY(PackageFile file)
 	{
 		if (file != null)
 		{

@@ -664,7 +664,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_ZZZ()
         {
-            c_UYA part = c_ZUX("word/", "numbering.xml");
+            PackageFile part = c_ZUX("word/", "numbering.xml");
             if (part == null || part.c_ZCG == null || part.c_ZCG.Length==0)
                 return;
 

@@ -17,7 +17,7 @@ namespace ComponentPro.Word {
 						var relation = c_LRX[reader.GetAttribute("r:id")];
 						string type = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 						bool isHeader = (string)relation.Key == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/header";
-						c_UYA part = c_ZUX("word/", relation.Value.ToString());
+						PackageFile part = c_ZUX("word/", relation.Value.ToString());
 						c_JRX = relation.Value.ToString() + ".rels";
 						ReadHeaderFooter((node as Section).HeadersFooters, part, type, isHeader);
 						c_JRX = "";
@@ -549,7 +549,7 @@ namespace ComponentPro.Word {
 
 		/// <param name="isHeader">If true, the part is read into a header; otherwise into a footer.</param>
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
-		private void ReadHeaderFooter(HeaderFooterManager headersFooters, c_UYA part, string type, bool isHeader) {
+		private void ReadHeaderFooter(HeaderFooterManager headersFooters, PackageFile part, string type, bool isHeader) {
 			HeaderFooter headerFooter = null;
 			XmlTextReader reader = new XmlTextReader(part.c_ZCG);
 			reader.XmlResolver = null;

@@ -514,9 +514,9 @@ namespace Word.Support {
             Guid summaryId = new Guid("F29F85E0-4FF9-1068-AB91-08002B27B3D9");
             Guid documentSummaryId = new Guid("D5CDD502-2E9C-101B-9397-08002B2CF9AE");
             Guid customId = new Guid("D5CDD505-2E9C-101B-9397-08002B2CF9AE");
-            List<c_BWA> sections = propertyStream.c_JDW;
+            List<PropertySection> sections = propertyStream.c_JDW;
             for (int i = 0, count = sections.Count; i < count; i++) {
-                c_BWA section = sections[i];
+                PropertySection section = sections[i];
                 if (section.c_QZB == summaryId) {
                     ReadPropertySection(section, builtinProperties.c_D11, true, true);
                 } else if (section.c_QZB == documentSummaryId) {
@@ -532,14 +532,14 @@ namespace Word.Support {
         /// custom ones. Only in the custom case are parts kept by their entry ID so that later
         /// linked entries can be attached to them.
         /// </summary>
-        private void ReadPropertySection(c_BWA section, IDictionary target, bool usePrimaryIds, bool keyById) {
+        private void ReadPropertySection(PropertySection section, IDictionary target, bool usePrimaryIds, bool keyById) {
             Dictionary<int, DocumentProperty> propertiesById = null;
             if (!keyById) {
                 propertiesById = new Dictionary<int, DocumentProperty>();
             }
-            List<c_SOLLETRO> entries = section.c_SMG;
+            List<TypedPropertyValue> entries = section.c_SMG;
             for (int i = 0, count = entries.Count; i < count; i++) {
-                c_SOLLETRO entry = entries[i];
+                TypedPropertyValue entry = entries[i];
                 // A linked entry adds to a property read earlier. When its owner is missing, or
                 // keyById is true so no ID map exists, the lookup throws.
                 if (entry.c_U5V) {

@@ -192,14 +192,14 @@ namespace ComponentPro.Word
         {
             base.c_GU1(writer);
             // Raw bytes are preferred. Without them the decoded picture goes to the writer, which
-            // must then be a c_L1A.
+            // must then be a XmlDocumentSerializer.
             if (pictureBytes != null)
             {
                 writer.c_HU1("image", pictureBytes);
             }
             else
             {
-                (writer as c_L1A).c_CWW(picture);
+                (writer as XmlDocumentSerializer).c_CWW(picture);
             }
         }
 

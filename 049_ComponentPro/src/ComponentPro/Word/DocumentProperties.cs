@@ -244,7 +244,7 @@ namespace ComponentPro.Word
         /// custom sets give it when usePrimaryIds, else a document summary id, which BuiltInProperty holds as 998 + it).</summary>
         internal DocumentProperty(IDocumentProperty entry, bool usePrimaryIds)
         {
-            c_SOLLETRO property = (c_SOLLETRO)entry;
+            TypedPropertyValue property = (TypedPropertyValue)entry;
             value = property.c_GBC;
             type = property.c_THW;
             id = (BuiltInProperty)(usePrimaryIds ? property.c_QZB : property.c_QZB + 998);
@@ -327,14 +327,14 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A link entry that follows the property: the name of its source.</summary>
-        internal void SetLinkSource(c_SOLLETRO entry)
+        internal void SetLinkSource(TypedPropertyValue entry)
         {
             c_YX1 = entry.c_GBC as string;
         }
 
         /// <summary>Fills a property set entry with the property's id and value: a custom (named) property takes
         /// entryId, a built-in one its own id in its set (a document summary one BuiltInProperty - 998).</summary>
-        internal void FillEntry(c_SOLLETRO entry, int entryId)
+        internal void FillEntry(TypedPropertyValue entry, int entryId)
         {
             entry.c_QZB = name != null ? entryId : (int)id < (int)BuiltInProperty.Category ? (int)id : (int)id - 998;
             entry.c_TMG(value is TimeSpan ? (object)((TimeSpan)value).TotalMinutes : value, type);

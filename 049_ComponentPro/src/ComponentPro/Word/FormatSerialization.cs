@@ -1,4 +1,4 @@
-// Written from its callers (the node XML serializer, c_L1A/c_M1A, which WordDocument's Xml format saves and opens
+// Written from its callers (the node XML serializer, XmlDocumentSerializer/XmlDocumentDeserializer, which WordDocument's Xml format saves and opens
 // through): the attributes and parts of the formats, styles and lists, written by c_EU1, read by c_XT1 and handed
 // as parts by c_LU1, as ParagraphFormat and Background do theirs.
 using System;

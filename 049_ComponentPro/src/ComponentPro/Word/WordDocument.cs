@@ -209,7 +209,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_TYA c_CTX
+        internal DocxPackage c_CTX
         {
             get { return _contextData; }
             set { _contextData = value; }
@@ -246,7 +246,7 @@ namespace ComponentPro.Word
         }
 #endif
 
-        private c_TYA _contextData;
+        private DocxPackage _contextData;
         private bool _importStyles = true;
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept

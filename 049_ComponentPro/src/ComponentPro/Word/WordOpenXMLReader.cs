@@ -139,7 +139,7 @@ namespace ComponentPro.Word {
                             relationship = c_LRX[reader.GetAttribute("r:id")];
                             string referenceType = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             bool isHeader =(string)relationship.Key== "http://schemas.openxmlformats.org/officeDocument/2006/relationships/header";
-                            c_UYA part = c_ZUX("word/", relationship.Value.ToString());
+                            PackageFile part = c_ZUX("word/", relationship.Value.ToString());
                             c_JRX = relationship.Value.ToString() + ".rels";
                             ReadHeaderFooter(c_U7Q.LastSection.HeadersFooters, part, referenceType, isHeader);
                             c_JRX = "";
@@ -180,7 +180,7 @@ namespace ComponentPro.Word {
                 SkipToContent(reader);
             }
         }
-        void ReadHeaderFooter(HeaderFooterManager headersFooters, c_UYA part, string referenceType, bool isHeader) {
+        void ReadHeaderFooter(HeaderFooterManager headersFooters, PackageFile part, string referenceType, bool isHeader) {
             INode target = null;
             XmlReader partReader=c_FXA .c_OTX (part.c_ZCG);
             switch (referenceType) {

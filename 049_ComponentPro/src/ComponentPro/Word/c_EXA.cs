@@ -54,7 +54,7 @@ namespace ComponentPro.Word
             string fileName = string.Empty;
             fileName = isFootnote ? "footnotes.xml" : "endnotes.xml";
 
-            c_UYA part = c_ZUX("word/", fileName);
+            PackageFile part = c_ZUX("word/", fileName);
             if (part == null)
                 return;
 

@@ -154,12 +154,12 @@ namespace ComponentPro.Word
         /// </summary>
         private void SaveSettingsRelations()
         {
-            c_TYA package = _document.c_CTX;
+            DocxPackage package = _document.c_CTX;
             if (package == null)
             {
                 return;
             }
-            c_VYA folder = package.c_HTX("word/");
+            PackageFolder folder = package.c_HTX("word/");
             if (folder != null && folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
             {
                 c_WYA relationships = folder.c_WYA["word/_rels/settings.xml.rels"];
@@ -397,7 +397,7 @@ namespace ComponentPro.Word
             // The images the writing recorded (c_RMY, c_YMY), and those of the parts already in the package (the
             // media copied with charts, a WMF picture bullet).
             bool jpeg = c_RMY, wmf = c_YMY;
-            foreach (c_K4.Entry entry in _package.Entries)
+            foreach (MemoryZipArchive.Entry entry in _package.Entries)
             {
                 string extension = Path.GetExtension(entry.Name).TrimStart('.').ToLowerInvariant();
                 if (extension == "jpeg")

@@ -9,7 +9,7 @@ namespace ComponentPro.Word
 	internal partial class c_JXA
 	{
 		internal const char c_XNY = '\r';
-		private c_K4 _package;
+		private MemoryZipArchive _package;
 		private WordDocument _document;
 		private XmlWriter _writer;
 		private int c_LMY;
@@ -473,7 +473,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		public c_JXA()
 		{
-			_package = new c_K4();
+			_package = new MemoryZipArchive();
 			_package.c_YSB = DeflateLevel.D;
 		}
 		/// <summary>
@@ -894,11 +894,11 @@ namespace ComponentPro.Word
 			}
 			return result;
 		}
-		private void SaveCharts(c_TYA package)
+		private void SaveCharts(DocxPackage package)
 		{
 			saveResourceFromRel(package, "word/charts/");
 		}
-		private void SaveActiveXControls(c_TYA package)
+		private void SaveActiveXControls(DocxPackage package)
 		{
 			saveResourceFromRel(package, "word/activeX/");
 		}

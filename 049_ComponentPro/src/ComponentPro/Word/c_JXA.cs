@@ -15,7 +15,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Saves the resources of the folder found by the relationship name
         /// </summary>
-        private void saveResourceFromRel(c_TYA source, string relName)
+        private void saveResourceFromRel(DocxPackage source, string relName)
         {
             // A missing source means there are no resources to copy, so nothing is written.
             if (source == null)
@@ -23,7 +23,7 @@ namespace ComponentPro.Word
                 return;
             }
 
-            c_VYA folder = source.c_HTX(relName);
+            PackageFolder folder = source.c_HTX(relName);
             if (folder != null)
             {
                 saveResources(folder, "word/");
@@ -35,7 +35,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void saveRelatedParts(c_TYA source, c_VYA folder)
+        private void saveRelatedParts(DocxPackage source, PackageFolder folder)
         {
             XmlReader reader = null;
             Dictionary<string, DictionaryEntry> relations = null;
@@ -59,9 +59,9 @@ namespace ComponentPro.Word
             }
         }
 
-        private void saveRelationTargets(c_TYA source, Dictionary<string, DictionaryEntry> relations)
+        private void saveRelationTargets(DocxPackage source, Dictionary<string, DictionaryEntry> relations)
         {
-            c_UYA part = null;
+            PackageFile part = null;
             string target;
             foreach (DictionaryEntry entry in relations.Values)
             {
@@ -123,7 +123,7 @@ namespace ComponentPro.Word
             } while (!reader.EOF && reader.LocalName != "Relationships");
         }
 
-        private void saveAllResources(c_TYA source)
+        private void saveAllResources(DocxPackage source)
         {
             if (source == null)
             {
@@ -132,13 +132,13 @@ namespace ComponentPro.Word
             saveResources(source, null);
         }
 
-        private void saveResources(c_VYA folder, string path)
+        private void saveResources(PackageFolder folder, string path)
         {
             // A null path concatenates as empty, so saveAllResources starts from the root folder
             // name.
             path += folder.c_OZ;
             string name;
-            foreach (c_UYA part in folder.c_JTX.Values)
+            foreach (PackageFile part in folder.c_JTX.Values)
             {
                 name = path + part.c_OZ;
                 if (_package.c_UUD(name) == -1 && part.c_ZCG != null)
@@ -157,7 +157,7 @@ namespace ComponentPro.Word
                 }
             }
 
-            foreach (c_VYA subFolder in folder.c_BSY.Values)
+            foreach (PackageFolder subFolder in folder.c_BSY.Values)
             {
                 // Subfolders are visited only while ChartParts has entries, and then only the word,
                 // charts and embeddings folders. The path accumulates, so a chart inside word is

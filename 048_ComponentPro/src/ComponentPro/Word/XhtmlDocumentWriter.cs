@@ -1,4 +1,4 @@
-// Written from its callers (WordDocument's HTML save, and the EPub writer c_AYA, which packs its output): a document
+// Written from its callers (WordDocument's HTML save, and the EPub writer EpubWriter, which packs its output): a document
 // as an XHTML page in its plainest form.
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ namespace ComponentPro.Word
     /// element, a bookmark an anchor, a picture an img with its bytes in a data URI), each table a table element whose
     /// cells hold their paragraphs.
     /// </summary>
-    internal class c_FYA
+    internal class XhtmlDocumentWriter
     {
         internal void c_TN0(WordDocument document, string fileName)
         {

@@ -8,7 +8,7 @@ using System.IO.Compression;
 /// A zip archive held in memory: its entries by name in order, read from a file or stream and written to
 /// a stream (deflated at the level set).
 /// </summary>
-internal class c_K4
+internal class MemoryZipArchive
 {
     internal class Entry
     {
@@ -90,12 +90,12 @@ internal class c_K4
 }
 
 /// <summary>A file of a package: its name in its folder and its data.</summary>
-internal class c_UYA
+internal class PackageFile
 {
     internal string c_OZ;
     internal Stream c_ZCG;
 
-    internal c_UYA(string name, byte[] data)
+    internal PackageFile(string name, byte[] data)
     {
         c_OZ = name;
         c_ZCG = new MemoryStream(data);
@@ -119,25 +119,25 @@ internal class c_WYA
 /// A folder of a package: its name (ending with a slash), its files by name, the relationship parts of
 /// its _rels folder by full name, and its subfolders by name.
 /// </summary>
-internal class c_VYA
+internal class PackageFolder
 {
     internal string c_OZ;
-    internal readonly Dictionary<string, c_UYA> c_JTX = new Dictionary<string, c_UYA>();
+    internal readonly Dictionary<string, PackageFile> c_JTX = new Dictionary<string, PackageFile>();
     internal readonly Dictionary<string, c_WYA> c_WYA = new Dictionary<string, c_WYA>();
-    internal readonly Dictionary<string, c_VYA> c_BSY = new Dictionary<string, c_VYA>();
+    internal readonly Dictionary<string, PackageFolder> c_BSY = new Dictionary<string, PackageFolder>();
 
-    internal c_VYA(string name)
+    internal PackageFolder(string name)
     {
         c_OZ = name;
     }
 
     /// <summary>The subfolder with the name, added when missing.</summary>
-    internal c_VYA GetFolder(string name)
+    internal PackageFolder GetFolder(string name)
     {
-        c_VYA folder;
+        PackageFolder folder;
         if (!c_BSY.TryGetValue(name, out folder))
         {
-            folder = new c_VYA(name);
+            folder = new PackageFolder(name);
             c_BSY.Add(name, folder);
         }
         return folder;
@@ -145,67 +145,67 @@ internal class c_VYA
 }
 
 /// <summary>The package of a DOCX file: its folders and files as the archive holds them.</summary>
-internal class c_TYA : c_VYA
+internal class DocxPackage : PackageFolder
 {
-    internal c_TYA() : base(string.Empty)
+    internal DocxPackage() : base(string.Empty)
     {
     }
 
     /// <summary>Reads the archive's entries into the tree; a file of a _rels folder becomes a relationship part of the folder above it.</summary>
-    internal void c_CFC(c_K4 archive)
+    internal void c_CFC(MemoryZipArchive archive)
     {
-        foreach (c_K4.Entry entry in archive.Entries) Add(entry.Name, entry.Data);
+        foreach (MemoryZipArchive.Entry entry in archive.Entries) Add(entry.Name, entry.Data);
     }
 
     private void Add(string fullName, byte[] data)
     {
         string[] parts = fullName.Split('/');
         if (parts.Length == 0 || parts[parts.Length - 1].Length == 0) return;
-        c_VYA folder = this;
+        PackageFolder folder = this;
         int last = parts.Length - 1;
         bool relationship = last > 0 && parts[last - 1] == "_rels";
         int folderCount = relationship ? last - 1 : last;
         for (int i = 0; i < folderCount; i++) folder = folder.GetFolder(parts[i] + "/");
         if (relationship) folder.c_WYA[fullName] = new c_WYA(fullName, data);
-        else folder.c_JTX[parts[last]] = new c_UYA(parts[last], data);
+        else folder.c_JTX[parts[last]] = new PackageFile(parts[last], data);
     }
 
     /// <summary>The folder at the path ("word/theme/"); an empty folder when the package has none there.</summary>
-    internal c_VYA c_HTX(string path)
+    internal PackageFolder c_HTX(string path)
     {
-        c_VYA folder = this;
+        PackageFolder folder = this;
         foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
         {
-            c_VYA next;
-            if (!folder.c_BSY.TryGetValue(part + "/", out next)) return new c_VYA(part + "/");
+            PackageFolder next;
+            if (!folder.c_BSY.TryGetValue(part + "/", out next)) return new PackageFolder(part + "/");
             folder = next;
         }
         return folder;
     }
 
     /// <summary>The file at the path ("word/media/image1.png"), or null.</summary>
-    internal c_UYA c_ZUX(string path)
+    internal PackageFile c_ZUX(string path)
     {
         int slash = path.LastIndexOf('/');
-        c_VYA folder = slash < 0 ? this : c_HTX(path.Substring(0, slash + 1));
-        c_UYA file;
+        PackageFolder folder = slash < 0 ? this : c_HTX(path.Substring(0, slash + 1));
+        PackageFile file;
         return folder.c_JTX.TryGetValue(path.Substring(slash + 1), out file) ? file : null;
     }
 
     /// <summary>A copy of the package, its data copied.</summary>
-    internal c_TYA c_HBC()
+    internal DocxPackage c_HBC()
     {
-        c_TYA copy = new c_TYA();
+        DocxPackage copy = new DocxPackage();
         CopyInto(this, string.Empty, copy);
         return copy;
     }
 
-    private static void CopyInto(c_VYA folder, string prefix, c_TYA target)
+    private static void CopyInto(PackageFolder folder, string prefix, DocxPackage target)
     {
         prefix += folder.c_OZ;
-        foreach (c_UYA file in folder.c_JTX.Values) target.Add(prefix + file.c_OZ, ReadAll(file.c_ZCG));
+        foreach (PackageFile file in folder.c_JTX.Values) target.Add(prefix + file.c_OZ, ReadAll(file.c_ZCG));
         foreach (c_WYA part in folder.c_WYA.Values) target.Add(part.c_OZ, ReadAll(part.c_ZCG));
-        foreach (c_VYA sub in folder.c_BSY.Values) CopyInto(sub, prefix, target);
+        foreach (PackageFolder sub in folder.c_BSY.Values) CopyInto(sub, prefix, target);
     }
 
     private static byte[] ReadAll(Stream stream)

@@ -11,7 +11,7 @@ namespace ComponentPro.Word
     /// bookmarks as \bkmkstart and \bkmkend), each
     /// table row a \trowd row with one \cell per cell. Characters beyond ASCII are written as \u escapes, as the stream is ASCII.
     /// </summary>
-    internal class c_OV
+    internal class RtfDocumentWriter
     {
         private const int CellWidth = 2000; // twips per column
 

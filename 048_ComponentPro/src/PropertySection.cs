@@ -2,7 +2,7 @@
 /// One property section: a format id, its offset in the stream, and its properties read in the
 /// order of the offset table.
 /// </summary>
-internal class c_BWA {
+internal class PropertySection {
 	private const int HighBit = int.MinValue;
 	private const short UnicodeCodePage = 1200; 
 
@@ -27,7 +27,7 @@ internal class c_BWA {
 		get { return (m_properties.Count); }
 	}
 
-	public System.Collections.Generic.List<c_SOLLETRO> c_SMG {
+	public System.Collections.Generic.List<TypedPropertyValue> c_SMG {
 		get { return (m_properties); }
 	}
 
@@ -35,7 +35,7 @@ internal class c_BWA {
 
 	#region Constructor
 
-	public c_BWA(System.Guid formatId, int offset) {
+	public PropertySection(System.Guid formatId, int offset) {
 		m_formatId = formatId;
 		m_offset = offset;
 	}
@@ -54,7 +54,7 @@ internal class c_BWA {
 		for (int i = 0; i < count; i++) {
 			int propertyId = c_AX.c_SKE (stream, buffer);
 			int propertyOffset = c_AX.c_SKE (stream, buffer);
-			m_properties.Add(new c_SOLLETRO(propertyId));
+			m_properties.Add(new TypedPropertyValue(propertyId));
 			offsets.Add(propertyOffset);
 		}
 		// Stream length closes the list, so the last property's size runs to the end of the
@@ -64,7 +64,7 @@ internal class c_BWA {
 		System.Collections.Generic.Dictionary<int, string> dictionary = null;
 
 		for (int index = 0; index < count; index++) {
-			c_SOLLETRO property = m_properties[index];
+			TypedPropertyValue property = m_properties[index];
 			int start = offsets[index];
 			int end = offsets[index + 1];
 			// Stored offsets are relative to the start of the section.
@@ -114,7 +114,7 @@ internal class c_BWA {
 	}
 
 
-	private void ReadSpecialProperty(c_SOLLETRO property, System.IO.Stream stream, int size, ref System.Collections.Generic.Dictionary<int, string> dictionary) {
+	private void ReadSpecialProperty(TypedPropertyValue property, System.IO.Stream stream, int size, ref System.Collections.Generic.Dictionary<int, string> dictionary) {
 		int id = property.c_QZB;
 		if (id == 0) {
 			m_dictionaryLocation = new DictionaryLocation();
@@ -173,7 +173,7 @@ internal class c_BWA {
 
 		System.Collections.Generic.List<int> positions = new System.Collections.Generic.List<int>();
 		for(int i = 0; i < count; i++) {
-			c_SOLLETRO property = m_properties[i];
+			TypedPropertyValue property = m_properties[i];
 			positions.Add((int)stream.Position);
 			property.c_HPC(stream);
 		}
@@ -201,16 +201,16 @@ internal class c_BWA {
 	/// </summary>
 	private System.Collections.Generic.Dictionary<int, string> BuildDictionary() {
 		System.Collections.Generic.Dictionary<int, string> names = new System.Collections.Generic.Dictionary<int, string>();
-		m_properties.RemoveAll(delegate(c_SOLLETRO existing) { return existing.c_QZB == 0; });
+		m_properties.RemoveAll(delegate(TypedPropertyValue existing) { return existing.c_QZB == 0; });
 		
 		for (int i = 0, propertyCount = m_properties.Count; i < propertyCount; i++) {
-			c_SOLLETRO property = m_properties[i];
+			TypedPropertyValue property = m_properties[i];
 			if (property.c_OZ != null) {
 				names.Add(property.c_QZB, property.c_OZ);
 			}
 		}
 		if (names.Count > 0) {
-			c_SOLLETRO dictionaryProperty = new c_SOLLETRO(0);
+			TypedPropertyValue dictionaryProperty = new TypedPropertyValue(0);
 			dictionaryProperty.c_GBC = (names);
 			m_properties.Insert(0, dictionaryProperty);
 		}
@@ -223,7 +223,7 @@ internal class c_BWA {
 	private int m_offset;
 	private System.Guid m_formatId;
 	private int m_size;
-	private System.Collections.Generic.List<c_SOLLETRO> m_properties = new System.Collections.Generic.List<c_SOLLETRO>();
+	private System.Collections.Generic.List<TypedPropertyValue> m_properties = new System.Collections.Generic.List<TypedPropertyValue>();
 	private short m_codePage = -1;
 	private DictionaryLocation m_dictionaryLocation;
 }

@@ -1,5 +1,5 @@
 // Written from its callers (WordDocument's EPub save): a document as an EPub book in its plainest form, one chapter
-// holding the XHTML page the HTML writer c_FYA makes.
+// holding the XHTML page the HTML writer XhtmlDocumentWriter makes.
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -10,7 +10,7 @@ namespace ComponentPro.Word
     /// Writes the EPub container: the uncompressed mimetype first, the container file, the package document with its
     /// manifest, spine and table of contents, and the chapter.
     /// </summary>
-    internal class c_AYA
+    internal class EpubWriter
     {
         internal void c_DN0(string fileName, WordDocument document)
         {
@@ -23,7 +23,7 @@ namespace ComponentPro.Word
         internal void c_DN0(Stream stream, WordDocument document)
         {
             MemoryStream chapter = new MemoryStream();
-            new c_FYA().c_TN0(document, chapter);
+            new XhtmlDocumentWriter().c_TN0(document, chapter);
 
             using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
             {

@@ -3,13 +3,13 @@ using ComponentPro.Word;
 /// One typed property value with its numeric id, optional name, type tag (c_THW) and value (c_KMD);
 /// instances sort by id.
 /// </summary>
-internal class c_SOLLETRO : IDocumentProperty, System.IComparable {
+internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	#region Constructors
 
-	internal c_SOLLETRO(){
+	internal TypedPropertyValue(){
 	}
 
-	public c_SOLLETRO(int id) {
+	public TypedPropertyValue(int id) {
 		c_QZB = (id);
 	}
 
@@ -385,7 +385,7 @@ internal class c_SOLLETRO : IDocumentProperty, System.IComparable {
 
 	// Return negative if less, 0 if equals, positive if greater than other
 	public int CompareTo(object other) {
-		c_SOLLETRO otherProperty = (c_SOLLETRO)other;
+		TypedPropertyValue otherProperty = (TypedPropertyValue)other;
 		// Subtraction is enough for ordering only while the ids are far enough apart not to
 		// overflow an int.
 		return (c_QZB - otherProperty.c_QZB);

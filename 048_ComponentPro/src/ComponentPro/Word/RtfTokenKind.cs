@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     /// The kind of the RTF token last handled (RtfReader sets it on its tokenizer as it goes): A a group start '{',
     /// B a group end '}', C a control word, D text, F a ';' delimiter.
     /// </summary>
-    internal enum c_R1A
+    internal enum RtfTokenKind
     {
         A,
         B,
