@@ -1,10 +1,10 @@
-// Written from their callers (the line widget c_H2A, the item layouter c_X2A and the cell layouter c_W2A): a text
+// Written from their callers (the line widget LaidOutWidget, the item layouter c_X2A and the cell layouter c_W2A): a text
 // widget, and the piece of one that a line holds when the text is split at the end of a line.
 using System.Drawing;
 using ComponentPro.Word;
 
 /// <summary>A widget of text: its text, measured piece by piece, and the height its base line sits at.</summary>
-internal interface c_Z1A : c_Y1A, c_C2A
+internal interface ITextWidget : IMeasurableText, c_C2A
 {
     string Text { get; }
 
@@ -12,24 +12,24 @@ internal interface c_Z1A : c_Y1A, c_C2A
     double c_GY3(c_J0A renderer);
 
     /// <summary>Draws the text (the widget's own or a piece of it) in the layout's bounds.</summary>
-    void c_VX3(c_J0A renderer, c_H2A layout, string text);
+    void c_VX3(c_J0A renderer, LaidOutWidget layout, string text);
 }
 
 /// <summary>A piece of a text widget's text (<c>c_UB5</c>) laid out on a line of its own: measured and drawn with the
 /// source's format, and split again at a word where it does not fit.</summary>
 internal class c_D3A : c_F2A
 {
-    private readonly c_Z1A source;
+    private readonly ITextWidget source;
     private string text;
 
-    internal c_D3A(c_Z1A source, string text)
+    internal c_D3A(ITextWidget source, string text)
     {
         this.source = source;
         this.text = text;
     }
 
     /// <summary>The text widget the piece is of.</summary>
-    internal c_Z1A c_MB5
+    internal ITextWidget c_MB5
     {
         get { return source; }
     }
@@ -68,7 +68,7 @@ internal class c_D3A : c_F2A
         return new c_F2A[] { new c_D3A(source, text.Substring(0, last + 1)), new c_D3A(source, text.Substring(last + 1)) };
     }
 
-    public void c_PQL(c_J0A renderer, c_H2A layout)
+    public void c_PQL(c_J0A renderer, LaidOutWidget layout)
     {
         source.c_VX3(renderer, layout, text);
     }

@@ -8,7 +8,7 @@ using ComponentPro.Word;
 /// Flows one paragraph through the areas handed out by the page layouter and reports each laid-out
 /// leaf through LeafLayoutAfter.
 /// </summary>
-internal class c_K2A : c_U2A
+internal class c_K2A : IWidgetLayoutReceiver
 {
     #region Variables
     private c_J0A context;
@@ -35,14 +35,14 @@ internal class c_K2A : c_U2A
     }
     #endregion
     #region Events
-    public delegate void c_M2A(object sender, c_H2A widget);
+    public delegate void c_M2A(object sender, LaidOutWidget widget);
 
     public event c_M2A LeafLayoutAfter;
     /// <summary>
-    /// This and c_FC5 require a subscriber whose target is a c_G0A; otherwise they throw.
+    /// This and c_FC5 require a subscriber whose target is a DocumentLayouter; otherwise they throw.
     /// </summary>
-    internal Dictionary<int, string> c_RK3 { get { return (LeafLayoutAfter.Target as c_G0A).c_RK3; } }
-    internal bool c_FC5 { get { return (LeafLayoutAfter.Target as c_G0A).c_QA4; } }
+    internal Dictionary<int, string> c_RK3 { get { return (LeafLayoutAfter.Target as DocumentLayouter).c_RK3; } }
+    internal bool c_FC5 { get { return (LeafLayoutAfter.Target as DocumentLayouter).c_QA4; } }
     #endregion
     #region Public Static Methods
     public static void c_EB4()
@@ -58,13 +58,13 @@ internal class c_K2A : c_U2A
     /// at once; continued ones are queued until the page layouter accepts what follows. A rejection
     /// discards the result and restarts from the first queued paragraph.
     /// </summary>
-    public void c_P0N(c_D2A paragraph, c_X1A pageLayouter, c_J0A context)
+    public void c_P0N(c_D2A paragraph, IPageLayouter pageLayouter, c_J0A context)
     {
         RectangleF area;
         bool continued = false;
         c_D2A current = paragraph;
         List<c_D2A> paragraphs = new List<c_D2A>();
-        List<c_H2A> paragraphsLO = new List<c_H2A>();
+        List<LaidOutWidget> paragraphsLO = new List<LaidOutWidget>();
         this.context = context;
         while (pageLayouter.c_FC4(out area, ref continued))
         {
@@ -90,13 +90,13 @@ internal class c_K2A : c_U2A
             }
 
             if (widgetLayouter.c_MC5() ||
-                (widgetLayouter.c_QB == c_N3A.B && widgetLayouter.c_LC5 != null && ((c_C3A)widgetLayouter.c_LC5)[0] is Section))
+                (widgetLayouter.c_QB == c_N3A.B && widgetLayouter.c_LC5 != null && ((SplitContainerRest)widgetLayouter.c_LC5)[0] is Section))
             {
                 if (widgetLayouter.c_QB == c_N3A.B && widgetLayouter.c_LC5 != null)
                 {
-                    (LeafLayoutAfter.Target as c_G0A).c_VA4 = true;
+                    (LeafLayoutAfter.Target as DocumentLayouter).c_VA4 = true;
                 }
-                var next = widgetLayouter.c_LC5 as c_C3A;
+                var next = widgetLayouter.c_LC5 as SplitContainerRest;
                 var nextContinued = continued;
                 var accepted = pageLayouter.c_YC4(next, widgetLayouter.c_QB, layouted, ref nextContinued);
                 if (accepted)
@@ -129,7 +129,7 @@ internal class c_K2A : c_U2A
     /// <summary>
     /// The event is raised only when it has subscribers.
     /// </summary>
-    void c_U2A.c_PC5(c_H2A widget)
+    void IWidgetLayoutReceiver.c_PC5(LaidOutWidget widget)
     {
         if (LeafLayoutAfter != null)
             LeafLayoutAfter(this, widget);

@@ -1,4 +1,4 @@
-// Written from their callers (the page layouter c_G0A, the widget layouters c_K2A, c_T2A, c_V2A, c_W2A, c_X2A, c_Y2A and the model's widgets): the layout contracts and layout information of the page-by-page layout.
+// Written from their callers (the page layouter DocumentLayouter, the widget layouters c_K2A, c_T2A, c_V2A, c_W2A, c_X2A, c_Y2A and the model's widgets): the layout contracts and layout information of the page-by-page layout.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -7,7 +7,7 @@ using ComponentPro.Word;
 namespace ComponentPro.Word
 {
     /// <summary>A run of text the renderer measures piece by piece when it splits the text to a width.</summary>
-    internal interface c_Y1A
+    internal interface IMeasurableText
     {
         SizeF c_K4S(c_J0A renderer, string text);
     }
@@ -16,7 +16,7 @@ namespace ComponentPro.Word
     internal interface c_C2A
     {
         c_P2A c_N2A { get; }
-        void c_PQL(c_J0A renderer, c_H2A layout);
+        void c_PQL(c_J0A renderer, LaidOutWidget layout);
     }
 }
 
@@ -26,7 +26,7 @@ internal interface c_D2A : IElementList
 }
 
 /// <summary>A table widget: its rows and cells and its layout information.</summary>
-internal interface c_B2A : c_C2A
+internal interface ITableWidget : c_C2A
 {
     c_A2A c_FZA { get; }
     int c_XM2 { get; }
@@ -37,23 +37,23 @@ internal interface c_B2A : c_C2A
 }
 
 /// <summary>What a widget layouter reports to: the renderer and the place for each laid-out widget.</summary>
-internal interface c_U2A
+internal interface IWidgetLayoutReceiver
 {
     c_J0A c_J0A { get; }
-    void c_PC5(c_H2A widget);
+    void c_PC5(LaidOutWidget widget);
 }
 
 /// <summary>The page layouter as the paragraph layouter sees it: the next free area, and the laid-out widgets it takes.</summary>
-internal interface c_X1A
+internal interface IPageLayouter
 {
     bool c_FC4(out RectangleF bounds, ref bool splitColumns);
-    void c_RC4(c_H2A newRoot);
-    bool c_YC4(c_C3A splitContainer, c_N3A splitInfo, c_H2A node, ref bool columnBreak);
-    void c_JD4(c_H2A newRoot);
+    void c_RC4(LaidOutWidget newRoot);
+    bool c_YC4(SplitContainerRest splitContainer, c_N3A splitInfo, LaidOutWidget node, ref bool columnBreak);
+    void c_JD4(LaidOutWidget newRoot);
 }
 
 /// <summary>Spacing on four sides (margins, paddings) in points.</summary>
-internal class c_M3A
+internal class Spacings
 {
     internal double c_YBG;
     internal double c_ZBG;
@@ -71,8 +71,8 @@ internal class c_M3A
 internal class c_N2A : LayoutInfo, c_P2A
 {
     private readonly c_Q3A owner;
-    private readonly c_M3A margins = new c_M3A();
-    private readonly c_M3A paddings = new c_M3A();
+    private readonly Spacings margins = new Spacings();
+    private readonly Spacings paddings = new Spacings();
 
     internal c_N2A() : this(c_Q3A.A)
     {
@@ -87,8 +87,8 @@ internal class c_N2A : LayoutInfo, c_P2A
     {
     }
 
-    public c_M3A c_GDY { get { return paddings; } }
-    public c_M3A c_WJ2 { get { return margins; } }
+    public Spacings c_GDY { get { return paddings; } }
+    public Spacings c_WJ2 { get { return margins; } }
     public bool c_UJ2 { get; set; }
     public bool c_VK3 { get; set; }
     public bool c_KF3 { get; set; }
@@ -181,40 +181,40 @@ internal abstract class c_FZA : c_Q2A
 }
 
 /// <summary>The layout information of a tab: the tab stops of its paragraph and the one it stops at.</summary>
-internal class c_R2A : c_N2A
+internal class TabStopLayoutInfo : c_N2A
 {
     /// <summary>A tab stop: its position, alignment and leader.</summary>
-    internal class c_S2A
+    internal class LayoutTabStop
     {
         internal float Position;
         internal c_O3A c_LK2;
         internal c_P3A Leader;
     }
 
-    internal readonly List<c_S2A> Stops = new List<c_S2A>();
+    internal readonly List<LayoutTabStop> Stops = new List<LayoutTabStop>();
     internal float DefaultTabWidth = 36f;
 
     /// <summary>The offset the stops are measured from.</summary>
     internal float c_AE5;
 
-    private c_S2A current = new c_S2A();
+    private LayoutTabStop current = new LayoutTabStop();
 
-    internal c_R2A() : base(c_Q3A.A)
+    internal TabStopLayoutInfo() : base(c_Q3A.A)
     {
     }
 
     /// <summary>The stop the tab went to.</summary>
-    internal c_S2A c_ZD5 { get { return current; } }
+    internal LayoutTabStop c_ZD5 { get { return current; } }
     internal c_O3A c_CE5 { get { return current.c_LK2; } }
     internal c_P3A c_BE5 { get { return current.Leader; } }
 
     /// <summary>The width from x to the next stop (a default stop where none is set right of x).</summary>
     internal double c_BK2(double x)
     {
-        foreach (c_S2A stop in Stops)
+        foreach (LayoutTabStop stop in Stops)
             if (stop.Position + c_AE5 > x) { current = stop; return stop.Position + c_AE5 - x; }
         float step = DefaultTabWidth > 0 ? DefaultTabWidth : 36f;
-        current = new c_S2A { Position = (float)((Math.Floor((x - c_AE5) / step) + 1) * step) };
+        current = new LayoutTabStop { Position = (float)((Math.Floor((x - c_AE5) / step) + 1) * step) };
         return current.Position + c_AE5 - x;
     }
 }
@@ -262,15 +262,15 @@ internal class c_G2A : LayoutArea
 }
 
 /// <summary>The part of a split container that goes on: the container and the widgets from an index on.</summary>
-internal class c_C3A : List<c_C2A>, c_D2A
+internal class SplitContainerRest : List<c_C2A>, c_D2A
 {
     private readonly c_D2A source;
 
-    internal c_C3A(c_D2A container) : this(container, null, 0)
+    internal SplitContainerRest(c_D2A container) : this(container, null, 0)
     {
     }
 
-    internal c_C3A(c_D2A container, c_C2A splitWidget, int index)
+    internal SplitContainerRest(c_D2A container, c_C2A splitWidget, int index)
     {
         source = container;
         if (splitWidget != null) Add(splitWidget);
@@ -282,31 +282,31 @@ internal class c_C3A : List<c_C2A>, c_D2A
 
     public c_P2A c_N2A { get { return source == null ? null : source.c_N2A; } }
 
-    public void c_PQL(c_J0A renderer, c_H2A layout)
+    public void c_PQL(c_J0A renderer, LaidOutWidget layout)
     {
         if (source != null) source.c_PQL(renderer, layout);
     }
 }
 
 /// <summary>Where a table goes on after a page break: the table, the row and the cells split.</summary>
-internal class c_B3A : c_C2A
+internal class SplitTableRest : c_C2A
 {
     public c_P2A c_N2A { get { return c_EK5 == null ? null : c_EK5.c_N2A; } }
 
-    public void c_PQL(c_J0A renderer, c_H2A layout)
+    public void c_PQL(c_J0A renderer, LaidOutWidget layout)
     {
         if (c_EK5 != null) c_EK5.c_PQL(renderer, layout);
     }
 
-    internal c_B2A c_EK5;
+    internal ITableWidget c_EK5;
     internal int c_FK5;
-    internal c_C3A[] c_GL5;
+    internal SplitContainerRest[] c_GL5;
 
-    internal c_B3A(c_B2A table, int row) : this(table, row, null)
+    internal SplitTableRest(ITableWidget table, int row) : this(table, row, null)
     {
     }
 
-    internal c_B3A(c_B2A table, int row, c_C3A[] splitCells)
+    internal SplitTableRest(ITableWidget table, int row, SplitContainerRest[] splitCells)
     {
         c_EK5 = table;
         c_FK5 = row;
@@ -346,24 +346,24 @@ internal class c_L0A : RenderedPage
 }
 
 /// <summary>The laid-out pages of a document.</summary>
-internal class c_N0A : List<c_L0A>
+internal class LaidOutPages : List<c_L0A>
 {
 }
 
 /// <summary>The pages drawn so far, kept for later calls.</summary>
-internal class c_O0A
+internal class DrawnPageCache
 {
-    internal readonly List<c_P0A> c_FLL = new List<c_P0A>();
+    internal readonly List<DrawnPage> c_FLL = new List<DrawnPage>();
 }
 
 /// <summary>A drawn page: its image, and the bookmarks and hyperlinks placed on it.</summary>
-internal class c_P0A
+internal class DrawnPage
 {
     internal readonly Image Image;
     internal readonly object Hyperlinks;
-    internal readonly List<Dictionary<string, c_M0A>> Bookmarks;
+    internal readonly List<Dictionary<string, PageBookmark>> Bookmarks;
 
-    internal c_P0A(Image image, object hyperlinks, List<Dictionary<string, c_M0A>> bookmarks)
+    internal DrawnPage(Image image, object hyperlinks, List<Dictionary<string, PageBookmark>> bookmarks)
     {
         Image = image;
         Hyperlinks = hyperlinks;
@@ -372,7 +372,7 @@ internal class c_P0A
 }
 
 /// <summary>A bookmark on a drawn page: its name, where it is and the page.</summary>
-internal class c_M0A
+internal class PageBookmark
 {
     internal string c_UJ4;
     internal RectangleF c_VJ4;

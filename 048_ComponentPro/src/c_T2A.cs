@@ -13,10 +13,10 @@ internal abstract class c_T2A
     protected c_C2A c_HE5;
     protected c_C2A c_LUN;
     protected c_N3A c_GE5;
-    protected c_H2A c_TC4;
+    protected LaidOutWidget c_TC4;
     protected bool c_JE5;
     protected c_G2A c_KE5;
-    protected c_U2A c_ME5;
+    protected IWidgetLayoutReceiver c_ME5;
     protected bool c_LE5 = false;
     #endregion
     #region Properties
@@ -74,7 +74,7 @@ internal abstract class c_T2A
     }
     #endregion
     #region Constructors
-    public c_T2A(c_C2A widget, c_U2A owner)
+    public c_T2A(c_C2A widget, IWidgetLayoutReceiver owner)
     {
         this.c_LUN = widget;
         this.c_HE5 = widget;
@@ -82,7 +82,7 @@ internal abstract class c_T2A
     }
     #endregion
     #region Methods
-    public abstract c_H2A c_P0N(RectangleF bounds);
+    public abstract LaidOutWidget c_P0N(RectangleF bounds);
     
     public bool c_MC5()
     {
@@ -119,7 +119,7 @@ internal abstract class c_T2A
     /// </summary>
     protected void c_TE5(PointF location)
     {
-        c_TC4 = new c_H2A(c_LUN);
+        c_TC4 = new LaidOutWidget(c_LUN);
         RectangleF t = c_TC4.c_XON;
         location.X += (float)this.c_N2A.c_WJ2.c_YBG;
         location.Y += (float)this.c_N2A.c_WJ2.c_O5L;
@@ -131,7 +131,7 @@ internal abstract class c_T2A
     /// Picks the layouter for an element. Paragraphs are checked first, and a text box is converted
     /// with c_CX3. Unknown types throw ArgumentException; a null widget throws on GetType.
     /// </summary>
-    public static c_T2A c_WUB(c_C2A widget, c_U2A owner)
+    public static c_T2A c_WUB(c_C2A widget, IWidgetLayoutReceiver owner)
     {
         if (widget is c_D2A)
         {
@@ -145,9 +145,9 @@ internal abstract class c_T2A
             return new c_X2A(widget as c_E2A, owner);
         }
 
-        c_B2A tb = null;
-        if (widget is c_B2A)
-            tb = widget as c_B2A;
+        ITableWidget tb = null;
+        if (widget is ITableWidget)
+            tb = widget as ITableWidget;
         else if (widget is ComponentPro.Word.TextBox)
             tb = (widget as ComponentPro.Word.TextBox).ConvertToTable();
         
@@ -156,9 +156,9 @@ internal abstract class c_T2A
             return new c_Y2A(tb, owner);
         }
 
-        if (widget is c_B3A)
+        if (widget is SplitTableRest)
         {
-            return new c_Y2A(widget as c_B3A, owner);
+            return new c_Y2A(widget as SplitTableRest, owner);
         }
 
 

@@ -9,7 +9,7 @@ internal class c_X2A : c_T2A {
     /// </summary>
     private const float WrapTolerance = 10f;
 
-    public static c_R2A.c_S2A c_GG5 = new c_R2A.c_S2A();
+    public static TabStopLayoutInfo.LayoutTabStop c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
 
     /// <summary>
     /// Static tab width written by ApplyTabWidth and read by FillTabLeader. ApplyTabWidth must run
@@ -19,7 +19,7 @@ internal class c_X2A : c_T2A {
 
     private bool tabAlignFlag;
 
-    public c_X2A(c_E2A item, c_U2A context)
+    public c_X2A(c_E2A item, IWidgetLayoutReceiver context)
         : base(item, context) {
     }
 
@@ -31,7 +31,7 @@ internal class c_X2A : c_T2A {
     ///     Formats the specified _ source region and prepares a formatting result showing where
     ///     to split the block.
     /// </summary>
-    public override c_H2A c_P0N(RectangleF rect) {
+    public override LaidOutWidget c_P0N(RectangleF rect) {
         c_SE5(rect);
         SplitAtTab(c_OF5);
         var item = c_OF5;
@@ -49,7 +49,7 @@ internal class c_X2A : c_T2A {
             }
         }
 
-        var tab = item.c_N2A as c_R2A;
+        var tab = item.c_N2A as TabStopLayoutInfo;
 
         // 是不是tab
         if (tab != null) {
@@ -115,7 +115,7 @@ internal class c_X2A : c_T2A {
     private void ApplyTabWidth(float x, ref SizeF size) {
         var item = c_OF5;
 
-        var tab = item.c_N2A as c_R2A;
+        var tab = item.c_N2A as TabStopLayoutInfo;
         var leftIndent = 0f;
         var inCell = c_DH5();
         TableCell cell;
@@ -155,7 +155,7 @@ internal class c_X2A : c_T2A {
     private void FillTabLeader() {
         var width = c_HG5;
         var item = c_OF5;
-        var tab = item.c_N2A as c_R2A;
+        var tab = item.c_N2A as TabStopLayoutInfo;
         // These are independent ifs and each fill first clears the text, so the last one that
         // applies wins. For example, an underlined run with a dot leader ends up filled with
         // spaces.
@@ -323,7 +323,7 @@ internal class c_X2A : c_T2A {
     /// last word goes to the next line. Otherwise c_TC4 is reset to null so the caller goes on with
     /// normal placement.
     /// </summary>
-    internal c_H2A c_UG5(RectangleF rect, SizeF size) {
+    internal LaidOutWidget c_UG5(RectangleF rect, SizeF size) {
         TextRange next;
         // The && chain is evaluated left to right, and c_TH5 must come before every NextSibling
         // cast here and inside c_UH5, since those casts assume the next sibling is a TextRange.
@@ -366,11 +366,11 @@ internal class c_X2A : c_T2A {
         if (item != null) {
             if (size.Height <= c_KE5.c_KA5.Height) {
                 c_F2A[] parts;
-                if (c_N2A is c_R2A) {
+                if (c_N2A is TabStopLayoutInfo) {
                     parts = new c_F2A[] {item, item};
                 }
                 else {
-                    var source = c_OF5 as c_Z1A;
+                    var source = c_OF5 as ITextWidget;
                     var head = "";
 
                     var words = ((TextRange)c_OF5).Text.Split(' ');
@@ -1030,7 +1030,7 @@ internal class c_X2A : c_T2A {
                 height = heightArea.Height;
             }
         }
-        c_TC4 = new c_H2A(item);
+        c_TC4 = new LaidOutWidget(item);
         if (!isFloating) {
             c_TC4.c_XON = new RectangleF((float)(c_KE5.c_KA5.X - c_N2A.c_GDY.c_YBG + left),
                                        (float)(c_KE5.c_KA5.Y - c_N2A.c_GDY.c_O5L + top), (float)width, (float)height);
@@ -1047,7 +1047,7 @@ internal class c_X2A : c_T2A {
 
     private void SplitItem(c_F2A item) {
         c_F2A[] parts;
-        if (c_N2A is c_R2A) {
+        if (c_N2A is TabStopLayoutInfo) {
             parts = new c_F2A[] {item, item};
         }
         else {

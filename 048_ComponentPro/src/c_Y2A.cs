@@ -12,20 +12,20 @@ internal class c_Y2A : c_T2A
 
 	private double[] columnOffsets;
 
-	private c_H2A rowLayout;
+	private LaidOutWidget rowLayout;
 
-	private c_H2A cellLayout;
+	private LaidOutWidget cellLayout;
 
 	private double[] pendingHeights;
 
 	protected bool
 		c_VJ5;
 
-	private c_C3A[] splitCells;
+	private SplitContainerRest[] splitCells;
 
 	private c_N3A rowSplitState;
 
-	private c_B3A continuation;
+	private SplitTableRest continuation;
 
 	private ComponentPro.Word.Table table;
 
@@ -53,11 +53,11 @@ internal class c_Y2A : c_T2A
 		}
 	}
 
-	public c_B2A c_EK5
+	public ITableWidget c_EK5
 	{
 		get
 		{
-			return c_LUN as c_B2A;
+			return c_LUN as ITableWidget;
 		}
 	}
 
@@ -73,7 +73,7 @@ internal class c_Y2A : c_T2A
 		}
 	}
 
-	public c_Y2A(c_B3A splitInfo, c_U2A context)
+	public c_Y2A(SplitTableRest splitInfo, IWidgetLayoutReceiver context)
 		: base(splitInfo.c_EK5, context)
 	{
 		layoutHeader = true;
@@ -82,12 +82,12 @@ internal class c_Y2A : c_T2A
 		isContinuedTable = true;
 	}
 
-	public c_Y2A(c_B2A owner, c_U2A context)
+	public c_Y2A(ITableWidget owner, IWidgetLayoutReceiver context)
 		: base(owner, context)
 	{
 	}
 
-	public override c_H2A c_P0N(RectangleF bounds)
+	public override LaidOutWidget c_P0N(RectangleF bounds)
 	{
 		table = c_LUN as ComponentPro.Word.Table;
 		ComponentPro.Word.MarginsF margins = GetSectionMargins();
@@ -214,7 +214,7 @@ internal class c_Y2A : c_T2A
 		{
 			cellIndex = -1;
 			AdvanceRow();
-			rowLayout = new c_H2A(c_EK5.c_JL2(c_GK5));
+			rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
 			rowLayout.c_XON = new RectangleF(c_KE5.c_MA5.Location, default(SizeF));
 			return true;
 		}
@@ -223,7 +223,7 @@ internal class c_Y2A : c_T2A
 
 	private void LayoutCells()
 	{
-		splitCells = new c_C3A[table.Rows[c_GK5].Cells.Count];
+		splitCells = new SplitContainerRest[table.Rows[c_GK5].Cells.Count];
 		do
 		{
 			c_T2A cellLayouter = CreateNextCellLayouter();
@@ -268,11 +268,11 @@ internal class c_Y2A : c_T2A
 			{
 				if (tableRow.RowFormat.IsBreakAcrossPages)
 				{
-					c_HE5 = new c_B3A(c_EK5, c_GK5 + 1, splitCells);
+					c_HE5 = new SplitTableRest(c_EK5, c_GK5 + 1, splitCells);
 				}
 				else
 				{
-					c_HE5 = new c_B3A(c_EK5, c_GK5 + 1);
+					c_HE5 = new SplitTableRest(c_EK5, c_GK5 + 1);
 					tableRow.c_FP2 = false;
 					addRow = false;
 				}
@@ -287,7 +287,7 @@ internal class c_Y2A : c_T2A
 		}
 		else if (c_TC4.c_MJ2.Count > 0)
 		{
-			c_HE5 = new c_B3A(c_EK5, c_GK5 + 1);
+			c_HE5 = new SplitTableRest(c_EK5, c_GK5 + 1);
 			c_GE5 = c_N3A.C;
 		}
 	}
@@ -316,7 +316,7 @@ internal class c_Y2A : c_T2A
 				headerRowIndex++;
 				if (rowIndex != headerRowIndex)
 				{
-					rowLayout = new c_H2A(c_EK5.c_JL2(c_GK5));
+					rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
 					rowLayout.c_XON = new RectangleF(c_KE5.c_MA5.Location, default(SizeF));
 					for (int i = 0; i < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells.Count; i++)
 					{
@@ -365,7 +365,7 @@ internal class c_Y2A : c_T2A
 		double maxVerticalPadding = 0.0;
 		for (int i = 0; i < rowLayout.c_MJ2.Count; i++)
 		{
-			c_H2A cell = rowLayout.c_MJ2[i];
+			LaidOutWidget cell = rowLayout.c_MJ2[i];
 			c_FZA cellFormat = cell.c_P9M.c_N2A as c_FZA;
 			bool mergedWithPrevious = cellFormat.c_L3S;
 			bool cellContinued = false;
@@ -418,7 +418,7 @@ internal class c_Y2A : c_T2A
 
 	private void ArrangeCellWidth(int column)
 	{
-		c_H2A cell = rowLayout.c_MJ2[column];
+		LaidOutWidget cell = rowLayout.c_MJ2[column];
 		RectangleF cellBounds = cell.c_XON;
 		cellIndex = column;
 		if (spannedColumns > 0)
@@ -448,7 +448,7 @@ internal class c_Y2A : c_T2A
 		{
 			cellBounds.Width = tableCell.Width;
 		}
-		else if (cell.c_P9M is c_C3A splitCell && splitCell.c_DC4 is ComponentPro.Word.TableCell ownerCell && !(cellBounds.Width >= ownerCell.Width))
+		else if (cell.c_P9M is SplitContainerRest splitCell && splitCell.c_DC4 is ComponentPro.Word.TableCell ownerCell && !(cellBounds.Width >= ownerCell.Width))
 		{
 			cellBounds.Width = ownerCell.Width;
 		}
@@ -459,7 +459,7 @@ internal class c_Y2A : c_T2A
 
 	private void ArrangeCellHeight(int column)
 	{
-		c_H2A cell = rowLayout.c_MJ2[column];
+		LaidOutWidget cell = rowLayout.c_MJ2[column];
 		RectangleF cellBounds = cell.c_XON;
 		RectangleF rowBounds = rowLayout.c_XON;
 		bool continuesMerge = (cell.c_P9M.c_N2A as c_FZA).c_L3S;
@@ -532,7 +532,7 @@ internal class c_Y2A : c_T2A
 				{
 					break;
 				}
-				c_H2A mergeStart;
+				LaidOutWidget mergeStart;
 				if (currentRow != 0)
 				{
 					mergeStart = c_TC4.c_MJ2[0].c_MJ2[column];
@@ -549,7 +549,7 @@ internal class c_Y2A : c_T2A
 			}
 			if (cellFormat.c_N3S && c_TC4.c_MJ2.Count <= row)
 			{
-				c_H2A mergeStart = new c_H2A((c_C2A)c_EK5.c_HL2(row, column));
+				LaidOutWidget mergeStart = new LaidOutWidget((c_C2A)c_EK5.c_HL2(row, column));
 				RectangleF mergeBounds = mergeStart.c_XON;
 				mergeBounds.Height = rowBounds.Bottom - mergeStart.c_XON.Top;
 				mergeBounds.Height -= (float)mergeStart.c_P9M.c_N2A.c_WJ2.c_P5L;
@@ -564,11 +564,11 @@ internal class c_Y2A : c_T2A
 	{
 		for (int i = 0; i < c_TC4.c_MJ2.Count; i++)
 		{
-			c_H2A row = c_TC4.c_MJ2[i];
+			LaidOutWidget row = c_TC4.c_MJ2[i];
 			// Walks backwards so RemoveAt does not shift cells still to be visited.
 			for (int j = row.c_MJ2.Count - 1; j > -1; j--)
 			{
-				c_H2A cell = row.c_MJ2[j];
+				LaidOutWidget cell = row.c_MJ2[j];
 				c_FZA cellFormat = cell.c_P9M.c_N2A as c_FZA;
 				bool hidden = cellFormat.c_EO2;
 				if (cellFormat.c_L3S || hidden)
@@ -586,7 +586,7 @@ internal class c_Y2A : c_T2A
 					continue;
 				}
 				RectangleF cellBounds = cell.c_XON;
-				c_H2A content = cell.c_MJ2[0];
+				LaidOutWidget content = cell.c_MJ2[0];
 				float offset = 0f;
 				bool isHeader = cell.c_P9M is ComponentPro.Word.TableCell tableCell && tableCell.OwnerRow.IsHeader;
 				switch ((content.c_P9M.c_N2A as c_FZA).c_QZW)
@@ -597,7 +597,7 @@ internal class c_Y2A : c_T2A
 					{
 						if (content.c_MJ2.Count != 0 && content.c_MJ2[0].c_P9M is ComponentPro.Word.Paragraph)
 						{
-							c_H2A firstLine = content.c_MJ2[0];
+							LaidOutWidget firstLine = content.c_MJ2[0];
 							RectangleF contentBounds = content.c_XON;
 							// On a continued page only the first line is centred within the
 							// content, e.g. content 60 and line 20 give an offset of 20.
@@ -619,7 +619,7 @@ internal class c_Y2A : c_T2A
 					{
 						if (content.c_MJ2.Count != 0 && content.c_MJ2[0].c_P9M is ComponentPro.Word.Paragraph)
 						{
-							c_H2A firstLine = content.c_MJ2[0];
+							LaidOutWidget firstLine = content.c_MJ2[0];
 							RectangleF contentBounds = content.c_XON;
 							offset = contentBounds.Height - firstLine.c_XON.Height;
 						}
@@ -757,8 +757,8 @@ internal class c_Y2A : c_T2A
 	{
 		(cellLayouter.c_N2A as c_FZA).c_WD5 = (rowLayout.c_P9M.c_N2A as c_FZA).c_WD5;
 		(cellLayouter.c_N2A as c_FZA).c_YD5 = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
-		c_H2A contentLayout = cellLayouter.c_P0N(cellBounds);
-		c_H2A wrapper = new c_H2A(cellLayouter.c_P9M, contentLayout.c_XON.Location);
+		LaidOutWidget contentLayout = cellLayouter.c_P0N(cellBounds);
+		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.c_P9M, contentLayout.c_XON.Location);
 		wrapper.c_MJ2.Add(contentLayout);
 		wrapper.c_XON = contentLayout.c_XON;
 		cellLayout = wrapper;
@@ -896,7 +896,7 @@ internal class c_Y2A : c_T2A
 	{
 		if (!(rowLayout.c_P9M.c_N2A as c_FZA).c_WD5)
 		{
-			splitCells[cellIndex] = ((cellLayouter.c_LC5 is c_C3A) ? (cellLayouter.c_LC5 as c_C3A) : new c_C3A(cellLayouter.c_P9M as c_D2A));
+			splitCells[cellIndex] = ((cellLayouter.c_LC5 is SplitContainerRest) ? (cellLayouter.c_LC5 as SplitContainerRest) : new SplitContainerRest(cellLayouter.c_P9M as c_D2A));
 			(splitCells[cellIndex].c_N2A as c_FZA).c_XD5 = true;
 		}
 		rowLayout.c_MJ2.Add(cellLayout);
@@ -1091,7 +1091,7 @@ internal class c_Y2A : c_T2A
 		// there.
 		for (bool hasPrevious = row > 0; hasPrevious; hasPrevious = row > 0)
 		{
-			c_H2A previousRow = c_TC4.c_MJ2[row - 1];
+			LaidOutWidget previousRow = c_TC4.c_MJ2[row - 1];
 			if (previousRow.c_MJ2.Count - 1 <= column || (previousRow.c_MJ2[column].c_P9M.c_N2A as c_FZA).c_N3S)
 			{
 				return true;

@@ -526,7 +526,7 @@ namespace ComponentPro.Word
     }
     private bool m_clampToBounds=true;
 
-    public c_M3A Margins
+    public Spacings Margins
     {
       get
       {
@@ -534,7 +534,7 @@ namespace ComponentPro.Word
       }
     }
 
-    public c_M3A Paddings
+    public Spacings Paddings
     {
       get
       {

@@ -600,7 +600,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void c_C2A.c_PQL(c_J0A context, c_H2A layout)
+        void c_C2A.c_PQL(c_J0A context, LaidOutWidget layout)
         {
             if (this.c_O01 != null)
                 context.c_DJ3(c_O01, layout, true);

@@ -895,7 +895,7 @@ namespace ComponentPro.Word
 
             if (this.IncludePageNumbers)
             {
-                c_G0A pageNumberImpl = new c_G0A();
+                DocumentLayouter pageNumberImpl = new DocumentLayouter();
                 pageNumberImpl.c_RK3 = this.HeadingStyleNames;
                 pageNumberImpl.c_FL3 = this.UseTableEntryFields;
                 // The page numbers come back in entry order from a separate computation over the
@@ -2093,7 +2093,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the border boundary.
         /// </summary>
-        c_M3A c_O2A.c_GDY
+        Spacings c_O2A.c_GDY
         {
             get { throw new NotSupportedException(); }
         }
@@ -2101,7 +2101,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the renderable bounds.
         /// </summary>
-        c_M3A c_O2A.c_WJ2
+        Spacings c_O2A.c_WJ2
         {
             get { throw new NotSupportedException(); }
         }

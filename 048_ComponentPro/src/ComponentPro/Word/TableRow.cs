@@ -501,7 +501,7 @@ namespace ComponentPro.Word
 
             InitLayoutSpacing();
         }
-        void c_C2A.c_PQL(c_J0A visitor, c_H2A context)
+        void c_C2A.c_PQL(c_J0A visitor, LaidOutWidget context)
         {
             visitor.c_QP2(this, context);   
         }
@@ -524,13 +524,13 @@ namespace ComponentPro.Word
                 float top = borders.Top.LineWidth/2;
                 float right = borders.Right.LineWidth/2;
                 float bottom = borders.Bottom.LineWidth/2;
-                c_M3A padding = c_T41.c_GDY;
+                Spacings padding = c_T41.c_GDY;
                 padding.c_YBG = left + spacing;
                 padding.c_O5L = top + spacing;
                 padding.c_ZBG = right + spacing;
                 padding.c_P5L = bottom + spacing;
 
-                c_M3A margin = c_T41.c_WJ2;
+                Spacings margin = c_T41.c_WJ2;
                 margin.c_YBG = left;
                 margin.c_O5L = top;
                 margin.c_ZBG = right;

@@ -1085,9 +1085,9 @@ namespace ComponentPro.Word
                 case FieldType.FieldNumPages:
                     {
                         string resultText = string.Empty;
-                        // When c_G0A.c_JR3 is set, the stored text and the run two siblings on are
+                        // When DocumentLayouter.c_JR3 is set, the stored text and the run two siblings on are
                         // cleared, and an empty string is measured.
-                        if (c_G0A.c_JR3)
+                        if (DocumentLayouter.c_JR3)
                         {
                             Text = "";
                             if ((NextSibling.NextSibling as TextRange) != null)
@@ -1119,7 +1119,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void c_C2A.c_PQL(c_J0A helper, c_H2A drawInfo)
+        void c_C2A.c_PQL(c_J0A helper, LaidOutWidget drawInfo)
         {
             switch (FieldType)
             {

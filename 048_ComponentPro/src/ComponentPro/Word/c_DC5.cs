@@ -810,7 +810,7 @@ namespace ComponentPro.Word
                 return c_DO0;
             }
         }
-        void c_C2A.c_PQL(c_J0A visitor, c_H2A context)
+        void c_C2A.c_PQL(c_J0A visitor, LaidOutWidget context)
         {
             visitor.c_YN2(this, context);
         }

@@ -8,7 +8,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal class c_J0A : c_G0A
+    internal class c_J0A : DocumentLayouter
     {
          #region  Delaration
         
@@ -60,9 +60,9 @@ namespace ComponentPro.Word
             get { return m_linkAreas; }
         }
 
-        public List<Dictionary<string, c_M0A>> c_DB4
+        public List<Dictionary<string, PageBookmark>> c_DB4
         {
-            get { return c_G0A.c_SA4; }
+            get { return DocumentLayouter.c_SA4; }
         }
        
         #endregion
@@ -94,7 +94,7 @@ namespace ComponentPro.Word
 
         #endregion
 
-        internal void c_LJ2(ComponentPro.Word.Paragraph paragraph, c_H2A widget)
+        internal void c_LJ2(ComponentPro.Word.Paragraph paragraph, LaidOutWidget widget)
         {
             ParagraphStyle style = paragraph.GetStyle();
             ComponentPro.Word.ListFormat listFormat = null;
@@ -109,7 +109,7 @@ namespace ComponentPro.Word
                 listFormat = paragraph.ListFormat;
             }
 
-            global::c_H2A line = null;
+            global::LaidOutWidget line = null;
             
             // The background is filled before any line is drawn, so the text sits on top of it.
             if (!paragraph.ParagraphFormat.BackColor.IsEmpty)
@@ -136,8 +136,8 @@ namespace ComponentPro.Word
                         line.c_MJ2[0].c_XON = new RectangleF(line.c_MJ2[0].c_XON.X, line.c_MJ2[0].c_XON.Y, line.c_MJ2[0].c_XON.Width - Convert.ToSingle(line.c_MJ2[0].c_JCO * line.c_MJ2[0].c_LE4), line.c_MJ2[0].c_XON.Height);
                         for (int j = 1; j < line.c_MJ2.Count; j++)
                         {
-                            global::c_H2A previous = line.c_MJ2[j - 1];
-                            global::c_H2A current = line.c_MJ2[j];
+                            global::LaidOutWidget previous = line.c_MJ2[j - 1];
+                            global::LaidOutWidget current = line.c_MJ2[j];
                             // The stretch is removed only when c_OE4 is non-zero. A widget with no
                             // extra space keeps its width.
                             float justifiedWidth = current.c_XON.Width - (current.c_OE4 != 0 ? Convert.ToSingle(current.c_JCO * current.c_LE4) : 0);
@@ -191,7 +191,7 @@ namespace ComponentPro.Word
                 c_TE4(paragraph, widget);
         }
 
-        internal void c_JE4(ComponentPro.Word.Paragraph paragraph, c_H2A widget)
+        internal void c_JE4(ComponentPro.Word.Paragraph paragraph, LaidOutWidget widget)
         {
             Node owner = paragraph.Owner;
             Section section = null;
@@ -214,7 +214,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal bool c_SE4(c_H2A widget)
+        internal bool c_SE4(LaidOutWidget widget)
         {
             if (widget != null && widget.c_MJ2.Count > 0 && widget.c_MJ2[0].c_MJ2.Count > 0 && widget.c_MJ2[0].c_MJ2[0].c_P9M != null && widget.c_MJ2[0].c_MJ2[0].c_P9M as Break != null)
                 return true;
@@ -223,10 +223,10 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// This re-positions tab-aligned runs on a line. Kind C runs are shifted left by their
-        /// total width, and kind B runs by half of it. Widgets whose c_N2A is c_R2A are left in
+        /// total width, and kind B runs by half of it. Widgets whose c_N2A is TabStopLayoutInfo are left in
         /// place.
         /// </summary>
-        internal void c_QE4(c_H2A line)
+        internal void c_QE4(LaidOutWidget line)
         {
 
             if (line != null)
@@ -240,7 +240,7 @@ namespace ComponentPro.Word
 
                 for (int i = 0; i < line.c_MJ2.Count; i++)
                 {
-                    if (line.c_MJ2[i].c_PE4 == c_O3A.C && !(line.c_MJ2[i].c_P9M.c_N2A is c_R2A))    
+                    if (line.c_MJ2[i].c_PE4 == c_O3A.C && !(line.c_MJ2[i].c_P9M.c_N2A is TabStopLayoutInfo))    
                     {
                         if (newAlignedRun)
                         {
@@ -256,7 +256,7 @@ namespace ComponentPro.Word
                     {
                         while (alignedStart <= i)
                         {
-                            if (line.c_MJ2[alignedStart].c_PE4 == c_O3A.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is c_R2A))    
+                            if (line.c_MJ2[alignedStart].c_PE4 == c_O3A.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is TabStopLayoutInfo))    
                             {
                                 // Among the first two widgets, a shift that would start before the
                                 // line's left edge is clamped to the line's X.
@@ -276,22 +276,22 @@ namespace ComponentPro.Word
                                 // From the third widget on, the shift is applied only if it still
                                 // clears the right edge of the widget two places back. Otherwise
                                 // the widget is butted against that edge.
-                                if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is c_R2A))
+                                if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo))
                                 {
                                     line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
                                     alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
                                 }
-                                else if (alignedStart > 1 && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is c_R2A))
+                                else if (alignedStart > 1 && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo))
                                 {
                                     line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart - 2].c_XON.Right, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
                                     alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
                                 }
-                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is c_R2A && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth)
+                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth)
                                 {
                                     line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
                                     alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
                                 }
-                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is c_R2A)
+                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo)
                                 {
                                     line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart - 1].c_XON.Right, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
                                     alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
@@ -308,7 +308,7 @@ namespace ComponentPro.Word
                     {
                         for (; alignedStart <= i; alignedStart++)
                         {
-                            if (line.c_MJ2[alignedStart].c_PE4 == c_O3A.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is c_R2A))
+                            if (line.c_MJ2[alignedStart].c_PE4 == c_O3A.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is TabStopLayoutInfo))
                             {
                                 if (alignedStart < 2 && line.c_MJ2[alignedStart].c_XON.X - alignedWidth < line.c_XON.X)
                                 {
@@ -323,17 +323,17 @@ namespace ComponentPro.Word
                                         alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
                                     }
                                 }
-                                if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is c_R2A))
+                                if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo))
                                 {
                                     line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
                                     alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
                                 }
-                                else if (alignedStart > 1 && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is c_R2A))
+                                else if (alignedStart > 1 && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo))
                                 {
                                     line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart - 2].c_XON.Right, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
                                     alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
                                 }
-                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is c_R2A)
+                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo)
                                 {
                                     if (line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth)
                                     {
@@ -358,7 +358,7 @@ namespace ComponentPro.Word
 
                 for (int i = 0; i < line.c_MJ2.Count; i++)
                 {
-                    if (line.c_MJ2[i].c_PE4 == c_O3A.B && !(line.c_MJ2[i].c_P9M.c_N2A is c_R2A))    
+                    if (line.c_MJ2[i].c_PE4 == c_O3A.B && !(line.c_MJ2[i].c_P9M.c_N2A is TabStopLayoutInfo))    
                     {
                         if (newCenteredRun)
                         {
@@ -371,7 +371,7 @@ namespace ComponentPro.Word
                     {
                         while (centeredStart <= i)
                         {
-                            if (line.c_MJ2[centeredStart].c_PE4 == c_O3A.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is c_R2A))    
+                            if (line.c_MJ2[centeredStart].c_PE4 == c_O3A.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is TabStopLayoutInfo))    
                             {
                                 // Centered runs move left by half of the width still remaining.
                                 // With widths 10 and 20, the first moves 15 and the second 10.
@@ -387,7 +387,7 @@ namespace ComponentPro.Word
                     {
                         for (; centeredStart <= i; centeredStart++)
                         {
-                            if (line.c_MJ2[centeredStart].c_PE4 == c_O3A.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is c_R2A))
+                            if (line.c_MJ2[centeredStart].c_PE4 == c_O3A.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is TabStopLayoutInfo))
                             {
                                 line.c_MJ2[centeredStart].c_XON = new RectangleF(line.c_MJ2[centeredStart].c_XON.X - centeredWidth / 2, line.c_MJ2[centeredStart].c_XON.Y, line.c_MJ2[centeredStart].c_XON.Width, line.c_MJ2[centeredStart].c_XON.Height);
                                 centeredWidth = centeredWidth - line.c_MJ2[centeredStart].c_XON.Width;
@@ -400,7 +400,7 @@ namespace ComponentPro.Word
             
         }
 
-        internal void c_TE4(ComponentPro.Word.Paragraph paragraph, c_H2A widget)
+        internal void c_TE4(ComponentPro.Word.Paragraph paragraph, LaidOutWidget widget)
         {
             ParagraphStyle style = paragraph.GetStyle();
             ComponentPro.Word.ListFormat listFormat = null;
@@ -658,7 +658,7 @@ namespace ComponentPro.Word
         }
 
 
-        internal void c_VX3(ComponentPro.Word.TextRange textRange, c_H2A widget, string text)
+        internal void c_VX3(ComponentPro.Word.TextRange textRange, LaidOutWidget widget, string text)
         {
             ComponentPro.Word.INode node = textRange;
             c_AE4 = textRange;
@@ -669,14 +669,14 @@ namespace ComponentPro.Word
                     BookmarkStart bookmarkStart = node.PreviousSibling as BookmarkStart;
                     // A text range lying directly between a bookmark start and end records its
                     // bounds and c_RA4 on every matching entry, in every map.
-                    for (int i = 0; i < c_G0A.c_SA4.Count; i++)     
+                    for (int i = 0; i < DocumentLayouter.c_SA4.Count; i++)     
                     {
-                        foreach (KeyValuePair<string, c_M0A> entry in c_G0A.c_SA4[i])
+                        foreach (KeyValuePair<string, PageBookmark> entry in DocumentLayouter.c_SA4[i])
                         {
                             if (entry.Key == bookmarkStart.Name)
                             {
                                 entry.Value.c_HF4 = widget.c_XON;
-                                entry.Value.c_JF4 = c_G0A.c_RA4;    
+                                entry.Value.c_JF4 = DocumentLayouter.c_RA4;    
                             }
 
                         }
@@ -726,7 +726,7 @@ namespace ComponentPro.Word
 
         }
 
-        internal void c_KR3(ComponentPro.Word.Hyperlink hyperlink, c_H2A widget)
+        internal void c_KR3(ComponentPro.Word.Hyperlink hyperlink, LaidOutWidget widget)
         {
             c_AE4 = null;
             if (hyperlink.PictureToDisplay != null)
@@ -764,7 +764,7 @@ namespace ComponentPro.Word
             RegisterHyperlinkArea(hyperlink, widget.c_XON);
         }
 
-        internal void c_MR3(ComponentPro.Word.MergeField mergeField, c_H2A widget)
+        internal void c_MR3(ComponentPro.Word.MergeField mergeField, LaidOutWidget widget)
         {
             // The field's Text is used only when FieldValue is exactly empty.
             string text = mergeField.FieldValue == string.Empty ? mergeField.Text : mergeField.FieldValue;
@@ -774,7 +774,7 @@ namespace ComponentPro.Word
             c_ZJP(text, format, paragraphFormat, widget.c_XON);
         }
 
-        internal void c_DJ3(ComponentPro.Word.Picture picture, c_H2A widget, bool useNaturalSize)
+        internal void c_DJ3(ComponentPro.Word.Picture picture, LaidOutWidget widget, bool useNaturalSize)
         {
             if (picture != null)
             {
@@ -906,7 +906,7 @@ namespace ComponentPro.Word
             return result;
         }
 
-        internal void c_NF4(string text, ComponentPro.Word.CharacterFormat format, ParagraphFormat paragraphFormat, RectangleF bounds, c_H2A widget)
+        internal void c_NF4(string text, ComponentPro.Word.CharacterFormat format, ParagraphFormat paragraphFormat, RectangleF bounds, LaidOutWidget widget)
         {
             if (text == null)
                 return;
@@ -1042,7 +1042,7 @@ namespace ComponentPro.Word
                         }
         }
         
-        private void DrawParagraphBorders(ComponentPro.Word.Paragraph paragraph, ParagraphFormat format, c_H2A widget)
+        private void DrawParagraphBorders(ComponentPro.Word.Paragraph paragraph, ParagraphFormat format, LaidOutWidget widget)
         {
             RectangleF bounds = widget.c_XON;
             Section section = null;
@@ -1221,7 +1221,7 @@ namespace ComponentPro.Word
                 }
             }
         }
-        private void DrawBorders(BorderCollection borders, c_H2A widget)
+        private void DrawBorders(BorderCollection borders, LaidOutWidget widget)
         {
             RectangleF bounds = widget.c_XON;
             DrawBorderLine(borders.Left, new System.Drawing.PointF(bounds.Left, bounds.Top), new System.Drawing.PointF(bounds.Left, bounds.Bottom));
@@ -1288,7 +1288,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal virtual void c_KL2(Table table, c_H2A widget)
+        internal virtual void c_KL2(Table table, LaidOutWidget widget)
         {
 
             // Table outer borders are drawn only when cell spacing is not below -1.
@@ -1297,12 +1297,12 @@ namespace ComponentPro.Word
 
         }
 
-        internal virtual void c_QP2(TableRow row, c_H2A widget)
+        internal virtual void c_QP2(TableRow row, LaidOutWidget widget)
         {
         }
 
 
-        internal virtual void c_YN2(TableCell cell, c_H2A widget)
+        internal virtual void c_YN2(TableCell cell, LaidOutWidget widget)
         {
             if (cell == null)       
             {
@@ -1368,7 +1368,7 @@ namespace ComponentPro.Word
             return false;
         }
 
-        internal void c_LG4(TableCell cell, c_H2A widget)
+        internal void c_LG4(TableCell cell, LaidOutWidget widget)
         {
             Color backColor = new Color();
             if (!cell.CellFormat.BackColor.IsEmpty)
@@ -1456,7 +1456,7 @@ namespace ComponentPro.Word
 
             }
         }
-        internal virtual void c_E6S(TableCell cell, c_H2A widget)
+        internal virtual void c_E6S(TableCell cell, LaidOutWidget widget)
         {
             RectangleF bounds = widget.c_XON;
             BorderCollection cellBorders = cell.CellFormat.Borders;       
@@ -1940,7 +1940,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal void c_YPN(CheckBoxFormField checkBox, c_H2A widget)
+        internal void c_YPN(CheckBoxFormField checkBox, LaidOutWidget widget)
         {
             // The box is truncated to whole units. A checked box gets both diagonals drawn with
             // the same 0.6 pen.
@@ -2018,13 +2018,13 @@ namespace ComponentPro.Word
 
          internal float c_HY3(ComponentPro.Word.TextRange textRange)
          {
-             c_K3A metrics = new c_K3A(textRange.CharacterFormat.Font, c_U3O);
+             FontLineMetrics metrics = new FontLineMetrics(textRange.CharacterFormat.Font, c_U3O);
 
              return (float)(metrics.c_OAO);
          }
         internal float c_FJ4(ComponentPro.Word.Symbol symbol)
          {
-             c_K3A metrics = new c_K3A(symbol.CharacterFormat.Font, c_U3O);
+             FontLineMetrics metrics = new FontLineMetrics(symbol.CharacterFormat.Font, c_U3O);
 
              return (float)(metrics.c_OAO);
          }
@@ -2454,8 +2454,8 @@ namespace ComponentPro.Word
                     break;
 
                 case HyperlinkType.Bookmark:
-                    Dictionary<string, c_M0A> bookmarks = new Dictionary<string, c_M0A>();
-                    c_M0A bookmarkInfo = new c_M0A();
+                    Dictionary<string, PageBookmark> bookmarks = new Dictionary<string, PageBookmark>();
+                    PageBookmark bookmarkInfo = new PageBookmark();
                     bookmarkInfo.c_UJ4 = hyperlink.c_NKL.FieldValue.Replace("\"", string.Empty);
                     // Table-of-contents bookmark links record the paragraph's bounds (c_BE4)
                     // rather than the text's.
@@ -2467,11 +2467,11 @@ namespace ComponentPro.Word
                     { 
                         bookmarkInfo.c_VJ4 = bounds;
                     }
-                    // Bookmark entries go into the shared c_G0A.c_SA4 with the current c_RA4
+                    // Bookmark entries go into the shared DocumentLayouter.c_SA4 with the current c_RA4
                     // value, not into this instance's link list.
-                    bookmarkInfo.c_WJ4 = c_G0A.c_RA4;
+                    bookmarkInfo.c_WJ4 = DocumentLayouter.c_RA4;
                     bookmarks.Add(bookmarkInfo.c_UJ4, bookmarkInfo);
-                    c_G0A.c_SA4.Add(bookmarks);
+                    DocumentLayouter.c_SA4.Add(bookmarks);
                     return;
             }
             Dictionary<string, RectangleF> area = new Dictionary<string, RectangleF>();
@@ -2479,7 +2479,7 @@ namespace ComponentPro.Word
             m_linkAreas.Add(area);
         }
 
-        internal int c_NY3(string text, ComponentPro.Word.c_Y1A strWidget, double offset, bool forceSplit, bool splitByChar, float availableWidth)
+        internal int c_NY3(string text, ComponentPro.Word.IMeasurableText strWidget, double offset, bool forceSplit, bool splitByChar, float availableWidth)
         {
             if (text == null)
             {
@@ -2530,7 +2530,7 @@ namespace ComponentPro.Word
             return splitIndex;
         }
 
-        internal int c_FK4(string text, ComponentPro.Word.c_Y1A strWidget, int wordLength, int splitIndex, bool forceSplit, bool splitByChar, double offset, float availableWidth)
+        internal int c_FK4(string text, ComponentPro.Word.IMeasurableText strWidget, int wordLength, int splitIndex, bool forceSplit, bool splitByChar, double offset, float availableWidth)
         {
             // This pass finds the last character index whose prefix still fits within offset, then
             // pulls back to the end of the word before it.

@@ -88,7 +88,7 @@ namespace ComponentPro.Word
 
             for (int index = 0; index < lines.Count; index++)
             {
-                c_H2A line = lines[index];
+                LaidOutWidget line = lines[index];
                 line.c_PQL(renderer);
             }
         }

@@ -2,12 +2,12 @@
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Exposes two c_M3A values.
+    /// Exposes two Spacings values.
     /// </summary>
     internal interface c_O2A
     {
-        c_M3A c_GDY { get; }
+        Spacings c_GDY { get; }
 
-        c_M3A c_WJ2 { get; }
+        Spacings c_WJ2 { get; }
     }
 }

@@ -24,7 +24,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// The current FlowItem.
 		/// </summary>
-		protected c_H2A c_YE5;
+		protected LaidOutWidget c_YE5;
 		/// <summary>
 		/// True if Page End has been layouted; otherwise, false.
 		/// </summary>
@@ -83,7 +83,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="owner" />
 		/// <param name="context" />
-		public c_V2A(c_D2A owner, c_U2A context) : base(owner, context)
+		public c_V2A(c_D2A owner, IWidgetLayoutReceiver context) : base(owner, context)
 		{
 		}
 
@@ -96,7 +96,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="bounds">The current layouting place.</param>
 		/// <returns></returns>
-		public override c_H2A c_P0N(RectangleF bounds)
+		public override LaidOutWidget c_P0N(RectangleF bounds)
 		{
 			c_SE5(bounds);
 
@@ -225,7 +225,7 @@ namespace ComponentPro.Word
 				} else {
 					// c_JF5 has already set c_XE5 to -1 here, so the last valid index is given
 					// explicitly.
-					c_HE5 = new c_C3A(c_BF5, component.c_P9M, c_BF5.Count - 1);
+					c_HE5 = new SplitContainerRest(c_BF5, component.c_P9M, c_BF5.Count - 1);
 				}
 				c_GE5 = c_N3A.E;
 			} else {
@@ -267,9 +267,9 @@ namespace ComponentPro.Word
 		{
 			c_QF5(component);
             // c_QF5 has just appended c_YE5, so this list is never empty here.
-            c_H2A lastChild = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1];
+            LaidOutWidget lastChild = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1];
 			if (lastChild != null) {
-                c_H2A lastGrandChild = lastChild.c_MJ2[lastChild.c_MJ2.Count - 1];
+                LaidOutWidget lastGrandChild = lastChild.c_MJ2[lastChild.c_MJ2.Count - 1];
 				if (lastGrandChild != null) {				
 					// If the last grandchild's format has c_PF3 set, the index moves to that
 					// child's last grandchild position. Otherwise it stays put. Either way, c_JF5
@@ -295,7 +295,7 @@ namespace ComponentPro.Word
 		{
 			bool isCentered = false;
 			c_C2A item = c_YE5.c_P9M;
-			c_R2A alignment = item.c_N2A as c_R2A;
+			TabStopLayoutInfo alignment = item.c_N2A as TabStopLayoutInfo;
 
 			if (item is TextRange && (item as TextRange).Text != string.Empty && c_YE5.c_PE4 == c_O3A.B && alignment == null) {
 				isCentered = true;
@@ -316,12 +316,12 @@ namespace ComponentPro.Word
 					if (textBoxFormat.TextWrappingStyle != TextWrappingStyle.Inline) {
 						return;
 					}
-				} else if ((item as c_B2A).c_FZA.c_XL2) {
+				} else if ((item as ITableWidget).c_FZA.c_XL2) {
 					return;
 				}
 			}
 
-            c_M3A margins = item.c_N2A.c_WJ2;
+            Spacings margins = item.c_N2A.c_WJ2;
 			RectangleF content = c_YE5.c_XON;
 
 			// Adjust the content bounds to get the margins
@@ -350,7 +350,7 @@ namespace ComponentPro.Word
 		}
 
 		/// <summary>
-		/// It is used in FlowItems Collection c_B2A. Actually, it mark the position of current(after break or something) at the FlowItems Collection.
+		/// It is used in FlowItems Collection ITableWidget. Actually, it mark the position of current(after break or something) at the FlowItems Collection.
 		/// </summary>
 		/// <returns></returns>
 		protected bool c_JF5()
@@ -366,12 +366,12 @@ namespace ComponentPro.Word
 		}
 
 		/// <summary>
-		/// It is used in FlowItems Collection c_B2A. Actually, it saves the current position at FlowItems Collection.
+		/// It is used in FlowItems Collection ITableWidget. Actually, it saves the current position at FlowItems Collection.
 		/// </summary>
 		/// <param name="item"></param>
 		protected void c_LF5(c_C2A item)
 		{
-			c_HE5 = new c_C3A(c_BF5, item, c_XE5);
+			c_HE5 = new SplitContainerRest(c_BF5, item, c_XE5);
 		}
 
 		/// <summary>
@@ -418,9 +418,9 @@ namespace ComponentPro.Word
 			// This is appended first because c_SF5 and TryRestartLine read the last child.
 			c_TC4.c_MJ2.Add(c_YE5);
 
-			// The anchor is skipped only for non-empty text with c_PE4 equal to C and no c_R2A
+			// The anchor is skipped only for non-empty text with c_PE4 equal to C and no TabStopLayoutInfo
 			// format.
-			if ((c_YE5.c_P9M is TextRange && (c_YE5.c_P9M as TextRange).Text != string.Empty && c_YE5.c_PE4 == c_O3A.C && !(c_YE5.c_P9M.c_N2A is c_R2A)) == false) {
+			if ((c_YE5.c_P9M is TextRange && (c_YE5.c_P9M as TextRange).Text != string.Empty && c_YE5.c_PE4 == c_O3A.C && !(c_YE5.c_P9M.c_N2A is TabStopLayoutInfo)) == false) {
 				c_GA5();
 			}
 			UpdateLayoutSize(component);
@@ -579,7 +579,7 @@ namespace ComponentPro.Word
 							size.Height = c_TC4.c_XON.Height;
 						}
 					}
-				} else if ((component.c_P9M as c_B2A).c_FZA.c_XL2) {
+				} else if ((component.c_P9M as ITableWidget).c_FZA.c_XL2) {
 					c_KB4.Add(c_YE5.c_XON);				// Save the page position
 					c_MB4.Add(TextWrappingStyle.Square);
 				}
@@ -593,7 +593,7 @@ namespace ComponentPro.Word
 		{
 			float lineSpacing = 0;
 			if (paragraph.ParagraphFormat.LineSpacingRule == LineSpacingRule.Multiple) {
-                var metrics = new c_K3A(paragraph.ParagraphBreakFormat.Font, c_J0A.c_U3O);
+                var metrics = new FontLineMetrics(paragraph.ParagraphBreakFormat.Font, c_J0A.c_U3O);
 				// A LineSpacing of 12 means one times the font's c_OAO plus c_PAO. With
 				// LineSpacing 18 and a sum of 14, the spacing is 21. Other rules use LineSpacing
 				// as is.

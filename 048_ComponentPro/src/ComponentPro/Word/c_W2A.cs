@@ -7,7 +7,7 @@ namespace ComponentPro.Word
 {
     internal class c_W2A:c_V2A
     {
-        public c_W2A(c_D2A widget, c_U2A layouter)
+        public c_W2A(c_D2A widget, IWidgetLayoutReceiver layouter)
             : base(widget, layouter)
         {
             c_JE5 = true;
@@ -27,7 +27,7 @@ namespace ComponentPro.Word
             }
             // A non-list split continuation that is not a sub-widget is shifted by c_X3N, and its
             // width is reduced to match.
-            if (c_TC4.c_MJ2.Count == 0 && Splitted && !(childWidget.c_P9M is c_C3A) && lineInfo.c_ZAY < 0)
+            if (c_TC4.c_MJ2.Count == 0 && Splitted && !(childWidget.c_P9M is SplitContainerRest) && lineInfo.c_ZAY < 0)
             {
                 bounds.X += lineInfo.c_X3N;
                 bounds.Width -= lineInfo.c_X3N;
@@ -41,11 +41,11 @@ namespace ComponentPro.Word
             // list level.
             if (c_TC4.c_MJ2.Count == 0 && lineInfo.c_ZAY != -1)
             {
-                if (c_TC4.c_P9M is c_C3A)
+                if (c_TC4.c_P9M is SplitContainerRest)
                 {
-                    if ((c_TC4.c_P9M as c_C3A).c_DC4 is Paragraph)
+                    if ((c_TC4.c_P9M as SplitContainerRest).c_DC4 is Paragraph)
                     {
-                        Paragraph para = (c_TC4.c_P9M as c_C3A).c_DC4 as Paragraph;
+                        Paragraph para = (c_TC4.c_P9M as SplitContainerRest).c_DC4 as Paragraph;
                         if (para.ListFormat != null && para.ListFormat.CurrentListLevel != null)
                             bounds.X += lineInfo.c_ZJ2;
                     }
@@ -56,15 +56,15 @@ namespace ComponentPro.Word
             // If a sub-widget starts right after a text-wrapping break, it is indented by c_X3N.
             // The node is found by counting back from the paragraph end by the number of children
             // the sub-widget holds.
-            if (c_TC4.c_MJ2.Count == 0 && childWidget.c_P9M is c_C3A && (childWidget.c_P9M as c_C3A).c_DC4 is Paragraph)
+            if (c_TC4.c_MJ2.Count == 0 && childWidget.c_P9M is SplitContainerRest && (childWidget.c_P9M as SplitContainerRest).c_DC4 is Paragraph)
             {
-                Paragraph para = (childWidget.c_P9M as c_C3A).c_DC4 as Paragraph;
+                Paragraph para = (childWidget.c_P9M as SplitContainerRest).c_DC4 as Paragraph;
                 int cn = para.ChildNodes.Count;
-                if (cn != (childWidget.c_P9M as c_C3A).Count)
+                if (cn != (childWidget.c_P9M as SplitContainerRest).Count)
                 {
-                    if (para.ChildNodes[cn-1-(childWidget.c_P9M as c_C3A).Count].NodeType.ToString() == "Break")
+                    if (para.ChildNodes[cn-1-(childWidget.c_P9M as SplitContainerRest).Count].NodeType.ToString() == "Break")
                     {
-                        Node nd = para.ChildNodes[cn-1-(childWidget.c_P9M as c_C3A).Count];
+                        Node nd = para.ChildNodes[cn-1-(childWidget.c_P9M as SplitContainerRest).Count];
                         Break b = nd as Break;
                         if (b.BreakType == BreakType.TextWrapping)
                         {
@@ -79,7 +79,7 @@ namespace ComponentPro.Word
             // Per-line state is reset after each placement, so that it does not carry into the
             // next line.
             c_YE5 = childWidget.c_P0N(bounds);
-            c_X2A.c_GG5 = new c_R2A.c_S2A();
+            c_X2A.c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
             c_X2A.c_HG5 = 0;
         }
         protected override c_T2A c_FF5()
@@ -204,7 +204,7 @@ namespace ComponentPro.Word
             // The justified flag is set only for non-empty paragraph lines not tagged "Splitted".
             // While the flag is set, the switch below is skipped, so D is distributed only on
             // other lines.
-            if (this.c_YE5.c_P9M is Paragraph && c_YE5.c_BPZ != "Splitted" && this.c_YE5.c_MJ2.Count > 0 || this.c_YE5.c_P9M is c_C3A && (this.c_YE5.c_P9M as c_C3A).c_DC4 is Paragraph && c_YE5.c_BPZ != "Splitted" && this.c_YE5.c_MJ2.Count > 0)
+            if (this.c_YE5.c_P9M is Paragraph && c_YE5.c_BPZ != "Splitted" && this.c_YE5.c_MJ2.Count > 0 || this.c_YE5.c_P9M is SplitContainerRest && (this.c_YE5.c_P9M as SplitContainerRest).c_DC4 is Paragraph && c_YE5.c_BPZ != "Splitted" && this.c_YE5.c_MJ2.Count > 0)
             {
                 if (this.c_YE5.c_MJ2.Count > 0)
                 {
@@ -282,9 +282,9 @@ namespace ComponentPro.Word
                 para = c_YE5.c_P9M as Paragraph;
 
             }
-            else if (c_YE5.c_P9M is c_C3A)
+            else if (c_YE5.c_P9M is SplitContainerRest)
             {
-                c_C3A sub = c_YE5.c_P9M as c_C3A;
+                SplitContainerRest sub = c_YE5.c_P9M as SplitContainerRest;
                 if (sub.c_DC4 is Paragraph)
                 {
                     para = sub.c_DC4 as Paragraph;

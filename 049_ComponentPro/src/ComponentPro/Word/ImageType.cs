@@ -1,4 +1,4 @@
-// Written from its callers (WordDocument.ConvertToImage and the page renderer c_G0A): the kind of image a page is
+// Written from its callers (WordDocument.ConvertToImage and the page renderer DocumentLayouter): the kind of image a page is
 // drawn into.
 namespace ComponentPro.Word
 {

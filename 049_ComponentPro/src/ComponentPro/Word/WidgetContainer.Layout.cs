@@ -1,4 +1,4 @@
-// Written from its callers (the page layouter c_G0A and the widget layouters, which lay a document or body out as a container of widgets): a widget container as the layouters walk it.
+// Written from its callers (the page layouter DocumentLayouter and the widget layouters, which lay a document or body out as a container of widgets): a widget container as the layouters walk it.
 namespace ComponentPro.Word
 {
     public abstract partial class WidgetContainer : c_D2A

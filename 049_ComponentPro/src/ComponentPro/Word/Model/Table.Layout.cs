@@ -2,7 +2,7 @@
 // widget the page layouter lays out, its rows and cells, and its layout information.
 namespace ComponentPro.Word
 {
-    public partial class Table : c_B2A
+    public partial class Table : ITableWidget
     {
         /// <summary>
         /// The table's layout information: whether it floats (text wraps around it), the widths of its columns (those
@@ -12,7 +12,7 @@ namespace ComponentPro.Word
         {
             c_A2A info = new c_A2A();
             info.c_XL2 = TableFormat.WrapTextAround;
-            int widest = ((c_B2A)this).c_XM2;
+            int widest = ((ITableWidget)this).c_XM2;
             if (widest >= 0)
             {
                 CellCollection cells = Rows[widest].Cells;
@@ -30,13 +30,13 @@ namespace ComponentPro.Word
             c_T41 = info;
         }
 
-        c_A2A c_B2A.c_FZA
+        c_A2A ITableWidget.c_FZA
         {
             get { return ((c_C2A)this).c_N2A as c_A2A; }
         }
 
         /// <summary>The index of the row with the most cells (-1 for a table with no rows).</summary>
-        int c_B2A.c_XM2
+        int ITableWidget.c_XM2
         {
             get
             {
@@ -49,31 +49,31 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The number of columns: the cells of the row with the most.</summary>
-        int c_B2A.c_YM2
+        int ITableWidget.c_YM2
         {
             get
             {
-                int widest = ((c_B2A)this).c_XM2;
+                int widest = ((ITableWidget)this).c_XM2;
                 return widest < 0 ? 0 : Rows[widest].Cells.Count;
             }
         }
 
-        int c_B2A.c_ZM2
+        int ITableWidget.c_ZM2
         {
             get { return Rows.Count; }
         }
 
-        c_D2A c_B2A.c_HL2(int row, int column)
+        c_D2A ITableWidget.c_HL2(int row, int column)
         {
             return Rows[row].Cells[column];
         }
 
-        c_C2A c_B2A.c_JL2(int row)
+        c_C2A ITableWidget.c_JL2(int row)
         {
             return Rows[row];
         }
 
-        void c_C2A.c_PQL(c_J0A renderer, c_H2A layout)
+        void c_C2A.c_PQL(c_J0A renderer, LaidOutWidget layout)
         {
             renderer.c_KL2(this, layout);
         }

@@ -7,7 +7,7 @@ using ComponentPro.Word;
 /// Node of the laid-out tree. It holds the element it was laid out from, its bounds and its child
 /// nodes, and carries the per-line justification values that c_VB5 fills in.
 /// </summary>
-internal class c_H2A
+internal class LaidOutWidget
 {
     #region Variables
     private RectangleF bounds = RectangleF.Empty;
@@ -74,11 +74,11 @@ internal class c_H2A
     }
     #endregion
     #region Constructors
-    public c_H2A(c_C2A element)
+    public LaidOutWidget(c_C2A element)
     {
         this.element = element;
     }
-    public c_H2A(c_C2A element, PointF location)
+    public LaidOutWidget(c_C2A element, PointF location)
     {
         this.element = element;
         this.bounds = new RectangleF(location, new SizeF());
@@ -160,7 +160,7 @@ internal class c_H2A
             if (w != null && !w.c_P9M.c_N2A.c_KF3)
             {
                 double corrY = 0;
-                c_Z1A textWidget = w.c_P9M as c_Z1A; 
+                ITextWidget textWidget = w.c_P9M as ITextWidget; 
                 if (textWidget == null)
                 {
                     c_D3A textRange = w.c_P9M as c_D3A;
@@ -190,7 +190,7 @@ internal class c_H2A
     /// Extra downward offset for subscript text runs only; every other element gets 0. For example,
     /// a measured height of 20 and a font height of 17 give 20 + 10 - 17 = 13.
     /// </summary>
-    private float c_LB5(c_J0A renderer, c_H2A item)
+    private float c_LB5(c_J0A renderer, LaidOutWidget item)
     {
         float corrY = 0;
         if (item.c_P9M is TextRange && (item.c_P9M as TextRange).CharacterFormat.SubSuperScript == SubSuperScript.SubScript)
@@ -252,7 +252,7 @@ internal class c_H2A
         for (int j = 0; j < collsCount.Length; j++)
         {
             var w = c_MJ2[j];
-            var textWidget = w.c_P9M as c_Z1A;
+            var textWidget = w.c_P9M as ITextWidget;
             string ws = null;
             if (textWidget == null)
             {
@@ -359,7 +359,7 @@ internal class c_H2A
         for (int i = 0; i < collsCount.Length; i++)
         {
             var col = c_MJ2[i];
-            var textWidget = col.c_P9M as c_Z1A;
+            var textWidget = col.c_P9M as ITextWidget;
             var textRange = (c_D3A)null;
             col.c_TD4(lastX, 0);
             if (textWidget == null)
@@ -395,7 +395,7 @@ internal class c_H2A
                 if (children.Count == 1 || lineHeight < lw.c_XON.Height)
                     lineHeight = lw.c_XON.Height;
 
-                var textWidget = lw.c_P9M as c_Z1A;
+                var textWidget = lw.c_P9M as ITextWidget;
                 if (textWidget == null)
                 {
                     var textRange = lw.c_P9M as c_D3A;

@@ -6,12 +6,12 @@ using System.Collections.Generic;
 /// <summary>
 /// Layout engine is used for document layout.
 /// </summary>
-internal class c_G0A : c_X1A
+internal class DocumentLayouter : IPageLayouter
 {
     /// <summary>
     /// Return page collection, which is layouted by LayoutEngine.
     /// </summary>
-    public c_N0A c_FLL
+    public LaidOutPages c_FLL
     {
         // Pages produced by the last layout pass; c_P0N clears and refills this same collection
         // rather than replacing it.
@@ -66,7 +66,7 @@ internal class c_G0A : c_X1A
     /// <summary>
     /// Caching layout information
     /// </summary>
-    public c_O0A c_P0A
+    public DrawnPageCache DrawnPage
     {
         get
         {
@@ -138,13 +138,13 @@ internal class c_G0A : c_X1A
     private c_D2A widgetContainer;
     private ComponentPro.Word.Section currentSection;
     private c_J0A layoutPainter;
-    private c_H0A headerContainer;
-    private c_H0A footerContainer;
+    private HeaderFooterLayouter headerContainer;
+    private HeaderFooterLayouter footerContainer;
     private int columnIndex;
     private float columnOffset;
     private int pageCounter;
     private bool needsRelayout;
-    private c_O0A layoutCache;
+    private DrawnPageCache layoutCache;
     private float sectionOffset;
     private float bodyHeight;
     private float accumulatedHeight;
@@ -153,7 +153,7 @@ internal class c_G0A : c_X1A
     private bool isNewPage;
     private bool forcePageBreak;
     private bool balanceColumns;
-    private c_N0A pages = new c_N0A();
+    private LaidOutPages pages = new LaidOutPages();
     // whether the current page is the first page
     private bool isFirstPage = true;
     // image resolution
@@ -173,18 +173,18 @@ internal class c_G0A : c_X1A
     /// <summary>
     /// Ctor
     /// </summary>
-    public c_G0A()
+    public DocumentLayouter()
     {
-        layoutCache = new c_O0A();
+        layoutCache = new DrawnPageCache();
         // for painting header or footer
-        headerContainer = new c_H0A(this, false);
-        footerContainer = new c_H0A(this, true);
+        headerContainer = new HeaderFooterLayouter(this, false);
+        footerContainer = new HeaderFooterLayouter(this, true);
     }
 
     /// <summary>
     /// ReLayout document
     /// </summary>
-    public c_N0A c_P0N(ComponentPro.Word.WordDocument document)
+    public LaidOutPages c_P0N(ComponentPro.Word.WordDocument document)
     {
         // A document with no sections yields null rather than an empty page collection.
         if (document.Sections.Count < 1)
@@ -263,7 +263,7 @@ internal class c_G0A : c_X1A
                 this.pages[i].c_PQL(painter);
                 // Every call appends to the layout cache, so rendering the same pages twice caches
                 // them twice.
-                this.layoutCache.c_FLL.Add(new c_P0A(image, painter.c_CB4, painter.c_DB4));
+                this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.c_CB4, painter.c_DB4));
                 graphics.Dispose();
             }
             imageArray[i] = image;
@@ -306,7 +306,7 @@ internal class c_G0A : c_X1A
                 graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, (int)this.pages[i].c_BB4.PageSize.Width, (int)this.pages[i].c_BB4.PageSize.Height));
                 c_J0A painter = new c_J0A(graphics, GraphicsUnit.Point);
                 this.pages[i].c_PQL(painter);
-                this.layoutCache.c_FLL.Add(new c_P0A(image, painter.c_CB4, painter.c_DB4));
+                this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.c_CB4, painter.c_DB4));
                 graphics.Dispose();
             }
             imageArray[i] = image;
@@ -458,7 +458,7 @@ internal class c_G0A : c_X1A
         if (c_TA4.c_PB4.Count > 2)
         {
             int i = c_TA4.c_PB4.Count;
-            c_H2A node1 = c_TA4.c_PB4[i - 1];
+            LaidOutWidget node1 = c_TA4.c_PB4[i - 1];
             // Follows the last child at each level down to the final leaf.
             while (node1.c_MJ2.Count != 0)
             {
@@ -692,9 +692,9 @@ internal class c_G0A : c_X1A
         {
             result = true;
         }
-        else if (node is c_C3A && ((c_C3A)node).c_DC4 is ComponentPro.Word.Paragraph)
+        else if (node is SplitContainerRest && ((SplitContainerRest)node).c_DC4 is ComponentPro.Word.Paragraph)
         {
-            ComponentPro.Word.Paragraph ref_para = ((c_C3A)node).c_DC4 as ComponentPro.Word.Paragraph;
+            ComponentPro.Word.Paragraph ref_para = ((SplitContainerRest)node).c_DC4 as ComponentPro.Word.Paragraph;
             if (!string.IsNullOrEmpty(ref_para.Text))
             {
                 result = true;
@@ -708,7 +708,7 @@ internal class c_G0A : c_X1A
     /// </summary>
     /// <param name="sender">sender/empty</param>
     /// <param name="node">current tree node</param>
-    private void OnLeafLayoutAfter(object sender, c_H2A node)
+    private void OnLeafLayoutAfter(object sender, LaidOutWidget node)
     {
         if (node.c_P9M is ComponentPro.Word.WordField)
         {
@@ -763,7 +763,7 @@ internal class c_G0A : c_X1A
     /// <param name="bounds">bounds of the next layout area</param>
     /// <param name="splitColumns">whether the following section continues in the columns of this one</param>
     /// <returns>if a layout area was found,return true,otherwise return false</returns>
-    bool c_X1A.c_FC4(out System.Drawing.RectangleF bounds, ref bool splitColumns)
+    bool IPageLayouter.c_FC4(out System.Drawing.RectangleF bounds, ref bool splitColumns)
     {
         int colCount = c_PB1.Columns.Count;
         // Columns are used up when the index has passed the last column. A section without columns
@@ -937,7 +937,7 @@ internal class c_G0A : c_X1A
         }
         return splitColumns;
     }
-    void c_X1A.c_RC4(c_H2A newRoot)
+    void IPageLayouter.c_RC4(LaidOutWidget newRoot)
     {
         // reset section, seperate former 2 column.
         MarkSectionTables(newRoot);
@@ -946,22 +946,22 @@ internal class c_G0A : c_X1A
         c_TA4.c_PB4.Add(newRoot);
     }
     // seperate former 2 column
-    private void MarkSectionTables(c_H2A root)
+    private void MarkSectionTables(LaidOutWidget root)
     {
         for (int index = 0; index < root.c_MJ2.Count; index++)
         {
-            c_H2A child = root.c_MJ2[index];
+            LaidOutWidget child = root.c_MJ2[index];
             if (child != null)
             {
                 Section section = child.c_P9M as ComponentPro.Word.Section;
-                if ((section != null) || ((child.c_P9M is c_C3A) && (((c_C3A)child.c_P9M).c_DC4 is ComponentPro.Word.Section)))
+                if ((section != null) || ((child.c_P9M is SplitContainerRest) && (((SplitContainerRest)child.c_P9M).c_DC4 is ComponentPro.Word.Section)))
                 {
                     if (child.c_MJ2.Count > 0)
                     {
-                        c_H2A child2 = child.c_MJ2[child.c_MJ2.Count - 1];
+                        LaidOutWidget child2 = child.c_MJ2[child.c_MJ2.Count - 1];
                         if ((child2.c_P9M is ComponentPro.Word.Table) && (child2.c_MJ2.Count > 0))
                         {
-                            c_H2A child3 = child2.c_MJ2[child2.c_MJ2.Count - 1];
+                            LaidOutWidget child3 = child2.c_MJ2[child2.c_MJ2.Count - 1];
                             // Only the last row of the last table in a section is marked.
                             MarkTableCells(child3);
                         }
@@ -971,11 +971,11 @@ internal class c_G0A : c_X1A
         }
     }
 
-    private void MarkTableCells(c_H2A row)
+    private void MarkTableCells(LaidOutWidget row)
     {
         for (int i = 0; i < row.c_MJ2.Count; i++)
         {
-            c_H2A node = row.c_MJ2[i];
+            LaidOutWidget node = row.c_MJ2[i];
             if ((node != null) && (node.c_P9M is ComponentPro.Word.TableCell))
             {
                 (row.c_MJ2[i].c_P9M.c_N2A as c_FZA).c_XC4 = true;
@@ -991,7 +991,7 @@ internal class c_G0A : c_X1A
     /// <param name="node"></param>
     /// <param name="columnBreak">column break state, updated on return</param>
     /// <returns></returns>
-    bool c_X1A.c_YC4(c_C3A splitContainer, c_N3A splitInfo, c_H2A node, ref bool columnBreak)
+    bool IPageLayouter.c_YC4(SplitContainerRest splitContainer, c_N3A splitInfo, LaidOutWidget node, ref bool columnBreak)
     {
         if (splitContainer == null)
         {
@@ -1016,7 +1016,7 @@ internal class c_G0A : c_X1A
         }
         if (section1 == null)
         {
-            c_C3A container = rowNode as c_C3A;//SplitContainer
+            SplitContainerRest container = rowNode as SplitContainerRest;//SplitContainer
             if (container != null)
             {
                 section1 = container.c_DC4 as Section;//currentsection
@@ -1037,7 +1037,7 @@ internal class c_G0A : c_X1A
         return true;
     }
 
-    private bool RestoreColumnBreak(Section section, c_H2A node, bool columnBreak)
+    private bool RestoreColumnBreak(Section section, LaidOutWidget node, bool columnBreak)
     {
         bool result = false;
         if (section != null)
@@ -1074,14 +1074,14 @@ internal class c_G0A : c_X1A
         return result;
     }
 
-    private bool RecordColumnBreak(c_H2A node, bool columnBreak, bool restored)
+    private bool RecordColumnBreak(LaidOutWidget node, bool columnBreak, bool restored)
     {
         // Break tracking needs a body root beyond the header and footer, and is skipped while
         // columns are being balanced.
         if (c_TA4.c_PB4.Count >= 2 && columnBreak != false && !balanceColumns)
         {
             columnBreak = false;
-            c_H2A node1 = node;
+            LaidOutWidget node1 = node;
             while (node1.c_MJ2.Count != 0)
             {
                 node1 = node1.c_MJ2[node1.c_MJ2.Count - 1];
@@ -1131,7 +1131,7 @@ internal class c_G0A : c_X1A
             forcePageBreak = true;
         }
     }
-    void c_X1A.c_JD4(c_H2A newRoot)
+    void IPageLayouter.c_JD4(LaidOutWidget newRoot)
     {
         // The total height of the roots is the amount that balancing later divides over the
         // columns.
@@ -1142,7 +1142,7 @@ internal class c_G0A : c_X1A
         }
     }
 
-    private void CollectLineHeights(c_H2A newRoot)
+    private void CollectLineHeights(LaidOutWidget newRoot)
     {
         for (int index = 0; index < newRoot.c_MJ2.Count; index++)
         {
@@ -1172,7 +1172,7 @@ internal class c_G0A : c_X1A
         return !bounds.Equals(RectangleF.Empty);
     }
 
-    internal void c_OD4(c_H2A node)
+    internal void c_OD4(LaidOutWidget node)
     {
         c_TA4.c_PB4.Add(node);
     }
@@ -1191,18 +1191,18 @@ internal class c_G0A : c_X1A
         return !bounds.Equals(RectangleF.Empty);
     }
 
-    internal void c_RD4(c_H2A newRoot)
+    internal void c_RD4(LaidOutWidget newRoot)
     {
         c_SD4(newRoot);
         // The footer root is moved by minus its own height before it is stored.
         newRoot.c_TD4(0.0, -newRoot.c_XON.Height);
         c_TA4.c_PB4.Add(newRoot);
     }
-    internal void c_SD4(c_H2A root)
+    internal void c_SD4(LaidOutWidget root)
     {
         for (int i = 0; i < root.c_MJ2.Count; i++)
         {
-            c_H2A node = root.c_MJ2[i];
+            LaidOutWidget node = root.c_MJ2[i];
             if (node != null)
             {
                 if (node.c_P9M is ComponentPro.Word.Table)
@@ -1237,11 +1237,11 @@ internal class c_G0A : c_X1A
     /// Receives header or footer layout and forwards it to the owning engine, so both share the
     /// current page.
     /// </summary>
-    internal class c_H0A : c_X1A
+    internal class HeaderFooterLayouter : IPageLayouter
     {
-        private c_G0A owner;
+        private DocumentLayouter owner;
         private bool isFooter;
-        public c_H0A(c_G0A owner, bool isFooter)
+        public HeaderFooterLayouter(DocumentLayouter owner, bool isFooter)
         {
             this.owner = owner;
             this.isFooter = isFooter;
@@ -1255,7 +1255,7 @@ internal class c_G0A : c_X1A
             return this.owner.c_PD4(out bounds);
         }
 
-        public void c_RC4(c_H2A newRoot)
+        public void c_RC4(LaidOutWidget newRoot)
         {
             if (!this.isFooter)
             {
@@ -1270,12 +1270,12 @@ internal class c_G0A : c_X1A
         /// <summary>
         /// Header and footer content is never split across areas.
         /// </summary>
-        public bool c_YC4(c_C3A splitContainer, c_N3A splitInfo, c_H2A node, ref bool columnBreak)
+        public bool c_YC4(SplitContainerRest splitContainer, c_N3A splitInfo, LaidOutWidget node, ref bool columnBreak)
         {
             return false;
         }
 
-        public void c_JD4(c_H2A newRoot)
+        public void c_JD4(LaidOutWidget newRoot)
         {
         }
     }
@@ -1284,7 +1284,7 @@ internal class c_G0A : c_X1A
     internal static bool c_JR3 = true;
     // Page number accompolised information
     internal static int c_RA4 = 0;
-    internal static List<Dictionary<string, c_M0A>> c_SA4 = new List<Dictionary<string, c_M0A>>();
+    internal static List<Dictionary<string, PageBookmark>> c_SA4 = new List<Dictionary<string, PageBookmark>>();
     private System.Collections.Generic.Dictionary<int, string> pageNumberTexts;
     private System.Collections.Generic.List<int> pageNumbers;
     private bool includeTocEntries;

@@ -8,12 +8,12 @@ namespace ComponentPro.Word
     /// The ascent (<c>c_OAO</c>) and descent (<c>c_PAO</c>) of a font in the page unit of the graphics that measures
     /// it; their sum is the height of a single line.
     /// </summary>
-    internal class c_K3A
+    internal class FontLineMetrics
     {
         private readonly double ascent;
         private readonly double descent;
 
-        internal c_K3A(Font font, Graphics graphics)
+        internal FontLineMetrics(Font font, Graphics graphics)
         {
             FontFamily family = font.FontFamily;
             int em = family.GetEmHeight(font.Style);
