@@ -721,7 +721,7 @@ class c_W8A : c_AAB {
 		switch (method) {
 		case c_HBB.A:
 		    System.IO.MemoryStream input = new System.IO.MemoryStream (data);
-		    c_W3 decompressor = new c_W3 (input);
+		    ZlibInflater decompressor = new ZlibInflater (input);
 		    System.IO.MemoryStream output = new System.IO.MemoryStream ();
 		    byte[] buffer = new byte[4096];
 		    while (true) {
@@ -741,7 +741,7 @@ class c_W8A : c_AAB {
 		bool x = true;
 		using (System.IO.MemoryStream stream = new System.IO.MemoryStream (data)) {
 		    try {
-		    	new c_W3 (stream);
+		    	new ZlibInflater (stream);
 		    } catch {
 		        x = false;
 		    }

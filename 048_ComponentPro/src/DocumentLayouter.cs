@@ -363,8 +363,8 @@ internal class DocumentLayouter : IPageLayouter
         // built with 0.
         this.currentPage = new c_L0A(this.c_PB1, this.pageCounter);
         // Static collections shared across layouts are cleared for each new page.
-        c_V2A.c_KB4.Clear();
-        c_V2A.c_MB4.Clear();
+        FlowItemsLayouter.c_KB4.Clear();
+        FlowItemsLayouter.c_MB4.Clear();
         this.pages.Add(this.currentPage);
         this.pageCounter++;
         this.columnOffset = 0f;

@@ -163,7 +163,7 @@ internal class LaidOutWidget
                 ITextWidget textWidget = w.c_P9M as ITextWidget; 
                 if (textWidget == null)
                 {
-                    c_D3A textRange = w.c_P9M as c_D3A;
+                    TextWidgetPiece textRange = w.c_P9M as TextWidgetPiece;
                     if (textRange != null)
                         textWidget = textRange.c_MB5;
                 }
@@ -215,7 +215,7 @@ internal class LaidOutWidget
             int lastItemId = c_MJ2.Count;
             // Only the last child is examined, and it must not be null.
             var lastW = c_MJ2[lastItemId - 1];
-            var textRange = lastW.c_P9M as c_D3A;
+            var textRange = lastW.c_P9M as TextWidgetPiece;
             if (textRange != null && textRange.c_UB5 != null)
             {
                 int textLength = textRange.c_UB5.Length;
@@ -256,7 +256,7 @@ internal class LaidOutWidget
             string ws = null;
             if (textWidget == null)
             {
-                var textRange = w.c_P9M as c_D3A;
+                var textRange = w.c_P9M as TextWidgetPiece;
                 if (textRange != null && textRange.c_UB5 != null)
                 {
                     // A lone child is both first and last, so both of its ends are trimmed.
@@ -360,10 +360,10 @@ internal class LaidOutWidget
         {
             var col = c_MJ2[i];
             var textWidget = col.c_P9M as ITextWidget;
-            var textRange = (c_D3A)null;
+            var textRange = (TextWidgetPiece)null;
             col.c_TD4(lastX, 0);
             if (textWidget == null)
-                textRange = col.c_P9M as c_D3A;
+                textRange = col.c_P9M as TextWidgetPiece;
             if (textWidget != null || textRange != null)
             {
 
@@ -398,7 +398,7 @@ internal class LaidOutWidget
                 var textWidget = lw.c_P9M as ITextWidget;
                 if (textWidget == null)
                 {
-                    var textRange = lw.c_P9M as c_D3A;
+                    var textRange = lw.c_P9M as TextWidgetPiece;
                     if (textRange != null)
                         textWidget = textRange.c_MB5;
                 }

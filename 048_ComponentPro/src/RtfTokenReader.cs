@@ -16,7 +16,7 @@ internal class RtfTokenReader
     char semicolon = ';';
 
     TableType tableType;
-    c_RV reader;
+    RtfCharacterBuffer reader;
 
     string token = null;
 
@@ -33,7 +33,7 @@ internal class RtfTokenReader
     #endregion
 
     #region Constructor
-    public RtfTokenReader(c_RV reader)
+    public RtfTokenReader(RtfCharacterBuffer reader)
     {
         this.reader = reader;
     }

@@ -850,7 +850,7 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public static ShapeContainer Read(int length, System.IO.Stream stream)
 	{
-		c_C8A records = new c_C8A();
+		DrawingContainerList records = new DrawingContainerList();
 		records.c_TYB(stream, length);
 		ShapeContainer container = records[0] as ShapeContainer;
 		if (container != null && records.Count > 1)

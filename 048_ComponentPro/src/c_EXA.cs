@@ -409,7 +409,7 @@ internal partial class c_EXA
             // it at 0 for any later reader.
             embedPart.c_ZCG.Position = 0;
             // For the listed Office document types the part bytes are kept as they are; all other
-            // types are unpacked through OleCompoundFile and c_TAB, and a Package object also takes the extra
+            // types are unpacked through OleCompoundFile and OleObjectData, and a Package object also takes the extra
             // values c_T2X and c_U2X.
             if (c_N2X(oleObject.c_O2X))
             {
@@ -419,7 +419,7 @@ internal partial class c_EXA
             else
             {
                 OleCompoundFile srcNLf = new OleCompoundFile(embedPart.c_ZCG);
-                c_TAB ds = new c_TAB();
+                OleObjectData ds = new OleObjectData();
                 ds.c_ZCC(srcNLf.c_YUV);
                 objData = ds.c_R2X;
                 if (oleObject.c_O2X == OleObjectType.Package)

@@ -74,7 +74,7 @@ internal class c_K2A : IWidgetLayoutReceiver
                 return;
             }
             this.currentBounds = area;
-            c_T2A widgetLayouter = c_T2A.c_WUB(current, this);
+            ElementLayouter widgetLayouter = ElementLayouter.c_WUB(current, this);
             var layouted = widgetLayouter.c_P0N(area);
 
             if (!continued)

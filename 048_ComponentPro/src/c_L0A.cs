@@ -1,4 +1,4 @@
-// Written from their callers (the page layouter DocumentLayouter, the widget layouters c_K2A, c_T2A, c_V2A, c_W2A, c_X2A, c_Y2A and the model's widgets): the layout contracts and layout information of the page-by-page layout.
+// Written from their callers (the page layouter DocumentLayouter, the widget layouters c_K2A, ElementLayouter, FlowItemsLayouter, c_W2A, c_X2A, c_Y2A and the model's widgets): the layout contracts and layout information of the page-by-page layout.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

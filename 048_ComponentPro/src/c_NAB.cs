@@ -51,7 +51,7 @@ internal class c_NAB : c_W7A
         System.IO.MemoryStream dataStream = new System.IO.MemoryStream(this.compressedData);
         if (((int)this.compression) == 0)
         {
-            c_W3 inflater = new c_W3(dataStream);
+            ZlibInflater inflater = new ZlibInflater(dataStream);
             System.IO.MemoryStream output = new System.IO.MemoryStream();
             byte[] chunk = new byte[4096];
             long limit = System.Math.Max(0, this.uncompressedSize);

@@ -386,7 +386,7 @@ internal partial class c_EXA
 
             zipEntry.c_ZCG.Position = 0;
             // Office document types take the whole part as raw bytes. Other types are unwrapped
-            // from a compound file, and only Package objects also get the two values from c_TAB.
+            // from a compound file, and only Package objects also get the two values from OleObjectData.
             if (c_N2X(oleObject.c_O2X))
             {
                 rawData = new byte[zipEntry.c_ZCG.Length];
@@ -396,7 +396,7 @@ internal partial class c_EXA
             {
                 OleCompoundFile csf = null;
                 csf = new OleCompoundFile(zipEntry.c_ZCG);
-                c_TAB format = new c_TAB();
+                OleObjectData format = new OleObjectData();
                 format.c_ZCC(csf.c_YUV);
                 rawData = format.c_R2X;
                 if (oleObject.c_O2X == OleObjectType.Package)

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using ComponentPro.Word;
 
-internal class c_X2A : c_T2A {
+internal class c_X2A : ElementLayouter {
     /// <summary>
     /// Horizontal slack used both to test overlap with floats and as the minimum usable width
     /// beside a float.
@@ -192,7 +192,7 @@ internal class c_X2A : c_T2A {
         // rather than pushed on.
         if (((c_OF5 is Picture) ? PictureFits(size) && c_KE5.c_VQH != 0 : c_KE5.c_OA5(size)) || oversized ||
             c_GG5.c_LK2 == c_O3A.C ||
-            ((c_OF5 is TextRange || c_OF5 is c_D3A) ? FitsAvailableWidth(size) : false)) {
+            ((c_OF5 is TextRange || c_OF5 is TextWidgetPiece) ? FitsAvailableWidth(size) : false)) {
             result = false;
         }
         else {
@@ -203,8 +203,8 @@ internal class c_X2A : c_T2A {
 
     private bool ContainsLineBreak() {
         return (c_OF5 is TextRange && ((((TextRange)c_OF5).Text.Contains("\n") || ((TextRange)c_OF5).Text.Contains("\r")))) ||
-               (c_OF5 is c_D3A && (c_OF5 as c_D3A).c_UB5 != null &&
-                ((((c_D3A)c_OF5).c_UB5.Contains("\n") || (((c_D3A)c_OF5).c_UB5.Contains("\r")))));
+               (c_OF5 is TextWidgetPiece && (c_OF5 as TextWidgetPiece).c_UB5 != null &&
+                ((((TextWidgetPiece)c_OF5).c_UB5.Contains("\n") || (((TextWidgetPiece)c_OF5).c_UB5.Contains("\r")))));
     }
 
     private bool IsOversizedObject(SizeF size) {
@@ -213,7 +213,7 @@ internal class c_X2A : c_T2A {
         // Only applies to non-text items when c_N2A.c_UJ2 is set and both c_PYL and c_VQH are
         // non-zero. Under these conditions a non-picture item always counts as oversized.
         if (c_N2A.c_UJ2 &&
-            !(c_OF5 is TextRange) && !(c_OF5 is c_D3A) && c_KE5.c_PYL != 0 && c_KE5.c_VQH != 0) {
+            !(c_OF5 is TextRange) && !(c_OF5 is TextWidgetPiece) && c_KE5.c_PYL != 0 && c_KE5.c_VQH != 0) {
             if (c_OF5 is Picture) {
                 if (((Picture)c_OF5).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline) {
                     if (size.Height > c_KE5.c_MA5.Height && ((c_C2A)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
@@ -380,7 +380,7 @@ internal class c_X2A : c_T2A {
                     }
 
                     parts = new c_F2A[] {
-                                        new c_D3A(source, head), new c_D3A(source, words[words.Length - 1])
+                                        new TextWidgetPiece(source, head), new TextWidgetPiece(source, words[words.Length - 1])
                                     };
                 }
                 c_GE5 = c_N3A.B;
@@ -490,29 +490,29 @@ internal class c_X2A : c_T2A {
         // c_KB4 holds the floating rectangles and c_MB4 holds their wrapping styles at the same
         // index. Each step works on the rect left by the previous float, so the list order affects
         // the result.
-        if (c_V2A.c_KB4.Count > 0) {
+        if (FlowItemsLayouter.c_KB4.Count > 0) {
             var lineRect = ((c_K2A)c_ME5).c_EC5;
-            for (var i = 0; i < c_V2A.c_KB4.Count; i++) {
+            for (var i = 0; i < FlowItemsLayouter.c_KB4.Count; i++) {
                 // Floats whose horizontal span misses the line rectangle by more than
                 // WrapTolerance are ignored.
-                if (lineRect.X > c_V2A.c_KB4[i].Right + WrapTolerance) {
+                if (lineRect.X > FlowItemsLayouter.c_KB4[i].Right + WrapTolerance) {
                     continue;
                 }
 
-                if (lineRect.Right < c_V2A.c_KB4[i].X - WrapTolerance) {
+                if (lineRect.Right < FlowItemsLayouter.c_KB4[i].X - WrapTolerance) {
                     continue;
                 }
 
-                if (c_V2A.c_KB4.Count > 0) {
+                if (FlowItemsLayouter.c_KB4.Count > 0) {
                     // The item overlaps a float vertically when its top or its bottom lies in [Y,
                     // Bottom).
-                    if (rect.Y >= c_V2A.c_KB4[i].Y && rect.Y < c_V2A.c_KB4[i].Bottom
-                        || rect.Y + size.Height >= c_V2A.c_KB4[i].Y
-                        && rect.Y + size.Height < c_V2A.c_KB4[i].Bottom) {
-                        if (c_V2A.c_MB4[i] != TextWrappingStyle.Inline
-                            && c_V2A.c_MB4[i] != TextWrappingStyle.TopAndBottom
-                            && c_V2A.c_MB4[i] != TextWrappingStyle.InFrontOfText
-                            && c_V2A.c_MB4[i] != TextWrappingStyle.Behind) {
+                    if (rect.Y >= FlowItemsLayouter.c_KB4[i].Y && rect.Y < FlowItemsLayouter.c_KB4[i].Bottom
+                        || rect.Y + size.Height >= FlowItemsLayouter.c_KB4[i].Y
+                        && rect.Y + size.Height < FlowItemsLayouter.c_KB4[i].Bottom) {
+                        if (FlowItemsLayouter.c_MB4[i] != TextWrappingStyle.Inline
+                            && FlowItemsLayouter.c_MB4[i] != TextWrappingStyle.TopAndBottom
+                            && FlowItemsLayouter.c_MB4[i] != TextWrappingStyle.InFrontOfText
+                            && FlowItemsLayouter.c_MB4[i] != TextWrappingStyle.Behind) {
                             Node node = item as Node;
                             while (!(node is Paragraph) && node != null) {
                                 if (node is Paragraph || node == null) {
@@ -524,10 +524,10 @@ internal class c_X2A : c_T2A {
                                 ((Paragraph)node).ParagraphFormat.HorizontalAlignment != HorizontalAlignment.Left) {
                                 // In non-left-aligned paragraphs, an item that would cross the
                                 // float's left edge moves below the float instead of narrowing.
-                                if (rect.X < c_V2A.c_KB4[i].X) {
-                                    if (rect.X + size.Width > c_V2A.c_KB4[i].X) {
-                                        rect.Y = c_V2A.c_KB4[i].Bottom;
-                                        rect.Height = rect.Height - c_V2A.c_KB4[i].Height;
+                                if (rect.X < FlowItemsLayouter.c_KB4[i].X) {
+                                    if (rect.X + size.Width > FlowItemsLayouter.c_KB4[i].X) {
+                                        rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
+                                        rect.Height = rect.Height - FlowItemsLayouter.c_KB4[i].Height;
 
                                         c_SE5(rect);
                                         continue;
@@ -535,55 +535,55 @@ internal class c_X2A : c_T2A {
                                 }
                             }
 
-                            if (rect.X >= c_V2A.c_KB4[i].X) {
-                                if (rect.X < c_V2A.c_KB4[i].Right) {
+                            if (rect.X >= FlowItemsLayouter.c_KB4[i].X) {
+                                if (rect.X < FlowItemsLayouter.c_KB4[i].Right) {
                                     // Item starts over the float, so it moves to the float's
                                     // right. Example: rect X 100, width 400, float 50..150 gives
                                     // width 350 at X 150.
-                                    rect.Width = rect.Width - (c_V2A.c_KB4[i].Right - rect.X);
+                                    rect.Width = rect.Width - (FlowItemsLayouter.c_KB4[i].Right - rect.X);
                                     // Less than WrapTolerance left: try the space from the float's
                                     // right edge to c_MA5.Right, and if that is also too small
                                     // move below the float.
                                     if (rect.Width < WrapTolerance) {
-                                        rect.Width = c_KE5.c_MA5.Right - c_V2A.c_KB4[i].Right;
+                                        rect.Width = c_KE5.c_MA5.Right - FlowItemsLayouter.c_KB4[i].Right;
 
                                         if (rect.Width < WrapTolerance) {
-                                            rect.Height = rect.Height - (c_V2A.c_KB4[i].Bottom - rect.Y);
-                                            rect.Y = c_V2A.c_KB4[i].Bottom;
+                                            rect.Height = rect.Height - (FlowItemsLayouter.c_KB4[i].Bottom - rect.Y);
+                                            rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
                                             rect.Width = c_KE5.c_KA5.Width;
                                             c_SE5(rect);
                                             continue;
                                         }
                                         else {
-                                            rect.X = c_V2A.c_KB4[i].Right;
+                                            rect.X = FlowItemsLayouter.c_KB4[i].Right;
                                             c_SE5(rect);
                                             continue;
                                         }
                                     }
                                     else {
-                                        rect.X = c_V2A.c_KB4[i].Right;
+                                        rect.X = FlowItemsLayouter.c_KB4[i].Right;
                                         c_SE5(rect);
                                         continue;
                                     }
                                 }
                             }
-                            var floating = c_V2A.c_KB4[i];
+                            var floating = FlowItemsLayouter.c_KB4[i];
                             if (floating.X > rect.X) {
                                 // Float lies to the right of the item, so the width is cut at the
                                 // float's left edge.
-                                rect.Width = c_V2A.c_KB4[i].X - rect.X;
+                                rect.Width = FlowItemsLayouter.c_KB4[i].X - rect.X;
 
                                 if (rect.Width < WrapTolerance) {
-                                    rect.Width = c_KE5.c_MA5.Right - c_V2A.c_KB4[i].Right;
+                                    rect.Width = c_KE5.c_MA5.Right - FlowItemsLayouter.c_KB4[i].Right;
 
                                     if (rect.Width < WrapTolerance) {
-                                        rect.Y = c_V2A.c_KB4[i].Bottom;
-                                        rect.Height = rect.Height - c_V2A.c_KB4[i].Height;
+                                        rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
+                                        rect.Height = rect.Height - FlowItemsLayouter.c_KB4[i].Height;
                                         c_SE5(rect);
                                         continue;
                                     }
                                     else {
-                                        rect.X = c_V2A.c_KB4[i].Right;
+                                        rect.X = FlowItemsLayouter.c_KB4[i].Right;
                                         c_SE5(rect);
                                         continue;
                                     }
@@ -594,8 +594,8 @@ internal class c_X2A : c_T2A {
                                 }
                             }
                             else {
-                                if (rect.X > c_V2A.c_KB4[i].X) {
-                                    if (rect.X > c_V2A.c_KB4[i].Right) {
+                                if (rect.X > FlowItemsLayouter.c_KB4[i].X) {
+                                    if (rect.X > FlowItemsLayouter.c_KB4[i].Right) {
                                         // Item starts beyond the float, so the full area width is
                                         // restored.
                                         rect.Width = c_KE5.c_KA5.Width;
@@ -605,10 +605,10 @@ internal class c_X2A : c_T2A {
                                     }
                                 }
 
-                                if (rect.X > c_V2A.c_KB4[i].X) {
-                                    if (rect.X < c_V2A.c_KB4[i].Right) {
-                                        rect.Width = rect.Width - (c_V2A.c_KB4[i].Right - rect.X);
-                                        rect.X = c_V2A.c_KB4[i].Right;
+                                if (rect.X > FlowItemsLayouter.c_KB4[i].X) {
+                                    if (rect.X < FlowItemsLayouter.c_KB4[i].Right) {
+                                        rect.Width = rect.Width - (FlowItemsLayouter.c_KB4[i].Right - rect.X);
+                                        rect.X = FlowItemsLayouter.c_KB4[i].Right;
 
                                         c_SE5(rect);
                                         continue;
@@ -621,14 +621,14 @@ internal class c_X2A : c_T2A {
 
                 // TopAndBottom floats always push the item below them, whatever its horizontal
                 // position.
-                if (c_V2A.c_KB4.Count > 0) {
-                    if (rect.Y >= c_V2A.c_KB4[i].Y) {
-                        if (rect.Y < c_V2A.c_KB4[i].Bottom) {
-                            if (rect.Y >= c_V2A.c_KB4[i].Y) {
-                                if (rect.Y < c_V2A.c_KB4[i].Bottom
-                                    && c_V2A.c_MB4[i] == TextWrappingStyle.TopAndBottom) {
-                                    rect.Y = c_V2A.c_KB4[i].Bottom;
-                                    rect.Height = rect.Height - c_V2A.c_KB4[i].Height;
+                if (FlowItemsLayouter.c_KB4.Count > 0) {
+                    if (rect.Y >= FlowItemsLayouter.c_KB4[i].Y) {
+                        if (rect.Y < FlowItemsLayouter.c_KB4[i].Bottom) {
+                            if (rect.Y >= FlowItemsLayouter.c_KB4[i].Y) {
+                                if (rect.Y < FlowItemsLayouter.c_KB4[i].Bottom
+                                    && FlowItemsLayouter.c_MB4[i] == TextWrappingStyle.TopAndBottom) {
+                                    rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
+                                    rect.Height = rect.Height - FlowItemsLayouter.c_KB4[i].Height;
                                     c_SE5(rect);
                                 }
                             }
@@ -783,7 +783,7 @@ internal class c_X2A : c_T2A {
 
     private void FindItemIndex(c_E2A item) {
         TextRange range = null;
-        if (item is TextRange || item is c_D3A || item is Picture) {
+        if (item is TextRange || item is TextWidgetPiece || item is Picture) {
             if (item is TextRange) {
                 range = item as TextRange;
                 if (range.OwnerParagraph == null) {
@@ -791,8 +791,8 @@ internal class c_X2A : c_T2A {
                 }
                 range.OwnerParagraph.ChildNodes.IndexOf(range);
             }
-            else if (item is c_D3A) {
-                range = ((c_D3A)item).c_MB5 as TextRange;
+            else if (item is TextWidgetPiece) {
+                range = ((TextWidgetPiece)item).c_MB5 as TextRange;
                 if (range.OwnerParagraph == null) {
                     return;
                 }

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Drawing;
 
 
-internal class c_Y2A : c_T2A
+internal class c_Y2A : ElementLayouter
 {
 	private bool layoutHeader;
 
@@ -226,7 +226,7 @@ internal class c_Y2A : c_T2A
 		splitCells = new SplitContainerRest[table.Rows[c_GK5].Cells.Count];
 		do
 		{
-			c_T2A cellLayouter = CreateNextCellLayouter();
+			ElementLayouter cellLayouter = CreateNextCellLayouter();
 			c_G2A cellBounds = null;
 			if (cellLayouter == null)
 			{
@@ -292,7 +292,7 @@ internal class c_Y2A : c_T2A
 		}
 	}
 
-	private void ExtendRowBounds(c_T2A cellLayouter)
+	private void ExtendRowBounds(ElementLayouter cellLayouter)
 	{
 		RectangleF rowBounds = rowLayout.c_XON;
 		RectangleF cellBounds = cellLayout.c_XON;
@@ -753,7 +753,7 @@ internal class c_Y2A : c_T2A
 		c_SE5(bounds, paddings);
 	}
 
-	private void LayoutCell(c_T2A cellLayouter, RectangleF cellBounds)
+	private void LayoutCell(ElementLayouter cellLayouter, RectangleF cellBounds)
 	{
 		(cellLayouter.c_N2A as c_FZA).c_WD5 = (rowLayout.c_P9M.c_N2A as c_FZA).c_WD5;
 		(cellLayouter.c_N2A as c_FZA).c_YD5 = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
@@ -802,7 +802,7 @@ internal class c_Y2A : c_T2A
 		return width;
 	}
 
-	private c_T2A CreateNextCellLayouter()
+	private ElementLayouter CreateNextCellLayouter()
 	{
 		if (cellIndex + 1 < table.Rows[c_GK5].Cells.Count)
 		{
@@ -818,12 +818,12 @@ internal class c_Y2A : c_T2A
 			{
 				cell = c_EK5.c_HL2(c_GK5, cellIndex);
 			}
-			return c_T2A.c_WUB(cell, c_ME5);
+			return ElementLayouter.c_WUB(cell, c_ME5);
 		}
 		return null;
 	}
 
-	private void HandleCellResult(c_T2A cellLayouter)
+	private void HandleCellResult(ElementLayouter cellLayouter)
 	{
 		switch (cellLayouter.c_QB)
 		{
@@ -843,7 +843,7 @@ internal class c_Y2A : c_T2A
 		}
 	}
 
-	private void HandleCellSplit(c_T2A cellLayouter)
+	private void HandleCellSplit(ElementLayouter cellLayouter)
 	{
 		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
 		if (rowFormat.c_WD5)
@@ -861,7 +861,7 @@ internal class c_Y2A : c_T2A
 		}
 	}
 
-	private void HandleCellOverflow(c_T2A cellLayouter)
+	private void HandleCellOverflow(ElementLayouter cellLayouter)
 	{
 		if (cellLayouter.c_QE5)
 		{
@@ -892,7 +892,7 @@ internal class c_Y2A : c_T2A
 		}
 	}
 
-	private void AddCellLayout(c_T2A cellLayouter)
+	private void AddCellLayout(ElementLayouter cellLayouter)
 	{
 		if (!(rowLayout.c_P9M.c_N2A as c_FZA).c_WD5)
 		{

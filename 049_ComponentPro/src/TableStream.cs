@@ -844,10 +844,10 @@ using System.Collections.Generic;
 		}
 		if(textBoxes != null) {
 			if(textBoxes.c_QC7 != null) {
-				c_XAE mainShapes = mainDrawing.c_PG7.c_YCG;
+				EscherChildRecords mainShapes = mainDrawing.c_PG7.c_YCG;
 			}
 			if(textBoxes.c_SC7 != null) {
-				c_XAE headerShapes = headerDrawing.c_PG7.c_YCG;
+				EscherChildRecords headerShapes = headerDrawing.c_PG7.c_YCG;
 			}
 			int count = pieceTable.c_EQ5;
 			int headerLength = fib.c_G85 + 2;
@@ -877,7 +877,7 @@ using System.Collections.Generic;
 		comments.c_QS7 = ReferenceData.c_Q71;
 		comments.c_FOB(stream,fib);
 	}
-	private static void CopyShapeReferences(c_C8A shapes,System.Collections.IDictionaryEnumerator enumerator) {
+	private static void CopyShapeReferences(DrawingContainerList shapes,System.Collections.IDictionaryEnumerator enumerator) {
 		c_S9A shape;
 		foreach(c_B8A item in shapes) {
 			shape = item as c_S9A;

@@ -154,13 +154,13 @@ internal class WordBinaryFile : IDisposable
     internal static void AddObjectToPool(Stream container, int storageId, WordDocument document)
     {
         container.Position = 0;
-        using (c_BVA source = new c_BVA(container))
-        using (c_BVA pool = document.c_N5W == null || document.c_N5W.Length == 0 ? c_BVA.c_CWV() : new c_BVA(new MemoryStream(document.c_N5W)))
+        using (CompoundStorageNode source = new CompoundStorageNode(container))
+        using (CompoundStorageNode pool = document.c_N5W == null || document.c_N5W.Length == 0 ? CompoundStorageNode.c_CWV() : new CompoundStorageNode(new MemoryStream(document.c_N5W)))
         {
-            c_BVA objects = pool.c_LVV.Length > 0 && Array.IndexOf(pool.c_LVV, "ObjectPool") >= 0 ? pool.c_C3V("ObjectPool") : pool.c_E3V("ObjectPool");
+            CompoundStorageNode objects = pool.c_LVV.Length > 0 && Array.IndexOf(pool.c_LVV, "ObjectPool") >= 0 ? pool.c_C3V("ObjectPool") : pool.c_E3V("ObjectPool");
             using (objects)
-            using (c_BVA target = objects.c_E3V("_" + storageId))
-                c_BVA.c_L3V(source, target);
+            using (CompoundStorageNode target = objects.c_E3V("_" + storageId))
+                CompoundStorageNode.c_L3V(source, target);
             MemoryStream output = new MemoryStream();
             pool.Flush();
             pool.c_FWV(output);
@@ -172,14 +172,14 @@ internal class WordBinaryFile : IDisposable
     internal static void CopyPoolObject(MemoryStream sourcePool, int objectId, MemoryStream targetPool, out byte[] bytes)
     {
         string name = "_" + objectId;
-        using (c_BVA source = new c_BVA(sourcePool))
-        using (c_BVA sourceObjects = source.c_C3V("ObjectPool"))
-        using (c_BVA sourceObject = sourceObjects.c_C3V(name))
-        using (c_BVA target = new c_BVA(targetPool))
+        using (CompoundStorageNode source = new CompoundStorageNode(sourcePool))
+        using (CompoundStorageNode sourceObjects = source.c_C3V("ObjectPool"))
+        using (CompoundStorageNode sourceObject = sourceObjects.c_C3V(name))
+        using (CompoundStorageNode target = new CompoundStorageNode(targetPool))
         {
-            using (c_BVA targetObjects = target.c_C3V("ObjectPool"))
-            using (c_BVA targetObject = Array.IndexOf(targetObjects.c_LVV, name) >= 0 ? targetObjects.c_C3V(name) : targetObjects.c_E3V(name))
-                c_BVA.c_L3V(sourceObject, targetObject);
+            using (CompoundStorageNode targetObjects = target.c_C3V("ObjectPool"))
+            using (CompoundStorageNode targetObject = Array.IndexOf(targetObjects.c_LVV, name) >= 0 ? targetObjects.c_C3V(name) : targetObjects.c_E3V(name))
+                CompoundStorageNode.c_L3V(sourceObject, targetObject);
             MemoryStream output = new MemoryStream();
             target.Flush();
             target.c_FWV(output);

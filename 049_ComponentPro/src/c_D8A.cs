@@ -21,7 +21,7 @@ internal class c_D8A
    const int HeaderFirstFreeShapeId = 2050;
    const int NextShapeIdBase = 3074;
 
-   internal c_C8A c_V6W;
+   internal DrawingContainerList c_V6W;
    Dictionary<int, c_A8A> _shapesById;
    c_S9A _firstMainShape;
 
@@ -36,7 +36,7 @@ internal class c_D8A
 
    internal c_D8A()
    {
-      c_V6W = new c_C8A();
+      c_V6W = new DrawingContainerList();
       InitializeRecords();
    }
 

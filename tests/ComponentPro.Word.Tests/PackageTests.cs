@@ -7,7 +7,7 @@ using Xunit;
 namespace ComponentPro.Word.Tests
 {
     // The DOCX package under the names the DOCX reader and writer use (MemoryZipArchive the zip, DocxPackage its folders and parts),
-    // the zlib inflater c_W3, the OLE object types' program ids (OleProgIds) and a form field's data (c_V4A).
+    // the zlib inflater ZlibInflater, the OLE object types' program ids (OleProgIds) and a form field's data (c_V4A).
     public class PackageTests
     {
         private static MemoryStream Text(string text)
@@ -55,7 +55,7 @@ namespace ComponentPro.Word.Tests
             zlib.Position = 0;
 
             byte[] buffer = new byte[4096];
-            int read = new c_W3(zlib).c_TYB(buffer, 0, buffer.Length);
+            int read = new ZlibInflater(zlib).c_TYB(buffer, 0, buffer.Length);
             Assert.Equal(raw.Length, read);
             Assert.Equal("hello", Encoding.ASCII.GetString(buffer, read - 5, 5));
         }

@@ -5,13 +5,13 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The RTF reader's tokenizer (RtfTokenReader, which RtfReader drives as c_HYA over its character buffer c_RV).
+    // The RTF reader's tokenizer (RtfTokenReader, which RtfReader drives as RtfTokenizer over its character buffer RtfCharacterBuffer).
     public class RtfTokenizerTests
     {
         private static List<string> Tokens(string rtf, bool textMode)
         {
-            c_RV buffer = new c_RV(new MemoryStream(Encoding.ASCII.GetBytes(rtf)));
-            c_HYA tokenizer = new c_HYA(buffer);
+            RtfCharacterBuffer buffer = new RtfCharacterBuffer(new MemoryStream(Encoding.ASCII.GetBytes(rtf)));
+            RtfTokenizer tokenizer = new RtfTokenizer(buffer);
             tokenizer.c_O60 = textMode;
             List<string> tokens = new List<string>();
             // RtfReader reads while c_FCC <= c_ZB1: the last read passes the end.

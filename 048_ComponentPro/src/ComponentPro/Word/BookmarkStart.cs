@@ -142,7 +142,7 @@ namespace ComponentPro.Word
         }
 #endif
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", ParagraphItemType.BookmarkStart);
@@ -153,7 +153,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // The stored name is taken as it is, without going through c_YYM again. It is

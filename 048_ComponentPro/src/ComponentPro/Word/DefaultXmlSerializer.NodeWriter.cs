@@ -1,5 +1,5 @@
-// Written from its callers: the node XML writer under the names the nodes' c_EU1/c_GU1 overrides call (c_C1A,
-// c_E1A), each handed on to the writer's own member; XmlDocumentSerializer, which WordDocument creates to save its XML format.
+// Written from its callers: the node XML writer under the names the nodes' c_EU1/c_GU1 overrides call (INodeAttributeWriter,
+// INodeElementWriter), each handed on to the writer's own member; XmlDocumentSerializer, which WordDocument creates to save its XML format.
 using System;
 using System.Drawing;
 using System.Xml;
@@ -8,16 +8,16 @@ namespace ComponentPro.Word
 {
     partial class DefaultXmlSerializer
     {
-        void c_C1A.c_FU1(string name, float value) { WriteAttribute(name, value); }
-        void c_C1A.c_FU1(string name, double value) { WriteAttribute(name, value); }
-        void c_C1A.c_FU1(string name, int value) { WriteAttribute(name, value); }
-        void c_C1A.c_FU1(string name, string value) { WriteAttribute(name, value); }
-        void c_C1A.c_FU1(string name, Enum value) { WriteAttribute(name, value); }
-        void c_C1A.c_FU1(string name, bool value) { WriteAttribute(name, value); }
-        void c_C1A.c_FU1(string name, Color value) { WriteAttribute(name, value); }
-        void c_C1A.c_FU1(string name, DateTime value) { WriteAttribute(name, value); }
-        void c_E1A.c_HU1(string name, byte[] value) { WriteBase64(name, value); }
-        void c_E1A.c_DY3(string name, string value) { WriteElementString(name, value); }
+        void INodeAttributeWriter.c_FU1(string name, float value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.c_FU1(string name, double value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.c_FU1(string name, int value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.c_FU1(string name, string value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.c_FU1(string name, Enum value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.c_FU1(string name, bool value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.c_FU1(string name, Color value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.c_FU1(string name, DateTime value) { WriteAttribute(name, value); }
+        void INodeElementWriter.c_HU1(string name, byte[] value) { WriteBase64(name, value); }
+        void INodeElementWriter.c_DY3(string name, string value) { WriteElementString(name, value); }
     }
 
     /// <summary>

@@ -78,7 +78,7 @@ namespace ComponentPro.Word
             return ShapeObj;
         }
 
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             // The key names are crossed: "PictureDescriptor" carries m_ShapeContainer and
             // "ShapeContainer" carries m_PictureDescriptor. c_JU1 uses the same pairing, so rename
@@ -128,7 +128,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool bReturn = base.c_JU1(reader);
             if (reader.c_KU1 == "PictureDescriptor")
@@ -185,7 +185,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Missing attributes keep the defaults: not OLE, and container id -1.
         /// </summary>
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             if (reader.c_YT1("IsOLE"))
             {
@@ -197,7 +197,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             writer.c_FU1("type", ParagraphItemType.InlineShapeObject);
             // OLE attributes are written only for OLE shapes. c_XT1 falls back to the defaults

@@ -1,11 +1,11 @@
 // Written from their callers (DefaultXmlSerializer, DefaultXmlDeserializer, NodeSerializationInfo): the node XML
-// writer and reader under their readable names. The nodes see them as c_C1A/c_E1A (attributes and elements
-// written) and c_D1A/c_F1A (read); the serializer's stores see the members below.
+// writer and reader under their readable names. The nodes see them as INodeAttributeWriter/INodeElementWriter (attributes and elements
+// written) and INodeAttributeReader/INodeXmlReader (read); the serializer's stores see the members below.
 using System.Xml;
 
 namespace ComponentPro.Word
 {
-    internal interface INodeWriter : c_C1A, c_E1A
+    internal interface INodeWriter : INodeAttributeWriter, INodeElementWriter
     {
     }
 
@@ -16,11 +16,11 @@ namespace ComponentPro.Word
         void WriteReference(string name, int id);
     }
 
-    internal interface INodeReader : c_D1A
+    internal interface INodeReader : INodeAttributeReader
     {
     }
 
-    internal interface INodeReaderInternal : c_F1A, ReadingContext
+    internal interface INodeReaderInternal : INodeXmlReader, ReadingContext
     {
         XmlNodeType NodeType { get; }
 

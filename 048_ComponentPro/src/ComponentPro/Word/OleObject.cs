@@ -24,7 +24,7 @@ namespace ComponentPro.Word
         internal OleLinkType c_VG3;
 
         private c_F0A m_Ole2;
-        private c_TAB m_Ole1;
+        private OleObjectData m_Ole1;
         private static Random random;
         private byte[] nativeData;
 
@@ -208,7 +208,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private c_TAB OleData
+        private OleObjectData OleData
         {
             get
             {
@@ -266,7 +266,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Opens storage "_" + OleStorageName inside "ObjectPool" and writes it, via c_BVA.c_L3V,
+        /// Opens storage "_" + OleStorageName inside "ObjectPool" and writes it, via CompoundStorageNode.c_L3V,
         /// as a standalone document stream positioned at 0. Errors before that stream is created
         /// return null.
         /// </summary>
@@ -276,19 +276,19 @@ namespace ComponentPro.Word
                 return null;
 
             MemoryStream ms = null;
-            c_BVA doc = null;
-            c_BVA objectPool = null;
-            c_BVA storage = null;
-            c_BVA OleDocument = null;
+            CompoundStorageNode doc = null;
+            CompoundStorageNode objectPool = null;
+            CompoundStorageNode storage = null;
+            CompoundStorageNode OleDocument = null;
             MemoryStream oleMs = null;
             try
             {
                 ms = new MemoryStream(this.c_U7Q.c_N5W);
-                doc = new c_BVA(ms);
+                doc = new CompoundStorageNode(ms);
                 objectPool = doc.c_C3V(ObjectPoolName);
                 storage = objectPool.c_C3V("_" + this.OleStorageName);
-                OleDocument = c_BVA.c_CWV();
-                c_BVA.c_L3V(storage, OleDocument);
+                OleDocument = CompoundStorageNode.c_CWV();
+                CompoundStorageNode.c_L3V(storage, OleDocument);
                 oleMs = new MemoryStream();
                 OleDocument.c_FWV(oleMs);
                 oleMs.Position = 0;
@@ -358,7 +358,7 @@ namespace ComponentPro.Word
             this.m_Container = stream;
         }
 
-        internal void c_RH3(c_TAB ole)
+        internal void c_RH3(OleObjectData ole)
         {
             this.m_Ole1 = ole;
         }
@@ -394,7 +394,7 @@ namespace ComponentPro.Word
                 try
                 {
                     string storageName = "_" + this.OleStorageName;
-                    this.m_Ole1 = new c_TAB(this.c_U7Q.c_N5W, storageName);
+                    this.m_Ole1 = new OleObjectData(this.c_U7Q.c_N5W, storageName);
                 }
                 catch
                 {
@@ -406,24 +406,24 @@ namespace ComponentPro.Word
         {
             MemoryStream ms = null;
             OleCompoundFile eo2 = null;
-            c_BVA doc = null;
-            c_BVA root = null;
+            CompoundStorageNode doc = null;
+            CompoundStorageNode root = null;
             // Without pool bytes, a new document with an empty "ObjectPool" is created. Otherwise
             // the existing pool is opened.
             if (this.c_U7Q.c_N5W == null || this.c_U7Q.c_N5W.Length == 0)
             {
-                doc = c_BVA.c_CWV();
+                doc = CompoundStorageNode.c_CWV();
                 root = doc.c_E3V(ObjectPoolName);
             }
             else
             {
                 ms = new MemoryStream(this.c_U7Q.c_N5W);
-                doc = new c_BVA((Stream)ms, c_RTA.C | c_RTA.G);
+                doc = new CompoundStorageNode((Stream)ms, c_RTA.C | c_RTA.G);
                 root = doc.c_C3V(ObjectPoolName, c_RTA.C | c_RTA.G);
 
             }
             // Builds a one-storage document named storageName, then passes that storage to
-            // c_BVA.c_L3V with the pool.
+            // CompoundStorageNode.c_L3V with the pool.
             eo2 = new OleCompoundFile("Storage", true);
             eo2.c_YUV.c_CVV(storageName);
             eo2.CompoundFileDirectory.c_O7V[1].c_T7V = OleProgIds.GetClassId(this.c_O2X);
@@ -437,9 +437,9 @@ namespace ComponentPro.Word
 
             mms = new MemoryStream(objData);
             MemoryStream outMs = new MemoryStream();
-            c_BVA objStorage = new c_BVA((Stream)mms);
-            c_BVA storage = objStorage.c_C3V(storageName);
-            c_BVA.c_L3V(storage, root);
+            CompoundStorageNode objStorage = new CompoundStorageNode((Stream)mms);
+            CompoundStorageNode storage = objStorage.c_C3V(storageName);
+            CompoundStorageNode.c_L3V(storage, root);
             // Flush comes before c_FWV writes the document out. The written bytes replace the pool
             // data and are returned.
             doc.Flush();
@@ -469,10 +469,10 @@ namespace ComponentPro.Word
         internal void c_W2X(string source)
         {
             this.storgeName = OleObject.NextStorageId.ToString();
-            // The new storage is created empty first. c_TAB then fills it from the source, using
+            // The new storage is created empty first. OleObjectData then fills it from the source, using
             // the current link type and object type.
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
-            this.m_Ole1 = new c_TAB();
+            this.m_Ole1 = new OleObjectData();
             this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, source, "_" + this.storgeName, this.c_VG3, this.m_OleType);
         }
 
@@ -484,7 +484,7 @@ namespace ComponentPro.Word
             name = name == null ? string.Empty : name;
             this.storgeName = OleObject.NextStorageId.ToString();
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
-            this.m_Ole1 = new c_TAB();
+            this.m_Ole1 = new OleObjectData();
             this.m_Ole1.c_ZH3(this.packageFileName, this.packageExtension);
             this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.c_VG3, this.m_OleType);
             // Takes the type detected from the data.

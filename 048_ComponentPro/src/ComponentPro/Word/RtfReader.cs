@@ -22,11 +22,11 @@ namespace ComponentPro.Word
         /// <summary>
         /// Obiekt odczytuje jeden znak z pliku Rtf
         /// </summary>
-        private c_HYA m_tokenizer;
+        private RtfTokenizer m_tokenizer;
         /// <summary>
         /// Klasa bufora
         /// </summary>
-        private c_RV m_buffer;
+        private RtfCharacterBuffer m_buffer;
 
         /// <summary>
         /// Obecnie przeczytany ciąg,
@@ -43,15 +43,15 @@ namespace ComponentPro.Word
         private string m_previousToken;
 
         private ComponentPro.Word.RtfTableType m_currentTable = ComponentPro.Word.RtfTableType.None;
-        private System.Collections.Generic.Dictionary<String, c_OYA> m_fonts = new Dictionary<String, c_OYA>();
-        private Dictionary<int, c_QYA> m_colors = new Dictionary<int, c_QYA>();
+        private System.Collections.Generic.Dictionary<String, RtfFont> m_fonts = new Dictionary<String, RtfFont>();
+        private Dictionary<int, RtfColor> m_colors = new Dictionary<int, RtfColor>();
         private RtfReader.CharacterState m_charFormat;
         private RtfReader.CharacterState m_savedCharFormat;
         private RtfReader.PictureInfo m_pictureFormat;
 
-        private c_OYA m_font;
+        private RtfFont m_font;
         private ComponentPro.Word.RtfTokenKind m_tokenType;
-        private c_QYA m_color;
+        private RtfColor m_color;
 
         private bool m_borderTop;
         private bool m_borderBottom;
@@ -98,12 +98,12 @@ namespace ComponentPro.Word
         private ComponentPro.Word.CellFormat m_cellFormat;
         private ComponentPro.Word.RowFormat m_rowFormat = null;
         private Boolean m_bookmarkStart = false;
-        private c_PYA m_tabStop;
+        private RtfTabStop m_tabStop;
         private int m_tabIndex;
         private int m_tabCount;
         private bool m_lineSpacingSet;
         private Boolean m_afterHexChar = false;
-        private System.Collections.Generic.Dictionary<int, c_PYA> m_tabStops = new System.Collections.Generic.Dictionary<int, c_PYA>();
+        private System.Collections.Generic.Dictionary<int, RtfTabStop> m_tabStops = new System.Collections.Generic.Dictionary<int, RtfTabStop>();
         private Boolean m_bookmarkEnd = false;
         private Boolean m_inHeader = false;
         private Boolean m_inFooter = false;
@@ -241,8 +241,8 @@ namespace ComponentPro.Word
                                  "AUTHOR", "COMMENTS", "KEYWORD", "AUTONUM", "NUMWORD", "INFO", "AUTOTEXT", "SAVEDATE", "IF",
                                  "DATE", "FORMTEXT", "FORMDROPDOWN" };
 
-        public c_OYA CurrentFont { get { return m_font; } set { m_font = value; } }
-        public c_QYA CurrentColor { get { return m_color; } set { m_color = value; } }
+        public RtfFont CurrentFont { get { return m_font; } set { m_font = value; } }
+        public RtfColor CurrentColor { get { return m_color; } set { m_color = value; } }
         public ComponentPro.Word.Table CurrentTable { get { return m_table; } set { m_table = value; } }
         public ComponentPro.Word.TableRow CurrentRow { get { return m_row; } set { m_row = value; } }
         public ComponentPro.Word.TableCell CurrentCell { get { return m_cell; } set { m_cell = value; } }
@@ -266,8 +266,8 @@ namespace ComponentPro.Word
         /// <param name="stream">strumień z danymi Rtf</param>
         public RtfReader( ComponentPro.Word.WordDocument document, System.IO.Stream stream)
         {
-            m_buffer = new c_RV(stream);
-           m_tokenizer = new c_HYA(m_buffer);          
+            m_buffer = new RtfCharacterBuffer(stream);
+           m_tokenizer = new RtfTokenizer(m_buffer);          
             m_document = document;
             m_charFormat = new RtfReader.CharacterState();
             CurrentTable=null;
@@ -394,7 +394,7 @@ namespace ComponentPro.Word
             int count = 0;
             count = m_colors.Count;
             m_colors.Add(count + 1, m_color);
-            m_color = new c_QYA();
+            m_color = new RtfColor();
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace ComponentPro.Word
         {
             //zapobiega duplikacji           
             bool exists = false;
-            foreach (KeyValuePair<System.String, c_OYA> entry in m_fonts)
+            foreach (KeyValuePair<System.String, RtfFont> entry in m_fonts)
                 if (entry.Key == m_font.c_LC1)
                     exists = true;
 
@@ -1220,7 +1220,7 @@ namespace ComponentPro.Word
                 switch (keyword)
                 {
                     case "fonttbl":
-                        m_font = new c_OYA();
+                        m_font = new RtfFont();
                         m_currentTable = ComponentPro.Word.RtfTableType.FontTable;
                         m_tokenizer.c_P60 = ComponentPro.Word.RtfTableType.FontTable;
                         m_groupStack.Push(OpenBrace);
@@ -1243,7 +1243,7 @@ namespace ComponentPro.Word
                     case "colortbl":
                         m_currentTable = ComponentPro.Word.RtfTableType.ColorTable;
                         m_tokenizer.c_P60 = ComponentPro.Word.RtfTableType.ColorTable;
-                        m_color = new c_QYA();
+                        m_color = new RtfColor();
                         m_groupStack.Push(OpenBrace);
                         break;
                     case "info":
@@ -1710,7 +1710,7 @@ namespace ComponentPro.Word
         {
             if (keyword == "f" || keyword == "af")
             {
-                m_font = new c_OYA();
+                m_font = new RtfFont();
                 m_font.c_LC1 = token;
                 m_font.c_AF1 = Convert.ToInt32(parameter);
             }
@@ -2048,7 +2048,7 @@ namespace ComponentPro.Word
                         {
                             m_tabStop.c_XF1 = TwipsToPoints(parameter);
                             m_tabStops.Add(m_tabCount = m_tabCount + 1, m_tabStop);
-                            m_tabStop = new c_PYA();
+                            m_tabStop = new RtfTabStop();
                         }
                         break;
                     case "tqc":
@@ -3076,7 +3076,7 @@ namespace ComponentPro.Word
             m_tabCount = 0;
             m_tabIndex = 0;
             m_tabStops.Clear();
-            m_tabStop = new c_PYA();
+            m_tabStop = new RtfTabStop();
             m_inTable = false;
             m_hasListOverride = false;
             //new paragraph so that inherit from current paragraph properties
@@ -4488,12 +4488,12 @@ namespace ComponentPro.Word
             }
 
         }
-        private void SetFont(c_OYA font)
+        private void SetFont(RtfFont font)
         {
             m_charFormat.FontName = font.c_VUN;
         }
 
-        private void SetTextColor(c_QYA color)
+        private void SetTextColor(RtfColor color)
         {
             m_charFormat.TextColor = Color.FromArgb(color.c_BF1, color.c_CF1, color.c_DF1);
         }

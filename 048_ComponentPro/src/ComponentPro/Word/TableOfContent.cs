@@ -1968,7 +1968,7 @@ namespace ComponentPro.Word
         /// Implements proxy method of <see cref="Node.c_EU1"/> method. Serializes the data into the xml output writer.
         /// </summary>
         /// <param name="writer">Xml output writer to serialize the data.</param>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", ParagraphItemType.TOC);

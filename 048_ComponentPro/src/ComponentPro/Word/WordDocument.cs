@@ -703,9 +703,9 @@ namespace ComponentPro.Word
             {
                 objectPoolStream.Position = 0;
                 int obj;
-                c_BVA objs;
+                CompoundStorageNode objs;
                 string ifor;
-                c_BVA core = new c_BVA(objectPoolStream);
+                CompoundStorageNode core = new CompoundStorageNode(objectPoolStream);
                 // Only a pool whose first entry is named ObjectPool, underscores ignored, is
                 // merged; any other pool is left untouched.
                 ifor = core.c_LVV[0].Replace("_", string.Empty);
@@ -2810,7 +2810,7 @@ namespace ComponentPro.Word
         /// afterwards, so escherData and escherContainers hold data only during this call. Proofing
         /// data is written only when both the grammar and spelling parts exist.
         /// </summary>
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             if (c_K5W != null)
@@ -2856,7 +2856,7 @@ namespace ComponentPro.Word
         }
         #endregion
         #region MOD
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (standardAsciiFont != null)
@@ -2877,7 +2877,7 @@ namespace ComponentPro.Word
         /// the first call, whatever the element. The base reader always receives the element as
         /// well.
         /// </summary>
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             if (reader.c_KU1 == "macros")
                 c_K5W = reader.c_MU1();
@@ -2929,7 +2929,7 @@ namespace ComponentPro.Word
         /// A WatermarkType attribute replaces the watermark with a new one of that type through
         /// c_LUW, which also resets header links.
         /// </summary>
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("StandardAscii"))

@@ -247,7 +247,7 @@ namespace ComponentPro.Word
         /// Reads custom properties, which are specific for object.
         /// </summary>
         /// <param name="reader">Current Xml reader.</param>
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             // Assigns the fields directly instead of the properties, so loading does not clear the
             // cached result. Optional values that are absent keep their defaults: false, or an
@@ -283,7 +283,7 @@ namespace ComponentPro.Word
         /// Writes custom attributes and elements of this object to Xml stream.
         /// </summary>
         /// <param name="writer">Current Xml writer.</param>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             // IsLocal, FieldFormatting and FieldValue are written only when they are set, which
             // matches the presence checks in c_XT1. The "type" value is written here but not read

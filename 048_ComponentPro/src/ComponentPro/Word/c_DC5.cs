@@ -334,7 +334,7 @@ namespace ComponentPro.Word
         /// Once c_D3Z.c_UN2() is true, none of this cell's own attributes are written; only the
         /// base data is kept.
         /// </summary>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
 
@@ -356,7 +356,7 @@ namespace ComponentPro.Word
             writer.c_FU1("Texture", BackgroundTexture);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // Each attribute is applied only when its key is present. Otherwise the value from

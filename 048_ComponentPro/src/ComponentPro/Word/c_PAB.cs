@@ -259,13 +259,13 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void WriteZeros(c_BVA writer, int count)
+		private void WriteZeros(CompoundStorageNode writer, int count)
 		{
 			Byte[] zeros = new Byte[count];
 			writer.Write(zeros, 0, count);
 		}
 
-		private void WriteAsciiString(c_BVA writer, string text)
+		private void WriteAsciiString(CompoundStorageNode writer, string text)
 		{
 			Byte[] lengthBytes = new Byte[4];
 			Encoding ascii = new ASCIIEncoding();
@@ -283,7 +283,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		internal void c_HV7(c_BVA writer)
+		internal void c_HV7(CompoundStorageNode writer)
 		{
 			int reservedSize = 0x4;
 			this.header.Write(writer);
@@ -366,7 +366,7 @@ namespace ComponentPro.Word
 				return offset;
 			}
 
-			internal void Write(c_BVA writer)
+			internal void Write(CompoundStorageNode writer)
 			{
 
 				int fieldSize = 0x4;

@@ -5,11 +5,11 @@ using System.IO;
 using ComponentPro.Word;
 
 /// <summary>The child records of an Escher container, as the obfuscated callers walk and change them (a view of its EscherRecordList).</summary>
-internal class c_XAE : System.Collections.Generic.IEnumerable<object>
+internal class EscherChildRecords : System.Collections.Generic.IEnumerable<object>
 {
     private readonly EscherRecordList records;
 
-    internal c_XAE(EscherRecordList records)
+    internal EscherChildRecords(EscherRecordList records)
     {
         this.records = records;
     }
@@ -48,7 +48,7 @@ internal class c_A8A : EscherContainer
     }
 
     /// <summary>The child records.</summary>
-    internal c_XAE c_YCG { get { return new c_XAE(Children); } }
+    internal EscherChildRecords c_YCG { get { return new EscherChildRecords(Children); } }
 
     /// <summary>The first child record of the type.</summary>
     internal c_B8A c_WE7(Type type) { return FindRecordOfType(type); }
@@ -226,7 +226,7 @@ internal partial class c_P9A : c_B8A
 }
 
 /// <summary>The drawings (DgContainers) of a document, and a list of records read one after another.</summary>
-internal class c_C8A : EscherRecordList
+internal class DrawingContainerList : EscherRecordList
 {
     internal void c_TYB(Stream stream, int length)
     {

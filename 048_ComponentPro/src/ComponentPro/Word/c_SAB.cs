@@ -67,7 +67,7 @@ namespace ComponentPro.Word
 			throw new NotImplementedException("Not implemented");
 		}
 
-		internal void c_HV7(c_BVA writer, OleLinkType linkType, OleObjectType objectType)
+		internal void c_HV7(CompoundStorageNode writer, OleLinkType linkType, OleObjectType objectType)
 		{
 			switch (objectType)
 			{

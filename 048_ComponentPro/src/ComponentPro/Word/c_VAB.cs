@@ -52,7 +52,7 @@ namespace ComponentPro.Word
 				return 0;
 			}
 
-			internal void Save(c_BVA stream, bool useShortPath)
+			internal void Save(CompoundStorageNode stream, bool useShortPath)
 			{
 				// A new ClassId has all fields zero, so the 16 class-ID bytes written here are
 				// always zero.
@@ -336,7 +336,7 @@ namespace ComponentPro.Word
 			}
 		}
 		
-		internal void Save(c_BVA stream)
+		internal void Save(CompoundStorageNode stream)
 		{
 			int offset = 0;
 			byte[] data = new byte[HeaderSize];
@@ -386,13 +386,13 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void WritePadding(c_BVA stream, int count)
+		private void WritePadding(CompoundStorageNode stream, int count)
 		{
 			byte[] data = new byte[count];
 			stream.Write(data, 0, count);
 		}
 
-		private void WriteAnsiString(c_BVA stream, string text)
+		private void WriteAnsiString(CompoundStorageNode stream, string text)
 		{
 			byte[] data = new byte[4];
 			ASCIIEncoding ascii = new ASCIIEncoding();

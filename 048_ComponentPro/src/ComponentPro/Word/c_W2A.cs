@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 using System.Drawing;
 namespace ComponentPro.Word
 {
-    internal class c_W2A:c_V2A
+    internal class c_W2A:FlowItemsLayouter
     {
         public c_W2A(c_D2A widget, IWidgetLayoutReceiver layouter)
             : base(widget, layouter)
@@ -16,7 +16,7 @@ namespace ComponentPro.Word
         /// Works out the area for a child line. The indents apply only while no child has been
         /// placed yet, that is, for the first line of the widget.
         /// </summary>
-        protected override void c_GF5(c_T2A childWidget)
+        protected override void c_GF5(ElementLayouter childWidget)
         {
             RectangleF bounds = c_KE5.c_MA5;
             c_Q2A lineInfo = c_N2A as c_Q2A;
@@ -82,19 +82,19 @@ namespace ComponentPro.Word
             c_X2A.c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
             c_X2A.c_HG5 = 0;
         }
-        protected override c_T2A c_FF5()
+        protected override ElementLayouter c_FF5()
         {
             if (c_BF5 == null)
             {
                 return null;
             }
-            return new c_V2A(c_BF5, c_ME5);
+            return new FlowItemsLayouter(c_BF5, c_ME5);
         }
         /// <summary>
         /// The state becomes C only when c_ZE5 is set and the line is not symmetric. Only in that
         /// case is c_HE5 taken from the child.
         /// </summary>
-        protected override void c_KF5(c_T2A childWidget)
+        protected override void c_KF5(ElementLayouter childWidget)
         {
             c_LE5 = childWidget.c_QE5;
             if (c_ZE5)
@@ -115,7 +115,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// For right-to-left lines the client area is updated and the state becomes E instead of D.
         /// </summary>
-        protected override void c_PF5(c_T2A childWidget)
+        protected override void c_PF5(ElementLayouter childWidget)
         {
             c_QF5(childWidget);
             c_GE5 = c_N3A.D;
@@ -127,7 +127,7 @@ namespace ComponentPro.Word
                 c_GE5 = c_N3A.E;
             }
         }
-        protected override void c_RF5(c_T2A childWidget)
+        protected override void c_RF5(ElementLayouter childWidget)
         {
             c_QF5(childWidget);
             this.c_LUN = childWidget.c_LC5;
@@ -174,7 +174,7 @@ namespace ComponentPro.Word
                         RectangleF pictureBounds = this.c_YE5.c_MJ2[i].c_XON;
                         maxRight = pictureBounds.Right;
                     }
-                    if (this.c_YE5.c_MJ2[i].c_P9M is TextRange || this.c_YE5.c_MJ2[i].c_P9M is c_D3A || this.c_YE5.c_MJ2[i].c_P9M is OleObject)
+                    if (this.c_YE5.c_MJ2[i].c_P9M is TextRange || this.c_YE5.c_MJ2[i].c_P9M is TextWidgetPiece || this.c_YE5.c_MJ2[i].c_P9M is OleObject)
                     {
                         RectangleF itemBounds = this.c_YE5.c_MJ2[i].c_XON;
                         if (itemBounds.Width < 0)

@@ -145,7 +145,7 @@ namespace ComponentPro.Word
             return clone;
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // Only keys that are present are read; absent keys keep the field defaults.
@@ -167,7 +167,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             // Type is always written. The other values are written only when they differ from the
@@ -188,7 +188,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             // Raw bytes are preferred. Without them the decoded picture goes to the writer, which
@@ -203,7 +203,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool flag = base.c_JU1(reader);
             if (reader.c_KU1 == "image")

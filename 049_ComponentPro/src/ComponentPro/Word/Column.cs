@@ -54,7 +54,7 @@ namespace ComponentPro.Word
 
         #region Internal Methods
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             // Space is stored under the key "Spacing". The reader uses the same key, so renaming
@@ -63,7 +63,7 @@ namespace ComponentPro.Word
             writer.c_FU1("Spacing", this.Space);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // Both keys are read unconditionally, unlike the optional keys in Background.

@@ -320,7 +320,7 @@ namespace ComponentPro.Word
         /// ForeColor is skipped when it is Color.Empty, but Texture is always written.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
 
@@ -339,7 +339,7 @@ namespace ComponentPro.Word
         /// values.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
 
@@ -662,7 +662,7 @@ namespace ComponentPro.Word
             this.c_K1A.c_SNH("table-format", this.RowFormat);
         }
 
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             if (c_AM2 != null)
                 writer.c_HU1("internal-data", c_AM2);
@@ -671,7 +671,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Returns true when either the base handled the element or the element is "internal-data".
         /// </summary>
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool ok = base.c_JU1(reader);
             if (reader.c_KU1 == "internal-data")
@@ -686,7 +686,7 @@ namespace ComponentPro.Word
         /// IsHeader is written only when true, and before the c_UN2 early return, so it survives
         /// that return. HeightType goes through its getter, so Auto is never written.
         /// </summary>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             if (this.IsHeader)
                 writer.c_FU1("IsHeader", this.IsHeader);
@@ -703,7 +703,7 @@ namespace ComponentPro.Word
         /// RowHeight is read before HeightType because the HeightType setter decides through the
         /// getter, which depends on Height, and may negate Height.
         /// </summary>
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             if (reader.c_YT1("RowHeight"))
                 this.Height = reader.c_RW1("RowHeight");

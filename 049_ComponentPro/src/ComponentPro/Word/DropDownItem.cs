@@ -30,7 +30,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		public DropDownItem(WordDocument doc) : base(doc, null) { }
 
-		internal override void c_EU1(c_C1A writer)
+		internal override void c_EU1(INodeAttributeWriter writer)
 		{
 			// Base fields are written first; c_XT1 reads the same "itemText" key and keeps the
 			// current text when it is absent.
@@ -38,7 +38,7 @@ namespace ComponentPro.Word
 			writer.c_FU1("itemText", text);
 		}
 
-		internal override void c_XT1(c_D1A reader)
+		internal override void c_XT1(INodeAttributeReader reader)
 		{
 			base.c_XT1(reader);
 			if (reader.c_YT1("itemText")) {

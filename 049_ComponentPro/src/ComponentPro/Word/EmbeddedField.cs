@@ -35,7 +35,7 @@ namespace ComponentPro.Word
             base.c_LU1();
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // Both values are read only when StoragePicLocation is present. Otherwise the
@@ -47,7 +47,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             // Ole2Object is skipped along with the location. A negative location therefore reloads

@@ -30,7 +30,7 @@ namespace ComponentPro.Word
             Tuple.Create("ComplexScript", 99, typeof(bool)), Tuple.Create("CharStyleName", (int)Prop.StyleName, typeof(string))
         };
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             // Values a .doc gave the run in its sprms are stored before they are written.
@@ -50,7 +50,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             foreach (Tuple<string, int, Type> item in XmlValues)
@@ -78,7 +78,7 @@ namespace ComponentPro.Word
 
     public partial class Border
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (HasKey(BorderTypeKey)) writer.c_FU1("BorderType", BorderType);
@@ -88,7 +88,7 @@ namespace ComponentPro.Word
             if (HasKey(ShadowKey)) writer.c_FU1("Shadow", Shadow);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("BorderType")) BorderType = (BorderStyle)reader.c_AU1("BorderType", typeof(BorderStyle));
@@ -117,7 +117,7 @@ namespace ComponentPro.Word
 
     public partial class Paddings
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (HasKey(LeftKey)) writer.c_FU1("Left", Left);
@@ -126,7 +126,7 @@ namespace ComponentPro.Word
             if (HasKey(BottomKey)) writer.c_FU1("Bottom", Bottom);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("Left")) Left = reader.c_RW1("Left");
@@ -138,7 +138,7 @@ namespace ComponentPro.Word
 
     public abstract partial class Style
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             // The style collection makes a character style for type "CharacterStyle", else a paragraph style.
@@ -153,7 +153,7 @@ namespace ComponentPro.Word
             if (c_N4W) writer.c_FU1("UnhideWhenUsed", true);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("Name")) name = reader.c_YHE("Name");
@@ -176,14 +176,14 @@ namespace ComponentPro.Word
 
     public partial class ParagraphStyle
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (listIndex != -1) writer.c_FU1("ListIndex", listIndex);
             if (listLevel != 0) writer.c_FU1("ListLevel", listLevel);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("ListIndex")) listIndex = reader.c_LW1("ListIndex");
@@ -200,7 +200,7 @@ namespace ComponentPro.Word
 
     public partial class ListFormat
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (CustomStyleName != null) writer.c_FU1("CustomStyleName", CustomStyleName);
@@ -210,7 +210,7 @@ namespace ComponentPro.Word
             if (c_Y7W) writer.c_FU1("NoList", true);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("CustomStyleName")) CustomStyleName = reader.c_YHE("CustomStyleName");
@@ -223,7 +223,7 @@ namespace ComponentPro.Word
 
     public partial class ListLevel
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("PatternType", PatternType);
@@ -241,7 +241,7 @@ namespace ComponentPro.Word
             if (ParagraphStyleName != null) writer.c_FU1("ParagraphStyleName", ParagraphStyleName);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("PatternType")) PatternType = (ListNumberType)reader.c_AU1("PatternType", typeof(ListNumberType));
@@ -269,7 +269,7 @@ namespace ComponentPro.Word
 
     public partial class PageSetup
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("PageWidth", pageSize.Width);
@@ -291,7 +291,7 @@ namespace ComponentPro.Word
             if (Bidi) writer.c_FU1("Bidi", true);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             float width = reader.c_YT1("PageWidth") ? reader.c_RW1("PageWidth") : pageSize.Width;
@@ -323,7 +323,7 @@ namespace ComponentPro.Word
 
     public partial class ViewSetup
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("DocumentViewType", DocumentViewType);
@@ -331,7 +331,7 @@ namespace ComponentPro.Word
             writer.c_FU1("ZoomType", ZoomType);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("DocumentViewType")) DocumentViewType = (DocumentLayout)reader.c_AU1("DocumentViewType", typeof(DocumentLayout));
@@ -342,7 +342,7 @@ namespace ComponentPro.Word
 
     public partial class BackgroundGradient
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("Color1", Color1);
@@ -351,7 +351,7 @@ namespace ComponentPro.Word
             writer.c_FU1("ShadingVariant", ShadingVariant);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("Color1")) Color1 = reader.c_RLP("Color1");
@@ -363,7 +363,7 @@ namespace ComponentPro.Word
 
     public partial class TextWatermark
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("Text", Text ?? string.Empty);
@@ -374,7 +374,7 @@ namespace ComponentPro.Word
             writer.c_FU1("Semitransparent", Semitransparent);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("Text")) Text = reader.c_YHE("Text");
@@ -388,14 +388,14 @@ namespace ComponentPro.Word
 
     public partial class PictureWatermark
     {
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("Scaling", Scaling);
             writer.c_FU1("Washout", Washout);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("Scaling")) Scaling = reader.c_RW1("Scaling");

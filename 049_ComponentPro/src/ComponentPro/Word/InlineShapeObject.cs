@@ -135,7 +135,7 @@ namespace ComponentPro.Word
         /// matches these same names on reload.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             Byte[] data = null;
@@ -187,7 +187,7 @@ namespace ComponentPro.Word
         /// "ShapeBlip" and into an existing container, so it has to arrive after those entries.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool read = base.c_JU1(reader);
             if (reader.c_KU1 == "PictureDescriptor")
@@ -242,7 +242,7 @@ namespace ComponentPro.Word
         #endregion
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             if (reader.c_YT1("IsOLE"))
                 isOle = reader.c_SHE("IsOLE");
@@ -256,7 +256,7 @@ namespace ComponentPro.Word
         /// plain pictures keep false and -1.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             writer.c_FU1("type", ParagraphItemType.InlineShapeObject);
             if (c_LEX)

@@ -191,14 +191,14 @@ namespace ComponentPro.Word
         /// <summary>
         /// These keys must match the ones read back in c_XT1.
         /// </summary>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("Name", Name);
             writer.c_FU1("ListType", (Enum)ListType);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             _name = reader.c_YHE("Name");

@@ -458,7 +458,7 @@ namespace ComponentPro.Word {
 			}
 		}
 		 
-		internal override void c_XT1(c_D1A reader) {
+		internal override void c_XT1(INodeAttributeReader reader) {
 			base.c_XT1(reader);
 			if(reader.c_YT1("Bidi"))
 				this.Bidi=reader.c_SHE("Bidi");
@@ -502,7 +502,7 @@ namespace ComponentPro.Word {
 		/// The break-after flags are always saved when set. The other properties are saved by name
 		/// only when there is no record set. Otherwise c_GU1 saves the records as "internal-data".
 		/// </summary>
-		internal override void c_EU1(c_C1A writer) {
+		internal override void c_EU1(INodeAttributeWriter writer) {
 			base.c_EU1(writer);
 			if(HasKey(ParagraphFormat.c_AE1))
 				writer.c_FU1("PageBreakAfter",PageBreakAfter);
@@ -547,7 +547,7 @@ namespace ComponentPro.Word {
 		/// <summary>
 		/// The buffer is sized from c_QYB before c_CBC fills it from offset 0.
 		/// </summary>
-		internal override void c_GU1(c_E1A writer) {
+		internal override void c_GU1(INodeElementWriter writer) {
 			base.c_GU1(writer);
 			if(c_VT2!=null){
 				byte[] data=new byte[c_CUW.c_QYB];
@@ -560,7 +560,7 @@ namespace ComponentPro.Word {
 		/// A loaded "internal-data" block replaces the record set. An existing paraProps is
 		/// re-pointed at it so it does not keep reading the old records.
 		/// </summary>
-		internal override bool c_JU1(c_F1A  reader) {
+		internal override bool c_JU1(INodeXmlReader  reader) {
 			bool flag=base.c_JU1(reader);
 			if(reader.c_KU1=="internal-data"){
 				byte[] tmpArray=reader.c_MU1();

@@ -773,7 +773,7 @@ namespace ComponentPro.Word
 		/// Override Write2()
 		/// </summary>
 		/// <param name="writer">WordWriter</param>
-		internal override void c_EU1(c_C1A writer)
+		internal override void c_EU1(INodeAttributeWriter writer)
 		{
 			#region Write attribute
 			base.c_EU1(writer);
@@ -818,7 +818,7 @@ namespace ComponentPro.Word
 		/// Override Read(Reader word)
 		/// </summary>
 		/// <param name="word">WordReader</param>
-		internal override void c_XT1(c_D1A word)
+		internal override void c_XT1(INodeAttributeReader word)
 		{
 			// Width, height and both scales are read unconditionally because Write2 always writes
 			// them. The remaining attributes are read only if present.
@@ -861,7 +861,7 @@ namespace ComponentPro.Word
 		/// Override WriteElement()
 		/// </summary>
 		/// <param name="writer">WordWriter</param>
-		internal override void c_GU1(c_E1A writer)
+		internal override void c_GU1(INodeElementWriter writer)
 		{
 			base.c_GU1(writer);
 			// The ImageBytes getter flushes pending changes, so the field written next holds the
@@ -877,7 +877,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="word">Word reader value.</param>
 		/// <returns>Returns true if it has super classes otherwise false.</returns>
-		internal override bool c_JU1(c_F1A word)
+		internal override bool c_JU1(INodeXmlReader word)
 		{
 			base.c_JU1(word);
 			// Image data has no child nodes to read beyond the base, so false is always returned.

@@ -496,7 +496,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
 
@@ -520,7 +520,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             // Rows backed by a property list are written as raw bytes by c_GU1, so the named
             // fields are skipped.
@@ -559,7 +559,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             if (this.c_VT2 != null) {
@@ -570,7 +570,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool rez = base.c_JU1(reader);
 

@@ -79,7 +79,7 @@ namespace ComponentPro.Word
             return converter;
         }
 
-        internal virtual void c_EU1(c_C1A writer)
+        internal virtual void c_EU1(INodeAttributeWriter writer)
         {
             if (writer == null)
             {
@@ -87,7 +87,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal virtual void c_GU1(c_E1A writer)
+        internal virtual void c_GU1(INodeElementWriter writer)
         {
             if (writer == null)
             {
@@ -95,7 +95,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal virtual void c_XT1(c_D1A reader)
+        internal virtual void c_XT1(INodeAttributeReader reader)
         {
             if (reader == null)
             {
@@ -103,7 +103,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal virtual bool c_JU1(c_F1A reader)
+        internal virtual bool c_JU1(INodeXmlReader reader)
         {
             if (reader == null)
             {

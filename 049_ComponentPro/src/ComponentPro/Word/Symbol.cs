@@ -109,7 +109,7 @@ namespace ComponentPro.Word
 		/// Override Write2()
 		/// </summary>
 		/// <param name="writer">WordWriter</param>
-		internal override void c_EU1(c_C1A writer)
+		internal override void c_EU1(INodeAttributeWriter writer)
 		{
 			base.c_EU1(writer);
 
@@ -125,7 +125,7 @@ namespace ComponentPro.Word
 		/// Override Read(Reader word)
 		/// </summary>
 		/// <param name="word">WordReader</param>
-		internal override void c_XT1(c_D1A word)
+		internal override void c_XT1(INodeAttributeReader word)
 		{
 			base.c_XT1(word);
 			// Each attribute is optional. A missing one keeps the constructor default: the font

@@ -113,7 +113,7 @@ namespace ComponentPro.Word
             deletePosition = tabDeletePosition;
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
 		{
 			// These key names must match those checked in c_XT1, or the values are not read back.
 			writer.c_FU1("Position", Position);
@@ -122,7 +122,7 @@ namespace ComponentPro.Word
 			writer.c_FU1("Delete", DeletePosition);
 		}
 
-		internal override void c_XT1(c_D1A reader)
+		internal override void c_XT1(INodeAttributeReader reader)
 		{
 			// Each field is read only when its key is present, so a missing key keeps the current
 			// value.

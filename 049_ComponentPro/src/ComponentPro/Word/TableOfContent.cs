@@ -705,7 +705,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", ParagraphItemType.TOC);

@@ -203,7 +203,7 @@ namespace ComponentPro.Word
 
 		#region Write
 
-		internal override void c_GU1(c_E1A writer)
+		internal override void c_GU1(INodeElementWriter writer)
 		{
 			base.c_GU1(writer);
 
@@ -211,7 +211,7 @@ namespace ComponentPro.Word
 		}
 		#endregion
 
-		internal override bool c_JU1(c_F1A reader)
+		internal override bool c_JU1(INodeXmlReader reader)
 		{
 			if (reader.c_KU1 == "text")
 			{

@@ -57,7 +57,7 @@ namespace ComponentPro.Word
 			// Watermark inside header/footer or body which doesn't need refresh
 		}
 
-		internal override void c_EU1(c_C1A writer)
+		internal override void c_EU1(INodeAttributeWriter writer)
 		{
 			base.c_EU1(writer);
 
@@ -65,7 +65,7 @@ namespace ComponentPro.Word
 			writer.c_FU1("WatermarkType", type);
 		}
 
-		internal override void c_XT1(c_D1A reader)
+		internal override void c_XT1(INodeAttributeReader reader)
 		{
 			base.c_XT1(reader);
 

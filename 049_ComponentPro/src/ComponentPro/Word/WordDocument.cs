@@ -3080,7 +3080,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             if (c_K5W != null)
@@ -3134,7 +3134,7 @@ namespace ComponentPro.Word
         /// the next pair.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             if (reader.c_KU1 == "macros")
                 c_K5W = reader.c_MU1();
@@ -3183,7 +3183,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (_standardAsciiFont != null)
@@ -3200,7 +3200,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("StandardAscii"))

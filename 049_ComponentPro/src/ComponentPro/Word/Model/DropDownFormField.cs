@@ -18,26 +18,26 @@ namespace ComponentPro.Word
         }
 
         // In the unit's XML: the selected index, and each item an element.
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("DropDownSelectedIndex", DropDownSelectedIndex);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             DropDownSelectedIndex = reader.c_LW1("DropDownSelectedIndex");
         }
 
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             for (int i = 0; i < items.Count; i++)
                 writer.c_DY3("drop-down-item", items[i].Text);
         }
 
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             if (reader.c_KU1 != "drop-down-item")
                 return base.c_JU1(reader);

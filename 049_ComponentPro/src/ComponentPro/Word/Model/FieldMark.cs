@@ -41,14 +41,14 @@ namespace ComponentPro.Word
         }
 
         // In the unit's XML: an item of its own type, with whether it is a separator or an end.
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", ParagraphItemType.FieldMark);
             writer.c_FU1("FieldMarkType", type);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             type = (FieldMarkType)reader.c_AU1("FieldMarkType", typeof(FieldMarkType));

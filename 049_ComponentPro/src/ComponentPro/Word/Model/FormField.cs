@@ -20,13 +20,13 @@ namespace ComponentPro.Word
         }
 
         // In the unit's XML: the field's name beside the field's own values.
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("Name", name);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             name = reader.c_YHE("Name");

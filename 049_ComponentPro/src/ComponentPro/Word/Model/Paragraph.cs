@@ -787,7 +787,7 @@ namespace ComponentPro.Word
             c_K1A.c_SNH("items", items);
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (styleName != null)
@@ -796,7 +796,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             if (reader.c_YT1("style"))

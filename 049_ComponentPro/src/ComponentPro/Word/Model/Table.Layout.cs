@@ -1,4 +1,4 @@
-// Written from its callers (the widget layouters c_T2A, c_V2A, c_Y2A and the renderer c_J0A): the table as the table
+// Written from its callers (the widget layouters ElementLayouter, FlowItemsLayouter, c_Y2A and the renderer c_J0A): the table as the table
 // widget the page layouter lays out, its rows and cells, and its layout information.
 namespace ComponentPro.Word
 {

@@ -614,7 +614,7 @@ namespace ComponentPro.Word
             c_K1A.c_SNH("table-format", TableFormat);
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             writer.c_FU1("type", NodeType.Table);

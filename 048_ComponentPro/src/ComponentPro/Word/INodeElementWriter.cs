@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Writes a node's child elements: binary data as base64 (c_HU1) or text (c_DY3).
     /// </summary>
-    internal interface c_E1A
+    internal interface INodeElementWriter
     {
         void c_HU1(string name, byte[] value);
 

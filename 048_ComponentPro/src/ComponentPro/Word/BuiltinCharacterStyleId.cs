@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// List of all built-in character styles in Word 2010.
     /// </summary>
-    internal enum c_N7A
+    internal enum BuiltinCharacterStyleId
     {
         /// <summary>
         /// The values are not sequential, so members must be matched by value and not by position.

@@ -7,7 +7,7 @@ using ComponentPro.Word;
 /// Base of the element layouters. c_LUN is the element being laid out; c_HE5 starts as the same
 /// element and is what c_LC5 hands on as the next content.
 /// </summary>
-internal abstract class c_T2A
+internal abstract class ElementLayouter
 {
     #region Variables
     protected c_C2A c_HE5;
@@ -74,7 +74,7 @@ internal abstract class c_T2A
     }
     #endregion
     #region Constructors
-    public c_T2A(c_C2A widget, IWidgetLayoutReceiver owner)
+    public ElementLayouter(c_C2A widget, IWidgetLayoutReceiver owner)
     {
         this.c_LUN = widget;
         this.c_HE5 = widget;
@@ -131,14 +131,14 @@ internal abstract class c_T2A
     /// Picks the layouter for an element. Paragraphs are checked first, and a text box is converted
     /// with c_CX3. Unknown types throw ArgumentException; a null widget throws on GetType.
     /// </summary>
-    public static c_T2A c_WUB(c_C2A widget, IWidgetLayoutReceiver owner)
+    public static ElementLayouter c_WUB(c_C2A widget, IWidgetLayoutReceiver owner)
     {
         if (widget is c_D2A)
         {
             var paragraph = widget as c_D2A;
             if (paragraph.c_N2A.c_OJ2)
                 return new c_W2A(paragraph, owner);
-            return new c_V2A(paragraph, owner);
+            return new FlowItemsLayouter(paragraph, owner);
         }
         if (widget is c_E2A)
         {

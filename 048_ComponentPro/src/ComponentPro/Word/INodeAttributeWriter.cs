@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Writes a node's values as attributes of its element (c_FU1: name and value).
     /// </summary>
-    internal interface c_C1A
+    internal interface INodeAttributeWriter
     {
         void c_FU1(string name, float value);
 

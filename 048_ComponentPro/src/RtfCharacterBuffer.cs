@@ -7,12 +7,12 @@ using System.Text;
 /// text. c_FCC counts the characters read; at the end c_GRG returns '\0' and still counts, so a reader that loops
 /// while c_FCC &lt;= c_ZB1 stops one read past the end.
 /// </summary>
-internal class c_RV
+internal class RtfCharacterBuffer
 {
     private readonly string text;
     private int position;
 
-    public c_RV(Stream stream)
+    public RtfCharacterBuffer(Stream stream)
     {
         MemoryStream buffer = new MemoryStream();
         stream.CopyTo(buffer);

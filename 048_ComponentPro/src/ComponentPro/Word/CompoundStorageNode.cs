@@ -10,13 +10,13 @@ using ComponentPro.Word;
 /// A node of a compound document: the document's root storage, a storage inside it, or a stream, over the
 /// managed compound file. As a stream it reads and writes the stream's data.
 /// </summary>
-internal class c_BVA : Stream
+internal class CompoundStorageNode : Stream
 {
     private readonly OleCompoundFile file;
     private readonly c_ETA storage;
     private readonly Stream stream;
 
-    private c_BVA(OleCompoundFile file, c_ETA storage, Stream stream)
+    private CompoundStorageNode(OleCompoundFile file, c_ETA storage, Stream stream)
     {
         this.file = file;
         this.storage = storage;
@@ -24,44 +24,44 @@ internal class c_BVA : Stream
     }
 
     /// <summary>Opens the compound document in the stream.</summary>
-    internal c_BVA(Stream data) : this(new OleCompoundFile(data), null, null)
+    internal CompoundStorageNode(Stream data) : this(new OleCompoundFile(data), null, null)
     {
     }
 
-    internal c_BVA(Stream data, c_RTA mode) : this(data)
+    internal CompoundStorageNode(Stream data, c_RTA mode) : this(data)
     {
     }
 
     private c_ETA Storage { get { return storage ?? file.c_YUV; } }
 
     /// <summary>A new empty compound document.</summary>
-    internal static c_BVA c_CWV()
+    internal static CompoundStorageNode c_CWV()
     {
-        return new c_BVA(new OleCompoundFile("Root Entry", true), null, null);
+        return new CompoundStorageNode(new OleCompoundFile("Root Entry", true), null, null);
     }
 
     /// <summary>The storage with the name inside this one.</summary>
-    internal c_BVA c_C3V(string name)
+    internal CompoundStorageNode c_C3V(string name)
     {
-        return new c_BVA(file, ((c_HVA)AsStorage()).c_EVV(name), null);
+        return new CompoundStorageNode(file, ((c_HVA)AsStorage()).c_EVV(name), null);
     }
 
-    internal c_BVA c_C3V(string name, c_RTA mode)
+    internal CompoundStorageNode c_C3V(string name, c_RTA mode)
     {
         return c_C3V(name);
     }
 
     /// <summary>A new storage with the name inside this one.</summary>
-    internal c_BVA c_E3V(string name)
+    internal CompoundStorageNode c_E3V(string name)
     {
-        return new c_BVA(file, ((c_HVA)AsStorage()).c_CVV(name), null);
+        return new CompoundStorageNode(file, ((c_HVA)AsStorage()).c_CVV(name), null);
     }
 
     /// <summary>A stream with the name inside this storage, created when create is set.</summary>
-    internal c_BVA OpenStream(string name, bool create)
+    internal CompoundStorageNode OpenStream(string name, bool create)
     {
         c_ETA s = Storage;
-        return new c_BVA(file, null, create ? s.c_NZQ(name) : s.c_ZUV(name));
+        return new CompoundStorageNode(file, null, create ? s.c_NZQ(name) : s.c_ZUV(name));
     }
 
     internal bool HasStream(string name)
@@ -97,7 +97,7 @@ internal class c_BVA : Stream
     }
 
     /// <summary>Copies the streams and storages inside source into target.</summary>
-    internal static void c_L3V(c_BVA source, c_BVA target)
+    internal static void c_L3V(CompoundStorageNode source, CompoundStorageNode target)
     {
         foreach (string name in source.StreamNames)
             using (CompoundFileStream data = source.Storage.c_ZUV(name))
@@ -135,7 +135,7 @@ internal class c_BVA : Stream
 /// stream), its native data (Ole10Native, CONTENTS or Package), and the file name and extension of a
 /// packaged file; and the storage written for a new embedded or linked object.
 /// </summary>
-internal class c_TAB
+internal class OleObjectData
 {
     private const string ObjectPoolName = "ObjectPool";
     private const string NativeStreamName = "\u0001Ole10Native";
@@ -148,16 +148,16 @@ internal class c_TAB
     internal string c_T2X;
     internal string c_U2X;
 
-    internal c_TAB()
+    internal OleObjectData()
     {
     }
 
     /// <summary>Reads the object stored under the name in the object pool.</summary>
-    internal c_TAB(byte[] objectPool, string storageName)
+    internal OleObjectData(byte[] objectPool, string storageName)
     {
-        using (c_BVA document = new c_BVA(new MemoryStream(objectPool)))
-        using (c_BVA pool = document.c_C3V(ObjectPoolName))
-        using (c_BVA storage = pool.c_C3V(storageName))
+        using (CompoundStorageNode document = new CompoundStorageNode(new MemoryStream(objectPool)))
+        using (CompoundStorageNode pool = document.c_C3V(ObjectPoolName))
+        using (CompoundStorageNode storage = pool.c_C3V(storageName))
             Read(storage);
     }
 
@@ -174,14 +174,14 @@ internal class c_TAB
         }
     }
 
-    private void Read(c_BVA storage)
+    private void Read(CompoundStorageNode storage)
     {
         if (storage.HasStream(CompObjStreamName))
-            using (c_BVA compObj = storage.OpenStream(CompObjStreamName, false)) SetKind(ReadCompObjProgId(compObj));
+            using (CompoundStorageNode compObj = storage.OpenStream(CompObjStreamName, false)) SetKind(ReadCompObjProgId(compObj));
         foreach (string name in new[] { NativeStreamName, "CONTENTS", "Package" })
         {
             if (!storage.HasStream(name)) continue;
-            using (c_BVA data = storage.OpenStream(name, false)) ReadNative(name, data);
+            using (CompoundStorageNode data = storage.OpenStream(name, false)) ReadNative(name, data);
             break;
         }
     }
@@ -262,16 +262,16 @@ internal class c_TAB
     {
         c_JH3 = objectType;
         c_R2X = data;
-        using (c_BVA document = new c_BVA(new MemoryStream(objectPool)))
+        using (CompoundStorageNode document = new CompoundStorageNode(new MemoryStream(objectPool)))
         {
-            using (c_BVA pool = document.c_C3V(ObjectPoolName))
-            using (c_BVA storage = pool.c_C3V(storageName))
+            using (CompoundStorageNode pool = document.c_C3V(ObjectPoolName))
+            using (CompoundStorageNode storage = pool.c_C3V(storageName))
             {
-                using (c_BVA compObj = storage.OpenStream(CompObjStreamName, true)) new c_PAB(objectType).c_HV7(compObj);
-                using (c_BVA objInfo = storage.OpenStream(ObjInfoStreamName, true)) new c_SAB().c_HV7(objInfo, linkType, objectType);
-                using (c_BVA ole = storage.OpenStream(OleStreamName, true)) new OleObjectHeader(linkType, path).Save(ole);
+                using (CompoundStorageNode compObj = storage.OpenStream(CompObjStreamName, true)) new c_PAB(objectType).c_HV7(compObj);
+                using (CompoundStorageNode objInfo = storage.OpenStream(ObjInfoStreamName, true)) new c_SAB().c_HV7(objInfo, linkType, objectType);
+                using (CompoundStorageNode ole = storage.OpenStream(OleStreamName, true)) new OleObjectHeader(linkType, path).Save(ole);
                 if (linkType != OleLinkType.Link)
-                    using (c_BVA native = storage.OpenStream(NativeStreamName, true))
+                    using (CompoundStorageNode native = storage.OpenStream(NativeStreamName, true))
                     {
                         native.Write(BitConverter.GetBytes(data.Length), 0, 4);
                         native.Write(data, 0, data.Length);

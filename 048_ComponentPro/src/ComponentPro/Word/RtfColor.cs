@@ -2,7 +2,7 @@
 namespace ComponentPro.Word
 {
     /// <summary>A colour of the colour table (\red, \green, \blue).</summary>
-    internal class c_QYA
+    internal class RtfColor
     {
         internal int c_BF1;
         internal int c_CF1;
@@ -10,7 +10,7 @@ namespace ComponentPro.Word
     }
 
     /// <summary>A font of the font table: its key (\fN), character set and name.</summary>
-    internal class c_OYA
+    internal class RtfFont
     {
         internal string c_LC1;
         internal int c_AF1;
@@ -18,7 +18,7 @@ namespace ComponentPro.Word
     }
 
     /// <summary>A tab stop being read: position in points, justification and leader.</summary>
-    internal class c_PYA
+    internal class RtfTabStop
     {
         internal float c_XF1;
         internal TabJustification c_YF1;

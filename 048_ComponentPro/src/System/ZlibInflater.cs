@@ -3,14 +3,14 @@ using System.IO;
 using System.IO.Compression;
 
 /// <summary>Inflates a zlib stream (two header bytes, deflate data); also hands out the input's bits to a Huffman tree.</summary>
-internal class c_W3
+internal class ZlibInflater
 {
     private readonly Stream input;
     private DeflateStream inflater;
     private uint bitBuffer;
     private int bitCount;
 
-    internal c_W3(Stream input)
+    internal ZlibInflater(Stream input)
     {
         this.input = input;
         int cmf = input.ReadByte();
@@ -51,12 +51,12 @@ internal class c_W3
 }
 
 /// <summary>Deflates what is written to it into the base stream (raw deflate, as a ZIP entry holds it).</summary>
-internal class c_Y3
+internal class RawDeflateStream
 {
     private readonly Stream baseStream;
     private readonly DeflateStream deflater;
 
-    internal c_Y3(Stream baseStream, bool noHeader, DeflateLevel level, bool leaveOpen)
+    internal RawDeflateStream(Stream baseStream, bool noHeader, DeflateLevel level, bool leaveOpen)
     {
         this.baseStream = baseStream;
         CompressionLevel compression = level == DeflateLevel.A ? CompressionLevel.NoCompression : level < DeflateLevel.D ? CompressionLevel.Fastest : CompressionLevel.Optimal;

@@ -2,9 +2,9 @@
 /// The RTF tokenizer as RtfReader names it: RtfTokenReader, with c_R60 its NextToken, c_Q60 its Owner (the kind of
 /// token the reader handles), c_O60 its TextMode and c_P60 its TableType.
 /// </summary>
-internal class c_HYA : RtfTokenReader
+internal class RtfTokenizer : RtfTokenReader
 {
-    public c_HYA(c_RV reader)
+    public RtfTokenizer(RtfCharacterBuffer reader)
         : base(reader)
     {
     }

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Reads a node's values from the attributes of its element: c_YT1 tells whether one is there.
     /// </summary>
-    internal interface c_D1A
+    internal interface INodeAttributeReader
     {
         bool c_YT1(string name);
 

@@ -17,12 +17,12 @@ internal interface ITextWidget : IMeasurableText, c_C2A
 
 /// <summary>A piece of a text widget's text (<c>c_UB5</c>) laid out on a line of its own: measured and drawn with the
 /// source's format, and split again at a word where it does not fit.</summary>
-internal class c_D3A : c_F2A
+internal class TextWidgetPiece : c_F2A
 {
     private readonly ITextWidget source;
     private string text;
 
-    internal c_D3A(ITextWidget source, string text)
+    internal TextWidgetPiece(ITextWidget source, string text)
     {
         this.source = source;
         this.text = text;
@@ -65,7 +65,7 @@ internal class c_D3A : c_F2A
         int last = renderer.c_NY3(text, source, pageSize.Width, false, false, pageSize.Width);
         if (last < 0 || last >= text.Length - 1)
             return null;
-        return new c_F2A[] { new c_D3A(source, text.Substring(0, last + 1)), new c_D3A(source, text.Substring(last + 1)) };
+        return new c_F2A[] { new TextWidgetPiece(source, text.Substring(0, last + 1)), new TextWidgetPiece(source, text.Substring(last + 1)) };
     }
 
     public void c_PQL(c_J0A renderer, LaidOutWidget layout)

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// This is a read cursor over XML. c_FX1 gives the node type at the current position, and c_DX1
     /// exposes the XmlReader underneath.
     /// </summary>
-    internal interface c_F1A
+    internal interface INodeXmlReader
     {
         string c_KU1 { get; }
 
@@ -32,6 +32,6 @@ namespace ComponentPro.Word
 
         XmlReader c_DX1 { get; }
 
-        c_D1A c_Q34 { get; }
+        INodeAttributeReader c_Q34 { get; }
     }
 }

@@ -12,7 +12,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Lays out a collection of flow items one after another.
 	/// </summary>
-	internal class c_V2A : c_T2A
+	internal class FlowItemsLayouter : ElementLayouter
 	{
 
 		#region Internal Member
@@ -79,11 +79,11 @@ namespace ComponentPro.Word
 		#region Constructor
 
 		/// <summary>
-		/// Initializes a new instance of c_V2A.
+		/// Initializes a new instance of FlowItemsLayouter.
 		/// </summary>
 		/// <param name="owner" />
 		/// <param name="context" />
-		public c_V2A(c_D2A owner, IWidgetLayoutReceiver context) : base(owner, context)
+		public FlowItemsLayouter(c_D2A owner, IWidgetLayoutReceiver context) : base(owner, context)
 		{
 		}
 
@@ -127,7 +127,7 @@ namespace ComponentPro.Word
 		/// Which Node does layout, and how many phrases do we need to the Node.
 		/// </summary>
 		/// <returns></returns>
-		protected virtual c_T2A c_FF5()
+		protected virtual ElementLayouter c_FF5()
 		{
 			while (true) {
 				c_C2A item = c_CF5;
@@ -160,7 +160,7 @@ namespace ComponentPro.Word
 						current.c_N2A.c_UJ2 = this.c_N2A.c_UJ2;
 					}
 				}
-				return c_T2A.c_WUB(current, this.c_ME5);
+				return ElementLayouter.c_WUB(current, this.c_ME5);
 			}
 			return null;
 		}
@@ -169,7 +169,7 @@ namespace ComponentPro.Word
 		/// Update Necessary parameters when Node was split. 
 		/// </summary>
 		/// <param name="component"></param>
-		protected virtual void c_KF5(c_T2A component)
+		protected virtual void c_KF5(ElementLayouter component)
 		{
 			c_LE5 = component.c_QE5;
 
@@ -209,7 +209,7 @@ namespace ComponentPro.Word
 		/// Update Necessary parameters when Node was split. 
 		/// </summary>
 		/// <param name="component"></param>
-		protected virtual void c_PF5(c_T2A component)
+		protected virtual void c_PF5(ElementLayouter component)
 		{
 			c_QF5(component);
 
@@ -239,7 +239,7 @@ namespace ComponentPro.Word
 		/// Update Necessary parameters when Node was split. 
 		/// </summary>
 		/// <param name="component"></param>
-		protected virtual void c_RF5(c_T2A component)
+		protected virtual void c_RF5(ElementLayouter component)
 		{
 			c_LE5 = component.c_QE5;	
 			c_Q2A lineFormat = this.c_N2A as c_Q2A;
@@ -263,7 +263,7 @@ namespace ComponentPro.Word
 		/// Update Necessary parameters when Node was split. 
 		/// </summary>
 		/// <param name="component"></param>
-		protected virtual void c_SF5(c_T2A component)
+		protected virtual void c_SF5(ElementLayouter component)
 		{
 			c_QF5(component);
             // c_QF5 has just appended c_YE5, so this list is never empty here.
@@ -378,7 +378,7 @@ namespace ComponentPro.Word
 		/// Judge the state of current FlowItem, and do necessary operation.
 		/// </summary>
 		/// <param name="component">The Component.</param>
-		protected void c_HF5(c_T2A component)
+		protected void c_HF5(ElementLayouter component)
 		{
 			switch (component.c_QB) {
 				case c_N3A.A:
@@ -404,7 +404,7 @@ namespace ComponentPro.Word
 		/// Computes the rectangle bounds of the current Node.
 		/// </summary>
 		/// <param name="component">the Component.</param>
-		protected virtual void c_GF5(c_T2A component)
+		protected virtual void c_GF5(ElementLayouter component)
 		{
 			c_YE5 = component.c_P0N(c_KE5.c_MA5);
 		}
@@ -413,7 +413,7 @@ namespace ComponentPro.Word
 		/// Called during layout. Update parameters.
 		/// </summary>
 		/// <param name="component"></param>
-		protected void c_QF5(c_T2A component)
+		protected void c_QF5(ElementLayouter component)
 		{
 			// This is appended first because c_SF5 and TryRestartLine read the last child.
 			c_TC4.c_MJ2.Add(c_YE5);
@@ -430,7 +430,7 @@ namespace ComponentPro.Word
 		/// It is used internally for sizing the layout area. 
 		/// </summary>
 		/// <param name="component"></param>
-		private void UpdateLayoutSize(c_T2A component)
+		private void UpdateLayoutSize(ElementLayouter component)
 		{
 			float lineSpacing = 0f;
             RectangleF bounds = c_TC4.c_XON;
