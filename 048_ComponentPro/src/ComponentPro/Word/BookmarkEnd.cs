@@ -123,11 +123,11 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.BookmarkEnd);
-            writer.c_FU1("BookmarkName", m_name);
+            writer.WriteAttribute("type", ParagraphItemType.BookmarkEnd);
+            writer.WriteAttribute("BookmarkName", m_name);
             if (c_TVW)
             {
-                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+                writer.WriteAttribute("IsCellGroupBkmk", c_TVW);
             }
         }
 
@@ -139,7 +139,7 @@ namespace ComponentPro.Word
             m_name = reader.c_YHE("BookmarkName");
             Document.Bookmarks.OnBookmarkEndAdded(this);
             // The flag is written only when true, so a missing key leaves it false.
-            if (reader.c_YT1("IsCellGroupBkmk")) { c_TVW = reader.c_SHE("IsCellGroupBkmk"); }
+            if (reader.HasAttribute("IsCellGroupBkmk")) { c_TVW = reader.ReadBoolean("IsCellGroupBkmk"); }
         }
 
         #region Write plan conversion

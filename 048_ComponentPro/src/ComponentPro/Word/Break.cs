@@ -54,14 +54,14 @@ namespace ComponentPro.Word {
 
     internal override void c_EU1(INodeAttributeWriter writer) {
       base.c_EU1(writer);
-      writer.c_FU1("type", ParagraphItemType.Break);
-      writer.c_FU1("BreakType", BreakType);
+      writer.WriteAttribute("type", ParagraphItemType.Break);
+      writer.WriteAttribute("BreakType", BreakType);
     }
 
     internal override void c_XT1(INodeAttributeReader reader) {
       base.c_XT1(reader);
       // Only the type is read. Layout info and the text range are not rebuilt here.
-      m_breakType = (BreakType)reader.c_AU1("BreakType", typeof(BreakType));
+      m_breakType = (BreakType)reader.ReadEnum("BreakType", typeof(BreakType));
     }
 
     internal override void c_LU1() {

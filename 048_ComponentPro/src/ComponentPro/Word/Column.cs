@@ -57,10 +57,10 @@ namespace ComponentPro.Word
             // The base call runs before the column's own values are written, and c_XT1 keeps the
             // same order when reading.
             base.c_EU1(writer);
-            writer.c_FU1("Width", Width);
+            writer.WriteAttribute("Width", Width);
             // Space is stored under the name "Spacing", not "Space"; c_XT1 reads the same key, so
             // renaming either side alone would leave stored values unread.
-            writer.c_FU1("Spacing", Space);
+            writer.WriteAttribute("Spacing", Space);
         }
 #endif
 
@@ -68,8 +68,8 @@ namespace ComponentPro.Word
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            Width = reader.c_RW1("Width");
-            Space = reader.c_RW1("Spacing");
+            Width = reader.ReadSingle("Width");
+            Space = reader.ReadSingle("Spacing");
         }
 #endif
 

@@ -8,23 +8,23 @@ namespace ComponentPro.Word
 {
     partial class DefaultXmlDeserializer
     {
-        bool INodeAttributeReader.c_YT1(string name) { return HasAttribute(name); }
+        bool INodeAttributeReader.HasAttribute(string name) { return HasAttribute(name); }
         string INodeAttributeReader.c_YHE(string name) { return ReadString(name); }
-        int INodeAttributeReader.c_LW1(string name) { return ReadInt32(name); }
-        float INodeAttributeReader.c_RW1(string name) { return ReadSingle(name); }
-        bool INodeAttributeReader.c_SHE(string name) { return ReadBoolean(name); }
-        Enum INodeAttributeReader.c_AU1(string name, Type type) { return ReadEnum(name, type); }
-        Color INodeAttributeReader.c_RLP(string name) { return ReadColor(name); }
+        int INodeAttributeReader.ReadInt32(string name) { return ReadInt32(name); }
+        float INodeAttributeReader.ReadSingle(string name) { return ReadSingle(name); }
+        bool INodeAttributeReader.ReadBoolean(string name) { return ReadBoolean(name); }
+        Enum INodeAttributeReader.ReadEnum(string name, Type type) { return ReadEnum(name, type); }
+        Color INodeAttributeReader.ReadColor(string name) { return ReadColor(name); }
 
-        string INodeXmlReader.c_KU1 { get { return LocalName; } }
-        XmlNodeType INodeXmlReader.c_FX1 { get { return NodeType; } }
-        string INodeXmlReader.c_RLW(string name) { return GetAttribute(name); }
+        string INodeXmlReader.LocalName { get { return LocalName; } }
+        XmlNodeType INodeXmlReader.NodeType { get { return NodeType; } }
+        string INodeXmlReader.GetAttribute(string name) { return GetAttribute(name); }
         bool INodeXmlReader.c_YPW(Type enumType, out Enum value) { return TryReadEnumType(enumType, out value); }
-        bool INodeXmlReader.c_EV4(object value) { return ReadObject(value); }
-        object INodeXmlReader.c_EV4(Type type) { return ReadObject(type); }
-        string INodeXmlReader.c_EY3() { return BaseReader.ReadString(); }
-        byte[] INodeXmlReader.c_MU1() { return ReadBase64(); }
-        XmlReader INodeXmlReader.c_DX1 { get { return BaseReader; } }
+        bool INodeXmlReader.ReadObject(object value) { return ReadObject(value); }
+        object INodeXmlReader.ReadObject(Type type) { return ReadObject(type); }
+        string INodeXmlReader.ReadElementText() { return BaseReader.ReadString(); }
+        byte[] INodeXmlReader.ReadBase64() { return ReadBase64(); }
+        XmlReader INodeXmlReader.BaseReader { get { return BaseReader; } }
         INodeAttributeReader INodeXmlReader.c_Q34 { get { return Deserializer; } }
     }
 

@@ -8,16 +8,16 @@ namespace ComponentPro.Word
 {
     partial class DefaultXmlSerializer
     {
-        void INodeAttributeWriter.c_FU1(string name, float value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.c_FU1(string name, double value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.c_FU1(string name, int value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.c_FU1(string name, string value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.c_FU1(string name, Enum value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.c_FU1(string name, bool value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.c_FU1(string name, Color value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.c_FU1(string name, DateTime value) { WriteAttribute(name, value); }
-        void INodeElementWriter.c_HU1(string name, byte[] value) { WriteBase64(name, value); }
-        void INodeElementWriter.c_DY3(string name, string value) { WriteElementString(name, value); }
+        void INodeAttributeWriter.WriteAttribute(string name, float value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.WriteAttribute(string name, double value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.WriteAttribute(string name, int value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.WriteAttribute(string name, string value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.WriteAttribute(string name, Enum value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.WriteAttribute(string name, bool value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.WriteAttribute(string name, Color value) { WriteAttribute(name, value); }
+        void INodeAttributeWriter.WriteAttribute(string name, DateTime value) { WriteAttribute(name, value); }
+        void INodeElementWriter.WriteBase64(string name, byte[] value) { WriteBase64(name, value); }
+        void INodeElementWriter.WriteElementString(string name, string value) { WriteElementString(name, value); }
     }
 
     /// <summary>

@@ -5,22 +5,22 @@ using System.Drawing;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Reads a node's values from the attributes of its element: c_YT1 tells whether one is there.
+    /// Reads a node's values from the attributes of its element: HasAttribute tells whether one is there.
     /// </summary>
     internal interface INodeAttributeReader
     {
-        bool c_YT1(string name);
+        bool HasAttribute(string name);
 
         string c_YHE(string name);
 
-        int c_LW1(string name);
+        int ReadInt32(string name);
 
-        float c_RW1(string name);
+        float ReadSingle(string name);
 
-        bool c_SHE(string name);
+        bool ReadBoolean(string name);
 
-        Enum c_AU1(string name, Type type);
+        Enum ReadEnum(string name, Type type);
 
-        Color c_RLP(string name);
+        Color ReadColor(string name);
     }
 }

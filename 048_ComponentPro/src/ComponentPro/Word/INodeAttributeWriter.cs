@@ -5,24 +5,24 @@ using System.Drawing;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Writes a node's values as attributes of its element (c_FU1: name and value).
+    /// Writes a node's values as attributes of its element (WriteAttribute: name and value).
     /// </summary>
     internal interface INodeAttributeWriter
     {
-        void c_FU1(string name, float value);
+        void WriteAttribute(string name, float value);
 
-        void c_FU1(string name, double value);
+        void WriteAttribute(string name, double value);
 
-        void c_FU1(string name, int value);
+        void WriteAttribute(string name, int value);
 
-        void c_FU1(string name, string value);
+        void WriteAttribute(string name, string value);
 
-        void c_FU1(string name, Enum value);
+        void WriteAttribute(string name, Enum value);
 
-        void c_FU1(string name, bool value);
+        void WriteAttribute(string name, bool value);
 
-        void c_FU1(string name, Color value);
+        void WriteAttribute(string name, Color value);
 
-        void c_FU1(string name, DateTime value);
+        void WriteAttribute(string name, DateTime value);
     }
 }

@@ -2,12 +2,12 @@
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// Writes a node's child elements: binary data as base64 (c_HU1) or text (c_DY3).
+    /// Writes a node's child elements: binary data as base64 (WriteBase64) or text (WriteElementString).
     /// </summary>
     internal interface INodeElementWriter
     {
-        void c_HU1(string name, byte[] value);
+        void WriteBase64(string name, byte[] value);
 
-        void c_DY3(string name, string value);
+        void WriteElementString(string name, string value);
     }
 }

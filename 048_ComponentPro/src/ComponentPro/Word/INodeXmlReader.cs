@@ -5,16 +5,16 @@ using System.Xml;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// This is a read cursor over XML. c_FX1 gives the node type at the current position, and c_DX1
+    /// This is a read cursor over XML. NodeType gives the node type at the current position, and BaseReader
     /// exposes the XmlReader underneath.
     /// </summary>
     internal interface INodeXmlReader
     {
-        string c_KU1 { get; }
+        string LocalName { get; }
 
-        XmlNodeType c_FX1 { get; }
+        XmlNodeType NodeType { get; }
 
-        string c_RLW(string name);
+        string GetAttribute(string name);
 
         /// <summary>
         /// Reports through its return value whether the current content could be read as a member
@@ -22,15 +22,15 @@ namespace ComponentPro.Word
         /// </summary>
         bool c_YPW(Type enumType, out Enum value);
 
-        bool c_EV4(object value);
+        bool ReadObject(object value);
 
-        object c_EV4(Type type);
+        object ReadObject(Type type);
 
-        string c_EY3();
+        string ReadElementText();
 
-        byte[] c_MU1();
+        byte[] ReadBase64();
 
-        XmlReader c_DX1 { get; }
+        XmlReader BaseReader { get; }
 
         INodeAttributeReader c_Q34 { get; }
     }

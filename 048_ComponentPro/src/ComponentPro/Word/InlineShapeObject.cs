@@ -92,7 +92,7 @@ namespace ComponentPro.Word
                 this.c_R0W.c_FOB(DesMs);
                 picDesData = DesMs.ToArray();
                 DesMs.Close();
-                writer.c_HU1("PictureDescriptor", picDesData);
+                writer.WriteBase64("PictureDescriptor", picDesData);
             }
 
             byte[] ShapeContainerBytes = null;
@@ -103,7 +103,7 @@ namespace ComponentPro.Word
                 this.m_PictureDescriptor.c_CG3(Ms);
                 ShapeContainerBytes = Ms.ToArray();
                 Ms.Close();
-                writer.c_HU1("ShapeContainer", ShapeContainerBytes);
+                writer.WriteBase64("ShapeContainer", ShapeContainerBytes);
 
                 // The blip is saved in two formats, one per key. Nothing is written for it when
                 // the descriptor has no blip.
@@ -113,14 +113,14 @@ namespace ComponentPro.Word
                     MemoryStream LEMs = new MemoryStream();
                     shapeBlip.c_FOB(LEMs);
                     byte[] ArrayBlib = LEMs.ToArray();
-                    writer.c_HU1("ShapeBlip", ArrayBlib);
+                    writer.WriteBase64("ShapeBlip", ArrayBlib);
 
                     // "ShapeFbse" must follow "ShapeBlip". Reading applies it onto the blip loaded
                     // from "ShapeBlip", or onto the empty initial blip when that key is missing.
                     MemoryStream fbseMs = new MemoryStream();
                     shapeBlip.c_CG3(fbseMs);
                     byte[] arrayFbse = fbseMs.ToArray();
-                    writer.c_HU1("ShapeFbse", arrayFbse);
+                    writer.WriteBase64("ShapeFbse", arrayFbse);
 
                     LEMs.Close();
                     fbseMs.Close();
@@ -131,9 +131,9 @@ namespace ComponentPro.Word
         internal override bool c_JU1(INodeXmlReader reader)
         {
             bool bReturn = base.c_JU1(reader);
-            if (reader.c_KU1 == "PictureDescriptor")
+            if (reader.LocalName == "PictureDescriptor")
             {
-                byte[] picDesData = reader.c_MU1();
+                byte[] picDesData = reader.ReadBase64();
                 // An empty payload leaves the container built by the constructor.
                 if (picDesData.Length != 0)
                 {
@@ -144,9 +144,9 @@ namespace ComponentPro.Word
                 }
             }
 
-            if (reader.c_KU1 == "ShapeContainer")
+            if (reader.LocalName == "ShapeContainer")
             {
-                byte[] shapeContainerBytes = reader.c_MU1();
+                byte[] shapeContainerBytes = reader.ReadBase64();
                 // An empty payload keeps the current descriptor, and the result stays whatever the
                 // base reader returned.
                 if (shapeContainerBytes.Length != 0)
@@ -160,17 +160,17 @@ namespace ComponentPro.Word
                 }
             }
 
-            if (reader.c_KU1 == "ShapeBlip")
+            if (reader.LocalName == "ShapeBlip")
             {
-                byte[] blipBytes = reader.c_MU1();
+                byte[] blipBytes = reader.ReadBase64();
                 MemoryStream blipStream = new MemoryStream(blipBytes, 0, blipBytes.Length);
                 c_M8A Blip = new c_M8A();
                 Blip.c_TYB(blipStream);
                 this.shapeBlip = Blip;
             }
-            if (reader.c_KU1 == "ShapeFbse")
+            if (reader.LocalName == "ShapeFbse")
             {
-                byte[] fbseBytes = reader.c_MU1();
+                byte[] fbseBytes = reader.ReadBase64();
                 MemoryStream fbseStream = new MemoryStream(fbseBytes, 0, fbseBytes.Length);
                 shapeBlip.c_MG3(fbseStream);
 
@@ -187,25 +187,25 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_XT1(INodeAttributeReader reader)
         {
-            if (reader.c_YT1("IsOLE"))
+            if (reader.HasAttribute("IsOLE"))
             {
-                this.b_IsOle = reader.c_SHE("IsOLE");
+                this.b_IsOle = reader.ReadBoolean("IsOLE");
             }
-            if (reader.c_YT1("OLEContainerId"))
+            if (reader.HasAttribute("OLEContainerId"))
             {
-                this.m_OLEContainerId = reader.c_LW1("OLEContainerId");
+                this.m_OLEContainerId = reader.ReadInt32("OLEContainerId");
             }
         }
 
         internal override void c_EU1(INodeAttributeWriter writer)
         {
-            writer.c_FU1("type", ParagraphItemType.InlineShapeObject);
+            writer.WriteAttribute("type", ParagraphItemType.InlineShapeObject);
             // OLE attributes are written only for OLE shapes. c_XT1 falls back to the defaults
             // when they are absent.
             if (c_LEX)
             {
-                writer.c_FU1("IsOLE", c_LEX);
-                writer.c_FU1("OLEContainerId", m_OLEContainerId);
+                writer.WriteAttribute("IsOLE", c_LEX);
+                writer.WriteAttribute("OLEContainerId", m_OLEContainerId);
             }
         }
 

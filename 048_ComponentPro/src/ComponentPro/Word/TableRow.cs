@@ -432,7 +432,7 @@ namespace ComponentPro.Word
         internal override void c_GU1(INodeElementWriter writer)
         {
             if (InternalData != null)
-                writer.c_HU1("internal-data", InternalData);
+                writer.WriteBase64("internal-data", InternalData);
         }
 #endif
 
@@ -440,9 +440,9 @@ namespace ComponentPro.Word
         internal override bool c_JU1(INodeXmlReader reader)
         {
             bool b = base.c_JU1(reader);
-            if (reader.c_KU1 == "internal-data")
+            if (reader.LocalName == "internal-data")
             {
-                InternalData = reader.c_MU1();
+                InternalData = reader.ReadBase64();
                 b= true;
             }
             return b;
@@ -455,7 +455,7 @@ namespace ComponentPro.Word
             // IsHeader is written before the c_UN2 check, so it is kept even when the rest of the
             // row format is skipped.
             if (IsHeader)
-                writer.c_FU1("IsHeader", IsHeader);
+                writer.WriteAttribute("IsHeader", IsHeader);
 
             if (rowFormat.c_UN2())
                 return;
@@ -464,9 +464,9 @@ namespace ComponentPro.Word
             // so the type can be rebuilt from it.
             if (this.Height != 0)
             {
-                writer.c_FU1("RowHeight", this.Height);
+                writer.WriteAttribute("RowHeight", this.Height);
             }
-            writer.c_FU1("HeightType", this.HeightType);
+            writer.WriteAttribute("HeightType", this.HeightType);
         }
 #endif
 
@@ -475,17 +475,17 @@ namespace ComponentPro.Word
         {
             // Height has to be read before HeightType, because the HeightType setter may negate
             // the height that is already loaded.
-            if (reader.c_YT1("RowHeight"))
+            if (reader.HasAttribute("RowHeight"))
             {
-                this.Height = reader.c_RW1("RowHeight");
+                this.Height = reader.ReadSingle("RowHeight");
             }
-            if (reader.c_YT1("IsHeader"))
+            if (reader.HasAttribute("IsHeader"))
             {
-                this.IsHeader = reader.c_SHE("IsHeader");
+                this.IsHeader = reader.ReadBoolean("IsHeader");
             }
-            if (reader.c_YT1("HeightType"))
+            if (reader.HasAttribute("HeightType"))
             {
-                HeightType = (TableRowHeightType)reader.c_AU1("HeightType", typeof(TableRowHeightType));
+                HeightType = (TableRowHeightType)reader.ReadEnum("HeightType", typeof(TableRowHeightType));
             }
         }
 #endif

@@ -506,7 +506,7 @@ namespace ComponentPro.Word {
 
         internal override void c_EU1(INodeAttributeWriter writer) {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.TextBox);
+            writer.WriteAttribute("type", ParagraphItemType.TextBox);
         }
 
 

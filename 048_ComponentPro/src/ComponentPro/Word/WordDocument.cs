@@ -2814,25 +2814,25 @@ namespace ComponentPro.Word
         {
             base.c_GU1(writer);
             if (c_K5W != null)
-                writer.c_HU1("macros", c_K5W);
+                writer.WriteBase64("macros", c_K5W);
             if (c_L5W != null)
-                writer.c_HU1("macros-commands", c_L5W);
+                writer.WriteBase64("macros-commands", c_L5W);
             if (c_N5W != null)
-                writer.c_HU1("object-pool", c_N5W);
+                writer.WriteBase64("object-pool", c_N5W);
             if (drawingData != null)
             {
                 MemoryStream data = new MemoryStream();
                 drawingData.c_SC2(data);
                 escherData = data.ToArray();
 
-                writer.c_HU1("escher-data", escherData);
+                writer.WriteBase64("escher-data", escherData);
                 data.Close();
 
                 MemoryStream container = new MemoryStream();
                 drawingData.c_VC2(container);
                 escherContainers = container.ToArray();
 
-                writer.c_HU1("escher-containers", escherContainers);
+                writer.WriteBase64("escher-containers", escherContainers);
                 container.Close();
 
                 data = null;
@@ -2846,12 +2846,12 @@ namespace ComponentPro.Word
                 documentOptions.c_FOB(opt);
                 byte[] dopType = opt.ToArray();
 
-                writer.c_HU1("dop-internal", dopType);
+                writer.WriteBase64("dop-internal", dopType);
             }
             if (proofingData != null && c_P5W.c_W8Y != null && c_P5W.c_X8Y != null)
             {
-                writer.c_HU1("grammar-data", c_P5W.c_W8Y);
-                writer.c_HU1("spelling-data", c_P5W.c_X8Y);
+                writer.WriteBase64("grammar-data", c_P5W.c_W8Y);
+                writer.WriteBase64("spelling-data", c_P5W.c_X8Y);
             }
         }
         #endregion
@@ -2860,15 +2860,15 @@ namespace ComponentPro.Word
         {
             base.c_EU1(writer);
             if (standardAsciiFont != null)
-                writer.c_FU1("StandardAscii", standardAsciiFont);
+                writer.WriteAttribute("StandardAscii", standardAsciiFont);
             if (standardFarEastFont != null)
-                writer.c_FU1("StandardFarEast", standardFarEastFont);
+                writer.WriteAttribute("StandardFarEast", standardFarEastFont);
             if (standardNonFarEastFont != null)
-                writer.c_FU1("StandardNonFarEast", standardNonFarEastFont);
+                writer.WriteAttribute("StandardNonFarEast", standardNonFarEastFont);
             // NoWatermark is not written, so a document without this attribute keeps the
             // NoWatermark default on reading.
             if (watermark != null && watermark.Type != WatermarkType.NoWatermark)
-                writer.c_FU1("WatermarkType", (Enum)watermark.Type);
+                writer.WriteAttribute("WatermarkType", (Enum)watermark.Type);
         }
         /// <summary>
         /// Called once per element. escher-data and escher-containers may arrive in either order:
@@ -2879,17 +2879,17 @@ namespace ComponentPro.Word
         /// </summary>
         internal override bool c_JU1(INodeXmlReader reader)
         {
-            if (reader.c_KU1 == "macros")
-                c_K5W = reader.c_MU1();
-            if (reader.c_KU1 == "macros-commands")
-                c_L5W = reader.c_MU1();
-            if (reader.c_KU1 == "object-pool")
-                c_N5W = reader.c_MU1();
+            if (reader.LocalName == "macros")
+                c_K5W = reader.ReadBase64();
+            if (reader.LocalName == "macros-commands")
+                c_L5W = reader.ReadBase64();
+            if (reader.LocalName == "object-pool")
+                c_N5W = reader.ReadBase64();
 
-            if (reader.c_KU1 == "escher-containers")
-                escherContainers = reader.c_MU1();
-            if (reader.c_KU1 == "escher-data")
-                escherData = reader.c_MU1();
+            if (reader.LocalName == "escher-containers")
+                escherContainers = reader.ReadBase64();
+            if (reader.LocalName == "escher-data")
+                escherData = reader.ReadBase64();
 
             if (escherData != null && escherContainers != null)
             {
@@ -2905,9 +2905,9 @@ namespace ComponentPro.Word
                 escherData = null;
                 escherContainers = null;
             }
-            if (reader.c_KU1 == "dop-internal")
+            if (reader.LocalName == "dop-internal")
             {
-                byte[] objBuffer = reader.c_MU1();
+                byte[] objBuffer = reader.ReadBase64();
                 MemoryStream dopStream = new MemoryStream(objBuffer);
                 documentOptions = new DocumentPropertiesRecord(dopStream, 0, (int)dopStream.Length, false);
                 properties = null;
@@ -2918,10 +2918,10 @@ namespace ComponentPro.Word
 
             if (proofingData == null)
                 proofingData = new c_KBB();
-            if (reader.c_KU1 == "grammar-data")
-                proofingData.c_W8Y = reader.c_MU1();
-            if (reader.c_KU1 == "spelling-data")
-                proofingData.c_X8Y = reader.c_MU1();
+            if (reader.LocalName == "grammar-data")
+                proofingData.c_W8Y = reader.ReadBase64();
+            if (reader.LocalName == "spelling-data")
+                proofingData.c_X8Y = reader.ReadBase64();
 
             return base.c_JU1(reader);
         }
@@ -2932,15 +2932,15 @@ namespace ComponentPro.Word
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("StandardAscii"))
+            if (reader.HasAttribute("StandardAscii"))
                 standardAsciiFont = reader.c_YHE("StandardAscii");
-            if (reader.c_YT1("StandardFarEast"))
+            if (reader.HasAttribute("StandardFarEast"))
                 standardFarEastFont = reader.c_YHE("StandardFarEast");
-            if (reader.c_YT1("StandardNonFarEast"))
+            if (reader.HasAttribute("StandardNonFarEast"))
                 standardNonFarEastFont = reader.c_YHE("StandardNonFarEast");
-            if (reader.c_YT1("WatermarkType"))
+            if (reader.HasAttribute("WatermarkType"))
             {
-                WatermarkType type = (WatermarkType)reader.c_AU1("WatermarkType", typeof(WatermarkType));
+                WatermarkType type = (WatermarkType)reader.ReadEnum("WatermarkType", typeof(WatermarkType));
                 c_LUW(type);
             }
 

@@ -255,25 +255,25 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
 
             // read properties
-            fieldtype = (FieldType)reader.c_AU1("FieldType", typeof(FieldType));
-            convertedToText = reader.c_SHE("ConvertedToText");
+            fieldtype = (FieldType)reader.ReadEnum("FieldType", typeof(FieldType));
+            convertedToText = reader.ReadBoolean("ConvertedToText");
 
-            if (reader.c_YT1("TextFormat"))
+            if (reader.HasAttribute("TextFormat"))
             {
-                textformat = (TextFormat)reader.c_AU1("TextFormat", typeof(TextFormat));
+                textformat = (TextFormat)reader.ReadEnum("TextFormat", typeof(TextFormat));
             }
 
-            if (reader.c_YT1("IsLocal"))
+            if (reader.HasAttribute("IsLocal"))
             {
-                isLocal = reader.c_SHE("IsLocal");
+                isLocal = reader.ReadBoolean("IsLocal");
             }
 
-            if (reader.c_YT1("FieldFormatting"))
+            if (reader.HasAttribute("FieldFormatting"))
             {
                 fieldFormatting = reader.c_YHE("FieldFormatting");
             }
 
-            if (reader.c_YT1("FieldValue"))
+            if (reader.HasAttribute("FieldValue"))
             {
                 fieldValue = reader.c_YHE("FieldValue");
             }
@@ -290,23 +290,23 @@ namespace ComponentPro.Word
             // back.
             base.c_EU1(writer);
 
-            writer.c_FU1("type", (Enum)parentItemType);
-            writer.c_FU1("FieldType", (Enum)FieldType);
-            writer.c_FU1("ConvertedToText", convertedToText);
-            writer.c_FU1("TextFormat", (Enum)textformat);
+            writer.WriteAttribute("type", (Enum)parentItemType);
+            writer.WriteAttribute("FieldType", (Enum)FieldType);
+            writer.WriteAttribute("ConvertedToText", convertedToText);
+            writer.WriteAttribute("TextFormat", (Enum)textformat);
             if (isLocal)
             {
-                writer.c_FU1("IsLocal", isLocal);
+                writer.WriteAttribute("IsLocal", isLocal);
             }
 
             if (fieldFormatting != string.Empty)
             {
-                writer.c_FU1("FieldFormatting", fieldFormatting);
+                writer.WriteAttribute("FieldFormatting", fieldFormatting);
             }
 
             if (fieldValue != null && fieldValue != "")
             {
-                writer.c_FU1("FieldValue", fieldValue);
+                writer.WriteAttribute("FieldValue", fieldValue);
             }
         }
 

@@ -345,15 +345,15 @@ namespace ComponentPro.Word
             {
                 // Width is written only when set (above -1), so a missing key on reading means the
                 // width stays unset.
-                writer.c_FU1("Width", Width);
+                writer.WriteAttribute("Width", Width);
             }
             if (BackgroundColor != Color.Empty)
             {
                 // The background color is stored under the key "ForeColor". The reader uses the
                 // same key, so both sides must be renamed together.
-                writer.c_FU1("ForeColor", BackgroundColor);
+                writer.WriteAttribute("ForeColor", BackgroundColor);
             }
-            writer.c_FU1("Texture", BackgroundTexture);
+            writer.WriteAttribute("Texture", BackgroundTexture);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
@@ -361,17 +361,17 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             // Each attribute is applied only when its key is present. Otherwise the value from
             // construction stays.
-            if (reader.c_YT1("Width"))
+            if (reader.HasAttribute("Width"))
             {
-                Width = reader.c_RW1("Width");
+                Width = reader.ReadSingle("Width");
             }
-            if (reader.c_YT1("ForeColor"))
+            if (reader.HasAttribute("ForeColor"))
             {
-                BackgroundColor = reader.c_RLP("ForeColor");
+                BackgroundColor = reader.ReadColor("ForeColor");
             }
-            if (reader.c_YT1("Texture"))
+            if (reader.HasAttribute("Texture"))
             {
-                BackgroundTexture = (TextureStyle)reader.c_AU1("Texture", typeof(TextureStyle));
+                BackgroundTexture = (TextureStyle)reader.ReadEnum("Texture", typeof(TextureStyle));
             }
         }
         

@@ -149,21 +149,21 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
             // Only keys that are present are read; absent keys keep the field defaults.
-            if (reader.c_YT1("Type"))
+            if (reader.HasAttribute("Type"))
             {
-                backgroundType = (BackgroundType)reader.c_AU1("Type", typeof(BackgroundType));
+                backgroundType = (BackgroundType)reader.ReadEnum("Type", typeof(BackgroundType));
             }
-            if (reader.c_YT1("IsMetafile"))
+            if (reader.HasAttribute("IsMetafile"))
             {
-                isMetafile = reader.c_SHE("IsMetafile");
+                isMetafile = reader.ReadBoolean("IsMetafile");
             }
-            if (reader.c_YT1("FillColor"))
+            if (reader.HasAttribute("FillColor"))
             {
-                color = reader.c_RLP("FillColor");
+                color = reader.ReadColor("FillColor");
             }
-            if (reader.c_YT1("FillBackgroundColor"))
+            if (reader.HasAttribute("FillBackgroundColor"))
             {
-                fillBackgroundColor = reader.c_RLP("FillBackgroundColor");
+                fillBackgroundColor = reader.ReadColor("FillBackgroundColor");
             }
         }
 
@@ -173,18 +173,18 @@ namespace ComponentPro.Word
             // Type is always written. The other values are written only when they differ from the
             // field defaults (false, White), which matches the reader keeping defaults for absent
             // keys.
-            writer.c_FU1("Type", this.backgroundType);
+            writer.WriteAttribute("Type", this.backgroundType);
             if (this.isMetafile)
             {
-                writer.c_FU1("IsMetafile", this.isMetafile);
+                writer.WriteAttribute("IsMetafile", this.isMetafile);
             }
             if (this.color != Color.White)
             {
-                writer.c_FU1("FillColor", this.color);
+                writer.WriteAttribute("FillColor", this.color);
             }
             if (this.fillBackgroundColor != Color.White)
             {
-                writer.c_FU1("FillBackgroundColor", this.fillBackgroundColor);
+                writer.WriteAttribute("FillBackgroundColor", this.fillBackgroundColor);
             }
         }
 
@@ -195,7 +195,7 @@ namespace ComponentPro.Word
             // must then be a XmlDocumentSerializer.
             if (pictureBytes != null)
             {
-                writer.c_HU1("image", pictureBytes);
+                writer.WriteBase64("image", pictureBytes);
             }
             else
             {
@@ -206,10 +206,10 @@ namespace ComponentPro.Word
         internal override bool c_JU1(INodeXmlReader reader)
         {
             bool flag = base.c_JU1(reader);
-            if (reader.c_KU1 == "image")
+            if (reader.LocalName == "image")
             {
                 // Only the bytes are kept here; they are decoded later, on first read.
-                pictureBytes = reader.c_MU1();
+                pictureBytes = reader.ReadBase64();
             }
             return flag;
         }

@@ -117,11 +117,11 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.BookmarkEnd);
-            writer.c_FU1("BookmarkName", Name);
+            writer.WriteAttribute("type", ParagraphItemType.BookmarkEnd);
+            writer.WriteAttribute("BookmarkName", Name);
             if (c_TVW)
             {
-                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+                writer.WriteAttribute("IsCellGroupBkmk", c_TVW);
             }
         }
 #endif
@@ -134,9 +134,9 @@ namespace ComponentPro.Word
             bookmarkName = reader.c_YHE("BookmarkName");
             // Loading registers immediately, whatever the state of c_UNW.
             Document.Bookmarks.OnBookmarkEndAdded(this);
-            if (reader.c_YT1("IsCellGroupBkmk"))
+            if (reader.HasAttribute("IsCellGroupBkmk"))
             {
-                c_TVW = reader.c_SHE("IsCellGroupBkmk");
+                c_TVW = reader.ReadBoolean("IsCellGroupBkmk");
             }
         }
 #endif

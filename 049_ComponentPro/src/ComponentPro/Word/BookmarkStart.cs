@@ -132,12 +132,12 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.BookmarkStart);
-            writer.c_FU1("BookmarkName", Name);
+            writer.WriteAttribute("type", ParagraphItemType.BookmarkStart);
+            writer.WriteAttribute("BookmarkName", Name);
             // IsCellGroupBkmk is written only when true; on load an absent key leaves it false.
             if (c_TVW)
             {
-                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+                writer.WriteAttribute("IsCellGroupBkmk", c_TVW);
             }
         }
 #endif
@@ -150,9 +150,9 @@ namespace ComponentPro.Word
             bookmarkName = reader.c_YHE("BookmarkName");
             // Loading registers immediately, whatever the state of c_UNW.
             Document.Bookmarks.OnBookmarkStartAdded(this);
-            if (reader.c_YT1("IsCellGroupBkmk"))
+            if (reader.HasAttribute("IsCellGroupBkmk"))
             {
-                c_TVW = reader.c_SHE("IsCellGroupBkmk");
+                c_TVW = reader.ReadBoolean("IsCellGroupBkmk");
             }
         }
 #endif

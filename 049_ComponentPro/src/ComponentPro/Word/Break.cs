@@ -105,9 +105,9 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.Break);
+            writer.WriteAttribute("type", ParagraphItemType.Break);
             // Only the break type is saved. The text range is not written here.
-            writer.c_FU1("BreakType", this.BreakType);
+            writer.WriteAttribute("BreakType", this.BreakType);
         }
 #endif
 
@@ -117,7 +117,7 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             // Loading restores only the type and keeps the empty text range created by the
             // constructor.
-            type = (BreakType)reader.c_AU1("BreakType", typeof(BreakType));
+            type = (BreakType)reader.ReadEnum("BreakType", typeof(BreakType));
         }
 #endif
 

@@ -59,16 +59,16 @@ namespace ComponentPro.Word
             base.c_EU1(writer);
             // Space is stored under the key "Spacing". The reader uses the same key, so renaming
             // it on one side only breaks the round trip.
-            writer.c_FU1("Width", this.Width);
-            writer.c_FU1("Spacing", this.Space);
+            writer.WriteAttribute("Width", this.Width);
+            writer.WriteAttribute("Spacing", this.Space);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // Both keys are read unconditionally, unlike the optional keys in Background.
-            this.Width = reader.c_RW1("Width");
-            this.Space = reader.c_RW1("Spacing");
+            this.Width = reader.ReadSingle("Width");
+            this.Space = reader.ReadSingle("Spacing");
         }
 
         /// <summary>

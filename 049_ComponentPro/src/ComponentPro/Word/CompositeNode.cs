@@ -327,10 +327,10 @@ namespace ComponentPro.Word
             if (this.CellFormat.c_D3Z.c_UN2()) return;
 
             if (this.c_RL2)
-                writer.c_FU1("Width", this.Width);
+                writer.WriteAttribute("Width", this.Width);
             if (this.c_WUN != Color.Empty)
-                writer.c_FU1("ForeColor", this.c_WUN);
-            writer.c_FU1("Texture", (Enum)this.c_AWX);
+                writer.WriteAttribute("ForeColor", this.c_WUN);
+            writer.WriteAttribute("Texture", (Enum)this.c_AWX);
         }
 #endif
 
@@ -343,14 +343,14 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
 
-            if (reader.c_YT1("Width"))
-                this.Width = reader.c_RW1("Width");
+            if (reader.HasAttribute("Width"))
+                this.Width = reader.ReadSingle("Width");
 
-            if (reader.c_YT1("ForeColor"))
-                this.c_WUN = reader.c_RLP("ForeColor");
+            if (reader.HasAttribute("ForeColor"))
+                this.c_WUN = reader.ReadColor("ForeColor");
 
-            if (reader.c_YT1("Texture"))
-                this.c_AWX = (TextureStyle)reader.c_AU1("Texture", typeof(TextureStyle));
+            if (reader.HasAttribute("Texture"))
+                this.c_AWX = (TextureStyle)reader.ReadEnum("Texture", typeof(TextureStyle));
         }
 #endif
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
@@ -665,7 +665,7 @@ namespace ComponentPro.Word
         internal override void c_GU1(INodeElementWriter writer)
         {
             if (c_AM2 != null)
-                writer.c_HU1("internal-data", c_AM2);
+                writer.WriteBase64("internal-data", c_AM2);
         }
 
         /// <summary>
@@ -674,9 +674,9 @@ namespace ComponentPro.Word
         internal override bool c_JU1(INodeXmlReader reader)
         {
             bool ok = base.c_JU1(reader);
-            if (reader.c_KU1 == "internal-data")
+            if (reader.LocalName == "internal-data")
             {
-                c_AM2 = reader.c_MU1();
+                c_AM2 = reader.ReadBase64();
                 ok = true;
             }
             return ok;
@@ -689,13 +689,13 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             if (this.IsHeader)
-                writer.c_FU1("IsHeader", this.IsHeader);
+                writer.WriteAttribute("IsHeader", this.IsHeader);
 
             if (this.rowFormat.c_UN2()) return;
 
             if (Height != 0)
-                writer.c_FU1("RowHeight", this.Height);
-            writer.c_FU1("HeightType", (Enum)this.HeightType);
+                writer.WriteAttribute("RowHeight", this.Height);
+            writer.WriteAttribute("HeightType", (Enum)this.HeightType);
 
         }
 
@@ -705,14 +705,14 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_XT1(INodeAttributeReader reader)
         {
-            if (reader.c_YT1("RowHeight"))
-                this.Height = reader.c_RW1("RowHeight");
+            if (reader.HasAttribute("RowHeight"))
+                this.Height = reader.ReadSingle("RowHeight");
 
-            if (reader.c_YT1("IsHeader"))
-                this.IsHeader = reader.c_SHE("IsHeader");
+            if (reader.HasAttribute("IsHeader"))
+                this.IsHeader = reader.ReadBoolean("IsHeader");
 
-            if (reader.c_YT1("HeightType"))
-                this.HeightType = (TableRowHeightType)reader.c_AU1("HeightType", typeof(TableRowHeightType));
+            if (reader.HasAttribute("HeightType"))
+                this.HeightType = (TableRowHeightType)reader.ReadEnum("HeightType", typeof(TableRowHeightType));
         }
     }
 

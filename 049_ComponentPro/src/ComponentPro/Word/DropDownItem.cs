@@ -35,13 +35,13 @@ namespace ComponentPro.Word
 			// Base fields are written first; c_XT1 reads the same "itemText" key and keeps the
 			// current text when it is absent.
 			base.c_EU1(writer);
-			writer.c_FU1("itemText", text);
+			writer.WriteAttribute("itemText", text);
 		}
 
 		internal override void c_XT1(INodeAttributeReader reader)
 		{
 			base.c_XT1(reader);
-			if (reader.c_YT1("itemText")) {
+			if (reader.HasAttribute("itemText")) {
 				text = reader.c_YHE("itemText");
 			}
 		}

@@ -40,10 +40,10 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             // Both values are read only when StoragePicLocation is present. Otherwise the
             // defaults, 0 and false, stay in place.
-            if (reader.c_YT1("StoragePicLocation"))
+            if (reader.HasAttribute("StoragePicLocation"))
             {
-                c_JP3 = reader.c_LW1("StoragePicLocation");
-                c_KP3 = reader.c_SHE("Ole2Object");
+                c_JP3 = reader.ReadInt32("StoragePicLocation");
+                c_KP3 = reader.ReadBoolean("Ole2Object");
             }
         }
 
@@ -54,8 +54,8 @@ namespace ComponentPro.Word
             // as 0, and the flag reloads as false.
             if (c_JP3 > 0)
             {
-				writer.c_FU1("StoragePicLocation", c_JP3);
-                writer.c_FU1("Ole2Object", c_KP3);
+				writer.WriteAttribute("StoragePicLocation", c_JP3);
+                writer.WriteAttribute("Ole2Object", c_KP3);
             }
         }
 

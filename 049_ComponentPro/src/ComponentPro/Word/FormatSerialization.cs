@@ -41,12 +41,12 @@ namespace ComponentPro.Word
                 if (!HasKey(item.Item2))
                     continue;
                 object value = item.Item3 == typeof(bool) ? GetToggle(item.Item2) : Properties[GetFullKey(item.Item2)];
-                if (value is bool) writer.c_FU1(item.Item1, (bool)value);
-                else if (value is float) writer.c_FU1(item.Item1, (float)value);
-                else if (value is short) writer.c_FU1(item.Item1, (int)(short)value);
-                else if (value is Color) writer.c_FU1(item.Item1, (Color)value);
-                else if (value is Enum) writer.c_FU1(item.Item1, (Enum)value);
-                else if (value is string) writer.c_FU1(item.Item1, (string)value);
+                if (value is bool) writer.WriteAttribute(item.Item1, (bool)value);
+                else if (value is float) writer.WriteAttribute(item.Item1, (float)value);
+                else if (value is short) writer.WriteAttribute(item.Item1, (int)(short)value);
+                else if (value is Color) writer.WriteAttribute(item.Item1, (Color)value);
+                else if (value is Enum) writer.WriteAttribute(item.Item1, (Enum)value);
+                else if (value is string) writer.WriteAttribute(item.Item1, (string)value);
             }
         }
 
@@ -55,16 +55,16 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             foreach (Tuple<string, int, Type> item in XmlValues)
             {
-                if (!reader.c_YT1(item.Item1))
+                if (!reader.HasAttribute(item.Item1))
                     continue;
                 Type type = item.Item3;
                 object value;
-                if (type == typeof(bool)) value = reader.c_SHE(item.Item1);
-                else if (type == typeof(float)) value = reader.c_RW1(item.Item1);
-                else if (type == typeof(short)) value = (short)reader.c_LW1(item.Item1);
-                else if (type == typeof(Color)) value = reader.c_RLP(item.Item1);
+                if (type == typeof(bool)) value = reader.ReadBoolean(item.Item1);
+                else if (type == typeof(float)) value = reader.ReadSingle(item.Item1);
+                else if (type == typeof(short)) value = (short)reader.ReadInt32(item.Item1);
+                else if (type == typeof(Color)) value = reader.ReadColor(item.Item1);
                 else if (type == typeof(string)) value = reader.c_YHE(item.Item1);
-                else value = reader.c_AU1(item.Item1, type);
+                else value = reader.ReadEnum(item.Item1, type);
                 this[item.Item2] = value;
             }
         }
@@ -81,21 +81,21 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            if (HasKey(BorderTypeKey)) writer.c_FU1("BorderType", BorderType);
-            if (HasKey(ColorKey)) writer.c_FU1("Color", Color);
-            if (HasKey(LineWidthKey)) writer.c_FU1("LineWidth", LineWidth);
-            if (HasKey(SpaceKey)) writer.c_FU1("Space", Space);
-            if (HasKey(ShadowKey)) writer.c_FU1("Shadow", Shadow);
+            if (HasKey(BorderTypeKey)) writer.WriteAttribute("BorderType", BorderType);
+            if (HasKey(ColorKey)) writer.WriteAttribute("Color", Color);
+            if (HasKey(LineWidthKey)) writer.WriteAttribute("LineWidth", LineWidth);
+            if (HasKey(SpaceKey)) writer.WriteAttribute("Space", Space);
+            if (HasKey(ShadowKey)) writer.WriteAttribute("Shadow", Shadow);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("BorderType")) BorderType = (BorderStyle)reader.c_AU1("BorderType", typeof(BorderStyle));
-            if (reader.c_YT1("Color")) Color = reader.c_RLP("Color");
-            if (reader.c_YT1("LineWidth")) LineWidth = reader.c_RW1("LineWidth");
-            if (reader.c_YT1("Space")) Space = reader.c_RW1("Space");
-            if (reader.c_YT1("Shadow")) Shadow = reader.c_SHE("Shadow");
+            if (reader.HasAttribute("BorderType")) BorderType = (BorderStyle)reader.ReadEnum("BorderType", typeof(BorderStyle));
+            if (reader.HasAttribute("Color")) Color = reader.ReadColor("Color");
+            if (reader.HasAttribute("LineWidth")) LineWidth = reader.ReadSingle("LineWidth");
+            if (reader.HasAttribute("Space")) Space = reader.ReadSingle("Space");
+            if (reader.HasAttribute("Shadow")) Shadow = reader.ReadBoolean("Shadow");
         }
     }
 
@@ -120,19 +120,19 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            if (HasKey(LeftKey)) writer.c_FU1("Left", Left);
-            if (HasKey(TopKey)) writer.c_FU1("Top", Top);
-            if (HasKey(RightKey)) writer.c_FU1("Right", Right);
-            if (HasKey(BottomKey)) writer.c_FU1("Bottom", Bottom);
+            if (HasKey(LeftKey)) writer.WriteAttribute("Left", Left);
+            if (HasKey(TopKey)) writer.WriteAttribute("Top", Top);
+            if (HasKey(RightKey)) writer.WriteAttribute("Right", Right);
+            if (HasKey(BottomKey)) writer.WriteAttribute("Bottom", Bottom);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("Left")) Left = reader.c_RW1("Left");
-            if (reader.c_YT1("Top")) Top = reader.c_RW1("Top");
-            if (reader.c_YT1("Right")) Right = reader.c_RW1("Right");
-            if (reader.c_YT1("Bottom")) Bottom = reader.c_RW1("Bottom");
+            if (reader.HasAttribute("Left")) Left = reader.ReadSingle("Left");
+            if (reader.HasAttribute("Top")) Top = reader.ReadSingle("Top");
+            if (reader.HasAttribute("Right")) Right = reader.ReadSingle("Right");
+            if (reader.HasAttribute("Bottom")) Bottom = reader.ReadSingle("Bottom");
         }
     }
 
@@ -142,29 +142,29 @@ namespace ComponentPro.Word
         {
             base.c_EU1(writer);
             // The style collection makes a character style for type "CharacterStyle", else a paragraph style.
-            writer.c_FU1("type", StyleType.ToString());
-            if (name != null) writer.c_FU1("Name", name);
-            if (BaseStyleName != null) writer.c_FU1("BaseStyle", BaseStyleName);
-            if (c_S4W != null) writer.c_FU1("LinkedStyle", c_S4W);
-            if (c_V4W != null) writer.c_FU1("NextStyle", c_V4W);
-            writer.c_FU1("StyleIdentifier", identifier);
-            if (c_L4W) writer.c_FU1("SemiHidden", true);
-            if (c_M4W) writer.c_FU1("PrimaryStyle", true);
-            if (c_N4W) writer.c_FU1("UnhideWhenUsed", true);
+            writer.WriteAttribute("type", StyleType.ToString());
+            if (name != null) writer.WriteAttribute("Name", name);
+            if (BaseStyleName != null) writer.WriteAttribute("BaseStyle", BaseStyleName);
+            if (c_S4W != null) writer.WriteAttribute("LinkedStyle", c_S4W);
+            if (c_V4W != null) writer.WriteAttribute("NextStyle", c_V4W);
+            writer.WriteAttribute("StyleIdentifier", identifier);
+            if (c_L4W) writer.WriteAttribute("SemiHidden", true);
+            if (c_M4W) writer.WriteAttribute("PrimaryStyle", true);
+            if (c_N4W) writer.WriteAttribute("UnhideWhenUsed", true);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("Name")) name = reader.c_YHE("Name");
-            if (reader.c_YT1("LinkedStyle")) c_S4W = reader.c_YHE("LinkedStyle");
-            if (reader.c_YT1("NextStyle")) c_V4W = reader.c_YHE("NextStyle");
-            if (reader.c_YT1("StyleIdentifier")) identifier = reader.c_LW1("StyleIdentifier");
-            if (reader.c_YT1("SemiHidden")) c_L4W = reader.c_SHE("SemiHidden");
-            if (reader.c_YT1("PrimaryStyle")) c_M4W = reader.c_SHE("PrimaryStyle");
-            if (reader.c_YT1("UnhideWhenUsed")) c_N4W = reader.c_SHE("UnhideWhenUsed");
+            if (reader.HasAttribute("Name")) name = reader.c_YHE("Name");
+            if (reader.HasAttribute("LinkedStyle")) c_S4W = reader.c_YHE("LinkedStyle");
+            if (reader.HasAttribute("NextStyle")) c_V4W = reader.c_YHE("NextStyle");
+            if (reader.HasAttribute("StyleIdentifier")) identifier = reader.ReadInt32("StyleIdentifier");
+            if (reader.HasAttribute("SemiHidden")) c_L4W = reader.ReadBoolean("SemiHidden");
+            if (reader.HasAttribute("PrimaryStyle")) c_M4W = reader.ReadBoolean("PrimaryStyle");
+            if (reader.HasAttribute("UnhideWhenUsed")) c_N4W = reader.ReadBoolean("UnhideWhenUsed");
             // The base is read before this style in the collection, so it is found by name.
-            if (reader.c_YT1("BaseStyle")) ApplyBaseStyle(reader.c_YHE("BaseStyle"));
+            if (reader.HasAttribute("BaseStyle")) ApplyBaseStyle(reader.c_YHE("BaseStyle"));
         }
 
         internal override void c_LU1()
@@ -179,15 +179,15 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            if (listIndex != -1) writer.c_FU1("ListIndex", listIndex);
-            if (listLevel != 0) writer.c_FU1("ListLevel", listLevel);
+            if (listIndex != -1) writer.WriteAttribute("ListIndex", listIndex);
+            if (listLevel != 0) writer.WriteAttribute("ListLevel", listLevel);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("ListIndex")) listIndex = reader.c_LW1("ListIndex");
-            if (reader.c_YT1("ListLevel")) listLevel = reader.c_LW1("ListLevel");
+            if (reader.HasAttribute("ListIndex")) listIndex = reader.ReadInt32("ListIndex");
+            if (reader.HasAttribute("ListLevel")) listLevel = reader.ReadInt32("ListLevel");
         }
 
         internal override void c_LU1()
@@ -203,21 +203,21 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            if (CustomStyleName != null) writer.c_FU1("CustomStyleName", CustomStyleName);
-            if (HasKey(LevelNumberKey)) writer.c_FU1("ListLevelNumber", ListLevelNumber);
-            if (RestartNumbering) writer.c_FU1("RestartNumbering", true);
-            if (c_AJ2 != null) writer.c_FU1("OverrideStyleName", c_AJ2);
-            if (c_Y7W) writer.c_FU1("NoList", true);
+            if (CustomStyleName != null) writer.WriteAttribute("CustomStyleName", CustomStyleName);
+            if (HasKey(LevelNumberKey)) writer.WriteAttribute("ListLevelNumber", ListLevelNumber);
+            if (RestartNumbering) writer.WriteAttribute("RestartNumbering", true);
+            if (c_AJ2 != null) writer.WriteAttribute("OverrideStyleName", c_AJ2);
+            if (c_Y7W) writer.WriteAttribute("NoList", true);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("CustomStyleName")) CustomStyleName = reader.c_YHE("CustomStyleName");
-            if (reader.c_YT1("ListLevelNumber")) ListLevelNumber = reader.c_LW1("ListLevelNumber");
-            if (reader.c_YT1("RestartNumbering")) RestartNumbering = reader.c_SHE("RestartNumbering");
-            if (reader.c_YT1("OverrideStyleName")) c_AJ2 = reader.c_YHE("OverrideStyleName");
-            if (reader.c_YT1("NoList")) c_Y7W = reader.c_SHE("NoList");
+            if (reader.HasAttribute("CustomStyleName")) CustomStyleName = reader.c_YHE("CustomStyleName");
+            if (reader.HasAttribute("ListLevelNumber")) ListLevelNumber = reader.ReadInt32("ListLevelNumber");
+            if (reader.HasAttribute("RestartNumbering")) RestartNumbering = reader.ReadBoolean("RestartNumbering");
+            if (reader.HasAttribute("OverrideStyleName")) c_AJ2 = reader.c_YHE("OverrideStyleName");
+            if (reader.HasAttribute("NoList")) c_Y7W = reader.ReadBoolean("NoList");
         }
     }
 
@@ -226,37 +226,37 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("PatternType", PatternType);
-            writer.c_FU1("StartAt", StartAt);
-            writer.c_FU1("NumberAlignment", NumberAlignment);
-            writer.c_FU1("FollowCharacter", FollowCharacter);
-            if (!string.IsNullOrEmpty(NumberPrefix)) writer.c_FU1("NumberPrefix", NumberPrefix);
-            if (!string.IsNullOrEmpty(NumberSufix)) writer.c_FU1("NumberSuffix", NumberSufix);
-            if (!string.IsNullOrEmpty(BulletCharacter)) writer.c_FU1("BulletCharacter", BulletCharacter);
-            writer.c_FU1("NumberPosition", NumberPosition);
-            writer.c_FU1("TextPosition", TextPosition);
-            writer.c_FU1("TabSpaceAfter", TabSpaceAfter);
-            if (NoRestartByHigher) writer.c_FU1("NoRestartByHigher", true);
-            if (IsLegalStyleNumbering) writer.c_FU1("IsLegalStyleNumbering", true);
-            if (ParagraphStyleName != null) writer.c_FU1("ParagraphStyleName", ParagraphStyleName);
+            writer.WriteAttribute("PatternType", PatternType);
+            writer.WriteAttribute("StartAt", StartAt);
+            writer.WriteAttribute("NumberAlignment", NumberAlignment);
+            writer.WriteAttribute("FollowCharacter", FollowCharacter);
+            if (!string.IsNullOrEmpty(NumberPrefix)) writer.WriteAttribute("NumberPrefix", NumberPrefix);
+            if (!string.IsNullOrEmpty(NumberSufix)) writer.WriteAttribute("NumberSuffix", NumberSufix);
+            if (!string.IsNullOrEmpty(BulletCharacter)) writer.WriteAttribute("BulletCharacter", BulletCharacter);
+            writer.WriteAttribute("NumberPosition", NumberPosition);
+            writer.WriteAttribute("TextPosition", TextPosition);
+            writer.WriteAttribute("TabSpaceAfter", TabSpaceAfter);
+            if (NoRestartByHigher) writer.WriteAttribute("NoRestartByHigher", true);
+            if (IsLegalStyleNumbering) writer.WriteAttribute("IsLegalStyleNumbering", true);
+            if (ParagraphStyleName != null) writer.WriteAttribute("ParagraphStyleName", ParagraphStyleName);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("PatternType")) PatternType = (ListNumberType)reader.c_AU1("PatternType", typeof(ListNumberType));
-            if (reader.c_YT1("StartAt")) StartAt = reader.c_LW1("StartAt");
-            if (reader.c_YT1("NumberAlignment")) NumberAlignment = (ListNumberAlignment)reader.c_AU1("NumberAlignment", typeof(ListNumberAlignment));
-            if (reader.c_YT1("FollowCharacter")) FollowCharacter = (FollowCharacterType)reader.c_AU1("FollowCharacter", typeof(FollowCharacterType));
-            if (reader.c_YT1("NumberPrefix")) NumberPrefix = reader.c_YHE("NumberPrefix");
-            if (reader.c_YT1("NumberSuffix")) NumberSufix = reader.c_YHE("NumberSuffix");
-            if (reader.c_YT1("BulletCharacter")) BulletCharacter = reader.c_YHE("BulletCharacter");
-            if (reader.c_YT1("NumberPosition")) NumberPosition = reader.c_RW1("NumberPosition");
-            if (reader.c_YT1("TextPosition")) TextPosition = reader.c_RW1("TextPosition");
-            if (reader.c_YT1("TabSpaceAfter")) TabSpaceAfter = reader.c_RW1("TabSpaceAfter");
-            if (reader.c_YT1("NoRestartByHigher")) NoRestartByHigher = reader.c_SHE("NoRestartByHigher");
-            if (reader.c_YT1("IsLegalStyleNumbering")) IsLegalStyleNumbering = reader.c_SHE("IsLegalStyleNumbering");
-            if (reader.c_YT1("ParagraphStyleName")) ParagraphStyleName = reader.c_YHE("ParagraphStyleName");
+            if (reader.HasAttribute("PatternType")) PatternType = (ListNumberType)reader.ReadEnum("PatternType", typeof(ListNumberType));
+            if (reader.HasAttribute("StartAt")) StartAt = reader.ReadInt32("StartAt");
+            if (reader.HasAttribute("NumberAlignment")) NumberAlignment = (ListNumberAlignment)reader.ReadEnum("NumberAlignment", typeof(ListNumberAlignment));
+            if (reader.HasAttribute("FollowCharacter")) FollowCharacter = (FollowCharacterType)reader.ReadEnum("FollowCharacter", typeof(FollowCharacterType));
+            if (reader.HasAttribute("NumberPrefix")) NumberPrefix = reader.c_YHE("NumberPrefix");
+            if (reader.HasAttribute("NumberSuffix")) NumberSufix = reader.c_YHE("NumberSuffix");
+            if (reader.HasAttribute("BulletCharacter")) BulletCharacter = reader.c_YHE("BulletCharacter");
+            if (reader.HasAttribute("NumberPosition")) NumberPosition = reader.ReadSingle("NumberPosition");
+            if (reader.HasAttribute("TextPosition")) TextPosition = reader.ReadSingle("TextPosition");
+            if (reader.HasAttribute("TabSpaceAfter")) TabSpaceAfter = reader.ReadSingle("TabSpaceAfter");
+            if (reader.HasAttribute("NoRestartByHigher")) NoRestartByHigher = reader.ReadBoolean("NoRestartByHigher");
+            if (reader.HasAttribute("IsLegalStyleNumbering")) IsLegalStyleNumbering = reader.ReadBoolean("IsLegalStyleNumbering");
+            if (reader.HasAttribute("ParagraphStyleName")) ParagraphStyleName = reader.c_YHE("ParagraphStyleName");
         }
 
         internal override void c_LU1()
@@ -272,46 +272,46 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("PageWidth", pageSize.Width);
-            writer.c_FU1("PageHeight", pageSize.Height);
-            writer.c_FU1("LeftMargin", margins.Left);
-            writer.c_FU1("TopMargin", margins.Top);
-            writer.c_FU1("RightMargin", margins.Right);
-            writer.c_FU1("BottomMargin", margins.Bottom);
-            writer.c_FU1("Gutter", margins.Gutter);
-            writer.c_FU1("Orientation", Orientation);
-            writer.c_FU1("HeaderDistance", HeaderDistance);
-            writer.c_FU1("FooterDistance", FooterDistance);
-            if (DifferentFirstPage) writer.c_FU1("DifferentFirstPage", true);
-            if (DifferentOddAndEvenPages) writer.c_FU1("DifferentOddAndEvenPages", true);
-            writer.c_FU1("VerticalAlignment", VerticalAlignment);
-            if (RestartPageNumbering) writer.c_FU1("RestartPageNumbering", true);
-            writer.c_FU1("PageStartingNumber", PageStartingNumber);
-            writer.c_FU1("PageNumberStyle", PageNumberStyle);
-            if (Bidi) writer.c_FU1("Bidi", true);
+            writer.WriteAttribute("PageWidth", pageSize.Width);
+            writer.WriteAttribute("PageHeight", pageSize.Height);
+            writer.WriteAttribute("LeftMargin", margins.Left);
+            writer.WriteAttribute("TopMargin", margins.Top);
+            writer.WriteAttribute("RightMargin", margins.Right);
+            writer.WriteAttribute("BottomMargin", margins.Bottom);
+            writer.WriteAttribute("Gutter", margins.Gutter);
+            writer.WriteAttribute("Orientation", Orientation);
+            writer.WriteAttribute("HeaderDistance", HeaderDistance);
+            writer.WriteAttribute("FooterDistance", FooterDistance);
+            if (DifferentFirstPage) writer.WriteAttribute("DifferentFirstPage", true);
+            if (DifferentOddAndEvenPages) writer.WriteAttribute("DifferentOddAndEvenPages", true);
+            writer.WriteAttribute("VerticalAlignment", VerticalAlignment);
+            if (RestartPageNumbering) writer.WriteAttribute("RestartPageNumbering", true);
+            writer.WriteAttribute("PageStartingNumber", PageStartingNumber);
+            writer.WriteAttribute("PageNumberStyle", PageNumberStyle);
+            if (Bidi) writer.WriteAttribute("Bidi", true);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            float width = reader.c_YT1("PageWidth") ? reader.c_RW1("PageWidth") : pageSize.Width;
-            float height = reader.c_YT1("PageHeight") ? reader.c_RW1("PageHeight") : pageSize.Height;
+            float width = reader.HasAttribute("PageWidth") ? reader.ReadSingle("PageWidth") : pageSize.Width;
+            float height = reader.HasAttribute("PageHeight") ? reader.ReadSingle("PageHeight") : pageSize.Height;
             pageSize = new SizeF(width, height);
-            if (reader.c_YT1("LeftMargin")) margins.Left = reader.c_RW1("LeftMargin");
-            if (reader.c_YT1("TopMargin")) margins.Top = reader.c_RW1("TopMargin");
-            if (reader.c_YT1("RightMargin")) margins.Right = reader.c_RW1("RightMargin");
-            if (reader.c_YT1("BottomMargin")) margins.Bottom = reader.c_RW1("BottomMargin");
-            if (reader.c_YT1("Gutter")) margins.Gutter = reader.c_RW1("Gutter");
-            if (reader.c_YT1("Orientation")) Orientation = (PageOrientation)reader.c_AU1("Orientation", typeof(PageOrientation));
-            if (reader.c_YT1("HeaderDistance")) HeaderDistance = reader.c_RW1("HeaderDistance");
-            if (reader.c_YT1("FooterDistance")) FooterDistance = reader.c_RW1("FooterDistance");
-            if (reader.c_YT1("DifferentFirstPage")) DifferentFirstPage = reader.c_SHE("DifferentFirstPage");
-            if (reader.c_YT1("DifferentOddAndEvenPages")) DifferentOddAndEvenPages = reader.c_SHE("DifferentOddAndEvenPages");
-            if (reader.c_YT1("VerticalAlignment")) VerticalAlignment = (PageAlignment)reader.c_AU1("VerticalAlignment", typeof(PageAlignment));
-            if (reader.c_YT1("RestartPageNumbering")) RestartPageNumbering = reader.c_SHE("RestartPageNumbering");
-            if (reader.c_YT1("PageStartingNumber")) PageStartingNumber = reader.c_LW1("PageStartingNumber");
-            if (reader.c_YT1("PageNumberStyle")) PageNumberStyle = (PageNumberStyle)reader.c_AU1("PageNumberStyle", typeof(PageNumberStyle));
-            if (reader.c_YT1("Bidi")) Bidi = reader.c_SHE("Bidi");
+            if (reader.HasAttribute("LeftMargin")) margins.Left = reader.ReadSingle("LeftMargin");
+            if (reader.HasAttribute("TopMargin")) margins.Top = reader.ReadSingle("TopMargin");
+            if (reader.HasAttribute("RightMargin")) margins.Right = reader.ReadSingle("RightMargin");
+            if (reader.HasAttribute("BottomMargin")) margins.Bottom = reader.ReadSingle("BottomMargin");
+            if (reader.HasAttribute("Gutter")) margins.Gutter = reader.ReadSingle("Gutter");
+            if (reader.HasAttribute("Orientation")) Orientation = (PageOrientation)reader.ReadEnum("Orientation", typeof(PageOrientation));
+            if (reader.HasAttribute("HeaderDistance")) HeaderDistance = reader.ReadSingle("HeaderDistance");
+            if (reader.HasAttribute("FooterDistance")) FooterDistance = reader.ReadSingle("FooterDistance");
+            if (reader.HasAttribute("DifferentFirstPage")) DifferentFirstPage = reader.ReadBoolean("DifferentFirstPage");
+            if (reader.HasAttribute("DifferentOddAndEvenPages")) DifferentOddAndEvenPages = reader.ReadBoolean("DifferentOddAndEvenPages");
+            if (reader.HasAttribute("VerticalAlignment")) VerticalAlignment = (PageAlignment)reader.ReadEnum("VerticalAlignment", typeof(PageAlignment));
+            if (reader.HasAttribute("RestartPageNumbering")) RestartPageNumbering = reader.ReadBoolean("RestartPageNumbering");
+            if (reader.HasAttribute("PageStartingNumber")) PageStartingNumber = reader.ReadInt32("PageStartingNumber");
+            if (reader.HasAttribute("PageNumberStyle")) PageNumberStyle = (PageNumberStyle)reader.ReadEnum("PageNumberStyle", typeof(PageNumberStyle));
+            if (reader.HasAttribute("Bidi")) Bidi = reader.ReadBoolean("Bidi");
         }
 
         internal override void c_LU1()
@@ -326,17 +326,17 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("DocumentViewType", DocumentViewType);
-            writer.c_FU1("ZoomPercent", ZoomPercent);
-            writer.c_FU1("ZoomType", ZoomType);
+            writer.WriteAttribute("DocumentViewType", DocumentViewType);
+            writer.WriteAttribute("ZoomPercent", ZoomPercent);
+            writer.WriteAttribute("ZoomType", ZoomType);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("DocumentViewType")) DocumentViewType = (DocumentLayout)reader.c_AU1("DocumentViewType", typeof(DocumentLayout));
-            if (reader.c_YT1("ZoomPercent")) ZoomPercent = reader.c_LW1("ZoomPercent");
-            if (reader.c_YT1("ZoomType")) ZoomType = (ZoomType)reader.c_AU1("ZoomType", typeof(ZoomType));
+            if (reader.HasAttribute("DocumentViewType")) DocumentViewType = (DocumentLayout)reader.ReadEnum("DocumentViewType", typeof(DocumentLayout));
+            if (reader.HasAttribute("ZoomPercent")) ZoomPercent = reader.ReadInt32("ZoomPercent");
+            if (reader.HasAttribute("ZoomType")) ZoomType = (ZoomType)reader.ReadEnum("ZoomType", typeof(ZoomType));
         }
     }
 
@@ -345,19 +345,19 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("Color1", Color1);
-            writer.c_FU1("Color2", Color2);
-            writer.c_FU1("ShadingStyle", ShadingStyle);
-            writer.c_FU1("ShadingVariant", ShadingVariant);
+            writer.WriteAttribute("Color1", Color1);
+            writer.WriteAttribute("Color2", Color2);
+            writer.WriteAttribute("ShadingStyle", ShadingStyle);
+            writer.WriteAttribute("ShadingVariant", ShadingVariant);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("Color1")) Color1 = reader.c_RLP("Color1");
-            if (reader.c_YT1("Color2")) Color2 = reader.c_RLP("Color2");
-            if (reader.c_YT1("ShadingStyle")) ShadingStyle = (GradientShadingStyle)reader.c_AU1("ShadingStyle", typeof(GradientShadingStyle));
-            if (reader.c_YT1("ShadingVariant")) ShadingVariant = (GradientShadingVariant)reader.c_AU1("ShadingVariant", typeof(GradientShadingVariant));
+            if (reader.HasAttribute("Color1")) Color1 = reader.ReadColor("Color1");
+            if (reader.HasAttribute("Color2")) Color2 = reader.ReadColor("Color2");
+            if (reader.HasAttribute("ShadingStyle")) ShadingStyle = (GradientShadingStyle)reader.ReadEnum("ShadingStyle", typeof(GradientShadingStyle));
+            if (reader.HasAttribute("ShadingVariant")) ShadingVariant = (GradientShadingVariant)reader.ReadEnum("ShadingVariant", typeof(GradientShadingVariant));
         }
     }
 
@@ -366,23 +366,23 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("Text", Text ?? string.Empty);
-            writer.c_FU1("FontName", FontName ?? string.Empty);
-            writer.c_FU1("Size", Size);
-            writer.c_FU1("Color", Color);
-            writer.c_FU1("Layout", Layout);
-            writer.c_FU1("Semitransparent", Semitransparent);
+            writer.WriteAttribute("Text", Text ?? string.Empty);
+            writer.WriteAttribute("FontName", FontName ?? string.Empty);
+            writer.WriteAttribute("Size", Size);
+            writer.WriteAttribute("Color", Color);
+            writer.WriteAttribute("Layout", Layout);
+            writer.WriteAttribute("Semitransparent", Semitransparent);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("Text")) Text = reader.c_YHE("Text");
-            if (reader.c_YT1("FontName")) FontName = reader.c_YHE("FontName");
-            if (reader.c_YT1("Size")) Size = reader.c_RW1("Size");
-            if (reader.c_YT1("Color")) Color = reader.c_RLP("Color");
-            if (reader.c_YT1("Layout")) Layout = (WatermarkLayout)reader.c_AU1("Layout", typeof(WatermarkLayout));
-            if (reader.c_YT1("Semitransparent")) Semitransparent = reader.c_SHE("Semitransparent");
+            if (reader.HasAttribute("Text")) Text = reader.c_YHE("Text");
+            if (reader.HasAttribute("FontName")) FontName = reader.c_YHE("FontName");
+            if (reader.HasAttribute("Size")) Size = reader.ReadSingle("Size");
+            if (reader.HasAttribute("Color")) Color = reader.ReadColor("Color");
+            if (reader.HasAttribute("Layout")) Layout = (WatermarkLayout)reader.ReadEnum("Layout", typeof(WatermarkLayout));
+            if (reader.HasAttribute("Semitransparent")) Semitransparent = reader.ReadBoolean("Semitransparent");
         }
     }
 
@@ -391,15 +391,15 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("Scaling", Scaling);
-            writer.c_FU1("Washout", Washout);
+            writer.WriteAttribute("Scaling", Scaling);
+            writer.WriteAttribute("Washout", Washout);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("Scaling")) Scaling = reader.c_RW1("Scaling");
-            if (reader.c_YT1("Washout")) Washout = reader.c_SHE("Washout");
+            if (reader.HasAttribute("Scaling")) Scaling = reader.ReadSingle("Scaling");
+            if (reader.HasAttribute("Washout")) Washout = reader.ReadBoolean("Washout");
         }
 
         internal override void c_LU1()

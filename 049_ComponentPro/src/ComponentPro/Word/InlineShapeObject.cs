@@ -145,7 +145,7 @@ namespace ComponentPro.Word
                 pictureDescriptor.c_FOB(memory);
                 data = memory.ToArray();
                 memory.Close();
-                writer.c_HU1("PictureDescriptor", data);
+                writer.WriteBase64("PictureDescriptor", data);
             }
 
             if (c_J0W != null)
@@ -154,7 +154,7 @@ namespace ComponentPro.Word
                 c_J0W.c_CG3(memory);
                 data = memory.ToArray();
                 memory.Close();
-                writer.c_HU1("ShapeContainer", data);
+                writer.WriteBase64("ShapeContainer", data);
 
                 // The blip is taken from the current container, so the saved "ShapeBlip" and
                 // "ShapeFbse" entries always describe the container just written.
@@ -164,12 +164,12 @@ namespace ComponentPro.Word
                     MemoryStream memory1 = new MemoryStream();
                     shapeBlip.c_FOB(memory1);
                     byte[] shpblipData = memory1.ToArray();
-                    writer.c_HU1("ShapeBlip", shpblipData);
+                    writer.WriteBase64("ShapeBlip", shpblipData);
 
                     MemoryStream memory2 = new MemoryStream();
                     shapeBlip.c_CG3(memory2);
                     byte[] shpfbseData = memory2.ToArray();
-                    writer.c_HU1("ShapeFbse", shpfbseData);
+                    writer.WriteBase64("ShapeFbse", shpfbseData);
 
                     memory1.Close();
                     memory2.Close();
@@ -190,9 +190,9 @@ namespace ComponentPro.Word
         internal override bool c_JU1(INodeXmlReader reader)
         {
             bool read = base.c_JU1(reader);
-            if (reader.c_KU1 == "PictureDescriptor")
+            if (reader.LocalName == "PictureDescriptor")
             {
-                byte[] data = reader.c_MU1();
+                byte[] data = reader.ReadBase64();
                 // An empty entry keeps the descriptor made by the constructor, not a blank one.
                 if (data.Length != 0)
                 {
@@ -203,9 +203,9 @@ namespace ComponentPro.Word
                 }
             }
 
-            if (reader.c_KU1 == "ShapeContainer")
+            if (reader.LocalName == "ShapeContainer")
             {
-                byte[] data = reader.c_MU1();
+                byte[] data = reader.ReadBase64();
                 // An empty container entry keeps the existing container and leaves the result as
                 // the base class reported.
                 if (data.Length != 0)
@@ -218,17 +218,17 @@ namespace ComponentPro.Word
                     read = true;
                 }
             }
-            if (reader.c_KU1 == "ShapeBlip")
+            if (reader.LocalName == "ShapeBlip")
             {
-                byte[] data = reader.c_MU1();
+                byte[] data = reader.ReadBase64();
                 MemoryStream memory = new MemoryStream(data, 0, data.Length);
                 c_M8A ds = new c_M8A();
                 ds.c_TYB(memory);
                 shapeBlip = ds;
             }
-            if (reader.c_KU1 == "ShapeFbse")
+            if (reader.LocalName == "ShapeFbse")
             {
-                byte[] data = reader.c_MU1();
+                byte[] data = reader.ReadBase64();
                 MemoryStream memory = new MemoryStream(data, 0, data.Length);
                 shapeBlip.c_MG3(memory);
                 // The container gets the same blip instance, not a copy.
@@ -244,10 +244,10 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_XT1(INodeAttributeReader reader)
         {
-            if (reader.c_YT1("IsOLE"))
-                isOle = reader.c_SHE("IsOLE");
-            if (reader.c_YT1("OLEContainerId"))
-                oleContainerId = reader.c_LW1("OLEContainerId");
+            if (reader.HasAttribute("IsOLE"))
+                isOle = reader.ReadBoolean("IsOLE");
+            if (reader.HasAttribute("OLEContainerId"))
+                oleContainerId = reader.ReadInt32("OLEContainerId");
         }
 #endif
 
@@ -258,11 +258,11 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_EU1(INodeAttributeWriter writer)
         {
-            writer.c_FU1("type", ParagraphItemType.InlineShapeObject);
+            writer.WriteAttribute("type", ParagraphItemType.InlineShapeObject);
             if (c_LEX)
             {
-                writer.c_FU1("IsOLE", c_LEX);
-                writer.c_FU1("OLEContainerId", c_NEX);
+                writer.WriteAttribute("IsOLE", c_LEX);
+                writer.WriteAttribute("OLEContainerId", c_NEX);
             }
         }
 #endif

@@ -194,15 +194,15 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("Name", Name);
-            writer.c_FU1("ListType", (Enum)ListType);
+            writer.WriteAttribute("Name", Name);
+            writer.WriteAttribute("ListType", (Enum)ListType);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             _name = reader.c_YHE("Name");
-            this.ListType = (ListType)reader.c_AU1("ListType", typeof(ListType));
+            this.ListType = (ListType)reader.ReadEnum("ListType", typeof(ListType));
         }
 
         /// <summary>

@@ -460,42 +460,42 @@ namespace ComponentPro.Word {
 		 
 		internal override void c_XT1(INodeAttributeReader reader) {
 			base.c_XT1(reader);
-			if(reader.c_YT1("Bidi"))
-				this.Bidi=reader.c_SHE("Bidi");
-			if(reader.c_YT1("HrAlignment"))
-				this.HorizontalAlignment=(HorizontalAlignment)reader.c_AU1("HrAlignment",typeof(HorizontalAlignment));
-			if(reader.c_YT1("LeftIndent"))
-				this.LeftIndent=reader.c_RW1("LeftIndent");
-			if(reader.c_YT1("RightIndent"))
-				this.RightIndent=reader.c_RW1("RightIndent");
-			if(reader.c_YT1("FirstLineIndent"))
-				this.FirstLineIndent=reader.c_RW1("FirstLineIndent");
-			if(reader.c_YT1("Keep"))
-				this.Keep=reader.c_SHE("Keep");
-			if(reader.c_YT1("BeforeSpacing"))
-				this.BeforeSpacing=reader.c_RW1("BeforeSpacing");
-			if(reader.c_YT1("AfterSpacing"))
-				this.AfterSpacing=reader.c_RW1("AfterSpacing");
-			if(reader.c_YT1("KeepFollow"))
-				this.KeepFollow=reader.c_SHE("KeepFollow");
-			if(reader.c_YT1("WidowControl"))
-				this.WidowControl=reader.c_SHE("WidowControl");
-			if(reader.c_YT1("PageBreakBefore"))
-				this.PageBreakBefore=reader.c_SHE("PageBreakBefore");
-			if(reader.c_YT1("PageBreakAfter"))
-				this.PageBreakAfter=reader.c_SHE("PageBreakAfter");
-			if(reader.c_YT1("BackColor"))
-				this.BackColor=reader.c_RLP("BackColor");
-			if (reader.c_YT1("ColumnBreakAfter"))
-				this.ColumnBreakAfter=reader.c_SHE("ColumnBreakAfter");
-			if (reader.c_YT1("LineSpacing"))
-				this.LineSpacing = reader.c_RW1("LineSpacing");
-			if (reader.c_YT1("LineSpacingRule"))
-				this.LineSpacingRule = (LineSpacingRule)reader.c_AU1("LineSpacingRule", typeof(LineSpacingRule));
-			if (reader.c_YT1("ForeColor"))
-				this.c_WUN = reader.c_RLP("ForeColor");
-			if (reader.c_YT1("Texture"))
-				this.c_AWX= (TextureStyle) reader.c_AU1("Texture", typeof(TextureStyle));
+			if(reader.HasAttribute("Bidi"))
+				this.Bidi=reader.ReadBoolean("Bidi");
+			if(reader.HasAttribute("HrAlignment"))
+				this.HorizontalAlignment=(HorizontalAlignment)reader.ReadEnum("HrAlignment",typeof(HorizontalAlignment));
+			if(reader.HasAttribute("LeftIndent"))
+				this.LeftIndent=reader.ReadSingle("LeftIndent");
+			if(reader.HasAttribute("RightIndent"))
+				this.RightIndent=reader.ReadSingle("RightIndent");
+			if(reader.HasAttribute("FirstLineIndent"))
+				this.FirstLineIndent=reader.ReadSingle("FirstLineIndent");
+			if(reader.HasAttribute("Keep"))
+				this.Keep=reader.ReadBoolean("Keep");
+			if(reader.HasAttribute("BeforeSpacing"))
+				this.BeforeSpacing=reader.ReadSingle("BeforeSpacing");
+			if(reader.HasAttribute("AfterSpacing"))
+				this.AfterSpacing=reader.ReadSingle("AfterSpacing");
+			if(reader.HasAttribute("KeepFollow"))
+				this.KeepFollow=reader.ReadBoolean("KeepFollow");
+			if(reader.HasAttribute("WidowControl"))
+				this.WidowControl=reader.ReadBoolean("WidowControl");
+			if(reader.HasAttribute("PageBreakBefore"))
+				this.PageBreakBefore=reader.ReadBoolean("PageBreakBefore");
+			if(reader.HasAttribute("PageBreakAfter"))
+				this.PageBreakAfter=reader.ReadBoolean("PageBreakAfter");
+			if(reader.HasAttribute("BackColor"))
+				this.BackColor=reader.ReadColor("BackColor");
+			if (reader.HasAttribute("ColumnBreakAfter"))
+				this.ColumnBreakAfter=reader.ReadBoolean("ColumnBreakAfter");
+			if (reader.HasAttribute("LineSpacing"))
+				this.LineSpacing = reader.ReadSingle("LineSpacing");
+			if (reader.HasAttribute("LineSpacingRule"))
+				this.LineSpacingRule = (LineSpacingRule)reader.ReadEnum("LineSpacingRule", typeof(LineSpacingRule));
+			if (reader.HasAttribute("ForeColor"))
+				this.c_WUN = reader.ReadColor("ForeColor");
+			if (reader.HasAttribute("Texture"))
+				this.c_AWX= (TextureStyle) reader.ReadEnum("Texture", typeof(TextureStyle));
 		}
 		
 		/// <summary>
@@ -505,43 +505,43 @@ namespace ComponentPro.Word {
 		internal override void c_EU1(INodeAttributeWriter writer) {
 			base.c_EU1(writer);
 			if(HasKey(ParagraphFormat.c_AE1))
-				writer.c_FU1("PageBreakAfter",PageBreakAfter);
+				writer.WriteAttribute("PageBreakAfter",PageBreakAfter);
 			if(HasKey(ParagraphFormat.c_XD1))
-				writer.c_FU1("ColumnBreakAfter",this.ColumnBreakAfter);
+				writer.WriteAttribute("ColumnBreakAfter",this.ColumnBreakAfter);
 			if(c_VT2!=null)
 				return;
 			if(c_VFX(ParagraphFormat.c_NEY))
-				writer.c_FU1("Bidi",Bidi);
+				writer.WriteAttribute("Bidi",Bidi);
 			if(c_VFX(ParagraphFormat.c_WDZ))
-				writer.c_FU1("HrAlignment",this.HorizontalAlignment);
+				writer.WriteAttribute("HrAlignment",this.HorizontalAlignment);
 			if(c_VFX(ParagraphFormat.c_UBZ))
-				writer.c_FU1("LeftIndent",LeftIndent);
+				writer.WriteAttribute("LeftIndent",LeftIndent);
 			if(c_VFX(ParagraphFormat.c_YDZ))
-				writer.c_FU1("RightIndent",RightIndent);
+				writer.WriteAttribute("RightIndent",RightIndent);
 			if(c_VFX(ParagraphFormat.c_ZDZ))
-				writer.c_FU1("FirstLineIndent",FirstLineIndent);
+				writer.WriteAttribute("FirstLineIndent",FirstLineIndent);
 			if(c_VFX(ParagraphFormat.c_FDZ))
-				writer.c_FU1("Keep",Keep);
+				writer.WriteAttribute("Keep",Keep);
 			if(c_VFX(ParagraphFormat.c_AEZ))
-				writer.c_FU1("BeforeSpacing",BeforeSpacing);
+				writer.WriteAttribute("BeforeSpacing",BeforeSpacing);
 			if(c_VFX(ParagraphFormat.c_CEZ))
-				writer.c_FU1("AfterSpacing",AfterSpacing);
+				writer.WriteAttribute("AfterSpacing",AfterSpacing);
 			if(c_VFX(ParagraphFormat.c_EDZ))
-				writer.c_FU1("KeepFollow",KeepFollow);
+				writer.WriteAttribute("KeepFollow",KeepFollow);
 			if(c_VFX(ParagraphFormat.c_KDZ))
-				writer.c_FU1("WidowControl",WidowControl);
+				writer.WriteAttribute("WidowControl",WidowControl);
 			if(c_VFX(ParagraphFormat.c_GDZ))
-				writer.c_FU1("PageBreakBefore",PageBreakBefore);
+				writer.WriteAttribute("PageBreakBefore",PageBreakBefore);
 			if (!BackColor.IsEmpty)
-				writer.c_FU1("BackColor",BackColor);
+				writer.WriteAttribute("BackColor",BackColor);
 			if(c_VFX(ParagraphFormat.c_EEZ))
-				writer.c_FU1("LineSpacing",LineSpacing);
+				writer.WriteAttribute("LineSpacing",LineSpacing);
 			if(c_VFX(ParagraphFormat.c_H62))
-				writer.c_FU1("LineSpacingRule",LineSpacingRule);
+				writer.WriteAttribute("LineSpacingRule",LineSpacingRule);
 			if (c_WUN!=System.Drawing.Color.Empty)
-				writer.c_FU1("ForeColor",c_WUN);
+				writer.WriteAttribute("ForeColor",c_WUN);
 			if(c_AWX!=default(TextureStyle))
-				writer.c_FU1("Texture", this.c_AWX);
+				writer.WriteAttribute("Texture", this.c_AWX);
 		}
 		
 		/// <summary>
@@ -552,7 +552,7 @@ namespace ComponentPro.Word {
 			if(c_VT2!=null){
 				byte[] data=new byte[c_CUW.c_QYB];
 				c_CUW.c_CBC(data,0);
-				writer.c_HU1("internal-data",data);
+				writer.WriteBase64("internal-data",data);
 			}
 		}
 		
@@ -562,8 +562,8 @@ namespace ComponentPro.Word {
 		/// </summary>
 		internal override bool c_JU1(INodeXmlReader  reader) {
 			bool flag=base.c_JU1(reader);
-			if(reader.c_KU1=="internal-data"){
-				byte[] tmpArray=reader.c_MU1();
+			if(reader.LocalName=="internal-data"){
+				byte[] tmpArray=reader.ReadBase64();
 				c_VT2=new SprmList(tmpArray);
 				flag=true;
 				if(paraProps!=null)

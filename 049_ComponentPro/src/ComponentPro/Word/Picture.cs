@@ -780,36 +780,36 @@ namespace ComponentPro.Word
 			// Width and height go through ImageSize, which may decode the image to resolve an
 			// unknown size. IsMetafile is written from the wrapper's type, not from the isMetafile
 			// field.
-			writer.c_FU1("type", ParagraphItemType.Picture);
+			writer.WriteAttribute("type", ParagraphItemType.Picture);
 			//write width
-			writer.c_FU1("width", ImageSize.Width);
+			writer.WriteAttribute("width", ImageSize.Width);
 			//write height
-			writer.c_FU1("height", ImageSize.Height);
+			writer.WriteAttribute("height", ImageSize.Height);
 			//write xscale
-			writer.c_FU1("WidthScale", this.horzScale);
+			writer.WriteAttribute("WidthScale", this.horzScale);
 			//write yScale
-			writer.c_FU1("HeightScale", this.vertScale);
+			writer.WriteAttribute("HeightScale", this.vertScale);
 			//write whether is metafile
-			writer.c_FU1("IsMetafile", this.SimpleImage is SimpleMetafile);
+			writer.WriteAttribute("IsMetafile", this.SimpleImage is SimpleMetafile);
 			//write origin attribute if is float picture
 			if (textWrappingStyle != TextWrappingStyle.Inline)
 			{
 				// Only floating pictures write these attributes. Read treats each one as optional,
 				// so inline pictures keep the field defaults.
-				writer.c_FU1("HorizontalOrigin", this.horzOrigin);
-				writer.c_FU1("VerticalOrigin", this.vertOrigin);
-				writer.c_FU1("VerticalPosition", this.vertPos);
-				writer.c_FU1("HorizontalPosition", this.horzPos);
-				writer.c_FU1("WrappingStyle", this.textWrappingStyle);
-				writer.c_FU1("WrappingType", this.textWrappingType);
-				writer.c_FU1("IsBelowText", this.isBelowText);
-				writer.c_FU1("HorizontalAlignment", this.wordHorzAlign);
-				writer.c_FU1("VerticalAlignment", this.wordVertAlign);
-				writer.c_FU1("ShapeID", shapeID);
+				writer.WriteAttribute("HorizontalOrigin", this.horzOrigin);
+				writer.WriteAttribute("VerticalOrigin", this.vertOrigin);
+				writer.WriteAttribute("VerticalPosition", this.vertPos);
+				writer.WriteAttribute("HorizontalPosition", this.horzPos);
+				writer.WriteAttribute("WrappingStyle", this.textWrappingStyle);
+				writer.WriteAttribute("WrappingType", this.textWrappingType);
+				writer.WriteAttribute("IsBelowText", this.isBelowText);
+				writer.WriteAttribute("HorizontalAlignment", this.wordHorzAlign);
+				writer.WriteAttribute("VerticalAlignment", this.wordVertAlign);
+				writer.WriteAttribute("ShapeID", shapeID);
 				// IsHeader is written only when true. Read leaves it false when the attribute is
 				// absent.
 				if (isHeader)
-					writer.c_FU1("IsHeader", isHeader);
+					writer.WriteAttribute("IsHeader", isHeader);
 			}
 			#endregion
 		}
@@ -824,37 +824,37 @@ namespace ComponentPro.Word
 			// them. The remaining attributes are read only if present.
 			base.c_XT1(word);
 			//read picture size
-			imageSize.Width = (float)word.c_RW1("width");
-			imageSize.Height = (float)word.c_RW1("height");
-			horzScale = (float)word.c_RW1("WidthScale");
-			vertScale = (float)word.c_RW1("HeightScale");
+			imageSize.Width = (float)word.ReadSingle("width");
+			imageSize.Height = (float)word.ReadSingle("height");
+			horzScale = (float)word.ReadSingle("WidthScale");
+			vertScale = (float)word.ReadSingle("HeightScale");
 			//picture is meta file
-			if (word.c_YT1("IsMetafile"))
-				isMetafile = word.c_SHE("IsMetafile");
+			if (word.HasAttribute("IsMetafile"))
+				isMetafile = word.ReadBoolean("IsMetafile");
 
 			//picture is floating
-			if (word.c_YT1("HorizontalOrigin"))
-				horzOrigin = (HorizontalOrigin)word.c_AU1("HorizontalOrigin", typeof(HorizontalOrigin));
-			if (word.c_YT1("VerticalOrigin"))
-				vertOrigin = (VerticalOrigin)word.c_AU1("VerticalOrigin", typeof(VerticalOrigin));
-			if (word.c_YT1("VerticalPosition"))
-				vertPos = (float)word.c_RW1("VerticalPosition");
-			if (word.c_YT1("HorizontalPosition"))
-				horzPos = (float)word.c_RW1("HorizontalPosition");
-			if (word.c_YT1("WrappingStyle"))
-				textWrappingStyle = (TextWrappingStyle)word.c_AU1("WrappingStyle", typeof(TextWrappingStyle));
-			if (word.c_YT1("WrappingType"))
-				textWrappingType = (TextWrappingType)word.c_AU1("WrappingType", typeof(TextWrappingType));
-			if (word.c_YT1("IsBelowText"))
-				isBelowText = word.c_SHE("IsBelowText");
-			if (word.c_YT1("HorizontalAlignment"))
-				wordHorzAlign = (WordHorizontalAlignment)word.c_AU1("HorizontalAlignment", typeof(WordHorizontalAlignment));
-			if (word.c_YT1("VerticalAlignment"))
-				wordVertAlign = (WordVerticalAlignment)word.c_AU1("VerticalAlignment", typeof(WordVerticalAlignment));
-			if (word.c_YT1("ShapeID"))
-				shapeID = word.c_LW1("ShapeID");
-			if (word.c_YT1("IsHeader"))
-				isHeader = word.c_SHE("IsHeader");
+			if (word.HasAttribute("HorizontalOrigin"))
+				horzOrigin = (HorizontalOrigin)word.ReadEnum("HorizontalOrigin", typeof(HorizontalOrigin));
+			if (word.HasAttribute("VerticalOrigin"))
+				vertOrigin = (VerticalOrigin)word.ReadEnum("VerticalOrigin", typeof(VerticalOrigin));
+			if (word.HasAttribute("VerticalPosition"))
+				vertPos = (float)word.ReadSingle("VerticalPosition");
+			if (word.HasAttribute("HorizontalPosition"))
+				horzPos = (float)word.ReadSingle("HorizontalPosition");
+			if (word.HasAttribute("WrappingStyle"))
+				textWrappingStyle = (TextWrappingStyle)word.ReadEnum("WrappingStyle", typeof(TextWrappingStyle));
+			if (word.HasAttribute("WrappingType"))
+				textWrappingType = (TextWrappingType)word.ReadEnum("WrappingType", typeof(TextWrappingType));
+			if (word.HasAttribute("IsBelowText"))
+				isBelowText = word.ReadBoolean("IsBelowText");
+			if (word.HasAttribute("HorizontalAlignment"))
+				wordHorzAlign = (WordHorizontalAlignment)word.ReadEnum("HorizontalAlignment", typeof(WordHorizontalAlignment));
+			if (word.HasAttribute("VerticalAlignment"))
+				wordVertAlign = (WordVerticalAlignment)word.ReadEnum("VerticalAlignment", typeof(WordVerticalAlignment));
+			if (word.HasAttribute("ShapeID"))
+				shapeID = word.ReadInt32("ShapeID");
+			if (word.HasAttribute("IsHeader"))
+				isHeader = word.ReadBoolean("IsHeader");
 		}
 
 		/// <summary>
@@ -868,7 +868,7 @@ namespace ComponentPro.Word
 			// current bytes.
 			if (ImageBytes != null)
 			{
-				writer.c_HU1("image", imageBytes);
+				writer.WriteBase64("image", imageBytes);
 			}
 		}
 

@@ -500,23 +500,23 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
 
-            if (reader.c_YT1("CellSpacing")) {
-                this.CellSpacing = reader.c_RW1("CellSpacing");
+            if (reader.HasAttribute("CellSpacing")) {
+                this.CellSpacing = reader.ReadSingle("CellSpacing");
             }
-            if (reader.c_YT1("LeftOffset")) {
-                this.LeftIndent = reader.c_RW1("LeftOffset");
+            if (reader.HasAttribute("LeftOffset")) {
+                this.LeftIndent = reader.ReadSingle("LeftOffset");
             }
-            if (reader.c_YT1("HAlignment")) {
-                this.HorizontalAlignment = (RowAlignment)reader.c_AU1("HAlignment", typeof(RowAlignment));
+            if (reader.HasAttribute("HAlignment")) {
+                this.HorizontalAlignment = (RowAlignment)reader.ReadEnum("HAlignment", typeof(RowAlignment));
             }
-            if (reader.c_YT1("IsAutoResized")) {
-                this.IsAutoResized = reader.c_SHE("IsAutoResized");
+            if (reader.HasAttribute("IsAutoResized")) {
+                this.IsAutoResized = reader.ReadBoolean("IsAutoResized");
             }
-            if (reader.c_YT1("IsBreakAcrossPages")) {
-                this.IsBreakAcrossPages = reader.c_SHE("IsBreakAcrossPages");
+            if (reader.HasAttribute("IsBreakAcrossPages")) {
+                this.IsBreakAcrossPages = reader.ReadBoolean("IsBreakAcrossPages");
             }
-            if (reader.c_YT1("BidiTable")) {
-                this.Bidi = reader.c_SHE("BidiTable");
+            if (reader.HasAttribute("BidiTable")) {
+                this.Bidi = reader.ReadBoolean("BidiTable");
             }
         }
 
@@ -532,22 +532,22 @@ namespace ComponentPro.Word
             // Each field is written only when it differs from its default in c_ZQ2, and the reader
             // only sets fields it finds, so a missing field comes back as the default.
             if (this.CellSpacing != -1f) {
-                writer.c_FU1("CellSpacing", this.CellSpacing);
+                writer.WriteAttribute("CellSpacing", this.CellSpacing);
             }
             if (this.LeftIndent != 0) {
-                writer.c_FU1("LeftOffset", this.LeftIndent);
+                writer.WriteAttribute("LeftOffset", this.LeftIndent);
             }
             if (this.HorizontalAlignment != RowAlignment.Left) {
-                writer.c_FU1("HAlignment", this.HorizontalAlignment);
+                writer.WriteAttribute("HAlignment", this.HorizontalAlignment);
             }
             if (this.IsAutoResized) {
-                writer.c_FU1("IsAutoResized", this.IsAutoResized);
+                writer.WriteAttribute("IsAutoResized", this.IsAutoResized);
             }
             if (!this.IsBreakAcrossPages) {
-                writer.c_FU1("IsBreakAcrossPages", this.IsBreakAcrossPages);
+                writer.WriteAttribute("IsBreakAcrossPages", this.IsBreakAcrossPages);
             }
             if (this.Bidi) {
-                writer.c_FU1("BidiTable", this.Bidi);
+                writer.WriteAttribute("BidiTable", this.Bidi);
             }
         }
 
@@ -566,7 +566,7 @@ namespace ComponentPro.Word
                 // The buffer is sized from c_QYB, the same size that AcceptChanges checks before clearing.
                 byte[] arr = new byte[c_VT2.c_QYB];
                 c_VT2.c_CBC(arr, 0);
-                writer.c_HU1("internal-data", arr);
+                writer.WriteBase64("internal-data", arr);
             }
         }
 
@@ -574,8 +574,8 @@ namespace ComponentPro.Word
         {
             bool rez = base.c_JU1(reader);
 
-            if (reader.c_KU1 == "internal-data") {
-                byte[] data = reader.c_MU1();
+            if (reader.LocalName == "internal-data") {
+                byte[] data = reader.ReadBase64();
                 c_VT2 = new SprmList(data);
                 rez = true;
             }

@@ -113,12 +113,12 @@ namespace ComponentPro.Word
 		{
 			base.c_EU1(writer);
 
-			writer.c_FU1("type", ParagraphItemType.Symbol);
-			writer.c_FU1("FontName", this.FontName);
+			writer.WriteAttribute("type", ParagraphItemType.Symbol);
+			writer.WriteAttribute("FontName", this.FontName);
 			// Both codes are bytes, so the written ints are always 0 to 255 and fit ReadByte when
 			// read back.
-			writer.c_FU1("CharCode", (int)CharacterCode);
-			writer.c_FU1("CharCodeExt", (int)SymChar2);
+			writer.WriteAttribute("CharCode", (int)CharacterCode);
+			writer.WriteAttribute("CharCodeExt", (int)SymChar2);
 		}
 
 		/// <summary>
@@ -130,12 +130,12 @@ namespace ComponentPro.Word
 			base.c_XT1(word);
 			// Each attribute is optional. A missing one keeps the constructor default: the font
 			// "Symbol" and codes of 0.
-			if (word.c_YT1("FontName"))
+			if (word.HasAttribute("FontName"))
 				FontName = (string)word.c_YHE("FontName");
-			if (word.c_YT1("CharCode"))
-				CharacterCode = (byte)word.c_LW1("CharCode");
-			if (word.c_YT1("CharCodeExt"))
-				SymChar2 = (byte)word.c_LW1("CharCodeExt");
+			if (word.HasAttribute("CharCode"))
+				CharacterCode = (byte)word.ReadInt32("CharCode");
+			if (word.HasAttribute("CharCodeExt"))
+				SymChar2 = (byte)word.ReadInt32("CharCodeExt");
 		}
 		#endregion
 

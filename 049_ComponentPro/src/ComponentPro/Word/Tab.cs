@@ -116,30 +116,30 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
 		{
 			// These key names must match those checked in c_XT1, or the values are not read back.
-			writer.c_FU1("Position", Position);
-			writer.c_FU1("Justification", Justification);
-			writer.c_FU1("Leader", TabLeader);
-			writer.c_FU1("Delete", DeletePosition);
+			writer.WriteAttribute("Position", Position);
+			writer.WriteAttribute("Justification", Justification);
+			writer.WriteAttribute("Leader", TabLeader);
+			writer.WriteAttribute("Delete", DeletePosition);
 		}
 
 		internal override void c_XT1(INodeAttributeReader reader)
 		{
 			// Each field is read only when its key is present, so a missing key keeps the current
 			// value.
-			if (reader.c_YT1("Position")) {
-				position = reader.c_RW1("Position");
+			if (reader.HasAttribute("Position")) {
+				position = reader.ReadSingle("Position");
 			}
 
-			if (reader.c_YT1("Justification")) {
-				justification = (TabJustification)reader.c_AU1("Justification", typeof(TabJustification));
+			if (reader.HasAttribute("Justification")) {
+				justification = (TabJustification)reader.ReadEnum("Justification", typeof(TabJustification));
 			}
 
-			if (reader.c_YT1("Leader")) {
-				leader = (TabLeader)reader.c_AU1("Leader", typeof(TabLeader));
+			if (reader.HasAttribute("Leader")) {
+				leader = (TabLeader)reader.ReadEnum("Leader", typeof(TabLeader));
 			}
 
-			if (reader.c_YT1("Delete")) {
-				deletePosition = reader.c_RW1("Delete");
+			if (reader.HasAttribute("Delete")) {
+				deletePosition = reader.ReadSingle("Delete");
 			}
 		}
 

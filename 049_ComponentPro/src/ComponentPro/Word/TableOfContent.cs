@@ -708,7 +708,7 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.TOC);
+            writer.WriteAttribute("type", ParagraphItemType.TOC);
         }
 #endif
 

@@ -207,21 +207,21 @@ namespace ComponentPro.Word
 		{
 			base.c_GU1(writer);
 
-			writer.c_DY3("text", Text);
+			writer.WriteElementString("text", Text);
 		}
 		#endregion
 
 		internal override bool c_JU1(INodeXmlReader reader)
 		{
-			if (reader.c_KU1 == "text")
+			if (reader.LocalName == "text")
 			{
 				// The new text is placed at the current end of the owner paragraph's text.
 				if (OwnerParagraph != null)
 					c_DCX = OwnerParagraph.Text.Length;
-				Text = reader.c_EY3();
+				Text = reader.ReadElementText();
 				// An empty text entry makes the underlying XML reader advance one extra node.
 				if (Text == "")
-					reader.c_DX1.Read();
+					reader.BaseReader.Read();
 				needResetOrder = true;
 				return true;
 			}

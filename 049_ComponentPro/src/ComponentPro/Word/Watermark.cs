@@ -62,16 +62,16 @@ namespace ComponentPro.Word
 			base.c_EU1(writer);
 
 			// Written under the same key that c_XT1 checks.
-			writer.c_FU1("WatermarkType", type);
+			writer.WriteAttribute("WatermarkType", type);
 		}
 
 		internal override void c_XT1(INodeAttributeReader reader)
 		{
 			base.c_XT1(reader);
 
-			if (reader.c_YT1("WatermarkType")) {
+			if (reader.HasAttribute("WatermarkType")) {
 				// When the key is absent, the type given to the constructor is kept.
-				type = (WatermarkType)reader.c_AU1("WatermarkType", typeof(WatermarkType));
+				type = (WatermarkType)reader.ReadEnum("WatermarkType", typeof(WatermarkType));
 			}
 		}
 	}

@@ -3084,11 +3084,11 @@ namespace ComponentPro.Word
         {
             base.c_GU1(writer);
             if (c_K5W != null)
-                writer.c_HU1("macros", c_K5W);
+                writer.WriteBase64("macros", c_K5W);
             if  (c_L5W!= null)
-                writer.c_HU1("macros-commands", c_L5W);
+                writer.WriteBase64("macros-commands", c_L5W);
             if (c_N5W != null)
-                writer.c_HU1("object-pool", c_N5W);
+                writer.WriteBase64("object-pool", c_N5W);
             // The drawing data is serialized into two byte blocks for the writer. The temporary
             // arrays are cleared afterwards so they do not outlive the call.
             if (_drawingData != null)
@@ -3096,13 +3096,13 @@ namespace ComponentPro.Word
                 MemoryStream drawingDataStream = new MemoryStream();
                 _drawingData.c_SC2(drawingDataStream);
                 _escherData = drawingDataStream.ToArray();
-                writer.c_HU1("escher-data", _escherData);
+                writer.WriteBase64("escher-data", _escherData);
                 drawingDataStream.Close();
 
                 MemoryStream drawingcontainersStream = new MemoryStream();
                 _drawingData.c_VC2(drawingcontainersStream);
                 _escherContainers = drawingcontainersStream.ToArray();
-                writer.c_HU1("escher-containers", _escherContainers);
+                writer.WriteBase64("escher-containers", _escherContainers);
                 drawingcontainersStream.Close();
 
                 drawingDataStream = null;
@@ -3117,13 +3117,13 @@ namespace ComponentPro.Word
                 _documentOptions.c_FOB(dopStream);
 
                 byte[] dopData = dopStream.ToArray();
-                writer.c_HU1("dop-internal", dopData);
+                writer.WriteBase64("dop-internal", dopData);
             }
             // Proofing data is written only when both the grammar and spelling parts are present.
             if(_proofingData!=null&& c_P5W.c_W8Y!=null &&c_P5W.c_X8Y!=null )
             {
-                writer.c_HU1("grammar-data", c_P5W.c_W8Y);
-                writer.c_HU1("spelling-data", c_P5W.c_X8Y);
+                writer.WriteBase64("grammar-data", c_P5W.c_W8Y);
+                writer.WriteBase64("spelling-data", c_P5W.c_X8Y);
             }
         }
 #endif
@@ -3136,16 +3136,16 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override bool c_JU1(INodeXmlReader reader)
         {
-            if (reader.c_KU1 == "macros")
-                c_K5W = reader.c_MU1();
-            if (reader.c_KU1 == "macros-commands")
-                c_L5W = reader.c_MU1();
-            if (reader.c_KU1 == "object-pool")
-                c_N5W = reader.c_MU1();
-            if (reader.c_KU1 == "escher-containers")
-                _escherContainers = reader.c_MU1();
-            if (reader.c_KU1 == "escher-data")
-                _escherData = reader.c_MU1();
+            if (reader.LocalName == "macros")
+                c_K5W = reader.ReadBase64();
+            if (reader.LocalName == "macros-commands")
+                c_L5W = reader.ReadBase64();
+            if (reader.LocalName == "object-pool")
+                c_N5W = reader.ReadBase64();
+            if (reader.LocalName == "escher-containers")
+                _escherContainers = reader.ReadBase64();
+            if (reader.LocalName == "escher-data")
+                _escherData = reader.ReadBase64();
             if (_escherData != null && _escherContainers!=null)
             {
                 MemoryStream drawingDataStream = new MemoryStream(_escherData, 0, _escherData.Length);
@@ -3158,9 +3158,9 @@ namespace ComponentPro.Word
                 _escherData = null;
                 _escherContainers = null;
             }
-            if (reader.c_KU1 == "dop-internal")
+            if (reader.LocalName == "dop-internal")
             {
-                byte[] dopData = reader.c_MU1();
+                byte[] dopData = reader.ReadBase64();
                 MemoryStream dopStream = new MemoryStream(dopData);
                 _documentOptions = new DocumentPropertiesRecord(dopStream, 0, (int)dopStream.Length, false);
                 _properties = null;
@@ -3171,10 +3171,10 @@ namespace ComponentPro.Word
             // A proofing object is created on the first entry of any kind, so after reading it is
             // never null.
             if (_proofingData == null) _proofingData = new c_KBB();
-            if (reader.c_KU1 == "grammar-data")
-                _proofingData.c_W8Y = reader.c_MU1();
-            if (reader.c_KU1 == "spelling-data")
-                _proofingData.c_X8Y = reader.c_MU1();
+            if (reader.LocalName == "grammar-data")
+                _proofingData.c_W8Y = reader.ReadBase64();
+            if (reader.LocalName == "spelling-data")
+                _proofingData.c_X8Y = reader.ReadBase64();
             
 
             return base.c_JU1(reader);
@@ -3187,15 +3187,15 @@ namespace ComponentPro.Word
         {
             base.c_EU1(writer);
             if (_standardAsciiFont != null)
-                writer.c_FU1("StandardAscii", _standardAsciiFont);
+                writer.WriteAttribute("StandardAscii", _standardAsciiFont);
             if (_standardFarEastFont != null)
-                writer.c_FU1("StandardFarEast", _standardFarEastFont);
+                writer.WriteAttribute("StandardFarEast", _standardFarEastFont);
             if (_standardNonFarEastFont != null)
-                writer.c_FU1("StandardNonFarEast", _standardNonFarEastFont);
+                writer.WriteAttribute("StandardNonFarEast", _standardNonFarEastFont);
             // Only the watermark type is stored. On read, _SetWatermarkType rebuilds an empty
             // watermark of that type, and other watermark settings are not part of this record.
             if (_watermark != null && _watermark.Type != WatermarkType.NoWatermark)
-                writer.c_FU1("WatermarkType", _watermark.Type);
+                writer.WriteAttribute("WatermarkType", _watermark.Type);
         }
 #endif
 
@@ -3203,15 +3203,15 @@ namespace ComponentPro.Word
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("StandardAscii"))
+            if (reader.HasAttribute("StandardAscii"))
                 _standardAsciiFont = reader.c_YHE("StandardAscii");
-            if (reader.c_YT1("StandardFarEast"))
+            if (reader.HasAttribute("StandardFarEast"))
                 _standardFarEastFont = reader.c_YHE("StandardFarEast");
-            if (reader.c_YT1("StandardNonFarEast"))
+            if (reader.HasAttribute("StandardNonFarEast"))
                 _standardNonFarEastFont = reader.c_YHE("StandardNonFarEast"); 
-            if (reader.c_YT1("WatermarkType"))
+            if (reader.HasAttribute("WatermarkType"))
             {
-                WatermarkType type = (WatermarkType)reader.c_AU1("WatermarkType", typeof(WatermarkType));
+                WatermarkType type = (WatermarkType)reader.ReadEnum("WatermarkType", typeof(WatermarkType));
                 _SetWatermarkType(type);
             }
 

@@ -21,27 +21,27 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("DropDownSelectedIndex", DropDownSelectedIndex);
+            writer.WriteAttribute("DropDownSelectedIndex", DropDownSelectedIndex);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            DropDownSelectedIndex = reader.c_LW1("DropDownSelectedIndex");
+            DropDownSelectedIndex = reader.ReadInt32("DropDownSelectedIndex");
         }
 
         internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             for (int i = 0; i < items.Count; i++)
-                writer.c_DY3("drop-down-item", items[i].Text);
+                writer.WriteElementString("drop-down-item", items[i].Text);
         }
 
         internal override bool c_JU1(INodeXmlReader reader)
         {
-            if (reader.c_KU1 != "drop-down-item")
+            if (reader.LocalName != "drop-down-item")
                 return base.c_JU1(reader);
-            items.Add(reader.c_EY3());
+            items.Add(reader.ReadElementText());
             return true;
         }
 

@@ -44,14 +44,14 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.FieldMark);
-            writer.c_FU1("FieldMarkType", type);
+            writer.WriteAttribute("type", ParagraphItemType.FieldMark);
+            writer.WriteAttribute("FieldMarkType", type);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            type = (FieldMarkType)reader.c_AU1("FieldMarkType", typeof(FieldMarkType));
+            type = (FieldMarkType)reader.ReadEnum("FieldMarkType", typeof(FieldMarkType));
         }
     }
 }

@@ -23,7 +23,7 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("Name", name);
+            writer.WriteAttribute("Name", name);
         }
 
         internal override void c_XT1(INodeAttributeReader reader)

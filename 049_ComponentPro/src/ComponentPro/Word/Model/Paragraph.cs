@@ -792,14 +792,14 @@ namespace ComponentPro.Word
             base.c_EU1(writer);
             if (styleName != null)
             {
-                writer.c_FU1("style", styleName);
+                writer.WriteAttribute("style", styleName);
             }
         }
 
         internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("style"))
+            if (reader.HasAttribute("style"))
             {
                 styleName = reader.c_YHE("style");
             }

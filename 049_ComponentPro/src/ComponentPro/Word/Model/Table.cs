@@ -617,7 +617,7 @@ namespace ComponentPro.Word
         internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", NodeType.Table);
+            writer.WriteAttribute("type", NodeType.Table);
         }
     }
 }
