@@ -42,7 +42,7 @@ class c_M8A : c_B8A {
 	c_AAB blip;
 	bool hasBlip = false;
 
-	internal c_M8A () : base (c_GBB.H, 2) {
+	internal c_M8A () : base (OfficeArtRecordType.H, 2) {
 		entry = new c_E8A ();
 	}
 
@@ -135,7 +135,7 @@ class c_M8A : c_B8A {
 
 partial class c_L8A : c_A8A {
 
-	internal c_L8A () : base (c_GBB.B) {
+	internal c_L8A () : base (OfficeArtRecordType.B) {
 	}
 
 	protected override void c_ZE7 (System.IO.Stream stream) {
@@ -180,13 +180,13 @@ partial class c_U8A : c_B8A {
 
 partial class c_N8A : c_U8A {
 	internal c_N8A () {
-		c_J5O.c_RJA = c_GBB.R;
+		c_J5O.c_RJA = OfficeArtRecordType.R;
 	}
 }
 
 partial class c_O8A : c_U8A {
 	internal c_O8A () {
-		c_J5O.c_RJA = c_GBB.S;
+		c_J5O.c_RJA = OfficeArtRecordType.S;
 	}
 }
 
@@ -199,7 +199,7 @@ partial class c_P8A : c_B8A {
 	}
 
 	public c_P8A () {
-		c_J5O.c_RJA = c_GBB.O;
+		c_J5O.c_RJA = OfficeArtRecordType.O;
 	}
 
 	protected override void c_YE7 (System.IO.Stream stream) {
@@ -235,7 +235,7 @@ partial class c_Q8A : c_B8A {
 		set { lastShapeId = value; }
 	}
 
-	internal c_Q8A () : base (c_GBB.J, 0) {
+	internal c_Q8A () : base (OfficeArtRecordType.J, 0) {
 		shapeCount = 1;
 	}
 
@@ -271,7 +271,7 @@ class c_R8A : c_A8A {
 		set { attachedData = value; }
 	}
 
-	internal c_R8A () : base (c_GBB.C) {
+	internal c_R8A () : base (OfficeArtRecordType.C) {
 	}
 
 	static void CountShapes (c_A8A container, ref int shapeCount, ref int maxShapeId) {
@@ -328,7 +328,7 @@ class c_S8A : c_B8A {
 		set { maxShapeId = value; }
 	}
 
-	internal c_S8A () : base (c_GBB.G, 0) {
+	internal c_S8A () : base (OfficeArtRecordType.G, 0) {
 		clusters = new System.Collections.Generic.List<c_F8A>();
 		shapesSaved = 1;
 	}
@@ -373,7 +373,7 @@ class c_T8A : c_A8A {
 		get { return c_WE7 (typeof (c_S8A)) as c_S8A; }
 	}
 
-	internal c_T8A () : base (c_GBB.A) {
+	internal c_T8A () : base (OfficeArtRecordType.A) {
 	}
 }
 
@@ -462,7 +462,7 @@ class c_V8A : c_AAB {
 	}
 
 	internal c_V8A (System.Drawing.Image image) {
-		c_J5O.c_RJA = c_GBB.CA;
+		c_J5O.c_RJA = OfficeArtRecordType.CA;
 		c_J5O.c_XBG = 1130;
 		c_WB7 = System.Guid.NewGuid ();
 		System.IO.MemoryStream stream = new System.IO.MemoryStream ();
@@ -540,10 +540,10 @@ class c_V8A : c_AAB {
 	internal static c_V8A c_OM7 (byte[] bytes, bool lossless) {
 		c_V8A blip = new c_V8A ();
 		if (lossless) {
-			blip.c_J5O.c_RJA = c_GBB.DA;
+			blip.c_J5O.c_RJA = OfficeArtRecordType.DA;
 			blip.c_J5O.c_XBG = 1760;
 		} else {
-			blip.c_J5O.c_RJA = c_GBB.CA;
+			blip.c_J5O.c_RJA = OfficeArtRecordType.CA;
 			blip.c_J5O.c_XBG = 1130;
 		}
 		blip.c_WB7 = System.Guid.NewGuid ();
@@ -591,7 +591,7 @@ class c_W8A : c_AAB {
 	}
 
 	internal c_W8A (System.Drawing.Imaging.Metafile metafile) {
-		c_J5O.c_RJA = c_GBB.AA;
+		c_J5O.c_RJA = OfficeArtRecordType.AA;
 		c_J5O.c_XBG = 980;
 		c_WB7 = System.Guid.NewGuid ();
 		metafileData = c_EN7 (metafile);
@@ -615,7 +615,7 @@ class c_W8A : c_AAB {
 
 	internal c_W8A (byte[] bytes, System.Drawing.Imaging.Metafile metafile) {
 		if (metafile != null) {
-			c_J5O.c_RJA = c_GBB.AA;
+			c_J5O.c_RJA = OfficeArtRecordType.AA;
 			c_J5O.c_XBG = 980;
 			c_WB7 = System.Guid.NewGuid ();
 			metafileData = bytes;
@@ -790,7 +790,7 @@ class c_X8A : c_B8A {
 		set { properties = value; }
 	}
 
-	internal c_X8A () : base (c_GBB.L, 3) {
+	internal c_X8A () : base (OfficeArtRecordType.L, 3) {
 		properties = new c_O9A ();
 	}
 

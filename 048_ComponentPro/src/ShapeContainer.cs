@@ -109,7 +109,7 @@ internal class ShapeContainer : c_A8A
 			this.isProcessed = value;
 		}
 	}
-	internal ShapeContainer() : base(c_GBB.E)
+	internal ShapeContainer() : base(OfficeArtRecordType.E)
 	{
 	}
 	/// <summary>

@@ -45,11 +45,11 @@ internal class c_GAB : BinaryRecord
         }
     }
     
-    internal c_GBB c_RJA
+    internal OfficeArtRecordType c_RJA
     {
         get
         {
-            return (c_GBB)((int)this.type);
+            return (OfficeArtRecordType)((int)this.type);
         }
         set
         {
@@ -109,46 +109,46 @@ internal class c_GAB : BinaryRecord
     {
         switch (this.c_RJA)
         {
-            case c_GBB.A:
+            case OfficeArtRecordType.A:
                 return new c_T8A();
-            case c_GBB.B:
+            case OfficeArtRecordType.B:
                 return new c_L8A();
-            case c_GBB.C:
+            case OfficeArtRecordType.C:
                 return new c_R8A();
-            case c_GBB.D:
+            case OfficeArtRecordType.D:
                 return new c_U9A();
-            case c_GBB.E:
+            case OfficeArtRecordType.E:
                 return new c_S9A();
-            case c_GBB.F:
+            case OfficeArtRecordType.F:
                 return new c_Q9A();
-            case c_GBB.G:
+            case OfficeArtRecordType.G:
                 return new c_S8A();
-            case c_GBB.H:
+            case OfficeArtRecordType.H:
                 return new c_M8A();
-            case c_GBB.J:
+            case OfficeArtRecordType.J:
                 return new c_Q8A();
-            case c_GBB.K:
+            case OfficeArtRecordType.K:
                 return new c_T9A();
-            case c_GBB.M:
+            case OfficeArtRecordType.M:
                 return new c_R9A();
-            case c_GBB.L:
+            case OfficeArtRecordType.L:
                 return new c_X8A();
-            case c_GBB.O:
+            case OfficeArtRecordType.O:
                 return new c_P8A();
-            case c_GBB.R:
+            case OfficeArtRecordType.R:
                 return new c_N8A();
-            case c_GBB.S:
+            case OfficeArtRecordType.S:
                 return new c_O8A();
-            case c_GBB.AA:
-            case c_GBB.BA:
+            case OfficeArtRecordType.AA:
+            case OfficeArtRecordType.BA:
                 return new c_W8A();
-            case c_GBB.CA:
-            case c_GBB.DA:
-            case c_GBB.EA:
+            case OfficeArtRecordType.CA:
+            case OfficeArtRecordType.DA:
+            case OfficeArtRecordType.EA:
                 return new c_V8A();
-            case c_GBB.FA:
+            case OfficeArtRecordType.FA:
                 return new c_U8A();
-            case c_GBB.NA:
+            case OfficeArtRecordType.NA:
                 return new c_P9A();
             default:
                 if (this.c_EE7)

@@ -2,7 +2,7 @@ using ComponentPro.Word;
 internal class c_T9A : c_B8A
 {
     // Methods
-    internal c_T9A() : base(c_GBB.K, 1)
+    internal c_T9A() : base(OfficeArtRecordType.K, 1)
     {
         return;
     }

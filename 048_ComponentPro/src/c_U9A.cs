@@ -18,7 +18,7 @@ internal class c_U9A : c_A8A
     
     
     // Methods
-    internal c_U9A() : base(c_GBB.D)
+    internal c_U9A() : base(OfficeArtRecordType.D)
     {
         return;
     }

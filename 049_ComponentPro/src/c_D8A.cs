@@ -152,7 +152,7 @@ internal class c_D8A
    {
       c_S9A shape = c_WG7(shapeId);
       shape.c_QE7 = value;
-      c_P8A record = shape.c_TE7(c_GBB.O) as c_P8A;
+      c_P8A record = shape.c_TE7(OfficeArtRecordType.O) as c_P8A;
       if (record != null) { record.c_QE7 = value; }
    }
 

@@ -6,7 +6,7 @@ using ComponentPro.Word;
    internal partial class c_L8A : c_A8A
    {
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal c_L8A() : base(c_GBB.B) { }
+      internal c_L8A() : base(OfficeArtRecordType.B) { }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept

@@ -13,7 +13,7 @@ using ComponentPro.Word;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       public c_P8A()
       {
-         c_J5O.c_RJA = c_GBB.O;
+         c_J5O.c_RJA = OfficeArtRecordType.O;
       }
 #endif
 

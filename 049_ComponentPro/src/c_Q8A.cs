@@ -20,7 +20,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal c_Q8A() : base(c_GBB.J, 0)
+      internal c_Q8A() : base(OfficeArtRecordType.J, 0)
       {
          _shapeCount = 1;
       }

@@ -4,7 +4,7 @@ using ComponentPro.Word;
 
 internal class c_Q9A : c_A8A
 {
-    internal c_Q9A() : base(c_GBB.F)
+    internal c_Q9A() : base(OfficeArtRecordType.F)
     {
     }
 }

@@ -15,7 +15,7 @@ namespace ComponentPro.Word
 			this.children = new EscherRecordList();
 		}
 
-		internal EscherContainer(c_GBB id)
+		internal EscherContainer(OfficeArtRecordType id)
 		{
 			children = new EscherRecordList();
 			c_J5O.c_EE7 = true;
@@ -116,7 +116,7 @@ namespace ComponentPro.Word
 			return fixed_;
 		}
 
-		internal c_B8A FindRecord(c_GBB recordType)
+		internal c_B8A FindRecord(OfficeArtRecordType recordType)
 		{
 			for(int x = 0; x < this.children.Count; x++)
 			{
@@ -493,7 +493,7 @@ namespace ComponentPro.Word
 		{
 			c_S9A o = FindShape(id);
 			o.c_QE7 = break_code;
-		    c_P8A secondary = o.FindRecord(c_GBB.O) as c_P8A;
+		    c_P8A secondary = o.FindRecord(OfficeArtRecordType.O) as c_P8A;
 			if (secondary != null) secondary.c_QE7 = break_code;
 		}
 

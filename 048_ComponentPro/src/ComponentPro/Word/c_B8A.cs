@@ -24,7 +24,7 @@ namespace ComponentPro.Word
         {
             header = new c_GAB();
         }
-        internal c_B8A(c_GBB recordType, int instance)
+        internal c_B8A(OfficeArtRecordType recordType, int instance)
             : this()
         {
             header.c_RJA = recordType;

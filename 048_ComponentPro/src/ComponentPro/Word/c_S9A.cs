@@ -42,7 +42,7 @@ internal class c_A8A : EscherContainer
         c_J5O.c_HUD = 15;
     }
 
-    internal c_A8A(c_GBB recordType) : base(recordType)
+    internal c_A8A(OfficeArtRecordType recordType) : base(recordType)
     {
         c_J5O.c_HUD = 15;
     }
@@ -54,7 +54,7 @@ internal class c_A8A : EscherContainer
     internal c_B8A c_WE7(Type type) { return FindRecordOfType(type); }
 
     /// <summary>The first child record with the record type.</summary>
-    internal c_B8A c_TE7(c_GBB recordType) { return FindRecord(recordType); }
+    internal c_B8A c_TE7(OfficeArtRecordType recordType) { return FindRecord(recordType); }
 
     /// <summary>The container directly holding the given one.</summary>
     internal c_A8A c_XE7(c_A8A container) { return FindParent(container) as c_A8A; }
@@ -89,8 +89,8 @@ internal class c_S9A : ShapeContainer
     /// <summary>The shape's break code (the value of its 0xF00D record), 0 when it has none.</summary>
     internal int c_QE7
     {
-        get { c_P8A record = c_TE7(c_GBB.O) as c_P8A; return record == null ? 0 : record.c_QE7; }
-        set { c_P8A record = c_TE7(c_GBB.O) as c_P8A; if (record != null) record.c_QE7 = value; }
+        get { c_P8A record = c_TE7(OfficeArtRecordType.O) as c_P8A; return record == null ? 0 : record.c_QE7; }
+        set { c_P8A record = c_TE7(OfficeArtRecordType.O) as c_P8A; if (record != null) record.c_QE7 = value; }
     }
 
     internal uint c_R6W(int propertyId) { return GetPropertyValue(propertyId); }
@@ -125,7 +125,7 @@ internal class c_R9A : c_B8A
 {
     private int flags;
 
-    internal c_R9A() : base(c_GBB.M, 2)
+    internal c_R9A() : base(OfficeArtRecordType.M, 2)
     {
     }
 
@@ -175,7 +175,7 @@ internal partial class c_P9A : c_B8A
 {
     private readonly SortedDictionary<ushort, uint> values = new SortedDictionary<ushort, uint>();
 
-    internal c_P9A() : base(c_GBB.NA, 3)
+    internal c_P9A() : base(OfficeArtRecordType.NA, 3)
     {
     }
 

@@ -11,17 +11,17 @@ namespace ComponentPro.Word
     {
         public c_X7A()
         {
-            blipStoreEntry = new c_HAB();
-            pictureData = new c_V7A();
+            blipStoreEntry = new BlipStoreEntry();
+            pictureData = new BitmapBlip();
         }
-        c_HAB blipStoreEntry;
+        BlipStoreEntry blipStoreEntry;
 
-        internal c_HAB c_GC7
+        internal BlipStoreEntry c_GC7
         {
             get { return blipStoreEntry; }
             set { blipStoreEntry = value; }
         }
-        c_V7A pictureData;
+        BitmapBlip pictureData;
 
         Image image;
 
@@ -35,7 +35,7 @@ namespace ComponentPro.Word
         public void c_TYB(System.IO.Stream stream)
         {
             blipStoreEntry.c_TYB(stream);
-            c_OAB recordHeader = new c_OAB();
+            BlipRecordHeader recordHeader = new BlipRecordHeader();
             recordHeader.c_TYB(stream);
             bool hasSecondHash = false;
             // The record type minus the picture base type gives the blip type. Each blip type has
@@ -48,42 +48,42 @@ namespace ComponentPro.Word
                     {
                         hasSecondHash = true;
                     }
-                    blip = new c_V7A();
+                    blip = new BitmapBlip();
                     break;
                 case BlipType.F:
                     if ((recordHeader.c_SB7 ^ 1130u) == 1u)
                     {
                         hasSecondHash = true;
                     }
-                    blip = new c_V7A();
+                    blip = new BitmapBlip();
                     break;
                 case BlipType.H:
                     if ((recordHeader.c_SB7 ^ 1960u) == 1u)
                     {
                         hasSecondHash = true;
                     }
-                    blip = new c_V7A();
+                    blip = new BitmapBlip();
                     break;
                 case BlipType.D:
                     if ((recordHeader.c_SB7 ^ 534u) == 1u)
                     {
                         hasSecondHash = true;
                     }
-                    blip = new c_NAB();
+                    blip = new MetafileBlip();
                     break;
                 case BlipType.C:
                     if ((recordHeader.c_SB7 ^ 980u) == 1u)
                     {
                         hasSecondHash = true;
                     }
-                    blip = new c_NAB();
+                    blip = new MetafileBlip();
                     break;
                 case BlipType.E:
                     if ((recordHeader.c_SB7 ^ 1346u) == 1u)
                     {
                         hasSecondHash = true;
                     }
-                    blip = new c_NAB();
+                    blip = new MetafileBlip();
                     break;
                 // An unknown blip type has no reader, so its data is skipped and no image is
                 // produced.
@@ -105,13 +105,13 @@ namespace ComponentPro.Word
         {
             if (picture is System.Drawing.Imaging.Metafile)
             {
-                blip = new c_NAB();
-                ((c_NAB)blip).c_ZYA = (Image)picture as System.Drawing.Imaging.Metafile;
+                blip = new MetafileBlip();
+                ((MetafileBlip)blip).c_ZYA = (Image)picture as System.Drawing.Imaging.Metafile;
                 blip.c_FOB(stream, imageStream, BlipType.C, hash);
             }
             else
             {
-                blip = new c_V7A();
+                blip = new BitmapBlip();
                 blip.c_FOB(stream, imageStream, BlipType.G, hash);
             }
         }

@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class c_NAB : c_W7A
+internal class MetafileBlip : c_W7A
 {
     // Properties
     internal System.Drawing.Imaging.Metafile c_ZYA
@@ -17,7 +17,7 @@ internal class c_NAB : c_W7A
     
     
     // Methods
-    public c_NAB()
+    public MetafileBlip()
     {
         this.uid = new byte[16];
         this.secondaryUid = new byte[16];
@@ -106,15 +106,15 @@ internal class c_NAB : c_W7A
     
     private void c_PB7(System.IO.Stream stream, long size, byte[] uidBytes)
     {
-        c_OAB recordHeader;
-        c_HAB blipEntry;
-        recordHeader = new c_OAB();
-        recordHeader.c_RB7 = c_GBB.H;
+        BlipRecordHeader recordHeader;
+        BlipStoreEntry blipEntry;
+        recordHeader = new BlipRecordHeader();
+        recordHeader.c_RB7 = OfficeArtRecordType.H;
         recordHeader.c_SB7 = 2;
         recordHeader.c_HUD = 2;
         recordHeader.c_QYB = (uint)(size + ((long)94));
         recordHeader.c_FOB(stream);
-        blipEntry = new c_HAB();
+        blipEntry = new BlipStoreEntry();
         blipEntry.c_UB7 = BlipType.C;
         blipEntry.c_VB7 = BlipType.E;
         for (int index = 0; index < 16; index++)
@@ -131,9 +131,9 @@ internal class c_NAB : c_W7A
         blipEntry.c_ZB7 = 0;
         blipEntry.c_AC7 = 0;
         blipEntry.c_FOB(stream);
-        recordHeader = new c_OAB();
+        recordHeader = new BlipRecordHeader();
         recordHeader.c_QYB = (uint)(size + ((long)50));
-        recordHeader.c_RB7 = c_GBB.AA;
+        recordHeader.c_RB7 = OfficeArtRecordType.AA;
         recordHeader.c_SB7 = 980;
         recordHeader.c_HUD = 0;
         recordHeader.c_FOB(stream);

@@ -7,9 +7,9 @@ namespace ComponentPro.Word
     /// <summary>
     /// https://msdn.microsoft.com/en-us/library/dd905057(v=office.12).aspx
     /// </summary>
-    internal class c_V7A : c_W7A
+    internal class BitmapBlip : c_W7A
     {
-        public c_V7A()
+        public BitmapBlip()
         {
             primaryHash = new byte[16];
             secondaryHash = new byte[16];
@@ -106,15 +106,15 @@ namespace ComponentPro.Word
         /// </summary>
         private void WriteHeaders(Stream stream, long dataLength, BlipType blipType, byte[] hash)
         {
-            c_OAB recordHeader = new c_OAB();
-            recordHeader.c_RB7 = c_GBB.H;
+            BlipRecordHeader recordHeader = new BlipRecordHeader();
+            recordHeader.c_RB7 = OfficeArtRecordType.H;
             recordHeader.c_SB7 = 6;
             recordHeader.c_HUD = 2;
             // 61 = 8-byte inner record header + 36-byte store entry body + 17 bytes of hash and
             // signature, e.g. 1000 image bytes give 1061.
             recordHeader.c_QYB = (uint)(dataLength + 61);
             recordHeader.c_FOB(stream);
-            c_HAB header = new c_HAB();
+            BlipStoreEntry header = new BlipStoreEntry();
             header.c_UB7 = blipType;
             header.c_VB7 = blipType;
             hash.CopyTo(header.c_WB7, 0);
@@ -129,13 +129,13 @@ namespace ComponentPro.Word
             header.c_ZB7 = 0;
             header.c_AC7 = 0;
             header.c_FOB(stream);
-            recordHeader = new c_OAB();
+            recordHeader = new BlipRecordHeader();
             // 17 = one 16-byte hash + 1 signature byte; only one hash is written, so the instance
             // value is the single-hash form.
             recordHeader.c_QYB = (uint)dataLength + 17;
             // The record type is the picture base type plus the blip type, the inverse of how the
             // reader chooses the subclass.
-            recordHeader.c_RB7 = (c_GBB)(0xF018 + (int)blipType);
+            recordHeader.c_RB7 = (OfficeArtRecordType)(0xF018 + (int)blipType);
             recordHeader.c_SB7 = 1760;
             recordHeader.c_HUD = 0;
             recordHeader.c_FOB(stream);

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// The values start at 0xF000. They are not contiguous: 0xF019 and 0xF01C are skipped, and the
     /// range jumps from 0xF01F to 0xF118.
     /// </summary>
-    internal enum c_GBB
+    internal enum OfficeArtRecordType
     {
         A = 61440, // 0x0000F000
         B = 61441, // 0x0000F001

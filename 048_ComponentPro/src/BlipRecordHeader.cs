@@ -1,10 +1,10 @@
 using ComponentPro.Word;
-internal class c_OAB : BinaryRecord
+internal class BlipRecordHeader : BinaryRecord
 {
     // Fields
     private uint version;
     private uint instance;
-    private c_GBB type;
+    private OfficeArtRecordType type;
     private uint length;
     
     // Properties
@@ -34,7 +34,7 @@ internal class c_OAB : BinaryRecord
         }
     }
     
-    internal c_GBB c_RB7
+    internal OfficeArtRecordType c_RB7
     {
         get
         {
@@ -62,7 +62,7 @@ internal class c_OAB : BinaryRecord
     
     
     // Methods
-    public c_OAB()
+    public BlipRecordHeader()
     {
         return;
     }
@@ -72,7 +72,7 @@ internal class c_OAB : BinaryRecord
         uint value = BinaryRecord.c_THE(stream);
         this.version = value & 15;
         this.instance = (value & 65520) >> 4;
-        this.type = (c_GBB)((int)((value & 4294901760) >> 16));
+        this.type = (OfficeArtRecordType)((int)((value & 4294901760) >> 16));
         this.length = BinaryRecord.c_THE(stream);
         return;
     }

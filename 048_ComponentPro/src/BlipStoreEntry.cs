@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class c_HAB : BinaryRecord
+internal class BlipStoreEntry : BinaryRecord
 {
     // Fields
     private BlipType windowsBlipType;
@@ -152,7 +152,7 @@ internal class c_HAB : BinaryRecord
     
     
     // Methods
-    public c_HAB()
+    public BlipStoreEntry()
     {
         this.uid = new byte[16];
         return;
