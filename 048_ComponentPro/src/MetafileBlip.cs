@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class MetafileBlip : c_W7A
+internal class MetafileBlip : BlipData
 {
     // Properties
     internal System.Drawing.Imaging.Metafile c_ZYA

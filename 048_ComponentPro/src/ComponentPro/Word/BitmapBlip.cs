@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// https://msdn.microsoft.com/en-us/library/dd905057(v=office.12).aspx
     /// </summary>
-    internal class BitmapBlip : c_W7A
+    internal class BitmapBlip : BlipData
     {
         public BitmapBlip()
         {

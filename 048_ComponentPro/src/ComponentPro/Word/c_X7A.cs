@@ -29,7 +29,7 @@ namespace ComponentPro.Word
         {
             get { return image; }
         }
-        c_W7A blip;
+        BlipData blip;
 
         #region 读取
         public void c_TYB(System.IO.Stream stream)

@@ -6,9 +6,9 @@ namespace ComponentPro.Word
     /// <summary>
     /// OfficeArtBlip类型PictureData的基类
     /// </summary>
-    internal abstract class c_W7A : BinaryRecord
+    internal abstract class BlipData : BinaryRecord
     {
-        public c_W7A()
+        public BlipData()
         {
         }
 
