@@ -37,7 +37,7 @@ partial class c_K8A : c_H8A {
 	}
 }
 
-class c_M8A : c_B8A {
+class c_M8A : EscherRecord {
 	c_E8A entry;
 	c_AAB blip;
 	bool hasBlip = false;
@@ -121,7 +121,7 @@ class c_M8A : c_B8A {
 		return (format.Equals (System.Drawing.Imaging.ImageFormat.Png) || format.Equals (System.Drawing.Imaging.ImageFormat.Bmp)) ? true : false;
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_M8A copy = new c_M8A ();
 		copy.hasBlip = hasBlip;
 		copy.entry = entry.c_HBC ();
@@ -144,7 +144,7 @@ partial class c_L8A : c_A8A {
 	}
 }
 
-partial class c_U8A : c_B8A {
+partial class c_U8A : EscherRecord {
 	byte[] data;
 
 	internal byte[] c_KMD {
@@ -164,7 +164,7 @@ partial class c_U8A : c_B8A {
 		stream.Write (data, 0, data.Length);
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_U8A x = new c_U8A ();
 		x.data = new byte[data.Length];
 		data.CopyTo (x.data, 0);
@@ -190,7 +190,7 @@ partial class c_O8A : c_U8A {
 	}
 }
 
-partial class c_P8A : c_B8A {
+partial class c_P8A : EscherRecord {
 	int value;
 
 	internal int c_QE7 {
@@ -210,13 +210,13 @@ partial class c_P8A : c_B8A {
 		BinaryRecord.c_KRC (stream, value);
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_P8A x = (c_P8A)this.MemberwiseClone ();
 		return x;
 	}
 }
 
-partial class c_Q8A : c_B8A {
+partial class c_Q8A : EscherRecord {
 	int shapeCount;
 	int lastShapeId;
 
@@ -249,7 +249,7 @@ partial class c_Q8A : c_B8A {
 		BinaryRecord.c_KRC (stream, lastShapeId);
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_Q8A x = (c_Q8A)this.MemberwiseClone ();
 		return x;
 	}
@@ -276,7 +276,7 @@ class c_R8A : c_A8A {
 
 	static void CountShapes (c_A8A container, ref int shapeCount, ref int maxShapeId) {
 		for (int i = 0; i < container.c_YCG.Count; i++) {
-			c_B8A x = container.c_YCG[i] as c_B8A;
+			EscherRecord x = container.c_YCG[i] as EscherRecord;
 			if (x is c_R9A) {
 				c_R9A y = x as c_R9A;
 				maxShapeId = System.Math.Max (maxShapeId, y.c_SZW);
@@ -296,14 +296,14 @@ class c_R8A : c_A8A {
 		c_VH7.c_GJ7 = maxShapeId;
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_R8A x = (c_R8A)base.c_HBC ();
 		x.attachedData = attachedData;
 		return x;
 	}
 }
 
-class c_S8A : c_B8A {
+class c_S8A : EscherRecord {
 	int maxShapeId;
 	int shapesSaved;
 	int drawingsSaved;
@@ -354,7 +354,7 @@ class c_S8A : c_B8A {
 		}
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_S8A x = (c_S8A)MemberwiseClone ();
 		x.clusters = new System.Collections.Generic.List<c_F8A> (clusters.Count);
 		for (int i = 0, j = clusters.Count; i < j; i++) {
@@ -377,7 +377,7 @@ class c_T8A : c_A8A {
 	}
 }
 
-abstract class c_AAB : c_B8A {
+abstract class c_AAB : EscherRecord {
 	protected const int c_CT7 = 16;
 	System.Guid uid;
 	byte[] hash;
@@ -438,7 +438,7 @@ abstract class c_AAB : c_B8A {
 
 	internal abstract System.Drawing.Image c_XYA { get; }
 
-	internal abstract override c_B8A c_HBC ();
+	internal abstract override EscherRecord c_HBC ();
 }
 
 class c_V8A : c_AAB {
@@ -519,7 +519,7 @@ class c_V8A : c_AAB {
 		stream.Write (imageData, 0, imageData.Length);
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_V8A copy = new c_V8A ();
 		if (imageData != null) {
 			copy.imageData = new byte[imageData.Length];
@@ -658,7 +658,7 @@ class c_W8A : c_AAB {
 		return x;
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_W8A copy = (c_W8A)this.MemberwiseClone ();
 		try {
 			if (savedData != null) {
@@ -764,7 +764,7 @@ class c_W8A : c_AAB {
 	}
 }
 
-class c_X8A : c_B8A {
+class c_X8A : EscherRecord {
 	public const int c_QN7 = 0x0104;
 	public const int c_RN7 = 0x0106;
 	public const int c_X53 = 0x0080;
@@ -804,7 +804,7 @@ class c_X8A : c_B8A {
 		properties.c_FOB (stream);
 	}
 
-	internal override c_B8A c_HBC () {
+	internal override EscherRecord c_HBC () {
 		c_X8A copy = new c_X8A ();
 		c_H8A property = null;
 		foreach (object item in properties.Values) {

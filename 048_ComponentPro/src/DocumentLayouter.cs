@@ -329,7 +329,7 @@ internal class DocumentLayouter : IPageLayouter
         accumulatedHeight = 0f;
         this.pages.Clear();
         pageCounter = 0;
-        c_K2A.c_EB4();
+        ParagraphFlowLayouter.c_EB4();
         AddNewPage();
         // A metafile page is created only to get a Graphics to measure with during layout. Nothing
         // drawn here is kept.
@@ -348,10 +348,10 @@ internal class DocumentLayouter : IPageLayouter
             // isFirstPage stays true only while the first header and footer are chosen, so only
             // they can use the first-page variant.
             isFirstPage = false;
-            c_K2A wordLayout = new c_K2A();
-            wordLayout.LeafLayoutAfter += new c_K2A.c_M2A(OnLeafLayoutAfter);
+            ParagraphFlowLayouter wordLayout = new ParagraphFlowLayouter();
+            wordLayout.LeafLayoutAfter += new ParagraphFlowLayouter.LeafLayoutHandler(OnLeafLayoutAfter);
             wordLayout.c_P0N(widgetContainer, this, layoutPainter);
-            wordLayout.LeafLayoutAfter -= new c_K2A.c_M2A(OnLeafLayoutAfter);
+            wordLayout.LeafLayoutAfter -= new ParagraphFlowLayouter.LeafLayoutHandler(OnLeafLayoutAfter);
             graphics.Dispose();
         }
         return !needsRelayout;
@@ -481,15 +481,15 @@ internal class DocumentLayouter : IPageLayouter
         ComponentPro.Word.Body headerBody = this.GetHeaderBody();
         ComponentPro.Word.Body footerBody = this.GetFooterBody();
         
-        c_K2A wordLayout = new c_K2A();
-        wordLayout.LeafLayoutAfter += new c_K2A.c_M2A(this.OnLeafLayoutAfter);
+        ParagraphFlowLayouter wordLayout = new ParagraphFlowLayouter();
+        wordLayout.LeafLayoutAfter += new ParagraphFlowLayouter.LeafLayoutHandler(this.OnLeafLayoutAfter);
         wordLayout.c_P0N(headerBody, headerContainer, layoutPainter);
-        wordLayout.LeafLayoutAfter -= new c_K2A.c_M2A(this.OnLeafLayoutAfter);
+        wordLayout.LeafLayoutAfter -= new ParagraphFlowLayouter.LeafLayoutHandler(this.OnLeafLayoutAfter);
 
-        c_K2A wordLayoutB = new c_K2A();
-        wordLayoutB.LeafLayoutAfter += new c_K2A.c_M2A(this.OnLeafLayoutAfter);
+        ParagraphFlowLayouter wordLayoutB = new ParagraphFlowLayouter();
+        wordLayoutB.LeafLayoutAfter += new ParagraphFlowLayouter.LeafLayoutHandler(this.OnLeafLayoutAfter);
         wordLayoutB.c_P0N(footerBody, footerContainer, layoutPainter);
-        wordLayoutB.LeafLayoutAfter -= new c_K2A.c_M2A(this.OnLeafLayoutAfter);
+        wordLayoutB.LeafLayoutAfter -= new ParagraphFlowLayouter.LeafLayoutHandler(this.OnLeafLayoutAfter);
 
     }
     private ComponentPro.Word.Body GetHeaderBody()

@@ -15,7 +15,7 @@ internal abstract class ElementLayouter
     protected c_N3A c_GE5;
     protected LaidOutWidget c_TC4;
     protected bool c_JE5;
-    protected c_G2A c_KE5;
+    protected WidgetLayoutArea c_KE5;
     protected IWidgetLayoutReceiver c_ME5;
     protected bool c_LE5 = false;
     #endregion
@@ -37,7 +37,7 @@ internal abstract class ElementLayouter
     {
         get { return c_LUN.c_N2A; }
     }
-    public c_G2A c_G2A
+    public WidgetLayoutArea WidgetLayoutArea
     {
         get { return c_KE5; }
     }
@@ -96,9 +96,9 @@ internal abstract class ElementLayouter
     protected void c_SE5(RectangleF bounds)
     {
         if (c_JE5)
-            c_KE5 = new c_G2A(bounds);
+            c_KE5 = new WidgetLayoutArea(bounds);
         else
-            c_KE5 = new c_G2A(bounds, this.c_N2A);
+            c_KE5 = new WidgetLayoutArea(bounds, this.c_N2A);
     }
 
     /// <summary>
@@ -110,7 +110,7 @@ internal abstract class ElementLayouter
         this.c_N2A.c_GDY.c_ZBG = paddings.Right;
         this.c_N2A.c_GDY.c_O5L = paddings.Top;
         this.c_N2A.c_GDY.c_P5L = paddings.Bottom;
-        c_KE5 = new c_G2A(bounds, this.c_N2A);
+        c_KE5 = new WidgetLayoutArea(bounds, this.c_N2A);
     }
 
     /// <summary>

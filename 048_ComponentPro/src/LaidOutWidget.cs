@@ -11,7 +11,7 @@ internal class LaidOutWidget
 {
     #region Variables
     private RectangleF bounds = RectangleF.Empty;
-    private c_J2A children = new c_J2A();
+    private LaidOutWidgetList children = new LaidOutWidgetList();
     private c_C2A element;
     private string text;
     private float wordSpacing;
@@ -68,7 +68,7 @@ internal class LaidOutWidget
     {
         get { return element; }
     }
-    public c_J2A c_MJ2
+    public LaidOutWidgetList c_MJ2
     {
         get { return children; }
     }

@@ -862,7 +862,7 @@ internal class ShapeContainer : c_A8A
 	/// <summary>
 	/// Only c_BAB.ZC shapes yield a blip. Other shapes, and shapes without an entry, return null.
 	/// </summary>
-	public static c_AAB GetBlip(c_B8A record)
+	public static c_AAB GetBlip(EscherRecord record)
 	{
 		if (record == null)
 		{
@@ -883,7 +883,7 @@ internal class ShapeContainer : c_A8A
 	/// <summary>
 	/// The blip entry is cloned as well, so the copy does not share it with this container.
 	/// </summary>
-	internal override c_B8A c_HBC()
+	internal override EscherRecord c_HBC()
 	{
 		ShapeContainer clone = (ShapeContainer)base.c_HBC();
 		if (this.blipEntry != null)

@@ -105,7 +105,7 @@ internal class c_GAB : BinaryRecord
         return;
     }
     
-    internal c_B8A c_CF7()
+    internal EscherRecord c_CF7()
     {
         switch (this.c_RJA)
         {
@@ -165,10 +165,10 @@ internal class c_GAB : BinaryRecord
         return ((c_GAB)this.MemberwiseClone());
     }
     
-    internal static c_B8A c_RF7(System.IO.Stream stream)
+    internal static EscherRecord c_RF7(System.IO.Stream stream)
     {
         c_GAB header = new c_GAB(stream);
-        c_B8A record = header.c_CF7();
+        EscherRecord record = header.c_CF7();
         if (!record.c_OF7(header, stream))
         {
             return null;

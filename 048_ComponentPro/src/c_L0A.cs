@@ -1,4 +1,4 @@
-// Written from their callers (the page layouter DocumentLayouter, the widget layouters c_K2A, ElementLayouter, FlowItemsLayouter, c_W2A, c_X2A, c_Y2A and the model's widgets): the layout contracts and layout information of the page-by-page layout.
+// Written from their callers (the page layouter DocumentLayouter, the widget layouters ParagraphFlowLayouter, ElementLayouter, FlowItemsLayouter, c_W2A, c_X2A, c_Y2A and the model's widgets): the layout contracts and layout information of the page-by-page layout.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -28,7 +28,7 @@ internal interface c_D2A : IElementList
 /// <summary>A table widget: its rows and cells and its layout information.</summary>
 internal interface ITableWidget : c_C2A
 {
-    c_A2A c_FZA { get; }
+    TableGridLayoutInfo c_FZA { get; }
     int c_XM2 { get; }
     int c_YM2 { get; }
     int c_ZM2 { get; }
@@ -101,7 +101,7 @@ internal class c_N2A : LayoutInfo, c_P2A
 }
 
 /// <summary>The layout information of a paragraph's lines: list numbering, alignment, direction and extra widths.</summary>
-internal class c_Q2A : c_N2A
+internal class LineLayoutInfo : c_N2A
 {
     internal int c_CF4;
     internal bool c_GK2;
@@ -113,15 +113,15 @@ internal class c_Q2A : c_N2A
     internal int c_ZAY = -1;
     internal float c_ZJ2;
 
-    internal c_Q2A() : base(c_Q3A.A)
+    internal LineLayoutInfo() : base(c_Q3A.A)
     {
     }
 
-    internal c_Q2A(c_Q3A owner) : base(owner)
+    internal LineLayoutInfo(c_Q3A owner) : base(owner)
     {
     }
 
-    internal c_Q2A(c_Q3A owner, bool rightToLeft) : base(owner)
+    internal LineLayoutInfo(c_Q3A owner, bool rightToLeft) : base(owner)
     {
         c_GK2 = rightToLeft;
     }
@@ -137,7 +137,7 @@ internal class c_Q2A : c_N2A
 /// The layout information of a table row or cell under the names the table layouter uses; the readable
 /// TableLayoutInfo derives from it and holds the values.
 /// </summary>
-internal abstract class c_FZA : c_Q2A
+internal abstract class c_FZA : LineLayoutInfo
 {
     protected c_FZA()
     {
@@ -220,7 +220,7 @@ internal class TabStopLayoutInfo : c_N2A
 }
 
 /// <summary>The layout information of a table: column widths, which are fixed, and its size.</summary>
-internal class c_A2A : c_N2A
+internal class TableGridLayoutInfo : c_N2A
 {
     internal bool c_XL2;
     internal float[] c_UL2 = new float[0];
@@ -230,19 +230,19 @@ internal class c_A2A : c_N2A
     internal double c_YL2;
     internal double c_AN2;
 
-    internal c_A2A() : base(c_Q3A.A)
+    internal TableGridLayoutInfo() : base(c_Q3A.A)
     {
     }
 }
 
 /// <summary>The area a widget is laid out in: the readable LayoutArea under the names the layouters use.</summary>
-internal class c_G2A : LayoutArea
+internal class WidgetLayoutArea : LayoutArea
 {
-    internal c_G2A(RectangleF bounds) : base(bounds)
+    internal WidgetLayoutArea(RectangleF bounds) : base(bounds)
     {
     }
 
-    internal c_G2A(RectangleF bounds, c_P2A owner) : base(bounds, owner)
+    internal WidgetLayoutArea(RectangleF bounds, c_P2A owner) : base(bounds, owner)
     {
     }
 
@@ -327,7 +327,7 @@ internal class c_L0A : RenderedPage
     internal PageSetup c_BB4 { get { return Setup; } }
 
     /// <summary>The laid-out widgets on the page.</summary>
-    internal c_J2A c_PB4 { get { return Lines; } }
+    internal LaidOutWidgetList c_PB4 { get { return Lines; } }
 
     internal void c_XA4(int pageCount) { UpdatePageCountFields(pageCount); }
 

@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class c_T9A : c_B8A
+internal class c_T9A : EscherRecord
 {
     // Methods
     internal c_T9A() : base(OfficeArtRecordType.K, 1)
@@ -25,7 +25,7 @@ internal class c_T9A : c_B8A
         return;
     }
     
-    internal override c_B8A c_HBC()
+    internal override EscherRecord c_HBC()
     {
         return ((c_T9A)this.MemberwiseClone());
     }

@@ -58,7 +58,7 @@ internal class c_X2A : ElementLayouter {
             ApplyTabWidth(x, ref size);
             // With c_FC5 the tab stays a literal tab; otherwise its text is replaced by leader
             // characters of the tab width.
-            if (((c_K2A)c_ME5).c_FC5) {
+            if (((ParagraphFlowLayouter)c_ME5).c_FC5) {
                 ((TextRange)item).Text = "\t";
             }
             else {
@@ -72,7 +72,7 @@ internal class c_X2A : ElementLayouter {
         if (!c_YG5(size)) {
             CreateFormattingResult(size, item);
 
-            var lineNode = c_N2A as c_Q2A;
+            var lineNode = c_N2A as LineLayoutInfo;
             var hasFlag = lineNode != null ? lineNode.c_GK2 : false;
             if (!hasFlag) {
                 c_GE5 = c_N3A.D;
@@ -491,7 +491,7 @@ internal class c_X2A : ElementLayouter {
         // index. Each step works on the rect left by the previous float, so the list order affects
         // the result.
         if (FlowItemsLayouter.c_KB4.Count > 0) {
-            var lineRect = ((c_K2A)c_ME5).c_EC5;
+            var lineRect = ((ParagraphFlowLayouter)c_ME5).c_EC5;
             for (var i = 0; i < FlowItemsLayouter.c_KB4.Count; i++) {
                 // Floats whose horizontal span misses the line rectangle by more than
                 // WrapTolerance are ignored.

@@ -45,7 +45,7 @@ internal class c_Y2A : ElementLayouter
 
 	private int cellIndex = -1;
 
-	public c_A2A c_FZA
+	public TableGridLayoutInfo c_FZA
 	{
 		get
 		{
@@ -227,7 +227,7 @@ internal class c_Y2A : ElementLayouter
 		do
 		{
 			ElementLayouter cellLayouter = CreateNextCellLayouter();
-			c_G2A cellBounds = null;
+			WidgetLayoutArea cellBounds = null;
 			if (cellLayouter == null)
 			{
 				break;
@@ -722,7 +722,7 @@ internal class c_Y2A : ElementLayouter
 
 	private void PrepareTable(RectangleF bounds)
 	{
-		c_A2A format = c_FZA;
+		TableGridLayoutInfo format = c_FZA;
 		ArrayList boundaries = GetColumnBoundaries(table);
 		ComponentPro.Word.TableRow tableRow = null;
 		ComponentPro.Word.TableCell tableCell = null;
@@ -919,7 +919,7 @@ internal class c_Y2A : ElementLayouter
 		c_KE5.c_NA5(rowLayout.c_XON.Bottom);
 	}
 
-	private c_G2A GetCellBounds(bool mergeHorizontally)
+	private WidgetLayoutArea GetCellBounds(bool mergeHorizontally)
 	{
 		RectangleF available = c_KE5.c_MA5;
 		available.X = AdjustForCellPadding(available.X);
@@ -1022,7 +1022,7 @@ internal class c_Y2A : ElementLayouter
 			height = 0.0;
 		}
 		RectangleF cellBounds = new RectangleF((float)x, (float)y, (float)width, (float)height);
-		return new c_G2A(cellBounds);
+		return new WidgetLayoutArea(cellBounds);
 	}
 
 	private double GetSpannedWidth()
@@ -1103,7 +1103,7 @@ internal class c_Y2A : ElementLayouter
 
 	private void AdjustTableBounds(ref RectangleF bounds)
 	{
-		c_A2A format = c_FZA;
+		TableGridLayoutInfo format = c_FZA;
 		bool hasFixedWidths = false;
 		float fixedWidth = 0f;
 		int fixedCount = 0;

@@ -1,4 +1,4 @@
-// Written from its callers (DocWriter, ListFormatConverter, RtfDocumentReader, CommentMark, DocxPartWriter, c_K2A): registries
+// Written from its callers (DocWriter, ListFormatConverter, RtfDocumentReader, CommentMark, DocxPartWriter, ParagraphFlowLayouter): registries
 // the .doc reader and writer share across one run: list ids and override indexes by list style name (DocListStyles), the
 // comment ids of copied comment marks (CommentIds), and the layouter's cache (TextMeasureCache).
 using System.Collections.Generic;
@@ -49,7 +49,7 @@ internal static class CommentIds
     }
 }
 
-/// <summary>The layouter's cache of measured text, which c_K2A.c_EB4 empties before a new layout.</summary>
+/// <summary>The layouter's cache of measured text, which ParagraphFlowLayouter.c_EB4 empties before a new layout.</summary>
 internal class TextMeasureCache
 {
     internal static readonly TextMeasureCache c_XBG = new TextMeasureCache();

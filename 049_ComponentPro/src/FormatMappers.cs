@@ -68,12 +68,12 @@ internal static class c_D0A
         ListFormatConverter.ToListFormat(listFormat, source);
     }
 
-    internal static void c_QTW(ListStyle style, c_X4A listData, StyleSheet writer)
+    internal static void c_QTW(ListStyle style, ListDefinitionRecord listData, StyleSheet writer)
     {
         ListFormatConverter.FromListStyle(style, listData, writer);
     }
 
-    internal static void c_H83(c_MZA overrideStyle, c_Y4A overrideData, StyleSheet writer)
+    internal static void c_H83(c_MZA overrideStyle, ListOverrideRecord overrideData, StyleSheet writer)
     {
         ListFormatConverter.FromOverrideStyle(overrideStyle, overrideData, writer);
     }

@@ -33,8 +33,8 @@ internal class ListFormatConverter {
                 return;
             }
             int lsfLvc = lst.c_A5A[listIndex - 1].c_E63;
-            c_X4A styl = lst.c_B5A.c_F63(lsfLvc);
-            c_Y4A lsfInstance=lst.c_A5A[listIndex - 1];
+            ListDefinitionRecord styl = lst.c_B5A.c_F63(lsfLvc);
+            ListOverrideRecord lsfInstance=lst.c_A5A[listIndex - 1];
             if (lsfInstance.c_H63.Count > 0) {
                 listFormat.c_U9X = GetOverrideStyleName(listIndex, source, lsfInstance, listFormat);
             }
@@ -50,12 +50,12 @@ internal class ListFormatConverter {
     /// <param name="style"></param>
     /// <param name="listData"></param>
     /// <param name="writer"></param>
-    public static void FromListStyle(ComponentPro.Word.ListStyle style, c_X4A listData, StyleSheet writer) {
+    public static void FromListStyle(ComponentPro.Word.ListStyle style, ListDefinitionRecord listData, StyleSheet writer) {
         int num = 0;
         int num2 = style.Levels.Count;
         while (num < num2) {
             ComponentPro.Word.ListLevel level = style.Levels[num];
-            c_C5A item = new c_C5A();
+            ListLevelRecord item = new ListLevelRecord();
             FromListLevel(level, item, writer, num);
             listData.c_H63.Add(item);
             num++;
@@ -66,7 +66,7 @@ internal class ListFormatConverter {
     /// <param name="listId">istd </param>
     /// <param name="listData">LS structure</param>
     /// <param name="levelNumber">specifies the Level </param>
-    private static void ApplyListStyle(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, c_X4A listData, int levelNumber) {
+    private static void ApplyListStyle(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, ListDefinitionRecord listData, int levelNumber) {
         // A level greater than the level count falls back to 0. A level exactly equal to the count
         // fails the next check, so no style is applied.
         if (levelNumber > listData.c_H63.Count) {
@@ -93,8 +93,8 @@ internal class ListFormatConverter {
         if (ls != 32767 && ls>0 && ls <= source.c_KNA.c_A5A.Count) {
             c_KNA lst = source.c_KNA;
             int lsfLvc = lst.c_A5A[ls - 1].c_E63;
-            c_X4A wLS = (c_X4A)lst.c_B5A.c_F63(lsfLvc);
-            c_Y4A lsf=lst.c_A5A[ls-1];
+            ListDefinitionRecord wLS = (ListDefinitionRecord)lst.c_B5A.c_F63(lsfLvc);
+            ListOverrideRecord lsf=lst.c_A5A[ls-1];
             if (lsf.c_H63.Count > 0) {
                 listFormat.c_AJ2 = GetOverrideStyleName(ls, source, lsf, listFormat);
             }
@@ -110,7 +110,7 @@ internal class ListFormatConverter {
     /// <param name="source"></param>
     /// <param name="listId">istd</param>
     /// <param name="listData">LSTStyle</param>
-    private static string GetListStyleName(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, c_X4A listData) {
+    private static string GetListStyleName(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, ListDefinitionRecord listData) {
         // Each list id is converted only once. Later paragraphs get the cached name, and only the
         // first one turns on RestartNumbering.
         if (!DocListStyles.c_XBG.c_TSW.ContainsKey(listId)) {
@@ -133,16 +133,16 @@ internal class ListFormatConverter {
         }
         return DocListStyles.c_XBG.c_TSW[listId];
     }
-    private static void CopyLevels(c_D5A levels, ComponentPro.Word.ListLevelCollection targetLevels, c_HCB  source) {
+    private static void CopyLevels(ListLevelRecordList levels, ComponentPro.Word.ListLevelCollection targetLevels, c_HCB  source) {
         int num = 0;
         int num2 = levels.Count;
         while (num < num2) {
-            c_C5A level = levels[num];
+            ListLevelRecord level = levels[num];
             ToListLevel(level, targetLevels[num], source, num);
             num++;
         }
     }
-    private static void ToListLevel(c_C5A levelData, ComponentPro.Word. ListLevel level,c_HCB source,int levelNumber) {
+    private static void ToListLevel(ListLevelRecord levelData, ComponentPro.Word. ListLevel level,c_HCB source,int levelNumber) {
         level.PatternType = levelData.c_F73;
         level.UsePrevLevelPattern = levelData.c_G73;
         level.StartAt = levelData.c_DV2;
@@ -182,13 +182,13 @@ internal class ListFormatConverter {
         c_ZZA.c_TFX(levelData.c_R73, level.ParagraphFormat);
         }
     /// <summary>
-    /// Convertes a ComponentPro.Word.ListLevel into c_C5A
+    /// Convertes a ComponentPro.Word.ListLevel into ListLevelRecord
     /// </summary>
     /// <param name="level"></param>
     /// <param name="levelData"></param>
     /// <param name="writer"></param>
     /// <param name="levelNumber"></param>
-    internal static void FromListLevel(ComponentPro.Word.ListLevel  level,c_C5A levelData,StyleSheet  writer,int levelNumber){
+    internal static void FromListLevel(ComponentPro.Word.ListLevel  level,ListLevelRecord levelData,StyleSheet  writer,int levelNumber){
         levelData.c_F73 = level.PatternType;
         levelData.c_G73 = level.UsePrevLevelPattern;
         levelData.c_DV2 = level.StartAt;
@@ -261,12 +261,12 @@ internal class ListFormatConverter {
         }
     }
     /// <param name="levels"></param>
-    private static bool IsBulleted(c_D5A levels)
+    private static bool IsBulleted(ListLevelRecordList levels)
         {
             // A list counts as bulleted only if every level is a bullet. An empty level list also
             // counts as bulleted.
             bool flag = true;
-        foreach (c_C5A level in levels) {
+        foreach (ListLevelRecord level in levels) {
                 if (level.c_F73 != ComponentPro.Word.ListNumberType.Bullet) {
                     flag = false;
                     break;
@@ -294,7 +294,7 @@ internal class ListFormatConverter {
         return flag;
     }
 
-    private static string GetOverrideStyleName(int overrideIndex,c_HCB source,c_Y4A overrideData,ComponentPro. Word.ListFormat listFormat) {
+    private static string GetOverrideStyleName(int overrideIndex,c_HCB source,ListOverrideRecord overrideData,ComponentPro. Word.ListFormat listFormat) {
         // The override cache key is 0-based, one less than the 1-based override index.
         if (!DocListStyles.c_XBG.c_B9W.ContainsKey(overrideIndex - 1)) {
             c_MZA lf0Style = new c_MZA(listFormat.Document);
@@ -307,11 +307,11 @@ internal class ListFormatConverter {
         return DocListStyles.c_XBG.c_B9W[overrideIndex - 1];
     }
 
-    internal static void ToOverrideStyle(c_Y4A overrideData,c_MZA overrideStyle,c_HCB source,ComponentPro. Word.WordDocument document) {
+    internal static void ToOverrideStyle(ListOverrideRecord overrideData,c_MZA overrideStyle,c_HCB source,ComponentPro. Word.WordDocument document) {
             overrideStyle.c_TU2 = overrideData.c_TU2;
             overrideStyle.c_UU2 = overrideData.c_UU2;
             for (int ilvl = 0; ilvl < overrideData.c_H63.Count; ilvl++) {
-                c_Z4A lsfDataRecord = overrideData.c_H63[ilvl] as c_Z4A;
+                ListOverrideLevelRecord lsfDataRecord = overrideData.c_H63[ilvl] as ListOverrideLevelRecord;
                 ComponentPro.Word.OverrideLevelFormat  OverRideLevel = new ComponentPro.Word.OverrideLevelFormat(document);
             OverRideLevel.c_KAY = lsfDataRecord.c_FV2;
                 OverRideLevel.c_JAY = lsfDataRecord.c_EV2;
@@ -327,14 +327,14 @@ internal class ListFormatConverter {
                 overrideStyle.c_FAY.c_JEC(OverRideLevel);
             }
         }
-    internal static void FromOverrideStyle(c_MZA overrideStyle,c_Y4A overrideData,StyleSheet  writer) {
+    internal static void FromOverrideStyle(c_MZA overrideStyle,ListOverrideRecord overrideData,StyleSheet  writer) {
             overrideData.c_TU2 = overrideStyle.c_TU2;
             overrideData.c_UU2 = overrideStyle.c_UU2;
             for (int ilvl = 0; ilvl < overrideStyle.c_FAY.Count; ilvl++) {
                 ComponentPro.Word.OverrideLevelFormat OverRideLevel =overrideStyle.c_FAY[ilvl];
                 // The new record is built with the flag that says whether it carries level data,
                 // and the flag is then stored again in c_FV2.
-                c_Z4A lsfDataRecord = new c_Z4A(OverRideLevel.c_KAY);
+                ListOverrideLevelRecord lsfDataRecord = new ListOverrideLevelRecord(OverRideLevel.c_KAY);
                 lsfDataRecord.c_FV2 = OverRideLevel.c_KAY;
                 lsfDataRecord.c_EV2 = OverRideLevel.c_JAY;
                 lsfDataRecord.c_DV2 = OverRideLevel.c_HAY;

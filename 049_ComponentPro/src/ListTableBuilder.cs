@@ -23,7 +23,7 @@ internal class ListTableBuilder
     }
 
     /// <summary>Adds the list and its override; returns the override's index. With apply set, the current paragraph takes the list.</summary>
-    internal int c_O8W(c_X4A list, ListFormat listFormat, StyleSheet styles, bool apply)
+    internal int c_O8W(ListDefinitionRecord list, ListFormat listFormat, StyleSheet styles, bool apply)
     {
         short index = lists.AddList(list, listFormat, styles);
         string name = listFormat.CustomStyleName;
@@ -33,7 +33,7 @@ internal class ListTableBuilder
     }
 
     /// <summary>The current paragraph continues the list added before under the list format's style name.</summary>
-    internal void ContinueList(c_X4A list, ListFormat listFormat, StyleSheet styles)
+    internal void ContinueList(ListDefinitionRecord list, ListFormat listFormat, StyleSheet styles)
     {
         short index;
         if (listFormat.CustomStyleName == null || !c_M8W.TryGetValue(listFormat.CustomStyleName, out index))

@@ -879,7 +879,7 @@ using System.Collections.Generic;
 	}
 	private static void CopyShapeReferences(DrawingContainerList shapes,System.Collections.IDictionaryEnumerator enumerator) {
 		c_S9A shape;
-		foreach(c_B8A item in shapes) {
+		foreach(EscherRecord item in shapes) {
 			shape = item as c_S9A;
 			if(shape != null && shape.c_K0W.c_GXA == c_BAB.ZC) {
 				enumerator.MoveNext();

@@ -900,10 +900,10 @@ internal class WordChunkWriter
     /// </summary>
     private void ProcessShapeChildren(c_A8A shape, ComponentPro.Word.ShapeObject shapeObject)
     {
-        c_B8A child = null;
+        EscherRecord child = null;
         for (int index = 0, count = shape.c_YCG.Count; index < count; ++index)
         {
-            child = shape.c_YCG[index] as c_B8A;
+            child = shape.c_YCG[index] as EscherRecord;
             if (child is c_R9A)
             {
                 c_R9A childShape = child as c_R9A;

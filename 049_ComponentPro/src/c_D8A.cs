@@ -73,9 +73,9 @@ internal class c_D8A
    internal void c_SC2(Stream stream)
    {
       if (c_T6W != null && c_T6W.c_X7A != null) {
-         c_B8A record = null;
+         EscherRecord record = null;
          for (int i = 0, count = c_T6W.c_X7A.c_YCG.Count; i < count; i++) {
-            record = (c_T6W.c_X7A.c_YCG[i]) as c_B8A;
+            record = (c_T6W.c_X7A.c_YCG[i]) as EscherRecord;
             if (record is c_M8A) {
                (record as c_M8A).c_FOB(stream);
             } else {
@@ -96,7 +96,7 @@ internal class c_D8A
       return (uint)(stream.Position - start);
    }
 
-   internal void c_MG7(StoryType documentType, c_B8A record)
+   internal void c_MG7(StoryType documentType, EscherRecord record)
    {
       if (c_T6W == null) { InitializeRecords(); }
       c_W6W();
@@ -219,12 +219,12 @@ internal class c_D8A
    {
       c_R8A drawing = c_L6W(isHeader ? DrawingPart.B : DrawingPart.A);
       bool removed = false;
-      c_B8A record = null;
+      EscherRecord record = null;
       c_N6W.Remove(shapeId);
       for (int i = 0, count = drawing.c_YCG.Count; i < count; i++)
       {
          if (removed) { return; }
-         record = drawing.c_YCG[i] as c_B8A;
+         record = drawing.c_YCG[i] as EscherRecord;
          if (record is c_S9A)
          {
             if (((record as c_S9A).c_K0W.c_SZW == shapeId))
@@ -240,7 +240,7 @@ internal class c_D8A
 
    internal void c_JH7(int index)
    {
-      foreach (c_B8A record in c_T6W.c_YCG) {
+      foreach (EscherRecord record in c_T6W.c_YCG) {
          if (record is c_L8A && index <= (record as c_L8A).c_YCG.Count) {
             (record as c_L8A).c_YCG.RemoveAt(index - 1); //Since index starts from 0
             break;
@@ -249,7 +249,7 @@ internal class c_D8A
    }
    internal void c_S6W(int index, c_M8A blip)
    {
-      foreach (c_B8A record in c_T6W.c_YCG) {
+      foreach (EscherRecord record in c_T6W.c_YCG) {
          if (record is c_L8A && index <= (record as c_L8A).c_YCG.Count) {
             
             ((record as c_L8A).c_YCG[index - 1] as c_M8A).c_W7A.c_T0W = blip.c_W7A.c_T0W;
@@ -261,7 +261,7 @@ internal class c_D8A
    {
       c_R8A drawing = c_L6W(DrawingPart.A);
       if (drawing != null) {
-         foreach (c_B8A record in drawing.c_YCG) {
+         foreach (EscherRecord record in drawing.c_YCG) {
             if (record is c_S9A) { return record as c_S9A; }
          }
       }
@@ -286,7 +286,7 @@ internal class c_D8A
 
       for (int i = 0; i < container.c_YCG.Count; i++) {
 
-         c_B8A record = container.c_YCG[i] as c_B8A;
+         EscherRecord record = container.c_YCG[i] as EscherRecord;
          if (record is c_S9A) {
             c_S9A shape= record as c_S9A;
             if (shape.c_K0W != null) {
@@ -400,10 +400,10 @@ internal class c_D8A
 
    private static c_S9A FindShapeContainer(c_A8A container, int shapeId)
    {
-      c_B8A record = null;
+      EscherRecord record = null;
       for (int i = 0, count = container.c_YCG.Count; i < count; i++)
       {
-         record = container.c_YCG[i] as c_B8A;
+         record = container.c_YCG[i] as EscherRecord;
          if (record is c_R9A)
          {
             c_R9A shapeRecord = record as c_R9A;
@@ -425,7 +425,7 @@ internal class c_D8A
       if (shape.c_M0W != null)
       {
          if (c_T6W.c_X7A == null) { c_T6W.c_YCG.Add(new c_L8A()); }
-         c_T6W.c_X7A.c_YCG.Add(shape.c_M0W as c_B8A);
+         c_T6W.c_X7A.c_YCG.Add(shape.c_M0W as EscherRecord);
          if (shape.c_K0W.c_GXA == c_BAB.ZC)
          {
             shape.c_NJ7 = c_T6W.c_X7A.c_YCG.Count;
@@ -453,7 +453,7 @@ internal class c_D8A
       if (container is c_S9A) { RegisterBlip(container as c_S9A); }
       for (int i = 0; i < container.c_YCG.Count; i++)
       {
-         c_B8A record = container.c_YCG[i] as c_B8A;
+         EscherRecord record = container.c_YCG[i] as EscherRecord;
          if (record is c_S9A) { RegisterBlip(record as c_S9A); }
          else if (record is c_A8A) { RegisterBlips(record as c_A8A); }
       }
@@ -491,7 +491,7 @@ internal class c_D8A
    private int CountShapes(c_A8A container)
    {
       int count = 0;
-      foreach (c_B8A record in container.c_YCG)
+      foreach (EscherRecord record in container.c_YCG)
       {
          if (record is c_S9A) { count++; }
          else if (record is c_A8A) { count += CountShapes(record as c_A8A); }
@@ -526,7 +526,7 @@ internal class c_D8A
          return;
       }
 
-      foreach (c_B8A record in container.c_YCG)
+      foreach (EscherRecord record in container.c_YCG)
       {
          if (record is c_A8A)
          {

@@ -2,7 +2,7 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal partial class c_P8A : c_B8A
+   internal partial class c_P8A : EscherRecord
    {
       private int _value;
 
@@ -32,7 +32,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal override c_B8A c_HBC()
+      internal override EscherRecord c_HBC()
       {
          c_P8A copy = (c_P8A)base.MemberwiseClone();
          return copy;

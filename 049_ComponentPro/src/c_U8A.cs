@@ -3,7 +3,7 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal partial class c_U8A : c_B8A
+   internal partial class c_U8A : EscherRecord
    {
       private byte[] _data;
 
@@ -30,7 +30,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal override c_B8A c_HBC()
+      internal override EscherRecord c_HBC()
       {
          c_U8A copy = new c_U8A();
          copy._data = new byte[_data.Length];

@@ -74,15 +74,15 @@ namespace ComponentPro.Word {
       // Any other BreakType value leaves c_T41 as it was.
       switch (m_breakType) {
         case BreakType.PageBreak:
-          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41 = new LineLayoutInfo(c_Q3A.B, false);
           c_T41.c_PF3 = true;
           break;
         case BreakType.LineBreak:
-          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41 = new LineLayoutInfo(c_Q3A.B, false);
           c_T41.c_RP2 = true;
           break;
         case BreakType.ColumnBreak:
-          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41 = new LineLayoutInfo(c_Q3A.B, false);
           c_T41.c_PF3 = true;
           break;
       }

@@ -658,9 +658,9 @@ namespace ComponentPro.Word
         bottom=Paddings.c_P5L;
       }
       float extraWidth=0;
-      c_Q2A owner;
-      if (m_owner is c_Q2A) {
-        owner=m_owner as c_Q2A;
+      LineLayoutInfo owner;
+      if (m_owner is LineLayoutInfo) {
+        owner=m_owner as LineLayoutInfo;
         if (owner.c_ZAY!=-1) {
           extraWidth=owner.c_ZJ2;
         }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace ComponentPro.Word
 {
-	internal class EscherContainer : c_B8A
+	internal class EscherContainer : EscherRecord
 	{
 		private EscherRecordList children;
 
@@ -29,10 +29,10 @@ namespace ComponentPro.Word
 		internal static bool RemoveShape(EscherContainer container, int shape_id)
 		{
 			bool found = false;
-			c_B8A shape = null;
+			EscherRecord shape = null;
 			for (int c = 0, tmp = container.Children.Count; c < tmp; c++)
 			{
-				shape = container.Children[c] as c_B8A;
+				shape = container.Children[c] as EscherRecord;
 				if (found) break;
                 if (shape is c_S9A)
                 {
@@ -50,10 +50,10 @@ namespace ComponentPro.Word
 
 		internal void RenumberShapes(TextBoxList bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int drawing_ptr, ref int bookmark_recno)
 		{
-			c_B8A e = null;
+			EscherRecord e = null;
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
-                e = this.Children[c] as c_B8A;
+                e = this.Children[c] as EscherRecord;
                 // Ids are assigned before drawing pointers on the same level, and children are
                 // renumbered depth-first, so counter values follow document order.
                 if (e is c_R9A)
@@ -74,11 +74,11 @@ namespace ComponentPro.Word
 		internal int GetFirstShapeId()
 		{
 			int shape_id = 0;
-			c_B8A e = null;
+			EscherRecord e = null;
 
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
-				e = this.Children[c] as c_B8A;
+				e = this.Children[c] as EscherRecord;
 				if (shape_id != 0) break;
                 if (e is c_R9A)
                 {
@@ -98,11 +98,11 @@ namespace ComponentPro.Word
 		internal bool SetFirstShapeId(int new_id)
 		{
 			bool fixed_ = false;
-			c_B8A e = null;
+			EscherRecord e = null;
 
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
-				e = this.Children[c] as c_B8A;
+				e = this.Children[c] as EscherRecord;
 				if (fixed_) break;
                 if (e is c_R9A)
                 {
@@ -116,22 +116,22 @@ namespace ComponentPro.Word
 			return fixed_;
 		}
 
-		internal c_B8A FindRecord(OfficeArtRecordType recordType)
+		internal EscherRecord FindRecord(OfficeArtRecordType recordType)
 		{
 			for(int x = 0; x < this.children.Count; x++)
 			{
-				c_B8A o = this.children[x] as c_B8A;
+				EscherRecord o = this.children[x] as EscherRecord;
 				if (o.c_J5O.c_RJA == recordType) return o;
 			}
 
 			return null;
 		}
 
-        internal c_B8A FindRecordOfType(Type type)
+        internal EscherRecord FindRecordOfType(Type type)
 		{
 			for(int x = 0; x < this.children.Count; x++)
 			{
-				c_B8A o = this.children[x] as c_B8A;
+				EscherRecord o = this.children[x] as EscherRecord;
 				if (o.GetType() == type) return o;
 			}
 
@@ -174,15 +174,15 @@ namespace ComponentPro.Word
 		/// Each child is cloned through its own c_HBC; the header copy built in the loop is not
 		/// attached to the clone.
 		/// </summary>
-		internal override c_B8A c_HBC()
+		internal override EscherRecord c_HBC()
 		{
 			// clone construct independent part of the object like escher
-			c_B8A clone = c_J5O.c_CF7();
-			c_B8A e;
+			EscherRecord clone = c_J5O.c_CF7();
+			EscherRecord e;
 			// get all subordinated records and clone them as well
 			foreach (object item in this.Children)
 			{
-				c_B8A o = item as c_B8A;
+				EscherRecord o = item as EscherRecord;
 				e = o.c_J5O.c_CF7();
 				e.c_J5O = o.c_J5O.c_HBC();
 				((EscherContainer)clone).Children.Add(o.c_HBC());
@@ -192,10 +192,10 @@ namespace ComponentPro.Word
 
 		internal void UpdateShapes()
 		{
-			c_B8A e = null;
+			EscherRecord e = null;
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
-				e = this.Children[c] as c_B8A;
+				e = this.Children[c] as EscherRecord;
                 if (e is c_S9A)
                 {
                     if (((c_S9A)e).c_K0W.c_FF7)
@@ -277,7 +277,7 @@ namespace ComponentPro.Word
 			{
 				e = this.children[c];
 				if (e is EscherContainer) (e as EscherContainer).c_ZNB();
-				else if (e is c_B8A) (e as c_B8A).c_ZNB();
+				else if (e is EscherRecord) (e as EscherRecord).c_ZNB();
 				else if (e is BinaryRecord) (e as BinaryRecord).c_ZNB();
 			}
 		}
@@ -292,7 +292,7 @@ namespace ComponentPro.Word
 		internal int Write(Stream stream)
 		{
 			long pos = stream.Position;
-			foreach (c_B8A os in this)
+			foreach (EscherRecord os in this)
 			{
 				os.c_CG3(stream);
 			}
@@ -308,7 +308,7 @@ namespace ComponentPro.Word
 			long read = stream.Position + length;
 			while (stream.Position < read && stream.Position < stream.Length)
 			{
-				c_B8A she = c_GAB.c_RF7(stream);
+				EscherRecord she = c_GAB.c_RF7(stream);
 				if (she != null) this.Add(she);
 			}
 		}
@@ -404,10 +404,10 @@ namespace ComponentPro.Word
 		{
 			if (this.GroupContainer != null && this.GroupContainer.c_X7A != null)
 			{
-				c_B8A e = null;
+				EscherRecord e = null;
 				for (int c = 0, tmp = this.GroupContainer.c_X7A.Children.Count; c < tmp; c++)
 				{
-					e = this.GroupContainer.c_X7A.Children[c] as c_B8A;
+					e = this.GroupContainer.c_X7A.Children[c] as EscherRecord;
 					if (e is c_M8A) (e as c_M8A).c_FOB(data);
 					else e.c_CG3(data);
 				}
@@ -426,7 +426,7 @@ namespace ComponentPro.Word
 			return (uint)(stream.Position - pos);
 		}
 
-		internal void AddShape(StoryType documentPart, c_B8A shape)
+		internal void AddShape(StoryType documentPart, EscherRecord shape)
 		{
 			// init drawing_dgg if its not set once
 			if (this.GroupContainer == null) this.CreateDgg();
@@ -568,7 +568,7 @@ namespace ComponentPro.Word
 		{
 			c_R8A draw = GetDrawing((headers == false) ? DrawingPart.A : DrawingPart.B);
 			bool found = false;
-			c_B8A shape = null;
+			EscherRecord shape = null;
 			ShapesById.Remove(id);
 
 			// Only top-level c_S9A children are compared here; nested containers are searched
@@ -576,7 +576,7 @@ namespace ComponentPro.Word
 			for (int c = 0, tmp = draw.Children.Count; c < tmp; c++)
 			{
 				if (found == true)return;
-				shape = draw.Children[c] as c_B8A;
+				shape = draw.Children[c] as EscherRecord;
                 if (shape is c_S9A)
                 {
                     if (((c_S9A)shape).c_K0W.c_SZW == id)
@@ -592,7 +592,7 @@ namespace ComponentPro.Word
 
 		internal void RemoveBlip(int id)
 		{
-			foreach (c_B8A shape in this.GroupContainer.Children)
+			foreach (EscherRecord shape in this.GroupContainer.Children)
 			{
 				// Picture ids are 1-based; id 1 is element 0 of the store.
 				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
@@ -605,7 +605,7 @@ namespace ComponentPro.Word
 
 		internal void ReplaceBlip(int id, c_M8A bse)
 		{
-			foreach (c_B8A shape in this.GroupContainer.Children)
+			foreach (EscherRecord shape in this.GroupContainer.Children)
 			{
 				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
 				{
@@ -621,7 +621,7 @@ namespace ComponentPro.Word
 			c_R8A draw = GetDrawing(DrawingPart.A);
 			if (draw != null)
 			{
-				foreach (c_B8A shape in draw.Children)
+				foreach (EscherRecord shape in draw.Children)
 				{
                     if (shape is c_S9A)
                         return (shape as c_S9A);
@@ -655,7 +655,7 @@ namespace ComponentPro.Word
 		{
 			for (int i = 0; i < container.Children.Count; ++i)
 			{
-				c_B8A obj = container.Children[i] as c_B8A;
+				EscherRecord obj = container.Children[i] as EscherRecord;
 				if (obj is c_S9A)
 				{
 					c_S9A shape = obj as c_S9A;
@@ -799,11 +799,11 @@ namespace ComponentPro.Word
 
 		private static c_S9A FindShapeIn(EscherContainer container, int id)
 		{
-			c_B8A shape = null;
+			EscherRecord shape = null;
 
 			for (int c = 0, tmp = container.Children.Count; c < tmp; c++)
 			{
-				shape = container.Children[c] as c_B8A;
+				shape = container.Children[c] as EscherRecord;
                 if (shape is c_R9A)
                 {
                     c_R9A prop = shape as c_R9A;
@@ -864,7 +864,7 @@ namespace ComponentPro.Word
             if (container is c_S9A) this.RegisterBlip(container as c_S9A);
             for (int c = 0; c < container.Children.Count; c++)
 			{
-				c_B8A e = container.Children[c] as c_B8A;
+				EscherRecord e = container.Children[c] as EscherRecord;
                 if (e is c_S9A)
                     this.RegisterBlip(e as c_S9A);
                 else if (e is EscherContainer)
@@ -910,7 +910,7 @@ namespace ComponentPro.Word
 		private int CountShapes(EscherContainer container)
 		{
 			int n = 0;
-			foreach (c_B8A o in container.Children)
+			foreach (EscherRecord o in container.Children)
 			{
                 if (o is c_S9A)
                     n++;
@@ -952,7 +952,7 @@ namespace ComponentPro.Word
 			else
 			{
 				c_U9A e;
-				foreach (c_B8A TempEscherRecord2 in container.Children)
+				foreach (EscherRecord TempEscherRecord2 in container.Children)
 				{
 					if (TempEscherRecord2 is EscherContainer) this.IndexShapes(TempEscherRecord2 as EscherContainer);
 					if (TempEscherRecord2 is c_U9A)

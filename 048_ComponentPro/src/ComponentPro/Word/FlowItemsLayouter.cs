@@ -44,7 +44,7 @@ namespace ComponentPro.Word
 		internal HybridDictionary c_TZ0
 		{
 			get {
-				return (this.c_ME5 as c_K2A).c_TZ0;
+				return (this.c_ME5 as ParagraphFlowLayouter).c_TZ0;
 			}
 		}
 		/// <summary>
@@ -242,7 +242,7 @@ namespace ComponentPro.Word
 		protected virtual void c_RF5(ElementLayouter component)
 		{
 			c_LE5 = component.c_QE5;	
-			c_Q2A lineFormat = this.c_N2A as c_Q2A;
+			LineLayoutInfo lineFormat = this.c_N2A as LineLayoutInfo;
 			if (lineFormat != null) {
 				// When c_X3N is positive, c_ND5 runs before c_MK2 is copied.
 				if (lineFormat.c_X3N > 0) {
@@ -622,14 +622,14 @@ namespace ComponentPro.Word
 		}
 
 		/// <summary>
-		/// Judge if the current node is c_Q2A. If not, return false. If true, layout c_Q2A until out.
+		/// Judge if the current node is LineLayoutInfo. If not, return false. If true, layout LineLayoutInfo until out.
 		/// </summary>
 		/// <returns></returns>
 		private bool TryRestartLine()
 		{
 			if (c_TC4.c_MJ2.Count > 0) {
                 var item = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1].c_P9M;
-				c_Q2A lineFormat = item.c_N2A as c_Q2A;
+				LineLayoutInfo lineFormat = item.c_N2A as LineLayoutInfo;
 				// This applies only once the end of the run has been reached (c_ZE5). The last
 				// laid-out child is dropped and the index steps back, so that item is laid out
 				// again on the continuation.

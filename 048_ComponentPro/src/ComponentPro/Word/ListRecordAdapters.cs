@@ -6,14 +6,14 @@ using ComponentPro.Word;
 using ComponentPro.DF.DocumentModel.Word.Main;
 
 /// <summary>A list definition (LSTF and its levels): the readable ListData.</summary>
-internal class c_X4A : ListData
+internal class ListDefinitionRecord : ListData
 {
-    internal c_X4A(int id) : base(id) { }
-    internal c_X4A(int id, bool hybrid, bool simpleList) : base(id, hybrid, simpleList) { }
-    internal c_X4A(Stream stream) : base(stream) { }
+    internal ListDefinitionRecord(int id) : base(id) { }
+    internal ListDefinitionRecord(int id, bool hybrid, bool simpleList) : base(id, hybrid, simpleList) { }
+    internal ListDefinitionRecord(Stream stream) : base(stream) { }
 
     internal int c_E63 { get { return Id; } set { Id = value; } }
-    internal c_D5A c_H63 { get { return Levels; } }
+    internal ListLevelRecordList c_H63 { get { return Levels; } }
     internal bool c_B73 { get { return IsHybrid; } }
     internal bool c_Z63 { get { return IsSimpleList; } set { IsSimpleList = value; } }
 
@@ -24,11 +24,11 @@ internal class c_X4A : ListData
 
 /// <summary>One overridden level of a list override (LFOLVL): the readable ListFormatOverrideLevel under the names
 /// ListFormatConverter uses (c_FV2 has a whole level c_G83, c_EV2 has a start c_DV2).</summary>
-internal class c_Z4A : ListFormatOverrideLevel
+internal class ListOverrideLevelRecord : ListFormatOverrideLevel
 {
-    internal c_Z4A(bool withFormat) : base(withFormat) { }
+    internal ListOverrideLevelRecord(bool withFormat) : base(withFormat) { }
 
-    internal c_Z4A(ListFormatOverrideLevel level) : base(false)
+    internal ListOverrideLevelRecord(ListFormatOverrideLevel level) : base(false)
     {
         StartAt = level.StartAt;
         Level = level.Level;
@@ -46,27 +46,27 @@ internal class c_Z4A : ListFormatOverrideLevel
     internal int c_HV2 { get { return Reserved1; } set { Reserved1 = value; } }
     internal int c_JV2 { get { return Reserved2; } set { Reserved2 = value; } }
     internal int c_KV2 { get { return Reserved3; } set { Reserved3 = value; } }
-    internal c_C5A c_G83 { get { return Format; } }
+    internal ListLevelRecord c_G83 { get { return Format; } }
 }
 
 /// <summary>A list override (LFO and its levels): the readable ListFormatOverride.</summary>
-internal class c_Y4A : ListFormatOverride
+internal class ListOverrideRecord : ListFormatOverride
 {
-    internal c_Y4A() { }
-    internal c_Y4A(Stream stream) : base(stream) { }
+    internal ListOverrideRecord() { }
+    internal ListOverrideRecord(Stream stream) : base(stream) { }
 
     internal int c_E63 { get { return Id; } set { Id = value; } }
     internal List<object> c_H63 { get { return Levels; } }
     internal int c_TU2 { get { return AutoNumberIndex; } set { AutoNumberIndex = value; } }
     internal int c_UU2 { get { return Options; } set { Options = value; } }
 
-    /// <summary>Reads the levels, each as the c_Z4A the override style converter asks for.</summary>
+    /// <summary>Reads the levels, each as the ListOverrideLevelRecord the override style converter asks for.</summary>
     internal void c_JM6(Stream stream)
     {
         ReadLevels(stream);
         for (int i = 0; i < Levels.Count; i++)
-            if (!(Levels[i] is c_Z4A))
-                Levels[i] = new c_Z4A((ListFormatOverrideLevel)Levels[i]);
+            if (!(Levels[i] is ListOverrideLevelRecord))
+                Levels[i] = new ListOverrideLevelRecord((ListFormatOverrideLevel)Levels[i]);
     }
     internal void c_FM6(Stream stream) { Write(stream); }
     internal void c_GM6(Stream stream) { WriteLevels(stream); }
@@ -76,17 +76,17 @@ internal class c_Y4A : ListFormatOverride
 internal class c_B5A : ListDataCollection
 {
     /// <summary>The definition with the id, or null.</summary>
-    internal c_X4A c_F63(int id) { return Find(id) as c_X4A; }
+    internal ListDefinitionRecord c_F63(int id) { return Find(id) as ListDefinitionRecord; }
 
-    internal c_X4A c_MM6(int id) { return Find(id) as c_X4A; }
+    internal ListDefinitionRecord c_MM6(int id) { return Find(id) as ListDefinitionRecord; }
 
-    internal new c_X4A this[int index] { get { return (c_X4A)base[index]; } }
+    internal new ListDefinitionRecord this[int index] { get { return (ListDefinitionRecord)base[index]; } }
 }
 
 /// <summary>The list overrides of a document.</summary>
 internal class c_A5A : ListFormatOverrideCollection
 {
-    internal new c_Y4A this[int index] { get { return (c_Y4A)base[index]; } }
+    internal new ListOverrideRecord this[int index] { get { return (ListOverrideRecord)base[index]; } }
 }
 
 /// <summary>The lists of a .doc file (definitions and overrides): the readable ListTable.</summary>
@@ -104,9 +104,9 @@ internal class c_KNA : ListTable
 }
 
 /// <summary>The levels of a list definition or override (list level records or override levels).</summary>
-internal class c_D5A : List<object>
+internal class ListLevelRecordList : List<object>
 {
-    internal new c_C5A this[int index] { get { return (c_C5A)base[index]; } }
+    internal new ListLevelRecord this[int index] { get { return (ListLevelRecord)base[index]; } }
 
     internal void c_JEC(object level) { Add(level); }
 }
@@ -115,7 +115,7 @@ internal class c_D5A : List<object>
 /// A list level (LVL): the start number, number format, alignment and flags, the positions of the level
 /// numbers in the number text, the follow character, the paragraph and character sprms and the number text.
 /// </summary>
-internal class c_C5A
+internal class ListLevelRecord
 {
     internal int c_DV2 = 1;
     internal ListNumberType c_F73;
@@ -134,11 +134,11 @@ internal class c_C5A
     internal c_G4A c_PW2;
     internal string c_P73 = string.Empty;
 
-    internal c_C5A()
+    internal ListLevelRecord()
     {
     }
 
-    internal c_C5A(Stream stream)
+    internal ListLevelRecord(Stream stream)
     {
         c_DV2 = BinaryRecord.c_SKE(stream);
         c_F73 = (ListNumberType)stream.ReadByte();

@@ -17,7 +17,7 @@ namespace ComponentPro.Word
 		int templateId;
 		int[] styleIds;
 		int flags;
-		c_D5A levels;
+		ListLevelRecordList levels;
 
 		string name;
 
@@ -29,7 +29,7 @@ namespace ComponentPro.Word
 		internal ListData(int id, bool hybrid, bool simpleList)
 		{
 			styleIds = new int[LevelCount];
-			levels = new c_D5A();
+			levels = new ListLevelRecordList();
 
 			this.id = id;
 			// The template id defaults to the bitwise complement of the list id.
@@ -53,12 +53,12 @@ namespace ComponentPro.Word
 		internal ListData(Stream stream)
 		{
 			styleIds = new int[LevelCount];
-			levels = new c_D5A();
+			levels = new ListLevelRecordList();
 
 			Read(stream);
 		}
 
-		internal c_D5A Levels
+		internal ListLevelRecordList Levels
 		{
 			get { return levels; }
 		}
@@ -103,7 +103,7 @@ namespace ComponentPro.Word
 			// loads.
 			int count = IsSimpleList ? 1 : LevelCount;
 			for (int i = 0; i < count; ++i)
-				levels.Add(new c_C5A(stream));
+				levels.Add(new ListLevelRecord(stream));
 		}
 
 		internal void Write(Stream stream)
@@ -138,7 +138,7 @@ namespace ComponentPro.Word
 
 		internal void WriteLevels(Stream stream)
 		{
-			foreach (c_C5A level in levels)
+			foreach (ListLevelRecord level in levels)
 			{
 				level.c_FOB(stream);
 			}
@@ -157,12 +157,12 @@ namespace ComponentPro.Word
 
 		internal ListFormatOverride()
 		{
-			levels = new c_D5A();
+			levels = new ListLevelRecordList();
 		}
 
 		internal ListFormatOverride(Stream stream)
 		{
-			levels = new c_D5A();
+			levels = new ListLevelRecordList();
 
 			Read(stream);
 		}
@@ -235,13 +235,13 @@ namespace ComponentPro.Word
 		internal bool HasStartAt;
 		internal bool HasFormat;
 		internal int Reserved1, Reserved2, Reserved3;
-		internal c_C5A Format;
+		internal ListLevelRecord Format;
 
 		internal ListFormatOverrideLevel(bool withFormat)
 		{
 			if (withFormat)
 			{
-				Format = new c_C5A();
+				Format = new ListLevelRecord();
 			}
 		}
 
@@ -261,7 +261,7 @@ namespace ComponentPro.Word
 
 			if (HasFormat)
 			{
-				Format = new c_C5A(stream);
+				Format = new ListLevelRecord(stream);
 			}
 		}
 

@@ -455,7 +455,7 @@ namespace ComponentPro.Word
                         listStyle = listStyles.FindByName(paragraph.ListFormat.CustomStyleName);
                     }
                     ComponentPro.Word.ListLevel level = listStyle.GetNearLevel(levelNumber);
-                    c_Q2A listInfo = widget.c_P9M.c_N2A as c_Q2A;
+                    LineLayoutInfo listInfo = widget.c_P9M.c_N2A as LineLayoutInfo;
 
                     text = level.GetListItemText(listInfo.c_CF4);
                     // This must run once per list paragraph, because each call advances the shared

@@ -15,8 +15,8 @@ namespace ComponentPro.Word
         /// Lines[2] for the watermark area, so a non-empty page must hold at least three lines in
         /// that order.
         /// </summary>
-        private c_J2A lines = new c_J2A();
-        public c_J2A Lines
+        private LaidOutWidgetList lines = new LaidOutWidgetList();
+        public LaidOutWidgetList Lines
         {
             get { return lines; }
         }

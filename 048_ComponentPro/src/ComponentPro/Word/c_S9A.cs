@@ -51,10 +51,10 @@ internal class c_A8A : EscherContainer
     internal EscherChildRecords c_YCG { get { return new EscherChildRecords(Children); } }
 
     /// <summary>The first child record of the type.</summary>
-    internal c_B8A c_WE7(Type type) { return FindRecordOfType(type); }
+    internal EscherRecord c_WE7(Type type) { return FindRecordOfType(type); }
 
     /// <summary>The first child record with the record type.</summary>
-    internal c_B8A c_TE7(OfficeArtRecordType recordType) { return FindRecord(recordType); }
+    internal EscherRecord c_TE7(OfficeArtRecordType recordType) { return FindRecord(recordType); }
 
     /// <summary>The container directly holding the given one.</summary>
     internal c_A8A c_XE7(c_A8A container) { return FindParent(container) as c_A8A; }
@@ -117,11 +117,11 @@ internal class c_S9A : ShapeContainer
     internal ShapeContainer c_UR7() { return CreateInlineShape(); }
 
     internal static c_S9A c_VR7(int length, Stream stream) { return Read(length, stream) as c_S9A; }
-    internal static c_AAB c_XR7(c_B8A record) { return GetBlip(record); }
+    internal static c_AAB c_XR7(EscherRecord record) { return GetBlip(record); }
 }
 
 /// <summary>A shape record (FSP, 0xF00A): the shape id and the flags; the shape type is the record's instance.</summary>
-internal class c_R9A : c_B8A
+internal class c_R9A : EscherRecord
 {
     private int flags;
 
@@ -159,7 +159,7 @@ internal class c_R9A : c_B8A
         BinaryRecord.c_KRC(stream, flags);
     }
 
-    internal override c_B8A c_HBC()
+    internal override EscherRecord c_HBC()
     {
         c_R9A copy = (c_R9A)MemberwiseClone();
         copy.c_J5O = c_J5O.c_HBC();
@@ -171,7 +171,7 @@ internal class c_R9A : c_B8A
 /// A shape's placement record (0xF122): the horizontal and vertical position codes and what they are
 /// relative to, the group flags, kept as property entries (an id of two bytes, a value of four).
 /// </summary>
-internal partial class c_P9A : c_B8A
+internal partial class c_P9A : EscherRecord
 {
     private readonly SortedDictionary<ushort, uint> values = new SortedDictionary<ushort, uint>();
 
@@ -217,7 +217,7 @@ internal partial class c_P9A : c_B8A
     }
 
 
-    internal override c_B8A c_HBC()
+    internal override EscherRecord c_HBC()
     {
         c_P9A copy = new c_P9A();
         foreach (KeyValuePair<ushort, uint> entry in values) copy.Set(entry.Key, entry.Value);

@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         protected override void c_GF5(ElementLayouter childWidget)
         {
             RectangleF bounds = c_KE5.c_MA5;
-            c_Q2A lineInfo = c_N2A as c_Q2A;
+            LineLayoutInfo lineInfo = c_N2A as LineLayoutInfo;
             bool Splitted = false;
             if (lineInfo != null)
             {
@@ -99,7 +99,7 @@ namespace ComponentPro.Word
             c_LE5 = childWidget.c_QE5;
             if (c_ZE5)
             {
-                c_Q2A lineInfo = this.c_N2A as c_Q2A;
+                LineLayoutInfo lineInfo = this.c_N2A as LineLayoutInfo;
                 bool symmetric = lineInfo != null ? lineInfo.c_JK2 : false;
                 if (!symmetric)
                 {
@@ -119,7 +119,7 @@ namespace ComponentPro.Word
         {
             c_QF5(childWidget);
             c_GE5 = c_N3A.D;
-            c_Q2A lineInfo = childWidget.c_N2A as c_Q2A;
+            LineLayoutInfo lineInfo = childWidget.c_N2A as LineLayoutInfo;
             bool isRTL = lineInfo != null ? lineInfo.c_GK2 : false;
             if (isRTL)
             {
@@ -153,7 +153,7 @@ namespace ComponentPro.Word
         {
             this.c_YE5.c_EB5(this.c_J0A);
             bool isJustified = false;
-            c_Q2A lineInfo = this.c_YE5.c_P9M.c_N2A as c_Q2A;
+            LineLayoutInfo lineInfo = this.c_YE5.c_P9M.c_N2A as LineLayoutInfo;
 
             c_L3A alignment = (c_L3A)(lineInfo != null ? (int)lineInfo.c_LK2 : 0);
             double lineSpace = 0;
@@ -275,7 +275,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_RE5()
         {
-            c_Q2A lineInfo = this.c_N2A as c_Q2A;
+            LineLayoutInfo lineInfo = this.c_N2A as LineLayoutInfo;
             Paragraph para = null;
             if (c_YE5.c_P9M is Paragraph)
             {
@@ -329,7 +329,7 @@ namespace ComponentPro.Word
                     }
                 }
             }
-            if ((this.c_ME5 as c_K2A).c_FC5)
+            if ((this.c_ME5 as ParagraphFlowLayouter).c_FC5)
             {
                 this.AddHeadingForStyle(para);
             }
@@ -342,7 +342,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void AddHeadingForStyle(Paragraph paragraph)
         {
-            if ((this.c_ME5 as c_K2A).c_RK3.Count > 0)
+            if ((this.c_ME5 as ParagraphFlowLayouter).c_RK3.Count > 0)
             {
                 string styleName;
                 if (paragraph.StyleName != null)
@@ -354,7 +354,7 @@ namespace ComponentPro.Word
                     styleName = "normal";
                 }
                 string headingStyle;
-                foreach (KeyValuePair<int, string> entry in (this.c_ME5 as c_K2A).c_RK3)
+                foreach (KeyValuePair<int, string> entry in (this.c_ME5 as ParagraphFlowLayouter).c_RK3)
                 {
                     headingStyle
                         = entry.Value.ToLower().Replace(" ", "");

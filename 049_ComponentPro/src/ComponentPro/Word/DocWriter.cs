@@ -78,7 +78,7 @@ namespace ComponentPro.Word
         private string lastListStyleName = string.Empty;
 
         private Dictionary<string, int> styleIndexes = new Dictionary<string, int>();
-        private Dictionary<string, c_X4A> listStyleCache = new Dictionary<string, c_X4A>();
+        private Dictionary<string, ListDefinitionRecord> listStyleCache = new Dictionary<string, ListDefinitionRecord>();
         private List<string> pendingBookmarkEnds = new List<string>();
         private Stack<Word.WordField> fieldStack = new Stack<Word.WordField>();
         private WordField CurrentField
@@ -2134,7 +2134,7 @@ namespace ComponentPro.Word
         {
             // The indexer throws if no list was cached for this name. The cache is filled by
             // RestartList and ApplyStyleList before any continuation.
-            c_X4A list = listStyleCache[listFormat.CustomStyleName];
+            ListDefinitionRecord list = listStyleCache[listFormat.CustomStyleName];
             writer.ListTableBuilder.ContinueList(list, listFormat, writer.c_MTW);
             lastListStyleName = listFormat.CustomStyleName;
         }
@@ -2144,7 +2144,7 @@ namespace ComponentPro.Word
             Word.ListStyle listStyle = document.ListStyles.FindByName(listFormat.CustomStyleName);
             if (listStyle != null)
             {
-                c_X4A list = CreateList(listStyle, writer.c_MTW, listFormat);
+                ListDefinitionRecord list = CreateList(listStyle, writer.c_MTW, listFormat);
                 if (!listStyleCache.ContainsKey(listFormat.CustomStyleName))
                 {
                     listStyleCache.Add(listFormat.CustomStyleName, list);
@@ -2182,11 +2182,11 @@ namespace ComponentPro.Word
             }
         }
 
-        private c_X4A CreateList(Word.ListStyle listStyle, StyleSheet styleTable, Word.ListFormat listFormat)
+        private ListDefinitionRecord CreateList(Word.ListStyle listStyle, StyleSheet styleTable, Word.ListFormat listFormat)
         {
             // Each created list takes a fresh, increasing id. The counter starts at 1720085641 and
             // is shared by style lists and paragraph lists within one run.
-            c_X4A list = new c_X4A(nextListId, listStyle.c_U8W, listStyle.c_V8W);
+            ListDefinitionRecord list = new ListDefinitionRecord(nextListId, listStyle.c_U8W, listStyle.c_V8W);
             DocListStyles.c_XBG.c_TSW.Add(nextListId, listStyle.Name);
             c_D0A.c_QTW(listStyle, list, styleTable);
             nextListId++;
@@ -2215,7 +2215,7 @@ namespace ComponentPro.Word
             }
             Word.ListStyle listStyle = paragraphStyle.ListFormat.CurrentListStyle;
             Word.ListFormat listFormat = paragraphStyle.ListFormat;
-            c_X4A list = CreateList(listStyle, writer.c_MTW, listFormat);
+            ListDefinitionRecord list = CreateList(listStyle, writer.c_MTW, listFormat);
             // Add throws if the name is already cached. Style lists are created once per style
             // while styles are processed, before any paragraph list.
             listStyleCache.Add(listFormat.CustomStyleName, list);

@@ -1,6 +1,6 @@
 // Written from its callers in 048, 049 and 113 (no part holds them): a paragraph's or paragraph style's list
 // format, the list level of the document model, and the override list styles with their level overrides. The
-// name ListLevel is also that of 049's .doc LVL record (ListLevel.cs; the obfuscated callers name that record c_C5A,
+// name ListLevel is also that of 049's .doc LVL record (ListLevel.cs; the obfuscated callers name that record ListLevelRecord,
 // which ListTable now makes; ListDefinition, ListOverride and ListOverrideLevel, which nothing calls, use it): those
 // stay out of the build, and ListLevel here is the model's level that the readers, writers and ListStyle use.
 using System;

@@ -49,9 +49,9 @@ namespace ComponentPro.Word
             // The table is read in two passes: first the leading record of every entry, then each
             // entry's remaining data in the same order.
             for (int iAbstractList = 0; iAbstractList < ctAbstractList; iAbstractList++)
-                abstractLists.Add(new c_X4A(stream));
+                abstractLists.Add(new ListDefinitionRecord(stream));
 
-            foreach (c_X4A abstractList in abstractLists)
+            foreach (ListDefinitionRecord abstractList in abstractLists)
             {
                 abstractList.c_AM6(stream);
                 if (abstractList.c_E63 >= nextListId)
@@ -73,9 +73,9 @@ namespace ComponentPro.Word
 
             // Overrides use the same two-pass layout as the list definitions.
             for (int iCt = 0; iCt < ctList; iCt++)
-                lists.Add(new c_Y4A(stream));
+                lists.Add(new ListOverrideRecord(stream));
 
-            foreach (c_Y4A list in lists)
+            foreach (ListOverrideRecord list in lists)
                 list.c_JM6(stream);
         }
 
@@ -93,10 +93,10 @@ namespace ComponentPro.Word
 
             BinaryRecord.c_KRC(stream, lists.Count);
 
-            foreach (c_Y4A list in lists)
+            foreach (ListOverrideRecord list in lists)
                 list.c_FM6(stream);
 
-            foreach (c_Y4A list in lists)
+            foreach (ListOverrideRecord list in lists)
                 list.c_GM6(stream);
 
             return (int)(stream.Position - ilfoStart);
@@ -111,14 +111,14 @@ namespace ComponentPro.Word
 
             BinaryRecord.c_TKE(stream, (short)abstractLists.Count);
 
-            foreach (c_X4A abstractList in abstractLists)
+            foreach (ListDefinitionRecord abstractList in abstractLists)
                 abstractList.c_BM6(stream);
 
             // The returned length covers only the count and the list headers. The level data
             // written after them is not included.
             int lstFLen = (int)stream.Position - ilstStart;
 
-            foreach (c_X4A abstractList in abstractLists)
+            foreach (ListDefinitionRecord abstractList in abstractLists)
                 abstractList.c_CM6(stream);
 
             return lstFLen;
@@ -135,8 +135,8 @@ namespace ComponentPro.Word
 
         internal short AddNumberedList()
         {
-            #region 创建 c_X4A 序列
-            c_X4A abs = new c_X4A(nextListId);
+            #region 创建 ListDefinitionRecord 序列
+            ListDefinitionRecord abs = new ListDefinitionRecord(nextListId);
             // The id increments with each added list, so every new definition gets a distinct id.
             nextListId++;
 
@@ -154,8 +154,8 @@ namespace ComponentPro.Word
             }
             #endregion
 
-            #region 创建 c_Y4A 序列
-            c_Y4A lst = new c_Y4A();
+            #region 创建 ListOverrideRecord 序列
+            ListOverrideRecord lst = new ListOverrideRecord();
 
             // The override refers to its definition by copying the definition's id.
             lst.c_E63 = abs.c_E63;
@@ -167,10 +167,10 @@ namespace ComponentPro.Word
             return Convert.ToInt16(lists.Count);  // 返回列表对应的下标
         }
 
-        internal c_X4A GetAbstractList(int index)
+        internal ListDefinitionRecord GetAbstractList(int index)
         {
             // The index is one-based, matching the values returned by the Add methods.
-            c_Y4A lst = lists[index - 1];  // idx 1 开始，
+            ListOverrideRecord lst = lists[index - 1];  // idx 1 开始，
             return abstractLists.c_MM6(lst.c_E63);
         }
 
@@ -183,10 +183,10 @@ namespace ComponentPro.Word
             // the clone.
             ListTable cloneList = MemberwiseClone() as ListTable;
             cloneList.abstractLists = new c_B5A();
-            foreach (c_X4A abstractList in abstractLists)
+            foreach (ListDefinitionRecord abstractList in abstractLists)
                 cloneList.abstractLists.Add(abstractList);
             cloneList.lists = new c_A5A();
-            foreach (c_Y4A list in lists)
+            foreach (ListOverrideRecord list in lists)
                 cloneList.lists.Add(list);
             
             return cloneList;
@@ -195,8 +195,8 @@ namespace ComponentPro.Word
 
         internal short AddBulletedList()
         {
-            #region 创建 c_X4A 序列
-            c_X4A abs = new c_X4A(nextListId);
+            #region 创建 ListDefinitionRecord 序列
+            ListDefinitionRecord abs = new ListDefinitionRecord(nextListId);
             nextListId++;
 
             abstractLists.Add(abs);
@@ -209,8 +209,8 @@ namespace ComponentPro.Word
             }
             #endregion
 
-            #region 创建 c_Y4A 序列
-            c_Y4A lst = new c_Y4A();
+            #region 创建 ListOverrideRecord 序列
+            ListOverrideRecord lst = new ListOverrideRecord();
             lst.c_E63 = abs.c_E63;
             lists.Add(lst);
             #endregion
@@ -222,16 +222,16 @@ namespace ComponentPro.Word
         /// Adds both the definition and an override for it. AddListOverride alone reuses a
         /// definition that is already present.
         /// </summary>
-        internal short AddList(c_X4A abstractList, ListFormat listFormat, StyleSheet node)
+        internal short AddList(ListDefinitionRecord abstractList, ListFormat listFormat, StyleSheet node)
         {
             abstractLists.Add(abstractList);
             return AddListOverride(abstractList, listFormat, node);
         }
 
-        internal short AddListOverride(c_X4A abstractList, ListFormat listFormat, StyleSheet node)
+        internal short AddListOverride(ListDefinitionRecord abstractList, ListFormat listFormat, StyleSheet node)
         {
-            #region 创建 c_Y4A 序列
-            c_Y4A lst = new c_Y4A();
+            #region 创建 ListOverrideRecord 序列
+            ListOverrideRecord lst = new ListOverrideRecord();
 
             // A key that names a known style applies that style's settings to the new override. An
             // unknown key leaves the override as created.
@@ -253,16 +253,16 @@ namespace ComponentPro.Word
             return Convert.ToInt16(lists.Count);  // 返回列表对应的下标
         }
 
-        private c_C5A CreateBulletLevel(int indent, string bulletText)
+        private ListLevelRecord CreateBulletLevel(int indent, string bulletText)
         {
-            c_C5A lvl = new c_C5A();
+            ListLevelRecord lvl = new ListLevelRecord();
             
             return lvl;
         }
         
-        private c_C5A CreateNumberLevel(int indent, int level, ListNumberType numberType, ListNumberAlignment alignment)
+        private ListLevelRecord CreateNumberLevel(int indent, int level, ListNumberType numberType, ListNumberAlignment alignment)
         {
-            c_C5A lvl = new c_C5A();
+            ListLevelRecord lvl = new ListLevelRecord();
             
             return lvl;
         }

@@ -10,7 +10,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void CreateLayoutInfo()
         {
-            c_A2A info = new c_A2A();
+            TableGridLayoutInfo info = new TableGridLayoutInfo();
             info.c_XL2 = TableFormat.WrapTextAround;
             int widest = ((ITableWidget)this).c_XM2;
             if (widest >= 0)
@@ -30,9 +30,9 @@ namespace ComponentPro.Word
             c_T41 = info;
         }
 
-        c_A2A ITableWidget.c_FZA
+        TableGridLayoutInfo ITableWidget.c_FZA
         {
-            get { return ((c_C2A)this).c_N2A as c_A2A; }
+            get { return ((c_C2A)this).c_N2A as TableGridLayoutInfo; }
         }
 
         /// <summary>The index of the row with the most cells (-1 for a table with no rows).</summary>

@@ -3,6 +3,6 @@ using System.Collections.Generic;
 /// <summary>
 /// Entries may be null; c_PQL and c_TD4 check for that.
 /// </summary>
-internal class c_J2A : List<LaidOutWidget>
+internal class LaidOutWidgetList : List<LaidOutWidget>
 {
 }

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// Base for records with a header; the length in the header is checked on read and filled in on
     /// write.
     /// </summary>
-    internal abstract class c_B8A : BinaryRecord
+    internal abstract class EscherRecord : BinaryRecord
     {
         #region Property
         c_GAB header;
@@ -20,11 +20,11 @@ namespace ComponentPro.Word
         #endregion
 
         #region Constructor
-        internal c_B8A()
+        internal EscherRecord()
         {
             header = new c_GAB();
         }
-        internal c_B8A(OfficeArtRecordType recordType, int instance)
+        internal EscherRecord(OfficeArtRecordType recordType, int instance)
             : this()
         {
             header.c_RJA = recordType;
@@ -85,6 +85,6 @@ namespace ComponentPro.Word
         {
         }
 
-        internal abstract c_B8A c_HBC();
+        internal abstract EscherRecord c_HBC();
     }
 }

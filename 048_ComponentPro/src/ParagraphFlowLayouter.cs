@@ -8,7 +8,7 @@ using ComponentPro.Word;
 /// Flows one paragraph through the areas handed out by the page layouter and reports each laid-out
 /// leaf through LeafLayoutAfter.
 /// </summary>
-internal class c_K2A : IWidgetLayoutReceiver
+internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
 {
     #region Variables
     private c_J0A context;
@@ -35,9 +35,9 @@ internal class c_K2A : IWidgetLayoutReceiver
     }
     #endregion
     #region Events
-    public delegate void c_M2A(object sender, LaidOutWidget widget);
+    public delegate void LeafLayoutHandler(object sender, LaidOutWidget widget);
 
-    public event c_M2A LeafLayoutAfter;
+    public event LeafLayoutHandler LeafLayoutAfter;
     /// <summary>
     /// This and c_FC5 require a subscriber whose target is a DocumentLayouter; otherwise they throw.
     /// </summary>
