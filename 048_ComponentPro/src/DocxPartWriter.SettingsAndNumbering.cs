@@ -17,9 +17,9 @@ internal partial class DocxPartWriter
     {
         MemoryStream stream = new MemoryStream();
 
-        // Every stream is passed to c_B9Z before anything is written. c_VGR is shared instance
+        // Every stream is passed to StartPart before anything is written. c_VGR is shared instance
         // state, so two of these Create methods must not run interleaved on one instance.
-        c_B9Z(stream);
+        StartPart(stream);
 
         c_VGR.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/custom-properties");
         c_VGR.WriteAttributeString(c_T8Z, "vt", null,
@@ -119,7 +119,7 @@ internal partial class DocxPartWriter
     {
         MemoryStream stream = new MemoryStream();
 
-        c_B9Z(stream);
+        StartPart(stream);
 
         // The root and its namespace declarations are written even when properties is null, so the
         // part is always well formed.
@@ -251,7 +251,7 @@ internal partial class DocxPartWriter
     {
         MemoryStream stream = new MemoryStream();
 
-        c_B9Z(stream);
+        StartPart(stream);
 
         c_VGR.WriteStartElement("w", "settings", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -568,7 +568,7 @@ internal partial class DocxPartWriter
 
         MemoryStream stream = new MemoryStream();
 
-        c_B9Z(stream);
+        StartPart(stream);
 
         c_VGR.WriteStartElement("w", "fonts", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
@@ -604,7 +604,7 @@ internal partial class DocxPartWriter
         // A paragraph with no list is still recorded as c_O8W(0, 0) when c_Y7W is set.
         if (paragraph.ListFormat.ListType != ListType.NoList)
         {
-            c_SF0(paragraph.ListFormat);
+            WriteNumberingProperties(paragraph.ListFormat);
         }
         else
         {
@@ -627,7 +627,7 @@ internal partial class DocxPartWriter
 
         MemoryStream stream = new MemoryStream();
 
-        c_B9Z(stream);
+        StartPart(stream);
 
         c_SMY = true;
 
@@ -806,7 +806,7 @@ internal partial class DocxPartWriter
 
         // The level's elements in the schema's order (numFmt, lvlRestart, pStyle, isLgl, suff, lvlText,
         // lvlPicBulletId, lvlJc, pPr, rPr).
-        c_GH0(level);
+        WriteNumberFormat(level);
 
         // When NoRestartByHigher is set, lvlRestart is written with 0.
         if (level.NoRestartByHigher)
@@ -837,9 +837,9 @@ internal partial class DocxPartWriter
             c_VGR.WriteEndElement();
         }
 
-        c_JH0(level);
-        // c_HH0 takes a one-based level number, so level 0 is passed as 1.
-        c_HH0(level, levelIndex + 1);
+        WriteLevelSuffix(level);
+        // WriteLevelText takes a one-based level number, so level 0 is passed as 1.
+        WriteLevelText(level, levelIndex + 1);
 
         // A picture bullet id is written only when it is above 0, so 0 means no picture bullet.
         if (level.c_JAZ > 0)

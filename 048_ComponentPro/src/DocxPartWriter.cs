@@ -13,7 +13,7 @@ internal partial class DocxPartWriter
     /// Maps an UnderlineStyle to the w:val value of the u element. U_DottedThick and U_DottedThick2
     /// both give dottedHeavy. Unlisted values give none, so an element is always written.
     /// </summary>
-    private void c_DF0(UnderlineStyle style)
+    private void WriteUnderline(UnderlineStyle style)
     {
         c_VGR.WriteStartElement("u", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         switch (style)
@@ -146,13 +146,13 @@ internal partial class DocxPartWriter
     /// <summary>
     /// Builds the header part. When the document has a watermark and the header's c_MUW flag is
     /// set, the watermark run goes into a paragraph of its own and the body items follow it.
-    /// Otherwise the body items are written through c_G9Z just as the footer's are. The returned
+    /// Otherwise the body items are written through WriteBodyItems just as the footer's are. The returned
     /// stream is rewound to position 0 so the caller can read it straight away.
     /// </summary>
     internal MemoryStream c_AYZ(HeaderFooter header, WordDocument document)
     {
         MemoryStream stream = new MemoryStream();
-        c_B9Z(stream);
+        StartPart(stream);
         c_VGR.WriteStartElement("w", "hdr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
         c_VGR.WriteAttributeString(c_T8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
@@ -197,7 +197,7 @@ internal partial class DocxPartWriter
                     {
                         if (header.c_MUW)
                         {
-                            c_OB0(header.Document.Watermark);
+                            WriteWatermark(header.Document.Watermark);
                         }
                     }
                 }
@@ -215,7 +215,7 @@ internal partial class DocxPartWriter
                     {
                         if (!c_PQY(item))
                         {
-                            c_YA0(item, true);
+                            WriteBodyItem(item, true);
                         }
                     }
                 }
@@ -238,7 +238,7 @@ internal partial class DocxPartWriter
                         }
                     }
                 }
-                // c_ONY is the relationship id that c_BG0 wrote into imagedata. It is added here
+                // c_ONY is the relationship id that WritePictureWatermark wrote into imagedata. It is added here
                 // so the picture and the id stay paired for this header's part.
                 c_TQY((document.Watermark as PictureWatermark).c_O3X);
                 if (c_CPY.ContainsKey(key))
@@ -256,7 +256,7 @@ internal partial class DocxPartWriter
         }
         else
         {
-            c_G9Z(header.c_FTD, true);
+            WriteBodyItems(header.c_FTD, true);
         }
 
         c_VGR.WriteEndElement();//end hdr
@@ -267,13 +267,13 @@ internal partial class DocxPartWriter
 
     /// <summary>
     /// Builds the footer part. Footers never carry a watermark, so all body items go straight
-    /// through c_G9Z. The namespace declarations are the same as the header's, so drawing and VML
+    /// through WriteBodyItems. The namespace declarations are the same as the header's, so drawing and VML
     /// content inside a footer still resolves.
     /// </summary>
     internal MemoryStream c_BYZ(HeaderFooter footer)
     {
         MemoryStream stream = new MemoryStream();
-        c_B9Z(stream);
+        StartPart(stream);
         c_VGR.WriteStartElement("w", "ftr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
         c_VGR.WriteAttributeString(c_T8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
@@ -285,26 +285,26 @@ internal partial class DocxPartWriter
         c_VGR.WriteAttributeString(c_T8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
         c_VGR.WriteAttributeString(c_T8Z, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
         c_VGR.WriteAttributeString(c_T8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-        c_G9Z(footer.c_FTD, true);
+        WriteBodyItems(footer.c_FTD, true);
         c_VGR.WriteEndElement(); //end ftr
         c_VGR.Flush();
         stream.Position = 0;
         return stream;
     }
 
-    private void c_OB0(Watermark watermark)
+    private void WriteWatermark(Watermark watermark)
     {
         if (watermark.Type == WatermarkType.TextWatermark)
         {
-            c_AG0(watermark as TextWatermark);
+            WriteTextWatermark(watermark as TextWatermark);
         }
         else
         {
-            c_BG0(watermark as PictureWatermark);
+            WritePictureWatermark(watermark as PictureWatermark);
         }
     }
 
-    private void c_AG0(TextWatermark watermark)
+    private void WriteTextWatermark(TextWatermark watermark)
     {
         c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -314,13 +314,13 @@ internal partial class DocxPartWriter
         c_VGR.WriteAttributeString("id", "PowerPlusWaterMarkObject31");
         c_VGR.WriteAttributeString("type", "#_x0000_t136");
         c_VGR.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
-        string style = c_CG0(watermark);
+        string style = GetTextWatermarkStyle(watermark);
         c_VGR.WriteAttributeString("style", style);
 
         StringBuilder builder = new StringBuilder();
 
         //fillcolor
-        c_VGR.WriteAttributeString("fillcolor", "#" + c_HOH(watermark.Color));
+        c_VGR.WriteAttributeString("fillcolor", "#" + ColorToHex(watermark.Color));
 
         c_VGR.WriteAttributeString("stroked", "f");
 
@@ -360,7 +360,7 @@ internal partial class DocxPartWriter
         c_VGR.WriteEndElement();//end r
     }
 
-    private void c_BG0(PictureWatermark watermark)
+    private void WritePictureWatermark(PictureWatermark watermark)
     {
         c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -370,7 +370,7 @@ internal partial class DocxPartWriter
         c_VGR.WriteAttributeString("id", "WordPictureWatermark1");
         c_VGR.WriteAttributeString("type", "##_x0000_t75");
         c_VGR.WriteAttributeString("allowincell", "urn:schemas-microsoft-com:office:office", "f");
-        string style = c_DG0(watermark);
+        string style = GetPictureWatermarkStyle(watermark);
         c_VGR.WriteAttributeString("style", style);
 
         c_VGR.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
@@ -401,7 +401,7 @@ internal partial class DocxPartWriter
     /// give points; for example, 2880 becomes 144pt. A value of -1 means unset, and then the size
     /// is taken from c_BZY scaled by 0.6934 for width and 0.67 for height.
     /// </summary>
-    private string c_CG0(TextWatermark watermark)
+    private string GetTextWatermarkStyle(TextWatermark watermark)
     {
         StringBuilder builder = new StringBuilder();
         builder.Append("position:absolute;margin-left:0;margin-top:0;width:");
@@ -441,7 +441,7 @@ internal partial class DocxPartWriter
     /// size. Any comma is replaced with a dot so cultures that use a decimal comma still produce
     /// valid CSS numbers.
     /// </summary>
-    private string c_DG0(PictureWatermark watermark)
+    private string GetPictureWatermarkStyle(PictureWatermark watermark)
     {
         StringBuilder builder = new StringBuilder();
         builder.Append("position:absolute;margin-left:0;margin-top:0;width:");
@@ -475,7 +475,7 @@ internal partial class DocxPartWriter
     /// Registers a header or footer under its type and id. Dictionary.Add throws if the same id is
     /// registered twice for one type.
     /// </summary>
-    private void c_B8Y(HeaderFooter headerFooter, HeaderFooterType type, string id)
+    private void RegisterHeaderFooter(HeaderFooter headerFooter, HeaderFooterType type, string id)
     {
         if (!c_YNY.ContainsKey(type))
         {
@@ -602,7 +602,7 @@ internal partial class DocxPartWriter
     /// Returns the first registered key that maps to this header or footer, or null if it was never
     /// registered.
     /// </summary>
-    private string c_EG0(HeaderFooter headerFooter)
+    private string FindHeaderFooterKey(HeaderFooter headerFooter)
     {
 
         foreach (HeaderFooterType type in c_KLY.Keys)
@@ -625,7 +625,7 @@ internal partial class DocxPartWriter
     /// or else takes a new one from c_RNZ. The comment is stored under that id so c_MWZ can write
     /// its body later. Setting c_ALY records that a comments part is needed.
     /// </summary>
-    private void c_CC0(Comment comment)
+    private void WriteCommentReference(Comment comment)
     {
         string id = null;
         if (c_SLY != null && c_SLY.ContainsKey(comment.Format.c_K7W))
@@ -664,9 +664,9 @@ internal partial class DocxPartWriter
         if (comment.c_F7W != null)
         {
             c_VGR.WriteEndElement();
-            c_FG0(commentId);
-            c_G9Z(comment.c_F7W.BodyItems, false);
-            c_GG0(commentId);
+            WriteCommentRangeStart(commentId);
+            WriteBodyItems(comment.c_F7W.BodyItems, false);
+            WriteCommentRangeEnd(commentId);
 
             c_VGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -679,24 +679,24 @@ internal partial class DocxPartWriter
             // marks the comment.
             if (comment.CommentedItems.Count > 0)
             {
-                c_FG0(commentId);
+                WriteCommentRangeStart(commentId);
                 foreach (ParagraphItem item in comment.CommentedItems)
                 {
-                    c_NB0(item);
+                    WriteParagraphItem(item);
                 }
-                c_GG0(commentId);
+                WriteCommentRangeEnd(commentId);
             }
         }
     }
 
-    private void c_FG0(string commentId)
+    private void WriteCommentRangeStart(string commentId)
     {
         c_VGR.WriteStartElement("commentRangeStart", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", commentId);
         c_VGR.WriteEndElement();
     }
 
-    private void c_GG0(string commentId)
+    private void WriteCommentRangeEnd(string commentId)
     {
         c_VGR.WriteStartElement("commentRangeEnd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", commentId);
@@ -710,7 +710,7 @@ internal partial class DocxPartWriter
     internal MemoryStream c_MWZ()
     {
         MemoryStream stream = new MemoryStream();
-        c_B9Z(stream);
+        StartPart(stream);
 
         c_VGR.WriteStartElement("w", "comments", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
@@ -754,7 +754,7 @@ internal partial class DocxPartWriter
         for (int index = 0; index < comment.Body.c_FTD.Count; index++)
         {
             item = comment.Body.c_FTD[index];
-            c_YA0(item, true);
+            WriteBodyItem(item, true);
             c_P9Z(comment.Body.c_FTD, index + 1);
 
         }
@@ -767,7 +767,7 @@ internal partial class DocxPartWriter
     /// At an end mark, the range end is written only when c_SLY already maps c_N2W. Otherwise the
     /// end mark writes nothing.
     /// </summary>
-    private void c_GC0(CommentMark mark)
+    private void WriteCommentMark(CommentMark mark)
     {
         string id = null;
         if (mark.Type == CommentMarkType.CommentBegin)
@@ -775,14 +775,14 @@ internal partial class DocxPartWriter
             CommentIds.c_A7Y.Add(mark.c_N2W);
             id = c_RNZ().ToString();
             c_KOY.Add(mark.c_N2W, id);
-            c_FG0(id);
+            WriteCommentRangeStart(id);
         }
         else
         {
             if (c_SLY != null && c_SLY.ContainsKey(mark.c_N2W))
             {
                 id = c_SLY[mark.c_N2W];
-                c_GG0(id);
+                WriteCommentRangeEnd(id);
             }
         }
     }
@@ -794,7 +794,7 @@ internal partial class DocxPartWriter
     internal MemoryStream c_GWZ(BuiltinDocumentProperties properties)
     {
         MemoryStream stream = new MemoryStream();
-        c_B9Z(stream);
+        StartPart(stream);
         c_VGR.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/extended-properties");
         c_VGR.WriteAttributeString(c_T8Z, "vt", null, "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
         if (properties != null)

@@ -331,7 +331,7 @@ namespace ComponentPro.Word
                     !(textBox.Body.c_FTD[i] is Paragraph) ||
                     ((textBox.Body.c_FTD[i] as Paragraph).Items.Count != 0))
                 {
-                    c_YA0(textBox.Body.c_FTD[i], false);
+                    WriteBodyItem(textBox.Body.c_FTD[i], false);
                 }
             }
             // These closing calls end, in order, txbxContent, textbox, shape, pict and the run.
@@ -504,13 +504,13 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    c_VGR.WriteAttributeString("fillcolor", "#" + c_HOH(color));
+                    c_VGR.WriteAttributeString("fillcolor", "#" + ColorToHex(color));
                 }
             }
 
             if (format.LineColor != Color.Empty)
             {
-                c_VGR.WriteAttributeString("strokecolor", "#" + c_HOH(format.LineColor));
+                c_VGR.WriteAttributeString("strokecolor", "#" + ColorToHex(format.LineColor));
             }
 
             if (format.LineWidth > 0)
@@ -739,11 +739,11 @@ namespace ComponentPro.Word
                 switch (background.Type)
                 {
                     case BackgroundType.Color:
-                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(background.Color));
+                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(background.Color));
                         break;
                     case BackgroundType.Gradient:
                         BackgroundGradient gradient = background.Gradient;
-                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(gradient.Color1));
+                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(gradient.Color1));
                         WriteBackgroundGradient(gradient);
                         break;
                     case BackgroundType.Picture:
@@ -752,7 +752,7 @@ namespace ComponentPro.Word
                         // background element, with no colour.
                         if (background.c_T0W != null)
                         {
-                            c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(background.Color));
+                            c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(background.Color));
                             c_VGR.WriteStartElement("background", "urn:schemas-microsoft-com:vml");
                             c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
                             string newId = c_UXZ();
@@ -762,7 +762,7 @@ namespace ComponentPro.Word
                             c_TQY(picture);
                             c_VKZ.Add(newId, picture);
                             c_VGR.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", "");
-                            c_VGR.WriteAttributeString("color2", "#" + c_HOH(background.Color));
+                            c_VGR.WriteAttributeString("color2", "#" + ColorToHex(background.Color));
                             c_VGR.WriteAttributeString("type", (background.Type == BackgroundType.Picture) ? "frame" : "tile");
                             c_VGR.WriteEndElement();
                             c_VGR.WriteEndElement();
@@ -781,7 +781,7 @@ namespace ComponentPro.Word
             // fillcolor.
             if (gradient.Color1 != Color.White)
             {
-                c_VGR.WriteAttributeString("fillcolor", "#" + c_HOH(gradient.Color1));
+                c_VGR.WriteAttributeString("fillcolor", "#" + ColorToHex(gradient.Color1));
             }
             c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
             WriteGradientSecondColor(gradient);
@@ -811,7 +811,7 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    c_VGR.WriteAttributeString("color2", "#" + c_HOH(gradient.Color2));
+                    c_VGR.WriteAttributeString("color2", "#" + ColorToHex(gradient.Color2));
                 }
             }
         }

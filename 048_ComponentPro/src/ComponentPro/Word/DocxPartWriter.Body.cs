@@ -10,7 +10,7 @@ namespace ComponentPro.Word
     /// </summary>
     internal partial class DocxPartWriter
     {
-        private void c_WA0(Table table)
+        private void WriteTableGrid(Table table)
         {
             #region Grid
 
@@ -19,7 +19,7 @@ namespace ComponentPro.Word
             // element without checking.
             if (table.c_QXA.Count != 0)
             {
-                this.c_WA0(table.c_QXA);
+                this.WriteTableGrid(table.c_QXA);
             }
             // tblGridChange is written inside tblGrid, after the current columns. It is written
             // only when c_CXY is set and the other boundary list has entries.
@@ -29,7 +29,7 @@ namespace ComponentPro.Word
                 // Each grid change gets a fresh id from c_DXY.
                 c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", this.c_DXY());
 
-                this.c_WA0(table.c_OYX);
+                this.WriteTableGrid(table.c_OYX);
 
                 c_VGR.WriteEndElement();
             }
@@ -45,7 +45,7 @@ namespace ComponentPro.Word
         /// list must have at least one element, because the first entry is read unguarded. A single
         /// entry writes no gridCol at all.
         /// </summary>
-        private void c_WA0(List<float> positions)
+        private void WriteTableGrid(List<float> positions)
         {
             float a_tbl = positions[0];
             float a_grid = 0F;
@@ -53,7 +53,7 @@ namespace ComponentPro.Word
             for (int i = 1, len = positions.Count; i < len; ++i)
             {
                 a_grid = positions[i];
-                this.c_XA0(a_grid - a_tbl);
+                this.WriteGridColumn(a_grid - a_tbl);
                 a_tbl = a_grid;
             }
         }
@@ -63,7 +63,7 @@ namespace ComponentPro.Word
         /// Math.Round rounds halves to even by default, so 1440.5 becomes 1440 and 1441.5 becomes
         /// 1442.
         /// </summary>
-        private void c_XA0(float width)
+        private void WriteGridColumn(float width)
         {
             int a_col_w = (int)Math.Round(width);
 
@@ -72,19 +72,19 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        private void c_YA0(BodyItem item, bool isNested)
+        private void WriteBodyItem(BodyItem item, bool isNested)
         {
             if (item.NodeType == mod.NodeType.Table)
             {
-                this.c_ZA0(item as mod.Table);
+                this.WriteTable(item as mod.Table);
             }
             else
             {
-                this.c_AB0(item as mod.Paragraph, isNested);
+                this.WriteParagraph(item as mod.Paragraph, isNested);
             }
         }
 
-        private void c_AB0(Paragraph paragraph, bool isNested)
+        private void WriteParagraph(Paragraph paragraph, bool isNested)
         {
             // The page-break-after handling runs before the skip test, so it also applies to
             // paragraphs that are not written.
@@ -129,7 +129,7 @@ namespace ComponentPro.Word
                         // The text is split and written by c_GB0 once this paragraph is closed.
                         if (!a_text.Contains(c_X7Z.ToString()))
                         {
-                            this.c_DB0(a_section);
+                            this.WriteSectionProperties(a_section);
                         }
                     }
                 }
@@ -139,7 +139,7 @@ namespace ComponentPro.Word
 
             c_VGR.WriteEndElement();
 
-            this.c_FB0(paragraph.Items);
+            this.WriteParagraphItems(paragraph.Items);
 
             c_VGR.WriteEndElement();
 
@@ -157,14 +157,14 @@ namespace ComponentPro.Word
             c_VGR.Flush();
         }
 
-        private void c_DB0(Section section)
+        private void WriteSectionProperties(Section section)
         {
             if (section != null)
             {
                 c_VGR.WriteStartElement("sectPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
                 // The header and footer references and the note properties come first in the schema's order.
-                c_M9Z(section.HeadersFooters);
+                WriteHeaderFooterReferences(section.HeadersFooters);
 
                 if (c_D8Z)
                 {
@@ -200,9 +200,9 @@ namespace ComponentPro.Word
 
                 // Page setup and columns follow the type element in this order.
                 c_K9Z(section.PageSetup);
-                c_L9Z(section.Columns, section.PageSetup.c_HJY);
+                WriteColumns(section.Columns, section.PageSetup.c_HJY);
 
-                c_O9Z(section);
+                WriteTextDirection(section);
 
                 c_VGR.WriteEndElement();
             }
@@ -302,25 +302,25 @@ namespace ComponentPro.Word
         /// After each item, c_P9Z is called with the index of the next item. For the last item,
         /// that index equals Count.
         /// </summary>
-        private void c_G9Z(ComponentPro.Word.BodyItemCollection items, bool isNested)
+        private void WriteBodyItems(ComponentPro.Word.BodyItemCollection items, bool isNested)
         {
             int i = 0;
             while (i < items.Count)
             {
                 ComponentPro.Word.BodyItem bodyItem = items[i];
-                this.c_YA0(bodyItem, isNested);
+                this.WriteBodyItem(bodyItem, isNested);
                 ++i;
                 this.c_P9Z(items, i);
             }
         }
 
-        private void c_FB0(ParagraphItemCollection items)
+        private void WriteParagraphItems(ParagraphItemCollection items)
         {
             ParagraphItem a_item = null;
             for (int i = 0; i < items.Count; i++)
             {
                 a_item = items[i];
-                this.c_NB0(a_item);
+                this.WriteParagraphItem(a_item);
             }
         }
 
@@ -328,11 +328,11 @@ namespace ComponentPro.Word
         /// Writes one paragraph item by its node type. The revision wrapper is closed at the end,
         /// so whatever opens it for revised items must run before the switch.
         /// </summary>
-        private void c_NB0(ParagraphItem item)
+        private void WriteParagraphItem(ParagraphItem item)
         {
             if (this.c_MUW(item))
             {
-                this.c_OB0(item.Document.Watermark);
+                this.WriteWatermark(item.Document.Watermark);
             }
 
             // While c_LLY has entries, every item except fields and field marks is suppressed.
@@ -375,40 +375,40 @@ namespace ComponentPro.Word
                         break;
                     }
 
-                    // The field is pushed before its start is written. c_QC0 pops it at the
+                    // The field is pushed before its start is written. WriteFieldMark pops it at the
                     // field's end mark.
                     c_MSX.Push(item as WordField);
                     this.c_UB0(item as WordField);
                     break;
                 case ComponentPro.Word.NodeType.MergeField:
-                    this.c_VB0(item as MergeField);
+                    this.WriteSimpleMergeField(item as MergeField);
                     break;
                 case ComponentPro.Word.NodeType.TOC:
-                    this.c_WB0(item as TableOfContent);
+                    this.WriteTocFieldStart(item as TableOfContent);
                     break;
                 case ComponentPro.Word.NodeType.FieldMark:
                     this.c_XB0(item as FieldMark);
                     break;
                 case ComponentPro.Word.NodeType.DropDownFormField:
-                    this.c_YB0(item as DropDownFormField);
+                    this.WriteDropDownFormField(item as DropDownFormField);
                     break;
                 case ComponentPro.Word.NodeType.TextFormField:
-                    this.c_ZB0(item as TextFormField);
+                    this.WriteTextFormField(item as TextFormField);
                     break;
                 case ComponentPro.Word.NodeType.CheckBox:
-                    this.c_AC0(item as CheckBoxFormField);
+                    this.WriteCheckBoxFormField(item as CheckBoxFormField);
                     break;
                 case ComponentPro.Word.NodeType.SeqField:
-                    this.c_BC0(item as SequenceField);
+                    this.WriteSequenceField(item as SequenceField);
                     break;
                 case ComponentPro.Word.NodeType.Comment:
-                    this.c_CC0(item as Comment);
+                    this.WriteCommentReference(item as Comment);
                     break;
                 case ComponentPro.Word.NodeType.TextBox:
                     this.c_DC0(item);
                     break;
                 case ComponentPro.Word.NodeType.Footnote:
-                    this.c_EC0(item as ComponentPro.Word.Footnote);
+                    this.WriteNoteReference(item as ComponentPro.Word.Footnote);
                     break;
                 case ComponentPro.Word.NodeType.Symbol:
                     Symbol a_symbol = item as Symbol;
@@ -465,7 +465,7 @@ namespace ComponentPro.Word
                     this.c_FC0(item as c_F0A);
                     break;
                 case ComponentPro.Word.NodeType.CommentMark:
-                    this.c_GC0(item as ComponentPro.Word.CommentMark);
+                    this.WriteCommentMark(item as ComponentPro.Word.CommentMark);
                     break;
                 case ComponentPro.Word.NodeType.OleObject:
                     this.c_HC0(item as ComponentPro.Word.OleObject);
@@ -474,7 +474,7 @@ namespace ComponentPro.Word
                 case ComponentPro.Word.NodeType.EmbededField:
                     break;
                 default:
-                    this.c_JC0(item);
+                    this.WritePlainRun(item);
                     break;
             }
 
@@ -488,7 +488,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Writes a plain text run. Other item kinds that reach the default case are ignored.
         /// </summary>
-        private void c_JC0(ParagraphItem item)
+        private void WritePlainRun(ParagraphItem item)
         {
             // A text item two places after a FILENAME field is not written.
             if (item.PreviousSibling != null)
@@ -723,7 +723,7 @@ namespace ComponentPro.Word
             }
             else if (item is mod.FieldMark)
             {
-                this.c_QC0(item as mod.FieldMark);
+                this.WriteFieldMark(item as mod.FieldMark);
                 if ((item as mod.FieldMark).Type == FieldMarkType.FieldEnd)
                 {
                     if (depth == 0)
@@ -748,7 +748,7 @@ namespace ComponentPro.Word
         /// Writes the separate or end fldChar run for a field mark. The listed field types write no
         /// fldChar here.
         /// </summary>
-        private void c_QC0(ComponentPro.Word.FieldMark fieldMark)
+        private void WriteFieldMark(ComponentPro.Word.FieldMark fieldMark)
         {
             WordField pdfn = c_D5Y(fieldMark) as WordField;
 
@@ -803,7 +803,7 @@ namespace ComponentPro.Word
                 }
             }
 
-            // Pops the field pushed in c_NB0, but only when a current field exists.
+            // Pops the field pushed in WriteParagraphItem, but only when a current field exists.
             if (fieldMark.Type == FieldMarkType.FieldEnd && this.c_XSW != null)
             {
                 c_MSX.Pop();
@@ -820,12 +820,12 @@ namespace ComponentPro.Word
             {
                 ComponentPro.Word.FieldMark a_fieldmark = new FieldMark(this.c_U7Q, FieldMarkType.FieldSeparator);
                 a_fieldmark.c_FLW.c_MMW(fieldMark.c_FLW);
-                this.c_QC0(a_fieldmark);
+                this.WriteFieldMark(a_fieldmark);
 
                 TextRange a_textrange = new TextRange(this.c_U7Q);
                 a_textrange.CharacterFormat.c_MMW(fieldMark.c_FLW);
                 a_textrange.c_DNW(fieldMark.OwnerParagraph);
-                this.c_JC0(a_textrange);
+                this.WritePlainRun(a_textrange);
             }
         }
 
@@ -962,7 +962,7 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    this.c_YC0(ComponentPro.Word.BreakType.ColumnBreak);
+                    this.WriteBreakParagraph(ComponentPro.Word.BreakType.ColumnBreak);
                 }
             }
         }
@@ -971,7 +971,7 @@ namespace ComponentPro.Word
         /// Writes an empty paragraph holding only a break. A break type other than column or page
         /// gets no type attribute.
         /// </summary>
-        private void c_YC0(BreakType breakType)
+        private void WriteBreakParagraph(BreakType breakType)
         {
             c_VGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");

@@ -14,7 +14,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Writes the begin run and then the instruction run of a SEQ field.
 		/// </summary>
-		private void c_BC0(ComponentPro.Word.SequenceField sequenceField)
+		private void WriteSequenceField(ComponentPro.Word.SequenceField sequenceField)
 		{
             this.c_VGR.WriteStartElement("w", "r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			this.c_VGR.WriteStartElement("w", "fldChar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -22,11 +22,11 @@ namespace ComponentPro.Word
 			this.c_VGR.WriteEndElement();
 			this.c_VGR.WriteEndElement();
             this.c_VGR.WriteStartElement("w", "r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_UH0(sequenceField);
+			WriteSequenceInstruction(sequenceField);
 			this.c_VGR.WriteEndElement();
 		}
 
-		private void c_UH0(ComponentPro.Word.SequenceField sequenceField)
+		private void WriteSequenceInstruction(ComponentPro.Word.SequenceField sequenceField)
 		{
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			// Builds an instruction such as " SEQ Figure <text switch> <number switch> ", with one
@@ -246,7 +246,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void c_WH0(ComponentPro.Word.DropDownItemCollection items)
+		private void WriteDropDownItems(ComponentPro.Word.DropDownItemCollection items)
 		{
 			foreach (ComponentPro.Word.DropDownItem dropDownItem in items)
 			{
@@ -256,7 +256,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void c_YB0(ComponentPro.Word.DropDownFormField dropDownField)
+		private void WriteDropDownFormField(ComponentPro.Word.DropDownFormField dropDownField)
 		{
 			// The field is pushed onto c_MSX before its runs are written. Only the begin and
 			// instruction runs are written here.
@@ -275,7 +275,7 @@ namespace ComponentPro.Word
 			this.c_VGR.WriteStartElement("result", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", dropDownField.DropDownSelectedIndex.ToString());
 			this.c_VGR.WriteEndElement();
-			c_WH0(dropDownField.DropDownItems);
+			WriteDropDownItems(dropDownField.DropDownItems);
 			this.c_VGR.WriteEndElement();
 			this.c_VGR.WriteEndElement();
 			this.c_VGR.WriteEndElement();
@@ -288,7 +288,7 @@ namespace ComponentPro.Word
 			this.c_VGR.WriteEndElement();
 		}
 
-		private void c_ZB0(ComponentPro.Word.TextFormField textField)
+		private void WriteTextFormField(ComponentPro.Word.TextFormField textField)
 		{
 			this.c_MSX.Push(textField);
 			this.c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -307,7 +307,7 @@ namespace ComponentPro.Word
 			this.c_VGR.WriteEndElement();
 			this.c_VGR.WriteEndElement();
 		}
-		private void c_AC0(ComponentPro.Word.CheckBoxFormField checkBox)
+		private void WriteCheckBoxFormField(ComponentPro.Word.CheckBoxFormField checkBox)
 		{
 			this.c_MSX.Push(checkBox);
 			this.c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -520,8 +520,8 @@ namespace ComponentPro.Word
 
 		private void c_G3Y(string relationId, ComponentPro.Word.HeaderFooter headerFooter, System.Collections.DictionaryEntry relation)
 		{
-			// Relations of a header or footer that c_EG0 cannot resolve are skipped.
-			string hr = c_EG0(headerFooter);
+			// Relations of a header or footer that FindHeaderFooterKey cannot resolve are skipped.
+			string hr = FindHeaderFooterKey(headerFooter);
 			if (hr == null)
 			{
 				return;

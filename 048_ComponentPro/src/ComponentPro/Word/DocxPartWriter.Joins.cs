@@ -43,16 +43,16 @@ namespace ComponentPro.Word
 
         private string TwipsString(float value) { return c_EQC(value); }
 
-        private string GetColor(Color color) { return c_HOH(color); }
+        private string GetColor(Color color) { return ColorToHex(color); }
 
-        private string GetARGB(Color color) { return c_HOH(color); }
+        private string GetARGB(Color color) { return ColorToHex(color); }
 
         // The highlight colour's name.
         private string GetWordColor(Color color) { return c_TCZ(color); }
 
-        private void WriteCharacterUnderline(UnderlineStyle style) { c_DF0(style); }
+        private void WriteCharacterUnderline(UnderlineStyle style) { WriteUnderline(style); }
 
-        private void WriteCellMargin(Paddings paddings) { c_ZE0(paddings); }
+        private void WriteCellMargin(Paddings paddings) { WritePaddings(paddings); }
 
         private void WriteParagraphFormat(ParagraphFormat format, Paragraph paragraph) { c_EB0(format, paragraph); }
 
@@ -95,7 +95,7 @@ namespace ComponentPro.Word
 
         private string GetStyleForOlePicture(Picture picture) { return c_WK0(picture); }
 
-        private void WriteFieldOleObject(OleObject oleObject, string shapeId) { c_YK0(oleObject, shapeId); }
+        private void WriteFieldOleObject(OleObject oleObject, string shapeId) { WriteOleObjectElement(oleObject, shapeId); }
 
         private void WriteWrap(Picture picture) { WriteWrap(picture.TextWrappingStyle, picture.TextWrappingType); }
     }

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
 {
     internal partial class DocxPartWriter
     {
-        void c_GH0(ListLevel level)
+        void WriteNumberFormat(ListLevel level)
         {
             // Any pattern type not listed below, including ones added later, is written as "none"
             // rather than failing.
@@ -39,7 +39,7 @@ namespace ComponentPro.Word
             this.c_VGR.WriteEndElement();
         }
 
-        void c_HH0(ListLevel level, int levelNumber)
+        void WriteLevelText(ListLevel level, int levelNumber)
         {
             #region lvlText
             this.c_VGR.WriteStartElement("lvlText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -109,7 +109,7 @@ namespace ComponentPro.Word
         }
         #endregion
 
-        void c_JH0(ListLevel level)
+        void WriteLevelSuffix(ListLevel level)
         {
             // Only Space and Tab map explicitly; every other follow character is written as
             // "nothing".
@@ -222,11 +222,11 @@ namespace ComponentPro.Word
                     // The flag is set before writing the hyperlink so that other code can tell a
                     // hyperlink field is open.
                     c_B8Z = true;
-                    this.c_KH0(field);
+                    this.WriteHyperlinkField(field);
                     return;
                 }
                 if (field.FieldType == FieldType.FieldNext) { this.c_MH0(field); return; }
-                if (field.FieldType == FieldType.FieldFileName) { this.c_LH0(field); return; }
+                if (field.FieldType == FieldType.FieldFileName) { this.WriteSimpleField(field); return; }
                 if (field.FieldType == FieldType.FieldAddressBlock || field.FieldType == FieldType.FieldAdvance)
                 {
                     this.c_NH0(field);
@@ -234,7 +234,7 @@ namespace ComponentPro.Word
                 }
                 if (field.FieldType == FieldType.FieldIncludePicture)
                 {
-                    c_OH0(field);
+                    WriteIncludePictureField(field);
                     return;
                 }
                 this.c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -296,7 +296,7 @@ namespace ComponentPro.Word
         /// first pair of double quotes; a code with no quote makes tokens[1] throw, and an empty
         /// path or an image that cannot be loaded writes nothing.
         /// </summary>
-        void c_OH0(WordField field)
+        void WriteIncludePictureField(WordField field)
         {
             string source = field.c_KXW;
             source = source.Trim();
@@ -402,7 +402,7 @@ namespace ComponentPro.Word
             this.c_VGR.WriteEndElement();
         }
 
-        void c_LH0(WordField field)
+        void WriteSimpleField(WordField field)
         {
             this.c_VGR.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             this.c_VGR.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", field.c_KXW);
@@ -431,7 +431,7 @@ namespace ComponentPro.Word
                 this.c_VGR.WriteString(value.Substring(0, index));
         }
 
-        void c_KH0(WordField field)
+        void WriteHyperlinkField(WordField field)
         {
             // Hyperlinks whose display item is a picture are not wrapped in a hyperlink element
             // here.
@@ -528,7 +528,7 @@ namespace ComponentPro.Word
         /// Writes only the begin mark and instruction of a TOC field; the separate and end marks
         /// are left to later output.
         /// </summary>
-        void c_WB0(TableOfContent toc)
+        void WriteTocFieldStart(TableOfContent toc)
         {
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_MB0(toc.c_K2W.CharacterFormat);
@@ -549,7 +549,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        void c_VB0(MergeField mergeField)
+        void WriteSimpleMergeField(MergeField mergeField)
         {
             // When c_EWW is set and text exists, the merged result is written as plain text
             // instead of a field.
@@ -594,7 +594,7 @@ namespace ComponentPro.Word
             if (mergeField.TextItems.Count > 0)
             {
                 for (int i = 0, count = mergeField.TextItems.Count; i < count; i++)
-                    this.c_JC0(mergeField.TextItems[i]);
+                    this.WritePlainRun(mergeField.TextItems[i]);
             }
             else
             {
@@ -641,7 +641,7 @@ namespace ComponentPro.Word
             this.c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             this.c_MB0(mergeField.CharacterFormat);
             if (!string.IsNullOrEmpty(mergeField.TextBefore))
-                c_SH0(mergeField.TextBefore);
+                WriteTextRun(mergeField.TextBefore);
             try
             {
                 if (mergeField.NumberFormat != string.Empty)
@@ -670,11 +670,11 @@ namespace ComponentPro.Word
             catch { }
             this.c_QH0(mergeField);
             if (!string.IsNullOrEmpty(mergeField.TextAfter))
-                c_SH0(mergeField.TextAfter);
+                WriteTextRun(mergeField.TextAfter);
             this.c_VGR.WriteEndElement();
         }
 
-        void c_SH0(string text)
+        void WriteTextRun(string text)
         {
             this.c_VGR.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             this.c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
@@ -799,7 +799,7 @@ namespace ComponentPro.Word
             {
                 if (c_LLY == null || c_LLY.Count == 0)
                 {
-                    this.c_QC0(mark);
+                    this.WriteFieldMark(mark);
                     return;
                 }
             }

@@ -27,7 +27,7 @@ namespace ComponentPro.Word
         {
             c_U7Q = document;
             MemoryStream stream = new MemoryStream();
-            c_B9Z(stream);
+            StartPart(stream);
             c_VGR.WriteStartElement("w", "document", WordNamespace);
             c_VGR.WriteAttributeString(c_T8Z, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
             c_VGR.WriteAttributeString(c_T8Z, "o", null, "urn:schemas-microsoft-com:office:office");
@@ -46,7 +46,7 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("body", WordNamespace);
             foreach (Section section in document.Sections)
             {
-                c_G9Z(section.Body.c_FTD, false);
+                WriteBodyItems(section.Body.c_FTD, false);
             }
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
@@ -62,7 +62,7 @@ namespace ComponentPro.Word
         internal MemoryStream c_DWZ(WordDocument document)
         {
             MemoryStream stream = new MemoryStream();
-            c_B9Z(stream);
+            StartPart(stream);
             c_VGR.WriteStartElement("w", "styles", WordNamespace);
             c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
             foreach (Style style in document.Styles)
@@ -215,7 +215,7 @@ namespace ComponentPro.Word
         internal MemoryStream c_NWZ(bool isEndnote)
         {
             MemoryStream stream = new MemoryStream();
-            c_B9Z(stream);
+            StartPart(stream);
             string itemName = isEndnote ? "endnote" : "footnote";
             c_VGR.WriteStartElement("w", isEndnote ? "endnotes" : "footnotes", WordNamespace);
             c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
@@ -240,7 +240,7 @@ namespace ComponentPro.Word
             {
                 c_VGR.WriteStartElement(itemName, WordNamespace);
                 c_VGR.WriteAttributeString("w", "id", WordNamespace, id.ToString());
-                c_G9Z(notes[id].Body.c_FTD, true);
+                WriteBodyItems(notes[id].Body.c_FTD, true);
                 c_VGR.WriteEndElement();
             }
             c_VGR.WriteEndElement();

@@ -36,7 +36,7 @@ namespace ComponentPro.Word
             imageWidth += "height:" + height.ToString().Replace(",", ".") + "pt";
             return imageWidth;
         }
-        private void c_XK0(Picture picture)
+        private void WriteImageData(Picture picture)
         {
             // The picture is registered under a new relation id before the element that refers to
             // it is written.
@@ -56,7 +56,7 @@ namespace ComponentPro.Word
                 c_RMY = true;
             }
         }        
-        private void c_YK0(OleObject oleObject, string shapeId)
+        private void WriteOleObjectElement(OleObject oleObject, string shapeId)
         {
             c_VGR.WriteStartElement("OLEObject", "urn:schemas-microsoft-com:office:office");
             String oleType;
@@ -383,7 +383,7 @@ namespace ComponentPro.Word
             }
         }
         /// <summary>
-        /// Opens the element and leaves it open. c_GF0 closes it itself; after c_PB0 the caller
+        /// Opens the element and leaves it open. WriteRunProperties closes it itself; after c_PB0 the caller
         /// must write the matching end element.
         /// </summary>
         private void c_KD0(string elementName)
@@ -403,7 +403,7 @@ namespace ComponentPro.Word
             }
             c_VGR.WriteAttributeString("author", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", author);
         }
-        private void c_GF0(CharacterFormat format)
+        private void WriteRunProperties(CharacterFormat format)
         {
             c_KD0("rPrChange");
             c_VGR.WriteStartElement("rPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -427,7 +427,7 @@ namespace ComponentPro.Word
         /// True only for these exact values: top and bottom 0, left and right 108. Any other value,
         /// however close, returns false.
         /// </summary>
-        public bool c_ZK0(Paddings c_AM0)
+        public bool IsDefaultCellPaddings(Paddings c_AM0)
         {
             if (c_AM0.Top != 0f ||
                  c_AM0.Bottom != 0f ||

@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         private const string c_R8Z = "dcterms";
         private const string c_S8Z = "xsi";
 
-        // The writer of the part being made (c_B9Z sets it over the part's stream) and the document written.
+        // The writer of the part being made (StartPart sets it over the part's stream) and the document written.
         private XmlWriter c_VGR;
         private WordDocument c_U7Q;
 
@@ -455,7 +455,7 @@ namespace ComponentPro.Word
         {
             get { return c_B8Z; }
         }
-        // Comments were written (c_CC0 sets c_ALY).
+        // Comments were written (WriteCommentReference sets c_ALY).
         internal bool c_KWZ
         {
             get { return c_ALY; }
@@ -482,7 +482,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Starts a part: c_VGR becomes a UTF-8 writer over the stream, which gets the XML declaration first.
         /// </summary>
-        private void c_B9Z(Stream stream)
+        private void StartPart(Stream stream)
         {
             c_VGR = c_FXA.c_CMY(stream, Encoding.UTF8);
             c_VGR.WriteProcessingInstruction("xml", "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");

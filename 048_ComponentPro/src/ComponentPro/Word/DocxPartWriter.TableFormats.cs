@@ -381,7 +381,7 @@ namespace ComponentPro.Word
     }
 
     //CellFormat
-    private void c_ND0(CellFormat cellFormat)
+    private void WriteCellProperties(CellFormat cellFormat)
     {      
       TableCell cell = cellFormat.c_NLW as TableCell; 
 
@@ -392,7 +392,7 @@ namespace ComponentPro.Word
 
       c_HD0(cell);
 
-      c_WF0(cell);
+      WriteCellWidth(cell);
 
       // The cell's properties in the schema's order (gridSpan, hMerge, vMerge, tcBorders, shd, noWrap, tcMar,
       // textDirection, tcFitText, vAlign).
@@ -413,11 +413,11 @@ namespace ComponentPro.Word
       }
 
       TableCell ownerCell = cellFormat.c_NLW as TableCell;
-      // This second gridSpan is driven by c_VD0 and applies only when the table's c_BVX.c_SWX is
+      // This second gridSpan is driven by GetGridSpan and applies only when the table's c_BVX.c_SWX is
       // false. It uses the same offset as the first one.
       if(ownerCell != null && ownerCell.OwnerRow != null && ownerCell.OwnerRow.c_APW != null && ownerCell.OwnerRow.c_APW.c_BVX.c_SWX == false)
       {
-        int gridSpan = c_VD0(ownerCell);
+        int gridSpan = GetGridSpan(ownerCell);
         if(gridSpan > 1)
         {
           c_VGR.WriteStartElement("gridSpan", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -474,14 +474,14 @@ namespace ComponentPro.Word
         c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
         // A color whose Name is "ffffff" is written as "auto", not as a hex value. Any other
-        // non-empty color goes through c_HOH.
+        // non-empty color goes through ColorToHex.
         if(cellFormat.BackColor.Name == "ffffff")
         {
           c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
         }
         else if(cellFormat.BackColor != Color.Empty)
         {
-          c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(cellFormat.BackColor));
+          c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(cellFormat.BackColor));
         }
 
         if(cell.c_WUN.Name == "ffffff")
@@ -490,7 +490,7 @@ namespace ComponentPro.Word
         }
         else if(cell.c_WUN != Color.Empty)
         {
-          c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(cell.c_WUN));            
+          c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(cell.c_WUN));            
         }
                 
         cellShading = c_X9Z(cell.c_AWX);
@@ -508,7 +508,7 @@ namespace ComponentPro.Word
         }
         else if(rowFormat.BackColor != Color.Empty)
         {
-          c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(rowFormat.BackColor));
+          c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(rowFormat.BackColor));
         }
       
         rowShading = c_X9Z(rowFormat.c_AWX);
@@ -526,7 +526,7 @@ namespace ComponentPro.Word
         }
         else if(tableFormat.BackColor != Color.Empty)
         {
-          c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(tableFormat.BackColor));
+          c_VGR.WriteAttributeString("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(tableFormat.BackColor));
         }
       
         tableShading = c_X9Z(tableFormat.c_AWX);
@@ -547,7 +547,7 @@ namespace ComponentPro.Word
       if(cellFormat.SamePaddingsAsTable == false)
       {
         c_VGR.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_ZE0(cellFormat.Paddings);
+        WritePaddings(cellFormat.Paddings);
         c_VGR.WriteEndElement();
       }
 
@@ -598,7 +598,7 @@ namespace ComponentPro.Word
       }
       
       // c_SNY makes sure only one level of tcPrChange is written. While it is true, the nested
-      // c_ND0 writes the previous format (c_PVX) and cannot start another change block. c_WF0 also
+      // WriteCellProperties writes the previous format (c_PVX) and cannot start another change block. WriteCellWidth also
       // reads it to pick c_PVX over CellFormat. It must be reset afterwards or later cells would
       // be written from their previous formats.
       if(cell.c_FUY != null && c_SNY == false)
@@ -606,7 +606,7 @@ namespace ComponentPro.Word
         c_SNY = true;
         
         c_KD0("tcPrChange");        
-        c_ND0(cell.c_PVX);                
+        WriteCellProperties(cell.c_PVX);                
         c_VGR.WriteEndElement();
         
         c_SNY = false;
@@ -623,7 +623,7 @@ namespace ComponentPro.Word
     /// True only when the format belongs to a TableCell whose row has borders (NoBorder is false).
     /// Any other owner, or a missing row, gives false.
     /// </summary>
-    private bool c_XF0(CellFormat cellFormat)
+    private bool IsInBorderedRow(CellFormat cellFormat)
     {
       if(cellFormat.c_NLW != null && cellFormat.c_NLW is TableCell)
       {
@@ -641,7 +641,7 @@ namespace ComponentPro.Word
     /// Writes tcW. Auto width takes priority, then a percentage, then an absolute width. When none
     /// of these applies, an empty tcW is still written.
     /// </summary>
-    private void c_WF0(TableCell cell)
+    private void WriteCellWidth(TableCell cell)
     {
       CellFormat format = null;
       if(c_SNY == true)
@@ -691,7 +691,7 @@ namespace ComponentPro.Word
     /// A side is written only when its key is present and its value is 0 or more, so negative
     /// paddings are dropped. Values are points times 20. Example: 5.4 pt becomes 108 dxa.
     /// </summary>
-    private void c_ZE0(Paddings paddings)
+    private void WritePaddings(Paddings paddings)
     {  
       if(paddings.Top >= 0 && paddings.HasKey(2))
       {
@@ -748,7 +748,7 @@ namespace ComponentPro.Word
     /// Writes an on/off character element in one of three ways: a bare element when the flag is
     /// set, val="0" when c_HFZ reports it for the key, and nothing otherwise.
     /// </summary>
-    private void c_CF0(short key, string elementName, CharacterFormat characterFormat)
+    private void WriteOnOffElement(short key, string elementName, CharacterFormat characterFormat)
     {
       bool isSet = false;
       isSet = characterFormat.IsToggleOn(key);
@@ -770,7 +770,7 @@ namespace ComponentPro.Word
     /// entries win, and duplicates are never added. If either property set is null, nothing
     /// changes.
     /// </summary>
-    private void c_OTY(CharacterFormat target, CharacterFormat source)
+    private void MergeMissingProperties(CharacterFormat target, CharacterFormat source)
     {
 
       SprmList targetProperties = target.c_CUW;

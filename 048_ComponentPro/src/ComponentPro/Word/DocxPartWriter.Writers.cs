@@ -14,7 +14,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// RRGGBB in uppercase hex, alpha dropped: the w:color, w:fill and VML colour value.
         /// </summary>
-        private string c_HOH(Color color)
+        private string ColorToHex(Color color)
         {
             return color.R.ToString("X2") + color.G.ToString("X2") + color.B.ToString("X2");
         }
@@ -78,7 +78,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Writes a listed paragraph's w:numPr: the numbering id c_FBZ gives its list format, and its level.
         /// </summary>
-        private void c_SF0(ListFormat listFormat)
+        private void WriteNumberingProperties(ListFormat listFormat)
         {
             c_O8W(c_FBZ(listFormat), listFormat.ListLevelNumber);
         }
@@ -126,7 +126,7 @@ namespace ComponentPro.Word
             else if (styleList != null)
             {
                 // A paragraph style's list, at the same place.
-                c_SF0(styleList);
+                WriteNumberingProperties(styleList);
             }
             WriteWordBorderSettings(format, 8);
             if (format.Tabs != null && format.Tabs.Count > 0)
@@ -264,7 +264,7 @@ namespace ComponentPro.Word
         /// How many grid columns a cell covers: its width (in twips) walked across the table grid from where the
         /// spans of the cells before it end. The span is kept on the cell (c_VUY) for the cells after it.
         /// </summary>
-        private int c_VD0(TableCell cell)
+        private int GetGridSpan(TableCell cell)
         {
             float width = cell.Width;
             int index = cell.c_WMW();
@@ -325,7 +325,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                c_YC0(BreakType.PageBreak);
+                WriteBreakParagraph(BreakType.PageBreak);
             }
         }
 
@@ -363,7 +363,7 @@ namespace ComponentPro.Word
         /// part and the section's note properties are flagged, and a note that is not auto-numbered writes its
         /// custom mark (a symbol or text) after the reference, as c_JXA's c_LYY.
         /// </summary>
-        private void c_EC0(Footnote footnote)
+        private void WriteNoteReference(Footnote footnote)
         {
             footnote.c_D2W();
             bool isEndnote = footnote.FootnoteType == FootnoteType.Endnote;
@@ -440,7 +440,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        // A section's note properties, written once its body has written notes (c_EC0 sets c_D8Z and c_C8Z).
+        // A section's note properties, written once its body has written notes (WriteNoteReference sets c_D8Z and c_C8Z).
         private void c_H9Z(Section section)
         {
             c_VGR.WriteStartElement("footnotePr", WordNamespace);
@@ -457,9 +457,9 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// A section's header and footer references: each header or footer with content (or one carrying the
-        /// watermark) gets a new relationship id and is registered under its type (c_B8Y) for its part.
+        /// watermark) gets a new relationship id and is registered under its type (RegisterHeaderFooter) for its part.
         /// </summary>
-        private void c_M9Z(HeaderFooterManager headersFooters)
+        private void WriteHeaderFooterReferences(HeaderFooterManager headersFooters)
         {
             HeaderFooterType[] types = new HeaderFooterType[]
             {
@@ -476,7 +476,7 @@ namespace ComponentPro.Word
                 bool isHeader = type == HeaderFooterType.EvenHeader || type == HeaderFooterType.OddHeader
                     || type == HeaderFooterType.FirstPageHeader;
                 string id = c_UXZ();
-                c_B8Y(headerFooter, type, id);
+                RegisterHeaderFooter(headerFooter, type, id);
                 c_VGR.WriteStartElement(isHeader ? "headerReference" : "footerReference", WordNamespace);
                 c_VGR.WriteAttributeString("w", "type", WordNamespace, type == HeaderFooterType.EvenHeader || type == HeaderFooterType.EvenFooter
                     ? "even" : type == HeaderFooterType.FirstPageHeader || type == HeaderFooterType.FirstPageFooter ? "first" : "default");
@@ -489,7 +489,7 @@ namespace ComponentPro.Word
         /// A section's columns (w:cols): their number, the line between them, and each column's width and the space
         /// after it, in twips; a section with no columns of its own writes the default half-inch space.
         /// </summary>
-        private void c_L9Z(ColumnCollection columns, bool lineBetween)
+        private void WriteColumns(ColumnCollection columns, bool lineBetween)
         {
             c_VGR.WriteStartElement("cols", WordNamespace);
             if (columns.Count > 0)
@@ -518,7 +518,7 @@ namespace ComponentPro.Word
 
         // A section's text direction, where it is not the default LeftToRight, by DocTextDirection's values as the
         // readers (ReadTextDirection) and the readable writers (WordWriter's AddTextDirection) map them.
-        private void c_O9Z(Section section)
+        private void WriteTextDirection(Section section)
         {
             string[] directions = new string[] { null, "lrTb", "tbRl", "tbLrV", "lrTbV", "tbRlV" };
             int direction = (int)section.TextDirection;
@@ -533,7 +533,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The table's grid (positions in twips) made anew from its rows' cell edges where an edge is not on it:
         /// cells resized after reading (117 fits them to the page) leave the grid read, by which LibreOffice lays
-        /// the table out and c_VD0 counts a cell's span.
+        /// the table out and GetGridSpan counts a cell's span.
         /// </summary>
         private void FitGridToCells(Table table)
         {
@@ -569,7 +569,7 @@ namespace ComponentPro.Word
         /// grid, and its rows (w:tr with the row's conditional format, height and header flag) of cells (w:tc
         /// with their properties and body; a cell always holds a paragraph).
         /// </summary>
-        private void c_ZA0(Table table)
+        private void WriteTable(Table table)
         {
             RowFormat format = table.TableFormat;
             c_VGR.WriteStartElement("tbl", WordNamespace);
@@ -613,12 +613,12 @@ namespace ComponentPro.Word
             c_S9Z(format.Borders, 8);
             c_VGR.WriteEndElement();
             c_VGR.WriteStartElement("tblCellMar", WordNamespace);
-            c_ZE0(format.Paddings);
+            WritePaddings(format.Paddings);
             c_VGR.WriteEndElement();
             c_VGR.WriteEndElement();
 
             FitGridToCells(table);
-            c_WA0(table);
+            WriteTableGrid(table);
 
             foreach (TableRow row in table.Rows)
             {
@@ -648,8 +648,8 @@ namespace ComponentPro.Word
                 foreach (TableCell cell in row.Cells)
                 {
                     c_VGR.WriteStartElement("tc", WordNamespace);
-                    c_ND0(cell.CellFormat);
-                    c_G9Z(cell.c_FTD, true);
+                    WriteCellProperties(cell.CellFormat);
+                    WriteBodyItems(cell.c_FTD, true);
                     if (cell.c_FTD.Count == 0 || !(cell.c_FTD[cell.c_FTD.Count - 1] is Paragraph))
                     {
                         c_VGR.WriteStartElement("p", WordNamespace);
