@@ -135,7 +135,7 @@ internal class DocumentLayouter : IPageLayouter
 
     // fields
     private c_L0A currentPage;
-    private c_D2A widgetContainer;
+    private ILayoutWidgetContainer widgetContainer;
     private ComponentPro.Word.Section currentSection;
     private c_J0A layoutPainter;
     private HeaderFooterLayouter headerContainer;
@@ -683,7 +683,7 @@ internal class DocumentLayouter : IPageLayouter
     /// </summary>
     /// <param name="node"></param>
     /// <returns></returns>
-    private bool HasText(c_C2A node)
+    private bool HasText(ILayoutWidget node)
     {
         bool result = false;
         // A leaf counts as text only if it is a paragraph, or a split part of a paragraph, with
@@ -1001,7 +1001,7 @@ internal class DocumentLayouter : IPageLayouter
         {
             throw new WordException("Split widget container (document) must contains at last one child element!");
         }
-        c_C2A rowNode = splitContainer[0];//first row
+        ILayoutWidget rowNode = splitContainer[0];//first row
         Section section1 = rowNode as Section;
         // A column break carried over from the previous split may resume in a later column instead
         // of starting a new area.

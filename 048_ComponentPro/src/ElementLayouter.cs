@@ -10,8 +10,8 @@ using ComponentPro.Word;
 internal abstract class ElementLayouter
 {
     #region Variables
-    protected c_C2A c_HE5;
-    protected c_C2A c_LUN;
+    protected ILayoutWidget c_HE5;
+    protected ILayoutWidget c_LUN;
     protected c_N3A c_GE5;
     protected LaidOutWidget c_TC4;
     protected bool c_JE5;
@@ -20,7 +20,7 @@ internal abstract class ElementLayouter
     protected bool c_LE5 = false;
     #endregion
     #region Properties
-    public c_C2A c_LC5
+    public ILayoutWidget c_LC5
     {
         get
         {
@@ -63,7 +63,7 @@ internal abstract class ElementLayouter
             return c_LUN.c_N2A.c_GDY.c_P5L + c_LUN.c_N2A.c_WJ2.c_P5L;
         }
     }
-    public c_C2A c_P9M
+    public ILayoutWidget c_P9M
     {
         get { return c_LUN; }
     }
@@ -74,7 +74,7 @@ internal abstract class ElementLayouter
     }
     #endregion
     #region Constructors
-    public ElementLayouter(c_C2A widget, IWidgetLayoutReceiver owner)
+    public ElementLayouter(ILayoutWidget widget, IWidgetLayoutReceiver owner)
     {
         this.c_LUN = widget;
         this.c_HE5 = widget;
@@ -131,11 +131,11 @@ internal abstract class ElementLayouter
     /// Picks the layouter for an element. Paragraphs are checked first, and a text box is converted
     /// with c_CX3. Unknown types throw ArgumentException; a null widget throws on GetType.
     /// </summary>
-    public static ElementLayouter c_WUB(c_C2A widget, IWidgetLayoutReceiver owner)
+    public static ElementLayouter c_WUB(ILayoutWidget widget, IWidgetLayoutReceiver owner)
     {
-        if (widget is c_D2A)
+        if (widget is ILayoutWidgetContainer)
         {
-            var paragraph = widget as c_D2A;
+            var paragraph = widget as ILayoutWidgetContainer;
             if (paragraph.c_N2A.c_OJ2)
                 return new c_W2A(paragraph, owner);
             return new FlowItemsLayouter(paragraph, owner);

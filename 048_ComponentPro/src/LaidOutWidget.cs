@@ -12,7 +12,7 @@ internal class LaidOutWidget
     #region Variables
     private RectangleF bounds = RectangleF.Empty;
     private LaidOutWidgetList children = new LaidOutWidgetList();
-    private c_C2A element;
+    private ILayoutWidget element;
     private string text;
     private float wordSpacing;
     private c_L3A lineInfo;
@@ -64,7 +64,7 @@ internal class LaidOutWidget
         get { return bounds; }
         set { bounds = value; }
     }
-    internal c_C2A c_P9M
+    internal ILayoutWidget c_P9M
     {
         get { return element; }
     }
@@ -74,11 +74,11 @@ internal class LaidOutWidget
     }
     #endregion
     #region Constructors
-    public LaidOutWidget(c_C2A element)
+    public LaidOutWidget(ILayoutWidget element)
     {
         this.element = element;
     }
-    public LaidOutWidget(c_C2A element, PointF location)
+    public LaidOutWidget(ILayoutWidget element, PointF location)
     {
         this.element = element;
         this.bounds = new RectangleF(location, new SizeF());

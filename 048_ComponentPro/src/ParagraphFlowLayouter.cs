@@ -58,12 +58,12 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
     /// at once; continued ones are queued until the page layouter accepts what follows. A rejection
     /// discards the result and restarts from the first queued paragraph.
     /// </summary>
-    public void c_P0N(c_D2A paragraph, IPageLayouter pageLayouter, c_J0A context)
+    public void c_P0N(ILayoutWidgetContainer paragraph, IPageLayouter pageLayouter, c_J0A context)
     {
         RectangleF area;
         bool continued = false;
-        c_D2A current = paragraph;
-        List<c_D2A> paragraphs = new List<c_D2A>();
+        ILayoutWidgetContainer current = paragraph;
+        List<ILayoutWidgetContainer> paragraphs = new List<ILayoutWidgetContainer>();
         List<LaidOutWidget> paragraphsLO = new List<LaidOutWidget>();
         this.context = context;
         while (pageLayouter.c_FC4(out area, ref continued))

@@ -4,7 +4,7 @@ using System.Drawing;
 using ComponentPro.Word;
 
 /// <summary>A widget of text: its text, measured piece by piece, and the height its base line sits at.</summary>
-internal interface ITextWidget : IMeasurableText, c_C2A
+internal interface ITextWidget : IMeasurableText, ILayoutWidget
 {
     string Text { get; }
 

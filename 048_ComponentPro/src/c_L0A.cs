@@ -13,7 +13,7 @@ namespace ComponentPro.Word
     }
 
     /// <summary>A widget: an element the layouter places, with its layout information, that draws itself.</summary>
-    internal interface c_C2A
+    internal interface ILayoutWidget
     {
         c_P2A c_N2A { get; }
         void c_PQL(c_J0A renderer, LaidOutWidget layout);
@@ -21,19 +21,19 @@ namespace ComponentPro.Word
 }
 
 /// <summary>A widget holding other widgets (a body, a cell).</summary>
-internal interface c_D2A : IElementList
+internal interface ILayoutWidgetContainer : IElementList
 {
 }
 
 /// <summary>A table widget: its rows and cells and its layout information.</summary>
-internal interface ITableWidget : c_C2A
+internal interface ITableWidget : ILayoutWidget
 {
     TableGridLayoutInfo c_FZA { get; }
     int c_XM2 { get; }
     int c_YM2 { get; }
     int c_ZM2 { get; }
-    c_D2A c_HL2(int row, int column);
-    c_C2A c_JL2(int row);
+    ILayoutWidgetContainer c_HL2(int row, int column);
+    ILayoutWidget c_JL2(int row);
 }
 
 /// <summary>What a widget layouter reports to: the renderer and the place for each laid-out widget.</summary>
@@ -262,15 +262,15 @@ internal class WidgetLayoutArea : LayoutArea
 }
 
 /// <summary>The part of a split container that goes on: the container and the widgets from an index on.</summary>
-internal class SplitContainerRest : List<c_C2A>, c_D2A
+internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
 {
-    private readonly c_D2A source;
+    private readonly ILayoutWidgetContainer source;
 
-    internal SplitContainerRest(c_D2A container) : this(container, null, 0)
+    internal SplitContainerRest(ILayoutWidgetContainer container) : this(container, null, 0)
     {
     }
 
-    internal SplitContainerRest(c_D2A container, c_C2A splitWidget, int index)
+    internal SplitContainerRest(ILayoutWidgetContainer container, ILayoutWidget splitWidget, int index)
     {
         source = container;
         if (splitWidget != null) Add(splitWidget);
@@ -278,7 +278,7 @@ internal class SplitContainerRest : List<c_C2A>, c_D2A
     }
 
     /// <summary>The container split.</summary>
-    internal c_D2A c_DC4 { get { return source; } }
+    internal ILayoutWidgetContainer c_DC4 { get { return source; } }
 
     public c_P2A c_N2A { get { return source == null ? null : source.c_N2A; } }
 
@@ -289,7 +289,7 @@ internal class SplitContainerRest : List<c_C2A>, c_D2A
 }
 
 /// <summary>Where a table goes on after a page break: the table, the row and the cells split.</summary>
-internal class SplitTableRest : c_C2A
+internal class SplitTableRest : ILayoutWidget
 {
     public c_P2A c_N2A { get { return c_EK5 == null ? null : c_EK5.c_N2A; } }
 

@@ -216,7 +216,7 @@ internal class c_X2A : ElementLayouter {
             !(c_OF5 is TextRange) && !(c_OF5 is TextWidgetPiece) && c_KE5.c_PYL != 0 && c_KE5.c_VQH != 0) {
             if (c_OF5 is Picture) {
                 if (((Picture)c_OF5).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline) {
-                    if (size.Height > c_KE5.c_MA5.Height && ((c_C2A)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
+                    if (size.Height > c_KE5.c_MA5.Height && ((ILayoutWidget)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
                         result = true;
                     }
 
@@ -808,7 +808,7 @@ internal class c_X2A : ElementLayouter {
         }
     }
 
-    private void CreateFormattingResult(SizeF size, c_C2A item) {
+    private void CreateFormattingResult(SizeF size, ILayoutWidget item) {
         var widthLocked = false;
         // Size includes c_GDY spacing on both sides (c_YBG and c_ZBG horizontally, c_O5L and c_P5L
         // vertically). The position later subtracts the leading parts.

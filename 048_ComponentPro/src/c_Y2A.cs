@@ -549,7 +549,7 @@ internal class c_Y2A : ElementLayouter
 			}
 			if (cellFormat.c_N3S && c_TC4.c_MJ2.Count <= row)
 			{
-				LaidOutWidget mergeStart = new LaidOutWidget((c_C2A)c_EK5.c_HL2(row, column));
+				LaidOutWidget mergeStart = new LaidOutWidget((ILayoutWidget)c_EK5.c_HL2(row, column));
 				RectangleF mergeBounds = mergeStart.c_XON;
 				mergeBounds.Height = rowBounds.Bottom - mergeStart.c_XON.Top;
 				mergeBounds.Height -= (float)mergeStart.c_P9M.c_N2A.c_WJ2.c_P5L;
@@ -807,7 +807,7 @@ internal class c_Y2A : ElementLayouter
 		if (cellIndex + 1 < table.Rows[c_GK5].Cells.Count)
 		{
 			cellIndex++;
-			c_D2A cell = null;
+			ILayoutWidgetContainer cell = null;
 			// Saved split cells replace the document cells only in the first row after a page
 			// break.
 			if (continuation != null && continuation.c_GL5 != null && c_GK5 == continuation.c_FK5 - 1)
@@ -896,7 +896,7 @@ internal class c_Y2A : ElementLayouter
 	{
 		if (!(rowLayout.c_P9M.c_N2A as c_FZA).c_WD5)
 		{
-			splitCells[cellIndex] = ((cellLayouter.c_LC5 is SplitContainerRest) ? (cellLayouter.c_LC5 as SplitContainerRest) : new SplitContainerRest(cellLayouter.c_P9M as c_D2A));
+			splitCells[cellIndex] = ((cellLayouter.c_LC5 is SplitContainerRest) ? (cellLayouter.c_LC5 as SplitContainerRest) : new SplitContainerRest(cellLayouter.c_P9M as ILayoutWidgetContainer));
 			(splitCells[cellIndex].c_N2A as c_FZA).c_XD5 = true;
 		}
 		rowLayout.c_MJ2.Add(cellLayout);

@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    public partial class BookmarkStart : ParagraphItem, c_E2A, c_C2A
+    public partial class BookmarkStart : ParagraphItem, c_E2A, ILayoutWidget
     {
         // This copy's fields under its names: the other copy (049) declares them.
         private bool m_isCellGroupBookmark { get { return isCellGroupBookmark; } set { isCellGroupBookmark = value; } }

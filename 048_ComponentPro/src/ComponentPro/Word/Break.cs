@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 
 namespace ComponentPro.Word {
-  public partial class Break : ParagraphItem, c_E2A, c_C2A {
+  public partial class Break : ParagraphItem, c_E2A, ILayoutWidget {
     public override NodeType NodeType {
       get { return NodeType.Break; }
     }

@@ -48,20 +48,20 @@ namespace ComponentPro.Word
 			}
 		}
 		/// <summary>
-		/// Gets the owner of the component ,which is a c_D2A object.
+		/// Gets the owner of the component ,which is a ILayoutWidgetContainer object.
 		/// </summary>
-		protected c_D2A c_BF5
+		protected ILayoutWidgetContainer c_BF5
 		{
 			get
 			{
-				return this.c_LUN as c_D2A;
+				return this.c_LUN as ILayoutWidgetContainer;
 			}
 		}
 
 		/// <summary>
-		/// Gets the current FlowItem, which is a c_C2A object, at the FlowItems collection.
+		/// Gets the current FlowItem, which is a ILayoutWidget object, at the FlowItems collection.
 		/// </summary>
-		protected c_C2A c_CF5
+		protected ILayoutWidget c_CF5
 		{
 			get
 			{
@@ -83,7 +83,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="owner" />
 		/// <param name="context" />
-		public FlowItemsLayouter(c_D2A owner, IWidgetLayoutReceiver context) : base(owner, context)
+		public FlowItemsLayouter(ILayoutWidgetContainer owner, IWidgetLayoutReceiver context) : base(owner, context)
 		{
 		}
 
@@ -130,7 +130,7 @@ namespace ComponentPro.Word
 		protected virtual ElementLayouter c_FF5()
 		{
 			while (true) {
-				c_C2A item = c_CF5;
+				ILayoutWidget item = c_CF5;
 
 				if (item == null)
 					break;
@@ -155,7 +155,7 @@ namespace ComponentPro.Word
 					if ((current as TextRange).OwnerParagraph != null) {
 						// A text range inherits c_UJ2 from its owner paragraph, or from this
 						// layout when it has none.
-						current.c_N2A.c_UJ2 = ((c_C2A)(current as TextRange).OwnerParagraph).c_N2A.c_UJ2;
+						current.c_N2A.c_UJ2 = ((ILayoutWidget)(current as TextRange).OwnerParagraph).c_N2A.c_UJ2;
 					} else {
 						current.c_N2A.c_UJ2 = this.c_N2A.c_UJ2;
 					}
@@ -191,7 +191,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="item"></param>
 		/// <returns></returns>
-		private bool IsBreakInCell(c_C2A item)
+		private bool IsBreakInCell(ILayoutWidget item)
 		{
 			if (item is Break) {
 				Break breakItem = item as Break;
@@ -274,7 +274,7 @@ namespace ComponentPro.Word
 					// If the last grandchild's format has c_PF3 set, the index moves to that
 					// child's last grandchild position. Otherwise it stays put. Either way, c_JF5
 					// then steps forward from it.
-					c_XE5 = (lastGrandChild.c_P9M as c_C2A).c_N2A.c_PF3 ? (lastChild.c_MJ2.Count - 1) : c_XE5;
+					c_XE5 = (lastGrandChild.c_P9M as ILayoutWidget).c_N2A.c_PF3 ? (lastChild.c_MJ2.Count - 1) : c_XE5;
 				}
 			}
 
@@ -294,7 +294,7 @@ namespace ComponentPro.Word
 		protected virtual void c_GA5()
 		{
 			bool isCentered = false;
-			c_C2A item = c_YE5.c_P9M;
+			ILayoutWidget item = c_YE5.c_P9M;
 			TabStopLayoutInfo alignment = item.c_N2A as TabStopLayoutInfo;
 
 			if (item is TextRange && (item as TextRange).Text != string.Empty && c_YE5.c_PE4 == c_O3A.B && alignment == null) {
@@ -369,7 +369,7 @@ namespace ComponentPro.Word
 		/// It is used in FlowItems Collection ITableWidget. Actually, it saves the current position at FlowItems Collection.
 		/// </summary>
 		/// <param name="item"></param>
-		protected void c_LF5(c_C2A item)
+		protected void c_LF5(ILayoutWidget item)
 		{
 			c_HE5 = new SplitContainerRest(c_BF5, item, c_XE5);
 		}

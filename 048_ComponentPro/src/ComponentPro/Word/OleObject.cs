@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents OLE (Object Linking and Embedding) object in a document.
     /// </summary>
-    public class OleObject : ParagraphItem, c_E2A, c_C2A
+    public class OleObject : ParagraphItem, c_E2A, ILayoutWidget
     {
         const string ObjectPoolName = "ObjectPool";
 
@@ -600,7 +600,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void c_C2A.c_PQL(c_J0A context, LaidOutWidget layout)
+        void ILayoutWidget.c_PQL(c_J0A context, LaidOutWidget layout)
         {
             if (this.c_O01 != null)
                 context.c_DJ3(c_O01, layout, true);

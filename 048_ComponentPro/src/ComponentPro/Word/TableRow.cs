@@ -6,7 +6,7 @@ namespace ComponentPro.Word
        /// <summary>
 		/// Represents a row of a table in a Word document.
 		/// </summary>
-		public partial class TableRow : WidgetBase, ICompositeNode, INode, c_C2A
+		public partial class TableRow : WidgetBase, ICompositeNode, INode, ILayoutWidget
 		{
         /// <summary>
         /// Defaults to true, from the field initializer.
@@ -501,7 +501,7 @@ namespace ComponentPro.Word
 
             InitLayoutSpacing();
         }
-        void c_C2A.c_PQL(c_J0A visitor, LaidOutWidget context)
+        void ILayoutWidget.c_PQL(c_J0A visitor, LaidOutWidget context)
         {
             visitor.c_QP2(this, context);   
         }

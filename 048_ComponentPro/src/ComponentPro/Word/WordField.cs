@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents information about field.
     /// </summary>
-    public partial class WordField : TextRange, c_C2A, c_E2A
+    public partial class WordField : TextRange, ILayoutWidget, c_E2A
     {
         private FieldType fieldtype;
 
@@ -1105,7 +1105,7 @@ namespace ComponentPro.Word
             return size;
         }
 
-        c_P2A c_C2A.c_N2A
+        c_P2A ILayoutWidget.c_N2A
         {
             get
             {
@@ -1119,7 +1119,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void c_C2A.c_PQL(c_J0A helper, LaidOutWidget drawInfo)
+        void ILayoutWidget.c_PQL(c_J0A helper, LaidOutWidget drawInfo)
         {
             switch (FieldType)
             {

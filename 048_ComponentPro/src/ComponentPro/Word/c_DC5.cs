@@ -7,7 +7,7 @@ namespace ComponentPro.Word
  	/// <summary>
 	/// Represents a cell of a table.
 	/// </summary>
-    public partial class TableCell : Body, ICompositeNode, INode, c_C2A
+    public partial class TableCell : Body, ICompositeNode, INode, ILayoutWidget
     {
         
         /// <summary>
@@ -810,7 +810,7 @@ namespace ComponentPro.Word
                 return c_DO0;
             }
         }
-        void c_C2A.c_PQL(c_J0A visitor, LaidOutWidget context)
+        void ILayoutWidget.c_PQL(c_J0A visitor, LaidOutWidget context)
         {
             visitor.c_YN2(this, context);
         }

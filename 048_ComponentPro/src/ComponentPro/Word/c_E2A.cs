@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents width-resizable graphics header.
     /// </summary>
-    internal interface c_E2A : c_C2A
+    internal interface c_E2A : ILayoutWidget
     {
         /// <summary>
         /// Returns the size of the graphics header.

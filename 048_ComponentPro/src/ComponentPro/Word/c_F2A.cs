@@ -6,7 +6,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents height-resizable graphics header.
     /// </summary>
-    internal interface c_F2A : c_E2A, c_C2A
+    internal interface c_F2A : c_E2A, ILayoutWidget
     {
         /// <summary>
         /// Returns the graphics header pieces.

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
 {
     internal class c_W2A:FlowItemsLayouter
     {
-        public c_W2A(c_D2A widget, IWidgetLayoutReceiver layouter)
+        public c_W2A(ILayoutWidgetContainer widget, IWidgetLayoutReceiver layouter)
             : base(widget, layouter)
         {
             c_JE5 = true;

@@ -265,10 +265,10 @@ namespace ComponentPro.Word
     /// <summary>
     /// A list that is itself an element, so lists can nest.
     /// </summary>
-    internal interface IElementList : c_C2A
+    internal interface IElementList : ILayoutWidget
     {
         int Count {get;}
-        c_C2A this[int index] {get;}
+        ILayoutWidget this[int index] {get;}
     }
 
     internal interface ITextTranslator

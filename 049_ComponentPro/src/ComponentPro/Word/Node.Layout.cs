@@ -1,7 +1,7 @@
-// Written from its callers (the model's widgets, which override CreateLayoutInfo and implement c_C2A, and the layouters): a node's layout information and its widget contract.
+// Written from its callers (the model's widgets, which override CreateLayoutInfo and implement ILayoutWidget, and the layouters): a node's layout information and its widget contract.
 namespace ComponentPro.Word
 {
-    public abstract partial class Node : c_C2A
+    public abstract partial class Node : ILayoutWidget
     {
         /// <summary>The widget's layout information for the page layouter, made by CreateLayoutInfo.</summary>
         internal global::c_N2A c_T41;
@@ -17,7 +17,7 @@ namespace ComponentPro.Word
         {
         }
 
-        c_P2A c_C2A.c_N2A
+        c_P2A ILayoutWidget.c_N2A
         {
             get
             {
@@ -27,7 +27,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A node that draws nothing of its own (a bookmark, a break) leaves the drawing to its children.</summary>
-        void c_C2A.c_PQL(c_J0A renderer, LaidOutWidget layout)
+        void ILayoutWidget.c_PQL(c_J0A renderer, LaidOutWidget layout)
         {
         }
     }

@@ -4,7 +4,7 @@ namespace ComponentPro.Word
 	/// <summary>
 	/// Represents the widget in a word document.
 	/// </summary>
-	public abstract class WidgetBase : Node, c_C2A
+	public abstract class WidgetBase : Node, ILayoutWidget
 	{
 		///<summary>
 		///Initializes a new instance of the <see cref = "WidgetBase" /> class.

@@ -32,7 +32,7 @@ namespace ComponentPro.Word
 
         TableGridLayoutInfo ITableWidget.c_FZA
         {
-            get { return ((c_C2A)this).c_N2A as TableGridLayoutInfo; }
+            get { return ((ILayoutWidget)this).c_N2A as TableGridLayoutInfo; }
         }
 
         /// <summary>The index of the row with the most cells (-1 for a table with no rows).</summary>
@@ -63,17 +63,17 @@ namespace ComponentPro.Word
             get { return Rows.Count; }
         }
 
-        c_D2A ITableWidget.c_HL2(int row, int column)
+        ILayoutWidgetContainer ITableWidget.c_HL2(int row, int column)
         {
             return Rows[row].Cells[column];
         }
 
-        c_C2A ITableWidget.c_JL2(int row)
+        ILayoutWidget ITableWidget.c_JL2(int row)
         {
             return Rows[row];
         }
 
-        void c_C2A.c_PQL(c_J0A renderer, LaidOutWidget layout)
+        void ILayoutWidget.c_PQL(c_J0A renderer, LaidOutWidget layout)
         {
             renderer.c_KL2(this, layout);
         }
