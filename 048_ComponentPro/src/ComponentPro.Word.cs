@@ -58,7 +58,7 @@ class c_M8A : EscherRecord {
 		int entryPosition = System.Convert.ToInt32 (stream.Position);
 		entry.c_FOB (stream);
 		if (hasBlip && blip != null) {
-			entry.c_XNL = blip.c_CG3 (stream);
+			entry.c_XNL = blip.GetDataLength (stream);
 			int endPosition = System.Convert.ToInt32 (stream.Position);
 			// write general properties again
 			stream.Position = entryPosition;
@@ -78,7 +78,7 @@ class c_M8A : EscherRecord {
 		entry.c_FK7 = (int)stream.Position;
 		entry.c_XNL = 0;
 		if (blip != null) {
-			entry.c_XNL = blip.c_CG3 (stream);
+			entry.c_XNL = blip.GetDataLength (stream);
 		}
 	}
 
@@ -139,7 +139,7 @@ partial class c_L8A : c_A8A {
 	}
 
 	protected override void c_ZE7 (System.IO.Stream stream) {
-		c_J5O.c_XBG = c_YCG.Count;
+		c_J5O.c_XBG = ChildRecords.Count;
 		base.c_ZE7 (stream);
 	}
 }
@@ -275,8 +275,8 @@ class c_R8A : c_A8A {
 	}
 
 	static void CountShapes (c_A8A container, ref int shapeCount, ref int maxShapeId) {
-		for (int i = 0; i < container.c_YCG.Count; i++) {
-			EscherRecord x = container.c_YCG[i] as EscherRecord;
+		for (int i = 0; i < container.ChildRecords.Count; i++) {
+			EscherRecord x = container.ChildRecords[i] as EscherRecord;
 			if (x is c_R9A) {
 				c_R9A y = x as c_R9A;
 				maxShapeId = System.Math.Max (maxShapeId, y.c_SZW);

@@ -20,7 +20,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <summary>
     /// Current page.
     /// </summary>
-    protected c_L0A c_TA4
+    protected c_L0A CurrentPage
     {
         get
         {
@@ -30,7 +30,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <summary>
     /// Current section.
     /// </summary>
-    protected ComponentPro.Word.Section c_PB1
+    protected ComponentPro.Word.Section CurrentSection
     {
         get
         {
@@ -40,21 +40,21 @@ internal class DocumentLayouter : IPageLayouter
     /// <summary>
     /// Current column.
     /// </summary>
-    protected ComponentPro.Word.Column c_YQJ
+    protected ComponentPro.Word.Column CurrentColumn
     {
         get
         {
             // Returns null when the section defines no columns, so callers must not assume a
             // column exists.
-            if (c_PB1.Columns.Count != 0)
-                return c_PB1.Columns[columnIndex];
+            if (CurrentSection.Columns.Count != 0)
+                return CurrentSection.Columns[columnIndex];
             return null;
         }
     }
     /// <summary>
     /// Check the current page whether is even page.
     /// </summary>
-    protected bool c_UA4
+    protected bool IsEvenPage
     {
         get
         {
@@ -113,7 +113,7 @@ internal class DocumentLayouter : IPageLayouter
         {
             if (pageNumbers == null)
             {
-                // Created on first read; c_GL3 returns this list after a layout pass that fills
+                // Created on first read; FindPageNumbers returns this list after a layout pass that fills
                 // it.
                 pageNumbers = new System.Collections.Generic.List<int>();
             }
@@ -361,7 +361,7 @@ internal class DocumentLayouter : IPageLayouter
     {
         // The page takes the current counter value before it is incremented, so the first page is
         // built with 0.
-        this.currentPage = new c_L0A(this.c_PB1, this.pageCounter);
+        this.currentPage = new c_L0A(this.CurrentSection, this.pageCounter);
         // Static collections shared across layouts are cleared for each new page.
         FlowItemsLayouter.c_KB4.Clear();
         FlowItemsLayouter.c_MB4.Clear();
@@ -391,7 +391,7 @@ internal class DocumentLayouter : IPageLayouter
         {
             // The section starts below the tallest column of the previous section.
             this.sectionOffset += this.maxColumnHeight;
-            SectionBreakType type = this.c_PB1.BreakType;
+            SectionBreakType type = this.CurrentSection.BreakType;
             switch (type)
             {
                 case SectionBreakType.NewPage:
@@ -401,7 +401,7 @@ internal class DocumentLayouter : IPageLayouter
                 case SectionBreakType.Oddpage:
                     // With Oddpage, an extra page is added first when the page count so far is
                     // odd. EvenPage below does the same when the count is even.
-                    if (!c_UA4)
+                    if (!IsEvenPage)
                     {
                         AddNewPage();
                     }
@@ -409,7 +409,7 @@ internal class DocumentLayouter : IPageLayouter
                     this.maxColumnHeight = 0f;
                     return result;
                 case SectionBreakType.EvenPage:
-                    if (c_UA4)
+                    if (IsEvenPage)
                     {
                         AddNewPage();
                     }
@@ -425,15 +425,15 @@ internal class DocumentLayouter : IPageLayouter
             }
             // Assumes a previous section exists; a NoBreak break type on the first section would
             // give index -1.
-            Section prevSection = c_PB1.Document.Sections[c_PB1.Document.Sections.IndexOf(c_PB1) - 1];
+            Section prevSection = CurrentSection.Document.Sections[CurrentSection.Document.Sections.IndexOf(CurrentSection) - 1];
             if (prevSection.Columns.Count == 1)
             {
                 // With a single-column previous section, the new section starts at the bottom of
                 // the last root on the page, measured from the top of the body.
-                int i = c_TA4.c_PB4.Count;
+                int i = CurrentPage.c_PB4.Count;
                 // For example, a last root with Bottom 300 and a body top of 72 gives an offset of
                 // 228.
-                this.sectionOffset = this.c_TA4.c_PB4[i - 1].c_XON.Bottom - this.bodyTop;
+                this.sectionOffset = this.CurrentPage.c_PB4[i - 1].c_XON.Bottom - this.bodyTop;
                 this.maxColumnHeight = this.sectionOffset;
             }
             if (!forcePageBreak)//not is page of EvenPage or OddPage
@@ -455,10 +455,10 @@ internal class DocumentLayouter : IPageLayouter
     {
         // More than two roots means the header, the footer and at least one body root. Only then
         // is the deepest last leaf checked for a page break.
-        if (c_TA4.c_PB4.Count > 2)
+        if (CurrentPage.c_PB4.Count > 2)
         {
-            int i = c_TA4.c_PB4.Count;
-            LaidOutWidget node1 = c_TA4.c_PB4[i - 1];
+            int i = CurrentPage.c_PB4.Count;
+            LaidOutWidget node1 = CurrentPage.c_PB4[i - 1];
             // Follows the last child at each level down to the final leaf.
             while (node1.c_MJ2.Count != 0)
             {
@@ -494,7 +494,7 @@ internal class DocumentLayouter : IPageLayouter
     }
     private ComponentPro.Word.Body GetHeaderBody()
     {
-        ComponentPro.Word.HeaderFooterManager manager = c_PB1.HeadersFooters;
+        ComponentPro.Word.HeaderFooterManager manager = CurrentSection.HeadersFooters;
         ComponentPro.Word.Section section = null;
         ComponentPro.Word.Body headerBody = manager.OddHeader;
         // With LinkToPrevious, the walk goes back through earlier sections and stops at the first
@@ -502,13 +502,13 @@ internal class DocumentLayouter : IPageLayouter
         // ends at the first section.
         if (manager.LinkToPrevious)//exist previous section
         {
-            INode node = c_PB1;
+            INode node = CurrentSection;
             if ((node != null) && (node.PreviousSibling is ComponentPro.Word.Section))
             {
-                int index = c_PB1.Document.Sections.IndexOf(c_PB1);
+                int index = CurrentSection.Document.Sections.IndexOf(CurrentSection);
                 while (index > 0)
                 {
-                    section = c_PB1.Document.Sections[index - 1];
+                    section = CurrentSection.Document.Sections[index - 1];
                     headerBody = section.HeadersFooters.OddHeader;
                     if (!section.HeadersFooters.LinkToPrevious)
                     {
@@ -517,15 +517,15 @@ internal class DocumentLayouter : IPageLayouter
                     index--;
                 }
                 // The manager is updated with the link flag of the section where the walk stopped.
-                manager.c_H41(c_PB1.Document.Sections[index].HeadersFooters.LinkToPrevious);
+                manager.c_H41(CurrentSection.Document.Sections[index].HeadersFooters.LinkToPrevious);
             }
             if (section == null)
             {
-                section = c_PB1;
+                section = CurrentSection;
             }
             // The first-page check comes after the even-page check, so on a first page that is
             // also even, the first-page header wins.
-            if (section.PageSetup.DifferentOddAndEvenPages && c_UA4)
+            if (section.PageSetup.DifferentOddAndEvenPages && IsEvenPage)
             {
                 headerBody = section.HeadersFooters.EvenHeader;
             }
@@ -536,12 +536,12 @@ internal class DocumentLayouter : IPageLayouter
         }
         else
         {
-            if (c_PB1.PageSetup.DifferentOddAndEvenPages && c_UA4)
+            if (CurrentSection.PageSetup.DifferentOddAndEvenPages && IsEvenPage)
             {
                 headerBody = manager.EvenHeader;
             }
             // Same precedence without linking: first page overrides even page.
-            if (c_PB1.PageSetup.DifferentFirstPage && isFirstPage)
+            if (CurrentSection.PageSetup.DifferentFirstPage && isFirstPage)
             {
                 headerBody = manager.FirstPageHeader;
             }
@@ -550,19 +550,19 @@ internal class DocumentLayouter : IPageLayouter
     }
     private ComponentPro.Word.Body GetFooterBody()
     {
-        ComponentPro.Word.HeaderFooterManager manager = c_PB1.HeadersFooters;
+        ComponentPro.Word.HeaderFooterManager manager = CurrentSection.HeadersFooters;
         ComponentPro.Word.Section section = null;
         ComponentPro.Word.Body footerBody = manager.OddFooter;
         // Same backward walk as GetHeaderBody, but without updating the manager's link flag.
         if (manager.LinkToPrevious)//exist previous section
         {
-            INode node = c_PB1;
+            INode node = CurrentSection;
             if ((node != null) && (node.PreviousSibling is ComponentPro.Word.Section))
             {
-                int index2 = c_PB1.Document.Sections.IndexOf(c_PB1);
+                int index2 = CurrentSection.Document.Sections.IndexOf(CurrentSection);
                 while (index2 > 0)
                 {
-                    section = c_PB1.Document.Sections[index2 - 1];
+                    section = CurrentSection.Document.Sections[index2 - 1];
                     footerBody = section.HeadersFooters.OddFooter;
                     if (!section.HeadersFooters.LinkToPrevious)
                     {
@@ -573,9 +573,9 @@ internal class DocumentLayouter : IPageLayouter
             }
             if (section == null)
             {
-                section = c_PB1;
+                section = CurrentSection;
             }
-            if (section.PageSetup.DifferentOddAndEvenPages && c_UA4)
+            if (section.PageSetup.DifferentOddAndEvenPages && IsEvenPage)
             {
                 footerBody = section.HeadersFooters.EvenFooter;
             }
@@ -587,11 +587,11 @@ internal class DocumentLayouter : IPageLayouter
         }
         else
         {
-            if (c_PB1.PageSetup.DifferentOddAndEvenPages && c_UA4)
+            if (CurrentSection.PageSetup.DifferentOddAndEvenPages && IsEvenPage)
             {
                 footerBody = manager.EvenFooter;
             }
-            if (c_PB1.PageSetup.DifferentFirstPage && isFirstPage)
+            if (CurrentSection.PageSetup.DifferentFirstPage && isFirstPage)
             {
                 footerBody = manager.FirstPageFooter;
             }
@@ -616,7 +616,7 @@ internal class DocumentLayouter : IPageLayouter
     /// </summary>
     /// <param name="document">Document</param>
     /// <returns>Page numbers</returns>
-    internal System.Collections.Generic.List<int> c_GL3(ComponentPro.Word.WordDocument document)
+    internal System.Collections.Generic.List<int> FindPageNumbers(ComponentPro.Word.WordDocument document)
     {
         widgetContainer = document;
         currentSection = document.Sections[0];
@@ -718,7 +718,7 @@ internal class DocumentLayouter : IPageLayouter
                 c_J0A painter = new c_J0A();
                 // The page field shows the one-based number of the current page, and the node is
                 // resized to the measured size of that text.
-                node.c_BPZ = (c_TA4.c_AFS + 1).ToString();
+                node.c_BPZ = (CurrentPage.c_AFS + 1).ToString();
                 // The cast throws if the field is not a TextRange, so the null check below only
                 // covers a null result.
                 TextRange range = (TextRange)field;
@@ -733,13 +733,13 @@ internal class DocumentLayouter : IPageLayouter
             {
                 // Page-count fields are handed to the page so it can fill them once the total is
                 // known.
-                c_TA4.c_EC4(field);
+                CurrentPage.c_EC4(field);
             }
             else if (field.FieldType == FieldType.FieldTOCEntry)
             {
                 if (c_QA4 && c_FL3)
                 {
-                    c_SK3.Add(c_TA4.c_AFS + 1);
+                    c_SK3.Add(CurrentPage.c_AFS + 1);
                 }
             }
             // Every field leaf, of any type, requests a second layout pass.
@@ -752,7 +752,7 @@ internal class DocumentLayouter : IPageLayouter
             {
                 if (this.HasText(node.c_P9M))
                 {
-                    this.c_SK3.Add(this.c_TA4.c_AFS + 1);
+                    this.c_SK3.Add(this.CurrentPage.c_AFS + 1);
                 }
             }
         }
@@ -765,7 +765,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <returns>if a layout area was found,return true,otherwise return false</returns>
     bool IPageLayouter.c_FC4(out System.Drawing.RectangleF bounds, ref bool splitColumns)
     {
-        int colCount = c_PB1.Columns.Count;
+        int colCount = CurrentSection.Columns.Count;
         // Columns are used up when the index has passed the last column. A section without columns
         // has room for only one area per page.
         bool move = colCount == 0 && columnIndex > 0;
@@ -810,18 +810,18 @@ internal class DocumentLayouter : IPageLayouter
         RectangleF totalRect = RectangleF.Empty;
         // A Column section break continues on the current page below the earlier content, except
         // at the very start of the document.
-        if ((c_PB1.BreakType == SectionBreakType.NewColumn) && !isDocumentStart)
+        if ((CurrentSection.BreakType == SectionBreakType.NewColumn) && !isDocumentStart)
         {
             if (isNewPage)
             {
-                totalRect = c_TA4.c_NC4(columnIndex, ref columnOffset);
+                totalRect = CurrentPage.c_NC4(columnIndex, ref columnOffset);
                 bodyTop = totalRect.Y;
                 bodyHeight = totalRect.Height;
 
             }
             else
             {
-                totalRect = c_TA4.c_OC4(columnIndex, ref columnOffset, balanceColumns);
+                totalRect = CurrentPage.c_OC4(columnIndex, ref columnOffset, balanceColumns);
             }
             // The area is pushed down by sectionOffset and shortened by the same amount. For
             // example, a body top of 72, a height of 700 and an offset of 228 give Y 300 and
@@ -833,7 +833,7 @@ internal class DocumentLayouter : IPageLayouter
         {
             // Only a full-body area records bodyTop and bodyHeight, and these are later used as
             // the base for continuous sections.
-            totalRect = c_TA4.c_NC4(columnIndex, ref columnOffset);
+            totalRect = CurrentPage.c_NC4(columnIndex, ref columnOffset);
             bodyTop = totalRect.Y;
             isNewPage = false;
             isDocumentStart = false;
@@ -864,11 +864,11 @@ internal class DocumentLayouter : IPageLayouter
 
     private float CalculateBalancedHeight()
     {
-        int colCount = c_PB1.Columns.Count;
+        int colCount = CurrentSection.Columns.Count;
         float accHeight = 0f;
-        float colWidth = c_PB1.Columns[0].Width;
+        float colWidth = CurrentSection.Columns[0].Width;
         bool isSameColWidth = true;
-        foreach (Column col in c_PB1.Columns)
+        foreach (Column col in CurrentSection.Columns)
         {
             if (colWidth != col.Width)
             {
@@ -876,7 +876,7 @@ internal class DocumentLayouter : IPageLayouter
             }
             colWidth = col.Width;
         }
-        if (c_PB1.PageSetup.c_KJY || isSameColWidth)
+        if (CurrentSection.PageSetup.c_KJY || isSameColWidth)
         {
             foreach (float height in this.lineHeights)
             {
@@ -908,13 +908,13 @@ internal class DocumentLayouter : IPageLayouter
 
     private bool CheckColumnContinuation(bool splitColumns)
     {
-        int currentSectionIndex = c_PB1.Document.Sections.IndexOf(c_PB1);
-        if (c_PB1.Document.Sections.Count - 1 > currentSectionIndex)//Not the last Section
+        int currentSectionIndex = CurrentSection.Document.Sections.IndexOf(CurrentSection);
+        if (CurrentSection.Document.Sections.Count - 1 > currentSectionIndex)//Not the last Section
         {
-            Section nextSection = c_PB1.Document.Sections[currentSectionIndex + 1];
+            Section nextSection = CurrentSection.Document.Sections[currentSectionIndex + 1];
             // Only a multi-column section followed by a Column section break continues into the
             // next section's columns.
-            if (nextSection.BreakType == SectionBreakType.NewColumn && c_PB1.Columns.Count > 1)
+            if (nextSection.BreakType == SectionBreakType.NewColumn && CurrentSection.Columns.Count > 1)
             {
                 splitColumns = true;
                 // Break and balance flags are reset once per section, at its first column.
@@ -943,7 +943,7 @@ internal class DocumentLayouter : IPageLayouter
         MarkSectionTables(newRoot);
         // Tables that end a section have their last row marked before the root is stored on the
         // page.
-        c_TA4.c_PB4.Add(newRoot);
+        CurrentPage.c_PB4.Add(newRoot);
     }
     // seperate former 2 column
     private void MarkSectionTables(LaidOutWidget root)
@@ -1078,7 +1078,7 @@ internal class DocumentLayouter : IPageLayouter
     {
         // Break tracking needs a body root beyond the header and footer, and is skipped while
         // columns are being balanced.
-        if (c_TA4.c_PB4.Count >= 2 && columnBreak != false && !balanceColumns)
+        if (CurrentPage.c_PB4.Count >= 2 && columnBreak != false && !balanceColumns)
         {
             columnBreak = false;
             LaidOutWidget node1 = node;
@@ -1161,32 +1161,32 @@ internal class DocumentLayouter : IPageLayouter
     internal bool c_LD4(out RectangleF bounds)
     {
         // The header gets an area only on a page that holds no roots yet.
-        if (this.c_TA4.c_PB4.Count != 0)
+        if (this.CurrentPage.c_PB4.Count != 0)
         {
             bounds = RectangleF.Empty;
         }
         else
         {
-            bounds = this.c_TA4.c_ND4();
+            bounds = this.CurrentPage.c_ND4();
         }
         return !bounds.Equals(RectangleF.Empty);
     }
 
     internal void c_OD4(LaidOutWidget node)
     {
-        c_TA4.c_PB4.Add(node);
+        CurrentPage.c_PB4.Add(node);
     }
 
     internal bool c_PD4(out RectangleF bounds)
     {
         // The footer gets an area only when the page holds exactly one root, the header.
-        if (this.c_TA4.c_PB4.Count != 1)
+        if (this.CurrentPage.c_PB4.Count != 1)
         {
             bounds = RectangleF.Empty;
         }
         else
         {
-            bounds = this.c_TA4.c_QD4();
+            bounds = this.CurrentPage.c_QD4();
         }
         return !bounds.Equals(RectangleF.Empty);
     }
@@ -1195,8 +1195,8 @@ internal class DocumentLayouter : IPageLayouter
     {
         c_SD4(newRoot);
         // The footer root is moved by minus its own height before it is stored.
-        newRoot.c_TD4(0.0, -newRoot.c_XON.Height);
-        c_TA4.c_PB4.Add(newRoot);
+        newRoot.Offset(0.0, -newRoot.c_XON.Height);
+        CurrentPage.c_PB4.Add(newRoot);
     }
     internal void c_SD4(LaidOutWidget root)
     {

@@ -5,7 +5,7 @@ using System.Drawing;
 using ComponentPro.Word;
 /// <summary>
 /// Node of the laid-out tree. It holds the element it was laid out from, its bounds and its child
-/// nodes, and carries the per-line justification values that c_VB5 fills in.
+/// nodes, and carries the per-line justification values that Justify fills in.
 /// </summary>
 internal class LaidOutWidget
 {
@@ -111,7 +111,7 @@ internal class LaidOutWidget
     /// Moves this node and, recursively, its children by the same amount. Floating tables (wrapped,
     /// behind or in front of text) and non-inline pictures are skipped and keep their own position.
     /// </summary>
-    public void c_TD4(double dx, double dy)
+    public void Offset(double dx, double dy)
     {
         bounds = new RectangleF(new PointF((float)(bounds.X + dx), (float)(bounds.Y + dy)), this.bounds.Size);
         for (int i = 0; i < c_MJ2.Count; i++)
@@ -133,7 +133,7 @@ internal class LaidOutWidget
                     if (pic.TextWrappingStyle != TextWrappingStyle.Inline)
                         continue;
                 }
-                col.c_TD4(dx, dy);
+                col.Offset(dx, dy);
             }
         }
     }
@@ -143,10 +143,10 @@ internal class LaidOutWidget
     /// tallest text height and its own height, plus any subscript drop. For example, a tallest
     /// height of 14 and a child height of 10 moves that child down 4.
     /// </summary>
-    public void c_EB5(c_J0A renderer)
+    public void AlignBaselines(c_J0A renderer)
     {
         double lineHeight, collumnsHeight;
-        c_GB5(renderer, out lineHeight, out collumnsHeight);
+        MeasureLineHeights(renderer, out lineHeight, out collumnsHeight);
         // Clamping to this node's own height keeps the shift from pushing children below the line.
         if (lineHeight > bounds.Height)
             lineHeight = bounds.Height;
@@ -155,7 +155,7 @@ internal class LaidOutWidget
         for (int i = 0; i < c_MJ2.Count; i++)
         {
             var w = c_MJ2[i];
-            // Children flagged by c_P9M.c_N2A.c_KF3 are not shifted; c_GB5 skips them too. A
+            // Children flagged by c_P9M.c_N2A.c_KF3 are not shifted; MeasureLineHeights skips them too. A
             // non-null child must have a non-null element.
             if (w != null && !w.c_P9M.c_N2A.c_KF3)
             {
@@ -165,12 +165,12 @@ internal class LaidOutWidget
                 {
                     TextWidgetPiece textRange = w.c_P9M as TextWidgetPiece;
                     if (textRange != null)
-                        textWidget = textRange.c_MB5;
+                        textWidget = textRange.TextWidget;
                 }
                 if (textWidget != null)
                 {
-                    if (collumnsHeight > textWidget.c_GY3(renderer))
-                        corrY = collumnsHeight - textWidget.c_GY3(renderer);
+                    if (collumnsHeight > textWidget.GetAscent(renderer))
+                        corrY = collumnsHeight - textWidget.GetAscent(renderer);
                     else
                         corrY = 0.0d;
                 }
@@ -179,9 +179,9 @@ internal class LaidOutWidget
                     corrY = collumnsHeight > w.c_XON.Height ? collumnsHeight - w.c_XON.Height : 0;
                 }
 
-                corrY += c_LB5(renderer, w);
+                corrY += GetSubscriptOffset(renderer, w);
 
-                w.c_TD4(0, corrY);
+                w.Offset(0, corrY);
             }
         }
     }
@@ -190,7 +190,7 @@ internal class LaidOutWidget
     /// Extra downward offset for subscript text runs only; every other element gets 0. For example,
     /// a measured height of 20 and a font height of 17 give 20 + 10 - 17 = 13.
     /// </summary>
-    private float c_LB5(c_J0A renderer, LaidOutWidget item)
+    private float GetSubscriptOffset(c_J0A renderer, LaidOutWidget item)
     {
         float corrY = 0;
         if (item.c_P9M is TextRange && (item.c_P9M as TextRange).CharacterFormat.SubSuperScript == SubSuperScript.SubScript)
@@ -208,7 +208,7 @@ internal class LaidOutWidget
     /// its new measured width, and the freed width is added to the shift. For example, width 50
     /// remeasured at 42 moves the line 8 further.
     /// </summary>
-    public void c_NB5(c_J0A renderer, double offset)
+    public void AlignRight(c_J0A renderer, double offset)
     {
         if (c_MJ2.Count > 0)
         {
@@ -216,11 +216,11 @@ internal class LaidOutWidget
             // Only the last child is examined, and it must not be null.
             var lastW = c_MJ2[lastItemId - 1];
             var textRange = lastW.c_P9M as TextWidgetPiece;
-            if (textRange != null && textRange.c_UB5 != null)
+            if (textRange != null && textRange.PieceText != null)
             {
-                int textLength = textRange.c_UB5.Length;
-                textRange.c_UB5 = textRange.c_UB5.TrimEnd();
-                int lengthDif = textLength - textRange.c_UB5.Length;
+                int textLength = textRange.PieceText.Length;
+                textRange.PieceText = textRange.PieceText.TrimEnd();
+                int lengthDif = textLength - textRange.PieceText.Length;
                 if (lengthDif > 0)
                 {
                     SizeF lastSize = textRange.c_K4S(renderer);
@@ -232,7 +232,7 @@ internal class LaidOutWidget
         }
 
         // The shift is applied even when there are no children.
-        this.c_TD4(offset, 0);
+        this.Offset(offset, 0);
     }
 
     /// <summary>
@@ -240,7 +240,7 @@ internal class LaidOutWidget
     /// whitespace is trimmed from the first child and trailing whitespace from the last; width
     /// freed by trailing trimming is added to offset.
     /// </summary>
-    public void c_VB5(c_J0A renderer, double offset)
+    public void Justify(c_J0A renderer, double offset)
     {
         this.bounds.Width += (float)offset;
 
@@ -257,16 +257,16 @@ internal class LaidOutWidget
             if (textWidget == null)
             {
                 var textRange = w.c_P9M as TextWidgetPiece;
-                if (textRange != null && textRange.c_UB5 != null)
+                if (textRange != null && textRange.PieceText != null)
                 {
                     // A lone child is both first and last, so both of its ends are trimmed.
                     if (collsCount.Length == 1)
                     {
-                        textRange.c_UB5 = textRange.c_UB5.TrimStart();
-                        int firstLength = textRange.c_UB5.Length;
+                        textRange.PieceText = textRange.PieceText.TrimStart();
+                        int firstLength = textRange.PieceText.Length;
 
-                        textRange.c_UB5 = textRange.c_UB5.TrimEnd();
-                        deltaCollsCount += firstLength - textRange.c_UB5.Length;
+                        textRange.PieceText = textRange.PieceText.TrimEnd();
+                        deltaCollsCount += firstLength - textRange.PieceText.Length;
 
                         // The sum only serves as a "something was trimmed" test.
                         if (deltaCollsCount > 0)
@@ -281,13 +281,13 @@ internal class LaidOutWidget
                     {
                         if (j == 0)
                         {
-                            textRange.c_UB5 = textRange.c_UB5.TrimStart();
+                            textRange.PieceText = textRange.PieceText.TrimStart();
                         }
                         else if (j == collsCount.Length - 1)
                         {
-                            int lasttLength = textRange.c_UB5.Length;
-                            textRange.c_UB5 = textRange.c_UB5.TrimEnd();
-                            deltaCollsCount += lasttLength - textRange.c_UB5.Length;
+                            int lasttLength = textRange.PieceText.Length;
+                            textRange.PieceText = textRange.PieceText.TrimEnd();
+                            deltaCollsCount += lasttLength - textRange.PieceText.Length;
                             if (deltaCollsCount > 0)
                             {
                                 SizeF newSize = textRange.c_K4S(renderer);
@@ -297,7 +297,7 @@ internal class LaidOutWidget
                             }
                         }
                     }
-                    ws = textRange.c_JOH();
+                    ws = textRange.GetDisplayText();
                 }
             }
             else
@@ -361,7 +361,7 @@ internal class LaidOutWidget
             var col = c_MJ2[i];
             var textWidget = col.c_P9M as ITextWidget;
             var textRange = (TextWidgetPiece)null;
-            col.c_TD4(lastX, 0);
+            col.Offset(lastX, 0);
             if (textWidget == null)
                 textRange = col.c_P9M as TextWidgetPiece;
             if (textWidget != null || textRange != null)
@@ -382,7 +382,7 @@ internal class LaidOutWidget
     /// non-text child other than bookmark or field marks sets columnsHeight to the tallest bounds
     /// seen so far.
     /// </summary>
-    private void c_GB5(c_J0A renderer, out double lineHeight, out double columnsHeight)
+    private void MeasureLineHeights(c_J0A renderer, out double lineHeight, out double columnsHeight)
     {
         lineHeight = 0;
         columnsHeight = 0;
@@ -400,11 +400,11 @@ internal class LaidOutWidget
                 {
                     var textRange = lw.c_P9M as TextWidgetPiece;
                     if (textRange != null)
-                        textWidget = textRange.c_MB5;
+                        textWidget = textRange.TextWidget;
                 }
                 if (textWidget != null)
                 {
-                    double paragraphHeight = textWidget.c_GY3(renderer);
+                    double paragraphHeight = textWidget.GetAscent(renderer);
                     if (children.Count == 1 || columnsHeight < paragraphHeight)
                         columnsHeight = paragraphHeight;
                 }

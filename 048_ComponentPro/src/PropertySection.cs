@@ -144,7 +144,7 @@ internal class PropertySection {
 			// A code page of 1200 means UTF-16 names; any other value, or none read yet, uses the
 			// default ANSI code page.
 			string name = (m_codePage != UnicodeCodePage)
-				? c_AX.c_ARR (stream, -1)
+				? c_AX.ReadAnsiString (stream, -1)
 				: c_AX.c_KRR (stream, -1);
 			dictionary.Add (propertyId, name);
 		}

@@ -1,8 +1,8 @@
 using ComponentPro.Word;
 /// <summary>
 /// Container for one drawing shape. It holds its child records (shape, options, anchor, client
-/// data) in c_YCG, plus an optional blip entry that is written right after the container. Members
-/// such as Options and Anchor look their record up by type, so a record must be added to c_YCG
+/// data) in ChildRecords, plus an optional blip entry that is written right after the container. Members
+/// such as Options and Anchor look their record up by type, so a record must be added to ChildRecords
 /// before its property is used.
 /// </summary>
 internal class ShapeContainer : c_A8A
@@ -194,9 +194,9 @@ internal class ShapeContainer : c_A8A
 	internal System.Drawing.Image GetFillImage(c_D8A escherData)
 	{
 		uint num = this.GetPropertyValue(390);
-		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.c_YCG.Count)
+		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.ChildRecords.Count)
 		{
-			c_M8A entry = (c_M8A)escherData.c_T6W.c_X7A.c_YCG[(int)num - 1];
+			c_M8A entry = (c_M8A)escherData.c_T6W.c_X7A.ChildRecords[(int)num - 1];
 			if (entry.c_W7A != null)
 			{
 				// Any failure to build the image is swallowed, and the method then returns null.
@@ -217,9 +217,9 @@ internal class ShapeContainer : c_A8A
 	internal byte[] GetFillImageBytes(c_D8A escherData)
 	{
 		uint num = this.GetPropertyValue(390);
-		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.c_YCG.Count)
+		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.ChildRecords.Count)
 		{
-			c_M8A entry = (c_M8A)escherData.c_T6W.c_X7A.c_YCG[(int)num - 1];
+			c_M8A entry = (c_M8A)escherData.c_T6W.c_X7A.ChildRecords[(int)num - 1];
 			if (entry.c_W7A != null)
 			{
 				try
@@ -345,10 +345,10 @@ internal class ShapeContainer : c_A8A
 		};
 		c_P9A anchor = new c_P9A();
 		anchor.c_FP7 = 6291520u;
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(anchor);
-		this.c_YCG.Add(anchorData);
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(anchor);
+		this.ChildRecords.Add(anchorData);
 		return this;
 	}
 	/// <summary>
@@ -386,10 +386,10 @@ internal class ShapeContainer : c_A8A
 			// fresh ones.
 			this.Options.c_SMG.Remove(390);
 			this.Options.c_SMG.Remove(384);
-			escherData.c_T6W.c_X7A.c_YCG.Add(this.blipEntry);
+			escherData.c_T6W.c_X7A.ChildRecords.Add(this.blipEntry);
 			// The entry was just appended, so the store count is its 1-based index. For example,
 			// an empty store gives index 1.
-			int blipCount = escherData.c_T6W.c_X7A.c_YCG.Count;
+			int blipCount = escherData.c_T6W.c_X7A.ChildRecords.Count;
 			this.ApplyPictureFill(background, blipCount);
 			break;
 		}
@@ -520,7 +520,7 @@ internal class ShapeContainer : c_A8A
 		anchor.c_B63 = 2u;
 		anchor.c_C63 = 0u;
 		anchor.c_D63 = 0u;
-		anchor.c_TDX = false;
+		anchor.AllowOverlap = false;
 		c_N8A clientData = new c_N8A();
 		clientData.c_KMD = new byte[]
 		{
@@ -537,11 +537,11 @@ internal class ShapeContainer : c_A8A
 			0,
 			0
 		};
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(anchor);
-		this.c_YCG.Add(clientData);
-		this.c_YCG.Add(anchorData);
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(anchor);
+		this.ChildRecords.Add(clientData);
+		this.ChildRecords.Add(anchorData);
 	}
 	/// <summary>
 	/// A blip entry is built only when c_R01 is -1. Otherwise the container carries no blip of its
@@ -597,7 +597,7 @@ internal class ShapeContainer : c_A8A
 		anchor.c_B63 = 2u;
 		anchor.c_C63 = 0u;
 		anchor.c_D63 = 0u;
-		anchor.c_TDX = false;
+		anchor.AllowOverlap = false;
 		c_N8A clientData = new c_N8A();
 		clientData.c_KMD = new byte[]
 		{
@@ -614,14 +614,14 @@ internal class ShapeContainer : c_A8A
 			0,
 			0
 		};
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(clientData);
-		this.c_YCG.Add(anchorData);
-		this.c_YCG.Add(anchor);
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(clientData);
+		this.ChildRecords.Add(anchorData);
+		this.ChildRecords.Add(anchor);
 	}
 	/// <summary>
-	/// Options are added to c_YCG before ApplyPictureFormat, because that method reaches them
+	/// Options are added to ChildRecords before ApplyPictureFormat, because that method reaches them
 	/// through this.Options. The count in c_XBG is taken after formatting for the same reason.
 	/// </summary>
 	public ShapeContainer CreatePicture(ComponentPro.Word.Picture picture, PictureAnchorLayout format)
@@ -641,9 +641,9 @@ internal class ShapeContainer : c_A8A
 		shape.c_GXA = c_BAB.ZC;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
-		this.c_YCG.Add(shape);
+		this.ChildRecords.Add(shape);
 		c_X8A options = new c_X8A();
-		this.c_YCG.Add(options);
+		this.ChildRecords.Add(options);
 		this.ApplyPictureFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
 		c_M8A entry = new c_M8A();
@@ -665,13 +665,13 @@ internal class ShapeContainer : c_A8A
 			0,
 			0
 		};
-		this.c_YCG.Add(clientData);
-		this.c_YCG.Add(anchorData);
+		this.ChildRecords.Add(clientData);
+		this.ChildRecords.Add(anchorData);
 		// ShapeRecord and Anchor resolve by type lookup, so the shape and anchor records must
-		// already be in c_YCG at this point.
+		// already be in ChildRecords at this point.
 		this.ShapeRecord.c_SZW = format.c_RZW;
 		c_P9A anchor = new c_P9A();
-		this.c_YCG.Add(anchor);
+		this.ChildRecords.Add(anchor);
 		this.Anchor.c_A63 = (uint)format.c_PZW;
 		this.Anchor.c_C63 = (uint)format.c_HZW;
 		this.Anchor.c_B63 = (uint)format.c_QZW;
@@ -731,9 +731,9 @@ internal class ShapeContainer : c_A8A
 			0,
 			128
 		};
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(clientData);
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(clientData);
 		this.BlipEntry = entry;
 		return this;
 	}
@@ -746,9 +746,9 @@ internal class ShapeContainer : c_A8A
 		shape.c_GXA = c_BAB.UE;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
-		this.c_YCG.Add(shape);
+		this.ChildRecords.Add(shape);
 		c_X8A options = new c_X8A();
-		this.c_YCG.Add(options);
+		this.ChildRecords.Add(options);
 		this.ApplyTextBoxFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
 		c_N8A clientData = new c_N8A();
@@ -763,11 +763,11 @@ internal class ShapeContainer : c_A8A
 		};
 		c_P8A textbox = new c_P8A();
 		textbox.c_QE7 = (int)format.c_C0W;
-		this.c_YCG.Add(clientData);
-		this.c_YCG.Add(anchorData);
-		this.c_YCG.Add(textbox);
+		this.ChildRecords.Add(clientData);
+		this.ChildRecords.Add(anchorData);
+		this.ChildRecords.Add(textbox);
 		c_P9A anchor = new c_P9A();
-		this.c_YCG.Add(anchor);
+		this.ChildRecords.Add(anchor);
 		this.Anchor.c_A63 = (uint)format.HorizontalAlignment;
 		this.Anchor.c_B63 = (uint)format.VerticalAlignment;
 		// Inline text boxes get fixed origins of 3 in place of the format's origins.
@@ -799,10 +799,10 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public void WriteTo(System.IO.Stream stream)
 	{
-		this.c_CG3(stream);
+		this.GetDataLength(stream);
 		if (this.BlipEntry != null)
 		{
-			this.BlipEntry.c_CG3(stream);
+			this.BlipEntry.GetDataLength(stream);
 		}
 	}
 	internal ShapeContainer CreateInlineShape()
@@ -824,10 +824,10 @@ internal class ShapeContainer : c_A8A
 		};
 		c_P9A anchor = new c_P9A();
 		anchor.c_GP7 = 65537u;
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(anchor);
-		this.c_YCG.Add(clientData);
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(anchor);
+		this.ChildRecords.Add(clientData);
 		return this;
 	}
 	/// <summary>
@@ -841,7 +841,7 @@ internal class ShapeContainer : c_A8A
 			options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 			options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
 			options.c_J5O.c_XBG = options.c_SMG.Count;
-			this.c_YCG.Add(options);
+			this.ChildRecords.Add(options);
 		}
 	}
 	/// <summary>
@@ -1093,7 +1093,7 @@ internal class ShapeContainer : c_A8A
 		}
 		if (escherData.c_T6W.c_X7A == null)
 		{
-			escherData.c_T6W.c_YCG.Add(new c_L8A());
+			escherData.c_T6W.ChildRecords.Add(new c_L8A());
 		}
 	}
 	/// <summary>

@@ -9,13 +9,13 @@ internal interface ITextWidget : IMeasurableText, ILayoutWidget
     string Text { get; }
 
     /// <summary>The height from the top of the text to its base line, which the line aligns its texts on.</summary>
-    double c_GY3(c_J0A renderer);
+    double GetAscent(c_J0A renderer);
 
     /// <summary>Draws the text (the widget's own or a piece of it) in the layout's bounds.</summary>
     void c_VX3(c_J0A renderer, LaidOutWidget layout, string text);
 }
 
-/// <summary>A piece of a text widget's text (<c>c_UB5</c>) laid out on a line of its own: measured and drawn with the
+/// <summary>A piece of a text widget's text (<c>PieceText</c>) laid out on a line of its own: measured and drawn with the
 /// source's format, and split again at a word where it does not fit.</summary>
 internal class TextWidgetPiece : c_F2A
 {
@@ -29,20 +29,20 @@ internal class TextWidgetPiece : c_F2A
     }
 
     /// <summary>The text widget the piece is of.</summary>
-    internal ITextWidget c_MB5
+    internal ITextWidget TextWidget
     {
         get { return source; }
     }
 
     /// <summary>The piece's text (a line trims its ends).</summary>
-    internal string c_UB5
+    internal string PieceText
     {
         get { return text; }
         set { text = value; }
     }
 
     /// <summary>The text to count and draw.</summary>
-    internal string c_JOH()
+    internal string GetDisplayText()
     {
         return text;
     }

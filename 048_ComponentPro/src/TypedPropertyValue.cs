@@ -90,7 +90,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 			value = c_AX.c_KRR(stream, size - 4);
 			break;
 		case c_LU.G:
-			value = c_AX.c_ARR(stream, size - 4);
+			value = c_AX.ReadAnsiString(stream, size - 4);
 			break;
 		case c_LU.H:
 			value = ReadFileTime(stream, buffer);
@@ -202,7 +202,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 			written += WriteValue(stream, c_KMD, c_THW);
 		}
 
-		if (c_THW != c_LU.G) c_AX.c_UGD(stream, ref written);
+		if (c_THW != c_LU.G) c_AX.PadToMultipleOfFour(stream, ref written);
 		return (written);
 	}
 	

@@ -48,7 +48,7 @@ internal static class c_AX {
 	/// Reads a length-prefixed ANSI string and stops at the first NUL. With no NUL, the length
 	/// argument is used as it stands, so it must be valid.
 	/// </summary>
-	public static string c_ARR(System.IO.Stream stream, int length) {
+	public static string ReadAnsiString(System.IO.Stream stream, int length) {
 		byte[] buffer = new byte[4];
 		int byteCount = c_SKE(stream, buffer);
 		if (byteCount < 0 || byteCount > stream.Length - stream.Position) throw (new System.IO.IOException());
@@ -131,7 +131,7 @@ internal static class c_AX {
 	/// <summary>
 	/// Pads with zeros up to the next multiple of 4 and updates the size given.
 	/// </summary>
-	public static void c_UGD (System.IO.Stream stream, ref int size) {
+	public static void PadToMultipleOfFour (System.IO.Stream stream, ref int size) {
 		int remainder = size % 4;
 		if (remainder != 0) {
 			int i = 0;

@@ -187,7 +187,7 @@ internal partial class c_JXA
         }
         else
         {
-            XmlReader xmlReader = c_OTX(item.c_U2Y);
+            XmlReader xmlReader = c_OTX(item.XmlStream);
             this._writer.WriteNode(xmlReader, false);
         }
         this._writer.WriteEndElement();
@@ -210,9 +210,9 @@ internal partial class c_JXA
         }
         else
         {
-            string2 = this.c_U7X(item.c_U2Y);
+            string2 = this.c_U7X(item.XmlStream);
             string1 = new List<string>();
-            this.c_Y2Y(item.c_U2Y, item, string1);
+            this.c_Y2Y(item.XmlStream, item, string1);
         }
 
 
@@ -258,7 +258,7 @@ internal partial class c_JXA
                     }
                     else
                     {
-                        c_E3Y(item.c_U2Y);
+                        c_E3Y(item.XmlStream);
                     }
                 }
                 else
@@ -277,7 +277,7 @@ internal partial class c_JXA
         }
         else
         {
-            this.c_Y2Y(item.c_U2Y, item, new List<string>());
+            this.c_Y2Y(item.XmlStream, item, new List<string>());
         }
     }
     private void c_B3Y(c_F0A item, string relationshipId, string newRelationshipId)
@@ -483,7 +483,7 @@ internal partial class c_JXA
         memoryStream.Flush();
         // The item's markup stream is replaced by the rewritten copy, so the new relationship ids
         // become the ones written out later. The old stream is not read again after this.
-        item.c_U2Y = memoryStream;
+        item.XmlStream = memoryStream;
         return relationshipIds;
     }
     private void c_O3Y(XmlReader reader, XmlWriter writer, ref List<string> relationshipIds)
@@ -691,7 +691,7 @@ internal partial class c_JXA
         DictionaryEntry dictionaryEntry = item.c_WYA[relationshipId];
         string obj = dictionaryEntry.Value.ToString();
         obj = obj.Replace("media/", null);
-        PackageFolder mediaFolder = item.Document.c_CTX.c_HTX("word/media/");
+        PackageFolder mediaFolder = item.Document.c_CTX.FindFolder("word/media/");
         if (mediaFolder != null)
         {
             if (mediaFolder.c_JTX.ContainsKey(obj))

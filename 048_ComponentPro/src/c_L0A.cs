@@ -150,28 +150,28 @@ internal abstract class c_FZA : LineLayoutInfo
     private TableLayoutInfo Info { get { return (TableLayoutInfo)this; } }
 
     /// <summary>Whether the row has exactly its height.</summary>
-    internal bool c_WD5 { get { return Info.IsExactHeight; } set { Info.IsExactHeight = value; } }
+    internal bool HasExactHeight { get { return Info.IsExactHeight; } set { Info.IsExactHeight = value; } }
 
     /// <summary>The cell's vertical alignment.</summary>
     internal byte c_QZW { get { return Info.CellVerticalAlignment; } set { Info.CellVerticalAlignment = value; } }
 
     /// <summary>Whether the cell goes on a vertical merge.</summary>
-    internal bool c_L3S { get { return Info.IsVerticalMergeContinue; } set { Info.IsVerticalMergeContinue = value; } }
+    internal bool ContinuesVerticalMerge { get { return Info.IsVerticalMergeContinue; } set { Info.IsVerticalMergeContinue = value; } }
 
     /// <summary>Whether the cell starts a horizontal merge.</summary>
-    internal bool c_N3S { get { return Info.IsHorizontalMergeStart; } set { Info.IsHorizontalMergeStart = value; } }
+    internal bool StartsHorizontalMerge { get { return Info.IsHorizontalMergeStart; } set { Info.IsHorizontalMergeStart = value; } }
 
     /// <summary>Whether the cell is hidden, merged into the one before it.</summary>
     internal bool c_EO2 { get { return Info.IsHorizontalMergeContinue; } set { Info.IsHorizontalMergeContinue = value; } }
 
     /// <summary>Whether the cell starts a vertical merge.</summary>
-    internal bool c_DO2 { get { return Info.IsVerticalMergeStart; } set { Info.IsVerticalMergeStart = value; } }
+    internal bool StartsVerticalMerge { get { return Info.IsVerticalMergeStart; } set { Info.IsVerticalMergeStart = value; } }
 
     /// <summary>The row's height (negative for an exact height as the file gives it).</summary>
     internal double c_BSH { get { return Info.RowHeight; } set { Info.RowHeight = value; } }
 
     /// <summary>Whether the cell was split over a page break.</summary>
-    internal bool c_XD5 { get { return Info.SecondaryFlag; } set { Info.SecondaryFlag = value; } }
+    internal bool IsSplit { get { return Info.SecondaryFlag; } set { Info.SecondaryFlag = value; } }
 
     /// <summary>Whether the cell's bottom border is drawn even where borders are suppressed.</summary>
     internal bool c_XC4 { get { return Info.AuxFlag; } set { Info.AuxFlag = value; } }

@@ -29,11 +29,11 @@ internal class c_LAB : c_OBB
     {
         get
         {
-            return this.header.c_LQ6;
+            return this.header.GoalWidth;
         }
         set
         {
-            this.header.c_LQ6 = value;
+            this.header.GoalWidth = value;
             return;
         }
     }
@@ -42,11 +42,11 @@ internal class c_LAB : c_OBB
     {
         get
         {
-            return this.header.c_NQ6;
+            return this.header.GoalHeight;
         }
         set
         {
-            this.header.c_NQ6 = value;
+            this.header.GoalHeight = value;
             return;
         }
     }
@@ -63,7 +63,7 @@ internal class c_LAB : c_OBB
     {
         get
         {
-            return this.header.c_OQ6;
+            return this.header.ScaleX;
         }
     }
     
@@ -71,7 +71,7 @@ internal class c_LAB : c_OBB
     {
         get
         {
-            return this.header.c_V9E;
+            return this.header.ScaleY;
         }
     }
     
@@ -153,7 +153,7 @@ internal class c_LAB : c_OBB
             System.IO.BinaryReader reader = new System.IO.BinaryReader(source);
             this.header.c_TYB(reader);
             this.dataOffset = (int)this.buffer.Position;
-            this.shape = c_S9A.c_VR7(this.header.c_AK6 - this.header.c_CQ6, this.buffer);
+            this.shape = c_S9A.c_VR7(this.header.TotalLength - this.header.HeaderLength, this.buffer);
             this.c_GH3();
             c_AAB blip = c_S9A.c_XR7(this.shape);
             this.isMetafile = blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Emf) || blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Wmf);
@@ -172,7 +172,7 @@ internal class c_LAB : c_OBB
         {
             if (this.shape == null)
             {
-                int size = this.header.c_AK6 - this.header.c_CQ6;
+                int size = this.header.TotalLength - this.header.HeaderLength;
                 if (size > 0)
                 {
                     this.buffer.Position = (long)0;

@@ -32,9 +32,9 @@ internal class c_MAB
         long start;
         int end;
         c_S9A shape;
-        this.header.c_S0W(height, width, picture.HeightScale, picture.WidthScale);
+        this.header.SetGoalSize(height, width, picture.HeightScale, picture.WidthScale);
         this.header.c_ER6 = 0;
-        this.header.c_L8C = 100;
+        this.header.MappingMode = 100;
         this.header.c_EQ6 = 8;
         shape = new c_S9A();
         shape.c_QR7(picture);
@@ -42,8 +42,8 @@ internal class c_MAB
         this.stream.Position = this.stream.Position + 68;
         shape.c_TR7(this.stream);
         end = (int)this.stream.Position;
-        this.header.c_AK6 = (int)(end - start);
-        this.header.c_CQ6 = 68;
+        this.header.TotalLength = (int)(end - start);
+        this.header.HeaderLength = 68;
         this.stream.Position = start;
         this.header.c_FOB(this.stream);
         this.stream.Position = end;
@@ -55,15 +55,15 @@ internal class c_MAB
         c_S9A shape = shapeObject.c_J0W;
         if (shape != null)
         {
-            if (shapeObject.c_R0W.c_CQ6 == 68)
+            if (shapeObject.c_R0W.HeaderLength == 68)
             {
                 long start = this.stream.Position;
                 this.stream.Position = this.stream.Position + 68;
                 shape.c_TR7(this.stream);
                 int end = (int)this.stream.Position;
                 c_M5A shapeHeader = shapeObject.c_R0W;
-                shapeHeader.c_AK6 = (int)(end - start);
-                shapeHeader.c_CQ6 = 68;
+                shapeHeader.TotalLength = (int)(end - start);
+                shapeHeader.HeaderLength = 68;
                 this.stream.Position = start;
                 shapeHeader.c_FOB(this.stream);
                 this.stream.Position = end;
@@ -83,8 +83,8 @@ internal class c_MAB
             writer.Write(shapeObject.c_KEX);
             int end = (int)this.stream.Position;
             c_M5A shapeHeader = shapeObject.c_R0W;
-            shapeHeader.c_AK6 = (int)(end - start);
-            shapeHeader.c_CQ6 = 68;
+            shapeHeader.TotalLength = (int)(end - start);
+            shapeHeader.HeaderLength = 68;
             this.stream.Position = start;
             shapeHeader.c_FOB(this.stream);
             this.stream.Position = end;
@@ -104,14 +104,14 @@ internal class c_MAB
         shape.c_UR7();
         height = (int)System.Math.Round((double)(textBox.Height * ((float)20)));
         width = (int)System.Math.Round((double)(textBox.Width * ((float)20)));
-        this.header.c_S0W(height, width, 100, 100);
+        this.header.SetGoalSize(height, width, 100, 100);
         start = (int)this.stream.Position;
         this.stream.Position = this.stream.Position + 68;
         shape.c_TR7(this.stream);
         end = (int)this.stream.Position;
-        this.header.c_AK6 = (int)(end - start);
-        this.header.c_CQ6 = 68;
-        this.header.c_L8C = 100;
+        this.header.TotalLength = (int)(end - start);
+        this.header.HeaderLength = 68;
+        this.header.MappingMode = 100;
         this.header.c_EQ6 = 2;
         this.stream.Position = start;
         this.header.c_FOB(this.stream);

@@ -6,7 +6,7 @@ internal class c_U9A : c_A8A
     {
         get
         {
-            c_S9A shape = this.c_YCG[0] as c_S9A;
+            c_S9A shape = this.ChildRecords[0] as c_S9A;
             if (shape != null)
             {
                 return shape.c_K0W;

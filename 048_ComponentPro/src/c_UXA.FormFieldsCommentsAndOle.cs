@@ -993,7 +993,7 @@ internal partial class c_EXA
     private PackageFile c_ZUX(string folder, string fileName)
     {
         fileName = fileName.Replace(folder, string.Empty);
-        PackageFolder relationshipPart = c_U7Q.c_CTX.c_HTX(folder);
+        PackageFolder relationshipPart = c_U7Q.c_CTX.FindFolder(folder);
 
         if (relationshipPart.c_JTX.ContainsKey(fileName))
             return relationshipPart.c_JTX[fileName];

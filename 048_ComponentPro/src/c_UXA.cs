@@ -167,7 +167,7 @@ internal partial class c_EXA
         {
             if (!c_WSX.ContainsKey(partName))
             {
-                PackageFolder wordFolder = c_U7Q.c_CTX.c_HTX("word/");
+                PackageFolder wordFolder = c_U7Q.c_CTX.FindFolder("word/");
                 // Returns null, and caches nothing, when the part has no relationship entry or the
                 // entry has no stream, so later calls look again.
                 if (!wordFolder.c_WYA.ContainsKey("word/_rels/" + partName) ||
@@ -720,8 +720,8 @@ internal partial class c_EXA
             {
                 // The whole code collected so far is parsed again each time, so a code split
                 // across runs is read as one.
-                c_XSW.c_KXW += pText;
-                c_XSW.ParseFieldCode(c_XSW.c_KXW);
+                c_XSW.FormattedResult += pText;
+                c_XSW.ParseFieldCode(c_XSW.FormattedResult);
                 return;
             }
             else if (c_XSW != null && c_XSW.FieldType != FieldType.FieldIf &&
@@ -797,7 +797,7 @@ internal partial class c_EXA
                     c_ASX.Append(pText);
                     if (c_ZRX != FieldCharType.Seperate)
                     {
-                        field.c_KXW += pText;
+                        field.FormattedResult += pText;
                     }
 
                     return;
@@ -805,7 +805,7 @@ internal partial class c_EXA
             }
             else
             {
-                field.c_KXW = pText;
+                field.FormattedResult = pText;
             }
 
             // Once a field is created, the held text has been used and is cleared.

@@ -106,7 +106,7 @@ internal partial class c_VXA
 		// The flag stays set only while the styles part is being written.
 		c_U7Z = true;
 		MemoryStream memoryStream = new MemoryStream();
-		c_L8Z(memoryStream);
+		StartPart(memoryStream);
 		c_FGR.WriteStartElement("w", "styles", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		c_FGR.WriteAttributeString("xmlns", "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		c_FGR.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
@@ -180,7 +180,7 @@ internal partial class c_VXA
 		// sizes below.
 		if (document.c_K4W != null)
 		{
-			c_VA0(document.c_K4W);
+			WriteRunProperties(document.c_K4W);
 		}
 		else
 		{
@@ -212,7 +212,7 @@ internal partial class c_VXA
 		if (document.c_J4W != null)
 		{
 			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_PA0(document.c_J4W, null);
+			WriteParagraphProperties(document.c_J4W, null);
 			c_FGR.WriteEndElement();
 		}
 		c_FGR.WriteEndElement();
@@ -558,15 +558,15 @@ internal partial class c_VXA
 		{
 			ParagraphStyle paragraphStyle = style as ParagraphStyle;
 			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			// The style's numbering is written by c_PA0 at its place among the properties
+			// The style's numbering is written by WriteParagraphProperties at its place among the properties
 			// (WriteStyleNumbering).
 			numberingStyle = paragraphStyle;
-			c_PA0(paragraphStyle.ParagraphFormat, null);
+			WriteParagraphProperties(paragraphStyle.ParagraphFormat, null);
 			numberingStyle = null;
 			c_FGR.WriteEndElement();
 			// Character properties follow pPr, in keeping with the rPr-after-pPr order inside a
 			// style.
-			c_VA0(style.CharacterFormat);
+			WriteRunProperties(style.CharacterFormat);
 		}
 		else if (style is c_A1A)
 		{
@@ -574,13 +574,13 @@ internal partial class c_VXA
 		}
 		else
 		{
-			c_VA0(style.CharacterFormat);
+			WriteRunProperties(style.CharacterFormat);
 		}
 		c_FGR.WriteEndElement();
 	}
 
 	/// <summary>
-	/// A paragraph style's numbering (numPr), which c_PA0 writes at its place among the style's
+	/// A paragraph style's numbering (numPr), which WriteParagraphProperties writes at its place among the style's
 	/// paragraph properties.
 	/// </summary>
 	private void WriteStyleNumbering(ParagraphStyle paragraphStyle)
@@ -616,24 +616,24 @@ internal partial class c_VXA
 		if (!tableStyle.c_VCY.c_WUX)
 		{
 			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_PA0(tableStyle.c_VCY, null);
+			WriteParagraphProperties(tableStyle.c_VCY, null);
 			c_FGR.WriteEndElement();
 		}
 		if (!tableStyle.CharacterFormat.c_WUX)
 		{
-			c_VA0(tableStyle.CharacterFormat);
+			WriteRunProperties(tableStyle.CharacterFormat);
 		}
 		if (!tableStyle.c_LCY.c_WUX)
 		{
-			c_FE0(tableStyle.c_LCY);
+			WriteTableStyleTableProperties(tableStyle.c_LCY);
 		}
 		if (!tableStyle.c_OCY.c_WUX)
 		{
-			c_GE0(tableStyle.c_OCY);
+			WriteTableStyleRowProperties(tableStyle.c_OCY);
 		}
 		if (!tableStyle.c_QCY.c_WUX)
 		{
-			c_HE0(tableStyle.c_QCY);
+			WriteTableStyleCellProperties(tableStyle.c_QCY);
 		}
 		foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> entry in tableStyle.c_EVY)
 		{

@@ -203,8 +203,8 @@ internal class c_X2A : ElementLayouter {
 
     private bool ContainsLineBreak() {
         return (c_OF5 is TextRange && ((((TextRange)c_OF5).Text.Contains("\n") || ((TextRange)c_OF5).Text.Contains("\r")))) ||
-               (c_OF5 is TextWidgetPiece && (c_OF5 as TextWidgetPiece).c_UB5 != null &&
-                ((((TextWidgetPiece)c_OF5).c_UB5.Contains("\n") || (((TextWidgetPiece)c_OF5).c_UB5.Contains("\r")))));
+               (c_OF5 is TextWidgetPiece && (c_OF5 as TextWidgetPiece).PieceText != null &&
+                ((((TextWidgetPiece)c_OF5).PieceText.Contains("\n") || (((TextWidgetPiece)c_OF5).PieceText.Contains("\r")))));
     }
 
     private bool IsOversizedObject(SizeF size) {
@@ -792,7 +792,7 @@ internal class c_X2A : ElementLayouter {
                 range.OwnerParagraph.ChildNodes.IndexOf(range);
             }
             else if (item is TextWidgetPiece) {
-                range = ((TextWidgetPiece)item).c_MB5 as TextRange;
+                range = ((TextWidgetPiece)item).TextWidget as TextRange;
                 if (range.OwnerParagraph == null) {
                     return;
                 }

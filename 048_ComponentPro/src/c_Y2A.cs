@@ -233,7 +233,7 @@ internal class c_Y2A : ElementLayouter
 				break;
 			}
 			c_FZA cellFormat = cellLayouter.c_P9M.c_N2A as c_FZA;
-			cellBounds = GetCellBounds(cellFormat != null && cellFormat.c_DO2);
+			cellBounds = GetCellBounds(cellFormat != null && cellFormat.StartsVerticalMerge);
 			// A cell whose top lies below the free area's height cannot fit, so the row is marked
 			// as overflowing and no layout is attempted.
 			if (cellBounds.c_PYL > c_KE5.c_MA5.Height)
@@ -367,14 +367,14 @@ internal class c_Y2A : ElementLayouter
 		{
 			LaidOutWidget cell = rowLayout.c_MJ2[i];
 			c_FZA cellFormat = cell.c_P9M.c_N2A as c_FZA;
-			bool mergedWithPrevious = cellFormat.c_L3S;
+			bool mergedWithPrevious = cellFormat.ContinuesVerticalMerge;
 			bool cellContinued = false;
 			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.c_P9M.c_N2A.c_GDY.c_P5L + cell.c_P9M.c_N2A.c_GDY.c_O5L);
 			// The last row has no row below to continue the merge, so its cells always count as
 			// ending it.
 			if (c_GK5 != c_EK5.c_ZM2 - 1 && i < table.Rows[c_GK5 + 1].Cells.Count)
 			{
-				cellContinued = (c_EK5.c_HL2(c_GK5 + 1, i).c_N2A as c_FZA).c_L3S;
+				cellContinued = (c_EK5.c_HL2(c_GK5 + 1, i).c_N2A as c_FZA).ContinuesVerticalMerge;
 			}
 			// The row that closes a vertical merge grows to hold whatever merged height is still
 			// pending.
@@ -389,21 +389,21 @@ internal class c_Y2A : ElementLayouter
 		{
 			rowFormat.c_BSH *= -1.0;
 		}
-		// Unless c_WD5 is set, the largest vertical cell padding in the row is added to the row
+		// Unless HasExactHeight is set, the largest vertical cell padding in the row is added to the row
 		// height.
 		double rowHeight = rowFormat.c_BSH;
-		if (!rowFormat.c_WD5)
+		if (!rowFormat.HasExactHeight)
 		{
 			rowHeight += (float)maxVerticalPadding;
 		}
 		rowBounds.Width = c_KE5.c_MA5.Width;
-		// With c_WD5 and a positive height the row takes exactly that height; otherwise, outside
+		// With HasExactHeight and a positive height the row takes exactly that height; otherwise, outside
 		// headers and unsplit rows, the height is only a minimum.
-		if (rowFormat.c_WD5 && rowFormat.c_BSH > 0.0)
+		if (rowFormat.HasExactHeight && rowFormat.c_BSH > 0.0)
 		{
 			rowBounds.Height = (float)rowFormat.c_BSH;
 		}
-		else if (!layoutHeader && !rowFormat.c_XD5)
+		else if (!layoutHeader && !rowFormat.IsSplit)
 		{
 			rowBounds.Height = (float)Math.Max(rowBounds.Height, rowHeight);
 		}
@@ -462,7 +462,7 @@ internal class c_Y2A : ElementLayouter
 		LaidOutWidget cell = rowLayout.c_MJ2[column];
 		RectangleF cellBounds = cell.c_XON;
 		RectangleF rowBounds = rowLayout.c_XON;
-		bool continuesMerge = (cell.c_P9M.c_N2A as c_FZA).c_L3S;
+		bool continuesMerge = (cell.c_P9M.c_N2A as c_FZA).ContinuesVerticalMerge;
 		// On a continued table the first merged cell is treated as a new start, because its
 		// starting row was laid out on the previous page.
 		if (isContinuedTable && !mergeHandled)
@@ -522,11 +522,11 @@ internal class c_Y2A : ElementLayouter
 			// the search uses the first row on this page.
 			if (mergeHandled || (mergeStartRow == row && isContinuedTable))
 			{
-				cellFormat.c_N3S = true;
+				cellFormat.StartsHorizontalMerge = true;
 				currentRow = c_GK5;
 				mergeStartRow = row;
 			}
-			if (cellFormat.c_N3S && c_TC4.c_MJ2.Count + currentRow > row)
+			if (cellFormat.StartsHorizontalMerge && c_TC4.c_MJ2.Count + currentRow > row)
 			{
 				if (c_TC4.c_MJ2.Count == 0)
 				{
@@ -547,7 +547,7 @@ internal class c_Y2A : ElementLayouter
 				mergeStart.c_XON = mergeBounds;
 				break;
 			}
-			if (cellFormat.c_N3S && c_TC4.c_MJ2.Count <= row)
+			if (cellFormat.StartsHorizontalMerge && c_TC4.c_MJ2.Count <= row)
 			{
 				LaidOutWidget mergeStart = new LaidOutWidget((ILayoutWidget)c_EK5.c_HL2(row, column));
 				RectangleF mergeBounds = mergeStart.c_XON;
@@ -571,7 +571,7 @@ internal class c_Y2A : ElementLayouter
 				LaidOutWidget cell = row.c_MJ2[j];
 				c_FZA cellFormat = cell.c_P9M.c_N2A as c_FZA;
 				bool hidden = cellFormat.c_EO2;
-				if (cellFormat.c_L3S || hidden)
+				if (cellFormat.ContinuesVerticalMerge || hidden)
 				{
 					// Cells covered by a merge above, and hidden cells, are dropped from the
 					// output; merge cells not covered stay but are not aligned.
@@ -635,7 +635,7 @@ internal class c_Y2A : ElementLayouter
 				}
 				if (offset > 0f)
 				{
-					content.c_TD4(0.0, offset);
+					content.Offset(0.0, offset);
 				}
 				// Content bounds are cleared once their position has been shifted.
 				RectangleF emptyBounds = RectangleF.Empty;
@@ -755,7 +755,7 @@ internal class c_Y2A : ElementLayouter
 
 	private void LayoutCell(ElementLayouter cellLayouter, RectangleF cellBounds)
 	{
-		(cellLayouter.c_N2A as c_FZA).c_WD5 = (rowLayout.c_P9M.c_N2A as c_FZA).c_WD5;
+		(cellLayouter.c_N2A as c_FZA).HasExactHeight = (rowLayout.c_P9M.c_N2A as c_FZA).HasExactHeight;
 		(cellLayouter.c_N2A as c_FZA).c_YD5 = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
 		LaidOutWidget contentLayout = cellLayouter.c_P0N(cellBounds);
 		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.c_P9M, contentLayout.c_XON.Location);
@@ -846,14 +846,14 @@ internal class c_Y2A : ElementLayouter
 	private void HandleCellSplit(ElementLayouter cellLayouter)
 	{
 		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
-		if (rowFormat.c_WD5)
+		if (rowFormat.HasExactHeight)
 		{
 			AddCellLayout(cellLayouter);
 			c_GE5 = c_N3A.A;
 			return;
 		}
-		(cellLayout.c_P9M.c_N2A as c_FZA).c_XD5 = true;
-		rowFormat.c_XD5 = true;
+		(cellLayout.c_P9M.c_N2A as c_FZA).IsSplit = true;
+		rowFormat.IsSplit = true;
 		AddCellLayout(cellLayouter);
 		if (rowSplitState == default(c_N3A))
 		{
@@ -866,7 +866,7 @@ internal class c_Y2A : ElementLayouter
 		if (cellLayouter.c_QE5)
 		{
 			c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
-			if (rowFormat.c_WD5)
+			if (rowFormat.HasExactHeight)
 			{
 				if (cellLayout.c_XON.Height == 0f)
 				{
@@ -894,20 +894,20 @@ internal class c_Y2A : ElementLayouter
 
 	private void AddCellLayout(ElementLayouter cellLayouter)
 	{
-		if (!(rowLayout.c_P9M.c_N2A as c_FZA).c_WD5)
+		if (!(rowLayout.c_P9M.c_N2A as c_FZA).HasExactHeight)
 		{
 			splitCells[cellIndex] = ((cellLayouter.c_LC5 is SplitContainerRest) ? (cellLayouter.c_LC5 as SplitContainerRest) : new SplitContainerRest(cellLayouter.c_P9M as ILayoutWidgetContainer));
-			(splitCells[cellIndex].c_N2A as c_FZA).c_XD5 = true;
+			(splitCells[cellIndex].c_N2A as c_FZA).IsSplit = true;
 		}
 		rowLayout.c_MJ2.Add(cellLayout);
 		c_FZA cellFormat = cellLayout.c_P9M.c_N2A as c_FZA;
-		if (cellFormat.c_N3S)
+		if (cellFormat.StartsHorizontalMerge)
 		{
 			// The merge's first cell records its full content height plus padding, to be paid off
 			// row by row in ArrangeCellHeight.
 			pendingHeights[cellIndex] = (double)cellLayout.c_XON.Height + cellFormat.c_WJ2.c_P5L + cellFormat.c_GDY.c_P5L + cellFormat.c_GDY.c_O5L;
 		}
-		else if (!cellFormat.c_L3S)
+		else if (!cellFormat.ContinuesVerticalMerge)
 		{
 			ExtendRowBounds(cellLayouter);
 		}
@@ -1012,7 +1012,7 @@ internal class c_Y2A : ElementLayouter
 			}
 		}
 		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
-		bool exactHeight = rowFormat.c_WD5;
+		bool exactHeight = rowFormat.HasExactHeight;
 		if (exactHeight)
 		{
 			height = rowFormat.c_BSH;
@@ -1092,7 +1092,7 @@ internal class c_Y2A : ElementLayouter
 		for (bool hasPrevious = row > 0; hasPrevious; hasPrevious = row > 0)
 		{
 			LaidOutWidget previousRow = c_TC4.c_MJ2[row - 1];
-			if (previousRow.c_MJ2.Count - 1 <= column || (previousRow.c_MJ2[column].c_P9M.c_N2A as c_FZA).c_N3S)
+			if (previousRow.c_MJ2.Count - 1 <= column || (previousRow.c_MJ2[column].c_P9M.c_N2A as c_FZA).StartsHorizontalMerge)
 			{
 				return true;
 			}

@@ -33,7 +33,7 @@ internal class ListFormatConverter {
                 return;
             }
             int lsfLvc = lst.c_A5A[listIndex - 1].c_E63;
-            ListDefinitionRecord styl = lst.c_B5A.c_F63(lsfLvc);
+            ListDefinitionRecord styl = lst.c_B5A.FindDefinition(lsfLvc);
             ListOverrideRecord lsfInstance=lst.c_A5A[listIndex - 1];
             if (lsfInstance.c_H63.Count > 0) {
                 listFormat.c_U9X = GetOverrideStyleName(listIndex, source, lsfInstance, listFormat);
@@ -93,7 +93,7 @@ internal class ListFormatConverter {
         if (ls != 32767 && ls>0 && ls <= source.c_KNA.c_A5A.Count) {
             c_KNA lst = source.c_KNA;
             int lsfLvc = lst.c_A5A[ls - 1].c_E63;
-            ListDefinitionRecord wLS = (ListDefinitionRecord)lst.c_B5A.c_F63(lsfLvc);
+            ListDefinitionRecord wLS = (ListDefinitionRecord)lst.c_B5A.FindDefinition(lsfLvc);
             ListOverrideRecord lsf=lst.c_A5A[ls-1];
             if (lsf.c_H63.Count > 0) {
                 listFormat.c_AJ2 = GetOverrideStyleName(ls, source, lsf, listFormat);

@@ -844,10 +844,10 @@ using System.Collections.Generic;
 		}
 		if(textBoxes != null) {
 			if(textBoxes.c_QC7 != null) {
-				EscherChildRecords mainShapes = mainDrawing.c_PG7.c_YCG;
+				EscherChildRecords mainShapes = mainDrawing.c_PG7.ChildRecords;
 			}
 			if(textBoxes.c_SC7 != null) {
-				EscherChildRecords headerShapes = headerDrawing.c_PG7.c_YCG;
+				EscherChildRecords headerShapes = headerDrawing.c_PG7.ChildRecords;
 			}
 			int count = pieceTable.c_EQ5;
 			int headerLength = fib.c_G85 + 2;

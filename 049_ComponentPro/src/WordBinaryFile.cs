@@ -155,15 +155,15 @@ internal class WordBinaryFile : IDisposable
     {
         container.Position = 0;
         using (CompoundStorageNode source = new CompoundStorageNode(container))
-        using (CompoundStorageNode pool = document.c_N5W == null || document.c_N5W.Length == 0 ? CompoundStorageNode.c_CWV() : new CompoundStorageNode(new MemoryStream(document.c_N5W)))
+        using (CompoundStorageNode pool = document.c_N5W == null || document.c_N5W.Length == 0 ? CompoundStorageNode.CreateNew() : new CompoundStorageNode(new MemoryStream(document.c_N5W)))
         {
-            CompoundStorageNode objects = pool.c_LVV.Length > 0 && Array.IndexOf(pool.c_LVV, "ObjectPool") >= 0 ? pool.c_C3V("ObjectPool") : pool.c_E3V("ObjectPool");
+            CompoundStorageNode objects = pool.c_LVV.Length > 0 && Array.IndexOf(pool.c_LVV, "ObjectPool") >= 0 ? pool.c_C3V("ObjectPool") : pool.CreateStorage("ObjectPool");
             using (objects)
-            using (CompoundStorageNode target = objects.c_E3V("_" + storageId))
-                CompoundStorageNode.c_L3V(source, target);
+            using (CompoundStorageNode target = objects.CreateStorage("_" + storageId))
+                CompoundStorageNode.CopyContents(source, target);
             MemoryStream output = new MemoryStream();
             pool.Flush();
-            pool.c_FWV(output);
+            pool.WriteTo(output);
             document.c_N5W = output.ToArray();
         }
     }
@@ -178,11 +178,11 @@ internal class WordBinaryFile : IDisposable
         using (CompoundStorageNode target = new CompoundStorageNode(targetPool))
         {
             using (CompoundStorageNode targetObjects = target.c_C3V("ObjectPool"))
-            using (CompoundStorageNode targetObject = Array.IndexOf(targetObjects.c_LVV, name) >= 0 ? targetObjects.c_C3V(name) : targetObjects.c_E3V(name))
-                CompoundStorageNode.c_L3V(sourceObject, targetObject);
+            using (CompoundStorageNode targetObject = Array.IndexOf(targetObjects.c_LVV, name) >= 0 ? targetObjects.c_C3V(name) : targetObjects.CreateStorage(name))
+                CompoundStorageNode.CopyContents(sourceObject, targetObject);
             MemoryStream output = new MemoryStream();
             target.Flush();
-            target.c_FWV(output);
+            target.WriteTo(output);
             bytes = output.ToArray();
         }
     }

@@ -847,7 +847,7 @@ internal class WordChunkWriter
             picture.AlternativeText = pictureShape.c_QDX.c_UZW;
 
             if (shape.c_RDX != null)
-                picture.c_SDX = shape.c_RDX.c_TDX;
+                picture.c_SDX = shape.c_RDX.AllowOverlap;
 
             // A picture wrapped behind text that is not flagged as below text is moved in front of
             // the text.
@@ -901,9 +901,9 @@ internal class WordChunkWriter
     private void ProcessShapeChildren(c_A8A shape, ComponentPro.Word.ShapeObject shapeObject)
     {
         EscherRecord child = null;
-        for (int index = 0, count = shape.c_YCG.Count; index < count; ++index)
+        for (int index = 0, count = shape.ChildRecords.Count; index < count; ++index)
         {
-            child = shape.c_YCG[index] as EscherRecord;
+            child = shape.ChildRecords[index] as EscherRecord;
             if (child is c_R9A)
             {
                 c_R9A childShape = child as c_R9A;
@@ -1014,7 +1014,7 @@ internal class WordChunkWriter
 
             //Making TF positon as per configuration
             if (picture.c_V9A != null && picture.c_V9A.c_J0W != null && picture.c_V9A.c_J0W.c_RDX != null)
-                picture.c_SDX = picture.c_V9A.c_J0W.c_RDX.c_TDX;
+                picture.c_SDX = picture.c_V9A.c_J0W.c_RDX.AllowOverlap;
         }
     }
 
@@ -1090,7 +1090,7 @@ internal class WordChunkWriter
         currentField = CreateField(fieldCode);
         if (currentField.FieldType == ComponentPro.Word.FieldType.FieldUnknown)
         {
-            currentField.c_EFX = (int)fieldInfo.c_RJA;
+            currentField.ResultNestingLevel = (int)fieldInfo.c_RJA;
         }
 
         ReaderElementType chunkType = reader.c_EBX;
@@ -1334,7 +1334,7 @@ internal class WordChunkWriter
         field.ParseFieldCode(fieldCode);
         // parse the whole field first, to check which type
         field.FieldType = fieldType;
-        field.c_KXW = originalFieldCode;
+        field.FormattedResult = originalFieldCode;
         // this is the string that needs to be used as Original field text
         return field;
     }

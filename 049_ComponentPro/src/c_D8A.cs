@@ -74,12 +74,12 @@ internal class c_D8A
    {
       if (c_T6W != null && c_T6W.c_X7A != null) {
          EscherRecord record = null;
-         for (int i = 0, count = c_T6W.c_X7A.c_YCG.Count; i < count; i++) {
-            record = (c_T6W.c_X7A.c_YCG[i]) as EscherRecord;
+         for (int i = 0, count = c_T6W.c_X7A.ChildRecords.Count; i < count; i++) {
+            record = (c_T6W.c_X7A.ChildRecords[i]) as EscherRecord;
             if (record is c_M8A) {
                (record as c_M8A).c_FOB(stream);
             } else {
-               record.c_CG3(stream);
+               record.GetDataLength(stream);
             }
          }
       }
@@ -102,7 +102,7 @@ internal class c_D8A
       c_W6W();
       DrawingPart kind = c_OG7(documentType);
       c_R8A drawing = c_L6W(kind);
-      drawing.c_PG7.c_YCG.Add(record);
+      drawing.c_PG7.ChildRecords.Add(record);
       RegisterBlips(record as c_A8A);
       c_EG7(record as c_A8A);
    }
@@ -152,7 +152,7 @@ internal class c_D8A
    {
       c_S9A shape = c_WG7(shapeId);
       shape.c_QE7 = value;
-      c_P8A record = shape.c_TE7(OfficeArtRecordType.O) as c_P8A;
+      c_P8A record = shape.FindChild(OfficeArtRecordType.O) as c_P8A;
       if (record != null) { record.c_QE7 = value; }
    }
 
@@ -221,15 +221,15 @@ internal class c_D8A
       bool removed = false;
       EscherRecord record = null;
       c_N6W.Remove(shapeId);
-      for (int i = 0, count = drawing.c_YCG.Count; i < count; i++)
+      for (int i = 0, count = drawing.ChildRecords.Count; i < count; i++)
       {
          if (removed) { return; }
-         record = drawing.c_YCG[i] as EscherRecord;
+         record = drawing.ChildRecords[i] as EscherRecord;
          if (record is c_S9A)
          {
             if (((record as c_S9A).c_K0W.c_SZW == shapeId))
             {
-               drawing.c_YCG.Remove(record);
+               drawing.ChildRecords.Remove(record);
                removed = true;
             }
          }
@@ -240,19 +240,19 @@ internal class c_D8A
 
    internal void c_JH7(int index)
    {
-      foreach (EscherRecord record in c_T6W.c_YCG) {
-         if (record is c_L8A && index <= (record as c_L8A).c_YCG.Count) {
-            (record as c_L8A).c_YCG.RemoveAt(index - 1); //Since index starts from 0
+      foreach (EscherRecord record in c_T6W.ChildRecords) {
+         if (record is c_L8A && index <= (record as c_L8A).ChildRecords.Count) {
+            (record as c_L8A).ChildRecords.RemoveAt(index - 1); //Since index starts from 0
             break;
          }
       }
    }
    internal void c_S6W(int index, c_M8A blip)
    {
-      foreach (EscherRecord record in c_T6W.c_YCG) {
-         if (record is c_L8A && index <= (record as c_L8A).c_YCG.Count) {
+      foreach (EscherRecord record in c_T6W.ChildRecords) {
+         if (record is c_L8A && index <= (record as c_L8A).ChildRecords.Count) {
             
-            ((record as c_L8A).c_YCG[index - 1] as c_M8A).c_W7A.c_T0W = blip.c_W7A.c_T0W;
+            ((record as c_L8A).ChildRecords[index - 1] as c_M8A).c_W7A.c_T0W = blip.c_W7A.c_T0W;
             break;
          }
       }
@@ -261,7 +261,7 @@ internal class c_D8A
    {
       c_R8A drawing = c_L6W(DrawingPart.A);
       if (drawing != null) {
-         foreach (EscherRecord record in drawing.c_YCG) {
+         foreach (EscherRecord record in drawing.ChildRecords) {
             if (record is c_S9A) { return record as c_S9A; }
          }
       }
@@ -273,8 +273,8 @@ internal class c_D8A
       bool hasBlip = false;
       if (c_T6W.c_X7A != null) {
          c_L8A store = c_T6W.c_X7A as c_L8A;
-         if (store.c_YCG.Count >= index) {
-            c_M8A entry = (c_M8A)(store.c_YCG[index - 1]);
+         if (store.ChildRecords.Count >= index) {
+            c_M8A entry = (c_M8A)(store.ChildRecords[index - 1]);
             if (entry.c_W7A != null)
                hasBlip = true;
          }
@@ -284,15 +284,15 @@ internal class c_D8A
 
    private void LoadBlips(c_A8A container, Stream stream) {
 
-      for (int i = 0; i < container.c_YCG.Count; i++) {
+      for (int i = 0; i < container.ChildRecords.Count; i++) {
 
-         EscherRecord record = container.c_YCG[i] as EscherRecord;
+         EscherRecord record = container.ChildRecords[i] as EscherRecord;
          if (record is c_S9A) {
             c_S9A shape= record as c_S9A;
             if (shape.c_K0W != null) {
                int index = GetBlipIndex(record as c_S9A);
-               if (index >= 0 && c_T6W.c_X7A != null && index < c_T6W.c_X7A.c_YCG.Count) {
-                  c_M8A entry = c_T6W.c_X7A.c_YCG[index] as c_M8A;
+               if (index >= 0 && c_T6W.c_X7A != null && index < c_T6W.c_X7A.ChildRecords.Count) {
+                  c_M8A entry = c_T6W.c_X7A.ChildRecords[index] as c_M8A;
                   if (entry != null) {
                      entry.c_TYB(stream);
                      shape.c_M0W = entry;
@@ -338,7 +338,7 @@ internal class c_D8A
 
    private void WriteDrawingGroup(Stream stream)
    {
-      c_T6W.c_CG3(stream);
+      c_T6W.GetDataLength(stream);
    }
 
    private void WriteDrawings(Stream stream)
@@ -346,7 +346,7 @@ internal class c_D8A
       foreach (c_R8A drawing in c_V6W)
       {
          stream.WriteByte((byte)drawing.DrawingPart);
-         drawing.c_CG3(stream);
+         drawing.GetDataLength(stream);
       }
    }
 
@@ -363,8 +363,8 @@ internal class c_D8A
    {
       c_T6W = new c_T8A();
       c_S8A header = new c_S8A();
-      c_T6W.c_YCG.Add(header);
-      c_T6W.c_YCG.Add(new c_L8A());
+      c_T6W.ChildRecords.Add(header);
+      c_T6W.ChildRecords.Add(new c_L8A());
    }
 
    private void CreateDrawing(DrawingPart kind, int drawingId, int shapeId)
@@ -376,34 +376,34 @@ internal class c_D8A
       drawingRecord.c_ZH7 = drawingId;
       drawingRecord.c_WH7 = 1;
       drawingRecord.c_GJ7 = shapeId;
-      drawing.c_YCG.Add(drawingRecord);
+      drawing.ChildRecords.Add(drawingRecord);
       c_U9A groupContainer = new c_U9A();
-      drawing.c_YCG.Add(groupContainer);
+      drawing.ChildRecords.Add(groupContainer);
       c_S9A groupShape = new c_S9A();
-      groupContainer.c_YCG.Add(groupShape);
+      groupContainer.ChildRecords.Add(groupShape);
       c_T9A groupInfo = new c_T9A();
-      groupShape.c_YCG.Add(groupInfo);
+      groupShape.ChildRecords.Add(groupInfo);
       c_R9A shapeRecord = new c_R9A();
       shapeRecord.c_SZW = shapeId;
       shapeRecord.c_QVG = true;
       shapeRecord.c_KJ7 = true;
       shapeRecord.c_GXA = c_BAB.OD;
-      groupShape.c_YCG.Add(shapeRecord);
+      groupShape.ChildRecords.Add(shapeRecord);
       c_N6W.Add(groupShape.c_K0W.c_SZW, groupShape);
       if (kind == DrawingPart.A) {
          c_S9A background = new c_S9A();
-         drawing.c_YCG.Add(background.c_F6W());
+         drawing.ChildRecords.Add(background.c_F6W());
          c_N6W.Add(background.c_K0W.c_SZW, background);
       } 
-      drawing.c_YCG.Add(new c_Q9A());
+      drawing.ChildRecords.Add(new c_Q9A());
    }
 
    private static c_S9A FindShapeContainer(c_A8A container, int shapeId)
    {
       EscherRecord record = null;
-      for (int i = 0, count = container.c_YCG.Count; i < count; i++)
+      for (int i = 0, count = container.ChildRecords.Count; i < count; i++)
       {
-         record = container.c_YCG[i] as EscherRecord;
+         record = container.ChildRecords[i] as EscherRecord;
          if (record is c_R9A)
          {
             c_R9A shapeRecord = record as c_R9A;
@@ -424,16 +424,16 @@ internal class c_D8A
 
       if (shape.c_M0W != null)
       {
-         if (c_T6W.c_X7A == null) { c_T6W.c_YCG.Add(new c_L8A()); }
-         c_T6W.c_X7A.c_YCG.Add(shape.c_M0W as EscherRecord);
+         if (c_T6W.c_X7A == null) { c_T6W.ChildRecords.Add(new c_L8A()); }
+         c_T6W.c_X7A.ChildRecords.Add(shape.c_M0W as EscherRecord);
          if (shape.c_K0W.c_GXA == c_BAB.ZC)
          {
-            shape.c_NJ7 = c_T6W.c_X7A.c_YCG.Count;
+            shape.c_NJ7 = c_T6W.c_X7A.ChildRecords.Count;
          }
          else
          {
             c_J8A blipId = shape.c_H0W.c_SMG[PictureShapePropertyIds.c_GBC] as c_J8A;
-            if (blipId != null) { blipId.c_GBC = (uint)c_T6W.c_X7A.c_YCG.Count; }
+            if (blipId != null) { blipId.c_GBC = (uint)c_T6W.c_X7A.ChildRecords.Count; }
          }
       }
    }
@@ -451,9 +451,9 @@ internal class c_D8A
    private void RegisterBlips(c_A8A container)
    {
       if (container is c_S9A) { RegisterBlip(container as c_S9A); }
-      for (int i = 0; i < container.c_YCG.Count; i++)
+      for (int i = 0; i < container.ChildRecords.Count; i++)
       {
-         EscherRecord record = container.c_YCG[i] as EscherRecord;
+         EscherRecord record = container.ChildRecords[i] as EscherRecord;
          if (record is c_S9A) { RegisterBlip(record as c_S9A); }
          else if (record is c_A8A) { RegisterBlips(record as c_A8A); }
       }
@@ -491,7 +491,7 @@ internal class c_D8A
    private int CountShapes(c_A8A container)
    {
       int count = 0;
-      foreach (EscherRecord record in container.c_YCG)
+      foreach (EscherRecord record in container.ChildRecords)
       {
          if (record is c_S9A) { count++; }
          else if (record is c_A8A) { count += CountShapes(record as c_A8A); }
@@ -526,7 +526,7 @@ internal class c_D8A
          return;
       }
 
-      foreach (EscherRecord record in container.c_YCG)
+      foreach (EscherRecord record in container.ChildRecords)
       {
          if (record is c_A8A)
          {

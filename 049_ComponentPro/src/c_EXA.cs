@@ -296,7 +296,7 @@ internal partial class c_EXA
     private void c_BTX(WordDocument document)
     {
         DocxPackage zip = new DocxPackage();
-        zip.c_CFC(c_BRX);
+        zip.Load(c_BRX);
         document.c_CTX = zip;
         c_DTX(zip);
         c_ETX(zip);
@@ -314,7 +314,7 @@ internal partial class c_EXA
 
     private void c_ETX(DocxPackage package)
     {
-        PackageFolder folder = package.c_HTX("word/theme/");
+        PackageFolder folder = package.FindFolder("word/theme/");
 
         // Only theme1.xml is read for theme fonts.
         if (folder.c_JTX.ContainsKey("theme1.xml"))
@@ -322,7 +322,7 @@ internal partial class c_EXA
             c_KTX(folder.c_JTX["theme1.xml"].c_ZCG);
         }
 
-        folder = package.c_HTX("word/");
+        folder = package.FindFolder("word/");
 
         if (folder.c_WYA.ContainsKey("word/_rels/document.xml.rels"))
         {
@@ -330,7 +330,7 @@ internal partial class c_EXA
             ReadRelationships(relationships.c_ZCG);
         }
 
-        folder = package.c_HTX("word/");
+        folder = package.FindFolder("word/");
 
         if (folder.c_JTX.ContainsKey("numbering.xml"))
         {
@@ -420,7 +420,7 @@ internal partial class c_EXA
 
     private void c_DTX(DocxPackage package)
     {
-        PackageFolder folder = package.c_HTX("docProps/");
+        PackageFolder folder = package.FindFolder("docProps/");
 
         foreach (string name in folder.c_JTX.Keys)
         {

@@ -100,7 +100,7 @@ internal partial class c_JXA
 		_writer.Flush();
 		// Writes the buffered core-properties part into the package at this path. The third
 		// argument is false here, but true for the custom and extended parts.
-		_package.c_WTM("docProps\\core.xml", stream, false, System.IO.FileAttributes.Archive);
+		_package.AddEntry("docProps\\core.xml", stream, false, System.IO.FileAttributes.Archive);
 	}
 	private void SaveCustomProperties()
 	{
@@ -181,7 +181,7 @@ internal partial class c_JXA
 		}
 		_writer.WriteEndElement();
 		_writer.Flush();
-		_package.c_WTM("docProps\\custom.xml", stream, true, System.IO.FileAttributes.Archive);
+		_package.AddEntry("docProps\\custom.xml", stream, true, System.IO.FileAttributes.Archive);
 	}
 	private void SaveExtendedProperties()
 	{
@@ -269,7 +269,7 @@ internal partial class c_JXA
 		}
 		_writer.WriteEndElement();
 		_writer.Flush();
-		_package.c_WTM("docProps\\app.xml", stream, true, System.IO.FileAttributes.Archive);
+		_package.AddEntry("docProps\\app.xml", stream, true, System.IO.FileAttributes.Archive);
 	}
 	/// <summary>
 	/// Default styles (Normal, Default Paragraph Font, Table Normal or Normal Table, No List) count

@@ -12,7 +12,7 @@ using ComponentPro.Word;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       protected override void c_ZE7(Stream stream)
       {
-         c_J5O.c_XBG = c_YCG.Count;
+         c_J5O.c_XBG = ChildRecords.Count;
          base.c_ZE7(stream);
       }
 #endif

@@ -159,9 +159,9 @@ internal partial class WordPdfRenderer : RendererBase
     {
         string target = "";
         string fragment = string.Empty;
-        if (hyperlink.c_NKL.IsLocal && hyperlink.c_NKL.c_S7W != null && hyperlink.c_NKL.c_S7W != string.Empty)
+        if (hyperlink.c_NKL.IsLocal && hyperlink.c_NKL.HyperlinkBookmark != null && hyperlink.c_NKL.HyperlinkBookmark != string.Empty)
         {
-            fragment = "#" + hyperlink.c_NKL.c_S7W;
+            fragment = "#" + hyperlink.c_NKL.HyperlinkBookmark;
         }
         Dictionary<string, RendererBase.BookmarkTarget> bookmarkLink;
         RendererBase.BookmarkTarget bookmarkTarget;

@@ -22,9 +22,9 @@ namespace ComponentPro.Word.Tests
         public void ZipPackageGivesItsFoldersAndParts()
         {
             MemoryZipArchive zip = new MemoryZipArchive();
-            zip.c_WTM("word\\document.xml", Text("<w:document/>"), true, FileAttributes.Archive);
-            zip.c_WTM("word/_rels/document.xml.rels", Text("<Relationships/>"), true, FileAttributes.Archive);
-            zip.c_WTM("word/theme/theme1.xml", Text("<theme/>"), true, FileAttributes.Archive);
+            zip.AddEntry("word\\document.xml", Text("<w:document/>"), true, FileAttributes.Archive);
+            zip.AddEntry("word/_rels/document.xml.rels", Text("<Relationships/>"), true, FileAttributes.Archive);
+            zip.AddEntry("word/theme/theme1.xml", Text("<theme/>"), true, FileAttributes.Archive);
             MemoryStream archive = new MemoryStream();
             zip.c_CBC(archive, false);
             archive.Position = 0;
@@ -35,9 +35,9 @@ namespace ComponentPro.Word.Tests
             Assert.True(read.c_UUD("word\\theme\\theme1.xml") >= 0);
 
             DocxPackage package = new DocxPackage();
-            package.c_CFC(read);
-            Assert.Contains("document.xml", package.c_HTX("word/").c_JTX.Keys);
-            Assert.Contains("word/_rels/document.xml.rels", package.c_HTX("word/").c_WYA.Keys);
+            package.Load(read);
+            Assert.Contains("document.xml", package.FindFolder("word/").c_JTX.Keys);
+            Assert.Contains("word/_rels/document.xml.rels", package.FindFolder("word/").c_WYA.Keys);
             Assert.Null(package.c_ZUX("word/x.xml"));
             Assert.Equal("<theme/>", new StreamReader(package.c_ZUX("word/theme/theme1.xml").c_ZCG).ReadToEnd());
         }

@@ -27,7 +27,7 @@ internal class ZlibInflater
     }
 
     /// <summary>The next count bits (least significant first) without taking them, or -1 when the input has fewer.</summary>
-    internal int c_FJM(int count)
+    internal int PeekBits(int count)
     {
         while (bitCount < count)
         {
@@ -39,15 +39,15 @@ internal class ZlibInflater
         return (int)(bitBuffer & ((1u << count) - 1));
     }
 
-    /// <summary>Drops count bits taken with c_FJM.</summary>
-    internal void c_HJM(int count)
+    /// <summary>Drops count bits taken with PeekBits.</summary>
+    internal void DropBits(int count)
     {
         bitBuffer >>= count;
         bitCount -= count;
     }
 
     /// <summary>The bits held and not yet taken.</summary>
-    internal int c_ZHM { get { return bitCount; } }
+    internal int AvailableBits { get { return bitCount; } }
 }
 
 /// <summary>Deflates what is written to it into the base stream (raw deflate, as a ZIP entry holds it).</summary>

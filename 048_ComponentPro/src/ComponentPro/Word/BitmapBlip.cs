@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// 16字节的MD4校验和，图像内容可用于校验图像内容的正确性
         /// </summary>
-        public byte[] c_LB7
+        public byte[] Checksum
         {
             get { return primaryHash; }
             set { primaryHash = value; }
@@ -58,7 +58,7 @@ namespace ComponentPro.Word
         public override System.Drawing.Image c_TYB(Stream stream, int length, bool hasSecondHash)
         {
             //blipFileHashA
-            stream.Read(c_LB7, 0, c_LB7.Length);
+            stream.Read(Checksum, 0, Checksum.Length);
             int len = 16;
             if (hasSecondHash)
             {

@@ -35,7 +35,7 @@ internal class CompoundStorageNode : Stream
     private c_ETA Storage { get { return storage ?? file.c_YUV; } }
 
     /// <summary>A new empty compound document.</summary>
-    internal static CompoundStorageNode c_CWV()
+    internal static CompoundStorageNode CreateNew()
     {
         return new CompoundStorageNode(new OleCompoundFile("Root Entry", true), null, null);
     }
@@ -52,7 +52,7 @@ internal class CompoundStorageNode : Stream
     }
 
     /// <summary>A new storage with the name inside this one.</summary>
-    internal CompoundStorageNode c_E3V(string name)
+    internal CompoundStorageNode CreateStorage(string name)
     {
         return new CompoundStorageNode(file, ((c_HVA)AsStorage()).c_CVV(name), null);
     }
@@ -97,7 +97,7 @@ internal class CompoundStorageNode : Stream
     }
 
     /// <summary>Copies the streams and storages inside source into target.</summary>
-    internal static void c_L3V(CompoundStorageNode source, CompoundStorageNode target)
+    internal static void CopyContents(CompoundStorageNode source, CompoundStorageNode target)
     {
         foreach (string name in source.StreamNames)
             using (CompoundFileStream data = source.Storage.c_ZUV(name))
@@ -108,7 +108,7 @@ internal class CompoundStorageNode : Stream
     }
 
     /// <summary>Writes the whole compound document to the output.</summary>
-    internal void c_FWV(Stream output)
+    internal void WriteTo(Stream output)
     {
         file.c_CBC(output);
     }
@@ -279,7 +279,7 @@ internal class OleObjectData
             }
             MemoryStream output = new MemoryStream();
             document.Flush();
-            document.c_FWV(output);
+            document.WriteTo(output);
             return output.ToArray();
         }
     }

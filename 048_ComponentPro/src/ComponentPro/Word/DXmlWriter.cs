@@ -953,7 +953,7 @@ namespace ComponentPro.Word
             // Passing null to Replace removes "media/" from the relationship target, which leaves
             // the plain file name used as the key in the media folder.
             value = value.Replace("media/", null);
-            PackageFolder mediaFolder = writer.Document.c_CTX.c_HTX("word/media/");
+            PackageFolder mediaFolder = writer.Document.c_CTX.FindFolder("word/media/");
             if (mediaFolder != null && mediaFolder.c_JTX.ContainsKey(value))
             {
                 return LoadPicture(mediaFolder.c_JTX[value]);

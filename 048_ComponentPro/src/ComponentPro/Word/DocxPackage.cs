@@ -55,7 +55,7 @@ internal class MemoryZipArchive
     }
 
     /// <summary>Adds an entry with the stream's data from its start.</summary>
-    internal void c_WTM(string name, Stream data, bool closeStream, FileAttributes attributes)
+    internal void AddEntry(string name, Stream data, bool closeStream, FileAttributes attributes)
     {
         MemoryStream copy = new MemoryStream();
         if (data != null)
@@ -152,7 +152,7 @@ internal class DocxPackage : PackageFolder
     }
 
     /// <summary>Reads the archive's entries into the tree; a file of a _rels folder becomes a relationship part of the folder above it.</summary>
-    internal void c_CFC(MemoryZipArchive archive)
+    internal void Load(MemoryZipArchive archive)
     {
         foreach (MemoryZipArchive.Entry entry in archive.Entries) Add(entry.Name, entry.Data);
     }
@@ -171,7 +171,7 @@ internal class DocxPackage : PackageFolder
     }
 
     /// <summary>The folder at the path ("word/theme/"); an empty folder when the package has none there.</summary>
-    internal PackageFolder c_HTX(string path)
+    internal PackageFolder FindFolder(string path)
     {
         PackageFolder folder = this;
         foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
@@ -187,7 +187,7 @@ internal class DocxPackage : PackageFolder
     internal PackageFile c_ZUX(string path)
     {
         int slash = path.LastIndexOf('/');
-        PackageFolder folder = slash < 0 ? this : c_HTX(path.Substring(0, slash + 1));
+        PackageFolder folder = slash < 0 ? this : FindFolder(path.Substring(0, slash + 1));
         PackageFile file;
         return folder.c_JTX.TryGetValue(path.Substring(slash + 1), out file) ? file : null;
     }

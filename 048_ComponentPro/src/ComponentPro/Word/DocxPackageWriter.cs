@@ -163,7 +163,7 @@ namespace ComponentPro.Word
             // Unlike the byte[] overload, this overload has no duplicate check, so callers adding
             // streams must not add the same name twice. The streams copied from the source package stay
             // open: MemoryZipArchive copies the data at once, and the package is read again (related parts, later saves).
-            zipFile.c_WTM(entryName, stream, false,
+            zipFile.AddEntry(entryName, stream, false,
                 FileAttributes.Archive);
         }
 
@@ -175,7 +175,7 @@ namespace ComponentPro.Word
             // original name.
             if (zipFile.c_UUD(entryName.Replace("\\", "/")) == -1)
             {
-                zipFile.c_WTM(entryName, dataStream, true,
+                zipFile.AddEntry(entryName, dataStream, true,
                     FileAttributes.Archive);
             }
         }
@@ -808,7 +808,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            PackageFolder folder = package.c_HTX(DiagramsFolder);
+            PackageFolder folder = package.FindFolder(DiagramsFolder);
             if (folder != null)
             {
                 string entryName;
@@ -829,7 +829,7 @@ namespace ComponentPro.Word
             // found.
             if (partWriter.c_OWZ)
             {
-                PackageFolder folder = package.c_HTX(DiagramsFolder);
+                PackageFolder folder = package.FindFolder(DiagramsFolder);
                 if (folder != null)
                 {
                     string partName, contentType;
@@ -898,7 +898,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            PackageFolder folder = package.c_HTX(folderName);
+            PackageFolder folder = package.FindFolder(folderName);
             if (folder != null)
             {
                 CopyFolder(folder, "word/");
@@ -1082,7 +1082,7 @@ namespace ComponentPro.Word
         private string[] GetThemeFileNames(DocxPackage package)
         {
             string[] fileNames = null;
-            PackageFolder folder = package.c_HTX(ThemeFolder);
+            PackageFolder folder = package.FindFolder(ThemeFolder);
             if (folder != null && folder.c_JTX.Count > 0)
             {
                 fileNames = new string[folder.c_JTX.Count];
@@ -1112,7 +1112,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            PackageFolder folder = package.c_HTX("word/");
+            PackageFolder folder = package.FindFolder("word/");
             if (folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
             {
                 c_WYA relationshipPart = folder.c_WYA["word/_rels/settings.xml.rels"];

@@ -396,9 +396,9 @@ namespace ComponentPro.Word
 			}
 			else
 			{
-				if (item.c_U2Y != null && item.c_U2Y.Length != 0L)
+				if (item.XmlStream != null && item.XmlStream.Length != 0L)
 				{
-					XmlReader xmlReader = c_FXA.c_OTX(item.c_U2Y);
+					XmlReader xmlReader = c_FXA.c_OTX(item.XmlStream);
 					this.c_VGR.WriteNode(xmlReader, false);
 				}
 			}
@@ -422,8 +422,8 @@ namespace ComponentPro.Word
 			}
 			else
 			{
-				list2 = c_U7X(item.c_U2Y);
-				list = c_Y2Y(item.c_U2Y, item, new System.Collections.Generic.List<string>());
+				list2 = c_U7X(item.XmlStream);
+				list = c_Y2Y(item.XmlStream, item, new System.Collections.Generic.List<string>());
 			}
 			// Old ids and new ids are paired by position. This relies on both walks visiting the
 			// relationship attributes in the same document order, and the new-id list must not be
@@ -474,9 +474,9 @@ namespace ComponentPro.Word
 				c_Y2Y(item.c_XB, item, new System.Collections.Generic.List<string>());
 				return;
 			}
-			if (item.c_U2Y != null && item.c_U2Y.Length != 0L)
+			if (item.XmlStream != null && item.XmlStream.Length != 0L)
 			{
-				c_Y2Y(item.c_U2Y, item, new System.Collections.Generic.List<string>());
+				c_Y2Y(item.XmlStream, item, new System.Collections.Generic.List<string>());
 			}
 		}
 
@@ -654,7 +654,7 @@ namespace ComponentPro.Word
 			// The rewritten copy replaces the item's stream, so later writes emit the new ids.
 			// Only elements, text, significant whitespace and end tags are copied; other node
 			// types are dropped.
-			item.c_U2Y = memoryStream;
+			item.XmlStream = memoryStream;
 			return ids;
 		}
 

@@ -261,8 +261,8 @@ namespace ComponentPro.Word
                     this.c_VGR.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
                 // A stored raw field code wins over rebuilding the code from type, format and
                 // value.
-                if (!string.IsNullOrEmpty(field.c_KXW))
-                    this.c_VGR.WriteString(this.c_JXW(field.c_KXW));
+                if (!string.IsNullOrEmpty(field.FormattedResult))
+                    this.c_VGR.WriteString(this.c_JXW(field.FormattedResult));
                 else
                 {
                     #region non field code format
@@ -298,7 +298,7 @@ namespace ComponentPro.Word
         /// </summary>
         void WriteIncludePictureField(WordField field)
         {
-            string source = field.c_KXW;
+            string source = field.FormattedResult;
             source = source.Trim();
             string[] tokens = source.Split(new char[] { '"' });
             string path = tokens[1];
@@ -405,7 +405,7 @@ namespace ComponentPro.Word
         void WriteSimpleField(WordField field)
         {
             this.c_VGR.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            this.c_VGR.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", field.c_KXW);
+            this.c_VGR.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", field.FormattedResult);
             this.c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             // Assumes the display text is two siblings after the field, past the separator; if it
             // is not a TextRange the cast yields null and the format access throws.

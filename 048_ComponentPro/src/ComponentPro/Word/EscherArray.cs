@@ -294,7 +294,7 @@ namespace ComponentPro.Word
 			long pos = stream.Position;
 			foreach (EscherRecord os in this)
 			{
-				os.c_CG3(stream);
+				os.GetDataLength(stream);
 			}
 			return (int)(stream.Position - pos);
 		}
@@ -409,7 +409,7 @@ namespace ComponentPro.Word
 				{
 					e = this.GroupContainer.c_X7A.Children[c] as EscherRecord;
 					if (e is c_M8A) (e as c_M8A).c_FOB(data);
-					else e.c_CG3(data);
+					else e.GetDataLength(data);
 				}
 			}
 		}
@@ -724,7 +724,7 @@ namespace ComponentPro.Word
 
 		private void WriteDgg(Stream stream)
 		{
-			this.GroupContainer.c_CG3(stream);
+			this.GroupContainer.GetDataLength(stream);
 		}
 
 		private void WriteDrawings(Stream stream)
@@ -732,7 +732,7 @@ namespace ComponentPro.Word
 			foreach (c_R8A MainDrawing in this.Drawings)
 			{
 				stream.WriteByte((byte)MainDrawing.DrawingPart);
-				MainDrawing.c_CG3(stream);
+				MainDrawing.GetDataLength(stream);
 			}
 		}
 

@@ -62,7 +62,7 @@ namespace ComponentPro.Word
         /// 返回数据长度
         /// </summary>
         /// <param name="stream"></param>
-        internal int c_CG3(Stream stream)
+        internal int GetDataLength(Stream stream)
         {
             // The header is written twice: first as a placeholder, then again with the real body
             // length once the body is written. This needs a seekable stream and a header of fixed

@@ -20,15 +20,15 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// The current FlowItems index.
 		/// </summary>
-		protected int c_XE5;
+		protected int CurrentIndex;
 		/// <summary>
 		/// The current FlowItem.
 		/// </summary>
-		protected LaidOutWidget c_YE5;
+		protected LaidOutWidget CurrentItem;
 		/// <summary>
 		/// True if Page End has been layouted; otherwise, false.
 		/// </summary>
-		protected bool c_ZE5 = false;
+		protected bool PageEndLaidOut = false;
 		// Used to mark the anchor position.
 		internal double c_AF5;
 		/// <summary>
@@ -50,7 +50,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Gets the owner of the component ,which is a ILayoutWidgetContainer object.
 		/// </summary>
-		protected ILayoutWidgetContainer c_BF5
+		protected ILayoutWidgetContainer OwnerContainer
 		{
 			get
 			{
@@ -61,16 +61,16 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Gets the current FlowItem, which is a ILayoutWidget object, at the FlowItems collection.
 		/// </summary>
-		protected ILayoutWidget c_CF5
+		protected ILayoutWidget CurrentWidget
 		{
 			get
 			{
 				// An index of -1 is the end marker set by c_JF5.
-				bool isInRange = (c_XE5 > -1) && (c_XE5 < c_BF5.Count);
+				bool isInRange = (CurrentIndex > -1) && (CurrentIndex < OwnerContainer.Count);
 				if (!isInRange) {
 					return null;
 				}
-				return c_BF5[c_XE5];
+				return OwnerContainer[CurrentIndex];
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace ComponentPro.Word
 			do {
 				var component = c_FF5();
 				if (component == null) {
-					if (c_ZE5) {
+					if (PageEndLaidOut) {
 						c_GE5 = c_N3A.D;
 					}
 					break;
@@ -130,18 +130,18 @@ namespace ComponentPro.Word
 		protected virtual ElementLayouter c_FF5()
 		{
 			while (true) {
-				ILayoutWidget item = c_CF5;
+				ILayoutWidget item = CurrentWidget;
 
 				if (item == null)
 					break;
 
-				// Items whose format has c_VK3 set are skipped. Running past the end marks c_ZE5
+				// Items whose format has c_VK3 set are skipped. Running past the end marks PageEndLaidOut
 				// and returns null.
 				if (item.c_N2A != null && item.c_N2A.c_VK3) {
 					if (c_JF5()) {
 						continue;
 					} else {
-						c_ZE5 = true;
+						PageEndLaidOut = true;
 						return null;
 					}
 				}
@@ -149,7 +149,7 @@ namespace ComponentPro.Word
 				break;
 			}
 
-			var current = c_CF5;
+			var current = CurrentWidget;
 			if (current != null) {
 				if (current is TextRange) {
 					if ((current as TextRange).OwnerParagraph != null) {
@@ -178,8 +178,8 @@ namespace ComponentPro.Word
 				return;
 			}
 
-			if (c_ZE5) {
-				c_LF5(c_CF5);
+			if (PageEndLaidOut) {
+				c_LF5(CurrentWidget);
 				c_GE5 = c_N3A.C;
 			} else {
 				c_GE5 = c_N3A.B;
@@ -215,22 +215,22 @@ namespace ComponentPro.Word
 
 			c_JF5();
 
-			if (component.c_N2A.c_RP2 && c_CF5 != null) {
-				c_LF5(c_CF5);
+			if (component.c_N2A.c_RP2 && CurrentWidget != null) {
+				c_LF5(CurrentWidget);
 				c_GE5 = c_N3A.C;
 			}
 			else if (component.c_N2A.c_PF3 && !IsBreakInCell(component.c_P9M)) {
-				if (c_CF5 != null) {
-					c_LF5(c_CF5);
+				if (CurrentWidget != null) {
+					c_LF5(CurrentWidget);
 				} else {
-					// c_JF5 has already set c_XE5 to -1 here, so the last valid index is given
+					// c_JF5 has already set CurrentIndex to -1 here, so the last valid index is given
 					// explicitly.
-					c_HE5 = new SplitContainerRest(c_BF5, component.c_P9M, c_BF5.Count - 1);
+					c_HE5 = new SplitContainerRest(OwnerContainer, component.c_P9M, OwnerContainer.Count - 1);
 				}
 				c_GE5 = c_N3A.E;
 			} else {
-				if (!c_ZE5) {
-					c_ZE5 = true;
+				if (!PageEndLaidOut) {
+					PageEndLaidOut = true;
 				}
 			}
 		}
@@ -266,7 +266,7 @@ namespace ComponentPro.Word
 		protected virtual void c_SF5(ElementLayouter component)
 		{
 			c_QF5(component);
-            // c_QF5 has just appended c_YE5, so this list is never empty here.
+            // c_QF5 has just appended CurrentItem, so this list is never empty here.
             LaidOutWidget lastChild = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1];
 			if (lastChild != null) {
                 LaidOutWidget lastGrandChild = lastChild.c_MJ2[lastChild.c_MJ2.Count - 1];
@@ -274,14 +274,14 @@ namespace ComponentPro.Word
 					// If the last grandchild's format has c_PF3 set, the index moves to that
 					// child's last grandchild position. Otherwise it stays put. Either way, c_JF5
 					// then steps forward from it.
-					c_XE5 = (lastGrandChild.c_P9M as ILayoutWidget).c_N2A.c_PF3 ? (lastChild.c_MJ2.Count - 1) : c_XE5;
+					CurrentIndex = (lastGrandChild.c_P9M as ILayoutWidget).c_N2A.c_PF3 ? (lastChild.c_MJ2.Count - 1) : CurrentIndex;
 				}
 			}
 
 			c_JF5();
 
-			if (c_CF5 != null) {
-				c_LF5(c_CF5);
+			if (CurrentWidget != null) {
+				c_LF5(CurrentWidget);
 				c_GE5 = c_N3A.C;
 			} else {
 				c_GE5 = c_N3A.E;
@@ -294,10 +294,10 @@ namespace ComponentPro.Word
 		protected virtual void c_GA5()
 		{
 			bool isCentered = false;
-			ILayoutWidget item = c_YE5.c_P9M;
+			ILayoutWidget item = CurrentItem.c_P9M;
 			TabStopLayoutInfo alignment = item.c_N2A as TabStopLayoutInfo;
 
-			if (item is TextRange && (item as TextRange).Text != string.Empty && c_YE5.c_PE4 == c_O3A.B && alignment == null) {
+			if (item is TextRange && (item as TextRange).Text != string.Empty && CurrentItem.c_PE4 == c_O3A.B && alignment == null) {
 				isCentered = true;
 			}
 
@@ -322,7 +322,7 @@ namespace ComponentPro.Word
 			}
 
             Spacings margins = item.c_N2A.c_WJ2;
-			RectangleF content = c_YE5.c_XON;
+			RectangleF content = CurrentItem.c_XON;
 
 			// Adjust the content bounds to get the margins
             content.X -= (float)margins.c_YBG;
@@ -355,13 +355,13 @@ namespace ComponentPro.Word
 		/// <returns></returns>
 		protected bool c_JF5()
 		{
-			// This advances only when a next item exists. Otherwise the index becomes -1, so c_CF5
+			// This advances only when a next item exists. Otherwise the index becomes -1, so CurrentWidget
 			// returns null and the run counts as finished.
-			if (c_XE5 > -1 && c_XE5 < c_BF5.Count - 1) {
-				c_XE5++;
+			if (CurrentIndex > -1 && CurrentIndex < OwnerContainer.Count - 1) {
+				CurrentIndex++;
 				return true;
 			}
-			c_XE5 = -1;
+			CurrentIndex = -1;
 			return false;
 		}
 
@@ -371,7 +371,7 @@ namespace ComponentPro.Word
 		/// <param name="item"></param>
 		protected void c_LF5(ILayoutWidget item)
 		{
-			c_HE5 = new SplitContainerRest(c_BF5, item, c_XE5);
+			c_HE5 = new SplitContainerRest(OwnerContainer, item, CurrentIndex);
 		}
 
 		/// <summary>
@@ -406,7 +406,7 @@ namespace ComponentPro.Word
 		/// <param name="component">the Component.</param>
 		protected virtual void c_GF5(ElementLayouter component)
 		{
-			c_YE5 = component.c_P0N(c_KE5.c_MA5);
+			CurrentItem = component.c_P0N(c_KE5.c_MA5);
 		}
 
 		/// <summary>
@@ -416,11 +416,11 @@ namespace ComponentPro.Word
 		protected void c_QF5(ElementLayouter component)
 		{
 			// This is appended first because c_SF5 and TryRestartLine read the last child.
-			c_TC4.c_MJ2.Add(c_YE5);
+			c_TC4.c_MJ2.Add(CurrentItem);
 
 			// The anchor is skipped only for non-empty text with c_PE4 equal to C and no TabStopLayoutInfo
 			// format.
-			if ((c_YE5.c_P9M is TextRange && (c_YE5.c_P9M as TextRange).Text != string.Empty && c_YE5.c_PE4 == c_O3A.C && !(c_YE5.c_P9M.c_N2A is TabStopLayoutInfo)) == false) {
+			if ((CurrentItem.c_P9M is TextRange && (CurrentItem.c_P9M as TextRange).Text != string.Empty && CurrentItem.c_PE4 == c_O3A.C && !(CurrentItem.c_P9M.c_N2A is TabStopLayoutInfo)) == false) {
 				c_GA5();
 			}
 			UpdateLayoutSize(component);
@@ -448,8 +448,8 @@ namespace ComponentPro.Word
 				if (paragraph.IsInCell && paragraph.Text == string.Empty) {
 					if (c_EF4() == true) {
 						float height = c_J0A.c_GF3(" ", paragraph.ParagraphBreakFormat.Font, null).Height;
-						if (height > c_YE5.c_XON.Height) {
-							c_YE5.c_XON = new RectangleF(c_YE5.c_XON.Location, new SizeF(c_YE5.c_XON.Width, height));
+						if (height > CurrentItem.c_XON.Height) {
+							CurrentItem.c_XON = new RectangleF(CurrentItem.c_XON.Location, new SizeF(CurrentItem.c_XON.Width, height));
 						}
 
 						if (paragraph.Owner != null && paragraph.Owner is TableCell) {
@@ -457,7 +457,7 @@ namespace ComponentPro.Word
 								// For the cell's last paragraph, the height from the cell's own
 								// font replaces the measured one, even if it is smaller.
 								height = c_J0A.c_GF3(" ", (paragraph.Owner as TableCell).c_FLW.Font, null).Height;
-								c_YE5.c_XON = new RectangleF(c_YE5.c_XON.Location, new SizeF(c_YE5.c_XON.Width, height));
+								CurrentItem.c_XON = new RectangleF(CurrentItem.c_XON.Location, new SizeF(CurrentItem.c_XON.Width, height));
 							}
 						}
 					}
@@ -470,7 +470,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-            RectangleF itemBounds = c_YE5.c_XON;
+            RectangleF itemBounds = CurrentItem.c_XON;
 			// The right edge only ever grows.
 			double right = Math.Max(itemBounds.Right + extraWidth, bounds.Right);
 			double bottom = 0.0;
@@ -535,7 +535,7 @@ namespace ComponentPro.Word
 				}
 
 				if ((picture.TextWrappingStyle != TextWrappingStyle.Inline)) {
-					c_KB4.Add(c_YE5.c_XON);		// Save the page position
+					c_KB4.Add(CurrentItem.c_XON);		// Save the page position
 					c_MB4.Add(picture.TextWrappingStyle);
 				}
 
@@ -561,8 +561,8 @@ namespace ComponentPro.Word
 				if (table.c_NM2) {
 					if (table.c_PM2.TextWrappingStyle != TextWrappingStyle.Inline) {
 						// Store the anchor position
-						c_KB4.Add(c_YE5.c_XON);
-						c_MB4.Add((c_YE5.c_P9M as Table).c_PM2.TextWrappingStyle);
+						c_KB4.Add(CurrentItem.c_XON);
+						c_MB4.Add((CurrentItem.c_P9M as Table).c_PM2.TextWrappingStyle);
 
 						if (c_TC4.c_P9M is Paragraph) {
 							Paragraph masterParagraph = c_TC4.c_P9M as Paragraph;
@@ -580,7 +580,7 @@ namespace ComponentPro.Word
 						}
 					}
 				} else if ((component.c_P9M as ITableWidget).c_FZA.c_XL2) {
-					c_KB4.Add(c_YE5.c_XON);				// Save the page position
+					c_KB4.Add(CurrentItem.c_XON);				// Save the page position
 					c_MB4.Add(TextWrappingStyle.Square);
 				}
 			}
@@ -594,10 +594,10 @@ namespace ComponentPro.Word
 			float lineSpacing = 0;
 			if (paragraph.ParagraphFormat.LineSpacingRule == LineSpacingRule.Multiple) {
                 var metrics = new FontLineMetrics(paragraph.ParagraphBreakFormat.Font, c_J0A.c_U3O);
-				// A LineSpacing of 12 means one times the font's c_OAO plus c_PAO. With
+				// A LineSpacing of 12 means one times the font's Ascent plus Descent. With
 				// LineSpacing 18 and a sum of 14, the spacing is 21. Other rules use LineSpacing
 				// as is.
-				lineSpacing = (float)(metrics.c_OAO + metrics.c_PAO) * (paragraph.ParagraphFormat.LineSpacing / 12.0f);
+				lineSpacing = (float)(metrics.Ascent + metrics.Descent) * (paragraph.ParagraphFormat.LineSpacing / 12.0f);
 			} else {
 				lineSpacing = (paragraph.ParagraphFormat.LineSpacing);
 			}
@@ -607,10 +607,10 @@ namespace ComponentPro.Word
 		internal bool c_EF4()
 		{
 
-			if (c_YE5.c_P9M != null && c_YE5.c_MJ2.Count > 0) {
-				for (int i = 0; i < c_YE5.c_MJ2.Count; i++) {
-					if (!(c_YE5.c_MJ2[i].c_P9M is BookmarkStart) && !(c_YE5.c_MJ2[i].c_P9M is BookmarkEnd) && !(c_YE5.c_MJ2[i].c_P9M is FieldMark)) {
-						if (!((c_YE5.c_MJ2[i].c_P9M is TextRange && (c_YE5.c_MJ2[i].c_P9M as TextRange).Text.Trim() == string.Empty))) {
+			if (CurrentItem.c_P9M != null && CurrentItem.c_MJ2.Count > 0) {
+				for (int i = 0; i < CurrentItem.c_MJ2.Count; i++) {
+					if (!(CurrentItem.c_MJ2[i].c_P9M is BookmarkStart) && !(CurrentItem.c_MJ2[i].c_P9M is BookmarkEnd) && !(CurrentItem.c_MJ2[i].c_P9M is FieldMark)) {
+						if (!((CurrentItem.c_MJ2[i].c_P9M is TextRange && (CurrentItem.c_MJ2[i].c_P9M as TextRange).Text.Trim() == string.Empty))) {
 							return false;
 						}
 					}
@@ -630,12 +630,12 @@ namespace ComponentPro.Word
 			if (c_TC4.c_MJ2.Count > 0) {
                 var item = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1].c_P9M;
 				LineLayoutInfo lineFormat = item.c_N2A as LineLayoutInfo;
-				// This applies only once the end of the run has been reached (c_ZE5). The last
+				// This applies only once the end of the run has been reached (PageEndLaidOut). The last
 				// laid-out child is dropped and the index steps back, so that item is laid out
 				// again on the continuation.
-				if (lineFormat != null && lineFormat.c_KK2 && (c_ZE5 == true)) {
+				if (lineFormat != null && lineFormat.c_KK2 && (PageEndLaidOut == true)) {
 					c_TC4.c_MJ2.RemoveAt(c_TC4.c_MJ2.Count - 1);
-					c_XE5--;
+					CurrentIndex--;
 
 					if (lineFormat.c_X3N < 0) {
 						lineFormat.c_ND5();

@@ -5,7 +5,7 @@ using System.Drawing;
 namespace ComponentPro.Word
 {
     /// <summary>
-    /// The ascent (<c>c_OAO</c>) and descent (<c>c_PAO</c>) of a font in the page unit of the graphics that measures
+    /// The ascent (<c>Ascent</c>) and descent (<c>Descent</c>) of a font in the page unit of the graphics that measures
     /// it; their sum is the height of a single line.
     /// </summary>
     internal class FontLineMetrics
@@ -24,13 +24,13 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The ascent: from the top of the line to the base line.</summary>
-        internal double c_OAO
+        internal double Ascent
         {
             get { return ascent; }
         }
 
         /// <summary>The descent: from the base line to the bottom of the line.</summary>
-        internal double c_PAO
+        internal double Descent
         {
             get { return descent; }
         }

@@ -255,7 +255,7 @@ namespace ComponentPro.Word
 
 			// Records whose declared length is 68 or less carry no settings; every field keeps its
 			// default value.
-			if (header.c_AK6 > 68)
+			if (header.TotalLength > 68)
 			{
 
 				firstByte = reader.ReadByte();
@@ -326,9 +326,9 @@ namespace ComponentPro.Word
 				// Bytes left over up to the declared length are skipped. Reading past the declared
 				// length means the layout was misread.
 				long readLength = reader.BaseStream.Position - start;
-				if (header.c_AK6 > readLength)
-					reader.BaseStream.Position = start + header.c_AK6;
-				else if(header.c_AK6 != readLength)
+				if (header.TotalLength > readLength)
+					reader.BaseStream.Position = start + header.TotalLength;
+				else if(header.TotalLength != readLength)
 					throw new ArgumentException("Unrecognized format of the form field.");
 			}
 		}
@@ -398,7 +398,7 @@ namespace ComponentPro.Word
 			long end = writer.BaseStream.Position;
 
 			// The length covers the header itself, as the reader counts from the header start.
-			header.c_AK6 = (int)(end - start);
+			header.TotalLength = (int)(end - start);
 
 			writer.BaseStream.Position = start;
 

@@ -100,7 +100,7 @@ namespace ComponentPro.Word
             {
                 MemoryStream Ms;
                 Ms = new MemoryStream();
-                this.m_PictureDescriptor.c_CG3(Ms);
+                this.m_PictureDescriptor.GetDataLength(Ms);
                 ShapeContainerBytes = Ms.ToArray();
                 Ms.Close();
                 writer.WriteBase64("ShapeContainer", ShapeContainerBytes);
@@ -118,7 +118,7 @@ namespace ComponentPro.Word
                     // "ShapeFbse" must follow "ShapeBlip". Reading applies it onto the blip loaded
                     // from "ShapeBlip", or onto the empty initial blip when that key is missing.
                     MemoryStream fbseMs = new MemoryStream();
-                    shapeBlip.c_CG3(fbseMs);
+                    shapeBlip.GetDataLength(fbseMs);
                     byte[] arrayFbse = fbseMs.ToArray();
                     writer.WriteBase64("ShapeFbse", arrayFbse);
 

@@ -76,7 +76,7 @@ internal class ListOverrideRecord : ListFormatOverride
 internal class c_B5A : ListDataCollection
 {
     /// <summary>The definition with the id, or null.</summary>
-    internal ListDefinitionRecord c_F63(int id) { return Find(id) as ListDefinitionRecord; }
+    internal ListDefinitionRecord FindDefinition(int id) { return Find(id) as ListDefinitionRecord; }
 
     internal ListDefinitionRecord c_MM6(int id) { return Find(id) as ListDefinitionRecord; }
 

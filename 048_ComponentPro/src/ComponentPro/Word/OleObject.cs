@@ -266,7 +266,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Opens storage "_" + OleStorageName inside "ObjectPool" and writes it, via CompoundStorageNode.c_L3V,
+        /// Opens storage "_" + OleStorageName inside "ObjectPool" and writes it, via CompoundStorageNode.CopyContents,
         /// as a standalone document stream positioned at 0. Errors before that stream is created
         /// return null.
         /// </summary>
@@ -287,10 +287,10 @@ namespace ComponentPro.Word
                 doc = new CompoundStorageNode(ms);
                 objectPool = doc.c_C3V(ObjectPoolName);
                 storage = objectPool.c_C3V("_" + this.OleStorageName);
-                OleDocument = CompoundStorageNode.c_CWV();
-                CompoundStorageNode.c_L3V(storage, OleDocument);
+                OleDocument = CompoundStorageNode.CreateNew();
+                CompoundStorageNode.CopyContents(storage, OleDocument);
                 oleMs = new MemoryStream();
-                OleDocument.c_FWV(oleMs);
+                OleDocument.WriteTo(oleMs);
                 oleMs.Position = 0;
             }
             catch (Exception)
@@ -412,8 +412,8 @@ namespace ComponentPro.Word
             // the existing pool is opened.
             if (this.c_U7Q.c_N5W == null || this.c_U7Q.c_N5W.Length == 0)
             {
-                doc = CompoundStorageNode.c_CWV();
-                root = doc.c_E3V(ObjectPoolName);
+                doc = CompoundStorageNode.CreateNew();
+                root = doc.CreateStorage(ObjectPoolName);
             }
             else
             {
@@ -423,7 +423,7 @@ namespace ComponentPro.Word
 
             }
             // Builds a one-storage document named storageName, then passes that storage to
-            // CompoundStorageNode.c_L3V with the pool.
+            // CompoundStorageNode.CopyContents with the pool.
             eo2 = new OleCompoundFile("Storage", true);
             eo2.c_YUV.c_CVV(storageName);
             eo2.CompoundFileDirectory.c_O7V[1].c_T7V = OleProgIds.GetClassId(this.c_O2X);
@@ -439,11 +439,11 @@ namespace ComponentPro.Word
             MemoryStream outMs = new MemoryStream();
             CompoundStorageNode objStorage = new CompoundStorageNode((Stream)mms);
             CompoundStorageNode storage = objStorage.c_C3V(storageName);
-            CompoundStorageNode.c_L3V(storage, root);
-            // Flush comes before c_FWV writes the document out. The written bytes replace the pool
+            CompoundStorageNode.CopyContents(storage, root);
+            // Flush comes before WriteTo writes the document out. The written bytes replace the pool
             // data and are returned.
             doc.Flush();
-            doc.c_FWV(outMs);
+            doc.WriteTo(outMs);
             outMs.Position = 0;
             this.c_U7Q.c_N5W = outMs.ToArray();
             objStorage.Close();

@@ -83,7 +83,7 @@ namespace ComponentPro.Word
                 WordField field = item as WordField;
                 if (field != null && !field.c_EWW)
                 {
-                    string code = string.IsNullOrEmpty(field.c_KXW) ? FieldCodes.GetCodeWord(field.FieldType) : field.c_KXW;
+                    string code = string.IsNullOrEmpty(field.FormattedResult) ? FieldCodes.GetCodeWord(field.FieldType) : field.FormattedResult;
                     writer.Write("{\\field{\\*\\fldinst " + Escape(code) + FormFieldData(field) + "}{\\fldrslt ");
                     if (field.NextSibling is FieldMark)
                     {

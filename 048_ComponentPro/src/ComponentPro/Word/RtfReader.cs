@@ -927,7 +927,7 @@ namespace ComponentPro.Word
             }
             if (field != null)
             {
-                field.c_KXW = fieldCode;
+                field.FormattedResult = fieldCode;
                 ApplyCharacterFormat(field.CharacterFormat, m_charFormat);
             }
 
@@ -936,7 +936,7 @@ namespace ComponentPro.Word
         {
             MergeField mergeField = CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldMergeField) as MergeField;
             mergeField.Text = fieldResult;
-            mergeField.c_KXW = fieldCode;
+            mergeField.FormattedResult = fieldCode;
             mergeField.ParseFieldCode(fieldCode);
             ApplyCharacterFormat(mergeField.CharacterFormat, m_charFormat);
         }
@@ -948,7 +948,7 @@ namespace ComponentPro.Word
             int end = fieldCode.LastIndexOf('"');
             string target = fieldCode.Substring(start, (end - start));
             WordField field = CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldHyperlink);
-            field.c_KXW = fieldCode;
+            field.FormattedResult = fieldCode;
             ComponentPro.Word.Hyperlink hyperlink = new ComponentPro.Word.Hyperlink(field);
 
             if (target.StartsWith("mailto:"))

@@ -867,7 +867,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Builds the table of contents in the document.
         /// </summary>
-        internal void c_KA2()
+        internal void BuildTableOfContents()
         {
             // Creats a list of heading styles. There will be the heading
             // styles on which the TOC will be based.
@@ -900,7 +900,7 @@ namespace ComponentPro.Word
                 pageNumberImpl.c_FL3 = this.UseTableEntryFields;
                 // The page numbers come back in entry order from a separate computation over the
                 // same styles.
-                this.PageNumbers = pageNumberImpl.c_GL3(this.Document);
+                this.PageNumbers = pageNumberImpl.FindPageNumbers(this.Document);
                 this.UpdatePageNumbers();
             }
         }
@@ -1437,7 +1437,7 @@ namespace ComponentPro.Word
             }
             WordField wordField = new WordField(this.Document);
             wordField.FieldType = FieldType.FieldPageRef;
-            wordField.c_KXW = "PAGEREF " + bookmarkName + " \\h";
+            wordField.FormattedResult = "PAGEREF " + bookmarkName + " \\h";
             wordField.c_P2W = bookmarkName + " \\h";
             paragraph.Items.Insert((paragraph.Items.Count - 1), wordField);
             FieldMark fieldMark = new FieldMark(this.Document, FieldMarkType.FieldSeparator);

@@ -11,7 +11,7 @@ namespace ComponentPro.Word
             return renderer.c_RF3(this, text);
         }
 
-        double ITextWidget.c_GY3(c_J0A renderer)
+        double ITextWidget.GetAscent(c_J0A renderer)
         {
             return renderer.c_HY3(this);
         }

@@ -667,7 +667,7 @@ namespace ComponentPro.Word
             // If both documents have a pool, the entries are merged. Otherwise doc's pool, if
             // present, replaces ours as a copy, and a null pool in doc leaves ours as it is.
             if (doc.c_N5W != null && c_N5W != null)
-                c_J81(doc);
+                MergeObjectPool(doc);
             else
                 CopyBytes(doc.c_N5W, ref objectPool);
             // Each default format is created on demand and then takes over doc's settings through
@@ -696,7 +696,7 @@ namespace ComponentPro.Word
         /// exception, including a name that int.Parse rejects, ends the merge silently, and entries
         /// merged before it remain.
         /// </summary>
-        internal void c_J81(WordDocument sourceDoc)
+        internal void MergeObjectPool(WordDocument sourceDoc)
         {
             MemoryStream objectPoolStream = new MemoryStream(sourceDoc.c_N5W);
             try
@@ -1815,7 +1815,7 @@ namespace ComponentPro.Word
             }
             if (c_U7Q.c_N5W != null && replaceDoc.c_N5W != null)
             {
-                c_J81(replaceDoc);
+                MergeObjectPool(replaceDoc);
             }
             else
                 CopyBytes(replaceDoc.c_N5W, ref objectPool);
@@ -1899,7 +1899,7 @@ namespace ComponentPro.Word
         {
             if (c_N50)
             {
-                c_PFX.c_KA2();
+                c_PFX.BuildTableOfContents();
             }
         }
         #region ReplaceSingleLine

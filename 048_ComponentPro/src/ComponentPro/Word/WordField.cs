@@ -189,7 +189,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets the bookmark taken from the hyperlink switches.
         /// </summary>
-        internal string c_S7W
+        internal string HyperlinkBookmark
         {
             get
             {
@@ -206,7 +206,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets formatted field result.
         /// </summary>
-        internal string c_KXW
+        internal string FormattedResult
         {
             get
             {
@@ -224,7 +224,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets result Nesting level.
         /// </summary>
-        internal int c_EFX
+        internal int ResultNestingLevel
         {
             get
             {
@@ -670,7 +670,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Every setter except c_KXW and c_EFX calls this, so a changed setting drops the cached
+        /// Every setter except FormattedResult and ResultNestingLevel calls this, so a changed setting drops the cached
         /// result. While the document's c_YNW flag is set, the cache is kept.
         /// </summary>
         private void ClearOldResult()

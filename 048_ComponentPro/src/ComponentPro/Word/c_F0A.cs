@@ -20,7 +20,7 @@ namespace ComponentPro.Word
         internal XmlNode c_XB { get { return XmlData; } }
 
         /// <summary>The item's XML as a stream, where it was read as one.</summary>
-        internal Stream c_U2Y { get { return DataStream; } set { DataStream = value; } }
+        internal Stream XmlStream { get { return DataStream; } set { DataStream = value; } }
 
         /// <summary>The relationships the XML refers to, by id.</summary>
         internal Dictionary<string, DictionaryEntry> c_WYA { get { return Parameters; } }

@@ -838,7 +838,7 @@ namespace ComponentPro.Word
             if (sdp.c_NJ7 > 0)
             {
                 int nImageSegment = sdp.c_NJ7 - 1;
-                c_M8A wPicture = c_QWW.c_T6W.c_X7A.c_YCG[nImageSegment] as c_M8A;
+                c_M8A wPicture = c_QWW.c_T6W.c_X7A.ChildRecords[nImageSegment] as c_M8A;
                 if (wPicture != null && wPicture.c_W7A != null)
                 {
                     Picture watermarkPicture = new Picture(document);

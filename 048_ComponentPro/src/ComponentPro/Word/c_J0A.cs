@@ -2020,13 +2020,13 @@ namespace ComponentPro.Word
          {
              FontLineMetrics metrics = new FontLineMetrics(textRange.CharacterFormat.Font, c_U3O);
 
-             return (float)(metrics.c_OAO);
+             return (float)(metrics.Ascent);
          }
         internal float c_FJ4(ComponentPro.Word.Symbol symbol)
          {
              FontLineMetrics metrics = new FontLineMetrics(symbol.CharacterFormat.Font, c_U3O);
 
-             return (float)(metrics.c_OAO);
+             return (float)(metrics.Ascent);
          }
          private System.Drawing.StringFormat CreateStringFormat(ComponentPro.Word.CharacterFormat format)
         {

@@ -16,7 +16,7 @@ internal partial class c_M5A
 
     internal c_M5A()
     {
-        c_CQ6 = Size;
+        HeaderLength = Size;
         SetShort(32, 1000);
         SetShort(34, 1000);
     }
@@ -30,35 +30,35 @@ internal partial class c_M5A
     private void SetShort(int offset, int value) { BitConverter.GetBytes((short)value).CopyTo(data, offset); }
 
     /// <summary>The length of the picture's data, this descriptor included.</summary>
-    internal int c_AK6 { get { return BitConverter.ToInt32(data, 0); } set { BitConverter.GetBytes(value).CopyTo(data, 0); } }
+    internal int TotalLength { get { return BitConverter.ToInt32(data, 0); } set { BitConverter.GetBytes(value).CopyTo(data, 0); } }
 
     /// <summary>The length of this descriptor.</summary>
-    internal short c_CQ6 { get { return GetShort(4); } set { SetShort(4, value); } }
+    internal short HeaderLength { get { return GetShort(4); } set { SetShort(4, value); } }
 
     /// <summary>The metafile mapping mode (100 for a shape).</summary>
-    internal short c_L8C { get { return GetShort(6); } set { SetShort(6, value); } }
+    internal short MappingMode { get { return GetShort(6); } set { SetShort(6, value); } }
 
     internal short c_ER6 { get { return GetShort(8); } set { SetShort(8, value); } }
     internal short c_EQ6 { get { return GetShort(10); } set { SetShort(10, value); } }
     /// <summary>The width scale in tenths of a percent (mx; c_LAB reads it as the picture's width scale).</summary>
-    internal int c_OQ6 { get { return GetShort(32); } set { SetShort(32, value); } }
+    internal int ScaleX { get { return GetShort(32); } set { SetShort(32, value); } }
 
     /// <summary>The height scale in tenths of a percent (my; c_LAB reads it as the picture's height scale).</summary>
-    internal int c_V9E { get { return GetShort(34); } set { SetShort(34, value); } }
+    internal int ScaleY { get { return GetShort(34); } set { SetShort(34, value); } }
 
     /// <summary>The goal width in twips.</summary>
-    internal short c_LQ6 { get { return GetShort(28); } set { SetShort(28, value); } }
+    internal short GoalWidth { get { return GetShort(28); } set { SetShort(28, value); } }
 
     /// <summary>The goal height in twips.</summary>
-    internal short c_NQ6 { get { return GetShort(30); } set { SetShort(30, value); } }
+    internal short GoalHeight { get { return GetShort(30); } set { SetShort(30, value); } }
 
     internal int c_QYB { get { return Size; } }
 
     /// <summary>Sets the goal size (twips) and the scales (percent).</summary>
-    internal void c_S0W(int height, int width, float heightScale, float widthScale)
+    internal void SetGoalSize(int height, int width, float heightScale, float widthScale)
     {
-        c_LQ6 = (short)width;
-        c_NQ6 = (short)height;
+        GoalWidth = (short)width;
+        GoalHeight = (short)height;
         SetShort(32, (int)Math.Round(widthScale * 10));
         SetShort(34, (int)Math.Round(heightScale * 10));
     }

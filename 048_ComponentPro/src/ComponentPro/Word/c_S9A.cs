@@ -48,13 +48,13 @@ internal class c_A8A : EscherContainer
     }
 
     /// <summary>The child records.</summary>
-    internal EscherChildRecords c_YCG { get { return new EscherChildRecords(Children); } }
+    internal EscherChildRecords ChildRecords { get { return new EscherChildRecords(Children); } }
 
     /// <summary>The first child record of the type.</summary>
     internal EscherRecord c_WE7(Type type) { return FindRecordOfType(type); }
 
     /// <summary>The first child record with the record type.</summary>
-    internal EscherRecord c_TE7(OfficeArtRecordType recordType) { return FindRecord(recordType); }
+    internal EscherRecord FindChild(OfficeArtRecordType recordType) { return FindRecord(recordType); }
 
     /// <summary>The container directly holding the given one.</summary>
     internal c_A8A c_XE7(c_A8A container) { return FindParent(container) as c_A8A; }
@@ -89,8 +89,8 @@ internal class c_S9A : ShapeContainer
     /// <summary>The shape's break code (the value of its 0xF00D record), 0 when it has none.</summary>
     internal int c_QE7
     {
-        get { c_P8A record = c_TE7(OfficeArtRecordType.O) as c_P8A; return record == null ? 0 : record.c_QE7; }
-        set { c_P8A record = c_TE7(OfficeArtRecordType.O) as c_P8A; if (record != null) record.c_QE7 = value; }
+        get { c_P8A record = FindChild(OfficeArtRecordType.O) as c_P8A; return record == null ? 0 : record.c_QE7; }
+        set { c_P8A record = FindChild(OfficeArtRecordType.O) as c_P8A; if (record != null) record.c_QE7 = value; }
     }
 
     internal uint c_R6W(int propertyId) { return GetPropertyValue(propertyId); }
@@ -190,7 +190,7 @@ internal partial class c_P9A : EscherRecord
     internal uint c_GP7 { get { return Get(0x053F); } set { Set(0x053F, value); } }
 
     /// <summary>Whether the shape may overlap others (bit 9 of the group flags).</summary>
-    internal bool c_TDX
+    internal bool AllowOverlap
     {
         get { return (c_FP7 & 0x200) != 0; }
         set { c_FP7 = value ? c_FP7 | 0x200u | 0x2000000u : (c_FP7 & ~0x200u) | 0x2000000u; }

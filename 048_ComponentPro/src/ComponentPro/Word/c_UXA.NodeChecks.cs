@@ -15,7 +15,7 @@ internal partial class c_EXA
 	/// Returns true only for a VML picture that is neither a text box nor an OLE object and whose
 	/// imagedata carries a non-empty r:id.
 	/// </summary>
-	private bool c_G5Z(XmlNode parentNode)
+	private bool IsVmlPicture(XmlNode parentNode)
 	{
 		//Not text box
 		XmlNode node = DocxXmlHelper.FindElement(parentNode, "textbox");
@@ -220,7 +220,7 @@ internal partial class c_EXA
 	/// </summary>
 	/// <param name="parentNode">Current Xml node</param>
 	/// <returns>Returns whether there is graphic node</returns>
-	private bool c_B5Z(XmlNode parentNode)
+	private bool HasGraphicNode(XmlNode parentNode)
 	{
 		XmlNode node = DocxXmlHelper.FindElement(parentNode, "group");
 		if (node != null)
@@ -229,14 +229,14 @@ internal partial class c_EXA
 		}
 
 		return false;
-	}	/*----c_B5Z----*/
+	}	/*----HasGraphicNode----*/
 
 	/// <summary>
 	/// Indicates whether there is OLE object node
 	/// </summary>
 	/// <param name="parentNode">Current Xml node</param>
 	/// <returns>Returns whether there is OLE object node</returns>
-	private bool c_Q7Z(XmlNode parentNode)
+	private bool HasOleObjectNode(XmlNode parentNode)
 	{
 		XmlNode node = DocxXmlHelper.FindElement(parentNode, "OLEObject");
 		if (node != null)
@@ -245,7 +245,7 @@ internal partial class c_EXA
 		}
 
 		return false;
-	}	/*----c_Q7Z----*/
+	}	/*----HasOleObjectNode----*/
 
 	/// <summary>
 	/// Indicates whether there is specified node
@@ -269,7 +269,7 @@ internal partial class c_EXA
 	/// </summary>
 	/// <param name="text">String</param>
 	/// <returns>String</returns>
-	private string c_O8X(string text)
+	private string ReverseString(string text)
 	{
 		char[] chArray = text.ToCharArray();
 		string str = string.Empty;
@@ -280,7 +280,7 @@ internal partial class c_EXA
 		}
 
 		return str;
-	}	/*----c_O8X----*/
+	}	/*----ReverseString----*/
     
     private void c_GHX(Section section)
 	{

@@ -17,7 +17,7 @@ namespace ComponentPro.Word
         private ParagraphItem c_OZX(XmlReader reader, Paragraph paragraph)
         {
             XmlNode node = c_H0Z(reader);
-            bool isRun = c_B5Z(node);
+            bool isRun = HasGraphicNode(node);
             if (isRun)
             {
                 return c_P3Z(node);
@@ -27,7 +27,7 @@ namespace ComponentPro.Word
             // matches more than one test is handled by the first match.
             bool isDrawing = c_D5Z(node);
             bool isPicture = c_F5Z(node);
-            bool isShape = c_G5Z(node);
+            bool isShape = IsVmlPicture(node);
             if (isDrawing)
             {
                 return c_B5X(node);
@@ -469,7 +469,7 @@ namespace ComponentPro.Word
             else if (angle == "-45")
                 gradient.ShadingStyle = GradientShadingStyle.DiagonalDown;
 
-            gradient.ShadingVariant = c_S5X(focus);
+            gradient.ShadingVariant = ParseGradientVariant(focus);
         }
 
         /// <summary>
@@ -499,7 +499,7 @@ namespace ComponentPro.Word
             else
             {
                 gradient.ShadingStyle = GradientShadingStyle.FromCenter;
-                gradient.ShadingVariant = c_S5X(focus);
+                gradient.ShadingVariant = ParseGradientVariant(focus);
             }
         }
 
@@ -507,7 +507,7 @@ namespace ComponentPro.Word
         /// null gives ShadingDown, "100%" gives ShadingUp, "50%" gives ShadingMiddle, and every
         /// other value gives ShadingOut.
         /// </summary>
-        private GradientShadingVariant c_S5X(string focus)
+        private GradientShadingVariant ParseGradientVariant(string focus)
         {
             if (focus == null)
                 return GradientShadingVariant.ShadingDown;
@@ -567,7 +567,7 @@ namespace ComponentPro.Word
                 }
                 else if (paragraphFormat.c_NLW is ParagraphStyle && listFormat.ListLevelNumber > 0)
                 {
-                    ListStyle listStyle = c_R9X(paragraphFormat.c_NLW as ParagraphStyle);
+                    ListStyle listStyle = FindBaseListStyle(paragraphFormat.c_NLW as ParagraphStyle);
                     if (listStyle != null)
                     {
                         styleId = (paragraphFormat.c_NLW as ParagraphStyle).Name.Replace(" ", string.Empty);
@@ -581,7 +581,7 @@ namespace ComponentPro.Word
         /// Returns the list style of the nearest base style that has one, walking up the base
         /// chain, or null when none does.
         /// </summary>
-        private ListStyle c_R9X(ParagraphStyle style)
+        private ListStyle FindBaseListStyle(ParagraphStyle style)
         {
             ParagraphStyle baseStyle = style.BaseStyle;
             while (baseStyle != null)
@@ -662,7 +662,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Reads the numbering part; returns without change when the part is missing or empty.
         /// </summary>
-        private void c_ZZZ()
+        private void ReadNumberingPart()
         {
             PackageFile part = c_ZUX("word/", "numbering.xml");
             if (part == null || part.c_ZCG == null || part.c_ZCG.Length==0)
@@ -678,7 +678,7 @@ namespace ComponentPro.Word
             switch (reader.LocalName)
             {
                 case "numPicBullet":
-                    c_Q5Z(reader);
+                    ReadPictureBullet(reader);
                     break;
                 case "abstractNum":
                     c_R5Z(reader);
@@ -693,7 +693,7 @@ namespace ComponentPro.Word
         /// Loads a picture bullet and records it by bullet id, but only when the id is not empty
         /// and an image was loaded.
         /// </summary>
-        private void c_Q5Z(XmlReader reader)
+        private void ReadPictureBullet(XmlReader reader)
         {
             string bulletId = reader.GetAttribute("numPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             XmlNode bulletNode = c_H0Z(reader);

@@ -466,7 +466,7 @@ namespace ComponentPro.Word {
 
 				string text = c_L3Z(reader.ReadInnerXml());
 				if(c_OYZ != null && c_OYZ.Bidi && text != null) {
-					text = c_O8X(text);
+					text = ReverseString(text);
 					c_OYZ.Bidi = false;
 				}
 

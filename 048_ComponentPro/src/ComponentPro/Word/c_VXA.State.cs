@@ -21,7 +21,7 @@ namespace ComponentPro.Word
         /// <summary>The prefix of the namespace declarations a part's root element carries.</summary>
         private const string c_D8Z = "xmlns";
 
-        /// <summary>The writer of the part being made; c_L8Z opens it on the part's stream.</summary>
+        /// <summary>The writer of the part being made; StartPart opens it on the part's stream.</summary>
         private XmlWriter c_FGR;
 
         /// <summary>The document written.</summary>
@@ -68,10 +68,10 @@ namespace ComponentPro.Word
         /// <summary>The id of the next revision mark (c_UC0).</summary>
         private int revisionId;
 
-        /// <summary>The paragraph style whose properties WriteStyle has c_PA0 write (with its numbering), or null.</summary>
+        /// <summary>The paragraph style whose properties WriteStyle has WriteParagraphProperties write (with its numbering), or null.</summary>
         private ParagraphStyle numberingStyle;
 
-        /// <summary>The ids bookmarkStart and bookmarkEnd share, by bookmark name (c_JA0).</summary>
+        /// <summary>The ids bookmarkStart and bookmarkEnd share, by bookmark name (WriteBodyItem).</summary>
         private Dictionary<string, int> bookmarkIds = new Dictionary<string, int>();
 
         internal c_VXA(WordDocument document)
@@ -103,7 +103,7 @@ namespace ComponentPro.Word
         /// Opens c_FGR on a part's stream. The declaration is written as a processing instruction so that it carries
         /// standalone="yes".
         /// </summary>
-        private void c_L8Z(Stream stream)
+        private void StartPart(Stream stream)
         {
             c_FGR = new XmlTextWriter(stream, Encoding.UTF8);
             c_FGR.WriteProcessingInstruction("xml", "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
@@ -168,7 +168,7 @@ namespace ComponentPro.Word
         /// turns one off), colour, spacing, position, sizes in half points, underline, shading, vertical alignment.
         /// A null format writes nothing.
         /// </summary>
-        private void c_VA0(CharacterFormat format)
+        private void WriteRunProperties(CharacterFormat format)
         {
             if (format == null)
                 return;
@@ -240,7 +240,7 @@ namespace ComponentPro.Word
         /// list (numPr; a style's through WriteStyleNumbering), right-to-left, spacing (twips; a multiple in 240ths
         /// of a line), indentation and alignment.
         /// </summary>
-        private void c_PA0(ParagraphFormat format, Paragraph paragraph)
+        private void WriteParagraphProperties(ParagraphFormat format, Paragraph paragraph)
         {
             if (format == null)
                 return;
@@ -304,15 +304,15 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes a body item: a table through c_KA0, a paragraph with its properties and runs (text, tabs, breaks,
+        /// Writes a body item: a table through WriteTable, a paragraph with its properties and runs (text, tabs, breaks,
         /// symbols, note references) and bookmarks. A paragraph whose format breaks the page after it hands the break
         /// on first (c_HC0).
         /// </summary>
-        private void c_JA0(BodyItem item, bool isNested)
+        private void WriteBodyItem(BodyItem item, bool isNested)
         {
             if (item is Table)
             {
-                c_KA0(item as Table);
+                WriteTable(item as Table);
                 return;
             }
             Paragraph paragraph = item as Paragraph;
@@ -325,8 +325,8 @@ namespace ComponentPro.Word
             c_FGR.WriteStartElement("pPr", WordprocessingNamespace);
             if (!string.IsNullOrEmpty(paragraph.StyleName))
                 WriteValueElement("pStyle", GetStyleId(paragraph.StyleName));
-            c_PA0(paragraph.ParagraphFormat, paragraph);
-            c_VA0(paragraph.ParagraphBreakFormat);
+            WriteParagraphProperties(paragraph.ParagraphFormat, paragraph);
+            WriteRunProperties(paragraph.ParagraphBreakFormat);
             c_FGR.WriteEndElement();
 
             foreach (ParagraphItem paragraphItem in paragraph.Items)
@@ -339,7 +339,7 @@ namespace ComponentPro.Word
                 {
                     TextRange textRange = paragraphItem as TextRange;
                     c_FGR.WriteStartElement("r", WordprocessingNamespace);
-                    c_VA0(textRange.CharacterFormat);
+                    WriteRunProperties(textRange.CharacterFormat);
                     string[] parts = (textRange.Text ?? string.Empty).Split('\t');
                     for (int i = 0; i < parts.Length; i++)
                     {
@@ -363,7 +363,7 @@ namespace ComponentPro.Word
                     // The character as "F0" and its code in upper-case hex: 0x2A is "F02A".
                     Symbol symbol = paragraphItem as Symbol;
                     c_FGR.WriteStartElement("r", WordprocessingNamespace);
-                    c_VA0(symbol.CharacterFormat);
+                    WriteRunProperties(symbol.CharacterFormat);
                     c_FGR.WriteStartElement("sym", WordprocessingNamespace);
                     c_FGR.WriteAttributeString("font", WordprocessingNamespace, symbol.FontName);
                     c_FGR.WriteAttributeString("char", WordprocessingNamespace, "F0" + Convert.ToString(symbol.CharacterCode, 16).ToUpper());
@@ -496,14 +496,14 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Writes tblGrid: one gridCol per column, the gap between neighbouring grid positions (twips). A table with
-        /// no grid of its own takes the cell edges of its rows (c_BD0).
+        /// no grid of its own takes the cell edges of its rows (GetCellEdges).
         /// </summary>
-        private void c_GA0(Table table)
+        private void WriteTableGrid(Table table)
         {
             List<float> positions = table.c_NXA;
             if (positions.Count == 0)
             {
-                positions = c_BD0(table);
+                positions = GetCellEdges(table);
                 positions.Insert(0, 0f);
             }
             c_FGR.WriteStartElement("tblGrid", WordprocessingNamespace);
@@ -555,7 +555,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Copies the row properties kept as read (unknown trPr elements) into trPr as they are.</summary>
-        private void c_TC0(RowFormat format)
+        private void WriteKeptRowProperties(RowFormat format)
         {
             foreach (Stream stream in format.c_YVX)
             {
@@ -577,10 +577,10 @@ namespace ComponentPro.Word
             if (cell != null)
             {
                 WritePadding("tcW", cell.Width);
-                // A cell with no span of its own has it worked out from its width over the table's grid (c_FD0,
+                // A cell with no span of its own has it worked out from its width over the table's grid (GetGridSpan,
                 // which keeps it in the cell for the cells after it). The columns the row's gridBefore already
                 // covers are taken off.
-                int span = cell.GridSpan > 1 ? cell.GridSpan : c_FD0(cell);
+                int span = cell.GridSpan > 1 ? cell.GridSpan : GetGridSpan(cell);
                 int skipped = Math.Max(0, c_YTY(cell.OwnerRow) - cell.c_GMW());
                 if (span - skipped > 1)
                     WriteValueElement("gridSpan", (span - skipped).ToString(CultureInfo.InvariantCulture));
@@ -613,7 +613,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A table style's table properties (tblPr): band sizes, alignment, spacing, indent, borders, shading, margins.</summary>
-        private void c_FE0(TableStyleTableFormat format)
+        private void WriteTableStyleTableProperties(TableStyleTableFormat format)
         {
             c_FGR.WriteStartElement("tblPr", WordprocessingNamespace);
             if (format.c_VFX(5))
@@ -644,7 +644,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A table style's row properties (trPr): hidden, header, cannot split, cell spacing, alignment.</summary>
-        private void c_GE0(TableStyleRowFormat format)
+        private void WriteTableStyleRowProperties(TableStyleRowFormat format)
         {
             c_FGR.WriteStartElement("trPr", WordprocessingNamespace);
             WriteToggle("hidden", format.c_KDY);
@@ -661,7 +661,7 @@ namespace ComponentPro.Word
         /// A table style's cell properties (tcPr): shading, no-wrap, margins, vertical alignment; the schema gives the
         /// whole style's tcPr no borders (the table's borders are its tblBorders).
         /// </summary>
-        private void c_HE0(TableStyleCellFormat format)
+        private void WriteTableStyleCellProperties(TableStyleCellFormat format)
         {
             WriteStyleCellProperties(format, false);
         }
@@ -697,15 +697,15 @@ namespace ComponentPro.Word
             if (!conditionalStyle.c_VCY.c_LVX)
             {
                 c_FGR.WriteStartElement("pPr", WordprocessingNamespace);
-                c_PA0(conditionalStyle.c_VCY, null);
+                WriteParagraphProperties(conditionalStyle.c_VCY, null);
                 c_FGR.WriteEndElement();
             }
             if (!conditionalStyle.CharacterFormat.c_LVX)
-                c_VA0(conditionalStyle.CharacterFormat);
+                WriteRunProperties(conditionalStyle.CharacterFormat);
             if (!conditionalStyle.c_LCY.c_LVX)
-                c_FE0(conditionalStyle.c_LCY);
+                WriteTableStyleTableProperties(conditionalStyle.c_LCY);
             if (!conditionalStyle.c_OCY.c_LVX)
-                c_GE0(conditionalStyle.c_OCY);
+                WriteTableStyleRowProperties(conditionalStyle.c_OCY);
             if (!conditionalStyle.c_QCY.c_LVX)
                 WriteStyleCellProperties(conditionalStyle.c_QCY, true);
             c_FGR.WriteEndElement();

@@ -56,7 +56,7 @@ namespace ComponentPro.Word
         /// Child order follows the WordprocessingML schema: tblPr, then the grid, then the rows.
         /// Moving any of these calls produces an out-of-order table.
         /// </summary>
-        private void c_KA0(Table table)
+        private void WriteTable(Table table)
         {
             c_FGR.WriteStartElement("tbl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -85,7 +85,7 @@ namespace ComponentPro.Word
 
             c_FGR.WriteEndElement();
 
-            c_GA0(table);
+            WriteTableGrid(table);
 
             c_LC0(table.Rows);
 
@@ -208,7 +208,7 @@ namespace ComponentPro.Word
                 c_FGR.WriteEndElement();
             }
 
-            c_TC0(row.RowFormat);
+            WriteKeptRowProperties(row.RowFormat);
 
             // The indent is in twips. wBefore is the gap between the indent and the first grid
             // position. For example, a 10 pt indent (200) with a grid starting at 0 gives 200.
@@ -349,7 +349,7 @@ namespace ComponentPro.Word
                         }
                     }
 
-                    c_JA0(item, false);
+                    WriteBodyItem(item, false);
                     index++;
                     // c_Z8Z receives the index of the next item, already incremented, after the
                     // current item has been written.
@@ -369,7 +369,7 @@ namespace ComponentPro.Word
                 c_FGR.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
                 c_FGR.WriteEndElement();
-                c_VA0(cell.c_QMW);
+                WriteRunProperties(cell.c_QMW);
                 c_FGR.WriteEndElement();
                 c_FGR.WriteEndElement();
             }
@@ -382,7 +382,7 @@ namespace ComponentPro.Word
         /// before it in the row, and grid widths are added until the total equals the cell width.
         /// The count grows only once the running position has passed that offset.
         /// </summary>
-        private int c_JPZ(CellFormat cellFormat)
+        private int CountGridSpan(CellFormat cellFormat)
         {
             TableCell cell = cellFormat.c_XMW as TableCell;
             Table table = cell.OwnerRow.c_MOW;
@@ -430,7 +430,7 @@ namespace ComponentPro.Word
         /// example, rows of widths [50, 50] and [100] give [1000, 2000]. An edge already in the
         /// list is not added again.
         /// </summary>
-        private List<float> c_BD0(Table table)
+        private List<float> GetCellEdges(Table table)
         {
             List<float> positions = new List<float>();
 
@@ -524,7 +524,7 @@ namespace ComponentPro.Word
         /// result never falls below it, and rows from index 1 onward are summed. An empty table
         /// gives 0.
         /// </summary>
-        private float c_DD0(Table table)
+        private float GetWidestRowWidth(Table table)
         {
             if (table.Rows.Count == 0)
             {
@@ -559,7 +559,7 @@ namespace ComponentPro.Word
         /// the cached spans of the earlier cells, so cells must be processed left to right. A cell
         /// as wide as the table spans the whole grid.
         /// </summary>
-        private int c_FD0(TableCell cell)
+        private int GetGridSpan(TableCell cell)
         {
             float cellWidth = cell.Width;
             int cellIndex = cell.c_GMW();
@@ -804,7 +804,7 @@ namespace ComponentPro.Word
 
             c_FGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-            c_VA0(footnote.MarkerCharacterFormat);
+            WriteRunProperties(footnote.MarkerCharacterFormat);
 
             string elementName = isEndnote ? "endnoteReference" : "footnoteReference";
 
@@ -847,13 +847,13 @@ namespace ComponentPro.Word
         /// Builds a complete footnotes or endnotes part in memory. The stream is rewound to 0 so
         /// the caller can read it from the start.
         /// </summary>
-        internal MemoryStream c_XVZ(bool endnotes)
+        internal MemoryStream CreateNotesStream(bool endnotes)
         {
             MemoryStream stream = new MemoryStream();
             string rootName = string.Empty;
             string itemName = string.Empty;
 
-            c_L8Z(stream);
+            StartPart(stream);
 
             Dictionary<int, Footnote> notes = null;
 
@@ -1000,7 +1000,7 @@ namespace ComponentPro.Word
 
             foreach (BodyItem item in footnote.Body.c_QSD)
             {
-                c_JA0(item, false);
+                WriteBodyItem(item, false);
             }
 
             c_FGR.WriteEndElement();

@@ -78,26 +78,26 @@ namespace ComponentPro.Word
             }
             // Per-line state is reset after each placement, so that it does not carry into the
             // next line.
-            c_YE5 = childWidget.c_P0N(bounds);
+            CurrentItem = childWidget.c_P0N(bounds);
             c_X2A.c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
             c_X2A.c_HG5 = 0;
         }
         protected override ElementLayouter c_FF5()
         {
-            if (c_BF5 == null)
+            if (OwnerContainer == null)
             {
                 return null;
             }
-            return new FlowItemsLayouter(c_BF5, c_ME5);
+            return new FlowItemsLayouter(OwnerContainer, c_ME5);
         }
         /// <summary>
-        /// The state becomes C only when c_ZE5 is set and the line is not symmetric. Only in that
+        /// The state becomes C only when PageEndLaidOut is set and the line is not symmetric. Only in that
         /// case is c_HE5 taken from the child.
         /// </summary>
         protected override void c_KF5(ElementLayouter childWidget)
         {
             c_LE5 = childWidget.c_QE5;
-            if (c_ZE5)
+            if (PageEndLaidOut)
             {
                 LineLayoutInfo lineInfo = this.c_N2A as LineLayoutInfo;
                 bool symmetric = lineInfo != null ? lineInfo.c_JK2 : false;
@@ -131,7 +131,7 @@ namespace ComponentPro.Word
         {
             c_QF5(childWidget);
             this.c_LUN = childWidget.c_LC5;
-            c_ZE5 = true;
+            PageEndLaidOut = true;
         }
         /// <summary>
         /// Advances the client area to the line bottom, less c_O5L, so that this spacing is not
@@ -139,8 +139,8 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_GA5()
         {
-            RectangleF lineBounds = this.c_YE5.c_XON;
-            lineBounds.Height -= (float)this.c_YE5.c_P9M.c_N2A.c_WJ2.c_O5L;
+            RectangleF lineBounds = this.CurrentItem.c_XON;
+            lineBounds.Height -= (float)this.CurrentItem.c_P9M.c_N2A.c_WJ2.c_O5L;
             c_KE5.c_NA5((double)lineBounds.Bottom);
         }
         /// <summary>
@@ -151,40 +151,40 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_WF5()
         {
-            this.c_YE5.c_EB5(this.c_J0A);
+            this.CurrentItem.AlignBaselines(this.c_J0A);
             bool isJustified = false;
-            LineLayoutInfo lineInfo = this.c_YE5.c_P9M.c_N2A as LineLayoutInfo;
+            LineLayoutInfo lineInfo = this.CurrentItem.c_P9M.c_N2A as LineLayoutInfo;
 
             c_L3A alignment = (c_L3A)(lineInfo != null ? (int)lineInfo.c_LK2 : 0);
             double lineSpace = 0;
             float maxRight = 0;
             // With several children, the last matching inline table, picture or text-like item
             // sets the right edge. An item with negative width contributes its Left edge instead.
-            if (this.c_YE5.c_MJ2.Count > 1)
+            if (this.CurrentItem.c_MJ2.Count > 1)
             {
-                for (int i = 0; i < this.c_YE5.c_MJ2.Count; i++)
+                for (int i = 0; i < this.CurrentItem.c_MJ2.Count; i++)
                 {
-                    if (this.c_YE5.c_MJ2[i].c_P9M is Table && (this.c_YE5.c_MJ2[i].c_P9M as Table).c_NM2 && ((this.c_YE5.c_MJ2[i].c_P9M as Table).c_PM2.TextWrappingStyle == TextWrappingStyle.Inline))
+                    if (this.CurrentItem.c_MJ2[i].c_P9M is Table && (this.CurrentItem.c_MJ2[i].c_P9M as Table).c_NM2 && ((this.CurrentItem.c_MJ2[i].c_P9M as Table).c_PM2.TextWrappingStyle == TextWrappingStyle.Inline))
                     {
-                        RectangleF tableBounds = this.c_YE5.c_MJ2[i].c_XON;
+                        RectangleF tableBounds = this.CurrentItem.c_MJ2[i].c_XON;
                         maxRight = tableBounds.Right;
                     }
-                    if (this.c_YE5.c_MJ2[i].c_P9M is Picture && ((this.c_YE5.c_MJ2[i].c_P9M as Picture).TextWrappingStyle == TextWrappingStyle.Inline))
+                    if (this.CurrentItem.c_MJ2[i].c_P9M is Picture && ((this.CurrentItem.c_MJ2[i].c_P9M as Picture).TextWrappingStyle == TextWrappingStyle.Inline))
                     {
-                        RectangleF pictureBounds = this.c_YE5.c_MJ2[i].c_XON;
+                        RectangleF pictureBounds = this.CurrentItem.c_MJ2[i].c_XON;
                         maxRight = pictureBounds.Right;
                     }
-                    if (this.c_YE5.c_MJ2[i].c_P9M is TextRange || this.c_YE5.c_MJ2[i].c_P9M is TextWidgetPiece || this.c_YE5.c_MJ2[i].c_P9M is OleObject)
+                    if (this.CurrentItem.c_MJ2[i].c_P9M is TextRange || this.CurrentItem.c_MJ2[i].c_P9M is TextWidgetPiece || this.CurrentItem.c_MJ2[i].c_P9M is OleObject)
                     {
-                        RectangleF itemBounds = this.c_YE5.c_MJ2[i].c_XON;
+                        RectangleF itemBounds = this.CurrentItem.c_MJ2[i].c_XON;
                         if (itemBounds.Width < 0)
                         {
-                            RectangleF leftBounds = this.c_YE5.c_MJ2[i].c_XON;
+                            RectangleF leftBounds = this.CurrentItem.c_MJ2[i].c_XON;
                             maxRight = leftBounds.Left;
                         }
                         else
                         {
-                            RectangleF rightBounds = this.c_YE5.c_MJ2[i].c_XON;
+                            RectangleF rightBounds = this.CurrentItem.c_MJ2[i].c_XON;
                             maxRight = rightBounds.Right;
                         }
                     }
@@ -195,7 +195,7 @@ namespace ComponentPro.Word
             else
             {
                 RectangleF clientArea = c_KE5.c_MA5;
-                lineSpace = clientArea.Right - c_YE5.c_XON.Right - lineInfo.c_WJ2.c_ZBG;
+                lineSpace = clientArea.Right - CurrentItem.c_XON.Right - lineInfo.c_WJ2.c_ZBG;
             }
             if (lineSpace < 0)
             {
@@ -204,9 +204,9 @@ namespace ComponentPro.Word
             // The justified flag is set only for non-empty paragraph lines not tagged "Splitted".
             // While the flag is set, the switch below is skipped, so D is distributed only on
             // other lines.
-            if (this.c_YE5.c_P9M is Paragraph && c_YE5.c_BPZ != "Splitted" && this.c_YE5.c_MJ2.Count > 0 || this.c_YE5.c_P9M is SplitContainerRest && (this.c_YE5.c_P9M as SplitContainerRest).c_DC4 is Paragraph && c_YE5.c_BPZ != "Splitted" && this.c_YE5.c_MJ2.Count > 0)
+            if (this.CurrentItem.c_P9M is Paragraph && CurrentItem.c_BPZ != "Splitted" && this.CurrentItem.c_MJ2.Count > 0 || this.CurrentItem.c_P9M is SplitContainerRest && (this.CurrentItem.c_P9M as SplitContainerRest).c_DC4 is Paragraph && CurrentItem.c_BPZ != "Splitted" && this.CurrentItem.c_MJ2.Count > 0)
             {
-                if (this.c_YE5.c_MJ2.Count > 0)
+                if (this.CurrentItem.c_MJ2.Count > 0)
                 {
                     if (alignment == c_L3A.D)
                     {
@@ -215,7 +215,7 @@ namespace ComponentPro.Word
                 }
             }
             // Table-of-contents paragraphs keep their layout as placed and get no alignment shift.
-            if (!(this.c_YE5.c_P9M is Paragraph && c_RF4(this.c_YE5.c_P9M as Paragraph)))
+            if (!(this.CurrentItem.c_P9M is Paragraph && c_RF4(this.CurrentItem.c_P9M as Paragraph)))
             {
                 if (!isJustified)
                 {
@@ -223,20 +223,20 @@ namespace ComponentPro.Word
                     {
                         case c_L3A.B:
                             lineSpace /= 2;
-                            this.c_YE5.c_TD4(lineSpace, 0);
+                            this.CurrentItem.Offset(lineSpace, 0);
                             break;
                         case c_L3A.C:
-                            this.c_YE5.c_NB5(this.c_J0A, lineSpace);
+                            this.CurrentItem.AlignRight(this.c_J0A, lineSpace);
                             break;
                         case c_L3A.D:
                         case c_L3A.E:
-                            this.c_YE5.c_VB5(this.c_J0A, lineSpace);
-                            for (int i = 0; i < this.c_YE5.c_MJ2.Count; i++)
+                            this.CurrentItem.Justify(this.c_J0A, lineSpace);
+                            for (int i = 0; i < this.CurrentItem.c_MJ2.Count; i++)
                             {
-                                this.c_YE5.c_MJ2[i].c_KE4 = alignment;
-                                this.c_YE5.c_MJ2[i].c_XON = new RectangleF(this.c_YE5.c_MJ2[i].c_XON.X, this.c_YE5.c_MJ2[i].c_XON.Y, this.c_YE5.c_MJ2[i].c_XON.Width, this.c_YE5.c_MJ2[i].c_XON.Height);
-                                if (i < this.c_YE5.c_MJ2.Count - 1)
-                                    this.c_YE5.c_MJ2[i + 1].c_XON = new RectangleF(this.c_YE5.c_MJ2[i + 1].c_XON.Location.X, this.c_YE5.c_MJ2[i + 1].c_XON.Location.Y, this.c_YE5.c_MJ2[i + 1].c_XON.Width, this.c_YE5.c_MJ2[i + 1].c_XON.Height);
+                                this.CurrentItem.c_MJ2[i].c_KE4 = alignment;
+                                this.CurrentItem.c_MJ2[i].c_XON = new RectangleF(this.CurrentItem.c_MJ2[i].c_XON.X, this.CurrentItem.c_MJ2[i].c_XON.Y, this.CurrentItem.c_MJ2[i].c_XON.Width, this.CurrentItem.c_MJ2[i].c_XON.Height);
+                                if (i < this.CurrentItem.c_MJ2.Count - 1)
+                                    this.CurrentItem.c_MJ2[i + 1].c_XON = new RectangleF(this.CurrentItem.c_MJ2[i + 1].c_XON.Location.X, this.CurrentItem.c_MJ2[i + 1].c_XON.Location.Y, this.CurrentItem.c_MJ2[i + 1].c_XON.Width, this.CurrentItem.c_MJ2[i + 1].c_XON.Height);
 
                             }
                             break;
@@ -277,14 +277,14 @@ namespace ComponentPro.Word
         {
             LineLayoutInfo lineInfo = this.c_N2A as LineLayoutInfo;
             Paragraph para = null;
-            if (c_YE5.c_P9M is Paragraph)
+            if (CurrentItem.c_P9M is Paragraph)
             {
-                para = c_YE5.c_P9M as Paragraph;
+                para = CurrentItem.c_P9M as Paragraph;
 
             }
-            else if (c_YE5.c_P9M is SplitContainerRest)
+            else if (CurrentItem.c_P9M is SplitContainerRest)
             {
-                SplitContainerRest sub = c_YE5.c_P9M as SplitContainerRest;
+                SplitContainerRest sub = CurrentItem.c_P9M as SplitContainerRest;
                 if (sub.c_DC4 is Paragraph)
                 {
                     para = sub.c_DC4 as Paragraph;

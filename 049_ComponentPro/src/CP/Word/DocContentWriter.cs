@@ -518,13 +518,13 @@ namespace CP.Word
             int position = c_L2W();
             FieldCharacter fieldBegin = c_MQ8(field.FieldType);
             if (field.FieldType == FieldType.FieldUnknown)
-                fieldBegin.c_RJA = (FieldType)field.c_EFX;
+                fieldBegin.c_RJA = (FieldType)field.ResultNestingLevel;
             c_LQ8(fieldBegin, position);
             // Adds a trailing space to the field code unless the code ends with a quote, the next
-            // sibling is a merge field, or c_KXW is not empty.
+            // sibling is a merge field, or FormattedResult is not empty.
             if (fieldCode.EndsWith("\"") == false && (field.NextSibling is MergeField) == false)
             {
-                if (string.IsNullOrEmpty(field.c_KXW))
+                if (string.IsNullOrEmpty(field.FormattedResult))
                     fieldCode += " ";
             }
             this.c_BXW(fieldCode);

@@ -728,13 +728,13 @@ namespace ComponentPro.Word
             {
                 // A stored field code is reused as it is, except for hyperlinks, which are always
                 // rebuilt from their parts.
-                if (string.IsNullOrEmpty(field.c_KXW))
+                if (string.IsNullOrEmpty(field.FormattedResult))
                 {
                     fieldCode = BuildFieldCode(field, fieldName, result, switches);
                 }
                 else
                 {
-                    fieldCode = field.c_KXW;
+                    fieldCode = field.FormattedResult;
                 }
             }
             if (field.FieldType == Word.FieldType.FieldIndexEntry)
@@ -1072,7 +1072,7 @@ namespace ComponentPro.Word
                 PictureAnchorLayout layout = new PictureAnchorLayout();
                 layout.c_UZW = picture.AlternativeText;
                 picture.c_V9A.c_J0W.c_Q0W(layout);
-                picture.c_V9A.c_R0W.c_S0W(height, width, picture.HeightScale, picture.WidthScale);
+                picture.c_V9A.c_R0W.SetGoalSize(height, width, picture.HeightScale, picture.WidthScale);
                 picture.c_V9A.c_J0W.c_M0W.c_W7A.c_T0W = picture.c_U0W;
                 (currentWriter as DocContentWriter).c_V0W(picture.c_V9A);
             }
@@ -1775,9 +1775,9 @@ namespace ComponentPro.Word
                 // The first shape of the drawing group is replaced by the background shape under
                 // the same shape id. Both the container list and the id map are updated, so
                 // lookups by id find the new shape.
-                container.c_YCG.Remove(oldShape);
+                container.ChildRecords.Remove(oldShape);
                 drawingGroup.c_N6W.Remove(shapeId);
-                container.c_YCG.Add(backgroundShape);
+                container.ChildRecords.Add(backgroundShape);
                 drawingGroup.c_N6W.Add(shapeId, backgroundShape);//add here
             }
         }
@@ -1800,8 +1800,8 @@ namespace ComponentPro.Word
             else
 
             {
-                drawingGroup.c_T6W.c_X7A.c_YCG.Add(image);
-                position = (uint)drawingGroup.c_T6W.c_X7A.c_YCG.Count;
+                drawingGroup.c_T6W.c_X7A.ChildRecords.Add(image);
+                position = (uint)drawingGroup.c_T6W.c_X7A.ChildRecords.Count;
             }
             backgroundShape.c_U6W(background, (int)position);
 
@@ -1821,7 +1821,7 @@ namespace ComponentPro.Word
             {
                 if (drawingGroup.c_T6W.c_X7A == null)
                     // Background must be the first.
-                    drawingGroup.c_T6W.c_YCG.Add(new c_L8A());
+                    drawingGroup.c_T6W.ChildRecords.Add(new c_L8A());
             }
         }
         private void UpdateDocumentPropertyData(DocumentPropertiesRecord properties)
@@ -2020,11 +2020,11 @@ namespace ComponentPro.Word
             {
                 if (switches.Length != 0)
                 {
-                    if (field.c_S7W != null && field.c_S7W != string.Empty)
+                    if (field.HyperlinkBookmark != null && field.HyperlinkBookmark != string.Empty)
                     {
                         code = code + " " + field.FieldValue;
                         code = code + " " + switches;
-                        code = code + " " + field.c_S7W;
+                        code = code + " " + field.HyperlinkBookmark;
                     }
                     else
                     {
@@ -2039,7 +2039,7 @@ namespace ComponentPro.Word
             // The field value is added only when it differs from the merge name and a hyperlink
             // with switches and a target frame has not written it already, so it is not repeated.
             if (field.FieldValue != null && field.FieldValue.Length != 0 && fieldName != field.FieldValue
-                && !(field.FieldType == Word.FieldType.FieldHyperlink && switches.Length != 0 && !string.IsNullOrEmpty(field.c_S7W)))
+                && !(field.FieldType == Word.FieldType.FieldHyperlink && switches.Length != 0 && !string.IsNullOrEmpty(field.HyperlinkBookmark)))
             {
                 code = code + " " + field.FieldValue;
             }

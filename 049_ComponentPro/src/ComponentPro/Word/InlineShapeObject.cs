@@ -151,7 +151,7 @@ namespace ComponentPro.Word
             if (c_J0W != null)
             {
                 MemoryStream memory = new MemoryStream();
-                c_J0W.c_CG3(memory);
+                c_J0W.GetDataLength(memory);
                 data = memory.ToArray();
                 memory.Close();
                 writer.WriteBase64("ShapeContainer", data);
@@ -167,7 +167,7 @@ namespace ComponentPro.Word
                     writer.WriteBase64("ShapeBlip", shpblipData);
 
                     MemoryStream memory2 = new MemoryStream();
-                    shapeBlip.c_CG3(memory2);
+                    shapeBlip.GetDataLength(memory2);
                     byte[] shpfbseData = memory2.ToArray();
                     writer.WriteBase64("ShapeFbse", shpfbseData);
 

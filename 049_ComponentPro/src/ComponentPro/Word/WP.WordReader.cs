@@ -502,8 +502,8 @@ namespace ComponentPro.Word
                 c_XSW.FieldType != FieldType.FieldMergeField &&
                 field.FieldType != FieldType.FieldMergeField)
             {
-                c_XSW.c_KXW += instruction;
-                c_XSW.ParseFieldCode(c_XSW.c_KXW);
+                c_XSW.FormattedResult += instruction;
+                c_XSW.ParseFieldCode(c_XSW.FormattedResult);
                 return;
             }
 
@@ -586,7 +586,7 @@ namespace ComponentPro.Word
                     c_ASX.Append(instruction);
                     if (c_ZRX != FieldCharType.Seperate)
                     {
-                        field.c_KXW += instruction;
+                        field.FormattedResult += instruction;
                     }
 
                     return;
@@ -594,7 +594,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                field.c_KXW = instruction;
+                field.FormattedResult = instruction;
             }
            
             // Once a complete field has been built, the pending code buffer is emptied.

@@ -75,13 +75,13 @@ namespace ComponentPro.Word
             XmlReader reader = c_FXA.c_OTX(stream);
             reader.MoveToContent();
             XmlNode node = c_XWT.ReadNode(reader);
-            if (node == null || c_B5Z(node))
+            if (node == null || HasGraphicNode(node))
                 return c_GXA.B;
             if (c_D5Z(node))
                 return c_GXA.A;
             if (c_F5Z(node))
                 return c_GXA.D;
-            if (c_G5Z(node))
+            if (IsVmlPicture(node))
                 return c_GXA.C;
             return c_GXA.B;
         }

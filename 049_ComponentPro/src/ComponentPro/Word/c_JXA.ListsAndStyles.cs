@@ -216,7 +216,7 @@ namespace ComponentPro.Word
 			
 			// The stream holds the complete styles part and is handed over to be stored as
 			// word\styles.xml.
-			this._package.c_WTM("word\\styles.xml", ms, false, FileAttributes.Archive);
+			this._package.AddEntry("word\\styles.xml", ms, false, FileAttributes.Archive);
         }
 
 		/// <summary>

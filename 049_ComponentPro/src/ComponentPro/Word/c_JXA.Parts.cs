@@ -125,7 +125,7 @@ namespace ComponentPro.Word
             }
             _writer.WriteEndElement();
             _writer.Flush();
-            _package.c_WTM("word\\settings.xml", stream, false, FileAttributes.Archive);
+            _package.AddEntry("word\\settings.xml", stream, false, FileAttributes.Archive);
         }
 
         // The separators' ids 0 and 1, then an id (the next note id) for each note part the reader kept.
@@ -159,14 +159,14 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            PackageFolder folder = package.c_HTX("word/");
+            PackageFolder folder = package.FindFolder("word/");
             if (folder != null && folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
             {
                 c_WYA relationships = folder.c_WYA["word/_rels/settings.xml.rels"];
                 if (relationships.c_ZCG != null && _package.c_UUD("word/_rels/settings.xml.rels") == -1)
                 {
                     relationships.c_ZCG.Position = 0;
-                    _package.c_WTM("word\\_rels\\settings.xml.rels", relationships.c_ZCG, false, FileAttributes.Archive);
+                    _package.AddEntry("word\\_rels\\settings.xml.rels", relationships.c_ZCG, false, FileAttributes.Archive);
                 }
             }
         }
@@ -221,7 +221,7 @@ namespace ComponentPro.Word
             }
             _writer.WriteEndElement();
             _writer.Flush();
-            _package.c_WTM("word\\numbering.xml", stream, false, FileAttributes.Archive);
+            _package.AddEntry("word\\numbering.xml", stream, false, FileAttributes.Archive);
         }
 
         // A w:num: its id, the abstract numbering it takes, and the levels an override list changes (a new start,
@@ -273,7 +273,7 @@ namespace ComponentPro.Word
             }
             _writer.WriteEndElement();
             _writer.Flush();
-            _package.c_WTM("word\\comments.xml", stream, false, FileAttributes.Archive);
+            _package.AddEntry("word\\comments.xml", stream, false, FileAttributes.Archive);
         }
 
         // The prefixes a story part's content (pictures, VML shapes, relationship ids) is written with, declared on
@@ -375,7 +375,7 @@ namespace ComponentPro.Word
             }
             _writer.WriteEndElement();
             _writer.Flush();
-            _package.c_WTM("_rels\\.rels", stream, false, FileAttributes.Archive);
+            _package.AddEntry("_rels\\.rels", stream, false, FileAttributes.Archive);
         }
 
         /// <summary>
@@ -501,7 +501,7 @@ namespace ComponentPro.Word
             }
             _writer.WriteEndElement();
             _writer.Flush();
-            _package.c_WTM("[Content_Types].xml", stream, false, FileAttributes.Archive);
+            _package.AddEntry("[Content_Types].xml", stream, false, FileAttributes.Archive);
         }
 
         private void saveContentDefault(string extension, string contentType)

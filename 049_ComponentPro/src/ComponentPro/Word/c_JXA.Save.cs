@@ -587,7 +587,7 @@ namespace ComponentPro.Word
 			}
 			_writer.WriteEndElement();
 			_writer.Flush();
-			_package.c_WTM("word\\fontTable.xml", memoryStream, false, FileAttributes.Archive);
+			_package.AddEntry("word\\fontTable.xml", memoryStream, false, FileAttributes.Archive);
 		}
 		/// <summary>
 		/// Writes the main document part. The background is written before the body, as the element
@@ -617,7 +617,7 @@ namespace ComponentPro.Word
 			saveBody();
 			_writer.WriteEndElement();
 			_writer.Flush();
-			_package.c_WTM("word\\document.xml", memoryStream, false, FileAttributes.Archive);
+			_package.AddEntry("word\\document.xml", memoryStream, false, FileAttributes.Archive);
 		}
 		/// <summary>
 		/// Each header and footer type is handled on its own. The order only sets the order in
@@ -788,7 +788,7 @@ namespace ComponentPro.Word
 			}
 			_writer.WriteEndElement();
 			_writer.Flush();
-			_package.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
+			_package.AddEntry(partPath, memoryStream, false, FileAttributes.Archive);
 			// The relationship file is written after the part itself, so it reflects the pictures
 			// and other entries the content writing just registered.
 			SaveHeaderFooterRelations(relationId, relsPath);
@@ -811,7 +811,7 @@ namespace ComponentPro.Word
 			body(footer.c_FTD, true);
 			_writer.WriteEndElement();
 			_writer.Flush();
-			_package.c_WTM(partPath, memoryStream, false, FileAttributes.Archive);
+			_package.AddEntry(partPath, memoryStream, false, FileAttributes.Archive);
 			SaveHeaderFooterRelations(relationId, relsPath);
 		}
 		/// <summary>
@@ -851,7 +851,7 @@ namespace ComponentPro.Word
 				}
 				_writer.WriteEndElement();
 				_writer.Flush();
-				_package.c_WTM(relsPath, stream, false, FileAttributes.Archive);
+				_package.AddEntry(relsPath, stream, false, FileAttributes.Archive);
 			}
 		}
 		private void SaveRelationEntries(MemoryStream stream, Dictionary<string, DictionaryEntry> entries)

@@ -272,8 +272,8 @@ namespace ComponentPro.Word
                         _writer.WriteAttributeString("xml", "space", "http://www.w3.org/XML/1998/namespace", "preserve");
                     }
 
-                    if (!string.IsNullOrEmpty(field.c_KXW))
-                            _writer.WriteString(c_JXW(field.c_KXW));
+                    if (!string.IsNullOrEmpty(field.FormattedResult))
+                            _writer.WriteString(c_JXW(field.FormattedResult));
                     else
                     {
                         string fieldName = GetFieldCodeWord(field.FieldType);
@@ -324,7 +324,7 @@ namespace ComponentPro.Word
 
         private void c_JZY(WordField field)
         {
-            string code = field.c_KXW;
+            string code = field.FormattedResult;
             code = code.Trim();
             // The path is the text between the first pair of quotes. Code with no quote makes
             // parts[1] throw.
@@ -464,7 +464,7 @@ namespace ComponentPro.Word
         private void SaveSimpleField(WordField field)
         {
             _writer.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            string instruction = string.IsNullOrEmpty(field.c_KXW) ? FieldCodes.GetCodeWord(field.FieldType) : field.c_KXW;
+            string instruction = string.IsNullOrEmpty(field.FormattedResult) ? FieldCodes.GetCodeWord(field.FieldType) : field.FormattedResult;
             _writer.WriteAttributeString("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", instruction);           
 
             _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -824,9 +824,9 @@ namespace ComponentPro.Word
             _writer.Flush();
 
             if (isEndnote)
-                _package.c_WTM(@"word\endnotes.xml", stream, false, FileAttributes.Archive);
+                _package.AddEntry(@"word\endnotes.xml", stream, false, FileAttributes.Archive);
             else
-                _package.c_WTM(@"word\footnotes.xml", stream, false, FileAttributes.Archive);
+                _package.AddEntry(@"word\footnotes.xml", stream, false, FileAttributes.Archive);
         }
 
         /// <summary>

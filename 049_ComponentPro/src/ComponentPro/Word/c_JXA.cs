@@ -23,7 +23,7 @@ namespace ComponentPro.Word
                 return;
             }
 
-            PackageFolder folder = source.c_HTX(relName);
+            PackageFolder folder = source.FindFolder(relName);
             if (folder != null)
             {
                 saveResources(folder, "word/");
@@ -75,7 +75,7 @@ namespace ComponentPro.Word
                     part = source.c_ZUX(target);
                     if (part != null)
                     {
-                        _package.c_WTM(target, part.c_ZCG as MemoryStream, false, FileAttributes.Archive);
+                        _package.AddEntry(target, part.c_ZCG as MemoryStream, false, FileAttributes.Archive);
                     }
                     // Every drawing target counts toward c_UNY and sets c_TNY, whether or not the
                     // part was found in the source.
@@ -143,7 +143,7 @@ namespace ComponentPro.Word
                 name = path + part.c_OZ;
                 if (_package.c_UUD(name) == -1 && part.c_ZCG != null)
                 {
-                    _package.c_WTM(name, part.c_ZCG as MemoryStream, false, FileAttributes.Archive);
+                    _package.AddEntry(name, part.c_ZCG as MemoryStream, false, FileAttributes.Archive);
                 }
             }
 
@@ -153,7 +153,7 @@ namespace ComponentPro.Word
                 // path. A part that already exists in the package is never overwritten.
                 if (_package.c_UUD(relation.c_OZ) == -1 && relation.c_ZCG != null && isSavableRelation(relation.c_OZ))
                 {
-                    _package.c_WTM(relation.c_OZ, relation.c_ZCG as MemoryStream, false, FileAttributes.Archive);
+                    _package.AddEntry(relation.c_OZ, relation.c_ZCG as MemoryStream, false, FileAttributes.Archive);
                 }
             }
 
@@ -198,7 +198,7 @@ namespace ComponentPro.Word
             // Each relationship writer replaces _writer with a new writer over its own stream. Any
             // writer in use before the call is left behind, so these calls must not run while
             // another part is still being written.
-            _package.c_WTM("word\\_rels\\endnotes.xml.rels", ms, false, FileAttributes.Archive);
+            _package.AddEntry("word\\_rels\\endnotes.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         private void saveFootnoteRelations()
@@ -213,7 +213,7 @@ namespace ComponentPro.Word
             _writer.WriteEndElement();
             _writer.Flush();
 
-            _package.c_WTM("word\\_rels\\footnotes.xml.rels", ms, false, FileAttributes.Archive);
+            _package.AddEntry("word\\_rels\\footnotes.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         void saveCommentRelations()
@@ -227,7 +227,7 @@ namespace ComponentPro.Word
             _writer.WriteEndElement();
             _writer.Flush();
 
-            _package.c_WTM("word\\_rels\\comments.xml.rels", ms, false, FileAttributes.Archive);
+            _package.AddEntry("word\\_rels\\comments.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         void saveDocumentRels()
@@ -308,7 +308,7 @@ namespace ComponentPro.Word
             _writer.WriteEndElement();
             _writer.Flush();
 
-            _package.c_WTM("word\\_rels\\document.xml.rels", ms, false, FileAttributes.Archive);
+            _package.AddEntry("word\\_rels\\document.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         void saveNumberingRelations()
@@ -322,7 +322,7 @@ namespace ComponentPro.Word
             _writer.WriteEndElement();
             _writer.Flush();
 
-            _package.c_WTM("word\\_rels\\numbering.xml.rels", ms, false, FileAttributes.Archive);
+            _package.AddEntry("word\\_rels\\numbering.xml.rels", ms, false, FileAttributes.Archive);
         }
 
         void saveHyperlinkRelations(MemoryStream ms, Dictionary<string, string> relationIds)
@@ -374,7 +374,7 @@ namespace ComponentPro.Word
                         if (_package.c_UUD(relSrc.Replace("\\", "/")) == -1)
                         {
                             img = new MemoryStream(dic.ImageBytes);
-                            _package.c_WTM(relSrc, img, false, FileAttributes.Archive);
+                            _package.AddEntry(relSrc, img, false, FileAttributes.Archive);
                         }
                     }
                 }
@@ -467,7 +467,7 @@ namespace ComponentPro.Word
                 {
                     relSrc = "word\\embeddings\\" + storage.Key;
 
-                    _package.c_WTM(relSrc, storage.Value, false, FileAttributes.Archive);
+                    _package.AddEntry(relSrc, storage.Value, false, FileAttributes.Archive);
                 }
             }
         }

@@ -22,7 +22,7 @@ namespace ComponentPro.Word
                 throw new ArgumentNullException("field");
             }
             linkField = field;
-            string code = linkField.c_KXW ?? string.Empty;
+            string code = linkField.FormattedResult ?? string.Empty;
             string target = Target;
             if (code.Contains("\\l"))
             {
@@ -191,15 +191,15 @@ namespace ComponentPro.Word
         {
             get
             {
-                Match match = targetRegex.Match(linkField.c_KXW ?? string.Empty);
+                Match match = targetRegex.Match(linkField.FormattedResult ?? string.Empty);
                 return match.Success ? match.Groups["target"].Value : string.Empty;
             }
         }
 
         private void SetCode(string target, bool local)
         {
-            linkField.c_KXW = "HYPERLINK " + (local ? "\\l " : string.Empty) + "\"" + (target ?? string.Empty) + "\"";
-            linkField.ParseFieldCode(linkField.c_KXW);
+            linkField.FormattedResult = "HYPERLINK " + (local ? "\\l " : string.Empty) + "\"" + (target ?? string.Empty) + "\"";
+            linkField.ParseFieldCode(linkField.FormattedResult);
         }
     }
 }
