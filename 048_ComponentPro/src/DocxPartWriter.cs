@@ -149,7 +149,7 @@ internal partial class DocxPartWriter
     /// Otherwise the body items are written through WriteBodyItems just as the footer's are. The returned
     /// stream is rewound to position 0 so the caller can read it straight away.
     /// </summary>
-    internal MemoryStream c_AYZ(HeaderFooter header, WordDocument document)
+    internal MemoryStream CreateHeaderStream(HeaderFooter header, WordDocument document)
     {
         MemoryStream stream = new MemoryStream();
         StartPart(stream);
@@ -270,7 +270,7 @@ internal partial class DocxPartWriter
     /// through WriteBodyItems. The namespace declarations are the same as the header's, so drawing and VML
     /// content inside a footer still resolves.
     /// </summary>
-    internal MemoryStream c_BYZ(HeaderFooter footer)
+    internal MemoryStream CreateFooterStream(HeaderFooter footer)
     {
         MemoryStream stream = new MemoryStream();
         StartPart(stream);
@@ -622,7 +622,7 @@ internal partial class DocxPartWriter
 
     /// <summary>
     /// Writes the comment's reference run. It reuses an id already mapped for this comment's c_K7W,
-    /// or else takes a new one from c_RNZ. The comment is stored under that id so c_MWZ can write
+    /// or else takes a new one from c_RNZ. The comment is stored under that id so CreateCommentsStream can write
     /// its body later. Setting c_ALY records that a comments part is needed.
     /// </summary>
     private void WriteCommentReference(Comment comment)
@@ -707,7 +707,7 @@ internal partial class DocxPartWriter
     /// Writes the comments part from the comments collected while the body was written. It must run
     /// after the body, or c_ATW is still empty and the part has no comments.
     /// </summary>
-    internal MemoryStream c_MWZ()
+    internal MemoryStream CreateCommentsStream()
     {
         MemoryStream stream = new MemoryStream();
         StartPart(stream);
@@ -727,7 +727,7 @@ internal partial class DocxPartWriter
         foreach (string commentId in c_ATW.Keys)
         {
             Comment comment = c_ATW[commentId];
-            c_HG0(comment, commentId);
+            WriteComment(comment, commentId);
         }
 
         c_VGR.WriteEndElement(); //end comments
@@ -741,7 +741,7 @@ internal partial class DocxPartWriter
     /// Writes one comment element with its author, initials and body items. c_P9Z is passed the
     /// next index, so it can act on what follows each item.
     /// </summary>
-    internal void c_HG0(Comment comment, string id)
+    internal void WriteComment(Comment comment, string id)
     {
         c_VGR.WriteStartElement("w", "comment", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString("w", "id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", id);
@@ -791,7 +791,7 @@ internal partial class DocxPartWriter
     /// Writes the extended properties part. int.MinValue and TimeSpan.MinValue mean unset, and null
     /// strings are skipped. When properties is null, only the empty root element is written.
     /// </summary>
-    internal MemoryStream c_GWZ(BuiltinDocumentProperties properties)
+    internal MemoryStream CreateExtendedPropertiesStream(BuiltinDocumentProperties properties)
     {
         MemoryStream stream = new MemoryStream();
         StartPart(stream);

@@ -69,44 +69,44 @@ namespace ComponentPro.Word
             WordDocument doc = document;
             // Every partWriter flag and collection used below is filled while producing the main
             // document, so this call must come before the other checks.
-            MemoryStream documentStream = partWriter.c_CWZ(doc);
-            AddEntry(c_PQZ, partWriter.c_DWZ(doc));
-            AddEntry(c_QQZ, partWriter.c_EWZ(doc));
-            AddEntry(c_RQZ, partWriter.c_FWZ(doc));
-            AddEntry(c_GRZ, partWriter.c_GWZ(doc.BuiltinDocumentProperties));
-            AddEntry(c_HRZ, partWriter.c_HWZ(doc.BuiltinDocumentProperties));
+            MemoryStream documentStream = partWriter.CreateDocumentStream(doc);
+            AddEntry(StylesPartName, partWriter.CreateStylesStream(doc));
+            AddEntry(NumberingPartName, partWriter.c_EWZ(doc));
+            AddEntry(SettingsPartName, partWriter.c_FWZ(doc));
+            AddEntry(AppPropertiesPartName, partWriter.CreateExtendedPropertiesStream(doc.BuiltinDocumentProperties));
+            AddEntry(CorePropertiesPartName, partWriter.c_HWZ(doc.BuiltinDocumentProperties));
 
             if (doc.CustomDocumentProperties != null && doc.CustomDocumentProperties.Count > 0)
             {
-                AddEntry(c_JRZ, partWriter.c_JWZ(doc.CustomDocumentProperties));
+                AddEntry(CustomPropertiesPartName, partWriter.c_JWZ(doc.CustomDocumentProperties));
             }
             if (partWriter.c_KWZ)
             {
-                AddEntry(c_WQZ, partWriter.c_MWZ());
+                AddEntry(CommentsPartName, partWriter.CreateCommentsStream());
                 // The comments relationship part is written only when comments hold external links
                 // or pictures.
                 if (partWriter.c_EOY.Count > 0
                     || partWriter.c_BPY.Count > 0)
                 {
-                    AddEntry(c_ARZ, CreateNoteRelationships(NodeType.Comment, false));
+                    AddEntry(CommentsRelationshipsPartName, CreateNoteRelationships(NodeType.Comment, false));
                 }
             }
             if (partWriter.c_TOY)
             {
-                AddEntry(c_SQZ, partWriter.c_NWZ(false));
+                AddEntry(FootnotesPartName, partWriter.CreateNotesStream(false));
                 if (partWriter.c_GOY.Count > 0
                     || partWriter.c_ZOY.Count > 0)
                 {
-                    AddEntry(c_BRZ, CreateNoteRelationships(NodeType.Footnote, false));
+                    AddEntry(FootnotesRelationshipsPartName, CreateNoteRelationships(NodeType.Footnote, false));
                 }
             }
             if (partWriter.c_UOY)
             {
-                AddEntry(c_TQZ, partWriter.c_NWZ(true));
+                AddEntry(EndnotesPartName, partWriter.CreateNotesStream(true));
                 if (partWriter.c_HOY.Count > 0
                     || partWriter.c_APY.Count > 0)
                 {
-                    AddEntry(c_CRZ, CreateNoteRelationships(NodeType.Footnote, true));
+                    AddEntry(EndnotesRelationshipsPartName, CreateNoteRelationships(NodeType.Footnote, true));
                 }
             }
             if (partWriter.c_OWZ)
@@ -115,17 +115,17 @@ namespace ComponentPro.Word
             }
             if (partWriter.c_QWZ.Count > 0)
             {
-                AddEntry(c_DRZ, CreatePictureRelationships());
+                AddEntry(NumberingRelationshipsPartName, CreatePictureRelationships());
             }
             AddHeadersFooters(doc);
             if (partWriter.c_SOY)
             {
-                AddEntry(c_KRZ, partWriter.c_TWZ());
+                AddEntry(FontTablePartName, partWriter.c_TWZ());
             }
             // The main document stream is produced first (before styles, numbering and settings),
             // because that pass fills in the flags and collections that later steps test. It is
             // added to the archive only after the headers, footers and font table are in place.
-            AddEntry(c_OQZ, documentStream);
+            AddEntry(DocumentPartName, documentStream);
             if (partWriter.c_AOY.Count > 0)
             {
                 CopyCharts(document.c_CTX);
@@ -141,11 +141,11 @@ namespace ComponentPro.Word
             // Root and document relationships are built after every part has been added. Picture
             // relationships add their image entries as they are written, and header/footer and
             // note relationship ids must already be fixed.
-            AddEntry(c_YQZ, CreateRootRelationships(doc));
-            AddEntry(c_ZQZ, CreateDocumentRelationships(doc));
+            AddEntry(PackageRelationshipsPartName, CreateRootRelationships(doc));
+            AddEntry(DocumentRelationshipsPartName, CreateDocumentRelationships(doc));
             // Content types come last so that the counters filled while copying related parts
             // (hasDrawings, drawingCount) and the embedding lists are complete.
-            AddEntry(c_MRZ, CreateContentTypes(doc));
+            AddEntry(ContentTypesPartName, CreateContentTypes(doc));
             // Runs after [Content_Types].xml has been built and just before the archive is
             // written. It is the only source-package copy that comes after the content types.
             CopySettingsRelationships(document.c_CTX);
@@ -186,17 +186,17 @@ namespace ComponentPro.Word
             xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
             xmlWriter.WriteProcessingInstruction("xml",
                 "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
-            xmlWriter.WriteStartElement(c_SRY, c_RPX);
-            WriteRelationship(partStream, c_QRZ,
-                c_OQZ, NextRelationshipId());
-            WriteRelationship(partStream, c_ASZ,
-                c_GRZ, NextRelationshipId());
-            WriteRelationship(partStream, c_BSZ,
-                c_HRZ, NextRelationshipId());
+            xmlWriter.WriteStartElement(RelationshipsElement, PackageRelationshipsNamespace);
+            WriteRelationship(partStream, OfficeDocumentRelationshipType,
+                DocumentPartName, NextRelationshipId());
+            WriteRelationship(partStream, ExtendedPropertiesRelationshipType,
+                AppPropertiesPartName, NextRelationshipId());
+            WriteRelationship(partStream, CorePropertiesRelationshipType,
+                CorePropertiesPartName, NextRelationshipId());
             if (document.CustomDocumentProperties != null && document.CustomDocumentProperties.Count > 0)
             {
-                WriteRelationship(partStream, c_CSZ,
-                    c_JRZ, NextRelationshipId());
+                WriteRelationship(partStream, CustomPropertiesRelationshipType,
+                    CustomPropertiesPartName, NextRelationshipId());
             }
             xmlWriter.WriteEndElement();
             xmlWriter.Flush();
@@ -211,34 +211,34 @@ namespace ComponentPro.Word
             xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
             xmlWriter.WriteProcessingInstruction("xml",
                 "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
-            xmlWriter.WriteStartElement(c_SRY, c_RPX);
-            WriteRelationship(partStream, c_RRZ,
+            xmlWriter.WriteStartElement(RelationshipsElement, PackageRelationshipsNamespace);
+            WriteRelationship(partStream, StylesRelationshipType,
                 "styles.xml", NextRelationshipId());
-            WriteRelationship(partStream, c_TRZ,
+            WriteRelationship(partStream, SettingsRelationshipType,
                 "settings.xml", NextRelationshipId());
             if (partWriter.c_VOY)
             {
-                WriteRelationship(partStream, c_SRZ,
+                WriteRelationship(partStream, NumberingRelationshipType,
                     "numbering.xml", NextRelationshipId());
             }
             if (partWriter.c_TOY)
             {
-                WriteRelationship(partStream, c_WRZ,
+                WriteRelationship(partStream, FootnotesRelationshipType,
                     "footnotes.xml", NextRelationshipId());
             }
             if (partWriter.c_UOY)
             {
-                WriteRelationship(partStream, c_VRZ,
+                WriteRelationship(partStream, EndnotesRelationshipType,
                     "endnotes.xml", NextRelationshipId());
             }
             if (partWriter.c_KWZ)
             {
-                WriteRelationship(partStream, c_XRZ,
+                WriteRelationship(partStream, CommentsRelationshipType,
                     "comments.xml", NextRelationshipId());
             }
             if (partWriter.c_SOY)
             {
-                WriteRelationship(partStream, c_DSZ,
+                WriteRelationship(partStream, FontTableRelationshipType,
                     "fontTable.xml", NextRelationshipId());
             }
             if (partWriter.c_ANY)
@@ -261,19 +261,19 @@ namespace ComponentPro.Word
 
         private void WriteRelationship(MemoryStream stream, string type, string target, string id)
         {
-            xmlWriter.WriteStartElement(c_MTZ);
-            xmlWriter.WriteAttributeString(c_VRY, type);
+            xmlWriter.WriteStartElement(RelationshipElement);
+            xmlWriter.WriteAttributeString(TypeAttribute, type);
             // Part names inside the package use "/", so Windows-style separators are converted
             // here and in WriteOverride.
-            xmlWriter.WriteAttributeString(c_URY, target.Replace("\\", "/"));
-            xmlWriter.WriteAttributeString(c_TRY, id);
+            xmlWriter.WriteAttributeString(TargetAttribute, target.Replace("\\", "/"));
+            xmlWriter.WriteAttributeString(IdAttribute, id);
             // URL-like targets and hyperlink-type relationships get TargetMode="External", so
             // consumers do not look for them as parts inside the package.
-            if (type == c_ZRZ
+            if (type == HyperlinkRelationshipType
                 || target.StartsWith("http://")
                 || target.StartsWith("file:///"))
             {
-                xmlWriter.WriteAttributeString(c_NTZ, "External");
+                xmlWriter.WriteAttributeString(TargetModeAttribute, "External");
             }
             xmlWriter.WriteEndElement();
         }
@@ -284,7 +284,7 @@ namespace ComponentPro.Word
             xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
             xmlWriter.WriteProcessingInstruction("xml",
                 "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
-            xmlWriter.WriteStartElement(c_SRY, c_RPX);
+            xmlWriter.WriteStartElement(RelationshipsElement, PackageRelationshipsNamespace);
 
             switch (nodeType)
             {
@@ -320,7 +320,7 @@ namespace ComponentPro.Word
             xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
             xmlWriter.WriteProcessingInstruction("xml",
                 "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
-            xmlWriter.WriteStartElement(c_SRY, c_RPX);
+            xmlWriter.WriteStartElement(RelationshipsElement, PackageRelationshipsNamespace);
 
             WritePictureRelationships(partStream, partWriter.c_QWZ);
 
@@ -337,41 +337,41 @@ namespace ComponentPro.Word
             xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
             xmlWriter.WriteProcessingInstruction("xml",
                 "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
-            xmlWriter.WriteStartElement(c_LTZ, c_KTZ);
+            xmlWriter.WriteStartElement(TypesElement, ContentTypesNamespace);
             defaultExtensions.Clear();
-            WriteDefault(partStream, "xml", c_KSZ);
-            WriteDefault(partStream, "rels", c_USZ);
+            WriteDefault(partStream, "xml", XmlContentType);
+            WriteDefault(partStream, "rels", RelationshipsContentType);
             WriteImageDefaults();
             WriteEmbeddingDefaults();
             WriteDiagramOverrides(document.c_CTX, partStream);
-            WriteOverride(partStream, c_OQZ, c_MSZ);
-            WriteOverride(partStream, c_PQZ, c_LSZ);
-            WriteOverride(partStream, c_RQZ, c_OSZ);
-            WriteOverride(partStream, c_GRZ, c_VSZ);
-            WriteOverride(partStream, c_HRZ, c_WSZ);
+            WriteOverride(partStream, DocumentPartName, DocumentContentType);
+            WriteOverride(partStream, StylesPartName, StylesContentType);
+            WriteOverride(partStream, SettingsPartName, SettingsContentType);
+            WriteOverride(partStream, AppPropertiesPartName, ExtendedPropertiesContentType);
+            WriteOverride(partStream, CorePropertiesPartName, CorePropertiesContentType);
             if (partWriter.c_VOY)
             {
-                WriteOverride(partStream, c_QQZ, c_NSZ);
+                WriteOverride(partStream, NumberingPartName, NumberingContentType);
             }
             if (partWriter.c_TOY)
             {
-                WriteOverride(partStream, c_SQZ, c_RSZ);
+                WriteOverride(partStream, FootnotesPartName, FootnotesContentType);
             }
             if (partWriter.c_UOY)
             {
-                WriteOverride(partStream, c_TQZ, c_SSZ);
+                WriteOverride(partStream, EndnotesPartName, EndnotesContentType);
             }
             if (partWriter.c_KWZ)
             {
-                WriteOverride(partStream, c_WQZ, c_TSZ);
+                WriteOverride(partStream, CommentsPartName, CommentsContentType);
             }
             if (partWriter.c_SOY)
             {
-                WriteOverride(partStream, c_KRZ, c_YSZ);
+                WriteOverride(partStream, FontTablePartName, FontTableContentType);
             }
             if (document.CustomDocumentProperties != null && document.CustomDocumentProperties.Count > 0)
             {
-                WriteOverride(partStream, c_JRZ, c_XSZ);
+                WriteOverride(partStream, CustomPropertiesPartName, CustomPropertiesContentType);
             }
             // Overrides are only correct when the source drawings are numbered from 1 without
             // gaps, because the loop rebuilds the names from drawingCount alone. The backslash
@@ -382,7 +382,7 @@ namespace ComponentPro.Word
                 string drawingPrefix = "word" + separator + "drawings" + separator + "drawing";
                 for (int i = 1; i <= drawingCount; i++)
                 {
-                    WriteOverride(partStream, drawingPrefix + i.ToString() + ".xml", c_CTZ);
+                    WriteOverride(partStream, drawingPrefix + i.ToString() + ".xml", ChartShapesContentType);
                 }
             }
             WriteHeaderFooterOverrides(partStream);
@@ -423,7 +423,7 @@ namespace ComponentPro.Word
                         case "application/vnd.ms-excel":
                             WriteDefault(partStream, "xls", contentType);
                             break;
-                        case c_ATZ:
+                        case SpreadsheetContentType:
                             WriteDefault(partStream, "xlsx", contentType);
                             break;
                         case "application/vnd.ms-powerpoint":
@@ -472,19 +472,19 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            xmlWriter.WriteStartElement(c_PTZ);
-            xmlWriter.WriteAttributeString(c_RTZ, extension);
-            xmlWriter.WriteAttributeString(c_STZ, contentType);
+            xmlWriter.WriteStartElement(DefaultElement);
+            xmlWriter.WriteAttributeString(ExtensionAttribute, extension);
+            xmlWriter.WriteAttributeString(ContentTypeAttribute, contentType);
             xmlWriter.WriteEndElement();
         }
 
         private void WriteOverride(MemoryStream stream, string partName, string contentType)
         {
-            xmlWriter.WriteStartElement(c_QTZ);
+            xmlWriter.WriteStartElement(OverrideElement);
             // Override PartName values must be absolute, hence the leading "/";
             // "word\\document.xml" becomes "/word/document.xml".
-            xmlWriter.WriteAttributeString(c_TTZ, "/" + partName.Replace("\\", "/"));
-            xmlWriter.WriteAttributeString(c_STZ, contentType);
+            xmlWriter.WriteAttributeString(PartNameAttribute, "/" + partName.Replace("\\", "/"));
+            xmlWriter.WriteAttributeString(ContentTypeAttribute, contentType);
             xmlWriter.WriteEndElement();
         }
 
@@ -505,7 +505,7 @@ namespace ComponentPro.Word
                 foreach (String id in targets.Keys)
                 {
                     target = targets[id];
-                    WriteRelationship(stream, c_ZRZ,
+                    WriteRelationship(stream, HyperlinkRelationshipType,
                         target, id);
                 }
             }
@@ -520,7 +520,7 @@ namespace ComponentPro.Word
                 foreach (String id in targets.Keys)
                 {
                     target = targets[id];
-                    WriteRelationship(stream, c_YRZ,
+                    WriteRelationship(stream, ImageRelationshipType,
                         target, id);
                 }
             }
@@ -536,16 +536,16 @@ namespace ComponentPro.Word
                 {
                     Picture picture = pictures[id];
                     // The image extension comes from the picture's format flag, and the file name
-                    // comes from the relationship id with "rId" removed, so "rId7" maps to c_XQZ +
+                    // comes from the relationship id with "rId" removed, so "rId7" maps to ImagePartPrefix +
                     // "7.jpeg". Because the id is unique within the dictionary, the names do not
                     // collide within one relationship part.
                     if (picture.c_XYW)
                     {
-                        imagePath = c_XQZ + id.Replace("rId", "") + ".wmf";
+                        imagePath = ImagePartPrefix + id.Replace("rId", "") + ".wmf";
                     }
                     else
                     {
-                        imagePath = c_XQZ + id.Replace("rId", "") + ".jpeg";
+                        imagePath = ImagePartPrefix + id.Replace("rId", "") + ".jpeg";
                     }
                     // picture.c_XYW is read before this null check runs.
                     if (picture != null)
@@ -553,7 +553,7 @@ namespace ComponentPro.Word
                         // Removing "word\\" makes the target relative to the word/ folder. Only
                         // the backslash form is stripped, so a prefix written with "/" stays in
                         // the target.
-                        WriteRelationship(stream, c_YRZ,
+                        WriteRelationship(stream, ImageRelationshipType,
                             imagePath.Replace("word\\", ""), id);
                         // When the same image name is already in the archive, the byte[] overload
                         // skips it instead of adding a duplicate.
@@ -624,16 +624,16 @@ namespace ComponentPro.Word
                     case HeaderFooterType.EvenHeader:
                     case HeaderFooterType.FirstPageHeader:
                     case HeaderFooterType.OddHeader:
-                        partName = c_UQZ + id.Replace("rId", "") + ".xml";
-                        relsName = c_ERZ + id.Replace("rId", "") + ".xml.rels";
+                        partName = HeaderPartPrefix + id.Replace("rId", "") + ".xml";
+                        relsName = HeaderRelationshipsPartPrefix + id.Replace("rId", "") + ".xml.rels";
                         // Headers are rendered with the document as context, and footers without
                         // it.
-                        partData = partWriter.c_AYZ(headerFooter, document);
+                        partData = partWriter.CreateHeaderStream(headerFooter, document);
                         break;
                     default:
-                        partName = c_VQZ + id.Replace("rId", "") + ".xml";
-                        relsName = c_FRZ + id.Replace("rId", "") + ".xml.rels";
-                        partData = partWriter.c_BYZ(headerFooter);
+                        partName = FooterPartPrefix + id.Replace("rId", "") + ".xml";
+                        relsName = FooterRelationshipsPartPrefix + id.Replace("rId", "") + ".xml.rels";
+                        partData = partWriter.CreateFooterStream(headerFooter);
                         break;
                 }
                 // This rebuilds the shared partStream and xmlWriter fields. It is safe here only
@@ -673,14 +673,14 @@ namespace ComponentPro.Word
                     case HeaderFooterType.FirstPageHeader:
                     case HeaderFooterType.OddHeader:
                         {
-                            partName = c_UQZ + id.Replace("rId", "") + ".xml";
-                            contentType = c_QSZ;
+                            partName = HeaderPartPrefix + id.Replace("rId", "") + ".xml";
+                            contentType = HeaderContentType;
                         }
                         break;
                     default:
                         {
-                            partName = c_VQZ + id.Replace("rId", "") + ".xml";
-                            contentType = c_PSZ;
+                            partName = FooterPartPrefix + id.Replace("rId", "") + ".xml";
+                            contentType = FooterContentType;
                         }
                         break;
                 }
@@ -716,13 +716,13 @@ namespace ComponentPro.Word
                     case HeaderFooterType.OddHeader:
                         {
                             target = "header" + key.Replace("rId", "") + ".xml";
-                            relationshipType = c_AHY;
+                            relationshipType = HeaderRelationshipType;
                         }
                         break;
                     default:
                         {
                             target = "footer" + key.Replace("rId", "") + ".xml";
-                            relationshipType = c_URZ;
+                            relationshipType = FooterRelationshipType;
                         }
                         break;
                 }
@@ -744,7 +744,7 @@ namespace ComponentPro.Word
             {
                 partStream = new MemoryStream();
                 xmlWriter = new XmlTextWriter(partStream, System.Text.Encoding.UTF8);
-                xmlWriter.WriteStartElement(c_SRY, c_RPX);
+                xmlWriter.WriteStartElement(RelationshipsElement, PackageRelationshipsNamespace);
                 if (hasPictures)
                 {
                     WritePictureRelationships(partStream, partWriter.c_CPY[id]);
@@ -846,20 +846,20 @@ namespace ComponentPro.Word
         private string GetDiagramContentType(string fileName)
         {
             // Checked by name prefix in order; anything that is not data, colors or quickStyle
-            // gets the layout type c_JTZ.
+            // gets the layout type DiagramLayoutContentType.
             if (fileName.StartsWith("data"))
             {
-                return c_HTZ;
+                return DiagramDataContentType;
             }
             if (fileName.StartsWith("colors"))
             {
-                return c_GTZ;
+                return DiagramColorsContentType;
             }
             if (fileName.StartsWith("quickStyle"))
             {
-                return c_FTZ;
+                return DiagramStyleContentType;
             }
-            return c_JTZ;
+            return DiagramLayoutContentType;
         }
 
         //word/charts/chart?.xml
@@ -885,7 +885,7 @@ namespace ComponentPro.Word
                     // Streams produced during writing are added before the source package's
                     // embeddings folder is copied. This matters for CopyFolder, which skips names
                     // already present.
-                    entryName = c_NRZ + kv.Key;
+                    entryName = EmbeddingPartPrefix + kv.Key;
                     AddEntry(entryName, kv.Value);
                 }
             }
@@ -973,7 +973,7 @@ namespace ComponentPro.Word
         private void ReadRelationships(XmlTextReader reader, Dictionary<string, DictionaryEntry> relationships)
         {
             reader.MoveToContent();
-            if (reader.LocalName != c_SRY)
+            if (reader.LocalName != RelationshipsElement)
             {
                 reader.ReadInnerXml();
                 return;
@@ -985,15 +985,15 @@ namespace ComponentPro.Word
             do
             {
                 reader.Read();
-                id = reader.GetAttribute(c_TRY);
-                target = reader.GetAttribute(c_URY);
-                type = reader.GetAttribute(c_VRY);
+                id = reader.GetAttribute(IdAttribute);
+                target = reader.GetAttribute(TargetAttribute);
+                type = reader.GetAttribute(TypeAttribute);
                 if (id != null && target != null && type != null)
                 {
                     entry = new DictionaryEntry(type, target);
                     relationships.Add(id, entry);
                 }
-            } while (!reader.EOF && reader.LocalName != c_SRY);
+            } while (!reader.EOF && reader.LocalName != RelationshipsElement);
         }
 
         private void CopyPackage(DocxPackage package)
@@ -1051,18 +1051,18 @@ namespace ComponentPro.Word
             // WriteDefault writes it once.
             if (partWriter.c_AOY.Count > 0)
             {
-                WriteDefault(stream, "xlsx", c_ATZ);
+                WriteDefault(stream, "xlsx", SpreadsheetContentType);
                 for (int count = partWriter.c_AOY.Count, i = 0; i < count; i++)
                 {
-                    WriteOverride(stream, partWriter.c_AOY[i], c_ZSZ);
+                    WriteOverride(stream, partWriter.c_AOY[i], ChartContentType);
                 }
             }
             if (partWriter.c_ZNY.Count > 0)
             {
-                WriteDefault(stream, "bin", c_ETZ);
+                WriteDefault(stream, "bin", ActiveXBinaryContentType);
                 for (int i = 0, count = partWriter.c_ZNY.Count; i < count; i++)
                 {
-                    WriteOverride(stream, partWriter.c_ZNY[i], c_DTZ);
+                    WriteOverride(stream, partWriter.c_ZNY[i], ActiveXContentType);
                 }
             }
         }
@@ -1118,7 +1118,7 @@ namespace ComponentPro.Word
                 c_WYA relationshipPart = folder.c_WYA["word/_rels/settings.xml.rels"];
                 // The relationship part's stream is passed as-is, without rewinding its position
                 // first.
-                AddEntry(c_PRZ, relationshipPart.c_ZCG);
+                AddEntry(SettingsRelationshipsPartName, relationshipPart.c_ZCG);
             }
         }
     }

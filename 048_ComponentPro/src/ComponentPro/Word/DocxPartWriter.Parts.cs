@@ -23,7 +23,7 @@ namespace ComponentPro.Word
         /// section's body (the last paragraph of each section carries the section's properties). It comes first:
         /// it fills the collections and flags the later parts are made from.
         /// </summary>
-        internal MemoryStream c_CWZ(WordDocument document)
+        internal MemoryStream CreateDocumentStream(WordDocument document)
         {
             c_U7Q = document;
             MemoryStream stream = new MemoryStream();
@@ -59,7 +59,7 @@ namespace ComponentPro.Word
         /// The styles part: each style of the document (the built-in normal table style left out) with its kind,
         /// id, name, base, link and flags, and its paragraph, run or table formatting.
         /// </summary>
-        internal MemoryStream c_DWZ(WordDocument document)
+        internal MemoryStream CreateStylesStream(WordDocument document)
         {
             MemoryStream stream = new MemoryStream();
             StartPart(stream);
@@ -212,7 +212,7 @@ namespace ComponentPro.Word
         /// parts kept from the document read (under the ids the settings part gave them, c_WOY and c_XOY), and
         /// each note whose reference the body wrote, under its reference's id.
         /// </summary>
-        internal MemoryStream c_NWZ(bool isEndnote)
+        internal MemoryStream CreateNotesStream(bool isEndnote)
         {
             MemoryStream stream = new MemoryStream();
             StartPart(stream);

@@ -359,7 +359,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// A note's reference run: the note is kept under the next note id for the notes part (c_NWZ), the notes
+        /// A note's reference run: the note is kept under the next note id for the notes part (CreateNotesStream), the notes
         /// part and the section's note properties are flagged, and a note that is not auto-numbered writes its
         /// custom mark (a symbol or text) after the reference, as c_JXA's c_LYY.
         /// </summary>

@@ -2,7 +2,7 @@
 // the package parts no part of c_JXA writes: settings, the settings' relationships of the source package,
 // numbering, comments, the notes' separators and notes, the package relationships and the content types, and the
 // styles' defaults. The numbering, settings and comments parts follow 048's twin DocxPartWriter (CreateNumberingStream,
-// CreateSettingsStream, c_MWZ, c_HG0) under c_JXA's members; the package's order follows DocxPackageWriter, which drives DocxPartWriter.
+// CreateSettingsStream, CreateCommentsStream, WriteComment) under c_JXA's members; the package's order follows DocxPackageWriter, which drives DocxPartWriter.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
