@@ -48,12 +48,12 @@ internal class PropertySection {
 
 		byte[] buffer = new byte[4];
 		stream.Position = m_offset;
-		m_size = c_AX.c_SKE (stream, buffer);
-		int count = c_AX.c_SKE(stream, buffer);
+		m_size = PropertyStreamHelper.c_SKE (stream, buffer);
+		int count = PropertyStreamHelper.c_SKE(stream, buffer);
 		System.Collections.Generic.List<int> offsets = new System.Collections.Generic.List<int>();
 		for (int i = 0; i < count; i++) {
-			int propertyId = c_AX.c_SKE (stream, buffer);
-			int propertyOffset = c_AX.c_SKE (stream, buffer);
+			int propertyId = PropertyStreamHelper.c_SKE (stream, buffer);
+			int propertyOffset = PropertyStreamHelper.c_SKE (stream, buffer);
 			m_properties.Add(new TypedPropertyValue(propertyId));
 			offsets.Add(propertyOffset);
 		}
@@ -137,15 +137,15 @@ internal class PropertySection {
 	private System.Collections.Generic.Dictionary<int, string> ReadDictionary(System.IO.Stream stream) {
 		
 		byte[] buffer = new byte[4];
-		int entryCount = c_AX.c_SKE (stream, buffer);	// Dictionary Size
+		int entryCount = PropertyStreamHelper.c_SKE (stream, buffer);	// Dictionary Size
 		System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
 		for(int i = 0; i < entryCount; i++) {
-			int propertyId = c_AX.c_SKE (stream, buffer);
+			int propertyId = PropertyStreamHelper.c_SKE (stream, buffer);
 			// A code page of 1200 means UTF-16 names; any other value, or none read yet, uses the
 			// default ANSI code page.
 			string name = (m_codePage != UnicodeCodePage)
-				? c_AX.ReadAnsiString (stream, -1)
-				: c_AX.c_KRR (stream, -1);
+				? PropertyStreamHelper.ReadAnsiString (stream, -1)
+				: PropertyStreamHelper.ReadUnicodeString (stream, -1);
 			dictionary.Add (propertyId, name);
 		}
 
@@ -161,12 +161,12 @@ internal class PropertySection {
 		// back-patching below.
 		m_offset = (int)stream.Position;
 
-		c_AX.c_KRC(stream, 0);			// Section size, filled in below
+		PropertyStreamHelper.c_KRC(stream, 0);			// Section size, filled in below
 
 		BuildDictionary();
 
 		int count = m_properties.Count;
-		c_AX.c_KRC(stream, count);
+		PropertyStreamHelper.c_KRC(stream, count);
 		// Space is left for the id and offset pairs, which are filled in after each property's
 		// position is known.
 		stream.Position += count * 8;	// Id and offset per property
@@ -183,13 +183,13 @@ internal class PropertySection {
 		stream.Position = (m_offset + 8);
 		for(int i = 0, positionCount = positions.Count; i < positionCount; i++) {
 			int relativeOffset = positions[i] - m_offset;
-			c_AX.c_KRC(stream, m_properties[i].c_QZB);
-			c_AX.c_KRC(stream, relativeOffset);
+			PropertyStreamHelper.c_KRC(stream, m_properties[i].c_QZB);
+			PropertyStreamHelper.c_KRC(stream, relativeOffset);
 		}
 
 		m_size = (int)(endPosition - m_offset);
 		stream.Position = m_offset;
-		c_AX.c_KRC(stream, m_size);
+		PropertyStreamHelper.c_KRC(stream, m_size);
 		stream.Position = endPosition;
 
 	}

@@ -23,7 +23,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// </summary>
 	public void c_ZCC(System.IO.Stream stream, int size) {
 		byte[] buffer = new byte[4];
-		c_THW = (c_LU)c_AX.c_SKE(stream, buffer);
+		c_THW = (c_LU)PropertyStreamHelper.c_SKE(stream, buffer);
 		if ((c_THW & c_LU.K) != 0) {
 			c_KMD = ReadVector(stream, size);
 		} else {
@@ -33,7 +33,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 
 	private System.Collections.IList ReadVector(System.IO.Stream stream, int size) {
 		byte[] buffer = new byte[4];
-		int count = c_AX.c_SKE(stream, buffer);
+		int count = PropertyStreamHelper.c_SKE(stream, buffer);
 		// A count can never exceed the bytes left, since each element takes at least one byte;
 		// this rejects corrupt counts before allocating.
 		if (count < 0 || count > stream.Length - stream.Position) {
@@ -71,26 +71,26 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 		byte[] buffer = new byte[8]; object value = null; 
 		switch (valueType) {
 		case c_LU.A:
-			value = (c_AX.c_SKE(stream, buffer)) != 0;
+			value = (PropertyStreamHelper.c_SKE(stream, buffer)) != 0;
 			break;
 		case c_LU.B:
 		case c_LU.C:
-			value = c_AX.c_SKE(stream, buffer);
+			value = PropertyStreamHelper.c_SKE(stream, buffer);
 			break;
 		case c_LU.D:
-			value = c_AX.c_UKE(stream, buffer);
+			value = PropertyStreamHelper.c_UKE(stream, buffer);
 			// A 2-byte value fills a 4-byte slot, so the padding after it is skipped to keep the
 			// stream aligned.
 			stream.Position += (2);
 			break;
 		case c_LU.E:
-			value = (uint)c_AX.c_SKE(stream, buffer);
+			value = (uint)PropertyStreamHelper.c_SKE(stream, buffer);
 			break;
 		case c_LU.F:
-			value = c_AX.c_KRR(stream, size - 4);
+			value = PropertyStreamHelper.ReadUnicodeString(stream, size - 4);
 			break;
 		case c_LU.G:
-			value = c_AX.ReadAnsiString(stream, size - 4);
+			value = PropertyStreamHelper.ReadAnsiString(stream, size - 4);
 			break;
 		case c_LU.H:
 			value = ReadFileTime(stream, buffer);
@@ -99,7 +99,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 			value = ReadBlob(stream, buffer);
 			break;
 		case c_LU.L:
-			value = c_AX.c_AJW(stream, buffer);
+			value = PropertyStreamHelper.ReadDouble(stream, buffer);
 			break;
 		case c_LU.M:
 			// The variant's own type tag takes 4 bytes, so 4 is taken from the size.
@@ -136,7 +136,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	}
 
 	private object ReadBlob(System.IO.Stream stream, byte[] buffer) {
-		int length = c_AX.c_SKE(stream, buffer);
+		int length = PropertyStreamHelper.c_SKE(stream, buffer);
 		// The stored length must fit within the bytes left, or allocating the array would be
 		// unbounded.
 		if (length < 0 || length > stream.Length - stream.Position) {
@@ -155,7 +155,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 
 	private object ReadVariant(System.IO.Stream stream, int size) {
 		byte[] buffer = new byte[4];
-		c_LU valueType = (c_LU)c_AX.c_SKE(stream, buffer);
+		c_LU valueType = (c_LU)PropertyStreamHelper.c_SKE(stream, buffer);
 		return (ReadValue(valueType, stream, size - 4));
 	}
 
@@ -180,7 +180,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 		} else {
 			throw new System.NotImplementedException(); 
 		}
-		c_AX.c_KRC(stream, (int)valueType);
+		PropertyStreamHelper.c_KRC(stream, (int)valueType);
 		return (WriteValue(stream, value, valueType) + 4);
 	}
 	
@@ -189,7 +189,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// not pad.
 	/// </summary>
 	public int c_HPC(System.IO.Stream stream) {
-		int written = c_AX.c_KRC(stream, (int)c_THW);
+		int written = PropertyStreamHelper.c_KRC(stream, (int)c_THW);
 		if ((c_THW & c_LU.K) == c_LU.K) {
 			written += WriteVector(stream, (System.Collections.IList)c_KMD);
 		} else if (c_QZB == 0) {
@@ -202,24 +202,24 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 			written += WriteValue(stream, c_KMD, c_THW);
 		}
 
-		if (c_THW != c_LU.G) c_AX.PadToMultipleOfFour(stream, ref written);
+		if (c_THW != c_LU.G) PropertyStreamHelper.PadToMultipleOfFour(stream, ref written);
 		return (written);
 	}
 	
 	private int WriteDictionary(System.IO.Stream stream, System.Collections.Generic.Dictionary<int, string> dictionary) {
 		int written = 0;
 		int count = dictionary.Count;
-		written += c_AX.c_KRC(stream, count);
+		written += PropertyStreamHelper.c_KRC(stream, count);
 		foreach( System.Collections.Generic.KeyValuePair<int, string> entry in dictionary) {
-			written += c_AX.c_KRC(stream, entry.Key);
-			written += c_AX.c_HJW(stream, entry.Value, false);
+			written += PropertyStreamHelper.c_KRC(stream, entry.Key);
+			written += PropertyStreamHelper.WriteAnsiString(stream, entry.Value, false);
 		}
 		return (written);
 	}
 
 	private int WriteVector(System.IO.Stream stream, System.Collections.IList list) {
 		int count = list.Count;
-		c_AX.c_KRC(stream, count);
+		PropertyStreamHelper.c_KRC(stream, count);
 		// Starts at 4 to count the element count written above.
 		int written = 4;
 		c_LU elementType = c_THW & ~c_LU.K;
@@ -234,27 +234,27 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 		switch (valueType) {
 		case c_LU.A:
 			bool boolValue = (bool)value;
-			written += c_AX.c_KRC(stream, boolValue ? 1 : 0);
+			written += PropertyStreamHelper.c_KRC(stream, boolValue ? 1 : 0);
 			break;
 
 		case c_LU.L:
 			double doubleValue = (double)value;
-			written += c_AX.c_NJW(stream, doubleValue);
+			written += PropertyStreamHelper.WriteDouble(stream, doubleValue);
 			break;
 		case c_LU.B:
 		case c_LU.C:
 			int intValue = (int)value;
-			written += c_AX.c_KRC(stream, intValue);			
+			written += PropertyStreamHelper.c_KRC(stream, intValue);			
 			break;
 
 		case c_LU.E:
 			uint uintValue = (uint)value;
-			written += c_AX.c_KRC(stream, (int)uintValue);
+			written += PropertyStreamHelper.c_KRC(stream, (int)uintValue);
 			break;
 
 		case c_LU.D:
 			short shortValue = (short)value;
-			written += c_AX.c_TKE(stream, shortValue);
+			written += PropertyStreamHelper.c_TKE(stream, shortValue);
 			break;
 
 		case c_LU.M:
@@ -267,11 +267,11 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 			break;
 
 		case c_LU.F:
-			written += c_AX.c_OJW(stream, (string)value);
+			written += PropertyStreamHelper.WriteUnicodeString(stream, (string)value);
 			break;
 
 		case c_LU.G:
-			written += c_AX.c_HJW(stream, (string)value, false);
+			written += PropertyStreamHelper.WriteAnsiString(stream, (string)value, false);
 			break;
 
 		case c_LU.H:
@@ -317,7 +317,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	private int WriteBlob(System.IO.Stream stream, byte[] value) {
 		int written = 0;
 		int length = value.Length;
-		written += c_AX.c_KRC(stream, length);
+		written += PropertyStreamHelper.c_KRC(stream, length);
 		stream.Write(value, 0, length);
 		written += length;
 		return (written); 

@@ -87,12 +87,12 @@ internal static class c_B0A
 /// <summary>A text box's shape records and the model's text box format.</summary>
 internal static class c_C0A
 {
-    internal static void c_TFX(c_S9A shape, c_G8A anchor, TextBoxFormat format)
+    internal static void c_TFX(c_S9A shape, FileShapeAddress anchor, TextBoxFormat format)
     {
         TextBoxFormatConverter.ToTextBoxFormat(shape, anchor, format);
     }
 
-    internal static void c_QTW(c_G8A anchor, TextBoxFormat format)
+    internal static void c_QTW(FileShapeAddress anchor, TextBoxFormat format)
     {
         TextBoxFormatConverter.FromTextBoxFormat(anchor, format);
     }

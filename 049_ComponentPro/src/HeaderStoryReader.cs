@@ -44,7 +44,7 @@ internal class HeaderStoryReader : StoryReader
         c_QN8((c_PDB)index);
     }
 
-    public override c_G8A c_ADX()
+    public override FileShapeAddress c_ADX()
     {
         int index = c_BG8(c_QE8.c_Q87, 1);
 

@@ -883,7 +883,7 @@ using System.Collections.Generic;
 			shape = item as c_S9A;
 			if(shape != null && shape.c_K0W.c_GXA == c_BAB.ZC) {
 				enumerator.MoveNext();
-				(enumerator.Value as c_G8A).c_RZW = shape.c_K0W.c_SZW;
+				(enumerator.Value as FileShapeAddress).c_RZW = shape.c_K0W.c_SZW;
 			}
 		}
 	}

@@ -93,7 +93,7 @@ internal class TextBoxFormatConverter {
     /// <param name="shape"></param>
     /// <param name="anchor"></param>
     /// <param name="format"></param>
-    internal static void ToTextBoxFormat(c_S9A shape, c_G8A anchor, ComponentPro.Word.TextBoxFormat format)
+    internal static void ToTextBoxFormat(c_S9A shape, FileShapeAddress anchor, ComponentPro.Word.TextBoxFormat format)
     {
         format.HorizontalPosition = anchor.c_KZW / 20f;
             format.VerticalPosition = anchor.c_MZW / 20f;
@@ -186,7 +186,7 @@ internal class TextBoxFormatConverter {
     /// Only the anchor's geometry, origin and wrapping are written here. Alignment, margins, colors
     /// and line settings are not carried to the anchor.
     /// </summary>
-    internal static void FromTextBoxFormat(c_G8A anchor, ComponentPro.Word.TextBoxFormat format)
+    internal static void FromTextBoxFormat(FileShapeAddress anchor, ComponentPro.Word.TextBoxFormat format)
     {
         anchor.c_KZW = (int)System.Math.Round(format.HorizontalPosition * 20f);
             anchor.c_MZW = (int)System.Math.Round( format.VerticalPosition * 20f);

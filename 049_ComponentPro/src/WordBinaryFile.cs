@@ -214,12 +214,12 @@ internal class PropertySetStream
         stream.Position = 0;
         byte[] buffer = new byte[16];
         stream.Position = 24;
-        int count = c_AX.c_SKE(stream, buffer);
+        int count = PropertyStreamHelper.c_SKE(stream, buffer);
         for (int i = 0; i < count; i++)
         {
             stream.Read(buffer, 0, 16);
             Guid formatId = new Guid(buffer);
-            int offset = c_AX.c_SKE(stream, new byte[4]);
+            int offset = PropertyStreamHelper.c_SKE(stream, new byte[4]);
             sections.Add(new PropertySection(formatId, offset));
         }
         foreach (PropertySection section in sections) section.c_ZCC(stream);
@@ -233,7 +233,7 @@ internal class PropertySetStream
         stream.Position = 0;
         stream.Write(new byte[] { 0xFE, 0xFF, 0, 0, 5, 1, 2, 0 }, 0, 8);
         stream.Write(new byte[16], 0, 16);
-        c_AX.c_KRC(stream, sections.Count);
+        PropertyStreamHelper.c_KRC(stream, sections.Count);
         long table = stream.Position;
         stream.Position += sections.Count * 20;
         foreach (PropertySection section in sections) section.c_HPC(stream);
@@ -243,7 +243,7 @@ internal class PropertySetStream
         {
             byte[] id = section.c_QZB.ToByteArray();
             stream.Write(id, 0, id.Length);
-            c_AX.c_KRC(stream, section.c_YSO);
+            PropertyStreamHelper.c_KRC(stream, section.c_YSO);
         }
         stream.Position = end;
     }

@@ -762,7 +762,7 @@ internal class WordChunkWriter
         }
         else
         {
-            c_G8A shapeInfo = reader.c_ADX();
+            FileShapeAddress shapeInfo = reader.c_ADX();
             shapeInfo.c_BDX = reader is HeaderStoryReader;
 
             c_S9A textBox = null;
@@ -795,7 +795,7 @@ internal class WordChunkWriter
         return false;
     }
 
-    protected virtual void ProcessGroupShape(c_HCB reader, c_G8A shapeInfo)
+    protected virtual void ProcessGroupShape(c_HCB reader, FileShapeAddress shapeInfo)
     {
     }
     private void AppendPictureShape(c_HCB reader, c_W9A shapeObject, c_S9A shape)

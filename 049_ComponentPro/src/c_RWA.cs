@@ -41,8 +41,8 @@ internal partial class c_RWA : WordChunkWriter
     protected virtual bool c_YCX(c_HCB reader) { return base.HasShape(reader); }
     protected sealed override bool HasShape(c_HCB reader) { return c_YCX(reader); }
 
-    protected virtual void c_CDX(c_HCB reader, c_G8A shapeInfo) { base.ProcessGroupShape(reader, shapeInfo); }
-    protected sealed override void ProcessGroupShape(c_HCB reader, c_G8A shapeInfo) { c_CDX(reader, shapeInfo); }
+    protected virtual void c_CDX(c_HCB reader, FileShapeAddress shapeInfo) { base.ProcessGroupShape(reader, shapeInfo); }
+    protected sealed override void ProcessGroupShape(c_HCB reader, FileShapeAddress shapeInfo) { c_CDX(reader, shapeInfo); }
 
     protected virtual void c_UDX(c_W9A shapeObject, Picture picture) { base.OnPictureShapeAdded(shapeObject, picture); }
     protected sealed override void OnPictureShapeAdded(c_W9A shapeObject, Picture picture) { c_UDX(shapeObject, picture); }

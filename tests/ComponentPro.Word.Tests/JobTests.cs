@@ -1080,7 +1080,7 @@ namespace ComponentPro.Word.Tests
         }
 
         // A custom property whose name is not plain ASCII, added to a .doc from LibreOffice (hello.doc, which holds
-        // none), survives a save as .doc: the name's length is counted in the bytes written (c_AX), and the code page
+        // none), survives a save as .doc: the name's length is counted in the bytes written (PropertyStreamHelper), and the code page
         // of the file read is not taken for a property (PropertySection).
         [Fact]
         public void CustomPropertyWithANonAsciiNameSurvivesADocSave()

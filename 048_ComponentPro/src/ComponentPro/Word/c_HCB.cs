@@ -243,7 +243,7 @@ namespace ComponentPro.Word
 
 		// The shape anchor (FSPA) at the reading position; only the main and header stories have shapes, and their
 		// readers answer it, the other stories none.
-		public virtual c_G8A c_ADX() {
+		public virtual FileShapeAddress c_ADX() {
 			return null;
 		}
 
@@ -253,7 +253,7 @@ namespace ComponentPro.Word
 
 		public c_W9A c_DDX() {
 			c_LKX();
-			c_G8A fspa = c_ADX();
+			FileShapeAddress fspa = c_ADX();
             if (fspa == null)
                 return null;
 
@@ -294,7 +294,7 @@ namespace ComponentPro.Word
             if (this is HeaderStoryReader)
             {
                 c_LKX();
-                c_G8A fspa = c_ADX();
+                FileShapeAddress fspa = c_ADX();
                 if (fspa == null)
                     return false;
 
@@ -616,7 +616,7 @@ namespace ComponentPro.Word
 
             return IsWater;
         }
-        private c_Z9A CreateShape( c_S9A sdp , c_G8A fspa ) {
+        private c_Z9A CreateShape( c_S9A sdp , FileShapeAddress fspa ) {
 			c_Z9A shape = new c_Z9A() ;
             SetFloatingProperties(fspa, shape, sdp);
             SetShapeFormat(shape, sdp);
@@ -624,7 +624,7 @@ namespace ComponentPro.Word
 			return shape ;
 		}
 
-        private c_V9A CreatePicture(c_S9A sdp, c_G8A fspa)
+        private c_V9A CreatePicture(c_S9A sdp, FileShapeAddress fspa)
         {
             c_AAB blip = c_S9A.c_XR7(sdp);
             c_V9A picture = null;
@@ -658,7 +658,7 @@ namespace ComponentPro.Word
         /// <param name="fspa"></param>
         /// <param name="shape"></param>
         /// <param name="sdp"></param>
-        private void SetFloatingProperties(c_G8A fspa, c_W9A shape , c_S9A sdp ) {
+        private void SetFloatingProperties(FileShapeAddress fspa, c_W9A shape , c_S9A sdp ) {
 			shape.c_NDX.c_PYL = fspa.c_PYL ;
 			shape.c_NDX.c_HZW = fspa.c_HZW ;
 			shape.c_NDX.c_JZW = fspa.c_JZW ;
@@ -830,7 +830,7 @@ namespace ComponentPro.Word
                 wwTextWatermark.Layout = WatermarkLayout.Horizontal;
         }
 
-        private void LoadPictureWatermark(c_S9A sdp, WordDocument document, c_G8A fspa)
+        private void LoadPictureWatermark(c_S9A sdp, WordDocument document, FileShapeAddress fspa)
         {
             document.c_LUW(WatermarkType.PictureWatermark);
             PictureWatermark wwPictureWatermark = document.Watermark as PictureWatermark;

@@ -12,14 +12,14 @@ namespace ComponentPro.Word
     internal class c_Z7A : BinaryRecord
     {
         Stream documentStream;//文档流
-        c_EWA<StoryType, c_EWA<int, c_G8A>> shapeAnchors;
+        c_EWA<StoryType, c_EWA<int, FileShapeAddress>> shapeAnchors;
         c_EWA<StoryType, c_EWA<int, TextBoxEntry>> textBoxes;
         c_EWA<StoryType, c_EWA<int, c_D4A>> textBoxBreaks;
         int mainLastPosition;
         int headerLastPosition;
         int headerTextBoxEnd;
 
-        internal c_EWA<int, c_G8A> c_QC7
+        internal c_EWA<int, FileShapeAddress> c_QC7
         {
             get
             {
@@ -55,7 +55,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_EWA<int, c_G8A> c_SC7
+        internal c_EWA<int, FileShapeAddress> c_SC7
         {
             get
             {
@@ -115,7 +115,7 @@ namespace ComponentPro.Word
 
         internal c_Z7A()
         {
-            shapeAnchors = new c_EWA<StoryType, c_EWA<int, c_G8A>>();
+            shapeAnchors = new c_EWA<StoryType, c_EWA<int, FileShapeAddress>>();
             textBoxBreaks = new c_EWA<StoryType, c_EWA<int, c_D4A>>();
             textBoxes = new c_EWA<StoryType, c_EWA<int, TextBoxEntry>>();
         }
@@ -125,11 +125,11 @@ namespace ComponentPro.Word
         /// Throws if this part already has an anchor at the same position, because keys must be
         /// unique.
         /// </summary>
-        internal void c_VC7(c_G8A anchor, StoryType documentPart, int position)
+        internal void c_VC7(FileShapeAddress anchor, StoryType documentPart, int position)
         {
             if (!shapeAnchors.ContainsKey(documentPart))
             {
-                c_EWA<int, c_G8A> shps = new c_EWA<int, c_G8A>();
+                c_EWA<int, FileShapeAddress> shps = new c_EWA<int, FileShapeAddress>();
                 shapeAnchors.Add(documentPart, shps);
             }
             shapeAnchors[documentPart].Add(position, anchor);
@@ -233,16 +233,16 @@ namespace ComponentPro.Word
             // Throws when the index is out of range, because GetTextBox returns null.
             return textBox.c_A66;
         }
-        internal c_G8A c_QD7(StoryType documentPart,int key)
+        internal FileShapeAddress c_QD7(StoryType documentPart,int key)
         {
-            c_EWA<int, c_G8A> anchors = shapeAnchors[documentPart];
-            c_G8A anchor = anchors[key];
+            c_EWA<int, FileShapeAddress> anchors = shapeAnchors[documentPart];
+            FileShapeAddress anchor = anchors[key];
             return anchor;
         }
         private void ReadShapeAnchors(StoryType documentPart, int offset, int length)
         {
             documentStream.Position = offset;
-            c_EWA<int, c_G8A> shps = new c_EWA<int, c_G8A>();
+            c_EWA<int, FileShapeAddress> shps = new c_EWA<int, FileShapeAddress>();
             // The part always gets an entry, even when empty, so the getters return an empty table
             // rather than null after reading.
             shapeAnchors[documentPart] = shps;
@@ -253,7 +253,7 @@ namespace ComponentPro.Word
                 int[] shpIds = ReadPositions(26, length);
                 for (int i = 0, len = shpIds.Length - 1; i < len; i++)
                 {
-                    c_G8A anchor = new c_G8A(documentStream);
+                    FileShapeAddress anchor = new FileShapeAddress(documentStream);
                     shps.Add(shpIds[i], anchor);
                 }
             }
@@ -388,14 +388,14 @@ namespace ComponentPro.Word
             }
         }
 
-        private void WriteAnchorTable(c_EWA<int, c_G8A> items, int lastPosition)
+        private void WriteAnchorTable(c_EWA<int, FileShapeAddress> items, int lastPosition)
         {
             foreach (int key in items.Keys)
             {
                 c_KRC(documentStream, key);
             }
             c_KRC(documentStream, lastPosition);
-            foreach (c_G8A obj in items.Values)
+            foreach (FileShapeAddress obj in items.Values)
             {
                 obj.c_FOB(documentStream);
             }

@@ -578,7 +578,7 @@ namespace Word.Support {
             return c_PE8.c_VGX.FieldTables.GetFieldCharacter(c_Z1M, position);
         }
 
-        public override c_G8A c_ADX() {
+        public override FileShapeAddress c_ADX() {
             int position = c_BG8(c_QE8.c_T87, 1);
             return c_PE8.c_VGX.c_CG8.c_QD7(c_Z1M, position);
         }

@@ -772,7 +772,7 @@ namespace CP.Word
                 c_YQ8(textBox, format);
 
             int position = c_L2W();
-            c_G8A shape = new c_G8A();
+            FileShapeAddress shape = new FileShapeAddress();
             c_C0A.c_QTW(shape, format);
             this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
             c_EVW(ReaderElementType.H);
@@ -783,7 +783,7 @@ namespace CP.Word
         public int c_WQ8(TextBoxFormat format)
         {
             format.c_CC2 = c_GO8;
-            c_G8A shape = new c_G8A();
+            FileShapeAddress shape = new FileShapeAddress();
             c_C0A.c_QTW(shape, format);
             InsertTextBox(format);
             c_OXW(" SHAPE \\*MERGEFORMAT ", true);
@@ -895,7 +895,7 @@ namespace CP.Word
         /// </summary>
         public void c_LUW(Watermark watermark, UnitsConvertor convertor, float resolution)
         {
-            c_G8A shape = CreateWatermarkShape();
+            FileShapeAddress shape = CreateWatermarkShape();
             c_S9A watermarkData = new c_S9A();
 
             if (watermark.Type == WatermarkType.TextWatermark)
@@ -1132,9 +1132,9 @@ namespace CP.Word
             }
         }
 
-        private c_G8A CreateWatermarkShape()
+        private FileShapeAddress CreateWatermarkShape()
         {
-            c_G8A shape = new c_G8A();
+            FileShapeAddress shape = new FileShapeAddress();
             shape.c_PYL = 2000;
             shape.c_VQH = 2000;
             shape.c_HZW = HorizontalOrigin.Column;
@@ -1144,7 +1144,7 @@ namespace CP.Word
             return shape;
         }
 
-        private c_S9A CreateTextWatermark(Watermark watermark, c_G8A shape, UnitsConvertor convertor)
+        private c_S9A CreateTextWatermark(Watermark watermark, FileShapeAddress shape, UnitsConvertor convertor)
         {
             TextWatermark textWatermark = watermark as TextWatermark;
 
@@ -1171,7 +1171,7 @@ namespace CP.Word
             return result;
         }
 
-        private c_S9A CreatePictureWatermark(Watermark watermark, c_G8A shape, UnitsConvertor convertor, float resolution)
+        private c_S9A CreatePictureWatermark(Watermark watermark, FileShapeAddress shape, UnitsConvertor convertor, float resolution)
         {
             c_S9A result = new c_S9A();
             PictureWatermark pictureWatermark = watermark as PictureWatermark;

@@ -549,7 +549,7 @@ namespace ComponentPro.Word.Deserialization
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
         /// <param name="textBoxInfo">Text box info.</param>
-        protected override void c_CDX( c_HCB state, c_G8A textBoxInfo )
+        protected override void c_CDX( c_HCB state, FileShapeAddress textBoxInfo )
         {
 			TextBox textBox = textBoxReader.ReadTextBox( textBoxInfo );
 			if ( textBox != null )
@@ -853,7 +853,7 @@ namespace ComponentPro.Word.Deserialization
             /// </summary>
             /// <param name="state">Rtf deserialization state.</param>
             /// <param name="textBoxInfo">Text box info.</param>
-            protected override void c_CDX( c_HCB state, c_G8A textBoxInfo )
+            protected override void c_CDX( c_HCB state, FileShapeAddress textBoxInfo )
             {
                 TextBox textBox = textBoxReader.ReadTextBox( textBoxInfo );
                 if ( textBox != null )
@@ -1203,7 +1203,7 @@ namespace ComponentPro.Word.Deserialization
             /// Deserialize text box.
             /// </summary>
             /// <param name="textBoxInfo">Text box info.</param>
-            internal TextBox ReadTextBox( c_G8A textBoxInfo )
+            internal TextBox ReadTextBox( FileShapeAddress textBoxInfo )
             {
                 // Returns null when no text box was registered under this shape id. shapeInfo may
                 // also stay null if the list data has no entry for the id.

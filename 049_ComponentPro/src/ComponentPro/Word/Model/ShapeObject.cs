@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// </summary>
     public class ShapeObject : ParagraphItem
     {
-        private c_G8A anchor;
+        private FileShapeAddress anchor;
 
         public ShapeObject(WordDocument doc) : base(doc)
         {
@@ -22,9 +22,9 @@ namespace ComponentPro.Word
         /// <summary>
         /// The shape's anchor record (FSPA: shape id, bounds, wrapping), made when first asked for.
         /// </summary>
-        internal c_G8A c_WDX
+        internal FileShapeAddress c_WDX
         {
-            get { return anchor ?? (anchor = new c_G8A()); }
+            get { return anchor ?? (anchor = new FileShapeAddress()); }
             set { anchor = value; }
         }
 

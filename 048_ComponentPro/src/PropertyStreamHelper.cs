@@ -1,5 +1,5 @@
-internal static class c_AX {
-	public const int c_YSM = 4;
+internal static class PropertyStreamHelper {
+	public const int IntSize = 4;
 
 	private const int ShortSize = 2;
 	private const int DoubleSize = 8;
@@ -15,12 +15,12 @@ internal static class c_AX {
 	/// Little-endian reads that throw when the stream ends before enough bytes arrive.
 	/// </summary>
 	public static int c_SKE(System.IO.Stream stream, byte[] buffer) {
-		if (stream.Read(buffer, 0, c_YSM) != c_YSM)
+		if (stream.Read(buffer, 0, IntSize) != IntSize)
 			throw new System.Exception("Invalid data");
 		return (System.BitConverter.ToInt32(buffer, 0));
 	}
 
-	public static double c_AJW (System.IO.Stream stream, byte[] buffer) {
+	public static double ReadDouble (System.IO.Stream stream, byte[] buffer) {
 		if (stream.Read(buffer, 0, DoubleSize) != DoubleSize)
 			throw new System.Exception("Invalid data");
 		return (System.BitConverter.ToDouble(buffer, 0));
@@ -34,11 +34,11 @@ internal static class c_AX {
 
 	public static int c_KRC (System.IO.Stream stream, int value) {
 		byte[] bytes = System.BitConverter.GetBytes (value);
-		stream.Write (bytes, 0, c_YSM);
-		return (c_YSM);
+		stream.Write (bytes, 0, IntSize);
+		return (IntSize);
 	}
 
-	public static int c_NJW (System.IO.Stream stream, double value) {
+	public static int WriteDouble (System.IO.Stream stream, double value) {
 		byte[] bytes = System.BitConverter.GetBytes (value);
 		stream.Write (bytes, 0, DoubleSize);
 		return (DoubleSize);
@@ -67,7 +67,7 @@ internal static class c_AX {
 		return (TrimNul (value));
 	}
 
-	public static string c_KRR(System.IO.Stream stream, int length) {
+	public static string ReadUnicodeString(System.IO.Stream stream, int length) {
 		byte[] buffer = new byte[4];
 		int charCount = c_SKE(stream, buffer);
 		// A count of UTF-16 characters, each 2 bytes, limited to what the stream still holds.
@@ -88,12 +88,12 @@ internal static class c_AX {
 		return (value);
 	}
 
-	public static int c_HJW(System.IO.Stream stream, string value, bool pad) {
+	public static int WriteAnsiString(System.IO.Stream stream, string value, bool pad) {
 		System.Text.Encoding encoding = System.Text.Encoding.Default; 
 		return (c_QKW(stream, value, encoding, pad));
 	}
 
-	public static int c_OJW (System.IO.Stream stream, string value) {
+	public static int WriteUnicodeString (System.IO.Stream stream, string value) {
 		return (c_QKW (stream, value, System.Text.Encoding.Unicode, true));
 	}
 

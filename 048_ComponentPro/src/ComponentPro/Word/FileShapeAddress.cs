@@ -7,13 +7,13 @@ namespace ComponentPro.Word
     /// https://docs.microsoft.com/zh-cn/openspecs/office_file_formats/ms-rtf/1781822f-77b2-457b-9e3c-296ce69e23f9
     /// </summary>
     [System.CLSCompliant(false)]
-    internal class c_G8A : BinaryRecord
+    internal class FileShapeAddress : BinaryRecord
     {
         /// <summary>
         /// Size in bytes of one anchor record on disk: five 4-byte ints, a 2-byte flag word and a
         /// 4-byte text-box count (5*4 + 2 + 4 = 26).
         /// </summary>
-        internal const int c_UD7 = 26;
+        internal const int RecordSize = 26;
         int shapeId;
 
         internal int c_RZW
@@ -132,12 +132,12 @@ namespace ComponentPro.Word
             set { right = left + value; }
         }
 
-        internal c_G8A(Stream stream)
+        internal FileShapeAddress(Stream stream)
         {
             c_TYB(stream);
         }
 
-        internal c_G8A()
+        internal FileShapeAddress()
         {
         }
 
@@ -206,9 +206,9 @@ namespace ComponentPro.Word
         /// <summary>
         /// Field-by-field copy of every stored value; a field added later must also be copied here.
         /// </summary>
-        internal c_G8A c_HBC()
+        internal FileShapeAddress c_HBC()
         {
-            c_G8A g = new c_G8A();
+            FileShapeAddress g = new FileShapeAddress();
             g.textBoxCount = textBoxCount;
             g.isAnchorLocked = isAnchorLocked;
             g.isBelowText = isBelowText;
@@ -231,7 +231,7 @@ namespace ComponentPro.Word
     /// 定义矩形的位置的结构。基类
     /// </summary>
     [System.CLSCompliant(false)]
-    internal class c_U7A : c_G8A
+    internal class c_U7A : FileShapeAddress
     {
         internal c_U7A()
         {
