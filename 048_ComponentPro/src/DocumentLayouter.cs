@@ -137,7 +137,7 @@ internal class DocumentLayouter : IPageLayouter
     private c_L0A currentPage;
     private ILayoutWidgetContainer widgetContainer;
     private ComponentPro.Word.Section currentSection;
-    private c_J0A layoutPainter;
+    private DocumentRenderer layoutPainter;
     private HeaderFooterLayouter headerContainer;
     private HeaderFooterLayouter footerContainer;
     private int columnIndex;
@@ -259,7 +259,7 @@ internal class DocumentLayouter : IPageLayouter
                 graphics.PageUnit = GraphicsUnit.Point;
                 graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                 graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, (int)this.pages[i].c_BB4.PageSize.Width, (int)this.pages[i].c_BB4.PageSize.Height));
-                c_J0A painter = new c_J0A(graphics, GraphicsUnit.Point);
+                DocumentRenderer painter = new DocumentRenderer(graphics, GraphicsUnit.Point);
                 this.pages[i].c_PQL(painter);
                 // Every call appends to the layout cache, so rendering the same pages twice caches
                 // them twice.
@@ -304,7 +304,7 @@ internal class DocumentLayouter : IPageLayouter
                 graphics.PageUnit = GraphicsUnit.Point;
                 graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                 graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, (int)this.pages[i].c_BB4.PageSize.Width, (int)this.pages[i].c_BB4.PageSize.Height));
-                c_J0A painter = new c_J0A(graphics, GraphicsUnit.Point);
+                DocumentRenderer painter = new DocumentRenderer(graphics, GraphicsUnit.Point);
                 this.pages[i].c_PQL(painter);
                 this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.c_CB4, painter.c_DB4));
                 graphics.Dispose();
@@ -339,7 +339,7 @@ internal class DocumentLayouter : IPageLayouter
             graphics.PageUnit = GraphicsUnit.Point;
             graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
             graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, (int)currentPage.c_BB4.PageSize.Width, (int)currentPage.c_BB4.PageSize.Height));
-            c_J0A painter = new c_J0A(graphics, GraphicsUnit.Point);
+            DocumentRenderer painter = new DocumentRenderer(graphics, GraphicsUnit.Point);
             layoutPainter = painter;
             // The header and footer of the first page are laid out before the body. c_LD4 and
             // c_PD4 depend on this order, because they check how many roots the page already
@@ -715,7 +715,7 @@ internal class DocumentLayouter : IPageLayouter
             ComponentPro.Word.WordField field = node.c_P9M as ComponentPro.Word.WordField;
             if (field.FieldType == FieldType.FieldPage)
             {
-                c_J0A painter = new c_J0A();
+                DocumentRenderer painter = new DocumentRenderer();
                 // The page field shows the one-based number of the current page, and the node is
                 // resized to the measured size of that text.
                 node.c_BPZ = (CurrentPage.c_AFS + 1).ToString();

@@ -41,7 +41,7 @@ internal abstract class ElementLayouter
     {
         get { return c_KE5; }
     }
-    public c_J0A c_J0A
+    public DocumentRenderer c_J0A
     {
         get { return c_ME5.c_J0A; }
     }

@@ -90,7 +90,7 @@ internal class LaidOutWidget
     /// The element draws itself before its children, so children paint on top of it. Null children
     /// are traced and skipped.
     /// </summary>
-    public void c_PQL(c_J0A renderer)
+    public void c_PQL(DocumentRenderer renderer)
     {
         element.c_PQL(renderer, this);
         for (int i = 0, count = children.Count; i < count; ++i)
@@ -143,7 +143,7 @@ internal class LaidOutWidget
     /// tallest text height and its own height, plus any subscript drop. For example, a tallest
     /// height of 14 and a child height of 10 moves that child down 4.
     /// </summary>
-    public void AlignBaselines(c_J0A renderer)
+    public void AlignBaselines(DocumentRenderer renderer)
     {
         double lineHeight, collumnsHeight;
         MeasureLineHeights(renderer, out lineHeight, out collumnsHeight);
@@ -190,7 +190,7 @@ internal class LaidOutWidget
     /// Extra downward offset for subscript text runs only; every other element gets 0. For example,
     /// a measured height of 20 and a font height of 17 give 20 + 10 - 17 = 13.
     /// </summary>
-    private float GetSubscriptOffset(c_J0A renderer, LaidOutWidget item)
+    private float GetSubscriptOffset(DocumentRenderer renderer, LaidOutWidget item)
     {
         float corrY = 0;
         if (item.c_P9M is TextRange && (item.c_P9M as TextRange).CharacterFormat.SubSuperScript == SubSuperScript.SubScript)
@@ -208,7 +208,7 @@ internal class LaidOutWidget
     /// its new measured width, and the freed width is added to the shift. For example, width 50
     /// remeasured at 42 moves the line 8 further.
     /// </summary>
-    public void AlignRight(c_J0A renderer, double offset)
+    public void AlignRight(DocumentRenderer renderer, double offset)
     {
         if (c_MJ2.Count > 0)
         {
@@ -240,7 +240,7 @@ internal class LaidOutWidget
     /// whitespace is trimmed from the first child and trailing whitespace from the last; width
     /// freed by trailing trimming is added to offset.
     /// </summary>
-    public void Justify(c_J0A renderer, double offset)
+    public void Justify(DocumentRenderer renderer, double offset)
     {
         this.bounds.Width += (float)offset;
 
@@ -382,7 +382,7 @@ internal class LaidOutWidget
     /// non-text child other than bookmark or field marks sets columnsHeight to the tallest bounds
     /// seen so far.
     /// </summary>
-    private void MeasureLineHeights(c_J0A renderer, out double lineHeight, out double columnsHeight)
+    private void MeasureLineHeights(DocumentRenderer renderer, out double lineHeight, out double columnsHeight)
     {
         lineHeight = 0;
         columnsHeight = 0;

@@ -11,13 +11,13 @@ using ComponentPro.Word;
 internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
 {
     #region Variables
-    private c_J0A context;
+    private DocumentRenderer context;
     private RectangleF currentBounds;
     private HybridDictionary cache;
 
     #endregion
     #region Properties
-    public c_J0A c_J0A { get { return context; } }
+    public DocumentRenderer c_J0A { get { return context; } }
 
     internal RectangleF c_EC5 { get { return currentBounds; } }
 
@@ -48,7 +48,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
     public static void c_EB4()
     {
         TextMeasureCache.c_XBG.c_GC5();
-        if (ComponentPro.Word.c_J0A.c_TY0 != null) ComponentPro.Word.c_J0A.c_TY0.Clear();
+        if (ComponentPro.Word.DocumentRenderer.c_TY0 != null) ComponentPro.Word.DocumentRenderer.c_TY0.Clear();
     }
     #endregion
 
@@ -58,7 +58,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
     /// at once; continued ones are queued until the page layouter accepts what follows. A rejection
     /// discards the result and restarts from the first queued paragraph.
     /// </summary>
-    public void c_P0N(ILayoutWidgetContainer paragraph, IPageLayouter pageLayouter, c_J0A context)
+    public void c_P0N(ILayoutWidgetContainer paragraph, IPageLayouter pageLayouter, DocumentRenderer context)
     {
         RectangleF area;
         bool continued = false;

@@ -9,10 +9,10 @@ internal interface ITextWidget : IMeasurableText, ILayoutWidget
     string Text { get; }
 
     /// <summary>The height from the top of the text to its base line, which the line aligns its texts on.</summary>
-    double GetAscent(c_J0A renderer);
+    double GetAscent(DocumentRenderer renderer);
 
     /// <summary>Draws the text (the widget's own or a piece of it) in the layout's bounds.</summary>
-    void c_VX3(c_J0A renderer, LaidOutWidget layout, string text);
+    void c_VX3(DocumentRenderer renderer, LaidOutWidget layout, string text);
 }
 
 /// <summary>A piece of a text widget's text (<c>PieceText</c>) laid out on a line of its own: measured and drawn with the
@@ -52,13 +52,13 @@ internal class TextWidgetPiece : c_F2A
         get { return source.c_N2A; }
     }
 
-    public SizeF c_K4S(c_J0A renderer)
+    public SizeF c_K4S(DocumentRenderer renderer)
     {
         return source.c_K4S(renderer, text ?? string.Empty);
     }
 
     /// <summary>The words that fit the width, and the rest; null when no word fits or all of them do.</summary>
-    public c_F2A[] c_OY3(c_J0A renderer, SizeF pageSize)
+    public c_F2A[] c_OY3(DocumentRenderer renderer, SizeF pageSize)
     {
         if (string.IsNullOrEmpty(text))
             return null;
@@ -68,7 +68,7 @@ internal class TextWidgetPiece : c_F2A
         return new c_F2A[] { new TextWidgetPiece(source, text.Substring(0, last + 1)), new TextWidgetPiece(source, text.Substring(last + 1)) };
     }
 
-    public void c_PQL(c_J0A renderer, LaidOutWidget layout)
+    public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {
         source.c_VX3(renderer, layout, text);
     }

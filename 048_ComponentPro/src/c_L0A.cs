@@ -9,14 +9,14 @@ namespace ComponentPro.Word
     /// <summary>A run of text the renderer measures piece by piece when it splits the text to a width.</summary>
     internal interface IMeasurableText
     {
-        SizeF c_K4S(c_J0A renderer, string text);
+        SizeF c_K4S(DocumentRenderer renderer, string text);
     }
 
     /// <summary>A widget: an element the layouter places, with its layout information, that draws itself.</summary>
     internal interface ILayoutWidget
     {
         c_P2A c_N2A { get; }
-        void c_PQL(c_J0A renderer, LaidOutWidget layout);
+        void c_PQL(DocumentRenderer renderer, LaidOutWidget layout);
     }
 }
 
@@ -39,7 +39,7 @@ internal interface ITableWidget : ILayoutWidget
 /// <summary>What a widget layouter reports to: the renderer and the place for each laid-out widget.</summary>
 internal interface IWidgetLayoutReceiver
 {
-    c_J0A c_J0A { get; }
+    DocumentRenderer c_J0A { get; }
     void c_PC5(LaidOutWidget widget);
 }
 
@@ -282,7 +282,7 @@ internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
 
     public c_P2A c_N2A { get { return source == null ? null : source.c_N2A; } }
 
-    public void c_PQL(c_J0A renderer, LaidOutWidget layout)
+    public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {
         if (source != null) source.c_PQL(renderer, layout);
     }
@@ -293,7 +293,7 @@ internal class SplitTableRest : ILayoutWidget
 {
     public c_P2A c_N2A { get { return c_EK5 == null ? null : c_EK5.c_N2A; } }
 
-    public void c_PQL(c_J0A renderer, LaidOutWidget layout)
+    public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {
         if (c_EK5 != null) c_EK5.c_PQL(renderer, layout);
     }
@@ -342,7 +342,7 @@ internal class c_L0A : RenderedPage
     internal RectangleF c_QD4() { return GetFooterBounds(); }
 
     /// <summary>Draws the page.</summary>
-    internal void c_PQL(c_J0A renderer) { Render(renderer); }
+    internal void c_PQL(DocumentRenderer renderer) { Render(renderer); }
 }
 
 /// <summary>The laid-out pages of a document.</summary>

@@ -150,7 +150,7 @@ namespace ComponentPro.Word
         }
 
         #endregion Create Layout Info Node
-        SizeF c_E2A.c_K4S(c_J0A measurer)
+        SizeF c_E2A.c_K4S(DocumentRenderer measurer)
         {
             // The size has zero width and the height of one space in the paragraph-break font.
             return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };

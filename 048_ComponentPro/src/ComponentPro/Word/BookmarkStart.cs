@@ -175,7 +175,7 @@ namespace ComponentPro.Word
         }
 
         #endregion Create Layout Info Node
-        SizeF c_E2A.c_K4S(c_J0A measurer)
+        SizeF c_E2A.c_K4S(DocumentRenderer measurer)
         {
             return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
         }

@@ -90,7 +90,7 @@ namespace ComponentPro.Word {
 
     #endregion Create Layout Info Node
 
-    SizeF c_E2A.c_K4S(c_J0A measurer) {
+    SizeF c_E2A.c_K4S(DocumentRenderer measurer) {
       SizeF size = new SizeF();
       Paragraph paragraph = OwnerParagraph;
       TextRange textRange = null;

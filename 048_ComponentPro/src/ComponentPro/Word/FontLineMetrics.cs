@@ -1,4 +1,4 @@
-// Written from its callers (the renderer c_J0A and the paragraph layouter FlowItemsLayouter): a font's vertical metrics in the
+// Written from its callers (the renderer DocumentRenderer and the paragraph layouter FlowItemsLayouter): a font's vertical metrics in the
 // renderer's unit.
 using System.Drawing;
 

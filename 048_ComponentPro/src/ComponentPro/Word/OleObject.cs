@@ -574,7 +574,7 @@ namespace ComponentPro.Word
             m_Ole2 = null;
         }
 
-        SizeF c_E2A.c_K4S(c_J0A context)
+        SizeF c_E2A.c_K4S(DocumentRenderer context)
         {
             if (c_O01 != null)
             {
@@ -600,7 +600,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void ILayoutWidget.c_PQL(c_J0A context, LaidOutWidget layout)
+        void ILayoutWidget.c_PQL(DocumentRenderer context, LaidOutWidget layout)
         {
             if (this.c_O01 != null)
                 context.c_DJ3(c_O01, layout, true);

@@ -1623,7 +1623,7 @@ namespace ComponentPro.Word
             {
                 paraLeftIndent = (int)(entryParagraph.ParagraphFormat.c_UEY as ParagraphFormat).LeftIndent;
             }
-            c_J0A measurer = new c_J0A();
+            DocumentRenderer measurer = new DocumentRenderer();
             double bulletLenght = measurer.c_RF3(range, range.Text).Width;
             paraLeftIndent += (int)bulletLenght;
             // A fixed 14-point gap is kept between the list text and the entry text.

@@ -501,7 +501,7 @@ namespace ComponentPro.Word
 
             InitLayoutSpacing();
         }
-        void ILayoutWidget.c_PQL(c_J0A visitor, LaidOutWidget context)
+        void ILayoutWidget.c_PQL(DocumentRenderer visitor, LaidOutWidget context)
         {
             visitor.c_QP2(this, context);   
         }

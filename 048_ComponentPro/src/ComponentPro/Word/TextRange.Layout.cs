@@ -6,17 +6,17 @@ namespace ComponentPro.Word
 {
     public partial class TextRange : ITextWidget
     {
-        SizeF IMeasurableText.c_K4S(c_J0A renderer, string text)
+        SizeF IMeasurableText.c_K4S(DocumentRenderer renderer, string text)
         {
             return renderer.c_RF3(this, text);
         }
 
-        double ITextWidget.GetAscent(c_J0A renderer)
+        double ITextWidget.GetAscent(DocumentRenderer renderer)
         {
             return renderer.c_HY3(this);
         }
 
-        void ITextWidget.c_VX3(c_J0A renderer, LaidOutWidget layout, string text)
+        void ITextWidget.c_VX3(DocumentRenderer renderer, LaidOutWidget layout, string text)
         {
             renderer.c_VX3(this, layout, text);
         }

@@ -1013,7 +1013,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Field types not listed here measure as SizeF.Empty.
         /// </summary>
-        SizeF c_E2A.c_K4S(c_J0A helper)
+        SizeF c_E2A.c_K4S(DocumentRenderer helper)
         {
             SizeF size = SizeF.Empty;
             string text = "";
@@ -1119,7 +1119,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void ILayoutWidget.c_PQL(c_J0A helper, LaidOutWidget drawInfo)
+        void ILayoutWidget.c_PQL(DocumentRenderer helper, LaidOutWidget drawInfo)
         {
             switch (FieldType)
             {

@@ -62,7 +62,7 @@ namespace ComponentPro.Word
         /// Draw order matters: background first, then watermark, then every line, so the content
         /// paints over both.
         /// </summary>
-        public void Render(c_J0A renderer)
+        public void Render(DocumentRenderer renderer)
         {
             // An empty page draws no background or watermark, which also keeps the fixed indexes
             // below from running off the list.

@@ -1,4 +1,4 @@
-// Written from its callers (the widget layouters ElementLayouter, FlowItemsLayouter, c_Y2A and the renderer c_J0A): the table as the table
+// Written from its callers (the widget layouters ElementLayouter, FlowItemsLayouter, c_Y2A and the renderer DocumentRenderer): the table as the table
 // widget the page layouter lays out, its rows and cells, and its layout information.
 namespace ComponentPro.Word
 {
@@ -73,7 +73,7 @@ namespace ComponentPro.Word
             return Rows[row];
         }
 
-        void ILayoutWidget.c_PQL(c_J0A renderer, LaidOutWidget layout)
+        void ILayoutWidget.c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
         {
             renderer.c_KL2(this, layout);
         }

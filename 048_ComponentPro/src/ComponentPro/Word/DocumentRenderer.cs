@@ -8,7 +8,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal class c_J0A : DocumentLayouter
+    internal class DocumentRenderer : DocumentLayouter
     {
          #region  Delaration
         
@@ -73,7 +73,7 @@ namespace ComponentPro.Word
         /// The default measurement surface is a 1×1 bitmap with points as the page unit, so
         /// measurements come back in points.
         /// </summary>
-        internal c_J0A()
+        internal DocumentRenderer()
         {
             Bitmap bitmap = new Bitmap(1, 1);
             c_U3O = Graphics.FromImage(bitmap);
@@ -84,7 +84,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The page unit of the supplied Graphics is overwritten here.
         /// </summary>
-        internal c_J0A(Graphics graphics, GraphicsUnit unit)
+        internal DocumentRenderer(Graphics graphics, GraphicsUnit unit)
         {
             if (graphics == null)
                 throw new ArgumentException("Graphics");
@@ -1581,7 +1581,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private bool IsLeftBorderOverridden(TableCell cell, c_J0A.c_K0A innerBorders, int cellIndex)
+        private bool IsLeftBorderOverridden(TableCell cell, DocumentRenderer.c_K0A innerBorders, int cellIndex)
         {
             bool result = false;
             BorderCollection borders = cell.CellFormat.Borders;      
@@ -1608,7 +1608,7 @@ namespace ComponentPro.Word
             return result;
         }
 
-        private bool IsRightBorderOverridden(TableCell cell, c_J0A.c_K0A innerBorders, int cellIndex, int lastCellIndex, int nextCellIndex)
+        private bool IsRightBorderOverridden(TableCell cell, DocumentRenderer.c_K0A innerBorders, int cellIndex, int lastCellIndex, int nextCellIndex)
         {
             bool result = false;
             BorderCollection borders = cell.CellFormat.Borders;    
@@ -1633,7 +1633,7 @@ namespace ComponentPro.Word
             return result;
         }
 
-        private bool IsTopBorderOverridden(TableCell cell, c_J0A.c_K0A innerBorders, int cellIndex, int rowIndex)
+        private bool IsTopBorderOverridden(TableCell cell, DocumentRenderer.c_K0A innerBorders, int cellIndex, int rowIndex)
         {
             bool result = false;
             BorderCollection borders = cell.CellFormat.Borders;      
@@ -1655,7 +1655,7 @@ namespace ComponentPro.Word
             return result;
         }
 
-        private bool IsBottomBorderOverridden(TableCell cell, c_J0A.c_K0A innerBorders, int cellIndex, int rowIndex, int lastRowIndex, int nextRowIndex)
+        private bool IsBottomBorderOverridden(TableCell cell, DocumentRenderer.c_K0A innerBorders, int cellIndex, int rowIndex, int lastRowIndex, int nextRowIndex)
         {
             bool result = false;
             BorderCollection borders = cell.CellFormat.Borders;       
