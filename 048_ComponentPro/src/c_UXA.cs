@@ -176,7 +176,7 @@ internal partial class c_EXA
                     return null;
                 }
 
-                c_WYA relsEntry = wordFolder.c_WYA["word/_rels/" + partName];
+                RelationshipPart relsEntry = wordFolder.c_WYA["word/_rels/" + partName];
                 // The stream is rewound because it may already have been read.
                 relsEntry.c_ZCG.Position = 0;
                 XmlTextReader xmlReader = new XmlTextReader(relsEntry.c_ZCG);

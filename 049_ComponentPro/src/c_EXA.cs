@@ -326,7 +326,7 @@ internal partial class c_EXA
 
         if (folder.c_WYA.ContainsKey("word/_rels/document.xml.rels"))
         {
-            c_WYA relationships = folder.c_WYA["word/_rels/document.xml.rels"];
+            RelationshipPart relationships = folder.c_WYA["word/_rels/document.xml.rels"];
             ReadRelationships(relationships.c_ZCG);
         }
 

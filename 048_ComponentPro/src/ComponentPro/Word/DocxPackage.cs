@@ -103,12 +103,12 @@ internal class PackageFile
 }
 
 /// <summary>A relationship part of a package (a file of a _rels folder): its full name and its data.</summary>
-internal class c_WYA
+internal class RelationshipPart
 {
     internal string c_OZ;
     internal Stream c_ZCG;
 
-    internal c_WYA(string fullName, byte[] data)
+    internal RelationshipPart(string fullName, byte[] data)
     {
         c_OZ = fullName;
         c_ZCG = new MemoryStream(data);
@@ -123,7 +123,7 @@ internal class PackageFolder
 {
     internal string c_OZ;
     internal readonly Dictionary<string, PackageFile> c_JTX = new Dictionary<string, PackageFile>();
-    internal readonly Dictionary<string, c_WYA> c_WYA = new Dictionary<string, c_WYA>();
+    internal readonly Dictionary<string, RelationshipPart> c_WYA = new Dictionary<string, RelationshipPart>();
     internal readonly Dictionary<string, PackageFolder> c_BSY = new Dictionary<string, PackageFolder>();
 
     internal PackageFolder(string name)
@@ -166,7 +166,7 @@ internal class DocxPackage : PackageFolder
         bool relationship = last > 0 && parts[last - 1] == "_rels";
         int folderCount = relationship ? last - 1 : last;
         for (int i = 0; i < folderCount; i++) folder = folder.GetFolder(parts[i] + "/");
-        if (relationship) folder.c_WYA[fullName] = new c_WYA(fullName, data);
+        if (relationship) folder.c_WYA[fullName] = new RelationshipPart(fullName, data);
         else folder.c_JTX[parts[last]] = new PackageFile(parts[last], data);
     }
 
@@ -204,7 +204,7 @@ internal class DocxPackage : PackageFolder
     {
         prefix += folder.c_OZ;
         foreach (PackageFile file in folder.c_JTX.Values) target.Add(prefix + file.c_OZ, ReadAll(file.c_ZCG));
-        foreach (c_WYA part in folder.c_WYA.Values) target.Add(part.c_OZ, ReadAll(part.c_ZCG));
+        foreach (RelationshipPart part in folder.c_WYA.Values) target.Add(part.c_OZ, ReadAll(part.c_ZCG));
         foreach (PackageFolder sub in folder.c_BSY.Values) CopyInto(sub, prefix, target);
     }
 

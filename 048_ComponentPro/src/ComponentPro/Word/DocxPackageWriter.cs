@@ -914,7 +914,7 @@ namespace ComponentPro.Word
         {
             XmlTextReader reader = null;
             Dictionary<string, DictionaryEntry> relationships = null;
-            c_WYA relationshipPart;
+            RelationshipPart relationshipPart;
             foreach (string key in folder.c_WYA.Keys)
             {
                 relationshipPart = folder.c_WYA[key];
@@ -1021,7 +1021,7 @@ namespace ComponentPro.Word
                     AddEntry(entryName, file.c_ZCG as MemoryStream);
                 }
             }
-            foreach (c_WYA relationshipPart in folder.c_WYA.Values)
+            foreach (RelationshipPart relationshipPart in folder.c_WYA.Values)
             {
                 // Relationship parts use their stored full name, not the prefix.
                 // numbering.xml.rels is excluded by ShouldCopyPart.
@@ -1115,7 +1115,7 @@ namespace ComponentPro.Word
             PackageFolder folder = package.FindFolder("word/");
             if (folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
             {
-                c_WYA relationshipPart = folder.c_WYA["word/_rels/settings.xml.rels"];
+                RelationshipPart relationshipPart = folder.c_WYA["word/_rels/settings.xml.rels"];
                 // The relationship part's stream is passed as-is, without rewinding its position
                 // first.
                 AddEntry(SettingsRelationshipsPartName, relationshipPart.c_ZCG);

@@ -162,7 +162,7 @@ namespace ComponentPro.Word
             PackageFolder folder = package.FindFolder("word/");
             if (folder != null && folder.c_WYA.ContainsKey("word/_rels/settings.xml.rels"))
             {
-                c_WYA relationships = folder.c_WYA["word/_rels/settings.xml.rels"];
+                RelationshipPart relationships = folder.c_WYA["word/_rels/settings.xml.rels"];
                 if (relationships.c_ZCG != null && _package.c_UUD("word/_rels/settings.xml.rels") == -1)
                 {
                     relationships.c_ZCG.Position = 0;

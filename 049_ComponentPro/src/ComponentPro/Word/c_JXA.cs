@@ -39,7 +39,7 @@ namespace ComponentPro.Word
         {
             XmlReader reader = null;
             Dictionary<string, DictionaryEntry> relations = null;
-            c_WYA relation;
+            RelationshipPart relation;
             foreach (string key in folder.c_WYA.Keys)
             {
                 relation = folder.c_WYA[key];
@@ -147,7 +147,7 @@ namespace ComponentPro.Word
                 }
             }
 
-            foreach (c_WYA relation in folder.c_WYA.Values)
+            foreach (RelationshipPart relation in folder.c_WYA.Values)
             {
                 // Relationship parts are written under their own full name, not under the folder
                 // path. A part that already exists in the package is never overwritten.
