@@ -137,13 +137,13 @@ internal class LineLayoutInfo : c_N2A
 /// The layout information of a table row or cell under the names the table layouter uses; the readable
 /// TableLayoutInfo derives from it and holds the values.
 /// </summary>
-internal abstract class c_FZA : LineLayoutInfo
+internal abstract class TableLayoutInfoBase : LineLayoutInfo
 {
-    protected c_FZA()
+    protected TableLayoutInfoBase()
     {
     }
 
-    protected c_FZA(c_Q3A owner) : base(owner)
+    protected TableLayoutInfoBase(c_Q3A owner) : base(owner)
     {
     }
 

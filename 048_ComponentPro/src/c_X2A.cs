@@ -122,7 +122,7 @@ internal class c_X2A : ElementLayouter {
 
         if (inCell && item is TextRange) {
             cell = ((TextRange)item).OwnerParagraph.Owner as TableCell;
-            tab.c_AE5 = ((c_FZA)cell.c_T41).c_YD5;
+            tab.c_AE5 = ((TableLayoutInfoBase)cell.c_T41).c_YD5;
         }
 
         // Casts unconditionally, so this requires a TextRange item with an owner paragraph.

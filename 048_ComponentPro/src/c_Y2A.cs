@@ -232,7 +232,7 @@ internal class c_Y2A : ElementLayouter
 			{
 				break;
 			}
-			c_FZA cellFormat = cellLayouter.c_P9M.c_N2A as c_FZA;
+			TableLayoutInfoBase cellFormat = cellLayouter.c_P9M.c_N2A as TableLayoutInfoBase;
 			cellBounds = GetCellBounds(cellFormat != null && cellFormat.StartsVerticalMerge);
 			// A cell whose top lies below the free area's height cannot fit, so the row is marked
 			// as overflowing and no layout is attempted.
@@ -366,7 +366,7 @@ internal class c_Y2A : ElementLayouter
 		for (int i = 0; i < rowLayout.c_MJ2.Count; i++)
 		{
 			LaidOutWidget cell = rowLayout.c_MJ2[i];
-			c_FZA cellFormat = cell.c_P9M.c_N2A as c_FZA;
+			TableLayoutInfoBase cellFormat = cell.c_P9M.c_N2A as TableLayoutInfoBase;
 			bool mergedWithPrevious = cellFormat.ContinuesVerticalMerge;
 			bool cellContinued = false;
 			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.c_P9M.c_N2A.c_GDY.c_P5L + cell.c_P9M.c_N2A.c_GDY.c_O5L);
@@ -374,7 +374,7 @@ internal class c_Y2A : ElementLayouter
 			// ending it.
 			if (c_GK5 != c_EK5.c_ZM2 - 1 && i < table.Rows[c_GK5 + 1].Cells.Count)
 			{
-				cellContinued = (c_EK5.c_HL2(c_GK5 + 1, i).c_N2A as c_FZA).ContinuesVerticalMerge;
+				cellContinued = (c_EK5.c_HL2(c_GK5 + 1, i).c_N2A as TableLayoutInfoBase).ContinuesVerticalMerge;
 			}
 			// The row that closes a vertical merge grows to hold whatever merged height is still
 			// pending.
@@ -383,7 +383,7 @@ internal class c_Y2A : ElementLayouter
 				rowBounds.Height = (float)Math.Max(pendingHeights[i], rowBounds.Height);
 			}
 		}
-		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
+		TableLayoutInfoBase rowFormat = rowLayout.c_P9M.c_N2A as TableLayoutInfoBase;
 		// A negative row height is used as its absolute value.
 		if (rowFormat.c_BSH < 0.0)
 		{
@@ -462,7 +462,7 @@ internal class c_Y2A : ElementLayouter
 		LaidOutWidget cell = rowLayout.c_MJ2[column];
 		RectangleF cellBounds = cell.c_XON;
 		RectangleF rowBounds = rowLayout.c_XON;
-		bool continuesMerge = (cell.c_P9M.c_N2A as c_FZA).ContinuesVerticalMerge;
+		bool continuesMerge = (cell.c_P9M.c_N2A as TableLayoutInfoBase).ContinuesVerticalMerge;
 		// On a continued table the first merged cell is treated as a new start, because its
 		// starting row was laid out on the previous page.
 		if (isContinuedTable && !mergeHandled)
@@ -517,7 +517,7 @@ internal class c_Y2A : ElementLayouter
 		while (row > -1)
 		{
 			column = FindMatchingCellIndex(row, originalColumn);
-			c_FZA cellFormat = c_EK5.c_HL2(row, column).c_N2A as c_FZA;
+			TableLayoutInfoBase cellFormat = c_EK5.c_HL2(row, column).c_N2A as TableLayoutInfoBase;
 			// After the first continued merge, the earlier row is marked as the merge start and
 			// the search uses the first row on this page.
 			if (mergeHandled || (mergeStartRow == row && isContinuedTable))
@@ -569,7 +569,7 @@ internal class c_Y2A : ElementLayouter
 			for (int j = row.c_MJ2.Count - 1; j > -1; j--)
 			{
 				LaidOutWidget cell = row.c_MJ2[j];
-				c_FZA cellFormat = cell.c_P9M.c_N2A as c_FZA;
+				TableLayoutInfoBase cellFormat = cell.c_P9M.c_N2A as TableLayoutInfoBase;
 				bool hidden = cellFormat.c_EO2;
 				if (cellFormat.ContinuesVerticalMerge || hidden)
 				{
@@ -589,7 +589,7 @@ internal class c_Y2A : ElementLayouter
 				LaidOutWidget content = cell.c_MJ2[0];
 				float offset = 0f;
 				bool isHeader = cell.c_P9M is ComponentPro.Word.TableCell tableCell && tableCell.OwnerRow.IsHeader;
-				switch ((content.c_P9M.c_N2A as c_FZA).c_QZW)
+				switch ((content.c_P9M.c_N2A as TableLayoutInfoBase).c_QZW)
 				{
 				case 1:
 				{
@@ -755,8 +755,8 @@ internal class c_Y2A : ElementLayouter
 
 	private void LayoutCell(ElementLayouter cellLayouter, RectangleF cellBounds)
 	{
-		(cellLayouter.c_N2A as c_FZA).HasExactHeight = (rowLayout.c_P9M.c_N2A as c_FZA).HasExactHeight;
-		(cellLayouter.c_N2A as c_FZA).c_YD5 = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
+		(cellLayouter.c_N2A as TableLayoutInfoBase).HasExactHeight = (rowLayout.c_P9M.c_N2A as TableLayoutInfoBase).HasExactHeight;
+		(cellLayouter.c_N2A as TableLayoutInfoBase).c_YD5 = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
 		LaidOutWidget contentLayout = cellLayouter.c_P0N(cellBounds);
 		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.c_P9M, contentLayout.c_XON.Location);
 		wrapper.c_MJ2.Add(contentLayout);
@@ -845,14 +845,14 @@ internal class c_Y2A : ElementLayouter
 
 	private void HandleCellSplit(ElementLayouter cellLayouter)
 	{
-		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
+		TableLayoutInfoBase rowFormat = rowLayout.c_P9M.c_N2A as TableLayoutInfoBase;
 		if (rowFormat.HasExactHeight)
 		{
 			AddCellLayout(cellLayouter);
 			c_GE5 = c_N3A.A;
 			return;
 		}
-		(cellLayout.c_P9M.c_N2A as c_FZA).IsSplit = true;
+		(cellLayout.c_P9M.c_N2A as TableLayoutInfoBase).IsSplit = true;
 		rowFormat.IsSplit = true;
 		AddCellLayout(cellLayouter);
 		if (rowSplitState == default(c_N3A))
@@ -865,7 +865,7 @@ internal class c_Y2A : ElementLayouter
 	{
 		if (cellLayouter.c_QE5)
 		{
-			c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
+			TableLayoutInfoBase rowFormat = rowLayout.c_P9M.c_N2A as TableLayoutInfoBase;
 			if (rowFormat.HasExactHeight)
 			{
 				if (cellLayout.c_XON.Height == 0f)
@@ -894,13 +894,13 @@ internal class c_Y2A : ElementLayouter
 
 	private void AddCellLayout(ElementLayouter cellLayouter)
 	{
-		if (!(rowLayout.c_P9M.c_N2A as c_FZA).HasExactHeight)
+		if (!(rowLayout.c_P9M.c_N2A as TableLayoutInfoBase).HasExactHeight)
 		{
 			splitCells[cellIndex] = ((cellLayouter.c_LC5 is SplitContainerRest) ? (cellLayouter.c_LC5 as SplitContainerRest) : new SplitContainerRest(cellLayouter.c_P9M as ILayoutWidgetContainer));
-			(splitCells[cellIndex].c_N2A as c_FZA).IsSplit = true;
+			(splitCells[cellIndex].c_N2A as TableLayoutInfoBase).IsSplit = true;
 		}
 		rowLayout.c_MJ2.Add(cellLayout);
-		c_FZA cellFormat = cellLayout.c_P9M.c_N2A as c_FZA;
+		TableLayoutInfoBase cellFormat = cellLayout.c_P9M.c_N2A as TableLayoutInfoBase;
 		if (cellFormat.StartsHorizontalMerge)
 		{
 			// The merge's first cell records its full content height plus padding, to be paid off
@@ -1011,7 +1011,7 @@ internal class c_Y2A : ElementLayouter
 				width = table.Rows[c_GK5].Cells[cellIndex].Width;
 			}
 		}
-		c_FZA rowFormat = rowLayout.c_P9M.c_N2A as c_FZA;
+		TableLayoutInfoBase rowFormat = rowLayout.c_P9M.c_N2A as TableLayoutInfoBase;
 		bool exactHeight = rowFormat.HasExactHeight;
 		if (exactHeight)
 		{
@@ -1092,7 +1092,7 @@ internal class c_Y2A : ElementLayouter
 		for (bool hasPrevious = row > 0; hasPrevious; hasPrevious = row > 0)
 		{
 			LaidOutWidget previousRow = c_TC4.c_MJ2[row - 1];
-			if (previousRow.c_MJ2.Count - 1 <= column || (previousRow.c_MJ2[column].c_P9M.c_N2A as c_FZA).StartsHorizontalMerge)
+			if (previousRow.c_MJ2.Count - 1 <= column || (previousRow.c_MJ2[column].c_P9M.c_N2A as TableLayoutInfoBase).StartsHorizontalMerge)
 			{
 				return true;
 			}

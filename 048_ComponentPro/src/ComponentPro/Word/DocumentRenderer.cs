@@ -1516,7 +1516,7 @@ namespace ComponentPro.Word
             }
             ComponentPro.Word.Border nextLeft = cell.OwnerRow.Cells[nextCellIndex].CellFormat.Borders.Left;      
             bool collapsed = rowFormat.CellSpacing < 0;
-            c_FZA layoutInfo = widget.c_P9M.c_N2A as c_FZA;
+            TableLayoutInfoBase layoutInfo = widget.c_P9M.c_N2A as TableLayoutInfoBase;
             bool skipLeft = IsLeftBorderOverridden(cell, innerBorders, cellIndex);       
             bool skipRight = IsRightBorderOverridden(cell, innerBorders, cellIndex, lastCellIndex, nextCellIndex);
             bool skipTop = IsTopBorderOverridden(cell, innerBorders, cellIndex, rowIndex);

@@ -834,7 +834,7 @@ namespace ComponentPro.Word
 /// Layout data shared by rows and cells: merge flags, vertical alignment, row height and height
 /// mode.
 /// </summary>
-internal class TableLayoutInfo : c_FZA
+internal class TableLayoutInfo : TableLayoutInfoBase
 {
     byte verticalAlignment;
     double rowHeight;
