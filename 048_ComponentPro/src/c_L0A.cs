@@ -68,22 +68,22 @@ internal class Spacings
 }
 
 /// <summary>The layout information of a widget: its margins and paddings and how it sits among pages.</summary>
-internal class c_N2A : LayoutInfo, c_P2A
+internal class BoxLayoutInfo : LayoutInfo, c_P2A
 {
     private readonly c_Q3A owner;
     private readonly Spacings margins = new Spacings();
     private readonly Spacings paddings = new Spacings();
 
-    internal c_N2A() : this(c_Q3A.A)
+    internal BoxLayoutInfo() : this(c_Q3A.A)
     {
     }
 
-    internal c_N2A(c_Q3A owner)
+    internal BoxLayoutInfo(c_Q3A owner)
     {
         this.owner = owner;
     }
 
-    internal c_N2A(c_N3A split) : this(c_Q3A.A)
+    internal BoxLayoutInfo(c_N3A split) : this(c_Q3A.A)
     {
     }
 
@@ -101,7 +101,7 @@ internal class c_N2A : LayoutInfo, c_P2A
 }
 
 /// <summary>The layout information of a paragraph's lines: list numbering, alignment, direction and extra widths.</summary>
-internal class LineLayoutInfo : c_N2A
+internal class LineLayoutInfo : BoxLayoutInfo
 {
     internal int c_CF4;
     internal bool c_GK2;
@@ -181,7 +181,7 @@ internal abstract class TableLayoutInfoBase : LineLayoutInfo
 }
 
 /// <summary>The layout information of a tab: the tab stops of its paragraph and the one it stops at.</summary>
-internal class TabStopLayoutInfo : c_N2A
+internal class TabStopLayoutInfo : BoxLayoutInfo
 {
     /// <summary>A tab stop: its position, alignment and leader.</summary>
     internal class LayoutTabStop
@@ -220,7 +220,7 @@ internal class TabStopLayoutInfo : c_N2A
 }
 
 /// <summary>The layout information of a table: column widths, which are fixed, and its size.</summary>
-internal class TableGridLayoutInfo : c_N2A
+internal class TableGridLayoutInfo : BoxLayoutInfo
 {
     internal bool c_XL2;
     internal float[] c_UL2 = new float[0];

@@ -1,7 +1,7 @@
 using ComponentPro.Word;
 #region Visual Widgets
 
-internal class c_L2A : c_N2A
+internal class c_L2A : BoxLayoutInfo
 {
     /// <summary>
     /// -1 until assigned.

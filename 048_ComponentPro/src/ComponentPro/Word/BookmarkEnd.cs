@@ -146,7 +146,7 @@ namespace ComponentPro.Word
         #region Create Layout Info Node
         protected override void CreateLayoutInfo()
         {
-            c_T41 = new c_N2A(c_Q3A.A);
+            c_T41 = new BoxLayoutInfo(c_Q3A.A);
         }
 
         #endregion Create Layout Info Node

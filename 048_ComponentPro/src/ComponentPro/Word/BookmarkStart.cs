@@ -169,7 +169,7 @@ namespace ComponentPro.Word
         #region Create Layout Info Node
         protected override void CreateLayoutInfo()
         {
-            c_T41 = new c_N2A(c_Q3A.A);
+            c_T41 = new BoxLayoutInfo(c_Q3A.A);
             // Unlike BookmarkEnd, the start marker's layout node also sets c_KF3.
             c_T41.c_KF3 = true;
         }

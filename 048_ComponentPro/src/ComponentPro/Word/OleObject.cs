@@ -504,7 +504,7 @@ namespace ComponentPro.Word
 
         protected override void CreateLayoutInfo()
         {
-            this.c_T41 = new c_N2A(c_Q3A.A);
+            this.c_T41 = new BoxLayoutInfo(c_Q3A.A);
             this.c_T41.c_UJ2 = true;
         }
 

@@ -1946,7 +1946,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void CreateLayoutInfo()
         {
-            c_T41 = new c_N2A();
+            c_T41 = new BoxLayoutInfo();
         }
 
         /// <summary>

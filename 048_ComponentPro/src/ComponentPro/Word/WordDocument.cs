@@ -2949,7 +2949,7 @@ namespace ComponentPro.Word
 
         protected override void CreateLayoutInfo()
         {
-            c_T41 = new c_N2A(c_Q3A.B);
+            c_T41 = new BoxLayoutInfo(c_Q3A.B);
         }
         protected override INodeCollection WidgetCollection
         {

@@ -1053,7 +1053,7 @@ namespace ComponentPro.Word
                                         if (nextNode is TextRange)
                                         {
                                             TextRange txtRange = nextNode as TextRange;
-                                            txtRange.c_T41 = new c_N2A();
+                                            txtRange.c_T41 = new BoxLayoutInfo();
                                             txtRange.c_T41.c_VK3 = true;
                                         }
                                     }

@@ -110,7 +110,7 @@ namespace ComponentPro.Word
 
         protected override void CreateLayoutInfo()
         {
-            this.layoutInfo = new c_N2A();
+            this.layoutInfo = new BoxLayoutInfo();
         }
 
         internal override void c_WNW(WordDocument document, OwnerHolder ownerHolder)

@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     public abstract partial class Node : ILayoutWidget
     {
         /// <summary>The widget's layout information for the page layouter, made by CreateLayoutInfo.</summary>
-        internal global::c_N2A c_T41;
+        internal global::BoxLayoutInfo c_T41;
 
         /// <summary>The element's layout information for the layout document.</summary>
         internal LayoutInfo layoutInfo;
