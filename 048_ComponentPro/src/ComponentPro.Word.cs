@@ -37,12 +37,12 @@ partial class c_K8A : c_H8A {
 	}
 }
 
-class c_M8A : EscherRecord {
+class BlipStoreEntryRecord : EscherRecord {
 	c_E8A entry;
 	c_AAB blip;
 	bool hasBlip = false;
 
-	internal c_M8A () : base (OfficeArtRecordType.H, 2) {
+	internal BlipStoreEntryRecord () : base (OfficeArtRecordType.H, 2) {
 		entry = new c_E8A ();
 	}
 
@@ -122,7 +122,7 @@ class c_M8A : EscherRecord {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_M8A copy = new c_M8A ();
+		BlipStoreEntryRecord copy = new BlipStoreEntryRecord ();
 		copy.hasBlip = hasBlip;
 		copy.entry = entry.c_HBC ();
 		if (blip != null) {
@@ -133,7 +133,7 @@ class c_M8A : EscherRecord {
 	}
 }
 
-partial class c_L8A : c_A8A {
+partial class c_L8A : EscherContainerRecord {
 
 	internal c_L8A () : base (OfficeArtRecordType.B) {
 	}
@@ -255,7 +255,7 @@ partial class c_Q8A : EscherRecord {
 	}
 }
 
-class c_R8A : c_A8A {
+class c_R8A : EscherContainerRecord {
 	DrawingPart attachedData;
 
 	internal c_Q8A c_VH7 {
@@ -274,16 +274,16 @@ class c_R8A : c_A8A {
 	internal c_R8A () : base (OfficeArtRecordType.C) {
 	}
 
-	static void CountShapes (c_A8A container, ref int shapeCount, ref int maxShapeId) {
+	static void CountShapes (EscherContainerRecord container, ref int shapeCount, ref int maxShapeId) {
 		for (int i = 0; i < container.ChildRecords.Count; i++) {
 			EscherRecord x = container.ChildRecords[i] as EscherRecord;
-			if (x is c_R9A) {
-				c_R9A y = x as c_R9A;
+			if (x is OfficeArtShapeRecord) {
+				OfficeArtShapeRecord y = x as OfficeArtShapeRecord;
 				maxShapeId = System.Math.Max (maxShapeId, y.c_SZW);
 				shapeCount++;
 			}
-			if (x is c_A8A) {
-				CountShapes (x as c_A8A, ref shapeCount, ref maxShapeId);
+			if (x is EscherContainerRecord) {
+				CountShapes (x as EscherContainerRecord, ref shapeCount, ref maxShapeId);
 			}
 		}
 	}
@@ -364,7 +364,7 @@ class c_S8A : EscherRecord {
 	}
 }
 
-class c_T8A : c_A8A {
+class c_T8A : EscherContainerRecord {
 	internal c_L8A c_X7A {
 		get { return c_WE7 (typeof (c_L8A)) as c_L8A; }
 	}

@@ -5,7 +5,7 @@ using ComponentPro.Word;
 /// such as Options and Anchor look their record up by type, so a record must be added to ChildRecords
 /// before its property is used.
 /// </summary>
-internal class ShapeContainer : c_A8A
+internal class ShapeContainer : EscherContainerRecord
 {
 	/// <summary>
 	/// 1.0 in 16.16 fixed point. Fill-rect values of 65536 mean a whole edge, and 32768 means half.
@@ -13,9 +13,9 @@ internal class ShapeContainer : c_A8A
 	public const int FixedOne = 65536;
 	public const string PictureWatermarkName = "WordPictureWatermark";
 	public const string TextWatermarkName = "PowerPlusWaterMarkObject";
-	private c_M8A blipEntry;
+	private BlipStoreEntryRecord blipEntry;
 	private bool isProcessed;
-	internal c_M8A BlipEntry
+	internal BlipStoreEntryRecord BlipEntry
 	{
 		get
 		{
@@ -45,15 +45,15 @@ internal class ShapeContainer : c_A8A
 			this.Options.c_NJ7.c_GBC = (uint)value;
 		}
 	}
-	internal c_R9A ShapeRecord
+	internal OfficeArtShapeRecord ShapeRecord
 	{
 		get
 		{
-			return this.c_WE7(typeof(c_R9A)) as c_R9A;
+			return this.c_WE7(typeof(OfficeArtShapeRecord)) as OfficeArtShapeRecord;
 		}
 		set
 		{
-			c_R9A current = (c_R9A)this.c_WE7(typeof(c_R9A));
+			OfficeArtShapeRecord current = (OfficeArtShapeRecord)this.c_WE7(typeof(OfficeArtShapeRecord));
 		}
 	}
 	internal c_X8A Options
@@ -196,7 +196,7 @@ internal class ShapeContainer : c_A8A
 		uint num = this.GetPropertyValue(390);
 		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.ChildRecords.Count)
 		{
-			c_M8A entry = (c_M8A)escherData.c_T6W.c_X7A.ChildRecords[(int)num - 1];
+			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.c_T6W.c_X7A.ChildRecords[(int)num - 1];
 			if (entry.c_W7A != null)
 			{
 				// Any failure to build the image is swallowed, and the method then returns null.
@@ -219,7 +219,7 @@ internal class ShapeContainer : c_A8A
 		uint num = this.GetPropertyValue(390);
 		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.ChildRecords.Count)
 		{
-			c_M8A entry = (c_M8A)escherData.c_T6W.c_X7A.ChildRecords[(int)num - 1];
+			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.c_T6W.c_X7A.ChildRecords[(int)num - 1];
 			if (entry.c_W7A != null)
 			{
 				try
@@ -322,7 +322,7 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	internal ShapeContainer CreateBackground()
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.AE;
 		shape.c_WP7 = true;
 		shape.c_YP7 = true;
@@ -380,7 +380,7 @@ internal class ShapeContainer : c_A8A
 			{
 				break;
 			}
-			this.blipEntry = new c_M8A();
+			this.blipEntry = new BlipStoreEntryRecord();
 			this.blipEntry.c_DYB(background.c_XYA, background.c_T0W);
 			// The old blip index and fill type are removed first, so ApplyPictureFill inserts
 			// fresh ones.
@@ -476,7 +476,7 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	internal void CreateTextWatermark(int index, ComponentPro.Word.TextWatermark watermark)
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.DG;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
@@ -550,7 +550,7 @@ internal class ShapeContainer : c_A8A
 	internal void CreatePictureWatermark(int index, ComponentPro.Word.PictureWatermark watermark)
 	{
 		c_AAB blip = null;
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
@@ -582,7 +582,7 @@ internal class ShapeContainer : c_A8A
 				blip = c_V8A.c_OM7(watermark.c_O3X.ImageBytes, lossless);
 			}
 			System.Guid uid = blip.c_WB7;
-			c_M8A entry = new c_M8A();
+			BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
 			entry.c_J5O.c_XBG = (int)blip.c_RJA;
 			entry.c_GC7.c_CK7 = (int)blip.c_RJA;
 			entry.c_GC7.c_DK7 = (int)blip.c_RJA;
@@ -637,7 +637,7 @@ internal class ShapeContainer : c_A8A
 			blip = c_V8A.c_OM7(picture.ImageBytes, lossless);
 		}
 		blip.c_HW3 = picture.c_HW3;
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
@@ -646,7 +646,7 @@ internal class ShapeContainer : c_A8A
 		this.ChildRecords.Add(options);
 		this.ApplyPictureFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_M8A entry = new c_M8A();
+		BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
 		entry.c_J5O.c_XBG = (int)blip.c_RJA;
 		entry.c_GC7.c_CK7 = (int)blip.c_RJA;
 		entry.c_GC7.c_DK7 = (int)blip.c_RJA;
@@ -684,7 +684,7 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public ShapeContainer CreateInlinePicture(ComponentPro.Word.Picture picture)
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
@@ -714,7 +714,7 @@ internal class ShapeContainer : c_A8A
 			blip = c_V8A.c_OM7(picture.ImageBytes, lossless);
 		}
 		System.Guid uid = blip.c_WB7;
-		c_M8A entry = new c_M8A();
+		BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
 		entry.c_J5O.c_XBG = (int)blip.c_RJA;
 		entry.c_GC7.c_CK7 = (int)blip.c_RJA;
 		entry.c_GC7.c_DK7 = (int)blip.c_RJA;
@@ -742,7 +742,7 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public ShapeContainer CreateTextBox(ComponentPro.Word.TextBoxFormat format)
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.UE;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
@@ -807,7 +807,7 @@ internal class ShapeContainer : c_A8A
 	}
 	internal ShapeContainer CreateInlineShape()
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
@@ -855,7 +855,7 @@ internal class ShapeContainer : c_A8A
 		ShapeContainer container = records[0] as ShapeContainer;
 		if (container != null && records.Count > 1)
 		{
-			container.BlipEntry = (records[1] as c_M8A);
+			container.BlipEntry = (records[1] as BlipStoreEntryRecord);
 		}
 		return container;
 	}
@@ -873,7 +873,7 @@ internal class ShapeContainer : c_A8A
 		{
 			throw new System.ArgumentException("Container is not a shape container.");
 		}
-		c_R9A shape = container.ShapeRecord;
+		OfficeArtShapeRecord shape = container.ShapeRecord;
 		if (shape.c_GXA != c_BAB.ZC || container.BlipEntry == null)
 		{
 			return null;
@@ -888,7 +888,7 @@ internal class ShapeContainer : c_A8A
 		ShapeContainer clone = (ShapeContainer)base.c_HBC();
 		if (this.blipEntry != null)
 		{
-			clone.BlipEntry = (c_M8A)this.blipEntry.c_HBC();
+			clone.BlipEntry = (BlipStoreEntryRecord)this.blipEntry.c_HBC();
 		}
 		return clone;
 	}

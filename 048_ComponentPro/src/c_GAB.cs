@@ -118,19 +118,19 @@ internal class c_GAB : BinaryRecord
             case OfficeArtRecordType.D:
                 return new c_U9A();
             case OfficeArtRecordType.E:
-                return new c_S9A();
+                return new ShapeContainerRecord();
             case OfficeArtRecordType.F:
                 return new c_Q9A();
             case OfficeArtRecordType.G:
                 return new c_S8A();
             case OfficeArtRecordType.H:
-                return new c_M8A();
+                return new BlipStoreEntryRecord();
             case OfficeArtRecordType.J:
                 return new c_Q8A();
             case OfficeArtRecordType.K:
                 return new c_T9A();
             case OfficeArtRecordType.M:
-                return new c_R9A();
+                return new OfficeArtShapeRecord();
             case OfficeArtRecordType.L:
                 return new c_X8A();
             case OfficeArtRecordType.O:
@@ -153,7 +153,7 @@ internal class c_GAB : BinaryRecord
             default:
                 if (this.c_EE7)
                 {
-                    return new c_A8A();
+                    return new EscherContainerRecord();
                 }
                 
                 return new c_U8A();

@@ -8,7 +8,7 @@ internal class c_LAB : c_OBB
     private readonly System.IO.MemoryStream buffer;
     private int offset;
     private System.Drawing.Image image;
-    private c_S9A shape;
+    private ShapeContainerRecord shape;
     private byte[] data;
     private bool isMetafile;
     private bool compressionFlag;
@@ -75,7 +75,7 @@ internal class c_LAB : c_OBB
         }
     }
     
-    internal c_S9A c_JEX
+    internal ShapeContainerRecord c_JEX
     {
         get
         {
@@ -153,9 +153,9 @@ internal class c_LAB : c_OBB
             System.IO.BinaryReader reader = new System.IO.BinaryReader(source);
             this.header.c_TYB(reader);
             this.dataOffset = (int)this.buffer.Position;
-            this.shape = c_S9A.c_VR7(this.header.TotalLength - this.header.HeaderLength, this.buffer);
+            this.shape = ShapeContainerRecord.c_VR7(this.header.TotalLength - this.header.HeaderLength, this.buffer);
             this.c_GH3();
-            c_AAB blip = c_S9A.c_XR7(this.shape);
+            c_AAB blip = ShapeContainerRecord.c_XR7(this.shape);
             this.isMetafile = blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Emf) || blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Wmf);
             if (this.isMetafile)
             {

@@ -31,12 +31,12 @@ internal class c_MAB
     {
         long start;
         int end;
-        c_S9A shape;
+        ShapeContainerRecord shape;
         this.header.SetGoalSize(height, width, picture.HeightScale, picture.WidthScale);
         this.header.c_ER6 = 0;
         this.header.MappingMode = 100;
         this.header.c_EQ6 = 8;
-        shape = new c_S9A();
+        shape = new ShapeContainerRecord();
         shape.c_QR7(picture);
         start = this.stream.Position;
         this.stream.Position = this.stream.Position + 68;
@@ -52,7 +52,7 @@ internal class c_MAB
     
     internal int c_YT7(ComponentPro.Word.InlineShapeObject shapeObject)
     {
-        c_S9A shape = shapeObject.c_J0W;
+        ShapeContainerRecord shape = shapeObject.c_J0W;
         if (shape != null)
         {
             if (shapeObject.c_R0W.HeaderLength == 68)
@@ -95,12 +95,12 @@ internal class c_MAB
     
     internal int c_ZT7(ComponentPro.Word.TextBoxFormat textBox)
     {
-        c_S9A shape;
+        ShapeContainerRecord shape;
         int height;
         int width;
         int end;
         int start;
-        shape = new c_S9A();
+        shape = new ShapeContainerRecord();
         shape.c_UR7();
         height = (int)System.Math.Round((double)(textBox.Height * ((float)20)));
         width = (int)System.Math.Round((double)(textBox.Width * ((float)20)));

@@ -1,12 +1,12 @@
 using ComponentPro.Word;
-internal class c_U9A : c_A8A
+internal class c_U9A : EscherContainerRecord
 {
     // Properties
-    internal c_R9A c_K0W
+    internal OfficeArtShapeRecord c_K0W
     {
         get
         {
-            c_S9A shape = this.ChildRecords[0] as c_S9A;
+            ShapeContainerRecord shape = this.ChildRecords[0] as ShapeContainerRecord;
             if (shape != null)
             {
                 return shape.c_K0W;

@@ -87,7 +87,7 @@ internal static class c_B0A
 /// <summary>A text box's shape records and the model's text box format.</summary>
 internal static class c_C0A
 {
-    internal static void c_TFX(c_S9A shape, FileShapeAddress anchor, TextBoxFormat format)
+    internal static void c_TFX(ShapeContainerRecord shape, FileShapeAddress anchor, TextBoxFormat format)
     {
         TextBoxFormatConverter.ToTextBoxFormat(shape, anchor, format);
     }

@@ -878,9 +878,9 @@ using System.Collections.Generic;
 		comments.c_FOB(stream,fib);
 	}
 	private static void CopyShapeReferences(DrawingContainerList shapes,System.Collections.IDictionaryEnumerator enumerator) {
-		c_S9A shape;
+		ShapeContainerRecord shape;
 		foreach(EscherRecord item in shapes) {
-			shape = item as c_S9A;
+			shape = item as ShapeContainerRecord;
 			if(shape != null && shape.c_K0W.c_GXA == c_BAB.ZC) {
 				enumerator.MoveNext();
 				(enumerator.Value as FileShapeAddress).c_RZW = shape.c_K0W.c_SZW;

@@ -93,7 +93,7 @@ internal class TextBoxFormatConverter {
     /// <param name="shape"></param>
     /// <param name="anchor"></param>
     /// <param name="format"></param>
-    internal static void ToTextBoxFormat(c_S9A shape, FileShapeAddress anchor, ComponentPro.Word.TextBoxFormat format)
+    internal static void ToTextBoxFormat(ShapeContainerRecord shape, FileShapeAddress anchor, ComponentPro.Word.TextBoxFormat format)
     {
         format.HorizontalPosition = anchor.c_KZW / 20f;
             format.VerticalPosition = anchor.c_MZW / 20f;
@@ -199,7 +199,7 @@ internal class TextBoxFormatConverter {
         anchor.c_NZW = format.c_NZW;
             anchor.c_RZW = format.c_CC2;
     }
-    private static void ReadAlignment(c_S9A shape, ComponentPro.Word.TextBoxFormat format)
+    private static void ReadAlignment(ShapeContainerRecord shape, ComponentPro.Word.TextBoxFormat format)
     {
         // uint.MaxValue means "not set" for each alignment and origin field. Present values are
         // cast straight to the model enums.
@@ -220,7 +220,7 @@ internal class TextBoxFormatConverter {
             format.VerticalOrigin = (ComponentPro.Word.VerticalOrigin)(int)shape.c_RDX.c_D63;
         }
     }
-    private static void ReadInternalMargin(c_S9A shape, ComponentPro.Word.TextBoxFormat format)
+    private static void ReadInternalMargin(ShapeContainerRecord shape, ComponentPro.Word.TextBoxFormat format)
     {
         uint val = shape.c_R6W(129);
         if (val != uint.MaxValue)

@@ -765,9 +765,9 @@ internal class WordChunkWriter
             FileShapeAddress shapeInfo = reader.c_ADX();
             shapeInfo.c_BDX = reader is HeaderStoryReader;
 
-            c_S9A textBox = null;
+            ShapeContainerRecord textBox = null;
             if (document.c_QWW.c_N6W.ContainsKey(shapeInfo.c_RZW))
-                textBox = document.c_QWW.c_N6W[shapeInfo.c_RZW] as c_S9A;
+                textBox = document.c_QWW.c_N6W[shapeInfo.c_RZW] as ShapeContainerRecord;
 
             if (textBox != null && textBox.c_K0W.c_GXA == c_BAB.UE)
             {
@@ -798,7 +798,7 @@ internal class WordChunkWriter
     protected virtual void ProcessGroupShape(c_HCB reader, FileShapeAddress shapeInfo)
     {
     }
-    private void AppendPictureShape(c_HCB reader, c_W9A shapeObject, c_S9A shape)
+    private void AppendPictureShape(c_HCB reader, c_W9A shapeObject, ShapeContainerRecord shape)
     {
         c_V9A pictureShape = (shapeObject as c_V9A);
 
@@ -880,13 +880,13 @@ internal class WordChunkWriter
         }
       
     }
-    private bool IsTextBoxContainer(c_A8A shape)
+    private bool IsTextBoxContainer(EscherContainerRecord shape)
     {
         bool isContainer = false;
-        if (shape is c_S9A)
+        if (shape is ShapeContainerRecord)
         {
 
-            c_BAB shapeKind = (shape as c_S9A).c_K0W.c_GXA;
+            c_BAB shapeKind = (shape as ShapeContainerRecord).c_K0W.c_GXA;
             if (shapeKind == c_BAB.YC)
             {
                 isContainer = true;
@@ -898,24 +898,24 @@ internal class WordChunkWriter
     /// Walks the child tree depth first and reports every non-picture leaf shape by its id. Nested
     /// containers are entered through recursion.
     /// </summary>
-    private void ProcessShapeChildren(c_A8A shape, ComponentPro.Word.ShapeObject shapeObject)
+    private void ProcessShapeChildren(EscherContainerRecord shape, ComponentPro.Word.ShapeObject shapeObject)
     {
         EscherRecord child = null;
         for (int index = 0, count = shape.ChildRecords.Count; index < count; ++index)
         {
             child = shape.ChildRecords[index] as EscherRecord;
-            if (child is c_R9A)
+            if (child is OfficeArtShapeRecord)
             {
-                c_R9A childShape = child as c_R9A;
+                OfficeArtShapeRecord childShape = child as OfficeArtShapeRecord;
                 if (childShape.c_GXA != c_BAB.ZC)
                 {
                     ProcessShapeChild(childShape.c_SZW, shapeObject);
                 }
 
             }
-            else if (child is c_A8A)
+            else if (child is EscherContainerRecord)
             { 
-                ProcessShapeChildren(child as c_A8A, shapeObject);
+                ProcessShapeChildren(child as EscherContainerRecord, shapeObject);
             }
         }
     }

@@ -4,11 +4,11 @@ using System.IO;
 
 internal class c_D8A
 {
-   internal Dictionary<int, c_A8A> c_N6W
+   internal Dictionary<int, EscherContainerRecord> c_N6W
    {
       get
       {
-         if (_shapesById == null) { _shapesById = new Dictionary<int, c_A8A>(); }
+         if (_shapesById == null) { _shapesById = new Dictionary<int, EscherContainerRecord>(); }
          return _shapesById;
       }
    }
@@ -22,10 +22,10 @@ internal class c_D8A
    const int NextShapeIdBase = 3074;
 
    internal DrawingContainerList c_V6W;
-   Dictionary<int, c_A8A> _shapesById;
-   c_S9A _firstMainShape;
+   Dictionary<int, EscherContainerRecord> _shapesById;
+   ShapeContainerRecord _firstMainShape;
 
-   internal c_S9A c_ST1
+   internal ShapeContainerRecord c_ST1
    {
       get
       {
@@ -76,8 +76,8 @@ internal class c_D8A
          EscherRecord record = null;
          for (int i = 0, count = c_T6W.c_X7A.ChildRecords.Count; i < count; i++) {
             record = (c_T6W.c_X7A.ChildRecords[i]) as EscherRecord;
-            if (record is c_M8A) {
-               (record as c_M8A).c_FOB(stream);
+            if (record is BlipStoreEntryRecord) {
+               (record as BlipStoreEntryRecord).c_FOB(stream);
             } else {
                record.GetDataLength(stream);
             }
@@ -103,8 +103,8 @@ internal class c_D8A
       DrawingPart kind = c_OG7(documentType);
       c_R8A drawing = c_L6W(kind);
       drawing.c_PG7.ChildRecords.Add(record);
-      RegisterBlips(record as c_A8A);
-      c_EG7(record as c_A8A);
+      RegisterBlips(record as EscherContainerRecord);
+      c_EG7(record as EscherContainerRecord);
    }
 
    internal c_R8A c_L6W(DrawingPart kind)
@@ -133,11 +133,11 @@ internal class c_D8A
       }
    }
 
-   internal c_A8A c_XE7(c_A8A container)
+   internal EscherContainerRecord c_XE7(EscherContainerRecord container)
    {
-      foreach (c_A8A drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in c_V6W)
       {
-         c_A8A found = drawing.c_XE7(container);
+         EscherContainerRecord found = drawing.c_XE7(container);
          if (found != null) { return found; }
       }
       return null;
@@ -150,15 +150,15 @@ internal class c_D8A
 
    internal void c_XG7(int shapeId, int value)
    {
-      c_S9A shape = c_WG7(shapeId);
+      ShapeContainerRecord shape = c_WG7(shapeId);
       shape.c_QE7 = value;
       c_P8A record = shape.FindChild(OfficeArtRecordType.O) as c_P8A;
       if (record != null) { record.c_QE7 = value; }
    }
 
-   internal c_A8A c_G0W(int shapeId)
+   internal EscherContainerRecord c_G0W(int shapeId)
    {
-      c_S9A shape = c_WG7(shapeId);
+      ShapeContainerRecord shape = c_WG7(shapeId);
       if (shape == null)
       { return null; }
       else if (shape.c_K0W.c_GXA == c_BAB.OD && shape.c_K0W.c_QVG == true)
@@ -166,24 +166,24 @@ internal class c_D8A
       return shape;
    }
 
-   internal c_S9A c_WG7(int shapeId)
+   internal ShapeContainerRecord c_WG7(int shapeId)
    {
-      foreach (c_A8A drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in c_V6W)
       {
-         c_S9A shape = FindShapeContainer(drawing, shapeId);
+         ShapeContainerRecord shape = FindShapeContainer(drawing, shapeId);
          if (shape != null) { return shape; }
       }
       return null;
    }
 
-   internal c_BAB c_BH7(c_S9A shape)
+   internal c_BAB c_BH7(ShapeContainerRecord shape)
    {
       return shape.c_K0W.c_GXA;
    }
 
    internal int c_BC2(ComponentPro.Word.WordDocument document, StoryType documentType, int shapeId, int newShapeId)
    {
-      c_A8A existing = null;
+      EscherContainerRecord existing = null;
 
       if (document.c_QWW.c_N6W.ContainsKey(newShapeId)) { existing = document.c_QWW.c_N6W[newShapeId]; }
 
@@ -199,7 +199,7 @@ internal class c_D8A
       }
       if (c_N6W.ContainsKey(shapeId))
       {
-         c_A8A copy = (c_A8A)c_N6W[shapeId].c_HBC();
+         EscherContainerRecord copy = (EscherContainerRecord)c_N6W[shapeId].c_HBC();
          copy.c_SE7(newShapeId);
          document.c_QWW.c_MG7(documentType, copy);
       }
@@ -211,7 +211,7 @@ internal class c_D8A
 
    internal void c_GH7()
    {
-      foreach (c_A8A drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in c_V6W)
       { drawing.c_EF7(); }
    }
 
@@ -225,16 +225,16 @@ internal class c_D8A
       {
          if (removed) { return; }
          record = drawing.ChildRecords[i] as EscherRecord;
-         if (record is c_S9A)
+         if (record is ShapeContainerRecord)
          {
-            if (((record as c_S9A).c_K0W.c_SZW == shapeId))
+            if (((record as ShapeContainerRecord).c_K0W.c_SZW == shapeId))
             {
                drawing.ChildRecords.Remove(record);
                removed = true;
             }
          }
-         else if (record is c_A8A)
-         { removed = c_A8A.c_FE7(record as c_A8A, shapeId); }
+         else if (record is EscherContainerRecord)
+         { removed = EscherContainerRecord.c_FE7(record as EscherContainerRecord, shapeId); }
       }
    }
 
@@ -247,22 +247,22 @@ internal class c_D8A
          }
       }
    }
-   internal void c_S6W(int index, c_M8A blip)
+   internal void c_S6W(int index, BlipStoreEntryRecord blip)
    {
       foreach (EscherRecord record in c_T6W.ChildRecords) {
          if (record is c_L8A && index <= (record as c_L8A).ChildRecords.Count) {
             
-            ((record as c_L8A).ChildRecords[index - 1] as c_M8A).c_W7A.c_T0W = blip.c_W7A.c_T0W;
+            ((record as c_L8A).ChildRecords[index - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = blip.c_W7A.c_T0W;
             break;
          }
       }
    }
-   internal c_S9A c_H6W()
+   internal ShapeContainerRecord c_H6W()
    {
       c_R8A drawing = c_L6W(DrawingPart.A);
       if (drawing != null) {
          foreach (EscherRecord record in drawing.ChildRecords) {
-            if (record is c_S9A) { return record as c_S9A; }
+            if (record is ShapeContainerRecord) { return record as ShapeContainerRecord; }
          }
       }
       return null;
@@ -274,7 +274,7 @@ internal class c_D8A
       if (c_T6W.c_X7A != null) {
          c_L8A store = c_T6W.c_X7A as c_L8A;
          if (store.ChildRecords.Count >= index) {
-            c_M8A entry = (c_M8A)(store.ChildRecords[index - 1]);
+            BlipStoreEntryRecord entry = (BlipStoreEntryRecord)(store.ChildRecords[index - 1]);
             if (entry.c_W7A != null)
                hasBlip = true;
          }
@@ -282,17 +282,17 @@ internal class c_D8A
       return hasBlip;
    }
 
-   private void LoadBlips(c_A8A container, Stream stream) {
+   private void LoadBlips(EscherContainerRecord container, Stream stream) {
 
       for (int i = 0; i < container.ChildRecords.Count; i++) {
 
          EscherRecord record = container.ChildRecords[i] as EscherRecord;
-         if (record is c_S9A) {
-            c_S9A shape= record as c_S9A;
+         if (record is ShapeContainerRecord) {
+            ShapeContainerRecord shape= record as ShapeContainerRecord;
             if (shape.c_K0W != null) {
-               int index = GetBlipIndex(record as c_S9A);
+               int index = GetBlipIndex(record as ShapeContainerRecord);
                if (index >= 0 && c_T6W.c_X7A != null && index < c_T6W.c_X7A.ChildRecords.Count) {
-                  c_M8A entry = c_T6W.c_X7A.ChildRecords[index] as c_M8A;
+                  BlipStoreEntryRecord entry = c_T6W.c_X7A.ChildRecords[index] as BlipStoreEntryRecord;
                   if (entry != null) {
                      entry.c_TYB(stream);
                      shape.c_M0W = entry;
@@ -300,8 +300,8 @@ internal class c_D8A
                }
             }
          }
-         if (record is c_A8A)  {
-            LoadBlips(record as c_A8A, stream);
+         if (record is EscherContainerRecord)  {
+            LoadBlips(record as EscherContainerRecord, stream);
          }
       }
    }
@@ -379,11 +379,11 @@ internal class c_D8A
       drawing.ChildRecords.Add(drawingRecord);
       c_U9A groupContainer = new c_U9A();
       drawing.ChildRecords.Add(groupContainer);
-      c_S9A groupShape = new c_S9A();
+      ShapeContainerRecord groupShape = new ShapeContainerRecord();
       groupContainer.ChildRecords.Add(groupShape);
       c_T9A groupInfo = new c_T9A();
       groupShape.ChildRecords.Add(groupInfo);
-      c_R9A shapeRecord = new c_R9A();
+      OfficeArtShapeRecord shapeRecord = new OfficeArtShapeRecord();
       shapeRecord.c_SZW = shapeId;
       shapeRecord.c_QVG = true;
       shapeRecord.c_KJ7 = true;
@@ -391,34 +391,34 @@ internal class c_D8A
       groupShape.ChildRecords.Add(shapeRecord);
       c_N6W.Add(groupShape.c_K0W.c_SZW, groupShape);
       if (kind == DrawingPart.A) {
-         c_S9A background = new c_S9A();
+         ShapeContainerRecord background = new ShapeContainerRecord();
          drawing.ChildRecords.Add(background.c_F6W());
          c_N6W.Add(background.c_K0W.c_SZW, background);
       } 
       drawing.ChildRecords.Add(new c_Q9A());
    }
 
-   private static c_S9A FindShapeContainer(c_A8A container, int shapeId)
+   private static ShapeContainerRecord FindShapeContainer(EscherContainerRecord container, int shapeId)
    {
       EscherRecord record = null;
       for (int i = 0, count = container.ChildRecords.Count; i < count; i++)
       {
          record = container.ChildRecords[i] as EscherRecord;
-         if (record is c_R9A)
+         if (record is OfficeArtShapeRecord)
          {
-            c_R9A shapeRecord = record as c_R9A;
-            if (shapeRecord.c_SZW == shapeId) { return container as c_S9A; }
+            OfficeArtShapeRecord shapeRecord = record as OfficeArtShapeRecord;
+            if (shapeRecord.c_SZW == shapeId) { return container as ShapeContainerRecord; }
          }
-         else if (record is c_A8A)
+         else if (record is EscherContainerRecord)
          {
-            c_S9A found = FindShapeContainer(record as c_A8A, shapeId);
+            ShapeContainerRecord found = FindShapeContainer(record as EscherContainerRecord, shapeId);
             if (found != null) { return found; }
          }
       }
       return null;
    }
 
-   private void RegisterBlip(c_S9A shape)
+   private void RegisterBlip(ShapeContainerRecord shape)
    {
       if (shape.c_F5Z && shape.c_NJ7 != -1) { return; }
 
@@ -448,14 +448,14 @@ internal class c_D8A
 
    }
 
-   private void RegisterBlips(c_A8A container)
+   private void RegisterBlips(EscherContainerRecord container)
    {
-      if (container is c_S9A) { RegisterBlip(container as c_S9A); }
+      if (container is ShapeContainerRecord) { RegisterBlip(container as ShapeContainerRecord); }
       for (int i = 0; i < container.ChildRecords.Count; i++)
       {
          EscherRecord record = container.ChildRecords[i] as EscherRecord;
-         if (record is c_S9A) { RegisterBlip(record as c_S9A); }
-         else if (record is c_A8A) { RegisterBlips(record as c_A8A); }
+         if (record is ShapeContainerRecord) { RegisterBlip(record as ShapeContainerRecord); }
+         else if (record is EscherContainerRecord) { RegisterBlips(record as EscherContainerRecord); }
       }
    }
 
@@ -488,19 +488,19 @@ internal class c_D8A
       return false;
    }
 
-   private int CountShapes(c_A8A container)
+   private int CountShapes(EscherContainerRecord container)
    {
       int count = 0;
       foreach (EscherRecord record in container.ChildRecords)
       {
-         if (record is c_S9A) { count++; }
-         else if (record is c_A8A) { count += CountShapes(record as c_A8A); }
+         if (record is ShapeContainerRecord) { count++; }
+         else if (record is EscherContainerRecord) { count += CountShapes(record as EscherContainerRecord); }
       }
       return count;
    }
 
    //again header numbering from 1
-   private int GetBlipIndex(c_S9A shape)
+   private int GetBlipIndex(ShapeContainerRecord shape)
    {
       uint blipId = shape.c_R6W(PictureShapePropertyIds.c_GBC);
       if (blipId != uint.MaxValue)
@@ -515,22 +515,22 @@ internal class c_D8A
    private void RegisterAllShapes()
    {
       foreach (c_R8A drawing in c_V6W)
-      { c_EG7(drawing as c_A8A); }
+      { c_EG7(drawing as EscherContainerRecord); }
    }
 
-   internal void c_EG7(c_A8A container)
+   internal void c_EG7(EscherContainerRecord container)
    {
-      if (container is c_S9A)
+      if (container is ShapeContainerRecord)
       {
-         RegisterShape(container as c_S9A);
+         RegisterShape(container as ShapeContainerRecord);
          return;
       }
 
       foreach (EscherRecord record in container.ChildRecords)
       {
-         if (record is c_A8A)
+         if (record is EscherContainerRecord)
          {
-            c_EG7(record as c_A8A);
+            c_EG7(record as EscherContainerRecord);
          }
          if ((record is c_U9A))
          {
@@ -543,7 +543,7 @@ internal class c_D8A
       }
    }
 
-   private void RegisterShape(c_S9A shape)
+   private void RegisterShape(ShapeContainerRecord shape)
    {
       if (!c_N6W.ContainsKey(shape.c_K0W.c_SZW))
       {

@@ -3,7 +3,7 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal partial class c_L8A : c_A8A
+   internal partial class c_L8A : EscherContainerRecord
    {
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal c_L8A() : base(OfficeArtRecordType.B) { }

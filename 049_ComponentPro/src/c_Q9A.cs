@@ -2,7 +2,7 @@
 // the last record of a drawing.
 using ComponentPro.Word;
 
-internal class c_Q9A : c_A8A
+internal class c_Q9A : EscherContainerRecord
 {
     internal c_Q9A() : base(OfficeArtRecordType.F)
     {

@@ -23,7 +23,7 @@ namespace ComponentPro.Word
 		}
 
 		/// <summary>
-		/// Depth-first removal of the first c_S9A whose id matches; stops at the first match and
+		/// Depth-first removal of the first ShapeContainerRecord whose id matches; stops at the first match and
 		/// returns whether anything was removed.
 		/// </summary>
 		internal static bool RemoveShape(EscherContainer container, int shape_id)
@@ -34,9 +34,9 @@ namespace ComponentPro.Word
 			{
 				shape = container.Children[c] as EscherRecord;
 				if (found) break;
-                if (shape is c_S9A)
+                if (shape is ShapeContainerRecord)
                 {
-                    if (((c_S9A)shape).c_K0W.c_SZW != shape_id) continue;
+                    if (((ShapeContainerRecord)shape).c_K0W.c_SZW != shape_id) continue;
                     // Removing inside the loop is safe only because the loop breaks at once; the
                     // cached count would otherwise run past the end.
                     container.Children.Remove(shape);
@@ -56,9 +56,9 @@ namespace ComponentPro.Word
                 e = this.Children[c] as EscherRecord;
                 // Ids are assigned before drawing pointers on the same level, and children are
                 // renumbered depth-first, so counter values follow document order.
-                if (e is c_R9A)
+                if (e is OfficeArtShapeRecord)
                 {
-                    c_R9A a = (c_R9A)e;
+                    OfficeArtShapeRecord a = (OfficeArtShapeRecord)e;
                     this.AssignShapeId(a, bookmarks, ref sp_recno, ref textbox_scr_recno, ref bookmark_recno);
                 }
                 if (e is c_X8A) this.UpdateDrawingPointers((c_X8A)e, ref drawing_ptr);
@@ -68,7 +68,7 @@ namespace ComponentPro.Word
         }
 
 		/// <summary>
-		/// Returns the id from the first c_R9A found depth-first, or 0 when none exists, so an id
+		/// Returns the id from the first OfficeArtShapeRecord found depth-first, or 0 when none exists, so an id
 		/// of 0 cannot be told apart from no shape.
 		/// </summary>
 		internal int GetFirstShapeId()
@@ -80,9 +80,9 @@ namespace ComponentPro.Word
 			{
 				e = this.Children[c] as EscherRecord;
 				if (shape_id != 0) break;
-                if (e is c_R9A)
+                if (e is OfficeArtShapeRecord)
                 {
-                    shape_id = ((c_R9A)e).c_SZW;
+                    shape_id = ((OfficeArtShapeRecord)e).c_SZW;
                     break;
                 }
                 if (e is EscherContainer) shape_id = ((EscherContainer)e).GetFirstShapeId();
@@ -104,9 +104,9 @@ namespace ComponentPro.Word
 			{
 				e = this.Children[c] as EscherRecord;
 				if (fixed_) break;
-                if (e is c_R9A)
+                if (e is OfficeArtShapeRecord)
                 {
-                    ((c_R9A)e).c_SZW = new_id;
+                    ((OfficeArtShapeRecord)e).c_SZW = new_id;
                     fixed_ = true;
                     break;
                 }
@@ -196,11 +196,11 @@ namespace ComponentPro.Word
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
 				e = this.Children[c] as EscherRecord;
-                if (e is c_S9A)
+                if (e is ShapeContainerRecord)
                 {
-                    if (((c_S9A)e).c_K0W.c_FF7)
+                    if (((ShapeContainerRecord)e).c_K0W.c_FF7)
                     {
-                        c_S9A a = (c_S9A)e;
+                        ShapeContainerRecord a = (ShapeContainerRecord)e;
                         a.c_GF7();
                     }
                 }
@@ -221,9 +221,9 @@ namespace ComponentPro.Word
 				drawing_ptr = drawing_ptr + 0x10000; // spdata id scr
 				pid.c_GBC = (uint)drawing_ptr;
 			}
-			// The cast to c_S9A yields null on other containers, so this branch assumes
-			// RenumberShapes runs on a c_S9A whenever 0x010B is present.
-			if (properties.c_SMG.ContainsKey(0x010B) && ((this as c_S9A).c_K0W.c_GXA == c_BAB.YC))
+			// The cast to ShapeContainerRecord yields null on other containers, so this branch assumes
+			// RenumberShapes runs on a ShapeContainerRecord whenever 0x010B is present.
+			if (properties.c_SMG.ContainsKey(0x010B) && ((this as ShapeContainerRecord).c_K0W.c_GXA == c_BAB.YC))
 			{
 				pid = properties.c_SMG[0x010B] as c_J8A;
 				// Property 0x010B reuses the pointer just assigned to 0x0080 on the same shape,
@@ -238,7 +238,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void AssignShapeId(c_R9A data, TextBoxList bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int bookmark_recno)
+		private void AssignShapeId(OfficeArtShapeRecord data, TextBoxList bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int bookmark_recno)
 		{
             // Shapes of type ZC draw ids from their own counter and never consume a bookmark slot.
             if (data.c_GXA == c_BAB.ZC)
@@ -249,12 +249,12 @@ namespace ComponentPro.Word
             }
             data.c_SZW = sp_recno;
             sp_recno = sp_recno + 1;
-            // A bookmark slot is consumed only for a c_S9A that has a c_H0W record and either a
+            // A bookmark slot is consumed only for a ShapeContainerRecord that has a c_H0W record and either a
             // non-null c_QE7 on it or type YC; bookmark_recno must stay below the bookmark count
             // or the indexer fails.
             if (bookmarks != null)
-                if (this is c_S9A && ((c_S9A)this).c_H0W != null)
-                    if (((c_S9A)this).c_H0W.c_QE7 != null || ((c_S9A)this).c_K0W.c_GXA == c_BAB.YC)
+                if (this is ShapeContainerRecord && ((ShapeContainerRecord)this).c_H0W != null)
+                    if (((ShapeContainerRecord)this).c_H0W.c_QE7 != null || ((ShapeContainerRecord)this).c_K0W.c_GXA == c_BAB.YC)
                         if (bookmarks.Count > 0)
                         {
                             bookmarks[bookmark_recno].c_YUW = data.c_SZW;
@@ -326,7 +326,7 @@ namespace ComponentPro.Word
 		private Dictionary<int, EscherContainer> shapesById;
 		internal c_T8A GroupContainer;
 		internal EscherRecordList Drawings;
-		private c_S9A firstShape;
+		private ShapeContainerRecord firstShape;
 		internal Dictionary<int, EscherContainer> ShapesById
 		{
 			get
@@ -339,7 +339,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		internal c_S9A FirstShape
+		internal ShapeContainerRecord FirstShape
 		{
 			get
 			{
@@ -408,7 +408,7 @@ namespace ComponentPro.Word
 				for (int c = 0, tmp = this.GroupContainer.c_X7A.Children.Count; c < tmp; c++)
 				{
 					e = this.GroupContainer.c_X7A.Children[c] as EscherRecord;
-					if (e is c_M8A) (e as c_M8A).c_FOB(data);
+					if (e is BlipStoreEntryRecord) (e as BlipStoreEntryRecord).c_FOB(data);
 					else e.GetDataLength(data);
 				}
 			}
@@ -491,7 +491,7 @@ namespace ComponentPro.Word
 
 		internal void SetBreakCode(int id, int break_code)
 		{
-			c_S9A o = FindShape(id);
+			ShapeContainerRecord o = FindShape(id);
 			o.c_QE7 = break_code;
 		    c_P8A secondary = o.FindRecord(OfficeArtRecordType.O) as c_P8A;
 			if (secondary != null) secondary.c_QE7 = break_code;
@@ -499,7 +499,7 @@ namespace ComponentPro.Word
 
 		internal EscherContainer GetShape(int id)
 		{
-			c_S9A o = FindShape(id);
+			ShapeContainerRecord o = FindShape(id);
 			if (o == null) return null;
 
 			// check if its a canvas so return contained items else return item
@@ -509,9 +509,9 @@ namespace ComponentPro.Word
 			return o;
 		}
 
-		internal c_S9A FindShape(int id)
+		internal ShapeContainerRecord FindShape(int id)
 		{
-			c_S9A result = null;
+			ShapeContainerRecord result = null;
 
 			foreach (EscherContainer dg in this.Drawings)
 			{
@@ -522,7 +522,7 @@ namespace ComponentPro.Word
 			return result;
 		}
 
-		internal c_BAB GetShapeType(c_S9A shape)
+		internal c_BAB GetShapeType(ShapeContainerRecord shape)
 		{
 			return shape.c_K0W.c_GXA;
 		}
@@ -571,15 +571,15 @@ namespace ComponentPro.Word
 			EscherRecord shape = null;
 			ShapesById.Remove(id);
 
-			// Only top-level c_S9A children are compared here; nested containers are searched
+			// Only top-level ShapeContainerRecord children are compared here; nested containers are searched
 			// through EscherContainer.RemoveShape.
 			for (int c = 0, tmp = draw.Children.Count; c < tmp; c++)
 			{
 				if (found == true)return;
 				shape = draw.Children[c] as EscherRecord;
-                if (shape is c_S9A)
+                if (shape is ShapeContainerRecord)
                 {
-                    if (((c_S9A)shape).c_K0W.c_SZW == id)
+                    if (((ShapeContainerRecord)shape).c_K0W.c_SZW == id)
                     {
                         draw.Children.Remove(shape);
                         found = true;
@@ -603,28 +603,28 @@ namespace ComponentPro.Word
 			}
 		}
 
-		internal void ReplaceBlip(int id, c_M8A bse)
+		internal void ReplaceBlip(int id, BlipStoreEntryRecord bse)
 		{
 			foreach (EscherRecord shape in this.GroupContainer.Children)
 			{
 				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
 				{
-					(((c_L8A)shape).Children[id - 1] as c_M8A).c_W7A.c_T0W = bse.c_W7A.c_T0W;
+					(((c_L8A)shape).Children[id - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = bse.c_W7A.c_T0W;
 					break;
 				}
 			}
 		}
 
 		// Return the first top-level shape of the main drawing
-		internal c_S9A GetFirstShape()
+		internal ShapeContainerRecord GetFirstShape()
 		{
 			c_R8A draw = GetDrawing(DrawingPart.A);
 			if (draw != null)
 			{
 				foreach (EscherRecord shape in draw.Children)
 				{
-                    if (shape is c_S9A)
-                        return (shape as c_S9A);
+                    if (shape is ShapeContainerRecord)
+                        return (shape as ShapeContainerRecord);
                 }
 			}
 			return null;
@@ -640,7 +640,7 @@ namespace ComponentPro.Word
 				// Assumes id is at least 1; an id of 0 would index -1.
 				if (List.Children.Count >= id)
 				{
-					c_M8A it = (c_M8A)List.Children[id - 1];
+					BlipStoreEntryRecord it = (BlipStoreEntryRecord)List.Children[id - 1];
 					if (it.c_W7A != null)
 					{
 						isPresent = true;
@@ -656,9 +656,9 @@ namespace ComponentPro.Word
 			for (int i = 0; i < container.Children.Count; ++i)
 			{
 				EscherRecord obj = container.Children[i] as EscherRecord;
-				if (obj is c_S9A)
+				if (obj is ShapeContainerRecord)
 				{
-					c_S9A shape = obj as c_S9A;
+					ShapeContainerRecord shape = obj as ShapeContainerRecord;
 					if (shape.c_K0W != null)
 					{
 						int idx = this.GetBlipIndex(shape);
@@ -668,7 +668,7 @@ namespace ComponentPro.Word
 						{
 							// Each picture is loaded from the picture stream once for each shape
 							// that refers to it.
-							c_M8A bse = this.GroupContainer.c_X7A.Children[idx] as c_M8A;
+							BlipStoreEntryRecord bse = this.GroupContainer.c_X7A.Children[idx] as BlipStoreEntryRecord;
 							// Load BLIP data
 							bse.c_TYB(stream);
 							shape.c_M0W = bse;
@@ -768,13 +768,13 @@ namespace ComponentPro.Word
 			c_U9A spgr = new c_U9A();
 			drawing.Children.Add(spgr);
 
-			c_S9A sp = new c_S9A();
+			ShapeContainerRecord sp = new ShapeContainerRecord();
 			spgr.Children.Add(sp);
 
 			c_T9A spd = new c_T9A();
 			sp.Children.Add(spd);
 
-			c_R9A prop = new c_R9A();
+			OfficeArtShapeRecord prop = new OfficeArtShapeRecord();
 			prop.c_SZW = master_id;
 			prop.c_QVG = true;
 			prop.c_KJ7 = true;
@@ -787,7 +787,7 @@ namespace ComponentPro.Word
 
 			if (drawingType == 0)
 			{
-				c_S9A background = new c_S9A();
+				ShapeContainerRecord background = new ShapeContainerRecord();
 				drawing.Children.Add(background.c_F6W());
 				// The background shape is indexed under its own id.
 				this.ShapesById.Add(background.c_K0W.c_SZW, background);
@@ -797,22 +797,22 @@ namespace ComponentPro.Word
 			drawing.Children.Add(new c_Q9A());
 		}
 
-		private static c_S9A FindShapeIn(EscherContainer container, int id)
+		private static ShapeContainerRecord FindShapeIn(EscherContainer container, int id)
 		{
 			EscherRecord shape = null;
 
 			for (int c = 0, tmp = container.Children.Count; c < tmp; c++)
 			{
 				shape = container.Children[c] as EscherRecord;
-                if (shape is c_R9A)
+                if (shape is OfficeArtShapeRecord)
                 {
-                    c_R9A prop = shape as c_R9A;
+                    OfficeArtShapeRecord prop = shape as OfficeArtShapeRecord;
                     if (prop.c_SZW == id)
-                        return container as c_S9A;
+                        return container as ShapeContainerRecord;
                 }
                 else if (shape is EscherContainer)
                 {
-                    c_S9A result = FindShapeIn(shape as EscherContainer, id);
+                    ShapeContainerRecord result = FindShapeIn(shape as EscherContainer, id);
                     if (result != null) return result;
                 }
             }
@@ -821,7 +821,7 @@ namespace ComponentPro.Word
 		}
 
 		// Add the shape's BLIP to the global picture store
-		private void RegisterBlip(c_S9A shape)
+		private void RegisterBlip(ShapeContainerRecord shape)
 		{
 			// A shape already holding a picture index is not added again, so the store gains no
 			// duplicate.
@@ -861,12 +861,12 @@ namespace ComponentPro.Word
 
 		private void RegisterBlips(EscherContainer container)
 		{
-            if (container is c_S9A) this.RegisterBlip(container as c_S9A);
+            if (container is ShapeContainerRecord) this.RegisterBlip(container as ShapeContainerRecord);
             for (int c = 0; c < container.Children.Count; c++)
 			{
 				EscherRecord e = container.Children[c] as EscherRecord;
-                if (e is c_S9A)
-                    this.RegisterBlip(e as c_S9A);
+                if (e is ShapeContainerRecord)
+                    this.RegisterBlip(e as ShapeContainerRecord);
                 else if (e is EscherContainer)
                     this.RegisterBlips(e as EscherContainer);
             }
@@ -912,7 +912,7 @@ namespace ComponentPro.Word
 			int n = 0;
 			foreach (EscherRecord o in container.Children)
 			{
-                if (o is c_S9A)
+                if (o is ShapeContainerRecord)
                     n++;
                 else if (o is EscherContainer)
                     n += this.CountShapes(o as EscherContainer);
@@ -920,7 +920,7 @@ namespace ComponentPro.Word
 			return n;
 		}
 
-		private int GetBlipIndex(c_S9A shape)
+		private int GetBlipIndex(ShapeContainerRecord shape)
 		{
 			uint data;
 			data = shape.c_R6W(0x0186);      // filled fill.pib
@@ -945,9 +945,9 @@ namespace ComponentPro.Word
 
 		internal void IndexShapes(EscherContainer container)
 		{
-			if (container is c_S9A)
+			if (container is ShapeContainerRecord)
 			{
-				this.IndexShape(container as c_S9A);
+				this.IndexShape(container as ShapeContainerRecord);
 			}
 			else
 			{
@@ -967,7 +967,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void IndexShape(c_S9A shape)
+		private void IndexShape(ShapeContainerRecord shape)
 		{
 		    if (false == this.ShapesById.ContainsKey(shape.c_K0W.c_SZW))
 		    {

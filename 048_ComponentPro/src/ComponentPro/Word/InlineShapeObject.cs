@@ -14,7 +14,7 @@ namespace ComponentPro.Word
         internal InlineShapeObject(WordDocument doc) : base(doc)
         {
             this.m_ShapeContainer = new c_M5A();
-            this.m_PictureDescriptor = new c_S9A();
+            this.m_PictureDescriptor = new ShapeContainerRecord();
         }
 
         private c_M5A m_ShapeContainer ;
@@ -25,14 +25,14 @@ namespace ComponentPro.Word
         }
 
 
-        private c_S9A m_PictureDescriptor;
-        internal c_S9A c_J0W
+        private ShapeContainerRecord m_PictureDescriptor;
+        internal ShapeContainerRecord c_J0W
         {
             get { return m_PictureDescriptor; }
             set { m_PictureDescriptor = value; }
         }
 
-        private c_M8A shapeBlip = new c_M8A();
+        private BlipStoreEntryRecord shapeBlip = new BlipStoreEntryRecord();
 
         private bool b_IsOle = false;
         internal bool c_LEX
@@ -72,7 +72,7 @@ namespace ComponentPro.Word
             ShapeObj.m_ShapeContainer = (c_M5A)this.m_ShapeContainer.c_HBC();
             if (this.m_PictureDescriptor != null)
             {
-                ShapeObj.m_PictureDescriptor = (c_S9A)(object)this.m_PictureDescriptor.c_HBC();
+                ShapeObj.m_PictureDescriptor = (ShapeContainerRecord)(object)this.m_PictureDescriptor.c_HBC();
             }
             ShapeObj.c_P1W = true;
             return ShapeObj;
@@ -152,7 +152,7 @@ namespace ComponentPro.Word
                 if (shapeContainerBytes.Length != 0)
                 {
                     MemoryStream ShapeContainerStream = new MemoryStream(shapeContainerBytes, 0, shapeContainerBytes.Length);
-                    this.m_PictureDescriptor = new c_S9A();
+                    this.m_PictureDescriptor = new ShapeContainerRecord();
                     ShapeContainerStream.Position = 0;
                     this.m_PictureDescriptor.c_MG3(ShapeContainerStream);
                     ShapeContainerStream.Close();
@@ -164,7 +164,7 @@ namespace ComponentPro.Word
             {
                 byte[] blipBytes = reader.ReadBase64();
                 MemoryStream blipStream = new MemoryStream(blipBytes, 0, blipBytes.Length);
-                c_M8A Blip = new c_M8A();
+                BlipStoreEntryRecord Blip = new BlipStoreEntryRecord();
                 Blip.c_TYB(blipStream);
                 this.shapeBlip = Blip;
             }
@@ -176,7 +176,7 @@ namespace ComponentPro.Word
 
                 // Reattaches the blip to the descriptor, replacing any blip the descriptor loaded
                 // itself.
-                this.m_PictureDescriptor.c_M0W = new c_M8A();
+                this.m_PictureDescriptor.c_M0W = new BlipStoreEntryRecord();
                 this.m_PictureDescriptor.c_M0W = this.shapeBlip;
             }
             return bReturn;

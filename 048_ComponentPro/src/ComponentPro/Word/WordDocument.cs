@@ -2488,7 +2488,7 @@ namespace ComponentPro.Word
             }
         }
         /// <summary>
-        /// Accepts a shape id known to the drawing data whose entry is either not a c_S9A or
+        /// Accepts a shape id known to the drawing data whose entry is either not a ShapeContainerRecord or
         /// carries the expected c_GXA type. An unknown id, or a type mismatch, sets shapeIndex to
         /// -1, so the caller's increment brings it to 0.
         /// </summary>
@@ -2496,7 +2496,7 @@ namespace ComponentPro.Word
         {
             if (c_QWW.c_N6W.ContainsKey(shapeId))
             {
-                c_S9A pic = c_QWW.c_N6W[shapeId] as c_S9A;
+                ShapeContainerRecord pic = c_QWW.c_N6W[shapeId] as ShapeContainerRecord;
                 if (pic == null || pic.c_K0W.c_GXA == type)
                 {
                     return true;

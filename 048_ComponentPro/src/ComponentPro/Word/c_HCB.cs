@@ -260,7 +260,7 @@ namespace ComponentPro.Word
             c_W9A shape = null;
 			// An unknown shape id or an unhandled shape kind returns null.
 			if ( c_QWW.c_N6W.ContainsKey( fspa.c_RZW ) ){
-				c_S9A sdp = c_QWW.c_N6W[ fspa.c_RZW ] as c_S9A ;
+				ShapeContainerRecord sdp = c_QWW.c_N6W[ fspa.c_RZW ] as ShapeContainerRecord ;
 				if ( sdp != null ) {
 					switch( sdp.c_K0W.c_GXA ) {
 					case c_BAB.UE :
@@ -298,10 +298,10 @@ namespace ComponentPro.Word
                 if (fspa == null)
                     return false;
 
-                c_S9A sdp = null;
+                ShapeContainerRecord sdp = null;
                 if (c_QWW.c_N6W.ContainsKey(fspa.c_RZW))
                 {
-                    sdp = c_QWW.c_N6W[fspa.c_RZW] as c_S9A;
+                    sdp = c_QWW.c_N6W[fspa.c_RZW] as ShapeContainerRecord;
                 }
                 if (sdp != null && IsWatermark(sdp))
                 {
@@ -599,7 +599,7 @@ namespace ComponentPro.Word
         /// 判断是否为水印
         /// </summary>
         /// <param name="sdp"></param>
-        private bool IsWatermark(c_S9A sdp)
+        private bool IsWatermark(ShapeContainerRecord sdp)
         {
             bool IsWater = false;
             byte[] wImage = sdp.c_WN7(896);
@@ -616,7 +616,7 @@ namespace ComponentPro.Word
 
             return IsWater;
         }
-        private c_Z9A CreateShape( c_S9A sdp , FileShapeAddress fspa ) {
+        private c_Z9A CreateShape( ShapeContainerRecord sdp , FileShapeAddress fspa ) {
 			c_Z9A shape = new c_Z9A() ;
             SetFloatingProperties(fspa, shape, sdp);
             SetShapeFormat(shape, sdp);
@@ -624,9 +624,9 @@ namespace ComponentPro.Word
 			return shape ;
 		}
 
-        private c_V9A CreatePicture(c_S9A sdp, FileShapeAddress fspa)
+        private c_V9A CreatePicture(ShapeContainerRecord sdp, FileShapeAddress fspa)
         {
-            c_AAB blip = c_S9A.c_XR7(sdp);
+            c_AAB blip = ShapeContainerRecord.c_XR7(sdp);
             c_V9A picture = null;
 			if ( blip != null ) {
 				try {
@@ -658,7 +658,7 @@ namespace ComponentPro.Word
         /// <param name="fspa"></param>
         /// <param name="shape"></param>
         /// <param name="sdp"></param>
-        private void SetFloatingProperties(FileShapeAddress fspa, c_W9A shape , c_S9A sdp ) {
+        private void SetFloatingProperties(FileShapeAddress fspa, c_W9A shape , ShapeContainerRecord sdp ) {
 			shape.c_NDX.c_PYL = fspa.c_PYL ;
 			shape.c_NDX.c_HZW = fspa.c_HZW ;
 			shape.c_NDX.c_JZW = fspa.c_JZW ;
@@ -702,7 +702,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="shape"></param>
         /// <param name="sdp"></param>
-        private void SetShapeFormat(c_Z9A shape, c_S9A sdp) {
+        private void SetShapeFormat(c_Z9A shape, ShapeContainerRecord sdp) {
             uint value = sdp.c_R6W(459);
             if (value != uint.MaxValue)
             {
@@ -790,7 +790,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void LoadTextWatermark(c_S9A sdp, WordDocument document)
+        private void LoadTextWatermark(ShapeContainerRecord sdp, WordDocument document)
         {
             // 解决水印信息
             document.c_LUW(WatermarkType.TextWatermark);
@@ -830,7 +830,7 @@ namespace ComponentPro.Word
                 wwTextWatermark.Layout = WatermarkLayout.Horizontal;
         }
 
-        private void LoadPictureWatermark(c_S9A sdp, WordDocument document, FileShapeAddress fspa)
+        private void LoadPictureWatermark(ShapeContainerRecord sdp, WordDocument document, FileShapeAddress fspa)
         {
             document.c_LUW(WatermarkType.PictureWatermark);
             PictureWatermark wwPictureWatermark = document.Watermark as PictureWatermark;
@@ -838,7 +838,7 @@ namespace ComponentPro.Word
             if (sdp.c_NJ7 > 0)
             {
                 int nImageSegment = sdp.c_NJ7 - 1;
-                c_M8A wPicture = c_QWW.c_T6W.c_X7A.ChildRecords[nImageSegment] as c_M8A;
+                BlipStoreEntryRecord wPicture = c_QWW.c_T6W.c_X7A.ChildRecords[nImageSegment] as BlipStoreEntryRecord;
                 if (wPicture != null && wPicture.c_W7A != null)
                 {
                     Picture watermarkPicture = new Picture(document);
@@ -862,7 +862,7 @@ namespace ComponentPro.Word
         }
 
 
-        private void SetPictureDescription(c_V9A picture , c_S9A sdp ) {
+        private void SetPictureDescription(c_V9A picture , ShapeContainerRecord sdp ) {
 			byte[] data;
 			data = sdp.c_WN7(897);
             if (data != null)

@@ -710,11 +710,11 @@ namespace CP.Word
             // currently sidelog,watermark and others.
             c_EVW(ReaderElementType.H);
 
-            c_S9A existing = null;
+            ShapeContainerRecord existing = null;
 
             // Looks up the shape already stored under this id. c_VQ8 reuses it or replaces it.
             if (this.c_QWW.c_N6W.ContainsKey(watermarkShape.c_RZW))
-                existing = this.c_QWW.c_N6W[watermarkShape.c_RZW] as c_S9A;
+                existing = this.c_QWW.c_N6W[watermarkShape.c_RZW] as ShapeContainerRecord;
 
             int[] keys = new int[this.c_QWW.c_N6W.Count];
             this.c_QWW.c_N6W.Keys.CopyTo(keys, 0);
@@ -722,9 +722,9 @@ namespace CP.Word
             // found, its id is reused instead of storing the image again.
             for (int i = 0; i < keys.Length; i++)
             {
-                if (this.c_QWW.c_N6W[keys[i]] is c_S9A)
+                if (this.c_QWW.c_N6W[keys[i]] is ShapeContainerRecord)
                 {
-                    c_S9A candidate = this.c_QWW.c_N6W[keys[i]] as c_S9A;
+                    ShapeContainerRecord candidate = this.c_QWW.c_N6W[keys[i]] as ShapeContainerRecord;
 
                     if (candidate.c_M0W != null && candidate.c_M0W.c_W7A.c_T0W.Length == picture.ImageBytes.Length &&
                         BytesEqual(candidate.c_M0W.c_W7A.c_HW3, picture.c_HW3))
@@ -737,7 +737,7 @@ namespace CP.Word
                 }
                 else
                 {
-                    // Stops the search at the first entry that is not a c_S9A. Entries after it
+                    // Stops the search at the first entry that is not a ShapeContainerRecord. Entries after it
                     // are never checked.
                     found = false;
                     break;
@@ -758,9 +758,9 @@ namespace CP.Word
         /// </summary>
         public int c_N1W(TextBoxFormat format)
         {
-            c_S9A textBox = null;
+            ShapeContainerRecord textBox = null;
             if (this.c_QWW.c_N6W.ContainsKey(format.c_CC2))
-                textBox = this.c_QWW.c_N6W[format.c_CC2] as c_S9A;
+                textBox = this.c_QWW.c_N6W[format.c_CC2] as ShapeContainerRecord;
             // With no existing data and no text wrapping, the box is written inline as a SHAPE
             // field instead.
             if (textBox == null && format.TextWrappingStyle == TextWrappingStyle.Inline)
@@ -811,7 +811,7 @@ namespace CP.Word
         public void c_X0W(ComponentPro.Word.ShapeObject shapeObject)
         {
             int newId = -1;
-            c_A8A shape;
+            EscherContainerRecord shape;
             if (this.c_QWW.c_N6W.ContainsKey(shapeObject.c_WDX.c_RZW))
             {
                 shape = this.c_QWW.c_N6W[shapeObject.c_WDX.c_RZW];
@@ -896,7 +896,7 @@ namespace CP.Word
         public void c_LUW(Watermark watermark, UnitsConvertor convertor, float resolution)
         {
             FileShapeAddress shape = CreateWatermarkShape();
-            c_S9A watermarkData = new c_S9A();
+            ShapeContainerRecord watermarkData = new ShapeContainerRecord();
 
             if (watermark.Type == WatermarkType.TextWatermark)
             {
@@ -1066,14 +1066,14 @@ namespace CP.Word
             format.c_CC2 = c_GO8;
             format.c_C0W = c_D0W;
 
-            c_S9A textBox = new c_S9A();
+            ShapeContainerRecord textBox = new ShapeContainerRecord();
             textBox.c_RR7(format);
             this.c_QWW.c_MG7(c_Z1M, textBox);
 
             c_GO8++;
         }
 
-        internal void c_YQ8(c_S9A textBox, TextBoxFormat format)
+        internal void c_YQ8(ShapeContainerRecord textBox, TextBoxFormat format)
         {
             c_YP8 = 0;
             if (textBox.c_H0W != null)
@@ -1094,7 +1094,7 @@ namespace CP.Word
                 || (picture.c_YVM && existing.c_M0W.c_W7A is c_V8A || (existing != null && existing.c_M0W.c_W7A.c_L0W == true)
                 || picture.Document.c_N0W == true))
             {
-                existing = new c_S9A();
+                existing = new ShapeContainerRecord();
                 existing.c_PR7(picture, watermarkShape);
                 c_HO8++;
                 this.c_QWW.c_MG7(c_Z1M, existing);
@@ -1119,7 +1119,7 @@ namespace CP.Word
         /// <summary>
         /// Register the new shape header to the watermark header.
         /// </summary>
-        private void RegisterShape(int oldId, int newId, c_S9A shape)
+        private void RegisterShape(int oldId, int newId, ShapeContainerRecord shape)
         {
             try
             {
@@ -1144,11 +1144,11 @@ namespace CP.Word
             return shape;
         }
 
-        private c_S9A CreateTextWatermark(Watermark watermark, FileShapeAddress shape, UnitsConvertor convertor)
+        private ShapeContainerRecord CreateTextWatermark(Watermark watermark, FileShapeAddress shape, UnitsConvertor convertor)
         {
             TextWatermark textWatermark = watermark as TextWatermark;
 
-            c_S9A result = new c_S9A();
+            ShapeContainerRecord result = new ShapeContainerRecord();
             result.c_ER7(this.GetWriterKind(), textWatermark);
             
             if (textWatermark.c_Y3X != -1)
@@ -1171,9 +1171,9 @@ namespace CP.Word
             return result;
         }
 
-        private c_S9A CreatePictureWatermark(Watermark watermark, FileShapeAddress shape, UnitsConvertor convertor, float resolution)
+        private ShapeContainerRecord CreatePictureWatermark(Watermark watermark, FileShapeAddress shape, UnitsConvertor convertor, float resolution)
         {
-            c_S9A result = new c_S9A();
+            ShapeContainerRecord result = new ShapeContainerRecord();
             PictureWatermark pictureWatermark = watermark as PictureWatermark;
 
             System.Drawing.SizeF size = this.GetWatermarkSize(pictureWatermark, resolution, convertor);
@@ -1207,7 +1207,7 @@ namespace CP.Word
             return size;
         }
 
-        private void InitPictureWatermark(PictureWatermark watermark, c_S9A result)
+        private void InitPictureWatermark(PictureWatermark watermark, ShapeContainerRecord result)
         {
             if (watermark.c_R01 != -1)
             {

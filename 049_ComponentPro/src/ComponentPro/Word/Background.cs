@@ -32,7 +32,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Explicit properties never fall back to the document default.
         /// </summary>
-        internal Background(WordDocument document, c_S9A properties) : base(document, null)
+        internal Background(WordDocument document, ShapeContainerRecord properties) : base(document, null)
         {
             container = document.c_QWW;
             Initialize(properties, false);
@@ -224,7 +224,7 @@ namespace ComponentPro.Word
 
         #region Private Methods
 
-        private void Initialize(c_S9A properties, bool useDocumentDefault)
+        private void Initialize(ShapeContainerRecord properties, bool useDocumentDefault)
         {
             // Null properties, or c_PU1 returning false, leave every field at its default.
             if (properties != null && properties.c_PU1())

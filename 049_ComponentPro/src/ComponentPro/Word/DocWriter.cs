@@ -1043,7 +1043,7 @@ namespace ComponentPro.Word
 
             AddTextBox(textBox);
             //计算SHAPE ZORDER
-            c_S9A shapeContainer = (document.c_QWW.c_G0W(shapeId) as c_S9A);
+            ShapeContainerRecord shapeContainer = (document.c_QWW.c_G0W(shapeId) as ShapeContainerRecord);
             if (shapeContainer == null) return;
             c_J8A zOrder = (shapeContainer.c_H0W.c_SMG[267] as c_J8A);
             if (zOrder != null)
@@ -1766,9 +1766,9 @@ namespace ComponentPro.Word
                 // set. Shorter data is copied over c_Z6W, which fills in the remaining bytes.
                 UpdateDocumentPropertyData(document.c_Q5W);
                 //Create Temp ShapeContainer
-                c_S9A backgroundShape = new c_S9A();
+                ShapeContainerRecord backgroundShape = new ShapeContainerRecord();
                 backgroundShape.c_F6W();//just create
-                c_S9A oldShape = drawingGroup.c_H6W();
+                ShapeContainerRecord oldShape = drawingGroup.c_H6W();
                 int shapeId = oldShape.c_K0W.c_SZW;
                 backgroundShape.c_K6W(document, background);
                 c_R8A container = drawingGroup.c_L6W(DrawingPart.A);
@@ -1782,10 +1782,10 @@ namespace ComponentPro.Word
             }
         }
         //Process Background.
-        void AddBackgroundImage(c_S9A backgroundShape, c_S9A shape, ComponentPro.Word.Background background, c_D8A drawingGroup)
+        void AddBackgroundImage(ShapeContainerRecord backgroundShape, ShapeContainerRecord shape, ComponentPro.Word.Background background, c_D8A drawingGroup)
         {
             //插Background Image
-            c_M8A image = new c_M8A();
+            BlipStoreEntryRecord image = new BlipStoreEntryRecord();
 
             image.c_DYB(background.c_XYA, background.c_T0W);
 

@@ -18,7 +18,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Stores shape container object.
 		/// </summary>
-		private c_S9A shapeContainer;
+		private ShapeContainerRecord shapeContainer;
 
 		/// <summary>
 		/// Used to check wether this shape is OLEObject or not.
@@ -29,7 +29,7 @@ namespace ComponentPro.Word
 		/// Blip shape object when shape is DrawingObject.
 		/// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-		private c_M8A shapeBlip = new c_M8A();
+		private BlipStoreEntryRecord shapeBlip = new BlipStoreEntryRecord();
 #endif
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_S9A c_J0W
+        internal ShapeContainerRecord c_J0W
         {
             get { return shapeContainer; }
             set { shapeContainer = value; }
@@ -100,7 +100,7 @@ namespace ComponentPro.Word
         internal InlineShapeObject(WordDocument doc)
             : base(doc)
         {
-            shapeContainer = new c_S9A();
+            shapeContainer = new ShapeContainerRecord();
             this.pictureDescriptor = new c_M5A();
         }
 #endif
@@ -119,7 +119,7 @@ namespace ComponentPro.Word
             InlineShapeObject sc = (InlineShapeObject)base.c_NV1();
             sc.pictureDescriptor = c_R0W.c_HBC();
             if (c_J0W != null)
-                sc.c_J0W = (c_S9A)c_J0W.c_HBC();
+                sc.c_J0W = (ShapeContainerRecord)c_J0W.c_HBC();
 
             // The copy is flagged with c_P1W; c_WNW later clears that flag once the copy has been
             // registered with a document.
@@ -211,7 +211,7 @@ namespace ComponentPro.Word
                 if (data.Length != 0)
                 {
                     MemoryStream memory = new MemoryStream(data, 0, data.Length);
-                    c_J0W = new c_S9A();
+                    c_J0W = new ShapeContainerRecord();
                     memory.Position = 0;
                     c_J0W.c_MG3(memory);
                     memory.Close();
@@ -222,7 +222,7 @@ namespace ComponentPro.Word
             {
                 byte[] data = reader.ReadBase64();
                 MemoryStream memory = new MemoryStream(data, 0, data.Length);
-                c_M8A ds = new c_M8A();
+                BlipStoreEntryRecord ds = new BlipStoreEntryRecord();
                 ds.c_TYB(memory);
                 shapeBlip = ds;
             }
@@ -232,7 +232,7 @@ namespace ComponentPro.Word
                 MemoryStream memory = new MemoryStream(data, 0, data.Length);
                 shapeBlip.c_MG3(memory);
                 // The container gets the same blip instance, not a copy.
-                c_J0W.c_M0W = new c_M8A();
+                c_J0W.c_M0W = new BlipStoreEntryRecord();
                 c_J0W.c_M0W = shapeBlip;
             }
             return read;

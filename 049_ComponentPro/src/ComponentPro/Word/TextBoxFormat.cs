@@ -147,7 +147,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Takes the fill of a .doc shape.</summary>
-        internal void TakeShapeFill(c_S9A shape, WordDocument doc)
+        internal void TakeShapeFill(ShapeContainerRecord shape, WordDocument doc)
         {
             fillEffects = new Background(doc, shape);
         }
@@ -180,7 +180,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The gradient of a .doc shape's fill: its fill colour and its back colour.</summary>
-        internal BackgroundGradient(WordDocument doc, c_S9A properties) : base(doc, null)
+        internal BackgroundGradient(WordDocument doc, ShapeContainerRecord properties) : base(doc, null)
         {
             Color1 = properties.c_TU1(false);
             Color2 = properties.c_TU1(true);

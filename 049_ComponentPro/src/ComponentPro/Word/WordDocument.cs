@@ -3050,13 +3050,13 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// An id that is not in the drawing table sets _shapeId to -1 as a side effect and returns
-        /// false. An id whose entry is not a c_S9A counts as a match.
+        /// false. An id whose entry is not a ShapeContainerRecord counts as a match.
         /// </summary>
         private bool _IsShapeOfType(c_BAB shapeType, int shapeId)
         {
             if (c_QWW.c_N6W.ContainsKey(shapeId))
             {
-                c_S9A shape = c_QWW.c_N6W[shapeId] as c_S9A;
+                ShapeContainerRecord shape = c_QWW.c_N6W[shapeId] as ShapeContainerRecord;
                 if (shape == null || shape.c_K0W.c_GXA == shapeType)
                     return true;
             }

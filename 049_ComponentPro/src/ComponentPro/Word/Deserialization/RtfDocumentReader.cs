@@ -1211,10 +1211,10 @@ namespace ComponentPro.Word.Deserialization
                 if ( textBox == null )
                     return null;
 
-                c_S9A shapeInfo = null;
+                ShapeContainerRecord shapeInfo = null;
                 if ( c_Q9W.c_QWW.c_N6W.ContainsKey( textBoxInfo.c_RZW ) )
                     shapeInfo = c_Q9W.c_QWW.c_N6W[
-                        textBoxInfo.c_RZW] as c_S9A;
+                        textBoxInfo.c_RZW] as ShapeContainerRecord;
 
                 c_C0A.c_TFX( shapeInfo, textBoxInfo,
                     textBox.TextBoxFormat );

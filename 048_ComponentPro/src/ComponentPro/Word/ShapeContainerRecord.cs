@@ -34,15 +34,15 @@ internal class EscherChildRecords : System.Collections.Generic.IEnumerable<objec
 }
 
 /// <summary>An Escher container record: the readable EscherContainer under the names its callers use.</summary>
-internal class c_A8A : EscherContainer
+internal class EscherContainerRecord : EscherContainer
 {
-    internal c_A8A()
+    internal EscherContainerRecord()
     {
         c_J5O.c_EE7 = true;
         c_J5O.c_HUD = 15;
     }
 
-    internal c_A8A(OfficeArtRecordType recordType) : base(recordType)
+    internal EscherContainerRecord(OfficeArtRecordType recordType) : base(recordType)
     {
         c_J5O.c_HUD = 15;
     }
@@ -57,10 +57,10 @@ internal class c_A8A : EscherContainer
     internal EscherRecord FindChild(OfficeArtRecordType recordType) { return FindRecord(recordType); }
 
     /// <summary>The container directly holding the given one.</summary>
-    internal c_A8A c_XE7(c_A8A container) { return FindParent(container) as c_A8A; }
+    internal EscherContainerRecord c_XE7(EscherContainerRecord container) { return FindParent(container) as EscherContainerRecord; }
 
     /// <summary>Removes the shape with the id from below the container.</summary>
-    internal static bool c_FE7(c_A8A container, int shapeId) { return RemoveShape(container, shapeId); }
+    internal static bool c_FE7(EscherContainerRecord container, int shapeId) { return RemoveShape(container, shapeId); }
 
     /// <summary>Numbers the shapes below the container anew.</summary>
     internal void c_HE7(TextBoxList bookmarks, ref int shapeId, ref int textBoxId, ref int drawingPointer, ref int bookmarkIndex)
@@ -77,12 +77,12 @@ internal class c_A8A : EscherContainer
 }
 
 /// <summary>A shape container (SpContainer): the readable ShapeContainer under the names its callers use.</summary>
-internal class c_S9A : ShapeContainer
+internal class ShapeContainerRecord : ShapeContainer
 {
-    internal c_R9A c_K0W { get { return ShapeRecord; } }
+    internal OfficeArtShapeRecord c_K0W { get { return ShapeRecord; } }
     internal c_X8A c_H0W { get { return Options; } }
     internal c_P9A c_RDX { get { return Anchor; } }
-    internal c_M8A c_M0W { get { return BlipEntry; } set { BlipEntry = value; } }
+    internal BlipStoreEntryRecord c_M0W { get { return BlipEntry; } set { BlipEntry = value; } }
     internal int c_NJ7 { get { return BlipId; } set { BlipId = value; } }
     internal bool c_F5Z { get { return IsProcessed; } set { IsProcessed = value; } }
 
@@ -116,16 +116,16 @@ internal class c_S9A : ShapeContainer
     internal void c_TR7(Stream stream) { WriteTo(stream); }
     internal ShapeContainer c_UR7() { return CreateInlineShape(); }
 
-    internal static c_S9A c_VR7(int length, Stream stream) { return Read(length, stream) as c_S9A; }
+    internal static ShapeContainerRecord c_VR7(int length, Stream stream) { return Read(length, stream) as ShapeContainerRecord; }
     internal static c_AAB c_XR7(EscherRecord record) { return GetBlip(record); }
 }
 
 /// <summary>A shape record (FSP, 0xF00A): the shape id and the flags; the shape type is the record's instance.</summary>
-internal class c_R9A : EscherRecord
+internal class OfficeArtShapeRecord : EscherRecord
 {
     private int flags;
 
-    internal c_R9A() : base(OfficeArtRecordType.M, 2)
+    internal OfficeArtShapeRecord() : base(OfficeArtRecordType.M, 2)
     {
     }
 
@@ -161,7 +161,7 @@ internal class c_R9A : EscherRecord
 
     internal override EscherRecord c_HBC()
     {
-        c_R9A copy = (c_R9A)MemberwiseClone();
+        OfficeArtShapeRecord copy = (OfficeArtShapeRecord)MemberwiseClone();
         copy.c_J5O = c_J5O.c_HBC();
         return copy;
     }
