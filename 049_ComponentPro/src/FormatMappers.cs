@@ -58,12 +58,12 @@ internal static class c_YZA
 
 internal static class c_D0A
 {
-    internal static void c_TFX(int listIndex, int levelNumber, ListFormat listFormat, c_HCB source)
+    internal static void c_TFX(int listIndex, int levelNumber, ListFormat listFormat, Word97ReaderBase source)
     {
         ListFormatConverter.ToListFormat(listIndex, levelNumber, listFormat, source);
     }
 
-    internal static void c_TFX(ListFormat listFormat, c_HCB source)
+    internal static void c_TFX(ListFormat listFormat, Word97ReaderBase source)
     {
         ListFormatConverter.ToListFormat(listFormat, source);
     }

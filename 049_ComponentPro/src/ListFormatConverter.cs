@@ -8,7 +8,7 @@ using System;
 /// references reuse one model style.
 /// </summary>
 internal class ListFormatConverter {
-        public static void ToListFormat(ComponentPro.Word.ListFormat listFormat, c_HCB source) {
+        public static void ToListFormat(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source) {
         int istd = source.c_H5A.c_R8W;
         int listLID = source.c_H5A.c_THX;
         ToListFormat(istd, listLID, listFormat, source);
@@ -20,7 +20,7 @@ internal class ListFormatConverter {
     /// <param name="levelNumber"></param>
     /// <param name="listFormat"></param>
     /// <param name="source"></param>
-    public static void ToListFormat(int listIndex, int levelNumber, ComponentPro.Word.ListFormat listFormat, c_HCB source) {
+    public static void ToListFormat(int listIndex, int levelNumber, ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source) {
             // Index 0 means the paragraph carries no list. The flag is set and no style is
             // applied.
             if (listIndex == 0) {
@@ -66,7 +66,7 @@ internal class ListFormatConverter {
     /// <param name="listId">istd </param>
     /// <param name="listData">LS structure</param>
     /// <param name="levelNumber">specifies the Level </param>
-    private static void ApplyListStyle(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, ListDefinitionRecord listData, int levelNumber) {
+    private static void ApplyListStyle(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source, int listId, ListDefinitionRecord listData, int levelNumber) {
         // A level greater than the level count falls back to 0. A level exactly equal to the count
         // fails the next check, so no style is applied.
         if (levelNumber > listData.c_H63.Count) {
@@ -87,7 +87,7 @@ internal class ListFormatConverter {
     /// </summary>
     /// <param name="listFormat"></param>
     /// <param name="source"></param>
-    private static void ApplyListOverride(ComponentPro.Word.ListFormat listFormat, c_HCB  source) {
+    private static void ApplyListOverride(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase  source) {
         int ls = source.c_H5A.c_T63;
         // 32767 and values of 0 or less mean there is no override index to resolve.
         if (ls != 32767 && ls>0 && ls <= source.c_KNA.c_A5A.Count) {
@@ -110,7 +110,7 @@ internal class ListFormatConverter {
     /// <param name="source"></param>
     /// <param name="listId">istd</param>
     /// <param name="listData">LSTStyle</param>
-    private static string GetListStyleName(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, ListDefinitionRecord listData) {
+    private static string GetListStyleName(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source, int listId, ListDefinitionRecord listData) {
         // Each list id is converted only once. Later paragraphs get the cached name, and only the
         // first one turns on RestartNumbering.
         if (!DocListStyles.c_XBG.c_TSW.ContainsKey(listId)) {
@@ -133,7 +133,7 @@ internal class ListFormatConverter {
         }
         return DocListStyles.c_XBG.c_TSW[listId];
     }
-    private static void CopyLevels(ListLevelRecordList levels, ComponentPro.Word.ListLevelCollection targetLevels, c_HCB  source) {
+    private static void CopyLevels(ListLevelRecordList levels, ComponentPro.Word.ListLevelCollection targetLevels, Word97ReaderBase  source) {
         int num = 0;
         int num2 = levels.Count;
         while (num < num2) {
@@ -142,7 +142,7 @@ internal class ListFormatConverter {
             num++;
         }
     }
-    private static void ToListLevel(ListLevelRecord levelData, ComponentPro.Word. ListLevel level,c_HCB source,int levelNumber) {
+    private static void ToListLevel(ListLevelRecord levelData, ComponentPro.Word. ListLevel level,Word97ReaderBase source,int levelNumber) {
         level.PatternType = levelData.c_F73;
         level.UsePrevLevelPattern = levelData.c_G73;
         level.StartAt = levelData.c_DV2;
@@ -294,7 +294,7 @@ internal class ListFormatConverter {
         return flag;
     }
 
-    private static string GetOverrideStyleName(int overrideIndex,c_HCB source,ListOverrideRecord overrideData,ComponentPro. Word.ListFormat listFormat) {
+    private static string GetOverrideStyleName(int overrideIndex,Word97ReaderBase source,ListOverrideRecord overrideData,ComponentPro. Word.ListFormat listFormat) {
         // The override cache key is 0-based, one less than the 1-based override index.
         if (!DocListStyles.c_XBG.c_B9W.ContainsKey(overrideIndex - 1)) {
             c_MZA lf0Style = new c_MZA(listFormat.Document);
@@ -307,7 +307,7 @@ internal class ListFormatConverter {
         return DocListStyles.c_XBG.c_B9W[overrideIndex - 1];
     }
 
-    internal static void ToOverrideStyle(ListOverrideRecord overrideData,c_MZA overrideStyle,c_HCB source,ComponentPro. Word.WordDocument document) {
+    internal static void ToOverrideStyle(ListOverrideRecord overrideData,c_MZA overrideStyle,Word97ReaderBase source,ComponentPro. Word.WordDocument document) {
             overrideStyle.c_TU2 = overrideData.c_TU2;
             overrideStyle.c_UU2 = overrideData.c_UU2;
             for (int ilvl = 0; ilvl < overrideData.c_H63.Count; ilvl++) {

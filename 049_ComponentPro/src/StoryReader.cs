@@ -9,7 +9,7 @@ internal abstract class StoryReader : c_HCB, c_NBB, c_MBB
     internal bool c_LK8
     { get { return advancedToNext; } }
 
-    c_GCB parent;
+    Word97Reader parent;
     protected int c_HN8 = 1;
     protected c_PDB c_JN8 = c_PDB.A;
     public c_PDB c_PDB { get { return c_JN8; } }

@@ -17,7 +17,7 @@ internal class WordChunkWriter
     protected Stack<ComponentPro.Word.Body> bodyStack = new Stack<ComponentPro.Word.Body>();
     internal struct TableLevelInfo
     {
-        public TableLevelInfo(c_HCB reader, int level)
+        public TableLevelInfo(Word97ReaderBase reader, int level)
         {
             InTable = reader.c_FGX;
             CurrentLevel = level;
@@ -121,7 +121,7 @@ internal class WordChunkWriter
         currentBody = null;
         finishAtEnd = true;
     }
-    protected void ConvertBody(c_HCB reader, ComponentPro.Word.Body body)
+    protected void ConvertBody(Word97ReaderBase reader, ComponentPro.Word.Body body)
     {
         currentBody = body;
         currentItem = null;
@@ -135,11 +135,11 @@ internal class WordChunkWriter
             FinishBody(reader);
         }
     }
-    protected virtual bool IsEndOfBody(c_HCB reader, ReaderElementType chunkType)
+    protected virtual bool IsEndOfBody(Word97ReaderBase reader, ReaderElementType chunkType)
     {
         throw new Exception("The method or operation is not implemented.");
     }
-    protected virtual void PrepareChunk(c_HCB reader)
+    protected virtual void PrepareChunk(Word97ReaderBase reader)
     {
         // Nesting depth this writer is at: 0 in the main body, otherwise one more than the count
         // of enclosing tables held on the stack.
@@ -159,7 +159,7 @@ internal class WordChunkWriter
         // changes, so it goes into the body that is current for this chunk.
         AppendPendingBookmark();
     }
-    private void ProcessChunk(c_HCB reader)
+    private void ProcessChunk(Word97ReaderBase reader)
     {
         FlushPendingBookmark(reader);
         switch (reader.c_EBX)
@@ -299,7 +299,7 @@ internal class WordChunkWriter
         ProcessBookmark(reader);
         previousChunkType = reader.c_EBX;
     }
-    private void FlushPendingBookmark(c_HCB reader)
+    private void FlushPendingBookmark(Word97ReaderBase reader)
     {
         if (reader.c_HBX != null)
         {
@@ -307,12 +307,12 @@ internal class WordChunkWriter
             reader.c_HBX = null;
         }
     }
-    private void AppendPlainText(c_HCB reader)
+    private void AppendPlainText(Word97ReaderBase reader)
     {
         ComponentPro.Word.TextRange textRange = CurrentParagraph.AppendText(reader.c_KBX);
         ApplyCharacterFormat(reader, textRange.CharacterFormat);
     }
-    private void BeforeTableLevelChange(c_HCB reader, ref TableLevelInfo levelInfo)
+    private void BeforeTableLevelChange(Word97ReaderBase reader, ref TableLevelInfo levelInfo)
     {
     }
     /// <summary>
@@ -440,7 +440,7 @@ internal class WordChunkWriter
     /// Closes any tables still open at the end of the body. A bookmark still pending is then
     /// written or dropped, depending on the reader type and the last chunk.
     /// </summary>
-    protected virtual void FinishBody(c_HCB reader)
+    protected virtual void FinishBody(Word97ReaderBase reader)
     {
         int level = (bodyStack.Count == 0) ? 0 : (tableStack.Count + 1);
         TableLevelInfo levelInfo = new TableLevelInfo(reader, level);
@@ -472,7 +472,7 @@ internal class WordChunkWriter
     /// paragraph break it is carried to the next chunk; on any other chunk it is written now. The
     /// "_PictureBullets" bookmark is never written here.
     /// </summary>
-    private void ProcessBookmark(c_HCB reader)
+    private void ProcessBookmark(Word97ReaderBase reader)
     {
         if ((reader.c_UAX != null) && reader.c_UAX.c_OZ != "_PictureBullets")
         {
@@ -542,7 +542,7 @@ internal class WordChunkWriter
     /// chunk's text begins, so the prefix up to the bookmark is then just "\r". For example, with
     /// c_BCX 10, text "\rab" (n = 7) and c_DCX 8, the prefix is "\r".
     /// </summary>
-    private bool IsBookmarkOnParagraphMark(c_HCB reader)
+    private bool IsBookmarkOnParagraphMark(Word97ReaderBase reader)
     {
         if (reader.c_WAX)
         {
@@ -572,7 +572,7 @@ internal class WordChunkWriter
             bookmarkEnd.c_TVW = bookmark.c_UBX;
         }
     }
-    private void AppendText(c_HCB reader)
+    private void AppendText(Word97ReaderBase reader)
     {
         // Skip mode is kept until EndField resets it.
         if (skipField)
@@ -598,7 +598,7 @@ internal class WordChunkWriter
     /// The first piece of text sets the result and takes this chunk's character format; later
     /// pieces are appended and keep that first format.
     /// </summary>
-    private void AppendTextToFormField(c_HCB reader)
+    private void AppendTextToFormField(Word97ReaderBase reader)
     {
         ComponentPro.Word.TextFormField formField = ActiveField as ComponentPro.Word.TextFormField;
 
@@ -613,7 +613,7 @@ internal class WordChunkWriter
 
         formField.TextRange.Text += reader.c_KBX;    
     }
-    private void EndParagraph(c_HCB reader)
+    private void EndParagraph(Word97ReaderBase reader)
     {
         // Inside a text form field the paragraph mark becomes a "\r" in the field result; the
         // paragraph stays open.
@@ -640,7 +640,7 @@ internal class WordChunkWriter
         }
         return appended;
     }
-    private void AppendSymbolChunk(c_HCB reader)
+    private void AppendSymbolChunk(Word97ReaderBase reader)
     {
         SymbolCharacter symbolInfo = reader.c_G4A.c_VAL;
 
@@ -652,18 +652,18 @@ internal class WordChunkWriter
 
         ApplyCharacterFormat(reader, symbol.CharacterFormat);
     }
-    private void AppendPageNumber(c_HCB reader)
+    private void AppendPageNumber(Word97ReaderBase reader)
     {
         CurrentParagraph.AppendField("", ComponentPro.Word.FieldType.FieldPage);
     }
-    private void ProcessIgnoredChunk(c_HCB reader)
+    private void ProcessIgnoredChunk(Word97ReaderBase reader)
     {
     }
     /// <summary>
     /// Marks the cell as ended. The next chunk, unless it is a row end, starts a new cell in
     /// UpdateTableLevel.
     /// </summary>
-    private void EndCell(c_HCB reader)
+    private void EndCell(Word97ReaderBase reader)
     {
 
         cellEnded = true;            
@@ -689,7 +689,7 @@ internal class WordChunkWriter
     /// Ends a row. A row end that does not directly follow a cell end removes the last cell, which
     /// was opened after the previous cell end but received no end of its own.
     /// </summary>
-    private void EndRow(c_HCB reader)
+    private void EndRow(Word97ReaderBase reader)
     {
         rowEnded = true;
 
@@ -721,18 +721,18 @@ internal class WordChunkWriter
         }
 
     }
-    private void EndTableRow(c_HCB reader)
+    private void EndTableRow(Word97ReaderBase reader)
     {
         EndRow(reader);
     }
-    protected virtual void ProcessCustomChunk(c_HCB reader)
+    protected virtual void ProcessCustomChunk(Word97ReaderBase reader)
     {
     }
-    protected virtual void AppendTextFrame(c_HCB reader)
+    protected virtual void AppendTextFrame(Word97ReaderBase reader)
     {
         throw new Exception("The method or operation is not implemented.");
     }
-    private void AppendBreak(c_HCB reader, ComponentPro.Word.BreakType breakType)
+    private void AppendBreak(Word97ReaderBase reader, ComponentPro.Word.BreakType breakType)
     {
         ComponentPro.Word.Break wordBreak = null;
 
@@ -743,7 +743,7 @@ internal class WordChunkWriter
 
         ApplyCharacterFormat(reader, wordBreak.c_C1W.CharacterFormat);
     }
-    protected virtual void ProcessSpecialChunk(c_HCB reader)
+    protected virtual void ProcessSpecialChunk(Word97ReaderBase reader)
     {
     }
     /// <summary>
@@ -751,7 +751,7 @@ internal class WordChunkWriter
     /// shape is placed according to the kind recorded for its id in the document's shape table: a
     /// group shape, a picture, or a generic shape object.
     /// </summary>
-    protected virtual void ProcessShapeChunk(c_HCB reader)
+    protected virtual void ProcessShapeChunk(Word97ReaderBase reader)
     {
         if (reader.c_YCX(document))
         {
@@ -790,15 +790,15 @@ internal class WordChunkWriter
         }
     }
     
-    protected virtual bool HasShape(c_HCB reader)
+    protected virtual bool HasShape(Word97ReaderBase reader)
     {
         return false;
     }
 
-    protected virtual void ProcessGroupShape(c_HCB reader, FileShapeAddress shapeInfo)
+    protected virtual void ProcessGroupShape(Word97ReaderBase reader, FileShapeAddress shapeInfo)
     {
     }
-    private void AppendPictureShape(c_HCB reader, c_W9A shapeObject, ShapeContainerRecord shape)
+    private void AppendPictureShape(Word97ReaderBase reader, c_W9A shapeObject, ShapeContainerRecord shape)
     {
         c_V9A pictureShape = (shapeObject as c_V9A);
 
@@ -861,7 +861,7 @@ internal class WordChunkWriter
     protected virtual void OnPictureShapeAdded(c_W9A shapeObject, ComponentPro.Word.Picture picture)
     {
     }
-    private void AppendShapeObject(c_HCB reader)
+    private void AppendShapeObject(Word97ReaderBase reader)
     {
 
         ComponentPro.Word.ShapeObject shapeObject = new ComponentPro.Word.ShapeObject(document);
@@ -928,7 +928,7 @@ internal class WordChunkWriter
     /// supplies those properties. Otherwise it becomes an inline shape, or a picture when it
     /// carries image data.
     /// </summary>
-    private void ProcessFormFieldChunk(c_HCB reader)
+    private void ProcessFormFieldChunk(Word97ReaderBase reader)
     {
         c_V4A fieldProperties;
 
@@ -1022,12 +1022,12 @@ internal class WordChunkWriter
     /// Reads the field code up to the separator, end or next field, then builds and inserts the
     /// field.
     /// </summary>
-    private void BeginField(c_HCB reader)
+    private void BeginField(Word97ReaderBase reader)
     {
         FieldCharacter fieldInfo = reader.c_WEX();
         BeginField(reader, fieldInfo);
     }
-    private void AppendFieldSeparator(c_HCB reader)
+    private void AppendFieldSeparator(Word97ReaderBase reader)
     {
         if (skipField)
         {
@@ -1041,7 +1041,7 @@ internal class WordChunkWriter
         fieldMark.Type = ComponentPro.Word.FieldMarkType.FieldSeparator;
         c_YZA.c_MEX(reader, fieldMark.c_FLW);
     }
-    private void EndField(c_HCB reader)
+    private void EndField(Word97ReaderBase reader)
     {
         if (skipField)
         {
@@ -1083,7 +1083,7 @@ internal class WordChunkWriter
     /// Merge, next, TOC, link and embed fields are inserted by ProcessFieldByType; every other
     /// field is inserted here. A form field without a name is not inserted and is never pushed.
     /// </summary>
-    private void BeginField(c_HCB reader, FieldCharacter fieldInfo)
+    private void BeginField(Word97ReaderBase reader, FieldCharacter fieldInfo)
     {
         c_V4A formFieldProperties = null;
         string fieldCode = ReadFieldCode(reader, fieldInfo, ref formFieldProperties);
@@ -1121,7 +1121,7 @@ internal class WordChunkWriter
     /// special chunk. Form-field property chunks are read as properties and are not added to the
     /// code.
     /// </summary>
-    private string ReadFieldCode(c_HCB reader, FieldCharacter fieldInfo, ref c_V4A formFieldProperties)
+    private string ReadFieldCode(Word97ReaderBase reader, FieldCharacter fieldInfo, ref c_V4A formFieldProperties)
     {
         bool isFormField = FieldCodes.c_HFX(fieldInfo);
 
@@ -1161,7 +1161,7 @@ internal class WordChunkWriter
 
         return fieldCode;
     }
-    private void ProcessFieldByType(c_HCB reader, FieldCharacter fieldInfo, string fieldCode)
+    private void ProcessFieldByType(Word97ReaderBase reader, FieldCharacter fieldInfo, string fieldCode)
     {
 
         switch (currentField.FieldType)
@@ -1203,7 +1203,7 @@ internal class WordChunkWriter
                 }
         }
     }
-    private void InsertField(c_HCB reader)
+    private void InsertField(Word97ReaderBase reader)
     {
         fieldStack.Push(currentField);
             CurrentParagraph.Items.Insert(CurrentParagraph.Items.Count, currentField);
@@ -1228,7 +1228,7 @@ internal class WordChunkWriter
     /// kept as formatted text ranges. The field is popped before returning, so EndField gets no
     /// matching entry.
     /// </summary>
-    private void ReadMergeField(c_HCB reader)
+    private void ReadMergeField(Word97ReaderBase reader)
     {
         fieldStack.Push(currentField);
        
@@ -1255,14 +1255,14 @@ internal class WordChunkWriter
         currentField.Text = fieldText;
         fieldStack.Pop();
     }
-    private void InsertLinkField(c_HCB reader, ComponentPro.Word.FieldType fieldType)
+    private void InsertLinkField(Word97ReaderBase reader, ComponentPro.Word.FieldType fieldType)
     {
         
         fieldStack.Push(currentField);
         CurrentParagraph.Items.Insert(CurrentParagraph.Items.Count, currentField);
         
     }
-    private void InsertTableOfContents(c_HCB reader)
+    private void InsertTableOfContents(Word97ReaderBase reader)
     {
         fieldStack.Push(currentField);
         ComponentPro.Word.TableOfContent tableOfContent = new ComponentPro.Word.TableOfContent(document, currentField.c_NFX);
@@ -1338,7 +1338,7 @@ internal class WordChunkWriter
         // this is the string that needs to be used as Original field text
         return field;
     }
-    protected void ApplyListFormat(c_HCB reader, ComponentPro.Word.ListFormat listFormat)
+    protected void ApplyListFormat(Word97ReaderBase reader, ComponentPro.Word.ListFormat listFormat)
     {
         if (reader.c_SFX())
         {
@@ -1346,11 +1346,11 @@ internal class WordChunkWriter
             c_D0A.c_TFX(listFormat, reader);
         }
     }
-    protected void ApplyCharacterFormat(c_HCB reader, ComponentPro.Word.CharacterFormat characterFormat)
+    protected void ApplyCharacterFormat(Word97ReaderBase reader, ComponentPro.Word.CharacterFormat characterFormat)
     {
         c_YZA.c_MEX(reader, characterFormat);
     }
-    protected void ApplyParagraphFormat(c_HCB reader, ComponentPro.Word.Paragraph paragraph)
+    protected void ApplyParagraphFormat(Word97ReaderBase reader, ComponentPro.Word.Paragraph paragraph)
     {
         c_ZZA.c_TFX(reader.c_H5A, paragraph.ParagraphFormat);
         ApplyParagraphStyle(paragraph, reader);
@@ -1359,7 +1359,7 @@ internal class WordChunkWriter
     /// A style marked by c_CGX maps to "Normal"; otherwise the style is looked up by name, and the
     /// result can be null.
     /// </summary>
-    protected void ApplyParagraphStyle(ComponentPro.Word.Paragraph paragraph, c_HCB reader)
+    protected void ApplyParagraphStyle(ComponentPro.Word.Paragraph paragraph, Word97ReaderBase reader)
     {
         int styleIndex = reader.c_DUW;
 
@@ -1383,7 +1383,7 @@ internal class WordChunkWriter
         paragraph.c_DGX(style);
     }
 
-    private void ApplyRowFormat(c_HCB reader, ComponentPro.Word.Table table)
+    private void ApplyRowFormat(Word97ReaderBase reader, ComponentPro.Word.Table table)
     {
         c_B0A.c_TFX(reader.c_H5A, table.LastRow.RowFormat);
         ComponentPro.Word.TableRow lastRow = table.LastRow;
@@ -1391,7 +1391,7 @@ internal class WordChunkWriter
     }
     // End Methods
 
-    protected virtual void OnParagraphChunkProcessed(c_HCB reader, ComponentPro.Word.Paragraph paragraph)
+    protected virtual void OnParagraphChunkProcessed(Word97ReaderBase reader, ComponentPro.Word.Paragraph paragraph)
     {
     }
 }

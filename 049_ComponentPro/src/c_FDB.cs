@@ -1,4 +1,4 @@
-// Written from its callers (TableLoadData, c_HCB, c_GCB, DocFileWriter, DocContentWriter, the story readers, RtfDocumentReader): the .doc table stream, the readable TableStream under the names the obfuscated callers use.
+// Written from its callers (TableLoadData, Word97ReaderBase, Word97Reader, DocFileWriter, DocContentWriter, the story readers, RtfDocumentReader): the .doc table stream, the readable TableStream under the names the obfuscated callers use.
 using System.IO;
 using ComponentPro.Word;
 using System.Text;

@@ -1,4 +1,4 @@
-// Written from its callers (RtfDocumentReader and its story readers, c_HCB, ValueComparison, RtfReader): the base of the .doc document readers, the readable WordChunkWriter under the names the obfuscated readers use and override.
+// Written from its callers (RtfDocumentReader and its story readers, Word97ReaderBase, ValueComparison, RtfReader): the base of the .doc document readers, the readable WordChunkWriter under the names the obfuscated readers use and override.
 using System.Collections.Generic;
 using ComponentPro.Word;
 
@@ -19,30 +19,30 @@ internal partial class c_RWA : WordChunkWriter
     protected List<Picture> c_T9W { get { return Pictures; } }
 
     protected void c_AEC(WordDocument target) { Initialize(target); }
-    protected void c_U9W(c_HCB reader, Body body) { ConvertBody(reader, body); }
-    protected void c_MCX(c_HCB reader, ListFormat listFormat) { ApplyListFormat(reader, listFormat); }
-    protected void c_MBX(c_HCB reader, CharacterFormat format) { ApplyCharacterFormat(reader, format); }
-    protected void c_LCX(c_HCB reader, Paragraph paragraph) { ApplyParagraphFormat(reader, paragraph); }
-    protected void c_NCX(Paragraph paragraph, c_HCB reader) { ApplyParagraphStyle(paragraph, reader); }
+    protected void c_U9W(Word97ReaderBase reader, Body body) { ConvertBody(reader, body); }
+    protected void c_MCX(Word97ReaderBase reader, ListFormat listFormat) { ApplyListFormat(reader, listFormat); }
+    protected void c_MBX(Word97ReaderBase reader, CharacterFormat format) { ApplyCharacterFormat(reader, format); }
+    protected void c_LCX(Word97ReaderBase reader, Paragraph paragraph) { ApplyParagraphFormat(reader, paragraph); }
+    protected void c_NCX(Paragraph paragraph, Word97ReaderBase reader) { ApplyParagraphStyle(paragraph, reader); }
 
     // The hooks the readers override, under their names; the readable hooks call them.
-    protected virtual bool c_V9W(c_HCB reader, ReaderElementType chunkType) { return base.IsEndOfBody(reader, chunkType); }
-    protected sealed override bool IsEndOfBody(c_HCB reader, ReaderElementType chunkType) { return c_V9W(reader, chunkType); }
+    protected virtual bool c_V9W(Word97ReaderBase reader, ReaderElementType chunkType) { return base.IsEndOfBody(reader, chunkType); }
+    protected sealed override bool IsEndOfBody(Word97ReaderBase reader, ReaderElementType chunkType) { return c_V9W(reader, chunkType); }
 
-    protected virtual void c_BBX(c_HCB reader) { base.ProcessCustomChunk(reader); }
-    protected sealed override void ProcessCustomChunk(c_HCB reader) { c_BBX(reader); }
+    protected virtual void c_BBX(Word97ReaderBase reader) { base.ProcessCustomChunk(reader); }
+    protected sealed override void ProcessCustomChunk(Word97ReaderBase reader) { c_BBX(reader); }
 
-    protected virtual void c_KAX(c_HCB reader) { base.AppendTextFrame(reader); }
-    protected sealed override void AppendTextFrame(c_HCB reader) { c_KAX(reader); }
+    protected virtual void c_KAX(Word97ReaderBase reader) { base.AppendTextFrame(reader); }
+    protected sealed override void AppendTextFrame(Word97ReaderBase reader) { c_KAX(reader); }
 
-    protected virtual void c_OAX(c_HCB reader) { base.ProcessSpecialChunk(reader); }
-    protected sealed override void ProcessSpecialChunk(c_HCB reader) { c_OAX(reader); }
+    protected virtual void c_OAX(Word97ReaderBase reader) { base.ProcessSpecialChunk(reader); }
+    protected sealed override void ProcessSpecialChunk(Word97ReaderBase reader) { c_OAX(reader); }
 
-    protected virtual bool c_YCX(c_HCB reader) { return base.HasShape(reader); }
-    protected sealed override bool HasShape(c_HCB reader) { return c_YCX(reader); }
+    protected virtual bool c_YCX(Word97ReaderBase reader) { return base.HasShape(reader); }
+    protected sealed override bool HasShape(Word97ReaderBase reader) { return c_YCX(reader); }
 
-    protected virtual void c_CDX(c_HCB reader, FileShapeAddress shapeInfo) { base.ProcessGroupShape(reader, shapeInfo); }
-    protected sealed override void ProcessGroupShape(c_HCB reader, FileShapeAddress shapeInfo) { c_CDX(reader, shapeInfo); }
+    protected virtual void c_CDX(Word97ReaderBase reader, FileShapeAddress shapeInfo) { base.ProcessGroupShape(reader, shapeInfo); }
+    protected sealed override void ProcessGroupShape(Word97ReaderBase reader, FileShapeAddress shapeInfo) { c_CDX(reader, shapeInfo); }
 
     protected virtual void c_UDX(c_W9A shapeObject, Picture picture) { base.OnPictureShapeAdded(shapeObject, picture); }
     protected sealed override void OnPictureShapeAdded(c_W9A shapeObject, Picture picture) { c_UDX(shapeObject, picture); }
@@ -50,6 +50,6 @@ internal partial class c_RWA : WordChunkWriter
     protected virtual void c_DEX(int shapeId, ComponentPro.Word.ShapeObject shape) { base.ProcessShapeChild(shapeId, shape); }
     protected sealed override void ProcessShapeChild(int shapeId, ComponentPro.Word.ShapeObject shape) { c_DEX(shapeId, shape); }
 
-    protected virtual void c_FBX(c_HCB reader, Paragraph paragraph) { base.OnParagraphChunkProcessed(reader, paragraph); }
-    protected sealed override void OnParagraphChunkProcessed(c_HCB reader, Paragraph paragraph) { c_FBX(reader, paragraph); }
+    protected virtual void c_FBX(Word97ReaderBase reader, Paragraph paragraph) { base.OnParagraphChunkProcessed(reader, paragraph); }
+    protected sealed override void OnParagraphChunkProcessed(Word97ReaderBase reader, Paragraph paragraph) { c_FBX(reader, paragraph); }
 }

@@ -1,4 +1,4 @@
-// Written from its callers (DocFileWriter, c_GCB, SectionPropertyConverter, RtfDocumentReader): a section's properties (SEP) over the sprms of its SEPX.
+// Written from its callers (DocFileWriter, Word97Reader, SectionPropertyConverter, RtfDocumentReader): a section's properties (SEP) over the sprms of its SEPX.
 using System;
 using System.Collections.Generic;
 using ComponentPro.Word;

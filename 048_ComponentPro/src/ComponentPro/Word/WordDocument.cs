@@ -1050,7 +1050,7 @@ namespace ComponentPro.Word
                 return;
             }
             c_VWA reader = new c_VWA();
-            using (c_GCB doc97 = new c_GCB(fileName))
+            using (Word97Reader doc97 = new Word97Reader(fileName))
             {
                 reader.c_TYB(doc97, this);
             }
@@ -1374,7 +1374,7 @@ namespace ComponentPro.Word
             {
                 case WordDocumentFormat.Doc:
                 case WordDocumentFormat.Dot:
-                    using (c_GCB doc97 = new c_GCB(stream))
+                    using (Word97Reader doc97 = new Word97Reader(stream))
                     {
                         reader.c_TYB(doc97, this);
                     }

@@ -4,7 +4,7 @@ namespace ComponentPro.Word
 {
     internal static class DocSpecialCharacters
     {
-        /// <summary>The characters the reader cuts a run of text at, each classified on its own (c_HCB.c_CJ8):
+        /// <summary>The characters the reader cuts a run of text at, each classified on its own (Word97ReaderBase.c_CJ8):
         /// picture, auto-numbered note mark, annotation mark, cell end, drawn object, line break, page break,
         /// paragraph end, column break, field begin, separator and end, and the symbol character.</summary>
         internal static readonly char[] c_KK8 =

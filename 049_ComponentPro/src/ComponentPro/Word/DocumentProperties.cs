@@ -109,7 +109,7 @@ namespace ComponentPro.Word
             get
             {
                 object value = Get(BuiltInProperty.EditTime);
-                // A .doc's summary information stores the time as a FILETIME, which its reader (c_GCB) hands on as
+                // A .doc's summary information stores the time as a FILETIME, which its reader (Word97Reader) hands on as
                 // the DateTime of that many 100 ns ticks.
                 if (value is DateTime)
                     return TimeSpan.FromTicks(((DateTime)value).ToFileTime());

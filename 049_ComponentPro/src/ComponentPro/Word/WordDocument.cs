@@ -1560,8 +1560,8 @@ namespace ComponentPro.Word
                 case WordDocumentFormat.Doc:
                 case WordDocumentFormat.Dot:
                     // The DOC reader wrapper is disposed when reading ends. The caller's stream
-                    // may be disposed with it, depending on c_GCB.
-                    using (c_GCB reader = new c_GCB(stream))
+                    // may be disposed with it, depending on Word97Reader.
+                    using (Word97Reader reader = new Word97Reader(stream))
                     {
                         documentReader.c_TYB(reader, this);
                     }

@@ -24,7 +24,7 @@ namespace ComponentPro.Word.Deserialization
         /// Headers and footers are read after the body, because their reader walks the sections
         /// that only the body loop creates.
         /// </summary>
-        public void Read( c_GCB state, WordDocument document )
+        public void Read( Word97Reader state, WordDocument document )
         {
             // release something used at last time.
             DocListStyles.c_XBG.c_B9W.Clear();
@@ -105,7 +105,7 @@ namespace ComponentPro.Word.Deserialization
             document.c_YNW = false;
         }
 
-        private void AttachPasswordHandler( c_GCB state )
+        private void AttachPasswordHandler( Word97Reader state )
         {
             // A handler is attached only when the document provides one.
             if ( c_Q9W.c_KHX() != null )
@@ -118,7 +118,7 @@ namespace ComponentPro.Word.Deserialization
         /// Create style sheet.
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
-        private void ReadStyleSheet( c_GCB state )
+        private void ReadStyleSheet( Word97Reader state )
         {
             StyleSheet styleSheet = state.c_MTW;
 
@@ -272,7 +272,7 @@ namespace ComponentPro.Word.Deserialization
 
         #region ReadLists
 
-        private void ReadLists( c_GCB state )
+        private void ReadLists( Word97Reader state )
         {
             if ( state.c_QWW != null )
                 c_Q9W.c_QWW = state.c_QWW;
@@ -285,7 +285,7 @@ namespace ComponentPro.Word.Deserialization
         
         #endregion
 
-        private void ReadSubDocument( c_GCB state, StoryType subDocumentType )
+        private void ReadSubDocument( Word97Reader state, StoryType subDocumentType )
         {
             if ( !HasSubDocument( state, subDocumentType ) )
                 return;
@@ -315,7 +315,7 @@ namespace ComponentPro.Word.Deserialization
                 reader.Read( state, c_Q9W );
         }
 
-        private void FinishSection( c_GCB state, Section section )
+        private void FinishSection( Word97Reader state, Section section )
         {
             // paragraph property.
             if ( state.c_EBX != ReaderElementType.F )
@@ -337,7 +337,7 @@ namespace ComponentPro.Word.Deserialization
             c_VKW = null;
         }
 
-        private void ReadDocumentSettings( c_GCB state )
+        private void ReadDocumentSettings( Word97Reader state )
         {
             ReadBuiltinProperties( state );
 
@@ -382,7 +382,7 @@ namespace ComponentPro.Word.Deserialization
             c_Q9W.Properties.c_HJX( state.c_HUD );
         }
 
-        private void ReadBuiltinProperties( c_GCB state )
+        private void ReadBuiltinProperties( Word97Reader state )
         {
             if ( ( ( Object ) ( state.c_F5W.ApplicationName ) ) != null )
                 c_Q9W.c_JJX.ApplicationName = ( ( Object ) ( state.c_F5W.ApplicationName ) ).ToString();
@@ -445,7 +445,7 @@ namespace ComponentPro.Word.Deserialization
 
         #region ReadDocumentOptions
 
-        private void ReadDocumentOptions( c_GCB state )
+        private void ReadDocumentOptions( Word97Reader state )
         {
             if ( state.c_Q5W != null )
                 c_Q9W.c_Q5W = state.c_Q5W;
@@ -457,7 +457,7 @@ namespace ComponentPro.Word.Deserialization
 
         #region helper methods
         
-        private bool HasSubDocument( c_GCB state, StoryType subDocumentType )
+        private bool HasSubDocument( Word97Reader state, StoryType subDocumentType )
         {
             return state.c_VGX.c_KJX( subDocumentType );
         }
@@ -466,7 +466,7 @@ namespace ComponentPro.Word.Deserialization
 
         #region base implementation      
 
-        protected override bool c_V9W( c_HCB state, ReaderElementType charType )
+        protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
         {
             // The main body treats ReaderElementType.C as a section end and ReaderElementType.F as the document end. Read
             // keeps creating sections until ReaderElementType.F is seen.
@@ -477,7 +477,7 @@ namespace ComponentPro.Word.Deserialization
         /// Deserialize comment mark.
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
-        protected override void c_BBX( c_HCB state )
+        protected override void c_BBX( Word97ReaderBase state )
         {
             if ( commentReader != null)
             {
@@ -499,9 +499,9 @@ namespace ComponentPro.Word.Deserialization
         /// Deserialize footnote or endnote.
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
-        protected override void c_KAX( c_HCB state )
+        protected override void c_KAX( Word97ReaderBase state )
         {
-            c_GCB documentState = state as c_GCB;
+            Word97Reader documentState = state as Word97Reader;
             if (documentState != null)
             {
                 Footnote note = null;
@@ -540,7 +540,7 @@ namespace ComponentPro.Word.Deserialization
             }
         }
 
-        protected override void c_OAX( c_HCB state )
+        protected override void c_OAX( Word97ReaderBase state )
         {
         }
 
@@ -549,7 +549,7 @@ namespace ComponentPro.Word.Deserialization
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
         /// <param name="textBoxInfo">Text box info.</param>
-        protected override void c_CDX( c_HCB state, FileShapeAddress textBoxInfo )
+        protected override void c_CDX( Word97ReaderBase state, FileShapeAddress textBoxInfo )
         {
 			TextBox textBox = textBoxReader.ReadTextBox( textBoxInfo );
 			if ( textBox != null )
@@ -601,9 +601,9 @@ namespace ComponentPro.Word.Deserialization
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
         /// <param name="paragraph">New paragraph.</param>
-        protected override void c_FBX( c_HCB state, Paragraph paragraph )
+        protected override void c_FBX( Word97ReaderBase state, Paragraph paragraph )
         {
-            if ( !( state is c_GCB ) || commentReader == null || paragraph == null )
+            if ( !( state is Word97Reader ) || commentReader == null || paragraph == null )
                 return;
 
             if ( paragraph.Items.Count == 0 )
@@ -766,9 +766,9 @@ namespace ComponentPro.Word.Deserialization
         #region member
 		internal abstract class SubDocumentReader : c_RWA
 		{
-        internal abstract void ReadContent( c_GCB state );
+        internal abstract void ReadContent( Word97Reader state );
 
-        internal void Read( c_GCB state, WordDocument document )
+        internal void Read( Word97Reader state, WordDocument document )
             {
                 // Binds the reader to the document before reading. c_LKX runs after the content.
                 c_AEC( document );
@@ -796,7 +796,7 @@ namespace ComponentPro.Word.Deserialization
 
             #endregion
 
-            internal override void ReadContent( c_GCB state )
+            internal override void ReadContent( Word97Reader state )
             {
                 HeaderStoryReader headerFooterState = state.c_SKX( StoryType.C ) as HeaderStoryReader;
                 headerFooterState.c_TKX = state.c_TKX;
@@ -837,7 +837,7 @@ namespace ComponentPro.Word.Deserialization
             /// <summary>
             /// Judge if end of this section.
             /// </summary>
-            protected override bool c_V9W( c_HCB state, ReaderElementType charType )
+            protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
             {
                 // A ReaderElementType.V mark moves to the next header/footer slot, capped at index 5. That
                 // gives six slots, 0..5, which RemoveEmptyLastParagraphs walks. ReaderElementType.F ends the
@@ -853,7 +853,7 @@ namespace ComponentPro.Word.Deserialization
             /// </summary>
             /// <param name="state">Rtf deserialization state.</param>
             /// <param name="textBoxInfo">Text box info.</param>
-            protected override void c_CDX( c_HCB state, FileShapeAddress textBoxInfo )
+            protected override void c_CDX( Word97ReaderBase state, FileShapeAddress textBoxInfo )
             {
                 TextBox textBox = textBoxReader.ReadTextBox( textBoxInfo );
                 if ( textBox != null )
@@ -863,7 +863,7 @@ namespace ComponentPro.Word.Deserialization
                 }
             }
 
-            protected override bool c_YCX( c_HCB state )
+            protected override bool c_YCX( Word97ReaderBase state )
             {
                 return state.c_YCX( c_Q9W );
             }
@@ -905,7 +905,7 @@ namespace ComponentPro.Word.Deserialization
                 picture.c_WZW = textBox.Body;
             }
             
-            private void ReadTextBoxes( c_GCB state, StoryType subDocumentType )
+            private void ReadTextBoxes( Word97Reader state, StoryType subDocumentType )
             {
                 SubDocumentReader reader = null;
 
@@ -963,7 +963,7 @@ namespace ComponentPro.Word.Deserialization
 
 			#endregion
 			
-			internal override void ReadContent( c_GCB state)
+			internal override void ReadContent( Word97Reader state)
 			{
 				CommentStoryReader commentState = state.c_SKX(StoryType.E) as CommentStoryReader;
 				commentState.c_TKX = state.c_TKX;
@@ -1001,7 +1001,7 @@ namespace ComponentPro.Word.Deserialization
 			/// <param name="state">Rtf deserialization state.</param>
 			/// <param name="charType">Character type.</param>
 			/// <returns>Judge if end of this comment.</returns>
-			protected override bool c_V9W( c_HCB state, ReaderElementType charType )
+			protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
 			{
 				// A comment body ends when the state's c_FMX moves away from the current comment's
 				// index, that is, when the next comment begins, or at ReaderElementType.F.
@@ -1046,7 +1046,7 @@ namespace ComponentPro.Word.Deserialization
 
             #endregion
 
-            internal override void ReadContent( c_GCB state )
+            internal override void ReadContent( Word97Reader state )
             {
                 StoryReader noteState = GetState( state );
                 noteState.c_TKX = state.c_TKX;
@@ -1068,7 +1068,7 @@ namespace ComponentPro.Word.Deserialization
                 return noteIndex < notes.Count ? notes[noteIndex++] : null;
             }
 
-            protected virtual StoryReader GetState( c_GCB state )
+            protected virtual StoryReader GetState( Word97Reader state )
             {
                 // The note count is one less than c_WLC. The reader always reads exactly that many
                 // notes, each ended by an index change or ReaderElementType.F.
@@ -1089,7 +1089,7 @@ namespace ComponentPro.Word.Deserialization
             /// <param name="state">Rtf deserialization state.</param>
             /// <param name="charType">Character type.</param>
             /// <returns>Judge if end of this foot note.</returns>
-            protected override bool c_V9W( c_HCB state, ReaderElementType charType )
+            protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
             {
                 return ( ( FootnoteStoryReader ) ( state ) ).c_FMX != noteIndex
                     || charType == ReaderElementType.F;
@@ -1106,7 +1106,7 @@ namespace ComponentPro.Word.Deserialization
         {
             #region FootnoteReader implementation
 
-            protected override StoryReader GetState( c_GCB state )
+            protected override StoryReader GetState( Word97Reader state )
             {
                 noteCount = state.c_VGX.c_QMX.c_WLC - 1;
                 return state.c_SKX(StoryType.D) as EndnoteStoryReader;
@@ -1137,7 +1137,7 @@ namespace ComponentPro.Word.Deserialization
 
             #endregion
 
-            internal override void ReadContent( c_GCB state )
+            internal override void ReadContent( Word97Reader state )
             {
                 StoryReader textBoxState = GetState( state );
                 textBoxState.c_TKX = state.c_TKX;
@@ -1162,7 +1162,7 @@ namespace ComponentPro.Word.Deserialization
             /// <summary>
             /// Judge if end of this section.
             /// </summary>
-            protected override bool c_V9W( c_HCB state, ReaderElementType charType )
+            protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
             {
                 // A text box body ends at ReaderElementType.F or when the state's c_FMX no longer matches the
                 // text box being read.
@@ -1170,7 +1170,7 @@ namespace ComponentPro.Word.Deserialization
                     ! ( textBoxIndex == ( ( TextBoxStoryReader ) ( state ) ).c_FMX );
             }
 
-            protected virtual StoryReader GetState( c_GCB state )
+            protected virtual StoryReader GetState( Word97Reader state )
             {
                 if ( state.c_VGX.c_YMX.c_ZMX != null )
                     textBoxCount = state.c_VGX.c_YMX.c_ZMX.Count;
@@ -1180,7 +1180,7 @@ namespace ComponentPro.Word.Deserialization
                 return state.c_SKX(StoryType.F) as TextBoxStoryReader;
             }
             
-            private bool CreateTextBox( c_HCB state )
+            private bool CreateTextBox( Word97ReaderBase state )
             {
                 bool created = false;
 
@@ -1239,7 +1239,7 @@ namespace ComponentPro.Word.Deserialization
         {
             #region TextBoxReader implementation
 
-            protected override StoryReader GetState( c_GCB state )
+            protected override StoryReader GetState( Word97Reader state )
             {
                 if ( state.c_VGX.c_YMX.c_ELX != null )
                     textBoxCount = state.c_VGX.c_YMX.c_ELX.Count;
@@ -1248,7 +1248,7 @@ namespace ComponentPro.Word.Deserialization
                 return state.c_SKX(StoryType.G) as HeaderTextBoxStoryReader;
             }
 
-            protected override bool c_V9W( c_HCB state, ReaderElementType charType )
+            protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
             {
                 return charType == ReaderElementType.F ||
                     ! ( textBoxIndex == ( ( HeaderTextBoxStoryReader ) ( state ) ).c_FMX );

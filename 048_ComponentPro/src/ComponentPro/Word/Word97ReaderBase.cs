@@ -10,7 +10,7 @@ namespace ComponentPro.Word
 	/// Internal use only.
 	/// </summary>
 	[CLSCompliant(false)]
-    abstract internal partial class c_HCB : c_MBB
+    abstract internal partial class Word97ReaderBase : c_MBB
 	{
 		public WordBinaryFile   c_LE8;
 		public TableLoadData   c_PE8;
@@ -51,7 +51,7 @@ namespace ComponentPro.Word
 			c_LE8  = c_U07;
 		}
 
-		protected c_HCB()
+		protected Word97ReaderBase()
 		{
 		}
 

@@ -13,7 +13,7 @@ namespace Word.Support {
     /// Отвечает за чтение документа
     /// </summary>
     [CLSCompliantAttribute(false)]
-    internal partial class c_GCB : c_HCB, c_LBB, c_MBB, IDisposable {
+    internal partial class Word97Reader : Word97ReaderBase, c_LBB, c_MBB, IDisposable {
         private const int ReservedFlag = 1;
 
         protected bool c_SSP;
@@ -586,14 +586,14 @@ namespace Word.Support {
         public override void c_DG8() {
             // Passes the call on to the active part reader before the base class handles it.
             if (currentPart != null) {
-                (currentPart as c_HCB).c_DG8();
+                (currentPart as Word97ReaderBase).c_DG8();
             }
             base.c_DG8();
         }
 
         public override void c_LKX() {
             if (currentPart != null) {
-                (currentPart as c_HCB).c_DG8();
+                (currentPart as Word97ReaderBase).c_DG8();
             }
             base.c_LKX();
         }
