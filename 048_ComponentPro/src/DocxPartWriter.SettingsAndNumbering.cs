@@ -54,40 +54,40 @@ internal partial class DocxPartWriter
                 // and pid, because the element is opened before the switch and closed after it.
                 switch (prop.c_LU)
                 {
-                    case c_LU.C:
+                    case VariantType.C:
                         c_VGR.WriteStartElement("i4", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
                         c_VGR.WriteString(XmlConvert.ToString(prop.c_H5V));
                         c_VGR.WriteEndElement();
                         break;
-                    case c_LU.L:
+                    case VariantType.L:
                         c_VGR.WriteStartElement("r8", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
                         c_VGR.WriteString(XmlConvert.ToString(prop.c_S5V));
                         c_VGR.WriteEndElement();
                         break;
-                    case c_LU.A:
+                    case VariantType.A:
                         c_VGR.WriteStartElement("bool", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
                         c_VGR.WriteString(XmlConvert.ToString(prop.c_BBQ));
                         c_VGR.WriteEndElement();
                         break;
 
-                    case c_LU.F:
+                    case VariantType.F:
                         c_VGR.WriteStartElement("lpwstr", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
                         c_VGR.WriteString(prop.c_VSG);
                         c_VGR.WriteEndElement();
                         break;
-                    case c_LU.G:
+                    case VariantType.G:
                         c_VGR.WriteStartElement("lpstr", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
                         c_VGR.WriteString(prop.c_VSG);
                         c_VGR.WriteEndElement();
                         break;
-                    case c_LU.B:
+                    case VariantType.B:
                         // This type is written as i4 too, but from a different value than the
                         // first case.
                         c_VGR.WriteStartElement("i4", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
                         c_VGR.WriteString(XmlConvert.ToString(prop.c_ZAQ));
                         c_VGR.WriteEndElement();
                         break;
-                    case c_LU.H:
+                    case VariantType.H:
                         c_VGR.WriteStartElement("filetime", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
                         string date = string.Empty;
                         // The date is converted to UTC, so a local time is shifted by the

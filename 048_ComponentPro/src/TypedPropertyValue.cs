@@ -23,8 +23,8 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// </summary>
 	public void c_ZCC(System.IO.Stream stream, int size) {
 		byte[] buffer = new byte[4];
-		c_THW = (c_LU)PropertyStreamHelper.c_SKE(stream, buffer);
-		if ((c_THW & c_LU.K) != 0) {
+		c_THW = (VariantType)PropertyStreamHelper.c_SKE(stream, buffer);
+		if ((c_THW & VariantType.K) != 0) {
 			c_KMD = ReadVector(stream, size);
 		} else {
 			c_KMD = ReadValue(c_THW, stream, size);
@@ -39,7 +39,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 		if (count < 0 || count > stream.Length - stream.Position) {
 			throw new System.Exception();
 		}
-		c_LU elementType = (c_THW & ~c_LU.K);
+		VariantType elementType = (c_THW & ~VariantType.K);
 		System.Collections.IList list = CreateList(elementType, count);
 		for (int i = 0; i < count; i++) {
 			// The remaining size passed down drops the 4-byte count; only string readers use it.
@@ -52,65 +52,65 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// Typed arrays for the integer and string types, so callers can cast the list; other element
 	/// types go into object arrays.
 	/// </summary>
-	private System.Collections.IList CreateList(c_LU elementType, int count) {
+	private System.Collections.IList CreateList(VariantType elementType, int count) {
 		switch (elementType) {
-		case c_LU.B:
-		case c_LU.C:
+		case VariantType.B:
+		case VariantType.C:
 			return (new int[count]);
-		case c_LU.F:
-		case c_LU.G:
+		case VariantType.F:
+		case VariantType.G:
 			return (new string[count]);
 		default:
 			return (new object[count]);
 		}
 	}
 
-	private object ReadValue(c_LU valueType, System.IO.Stream stream, int size) {
+	private object ReadValue(VariantType valueType, System.IO.Stream stream, int size) {
 		// Eight bytes, because the widest fixed-size value (a double or a file time) is read into
 		// this shared buffer.
 		byte[] buffer = new byte[8]; object value = null; 
 		switch (valueType) {
-		case c_LU.A:
+		case VariantType.A:
 			value = (PropertyStreamHelper.c_SKE(stream, buffer)) != 0;
 			break;
-		case c_LU.B:
-		case c_LU.C:
+		case VariantType.B:
+		case VariantType.C:
 			value = PropertyStreamHelper.c_SKE(stream, buffer);
 			break;
-		case c_LU.D:
+		case VariantType.D:
 			value = PropertyStreamHelper.c_UKE(stream, buffer);
 			// A 2-byte value fills a 4-byte slot, so the padding after it is skipped to keep the
 			// stream aligned.
 			stream.Position += (2);
 			break;
-		case c_LU.E:
+		case VariantType.E:
 			value = (uint)PropertyStreamHelper.c_SKE(stream, buffer);
 			break;
-		case c_LU.F:
+		case VariantType.F:
 			value = PropertyStreamHelper.ReadUnicodeString(stream, size - 4);
 			break;
-		case c_LU.G:
+		case VariantType.G:
 			value = PropertyStreamHelper.ReadAnsiString(stream, size - 4);
 			break;
-		case c_LU.H:
+		case VariantType.H:
 			value = ReadFileTime(stream, buffer);
 			break;
-		case c_LU.J:
+		case VariantType.J:
 			value = ReadBlob(stream, buffer);
 			break;
-		case c_LU.L:
+		case VariantType.L:
 			value = PropertyStreamHelper.ReadDouble(stream, buffer);
 			break;
-		case c_LU.M:
+		case VariantType.M:
 			// The variant's own type tag takes 4 bytes, so 4 is taken from the size.
 			value = ReadVariant(stream, size - 4);
 			break;
-		case c_LU.N:
-		case c_LU.O:
+		case VariantType.N:
+		case VariantType.O:
 			// These types carry no data; nothing is read for them.
 			value = null;
 			break;
-		case c_LU.P:
+		case VariantType.P:
 			value = ReadClipboardData(stream, buffer);
 			break;
 		default:
@@ -155,7 +155,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 
 	private object ReadVariant(System.IO.Stream stream, int size) {
 		byte[] buffer = new byte[4];
-		c_LU valueType = (c_LU)PropertyStreamHelper.c_SKE(stream, buffer);
+		VariantType valueType = (VariantType)PropertyStreamHelper.c_SKE(stream, buffer);
 		return (ReadValue(valueType, stream, size - 4));
 	}
 
@@ -168,15 +168,15 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// value includes the 4-byte tag.
 	/// </summary>
 	private int WriteVariant(System.IO.Stream stream, object value) {
-		c_LU valueType;
+		VariantType valueType;
 		if (value is int) {
-			valueType = c_LU.C;
+			valueType = VariantType.C;
 		} else if (value is double) {
-			valueType = c_LU.L;
+			valueType = VariantType.L;
 		} else if (value is bool) {
-			valueType = c_LU.A;
+			valueType = VariantType.A;
 		} else if (value is string) {
-			valueType = c_LU.F;
+			valueType = VariantType.F;
 		} else {
 			throw new System.NotImplementedException(); 
 		}
@@ -190,7 +190,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// </summary>
 	public int c_HPC(System.IO.Stream stream) {
 		int written = PropertyStreamHelper.c_KRC(stream, (int)c_THW);
-		if ((c_THW & c_LU.K) == c_LU.K) {
+		if ((c_THW & VariantType.K) == VariantType.K) {
 			written += WriteVector(stream, (System.Collections.IList)c_KMD);
 		} else if (c_QZB == 0) {
 			// Id 0 is the name table, which has no type tag, so the tag just written is
@@ -202,7 +202,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 			written += WriteValue(stream, c_KMD, c_THW);
 		}
 
-		if (c_THW != c_LU.G) PropertyStreamHelper.PadToMultipleOfFour(stream, ref written);
+		if (c_THW != VariantType.G) PropertyStreamHelper.PadToMultipleOfFour(stream, ref written);
 		return (written);
 	}
 	
@@ -222,59 +222,59 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 		PropertyStreamHelper.c_KRC(stream, count);
 		// Starts at 4 to count the element count written above.
 		int written = 4;
-		c_LU elementType = c_THW & ~c_LU.K;
+		VariantType elementType = c_THW & ~VariantType.K;
 		for (int i = 0; i < count; i++) {
 			written += WriteValue(stream, list[i], elementType);
 		}
 		return (written);
 	}
 
-	private int WriteValue(System.IO.Stream stream, object value, c_LU valueType) {
+	private int WriteValue(System.IO.Stream stream, object value, VariantType valueType) {
 		int written = 0;
 		switch (valueType) {
-		case c_LU.A:
+		case VariantType.A:
 			bool boolValue = (bool)value;
 			written += PropertyStreamHelper.c_KRC(stream, boolValue ? 1 : 0);
 			break;
 
-		case c_LU.L:
+		case VariantType.L:
 			double doubleValue = (double)value;
 			written += PropertyStreamHelper.WriteDouble(stream, doubleValue);
 			break;
-		case c_LU.B:
-		case c_LU.C:
+		case VariantType.B:
+		case VariantType.C:
 			int intValue = (int)value;
 			written += PropertyStreamHelper.c_KRC(stream, intValue);			
 			break;
 
-		case c_LU.E:
+		case VariantType.E:
 			uint uintValue = (uint)value;
 			written += PropertyStreamHelper.c_KRC(stream, (int)uintValue);
 			break;
 
-		case c_LU.D:
+		case VariantType.D:
 			short shortValue = (short)value;
 			written += PropertyStreamHelper.c_TKE(stream, shortValue);
 			break;
 
-		case c_LU.M:
+		case VariantType.M:
 			written += WriteVariant(stream, value);
 			break;
 
-		case c_LU.J:
+		case VariantType.J:
 			byte[] blob = (byte[])value;
 			written += WriteBlob(stream, blob);
 			break;
 
-		case c_LU.F:
+		case VariantType.F:
 			written += PropertyStreamHelper.WriteUnicodeString(stream, (string)value);
 			break;
 
-		case c_LU.G:
+		case VariantType.G:
 			written += PropertyStreamHelper.WriteAnsiString(stream, (string)value, false);
 			break;
 
-		case c_LU.H:
+		case VariantType.H:
 			System.DateTime dateValue;
 			if (value is System.TimeSpan) {
 				System.TimeSpan timeSpan = (System.TimeSpan)value;
@@ -294,11 +294,11 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 			break;
 
 
-		case c_LU.N:
-		case c_LU.O:
+		case VariantType.N:
+		case VariantType.O:
 			break; // Nothing to write.
 
-		case c_LU.P:
+		case VariantType.P:
 			var clipboardData = (ComponentPro.Word.ClipboardData)value;
 			written += WriteClipboardData(stream, clipboardData);
 			break;
@@ -331,26 +331,26 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// Accepts only the listed type tags; any other tag leaves the value unchanged and returns
 	/// false.
 	/// </summary>
-	public bool c_TMG(object value, c_LU valueType) {
+	public bool c_TMG(object value, VariantType valueType) {
 		switch (valueType) {
-			case c_LU.A:
-			case c_LU.B:
-			case c_LU.C:
-			case c_LU.D:
-			case c_LU.E:
-			case c_LU.F:
-			case c_LU.G:
-			case c_LU.H:
-			case c_LU.J:
-			case c_LU.K:
-			case c_LU.L:
-			case c_LU.M:
-			case c_LU.N:
-			case c_LU.O:
-			case c_LU.P:
-			case c_LU.Q:
-			case c_LU.R:
-			case c_LU.S:
+			case VariantType.A:
+			case VariantType.B:
+			case VariantType.C:
+			case VariantType.D:
+			case VariantType.E:
+			case VariantType.F:
+			case VariantType.G:
+			case VariantType.H:
+			case VariantType.J:
+			case VariantType.K:
+			case VariantType.L:
+			case VariantType.M:
+			case VariantType.N:
+			case VariantType.O:
+			case VariantType.P:
+			case VariantType.Q:
+			case VariantType.R:
+			case VariantType.S:
 				c_GBC = value;
 				c_RJA = (System.Runtime.InteropServices.VarEnum)valueType;
 				return (true);
@@ -370,7 +370,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 
 	public System.Runtime.InteropServices.VarEnum c_RJA {
 		get { return (System.Runtime.InteropServices.VarEnum)c_THW; }
-		set { c_THW = (c_LU)value; }
+		set { c_THW = (VariantType)value; }
 	}
 
 	public string c_OZ {
@@ -428,6 +428,6 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	}
 
 	#endregion
-	public c_LU c_THW;
+	public VariantType c_THW;
 	public object c_KMD;
 }

@@ -131,31 +131,31 @@ internal partial class c_JXA
 					// not use up a pid.
 					_writer.WriteAttributeString("pid", (++pid).ToString());
 					ComponentPro.Word.DocumentProperty property = props.c_F9X[key];
-					// Both c_LU.B and c_LU.C are written as i4, but from different fields. A kind
+					// Both VariantType.B and VariantType.C are written as i4, but from different fields. A kind
 					// not listed here still gets an empty property element with no value child.
 					switch (property.c_LU)
 					{
-						case c_LU.F:
+						case VariantType.F:
 							_writer.WriteStartElement("lpwstr", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 							_writer.WriteString(property.c_VSG);
 							_writer.WriteEndElement();
 							break;
-						case c_LU.G:
+						case VariantType.G:
 							_writer.WriteStartElement("lpstr", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 							_writer.WriteString(property.c_VSG);
 							_writer.WriteEndElement();
 							break;
-						case c_LU.B:
+						case VariantType.B:
 							_writer.WriteStartElement("i4", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 							_writer.WriteString(System.Xml.XmlConvert.ToString(property.c_ZAQ));
 							_writer.WriteEndElement();
 							break;
-						case c_LU.A:
+						case VariantType.A:
 							_writer.WriteStartElement("bool", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 							_writer.WriteString(System.Xml.XmlConvert.ToString(property.c_BBQ));
 							_writer.WriteEndElement();
 							break;
-						case c_LU.H:
+						case VariantType.H:
 							_writer.WriteStartElement("filetime", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 							string dateText = string.Empty;
 							// The date is serialised as UTC in the XML date-time format, the same
@@ -164,12 +164,12 @@ internal partial class c_JXA
 							_writer.WriteString(dateText);
 							_writer.WriteEndElement();
 							break;
-						case c_LU.C:
+						case VariantType.C:
 							_writer.WriteStartElement("i4", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 							_writer.WriteString(System.Xml.XmlConvert.ToString(property.c_H5V));
 							_writer.WriteEndElement();
 							break;
-						case c_LU.L:
+						case VariantType.L:
 							_writer.WriteStartElement("r8", "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 							_writer.WriteString(System.Xml.XmlConvert.ToString(property.c_S5V));
 							_writer.WriteEndElement();

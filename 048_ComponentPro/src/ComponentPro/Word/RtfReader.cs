@@ -135,7 +135,7 @@ namespace ComponentPro.Word
         private Boolean m_inUserProps = false;
         private string m_propertyName;
         private object m_propertyValue;
-        private c_LU m_propertyType;
+        private VariantType m_propertyType;
 
         private ComponentPro.Word.Section m_section;
         private ComponentPro.Word.WordDocument m_document;
@@ -768,18 +768,18 @@ namespace ComponentPro.Word
                 case "staticval":
                     switch (m_propertyType)
                     {
-                        case c_LU.D:
-                        case c_LU.C:
-                        case c_LU.B:
+                        case VariantType.D:
+                        case VariantType.C:
+                        case VariantType.B:
                             m_propertyValue = System.Convert.ToInt32(m_token);
                             break;
-                        case c_LU.L:
+                        case VariantType.L:
                             m_propertyValue = System.Convert.ToDouble(m_token);
                             break;
-                        case c_LU.H:
+                        case VariantType.H:
                             m_propertyValue = System.Convert.ToDateTime(m_token);
                             break;
-                        case c_LU.A:
+                        case VariantType.A:
                             m_propertyValue = System.Convert.ToBoolean(System.Convert.ToInt32(m_token));
                             break;
 
@@ -1759,7 +1759,7 @@ namespace ComponentPro.Word
             {
                 if (m_token.StartsWith("proptype"))
                 {
-                    m_propertyType = (c_LU)System.Convert.ToInt64(parameter);
+                    m_propertyType = (VariantType)System.Convert.ToInt64(parameter);
                 }
             }
             else if (token.StartsWith("'") && m_inDestination != true)

@@ -211,14 +211,14 @@ namespace ComponentPro.Word
 
     /// <summary>
     /// One document property: a built-in one (its BuiltInProperty id) or a custom one (its name), its value and the
-    /// type the property sets store the value as (c_LU, the VARENUM codes).
+    /// type the property sets store the value as (VariantType, the VARENUM codes).
     /// </summary>
     public partial class DocumentProperty
     {
         private string name;
         private BuiltInProperty id;
         private object value;
-        private c_LU type;
+        private VariantType type;
         /// <summary>The name of the bookmark a linked custom property takes its value from.</summary>
         internal string c_YX1;
 
@@ -233,7 +233,7 @@ namespace ComponentPro.Word
         {
         }
 
-        internal DocumentProperty(string name, object value, c_LU type)
+        internal DocumentProperty(string name, object value, VariantType type)
         {
             this.name = name;
             this.value = value;
@@ -249,7 +249,7 @@ namespace ComponentPro.Word
             type = property.c_THW;
             id = (BuiltInProperty)(usePrimaryIds ? property.c_QZB : property.c_QZB + 998);
             name = property.c_OZ;
-            if (type == c_LU.L && value is double && id == BuiltInProperty.EditTime)
+            if (type == VariantType.L && value is double && id == BuiltInProperty.EditTime)
                 value = TimeSpan.FromMinutes((double)value);
         }
 
@@ -269,7 +269,7 @@ namespace ComponentPro.Word
             get { return id; }
         }
 
-        internal c_LU c_LU
+        internal VariantType c_LU
         {
             get { return type; }
             set { type = value; }
@@ -311,19 +311,19 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The type a value is stored as: 4-byte integer, double (a time span as its minutes, as FillEntry writes it), bool, date or (by default) a string.</summary>
-        internal static c_LU GetStoredType(object value)
+        internal static VariantType GetStoredType(object value)
         {
             if (value is int || value is short || value is byte)
-                return c_LU.C;
+                return VariantType.C;
             if (value is double || value is float || value is TimeSpan)
-                return c_LU.L;
+                return VariantType.L;
             if (value is bool)
-                return c_LU.A;
+                return VariantType.A;
             if (value is DateTime)
-                return c_LU.H;
+                return VariantType.H;
             if (value is byte[])
-                return c_LU.J;
-            return c_LU.F;
+                return VariantType.J;
+            return VariantType.F;
         }
 
         /// <summary>A link entry that follows the property: the name of its source.</summary>

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// OR-ing members or using HasFlag does not identify one member uniquely.
     /// </summary>
     [Flags]
-    internal enum c_LU
+    internal enum VariantType
     {
         A = 11, // 0x0000000B
         B = 22, // 0x00000016
