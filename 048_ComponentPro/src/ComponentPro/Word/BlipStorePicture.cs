@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// </summary>
     class c_X7A : BinaryRecord
     {
-        public c_X7A()
+        public BlipStorePicture()
         {
             blipStoreEntry = new BlipStoreEntry();
             pictureData = new BitmapBlip();
