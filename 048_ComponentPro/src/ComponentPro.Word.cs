@@ -39,7 +39,7 @@ partial class c_K8A : c_H8A {
 
 class BlipStoreEntryRecord : EscherRecord {
 	c_E8A entry;
-	c_AAB blip;
+	BlipRecord blip;
 	bool hasBlip = false;
 
 	internal BlipStoreEntryRecord () : base (OfficeArtRecordType.H, 2) {
@@ -50,7 +50,7 @@ class BlipStoreEntryRecord : EscherRecord {
 		entry.c_TYB (stream);
 		if (c_J5O.c_QYB > 36) {
 			hasBlip = true;
-			blip = c_GAB.c_RF7 (stream) as c_AAB;
+			blip = c_GAB.c_RF7 (stream) as BlipRecord;
 		}
 	}
 
@@ -70,7 +70,7 @@ class BlipStoreEntryRecord : EscherRecord {
 	internal void c_TYB (System.IO.Stream stream) {
 		long pos = stream.Position;
 		stream.Position = entry.c_FK7;
-		blip = c_GAB.c_RF7 (stream) as c_AAB;
+		blip = c_GAB.c_RF7 (stream) as BlipRecord;
 		stream.Position = pos;
 	}
 
@@ -83,12 +83,12 @@ class BlipStoreEntryRecord : EscherRecord {
 	}
 
 	internal void c_DYB (System.Drawing.Image image, byte[] bytes) {
-		c_AAB newBlip;
+		BlipRecord newBlip;
 		if (IsMetafileFormat (image.RawFormat)) {
-			newBlip = new c_W8A (bytes, image as System.Drawing.Imaging.Metafile);
+			newBlip = new MetafileBlipRecord (bytes, image as System.Drawing.Imaging.Metafile);
 		} else {
 			bool lossless = IsLosslessFormat (image.RawFormat);
-			newBlip = c_V8A.c_OM7 (bytes, lossless);
+			newBlip = BitmapBlipRecord.c_OM7 (bytes, lossless);
 		}
 		c_J5O.c_XBG = (int)newBlip.c_RJA;
 		c_GC7.c_CK7 = (int)newBlip.c_RJA;
@@ -99,7 +99,7 @@ class BlipStoreEntryRecord : EscherRecord {
 		c_W7A = newBlip;
 	}
 
-	internal c_AAB c_W7A {
+	internal BlipRecord c_W7A {
 		get { return blip; }
 		set { blip = value; }
 	}
@@ -126,7 +126,7 @@ class BlipStoreEntryRecord : EscherRecord {
 		copy.hasBlip = hasBlip;
 		copy.entry = entry.c_HBC ();
 		if (blip != null) {
-			copy.blip = (c_AAB)blip.c_HBC ();
+			copy.blip = (BlipRecord)blip.c_HBC ();
 		}
 		copy.c_J5O = c_J5O.c_HBC ();
 		return copy;
@@ -255,15 +255,15 @@ partial class c_Q8A : EscherRecord {
 	}
 }
 
-class c_R8A : EscherContainerRecord {
+class DrawingContainerRecord : EscherContainerRecord {
 	DrawingPart attachedData;
 
 	internal c_Q8A c_VH7 {
 		get { return c_WE7 (typeof (c_Q8A)) as c_Q8A; }
 	}
 
-	internal c_U9A c_PG7 {
-		get { return c_WE7 (typeof (c_U9A)) as c_U9A; }
+	internal ShapeGroupContainerRecord c_PG7 {
+		get { return c_WE7 (typeof (ShapeGroupContainerRecord)) as ShapeGroupContainerRecord; }
 	}
 
 	internal DrawingPart DrawingPart {
@@ -271,7 +271,7 @@ class c_R8A : EscherContainerRecord {
 		set { attachedData = value; }
 	}
 
-	internal c_R8A () : base (OfficeArtRecordType.C) {
+	internal DrawingContainerRecord () : base (OfficeArtRecordType.C) {
 	}
 
 	static void CountShapes (EscherContainerRecord container, ref int shapeCount, ref int maxShapeId) {
@@ -297,13 +297,13 @@ class c_R8A : EscherContainerRecord {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_R8A x = (c_R8A)base.c_HBC ();
+		DrawingContainerRecord x = (DrawingContainerRecord)base.c_HBC ();
 		x.attachedData = attachedData;
 		return x;
 	}
 }
 
-class c_S8A : EscherRecord {
+class DrawingGroupRecord : EscherRecord {
 	int maxShapeId;
 	int shapesSaved;
 	int drawingsSaved;
@@ -328,7 +328,7 @@ class c_S8A : EscherRecord {
 		set { maxShapeId = value; }
 	}
 
-	internal c_S8A () : base (OfficeArtRecordType.G, 0) {
+	internal DrawingGroupRecord () : base (OfficeArtRecordType.G, 0) {
 		clusters = new System.Collections.Generic.List<c_F8A>();
 		shapesSaved = 1;
 	}
@@ -355,7 +355,7 @@ class c_S8A : EscherRecord {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_S8A x = (c_S8A)MemberwiseClone ();
+		DrawingGroupRecord x = (DrawingGroupRecord)MemberwiseClone ();
 		x.clusters = new System.Collections.Generic.List<c_F8A> (clusters.Count);
 		for (int i = 0, j = clusters.Count; i < j; i++) {
 			x.clusters.Add (clusters[i]);
@@ -364,20 +364,20 @@ class c_S8A : EscherRecord {
 	}
 }
 
-class c_T8A : EscherContainerRecord {
+class DrawingGroupContainerRecord : EscherContainerRecord {
 	internal c_L8A c_X7A {
 		get { return c_WE7 (typeof (c_L8A)) as c_L8A; }
 	}
 
-	internal c_S8A c_SH7 {
-		get { return c_WE7 (typeof (c_S8A)) as c_S8A; }
+	internal DrawingGroupRecord c_SH7 {
+		get { return c_WE7 (typeof (DrawingGroupRecord)) as DrawingGroupRecord; }
 	}
 
-	internal c_T8A () : base (OfficeArtRecordType.A) {
+	internal DrawingGroupContainerRecord () : base (OfficeArtRecordType.A) {
 	}
 }
 
-abstract class c_AAB : EscherRecord {
+abstract class BlipRecord : EscherRecord {
 	protected const int c_CT7 = 16;
 	System.Guid uid;
 	byte[] hash;
@@ -427,7 +427,7 @@ abstract class c_AAB : EscherRecord {
 		get { return (c_RJA != BlipType.H) ? false : true; }
 	}
 
-	protected c_AAB () {
+	protected BlipRecord () {
 	}
 
 	protected static System.Guid c_ML7 (System.IO.Stream stream) {
@@ -441,7 +441,7 @@ abstract class c_AAB : EscherRecord {
 	internal abstract override EscherRecord c_HBC ();
 }
 
-class c_V8A : c_AAB {
+class BitmapBlipRecord : BlipRecord {
 	const int ColorsUsedOffset = 32;
 	const int FileHeaderSize = 14;
 	const uint PaletteEntrySize = 4;
@@ -458,10 +458,10 @@ class c_V8A : c_AAB {
 		}
 	}
 
-	internal c_V8A () {
+	internal BitmapBlipRecord () {
 	}
 
-	internal c_V8A (System.Drawing.Image image) {
+	internal BitmapBlipRecord (System.Drawing.Image image) {
 		c_J5O.c_RJA = OfficeArtRecordType.CA;
 		c_J5O.c_XBG = 1130;
 		c_WB7 = System.Guid.NewGuid ();
@@ -481,7 +481,7 @@ class c_V8A : c_AAB {
 	};
 
 	protected override void c_YE7 (System.IO.Stream stream) {
-		c_WB7 = c_AAB.c_ML7 (stream);
+		c_WB7 = BlipRecord.c_ML7 (stream);
 		stream.ReadByte ();
 		int length;
 		length = c_J5O.c_QYB - 16 - 1;
@@ -520,7 +520,7 @@ class c_V8A : c_AAB {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_V8A copy = new c_V8A ();
+		BitmapBlipRecord copy = new BitmapBlipRecord ();
 		if (imageData != null) {
 			copy.imageData = new byte[imageData.Length];
 			imageData.CopyTo (copy.imageData, 0);
@@ -537,8 +537,8 @@ class c_V8A : c_AAB {
 		imageData = null;
 	}
 
-	internal static c_V8A c_OM7 (byte[] bytes, bool lossless) {
-		c_V8A blip = new c_V8A ();
+	internal static BitmapBlipRecord c_OM7 (byte[] bytes, bool lossless) {
+		BitmapBlipRecord blip = new BitmapBlipRecord ();
 		if (lossless) {
 			blip.c_J5O.c_RJA = OfficeArtRecordType.DA;
 			blip.c_J5O.c_XBG = 1760;
@@ -552,7 +552,7 @@ class c_V8A : c_AAB {
 	}
 }
 
-class c_W8A : c_AAB {
+class MetafileBlipRecord : BlipRecord {
 	int savedSize;
 	int boundsLeft;
 	int boundsTop;
@@ -587,10 +587,10 @@ class c_W8A : c_AAB {
 		}
 	}
 
-	internal c_W8A () {
+	internal MetafileBlipRecord () {
 	}
 
-	internal c_W8A (System.Drawing.Imaging.Metafile metafile) {
+	internal MetafileBlipRecord (System.Drawing.Imaging.Metafile metafile) {
 		c_J5O.c_RJA = OfficeArtRecordType.AA;
 		c_J5O.c_XBG = 980;
 		c_WB7 = System.Guid.NewGuid ();
@@ -613,7 +613,7 @@ class c_W8A : c_AAB {
 		filter = 254;
 	}
 
-	internal c_W8A (byte[] bytes, System.Drawing.Imaging.Metafile metafile) {
+	internal MetafileBlipRecord (byte[] bytes, System.Drawing.Imaging.Metafile metafile) {
 		if (metafile != null) {
 			c_J5O.c_RJA = OfficeArtRecordType.AA;
 			c_J5O.c_XBG = 980;
@@ -659,7 +659,7 @@ class c_W8A : c_AAB {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_W8A copy = (c_W8A)this.MemberwiseClone ();
+		MetafileBlipRecord copy = (MetafileBlipRecord)this.MemberwiseClone ();
 		try {
 			if (savedData != null) {
 				copy.savedData = new byte[savedData.Length];
@@ -683,7 +683,7 @@ class c_W8A : c_AAB {
 
 	protected override void c_YE7 (System.IO.Stream stream) {
 		int start = (int)stream.Position;
-		c_WB7 = c_AAB.c_ML7 (stream);
+		c_WB7 = BlipRecord.c_ML7 (stream);
 		savedSize = BinaryRecord.c_SKE (stream);
 		boundsLeft = BinaryRecord.c_SKE (stream);
 		boundsTop = BinaryRecord.c_SKE (stream);
@@ -764,7 +764,7 @@ class c_W8A : c_AAB {
 	}
 }
 
-class c_X8A : EscherRecord {
+class ShapeOptionsRecord : EscherRecord {
 	public const int c_QN7 = 0x0104;
 	public const int c_RN7 = 0x0106;
 	public const int c_X53 = 0x0080;
@@ -790,7 +790,7 @@ class c_X8A : EscherRecord {
 		set { properties = value; }
 	}
 
-	internal c_X8A () : base (OfficeArtRecordType.L, 3) {
+	internal ShapeOptionsRecord () : base (OfficeArtRecordType.L, 3) {
 		properties = new c_O9A ();
 	}
 
@@ -805,7 +805,7 @@ class c_X8A : EscherRecord {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_X8A copy = new c_X8A ();
+		ShapeOptionsRecord copy = new ShapeOptionsRecord ();
 		c_H8A property = null;
 		foreach (object item in properties.Values) {
 		    property = (c_H8A)item;

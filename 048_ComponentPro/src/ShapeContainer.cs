@@ -56,11 +56,11 @@ internal class ShapeContainer : EscherContainerRecord
 			OfficeArtShapeRecord current = (OfficeArtShapeRecord)this.c_WE7(typeof(OfficeArtShapeRecord));
 		}
 	}
-	internal c_X8A Options
+	internal ShapeOptionsRecord Options
 	{
 		get
 		{
-			return this.c_WE7(typeof(c_X8A)) as c_X8A;
+			return this.c_WE7(typeof(ShapeOptionsRecord)) as ShapeOptionsRecord;
 		}
 	}
 	/// <summary>
@@ -118,7 +118,7 @@ internal class ShapeContainer : EscherContainerRecord
 	/// </summary>
 	public uint GetPropertyValue(int propertyId)
 	{
-		c_X8A options = this.Options;
+		ShapeOptionsRecord options = this.Options;
 		if (options != null)
 		{
 			return options.c_R6W(propertyId);
@@ -127,7 +127,7 @@ internal class ShapeContainer : EscherContainerRecord
 	}
 	public byte[] GetComplexPropertyData(int propertyId)
 	{
-		c_X8A options = this.Options;
+		ShapeOptionsRecord options = this.Options;
 		if (options != null)
 		{
 			return options.c_WN7(propertyId);
@@ -328,7 +328,7 @@ internal class ShapeContainer : EscherContainerRecord
 		shape.c_YP7 = true;
 		shape.c_XP7 = true;
 		shape.c_SZW = 1025;
-		c_X8A options = new c_X8A();
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(447, false, 1048576u));
 		options.c_SMG.c_JEC(new c_J8A(459, false, 0u));
 		options.c_SMG.c_JEC(new c_J8A(511, false, 524288u));
@@ -480,7 +480,7 @@ internal class ShapeContainer : EscherContainerRecord
 		shape.c_GXA = c_BAB.DG;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
-		c_X8A options = new c_X8A();
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		if (watermark.Layout == ComponentPro.Word.WatermarkLayout.Diagonal)
 		{
 			options.c_SMG.c_JEC(new c_J8A(4, false, 20643840u));
@@ -549,12 +549,12 @@ internal class ShapeContainer : EscherContainerRecord
 	/// </summary>
 	internal void CreatePictureWatermark(int index, ComponentPro.Word.PictureWatermark watermark)
 	{
-		c_AAB blip = null;
+		BlipRecord blip = null;
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
-		c_X8A options = new c_X8A();
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 		options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
 		if (watermark.Washout)
@@ -574,12 +574,12 @@ internal class ShapeContainer : EscherContainerRecord
 		{
 			if (this.IsMetafile(watermark.Picture.RawFormat))
 			{
-				blip = new c_W8A(watermark.c_O3X.ImageBytes, watermark.c_O3X.Image as System.Drawing.Imaging.Metafile);
+				blip = new MetafileBlipRecord(watermark.c_O3X.ImageBytes, watermark.c_O3X.Image as System.Drawing.Imaging.Metafile);
 			}
 			else
 			{
 				bool lossless = this.IsLosslessBitmap(watermark.Picture.RawFormat);
-				blip = c_V8A.c_OM7(watermark.c_O3X.ImageBytes, lossless);
+				blip = BitmapBlipRecord.c_OM7(watermark.c_O3X.ImageBytes, lossless);
 			}
 			System.Guid uid = blip.c_WB7;
 			BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
@@ -626,15 +626,15 @@ internal class ShapeContainer : EscherContainerRecord
 	/// </summary>
 	public ShapeContainer CreatePicture(ComponentPro.Word.Picture picture, PictureAnchorLayout format)
 	{
-		c_AAB blip;
+		BlipRecord blip;
 		if (this.IsMetafile(picture.Image.RawFormat))
 		{
-			blip = new c_W8A(picture.ImageBytes, picture.Image as System.Drawing.Imaging.Metafile);
+			blip = new MetafileBlipRecord(picture.ImageBytes, picture.Image as System.Drawing.Imaging.Metafile);
 		}
 		else
 		{
 			bool lossless = this.IsLosslessBitmap(picture.Image.RawFormat);
-			blip = c_V8A.c_OM7(picture.ImageBytes, lossless);
+			blip = BitmapBlipRecord.c_OM7(picture.ImageBytes, lossless);
 		}
 		blip.c_HW3 = picture.c_HW3;
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
@@ -642,7 +642,7 @@ internal class ShapeContainer : EscherContainerRecord
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
 		this.ChildRecords.Add(shape);
-		c_X8A options = new c_X8A();
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		this.ChildRecords.Add(options);
 		this.ApplyPictureFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
@@ -688,7 +688,7 @@ internal class ShapeContainer : EscherContainerRecord
 		shape.c_GXA = c_BAB.ZC;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
-		c_X8A options = new c_X8A();
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 		options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
 		if (!string.IsNullOrEmpty(picture.AlternativeText))
@@ -703,15 +703,15 @@ internal class ShapeContainer : EscherContainerRecord
 			options.c_SMG.c_JEC(textProperty);
 		}
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_AAB blip;
+		BlipRecord blip;
 		if (this.IsMetafile(picture.Image.RawFormat))
 		{
-			blip = new c_W8A(picture.ImageBytes, picture.Image as System.Drawing.Imaging.Metafile);
+			blip = new MetafileBlipRecord(picture.ImageBytes, picture.Image as System.Drawing.Imaging.Metafile);
 		}
 		else
 		{
 			bool lossless = this.IsLosslessBitmap(picture.Image.RawFormat);
-			blip = c_V8A.c_OM7(picture.ImageBytes, lossless);
+			blip = BitmapBlipRecord.c_OM7(picture.ImageBytes, lossless);
 		}
 		System.Guid uid = blip.c_WB7;
 		BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
@@ -747,7 +747,7 @@ internal class ShapeContainer : EscherContainerRecord
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
 		this.ChildRecords.Add(shape);
-		c_X8A options = new c_X8A();
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		this.ChildRecords.Add(options);
 		this.ApplyTextBoxFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
@@ -811,7 +811,7 @@ internal class ShapeContainer : EscherContainerRecord
 		shape.c_GXA = c_BAB.ZC;
 		shape.c_YP7 = true;
 		shape.c_WP7 = true;
-		c_X8A options = new c_X8A();
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(127, false, 20971840u));
 		options.c_J5O.c_XBG = options.c_SMG.Count;
 		c_N8A clientData = new c_N8A();
@@ -837,7 +837,7 @@ internal class ShapeContainer : EscherContainerRecord
 	{
 		if (this.Options == null)
 		{
-			c_X8A options = new c_X8A();
+			ShapeOptionsRecord options = new ShapeOptionsRecord();
 			options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 			options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
 			options.c_J5O.c_XBG = options.c_SMG.Count;
@@ -862,7 +862,7 @@ internal class ShapeContainer : EscherContainerRecord
 	/// <summary>
 	/// Only c_BAB.ZC shapes yield a blip. Other shapes, and shapes without an entry, return null.
 	/// </summary>
-	public static c_AAB GetBlip(EscherRecord record)
+	public static BlipRecord GetBlip(EscherRecord record)
 	{
 		if (record == null)
 		{

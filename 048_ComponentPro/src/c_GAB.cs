@@ -110,29 +110,29 @@ internal class c_GAB : BinaryRecord
         switch (this.c_RJA)
         {
             case OfficeArtRecordType.A:
-                return new c_T8A();
+                return new DrawingGroupContainerRecord();
             case OfficeArtRecordType.B:
                 return new c_L8A();
             case OfficeArtRecordType.C:
-                return new c_R8A();
+                return new DrawingContainerRecord();
             case OfficeArtRecordType.D:
-                return new c_U9A();
+                return new ShapeGroupContainerRecord();
             case OfficeArtRecordType.E:
                 return new ShapeContainerRecord();
             case OfficeArtRecordType.F:
                 return new c_Q9A();
             case OfficeArtRecordType.G:
-                return new c_S8A();
+                return new DrawingGroupRecord();
             case OfficeArtRecordType.H:
                 return new BlipStoreEntryRecord();
             case OfficeArtRecordType.J:
                 return new c_Q8A();
             case OfficeArtRecordType.K:
-                return new c_T9A();
+                return new ShapeGroupRecord();
             case OfficeArtRecordType.M:
                 return new OfficeArtShapeRecord();
             case OfficeArtRecordType.L:
-                return new c_X8A();
+                return new ShapeOptionsRecord();
             case OfficeArtRecordType.O:
                 return new c_P8A();
             case OfficeArtRecordType.R:
@@ -141,11 +141,11 @@ internal class c_GAB : BinaryRecord
                 return new c_O8A();
             case OfficeArtRecordType.AA:
             case OfficeArtRecordType.BA:
-                return new c_W8A();
+                return new MetafileBlipRecord();
             case OfficeArtRecordType.CA:
             case OfficeArtRecordType.DA:
             case OfficeArtRecordType.EA:
-                return new c_V8A();
+                return new BitmapBlipRecord();
             case OfficeArtRecordType.FA:
                 return new c_U8A();
             case OfficeArtRecordType.NA:

@@ -155,11 +155,11 @@ internal class c_LAB : c_OBB
             this.dataOffset = (int)this.buffer.Position;
             this.shape = ShapeContainerRecord.c_VR7(this.header.TotalLength - this.header.HeaderLength, this.buffer);
             this.c_GH3();
-            c_AAB blip = ShapeContainerRecord.c_XR7(this.shape);
+            BlipRecord blip = ShapeContainerRecord.c_XR7(this.shape);
             this.isMetafile = blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Emf) || blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Wmf);
             if (this.isMetafile)
             {
-                c_W8A metafileBlip = blip as c_W8A;
+                MetafileBlipRecord metafileBlip = blip as MetafileBlipRecord;
                 this.compressionFlag = ((int)metafileBlip.c_QGB) == 0;
                 this.data = metafileBlip.c_GN7;
             }

@@ -837,8 +837,8 @@ using System.Collections.Generic;
 		}
 	}
 	private void WriteOfficeArt(Stream stream,Fib fib) {
-		c_R8A mainDrawing = officeArt.c_L6W(DrawingPart.A);
-		c_R8A headerDrawing = officeArt.c_L6W(DrawingPart.B);
+		DrawingContainerRecord mainDrawing = officeArt.c_L6W(DrawingPart.A);
+		DrawingContainerRecord headerDrawing = officeArt.c_L6W(DrawingPart.B);
 		if(mainDrawing == null && headerDrawing == null) {
 			return;
 		}

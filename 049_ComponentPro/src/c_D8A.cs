@@ -13,7 +13,7 @@ internal class c_D8A
       }
    }
 
-   internal c_T8A c_T6W;
+   internal DrawingGroupContainerRecord c_T6W;
    const int MainDrawingId = 1;
    const int HeaderDrawingId = 2;
    const int MainShapeIdBase = 1024;
@@ -49,12 +49,12 @@ internal class c_D8A
    internal void c_TYB(Stream stream, int length, Stream blipStream)
    {
       long end = stream.Position + length;
-      c_T6W = c_GAB.c_RF7(stream) as c_T8A;
+      c_T6W = c_GAB.c_RF7(stream) as DrawingGroupContainerRecord;
       if (c_T6W == null) { throw new System.ArgumentException("First Escher record is not DggContainer."); }
       while (stream.Position < end)
       {
          int kind = stream.ReadByte();
-         c_R8A drawing = c_GAB.c_RF7(stream) as c_R8A;
+         DrawingContainerRecord drawing = c_GAB.c_RF7(stream) as DrawingContainerRecord;
          if (drawing == null) { throw new System.ArgumentException("Expected DgContainer records only."); }
          drawing.DrawingPart = (DrawingPart)kind;
          c_V6W.Add(drawing);
@@ -65,7 +65,7 @@ internal class c_D8A
    }
 
    internal void c_FG7(Stream blipStream) {
-      foreach (c_R8A drawing in c_V6W) {
+      foreach (DrawingContainerRecord drawing in c_V6W) {
          LoadBlips(drawing, blipStream);
       }
    }
@@ -101,15 +101,15 @@ internal class c_D8A
       if (c_T6W == null) { InitializeRecords(); }
       c_W6W();
       DrawingPart kind = c_OG7(documentType);
-      c_R8A drawing = c_L6W(kind);
+      DrawingContainerRecord drawing = c_L6W(kind);
       drawing.c_PG7.ChildRecords.Add(record);
       RegisterBlips(record as EscherContainerRecord);
       c_EG7(record as EscherContainerRecord);
    }
 
-   internal c_R8A c_L6W(DrawingPart kind)
+   internal DrawingContainerRecord c_L6W(DrawingPart kind)
    {
-      foreach (c_R8A drawing in c_V6W)
+      foreach (DrawingContainerRecord drawing in c_V6W)
       {
          if (drawing.DrawingPart == kind) { return drawing; }
       }
@@ -125,7 +125,7 @@ internal class c_D8A
    {
       if (c_V6W.Count > 1)
       {
-         c_R8A drawing = c_V6W[1] as c_R8A;
+         DrawingContainerRecord drawing = c_V6W[1] as DrawingContainerRecord;
          if (drawing.DrawingPart == DrawingPart.B)
          { c_V6W.RemoveAt(1); }
          else
@@ -217,7 +217,7 @@ internal class c_D8A
 
    internal void c_FE7(int shapeId, bool isHeader)
    {
-      c_R8A drawing = c_L6W(isHeader ? DrawingPart.B : DrawingPart.A);
+      DrawingContainerRecord drawing = c_L6W(isHeader ? DrawingPart.B : DrawingPart.A);
       bool removed = false;
       EscherRecord record = null;
       c_N6W.Remove(shapeId);
@@ -259,7 +259,7 @@ internal class c_D8A
    }
    internal ShapeContainerRecord c_H6W()
    {
-      c_R8A drawing = c_L6W(DrawingPart.A);
+      DrawingContainerRecord drawing = c_L6W(DrawingPart.A);
       if (drawing != null) {
          foreach (EscherRecord record in drawing.ChildRecords) {
             if (record is ShapeContainerRecord) { return record as ShapeContainerRecord; }
@@ -308,13 +308,13 @@ internal class c_D8A
 
    private void UpdateDrawingGroup()
    {
-      c_S8A header = c_T6W.c_SH7;
+      DrawingGroupRecord header = c_T6W.c_SH7;
       int shapeCount = 0;
       header.c_UH7.Clear();
 
       for (int i = 0; i < c_V6W.Count; i++)
       {
-         c_R8A drawing = c_V6W[i] as c_R8A;
+         DrawingContainerRecord drawing = c_V6W[i] as DrawingContainerRecord;
          drawing.c_HG7();
          if (drawing.DrawingPart == DrawingPart.B && drawing.c_VH7.c_WH7 <= 1)
          {
@@ -343,7 +343,7 @@ internal class c_D8A
 
    private void WriteDrawings(Stream stream)
    {
-      foreach (c_R8A drawing in c_V6W)
+      foreach (DrawingContainerRecord drawing in c_V6W)
       {
          stream.WriteByte((byte)drawing.DrawingPart);
          drawing.GetDataLength(stream);
@@ -361,15 +361,15 @@ internal class c_D8A
 
    private void InitializeRecords()
    {
-      c_T6W = new c_T8A();
-      c_S8A header = new c_S8A();
+      c_T6W = new DrawingGroupContainerRecord();
+      DrawingGroupRecord header = new DrawingGroupRecord();
       c_T6W.ChildRecords.Add(header);
       c_T6W.ChildRecords.Add(new c_L8A());
    }
 
    private void CreateDrawing(DrawingPart kind, int drawingId, int shapeId)
    {
-      c_R8A drawing = new c_R8A();
+      DrawingContainerRecord drawing = new DrawingContainerRecord();
       drawing.DrawingPart = kind;
       c_V6W.Add(drawing);
       c_Q8A drawingRecord = new c_Q8A();
@@ -377,11 +377,11 @@ internal class c_D8A
       drawingRecord.c_WH7 = 1;
       drawingRecord.c_GJ7 = shapeId;
       drawing.ChildRecords.Add(drawingRecord);
-      c_U9A groupContainer = new c_U9A();
+      ShapeGroupContainerRecord groupContainer = new ShapeGroupContainerRecord();
       drawing.ChildRecords.Add(groupContainer);
       ShapeContainerRecord groupShape = new ShapeContainerRecord();
       groupContainer.ChildRecords.Add(groupShape);
-      c_T9A groupInfo = new c_T9A();
+      ShapeGroupRecord groupInfo = new ShapeGroupRecord();
       groupShape.ChildRecords.Add(groupInfo);
       OfficeArtShapeRecord shapeRecord = new OfficeArtShapeRecord();
       shapeRecord.c_SZW = shapeId;
@@ -514,7 +514,7 @@ internal class c_D8A
 
    private void RegisterAllShapes()
    {
-      foreach (c_R8A drawing in c_V6W)
+      foreach (DrawingContainerRecord drawing in c_V6W)
       { c_EG7(drawing as EscherContainerRecord); }
    }
 
@@ -532,9 +532,9 @@ internal class c_D8A
          {
             c_EG7(record as EscherContainerRecord);
          }
-         if ((record is c_U9A))
+         if ((record is ShapeGroupContainerRecord))
          {
-            c_U9A group = record as c_U9A;
+            ShapeGroupContainerRecord group = record as ShapeGroupContainerRecord;
             if (!c_N6W.ContainsKey(group.c_K0W.c_SZW))
             {
                c_N6W.Add(group.c_K0W.c_SZW, group);
@@ -562,10 +562,10 @@ internal class c_D8A
    {
       if (_shapesById != null) { _shapesById.Clear(); _shapesById = null; }
 
-      c_R8A drawing = null;
+      DrawingContainerRecord drawing = null;
       for (int i = 0, count = c_V6W.Count; i < count; i++)
       {
-         drawing = c_V6W[i] as c_R8A;
+         drawing = c_V6W[i] as DrawingContainerRecord;
          drawing.c_ZNB();
          drawing = null;
       }

@@ -61,7 +61,7 @@ namespace ComponentPro.Word
                     OfficeArtShapeRecord a = (OfficeArtShapeRecord)e;
                     this.AssignShapeId(a, bookmarks, ref sp_recno, ref textbox_scr_recno, ref bookmark_recno);
                 }
-                if (e is c_X8A) this.UpdateDrawingPointers((c_X8A)e, ref drawing_ptr);
+                if (e is ShapeOptionsRecord) this.UpdateDrawingPointers((ShapeOptionsRecord)e, ref drawing_ptr);
                 if (e is c_P8A) ((c_P8A)e).c_QE7 = drawing_ptr;
                 if (e is EscherContainer) ((EscherContainer)e).RenumberShapes(bookmarks, ref sp_recno, ref textbox_scr_recno, ref drawing_ptr, ref bookmark_recno);
             }
@@ -209,7 +209,7 @@ namespace ComponentPro.Word
             }
         }
 
-		private void UpdateDrawingPointers(c_X8A properties, ref int drawing_ptr)
+		private void UpdateDrawingPointers(ShapeOptionsRecord properties, ref int drawing_ptr)
 		{
 			int prev = drawing_ptr;
 			c_J8A pid = null;
@@ -324,7 +324,7 @@ namespace ComponentPro.Word
 		const int SPID_MAX = SPID_HEAD_DG_NEXT + 1024;
 
 		private Dictionary<int, EscherContainer> shapesById;
-		internal c_T8A GroupContainer;
+		internal DrawingGroupContainerRecord GroupContainer;
 		internal EscherRecordList Drawings;
 		private ShapeContainerRecord firstShape;
 		internal Dictionary<int, EscherContainer> ShapesById
@@ -367,7 +367,7 @@ namespace ComponentPro.Word
 		{
 			long read_sofar_position = ms_mlcpy.Position + length;
 			// Process DGG Container
-			this.GroupContainer = c_GAB.c_RF7(ms_mlcpy) as c_T8A;
+			this.GroupContainer = c_GAB.c_RF7(ms_mlcpy) as DrawingGroupContainerRecord;
 			if (this.GroupContainer == null)
 				throw new ArgumentException("First Escher record is not DggContainer.");
 
@@ -378,7 +378,7 @@ namespace ComponentPro.Word
 				// WriteDrawings writes the same byte back before each container, so the two must
 				// stay in step.
 				int di = ms_mlcpy.ReadByte();
-				c_R8A dg = c_GAB.c_RF7(ms_mlcpy) as c_R8A;
+				DrawingContainerRecord dg = c_GAB.c_RF7(ms_mlcpy) as DrawingContainerRecord;
 				if (dg == null)
 					throw new ArgumentException("Expected DgContainer records only.");
 
@@ -394,7 +394,7 @@ namespace ComponentPro.Word
 
 		internal void LoadBlips(Stream blipStream)
 		{
-			foreach (c_R8A subdraw in this.Drawings)
+			foreach (DrawingContainerRecord subdraw in this.Drawings)
 			{
 				LoadBlips(subdraw, blipStream);
 			}
@@ -432,17 +432,17 @@ namespace ComponentPro.Word
 			if (this.GroupContainer == null) this.CreateDgg();
 			this.EnsureDrawings();
 			DrawingPart drawingType = GetDrawingType(documentPart);
-			c_R8A drawing = GetDrawing(drawingType);
+			DrawingContainerRecord drawing = GetDrawing(drawingType);
             drawing.c_PG7.Children.Add(shape);
 			this.RegisterBlips(shape as EscherContainer);
             this.IndexShapes(shape as EscherContainer);
         }
 
-        internal c_R8A GetDrawing(DrawingPart drawingType)
+        internal DrawingContainerRecord GetDrawing(DrawingPart drawingType)
 		{
-			c_R8A draw = null;
+			DrawingContainerRecord draw = null;
 			// iterate over all subordinated Drawings to find desired one
-			foreach (c_R8A drawing in this.Drawings)
+			foreach (DrawingContainerRecord drawing in this.Drawings)
 			{
 				if (drawing.DrawingPart == drawingType)
 				{
@@ -462,7 +462,7 @@ namespace ComponentPro.Word
 		{
 			if (this.Drawings.Count > 1)
 			{
-				c_R8A draw = Drawings[1] as c_R8A;
+				DrawingContainerRecord draw = Drawings[1] as DrawingContainerRecord;
 				if (draw.DrawingPart == DrawingPart.B)
 				{
 					this.Drawings.RemoveAt(1);
@@ -566,7 +566,7 @@ namespace ComponentPro.Word
 		// Unlink external drawing object
 		internal void RemoveShape(int id, bool headers)
 		{
-			c_R8A draw = GetDrawing((headers == false) ? DrawingPart.A : DrawingPart.B);
+			DrawingContainerRecord draw = GetDrawing((headers == false) ? DrawingPart.A : DrawingPart.B);
 			bool found = false;
 			EscherRecord shape = null;
 			ShapesById.Remove(id);
@@ -618,7 +618,7 @@ namespace ComponentPro.Word
 		// Return the first top-level shape of the main drawing
 		internal ShapeContainerRecord GetFirstShape()
 		{
-			c_R8A draw = GetDrawing(DrawingPart.A);
+			DrawingContainerRecord draw = GetDrawing(DrawingPart.A);
 			if (draw != null)
 			{
 				foreach (EscherRecord shape in draw.Children)
@@ -685,13 +685,13 @@ namespace ComponentPro.Word
 		// Rebuild DGG
 		private void RebuildDgg()
 		{
-			c_S8A s = this.GroupContainer.c_SH7;
+			DrawingGroupRecord s = this.GroupContainer.c_SH7;
 			int Save = 0;
 			s.c_UH7.Clear();
 
 			for (int i = 0; i < Drawings.Count; i++)
 			{
-				c_R8A draw = Drawings[i] as c_R8A;
+				DrawingContainerRecord draw = Drawings[i] as DrawingContainerRecord;
 				draw.c_HG7();
 				// Depends on the dg record having just been refreshed by the call above, so its
 				// shape count reflects the current children.
@@ -729,7 +729,7 @@ namespace ComponentPro.Word
 
 		private void WriteDrawings(Stream stream)
 		{
-			foreach (c_R8A MainDrawing in this.Drawings)
+			foreach (DrawingContainerRecord MainDrawing in this.Drawings)
 			{
 				stream.WriteByte((byte)MainDrawing.DrawingPart);
 				MainDrawing.GetDataLength(stream);
@@ -746,8 +746,8 @@ namespace ComponentPro.Word
 
 		private void CreateDgg()
 		{
-			this.GroupContainer = new c_T8A();
-			c_S8A dgg = new c_S8A();
+			this.GroupContainer = new DrawingGroupContainerRecord();
+			DrawingGroupRecord dgg = new DrawingGroupRecord();
 			this.GroupContainer.Children.Add(dgg);
 			this.GroupContainer.Children.Add(new c_L8A());
 		}
@@ -755,7 +755,7 @@ namespace ComponentPro.Word
 		// New minimal drawing container
 		private void CreateDrawing(DrawingPart drawingType, int count, int master_id)
 		{
-			c_R8A drawing = new c_R8A();
+			DrawingContainerRecord drawing = new DrawingContainerRecord();
 			drawing.DrawingPart = drawingType;
 			this.Drawings.Add(drawing);
 
@@ -765,13 +765,13 @@ namespace ComponentPro.Word
 			dg.c_GJ7 = master_id;
 			drawing.Children.Add(dg);
 
-			c_U9A spgr = new c_U9A();
+			ShapeGroupContainerRecord spgr = new ShapeGroupContainerRecord();
 			drawing.Children.Add(spgr);
 
 			ShapeContainerRecord sp = new ShapeContainerRecord();
 			spgr.Children.Add(sp);
 
-			c_T9A spd = new c_T9A();
+			ShapeGroupRecord spd = new ShapeGroupRecord();
 			sp.Children.Add(spd);
 
 			OfficeArtShapeRecord prop = new OfficeArtShapeRecord();
@@ -937,7 +937,7 @@ namespace ComponentPro.Word
 
 		private void IndexShapes()
 		{
-			foreach (c_R8A tmp in this.Drawings)
+			foreach (DrawingContainerRecord tmp in this.Drawings)
 			{
 				this.IndexShapes((EscherContainer)tmp);
 			}
@@ -951,13 +951,13 @@ namespace ComponentPro.Word
 			}
 			else
 			{
-				c_U9A e;
+				ShapeGroupContainerRecord e;
 				foreach (EscherRecord TempEscherRecord2 in container.Children)
 				{
 					if (TempEscherRecord2 is EscherContainer) this.IndexShapes(TempEscherRecord2 as EscherContainer);
-					if (TempEscherRecord2 is c_U9A)
+					if (TempEscherRecord2 is ShapeGroupContainerRecord)
 					{
-						e = (c_U9A)TempEscherRecord2;
+						e = (ShapeGroupContainerRecord)TempEscherRecord2;
 						// The first container indexed under an id wins; later ones with the same
 						// id are ignored.
 						if (false == this.ShapesById.ContainsKey(e.c_K0W.c_SZW))
@@ -986,10 +986,10 @@ namespace ComponentPro.Word
 				this.shapesById.Clear();
 				this.shapesById = null;
 			}
-			c_R8A drawing = null;
+			DrawingContainerRecord drawing = null;
 			for (int c = 0, tmp = this.Drawings.Count; c < tmp; c++)
 			{
-				drawing = this.Drawings[c] as c_R8A;
+				drawing = this.Drawings[c] as DrawingContainerRecord;
 				drawing.c_ZNB();
 				drawing = (null);
 			}

@@ -80,7 +80,7 @@ internal class EscherContainerRecord : EscherContainer
 internal class ShapeContainerRecord : ShapeContainer
 {
     internal OfficeArtShapeRecord c_K0W { get { return ShapeRecord; } }
-    internal c_X8A c_H0W { get { return Options; } }
+    internal ShapeOptionsRecord c_H0W { get { return Options; } }
     internal c_P9A c_RDX { get { return Anchor; } }
     internal BlipStoreEntryRecord c_M0W { get { return BlipEntry; } set { BlipEntry = value; } }
     internal int c_NJ7 { get { return BlipId; } set { BlipId = value; } }
@@ -117,7 +117,7 @@ internal class ShapeContainerRecord : ShapeContainer
     internal ShapeContainer c_UR7() { return CreateInlineShape(); }
 
     internal static ShapeContainerRecord c_VR7(int length, Stream stream) { return Read(length, stream) as ShapeContainerRecord; }
-    internal static c_AAB c_XR7(EscherRecord record) { return GetBlip(record); }
+    internal static BlipRecord c_XR7(EscherRecord record) { return GetBlip(record); }
 }
 
 /// <summary>A shape record (FSP, 0xF00A): the shape id and the flags; the shape type is the record's instance.</summary>

@@ -626,16 +626,16 @@ namespace ComponentPro.Word
 
         private c_V9A CreatePicture(ShapeContainerRecord sdp, FileShapeAddress fspa)
         {
-            c_AAB blip = ShapeContainerRecord.c_XR7(sdp);
+            BlipRecord blip = ShapeContainerRecord.c_XR7(sdp);
             c_V9A picture = null;
 			if ( blip != null ) {
 				try {
 					// A blip of this kind with c_QGB equal to 0 is built from c_GN7, and c_KDX is
 					// set on the picture. All other blips use c_T0W.
-					if( blip is c_W8A && ( ( c_W8A )blip ).c_QGB == 0 ) {
-						//如果c_W8A.c_QGB == 0而c_W8A == c_AD2等，在引擎内部会去掉，图片的头，据说
+					if( blip is MetafileBlipRecord && ( ( MetafileBlipRecord )blip ).c_QGB == 0 ) {
+						//如果MetafileBlipRecord.c_QGB == 0而MetafileBlipRecord == c_AD2等，在引擎内部会去掉，图片的头，据说
 						//是怕有些图片不能用图片的头解码 
-						picture = new c_V9A( ( ( c_W8A )blip ).c_GN7 ) ;
+						picture = new c_V9A( ( ( MetafileBlipRecord )blip ).c_GN7 ) ;
 						picture.c_KDX  = true ;
 					} else {
 						picture = new c_V9A( blip.c_T0W ) ;

@@ -1091,7 +1091,7 @@ namespace CP.Word
         internal void c_VQ8(Picture picture, c_S9A existing, PictureAnchorLayout watermarkShape)
         {
             if (existing == null || existing.c_M0W == null
-                || (picture.c_YVM && existing.c_M0W.c_W7A is c_V8A || (existing != null && existing.c_M0W.c_W7A.c_L0W == true)
+                || (picture.c_YVM && existing.c_M0W.c_W7A is BitmapBlipRecord || (existing != null && existing.c_M0W.c_W7A.c_L0W == true)
                 || picture.Document.c_N0W == true))
             {
                 existing = new ShapeContainerRecord();

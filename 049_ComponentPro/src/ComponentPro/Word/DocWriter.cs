@@ -1061,7 +1061,7 @@ namespace ComponentPro.Word
             if (picture.c_V9A.c_J0W == null
                 || picture.c_V9A.c_J0W.c_K0W == null
                 || (picture.c_V9A.c_J0W != null && picture.c_V9A.c_J0W.c_M0W.c_W7A.c_L0W)
-                || (picture.c_YVM && picture.c_V9A.c_J0W.c_M0W.c_W7A is c_V8A)
+                || (picture.c_YVM && picture.c_V9A.c_J0W.c_M0W.c_W7A is BitmapBlipRecord)
                 || picture.Document.c_N0W)
             {
                 Writer.c_O0W(picture, height, width);

@@ -1,8 +1,8 @@
 using ComponentPro.Word;
-internal class c_T9A : EscherRecord
+internal class ShapeGroupRecord : EscherRecord
 {
     // Methods
-    internal c_T9A() : base(OfficeArtRecordType.K, 1)
+    internal ShapeGroupRecord() : base(OfficeArtRecordType.K, 1)
     {
         return;
     }
@@ -27,7 +27,7 @@ internal class c_T9A : EscherRecord
     
     internal override EscherRecord c_HBC()
     {
-        return ((c_T9A)this.MemberwiseClone());
+        return ((ShapeGroupRecord)this.MemberwiseClone());
     }
     
     

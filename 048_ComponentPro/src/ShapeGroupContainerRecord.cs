@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class c_U9A : EscherContainerRecord
+internal class ShapeGroupContainerRecord : EscherContainerRecord
 {
     // Properties
     internal OfficeArtShapeRecord c_K0W
@@ -18,7 +18,7 @@ internal class c_U9A : EscherContainerRecord
     
     
     // Methods
-    internal c_U9A() : base(OfficeArtRecordType.D)
+    internal ShapeGroupContainerRecord() : base(OfficeArtRecordType.D)
     {
         return;
     }
