@@ -137,12 +137,12 @@ internal abstract class ElementLayouter
         {
             var paragraph = widget as ILayoutWidgetContainer;
             if (paragraph.c_N2A.c_OJ2)
-                return new c_W2A(paragraph, owner);
+                return new LineLayouter(paragraph, owner);
             return new FlowItemsLayouter(paragraph, owner);
         }
-        if (widget is c_E2A)
+        if (widget is IMeasurableWidget)
         {
-            return new c_X2A(widget as c_E2A, owner);
+            return new LeafLayouter(widget as IMeasurableWidget, owner);
         }
 
         ITableWidget tb = null;
@@ -153,12 +153,12 @@ internal abstract class ElementLayouter
         
         if (tb != null)
         {
-            return new c_Y2A(tb, owner);
+            return new TableLayouter(tb, owner);
         }
 
         if (widget is SplitTableRest)
         {
-            return new c_Y2A(widget as SplitTableRest, owner);
+            return new TableLayouter(widget as SplitTableRest, owner);
         }
 
 

@@ -1,4 +1,4 @@
-// Written from their callers (the line widget LaidOutWidget, the item layouter c_X2A and the cell layouter c_W2A): a text
+// Written from their callers (the line widget LaidOutWidget, the item layouter LeafLayouter and the cell layouter LineLayouter): a text
 // widget, and the piece of one that a line holds when the text is split at the end of a line.
 using System.Drawing;
 using ComponentPro.Word;
@@ -17,7 +17,7 @@ internal interface ITextWidget : IMeasurableText, ILayoutWidget
 
 /// <summary>A piece of a text widget's text (<c>PieceText</c>) laid out on a line of its own: measured and drawn with the
 /// source's format, and split again at a word where it does not fit.</summary>
-internal class TextWidgetPiece : c_F2A
+internal class TextWidgetPiece : ISplittableWidget
 {
     private readonly ITextWidget source;
     private string text;
@@ -58,14 +58,14 @@ internal class TextWidgetPiece : c_F2A
     }
 
     /// <summary>The words that fit the width, and the rest; null when no word fits or all of them do.</summary>
-    public c_F2A[] c_OY3(DocumentRenderer renderer, SizeF pageSize)
+    public ISplittableWidget[] c_OY3(DocumentRenderer renderer, SizeF pageSize)
     {
         if (string.IsNullOrEmpty(text))
             return null;
         int last = renderer.c_NY3(text, source, pageSize.Width, false, false, pageSize.Width);
         if (last < 0 || last >= text.Length - 1)
             return null;
-        return new c_F2A[] { new TextWidgetPiece(source, text.Substring(0, last + 1)), new TextWidgetPiece(source, text.Substring(last + 1)) };
+        return new ISplittableWidget[] { new TextWidgetPiece(source, text.Substring(0, last + 1)), new TextWidgetPiece(source, text.Substring(last + 1)) };
     }
 
     public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)

@@ -1,4 +1,4 @@
-// Written from their callers (the page layouter DocumentLayouter, the widget layouters ParagraphFlowLayouter, ElementLayouter, FlowItemsLayouter, c_W2A, c_X2A, c_Y2A and the model's widgets): the layout contracts and layout information of the page-by-page layout.
+// Written from their callers (the page layouter DocumentLayouter, the widget layouters ParagraphFlowLayouter, ElementLayouter, FlowItemsLayouter, LineLayouter, LeafLayouter, TableLayouter and the model's widgets): the layout contracts and layout information of the page-by-page layout.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    public partial class BookmarkEnd : ParagraphItem, c_E2A, ILayoutWidget
+    public partial class BookmarkEnd : ParagraphItem, IMeasurableWidget, ILayoutWidget
     {
         // This copy's fields under its names: the other copy (049) declares them.
         private bool m_isCellGroupBookmark { get { return isCellGroupBookmark; } set { isCellGroupBookmark = value; } }
@@ -150,7 +150,7 @@ namespace ComponentPro.Word
         }
 
         #endregion Create Layout Info Node
-        SizeF c_E2A.c_K4S(DocumentRenderer measurer)
+        SizeF IMeasurableWidget.c_K4S(DocumentRenderer measurer)
         {
             // The size has zero width and the height of one space in the paragraph-break font.
             return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };

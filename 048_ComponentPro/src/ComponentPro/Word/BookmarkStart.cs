@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    public partial class BookmarkStart : ParagraphItem, c_E2A, ILayoutWidget
+    public partial class BookmarkStart : ParagraphItem, IMeasurableWidget, ILayoutWidget
     {
         // This copy's fields under its names: the other copy (049) declares them.
         private bool m_isCellGroupBookmark { get { return isCellGroupBookmark; } set { isCellGroupBookmark = value; } }
@@ -175,7 +175,7 @@ namespace ComponentPro.Word
         }
 
         #endregion Create Layout Info Node
-        SizeF c_E2A.c_K4S(DocumentRenderer measurer)
+        SizeF IMeasurableWidget.c_K4S(DocumentRenderer measurer)
         {
             return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
         }

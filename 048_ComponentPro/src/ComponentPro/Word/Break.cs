@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 
 namespace ComponentPro.Word {
-  public partial class Break : ParagraphItem, c_E2A, ILayoutWidget {
+  public partial class Break : ParagraphItem, IMeasurableWidget, ILayoutWidget {
     public override NodeType NodeType {
       get { return NodeType.Break; }
     }
@@ -90,7 +90,7 @@ namespace ComponentPro.Word {
 
     #endregion Create Layout Info Node
 
-    SizeF c_E2A.c_K4S(DocumentRenderer measurer) {
+    SizeF IMeasurableWidget.c_K4S(DocumentRenderer measurer) {
       SizeF size = new SizeF();
       Paragraph paragraph = OwnerParagraph;
       TextRange textRange = null;

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents OLE (Object Linking and Embedding) object in a document.
     /// </summary>
-    public class OleObject : ParagraphItem, c_E2A, ILayoutWidget
+    public class OleObject : ParagraphItem, IMeasurableWidget, ILayoutWidget
     {
         const string ObjectPoolName = "ObjectPool";
 
@@ -574,7 +574,7 @@ namespace ComponentPro.Word
             m_Ole2 = null;
         }
 
-        SizeF c_E2A.c_K4S(DocumentRenderer context)
+        SizeF IMeasurableWidget.c_K4S(DocumentRenderer context)
         {
             if (c_O01 != null)
             {

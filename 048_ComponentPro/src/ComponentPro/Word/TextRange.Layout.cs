@@ -1,4 +1,4 @@
-// Written from its callers (the line widget LaidOutWidget, the item layouter c_X2A): a text range as the text widget the page
+// Written from its callers (the line widget LaidOutWidget, the item layouter LeafLayouter): a text range as the text widget the page
 // layouter splits and aligns.
 using System.Drawing;
 

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents information about field.
     /// </summary>
-    public partial class WordField : TextRange, ILayoutWidget, c_E2A
+    public partial class WordField : TextRange, ILayoutWidget, IMeasurableWidget
     {
         private FieldType fieldtype;
 
@@ -1013,7 +1013,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Field types not listed here measure as SizeF.Empty.
         /// </summary>
-        SizeF c_E2A.c_K4S(DocumentRenderer helper)
+        SizeF IMeasurableWidget.c_K4S(DocumentRenderer helper)
         {
             SizeF size = SizeF.Empty;
             string text = "";

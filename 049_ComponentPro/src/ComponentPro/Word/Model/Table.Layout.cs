@@ -1,4 +1,4 @@
-// Written from its callers (the widget layouters ElementLayouter, FlowItemsLayouter, c_Y2A and the renderer DocumentRenderer): the table as the table
+// Written from its callers (the widget layouters ElementLayouter, FlowItemsLayouter, TableLayouter and the renderer DocumentRenderer): the table as the table
 // widget the page layouter lays out, its rows and cells, and its layout information.
 namespace ComponentPro.Word
 {

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents width-resizable graphics header.
     /// </summary>
-    internal interface c_E2A : ILayoutWidget
+    internal interface IMeasurableWidget : ILayoutWidget
     {
         /// <summary>
         /// Returns the size of the graphics header.

@@ -6,7 +6,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents height-resizable graphics header.
     /// </summary>
-    internal interface c_F2A : c_E2A, ILayoutWidget
+    internal interface ISplittableWidget : IMeasurableWidget, ILayoutWidget
     {
         /// <summary>
         /// Returns the graphics header pieces.
@@ -14,6 +14,6 @@ namespace ComponentPro.Word
         /// <param name="unitsConvertor">The <c>UnitsConvertor</c> object.</param>
         /// <param name="pageSize">The page size.</param>
         /// <returns>An array of graphics header pieces.</returns>
-        c_F2A[] c_OY3(DocumentRenderer unitsConvertor, SizeF pageSize);
+        ISplittableWidget[] c_OY3(DocumentRenderer unitsConvertor, SizeF pageSize);
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using ComponentPro.Word;
 
-internal class c_X2A : ElementLayouter {
+internal class LeafLayouter : ElementLayouter {
     /// <summary>
     /// Horizontal slack used both to test overlap with floats and as the minimum usable width
     /// beside a float.
@@ -19,12 +19,12 @@ internal class c_X2A : ElementLayouter {
 
     private bool tabAlignFlag;
 
-    public c_X2A(c_E2A item, IWidgetLayoutReceiver context)
+    public LeafLayouter(IMeasurableWidget item, IWidgetLayoutReceiver context)
         : base(item, context) {
     }
 
-    public c_E2A c_OF5 {
-        get { return c_LUN as c_E2A; }
+    public IMeasurableWidget c_OF5 {
+        get { return c_LUN as IMeasurableWidget; }
     }
 
     /// <summary>
@@ -87,7 +87,7 @@ internal class c_X2A : ElementLayouter {
             }
         }
         else {
-            var splittable = c_OF5 as c_F2A;
+            var splittable = c_OF5 as ISplittableWidget;
 
             if (splittable != null) {
                 //如果本身可以放下，那么就分割
@@ -332,7 +332,7 @@ internal class c_X2A : ElementLayouter {
             !c_KMG((next = (TextRange)((TextRange)c_OF5).NextSibling).Text) && size.Width <= rect.Width) {
             var nextSize = c_J0A.c_RF3(next, next.Text);
             if ((size + nextSize).Width > rect.Width) {
-                var splittable = c_OF5 as c_F2A;
+                var splittable = c_OF5 as ISplittableWidget;
                 c_XH5(splittable, size);
                 c_RE5();
                 return c_TC4;
@@ -362,12 +362,12 @@ internal class c_X2A : ElementLayouter {
     /// a run with no space gives an empty head and the whole text as the tail. A tab item is used
     /// as both parts.
     /// </summary>
-    internal void c_XH5(c_F2A item, SizeF size) {
+    internal void c_XH5(ISplittableWidget item, SizeF size) {
         if (item != null) {
             if (size.Height <= c_KE5.c_KA5.Height) {
-                c_F2A[] parts;
+                ISplittableWidget[] parts;
                 if (c_N2A is TabStopLayoutInfo) {
-                    parts = new c_F2A[] {item, item};
+                    parts = new ISplittableWidget[] {item, item};
                 }
                 else {
                     var source = c_OF5 as ITextWidget;
@@ -379,7 +379,7 @@ internal class c_X2A : ElementLayouter {
                         head = head + words[i] + " ";
                     }
 
-                    parts = new c_F2A[] {
+                    parts = new ISplittableWidget[] {
                                         new TextWidgetPiece(source, head), new TextWidgetPiece(source, words[words.Length - 1])
                                     };
                 }
@@ -486,7 +486,7 @@ internal class c_X2A : ElementLayouter {
     /// <summary>
     ///     移动rect位置
     /// </summary>
-    internal void c_SG5(c_E2A item, SizeF size, ref RectangleF rect) {
+    internal void c_SG5(IMeasurableWidget item, SizeF size, ref RectangleF rect) {
         // c_KB4 holds the floating rectangles and c_MB4 holds their wrapping styles at the same
         // index. Each step works on the rect left by the previous float, so the list order affects
         // the result.
@@ -646,7 +646,7 @@ internal class c_X2A : ElementLayouter {
         }
     }
 
-    private void ExtendForCellPadding(c_E2A item, SizeF size, ref RectangleF rect) {
+    private void ExtendForCellPadding(IMeasurableWidget item, SizeF size, ref RectangleF rect) {
         if (size.Width > rect.Width && item is TextRange) {
             var range = item as TextRange;
             if (range.OwnerParagraph != null) {
@@ -661,7 +661,7 @@ internal class c_X2A : ElementLayouter {
         }
     }
 
-    private void SplitAtTab(c_E2A item) {
+    private void SplitAtTab(IMeasurableWidget item) {
         if (c_OF5 is TextRange) {
             var range = c_OF5 as TextRange;
             var paragraph = range.OwnerParagraph;
@@ -690,7 +690,7 @@ internal class c_X2A : ElementLayouter {
         }
     }
 
-    private void FillWithDots(c_E2A item, float width) {
+    private void FillWithDots(IMeasurableWidget item, float width) {
         if (item is TextRange) {
             var range = item as TextRange;
             range.Text = "";
@@ -719,7 +719,7 @@ internal class c_X2A : ElementLayouter {
         }
     }
 
-    private void FillWithUnderscores(c_E2A item, float width) {
+    private void FillWithUnderscores(IMeasurableWidget item, float width) {
         if (item is TextRange) {
             var range = item as TextRange;
             range.Text = "";
@@ -743,7 +743,7 @@ internal class c_X2A : ElementLayouter {
         }
     }
 
-    private void FillWithHyphens(c_E2A item, float width) {
+    private void FillWithHyphens(IMeasurableWidget item, float width) {
         if (item is TextRange) {
             var range = item as TextRange;
             range.Text = "";
@@ -768,7 +768,7 @@ internal class c_X2A : ElementLayouter {
         }
     }
 
-    private void FillWithSpaces(c_E2A item, float width) {
+    private void FillWithSpaces(IMeasurableWidget item, float width) {
         if (item is TextRange) {
             var range = item as TextRange;
             range.Text = "";
@@ -781,7 +781,7 @@ internal class c_X2A : ElementLayouter {
         }
     }
 
-    private void FindItemIndex(c_E2A item) {
+    private void FindItemIndex(IMeasurableWidget item) {
         TextRange range = null;
         if (item is TextRange || item is TextWidgetPiece || item is Picture) {
             if (item is TextRange) {
@@ -1045,10 +1045,10 @@ internal class c_X2A : ElementLayouter {
         c_TC4.c_PE4 = c_GG5.c_LK2;
     }
 
-    private void SplitItem(c_F2A item) {
-        c_F2A[] parts;
+    private void SplitItem(ISplittableWidget item) {
+        ISplittableWidget[] parts;
         if (c_N2A is TabStopLayoutInfo) {
-            parts = new c_F2A[] {item, item};
+            parts = new ISplittableWidget[] {item, item};
         }
         else {
             // Tab items are not split: the same item is used as both parts. Other items are split

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Drawing;
 
 
-internal class c_Y2A : ElementLayouter
+internal class TableLayouter : ElementLayouter
 {
 	private bool layoutHeader;
 
@@ -73,7 +73,7 @@ internal class c_Y2A : ElementLayouter
 		}
 	}
 
-	public c_Y2A(SplitTableRest splitInfo, IWidgetLayoutReceiver context)
+	public TableLayouter(SplitTableRest splitInfo, IWidgetLayoutReceiver context)
 		: base(splitInfo.c_EK5, context)
 	{
 		layoutHeader = true;
@@ -82,7 +82,7 @@ internal class c_Y2A : ElementLayouter
 		isContinuedTable = true;
 	}
 
-	public c_Y2A(ITableWidget owner, IWidgetLayoutReceiver context)
+	public TableLayouter(ITableWidget owner, IWidgetLayoutReceiver context)
 		: base(owner, context)
 	{
 	}

@@ -5,9 +5,9 @@ using System.Collections.Specialized;
 using System.Drawing;
 namespace ComponentPro.Word
 {
-    internal class c_W2A:FlowItemsLayouter
+    internal class LineLayouter:FlowItemsLayouter
     {
-        public c_W2A(ILayoutWidgetContainer widget, IWidgetLayoutReceiver layouter)
+        public LineLayouter(ILayoutWidgetContainer widget, IWidgetLayoutReceiver layouter)
             : base(widget, layouter)
         {
             c_JE5 = true;
@@ -79,8 +79,8 @@ namespace ComponentPro.Word
             // Per-line state is reset after each placement, so that it does not carry into the
             // next line.
             CurrentItem = childWidget.c_P0N(bounds);
-            c_X2A.c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
-            c_X2A.c_HG5 = 0;
+            LeafLayouter.c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
+            LeafLayouter.c_HG5 = 0;
         }
         protected override ElementLayouter c_FF5()
         {
