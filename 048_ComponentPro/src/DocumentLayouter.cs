@@ -430,10 +430,10 @@ internal class DocumentLayouter : IPageLayouter
             {
                 // With a single-column previous section, the new section starts at the bottom of
                 // the last root on the page, measured from the top of the body.
-                int i = CurrentPage.c_PB4.Count;
+                int i = CurrentPage.Widgets.Count;
                 // For example, a last root with Bottom 300 and a body top of 72 gives an offset of
                 // 228.
-                this.sectionOffset = this.CurrentPage.c_PB4[i - 1].c_XON.Bottom - this.bodyTop;
+                this.sectionOffset = this.CurrentPage.Widgets[i - 1].c_XON.Bottom - this.bodyTop;
                 this.maxColumnHeight = this.sectionOffset;
             }
             if (!forcePageBreak)//not is page of EvenPage or OddPage
@@ -455,10 +455,10 @@ internal class DocumentLayouter : IPageLayouter
     {
         // More than two roots means the header, the footer and at least one body root. Only then
         // is the deepest last leaf checked for a page break.
-        if (CurrentPage.c_PB4.Count > 2)
+        if (CurrentPage.Widgets.Count > 2)
         {
-            int i = CurrentPage.c_PB4.Count;
-            LaidOutWidget node1 = CurrentPage.c_PB4[i - 1];
+            int i = CurrentPage.Widgets.Count;
+            LaidOutWidget node1 = CurrentPage.Widgets[i - 1];
             // Follows the last child at each level down to the final leaf.
             while (node1.c_MJ2.Count != 0)
             {
@@ -692,9 +692,9 @@ internal class DocumentLayouter : IPageLayouter
         {
             result = true;
         }
-        else if (node is SplitContainerRest && ((SplitContainerRest)node).c_DC4 is ComponentPro.Word.Paragraph)
+        else if (node is SplitContainerRest && ((SplitContainerRest)node).Container is ComponentPro.Word.Paragraph)
         {
-            ComponentPro.Word.Paragraph ref_para = ((SplitContainerRest)node).c_DC4 as ComponentPro.Word.Paragraph;
+            ComponentPro.Word.Paragraph ref_para = ((SplitContainerRest)node).Container as ComponentPro.Word.Paragraph;
             if (!string.IsNullOrEmpty(ref_para.Text))
             {
                 result = true;
@@ -718,7 +718,7 @@ internal class DocumentLayouter : IPageLayouter
                 DocumentRenderer painter = new DocumentRenderer();
                 // The page field shows the one-based number of the current page, and the node is
                 // resized to the measured size of that text.
-                node.c_BPZ = (CurrentPage.c_AFS + 1).ToString();
+                node.c_BPZ = (CurrentPage.PageIndex + 1).ToString();
                 // The cast throws if the field is not a TextRange, so the null check below only
                 // covers a null result.
                 TextRange range = (TextRange)field;
@@ -739,7 +739,7 @@ internal class DocumentLayouter : IPageLayouter
             {
                 if (c_QA4 && c_FL3)
                 {
-                    c_SK3.Add(CurrentPage.c_AFS + 1);
+                    c_SK3.Add(CurrentPage.PageIndex + 1);
                 }
             }
             // Every field leaf, of any type, requests a second layout pass.
@@ -752,7 +752,7 @@ internal class DocumentLayouter : IPageLayouter
             {
                 if (this.HasText(node.c_P9M))
                 {
-                    this.c_SK3.Add(this.CurrentPage.c_AFS + 1);
+                    this.c_SK3.Add(this.CurrentPage.PageIndex + 1);
                 }
             }
         }
@@ -943,7 +943,7 @@ internal class DocumentLayouter : IPageLayouter
         MarkSectionTables(newRoot);
         // Tables that end a section have their last row marked before the root is stored on the
         // page.
-        CurrentPage.c_PB4.Add(newRoot);
+        CurrentPage.Widgets.Add(newRoot);
     }
     // seperate former 2 column
     private void MarkSectionTables(LaidOutWidget root)
@@ -954,7 +954,7 @@ internal class DocumentLayouter : IPageLayouter
             if (child != null)
             {
                 Section section = child.c_P9M as ComponentPro.Word.Section;
-                if ((section != null) || ((child.c_P9M is SplitContainerRest) && (((SplitContainerRest)child.c_P9M).c_DC4 is ComponentPro.Word.Section)))
+                if ((section != null) || ((child.c_P9M is SplitContainerRest) && (((SplitContainerRest)child.c_P9M).Container is ComponentPro.Word.Section)))
                 {
                     if (child.c_MJ2.Count > 0)
                     {
@@ -1019,7 +1019,7 @@ internal class DocumentLayouter : IPageLayouter
             SplitContainerRest container = rowNode as SplitContainerRest;//SplitContainer
             if (container != null)
             {
-                section1 = container.c_DC4 as Section;//currentsection
+                section1 = container.Container as Section;//currentsection
             }
         }
         // reset section, seperate former 2 column.
@@ -1078,7 +1078,7 @@ internal class DocumentLayouter : IPageLayouter
     {
         // Break tracking needs a body root beyond the header and footer, and is skipped while
         // columns are being balanced.
-        if (CurrentPage.c_PB4.Count >= 2 && columnBreak != false && !balanceColumns)
+        if (CurrentPage.Widgets.Count >= 2 && columnBreak != false && !balanceColumns)
         {
             columnBreak = false;
             LaidOutWidget node1 = node;
@@ -1161,7 +1161,7 @@ internal class DocumentLayouter : IPageLayouter
     internal bool c_LD4(out RectangleF bounds)
     {
         // The header gets an area only on a page that holds no roots yet.
-        if (this.CurrentPage.c_PB4.Count != 0)
+        if (this.CurrentPage.Widgets.Count != 0)
         {
             bounds = RectangleF.Empty;
         }
@@ -1174,13 +1174,13 @@ internal class DocumentLayouter : IPageLayouter
 
     internal void c_OD4(LaidOutWidget node)
     {
-        CurrentPage.c_PB4.Add(node);
+        CurrentPage.Widgets.Add(node);
     }
 
     internal bool c_PD4(out RectangleF bounds)
     {
         // The footer gets an area only when the page holds exactly one root, the header.
-        if (this.CurrentPage.c_PB4.Count != 1)
+        if (this.CurrentPage.Widgets.Count != 1)
         {
             bounds = RectangleF.Empty;
         }
@@ -1196,7 +1196,7 @@ internal class DocumentLayouter : IPageLayouter
         c_SD4(newRoot);
         // The footer root is moved by minus its own height before it is stored.
         newRoot.Offset(0.0, -newRoot.c_XON.Height);
-        CurrentPage.c_PB4.Add(newRoot);
+        CurrentPage.Widgets.Add(newRoot);
     }
     internal void c_SD4(LaidOutWidget root)
     {

@@ -91,18 +91,18 @@ internal class LeafLayouter : ElementLayouter {
 
             if (splittable != null) {
                 //如果本身可以放下，那么就分割
-                if (size.Height <= c_KE5.c_KA5.Height) {
+                if (size.Height <= c_KE5.ContentArea.Height) {
                     SplitItem(splittable);
                 }
                 else {
                     c_GE5 = c_N3A.B;
-                    // Always true in this branch, because the height already exceeds c_KA5.
-                    c_LE5 = size.Height > c_KE5.c_KA5.Height;
+                    // Always true in this branch, because the height already exceeds ContentArea.
+                    c_LE5 = size.Height > c_KE5.ContentArea.Height;
                 }
             }
             else {
                 c_GE5 = c_N3A.B;
-                c_LE5 = size.Height > c_KE5.c_KA5.Height;
+                c_LE5 = size.Height > c_KE5.ContentArea.Height;
             }
         }
         // Passes the result to c_ME5 only when c_N2A is a c_L2A with c_FQ3 of -1 or more and a
@@ -122,24 +122,24 @@ internal class LeafLayouter : ElementLayouter {
 
         if (inCell && item is TextRange) {
             cell = ((TextRange)item).OwnerParagraph.Owner as TableCell;
-            tab.c_AE5 = ((TableLayoutInfoBase)cell.c_T41).c_YD5;
+            tab.StopsOffset = ((TableLayoutInfoBase)cell.c_T41).c_YD5;
         }
 
         // Casts unconditionally, so this requires a TextRange item with an owner paragraph.
         leftIndent = ((TextRange)item).OwnerParagraph.ParagraphFormat.LeftIndent;
-        var width = (float)tab.c_BK2(x);
+        var width = (float)tab.GetWidthToNextStop(x);
         // When the tab stop falls before the left indent, the tab stretches to the indent.
-        // Example: leftIndent 36, c_AE5 0, x 10 gives width 36 - (10 - 0) = 26.
-        if (leftIndent != 0f && x < leftIndent + tab.c_AE5) {
-            width = leftIndent - (x - (float)tab.c_AE5);
+        // Example: leftIndent 36, StopsOffset 0, x 10 gives width 36 - (10 - 0) = 26.
+        if (leftIndent != 0f && x < leftIndent + tab.StopsOffset) {
+            width = leftIndent - (x - (float)tab.StopsOffset);
         }
         c_HG5 = width;
-        // The measured width is replaced only when the tab fits in c_MA5, or when c_MA5 has zero
+        // The measured width is replaced only when the tab fits in FreeArea, or when FreeArea has zero
         // width and the alignment is not C. Otherwise the item keeps its measured width.
-        if (width <= c_KE5.c_MA5.Width) {
+        if (width <= c_KE5.FreeArea.Width) {
             size.Width = width;
         }
-        else if (c_KE5.c_MA5.Width == 0f && c_GG5.c_LK2 != c_O3A.C) {
+        else if (c_KE5.FreeArea.Width == 0f && c_GG5.c_LK2 != c_O3A.C) {
             size.Width = width;
         }
 
@@ -149,7 +149,7 @@ internal class LeafLayouter : ElementLayouter {
         else {
             tabAlignFlag = true;
         }
-        c_GG5 = tab.c_ZD5;
+        c_GG5 = tab.CurrentStop;
     }
 
     private void FillTabLeader() {
@@ -216,11 +216,11 @@ internal class LeafLayouter : ElementLayouter {
             !(c_OF5 is TextRange) && !(c_OF5 is TextWidgetPiece) && c_KE5.c_PYL != 0 && c_KE5.c_VQH != 0) {
             if (c_OF5 is Picture) {
                 if (((Picture)c_OF5).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline) {
-                    if (size.Height > c_KE5.c_MA5.Height && ((ILayoutWidget)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
+                    if (size.Height > c_KE5.FreeArea.Height && ((ILayoutWidget)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
                         result = true;
                     }
 
-                    if (size.Height <= c_KE5.c_MA5.Height && size.Width > c_KE5.c_MA5.Width) {
+                    if (size.Height <= c_KE5.FreeArea.Height && size.Width > c_KE5.FreeArea.Width) {
                         result = true;
                     }
                 }
@@ -235,7 +235,7 @@ internal class LeafLayouter : ElementLayouter {
 
     /// <summary>
     /// Floating pictures always count as fitting. An inline picture in a section fits when each
-    /// dimension fits c_MA5 or exceeds the page body, because a picture larger than the page would
+    /// dimension fits FreeArea or exceeds the page body, because a picture larger than the page would
     /// not fit on a later line either.
     /// </summary>
     private bool PictureFits(SizeF size) {
@@ -255,15 +255,15 @@ internal class LeafLayouter : ElementLayouter {
                     clientWidth = GetColumnWidth((Section)container);
                 }
 
-                if (size.Height <= c_KE5.c_MA5.Height || size.Height > pageHeight) {
-                    if (size.Width <= c_KE5.c_MA5.Width || size.Width > clientWidth) {
+                if (size.Height <= c_KE5.FreeArea.Height || size.Height > pageHeight) {
+                    if (size.Width <= c_KE5.FreeArea.Width || size.Width > clientWidth) {
                         result = true;
                     }
                 }
             }
             else if (container is Table) {
                 // Inside a table only the height is checked.
-                if (size.Height <= c_KE5.c_MA5.Height) {
+                if (size.Height <= c_KE5.FreeArea.Height) {
                     result = true;
                 }
             }
@@ -291,7 +291,7 @@ internal class LeafLayouter : ElementLayouter {
     }
 
     /// <summary>
-    /// Returns the width of the column holding c_KA5.X. Example: left margin 72, columns 200 wide
+    /// Returns the width of the column holding ContentArea.X. Example: left margin 72, columns 200 wide
     /// with 20 space, X 350: 278 exceeds 200, offset becomes 220, and 58 falls in the second
     /// column. It returns 0 when X lies past every column.
     /// </summary>
@@ -300,7 +300,7 @@ internal class LeafLayouter : ElementLayouter {
         var width = 0f;
         var offset = 0f;
         for (var i = 0; i < columns.Count; i++) {
-            if (c_KE5.c_KA5.X - section.PageSetup.Margins.Left - offset <= columns[i].Width) {
+            if (c_KE5.ContentArea.X - section.PageSetup.Margins.Left - offset <= columns[i].Width) {
                 width = columns[i].Width;
                 break;
             }
@@ -333,7 +333,7 @@ internal class LeafLayouter : ElementLayouter {
             var nextSize = c_J0A.c_RF3(next, next.Text);
             if ((size + nextSize).Width > rect.Width) {
                 var splittable = c_OF5 as ISplittableWidget;
-                c_XH5(splittable, size);
+                SplitAtLastSpace(splittable, size);
                 c_RE5();
                 return c_TC4;
             }
@@ -362,9 +362,9 @@ internal class LeafLayouter : ElementLayouter {
     /// a run with no space gives an empty head and the whole text as the tail. A tab item is used
     /// as both parts.
     /// </summary>
-    internal void c_XH5(ISplittableWidget item, SizeF size) {
+    internal void SplitAtLastSpace(ISplittableWidget item, SizeF size) {
         if (item != null) {
-            if (size.Height <= c_KE5.c_KA5.Height) {
+            if (size.Height <= c_KE5.ContentArea.Height) {
                 ISplittableWidget[] parts;
                 if (c_N2A is TabStopLayoutInfo) {
                     parts = new ISplittableWidget[] {item, item};
@@ -387,9 +387,9 @@ internal class LeafLayouter : ElementLayouter {
                 if (parts != null) {
                     size = parts[0].c_K4S(c_J0A);
                     // A head still too wide for the area is clamped to the area width, so the
-                    // result never overflows c_KA5.
+                    // result never overflows ContentArea.
                     if (!c_KE5.c_OA5(size)) {
-                        var area = c_KE5.c_KA5;
+                        var area = c_KE5.ContentArea;
                         size.Width = area.Width;
                     }
 
@@ -408,12 +408,12 @@ internal class LeafLayouter : ElementLayouter {
             }
             else {
                 c_GE5 = c_N3A.B;
-                c_LE5 = size.Height > c_KE5.c_KA5.Height;
+                c_LE5 = size.Height > c_KE5.ContentArea.Height;
             }
         }
         else {
             c_GE5 = c_N3A.B;
-            c_LE5 = size.Height > c_KE5.c_KA5.Height;
+            c_LE5 = size.Height > c_KE5.ContentArea.Height;
         }
     }
 
@@ -542,15 +542,15 @@ internal class LeafLayouter : ElementLayouter {
                                     // width 350 at X 150.
                                     rect.Width = rect.Width - (FlowItemsLayouter.c_KB4[i].Right - rect.X);
                                     // Less than WrapTolerance left: try the space from the float's
-                                    // right edge to c_MA5.Right, and if that is also too small
+                                    // right edge to FreeArea.Right, and if that is also too small
                                     // move below the float.
                                     if (rect.Width < WrapTolerance) {
-                                        rect.Width = c_KE5.c_MA5.Right - FlowItemsLayouter.c_KB4[i].Right;
+                                        rect.Width = c_KE5.FreeArea.Right - FlowItemsLayouter.c_KB4[i].Right;
 
                                         if (rect.Width < WrapTolerance) {
                                             rect.Height = rect.Height - (FlowItemsLayouter.c_KB4[i].Bottom - rect.Y);
                                             rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
-                                            rect.Width = c_KE5.c_KA5.Width;
+                                            rect.Width = c_KE5.ContentArea.Width;
                                             c_SE5(rect);
                                             continue;
                                         }
@@ -574,7 +574,7 @@ internal class LeafLayouter : ElementLayouter {
                                 rect.Width = FlowItemsLayouter.c_KB4[i].X - rect.X;
 
                                 if (rect.Width < WrapTolerance) {
-                                    rect.Width = c_KE5.c_MA5.Right - FlowItemsLayouter.c_KB4[i].Right;
+                                    rect.Width = c_KE5.FreeArea.Right - FlowItemsLayouter.c_KB4[i].Right;
 
                                     if (rect.Width < WrapTolerance) {
                                         rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
@@ -598,7 +598,7 @@ internal class LeafLayouter : ElementLayouter {
                                     if (rect.X > FlowItemsLayouter.c_KB4[i].Right) {
                                         // Item starts beyond the float, so the full area width is
                                         // restored.
-                                        rect.Width = c_KE5.c_KA5.Width;
+                                        rect.Width = c_KE5.ContentArea.Width;
 
                                         c_SE5(rect);
                                         continue;
@@ -872,11 +872,11 @@ internal class LeafLayouter : ElementLayouter {
                     }
                     break;
                 case VerticalOrigin.Paragraph:
-                    var paragraphArea = c_KE5.c_KA5;
+                    var paragraphArea = c_KE5.ContentArea;
                     top = paragraphArea.Y + picture.VerticalPosition;
                     break;
                 case VerticalOrigin.Margin:
-                    var marginArea = c_KE5.c_KA5;
+                    var marginArea = c_KE5.ContentArea;
                     top = marginArea.Y + picture.VerticalPosition;
                     switch (picture.VerticalAlignment) {
                     case WordVerticalAlignment.Top:
@@ -891,7 +891,7 @@ internal class LeafLayouter : ElementLayouter {
                     }
                     break;
                 default:
-                    var lineArea = c_KE5.c_KA5;
+                    var lineArea = c_KE5.ContentArea;
                     top = lineArea.Y - c_N2A.c_GDY.c_O5L + picture.VerticalPosition;
                     break;
                 }
@@ -905,7 +905,7 @@ internal class LeafLayouter : ElementLayouter {
                         break;
 
                     case WordHorizontalAlignment.Left:
-                        var pageArea = c_KE5.c_KA5;
+                        var pageArea = c_KE5.ContentArea;
                         left = pageArea.X;
                         break;
                     case WordHorizontalAlignment.Right:
@@ -924,7 +924,7 @@ internal class LeafLayouter : ElementLayouter {
                             left = section.PageSetup.Margins.Left + (picture.HorizontalPosition) * 16891f / 12700f;
                         }
                         else {
-                            var xyColumnArea = c_KE5.c_KA5;
+                            var xyColumnArea = c_KE5.ContentArea;
                             left = xyColumnArea.X + (picture.HorizontalPosition) * 16891f / 12700f;
                         }
                     }
@@ -933,7 +933,7 @@ internal class LeafLayouter : ElementLayouter {
                             left = section.PageSetup.Margins.Left + (picture.HorizontalPosition);
                         }
                         else {
-                            var plainColumnArea = c_KE5.c_KA5;
+                            var plainColumnArea = c_KE5.ContentArea;
                             left = plainColumnArea.X + (picture.HorizontalPosition);
                         }
                     }
@@ -945,15 +945,15 @@ internal class LeafLayouter : ElementLayouter {
                     var columnAlignment = picture.HorizontalAlignment;
                     switch (columnAlignment) {
                     case WordHorizontalAlignment.Center:
-                        var centerColumnArea = c_KE5.c_KA5;
+                        var centerColumnArea = c_KE5.ContentArea;
                         left = centerColumnArea.X + (clientWidth - picture.Width) / 2f;
                         break;
                     case WordHorizontalAlignment.Left:
-                        var leftColumnArea = c_KE5.c_KA5;
+                        var leftColumnArea = c_KE5.ContentArea;
                         left = leftColumnArea.X;
                         break;
                     case WordHorizontalAlignment.Right:
-                        var rightColumnArea = c_KE5.c_KA5;
+                        var rightColumnArea = c_KE5.ContentArea;
                         left = rightColumnArea.X + clientWidth - picture.Width;
                         break;
                     case WordHorizontalAlignment.None:
@@ -964,21 +964,21 @@ internal class LeafLayouter : ElementLayouter {
 
                     if (picture.c_XYW) {
                         if (section != null) {
-                            var xyMarginArea = c_KE5.c_KA5;
+                            var xyMarginArea = c_KE5.ContentArea;
                             left = xyMarginArea.X + section.PageSetup.Margins.Left + (picture.HorizontalPosition) * 16891f / 12700f;
                         }
                         else {
-                            var xyMarginFallback = c_KE5.c_KA5;
+                            var xyMarginFallback = c_KE5.ContentArea;
                             left = xyMarginFallback.X + (picture.HorizontalPosition) * 16891f / 12700f;
                         }
                     }
                     else {
                         if (section != null) {
-                            var plainMarginArea = c_KE5.c_KA5;
+                            var plainMarginArea = c_KE5.ContentArea;
                             left = plainMarginArea.X + (picture.HorizontalPosition);
                         }
                         else {
-                            var plainMarginFallback = c_KE5.c_KA5;
+                            var plainMarginFallback = c_KE5.ContentArea;
                             left = plainMarginFallback.X + (picture.HorizontalPosition);
                         }
                     }
@@ -988,15 +988,15 @@ internal class LeafLayouter : ElementLayouter {
                     var marginAlignment = picture.HorizontalAlignment;
                     switch (marginAlignment) {
                     case WordHorizontalAlignment.Center:
-                        var centerMarginArea = c_KE5.c_KA5;
+                        var centerMarginArea = c_KE5.ContentArea;
                         left = centerMarginArea.X + (clientWidth - picture.Width) / 2f;
                         break;
                     case WordHorizontalAlignment.Left:
-                        var leftMarginArea = c_KE5.c_KA5;
+                        var leftMarginArea = c_KE5.ContentArea;
                         left = leftMarginArea.X;
                         break;
                     case WordHorizontalAlignment.Right:
-                        var rightMarginArea = c_KE5.c_KA5;
+                        var rightMarginArea = c_KE5.ContentArea;
                         left = rightMarginArea.X + clientWidth - picture.Width;
                         break;
                     case WordHorizontalAlignment.None:
@@ -1004,7 +1004,7 @@ internal class LeafLayouter : ElementLayouter {
                     }
                     break;
                 default:
-                    var defaultArea = c_KE5.c_KA5;
+                    var defaultArea = c_KE5.ContentArea;
                     left = defaultArea.X + (picture.HorizontalPosition);
                     break;
                 }
@@ -1016,8 +1016,8 @@ internal class LeafLayouter : ElementLayouter {
         if (!(item is Picture) || c_N2A.c_UJ2) {
             // Width is clamped to the area except under tab alignment C. Pictures are clamped only
             // when c_N2A.c_UJ2 is set.
-            if (width > c_KE5.c_KA5.Width && !widthLocked && c_GG5.c_LK2 != c_O3A.C) {
-                var fullArea = c_KE5.c_KA5;
+            if (width > c_KE5.ContentArea.Width && !widthLocked && c_GG5.c_LK2 != c_O3A.C) {
+                var fullArea = c_KE5.ContentArea;
                 width = fullArea.Width;
             }
         }
@@ -1025,15 +1025,15 @@ internal class LeafLayouter : ElementLayouter {
         // pictures keep their full height.
         if (!(item is Picture)
             || (((item as Picture).OwnerParagraph.IsInCell) && (((Picture)item).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline))) {
-            if (height > c_KE5.c_KA5.Height) {
-                var heightArea = c_KE5.c_KA5;
+            if (height > c_KE5.ContentArea.Height) {
+                var heightArea = c_KE5.ContentArea;
                 height = heightArea.Height;
             }
         }
         c_TC4 = new LaidOutWidget(item);
         if (!isFloating) {
-            c_TC4.c_XON = new RectangleF((float)(c_KE5.c_KA5.X - c_N2A.c_GDY.c_YBG + left),
-                                       (float)(c_KE5.c_KA5.Y - c_N2A.c_GDY.c_O5L + top), (float)width, (float)height);
+            c_TC4.c_XON = new RectangleF((float)(c_KE5.ContentArea.X - c_N2A.c_GDY.c_YBG + left),
+                                       (float)(c_KE5.ContentArea.Y - c_N2A.c_GDY.c_O5L + top), (float)width, (float)height);
         }
         else {
             // Floating pictures use the absolute left and top computed above, not the area origin.
@@ -1053,14 +1053,14 @@ internal class LeafLayouter : ElementLayouter {
         else {
             // Tab items are not split: the same item is used as both parts. Other items are split
             // to the area size, and a null result leaves state B.
-            parts = item.c_OY3(c_J0A, c_KE5.c_KA5.Size);
+            parts = item.c_OY3(c_J0A, c_KE5.ContentArea.Size);
         }
 
         c_GE5 = c_N3A.B;
         if (parts != null) {
             var size = parts[0].c_K4S(c_J0A);
             if (!c_KE5.c_OA5(size)) {
-                size.Width = c_KE5.c_KA5.Width;
+                size.Width = c_KE5.ContentArea.Width;
             }
 
             CreateFormattingResult(size, parts[0]);

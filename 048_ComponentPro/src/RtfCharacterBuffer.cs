@@ -4,8 +4,8 @@ using System.Text;
 /// <summary>
 /// The character source of the RTF reader (RtfReader's buffer, read by the tokenizer RtfTokenReader): the bytes of the
 /// stream as characters (RTF is 7-bit text; other characters come as escapes), one at a time or as a run of plain
-/// text. c_FCC counts the characters read; at the end c_GRG returns '\0' and still counts, so a reader that loops
-/// while c_FCC &lt;= c_ZB1 stops one read past the end.
+/// text. c_FCC counts the characters read; at the end ReadChar returns '\0' and still counts, so a reader that loops
+/// while c_FCC &lt;= CharacterCount stops one read past the end.
 /// </summary>
 internal class RtfCharacterBuffer
 {
@@ -30,7 +30,7 @@ internal class RtfCharacterBuffer
     /// <summary>
     /// Gets the number of characters in the stream.
     /// </summary>
-    public int c_ZB1
+    public int CharacterCount
     {
         get { return text.Length; }
     }
@@ -38,7 +38,7 @@ internal class RtfCharacterBuffer
     /// <summary>
     /// Reads the next character ('\0' past the end).
     /// </summary>
-    public char c_GRG()
+    public char ReadChar()
     {
         char c = position < text.Length ? text[position] : '\0';
         position++;
@@ -49,7 +49,7 @@ internal class RtfCharacterBuffer
     /// Reads a run of plain text: the characters up to the next backslash, brace, semicolon or line break, which stays
     /// unread.
     /// </summary>
-    public string c_U60()
+    public string ReadPlainText()
     {
         if (position >= text.Length)
             return string.Empty;

@@ -66,7 +66,7 @@ internal class RtfTokenReader
 
         if (readNext)
         {
-            currentChar = reader.c_GRG();
+            currentChar = reader.ReadChar();
         }
         else
         {
@@ -99,7 +99,7 @@ internal class RtfTokenReader
 
         if (TextMode)
         {
-            token = currentChar.ToString() + reader.c_U60();
+            token = currentChar.ToString() + reader.ReadPlainText();
             readNext = true;
             return token;
         }
@@ -112,7 +112,7 @@ internal class RtfTokenReader
 
     string ReadControlWord(string token)
     {
-        currentChar = reader.c_GRG();
+        currentChar = reader.ReadChar();
 
         // An escaped backslash or brace is a two-character token and ends at once.
         if (currentChar == backslash || currentChar == openBrace ||
@@ -129,7 +129,7 @@ internal class RtfTokenReader
                (token.Length < 2 || !char.IsLetter(token[1]) || char.IsLetterOrDigit(currentChar) || currentChar == '-'))
         {
             token = token + currentChar;
-            currentChar = reader.c_GRG();
+            currentChar = reader.ReadChar();
         }
 
         // The character that ended the word is held back and becomes the start of the next token.
@@ -149,15 +149,15 @@ internal class RtfTokenReader
 
     string ReadText(string token)
     {
-        // In text mode a space is followed by the rest of the run from c_U60 unless the next
+        // In text mode a space is followed by the rest of the run from ReadPlainText unless the next
         // character starts a control word or is a brace.
         if (TextMode)
         {
-            currentChar = reader.c_GRG();
+            currentChar = reader.ReadChar();
             if (currentChar != backslash && currentChar != openBrace && currentChar != closeBrace)
             {
                 token = currentChar.ToString();
-                token = token + reader.c_U60();
+                token = token + reader.ReadPlainText();
                 readNext = true;
                 return token;
             }
@@ -170,7 +170,7 @@ internal class RtfTokenReader
             }
         }
 
-        currentChar = reader.c_GRG();
+        currentChar = reader.ReadChar();
 
         // Spaces stay inside a text run; only control characters, semicolons, braces and line
         // breaks end it.
@@ -178,7 +178,7 @@ internal class RtfTokenReader
                currentChar != closeBrace && currentChar != carriageReturn && currentChar != lineFeed)
         {
             token = token + currentChar;
-            currentChar = reader.c_GRG();
+            currentChar = reader.ReadChar();
         }
 
         pendingChar = currentChar;

@@ -215,7 +215,7 @@ internal class TableLayouter : ElementLayouter
 			cellIndex = -1;
 			AdvanceRow();
 			rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
-			rowLayout.c_XON = new RectangleF(c_KE5.c_MA5.Location, default(SizeF));
+			rowLayout.c_XON = new RectangleF(c_KE5.FreeArea.Location, default(SizeF));
 			return true;
 		}
 		return false;
@@ -236,13 +236,13 @@ internal class TableLayouter : ElementLayouter
 			cellBounds = GetCellBounds(cellFormat != null && cellFormat.StartsVerticalMerge);
 			// A cell whose top lies below the free area's height cannot fit, so the row is marked
 			// as overflowing and no layout is attempted.
-			if (cellBounds.c_PYL > c_KE5.c_MA5.Height)
+			if (cellBounds.c_PYL > c_KE5.FreeArea.Height)
 			{
 				c_GE5 = c_N3A.B;
 			}
 			else
 			{
-				LayoutCell(cellLayouter, cellBounds.c_KA5);
+				LayoutCell(cellLayouter, cellBounds.ContentArea);
 				HandleCellResult(cellLayouter);
 			}
 		}
@@ -317,7 +317,7 @@ internal class TableLayouter : ElementLayouter
 				if (rowIndex != headerRowIndex)
 				{
 					rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
-					rowLayout.c_XON = new RectangleF(c_KE5.c_MA5.Location, default(SizeF));
+					rowLayout.c_XON = new RectangleF(c_KE5.FreeArea.Location, default(SizeF));
 					for (int i = 0; i < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells.Count; i++)
 					{
 						for (int j = 0; j < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells[i].c_FTD.Count; j++)
@@ -396,7 +396,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			rowHeight += (float)maxVerticalPadding;
 		}
-		rowBounds.Width = c_KE5.c_MA5.Width;
+		rowBounds.Width = c_KE5.FreeArea.Width;
 		// With HasExactHeight and a positive height the row takes exactly that height; otherwise, outside
 		// headers and unsplit rows, the height is only a minimum.
 		if (rowFormat.HasExactHeight && rowFormat.c_BSH > 0.0)
@@ -448,7 +448,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			cellBounds.Width = tableCell.Width;
 		}
-		else if (cell.c_P9M is SplitContainerRest splitCell && splitCell.c_DC4 is ComponentPro.Word.TableCell ownerCell && !(cellBounds.Width >= ownerCell.Width))
+		else if (cell.c_P9M is SplitContainerRest splitCell && splitCell.Container is ComponentPro.Word.TableCell ownerCell && !(cellBounds.Width >= ownerCell.Width))
 		{
 			cellBounds.Width = ownerCell.Width;
 		}
@@ -921,7 +921,7 @@ internal class TableLayouter : ElementLayouter
 
 	private WidgetLayoutArea GetCellBounds(bool mergeHorizontally)
 	{
-		RectangleF available = c_KE5.c_MA5;
+		RectangleF available = c_KE5.FreeArea;
 		available.X = AdjustForCellPadding(available.X);
 		float offset = 0f;
 		// Widths are divided by 20 unless the cell's c_JWX is 100.
@@ -983,7 +983,7 @@ internal class TableLayouter : ElementLayouter
 					// A last cell that starts a horizontal merge takes all width left in the free
 					// area plus the row's left and right padding, and this width is written back
 					// to the cell.
-					width = c_KE5.c_MA5.Width - precedingWidth + table.Rows[c_GK5].RowFormat.Paddings.Left + table.Rows[c_GK5].RowFormat.Paddings.Right;
+					width = c_KE5.FreeArea.Width - precedingWidth + table.Rows[c_GK5].RowFormat.Paddings.Left + table.Rows[c_GK5].RowFormat.Paddings.Right;
 					table.Rows[c_GK5].Cells[cellIndex].Width = Convert.ToSingle(width);
 				}
 				else if (table.Rows[c_GK5].Cells[cellIndex + 1].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)

@@ -195,7 +195,7 @@ internal class TabStopLayoutInfo : BoxLayoutInfo
     internal float DefaultTabWidth = 36f;
 
     /// <summary>The offset the stops are measured from.</summary>
-    internal float c_AE5;
+    internal float StopsOffset;
 
     private LayoutTabStop current = new LayoutTabStop();
 
@@ -204,18 +204,18 @@ internal class TabStopLayoutInfo : BoxLayoutInfo
     }
 
     /// <summary>The stop the tab went to.</summary>
-    internal LayoutTabStop c_ZD5 { get { return current; } }
+    internal LayoutTabStop CurrentStop { get { return current; } }
     internal c_O3A c_CE5 { get { return current.c_LK2; } }
     internal c_P3A c_BE5 { get { return current.Leader; } }
 
     /// <summary>The width from x to the next stop (a default stop where none is set right of x).</summary>
-    internal double c_BK2(double x)
+    internal double GetWidthToNextStop(double x)
     {
         foreach (LayoutTabStop stop in Stops)
-            if (stop.Position + c_AE5 > x) { current = stop; return stop.Position + c_AE5 - x; }
+            if (stop.Position + StopsOffset > x) { current = stop; return stop.Position + StopsOffset - x; }
         float step = DefaultTabWidth > 0 ? DefaultTabWidth : 36f;
-        current = new LayoutTabStop { Position = (float)((Math.Floor((x - c_AE5) / step) + 1) * step) };
-        return current.Position + c_AE5 - x;
+        current = new LayoutTabStop { Position = (float)((Math.Floor((x - StopsOffset) / step) + 1) * step) };
+        return current.Position + StopsOffset - x;
     }
 }
 
@@ -247,10 +247,10 @@ internal class WidgetLayoutArea : LayoutArea
     }
 
     /// <summary>The area left free.</summary>
-    internal RectangleF c_MA5 { get { return AvailableBounds; } }
+    internal RectangleF FreeArea { get { return AvailableBounds; } }
 
     /// <summary>The area inside the margins and paddings.</summary>
-    internal RectangleF c_KA5 { get { return ClientBounds; } }
+    internal RectangleF ContentArea { get { return ClientBounds; } }
 
     internal double c_VQH { get { return Width; } }
     internal double c_PYL { get { return Height; } }
@@ -278,7 +278,7 @@ internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
     }
 
     /// <summary>The container split.</summary>
-    internal ILayoutWidgetContainer c_DC4 { get { return source; } }
+    internal ILayoutWidgetContainer Container { get { return source; } }
 
     public c_P2A c_N2A { get { return source == null ? null : source.c_N2A; } }
 
@@ -322,12 +322,12 @@ internal class c_L0A : RenderedPage
     }
 
     /// <summary>The page's index.</summary>
-    internal int c_AFS { get { return PageNumber; } }
+    internal int PageIndex { get { return PageNumber; } }
 
     internal PageSetup c_BB4 { get { return Setup; } }
 
     /// <summary>The laid-out widgets on the page.</summary>
-    internal LaidOutWidgetList c_PB4 { get { return Lines; } }
+    internal LaidOutWidgetList Widgets { get { return Lines; } }
 
     internal void c_XA4(int pageCount) { UpdatePageCountFields(pageCount); }
 

@@ -29,11 +29,11 @@ internal partial class c_EXA
                 break;
 
             case "enabled":
-                field.Enabled = c_T0Z(reader);
+                field.Enabled = ReadOnOff(reader);
                 break;
 
             case "calcOnExit":
-                field.CalculateOnExit = c_T0Z(reader);
+                field.CalculateOnExit = ReadOnOff(reader);
                 break;
 
             case "helpText":
@@ -78,17 +78,17 @@ internal partial class c_EXA
         switch (reader.LocalName)
         {
             case "sizeAuto":
-                bool autoSize = c_T0Z(reader);
+                bool autoSize = ReadOnOff(reader);
                 // A present sizeAuto element with no attribute counts as true, so it selects Auto.
                 field.SizeType = autoSize == true ? CheckBoxSizeType.Auto : CheckBoxSizeType.Exactly;
                 break;
 
             case "default":
-                field.DefaultCheckBoxValue = c_T0Z(reader);
+                field.DefaultCheckBoxValue = ReadOnOff(reader);
                 break;
 
             case "checked":
-                field.Checked = c_T0Z(reader);
+                field.Checked = ReadOnOff(reader);
                 break;
 
             case "size":
@@ -314,7 +314,7 @@ internal partial class c_EXA
     /// </summary>
     private ParagraphItem c_FWS(System.Xml.XmlReader reader)
     {
-        System.Xml.XmlNode node = c_H0Z(reader);
+        System.Xml.XmlNode node = ReadElementNode(reader);
 
         bool isShape = c_W1X(node, "control");
         if (isShape)
@@ -622,7 +622,7 @@ internal partial class c_EXA
 
     private System.Xml.XmlNode c_P2Z(System.Xml.XmlReader reader)
     {
-        System.Xml.XmlNode node = c_H0Z(reader);
+        System.Xml.XmlNode node = ReadElementNode(reader);
         if (node.ChildNodes.Count == 0)
             return null;
 
@@ -665,7 +665,7 @@ internal partial class c_EXA
                 // handlers only see elements.
                 if (reader.LocalName != string.Empty)
                     handler(reader, node);
-                // After c_H0Z has consumed a whole subtree with ReadNode, the reader already sits
+                // After ReadElementNode has consumed a whole subtree with ReadNode, the reader already sits
                 // on the next node. The flag makes this step skip one Read so that node is not
                 // lost.
                 c_X5J(reader);
@@ -763,7 +763,7 @@ internal partial class c_EXA
     }
 
     /// <summary>
-    /// Advances the reader unless c_H0Z has just set c_VYZ. In that case it only clears the flag,
+    /// Advances the reader unless ReadElementNode has just set c_VYZ. In that case it only clears the flag,
     /// because ReadNode already moved the reader past the node it read.
     /// </summary>
     private void c_X5J(System.Xml.XmlReader reader)
@@ -778,7 +778,7 @@ internal partial class c_EXA
     /// Reads at least once and then skips nameless nodes and whitespace, leaving the reader on the
     /// next named node.
     /// </summary>
-    private void c_K2Z(System.Xml.XmlReader reader)
+    private void SkipToNamedNode(System.Xml.XmlReader reader)
     {
         do
         {
@@ -804,7 +804,7 @@ internal partial class c_EXA
     /// Loads the current element and its subtree into a DOM node and sets c_VYZ, so the next c_X5J
     /// call does not read past a sibling.
     /// </summary>
-    private System.Xml.XmlNode c_H0Z(System.Xml.XmlReader reader)
+    private System.Xml.XmlNode ReadElementNode(System.Xml.XmlReader reader)
     {
         c_VYZ = true;
         return c_XWT.ReadNode(reader);
@@ -824,7 +824,7 @@ internal partial class c_EXA
     /// The attribute is in twentieths of a point, so 240 gives 12.0. float.MaxValue marks a missing
     /// attribute.
     /// </summary>
-    private float c_G0Z(System.Xml.XmlReader reader, string name, string namespaceUri)
+    private float ReadTwipsAttribute(System.Xml.XmlReader reader, string name, string namespaceUri)
     {
         string val = c_W0Z(reader, name, namespaceUri);
         if (val != null)
@@ -860,7 +860,7 @@ internal partial class c_EXA
     /// <summary>
     /// Renk convert işlemleri yapılmaktadır.
     /// </summary>
-    private Color c_A1Z(string color)
+    private Color ParseColor(string color)
     {
         if (color == null)
             return Color.Empty;
@@ -876,9 +876,9 @@ internal partial class c_EXA
         }
 
         // Tries hex first and falls back to named colours only when the hex parse gives Empty.
-        Color retColor = c_QKY(color);
+        Color retColor = ParseHexColor(color);
         if (retColor == Color.Empty)
-            retColor = c_RKY(color);
+            retColor = ParseNamedColor(color);
         return retColor;
     }
 
@@ -912,7 +912,7 @@ internal partial class c_EXA
     /// <item>  <description>6 karakterden az gelirse bas taratfa 0 eklenip 6 karakter yapılıyor</description></item>
     /// </list>
     /// </summary>
-    private Color c_QKY(string color)
+    private Color ParseHexColor(string color)
     {
         color = color.Replace("#", string.Empty);
         if (color.Length > 6)
@@ -954,7 +954,7 @@ internal partial class c_EXA
     /// <item>  <description>renk name belirlenir</description></item>
     /// </list>
     /// </summary>
-    private Color c_RKY(string color)
+    private Color ParseNamedColor(string color)
     {
         int firstindex = color.IndexOf("[");
         if (firstindex != -1)
@@ -974,7 +974,7 @@ internal partial class c_EXA
     /// <summary>
     /// An element with no attributes, or with any val other than 0, false or off, reads as true.
     /// </summary>
-    private bool c_T0Z(System.Xml.XmlReader reader)
+    private bool ReadOnOff(System.Xml.XmlReader reader)
     {
         bool val = true;
         if (reader.AttributeCount > 0)

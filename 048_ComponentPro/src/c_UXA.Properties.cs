@@ -132,8 +132,8 @@ internal partial class c_EXA
 
                         case "tblCellSpacing":
                             {
-                                float cellSpacing = c_G0Z(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                                // c_G0Z returns float.MaxValue to mean no usable value. In that
+                                float cellSpacing = ReadTwipsAttribute(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                                // ReadTwipsAttribute returns float.MaxValue to mean no usable value. In that
                                 // case the spacing already on tableFormat is kept.
                                 if (cellSpacing == float.MaxValue) {
                                     break;
@@ -213,29 +213,29 @@ internal partial class c_EXA
                             case "hidden":
                                 {
                                     // hidden, tblHeader and cantSplit are all read as on/off
-                                    // values through c_T0Z.
-                                    rowFormat.c_KDY = c_T0Z(reader);
+                                    // values through ReadOnOff.
+                                    rowFormat.c_KDY = ReadOnOff(reader);
                                     break;
 
                                 }
 
                             case "tblHeader":
                                 {
-                                    rowFormat.c_MDY = c_T0Z(reader);
+                                    rowFormat.c_MDY = ReadOnOff(reader);
                                     break;
 
                                 }
 
                             case "cantSplit":
                                 {
-                                    rowFormat.c_LDY = c_T0Z(reader);
+                                    rowFormat.c_LDY = ReadOnOff(reader);
                                     break;
 
                                 }
 
                             case "tblCellSpacing":
                                 {
-                                    cellSpacing = c_G0Z(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                                    cellSpacing = ReadTwipsAttribute(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                                     // The float.MaxValue sentinel again means no usable value, so
                                     // the row spacing is left untouched.
                                     if (cellSpacing == float.MaxValue) {
@@ -288,7 +288,7 @@ internal partial class c_EXA
                                 {
                                     // The value is inverted before it is stored. A set noWrap
                                     // element therefore stores false in c_NDY.
-                                    cellFormat.c_NDY = !c_T0Z(reader);
+                                    cellFormat.c_NDY = !ReadOnOff(reader);
                                     break;
 
                                 }
@@ -344,8 +344,8 @@ internal partial class c_EXA
         switch (reader.LocalName) {
             case "top":
                 {
-                    value = c_G0Z(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    // A side is written only when c_G0Z returns a real value, so a side that was
+                    value = ReadTwipsAttribute(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    // A side is written only when ReadTwipsAttribute returns a real value, so a side that was
                     // left out keeps its earlier margin.
                     if (value != float.MaxValue) {
                         paddings.Top = value;
@@ -356,7 +356,7 @@ internal partial class c_EXA
 
             case "left":
                 {
-                    value = c_G0Z(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    value = ReadTwipsAttribute(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     if (value != float.MaxValue) {
                         paddings.Left = value;
                     }
@@ -366,7 +366,7 @@ internal partial class c_EXA
 
             case "bottom":
                 {
-                    value = c_G0Z(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    value = ReadTwipsAttribute(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     if (value != float.MaxValue) {
                         paddings.Bottom = value;
                     }
@@ -376,7 +376,7 @@ internal partial class c_EXA
 
             case "right":
                 {
-                    value = c_G0Z(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    value = ReadTwipsAttribute(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     if (value != float.MaxValue) {
                         paddings.Right = value;
                     }
@@ -401,7 +401,7 @@ internal partial class c_EXA
                 tableFormat.c_AAL = System.Drawing.Color.FromArgb(0, 255, 255, 255);
             }
             else {
-                tableFormat.c_AAL = c_A1Z(value);
+                tableFormat.c_AAL = ParseColor(value);
             }
         }
 
@@ -411,7 +411,7 @@ internal partial class c_EXA
                 tableFormat.c_WUN = System.Drawing.Color.FromArgb(0, 255, 255, 255);
             }
             else {
-                tableFormat.c_WUN = c_A1Z(value);
+                tableFormat.c_WUN = ParseColor(value);
             }
         }
 
@@ -435,7 +435,7 @@ internal partial class c_EXA
                 cellFormat.c_AAL = System.Drawing.Color.FromArgb(0, 255, 255, 255);
             }
             else {
-                cellFormat.c_AAL = c_A1Z(value);
+                cellFormat.c_AAL = ParseColor(value);
             }
         }
 
@@ -445,7 +445,7 @@ internal partial class c_EXA
                 cellFormat.c_WUN = System.Drawing.Color.FromArgb(0, 255, 255, 255);
             }
             else {
-                cellFormat.c_WUN = c_A1Z(value);
+                cellFormat.c_WUN = ParseColor(value);
             }
         }
 
@@ -482,7 +482,7 @@ internal partial class c_EXA
                         break;
                     }
 
-                    format.ComplexScript = c_T0Z(reader);
+                    format.ComplexScript = ReadOnOff(reader);
                     // Each toggle is also passed to SetToggleProperty with its numeric key, so it
                     // is compared with the value set by the style. The keys must match the ones
                     // RegisterUsedFont checks, for example 4 for bold and 5 for italic.
@@ -492,28 +492,28 @@ internal partial class c_EXA
 
             case "b":
                 {
-                    format.Bold = c_T0Z(reader);
+                    format.Bold = ReadOnOff(reader);
                     SetToggleProperty(format, 4, format.Bold, reader);
                     break;
                 }
 
             case "bCs":
                 {
-                    format.BoldBidi = c_T0Z(reader);
+                    format.BoldBidi = ReadOnOff(reader);
                     SetToggleProperty(format, 59, format.BoldBidi, reader);
                     break;
                 }
 
             case "i":
                 {
-                    format.Italic = c_T0Z(reader);
+                    format.Italic = ReadOnOff(reader);
                     SetToggleProperty(format, 5, format.Italic, reader);
                     break;
                 }
 
             case "iCs":
                 {
-                    format.ItalicBidi = c_T0Z(reader);
+                    format.ItalicBidi = ReadOnOff(reader);
                     SetToggleProperty(format, 60, format.ItalicBidi, reader);
                     break;
                 }
@@ -526,14 +526,14 @@ internal partial class c_EXA
 
             case "strike":
                 {
-                    format.Strikeout = c_T0Z(reader);
+                    format.Strikeout = ReadOnOff(reader);
                     SetToggleProperty(format, 6, format.Strikeout, reader);
                     break;
                 }
 
             case "shadow":
                 {
-                    format.Shadow = c_T0Z(reader);
+                    format.Shadow = ReadOnOff(reader);
                     SetToggleProperty(format, 50, format.Shadow, reader);
                     break;
                 }
@@ -582,7 +582,7 @@ internal partial class c_EXA
                         break;
                     }
 
-                    format.TextColor = c_A1Z(color);
+                    format.TextColor = ParseColor(color);
                     break;
                 }
 
@@ -594,56 +594,56 @@ internal partial class c_EXA
 
             case "emboss":
                 {
-                    format.Emboss = c_T0Z(reader);
+                    format.Emboss = ReadOnOff(reader);
                     SetToggleProperty(format, 51, format.Emboss, reader);
                     break;
                 }
 
             case "imprint":
                 {
-                    format.Engrave = c_T0Z(reader);
+                    format.Engrave = ReadOnOff(reader);
                     SetToggleProperty(format, 52, format.Engrave, reader);
                     break;
                 }
 
             case "vanish":
                 {
-                    format.Hidden = c_T0Z(reader);
+                    format.Hidden = ReadOnOff(reader);
                     SetToggleProperty(format, 53, format.Hidden, reader);
                     break;
                 }
 
             case "dstrike":
                 {
-                    format.DoubleStrike = c_T0Z(reader);
+                    format.DoubleStrike = ReadOnOff(reader);
                     SetToggleProperty(format, 14, format.DoubleStrike, reader);
                     break;
                 }
 
             case "caps":
                 {
-                    format.AllCaps = c_T0Z(reader);
+                    format.AllCaps = ReadOnOff(reader);
                     SetToggleProperty(format, 54, format.AllCaps, reader);
                     break;
                 }
 
             case "smallCaps":
                 {
-                    format.SmallCaps = c_T0Z(reader);
+                    format.SmallCaps = ReadOnOff(reader);
                     SetToggleProperty(format, 55, format.SmallCaps, reader);
                     break;
                 }
 
             case "outline":
                 {
-                    format.OutLine = c_T0Z(reader);
+                    format.OutLine = ReadOnOff(reader);
                     SetToggleProperty(format, 71, format.OutLine, reader);
                     break;
                 }
 
             case "position":
                 {
-                    position = c_G0Z(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    position = ReadTwipsAttribute(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     if (position == float.MaxValue) {
                         break;
                     }
@@ -654,7 +654,7 @@ internal partial class c_EXA
 
             case "spacing":
                 {
-                    spacing = c_G0Z(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    spacing = ReadTwipsAttribute(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     if (spacing == float.MaxValue) {
                         break;
                     }
@@ -665,7 +665,7 @@ internal partial class c_EXA
 
             case "noProof":
                 {
-                    format.c_MEY = c_T0Z(reader);
+                    format.c_MEY = ReadOnOff(reader);
                     break;
                 }
 
@@ -704,7 +704,7 @@ internal partial class c_EXA
                         break;
                     }
 
-                    format.TextBackgroundColor = c_A1Z(fill);
+                    format.TextBackgroundColor = ParseColor(fill);
                     break;
                 }
 
@@ -716,7 +716,7 @@ internal partial class c_EXA
 
             case "rtl":
                 {
-                    format.Bidi = c_T0Z(reader);
+                    format.Bidi = ReadOnOff(reader);
                     SetToggleProperty(format, 58, format.Bidi, reader);
                     break;
                 }
@@ -752,7 +752,7 @@ internal partial class c_EXA
                     // Unhandled element names are kept in c_RCZ. The rPr wrapper and nameless
                     // nodes are excluded so they are not stored as content.
                     if (reader.LocalName != string.Empty && reader.LocalName != "rPr") {
-                        format.c_RCZ.Add(c_H0Z(reader));
+                        format.c_RCZ.Add(ReadElementNode(reader));
                     }
 
                     break;
@@ -1175,13 +1175,13 @@ internal partial class c_EXA
 
             case "pageBreakBefore":
                 {
-                    format.PageBreakBefore = c_T0Z(reader);
+                    format.PageBreakBefore = ReadOnOff(reader);
                     break;
                 }
 
             case "keepLines":
                 {
-                    format.Keep = c_T0Z(reader);
+                    format.Keep = ReadOnOff(reader);
                     break;
                 }
 
@@ -1201,7 +1201,7 @@ internal partial class c_EXA
 
             case "keepNext":
                 {
-                    format.KeepFollow = c_T0Z(reader);
+                    format.KeepFollow = ReadOnOff(reader);
                     break;
                 }
 
@@ -1231,13 +1231,13 @@ internal partial class c_EXA
 
             case "bidi":
                 {
-                    format.Bidi = c_T0Z(reader);
+                    format.Bidi = ReadOnOff(reader);
                     break;
                 }
 
             case "widowControl":
                 {
-                    format.WidowControl = c_T0Z(reader);
+                    format.WidowControl = ReadOnOff(reader);
                     break;
                 }
 
@@ -1282,7 +1282,7 @@ internal partial class c_EXA
                     if (reader.LocalName != string.Empty) {
                         // Any other named element is kept in c_RCZ, the same list the character
                         // reader uses.
-                        format.c_RCZ.Add(c_H0Z(reader));
+                        format.c_RCZ.Add(ReadElementNode(reader));
                     }
 
                     break;

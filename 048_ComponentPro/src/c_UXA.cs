@@ -15,7 +15,7 @@ internal partial class c_EXA
         /// Any value not listed, including "bullet" and unknown formats, is treated as a bullet
         /// list.
         /// </summary>
-        private ListNumberType c_B6Z(string value)
+        private ListNumberType ParseNumberFormat(string value)
         {
             switch (value)
             {
@@ -264,7 +264,7 @@ internal partial class c_EXA
 
         private void c_Y1Z(XmlReader reader)
         {
-            Color cl = c_A1Z(reader.GetAttribute("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
+            Color cl = ParseColor(reader.GetAttribute("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
             c_U7Q.Background.Color = cl;
             string xml = reader.ReadInnerXml();
             // This is set before the empty check, so a plain colour background also sets it.
@@ -280,7 +280,7 @@ internal partial class c_EXA
             // The first Read places the reader on the outer picture element for its fill colour;
             // the second moves it to the fill child that holds "type".
             pictureBgReader.Read();
-            cl = c_A1Z(pictureBgReader.GetAttribute("fillcolor"));
+            cl = ParseColor(pictureBgReader.GetAttribute("fillcolor"));
             c_U7Q.Background.Color = cl;
             pictureBgReader.Read();
             string bgType = pictureBgReader.GetAttribute("type");
@@ -330,7 +330,7 @@ internal partial class c_EXA
 
             if (!footnoteMarkFollows)
             {
-                c_J6Z(reader, fnote);
+                ReadCustomNoteMark(reader, fnote);
             }
 
             return fnote;
@@ -456,7 +456,7 @@ internal partial class c_EXA
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
         private void c_H1X(XmlReader reader, bool isFootnote)
         {
-            XmlNode noteNode = c_H0Z(reader);
+            XmlNode noteNode = ReadElementNode(reader);
             if (noteNode == null)
             {
                 return;
@@ -639,12 +639,12 @@ internal partial class c_EXA
         /// <summary>
         /// Reads a custom note mark: a sym element with font and char, or otherwise plain text.
         /// </summary>
-        private void c_J6Z(XmlReader reader, Footnote footnote)
+        private void ReadCustomNoteMark(XmlReader reader, Footnote footnote)
         {
             footnote.IsAutoNumbered = false;
-            // c_K2Z is expected to leave the reader on the mark element whose attributes are read
+            // SkipToNamedNode is expected to leave the reader on the mark element whose attributes are read
             // below.
-            c_K2Z(reader);
+            SkipToNamedNode(reader);
             string symFont = reader.GetAttribute("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string hexVal = reader.GetAttribute("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string pText = reader.ReadString();
@@ -686,7 +686,7 @@ internal partial class c_EXA
         /// field-char state c_ZRX, the text becomes plain text inside IF, is appended to the open
         /// field's code, becomes result text, or is kept in c_ASX for the next run.
         /// </summary>
-        private void c_RZX(XmlReader reader, INode parent)
+        private void ReadInstructionText(XmlReader reader, INode parent)
         {
             string pText = reader.ReadString();
 
@@ -842,7 +842,7 @@ internal partial class c_EXA
         /// Handles a fldChar: begin, separate or end. A fldChar that has children, such as ffData,
         /// is read as form field data instead.
         /// </summary>
-        private void c_K3Z(XmlReader reader, INode parent)
+        private void ReadFieldChar(XmlReader reader, INode parent)
         {
             string fldCharType = reader.GetAttribute("fldCharType", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (fldCharType == null)
@@ -851,7 +851,7 @@ internal partial class c_EXA
             }
 
             Paragraph para = parent as Paragraph;
-            XmlNode nd = c_H0Z(reader);
+            XmlNode nd = ReadElementNode(reader);
             // c_VYZ is turned off while the nested data is read and turned back on afterwards.
             if (nd.InnerXml.Length > 0)
             {
@@ -964,8 +964,8 @@ internal partial class c_EXA
                 case "ffData":
                     if (!reader.IsEmptyElement)
                     {
-                        XmlNode ndDX = c_H0Z(reader);
-                        FormField ff = c_S6Z(
+                        XmlNode ndDX = ReadElementNode(reader);
+                        FormField ff = CreateFormField(
                             ndDX,
                             (parent as Paragraph).Document);
                         c_MSX.Push(ff);
@@ -986,7 +986,7 @@ internal partial class c_EXA
         /// Simple field: the instruction comes from the instr attribute or, failing that, from the
         /// inner XML.
         /// </summary>
-        private void c_D2Z(XmlReader reader, INode parent)
+        private void ReadSimpleField(XmlReader reader, INode parent)
         {
             string instruction = reader.GetAttribute("instr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             Paragraph para = parent as Paragraph;
@@ -1100,7 +1100,7 @@ internal partial class c_EXA
         /// The first child naming a known form field kind decides the class; returns null if there
         /// is none.
         /// </summary>
-        private FormField c_S6Z(XmlNode node, WordDocument document)
+        private FormField CreateFormField(XmlNode node, WordDocument document)
         {
             FormField ffm;
             string ffName = null;

@@ -29,7 +29,7 @@ internal partial class c_EXA {
 			}
 			return null;
 		} else if (c_YRX) {
-			c_RZX (reader, owner as ComponentPro.Word.Paragraph);
+			ReadInstructionText (reader, owner as ComponentPro.Word.Paragraph);
 			c_YRX = false;
 			return range;
 		} else {

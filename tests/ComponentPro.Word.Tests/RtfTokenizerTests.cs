@@ -14,9 +14,9 @@ namespace ComponentPro.Word.Tests
             RtfTokenizer tokenizer = new RtfTokenizer(buffer);
             tokenizer.c_O60 = textMode;
             List<string> tokens = new List<string>();
-            // RtfReader reads while c_FCC <= c_ZB1: the last read passes the end.
+            // RtfReader reads while c_FCC <= CharacterCount: the last read passes the end.
             string token = tokenizer.c_R60();
-            while (buffer.c_FCC <= buffer.c_ZB1)
+            while (buffer.c_FCC <= buffer.CharacterCount)
             {
                 tokens.Add(token);
                 token = tokenizer.c_R60();

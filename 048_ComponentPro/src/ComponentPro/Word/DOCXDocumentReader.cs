@@ -220,7 +220,7 @@ namespace ComponentPro.Word
 						pc.HeightScale = height/emuPerUnit*100/pc.Height;
 						break;
 					case "effectExtent":
-						pc.c_W5Y.Add(this.c_H0Z(reader));
+						pc.c_W5Y.Add(this.ReadElementNode(reader));
 						break;
 					case "positionH":
 						// Parse horizontal relative.
@@ -803,7 +803,7 @@ namespace ComponentPro.Word
 				string tmp = reader.GetAttribute("strokecolor");
 				if (tmp != null)
 				{
-					textBox.TextBoxFormat.LineColor = this.c_A1Z(tmp);
+					textBox.TextBoxFormat.LineColor = this.ParseColor(tmp);
 				}
 
 				// Parse shape line weight.
@@ -829,7 +829,7 @@ namespace ComponentPro.Word
 					string bp = reader.GetAttribute("fillcolor");
 					if (bp != null)
 					{
-						textBox.TextBoxFormat.FillEfects.Color = this.c_A1Z(bp);
+						textBox.TextBoxFormat.FillEfects.Color = this.ParseColor(bp);
 						textBox.TextBoxFormat.FillEfects.Type = BackgroundType.Color;
 						// The writers and the renderer take a box's solid fill from FillColor.
 						textBox.TextBoxFormat.FillColor = textBox.TextBoxFormat.FillEfects.Color;
@@ -892,7 +892,7 @@ namespace ComponentPro.Word
 				// External resources.
 
 				string relationshipId = reader.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-				background.c_R1Y = this.c_H0Z(reader);
+				background.c_R1Y = this.ReadElementNode(reader);
 				// Get image form resource.
 				if (relationshipId != null)
 				{

@@ -406,7 +406,7 @@ namespace ComponentPro.Word
 		/// <param name="component">the Component.</param>
 		protected virtual void c_GF5(ElementLayouter component)
 		{
-			CurrentItem = component.c_P0N(c_KE5.c_MA5);
+			CurrentItem = component.c_P0N(c_KE5.FreeArea);
 		}
 
 		/// <summary>
@@ -498,7 +498,7 @@ namespace ComponentPro.Word
 				// A border on the paragraph, its style or the style's base style makes the item
 				// span the full available width.
 				if (borderedParagraph.ParagraphFormat.Borders.NoBorder == false || (paragraphStyle != null && paragraphStyle.ParagraphFormat != null && paragraphStyle.ParagraphFormat.Borders.NoBorder == false) || (paragraphStyle != null && paragraphStyle.BaseStyle != null && paragraphStyle.BaseStyle.ParagraphFormat != null && paragraphStyle.BaseStyle.ParagraphFormat.Borders.NoBorder == false)) {
-					RectangleF area = c_KE5.c_MA5;
+					RectangleF area = c_KE5.FreeArea;
 					size.Width = area.Width;
 				}
 			}

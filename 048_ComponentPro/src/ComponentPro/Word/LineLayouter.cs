@@ -18,7 +18,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_GF5(ElementLayouter childWidget)
         {
-            RectangleF bounds = c_KE5.c_MA5;
+            RectangleF bounds = c_KE5.FreeArea;
             LineLayoutInfo lineInfo = c_N2A as LineLayoutInfo;
             bool Splitted = false;
             if (lineInfo != null)
@@ -43,9 +43,9 @@ namespace ComponentPro.Word
             {
                 if (c_TC4.c_P9M is SplitContainerRest)
                 {
-                    if ((c_TC4.c_P9M as SplitContainerRest).c_DC4 is Paragraph)
+                    if ((c_TC4.c_P9M as SplitContainerRest).Container is Paragraph)
                     {
-                        Paragraph para = (c_TC4.c_P9M as SplitContainerRest).c_DC4 as Paragraph;
+                        Paragraph para = (c_TC4.c_P9M as SplitContainerRest).Container as Paragraph;
                         if (para.ListFormat != null && para.ListFormat.CurrentListLevel != null)
                             bounds.X += lineInfo.c_ZJ2;
                     }
@@ -56,9 +56,9 @@ namespace ComponentPro.Word
             // If a sub-widget starts right after a text-wrapping break, it is indented by c_X3N.
             // The node is found by counting back from the paragraph end by the number of children
             // the sub-widget holds.
-            if (c_TC4.c_MJ2.Count == 0 && childWidget.c_P9M is SplitContainerRest && (childWidget.c_P9M as SplitContainerRest).c_DC4 is Paragraph)
+            if (c_TC4.c_MJ2.Count == 0 && childWidget.c_P9M is SplitContainerRest && (childWidget.c_P9M as SplitContainerRest).Container is Paragraph)
             {
-                Paragraph para = (childWidget.c_P9M as SplitContainerRest).c_DC4 as Paragraph;
+                Paragraph para = (childWidget.c_P9M as SplitContainerRest).Container as Paragraph;
                 int cn = para.ChildNodes.Count;
                 if (cn != (childWidget.c_P9M as SplitContainerRest).Count)
                 {
@@ -189,12 +189,12 @@ namespace ComponentPro.Word
                         }
                     }
                 }
-                RectangleF clientArea = c_KE5.c_MA5;
+                RectangleF clientArea = c_KE5.FreeArea;
                 lineSpace = clientArea.Right - maxRight - lineInfo.c_WJ2.c_ZBG;
             }
             else
             {
-                RectangleF clientArea = c_KE5.c_MA5;
+                RectangleF clientArea = c_KE5.FreeArea;
                 lineSpace = clientArea.Right - CurrentItem.c_XON.Right - lineInfo.c_WJ2.c_ZBG;
             }
             if (lineSpace < 0)
@@ -204,7 +204,7 @@ namespace ComponentPro.Word
             // The justified flag is set only for non-empty paragraph lines not tagged "Splitted".
             // While the flag is set, the switch below is skipped, so D is distributed only on
             // other lines.
-            if (this.CurrentItem.c_P9M is Paragraph && CurrentItem.c_BPZ != "Splitted" && this.CurrentItem.c_MJ2.Count > 0 || this.CurrentItem.c_P9M is SplitContainerRest && (this.CurrentItem.c_P9M as SplitContainerRest).c_DC4 is Paragraph && CurrentItem.c_BPZ != "Splitted" && this.CurrentItem.c_MJ2.Count > 0)
+            if (this.CurrentItem.c_P9M is Paragraph && CurrentItem.c_BPZ != "Splitted" && this.CurrentItem.c_MJ2.Count > 0 || this.CurrentItem.c_P9M is SplitContainerRest && (this.CurrentItem.c_P9M as SplitContainerRest).Container is Paragraph && CurrentItem.c_BPZ != "Splitted" && this.CurrentItem.c_MJ2.Count > 0)
             {
                 if (this.CurrentItem.c_MJ2.Count > 0)
                 {
@@ -285,9 +285,9 @@ namespace ComponentPro.Word
             else if (CurrentItem.c_P9M is SplitContainerRest)
             {
                 SplitContainerRest sub = CurrentItem.c_P9M as SplitContainerRest;
-                if (sub.c_DC4 is Paragraph)
+                if (sub.Container is Paragraph)
                 {
-                    para = sub.c_DC4 as Paragraph;
+                    para = sub.Container as Paragraph;
                 
                 }
             }

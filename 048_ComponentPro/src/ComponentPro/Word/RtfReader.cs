@@ -282,7 +282,7 @@ namespace ComponentPro.Word
         {
             m_token = m_tokenizer.c_R60();
 
-            while (m_buffer.c_FCC <= m_buffer.c_ZB1)
+            while (m_buffer.c_FCC <= m_buffer.CharacterCount)
             {
                
                 if (m_token == OpenBrace)

@@ -162,7 +162,7 @@ internal partial class c_EXA
 	{
 		if (reader.LocalName == string.Empty)
 		{
-			c_K2Z(reader);
+			SkipToNamedNode(reader);
 		}
 	}
 

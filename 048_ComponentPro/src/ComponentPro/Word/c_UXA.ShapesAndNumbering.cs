@@ -16,7 +16,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
         private ParagraphItem c_OZX(XmlReader reader, Paragraph paragraph)
         {
-            XmlNode node = c_H0Z(reader);
+            XmlNode node = ReadElementNode(reader);
             bool isRun = HasGraphicNode(node);
             if (isRun)
             {
@@ -259,7 +259,7 @@ namespace ComponentPro.Word
                     if (fillColor == "auto")
                         wmark.Color = Color.White;
                     else
-                        wmark.Color = c_A1Z(fillColor);
+                        wmark.Color = ParseColor(fillColor);
                     // Width and height are read only when a fill colour is present, because the
                     // missing-colour case breaks out above.
                     c_C4X(reader, node);
@@ -449,7 +449,7 @@ namespace ComponentPro.Word
             if (color2 == null)
                 gradient.Color2 = Color.Black;
             else
-                gradient.Color2 = c_A1Z(color2);
+                gradient.Color2 = ParseColor(color2);
         }
 
         /// <summary>
@@ -696,7 +696,7 @@ namespace ComponentPro.Word
         private void ReadPictureBullet(XmlReader reader)
         {
             string bulletId = reader.GetAttribute("numPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            XmlNode bulletNode = c_H0Z(reader);
+            XmlNode bulletNode = ReadElementNode(reader);
             string imageId = DocxXmlHelper.GetPictureBulletImageId(bulletNode);
             if (imageId == null || imageId == string.Empty)
                 return;
@@ -827,7 +827,7 @@ namespace ComponentPro.Word
 
         private void c_AAY(XmlReader reader, OverrideLevelFormat overrideLevel)
         {
-            XmlNode overrideNode = c_H0Z(reader);
+            XmlNode overrideNode = ReadElementNode(reader);
 
             // An override with no children adds nothing to the level.
             if (overrideNode.InnerXml.Length == 0)
@@ -843,7 +843,7 @@ namespace ComponentPro.Word
             // definition is then not read.
             if (outerXml.Contains("startOverride"))
             {
-                c_K2Z(overrideReader);
+                SkipToNamedNode(overrideReader);
                 if (overrideReader.LocalName == "startOverride")
                 {
                     string startValue = overrideReader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -851,7 +851,7 @@ namespace ComponentPro.Word
                         overrideLevel.c_HAY = int.Parse(startValue);
                 }
 
-                c_K2Z(overrideReader);
+                SkipToNamedNode(overrideReader);
                 c_VYZ = true;
                 overrideLevel.c_JAY = true;
                 return;
@@ -890,7 +890,7 @@ namespace ComponentPro.Word
                     break;
                 case "numFmt":
                     string numberFormat = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    listLevel.PatternType = c_B6Z(numberFormat);
+                    listLevel.PatternType = ParseNumberFormat(numberFormat);
                     break;
                 case "lvlText":
                     //It controls how the list labels are displayed

@@ -62,17 +62,17 @@ namespace ComponentPro.Word {
 					ReadTextDirection(reader, node);
 					break;
 				case "rtlGutter":
-					if(c_T0Z(reader))
+					if(ReadOnOff(reader))
 						(node as Section).PageSetup.Margins.Right += c_HRX;
 					break;
 				case "pgNumType":
 					ReadPageNumberType(node as Section, reader);
 					break;
 				case "bidi":
-					(node as Section).PageSetup.Bidi = c_T0Z(reader);
+					(node as Section).PageSetup.Bidi = ReadOnOff(reader);
 					break;
 				case "formProt":
-					(node as Section).ProtectedForForms = c_T0Z(reader);
+					(node as Section).ProtectedForForms = ReadOnOff(reader);
 					break;
 				default:
 					break;
@@ -286,7 +286,7 @@ namespace ComponentPro.Word {
 #endif
 
 		private void ReadDocGrid(XmlReader reader, Section section) {
-			float linePitch = c_G0Z(reader, "linePitch", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			float linePitch = ReadTwipsAttribute(reader, "linePitch", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (linePitch == float.MaxValue) return;
 			section.PageSetup.c_CJY = linePitch;
 			string type = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -340,7 +340,7 @@ namespace ComponentPro.Word {
 				pageSetup.LineNumberingStartValue = int.Parse(value, NumberStyles.Integer, CultureInfo.InvariantCulture) + 1;
 			}
 
-			float distance = c_G0Z(reader, "distance", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			float distance = ReadTwipsAttribute(reader, "distance", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (distance != float.MaxValue) {
 				pageSetup.LineNumberingDistanceFromText = distance;
 			}
@@ -402,11 +402,11 @@ namespace ComponentPro.Word {
 					ReadBreak(reader, node);
 					break;
 				case "fldChar":
-					c_K3Z(reader, node);
+					ReadFieldChar(reader, node);
 					break;
 				case "delInstrText": //Deleted field code
 				case "instrText":
-					c_RZX(reader, node);
+					ReadInstructionText(reader, node);
 					c_YRX = false;
 					break;
 				case "footnoteReference":
@@ -486,7 +486,7 @@ namespace ComponentPro.Word {
 			}
 
 			if(c_YRX) {				
-				c_D2Z(reader, node);
+				ReadSimpleField(reader, node);
 				c_YRX = false;
 				return null;
 			}
@@ -516,7 +516,7 @@ namespace ComponentPro.Word {
 		}
 
 		private ParagraphItem ReadDrawing(XmlReader reader) {
-			// Its callers (c_EXA's paragraph and run readers) keep their place themselves: c_H0Z's flag would skip a Read
+			// Its callers (c_EXA's paragraph and run readers) keep their place themselves: ReadElementNode's flag would skip a Read
 			// of the next c_X5J loop, e.g. the sectPr's, which then read its headerReference again.
 			var drawingNode = c_XWT.ReadNode(reader);
 			var isPicture = c_O3Z(drawingNode);
@@ -645,7 +645,7 @@ namespace ComponentPro.Word {
 		}
 		
 		private void ReadHyperlinkContent(XmlReader reader, Paragraph paragraph) {
-			XmlNode hyperlinkNode = c_H0Z(reader);
+			XmlNode hyperlinkNode = ReadElementNode(reader);
 			if (hyperlinkNode.ChildNodes.Count != 0) {
 				XmlTextReader contentReader = new XmlTextReader(hyperlinkNode.OuterXml, XmlNodeType.Element, null);
 				c_V0Z(contentReader, c_MZZ);

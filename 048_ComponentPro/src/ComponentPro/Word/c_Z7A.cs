@@ -199,7 +199,7 @@ namespace ComponentPro.Word
         /// Gives the position of the text box at index; an index equal to the count gives the
         /// closing position (last key + 3). An empty table gives -1 + 3 = 2.
         /// </summary>
-        internal int c_LD7(bool isHeader, int index)
+        internal int GetTextBoxPosition(bool isHeader, int index)
         {
             if (isHeader && c_ELX != null)
             {

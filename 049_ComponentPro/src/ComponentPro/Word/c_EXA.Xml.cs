@@ -25,7 +25,7 @@ namespace ComponentPro.Word
         }
         private StringBuilder c_ASX = new StringBuilder();
         private bool c_VYZ;
-        // The document c_H0Z loads an element's subtree with.
+        // The document ReadElementNode loads an element's subtree with.
         private readonly XmlDocument c_XWT = new XmlDocument();
 
         // The element and attribute names its 048 copy's readers compare with and no part declares, as the branches
