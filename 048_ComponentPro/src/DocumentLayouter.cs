@@ -20,7 +20,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <summary>
     /// Current page.
     /// </summary>
-    protected c_L0A CurrentPage
+    protected LaidOutPage CurrentPage
     {
         get
         {
@@ -134,7 +134,7 @@ internal class DocumentLayouter : IPageLayouter
     }
 
     // fields
-    private c_L0A currentPage;
+    private LaidOutPage currentPage;
     private ILayoutWidgetContainer widgetContainer;
     private ComponentPro.Word.Section currentSection;
     private DocumentRenderer layoutPainter;
@@ -210,7 +210,7 @@ internal class DocumentLayouter : IPageLayouter
             int length2 = this.pages.Count;
             for (int num = 0; num < length2; num++)
             {
-                c_L0A page = this.pages[num];
+                LaidOutPage page = this.pages[num];
                 page.c_XA4(length2);
             }
             // The second pass must restart from the first section, because the first pass left
@@ -361,7 +361,7 @@ internal class DocumentLayouter : IPageLayouter
     {
         // The page takes the current counter value before it is incremented, so the first page is
         // built with 0.
-        this.currentPage = new c_L0A(this.CurrentSection, this.pageCounter);
+        this.currentPage = new LaidOutPage(this.CurrentSection, this.pageCounter);
         // Static collections shared across layouts are cleared for each new page.
         FlowItemsLayouter.c_KB4.Clear();
         FlowItemsLayouter.c_MB4.Clear();

@@ -1250,7 +1250,7 @@ namespace ComponentPro.Word
                 c_U3O.DrawRectangle(pen, Rectangle.Ceiling(bounds));
             }
         }
-        internal class c_K0A : ComponentPro.Word.RowFormat
+        internal class InnerBorderFormat : ComponentPro.Word.RowFormat
         {
             public ComponentPro.Word.Border c_CH4
             {
@@ -1270,7 +1270,7 @@ namespace ComponentPro.Word
             }
 
 
-            public c_K0A(RowFormat rowFormat)
+            public InnerBorderFormat(RowFormat rowFormat)
             {
                 CopyBorder(this.Borders.Horizontal, rowFormat.Borders.Horizontal);
                 CopyBorder(this.Borders.Vertical, rowFormat.Borders.Vertical);
@@ -1464,7 +1464,7 @@ namespace ComponentPro.Word
             BorderCollection rowBorders = rowFormat.Borders;    
             // This copies the row's inner horizontal and vertical borders into a fresh RowFormat,
             // so reading them never touches the row's own format.
-            c_K0A innerBorders = new c_K0A(rowFormat);  
+            InnerBorderFormat innerBorders = new InnerBorderFormat(rowFormat);  
             ComponentPro.Word.Border mergedBottom = null;
             bool isVerticallyMerged = false;
             int cellIndex = cell.GetCellIndex();
@@ -1581,7 +1581,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private bool IsLeftBorderOverridden(TableCell cell, DocumentRenderer.c_K0A innerBorders, int cellIndex)
+        private bool IsLeftBorderOverridden(TableCell cell, DocumentRenderer.InnerBorderFormat innerBorders, int cellIndex)
         {
             bool result = false;
             BorderCollection borders = cell.CellFormat.Borders;      
@@ -1608,7 +1608,7 @@ namespace ComponentPro.Word
             return result;
         }
 
-        private bool IsRightBorderOverridden(TableCell cell, DocumentRenderer.c_K0A innerBorders, int cellIndex, int lastCellIndex, int nextCellIndex)
+        private bool IsRightBorderOverridden(TableCell cell, DocumentRenderer.InnerBorderFormat innerBorders, int cellIndex, int lastCellIndex, int nextCellIndex)
         {
             bool result = false;
             BorderCollection borders = cell.CellFormat.Borders;    
@@ -1633,7 +1633,7 @@ namespace ComponentPro.Word
             return result;
         }
 
-        private bool IsTopBorderOverridden(TableCell cell, DocumentRenderer.c_K0A innerBorders, int cellIndex, int rowIndex)
+        private bool IsTopBorderOverridden(TableCell cell, DocumentRenderer.InnerBorderFormat innerBorders, int cellIndex, int rowIndex)
         {
             bool result = false;
             BorderCollection borders = cell.CellFormat.Borders;      
@@ -1655,7 +1655,7 @@ namespace ComponentPro.Word
             return result;
         }
 
-        private bool IsBottomBorderOverridden(TableCell cell, DocumentRenderer.c_K0A innerBorders, int cellIndex, int rowIndex, int lastRowIndex, int nextRowIndex)
+        private bool IsBottomBorderOverridden(TableCell cell, DocumentRenderer.InnerBorderFormat innerBorders, int cellIndex, int rowIndex, int lastRowIndex, int nextRowIndex)
         {
             bool result = false;
             BorderCollection borders = cell.CellFormat.Borders;       

@@ -395,12 +395,12 @@ namespace ComponentPro.Word
         #region Convert
         public System.Drawing.Image[] ConvertToImage(ImageType type)
         {
-            c_SYA layouter = new c_SYA();
+            PlainTextPageRenderer layouter = new PlainTextPageRenderer();
             return layouter.c_G4N(this, type);
         }
         public Stream ConvertToImage(int pageIndex, System.Drawing.Imaging.ImageFormat imageFormat)
         {
-            c_SYA layouter = new c_SYA();
+            PlainTextPageRenderer layouter = new PlainTextPageRenderer();
             return layouter.c_G4N(pageIndex, this, imageFormat);
         }
         /// <summary>
@@ -409,7 +409,7 @@ namespace ComponentPro.Word
         /// </summary>
         public System.Drawing.Image ConvertToImage(int pageIndex, ImageType type)
         {
-            c_SYA layouter = new c_SYA();
+            PlainTextPageRenderer layouter = new PlainTextPageRenderer();
             Image[] images = layouter.c_G4N(pageIndex, 1, this, type);
             return images != null && images[pageIndex] != null ? images[pageIndex] : null;
         }
@@ -419,7 +419,7 @@ namespace ComponentPro.Word
         /// </summary>
         public Image[] ConvertToImage(int pageIndex, int pages, ImageType type)
         {
-            c_SYA layouter = new c_SYA();
+            PlainTextPageRenderer layouter = new PlainTextPageRenderer();
             Image[] images = layouter.c_G4N(pageIndex, pages, this, type);
             List<Image> imageList = new List<Image>();
             for (int i = 0; i < images.Length; i++)

@@ -315,9 +315,9 @@ internal class SplitTableRest : ILayoutWidget
 }
 
 /// <summary>A laid-out page: the readable RenderedPage under the names the page layouter uses.</summary>
-internal class c_L0A : RenderedPage
+internal class LaidOutPage : RenderedPage
 {
-    internal c_L0A(Section section, int number) : base(section, number)
+    internal LaidOutPage(Section section, int number) : base(section, number)
     {
     }
 
@@ -346,7 +346,7 @@ internal class c_L0A : RenderedPage
 }
 
 /// <summary>The laid-out pages of a document.</summary>
-internal class LaidOutPages : List<c_L0A>
+internal class LaidOutPages : List<LaidOutPage>
 {
 }
 

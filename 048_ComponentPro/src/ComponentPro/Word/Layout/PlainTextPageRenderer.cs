@@ -9,7 +9,7 @@ using System.IO;
 
 namespace ComponentPro.Word
 {
-    internal class c_SYA
+    internal class PlainTextPageRenderer
     {
         private const float Dpi = 96f;
 
