@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using ComponentPro.Word;
-using c_L7A = ComponentPro.Word.c_P7A;
+using c_L7A = ComponentPro.Word.StyleKind;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {

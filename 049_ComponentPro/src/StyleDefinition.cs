@@ -95,11 +95,11 @@ internal partial class StyleDefinition
     {
         switch (c_GYE)
         {
-            case c_P7A.A:
+            case StyleKind.A:
                 return index + 1;
-            case c_P7A.B:
+            case StyleKind.B:
                 return 2;
-            case c_P7A.C:
+            case StyleKind.C:
                 return index;
             default:
                 return 1;
@@ -142,9 +142,9 @@ internal partial class StyleDefinition
         {
             switch (c_GYE)
             {
-                case c_P7A.A:
+                case StyleKind.A:
                     return 2;
-                case c_P7A.C:
+                case StyleKind.C:
                     return 3;
                 default:
                     return 1;
@@ -160,9 +160,9 @@ internal partial class StyleDefinition
     }
 
     // The kind (stk): paragraph, character, table or list style.
-    internal c_P7A c_GYE
+    internal StyleKind c_GYE
     {
-        get { return (c_P7A)(kindWord & 0xF); }
+        get { return (StyleKind)(kindWord & 0xF); }
         set { kindWord = (ushort)((kindWord & ~0xF) | ((int)value & 0xF)); }
     }
 

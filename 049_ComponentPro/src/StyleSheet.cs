@@ -152,7 +152,7 @@ internal class StyleSheetStyle
     internal bool c_L4W;
     internal bool c_N4W;
     internal bool c_MZ6;
-    internal c_P7A c_GYE = c_P7A.A;
+    internal StyleKind c_GYE = StyleKind.A;
     internal byte[] c_O4W;
     private c_G4A characterProperties;
     private c_H5A paragraphProperties;

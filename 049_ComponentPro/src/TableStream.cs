@@ -421,15 +421,15 @@ using System.Collections.Generic;
 					style.c_RZ6 = (ushort)sourceStyle.c_X4W;
 				}
 				if(sourceStyle.c_CGX) {
-					style.c_GYE = c_P7A.B;
+					style.c_GYE = StyleKind.B;
 					style.c_A16 = sourceStyle.c_G4A.Chpx;
 					style.c_B16 = null;
-				} else if(style.c_GYE == c_P7A.C && sourceStyle.c_O4W != null) {
+				} else if(style.c_GYE == StyleKind.C && sourceStyle.c_O4W != null) {
 					style.c_OZ6 = 3;
 					style.c_Y06 = new byte[sourceStyle.c_O4W.Length];
 					Buffer.BlockCopy(sourceStyle.c_O4W,0,style.c_Y06,0,sourceStyle.c_O4W.Length);
 				} else {
-					style.c_GYE = c_P7A.A;
+					style.c_GYE = StyleKind.A;
 					style.c_B16 = sourceStyle.c_H5A.Papx;
 					style.c_A16 = sourceStyle.c_G4A.Chpx;
 				}

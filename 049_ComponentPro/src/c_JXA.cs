@@ -278,7 +278,7 @@ internal partial class c_JXA
 	private bool IsDefaultStyle(ComponentPro.Word.Style style)
 	{
 		string name = style.Name;
-		if ((name == "Normal" && style.StyleType == ComponentPro.Word.StyleType.ParagraphStyle) || (name == "Default Paragraph Font" && style.StyleType == ComponentPro.Word.StyleType.CharacterStyle) || ((name == "Table Normal" || name == "Normal Table") && style.StyleType == ComponentPro.Word.StyleType.TableStyle) || (name == "No List" && style.c_GYE == c_P7A.D))
+		if ((name == "Normal" && style.StyleType == ComponentPro.Word.StyleType.ParagraphStyle) || (name == "Default Paragraph Font" && style.StyleType == ComponentPro.Word.StyleType.CharacterStyle) || ((name == "Table Normal" || name == "Normal Table") && style.StyleType == ComponentPro.Word.StyleType.TableStyle) || (name == "No List" && style.c_GYE == StyleKind.D))
 		{
 			return true;
 		}

@@ -224,7 +224,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
                 StyleDefinition normal = styles[0];
                 Assert.Equal(0, normal.c_OQW);
-                Assert.Equal(c_P7A.A, normal.c_GYE);
+                Assert.Equal(StyleKind.A, normal.c_GYE);
                 Assert.Equal(0xFFF, normal.c_P4W);
                 Assert.Equal(0, normal.c_B16.c_AN6);
                 Assert.Equal((ushort)24, normal.c_A16.c_NY2.GetUInt16(0x4A43, 0));

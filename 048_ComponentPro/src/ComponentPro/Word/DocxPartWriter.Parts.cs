@@ -81,14 +81,14 @@ namespace ComponentPro.Word
             string kind;
             switch (style.c_GYE)
             {
-                case c_P7A.C:
+                case StyleKind.C:
                     if (name == "TableNormal" || name == "Table Normal" || name == "NormalTable" || name == "Normal Table")
                     {
                         return;
                     }
                     kind = "table";
                     break;
-                case c_P7A.D:
+                case StyleKind.D:
                     kind = "numbering";
                     break;
                 default:
@@ -104,7 +104,7 @@ namespace ComponentPro.Word
             }
             else if ((name == "Normal" && style.StyleType == StyleType.ParagraphStyle)
                 || (name == "Default Paragraph Font" && style.StyleType == StyleType.CharacterStyle)
-                || (name == "No List" && style.c_GYE == c_P7A.D) || style.c_OQW == 0)
+                || (name == "No List" && style.c_GYE == StyleKind.D) || style.c_OQW == 0)
             {
                 c_VGR.WriteAttributeString("w", "default", WordNamespace, "1");
             }

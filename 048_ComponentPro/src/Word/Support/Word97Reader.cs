@@ -661,7 +661,7 @@ namespace Word.Support {
                     style.c_R4W = source.c_P4W;
                     style.c_U4W = source.c_PZ6;
                     style.c_X4W = source.c_RZ6;
-                    style.c_CGX = source.c_GYE == c_P7A.B;
+                    style.c_CGX = source.c_GYE == StyleKind.B;
                     style.c_M4W = source.c_SZ6;
                     style.c_L4W = source.c_L4W;
                     style.c_N4W = source.c_N4W;
@@ -688,7 +688,7 @@ namespace Word.Support {
                     style.c_M4W = source.c_SZ6;
                     style.c_L4W = source.c_L4W;
                     style.c_N4W = source.c_N4W;
-                    style.c_CGX = source.c_GYE == c_P7A.B;
+                    style.c_CGX = source.c_GYE == StyleKind.B;
                     style.c_GYE = source.c_GYE;
                     if (source.c_OZ6 == 3 && source.c_Y06 != null) {
                         style.c_O4W = new byte[source.c_Y06.Length];

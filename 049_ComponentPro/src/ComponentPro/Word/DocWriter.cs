@@ -1581,9 +1581,9 @@ namespace ComponentPro.Word
                 targetStyle.c_L4W = style.c_L4W;
                 targetStyle.c_N4W = style.c_N4W;
                 targetStyle.c_GYE = style.c_GYE;
-                // The byte payload is copied only when c_GYE is c_P7A.C. The target gets its own
+                // The byte payload is copied only when c_GYE is StyleKind.C. The target gets its own
                 // array, so later edits to either side do not affect the other.
-                if (style.c_O4W != null && style.c_GYE == c_P7A.C)
+                if (style.c_O4W != null && style.c_GYE == StyleKind.C)
                 {
                     targetStyle.c_O4W = new byte[style.c_O4W.Length];
                     System.Buffer.BlockCopy(style.c_O4W, 0, targetStyle.c_O4W, 0, style.c_O4W.Length);

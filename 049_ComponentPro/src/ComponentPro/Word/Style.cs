@@ -39,7 +39,7 @@ namespace ComponentPro.Word
         private int identifier = (int)ComponentPro.Word.StyleIdentifier.User;
 
         /// <summary>The style's kind as the .doc style sheet stores it (sgc: paragraph, character, table, list).</summary>
-        internal c_P7A c_GYE;
+        internal StyleKind c_GYE;
         internal byte[] c_O4W;
         internal string c_S4W;
         internal string c_V4W;
@@ -92,7 +92,7 @@ namespace ComponentPro.Word
             set { identifier = value; }
         }
 
-        internal c_P7A c_PXE
+        internal StyleKind c_PXE
         {
             get { return c_GYE; }
         }

@@ -255,7 +255,7 @@ namespace ComponentPro.Word
 			string value = string.Empty;
 			switch (style.c_GYE)
 			{
-				case c_P7A.C:
+				case StyleKind.C:
 					// The built-in normal table style is skipped in all of its spellings, so no
 					// style element is written for it.
 					if (name == "TableNormal" || name == "Table Normal" || name == "NormalTable" || name == "Normal Table")
@@ -264,7 +264,7 @@ namespace ComponentPro.Word
 					}
 					value = "table";
 					break;
-				case c_P7A.D:
+				case StyleKind.D:
 					value = "numbering";
 					break;
 				default:

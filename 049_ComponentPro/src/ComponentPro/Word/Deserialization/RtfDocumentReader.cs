@@ -162,7 +162,7 @@ namespace ComponentPro.Word.Deserialization
 
                         // The bytes are copied into a new array so the style does not share the
                         // style sheet's buffer.
-                        if ( styleInfo.c_GYE == c_P7A.C && styleInfo.c_O4W != null )
+                        if ( styleInfo.c_GYE == StyleKind.C && styleInfo.c_O4W != null )
                         {
                             Style targetStyle = style as Style;
                             targetStyle.c_O4W = new byte[styleInfo.c_O4W.Length];
@@ -201,7 +201,7 @@ namespace ComponentPro.Word.Deserialization
 
                         characterStyle.c_GYE = styleInfo.c_GYE;
 
-                        if ( styleInfo.c_GYE == c_P7A.C && styleInfo.c_O4W != null )
+                        if ( styleInfo.c_GYE == StyleKind.C && styleInfo.c_O4W != null )
                         {
                             Style targetStyle = characterStyle as Style;
                             targetStyle.c_O4W = new byte[styleInfo.c_O4W.Length];

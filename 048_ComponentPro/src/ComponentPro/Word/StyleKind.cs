@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// The values start at 1, so default 0 is not named.
     /// </summary>
-    internal enum c_P7A
+    internal enum StyleKind
     {
         A = 1,
         B = 2,
