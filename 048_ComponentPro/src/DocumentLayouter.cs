@@ -991,7 +991,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <param name="node"></param>
     /// <param name="columnBreak">column break state, updated on return</param>
     /// <returns></returns>
-    bool IPageLayouter.c_YC4(SplitContainerRest splitContainer, c_N3A splitInfo, LaidOutWidget node, ref bool columnBreak)
+    bool IPageLayouter.c_YC4(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak)
     {
         if (splitContainer == null)
         {
@@ -1270,7 +1270,7 @@ internal class DocumentLayouter : IPageLayouter
         /// <summary>
         /// Header and footer content is never split across areas.
         /// </summary>
-        public bool c_YC4(SplitContainerRest splitContainer, c_N3A splitInfo, LaidOutWidget node, ref bool columnBreak)
+        public bool c_YC4(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak)
         {
             return false;
         }

@@ -12,7 +12,7 @@ internal abstract class ElementLayouter
     #region Variables
     protected ILayoutWidget c_HE5;
     protected ILayoutWidget c_LUN;
-    protected c_N3A c_GE5;
+    protected LayoutState c_GE5;
     protected LaidOutWidget c_TC4;
     protected bool c_JE5;
     protected WidgetLayoutArea c_KE5;
@@ -29,7 +29,7 @@ internal abstract class ElementLayouter
             return c_HE5;
         }
     }
-    public c_N3A c_QB
+    public LayoutState c_QB
     {
         get { return c_GE5; }
     }
@@ -87,7 +87,7 @@ internal abstract class ElementLayouter
     public bool c_MC5()
     {
         // True only in state C with content still left.
-        return c_QB == c_N3A.C && c_LC5 != null;
+        return c_QB == LayoutState.C && c_LC5 != null;
     }
     protected virtual void c_RE5()
     {

@@ -75,15 +75,15 @@ internal class LeafLayouter : ElementLayouter {
             var lineNode = c_N2A as LineLayoutInfo;
             var hasFlag = lineNode != null ? lineNode.c_GK2 : false;
             if (!hasFlag) {
-                c_GE5 = c_N3A.D;
+                c_GE5 = LayoutState.D;
             }
             else {
-                c_GE5 = c_N3A.E;
+                c_GE5 = LayoutState.E;
             }
 
             // c_PF3 overrides the choice made from c_GK2.
             if (c_N2A.c_PF3) {
-                c_GE5 = c_N3A.D;
+                c_GE5 = LayoutState.D;
             }
         }
         else {
@@ -95,13 +95,13 @@ internal class LeafLayouter : ElementLayouter {
                     SplitItem(splittable);
                 }
                 else {
-                    c_GE5 = c_N3A.B;
+                    c_GE5 = LayoutState.B;
                     // Always true in this branch, because the height already exceeds ContentArea.
                     c_LE5 = size.Height > c_KE5.ContentArea.Height;
                 }
             }
             else {
-                c_GE5 = c_N3A.B;
+                c_GE5 = LayoutState.B;
                 c_LE5 = size.Height > c_KE5.ContentArea.Height;
             }
         }
@@ -383,7 +383,7 @@ internal class LeafLayouter : ElementLayouter {
                                         new TextWidgetPiece(source, head), new TextWidgetPiece(source, words[words.Length - 1])
                                     };
                 }
-                c_GE5 = c_N3A.B;
+                c_GE5 = LayoutState.B;
                 if (parts != null) {
                     size = parts[0].c_K4S(c_J0A);
                     // A head still too wide for the area is clamped to the area width, so the
@@ -398,21 +398,21 @@ internal class LeafLayouter : ElementLayouter {
                     // Without c_NDY the tail is dropped and only the head is placed. With it, the
                     // tail is kept in c_HE5 for the next line.
                     if (!c_N2A.c_NDY) {
-                        c_GE5 = c_N3A.D;
+                        c_GE5 = LayoutState.D;
                     }
                     else {
                         c_HE5 = parts[1];
-                        c_GE5 = c_N3A.C;
+                        c_GE5 = LayoutState.C;
                     }
                 }
             }
             else {
-                c_GE5 = c_N3A.B;
+                c_GE5 = LayoutState.B;
                 c_LE5 = size.Height > c_KE5.ContentArea.Height;
             }
         }
         else {
-            c_GE5 = c_N3A.B;
+            c_GE5 = LayoutState.B;
             c_LE5 = size.Height > c_KE5.ContentArea.Height;
         }
     }
@@ -1056,7 +1056,7 @@ internal class LeafLayouter : ElementLayouter {
             parts = item.c_OY3(c_J0A, c_KE5.ContentArea.Size);
         }
 
-        c_GE5 = c_N3A.B;
+        c_GE5 = LayoutState.B;
         if (parts != null) {
             var size = parts[0].c_K4S(c_J0A);
             if (!c_KE5.c_OA5(size)) {
@@ -1066,11 +1066,11 @@ internal class LeafLayouter : ElementLayouter {
             CreateFormattingResult(size, parts[0]);
 
             if (!c_N2A.c_NDY) {
-                c_GE5 = c_N3A.D;
+                c_GE5 = LayoutState.D;
             }
             else {
                 c_HE5 = parts[1];
-                c_GE5 = c_N3A.C;
+                c_GE5 = LayoutState.C;
             }
         }
     }

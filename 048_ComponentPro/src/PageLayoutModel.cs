@@ -48,7 +48,7 @@ internal interface IPageLayouter
 {
     bool c_FC4(out RectangleF bounds, ref bool splitColumns);
     void c_RC4(LaidOutWidget newRoot);
-    bool c_YC4(SplitContainerRest splitContainer, c_N3A splitInfo, LaidOutWidget node, ref bool columnBreak);
+    bool c_YC4(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak);
     void c_JD4(LaidOutWidget newRoot);
 }
 
@@ -83,7 +83,7 @@ internal class BoxLayoutInfo : LayoutInfo, c_P2A
         this.owner = owner;
     }
 
-    internal BoxLayoutInfo(c_N3A split) : this(c_Q3A.A)
+    internal BoxLayoutInfo(LayoutState split) : this(c_Q3A.A)
     {
     }
 

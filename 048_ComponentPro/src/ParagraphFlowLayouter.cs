@@ -90,9 +90,9 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
             }
 
             if (widgetLayouter.c_MC5() ||
-                (widgetLayouter.c_QB == c_N3A.B && widgetLayouter.c_LC5 != null && ((SplitContainerRest)widgetLayouter.c_LC5)[0] is Section))
+                (widgetLayouter.c_QB == LayoutState.B && widgetLayouter.c_LC5 != null && ((SplitContainerRest)widgetLayouter.c_LC5)[0] is Section))
             {
-                if (widgetLayouter.c_QB == c_N3A.B && widgetLayouter.c_LC5 != null)
+                if (widgetLayouter.c_QB == LayoutState.B && widgetLayouter.c_LC5 != null)
                 {
                     (LeafLayoutAfter.Target as DocumentLayouter).c_VA4 = true;
                 }

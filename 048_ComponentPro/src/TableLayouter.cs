@@ -23,7 +23,7 @@ internal class TableLayouter : ElementLayouter
 
 	private SplitContainerRest[] splitCells;
 
-	private c_N3A rowSplitState;
+	private LayoutState rowSplitState;
 
 	private SplitTableRest continuation;
 
@@ -153,13 +153,13 @@ internal class TableLayouter : ElementLayouter
 			{
 				if (c_VJ5)
 				{
-					c_GE5 = c_N3A.D;
+					c_GE5 = LayoutState.D;
 				}
 				break;
 			}
 			LayoutCells();
 			CommitRow();
-			if (c_GE5 != default(c_N3A))
+			if (c_GE5 != default(LayoutState))
 			{
 				break;
 			}
@@ -238,7 +238,7 @@ internal class TableLayouter : ElementLayouter
 			// as overflowing and no layout is attempted.
 			if (cellBounds.c_PYL > c_KE5.FreeArea.Height)
 			{
-				c_GE5 = c_N3A.B;
+				c_GE5 = LayoutState.B;
 			}
 			else
 			{
@@ -246,7 +246,7 @@ internal class TableLayouter : ElementLayouter
 				HandleCellResult(cellLayouter);
 			}
 		}
-		while (c_QB == default(c_N3A));
+		while (c_QB == default(LayoutState));
 	}
 
 	private void CommitRow()
@@ -255,7 +255,7 @@ internal class TableLayouter : ElementLayouter
 		spannedColumns = 0;
 		bool addRow = true;
 		ComponentPro.Word.TableRow tableRow = c_EK5.c_JL2(c_GK5) as ComponentPro.Word.TableRow;
-		if (c_GE5 == default(c_N3A) && c_VJ5)
+		if (c_GE5 == default(LayoutState) && c_VJ5)
 		{
 			UpdateRowBounds();
 			for (int i = 0; i < table.Rows[c_GK5].Cells.Count; i++)
@@ -264,7 +264,7 @@ internal class TableLayouter : ElementLayouter
 			}
 			// A row that split: if it may break across pages the remaining cells continue on the
 			// next page; otherwise the whole row moves there and is not added here.
-			if (rowSplitState == c_N3A.C && tableRow.c_FP2)
+			if (rowSplitState == LayoutState.C && tableRow.c_FP2)
 			{
 				if (tableRow.RowFormat.IsBreakAcrossPages)
 				{
@@ -276,7 +276,7 @@ internal class TableLayouter : ElementLayouter
 					tableRow.c_FP2 = false;
 					addRow = false;
 				}
-				c_GE5 = c_N3A.C;
+				c_GE5 = LayoutState.C;
 			}
 			if (addRow)
 			{
@@ -288,7 +288,7 @@ internal class TableLayouter : ElementLayouter
 		else if (c_TC4.c_MJ2.Count > 0)
 		{
 			c_HE5 = new SplitTableRest(c_EK5, c_GK5 + 1);
-			c_GE5 = c_N3A.C;
+			c_GE5 = LayoutState.C;
 		}
 	}
 
@@ -827,17 +827,17 @@ internal class TableLayouter : ElementLayouter
 	{
 		switch (cellLayouter.c_QB)
 		{
-		case c_N3A.A:
+		case LayoutState.A:
 			rowLayout.c_MJ2.Add(cellLayout);
 			c_VJ5 = true;
 			break;
-		case c_N3A.B:
+		case LayoutState.B:
 			HandleCellOverflow(cellLayouter);
 			break;
-		case c_N3A.C:
+		case LayoutState.C:
 			HandleCellSplit(cellLayouter);
 			break;
-		case c_N3A.D:
+		case LayoutState.D:
 			AddCellLayout(cellLayouter);
 			break;
 		}
@@ -849,15 +849,15 @@ internal class TableLayouter : ElementLayouter
 		if (rowFormat.HasExactHeight)
 		{
 			AddCellLayout(cellLayouter);
-			c_GE5 = c_N3A.A;
+			c_GE5 = LayoutState.A;
 			return;
 		}
 		(cellLayout.c_P9M.c_N2A as TableLayoutInfoBase).IsSplit = true;
 		rowFormat.IsSplit = true;
 		AddCellLayout(cellLayouter);
-		if (rowSplitState == default(c_N3A))
+		if (rowSplitState == default(LayoutState))
 		{
-			rowSplitState = c_N3A.C;
+			rowSplitState = LayoutState.C;
 		}
 	}
 
@@ -878,17 +878,17 @@ internal class TableLayouter : ElementLayouter
 			}
 			else
 			{
-				c_GE5 = c_N3A.B;
+				c_GE5 = LayoutState.B;
 			}
 		}
 		else if (c_GK5 < c_EK5.c_ZM2 - 1)
 		{
 			HandleCellSplit(cellLayouter);
-			c_GE5 = c_N3A.B;
+			c_GE5 = LayoutState.B;
 		}
 		else
 		{
-			c_GE5 = c_N3A.B;
+			c_GE5 = LayoutState.B;
 		}
 	}
 

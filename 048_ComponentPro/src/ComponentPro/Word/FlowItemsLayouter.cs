@@ -107,7 +107,7 @@ namespace ComponentPro.Word
 				var component = c_FF5();
 				if (component == null) {
 					if (PageEndLaidOut) {
-						c_GE5 = c_N3A.D;
+						c_GE5 = LayoutState.D;
 					}
 					break;
 				}
@@ -116,7 +116,7 @@ namespace ComponentPro.Word
 				component.c_N2A.c_NDY = this.c_N2A.c_NDY;
 				c_GF5(component);
 				c_HF5(component);
-			} while (c_QB == c_N3A.A);
+			} while (c_QB == LayoutState.A);
 
 			c_RE5();
 			return c_TC4;
@@ -180,9 +180,9 @@ namespace ComponentPro.Word
 
 			if (PageEndLaidOut) {
 				c_LF5(CurrentWidget);
-				c_GE5 = c_N3A.C;
+				c_GE5 = LayoutState.C;
 			} else {
-				c_GE5 = c_N3A.B;
+				c_GE5 = LayoutState.B;
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace ComponentPro.Word
 
 			if (component.c_N2A.c_RP2 && CurrentWidget != null) {
 				c_LF5(CurrentWidget);
-				c_GE5 = c_N3A.C;
+				c_GE5 = LayoutState.C;
 			}
 			else if (component.c_N2A.c_PF3 && !IsBreakInCell(component.c_P9M)) {
 				if (CurrentWidget != null) {
@@ -227,7 +227,7 @@ namespace ComponentPro.Word
 					// explicitly.
 					c_HE5 = new SplitContainerRest(OwnerContainer, component.c_P9M, OwnerContainer.Count - 1);
 				}
-				c_GE5 = c_N3A.E;
+				c_GE5 = LayoutState.E;
 			} else {
 				if (!PageEndLaidOut) {
 					PageEndLaidOut = true;
@@ -256,7 +256,7 @@ namespace ComponentPro.Word
 			// The saved position is the component's own c_LC5, not the current item.
 			c_LF5(component.c_LC5);
 
-			c_GE5 = c_N3A.C;
+			c_GE5 = LayoutState.C;
 		}
 
 		/// <summary>
@@ -282,9 +282,9 @@ namespace ComponentPro.Word
 
 			if (CurrentWidget != null) {
 				c_LF5(CurrentWidget);
-				c_GE5 = c_N3A.C;
+				c_GE5 = LayoutState.C;
 			} else {
-				c_GE5 = c_N3A.E;
+				c_GE5 = LayoutState.E;
 			}
 		}
 
@@ -381,20 +381,20 @@ namespace ComponentPro.Word
 		protected void c_HF5(ElementLayouter component)
 		{
 			switch (component.c_QB) {
-				case c_N3A.A:
-					c_GE5 = c_N3A.A;
+				case LayoutState.A:
+					c_GE5 = LayoutState.A;
 					break;
-				case c_N3A.D:
+				case LayoutState.D:
 					c_PF5(component);
 					break;
-				case c_N3A.B:
+				case LayoutState.B:
 					c_KF5(component);
 					c_TC4.c_BPZ = "Splitted";
 					break;
-				case c_N3A.C:
+				case LayoutState.C:
 					c_RF5(component);
 					break;
-				case c_N3A.E:
+				case LayoutState.E:
 					c_SF5(component);
 					break;
 			}
@@ -642,7 +642,7 @@ namespace ComponentPro.Word
 					}
 					
 					c_LF5(item);
-					c_GE5 = c_N3A.C;
+					c_GE5 = LayoutState.C;
 					return true;
 				}
 			}

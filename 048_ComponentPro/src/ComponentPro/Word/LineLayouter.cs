@@ -104,13 +104,13 @@ namespace ComponentPro.Word
                 if (!symmetric)
                 {
                     c_HE5 = childWidget.c_LC5;
-                    c_GE5 = c_N3A.C;
+                    c_GE5 = LayoutState.C;
                 }
                 else
-                    c_GE5 = c_N3A.B;
+                    c_GE5 = LayoutState.B;
             }
             else
-                c_GE5 = c_N3A.B;
+                c_GE5 = LayoutState.B;
         }
         /// <summary>
         /// For right-to-left lines the client area is updated and the state becomes E instead of D.
@@ -118,13 +118,13 @@ namespace ComponentPro.Word
         protected override void c_PF5(ElementLayouter childWidget)
         {
             c_QF5(childWidget);
-            c_GE5 = c_N3A.D;
+            c_GE5 = LayoutState.D;
             LineLayoutInfo lineInfo = childWidget.c_N2A as LineLayoutInfo;
             bool isRTL = lineInfo != null ? lineInfo.c_GK2 : false;
             if (isRTL)
             {
                 c_KE5.c_NA5();
-                c_GE5 = c_N3A.E;
+                c_GE5 = LayoutState.E;
             }
         }
         protected override void c_RF5(ElementLayouter childWidget)
@@ -294,8 +294,8 @@ namespace ComponentPro.Word
 
             bool isListParagraph = lineInfo != null ? lineInfo.c_ZAY > -1 : false;
 
-            // No numbering is taken when the state is c_N3A.B.
-            isListParagraph &= (c_QB != c_N3A.B);
+            // No numbering is taken when the state is LayoutState.B.
+            isListParagraph &= (c_QB != LayoutState.B);
             if (isListParagraph && (!lineInfo.c_MD5))
             {
                 if (para != null)
