@@ -4,46 +4,46 @@ using System.Drawing;
 using ComponentPro.Word;
 
 /// <summary>
-/// Base of the element layouters. c_LUN is the element being laid out; c_HE5 starts as the same
-/// element and is what c_LC5 hands on as the next content.
+/// Base of the element layouters. layoutElement is the element being laid out; nextContent starts as the same
+/// element and is what NextContent hands on as the next content.
 /// </summary>
 internal abstract class ElementLayouter
 {
     #region Variables
-    protected ILayoutWidget c_HE5;
-    protected ILayoutWidget c_LUN;
-    protected LayoutState c_GE5;
-    protected LaidOutWidget c_TC4;
+    protected ILayoutWidget nextContent;
+    protected ILayoutWidget layoutElement;
+    protected LayoutState layoutState;
+    protected LaidOutWidget layoutResult;
     protected bool c_JE5;
-    protected WidgetLayoutArea c_KE5;
-    protected IWidgetLayoutReceiver c_ME5;
+    protected WidgetLayoutArea layoutArea;
+    protected IWidgetLayoutReceiver layoutOwner;
     protected bool c_LE5 = false;
     #endregion
     #region Properties
-    public ILayoutWidget c_LC5
+    public ILayoutWidget NextContent
     {
         get
         {
-            if (c_HE5 == null)
+            if (nextContent == null)
                 return null;
-            return c_HE5;
+            return nextContent;
         }
     }
-    public LayoutState c_QB
+    public LayoutState State
     {
-        get { return c_GE5; }
+        get { return layoutState; }
     }
     public c_P2A c_N2A
     {
-        get { return c_LUN.c_N2A; }
+        get { return layoutElement.c_N2A; }
     }
     public WidgetLayoutArea WidgetLayoutArea
     {
-        get { return c_KE5; }
+        get { return layoutArea; }
     }
     public DocumentRenderer c_J0A
     {
-        get { return c_ME5.c_J0A; }
+        get { return layoutOwner.c_J0A; }
     }
     /// <summary>
     /// Right extent of c_GDY plus c_WJ2, as c_SE5 stores Right in c_ZBG. For example, 4 + 6 gives
@@ -53,19 +53,19 @@ internal abstract class ElementLayouter
     {
         get
         {
-            return c_LUN.c_N2A.c_GDY.c_ZBG + c_LUN.c_N2A.c_WJ2.c_ZBG;
+            return layoutElement.c_N2A.c_GDY.c_ZBG + layoutElement.c_N2A.c_WJ2.c_ZBG;
         }
     }
     public double c_PE5
     {
         get
         {
-            return c_LUN.c_N2A.c_GDY.c_P5L + c_LUN.c_N2A.c_WJ2.c_P5L;
+            return layoutElement.c_N2A.c_GDY.c_P5L + layoutElement.c_N2A.c_WJ2.c_P5L;
         }
     }
     public ILayoutWidget c_P9M
     {
-        get { return c_LUN; }
+        get { return layoutElement; }
     }
 
     public bool c_QE5
@@ -76,9 +76,9 @@ internal abstract class ElementLayouter
     #region Constructors
     public ElementLayouter(ILayoutWidget widget, IWidgetLayoutReceiver owner)
     {
-        this.c_LUN = widget;
-        this.c_HE5 = widget;
-        this.c_ME5 = owner;
+        this.layoutElement = widget;
+        this.nextContent = widget;
+        this.layoutOwner = owner;
     }
     #endregion
     #region Methods
@@ -87,7 +87,7 @@ internal abstract class ElementLayouter
     public bool c_MC5()
     {
         // True only in state C with content still left.
-        return c_QB == LayoutState.C && c_LC5 != null;
+        return State == LayoutState.C && NextContent != null;
     }
     protected virtual void c_RE5()
     {
@@ -96,9 +96,9 @@ internal abstract class ElementLayouter
     protected void c_SE5(RectangleF bounds)
     {
         if (c_JE5)
-            c_KE5 = new WidgetLayoutArea(bounds);
+            layoutArea = new WidgetLayoutArea(bounds);
         else
-            c_KE5 = new WidgetLayoutArea(bounds, this.c_N2A);
+            layoutArea = new WidgetLayoutArea(bounds, this.c_N2A);
     }
 
     /// <summary>
@@ -110,7 +110,7 @@ internal abstract class ElementLayouter
         this.c_N2A.c_GDY.c_ZBG = paddings.Right;
         this.c_N2A.c_GDY.c_O5L = paddings.Top;
         this.c_N2A.c_GDY.c_P5L = paddings.Bottom;
-        c_KE5 = new WidgetLayoutArea(bounds, this.c_N2A);
+        layoutArea = new WidgetLayoutArea(bounds, this.c_N2A);
     }
 
     /// <summary>
@@ -119,12 +119,12 @@ internal abstract class ElementLayouter
     /// </summary>
     protected void c_TE5(PointF location)
     {
-        c_TC4 = new LaidOutWidget(c_LUN);
-        RectangleF t = c_TC4.c_XON;
+        layoutResult = new LaidOutWidget(layoutElement);
+        RectangleF t = layoutResult.c_XON;
         location.X += (float)this.c_N2A.c_WJ2.c_YBG;
         location.Y += (float)this.c_N2A.c_WJ2.c_O5L;
         t.Location = location;
-        c_TC4.c_XON = t;
+        layoutResult.c_XON = t;
     }
 
     /// <summary>

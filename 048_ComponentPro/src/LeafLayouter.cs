@@ -24,7 +24,7 @@ internal class LeafLayouter : ElementLayouter {
     }
 
     public IMeasurableWidget c_OF5 {
-        get { return c_LUN as IMeasurableWidget; }
+        get { return layoutElement as IMeasurableWidget; }
     }
 
     /// <summary>
@@ -43,9 +43,9 @@ internal class LeafLayouter : ElementLayouter {
 
         //如果段落结尾的textrange的宽度不够
         if (c_OF5 is TextRange) {
-            c_TC4 = c_UG5(rect, size);
-            if (c_TC4 != null) {
-                return c_TC4;
+            layoutResult = c_UG5(rect, size);
+            if (layoutResult != null) {
+                return layoutResult;
             }
         }
 
@@ -58,7 +58,7 @@ internal class LeafLayouter : ElementLayouter {
             ApplyTabWidth(x, ref size);
             // With c_FC5 the tab stays a literal tab; otherwise its text is replaced by leader
             // characters of the tab width.
-            if (((ParagraphFlowLayouter)c_ME5).c_FC5) {
+            if (((ParagraphFlowLayouter)layoutOwner).c_FC5) {
                 ((TextRange)item).Text = "\t";
             }
             else {
@@ -75,15 +75,15 @@ internal class LeafLayouter : ElementLayouter {
             var lineNode = c_N2A as LineLayoutInfo;
             var hasFlag = lineNode != null ? lineNode.c_GK2 : false;
             if (!hasFlag) {
-                c_GE5 = LayoutState.D;
+                layoutState = LayoutState.D;
             }
             else {
-                c_GE5 = LayoutState.E;
+                layoutState = LayoutState.E;
             }
 
             // c_PF3 overrides the choice made from c_GK2.
             if (c_N2A.c_PF3) {
-                c_GE5 = LayoutState.D;
+                layoutState = LayoutState.D;
             }
         }
         else {
@@ -91,25 +91,25 @@ internal class LeafLayouter : ElementLayouter {
 
             if (splittable != null) {
                 //如果本身可以放下，那么就分割
-                if (size.Height <= c_KE5.ContentArea.Height) {
+                if (size.Height <= layoutArea.ContentArea.Height) {
                     SplitItem(splittable);
                 }
                 else {
-                    c_GE5 = LayoutState.B;
+                    layoutState = LayoutState.B;
                     // Always true in this branch, because the height already exceeds ContentArea.
-                    c_LE5 = size.Height > c_KE5.ContentArea.Height;
+                    c_LE5 = size.Height > layoutArea.ContentArea.Height;
                 }
             }
             else {
-                c_GE5 = LayoutState.B;
-                c_LE5 = size.Height > c_KE5.ContentArea.Height;
+                layoutState = LayoutState.B;
+                c_LE5 = size.Height > layoutArea.ContentArea.Height;
             }
         }
-        // Passes the result to c_ME5 only when c_N2A is a c_L2A with c_FQ3 of -1 or more and a
+        // Passes the result to layoutOwner only when c_N2A is a c_L2A with c_FQ3 of -1 or more and a
         // result exists.
         c_RE5();
 
-        return c_TC4;
+        return layoutResult;
     }
 
     private void ApplyTabWidth(float x, ref SizeF size) {
@@ -136,10 +136,10 @@ internal class LeafLayouter : ElementLayouter {
         c_HG5 = width;
         // The measured width is replaced only when the tab fits in FreeArea, or when FreeArea has zero
         // width and the alignment is not C. Otherwise the item keeps its measured width.
-        if (width <= c_KE5.FreeArea.Width) {
+        if (width <= layoutArea.FreeArea.Width) {
             size.Width = width;
         }
-        else if (c_KE5.FreeArea.Width == 0f && c_GG5.c_LK2 != c_O3A.C) {
+        else if (layoutArea.FreeArea.Width == 0f && c_GG5.c_LK2 != c_O3A.C) {
             size.Width = width;
         }
 
@@ -190,7 +190,7 @@ internal class LeafLayouter : ElementLayouter {
         // Returns false, meaning place it here, if it fits the area, if it is oversized, if the
         // current tab alignment is C, or if text fits c_VQH. Oversized objects are placed here
         // rather than pushed on.
-        if (((c_OF5 is Picture) ? PictureFits(size) && c_KE5.c_VQH != 0 : c_KE5.c_OA5(size)) || oversized ||
+        if (((c_OF5 is Picture) ? PictureFits(size) && layoutArea.c_VQH != 0 : layoutArea.c_OA5(size)) || oversized ||
             c_GG5.c_LK2 == c_O3A.C ||
             ((c_OF5 is TextRange || c_OF5 is TextWidgetPiece) ? FitsAvailableWidth(size) : false)) {
             result = false;
@@ -213,14 +213,14 @@ internal class LeafLayouter : ElementLayouter {
         // Only applies to non-text items when c_N2A.c_UJ2 is set and both c_PYL and c_VQH are
         // non-zero. Under these conditions a non-picture item always counts as oversized.
         if (c_N2A.c_UJ2 &&
-            !(c_OF5 is TextRange) && !(c_OF5 is TextWidgetPiece) && c_KE5.c_PYL != 0 && c_KE5.c_VQH != 0) {
+            !(c_OF5 is TextRange) && !(c_OF5 is TextWidgetPiece) && layoutArea.c_PYL != 0 && layoutArea.c_VQH != 0) {
             if (c_OF5 is Picture) {
                 if (((Picture)c_OF5).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline) {
-                    if (size.Height > c_KE5.FreeArea.Height && ((ILayoutWidget)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
+                    if (size.Height > layoutArea.FreeArea.Height && ((ILayoutWidget)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
                         result = true;
                     }
 
-                    if (size.Height <= c_KE5.FreeArea.Height && size.Width > c_KE5.FreeArea.Width) {
+                    if (size.Height <= layoutArea.FreeArea.Height && size.Width > layoutArea.FreeArea.Width) {
                         result = true;
                     }
                 }
@@ -255,15 +255,15 @@ internal class LeafLayouter : ElementLayouter {
                     clientWidth = GetColumnWidth((Section)container);
                 }
 
-                if (size.Height <= c_KE5.FreeArea.Height || size.Height > pageHeight) {
-                    if (size.Width <= c_KE5.FreeArea.Width || size.Width > clientWidth) {
+                if (size.Height <= layoutArea.FreeArea.Height || size.Height > pageHeight) {
+                    if (size.Width <= layoutArea.FreeArea.Width || size.Width > clientWidth) {
                         result = true;
                     }
                 }
             }
             else if (container is Table) {
                 // Inside a table only the height is checked.
-                if (size.Height <= c_KE5.FreeArea.Height) {
+                if (size.Height <= layoutArea.FreeArea.Height) {
                     result = true;
                 }
             }
@@ -300,7 +300,7 @@ internal class LeafLayouter : ElementLayouter {
         var width = 0f;
         var offset = 0f;
         for (var i = 0; i < columns.Count; i++) {
-            if (c_KE5.ContentArea.X - section.PageSetup.Margins.Left - offset <= columns[i].Width) {
+            if (layoutArea.ContentArea.X - section.PageSetup.Margins.Left - offset <= columns[i].Width) {
                 width = columns[i].Width;
                 break;
             }
@@ -311,7 +311,7 @@ internal class LeafLayouter : ElementLayouter {
 
     private bool FitsAvailableWidth(SizeF size) {
         var result = false;
-        if (c_N2A.c_UJ2 && size.Width <= c_KE5.c_VQH) {
+        if (c_N2A.c_UJ2 && size.Width <= layoutArea.c_VQH) {
             result = true;
         }
         return result;
@@ -320,7 +320,7 @@ internal class LeafLayouter : ElementLayouter {
     /// <summary>
     /// Keeps the last word of this run together with the next run. When this run fits alone but
     /// this run plus the next one exceeds rect.Width, the run is split at its last space and the
-    /// last word goes to the next line. Otherwise c_TC4 is reset to null so the caller goes on with
+    /// last word goes to the next line. Otherwise layoutResult is reset to null so the caller goes on with
     /// normal placement.
     /// </summary>
     internal LaidOutWidget c_UG5(RectangleF rect, SizeF size) {
@@ -335,10 +335,10 @@ internal class LeafLayouter : ElementLayouter {
                 var splittable = c_OF5 as ISplittableWidget;
                 SplitAtLastSpace(splittable, size);
                 c_RE5();
-                return c_TC4;
+                return layoutResult;
             }
         }
-        return c_TC4 = null;
+        return layoutResult = null;
     }
 
     internal bool c_DH5() {
@@ -364,7 +364,7 @@ internal class LeafLayouter : ElementLayouter {
     /// </summary>
     internal void SplitAtLastSpace(ISplittableWidget item, SizeF size) {
         if (item != null) {
-            if (size.Height <= c_KE5.ContentArea.Height) {
+            if (size.Height <= layoutArea.ContentArea.Height) {
                 ISplittableWidget[] parts;
                 if (c_N2A is TabStopLayoutInfo) {
                     parts = new ISplittableWidget[] {item, item};
@@ -383,37 +383,37 @@ internal class LeafLayouter : ElementLayouter {
                                         new TextWidgetPiece(source, head), new TextWidgetPiece(source, words[words.Length - 1])
                                     };
                 }
-                c_GE5 = LayoutState.B;
+                layoutState = LayoutState.B;
                 if (parts != null) {
                     size = parts[0].c_K4S(c_J0A);
                     // A head still too wide for the area is clamped to the area width, so the
                     // result never overflows ContentArea.
-                    if (!c_KE5.c_OA5(size)) {
-                        var area = c_KE5.ContentArea;
+                    if (!layoutArea.c_OA5(size)) {
+                        var area = layoutArea.ContentArea;
                         size.Width = area.Width;
                     }
 
                     CreateFormattingResult(size, parts[0]);
 
                     // Without c_NDY the tail is dropped and only the head is placed. With it, the
-                    // tail is kept in c_HE5 for the next line.
+                    // tail is kept in nextContent for the next line.
                     if (!c_N2A.c_NDY) {
-                        c_GE5 = LayoutState.D;
+                        layoutState = LayoutState.D;
                     }
                     else {
-                        c_HE5 = parts[1];
-                        c_GE5 = LayoutState.C;
+                        nextContent = parts[1];
+                        layoutState = LayoutState.C;
                     }
                 }
             }
             else {
-                c_GE5 = LayoutState.B;
-                c_LE5 = size.Height > c_KE5.ContentArea.Height;
+                layoutState = LayoutState.B;
+                c_LE5 = size.Height > layoutArea.ContentArea.Height;
             }
         }
         else {
-            c_GE5 = LayoutState.B;
-            c_LE5 = size.Height > c_KE5.ContentArea.Height;
+            layoutState = LayoutState.B;
+            c_LE5 = size.Height > layoutArea.ContentArea.Height;
         }
     }
 
@@ -491,7 +491,7 @@ internal class LeafLayouter : ElementLayouter {
         // index. Each step works on the rect left by the previous float, so the list order affects
         // the result.
         if (FlowItemsLayouter.c_KB4.Count > 0) {
-            var lineRect = ((ParagraphFlowLayouter)c_ME5).c_EC5;
+            var lineRect = ((ParagraphFlowLayouter)layoutOwner).c_EC5;
             for (var i = 0; i < FlowItemsLayouter.c_KB4.Count; i++) {
                 // Floats whose horizontal span misses the line rectangle by more than
                 // WrapTolerance are ignored.
@@ -545,12 +545,12 @@ internal class LeafLayouter : ElementLayouter {
                                     // right edge to FreeArea.Right, and if that is also too small
                                     // move below the float.
                                     if (rect.Width < WrapTolerance) {
-                                        rect.Width = c_KE5.FreeArea.Right - FlowItemsLayouter.c_KB4[i].Right;
+                                        rect.Width = layoutArea.FreeArea.Right - FlowItemsLayouter.c_KB4[i].Right;
 
                                         if (rect.Width < WrapTolerance) {
                                             rect.Height = rect.Height - (FlowItemsLayouter.c_KB4[i].Bottom - rect.Y);
                                             rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
-                                            rect.Width = c_KE5.ContentArea.Width;
+                                            rect.Width = layoutArea.ContentArea.Width;
                                             c_SE5(rect);
                                             continue;
                                         }
@@ -574,7 +574,7 @@ internal class LeafLayouter : ElementLayouter {
                                 rect.Width = FlowItemsLayouter.c_KB4[i].X - rect.X;
 
                                 if (rect.Width < WrapTolerance) {
-                                    rect.Width = c_KE5.FreeArea.Right - FlowItemsLayouter.c_KB4[i].Right;
+                                    rect.Width = layoutArea.FreeArea.Right - FlowItemsLayouter.c_KB4[i].Right;
 
                                     if (rect.Width < WrapTolerance) {
                                         rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
@@ -598,7 +598,7 @@ internal class LeafLayouter : ElementLayouter {
                                     if (rect.X > FlowItemsLayouter.c_KB4[i].Right) {
                                         // Item starts beyond the float, so the full area width is
                                         // restored.
-                                        rect.Width = c_KE5.ContentArea.Width;
+                                        rect.Width = layoutArea.ContentArea.Width;
 
                                         c_SE5(rect);
                                         continue;
@@ -641,8 +641,8 @@ internal class LeafLayouter : ElementLayouter {
 
     protected override void c_RE5() {
         var isTracked = c_N2A is c_L2A && ((c_L2A)c_N2A).c_FQ3 > -1;
-        if (isTracked && c_TC4 != null) {
-            c_ME5.c_PC5(c_TC4);
+        if (isTracked && layoutResult != null) {
+            layoutOwner.c_PC5(layoutResult);
         }
     }
 
@@ -846,7 +846,7 @@ internal class LeafLayouter : ElementLayouter {
 
                     pageWidth = section.PageSetup.PageSize.Width;
                     clientWidth = section.PageSetup.ClientWidth;
-                    areaHeight = (float)c_KE5.c_PYL;
+                    areaHeight = (float)layoutArea.c_PYL;
                     if (section.Columns.Count > 1) {
                         singleColumn = false;
                     }
@@ -872,11 +872,11 @@ internal class LeafLayouter : ElementLayouter {
                     }
                     break;
                 case VerticalOrigin.Paragraph:
-                    var paragraphArea = c_KE5.ContentArea;
+                    var paragraphArea = layoutArea.ContentArea;
                     top = paragraphArea.Y + picture.VerticalPosition;
                     break;
                 case VerticalOrigin.Margin:
-                    var marginArea = c_KE5.ContentArea;
+                    var marginArea = layoutArea.ContentArea;
                     top = marginArea.Y + picture.VerticalPosition;
                     switch (picture.VerticalAlignment) {
                     case WordVerticalAlignment.Top:
@@ -891,7 +891,7 @@ internal class LeafLayouter : ElementLayouter {
                     }
                     break;
                 default:
-                    var lineArea = c_KE5.ContentArea;
+                    var lineArea = layoutArea.ContentArea;
                     top = lineArea.Y - c_N2A.c_GDY.c_O5L + picture.VerticalPosition;
                     break;
                 }
@@ -905,7 +905,7 @@ internal class LeafLayouter : ElementLayouter {
                         break;
 
                     case WordHorizontalAlignment.Left:
-                        var pageArea = c_KE5.ContentArea;
+                        var pageArea = layoutArea.ContentArea;
                         left = pageArea.X;
                         break;
                     case WordHorizontalAlignment.Right:
@@ -924,7 +924,7 @@ internal class LeafLayouter : ElementLayouter {
                             left = section.PageSetup.Margins.Left + (picture.HorizontalPosition) * 16891f / 12700f;
                         }
                         else {
-                            var xyColumnArea = c_KE5.ContentArea;
+                            var xyColumnArea = layoutArea.ContentArea;
                             left = xyColumnArea.X + (picture.HorizontalPosition) * 16891f / 12700f;
                         }
                     }
@@ -933,7 +933,7 @@ internal class LeafLayouter : ElementLayouter {
                             left = section.PageSetup.Margins.Left + (picture.HorizontalPosition);
                         }
                         else {
-                            var plainColumnArea = c_KE5.ContentArea;
+                            var plainColumnArea = layoutArea.ContentArea;
                             left = plainColumnArea.X + (picture.HorizontalPosition);
                         }
                     }
@@ -945,15 +945,15 @@ internal class LeafLayouter : ElementLayouter {
                     var columnAlignment = picture.HorizontalAlignment;
                     switch (columnAlignment) {
                     case WordHorizontalAlignment.Center:
-                        var centerColumnArea = c_KE5.ContentArea;
+                        var centerColumnArea = layoutArea.ContentArea;
                         left = centerColumnArea.X + (clientWidth - picture.Width) / 2f;
                         break;
                     case WordHorizontalAlignment.Left:
-                        var leftColumnArea = c_KE5.ContentArea;
+                        var leftColumnArea = layoutArea.ContentArea;
                         left = leftColumnArea.X;
                         break;
                     case WordHorizontalAlignment.Right:
-                        var rightColumnArea = c_KE5.ContentArea;
+                        var rightColumnArea = layoutArea.ContentArea;
                         left = rightColumnArea.X + clientWidth - picture.Width;
                         break;
                     case WordHorizontalAlignment.None:
@@ -964,21 +964,21 @@ internal class LeafLayouter : ElementLayouter {
 
                     if (picture.c_XYW) {
                         if (section != null) {
-                            var xyMarginArea = c_KE5.ContentArea;
+                            var xyMarginArea = layoutArea.ContentArea;
                             left = xyMarginArea.X + section.PageSetup.Margins.Left + (picture.HorizontalPosition) * 16891f / 12700f;
                         }
                         else {
-                            var xyMarginFallback = c_KE5.ContentArea;
+                            var xyMarginFallback = layoutArea.ContentArea;
                             left = xyMarginFallback.X + (picture.HorizontalPosition) * 16891f / 12700f;
                         }
                     }
                     else {
                         if (section != null) {
-                            var plainMarginArea = c_KE5.ContentArea;
+                            var plainMarginArea = layoutArea.ContentArea;
                             left = plainMarginArea.X + (picture.HorizontalPosition);
                         }
                         else {
-                            var plainMarginFallback = c_KE5.ContentArea;
+                            var plainMarginFallback = layoutArea.ContentArea;
                             left = plainMarginFallback.X + (picture.HorizontalPosition);
                         }
                     }
@@ -988,15 +988,15 @@ internal class LeafLayouter : ElementLayouter {
                     var marginAlignment = picture.HorizontalAlignment;
                     switch (marginAlignment) {
                     case WordHorizontalAlignment.Center:
-                        var centerMarginArea = c_KE5.ContentArea;
+                        var centerMarginArea = layoutArea.ContentArea;
                         left = centerMarginArea.X + (clientWidth - picture.Width) / 2f;
                         break;
                     case WordHorizontalAlignment.Left:
-                        var leftMarginArea = c_KE5.ContentArea;
+                        var leftMarginArea = layoutArea.ContentArea;
                         left = leftMarginArea.X;
                         break;
                     case WordHorizontalAlignment.Right:
-                        var rightMarginArea = c_KE5.ContentArea;
+                        var rightMarginArea = layoutArea.ContentArea;
                         left = rightMarginArea.X + clientWidth - picture.Width;
                         break;
                     case WordHorizontalAlignment.None:
@@ -1004,7 +1004,7 @@ internal class LeafLayouter : ElementLayouter {
                     }
                     break;
                 default:
-                    var defaultArea = c_KE5.ContentArea;
+                    var defaultArea = layoutArea.ContentArea;
                     left = defaultArea.X + (picture.HorizontalPosition);
                     break;
                 }
@@ -1016,8 +1016,8 @@ internal class LeafLayouter : ElementLayouter {
         if (!(item is Picture) || c_N2A.c_UJ2) {
             // Width is clamped to the area except under tab alignment C. Pictures are clamped only
             // when c_N2A.c_UJ2 is set.
-            if (width > c_KE5.ContentArea.Width && !widthLocked && c_GG5.c_LK2 != c_O3A.C) {
-                var fullArea = c_KE5.ContentArea;
+            if (width > layoutArea.ContentArea.Width && !widthLocked && c_GG5.c_LK2 != c_O3A.C) {
+                var fullArea = layoutArea.ContentArea;
                 width = fullArea.Width;
             }
         }
@@ -1025,24 +1025,24 @@ internal class LeafLayouter : ElementLayouter {
         // pictures keep their full height.
         if (!(item is Picture)
             || (((item as Picture).OwnerParagraph.IsInCell) && (((Picture)item).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline))) {
-            if (height > c_KE5.ContentArea.Height) {
-                var heightArea = c_KE5.ContentArea;
+            if (height > layoutArea.ContentArea.Height) {
+                var heightArea = layoutArea.ContentArea;
                 height = heightArea.Height;
             }
         }
-        c_TC4 = new LaidOutWidget(item);
+        layoutResult = new LaidOutWidget(item);
         if (!isFloating) {
-            c_TC4.c_XON = new RectangleF((float)(c_KE5.ContentArea.X - c_N2A.c_GDY.c_YBG + left),
-                                       (float)(c_KE5.ContentArea.Y - c_N2A.c_GDY.c_O5L + top), (float)width, (float)height);
+            layoutResult.c_XON = new RectangleF((float)(layoutArea.ContentArea.X - c_N2A.c_GDY.c_YBG + left),
+                                       (float)(layoutArea.ContentArea.Y - c_N2A.c_GDY.c_O5L + top), (float)width, (float)height);
         }
         else {
             // Floating pictures use the absolute left and top computed above, not the area origin.
-            c_TC4.c_XON = new RectangleF((float)(left - c_N2A.c_GDY.c_YBG),
+            layoutResult.c_XON = new RectangleF((float)(left - c_N2A.c_GDY.c_YBG),
                                        (float)(top - c_N2A.c_GDY.c_O5L), (float)width, (float)height);
         }
 
         // Records the alignment of the last tab formatted, which may belong to an earlier item.
-        c_TC4.c_PE4 = c_GG5.c_LK2;
+        layoutResult.c_PE4 = c_GG5.c_LK2;
     }
 
     private void SplitItem(ISplittableWidget item) {
@@ -1053,24 +1053,24 @@ internal class LeafLayouter : ElementLayouter {
         else {
             // Tab items are not split: the same item is used as both parts. Other items are split
             // to the area size, and a null result leaves state B.
-            parts = item.c_OY3(c_J0A, c_KE5.ContentArea.Size);
+            parts = item.c_OY3(c_J0A, layoutArea.ContentArea.Size);
         }
 
-        c_GE5 = LayoutState.B;
+        layoutState = LayoutState.B;
         if (parts != null) {
             var size = parts[0].c_K4S(c_J0A);
-            if (!c_KE5.c_OA5(size)) {
-                size.Width = c_KE5.ContentArea.Width;
+            if (!layoutArea.c_OA5(size)) {
+                size.Width = layoutArea.ContentArea.Width;
             }
 
             CreateFormattingResult(size, parts[0]);
 
             if (!c_N2A.c_NDY) {
-                c_GE5 = LayoutState.D;
+                layoutState = LayoutState.D;
             }
             else {
-                c_HE5 = parts[1];
-                c_GE5 = LayoutState.C;
+                nextContent = parts[1];
+                layoutState = LayoutState.C;
             }
         }
     }

@@ -90,15 +90,15 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
             }
 
             if (widgetLayouter.c_MC5() ||
-                (widgetLayouter.c_QB == LayoutState.B && widgetLayouter.c_LC5 != null && ((SplitContainerRest)widgetLayouter.c_LC5)[0] is Section))
+                (widgetLayouter.State == LayoutState.B && widgetLayouter.NextContent != null && ((SplitContainerRest)widgetLayouter.NextContent)[0] is Section))
             {
-                if (widgetLayouter.c_QB == LayoutState.B && widgetLayouter.c_LC5 != null)
+                if (widgetLayouter.State == LayoutState.B && widgetLayouter.NextContent != null)
                 {
                     (LeafLayoutAfter.Target as DocumentLayouter).c_VA4 = true;
                 }
-                var next = widgetLayouter.c_LC5 as SplitContainerRest;
+                var next = widgetLayouter.NextContent as SplitContainerRest;
                 var nextContinued = continued;
-                var accepted = pageLayouter.c_YC4(next, widgetLayouter.c_QB, layouted, ref nextContinued);
+                var accepted = pageLayouter.c_YC4(next, widgetLayouter.State, layouted, ref nextContinued);
                 if (accepted)
                 {
                     if (nextContinued == true && continued != false)

@@ -57,7 +57,7 @@ internal class TableLayouter : ElementLayouter
 	{
 		get
 		{
-			return c_LUN as ITableWidget;
+			return layoutElement as ITableWidget;
 		}
 	}
 
@@ -89,7 +89,7 @@ internal class TableLayouter : ElementLayouter
 
 	public override LaidOutWidget c_P0N(RectangleF bounds)
 	{
-		table = c_LUN as ComponentPro.Word.Table;
+		table = layoutElement as ComponentPro.Word.Table;
 		ComponentPro.Word.MarginsF margins = GetSectionMargins();
 		if (c_FZA.c_XL2)
 		{
@@ -100,8 +100,8 @@ internal class TableLayouter : ElementLayouter
 				// current result is returned without laying out rows.
 				if (table.Width > bounds.Width)
 				{
-					c_LUN.c_N2A.c_VK3 = true;
-					return c_TC4;
+					layoutElement.c_N2A.c_VK3 = true;
+					return layoutResult;
 				}
 				bounds.Y += table.TableFormat.Positioning.VertPosition;
 			}
@@ -153,19 +153,19 @@ internal class TableLayouter : ElementLayouter
 			{
 				if (c_VJ5)
 				{
-					c_GE5 = LayoutState.D;
+					layoutState = LayoutState.D;
 				}
 				break;
 			}
 			LayoutCells();
 			CommitRow();
-			if (c_GE5 != default(LayoutState))
+			if (layoutState != default(LayoutState))
 			{
 				break;
 			}
 		}
 		AlignCellContents();
-		return c_TC4;
+		return layoutResult;
 	}
 
 	private ComponentPro.Word.MarginsF GetSectionMargins()
@@ -215,7 +215,7 @@ internal class TableLayouter : ElementLayouter
 			cellIndex = -1;
 			AdvanceRow();
 			rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
-			rowLayout.c_XON = new RectangleF(c_KE5.FreeArea.Location, default(SizeF));
+			rowLayout.c_XON = new RectangleF(layoutArea.FreeArea.Location, default(SizeF));
 			return true;
 		}
 		return false;
@@ -236,9 +236,9 @@ internal class TableLayouter : ElementLayouter
 			cellBounds = GetCellBounds(cellFormat != null && cellFormat.StartsVerticalMerge);
 			// A cell whose top lies below the free area's height cannot fit, so the row is marked
 			// as overflowing and no layout is attempted.
-			if (cellBounds.c_PYL > c_KE5.FreeArea.Height)
+			if (cellBounds.c_PYL > layoutArea.FreeArea.Height)
 			{
-				c_GE5 = LayoutState.B;
+				layoutState = LayoutState.B;
 			}
 			else
 			{
@@ -246,7 +246,7 @@ internal class TableLayouter : ElementLayouter
 				HandleCellResult(cellLayouter);
 			}
 		}
-		while (c_QB == default(LayoutState));
+		while (State == default(LayoutState));
 	}
 
 	private void CommitRow()
@@ -255,7 +255,7 @@ internal class TableLayouter : ElementLayouter
 		spannedColumns = 0;
 		bool addRow = true;
 		ComponentPro.Word.TableRow tableRow = c_EK5.c_JL2(c_GK5) as ComponentPro.Word.TableRow;
-		if (c_GE5 == default(LayoutState) && c_VJ5)
+		if (layoutState == default(LayoutState) && c_VJ5)
 		{
 			UpdateRowBounds();
 			for (int i = 0; i < table.Rows[c_GK5].Cells.Count; i++)
@@ -268,27 +268,27 @@ internal class TableLayouter : ElementLayouter
 			{
 				if (tableRow.RowFormat.IsBreakAcrossPages)
 				{
-					c_HE5 = new SplitTableRest(c_EK5, c_GK5 + 1, splitCells);
+					nextContent = new SplitTableRest(c_EK5, c_GK5 + 1, splitCells);
 				}
 				else
 				{
-					c_HE5 = new SplitTableRest(c_EK5, c_GK5 + 1);
+					nextContent = new SplitTableRest(c_EK5, c_GK5 + 1);
 					tableRow.c_FP2 = false;
 					addRow = false;
 				}
-				c_GE5 = LayoutState.C;
+				layoutState = LayoutState.C;
 			}
 			if (addRow)
 			{
-				c_TC4.c_MJ2.Add(rowLayout);
+				layoutResult.c_MJ2.Add(rowLayout);
 				UpdateTableBounds();
 				ConsumeRowHeight();
 			}
 		}
-		else if (c_TC4.c_MJ2.Count > 0)
+		else if (layoutResult.c_MJ2.Count > 0)
 		{
-			c_HE5 = new SplitTableRest(c_EK5, c_GK5 + 1);
-			c_GE5 = LayoutState.C;
+			nextContent = new SplitTableRest(c_EK5, c_GK5 + 1);
+			layoutState = LayoutState.C;
 		}
 	}
 
@@ -317,7 +317,7 @@ internal class TableLayouter : ElementLayouter
 				if (rowIndex != headerRowIndex)
 				{
 					rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
-					rowLayout.c_XON = new RectangleF(c_KE5.FreeArea.Location, default(SizeF));
+					rowLayout.c_XON = new RectangleF(layoutArea.FreeArea.Location, default(SizeF));
 					for (int i = 0; i < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells.Count; i++)
 					{
 						for (int j = 0; j < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells[i].c_FTD.Count; j++)
@@ -396,7 +396,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			rowHeight += (float)maxVerticalPadding;
 		}
-		rowBounds.Width = c_KE5.FreeArea.Width;
+		rowBounds.Width = layoutArea.FreeArea.Width;
 		// With HasExactHeight and a positive height the row takes exactly that height; otherwise, outside
 		// headers and unsplit rows, the height is only a minimum.
 		if (rowFormat.HasExactHeight && rowFormat.c_BSH > 0.0)
@@ -526,20 +526,20 @@ internal class TableLayouter : ElementLayouter
 				currentRow = c_GK5;
 				mergeStartRow = row;
 			}
-			if (cellFormat.StartsHorizontalMerge && c_TC4.c_MJ2.Count + currentRow > row)
+			if (cellFormat.StartsHorizontalMerge && layoutResult.c_MJ2.Count + currentRow > row)
 			{
-				if (c_TC4.c_MJ2.Count == 0)
+				if (layoutResult.c_MJ2.Count == 0)
 				{
 					break;
 				}
 				LaidOutWidget mergeStart;
 				if (currentRow != 0)
 				{
-					mergeStart = c_TC4.c_MJ2[0].c_MJ2[column];
+					mergeStart = layoutResult.c_MJ2[0].c_MJ2[column];
 				}
 				else
 				{
-					mergeStart = c_TC4.c_MJ2[row].c_MJ2[column];
+					mergeStart = layoutResult.c_MJ2[row].c_MJ2[column];
 				}
 				RectangleF mergeBounds = mergeStart.c_XON;
 				mergeBounds.Height = rowBounds.Bottom - mergeStart.c_XON.Top;
@@ -547,7 +547,7 @@ internal class TableLayouter : ElementLayouter
 				mergeStart.c_XON = mergeBounds;
 				break;
 			}
-			if (cellFormat.StartsHorizontalMerge && c_TC4.c_MJ2.Count <= row)
+			if (cellFormat.StartsHorizontalMerge && layoutResult.c_MJ2.Count <= row)
 			{
 				LaidOutWidget mergeStart = new LaidOutWidget((ILayoutWidget)c_EK5.c_HL2(row, column));
 				RectangleF mergeBounds = mergeStart.c_XON;
@@ -562,9 +562,9 @@ internal class TableLayouter : ElementLayouter
 
 	private void AlignCellContents()
 	{
-		for (int i = 0; i < c_TC4.c_MJ2.Count; i++)
+		for (int i = 0; i < layoutResult.c_MJ2.Count; i++)
 		{
-			LaidOutWidget row = c_TC4.c_MJ2[i];
+			LaidOutWidget row = layoutResult.c_MJ2[i];
 			// Walks backwards so RemoveAt does not shift cells still to be visited.
 			for (int j = row.c_MJ2.Count - 1; j > -1; j--)
 			{
@@ -577,7 +577,7 @@ internal class TableLayouter : ElementLayouter
 					// output; merge cells not covered stay but are not aligned.
 					if (IsCoveredByMergeAbove(i, j) || hidden)
 					{
-						c_TC4.c_MJ2[i].c_MJ2.RemoveAt(j);
+						layoutResult.c_MJ2[i].c_MJ2.RemoveAt(j);
 					}
 					continue;
 				}
@@ -737,7 +737,7 @@ internal class TableLayouter : ElementLayouter
 				left = ((tableCell.c_JWX != 100f) ? (left + (float)Math.Round((double)(tableCell.Width / 20f), 1)) : (left + (float)Math.Round(tableCell.Width, 1)));
 			}
 		}
-		ComponentPro.Word.Paddings paddings = ((c_LUN as ComponentPro.Word.Table).TableFormat.Paddings);
+		ComponentPro.Word.Paddings paddings = ((layoutElement as ComponentPro.Word.Table).TableFormat.Paddings);
 		if (paddings.c_LVX && table.c_BVX.c_TWX != string.Empty)
 		{
 			paddings.Left = 5.4f;
@@ -818,14 +818,14 @@ internal class TableLayouter : ElementLayouter
 			{
 				cell = c_EK5.c_HL2(c_GK5, cellIndex);
 			}
-			return ElementLayouter.c_WUB(cell, c_ME5);
+			return ElementLayouter.c_WUB(cell, layoutOwner);
 		}
 		return null;
 	}
 
 	private void HandleCellResult(ElementLayouter cellLayouter)
 	{
-		switch (cellLayouter.c_QB)
+		switch (cellLayouter.State)
 		{
 		case LayoutState.A:
 			rowLayout.c_MJ2.Add(cellLayout);
@@ -849,7 +849,7 @@ internal class TableLayouter : ElementLayouter
 		if (rowFormat.HasExactHeight)
 		{
 			AddCellLayout(cellLayouter);
-			c_GE5 = LayoutState.A;
+			layoutState = LayoutState.A;
 			return;
 		}
 		(cellLayout.c_P9M.c_N2A as TableLayoutInfoBase).IsSplit = true;
@@ -878,17 +878,17 @@ internal class TableLayouter : ElementLayouter
 			}
 			else
 			{
-				c_GE5 = LayoutState.B;
+				layoutState = LayoutState.B;
 			}
 		}
 		else if (c_GK5 < c_EK5.c_ZM2 - 1)
 		{
 			HandleCellSplit(cellLayouter);
-			c_GE5 = LayoutState.B;
+			layoutState = LayoutState.B;
 		}
 		else
 		{
-			c_GE5 = LayoutState.B;
+			layoutState = LayoutState.B;
 		}
 	}
 
@@ -896,7 +896,7 @@ internal class TableLayouter : ElementLayouter
 	{
 		if (!(rowLayout.c_P9M.c_N2A as TableLayoutInfoBase).HasExactHeight)
 		{
-			splitCells[cellIndex] = ((cellLayouter.c_LC5 is SplitContainerRest) ? (cellLayouter.c_LC5 as SplitContainerRest) : new SplitContainerRest(cellLayouter.c_P9M as ILayoutWidgetContainer));
+			splitCells[cellIndex] = ((cellLayouter.NextContent is SplitContainerRest) ? (cellLayouter.NextContent as SplitContainerRest) : new SplitContainerRest(cellLayouter.c_P9M as ILayoutWidgetContainer));
 			(splitCells[cellIndex].c_N2A as TableLayoutInfoBase).IsSplit = true;
 		}
 		rowLayout.c_MJ2.Add(cellLayout);
@@ -916,12 +916,12 @@ internal class TableLayouter : ElementLayouter
 
 	private void ConsumeRowHeight()
 	{
-		c_KE5.c_NA5(rowLayout.c_XON.Bottom);
+		layoutArea.c_NA5(rowLayout.c_XON.Bottom);
 	}
 
 	private WidgetLayoutArea GetCellBounds(bool mergeHorizontally)
 	{
-		RectangleF available = c_KE5.FreeArea;
+		RectangleF available = layoutArea.FreeArea;
 		available.X = AdjustForCellPadding(available.X);
 		float offset = 0f;
 		// Widths are divided by 20 unless the cell's c_JWX is 100.
@@ -983,7 +983,7 @@ internal class TableLayouter : ElementLayouter
 					// A last cell that starts a horizontal merge takes all width left in the free
 					// area plus the row's left and right padding, and this width is written back
 					// to the cell.
-					width = c_KE5.FreeArea.Width - precedingWidth + table.Rows[c_GK5].RowFormat.Paddings.Left + table.Rows[c_GK5].RowFormat.Paddings.Right;
+					width = layoutArea.FreeArea.Width - precedingWidth + table.Rows[c_GK5].RowFormat.Paddings.Left + table.Rows[c_GK5].RowFormat.Paddings.Right;
 					table.Rows[c_GK5].Cells[cellIndex].Width = Convert.ToSingle(width);
 				}
 				else if (table.Rows[c_GK5].Cells[cellIndex + 1].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
@@ -1077,12 +1077,12 @@ internal class TableLayouter : ElementLayouter
 
 	private void UpdateTableBounds()
 	{
-		RectangleF tableBounds = c_TC4.c_XON;
+		RectangleF tableBounds = layoutResult.c_XON;
 		RectangleF rowBounds = rowLayout.c_XON;
 		tableBounds.Width = rowBounds.Width + (float)(c_EK5.c_N2A.c_GDY.c_YBG + c_EK5.c_N2A.c_GDY.c_ZBG);
 		// Table height runs to the last row's bottom plus the table's bottom padding.
 		tableBounds.Height = rowLayout.c_XON.Bottom - tableBounds.Top + (float)c_EK5.c_N2A.c_GDY.c_P5L;
-		c_TC4.c_XON = tableBounds;
+		layoutResult.c_XON = tableBounds;
 	}
 
 	private bool IsCoveredByMergeAbove(int row, int column)
@@ -1091,7 +1091,7 @@ internal class TableLayouter : ElementLayouter
 		// there.
 		for (bool hasPrevious = row > 0; hasPrevious; hasPrevious = row > 0)
 		{
-			LaidOutWidget previousRow = c_TC4.c_MJ2[row - 1];
+			LaidOutWidget previousRow = layoutResult.c_MJ2[row - 1];
 			if (previousRow.c_MJ2.Count - 1 <= column || (previousRow.c_MJ2[column].c_P9M.c_N2A as TableLayoutInfoBase).StartsHorizontalMerge)
 			{
 				return true;

@@ -44,7 +44,7 @@ namespace ComponentPro.Word
 		internal HybridDictionary c_TZ0
 		{
 			get {
-				return (this.c_ME5 as ParagraphFlowLayouter).c_TZ0;
+				return (this.layoutOwner as ParagraphFlowLayouter).c_TZ0;
 			}
 		}
 		/// <summary>
@@ -54,7 +54,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return this.c_LUN as ILayoutWidgetContainer;
+				return this.layoutElement as ILayoutWidgetContainer;
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace ComponentPro.Word
 				var component = c_FF5();
 				if (component == null) {
 					if (PageEndLaidOut) {
-						c_GE5 = LayoutState.D;
+						layoutState = LayoutState.D;
 					}
 					break;
 				}
@@ -116,10 +116,10 @@ namespace ComponentPro.Word
 				component.c_N2A.c_NDY = this.c_N2A.c_NDY;
 				c_GF5(component);
 				c_HF5(component);
-			} while (c_QB == LayoutState.A);
+			} while (State == LayoutState.A);
 
 			c_RE5();
-			return c_TC4;
+			return layoutResult;
 		}
 
 
@@ -160,7 +160,7 @@ namespace ComponentPro.Word
 						current.c_N2A.c_UJ2 = this.c_N2A.c_UJ2;
 					}
 				}
-				return ElementLayouter.c_WUB(current, this.c_ME5);
+				return ElementLayouter.c_WUB(current, this.layoutOwner);
 			}
 			return null;
 		}
@@ -180,9 +180,9 @@ namespace ComponentPro.Word
 
 			if (PageEndLaidOut) {
 				c_LF5(CurrentWidget);
-				c_GE5 = LayoutState.C;
+				layoutState = LayoutState.C;
 			} else {
-				c_GE5 = LayoutState.B;
+				layoutState = LayoutState.B;
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace ComponentPro.Word
 
 			if (component.c_N2A.c_RP2 && CurrentWidget != null) {
 				c_LF5(CurrentWidget);
-				c_GE5 = LayoutState.C;
+				layoutState = LayoutState.C;
 			}
 			else if (component.c_N2A.c_PF3 && !IsBreakInCell(component.c_P9M)) {
 				if (CurrentWidget != null) {
@@ -225,9 +225,9 @@ namespace ComponentPro.Word
 				} else {
 					// c_JF5 has already set CurrentIndex to -1 here, so the last valid index is given
 					// explicitly.
-					c_HE5 = new SplitContainerRest(OwnerContainer, component.c_P9M, OwnerContainer.Count - 1);
+					nextContent = new SplitContainerRest(OwnerContainer, component.c_P9M, OwnerContainer.Count - 1);
 				}
-				c_GE5 = LayoutState.E;
+				layoutState = LayoutState.E;
 			} else {
 				if (!PageEndLaidOut) {
 					PageEndLaidOut = true;
@@ -253,10 +253,10 @@ namespace ComponentPro.Word
 
 			c_QF5(component);
 
-			// The saved position is the component's own c_LC5, not the current item.
-			c_LF5(component.c_LC5);
+			// The saved position is the component's own NextContent, not the current item.
+			c_LF5(component.NextContent);
 
-			c_GE5 = LayoutState.C;
+			layoutState = LayoutState.C;
 		}
 
 		/// <summary>
@@ -267,7 +267,7 @@ namespace ComponentPro.Word
 		{
 			c_QF5(component);
             // c_QF5 has just appended CurrentItem, so this list is never empty here.
-            LaidOutWidget lastChild = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1];
+            LaidOutWidget lastChild = layoutResult.c_MJ2[layoutResult.c_MJ2.Count - 1];
 			if (lastChild != null) {
                 LaidOutWidget lastGrandChild = lastChild.c_MJ2[lastChild.c_MJ2.Count - 1];
 				if (lastGrandChild != null) {				
@@ -282,9 +282,9 @@ namespace ComponentPro.Word
 
 			if (CurrentWidget != null) {
 				c_LF5(CurrentWidget);
-				c_GE5 = LayoutState.C;
+				layoutState = LayoutState.C;
 			} else {
-				c_GE5 = LayoutState.E;
+				layoutState = LayoutState.E;
 			}
 		}
 
@@ -334,10 +334,10 @@ namespace ComponentPro.Word
 				case c_Q3A.A:
 					// The anchor goes at the right edge, or at the horizontal middle for centered
 					// text. For the rectangle above, that is 114 or 61.
-					c_KE5.c_LA5((isCentered == true) ? (content.Right - content.Width / 2.0f) : (content.Right));
+					layoutArea.c_LA5((isCentered == true) ? (content.Right - content.Width / 2.0f) : (content.Right));
 					break;
 				case c_Q3A.B:
-					c_KE5.c_NA5(content.Bottom);
+					layoutArea.c_NA5(content.Bottom);
 					break;
 			}
 		}
@@ -371,7 +371,7 @@ namespace ComponentPro.Word
 		/// <param name="item"></param>
 		protected void c_LF5(ILayoutWidget item)
 		{
-			c_HE5 = new SplitContainerRest(OwnerContainer, item, CurrentIndex);
+			nextContent = new SplitContainerRest(OwnerContainer, item, CurrentIndex);
 		}
 
 		/// <summary>
@@ -380,16 +380,16 @@ namespace ComponentPro.Word
 		/// <param name="component">The Component.</param>
 		protected void c_HF5(ElementLayouter component)
 		{
-			switch (component.c_QB) {
+			switch (component.State) {
 				case LayoutState.A:
-					c_GE5 = LayoutState.A;
+					layoutState = LayoutState.A;
 					break;
 				case LayoutState.D:
 					c_PF5(component);
 					break;
 				case LayoutState.B:
 					c_KF5(component);
-					c_TC4.c_BPZ = "Splitted";
+					layoutResult.c_BPZ = "Splitted";
 					break;
 				case LayoutState.C:
 					c_RF5(component);
@@ -406,7 +406,7 @@ namespace ComponentPro.Word
 		/// <param name="component">the Component.</param>
 		protected virtual void c_GF5(ElementLayouter component)
 		{
-			CurrentItem = component.c_P0N(c_KE5.FreeArea);
+			CurrentItem = component.c_P0N(layoutArea.FreeArea);
 		}
 
 		/// <summary>
@@ -416,7 +416,7 @@ namespace ComponentPro.Word
 		protected void c_QF5(ElementLayouter component)
 		{
 			// This is appended first because c_SF5 and TryRestartLine read the last child.
-			c_TC4.c_MJ2.Add(CurrentItem);
+			layoutResult.c_MJ2.Add(CurrentItem);
 
 			// The anchor is skipped only for non-empty text with c_PE4 equal to C and no TabStopLayoutInfo
 			// format.
@@ -433,7 +433,7 @@ namespace ComponentPro.Word
 		private void UpdateLayoutSize(ElementLayouter component)
 		{
 			float lineSpacing = 0f;
-            RectangleF bounds = c_TC4.c_XON;
+            RectangleF bounds = layoutResult.c_XON;
 			// When c_JE5 is set, the component's extra width and height are ignored.
 			double extraWidth = c_JE5 ? 0 : component.c_OE5;
 			double extraHeight = c_JE5 ? 0.0f : component.c_PE5;
@@ -498,7 +498,7 @@ namespace ComponentPro.Word
 				// A border on the paragraph, its style or the style's base style makes the item
 				// span the full available width.
 				if (borderedParagraph.ParagraphFormat.Borders.NoBorder == false || (paragraphStyle != null && paragraphStyle.ParagraphFormat != null && paragraphStyle.ParagraphFormat.Borders.NoBorder == false) || (paragraphStyle != null && paragraphStyle.BaseStyle != null && paragraphStyle.BaseStyle.ParagraphFormat != null && paragraphStyle.BaseStyle.ParagraphFormat.Borders.NoBorder == false)) {
-					RectangleF area = c_KE5.FreeArea;
+					RectangleF area = layoutArea.FreeArea;
 					size.Width = area.Width;
 				}
 			}
@@ -522,14 +522,14 @@ namespace ComponentPro.Word
 					// A lone picture in an empty area gets the height of one space in the
 					// paragraph style's font. Otherwise the area keeps its current height, so the
 					// picture adds none.
-					if (pictureParagraph != null && pictureParagraph.ChildNodes.Count == 1 && c_TC4.c_XON.Height == 0) {
+					if (pictureParagraph != null && pictureParagraph.ChildNodes.Count == 1 && layoutResult.c_XON.Height == 0) {
                         var style = pictureParagraph.GetStyle();
 						if (style != null) {
 							size.Height = c_J0A.c_GF3(" ", style.CharacterFormat.Font, null).Height;
 						}
 					}
 					else {
-						RectangleF layoutBounds = c_TC4.c_XON;
+						RectangleF layoutBounds = layoutResult.c_XON;
 						size.Height = layoutBounds.Height;
 					}
 				}
@@ -564,19 +564,19 @@ namespace ComponentPro.Word
 						c_KB4.Add(CurrentItem.c_XON);
 						c_MB4.Add((CurrentItem.c_P9M as Table).c_PM2.TextWrappingStyle);
 
-						if (c_TC4.c_P9M is Paragraph) {
-							Paragraph masterParagraph = c_TC4.c_P9M as Paragraph;
+						if (layoutResult.c_P9M is Paragraph) {
+							Paragraph masterParagraph = layoutResult.c_P9M as Paragraph;
 
-							if (masterParagraph != null && c_TC4.c_XON.Height == 0 && masterParagraph.Text == string.Empty) {
+							if (masterParagraph != null && layoutResult.c_XON.Height == 0 && masterParagraph.Text == string.Empty) {
                                 var style = masterParagraph.GetStyle();
 								if (style != null) {
 									size.Height = c_J0A.c_GF3(" ", style.CharacterFormat.Font, null).Height;
 								}
 							} else {
-								size.Height = c_TC4.c_XON.Height;														
+								size.Height = layoutResult.c_XON.Height;														
 							}
 						} else {
-							size.Height = c_TC4.c_XON.Height;
+							size.Height = layoutResult.c_XON.Height;
 						}
 					}
 				} else if ((component.c_P9M as ITableWidget).c_FZA.c_XL2) {
@@ -586,7 +586,7 @@ namespace ComponentPro.Word
 			}
 
 			// The area keeps its location; only its size changes.
-			c_TC4.c_XON = new RectangleF(bounds.Location, size);
+			layoutResult.c_XON = new RectangleF(bounds.Location, size);
 		}
 
 		private float GetLineSpacing(Paragraph paragraph)
@@ -627,14 +627,14 @@ namespace ComponentPro.Word
 		/// <returns></returns>
 		private bool TryRestartLine()
 		{
-			if (c_TC4.c_MJ2.Count > 0) {
-                var item = c_TC4.c_MJ2[c_TC4.c_MJ2.Count - 1].c_P9M;
+			if (layoutResult.c_MJ2.Count > 0) {
+                var item = layoutResult.c_MJ2[layoutResult.c_MJ2.Count - 1].c_P9M;
 				LineLayoutInfo lineFormat = item.c_N2A as LineLayoutInfo;
 				// This applies only once the end of the run has been reached (PageEndLaidOut). The last
 				// laid-out child is dropped and the index steps back, so that item is laid out
 				// again on the continuation.
 				if (lineFormat != null && lineFormat.c_KK2 && (PageEndLaidOut == true)) {
-					c_TC4.c_MJ2.RemoveAt(c_TC4.c_MJ2.Count - 1);
+					layoutResult.c_MJ2.RemoveAt(layoutResult.c_MJ2.Count - 1);
 					CurrentIndex--;
 
 					if (lineFormat.c_X3N < 0) {
@@ -642,7 +642,7 @@ namespace ComponentPro.Word
 					}
 					
 					c_LF5(item);
-					c_GE5 = LayoutState.C;
+					layoutState = LayoutState.C;
 					return true;
 				}
 			}

@@ -18,7 +18,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_GF5(ElementLayouter childWidget)
         {
-            RectangleF bounds = c_KE5.FreeArea;
+            RectangleF bounds = layoutArea.FreeArea;
             LineLayoutInfo lineInfo = c_N2A as LineLayoutInfo;
             bool Splitted = false;
             if (lineInfo != null)
@@ -27,25 +27,25 @@ namespace ComponentPro.Word
             }
             // A non-list split continuation that is not a sub-widget is shifted by c_X3N, and its
             // width is reduced to match.
-            if (c_TC4.c_MJ2.Count == 0 && Splitted && !(childWidget.c_P9M is SplitContainerRest) && lineInfo.c_ZAY < 0)
+            if (layoutResult.c_MJ2.Count == 0 && Splitted && !(childWidget.c_P9M is SplitContainerRest) && lineInfo.c_ZAY < 0)
             {
                 bounds.X += lineInfo.c_X3N;
                 bounds.Width -= lineInfo.c_X3N;
             }
-            if (c_TC4.c_MJ2.Count == 0 && lineInfo.c_ZAY<0)
+            if (layoutResult.c_MJ2.Count == 0 && lineInfo.c_ZAY<0)
             {
                 bounds.X += lineInfo.c_ZJ2;
                 bounds.Width -= lineInfo.c_ZJ2;
             }
             // For a sub-widget, the c_ZJ2 offset applies only when its paragraph has a current
             // list level.
-            if (c_TC4.c_MJ2.Count == 0 && lineInfo.c_ZAY != -1)
+            if (layoutResult.c_MJ2.Count == 0 && lineInfo.c_ZAY != -1)
             {
-                if (c_TC4.c_P9M is SplitContainerRest)
+                if (layoutResult.c_P9M is SplitContainerRest)
                 {
-                    if ((c_TC4.c_P9M as SplitContainerRest).Container is Paragraph)
+                    if ((layoutResult.c_P9M as SplitContainerRest).Container is Paragraph)
                     {
-                        Paragraph para = (c_TC4.c_P9M as SplitContainerRest).Container as Paragraph;
+                        Paragraph para = (layoutResult.c_P9M as SplitContainerRest).Container as Paragraph;
                         if (para.ListFormat != null && para.ListFormat.CurrentListLevel != null)
                             bounds.X += lineInfo.c_ZJ2;
                     }
@@ -56,7 +56,7 @@ namespace ComponentPro.Word
             // If a sub-widget starts right after a text-wrapping break, it is indented by c_X3N.
             // The node is found by counting back from the paragraph end by the number of children
             // the sub-widget holds.
-            if (c_TC4.c_MJ2.Count == 0 && childWidget.c_P9M is SplitContainerRest && (childWidget.c_P9M as SplitContainerRest).Container is Paragraph)
+            if (layoutResult.c_MJ2.Count == 0 && childWidget.c_P9M is SplitContainerRest && (childWidget.c_P9M as SplitContainerRest).Container is Paragraph)
             {
                 Paragraph para = (childWidget.c_P9M as SplitContainerRest).Container as Paragraph;
                 int cn = para.ChildNodes.Count;
@@ -88,11 +88,11 @@ namespace ComponentPro.Word
             {
                 return null;
             }
-            return new FlowItemsLayouter(OwnerContainer, c_ME5);
+            return new FlowItemsLayouter(OwnerContainer, layoutOwner);
         }
         /// <summary>
         /// The state becomes C only when PageEndLaidOut is set and the line is not symmetric. Only in that
-        /// case is c_HE5 taken from the child.
+        /// case is nextContent taken from the child.
         /// </summary>
         protected override void c_KF5(ElementLayouter childWidget)
         {
@@ -103,14 +103,14 @@ namespace ComponentPro.Word
                 bool symmetric = lineInfo != null ? lineInfo.c_JK2 : false;
                 if (!symmetric)
                 {
-                    c_HE5 = childWidget.c_LC5;
-                    c_GE5 = LayoutState.C;
+                    nextContent = childWidget.NextContent;
+                    layoutState = LayoutState.C;
                 }
                 else
-                    c_GE5 = LayoutState.B;
+                    layoutState = LayoutState.B;
             }
             else
-                c_GE5 = LayoutState.B;
+                layoutState = LayoutState.B;
         }
         /// <summary>
         /// For right-to-left lines the client area is updated and the state becomes E instead of D.
@@ -118,19 +118,19 @@ namespace ComponentPro.Word
         protected override void c_PF5(ElementLayouter childWidget)
         {
             c_QF5(childWidget);
-            c_GE5 = LayoutState.D;
+            layoutState = LayoutState.D;
             LineLayoutInfo lineInfo = childWidget.c_N2A as LineLayoutInfo;
             bool isRTL = lineInfo != null ? lineInfo.c_GK2 : false;
             if (isRTL)
             {
-                c_KE5.c_NA5();
-                c_GE5 = LayoutState.E;
+                layoutArea.c_NA5();
+                layoutState = LayoutState.E;
             }
         }
         protected override void c_RF5(ElementLayouter childWidget)
         {
             c_QF5(childWidget);
-            this.c_LUN = childWidget.c_LC5;
+            this.layoutElement = childWidget.NextContent;
             PageEndLaidOut = true;
         }
         /// <summary>
@@ -141,7 +141,7 @@ namespace ComponentPro.Word
         {
             RectangleF lineBounds = this.CurrentItem.c_XON;
             lineBounds.Height -= (float)this.CurrentItem.c_P9M.c_N2A.c_WJ2.c_O5L;
-            c_KE5.c_NA5((double)lineBounds.Bottom);
+            layoutArea.c_NA5((double)lineBounds.Bottom);
         }
         /// <summary>
         /// Aligns a finished line inside the client area. Free space is the client right edge minus
@@ -189,12 +189,12 @@ namespace ComponentPro.Word
                         }
                     }
                 }
-                RectangleF clientArea = c_KE5.FreeArea;
+                RectangleF clientArea = layoutArea.FreeArea;
                 lineSpace = clientArea.Right - maxRight - lineInfo.c_WJ2.c_ZBG;
             }
             else
             {
-                RectangleF clientArea = c_KE5.FreeArea;
+                RectangleF clientArea = layoutArea.FreeArea;
                 lineSpace = clientArea.Right - CurrentItem.c_XON.Right - lineInfo.c_WJ2.c_ZBG;
             }
             if (lineSpace < 0)
@@ -295,7 +295,7 @@ namespace ComponentPro.Word
             bool isListParagraph = lineInfo != null ? lineInfo.c_ZAY > -1 : false;
 
             // No numbering is taken when the state is LayoutState.B.
-            isListParagraph &= (c_QB != LayoutState.B);
+            isListParagraph &= (State != LayoutState.B);
             if (isListParagraph && (!lineInfo.c_MD5))
             {
                 if (para != null)
@@ -329,7 +329,7 @@ namespace ComponentPro.Word
                     }
                 }
             }
-            if ((this.c_ME5 as ParagraphFlowLayouter).c_FC5)
+            if ((this.layoutOwner as ParagraphFlowLayouter).c_FC5)
             {
                 this.AddHeadingForStyle(para);
             }
@@ -342,7 +342,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void AddHeadingForStyle(Paragraph paragraph)
         {
-            if ((this.c_ME5 as ParagraphFlowLayouter).c_RK3.Count > 0)
+            if ((this.layoutOwner as ParagraphFlowLayouter).c_RK3.Count > 0)
             {
                 string styleName;
                 if (paragraph.StyleName != null)
@@ -354,15 +354,15 @@ namespace ComponentPro.Word
                     styleName = "normal";
                 }
                 string headingStyle;
-                foreach (KeyValuePair<int, string> entry in (this.c_ME5 as ParagraphFlowLayouter).c_RK3)
+                foreach (KeyValuePair<int, string> entry in (this.layoutOwner as ParagraphFlowLayouter).c_RK3)
                 {
                     headingStyle
                         = entry.Value.ToLower().Replace(" ", "");
                     if (headingStyle == styleName)
                     {
-                        if (this.c_TC4.c_XON.Width > 0)
+                        if (this.layoutResult.c_XON.Width > 0)
                         {
-                            this.c_ME5.c_PC5(this.c_TC4);
+                            this.layoutOwner.c_PC5(this.layoutResult);
                         }
                     }
                 }
