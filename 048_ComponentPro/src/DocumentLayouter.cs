@@ -978,7 +978,7 @@ internal class DocumentLayouter : IPageLayouter
             LaidOutWidget node = row.c_MJ2[i];
             if ((node != null) && (node.c_P9M is ComponentPro.Word.TableCell))
             {
-                (row.c_MJ2[i].c_P9M.c_N2A as TableLayoutInfoBase).c_XC4 = true;
+                (row.c_MJ2[i].c_P9M.c_N2A as TableLayoutInfoBase).DrawsBottomBorder = true;
             }
         }
     }

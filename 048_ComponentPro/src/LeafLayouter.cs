@@ -43,7 +43,7 @@ internal class LeafLayouter : ElementLayouter {
 
         //如果段落结尾的textrange的宽度不够
         if (c_OF5 is TextRange) {
-            layoutResult = c_UG5(rect, size);
+            layoutResult = KeepLastWordWithNext(rect, size);
             if (layoutResult != null) {
                 return layoutResult;
             }
@@ -69,7 +69,7 @@ internal class LeafLayouter : ElementLayouter {
         FindItemIndex(item);
 
         //如果能装在一行内
-        if (!c_YG5(size)) {
+        if (!NeedsLineBreak(size)) {
             CreateFormattingResult(size, item);
 
             var lineNode = c_N2A as LineLayoutInfo;
@@ -122,7 +122,7 @@ internal class LeafLayouter : ElementLayouter {
 
         if (inCell && item is TextRange) {
             cell = ((TextRange)item).OwnerParagraph.Owner as TableCell;
-            tab.StopsOffset = ((TableLayoutInfoBase)cell.c_T41).c_YD5;
+            tab.StopsOffset = ((TableLayoutInfoBase)cell.c_T41).CellLeft;
         }
 
         // Casts unconditionally, so this requires a TextRange item with an owner paragraph.
@@ -178,7 +178,7 @@ internal class LeafLayouter : ElementLayouter {
     /// Returns true when the item cannot be placed on the current line. Any line break forces true
     /// even if the item would fit.
     /// </summary>
-    internal bool c_YG5(SizeF size) {
+    internal bool NeedsLineBreak(SizeF size) {
         var result = false;
         var oversized = IsOversizedObject(size);
 
@@ -323,7 +323,7 @@ internal class LeafLayouter : ElementLayouter {
     /// last word goes to the next line. Otherwise layoutResult is reset to null so the caller goes on with
     /// normal placement.
     /// </summary>
-    internal LaidOutWidget c_UG5(RectangleF rect, SizeF size) {
+    internal LaidOutWidget KeepLastWordWithNext(RectangleF rect, SizeF size) {
         TextRange next;
         // The && chain is evaluated left to right, and c_TH5 must come before every NextSibling
         // cast here and inside c_UH5, since those casts assume the next sibling is a TextRange.

@@ -174,10 +174,10 @@ internal abstract class TableLayoutInfoBase : LineLayoutInfo
     internal bool IsSplit { get { return Info.SecondaryFlag; } set { Info.SecondaryFlag = value; } }
 
     /// <summary>Whether the cell's bottom border is drawn even where borders are suppressed.</summary>
-    internal bool c_XC4 { get { return Info.AuxFlag; } set { Info.AuxFlag = value; } }
+    internal bool DrawsBottomBorder { get { return Info.AuxFlag; } set { Info.AuxFlag = value; } }
 
     /// <summary>The cell's left edge.</summary>
-    internal float c_YD5 { get { return Info.AuxValue; } set { Info.AuxValue = value; } }
+    internal float CellLeft { get { return Info.AuxValue; } set { Info.AuxValue = value; } }
 }
 
 /// <summary>The layout information of a tab: the tab stops of its paragraph and the one it stops at.</summary>

@@ -756,7 +756,7 @@ internal class TableLayouter : ElementLayouter
 	private void LayoutCell(ElementLayouter cellLayouter, RectangleF cellBounds)
 	{
 		(cellLayouter.c_N2A as TableLayoutInfoBase).HasExactHeight = (rowLayout.c_P9M.c_N2A as TableLayoutInfoBase).HasExactHeight;
-		(cellLayouter.c_N2A as TableLayoutInfoBase).c_YD5 = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
+		(cellLayouter.c_N2A as TableLayoutInfoBase).CellLeft = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
 		LaidOutWidget contentLayout = cellLayouter.c_P0N(cellBounds);
 		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.c_P9M, contentLayout.c_XON.Location);
 		wrapper.c_MJ2.Add(contentLayout);

@@ -227,7 +227,7 @@ internal partial class c_EXA
         parts.c_ZCG.Position = 0;
         System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(parts.c_ZCG);
         reader.XmlResolver = null;
-        c_K0Z(reader, "comments");
+        SkipToElement(reader, "comments");
         // Null is passed as the node because the root has no model object. Each child comment
         // creates its own object in c_NUX.
         c_J0Z(reader, new c_VXA(ReadBody), null);
@@ -312,7 +312,7 @@ internal partial class c_EXA
     /// Returns a control shape, an embedded or linked object, or null. Control is checked first, so
     /// a node with both is treated as a control.
     /// </summary>
-    private ParagraphItem c_FWS(System.Xml.XmlReader reader)
+    private ParagraphItem ReadObjectOrControl(System.Xml.XmlReader reader)
     {
         System.Xml.XmlNode node = ReadElementNode(reader);
 
@@ -668,7 +668,7 @@ internal partial class c_EXA
                 // After ReadElementNode has consumed a whole subtree with ReadNode, the reader already sits
                 // on the next node. The flag makes this step skip one Read so that node is not
                 // lost.
-                c_X5J(reader);
+                Advance(reader);
             } while (!reader.EOF && reader.LocalName != localName);
         }
     }
@@ -688,7 +688,7 @@ internal partial class c_EXA
             do
             {
                 handler(reader, format);
-                c_X5J(reader);
+                Advance(reader);
             }
             while (!reader.EOF && reader.LocalName != localName);
         }
@@ -709,7 +709,7 @@ internal partial class c_EXA
             do
             {
                 handler(reader, style);
-                c_X5J(reader);
+                Advance(reader);
             }
             while (!reader.EOF && reader.LocalName != localName);
         }
@@ -718,7 +718,7 @@ internal partial class c_EXA
     /// <summary>
     /// Returns quietly when the root element is not rootName. The handler then never runs.
     /// </summary>
-    private void c_C0Z(Stream stream, string rootName, c_VXA handler)
+    private void ReadRootElement(Stream stream, string rootName, c_VXA handler)
     {
         System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(stream);
         reader.XmlResolver = null;
@@ -744,7 +744,7 @@ internal partial class c_EXA
     /// Reads at least once, even when already on localName. It loops forever if localName never
     /// appears before end of file, because EOF is not checked.
     /// </summary>
-    private void c_O0Z(System.Xml.XmlReader reader, string localName)
+    private void ReadToElement(System.Xml.XmlReader reader, string localName)
     {
         do
         {
@@ -753,10 +753,10 @@ internal partial class c_EXA
     }
 
     /// <summary>
-    /// Unlike c_O0Z, this does not read when already positioned on localName, and it stops at end
+    /// Unlike ReadToElement, this does not read when already positioned on localName, and it stops at end
     /// of file.
     /// </summary>
-    private void c_K0Z(System.Xml.XmlReader reader, string localName)
+    private void SkipToElement(System.Xml.XmlReader reader, string localName)
     {
         while (reader.LocalName != localName && !reader.EOF)
             reader.Read();
@@ -766,7 +766,7 @@ internal partial class c_EXA
     /// Advances the reader unless ReadElementNode has just set c_VYZ. In that case it only clears the flag,
     /// because ReadNode already moved the reader past the node it read.
     /// </summary>
-    private void c_X5J(System.Xml.XmlReader reader)
+    private void Advance(System.Xml.XmlReader reader)
     {
         if (c_VYZ == false)
             reader.Read();
@@ -801,7 +801,7 @@ internal partial class c_EXA
     }
 
     /// <summary>
-    /// Loads the current element and its subtree into a DOM node and sets c_VYZ, so the next c_X5J
+    /// Loads the current element and its subtree into a DOM node and sets c_VYZ, so the next Advance
     /// call does not read past a sibling.
     /// </summary>
     private System.Xml.XmlNode ReadElementNode(System.Xml.XmlReader reader)

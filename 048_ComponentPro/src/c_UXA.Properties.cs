@@ -180,9 +180,9 @@ internal partial class c_EXA
                     }
                 }
 
-                // c_X5J is called once per pass, after the current node has been handled, and
+                // Advance is called once per pass, after the current node has been handled, and
                 // moves the loop to the next node. Without it the same node would be read again.
-                c_X5J(reader);
+                Advance(reader);
             }
             while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != elementName);
         }
@@ -257,7 +257,7 @@ internal partial class c_EXA
                     }
                 }
 
-                c_X5J(reader);
+                Advance(reader);
             }
             while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != elementName);
         }
@@ -324,7 +324,7 @@ internal partial class c_EXA
                     }
                 }
 
-                c_X5J(reader);
+                Advance(reader);
             }
             while (reader.NodeType != System.Xml.XmlNodeType.EndElement && reader.LocalName != elementName);
         }

@@ -303,7 +303,7 @@ internal class WordChunkWriter
     {
         if (reader.c_HBX != null)
         {
-            AppendBookmark(reader.c_HBX, reader.c_JBX);
+            AppendBookmark(reader.c_HBX, reader.IsTableCreated);
             reader.c_HBX = null;
         }
     }
@@ -531,7 +531,7 @@ internal class WordChunkWriter
                     // FlushPendingBookmark writes it at the start of the next chunk, in the next
                     // paragraph.
                     reader.c_HBX = reader.c_UAX;
-                    reader.c_JBX = reader.c_WAX;
+                    reader.IsTableCreated = reader.c_WAX;
                 }
             }
             reader.c_UAX = null;

@@ -353,7 +353,7 @@ namespace ComponentPro.Word
 					}
 				}
 
-				this.c_O0Z(reader, name);
+				this.ReadToElement(reader, name);
 			}
 
 			private void c_A4Z(XmlReader reader, Picture picture)

@@ -147,7 +147,7 @@ namespace ComponentPro.Word
                                 justifiedWidth = current.c_XON.Width - (current.c_OE4 != 0 ? Convert.ToSingle(current.c_JCO * current.c_LE4) : 0);
                                 // Each later widget is moved to sit right after the previous one,
                                 // so shrinking the first does not leave gaps. Widgets in
-                                // right-aligned or centered runs keep their own X, because c_QE4
+                                // right-aligned or centered runs keep their own X, because AlignTabRuns
                                 // positions them.
                                 if (current.c_PE4 != c_O3A.C && current.c_PE4 != c_O3A.B)
                                     current.c_XON = new RectangleF(previous.c_XON.X + previous.c_XON.Width, current.c_XON.Y, justifiedWidth, current.c_XON.Height);
@@ -160,7 +160,7 @@ namespace ComponentPro.Word
             for (int k = 0; k < widget.c_MJ2.Count; k++)
             {
                 line = widget.c_MJ2[k];
-                c_QE4(line);
+                AlignTabRuns(line);
             }
 
             // Borders come from the paragraph's own format only for a bordered non-list paragraph.
@@ -226,7 +226,7 @@ namespace ComponentPro.Word
         /// total width, and kind B runs by half of it. Widgets whose c_N2A is TabStopLayoutInfo are left in
         /// place.
         /// </summary>
-        internal void c_QE4(LaidOutWidget line)
+        internal void AlignTabRuns(LaidOutWidget line)
         {
 
             if (line != null)
@@ -1568,9 +1568,9 @@ namespace ComponentPro.Word
                 DrawBorderLine(rightBorder, start, end);
             }
 
-            // c_XC4 on the layout info forces the bottom edge to be drawn even when suppression
+            // DrawsBottomBorder on the layout info forces the bottom edge to be drawn even when suppression
             // applies.
-            if (!skipBottom || layoutInfo.c_XC4)
+            if (!skipBottom || layoutInfo.DrawsBottomBorder)
             {
                 // The bottom edge falls back to the merged span's bottom border only when the cell
                 // is neither last-row nor given its own bottom.

@@ -160,7 +160,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// 指示表格是否已创建.
 		/// </summary>
-		public bool c_JBX { 
+		public bool IsTableCreated { 
 			get { return tableCreated; }
 			set { tableCreated = value; }
 		}

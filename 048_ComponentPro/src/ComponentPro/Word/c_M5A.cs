@@ -104,7 +104,7 @@ internal class c_V4A : FormFieldData
     internal int c_JJR { get { return IsProtected ? 1 : 0; } }
 
     /// <summary>The field's result text.</summary>
-    internal string c_DYW { get { return Result ?? string.Empty; } set { Result = value; } }
+    internal string ResultText { get { return Result ?? string.Empty; } set { Result = value; } }
 
     internal void c_FOB(Stream stream) { Write(stream); }
 }

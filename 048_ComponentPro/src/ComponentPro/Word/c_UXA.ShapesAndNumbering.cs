@@ -684,7 +684,7 @@ namespace ComponentPro.Word
                     c_R5Z(reader);
                     break;
                 case "num":
-                    c_NAY(reader);
+                    ReadNumberingInstance(reader);
                     break;
             }
         }
@@ -718,7 +718,7 @@ namespace ComponentPro.Word
         /// Links a numbering id to the list style of its abstract definition. The abstract
         /// definition must already be read; otherwise the numId gets no list style.
         /// </summary>
-        private void c_NAY(XmlReader reader)
+        private void ReadNumberingInstance(XmlReader reader)
         {
             string numId = reader.GetAttribute("numId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string elementName = reader.LocalName;
@@ -739,7 +739,7 @@ namespace ComponentPro.Word
 
                 // Moves the reader on; the loop ends at the closing element with the same local
                 // name.
-                c_X5J(reader);
+                Advance(reader);
             }
         }
 
@@ -875,7 +875,7 @@ namespace ComponentPro.Word
             do
             {
                 c_MAY(reader, level);
-                c_X5J(reader);
+                Advance(reader);
             }
             while (!reader.EOF && reader.LocalName != elementName);
         }

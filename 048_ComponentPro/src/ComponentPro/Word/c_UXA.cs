@@ -389,7 +389,7 @@ namespace ComponentPro.Word {
 					item = ReadDrawing(reader);
 					break;
 				case "object":
-					item = c_FWS(reader);
+					item = ReadObjectOrControl(reader);
 					break;
 				case "pict":
 					item = c_OZX(reader, paragraph);
@@ -517,7 +517,7 @@ namespace ComponentPro.Word {
 
 		private ParagraphItem ReadDrawing(XmlReader reader) {
 			// Its callers (c_EXA's paragraph and run readers) keep their place themselves: ReadElementNode's flag would skip a Read
-			// of the next c_X5J loop, e.g. the sectPr's, which then read its headerReference again.
+			// of the next Advance loop, e.g. the sectPr's, which then read its headerReference again.
 			var drawingNode = c_XWT.ReadNode(reader);
 			var isPicture = c_O3Z(drawingNode);
 			if(isPicture == true) {
@@ -651,7 +651,7 @@ namespace ComponentPro.Word {
 				c_V0Z(contentReader, c_MZZ);
 				while (contentReader.LocalName != c_MZZ) {
 					ReadRunChild(contentReader, paragraph);
-					c_X5J(contentReader);
+					Advance(contentReader);
 				}
 			}
 			c_VYZ = true;

@@ -890,9 +890,9 @@ namespace ComponentPro.Word
                 // from the field data.
                 if ((formField as TextFormField).TextRange.Text.Length == 0 || (formField as TextFormField).TextRange.Text == "\u2002\u2002\u2002\u2002\u2002")
                 {
-                    if (fieldData.c_DYW.Length > 0)
+                    if (fieldData.ResultText.Length > 0)
                     {
-                        (formField as TextFormField).TextRange.Text = fieldData.c_DYW;
+                        (formField as TextFormField).TextRange.Text = fieldData.ResultText;
                     }
                 }
             }
