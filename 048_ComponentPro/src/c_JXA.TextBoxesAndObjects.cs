@@ -889,7 +889,7 @@ internal partial class c_JXA
         // The storage entry "_" plus the storage name is copied stream by stream into a new
         // storage of the same name. The new storage is then saved to memory.
         OleCompoundFile sourceStorage = new OleCompoundFile(oleObject.Container);
-        c_ETA sourceEntry = sourceStorage.c_YUV.c_EVV("_" + oleObject.OleStorageName);
+        IPartStorage sourceEntry = sourceStorage.c_YUV.c_EVV("_" + oleObject.OleStorageName);
         OleCompoundFile targetStorage = new OleCompoundFile("_" + oleObject.OleStorageName, true);
         targetStorage.CompoundFileDirectory.c_O7V[0].c_T7V = OleProgIds.GetClassId(oleObject.c_O2X);
         for (int i = 0, length = sourceEntry.c_MVV.Length; i < length; i++)

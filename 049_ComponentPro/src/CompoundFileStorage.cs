@@ -166,7 +166,7 @@ internal class CompoundFileStorage : c_ETA, System.IDisposable, c_FVA
     return items.ContainsKey(streamName);
   }
   
-  public c_ETA c_CVV(string storageName)
+  public IPartStorage c_CVV(string storageName)
   {
     if (c_BVV(storageName) || c_GVV(storageName))
       throw new System.ArgumentOutOfRangeException("streamName", "Object with such name already exists");
@@ -183,7 +183,7 @@ internal class CompoundFileStorage : c_ETA, System.IDisposable, c_FVA
     return new c_HVA(storage);
   }
   
-  public c_ETA c_EVV(string storageName)
+  public IPartStorage c_EVV(string storageName)
   {
     CompoundFileStorage storage = items[storageName] as CompoundFileStorage;
     if (storage != null)
@@ -303,9 +303,9 @@ internal class CompoundFileStorage : c_ETA, System.IDisposable, c_FVA
   /// Creates a storage with the same name, then copies its streams and its sub-storages
   /// recursively.
   /// </summary>
-  public void c_HVV(c_ETA storageToCopy)
+  public void c_HVV(IPartStorage storageToCopy)
   {
-    c_ETA target = c_CVV(storageToCopy.c_OZ);
+    IPartStorage target = c_CVV(storageToCopy.c_OZ);
     
     string[] streams = storageToCopy.c_MVV;
     for (int i = 0, count = streams.Length; i < count; i++)
@@ -318,7 +318,7 @@ internal class CompoundFileStorage : c_ETA, System.IDisposable, c_FVA
       string[] storages = storageToCopy.c_LVV;
       for (int i = 0, count = storages.Length; i < count; i++)
       {
-        using (c_ETA storage = storageToCopy.c_EVV(storages[i]))
+        using (IPartStorage storage = storageToCopy.c_EVV(storages[i]))
           target.c_HVV(storage);
       }
     }

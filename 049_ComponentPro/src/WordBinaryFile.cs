@@ -82,7 +82,7 @@ internal class WordBinaryFile : IDisposable
 
     private MemoryStream ReadStream(string name)
     {
-        c_ETA root = file.c_YUV;
+        IPartStorage root = file.c_YUV;
         if (!root.c_BVV(name)) return null;
         MemoryStream copy = new MemoryStream();
         Stream stream = root.c_ZUV(name);
@@ -141,7 +141,7 @@ internal class WordBinaryFile : IDisposable
         output.Flush();
     }
 
-    private static void WriteStream(c_ETA root, string name, MemoryStream data)
+    private static void WriteStream(IPartStorage root, string name, MemoryStream data)
     {
         if (data == null || (data.Length == 0 && name != DocumentStreamName && name != "1Table")) return;
         Stream stream = root.c_NZQ(name);

@@ -16,7 +16,7 @@ namespace ComponentPro.Word.Tests
         private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
         private const string Text = "Hello Word unit.\rSecond paragraph.\r";
 
-        private static byte[] ReadStream(c_ETA storage, string name)
+        private static byte[] ReadStream(IPartStorage storage, string name)
         {
             // A storage hands out one stream object per name, which keeps its position between openings.
             using (Stream s = storage.c_ZUV(name))
@@ -91,7 +91,7 @@ namespace ComponentPro.Word.Tests
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
             using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_ETA root = compound.c_YUV;
+                IPartStorage root = compound.c_YUV;
                 Assert.Contains("WordDocument", root.c_MVV);
                 Fib fib = new Fib();
                 using (Stream s = root.c_ZUV("WordDocument"))

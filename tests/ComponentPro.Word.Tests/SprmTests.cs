@@ -14,7 +14,7 @@ namespace ComponentPro.Word.Tests
     {
         private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 
-        private static byte[] ReadStream(c_ETA storage, string name)
+        private static byte[] ReadStream(IPartStorage storage, string name)
         {
             using (Stream s = storage.c_ZUV(name))
             {

@@ -13,10 +13,10 @@ using ComponentPro.Word;
 internal class CompoundStorageNode : Stream
 {
     private readonly OleCompoundFile file;
-    private readonly c_ETA storage;
+    private readonly IPartStorage storage;
     private readonly Stream stream;
 
-    private CompoundStorageNode(OleCompoundFile file, c_ETA storage, Stream stream)
+    private CompoundStorageNode(OleCompoundFile file, IPartStorage storage, Stream stream)
     {
         this.file = file;
         this.storage = storage;
@@ -32,7 +32,7 @@ internal class CompoundStorageNode : Stream
     {
     }
 
-    private c_ETA Storage { get { return storage ?? file.c_YUV; } }
+    private IPartStorage Storage { get { return storage ?? file.c_YUV; } }
 
     /// <summary>A new empty compound document.</summary>
     internal static CompoundStorageNode CreateNew()
@@ -60,7 +60,7 @@ internal class CompoundStorageNode : Stream
     /// <summary>A stream with the name inside this storage, created when create is set.</summary>
     internal CompoundStorageNode OpenStream(string name, bool create)
     {
-        c_ETA s = Storage;
+        IPartStorage s = Storage;
         return new CompoundStorageNode(file, null, create ? s.c_NZQ(name) : s.c_ZUV(name));
     }
 
@@ -71,7 +71,7 @@ internal class CompoundStorageNode : Stream
 
     private object AsStorage()
     {
-        c_ETA s = Storage;
+        IPartStorage s = Storage;
         if (s is c_HVA) return s;
         return new c_HVA((CompoundFileStorage)s);
     }
@@ -81,7 +81,7 @@ internal class CompoundStorageNode : Stream
     {
         get
         {
-            c_ETA s = Storage;
+            IPartStorage s = Storage;
             return s is CompoundFileStorage ? ((CompoundFileStorage)s).c_LVV : ((c_HVA)s).c_LVV;
         }
     }
@@ -91,7 +91,7 @@ internal class CompoundStorageNode : Stream
     {
         get
         {
-            c_ETA s = Storage;
+            IPartStorage s = Storage;
             return s is CompoundFileStorage ? ((CompoundFileStorage)s).c_MVV : ((c_HVA)s).c_MVV;
         }
     }
@@ -103,7 +103,7 @@ internal class CompoundStorageNode : Stream
             using (CompoundFileStream data = source.Storage.c_ZUV(name))
                 ((c_HVA)target.AsStorage()).c_HVV(data);
         foreach (string name in source.c_LVV)
-            using (c_ETA child = ((c_HVA)source.AsStorage()).c_EVV(name))
+            using (IPartStorage child = ((c_HVA)source.AsStorage()).c_EVV(name))
                 ((c_HVA)target.AsStorage()).c_HVV(child);
     }
 
@@ -162,7 +162,7 @@ internal class OleObjectData
     }
 
     /// <summary>Reads the object whose storage is the root given.</summary>
-    internal void c_ZCC(c_ETA root)
+    internal void c_ZCC(IPartStorage root)
     {
         if (root.c_BVV(CompObjStreamName))
             using (CompoundFileStream compObj = root.c_ZUV(CompObjStreamName)) SetKind(new c_PAB(compObj).c_DV7);

@@ -5,7 +5,7 @@ using ComponentPro.Word;
 
 namespace ComponentPro.IO
 {
-    internal class c_HVA : c_ETA, IDisposable
+    internal class c_HVA : IPartStorage, IDisposable
     {
         private CompoundFileStorage _inner;
 
@@ -46,11 +46,11 @@ namespace ComponentPro.IO
             return _inner.c_BVV(name);
         }
 
-        public c_ETA c_CVV(string name)
+        public IPartStorage c_CVV(string name)
         {
             return _inner.c_CVV(name);
         }
-        public c_ETA c_EVV(string name)
+        public IPartStorage c_EVV(string name)
         {
             return _inner.c_EVV(name);
         }
@@ -82,7 +82,7 @@ namespace ComponentPro.IO
         public string c_OZ { get { return _inner.c_OZ; } }
 
 
-        public void c_HVV(c_ETA storage)
+        public void c_HVV(IPartStorage storage)
         {
             _inner.c_HVV(storage);
         }

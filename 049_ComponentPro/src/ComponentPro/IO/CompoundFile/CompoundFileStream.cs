@@ -1,7 +1,7 @@
 using System.IO;
 
 /// <summary>
-/// A named stream inside a compound file storage (<see cref="c_ETA"/>): the stream classes of ComponentPro.IO
+/// A named stream inside a compound file storage (<see cref="IPartStorage"/>): the stream classes of ComponentPro.IO
 /// (c_KVA, c_JVA, c_MVA) derive from it and give it the entry's name.
 /// </summary>
 internal abstract class CompoundFileStream : Stream

@@ -71,7 +71,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Gets the root storage.
     /// </summary>
-    public c_ETA c_YUV
+    public IPartStorage c_YUV
     {
         get { return root; }
     }

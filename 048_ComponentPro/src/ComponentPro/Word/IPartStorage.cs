@@ -6,7 +6,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents OPC parts.
     /// </summary>
-    internal interface c_ETA : IDisposable
+    internal interface IPartStorage : IDisposable
     {
         /// <summary>
         /// Gets an existent part.
@@ -40,14 +40,14 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="name">The name of the sub container.</param>
         /// <returns>The sub container.</returns>
-        c_ETA c_CVV(string name);
+        IPartStorage c_CVV(string name);
 
         /// <summary>
         /// Gets or creates a sub container.
         /// </summary>
         /// <param name="name">The name of the sub container.</param>
         /// <returns>The sub container.</returns>
-        c_ETA c_EVV(string name);
+        IPartStorage c_EVV(string name);
 
         /// <summary>
         /// Removes a sub container.
@@ -98,7 +98,7 @@ namespace ComponentPro.Word
         /// Copys all parts and sub containers to another container.
         /// </summary>
         /// <param name="container">The target sub container.</param>
-        void c_HVV(c_ETA container);
+        void c_HVV(IPartStorage container);
 
         /// <summary>
         /// Copys all parts and sub containers to another container in the specified part.
