@@ -50,7 +50,7 @@ class BlipStoreEntryRecord : EscherRecord {
 		entry.c_TYB (stream);
 		if (c_J5O.c_QYB > 36) {
 			hasBlip = true;
-			blip = c_GAB.c_RF7 (stream) as BlipRecord;
+			blip = EscherRecordHeader.c_RF7 (stream) as BlipRecord;
 		}
 	}
 
@@ -70,7 +70,7 @@ class BlipStoreEntryRecord : EscherRecord {
 	internal void c_TYB (System.IO.Stream stream) {
 		long pos = stream.Position;
 		stream.Position = entry.c_FK7;
-		blip = c_GAB.c_RF7 (stream) as BlipRecord;
+		blip = EscherRecordHeader.c_RF7 (stream) as BlipRecord;
 		stream.Position = pos;
 	}
 

@@ -49,12 +49,12 @@ internal class c_D8A
    internal void c_TYB(Stream stream, int length, Stream blipStream)
    {
       long end = stream.Position + length;
-      c_T6W = c_GAB.c_RF7(stream) as DrawingGroupContainerRecord;
+      c_T6W = EscherRecordHeader.c_RF7(stream) as DrawingGroupContainerRecord;
       if (c_T6W == null) { throw new System.ArgumentException("First Escher record is not DggContainer."); }
       while (stream.Position < end)
       {
          int kind = stream.ReadByte();
-         DrawingContainerRecord drawing = c_GAB.c_RF7(stream) as DrawingContainerRecord;
+         DrawingContainerRecord drawing = EscherRecordHeader.c_RF7(stream) as DrawingContainerRecord;
          if (drawing == null) { throw new System.ArgumentException("Expected DgContainer records only."); }
          drawing.DrawingPart = (DrawingPart)kind;
          c_V6W.Add(drawing);

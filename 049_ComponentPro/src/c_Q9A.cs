@@ -1,4 +1,4 @@
-// Written from its callers (c_D8A, 048's EscherArray and c_GAB): the Office Art solver container (record 0xF005),
+// Written from its callers (c_D8A, 048's EscherArray and EscherRecordHeader): the Office Art solver container (record 0xF005),
 // the last record of a drawing.
 using ComponentPro.Word;
 

@@ -308,7 +308,7 @@ namespace ComponentPro.Word
 			long read = stream.Position + length;
 			while (stream.Position < read && stream.Position < stream.Length)
 			{
-				EscherRecord she = c_GAB.c_RF7(stream);
+				EscherRecord she = EscherRecordHeader.c_RF7(stream);
 				if (she != null) this.Add(she);
 			}
 		}
@@ -367,7 +367,7 @@ namespace ComponentPro.Word
 		{
 			long read_sofar_position = ms_mlcpy.Position + length;
 			// Process DGG Container
-			this.GroupContainer = c_GAB.c_RF7(ms_mlcpy) as DrawingGroupContainerRecord;
+			this.GroupContainer = EscherRecordHeader.c_RF7(ms_mlcpy) as DrawingGroupContainerRecord;
 			if (this.GroupContainer == null)
 				throw new ArgumentException("First Escher record is not DggContainer.");
 
@@ -378,7 +378,7 @@ namespace ComponentPro.Word
 				// WriteDrawings writes the same byte back before each container, so the two must
 				// stay in step.
 				int di = ms_mlcpy.ReadByte();
-				DrawingContainerRecord dg = c_GAB.c_RF7(ms_mlcpy) as DrawingContainerRecord;
+				DrawingContainerRecord dg = EscherRecordHeader.c_RF7(ms_mlcpy) as DrawingContainerRecord;
 				if (dg == null)
 					throw new ArgumentException("Expected DgContainer records only.");
 

@@ -10,9 +10,9 @@ namespace ComponentPro.Word
     internal abstract class EscherRecord : BinaryRecord
     {
         #region Property
-        c_GAB header;
+        EscherRecordHeader header;
 
-        internal c_GAB c_J5O
+        internal EscherRecordHeader c_J5O
         {
             get { return header; }
             set { header = value; }
@@ -22,7 +22,7 @@ namespace ComponentPro.Word
         #region Constructor
         internal EscherRecord()
         {
-            header = new c_GAB();
+            header = new EscherRecordHeader();
         }
         internal EscherRecord(OfficeArtRecordType recordType, int instance)
             : this()
@@ -40,7 +40,7 @@ namespace ComponentPro.Word
         /// Returns false when the body read a different number of bytes than the header states; the
         /// stream is left where the body read stopped.
         /// </summary>
-        internal bool c_OF7(c_GAB recordHeader, Stream stream)
+        internal bool c_OF7(EscherRecordHeader recordHeader, Stream stream)
         {
             header = recordHeader;
             int isL = (int)stream.Position;
@@ -55,7 +55,7 @@ namespace ComponentPro.Word
         
         internal void c_MG3(Stream stream)
         {
-            c_OF7(new c_GAB(stream), stream);
+            c_OF7(new EscherRecordHeader(stream), stream);
         }
 
         /// <summary>

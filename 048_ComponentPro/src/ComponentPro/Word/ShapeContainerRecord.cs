@@ -1,4 +1,4 @@
-// Written from their callers (c_D8A, c_GAB, Word97ReaderBase, DocContentWriter, c_MAB, c_LAB, EscherArray, WordChunkWriter): the Escher (OfficeArt) containers and records of the .doc drawings, joined with the readable EscherContainer and ShapeContainer under the names the obfuscated callers use.
+// Written from their callers (c_D8A, EscherRecordHeader, Word97ReaderBase, DocContentWriter, c_MAB, c_LAB, EscherArray, WordChunkWriter): the Escher (OfficeArt) containers and records of the .doc drawings, joined with the readable EscherContainer and ShapeContainer under the names the obfuscated callers use.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -73,12 +73,12 @@ internal class c_GAB : BinaryRecord
     
     
     // Methods
-    internal c_GAB()
+    internal EscherRecordHeader()
     {
         return;
     }
     
-    internal c_GAB(System.IO.Stream stream)
+    internal EscherRecordHeader(System.IO.Stream stream)
     {
         this.c_TYB(stream);
         return;
@@ -160,14 +160,14 @@ internal class c_GAB : BinaryRecord
         }
     }
     
-    internal c_GAB c_HBC()
+    internal EscherRecordHeader c_HBC()
     {
-        return ((c_GAB)this.MemberwiseClone());
+        return ((EscherRecordHeader)this.MemberwiseClone());
     }
     
     internal static EscherRecord c_RF7(System.IO.Stream stream)
     {
-        c_GAB header = new c_GAB(stream);
+        EscherRecordHeader header = new EscherRecordHeader(stream);
         EscherRecord record = header.c_CF7();
         if (!record.c_OF7(header, stream))
         {
