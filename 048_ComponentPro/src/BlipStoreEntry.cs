@@ -9,7 +9,7 @@ internal class BlipStoreEntry : BinaryRecord
     private uint size;
     private uint referenceCount;
     private uint delayOffset;
-    private c_EBB usage;
+    private BlipUsage usage;
     private byte nameLength;
     private byte unused1;
     private byte unused2;
@@ -106,7 +106,7 @@ internal class BlipStoreEntry : BinaryRecord
         }
     }
     
-    public c_EBB c_K3C
+    public BlipUsage c_K3C
     {
         get
         {
@@ -167,7 +167,7 @@ internal class BlipStoreEntry : BinaryRecord
         this.size = BinaryRecord.c_THE(stream);
         this.referenceCount = BinaryRecord.c_THE(stream);
         this.delayOffset = BinaryRecord.c_THE(stream);
-        this.usage = (c_EBB)stream.ReadByte();
+        this.usage = (BlipUsage)stream.ReadByte();
         this.nameLength = (byte)stream.ReadByte();
         this.unused1 = (byte)stream.ReadByte();
         this.unused2 = (byte)stream.ReadByte();

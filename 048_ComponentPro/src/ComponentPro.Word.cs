@@ -560,12 +560,12 @@ class MetafileBlipRecord : BlipRecord {
 	int boundsBottom;
 	int sizeWidth;
 	int sizeHeight;
-	c_HBB compression;
+	BlipCompression compression;
 	byte filter;
 	byte[] savedData;
 	byte[] metafileData;
 
-	internal c_HBB c_QGB {
+	internal BlipCompression c_QGB {
 		get { return compression; }
 	}
 	internal override byte[] c_T0W {
@@ -598,11 +598,11 @@ class MetafileBlipRecord : BlipRecord {
 		System.Drawing.Rectangle bounds = metafile.GetMetafileHeader ().Bounds;
 		if (Compress ()) {
 			savedSize = savedData.Length;
-			compression = c_HBB.A;
+			compression = BlipCompression.A;
 		} else {
 			savedSize = metafileData.Length;
 			savedData = metafileData;
-			compression = c_HBB.B;
+			compression = BlipCompression.B;
 		}
 		boundsLeft = bounds.Left;
 		boundsTop = bounds.Top;
@@ -621,11 +621,11 @@ class MetafileBlipRecord : BlipRecord {
 			metafileData = bytes;
 			if (Compress ()) {
 				savedSize = savedData.Length;
-				compression = c_HBB.A;
+				compression = BlipCompression.A;
 			} else {
 				savedSize = metafileData.Length;
 				savedData = metafileData;
-				compression = c_HBB.B;
+				compression = BlipCompression.B;
 			}
 			System.Drawing.Rectangle bounds = metafile.GetMetafileHeader ().Bounds;
 			boundsLeft = bounds.Left;
@@ -692,7 +692,7 @@ class MetafileBlipRecord : BlipRecord {
 		sizeWidth = BinaryRecord.c_SKE (stream);
 		sizeHeight = BinaryRecord.c_SKE (stream);
 		int length = BinaryRecord.c_SKE (stream);
-		compression = (c_HBB)stream.ReadByte ();
+		compression = (BlipCompression)stream.ReadByte ();
 		filter = (byte)stream.ReadByte ();
 		if (length < 0 || length > stream.Length - stream.Position) {
 			throw new System.Exception ("Invalid record length.");
@@ -717,9 +717,9 @@ class MetafileBlipRecord : BlipRecord {
 		stream.WriteByte (filter);
 		stream.Write (savedData, 0, savedData.Length);
 	}
-	internal static byte[] c_GW3 (c_HBB method, byte[] data) {
+	internal static byte[] c_GW3 (BlipCompression method, byte[] data) {
 		switch (method) {
-		case c_HBB.A:
+		case BlipCompression.A:
 		    System.IO.MemoryStream input = new System.IO.MemoryStream (data);
 		    ZlibInflater decompressor = new ZlibInflater (input);
 		    System.IO.MemoryStream output = new System.IO.MemoryStream ();
@@ -731,7 +731,7 @@ class MetafileBlipRecord : BlipRecord {
 		    }
 		    input.Close ();
 		    return output.ToArray ();
-		case c_HBB.B:
+		case BlipCompression.B:
 		    return data;
 		}
 		throw new System.Exception ("Unknown metafile compression method.");

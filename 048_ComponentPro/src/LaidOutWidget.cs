@@ -15,15 +15,15 @@ internal class LaidOutWidget
     private ILayoutWidget element;
     private string text;
     private float wordSpacing;
-    private c_L3A lineInfo;
+    private LineAlignment lineInfo;
     private float extraWidth;
     private bool flag;
     private int spaceCount;
-    private c_O3A extraData;
+    private TabStopAlignment extraData;
 
     #endregion
     #region Properties
-    internal c_O3A c_PE4
+    internal TabStopAlignment c_PE4
     {
         get { return extraData; }
         set { extraData = value; }
@@ -43,7 +43,7 @@ internal class LaidOutWidget
         get { return extraWidth; }
         set { extraWidth = value; }
     }
-    public c_L3A c_KE4
+    public LineAlignment c_KE4
     {
         get { return lineInfo; }
         set { lineInfo = value; }

@@ -86,7 +86,7 @@ internal class MetafileBlip : BlipData
         this.boundsBottom = bounds.Bottom;
         this.widthEmu = bounds.Width * 12700;
         this.heightEmu = bounds.Height * 12700;
-        this.compressionKind = c_HBB.B;
+        this.compressionKind = BlipCompression.B;
         this.filter = 254;
         this.c_PB7(stream, this.uncompressedSize, uidBytes);
         stream.Write(uidBytes, 0, uidBytes.Length);
@@ -122,7 +122,7 @@ internal class MetafileBlip : BlipData
             blipEntry.c_WB7[index] = uidBytes[index];
         }
         
-        blipEntry.c_K3C = c_EBB.A;
+        blipEntry.c_K3C = BlipUsage.A;
         blipEntry.c_OZ = 0;
         blipEntry.c_RYL = (uint)(size + ((long)58));
         blipEntry.c_XB7 = 68;
@@ -170,7 +170,7 @@ internal class MetafileBlip : BlipData
     private int boundsBottom;
     private int widthEmu;
     private int heightEmu;
-    private c_HBB compressionKind;
+    private BlipCompression compressionKind;
     private byte filter;
     private byte[] savedData;
     private byte[] sourceData;

@@ -187,7 +187,7 @@ internal class TabStopLayoutInfo : BoxLayoutInfo
     internal class LayoutTabStop
     {
         internal float Position;
-        internal c_O3A c_LK2;
+        internal TabStopAlignment c_LK2;
         internal c_P3A Leader;
     }
 
@@ -205,7 +205,7 @@ internal class TabStopLayoutInfo : BoxLayoutInfo
 
     /// <summary>The stop the tab went to.</summary>
     internal LayoutTabStop CurrentStop { get { return current; } }
-    internal c_O3A c_CE5 { get { return current.c_LK2; } }
+    internal TabStopAlignment c_CE5 { get { return current.c_LK2; } }
     internal c_P3A c_BE5 { get { return current.Leader; } }
 
     /// <summary>The width from x to the next stop (a default stop where none is set right of x).</summary>

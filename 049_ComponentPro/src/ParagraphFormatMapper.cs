@@ -165,10 +165,10 @@ class ParagraphFormatMapper
 				case ComponentPro.Word.HorizontalAlignment.Center:
 					break;
 				case ComponentPro.Word.HorizontalAlignment.Left:
-					target.c_LK2 = c_Q7A.C;
+					target.c_LK2 = JustificationCode.C;
 					break;
 				case ComponentPro.Word.HorizontalAlignment.Right:
-					target.c_LK2 = c_Q7A.A;
+					target.c_LK2 = JustificationCode.A;
 					break;
 				default:
 					// Any other alignment returns from the method early. Centre keeps its existing
@@ -203,7 +203,7 @@ class ParagraphFormatMapper
 		}
 		if ((int)(row.RowFormat.HorizontalAlignment) != 0 )
 		{
-			target.c_UZ3 = (c_Q7A)(row.RowFormat.HorizontalAlignment);
+			target.c_UZ3 = (JustificationCode)(row.RowFormat.HorizontalAlignment);
 		}
 		if (!(row.RowFormat.IsBreakAcrossPages)) 
 		{
@@ -236,24 +236,24 @@ class ParagraphFormatMapper
 					// alignment fields are always kept equal.
 					if ((int)(ComponentPro.Word.HorizontalAlignment)value == 0)
 					{
-						target.c_LK2 = c_Q7A.C;
-						target.c_QF0 = c_Q7A.C;
+						target.c_LK2 = JustificationCode.C;
+						target.c_QF0 = JustificationCode.C;
 					}
 					else if ((ComponentPro.Word.HorizontalAlignment)value == ComponentPro.Word.HorizontalAlignment.Right)
 					{
-						target.c_LK2 = c_Q7A.A;
-						target.c_QF0 = c_Q7A.A;
+						target.c_LK2 = JustificationCode.A;
+						target.c_QF0 = JustificationCode.A;
 					}
 					else
 					{
-						target.c_LK2 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
-						target.c_QF0 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
+						target.c_LK2 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
+						target.c_QF0 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
 					}
 				}
 				else
 				{
-					target.c_LK2 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
-					target.c_QF0 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
+					target.c_LK2 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
+					target.c_QF0 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
 				}
 				break;
 			case 6:

@@ -118,7 +118,7 @@ namespace ComponentPro.Word
             header.c_UB7 = blipType;
             header.c_VB7 = blipType;
             hash.CopyTo(header.c_WB7, 0);
-            header.c_K3C = c_EBB.A;
+            header.c_K3C = BlipUsage.A;
             header.c_OZ = 0x00;
             // 25 = 8-byte inner record header + 16-byte hash + 1 signature byte, counted in front
             // of the image bytes.

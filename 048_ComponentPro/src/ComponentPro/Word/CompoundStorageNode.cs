@@ -28,7 +28,7 @@ internal class CompoundStorageNode : Stream
     {
     }
 
-    internal CompoundStorageNode(Stream data, c_RTA mode) : this(data)
+    internal CompoundStorageNode(Stream data, StorageMode mode) : this(data)
     {
     }
 
@@ -46,7 +46,7 @@ internal class CompoundStorageNode : Stream
         return new CompoundStorageNode(file, ((c_HVA)AsStorage()).c_EVV(name), null);
     }
 
-    internal CompoundStorageNode c_C3V(string name, c_RTA mode)
+    internal CompoundStorageNode c_C3V(string name, StorageMode mode)
     {
         return c_C3V(name);
     }

@@ -125,7 +125,7 @@ namespace ComponentPro.Word
                     // Only the paragraph's last line gets this treatment, and only when its first
                     // widget has alignment kind D. Every widget on that line is marked so c_NF4
                     // does not insert stretched spaces.
-                    if (line.c_MJ2.Count > 0 && line.c_MJ2[0].c_KE4 == c_L3A.D)
+                    if (line.c_MJ2.Count > 0 && line.c_MJ2[0].c_KE4 == LineAlignment.D)
                     {
                         for (int i = 0; i < line.c_MJ2.Count; i++)
                         {
@@ -149,7 +149,7 @@ namespace ComponentPro.Word
                                 // so shrinking the first does not leave gaps. Widgets in
                                 // right-aligned or centered runs keep their own X, because AlignTabRuns
                                 // positions them.
-                                if (current.c_PE4 != c_O3A.C && current.c_PE4 != c_O3A.B)
+                                if (current.c_PE4 != TabStopAlignment.C && current.c_PE4 != TabStopAlignment.B)
                                     current.c_XON = new RectangleF(previous.c_XON.X + previous.c_XON.Width, current.c_XON.Y, justifiedWidth, current.c_XON.Height);
                             }
                         }
@@ -240,7 +240,7 @@ namespace ComponentPro.Word
 
                 for (int i = 0; i < line.c_MJ2.Count; i++)
                 {
-                    if (line.c_MJ2[i].c_PE4 == c_O3A.C && !(line.c_MJ2[i].c_P9M.c_N2A is TabStopLayoutInfo))    
+                    if (line.c_MJ2[i].c_PE4 == TabStopAlignment.C && !(line.c_MJ2[i].c_P9M.c_N2A is TabStopLayoutInfo))    
                     {
                         if (newAlignedRun)
                         {
@@ -256,7 +256,7 @@ namespace ComponentPro.Word
                     {
                         while (alignedStart <= i)
                         {
-                            if (line.c_MJ2[alignedStart].c_PE4 == c_O3A.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is TabStopLayoutInfo))    
+                            if (line.c_MJ2[alignedStart].c_PE4 == TabStopAlignment.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is TabStopLayoutInfo))    
                             {
                                 // Among the first two widgets, a shift that would start before the
                                 // line's left edge is clamped to the line's X.
@@ -308,7 +308,7 @@ namespace ComponentPro.Word
                     {
                         for (; alignedStart <= i; alignedStart++)
                         {
-                            if (line.c_MJ2[alignedStart].c_PE4 == c_O3A.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is TabStopLayoutInfo))
+                            if (line.c_MJ2[alignedStart].c_PE4 == TabStopAlignment.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is TabStopLayoutInfo))
                             {
                                 if (alignedStart < 2 && line.c_MJ2[alignedStart].c_XON.X - alignedWidth < line.c_XON.X)
                                 {
@@ -358,7 +358,7 @@ namespace ComponentPro.Word
 
                 for (int i = 0; i < line.c_MJ2.Count; i++)
                 {
-                    if (line.c_MJ2[i].c_PE4 == c_O3A.B && !(line.c_MJ2[i].c_P9M.c_N2A is TabStopLayoutInfo))    
+                    if (line.c_MJ2[i].c_PE4 == TabStopAlignment.B && !(line.c_MJ2[i].c_P9M.c_N2A is TabStopLayoutInfo))    
                     {
                         if (newCenteredRun)
                         {
@@ -371,7 +371,7 @@ namespace ComponentPro.Word
                     {
                         while (centeredStart <= i)
                         {
-                            if (line.c_MJ2[centeredStart].c_PE4 == c_O3A.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is TabStopLayoutInfo))    
+                            if (line.c_MJ2[centeredStart].c_PE4 == TabStopAlignment.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is TabStopLayoutInfo))    
                             {
                                 // Centered runs move left by half of the width still remaining.
                                 // With widths 10 and 20, the first moves 15 and the second 10.
@@ -387,7 +387,7 @@ namespace ComponentPro.Word
                     {
                         for (; centeredStart <= i; centeredStart++)
                         {
-                            if (line.c_MJ2[centeredStart].c_PE4 == c_O3A.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is TabStopLayoutInfo))
+                            if (line.c_MJ2[centeredStart].c_PE4 == TabStopAlignment.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is TabStopLayoutInfo))
                             {
                                 line.c_MJ2[centeredStart].c_XON = new RectangleF(line.c_MJ2[centeredStart].c_XON.X - centeredWidth / 2, line.c_MJ2[centeredStart].c_XON.Y, line.c_MJ2[centeredStart].c_XON.Width, line.c_MJ2[centeredStart].c_XON.Height);
                                 centeredWidth = centeredWidth - line.c_MJ2[centeredStart].c_XON.Width;
@@ -707,13 +707,13 @@ namespace ComponentPro.Word
                     paragraphFormat = textRange.OwnerParagraph.ParagraphFormat;
                 }
                 characterFormat = textRange.CharacterFormat;
-                justified = widget.c_KE4 == c_L3A.E || widget.c_KE4 == c_L3A.D;
+                justified = widget.c_KE4 == LineAlignment.E || widget.c_KE4 == LineAlignment.D;
                 // Justified widgets are passed to c_NF4 unless they are c_ME4 lines of kind D.
                 // Those, like unjustified text, take the plain path.
                 if (!justified || widget.c_ME4)
                 {
                     // Kind E widgets always take the stretched path.
-                    if (widget.c_KE4 != c_L3A.E && !c_LF4(text))
+                    if (widget.c_KE4 != LineAlignment.E && !c_LF4(text))
                     {
                         c_ZJP(text, characterFormat, paragraphFormat, bounds);
                         return;

@@ -297,7 +297,7 @@ namespace ComponentPro.Word
 			ILayoutWidget item = CurrentItem.c_P9M;
 			TabStopLayoutInfo alignment = item.c_N2A as TabStopLayoutInfo;
 
-			if (item is TextRange && (item as TextRange).Text != string.Empty && CurrentItem.c_PE4 == c_O3A.B && alignment == null) {
+			if (item is TextRange && (item as TextRange).Text != string.Empty && CurrentItem.c_PE4 == TabStopAlignment.B && alignment == null) {
 				isCentered = true;
 			}
 
@@ -420,7 +420,7 @@ namespace ComponentPro.Word
 
 			// The anchor is skipped only for non-empty text with c_PE4 equal to C and no TabStopLayoutInfo
 			// format.
-			if ((CurrentItem.c_P9M is TextRange && (CurrentItem.c_P9M as TextRange).Text != string.Empty && CurrentItem.c_PE4 == c_O3A.C && !(CurrentItem.c_P9M.c_N2A is TabStopLayoutInfo)) == false) {
+			if ((CurrentItem.c_P9M is TextRange && (CurrentItem.c_P9M as TextRange).Text != string.Empty && CurrentItem.c_PE4 == TabStopAlignment.C && !(CurrentItem.c_P9M.c_N2A is TabStopLayoutInfo)) == false) {
 				c_GA5();
 			}
 			UpdateLayoutSize(component);

@@ -155,7 +155,7 @@ namespace ComponentPro.Word
             bool isJustified = false;
             LineLayoutInfo lineInfo = this.CurrentItem.c_P9M.c_N2A as LineLayoutInfo;
 
-            c_L3A alignment = (c_L3A)(lineInfo != null ? (int)lineInfo.c_LK2 : 0);
+            LineAlignment alignment = (LineAlignment)(lineInfo != null ? (int)lineInfo.c_LK2 : 0);
             double lineSpace = 0;
             float maxRight = 0;
             // With several children, the last matching inline table, picture or text-like item
@@ -208,7 +208,7 @@ namespace ComponentPro.Word
             {
                 if (this.CurrentItem.c_MJ2.Count > 0)
                 {
-                    if (alignment == c_L3A.D)
+                    if (alignment == LineAlignment.D)
                     {
                         isJustified = true;
                     }
@@ -221,15 +221,15 @@ namespace ComponentPro.Word
                 {
                     switch (alignment)
                     {
-                        case c_L3A.B:
+                        case LineAlignment.B:
                             lineSpace /= 2;
                             this.CurrentItem.Offset(lineSpace, 0);
                             break;
-                        case c_L3A.C:
+                        case LineAlignment.C:
                             this.CurrentItem.AlignRight(this.c_J0A, lineSpace);
                             break;
-                        case c_L3A.D:
-                        case c_L3A.E:
+                        case LineAlignment.D:
+                        case LineAlignment.E:
                             this.CurrentItem.Justify(this.c_J0A, lineSpace);
                             for (int i = 0; i < this.CurrentItem.c_MJ2.Count; i++)
                             {

@@ -418,8 +418,8 @@ namespace ComponentPro.Word
             else
             {
                 ms = new MemoryStream(this.c_U7Q.c_N5W);
-                doc = new CompoundStorageNode((Stream)ms, c_RTA.C | c_RTA.G);
-                root = doc.c_C3V(ObjectPoolName, c_RTA.C | c_RTA.G);
+                doc = new CompoundStorageNode((Stream)ms, StorageMode.C | StorageMode.G);
+                root = doc.c_C3V(ObjectPoolName, StorageMode.C | StorageMode.G);
 
             }
             // Builds a one-storage document named storageName, then passes that storage to

@@ -19,7 +19,7 @@ namespace ComponentPro.Word
           ref Guid formatId,
           ref Guid classId,
           uint flags,
-          c_RTA mode,
+          StorageMode mode,
           out c_EUA storage);
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace ComponentPro.Word
         [MethodImpl(MethodImplOptions.PreserveSig)]
         int c_FBG(
           ref Guid formatId,
-          c_RTA mode,
+          StorageMode mode,
           out c_EUA storage);
 
         void c_T9H(ref Guid formatId);

@@ -281,7 +281,7 @@ namespace Word.Support {
             IEnumSTATPROPSTG enumerator = null;
             try {
                 try {
-                    int result = storage.c_FBG(ref formatId, c_RTA.G, out propertyStorage);
+                    int result = storage.c_FBG(ref formatId, StorageMode.G, out propertyStorage);
                     if (result == unchecked((int)0x80030002)) {
                         return;
                     }

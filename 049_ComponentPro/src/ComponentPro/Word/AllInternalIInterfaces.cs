@@ -60,14 +60,14 @@ namespace ComponentPro.Word
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IComPropertySetStorage
     {
-        void Create(ref Guid formatId, ref Guid classId, uint flags, c_RTA mode, out IComPropertyStorage storage);
+        void Create(ref Guid formatId, ref Guid classId, uint flags, StorageMode mode, out IComPropertyStorage storage);
 
         /// <summary>
         /// Returns the HRESULT rather than throwing, so the caller must test for failure and must
         /// not use storage then.
         /// </summary>
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        int Open(ref Guid formatId, c_RTA mode, out IComPropertyStorage storage);
+        int Open(ref Guid formatId, StorageMode mode, out IComPropertyStorage storage);
         void Delete(ref Guid formatId);
         void EnumeratePropertySets(out IComEnumStatPropSetStg enumerator);
     }

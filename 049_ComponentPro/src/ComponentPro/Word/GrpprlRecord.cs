@@ -143,11 +143,11 @@ namespace ComponentPro.Word
             set { }
         }
 
-        internal c_Q7A Justification
+        internal JustificationCode Justification
         {
             get
             {
-                return (c_Q7A)grpprl.GetByte(0x2403, 0);
+                return (JustificationCode)grpprl.GetByte(0x2403, 0);
             }
             set { grpprl.c_TMG(0x2403, (byte)value); }
         }

@@ -101,14 +101,14 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 对齐方式
         /// </summary>
-        internal c_Q7A c_LK2
+        internal JustificationCode c_LK2
         {
             get
             {
                 // Unset alignment falls back to the parent's value, or 0 at the top of the chain;
                 // the value goes through a byte, so only the low 8 bits of the enum are kept.
                 byte toGet = this.c_FU5 != null ? (byte)this.c_FU5.c_LK2 : (byte)0;
-                return (c_Q7A)this.c_CUW.GetByte(0x2403, toGet);
+                return (JustificationCode)this.c_CUW.GetByte(0x2403, toGet);
             }
             set
             {
@@ -632,13 +632,13 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 段落主文本方向（Ltr, Rtl，TopToBot, TopToBotRotated90, BottomToTopRotated90, TopToBotFarEast, AllRotated180, TopToBotRotated180, TopToBotRotated270, BottomToTopRotated270, FarEastLO, TopToBotFarEastLO, VertFirst180, RtlPara110, Mixed）
         /// </summary>
-        internal c_Q7A c_QF0
+        internal JustificationCode c_QF0
         {
             get
             {
                 // The top-of-chain default is 2, not 0 as for most other properties here.
                 byte toGet = this.c_FU5 != null ? (byte)this.c_FU5.c_QF0 : (byte)2;
-                return (c_Q7A)this.c_CUW.GetByte(0x2461, toGet);
+                return (JustificationCode)this.c_CUW.GetByte(0x2461, toGet);
             }
             set
             {
@@ -1265,12 +1265,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// Text flow (direction) in paragraph
         /// </summary>
-        internal c_Q7A c_UZ3
+        internal JustificationCode c_UZ3
         {
             get
             {
                 Int16 toGet = (Int16)(this.c_FU5 != null ? (int)this.c_FU5.c_UZ3 : 0);
-                return (c_Q7A)this.c_CUW.GetInt16(0x5400, toGet);
+                return (JustificationCode)this.c_CUW.GetInt16(0x5400, toGet);
             }
             set
             {

@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// The values are consecutive from 0 to 4.
     /// </summary>
-    internal enum c_O3A
+    internal enum LineAlignment
     {
         A = 0,
         B = 1,

@@ -5,7 +5,7 @@ namespace ComponentPro.Word
     /// A and B take the implicit values 0 and 1. C is set to 255 explicitly, so adding a member
     /// after B would not shift C.
     /// </summary>
-    internal enum c_EBB
+    internal enum BlipUsage
     {
         A,
         B,

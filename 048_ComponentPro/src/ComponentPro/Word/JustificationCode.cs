@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// The values are implicit, 0 to 3, so inserting a member renumbers those after it.
     /// </summary>
-    internal enum c_Q7A
+    internal enum JustificationCode
     {
         A,
         B,

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// M and L are 0, the same as A, so they cannot be told apart. E=48 equals F|G.
     /// </summary>
     [Flags]
-    internal enum c_RTA : int
+    internal enum StorageMode : int
     {
         A = 0,
         B = 1,
