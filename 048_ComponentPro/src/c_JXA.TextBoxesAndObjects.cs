@@ -162,7 +162,7 @@ internal partial class c_JXA
         }
         return true;
     }
-    private void c_OYY(c_F0A item)
+    private void c_OYY(KeptXmlItem item)
     {
         // With no c_CTX on the document, nothing is written for this item, not even the run
         // element.
@@ -180,10 +180,10 @@ internal partial class c_JXA
         {
             c_S2Y(item); // incase missing any relationship         
         }
-        if (item.c_XB != null)
+        if (item.XmlContent != null)
         {
 
-            item.c_XB.WriteTo(this._writer);
+            item.XmlContent.WriteTo(this._writer);
         }
         else
         {
@@ -192,7 +192,7 @@ internal partial class c_JXA
         }
         this._writer.WriteEndElement();
     }
-    private void c_R2Y(c_F0A item)
+    private void c_R2Y(KeptXmlItem item)
     {
         if (item.c_WYA.Count == 0)
         {
@@ -200,13 +200,13 @@ internal partial class c_JXA
         }
         List<string> string2 = null;
         List<string> string1 = null;
-        if (item.c_XB != null)
+        if (item.XmlContent != null)
         {
             // The old ids must be collected before c_Y2Y runs, because c_Y2Y overwrites the id
             // attributes in place.
-            string2 = DocxXmlHelper.GetRelationshipIds(item.c_XB);
+            string2 = DocxXmlHelper.GetRelationshipIds(item.XmlContent);
             string1 = new List<string>();
-            this.c_Y2Y(item.c_XB, item, string1);
+            this.c_Y2Y(item.XmlContent, item, string1);
         }
         else
         {
@@ -252,9 +252,9 @@ internal partial class c_JXA
                     // An embedded object or package also registers its content type through c_E3Y,
                     // using whichever markup form the item holds.
                     c_ZMY = true;
-                    if (item.c_XB != null)
+                    if (item.XmlContent != null)
                     {
-                        c_E3Y(item.c_XB);
+                        c_E3Y(item.XmlContent);
                     }
                     else
                     {
@@ -269,18 +269,18 @@ internal partial class c_JXA
             }
         }
     }
-    private void c_S2Y(c_F0A item)
+    private void c_S2Y(KeptXmlItem item)
     {
-        if (item.c_XB != null)
+        if (item.XmlContent != null)
         {
-            this.c_Y2Y(item.c_XB, item, new List<string>());
+            this.c_Y2Y(item.XmlContent, item, new List<string>());
         }
         else
         {
             this.c_Y2Y(item.XmlStream, item, new List<string>());
         }
     }
-    private void c_B3Y(c_F0A item, string relationshipId, string newRelationshipId)
+    private void c_B3Y(KeptXmlItem item, string relationshipId, string newRelationshipId)
     {
         Picture pic = this.c_F3Y(relationshipId, item);
         if (pic == null)
@@ -351,7 +351,7 @@ internal partial class c_JXA
             dictionary.Add(relationshipId, relationship);
         }
     }
-    private List<string> c_Y2Y(XmlNode node, c_F0A item, List<string> relationshipIds)
+    private List<string> c_Y2Y(XmlNode node, KeptXmlItem item, List<string> relationshipIds)
     {
 
         for (int i = 0, length = node.ChildNodes.Count; i < length; i++)
@@ -427,7 +427,7 @@ internal partial class c_JXA
         }
         return relationshipIds;
     }
-    private List<string> c_Y2Y(Stream stream, c_F0A item, List<string> relationshipIds)
+    private List<string> c_Y2Y(Stream stream, KeptXmlItem item, List<string> relationshipIds)
     {
         stream.Position = 0;
         // The loop is a do-while, so the node the reader is on when returned is copied before the
@@ -682,7 +682,7 @@ internal partial class c_JXA
     /// For example, "media/image1.png" becomes "image1.png". Every occurrence is removed, not only
     /// the prefix.
     /// </summary>
-    private Picture c_F3Y(string relationshipId, c_F0A item)
+    private Picture c_F3Y(string relationshipId, KeptXmlItem item)
     {
         if (item.Document.c_CTX == null)
         {

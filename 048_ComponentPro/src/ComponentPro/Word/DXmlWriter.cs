@@ -941,7 +941,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private Picture GetMediaPicture(string relationId, c_F0A writer)
+        private Picture GetMediaPicture(string relationId, KeptXmlItem writer)
         {
             if (writer.Document.c_CTX == null)
             {

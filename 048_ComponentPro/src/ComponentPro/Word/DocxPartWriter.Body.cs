@@ -462,7 +462,7 @@ namespace ComponentPro.Word
                     c_VGR.WriteEndElement();
                     break;
                 case ComponentPro.Word.NodeType.XmlParaItem:
-                    this.c_FC0(item as c_F0A);
+                    this.c_FC0(item as KeptXmlItem);
                     break;
                 case ComponentPro.Word.NodeType.CommentMark:
                     this.WriteCommentMark(item as ComponentPro.Word.CommentMark);

@@ -374,7 +374,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void c_FC0(c_F0A item)
+		private void c_FC0(KeptXmlItem item)
 		{
 			// Without c_CTX nothing is written for the item, not even an empty run.
 			if (this.c_U7Q.c_CTX == null)
@@ -390,9 +390,9 @@ namespace ComponentPro.Word
 			{
 				c_S2Y(item);
 			}
-			if (item.c_XB != null)
+			if (item.XmlContent != null)
 			{
-				item.c_XB.WriteTo(this.c_VGR);
+				item.XmlContent.WriteTo(this.c_VGR);
 			}
 			else
 			{
@@ -405,7 +405,7 @@ namespace ComponentPro.Word
 			this.c_VGR.WriteEndElement();
 		}
 
-		private void c_R2Y(c_F0A item)
+		private void c_R2Y(KeptXmlItem item)
 		{
 			if (item.c_WYA.Count == 0)
 			{
@@ -415,10 +415,10 @@ namespace ComponentPro.Word
             System.Collections.Generic.List<string> list;
 			// Both branches rewrite the ids in place in the item's markup before the run is
 			// written, so the output always carries the fresh ids.
-			if (item.c_XB != null)
+			if (item.XmlContent != null)
 			{
-				list2 = DocxXmlHelper.GetRelationshipIds(item.c_XB);
-				list = c_Y2Y(item.c_XB, item, new System.Collections.Generic.List<string>());
+				list2 = DocxXmlHelper.GetRelationshipIds(item.XmlContent);
+				list = c_Y2Y(item.XmlContent, item, new System.Collections.Generic.List<string>());
 			}
 			else
 			{
@@ -456,7 +456,7 @@ namespace ComponentPro.Word
 						if (s == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/oleObject" || s == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/package")
 						{
 							this.c_ZMY = true;
-							c_E3Y(item.c_XB);
+							c_E3Y(item.XmlContent);
 						}
 						else
 						{
@@ -467,11 +467,11 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void c_S2Y(c_F0A item)
+		private void c_S2Y(KeptXmlItem item)
 		{
-			if (item.c_XB != null)
+			if (item.XmlContent != null)
 			{
-				c_Y2Y(item.c_XB, item, new System.Collections.Generic.List<string>());
+				c_Y2Y(item.XmlContent, item, new System.Collections.Generic.List<string>());
 				return;
 			}
 			if (item.XmlStream != null && item.XmlStream.Length != 0L)
@@ -480,7 +480,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-        private void c_B3Y(c_F0A item, string oldId, string newId)
+        private void c_B3Y(KeptXmlItem item, string oldId, string newId)
 		{
 			// No picture is found for the old id, so nothing is registered or flagged.
 			ComponentPro.Word.Picture picture = c_F3Y(oldId, item);
@@ -540,7 +540,7 @@ namespace ComponentPro.Word
 			dictionary.Add(relationId, relation);
 		}
 
-		private System.Collections.Generic.List<string> c_Y2Y(System.Xml.XmlNode node, c_F0A item, System.Collections.Generic.List<string> ids)
+		private System.Collections.Generic.List<string> c_Y2Y(System.Xml.XmlNode node, KeptXmlItem item, System.Collections.Generic.List<string> ids)
 		{
 			for (int i = 0; i < node.ChildNodes.Count; i++)
 			{
@@ -611,7 +611,7 @@ namespace ComponentPro.Word
 			return ids;
 		}
 
-		private System.Collections.Generic.List<string> c_Y2Y(System.IO.Stream stream, c_F0A item, System.Collections.Generic.List<string> ids)
+		private System.Collections.Generic.List<string> c_Y2Y(System.IO.Stream stream, KeptXmlItem item, System.Collections.Generic.List<string> ids)
 		{
 			// Rewinds first because the stream may already have been read to its end when it was
 			// loaded or by an earlier pass.

@@ -23,7 +23,7 @@ namespace ComponentPro.Word
         private void c_QB0(ParagraphItem item) { WritePicture(item); }
 
         // The picture of the kept markup's media part that the relationship names.
-        private Picture c_F3Y(string relationId, c_F0A item) { return GetMediaPicture(relationId, item); }
+        private Picture c_F3Y(string relationId, KeptXmlItem item) { return GetMediaPicture(relationId, item); }
 
         // The page setup of a section (w:pgSz, w:pgMar, borders, title page, grid, line and page numbers).
         private void c_K9Z(PageSetup pageSetup) { WriteSectionSettings(pageSetup); }

@@ -23,7 +23,7 @@ namespace ComponentPro.Word
         private OleObjectType m_OleType;
         internal OleLinkType c_VG3;
 
-        private c_F0A m_Ole2;
+        private KeptXmlItem m_Ole2;
         private OleObjectData m_Ole1;
         private static Random random;
         private byte[] nativeData;
@@ -146,7 +146,7 @@ namespace ComponentPro.Word
             get { return this.c_VG3; }
         }
 
-        internal c_F0A c_Y3Y
+        internal KeptXmlItem c_Y3Y
         {
             get { return m_Ole2; }
             set { m_Ole2 = value; }
@@ -537,7 +537,7 @@ namespace ComponentPro.Word
                 newObject.c_NKL = this.field.Clone() as WordField;
 
             if (this.m_Ole2 != null)
-                newObject.c_Y3Y = this.m_Ole2.Clone() as c_F0A;
+                newObject.c_Y3Y = this.m_Ole2.Clone() as KeptXmlItem;
 
             newObject.c_P1W = true;
 

@@ -393,8 +393,8 @@ namespace ComponentPro.Word {
 					break;
 				case "pict":
 					item = c_OZX(reader, paragraph);
-					if(item != null && c_OYZ != null && item is c_F0A) {
-						(item as c_F0A).c_S7X(c_OYZ);
+					if(item != null && c_OYZ != null && item is KeptXmlItem) {
+						(item as KeptXmlItem).c_S7X(c_OYZ);
 					}
 					break;
 				case "br":
@@ -658,8 +658,8 @@ namespace ComponentPro.Word {
 			c_OYZ = null;
 		}
 		
-		private c_F0A CreateShape(XmlNode xmlNode) {
-			c_F0A shape = new c_F0A(xmlNode, c_U7Q);
+		private KeptXmlItem CreateShape(XmlNode xmlNode) {
+			KeptXmlItem shape = new KeptXmlItem(xmlNode, c_U7Q);
 			shape.c_S7X(c_OYZ);
 
 			var relationIds = DocxXmlHelper.GetRelationshipIds(xmlNode);
@@ -686,7 +686,7 @@ namespace ComponentPro.Word {
 
 			return shape;
 		}
-		private void SetHyperlinkRelation(c_F0A shape, List<string> relationIds) {
+		private void SetHyperlinkRelation(KeptXmlItem shape, List<string> relationIds) {
 			for (int i = 0, count = relationIds.Count; i < count; i++) {
 				string relationId = relationIds[i];
 				bool isHyperlink = c_USX.ContainsKey(relationId);

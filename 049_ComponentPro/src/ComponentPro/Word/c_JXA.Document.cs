@@ -115,9 +115,9 @@ namespace ComponentPro.Word
             {
                 c_AYY(item as OleObject);
             }
-            else if (item is c_F0A)
+            else if (item is KeptXmlItem)
             {
-                c_OYY(item as c_F0A);
+                c_OYY(item as KeptXmlItem);
             }
             else if (item is MergeField)
             {

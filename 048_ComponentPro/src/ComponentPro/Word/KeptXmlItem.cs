@@ -6,18 +6,18 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    internal class c_F0A : XmlParagraphItem
+    internal class KeptXmlItem : XmlParagraphItem
     {
-        internal c_F0A(XmlNode xmlNode, WordDocument document) : base(xmlNode, document)
+        internal KeptXmlItem(XmlNode xmlNode, WordDocument document) : base(xmlNode, document)
         {
         }
 
-        internal c_F0A(Stream data, WordDocument document) : base(data, document)
+        internal KeptXmlItem(Stream data, WordDocument document) : base(data, document)
         {
         }
 
         /// <summary>The XML of the item.</summary>
-        internal XmlNode c_XB { get { return XmlData; } }
+        internal XmlNode XmlContent { get { return XmlData; } }
 
         /// <summary>The item's XML as a stream, where it was read as one.</summary>
         internal Stream XmlStream { get { return DataStream; } set { DataStream = value; } }
