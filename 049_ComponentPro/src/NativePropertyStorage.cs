@@ -9,7 +9,7 @@ internal static class NativePropertyStorage
 {
     private const int NotImplemented = unchecked((int)0x80004001);
 
-    internal static int c_JXV(IntPtr storage, uint reserved, out c_FUA propertySetStorage)
+    internal static int c_JXV(IntPtr storage, uint reserved, out IPropertySetStorage propertySetStorage)
     {
         propertySetStorage = null;
         return NotImplemented;

@@ -244,7 +244,7 @@ namespace Word.Support {
         /// kept.
         /// </summary>
         private void ReadDocumentProperties() {
-            c_FUA storage = null;
+            IPropertySetStorage storage = null;
             try {
                 int result = NativePropertyStorage.c_JXV(c_LE8.c_DVA.c_O2V, 0u, out storage);
                 if (result != 0) {
@@ -276,8 +276,8 @@ namespace Word.Support {
         /// Reads one property set into target. A missing set (STG_E_FILENOTFOUND) or any other
         /// failing HRESULT returns quietly and leaves target untouched.
         /// </summary>
-        private void ReadPropertySet(c_FUA storage, Guid formatId, IDictionary target, PropertyType propertyType) {
-            c_EUA propertyStorage = null;
+        private void ReadPropertySet(IPropertySetStorage storage, Guid formatId, IDictionary target, PropertyType propertyType) {
+            IPropertyStorage propertyStorage = null;
             IEnumSTATPROPSTG enumerator = null;
             try {
                 try {

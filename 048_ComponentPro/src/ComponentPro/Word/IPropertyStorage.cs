@@ -14,7 +14,7 @@ namespace ComponentPro.Word
     [CLSCompliant(false)]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [Guid("00000138-0000-0000-C000-000000000046")]
-    internal interface c_EUA
+    internal interface IPropertyStorage
     {
         /// <summary>
         /// The count must not exceed the length of the specs array or the values array. The values

@@ -13,14 +13,14 @@ namespace ComponentPro.Word
     [ComConversionLoss]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [Guid("0000013a-0000-0000-c000-000000000046")]
-    internal interface c_FUA
+    internal interface IPropertySetStorage
     {
         void c_WUB(
           ref Guid formatId,
           ref Guid classId,
           uint flags,
           StorageMode mode,
-          out c_EUA storage);
+          out IPropertyStorage storage);
 
         /// <summary>
         /// PreserveSig returns the HRESULT instead of throwing. The caller must check it, and the
@@ -30,7 +30,7 @@ namespace ComponentPro.Word
         int c_FBG(
           ref Guid formatId,
           StorageMode mode,
-          out c_EUA storage);
+          out IPropertyStorage storage);
 
         void c_T9H(ref Guid formatId);
 
