@@ -363,8 +363,8 @@ internal class DocumentLayouter : IPageLayouter
         // built with 0.
         this.currentPage = new LaidOutPage(this.CurrentSection, this.pageCounter);
         // Static collections shared across layouts are cleared for each new page.
-        FlowItemsLayouter.c_KB4.Clear();
-        FlowItemsLayouter.c_MB4.Clear();
+        FlowItemsLayouter.PictureBounds.Clear();
+        FlowItemsLayouter.PictureWrappingStyles.Clear();
         this.pages.Add(this.currentPage);
         this.pageCounter++;
         this.columnOffset = 0f;

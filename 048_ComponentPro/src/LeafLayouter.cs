@@ -487,32 +487,32 @@ internal class LeafLayouter : ElementLayouter {
     ///     移动rect位置
     /// </summary>
     internal void c_SG5(IMeasurableWidget item, SizeF size, ref RectangleF rect) {
-        // c_KB4 holds the floating rectangles and c_MB4 holds their wrapping styles at the same
+        // PictureBounds holds the floating rectangles and PictureWrappingStyles holds their wrapping styles at the same
         // index. Each step works on the rect left by the previous float, so the list order affects
         // the result.
-        if (FlowItemsLayouter.c_KB4.Count > 0) {
+        if (FlowItemsLayouter.PictureBounds.Count > 0) {
             var lineRect = ((ParagraphFlowLayouter)layoutOwner).c_EC5;
-            for (var i = 0; i < FlowItemsLayouter.c_KB4.Count; i++) {
+            for (var i = 0; i < FlowItemsLayouter.PictureBounds.Count; i++) {
                 // Floats whose horizontal span misses the line rectangle by more than
                 // WrapTolerance are ignored.
-                if (lineRect.X > FlowItemsLayouter.c_KB4[i].Right + WrapTolerance) {
+                if (lineRect.X > FlowItemsLayouter.PictureBounds[i].Right + WrapTolerance) {
                     continue;
                 }
 
-                if (lineRect.Right < FlowItemsLayouter.c_KB4[i].X - WrapTolerance) {
+                if (lineRect.Right < FlowItemsLayouter.PictureBounds[i].X - WrapTolerance) {
                     continue;
                 }
 
-                if (FlowItemsLayouter.c_KB4.Count > 0) {
+                if (FlowItemsLayouter.PictureBounds.Count > 0) {
                     // The item overlaps a float vertically when its top or its bottom lies in [Y,
                     // Bottom).
-                    if (rect.Y >= FlowItemsLayouter.c_KB4[i].Y && rect.Y < FlowItemsLayouter.c_KB4[i].Bottom
-                        || rect.Y + size.Height >= FlowItemsLayouter.c_KB4[i].Y
-                        && rect.Y + size.Height < FlowItemsLayouter.c_KB4[i].Bottom) {
-                        if (FlowItemsLayouter.c_MB4[i] != TextWrappingStyle.Inline
-                            && FlowItemsLayouter.c_MB4[i] != TextWrappingStyle.TopAndBottom
-                            && FlowItemsLayouter.c_MB4[i] != TextWrappingStyle.InFrontOfText
-                            && FlowItemsLayouter.c_MB4[i] != TextWrappingStyle.Behind) {
+                    if (rect.Y >= FlowItemsLayouter.PictureBounds[i].Y && rect.Y < FlowItemsLayouter.PictureBounds[i].Bottom
+                        || rect.Y + size.Height >= FlowItemsLayouter.PictureBounds[i].Y
+                        && rect.Y + size.Height < FlowItemsLayouter.PictureBounds[i].Bottom) {
+                        if (FlowItemsLayouter.PictureWrappingStyles[i] != TextWrappingStyle.Inline
+                            && FlowItemsLayouter.PictureWrappingStyles[i] != TextWrappingStyle.TopAndBottom
+                            && FlowItemsLayouter.PictureWrappingStyles[i] != TextWrappingStyle.InFrontOfText
+                            && FlowItemsLayouter.PictureWrappingStyles[i] != TextWrappingStyle.Behind) {
                             Node node = item as Node;
                             while (!(node is Paragraph) && node != null) {
                                 if (node is Paragraph || node == null) {
@@ -524,10 +524,10 @@ internal class LeafLayouter : ElementLayouter {
                                 ((Paragraph)node).ParagraphFormat.HorizontalAlignment != HorizontalAlignment.Left) {
                                 // In non-left-aligned paragraphs, an item that would cross the
                                 // float's left edge moves below the float instead of narrowing.
-                                if (rect.X < FlowItemsLayouter.c_KB4[i].X) {
-                                    if (rect.X + size.Width > FlowItemsLayouter.c_KB4[i].X) {
-                                        rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
-                                        rect.Height = rect.Height - FlowItemsLayouter.c_KB4[i].Height;
+                                if (rect.X < FlowItemsLayouter.PictureBounds[i].X) {
+                                    if (rect.X + size.Width > FlowItemsLayouter.PictureBounds[i].X) {
+                                        rect.Y = FlowItemsLayouter.PictureBounds[i].Bottom;
+                                        rect.Height = rect.Height - FlowItemsLayouter.PictureBounds[i].Height;
 
                                         c_SE5(rect);
                                         continue;
@@ -535,55 +535,55 @@ internal class LeafLayouter : ElementLayouter {
                                 }
                             }
 
-                            if (rect.X >= FlowItemsLayouter.c_KB4[i].X) {
-                                if (rect.X < FlowItemsLayouter.c_KB4[i].Right) {
+                            if (rect.X >= FlowItemsLayouter.PictureBounds[i].X) {
+                                if (rect.X < FlowItemsLayouter.PictureBounds[i].Right) {
                                     // Item starts over the float, so it moves to the float's
                                     // right. Example: rect X 100, width 400, float 50..150 gives
                                     // width 350 at X 150.
-                                    rect.Width = rect.Width - (FlowItemsLayouter.c_KB4[i].Right - rect.X);
+                                    rect.Width = rect.Width - (FlowItemsLayouter.PictureBounds[i].Right - rect.X);
                                     // Less than WrapTolerance left: try the space from the float's
                                     // right edge to FreeArea.Right, and if that is also too small
                                     // move below the float.
                                     if (rect.Width < WrapTolerance) {
-                                        rect.Width = layoutArea.FreeArea.Right - FlowItemsLayouter.c_KB4[i].Right;
+                                        rect.Width = layoutArea.FreeArea.Right - FlowItemsLayouter.PictureBounds[i].Right;
 
                                         if (rect.Width < WrapTolerance) {
-                                            rect.Height = rect.Height - (FlowItemsLayouter.c_KB4[i].Bottom - rect.Y);
-                                            rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
+                                            rect.Height = rect.Height - (FlowItemsLayouter.PictureBounds[i].Bottom - rect.Y);
+                                            rect.Y = FlowItemsLayouter.PictureBounds[i].Bottom;
                                             rect.Width = layoutArea.ContentArea.Width;
                                             c_SE5(rect);
                                             continue;
                                         }
                                         else {
-                                            rect.X = FlowItemsLayouter.c_KB4[i].Right;
+                                            rect.X = FlowItemsLayouter.PictureBounds[i].Right;
                                             c_SE5(rect);
                                             continue;
                                         }
                                     }
                                     else {
-                                        rect.X = FlowItemsLayouter.c_KB4[i].Right;
+                                        rect.X = FlowItemsLayouter.PictureBounds[i].Right;
                                         c_SE5(rect);
                                         continue;
                                     }
                                 }
                             }
-                            var floating = FlowItemsLayouter.c_KB4[i];
+                            var floating = FlowItemsLayouter.PictureBounds[i];
                             if (floating.X > rect.X) {
                                 // Float lies to the right of the item, so the width is cut at the
                                 // float's left edge.
-                                rect.Width = FlowItemsLayouter.c_KB4[i].X - rect.X;
+                                rect.Width = FlowItemsLayouter.PictureBounds[i].X - rect.X;
 
                                 if (rect.Width < WrapTolerance) {
-                                    rect.Width = layoutArea.FreeArea.Right - FlowItemsLayouter.c_KB4[i].Right;
+                                    rect.Width = layoutArea.FreeArea.Right - FlowItemsLayouter.PictureBounds[i].Right;
 
                                     if (rect.Width < WrapTolerance) {
-                                        rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
-                                        rect.Height = rect.Height - FlowItemsLayouter.c_KB4[i].Height;
+                                        rect.Y = FlowItemsLayouter.PictureBounds[i].Bottom;
+                                        rect.Height = rect.Height - FlowItemsLayouter.PictureBounds[i].Height;
                                         c_SE5(rect);
                                         continue;
                                     }
                                     else {
-                                        rect.X = FlowItemsLayouter.c_KB4[i].Right;
+                                        rect.X = FlowItemsLayouter.PictureBounds[i].Right;
                                         c_SE5(rect);
                                         continue;
                                     }
@@ -594,8 +594,8 @@ internal class LeafLayouter : ElementLayouter {
                                 }
                             }
                             else {
-                                if (rect.X > FlowItemsLayouter.c_KB4[i].X) {
-                                    if (rect.X > FlowItemsLayouter.c_KB4[i].Right) {
+                                if (rect.X > FlowItemsLayouter.PictureBounds[i].X) {
+                                    if (rect.X > FlowItemsLayouter.PictureBounds[i].Right) {
                                         // Item starts beyond the float, so the full area width is
                                         // restored.
                                         rect.Width = layoutArea.ContentArea.Width;
@@ -605,10 +605,10 @@ internal class LeafLayouter : ElementLayouter {
                                     }
                                 }
 
-                                if (rect.X > FlowItemsLayouter.c_KB4[i].X) {
-                                    if (rect.X < FlowItemsLayouter.c_KB4[i].Right) {
-                                        rect.Width = rect.Width - (FlowItemsLayouter.c_KB4[i].Right - rect.X);
-                                        rect.X = FlowItemsLayouter.c_KB4[i].Right;
+                                if (rect.X > FlowItemsLayouter.PictureBounds[i].X) {
+                                    if (rect.X < FlowItemsLayouter.PictureBounds[i].Right) {
+                                        rect.Width = rect.Width - (FlowItemsLayouter.PictureBounds[i].Right - rect.X);
+                                        rect.X = FlowItemsLayouter.PictureBounds[i].Right;
 
                                         c_SE5(rect);
                                         continue;
@@ -621,14 +621,14 @@ internal class LeafLayouter : ElementLayouter {
 
                 // TopAndBottom floats always push the item below them, whatever its horizontal
                 // position.
-                if (FlowItemsLayouter.c_KB4.Count > 0) {
-                    if (rect.Y >= FlowItemsLayouter.c_KB4[i].Y) {
-                        if (rect.Y < FlowItemsLayouter.c_KB4[i].Bottom) {
-                            if (rect.Y >= FlowItemsLayouter.c_KB4[i].Y) {
-                                if (rect.Y < FlowItemsLayouter.c_KB4[i].Bottom
-                                    && FlowItemsLayouter.c_MB4[i] == TextWrappingStyle.TopAndBottom) {
-                                    rect.Y = FlowItemsLayouter.c_KB4[i].Bottom;
-                                    rect.Height = rect.Height - FlowItemsLayouter.c_KB4[i].Height;
+                if (FlowItemsLayouter.PictureBounds.Count > 0) {
+                    if (rect.Y >= FlowItemsLayouter.PictureBounds[i].Y) {
+                        if (rect.Y < FlowItemsLayouter.PictureBounds[i].Bottom) {
+                            if (rect.Y >= FlowItemsLayouter.PictureBounds[i].Y) {
+                                if (rect.Y < FlowItemsLayouter.PictureBounds[i].Bottom
+                                    && FlowItemsLayouter.PictureWrappingStyles[i] == TextWrappingStyle.TopAndBottom) {
+                                    rect.Y = FlowItemsLayouter.PictureBounds[i].Bottom;
+                                    rect.Height = rect.Height - FlowItemsLayouter.PictureBounds[i].Height;
                                     c_SE5(rect);
                                 }
                             }

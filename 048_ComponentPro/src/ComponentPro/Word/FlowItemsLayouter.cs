@@ -33,10 +33,10 @@ namespace ComponentPro.Word
 		internal double c_AF5;
 		/// <summary>
 		/// These lists are shared by every instance and are always appended in pairs, so entry i of
-		/// c_KB4 pairs with the wrapping style at entry i of c_MB4.
+		/// PictureBounds pairs with the wrapping style at entry i of PictureWrappingStyles.
 		/// </summary>
-		internal static List<RectangleF> c_KB4 = new List<RectangleF>();
-		internal static List<TextWrappingStyle> c_MB4 = new List<TextWrappingStyle>();
+		internal static List<RectangleF> PictureBounds = new List<RectangleF>();
+		internal static List<TextWrappingStyle> PictureWrappingStyles = new List<TextWrappingStyle>();
 		#endregion
 
 		#region Protected Property
@@ -535,8 +535,8 @@ namespace ComponentPro.Word
 				}
 
 				if ((picture.TextWrappingStyle != TextWrappingStyle.Inline)) {
-					c_KB4.Add(CurrentItem.c_XON);		// Save the page position
-					c_MB4.Add(picture.TextWrappingStyle);
+					PictureBounds.Add(CurrentItem.c_XON);		// Save the page position
+					PictureWrappingStyles.Add(picture.TextWrappingStyle);
 				}
 
 				// Handle anchored positions
@@ -561,8 +561,8 @@ namespace ComponentPro.Word
 				if (table.c_NM2) {
 					if (table.c_PM2.TextWrappingStyle != TextWrappingStyle.Inline) {
 						// Store the anchor position
-						c_KB4.Add(CurrentItem.c_XON);
-						c_MB4.Add((CurrentItem.c_P9M as Table).c_PM2.TextWrappingStyle);
+						PictureBounds.Add(CurrentItem.c_XON);
+						PictureWrappingStyles.Add((CurrentItem.c_P9M as Table).c_PM2.TextWrappingStyle);
 
 						if (layoutResult.c_P9M is Paragraph) {
 							Paragraph masterParagraph = layoutResult.c_P9M as Paragraph;
@@ -580,8 +580,8 @@ namespace ComponentPro.Word
 						}
 					}
 				} else if ((component.c_P9M as ITableWidget).c_FZA.c_XL2) {
-					c_KB4.Add(CurrentItem.c_XON);				// Save the page position
-					c_MB4.Add(TextWrappingStyle.Square);
+					PictureBounds.Add(CurrentItem.c_XON);				// Save the page position
+					PictureWrappingStyles.Add(TextWrappingStyle.Square);
 				}
 			}
 
