@@ -694,9 +694,9 @@ internal partial class c_JXA
         PackageFolder mediaFolder = item.Document.c_CTX.FindFolder("word/media/");
         if (mediaFolder != null)
         {
-            if (mediaFolder.c_JTX.ContainsKey(obj))
+            if (mediaFolder.Files.ContainsKey(obj))
             {
-                return c_W3Y(mediaFolder.c_JTX[obj]);
+                return c_W3Y(mediaFolder.Files[obj]);
             }
         }
         return null;

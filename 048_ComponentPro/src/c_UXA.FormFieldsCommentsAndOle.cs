@@ -995,8 +995,8 @@ internal partial class c_EXA
         fileName = fileName.Replace(folder, string.Empty);
         PackageFolder relationshipPart = c_U7Q.c_CTX.FindFolder(folder);
 
-        if (relationshipPart.c_JTX.ContainsKey(fileName))
-            return relationshipPart.c_JTX[fileName];
+        if (relationshipPart.Files.ContainsKey(fileName))
+            return relationshipPart.Files[fileName];
         return null;
     }
 

@@ -317,9 +317,9 @@ internal partial class c_EXA
         PackageFolder folder = package.FindFolder("word/theme/");
 
         // Only theme1.xml is read for theme fonts.
-        if (folder.c_JTX.ContainsKey("theme1.xml"))
+        if (folder.Files.ContainsKey("theme1.xml"))
         {
-            c_KTX(folder.c_JTX["theme1.xml"].c_ZCG);
+            c_KTX(folder.Files["theme1.xml"].c_ZCG);
         }
 
         folder = package.FindFolder("word/");
@@ -332,9 +332,9 @@ internal partial class c_EXA
 
         folder = package.FindFolder("word/");
 
-        if (folder.c_JTX.ContainsKey("numbering.xml"))
+        if (folder.Files.ContainsKey("numbering.xml"))
         {
-            PackageFile numbering = folder.c_JTX["numbering.xml"];
+            PackageFile numbering = folder.Files["numbering.xml"];
 
             if (numbering != null && (object)numbering.c_ZCG != null && numbering.c_ZCG.Length > 0)
             {
@@ -346,26 +346,26 @@ internal partial class c_EXA
 
         // Numbering and styles are read before document.xml so paragraphs can resolve styles and
         // lists. Settings are read after the body.
-        if (folder.c_JTX.ContainsKey("styles.xml"))
+        if (folder.Files.ContainsKey("styles.xml"))
         {
-            c_CLO = c_FXA.c_OTX(folder.c_JTX["styles.xml"].c_ZCG);
+            c_CLO = c_FXA.c_OTX(folder.Files["styles.xml"].c_ZCG);
             ReadStyles(c_CLO);
             c_CLO.Close();
         }
 
-        foreach (string name in folder.c_JTX.Keys)
+        foreach (string name in folder.Files.Keys)
         {
             switch (name)
             {
                 case "document.xml":
-                    c_ETX(folder.c_JTX["document.xml"].c_ZCG);
+                    c_ETX(folder.Files["document.xml"].c_ZCG);
                     break;
             }
         }
 
-        if (folder.c_JTX.ContainsKey("settings.xml"))
+        if (folder.Files.ContainsKey("settings.xml"))
         {
-            ReadSettings(folder.c_JTX["settings.xml"].c_ZCG);
+            ReadSettings(folder.Files["settings.xml"].c_ZCG);
         }
     }
 
@@ -422,9 +422,9 @@ internal partial class c_EXA
     {
         PackageFolder folder = package.FindFolder("docProps/");
 
-        foreach (string name in folder.c_JTX.Keys)
+        foreach (string name in folder.Files.Keys)
         {
-            System.IO.Stream part = folder.c_JTX[name].c_ZCG;
+            System.IO.Stream part = folder.Files[name].c_ZCG;
 
             switch (name)
             {

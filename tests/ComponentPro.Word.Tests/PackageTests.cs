@@ -36,7 +36,7 @@ namespace ComponentPro.Word.Tests
 
             DocxPackage package = new DocxPackage();
             package.Load(read);
-            Assert.Contains("document.xml", package.FindFolder("word/").c_JTX.Keys);
+            Assert.Contains("document.xml", package.FindFolder("word/").Files.Keys);
             Assert.Contains("word/_rels/document.xml.rels", package.FindFolder("word/").c_WYA.Keys);
             Assert.Null(package.c_ZUX("word/x.xml"));
             Assert.Equal("<theme/>", new StreamReader(package.c_ZUX("word/theme/theme1.xml").c_ZCG).ReadToEnd());

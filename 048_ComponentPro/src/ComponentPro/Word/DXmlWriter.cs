@@ -954,9 +954,9 @@ namespace ComponentPro.Word
             // the plain file name used as the key in the media folder.
             value = value.Replace("media/", null);
             PackageFolder mediaFolder = writer.Document.c_CTX.FindFolder("word/media/");
-            if (mediaFolder != null && mediaFolder.c_JTX.ContainsKey(value))
+            if (mediaFolder != null && mediaFolder.Files.ContainsKey(value))
             {
-                return LoadPicture(mediaFolder.c_JTX[value]);
+                return LoadPicture(mediaFolder.Files[value]);
             }
             return null;
         }

@@ -122,9 +122,9 @@ internal class RelationshipPart
 internal class PackageFolder
 {
     internal string c_OZ;
-    internal readonly Dictionary<string, PackageFile> c_JTX = new Dictionary<string, PackageFile>();
+    internal readonly Dictionary<string, PackageFile> Files = new Dictionary<string, PackageFile>();
     internal readonly Dictionary<string, RelationshipPart> c_WYA = new Dictionary<string, RelationshipPart>();
-    internal readonly Dictionary<string, PackageFolder> c_BSY = new Dictionary<string, PackageFolder>();
+    internal readonly Dictionary<string, PackageFolder> Folders = new Dictionary<string, PackageFolder>();
 
     internal PackageFolder(string name)
     {
@@ -135,10 +135,10 @@ internal class PackageFolder
     internal PackageFolder GetFolder(string name)
     {
         PackageFolder folder;
-        if (!c_BSY.TryGetValue(name, out folder))
+        if (!Folders.TryGetValue(name, out folder))
         {
             folder = new PackageFolder(name);
-            c_BSY.Add(name, folder);
+            Folders.Add(name, folder);
         }
         return folder;
     }
@@ -167,7 +167,7 @@ internal class DocxPackage : PackageFolder
         int folderCount = relationship ? last - 1 : last;
         for (int i = 0; i < folderCount; i++) folder = folder.GetFolder(parts[i] + "/");
         if (relationship) folder.c_WYA[fullName] = new RelationshipPart(fullName, data);
-        else folder.c_JTX[parts[last]] = new PackageFile(parts[last], data);
+        else folder.Files[parts[last]] = new PackageFile(parts[last], data);
     }
 
     /// <summary>The folder at the path ("word/theme/"); an empty folder when the package has none there.</summary>
@@ -177,7 +177,7 @@ internal class DocxPackage : PackageFolder
         foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
         {
             PackageFolder next;
-            if (!folder.c_BSY.TryGetValue(part + "/", out next)) return new PackageFolder(part + "/");
+            if (!folder.Folders.TryGetValue(part + "/", out next)) return new PackageFolder(part + "/");
             folder = next;
         }
         return folder;
@@ -189,7 +189,7 @@ internal class DocxPackage : PackageFolder
         int slash = path.LastIndexOf('/');
         PackageFolder folder = slash < 0 ? this : FindFolder(path.Substring(0, slash + 1));
         PackageFile file;
-        return folder.c_JTX.TryGetValue(path.Substring(slash + 1), out file) ? file : null;
+        return folder.Files.TryGetValue(path.Substring(slash + 1), out file) ? file : null;
     }
 
     /// <summary>A copy of the package, its data copied.</summary>
@@ -203,9 +203,9 @@ internal class DocxPackage : PackageFolder
     private static void CopyInto(PackageFolder folder, string prefix, DocxPackage target)
     {
         prefix += folder.c_OZ;
-        foreach (PackageFile file in folder.c_JTX.Values) target.Add(prefix + file.c_OZ, ReadAll(file.c_ZCG));
+        foreach (PackageFile file in folder.Files.Values) target.Add(prefix + file.c_OZ, ReadAll(file.c_ZCG));
         foreach (RelationshipPart part in folder.c_WYA.Values) target.Add(part.c_OZ, ReadAll(part.c_ZCG));
-        foreach (PackageFolder sub in folder.c_BSY.Values) CopyInto(sub, prefix, target);
+        foreach (PackageFolder sub in folder.Folders.Values) CopyInto(sub, prefix, target);
     }
 
     private static byte[] ReadAll(Stream stream)

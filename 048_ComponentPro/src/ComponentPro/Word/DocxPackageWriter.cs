@@ -812,7 +812,7 @@ namespace ComponentPro.Word
             if (folder != null)
             {
                 string entryName;
-                foreach (PackageFile file in folder.c_JTX.Values)
+                foreach (PackageFile file in folder.Files.Values)
                 {
                     entryName = DiagramsFolder + file.c_OZ;
                     if (zipFile.c_UUD(entryName) == -1 && file.c_ZCG != null)
@@ -833,7 +833,7 @@ namespace ComponentPro.Word
                 if (folder != null)
                 {
                     string partName, contentType;
-                    foreach (PackageFile file in folder.c_JTX.Values)
+                    foreach (PackageFile file in folder.Files.Values)
                     {
                         partName = DiagramsFolder + file.c_OZ;
                         contentType = GetDiagramContentType(file.c_OZ);
@@ -1013,7 +1013,7 @@ namespace ComponentPro.Word
         {
             prefix += folder.c_OZ;
             string entryName;
-            foreach (PackageFile file in folder.c_JTX.Values)
+            foreach (PackageFile file in folder.Files.Values)
             {
                 entryName = prefix + file.c_OZ;
                 if (zipFile.c_UUD(entryName) == -1 && file.c_ZCG != null)
@@ -1030,7 +1030,7 @@ namespace ComponentPro.Word
                     AddEntry(relationshipPart.c_OZ, relationshipPart.c_ZCG as MemoryStream);
                 }
             }
-            foreach (PackageFolder subFolder in folder.c_BSY.Values)
+            foreach (PackageFolder subFolder in folder.Folders.Values)
             {
                 if (partWriter.c_AOY.Count > 0)
                 {
@@ -1083,10 +1083,10 @@ namespace ComponentPro.Word
         {
             string[] fileNames = null;
             PackageFolder folder = package.FindFolder(ThemeFolder);
-            if (folder != null && folder.c_JTX.Count > 0)
+            if (folder != null && folder.Files.Count > 0)
             {
-                fileNames = new string[folder.c_JTX.Count];
-                folder.c_JTX.Keys.CopyTo(fileNames, 0);
+                fileNames = new string[folder.Files.Count];
+                folder.Files.Keys.CopyTo(fileNames, 0);
             }
             return fileNames;
         }

@@ -138,7 +138,7 @@ namespace ComponentPro.Word
             // name.
             path += folder.c_OZ;
             string name;
-            foreach (PackageFile part in folder.c_JTX.Values)
+            foreach (PackageFile part in folder.Files.Values)
             {
                 name = path + part.c_OZ;
                 if (_package.c_UUD(name) == -1 && part.c_ZCG != null)
@@ -157,7 +157,7 @@ namespace ComponentPro.Word
                 }
             }
 
-            foreach (PackageFolder subFolder in folder.c_BSY.Values)
+            foreach (PackageFolder subFolder in folder.Folders.Values)
             {
                 // Subfolders are visited only while ChartParts has entries, and then only the word,
                 // charts and embeddings folders. The path accumulates, so a chart inside word is
