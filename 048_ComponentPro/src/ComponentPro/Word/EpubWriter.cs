@@ -12,18 +12,18 @@ namespace ComponentPro.Word
     /// </summary>
     internal class EpubWriter
     {
-        internal void c_DN0(string fileName, WordDocument document)
+        internal void Save(string fileName, WordDocument document)
         {
             using (FileStream stream = new FileStream(fileName, FileMode.Create))
             {
-                c_DN0(stream, document);
+                Save(stream, document);
             }
         }
 
-        internal void c_DN0(Stream stream, WordDocument document)
+        internal void Save(Stream stream, WordDocument document)
         {
             MemoryStream chapter = new MemoryStream();
-            new XhtmlDocumentWriter().c_TN0(document, chapter);
+            new XhtmlDocumentWriter().Write(document, chapter);
 
             using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
             {

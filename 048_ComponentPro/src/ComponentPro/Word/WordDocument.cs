@@ -978,12 +978,12 @@ namespace ComponentPro.Word
         void SaveEPub(string fileName)
         {
             EpubWriter writer = new EpubWriter();
-            writer.c_DN0(fileName, this);
+            writer.Save(fileName, this);
         }
         void SaveEPub(Stream stream)
         {
             EpubWriter writer = new EpubWriter();
-            writer.c_DN0(stream, this);
+            writer.Save(stream, this);
         }
         void SaveWord2010(string fileName)
         {
@@ -1203,7 +1203,7 @@ namespace ComponentPro.Word
                     break;
                 case WordDocumentFormat.Html:
                     XhtmlDocumentWriter htmlWrite = new XhtmlDocumentWriter();
-                    htmlWrite.c_TN0(this, fileName);
+                    htmlWrite.Write(this, fileName);
                     break;
                 case WordDocumentFormat.Rtf:
                     SaveRtf(fileName);
@@ -1271,7 +1271,7 @@ namespace ComponentPro.Word
                 case WordDocumentFormat.Html:
 
                     XhtmlDocumentWriter htmlWrite = new XhtmlDocumentWriter();
-                    htmlWrite.c_TN0(this, stream);
+                    htmlWrite.Write(this, stream);
                     break;
                 case WordDocumentFormat.Pdf: // PdfA too (Pdf | 0x100, masked above): written as plain PDF
                     PdfDocumentConverter.Save(this, stream);

@@ -16,15 +16,15 @@ namespace ComponentPro.Word
     /// </summary>
     internal class XhtmlDocumentWriter
     {
-        internal void c_TN0(WordDocument document, string fileName)
+        internal void Write(WordDocument document, string fileName)
         {
             using (FileStream stream = new FileStream(fileName, FileMode.Create))
             {
-                c_TN0(document, stream);
+                Write(document, stream);
             }
         }
 
-        internal void c_TN0(WordDocument document, Stream stream)
+        internal void Write(WordDocument document, Stream stream)
         {
             StreamWriter writer = new StreamWriter(stream, new UTF8Encoding(false));
             writer.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
