@@ -423,7 +423,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the list numbering state of the list items.
         /// </summary>
-        internal HybridDictionary c_UK3
+        internal HybridDictionary ListNumberingState
         {
             get
             {
@@ -1655,11 +1655,11 @@ namespace ComponentPro.Word
             HybridDictionary currlistItems;
             if (oTC == null || oTC.c_FAY.Count == 0)
             {
-                currlistItems = c_UK3[listFormat.CustomStyleName] as HybridDictionary;
+                currlistItems = ListNumberingState[listFormat.CustomStyleName] as HybridDictionary;
             }
             else
             {
-                currlistItems = this.c_UK3[listFormat.c_U9X] as HybridDictionary;
+                currlistItems = this.ListNumberingState[listFormat.c_U9X] as HybridDictionary;
             }
             if (currlistItems == null)
             {
@@ -1702,11 +1702,11 @@ namespace ComponentPro.Word
             HybridDictionary currlistItems;
             if (oTC == null || oTC.c_FAY.Count == 0)
             {
-                currlistItems = c_UK3[listFormat.CustomStyleName] as HybridDictionary;
+                currlistItems = ListNumberingState[listFormat.CustomStyleName] as HybridDictionary;
             }
             else
             {
-                currlistItems = this.c_UK3[listFormat.c_U9X] as HybridDictionary;
+                currlistItems = this.ListNumberingState[listFormat.c_U9X] as HybridDictionary;
             }
             if (currlistItems == null)
             {
@@ -1714,12 +1714,12 @@ namespace ComponentPro.Word
                 ListLevel levelInList;
                 if (oTC == null || oTC.c_FAY.Count == 0)
                 {
-                    c_UK3.Add(listFormat.CustomStyleName, currlistItems);
+                    ListNumberingState.Add(listFormat.CustomStyleName, currlistItems);
                     levelInList = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
                 }
                 else
                 {
-                    c_UK3.Add(listFormat.c_U9X, currlistItems);
+                    ListNumberingState.Add(listFormat.c_U9X, currlistItems);
                     levelInList = oTC.c_FAY[listFormat.ListLevelNumber].c_LAY;
                 }
                 currlistItems.Add(listFormat.ListLevelNumber, levelInList.StartAt + 1);

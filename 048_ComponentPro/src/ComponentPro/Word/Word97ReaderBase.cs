@@ -195,7 +195,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// 获取当前段落对应的FRSID.
         /// </summary>
-        protected StyleSheetStyle c_ZH8
+        protected StyleSheetStyle CurrentParagraphRsid
         {
 			get { return c_MTW.c_F4W( c_DUW ); }
 		}
@@ -564,7 +564,7 @@ namespace ComponentPro.Word
 				hugeSprms = pieceSprms ;
 			}
 			c_EH8 = pieceSprms.c_AN6 ;
-			StyleSheetStyle fsFRSID = c_ZH8;
+			StyleSheetStyle fsFRSID = CurrentParagraphRsid;
 			//piece格式表
 			pieceProperties = new c_H5A(hugeSprms);
 			//新建一个FRSID格式表的piece

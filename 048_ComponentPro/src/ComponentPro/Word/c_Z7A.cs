@@ -95,7 +95,7 @@ namespace ComponentPro.Word
         /// Total of shape anchors and text boxes for the main and header parts; break tables are
         /// not counted.
         /// </summary>
-        internal int c_UC7
+        internal int AnchorAndTextBoxCount
         {
             get
             {
