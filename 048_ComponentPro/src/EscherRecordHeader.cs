@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-internal class c_GAB : BinaryRecord
+internal class EscherRecordHeader : BinaryRecord
 {
     // Properties
     internal int c_XBG

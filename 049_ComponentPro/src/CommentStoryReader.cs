@@ -13,7 +13,7 @@ internal class CommentStoryReader : StoryReader
         }
     }
 
-    public CommentStoryReader(c_GCB context)
+    public CommentStoryReader(Word97Reader context)
         : base(context)
     {
         c_Z1M = StoryType.E;

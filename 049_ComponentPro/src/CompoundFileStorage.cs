@@ -2,7 +2,7 @@ using ComponentPro.IO;
 using ComponentPro.IO.Cfb;
 using ComponentPro.Word;
 
-internal class CompoundFileStorage : c_ETA, System.IDisposable, c_FVA
+internal class CompoundFileStorage : IPartStorage, System.IDisposable, c_FVA
 {
   private OleCompoundFile parentFile;
   

@@ -4,7 +4,7 @@ using System;
 [System.CLSCompliantAttribute(false)]
 internal class EndnoteStoryReader : FootnoteStoryReader
 {
-	public EndnoteStoryReader(c_GCB context)
+	public EndnoteStoryReader(Word97Reader context)
         : base(context)
     {
     }

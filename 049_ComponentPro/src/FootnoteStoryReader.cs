@@ -6,7 +6,7 @@ internal class FootnoteStoryReader : StoryReader
 {
     protected int c_RN8 = -1;
 
-	public FootnoteStoryReader(c_GCB context)
+	public FootnoteStoryReader(Word97Reader context)
         : base(context)
     {
         c_AEC();

@@ -7,7 +7,7 @@ internal class HeaderStoryReader : StoryReader
 {
     public HeaderFooterStoryIterator c_QE8 { get { return (HeaderFooterStoryIterator)c_RE8; } }
 
-	public HeaderStoryReader(c_GCB context)
+	public HeaderStoryReader(Word97Reader context)
         : base(context)
     {
         c_Z1M = StoryType.C;

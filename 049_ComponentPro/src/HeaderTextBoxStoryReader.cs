@@ -5,7 +5,7 @@ using System;
 [System.CLSCompliantAttribute(false)]
 internal class HeaderTextBoxStoryReader : StoryReader
 {
-	public HeaderTextBoxStoryReader(c_GCB context)
+	public HeaderTextBoxStoryReader(Word97Reader context)
         : base(context)
     {
         c_Z1M = StoryType.G;

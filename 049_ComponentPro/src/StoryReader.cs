@@ -3,7 +3,7 @@ using Word.Support;
 using System;
 
 [System.CLSCompliantAttribute(false)]
-internal abstract class StoryReader : c_HCB, c_NBB, c_MBB
+internal abstract class StoryReader : Word97ReaderBase, c_NBB, c_MBB
 {
     bool advancedToNext;
     internal bool c_LK8
@@ -22,7 +22,7 @@ internal abstract class StoryReader : c_HCB, c_NBB, c_MBB
     /// The constructor runs c_NE8, which calls the virtual c_YXB, so subclass overrides run before
     /// subclass constructors set c_Z1M.
     /// </summary>
-    public StoryReader(c_GCB context)
+    public StoryReader(Word97Reader context)
         : base(context.c_LE8)
     {
         parent = context;

@@ -4,7 +4,7 @@ using System;
 [System.CLSCompliantAttribute(false)]
 internal class TextBoxStoryReader : StoryReader
 {
-	public TextBoxStoryReader(c_GCB context)
+	public TextBoxStoryReader(Word97Reader context)
         : base(context)
     {
         c_Z1M = StoryType.F;

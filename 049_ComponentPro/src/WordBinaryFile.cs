@@ -131,7 +131,7 @@ internal class WordBinaryFile : IDisposable
         if (!writing) return;
         if (writer != null) writer.Flush();
         OleCompoundFile result = new OleCompoundFile("Root Entry", true);
-        c_ETA root = result.c_YUV;
+        IPartStorage root = result.c_YUV;
         WriteStream(root, DocumentStreamName, c_D57);
         WriteStream(root, "1Table", c_C57);
         WriteStream(root, DataStreamName, c_ZCG);

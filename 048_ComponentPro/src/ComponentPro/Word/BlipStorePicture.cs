@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// https://msdn.microsoft.com/en-us/library/dd940363(v=office.12).aspx
     /// </summary>
-    class c_X7A : BinaryRecord
+    class BlipStorePicture : BinaryRecord
     {
         public BlipStorePicture()
         {

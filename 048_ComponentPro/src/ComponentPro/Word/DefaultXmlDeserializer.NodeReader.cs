@@ -18,7 +18,7 @@ namespace ComponentPro.Word
 
         string INodeXmlReader.LocalName { get { return LocalName; } }
         XmlNodeType INodeXmlReader.NodeType { get { return NodeType; } }
-        string INodeXmlReader.GetAttribute(string name) { return GetAttribute(name); }
+        string INodeXmlReader.c_RLW(string name) { return GetAttribute(name); }
         bool INodeXmlReader.c_YPW(Type enumType, out Enum value) { return TryReadEnumType(enumType, out value); }
         bool INodeXmlReader.ReadObject(object value) { return ReadObject(value); }
         object INodeXmlReader.ReadObject(Type type) { return ReadObject(type); }

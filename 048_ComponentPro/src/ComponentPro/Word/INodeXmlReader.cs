@@ -14,7 +14,7 @@ namespace ComponentPro.Word
 
         XmlNodeType NodeType { get; }
 
-        string GetAttribute(string name);
+        string c_RLW(string name);
 
         /// <summary>
         /// Reports through its return value whether the current content could be read as a member

@@ -46,7 +46,7 @@ namespace ComponentPro.Word
 		private int   tableLevel;
 		private bool   isRowEnd;
 
-		public c_HCB( WordBinaryFile c_U07 )
+		public Word97ReaderBase( WordBinaryFile c_U07 )
 		{
 			c_LE8  = c_U07;
 		}

@@ -567,7 +567,7 @@ namespace ComponentPro.Word
                 }
                 else if (paragraphFormat.c_NLW is ParagraphStyle && listFormat.ListLevelNumber > 0)
                 {
-                    ListStyle listStyle = FindBaseListStyle(paragraphFormat.c_NLW as ParagraphStyle);
+                    ListStyle listStyle = c_R9X(paragraphFormat.c_NLW as ParagraphStyle);
                     if (listStyle != null)
                     {
                         styleId = (paragraphFormat.c_NLW as ParagraphStyle).Name.Replace(" ", string.Empty);
@@ -581,7 +581,7 @@ namespace ComponentPro.Word
         /// Returns the list style of the nearest base style that has one, walking up the base
         /// chain, or null when none does.
         /// </summary>
-        private ListStyle FindBaseListStyle(ParagraphStyle style)
+        private ListStyle c_R9X(ParagraphStyle style)
         {
             ParagraphStyle baseStyle = style.BaseStyle;
             while (baseStyle != null)
@@ -678,7 +678,7 @@ namespace ComponentPro.Word
             switch (reader.LocalName)
             {
                 case "numPicBullet":
-                    ReadPictureBullet(reader);
+                    c_Q5Z(reader);
                     break;
                 case "abstractNum":
                     c_R5Z(reader);
@@ -693,7 +693,7 @@ namespace ComponentPro.Word
         /// Loads a picture bullet and records it by bullet id, but only when the id is not empty
         /// and an image was loaded.
         /// </summary>
-        private void ReadPictureBullet(XmlReader reader)
+        private void c_Q5Z(XmlReader reader)
         {
             string bulletId = reader.GetAttribute("numPicBulletId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             XmlNode bulletNode = ReadElementNode(reader);

@@ -37,7 +37,7 @@ namespace Word.Support {
         /// Конструктор-1
         /// </summary>
         /// <param name="stream">Поток открытого документа</param>
-        public c_GCB(Stream stream) {
+        public Word97Reader(Stream stream) {
             c_LE8 = new WordBinaryFile(stream, false);
             c_NE8();
         }
@@ -46,7 +46,7 @@ namespace Word.Support {
         /// Конструктор-2
         /// </summary>
         /// <param name="fileName">Имя открытого документа файловой системы</param>
-        public c_GCB(string fileName) {
+        public Word97Reader(string fileName) {
             c_LE8 = new WordBinaryFile(fileName, false);
             c_NE8();
         }

@@ -1088,7 +1088,7 @@ namespace CP.Word
             }
         }
 
-        internal void c_VQ8(Picture picture, c_S9A existing, PictureAnchorLayout watermarkShape)
+        internal void c_VQ8(Picture picture, ShapeContainerRecord existing, PictureAnchorLayout watermarkShape)
         {
             if (existing == null || existing.c_M0W == null
                 || (picture.c_YVM && existing.c_M0W.c_W7A is BitmapBlipRecord || (existing != null && existing.c_M0W.c_W7A.c_L0W == true)
@@ -1107,7 +1107,7 @@ namespace CP.Word
             }
         }
 
-        internal void c_HR8(c_S9A existing, PictureAnchorLayout watermarkShape)
+        internal void c_HR8(ShapeContainerRecord existing, PictureAnchorLayout watermarkShape)
         {
             RegisterShape(existing.c_K0W.c_SZW, c_HO8, existing);
             existing.c_K0W.c_WP7 = true;

@@ -1771,7 +1771,7 @@ namespace ComponentPro.Word
                 ShapeContainerRecord oldShape = drawingGroup.c_H6W();
                 int shapeId = oldShape.c_K0W.c_SZW;
                 backgroundShape.c_K6W(document, background);
-                c_R8A container = drawingGroup.c_L6W(DrawingPart.A);
+                DrawingContainerRecord container = drawingGroup.c_L6W(DrawingPart.A);
                 // The first shape of the drawing group is replaced by the background shape under
                 // the same shape id. Both the container list and the id map are updated, so
                 // lookups by id find the new shape.
