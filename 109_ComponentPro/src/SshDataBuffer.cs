@@ -299,7 +299,7 @@ internal interface ISshPayload
 }
 
 /// <summary>
-/// The SSH message numbers, with the names and values of SshMessageType (c_b.cs).
+/// The SSH message numbers, with the names and values of SshMessageType (SshServerTypes.cs).
 /// </summary>
 internal enum SshMessageType
 {
@@ -323,7 +323,7 @@ internal enum SshMessageType
 
 /// <summary>
 /// The disconnect reason a protocol failure (SshServerKeyExchangeException) carries, with the names and values of
-/// DisconnectReason (c_b.cs).
+/// DisconnectReason (SshServerTypes.cs).
 /// </summary>
 internal enum DisconnectReason
 {
@@ -346,7 +346,7 @@ internal enum ChannelOpenFailureReason
 }
 
 /// <summary>
-/// The SFTP attribute flags, with the names and values of SftpAttributeFlags (c_b.cs).
+/// The SFTP attribute flags, with the names and values of SftpAttributeFlags (SshServerTypes.cs).
 /// </summary>
 [System.Flags]
 internal enum SftpAttributeFlags : uint
@@ -357,7 +357,7 @@ internal enum SftpAttributeFlags : uint
 }
 
 /// <summary>
-/// The SFTP file types, with the names and values of SftpFileType (c_b.cs).
+/// The SFTP file types, with the names and values of SftpFileType (SshServerTypes.cs).
 /// </summary>
 internal enum SftpFileType : byte
 {

@@ -6,7 +6,7 @@ using System.Text;
 using ComponentPro.Net;
 
 // The transport's small types that 109 names and no part defines, written from their callers in SshTransport, ServerTransport, KeyExchangeNegotiator,
-// DiffieHellmanKeyExchange, EcdhKeyExchange, ServerAuthentication, ChannelServiceBase, ConnectionService and SshChannel; the interfaces take the names of their readable twins in c_b.cs. The cipher, MAC
+// DiffieHellmanKeyExchange, EcdhKeyExchange, ServerAuthentication, ChannelServiceBase, ConnectionService and SshChannel; the interfaces take the names of their readable twins in SshServerTypes.cs. The cipher, MAC
 // and key math is the Network unit's SSH client core (SshCtrCipher, SshDirection, SecureShellPrivateKey).
 
 /// <summary>Which side of the connection this is.</summary>
