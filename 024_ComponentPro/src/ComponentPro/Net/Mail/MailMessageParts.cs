@@ -62,7 +62,7 @@ namespace ComponentPro.Net.Mail
         Enveloped,
     }
 
-    /// <summary>The handler of MimeEntity's and MailMessage's UnparsableHeader event (as 025's g_ZBF.cs declares it;
+    /// <summary>The handler of MimeEntity's and MailMessage's UnparsableHeader event (as 025's MimeUnparsableHeaderEventHandler.cs declares it;
     /// that file stays out of the build, its usings name namespaces that no part holds).</summary>
     public delegate void MimeUnparsableHeaderEventHandler(object sender, MimeUnparsableHeaderEventArgs e);
 
