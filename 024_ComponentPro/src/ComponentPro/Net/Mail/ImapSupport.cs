@@ -10,7 +10,7 @@ using ComponentPro.Net.Mail.Headers;
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Mail.Tests")]
 
 // The IMAP helpers that no part holds, written in the product's names from 024's Imap (its obfuscated files call them
-// c_EV, c_CV, c_DV, c_JV, ...), ImapResponse, ImapMessageSet, ImapMessage, cFV.cs (the IMAP channel and list parser)
+// c_EV, c_CV, c_DV, c_JV, ...), ImapResponse, ImapMessageSet, ImapMessage, ImapChannel.cs (the IMAP channel and list parser)
 // and 101's Folder and ImapCriterion: the kinds of response a command waits for, the kinds of message set, the list
 // markers of command arguments, the value helpers (ImapUtil: folder names in modified UTF-7, flags, numbers, dates,
 // quoting), the async method ids, the session fields and checks Imap's files read, and the COMPRESS=DEFLATE filters
