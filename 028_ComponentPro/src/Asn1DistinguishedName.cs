@@ -22,7 +22,7 @@ internal sealed class Asn1DistinguishedName : IAsn1RawNode
 
 	public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 		_stream = new System.IO.MemoryStream();
 	}
 
@@ -69,7 +69,7 @@ internal sealed class Asn1SubjectPublicKeyInfo : IAsn1RawNode
 
 	public void BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 		_stream = new System.IO.MemoryStream();
 	}
 

@@ -1,6 +1,6 @@
 internal class AttributeValueCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-    internal AttributeValueCollection() : base(Asn1ElementTag.c_HSA)
+    internal AttributeValueCollection() : base(Asn1ElementTag.Set)
     {
     }
 

@@ -117,7 +117,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
 
     void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
     }
 
     /// <summary>

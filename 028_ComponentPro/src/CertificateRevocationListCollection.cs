@@ -3,7 +3,7 @@ internal class CertificateRevocationListCollection : ComponentPro.Security.Crypt
     /// <summary>
     /// Encoded as a SET of CRLs.
     /// </summary>
-    internal CertificateRevocationListCollection() : base(Asn1ElementTag.c_HSA)
+    internal CertificateRevocationListCollection() : base(Asn1ElementTag.Set)
     {
     }
 

@@ -18,7 +18,7 @@ internal class CertificationRequestInfo : IAsn1Node
 
     void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
     }
 
     IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -36,7 +36,7 @@ internal class CertificationRequestInfo : IAsn1Node
                 return this.publicKey;
             // 65536 denotes the context-specific [0] element holding the attribute set.
             case 65536:
-                return new Asn1ImplicitTag(this.attributes, 0, Asn1ElementTag.c_HSA);
+                return new Asn1ImplicitTag(this.attributes, 0, Asn1ElementTag.Set);
             default:
                 return null;
         }
@@ -75,7 +75,7 @@ internal class CertificationRequestInfo : IAsn1Node
             version,
             this.subject,
             this.publicKey,
-            new Asn1ImplicitTag(this.attributes, 0, Asn1ElementTag.c_HSA)
+            new Asn1ImplicitTag(this.attributes, 0, Asn1ElementTag.Set)
         });
     }
 

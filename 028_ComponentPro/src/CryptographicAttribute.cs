@@ -54,7 +54,7 @@ internal class CryptographicAttribute : IAsn1Node
 
     void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
     }
 
     IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)

@@ -1,6 +1,6 @@
 internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-    internal CryptographicAttributeCollection() : base(Asn1ElementTag.c_HSA)
+    internal CryptographicAttributeCollection() : base(Asn1ElementTag.Set)
     {
     }
 

@@ -70,7 +70,7 @@ internal sealed class TbsCertificateList : IAsn1Node
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -86,7 +86,7 @@ internal sealed class TbsCertificateList : IAsn1Node
 				_version = new ComponentPro.Security.Cryptography.DerInteger();
 				return _version;
 			case Asn1ElementTag.UtcTime:
-			case Asn1ElementTag.c_U8C:
+			case Asn1ElementTag.GeneralizedTime:
 				if (_thisUpdate == null)
 				{
 					_thisUpdate = new Asn1Time();
@@ -94,7 +94,7 @@ internal sealed class TbsCertificateList : IAsn1Node
 				}
 				_nextUpdate = new Asn1Time();
 				return _nextUpdate;
-			case Asn1ElementTag.c_Y8B:
+			case Asn1ElementTag.Sequence:
 				if (_signature == null)
 				{
 					_signature = new AlgorithmIdentifier();

@@ -25,7 +25,7 @@ internal sealed class Asn1Time : IAsn1Node
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		if (constructed || (tag != Asn1ElementTag.UtcTime && tag != Asn1ElementTag.c_U8C))
+		if (constructed || (tag != Asn1ElementTag.UtcTime && tag != Asn1ElementTag.GeneralizedTime))
 		{
 			throw new System.Security.Cryptography.CryptographicException("Expected an ASN.1 time.");
 		}

@@ -4,12 +4,12 @@
 /// </summary>
 internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 {
-	public CmsRecipientCollection() : base(Asn1ElementTag.c_HSA)
+	public CmsRecipientCollection() : base(Asn1ElementTag.Set)
 	{
 		c_UYB();
 	}
 
-	internal CmsRecipientCollection(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner) : base(Asn1ElementTag.c_HSA)
+	internal CmsRecipientCollection(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner) : base(Asn1ElementTag.Set)
 	{
 		_owner = owner;
 	}
@@ -80,11 +80,11 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 			if (array[i] is CmsKeyAgreeRecipient)
 			{
 				// Replaces only the array slot, and the stored recipient stays unwrapped.
-				array[i] = new Asn1ImplicitTag(array[i], 1, Asn1ElementTag.c_Y8B);
+				array[i] = new Asn1ImplicitTag(array[i], 1, Asn1ElementTag.Sequence);
 			}
 		}
 		_others.CopyTo(array, Count);
-		writer.WriteConstructed(Asn1ElementTag.c_HSA, array);
+		writer.WriteConstructed(Asn1ElementTag.Set, array);
 		writer.EndGroup();
 	}
 

@@ -6,7 +6,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 {
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -34,7 +34,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 			return null;
 		case 65536:
 			_recipientKeyIdentifier = new RecipientKeyIdentifier();
-			return new Asn1ImplicitTag(_recipientKeyIdentifier, 0, Asn1ElementTag.c_Y8B);
+			return new Asn1ImplicitTag(_recipientKeyIdentifier, 0, Asn1ElementTag.Sequence);
 		default:
 			return null;
 		}
@@ -65,7 +65,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 		}
 		writer.WriteSequence(new IAsn1Node[]
 		{
-			new Asn1ImplicitTag(_recipientKeyIdentifier, 0, Asn1ElementTag.c_Y8B), _encryptedKey
+			new Asn1ImplicitTag(_recipientKeyIdentifier, 0, Asn1ElementTag.Sequence), _encryptedKey
 		});
 	}
 
@@ -97,7 +97,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 	{
 		void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 		{
-			Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+			Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 		}
 
 		IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -107,16 +107,16 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 				case 0:
 					return _subjectKeyIdentifier;
 				case 1:
-					// At index 1 the tag decides: a date tag reads a date, a c_Y8B tag reads the
+					// At index 1 the tag decides: a date tag reads a date, a Sequence tag reads the
 					// raw element, and anything else is skipped.
-					if (tag == Asn1ElementTag.c_U8C)
+					if (tag == Asn1ElementTag.GeneralizedTime)
 					{
 						_date = new Asn1Time();
 						return _date;
 					}
 					else
 					{
-						if (tag == Asn1ElementTag.c_Y8B)
+						if (tag == Asn1ElementTag.Sequence)
 						{
 							_other = new Asn1RawElement();
 							return _other;
@@ -124,7 +124,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 						return null;
 					}
 				case 2:
-					if (_date != null && tag == Asn1ElementTag.c_Y8B)
+					if (_date != null && tag == Asn1ElementTag.Sequence)
 					{
 						_other = new Asn1RawElement();
 						return _other;
@@ -156,7 +156,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 			{
 				arrayList.Add(_other);
 			}
-			writer.WriteConstructed(Asn1ElementTag.c_Y8B, arrayList);
+			writer.WriteConstructed(Asn1ElementTag.Sequence, arrayList);
 		}
 
 		public ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier c_ZMD()

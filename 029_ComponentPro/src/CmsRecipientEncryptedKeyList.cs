@@ -3,7 +3,7 @@
 /// </summary>
 internal class CmsRecipientEncryptedKeyList : Asn1NodeCollection, IAsn1Node
 {
-	public CmsRecipientEncryptedKeyList() : base(Asn1ElementTag.c_Y8B)
+	public CmsRecipientEncryptedKeyList() : base(Asn1ElementTag.Sequence)
 	{
 	}
 

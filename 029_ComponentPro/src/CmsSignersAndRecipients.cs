@@ -180,7 +180,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -231,7 +231,7 @@ internal class CmsSignerCollection : Asn1NodeCollection, IAsn1Node
 {
 	private readonly SignedMessage _owner;
 
-	internal CmsSignerCollection(SignedMessage owner) : base(Asn1ElementTag.c_HSA)
+	internal CmsSignerCollection(SignedMessage owner) : base(Asn1ElementTag.Set)
 	{
 		_owner = owner;
 	}
@@ -390,7 +390,7 @@ internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)

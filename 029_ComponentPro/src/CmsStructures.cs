@@ -175,7 +175,7 @@ internal class CmsContentInfo : IAsn1Node
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -249,7 +249,7 @@ internal class CmsEncapsulatedContentInfo : IAsn1Node
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -374,7 +374,7 @@ internal class CmsEncryptedContentInfo : IAsn1Node
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -596,13 +596,13 @@ internal abstract class Asn1NodeCollection : CryptographicCollection
 /// <summary>The certificate set of a message.</summary>
 internal class CmsCertificateSet : Asn1NodeCollection, IAsn1Node
 {
-	public CmsCertificateSet() : base(Asn1ElementTag.c_HSA)
+	public CmsCertificateSet() : base(Asn1ElementTag.Set)
 	{
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		if (tag != Asn1ElementTag.c_Y8B)
+		if (tag != Asn1ElementTag.Sequence)
 			return null;
 		X509Certificate certificate = new X509Certificate();
 		c_KE(certificate);
@@ -613,7 +613,7 @@ internal class CmsCertificateSet : Asn1NodeCollection, IAsn1Node
 /// <summary>The CRL set of a message; the CRLs are kept as their encodings.</summary>
 internal class CmsCrlSet : Asn1NodeCollection, IAsn1Node
 {
-	public CmsCrlSet() : base(Asn1ElementTag.c_HSA)
+	public CmsCrlSet() : base(Asn1ElementTag.Set)
 	{
 	}
 
@@ -636,7 +636,7 @@ internal class CmsCrlSet : Asn1NodeCollection, IAsn1Node
 /// <summary>The digest algorithm set of a signed message.</summary>
 internal class CmsDigestAlgorithmSet : Asn1NodeCollection, IAsn1Node
 {
-	public CmsDigestAlgorithmSet() : base(Asn1ElementTag.c_HSA)
+	public CmsDigestAlgorithmSet() : base(Asn1ElementTag.Set)
 	{
 	}
 
@@ -661,7 +661,7 @@ internal class CmsDigestAlgorithmSet : Asn1NodeCollection, IAsn1Node
 /// <summary>An attribute set (kept as the attributes' encodings).</summary>
 internal class CmsAttributeSet : Asn1NodeCollection, IAsn1Node
 {
-	public CmsAttributeSet() : base(Asn1ElementTag.c_HSA)
+	public CmsAttributeSet() : base(Asn1ElementTag.Set)
 	{
 	}
 
@@ -703,8 +703,8 @@ internal class CmsOriginatorInfo : IAsn1Node
 	{
 		switch (index)
 		{
-			case 65536: return new Asn1ImplicitTag(_certificates, 0, Asn1ElementTag.c_HSA);
-			case 65537: return new Asn1ImplicitTag(_crls, 1, Asn1ElementTag.c_HSA);
+			case 65536: return new Asn1ImplicitTag(_certificates, 0, Asn1ElementTag.Set);
+			case 65537: return new Asn1ImplicitTag(_crls, 1, Asn1ElementTag.Set);
 			default: return null;
 		}
 	}
@@ -721,10 +721,10 @@ internal class CmsOriginatorInfo : IAsn1Node
 	{
 		ArrayList members = new ArrayList();
 		if (_certificates.Count > 0)
-			members.Add(new Asn1ImplicitTag(_certificates, 0, Asn1ElementTag.c_HSA));
+			members.Add(new Asn1ImplicitTag(_certificates, 0, Asn1ElementTag.Set));
 		if (_crls.Count > 0)
-			members.Add(new Asn1ImplicitTag(_crls, 1, Asn1ElementTag.c_HSA));
-		writer.WriteConstructed(Asn1ElementTag.c_Y8B, members);
+			members.Add(new Asn1ImplicitTag(_crls, 1, Asn1ElementTag.Set));
+		writer.WriteConstructed(Asn1ElementTag.Sequence, members);
 	}
 }
 

@@ -277,7 +277,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       void IAsn1Node.BeginElement(Asn1ElementTag tag, 
                        bool constructed, 
                        int index) {
-            Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+            Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
       }
 
       IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, 
@@ -295,7 +295,7 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
                   case 0x10000 : return originatorInfo;
                   case 0x10001 :
                         return new Asn1ImplicitTag(unprotectedAttributes, 1, 
-                              Asn1ElementTag.c_HSA);
+                              Asn1ElementTag.Set);
                   default: return null;
             }
       }
@@ -359,14 +359,14 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             array.Add(version);
             if (!originatorInfo.IsEmpty)
                   array.Add(new Asn1ImplicitTag(originatorInfo, 0, 
-                        Asn1ElementTag.c_Y8B));
+                        Asn1ElementTag.Sequence));
             array.Add(recipients);
             array.Add(encryptedContentInfo);
             if (unprotectedAttributes.Count > 0)
                   array.Add(new Asn1ImplicitTag(unprotectedAttributes, 1, 
-                        Asn1ElementTag.c_HSA));
+                        Asn1ElementTag.Set));
             
-            writer.WriteConstructed(Asn1ElementTag.c_Y8B, array);
+            writer.WriteConstructed(Asn1ElementTag.Sequence, array);
       }
 
       public void Save(Stream output) {

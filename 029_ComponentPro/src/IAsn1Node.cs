@@ -39,12 +39,12 @@ internal enum Asn1ElementTag
 	ObjectIdentifier = 0x06,
 	Enumerated = 0x0A,
 	/// <summary>SEQUENCE.</summary>
-	c_Y8B = 0x10,
+	Sequence = 0x10,
 	/// <summary>SET.</summary>
-	c_HSA = 0x11,
+	Set = 0x11,
 	UtcTime = 0x17,
 	/// <summary>GeneralizedTime.</summary>
-	c_U8C = 0x18,
+	GeneralizedTime = 0x18,
 	ContextSpecific = 0x80,
 }
 
@@ -104,7 +104,7 @@ internal class Asn1Writer
 	/// </summary>
 	public void WriteSequence(IAsn1Node[] members)
 	{
-		WriteConstructed(Asn1ElementTag.c_Y8B, members);
+		WriteConstructed(Asn1ElementTag.Sequence, members);
 	}
 
 	/// <summary>
@@ -203,7 +203,7 @@ internal partial class Asn1Decoder : System.IO.MemoryStream
 	/// </summary>
 	public static void CheckTag(Asn1ElementTag expected, Asn1ElementTag tag, bool constructed)
 	{
-		if (tag != expected || ((expected == Asn1ElementTag.c_Y8B || expected == Asn1ElementTag.c_HSA) && !constructed))
+		if (tag != expected || ((expected == Asn1ElementTag.Sequence || expected == Asn1ElementTag.Set) && !constructed))
 		{
 			throw new System.Security.Cryptography.CryptographicException(string.Format("Unexpected ASN.1 element: {0} instead of {1}.", tag, expected));
 		}

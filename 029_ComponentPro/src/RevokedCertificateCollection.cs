@@ -4,7 +4,7 @@
 /// </summary>
 internal class RevokedCertificateCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-	public RevokedCertificateCollection() : base(Asn1ElementTag.c_Y8B)
+	public RevokedCertificateCollection() : base(Asn1ElementTag.Sequence)
 	{
 	}
 

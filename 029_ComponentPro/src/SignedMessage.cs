@@ -210,7 +210,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 
 	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -231,9 +231,9 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			// These indexes carry the certificate and CRL sets, tagged 0 and 1 as Encode writes
 			// them; the CRL set is replaced, while certificates are filled in place.
 			case 65536:
-				return new Asn1ImplicitTag(certificates, 0, Asn1ElementTag.c_HSA);
+				return new Asn1ImplicitTag(certificates, 0, Asn1ElementTag.Set);
 			case 65537:
-				return new Asn1ImplicitTag(crls = new CmsCrlSet(), 1, Asn1ElementTag.c_HSA);
+				return new Asn1ImplicitTag(crls = new CmsCrlSet(), 1, Asn1ElementTag.Set);
 			default:
 				return null;
 			}
@@ -342,14 +342,14 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		// Empty certificate or CRL sets are left out of the encoding entirely.
 		if (certificates != null && certificates.Count > 0)
 		{
-			arrayList.Add(new Asn1ImplicitTag(certificates, 0, Asn1ElementTag.c_HSA));
+			arrayList.Add(new Asn1ImplicitTag(certificates, 0, Asn1ElementTag.Set));
 		}
 		if (crls != null && crls.Count > 0)
 		{
-			arrayList.Add(new Asn1ImplicitTag(crls, 1, Asn1ElementTag.c_HSA));
+			arrayList.Add(new Asn1ImplicitTag(crls, 1, Asn1ElementTag.Set));
 		}
 		arrayList.Add(signers);
-		writer.WriteConstructed(Asn1ElementTag.c_Y8B, arrayList);
+		writer.WriteConstructed(Asn1ElementTag.Sequence, arrayList);
 	}
 
 	public void Encode(Stream output)

@@ -100,7 +100,7 @@ namespace ComponentPro.Security.Certificates {
       }
 
       void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
-         Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+         Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
       }
 
       IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
@@ -164,7 +164,7 @@ namespace ComponentPro.Security.Certificates {
    /// The extensions of a certificate, request or CRL (a SEQUENCE OF Extension).
    /// </summary>
    internal sealed class CertificateExtensionCollection : CryptographicCollection, IAsn1Node {
-      public CertificateExtensionCollection() : base(Asn1ElementTag.c_Y8B) {
+      public CertificateExtensionCollection() : base(Asn1ElementTag.Sequence) {
       }
 
       /// <summary>Reads the DER of a SEQUENCE OF Extension.</summary>

@@ -242,7 +242,7 @@ namespace ComponentPro.Security.Cryptography {
       /// requires.
       /// </summary>
       public void Complete() {
-         if (tag != Asn1ElementTag.c_HSA) {
+         if (tag != Asn1ElementTag.Set) {
             return;
          }
          object[] sorted = items.ToArray();
@@ -454,7 +454,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       }
 
       void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
-         Asn1Decoder.CheckTag(Asn1ElementTag.c_Y8B, tag, constructed);
+         Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
       }
 
       IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
