@@ -206,7 +206,7 @@ internal abstract class ProxyChannel
     /// </summary>
     protected void WaitForOperation(IAsyncResult asyncResult)
     {
-        int wait = (timeout <= 0 || timeout == int.MaxValue) ? Timeout.Infinite : timeout;
+        int wait = (timeout <= 0 || timeout == int.MaxValue) ? System.Threading.Timeout.Infinite : timeout;
         if (!asyncResult.IsCompleted && !asyncResult.AsyncWaitHandle.WaitOne(wait, false))
         {
             c_ZDB();
