@@ -12,24 +12,24 @@ internal class ImapChannel
 	/// <param name="connectionParams">The connection parameters.</param>
 	/// <param name="server">The server to connect to.</param>
 	/// <param name="port">The port of the server to connect to.</param>
-	public ImapChannel(Imap ownerImap, c_RA connectionParams, string server, int port)
+	public ImapChannel(Imap ownerImap, IStreamSocketFactory connectionParams, string server, int port)
 	{
 		// The parameters are replaced by the result of GetSocketFactory before a socket is made from them.
 		connectionParams = NetworkHelpers.GetSocketFactory(connectionParams);
 		
 		owner = ownerImap;
 		
-		c_SA sock = connectionParams.c_NDB();
-		// The owner's timeout is set before c_QDB so it also applies while connecting.
-		sock.c_Q7A = owner.Timeout;
-		sock.c_QDB(server, port);
-		remoteEndPoint = sock.c_DEB;
+		IStreamSocket sock = connectionParams.CreateSocket();
+		// The owner's timeout is set before Connect so it also applies while connecting.
+		sock.Timeout = owner.Timeout;
+		sock.Connect(server, port);
+		remoteEndPoint = sock.RemoteEndPoint;
 		socket = sock;
 		
 		owner.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Information, 0, "Connection established.");
 	}
 	
-	public c_SA Socket
+	public IStreamSocket Socket
 	{
 		get
 		{
@@ -41,7 +41,7 @@ internal class ImapChannel
 	{
 		get
 		{
-			return this.socket.c_CEB;
+			return this.socket.LocalEndPoint;
 		}
 	}
 	
@@ -66,11 +66,11 @@ internal class ImapChannel
 	{
 		if (!this.closed) {
 			if (this.secureSocket != null) {
-				this.secureSocket.c_ZDB();
+				this.secureSocket.Close();
 				this.closed = true;
 				GC.SuppressFinalize(this);
 			} else {
-				this.socket.c_ZDB();
+				this.socket.Close();
 				this.closed = true;
 				GC.SuppressFinalize(this);
 			}
@@ -87,7 +87,7 @@ internal class ImapChannel
 		try {
 			this.secureSocket.Secure();
 		} catch {
-			this.secureSocket.c_ZDB();
+			this.secureSocket.Close();
 			this.secureSocket = null;
 			throw;
 		}
@@ -106,12 +106,12 @@ internal class ImapChannel
 	
 	internal bool Poll(int microseconds)
 	{
-		c_SA sock = this.socket;
+		IStreamSocket sock = this.socket;
 		if (this.secureSocket != null) {
 			sock = this.secureSocket;
 		}
 		
-		return sock.c_ODB(microseconds, System.Net.Sockets.SelectMode.SelectRead);
+		return sock.Poll(microseconds, System.Net.Sockets.SelectMode.SelectRead);
 	}
 
 	/// <summary>
@@ -173,7 +173,7 @@ internal class ImapChannel
 	private const int InitialBufferSize = 2 * 0x4000;
 	private byte[] buffer = new byte[InitialBufferSize];
 	private bool closed;
-	private c_SA socket;
+	private IStreamSocket socket;
 	private System.Net.EndPoint remoteEndPoint;
 	private int bufferedCount;
 	private Imap owner;
@@ -232,9 +232,9 @@ internal class ImapChannel
 			
 			if (this.inputFilter == null) {
 				if (this.secureSocket != null) {
-					received = this.secureSocket.c_WDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
+					received = this.secureSocket.Receive(data, offset, count, System.Net.Sockets.SocketFlags.None);
 				} else {
-					received = this.socket.c_WDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
+					received = this.socket.Receive(data, offset, count, System.Net.Sockets.SocketFlags.None);
 				}
 				break;
 			} else if (this.inputFilter.State == DeflateFilterState.NeedsInput) {
@@ -242,9 +242,9 @@ internal class ImapChannel
 				// reports 0 bytes.
 				while (true) {
 					if (this.secureSocket != null) {
-						received = this.secureSocket.c_WDB(this.inputFilterBuffer, 0, this.inputFilterBuffer.Length, System.Net.Sockets.SocketFlags.None);
+						received = this.secureSocket.Receive(this.inputFilterBuffer, 0, this.inputFilterBuffer.Length, System.Net.Sockets.SocketFlags.None);
 					} else {
-						received = this.socket.c_WDB(this.inputFilterBuffer, 0, this.inputFilterBuffer.Length, System.Net.Sockets.SocketFlags.None);
+						received = this.socket.Receive(this.inputFilterBuffer, 0, this.inputFilterBuffer.Length, System.Net.Sockets.SocketFlags.None);
 					}
 					
 					if (received == 0) 
@@ -310,9 +310,9 @@ internal class ImapChannel
 		while (count > 0) {
 			int sent;
 			if (this.secureSocket != null) {
-				sent = this.secureSocket.c_UDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
+				sent = this.secureSocket.Send(data, offset, count, System.Net.Sockets.SocketFlags.None);
 			} else {
-				sent = this.socket.c_UDB(data, offset, count, System.Net.Sockets.SocketFlags.None);
+				sent = this.socket.Send(data, offset, count, System.Net.Sockets.SocketFlags.None);
 			}
 			
 			offset += sent;

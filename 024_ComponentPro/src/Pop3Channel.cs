@@ -14,38 +14,38 @@ internal class Pop3Channel
     private const int BufferSize = 8192;
 
     private readonly Pop3 client;
-    private readonly c_SA socket;
+    private readonly IStreamSocket socket;
     private TlsSocket secureSocket;
     private readonly byte[] buffer = new byte[BufferSize];
     private int bufferOffset;
     private int bufferCount;
     private bool closed;
 
-    public Pop3Channel(Pop3 client, c_RA proxy, string host, int port)
+    public Pop3Channel(Pop3 client, IStreamSocketFactory proxy, string host, int port)
     {
         this.client = client;
-        c_RA factory = proxy ?? new WebProxyEx();
-        c_SA s = factory.c_NDB();
-        s.c_Q7A = client.Timeout;
-        s.c_QDB(host, port);
+        IStreamSocketFactory factory = proxy ?? new WebProxyEx();
+        IStreamSocket s = factory.CreateSocket();
+        s.Timeout = client.Timeout;
+        s.Connect(host, port);
         socket = s;
     }
 
-    private c_SA Channel
+    private IStreamSocket Channel
     {
-        get { return (secureSocket != null) ? (c_SA)secureSocket : socket; }
+        get { return (secureSocket != null) ? (IStreamSocket)secureSocket : socket; }
     }
 
     /// <summary>The local end point.</summary>
-    public EndPoint c_CEB
+    public EndPoint LocalEndPoint
     {
-        get { return socket.c_CEB; }
+        get { return socket.LocalEndPoint; }
     }
 
     /// <summary>The remote end point.</summary>
-    public EndPoint c_DEB
+    public EndPoint RemoteEndPoint
     {
-        get { return socket.c_DEB; }
+        get { return socket.RemoteEndPoint; }
     }
 
     /// <summary>Secures the connection with TLS, with the given settings.</summary>
@@ -66,7 +66,7 @@ internal class Pop3Channel
         closed = true;
         try
         {
-            Channel.c_ZDB();
+            Channel.Close();
         }
         catch (Exception)
         {
@@ -79,7 +79,7 @@ internal class Pop3Channel
         int offset = 0;
         while (offset < data.Length)
         {
-            int sent = Channel.c_UDB(data, offset, data.Length - offset, System.Net.Sockets.SocketFlags.None);
+            int sent = Channel.Send(data, offset, data.Length - offset, System.Net.Sockets.SocketFlags.None);
             if (sent <= 0)
                 throw new Pop3Exception("The connection was closed by the server.", MailClientExceptionStatus.ConnectionClosed);
             offset += sent;
@@ -91,7 +91,7 @@ internal class Pop3Channel
         if (bufferCount > 0)
             return true;
         client.CheckTimeout();
-        int read = Channel.c_WDB(buffer, 0, buffer.Length, System.Net.Sockets.SocketFlags.None);
+        int read = Channel.Receive(buffer, 0, buffer.Length, System.Net.Sockets.SocketFlags.None);
         if (read <= 0)
             throw new Pop3Exception("The connection was closed by the server.", MailClientExceptionStatus.ConnectionClosed);
         bufferOffset = 0;

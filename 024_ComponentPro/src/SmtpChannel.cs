@@ -9,7 +9,7 @@ using ComponentPro.Net.Mail;
 /// </summary>
 internal class SmtpChannel
 {
-    public c_SA BaseSocket
+    public IStreamSocket BaseSocket
     {
         get
         {
@@ -21,7 +21,7 @@ internal class SmtpChannel
     {
         get
         {
-            return _socket.c_CEB;
+            return _socket.LocalEndPoint;
         }
     }
 
@@ -59,7 +59,7 @@ internal class SmtpChannel
 
     private bool _disposed;
 
-    private c_SA _socket;
+    private IStreamSocket _socket;
 
     private EndPoint _remoteEndPoint;
 
@@ -81,16 +81,16 @@ internal class SmtpChannel
     private TlsSocket _secureSocket;
 
     /// <summary>
-    /// The client's Timeout is applied to the socket before c_QDB(host, port) is called.
+    /// The client's Timeout is applied to the socket before Connect(host, port) is called.
     /// </summary>
-    public SmtpChannel(ComponentPro.Net.Mail.Smtp client, c_RA socketFactory, string host, int port)
+    public SmtpChannel(ComponentPro.Net.Mail.Smtp client, IStreamSocketFactory socketFactory, string host, int port)
     {
         socketFactory = NetworkHelpers.GetSocketFactory(socketFactory);
         _client = client;
-        c_SA socket = socketFactory.c_NDB();
-        socket.c_Q7A = _client.Timeout;
-        socket.c_QDB(host, port);
-        _remoteEndPoint = socket.c_DEB;
+        IStreamSocket socket = socketFactory.CreateSocket();
+        socket.Timeout = _client.Timeout;
+        socket.Connect(host, port);
+        _remoteEndPoint = socket.RemoteEndPoint;
         _socket = socket;
     }
 
@@ -106,13 +106,13 @@ internal class SmtpChannel
         }
         if (_secureSocket != null)
         {
-            _secureSocket.c_ZDB();
+            _secureSocket.Close();
             _disposed = true;
             GC.SuppressFinalize(this);
         }
         else
         {
-            _socket.c_ZDB();
+            _socket.Close();
             _disposed = true;
             GC.SuppressFinalize(this);
         }
@@ -133,7 +133,7 @@ internal class SmtpChannel
         }
         catch
         {
-            _secureSocket.c_ZDB();
+            _secureSocket.Close();
             _secureSocket = null;
             throw;
         }
@@ -162,11 +162,11 @@ internal class SmtpChannel
             int sent;
             if (_secureSocket != null)
             {
-                sent = _secureSocket.c_UDB(buffer, offset, count, SocketFlags.None);
+                sent = _secureSocket.Send(buffer, offset, count, SocketFlags.None);
             }
             else
             {
-                sent = _socket.c_UDB(buffer, offset, count, SocketFlags.None);
+                sent = _socket.Send(buffer, offset, count, SocketFlags.None);
             }
             offset += sent;
             count -= sent;
@@ -178,11 +178,11 @@ internal class SmtpChannel
         int received;
         if (_secureSocket != null)
         {
-            received = _secureSocket.c_WDB(_buffer, 0, _buffer.Length, SocketFlags.None);
+            received = _secureSocket.Receive(_buffer, 0, _buffer.Length, SocketFlags.None);
         }
         else
         {
-            received = _socket.c_WDB(_buffer, 0, _buffer.Length, SocketFlags.None);
+            received = _socket.Receive(_buffer, 0, _buffer.Length, SocketFlags.None);
         }
         // Zero bytes read means the peer closed the connection.
         if (received == 0)
@@ -194,12 +194,12 @@ internal class SmtpChannel
 
     private bool Poll()
     {
-        c_SA socket = _socket;
+        IStreamSocket socket = _socket;
         if (_secureSocket != null)
         {
             socket = _secureSocket;
         }
-        return socket.c_ODB(1000, SelectMode.SelectRead);
+        return socket.Poll(1000, SelectMode.SelectRead);
     }
 
     /// <summary>

@@ -12,14 +12,14 @@ using ComponentPro.Net;
 /// </summary>
 internal class HttpConnectProxySocket : ProxyChannel
 {
-    public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state)
+    public override IAsyncResult BeginConnect(string host, int port, AsyncCallback callback, object state)
     {
         StartOperation("Connect", callback, state);
         ThreadPool.QueueUserWorkItem(delegate { Run(ProxySocket.ToAsciiHostName(host), port); });
         return CurrentResult;
     }
 
-    public override IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state)
+    public override IAsyncResult BeginConnect(IPEndPoint remoteEndPoint, AsyncCallback callback, object state)
     {
         string host = remoteEndPoint.AddressFamily == AddressFamily.InterNetworkV6 ? "[" + remoteEndPoint.Address + "]" : remoteEndPoint.Address.ToString();
         StartOperation("Connect", callback, state);
@@ -27,12 +27,12 @@ internal class HttpConnectProxySocket : ProxyChannel
         return CurrentResult;
     }
 
-    public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state)
+    public override IAsyncResult BeginListen(ProxyChannel controlSocket, AsyncCallback callback, object state)
     {
         throw new NotSupportedException(ProxyMessages.NotSupportedByHttpProxy);
     }
 
-    public override IAsyncResult c_W8C(AsyncCallback callback, object state)
+    public override IAsyncResult BeginAccept(AsyncCallback callback, object state)
     {
         throw new NotSupportedException(ProxyMessages.NotSupportedByHttpProxy);
     }
@@ -55,10 +55,10 @@ internal class HttpConnectProxySocket : ProxyChannel
                 }
                 proxyEndPoint = ProxySocket.GetEndPoint(hostEntry, ProxyPort);
             }
-            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
+            AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
             try
             {
-                c_OUB.Connect(proxyEndPoint);
+                InnerSocket.Connect(proxyEndPoint);
             }
             catch (Exception ex)
             {
@@ -91,7 +91,7 @@ internal class HttpConnectProxySocket : ProxyChannel
         }
         request.Append("\r\n");
         byte[] bytes = Encoding.ASCII.GetBytes(request.ToString());
-        c_OUB.Send(bytes);
+        InnerSocket.Send(bytes);
     }
 
     /// <summary>
@@ -103,7 +103,7 @@ internal class HttpConnectProxySocket : ProxyChannel
         byte[] one = new byte[1];
         while (!head.ToString().EndsWith("\r\n\r\n", StringComparison.Ordinal))
         {
-            if (c_OUB.Receive(one, 0, 1, SocketFlags.None) == 0 || head.Length > 16384)
+            if (InnerSocket.Receive(one, 0, 1, SocketFlags.None) == 0 || head.Length > 16384)
                 throw new ProxySocketException(ProxyMessages.InvalidHttpResponse, ProxySocketExceptionStatus.InvalidResponse);
             head.Append((char)one[0]);
         }

@@ -6,7 +6,7 @@ using System.Net;
 internal static class NetworkHelpers
 {
     /// <summary>Whether the name is a valid host name or IP address (the clients check a server name with it).</summary>
-    public static bool c_W3C(string hostName)
+    public static bool IsValidHostName(string hostName)
     {
         return hostName != null && System.Uri.CheckHostName(hostName.Trim('[', ']')) != System.UriHostNameType.Unknown;
     }
@@ -23,7 +23,7 @@ internal static class NetworkHelpers
     }
 
     /// <summary>The socket factory to use: the given one, or a direct connection (the mail channels call it).</summary>
-    public static c_RA GetSocketFactory(c_RA factory)
+    public static IStreamSocketFactory GetSocketFactory(IStreamSocketFactory factory)
     {
         return factory ?? new ComponentPro.Net.WebProxyEx();
     }

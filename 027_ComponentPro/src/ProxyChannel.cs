@@ -51,11 +51,11 @@ internal abstract class ProxyChannel
             channel.TextEncoding = proxy.Encoding;
         if (proxy.LocalPortRange != null)
             channel.LocalPortRange = proxy.LocalPortRange;
-        channel.c_Q7A = timeout;
+        channel.Timeout = timeout;
         return channel;
     }
 
-    public Socket c_OUB
+    public Socket InnerSocket
     {
         get { return innerSocket; }
     }
@@ -76,12 +76,12 @@ internal abstract class ProxyChannel
         }
     }
 
-    public int c_SUB
+    public int Available
     {
         get { return innerSocket == null ? 0 : innerSocket.Available; }
     }
 
-    public int c_Q7A
+    public int Timeout
     {
         get { return timeout; }
         set
@@ -116,7 +116,7 @@ internal abstract class ProxyChannel
         socket.ReceiveTimeout = value;
     }
 
-    public static Socket c_NDB(AddressFamily family)
+    public static Socket CreateSocket(AddressFamily family)
     {
         return new Socket(family, SocketType.Stream, ProtocolType.Tcp);
     }
@@ -139,27 +139,27 @@ internal abstract class ProxyChannel
             LocalPortRange.Bind(socket, socket.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any);
     }
 
-    public abstract IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state);
-    public abstract IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state);
-    public abstract IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state);
-    public abstract IAsyncResult c_W8C(AsyncCallback callback, object state);
+    public abstract IAsyncResult BeginConnect(string host, int port, AsyncCallback callback, object state);
+    public abstract IAsyncResult BeginConnect(IPEndPoint remoteEndPoint, AsyncCallback callback, object state);
+    public abstract IAsyncResult BeginListen(ProxyChannel controlSocket, AsyncCallback callback, object state);
+    public abstract IAsyncResult BeginAccept(AsyncCallback callback, object state);
 
-    public virtual void c_X8C(IAsyncResult asyncResult)
+    public virtual void EndConnect(IAsyncResult asyncResult)
     {
         EndOperation(asyncResult, "Connect");
     }
 
-    public virtual IPEndPoint c_Y8C(IAsyncResult asyncResult)
+    public virtual IPEndPoint EndListen(IAsyncResult asyncResult)
     {
         return EndOperation(asyncResult, "Listen").BoundEndPoint;
     }
 
-    public virtual void c_Z8C(IAsyncResult asyncResult)
+    public virtual void EndAccept(IAsyncResult asyncResult)
     {
         EndOperation(asyncResult, "Accept");
     }
 
-    public virtual void c_ZDB()
+    public virtual void Close()
     {
         if (innerSocket != null)
         {
@@ -209,7 +209,7 @@ internal abstract class ProxyChannel
         int wait = (timeout <= 0 || timeout == int.MaxValue) ? System.Threading.Timeout.Infinite : timeout;
         if (!asyncResult.IsCompleted && !asyncResult.AsyncWaitHandle.WaitOne(wait, false))
         {
-            c_ZDB();
+            Close();
             throw new ProxySocketException(ProxyMessages.OperationTimedOut, ProxySocketExceptionStatus.Timeout);
         }
     }

@@ -14,7 +14,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
     public Socks4ProxySocketBase(bool resolveOnServer): base() {
         resolveRemotely= resolveOnServer;
     }
-    public override IAsyncResult c_T8C(string serverName, int serverPort, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginConnect(string serverName, int serverPort, AsyncCallback callback, object state) {
         if (serverName == null) {
             throw new ArgumentNullException("serverName");
         }
@@ -32,8 +32,8 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
                     hostNameToResolve= ProxySocket.ToAsciiHostName(hostNameToResolve);
                     Dns.BeginGetHostEntry(hostNameToResolve, OnServerHostResolved, proxyEndPoint);
                 } else {
-                    AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
-                    c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+                    AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+                    InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
                 }
             } else {
                 // Resolve IDN punycode before calling DNS methods.
@@ -47,7 +47,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             throw WrapError(excp);
         }
     }
-    public override IAsyncResult c_T8C(IPEndPoint remoteEP, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginConnect(IPEndPoint remoteEP, AsyncCallback callback, object state) {
         if (remoteEP.AddressFamily != AddressFamily.InterNetwork) {
             throw new NotSupportedException(ProxyMessages.SocksIPv6NotSupported);
         }
@@ -59,8 +59,8 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         try {
             IPEndPoint proxyEndPoint= ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if (proxyEndPoint != null) {
-                AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
-                c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+                AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
             } else {
                 // Resolve IDN punycode before calling DNS methods.
                 string hostNameToResolve= ProxyHost;
@@ -73,7 +73,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             throw WrapError(excp);
         }
     }
-    public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginListen(ProxyChannel controlSocket, AsyncCallback callback, object state) {
         Socks4ProxySocketBase controlChannel= (Socks4ProxySocketBase) controlSocket;
         if (controlChannel.boundEndPoint.AddressFamily != AddressFamily.InterNetwork) {
             throw new NotSupportedException(ProxyMessages.SocksIPv6NotSupported);
@@ -92,15 +92,15 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         }
         StartOperation("Listen", callback, state);
         try {
-            IPEndPoint proxyEndPoint= (IPEndPoint) controlSocket.c_OUB.RemoteEndPoint;
-            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
-            c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+            IPEndPoint proxyEndPoint= (IPEndPoint) controlSocket.InnerSocket.RemoteEndPoint;
+            AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+            InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
             return CurrentResult;
         } catch (Exception excp) {
             throw WrapError(excp);
         }
     }
-    public override IAsyncResult c_W8C(AsyncCallback callback, object state) {
+    public override IAsyncResult BeginAccept(AsyncCallback callback, object state) {
         StartOperation("Accept", callback, state);
         try {
             BeginReceiveReply();
@@ -129,8 +129,8 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
                 }
                 return;
             }
-            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
-            c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+            AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+            InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
         } catch (Exception excp) {
             SetError(excp);
             CompleteOperation();
@@ -151,8 +151,8 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
             }
             destinationAddress= ProxySocket.ToAddressLong(serverEndPoint.Address);
             destinationHost= null;
-            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
-            c_OUB.BeginConnect(proxyEndPoint, OnConnected, null);
+            AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+            InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
         } catch (Exception excp) {
             SetError(excp);
             CompleteOperation();
@@ -161,7 +161,7 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
     private void OnConnected(IAsyncResult asyncResult) {
         try {
             try {
-                c_OUB.EndConnect(asyncResult);
+                InnerSocket.EndConnect(asyncResult);
             } catch (Exception excp) {
                 throw new ProxySocketException(excp.Message, ProxySocketExceptionStatus.ConnectionFailed, excp);
             }
@@ -193,17 +193,17 @@ internal abstract class Socks4ProxySocketBase: ProxyChannel {
         if (destinationHost != null) {
             TextEncoding.GetBytes(destinationHost, 0, destinationHost.Length, packet, UserName.Length + 9);
         }
-        c_OUB.Send(packet);
+        InnerSocket.Send(packet);
     }
     private void BeginReceiveReply() {
         byte[] packet= new byte[8];
-        c_OUB.BeginReceive(packet, 0, 8, SocketFlags.None, OnReplyReceived, packet);
+        InnerSocket.BeginReceive(packet, 0, 8, SocketFlags.None, OnReplyReceived, packet);
     }
     private void OnReplyReceived(IAsyncResult asyncResult) {
         try {
             try {
                 byte[] packet= (byte[]) asyncResult.AsyncState;
-                int dataRead= c_OUB.EndReceive(asyncResult);
+                int dataRead= InnerSocket.EndReceive(asyncResult);
                 ReceiveExact(packet, dataRead, 8 - dataRead);
                 if (packet[1] != 0x5A) {
                     throw new ProxySocketException(string.Format(ProxyMessages.Socks4RequestFailed, packet[1]), ProxySocketExceptionStatus.ProtocolError, packet[1]);

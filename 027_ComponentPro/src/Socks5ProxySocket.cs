@@ -4,7 +4,7 @@ internal class Socks5ProxySocket : ProxyChannel {
     private byte command;
     private int destinationPort;
     private string destinationHost;
-    public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginConnect(string host, int port, AsyncCallback callback, object state) {
         command = 1;
         destinationAddress = 16777216;
         destinationPort = port;
@@ -13,8 +13,8 @@ internal class Socks5ProxySocket : ProxyChannel {
         try {
             var proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
-                AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
-                c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+                AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
             }
             else {
                 string proxyHost = ProxyHost;
@@ -27,7 +27,7 @@ internal class Socks5ProxySocket : ProxyChannel {
             throw WrapError(ex);
         }
     }
-    public override IAsyncResult c_T8C(System.Net.IPEndPoint remoteEndPoint, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginConnect(System.Net.IPEndPoint remoteEndPoint, AsyncCallback callback, object state) {
         if (remoteEndPoint.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork) {
             throw new NotSupportedException("Socks4/Socks5 does not support IPv6 protocol.");
         }
@@ -39,8 +39,8 @@ internal class Socks5ProxySocket : ProxyChannel {
         try {
             var proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
-                AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
-                c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+                AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
             }
             else {
                 string proxyHost = ProxyHost;
@@ -53,7 +53,7 @@ internal class Socks5ProxySocket : ProxyChannel {
             throw WrapError(ex);
         }
     }
-    public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginListen(ProxyChannel controlSocket, AsyncCallback callback, object state) {
         var control = (Socks5ProxySocket)controlSocket;
         command = 2;
         destinationAddress = control.destinationAddress;
@@ -61,16 +61,16 @@ internal class Socks5ProxySocket : ProxyChannel {
         destinationHost = control.destinationHost;
         StartOperation("Listen", callback, state);
         try {
-            var remoteEndPoint = (System.Net.IPEndPoint)control.c_OUB.RemoteEndPoint;
-            AttachSocket(c_NDB(remoteEndPoint.AddressFamily), true);
-            c_OUB.BeginConnect(remoteEndPoint, OnConnected, (object)null);
+            var remoteEndPoint = (System.Net.IPEndPoint)control.InnerSocket.RemoteEndPoint;
+            AttachSocket(CreateSocket(remoteEndPoint.AddressFamily), true);
+            InnerSocket.BeginConnect(remoteEndPoint, OnConnected, (object)null);
             return CurrentResult;
         }
         catch (Exception ex) {
             throw WrapError(ex);
         }
     }
-    public override IAsyncResult c_W8C(AsyncCallback callback, object state) {
+    public override IAsyncResult BeginAccept(AsyncCallback callback, object state) {
         StartOperation("Accept", callback, state);
         try {
             BeginReceiveReply();
@@ -90,8 +90,8 @@ internal class Socks5ProxySocket : ProxyChannel {
                 throw new ComponentPro.Net.ProxySocketException("Unable to resolve hostname.", ComponentPro.Net.ProxySocketExceptionStatus.UnknownProxyHost, socketException);
             }
             var proxyEndPoint = ProxySocket.GetEndPoint(hostEntry, ProxyPort);
-            AttachSocket(c_NDB(proxyEndPoint.AddressFamily), true);
-            c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+            AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+            InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
         }
         catch (Exception ex) {
             SetError(ex);
@@ -100,7 +100,7 @@ internal class Socks5ProxySocket : ProxyChannel {
     }
     private void OnConnected(IAsyncResult result) {
         try {
-            c_OUB.EndConnect(result);
+            InnerSocket.EndConnect(result);
         }
         catch (Exception e) {
             SetError(new ComponentPro.Net.ProxySocketException(e.Message, ComponentPro.Net.ProxySocketExceptionStatus.ConnectionFailed, e));
@@ -125,7 +125,7 @@ internal class Socks5ProxySocket : ProxyChannel {
             (byte)0x00,
             (byte)0x02
         };
-        c_OUB.Send(greeting);
+        InnerSocket.Send(greeting);
         var response = new byte[2];
         ReceiveExact(response, 0, 2);
         switch (response[0]) {
@@ -142,7 +142,7 @@ internal class Socks5ProxySocket : ProxyChannel {
                         authRequest[0] = 0x01;
                         authRequest[1] = (byte)UserName.Length;
                         authRequest[2 + UserName.Length] = (byte)Password.Length;
-                        c_OUB.Send(authRequest);
+                        InnerSocket.Send(authRequest);
                         var authResponse = new byte[2];
                         ReceiveExact(authResponse, 0, 2);
                         if (authResponse[0] != 0x01) {
@@ -183,17 +183,17 @@ internal class Socks5ProxySocket : ProxyChannel {
         request[2] = (byte)0x00;
         request[request.Length - 2] = (byte)(destinationPort >> 8);
         request[request.Length - 1] = (byte)((destinationPort)&0xff);
-        c_OUB.Send(request);
+        InnerSocket.Send(request);
     }
     private void BeginReceiveReply() {
         var reply = new byte[4];
-        c_OUB.BeginReceive(reply, 0, 4, System.Net.Sockets.SocketFlags.None, OnReplyReceived, reply);
+        InnerSocket.BeginReceive(reply, 0, 4, System.Net.Sockets.SocketFlags.None, OnReplyReceived, reply);
     }
     private void OnReplyReceived(IAsyncResult result) {
         try {
             try {
                 var reply = (byte[])result.AsyncState;
-                var received = c_OUB.EndReceive(result);
+                var received = InnerSocket.EndReceive(result);
                 if (received < 4) {
                     ReceiveExact(reply, received, 4 - received);
                 }
@@ -253,7 +253,7 @@ internal class Socks5ProxySocket : ProxyChannel {
         if (address != 0) {
             return new System.Net.IPEndPoint(address, port);
         }
-        return new System.Net.IPEndPoint(((System.Net.IPEndPoint)c_OUB.RemoteEndPoint).Address, port);
+        return new System.Net.IPEndPoint(((System.Net.IPEndPoint)InnerSocket.RemoteEndPoint).Address, port);
     }
     private long destinationAddress = 16777216;
 }

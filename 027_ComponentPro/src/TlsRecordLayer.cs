@@ -15,7 +15,7 @@ internal abstract class TlsRecordLayer {
 
 	internal ITraceSource TraceOwner;
 	private TlsSocket owner;
-	private c_SA socket;
+	private IStreamSocket socket;
 	private int timeout;
 	private ComponentPro.Net.TlsRecordLayerState state;
 	private ComponentPro.Net.SslConfig config;
@@ -43,7 +43,7 @@ internal abstract class TlsRecordLayer {
 	}
 	
 	
-	public c_SA Socket {
+	public IStreamSocket Socket {
 		get {
 			return this.socket;
 		}
@@ -130,7 +130,7 @@ internal abstract class TlsRecordLayer {
 	private readonly object writeLock = new object();
 	private readonly object readLock = new object();
 
-	protected TlsRecordLayer(TlsSocket owner, c_SA socket, ComponentPro.Net.SslConfig config) {
+	protected TlsRecordLayer(TlsSocket owner, IStreamSocket socket, ComponentPro.Net.SslConfig config) {
 		this.owner = owner;
 		this.socket = socket;
 		this.config = config;
@@ -222,7 +222,7 @@ internal abstract class TlsRecordLayer {
 		}
 		int start = System.Environment.TickCount;
 		while (true) {
-			if (!this.socket.c_ODB(1000000, SelectMode.SelectRead)) {
+			if (!this.socket.Poll(1000000, SelectMode.SelectRead)) {
 				if (waitForever) {
 					continue;
 				}
@@ -232,7 +232,7 @@ internal abstract class TlsRecordLayer {
 				}
 				throw new TlsException("The operation was not completed within the specified time limit.");
 			}
-			int received = this.socket.c_WDB(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
+			int received = this.socket.Receive(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
 			if (received == 0) {
 				this.CloseSocket();
 				this.NotifyClosed();
@@ -303,7 +303,7 @@ internal abstract class TlsRecordLayer {
 				}
 				if (version < 768) {
 					byte[] reject = new byte[5] { 128, 3, 0, 0, 1 };
-					this.socket.c_UDB(reject, 0, reject.Length, SocketFlags.None);
+					this.socket.Send(reject, 0, reject.Length, SocketFlags.None);
 				}
 				this.protocolVersion = version;
 			}
@@ -409,7 +409,7 @@ internal abstract class TlsRecordLayer {
 				return ;
 			}
 			try {
-				this.socket.c_UDB(this.outgoing.GetBuffer(), 0, (int)this.outgoing.Length, SocketFlags.None);
+				this.socket.Send(this.outgoing.GetBuffer(), 0, (int)this.outgoing.Length, SocketFlags.None);
 			}
 			finally {
 				this.outgoing.SetLength(0L);
@@ -452,7 +452,7 @@ internal abstract class TlsRecordLayer {
 			if (closing) {
 				lock (this.syncRoot) {
 					this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
-					this.socket.c_XDB(SocketShutdown.Send);
+					this.socket.Shutdown(SocketShutdown.Send);
 				}
 				if (!keepOpen) {
 					this.CloseSocket();
@@ -537,8 +537,8 @@ internal abstract class TlsRecordLayer {
 			}
 			this.negotiating = true;
 		}
-		if (this.state == 0 && this.socket.c_ODB(10, SelectMode.SelectRead)) {
-			int received = this.socket.c_WDB(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
+		if (this.state == 0 && this.socket.Poll(10, SelectMode.SelectRead)) {
+			int received = this.socket.Receive(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
 			this.receivedLength += received;
 		}
 		this.StartNegotiation();
@@ -661,7 +661,7 @@ internal abstract class TlsRecordLayer {
 		lock (this.syncRoot) {
 			this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
 			try {
-				this.socket.c_ZDB();
+				this.socket.Close();
 			}
 			catch { 
 			}

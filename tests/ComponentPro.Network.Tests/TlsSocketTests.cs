@@ -67,7 +67,7 @@ namespace ComponentPro.Network.Tests
             socket.Timeout = 10000;
             socket.Parameters.CommonName = "server.test";
             socket.Parameters.CertificateVerifier = new CertificateReceivedValidator(null, onCertificate);
-            socket.c_QDB("127.0.0.1", port);
+            socket.Connect("127.0.0.1", port);
             return socket;
         }
 
@@ -89,11 +89,11 @@ namespace ComponentPro.Network.Tests
                         tls.Parameters.Certificates = new Pkcs7CertChain(X509Certificate.FromPFX(files["server.pfx"], CertificateFiles.Password));
                         tls.Secure();
                         byte[] reply = Encoding.ASCII.GetBytes(ReadLine(tls).ToUpperInvariant() + "\n");
-                        tls.c_UDB(reply, 0, reply.Length, SocketFlags.None);
+                        tls.Send(reply, 0, reply.Length, SocketFlags.None);
                     }
                     finally
                     {
-                        tls.c_ZDB();
+                        tls.Close();
                     }
                 }
                 catch (Exception e)
@@ -111,7 +111,7 @@ namespace ComponentPro.Network.Tests
             byte[] buffer = new byte[256];
             while (text.Length == 0 || text[text.Length - 1] != '\n')
             {
-                int read = socket.c_WDB(buffer, 0, buffer.Length, SocketFlags.None);
+                int read = socket.Receive(buffer, 0, buffer.Length, SocketFlags.None);
                 if (read == 0)
                     break;
                 text.Append(Encoding.ASCII.GetString(buffer, 0, read));
@@ -134,7 +134,7 @@ namespace ComponentPro.Network.Tests
             }
             finally
             {
-                rejecting.c_ZDB();
+                rejecting.Close();
             }
             Assert.NotEqual((CertificateVerificationStatus)0, status & (CertificateVerificationStatus.RootNotTrusted | CertificateVerificationStatus.UnknownCA | CertificateVerificationStatus.IncompleteChain));
 
@@ -145,12 +145,12 @@ namespace ComponentPro.Network.Tests
                 Assert.Equal(1, socket.RemoteCertificate.Count);
                 Assert.Equal("server.test", socket.RemoteCertificate[0].GetCommonName());
                 byte[] data = Encoding.ASCII.GetBytes("hello tls\n");
-                socket.c_UDB(data, 0, data.Length, SocketFlags.None);
+                socket.Send(data, 0, data.Length, SocketFlags.None);
                 Assert.Equal("slt olleh", ReadLine(socket));
             }
             finally
             {
-                socket.c_ZDB();
+                socket.Close();
             }
         }
         [Fact]
@@ -163,12 +163,12 @@ namespace ComponentPro.Network.Tests
                 socket.Parameters.Certificates = new Pkcs7CertChain(X509Certificate.FromPFX(files["server.pfx"], CertificateFiles.Password));
                 socket.Secure();
                 byte[] data = Encoding.ASCII.GetBytes("signed in\n");
-                socket.c_UDB(data, 0, data.Length, SocketFlags.None);
+                socket.Send(data, 0, data.Length, SocketFlags.None);
                 Assert.Equal("ni dengis", ReadLine(socket));
             }
             finally
             {
-                socket.c_ZDB();
+                socket.Close();
             }
         }
 
@@ -183,7 +183,7 @@ namespace ComponentPro.Network.Tests
             }
             finally
             {
-                socket.c_ZDB();
+                socket.Close();
             }
         }
         [Fact]
@@ -211,12 +211,12 @@ namespace ComponentPro.Network.Tests
             {
                 socket.Secure();
                 byte[] data = Encoding.ASCII.GetBytes("tls 1.1 offered\n");
-                socket.c_UDB(data, 0, data.Length, SocketFlags.None);
+                socket.Send(data, 0, data.Length, SocketFlags.None);
                 Assert.Equal("TLS 1.1 OFFERED", ReadLine(socket));
             }
             finally
             {
-                socket.c_ZDB();
+                socket.Close();
                 serverThread.Join(10000);
                 listener.Stop();
             }

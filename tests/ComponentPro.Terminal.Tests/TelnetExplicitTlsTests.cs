@@ -127,9 +127,9 @@ namespace ComponentPro.Terminal.Tests
                     tls.Parameters.Certificates = new Pkcs7CertChain(X509Certificate.FromPFX(Path.Combine(dir, "server.pfx"), "secret"));
                     tls.Secure();
                     byte[] prompt = Encoding.ASCII.GetBytes("secure login: ");
-                    tls.c_UDB(prompt, 0, prompt.Length, SocketFlags.None);
+                    tls.Send(prompt, 0, prompt.Length, SocketFlags.None);
                     Thread.Sleep(500);
-                    tls.c_ZDB();
+                    tls.Close();
                 }
                 catch (Exception e)
                 {

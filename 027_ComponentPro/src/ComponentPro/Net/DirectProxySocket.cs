@@ -41,18 +41,18 @@ namespace ComponentPro.Net {
             return returnValue;
         }
         /// <summary>
-        /// The host overload passes IPAddress.None, which c_QDB ignores because the host is
-        /// non-null; the endpoint overload passes a null host so that c_QDB uses the address as
+        /// The host overload passes IPAddress.None, which Connect ignores because the host is
+        /// non-null; the endpoint overload passes a null host so that Connect uses the address as
         /// given.
         /// </summary>
-        public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Connect", new ConnectHandler(c_QDB), new object[] { host, IPAddress.None, port }); } public override IAsyncResult c_T8C(IPEndPoint remoteEndPoint, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Connect", new ConnectHandler(c_QDB), new object[] { null, remoteEndPoint.Address, remoteEndPoint.Port }); }
-        public override IAsyncResult c_W8C(AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Accept", new AcceptHandler(c_CKC)); }
-        public override IAsyncResult c_V8C(ProxyChannel controlSocket, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Listen", new ListenHandler(c_AKC), new object[] { controlSocket }); }
-        public override void c_X8C(IAsyncResult asyncResult) { EndAsyncCall(asyncResult, "Connect"); }
-        public override void c_Z8C(IAsyncResult asyncResult) { EndAsyncCall(asyncResult, "Accept"); }
-        public override IPEndPoint c_Y8C(IAsyncResult asyncResult) { return (IPEndPoint)EndAsyncCall(asyncResult, "Listen"); }
+        public override IAsyncResult BeginConnect(string host, int port, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Connect", new ConnectHandler(Connect), new object[] { host, IPAddress.None, port }); } public override IAsyncResult BeginConnect(IPEndPoint remoteEndPoint, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Connect", new ConnectHandler(Connect), new object[] { null, remoteEndPoint.Address, remoteEndPoint.Port }); }
+        public override IAsyncResult BeginAccept(AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Accept", new AcceptHandler(Accept)); }
+        public override IAsyncResult BeginListen(ProxyChannel controlSocket, AsyncCallback callback, object state) { return StartAsyncCall(callback, state, "Listen", new ListenHandler(Listen), new object[] { controlSocket }); }
+        public override void EndConnect(IAsyncResult asyncResult) { EndAsyncCall(asyncResult, "Connect"); }
+        public override void EndAccept(IAsyncResult asyncResult) { EndAsyncCall(asyncResult, "Accept"); }
+        public override IPEndPoint EndListen(IAsyncResult asyncResult) { return (IPEndPoint)EndAsyncCall(asyncResult, "Listen"); }
         delegate void ConnectHandler(string host, IPAddress address, int port); delegate void AcceptHandler(); delegate IPEndPoint ListenHandler(ProxyChannel controlSocket);
-        internal void c_QDB(string host, IPAddress address, int port) {
+        internal void Connect(string host, IPAddress address, int port) {
             IPEndPoint endPoint;
             if (host != null) {
                 IPHostEntry hostEntry;
@@ -70,20 +70,20 @@ namespace ComponentPro.Net {
             }
             // The socket is created only after resolution, so its address family matches the
             // endpoint being connected.
-            AttachSocket(c_NDB(endPoint.AddressFamily), true);
+            AttachSocket(CreateSocket(endPoint.AddressFamily), true);
             try {
-                c_OUB.Connect(endPoint);
+                InnerSocket.Connect(endPoint);
             } catch (SocketException socketError) {
                 throw new ProxySocketException(socketError, ProxySocketExceptionStatus.ConnectionFailed);
             } catch (Exception ex) {
                 throw new ProxySocketException(ex.Message, ProxySocketExceptionStatus.ConnectionFailed, ex);
             }
         }
-        public IPEndPoint c_AKC(ProxyChannel controlSocket) {
+        public IPEndPoint Listen(ProxyChannel controlSocket) {
             try {
                 // The listener uses the same local address as the control socket.
-                IPEndPoint localEndPoint = (IPEndPoint)controlSocket.c_OUB.LocalEndPoint;
-                listenerSocket = c_NDB(localEndPoint.AddressFamily);
+                IPEndPoint localEndPoint = (IPEndPoint)controlSocket.InnerSocket.LocalEndPoint;
+                listenerSocket = CreateSocket(localEndPoint.AddressFamily);
                 LocalPortRange.Bind(listenerSocket, localEndPoint.Address);
                 listenerSocket.Listen(0);
                 // The bound endpoint is returned, so the caller learns the port in use.
@@ -92,9 +92,9 @@ namespace ComponentPro.Net {
                 throw new ProxySocketException(socketError);
             }
         }
-        public void c_CKC() {
+        public void Accept() {
             try {
-                // c_AKC must run first to set listenerSocket; only one connection is accepted,
+                // Listen must run first to set listenerSocket; only one connection is accepted,
                 // then the listener is closed.
                 Socket acceptedSocket = listenerSocket.Accept();
                 AttachSocket(acceptedSocket, false);
@@ -103,7 +103,7 @@ namespace ComponentPro.Net {
                 throw new ProxySocketException(socketError);
             }
         }
-        public override void c_ZDB() {
+        public override void Close() {
             // listenerSocket is set only after a Listen call.
             if (listenerSocket != null) listenerSocket.Close();
         }

@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.Diagnostics;
 
 namespace ComponentPro.Net {
-    internal partial class ProxySocket: c_SA, ISocket {
+    internal partial class ProxySocket: IStreamSocket, ISocket {
         private ProxyChannel proxyChannel;
         private Socket innerSocket;
         private int receiveBufferSize= 8192;
@@ -46,7 +46,7 @@ namespace ComponentPro.Net {
             get { return sendBufferSize; }
             set { sendBufferSize= Math.Max(1024, value); }
         }
-        public int c_Q7A {
+        public int Timeout {
             get {
                 if (socketTimeout == int.MaxValue) {
                     return -1;
@@ -71,17 +71,17 @@ namespace ComponentPro.Net {
                 }
                 ProxyChannel controlChannel= proxyChannel;
                 if (controlChannel != null) {
-                    controlChannel.c_Q7A= socketTimeout;
+                    controlChannel.Timeout= socketTimeout;
                 }
             }
         }
-        public Socket c_OUB {
+        public Socket InnerSocket {
             get { return innerSocket; }
         }
-        c_RA c_SA.c_AEB {
+        IStreamSocketFactory IStreamSocket.Factory {
             get { return proxy; }
         }
-        public EndPoint c_DEB {
+        public EndPoint RemoteEndPoint {
             get {
                 if (innerSocket == null) {
                     return null;
@@ -90,7 +90,7 @@ namespace ComponentPro.Net {
                 }
             }
         }
-        public EndPoint c_CEB {
+        public EndPoint LocalEndPoint {
             get {
                 if (innerSocket == null) {
                     return null;
@@ -99,7 +99,7 @@ namespace ComponentPro.Net {
                 }
             }
         }
-        public int c_SUB {
+        public int Available {
             get {
                 if (innerSocket == null) {
                     return 0;
@@ -108,7 +108,7 @@ namespace ComponentPro.Net {
                 }
             }
         }
-        public bool c_BEB {
+        public bool Connected {
             get {
                 if (innerSocket == null) {
                     return false;
@@ -117,7 +117,7 @@ namespace ComponentPro.Net {
                 }
             }
         }
-        public bool c_ODB(int microSeconds, SelectMode mode) {
+        public bool Poll(int microSeconds, SelectMode mode) {
             if (innerSocket == null) {
                 return true;
             }
@@ -126,14 +126,14 @@ namespace ComponentPro.Net {
             } catch (SocketException excp) {
                 int errorCode = excp.ErrorCode;
                 if (errorCode == 10038) {
-                    c_ZDB();
+                    Close();
                     return true;
                 } else {
                     throw;
                 }
             }
         }
-        public IntPtr c_NBD {
+        public IntPtr Handle {
             get {
                 if (innerSocket == null) {
                     return IntPtr.Zero;
@@ -195,7 +195,7 @@ namespace ComponentPro.Net {
             proxy.Encoding= proxySettings.Encoding;
             proxy.SendRetryTimeout= proxySettings.SendRetryTimeout;
             proxyChannel= channel;
-            innerSocket= proxyChannel.c_OUB;
+            innerSocket= proxyChannel.InnerSocket;
         }
         public ProxySocket(ProxyType proxyType, ProxyHttpConnectAuthMethod authMethod, string proxyHost, int proxyPort, string userName, string password, string domain): this() {
             proxy= new WebProxyEx();
@@ -213,7 +213,7 @@ namespace ComponentPro.Net {
             proxy.Domain= domain;
             proxy.AuthenticationMethod= authMethod;
             proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
-            innerSocket= proxyChannel.c_OUB;
+            innerSocket= proxyChannel.InnerSocket;
             InitBufferSizes();
         }
         private void CheckConnected() {
@@ -235,16 +235,16 @@ namespace ComponentPro.Net {
                 proxyChannel= ProxyChannel.Create(proxy, socketTimeout, true);
             }
         }
-        public int c_UDB(byte[] buffer) {
-            return c_UDB(buffer, 0, buffer.Length, SocketFlags.None);
+        public int Send(byte[] buffer) {
+            return Send(buffer, 0, buffer.Length, SocketFlags.None);
         }
-        public int c_UDB(byte[] buffer, SocketFlags socketFlags) {
-            return c_UDB(buffer, 0, buffer.Length, socketFlags);
+        public int Send(byte[] buffer, SocketFlags socketFlags) {
+            return Send(buffer, 0, buffer.Length, socketFlags);
         }
-        public int c_UDB(byte[] buffer, int size, SocketFlags socketFlags) {
-            return c_UDB(buffer, 0, size, socketFlags);
+        public int Send(byte[] buffer, int size, SocketFlags socketFlags) {
+            return Send(buffer, 0, size, socketFlags);
         }
-        public int c_UDB(byte[] buffer, int offset, int size, SocketFlags socketFlags) {
+        public int Send(byte[] buffer, int offset, int size, SocketFlags socketFlags) {
             CheckConnected();
             int sizeToSend= size;
             int sendResult= innerSocket.Send(buffer, offset, sizeToSend, socketFlags);
@@ -280,41 +280,41 @@ namespace ComponentPro.Net {
             // Throw an exception to indicate that not all data has been sent.
             throw new ProxySocketException(ProxyMessages.IncompleteBlockSent, ProxySocketExceptionStatus.SendRetryTimeout);
         }
-        public IAsyncResult c_V9C(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
+        public IAsyncResult BeginSend(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
             CheckConnected();
             return innerSocket.BeginSend(buffer, offset, size, socketFlags, callback, state);
         }
-        public int c_VBD(IAsyncResult asyncResult) {
+        public int EndSend(IAsyncResult asyncResult) {
             CheckConnected();
             return innerSocket.EndSend(asyncResult);
         }
-        public int c_WDB(byte[] buffer) {
+        public int Receive(byte[] buffer) {
             CheckConnected();
             return innerSocket.Receive(buffer, 0, buffer.Length, SocketFlags.None);
         }
-        public int c_WDB(byte[] buffer, SocketFlags socketFlags) {
+        public int Receive(byte[] buffer, SocketFlags socketFlags) {
             CheckConnected();
             return innerSocket.Receive(buffer, 0, buffer.Length, socketFlags);
         }
-        public int c_WDB(byte[] buffer, int size, SocketFlags socketFlags) {
+        public int Receive(byte[] buffer, int size, SocketFlags socketFlags) {
             CheckConnected();
             return innerSocket.Receive(buffer, 0, size, socketFlags);
         }
-        public int c_WDB(byte[] buffer, int offset, int size, SocketFlags socketFlags) {
+        public int Receive(byte[] buffer, int offset, int size, SocketFlags socketFlags) {
             CheckConnected();
             return innerSocket.Receive(buffer, offset, size, socketFlags);
         }
-        public IAsyncResult c_WBD(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
+        public IAsyncResult BeginReceive(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
             CheckConnected();
             return innerSocket.BeginReceive(buffer, offset, size, socketFlags, callback, state);
         }
-        public int c_XBD(IAsyncResult asyncResult) {
+        public int EndReceive(IAsyncResult asyncResult) {
             CheckConnected();
             return innerSocket.EndReceive(asyncResult);
         }
-        public void c_ZDB() {
+        public void Close() {
             if (proxyChannel != null) {
-                proxyChannel.c_ZDB();
+                proxyChannel.Close();
                 proxyChannel= null;
             }
             if (innerSocket != null) {
@@ -322,7 +322,7 @@ namespace ComponentPro.Net {
                 innerSocket= null;
             }
         }
-        public void c_XDB(SocketShutdown how) {
+        public void Shutdown(SocketShutdown how) {
             CheckConnected();
             innerSocket.Shutdown(how);
         }
@@ -337,8 +337,8 @@ namespace ComponentPro.Net {
             }
             return hostName;
         }
-        public static bool c_W3C(string hostName) {
-            return NetworkHelpers.c_W3C(hostName);
+        public static bool IsValidHostName(string hostName) {
+            return NetworkHelpers.IsValidHostName(hostName);
         }
         public static IPEndPoint GetEndPoint(string hostName, int port) {
             return NetworkHelpers.GetEndPoint(hostName, port);
@@ -368,35 +368,35 @@ namespace ComponentPro.Net {
         public static byte[] GetAddressBytes(IPAddress address) {
             return address.GetAddressBytes();
         }
-        public EndPoint c_AKC(c_SA controlSocket) {
+        public EndPoint Listen(IStreamSocket controlSocket) {
             if (controlSocket == null) {
                 throw new ArgumentNullException("controlSocket");
             }
-            IAsyncResult ar= proxyChannel.c_V8C(((ProxySocket) controlSocket).proxyChannel, null, null);
-            IPEndPoint endPoint= proxyChannel.c_Y8C(ar);
-            innerSocket= proxyChannel.c_OUB;
+            IAsyncResult ar= proxyChannel.BeginListen(((ProxySocket) controlSocket).proxyChannel, null, null);
+            IPEndPoint endPoint= proxyChannel.EndListen(ar);
+            innerSocket= proxyChannel.InnerSocket;
             return endPoint;
         }
-        public void c_QDB(string serverName, int serverPort) {
-            IAsyncResult ar= c_T8C(serverName, serverPort, null, null);
-            proxyChannel.c_X8C(ar);
-            innerSocket= proxyChannel.c_OUB;
+        public void Connect(string serverName, int serverPort) {
+            IAsyncResult ar= BeginConnect(serverName, serverPort, null, null);
+            proxyChannel.EndConnect(ar);
+            innerSocket= proxyChannel.InnerSocket;
         }
-        public void c_QDB(EndPoint remoteEP) {
-            IAsyncResult ar= c_T8C(remoteEP, null, null);
-            proxyChannel.c_X8C(ar);
-            innerSocket= proxyChannel.c_OUB;
+        public void Connect(EndPoint remoteEP) {
+            IAsyncResult ar= BeginConnect(remoteEP, null, null);
+            proxyChannel.EndConnect(ar);
+            innerSocket= proxyChannel.InnerSocket;
         }
-        public c_SA c_CKC() {
-            IAsyncResult ar= c_W8C(null, null);
-            proxyChannel.c_Z8C(ar);
+        public IStreamSocket Accept() {
+            IAsyncResult ar= BeginAccept(null, null);
+            proxyChannel.EndAccept(ar);
             ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
             proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
             proxyChannel.SendBufferSize= sendBufferSize;
             proxyChannel.ReceiveBufferSize= receiveBufferSize;
             return passiveInfo;
         }
-        public IAsyncResult c_V8C(c_SA controlSocket, AsyncCallback callback, Object state) {
+        public IAsyncResult BeginListen(IStreamSocket controlSocket, AsyncCallback callback, Object state) {
             if (controlSocket == null) {
                 throw new ArgumentNullException("controlSocket");
             }
@@ -405,13 +405,13 @@ namespace ComponentPro.Net {
             if (controlInfo == null || controlInfo.ProxyType != ProxyType) {
                 throw new ProxySocketException(ProxyMessages.ControlSocketMismatch, ProxySocketExceptionStatus.UnknownError);
             }
-            return proxyChannel.c_V8C(controlInfo.proxyChannel, callback, state);
+            return proxyChannel.BeginListen(controlInfo.proxyChannel, callback, state);
         }
-        public IAsyncResult c_W8C(AsyncCallback callback, Object state) {
+        public IAsyncResult BeginAccept(AsyncCallback callback, Object state) {
             CheckNotDisposed();
-            return proxyChannel.c_W8C(callback, state);
+            return proxyChannel.BeginAccept(callback, state);
         }
-        public IAsyncResult c_T8C(string serverName, int serverPort, AsyncCallback callback, Object state) {
+        public IAsyncResult BeginConnect(string serverName, int serverPort, AsyncCallback callback, Object state) {
             if (serverName == null) {
                 throw new ArgumentNullException("serverName");
             }
@@ -424,12 +424,12 @@ namespace ComponentPro.Net {
             proxyChannel.ReceiveBufferSize= receiveBufferSize;
             IPEndPoint remoteEP= GetEndPoint(serverName, serverPort);
             if (remoteEP != null) {
-                return proxyChannel.c_T8C(remoteEP, callback, state);
+                return proxyChannel.BeginConnect(remoteEP, callback, state);
             } else {
-                return proxyChannel.c_T8C(serverName, serverPort, callback, state);
+                return proxyChannel.BeginConnect(serverName, serverPort, callback, state);
             }
         }
-        public IAsyncResult c_T8C(EndPoint remoteEndPoint, AsyncCallback callback, Object state) {
+        public IAsyncResult BeginConnect(EndPoint remoteEndPoint, AsyncCallback callback, Object state) {
             if (remoteEndPoint == null) {
                 throw new ArgumentNullException("remoteEP");
             }
@@ -441,14 +441,14 @@ namespace ComponentPro.Net {
             ApplyBypass(remoteEP.Address.ToString(), remoteEP.Port);
             proxyChannel.SendBufferSize= sendBufferSize;
             proxyChannel.ReceiveBufferSize= receiveBufferSize;
-            return proxyChannel.c_T8C(remoteEP, callback, state);
+            return proxyChannel.BeginConnect(remoteEP, callback, state);
         }
-        public void c_X8C(IAsyncResult asyncResult) {
-            proxyChannel.c_X8C(asyncResult);
-            innerSocket= proxyChannel.c_OUB;
+        public void EndConnect(IAsyncResult asyncResult) {
+            proxyChannel.EndConnect(asyncResult);
+            innerSocket= proxyChannel.InnerSocket;
         }
-        public c_SA c_Z8C(IAsyncResult asyncResult) {
-            proxyChannel.c_Z8C(asyncResult);
+        public IStreamSocket EndAccept(IAsyncResult asyncResult) {
+            proxyChannel.EndAccept(asyncResult);
             ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
             switch (proxy.ProxyType) {
                 case ProxyType.Socks4:
@@ -463,18 +463,18 @@ namespace ComponentPro.Net {
             proxyChannel.ReceiveBufferSize= receiveBufferSize;
             return passiveInfo;
         }
-        public EndPoint c_Y8C(IAsyncResult asyncResult) {
-            EndPoint endPoint= proxyChannel.c_Y8C(asyncResult);
-            innerSocket= proxyChannel.c_OUB;
+        public EndPoint EndListen(IAsyncResult asyncResult) {
+            EndPoint endPoint= proxyChannel.EndListen(asyncResult);
+            innerSocket= proxyChannel.InnerSocket;
             return endPoint;
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message) {
+        internal static void WriteTrace(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), message);
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message, byte[] buffer, int offset, int length) {
+        internal static void WriteTrace(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message, byte[] buffer, int offset, int length) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), message, buffer, offset, length);
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string format, params object[] args) {
+        internal static void WriteTrace(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string format, params object[] args) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), format, args);
         }
     }

@@ -28,36 +28,36 @@ namespace ComponentPro.Net
 				"TLS", FormatHandshake(type, direction), data, offset, count);
 		}
 
-		c_RA c_SA.c_AEB
+		IStreamSocketFactory IStreamSocket.Factory
 		{
 			get { return this.Factory; }
 		}
 
-		int c_SA.c_Q7A
+		int IStreamSocket.Timeout
 		{
 			get { return this.Timeout; }
 			set { this.Timeout = value; }
 		}
 
 		/// <summary>Bytes ready to read: decrypted data once secured, else the inner socket's.</summary>
-		int c_SA.c_SUB
+		int IStreamSocket.Available
 		{
 			get
 			{
 				TlsSslHandshakeProtocol core = this._core;
-				return core == null ? this._inner.c_SUB : core.Available;
+				return core == null ? this._inner.Available : core.Available;
 			}
 		}
 
-		EndPoint c_SA.c_AKC(c_SA controlSocket)
+		EndPoint IStreamSocket.Listen(IStreamSocket controlSocket)
 		{
-			return this._inner.c_AKC(controlSocket);
+			return this._inner.Listen(controlSocket);
 		}
 
 		/// <summary>An accepted connection, as a TlsSocket with the same parameters (not yet secured).</summary>
-		c_SA c_SA.c_CKC()
+		IStreamSocket IStreamSocket.Accept()
 		{
-			TlsSocket accepted = new TlsSocket(this._inner.c_CKC());
+			TlsSocket accepted = new TlsSocket(this._inner.Accept());
 			accepted.Parameters = this._parameters;
 			return accepted;
 		}

@@ -7,10 +7,10 @@ using System.Text;
 namespace ComponentPro.Net
 {
 	/// <summary>
-	/// Adds TLS on top of an inner c_SA. Before Secure and after Unprotect, every call goes
+	/// Adds TLS on top of an inner IStreamSocket. Before Secure and after Unprotect, every call goes
 	/// straight to the inner socket.
 	/// </summary>
-	internal partial class TlsSocket : c_SA
+	internal partial class TlsSocket : IStreamSocket
 	{
 		public TlsSocket() : this(AddressFamily.InterNetwork)
 		{
@@ -39,7 +39,7 @@ namespace ComponentPro.Net
 			}
 		}
 
-		public TlsSocket(c_SA inner)
+		public TlsSocket(IStreamSocket inner)
 		{
 			this._inner = inner;
 			this._parameters = new SslConfig();
@@ -54,7 +54,7 @@ namespace ComponentPro.Net
 				{
 					return null;
 				}
-				return socketWrapper.c_OUB;
+				return socketWrapper.InnerSocket;
 			}
 		}
 
@@ -96,41 +96,41 @@ namespace ComponentPro.Net
 			}
 		}
 
-		public EndPoint c_DEB
+		public EndPoint RemoteEndPoint
 		{
 			get
 			{
-				return this._inner.c_DEB;
+				return this._inner.RemoteEndPoint;
 			}
 		}
 
-		public EndPoint c_CEB
+		public EndPoint LocalEndPoint
 		{
 			get
 			{
-				return this._inner.c_CEB;
+				return this._inner.LocalEndPoint;
 			}
 		}
 
-		public bool c_BEB
+		public bool Connected
 		{
 			get
 			{
 				TlsSslHandshakeProtocol core = this._core;
 				if (core == null)
 				{
-					return this._inner.c_BEB;
+					return this._inner.Connected;
 				}
 				return core.CanRead;
 			}
 		}
 
-		public bool c_ODB(int microSeconds, SelectMode mode)
+		public bool Poll(int microSeconds, SelectMode mode)
 		{
 			TlsSslHandshakeProtocol core = this._core;
 			if (core == null)
 			{
-				return this._inner.c_ODB(microSeconds, mode);
+				return this._inner.Poll(microSeconds, mode);
 			}
 			// Returns false only when polling the inner socket fails. The TlsRecordLayerState.Closed break returns
 			// true even if core.Available is still not positive.
@@ -142,7 +142,7 @@ namespace ComponentPro.Net
 					{
 						break;
 					}
-					if (!this._inner.c_ODB(microSeconds, mode))
+					if (!this._inner.Poll(microSeconds, mode))
 					{
 						return false;
 					}
@@ -306,34 +306,34 @@ namespace ComponentPro.Net
 		{
 		}
 
-		public int c_UDB(byte[] buffer)
+		public int Send(byte[] buffer)
 		{
-			return this.c_UDB(buffer, 0, buffer.Length, SocketFlags.None);
+			return this.Send(buffer, 0, buffer.Length, SocketFlags.None);
 		}
 
-		public int c_UDB(byte[] buffer, SocketFlags flags)
+		public int Send(byte[] buffer, SocketFlags flags)
 		{
-			return this.c_UDB(buffer, 0, buffer.Length, flags);
+			return this.Send(buffer, 0, buffer.Length, flags);
 		}
 
-		public int c_UDB(byte[] buffer, int size, SocketFlags flags)
+		public int Send(byte[] buffer, int size, SocketFlags flags)
 		{
-			return this.c_UDB(buffer, 0, size, flags);
+			return this.Send(buffer, 0, size, flags);
 		}
 
-		public int c_WDB(byte[] buffer)
+		public int Receive(byte[] buffer)
 		{
-			return this.c_WDB(buffer, 0, buffer.Length, SocketFlags.None);
+			return this.Receive(buffer, 0, buffer.Length, SocketFlags.None);
 		}
 
-		public int c_WDB(byte[] buffer, SocketFlags flags)
+		public int Receive(byte[] buffer, SocketFlags flags)
 		{
-			return this.c_WDB(buffer, 0, buffer.Length, flags);
+			return this.Receive(buffer, 0, buffer.Length, flags);
 		}
 
-		public int c_WDB(byte[] buffer, int size, SocketFlags flags)
+		public int Receive(byte[] buffer, int size, SocketFlags flags)
 		{
-			return this.c_WDB(buffer, 0, size, flags);
+			return this.Receive(buffer, 0, size, flags);
 		}
 
 		public void Secure()
@@ -369,7 +369,7 @@ namespace ComponentPro.Net
 			core.Unprotect();
 		}
 
-		public c_RA Factory
+		public IStreamSocketFactory Factory
 		{
 			get
 			{
@@ -377,34 +377,34 @@ namespace ComponentPro.Net
 			}
 		}
 
-		public void c_QDB(EndPoint remoteEP)
+		public void Connect(EndPoint remoteEP)
 		{
-			this._inner.c_QDB(remoteEP);
+			this._inner.Connect(remoteEP);
 		}
 
-		public void c_QDB(string host, int port)
+		public void Connect(string host, int port)
 		{
-			this._inner.c_QDB(host, port);
+			this._inner.Connect(host, port);
 		}
 
-		public int c_UDB(byte[] buffer, int offset, int size, SocketFlags flags)
+		public int Send(byte[] buffer, int offset, int size, SocketFlags flags)
 		{
 			TlsSslHandshakeProtocol core = this._core;
 			if (core == null)
 			{
-				return this._inner.c_UDB(buffer, offset, size, flags);
+				return this._inner.Send(buffer, offset, size, flags);
 			}
 			// core.Send returns no count, so the full size is reported as sent.
 			core.Send(buffer, offset, size);
 			return size;
 		}
 
-		public int c_WDB(byte[] buffer, int offset, int size, SocketFlags flags)
+		public int Receive(byte[] buffer, int offset, int size, SocketFlags flags)
 		{
 			TlsSslHandshakeProtocol core = this._core;
 			if (core == null)
 			{
-				return this._inner.c_WDB(buffer, offset, size, flags);
+				return this._inner.Receive(buffer, offset, size, flags);
 			}
 			return core.Receive(buffer, offset, size);
 		}
@@ -434,12 +434,12 @@ namespace ComponentPro.Net
 			return null;
 		}
 
-		public void c_XDB(SocketShutdown how)
+		public void Shutdown(SocketShutdown how)
 		{
-			this._inner.c_XDB(how);
+			this._inner.Shutdown(how);
 		}
 
-		public void c_ZDB()
+		public void Close()
 		{
 			// Repeated calls do nothing. When secured, only the core's Close is called, not the
 			// inner socket's.
@@ -455,10 +455,10 @@ namespace ComponentPro.Net
 				core.Close();
 				return;
 			}
-			this._inner.c_ZDB();
+			this._inner.Close();
 		}
 
-		private readonly c_SA _inner;
+		private readonly IStreamSocket _inner;
 
 		/// <summary>
 		/// 60 seconds, in milliseconds.
@@ -476,9 +476,9 @@ namespace ComponentPro.Net
 		/// <summary>
 		/// One shared factory. Every socket it makes is a default IPv4 TCP TlsSocket.
 		/// </summary>
-		private class SocketFactory : c_RA
+		private class SocketFactory : IStreamSocketFactory
 		{
-			public c_SA c_NDB()
+			public IStreamSocket CreateSocket()
 			{
 				return new TlsSocket();
 			}

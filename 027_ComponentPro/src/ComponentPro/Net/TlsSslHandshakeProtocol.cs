@@ -109,7 +109,7 @@ namespace ComponentPro.Net
         }
 
 
-        public TlsSslHandshakeProtocol(TlsSocket socket, c_SA inner,
+        public TlsSslHandshakeProtocol(TlsSocket socket, IStreamSocket inner,
             SslConfig config) : base(socket, inner, config)
         {
             link = socket;

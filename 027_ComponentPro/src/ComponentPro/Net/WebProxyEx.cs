@@ -5,7 +5,7 @@ namespace ComponentPro.Net
 	/// <summary>
 	/// Proxy settings (type, server, credentials) that make proxy sockets for them.
 	/// </summary>
-	public class WebProxyEx : c_RA, ISocketFactory
+	public class WebProxyEx : IStreamSocketFactory, ISocketFactory
 	{
 		private PortRange localPortRange = PortRange.Any;
 
@@ -75,7 +75,7 @@ namespace ComponentPro.Net
 			return ProxyType == ProxyType.None || string.IsNullOrEmpty(Server);
 		}
 
-		c_SA c_RA.c_NDB()
+		IStreamSocket IStreamSocketFactory.CreateSocket()
 		{
 			return new ProxySocket(this);
 		}

@@ -663,7 +663,7 @@ namespace ComponentPro.Net
 
 				if (socket != null)
 				{
-					socket.c_ZDB();
+					socket.Close();
 					socket = null;
 				}
 				throw;
@@ -685,7 +685,7 @@ namespace ComponentPro.Net
 			this.Disconnect();
 
 			CreateSocket();
-			socket.c_QDB(remoteEndPoint);
+			socket.Connect(remoteEndPoint);
 			active = true;
 		}
 
@@ -720,7 +720,7 @@ namespace ComponentPro.Net
 				Disconnect();
 
 				CreateSocket();
-				socket.c_QDB(hostname, port);
+				socket.Connect(hostname, port);
 				active = true;
 			}
 			catch (Exception ex)
@@ -755,7 +755,7 @@ namespace ComponentPro.Net
 			}
 			if (socket != null)
 			{
-				socket.c_ZDB();
+				socket.Close();
 				socket = null;
 			}
 			// With nothing open, this only clears the active flag.
@@ -787,14 +787,14 @@ namespace ComponentPro.Net
 			if (socket == null)
 				throw new InvalidOperationException("ProxyClient is not connected to a remote host.");
 
-			if (!socket.c_BEB)
+			if (!socket.Connected)
 				throw new InvalidOperationException("ProxyClient is not connected to a remote host.");
 
 			if (stream == null)
 			{
 				// The stream is created once and reused. Because it owns the socket, closing it
 				// closes the socket too.
-				stream = new NetworkStream(socket.c_OUB, true);
+				stream = new NetworkStream(socket.InnerSocket, true);
 			}
 
 			return stream;
@@ -805,7 +805,7 @@ namespace ComponentPro.Net
 			// The new socket captures the current proxy settings. The setters below throw while a
 			// socket exists, so these settings cannot change under a live connection.
 			socket = new ProxySocket(proxyType, authenticationMethod, proxyHost, proxyPort, userName, password, domain);
-			socket.c_Q7A = timeout;
+			socket.Timeout = timeout;
 		}
 
 		#region Async
@@ -923,7 +923,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return 0;
 
-				return socket.c_SUB;
+				return socket.Available;
 			}
 		}
 
@@ -934,7 +934,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return null;
 
-				return socket.c_OUB;
+				return socket.InnerSocket;
 			}
 		}
 
@@ -958,7 +958,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return false;
 
-				return socket.c_BEB;
+				return socket.Connected;
 			}
 		}
 
@@ -987,7 +987,7 @@ namespace ComponentPro.Net
 
 				if (socket != null)
 				{
-					socket.c_Q7A = value;
+					socket.Timeout = value;
 				}
 			}
 		}

@@ -610,7 +610,7 @@ namespace ComponentPro.Net
         /// the control connection's local address) and sends the command; TLS is negotiated on the data connection
         /// when the control connection is secured (PROT P).
         /// </summary>
-        c_SA OpenDataConnection(string command, long restartOffset, AsyncOperation asyncOp)
+        IStreamSocket OpenDataConnection(string command, long restartOffset, AsyncOperation asyncOp)
         {
             EnsureConnectedCore();
             SetTransferType(ef, asyncOp);
@@ -619,7 +619,7 @@ namespace ComponentPro.Net
                 Execute(ee == FtpTransferMode.Zlib ? "MODE Z" : ee == FtpTransferMode.Block ? "MODE B" : "MODE S", 2, asyncOp);
                 currentTransferMode = ee;
             }
-            c_SA socket;
+            IStreamSocket socket;
             System.Net.Sockets.Socket listener = null;
             try
             {
@@ -632,9 +632,9 @@ namespace ComponentPro.Net
                     if (control != null && !target.Address.Equals(control.Address))
                         target = new IPEndPoint(control.Address, target.Port);
                     // Through the factory SetSocketFactory set (a proxy, for one), else directly.
-                    socket = socketFactory != null ? (c_SA)socketFactory.CreateSocket() : ((c_RA)ActiveProxy).c_NDB();
-                    socket.c_Q7A = q;
-                    socket.c_QDB(target);
+                    socket = socketFactory != null ? (IStreamSocket)socketFactory.CreateSocket() : ((IStreamSocketFactory)ActiveProxy).CreateSocket();
+                    socket.Timeout = q;
+                    socket.Connect(target);
                 }
                 else
                 {
@@ -654,7 +654,7 @@ namespace ComponentPro.Net
                 if (start.Group != 1)
                 {
                     if (socket != null)
-                        socket.c_ZDB();
+                        socket.Close();
                     throw new FtpException(start);
                 }
                 if (listener != null)
@@ -686,7 +686,7 @@ namespace ComponentPro.Net
         /// </summary>
         long ReceiveData(string command, long restartOffset, Stream output, ProgressFileItem item, AsyncOperation asyncOp, long length = -1)
         {
-            c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
+            IStreamSocket socket = OpenDataConnection(command, restartOffset, asyncOp);
             long total = 0;
             bool aborted = false;
             SetState(RemoteFileSystemState.Receiving, asyncOp);
@@ -721,13 +721,13 @@ namespace ComponentPro.Net
             {
                 // A canceled or broken transfer: the server's reply to it (226 or 426) is read, so the next
                 // command does not take it for its own.
-                socket.c_ZDB();
+                socket.Close();
                 try { ReadResponse(0, asyncOp); }
                 catch (FtpException) { }
                 SetState(RemoteFileSystemState.Ready, asyncOp);
                 throw;
             }
-            socket.c_ZDB();
+            socket.Close();
             // a transfer cut short at its length may end with 426 rather than 226; after ABOR the reply to it follows
             if (aborted)
                 ReadResponse(0, asyncOp);
@@ -739,7 +739,7 @@ namespace ComponentPro.Net
         /// <summary>Writes the stream to the data connection of a command (STOR, APPE); returns the bytes written.</summary>
         long SendData(string command, long restartOffset, Stream input, ProgressFileItem item, AsyncOperation asyncOp, long length = -1)
         {
-            c_SA socket = OpenDataConnection(command, restartOffset, asyncOp);
+            IStreamSocket socket = OpenDataConnection(command, restartOffset, asyncOp);
             FtpResponse started = lastResponse;
             long total = 0;
             SetState(RemoteFileSystemState.Sending, asyncOp);
@@ -771,13 +771,13 @@ namespace ComponentPro.Net
             {
                 // A canceled or broken transfer: the server's reply to it (226 or 426) is read, so the next
                 // command does not take it for its own.
-                socket.c_ZDB();
+                socket.Close();
                 try { ReadResponse(0, asyncOp); }
                 catch (FtpException) { }
                 SetState(RemoteFileSystemState.Ready, asyncOp);
                 throw;
             }
-            socket.c_ZDB();
+            socket.Close();
             ReadResponse(2, asyncOp);
             if (command == "STOU")
                 lastResponse = started;
@@ -801,15 +801,15 @@ namespace ComponentPro.Net
         {
             readonly Ftp ftp;
             readonly AsyncOperation asyncOp;
-            c_SA socket;
+            IStreamSocket socket;
 
-            public DataTransferStream(Ftp ftp, c_SA socket, AsyncOperation asyncOp) : base(socket) { this.ftp = ftp; this.socket = socket; this.asyncOp = asyncOp; }
+            public DataTransferStream(Ftp ftp, IStreamSocket socket, AsyncOperation asyncOp) : base(socket) { this.ftp = ftp; this.socket = socket; this.asyncOp = asyncOp; }
 
             public override void Close()
             {
                 if (socket == null)
                     return;
-                socket.c_ZDB();
+                socket.Close();
                 socket = null;
                 ftp.ReadResponse(2, asyncOp);
                 base.Close();
@@ -1229,7 +1229,7 @@ namespace ComponentPro.Net
         /// </summary>
         public void Secure(SslConfig config)
         {
-            TlsSocket tls = new TlsSocket((c_SA)controlSocket);
+            TlsSocket tls = new TlsSocket((IStreamSocket)controlSocket);
             tls.Parameters = config;
             tls.Timeout = ftp.Timeout;
             tls.Secure();
@@ -1257,26 +1257,26 @@ namespace ComponentPro.Net
 
         public TlsSession Session { get { return tls.Session; } }
         public int Timeout { get { return tls.Timeout; } set { tls.Timeout = value; } }
-        public EndPoint RemoteEndPoint { get { return tls.c_DEB; } }
-        public EndPoint LocalEndPoint { get { return tls.c_CEB; } }
-        public int Send(byte[] buffer, int offset, int count, SocketFlags flags) { return tls.c_UDB(buffer, offset, count, flags); }
-        public int Receive(byte[] buffer, int offset, int count, SocketFlags flags) { return tls.c_WDB(buffer, offset, count, flags); }
-        public bool Poll(int microSeconds, SelectMode mode) { return tls.c_ODB(microSeconds, mode); }
-        public void Connect(string host, int port) { tls.c_QDB(host, port); }
-        public void Connect(EndPoint remoteEndPoint) { tls.c_QDB(remoteEndPoint); }
+        public EndPoint RemoteEndPoint { get { return tls.RemoteEndPoint; } }
+        public EndPoint LocalEndPoint { get { return tls.LocalEndPoint; } }
+        public int Send(byte[] buffer, int offset, int count, SocketFlags flags) { return tls.Send(buffer, offset, count, flags); }
+        public int Receive(byte[] buffer, int offset, int count, SocketFlags flags) { return tls.Receive(buffer, offset, count, flags); }
+        public bool Poll(int microSeconds, SelectMode mode) { return tls.Poll(microSeconds, mode); }
+        public void Connect(string host, int port) { tls.Connect(host, port); }
+        public void Connect(EndPoint remoteEndPoint) { tls.Connect(remoteEndPoint); }
         public ISocketFactory Factory { get { return null; } }
-        public bool Connected { get { return tls.c_BEB; } }
-        public void Shutdown(SocketShutdown how) { tls.c_XDB(how); }
-        public void Close() { tls.c_ZDB(); }
+        public bool Connected { get { return tls.Connected; } }
+        public void Shutdown(SocketShutdown how) { tls.Shutdown(how); }
+        public void Close() { tls.Close(); }
         public void ReInitSecurityContext() { tls.Unprotect(); }
     }
 
     /// <summary>The data connection as a stream (the zlib streams of MODE Z read and write through it).</summary>
     internal class DataSocketStream : Stream
     {
-        readonly c_SA socket;
+        readonly IStreamSocket socket;
 
-        public DataSocketStream(c_SA socket) { this.socket = socket; }
+        public DataSocketStream(IStreamSocket socket) { this.socket = socket; }
 
         public override bool CanRead { get { return true; } }
         public override bool CanSeek { get { return false; } }
@@ -1284,12 +1284,12 @@ namespace ComponentPro.Net
         public override long Length { get { throw new NotSupportedException(); } }
         public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
         public override void Flush() { }
-        public override int Read(byte[] buffer, int offset, int count) { return socket.c_WDB(buffer, offset, count, SocketFlags.None); }
+        public override int Read(byte[] buffer, int offset, int count) { return socket.Receive(buffer, offset, count, SocketFlags.None); }
         public override void Write(byte[] buffer, int offset, int count)
         {
             while (count > 0)
             {
-                int sent = socket.c_UDB(buffer, offset, count, SocketFlags.None);
+                int sent = socket.Send(buffer, offset, count, SocketFlags.None);
                 offset += sent;
                 count -= sent;
             }

@@ -114,11 +114,11 @@ namespace ComponentPro.Net
 
     static class SocketHelper
     {
-        /// <summary>The state of a socket of the control connection (c_BEB: the inner socket is connected).</summary>
+        /// <summary>The state of a socket of the control connection (Connected: the inner socket is connected).</summary>
         internal static SocketState GetState(ISocket socket)
         {
-            c_SA inner = socket as c_SA;
-            return inner == null || inner.c_BEB ? SocketState.Connected : SocketState.Closed;
+            IStreamSocket inner = socket as IStreamSocket;
+            return inner == null || inner.Connected ? SocketState.Connected : SocketState.Closed;
         }
     }
 

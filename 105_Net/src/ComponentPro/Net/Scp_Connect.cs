@@ -27,7 +27,7 @@ namespace ComponentPro.Net
             {
                 throw new ArgumentException("Argument cannot be empty.", "serverName");
             }
-            if (!ProxySocket.c_W3C(serverName))
+            if (!ProxySocket.IsValidHostName(serverName))
             {
                 throw new ArgumentException("Hostname is invalid.", "serverName");
             }

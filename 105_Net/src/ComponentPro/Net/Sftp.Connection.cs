@@ -401,7 +401,7 @@ namespace ComponentPro.Net
 			if (serverName.Length == 0)
 				throw new ArgumentException("Argument cannot be empty.", "serverName");
 
-			if (!ProxySocket.c_W3C(serverName))
+			if (!ProxySocket.IsValidHostName(serverName))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			// Valid TCP ports are 1 to 65535; 0 and negative values are rejected.

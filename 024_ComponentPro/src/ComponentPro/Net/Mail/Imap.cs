@@ -80,7 +80,7 @@ namespace ComponentPro.Net.Mail {
 		int serverPort;
 		Encoding encoding;
 		ImapConfig config;
-		c_RA connectionSettings;
+		IStreamSocketFactory connectionSettings;
 		ImapChannel connection;
 		MailClientState state;
 		MailClientTransferState transferState;
@@ -888,7 +888,7 @@ namespace ComponentPro.Net.Mail {
 				else
 					port = DefaultImplicitSslPort;
 			}
-			if ( !NetworkHelpers.c_W3C(host))
+			if ( !NetworkHelpers.IsValidHostName(host))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 			if (port < 1 || port > 65535)
 				throw new ArgumentOutOfRangeException("serverPort", port, "Port is out of range of valid values.");

@@ -391,7 +391,7 @@ namespace ComponentPro.Net.Mail
         private object syncRoot = new object();
         private Encoding encoding = Encoding.UTF8;
         private Pop3Config config;
-        private c_RA proxy;
+        private IStreamSocketFactory proxy;
         private Pop3Channel connection;
         private int timeout = 60000;
         private int abortTimeout = 3000;
@@ -669,7 +669,7 @@ namespace ComponentPro.Net.Mail
                 lock ( syncRoot )
                 {
                     EnsureConnected();
-                    return connection.c_CEB;
+                    return connection.LocalEndPoint;
                 }
             }
         }
@@ -686,7 +686,7 @@ namespace ComponentPro.Net.Mail
                 lock ( syncRoot )
                 {
                     EnsureConnected();
-                    return connection.c_DEB;
+                    return connection.RemoteEndPoint;
                 }
             }
         }

@@ -522,7 +522,7 @@ namespace ComponentPro.Net.Mail
 			    if ( security != SecurityMode.Implicit ) serverPort = DefaultPort;
 			    else serverPort = DefaultImplicitSslPort;
 			}
-			if ( !NetworkHelpers.c_W3C( serverName ) )
+			if ( !NetworkHelpers.IsValidHostName( serverName ) )
 			    throw new ArgumentException( "Hostname is invalid.", "serverName" );
 			if ( ( serverPort < 1 ) || ( serverPort > 65535 ) )
 			    throw new ArgumentOutOfRangeException( "serverPort", serverPort, "Port is out of range of valid values." );

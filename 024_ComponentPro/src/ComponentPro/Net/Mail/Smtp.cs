@@ -55,7 +55,7 @@ namespace ComponentPro.Net.Mail
 
 		// Client state
 		private SmtpConfig _config;
-		private c_RA _proxy;
+		private IStreamSocketFactory _proxy;
 		private string _fromDomain;
 		private DeliveryStatusNotificationReturnMessageMethod _dsnReturnMethod;
 		private SmtpChannel _channel;
@@ -863,7 +863,7 @@ namespace ComponentPro.Net.Mail
 						break;
 				} // switch
 			} // if
-			if (!NetworkHelpers.c_W3C(serverName))
+			if (!NetworkHelpers.IsValidHostName(serverName))
 			{
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 			} // if

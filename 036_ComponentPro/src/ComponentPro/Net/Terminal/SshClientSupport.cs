@@ -106,7 +106,7 @@ namespace ComponentPro.Net.Terminal
 
 		public static bool IsHostnameString(string name)
 		{
-			return ProxySocket.c_W3C(name);
+			return ProxySocket.IsValidHostName(name);
 		}
 
 		/// <summary>
@@ -114,7 +114,7 @@ namespace ComponentPro.Net.Terminal
 		/// </summary>
 		public Socket Socket
 		{
-			get { ProxySocket proxy = socket as ProxySocket; return proxy == null ? null : proxy.c_OUB; }
+			get { ProxySocket proxy = socket as ProxySocket; return proxy == null ? null : proxy.InnerSocket; }
 		}
 
 		public override int Timeout

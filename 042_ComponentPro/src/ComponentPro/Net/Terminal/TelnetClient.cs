@@ -117,7 +117,7 @@ namespace ComponentPro.Net.Terminal
                     "serverName");
             }
 
-            if (!ProxySocket.c_W3C(serverName))
+            if (!ProxySocket.IsValidHostName(serverName))
             {
                 throw new ArgumentException("Hostname is invalid.",
                     "serverName");

@@ -210,7 +210,7 @@ namespace ComponentPro.Net.Terminal
                     default:
                         ProxySocket proxySocket = m_Socket as ProxySocket;
                         if( proxySocket != null )
-                            proxySocket.c_OUB.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline, 1 );
+                            proxySocket.InnerSocket.SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline, 1 );
                         break;
                 }
 
@@ -854,7 +854,7 @@ namespace ComponentPro.Net.Terminal
                     throw new ObjectDisposedException( "Telnet channel has been already closed." );
 
                 Log( TraceEventType.Verbose, "Upgrading connection to SSL." );
-                m_TlsSocket = new TlsSocket( (c_SA)m_Socket );
+                m_TlsSocket = new TlsSocket( (IStreamSocket)m_Socket );
                 m_TlsSocket.Timeout = m_Socket.Timeout;
                 // From here on all reads and writes go through the TLS socket. Close also clears
                 // m_TlsSocket.
