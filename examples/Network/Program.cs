@@ -215,7 +215,7 @@ namespace NetworkExample
         {
             StringBuilder line = new StringBuilder();
             byte[] buffer = new byte[1];
-            while (socket.c_WDB(buffer, 0, 1, System.Net.Sockets.SocketFlags.None) == 1 && buffer[0] != (byte)'\n')
+            while (socket.Receive(buffer, 0, 1, System.Net.Sockets.SocketFlags.None) == 1 && buffer[0] != (byte)'\n')
             {
                 line.Append((char)buffer[0]);
             }
@@ -239,7 +239,7 @@ namespace NetworkExample
                 {
                     socket.Parameters.Certificates = new Pkcs7CertChain(Certificate.FromPFX(args[5], args[6]));
                 }
-                socket.c_QDB(args[1], int.Parse(args[2]));
+                socket.Connect(args[1], int.Parse(args[2]));
                 try
                 {
                     socket.Secure();
@@ -251,12 +251,12 @@ namespace NetworkExample
                 }
                 Console.WriteLine("Secured: " + socket.Cipher);
                 byte[] request = Encoding.ASCII.GetBytes(args[3] + "\n");
-                socket.c_UDB(request, 0, request.Length, System.Net.Sockets.SocketFlags.None);
+                socket.Send(request, 0, request.Length, System.Net.Sockets.SocketFlags.None);
                 Console.WriteLine(ReadLine(socket));
             }
             finally
             {
-                socket.c_ZDB();
+                socket.Close();
             }
             return 0;
         }
@@ -275,11 +275,11 @@ namespace NetworkExample
                 string line = ReadLine(socket);
                 Console.WriteLine("Received: " + line);
                 byte[] reply = Encoding.ASCII.GetBytes(line.ToUpperInvariant() + "\n");
-                socket.c_UDB(reply, 0, reply.Length, System.Net.Sockets.SocketFlags.None);
+                socket.Send(reply, 0, reply.Length, System.Net.Sockets.SocketFlags.None);
             }
             finally
             {
-                socket.c_ZDB();
+                socket.Close();
             }
             return 0;
         }

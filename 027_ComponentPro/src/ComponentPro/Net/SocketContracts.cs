@@ -4,7 +4,7 @@ using System.Net.Sockets;
 namespace ComponentPro.Net
 {
 	// The readable socket contract (ISocket, ISocketFactory) that the terminal's channels call is the one the proxy
-	// and TLS sockets hold under their obfuscated names (IStreamSocket, IStreamSocketFactory); these map one onto the other.
+	// and TLS sockets hold as IStreamSocket, IStreamSocketFactory; these map one onto the other.
 	internal partial class ProxySocket
 	{
 		ISocketFactory ISocket.Factory { get { return proxy; } }
