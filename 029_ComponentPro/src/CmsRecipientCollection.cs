@@ -35,7 +35,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 
 	public void c_GYB(CmsRecipient[] array, int index)
 	{
-		CopyTo(array, index);
+		base.CopyTo(array, index);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
@@ -100,7 +100,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		{
 			if (base[i] == recipientInfo)
 			{
-				c_NCC(i);
+				base.c_NCC(i);
 				// Steps back after removing, so the element that shifted into this slot is still
 				// checked. Every occurrence gets removed.
 				i--;
@@ -113,7 +113,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 	{
 		// An index out of range throws here, before anything is removed.
 		CmsRecipient recipientInfo = this[index];
-		c_NCC(index);
+		base.c_NCC(index);
 
 		recipientInfo.SetOwner(null);
 	}

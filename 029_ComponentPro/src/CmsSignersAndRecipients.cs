@@ -246,7 +246,7 @@ internal class CmsSignerCollection : Asn1NodeCollection, IAsn1Node
 	{
 		if (signer == null)
 			throw new ArgumentNullException("signer");
-		c_KE(signer);
+		base.c_KE(signer);
 		signer.SetOwner(_owner);
 		signer.ResolveCertificate(null, _owner.SignerIdentifierType);
 	}
@@ -254,7 +254,7 @@ internal class CmsSignerCollection : Asn1NodeCollection, IAsn1Node
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		CmsSigner signer = new CmsSigner();
-		c_KE(signer);
+		base.c_KE(signer);
 		return signer;
 	}
 }

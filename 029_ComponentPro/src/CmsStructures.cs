@@ -647,7 +647,7 @@ internal class CmsDigestAlgorithmSet : Asn1NodeCollection, IAsn1Node
 
 	public void c_A8C(int index)
 	{
-		c_NCC(index);
+		base.c_NCC(index);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)

@@ -25,7 +25,7 @@ internal class RevokedCertificateCollection : ComponentPro.Security.Cryptography
 
 	public void c_GYB(RevokedCertificate[] array, int index)
 	{
-		CopyTo(array, index);
+		base.CopyTo(array, index);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
