@@ -16,7 +16,7 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         IAsn1Node value = new Asn1RawElement();
-        this.c_OE(value);
+        this.AddItem(value);
         return value;
     }
 

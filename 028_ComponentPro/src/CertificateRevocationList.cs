@@ -47,7 +47,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         byte[] keyIdentifier = issuerCertificate.GetSubjectKeyIdentifier();
         if (keyIdentifier != null && keyIdentifier.Length > 0)
         {
-            content.Extensions.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, Asn1Writer.Encode(new AuthorityKeyIdentifier(keyIdentifier))));
+            content.Extensions.AddItem(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, Asn1Writer.Encode(new AuthorityKeyIdentifier(keyIdentifier))));
         }
 
         // Certificates passed in directly are stamped with the current local time truncated to the
@@ -62,7 +62,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
             RevokedCertificate entry = item as RevokedCertificate;
             if (entry != null)
             {
-                content.RevokedCertificates.c_OE(entry);
+                content.RevokedCertificates.AddItem(entry);
                 continue;
             }
 
@@ -72,7 +72,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
                 throw new System.Security.Cryptography.CryptographicException("Invalid object in revoked certificates collection.");
             }
             entry = new RevokedCertificate(certificate.GetSerialNumber(), now, ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason.Unspecified);
-            content.RevokedCertificates.c_OE(entry);
+            content.RevokedCertificates.AddItem(entry);
         }
 
         // The entry list is frozen before encoding so the signed bytes match what is stored

@@ -16,7 +16,7 @@ internal class CertificateRevocationListCollection : ComponentPro.Security.Crypt
         for (int i = 0; i < this.Count; i++)
         {
             CertificateRevocationList crl = this[i];
-            copy.c_OE(crl);
+            copy.AddItem(crl);
         }
         return copy;
     }
@@ -27,7 +27,7 @@ internal class CertificateRevocationListCollection : ComponentPro.Security.Crypt
     IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         IAsn1Node crl = new CertificateRevocationList();
-        base.c_OE(crl);
+        base.AddItem(crl);
         return crl;
     }
 

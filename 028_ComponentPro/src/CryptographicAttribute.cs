@@ -33,7 +33,7 @@ internal class CryptographicAttribute : IAsn1Node
         {
             Asn1RawElement item = new Asn1RawElement();
             Asn1Decoder.Decode(item, values[i]);
-            this.values.c_OE(item);
+            this.values.AddItem(item);
         }
     }
 
@@ -47,7 +47,7 @@ internal class CryptographicAttribute : IAsn1Node
         for (int i = 0; i < this.values.Count; i++)
         {
             byte[] value = this.values[i];
-            copy.values.c_OE(new Asn1RawElement(value));
+            copy.values.AddItem(new Asn1RawElement(value));
         }
         return copy;
     }

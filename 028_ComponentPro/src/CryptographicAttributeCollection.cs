@@ -10,7 +10,7 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         {
             throw new System.ArgumentNullException("attribute");
         }
-        base.c_OE(attribute);
+        base.AddItem(attribute);
     }
 
     public void CopyTo(CryptographicAttribute[] array, int index)
@@ -21,7 +21,7 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
     IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         IAsn1Node attribute = new CryptographicAttribute();
-        base.c_OE(attribute);
+        base.AddItem(attribute);
         return attribute;
     }
 
@@ -31,7 +31,7 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         {
             throw new System.ArgumentNullException("attribute");
         }
-        base.c_EF(attribute);
+        base.RemoveItem(attribute);
     }
 
     /// <summary>
@@ -48,7 +48,7 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         {
             if (this[i].Oid.Value == oid)
             {
-                this.c_U9G(i);
+                this.RemoveItemAt(i);
                 i--;
             }
         }

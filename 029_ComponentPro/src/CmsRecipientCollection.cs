@@ -14,7 +14,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		_owner = owner;
 	}
 
-	public void c_KE(CmsRecipient recipientInfo)
+	public void Add(CmsRecipient recipientInfo)
 	{
 		if (recipientInfo == null)
 		{
@@ -28,12 +28,12 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 				"The recipient was already associated with another message.");
 		}
 		
-		base.c_KE(recipientInfo);
+		base.Add(recipientInfo);
 		
 		recipientInfo.SetOwner(_owner);
 	}
 
-	public void c_GYB(CmsRecipient[] array, int index)
+	public void CopyTo(CmsRecipient[] array, int index)
 	{
 		base.CopyTo(array, index);
 	}
@@ -47,13 +47,13 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 			
 			// Reading adds through the base list, so the owner check and owner assignment are
 			// skipped.
-			base.c_KE(result);
+			base.Add(result);
 		}
 		else if (index == 65537)
 		{
 			result = new CmsKeyAgreeRecipient();
 			
-			base.c_KE(result);
+			base.Add(result);
 		}
 		else
 		{
@@ -88,7 +88,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		writer.EndGroup();
 	}
 
-	public void c_AF(CmsRecipient recipientInfo)
+	public void Remove(CmsRecipient recipientInfo)
 	{
 		if (recipientInfo == null)
 			throw new System.ArgumentNullException("recipientInfo");
@@ -100,7 +100,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		{
 			if (base[i] == recipientInfo)
 			{
-				base.c_NCC(i);
+				base.RemoveAt(i);
 				// Steps back after removing, so the element that shifted into this slot is still
 				// checked. Every occurrence gets removed.
 				i--;
@@ -109,11 +109,11 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		}
 	}
 
-	public void c_A8C(int index)
+	public void RemoveAt(int index)
 	{
 		// An index out of range throws here, before anything is removed.
 		CmsRecipient recipientInfo = this[index];
-		base.c_NCC(index);
+		base.RemoveAt(index);
 
 		recipientInfo.SetOwner(null);
 	}

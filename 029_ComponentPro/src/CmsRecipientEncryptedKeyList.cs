@@ -10,7 +10,7 @@ internal class CmsRecipientEncryptedKeyList : Asn1NodeCollection, IAsn1Node
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		IAsn1Node value = new CmsRecipientEncryptedKey();
-		c_KE(value);
+		Add(value);
 		return value;
 	}
 

@@ -93,7 +93,7 @@ internal class CmsSigner : IAsn1Node, IAsn1RawNode
 		foreach (X509Certificate present in certificates)
 			if (DerInteger.ArrayEquals(present.GetRawCertData(), raw))
 				return;
-		certificates.c_KE(_certificate);
+		certificates.Add(_certificate);
 	}
 
 	/// <summary>True when the signer digests with the algorithm.</summary>
@@ -246,7 +246,7 @@ internal class CmsSignerCollection : Asn1NodeCollection, IAsn1Node
 	{
 		if (signer == null)
 			throw new ArgumentNullException("signer");
-		base.c_KE(signer);
+		base.Add(signer);
 		signer.SetOwner(_owner);
 		signer.ResolveCertificate(null, _owner.SignerIdentifierType);
 	}
@@ -254,7 +254,7 @@ internal class CmsSignerCollection : Asn1NodeCollection, IAsn1Node
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		CmsSigner signer = new CmsSigner();
-		base.c_KE(signer);
+		base.Add(signer);
 		return signer;
 	}
 }

@@ -563,33 +563,33 @@ internal abstract class Asn1NodeCollection : CryptographicCollection
 	}
 
 	/// <summary>Adds an item.</summary>
-	public void c_KE(object item)
+	public void Add(object item)
 	{
-		c_OE(item);
+		AddItem(item);
 	}
 
 	/// <summary>The items as a list.</summary>
-	public IList c_FK
+	public IList InnerList
 	{
 		get { return Items; }
 	}
 
 	/// <summary>Removes the item at an index.</summary>
-	public void c_NCC(int index)
+	public void RemoveAt(int index)
 	{
-		c_U9G(index);
+		RemoveItemAt(index);
 	}
 
 	/// <summary>Removes all items.</summary>
-	public void c_TE()
+	public void Clear()
 	{
-		c_Q8B();
+		ClearItems();
 	}
 
 	/// <summary>Starts the list empty.</summary>
 	public void c_UYB()
 	{
-		c_Q8B();
+		ClearItems();
 	}
 }
 
@@ -605,7 +605,7 @@ internal class CmsCertificateSet : Asn1NodeCollection, IAsn1Node
 		if (tag != Asn1ElementTag.Sequence)
 			return null;
 		X509Certificate certificate = new X509Certificate();
-		c_KE(certificate);
+		Add(certificate);
 		return certificate;
 	}
 }
@@ -620,7 +620,7 @@ internal class CmsCrlSet : Asn1NodeCollection, IAsn1Node
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		Asn1RawElement crl = new Asn1RawElement();
-		c_KE(crl);
+		Add(crl);
 		return crl;
 	}
 
@@ -628,7 +628,7 @@ internal class CmsCrlSet : Asn1NodeCollection, IAsn1Node
 	{
 		CmsCrlSet copy = new CmsCrlSet();
 		foreach (Asn1RawElement crl in this)
-			copy.c_KE(crl.Clone());
+			copy.Add(crl.Clone());
 		return copy;
 	}
 }
@@ -645,15 +645,15 @@ internal class CmsDigestAlgorithmSet : Asn1NodeCollection, IAsn1Node
 		get { return (AlgorithmIdentifier)base[index]; }
 	}
 
-	public void c_A8C(int index)
+	public void RemoveAt(int index)
 	{
-		base.c_NCC(index);
+		base.RemoveAt(index);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		AlgorithmIdentifier algorithm = new AlgorithmIdentifier();
-		c_KE(algorithm);
+		Add(algorithm);
 		return algorithm;
 	}
 }
@@ -668,7 +668,7 @@ internal class CmsAttributeSet : Asn1NodeCollection, IAsn1Node
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		Asn1RawElement attribute = new Asn1RawElement();
-		c_KE(attribute);
+		Add(attribute);
 		return attribute;
 	}
 }

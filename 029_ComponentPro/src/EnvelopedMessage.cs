@@ -52,17 +52,17 @@ internal class EnvelopedMessage: PkcsCore, IAsn1Node {
             contentInfo = new CmsContentInfo (this, new ObjectIdentifier("1.2.840.113549.1.7.3"));
             originatorInfo = new CmsOriginatorInfo();
             foreach(ComponentPro.Security.Certificates.X509Certificate certificate in source.originatorInfo.Certificates)
-                  originatorInfo.Certificates.c_KE(certificate);
+                  originatorInfo.Certificates.Add(certificate);
             foreach(Asn1RawElement crl in source.originatorInfo.Crls)
-                  originatorInfo.Crls.c_KE(crl);
+                  originatorInfo.Crls.Add(crl);
             recipients = new CmsRecipientCollection(this);
             foreach(CmsRecipient recipient in source.recipients)
-                  recipients.c_KE(recipient.Clone());
+                  recipients.Add(recipient.Clone());
             if (source.encryptedContentInfo != null)
                   encryptedContentInfo = source.encryptedContentInfo.Clone();
             unprotectedAttributes = new CmsAttributeSet();
             foreach(Asn1RawElement attribute in source.unprotectedAttributes)
-                  unprotectedAttributes.c_KE(attribute.Clone());
+                  unprotectedAttributes.Add(attribute.Clone());
             if (source.contentEncryptionKey != null)
                   contentEncryptionKey = (byte[]) source.contentEncryptionKey.Clone();
             encrypted = source.encrypted;

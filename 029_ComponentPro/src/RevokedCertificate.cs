@@ -67,7 +67,7 @@ internal class RevokedCertificate : IAsn1Node
 		_revocationDate = new Asn1Time(revocationDate);
 		// The reason goes into a non-critical extension as one byte. The enum value is cast to a
 		// byte, so only its low 8 bits are kept.
-		_extensions.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(
+		_extensions.AddItem(new ComponentPro.Security.Certificates.CertificateExtension(
 			new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.21"),
 			false,
 			new Asn1Enumerated(new System.Byte[] { (System.Byte)reason }).ToDer()));

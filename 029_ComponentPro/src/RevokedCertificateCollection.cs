@@ -8,22 +8,22 @@ internal class RevokedCertificateCollection : ComponentPro.Security.Cryptography
 	{
 	}
 
-	public void c_KE(RevokedCertificate certificate)
+	public void Add(RevokedCertificate certificate)
 	{
 		if (certificate == null)
 		{
 			throw new System.ArgumentNullException("certificate");
 		}
-		base.c_OE(certificate);
+		base.AddItem(certificate);
 	}
 
-	public void c_TE()
+	public void Clear()
 	{
 		// Removes every entry.
-		c_Q8B();
+		ClearItems();
 	}
 
-	public void c_GYB(RevokedCertificate[] array, int index)
+	public void CopyTo(RevokedCertificate[] array, int index)
 	{
 		base.CopyTo(array, index);
 	}
@@ -31,17 +31,17 @@ internal class RevokedCertificateCollection : ComponentPro.Security.Cryptography
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		IAsn1Node value = new RevokedCertificate();
-		base.c_OE(value);
+		base.AddItem(value);
 		return value;
 	}
 
-	public void c_AF(RevokedCertificate certificate)
+	public void Remove(RevokedCertificate certificate)
 	{
 		if (certificate == null)
 		{
 			throw new System.ArgumentNullException("certificate");
 		}
-		base.c_EF(certificate);
+		base.RemoveItem(certificate);
 	}
 
 	public RevokedCertificate this[int index]

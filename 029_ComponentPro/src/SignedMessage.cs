@@ -64,7 +64,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		// digest arrays are shared by reference.
 		foreach (X509Certificate certificate in certificates)
 		{
-			copy.certificates.c_KE(certificate);
+			copy.certificates.Add(certificate);
 		}
 		copy.includeOption = includeOption;
 		copy.crls = crls.Clone();
@@ -84,14 +84,14 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		}
 		foreach (CmsSigner signer in signers)
 		{
-			copy.signers.c_FK.Add(signer.Clone(copy));
+			copy.signers.InnerList.Add(signer.Clone(copy));
 		}
 		copy.detached = detached;
 		copy.signerIdentifierType = signerIdentifierType;
 		copy.extendedMode = extendedMode;
 		foreach (AlgorithmIdentifier value in digestAlgorithms)
 		{
-			copy.digestAlgorithms.c_KE(value);
+			copy.digestAlgorithms.Add(value);
 		}
 		foreach (byte[] value2 in digests)
 		{
@@ -154,7 +154,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		{
 			result = null;
 		}
-		digestAlgorithms.c_KE(algorithm);
+		digestAlgorithms.Add(algorithm);
 		digests.Add(result);
 		return result;
 	}
@@ -370,7 +370,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 		// With no signers the certificate set is kept; None clears it and adds nothing back.
 		if (includeOption != CertIncludeOption.LeaveExisting && signers.Count > 0)
 		{
-			certificates.c_TE();
+			certificates.Clear();
 			if (includeOption != CertIncludeOption.None)
 			{
 				for (int j = 0; j < signers.Count; j++)
@@ -395,7 +395,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			}
 			if (!flag)
 			{
-				digestAlgorithms.c_A8C(k);
+				digestAlgorithms.RemoveAt(k);
 				digests.RemoveAt(k);
 				k--;
 			}
@@ -507,7 +507,7 @@ internal class SignedMessage : PkcsCore, IAsn1Node
 			}
 			encapsulatedContent = new CmsEncapsulatedContentInfo(value, detached);
 			content = value;
-			digestAlgorithms.c_FK.Clear();
+			digestAlgorithms.InnerList.Clear();
 			digests.Clear();
 		}
 	}

@@ -77,7 +77,7 @@ namespace ComponentPro.Network.Tests
         {
             EnvelopedMessage message = new EnvelopedMessage(new CmsContent(Encoding.ASCII.GetBytes("secret text")),
                 new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
-            message.Recipients.c_KE(new CmsKeyTransRecipient(X509Certificate.FromCER(files["server.pem"])));
+            message.Recipients.Add(new CmsKeyTransRecipient(X509Certificate.FromCER(files["server.pem"])));
             message.Encrypt();
             File.WriteAllBytes(files["enveloped.der"], message.GetEncoded());
             files.OpenSsl("cms -decrypt -inform DER -in enveloped.der -recip server.pem -inkey server.plain.key -out decrypted.txt");
@@ -96,7 +96,7 @@ namespace ComponentPro.Network.Tests
             Assert.False(message.CanDecryptKey());
 
             CmsCertificateSet certificates = new CmsCertificateSet();
-            certificates.c_KE(LoadWithKey());
+            certificates.Add(LoadWithKey());
             using (CmsCertificateLookup store = new CmsCertificateLookup(certificates))
             {
                 message.Recipients[0].ResolveCertificate(store, message.RecipientMatching);

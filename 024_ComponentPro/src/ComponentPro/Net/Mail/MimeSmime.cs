@@ -179,7 +179,7 @@ namespace ComponentPro.Net.Mail
         {
             EnvelopedMessage enveloped = new EnvelopedMessage(new CmsContent(Serialize(contentToProtect)), new ObjectIdentifier(envelopedAlgorithm));
             foreach (CmsCertificate recipient in certificates)
-                enveloped.Recipients.c_KE(new CmsKeyTransRecipient(recipient));
+                enveloped.Recipients.Add(new CmsKeyTransRecipient(recipient));
             enveloped.Encrypt();
             SetOpaque(enveloped.GetEncoded(), "enveloped-data");
             innerContent = contentToProtect;
@@ -200,7 +200,7 @@ namespace ComponentPro.Net.Mail
                 foreach (X509Certificate2 certificate in store.Certificates)
                 {
                     if (certificate.HasPrivateKey)
-                        keys.c_KE(SmimeCertificates.FromCertificate(certificate));
+                        keys.Add(SmimeCertificates.FromCertificate(certificate));
                 }
             }
             finally

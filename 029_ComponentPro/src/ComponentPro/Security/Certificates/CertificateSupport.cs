@@ -190,7 +190,7 @@ namespace ComponentPro.Security.Certificates {
 
       IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          CertificateExtension extension = new CertificateExtension();
-         c_OE(extension);
+         AddItem(extension);
          return extension;
       }
    }

@@ -2327,7 +2327,7 @@ namespace ComponentPro.Security.Certificates {
                while (enumerator.MoveNext()) {
                   System.Security.Cryptography.X509Certificates.X509Extension extension = (System.Security.Cryptography.X509Certificates.X509Extension) enumerator.Current;
                   CertificateExtension certExtension = new CertificateExtension(extension.Oid.Value, extension.Critical, extension.RawData);
-                  certificateExtensions.c_OE(certExtension);
+                  certificateExtensions.AddItem(certExtension);
                }
 
                certificateExtensions.Complete();

@@ -218,22 +218,22 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>Adds an item.</summary>
-      internal void c_OE(object item) {
+      internal void AddItem(object item) {
          items.Add(item);
       }
 
       /// <summary>Removes an item.</summary>
-      internal void c_EF(object item) {
+      internal void RemoveItem(object item) {
          items.Remove(item);
       }
 
       /// <summary>Removes all items.</summary>
-      internal void c_Q8B() {
+      internal void ClearItems() {
          items.Clear();
       }
 
       /// <summary>Removes the item at an index.</summary>
-      internal void c_U9G(int index) {
+      internal void RemoveItemAt(int index) {
          items.RemoveAt(index);
       }
 
