@@ -109,7 +109,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 		}
 	}
 
-	public void RemoveAt(int index)
+	public new void RemoveAt(int index)
 	{
 		// An index out of range throws here, before anything is removed.
 		CmsRecipient recipientInfo = this[index];

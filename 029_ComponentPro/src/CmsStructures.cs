@@ -645,7 +645,7 @@ internal class CmsDigestAlgorithmSet : Asn1NodeCollection, IAsn1Node
 		get { return (AlgorithmIdentifier)base[index]; }
 	}
 
-	public void RemoveAt(int index)
+	public new void RemoveAt(int index)
 	{
 		base.RemoveAt(index);
 	}

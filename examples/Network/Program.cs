@@ -309,7 +309,7 @@ namespace NetworkExample
         static int Encrypt(string certFile, string inFile, string outFile)
         {
             EnvelopedMessage message = new EnvelopedMessage(new CmsContent(File.ReadAllBytes(inFile)), new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
-            message.Recipients.c_KE(new CmsKeyTransRecipient(Certificate.FromCER(certFile)));
+            message.Recipients.Add(new CmsKeyTransRecipient(Certificate.FromCER(certFile)));
             message.Encrypt();
             File.WriteAllBytes(outFile, message.GetEncoded());
             Console.WriteLine("Wrote the enveloped message to " + outFile);
@@ -321,7 +321,7 @@ namespace NetworkExample
             EnvelopedMessage message = new EnvelopedMessage();
             message.Decode(File.ReadAllBytes(inFile));
             CmsCertificateSet keys = new CmsCertificateSet();
-            keys.c_KE(Certificate.FromPFX(pfx, password));
+            keys.Add(Certificate.FromPFX(pfx, password));
             using (CmsCertificateLookup store = new CmsCertificateLookup(keys))
             {
                 foreach (CmsRecipient recipient in message.Recipients)
