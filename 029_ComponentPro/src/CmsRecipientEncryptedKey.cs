@@ -46,7 +46,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 		// RecipientIdentifier is unset until then.
 		if (_recipientKeyIdentifier != null)
 		{
-			_subjectIdentifier = _recipientKeyIdentifier.c_ZMD();
+			_subjectIdentifier = _recipientKeyIdentifier.ToSubjectIdentifier();
 		}
 	}
 
@@ -159,7 +159,7 @@ internal class CmsRecipientEncryptedKey : IAsn1Node
 			writer.WriteConstructed(Asn1ElementTag.Sequence, arrayList);
 		}
 
-		public ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier c_ZMD()
+		public ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier ToSubjectIdentifier()
 		{
 			return new ComponentPro.Security.Cryptography.Pkcs.SubjectIdentifier(_subjectKeyIdentifier);
 		}

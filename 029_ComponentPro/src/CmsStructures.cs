@@ -587,7 +587,7 @@ internal abstract class Asn1NodeCollection : CryptographicCollection
 	}
 
 	/// <summary>Starts the list empty.</summary>
-	public void c_UYB()
+	public void Reset()
 	{
 		ClearItems();
 	}

@@ -81,12 +81,12 @@ internal class RevokedCertificate : IAsn1Node
 	{
 	}
 
-	public System.Byte[] c_O5B()
+	public System.Byte[] GetSerialNumber()
 	{
 		return _serialNumber.Value;
 	}
 
-	public ComponentPro.Security.Certificates.CertificateExtensionCollection c_L4B
+	public ComponentPro.Security.Certificates.CertificateExtensionCollection Extensions
 	{
 		get
 		{
@@ -94,7 +94,7 @@ internal class RevokedCertificate : IAsn1Node
 		}
 	}
 
-	public System.DateTime c_HSD
+	public System.DateTime RevocationDate
 	{
 		get
 		{

@@ -29,9 +29,9 @@ internal class TlsAlertInfo
 /// The negotiated parameters a TLS session keeps for resumption (held by TlsSession): the
 /// Certificate handshake messages of the server and the client.
 /// </summary>
-internal abstract class c_YUE : ComponentPro.Net.HandshakeMessage
+internal abstract class TlsSessionParameters : ComponentPro.Net.HandshakeMessage
 {
-	protected c_YUE(HandshakeType type) : base(type)
+	protected TlsSessionParameters(HandshakeType type) : base(type)
 	{
 	}
 }

@@ -43,7 +43,7 @@ namespace ComponentPro.Network.Tests
 
                 CertificateRevocationList read = new CertificateRevocationList(crl.GetEncoded());
                 Assert.Equal(2, read.RevokedCertificates.Count);
-                Assert.Equal(new byte[] { 0x10, 0x92 }, read.RevokedCertificates[0].c_O5B());
+                Assert.Equal(new byte[] { 0x10, 0x92 }, read.RevokedCertificates[0].GetSerialNumber());
             }
         }
 
@@ -75,7 +75,7 @@ namespace ComponentPro.Network.Tests
                 Assert.Equal("Test-CA", crl.Issuer.GetCommonName());
                 Assert.Equal(5, crl.CrlNumber);
                 Assert.Equal(1, crl.RevokedCertificates.Count);
-                Assert.Equal(server.GetSerialNumber(), crl.RevokedCertificates[0].c_O5B());
+                Assert.Equal(server.GetSerialNumber(), crl.RevokedCertificates[0].GetSerialNumber());
                 Assert.True(crl.NextUpdate > crl.ThisUpdate);
                 Assert.Equal(HashAlgorithmType.SHA256, crl.HashAlgorithm);
                 Assert.True(ca.VerifySignature(crl.ComputeTbsHash(), crl.HashAlgorithm, crl.GetSignature()));

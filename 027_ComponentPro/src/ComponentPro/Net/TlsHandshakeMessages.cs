@@ -337,7 +337,7 @@ namespace ComponentPro.Net
     }
 
     /// <summary>The Certificate message: the sender's certificate chain, its own certificate first.</summary>
-    internal class Certificate : c_YUE
+    internal class Certificate : TlsSessionParameters
     {
         private readonly Pkcs7CertChain chain;
 

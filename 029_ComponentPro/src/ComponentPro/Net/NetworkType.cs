@@ -354,16 +354,16 @@ namespace ComponentPro.Net
 	{
 		// Instance members
 
-		private c_YUE secondParameters;
+		private TlsSessionParameters secondParameters;
 		private int creationTime;
 		private string key;
 		private byte[] id;
 		private int lastAccessTime;
 		private byte[] secret;
 		private int code;
-		private c_YUE firstParameters;
+		private TlsSessionParameters firstParameters;
 		private int useCount = 0;
-		internal TlsSession(string key, byte[] id, byte[] secret, c_YUE first, c_YUE second, int code)
+		internal TlsSession(string key, byte[] id, byte[] secret, TlsSessionParameters first, TlsSessionParameters second, int code)
 		{
 			this.key = key;
 			// Both stamps take the same tick, so a new entry starts with zero idle time and zero
@@ -493,7 +493,7 @@ namespace ComponentPro.Net
 			return Convert.ToBase64String(id, 0, id.Length).TrimEnd('=');
 		}
 
-		internal c_YUE SecondParameters
+		internal TlsSessionParameters SecondParameters
 		{
 			get
 			{
@@ -535,7 +535,7 @@ namespace ComponentPro.Net
 				return this.code;
 			}
 		}
-		internal c_YUE FirstParameters
+		internal TlsSessionParameters FirstParameters
 		{
 			get
 			{
