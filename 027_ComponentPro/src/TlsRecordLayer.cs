@@ -625,7 +625,7 @@ internal abstract class TlsRecordLayer {
 		if (socketError != null) {
 			if (socketError.ErrorCode == 10038 || socketError.ErrorCode == 10053 || socketError.ErrorCode == 10054) {
 				tlsError = new TlsException("Secure connection was closed by the remote connection end.", ex);
-				tlsError.c_KWB(ComponentPro.Net.NetworkExceptionStatus.ConnectionClosed);
+				tlsError.SetStatus(ComponentPro.Net.NetworkExceptionStatus.ConnectionClosed);
 				wrap = false;
 				ex = tlsError;
 			}

@@ -142,8 +142,6 @@ namespace ComponentPro.Net
 		/// failure ends with status ProtocolError.
 		/// </summary>
 		internal TlsException(bool isRemote, string message) : this(message, null) { this.IsRemote = isRemote; }
-		/// <summary>Sets the network status of the failure.</summary>
-		internal void c_KWB(NetworkExceptionStatus status) { this.Status = status; }
 		/// <summary>
 		/// Wrapping another TlsException keeps its alert, remote flag and side data, so status and
 		/// protocol fields survive being rethrown with a new message.
