@@ -274,7 +274,7 @@ internal class ImapChannel
 			
 			// Any other filter state releases and removes the filter, and the loop retries with
 			// unfiltered reads.
-			this.inputFilter.c_ZBB();
+			this.inputFilter.Release();
 			this.inputFilter = null;
 		}
 		

@@ -478,7 +478,7 @@ internal class InflatingFilter
         return n;
     }
 
-    public void c_ZBB()
+    public void Release()
     {
     }
 }
