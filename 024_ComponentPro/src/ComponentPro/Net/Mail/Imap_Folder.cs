@@ -35,7 +35,7 @@ namespace ComponentPro.Net.Mail
 						{
 								throw new ArgumentException("The specified folder ame contains special wildcard characters.", "folder");
 						}
-						// The integer tells c_WHA which operation to run; FolderExists uses 9,
+						// The integer tells InvokeAsyncMethod which operation to run; FolderExists uses 9,
 						// ListFolders 10, GetFolderInfo 11, Select 14, the simple folder commands
 						// 15 and the checkpoint 16. Changing one routes the call to a different
 						// operation.
