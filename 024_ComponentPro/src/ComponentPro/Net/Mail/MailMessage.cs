@@ -2297,13 +2297,13 @@ namespace ComponentPro.Net.Mail
                     MsgAttachment item = msg.Attachments[i];
                     if (!item.IsEmbeddedMessage)
                     {
-                        if (item.DataType != MapiValueType.U)
+                        if (item.DataType != MapiValueType.Binary)
                         {
-                            // Attachments of type B, or of type M with no data, are skipped. Any
+                            // Attachments of type None, or of type Object with no data, are skipped. Any
                             // other non-binary attachment is an error.
-                            if (item.DataType == MapiValueType.B || (item.DataType == MapiValueType.M && item.Data == null))
+                            if (item.DataType == MapiValueType.None || (item.DataType == MapiValueType.Object && item.Data == null))
                                 continue;
-                            if (item.DataType != MapiValueType.M || !(item.Data is byte[]))
+                            if (item.DataType != MapiValueType.Object || !(item.Data is byte[]))
                                 throw new MailException("Attachment content is not binary.");
                         }
 
@@ -2492,8 +2492,8 @@ namespace ComponentPro.Net.Mail
                     {
                         switch (property.DataType)
                         {
-                            case MapiValueType.N:
-                            case MapiValueType.O:
+                            case MapiValueType.String8:
+                            case MapiValueType.Unicode:
                                 this.Headers[header] = new Header(header, (object)(property.Value.ToString()));
                                 break;
                         }
@@ -2706,7 +2706,7 @@ namespace ComponentPro.Net.Mail
             {
                 foreach (MsgAttachment candidate in msg.Attachments)
                 {
-                    if (candidate.DataType == MapiValueType.U)
+                    if (candidate.DataType == MapiValueType.Binary)
                     {
                         string mimeTag = candidate.Properties.GetValue<string>(MapiPropertyId.AttachMimeTag);
                         if (mimeTag != null)
@@ -2726,7 +2726,7 @@ namespace ComponentPro.Net.Mail
                 if (item == null)
                     throw new MailException("Secured content not found.");
             }
-            if (item.DataType != MapiValueType.U)
+            if (item.DataType != MapiValueType.Binary)
                 throw new MailException("Secured content is not binary.");
             return item;
         }

@@ -65,11 +65,11 @@ namespace ComponentPro.Net.Mail
     internal enum MapiValueType
     {
         A,
-        B,
-        M,
-        N,
-        O,
-        U,
+        None,
+        Object,
+        String8,
+        Unicode,
+        Binary,
     }
 
     /// <summary>Whether a property is a tagged or a named one.</summary>
@@ -190,7 +190,7 @@ namespace ComponentPro.Net.Mail
         /// <summary>The type of the data.</summary>
         public MapiValueType DataType
         {
-            get { return Data is byte[] ? MapiValueType.U : embedded != null ? MapiValueType.M : MapiValueType.B; }
+            get { return Data is byte[] ? MapiValueType.Binary : embedded != null ? MapiValueType.Object : MapiValueType.None; }
         }
 
         /// <summary>Whether the attachment is a picture.</summary>
@@ -520,17 +520,17 @@ namespace ComponentPro.Net.Mail
                     case 0x0014: property.Value = BitConverter.ToInt64(table, i + 8); break;
                     case 0x0040: property.Value = DateTime.FromFileTimeUtc(BitConverter.ToInt64(table, i + 8)); break;
                     case 0x001E:
-                        property.DataType = MapiValueType.N;
+                        property.DataType = MapiValueType.String8;
                         byte[] ansi = ReadStream(storage, streamName);
                         property.Value = ansi == null ? null : Encoding.Default.GetString(ansi).TrimEnd('\0');
                         break;
                     case 0x001F:
-                        property.DataType = MapiValueType.O;
+                        property.DataType = MapiValueType.Unicode;
                         byte[] unicode = ReadStream(storage, streamName);
                         property.Value = unicode == null ? null : Encoding.Unicode.GetString(unicode).TrimEnd('\0');
                         break;
                     case 0x0102:
-                        property.DataType = MapiValueType.U;
+                        property.DataType = MapiValueType.Binary;
                         property.Value = ReadStream(storage, streamName);
                         break;
                     case 0x101F:
