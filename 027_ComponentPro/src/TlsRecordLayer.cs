@@ -162,7 +162,7 @@ internal abstract class TlsRecordLayer {
 		}
 		this.readCipher = this.pendingReadCipher;
 		this.pendingReadCipher = null;
-		this.owner.OnEvent(TlsRecordEvent.T, TlsEventDirection.Received, TlsEventLevel.Verbose, buffer, offset, count);
+		this.owner.OnEvent(TlsRecordEvent.ChangeCipherSpecReceived, TlsEventDirection.Received, TlsEventLevel.Verbose, buffer, offset, count);
 	}
 	
 	private void ProcessSsl2Handshake(byte[] buffer, int offset, int count) {
@@ -350,7 +350,7 @@ internal abstract class TlsRecordLayer {
 						this.ProcessApplicationData(this.recordBuffer, 5, length - 5);
 						break;
 					default:
-						this.owner.OnEvent(TlsRecordEvent.B, TlsEventDirection.Received, TlsEventLevel.Verbose, this.recordBuffer, 5, length - 5);
+						this.owner.OnEvent(TlsRecordEvent.UnknownRecordReceived, TlsEventDirection.Received, TlsEventLevel.Verbose, this.recordBuffer, 5, length - 5);
 						break;
 				}
 			}
@@ -427,7 +427,7 @@ internal abstract class TlsRecordLayer {
 			}
 			this.negotiating = false;
 		}
-		this.owner.OnEvent(TlsRecordEvent.R, TlsEventDirection.None, TlsEventLevel.Information);
+		this.owner.OnEvent(TlsRecordEvent.Secured, TlsEventDirection.None, TlsEventLevel.Information);
 	}
 	
 	protected void SendAlert(byte level, byte description, bool keepOpen) {
@@ -442,7 +442,7 @@ internal abstract class TlsRecordLayer {
 			}
 			closing = false;
 		}
-		this.owner.OnEvent(TlsRecordEvent.P, TlsEventDirection.Sent, TlsEventLevel.Information, data, 0, data.Length);
+		this.owner.OnEvent(TlsRecordEvent.AlertSent, TlsEventDirection.Sent, TlsEventLevel.Information, data, 0, data.Length);
 		if (closing) {
 			this.NotifyClosed();
 		}
@@ -613,7 +613,7 @@ internal abstract class TlsRecordLayer {
 	private void NotifyClosed() {
 		if (!this.closeNotified) {
 			this.closeNotified = true;
-			this.owner.OnEvent(TlsRecordEvent.S, TlsEventDirection.None, TlsEventLevel.Information);
+			this.owner.OnEvent(TlsRecordEvent.Closed, TlsEventDirection.None, TlsEventLevel.Information);
 		}
 	}
 	

@@ -263,13 +263,13 @@ namespace ComponentPro.Net
 			StringBuilder stringBuilder = new StringBuilder();
 			switch (category)
 			{
-			case TlsEventCategory.A:
+			case TlsEventCategory.Info:
 				stringBuilder.Append("Info ");
 				break;
-			case TlsEventCategory.C:
+			case TlsEventCategory.Alert:
 				stringBuilder.Append("Alert ");
 				break;
-			case TlsEventCategory.D:
+			case TlsEventCategory.State:
 				stringBuilder.Append("State ");
 				break;
 			}
@@ -287,7 +287,7 @@ namespace ComponentPro.Net
 				stringBuilder.Append(" was received.");
 				break;
 			}
-			if (eventId != TlsRecordEvent.R)
+			if (eventId != TlsRecordEvent.Secured)
 			{
 				return;
 			}
