@@ -14,12 +14,12 @@ internal class Socks5ProxySocket : ProxyChannel {
             var proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
                 AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
-                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
             }
             else {
                 string proxyHost = ProxyHost;
                 proxyHost = ProxySocket.ToAsciiHostName(proxyHost);
-                System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
+                System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, null);
             }
             return CurrentResult;
         }
@@ -40,12 +40,12 @@ internal class Socks5ProxySocket : ProxyChannel {
             var proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
                 AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
-                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
             }
             else {
                 string proxyHost = ProxyHost;
                 proxyHost = ProxySocket.ToAsciiHostName(proxyHost);
-                System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
+                System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, null);
             }
             return CurrentResult;
         }
@@ -63,7 +63,7 @@ internal class Socks5ProxySocket : ProxyChannel {
         try {
             var remoteEndPoint = (System.Net.IPEndPoint)control.InnerSocket.RemoteEndPoint;
             AttachSocket(CreateSocket(remoteEndPoint.AddressFamily), true);
-            InnerSocket.BeginConnect(remoteEndPoint, OnConnected, (object)null);
+            InnerSocket.BeginConnect(remoteEndPoint, OnConnected, null);
             return CurrentResult;
         }
         catch (Exception ex) {
@@ -91,7 +91,7 @@ internal class Socks5ProxySocket : ProxyChannel {
             }
             var proxyEndPoint = ProxySocket.GetEndPoint(hostEntry, ProxyPort);
             AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
-            InnerSocket.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+            InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
         }
         catch (Exception ex) {
             SetError(ex);
