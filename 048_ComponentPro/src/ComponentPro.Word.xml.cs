@@ -8,7 +8,7 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_JXA
+internal partial class DocxDocumentWriter
 {
     /// <summary>
     /// Returns the scaled width and height of the picture as a style string in points

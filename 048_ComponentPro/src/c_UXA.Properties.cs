@@ -1,6 +1,6 @@
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_EXA
+internal partial class DocxDocumentReader
 {
     /// <summary>
     /// Maps a conditional table-style type name to its TableStyleOverrideType value. Any name not listed, including
@@ -95,7 +95,7 @@ internal partial class c_EXA
     /// Reads the children of a table-properties element into tableFormat. An empty element carries
     /// no children, so nothing is read and tableFormat keeps its values.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
     private void ReadTableProperties(System.Xml.XmlReader reader, TableStyleTableFormat tableFormat)
     {
         if (reader.IsEmptyElement) {
@@ -162,13 +162,13 @@ internal partial class c_EXA
                             {
                                 // Each cell-margin child is handed to ReadPadding, which fills the
                                 // Paddings held in c_GDY.
-                                c_J0Z(reader, new c_EXA.c_WXA(ReadPadding), (ComponentPro.Word.FormatBase)tableFormat.c_GDY);
+                                c_J0Z(reader, new DocxDocumentReader.c_WXA(ReadPadding), (ComponentPro.Word.FormatBase)tableFormat.c_GDY);
                                 break;
                             }
 
                         case "tblBorders":
                             {
-                                c_J0Z(reader, new c_EXA.c_WXA(ReadBorderElement), (ComponentPro.Word.FormatBase)tableFormat.c_N4X);
+                                c_J0Z(reader, new DocxDocumentReader.c_WXA(ReadBorderElement), (ComponentPro.Word.FormatBase)tableFormat.c_N4X);
                                 break;
                             }
 
@@ -193,7 +193,7 @@ internal partial class c_EXA
     /// Reads row-level settings in the same loop shape as ReadTableProperties. Elements not listed
     /// are stepped over without being stored.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
     private void ReadRowProperties(System.Xml.XmlReader reader, TableStyleRowFormat rowFormat)
     {
         if (reader.IsEmptyElement) {
@@ -268,7 +268,7 @@ internal partial class c_EXA
     /// Reads cell-level settings into cellFormat, using the same loop and end condition as the
     /// table and row readers.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
     private void ReadCellProperties(System.Xml.XmlReader reader, TableStyleCellFormat cellFormat)
     {
         if (reader.IsEmptyElement) {
@@ -302,14 +302,14 @@ internal partial class c_EXA
 
                             case "tcMar":
                                 {
-                                    c_J0Z(reader, new c_EXA.c_WXA(ReadPadding), (ComponentPro.Word.FormatBase)cellFormat.c_GDY);
+                                    c_J0Z(reader, new DocxDocumentReader.c_WXA(ReadPadding), (ComponentPro.Word.FormatBase)cellFormat.c_GDY);
                                     break;
 
                                 }
 
                             case "tcBorders":
                                 {
-                                    c_J0Z(reader, new c_EXA.c_WXA(ReadBorderElement), (ComponentPro.Word.FormatBase)cellFormat.c_N4X);
+                                    c_J0Z(reader, new DocxDocumentReader.c_WXA(ReadBorderElement), (ComponentPro.Word.FormatBase)cellFormat.c_N4X);
                                     break;
 
                                 }
@@ -390,7 +390,7 @@ internal partial class c_EXA
     /// Reads the fill colour, pattern colour and pattern of a table shading element. Each attribute
     /// that is absent leaves its property unchanged.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
     private void ReadShading(System.Xml.XmlReader reader, TableStyleTableFormat tableFormat)
     {
         string value = c_W0Z(reader, "fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -426,7 +426,7 @@ internal partial class c_EXA
     /// This overload does the same work for a cell format. Both overloads map "auto" to transparent
     /// white, so change them together.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of c_EXA (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
     private void ReadShading(System.Xml.XmlReader reader, TableStyleCellFormat cellFormat)
     {
         string value = c_W0Z(reader, "fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -1116,7 +1116,7 @@ internal partial class c_EXA
                     // The element matching c_GZZ is read into the last section before a new
                     // section is added. Reversing these steps would write the settings into the
                     // new section.
-                    c_J0Z(reader, new c_EXA.c_VXA(ReadSectionProperty), (ComponentPro.Word.INode)c_U7Q.LastSection);
+                    c_J0Z(reader, new DocxDocumentReader.c_VXA(ReadSectionProperty), (ComponentPro.Word.INode)c_U7Q.LastSection);
                     c_U7Q.AddSection();
                     break;
                 }
@@ -1158,7 +1158,7 @@ internal partial class c_EXA
                     // An rPr inside paragraph properties applies to the paragraph break's
                     // character format, not to the runs.
                     breakFormat = ownerParagraph.ParagraphBreakFormat;
-                    c_J0Z(reader, new c_EXA.c_WXA(ReadCharacterProperty), breakFormat);
+                    c_J0Z(reader, new DocxDocumentReader.c_WXA(ReadCharacterProperty), breakFormat);
                     break;
                 }
 
@@ -1169,7 +1169,7 @@ internal partial class c_EXA
                         break;
                     }
 
-                    c_J0Z(reader, new c_EXA.c_WXA(ReadTab), format);
+                    c_J0Z(reader, new DocxDocumentReader.c_WXA(ReadTab), format);
                     break;
                 }
 

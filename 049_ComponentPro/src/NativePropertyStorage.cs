@@ -1,4 +1,4 @@
-// Written from its callers (c.GCB, c_EXA): the Windows property storage API (NativePropertyStorage) and the document summary's
+// Written from its callers (c.GCB, DocxDocumentReader): the Windows property storage API (NativePropertyStorage) and the document summary's
 // property ids (DocumentSummaryPropertyIds).
 using System;
 using ComponentPro.Word;

@@ -33,7 +33,7 @@ namespace ComponentPro.Word.Tests
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 
-        // Each custom property of a .docx is read, not only the first (c_EXA.2.cs).
+        // Each custom property of a .docx is read, not only the first (DocxDocumentReader.2.cs).
         [Fact]
         public void EveryCustomPropertySurvivesADocxSave()
         {

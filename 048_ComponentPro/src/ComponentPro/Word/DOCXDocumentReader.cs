@@ -8,7 +8,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-		internal partial class c_EXA // a part of the DOCX reader c_EXA (it was nested in WordDocument as DOCXDocumentReader): c_EXA calls its members
+		internal partial class DocxDocumentReader // a part of the DOCX reader DocxDocumentReader (it was nested in WordDocument as DOCXDocumentReader): DocxDocumentReader calls its members
 		{
 			private void c_MUX(XmlReader reader, INode parent)
 			{
@@ -440,7 +440,7 @@ namespace ComponentPro.Word
 				return pg;
 			}
 
-#if WORD_DUPLICATE // the same member stands in c_EXA's other part (048's c_EXA.cs), which is kept
+#if WORD_DUPLICATE // the same member stands in DocxDocumentReader's other part (048's DocxDocumentReader.cs), which is kept
 			private void c_H3X(XmlReader reader, INode parent)
 			{
 				switch (reader.LocalName)
@@ -616,7 +616,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-#if WORD_DUPLICATE // the same member stands in c_EXA's other part (048's c_EXA.cs), which is kept
+#if WORD_DUPLICATE // the same member stands in DocxDocumentReader's other part (048's DocxDocumentReader.cs), which is kept
 			private void c_B5X(XmlReader reader, INode parent)
 			{
 				switch (reader.LocalName)

@@ -2,7 +2,7 @@
 // package is made of, which no part of DocxPackageWriter holds: the part names (in the backslash form its WriteOverride and
 // the relationship targets turn into "/"), the relationship types, the content types, and the element and
 // attribute names of the relationship and content type parts. Their values are those the 049 writers (Saver,
-// c_JXA) write for the same parts.
+// DocxDocumentWriter) write for the same parts.
 
 namespace ComponentPro.Word
 {

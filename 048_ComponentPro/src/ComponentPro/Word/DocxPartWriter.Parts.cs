@@ -1,6 +1,6 @@
 // Written from its caller (the package writer DocxPackageWriter, which adds each part the writer returns): the part streams
 // under the names DocxPackageWriter calls. Where the writer has the part under a readable name (DocxPartWriter.SettingsAndNumbering.cs) it is forwarded;
-// the main document, the styles and the notes parts are written here, as the twin c_JXA writes them.
+// the main document, the styles and the notes parts are written here, as the twin DocxDocumentWriter writes them.
 using System.Collections.Generic;
 using System.IO;
 
@@ -266,7 +266,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Copies a kept note part into the part, its note element's id replaced by the given one (an empty id is
-        /// dropped), as c_JXA's c_B1Y (which tests IsEmptyElement on the last attribute, where it is always false).
+        /// dropped), as DocxDocumentWriter's c_B1Y (which tests IsEmptyElement on the last attribute, where it is always false).
         /// </summary>
         private void CopyKeptNote(Stream source, string id)
         {

@@ -1,6 +1,6 @@
 // Written from its callers (the DOCX writer's parts DocxPartWriter*.cs and the package writer DocxPackageWriter that creates it): the
 // writer's state block, which no part of DocxPartWriter holds. The fields and their lazily made collections stand under the
-// names of its twin c_JXA (049's c_01/c_JXA.cs), whose callers use the same names.
+// names of its twin DocxDocumentWriter (049's c_01/DocxDocumentWriter.cs), whose callers use the same names.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -450,7 +450,7 @@ namespace ComponentPro.Word
             get { return c_SMY; }
             set { c_SMY = value; }
         }
-        // Hyperlinks were written (c_UB0 sets c_B8Z before a hyperlink field, where the twin c_JXA sets its c_ANY).
+        // Hyperlinks were written (c_UB0 sets c_B8Z before a hyperlink field, where the twin DocxDocumentWriter sets its c_ANY).
         internal bool c_ANY
         {
             get { return c_B8Z; }

@@ -1,5 +1,5 @@
 // Written from its callers (the DOCX writer's parts DocxPartWriter*.cs): the helpers and element writers they call that no
-// part of DocxPartWriter holds; where the twin c_JXA (049) has the same member, it is written the same way.
+// part of DocxPartWriter holds; where the twin DocxDocumentWriter (049) has the same member, it is written the same way.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -32,7 +32,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// The run names its fonts (the font name, key 2), or, in a document whose c_P5W is null, holds key 0: the
-        /// same test as c_JXA's c_KCZ.
+        /// same test as DocxDocumentWriter's c_KCZ.
         /// </summary>
         private bool CharacterHasFont(CharacterFormat format)
         {
@@ -197,7 +197,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// The platform newline is collapsed before lone line feeds are handled, so "\r\n" gives one "\r"; the
-        /// bell and backspace characters are dropped (as c_JXA's c_BZX).
+        /// bell and backspace characters are dropped (as DocxDocumentWriter's c_BZX).
         /// </summary>
         private string c_BZX(string text)
         {
@@ -361,7 +361,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// A note's reference run: the note is kept under the next note id for the notes part (CreateNotesStream), the notes
         /// part and the section's note properties are flagged, and a note that is not auto-numbered writes its
-        /// custom mark (a symbol or text) after the reference, as c_JXA's c_LYY.
+        /// custom mark (a symbol or text) after the reference, as DocxDocumentWriter's c_LYY.
         /// </summary>
         private void WriteNoteReference(Footnote footnote)
         {

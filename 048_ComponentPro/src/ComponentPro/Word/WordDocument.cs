@@ -868,14 +868,14 @@ namespace ComponentPro.Word
         }
         void OpenWord2010(string fileName)
         {
-            c_EXA reader = new c_EXA();
+            DocxDocumentReader reader = new DocxDocumentReader();
             c_YNW = true;
             reader.c_TYB(fileName, this);
             c_YNW = false;
         }
         void OpenWord2010(Stream stream)
         {
-            c_EXA reader = new c_EXA();
+            DocxDocumentReader reader = new DocxDocumentReader();
             reader.c_TYB(stream, this);
         }
         internal void c_X81(string fileName)
@@ -987,12 +987,12 @@ namespace ComponentPro.Word
         }
         void SaveWord2010(string fileName)
         {
-            c_JXA writer = new c_JXA();
+            DocxDocumentWriter writer = new DocxDocumentWriter();
             writer.Save(fileName, this);
         }
         void SaveWord2010(Stream stream)
         {
-            c_JXA writer = new c_JXA();
+            DocxDocumentWriter writer = new DocxDocumentWriter();
             writer.Save(stream, this);
         }
         /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 namespace ComponentPro.Word
 {
-internal partial class c_EXA
+internal partial class DocxDocumentReader
 {
 	private enum c_HXA { A, B, C };
 

@@ -1,4 +1,4 @@
-// Written from its caller (the Word 2010 writer c_JXA's setCellFormat): CellFormat's member under the name it
+// Written from its caller (the Word 2010 writer DocxDocumentWriter's setCellFormat): CellFormat's member under the name it
 // calls.
 namespace ComponentPro.Word
 {

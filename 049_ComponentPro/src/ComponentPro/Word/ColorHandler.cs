@@ -1,4 +1,4 @@
-// Written from its callers (the Word 2010 writer c_JXA's background and gradient writers): a colour as the hex
+// Written from its callers (the Word 2010 writer DocxDocumentWriter's background and gradient writers): a colour as the hex
 // digits the markup takes.
 using System.Drawing;
 using System.Globalization;

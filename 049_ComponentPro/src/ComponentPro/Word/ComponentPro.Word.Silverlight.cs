@@ -10,7 +10,7 @@ using BorderType = ComponentPro.Word.BorderStyle;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_EXA // a part of c_EXA: it reads with c_EXA's fields, and c_EXA calls its members
+    internal partial class DocxDocumentReader // a part of DocxDocumentReader: it reads with DocxDocumentReader's fields, and DocxDocumentReader calls its members
     {
         #region 自有方法
 

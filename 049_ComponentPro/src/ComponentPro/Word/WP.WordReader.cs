@@ -10,7 +10,7 @@ using System.Xml;
 #endregion
 namespace ComponentPro.Word
 {
-    internal partial class c_EXA
+    internal partial class DocxDocumentReader
     {
         System.Collections.DictionaryEntry GetRelationship(string relationshipId)
         {

@@ -1497,7 +1497,7 @@ namespace ComponentPro.Word
 		
 		private void _LoadDocxByFilePath(string filePath)
 		{
-			c_EXA reader = new c_EXA();
+			DocxDocumentReader reader = new DocxDocumentReader();
 			// c_YNW is true only while a path-based DOCX load runs. An exception in c_TYB leaves
 			// it set.
 			c_YNW = true;
@@ -1507,19 +1507,19 @@ namespace ComponentPro.Word
 		
 		private void _LoadDocxByStream(Stream stream)
 		{
-			c_EXA reader = new c_EXA();
+			DocxDocumentReader reader = new DocxDocumentReader();
 			reader.c_TYB( stream, this );
 		}
 		
 		private void _WriteDocxByFilePath(string filePath)
 		{
-			c_JXA writer = new c_JXA();
+			DocxDocumentWriter writer = new DocxDocumentWriter();
 			writer.Save( filePath, this );
 		}
 		
 		private void _WriteDocxByStream(Stream stream)
 		{
-			c_JXA writer = new c_JXA();
+			DocxDocumentWriter writer = new DocxDocumentWriter();
 			writer.Save( stream, this );
 		}
 		

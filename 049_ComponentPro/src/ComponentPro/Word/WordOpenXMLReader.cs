@@ -12,7 +12,7 @@ using System.Drawing.Drawing2D;
 using System.Windows;
 #endif
 namespace ComponentPro.Word {
-    internal partial class c_EXA { //OpenXML (a part of c_EXA: it reads with c_EXA's fields, and c_EXA calls its ReadShading)
+    internal partial class DocxDocumentReader { //OpenXML (a part of DocxDocumentReader: it reads with DocxDocumentReader's fields, and DocxDocumentReader calls its ReadShading)
         void ReadBorders(XmlReader reader, INode node) {
             BorderCollection borders = null;
             if (node is Table)

@@ -1,4 +1,4 @@
-// Written from its callers (the OOXML/WordML readers and writers c_EXA, DocxPartWriter, c_HXA): the XML stream helpers under
+// Written from its callers (the OOXML/WordML readers and writers DocxDocumentReader, DocxPartWriter, c_HXA): the XML stream helpers under
 // the names they call, joined with GenericInfo, which holds them under readable names.
 using System.IO;
 using System.Text;

@@ -1,4 +1,4 @@
-// Written from its caller (the Word 2010 writer c_JXA): Picture's member under the name it calls.
+// Written from its caller (the Word 2010 writer DocxDocumentWriter): Picture's member under the name it calls.
 namespace ComponentPro.Word
 {
     public partial class Picture

@@ -1,11 +1,11 @@
-// Written from their callers (the Word 2010 writer c_JXA's field, field mark and picture writers): a field's code
-// word and text-case switch, a text form field's result, a VML picture, a VML wrapping and a wrapping side, which no part of c_JXA
+// Written from their callers (the Word 2010 writer DocxDocumentWriter's field, field mark and picture writers): a field's code
+// word and text-case switch, a text form field's result, a VML picture, a VML wrapping and a wrapping side, which no part of DocxDocumentWriter
 // holds.
 using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         // A field code's word for the type, between spaces (" PAGE "), as the field writers write the words they
         // know (" NEXT ", " ADVANCE ").

@@ -1,6 +1,6 @@
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_JXA
+internal partial class DocxDocumentWriter
 {
 	private void SaveCoreProperties()
 	{

@@ -10,7 +10,7 @@ using System.Drawing;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_JXA
+internal partial class DocxDocumentWriter
 {
     private void c_G2Y(TextBoxFormat format)
     {

@@ -2,7 +2,7 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_EXA
+internal partial class DocxDocumentReader
 {
     private const char c_GSX = '\x1E';
     private const char c_HSX = '\x1F';
@@ -573,7 +573,7 @@ internal partial class c_EXA
                         c_JUX(reader, table);
                         break;
                     case "sectPr":
-                        c_J0Z(reader, new c_EXA.c_VXA(ReadSectionProperty), (INode)c_U7Q.LastSection);
+                        c_J0Z(reader, new DocxDocumentReader.c_VXA(ReadSectionProperty), (INode)c_U7Q.LastSection);
                         break;
                     case "bookmarkStart":
                         c_MUX(reader, null);

@@ -1,10 +1,10 @@
-// Written from their callers (the relationship writers of the Word 2010 writer c_JXA): a relationship id and a
-// relationship element, which no part of c_JXA holds.
+// Written from their callers (the relationship writers of the Word 2010 writer DocxDocumentWriter): a relationship id and a
+// relationship element, which no part of DocxDocumentWriter holds.
 using System.IO;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         // The next relationship id: the counter (NextRelationshipId) every other relationship of the document's parts takes its
         // id from (pictures, hyperlinks, headers and footers), so the ids of document.xml.rels never meet.

@@ -6,7 +6,7 @@ using System.Xml;
 using System.Drawing;
 namespace ComponentPro.Word
 {
-	internal partial class c_JXA
+	internal partial class DocxDocumentWriter
 	{
 		private void SaveListLevel(ListLevel level, int levelIndex)
 		{

@@ -1,6 +1,6 @@
-// Written from their callers (the Word 2010 writer c_JXA: its body, cell, header, footer, comment and note writers):
-// a paragraph with its properties and items, the text of a run, the section properties, which no part of c_JXA
-// holds. The item writers it hands each item to are c_JXA's own (c_VXY pictures, SaveField fields, c_XXY field marks,
+// Written from their callers (the Word 2010 writer DocxDocumentWriter: its body, cell, header, footer, comment and note writers):
+// a paragraph with its properties and items, the text of a run, the section properties, which no part of DocxDocumentWriter
+// holds. The item writers it hands each item to are DocxDocumentWriter's own (c_VXY pictures, SaveField fields, c_XXY field marks,
 // c_YXY merge fields, c_ZXY symbols, SaveNoteReference notes, c_AYY OLE objects, c_OYY kept XML items); a text box is written
 // here as a VML text box, with c_Q1Y its margins and c_G2Y its line.
 using System;
@@ -10,7 +10,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         /// <summary>
         /// Writes a paragraph: its style, properties (with its list numbering), the cell's conditional format inside a

@@ -7,7 +7,7 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_EXA
+internal partial class DocxDocumentReader
     {
 
         /// <summary>

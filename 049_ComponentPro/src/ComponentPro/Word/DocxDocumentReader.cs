@@ -8,7 +8,7 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_EXA
+    internal partial class DocxDocumentReader
     {
         /// <summary>
         /// Rewinds the stream and returns a form field for the first check box, drop-down or text

@@ -1,4 +1,4 @@
-// Written from their callers (the parts of the DOCX reader c_EXA): its XML reading helpers, which no part holds.
+// Written from their callers (the parts of the DOCX reader DocxDocumentReader): its XML reading helpers, which no part holds.
 using System;
 using System.Drawing;
 using System.Globalization;
@@ -8,7 +8,7 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_EXA
+    internal partial class DocxDocumentReader
     {
         private const string WordNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 

@@ -6,7 +6,7 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_JXA
+internal partial class DocxDocumentWriter
 {
     /// <summary>
     /// Maps each control character from U+0000 to U+0008 to a percent code one higher, so U+0000

@@ -8,7 +8,7 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         #region Writing watermarks
 

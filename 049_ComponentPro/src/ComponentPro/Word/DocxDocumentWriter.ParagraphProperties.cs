@@ -1,10 +1,10 @@
-// Written from its callers (the Word 2010 writer c_JXA, for paragraphs, list levels, styles and headers/footers): the
-// properties inside a w:pPr the caller opened, which no part of c_JXA writes.
+// Written from its callers (the Word 2010 writer DocxDocumentWriter, for paragraphs, list levels, styles and headers/footers): the
+// properties inside a w:pPr the caller opened, which no part of DocxDocumentWriter writes.
 using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         /// <summary>
         /// Writes the paragraph properties the format itself sets (c_VFX; inherited values are left to the style and

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
 	using System.Xml;
     using System.Drawing;
 
-internal partial class c_JXA
+internal partial class DocxDocumentWriter
 {
         /// <summary>
         /// Writes shd for a cell using the first source that has shading: the cell first, then its

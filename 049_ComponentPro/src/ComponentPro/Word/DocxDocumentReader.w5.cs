@@ -1,5 +1,5 @@
-// Written from their callers (the parts of the DOCX reader c_EXA: 049's c_EXA.cs, ComponentPro/Word/c_EXA.cs,
-// WP.WordReader.cs, c_EXA.Styles.cs and the 048 copy's c_EXA.cs, c_UXA files and DOCXDocumentReader): the members its
+// Written from their callers (the parts of the DOCX reader DocxDocumentReader: 049's DocxDocumentReader.cs, ComponentPro/Word/DocxDocumentReader.cs,
+// WP.WordReader.cs, DocxDocumentReader.Styles.cs and the 048 copy's DocxDocumentReader.cs, c_UXA files and DOCXDocumentReader): the members its
 // parts call and no part holds, with the 048 copy's per-child handlers over 049's readers.
 using System.Globalization;
 using System.IO;
@@ -7,7 +7,7 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_EXA
+    internal partial class DocxDocumentReader
     {
         /// <summary>
         /// A run (w:r) of a paragraph, as the 048 copy's c_J0Z hands each run of a simple field's result: 049's

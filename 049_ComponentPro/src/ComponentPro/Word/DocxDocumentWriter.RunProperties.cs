@@ -1,11 +1,11 @@
-// Written from its callers (the run writers of the Word 2010 writer c_JXA: symbols, merge fields, pictures, text):
-// a run's properties (w:rPr), which no part of c_JXA holds.
+// Written from its callers (the run writers of the Word 2010 writer DocxDocumentWriter: symbols, merge fields, pictures, text):
+// a run's properties (w:rPr), which no part of DocxDocumentWriter holds.
 using System;
 using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         private const string WordprocessingNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 

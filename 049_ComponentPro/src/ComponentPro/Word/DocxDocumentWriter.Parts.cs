@@ -1,8 +1,8 @@
-// Written from their callers (Save, the Word 2010 writer c_JXA's entry, and its style, header and note writers):
-// the package parts no part of c_JXA writes: settings, the settings' relationships of the source package,
+// Written from their callers (Save, the Word 2010 writer DocxDocumentWriter's entry, and its style, header and note writers):
+// the package parts no part of DocxDocumentWriter writes: settings, the settings' relationships of the source package,
 // numbering, comments, the notes' separators and notes, the package relationships and the content types, and the
 // styles' defaults. The numbering, settings and comments parts follow 048's twin DocxPartWriter (CreateNumberingStream,
-// CreateSettingsStream, CreateCommentsStream, WriteComment) under c_JXA's members; the package's order follows DocxPackageWriter, which drives DocxPartWriter.
+// CreateSettingsStream, CreateCommentsStream, WriteComment) under DocxDocumentWriter's members; the package's order follows DocxPackageWriter, which drives DocxPartWriter.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,7 +11,7 @@ using System.Xml;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         private const string RelationshipsNamespace = "http://schemas.openxmlformats.org/package/2006/relationships";
         private const string ContentTypesNamespace = "http://schemas.openxmlformats.org/package/2006/content-types";

@@ -1,7 +1,7 @@
-// Written from their callers (the table writer of the Word 2010 writer c_JXA, its readable part save(Table),
+// Written from their callers (the table writer of the Word 2010 writer DocxDocumentWriter, its readable part save(Table),
 // saveTableRow and setCellFormat, and its obfuscated row writer SaveRowProperties): the table properties, grid, borders,
 // margins, a cell's conditional format, width, span, merge and shading, and the revision marks, which no part of
-// c_JXA holds. Their order and choices follow 048's twin writer c_VXA (tblPr from the first row's format or, where
+// DocxDocumentWriter holds. Their order and choices follow 048's twin writer c_VXA (tblPr from the first row's format or, where
 // c_LUX.c_CWX selects it, the table's; the kept tblPr elements; tblW).
 using System;
 using System.Drawing;
@@ -9,7 +9,7 @@ using System.Globalization;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         /// <summary>
         /// The table's properties (w:tblPr) from the row format the caller chose: the format's properties with the

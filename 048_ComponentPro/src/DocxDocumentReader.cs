@@ -10,7 +10,7 @@ using ComponentPro.Word;
 
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
-internal partial class c_EXA
+internal partial class DocxDocumentReader
 {
     /// <summary>
     /// Creates the form field that matches the type found in the stream.

@@ -6,7 +6,7 @@ using System.IO;
 using System.Xml;
 namespace ComponentPro.Word
 {
-	internal partial class c_JXA
+	internal partial class DocxDocumentWriter
 	{
 		internal const char c_XNY = '\r';
 		private MemoryZipArchive _package;
@@ -471,7 +471,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// The packager is created once per writer, and its mode is set before any part is added.
 		/// </summary>
-		public c_JXA()
+		public DocxDocumentWriter()
 		{
 			_package = new MemoryZipArchive();
 			_package.c_YSB = DeflateLevel.D;

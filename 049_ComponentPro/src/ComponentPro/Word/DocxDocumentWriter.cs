@@ -10,7 +10,7 @@ using RevisionFormat = c_Y5A;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_JXA
+    internal partial class DocxDocumentWriter
     {
         /// <summary>
         /// Saves the resources of the folder found by the relationship name
