@@ -162,7 +162,7 @@ internal partial class DocxDocumentReader
     /// <summary>
     /// True only for the three form field types, checked against the field currently being read.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private bool c_HFX()
     {
         FieldType fieldType = c_XSW.FieldType;
@@ -218,7 +218,7 @@ internal partial class DocxDocumentReader
     /// Does nothing when the comments part is missing or empty. The stream is rewound first because
     /// it may have been read before.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private void c_JSX()
     {
         PackageFile parts = c_ZUX("word/", "comments.xml");
@@ -238,7 +238,7 @@ internal partial class DocxDocumentReader
     /// Creates the id-to-comment map on first use. Dictionary.Add throws on a second comment with
     /// the same id.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private void c_NUX(System.Xml.XmlReader reader)
     {
         if (c_ZKX == null)
@@ -414,7 +414,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private bool c_N2X(OleObjectType objectType)
     {
         bool isOfficeObject = false;
@@ -468,7 +468,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private PackageFile c_M2X(string relationshipId)
     {
         bool isHeaderFooter = c_JRX.StartsWith("header") ||
@@ -493,7 +493,7 @@ internal partial class DocxDocumentReader
     }
 #endif
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private string c_X2X(string relationshipId)
     {
         bool isHeaderFooter = c_JRX.StartsWith("header") ||

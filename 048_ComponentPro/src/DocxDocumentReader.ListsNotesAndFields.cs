@@ -303,7 +303,7 @@ internal partial class DocxDocumentReader
         /// Handles a note reference in body text. A custom mark is read only when customMarkFollows
         /// is set to something other than "0".
         /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
         private Footnote c_SZX(XmlReader reader)
         {
             string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -340,7 +340,7 @@ internal partial class DocxDocumentReader
         /// <summary>
         /// Linear search by id string; returns null when no note with that id was loaded.
         /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
         private Footnote c_P1X(bool isFootnote, string id)
         {
             Footnote fnote = null;
@@ -376,7 +376,7 @@ internal partial class DocxDocumentReader
         /// Reads footnotes.xml or endnotes.xml. Notes with a type go to the document's node lists;
         /// plain notes are parsed and stored by id.
         /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
         private void c_NSX(bool isFootnote)
         {
             string docPath = string.Empty;
@@ -453,7 +453,7 @@ internal partial class DocxDocumentReader
         }
 #endif
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
         private void c_H1X(XmlReader reader, bool isFootnote)
         {
             XmlNode noteNode = ReadElementNode(reader);
@@ -666,7 +666,7 @@ internal partial class DocxDocumentReader
             }
         }
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
         private TextRange c_TZX()
         {
             TextRange tr = new TextRange(c_U7Q);

@@ -95,7 +95,7 @@ internal partial class DocxDocumentReader
     /// Reads the children of a table-properties element into tableFormat. An empty element carries
     /// no children, so nothing is read and tableFormat keeps its values.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private void ReadTableProperties(System.Xml.XmlReader reader, TableStyleTableFormat tableFormat)
     {
         if (reader.IsEmptyElement) {
@@ -193,7 +193,7 @@ internal partial class DocxDocumentReader
     /// Reads row-level settings in the same loop shape as ReadTableProperties. Elements not listed
     /// are stepped over without being stored.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private void ReadRowProperties(System.Xml.XmlReader reader, TableStyleRowFormat rowFormat)
     {
         if (reader.IsEmptyElement) {
@@ -268,7 +268,7 @@ internal partial class DocxDocumentReader
     /// Reads cell-level settings into cellFormat, using the same loop and end condition as the
     /// table and row readers.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private void ReadCellProperties(System.Xml.XmlReader reader, TableStyleCellFormat cellFormat)
     {
         if (reader.IsEmptyElement) {
@@ -390,7 +390,7 @@ internal partial class DocxDocumentReader
     /// Reads the fill colour, pattern colour and pattern of a table shading element. Each attribute
     /// that is absent leaves its property unchanged.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private void ReadShading(System.Xml.XmlReader reader, TableStyleTableFormat tableFormat)
     {
         string value = c_W0Z(reader, "fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -426,7 +426,7 @@ internal partial class DocxDocumentReader
     /// This overload does the same work for a cell format. Both overloads map "auto" to transparent
     /// white, so change them together.
     /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
     private void ReadShading(System.Xml.XmlReader reader, TableStyleCellFormat cellFormat)
     {
         string value = c_W0Z(reader, "fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");

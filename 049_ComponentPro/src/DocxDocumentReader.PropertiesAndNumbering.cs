@@ -1,7 +1,7 @@
 namespace ComponentPro.Word // one class with its part declared in ComponentPro.Word, whose callers name it there
 {
 internal partial class DocxDocumentReader {
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 	private ComponentPro.Word.TextRange ReadText (System.Xml.XmlReader reader, ComponentPro.Word.INode owner) {
 		ComponentPro.Word.TextRange range = null;
 		// Text inside a merge field or text form field is appended to that field's own range

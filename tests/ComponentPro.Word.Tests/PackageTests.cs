@@ -16,7 +16,7 @@ namespace ComponentPro.Word.Tests
         }
 
         // Three parts zipped and read back: a backslash path is the same entry as a slash path, the package gives
-        // a folder's parts (by name) and relationships (by path, as c_UXA asks them), a part's content, and no
+        // a folder's parts (by name) and relationships (by path, as DocxDocumentReader asks them), a part's content, and no
         // part for a missing name.
         [Fact]
         public void ZipPackageGivesItsFoldersAndParts()

@@ -312,5 +312,5 @@ internal partial class DocxDocumentReader
 	
 	
 	
-}/*----c_UXA----*/
+}/*----DocxDocumentReader----*/
 }

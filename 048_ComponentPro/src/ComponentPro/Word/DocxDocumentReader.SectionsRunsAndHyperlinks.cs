@@ -109,7 +109,7 @@ namespace ComponentPro.Word {
 			}
 		}
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadTextDirection(XmlReader reader, INode node) {
 			string value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -137,7 +137,7 @@ namespace ComponentPro.Word {
 		}
 #endif
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadColumns(XmlReader reader, Section section) {
 			string separator = reader.GetAttribute("sep", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (separator != null && separator == "1") {
@@ -161,7 +161,7 @@ namespace ComponentPro.Word {
 			return true;
 		}
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadEqualColumns(XmlReader reader, Section section) {
 			float pageWidth = section.PageSetup.PageSize.Width * 20f;
 			float leftMargin = section.PageSetup.Margins.Left * 20f;
@@ -207,7 +207,7 @@ namespace ComponentPro.Word {
 
 		}
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void SetSectionBreakType(Section section, string type) {
 			switch (type) {
 				case "nextColumn":
@@ -228,7 +228,7 @@ namespace ComponentPro.Word {
 			}
 		}
 #endif
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadPageSize(XmlReader reader, Section section) {
 			float height = float.Parse(reader.GetAttribute("h", "http://schemas.openxmlformats.org/wordprocessingml/2006/main")) / 20f;
 			float width = float.Parse(reader.GetAttribute("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main")) / 20f;
@@ -241,7 +241,7 @@ namespace ComponentPro.Word {
 		}
 #endif
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadPageBorders(XmlReader reader, Section section) {
 			string offsetFrom = reader.GetAttribute("offsetFrom", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (offsetFrom != null) {
@@ -257,7 +257,7 @@ namespace ComponentPro.Word {
 		}
 #endif
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadPageMargins(XmlReader reader, Section section) {
 			float top = ReadMargin(reader, "top"), right = ReadMargin(reader, "right"), bottom = ReadMargin(reader, "bottom"), left = ReadMargin(reader, "left");
 			float footer = ReadMargin(reader, "footer"), header = ReadMargin(reader, "header"), gutter = ReadMargin(reader, "gutter");
@@ -274,7 +274,7 @@ namespace ComponentPro.Word {
 		}
 #endif
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private float ReadMargin(XmlReader reader, string name) {
 			float value = (name == "footer" || name == "header") ? (-1) : 0;
 			string attribute = reader.GetAttribute(name, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -305,7 +305,7 @@ namespace ComponentPro.Word {
 			}
 		}
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadVerticalAlignment(XmlReader reader, Section section) {
 			string value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			if (value != null) {
@@ -327,7 +327,7 @@ namespace ComponentPro.Word {
 		}
 #endif
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadLineNumbering(XmlReader reader, Section section) {
 			PageSetup pageSetup = section.PageSetup;
 			pageSetup.c_ZHY = true;
@@ -548,7 +548,7 @@ namespace ComponentPro.Word {
 		#region Header/Footer
 
 		/// <param name="isHeader">If true, the part is read into a header; otherwise into a footer.</param>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
 		private void ReadHeaderFooter(HeaderFooterManager headersFooters, PackageFile part, string type, bool isHeader) {
 			HeaderFooter headerFooter = null;
 			XmlTextReader reader = new XmlTextReader(part.c_ZCG);

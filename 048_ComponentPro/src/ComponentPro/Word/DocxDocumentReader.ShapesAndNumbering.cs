@@ -13,7 +13,7 @@ namespace ComponentPro.Word
         /// Returns the inline item built from the next element, or null when the element was
         /// consumed as a watermark picture and adds nothing to the paragraph.
         /// </summary>
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
         private ParagraphItem c_OZX(XmlReader reader, Paragraph paragraph)
         {
             XmlNode node = ReadElementNode(reader);
@@ -176,7 +176,7 @@ namespace ComponentPro.Word
             return TextBoxLineStyle.Simple;
         }
 
-#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's c_UXA files are its 048 copy), which is kept
+#if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
         private void c_L4X(XmlReader reader, Border border)
         {
             string value = reader.GetAttribute("type");

@@ -1,4 +1,4 @@
-// Written from their callers (the DOCX reader DocxDocumentReader/c_UXA, the DOCX writers DocxPackageWriter/DocxDocumentWriter, WordDocument): the zip archive of a DOCX file and the package tree it is read into.
+// Written from their callers (the DOCX reader DocxDocumentReader, the DOCX writers DocxPackageWriter/DocxDocumentWriter, WordDocument): the zip archive of a DOCX file and the package tree it is read into.
 using System;
 using System.Collections.Generic;
 using System.IO;

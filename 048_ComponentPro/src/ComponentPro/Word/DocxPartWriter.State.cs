@@ -1,6 +1,6 @@
 // Written from its callers (the DOCX writer's parts DocxPartWriter*.cs and the package writer DocxPackageWriter that creates it): the
 // writer's state block, which no part of DocxPartWriter holds. The fields and their lazily made collections stand under the
-// names of its twin DocxDocumentWriter (049's c_01/DocxDocumentWriter.cs), whose callers use the same names.
+// names of its twin DocxDocumentWriter (049's DocxDocumentWriter*.cs), whose callers use the same names.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Written from its callers (the DOCX readers c_UXA and writers DocxPackageWriter/c_HXA/DocxPartWriter): the XML helpers of the DOCX parts, the base of the DOCX package writer.
+// Written from its callers (the DOCX readers DocxDocumentReader and writers DocxPackageWriter/c_HXA/DocxPartWriter): the XML helpers of the DOCX parts, the base of the DOCX package writer.
 using System.Collections.Generic;
 using System.Xml;
 

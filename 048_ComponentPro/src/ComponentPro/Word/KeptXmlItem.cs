@@ -1,4 +1,4 @@
-// Written from its callers (the DOCX reader c_UXA, the DOCX writers c_HXA/DocxPartWriter, OleObject): a shape or object kept as its DOCX XML, the readable XmlParagraphItem under the names the obfuscated callers use.
+// Written from its callers (the DOCX reader DocxDocumentReader, the DOCX writers c_HXA/DocxPartWriter, OleObject): a shape or object kept as its DOCX XML, the readable XmlParagraphItem under the names the obfuscated callers use.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;

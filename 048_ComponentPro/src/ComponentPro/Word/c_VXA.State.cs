@@ -1,6 +1,6 @@
 // Written from its callers (the WordprocessingML writer c_VXA: its styles part, tables and notes in
 // 048_ComponentPro/src/c_VXA.cs and ComponentPro/Word/c_VXA.cs): the writer's state and the helpers those parts call,
-// which no part of c_VXA holds. Its twins are 049's DocxDocumentWriter (DocxDocumentWriter.2.cs, DocxDocumentWriter.4.cs, ComponentPro/Word/DocxDocumentWriter.cs: the
+// which no part of c_VXA holds. Its twins are 049's DocxDocumentWriter (DocxDocumentWriter.CellAndRowProperties.cs, DocxDocumentWriter.ListsAndStyles.cs, DocxDocumentWriter.Tables.cs: the
 // same row, cell and table-style writers under other names) and 048's WordWriter (not built: the same fields under
 // readable names: writer, xmlns, footnotes/endnotes, hasFootnotes, hasSectionFootnoteSettings, the pending tab
 // paragraph).

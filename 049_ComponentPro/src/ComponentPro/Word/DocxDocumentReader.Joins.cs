@@ -1,5 +1,5 @@
 // Written from their callers (the parts of the DOCX reader DocxDocumentReader: 049's DocxDocumentReader.cs, ComponentPro/Word/DocxDocumentReader.cs,
-// WP.WordReader.cs, DocxDocumentReader.Styles.cs and the 048 copy's DocxDocumentReader.cs, c_UXA files and DOCXDocumentReader): the members its
+// WP.WordReader.cs, DocxDocumentReader.Styles.cs and the 048 copy's DocxDocumentReader*.cs): the members its
 // parts call and no part holds, with the 048 copy's per-child handlers over 049's readers.
 using System.Globalization;
 using System.IO;

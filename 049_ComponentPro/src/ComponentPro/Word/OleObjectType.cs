@@ -1,4 +1,4 @@
-// Written from its callers (OleObject, the DOCX and WordML writers and readers DocxDocumentReader, c_UXA, DocxPartWriter, DocxDocumentWriter): the kind
+// Written from its callers (OleObject, the DOCX and WordML writers and readers DocxDocumentReader, DocxPartWriter, DocxDocumentWriter): the kind
 // of an embedded OLE object, which the writers turn into its ProgID, file name and content type.
 namespace ComponentPro.Word
 {

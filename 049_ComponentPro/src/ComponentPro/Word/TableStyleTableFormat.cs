@@ -1,4 +1,4 @@
-// Written from their callers (TableStyle, the DOCX readers DocxDocumentReader/c_UXA and writers DocxPartWriter/DocxDocumentWriter, WordDocument, the RTF reader): the table, row and cell formats of a table style, the table and character styles under the names the obfuscated callers use.
+// Written from their callers (TableStyle, the DOCX readers DocxDocumentReader and writers DocxPartWriter/DocxDocumentWriter, WordDocument, the RTF reader): the table, row and cell formats of a table style, the table and character styles under the names the obfuscated callers use.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
