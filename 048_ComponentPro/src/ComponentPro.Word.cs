@@ -1,5 +1,5 @@
 using ComponentPro.Word;
-partial class c_K8A : c_H8A {
+partial class ComplexProperty : c_H8A {
 	int dataLength;
 	byte[] data;
 
@@ -8,7 +8,7 @@ partial class c_K8A : c_H8A {
 		set { data = value; }
 	}
 
-	internal c_K8A (int id, bool isBlip, int length) : base (id, isBlip) {
+	internal ComplexProperty (int id, bool isBlip, int length) : base (id, isBlip) {
 		dataLength = length;
 	}
 
@@ -30,7 +30,7 @@ partial class c_K8A : c_H8A {
 	}
 
 	internal override c_H8A c_HBC () {
-		c_K8A copy = new c_K8A (c_QZB, c_EM7, dataLength);
+		ComplexProperty copy = new ComplexProperty (c_QZB, c_EM7, dataLength);
 		copy.data = new byte[data.Length];
 		data.CopyTo (copy.data, 0);
 		return copy;
@@ -133,9 +133,9 @@ class BlipStoreEntryRecord : EscherRecord {
 	}
 }
 
-partial class c_L8A : EscherContainerRecord {
+partial class BlipStoreContainerRecord : EscherContainerRecord {
 
-	internal c_L8A () : base (OfficeArtRecordType.B) {
+	internal BlipStoreContainerRecord () : base (OfficeArtRecordType.B) {
 	}
 
 	protected override void c_ZE7 (System.IO.Stream stream) {
@@ -144,7 +144,7 @@ partial class c_L8A : EscherContainerRecord {
 	}
 }
 
-partial class c_U8A : EscherRecord {
+partial class RawDataRecord : EscherRecord {
 	byte[] data;
 
 	internal byte[] c_KMD {
@@ -165,7 +165,7 @@ partial class c_U8A : EscherRecord {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_U8A x = new c_U8A ();
+		RawDataRecord x = new RawDataRecord ();
 		x.data = new byte[data.Length];
 		data.CopyTo (x.data, 0);
 		x.c_J5O = c_J5O.c_HBC ();
@@ -178,19 +178,19 @@ partial class c_U8A : EscherRecord {
 	}
 }
 
-partial class c_N8A : c_U8A {
-	internal c_N8A () {
+partial class ClientAnchorRecord : RawDataRecord {
+	internal ClientAnchorRecord () {
 		c_J5O.c_RJA = OfficeArtRecordType.R;
 	}
 }
 
-partial class c_O8A : c_U8A {
-	internal c_O8A () {
+partial class ClientDataRecord : RawDataRecord {
+	internal ClientDataRecord () {
 		c_J5O.c_RJA = OfficeArtRecordType.S;
 	}
 }
 
-partial class c_P8A : EscherRecord {
+partial class ClientTextboxRecord : EscherRecord {
 	int value;
 
 	internal int c_QE7 {
@@ -198,7 +198,7 @@ partial class c_P8A : EscherRecord {
 		set { this.value = value; }
 	}
 
-	public c_P8A () {
+	public ClientTextboxRecord () {
 		c_J5O.c_RJA = OfficeArtRecordType.O;
 	}
 
@@ -211,12 +211,12 @@ partial class c_P8A : EscherRecord {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_P8A x = (c_P8A)this.MemberwiseClone ();
+		ClientTextboxRecord x = (ClientTextboxRecord)this.MemberwiseClone ();
 		return x;
 	}
 }
 
-partial class c_Q8A : EscherRecord {
+partial class DrawingRecord : EscherRecord {
 	int shapeCount;
 	int lastShapeId;
 
@@ -235,7 +235,7 @@ partial class c_Q8A : EscherRecord {
 		set { lastShapeId = value; }
 	}
 
-	internal c_Q8A () : base (OfficeArtRecordType.J, 0) {
+	internal DrawingRecord () : base (OfficeArtRecordType.J, 0) {
 		shapeCount = 1;
 	}
 
@@ -250,7 +250,7 @@ partial class c_Q8A : EscherRecord {
 	}
 
 	internal override EscherRecord c_HBC () {
-		c_Q8A x = (c_Q8A)this.MemberwiseClone ();
+		DrawingRecord x = (DrawingRecord)this.MemberwiseClone ();
 		return x;
 	}
 }
@@ -258,8 +258,8 @@ partial class c_Q8A : EscherRecord {
 class DrawingContainerRecord : EscherContainerRecord {
 	DrawingPart attachedData;
 
-	internal c_Q8A c_VH7 {
-		get { return c_WE7 (typeof (c_Q8A)) as c_Q8A; }
+	internal DrawingRecord c_VH7 {
+		get { return c_WE7 (typeof (DrawingRecord)) as DrawingRecord; }
 	}
 
 	internal ShapeGroupContainerRecord c_PG7 {
@@ -365,8 +365,8 @@ class DrawingGroupRecord : EscherRecord {
 }
 
 class DrawingGroupContainerRecord : EscherContainerRecord {
-	internal c_L8A c_X7A {
-		get { return c_WE7 (typeof (c_L8A)) as c_L8A; }
+	internal BlipStoreContainerRecord c_X7A {
+		get { return c_WE7 (typeof (BlipStoreContainerRecord)) as BlipStoreContainerRecord; }
 	}
 
 	internal DrawingGroupRecord c_SH7 {
@@ -834,7 +834,7 @@ class ShapeOptionsRecord : EscherRecord {
 
 	public byte[] c_WN7 (int id) {
 		if (c_SMG.ContainsKey (id)) {
-		    c_K8A property = (c_K8A)c_SMG[id];
+		    ComplexProperty property = (ComplexProperty)c_SMG[id];
 		    return property.c_GBC;
 		}
 		return null;
@@ -889,9 +889,9 @@ class c_O9A : c_EWA<int, c_H8A> {
 		    }
 		}
 
-		c_K8A y;
+		ComplexProperty y;
 		foreach (c_H8A x in Values) {
-		    y = x as c_K8A;
+		    y = x as ComplexProperty;
 		    if (y != null) {
 		        y.c_F9V (stream);
 		    }
@@ -916,7 +916,7 @@ class c_O9A : c_EWA<int, c_H8A> {
 		        if (value > end - stream.Position) {
 		            throw new System.Exception ("Invalid complex property length.");
 		        }
-		        Add (id, new c_K8A (id, isBlip, (int) value));
+		        Add (id, new ComplexProperty (id, isBlip, (int) value));
 		        // 这里需要减去读取图片的实际长度, 不然会把后边的属性也读取进来
 		        end -= value;
 		        previousId = id;
@@ -931,9 +931,9 @@ class c_O9A : c_EWA<int, c_H8A> {
 		    }
 		}
 
-		c_K8A y;
+		ComplexProperty y;
 		foreach (c_H8A xx in Values) {
-		    y = xx as c_K8A;
+		    y = xx as ComplexProperty;
 		    if (y != null) {
 		        y.c_AYD (stream);
 		    }

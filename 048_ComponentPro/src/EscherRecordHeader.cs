@@ -112,7 +112,7 @@ internal class EscherRecordHeader : BinaryRecord
             case OfficeArtRecordType.A:
                 return new DrawingGroupContainerRecord();
             case OfficeArtRecordType.B:
-                return new c_L8A();
+                return new BlipStoreContainerRecord();
             case OfficeArtRecordType.C:
                 return new DrawingContainerRecord();
             case OfficeArtRecordType.D:
@@ -126,7 +126,7 @@ internal class EscherRecordHeader : BinaryRecord
             case OfficeArtRecordType.H:
                 return new BlipStoreEntryRecord();
             case OfficeArtRecordType.J:
-                return new c_Q8A();
+                return new DrawingRecord();
             case OfficeArtRecordType.K:
                 return new ShapeGroupRecord();
             case OfficeArtRecordType.M:
@@ -134,11 +134,11 @@ internal class EscherRecordHeader : BinaryRecord
             case OfficeArtRecordType.L:
                 return new ShapeOptionsRecord();
             case OfficeArtRecordType.O:
-                return new c_P8A();
+                return new ClientTextboxRecord();
             case OfficeArtRecordType.R:
-                return new c_N8A();
+                return new ClientAnchorRecord();
             case OfficeArtRecordType.S:
-                return new c_O8A();
+                return new ClientDataRecord();
             case OfficeArtRecordType.AA:
             case OfficeArtRecordType.BA:
                 return new MetafileBlipRecord();
@@ -147,7 +147,7 @@ internal class EscherRecordHeader : BinaryRecord
             case OfficeArtRecordType.EA:
                 return new BitmapBlipRecord();
             case OfficeArtRecordType.FA:
-                return new c_U8A();
+                return new RawDataRecord();
             case OfficeArtRecordType.NA:
                 return new c_P9A();
             default:
@@ -156,7 +156,7 @@ internal class EscherRecordHeader : BinaryRecord
                     return new EscherContainerRecord();
                 }
                 
-                return new c_U8A();
+                return new RawDataRecord();
         }
     }
     

@@ -335,7 +335,7 @@ internal class ShapeContainer : EscherContainerRecord
 		options.c_SMG.c_JEC(new c_J8A(772, false, 9u));
 		options.c_SMG.c_JEC(new c_J8A(831, false, 65537u));
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_O8A anchorData = new c_O8A();
+		ClientDataRecord anchorData = new ClientDataRecord();
 		anchorData.c_KMD = new byte[]
 		{
 			1,
@@ -488,7 +488,7 @@ internal class ShapeContainer : EscherContainerRecord
 		// Text and font name are stored as UTF-16 with a terminating NUL. The name property below
 		// has no terminator.
 		byte[] bytes = System.Text.Encoding.Unicode.GetBytes(watermark.Text + "\0");
-		c_K8A textProperty = new c_K8A(192, false, bytes.Length);
+		ComplexProperty textProperty = new ComplexProperty(192, false, bytes.Length);
 		textProperty.c_GBC = bytes;
 		options.c_SMG.c_JEC(textProperty);
 		// The font size goes into the high 16 bits. For example, a size of 36 stores 36 << 16 =
@@ -496,7 +496,7 @@ internal class ShapeContainer : EscherContainerRecord
 		uint num = (uint)((int)watermark.Size << 16);
 		options.c_SMG.c_JEC(new c_J8A(195, false, num));
 		byte[] bytes2 = System.Text.Encoding.Unicode.GetBytes(watermark.FontName + "\0");
-		c_K8A fontProperty = new c_K8A(197, false, bytes2.Length);
+		ComplexProperty fontProperty = new ComplexProperty(197, false, bytes2.Length);
 		fontProperty.c_GBC = bytes2;
 		options.c_SMG.c_JEC(fontProperty);
 		uint num2 = DocColors.ToColorRef(watermark.Color);
@@ -510,7 +510,7 @@ internal class ShapeContainer : EscherContainerRecord
 		options.c_SMG.c_JEC(new c_J8A(959, false, 2097184u));
 		string s = TextWatermarkName + index.ToString();
 		byte[] bytes3 = System.Text.Encoding.Unicode.GetBytes(s);
-		c_K8A nameProperty = new c_K8A(896, false, bytes3.Length);
+		ComplexProperty nameProperty = new ComplexProperty(896, false, bytes3.Length);
 		nameProperty.c_GBC = bytes3;
 		options.c_SMG.c_JEC(nameProperty);
 		// Set after the last property is added, so the count covers all of them.
@@ -521,7 +521,7 @@ internal class ShapeContainer : EscherContainerRecord
 		anchor.c_C63 = 0u;
 		anchor.c_D63 = 0u;
 		anchor.AllowOverlap = false;
-		c_N8A clientData = new c_N8A();
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.c_KMD = new byte[]
 		{
 			2,
@@ -529,7 +529,7 @@ internal class ShapeContainer : EscherContainerRecord
 			0,
 			0
 		};
-		c_O8A anchorData = new c_O8A();
+		ClientDataRecord anchorData = new ClientDataRecord();
 		anchorData.c_KMD = new byte[]
 		{
 			1,
@@ -566,7 +566,7 @@ internal class ShapeContainer : EscherContainerRecord
 		options.c_SMG.c_JEC(new c_J8A(959, false, 2097184u));
 		string s = PictureWatermarkName + index.ToString();
 		byte[] bytes = System.Text.Encoding.Unicode.GetBytes(s);
-		c_K8A nameProperty = new c_K8A(896, false, bytes.Length);
+		ComplexProperty nameProperty = new ComplexProperty(896, false, bytes.Length);
 		nameProperty.c_GBC = bytes;
 		options.c_SMG.c_JEC(nameProperty);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
@@ -598,7 +598,7 @@ internal class ShapeContainer : EscherContainerRecord
 		anchor.c_C63 = 0u;
 		anchor.c_D63 = 0u;
 		anchor.AllowOverlap = false;
-		c_N8A clientData = new c_N8A();
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.c_KMD = new byte[]
 		{
 			2,
@@ -606,7 +606,7 @@ internal class ShapeContainer : EscherContainerRecord
 			0,
 			0
 		};
-		c_O8A anchorData = new c_O8A();
+		ClientDataRecord anchorData = new ClientDataRecord();
 		anchorData.c_KMD = new byte[]
 		{
 			1,
@@ -655,9 +655,9 @@ internal class ShapeContainer : EscherContainerRecord
 		entry.c_GC7.c_EK7 = 1;
 		entry.c_W7A = blip;
 		this.BlipEntry = entry;
-		c_N8A clientData = new c_N8A();
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.c_KMD = new byte[4];
-		c_O8A anchorData = new c_O8A();
+		ClientDataRecord anchorData = new ClientDataRecord();
 		anchorData.c_KMD = new byte[]
 		{
 			1,
@@ -698,7 +698,7 @@ internal class ShapeContainer : EscherContainerRecord
 				options.c_SMG.Remove(897);
 			}
 			byte[] bytes = System.Text.Encoding.Unicode.GetBytes(picture.AlternativeText + "\0");
-			c_K8A textProperty = new c_K8A(897, false, bytes.Length);
+			ComplexProperty textProperty = new ComplexProperty(897, false, bytes.Length);
 			textProperty.c_GBC = bytes;
 			options.c_SMG.c_JEC(textProperty);
 		}
@@ -723,7 +723,7 @@ internal class ShapeContainer : EscherContainerRecord
 		entry.c_GC7.c_EK7 = 1;
 		entry.c_MM7 = true;
 		entry.c_W7A = blip;
-		c_N8A clientData = new c_N8A();
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.c_KMD = new byte[]
 		{
 			0,
@@ -751,9 +751,9 @@ internal class ShapeContainer : EscherContainerRecord
 		this.ChildRecords.Add(options);
 		this.ApplyTextBoxFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_N8A clientData = new c_N8A();
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.c_KMD = new byte[4];
-		c_O8A anchorData = new c_O8A();
+		ClientDataRecord anchorData = new ClientDataRecord();
 		anchorData.c_KMD = new byte[]
 		{
 			1,
@@ -761,7 +761,7 @@ internal class ShapeContainer : EscherContainerRecord
 			0,
 			0
 		};
-		c_P8A textbox = new c_P8A();
+		ClientTextboxRecord textbox = new ClientTextboxRecord();
 		textbox.c_QE7 = (int)format.c_C0W;
 		this.ChildRecords.Add(clientData);
 		this.ChildRecords.Add(anchorData);
@@ -814,7 +814,7 @@ internal class ShapeContainer : EscherContainerRecord
 		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(127, false, 20971840u));
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_N8A clientData = new c_N8A();
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.c_KMD = new byte[]
 		{
 			0,
@@ -1016,7 +1016,7 @@ internal class ShapeContainer : EscherContainerRecord
 				properties.Remove(897);
 			}
 			byte[] bytes = System.Text.Encoding.Unicode.GetBytes(format.c_UZW + "\0");
-			c_K8A textProperty = new c_K8A(897, false, bytes.Length);
+			ComplexProperty textProperty = new ComplexProperty(897, false, bytes.Length);
 			textProperty.c_GBC = bytes;
 			properties.c_JEC(textProperty);
 		}
@@ -1093,7 +1093,7 @@ internal class ShapeContainer : EscherContainerRecord
 		}
 		if (escherData.c_T6W.c_X7A == null)
 		{
-			escherData.c_T6W.ChildRecords.Add(new c_L8A());
+			escherData.c_T6W.ChildRecords.Add(new BlipStoreContainerRecord());
 		}
 	}
 	/// <summary>

@@ -152,7 +152,7 @@ internal class c_D8A
    {
       ShapeContainerRecord shape = c_WG7(shapeId);
       shape.c_QE7 = value;
-      c_P8A record = shape.FindChild(OfficeArtRecordType.O) as c_P8A;
+      ClientTextboxRecord record = shape.FindChild(OfficeArtRecordType.O) as ClientTextboxRecord;
       if (record != null) { record.c_QE7 = value; }
    }
 
@@ -241,8 +241,8 @@ internal class c_D8A
    internal void c_JH7(int index)
    {
       foreach (EscherRecord record in c_T6W.ChildRecords) {
-         if (record is c_L8A && index <= (record as c_L8A).ChildRecords.Count) {
-            (record as c_L8A).ChildRecords.RemoveAt(index - 1); //Since index starts from 0
+         if (record is BlipStoreContainerRecord && index <= (record as BlipStoreContainerRecord).ChildRecords.Count) {
+            (record as BlipStoreContainerRecord).ChildRecords.RemoveAt(index - 1); //Since index starts from 0
             break;
          }
       }
@@ -250,9 +250,9 @@ internal class c_D8A
    internal void c_S6W(int index, BlipStoreEntryRecord blip)
    {
       foreach (EscherRecord record in c_T6W.ChildRecords) {
-         if (record is c_L8A && index <= (record as c_L8A).ChildRecords.Count) {
+         if (record is BlipStoreContainerRecord && index <= (record as BlipStoreContainerRecord).ChildRecords.Count) {
             
-            ((record as c_L8A).ChildRecords[index - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = blip.c_W7A.c_T0W;
+            ((record as BlipStoreContainerRecord).ChildRecords[index - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = blip.c_W7A.c_T0W;
             break;
          }
       }
@@ -272,7 +272,7 @@ internal class c_D8A
    {
       bool hasBlip = false;
       if (c_T6W.c_X7A != null) {
-         c_L8A store = c_T6W.c_X7A as c_L8A;
+         BlipStoreContainerRecord store = c_T6W.c_X7A as BlipStoreContainerRecord;
          if (store.ChildRecords.Count >= index) {
             BlipStoreEntryRecord entry = (BlipStoreEntryRecord)(store.ChildRecords[index - 1]);
             if (entry.c_W7A != null)
@@ -364,7 +364,7 @@ internal class c_D8A
       c_T6W = new DrawingGroupContainerRecord();
       DrawingGroupRecord header = new DrawingGroupRecord();
       c_T6W.ChildRecords.Add(header);
-      c_T6W.ChildRecords.Add(new c_L8A());
+      c_T6W.ChildRecords.Add(new BlipStoreContainerRecord());
    }
 
    private void CreateDrawing(DrawingPart kind, int drawingId, int shapeId)
@@ -372,7 +372,7 @@ internal class c_D8A
       DrawingContainerRecord drawing = new DrawingContainerRecord();
       drawing.DrawingPart = kind;
       c_V6W.Add(drawing);
-      c_Q8A drawingRecord = new c_Q8A();
+      DrawingRecord drawingRecord = new DrawingRecord();
       drawingRecord.c_ZH7 = drawingId;
       drawingRecord.c_WH7 = 1;
       drawingRecord.c_GJ7 = shapeId;
@@ -424,7 +424,7 @@ internal class c_D8A
 
       if (shape.c_M0W != null)
       {
-         if (c_T6W.c_X7A == null) { c_T6W.ChildRecords.Add(new c_L8A()); }
+         if (c_T6W.c_X7A == null) { c_T6W.ChildRecords.Add(new BlipStoreContainerRecord()); }
          c_T6W.c_X7A.ChildRecords.Add(shape.c_M0W as EscherRecord);
          if (shape.c_K0W.c_GXA == c_BAB.ZC)
          {
@@ -459,9 +459,9 @@ internal class c_D8A
       }
    }
 
-   private c_U8A CreateDefaultBackgroundBlip()
+   private RawDataRecord CreateDefaultBackgroundBlip()
    {
-      return new c_U8A { c_KMD = new byte[] { 255, 255, 0, 0, 0, 0, 255, 0, 128, 128, 128, 0, 247, 0, 0, 16 } };
+      return new RawDataRecord { c_KMD = new byte[] { 255, 255, 0, 0, 0, 0, 255, 0, 128, 128, 128, 0, 247, 0, 0, 16 } };
    }
 
    private void SetIdCluster(int drawingId, int count)

@@ -62,7 +62,7 @@ namespace ComponentPro.Word
                     this.AssignShapeId(a, bookmarks, ref sp_recno, ref textbox_scr_recno, ref bookmark_recno);
                 }
                 if (e is ShapeOptionsRecord) this.UpdateDrawingPointers((ShapeOptionsRecord)e, ref drawing_ptr);
-                if (e is c_P8A) ((c_P8A)e).c_QE7 = drawing_ptr;
+                if (e is ClientTextboxRecord) ((ClientTextboxRecord)e).c_QE7 = drawing_ptr;
                 if (e is EscherContainer) ((EscherContainer)e).RenumberShapes(bookmarks, ref sp_recno, ref textbox_scr_recno, ref drawing_ptr, ref bookmark_recno);
             }
         }
@@ -493,7 +493,7 @@ namespace ComponentPro.Word
 		{
 			ShapeContainerRecord o = FindShape(id);
 			o.c_QE7 = break_code;
-		    c_P8A secondary = o.FindRecord(OfficeArtRecordType.O) as c_P8A;
+		    ClientTextboxRecord secondary = o.FindRecord(OfficeArtRecordType.O) as ClientTextboxRecord;
 			if (secondary != null) secondary.c_QE7 = break_code;
 		}
 
@@ -595,9 +595,9 @@ namespace ComponentPro.Word
 			foreach (EscherRecord shape in this.GroupContainer.Children)
 			{
 				// Picture ids are 1-based; id 1 is element 0 of the store.
-				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
+				if (shape is BlipStoreContainerRecord && id <= (shape as BlipStoreContainerRecord).Children.Count)
 				{
-					(shape as c_L8A).Children.RemoveAt(id - 1);
+					(shape as BlipStoreContainerRecord).Children.RemoveAt(id - 1);
 					break;
 				}
 			}
@@ -607,9 +607,9 @@ namespace ComponentPro.Word
 		{
 			foreach (EscherRecord shape in this.GroupContainer.Children)
 			{
-				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
+				if (shape is BlipStoreContainerRecord && id <= (shape as BlipStoreContainerRecord).Children.Count)
 				{
-					(((c_L8A)shape).Children[id - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = bse.c_W7A.c_T0W;
+					(((BlipStoreContainerRecord)shape).Children[id - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = bse.c_W7A.c_T0W;
 					break;
 				}
 			}
@@ -636,7 +636,7 @@ namespace ComponentPro.Word
 
 			if (this.GroupContainer.c_X7A != null)
 			{
-				c_L8A List = this.GroupContainer.c_X7A;
+				BlipStoreContainerRecord List = this.GroupContainer.c_X7A;
 				// Assumes id is at least 1; an id of 0 would index -1.
 				if (List.Children.Count >= id)
 				{
@@ -749,7 +749,7 @@ namespace ComponentPro.Word
 			this.GroupContainer = new DrawingGroupContainerRecord();
 			DrawingGroupRecord dgg = new DrawingGroupRecord();
 			this.GroupContainer.Children.Add(dgg);
-			this.GroupContainer.Children.Add(new c_L8A());
+			this.GroupContainer.Children.Add(new BlipStoreContainerRecord());
 		}
 
 		// New minimal drawing container
@@ -759,7 +759,7 @@ namespace ComponentPro.Word
 			drawing.DrawingPart = drawingType;
 			this.Drawings.Add(drawing);
 
-			c_Q8A dg = new c_Q8A();
+			DrawingRecord dg = new DrawingRecord();
 			dg.c_ZH7 = count;
 			dg.c_WH7 = 1;
 			dg.c_GJ7 = master_id;
@@ -830,7 +830,7 @@ namespace ComponentPro.Word
 
 			if (shape.c_M0W != null)
 			{
-				if (this.GroupContainer.c_X7A == null) this.GroupContainer.Children.Add(new c_L8A());
+				if (this.GroupContainer.c_X7A == null) this.GroupContainer.Children.Add(new BlipStoreContainerRecord());
 				this.GroupContainer.c_X7A.Children.Add(shape.c_M0W);
 				if (shape.c_K0W.c_GXA == c_BAB.ZC)
 				{
@@ -872,9 +872,9 @@ namespace ComponentPro.Word
             }
         }
 
-		private c_U8A CreateColorRecord()
+		private RawDataRecord CreateColorRecord()
 		{
-			c_U8A o = new c_U8A();
+			RawDataRecord o = new RawDataRecord();
 			o.c_KMD = new byte[] {
 									255, 255, 0, 0,
 									0, 0, 255, 0,

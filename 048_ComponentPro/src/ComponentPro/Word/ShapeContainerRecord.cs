@@ -89,8 +89,8 @@ internal class ShapeContainerRecord : ShapeContainer
     /// <summary>The shape's break code (the value of its 0xF00D record), 0 when it has none.</summary>
     internal int c_QE7
     {
-        get { c_P8A record = FindChild(OfficeArtRecordType.O) as c_P8A; return record == null ? 0 : record.c_QE7; }
-        set { c_P8A record = FindChild(OfficeArtRecordType.O) as c_P8A; if (record != null) record.c_QE7 = value; }
+        get { ClientTextboxRecord record = FindChild(OfficeArtRecordType.O) as ClientTextboxRecord; return record == null ? 0 : record.c_QE7; }
+        set { ClientTextboxRecord record = FindChild(OfficeArtRecordType.O) as ClientTextboxRecord; if (record != null) record.c_QE7 = value; }
     }
 
     internal uint c_R6W(int propertyId) { return GetPropertyValue(propertyId); }

@@ -1821,7 +1821,7 @@ namespace ComponentPro.Word
             {
                 if (drawingGroup.c_T6W.c_X7A == null)
                     // Background must be the first.
-                    drawingGroup.c_T6W.ChildRecords.Add(new c_L8A());
+                    drawingGroup.c_T6W.ChildRecords.Add(new BlipStoreContainerRecord());
             }
         }
         private void UpdateDocumentPropertyData(DocumentPropertiesRecord properties)

@@ -1,9 +1,9 @@
 using ComponentPro.Word;
 
-   internal partial class c_N8A : c_U8A
+   internal partial class ClientAnchorRecord : RawDataRecord
    {
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal c_N8A()
+      internal ClientAnchorRecord()
       {
          c_J5O.c_RJA = OfficeArtRecordType.R;
       }

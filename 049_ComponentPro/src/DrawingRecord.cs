@@ -2,7 +2,7 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal partial class c_Q8A : EscherRecord
+   internal partial class DrawingRecord : EscherRecord
    {
       private int _shapeCount;
       private int _lastShapeId;
@@ -20,7 +20,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal c_Q8A() : base(OfficeArtRecordType.J, 0)
+      internal DrawingRecord() : base(OfficeArtRecordType.J, 0)
       {
          _shapeCount = 1;
       }
@@ -45,7 +45,7 @@ using ComponentPro.Word;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override EscherRecord c_HBC()
       {
-         c_Q8A copy = (c_Q8A)base.MemberwiseClone();
+         DrawingRecord copy = (DrawingRecord)base.MemberwiseClone();
          return copy;
       }
 #endif

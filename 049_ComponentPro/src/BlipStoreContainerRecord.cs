@@ -3,10 +3,10 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal partial class c_L8A : EscherContainerRecord
+   internal partial class BlipStoreContainerRecord : EscherContainerRecord
    {
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal c_L8A() : base(OfficeArtRecordType.B) { }
+      internal BlipStoreContainerRecord() : base(OfficeArtRecordType.B) { }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept

@@ -3,7 +3,7 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal partial class c_K8A : c_H8A
+   internal partial class ComplexProperty : c_H8A
    {
       private int _length;
       private byte[] _data;
@@ -13,7 +13,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal c_K8A(int propertyId, bool isBlipId, int length) : base(propertyId, isBlipId)
+      internal ComplexProperty(int propertyId, bool isBlipId, int length) : base(propertyId, isBlipId)
       {
          _length = length;
       }
@@ -48,7 +48,7 @@ using ComponentPro.Word;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override c_H8A c_HBC()
       {
-         c_K8A copy = new c_K8A(c_QZB, c_EM7, _length);
+         ComplexProperty copy = new ComplexProperty(c_QZB, c_EM7, _length);
          copy._data = new byte[_data.Length];
          _data.CopyTo(copy._data, 0);
          return copy;

@@ -3,7 +3,7 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal partial class c_U8A : EscherRecord
+   internal partial class RawDataRecord : EscherRecord
    {
       private byte[] _data;
 
@@ -32,7 +32,7 @@ using ComponentPro.Word;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override EscherRecord c_HBC()
       {
-         c_U8A copy = new c_U8A();
+         RawDataRecord copy = new RawDataRecord();
          copy._data = new byte[_data.Length];
          _data.CopyTo(copy._data, 0);
          copy.c_J5O = base.c_J5O.c_HBC();

@@ -1,9 +1,9 @@
 using ComponentPro.Word;
 
-   internal partial class c_O8A : c_U8A
+   internal partial class ClientDataRecord : RawDataRecord
    {
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal c_O8A()
+      internal ClientDataRecord()
       {
          c_J5O.c_RJA = OfficeArtRecordType.S;
       }

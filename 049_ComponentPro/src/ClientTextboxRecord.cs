@@ -2,7 +2,7 @@ using System.IO;
 
 using ComponentPro.Word;
 
-   internal partial class c_P8A : EscherRecord
+   internal partial class ClientTextboxRecord : EscherRecord
    {
       private int _value;
 
@@ -11,7 +11,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      public c_P8A()
+      public ClientTextboxRecord()
       {
          c_J5O.c_RJA = OfficeArtRecordType.O;
       }
@@ -34,7 +34,7 @@ using ComponentPro.Word;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
       internal override EscherRecord c_HBC()
       {
-         c_P8A copy = (c_P8A)base.MemberwiseClone();
+         ClientTextboxRecord copy = (ClientTextboxRecord)base.MemberwiseClone();
          return copy;
       }
 #endif
