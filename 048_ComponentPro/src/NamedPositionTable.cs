@@ -229,7 +229,7 @@ internal class NamedPositionTable : PositionTableBase {
 	}
 
 	internal class RangeTable {
-		private c_Z3A positions;
+		private BookmarkPositionTable positions;
 		private int count;
 		private List<int> ids = new List<int>();
 
@@ -238,14 +238,14 @@ internal class NamedPositionTable : PositionTableBase {
 		}
 
 		internal RangeTable() {
-			positions = new c_Z3A();
+			positions = new BookmarkPositionTable();
 		}
 
 		internal void Read(BinaryReader reader, Fib info) {
 			ReadHeader(reader, info.c_UB6, info.c_VB6);
 			// A table without ranges (comments on a point) still gets its empty position list, which Add and
 			// Write use.
-			positions = count > 0 ? new c_Z3A(reader.BaseStream, count, info.c_EC6, info.c_FC6, info.c_GC6, info.c_HC6) : new c_Z3A();
+			positions = count > 0 ? new BookmarkPositionTable(reader.BaseStream, count, info.c_EC6, info.c_FC6, info.c_GC6, info.c_HC6) : new BookmarkPositionTable();
 		}
 
 		internal void Add(int id, PositionRange range) {

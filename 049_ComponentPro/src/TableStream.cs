@@ -13,7 +13,7 @@ using System.Collections.Generic;
 	private PieceTable pieceTable;
 	private SttbfFfn fonts;
 	private c_B4A bookmarkNames;
-	private c_Z3A bookmarkPositions;
+	private BookmarkPositionTable bookmarkPositions;
 	private BinTable characterBins;
 	private BinTable paragraphBins;
 	private c_KNA lists;
@@ -146,10 +146,10 @@ using System.Collections.Generic;
 			return bookmarkNames;
 		}
 	}
-	internal c_Z3A BookmarkPositions {
+	internal BookmarkPositionTable BookmarkPositions {
 		get {
 			if(bookmarkPositions == null) {
-				bookmarkPositions = new c_Z3A();
+				bookmarkPositions = new BookmarkPositionTable();
 			}
 			return bookmarkPositions;
 		}
@@ -368,14 +368,14 @@ using System.Collections.Generic;
 		}
 		return offset;
 	}
-	internal c_A4A[] GetBookmarks() {
+	internal BookmarkInfo[] GetBookmarks() {
 		if(bookmarkNames == null || bookmarkNames.c_ZQ5 == 0) {
 			return null;
 		}
 		int count = bookmarkNames.c_ZQ5;
-		c_A4A[] result = new c_A4A[count];
+		BookmarkInfo[] result = new BookmarkInfo[count];
 		for(int i = 0;i < count;i++) {
-			result[i] = new c_A4A(bookmarkNames[i],
+			result[i] = new BookmarkInfo(bookmarkNames[i],
 			bookmarkPositions.c_AR5(i),bookmarkPositions.c_DR5(i),bookmarkPositions.c_MR5(i),
 			bookmarkPositions.c_PR5(i),bookmarkPositions.c_RR5(i));
 			result[i].c_W6G = i;
@@ -802,7 +802,7 @@ using System.Collections.Generic;
 		int endsLength = fib.c_DS5;
 		if(namesLength > 0 && startsLength > 0 && endsLength > 0) {
 			bookmarkNames = new c_B4A(stream,namesLength);
-			bookmarkPositions = new c_Z3A(stream,bookmarkNames.c_ZQ5,startsOffset,startsLength,endsOffset,endsLength);
+			bookmarkPositions = new BookmarkPositionTable(stream,bookmarkNames.c_ZQ5,startsOffset,startsLength,endsOffset,endsLength);
 		}
 	}
 	private void BuildPieceOffsets() {

@@ -83,7 +83,7 @@ internal class WordChunkWriter
         }
     }
     private Stack<WordField> fieldStack = new Stack<WordField>();
-    private c_A4A pendingBookmark;
+    private BookmarkInfo pendingBookmark;
     private bool pendingBookmarkIsStart = false;
     protected bool finishAtEnd = false;
     public WordChunkWriter()
@@ -557,7 +557,7 @@ internal class WordChunkWriter
         }
         return false;
     }
-    private void AppendBookmark(c_A4A bookmark, bool isStart)
+    private void AppendBookmark(BookmarkInfo bookmark, bool isStart)
     {
         if (isStart)
         {

@@ -29,7 +29,7 @@ internal class c_FDB : TableStream
     internal c_D8A c_QWW { get { return OfficeArt; } set { OfficeArt = value; } }
     internal FieldTables FieldTables { get { return Fields; } set { Fields = value; } }
     internal c_KBB c_P5W { get { return HeaderStories; } set { HeaderStories = value; } }
-    internal c_Z3A c_Z3A { get { return BookmarkPositions; } }
+    internal BookmarkPositionTable BookmarkPositionTable { get { return BookmarkPositions; } }
     internal c_B4A c_ZQ8 { get { return BookmarkNames; } }
     internal byte[] c_SE8 { get { return DocumentOptions; } set { DocumentOptions = value; } }
     internal byte[] c_L5W { get { return ExtraBlock; } set { ExtraBlock = value; } }
@@ -63,7 +63,7 @@ internal class c_FDB : TableStream
     internal uint c_L77(uint cp) { return GetFileOffset(cp); }
     internal uint c_VH8(uint fc) { return GetCharacterPosition(fc); }
     internal Encoding c_XH8(long position) { return GetEncoding(position); }
-    internal c_A4A[] c_D27() { return GetBookmarks(); }
+    internal BookmarkInfo[] c_D27() { return GetBookmarks(); }
 
     internal BinTable c_D97 { get { return CharacterBins; } }
     internal BinTable c_F97 { get { return ParagraphBins; } }

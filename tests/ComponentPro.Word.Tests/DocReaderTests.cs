@@ -122,7 +122,7 @@ namespace ComponentPro.Word.Tests
                 Stream table = compound.c_YUV.c_ZUV(fib.c_TE8);
                 table.Position = fib.c_RS5;
                 c_B4A names = new c_B4A(table, fib.c_SS5);
-                ComponentPro.IO.Word.c_Z3A positions = new ComponentPro.IO.Word.c_Z3A(table, names.c_ZQ5, fib.c_YR5, fib.c_BS5, fib.c_CS5, fib.c_DS5);
+                ComponentPro.IO.Word.BookmarkPositionTable positions = new ComponentPro.IO.Word.BookmarkPositionTable(table, names.c_ZQ5, fib.c_YR5, fib.c_BS5, fib.c_CS5, fib.c_DS5);
                 Assert.Equal(2, names.c_PS5);
                 Assert.Equal("First", names[0]);
                 Assert.Equal("Second", names[1]);

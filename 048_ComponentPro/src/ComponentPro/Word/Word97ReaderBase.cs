@@ -33,12 +33,12 @@ namespace ComponentPro.Word
 		private c_G4A paragraphProperties;
 		private c_H5A pieceProperties;
 		private c_H5A styledPieceProperties;
-		private c_A4A[]  tableMarks;
+		private BookmarkInfo[]  tableMarks;
 		private bool  positionSaved;
 		private long  savedPosition  = NotFound;
 
-		private c_A4A  currentMark;
-		private c_A4A  previousMark;
+		private BookmarkInfo  currentMark;
+		private BookmarkInfo  previousMark;
 		private bool   markAtStart;
 
 		private bool   tableCreated;
@@ -137,7 +137,7 @@ namespace ComponentPro.Word
 		/// 获取或设置长字符属性（CHPX）的在文档中的位置偏移
 		/// 返回数组，其中各项为 位置偏移,CHPX的FKP位置,偏移
 		/// </summary>
-		public c_A4A[] c_TKX { get 
+		public BookmarkInfo[] c_TKX { get 
 								{ if( tableMarks== null )
 								  { tableMarks = c_PE8.c_VGX.c_D27(); }
                                   return tableMarks;
@@ -147,12 +147,12 @@ namespace ComponentPro.Word
 								
 							 }
 
-		public c_A4A c_UAX {
+		public BookmarkInfo c_UAX {
 			get { return currentMark; }
 			set { currentMark = value; }
 		}
 
-		public c_A4A c_HBX {
+		public BookmarkInfo c_HBX {
 			get { return previousMark; }
 			set { previousMark = value; }
 		}
@@ -331,7 +331,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// 返回段落属性FKP中CHPX的位置偏移数组[1]表示有多少个
         /// </summary>
-        public c_A4A[] c_D27() {
+        public BookmarkInfo[] c_D27() {
             tableMarks = c_PE8.c_VGX.c_D27();
             return tableMarks;
 		}
@@ -1091,7 +1091,7 @@ namespace ComponentPro.Word
 		
 		private void FindTableBorderMark( int cp , int end ) {		//调整文中的表格边框 
 			int found  = -1 ;
-			c_A4A mark;
+			BookmarkInfo mark;
 			for( int i = 0 , count  = tableMarks.Length ; i < count ; i ++ ) {
 				mark  = tableMarks[ i ] ;
 				// A mark whose start level equals the current level matches only when cp lies in
@@ -1120,7 +1120,7 @@ namespace ComponentPro.Word
 			int found  = -1 ;
 			int   nearest  = int.MaxValue ;
 			bool  useStart;
-			c_A4A mark;
+			BookmarkInfo mark;
 			for( int i = 0 ; i < tableMarks.Length ; i ++ ) {
 				mark  = tableMarks[ i ] ;		
 				useStart  = true ;
@@ -1146,7 +1146,7 @@ namespace ComponentPro.Word
 		
 		private void TakeMark( int index ) {
 			if ( index != NotFound ) {
-				c_A4A mark  = tableMarks[ index ] ;
+				BookmarkInfo mark  = tableMarks[ index ] ;
 				// The caller gets a copy, and the end it used is then blanked in the shared array
 				// (int.MaxValue and NotFound). This means the same boundary is never returned
 				// twice in later searches.

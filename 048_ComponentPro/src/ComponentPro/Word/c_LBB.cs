@@ -70,6 +70,6 @@ namespace ComponentPro.Word
         /// Gets the tables of the section.
         /// </summary>
         /// <returns>Tables of the section.</returns>
-        c_A4A[] c_D27();
+        BookmarkInfo[] c_D27();
     }
 }

@@ -28,7 +28,7 @@ namespace ComponentPro.Word
 
         int c_BCX { get; set; }
 
-        c_A4A[] c_TKX { get; }
+        BookmarkInfo[] c_TKX { get; }
 
         ReaderElementType c_W9W();
 

@@ -866,14 +866,14 @@ namespace CP.Word
             //to paragraph by paragraph in the writestream.
             this.c_PE8.c_VGX.c_ZQ8.c_JEC(name);
             int position = this.c_L2W();
-            this.c_PE8.c_VGX.c_Z3A.c_JEC(position);
+            this.c_PE8.c_VGX.BookmarkPositionTable.c_JEC(position);
 
             int index = this.c_PE8.c_VGX.c_ZQ8.c_UUD(name);
             // Applies the extra bookmark values only when c_NRW is 0 or more and the name was
             // found. The stored value is c_NRW plus 1.
             if (bookmark.c_NRW > -1 && index != -1)
             {
-                c_Z3A bookmarks = this.c_PE8.c_VGX.c_Z3A;
+                BookmarkPositionTable bookmarks = this.c_PE8.c_VGX.BookmarkPositionTable;
                 bookmarks.c_NR5(index, true);
                 bookmarks.c_QR5(index, bookmark.c_LRW);
                 bookmarks.c_SR5(index, bookmark.c_NRW + 1);
@@ -887,7 +887,7 @@ namespace CP.Word
             if (index == -1)
                 return;
             int position = this.c_L2W();
-            this.c_PE8.c_VGX.c_Z3A.c_FR5(index, position);
+            this.c_PE8.c_VGX.BookmarkPositionTable.c_FR5(index, position);
         }
 
         /// <summary>

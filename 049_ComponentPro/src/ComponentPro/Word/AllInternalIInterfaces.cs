@@ -299,7 +299,7 @@ namespace ComponentPro.Word
         c_NBB OpenPart(StoryType part);
         void Read();
         void Close();
-        c_A4A[] GetItems();
+        BookmarkInfo[] GetItems();
     }
 
     [CLSCompliant(false)]
@@ -314,7 +314,7 @@ namespace ComponentPro.Word
         c_H5A PrimaryList { get; }
         c_H5A SecondaryList { get; }
         int CurrentIndex { get; set; }
-        c_A4A[] Items { get; }
+        BookmarkInfo[] Items { get; }
         ReaderElementType CreateBody();
         c_OBB CreateReader();
         c_W9A CreateTable();

@@ -35,7 +35,7 @@ namespace ComponentPro.Word.Silverlight {
         return paragraph;
       }
     }
-    protected c_A4A[] _items;
+    protected BookmarkInfo[] _items;
     internal int State { get { return _state; } set { _state = value; } }
     protected c_FDB Reader { get { return _document.c_H77; } }
     /// <summary>

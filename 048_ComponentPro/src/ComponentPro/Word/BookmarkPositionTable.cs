@@ -10,7 +10,7 @@ namespace ComponentPro.Word
     /// Binary structure that holds the bookmark start and end descriptors of a Word binary document (.doc)
     /// </summary>
     [CLSCompliant(false)]
-    internal class c_Z3A
+    internal class BookmarkPositionTable
     {
         private int _count = 0; // total # of bookmarks
         private List<c_H6A> _firstDescriptors;
@@ -33,7 +33,7 @@ namespace ComponentPro.Word
         /// 4-byte value. For 3 bookmarks that is 3*4*2+4 = 28 bytes; the lim table needs 3*4 = 12.
         /// The long casts keep a huge count from overflowing int.
         /// </summary>
-        internal c_Z3A(Stream stream, int count, int firstOffset, int firstLength, int limOffset, int limLength)
+        internal BookmarkPositionTable(Stream stream, int count, int firstOffset, int firstLength, int limOffset, int limLength)
         {
             if (count < 0 || (long)count * _descriptorSize * 2 + 4 > firstLength || (long)count * sizeof(Int32) > limLength)
                 throw new InvalidTableException("Invalid bookmark count");
@@ -45,7 +45,7 @@ namespace ComponentPro.Word
             ReadFirstDescriptors(firstOffset, stream, firstLength);
             ReadLimDescriptors(limOffset, stream, limLength);
         }
-        internal c_Z3A() // empty structure for writing
+        internal BookmarkPositionTable() // empty structure for writing
         {
             _count = 0;
             _firstDescriptors = new List<c_H6A>(_count);

@@ -14,7 +14,7 @@ namespace ComponentPro.IO.Word
     /// index.
     /// </summary>
     [CLSCompliant(false)]
-    internal class c_Z3A
+    internal class BookmarkPositionTable
     {
 
         private int count;
@@ -42,7 +42,7 @@ namespace ComponentPro.IO.Word
         private int entrySize = 4;
 
 
-        internal c_Z3A(Stream stream, int entryCount, int firstOffset, int firstLength, int limOffset, int limLength)
+        internal BookmarkPositionTable(Stream stream, int entryCount, int firstOffset, int firstLength, int limOffset, int limLength)
         {
             // The first table needs entrySize bytes per start position, a trailing 4-byte
             // position, then a 4-byte record each, so 3 entries need 3*8+4 = 28 bytes. The lim
@@ -60,7 +60,7 @@ namespace ComponentPro.IO.Word
             ReadLimDescriptors(limOffset, stream, limLength);
         }
 
-        internal c_Z3A()
+        internal BookmarkPositionTable()
         {
             count = 0;
             descriptors = new List<c_H6A>(count);

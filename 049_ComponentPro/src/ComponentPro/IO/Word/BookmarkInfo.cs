@@ -6,7 +6,7 @@ namespace ComponentPro.IO.Word
     /// <summary>
     /// One bookmark's name, its character range and an optional column range.
     /// </summary>
-    internal class c_A4A
+    internal class BookmarkInfo
     {
 
         private String bookmarkName;
@@ -23,7 +23,7 @@ namespace ComponentPro.IO.Word
         private int firstColumn = -1;
         private int lastColumn = -1;
 
-        internal c_A4A(String name, int start, int end, bool hasColumns, int columnFirst, int columnLimit)
+        internal BookmarkInfo(String name, int start, int end, bool hasColumns, int columnFirst, int columnLimit)
         {
             bookmarkName = name;
             startPosition = start;
@@ -81,11 +81,11 @@ namespace ComponentPro.IO.Word
             set { bookmarkIndex = value; }
         }
 
-        internal c_A4A c_HBC()
+        internal BookmarkInfo c_HBC()
         {
           // A shallow copy. The name string is shared, which is harmless because strings are
           // immutable.
-          return  (c_A4A)this.MemberwiseClone();
+          return  (BookmarkInfo)this.MemberwiseClone();
         }
     }
 }

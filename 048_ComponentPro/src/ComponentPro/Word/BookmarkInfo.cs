@@ -1,6 +1,6 @@
 namespace ComponentPro.Word
 {
-    internal class c_A4A
+    internal class BookmarkInfo
     {
         private string _name;
         private int _start;
@@ -10,7 +10,7 @@ namespace ComponentPro.Word
         private int _lastColumn = -1;
         private int _index;
         
-        internal c_A4A(string name, int start, int end,
+        internal BookmarkInfo(string name, int start, int end,
             bool hasColumns, int firstColumn, int lastColumn)
         {
             _name = name;
@@ -68,9 +68,9 @@ namespace ComponentPro.Word
         /// This is a shallow copy. Every field is a value type or an immutable string, so the clone
         /// can be edited on its own.
         /// </summary>
-        internal c_A4A c_HBC()
+        internal BookmarkInfo c_HBC()
         {
-            c_A4A clone = (c_A4A)MemberwiseClone();
+            BookmarkInfo clone = (BookmarkInfo)MemberwiseClone();
             return (clone);
         }
     }
