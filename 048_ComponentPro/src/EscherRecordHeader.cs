@@ -149,7 +149,7 @@ internal class EscherRecordHeader : BinaryRecord
             case OfficeArtRecordType.FA:
                 return new RawDataRecord();
             case OfficeArtRecordType.NA:
-                return new c_P9A();
+                return new TertiaryOptionsRecord();
             default:
                 if (this.c_EE7)
                 {

@@ -91,11 +91,11 @@ internal class ShapeContainer : EscherContainerRecord
 			property.c_GBC = (uint)value;
 		}
 	}
-	internal c_P9A Anchor
+	internal TertiaryOptionsRecord Anchor
 	{
 		get
 		{
-			return this.c_WE7(typeof(c_P9A)) as c_P9A;
+			return this.c_WE7(typeof(TertiaryOptionsRecord)) as TertiaryOptionsRecord;
 		}
 	}
 	internal bool IsProcessed
@@ -343,7 +343,7 @@ internal class ShapeContainer : EscherContainerRecord
 			0,
 			0
 		};
-		c_P9A anchor = new c_P9A();
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		anchor.c_FP7 = 6291520u;
 		this.ChildRecords.Add(shape);
 		this.ChildRecords.Add(options);
@@ -515,7 +515,7 @@ internal class ShapeContainer : EscherContainerRecord
 		options.c_SMG.c_JEC(nameProperty);
 		// Set after the last property is added, so the count covers all of them.
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_P9A anchor = new c_P9A();
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		anchor.c_A63 = 2u;
 		anchor.c_B63 = 2u;
 		anchor.c_C63 = 0u;
@@ -592,7 +592,7 @@ internal class ShapeContainer : EscherContainerRecord
 			entry.c_W7A = blip;
 			this.BlipEntry = entry;
 		}
-		c_P9A anchor = new c_P9A();
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		anchor.c_A63 = 2u;
 		anchor.c_B63 = 2u;
 		anchor.c_C63 = 0u;
@@ -670,7 +670,7 @@ internal class ShapeContainer : EscherContainerRecord
 		// ShapeRecord and Anchor resolve by type lookup, so the shape and anchor records must
 		// already be in ChildRecords at this point.
 		this.ShapeRecord.c_SZW = format.c_RZW;
-		c_P9A anchor = new c_P9A();
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		this.ChildRecords.Add(anchor);
 		this.Anchor.c_A63 = (uint)format.c_PZW;
 		this.Anchor.c_C63 = (uint)format.c_HZW;
@@ -766,7 +766,7 @@ internal class ShapeContainer : EscherContainerRecord
 		this.ChildRecords.Add(clientData);
 		this.ChildRecords.Add(anchorData);
 		this.ChildRecords.Add(textbox);
-		c_P9A anchor = new c_P9A();
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		this.ChildRecords.Add(anchor);
 		this.Anchor.c_A63 = (uint)format.HorizontalAlignment;
 		this.Anchor.c_B63 = (uint)format.VerticalAlignment;
@@ -822,7 +822,7 @@ internal class ShapeContainer : EscherContainerRecord
 			0,
 			128
 		};
-		c_P9A anchor = new c_P9A();
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		anchor.c_GP7 = 65537u;
 		this.ChildRecords.Add(shape);
 		this.ChildRecords.Add(options);

@@ -4,7 +4,7 @@ internal class c_LAB : c_OBB
 {
     // Fields
     private string caption = string.Empty;
-    private c_M5A header = new c_M5A();
+    private PictureDescriptor header = new PictureDescriptor();
     private readonly System.IO.MemoryStream buffer;
     private int offset;
     private System.Drawing.Image image;
@@ -83,7 +83,7 @@ internal class c_LAB : c_OBB
         }
     }
     
-    internal c_M5A c_R0W
+    internal PictureDescriptor c_R0W
     {
         get
         {

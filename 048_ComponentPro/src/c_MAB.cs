@@ -9,7 +9,7 @@ internal class c_MAB
         }
     }
     
-    internal c_M5A c_XT7
+    internal PictureDescriptor c_XT7
     {
         get
         {
@@ -21,7 +21,7 @@ internal class c_MAB
     // Methods
     internal c_MAB(System.IO.MemoryStream source)
     {
-        c_M5A newHeader = new c_M5A();
+        PictureDescriptor newHeader = new PictureDescriptor();
         this.header = newHeader;
         this.stream = source;
         return;
@@ -61,7 +61,7 @@ internal class c_MAB
                 this.stream.Position = this.stream.Position + 68;
                 shape.c_TR7(this.stream);
                 int end = (int)this.stream.Position;
-                c_M5A shapeHeader = shapeObject.c_R0W;
+                PictureDescriptor shapeHeader = shapeObject.c_R0W;
                 shapeHeader.TotalLength = (int)(end - start);
                 shapeHeader.HeaderLength = 68;
                 this.stream.Position = start;
@@ -70,7 +70,7 @@ internal class c_MAB
             }
             else
             {
-                c_M5A shapeHeader = shapeObject.c_R0W;
+                PictureDescriptor shapeHeader = shapeObject.c_R0W;
                 shapeHeader.c_FOB(this.stream);
                 shape.c_TR7(this.stream);
             }
@@ -82,7 +82,7 @@ internal class c_MAB
             System.IO.BinaryWriter writer = new System.IO.BinaryWriter(this.stream);
             writer.Write(shapeObject.c_KEX);
             int end = (int)this.stream.Position;
-            c_M5A shapeHeader = shapeObject.c_R0W;
+            PictureDescriptor shapeHeader = shapeObject.c_R0W;
             shapeHeader.TotalLength = (int)(end - start);
             shapeHeader.HeaderLength = 68;
             this.stream.Position = start;
@@ -122,5 +122,5 @@ internal class c_MAB
     
     // Fields
     private System.IO.MemoryStream stream;
-    private c_M5A header;
+    private PictureDescriptor header;
 }

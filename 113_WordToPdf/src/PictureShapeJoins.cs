@@ -6,7 +6,7 @@
 using System.Drawing;
 using ComponentPro.Word;
 
-internal partial class c_M5A
+internal partial class PictureDescriptor
 {
     internal BorderFormat BorderTop { get { return GetBorder(46); } }
     internal BorderFormat BorderLeft { get { return GetBorder(50); } }
@@ -24,7 +24,7 @@ internal partial class c_M5A
     }
 }
 
-internal partial class c_P9A
+internal partial class TertiaryOptionsRecord
 {
     /// <summary>Whether the record holds a value for the property.</summary>
     internal bool Contains(int propertyId)

@@ -17,7 +17,7 @@ namespace ComponentPro.Word
 
 		FieldType fieldType;
 
-		c_M5A header = null;
+		PictureDescriptor header = null;
 
 		ushort flags;
 		ushort maxLength;
@@ -238,7 +238,7 @@ namespace ComponentPro.Word
 					throw new Exception("Unknown field type.");
 			}
 
-			header = new c_M5A();
+			header = new PictureDescriptor();
 			// A new field starts with no result, so Checked and SelectedIndex report the defaults.
 			ResultCode = NoResult;
 		}
@@ -249,7 +249,7 @@ namespace ComponentPro.Word
 
 			long start = reader.BaseStream.Position;
 
-			header = new c_M5A(reader);
+			header = new PictureDescriptor(reader);
 
 			byte firstByte = 0;
 

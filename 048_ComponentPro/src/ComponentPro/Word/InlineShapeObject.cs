@@ -13,12 +13,12 @@ namespace ComponentPro.Word
         /// </summary>
         internal InlineShapeObject(WordDocument doc) : base(doc)
         {
-            this.m_ShapeContainer = new c_M5A();
+            this.m_ShapeContainer = new PictureDescriptor();
             this.m_PictureDescriptor = new ShapeContainerRecord();
         }
 
-        private c_M5A m_ShapeContainer ;
-        internal c_M5A c_R0W
+        private PictureDescriptor m_ShapeContainer ;
+        internal PictureDescriptor c_R0W
         {
             get { return m_ShapeContainer; }
             set { m_ShapeContainer = value; }
@@ -69,7 +69,7 @@ namespace ComponentPro.Word
         internal override object c_NV1()
         {
             InlineShapeObject ShapeObj = (InlineShapeObject)base.c_NV1();
-            ShapeObj.m_ShapeContainer = (c_M5A)this.m_ShapeContainer.c_HBC();
+            ShapeObj.m_ShapeContainer = (PictureDescriptor)this.m_ShapeContainer.c_HBC();
             if (this.m_PictureDescriptor != null)
             {
                 ShapeObj.m_PictureDescriptor = (ShapeContainerRecord)(object)this.m_PictureDescriptor.c_HBC();

@@ -81,7 +81,7 @@ internal class ShapeContainerRecord : ShapeContainer
 {
     internal OfficeArtShapeRecord c_K0W { get { return ShapeRecord; } }
     internal ShapeOptionsRecord c_H0W { get { return Options; } }
-    internal c_P9A c_RDX { get { return Anchor; } }
+    internal TertiaryOptionsRecord c_RDX { get { return Anchor; } }
     internal BlipStoreEntryRecord c_M0W { get { return BlipEntry; } set { BlipEntry = value; } }
     internal int c_NJ7 { get { return BlipId; } set { BlipId = value; } }
     internal bool c_F5Z { get { return IsProcessed; } set { IsProcessed = value; } }
@@ -171,11 +171,11 @@ internal class OfficeArtShapeRecord : EscherRecord
 /// A shape's placement record (0xF122): the horizontal and vertical position codes and what they are
 /// relative to, the group flags, kept as property entries (an id of two bytes, a value of four).
 /// </summary>
-internal partial class c_P9A : EscherRecord
+internal partial class TertiaryOptionsRecord : EscherRecord
 {
     private readonly SortedDictionary<ushort, uint> values = new SortedDictionary<ushort, uint>();
 
-    internal c_P9A() : base(OfficeArtRecordType.NA, 3)
+    internal TertiaryOptionsRecord() : base(OfficeArtRecordType.NA, 3)
     {
     }
 
@@ -219,7 +219,7 @@ internal partial class c_P9A : EscherRecord
 
     internal override EscherRecord c_HBC()
     {
-        c_P9A copy = new c_P9A();
+        TertiaryOptionsRecord copy = new TertiaryOptionsRecord();
         foreach (KeyValuePair<ushort, uint> entry in values) copy.Set(entry.Key, entry.Value);
         return copy;
     }

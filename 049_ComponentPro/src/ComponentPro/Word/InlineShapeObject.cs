@@ -13,7 +13,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Stores picture descriptor.
 		/// </summary>
-		private c_M5A pictureDescriptor;
+		private PictureDescriptor pictureDescriptor;
 
 		/// <summary>
 		/// Stores shape container object.
@@ -47,7 +47,7 @@ namespace ComponentPro.Word
         #region Internal Properties
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_M5A c_R0W
+        internal PictureDescriptor c_R0W
         {
             get
             {
@@ -101,7 +101,7 @@ namespace ComponentPro.Word
             : base(doc)
         {
             shapeContainer = new ShapeContainerRecord();
-            this.pictureDescriptor = new c_M5A();
+            this.pictureDescriptor = new PictureDescriptor();
         }
 #endif
 

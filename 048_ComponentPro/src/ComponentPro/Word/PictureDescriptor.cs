@@ -8,20 +8,20 @@ using ComponentPro.Word;
 /// mapping mode and extents, the goal size in twips and the scales in tenths of a percent, the rest
 /// kept as read.
 /// </summary>
-internal partial class c_M5A
+internal partial class PictureDescriptor
 {
     internal const int Size = 68;
 
     private byte[] data = new byte[Size];
 
-    internal c_M5A()
+    internal PictureDescriptor()
     {
         HeaderLength = Size;
         SetShort(32, 1000);
         SetShort(34, 1000);
     }
 
-    internal c_M5A(BinaryReader reader)
+    internal PictureDescriptor(BinaryReader reader)
     {
         c_TYB(reader);
     }
@@ -84,9 +84,9 @@ internal partial class c_M5A
         writer.Write(data, 0, Size);
     }
 
-    internal c_M5A c_HBC()
+    internal PictureDescriptor c_HBC()
     {
-        c_M5A copy = new c_M5A();
+        PictureDescriptor copy = new PictureDescriptor();
         copy.data = (byte[])data.Clone();
         return copy;
     }
