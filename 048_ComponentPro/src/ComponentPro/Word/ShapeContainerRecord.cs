@@ -168,7 +168,7 @@ internal class OfficeArtShapeRecord : EscherRecord
 }
 
 /// <summary>
-/// A shape's placement record (0xF122): the horizontal and vertical position codes and what they are
+/// A shape's tertiary property table (OfficeArtTertiaryFOPT, 0xF122): the horizontal and vertical position codes and what they are
 /// relative to, the group flags, kept as property entries (an id of two bytes, a value of four).
 /// </summary>
 internal partial class TertiaryOptionsRecord : EscherRecord
