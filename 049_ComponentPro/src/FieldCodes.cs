@@ -1,4 +1,4 @@
-// Written from its callers (DocxDocumentReader, WordField, WordChunkWriter, DocContentWriter, DocxDocumentWriter, DocWriter, WP.WordReader): a field's type
+// Written from its callers (DocxDocumentReader, WordField, WordChunkWriter, DocContentWriter, DocxDocumentWriter, DocWriter): a field's type
 // from its code's first word (GetFieldType), the code word of a type (GetCodeWord), and whether a .doc field is a form field.
 using System;
 using System.Collections.Generic;

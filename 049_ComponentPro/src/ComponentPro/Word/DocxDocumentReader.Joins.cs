@@ -1,5 +1,5 @@
 // Written from their callers (the parts of the DOCX reader DocxDocumentReader: 049's DocxDocumentReader.cs, ComponentPro/Word/DocxDocumentReader.cs,
-// WP.WordReader.cs, DocxDocumentReader.Styles.cs and the 048 copy's DocxDocumentReader*.cs): the members its
+// DocxDocumentReader.RunsFieldsAndBookmarks.cs, DocxDocumentReader.Styles.cs and the 048 copy's DocxDocumentReader*.cs): the members its
 // parts call and no part holds, with the 048 copy's per-child handlers over 049's readers.
 using System.Globalization;
 using System.IO;
@@ -18,7 +18,7 @@ namespace ComponentPro.Word
             ParseRun(reader, node as Paragraph);
         }
 
-        // The names ComponentPro.Word.Silverlight.cs gives the readers of WP.WordReader.cs and WordOpenXMLReader.cs:
+        // The names DocxDocumentReader.Tables.cs gives the readers of DocxDocumentReader.RunsFieldsAndBookmarks.cs and DocxDocumentReader.SectionsAndBorders.cs:
         // a relationship by id, a hyperlink's runs, the border set of a table, row, cell, section or paragraph.
         private System.Collections.DictionaryEntry c_SYX(string relationshipId) { return GetRelationship(relationshipId); }
         private void c_WYX(XmlReader reader, Paragraph paragraph) { ParseHyperlink(reader, paragraph); }
