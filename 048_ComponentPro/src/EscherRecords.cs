@@ -220,7 +220,7 @@ partial class DrawingRecord : EscherRecord {
 	int shapeCount;
 	int lastShapeId;
 
-	internal int c_ZH7 {
+	internal int DrawingId {
 		get { return c_J5O.c_XBG; }
 		set { c_J5O.c_XBG = value; }
 	}
@@ -230,7 +230,7 @@ partial class DrawingRecord : EscherRecord {
 		set { shapeCount = value; }
 	}
 
-	internal int c_GJ7 {
+	internal int LastShapeId {
 		get { return lastShapeId; }
 		set { lastShapeId = value; }
 	}
@@ -293,7 +293,7 @@ class DrawingContainerRecord : EscherContainerRecord {
 		int maxShapeId = 0;
 		CountShapes (c_PG7, ref shapeCount, ref maxShapeId);
 		c_VH7.c_WH7 = shapeCount;
-		c_VH7.c_GJ7 = maxShapeId;
+		c_VH7.LastShapeId = maxShapeId;
 	}
 
 	internal override EscherRecord c_HBC () {

@@ -344,7 +344,7 @@ internal class ShapeContainer : EscherContainerRecord
 			0
 		};
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
-		anchor.c_FP7 = 6291520u;
+		anchor.GroupShapeFlags = 6291520u;
 		this.ChildRecords.Add(shape);
 		this.ChildRecords.Add(options);
 		this.ChildRecords.Add(anchor);
@@ -516,10 +516,10 @@ internal class ShapeContainer : EscherContainerRecord
 		// Set after the last property is added, so the count covers all of them.
 		options.c_J5O.c_XBG = options.c_SMG.Count;
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
-		anchor.c_A63 = 2u;
-		anchor.c_B63 = 2u;
-		anchor.c_C63 = 0u;
-		anchor.c_D63 = 0u;
+		anchor.HorizontalPosition = 2u;
+		anchor.VerticalPosition = 2u;
+		anchor.HorizontalRelativeTo = 0u;
+		anchor.VerticalRelativeTo = 0u;
 		anchor.AllowOverlap = false;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.c_KMD = new byte[]
@@ -593,10 +593,10 @@ internal class ShapeContainer : EscherContainerRecord
 			this.BlipEntry = entry;
 		}
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
-		anchor.c_A63 = 2u;
-		anchor.c_B63 = 2u;
-		anchor.c_C63 = 0u;
-		anchor.c_D63 = 0u;
+		anchor.HorizontalPosition = 2u;
+		anchor.VerticalPosition = 2u;
+		anchor.HorizontalRelativeTo = 0u;
+		anchor.VerticalRelativeTo = 0u;
 		anchor.AllowOverlap = false;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.c_KMD = new byte[]
@@ -672,10 +672,10 @@ internal class ShapeContainer : EscherContainerRecord
 		this.ShapeRecord.c_SZW = format.c_RZW;
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		this.ChildRecords.Add(anchor);
-		this.Anchor.c_A63 = (uint)format.c_PZW;
-		this.Anchor.c_C63 = (uint)format.c_HZW;
-		this.Anchor.c_B63 = (uint)format.c_QZW;
-		this.Anchor.c_D63 = (uint)format.c_JZW;
+		this.Anchor.HorizontalPosition = (uint)format.c_PZW;
+		this.Anchor.HorizontalRelativeTo = (uint)format.c_HZW;
+		this.Anchor.VerticalPosition = (uint)format.c_QZW;
+		this.Anchor.VerticalRelativeTo = (uint)format.c_JZW;
 		return this;
 	}
 	/// <summary>
@@ -768,20 +768,20 @@ internal class ShapeContainer : EscherContainerRecord
 		this.ChildRecords.Add(textbox);
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		this.ChildRecords.Add(anchor);
-		this.Anchor.c_A63 = (uint)format.HorizontalAlignment;
-		this.Anchor.c_B63 = (uint)format.VerticalAlignment;
+		this.Anchor.HorizontalPosition = (uint)format.HorizontalAlignment;
+		this.Anchor.VerticalPosition = (uint)format.VerticalAlignment;
 		// Inline text boxes get fixed origins of 3 in place of the format's origins.
 		if (format.TextWrappingStyle == ComponentPro.Word.TextWrappingStyle.Inline)
 		{
-			this.Anchor.c_C63 = 3u;
-			this.Anchor.c_D63 = 3u;
-			this.Anchor.c_FP7 = 6291456u;
-			this.Anchor.c_GP7 = 65537u;
+			this.Anchor.HorizontalRelativeTo = 3u;
+			this.Anchor.VerticalRelativeTo = 3u;
+			this.Anchor.GroupShapeFlags = 6291456u;
+			this.Anchor.DiagramFlags = 65537u;
 		}
 		else
 		{
-			this.Anchor.c_C63 = (uint)format.HorizontalOrigin;
-			this.Anchor.c_D63 = (uint)format.VerticalOrigin;
+			this.Anchor.HorizontalRelativeTo = (uint)format.HorizontalOrigin;
+			this.Anchor.VerticalRelativeTo = (uint)format.VerticalOrigin;
 		}
 		this.ShapeRecord.c_SZW = format.c_CC2;
 		return this;
@@ -823,7 +823,7 @@ internal class ShapeContainer : EscherContainerRecord
 			128
 		};
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
-		anchor.c_GP7 = 65537u;
+		anchor.DiagramFlags = 65537u;
 		this.ChildRecords.Add(shape);
 		this.ChildRecords.Add(options);
 		this.ChildRecords.Add(anchor);

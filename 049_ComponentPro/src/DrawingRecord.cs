@@ -8,7 +8,7 @@ using ComponentPro.Word;
       private int _lastShapeId;
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal int c_ZH7 { get { return c_J5O.c_XBG; } set { c_J5O.c_XBG = value; } }
+      internal int DrawingId { get { return c_J5O.c_XBG; } set { c_J5O.c_XBG = value; } }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
@@ -16,7 +16,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal int c_GJ7 { get { return _lastShapeId; } set { _lastShapeId = value; } }
+      internal int LastShapeId { get { return _lastShapeId; } set { _lastShapeId = value; } }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept

@@ -378,7 +378,7 @@ using System.Collections.Generic;
 			result[i] = new BookmarkInfo(bookmarkNames[i],
 			bookmarkPositions.c_AR5(i),bookmarkPositions.c_DR5(i),bookmarkPositions.c_MR5(i),
 			bookmarkPositions.c_PR5(i),bookmarkPositions.c_RR5(i));
-			result[i].c_W6G = i;
+			result[i].Index = i;
 		}
 		return result;
 	}

@@ -203,21 +203,21 @@ internal class TextBoxFormatConverter {
     {
         // uint.MaxValue means "not set" for each alignment and origin field. Present values are
         // cast straight to the model enums.
-        if (shape.c_RDX.c_A63 != uint.MaxValue)
+        if (shape.c_RDX.HorizontalPosition != uint.MaxValue)
         {
-            format.HorizontalAlignment = (ComponentPro.Word.WordHorizontalAlignment)(int)shape.c_RDX.c_A63;
+            format.HorizontalAlignment = (ComponentPro.Word.WordHorizontalAlignment)(int)shape.c_RDX.HorizontalPosition;
         }
-        if (shape.c_RDX.c_B63 != uint.MaxValue)
+        if (shape.c_RDX.VerticalPosition != uint.MaxValue)
         {
-            format.VerticalAlignment = (ComponentPro.Word.WordVerticalAlignment)(int)shape.c_RDX.c_B63;
+            format.VerticalAlignment = (ComponentPro.Word.WordVerticalAlignment)(int)shape.c_RDX.VerticalPosition;
         }
-        if (shape.c_RDX.c_C63 != uint.MaxValue)
+        if (shape.c_RDX.HorizontalRelativeTo != uint.MaxValue)
         {
-            format.HorizontalOrigin = (ComponentPro.Word.HorizontalOrigin)(int)shape.c_RDX.c_C63;
+            format.HorizontalOrigin = (ComponentPro.Word.HorizontalOrigin)(int)shape.c_RDX.HorizontalRelativeTo;
         }
-        if (shape.c_RDX.c_D63 != uint.MaxValue)
+        if (shape.c_RDX.VerticalRelativeTo != uint.MaxValue)
         {
-            format.VerticalOrigin = (ComponentPro.Word.VerticalOrigin)(int)shape.c_RDX.c_D63;
+            format.VerticalOrigin = (ComponentPro.Word.VerticalOrigin)(int)shape.c_RDX.VerticalRelativeTo;
         }
     }
     private static void ReadInternalMargin(ShapeContainerRecord shape, ComponentPro.Word.TextBoxFormat format)

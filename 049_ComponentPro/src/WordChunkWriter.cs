@@ -476,19 +476,19 @@ internal class WordChunkWriter
     {
         if ((reader.c_UAX != null) && reader.c_UAX.c_OZ != "_PictureBullets")
         {
-            bool bulletStart = reader.c_UAX.c_UBX;
+            bool bulletStart = reader.c_UAX.HasColumns;
             if ((reader.c_EBX == ReaderElementType.B) && IsBookmarkOnParagraphMark(reader) ||
                     ((reader.c_EBX == ReaderElementType.M) || (reader.c_EBX == ReaderElementType.K)))
             {
                 // This bookmark is not placed; the reader is told to do its own handling instead.
-                if (((reader is TextBoxStoryReader) && reader.c_EBX == ReaderElementType.B) || (reader.c_UAX.c_UBX && !reader.c_WAX && (reader.c_UAX.c_UPW > reader.c_WBX)))
+                if (((reader is TextBoxStoryReader) && reader.c_EBX == ReaderElementType.B) || (reader.c_UAX.HasColumns && !reader.c_WAX && (reader.c_UAX.c_UPW > reader.c_WBX)))
                 {
 
                     reader.c_SBX();
                 }
                 else
                 {
-                    if (reader.c_UAX.c_UBX && !reader.c_WAX)
+                    if (reader.c_UAX.HasColumns && !reader.c_WAX)
                         {
                             // A bookmark end on a cell or row end is attached to the last
                             // paragraph of the cell it names. If that index is past the last cell,
@@ -498,8 +498,8 @@ internal class WordChunkWriter
                             {
                                 ComponentPro.Word.TableRow lastRow = currentTable.LastRow;
                                 ComponentPro.Word.TableCell cell = null;
-                                if (lastRow.Cells.Count > reader.c_UAX.c_YBX)
-                                    cell = lastRow.Cells[reader.c_UAX.c_YBX];
+                                if (lastRow.Cells.Count > reader.c_UAX.LastColumn)
+                                    cell = lastRow.Cells[reader.c_UAX.LastColumn];
                                 else
                                     cell = lastRow.Cells[lastRow.Cells.Count-1];
                                 ComponentPro.Word.Paragraph paragraph = cell.LastParagraph == null ? cell.AddParagraph() : cell.LastParagraph;
@@ -562,14 +562,14 @@ internal class WordChunkWriter
         if (isStart)
         {
             ComponentPro.Word.BookmarkStart bookmarkStart = CurrentParagraph.AppendBookmarkStart(bookmark.c_OZ);
-            bookmarkStart.c_LRW = bookmark.c_GCX;
-            bookmarkStart.c_NRW = bookmark.c_YBX;
-            bookmarkStart.c_TVW = bookmark.c_UBX;
+            bookmarkStart.c_LRW = bookmark.FirstColumn;
+            bookmarkStart.c_NRW = bookmark.LastColumn;
+            bookmarkStart.c_TVW = bookmark.HasColumns;
         }
         else 
         { 
             ComponentPro.Word.BookmarkEnd bookmarkEnd = CurrentParagraph.AppendBookmarkEnd(bookmark.c_OZ);
-            bookmarkEnd.c_TVW = bookmark.c_UBX;
+            bookmarkEnd.c_TVW = bookmark.HasColumns;
         }
     }
     private void AppendText(Word97ReaderBase reader)

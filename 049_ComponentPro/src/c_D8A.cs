@@ -326,7 +326,7 @@ internal class c_D8A
          else
          {
             int count = CountShapes(drawing.c_PG7);
-            c_T6W.c_SH7.c_UH7.Add(new c_F8A(drawing.c_VH7.c_ZH7, count + 1));
+            c_T6W.c_SH7.c_UH7.Add(new c_F8A(drawing.c_VH7.DrawingId, count + 1));
             shapeCount += count + 1;
          }
       }
@@ -373,9 +373,9 @@ internal class c_D8A
       drawing.DrawingPart = kind;
       c_V6W.Add(drawing);
       DrawingRecord drawingRecord = new DrawingRecord();
-      drawingRecord.c_ZH7 = drawingId;
+      drawingRecord.DrawingId = drawingId;
       drawingRecord.c_WH7 = 1;
-      drawingRecord.c_GJ7 = shapeId;
+      drawingRecord.LastShapeId = shapeId;
       drawing.ChildRecords.Add(drawingRecord);
       ShapeGroupContainerRecord groupContainer = new ShapeGroupContainerRecord();
       drawing.ChildRecords.Add(groupContainer);

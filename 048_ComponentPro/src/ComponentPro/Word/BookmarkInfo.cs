@@ -42,21 +42,21 @@ namespace ComponentPro.Word
             get { return (_start); }
             set { _start = value; }
         }
-        internal bool c_UBX
+        internal bool HasColumns
         {
             get { return (_hasColumns); }
         }
-        internal int c_GCX
+        internal int FirstColumn
         {
             get { return (_firstColumn); }
             set { _firstColumn = value; }
         }
-        internal int c_YBX
+        internal int LastColumn
         {
             get { return (_lastColumn); }
             set { _lastColumn = value; }
         }
-        internal int c_W6G
+        internal int Index
         {
             get { return (_index); }
             set { _index = value; }

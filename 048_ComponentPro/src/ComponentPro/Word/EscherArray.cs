@@ -710,7 +710,7 @@ namespace ComponentPro.Word
 					int cluster = CountShapes(draw.c_PG7);
 					// The cluster count is the shape count plus one, and the same amount is added
 					// to the running total written as the group's shape total below.
-					this.GroupContainer.c_SH7.c_UH7.Add(new c_F8A(draw.c_VH7.c_ZH7, cluster + 1));
+					this.GroupContainer.c_SH7.c_UH7.Add(new c_F8A(draw.c_VH7.DrawingId, cluster + 1));
 					Save += cluster + 1;
 				}
 			}
@@ -760,9 +760,9 @@ namespace ComponentPro.Word
 			this.Drawings.Add(drawing);
 
 			DrawingRecord dg = new DrawingRecord();
-			dg.c_ZH7 = count;
+			dg.DrawingId = count;
 			dg.c_WH7 = 1;
-			dg.c_GJ7 = master_id;
+			dg.LastShapeId = master_id;
 			drawing.Children.Add(dg);
 
 			ShapeGroupContainerRecord spgr = new ShapeGroupContainerRecord();

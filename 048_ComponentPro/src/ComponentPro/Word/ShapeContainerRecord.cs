@@ -182,18 +182,18 @@ internal partial class TertiaryOptionsRecord : EscherRecord
     private uint Get(ushort id) { uint v; return values.TryGetValue(id, out v) ? v : 0u; }
     private void Set(ushort id, uint value) { values[id] = value; c_J5O.c_XBG = values.Count; }
 
-    internal uint c_A63 { get { return Get(0x038F); } set { Set(0x038F, value); } }
-    internal uint c_C63 { get { return Get(0x0390); } set { Set(0x0390, value); } }
-    internal uint c_B63 { get { return Get(0x0391); } set { Set(0x0391, value); } }
-    internal uint c_D63 { get { return Get(0x0392); } set { Set(0x0392, value); } }
-    internal uint c_FP7 { get { return Get(0x03BF); } set { Set(0x03BF, value); } }
-    internal uint c_GP7 { get { return Get(0x053F); } set { Set(0x053F, value); } }
+    internal uint HorizontalPosition { get { return Get(0x038F); } set { Set(0x038F, value); } }
+    internal uint HorizontalRelativeTo { get { return Get(0x0390); } set { Set(0x0390, value); } }
+    internal uint VerticalPosition { get { return Get(0x0391); } set { Set(0x0391, value); } }
+    internal uint VerticalRelativeTo { get { return Get(0x0392); } set { Set(0x0392, value); } }
+    internal uint GroupShapeFlags { get { return Get(0x03BF); } set { Set(0x03BF, value); } }
+    internal uint DiagramFlags { get { return Get(0x053F); } set { Set(0x053F, value); } }
 
     /// <summary>Whether the shape may overlap others (bit 9 of the group flags).</summary>
     internal bool AllowOverlap
     {
-        get { return (c_FP7 & 0x200) != 0; }
-        set { c_FP7 = value ? c_FP7 | 0x200u | 0x2000000u : (c_FP7 & ~0x200u) | 0x2000000u; }
+        get { return (GroupShapeFlags & 0x200) != 0; }
+        set { GroupShapeFlags = value ? GroupShapeFlags | 0x200u | 0x2000000u : (GroupShapeFlags & ~0x200u) | 0x2000000u; }
     }
 
     protected override void c_YE7(Stream stream)

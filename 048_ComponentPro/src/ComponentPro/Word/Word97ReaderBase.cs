@@ -366,13 +366,13 @@ namespace ComponentPro.Word
 
 			// Writes the level and position of the copy handed out by TakeMark back into the
 			// shared array, onto the same end that TakeMark blanked.
-			int index = currentMark.c_W6G ;
+			int index = currentMark.Index ;
 			if ( markAtStart ) {
 				tableMarks[ index ].c_DCX = currentMark.c_DCX ;
-				tableMarks[ index ].c_GCX = currentMark.c_GCX ;
+				tableMarks[ index ].FirstColumn = currentMark.FirstColumn ;
 			} else {
 				tableMarks[ index ].c_UPW = currentMark.c_UPW ;
-				tableMarks[ index ].c_YBX = currentMark.c_YBX ;
+				tableMarks[ index ].LastColumn = currentMark.LastColumn ;
 			}
 			currentMark  = null ;
 		}
@@ -674,7 +674,7 @@ namespace ComponentPro.Word
 			shape.c_NDX.c_BDX = ( this is HeaderStoryReader ) ? true : false ;
 			if( sdp.c_RDX != null ) {
 				// Values other than 1 to 3 leave the alignment unchanged.
-				switch( sdp.c_RDX.c_A63 ) {
+				switch( sdp.c_RDX.HorizontalPosition ) {
 				case 1 :
 					shape.c_NDX.c_PZW = WordHorizontalAlignment.Left ;
 					break ;
@@ -751,21 +751,21 @@ namespace ComponentPro.Word
             shape.c_BBB.c_T53 = sdp.c_R6W(128);
             if (sdp.c_RDX != null)
             {
-                if (sdp.c_RDX.c_A63 != uint.MaxValue)
+                if (sdp.c_RDX.HorizontalPosition != uint.MaxValue)
                 {
-                    shape.c_BBB.c_PZW = (WordHorizontalAlignment)sdp.c_RDX.c_A63;
+                    shape.c_BBB.c_PZW = (WordHorizontalAlignment)sdp.c_RDX.HorizontalPosition;
                 }
-                if (sdp.c_RDX.c_B63 != uint.MaxValue)
+                if (sdp.c_RDX.VerticalPosition != uint.MaxValue)
                 {
-                    shape.c_BBB.c_QZW = (WordVerticalAlignment)sdp.c_RDX.c_B63;
+                    shape.c_BBB.c_QZW = (WordVerticalAlignment)sdp.c_RDX.VerticalPosition;
                 }
-                if (sdp.c_RDX.c_C63 != uint.MaxValue)
+                if (sdp.c_RDX.HorizontalRelativeTo != uint.MaxValue)
                 {
-                    shape.c_BBB.c_HZW = (HorizontalOrigin)sdp.c_RDX.c_C63;
+                    shape.c_BBB.c_HZW = (HorizontalOrigin)sdp.c_RDX.HorizontalRelativeTo;
                 }
-                if (sdp.c_RDX.c_D63 != uint.MaxValue)
+                if (sdp.c_RDX.VerticalRelativeTo != uint.MaxValue)
                 {
-                    shape.c_BBB.c_JZW = (VerticalOrigin)sdp.c_RDX.c_D63;
+                    shape.c_BBB.c_JZW = (VerticalOrigin)sdp.c_RDX.VerticalRelativeTo;
                 }
             }
             value = sdp.c_R6W(129);
@@ -1097,16 +1097,16 @@ namespace ComponentPro.Word
 				// A mark whose start level equals the current level matches only when cp lies in
 				// [c_DCX, c_UPW). A mark one level up matches on its end, either when that end
 				// equals the end of the range or when its start has already been used.
-				if ( mark.c_GCX == tableLevel && isRowEnd ) {
+				if ( mark.FirstColumn == tableLevel && isRowEnd ) {
 					if ( mark.c_DCX > cp || mark.c_UPW <= cp )	{
 						continue ;
 					}
 					markAtStart  = true ;		//边框位置 
 					found  = i ;
 					break ;
-				} else if( mark.c_YBX == tableLevel - 1 && isRowEnd ) {
-					if( mark.c_UPW == end || mark.c_GCX == NotFound ) {
-						//要处理的c_YBX-1级别为PRM的表格尾 
+				} else if( mark.LastColumn == tableLevel - 1 && isRowEnd ) {
+					if( mark.c_UPW == end || mark.FirstColumn == NotFound ) {
+						//要处理的LastColumn-1级别为PRM的表格尾 
 						markAtStart  = false ;
 						found  = i ;
 						break ;
@@ -1153,10 +1153,10 @@ namespace ComponentPro.Word
 				currentMark  = mark.c_HBC() ;	// 防止外界修改
 				if ( markAtStart ) {
 					mark.c_DCX  = int.MaxValue ;
-					mark.c_GCX = NotFound ;
+					mark.FirstColumn = NotFound ;
 				} else {
 					mark.c_UPW = int.MaxValue ;
-					mark.c_YBX = NotFound ;
+					mark.LastColumn = NotFound ;
 				}
 			} else {
 				currentMark  = null ;

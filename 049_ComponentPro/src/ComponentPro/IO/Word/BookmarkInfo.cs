@@ -59,23 +59,23 @@ namespace ComponentPro.IO.Word
             set { startPosition = value; }
         }
 
-        internal bool c_UBX
+        internal bool HasColumns
         {
             get { return hasColumnRange; }
         }
 
-        internal int c_GCX
+        internal int FirstColumn
         {
             get { return firstColumn; }
             set { firstColumn = value; }
         }
-        internal int c_YBX
+        internal int LastColumn
         {
             get { return lastColumn; }
             set { lastColumn = value; }
         }
 
-        internal int c_W6G
+        internal int Index
         {
             get { return bookmarkIndex; }
             set { bookmarkIndex = value; }
