@@ -225,7 +225,7 @@ partial class DrawingRecord : EscherRecord {
 		set { c_J5O.c_XBG = value; }
 	}
 
-	internal int c_WH7 {
+	internal int ShapeCount {
 		get { return shapeCount; }
 		set { shapeCount = value; }
 	}
@@ -292,7 +292,7 @@ class DrawingContainerRecord : EscherContainerRecord {
 		int shapeCount = 0;
 		int maxShapeId = 0;
 		CountShapes (c_PG7, ref shapeCount, ref maxShapeId);
-		c_VH7.c_WH7 = shapeCount;
+		c_VH7.ShapeCount = shapeCount;
 		c_VH7.LastShapeId = maxShapeId;
 	}
 

@@ -12,7 +12,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal int c_WH7 { get { return _shapeCount; } set { _shapeCount = value; } }
+      internal int ShapeCount { get { return _shapeCount; } set { _shapeCount = value; } }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept

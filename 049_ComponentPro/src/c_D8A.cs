@@ -316,7 +316,7 @@ internal class c_D8A
       {
          DrawingContainerRecord drawing = c_V6W[i] as DrawingContainerRecord;
          drawing.c_HG7();
-         if (drawing.DrawingPart == DrawingPart.B && drawing.c_VH7.c_WH7 <= 1)
+         if (drawing.DrawingPart == DrawingPart.B && drawing.c_VH7.ShapeCount <= 1)
          {
             c_FE7(HeaderShapeIdBase, true);
             c_V6W.RemoveAt(i);
@@ -374,7 +374,7 @@ internal class c_D8A
       c_V6W.Add(drawing);
       DrawingRecord drawingRecord = new DrawingRecord();
       drawingRecord.DrawingId = drawingId;
-      drawingRecord.c_WH7 = 1;
+      drawingRecord.ShapeCount = 1;
       drawingRecord.LastShapeId = shapeId;
       drawing.ChildRecords.Add(drawingRecord);
       ShapeGroupContainerRecord groupContainer = new ShapeGroupContainerRecord();

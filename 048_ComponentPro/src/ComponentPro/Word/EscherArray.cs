@@ -695,7 +695,7 @@ namespace ComponentPro.Word
 				draw.c_HG7();
 				// Depends on the dg record having just been refreshed by the call above, so its
 				// shape count reflects the current children.
-				if (draw.DrawingPart == DrawingPart.B && draw.c_VH7.c_WH7 <= 1) // header drawing
+				if (draw.DrawingPart == DrawingPart.B && draw.c_VH7.ShapeCount <= 1) // header drawing
 				{
 					RemoveShape(SPID_HEAD_DG, true);// remove from DG1
 					Drawings.RemoveAt(i);// table empty - don't save
@@ -761,7 +761,7 @@ namespace ComponentPro.Word
 
 			DrawingRecord dg = new DrawingRecord();
 			dg.DrawingId = count;
-			dg.c_WH7 = 1;
+			dg.ShapeCount = 1;
 			dg.LastShapeId = master_id;
 			drawing.Children.Add(dg);
 
