@@ -12,7 +12,7 @@ partial class ComplexProperty : c_H8A {
 		dataLength = length;
 	}
 
-	internal void c_AYD (System.IO.Stream stream) {
+	internal void ReadData (System.IO.Stream stream) {
 		data = new byte[dataLength];
 		stream.Read (data, 0, dataLength);
 	}
@@ -25,7 +25,7 @@ partial class ComplexProperty : c_H8A {
 		BinaryRecord.c_KRC (stream, data.Length);
 	}
 
-	internal void c_F9V (System.IO.Stream stream) {
+	internal void WriteData (System.IO.Stream stream) {
 		stream.Write (data, 0, data.Length);
 	}
 
@@ -147,7 +147,7 @@ partial class BlipStoreContainerRecord : EscherContainerRecord {
 partial class RawDataRecord : EscherRecord {
 	byte[] data;
 
-	internal byte[] c_KMD {
+	internal byte[] Data {
 		get { return data; }
 		set { data = value; }
 	}
@@ -893,7 +893,7 @@ class c_O9A : c_EWA<int, c_H8A> {
 		foreach (c_H8A x in Values) {
 		    y = x as ComplexProperty;
 		    if (y != null) {
-		        y.c_F9V (stream);
+		        y.WriteData (stream);
 		    }
 		}
 
@@ -935,7 +935,7 @@ class c_O9A : c_EWA<int, c_H8A> {
 		foreach (c_H8A xx in Values) {
 		    y = xx as ComplexProperty;
 		    if (y != null) {
-		        y.c_AYD (stream);
+		        y.ReadData (stream);
 		    }
 		}
 	}

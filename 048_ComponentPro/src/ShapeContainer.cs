@@ -336,7 +336,7 @@ internal class ShapeContainer : EscherContainerRecord
 		options.c_SMG.c_JEC(new c_J8A(831, false, 65537u));
 		options.c_J5O.c_XBG = options.c_SMG.Count;
 		ClientDataRecord anchorData = new ClientDataRecord();
-		anchorData.c_KMD = new byte[]
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
@@ -522,7 +522,7 @@ internal class ShapeContainer : EscherContainerRecord
 		anchor.VerticalRelativeTo = 0u;
 		anchor.AllowOverlap = false;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
-		clientData.c_KMD = new byte[]
+		clientData.Data = new byte[]
 		{
 			2,
 			0,
@@ -530,7 +530,7 @@ internal class ShapeContainer : EscherContainerRecord
 			0
 		};
 		ClientDataRecord anchorData = new ClientDataRecord();
-		anchorData.c_KMD = new byte[]
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
@@ -599,7 +599,7 @@ internal class ShapeContainer : EscherContainerRecord
 		anchor.VerticalRelativeTo = 0u;
 		anchor.AllowOverlap = false;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
-		clientData.c_KMD = new byte[]
+		clientData.Data = new byte[]
 		{
 			2,
 			0,
@@ -607,7 +607,7 @@ internal class ShapeContainer : EscherContainerRecord
 			0
 		};
 		ClientDataRecord anchorData = new ClientDataRecord();
-		anchorData.c_KMD = new byte[]
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
@@ -656,9 +656,9 @@ internal class ShapeContainer : EscherContainerRecord
 		entry.c_W7A = blip;
 		this.BlipEntry = entry;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
-		clientData.c_KMD = new byte[4];
+		clientData.Data = new byte[4];
 		ClientDataRecord anchorData = new ClientDataRecord();
-		anchorData.c_KMD = new byte[]
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
@@ -724,7 +724,7 @@ internal class ShapeContainer : EscherContainerRecord
 		entry.c_MM7 = true;
 		entry.c_W7A = blip;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
-		clientData.c_KMD = new byte[]
+		clientData.Data = new byte[]
 		{
 			0,
 			0,
@@ -752,9 +752,9 @@ internal class ShapeContainer : EscherContainerRecord
 		this.ApplyTextBoxFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
-		clientData.c_KMD = new byte[4];
+		clientData.Data = new byte[4];
 		ClientDataRecord anchorData = new ClientDataRecord();
-		anchorData.c_KMD = new byte[]
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
@@ -815,7 +815,7 @@ internal class ShapeContainer : EscherContainerRecord
 		options.c_SMG.c_JEC(new c_J8A(127, false, 20971840u));
 		options.c_J5O.c_XBG = options.c_SMG.Count;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
-		clientData.c_KMD = new byte[]
+		clientData.Data = new byte[]
 		{
 			0,
 			0,

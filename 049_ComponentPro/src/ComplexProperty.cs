@@ -20,7 +20,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal void c_AYD(Stream stream)
+      internal void ReadData(Stream stream)
       {
          _data = new byte[_length];
          stream.Read(_data, 0, _length);
@@ -39,7 +39,7 @@ using ComponentPro.Word;
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal void c_F9V(Stream stream)
+      internal void WriteData(Stream stream)
       {
          stream.Write(_data, 0, _data.Length);
       }

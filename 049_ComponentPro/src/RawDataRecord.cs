@@ -8,7 +8,7 @@ using ComponentPro.Word;
       private byte[] _data;
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-      internal byte[] c_KMD { get { return _data; } set { _data = value; } }
+      internal byte[] Data { get { return _data; } set { _data = value; } }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept

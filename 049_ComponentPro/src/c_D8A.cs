@@ -461,7 +461,7 @@ internal class c_D8A
 
    private RawDataRecord CreateDefaultBackgroundBlip()
    {
-      return new RawDataRecord { c_KMD = new byte[] { 255, 255, 0, 0, 0, 0, 255, 0, 128, 128, 128, 0, 247, 0, 0, 16 } };
+      return new RawDataRecord { Data = new byte[] { 255, 255, 0, 0, 0, 0, 255, 0, 128, 128, 128, 0, 247, 0, 0, 16 } };
    }
 
    private void SetIdCluster(int drawingId, int count)

@@ -875,7 +875,7 @@ namespace ComponentPro.Word
 		private RawDataRecord CreateColorRecord()
 		{
 			RawDataRecord o = new RawDataRecord();
-			o.c_KMD = new byte[] {
+			o.Data = new byte[] {
 									255, 255, 0, 0,
 									0, 0, 255, 0,
 									128, 128, 128, 0,
