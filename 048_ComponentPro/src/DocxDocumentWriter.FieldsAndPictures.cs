@@ -15,7 +15,7 @@ internal partial class DocxDocumentWriter
     /// </summary>
     /// <param name="picture"></param>
     /// <returns></returns>
-    private string c_A4Y(Picture picture)
+    private string GetPictureSizeStyle(Picture picture)
     {
         string style = String.Empty;
         // The size is in points after scaling by percent, e.g. Width 200 at WidthScale 50 gives
@@ -135,7 +135,7 @@ internal partial class DocxDocumentWriter
     /// Special character
     /// </summary>
     /// <param name="symbol"></param>
-    private void c_ZXY(Symbol symbol)
+    private void SaveSymbol(Symbol symbol)
     {
         _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_PTY(symbol.CharacterFormat);
@@ -165,12 +165,12 @@ internal partial class DocxDocumentWriter
     /// Mail merge field
     /// </summary>
     /// <param name="mergeField"></param>
-    private void c_YXY(MergeField mergeField)
+    private void SaveMergeField(MergeField mergeField)
     {
         // Fields marked by c_EWW with text set are written as plain runs instead of fldSimple.
         if (mergeField.c_EWW && mergeField.Text != null)
         {
-            c_Z4Y(mergeField);
+            SaveMergeFieldText(mergeField);
             return;
         }
 
@@ -181,7 +181,7 @@ internal partial class DocxDocumentWriter
         {
             for (int i = 0, count = mergeField.TextItems.Count; i < count; i++)
             {
-                c_PYY(mergeField.TextItems[i]);
+                SaveTextRun(mergeField.TextItems[i]);
             }
         }
         else
@@ -278,7 +278,7 @@ internal partial class DocxDocumentWriter
     /// Mail merge field in the form of plain text
     /// </summary>
     /// <param name="mergeField"></param>
-    private void c_Z4Y(MergeField mergeField)
+    private void SaveMergeFieldText(MergeField mergeField)
     {
         // Both null and empty Text write nothing at all, not even TextBefore or TextAfter.
         if (string.IsNullOrEmpty(mergeField.Text))
@@ -354,7 +354,7 @@ internal partial class DocxDocumentWriter
     /// Field mark
     /// </summary>
     /// <param name="fieldMark"></param>
-    private void c_XXY(FieldMark fieldMark)
+    private void SaveFieldMark(FieldMark fieldMark)
     {
         // word的域跟openxml的域定义不同，这里排除掉用openXml中替换符
         //word的域属性来写openXml的域
@@ -393,7 +393,7 @@ internal partial class DocxDocumentWriter
                     TextFormField formField = getField as TextFormField;
                     if (formField != null)
                     {
-                        c_K1Y(formField);
+                        SaveTextFormFieldResult(formField);
                     }
                 }
             }
@@ -432,7 +432,7 @@ internal partial class DocxDocumentWriter
     /// Picture
     /// </summary>
     /// <param name="picture"></param>
-    private void c_VXY(Picture picture)
+    private void SavePicture(Picture picture)
     {
         if (picture.c_B0Y)
         {
@@ -450,7 +450,7 @@ internal partial class DocxDocumentWriter
 
             if (picture.c_YYW)
             {
-                c_J5Y(picture);
+                SaveVmlPicture(picture);
             }
             else
             {
@@ -929,7 +929,7 @@ internal partial class DocxDocumentWriter
     }
 
     
-    private string c_J3Y(HeaderFooter headerFooter)
+    private string FindHeaderFooterKey(HeaderFooter headerFooter)
     {
         foreach (HeaderFooterType hfType in this._headerFooterParts.Keys)
         {

@@ -12,10 +12,10 @@ namespace ComponentPro.Word // one class with its part declared in ComponentPro.
 {
 internal partial class DocxDocumentWriter
 {
-    private void c_G2Y(TextBoxFormat format)
+    private void SaveTextBoxStroke(TextBoxFormat format)
     {
-        string g = c_H6X(format.LineDashing);
-        string @as = c_NOQ(format.LineStyle);
+        string g = GetDashStyleValue(format.LineDashing);
+        string @as = GetLineStyleValue(format.LineStyle);
 
         // A stroke element is written only when at least one of the two values has a VML mapping.
         // Unmapped styles produce no element.
@@ -36,7 +36,7 @@ internal partial class DocxDocumentWriter
     /// <summary>
     /// Returns null for any dash style not listed, and that style is then left out of the stroke.
     /// </summary>
-    private string c_H6X(DashStyle dashStyle)
+    private string GetDashStyleValue(DashStyle dashStyle)
     {
         switch (dashStyle)
         {
@@ -61,7 +61,7 @@ internal partial class DocxDocumentWriter
     /// Returns null for single lines and any style not listed, and no linestyle attribute is
     /// written.
     /// </summary>
-    private string c_NOQ(TextBoxLineStyle lineStyle)
+    private string GetLineStyleValue(TextBoxLineStyle lineStyle)
     {
         switch (lineStyle)
         {
@@ -77,7 +77,7 @@ internal partial class DocxDocumentWriter
                 return null;
         }
     }
-    private void c_Q1Y(TextBox textBox)
+    private void SaveTextBoxInset(TextBox textBox)
     {
         // Each margin is rounded to three decimals before formatting. For example, 1.23456 becomes
         // "1.235pt".
@@ -328,9 +328,9 @@ internal partial class DocxDocumentWriter
     }
     private void c_G3Y(string relationshipId, HeaderFooter headerFooter, DictionaryEntry relationship)
     {
-        // When c_J3Y gives no key for the header or footer, the relationship is dropped without
+        // When FindHeaderFooterKey gives no key for the header or footer, the relationship is dropped without
         // being recorded.
-        string key = this.c_J3Y(headerFooter);
+        string key = this.FindHeaderFooterKey(headerFooter);
         if (key == null)
         {
             return;
@@ -696,7 +696,7 @@ internal partial class DocxDocumentWriter
         {
             if (mediaFolder.Files.ContainsKey(obj))
             {
-                return c_W3Y(mediaFolder.Files[obj]);
+                return LoadPicture(mediaFolder.Files[obj]);
             }
         }
         return null;
@@ -704,7 +704,7 @@ internal partial class DocxDocumentWriter
     /// <summary>
     /// The whole entry stream is read from position 0 with a single Read call.
     /// </summary>
-    private Picture c_W3Y(PackageFile entry)
+    private Picture LoadPicture(PackageFile entry)
     {
         int num = (int)entry.c_ZCG.Length;
         byte[] array = new byte[num];
@@ -744,7 +744,7 @@ internal partial class DocxDocumentWriter
             string text = "_x0000_i" + this.NextShapeId().ToString();
             this._writer.WriteAttributeString("id", text);
             this._writer.WriteAttributeString("type", "#_x0000_t75");
-            string text2 = this.c_A4Y(oleObject.OlePicture);
+            string text2 = this.GetPictureSizeStyle(oleObject.OlePicture);
             this._writer.WriteAttributeString("style", text2);
             this._writer.WriteAttributeString("ole", "urn:schemas-microsoft-com:office:office", "");
             this.c_B4Y(oleObject);
@@ -798,7 +798,7 @@ internal partial class DocxDocumentWriter
                 INode iNode = this.c_CYY(oleObject);
                 if (iNode.NodeType == NodeType.HeaderFooter)
                 {
-                    string key = this.c_J3Y(iNode as HeaderFooter);
+                    string key = this.FindHeaderFooterKey(iNode as HeaderFooter);
                     if (this.c_LOY.ContainsKey(key))
                     {
                         this.c_LOY[key].Add(keyValue, this.c_H4Y(oleObject));

@@ -1,8 +1,8 @@
 // Written from their callers (the Word 2010 writer DocxDocumentWriter: its body, cell, header, footer, comment and note writers):
 // a paragraph with its properties and items, the text of a run, the section properties, which no part of DocxDocumentWriter
-// holds. The item writers it hands each item to are DocxDocumentWriter's own (c_VXY pictures, SaveField fields, c_XXY field marks,
-// c_YXY merge fields, c_ZXY symbols, SaveNoteReference notes, c_AYY OLE objects, c_OYY kept XML items); a text box is written
-// here as a VML text box, with c_Q1Y its margins and c_G2Y its line.
+// holds. The item writers it hands each item to are DocxDocumentWriter's own (SavePicture pictures, SaveField fields, SaveFieldMark field marks,
+// SaveMergeField merge fields, SaveSymbol symbols, SaveNoteReference notes, c_AYY OLE objects, c_OYY kept XML items); a text box is written
+// here as a VML text box, with SaveTextBoxInset its margins and SaveTextBoxStroke its line.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -105,7 +105,7 @@ namespace ComponentPro.Word
 
             if (item is Picture)
             {
-                c_VXY(item as Picture);
+                SavePicture(item as Picture);
             }
             else if (item is TextBox)
             {
@@ -121,7 +121,7 @@ namespace ComponentPro.Word
             }
             else if (item is MergeField)
             {
-                c_YXY(item as MergeField);
+                SaveMergeField(item as MergeField);
             }
             else if (item is WordField)
             {
@@ -143,11 +143,11 @@ namespace ComponentPro.Word
             }
             else if (item is FieldMark)
             {
-                c_XXY(item as FieldMark);
+                SaveFieldMark(item as FieldMark);
             }
             else if (item is Symbol)
             {
-                c_ZXY(item as Symbol);
+                SaveSymbol(item as Symbol);
             }
             else if (item is Footnote)
             {
@@ -192,8 +192,8 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// A text box as a VML text box shape in its run: its position and size, fill and line (c_G2Y the line's
-        /// dashing and style), its text's margins (c_Q1Y) or fitting, its body items, its wrapping.
+        /// A text box as a VML text box shape in its run: its position and size, fill and line (SaveTextBoxStroke the line's
+        /// dashing and style), its text's margins (SaveTextBoxInset) or fitting, its body items, its wrapping.
         /// </summary>
         private void saveTextBox(TextBox textBox)
         {
@@ -239,7 +239,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                c_G2Y(format);
+                SaveTextBoxStroke(format);
             }
             _writer.WriteStartElement("v", "textbox", "urn:schemas-microsoft-com:vml");
             if (format.c_A6X)
@@ -248,7 +248,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                c_Q1Y(textBox);
+                SaveTextBoxInset(textBox);
             }
             _writer.WriteStartElement("txbxContent", WordprocessingNamespace);
             body(textBox.Body.BodyItems, true);
@@ -281,7 +281,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// A text run. A text two places after a FILENAME field is that field's result (SaveSimpleField wrote it), the text of a
         /// hyperlink field is written inside its hyperlink element (SaveHyperlinkField), and a text form field's result after its
-        /// separator (c_K1Y): they are left out here.
+        /// separator (SaveTextFormFieldResult): they are left out here.
         /// </summary>
         private void saveTextRange(TextRange textRange)
         {
@@ -302,12 +302,12 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            c_PYY(textRange);
+            SaveTextRun(textRange);
         }
 
         // A text range as a run: its properties and its text (deleted text as w:delText). A merge field's result
         // item of another kind is written as that item.
-        private void c_PYY(ParagraphItem item)
+        private void SaveTextRun(ParagraphItem item)
         {
             TextRange textRange = item as TextRange;
             if (textRange == null)

@@ -30,7 +30,7 @@ namespace ComponentPro.Word
         /// the five en spaces Word shows), the default text; a regular field's text in its text case. As 048's twin
         /// DocxPartWriter writes it (c_UC0, c_AJ0).
         /// </summary>
-        private void c_K1Y(TextFormField field)
+        private void SaveTextFormFieldResult(TextFormField field)
         {
             TextRange result = field.TextRange;
             string text = result.Text;
@@ -56,14 +56,14 @@ namespace ComponentPro.Word
         /// A picture read from a VML shape, written back as one (w:pict, v:shape with its size and position, its
         /// image by relationship id, its wrapping).
         /// </summary>
-        private void c_J5Y(Picture picture)
+        private void SaveVmlPicture(Picture picture)
         {
             if (picture.ImageBytes == null)
             {
                 return;
             }
             string id = c_SZY(picture, false, null);
-            string style = c_A4Y(picture);
+            string style = GetPictureSizeStyle(picture);
             if (picture.TextWrappingStyle != TextWrappingStyle.Inline)
             {
                 style = "position:absolute;margin-left:" + picture.HorizontalPosition.ToString(CultureInfo.InvariantCulture)

@@ -571,7 +571,7 @@ namespace ComponentPro.Word
             }
             else if (item is FieldMark)
             {
-                c_XXY(item as FieldMark);
+                SaveFieldMark(item as FieldMark);
                 if ((item as FieldMark).Type == FieldMarkType.FieldEnd)
                 {
                     if (fieldCount == 0)
