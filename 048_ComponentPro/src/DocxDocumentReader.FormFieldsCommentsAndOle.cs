@@ -247,12 +247,12 @@ internal partial class DocxDocumentReader
         Comment comment = new Comment(c_U7Q);
         string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_ZKX.Add(id, comment);
-        c_Y6Z(reader, comment);
+        ReadCommentAttributes(reader, comment);
         c_J0Z(reader, new c_VXA(ReadBody), comment);
     }
 #endif
 
-    private void c_Y6Z(System.Xml.XmlReader reader, Comment comment)
+    private void ReadCommentAttributes(System.Xml.XmlReader reader, Comment comment)
     {
         // The id must be an integer here, although the dictionary key above keeps it as the raw
         // string.

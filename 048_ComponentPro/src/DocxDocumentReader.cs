@@ -899,12 +899,12 @@ internal partial class DocxDocumentReader
                         string type = reader.GetAttribute("type");
                         if (type != null)
                         {
-                            pic.TextWrappingStyle = c_K4Z(type);
+                            pic.TextWrappingStyle = ParseWrappingStyle(type);
                         }
                         string side = reader.GetAttribute("side");
                         if (side == null)
                             break;
-                        pic.TextWrappingType = c_M4Z(side);
+                        pic.TextWrappingType = ParseWrappingType(side);
                         break;
                     case "bordertop":
                         c_L4X(reader, pic.c_N4X.Top);
@@ -1001,16 +1001,16 @@ internal partial class DocxDocumentReader
                     picture.TextWrappingStyle = TextWrappingStyle.InFrontOfText;
                 break;
             case "mso-position-horizontal":
-                picture.HorizontalAlignment = c_C4Z(value);
+                picture.HorizontalAlignment = ParseHorizontalAlignment(value);
                 break;
             case "mso-position-vertical":
-                picture.VerticalAlignment = c_UDY(value);
+                picture.VerticalAlignment = ParseVerticalAlignment(value);
                 break;
             case "mso-position-vertical-relative":
-                picture.VerticalOrigin = c_D4Z(value);
+                picture.VerticalOrigin = ParseVerticalOrigin(value);
                 break;
             case "mso-position-horizontal-relative":
-                picture.HorizontalOrigin = c_E4Z(value);
+                picture.HorizontalOrigin = ParseHorizontalOrigin(value);
                 break;
             case "position":
                 if (!string.IsNullOrEmpty(value) && value == "absolute")
@@ -1101,7 +1101,7 @@ internal partial class DocxDocumentReader
                         string type = reader.GetAttribute("type");
                         if (type == null)
                             break;
-                        (node as TextBox).TextBoxFormat.TextWrappingStyle = c_K4Z(type);
+                        (node as TextBox).TextBoxFormat.TextWrappingStyle = ParseWrappingStyle(type);
                         break;
                     case "fill":
                         // c_G5X reports whether it already advanced the reader, so the extra read

@@ -319,7 +319,7 @@ internal partial class DocxDocumentReader
         // Only theme1.xml is read for theme fonts.
         if (folder.Files.ContainsKey("theme1.xml"))
         {
-            c_KTX(folder.Files["theme1.xml"].c_ZCG);
+            ReadThemeFonts(folder.Files["theme1.xml"].c_ZCG);
         }
 
         folder = package.FindFolder("word/");
@@ -369,14 +369,14 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_KTX(System.IO.Stream stream)
+    private void ReadThemeFonts(System.IO.Stream stream)
     {
         // Both lookups rewind the same theme stream, so they can read it in either order.
-        c_CRX = c_TTX(stream, true);
-        c_DRX = c_TTX(stream, false);
+        c_CRX = ReadThemeFontName(stream, true);
+        c_DRX = ReadThemeFontName(stream, false);
     }
 
-    private string c_TTX(System.IO.Stream stream, bool major)
+    private string ReadThemeFontName(System.IO.Stream stream, bool major)
     {
         string fontElement;
 

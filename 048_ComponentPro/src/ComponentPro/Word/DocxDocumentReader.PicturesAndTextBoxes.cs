@@ -362,7 +362,7 @@ namespace ComponentPro.Word
 				if (align == null)
 					return;
 
-				picture.VerticalAlignment = this.c_UDY(align);
+				picture.VerticalAlignment = this.ParseVerticalAlignment(align);
 			}
 
 			private void c_B4Z(XmlReader reader, Picture picture)
@@ -371,7 +371,7 @@ namespace ComponentPro.Word
 				if (align == null)
 					return;
 
-				picture.HorizontalAlignment = this.c_C4Z(align);
+				picture.HorizontalAlignment = this.ParseHorizontalAlignment(align);
 			}
 
 			private void c_Z3Z(XmlReader reader, Node parent)
@@ -382,7 +382,7 @@ namespace ComponentPro.Word
 
 				Picture pg = parent as Picture;
 
-				pg.VerticalOrigin = this.c_D4Z(tmp);
+				pg.VerticalOrigin = this.ParseVerticalOrigin(tmp);
 			}
 
 			private void c_Y3Z(XmlReader reader, Node parent)
@@ -393,7 +393,7 @@ namespace ComponentPro.Word
 
 				Picture pg = parent as Picture;
 
-				pg.HorizontalOrigin = this.c_E4Z(tmp);
+				pg.HorizontalOrigin = this.ParseHorizontalOrigin(tmp);
 			}
 
 			private void c_F4Z(Picture picture, string style)
@@ -485,14 +485,14 @@ namespace ComponentPro.Word
 						string type = reader.GetAttribute("type");
 						if (type != null)
 						{
-							pc.TextWrappingStyle = this.c_K4Z(type);
+							pc.TextWrappingStyle = this.ParseWrappingStyle(type);
 						}
 
 						string sd = reader.GetAttribute("side");
 						if (sd == null)
 							break;
 
-						pc.TextWrappingType = this.c_M4Z(sd);
+						pc.TextWrappingType = this.ParseWrappingType(sd);
 						break;
 					case "bordertop":
 						this.c_L4X(reader, pc.c_N4X.Top);
@@ -564,16 +564,16 @@ namespace ComponentPro.Word
 
 						break;
 					case "mso-position-horizontal":
-						picture.HorizontalAlignment = this.c_C4Z(value);
+						picture.HorizontalAlignment = this.ParseHorizontalAlignment(value);
 						break;
 					case "mso-position-vertical":
-						picture.VerticalAlignment = this.c_UDY(value);
+						picture.VerticalAlignment = this.ParseVerticalAlignment(value);
 						break;
 					case "mso-position-vertical-relative":
-						picture.VerticalOrigin = this.c_D4Z(value);
+						picture.VerticalOrigin = this.ParseVerticalOrigin(value);
 						break;
 					case "mso-position-horizontal-relative":
-						picture.HorizontalOrigin = this.c_E4Z(value);
+						picture.HorizontalOrigin = this.ParseHorizontalOrigin(value);
 						break;
 					case "position":
 						// Positon absolute, employ other values.
@@ -636,7 +636,7 @@ namespace ComponentPro.Word
 						if (type == null)
 							break;
 
-						(parent as TextBox).TextBoxFormat.TextWrappingStyle = this.c_K4Z(type);
+						(parent as TextBox).TextBoxFormat.TextWrappingStyle = this.ParseWrappingStyle(type);
 						break;
 					case "fill":
 						this.c_G5X(reader, parent as TextBox);
@@ -779,16 +779,16 @@ namespace ComponentPro.Word
 						}
 						break;
 					case "mso-position-horizontal":
-						textBox.TextBoxFormat.HorizontalAlignment = this.c_C4Z(value);
+						textBox.TextBoxFormat.HorizontalAlignment = this.ParseHorizontalAlignment(value);
 						break;
 					case "mso-position-vertical":
-						textBox.TextBoxFormat.VerticalAlignment = this.c_UDY(value);
+						textBox.TextBoxFormat.VerticalAlignment = this.ParseVerticalAlignment(value);
 						break;
 					case "mso-position-vertical-relative":
-						textBox.TextBoxFormat.VerticalOrigin = this.c_D4Z(value);
+						textBox.TextBoxFormat.VerticalOrigin = this.ParseVerticalOrigin(value);
 						break;
 					case "mso-position-horizontal-relative":
-						textBox.TextBoxFormat.HorizontalOrigin = this.c_E4Z(value);
+						textBox.TextBoxFormat.HorizontalOrigin = this.ParseHorizontalOrigin(value);
 						break;
 					default:
 						textBox.TextBoxFormat.c_U6X.Add(key + ":" + value);
@@ -932,7 +932,7 @@ namespace ComponentPro.Word
 				string tmp = reader.GetAttribute("dashstyle");
 				if (tmp != null)
 				{
-					textBox.TextBoxFormat.LineDashing = this.c_W4Z(tmp);
+					textBox.TextBoxFormat.LineDashing = this.ParseDashStyle(tmp);
 				}
 
 				// Parse linestyle.
@@ -940,7 +940,7 @@ namespace ComponentPro.Word
 				tmp = reader.GetAttribute("linestyle");
 				if (tmp != null)
 				{
-					textBox.TextBoxFormat.LineStyle = this.c_X4Z(tmp);
+					textBox.TextBoxFormat.LineStyle = this.ParseLineStyle(tmp);
 				}
 			}
 

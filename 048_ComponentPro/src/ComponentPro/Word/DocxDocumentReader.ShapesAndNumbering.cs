@@ -49,7 +49,7 @@ namespace ComponentPro.Word
         }
 #endif
 
-        private WordHorizontalAlignment c_C4Z(string value)
+        private WordHorizontalAlignment ParseHorizontalAlignment(string value)
         {
             switch (value)
             {
@@ -66,7 +66,7 @@ namespace ComponentPro.Word
             }
             return WordHorizontalAlignment.None;
         }
-        private WordVerticalAlignment c_UDY(string value)
+        private WordVerticalAlignment ParseVerticalAlignment(string value)
         {
             switch (value)
             {
@@ -85,7 +85,7 @@ namespace ComponentPro.Word
             }
             return WordVerticalAlignment.None;
         }
-        private VerticalOrigin c_D4Z(string value)
+        private VerticalOrigin ParseVerticalOrigin(string value)
         {
             switch (value)
             {
@@ -99,7 +99,7 @@ namespace ComponentPro.Word
             }
             return VerticalOrigin.Margin;
         }
-        private HorizontalOrigin c_E4Z(string value)
+        private HorizontalOrigin ParseHorizontalOrigin(string value)
         {
             switch (value)
             {
@@ -113,7 +113,7 @@ namespace ComponentPro.Word
             }
             return HorizontalOrigin.Margin;
         }
-        private TextWrappingStyle c_K4Z(string value)
+        private TextWrappingStyle ParseWrappingStyle(string value)
         {
             switch (value)
             {
@@ -130,7 +130,7 @@ namespace ComponentPro.Word
             }
             return TextWrappingStyle.InFrontOfText;
         }
-        private TextWrappingType c_M4Z(string value)
+        private TextWrappingType ParseWrappingType(string value)
         {
             switch (value)
             {
@@ -141,7 +141,7 @@ namespace ComponentPro.Word
             }
             return TextWrappingType.Both;
         }
-        private DashStyle c_W4Z(string value)
+        private DashStyle ParseDashStyle(string value)
         {
             switch (value)
             {
@@ -160,7 +160,7 @@ namespace ComponentPro.Word
             }
             return DashStyle.Solid;
         }
-        private TextBoxLineStyle c_X4Z(string value)
+        private TextBoxLineStyle ParseLineStyle(string value)
         {
             switch (value)
             {

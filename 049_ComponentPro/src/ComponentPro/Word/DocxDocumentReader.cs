@@ -755,19 +755,19 @@ namespace ComponentPro.Word
                         picture.TextWrappingStyle = TextWrappingStyle.InFrontOfText;
                     break;
                 case "mso-position-horizontal":
-                    picture.HorizontalAlignment = c_C4Z(value);
+                    picture.HorizontalAlignment = ParseHorizontalAlignment(value);
                     break;
 
                 case "mso-position-vertical":
-                    picture.VerticalAlignment = c_UDY(value);
+                    picture.VerticalAlignment = ParseVerticalAlignment(value);
                     break;
 
                 case "mso-position-vertical-relative":
-                    picture.VerticalOrigin = c_D4Z(value);
+                    picture.VerticalOrigin = ParseVerticalOrigin(value);
                     break;
 
                 case "mso-position-horizontal-relative":
-                    picture.HorizontalOrigin = c_E4Z(value);
+                    picture.HorizontalOrigin = ParseHorizontalOrigin(value);
                     break;
 
                 case "position":
