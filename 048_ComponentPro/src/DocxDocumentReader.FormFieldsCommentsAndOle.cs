@@ -463,7 +463,7 @@ internal partial class DocxDocumentReader
         attrib = DocxXmlHelper.FindElementAttribute(xmlNode, "shape", "style", null );
         if (attrib != null)
         {
-            c_F4Z(picture, attrib.Value);
+            ReadPictureStyle(picture, attrib.Value);
             picture.c_YYW = true;
         }
     }

@@ -575,7 +575,7 @@ internal partial class DocxDocumentReader
             else if (watermarkId.StartsWith("WordPictureWatermark"))
             {
                 //Image watermark
-                c_L3X(stream);
+                CreatePictureWatermark(stream);
             }
         }
 
@@ -589,7 +589,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_L3X(MemoryStream stream)
+    private void CreatePictureWatermark(MemoryStream stream)
     {
         // c_LUW is expected to replace Watermark with a PictureWatermark; the cast below gives
         // null otherwise.

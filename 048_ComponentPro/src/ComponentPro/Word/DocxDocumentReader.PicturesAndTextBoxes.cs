@@ -224,23 +224,23 @@ namespace ComponentPro.Word
 						break;
 					case "positionH":
 						// Parse horizontal relative.
-						this.c_W3Z(pc, reader);
+						this.ReadPicturePosition(pc, reader);
 						break;
 					case "positionV":
 						// Parse vertical relative.
-						this.c_W3Z(pc, reader);
+						this.ReadPicturePosition(pc, reader);
 						break;
 					case "wrapSquare":
 						pc.TextWrappingStyle = TextWrappingStyle.Square;
-						this.c_E8X(pc, reader);
+						this.ReadPictureWrapText(pc, reader);
 						break;
 					case "wrapTight":
 						pc.TextWrappingStyle = TextWrappingStyle.Tight;
-						this.c_E8X(pc, reader);
+						this.ReadPictureWrapText(pc, reader);
 						break;
 					case "wrapThrough":
 						pc.TextWrappingStyle = TextWrappingStyle.Through;
-						this.c_E8X(pc, reader);
+						this.ReadPictureWrapText(pc, reader);
 						break;
 					case "wrapTopAndBottom":
 						pc.TextWrappingStyle = TextWrappingStyle.TopAndBottom;
@@ -273,7 +273,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_E8X(Picture picture, XmlReader reader)
+			private void ReadPictureWrapText(Picture picture, XmlReader reader)
 			{
 				string tmp = reader.GetAttribute("wrapText");
 				if (tmp == null)
@@ -300,7 +300,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_W3Z(Picture picture, XmlReader reader)
+			private void ReadPicturePosition(Picture picture, XmlReader reader)
 			{
 				// Read element name.
 
@@ -310,11 +310,11 @@ namespace ComponentPro.Word
 
 				if (name == "positionH")
 				{
-					this.c_Y3Z(reader, picture);
+					this.ReadPictureHorizontalOrigin(reader, picture);
 				}
 				else
 				{
-					this.c_Z3Z(reader, picture);
+					this.ReadPictureVerticalOrigin(reader, picture);
 				}
 
 				reader.Read();
@@ -345,18 +345,18 @@ namespace ComponentPro.Word
 
 					if (name == "positionV")
 					{
-						this.c_A4Z(reader, picture);
+						this.ReadPictureVerticalAlignment(reader, picture);
 					}
 					else if (name == "positionH")
 					{
-						this.c_B4Z(reader, picture);
+						this.ReadPictureHorizontalAlignment(reader, picture);
 					}
 				}
 
 				this.ReadToElement(reader, name);
 			}
 
-			private void c_A4Z(XmlReader reader, Picture picture)
+			private void ReadPictureVerticalAlignment(XmlReader reader, Picture picture)
 			{
 				string align = reader.ReadString();
 				if (align == null)
@@ -365,7 +365,7 @@ namespace ComponentPro.Word
 				picture.VerticalAlignment = this.ParseVerticalAlignment(align);
 			}
 
-			private void c_B4Z(XmlReader reader, Picture picture)
+			private void ReadPictureHorizontalAlignment(XmlReader reader, Picture picture)
 			{
 				string align = reader.ReadString();
 				if (align == null)
@@ -374,7 +374,7 @@ namespace ComponentPro.Word
 				picture.HorizontalAlignment = this.ParseHorizontalAlignment(align);
 			}
 
-			private void c_Z3Z(XmlReader reader, Node parent)
+			private void ReadPictureVerticalOrigin(XmlReader reader, Node parent)
 			{
 				string tmp = reader.GetAttribute("relativeFrom");
 				if (tmp == null)
@@ -385,7 +385,7 @@ namespace ComponentPro.Word
 				pg.VerticalOrigin = this.ParseVerticalOrigin(tmp);
 			}
 
-			private void c_Y3Z(XmlReader reader, Node parent)
+			private void ReadPictureHorizontalOrigin(XmlReader reader, Node parent)
 			{
 				string tmp = reader.GetAttribute("relativeFrom");
 				if (tmp == null)
@@ -396,7 +396,7 @@ namespace ComponentPro.Word
 				pg.HorizontalOrigin = this.ParseHorizontalOrigin(tmp);
 			}
 
-			private void c_F4Z(Picture picture, string style)
+			private void ReadPictureStyle(Picture picture, string style)
 			{
 				style = style.Replace("pt", string.Empty);
 

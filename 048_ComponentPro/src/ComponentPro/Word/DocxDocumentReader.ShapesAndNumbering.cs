@@ -201,7 +201,7 @@ namespace ComponentPro.Word
                 if (idAttribute.Value.StartsWith("PowerPlusWaterMarkObject"))
                     c_M3X(node);
                 else if (idAttribute.Value.StartsWith("WordPictureWatermark"))
-                    c_L3X(node);
+                    CreatePictureWatermark(node);
             }
 
             // Runs even when no watermark was read, so any picture in a header or footer sets this
@@ -343,7 +343,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Sets up a picture watermark from the shape's image data and returns it.
         /// </summary>
-        private PictureWatermark c_L3X(XmlNode node)
+        private PictureWatermark CreatePictureWatermark(XmlNode node)
         {
             c_U7Q.c_LUW(WatermarkType.PictureWatermark);
             PictureWatermark watermark = c_U7Q.Watermark as PictureWatermark;
@@ -706,7 +706,7 @@ namespace ComponentPro.Word
 
             XmlAttribute styleAttribute = DocxXmlHelper.FindElementAttribute(bulletNode, "shape", "style", null);
             // The shape style is applied before the id and image checks below.
-            c_F4Z(picture, styleAttribute.Value);
+            ReadPictureStyle(picture, styleAttribute.Value);
 
             if (bulletId == string.Empty || picture.Image == null)
                 return;
