@@ -1053,7 +1053,7 @@ internal partial class DocxDocumentReader
                 switch (reader.LocalName)
                 {
                     case "shape":
-                        c_Q4Z(reader, node);
+                        ReadTextBoxStyle(reader, node);
                         c_B5X(reader, node);
                         break;
                 }
@@ -1085,10 +1085,10 @@ internal partial class DocxDocumentReader
                 switch (reader.LocalName)
                 {
                     case "stroke":
-                        c_C5X(reader, node as TextBox);
+                        ReadTextBoxStroke(reader, node as TextBox);
                         break;
                     case "textbox":
-                        c_R4Z(reader, node as TextBox);
+                        ReadTextBoxInset(reader, node as TextBox);
                         c_E5X(reader, node as TextBox);
 
                         // The pending character format is cleared before the contents are read, so
@@ -1104,7 +1104,7 @@ internal partial class DocxDocumentReader
                         (node as TextBox).TextBoxFormat.TextWrappingStyle = ParseWrappingStyle(type);
                         break;
                     case "fill":
-                        // c_G5X reports whether it already advanced the reader, so the extra read
+                        // ReadTextBoxFillType reports whether it already advanced the reader, so the extra read
                         // is skipped and no sibling is lost.
                         bIsNextNodeRead = ReadTextBoxFill(reader, node as TextBox);
                         break;

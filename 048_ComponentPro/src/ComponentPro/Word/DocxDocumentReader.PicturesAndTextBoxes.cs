@@ -610,7 +610,7 @@ namespace ComponentPro.Word
 				switch (reader.LocalName)
 				{
 					case "shape":
-						this.c_Q4Z(reader, parent);
+						this.ReadTextBoxStyle(reader, parent);
 						this.c_J0Z(reader, c_B5X, parent);
 						break;
 				}
@@ -622,10 +622,10 @@ namespace ComponentPro.Word
 				switch (reader.LocalName)
 				{
 					case "stroke":
-						this.c_C5X(reader, parent as TextBox);
+						this.ReadTextBoxStroke(reader, parent as TextBox);
 						break;
 					case "textbox":
-						this.c_R4Z(reader, parent as TextBox);
+						this.ReadTextBoxInset(reader, parent as TextBox);
 						this.c_E5X(reader, parent as TextBox);
 
 						this.c_OYZ = null;
@@ -639,13 +639,13 @@ namespace ComponentPro.Word
 						(parent as TextBox).TextBoxFormat.TextWrappingStyle = this.ParseWrappingStyle(type);
 						break;
 					case "fill":
-						this.c_G5X(reader, parent as TextBox);
+						this.ReadTextBoxFillType(reader, parent as TextBox);
 						break;
 				}
 			}
 #endif
 
-			private void c_R4Z(XmlReader reader, TextBox textBox)
+			private void ReadTextBoxInset(XmlReader reader, TextBox textBox)
 			{
 				string tmp = reader.GetAttribute("inset");
 				if (tmp == null)
@@ -726,7 +726,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_Q4Z(XmlReader reader, INode parent)
+			private void ReadTextBoxStyle(XmlReader reader, INode parent)
 			{
 				// w:pict>v:shape>v:textbox
 				TextBox tb = parent as TextBox;
@@ -741,13 +741,13 @@ namespace ComponentPro.Word
 				{
 					each = this.c_L4Z(arr[i]);
 					if (each != null)
-						this.c_Q4Z(tb, each[0], each[1]);
+						this.ReadTextBoxStyle(tb, each[0], each[1]);
 				}
 
 				this.c_V4Z(reader, tb);
 			}
 
-			private void c_Q4Z(TextBox textBox, string key, string value)
+			private void ReadTextBoxStyle(TextBox textBox, string key, string value)
 			{
 				switch (key)
 				{
@@ -853,7 +853,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_G5X(XmlReader reader, TextBox textBox)
+			private void ReadTextBoxFillType(XmlReader reader, TextBox textBox)
 			{
 				// Parse fill type.
 
@@ -864,7 +864,7 @@ namespace ComponentPro.Word
 					{
 						case "tile":
 						case "frame":
-							this.c_J5X(reader, textBox, type);
+							this.ReadTextBoxFillImage(reader, textBox, type);
 							break;
 						case "gradient":
 						case "gradientRadial":
@@ -902,7 +902,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_J5X(XmlReader reader, TextBox textBox, string fillType)
+			private void ReadTextBoxFillImage(XmlReader reader, TextBox textBox, string fillType)
 			{
 				// Parse resource id.
 
@@ -925,7 +925,7 @@ namespace ComponentPro.Word
 																  false);
 			}
 
-			private void c_C5X(XmlReader reader, TextBox textBox)
+			private void ReadTextBoxStroke(XmlReader reader, TextBox textBox)
 			{
 				// Parse dashstyle.
 

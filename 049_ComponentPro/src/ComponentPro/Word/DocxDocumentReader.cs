@@ -813,7 +813,7 @@ namespace ComponentPro.Word
                     switch (reader.LocalName)
                     {
                         case "shape":
-                            c_Q4Z(reader, node);
+                            ReadTextBoxStyle(reader, node);
                             ReadTextBoxShape(reader, node);
                             break;
                     }
@@ -856,12 +856,12 @@ namespace ComponentPro.Word
                             break;
 
                         case "stroke":
-                            c_C5X(reader, node as TextBox);
+                            ReadTextBoxStroke(reader, node as TextBox);
                             break;
 
 
                         case "textbox":
-                            c_R4Z(reader, node as TextBox);
+                            ReadTextBoxInset(reader, node as TextBox);
                             c_E5X(reader, node as TextBox);
                             // The pending character format is cleared before the text box content
                             // is read so it does not carry into it.
