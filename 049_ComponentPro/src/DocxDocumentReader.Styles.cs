@@ -762,7 +762,7 @@ internal partial class DocxDocumentReader
                             format.c_FDY = int.Parse(ind, NumberStyles.Integer, CultureInfo.InvariantCulture) / 20.0f;
                             break;
                         case "jc":
-                            format.c_PZW = this.c_CXX(reader);
+                            format.c_PZW = this.ReadRowAlignment(reader);
                             break;
                         case "tblCellMar":
                             this.ReadCellMargins(reader, format.c_GDY);
@@ -818,7 +818,7 @@ internal partial class DocxDocumentReader
                             break;
 
                         case "jc":
-                            format.c_PZW = this.c_CXX(reader);
+                            format.c_PZW = this.ReadRowAlignment(reader);
                             break;
 
                         default:

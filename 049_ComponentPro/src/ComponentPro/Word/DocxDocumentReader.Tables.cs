@@ -155,7 +155,7 @@ namespace ComponentPro.Word
                     switch (reader.LocalName)
                     {
                         case "trHeight":
-                            c_OWX(reader, row);
+                            ReadRowHeight(reader, row);
                             break;
                         case "tblCellSpacing":
                             float spacing = ReadTwipsAsPoints(reader, "w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -201,7 +201,7 @@ namespace ComponentPro.Word
         }
 
 
-        private void c_OWX(XmlReader reader, TableRow row)
+        private void ReadRowHeight(XmlReader reader, TableRow row)
         {
             float height = ReadTwipsAsPoints(reader, "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (height != float.MaxValue)
@@ -333,7 +333,7 @@ namespace ComponentPro.Word
                             format.CellSpacing = spacing;
                             break;
                         case "jc":
-                            format.HorizontalAlignment = c_CXX(reader);
+                            format.HorizontalAlignment = ReadRowAlignment(reader);
                             break;
                         case "tblCellMar":
                             ReadCellMargins(reader, node);
@@ -345,7 +345,7 @@ namespace ComponentPro.Word
                             format.c_EXX = int.Parse(value, NumberStyles.Integer, CultureInfo.InvariantCulture) / 20f;
                             break;
                         case "tblLayout":
-                            c_GXX(reader, format);
+                            ReadTableLayout(reader, format);
                             break;
                         case "tblPrChange":
                         // A revision block holds the previous table properties. c_GRX sends them
@@ -365,13 +365,13 @@ namespace ComponentPro.Word
                             table.SetInserted(true);
                             break;
                         case "tblpPr":
-                            c_KXX(reader, table);
+                            ReadTablePositioning(reader, table);
                             break;
                         case "shd":
-                            c_MXX(reader, format);
+                            ReadTableShading(reader, format);
                             break;
                         case "tblLook":
-                            c_LXX(reader, table);
+                            ReadTableLook(reader, table);
                             break;
                         default:
                             // Unknown elements are stored only for tables. For a row they are
@@ -400,7 +400,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_LXX(XmlReader reader, Table table)
+        private void ReadTableLook(XmlReader reader, Table table)
         {
             string value = c_PXX(reader, "firstRow");
             if (value != null)
@@ -611,7 +611,7 @@ namespace ComponentPro.Word
             return paddings;
         }
 
-        private RowAlignment c_CXX(XmlReader reader)
+        private RowAlignment ReadRowAlignment(XmlReader reader)
         {
             // Any jc value other than left, center or right falls back to Left.
             RowAlignment alignment = RowAlignment.Left;
@@ -635,7 +635,7 @@ namespace ComponentPro.Word
             return alignment;
         }
 
-        private void c_KXX(XmlReader reader, Table table)
+        private void ReadTablePositioning(XmlReader reader, Table table)
         {
             TablePositioning position = table.c_BVX.c_OZE.Positioning;
             // The presence of tblpPr alone makes the table floating, even when it has no
@@ -665,22 +665,22 @@ namespace ComponentPro.Word
             value = reader.GetAttribute("vertAnchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != null)
             {
-                c_EYX(position, value);
+                SetVerticalRelation(position, value);
             }
             value = reader.GetAttribute("horzAnchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != null)
             {
-                c_FYX(position, value);
+                SetHorizontalRelation(position, value);
             }
             value = reader.GetAttribute("tblpXSpec", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != null)
             {
-                c_GYX(position, value);
+                SetHorizontalPosition(position, value);
             }
             value = reader.GetAttribute("tblpYSpec", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != null)
             {
-                c_HYX(position, value);
+                SetVerticalPosition(position, value);
             }
             value = reader.GetAttribute("tblpX", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != null)
@@ -694,7 +694,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_EYX(TablePositioning position, string value)
+        private void SetVerticalRelation(TablePositioning position, string value)
         {
             switch (value)
             {
@@ -711,7 +711,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_FYX(TablePositioning position, string value)
+        private void SetHorizontalRelation(TablePositioning position, string value)
         {
             switch (value)
             {
@@ -728,7 +728,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_GYX(TablePositioning position, string value)
+        private void SetHorizontalPosition(TablePositioning position, string value)
         {
             switch (value)
             {
@@ -751,7 +751,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_HYX(TablePositioning position, string value)
+        private void SetVerticalPosition(TablePositioning position, string value)
         {
             switch (value)
             {
@@ -777,7 +777,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_MXX(XmlReader reader, RowFormat format)
+        private void ReadTableShading(XmlReader reader, RowFormat format)
         {
             string color = reader.GetAttribute("fill", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             string val = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -796,7 +796,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void c_GXX(XmlReader reader, RowFormat format)
+        private void ReadTableLayout(XmlReader reader, RowFormat format)
         {
             string type = reader.GetAttribute("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             // Only "auto" and "fixed" are handled. Any other layout type leaves both IsAutoResized
