@@ -42,7 +42,7 @@ internal partial class DocxDocumentReader
             }
         }
 
-        private void c_C6Z(ListLevel level, string pattern)
+        private void ParseLevelText(ListLevel level, string pattern)
         {
             // For bullet levels the whole pattern is the bullet character, so no placeholder
             // parsing is done.
@@ -248,7 +248,7 @@ internal partial class DocxDocumentReader
             } while (reader.LocalName != "Relationships" && !reader.EOF);
         }
 
-        private void c_G6Z(XmlReader reader, Background background)
+        private void ReadBackgroundPicture(XmlReader reader, Background background)
         {
             string type = reader.GetAttribute("type");
             string embedId = reader.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
@@ -295,7 +295,7 @@ internal partial class DocxDocumentReader
 
             if (bgType == "frame" || bgType == "tile")
             {
-                c_G6Z(pictureBgReader, c_U7Q.Background);
+                ReadBackgroundPicture(pictureBgReader, c_U7Q.Background);
             }
         }
 

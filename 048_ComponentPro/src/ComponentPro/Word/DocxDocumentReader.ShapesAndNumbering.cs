@@ -895,7 +895,7 @@ namespace ComponentPro.Word
                 case "lvlText":
                     //It controls how the list labels are displayed
                     string levelText = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    c_C6Z(listLevel, levelText);
+                    ParseLevelText(listLevel, levelText);
                     break;
                 case "lvlJc":
                     string alignment = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
