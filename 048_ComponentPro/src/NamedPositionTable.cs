@@ -252,7 +252,7 @@ internal class NamedPositionTable : PositionTableBase {
 			ids.Add(id);
 			positions.c_JEC(range.Start);
 			// Add appends the start first, then sets the end on that same new last slot.
-			positions.c_FR5((positions.c_ZQ5 - 1), range.End);
+			positions.SetEnd((positions.c_ZQ5 - 1), range.End);
 		}
 
 		internal PositionRange this[int id] {
@@ -261,7 +261,7 @@ internal class NamedPositionTable : PositionTableBase {
 					int idIndex = ids.IndexOf(id);
 					// A new range object is built on every call, so changing it does not change
 					// the table. An unknown id gives null.
-					PositionRange range = new PositionRange(positions.c_AR5(idIndex), positions.c_DR5(idIndex));
+					PositionRange range = new PositionRange(positions.GetStart(idIndex), positions.GetEnd(idIndex));
 					return range;
 				} else {
 					return null;
@@ -278,7 +278,7 @@ internal class NamedPositionTable : PositionTableBase {
 			int[] sortedIds = new int[(total)];
 			int wp;
 			for (wp = 0; wp < positions.c_ZQ5; wp++) {
-				starts[wp] = positions.c_AR5(wp);
+				starts[wp] = positions.GetStart(wp);
 				sortedIds[wp] = ids[wp];
 			}
 
@@ -346,7 +346,7 @@ internal class NamedPositionTable : PositionTableBase {
 		private void WriteEndPositions(BinaryWriter writer, int terminator) {
 			// Ends are written in insertion order, not in the sorted order used for the starts.
 			for (int i = 0; i < positions.c_ZQ5; i++) {
-				writer.Write(positions.c_DR5(i));
+				writer.Write(positions.GetEnd(i));
 			}
 			writer.Write(terminator);
 		}

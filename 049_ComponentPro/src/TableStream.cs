@@ -376,8 +376,8 @@ using System.Collections.Generic;
 		BookmarkInfo[] result = new BookmarkInfo[count];
 		for(int i = 0;i < count;i++) {
 			result[i] = new BookmarkInfo(bookmarkNames[i],
-			bookmarkPositions.c_AR5(i),bookmarkPositions.c_DR5(i),bookmarkPositions.c_MR5(i),
-			bookmarkPositions.c_PR5(i),bookmarkPositions.c_RR5(i));
+			bookmarkPositions.GetStart(i),bookmarkPositions.GetEnd(i),bookmarkPositions.IsColumnBookmark(i),
+			bookmarkPositions.GetFirstColumn(i),bookmarkPositions.GetLastColumn(i));
 			result[i].Index = i;
 		}
 		return result;

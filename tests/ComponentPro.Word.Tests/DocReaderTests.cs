@@ -126,9 +126,9 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(2, names.c_PS5);
                 Assert.Equal("First", names[0]);
                 Assert.Equal("Second", names[1]);
-                Assert.Equal("Start ".Length, positions.c_AR5(0));
-                Assert.Equal("Start one\r".Length, positions.c_AR5(1));
-                Assert.Equal(positions.c_AR5(1), positions.c_DR5(1));
+                Assert.Equal("Start ".Length, positions.GetStart(0));
+                Assert.Equal("Start one\r".Length, positions.GetStart(1));
+                Assert.Equal(positions.GetStart(1), positions.GetEnd(1));
                 // A names table shorter than its count needs is refused.
                 table.Position = fib.c_RS5;
                 Assert.Throws<InvalidTableException>(() => new c_B4A(table, 8));

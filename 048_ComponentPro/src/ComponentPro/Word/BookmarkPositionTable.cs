@@ -57,18 +57,18 @@ namespace ComponentPro.Word
         }
 
         #region accessors
-        internal int c_AR5(int index)
+        internal int GetStart(int index)
         {
             return (FirstDescriptors[index].c_BR5);
         }
-        internal void c_CR5(int index, int  value)
+        internal void SetStart(int index, int  value)
         {
             FirstDescriptors[index].c_BR5 = value;
         }
         /// <summary>
         /// The descriptor's c_ER5 is an index into the lim position list, not a bookmark index.
         /// </summary>
-        internal int c_DR5(int index)
+        internal int GetEnd(int index)
         {
             short limIndex = FirstDescriptors[index].c_ER5;
             return (_limPositions[limIndex]);
@@ -78,7 +78,7 @@ namespace ComponentPro.Word
         /// so calling twice for one index uses two slots. The call is silently ignored once all
         /// slots are used or the index is out of range.
         /// </summary>
-        internal void c_FR5(int index, int  value)
+        internal void SetEnd(int index, int  value)
         {
             if (FirstDescriptors.Length <= index || _limPositions.Count <= _nextLimIndex)
                 return;
@@ -115,14 +115,14 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Bit 15 of c_T33 is a flag. c_PR5 reads bits 0-6 and c_RR5 reads bits 8-14, each in the
-        /// range 0..127. For 0x8305, the flag is set, c_PR5 is 5 and c_RR5 is 3.
+        /// Bit 15 of c_T33 is a flag. GetFirstColumn reads bits 0-6 and GetLastColumn reads bits 8-14, each in the
+        /// range 0..127. For 0x8305, the flag is set, GetFirstColumn is 5 and GetLastColumn is 3.
         /// </summary>
-        internal bool c_MR5(int index)
+        internal bool IsColumnBookmark(int index)
         {
             return ((FirstDescriptors[index].c_T33 & 0x8000) >> 15 == 1);
         }
-        internal void c_NR5(int index, bool flag)
+        internal void SetColumnBookmark(int index, bool flag)
         {
             if (FirstDescriptors.Length <= index)
                 return;
@@ -133,22 +133,22 @@ namespace ComponentPro.Word
                 FirstDescriptors[index].c_T33 = (short)(BinaryRecord.ReplaceBits(FirstDescriptors[index].c_T33, (int)0X8000, 15, 0));
         }
 
-        internal int c_PR5(int index)
+        internal int GetFirstColumn(int index)
         {
             return (FirstDescriptors[index].c_T33 & (int)0X7f);
         }
-        internal void c_QR5(int index, int value)
+        internal void SetFirstColumn(int index, int value)
         {
             if (FirstDescriptors.Length <= index)
                 return;
             FirstDescriptors[index].c_T33 = (short)(BinaryRecord.ReplaceBits(FirstDescriptors[index].c_T33, 0X7f, value));
         }
 
-        internal int c_RR5(int index)
+        internal int GetLastColumn(int index)
         {
             return ((FirstDescriptors[index].c_T33 & 0x7f00) >> 8);
         }
-        internal void c_SR5(int index, int  value)
+        internal void SetLastColumn(int index, int  value)
         {
             if (FirstDescriptors.Length <= index)
                 return;

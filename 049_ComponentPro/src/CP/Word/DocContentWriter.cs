@@ -874,9 +874,9 @@ namespace CP.Word
             if (bookmark.c_NRW > -1 && index != -1)
             {
                 BookmarkPositionTable bookmarks = this.c_PE8.c_VGX.BookmarkPositionTable;
-                bookmarks.c_NR5(index, true);
-                bookmarks.c_QR5(index, bookmark.c_LRW);
-                bookmarks.c_SR5(index, bookmark.c_NRW + 1);
+                bookmarks.SetColumnBookmark(index, true);
+                bookmarks.SetFirstColumn(index, bookmark.c_LRW);
+                bookmarks.SetLastColumn(index, bookmark.c_NRW + 1);
             }
         }
 
@@ -887,7 +887,7 @@ namespace CP.Word
             if (index == -1)
                 return;
             int position = this.c_L2W();
-            this.c_PE8.c_VGX.BookmarkPositionTable.c_FR5(index, position);
+            this.c_PE8.c_VGX.BookmarkPositionTable.SetEnd(index, position);
         }
 
         /// <summary>

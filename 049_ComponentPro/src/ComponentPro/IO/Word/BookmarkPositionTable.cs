@@ -69,17 +69,17 @@ namespace ComponentPro.IO.Word
             limits = new List<int>(count);
         }
 
-        internal int c_AR5(int index)
+        internal int GetStart(int index)
         {
             return DescriptorArray[index].c_BR5;
         }
 
-        internal void c_CR5(int index, int value)
+        internal void SetStart(int index, int value)
         {
             DescriptorArray[index].c_BR5 = value;
         }
 
-        internal int c_DR5(int index)
+        internal int GetEnd(int index)
         {
             // The end position is found through the descriptor's limit index, not through its own
             // index.
@@ -87,7 +87,7 @@ namespace ComponentPro.IO.Word
             return limits[limitIndex];
         }
 
-        internal void c_FR5(int index, int value)
+        internal void SetEnd(int index, int value)
         {
             // Writes past the descriptor count, or after every limit slot is used, are ignored.
             // Slots are handed out in call order.
@@ -121,13 +121,13 @@ namespace ComponentPro.IO.Word
         }
 
 
-        internal bool c_MR5(int index)
+        internal bool IsColumnBookmark(int index)
         {
             // Bit 15 of the flag word, so 0x8000 gives true.
             return ((DescriptorArray[index].c_T33 & 0x8000) >> 15 == 1);
         }
 
-        internal void c_NR5(int index, bool value)
+        internal void SetColumnBookmark(int index, bool value)
         {
             if (DescriptorArray.Length <= index)
                 return;
@@ -135,13 +135,13 @@ namespace ComponentPro.IO.Word
             DescriptorArray[index].c_T33 = (value) ? (short)BinaryRecord.ReplaceBits(DescriptorArray[index].c_T33, 0x8000, 15, 1) : (short)BinaryRecord.ReplaceBits(DescriptorArray[index].c_T33, 0x8000, 15, 0);
         }
 
-        internal int c_PR5(int index)
+        internal int GetFirstColumn(int index)
         {
             // Low 7 bits, range 0 to 127.
             return (DescriptorArray[index].c_T33 & 0x7F);
         }
 
-        internal void c_QR5(int index, int value)
+        internal void SetFirstColumn(int index, int value)
         {
             if (DescriptorArray.Length <= index)
                 return;
@@ -149,13 +149,13 @@ namespace ComponentPro.IO.Word
             DescriptorArray[index].c_T33 = (short)BinaryRecord.ReplaceBits(DescriptorArray[index].c_T33, 0x7F, value);
         }
 
-        internal int c_RR5(int index)
+        internal int GetLastColumn(int index)
         {
             // Bits 8 to 14, so 0x0305 gives 3.
             return ((DescriptorArray[index].c_T33 & 0x7F00) >> 8);
         }
 
-        internal void c_SR5(int index, int value)
+        internal void SetLastColumn(int index, int value)
         {
             if (DescriptorArray.Length <= index)
                 return;
