@@ -138,7 +138,7 @@ internal partial class DocxDocumentWriter
     private void SaveSymbol(Symbol symbol)
     {
         _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_PTY(symbol.CharacterFormat);
+        SaveRunProperties(symbol.CharacterFormat);
         
         _writer.WriteStartElement("sym", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         _writer.WriteAttributeString("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main",
@@ -187,7 +187,7 @@ internal partial class DocxDocumentWriter
         else
         {
             _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-              c_PTY(mergeField.CharacterFormat);
+              SaveRunProperties(mergeField.CharacterFormat);
               
               _writer.WriteStartElement("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
               char lq = '«';
@@ -286,7 +286,7 @@ internal partial class DocxDocumentWriter
             return;
         }
         _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_PTY(mergeField.CharacterFormat);
+        SaveRunProperties(mergeField.CharacterFormat);
         
         if (!string.IsNullOrEmpty(mergeField.TextBefore))
         {
@@ -441,12 +441,12 @@ internal partial class DocxDocumentWriter
 
         // Pictures in a paragraph holding a "_PictureBullets" bookmark are bullet images and are
         // not written as runs. Zero-size pictures are skipped too.
-        bool isPictureBullet = c_H5Y(picture);
+        bool isPictureBullet = IsPictureBullet(picture);
 
         if (!isPictureBullet && picture.Width > 0 && picture.Height > 0)
         {
             _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_PTY(picture.c_BWW);
+            SaveRunProperties(picture.c_BWW);
 
             if (picture.c_YYW)
             {
@@ -454,14 +454,14 @@ internal partial class DocxDocumentWriter
             }
             else
             {
-                c_K5Y(picture);
+                SaveDrawing(picture);
             }
 
             _writer.WriteEndElement();
         }
     }
     
-    private bool c_H5Y(Picture picture)
+    private bool IsPictureBullet(Picture picture)
     {
         foreach (ParagraphItem item in picture.OwnerParagraph.Items)
         {
@@ -478,7 +478,7 @@ internal partial class DocxDocumentWriter
     }
 
     
-    private void c_K5Y(Picture picture)
+    private void SaveDrawing(Picture picture)
     {
         if (picture.ImageBytes == null) { return; }
         _writer.WriteStartElement("drawing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -490,16 +490,16 @@ internal partial class DocxDocumentWriter
         }
         if (picture.TextWrappingStyle != TextWrappingStyle.Inline)
         {
-            c_N5Y(picture);
+            SaveAnchoredPicture(picture);
         }
         else
         {
-            c_O5Y(picture);
+            SaveInlinePicture(picture);
         }
         _writer.WriteEndElement();
     }
     
-    private void c_O5Y(Picture picture)
+    private void SaveInlinePicture(Picture picture)
     {
         int pxToEmusUnit;
         // Both inline and anchored pictures use 12689 EMU per unit for the extent, so a 100-unit
@@ -531,7 +531,7 @@ internal partial class DocxDocumentWriter
     }
 
     
-    private void c_N5Y(Picture picture)
+    private void SaveAnchoredPicture(Picture picture)
     {
         int pxToEmusUnit;
         if (picture.c_VYW)

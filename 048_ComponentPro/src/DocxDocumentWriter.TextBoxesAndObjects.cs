@@ -171,7 +171,7 @@ internal partial class DocxDocumentWriter
             return;
         }
         this._writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        this.c_PTY(item.c_FLW);
+        this.SaveRunProperties(item.c_FLW);
         this.c_R2Y(item);
 
         // When the item has no relationships, c_R2Y returns at once. The ids in the markup are
@@ -718,7 +718,7 @@ internal partial class DocxDocumentWriter
     /// An object with c_Y3Y set is written from its kept markup. A stored object with no container
     /// is skipped. Otherwise a new object run is built inside a pushed embed field.
     /// </summary>
-    private void c_AYY(OleObject oleObject)
+    private void SaveOleObject(OleObject oleObject)
     {
 
         if (oleObject.c_Y3Y != null)
@@ -747,15 +747,15 @@ internal partial class DocxDocumentWriter
             string text2 = this.GetPictureSizeStyle(oleObject.OlePicture);
             this._writer.WriteAttributeString("style", text2);
             this._writer.WriteAttributeString("ole", "urn:schemas-microsoft-com:office:office", "");
-            this.c_B4Y(oleObject);
+            this.SaveOleImageData(oleObject);
             this._writer.WriteEndElement();
-            this.c_C4Y(oleObject, text);
+            this.SaveOleObjectElement(oleObject, text);
             this._writer.WriteEndElement();
             this._writer.WriteEndElement();
         }
 
     }
-    private void c_C4Y(OleObject oleObject, string shapeId)
+    private void SaveOleObjectElement(OleObject oleObject, string shapeId)
     {
         this._writer.WriteStartElement("OLEObject", "urn:schemas-microsoft-com:office:office");
         string value = oleObject.LinkType == OleLinkType.Embed ? "Embed" : "Link";
@@ -836,7 +836,7 @@ internal partial class DocxDocumentWriter
         }
         this._writer.WriteEndElement();
     }
-    private void c_B4Y(OleObject oleObject)
+    private void SaveOleImageData(OleObject oleObject)
     {
         Picture oleImage = oleObject.OlePicture;
         // c_SZY returns the relationship id of the preview picture, which is referenced by

@@ -1,7 +1,7 @@
 // Written from their callers (the Word 2010 writer DocxDocumentWriter: its body, cell, header, footer, comment and note writers):
 // a paragraph with its properties and items, the text of a run, the section properties, which no part of DocxDocumentWriter
 // holds. The item writers it hands each item to are DocxDocumentWriter's own (SavePicture pictures, SaveField fields, SaveFieldMark field marks,
-// SaveMergeField merge fields, SaveSymbol symbols, SaveNoteReference notes, c_AYY OLE objects, c_OYY kept XML items); a text box is written
+// SaveMergeField merge fields, SaveSymbol symbols, SaveNoteReference notes, SaveOleObject OLE objects, c_OYY kept XML items); a text box is written
 // here as a VML text box, with SaveTextBoxInset its margins and SaveTextBoxStroke its line.
 using System;
 using System.Collections.Generic;
@@ -74,7 +74,7 @@ namespace ComponentPro.Word
         // The run properties of a paragraph's mark, inside its pPr.
         private void setParagraphBreakFormat(CharacterFormat format)
         {
-            c_PTY(format);
+            SaveRunProperties(format);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace ComponentPro.Word
             }
             else if (item is OleObject)
             {
-                c_AYY(item as OleObject);
+                SaveOleObject(item as OleObject);
             }
             else if (item is KeptXmlItem)
             {
@@ -199,7 +199,7 @@ namespace ComponentPro.Word
         {
             TextBoxFormat format = textBox.TextBoxFormat;
             _writer.WriteStartElement("r", WordprocessingNamespace);
-            c_PTY(textBox.c_FLW);
+            SaveRunProperties(textBox.c_FLW);
             _writer.WriteStartElement("pict", WordprocessingNamespace);
             _writer.WriteStartElement("v", "shape", "urn:schemas-microsoft-com:vml");
             _writer.WriteAttributeString("id", "_x0000_s" + NextShapeId().ToString(CultureInfo.InvariantCulture));
@@ -316,7 +316,7 @@ namespace ComponentPro.Word
                 return;
             }
             _writer.WriteStartElement("r", WordprocessingNamespace);
-            c_PTY(textRange.CharacterFormat);
+            SaveRunProperties(textRange.CharacterFormat);
             SaveRunText(textRange.Text, textRange.CharacterFormat != null && textRange.CharacterFormat.c_O3W);
             _writer.WriteEndElement();
         }
@@ -365,7 +365,7 @@ namespace ComponentPro.Word
         private void saveBreak(Break @break)
         {
             _writer.WriteStartElement("r", WordprocessingNamespace);
-            c_PTY(@break.c_C1W != null ? @break.c_C1W.CharacterFormat : null);
+            SaveRunProperties(@break.c_C1W != null ? @break.c_C1W.CharacterFormat : null);
             _writer.WriteStartElement("br", WordprocessingNamespace);
             switch (@break.BreakType)
             {

@@ -47,7 +47,7 @@ namespace ComponentPro.Word
             }
             result.Text = text;
             _writer.WriteStartElement("r", WordprocessingNamespace);
-            c_PTY(result.CharacterFormat);
+            SaveRunProperties(result.CharacterFormat);
             SaveRunText(text, result.CharacterFormat != null && result.CharacterFormat.c_O3W);
             _writer.WriteEndElement();
         }

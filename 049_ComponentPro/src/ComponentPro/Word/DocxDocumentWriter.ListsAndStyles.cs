@@ -72,7 +72,7 @@ namespace ComponentPro.Word
 			_writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			SaveParagraphProperties(level.ParagraphFormat, null);
 			_writer.WriteEndElement();
-			c_PTY(level.CharacterFormat);
+			SaveRunProperties(level.CharacterFormat);
 			_writer.WriteEndElement();
 		}
 
@@ -372,7 +372,7 @@ namespace ComponentPro.Word
 				SaveParagraphProperties(paragraphStyle.ParagraphFormat, null);
 				numberingStyle = null;
 				_writer.WriteEndElement();
-				c_PTY(style.CharacterFormat);
+				SaveRunProperties(style.CharacterFormat);
 			}
             else if (style is c_A1A)
             {
@@ -380,7 +380,7 @@ namespace ComponentPro.Word
             }
 			else
 			{
-				c_PTY(style.CharacterFormat);
+				SaveRunProperties(style.CharacterFormat);
 			}
 			_writer.WriteEndElement();
 		}
@@ -431,7 +431,7 @@ namespace ComponentPro.Word
 			}
 			if (!tableStyle.CharacterFormat.c_LVX)
 			{
-				c_PTY(tableStyle.CharacterFormat);
+				SaveRunProperties(tableStyle.CharacterFormat);
 			}
 			if (!tableStyle.c_LCY.c_LVX)
 			{
@@ -463,7 +463,7 @@ namespace ComponentPro.Word
 			}
 			if (!conditionalStyle.CharacterFormat.c_LVX)
 			{
-				c_PTY(conditionalStyle.CharacterFormat);
+				SaveRunProperties(conditionalStyle.CharacterFormat);
 			}
 			if (!conditionalStyle.c_LCY.c_LVX)
 			{

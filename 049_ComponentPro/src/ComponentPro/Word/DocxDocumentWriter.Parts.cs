@@ -350,7 +350,7 @@ namespace ComponentPro.Word
                 return;
             }
             _writer.WriteStartElement("r", WordprocessingNamespace);
-            c_PTY(pendingNoteFormat);
+            SaveRunProperties(pendingNoteFormat);
             _writer.WriteStartElement(pendingNoteReference, WordprocessingNamespace);
             _writer.WriteEndElement();
             _writer.WriteEndElement();
@@ -569,7 +569,7 @@ namespace ComponentPro.Word
             _writer.WriteStartElement("rPrDefault", WordprocessingNamespace);
             if (document.c_K4W != null)
             {
-                c_PTY(document.c_K4W);
+                SaveRunProperties(document.c_K4W);
             }
             else
             {

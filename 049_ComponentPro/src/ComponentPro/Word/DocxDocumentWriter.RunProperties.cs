@@ -15,7 +15,7 @@ namespace ComponentPro.Word
         /// well, where the format turns off what it would inherit), colour, spacing, position, size (in half points),
         /// highlight (c_TCZ's name), underline (GetUnderlineValue), shading, vertical alignment.
         /// </summary>
-        private void c_PTY(CharacterFormat format)
+        private void SaveRunProperties(CharacterFormat format)
         {
             if (format == null)
                 return;

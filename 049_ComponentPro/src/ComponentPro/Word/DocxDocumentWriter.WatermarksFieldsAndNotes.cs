@@ -247,14 +247,14 @@ namespace ComponentPro.Word
                     break;
 
                 case FieldType.FieldIncludePicture:
-                    c_JZY(field);
+                    SaveIncludePictureField(field);
                     break;
 
                 default:
                     SaveFieldBegin();
 
                     _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    c_PTY(field.CharacterFormat);
+                    SaveRunProperties(field.CharacterFormat);
                     if (field.CharacterFormat.c_O3W)
                         _writer.WriteStartElement("delInstrText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     else
@@ -322,7 +322,7 @@ namespace ComponentPro.Word
                 _writer.WriteString(value.Substring(0, separatorIndex));
         }
 
-        private void c_JZY(WordField field)
+        private void SaveIncludePictureField(WordField field)
         {
             string code = field.FormattedResult;
             code = code.Trim();
@@ -471,7 +471,7 @@ namespace ComponentPro.Word
             // The display text is taken from the second sibling after the field. That sibling must
             // be a TextRange, or this line fails.
             TextRange textRange = (field.NextSibling.NextSibling as TextRange);
-            c_PTY(textRange.CharacterFormat);
+            SaveRunProperties(textRange.CharacterFormat);
             SaveRunText(textRange.Text, textRange.CharacterFormat.c_O3W);
             _writer.WriteEndElement();
             _writer.WriteEndElement();
@@ -583,7 +583,7 @@ namespace ComponentPro.Word
             {
                 TextRange textRange = item as TextRange;
                 _writer.WriteStartElement("w", "r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_PTY(textRange.CharacterFormat);
+                SaveRunProperties(textRange.CharacterFormat);
                 SaveRunText(textRange.Text, textRange.CharacterFormat.c_O3W);
                 _writer.WriteEndElement();
             }
@@ -733,7 +733,7 @@ namespace ComponentPro.Word
             }
 
             _writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_PTY(footnote.MarkerCharacterFormat);
+            SaveRunProperties(footnote.MarkerCharacterFormat);
 
             string elementName = isEndnote ? "endnoteReference" : "footnoteReference";
             _writer.WriteStartElement(elementName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
