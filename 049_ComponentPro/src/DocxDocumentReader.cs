@@ -576,7 +576,7 @@ internal partial class DocxDocumentReader
                         c_J0Z(reader, new DocxDocumentReader.c_VXA(ReadSectionProperty), (INode)c_U7Q.LastSection);
                         break;
                     case "bookmarkStart":
-                        c_MUX(reader, null);
+                        ReadBookmarkStart(reader, null);
                         break;
                     case "bookmarkEnd":
                         c_LUX(reader, null);
@@ -705,7 +705,7 @@ internal partial class DocxDocumentReader
                         c_URX = null;
                         break;
                     case "bookmarkStart":
-                        c_MUX(reader, paragraph);
+                        ReadBookmarkStart(reader, paragraph);
                         break;
                     case "bookmarkEnd":
                         c_LUX(reader, paragraph);
@@ -937,7 +937,7 @@ internal partial class DocxDocumentReader
                         c_FSX = -1;
                         break;
                     case "bookmarkStart":
-                        c_MUX(reader, null);
+                        ReadBookmarkStart(reader, null);
                         break;
                     case "bookmarkEnd":
                         c_LUX(reader, null);
@@ -997,7 +997,7 @@ internal partial class DocxDocumentReader
                         c_MVX(reader, cell);
                         break;
                     case "bookmarkStart":
-                        c_MUX(reader, null);
+                        ReadBookmarkStart(reader, null);
                         break;
                     case "bookmarkEnd":
                         c_LUX(reader, null);
@@ -1069,7 +1069,7 @@ internal partial class DocxDocumentReader
                         c_JUX(reader, table);
                         break;
                     case "bookmarkStart":
-                        c_MUX(reader, null);
+                        ReadBookmarkStart(reader, null);
                         break;
                     case "bookmarkEnd":
                         c_LUX(reader, null);

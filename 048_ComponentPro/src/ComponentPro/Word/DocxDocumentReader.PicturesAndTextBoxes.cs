@@ -10,7 +10,7 @@ namespace ComponentPro.Word
 {
 		internal partial class DocxDocumentReader // a part of the DOCX reader DocxDocumentReader (it was nested in WordDocument as DOCXDocumentReader): DocxDocumentReader calls its members
 		{
-			private void c_MUX(XmlReader reader, INode parent)
+			private void ReadBookmarkStart(XmlReader reader, INode parent)
 			{
 				string name = reader.GetAttribute("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -118,7 +118,7 @@ namespace ComponentPro.Word
 				return pg;
 			}
 
-			private ParagraphItem c_M7X(XmlNode drawingNode)
+			private ParagraphItem ReadDrawingPicture(XmlNode drawingNode)
 			{
 				// a:p>a:r>a:drawing
 				XmlAttribute embed = DocxXmlHelper.FindElementAttribute(drawingNode, "blip", "embed", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
@@ -162,7 +162,7 @@ namespace ComponentPro.Word
 				string outerXml = drawingNode.OuterXml;
 				XmlTextReader xr = new XmlTextReader(outerXml, XmlNodeType.Element, null);
 				xr.Read();
-				this.c_J0Z(xr, c_V3Z, pictureContent);
+				this.c_J0Z(xr, ReadDrawingElement, pictureContent);
 
 				this.c_VYZ = true;
 
@@ -204,7 +204,7 @@ namespace ComponentPro.Word
 				return img;
 			}
 
-			private void c_V3Z(XmlReader reader, INode parent)
+			private void ReadDrawingElement(XmlReader reader, INode parent)
 			{
 				Picture pc = parent as Picture;
 				string tmp;
@@ -449,14 +449,14 @@ namespace ComponentPro.Word
 						this.c_H4Z(reader, parent);
 						Picture ma = parent as Picture;
 						ma.c_YYW = true;
-						this.c_J0Z(reader, c_J4Z, parent);
+						this.c_J0Z(reader, ReadImageData, parent);
 
 						break;
 				}
 			}
 #endif
 
-			private void c_J4Z(XmlReader reader, INode parent)
+			private void ReadImageData(XmlReader reader, INode parent)
 			{
 				Picture pc = parent as Picture;
 
@@ -662,7 +662,7 @@ namespace ComponentPro.Word
 					if (arr[i] == string.Empty)
 						continue;
 
-					float used = this.c_U4Z(arr[i]);
+					float used = this.ParsePoints(arr[i]);
 					if (i == 0)
 					{
 						textBox.TextBoxFormat.InternalMargin.Left = used;
@@ -682,7 +682,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private float c_U4Z(string text)
+			private float ParsePoints(string text)
 			{
 				if (text == string.Empty)
 				{

@@ -521,7 +521,7 @@ namespace ComponentPro.Word {
 			var drawingNode = c_XWT.ReadNode(reader);
 			var isPicture = c_O3Z(drawingNode);
 			if(isPicture == true) {
-				return c_M7X(drawingNode);
+				return ReadDrawingPicture(drawingNode);
 			}else {
 				return CreateShape(drawingNode);
 			}

@@ -45,7 +45,7 @@ namespace ComponentPro.Word
                     c_URX = null;
                     break;
                 case "bookmarkStart":
-                    c_MUX(reader, paragraph);
+                    ReadBookmarkStart(reader, paragraph);
                     break;
                 case "bookmarkEnd":
                     c_LUX(reader, paragraph);
