@@ -579,7 +579,7 @@ internal partial class DocxDocumentReader
                         ReadBookmarkStart(reader, null);
                         break;
                     case "bookmarkEnd":
-                        c_LUX(reader, null);
+                        ReadBookmarkEnd(reader, null);
                         break;
                     //Parse comments
                     case "comment":
@@ -708,7 +708,7 @@ internal partial class DocxDocumentReader
                         ReadBookmarkStart(reader, paragraph);
                         break;
                     case "bookmarkEnd":
-                        c_LUX(reader, paragraph);
+                        ReadBookmarkEnd(reader, paragraph);
                         break;
                     case "commentRangeStart":
                         ReadCommentStart(reader, paragraph);
@@ -940,7 +940,7 @@ internal partial class DocxDocumentReader
                         ReadBookmarkStart(reader, null);
                         break;
                     case "bookmarkEnd":
-                        c_LUX(reader, null);
+                        ReadBookmarkEnd(reader, null);
                         break;
                 }
             }
@@ -1000,7 +1000,7 @@ internal partial class DocxDocumentReader
                         ReadBookmarkStart(reader, null);
                         break;
                     case "bookmarkEnd":
-                        c_LUX(reader, null);
+                        ReadBookmarkEnd(reader, null);
                         break;
                 }
             }
@@ -1072,7 +1072,7 @@ internal partial class DocxDocumentReader
                         ReadBookmarkStart(reader, null);
                         break;
                     case "bookmarkEnd":
-                        c_LUX(reader, null);
+                        ReadBookmarkEnd(reader, null);
                         break;
                 }
             }

@@ -50,7 +50,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-			private void c_LUX(XmlReader reader, INode parent)
+			private void ReadBookmarkEnd(XmlReader reader, INode parent)
 			{
 				string id = reader.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 

@@ -48,7 +48,7 @@ namespace ComponentPro.Word
                     ReadBookmarkStart(reader, paragraph);
                     break;
                 case "bookmarkEnd":
-                    c_LUX(reader, paragraph);
+                    ReadBookmarkEnd(reader, paragraph);
                     break;
                 case "commentRangeStart":
                     ReadCommentStart(reader, paragraph);
