@@ -322,22 +322,22 @@ internal partial class DocxDocumentReader
 
         bool isOle = c_W1X(node, "OLEObject");
         if (isOle)
-            return c_JFX(node);
+            return CreateOleObject(node);
 
         return null;
     }
 
-    private OleObject c_JFX(System.Xml.XmlNode xmlNode)
+    private OleObject CreateOleObject(System.Xml.XmlNode xmlNode)
     {
         OleObject oleObject = new OleObject(c_U7Q);
-        // Object data is read before the preview image. c_B7Z attaches the picture to the object
-        // that c_A7Z has already filled.
-        c_A7Z(oleObject, xmlNode);
-        c_B7Z(oleObject, xmlNode);
+        // Object data is read before the preview image. ReadOleImageData attaches the picture to the object
+        // that ReadOleObjectElement has already filled.
+        ReadOleObjectElement(oleObject, xmlNode);
+        ReadOleImageData(oleObject, xmlNode);
         return oleObject;
     }
 
-    private void c_A7Z(OleObject oleObject, System.Xml.XmlNode xmlNode)
+    private void ReadOleObjectElement(OleObject oleObject, System.Xml.XmlNode xmlNode)
     {
         System.Xml.XmlNode oleNode = DocxXmlHelper.FindElement(xmlNode, "OLEObject");
         if (oleNode == null)
@@ -438,7 +438,7 @@ internal partial class DocxDocumentReader
     }
 #endif
 
-    private void c_B7Z(OleObject oleObject, System.Xml.XmlNode xmlNode)
+    private void ReadOleImageData(OleObject oleObject, System.Xml.XmlNode xmlNode)
     {
         System.Xml.XmlNode node = DocxXmlHelper.FindElement(xmlNode, "imagedata");
         if (node == null) return;

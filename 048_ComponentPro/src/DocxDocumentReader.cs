@@ -265,7 +265,7 @@ internal partial class DocxDocumentReader
 
         if (isOLEObj)
         {
-            return c_Y1X(objStream);
+            return ReadOleObject(objStream);
         }
         else if (isVmlObj)
         {
@@ -281,7 +281,7 @@ internal partial class DocxDocumentReader
     /// Parse Ole objects.
     /// </summary>
     /// <param name="stream">The Memory stream with ole objects content</param>
-    private ParagraphItem c_Y1X(Stream stream)
+    private ParagraphItem ReadOleObject(Stream stream)
     {
         OleObject oleObj = new OleObject(c_U7Q);
 
@@ -305,10 +305,10 @@ internal partial class DocxDocumentReader
                 switch (xtr.LocalName)
                 {
                     case "shape":
-                        c_A2X(xtr, oleObj);
+                        ReadOleShape(xtr, oleObj);
                         break;
                     case "OLEObject":
-                        c_B2X(xtr, oleObj);
+                        ReadOleObjectElement(xtr, oleObj);
                         break;
                     default:
                         break;
@@ -324,7 +324,7 @@ internal partial class DocxDocumentReader
     }
 
 
-    private void c_A2X(XmlReader reader, OleObject oleObject)
+    private void ReadOleShape(XmlReader reader, OleObject oleObject)
     {
         if (reader.LocalName != "shape")
             throw new XmlException("OLE image data");
@@ -362,7 +362,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_B2X(XmlReader reader, OleObject oleObject)
+    private void ReadOleObjectElement(XmlReader reader, OleObject oleObject)
     {
         if (reader.LocalName != "OLEObject")
             throw new XmlException("OLE Object data");
