@@ -718,7 +718,7 @@ internal partial class DocxDocumentWriter
             _writer.WriteAttributeString("descr", picture.AlternativeText);
         }
 
-        c_Z5Y(picture);
+        SavePictureHyperlink(picture);
 
         _writer.WriteEndElement();
 
@@ -797,7 +797,7 @@ internal partial class DocxDocumentWriter
     }
 
     
-    private void c_Z5Y(Picture picture)
+    private void SavePictureHyperlink(Picture picture)
     {
         //word的png图片在openxml中的超链接是支持的
         //取前2节点判定是否超链接域
@@ -828,7 +828,7 @@ internal partial class DocxDocumentWriter
 
                 _writer.WriteStartElement("hlinkClick", "http://schemas.openxmlformats.org/drawingml/2006/main");
                 _writer.WriteAttributeString("xmlns", "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-                c_K0Y(preField);
+                SaveHyperlinkTarget(preField);
                 _writer.WriteEndElement();
             }
         }

@@ -162,7 +162,7 @@ internal partial class DocxDocumentWriter
         }
         return true;
     }
-    private void c_OYY(KeptXmlItem item)
+    private void SaveKeptXmlItem(KeptXmlItem item)
     {
         // With no c_CTX on the document, nothing is written for this item, not even the run
         // element.
@@ -724,7 +724,7 @@ internal partial class DocxDocumentWriter
         if (oleObject.c_Y3Y != null)
         {
             oleObject.c_Y3Y.c_DNW(oleObject.Owner);
-            this.c_OYY(oleObject.c_Y3Y);
+            this.SaveKeptXmlItem(oleObject.c_Y3Y);
         }
         else if (oleObject.Container == null && oleObject.LinkType == OleLinkType.Embed)
         {
@@ -830,7 +830,7 @@ internal partial class DocxDocumentWriter
             }
             string relationshipType = this.c_K4Y(oleObject.c_O2X);
             DictionaryEntry relationship = new DictionaryEntry(relationshipType, text2);
-            this.c_M4Y(oleObject, text, relationship);
+            this.AddItemRelationship(oleObject, text, relationship);
             // The content type is registered from the object's ProgID.
             c_E3Y(oleObject.ObjectType);
         }

@@ -96,7 +96,7 @@ internal partial class DocxDocumentWriter
     /// Entries for items inside a header or footer go to that header or footer; all others go to
     /// c_POY.
     /// </summary>
-    private void c_M4Y(ParagraphItem item, string key, DictionaryEntry entry)
+    private void AddItemRelationship(ParagraphItem item, string key, DictionaryEntry entry)
     {
         if (c_CYY(item) is HeaderFooter)
         {

@@ -1,7 +1,7 @@
 // Written from their callers (the Word 2010 writer DocxDocumentWriter: its body, cell, header, footer, comment and note writers):
 // a paragraph with its properties and items, the text of a run, the section properties, which no part of DocxDocumentWriter
 // holds. The item writers it hands each item to are DocxDocumentWriter's own (SavePicture pictures, SaveField fields, SaveFieldMark field marks,
-// SaveMergeField merge fields, SaveSymbol symbols, SaveNoteReference notes, SaveOleObject OLE objects, c_OYY kept XML items); a text box is written
+// SaveMergeField merge fields, SaveSymbol symbols, SaveNoteReference notes, SaveOleObject OLE objects, SaveKeptXmlItem kept XML items); a text box is written
 // here as a VML text box, with SaveTextBoxInset its margins and SaveTextBoxStroke its line.
 using System;
 using System.Collections.Generic;
@@ -117,7 +117,7 @@ namespace ComponentPro.Word
             }
             else if (item is KeptXmlItem)
             {
-                c_OYY(item as KeptXmlItem);
+                SaveKeptXmlItem(item as KeptXmlItem);
             }
             else if (item is MergeField)
             {

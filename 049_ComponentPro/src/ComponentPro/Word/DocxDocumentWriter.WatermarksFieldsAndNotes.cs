@@ -542,7 +542,7 @@ namespace ComponentPro.Word
                 return;
 
             _writer.WriteStartElement("hyperlink", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_K0Y(field);
+            SaveHyperlinkTarget(field);
             _writer.WriteAttributeString("history", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
             SaveHyperlinkContent(field.NextSibling as ParagraphItem);
 
@@ -591,7 +591,7 @@ namespace ComponentPro.Word
             SaveHyperlinkContent(item.NextSibling as ParagraphItem, fieldCount);
         }
 
-        private void c_K0Y(WordField field)
+        private void SaveHyperlinkTarget(WordField field)
         {
             string id = NextRelationshipId();
             string target = field.FieldValue.Replace(c_KMY, string.Empty);
