@@ -316,11 +316,11 @@ internal partial class DocxDocumentReader
     {
         System.Xml.XmlNode node = ReadElementNode(reader);
 
-        bool isShape = c_W1X(node, "control");
+        bool isShape = HasElement(node, "control");
         if (isShape)
             return CreateShape(node);
 
-        bool isOle = c_W1X(node, "OLEObject");
+        bool isOle = HasElement(node, "OLEObject");
         if (isOle)
             return CreateOleObject(node);
 
@@ -379,7 +379,7 @@ internal partial class DocxDocumentReader
 
         if (oleObject.LinkType == OleLinkType.Embed)
         {
-            PackageFile zipEntry = c_M2X(rsId);
+            PackageFile zipEntry = GetEmbeddingPart(rsId);
             if (zipEntry == null)
                 return;
             byte[] rawData = null;
@@ -410,7 +410,7 @@ internal partial class DocxDocumentReader
         }
         else
         {
-            oleObject.LinkPath = c_X2X(rsId);
+            oleObject.LinkPath = GetLinkTarget(rsId);
         }
     }
 
@@ -469,7 +469,7 @@ internal partial class DocxDocumentReader
     }
 
 #if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
-    private PackageFile c_M2X(string relationshipId)
+    private PackageFile GetEmbeddingPart(string relationshipId)
     {
         bool isHeaderFooter = c_JRX.StartsWith("header") ||
                                 c_JRX.StartsWith("footer");
@@ -494,7 +494,7 @@ internal partial class DocxDocumentReader
 #endif
 
 #if WORD_DUPLICATE // the same member stands in another part of DocxDocumentReader (048's pieces are its 048 copy), which is kept
-    private string c_X2X(string relationshipId)
+    private string GetLinkTarget(string relationshipId)
     {
         bool isHeaderFooter = c_JRX.StartsWith("header") ||
                                 c_JRX.StartsWith("footer");
@@ -729,7 +729,7 @@ internal partial class DocxDocumentReader
         c_J0Z(reader, handler, null);
     }
 
-    private bool c_O3Z(System.Xml.XmlNode xmlNode)
+    private bool IsPictureGraphic(System.Xml.XmlNode xmlNode)
     {
         bool isPicture = false;
         System.Xml.XmlAttribute attrib = DocxXmlHelper.FindElementAttribute(xmlNode, "graphicData", "uri", null );
@@ -1000,7 +1000,7 @@ internal partial class DocxDocumentReader
         return null;
     }
 
-    private bool c_D5Z(System.Xml.XmlNode xmlNode)
+    private bool IsTextBoxShape(System.Xml.XmlNode xmlNode)
     {
         System.Xml.XmlNode node = DocxXmlHelper.FindElement(xmlNode, "shape");
         if (node == null) return false;

@@ -993,7 +993,7 @@ internal partial class DocxDocumentReader
             if (string.IsNullOrEmpty(instruction))
             {
                 string innerxml = reader.ReadInnerXml();
-                instruction = c_L3Z(innerxml);
+                instruction = UnescapeXml(innerxml);
             }
 
             WordField field = c_O6Z(instruction);

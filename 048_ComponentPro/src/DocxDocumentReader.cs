@@ -260,8 +260,8 @@ internal partial class DocxDocumentReader
         System.IO.Stream objStream = ReadElementStream(reader);
         // Both scans rewind the stream, so the order of the two checks does not matter; an OLE
         // object wins when both elements are present.
-        bool isVmlObj = c_W1X(objStream, "control");
-        bool isOLEObj = c_W1X(objStream, "OLEObject");
+        bool isVmlObj = HasElement(objStream, "control");
+        bool isOLEObj = HasElement(objStream, "OLEObject");
 
         if (isOLEObj)
         {
@@ -400,7 +400,7 @@ internal partial class DocxDocumentReader
         // LinkType is read after c_OFX, so the branch follows the Type attribute when present.
         if (oleObject.LinkType == OleLinkType.Embed)
         {
-            PackageFile embedPart = c_M2X(relId);
+            PackageFile embedPart = GetEmbeddingPart(relId);
             if (embedPart == null)
                 return;
 
@@ -434,12 +434,12 @@ internal partial class DocxDocumentReader
         }
         else
         {
-            oleObject.LinkPath = c_X2X(relId);
+            oleObject.LinkPath = GetLinkTarget(relId);
         }
 
     }
 
-    private PackageFile c_M2X(string relationId)
+    private PackageFile GetEmbeddingPart(string relationId)
     {
         bool isHeaderFooter = (c_JRX.StartsWith("header") || c_JRX.StartsWith("footer")) ? true : false;
         string sourcePath = null;
@@ -467,7 +467,7 @@ internal partial class DocxDocumentReader
         return c_ZUX("word/embeddings/", sourcePath);
     }
 
-    private string c_X2X(string relationId)
+    private string GetLinkTarget(string relationId)
     {
         bool isHeaderFooter = false;
         string sourcePath = null;
@@ -503,7 +503,7 @@ internal partial class DocxDocumentReader
     /// <param name="stream">The stream to search.</param>
     /// <param name="elementName">The element name to look for.</param>
     /// <returns>Indicates whether the element is equal to the specified one.</returns>
-    private bool c_W1X(Stream stream, string elementName)
+    private bool HasElement(Stream stream, string elementName)
     {
         stream.Position = 0;
         XmlReader xtr = c_FXA.c_OTX(stream);
@@ -565,8 +565,8 @@ internal partial class DocxDocumentReader
         // or footer.
         if (c_U7Q.Watermark.Type == WatermarkType.NoWatermark)
         {
-            string watermarkId = c_K3X(stream, "shape", "id", null);
-            // c_K3X returns null when no shape has an id, and StartsWith then throws.
+            string watermarkId = FindAttributeValue(stream, "shape", "id", null);
+            // FindAttributeValue returns null when no shape has an id, and StartsWith then throws.
             if (watermarkId.StartsWith("PowerPlusWaterMarkObject"))
             {
                 //Text watermark
@@ -596,15 +596,15 @@ internal partial class DocxDocumentReader
         c_U7Q.c_LUW(WatermarkType.PictureWatermark);
         PictureWatermark pictureWatermark = c_U7Q.Watermark as PictureWatermark;
 
-        string relIdStr = c_K3X(stream, "imagedata", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+        string relIdStr = FindAttributeValue(stream, "imagedata", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
         Picture watermarkImg = new Picture(c_U7Q);
         // Watermark images are resolved as header or footer relationships because watermarks live
         // in those parts.
         watermarkImg.LoadImage(c_F2X(relIdStr, true, false));
         pictureWatermark.c_O3X = watermarkImg;
 
-        string gain = c_K3X(stream, "imagedata", "gain", null);
-        string blacklevel = c_K3X(stream, "imagedata", "blacklevel", null);
+        string gain = FindAttributeValue(stream, "imagedata", "gain", null);
+        string blacklevel = FindAttributeValue(stream, "imagedata", "blacklevel", null);
         // Washout stays at its default when either gain or blacklevel is present.
         if (gain == null && blacklevel == null)
         {
@@ -683,7 +683,7 @@ internal partial class DocxDocumentReader
         TextWatermark textWatermark = c_U7Q.Watermark as TextWatermark;
         
         // Semitransparent is cleared only when no fill element carries opacity.
-        string semitransparent = c_K3X(stream, "fill", "opacity", null);
+        string semitransparent = FindAttributeValue(stream, "fill", "opacity", null);
         if (semitransparent == null)
         {
             textWatermark.Semitransparent = false;
@@ -805,7 +805,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private string c_K3X(Stream stream, string elementName, string attributeName, string namespaceUri)
+    private string FindAttributeValue(Stream stream, string elementName, string attributeName, string namespaceUri)
     {
         stream.Position = 0;
         XmlReader xtr = c_FXA.c_OTX(stream);

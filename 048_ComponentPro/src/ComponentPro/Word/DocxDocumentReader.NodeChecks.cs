@@ -147,7 +147,7 @@ internal partial class DocxDocumentReader
 		return null;
 	}
 
-	private string c_L3Z(string text)
+	private string UnescapeXml(string text)
 	{
 		text = text.Replace("&lt;", "<");
 		text = text.Replace("&gt;", ">");
@@ -253,7 +253,7 @@ internal partial class DocxDocumentReader
 	/// <param name="parentNode">Current Xml node</param>
 	/// <param name="nodeName">Specified node</param>
 	/// <returns>Whether there is specified node</returns>
-	private bool c_W1X(XmlNode parentNode, string nodeName)
+	private bool HasElement(XmlNode parentNode, string nodeName)
 	{
 		XmlNode node = DocxXmlHelper.FindElement(parentNode, nodeName);
 		if (node != null)
@@ -262,7 +262,7 @@ internal partial class DocxDocumentReader
 		}
 
 		return false;
-	}/*----c_W1X----*/
+	}/*----HasElement----*/
 	
 	/// <summary>
 	/// Reverses the string

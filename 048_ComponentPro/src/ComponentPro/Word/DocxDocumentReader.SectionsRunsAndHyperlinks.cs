@@ -464,7 +464,7 @@ namespace ComponentPro.Word {
 				else
 					target = c_XSW as TextRange;
 
-				string text = c_L3Z(reader.ReadInnerXml());
+				string text = UnescapeXml(reader.ReadInnerXml());
 				if(c_OYZ != null && c_OYZ.Bidi && text != null) {
 					text = ReverseString(text);
 					c_OYZ.Bidi = false;
@@ -495,7 +495,7 @@ namespace ComponentPro.Word {
 			if (c_OYZ != null) {
 				textRange.ApplyCharacterFormat(c_OYZ);
 			}
-			textRange.Text = c_L3Z(reader.ReadInnerXml());
+			textRange.Text = UnescapeXml(reader.ReadInnerXml());
 			return textRange;
 		}
 
@@ -519,7 +519,7 @@ namespace ComponentPro.Word {
 			// Its callers (DocxDocumentReader's paragraph and run readers) keep their place themselves: ReadElementNode's flag would skip a Read
 			// of the next Advance loop, e.g. the sectPr's, which then read its headerReference again.
 			var drawingNode = c_XWT.ReadNode(reader);
-			var isPicture = c_O3Z(drawingNode);
+			var isPicture = IsPictureGraphic(drawingNode);
 			if(isPicture == true) {
 				return ReadDrawingPicture(drawingNode);
 			}else {

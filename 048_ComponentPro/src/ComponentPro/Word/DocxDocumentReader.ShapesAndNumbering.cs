@@ -25,7 +25,7 @@ namespace ComponentPro.Word
 
             // Drawing is tested before picture and picture before shape, so an element that
             // matches more than one test is handled by the first match.
-            bool isDrawing = c_D5Z(node);
+            bool isDrawing = IsTextBoxShape(node);
             bool isPicture = c_F5Z(node);
             bool isShape = IsVmlPicture(node);
             if (isDrawing)

@@ -77,7 +77,7 @@ namespace ComponentPro.Word
             XmlNode node = c_XWT.ReadNode(reader);
             if (node == null || HasGraphicNode(node))
                 return c_GXA.B;
-            if (c_D5Z(node))
+            if (IsTextBoxShape(node))
                 return c_GXA.A;
             if (c_F5Z(node))
                 return c_GXA.D;
