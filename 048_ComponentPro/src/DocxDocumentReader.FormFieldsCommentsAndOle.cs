@@ -17,7 +17,7 @@ internal partial class DocxDocumentReader
     /// Handles one child of a form field's properties. The cast with as gives null when node is not
     /// a FormField, and the first assignment would then throw.
     /// </summary>
-    private void c_T6Z(System.Xml.XmlReader reader, INode node)
+    private void ReadFormFieldElement(System.Xml.XmlReader reader, INode node)
     {
         FormField field = node as FormField;
         switch (reader.LocalName)
@@ -59,20 +59,20 @@ internal partial class DocxDocumentReader
             case "checkBox":
                 // Each kind of field gets its own child handler. If the field is another subtype,
                 // the cast passes null and the nested handler throws on first use.
-                c_J0Z(reader, new c_VXA(c_Q0X), field as CheckBoxFormField);
+                c_J0Z(reader, new c_VXA(ReadCheckBoxElement), field as CheckBoxFormField);
                 break;
 
             case "textInput":
-                c_J0Z(reader, new c_VXA(c_R0X), field as TextFormField);
+                c_J0Z(reader, new c_VXA(ReadTextInputElement), field as TextFormField);
                 break;
 
             case "ddList":
-                c_J0Z(reader, new c_VXA(c_S0X), field as DropDownFormField);
+                c_J0Z(reader, new c_VXA(ReadDropDownElement), field as DropDownFormField);
                 break;
         }
     }
 
-    private void c_Q0X(System.Xml.XmlReader reader, INode node)
+    private void ReadCheckBoxElement(System.Xml.XmlReader reader, INode node)
     {
         CheckBoxFormField field = node as CheckBoxFormField;
         switch (reader.LocalName)
@@ -100,7 +100,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_R0X(System.Xml.XmlReader reader, INode node)
+    private void ReadTextInputElement(System.Xml.XmlReader reader, INode node)
     {
         TextFormField field = node as TextFormField;
         string format;
@@ -133,7 +133,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_S0X(System.Xml.XmlReader reader, INode node)
+    private void ReadDropDownElement(System.Xml.XmlReader reader, INode node)
     {
         DropDownFormField field = node as DropDownFormField;
         string listItem;

@@ -974,7 +974,7 @@ internal partial class DocxDocumentReader
                             XmlNodeType.Element,
                             null);
                         c_VYZ = false;
-                        c_J0Z(innerReader, new c_VXA(c_T6Z), ff);
+                        c_J0Z(innerReader, new c_VXA(ReadFormFieldElement), ff);
                         c_VYZ = true;
                     }
 

@@ -854,7 +854,7 @@ internal partial class DocxDocumentReader
                             format.c_NDY = !ReadToggle(reader);
                             break;
                         case "vAlign":
-                            format.c_QZW = this.c_SVX(reader);
+                            format.c_QZW = this.ReadCellVerticalAlignment(reader);
                             break;
                         case "tcMar":
                             this.ReadCellMargins(reader, format.c_GDY);

@@ -570,7 +570,7 @@ internal partial class DocxDocumentReader
                         break;
                     case "tbl":
                         Table table = CreateTableNode(parent);
-                        c_JUX(reader, table);
+                        ReadTable(reader, table);
                         break;
                     case "sectPr":
                         c_J0Z(reader, new DocxDocumentReader.c_VXA(ReadSectionProperty), (INode)c_U7Q.LastSection);
@@ -881,7 +881,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_JUX(System.Xml.XmlReader reader, Table table)
+    private void ReadTable(System.Xml.XmlReader reader, Table table)
     {
         if (reader.LocalName != "tbl")
         {
@@ -931,7 +931,7 @@ internal partial class DocxDocumentReader
                     case "tr":
                         TableRow row = table.AddRow(false, false);
                         c_GVX(row, table);
-                        c_HVX(reader, row);
+                        ReadRow(reader, row);
                         // c_FSX is the cell index in the current row; each tc increments it, so it
                         // is reset to -1 after a row and the first cell is 0.
                         c_FSX = -1;
@@ -953,7 +953,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_HVX(System.Xml.XmlReader reader, TableRow row)
+    private void ReadRow(System.Xml.XmlReader reader, TableRow row)
     {
         if (reader.LocalName != "tr")
         {
@@ -1051,7 +1051,7 @@ internal partial class DocxDocumentReader
 
                         // Cell borders are marked as not inherited only when tcPr has content.
                         cell.CellFormat.Borders.c_LVX = false;
-                        c_NVX(reader, cell);
+                        ReadCellProperties(reader, cell);
                         break;
                     case "p":
                         Paragraph paragraph = cell.AddParagraph();
@@ -1066,7 +1066,7 @@ internal partial class DocxDocumentReader
                         break;
                     case "tbl":
                         Table table = cell.AddTable();
-                        c_JUX(reader, table);
+                        ReadTable(reader, table);
                         break;
                     case "bookmarkStart":
                         ReadBookmarkStart(reader, null);
@@ -1086,7 +1086,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_NVX(System.Xml.XmlReader reader, TableCell cell)
+    private void ReadCellProperties(System.Xml.XmlReader reader, TableCell cell)
     {
         if (reader.LocalName != "tcPr")
         {
@@ -1129,16 +1129,16 @@ internal partial class DocxDocumentReader
                         ReadCellWidth(reader, cell);
                         break;
                     case "textDirection":
-                        c_RVX(reader, format);
+                        ReadCellTextDirection(reader, format);
                         break;
                     case "vAlign":
-                        format.VerticalAlignment = c_SVX(reader);
+                        format.VerticalAlignment = ReadCellVerticalAlignment(reader);
                         break;
                     case "vMerge":
                         c_TVX(reader, format);
                         break;
                     case "hMerge":
-                        c_UVX(reader, format);
+                        ReadHorizontalMerge(reader, format);
                         break;
                     case "tcMar":
                         format.SamePaddingsAsTable = false;
@@ -1148,7 +1148,7 @@ internal partial class DocxDocumentReader
                         ReadBorders(reader, cell);
                         break;
                     case "shd":
-                        c_XVX(reader, cell);
+                        ReadCellShading(reader, cell);
                         break;
                     case "gridSpan":
                         // gridSpan must be an integer that fits in a short. The element is also
@@ -1167,7 +1167,7 @@ internal partial class DocxDocumentReader
                         // tcPr, whose end tag ends that call.
                         reader.Read();
                         SkipToContent(reader);
-                        c_NVX(reader, cell);
+                        ReadCellProperties(reader, cell);
                         c_FRX = false;
                         break;
                     case "cnfStyle":
@@ -1194,7 +1194,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_XVX(System.Xml.XmlReader reader, TableCell cell)
+    private void ReadCellShading(System.Xml.XmlReader reader, TableCell cell)
     {
         string pattern = reader.GetAttribute("val",
         "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -1261,7 +1261,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private void c_UVX(System.Xml.XmlReader reader, CellFormat format)
+    private void ReadHorizontalMerge(System.Xml.XmlReader reader, CellFormat format)
     {
         string value = reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
@@ -1276,7 +1276,7 @@ internal partial class DocxDocumentReader
         }
     }
 
-    private VerticalAlignment c_SVX(System.Xml.XmlReader reader)
+    private VerticalAlignment ReadCellVerticalAlignment(System.Xml.XmlReader reader)
     {
         // Values other than top, bottom and center, and a missing val, give Top.
         VerticalAlignment alignment = VerticalAlignment.Top;
@@ -1299,7 +1299,7 @@ internal partial class DocxDocumentReader
         return alignment;
     }
 
-    private void c_RVX(System.Xml.XmlReader reader, CellFormat format)
+    private void ReadCellTextDirection(System.Xml.XmlReader reader, CellFormat format)
     {
         string value = reader.GetAttribute("val",
         "http://schemas.openxmlformats.org/wordprocessingml/2006/main");

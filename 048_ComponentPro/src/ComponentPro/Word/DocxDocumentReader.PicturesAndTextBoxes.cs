@@ -719,7 +719,7 @@ namespace ComponentPro.Word
 						break;
 					case c_FZZ:
 						Table tbl = tb.Body.AddTable();
-						this.c_JUX(reader, tbl);
+						this.ReadTable(reader, tbl);
 						break;
 					default:
 						break;

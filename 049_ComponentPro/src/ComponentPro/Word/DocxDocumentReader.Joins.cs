@@ -206,7 +206,7 @@ namespace ComponentPro.Word
                             break;
                         case "tbl":
                             Table table = textBox.Body.AddTable();
-                            c_JUX(reader, table);
+                            ReadTable(reader, table);
                             break;
                     }
                 }
