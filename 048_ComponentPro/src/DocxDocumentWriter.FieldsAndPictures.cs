@@ -175,7 +175,7 @@ internal partial class DocxDocumentWriter
         }
 
         _writer.WriteStartElement("fldSimple", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_A5Y(mergeField);
+        SaveMergeFieldCode(mergeField);
 
         if (mergeField.TextItems.Count > 0)
         {
@@ -204,7 +204,7 @@ internal partial class DocxDocumentWriter
     }
 
     
-    private void c_A5Y(MergeField mergeField)
+    private void SaveMergeFieldCode(MergeField mergeField)
     {
         StringBuilder instruction = new StringBuilder();
         instruction.Append(" MERGEFIELD ");
@@ -848,7 +848,7 @@ internal partial class DocxDocumentWriter
         }
         else
         {
-            ownerNode = c_C6Y(oleObject);
+            ownerNode = GetOleObjectOwner(oleObject);
         }
 
         c_TQY(picture);
@@ -986,7 +986,7 @@ internal partial class DocxDocumentWriter
     }
 
     
-    private INode c_C6Y(OleObject oleObject)
+    private INode GetOleObjectOwner(OleObject oleObject)
     {
         Paragraph pg = oleObject.OwnerParagraph;
         TableCell cell = pg.Owner as TableCell;

@@ -292,8 +292,8 @@ namespace ComponentPro.Word
                             && field.FieldType != FieldType.FieldExpression)
                             field.c_P2W = c_KMY + field.FieldValue + c_KMY;
 
-                        c_PZY(field.FieldValue);
-                        c_PZY(field.c_NFX);
+                        SaveFieldText(field.FieldValue);
+                        SaveFieldText(field.c_NFX);
                     }
 
                     _writer.WriteEndElement();
@@ -309,7 +309,7 @@ namespace ComponentPro.Word
             return code;
         }
 
-        private void c_PZY(string value)
+        private void SaveFieldText(string value)
         {
             if (value == null || value == string.Empty)
                 return;
