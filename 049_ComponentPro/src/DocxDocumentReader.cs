@@ -558,7 +558,7 @@ internal partial class DocxDocumentReader
                 switch (reader.LocalName)
                 {
                     case "p":
-                        Paragraph paragraph = c_EUX(parent);
+                        Paragraph paragraph = AddParagraphTo(parent);
                         PlacePendingMarks(paragraph);
                         ReadParagraphContent(reader, paragraph);
 
@@ -611,7 +611,7 @@ internal partial class DocxDocumentReader
     /// Picks the container that receives a new paragraph: header/footer, footnote body, comment
     /// body, or the last section when parent is null or of another type.
     /// </summary>
-    private Paragraph c_EUX(INode parent)
+    private Paragraph AddParagraphTo(INode parent)
     {
         Paragraph paragraph = null;
 
