@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Sorted map kept as a red-black tree with one sentinel header node. The header is marked by
-/// c_ABW, stands in for every empty child and for "past the end", and holds the root in c_B0D, the
-/// leftmost node in c_YBG and the rightmost in c_ZBG. Equal keys are allowed side by side, since
+/// IsHeader, stands in for every empty child and for "past the end", and holds the root in ParentNode, the
+/// leftmost node in LeftNode and the rightmost in RightNode. Equal keys are allowed side by side, since
 /// Add never checks for a match.
 /// </summary>
 internal class RedBlackTree : IEnumerable
@@ -30,10 +30,10 @@ internal class RedBlackTree : IEnumerable
     protected void Initialize()
     {
         // The header is a black sentinel whose links all point at itself, so the empty tree needs
-        // no null checks: every loop stops on c_ABW.
+        // no null checks: every loop stops on IsHeader.
         header = new RedBlackTreeNode(null, null, null, null, null, RedBlackNodeColor.B);
-        header.c_ABW = true;
-        header.c_B0D = header.c_YBG = header.c_ZBG = header;
+        header.IsHeader = true;
+        header.ParentNode = header.LeftNode = header.RightNode = header;
         count = 0;
         return;
     }
@@ -42,8 +42,8 @@ internal class RedBlackTree : IEnumerable
     {
         // Detaches all nodes in one step by resetting the header links; EraseSubtree changes
         // nothing.
-        EraseSubtree(header.c_B0D);
-        header.c_B0D = header.c_YBG = header.c_ZBG = header;
+        EraseSubtree(header.ParentNode);
+        header.ParentNode = header.LeftNode = header.RightNode = header;
         count = 0;
         return;
     }
@@ -54,14 +54,14 @@ internal class RedBlackTree : IEnumerable
     /// </summary>
     public void Add(object key, object value)
     {
-        RedBlackTreeNode current = header.c_B0D;
+        RedBlackTreeNode current = header.ParentNode;
         RedBlackTreeNode parent = header;
         bool goLeft = true;
-        while (!current.c_ABW)
+        while (!current.IsHeader)
         {
             parent = current;
-            goLeft = comparer.Compare(key, current.c_TZB) < 0;
-            current = goLeft ? current.c_YBG : current.c_ZBG;
+            goLeft = comparer.Compare(key, current.NodeKey) < 0;
+            current = goLeft ? current.LeftNode : current.RightNode;
         }
 
         // previous is worked out but never passed on; InsertNode receives only parent and the
@@ -86,14 +86,14 @@ internal class RedBlackTree : IEnumerable
         // LowerBound returns the first node whose key is not less than key, or the header when
         // there is none, so one comparison then settles whether key is present.
         RedBlackTreeNode node = LowerBound(key);
-        return (object)node != (object)header && comparer.Compare(node.c_TZB, key) == 0;
+        return (object)node != (object)header && comparer.Compare(node.NodeKey, key) == 0;
     }
 
     public void Remove(object key)
     {
         // The first node with a matching key is removed; if key is missing nothing is removed.
         RedBlackTreeNode node = LowerBound(key);
-        if (node.c_ABW || comparer.Compare(node.c_TZB, key) != 0)
+        if (node.IsHeader || comparer.Compare(node.NodeKey, key) != 0)
         {
             return;
         }
@@ -101,51 +101,51 @@ internal class RedBlackTree : IEnumerable
         RedBlackTreeNode child;
         RedBlackTreeNode parent;
         RedBlackTreeNode other = node;
-        if (other.c_YBG.c_ABW)
+        if (other.LeftNode.IsHeader)
         {
-            child = other.c_ZBG;
+            child = other.RightNode;
         }
-        else if (other.c_ZBG.c_ABW)
+        else if (other.RightNode.IsHeader)
         {
-            child = other.c_YBG;
+            child = other.LeftNode;
         }
         else
         {
             other = Successor(node);
-            child = other.c_ZBG;
+            child = other.RightNode;
         }
 
         // Simple case: the removed node has at most one real child, which takes its place; the
         // leftmost and rightmost links on the header are moved to the nearest surviving node.
         if ((object)other == (object)node)
         {
-            parent = node.c_B0D;
-            if (!child.c_ABW)
+            parent = node.ParentNode;
+            if (!child.IsHeader)
             {
-                child.c_B0D = parent;
+                child.ParentNode = parent;
             }
 
-            if ((object)header.c_B0D == (object)node)
+            if ((object)header.ParentNode == (object)node)
             {
-                header.c_B0D = child;
+                header.ParentNode = child;
             }
-            else if ((object)parent.c_YBG == (object)node)
+            else if ((object)parent.LeftNode == (object)node)
             {
-                parent.c_YBG = child;
+                parent.LeftNode = child;
             }
             else
             {
-                parent.c_ZBG = child;
+                parent.RightNode = child;
             }
 
-            if ((object)header.c_YBG == (object)node)
+            if ((object)header.LeftNode == (object)node)
             {
-                header.c_YBG = child.c_ABW ? parent : Minimum(child);
+                header.LeftNode = child.IsHeader ? parent : Minimum(child);
             }
 
-            if ((object)header.c_ZBG == (object)node)
+            if ((object)header.RightNode == (object)node)
             {
-                header.c_ZBG = child.c_ABW ? parent : Maximum(child);
+                header.RightNode = child.IsHeader ? parent : Maximum(child);
             }
         }
         else
@@ -153,134 +153,134 @@ internal class RedBlackTree : IEnumerable
             // Two-child case: the in-order successor (which has no left child) is moved into
             // node's position and their colours are swapped, so the fix-up below still checks the
             // colour that actually left the tree.
-            node.c_YBG.c_B0D = other;
-            other.c_YBG = node.c_YBG;
-            if ((object)other == (object)node.c_ZBG)
+            node.LeftNode.ParentNode = other;
+            other.LeftNode = node.LeftNode;
+            if ((object)other == (object)node.RightNode)
             {
                 parent = other;
             }
             else
             {
-                parent = other.c_B0D;
-                if (!child.c_ABW)
+                parent = other.ParentNode;
+                if (!child.IsHeader)
                 {
-                    child.c_B0D = parent;
+                    child.ParentNode = parent;
                 }
 
-                parent.c_YBG = child;
-                other.c_ZBG = node.c_ZBG;
-                node.c_ZBG.c_B0D = other;
+                parent.LeftNode = child;
+                other.RightNode = node.RightNode;
+                node.RightNode.ParentNode = other;
             }
 
-            if ((object)header.c_B0D == (object)node)
+            if ((object)header.ParentNode == (object)node)
             {
-                header.c_B0D = other;
+                header.ParentNode = other;
             }
-            else if ((object)node.c_B0D.c_YBG == (object)node)
+            else if ((object)node.ParentNode.LeftNode == (object)node)
             {
-                node.c_B0D.c_YBG = other;
+                node.ParentNode.LeftNode = other;
             }
             else
             {
-                node.c_B0D.c_ZBG = other;
+                node.ParentNode.RightNode = other;
             }
 
-            other.c_B0D = node.c_B0D;
-            RedBlackNodeColor color = node.c_AXU;
-            node.c_AXU = other.c_AXU;
-            other.c_AXU = color;
+            other.ParentNode = node.ParentNode;
+            RedBlackNodeColor color = node.NodeColor;
+            node.NodeColor = other.NodeColor;
+            other.NodeColor = color;
         }
 
         // Only removing a black node breaks the equal-black-height rule; removing a red node needs
         // no rebalancing.
-        if (node.c_AXU == RedBlackNodeColor.B)
+        if (node.NodeColor == RedBlackNodeColor.B)
         {
             // Deletion fix-up: child carries an extra black; the loop pushes it upward or ends it
             // by recolouring and rotating around the sibling, stopping at the root or at a red
             // node.
-            while ((object)child != (object)header.c_B0D && child.c_AXU == RedBlackNodeColor.B)
+            while ((object)child != (object)header.ParentNode && child.NodeColor == RedBlackNodeColor.B)
             {
-                if ((object)child == (object)parent.c_YBG)
+                if ((object)child == (object)parent.LeftNode)
                 {
-                    other = parent.c_ZBG;
-                    if (other.c_AXU == RedBlackNodeColor.A)
+                    other = parent.RightNode;
+                    if (other.NodeColor == RedBlackNodeColor.A)
                     {
-                        other.c_AXU = RedBlackNodeColor.B;
-                        parent.c_AXU = RedBlackNodeColor.A;
+                        other.NodeColor = RedBlackNodeColor.B;
+                        parent.NodeColor = RedBlackNodeColor.A;
                         RotateLeft(parent);
-                        other = parent.c_ZBG;
+                        other = parent.RightNode;
                     }
 
                     // A sibling that is the header means there is nothing to recolour on this
                     // side, so the extra black moves up to the parent.
-                    if (other.c_ABW)
+                    if (other.IsHeader)
                     {
                         child = parent;
                     }
-                    else if (other.c_YBG.c_AXU == RedBlackNodeColor.B && other.c_ZBG.c_AXU == RedBlackNodeColor.B)
+                    else if (other.LeftNode.NodeColor == RedBlackNodeColor.B && other.RightNode.NodeColor == RedBlackNodeColor.B)
                     {
-                        other.c_AXU = RedBlackNodeColor.A;
+                        other.NodeColor = RedBlackNodeColor.A;
                         child = parent;
                     }
                     else
                     {
-                        if (other.c_ZBG.c_AXU == RedBlackNodeColor.B)
+                        if (other.RightNode.NodeColor == RedBlackNodeColor.B)
                         {
-                            other.c_YBG.c_AXU = RedBlackNodeColor.B;
-                            other.c_AXU = RedBlackNodeColor.A;
+                            other.LeftNode.NodeColor = RedBlackNodeColor.B;
+                            other.NodeColor = RedBlackNodeColor.A;
                             RotateRight(other);
-                            other = parent.c_ZBG;
+                            other = parent.RightNode;
                         }
 
-                        other.c_AXU = parent.c_AXU;
-                        parent.c_AXU = RedBlackNodeColor.B;
-                        other.c_ZBG.c_AXU = RedBlackNodeColor.B;
+                        other.NodeColor = parent.NodeColor;
+                        parent.NodeColor = RedBlackNodeColor.B;
+                        other.RightNode.NodeColor = RedBlackNodeColor.B;
                         RotateLeft(parent);
                         break;
                     }
                 }
                 else
                 {
-                    other = parent.c_YBG;
-                    if (other.c_AXU == RedBlackNodeColor.A)
+                    other = parent.LeftNode;
+                    if (other.NodeColor == RedBlackNodeColor.A)
                     {
-                        other.c_AXU = RedBlackNodeColor.B;
-                        parent.c_AXU = RedBlackNodeColor.A;
+                        other.NodeColor = RedBlackNodeColor.B;
+                        parent.NodeColor = RedBlackNodeColor.A;
                         RotateRight(parent);
-                        other = parent.c_YBG;
+                        other = parent.LeftNode;
                     }
 
-                    if (other.c_ABW)
+                    if (other.IsHeader)
                     {
                         child = parent;
                     }
-                    else if (other.c_ZBG.c_AXU == RedBlackNodeColor.B && other.c_YBG.c_AXU == RedBlackNodeColor.B)
+                    else if (other.RightNode.NodeColor == RedBlackNodeColor.B && other.LeftNode.NodeColor == RedBlackNodeColor.B)
                     {
-                        other.c_AXU = RedBlackNodeColor.A;
+                        other.NodeColor = RedBlackNodeColor.A;
                         child = parent;
                     }
                     else
                     {
-                        if (other.c_YBG.c_AXU == RedBlackNodeColor.B)
+                        if (other.LeftNode.NodeColor == RedBlackNodeColor.B)
                         {
-                            other.c_ZBG.c_AXU = RedBlackNodeColor.B;
-                            other.c_AXU = RedBlackNodeColor.A;
+                            other.RightNode.NodeColor = RedBlackNodeColor.B;
+                            other.NodeColor = RedBlackNodeColor.A;
                             RotateLeft(other);
-                            other = parent.c_YBG;
+                            other = parent.LeftNode;
                         }
 
-                        other.c_AXU = parent.c_AXU;
-                        parent.c_AXU = RedBlackNodeColor.B;
-                        other.c_YBG.c_AXU = RedBlackNodeColor.B;
+                        other.NodeColor = parent.NodeColor;
+                        parent.NodeColor = RedBlackNodeColor.B;
+                        other.LeftNode.NodeColor = RedBlackNodeColor.B;
                         RotateRight(parent);
                         break;
                     }
                 }
 
-                parent = child.c_B0D;
+                parent = child.ParentNode;
             }
 
-            child.c_AXU = RedBlackNodeColor.B;
+            child.NodeColor = RedBlackNodeColor.B;
         }
 
         // Guard keeps count from going below zero.
@@ -294,14 +294,14 @@ internal class RedBlackTree : IEnumerable
 
     private RedBlackTreeNode GetLeftmost()
     {
-        return header.c_YBG;
+        return header.LeftNode;
     }
 
     public static RedBlackTreeNode Minimum(RedBlackTreeNode node)
     {
-        while (!node.c_YBG.c_ABW)
+        while (!node.LeftNode.IsHeader)
         {
-            node = node.c_YBG;
+            node = node.LeftNode;
         }
 
         return node;
@@ -309,9 +309,9 @@ internal class RedBlackTree : IEnumerable
 
     public static RedBlackTreeNode Maximum(RedBlackTreeNode node)
     {
-        while (!node.c_ZBG.c_ABW)
+        while (!node.RightNode.IsHeader)
         {
-            node = node.c_ZBG;
+            node = node.RightNode;
         }
 
         return node;
@@ -326,22 +326,22 @@ internal class RedBlackTree : IEnumerable
 
         // Past the end stays past the end: the successor of the header is the header, which is how
         // enumeration stops.
-        if (node.c_ABW)
+        if (node.IsHeader)
         {
             return node;
         }
 
-        if (!node.c_ZBG.c_ABW)
+        if (!node.RightNode.IsHeader)
         {
-            node = Minimum(node.c_ZBG);
+            node = Minimum(node.RightNode);
         }
         else
         {
-            RedBlackTreeNode parent = node.c_B0D;
-            while (!parent.c_ABW && (object)node == (object)parent.c_ZBG)
+            RedBlackTreeNode parent = node.ParentNode;
+            while (!parent.IsHeader && (object)node == (object)parent.RightNode)
             {
                 node = parent;
-                parent = node.c_B0D;
+                parent = node.ParentNode;
             }
 
             node = parent;
@@ -357,24 +357,24 @@ internal class RedBlackTree : IEnumerable
             throw new ArgumentNullException("node");
         }
 
-        if (!node.c_ABW)
+        if (!node.IsHeader)
         {
-            if (!node.c_YBG.c_ABW)
+            if (!node.LeftNode.IsHeader)
             {
-                node = Maximum(node.c_YBG);
+                node = Maximum(node.LeftNode);
             }
             else
             {
-                RedBlackTreeNode parent = node.c_B0D;
-                while (!parent.c_ABW && (object)node == (object)parent.c_YBG)
+                RedBlackTreeNode parent = node.ParentNode;
+                while (!parent.IsHeader && (object)node == (object)parent.LeftNode)
                 {
                     node = parent;
-                    parent = node.c_B0D;
+                    parent = node.ParentNode;
                 }
 
                 // From the leftmost node there is no predecessor, so the node itself is returned
                 // instead of the header.
-                if (!parent.c_ABW)
+                if (!parent.IsHeader)
                 {
                     node = parent;
                 }
@@ -384,7 +384,7 @@ internal class RedBlackTree : IEnumerable
         {
             // Stepping back from the header gives the rightmost node, so a reverse walk can start
             // from the end.
-            node = node.c_ZBG;
+            node = node.RightNode;
         }
 
         return node;
@@ -392,18 +392,18 @@ internal class RedBlackTree : IEnumerable
 
     protected RedBlackTreeNode LowerBound(object key)
     {
-        RedBlackTreeNode current = header.c_B0D;
+        RedBlackTreeNode current = header.ParentNode;
         RedBlackTreeNode result = header;
-        while (!current.c_ABW)
+        while (!current.IsHeader)
         {
-            if (comparer.Compare(current.c_TZB, key) < 0)
+            if (comparer.Compare(current.NodeKey, key) < 0)
             {
-                current = current.c_ZBG;
+                current = current.RightNode;
             }
             else
             {
                 result = current;
-                current = current.c_YBG;
+                current = current.LeftNode;
             }
         }
 
@@ -412,18 +412,18 @@ internal class RedBlackTree : IEnumerable
 
     protected RedBlackTreeNode UpperBound(object key)
     {
-        RedBlackTreeNode current = header.c_B0D;
+        RedBlackTreeNode current = header.ParentNode;
         RedBlackTreeNode result = header;
-        while (!current.c_ABW)
+        while (!current.IsHeader)
         {
-            if (comparer.Compare(key, current.c_TZB) < 0)
+            if (comparer.Compare(key, current.NodeKey) < 0)
             {
                 result = current;
-                current = current.c_YBG;
+                current = current.LeftNode;
             }
             else
             {
-                current = current.c_ZBG;
+                current = current.RightNode;
             }
         }
 
@@ -437,9 +437,9 @@ internal class RedBlackTree : IEnumerable
             RedBlackTreeNode node = LowerBound(key);
             // A miss compares the header's key against key; the getter returns null both for a
             // missing key and for a stored null value.
-            if (comparer.Compare(node.c_TZB, key) == 0)
+            if (comparer.Compare(node.NodeKey, key) == 0)
             {
-                return node.c_GBC;
+                return node.NodeValue;
             }
 
             return null;
@@ -450,13 +450,13 @@ internal class RedBlackTree : IEnumerable
             RedBlackTreeNode node = LowerBound(key);
             // Replaces the value of the first matching entry in place; otherwise inserts a new
             // entry.
-            if (node.c_ABW || comparer.Compare(node.c_TZB, key) != 0)
+            if (node.IsHeader || comparer.Compare(node.NodeKey, key) != 0)
             {
                 Add(key, value);
             }
             else
             {
-                node.c_GBC = value;
+                node.NodeValue = value;
             }
 
             return;
@@ -465,69 +465,69 @@ internal class RedBlackTree : IEnumerable
 
     protected void RotateLeft(RedBlackTreeNode node)
     {
-        RedBlackTreeNode pivot = node.c_ZBG;
-        node.c_ZBG = pivot.c_YBG;
-        if (!pivot.c_YBG.c_ABW)
+        RedBlackTreeNode pivot = node.RightNode;
+        node.RightNode = pivot.LeftNode;
+        if (!pivot.LeftNode.IsHeader)
         {
-            pivot.c_YBG.c_B0D = node;
+            pivot.LeftNode.ParentNode = node;
         }
 
-        pivot.c_B0D = node.c_B0D;
-        // The header's c_B0D is the root link, so a rotation at the root has to update the header
+        pivot.ParentNode = node.ParentNode;
+        // The header's ParentNode is the root link, so a rotation at the root has to update the header
         // and not the parent's child pointers.
-        if ((object)node == (object)(header.c_B0D))
+        if ((object)node == (object)(header.ParentNode))
         {
-            header.c_B0D = pivot;
+            header.ParentNode = pivot;
         }
-        else if ((object)node == (object)(node.c_B0D.c_YBG))
+        else if ((object)node == (object)(node.ParentNode.LeftNode))
         {
-            node.c_B0D.c_YBG = pivot;
+            node.ParentNode.LeftNode = pivot;
         }
         else
         {
-            node.c_B0D.c_ZBG = pivot;
+            node.ParentNode.RightNode = pivot;
         }
 
-        pivot.c_YBG = node;
-        node.c_B0D = pivot;
+        pivot.LeftNode = node;
+        node.ParentNode = pivot;
         return;
     }
 
     protected void RotateRight(RedBlackTreeNode node)
     {
-        RedBlackTreeNode pivot = node.c_YBG;
-        node.c_YBG = pivot.c_ZBG;
-        if (!pivot.c_ZBG.c_ABW)
+        RedBlackTreeNode pivot = node.LeftNode;
+        node.LeftNode = pivot.RightNode;
+        if (!pivot.RightNode.IsHeader)
         {
-            pivot.c_ZBG.c_B0D = node;
+            pivot.RightNode.ParentNode = node;
         }
 
-        pivot.c_B0D = node.c_B0D;
-        if ((object)node == (object)(header.c_B0D))
+        pivot.ParentNode = node.ParentNode;
+        if ((object)node == (object)(header.ParentNode))
         {
-            header.c_B0D = pivot;
+            header.ParentNode = pivot;
         }
-        else if ((object)node == (object)(node.c_B0D.c_ZBG))
+        else if ((object)node == (object)(node.ParentNode.RightNode))
         {
-            node.c_B0D.c_ZBG = pivot;
+            node.ParentNode.RightNode = pivot;
         }
         else
         {
-            node.c_B0D.c_YBG = pivot;
+            node.ParentNode.LeftNode = pivot;
         }
 
-        pivot.c_ZBG = node;
-        node.c_B0D = pivot;
+        pivot.RightNode = node;
+        node.ParentNode = pivot;
         return;
     }
 
     protected void EraseSubtree(RedBlackTreeNode node)
     {
         RedBlackTreeNode current = node;
-        while (!current.c_ABW)
+        while (!current.IsHeader)
         {
-            EraseSubtree(current.c_ZBG);
-            current = current.c_YBG;
+            EraseSubtree(current.RightNode);
+            current = current.LeftNode;
             node = current;
         }
 
@@ -542,80 +542,80 @@ internal class RedBlackTree : IEnumerable
         count++;
         if ((object)parent == (object)header)
         {
-            header.c_B0D = header.c_YBG = header.c_ZBG = newNode;
+            header.ParentNode = header.LeftNode = header.RightNode = newNode;
         }
         else if (insertLeft)
         {
-            parent.c_YBG = newNode;
-            if ((object)parent == (object)header.c_YBG)
+            parent.LeftNode = newNode;
+            if ((object)parent == (object)header.LeftNode)
             {
-                header.c_YBG = newNode;
+                header.LeftNode = newNode;
             }
         }
         else
         {
-            parent.c_ZBG = newNode;
-            if ((object)parent == (object)header.c_ZBG)
+            parent.RightNode = newNode;
+            if ((object)parent == (object)header.RightNode)
             {
-                header.c_ZBG = newNode;
+                header.RightNode = newNode;
             }
         }
 
         RedBlackTreeNode current = newNode;
         // Insertion fix-up: repeats while a red node has a red parent. A red uncle is recoloured
         // and the check moves up two levels; a black uncle ends it with one or two rotations.
-        while (current.c_B0D.c_AXU == RedBlackNodeColor.A)
+        while (current.ParentNode.NodeColor == RedBlackNodeColor.A)
         {
-            if ((object)current.c_B0D == (object)(current.c_B0D.c_B0D.c_YBG))
+            if ((object)current.ParentNode == (object)(current.ParentNode.ParentNode.LeftNode))
             {
-                parent = current.c_B0D.c_B0D.c_ZBG;
-                if (parent.c_AXU == RedBlackNodeColor.A)
+                parent = current.ParentNode.ParentNode.RightNode;
+                if (parent.NodeColor == RedBlackNodeColor.A)
                 {
-                    current.c_B0D.c_AXU = RedBlackNodeColor.B;
-                    parent.c_AXU = RedBlackNodeColor.B;
-                    current.c_B0D.c_B0D.c_AXU = RedBlackNodeColor.A;
-                    current = current.c_B0D.c_B0D;
+                    current.ParentNode.NodeColor = RedBlackNodeColor.B;
+                    parent.NodeColor = RedBlackNodeColor.B;
+                    current.ParentNode.ParentNode.NodeColor = RedBlackNodeColor.A;
+                    current = current.ParentNode.ParentNode;
                 }
                 else
                 {
-                    if ((object)current == (object)(current.c_B0D.c_ZBG))
+                    if ((object)current == (object)(current.ParentNode.RightNode))
                     {
-                        current = current.c_B0D;
+                        current = current.ParentNode;
                         RotateLeft(current);
                     }
 
-                    current.c_B0D.c_AXU = RedBlackNodeColor.B;
-                    current.c_B0D.c_B0D.c_AXU = RedBlackNodeColor.A;
-                    RotateRight(current.c_B0D.c_B0D);
+                    current.ParentNode.NodeColor = RedBlackNodeColor.B;
+                    current.ParentNode.ParentNode.NodeColor = RedBlackNodeColor.A;
+                    RotateRight(current.ParentNode.ParentNode);
                 }
             }
             else
             {
-                parent = current.c_B0D.c_B0D.c_YBG;
-                if (parent.c_AXU == RedBlackNodeColor.A)
+                parent = current.ParentNode.ParentNode.LeftNode;
+                if (parent.NodeColor == RedBlackNodeColor.A)
                 {
-                    current.c_B0D.c_AXU = RedBlackNodeColor.B;
-                    parent.c_AXU = RedBlackNodeColor.B;
-                    current.c_B0D.c_B0D.c_AXU = RedBlackNodeColor.A;
-                    current = current.c_B0D.c_B0D;
+                    current.ParentNode.NodeColor = RedBlackNodeColor.B;
+                    parent.NodeColor = RedBlackNodeColor.B;
+                    current.ParentNode.ParentNode.NodeColor = RedBlackNodeColor.A;
+                    current = current.ParentNode.ParentNode;
                 }
                 else
                 {
-                    if ((object)current == (object)(current.c_B0D.c_YBG))
+                    if ((object)current == (object)(current.ParentNode.LeftNode))
                     {
-                        current = current.c_B0D;
+                        current = current.ParentNode;
                         RotateRight(current);
                     }
 
-                    current.c_B0D.c_AXU = RedBlackNodeColor.B;
-                    current.c_B0D.c_B0D.c_AXU = RedBlackNodeColor.A;
-                    RotateLeft(current.c_B0D.c_B0D);
+                    current.ParentNode.NodeColor = RedBlackNodeColor.B;
+                    current.ParentNode.ParentNode.NodeColor = RedBlackNodeColor.A;
+                    RotateLeft(current.ParentNode.ParentNode);
                 }
             }
         }
 
         // The root is always made black, which also covers recolouring that reached the top.
-        header.c_B0D.c_AXU = RedBlackNodeColor.B;
+        header.ParentNode.NodeColor = RedBlackNodeColor.B;
         return;
     }
 
@@ -623,7 +623,7 @@ internal class RedBlackTree : IEnumerable
     {
         // Enumeration runs in key order, starting at the leftmost node and moving by Successor
         // until it reaches the header.
-        return new RedBlackTreeEnumerator(header.c_YBG);
+        return new RedBlackTreeEnumerator(header.LeftNode);
     }
 
     RedBlackTreeNode header;
@@ -647,7 +647,7 @@ internal class RedBlackTree : IEnumerable
     internal delegate void NodeVisitor(RedBlackTreeNode node);
     internal void Traverse(NodeVisitor visitor)
     {
-        Traverse(header.c_B0D, visitor);
+        Traverse(header.ParentNode, visitor);
     }
 
     /// <summary>
@@ -661,19 +661,19 @@ internal class RedBlackTree : IEnumerable
             return;
         }
 
-        if (node.c_ABW)
+        if (node.IsHeader)
         {
             return;
         }
 
-        if (!node.c_ABW)
+        if (!node.IsHeader)
         {
             visitor(node);
         }
 
         // The walk starts from the root and follows real children only.
-        Traverse(node.c_YBG, visitor);
-        Traverse(node.c_ZBG, visitor);
+        Traverse(node.LeftNode, visitor);
+        Traverse(node.RightNode, visitor);
         return;
     }
 }
@@ -730,6 +730,6 @@ internal class RedBlackTreeEnumerator : IEnumerator
             current = RedBlackTree.Successor(current);
         }
 
-        return current != null && !current.c_ABW;
+        return current != null && !current.IsHeader;
     }
 }

@@ -56,7 +56,7 @@ namespace ComponentPro.IO.Cfb
                 _type = value;
             }
         }
-        public byte c_AXU
+        public byte Color
         {
             get
             {

@@ -1,8 +1,8 @@
 using ComponentPro.IO.CompoundFile;
 
 /// <summary>
-/// The node of <see cref="RedBlackTree"/>: TreeNode under the names the tree uses (c_YBG left, c_ZBG right,
-/// c_B0D parent, c_ABW the sentinel mark, c_AXU the colour, c_TZB the key, c_GBC the value).
+/// The node of <see cref="RedBlackTree"/>: TreeNode with its links typed for the tree (LeftNode, RightNode,
+/// ParentNode), IsHeader marking the tree's sentinel header, and its NodeColor, NodeKey and NodeValue.
 /// </summary>
 internal class RedBlackTreeNode : TreeNode
 {
@@ -16,17 +16,17 @@ internal class RedBlackTreeNode : TreeNode
     {
     }
 
-    public RedBlackTreeNode c_YBG { get { return (RedBlackTreeNode)Left; } set { Left = value; } }
+    public RedBlackTreeNode LeftNode { get { return (RedBlackTreeNode)Left; } set { Left = value; } }
 
-    public RedBlackTreeNode c_ZBG { get { return (RedBlackTreeNode)Right; } set { Right = value; } }
+    public RedBlackTreeNode RightNode { get { return (RedBlackTreeNode)Right; } set { Right = value; } }
 
-    public RedBlackTreeNode c_B0D { get { return (RedBlackTreeNode)Parent; } set { Parent = value; } }
+    public RedBlackTreeNode ParentNode { get { return (RedBlackTreeNode)Parent; } set { Parent = value; } }
 
-    public bool c_ABW { get { return Marked; } set { Marked = value; } }
+    public bool IsHeader { get { return Marked; } set { Marked = value; } }
 
-    public RedBlackNodeColor c_AXU { get { return Color; } set { Color = value; } }
+    public RedBlackNodeColor NodeColor { get { return Color; } set { Color = value; } }
 
-    public object c_TZB { get { return Key; } set { Key = value; } }
+    public object NodeKey { get { return Key; } set { Key = value; } }
 
-    public object c_GBC { get { return Value; } set { Value = value; } }
+    public object NodeValue { get { return Value; } set { Value = value; } }
 }

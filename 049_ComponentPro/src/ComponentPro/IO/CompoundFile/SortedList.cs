@@ -55,7 +55,7 @@ namespace ComponentPro.CompoundFile.DocIO.Net
             get
             {
                 foreach (RedBlackTreeNode node in tree)
-                    yield return (TValue)node.c_GBC;
+                    yield return (TValue)node.NodeValue;
             }
         }
 
