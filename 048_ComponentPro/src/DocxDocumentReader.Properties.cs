@@ -766,7 +766,7 @@ internal partial class DocxDocumentReader
     /// </summary>
     private void RegisterUsedFont(ComponentPro.Word.CharacterFormat format)
     {
-        string fontName = format.c_VFX(68) ? format.GetStringValue(68) : null;
+        string fontName = format.IsSet(68) ? format.GetStringValue(68) : null;
         if (string.IsNullOrEmpty(fontName)) {
             return;
         }
@@ -781,19 +781,19 @@ internal partial class DocxDocumentReader
 
         // Each flag counts only when its key is present in the format. A default false value never
         // adds a style bit.
-        if (format.c_VFX(4) && format.Bold) {
+        if (format.IsSet(4) && format.Bold) {
             fontStyle |= System.Drawing.FontStyle.Bold;
         }
 
-        if (format.c_VFX(5) && format.Italic) {
+        if (format.IsSet(5) && format.Italic) {
             fontStyle |= System.Drawing.FontStyle.Italic;
         }
 
-        if (format.c_VFX(7) && format.UnderlineStyle != ComponentPro.Word.UnderlineStyle.None) {
+        if (format.IsSet(7) && format.UnderlineStyle != ComponentPro.Word.UnderlineStyle.None) {
             fontStyle |= System.Drawing.FontStyle.Underline;
         }
 
-        if (format.c_VFX(6) && format.Strikeout) {
+        if (format.IsSet(6) && format.Strikeout) {
             fontStyle |= System.Drawing.FontStyle.Strikeout;
         }
 
@@ -1077,11 +1077,11 @@ internal partial class DocxDocumentReader
             ComponentPro.Word.CharacterFormat baseFormat = formatBase.c_UEY as ComponentPro.Word.CharacterFormat;
             bool inheritedValue = false;
 
-            if (characterStyle != null && characterStyle.CharacterFormat.c_VFX(propertyKey)) {
+            if (characterStyle != null && characterStyle.CharacterFormat.IsSet(propertyKey)) {
                 inheritedValue = (bool)characterStyle.CharacterFormat.c_R6W(propertyKey);
                 toggle = value == inheritedValue ? (byte)128 : (byte)129;
             }
-            else if (baseFormat != null && baseFormat.c_VFX(propertyKey)) {
+            else if (baseFormat != null && baseFormat.IsSet(propertyKey)) {
                 inheritedValue = (bool)baseFormat.c_R6W(propertyKey);
                 toggle = value == inheritedValue ? (byte)128 : (byte)129;
             }

@@ -106,7 +106,7 @@ internal partial class DocxPartWriter
     /// </summary>
     private bool c_XDZ(ParagraphStyle style, ParagraphFormat format)
     {
-        if (format.c_VFX(ParagraphFormatProperty.Bidi))
+        if (format.IsSet(ParagraphFormatProperty.Bidi))
         {
             if (!format.Bidi)
             {
@@ -118,7 +118,7 @@ internal partial class DocxPartWriter
         {
             return false;
         }
-        if (style != null && style.ParagraphFormat.c_VFX(ParagraphFormatProperty.Bidi))
+        if (style != null && style.ParagraphFormat.IsSet(ParagraphFormatProperty.Bidi))
         {
             if (!style.ParagraphFormat.Bidi)
             {
@@ -131,7 +131,7 @@ internal partial class DocxPartWriter
         for (ParagraphFormat baseFormat = style.ParagraphFormat.c_UEY as ParagraphFormat;
             baseFormat != null; baseFormat = baseFormat.c_UEY as ParagraphFormat)
         {
-            if (baseFormat.c_VFX(ParagraphFormatProperty.Bidi))
+            if (baseFormat.IsSet(ParagraphFormatProperty.Bidi))
             {
                 if (!baseFormat.Bidi)
                 {

@@ -1053,7 +1053,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			x -= table.TableFormat.Paddings.Left;
 		}
-		else if (tableCell.OwnerRow.Cells[0].CellFormat.Paddings.Left == -0.05f || (tableCell.OwnerRow.Cells[0].CellFormat.Paddings.Left == 5.4f && !tableCell.OwnerRow.Cells[0].CellFormat.Paddings.c_VFX(1)))
+		else if (tableCell.OwnerRow.Cells[0].CellFormat.Paddings.Left == -0.05f || (tableCell.OwnerRow.Cells[0].CellFormat.Paddings.Left == 5.4f && !tableCell.OwnerRow.Cells[0].CellFormat.Paddings.IsSet(1)))
 		{
 			if (tableCell.OwnerRow.RowFormat.Paddings.HasKey(1))
 			{

@@ -435,7 +435,7 @@ internal partial class DocxDocumentWriter
 	/// </summary>
 	private bool c_HDZ(ComponentPro.Word.ParagraphFormat paragraphFormat)
 	{
-		if (paragraphFormat.c_VFX(72) || paragraphFormat.c_VFX(73) || paragraphFormat.c_VFX(74))
+		if (paragraphFormat.IsSet(72) || paragraphFormat.IsSet(73) || paragraphFormat.IsSet(74))
 		{
 			return true;
 		}
@@ -447,7 +447,7 @@ internal partial class DocxDocumentWriter
 	/// </summary>
 	private bool c_KCZ(ComponentPro.Word.CharacterFormat characterFormat)
 	{
-		if (characterFormat.c_VFX(2))
+		if (characterFormat.IsSet(2))
 		{
 			return true;
 		}
@@ -818,7 +818,7 @@ internal partial class DocxDocumentWriter
 	/// </summary>
 	private bool c_XDZ(ComponentPro.Word.ParagraphStyle paragraphStyle, ComponentPro.Word.ParagraphFormat paragraphFormat)
 	{
-		if (paragraphFormat.c_VFX(31))
+		if (paragraphFormat.IsSet(31))
 		{
 			if (!paragraphFormat.Bidi)
 			{
@@ -833,7 +833,7 @@ internal partial class DocxDocumentWriter
 		{
 			return false;
 		}
-		else if ((paragraphStyle != null && paragraphStyle.ParagraphFormat.c_VFX(31)))
+		else if ((paragraphStyle != null && paragraphStyle.ParagraphFormat.IsSet(31)))
 		{
 			if (!paragraphStyle.ParagraphFormat.Bidi)
 			{
@@ -848,7 +848,7 @@ internal partial class DocxDocumentWriter
 		{
 			for (ComponentPro.Word.ParagraphFormat format = paragraphStyle.ParagraphFormat.c_UEY as ComponentPro.Word.ParagraphFormat; format != null; format = format.c_UEY as ComponentPro.Word.ParagraphFormat)
 			{
-				if (format.c_VFX(31))
+				if (format.IsSet(31))
 				{
 					if (!format.Bidi)
 					{
@@ -871,7 +871,7 @@ internal partial class DocxDocumentWriter
 		ComponentPro.Word.Style defaultFont = document.Styles.FindByName("Default Paragraph Font") as ComponentPro.Word.Style;
 		document.Styles.FindByName("Normal");
 		float fontSize = 0f;
-		if (defaultFont != null && defaultFont.CharacterFormat.c_VFX(key))
+		if (defaultFont != null && defaultFont.CharacterFormat.IsSet(key))
 		{
 			fontSize = defaultFont.CharacterFormat.FontSize;
 		}

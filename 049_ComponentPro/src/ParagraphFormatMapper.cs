@@ -108,11 +108,11 @@ class ParagraphFormatMapper
 			}
 		}
 
-		// When c_RZ3 is set and a paragraph is given, the value for c_QF0 is looked up in order of
+		// When IsInList is set and a paragraph is given, the value for c_QF0 is looked up in order of
 		// priority. The order is this format's c_NF0, then the paragraph's own format, then its
 		// c_JZX's format. Within each level 9219 is checked before 9313, and the format's own
 		// c_LK2 is the final fallback.
-		if (target.c_RZ3 && paragraph != null)
+		if (target.IsInList && paragraph != null)
 		{
 			if (!(format.Bidi) && !(target.c_CUW.c_OF0(9313)))
 			{
@@ -153,7 +153,7 @@ class ParagraphFormatMapper
 		}
 		
 		// Once both 9219 and 9313 are present on a non-Bidi row in this case, 9313 is dropped.
-		if (!(format.Bidi) && target.c_RZ3 && paragraph != null && target.c_CUW.c_OF0(9219) && target.c_CUW.c_OF0(9313))
+		if (!(format.Bidi) && target.IsInList && paragraph != null && target.c_CUW.c_OF0(9219) && target.c_CUW.c_OF0(9313))
 		{
 			target.c_CUW.c_K4W(9313);
 		}
@@ -308,7 +308,7 @@ class ParagraphFormatMapper
 				target.LineSpacingDescriptor = spacing;
 				break;
 			case 56:
-				target.c_L92 = (byte)(value);
+				target.OutlineLevel = (byte)(value);
 				break;
 			case 53:
 				ruleSpacing = new LineSpacingDescriptor();

@@ -21,7 +21,7 @@ internal class WordChunkWriter
         {
             InTable = reader.c_FGX;
             CurrentLevel = level;
-            TargetLevel = InTable ? reader.c_H5A.c_JVW : 0;
+            TargetLevel = InTable ? reader.c_H5A.TableDepth : 0;
             if (TargetLevel > CurrentLevel)
                 Change = LevelChange.Deeper;
             else if (TargetLevel < CurrentLevel)
@@ -147,8 +147,8 @@ internal class WordChunkWriter
         // Raises the reader's table depth to the current depth so a chunk never closes tables it
         // is still inside; after an end-of-row chunk the reader's own depth is kept, which lets
         // the row end close tables.
-        if (previousChunkType != ReaderElementType.K &&  level > reader.c_H5A.c_JVW)
-            reader.c_H5A.c_JVW = level;
+        if (previousChunkType != ReaderElementType.K &&  level > reader.c_H5A.TableDepth)
+            reader.c_H5A.TableDepth = level;
 
         TableLevelInfo levelInfo = new TableLevelInfo(reader, level);
         BeforeTableLevelChange(reader, ref levelInfo);

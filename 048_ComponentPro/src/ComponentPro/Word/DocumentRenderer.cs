@@ -100,7 +100,7 @@ namespace ComponentPro.Word
             ComponentPro.Word.ListFormat listFormat = null;
             c_ZD4 = paragraph;
             c_BE4 = widget.c_XON;
-            if (style != null && style.ListFormat.CurrentListLevel != null && style.ListFormat.c_VFX(0))
+            if (style != null && style.ListFormat.CurrentListLevel != null && style.ListFormat.IsSet(0))
             {      
                 listFormat = style.ListFormat;
             }
@@ -1076,7 +1076,7 @@ namespace ComponentPro.Word
                 }
                 else
                     nextBorders = nextFormat.Borders;
-                if (nextFormat.c_VFX(60) || nextFormat.c_VFX(64))
+                if (nextFormat.IsSet(60) || nextFormat.IsSet(64))
                 {
                     if (nextBorders.Bottom.BorderType != ComponentPro.Word.BorderStyle.None && !nextHasBorder)
                     {
@@ -1111,7 +1111,7 @@ namespace ComponentPro.Word
                 }
                 else
                     previousBorders = previousFormat.Borders;
-                if (previousFormat.c_VFX(59) || previousFormat.c_VFX(63))
+                if (previousFormat.IsSet(59) || previousFormat.IsSet(63))
                 {
                     if (previousBorders.Top.BorderType != ComponentPro.Word.BorderStyle.None && !previousHasBorder)
                     {
@@ -1189,14 +1189,14 @@ namespace ComponentPro.Word
                 borders = paragraph.ParagraphFormat.Borders;
                 // Without a bordered style, each side is drawn only when one of its two format
                 // keys is set directly on the format.
-                if (format.c_VFX(57) || format.c_VFX(61))
+                if (format.IsSet(57) || format.IsSet(61))
                 {
                     if (borders.Left.BorderType != ComponentPro.Word.BorderStyle.None)
                     {
                         DrawBorderLine(borders.Left, new System.Drawing.PointF(bounds.Left, bounds.Top), new System.Drawing.PointF(bounds.Left, bounds.Bottom));
                     }
                 }
-                if (format.c_VFX(59) || format.c_VFX(63))
+                if (format.IsSet(59) || format.IsSet(63))
                 {
                     if (borders.Top.BorderType != ComponentPro.Word.BorderStyle.None && !previousHasBorder)
                     {
@@ -1204,7 +1204,7 @@ namespace ComponentPro.Word
                     }
 
                 }
-                if (format.c_VFX(58) || format.c_VFX(62))
+                if (format.IsSet(58) || format.IsSet(62))
                 {
                     if (borders.Right.BorderType != ComponentPro.Word.BorderStyle.None)
                     {
@@ -1212,7 +1212,7 @@ namespace ComponentPro.Word
                     }
 
                 }
-                if (format.c_VFX(60) || format.c_VFX(64))
+                if (format.IsSet(60) || format.IsSet(64))
                 {
                     if (borders.Bottom.BorderType != ComponentPro.Word.BorderStyle.None && !nextHasBorder)
                     {
@@ -2056,15 +2056,15 @@ namespace ComponentPro.Word
 
             // Colour precedence is the run's own set colour, then the value under key 80, then the
             // parent format, then the character style, then the Normal style.
-            if (format.c_VFX(1) && !(format.TextColor.IsEmpty))
+            if (format.IsSet(1) && !(format.TextColor.IsEmpty))
             {
                 textColor = format.TextColor;
             }
-            else if (format.c_VFX(80) && !format.c_WUN.IsEmpty)
+            else if (format.IsSet(80) && !format.c_WUN.IsEmpty)
             {
                 textColor = format.c_WUN;
             }
-            else if (format.c_UEY != null && format.c_UEY.c_VFX(1) && !((format.c_UEY as ComponentPro.Word.CharacterFormat).TextColor).IsEmpty)
+            else if (format.c_UEY != null && format.c_UEY.IsSet(1) && !((format.c_UEY as ComponentPro.Word.CharacterFormat).TextColor).IsEmpty)
             {
                 textColor = (format.c_UEY as ComponentPro.Word.CharacterFormat).TextColor;
             }
@@ -2072,12 +2072,12 @@ namespace ComponentPro.Word
             {
                 textColor = format.c_Z30.CharacterFormat.TextColor;
             }
-            else if (!format.c_VFX(1) && c_AE4 != null && c_AE4.OwnerParagraph != null && c_AE4.OwnerParagraph.Document.c_ZSX.ContainsValue("Normal"))
+            else if (!format.IsSet(1) && c_AE4 != null && c_AE4.OwnerParagraph != null && c_AE4.OwnerParagraph.Document.c_ZSX.ContainsValue("Normal"))
             {
                 ComponentPro.Word.IStyle normalStyle = c_AE4.OwnerParagraph.Document.Styles.FindByName("Normal");
 
                 ComponentPro.Word.CharacterFormat normalFormat = (normalStyle as ComponentPro.Word.Style).CharacterFormat;
-                if (normalFormat != null && normalFormat.c_VFX(1))
+                if (normalFormat != null && normalFormat.IsSet(1))
                     textColor = normalFormat.TextColor;
                 else
                     checkBackground = true;
@@ -2124,18 +2124,18 @@ namespace ComponentPro.Word
              // (Normal if none), the character style, and then the run's own values.
              if (paragraph.Document.c_Z4W != null)
              {
-                 if (paragraph.Document.c_Z4W.c_VFX(2))
+                 if (paragraph.Document.c_Z4W.IsSet(2))
                      fontName = paragraph.Document.c_Z4W.FontName;
-                 if (paragraph.Document.c_Z4W.c_VFX(3))
+                 if (paragraph.Document.c_Z4W.IsSet(3))
                      fontSize = paragraph.Document.c_Z4W.FontSize;
              }
              if (style == null)
                  style = paragraph.Document.Styles.FindByName("Normal") as ComponentPro.Word.ParagraphStyle;
              if (style != null && style.CharacterFormat != null)
              {
-                 if (style.CharacterFormat.c_VFX(2))
+                 if (style.CharacterFormat.IsSet(2))
                      fontName = style.CharacterFormat.FontName;
-                 if (style.CharacterFormat.c_VFX(3))
+                 if (style.CharacterFormat.IsSet(3))
                      fontSize = style.CharacterFormat.FontSize;
              }
              if (textRange != null && textRange.CharacterFormat != null)
@@ -2148,15 +2148,15 @@ namespace ComponentPro.Word
                      if (textRange.CharacterFormat.c_Z30 != null)
                      {
                          ComponentPro.Word.CharacterFormat charStyleFormat = textRange.CharacterFormat.c_Z30.CharacterFormat;
-                         if (charStyleFormat.c_VFX(3))
+                         if (charStyleFormat.IsSet(3))
                              fontSize = charStyleFormat.FontSize;
-                         if (charStyleFormat.c_VFX(2))
+                         if (charStyleFormat.IsSet(2))
                              fontName = charStyleFormat.FontName;
                      }
                      fontStyle = textRange.CharacterFormat.Font.Style;
-                     if (textRange.CharacterFormat.c_VFX(3))
+                     if (textRange.CharacterFormat.IsSet(3))
                          fontSize = textRange.CharacterFormat.FontSize;
-                     if (textRange.CharacterFormat.c_VFX(2))
+                     if (textRange.CharacterFormat.IsSet(2))
                          fontName = textRange.CharacterFormat.FontName;
                  }
              }
@@ -2247,11 +2247,11 @@ namespace ComponentPro.Word
              float fontSize = (format.Font.Size < 0.1 ? 0.1f : format.Font.Size);
              // Fonts below 0.1 pt are raised to 0.1, so creating the Font cannot fail on a zero
              // size.
-             if (format.c_VFX(3) && format.HasKey(3))
+             if (format.IsSet(3) && format.HasKey(3))
              {
                  fontSize = (format.Font.Size < 0.1 ? 0.1f : format.Font.Size);
              }
-             if (format.c_UEY != null && format.c_UEY.c_VFX(3) && format.c_UEY.c_LVX)
+             if (format.c_UEY != null && format.c_UEY.IsSet(3) && format.c_UEY.c_LVX)
              {
                  fontSize = ((format.c_UEY as ComponentPro.Word.CharacterFormat).Font.Size < 0.1 ? 0.1f : (format.c_UEY as ComponentPro.Word.CharacterFormat).Font.Size);
              }

@@ -409,8 +409,8 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("rPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             // Only properties 73 and 74 are written into the old run properties. With neither set,
             // an empty rPr is written.
-            if (format.c_VFX(73) ||
-                format.c_VFX(74))
+            if (format.IsSet(73) ||
+                format.IsSet(74))
             {
                 c_FF0(format);
             }

@@ -731,7 +731,7 @@ namespace ComponentPro.Word
 
     private bool c_BF0(CharacterFormat characterFormat)
     {
-      if(characterFormat.c_VFX(2) == true)
+      if(characterFormat.IsSet(2) == true)
       {
         return true;
       }

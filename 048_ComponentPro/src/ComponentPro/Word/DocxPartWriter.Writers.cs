@@ -36,7 +36,7 @@ namespace ComponentPro.Word
         /// </summary>
         private bool CharacterHasFont(CharacterFormat format)
         {
-            if (format.c_VFX(2))
+            if (format.IsSet(2))
             {
                 return true;
             }

@@ -136,7 +136,7 @@ namespace ComponentPro.Word
       c_VGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
       //Write row band size.
-      if (p_Pr.c_NLW is c_A1A && p_Pr.c_VFX(5))
+      if (p_Pr.c_NLW is c_A1A && p_Pr.IsSet(5))
       {
         c_VGR.WriteStartElement("tblStyleRowBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", p_Pr.c_BDY.ToString());
@@ -144,7 +144,7 @@ namespace ComponentPro.Word
       }
 
       //Write column band size.
-      if (p_Pr.c_NLW is c_A1A && p_Pr.c_VFX(4))
+      if (p_Pr.c_NLW is c_A1A && p_Pr.IsSet(4))
       {
         c_VGR.WriteStartElement("tblStyleColBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", p_Pr.c_DDY.ToString());
@@ -152,7 +152,7 @@ namespace ComponentPro.Word
       }
 
       //Write alignment.
-      if (p_Pr.c_VFX(9))
+      if (p_Pr.IsSet(9))
       {
         c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // Any alignment other than Right or Center, including unlisted values, is written as
@@ -179,7 +179,7 @@ namespace ComponentPro.Word
       }
 
       //Write cell space.
-      if (p_Pr.c_VFX(6))
+      if (p_Pr.IsSet(6))
       {
         c_VGR.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // The stored spacing is multiplied by 20 before conversion to dxa (twentieths of a point).
@@ -190,7 +190,7 @@ namespace ComponentPro.Word
       }
 
       //Write left indentation.
-      if (p_Pr.c_VFX(7))
+      if (p_Pr.IsSet(7))
       {
         c_VGR.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // The indent is rounded to the nearest whole dxa. For example, 7.26 * 20 = 145.2 is
@@ -202,7 +202,7 @@ namespace ComponentPro.Word
       }
 
       //Write borders.
-      if (!p_Pr.c_N4X.c_LVX && p_Pr.c_VFX(1))
+      if (!p_Pr.c_N4X.c_LVX && p_Pr.IsSet(1))
       {
         c_VGR.WriteStartElement("tblBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         WriteBorders(p_Pr.c_N4X, 8);
@@ -210,7 +210,7 @@ namespace ComponentPro.Word
       }
 
       //Write cell margins.
-      if (!p_Pr.c_GDY.c_LVX && p_Pr.c_VFX(3))
+      if (!p_Pr.c_GDY.c_LVX && p_Pr.IsSet(3))
       {
         c_VGR.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         WriteCellMargin(p_Pr.c_GDY);
@@ -249,7 +249,7 @@ namespace ComponentPro.Word
       }
 
       //Write cell space.
-      if (p_Pr.c_VFX(1))
+      if (p_Pr.IsSet(1))
       {
         c_VGR.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.c_EDY * 20));
@@ -258,7 +258,7 @@ namespace ComponentPro.Word
       }
 
       //Write row alignment.
-      if (p_Pr.c_VFX(5))
+      if (p_Pr.IsSet(5))
       {
         c_VGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // Same mapping as the table alignment: anything other than Right or Center is written as
@@ -292,7 +292,7 @@ namespace ComponentPro.Word
       c_VGR.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
       //Write borders.
-      if (!p_Pr.c_N4X.c_LVX && p_Pr.c_VFX(1))
+      if (!p_Pr.c_N4X.c_LVX && p_Pr.IsSet(1))
       {
         c_VGR.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         WriteBorders(p_Pr.c_N4X, 8);
@@ -310,7 +310,7 @@ namespace ComponentPro.Word
       }
 
       //Write cell margins.
-      if (!p_Pr.c_GDY.c_LVX && p_Pr.c_VFX(3))
+      if (!p_Pr.c_GDY.c_LVX && p_Pr.IsSet(3))
       {
         c_VGR.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         WriteCellMargin(p_Pr.c_GDY);
@@ -349,7 +349,7 @@ namespace ComponentPro.Word
     {
       // Shading is written when any of the three shading keys is set. The pattern value is always
       // written, while color and fill are added only when they have something to say.
-      if (p_Pr.c_VFX(10) || p_Pr.c_VFX(11) || p_Pr.c_VFX(12))
+      if (p_Pr.IsSet(10) || p_Pr.IsSet(11) || p_Pr.IsSet(12))
       {
         c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         string style = GetStyle(p_Pr.c_AWX);
@@ -382,7 +382,7 @@ namespace ComponentPro.Word
     {
       // Same rules as the table shading above, but checked against the cell format's own keys 6, 7
       // and 8.
-      if (p_Pr.c_VFX(6) || p_Pr.c_VFX(7) || p_Pr.c_VFX(8))
+      if (p_Pr.IsSet(6) || p_Pr.IsSet(7) || p_Pr.IsSet(8))
       {
         c_VGR.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         string style = GetStyle(p_Pr.c_AWX);
@@ -459,79 +459,79 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(4))
+      if (p_Pr.IsSet(4))
       {
         WriteOnOffProperty(4, "b", p_Pr);
       }
 
-      if (p_Pr.c_VFX(59))
+      if (p_Pr.IsSet(59))
       {
         WriteOnOffProperty(59, "bCs", p_Pr);
       }
 
-      if (p_Pr.c_VFX(5))
+      if (p_Pr.IsSet(5))
       {
         WriteOnOffProperty(5, "i", p_Pr);
       }
 
-      if (p_Pr.c_VFX(60))
+      if (p_Pr.IsSet(60))
       {
         WriteOnOffProperty(60, "iCs", p_Pr);
       }
 
-      if (p_Pr.c_VFX(54))
+      if (p_Pr.IsSet(54))
       {
         WriteOnOffProperty(54, "caps", p_Pr);
       }
 
-      if (p_Pr.c_VFX(55))
+      if (p_Pr.IsSet(55))
       {
         WriteOnOffProperty(55, "smallCaps", p_Pr);
       }
 
-      if (p_Pr.c_VFX(6))
+      if (p_Pr.IsSet(6))
       {
         WriteOnOffProperty(6, "strike", p_Pr);
       }
 
       // dstrike is written only when it is both set and true, so an explicit false double strike
       // is never emitted.
-      if (p_Pr.c_VFX(14) && p_Pr.DoubleStrike)
+      if (p_Pr.IsSet(14) && p_Pr.DoubleStrike)
       {
         WriteOnOffProperty(14, "dstrike", p_Pr);
       }
 
-      if (p_Pr.c_VFX(71))
+      if (p_Pr.IsSet(71))
       {
         WriteOnOffProperty(71, "outline", p_Pr);
       }
 
-      if (p_Pr.c_VFX(50))
+      if (p_Pr.IsSet(50))
       {
         WriteOnOffProperty(50, "shadow", p_Pr);
       }
 
-      if (p_Pr.c_VFX(51))
+      if (p_Pr.IsSet(51))
       {
         WriteOnOffProperty(51, "emboss", p_Pr);
       }
 
-      if (p_Pr.c_VFX(52))
+      if (p_Pr.IsSet(52))
       {
         WriteOnOffProperty(52, "imprint", p_Pr);
       }
 
-      if (p_Pr.c_VFX(79))
+      if (p_Pr.IsSet(79))
       {
         WriteOnOffProperty(79, "noProof", p_Pr);
       }
 
-      if (p_Pr.c_VFX(53))
+      if (p_Pr.IsSet(53))
       {
         WriteOnOffProperty(53, "vanish", p_Pr);
       }
 
-      if (p_Pr.c_VFX(1) || p_Pr.c_VFX(89))
+      if (p_Pr.IsSet(1) || p_Pr.IsSet(89))
       {
         c_VGR.WriteStartElement("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // An empty text color is written as "auto" rather than as a hex value.
@@ -546,7 +546,7 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(18))
+      if (p_Pr.IsSet(18))
       {
         c_VGR.WriteStartElement("spacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // Character spacing is written in twentieths of a point. For example, 0.5 becomes 10.
@@ -554,7 +554,7 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(17))
+      if (p_Pr.IsSet(17))
       {
         c_VGR.WriteStartElement("position", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // The value is written in half-points. For example, a position of 3 becomes 6.
@@ -562,7 +562,7 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(3))
+      if (p_Pr.IsSet(3))
       {
         c_VGR.WriteStartElement("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         // Font sizes are stored in points but written in half-points, so 11 pt becomes 22.
@@ -570,14 +570,14 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(62))
+      if (p_Pr.IsSet(62))
       {
         c_VGR.WriteStartElement("szCs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", GetTwips(p_Pr.FontSizeBidi * 2));
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(63) && p_Pr.HighlightColor != Color.Empty)
+      if (p_Pr.IsSet(63) && p_Pr.HighlightColor != Color.Empty)
       {
         // Only known named colors and the one ARGB value here are written as a highlight, because
         // highlight takes a fixed color name rather than a hex value. Any other highlight color is
@@ -592,7 +592,7 @@ namespace ComponentPro.Word
         }
       }
 
-      if (p_Pr.c_VFX(7))
+      if (p_Pr.IsSet(7))
       {
         WriteCharacterUnderline(p_Pr.UnderlineStyle);
       }
@@ -602,12 +602,12 @@ namespace ComponentPro.Word
 
       // Character shading is triggered by any of four keys, and once written it always carries
       // both color and fill, using "auto" for an empty color.
-      if (p_Pr.c_VFX(9) || p_Pr.c_VFX(100) || p_Pr.c_VFX(80) || (p_Pr.c_VFX(101)))
+      if (p_Pr.IsSet(9) || p_Pr.IsSet(100) || p_Pr.IsSet(80) || (p_Pr.IsSet(101)))
       {
         WriteShading(p_Pr);
       }
 
-      if (p_Pr.c_VFX(10))
+      if (p_Pr.IsSet(10))
       {
         c_VGR.WriteStartElement("vertAlign", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         switch (p_Pr.SubSuperScript)
@@ -631,19 +631,19 @@ namespace ComponentPro.Word
         c_VGR.WriteEndElement();
       }
 
-      if (p_Pr.c_VFX(58))
+      if (p_Pr.IsSet(58))
       {
         WriteOnOffProperty(58, "rtl", p_Pr);
       }
 
-      // This uses HasKey rather than c_VFX, unlike the other on/off properties, so the cs element
+      // This uses HasKey rather than IsSet, unlike the other on/off properties, so the cs element
       // is written whenever key 99 is present.
       if (p_Pr.HasKey(99))
       {
         WriteOnOffProperty(99, "cs", p_Pr);
       }
 
-      if (p_Pr.c_VFX(73) || p_Pr.c_VFX(74))
+      if (p_Pr.IsSet(73) || p_Pr.IsSet(74))
       {
         WriteLocale(p_Pr);
       }
@@ -698,7 +698,7 @@ namespace ComponentPro.Word
     {
       c_VGR.WriteStartElement("lang", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-      if (p_Format.c_VFX(73))
+      if (p_Format.IsSet(73))
       {
         // The enum member name becomes the language tag once underscores are turned into hyphens,
         // so a member named en_US is written as "en-US".
@@ -706,7 +706,7 @@ namespace ComponentPro.Word
         c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", localeVal);
       }
 
-      if (p_Format.c_VFX(74))
+      if (p_Format.IsSet(74))
       {
         string val = ((c_TDB)p_Format.LocaleIdFarEast).ToString().Replace('_', '-');
         c_VGR.WriteAttributeString("w", "eastAsia", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", val);

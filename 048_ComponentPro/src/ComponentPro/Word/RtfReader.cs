@@ -1085,56 +1085,56 @@ namespace ComponentPro.Word
 
         private void CopyParagraphFormat(ComponentPro.Word.ParagraphFormat source, ComponentPro.Word.ParagraphFormat target)
         {
-            if (source.c_VFX(21))
+            if (source.IsSet(21))
             {
                 target.BackColor = source.BackColor;
             }
-            if (source.c_VFX(8))
+            if (source.IsSet(8))
             {
                 target.BeforeSpacing = source.BeforeSpacing;
             }
-            if (source.c_VFX(9))
+            if (source.IsSet(9))
             {
                 target.AfterSpacing = source.AfterSpacing;
             }
-            if (source.c_VFX(31) && source.Bidi == true)
+            if (source.IsSet(31) && source.Bidi == true)
             {
                 target.Bidi = true;
             }
             target.Borders.c_MMW(source.Borders);
-            if (source.c_VFX(22) && source.ColumnBreakAfter == true)
+            if (source.IsSet(22) && source.ColumnBreakAfter == true)
             {
                 target.ColumnBreakAfter = true;
             }
-            if (source.c_VFX(71) && source.c_YFY == true)
+            if (source.IsSet(71) && source.c_YFY == true)
             {
                 target.c_YFY = true;
             }
-            if (source.c_VFX(5))
+            if (source.IsSet(5))
             {
                 target.FirstLineIndent = source.FirstLineIndent;
             }
-            if (source.c_VFX(70))
+            if (source.IsSet(70))
             {
                 target.c_ZD1 = source.c_ZD1;
             }
-            if (source.c_VFX(32))
+            if (source.IsSet(32))
             {
                 target.c_WUN = source.c_WUN;
             }            
-            if (source.c_VFX(0))
+            if (source.IsSet(0))
             {
                 target.HorizontalAlignment = source.HorizontalAlignment;
             }
-            if (source.c_VFX(6) && source.Keep == true)
+            if (source.IsSet(6) && source.Keep == true)
             {
                 target.Keep = true;
             }
-            if (source.c_VFX(10) && source.KeepFollow == true)
+            if (source.IsSet(10) && source.KeepFollow == true)
             {
                 target.KeepFollow = true;
             }
-            if (source.c_VFX(2))
+            if (source.IsSet(2))
             {
                 target.LeftIndent = source.LeftIndent;
             }
@@ -1147,19 +1147,19 @@ namespace ComponentPro.Word
                 target.LineSpacingRule = source.LineSpacingRule;
 
             }
-            if (source.c_VFX(56) && source.OutlineLevel != ComponentPro.Word.OutlineLevel.BodyText)
+            if (source.IsSet(56) && source.OutlineLevel != ComponentPro.Word.OutlineLevel.BodyText)
             {
                 target.OutlineLevel = source.OutlineLevel;
             }
-            if (source.c_VFX(13) && source.PageBreakAfter == true)
+            if (source.IsSet(13) && source.PageBreakAfter == true)
             {
                 target.PageBreakAfter = true;
             }
-            if (source.c_VFX(12) && source.PageBreakBefore == true)
+            if (source.IsSet(12) && source.PageBreakBefore == true)
             {
                 target.PageBreakBefore = true;
             }
-            if (source.c_VFX(3))
+            if (source.IsSet(3))
             {
                 target.RightIndent = source.RightIndent;
             }
@@ -1168,19 +1168,19 @@ namespace ComponentPro.Word
                 target.c_XS0 = source.c_XS0;
                 target.c_BE1 = source.c_BE1;
             }
-            if (source.c_VFX(55) && source.SpaceAfterAuto == true)
+            if (source.IsSet(55) && source.SpaceAfterAuto == true)
             {
                 target.SpaceAfterAuto = true;
             }
-            if (source.c_VFX(54) && source.SpaceBeforeAuto == true)
+            if (source.IsSet(54) && source.SpaceBeforeAuto == true)
             {
                 target.SpaceBeforeAuto = true;
             }
-            if (source.c_VFX(33))
+            if (source.IsSet(33))
             {
                 target.c_AWX = source.c_AWX;
             }
-            if (source.c_VFX(11) && source.WidowControl == true)
+            if (source.IsSet(11) && source.WidowControl == true)
             {
                 target.WidowControl = true;
             }
@@ -1188,7 +1188,7 @@ namespace ComponentPro.Word
             {
                 target.c_OGY = true;
             }
-            if (source.c_VFX(33))
+            if (source.IsSet(33))
             {
                 target.c_AWX = source.c_AWX;
             }
@@ -1531,64 +1531,64 @@ namespace ComponentPro.Word
         private void CopyCharacterFormat(ComponentPro.Word.CharacterFormat source, ComponentPro.Word.CharacterFormat target)
         {
 
-            if (source.c_VFX(3))
+            if (source.IsSet(3))
             {
                 target.FontSize = source.FontSize;
             }
-            if (source.c_VFX(1))
+            if (source.IsSet(1))
             {
                 target.TextColor = source.TextColor;
             }
-            if (source.c_VFX(2) && source.FontName != "Times New Roman")
+            if (source.IsSet(2) && source.FontName != "Times New Roman")
             {
                 target.FontName = source.FontName;
             }
 
-            if (source.c_VFX(4))
+            if (source.IsSet(4))
             {
                 target.Bold = source.Bold;
             }
-            if (source.c_VFX(5))
+            if (source.IsSet(5))
             {
                 target.Italic = source.Italic;
             }
-            if (source.c_VFX(7) && source.UnderlineStyle != ComponentPro.Word.UnderlineStyle.None)
+            if (source.IsSet(7) && source.UnderlineStyle != ComponentPro.Word.UnderlineStyle.None)
             {
                 target.UnderlineStyle = source.UnderlineStyle;
             }
-            if (source.c_VFX(63))
+            if (source.IsSet(63))
             {
                 target.HighlightColor = source.HighlightColor;
             }
-            if (source.c_VFX(50))
+            if (source.IsSet(50))
             {
                 target.Shadow = source.Shadow;
             }
-            if (source.c_VFX(18))
+            if (source.IsSet(18))
             {
                 target.CharacterSpacing = source.CharacterSpacing;
             }
-            if (source.c_VFX(14))
+            if (source.IsSet(14))
             {
                 target.DoubleStrike = source.DoubleStrike;
             }
-            if (source.c_VFX(51))
+            if (source.IsSet(51))
             {
                 target.Emboss = source.Emboss;
             }
-            if (source.c_VFX(52))
+            if (source.IsSet(52))
             {
                 target.Engrave = source.Engrave;
             }
-            if (source.c_VFX(10))
+            if (source.IsSet(10))
             {
                 target.SubSuperScript = source.SubSuperScript;
             }
-            if (source.c_VFX(9))
+            if (source.IsSet(9))
             {
                 target.TextBackgroundColor = source.TextBackgroundColor;
             }
-            if (source.c_VFX(54))
+            if (source.IsSet(54))
             {
                 target.AllCaps = source.AllCaps;
             }
@@ -1598,19 +1598,19 @@ namespace ComponentPro.Word
                 target.FontNameBidi = source.FontNameBidi;
                 target.FontSizeBidi = source.FontSizeBidi;
             }
-            if (source.c_VFX(59))
+            if (source.IsSet(59))
             {
                 target.BoldBidi = source.BoldBidi;
             }
-            if (source.c_VFX(109))
+            if (source.IsSet(109))
             {
                 target.c_VE1 = source.c_VE1;
             }
-            if (source.c_VFX(53))
+            if (source.IsSet(53))
             {
                 target.Hidden = source.Hidden;
             }
-            if (source.c_VFX(55))
+            if (source.IsSet(55))
             {
                 target.SmallCaps = source.SmallCaps;
             }

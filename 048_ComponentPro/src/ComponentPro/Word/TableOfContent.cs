@@ -1396,11 +1396,11 @@ namespace ComponentPro.Word
                         range = entryParagraph.AppendText((item as TextRange).Text);
                         // Bold and italic are copied only when the source format sets them
                         // explicitly.
-                        if ((item as TextRange).CharacterFormat.c_VFX(4))
+                        if ((item as TextRange).CharacterFormat.IsSet(4))
                         {
                             range.CharacterFormat.Bold = (item as TextRange).CharacterFormat.Bold;
                         }
-                        if ((item as TextRange).CharacterFormat.c_VFX(5))
+                        if ((item as TextRange).CharacterFormat.IsSet(5))
                         {
                             range.CharacterFormat.Italic = (item as TextRange).CharacterFormat.Italic;
                         }
@@ -1605,21 +1605,21 @@ namespace ComponentPro.Word
         private void AppendListText(Paragraph paragraph, Paragraph entryParagraph, string listText)
         {
             TextRange range = entryParagraph.AppendText(listText);
-            if (paragraph.ParagraphBreakFormat.c_VFX(4))
+            if (paragraph.ParagraphBreakFormat.IsSet(4))
             {
                 range.CharacterFormat.Bold = paragraph.ParagraphBreakFormat.Bold;
             }
-            if (paragraph.ParagraphBreakFormat.c_VFX(5))
+            if (paragraph.ParagraphBreakFormat.IsSet(5))
             {
                 range.CharacterFormat.Italic = paragraph.ParagraphBreakFormat.Italic;
             }
             range.CharacterFormat.CharStyleName = "Hyperlink";
             int paraLeftIndent = 0;
-            if (entryParagraph.ParagraphFormat.c_VFX(2))
+            if (entryParagraph.ParagraphFormat.IsSet(2))
             {
                 paraLeftIndent = (int)entryParagraph.ParagraphFormat.LeftIndent;
             }
-            else if (entryParagraph.ParagraphFormat.c_UEY != null && entryParagraph.ParagraphFormat.c_UEY.c_VFX(2))
+            else if (entryParagraph.ParagraphFormat.c_UEY != null && entryParagraph.ParagraphFormat.c_UEY.IsSet(2))
             {
                 paraLeftIndent = (int)(entryParagraph.ParagraphFormat.c_UEY as ParagraphFormat).LeftIndent;
             }

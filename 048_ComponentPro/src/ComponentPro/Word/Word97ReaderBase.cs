@@ -100,7 +100,7 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// 指示段落属性是否为表格线.
 		/// </summary>
-		public bool c_FGX { get { return this.c_H5A.c_LVW; } }
+		public bool c_FGX { get { return this.c_H5A.InTable; } }
 
         /// <summary>
         /// 获取或设置word文档最末尾保存数据的FSIB位置.
@@ -425,13 +425,13 @@ namespace ComponentPro.Word
 					c_DH8 = ReaderElementType.R ;
 					break ;
 				case '\r' :
-					// When c_JVW is above 1, the flags on the piece decide between row end without
+					// When TableDepth is above 1, the flags on the piece decide between row end without
 					// a terminator (K), table end (M) and paragraph end (B).
-					if ( this.c_H5A.c_JVW > 1 ) {
-						if( this.c_H5A.c_MYW ) {
+					if ( this.c_H5A.TableDepth > 1 ) {
+						if( this.c_H5A.IsInnerTableRowEnd ) {
 							//当前piece是一个无结束符的单元格行 
 							c_DH8 = ReaderElementType.K ;
-						} else if( this.c_H5A.c_KYW ) {
+						} else if( this.c_H5A.InInnerTableCell ) {
 							c_DH8 = ReaderElementType.M ;
 						} else {
 							c_DH8 = ReaderElementType.B ;
@@ -471,10 +471,10 @@ namespace ComponentPro.Word
 					break ;
 				case '\x007' :
 					//由于可能存在字段内嵌套的问题，因此不能判断字段的开始和结束 
-					if( this.c_H5A.c_JYW || this.c_H5A.c_CUW.GetOperand(29706)!=null ) {
+					if( this.c_H5A.IsTableRowEnd || this.c_H5A.c_CUW.GetOperand(29706)!=null ) {
 						//目录中有TOC域类型URL需要特别处理 
 						c_DH8 = ReaderElementType.K ;
-					} else if( this.c_H5A.c_LVW ) {
+					} else if( this.c_H5A.InTable ) {
 						//域尾包含表格尾的情况 
 						c_DH8 = ReaderElementType.M ;
 					} else {

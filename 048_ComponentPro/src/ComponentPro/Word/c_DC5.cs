@@ -708,7 +708,7 @@ namespace ComponentPro.Word
             }
 
             /// <summary>
-            /// A padding of -0.05 is a marker, and a value equal to the default that c_VFX reports
+            /// A padding of -0.05 is a marker, and a value equal to the default that IsSet reports
             /// as not set also counts as unset. Either one means inherit from the row, then the
             /// table, then 5.4 pt. Any other value is used as it is.
             /// </summary>
@@ -716,7 +716,7 @@ namespace ComponentPro.Word
             {
                 float leftPadding = cell.CellFormat.Paddings.Left;
 
-                if (cell.CellFormat.Paddings.Left == -0.05f || (cell.CellFormat.Paddings.Left == 5.4f && !cell.CellFormat.Paddings.c_VFX(PaddingMargin.Left)))
+                if (cell.CellFormat.Paddings.Left == -0.05f || (cell.CellFormat.Paddings.Left == 5.4f && !cell.CellFormat.Paddings.IsSet(PaddingMargin.Left)))
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Left))
                     {
@@ -738,7 +738,7 @@ namespace ComponentPro.Word
             private float GetRightPadding()
             {
                 float rightPadding = cell.CellFormat.Paddings.Right;
-                if (cell.CellFormat.Paddings.Right == -0.05f || (cell.CellFormat.Paddings.Right == 5.4f && !cell.CellFormat.Paddings.c_VFX(PaddingMargin.Right)))
+                if (cell.CellFormat.Paddings.Right == -0.05f || (cell.CellFormat.Paddings.Right == 5.4f && !cell.CellFormat.Paddings.IsSet(PaddingMargin.Right)))
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Right))
                     {
@@ -762,7 +762,7 @@ namespace ComponentPro.Word
             private float GetTopPadding()
             {
                 float topPadding = cell.CellFormat.Paddings.Top;
-                if (cell.CellFormat.Paddings.Top == -0.05f || (cell.CellFormat.Paddings.Top == 0 && !cell.CellFormat.Paddings.c_VFX(PaddingMargin.Top)))
+                if (cell.CellFormat.Paddings.Top == -0.05f || (cell.CellFormat.Paddings.Top == 0 && !cell.CellFormat.Paddings.IsSet(PaddingMargin.Top)))
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Top))
                     {
@@ -784,7 +784,7 @@ namespace ComponentPro.Word
             private float GetBottomPadding()
             {
                 float bottomPadding = cell.CellFormat.Paddings.Bottom;
-                if (cell.CellFormat.Paddings.Bottom == -0.05f || (cell.CellFormat.Paddings.Bottom == 0f && !cell.CellFormat.Paddings.c_VFX(PaddingMargin.Bottom)))
+                if (cell.CellFormat.Paddings.Bottom == -0.05f || (cell.CellFormat.Paddings.Bottom == 0f && !cell.CellFormat.Paddings.IsSet(PaddingMargin.Bottom)))
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Bottom))
                     {

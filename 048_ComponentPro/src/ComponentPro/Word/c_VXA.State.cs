@@ -616,25 +616,25 @@ namespace ComponentPro.Word
         private void WriteTableStyleTableProperties(TableStyleTableFormat format)
         {
             c_FGR.WriteStartElement("tblPr", WordprocessingNamespace);
-            if (format.c_VFX(5))
+            if (format.IsSet(5))
                 WriteValueElement("tblStyleRowBandSize", format.c_BDY.ToString(CultureInfo.InvariantCulture));
-            if (format.c_VFX(4))
+            if (format.IsSet(4))
                 WriteValueElement("tblStyleColBandSize", format.c_DDY.ToString(CultureInfo.InvariantCulture));
-            if (format.c_VFX(9))
+            if (format.IsSet(9))
                 WriteValueElement("jc", format.c_PZW == RowAlignment.Right ? "right" : format.c_PZW == RowAlignment.Center ? "center" : "left");
-            if (format.c_VFX(6))
+            if (format.IsSet(6))
                 WritePadding("tblCellSpacing", format.c_EDY);
-            if (format.c_VFX(7))
+            if (format.IsSet(7))
                 WritePadding("tblInd", format.c_FDY);
-            if (format.c_VFX(1) && !format.c_N4X.c_LVX)
+            if (format.IsSet(1) && !format.c_N4X.c_LVX)
             {
                 c_FGR.WriteStartElement("tblBorders", WordprocessingNamespace);
                 WriteBorders(format.c_N4X, true);
                 c_FGR.WriteEndElement();
             }
-            if (format.c_VFX(10) || format.c_VFX(11) || format.c_VFX(12))
+            if (format.IsSet(10) || format.IsSet(11) || format.IsSet(12))
                 WriteShading(format.c_AAL, format.c_WUN, format.c_AWX);
-            if (format.c_VFX(3) && !format.c_GDY.c_LVX)
+            if (format.IsSet(3) && !format.c_GDY.c_LVX)
             {
                 c_FGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
                 WritePaddings(format.c_GDY);
@@ -650,9 +650,9 @@ namespace ComponentPro.Word
             WriteToggle("hidden", format.c_KDY);
             WriteToggle("tblHeader", format.c_MDY);
             WriteToggle("cantSplit", !format.c_LDY);
-            if (format.c_VFX(1))
+            if (format.IsSet(1))
                 WritePadding("tblCellSpacing", format.c_EDY);
-            if (format.c_VFX(5))
+            if (format.IsSet(5))
                 WriteValueElement("jc", format.c_PZW == RowAlignment.Right ? "right" : format.c_PZW == RowAlignment.Center ? "center" : "left");
             c_FGR.WriteEndElement();
         }
@@ -670,16 +670,16 @@ namespace ComponentPro.Word
         private void WriteStyleCellProperties(TableStyleCellFormat format, bool borders)
         {
             c_FGR.WriteStartElement("tcPr", WordprocessingNamespace);
-            if (borders && format.c_VFX(1) && !format.c_N4X.c_LVX)
+            if (borders && format.IsSet(1) && !format.c_N4X.c_LVX)
             {
                 c_FGR.WriteStartElement("tcBorders", WordprocessingNamespace);
                 WriteBorders(format.c_N4X, false);
                 c_FGR.WriteEndElement();
             }
-            if (format.c_VFX(6) || format.c_VFX(7) || format.c_VFX(8))
+            if (format.IsSet(6) || format.IsSet(7) || format.IsSet(8))
                 WriteShading(format.c_AAL, format.c_WUN, format.c_AWX);
             WriteToggle("noWrap", !format.c_NDY);
-            if (format.c_VFX(3) && !format.c_GDY.c_LVX)
+            if (format.IsSet(3) && !format.c_GDY.c_LVX)
             {
                 c_FGR.WriteStartElement("tcMar", WordprocessingNamespace);
                 WritePaddings(format.c_GDY);

@@ -225,9 +225,9 @@ namespace CP.Word
             bool oldSectionFlag = this.c_H5A.c_NTW;
             bool oldCharacterFlag = this.c_Y2W.c_NTW;
 
-            bool oldBreak = this.c_H5A.c_LVW;
-            bool hadHeader = this.c_H5A.c_KYW;
-            bool hadFooter = this.c_H5A.c_MYW;
+            bool oldBreak = this.c_H5A.InTable;
+            bool hadHeader = this.c_H5A.InInnerTableCell;
+            bool hadFooter = this.c_H5A.IsInnerTableRowEnd;
 
             //replace the single \r and \n
             text = text.Replace("\r\n", "\r");
@@ -269,9 +269,9 @@ namespace CP.Word
                 if (!oldParagraphFlag)
                     this.c_G4A.c_CUW.c_KXB();
                 if (hadHeader)
-                    this.c_H5A.c_KYW = true;
+                    this.c_H5A.InInnerTableCell = true;
                 if (hadFooter)
-                    this.c_H5A.c_MYW = true;
+                    this.c_H5A.IsInnerTableRowEnd = true;
             }
 
             this.c_G4A.c_NTW = oldParagraphFlag;
@@ -281,7 +281,7 @@ namespace CP.Word
             // The page-break flag is only put back to true here, never cleared. A break that was
             // pending before the text stays pending.
             if (oldBreak)
-                this.c_H5A.c_LVW = oldBreak;
+                this.c_H5A.InTable = oldBreak;
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace CP.Word
         /// <param name="text">Text to insert.</param>
         public virtual void c_BXW(string text)
         {
-            bool oldBreak = this.c_H5A.c_LVW;
+            bool oldBreak = this.c_H5A.InTable;
             c_QKW(text);
             // Finishes the paragraph formatting now unless the caller has set c_NTW to postpone
             // it, as the field and multi-line writers do.
@@ -298,7 +298,7 @@ namespace CP.Word
                 this.c_G4A.c_CUW.c_KXB();
 
             if (oldBreak)
-                this.c_H5A.c_LVW = oldBreak;
+                this.c_H5A.InTable = oldBreak;
         }
         /// <summary>
         /// Inserts a break of the given type inside the Word document.
@@ -306,16 +306,16 @@ namespace CP.Word
         public void c_GYW(int breakType)
         {
             // Type 1 is handled as ReaderElementType.M, which writes a 0x07 mark and adds one to m_tableWidth.
-            // Any other type writes a section mark with c_JVW set to that type.
+            // Any other type writes a section mark with TableDepth set to that type.
             if (breakType == 1)
             {
                 c_EVW(ReaderElementType.M);
             }
             else
             {
-                this.c_H5A.c_LVW = true;
-                this.c_H5A.c_JVW = breakType;
-                this.c_H5A.c_KYW = true;
+                this.c_H5A.InTable = true;
+                this.c_H5A.TableDepth = breakType;
+                this.c_H5A.InInnerTableCell = true;
 
                 c_JQ8();
             }
@@ -344,16 +344,16 @@ namespace CP.Word
                 if (!this.c_H5A.c_CP6)
                     this.c_H5A.BorderSet = c_K3W();
 
-                this.c_H5A.c_LVW = true;
-                this.c_H5A.c_JVW = breakType;
-                this.c_H5A.c_KYW = true;
-                this.c_H5A.c_MYW = true;
+                this.c_H5A.InTable = true;
+                this.c_H5A.TableDepth = breakType;
+                this.c_H5A.InInnerTableCell = true;
+                this.c_H5A.IsInnerTableRowEnd = true;
 
                 c_JQ8();
 
                 // Clears the break flag after the mark so that later paragraphs are not written as
                 // breaks.
-                this.c_H5A.c_LVW = false;
+                this.c_H5A.InTable = false;
             }
         }
         /// <summary>
@@ -376,7 +376,7 @@ namespace CP.Word
                     c_YN8((char)0x07);
                     break;
                 case ReaderElementType.M:
-                    this.c_H5A.c_LVW = true;
+                    this.c_H5A.InTable = true;
                     c_YN8((char)0x07);
                     // Counts each mark of this kind until ReaderElementType.K uses the count for the width and
                     // resets it to 0.
@@ -388,10 +388,10 @@ namespace CP.Word
                     if (!this.c_H5A.c_CP6)
                         this.c_H5A.BorderSet = c_K3W();
 
-                    this.c_H5A.c_LVW = true;
-                    this.c_H5A.c_JYW = true;
+                    this.c_H5A.InTable = true;
+                    this.c_H5A.IsTableRowEnd = true;
                     c_YN8((char)0x07);
-                    this.c_H5A.c_LVW = false;
+                    this.c_H5A.InTable = false;
                     this.m_tableWidth = 0;
                     break;
                 case ReaderElementType.N:

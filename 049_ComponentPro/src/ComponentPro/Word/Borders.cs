@@ -124,12 +124,12 @@ namespace ComponentPro.Word
             Shadow = shadow;
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key)
             {
@@ -268,12 +268,12 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return null;
         }
@@ -333,12 +333,12 @@ namespace ComponentPro.Word
             get { return IsEmpty; }
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return 0f;
         }

@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     {
         #region Constants
         /// <summary>
-        /// These key numbers match the literals used in the properties, c_ZQ2 and GetDefComposite
+        /// These key numbers match the literals used in the properties, GetDefaultValue and GetDefComposite
         /// below. Key 2 is not used by this class.
         /// </summary>
         internal const int BordersKey = 1;
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
         #endregion
         /// <summary>
         /// Borders and Paddings have no setter. Their objects come from GetDefComposite, not from
-        /// c_ZQ2.
+        /// GetDefaultValue.
         /// </summary>
         public BorderCollection Borders
         {
@@ -89,7 +89,7 @@ namespace ComponentPro.Word
         {
             IsPropertyUpdated(propertyKey);
         }
-        internal override bool c_VFX(int propertyKey)
+        internal override bool IsSet(int propertyKey)
         {
             if (HasKey(propertyKey))
                 return true;
@@ -111,7 +111,7 @@ namespace ComponentPro.Word
         /// These are the scalar defaults by key. Keys 1 and 3 have no case because they are
         /// composites. Any key without a case throws NotImplementedException.
         /// </summary>
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key)
             {

@@ -1,5 +1,5 @@
 // Written from its callers in 048, 049 and 113 (no part holds it). The keys are those of 049's CharacterFormatMapper,
-// which turns each into a field of the .doc run record, and of the callers' c_VFX/HasKey tests: 1 colour, 2 font,
+// which turns each into a field of the .doc run record, and of the callers' IsSet/HasKey tests: 1 colour, 2 font,
 // 3 size, 4 bold, 5 italic, 6 strike, 7 underline, 9 background, 10 sub/superscript, 14 double strike, 18 spacing,
 // 50-55 shadow to small caps, 58-60 the bidi toggles, 61 bidi font, 62 bidi size, 63 highlight, 67 border, 68-70
 // the ASCII, East Asian and other fonts, 71 outline, 73/75 languages, 79, 80 shading colour, 81 texture, 99 complex
@@ -319,7 +319,7 @@ namespace ComponentPro.Word
 
         internal bool c_d618f17f(int key)
         {
-            return c_VFX(key);
+            return IsSet(key);
         }
 
         internal string c_378a9403()
@@ -569,9 +569,9 @@ namespace ComponentPro.Word
             if (!(value is byte))
                 return value is bool && (bool)value;
             bool inherited = false;
-            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.c_VFX(key))
+            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.IsSet(key))
                 inherited = c_Z30.CharacterFormat.GetToggle(key);
-            else if (BaseFormat is CharacterFormat && BaseFormat.c_VFX(key))
+            else if (BaseFormat is CharacterFormat && BaseFormat.IsSet(key))
                 inherited = ((CharacterFormat)BaseFormat).GetToggle(key);
             return (byte)value == 129 ? !inherited : inherited;
         }
@@ -600,13 +600,13 @@ namespace ComponentPro.Word
         }
 
         /// <summary>True when the run sets the key: in its store, or in the sprms a .doc gave it (loaded now).</summary>
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             LoadProperty(key);
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             // A run's or paragraph mark's value that neither it nor its character style sets is its paragraph
             // style's (a .doc run holds only its own sprms); the defaults below stand after it.

@@ -438,7 +438,7 @@ namespace ComponentPro.Word
                 {
                     if (inTableCell)
                     {
-                        Writer.c_H5A.c_JVW = tableNestingLevel;
+                        Writer.c_H5A.TableDepth = tableNestingLevel;
                     }
                     if (previous is Paragraph)
                     {
@@ -468,8 +468,8 @@ namespace ComponentPro.Word
                 {
                     // Items inside a cell are marked as being in a table at the current nesting
                     // depth before they are written.
-                    writer.c_H5A.c_LVW = true;
-                    Writer.c_H5A.c_JVW = tableNestingLevel;
+                    writer.c_H5A.InTable = true;
+                    Writer.c_H5A.TableDepth = tableNestingLevel;
                 }
                 previous = items[i];
                 if (previous is Paragraph)
@@ -913,10 +913,10 @@ namespace ComponentPro.Word
                     {
                         TableCell cell = row.Cells[j];
                         Writer.c_G4A.c_CUW.c_KXB();
-                        Writer.c_H5A.c_JVW = tableNestingLevel;
+                        Writer.c_H5A.TableDepth = tableNestingLevel;
                         ProcessBodyItems((BodyItemCollection)cell.ChildNodes, true);
                         c_YZA.c_TWW(cell.c_FLW, Writer.c_G4A);
-                        Writer.c_H5A.c_JVW = tableNestingLevel;
+                        Writer.c_H5A.TableDepth = tableNestingLevel;
                         Writer.c_GYW(tableNestingLevel);
                         // Bookmark ends waiting for this cell are written after the cell mark,
                         // then cleared so they do not carry into the next cell.
@@ -927,19 +927,19 @@ namespace ComponentPro.Word
                         pendingBookmarkEnds.Clear();
                     }
                     // Outer rows and nested rows set different row-end flags. Only nesting level 1
-                    // uses c_JYW, and deeper levels use c_KYW and c_MYW.
+                    // uses IsTableRowEnd, and deeper levels use InInnerTableCell and IsInnerTableRowEnd.
                     if (tableNestingLevel == 1)
                     {
-                        Writer.c_H5A.c_LVW = true;
-                        Writer.c_H5A.c_JYW = true;
-                        Writer.c_H5A.c_JVW = tableNestingLevel;
+                        Writer.c_H5A.InTable = true;
+                        Writer.c_H5A.IsTableRowEnd = true;
+                        Writer.c_H5A.TableDepth = tableNestingLevel;
                     }
                     else
                     {
-                        Writer.c_H5A.c_LVW = true;
-                        Writer.c_H5A.c_JVW = tableNestingLevel;
-                        Writer.c_H5A.c_KYW = true;
-                        Writer.c_H5A.c_MYW = true;
+                        Writer.c_H5A.InTable = true;
+                        Writer.c_H5A.TableDepth = tableNestingLevel;
+                        Writer.c_H5A.InInnerTableCell = true;
+                        Writer.c_H5A.IsInnerTableRowEnd = true;
                     }
                     ProcessRowFormat(Writer, row, table);
                     Writer.c_NYW(tableNestingLevel, cellCount);
@@ -956,7 +956,7 @@ namespace ComponentPro.Word
             {
                 bool hasTableProperties = (row.RowFormat.c_QYW == null) ? false : true;
                 ApplyTableRowFormat(Writer, row, table, hasTableProperties);
-                writer.c_H5A.c_JVW = tableNestingLevel;
+                writer.c_H5A.TableDepth = tableNestingLevel;
             }
             else
             {
@@ -2087,12 +2087,12 @@ namespace ComponentPro.Word
         {
             if (listFormat.c_W7W)
             {
-                writer.c_H5A.c_X7W();
+                writer.c_H5A.RemoveListNumbering();
                 return;
             }
             else if (listFormat.c_Y7W)
             {
-                writer.c_H5A.c_Z7W();
+                writer.c_H5A.SetNoListNumbering();
                 return;
             }
         }
@@ -2102,7 +2102,7 @@ namespace ComponentPro.Word
             bool isSpecialList = listFormat.CurrentListStyle.c_B8W;
             if (isSpecialList)
             {
-                writer.c_H5A.c_X7W();
+                writer.c_H5A.RemoveListNumbering();
                 return;
             }
 

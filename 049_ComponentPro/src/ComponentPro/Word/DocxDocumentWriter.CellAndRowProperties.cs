@@ -348,12 +348,12 @@ internal partial class DocxDocumentWriter
 
             // cantSplit is written only when property 106 is present and breaking across pages is
             // off. When the property is absent, nothing is written.
-            if (row.RowFormat.c_VFX(106) && !row.RowFormat.IsBreakAcrossPages)
+            if (row.RowFormat.IsSet(106) && !row.RowFormat.IsBreakAcrossPages)
             {
                 this._writer.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 this._writer.WriteEndElement();
             }
-            if (row.RowFormat.c_VFX(105))
+            if (row.RowFormat.IsSet(105))
             {
                 // In a right-to-left row the jc value is mirrored: Right is written as "left", and
                 // the default is written as "right". Center stays the same.

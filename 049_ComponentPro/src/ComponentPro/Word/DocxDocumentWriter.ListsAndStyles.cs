@@ -532,7 +532,7 @@ namespace ComponentPro.Word
 		private void SaveTableStyleCellProperties(TableStyleCellFormat format)
 		{
 			_writer.WriteStartElement("tcPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			if (!format.c_N4X.c_LVX && format.c_VFX(1))
+			if (!format.c_N4X.c_LVX && format.IsSet(1))
 			{
 				_writer.WriteStartElement("tcBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				setBorders(format.c_N4X, 8);
@@ -546,7 +546,7 @@ namespace ComponentPro.Word
 				_writer.WriteStartElement("noWrap", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				_writer.WriteEndElement();
 			}
-			if (!format.c_GDY.c_LVX && format.c_VFX(3))
+			if (!format.c_GDY.c_LVX && format.IsSet(3))
 			{
 				_writer.WriteStartElement("tcMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				setTablePaddings(format.c_GDY);
@@ -574,7 +574,7 @@ namespace ComponentPro.Word
 				_writer.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				_writer.WriteEndElement();
 			}
-			if (format.c_VFX(1))
+			if (format.IsSet(1))
 			{
 				_writer.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				// The spacing is held in points and multiplied by 20 to get dxa (twentieths of a
@@ -583,7 +583,7 @@ namespace ComponentPro.Word
 				_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
 				_writer.WriteEndElement();
 			}
-			if (format.c_VFX(5))
+			if (format.IsSet(5))
 			{
 				_writer.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				switch (format.c_PZW)
@@ -607,19 +607,19 @@ namespace ComponentPro.Word
 		{
 			_writer.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// Band sizes are written only for formats owned by a table style.
-			if (format.c_NLW is c_A1A && format.c_VFX(5))
+			if (format.c_NLW is c_A1A && format.IsSet(5))
 			{
 				_writer.WriteStartElement("tblStyleRowBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_BDY.ToString());
 				_writer.WriteEndElement();
 			}
-			if (format.c_NLW is c_A1A && format.c_VFX(4))
+			if (format.c_NLW is c_A1A && format.IsSet(4))
 			{
 				_writer.WriteStartElement("tblStyleColBandSize", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				_writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_DDY.ToString());
 				_writer.WriteEndElement();
 			}
-			if (format.c_VFX(9))
+			if (format.IsSet(9))
 			{
 				_writer.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				switch (format.c_PZW)
@@ -636,21 +636,21 @@ namespace ComponentPro.Word
 				}
 				_writer.WriteEndElement();
 			}
-			if (format.c_VFX(6))
+			if (format.IsSet(6))
 			{
 				_writer.WriteStartElement("tblCellSpacing", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				_writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_EDY * 20f));
 				_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
 				_writer.WriteEndElement();
 			}
-			if (format.c_VFX(7))
+			if (format.IsSet(7))
 			{
 				_writer.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				_writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_EQC(format.c_FDY * 20f));
 				_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
 				_writer.WriteEndElement();
 			}
-			if (!format.c_N4X.c_LVX && format.c_VFX(1))
+			if (!format.c_N4X.c_LVX && format.IsSet(1))
 			{
 				_writer.WriteStartElement("tblBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				setBorders(format.c_N4X, 8);
@@ -658,7 +658,7 @@ namespace ComponentPro.Word
 			}
 			// The shading precedes the cell margins in tblPr.
 			SaveTableStyleShading(format);
-			if (!format.c_GDY.c_LVX && format.c_VFX(3))
+			if (!format.c_GDY.c_LVX && format.IsSet(3))
 			{
 				_writer.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				setTablePaddings(format.c_GDY);
@@ -669,7 +669,7 @@ namespace ComponentPro.Word
 
 		private void SaveTableStyleShading(TableStyleCellFormat format)
 		{
-			if (format.c_VFX(6) || format.c_VFX(7) || format.c_VFX(8))
+			if (format.IsSet(6) || format.IsSet(7) || format.IsSet(8))
 			{
 				_writer.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				string value = GetShadingPatternValue(format.c_AWX);
@@ -702,7 +702,7 @@ namespace ComponentPro.Word
 		{
 			// This overload checks keys 10 to 12 for table formats, while the cell overload checks
 			// 6 to 8.
-			if (format.c_VFX(10) || format.c_VFX(11) || format.c_VFX(12))
+			if (format.IsSet(10) || format.IsSet(11) || format.IsSet(12))
 			{
 				_writer.WriteStartElement("shd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 				string value = GetShadingPatternValue(format.c_AWX);

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
     internal partial class DocxDocumentWriter
     {
         /// <summary>
-        /// Writes the paragraph properties the format itself sets (c_VFX; inherited values are left to the style and
+        /// Writes the paragraph properties the format itself sets (IsSet; inherited values are left to the style and
         /// defaults they come from) in the order the schema wants them: keep with next, keep lines, page break before,
         /// widow control, the paragraph's (or the style's, SaveStyle's numberingStyle) list numbering, tab stops, right-to-left, spacing (before, after and line,
         /// in twips; a multiple line spacing in 240ths of a line), indentation (left, right, first line or hanging)
@@ -32,9 +32,9 @@ namespace ComponentPro.Word
             saveTabs(format.Tabs);
             WriteSetToggle(format, ParagraphFormat.c_NEY, "bidi", format.Bidi);
 
-            bool before = format.c_VFX(ParagraphFormat.c_AEZ);
-            bool after = format.c_VFX(ParagraphFormat.c_CEZ);
-            bool line = format.c_VFX(ParagraphFormat.c_EEZ) && format.LineSpacing > 0;
+            bool before = format.IsSet(ParagraphFormat.c_AEZ);
+            bool after = format.IsSet(ParagraphFormat.c_CEZ);
+            bool line = format.IsSet(ParagraphFormat.c_EEZ) && format.LineSpacing > 0;
             if (before || after || line)
             {
                 _writer.WriteStartElement("spacing", WordprocessingNamespace);
@@ -64,9 +64,9 @@ namespace ComponentPro.Word
                 _writer.WriteEndElement();
             }
 
-            bool left = format.c_VFX(ParagraphFormat.c_UBZ);
-            bool right = format.c_VFX(ParagraphFormat.c_YDZ);
-            bool first = format.c_VFX(ParagraphFormat.c_ZDZ);
+            bool left = format.IsSet(ParagraphFormat.c_UBZ);
+            bool right = format.IsSet(ParagraphFormat.c_YDZ);
+            bool first = format.IsSet(ParagraphFormat.c_ZDZ);
             if (left || right || first)
             {
                 _writer.WriteStartElement("ind", WordprocessingNamespace);
@@ -84,7 +84,7 @@ namespace ComponentPro.Word
                 _writer.WriteEndElement();
             }
 
-            if (format.c_VFX(ParagraphFormat.c_WDZ))
+            if (format.IsSet(ParagraphFormat.c_WDZ))
             {
                 switch (format.HorizontalAlignment)
                 {
@@ -99,7 +99,7 @@ namespace ComponentPro.Word
         // A toggle the format (a paragraph's or a run's) sets: on as the bare element, off with val 0.
         private void WriteSetToggle(FormatBase format, int key, string name, bool on)
         {
-            if (!format.c_VFX(key))
+            if (!format.IsSet(key))
                 return;
             _writer.WriteStartElement(name, WordprocessingNamespace);
             if (!on)

@@ -10,7 +10,7 @@ namespace ComponentPro.Word
         private const string WordprocessingNamespace = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
 
         /// <summary>
-        /// Writes the run's properties (w:rPr) the format itself sets (c_VFX; inherited values are left to the style
+        /// Writes the run's properties (w:rPr) the format itself sets (IsSet; inherited values are left to the style
         /// and defaults they come from), in the schema's order: character style, fonts, the toggles (written off as
         /// well, where the format turns off what it would inherit), colour, spacing, position, size (in half points),
         /// highlight (c_TCZ's name), underline (GetUnderlineValue), shading, vertical alignment.
@@ -22,18 +22,18 @@ namespace ComponentPro.Word
             _writer.WriteStartElement("rPr", WordprocessingNamespace);
             if (!string.IsNullOrEmpty(format.CharStyleName))
                 WriteValue("rStyle", styleIdOf(format.CharStyleName));
-            if (format.c_VFX(2) || format.c_VFX(68) || format.c_VFX(69) || format.c_VFX(61))
+            if (format.IsSet(2) || format.IsSet(68) || format.IsSet(69) || format.IsSet(61))
             {
                 _writer.WriteStartElement("rFonts", WordprocessingNamespace);
-                string ascii = format.c_VFX(68) ? format.FontNameAscii : format.FontName;
+                string ascii = format.IsSet(68) ? format.FontNameAscii : format.FontName;
                 if (!string.IsNullOrEmpty(ascii))
                 {
                     _writer.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
                     _writer.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
                 }
-                if (format.c_VFX(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
+                if (format.IsSet(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
                     _writer.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
-                string complex = format.c_VFX(61) ? format.FontNameBidi : format.FontName;
+                string complex = format.IsSet(61) ? format.FontNameBidi : format.FontName;
                 if (!string.IsNullOrEmpty(complex))
                     _writer.WriteAttributeString("cs", WordprocessingNamespace, complex);
                 _writer.WriteEndElement();
@@ -51,23 +51,23 @@ namespace ComponentPro.Word
             WriteSetToggle(format, 51, "emboss", format.Emboss);
             WriteSetToggle(format, 52, "imprint", format.Engrave);
             WriteSetToggle(format, 53, "vanish", format.Hidden);
-            if (format.c_VFX(1))
+            if (format.IsSet(1))
                 WriteValue("color", format.TextColor.IsEmpty ? "auto" : ToHexColor(format.TextColor));
-            if (format.c_VFX(18))
+            if (format.IsSet(18))
                 WriteValue("spacing", ((int)Math.Round(format.CharacterSpacing * 20)).ToString(CultureInfo.InvariantCulture));
-            if (format.c_VFX(11))
+            if (format.IsSet(11))
                 WriteValue("position", ((int)Math.Round(format.Position * 2)).ToString(CultureInfo.InvariantCulture));
-            if (format.c_VFX(3))
+            if (format.IsSet(3))
                 WriteValue("sz", ((int)Math.Round(format.FontSize * 2)).ToString(CultureInfo.InvariantCulture));
-            if (format.c_VFX(62))
+            if (format.IsSet(62))
                 WriteValue("szCs", ((int)Math.Round(format.FontSizeBidi * 2)).ToString(CultureInfo.InvariantCulture));
-            if (format.c_VFX(63) && !format.HighlightColor.IsEmpty)
+            if (format.IsSet(63) && !format.HighlightColor.IsEmpty)
                 WriteValue("highlight", c_TCZ(format.HighlightColor));
-            if (format.c_VFX(7))
+            if (format.IsSet(7))
                 WriteValue("u", GetUnderlineValue(format.UnderlineStyle));
-            if (format.c_VFX(9) && !format.TextBackgroundColor.IsEmpty)
+            if (format.IsSet(9) && !format.TextBackgroundColor.IsEmpty)
                 WriteValue("shd", null, ToHexColor(format.TextBackgroundColor));
-            if (format.c_VFX(10))
+            if (format.IsSet(10))
             {
                 switch (format.SubSuperScript)
                 {

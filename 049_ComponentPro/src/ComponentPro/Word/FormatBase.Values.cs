@@ -86,17 +86,17 @@ namespace ComponentPro.Word
 
         internal bool ContainsKey(int key)
         {
-            return c_VFX(key);
+            return IsSet(key);
         }
 
         internal bool c_FFX(int key)
         {
-            return c_VFX(key);
+            return IsSet(key);
         }
 
         internal bool HasValue(int key)
         {
-            return c_VFX(key);
+            return IsSet(key);
         }
 
         /// <summary>The value of the key: this format's, else the base format's, else the default.</summary>

@@ -33,7 +33,7 @@ namespace ComponentPro.Word
         internal SprmCollection sprms;		// Collection of sprms. 
         #endregion
 		#region Protected methods
-        internal abstract object c_ZQ2(int key);
+        internal abstract object GetDefaultValue(int key);
 
         #endregion
         #region Internal methods
@@ -105,7 +105,7 @@ namespace ComponentPro.Word
                 // The type-specific default is the last fallback, used only when every earlier
                 // source gave null.
                 if (val == null)
-                    val = c_ZQ2(key);
+                    val = GetDefaultValue(key);
 
                 return val;
             }
@@ -346,7 +346,7 @@ namespace ComponentPro.Word
 				this.OwnerFormat.OnChange(format, propKey);
 		}
 
-        internal virtual bool c_VFX(int key)
+        internal virtual bool IsSet(int key)
         {
             return false;
         }
@@ -604,7 +604,7 @@ namespace ComponentPro.Word
 
             if (format != null && !Properties.ContainsKey(fullKey) && format.CharStyle != null)
             {
-                if (format.CharStyle.CharacterFormat.c_VFX(key))
+                if (format.CharStyle.CharacterFormat.IsSet(key))
                     return true;
             }
 

@@ -191,12 +191,12 @@ namespace ComponentPro.Word
             c_Y7W = false;
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key)
             {

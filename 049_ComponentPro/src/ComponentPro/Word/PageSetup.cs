@@ -114,12 +114,12 @@ namespace ComponentPro.Word
             return pageSize;
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return null;
         }

@@ -224,12 +224,12 @@ namespace ComponentPro.Word
 
         internal bool HasBackColor()
         {
-            return c_VFX(c_BU0) && !BackColor.IsEmpty;
+            return IsSet(c_BU0) && !BackColor.IsEmpty;
         }
 
         internal bool HasShading()
         {
-            return c_VFX(c_WBZ) || c_VFX(c_XBZ);
+            return IsSet(c_WBZ) || IsSet(c_XBZ);
         }
 
         /// <summary>True when the flag under the key is set on this format.</summary>
@@ -276,7 +276,7 @@ namespace ComponentPro.Word
         Text = 2
     }
 
-    /// <summary>The keys of a paragraph format's properties, as the writers test them with c_VFX.</summary>
+    /// <summary>The keys of a paragraph format's properties, as the writers test them with IsSet.</summary>
     internal static class ParagraphFormatProperty
     {
         internal const int Bidi = ParagraphFormat.c_NEY;

@@ -62,7 +62,7 @@ namespace ComponentPro.Word {
 			get {
 				// With no local value and no record, c_U1Z stores an empty collection locally
 				// without writing records, so repeated reads return the same instance.
-				if(!c_VFX(ParagraphFormat.c_T1Z))
+				if(!IsSet(ParagraphFormat.c_T1Z))
 					c_U1Z(); 
 				return (TabCollection) GetPropValue(ParagraphFormat.c_T1Z); 
 			}
@@ -229,11 +229,11 @@ namespace ComponentPro.Word {
 
 		/// <summary>
 		/// Any missing key or stored value outside 0 to 9 reads as BodyText. This includes the 255
-		/// default from c_ZQ2.
+		/// default from GetDefaultValue.
 		/// </summary>
 		public OutlineLevel OutlineLevel {
 			get {
-				if(!c_VFX(ParagraphFormat.c_TDZ)) return OutlineLevel.BodyText;
+				if(!IsSet(ParagraphFormat.c_TDZ)) return OutlineLevel.BodyText;
 				byte val=(byte)GetPropValue(ParagraphFormat.c_TDZ);
 				if(val>=(byte)0 && val<=(byte)9)
 					return (OutlineLevel)Enum.ToObject(typeof(OutlineLevel),val);
@@ -373,7 +373,7 @@ namespace ComponentPro.Word {
 		/// Defaults for keys with no stored value. Keys not listed here, including the border key,
 		/// throw ArgumentException.
 		/// </summary>
-		internal override object c_ZQ2(int key) {
+		internal override object GetDefaultValue(int key) {
 			switch(key){ 
 				case ParagraphFormat.c_WDZ :
 					return ComponentPro.Word.HorizontalAlignment.Left;
@@ -510,33 +510,33 @@ namespace ComponentPro.Word {
 				writer.WriteAttribute("ColumnBreakAfter",this.ColumnBreakAfter);
 			if(c_VT2!=null)
 				return;
-			if(c_VFX(ParagraphFormat.c_NEY))
+			if(IsSet(ParagraphFormat.c_NEY))
 				writer.WriteAttribute("Bidi",Bidi);
-			if(c_VFX(ParagraphFormat.c_WDZ))
+			if(IsSet(ParagraphFormat.c_WDZ))
 				writer.WriteAttribute("HrAlignment",this.HorizontalAlignment);
-			if(c_VFX(ParagraphFormat.c_UBZ))
+			if(IsSet(ParagraphFormat.c_UBZ))
 				writer.WriteAttribute("LeftIndent",LeftIndent);
-			if(c_VFX(ParagraphFormat.c_YDZ))
+			if(IsSet(ParagraphFormat.c_YDZ))
 				writer.WriteAttribute("RightIndent",RightIndent);
-			if(c_VFX(ParagraphFormat.c_ZDZ))
+			if(IsSet(ParagraphFormat.c_ZDZ))
 				writer.WriteAttribute("FirstLineIndent",FirstLineIndent);
-			if(c_VFX(ParagraphFormat.c_FDZ))
+			if(IsSet(ParagraphFormat.c_FDZ))
 				writer.WriteAttribute("Keep",Keep);
-			if(c_VFX(ParagraphFormat.c_AEZ))
+			if(IsSet(ParagraphFormat.c_AEZ))
 				writer.WriteAttribute("BeforeSpacing",BeforeSpacing);
-			if(c_VFX(ParagraphFormat.c_CEZ))
+			if(IsSet(ParagraphFormat.c_CEZ))
 				writer.WriteAttribute("AfterSpacing",AfterSpacing);
-			if(c_VFX(ParagraphFormat.c_EDZ))
+			if(IsSet(ParagraphFormat.c_EDZ))
 				writer.WriteAttribute("KeepFollow",KeepFollow);
-			if(c_VFX(ParagraphFormat.c_KDZ))
+			if(IsSet(ParagraphFormat.c_KDZ))
 				writer.WriteAttribute("WidowControl",WidowControl);
-			if(c_VFX(ParagraphFormat.c_GDZ))
+			if(IsSet(ParagraphFormat.c_GDZ))
 				writer.WriteAttribute("PageBreakBefore",PageBreakBefore);
 			if (!BackColor.IsEmpty)
 				writer.WriteAttribute("BackColor",BackColor);
-			if(c_VFX(ParagraphFormat.c_EEZ))
+			if(IsSet(ParagraphFormat.c_EEZ))
 				writer.WriteAttribute("LineSpacing",LineSpacing);
-			if(c_VFX(ParagraphFormat.c_H62))
+			if(IsSet(ParagraphFormat.c_H62))
 				writer.WriteAttribute("LineSpacingRule",LineSpacingRule);
 			if (c_WUN!=System.Drawing.Color.Empty)
 				writer.WriteAttribute("ForeColor",c_WUN);
@@ -638,7 +638,7 @@ namespace ComponentPro.Word {
 				ParagraphFormat source=format as ParagraphFormat;
 				if(source.c_NF0==null)
 					return;
-				c_NF0.c_T32=source.c_NF0;
+				c_NF0.Parent=source.c_NF0;
 			}
 		}
 
@@ -646,7 +646,7 @@ namespace ComponentPro.Word {
 		/// True when the key is held locally or its record exists. Keys that GetSprmOption maps to
 		/// int.MaxValue can only be found locally.
 		/// </summary>
-		internal override bool c_VFX(int key) {
+		internal override bool IsSet(int key) {
 			
 			if(HasKey(key)){
 				return true;
@@ -682,16 +682,16 @@ namespace ComponentPro.Word {
 		}
 
 		/// <summary>
-		/// On a local miss, the parent format's props are linked through c_T32 and queried by
+		/// On a local miss, the parent format's props are linked through Parent and queried by
 		/// record code.
 		/// </summary>
 		internal bool c_VL1(int key) {
-			bool flag=c_VFX(key);
+			bool flag=IsSet(key);
 			if(!flag){
 				if(c_UEY!=null){
 					int num=GetSprmOption(key);
-					c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
-					if(c_NF0.c_VFX(num))
+					c_NF0.Parent=(c_UEY as ParagraphFormat).c_NF0;
+					if(c_NF0.IsSet(num))
 						return true;
 				}
 			}
@@ -706,10 +706,10 @@ namespace ComponentPro.Word {
 			if(!flag){
 				if(c_UEY!=null){
 					int num=GetSprmOption(key);
-					c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
+					c_NF0.Parent=(c_UEY as ParagraphFormat).c_NF0;
 					if(c_NF0.c_CUW.c_S3W(key)){
 						bool hasValue=c_NF0.c_CUW[num].c_O72;
-						if(c_NF0.c_VFX(num)){
+						if(c_NF0.IsSet(num)){
 							if(hasValue)
 								return true;
 						}
@@ -727,8 +727,8 @@ namespace ComponentPro.Word {
 			if(paraProps.c_CUW[0xC64D]!=null || paraProps.c_CUW[0x442D]!=null)
 				return true;
 			if(c_UEY!=null){
-				c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
-				if(c_NF0.c_VFX(0xC64D) || c_NF0.c_VFX(0x442D))
+				c_NF0.Parent=(c_UEY as ParagraphFormat).c_NF0;
+				if(c_NF0.IsSet(0xC64D) || c_NF0.IsSet(0x442D))
 					return true;
 			}
 			return false;
@@ -805,13 +805,13 @@ namespace ComponentPro.Word {
 		}
 
 		/// <summary>
-		/// When a parent format exists, its props are linked through c_T32 before any lookup. Each
+		/// When a parent format exists, its props are linked through Parent before any lookup. Each
 		/// simple case returns without storing anything when its record is absent, so the default
-		/// from c_ZQ2 stays in effect.
+		/// from GetDefaultValue stays in effect.
 		/// </summary>
 		private void LoadProperty(int key){					
 			if(c_UEY!=null){
-				c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
+				c_NF0.Parent=(c_UEY as ParagraphFormat).c_NF0;
 			}
 			switch(key){
 				case ParagraphFormat.c_WDZ :
@@ -900,7 +900,7 @@ namespace ComponentPro.Word {
 				case ParagraphFormat.c_TDZ:
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_TDZ]=paraProps.c_L92;
+					this[ParagraphFormat.c_TDZ]=paraProps.OutlineLevel;
 					break;
 				case ParagraphFormat.c_RDZ:
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)

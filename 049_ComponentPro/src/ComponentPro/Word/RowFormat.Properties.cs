@@ -10,7 +10,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Keys share one value store with the keys of TablePositioning, so a new key must not
-        /// clash with any key used through GetValue or c_ZQ2 here. TextureStyleKey (110) and
+        /// clash with any key used through GetValue or GetDefaultValue here. TextureStyleKey (110) and
         /// PatternColorKey (111) already reuse the numbers of VertPositionAbsKey and
         /// HorizPositionKey.
         /// </summary>
@@ -72,7 +72,7 @@ namespace ComponentPro.Word
         /// <summary>Gets or sets background (shading) color of the row. </summary>
         public System.Drawing.Color BackColor
         {
-            // The cast needs a stored value or a default from c_ZQ2 for this key; a key with no
+            // The cast needs a stored value or a default from GetDefaultValue for this key; a key with no
             // default there throws ArgumentOutOfRangeException.
             get { return (System.Drawing.Color)GetValue(BackColorKey); }
             set { SetValue(BackColorKey, value); }
@@ -182,7 +182,7 @@ namespace ComponentPro.Word
             get
             {
                 // The stored value is in twentieths of a point and converts to points, e.g. 360
-                // gives 18. Int16.MinValue marks "not stored", so the default from c_ZQ2 applies
+                // gives 18. Int16.MinValue marks "not stored", so the default from GetDefaultValue applies
                 // instead.
                 if (!HasKey(WidthBeforeKey)) {
                     Int16 width = ReadWidthBefore();
@@ -322,7 +322,7 @@ namespace ComponentPro.Word
             return Int16.MinValue;
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             switch (key) {
                 // Borders and paddings always exist as composite objects, so having the key in
@@ -435,7 +435,7 @@ namespace ComponentPro.Word
         }
         #endregion
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key) {
                 case CellSpacingKey:
@@ -529,7 +529,7 @@ namespace ComponentPro.Word
             }
             base.c_EU1(writer);
 
-            // Each field is written only when it differs from its default in c_ZQ2, and the reader
+            // Each field is written only when it differs from its default in GetDefaultValue, and the reader
             // only sets fields it finds, so a missing field comes back as the default.
             if (this.CellSpacing != -1f) {
                 writer.WriteAttribute("CellSpacing", this.CellSpacing);

@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     {
         #region Constants
         /// <summary>
-        /// These key numbers match the literals used in the properties and in c_ZQ2.
+        /// These key numbers match the literals used in the properties and in GetDefaultValue.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal const int HeightKey = 1;
@@ -79,7 +79,7 @@ namespace ComponentPro.Word
             IsPropertyUpdated(propertyKey);
         }
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override bool c_VFX(int propertyKey)
+        internal override bool IsSet(int propertyKey)
         {
             if (HasKey(propertyKey))
                 return true;
@@ -92,7 +92,7 @@ namespace ComponentPro.Word
         /// and has height -1F. Any key without a case throws.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key)
             {

@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         internal const int DistanceFromRightKey = 118;
 
         /// <summary>
-        /// Matches the 9-point left and right default that RowFormat.c_ZQ2 returns.
+        /// Matches the 9-point left and right default that RowFormat.GetDefaultValue returns.
         /// </summary>
         internal const float DefaultDistance = 9;
         
@@ -149,10 +149,10 @@ namespace ComponentPro.Word
             c_B0A.c_SC3(ownerRowFormat.TableProperties, this);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             // Defaults come from the owner so both classes report the same values.
-            return ownerRowFormat.c_ZQ2(key);
+            return ownerRowFormat.GetDefaultValue(key);
         }
     }
 }

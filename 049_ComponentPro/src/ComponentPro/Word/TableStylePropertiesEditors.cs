@@ -10,12 +10,12 @@ namespace ComponentPro.Word
         {
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return null;
         }
@@ -27,12 +27,12 @@ namespace ComponentPro.Word
         {
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return null;
         }
@@ -44,12 +44,12 @@ namespace ComponentPro.Word
         {
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return null;
         }

@@ -30,9 +30,9 @@ namespace ComponentPro.Word
         internal bool c_LDY { get { return (bool)this[4]; } set { this[4] = value; } }
         internal RowAlignment c_PZW { get { return (RowAlignment)this[5]; } set { this[5] = value; } }
 
-        internal override bool c_VFX(int key) { return HasKey(key); }
+        internal override bool IsSet(int key) { return HasKey(key); }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key)
             {
@@ -65,7 +65,7 @@ namespace ComponentPro.Word
         internal Color c_AAL { get { return (Color)this[11]; } set { this[11] = value; } }
         internal TextureStyle c_AWX { get { return (TextureStyle)this[12]; } set { this[12] = value; } }
 
-        internal override bool c_VFX(int key) { return HasKey(key); }
+        internal override bool IsSet(int key) { return HasKey(key); }
 
         protected internal override void EnsureComposites()
         {
@@ -83,7 +83,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key)
             {

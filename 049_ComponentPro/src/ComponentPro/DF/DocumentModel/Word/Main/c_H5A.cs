@@ -23,7 +23,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// here returns the parent's value, and the chain ends at a hard-coded default when this is
         /// null.
         /// </summary>
-        private c_H5A c_FU5;//Parent object
+        private c_H5A parent;//Parent object
         /// <summary>
         /// All reads and writes go through this object's property set; the parameterless
         /// constructor gives a fresh empty one, so nothing is inherited unless a parent is
@@ -56,21 +56,21 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         internal c_H5A(Papx c_YL6, c_H5A c_XN6)
         {
             c_QN6 = c_YL6;
-            this.c_FU5 = c_XN6;
+            this.parent = c_XN6;
         }
 
         /// <summary>
         /// 父级修改（段落格式缓存）对象
         /// </summary>
-        internal c_H5A c_T32
+        internal c_H5A Parent
         {
             get
             {
-                return this.c_FU5;
+                return this.parent;
             }
             set
             {
-                this.c_FU5 = value;
+                this.parent = value;
             }
         }
 
@@ -107,7 +107,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // Unset alignment falls back to the parent's value, or 0 at the top of the chain;
                 // the value goes through a byte, so only the low 8 bits of the enum are kept.
-                byte toGet = this.c_FU5 != null ? (byte)this.c_FU5.c_LK2 : (byte)0;
+                byte toGet = this.parent != null ? (byte)this.parent.c_LK2 : (byte)0;
                 return (JustificationCode)this.c_CUW.GetByte(0x2403, toGet);
             }
             set
@@ -123,7 +123,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_S82 : false;
+                bool toGet = this.parent != null ? this.parent.c_S82 : false;
                 return this.c_CUW.GetToggle(0x2405, toGet);
             }
             set
@@ -139,7 +139,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_T82 : false;
+                bool toGet = this.parent != null ? this.parent.c_T82 : false;
                 return this.c_CUW.GetToggle(0x2406, toGet);
             }
             set
@@ -155,7 +155,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_U82 : false;
+                bool toGet = this.parent != null ? this.parent.c_U82 : false;
                 return this.c_CUW.GetToggle(0x2407, toGet);
             }
             set
@@ -171,7 +171,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_D92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_D92 : (Int16)0;
                 return this.c_CUW.GetInt16(0x8411, toGet);
             }
             set
@@ -189,7 +189,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_Z82 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_Z82 : (Int16)0;
                 return this.c_CUW.GetInt16(0x840f, toGet);
             }
             set
@@ -205,7 +205,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_B92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_B92 : (Int16)0;
                 Int16 result = this.c_CUW.GetInt16(0x840e, toGet);
                 return result;
             }
@@ -222,7 +222,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_F92 : (UInt16)0;
+                UInt16 toGet = this.parent != null ? this.parent.c_F92 : (UInt16)0;
                 return this.c_CUW.GetUInt16(0xa413, toGet);
             }
             set
@@ -238,7 +238,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_G92 : (UInt16)0;
+                UInt16 toGet = this.parent != null ? this.parent.c_G92 : (UInt16)0;
                 return this.c_CUW.GetUInt16(0xa414, toGet);
             }
             set
@@ -254,7 +254,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_W92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_W92 : (Int16)0;
                 return this.c_CUW.GetInt16(0x442d, toGet);
             }
         }
@@ -285,7 +285,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] toGet = this.c_FU5 != null ? this.c_FU5.c_U92 : null;
+                Byte[] toGet = this.parent != null ? this.parent.c_U92 : null;
                 // A stored byte array replaces the parent's array as a whole; the two are never
                 // merged.
                 Byte[] result = this.c_CUW.GetOperand(0xc64d);
@@ -326,7 +326,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_V82 : false;
+                bool toGet = this.parent != null ? this.parent.c_V82 : false;
                 return this.c_CUW.GetToggle(0x2431, toGet);
             }
             set
@@ -358,7 +358,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 // -1 marks "no list" when nothing is set on this object or any parent.
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_R8W : (Int16)(-1);
+                Int16 toGet = this.parent != null ? this.parent.c_R8W : (Int16)(-1);
                 return this.c_CUW.GetInt16(0x460b, toGet);
             }
             set
@@ -393,7 +393,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // The "not set" default is 255, and the same property ID 0x2640 is read by a
                 // second getter further down.
-                byte toGet = this.c_FU5 != null ? this.c_FU5.c_YN6 : (byte)255;
+                byte toGet = this.parent != null ? this.parent.c_YN6 : (byte)255;
                 return this.c_CUW.GetByte(0x2640, toGet);
             }
         }
@@ -405,7 +405,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                byte toGet = this.c_FU5 != null ? this.c_FU5.c_THX : (byte)0;
+                byte toGet = this.parent != null ? this.parent.c_THX : (byte)0;
                 return this.c_CUW.GetByte(0x260a, toGet);
             }
             set
@@ -434,7 +434,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// 判断该段落格式缓存的段落是否属于某个编号列表
         /// </summary>
         /// <returns>true - 属于某个编号列表; false - 不属于某个编号列表</returns>
-        internal bool c_RZ3
+        internal bool IsInList
         {
             get
             {
@@ -532,7 +532,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                byte toGet = this.c_FU5 != null ? this.c_FU5.c_W82 : (byte)0;
+                byte toGet = this.parent != null ? this.parent.c_W82 : (byte)0;
                 return this.c_CUW.GetByte(0x245b, toGet);
             }
             set
@@ -548,7 +548,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                byte toGet = this.c_FU5 != null ? this.c_FU5.c_X82 : (byte)0;
+                byte toGet = this.parent != null ? this.parent.c_X82 : (byte)0;
                 return this.c_CUW.GetByte(0x245c, toGet);
             }
             set
@@ -560,11 +560,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 大纲级别[Sprm:9792 BYTE]
         /// </summary>
-        internal byte c_L92
+        internal byte OutlineLevel
         {
             get
             {
-                byte toGet = this.c_FU5 != null ? this.c_FU5.c_L92 : (byte)255;
+                byte toGet = this.parent != null ? this.parent.OutlineLevel : (byte)255;
                 return this.c_CUW.GetByte(0x2640, toGet);
             }
             set
@@ -604,7 +604,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_YFY : false;
+                bool toGet = this.parent != null ? this.parent.c_YFY : false;
                 return this.c_CUW.GetToggle(0x246d, toGet);
             }
             set
@@ -620,7 +620,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_OF1 : false;
+                bool toGet = this.parent != null ? this.parent.c_OF1 : false;
                 return this.c_CUW.GetToggle(0x2441, toGet);
             }
             set
@@ -637,7 +637,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 // The top-of-chain default is 2, not 0 as for most other properties here.
-                byte toGet = this.c_FU5 != null ? (byte)this.c_FU5.c_QF0 : (byte)2;
+                byte toGet = this.parent != null ? (byte)this.parent.c_QF0 : (byte)2;
                 return (JustificationCode)this.c_CUW.GetByte(0x2461, toGet);
             }
             set
@@ -653,7 +653,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_E92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_E92 : (Int16)0;
                 return this.c_CUW.GetInt16(0x8460, toGet);
             }
             set
@@ -669,7 +669,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_A92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_A92 : (Int16)0;
                 return this.c_CUW.GetInt16(0x845e, toGet);
             }
             set
@@ -685,7 +685,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_C92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_C92 : (Int16)0;
                 Int16 result = this.c_CUW.GetInt16(0x845d, toGet);
                 return result;
             }
@@ -1019,11 +1019,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// MinLineHeightSpecified: 行跳距
         /// </summary>
-        internal bool c_LVW
+        internal bool InTable
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_LVW : false;
+                bool toGet = this.parent != null ? this.parent.InTable : false;
                 return this.c_CUW.GetToggle(0x2416, toGet);
             }
             set
@@ -1040,11 +1040,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// MaxLineHeightSpecified: 行间距以"单倍"（而非"倍数"）为基础
         /// </summary>
-        internal bool c_JYW
+        internal bool IsTableRowEnd
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_JYW : false;
+                bool toGet = this.parent != null ? this.parent.IsTableRowEnd : false;
                 // Both entries fall back to the same inherited value, and the result is true only
                 // when 0x2417 and 0x2416 are both in effect; setting 0x2417 alone can still read
                 // back false.
@@ -1063,7 +1063,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_EO6 : (UInt16)0;
+                UInt16 toGet = this.parent != null ? this.parent.c_EO6 : (UInt16)0;
                 return this.c_CUW.GetUInt16(0x9601, toGet);
             }
             set
@@ -1079,7 +1079,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_TZ3 : (UInt16)0;
+                UInt16 toGet = this.parent != null ? this.parent.c_TZ3 : (UInt16)0;
                 // The stored unsigned value is read as signed and its magnitude returned; for
                 // example a stored 0xFFF6 (-10) reads back as 10. A stored 0x8000 overflows the
                 // negation and comes back as 0x8000.
@@ -1099,7 +1099,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                UInt16 toGet = this.c_FU5 != null ? this.c_FU5.c_GO6 : (UInt16)0;
+                UInt16 toGet = this.parent != null ? this.parent.c_GO6 : (UInt16)0;
                 return this.c_CUW.GetUInt16(0x9602, toGet);
             }
             set
@@ -1180,7 +1180,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 转换到hugePapx存储
         /// </summary>
-        internal int c_JVW
+        internal int TableDepth
         {
             get
             {
@@ -1200,7 +1200,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// additional space as determined by the use contextual spacing paragraph proprety
         /// </summary>
-        internal bool c_KYW
+        internal bool InInnerTableCell
         {
             get
             {
@@ -1216,7 +1216,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 行间距以"单倍"（而非"倍数"）为基础
         /// </summary>
-        internal bool c_MYW
+        internal bool IsInnerTableRowEnd
         {
             get
             {
@@ -1235,7 +1235,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_VZ3 : false;
+                bool toGet = this.parent != null ? this.parent.c_VZ3 : false;
                 return this.c_CUW.GetToggle(0x3403, toGet);
             }
 
@@ -1252,7 +1252,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                bool toGet = this.c_FU5 != null ? this.c_FU5.c_WZ3 : false;
+                bool toGet = this.parent != null ? this.parent.c_WZ3 : false;
                 return this.c_CUW.GetToggle(0x3466, toGet);
             }
 
@@ -1269,7 +1269,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = (Int16)(this.c_FU5 != null ? (int)this.c_FU5.c_UZ3 : 0);
+                Int16 toGet = (Int16)(this.parent != null ? (int)this.parent.c_UZ3 : 0);
                 return (JustificationCode)this.c_CUW.GetInt16(0x5400, toGet);
             }
             set
@@ -1294,8 +1294,8 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     return BitConverter.ToInt16(sprmRawValue, 1);
                 else
                 {
-                    if (this.c_FU5 != null)
-                        return this.c_FU5.c_XZ3;
+                    if (this.parent != null)
+                        return this.parent.c_XZ3;
                     return toGet;
                 }
 
@@ -1319,7 +1319,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_K62 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_K62 : (Int16)0;
                 return this.c_CUW.GetInt16(0x8418, toGet);
             }
             set
@@ -1335,7 +1335,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_M62 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_M62 : (Int16)0;
                 return this.c_CUW.GetInt16(0x8419, toGet);
             }
             set
@@ -1351,7 +1351,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Int16 toGet = this.c_FU5 != null ? this.c_FU5.c_RO6 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.c_RO6 : (Int16)0;
                 return this.c_CUW.GetInt16(0x841a, toGet);
             }
             set
@@ -1367,7 +1367,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                byte toGet = this.c_FU5 != null ? this.c_FU5.c_TO6 : (byte)0;
+                byte toGet = this.parent != null ? this.parent.c_TO6 : (byte)0;
                 return this.c_CUW.GetByte(0x261b, toGet);
             }
             set
@@ -1441,7 +1441,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                short toGet = this.c_FU5 != null ? this.c_FU5.c_VO6 : (short)0;
+                short toGet = this.parent != null ? this.parent.c_VO6 : (short)0;
                 return this.c_CUW.GetInt16(0x442b, toGet);
             }
             set
@@ -1457,7 +1457,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                short toGet = this.c_FU5 != null ? this.c_FU5.c_XO6 : (short)0;
+                short toGet = this.parent != null ? this.parent.c_XO6 : (short)0;
                 return this.c_CUW.GetInt16(0x842f, toGet);
             }
             set
@@ -1656,7 +1656,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 删除寄存器属性（0x460B和0x260A）
         /// </summary>
-        internal void c_X7W()
+        internal void RemoveListNumbering()
         {
             for (int j = this.c_CUW.c_XTY.Count, i = 0; i < j; i++)
             {
@@ -1675,7 +1675,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 强制设置“有序列表，无级别”属性
         /// </summary>
-        internal void c_Z7W()
+        internal void SetNoListNumbering()
         {
             c_Y5A sprmR = this.c_CUW[0x460b];
             if (sprmR == null)
@@ -1684,7 +1684,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 this.c_CUW.c_XTY.Add(sprmR);
             }
             // The list index and list level are both set to 0, creating the entries if needed; 0
-            // fails the c_RZ3 test, so the paragraph then reads as not belonging to a numbered
+            // fails the IsInList test, so the paragraph then reads as not belonging to a numbered
             // list.
             sprmR.c_X8W = 0;
             sprmR = this.c_CUW[0x260a];
@@ -1732,11 +1732,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// 返回某个段落修改属性是否存在（时间可逆）
         /// </summary>
         /// <param name="c_HKV">段落属性</param>
-        internal bool c_VFX(int c_HKV)
+        internal bool IsSet(int c_HKV)
         {
             // The parent is queried even when a local entry exists; the result is true if this
             // object or any ancestor holds the property.
-            bool toGet = this.c_FU5 != null ? this.c_FU5.c_VFX(c_HKV) : false;
+            bool toGet = this.parent != null ? this.parent.IsSet(c_HKV) : false;
             if (this.c_CUW[c_HKV] == null)
             {
                 return toGet;
