@@ -1017,7 +1017,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         #endregion
 
         /// <summary>
-        /// MinLineHeightSpecified: 行跳距
+        /// Whether the paragraph is in a table (sprmPFInTable, 0x2416).
         /// </summary>
         internal bool InTable
         {
@@ -1038,7 +1038,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// MaxLineHeightSpecified: 行间距以"单倍"（而非"倍数"）为基础
+        /// Whether the paragraph ends a table row (sprmPFTtp, 0x2417, with 0x2416).
         /// </summary>
         internal bool IsTableRowEnd
         {
@@ -1178,7 +1178,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 转换到hugePapx存储
+        /// The table nesting depth (sprmPItap, 0x6649); 1 when not set.
         /// </summary>
         internal int TableDepth
         {
@@ -1198,7 +1198,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// additional space as determined by the use contextual spacing paragraph proprety
+        /// Whether the paragraph is in a nested table's cell (sprmPFInnerTableCell, 0x244B).
         /// </summary>
         internal bool InInnerTableCell
         {
@@ -1214,7 +1214,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 行间距以"单倍"（而非"倍数"）为基础
+        /// Whether the paragraph ends a nested table's row (sprmPFInnerTtp, 0x244C).
         /// </summary>
         internal bool IsInnerTableRowEnd
         {
