@@ -1,4 +1,4 @@
-// Written from their callers (c_H5A, PageBorders, ParagraphFormatMapper, DocTableRowConverter, SectionPropertyConverter): the .doc border, shading, spacing and tab records.
+// Written from their callers (ParagraphFormatCache, PageBorders, ParagraphFormatMapper, DocTableRowConverter, SectionPropertyConverter): the .doc border, shading, spacing and tab records.
 using System;
 using System.Drawing;
 using ComponentPro.Word;

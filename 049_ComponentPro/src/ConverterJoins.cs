@@ -19,11 +19,11 @@ internal static class c_A0A
     }
 }
 
-/// <summary>A table row's properties (the table definition TableRowProperties, the row's BorderSet, the paragraph run's c_H5A) and
+/// <summary>A table row's properties (the table definition TableRowProperties, the row's BorderSet, the paragraph run's ParagraphFormatCache) and
 /// the model's row, row format and positioning. c_TFX reads into the model, c_QTW writes out of it.</summary>
 internal static class c_B0A
 {
-    internal static void c_TFX(c_H5A source, RowFormat format)
+    internal static void c_TFX(ParagraphFormatCache source, RowFormat format)
     {
         DocTableRowConverter.Export(source, format);
     }
@@ -38,7 +38,7 @@ internal static class c_B0A
         DocTableRowConverter.ExportCellWidths(source, row);
     }
 
-    internal static void c_QTW(c_H5A target, RowFormat format)
+    internal static void c_QTW(ParagraphFormatCache target, RowFormat format)
     {
         DocTableRowConverter.Import(target, format);
     }

@@ -11,7 +11,7 @@ using System;
 internal static class DocTableRowConverter
 {
     #region ** Export
-    public static void Export(c_H5A source, RowFormat format)
+    public static void Export(ParagraphFormatCache source, RowFormat format)
     {
         format.c_CUW = source.c_CUW;
         if (format.c_CUW != null && format.c_CUW.c_S3W(13316) && format.c_CUW[13316].c_O72 && format.c_KWY != null)
@@ -39,7 +39,7 @@ internal static class DocTableRowConverter
     }
     #endregion
     #region ** Import
-    public static void Import(c_H5A target, RowFormat format)
+    public static void Import(ParagraphFormatCache target, RowFormat format)
     {
         if (format.c_CUW == null)
             return;

@@ -7,17 +7,17 @@ using ComponentPro.Word;
 
 internal static class c_ZZA
 {
-    internal static void c_TFX(c_H5A source, ParagraphFormat format)
+    internal static void c_TFX(ParagraphFormatCache source, ParagraphFormat format)
     {
         ParagraphFormatMapper.ReadParagraphFormat(source, format);
     }
 
-    internal static void c_QTW(c_H5A target, ParagraphFormat format, Paragraph paragraph)
+    internal static void c_QTW(ParagraphFormatCache target, ParagraphFormat format, Paragraph paragraph)
     {
         ParagraphFormatMapper.WriteFormat(target, format, paragraph);
     }
 
-    internal static void c_QTW(c_H5A target, TableRow row)
+    internal static void c_QTW(ParagraphFormatCache target, TableRow row)
     {
         ParagraphFormatMapper.WriteFormat(target, row);
     }
@@ -27,7 +27,7 @@ internal static class c_ZZA
         ParagraphFormatMapper.ReadBorder(source, border);
     }
 
-    internal static void c_JS2(int key, object value, c_H5A target, ParagraphFormat format)
+    internal static void c_JS2(int key, object value, ParagraphFormatCache target, ParagraphFormat format)
     {
         ParagraphFormatMapper.SetProperty(key, value, target, format);
     }

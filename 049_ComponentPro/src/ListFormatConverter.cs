@@ -232,7 +232,7 @@ internal class ListFormatConverter {
             levelData.c_PW2.c_V73 = val16;
         }
         if (levelData.c_R73 == null) {
-            levelData.c_R73 = new c_H5A();
+            levelData.c_R73 = new ParagraphFormatCache();
         }
         c_ZZA.c_QTW(levelData.c_R73, level.ParagraphFormat, null);
     }

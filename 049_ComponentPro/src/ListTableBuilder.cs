@@ -13,10 +13,10 @@ using ComponentPro.Word;
 internal class ListTableBuilder
 {
     private readonly c_KNA lists;
-    private readonly c_H5A paragraph;
+    private readonly ParagraphFormatCache paragraph;
     internal readonly Dictionary<string, short> c_M8W = new Dictionary<string, short>();
 
-    internal ListTableBuilder(c_KNA lists, c_H5A paragraphProperties)
+    internal ListTableBuilder(c_KNA lists, ParagraphFormatCache paragraphProperties)
     {
         this.lists = lists;
         paragraph = paragraphProperties;

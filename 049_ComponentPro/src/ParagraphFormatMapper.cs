@@ -84,12 +84,12 @@ class ParagraphFormatMapper
 	/// </remarks>
 	/// <param name="format">The document paragraph format to which the attributes are set.</param>
 	/// <param name="source">The wplib paragraph format to get the attribute values from.</param>
-	public static void ReadParagraphFormat(c_H5A source, ComponentPro.Word.ParagraphFormat format)
+	public static void ReadParagraphFormat(ParagraphFormatCache source, ComponentPro.Word.ParagraphFormat format)
 	{
 		format.c_CUW = source.c_CUW;
 	}
 	
-	public static void WriteFormat(c_H5A target, ComponentPro.Word.ParagraphFormat format, ComponentPro.Word.Paragraph paragraph)
+	public static void WriteFormat(ParagraphFormatCache target, ComponentPro.Word.ParagraphFormat format, ComponentPro.Word.Paragraph paragraph)
 	{
 		if (format.c_CUW == null)
 		{
@@ -178,7 +178,7 @@ class ParagraphFormatMapper
 		}
 	}
 	
-	public static void WriteFormat(c_H5A target, ComponentPro.Word.TableRow row)
+	public static void WriteFormat(ParagraphFormatCache target, ComponentPro.Word.TableRow row)
 	{
 		// Raw row data is parsed only when it holds 1 to 399 bytes. Anything else is ignored, and
 		// only the explicit row properties below apply.
@@ -222,7 +222,7 @@ class ParagraphFormatMapper
 	/// <remarks>
 	///   Paragraph format property mapping between Wplib and Doc model.
 	/// </remarks>
-	internal static void SetProperty(int propertyId, object value, c_H5A target, ComponentPro.Word.ParagraphFormat format)
+	internal static void SetProperty(int propertyId, object value, ParagraphFormatCache target, ComponentPro.Word.ParagraphFormat format)
 	{
 		LineSpacingDescriptor spacing;
 		LineSpacingDescriptor ruleSpacing;
@@ -354,7 +354,7 @@ class ParagraphFormatMapper
 		}
 	}
 
-	private static void WriteTabs(ComponentPro.Word.TabCollection tabs, c_H5A target)
+	private static void WriteTabs(ComponentPro.Word.TabCollection tabs, ParagraphFormatCache target)
 	{
 		if (tabs.Count > 0)
 		{
@@ -401,7 +401,7 @@ class ParagraphFormatMapper
 		}
 	}
 
-	private static void WriteBackColor(ComponentPro.Word.ParagraphFormat format, c_H5A target)
+	private static void WriteBackColor(ComponentPro.Word.ParagraphFormat format, ParagraphFormatCache target)
 	{
 		// When the colour is Empty, nothing is written and any existing shading is left as it is.
 		if (format.BackColor != System.Drawing.Color.Empty)
@@ -415,7 +415,7 @@ class ParagraphFormatMapper
 		}
 	}
 
-	private static void WriteBorders(ComponentPro.Word.BorderCollection borders, c_H5A target)
+	private static void WriteBorders(ComponentPro.Word.BorderCollection borders, ParagraphFormatCache target)
 	{
 		// A single border object is reused across all sides and assigned to each one by reference,
 		// so every side ends up pointing at the same object. That object holds the values from the

@@ -1,4 +1,4 @@
-// Written from their callers (c_H5A): the grpprl's signed, 32-bit and row-properties accessors.
+// Written from their callers (ParagraphFormatCache): the grpprl's signed, 32-bit and row-properties accessors.
 using System;
 
 internal partial class SprmList

@@ -155,7 +155,7 @@ internal class StyleSheetStyle
     internal StyleKind c_GYE = StyleKind.A;
     internal byte[] c_O4W;
     private c_G4A characterProperties;
-    private c_H5A paragraphProperties;
+    private ParagraphFormatCache paragraphProperties;
 
     internal StyleSheetStyle(StyleSheet styleSheet, string name)
     {
@@ -172,18 +172,18 @@ internal class StyleSheetStyle
         }
     }
 
-    internal c_H5A c_H5A
+    internal ParagraphFormatCache c_H5A
     {
         get
         {
-            if (paragraphProperties == null) paragraphProperties = new c_H5A();
+            if (paragraphProperties == null) paragraphProperties = new ParagraphFormatCache();
             return paragraphProperties;
         }
     }
 
     internal void c_YG8(c_G4A properties) { characterProperties = properties; }
 
-    internal void c_AH8(c_H5A properties) { paragraphProperties = properties; }
+    internal void c_AH8(ParagraphFormatCache properties) { paragraphProperties = properties; }
 }
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Written from their callers (c_H5A): the sprm's group and opcode under the names c_H5A reads.
+// Written from their callers (ParagraphFormatCache): the sprm's group and opcode under the names ParagraphFormatCache reads.
 using ComponentPro.Word;
 
 internal partial class c_Y5A

@@ -130,7 +130,7 @@ internal class ListLevelRecord
     internal FollowCharacterType c_H73;
     internal byte c_RestartLimit;
     internal byte c_Hic;
-    internal c_H5A c_R73;
+    internal ParagraphFormatCache c_R73;
     internal c_G4A c_PW2;
     internal string c_P73 = string.Empty;
 
@@ -159,7 +159,7 @@ internal class ListLevelRecord
         c_Hic = (byte)stream.ReadByte();
         byte[] papx = new byte[papxLength];
         stream.Read(papx, 0, papxLength);
-        c_R73 = new c_H5A();
+        c_R73 = new ParagraphFormatCache();
         c_R73.c_CUW.c_ZCC(papx, 0, papxLength);
         byte[] chpx = new byte[chpxLength];
         stream.Read(chpx, 0, chpxLength);

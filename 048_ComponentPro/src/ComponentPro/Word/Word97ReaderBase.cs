@@ -31,8 +31,8 @@ namespace ComponentPro.Word
 		private const int   FibWord2003  =  616;
 
 		private c_G4A paragraphProperties;
-		private c_H5A pieceProperties;
-		private c_H5A styledPieceProperties;
+		private ParagraphFormatCache pieceProperties;
+		private ParagraphFormatCache styledPieceProperties;
 		private BookmarkInfo[]  tableMarks;
 		private bool  positionSaved;
 		private long  savedPosition  = NotFound;
@@ -85,12 +85,12 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// 获取piece表的piece属性.
 		/// </summary>
-		public c_H5A c_H5A{ get { return pieceProperties; } }
+		public ParagraphFormatCache c_H5A{ get { return pieceProperties; } }
 
 		/// <summary>
 		/// 获取字符属性的piece表的piece属性.
 		/// </summary>
-		public c_H5A c_B27 { get { return styledPieceProperties; } }
+		public ParagraphFormatCache c_B27 { get { return styledPieceProperties; } }
 
 		/// <summary>
 		/// 获取word最末尾保存数据的PAPX FKP位置.
@@ -566,9 +566,9 @@ namespace ComponentPro.Word
 			c_EH8 = pieceSprms.c_AN6 ;
 			StyleSheetStyle fsFRSID = CurrentParagraphRsid;
 			//piece格式表
-			pieceProperties = new c_H5A(hugeSprms);
+			pieceProperties = new ParagraphFormatCache(hugeSprms);
 			//新建一个FRSID格式表的piece
-			styledPieceProperties = new c_H5A(hugeSprms,fsFRSID.c_H5A);
+			styledPieceProperties = new ParagraphFormatCache(hugeSprms,fsFRSID.c_H5A);
 		}
 
         #endregion

@@ -22,9 +22,9 @@ namespace ComponentPro.Word
 
         c_G4A c_G4A { get; }
 
-        c_H5A c_H5A { get; }
+        ParagraphFormatCache c_H5A { get; }
 
-        c_H5A c_B27 { get; }
+        ParagraphFormatCache c_B27 { get; }
 
         int c_BCX { get; set; }
 

@@ -28,7 +28,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets the highlight color of the OMath.
         /// </summary>
-        c_H5A c_H5A { get; set; }
+        ParagraphFormatCache c_H5A { get; set; }
 
         /// <summary>
         /// Gets or sets the text underline color of the OMath.

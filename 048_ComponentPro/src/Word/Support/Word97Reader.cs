@@ -707,7 +707,7 @@ namespace Word.Support {
             c_G4A characterFormat = new c_G4A(source.c_A16, c_MTW);
             style.c_YG8(characterFormat);
             if (source.c_B16 != null) {
-                c_H5A paragraphFormat = new c_H5A(source.c_B16);
+                ParagraphFormatCache paragraphFormat = new ParagraphFormatCache(source.c_B16);
                 style.c_AH8(paragraphFormat);
             }
         }

@@ -41,7 +41,7 @@ namespace CP.Word
         /// <summary>
         /// The current section style.
         /// </summary>
-        protected c_H5A c_PL8;
+        protected ParagraphFormatCache c_PL8;
         /// <summary>
         /// The character style.
         /// </summary>
@@ -132,7 +132,7 @@ namespace CP.Word
             }
         }
 
-        public c_H5A c_H5A
+        public ParagraphFormatCache c_H5A
         {
             get
             {
@@ -938,7 +938,7 @@ namespace CP.Word
                 c_NZ0 = new StyleSheet(true);
             this.c_PW2 = new c_G4A(c_NZ0);
             this.c_SP8 = new c_G4A(c_NZ0);
-            this.c_PL8 = new c_H5A();
+            this.c_PL8 = new ParagraphFormatCache();
 
             this.m_currentStyleIndex = c_NZ0.c_MJ8;
         }

@@ -311,8 +311,8 @@ namespace ComponentPro.Word
         ReaderElementType Body { get; }
         string Title { get; set; }
         c_G4A Info { get; }
-        c_H5A PrimaryList { get; }
-        c_H5A SecondaryList { get; }
+        ParagraphFormatCache PrimaryList { get; }
+        ParagraphFormatCache SecondaryList { get; }
         int CurrentIndex { get; set; }
         BookmarkInfo[] Items { get; }
         ReaderElementType CreateBody();

@@ -1427,7 +1427,7 @@ namespace ComponentPro.Word
             c_ZZA.c_QTW(writer.c_H5A, row);
             c_YZA.c_TWW(row.c_FLW, writer.c_G4A);
         }
-        private void CopyRowProperty(c_H5A paragraphProperties, ComponentPro.Word.RowFormat rowFormat)
+        private void CopyRowProperty(ParagraphFormatCache paragraphProperties, ComponentPro.Word.RowFormat rowFormat)
         {
             if (rowFormat.c_CUW != null && rowFormat.c_CUW.c_S3W(29801))
             {

@@ -46,7 +46,7 @@ namespace ComponentPro.Word {
 		internal const short c_XEZ = 72;
 		internal const short c_AFZ = 73;
 		internal const short c_CFZ = 74;
-		private c_H5A paraProps;
+		private ParagraphFormatCache paraProps;
 		private bool suppressChange;
 		private bool copySprmsOnWrite;
 		private bool extraFlag;
@@ -213,7 +213,7 @@ namespace ComponentPro.Word {
 			set { SetPropValue(ParagraphFormat.c_XBZ, value);}
 		}
 
-		internal c_H5A c_NF0 {
+		internal ParagraphFormatCache c_NF0 {
 			get { EnsureParaProps(); return paraProps; }
 		}
 
@@ -315,17 +315,17 @@ namespace ComponentPro.Word {
 
 		/// <summary>
 		/// Builds paraProps on first use. With no record set, a fresh one is created and adopted as
-		/// c_VT2. Otherwise the existing c_VT2 is attached to the new c_H5A, so reads and writes
+		/// c_VT2. Otherwise the existing c_VT2 is attached to the new ParagraphFormatCache, so reads and writes
 		/// share one record set.
 		/// </summary>
 		private void EnsureParaProps(){
 			if(paraProps==null){
 				if(c_VT2==null){
-					paraProps=new c_H5A();
+					paraProps=new ParagraphFormatCache();
 					c_VT2=paraProps.c_CUW;
 				}
 				else{
-					paraProps=new c_H5A();
+					paraProps=new ParagraphFormatCache();
 					paraProps.Papx.c_NY2=c_VT2;
 				}
 			}

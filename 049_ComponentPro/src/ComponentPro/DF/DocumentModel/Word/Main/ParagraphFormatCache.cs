@@ -10,7 +10,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
     /// 段落格式缓存：当EnableRevision=True时，段落格式属性修改将被记录成修订。缓存是指将被按照修订方式记录的段落格式修改集合。
     /// </summary>
     [CLSCompliant(false)]
-    internal class c_H5A
+    internal class ParagraphFormatCache
     {
         /// <summary>
         /// Number of six-slot entries used by the tab-descriptor properties below; those setters
@@ -23,7 +23,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// here returns the parent's value, and the chain ends at a hard-coded default when this is
         /// null.
         /// </summary>
-        private c_H5A parent;//Parent object
+        private ParagraphFormatCache parent;//Parent object
         /// <summary>
         /// All reads and writes go through this object's property set; the parameterless
         /// constructor gives a fresh empty one, so nothing is inherited unless a parent is
@@ -43,17 +43,17 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         private bool c_GU5 = true;
 
 
-        internal c_H5A()
+        internal ParagraphFormatCache()
         {
             c_QN6 = new Papx();
         }
 
-        internal c_H5A(Papx c_YL6)
+        internal ParagraphFormatCache(Papx c_YL6)
         {
             c_QN6 = c_YL6;
         }
 
-        internal c_H5A(Papx c_YL6, c_H5A c_XN6)
+        internal ParagraphFormatCache(Papx c_YL6, ParagraphFormatCache c_XN6)
         {
             c_QN6 = c_YL6;
             this.parent = c_XN6;
@@ -62,7 +62,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 父级修改（段落格式缓存）对象
         /// </summary>
-        internal c_H5A Parent
+        internal ParagraphFormatCache Parent
         {
             get
             {
