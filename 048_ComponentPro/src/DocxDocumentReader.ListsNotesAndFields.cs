@@ -898,7 +898,7 @@ internal partial class DocxDocumentReader
                                 WordField wField = para.Items.LastItem as WordField;
                                 if (wField.c_QFX.Contains(value))
                                 {
-                                    wField.c_NFX += c_ASX;
+                                    wField.FieldPattern += c_ASX;
                                 }
                             }
 
@@ -1017,7 +1017,7 @@ internal partial class DocxDocumentReader
                 c_J0Z(reader, new c_VXA(c_SUX), text);
                 // The runs of a NEXT field are read into a scratch paragraph and only their text
                 // is kept.
-                field.c_NFX = text.Text;
+                field.FieldPattern = text.Text;
             }
             else
             {

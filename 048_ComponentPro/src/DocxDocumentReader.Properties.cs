@@ -1074,7 +1074,7 @@ internal partial class DocxDocumentReader
         if (!(formatBase.c_NLW is ComponentPro.Word.ListLevel)) {
             ComponentPro.Word.CharacterFormat format = formatBase as ComponentPro.Word.CharacterFormat;
             ComponentPro.Word.Style characterStyle = c_U7Q.Styles.FindByName(format.CharStyleName) as ComponentPro.Word.Style;
-            ComponentPro.Word.CharacterFormat baseFormat = formatBase.c_UEY as ComponentPro.Word.CharacterFormat;
+            ComponentPro.Word.CharacterFormat baseFormat = formatBase.BaseFormat as ComponentPro.Word.CharacterFormat;
             bool inheritedValue = false;
 
             if (characterStyle != null && characterStyle.CharacterFormat.IsSet(propertyKey)) {

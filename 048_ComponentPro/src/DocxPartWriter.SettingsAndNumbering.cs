@@ -763,10 +763,10 @@ internal partial class DocxPartWriter
 
     private void WriteLevelOverrides(c_MZA formats)
     {
-        for (int i = formats.c_FAY.Count, j=0; j < i; j++)
+        for (int i = formats.OverrideLevels.Count, j=0; j < i; j++)
         {
-            // The level index is the position in c_FAY, not a value stored on the format itself.
-            WriteLevelOverride(j, formats.c_FAY[j]);
+            // The level index is the position in OverrideLevels, not a value stored on the format itself.
+            WriteLevelOverride(j, formats.OverrideLevels[j]);
         }
     }
 

@@ -101,7 +101,7 @@ internal partial class DocxPartWriter
     /// <summary>
     /// Decides whether a paragraph is right-to-left. The first level that sets Bidi explicitly
     /// wins, in this order: the paragraph's own format, then the style's format, then each base
-    /// format along the c_UEY chain. If no level sets it, or the style is null, the result is
+    /// format along the BaseFormat chain. If no level sets it, or the style is null, the result is
     /// false.
     /// </summary>
     private bool c_XDZ(ParagraphStyle style, ParagraphFormat format)
@@ -126,10 +126,10 @@ internal partial class DocxPartWriter
             }
             return true;
         }
-        // Walks the c_UEY chain until it ends or an entry is not a ParagraphFormat. Whichever
+        // Walks the BaseFormat chain until it ends or an entry is not a ParagraphFormat. Whichever
         // happens first ends the search with false.
-        for (ParagraphFormat baseFormat = style.ParagraphFormat.c_UEY as ParagraphFormat;
-            baseFormat != null; baseFormat = baseFormat.c_UEY as ParagraphFormat)
+        for (ParagraphFormat baseFormat = style.ParagraphFormat.BaseFormat as ParagraphFormat;
+            baseFormat != null; baseFormat = baseFormat.BaseFormat as ParagraphFormat)
         {
             if (baseFormat.IsSet(ParagraphFormatProperty.Bidi))
             {

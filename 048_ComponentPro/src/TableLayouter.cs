@@ -1041,7 +1041,7 @@ internal class TableLayouter : ElementLayouter
 		}
 		// Width is the distance between the grid offsets at the cell's first grid column and just
 		// past its span, divided by 20.
-		return (table.c_QXA[gridIndex + table.Rows[c_GK5].Cells[cellIndex].GridSpan] - table.c_QXA[gridIndex]) / 20f;
+		return (table.Columns[gridIndex + table.Rows[c_GK5].Cells[cellIndex].GridSpan] - table.Columns[gridIndex]) / 20f;
 	}
 
 	private float AdjustForCellPadding(float x)

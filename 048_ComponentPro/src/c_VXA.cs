@@ -165,7 +165,7 @@ internal partial class c_VXA
 		Style style = document.Styles.FindByName("Default Paragraph Font") as Style;
 		document.Styles.FindByName("Normal");
 		float result = 0f;
-		if (style != null && style.CharacterFormat.c_FFX(propertyKey))
+		if (style != null && style.CharacterFormat.IsSet(propertyKey))
 		{
 			result = style.CharacterFormat.FontSize;
 		}

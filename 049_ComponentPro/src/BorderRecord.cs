@@ -217,7 +217,7 @@ internal class TabStopChanges
     {
     }
 
-    internal TabStopChanges(c_Y5A sprm) : this(sprm.c_JT2, sprm.c_XFB == 0xC615)
+    internal TabStopChanges(c_Y5A sprm) : this(sprm.Operand, sprm.c_XFB == 0xC615)
     {
     }
 

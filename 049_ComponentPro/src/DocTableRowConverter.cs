@@ -227,25 +227,25 @@ internal static class DocTableRowConverter
                 gridPointer++;
                 descriptor.SetCellWidth(i, (short)Math.Round(row.Cells[i].Width));
             }
-            else if ((width == 0 || row.Cells[i].GridSpan > 1) && row.c_APW.c_QXA.Count != 0)
+            else if ((width == 0 || row.Cells[i].GridSpan > 1) && row.c_APW.Columns.Count != 0)
             {
                 short w = 0;
 
                 if (row.Cells[i].GridSpan != 1)
                 {
-                    if (row.c_APW.c_QXA.Count > row.Cells[i].GridSpan + gridPointer)
+                    if (row.c_APW.Columns.Count > row.Cells[i].GridSpan + gridPointer)
                     {
-                        w = (short)Math.Round(row.c_APW.c_QXA[row.Cells[i].GridSpan + gridPointer] - row.c_APW.c_QXA[gridPointer]);
+                        w = (short)Math.Round(row.c_APW.Columns[row.Cells[i].GridSpan + gridPointer] - row.c_APW.Columns[gridPointer]);
                         isFirstSpan = true;
                     }
                 }
                 else if (isFirstSpan)
                 {
-                    if (row.c_APW.c_QXA.Count > gridPointer + 1)
-                        w = (short)Math.Round(row.c_APW.c_QXA[gridPointer + 1] - row.c_APW.c_QXA[gridPointer]);
+                    if (row.c_APW.Columns.Count > gridPointer + 1)
+                        w = (short)Math.Round(row.c_APW.Columns[gridPointer + 1] - row.c_APW.Columns[gridPointer]);
                 }
-                else if (row.c_APW.c_QXA.Count > i + 1)
-                    w = (short)Math.Round(row.c_APW.c_QXA[i + 1] - row.c_APW.c_QXA[i]);
+                else if (row.c_APW.Columns.Count > i + 1)
+                    w = (short)Math.Round(row.c_APW.Columns[i + 1] - row.c_APW.Columns[i]);
 
                 // Moves the pointer by the span so the next cell starts at the correct grid
                 // column.

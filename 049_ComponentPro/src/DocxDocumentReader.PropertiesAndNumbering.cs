@@ -570,10 +570,10 @@ internal partial class DocxDocumentReader {
 			int level = int.Parse (levelText);
 			// A level index below the current count is inserted at that position; any higher index
 			// is appended at the end.
-			if (level < overrideStyle.c_FAY.Count) {
-				overrideStyle.c_FAY.c_ULW.Insert (level, levelFormat);
+			if (level < overrideStyle.OverrideLevels.Count) {
+				overrideStyle.OverrideLevels.c_ULW.Insert (level, levelFormat);
 			} else {
-				overrideStyle.c_FAY.c_JEC (levelFormat);
+				overrideStyle.OverrideLevels.c_JEC (levelFormat);
 			}
 			// Override content is read only when the ilvl attribute exists.
 			if (reader.LocalName == "lvlOverride") {

@@ -923,9 +923,9 @@ internal partial class DocxDocumentReader
                             break;
                         }
 
-                        // A 0 is added before the grid columns, so c_QXA holds one more entry than
+                        // A 0 is added before the grid columns, so Columns holds one more entry than
                         // there are gridCol elements.
-                        table.c_QXA.Add(0);
+                        table.Columns.Add(0);
                         ReadTableGrid(reader, table, false);
                         break;
                     case "tr":

@@ -813,7 +813,7 @@ internal partial class DocxDocumentWriter
 	}
 	/// <summary>
 	/// The paragraph's own setting of property 31 wins. If it is not set, the style's setting is
-	/// used, then each c_UEY format in turn. If the property is found nowhere, the paragraph is not
+	/// used, then each BaseFormat format in turn. If the property is found nowhere, the paragraph is not
 	/// bidirectional.
 	/// </summary>
 	private bool c_XDZ(ComponentPro.Word.ParagraphStyle paragraphStyle, ComponentPro.Word.ParagraphFormat paragraphFormat)
@@ -846,7 +846,7 @@ internal partial class DocxDocumentWriter
 		}
 		else
 		{
-			for (ComponentPro.Word.ParagraphFormat format = paragraphStyle.ParagraphFormat.c_UEY as ComponentPro.Word.ParagraphFormat; format != null; format = format.c_UEY as ComponentPro.Word.ParagraphFormat)
+			for (ComponentPro.Word.ParagraphFormat format = paragraphStyle.ParagraphFormat.BaseFormat as ComponentPro.Word.ParagraphFormat; format != null; format = format.BaseFormat as ComponentPro.Word.ParagraphFormat)
 			{
 				if (format.IsSet(31))
 				{

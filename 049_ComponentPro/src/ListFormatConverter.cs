@@ -324,14 +324,14 @@ internal class ListFormatConverter {
             if (lsfDataRecord.c_G83 != null && lsfDataRecord.c_FV2) {
                 ToListLevel(lsfDataRecord.c_G83,OverRideLevel.c_LAY, source, ilvl);
                 }
-                overrideStyle.c_FAY.c_JEC(OverRideLevel);
+                overrideStyle.OverrideLevels.c_JEC(OverRideLevel);
             }
         }
     internal static void FromOverrideStyle(c_MZA overrideStyle,ListOverrideRecord overrideData,StyleSheet  writer) {
             overrideData.c_TU2 = overrideStyle.c_TU2;
             overrideData.c_UU2 = overrideStyle.c_UU2;
-            for (int ilvl = 0; ilvl < overrideStyle.c_FAY.Count; ilvl++) {
-                ComponentPro.Word.OverrideLevelFormat OverRideLevel =overrideStyle.c_FAY[ilvl];
+            for (int ilvl = 0; ilvl < overrideStyle.OverrideLevels.Count; ilvl++) {
+                ComponentPro.Word.OverrideLevelFormat OverRideLevel =overrideStyle.OverrideLevels[ilvl];
                 // The new record is built with the flag that says whether it carries level data,
                 // and the flag is then stored again in c_FV2.
                 ListOverrideLevelRecord lsfDataRecord = new ListOverrideLevelRecord(OverRideLevel.c_KAY);

@@ -6,7 +6,7 @@ internal partial class SprmList
     // The operand as a signed 16-bit value (a new sprm gets its operand bytes even for 0).
     internal void c_TMG(int sprmCode, short value)
     {
-        GetOrAdd(sprmCode).c_JT2 = BitConverter.GetBytes(value);
+        GetOrAdd(sprmCode).Operand = BitConverter.GetBytes(value);
     }
 
     // A number set in the operand size the opcode gives (one, two, three or four bytes; four where it is variable).
@@ -19,7 +19,7 @@ internal partial class SprmList
             length = 4;
         byte[] operand = new byte[length];
         Array.Copy(bytes, operand, length);
-        sprm.c_JT2 = operand;
+        sprm.Operand = operand;
     }
 
     // The operand as a 32-bit value, or the default when the sprm is absent.

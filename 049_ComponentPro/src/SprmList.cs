@@ -206,14 +206,14 @@ internal partial class SprmList : BinaryRecord, IEnumerable
 
     internal void c_TMG(int sprmCode, byte[] value)
     {
-        GetOrAdd(sprmCode).c_JT2 = value;
+        GetOrAdd(sprmCode).Operand = value;
     }
 
     // The operand bytes of the sprm, or null when it is absent.
     internal byte[] GetOperand(int sprmCode)
     {
         c_Y5A sprm = this[sprmCode];
-        return sprm == null ? null : sprm.c_JT2;
+        return sprm == null ? null : sprm.Operand;
     }
 
     public IEnumerator GetEnumerator()

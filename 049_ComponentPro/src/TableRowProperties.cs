@@ -140,7 +140,7 @@ internal class TableRowProperties
             if (sprm.c_XFB == 0xD634) c_LC3.c_ZCC(sprm);
             else if (sprm.c_XFB == 0xD632)
             {
-                byte[] data = sprm.c_JT2;
+                byte[] data = sprm.Operand;
                 if (data == null || data.Length < 2) continue;
                 int offset = data.Length >= 7 ? data.Length - 6 : 0;
                 int first = data[offset], end = Math.Min((int)data[offset + 1], c_YL2.Length);
@@ -260,7 +260,7 @@ internal class CellPaddings
     /// <summary>Takes the sides the sprm sets.</summary>
     internal void c_ZCC(c_Y5A sprm)
     {
-        byte[] data = sprm.c_JT2;
+        byte[] data = sprm.Operand;
         if (data == null || data.Length < 6) return;
         int offset = data.Length >= 7 ? data.Length - 6 : 0;
         int sides = data[offset + 2];

@@ -1219,7 +1219,7 @@ internal class WordChunkWriter
         if (fieldInfo.c_RJA == ComponentPro.Word.FieldType.FieldExpression)
         {
             currentField.c_P2W = fieldCode;
-            currentField.c_NFX = "";
+            currentField.FieldPattern = "";
             currentField.FieldType = ComponentPro.Word.FieldType.FieldExpression;
         }
     }
@@ -1265,9 +1265,9 @@ internal class WordChunkWriter
     private void InsertTableOfContents(Word97ReaderBase reader)
     {
         fieldStack.Push(currentField);
-        ComponentPro.Word.TableOfContent tableOfContent = new ComponentPro.Word.TableOfContent(document, currentField.c_NFX);
+        ComponentPro.Word.TableOfContent tableOfContent = new ComponentPro.Word.TableOfContent(document, currentField.FieldPattern);
         document.c_PFX = tableOfContent;
-        tableOfContent.c_QFX = currentField.c_NFX;
+        tableOfContent.c_QFX = currentField.FieldPattern;
 
         c_YZA.c_MEX(reader, tableOfContent.c_K2W.CharacterFormat);
         CurrentParagraph.Items.Insert(CurrentParagraph.Items.Count, tableOfContent);

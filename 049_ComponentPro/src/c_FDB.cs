@@ -60,7 +60,6 @@ internal class c_FDB : TableStream
         if (story == StoryType.E && annotations != null) return annotations.c_WLC > 0;
         return HasStory(story);
     }
-    internal uint c_L77(uint cp) { return GetFileOffset(cp); }
     internal uint c_VH8(uint fc) { return GetCharacterPosition(fc); }
     internal Encoding c_XH8(long position) { return GetEncoding(position); }
     internal BookmarkInfo[] c_D27() { return GetBookmarks(); }

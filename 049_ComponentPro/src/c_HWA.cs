@@ -143,9 +143,6 @@ namespace ComponentPro.Word
         {
         }
 
-        /// <summary>The overridden levels.</summary>
-        internal ListOverrideLevelFormatCollection c_FAY { get { return OverrideLevels; } }
-
         /// <summary>The automatic numbering index and the options the .doc list override keeps.</summary>
         internal int c_TU2;
         internal int c_UU2;

@@ -67,7 +67,7 @@ internal class c_T5A
         private void AddColumnSprm(int code, int index, ushort value)
         {
             c_Y5A sprm = new c_Y5A(code);
-            sprm.c_JT2 = new byte[] { (byte)index, (byte)value, (byte)(value >> 8) };
+            sprm.Operand = new byte[] { (byte)index, (byte)value, (byte)(value >> 8) };
             sprms.c_JEC(sprm);
         }
 
@@ -120,7 +120,7 @@ internal class c_T5A
     /// <summary>A border sprm's border: four bytes in the older form, eight in the newer.</summary>
     internal BorderRecord c_FQQ(c_Y5A sprm)
     {
-        byte[] data = sprm.c_JT2;
+        byte[] data = sprm.Operand;
         if (data.Length == 4) return new BorderRecord(data, 0);
         BorderRecord border = new BorderRecord();
         if (data.Length >= 8) border.ReadBrc(data, 0);
@@ -193,7 +193,7 @@ internal class c_T5A
             for (int i = 0; i < count; i++) spaces[i] = spacing;
             foreach (c_Y5A sprm in sprms)
             {
-                byte[] data = sprm.c_JT2;
+                byte[] data = sprm.Operand;
                 if (data == null || data.Length < 3 || data[0] >= count) continue;
                 if (sprm.c_XFB == 0xF203) widths[data[0]] = BitConverter.ToUInt16(data, 1);
                 else if (sprm.c_XFB == 0xF204) spaces[data[0]] = BitConverter.ToUInt16(data, 1);

@@ -46,7 +46,7 @@ internal partial class c_Y5A : Sprm
     internal c_Y5A c_HBC()
     {
         c_Y5A copy = new c_Y5A(OpcodeValue);
-        copy.c_JT2 = c_JT2 == null ? null : (byte[])c_JT2.Clone();
+        copy.Operand = Operand == null ? null : (byte[])Operand.Clone();
         return copy;
     }
 
@@ -54,13 +54,6 @@ internal partial class c_Y5A : Sprm
     internal byte[] c_X23
     {
         get { return Operand; }
-    }
-
-    // The operand bytes.
-    internal byte[] c_JT2
-    {
-        get { return Operand; }
-        set { Operand = value; }
     }
 
     // The operand as a toggle.

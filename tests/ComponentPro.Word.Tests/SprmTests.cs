@@ -100,8 +100,8 @@ namespace ComponentPro.Word.Tests
             Assert.True(sprms.GetToggle(0x835, false));
             Assert.Equal((ushort)24, sprms.GetUInt16(0x4A43, 0));
             Assert.Equal(0x332211, sprms[0x6870].c_CDN);
-            Assert.Equal(new byte[] { 0xAA, 0xBB }, sprms[0xD608].c_JT2);
-            Assert.Equal(new byte[] { 0x05, 0x06 }, sprms[0xC634].c_JT2);
+            Assert.Equal(new byte[] { 0xAA, 0xBB }, sprms[0xD608].Operand);
+            Assert.Equal(new byte[] { 0x05, 0x06 }, sprms[0xC634].Operand);
             Assert.Equal(grpprl.Length, sprms.c_QYB);
             byte[] written = new byte[sprms.c_QYB];
             Assert.Equal(grpprl.Length, sprms.c_CBC(written, 0));

@@ -2064,9 +2064,9 @@ namespace ComponentPro.Word
             {
                 textColor = format.c_WUN;
             }
-            else if (format.c_UEY != null && format.c_UEY.IsSet(1) && !((format.c_UEY as ComponentPro.Word.CharacterFormat).TextColor).IsEmpty)
+            else if (format.BaseFormat != null && format.BaseFormat.IsSet(1) && !((format.BaseFormat as ComponentPro.Word.CharacterFormat).TextColor).IsEmpty)
             {
-                textColor = (format.c_UEY as ComponentPro.Word.CharacterFormat).TextColor;
+                textColor = (format.BaseFormat as ComponentPro.Word.CharacterFormat).TextColor;
             }
             else if (format.c_Z30 != null)
             {
@@ -2251,9 +2251,9 @@ namespace ComponentPro.Word
              {
                  fontSize = (format.Font.Size < 0.1 ? 0.1f : format.Font.Size);
              }
-             if (format.c_UEY != null && format.c_UEY.IsSet(3) && format.c_UEY.c_LVX)
+             if (format.BaseFormat != null && format.BaseFormat.IsSet(3) && format.BaseFormat.c_LVX)
              {
-                 fontSize = ((format.c_UEY as ComponentPro.Word.CharacterFormat).Font.Size < 0.1 ? 0.1f : (format.c_UEY as ComponentPro.Word.CharacterFormat).Font.Size);
+                 fontSize = ((format.BaseFormat as ComponentPro.Word.CharacterFormat).Font.Size < 0.1 ? 0.1f : (format.BaseFormat as ComponentPro.Word.CharacterFormat).Font.Size);
              }
              FontStyle fontStyle = format.Font.Style;
 

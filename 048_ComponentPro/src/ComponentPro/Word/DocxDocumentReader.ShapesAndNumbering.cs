@@ -815,10 +815,10 @@ namespace ComponentPro.Word
                 // An index within the current count inserts at that index; any larger index
                 // appends to the end.
                 int levelIndex = int.Parse(levelText);
-                if (levelIndex < overrides.c_FAY.Count)
-                    overrides.c_FAY.c_ULW.Insert(levelIndex, overrideLevel);
+                if (levelIndex < overrides.OverrideLevels.Count)
+                    overrides.OverrideLevels.c_ULW.Insert(levelIndex, overrideLevel);
                 else
-                    overrides.c_FAY.c_JEC(overrideLevel);
+                    overrides.OverrideLevels.c_JEC(overrideLevel);
 
                 if (reader.LocalName == "lvlOverride")
                     c_AAY(reader, overrideLevel);

@@ -17,9 +17,9 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("tblGrid", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             // An empty boundary list is skipped here, since the list writer indexes the first
             // element without checking.
-            if (table.c_QXA.Count != 0)
+            if (table.Columns.Count != 0)
             {
-                this.WriteTableGrid(table.c_QXA);
+                this.WriteTableGrid(table.Columns);
             }
             // tblGridChange is written inside tblGrid, after the current columns. It is written
             // only when c_CXY is set and the other boundary list has entries.

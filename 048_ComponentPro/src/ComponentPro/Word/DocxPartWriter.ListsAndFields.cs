@@ -281,7 +281,7 @@ namespace ComponentPro.Word
                         field.FieldType != FieldType.FieldFormula && field.FieldType != FieldType.FieldExpression)
                         field.c_P2W = this.c_V7Z + field.FieldValue + this.c_V7Z;
                     this.c_PH0(field.FieldValue);
-                    this.c_PH0(field.c_NFX);
+                    this.c_PH0(field.FieldPattern);
                     #endregion
                 }
                 this.c_VGR.WriteEndElement();

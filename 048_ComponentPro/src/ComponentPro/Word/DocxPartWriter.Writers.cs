@@ -239,7 +239,7 @@ namespace ComponentPro.Word
             float target = 0f;
             int result = 0;
             float targetValue = 0f, currentValue = 0f;
-            List<float> list = row.c_APW.c_QXA;
+            List<float> list = row.c_APW.Columns;
             float indent = row.RowFormat.LeftIndent * 20;
             for (int i = 1; i < list.Count; i++)
             {
@@ -271,7 +271,7 @@ namespace ComponentPro.Word
             Table table = cell.OwnerRow.c_APW;
             if (width == table.Width)
             {
-                return table.c_QXA.Count - 1;
+                return table.Columns.Count - 1;
             }
             int target = 1;
             TableCell previous = cell.PreviousSibling as TableCell;
@@ -281,12 +281,12 @@ namespace ComponentPro.Word
                 previous = previous.PreviousSibling as TableCell;
             }
             float currentWidth = width * 20f;
-            if (target >= table.c_QXA.Count)
+            if (target >= table.Columns.Count)
             {
                 return 1;
             }
-            float rightValue = table.c_QXA[target];
-            float leftValue = index > 0 ? table.c_QXA[target - 1] : table.c_QXA[0];
+            float rightValue = table.Columns[target];
+            float leftValue = index > 0 ? table.Columns[target - 1] : table.Columns[0];
             if (Math.Round(currentWidth, 2) <= Math.Round(rightValue - leftValue, 2))
             {
                 cell.c_VUY = 1;
@@ -296,11 +296,11 @@ namespace ComponentPro.Word
             int gridSpan = 1;
             while (currentWidth > (rightValue - leftValue))
             {
-                if (next == table.c_QXA.Count)
+                if (next == table.Columns.Count)
                 {
                     break;
                 }
-                rightValue = table.c_QXA[next];
+                rightValue = table.Columns[next];
                 gridSpan++;
                 next++;
             }
@@ -537,7 +537,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void FitGridToCells(Table table)
         {
-            List<float> grid = table.c_QXA;
+            List<float> grid = table.Columns;
             List<float> edges = new List<float> { 0f };
             foreach (TableRow row in table.Rows)
             {

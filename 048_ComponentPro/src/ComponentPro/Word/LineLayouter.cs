@@ -387,7 +387,7 @@ namespace ComponentPro.Word
                 listOverride = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary levelValues = null;
-            if (listOverride == null || listOverride.c_FAY.Count == 0)
+            if (listOverride == null || listOverride.OverrideLevels.Count == 0)
             {
                 levelValues = this.c_TZ0[listFormat.CustomStyleName] as HybridDictionary;
             }
@@ -438,7 +438,7 @@ namespace ComponentPro.Word
             HybridDictionary levelValues = null;
             // An override with no levels falls back to the list style's counters. This keeps its
             // numbering shared with the style's counters.
-            if (listOverride == null|| listOverride.c_FAY.Count==0)
+            if (listOverride == null|| listOverride.OverrideLevels.Count==0)
             {
                 levelValues = this.c_TZ0[listFormat.CustomStyleName] as HybridDictionary;
             }
@@ -451,7 +451,7 @@ namespace ComponentPro.Word
             if (levelValues == null)
             {
                 newValues = new HybridDictionary();
-                if (listOverride == null || listOverride.c_FAY.Count == 0)
+                if (listOverride == null || listOverride.OverrideLevels.Count == 0)
                 {
                     this.c_TZ0.Add(listFormat.CustomStyleName, newValues);
                     level = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
@@ -459,7 +459,7 @@ namespace ComponentPro.Word
                 else
                 {
                     this.c_TZ0.Add(listFormat.c_U9X, newValues);
-                    level = listOverride.c_FAY[listFormat.ListLevelNumber].c_LAY;
+                    level = listOverride.OverrideLevels[listFormat.ListLevelNumber].c_LAY;
                 }
                 // This is the first use of this list, so it starts a new counter table with this
                 // level only.
@@ -476,13 +476,13 @@ namespace ComponentPro.Word
                 return currentValue - 1;
             }
             ListLevel startLevel;
-            if (listOverride == null || listOverride.c_FAY.Count == 0)
+            if (listOverride == null || listOverride.OverrideLevels.Count == 0)
             {
                 startLevel = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
             }
             else
             {
-                startLevel = listOverride.c_FAY[listFormat.ListLevelNumber].c_LAY;
+                startLevel = listOverride.OverrideLevels[listFormat.ListLevelNumber].c_LAY;
             }
             // The list is known, but this level has not been used yet, so it starts from its own
             // StartAt.

@@ -337,11 +337,11 @@ namespace ComponentPro.Word
         {
             get
             {
-                return tocField.c_NFX;
+                return tocField.FieldPattern;
             }
             set
             {
-                tocField.c_NFX = value;
+                tocField.FieldPattern = value;
             }
         }
 
@@ -473,7 +473,7 @@ namespace ComponentPro.Word
         public TableOfContent(WordDocument doc, string switches)
             : this(doc)
         {
-            this.c_K2W.c_NFX = switches;
+            this.c_K2W.FieldPattern = switches;
             this.AnalyzeSwitches(); // Analyzes the properties.
         }
 
@@ -535,7 +535,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            string tocContent = this.c_K2W.c_NFX;
+            string tocContent = this.c_K2W.FieldPattern;
             // Splitting on backslash gives one token per switch. The first character of each token
             // is the switch letter.
             string[] fieldTokens = tocContent.Split(new char[] { '\\' });
@@ -622,7 +622,7 @@ namespace ComponentPro.Word
                 return;
             }
             // The parameters are changed...
-            this.c_K2W.c_NFX = string.Empty;
+            this.c_K2W.FieldPattern = string.Empty;
             if (useHeadingStyles)
             {
                 AppendOutlineSwitch();
@@ -643,7 +643,7 @@ namespace ComponentPro.Word
         {
             // Writes the levels as a quoted range, for example \o "1-3".
             string r = string.Format("\\o \"{0}-{1}\" ", this.lowerHeadingLevel, this.upperHeadingLevel);
-            this.c_K2W.c_NFX += r;
+            this.c_K2W.FieldPattern += r;
         }
 
         /// <summary>
@@ -653,7 +653,7 @@ namespace ComponentPro.Word
         {
             if (this.useHyperlinks)
             {
-                this.c_K2W.c_NFX += "\\h \\z ";
+                this.c_K2W.FieldPattern += "\\h \\z ";
             }
         }
 
@@ -664,7 +664,7 @@ namespace ComponentPro.Word
         {
             if (!this.includePageNumbers)
             {
-                this.c_K2W.c_NFX += ("\\" + NoPageNumbersSwitch + " ");
+                this.c_K2W.FieldPattern += ("\\" + NoPageNumbersSwitch + " ");
             }
         }
 
@@ -675,7 +675,7 @@ namespace ComponentPro.Word
         {
             if (!this.rightAlignPageNumbers)
             {
-                this.c_K2W.c_NFX += ("\\" + SeparatorSwitch + " \" \" ");
+                this.c_K2W.FieldPattern += ("\\" + SeparatorSwitch + " \" \" ");
             }
         }
 
@@ -686,7 +686,7 @@ namespace ComponentPro.Word
         {
             if (this.useOutlineLevels)
             {
-                this.c_K2W.c_NFX += ("\\" + OutlineLevelsSwitch + " ");
+                this.c_K2W.FieldPattern += ("\\" + OutlineLevelsSwitch + " ");
             }
         }
 
@@ -698,7 +698,7 @@ namespace ComponentPro.Word
             if (this.useTableEntryFields)
             {
                 // The table id is appended with no space or quotes of its own.
-                this.c_K2W.c_NFX += ("\\" + EntryFieldsSwitch + " " + tableId);
+                this.c_K2W.FieldPattern += ("\\" + EntryFieldsSwitch + " " + tableId);
             }
         }
 
@@ -711,17 +711,17 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            this.c_K2W.c_NFX += ("\\" + StylesSwitch + " \"");
+            this.c_K2W.FieldPattern += ("\\" + StylesSwitch + " \"");
             for (int i = lowerHeadingLevel; i <= upperHeadingLevel; i++)
             {
                 // Only levels whose style differs from the default name at that index are written.
                 // The pairs are written as name, separator, level, separator.
                 if (this.c_O50.ContainsKey(i) && Style.TocStyleNames.c_PM3[i] != c_O50[i].Name)
                 {
-                    this.c_K2W.c_NFX += (this.c_O50[i].Name + separator + i + separator);
+                    this.c_K2W.FieldPattern += (this.c_O50[i].Name + separator + i + separator);
                 }
             }
-            this.c_K2W.c_NFX += ("\"");
+            this.c_K2W.FieldPattern += ("\"");
         }
 
         /// <summary>
@@ -1619,9 +1619,9 @@ namespace ComponentPro.Word
             {
                 paraLeftIndent = (int)entryParagraph.ParagraphFormat.LeftIndent;
             }
-            else if (entryParagraph.ParagraphFormat.c_UEY != null && entryParagraph.ParagraphFormat.c_UEY.IsSet(2))
+            else if (entryParagraph.ParagraphFormat.BaseFormat != null && entryParagraph.ParagraphFormat.BaseFormat.IsSet(2))
             {
-                paraLeftIndent = (int)(entryParagraph.ParagraphFormat.c_UEY as ParagraphFormat).LeftIndent;
+                paraLeftIndent = (int)(entryParagraph.ParagraphFormat.BaseFormat as ParagraphFormat).LeftIndent;
             }
             DocumentRenderer measurer = new DocumentRenderer();
             double bulletLenght = measurer.c_RF3(range, range.Text).Width;
@@ -1653,7 +1653,7 @@ namespace ComponentPro.Word
                 oTC = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
-            if (oTC == null || oTC.c_FAY.Count == 0)
+            if (oTC == null || oTC.OverrideLevels.Count == 0)
             {
                 currlistItems = ListNumberingState[listFormat.CustomStyleName] as HybridDictionary;
             }
@@ -1700,7 +1700,7 @@ namespace ComponentPro.Word
                 oTC = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
-            if (oTC == null || oTC.c_FAY.Count == 0)
+            if (oTC == null || oTC.OverrideLevels.Count == 0)
             {
                 currlistItems = ListNumberingState[listFormat.CustomStyleName] as HybridDictionary;
             }
@@ -1712,7 +1712,7 @@ namespace ComponentPro.Word
             {
                 currlistItems = new HybridDictionary();
                 ListLevel levelInList;
-                if (oTC == null || oTC.c_FAY.Count == 0)
+                if (oTC == null || oTC.OverrideLevels.Count == 0)
                 {
                     ListNumberingState.Add(listFormat.CustomStyleName, currlistItems);
                     levelInList = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
@@ -1720,7 +1720,7 @@ namespace ComponentPro.Word
                 else
                 {
                     ListNumberingState.Add(listFormat.c_U9X, currlistItems);
-                    levelInList = oTC.c_FAY[listFormat.ListLevelNumber].c_LAY;
+                    levelInList = oTC.OverrideLevels[listFormat.ListLevelNumber].c_LAY;
                 }
                 currlistItems.Add(listFormat.ListLevelNumber, levelInList.StartAt + 1);
                 // The stored value is StartAt + 1 while StartAt - 1 is returned. Later calls
@@ -1738,13 +1738,13 @@ namespace ComponentPro.Word
                 return ret - 1;
             }
             ListLevel currentListLevel;
-            if (oTC == null || oTC.c_FAY.Count == 0)
+            if (oTC == null || oTC.OverrideLevels.Count == 0)
             {
                 currentListLevel = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
             }
             else
             {
-                currentListLevel = oTC.c_FAY[listFormat.ListLevelNumber].c_LAY;
+                currentListLevel = oTC.OverrideLevels[listFormat.ListLevelNumber].c_LAY;
             }
             currlistItems.Add(listFormat.ListLevelNumber, currentListLevel.StartAt + 1);
             return currentListLevel.StartAt - 1;

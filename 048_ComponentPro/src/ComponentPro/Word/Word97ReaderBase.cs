@@ -127,7 +127,7 @@ namespace ComponentPro.Word
 			get { int cp = (int) c_PE8.c_VGX.c_VH8( ( uint )c_LE8.c_D57.Position );
 				  return cp;
 				}
-			set { uint fc = c_PE8.c_VGX.c_L77( ( uint )value );
+			set { uint fc = c_PE8.c_VGX.GetFileOffset( ( uint )value );
 				  c_LE8.c_D57.Position = fc;
 				} 
 
@@ -458,7 +458,7 @@ namespace ComponentPro.Word
 					// The '\f' is classed as C when the next piece boundary, converted back,
 					// equals the stream position. Otherwise it is D.
 					int pos = fcClx[ ( c_RE8 as MainSectionIterator ).c_B77 + 1 ];
-					uint cpPos = c_PE8.c_W07.c_H77.c_L77( ( uint )pos );
+					uint cpPos = c_PE8.c_W07.c_H77.GetFileOffset( ( uint )pos );
 					
 					if( cpPos == c_LE8.c_D57.Position ) {
 						c_DH8 = ReaderElementType.C ;
@@ -1043,7 +1043,7 @@ namespace ComponentPro.Word
 		
 		private int GetMarkLength( int start , int limit ) {
 			int cp = markAtStart ? currentMark.c_DCX : currentMark.c_UPW ;
-			int markPos = ( int )c_PE8.c_VGX.c_L77( ( uint )cp ) ;
+			int markPos = ( int )c_PE8.c_VGX.GetFileOffset( ( uint )cp ) ;
 			if( markPos > limit ) {
 				markPos  = limit ;
 			}
@@ -1078,7 +1078,7 @@ namespace ComponentPro.Word
 			FindNearestMark( cpStart , cpEnd ) ;
 			if( currentMark != null ) {
 				int cp = markAtStart ? currentMark.c_DCX : currentMark.c_UPW ;
-				int markPos = ( int )c_PE8.c_VGX.c_L77( ( uint )cp ) ;
+				int markPos = ( int )c_PE8.c_VGX.GetFileOffset( ( uint )cp ) ;
 				// The mark's file position is clamped to the piece end, so the returned length
 				// never goes past the current piece.
 				if( markPos > end ) {

@@ -163,7 +163,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes a run's properties (rPr) the format itself sets (c_FFX; what it inherits is left to its style and
+        /// Writes a run's properties (rPr) the format itself sets (IsSet; what it inherits is left to its style and
         /// the document defaults), in schema order: character style, fonts, toggles (written off too where the format
         /// turns one off), colour, spacing, position, sizes in half points, underline, shading, vertical alignment.
         /// A null format writes nothing.
@@ -175,20 +175,20 @@ namespace ComponentPro.Word
             c_FGR.WriteStartElement("rPr", WordprocessingNamespace);
             if (!string.IsNullOrEmpty(format.CharStyleName))
                 WriteValueElement("rStyle", GetStyleId(format.CharStyleName));
-            if (format.c_FFX(2) || format.c_FFX(68) || format.c_FFX(69) || format.c_FFX(61))
+            if (format.IsSet(2) || format.IsSet(68) || format.IsSet(69) || format.IsSet(61))
             {
                 // The ASCII and complex-script fonts fall back on the run's font; the East Asian one is written
                 // only when set.
                 c_FGR.WriteStartElement("rFonts", WordprocessingNamespace);
-                string ascii = format.c_FFX(68) ? format.FontNameAscii : format.FontName;
+                string ascii = format.IsSet(68) ? format.FontNameAscii : format.FontName;
                 if (!string.IsNullOrEmpty(ascii))
                 {
                     c_FGR.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
                     c_FGR.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
                 }
-                if (format.c_FFX(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
+                if (format.IsSet(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
                     c_FGR.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
-                string complex = format.c_FFX(61) ? format.FontNameBidi : format.FontName;
+                string complex = format.IsSet(61) ? format.FontNameBidi : format.FontName;
                 if (!string.IsNullOrEmpty(complex))
                     c_FGR.WriteAttributeString("cs", WordprocessingNamespace, complex);
                 c_FGR.WriteEndElement();
@@ -202,19 +202,19 @@ namespace ComponentPro.Word
             WriteSetToggle(format, 6, "strike", format.Strikeout);
             WriteSetToggle(format, 14, "dstrike", format.DoubleStrike);
             WriteSetToggle(format, 53, "vanish", format.Hidden);
-            if (format.c_FFX(1))
+            if (format.IsSet(1))
                 WriteValueElement("color", format.TextColor.IsEmpty ? "auto" : ColorHandler.ConvertFromColor(format.TextColor));
-            if (format.c_FFX(18))
+            if (format.IsSet(18))
                 WriteValueElement("spacing", c_LPC(format.CharacterSpacing * 20));
-            if (format.c_FFX(11))
+            if (format.IsSet(11))
                 WriteValueElement("position", c_LPC(format.Position * 2));
-            if (format.c_FFX(3))
+            if (format.IsSet(3))
                 WriteValueElement("sz", c_LPC(format.FontSize * 2));
-            if (format.c_FFX(62))
+            if (format.IsSet(62))
                 WriteValueElement("szCs", c_LPC(format.FontSizeBidi * 2));
-            if (format.c_FFX(7))
+            if (format.IsSet(7))
                 WriteValueElement("u", UnderlineText(format.UnderlineStyle));
-            if (format.c_FFX(9) && !format.TextBackgroundColor.IsEmpty)
+            if (format.IsSet(9) && !format.TextBackgroundColor.IsEmpty)
             {
                 c_FGR.WriteStartElement("shd", WordprocessingNamespace);
                 c_FGR.WriteAttributeString("val", WordprocessingNamespace, "clear");
@@ -222,7 +222,7 @@ namespace ComponentPro.Word
                 c_FGR.WriteAttributeString("fill", WordprocessingNamespace, ColorHandler.ConvertFromColor(format.TextBackgroundColor));
                 c_FGR.WriteEndElement();
             }
-            if (format.c_FFX(10))
+            if (format.IsSet(10))
             {
                 switch (format.SubSuperScript)
                 {
@@ -235,7 +235,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes the paragraph properties the format itself sets (c_FFX) inside the pPr the caller opened, in
+        /// Writes the paragraph properties the format itself sets (IsSet) inside the pPr the caller opened, in
         /// schema order: keep with next, keep lines, page break before, widow control, the paragraph's or style's
         /// list (numPr; a style's through WriteStyleNumbering), right-to-left, spacing (twips; a multiple in 240ths
         /// of a line), indentation and alignment.
@@ -254,9 +254,9 @@ namespace ComponentPro.Word
                 WriteStyleNumbering(numberingStyle);
             WriteSetToggle(format, ParagraphFormat.c_NEY, "bidi", format.Bidi);
 
-            bool before = format.c_FFX(ParagraphFormat.c_AEZ);
-            bool after = format.c_FFX(ParagraphFormat.c_CEZ);
-            bool line = format.c_FFX(ParagraphFormat.c_EEZ) && format.LineSpacing > 0;
+            bool before = format.IsSet(ParagraphFormat.c_AEZ);
+            bool after = format.IsSet(ParagraphFormat.c_CEZ);
+            bool line = format.IsSet(ParagraphFormat.c_EEZ) && format.LineSpacing > 0;
             if (before || after || line)
             {
                 c_FGR.WriteStartElement("spacing", WordprocessingNamespace);
@@ -274,9 +274,9 @@ namespace ComponentPro.Word
                 c_FGR.WriteEndElement();
             }
 
-            bool left = format.c_FFX(ParagraphFormat.c_UBZ);
-            bool right = format.c_FFX(ParagraphFormat.c_YDZ);
-            bool first = format.c_FFX(ParagraphFormat.c_ZDZ);
+            bool left = format.IsSet(ParagraphFormat.c_UBZ);
+            bool right = format.IsSet(ParagraphFormat.c_YDZ);
+            bool first = format.IsSet(ParagraphFormat.c_ZDZ);
             if (left || right || first)
             {
                 c_FGR.WriteStartElement("ind", WordprocessingNamespace);
@@ -291,7 +291,7 @@ namespace ComponentPro.Word
                 c_FGR.WriteEndElement();
             }
 
-            if (format.c_FFX(ParagraphFormat.c_WDZ))
+            if (format.IsSet(ParagraphFormat.c_WDZ))
             {
                 switch (format.HorizontalAlignment)
                 {
@@ -756,7 +756,7 @@ namespace ComponentPro.Word
         // A toggle the format sets: on as the bare element, off with val 0.
         private void WriteSetToggle(FormatBase format, int key, string elementName, bool on)
         {
-            if (!format.c_FFX(key))
+            if (!format.IsSet(key))
                 return;
             c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
             if (!on)

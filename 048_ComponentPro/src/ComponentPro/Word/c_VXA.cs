@@ -241,13 +241,13 @@ namespace ComponentPro.Word
 
             // cantSplit is written only when property 106 is explicitly present on the row format
             // and the row must not break across pages.
-            if (row.RowFormat.c_FFX(106) && !row.RowFormat.IsBreakAcrossPages)
+            if (row.RowFormat.IsSet(106) && !row.RowFormat.IsBreakAcrossPages)
             {
                 c_FGR.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_FGR.WriteEndElement();
             }
 
-            if (row.RowFormat.c_FFX(105))
+            if (row.RowFormat.IsSet(105))
             {
                 // In a right-to-left row the visual sides are swapped, so Right is written as
                 // "left", and left (the default) as "right". Center is unchanged.

@@ -516,11 +516,11 @@ namespace ComponentPro.Word
 						return false;
 					return true;
 				case SprmOperandComparison.B:
-					if (left.c_JT2.Length != right.c_JT2.Length)
+					if (left.Operand.Length != right.Operand.Length)
 						return false;
-					for (i = 0; i < left.c_JT2.Length; i++)
+					for (i = 0; i < left.Operand.Length; i++)
 					{
-						if (left.c_JT2[i] != right.c_JT2[i])
+						if (left.Operand[i] != right.Operand[i])
 							return false;
 					}
 					return true;

@@ -122,7 +122,7 @@ namespace ComponentPro.Word
             if (field.FieldType == FieldType.FieldNext)
             {
                 // The runs of a NEXT field go into a scratch paragraph that is never added to the
-                // document. Only their combined text is copied to the field, as both c_NFX and
+                // document. Only their combined text is copied to the field, as both FieldPattern and
                 // Text.
                 Paragraph resultParagraph = new Paragraph(c_U7Q);
                 c_MSX.Push(field);
@@ -135,7 +135,7 @@ namespace ComponentPro.Word
                     reader.Read();
                 }
 
-                field.c_NFX = resultParagraph.Text;
+                field.FieldPattern = resultParagraph.Text;
                 field.Text = resultParagraph.Text;
                 c_MSX.Pop();
                 return true;
@@ -724,11 +724,11 @@ namespace ComponentPro.Word
                 }
                 else if (!isTextRange)
                 {
-                    // The pending code is appended to c_NFX only when c_QFX already contains it.
+                    // The pending code is appended to FieldPattern only when c_QFX already contains it.
                     // An empty buffer always matches.
                     if ((paragraph.Items.LastItem as WordField).c_QFX.Contains(pendingCode))
                     {
-                        (paragraph.Items.LastItem as WordField).c_NFX += c_ASX;
+                        (paragraph.Items.LastItem as WordField).FieldPattern += c_ASX;
                     }
                 }
                 FieldMark separator = new FieldMark(c_U7Q, FieldMarkType.FieldSeparator);

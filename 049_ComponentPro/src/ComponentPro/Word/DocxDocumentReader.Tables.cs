@@ -67,7 +67,7 @@ namespace ComponentPro.Word
                 return;
 
             // 获取表格GridWidth集合
-            List<float> grids = cell.OwnerRow.c_APW.c_QXA;
+            List<float> grids = cell.OwnerRow.c_APW.Columns;
 
             // 获取表格宽度
             float width = grids[grids.Count - 1] / 20f;
@@ -96,7 +96,7 @@ namespace ComponentPro.Word
 
             // Grid entries are cumulative column edges, so one column's width is the difference
             // between neighbouring entries.
-            List<float> grids = cell.OwnerRow.c_APW.c_QXA;
+            List<float> grids = cell.OwnerRow.c_APW.Columns;
 
             float width = 0;
 
@@ -877,9 +877,9 @@ namespace ComponentPro.Word
             string label = reader.LocalName;
             bool mc = false;
 
-            // A grid change fills c_OYX, so the grid actually in force, c_QXA, is not disturbed.
-            List<float> grids = inGridChange ? table.c_OYX : table.c_QXA;
-            // The grid change's running sums start at 0, as c_QXA's do.
+            // A grid change fills c_OYX, so the grid actually in force, Columns, is not disturbed.
+            List<float> grids = inGridChange ? table.c_OYX : table.Columns;
+            // The grid change's running sums start at 0, as Columns's do.
             if (inGridChange && grids.Count == 0)
                 grids.Add(0);
 

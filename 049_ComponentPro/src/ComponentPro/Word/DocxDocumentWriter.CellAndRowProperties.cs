@@ -168,7 +168,7 @@ internal partial class DocxDocumentWriter
             // number of grid positions.
             if (width == tableWidth)
             {
-                return table.c_QXA.Count - 1;
+                return table.Columns.Count - 1;
             }
 
             // The starting grid index is 1 plus the spans already stored on the earlier cells in
@@ -185,17 +185,17 @@ internal partial class DocxDocumentWriter
             var leftValue = 0f;
             // When the start is past the end of the grid, the cell gets a span of 1 and c_VUY is
             // left unchanged.
-            if (target >= table.c_QXA.Count)
+            if (target >= table.Columns.Count)
             {
                 return 1;
             }
-            var rightValue = table.c_QXA[target];
+            var rightValue = table.Columns[target];
             if (index > 0)
             {
-                leftValue = table.c_QXA[target - 1];
+                leftValue = table.Columns[target - 1];
             }else
             {
-                leftValue = table.c_QXA[0];
+                leftValue = table.Columns[0];
             }
 
             // Both sides are rounded to 2 decimals, so float noise cannot turn a cell that exactly
@@ -207,7 +207,7 @@ internal partial class DocxDocumentWriter
             }
             var nextTableIndex = target + 1;
             var gridSpan = 1;
-            var count = table.c_QXA.Count;
+            var count = table.Columns.Count;
             
             // Keeps moving the right edge out one grid position at a time until the cell fits. The
             // loop stops at the last grid position, so a cell wider than the grid is capped at the
@@ -218,7 +218,7 @@ internal partial class DocxDocumentWriter
                 {
                     break;
                 }
-                rightValue = table.c_QXA[nextTableIndex];
+                rightValue = table.Columns[nextTableIndex];
                 gridSpan++;
                 nextTableIndex++;
             }
@@ -324,9 +324,9 @@ internal partial class DocxDocumentWriter
             // both in twentieths. For example, an indent of 36pt (720) over a grid that starts at
             // 0 gives w="720". A negative offset is written as it is.
             var leftIndent = row.RowFormat.LeftIndent * 20;
-            if (row.c_APW.c_QXA.Count > 0)
+            if (row.c_APW.Columns.Count > 0)
             {
-                var offset = leftIndent - row.c_APW.c_QXA[0];
+                var offset = leftIndent - row.c_APW.Columns[0];
                 if (offset != 0)
                 {
                     this._writer.WriteStartElement("wBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -685,7 +685,7 @@ internal partial class DocxDocumentWriter
             var target = 0f;
             var result = 0;
             float targetValue = 0f, currentValue = 0f;
-            var list = row.c_APW.c_QXA;
+            var list = row.c_APW.Columns;
             var ds = row.RowFormat.LeftIndent*20;
             for (var i = 1; i < list.Count; i++)
             {
@@ -702,7 +702,7 @@ internal partial class DocxDocumentWriter
                 result++;
             }
             // When the indent lies beyond every grid column, the leftover distance is appended to
-            // the table's grid list, so this call changes c_QXA. The appended value is one more
+            // the table's grid list, so this call changes Columns. The appended value is one more
             // skipped column. An empty or one-entry list never enters the loop, so any positive
             // indent takes this path.
             if (target < ds && currentValue != ds)

@@ -233,9 +233,9 @@ namespace ComponentPro.Word
             WriteValue("abstractNumId", abstractId.ToString(CultureInfo.InvariantCulture));
             if (overrides != null)
             {
-                for (int i = 0; i < overrides.c_FAY.Count; i++)
+                for (int i = 0; i < overrides.OverrideLevels.Count; i++)
                 {
-                    OverrideLevelFormat format = overrides.c_FAY[i];
+                    OverrideLevelFormat format = overrides.OverrideLevels[i];
                     _writer.WriteStartElement("lvlOverride", WordprocessingNamespace);
                     _writer.WriteAttributeString("ilvl", WordprocessingNamespace, i.ToString(CultureInfo.InvariantCulture));
                     if (format.c_JAY)

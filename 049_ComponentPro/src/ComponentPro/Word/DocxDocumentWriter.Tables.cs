@@ -47,11 +47,11 @@ namespace ComponentPro.Word
             else
             {
                 int width;
-                if (table.c_QXA.Count > 1)
+                if (table.Columns.Count > 1)
                 {
                     width = (table.c_BWY.c_EQH != 0 && !table.TableFormat.IsAutoResized)
                         ? table.c_BWY.c_EQH
-                        : (int)Math.Round(table.c_QXA[table.c_QXA.Count - 1] - table.c_QXA[0]);
+                        : (int)Math.Round(table.Columns[table.Columns.Count - 1] - table.Columns[0]);
                 }
                 else
                 {
@@ -64,15 +64,15 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The table's grid (w:tblGrid): a column for each gap between the grid positions (c_QXA, in twips).
+        /// The table's grid (w:tblGrid): a column for each gap between the grid positions (Columns, in twips).
         /// </summary>
         private void saveTableProperties(Table table)
         {
             _writer.WriteStartElement("tblGrid", WordprocessingNamespace);
-            for (int i = 1; i < table.c_QXA.Count; i++)
+            for (int i = 1; i < table.Columns.Count; i++)
             {
                 _writer.WriteStartElement("gridCol", WordprocessingNamespace);
-                _writer.WriteAttributeString("w", WordprocessingNamespace, ((int)Math.Round(table.c_QXA[i] - table.c_QXA[i - 1])).ToString(CultureInfo.InvariantCulture));
+                _writer.WriteAttributeString("w", WordprocessingNamespace, ((int)Math.Round(table.Columns[i] - table.Columns[i - 1])).ToString(CultureInfo.InvariantCulture));
                 _writer.WriteEndElement();
             }
             _writer.WriteEndElement();

@@ -66,12 +66,6 @@ namespace ComponentPro.Word
             this[key] = toggle;
         }
 
-        /// <summary>The format this one inherits unset values from.</summary>
-        internal FormatBase c_UEY
-        {
-            get { return BaseFormat; }
-        }
-
         /// <summary>True while no value has been set on this format.</summary>
         internal bool c_LVX
         {
@@ -85,11 +79,6 @@ namespace ComponentPro.Word
         }
 
         internal bool ContainsKey(int key)
-        {
-            return IsSet(key);
-        }
-
-        internal bool c_FFX(int key)
         {
             return IsSet(key);
         }

@@ -688,9 +688,9 @@ namespace ComponentPro.Word {
 		internal bool c_VL1(int key) {
 			bool flag=IsSet(key);
 			if(!flag){
-				if(c_UEY!=null){
+				if(BaseFormat!=null){
 					int num=GetSprmOption(key);
-					c_NF0.Parent=(c_UEY as ParagraphFormat).c_NF0;
+					c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
 					if(c_NF0.IsSet(num))
 						return true;
 				}
@@ -704,9 +704,9 @@ namespace ComponentPro.Word {
 		internal bool c_UL1(int key) {
 			bool flag=c_L72(key);
 			if(!flag){
-				if(c_UEY!=null){
+				if(BaseFormat!=null){
 					int num=GetSprmOption(key);
-					c_NF0.Parent=(c_UEY as ParagraphFormat).c_NF0;
+					c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
 					if(c_NF0.c_CUW.c_S3W(key)){
 						bool hasValue=c_NF0.c_CUW[num].c_O72;
 						if(c_NF0.IsSet(num)){
@@ -726,8 +726,8 @@ namespace ComponentPro.Word {
 		internal bool c_HEZ() {
 			if(paraProps.c_CUW[0xC64D]!=null || paraProps.c_CUW[0x442D]!=null)
 				return true;
-			if(c_UEY!=null){
-				c_NF0.Parent=(c_UEY as ParagraphFormat).c_NF0;
+			if(BaseFormat!=null){
+				c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
 				if(c_NF0.IsSet(0xC64D) || c_NF0.IsSet(0x442D))
 					return true;
 			}
@@ -810,8 +810,8 @@ namespace ComponentPro.Word {
 		/// from GetDefaultValue stays in effect.
 		/// </summary>
 		private void LoadProperty(int key){					
-			if(c_UEY!=null){
-				c_NF0.Parent=(c_UEY as ParagraphFormat).c_NF0;
+			if(BaseFormat!=null){
+				c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
 			}
 			switch(key){
 				case ParagraphFormat.c_WDZ :

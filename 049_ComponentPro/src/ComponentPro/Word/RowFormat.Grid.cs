@@ -10,9 +10,9 @@ namespace ComponentPro.Word
         internal void FillGridFromCellWidths()
         {
             TableRow row = Row;
-            if (row == null || row.c_APW == null || row.c_APW.c_QXA.Count != 0)
+            if (row == null || row.c_APW == null || row.c_APW.Columns.Count != 0)
                 return;
-            System.Collections.Generic.List<float> grid = row.c_APW.c_QXA;
+            System.Collections.Generic.List<float> grid = row.c_APW.Columns;
             float position = 0f;
             grid.Add(position);
             for (int i = 0; i < row.Cells.Count; i++)

@@ -313,11 +313,11 @@ namespace ComponentPro.Word
             c_Y5A sprm = c_VT2[63073];
             // Only a 3-byte payload is read; the width sits in bytes 1 and 2, and any other size
             // is treated as absent.
-            if (sprm == null || sprm.c_JT2 == null) {
+            if (sprm == null || sprm.Operand == null) {
                 return Int16.MinValue;
             }
-            if (sprm.c_JT2.Length == 3) {
-                return BitConverter.ToInt16(sprm.c_JT2, 1);
+            if (sprm.Operand.Length == 3) {
+                return BitConverter.ToInt16(sprm.Operand, 1);
             }
             return Int16.MinValue;
         }
@@ -370,7 +370,7 @@ namespace ComponentPro.Word
             }
             c_Y5A sprm = c_VT2[54887];
             if (sprm != null) {
-                byte[] data = sprm.c_JT2;
+                byte[] data = sprm.Operand;
                 // A present marker property must carry at least one byte; the first byte equal to
                 // 1 means set.
                 return data[0] == 1;
@@ -384,9 +384,9 @@ namespace ComponentPro.Word
                 // A new marker gets an 8-byte payload with only the first byte set.
                 if (sprm == null) {
                     sprm = new c_Y5A(54887);
-                    sprm.c_JT2 = new byte[8];
+                    sprm.Operand = new byte[8];
                 }
-                byte[] data = sprm.c_JT2;
+                byte[] data = sprm.Operand;
                 data[0] = 0x1;
                 c_VT2.c_JEC(sprm);
             }
@@ -395,8 +395,8 @@ namespace ComponentPro.Word
                 // memory-only.
                 c_VT2 = new SprmList();
                 c_Y5A sprm = new c_Y5A(54887);
-                sprm.c_JT2 = new byte[8];
-                sprm.c_JT2[0] = 0x1;
+                sprm.Operand = new byte[8];
+                sprm.Operand[0] = 0x1;
                 c_VT2.c_JEC(sprm);
             }
         }

@@ -264,11 +264,11 @@ namespace ComponentPro.Word
         {
             get
             {
-                return tocField.c_NFX;
+                return tocField.FieldPattern;
             }
             set
             {
-                tocField.c_NFX = value;
+                tocField.FieldPattern = value;
             }
         }
 #endif
@@ -322,7 +322,7 @@ namespace ComponentPro.Word
         public TableOfContent(WordDocument doc, string switches)
             : this(doc)
         {
-            c_K2W.c_NFX = switches;
+            c_K2W.FieldPattern = switches;
             ParseSwitches();
         }
 #endif
@@ -388,7 +388,7 @@ namespace ComponentPro.Word
                 return;
 
             //Gets switches information
-            string switches = c_K2W.c_NFX;
+            string switches = c_K2W.FieldPattern;
             foreach (string item in switches.Split('\\'))
             {
                 if (item.Length == 0 || item[0] == 'g' || item[0] == 'q' || item[0] == 'r' ||
@@ -478,7 +478,7 @@ namespace ComponentPro.Word
             if (!switchesChanged)
                 return;
 
-            c_K2W.c_NFX = string.Empty;
+            c_K2W.FieldPattern = string.Empty;
             if (useHeadingStyles)
             {
                 AppendOutlineSwitch();
@@ -499,7 +499,7 @@ namespace ComponentPro.Word
         private void AppendOutlineSwitch()
         {
             string switchC = string.Format("\\o \"{0}-{1}\" ", lowerHeadingLevel, upperHeadingLevel);
-            c_K2W.c_NFX += switchC;
+            c_K2W.FieldPattern += switchC;
         }
 #endif
 
@@ -507,7 +507,7 @@ namespace ComponentPro.Word
         private void AppendHyperlinkSwitch()
         {
             if (useHyperlinks)
-                c_K2W.c_NFX += "\\h \\z ";
+                c_K2W.FieldPattern += "\\h \\z ";
         }
 #endif
 
@@ -515,7 +515,7 @@ namespace ComponentPro.Word
         private void AppendNoPageNumbersSwitch()
         {
             if (!includePageNumbers)
-                c_K2W.c_NFX += "\\" + NoPageNumbersSwitch + " ";
+                c_K2W.FieldPattern += "\\" + NoPageNumbersSwitch + " ";
         }
 #endif
 
@@ -523,20 +523,20 @@ namespace ComponentPro.Word
         private void AppendSeparatorSwitch()
         {
             if (!rightAlignPageNumbers)
-                c_K2W.c_NFX += "\\" + SeparatorSwitch + " \" \" ";
+                c_K2W.FieldPattern += "\\" + SeparatorSwitch + " \" \" ";
         }
 #endif
 
         private void AppendOutlineLevelSwitch()
         {
             if (useOutlineLevels)
-                c_K2W.c_NFX += "\\" + OutlineLevelSwitch + " ";
+                c_K2W.FieldPattern += "\\" + OutlineLevelSwitch + " ";
         }
 
         private void AppendTableEntrySwitch()
         {
             if (useTableEntryFields)
-                c_K2W.c_NFX += "\\" + TableEntrySwitch + " " + this.tableId;
+                c_K2W.FieldPattern += "\\" + TableEntrySwitch + " " + this.tableId;
         }
 
         /// <summary>
@@ -549,14 +549,14 @@ namespace ComponentPro.Word
             if (levelStyles == null || levelStyles.Count == 0)
                 return;
 
-            c_K2W.c_NFX += "\\" + StylesSwitch + " \"";
+            c_K2W.FieldPattern += "\\" + StylesSwitch + " \"";
             for (int i = lowerHeadingLevel; i <= upperHeadingLevel; i++)
             {
                 if (c_O50.ContainsKey(i) && Style.TocStyleNames.c_PM3[i] != c_O50[i].Name)
-                    c_K2W.c_NFX += c_O50[i].Name + listSeparator + i + listSeparator;
+                    c_K2W.FieldPattern += c_O50[i].Name + listSeparator + i + listSeparator;
             }
 
-            c_K2W.c_NFX += "\"";
+            c_K2W.FieldPattern += "\"";
         }
 #endif
 

@@ -188,11 +188,6 @@ namespace ComponentPro.Word
             get { return gridColumns; }
         }
 
-        internal List<float> c_QXA
-        {
-            get { return gridColumns; }
-        }
-
         internal List<float> c_NXA
         {
             get { return gridColumns; }

@@ -5,15 +5,6 @@ namespace ComponentPro.Word
     public partial class WordField
     {
         /// <summary>
-        /// The field's pattern (a table of contents' switches, a NEXT field's text).
-        /// </summary>
-        internal string c_NFX
-        {
-            get { return FieldPattern; }
-            set { FieldPattern = value; }
-        }
-
-        /// <summary>
         /// The arguments of the field's code after its name (a hyperlink's quoted target, a PAGEREF's bookmark).
         /// </summary>
         internal string c_P2W

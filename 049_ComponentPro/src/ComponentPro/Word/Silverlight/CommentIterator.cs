@@ -12,8 +12,8 @@ namespace ComponentPro.Word.Silverlight {
       _rangeIndex = index;
       if (_storyStart == 0) {
         System.Int32 storyOffset = _document.c_WGX.c_E85 + _document.c_WGX.c_F85 + _document.c_WGX.c_G85;
-        _storyStart = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)storyOffset));
-        _storyEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_WGX.c_J85)));
+        _storyStart = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)storyOffset));
+        _storyEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_WGX.c_J85)));
       }
       System.Int32 charSize = _document.c_WGX.c_T77;
       // Offsets are scaled by character size; with size 2, comment position 5 starts 10 bytes into
@@ -25,13 +25,13 @@ namespace ComponentPro.Word.Silverlight {
     }
     /// <summary>
     /// When the position reaches the range end, the iterator moves on to the next comment and maps
-    /// its end through c_L77, without character-size scaling.
+    /// its end through GetFileOffset, without character-size scaling.
     /// </summary>
     internal override bool AdvanceRange(long position) {
       if (position >= _rangeEnd) {
         System.UInt32 storyOffset = (System.UInt32)(_document.c_WGX.c_E85 + _document.c_WGX.c_F85 + _document.c_WGX.c_G85);
         _rangeIndex = _rangeIndex + 1;
-        _rangeEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_H77.c_PFQ.c_AT7(_rangeIndex + 1))));
+        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_PFQ.c_AT7(_rangeIndex + 1))));
         return true;
       }
       return false;

@@ -12,8 +12,8 @@ namespace ComponentPro.Word.Silverlight {
       _rangeIndex = index;
       if (_storyStart == 0) {
         System.Int32 storyOffset = _document.c_WGX.c_E85 + _document.c_WGX.c_F85 + _document.c_WGX.c_G85 + _document.c_WGX.c_J85;
-        _storyStart = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)storyOffset));
-        _storyEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_WGX.c_K85)));
+        _storyStart = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)storyOffset));
+        _storyEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_WGX.c_K85)));
       }
       System.Int32 charSize = _document.c_WGX.c_T77;
       // Example: with character size 2, endnote position 7 begins 14 bytes after the story start.
@@ -27,8 +27,8 @@ namespace ComponentPro.Word.Silverlight {
         System.UInt32 storyOffset = (System.UInt32)(_document.c_WGX.c_E85 + _document.c_WGX.c_F85 + _document.c_WGX.c_G85 + _document.c_WGX.c_J85);
         _rangeIndex = _rangeIndex + 1;
         // The next end is the story offset plus endnote position _rangeIndex + 1, mapped through
-        // c_L77.
-        _rangeEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_H77.c_QMX.c_AT7(_rangeIndex + 1))));
+        // GetFileOffset.
+        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_QMX.c_AT7(_rangeIndex + 1))));
         return true;
       }
       return false;

@@ -12,8 +12,8 @@ namespace ComponentPro.Word.Silverlight {
       _rangeIndex = index;
       if (_storyStart == 0) {
         System.Int32 storyOffset = _document.c_WGX.c_E85;
-        _storyStart = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)storyOffset));
-        _storyEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_WGX.c_F85)));
+        _storyStart = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)storyOffset));
+        _storyEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_WGX.c_F85)));
       }
       System.Int32 charSize = _document.c_WGX.c_T77;
       // Text positions are scaled by the character size. For example, position 10 at size 2 lies
@@ -27,8 +27,8 @@ namespace ComponentPro.Word.Silverlight {
       if (position >= _rangeEnd) {
         System.UInt32 storyOffset = (System.UInt32)_document.c_WGX.c_E85;
         _rangeIndex = _rangeIndex + 1;
-        // Unlike StartRange, the next end is mapped through c_L77 with no character-size scaling.
-        _rangeEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_H77.c_OMX.c_AT7(_rangeIndex + 1))));
+        // Unlike StartRange, the next end is mapped through GetFileOffset with no character-size scaling.
+        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_OMX.c_AT7(_rangeIndex + 1))));
         return true;
       }
       return false;

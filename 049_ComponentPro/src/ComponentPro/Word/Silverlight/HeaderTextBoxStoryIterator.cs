@@ -19,8 +19,8 @@ namespace ComponentPro.Word.Silverlight
             int offset = c_D77.c_WGX.c_E85 + c_D77.c_WGX.c_F85 +
                c_D77.c_WGX.c_J85 + c_D77.c_WGX.c_G85 +
                c_D77.c_WGX.c_K85 + c_D77.c_WGX.c_M85;
-            c_Q77 = (int)c_D77.c_H77.c_L77((uint)offset);
-            c_R77 = (int)c_D77.c_H77.c_L77((uint)(offset + c_D77.c_WGX.c_L85));
+            c_Q77 = (int)c_D77.c_H77.GetFileOffset((uint)offset);
+            c_R77 = (int)c_D77.c_H77.GetFileOffset((uint)(offset + c_D77.c_WGX.c_L85));
          }
 
          int itemSize = c_D77.c_WGX.c_T77;

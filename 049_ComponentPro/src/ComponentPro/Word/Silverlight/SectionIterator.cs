@@ -26,7 +26,7 @@ namespace ComponentPro.Word.Silverlight {
       if (position >= _nextSectionBoundary) {
         int sectionEnd;
         if (MoveToNextSection(out sectionEnd)) {
-          _nextSectionBoundary = System.Convert.ToInt32(Reader.c_L77((System.UInt32)sectionEnd));
+          _nextSectionBoundary = System.Convert.ToInt32(Reader.GetFileOffset((System.UInt32)sectionEnd));
           advanced = true;
         } else {
           // Sets the boundary to -1 when there is no further section, which makes GetNextBoundary
@@ -39,7 +39,7 @@ namespace ComponentPro.Word.Silverlight {
     internal override void Initialize() {
       base.Initialize();
       // The first section boundary is entry 1, because entry 0 is the start of section 0.
-      _nextSectionBoundary = System.Convert.ToInt32(this.Reader.c_L77((System.UInt32)Reader.c_J77.c_EZ5[1]));
+      _nextSectionBoundary = System.Convert.ToInt32(this.Reader.GetFileOffset((System.UInt32)Reader.c_J77.c_EZ5[1]));
     }
     internal override long GetNextBoundary(long position) {
       return System.Math.Min(base.GetNextBoundary(position), _nextSectionBoundary);

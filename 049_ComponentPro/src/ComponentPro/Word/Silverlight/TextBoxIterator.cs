@@ -6,19 +6,19 @@ namespace ComponentPro.Word.Silverlight {
     }
     /// <summary>
     /// The story offset sums the main, footnote, comment, header and endnote lengths. Ranges are
-    /// mapped through c_L77 rather than scaled by character size.
+    /// mapped through GetFileOffset rather than scaled by character size.
     /// </summary>
     internal override int StartRange(int index) {
       _rangeIndex = index;
       System.UInt32 storyOffset = (System.UInt32)(_document.c_WGX.c_E85 + _document.c_WGX.c_F85 + _document.c_WGX.c_J85 + _document.c_WGX.c_G85 + _document.c_WGX.c_K85);
       if (_storyStart == 0) {
-        _storyStart = System.Convert.ToInt32(_document.c_H77.c_L77(storyOffset));
-        _storyEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_WGX.c_M85)));
+        _storyStart = System.Convert.ToInt32(_document.c_H77.GetFileOffset(storyOffset));
+        _storyEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_WGX.c_M85)));
       }
       System.Int32 start;
       // Reads the range start and end from the main text-box table by passing false to GetTextBoxPosition.
-      _rangeStart = (System.Int32)(start = (System.Int32)(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(false, _rangeIndex)))));
-      _rangeEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(false, _rangeIndex + 1))));
+      _rangeStart = (System.Int32)(start = (System.Int32)(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(false, _rangeIndex)))));
+      _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(false, _rangeIndex + 1))));
       SynchronizeBoundaries();
       return start;
     }
@@ -32,7 +32,7 @@ namespace ComponentPro.Word.Silverlight {
           storyOffset = storyOffset + (System.UInt32)_document.c_WGX.c_M85;
         }
         _rangeIndex = _rangeIndex + 1;
-        _rangeEnd = System.Convert.ToInt32(_document.c_H77.c_L77((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(isHeaderTextBox, _rangeIndex + 1))));
+        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(isHeaderTextBox, _rangeIndex + 1))));
         return true;
       }
       return false;

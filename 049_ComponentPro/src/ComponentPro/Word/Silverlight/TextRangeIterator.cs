@@ -77,8 +77,8 @@ namespace ComponentPro.Word.Silverlight {
     /// position c_E85, and the first boundaries come from entry 1 of page 0.
     /// </summary>
     internal virtual void Initialize() {
-      _rangeStart = System.Convert.ToInt32(Reader.c_L77(0));
-      _storyEnd = System.Convert.ToInt32(Reader.c_L77((System.UInt32)_document.c_WGX.c_E85));
+      _rangeStart = System.Convert.ToInt32(Reader.GetFileOffset(0));
+      _storyEnd = System.Convert.ToInt32(Reader.GetFileOffset((System.UInt32)_document.c_WGX.c_E85));
       _nextParagraphBoundary = (System.Int32)_document.c_X87(0).c_TW5[1];
       _nextCharacterBoundary = (System.Int32)_document.c_V87(0).c_TW5[1];
     }

@@ -1600,13 +1600,13 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         internal BorderRecord c_FQQ(c_Y5A c_G4H)
         {
             BorderRecord toGet;
-            Byte[] sprmValue = c_G4H.c_JT2;
+            Byte[] sprmValue = c_G4H.Operand;
             // A 4-byte value uses the short constructor; any other length is decoded through
             // ReadBrc.
             if (sprmValue.Length == 4)
             {
 
-                toGet = new BorderRecord(c_G4H.c_JT2, 0);
+                toGet = new BorderRecord(c_G4H.Operand, 0);
             }
             else
             {
@@ -1623,7 +1623,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         internal ShadingDescriptor c_G42(c_Y5A c_G4H)
         {
             ShadingDescriptor toGet;
-            Byte[] sprmValue = c_G4H.c_JT2;
+            Byte[] sprmValue = c_G4H.Operand;
             // A 2-byte value is taken as a single short; longer values are decoded through c_DV5.
             if (sprmValue.Length == 2)
             {
@@ -1644,7 +1644,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <param name="c_G4H">属性</param>
         internal LineSpacingDescriptor c_O92(c_Y5A c_G4H)
         {
-            Byte[] arr = c_G4H.c_JT2;
+            Byte[] arr = c_G4H.Operand;
             LineSpacingDescriptor d = new LineSpacingDescriptor();
             if (arr != null)
             {
