@@ -1212,11 +1212,11 @@ internal class DocumentLayouter : IPageLayouter
                     // in-front wrapping becomes Square.
                     if (table.TableFormat.WrapTextAround)
                         table.TableFormat.WrapTextAround = false;
-                    if (table.c_NM2)
+                    if (table.IsTextBoxTable)
                     {
-                        if (table.c_PM2.TextWrappingStyle == TextWrappingStyle.Behind || table.c_PM2.TextWrappingStyle == TextWrappingStyle.InFrontOfText)
+                        if (table.SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.Behind || table.SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.InFrontOfText)
                         {
-                            table.c_PM2.TextWrappingStyle = TextWrappingStyle.Square;
+                            table.SourceTextBoxFormat.TextWrappingStyle = TextWrappingStyle.Square;
                         }
                     }
                 }

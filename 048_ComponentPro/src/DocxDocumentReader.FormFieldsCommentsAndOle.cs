@@ -154,7 +154,7 @@ internal partial class DocxDocumentReader
 
             case "default":
                 value = int.Parse(reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
-                field.c_Z0X = value;
+                field.DefaultDropDownIndex = value;
                 break;
         }
     }

@@ -434,7 +434,7 @@ internal partial class DocxDocumentWriter
     /// <param name="picture"></param>
     private void SavePicture(Picture picture)
     {
-        if (picture.c_B0Y)
+        if (picture.IsProcessed)
         {
             return;
         }

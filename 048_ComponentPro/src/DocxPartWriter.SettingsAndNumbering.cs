@@ -776,17 +776,17 @@ internal partial class DocxPartWriter
         // ilvl is written for a start override, a replacement level or both.
         c_VGR.WriteAttributeString("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", levelIndex.ToString());
 
-        if (format.c_JAY)
+        if (format.IsStart)
         {
             c_VGR.WriteStartElement("startOverride", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_VGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", format.c_HAY.ToString());
             c_VGR.WriteEndElement();
         }
 
-        if (format.c_KAY)
+        if (format.IsOverrideLevel)
         {
             // A replacement level is written inside lvlOverride under the same level index.
-            WriteLevel(format.c_LAY, levelIndex);
+            WriteLevel(format.OverridedFormat, levelIndex);
         }
 
         c_VGR.WriteEndElement();

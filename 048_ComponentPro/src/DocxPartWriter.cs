@@ -641,7 +641,7 @@ internal partial class DocxPartWriter
 
         // The range start and end must be written before the reference run, so the comment anchors
         // around the commented content.
-        if (comment.c_Z1W)
+        if (comment.IsMarkupComment)
         {
             c_A2W(comment, id);
         }
@@ -655,17 +655,17 @@ internal partial class DocxPartWriter
     }
 
     /// <summary>
-    /// When c_F7W is set, the commented content is whole body items. The current element is closed
+    /// When CommentedBody is set, the commented content is whole body items. The current element is closed
     /// so the range can surround those paragraphs. A new paragraph and pPr are then opened with the
     /// owner paragraph's format, so the caller's pending end tags still balance.
     /// </summary>
     private void c_A2W(Comment comment, string commentId)
     {
-        if (comment.c_F7W != null)
+        if (comment.CommentedBody != null)
         {
             c_VGR.WriteEndElement();
             WriteCommentRangeStart(commentId);
-            WriteBodyItems(comment.c_F7W.BodyItems, false);
+            WriteBodyItems(comment.CommentedBody.BodyItems, false);
             WriteCommentRangeEnd(commentId);
 
             c_VGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -675,7 +675,7 @@ internal partial class DocxPartWriter
         }
         else
         {
-            // With no commented items and no c_F7W, no range is written, and only the reference
+            // With no commented items and no CommentedBody, no range is written, and only the reference
             // marks the comment.
             if (comment.CommentedItems.Count > 0)
             {

@@ -123,7 +123,7 @@ internal class LaidOutWidget
                 {
                     var table = col.c_P9M as Table;
                     if (table.TableFormat.WrapTextAround == true ||
-                        (table.c_NM2 == true && (table.c_PM2.TextWrappingStyle == TextWrappingStyle.Behind || table.c_PM2.TextWrappingStyle == TextWrappingStyle.InFrontOfText)))
+                        (table.IsTextBoxTable == true && (table.SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.Behind || table.SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.InFrontOfText)))
                         continue;
                 }
 

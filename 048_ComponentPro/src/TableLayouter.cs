@@ -124,7 +124,7 @@ internal class TableLayouter : ElementLayouter
 			bool hasHorizontalOffset = table.TableFormat.Positioning.HorizPosition != 0f;
 			if (table.TableFormat.Positioning.HorizRelationTo != default(ComponentPro.Word.RelativeHorizontalPosition) && hasHorizontalOffset)
 			{
-				bounds.X = table.c_OM2 ? (bounds.X + table.TableFormat.Positioning.HorizPosition) : table.TableFormat.Positioning.HorizPosition;
+				bounds.X = table.IsInsideTable ? (bounds.X + table.TableFormat.Positioning.HorizPosition) : table.TableFormat.Positioning.HorizPosition;
 			}
 			// When positioning moved the table up, the height grows by the same amount so the
 			// bottom edge stays put.
@@ -132,10 +132,10 @@ internal class TableLayouter : ElementLayouter
 			{
 				bounds.Height = bounds.Height + (originalTop - bounds.Y);
 			}
-			ComponentPro.Word.TextWrappingStyle textWrapping = table.c_PM2.TextWrappingStyle;
+			ComponentPro.Word.TextWrappingStyle textWrapping = table.SourceTextBoxFormat.TextWrappingStyle;
 			// A wrapped table whose space is shorter than its first row is given that row's height
 			// plus top and bottom padding.
-			if (table.c_NM2 && textWrapping != default(ComponentPro.Word.TextWrappingStyle) && bounds.Height < table.Rows[0].Height)
+			if (table.IsTextBoxTable && textWrapping != default(ComponentPro.Word.TextWrappingStyle) && bounds.Height < table.Rows[0].Height)
 			{
 				bounds.Height = table.Rows[0].Height + table.TableFormat.Paddings.Top + table.TableFormat.Paddings.Bottom;
 			}
@@ -1129,17 +1129,17 @@ internal class TableLayouter : ElementLayouter
 			}
 		}
 		ComponentPro.Word.RowFormat rowFormat = table.LastRow.RowFormat;
-		if (table.IndentFromLeft != float.MinValue && rowFormat.HorizontalAlignment == default(ComponentPro.Word.RowAlignment) && !c_FZA.c_XL2 && !table.c_NM2)
+		if (table.IndentFromLeft != float.MinValue && rowFormat.HorizontalAlignment == default(ComponentPro.Word.RowAlignment) && !c_FZA.c_XL2 && !table.IsTextBoxTable)
 		{
 			bounds.X += table.IndentFromLeft - rowFormat.Paddings.Left;
 		}
-		if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Right || (c_FZA.c_XL2 && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Right)) && !table.c_NM2)
+		if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Right || (c_FZA.c_XL2 && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Right)) && !table.IsTextBoxTable)
 		{
 			// Right alignment moves the table so its right edge sits at the bounds' right minus
 			// the row's right padding; centre uses half that gap.
 			bounds.X += bounds.Width - format.c_VQH - rowFormat.Paddings.Right;
 		}
-		else if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Center || (c_FZA.c_XL2 && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Center)) && !table.c_NM2)
+		else if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Center || (c_FZA.c_XL2 && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Center)) && !table.IsTextBoxTable)
 		{
 			bounds.X += (bounds.Width - format.c_VQH - rowFormat.Paddings.Right) / 2f;
 		}

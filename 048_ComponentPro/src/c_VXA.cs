@@ -611,31 +611,31 @@ internal partial class c_VXA
 
 	private void WriteTableStyleProperties(c_A1A tableStyle)
 	{
-		// Each property group is written only when its c_WUX flag is false. The conditional
-		// entries in c_EVY are always written, in the order the collection gives them.
-		if (!tableStyle.c_VCY.c_WUX)
+		// Each property group is written only when its IsDefault flag is false. The conditional
+		// entries in ConditionalStyles are always written, in the order the collection gives them.
+		if (!tableStyle.c_VCY.IsDefault)
 		{
 			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			WriteParagraphProperties(tableStyle.c_VCY, null);
 			c_FGR.WriteEndElement();
 		}
-		if (!tableStyle.CharacterFormat.c_WUX)
+		if (!tableStyle.CharacterFormat.IsDefault)
 		{
 			WriteRunProperties(tableStyle.CharacterFormat);
 		}
-		if (!tableStyle.c_LCY.c_WUX)
+		if (!tableStyle.c_LCY.IsDefault)
 		{
 			WriteTableStyleTableProperties(tableStyle.c_LCY);
 		}
-		if (!tableStyle.c_OCY.c_WUX)
+		if (!tableStyle.c_OCY.IsDefault)
 		{
 			WriteTableStyleRowProperties(tableStyle.c_OCY);
 		}
-		if (!tableStyle.c_QCY.c_WUX)
+		if (!tableStyle.c_QCY.IsDefault)
 		{
 			WriteTableStyleCellProperties(tableStyle.c_QCY);
 		}
-		foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> entry in tableStyle.c_EVY)
+		foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> entry in tableStyle.ConditionalStyles)
 		{
 			c_JE0(entry.Key, entry.Value);
 		}

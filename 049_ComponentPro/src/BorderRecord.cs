@@ -300,11 +300,6 @@ internal static class DocColors
         return GetNearestColorIndex(FromColorRef(value));
     }
 
-    internal static int c_U33(Color color)
-    {
-        return GetNearestColorIndex(color);
-    }
-
     /// <summary>The colour value of a colour.</summary>
     internal static uint ToColorRef(Color color)
     {

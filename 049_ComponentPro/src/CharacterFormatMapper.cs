@@ -181,13 +181,13 @@ class CharacterFormatMapper
 			attribute = source.c_CUW[18992];
 			if (attribute != null)
 			{
-				format.CharStyleName = source.c_MTW.c_F4W(attribute.c_VY3).c_OZ;
+				format.CharStyleName = source.c_MTW.c_F4W(attribute.UShortValue).c_OZ;
 			}
 			
 			attribute = source.c_WY3(18992);
 			if (attribute != null)
 			{
-				format.c_EY2 = source.c_MTW.c_F4W(attribute.c_VY3).c_OZ;
+				format.c_EY2 = source.c_MTW.c_F4W(attribute.UShortValue).c_OZ;
 			}
 			
 			// When both 2101 and 2140 are present, a fixed 26646 attribute is added with the value
@@ -195,7 +195,7 @@ class CharacterFormatMapper
 			if (format.c_CUW.c_S3W(2101) && format.c_CUW.c_S3W(2140))
 			{
 				attribute = new c_Y5A(26646);
-				attribute.c_CDN = 13531259;
+				attribute.IntValue = 13531259;
 				format.c_CUW.c_JEC(attribute);
 			}
 		}		
@@ -220,7 +220,7 @@ class CharacterFormatMapper
 			for (int i = 0, loopTo = format.c_E50.c_CUW.Count; i < loopTo; i++)
 			{
 				attribute = format.c_E50.c_CUW.c_VTY(i);
-				if (target.c_CUW[attribute.c_WTY] == null)
+				if (target.c_CUW[attribute.OpcodeValue] == null)
 				{
 					target.c_CUW.c_XTY.Add(attribute);
 				}

@@ -8,7 +8,7 @@ internal class CommentStoryReader : StoryReader
     {
         get
         {
-            var offset = c_BG8(c_QE8.c_T87, c_CH8.Length);
+            var offset = c_BG8(c_QE8.RangeStart, c_CH8.Length);
             return c_PE8.c_W07.c_H77.c_PFQ.c_YS7(offset);
         }
     }
@@ -30,21 +30,21 @@ internal class CommentStoryReader : StoryReader
     {
         get
         {
-            return (c_PE8.c_VGX.c_PFQ.c_PA7(c_S04));
+            return (c_PE8.c_VGX.c_PFQ.GetName(c_S04));
         }
     }
     public int c_H7W
     {
         get
         {
-            return c_PE8.c_VGX.c_PFQ.c_QA7(c_S04);
+            return c_PE8.c_VGX.c_PFQ.GetStartOffset(c_S04);
         }
     }
     public int c_J7W
     {
         get
         {
-            return c_PE8.c_VGX.c_PFQ.c_TA7(c_S04);
+            return c_PE8.c_VGX.c_PFQ.GetEndOffset(c_S04);
         }
     }
 
@@ -63,7 +63,7 @@ internal class CommentStoryReader : StoryReader
     {
         get
         {
-            return c_PE8.c_VGX.c_PFQ.c_MBG(c_S04);
+            return c_PE8.c_VGX.c_PFQ.GetStart(c_S04);
         }
     }
 

@@ -40,7 +40,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
     public string c_X5W { get { return c_PE8.c_VGX.c_X5W; } set { c_PE8.c_VGX.c_X5W = value; } }
     public string c_W5W { get { return c_PE8.c_VGX.c_W5W; } set { c_PE8.c_VGX.c_W5W = value; } }
     internal bool c_U91 { get { return hasTextBoxes; } set { hasTextBoxes = value; } }
-    public byte[] c_S5W { get { return c_PE8.c_VGX.c_SE8; } set { c_PE8.c_VGX.c_SE8 = value; } }
+    public byte[] c_S5W { get { return c_PE8.c_VGX.DocumentOptions; } set { c_PE8.c_VGX.DocumentOptions = value; } }
     internal bool c_H5W { get { return hasHeadersFooters; } set { hasHeadersFooters = value; } }
     internal bool c_J5W { get { return hasFootnotes; } set { hasFootnotes = value; } }
 
@@ -201,7 +201,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
     public void c_C2W(ComponentPro.Word.CommentFormat comment)
     {
         AnnotationRecord annotation = new AnnotationRecord();
-        int authorIndex = c_PE8.c_VGX.c_PFQ.c_LA7(comment.User);
+        int authorIndex = c_PE8.c_VGX.c_PFQ.GetOrAddName(comment.User);
         int pos = c_L2W();
         annotation.c_HMX = comment.UserInitials;
         annotation.c_XP5 = (short)authorIndex;
@@ -220,7 +220,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         int pos = c_L2W();
         if (footnote.FootnoteType == ComponentPro.Word.FootnoteType.Footnote)
         {
-            c_PE8.c_VGX.c_OMX.c_SS7(pos, footnote.IsAutoNumbered);
+            c_PE8.c_VGX.Footnotes.c_SS7(pos, footnote.IsAutoNumbered);
         }
         else
         {
@@ -308,7 +308,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
 
     private void WriteTables()
     {
-        c_PE8.c_VGX.c_GP8(c_MTW);
+        c_PE8.c_VGX.ApplyStyles(c_MTW);
         c_PE8.c_VGX.c_FOB(c_LE8.c_C57, !(currentSubDocument == null));
     }
 

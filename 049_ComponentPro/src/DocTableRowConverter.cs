@@ -14,26 +14,26 @@ internal static class DocTableRowConverter
     public static void Export(ParagraphFormatCache source, RowFormat format)
     {
         format.c_CUW = source.c_CUW;
-        if (format.c_CUW != null && format.c_CUW.c_S3W(13316) && format.c_CUW[13316].c_O72 && format.c_KWY != null)
-            format.c_KWY.IsHeader = true;
+        if (format.c_CUW != null && format.c_CUW.c_S3W(13316) && format.c_CUW[13316].ToggleValue && format.Row != null)
+            format.Row.IsHeader = true;
         if (format.c_CUW != null && format.c_CUW.c_S3W(62996))
         {
             c_Y5A sprm = format.c_CUW[62996];
-            byte[] spArr = sprm.c_X23;
+            byte[] spArr = sprm.Operand;
             // The operand's first byte selects the mode and the next two bytes hold a
             // little-endian 16-bit value. Example: bytes {2, 0x2C, 0x01} give mode 2 with val =
             // 0x2C + (0x01 << 8) = 300. Any mode other than 2 or 3 leaves the owning table
             // untouched.
             int val = spArr[1] + (spArr[2] << 8);
-            if (Convert.ToInt32(sprm.c_X23[0]) == 2)
+            if (Convert.ToInt32(sprm.Operand[0]) == 2)
             {
-                ((Table)format.c_KWY.Owner).c_RWY.c_E30 = TableWidthUnit.B;
-                ((Table)format.c_KWY.Owner).c_RWY.c_VQH = val;
+                ((Table)format.Row.Owner).c_RWY.c_E30 = TableWidthUnit.B;
+                ((Table)format.Row.Owner).c_RWY.c_VQH = val;
             }
-            else if (Convert.ToInt32(sprm.c_X23[0]) == 3)
+            else if (Convert.ToInt32(sprm.Operand[0]) == 3)
             {
-                ((Table)format.c_KWY.Owner).c_RWY.c_E30 = TableWidthUnit.A;
-                ((Table)format.c_KWY.Owner).c_RWY.c_VQH = val;
+                ((Table)format.Row.Owner).c_RWY.c_E30 = TableWidthUnit.A;
+                ((Table)format.Row.Owner).c_RWY.c_VQH = val;
             }
         }
     }
@@ -267,7 +267,7 @@ internal static class DocTableRowConverter
     private static void ImportBorder(Border border, BorderRecord target)
     {
         // A cleared border is written as Single while keeping its colour and width. A None border
-        // without c_WWX, and a Hairline border, are also written as Single.
+        // without HasExplicitNone, and a Hairline border, are also written as Single.
         if (border.BorderType == BorderStyle.Cleared)
         {
             System.Drawing.Color color = border.Color;
@@ -276,7 +276,7 @@ internal static class DocTableRowConverter
             border.Color = color;
             border.LineWidth = width;
         }
-        else if (border.BorderType == BorderStyle.None && !border.c_WWX)
+        else if (border.BorderType == BorderStyle.None && !border.HasExplicitNone)
             border.BorderType = BorderStyle.Single;
         else if (border.BorderType == BorderStyle.Hairline)
             border.BorderType = BorderStyle.Single;
@@ -316,7 +316,7 @@ internal static class DocTableRowConverter
             target.c_RYA = (byte)border.BorderType;
             target.c_HZ3 = (byte)(8 * border.LineWidth);
             target.c_PF1 = border.Shadow;
-            target.c_JZ3 = (byte)DocColors.c_U33(border.Color);
+            target.c_JZ3 = (byte)DocColors.GetNearestColorIndex(border.Color);
         }
     }
 
@@ -333,7 +333,7 @@ internal static class DocTableRowConverter
     private static void ExportBorder(c_J6A source, Border border)
     {
         if (IsEmptyBorder(source))
-            border.c_WWX = true;
+            border.HasExplicitNone = true;
         else if (source.c_V33 == false)
         {
             System.Drawing.Color color = DocColors.GetIndexedColor(source.c_JZ3);
@@ -345,7 +345,7 @@ internal static class DocTableRowConverter
         else
         {
             border.BorderType = BorderStyle.Cleared;
-            border.c_WWX = false;
+            border.HasExplicitNone = false;
         }
     }
 
@@ -423,18 +423,18 @@ internal static class DocTableRowConverter
     private static void ImportCellBorders(CellDescriptor cell, BorderCollection borders)
     {
         // When no side has a border, only a white colour marker is written for sides flagged
-        // c_WWX. This happens only where the side has a colour that is non-empty and not black.
+        // HasExplicitNone. This happens only where the side has a colour that is non-empty and not black.
         if (borders.Left.BorderType != BorderStyle.None || borders.Right.BorderType != BorderStyle.None ||
             borders.Top.BorderType != BorderStyle.None || borders.Bottom.BorderType != BorderStyle.None)
         {
 
-            if (borders.Left.BorderType != BorderStyle.None && !borders.Left.c_WWX)
+            if (borders.Left.BorderType != BorderStyle.None && !borders.Left.HasExplicitNone)
                 ImportBorder(borders.Left, cell.c_E43);
-            if (borders.Right.BorderType != BorderStyle.None && !borders.Right.c_WWX)
+            if (borders.Right.BorderType != BorderStyle.None && !borders.Right.HasExplicitNone)
                 ImportBorder(borders.Right, cell.c_G43);
-            if (borders.Top.BorderType != BorderStyle.None && !borders.Top.c_WWX)
+            if (borders.Top.BorderType != BorderStyle.None && !borders.Top.HasExplicitNone)
                 ImportBorder(borders.Top, cell.c_F43);
-            if (borders.Bottom.BorderType != BorderStyle.None && !borders.Bottom.c_WWX)
+            if (borders.Bottom.BorderType != BorderStyle.None && !borders.Bottom.HasExplicitNone)
                 ImportBorder(borders.Bottom, cell.c_H43);
             // Colours are written after the border types so that explicitly set colours take
             // effect.
@@ -442,28 +442,28 @@ internal static class DocTableRowConverter
         }
         else
         {
-            if (borders.Left.c_WWX == true && borders.Left.BorderType == BorderStyle.None)
+            if (borders.Left.HasExplicitNone == true && borders.Left.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res1 = borders.Left.Color;
                 if (!res1.IsEmpty && borders.Left.Color != System.Drawing.Color.Black)
                     cell.c_B43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
-            if (borders.Right.c_WWX == true && borders.Right.BorderType == BorderStyle.None)
+            if (borders.Right.HasExplicitNone == true && borders.Right.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res2 = borders.Right.Color;
                 if (!res2.IsEmpty && borders.Right.Color != System.Drawing.Color.Black)
                     cell.c_D43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
-            if (borders.Top.c_WWX == true && borders.Top.BorderType == BorderStyle.None)
+            if (borders.Top.HasExplicitNone == true && borders.Top.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res3 = borders.Top.Color;
                 if (!res3.IsEmpty && borders.Top.Color != System.Drawing.Color.Black)
                     cell.c_C43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
-            if (borders.Bottom.c_WWX == true && borders.Bottom.BorderType == BorderStyle.None)
+            if (borders.Bottom.HasExplicitNone == true && borders.Bottom.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res4 = borders.Bottom.Color;
                 if (!res4.IsEmpty && borders.Bottom.Color != System.Drawing.Color.Black)

@@ -598,10 +598,10 @@ internal partial class DocxDocumentReader {
 							// keeping the previous start number.
 							levelFormat.c_HAY = int.Parse (startValue);
 						}
-						levelFormat.c_JAY = true;
+						levelFormat.IsStart = true;
 					} else if (name == "lvl") {
-						levelFormat.c_KAY = true;
-						ReadListLevel (reader, levelFormat.c_LAY);
+						levelFormat.IsOverrideLevel = true;
+						ReadListLevel (reader, levelFormat.OverridedFormat);
 					}
 				}
 				if (! isRead) {

@@ -352,7 +352,7 @@ internal partial class DocxDocumentReader
 
             bool readed = false;
             // Set when a basedOn child is seen. If it is never set, a paragraph style with c_P4W
-            // gets c_XHX applied at the end.
+            // gets RemoveBaseStyle applied at the end.
             bool inherited = false;
             reader.Read();
             this.SkipToContent(reader);
@@ -462,7 +462,7 @@ internal partial class DocxDocumentReader
             {
                 if (null != style.c_P4W && style is ParagraphStyle)
                 {
-                    style.c_XHX();
+                    style.RemoveBaseStyle();
                 }
             }
         }
@@ -1133,12 +1133,12 @@ internal partial class DocxDocumentReader
                             format.c_P3W = true;
                             break;
                         default:
-                            // Unrecognised elements are handed to ReadElementStream and added to c_YVX, and
+                            // Unrecognised elements are handed to ReadElementStream and added to DirectCharacterProps, and
                             // that call leaves the reader past them, which is why no extra Read
                             // follows.
                             if (reader.LocalName != string.Empty && reader.LocalName != "rPr")
                             {
-                                format.c_YVX.Add(this.ReadElementStream(reader));
+                                format.DirectCharacterProps.Add(this.ReadElementStream(reader));
                                 readed = true;
                             }
 

@@ -1158,7 +1158,7 @@ internal partial class DocxDocumentReader
                         reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
                         cell.GridSpan = span;
                         reader.MoveToContent();
-                        format.c_YVX.Add(ReadElementStream(reader));
+                        format.DirectCharacterProps.Add(ReadElementStream(reader));
                         handled = true;
                         break;
                     case "tcPrChange":
@@ -1172,10 +1172,10 @@ internal partial class DocxDocumentReader
                         break;
                     case "cnfStyle":
                         break;
-                    // Unknown elements are kept raw in c_YVX; ReadElementStream consumes them, so no extra
+                    // Unknown elements are kept raw in DirectCharacterProps; ReadElementStream consumes them, so no extra
                     // Read follows.
                     default:
-                        format.c_YVX.Add(ReadElementStream(reader));
+                        format.DirectCharacterProps.Add(ReadElementStream(reader));
                         handled = true;
                         break;
                 }

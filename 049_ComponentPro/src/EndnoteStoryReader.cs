@@ -11,7 +11,7 @@ internal class EndnoteStoryReader : FootnoteStoryReader
 
     protected override bool c_TN8()
     {
-        var offset = c_BG8(c_QE8.c_T87, c_CH8.Length);
+        var offset = c_BG8(c_QE8.RangeStart, c_CH8.Length);
         // An offset of 0 counts as unavailable.
         return c_PE8.c_W07.c_H77.c_QMX.c_YS7(offset) && offset != 0;
     }

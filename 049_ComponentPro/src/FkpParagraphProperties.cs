@@ -19,7 +19,7 @@ internal class FkpParagraphProperties : Papx
     internal FkpParagraphProperties(Papx source)
     {
         if (source == null) return;
-        c_AN6 = source.c_AN6;
+        Header = source.Header;
         Grpprl = source.c_NY2;
     }
 
@@ -35,7 +35,7 @@ internal class FkpParagraphProperties : Papx
     {
         int cb = page[offset++];
         int length = cb != 0 ? cb * 2 - 1 : page[offset++] * 2;
-        c_AN6 = BitConverter.ToUInt16(page, offset);
+        Header = BitConverter.ToUInt16(page, offset);
         c_NY2.c_ZCC(page, offset + 2, length - 2);
     }
 
@@ -48,7 +48,7 @@ internal class FkpParagraphProperties : Papx
             page[offset++] = 0;
             page[offset++] = (byte)(DataLength / 2);
         }
-        BitConverter.GetBytes(c_AN6).CopyTo(page, offset);
+        BitConverter.GetBytes(Header).CopyTo(page, offset);
         c_NY2.c_CBC(page, offset + 2);
         return c_QYB;
     }

@@ -41,9 +41,9 @@ internal class FootnoteStoryReader : StoryReader
 
     protected virtual bool c_TN8()
     {
-        var offset = c_BG8(c_QE8.c_T87, c_CH8.Length);
+        var offset = c_BG8(c_QE8.RangeStart, c_CH8.Length);
         // An offset of 0 counts as unavailable even when c_YS7 accepts it.
-        return c_PE8.c_W07.c_H77.c_OMX.c_YS7(offset) && offset != 0;
+        return c_PE8.c_W07.c_H77.Footnotes.c_YS7(offset) && offset != 0;
     }
 
     protected virtual void c_AEC()
@@ -61,7 +61,7 @@ internal class FootnoteStoryReader : StoryReader
     /// </summary>
     protected virtual bool c_VN8()
     {
-        if (c_PE8.c_W07.c_H77.c_OMX.c_WLC != c_S04 + 1)
+        if (c_PE8.c_W07.c_H77.Footnotes.c_WLC != c_S04 + 1)
         {
             return false;
         }

@@ -46,16 +46,16 @@ internal class HeaderStoryReader : StoryReader
 
     public override FileShapeAddress c_ADX()
     {
-        int index = c_BG8(c_QE8.c_Q87, 1);
+        int index = c_BG8(c_QE8.StoryStart, 1);
 
-        return c_PE8.c_VGX.c_CG8.c_QD7(c_Z1M, index);
+        return c_PE8.c_VGX.ExistingTextBoxes.c_QD7(c_Z1M, index);
     }
 
     protected override void c_NN8()
     {
-        // With no c_B87 the reader parks in state F at c_PDB.A and leaves the stream position
+        // With no Headers the reader parks in state F at c_PDB.A and leaves the stream position
         // untouched.
-        if (c_PE8.c_VGX.c_B87 == null)
+        if (c_PE8.c_VGX.Headers == null)
         {
             c_DH8 = ReaderElementType.F;
             c_JN8 = c_PDB.A;

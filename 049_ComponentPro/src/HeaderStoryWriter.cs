@@ -38,7 +38,7 @@ internal class HeaderStoryWriter : StoryWriter
         //设置该字节为文档结束位置
         int pos = c_L2W();
         // The slot after the last column records the end position plus 3.
-        c_PE8.c_VGX.c_DO8[columnIndex] = pos + 3;
+        c_PE8.c_VGX.HeaderPositions[columnIndex] = pos + 3;
     }
 
     internal void c_AUW()
@@ -57,20 +57,20 @@ internal class HeaderStoryWriter : StoryWriter
             int startPos = c_L2W();
             // When the current position equals the previous slot's recorded start, nothing was
             // written since, so no terminator is emitted before advancing.
-            if (startPos != c_PE8.c_VGX.c_DO8[columnIndex - 1])//表格的非第一行的列的起始位置不做任何处理
+            if (startPos != c_PE8.c_VGX.HeaderPositions[columnIndex - 1])//表格的非第一行的列的起始位置不做任何处理
             {
                 c_YN8('\r'); //非末行，同时非第一列的位置写入结束符
                 //一行的列的结束位置即下一列开始的起始位置
                 c_JN8 = c_JN8 + 1;
                 int nextColumn = c_L2W();
-                c_PE8.c_VGX.c_DO8[columnIndex] = nextColumn;
+                c_PE8.c_VGX.HeaderPositions[columnIndex] = nextColumn;
             }
             else
             {
                 //注意顺序，先指向列头，然后写入位置
                 c_JN8 = c_JN8 + 1;
                 int start = c_L2W();
-                c_PE8.c_VGX.c_DO8[columnIndex] = start;
+                c_PE8.c_VGX.HeaderPositions[columnIndex] = start;
             }
             columnIndex++;
         }
@@ -89,7 +89,7 @@ internal class HeaderStoryWriter : StoryWriter
         base.c_NE8();
         int rowCount = c_PE8.c_W07.c_XC8;
         //表头长度+数据长度+文件结尾长度（1）
-        c_PE8.c_VGX.c_DO8 = new int[HeaderLength + rowCount * 6 + 1];
+        c_PE8.c_VGX.HeaderPositions = new int[HeaderLength + rowCount * 6 + 1];
         ResetHeader();
 
         c_JN8 = c_PDB.B; //初始值位置为文档开始位置
@@ -102,7 +102,7 @@ internal class HeaderStoryWriter : StoryWriter
         // Only the first 6 slots are cleared; columnIndex then starts at 7, past the header.
         for (int i = 0; i < 6; i++)//将表头部分的信息全部清0
         {
-            c_PE8.c_VGX.c_DO8[i] = 0;
+            c_PE8.c_VGX.HeaderPositions[i] = 0;
         }
         columnIndex = HeaderLength;
     }

@@ -98,12 +98,12 @@ internal class ListFormatConverter {
             if (lsf.c_H63.Count > 0) {
                 listFormat.c_AJ2 = GetOverrideStyleName(ls, source, lsf, listFormat);
             }
-            listFormat.c_YH2 = GetListStyleName(listFormat, source, lsfLvc, wLS);
+            listFormat.CustomStyleName = GetListStyleName(listFormat, source, lsfLvc, wLS);
         }
         int level = source.c_H5A.c_V63;
         // 0xff means "no level given". The override level is left unchanged.
         if (level != 0xff) {
-            listFormat.c_ZH2 = level;
+            listFormat.ListLevelNumber = level;
         }
     }
     /// <param name="listFormat"></param>
@@ -313,8 +313,8 @@ internal class ListFormatConverter {
             for (int ilvl = 0; ilvl < overrideData.c_H63.Count; ilvl++) {
                 ListOverrideLevelRecord lsfDataRecord = overrideData.c_H63[ilvl] as ListOverrideLevelRecord;
                 ComponentPro.Word.OverrideLevelFormat  OverRideLevel = new ComponentPro.Word.OverrideLevelFormat(document);
-            OverRideLevel.c_KAY = lsfDataRecord.c_FV2;
-                OverRideLevel.c_JAY = lsfDataRecord.c_EV2;
+            OverRideLevel.IsOverrideLevel = lsfDataRecord.c_FV2;
+                OverRideLevel.IsStart = lsfDataRecord.c_EV2;
                 OverRideLevel.c_HAY = lsfDataRecord.c_DV2;
                 OverRideLevel.c_HV2 = lsfDataRecord.c_HV2;
                 OverRideLevel.c_JV2 = lsfDataRecord.c_JV2;
@@ -322,7 +322,7 @@ internal class ListFormatConverter {
             // A level's full list-level data is converted only when the record has it and the
             // c_FV2 flag is set.
             if (lsfDataRecord.c_G83 != null && lsfDataRecord.c_FV2) {
-                ToListLevel(lsfDataRecord.c_G83,OverRideLevel.c_LAY, source, ilvl);
+                ToListLevel(lsfDataRecord.c_G83,OverRideLevel.OverridedFormat, source, ilvl);
                 }
                 overrideStyle.OverrideLevels.c_JEC(OverRideLevel);
             }
@@ -334,15 +334,15 @@ internal class ListFormatConverter {
                 ComponentPro.Word.OverrideLevelFormat OverRideLevel =overrideStyle.OverrideLevels[ilvl];
                 // The new record is built with the flag that says whether it carries level data,
                 // and the flag is then stored again in c_FV2.
-                ListOverrideLevelRecord lsfDataRecord = new ListOverrideLevelRecord(OverRideLevel.c_KAY);
-                lsfDataRecord.c_FV2 = OverRideLevel.c_KAY;
-                lsfDataRecord.c_EV2 = OverRideLevel.c_JAY;
+                ListOverrideLevelRecord lsfDataRecord = new ListOverrideLevelRecord(OverRideLevel.IsOverrideLevel);
+                lsfDataRecord.c_FV2 = OverRideLevel.IsOverrideLevel;
+                lsfDataRecord.c_EV2 = OverRideLevel.IsStart;
                 lsfDataRecord.c_DV2 = OverRideLevel.c_HAY;
                 lsfDataRecord.c_HV2 = OverRideLevel.c_HV2;
                 lsfDataRecord.c_JV2 = OverRideLevel.c_JV2;
                 lsfDataRecord.c_KV2 = OverRideLevel.c_KV2;
-            if (OverRideLevel.c_LAY != null && OverRideLevel.c_KAY) {
-                FromListLevel(OverRideLevel.c_LAY, lsfDataRecord.c_G83,writer,ilvl);
+            if (OverRideLevel.OverridedFormat != null && OverRideLevel.IsOverrideLevel) {
+                FromListLevel(OverRideLevel.OverridedFormat, lsfDataRecord.c_G83,writer,ilvl);
                 }
                 overrideData.c_H63.Add(lsfDataRecord);
             }

@@ -4,7 +4,7 @@ using ComponentPro.Word;
 
 /// <summary>
 /// A paragraph's (or a style's) property record under the names the .doc reader uses: the style index as its
-/// header (c_AN6), then its sprms (c_NY2). The same thing as 049's GrpprlRecord, which reads and writes it.
+/// header (Header), then its sprms (c_NY2). The same thing as 049's GrpprlRecord, which reads and writes it.
 /// </summary>
 [CLSCompliant(false)]
 internal class Papx : GrpprlRecord
@@ -34,9 +34,4 @@ internal class Papx : GrpprlRecord
         get { return SprmCount; }
     }
 
-    internal ushort c_AN6
-    {
-        get { return Header; }
-        set { Header = value; }
-    }
 }

@@ -102,7 +102,7 @@ class ParagraphFormatMapper
 		for (int i = 0, loopTo = format.c_CUW.Count; i < loopTo; i++)
 		{
 			attribute = format.c_CUW.c_VTY(i);
-			if (!(target.c_QZ3(attribute.c_WTY)))
+			if (!(target.c_QZ3(attribute.OpcodeValue)))
 			{
 				target.c_CUW.c_XTY.Add(attribute);
 			}
@@ -158,7 +158,7 @@ class ParagraphFormatMapper
 			target.c_CUW.c_K4W(9313);
 		}
 		
-		if (target.c_CUW.c_OF0(9281) && !(target.c_CUW.c_S3W(9219)) && target.c_CUW[9281].c_O72)
+		if (target.c_CUW.c_OF0(9281) && !(target.c_CUW.c_S3W(9219)) && target.c_CUW[9281].ToggleValue)
 		{
 			switch (format.HorizontalAlignment)
 			{
@@ -187,7 +187,7 @@ class ParagraphFormatMapper
 			SprmList attributes = new SprmList(row.c_AM2, 0);
 			for (int i = 0, loopTo = attributes.Count; i < loopTo; i++)
 			{
-				if (!(target.c_QZ3(attributes[i].c_WTY)))
+				if (!(target.c_QZ3(attributes[i].OpcodeValue)))
 				{
 					target.c_CUW.c_XTY.Add(attributes[i]);
 				}
@@ -210,11 +210,11 @@ class ParagraphFormatMapper
 			target.c_VZ3  = true;
 			target.c_WZ3 = true;
 		}
-		// The value is written when c_EXX is non-zero, or when LeftIndent is 0 (in which case the
+		// The value is written when WidthBefore is non-zero, or when LeftIndent is 0 (in which case the
 		// zero is written too).
-		if (row.RowFormat.c_EXX != 0f || row.RowFormat.LeftIndent == 0)
+		if (row.RowFormat.WidthBefore != 0f || row.RowFormat.LeftIndent == 0)
 		{
-			target.c_XZ3 = (short)(row.RowFormat.c_EXX * 20f);
+			target.c_XZ3 = (short)(row.RowFormat.WidthBefore * 20f);
 		}
 
 	}

@@ -26,7 +26,7 @@ internal partial class SprmList
     internal int GetInt32(int sprmCode, int defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
-        return sprm == null ? defaultValue : sprm.c_CDN;
+        return sprm == null ? defaultValue : sprm.IntValue;
     }
 
     // The table row properties (TAP) the sprms hold.

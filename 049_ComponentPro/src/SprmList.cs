@@ -67,7 +67,7 @@ internal partial class SprmList : BinaryRecord, IEnumerable
     internal short GetInt16(int sprmCode, short defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
-        return sprm == null ? defaultValue : sprm.c_X8W;
+        return sprm == null ? defaultValue : sprm.ShortValue;
     }
 
     internal bool c_OF0(int sprmCode)
@@ -160,21 +160,21 @@ internal partial class SprmList : BinaryRecord, IEnumerable
     internal ushort GetUInt16(int sprmCode, ushort defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
-        return sprm == null ? defaultValue : sprm.c_VY3;
+        return sprm == null ? defaultValue : sprm.UShortValue;
     }
 
     // The operand as a toggle, or the default when the sprm is absent.
     internal bool GetToggle(int sprmCode, bool defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
-        return sprm == null ? defaultValue : sprm.c_O72;
+        return sprm == null ? defaultValue : sprm.ToggleValue;
     }
 
     // The operand as a byte, or the default when the sprm is absent.
     internal byte GetByte(int sprmCode, byte defaultValue)
     {
         c_Y5A sprm = this[sprmCode];
-        return sprm == null ? defaultValue : sprm.c_FU2;
+        return sprm == null ? defaultValue : sprm.ByteValue;
     }
 
     // The sprm with the opcode, appended when the list lacks it.

@@ -44,7 +44,7 @@ internal abstract class StoryReader : Word97ReaderBase, c_NBB, c_MBB
 
 	public override FieldCharacter c_WEX()
 	{
-        int index = c_BG8(c_QE8.c_Q87, 1);
+        int index = c_BG8(c_QE8.StoryStart, 1);
 
         return c_PE8.c_VGX.FieldTables.GetFieldCharacter(c_Z1M, index);
 	}
@@ -75,8 +75,8 @@ internal abstract class StoryReader : Word97ReaderBase, c_NBB, c_MBB
     protected override long c_KJ8(long length)
     {
         long result = base.c_KJ8(length);
-        // Clamps the base result to c_QE8.c_R87, so a read never runs past that limit.
-        return Math.Min(result, c_QE8.c_R87);
+        // Clamps the base result to c_QE8.RangeEnd, so a read never runs past that limit.
+        return Math.Min(result, c_QE8.RangeEnd);
     }
 
     protected override void c_NE8()
@@ -99,7 +99,7 @@ internal abstract class StoryReader : Word97ReaderBase, c_NBB, c_MBB
         base.c_GG8(position);
         if (c_Z1M == StoryType.C)
         {
-            if (((HeaderFooterStoryIterator)c_QE8).c_D87(position, c_JN8))
+            if (((HeaderFooterStoryIterator)c_QE8).TryContinueRange(position, c_JN8))
             {
                 c_JN8++;
             }

@@ -22,14 +22,9 @@ internal abstract class StoryTextIterator : TextRangeIterator
     protected int c_R77 { get { return _storyEnd; } set { _storyEnd = value; } }
     protected int c_U77 { get { return _rangeStart; } set { _rangeStart = value; } }
     protected int c_V77 { get { return _rangeEnd; } set { _rangeEnd = value; } }
-    protected void c_W77() { SynchronizeBoundaries(); }
 
     /// <summary>The character position the reader has reached in the story (advanced by the characters read).</summary>
     internal int c_BCX;
-    internal int c_T87 { get { return RangeStart; } }
-    internal int c_Q87 { get { return StoryStart; } }
-    internal int c_R87 { get { return RangeEnd; } }
-    internal Chpx c_U87 { get { return CurrentCharacterRun; } }
     internal Papx c_W87 { get { return CurrentParagraph; } }
 
     internal void c_N77()
@@ -37,12 +32,6 @@ internal abstract class StoryTextIterator : TextRangeIterator
         c_BCX = 0;
         Initialize();
     }
-    internal long c_O77(long position) { return GetNextBoundary(position); }
-    internal bool c_M97(long position) { return AdvanceCharacterRun(position); }
-    internal bool c_L97(long position) { return AdvanceParagraph(position); }
-    internal bool c_N97(long position) { return IsBeforeRange(position); }
-    internal bool c_O97(long position) { return IsAtStoryEnd(position); }
-    internal bool c_E87(long position) { return IsRangeContinued(position); }
     internal bool c_X77(long position) { return AdvanceRange(position); }
     internal virtual int c_XMX(int index) { return StartRange(index); }
     internal override int StartRange(int index) { return base.StartRange(index); }
@@ -55,7 +44,6 @@ internal class MainSectionIterator : SectionIterator
     internal MainSectionIterator(DocTextStream document) : base(document) { }
 
     internal int c_B77 { get { return SectionIndex; } }
-    internal bool c_K77(long position) { return AdvanceSection(position); }
     internal SectionPropertiesRecord c_C77 { get { return CurrentSection; } }
 }
 
@@ -66,7 +54,6 @@ internal class HeaderFooterStoryIterator : HeaderFooterIterator
     internal HeaderFooterStoryIterator(DocTextStream document) : base(document) { }
 
     internal int c_B77 { get { return SectionIndex; } set { SectionIndex = value; } }
-    internal bool c_D87(long position, c_PDB kind) { return TryContinueRange(position, kind); }
 }
 
 /// <summary>The footnotes story's iterator.</summary>

@@ -238,7 +238,7 @@ internal class c_G4A : Chpx
     private string Font(int sprmCode)
     {
         c_Y5A sprm = c_NY2[sprmCode];
-        return sprm == null || c_MTW == null ? null : c_MTW.GetFontName(sprm.c_VY3);
+        return sprm == null || c_MTW == null ? null : c_MTW.GetFontName(sprm.UShortValue);
     }
 
     private void Font(int sprmCode, string name)
@@ -279,14 +279,14 @@ internal class c_G4A : Chpx
     /// <summary>The position of the picture's data (sprmCPicLocation).</summary>
     internal int c_UXW
     {
-        get { c_Y5A sprm = c_NY2[0x6A03]; return sprm == null ? 0 : sprm.c_CDN; }
+        get { c_Y5A sprm = c_NY2[0x6A03]; return sprm == null ? 0 : sprm.IntValue; }
         set { c_NY2.c_TMG(0x6A03, BitConverter.GetBytes(value)); }
     }
 
     /// <summary>The colour value (sprmCCv).</summary>
     internal uint c_CZ3
     {
-        get { c_Y5A sprm = c_NY2[0x6870]; return sprm == null ? 0xFF000000u : (uint)sprm.c_CDN; }
+        get { c_Y5A sprm = c_NY2[0x6870]; return sprm == null ? 0xFF000000u : (uint)sprm.IntValue; }
         set { c_NY2.c_TMG(0x6870, BitConverter.GetBytes(value)); }
     }
 
@@ -315,7 +315,7 @@ internal class c_G4A : Chpx
 
     internal int c_T2W
     {
-        get { c_Y5A sprm = c_NY2[0x6816]; return sprm == null ? 0 : sprm.c_CDN; }
+        get { c_Y5A sprm = c_NY2[0x6816]; return sprm == null ? 0 : sprm.IntValue; }
         set { c_NY2.c_TMG(0x6816, BitConverter.GetBytes(value)); }
     }
 

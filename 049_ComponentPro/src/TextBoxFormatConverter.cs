@@ -39,7 +39,7 @@ internal class TextBoxFormatConverter {
         format.c_RD3 = textBox.c_S53;
         format.c_NZW = textBox.c_NZW;
             format.c_C0W = textBox.c_T53;
-        format.c_M1W = textBox.c_BDX;
+        format.IsInHeaderFooter = textBox.c_BDX;
         format.c_CC2 = textBox.c_RZW;
     }
     public static void FromTextBoxFormat(ComponentPro.Word.TextBoxFormat format, c_BBB textBox) {
@@ -103,7 +103,7 @@ internal class TextBoxFormatConverter {
         format.Height = anchor.c_PYL / 20f;
         format.TextWrappingStyle = anchor.c_OZW;
             format.TextWrappingType = anchor.c_LZW;
-        format.c_M1W = anchor.c_BDX;
+        format.IsInHeaderFooter = anchor.c_BDX;
         format.c_CC2 = anchor.c_RZW;
         
 

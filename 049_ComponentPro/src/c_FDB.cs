@@ -11,7 +11,6 @@ internal class c_FDB : TableStream
     }
 
     internal Fib c_WGX { get { return FileInfo; } }
-    internal c_X9A c_OMX { get { return Footnotes; } }
     /// <summary>The endnotes' tables. TableStream's names of the two note tables are the other way round from the
     /// FIB fields they read: its Comments (c_Y7A, two-byte entries at fcPlcfendRef/Txt) holds the endnotes, its
     /// Endnotes (AnnotationTables, 30-byte entries at fcPlcfandRef/Txt) the comments.</summary>
@@ -21,8 +20,6 @@ internal class c_FDB : TableStream
     /// authors) stays unused by them.</summary>
     internal c_FDB.Annotations c_PFQ { get { if (annotations == null) annotations = new Annotations(); return annotations; } }
     private Annotations annotations;
-    internal SttbfFfn c_MG8 { get { return Fonts; } }
-    internal StyleSheetInformation c_JG8 { get { return StyleSheetInfo; } set { StyleSheetInfo = value; } }
     internal StyleDefinition[] c_RG8 { get { return Styles; } set { Styles = value; } }
     internal DocumentPropertiesRecord c_Q5W { get { return ReferenceData; } set { ReferenceData = value; } }
     internal c_KNA c_KNA { get { return Lists; } set { Lists = value; } }
@@ -52,7 +49,6 @@ internal class c_FDB : TableStream
         if (includeStories && annotations != null && annotations.c_WLC > 0)
             annotations.Write(stream, c_WGX);
     }
-    internal void c_GP8(StyleSheet styles) { ApplyStyles(styles); }
     // StoryType.E is the comment story and StoryType.D the endnotes' (as the story readers CommentStoryReader and EndnoteStoryReader set them);
     // TableStream.HasStory answers them from the tables at the matching FIB fields (see c_QMX).
     internal bool c_KJX(StoryType story)
@@ -64,21 +60,11 @@ internal class c_FDB : TableStream
     internal Encoding c_XH8(long position) { return GetEncoding(position); }
     internal BookmarkInfo[] c_D27() { return GetBookmarks(); }
 
-    internal BinTable c_D97 { get { return CharacterBins; } }
-    internal BinTable c_F97 { get { return ParagraphBins; } }
     internal SectionTable c_J77 { get { return Sections; } }
-    internal HeaderStoryTable c_B87 { get { return Headers; } }
     internal c_Z7A c_YMX { get { return TextBoxes; } }
-    internal c_Z7A c_CG8 { get { return ExistingTextBoxes; } }
-
-    /// <summary>The header story positions being written (the PlcfHdd that PrepareTables writes): HeaderPositions.</summary>
-    internal int[] c_DO8 { get { return HeaderPositions; } set { HeaderPositions = value; } }
 
     internal bool c_SFX() { return HasLists(); }
     internal void c_ZNB() { Clear(); annotations = null; }
-    internal System.Collections.Generic.List<uint> c_H97 { get { return PieceOffsets; } }
-    internal void c_UD8(uint position, int page) { AddParagraphBin(position, page); }
-    internal void c_BE8(uint position, int page) { AddCharacterBin(position, page); }
     internal void c_EE8(int position, int page) { AddSection(position, page); }
 
     /// <summary>The comments' tables under the names the comment story's reader (CommentStoryReader), writer (CommentStoryWriter, DocFileWriter)
@@ -93,16 +79,10 @@ internal class c_FDB : TableStream
         internal int c_WLC { get { return entries.Count; } }
         /// <summary>Whether a comment's reference stands at this position of the main text.</summary>
         internal bool c_YS7(int position) { return ContainsStart(position); }
-        /// <summary>The reference position of comment index.</summary>
-        internal int c_MBG(int index) { return GetStart(index); }
         /// <summary>A position where a comment's text starts (or, last, where the story ends).</summary>
         internal void c_ZS7(int position) { AddEnd(position); }
         internal int c_AT7(int index) { return GetEnd(index); }
         internal AnnotationRecord c_OA7(int index) { return GetEntry(index); }
-        internal string c_PA7(int index) { return GetName(index); }
-        internal int c_QA7(int index) { return GetStartOffset(index); }
-        internal int c_TA7(int index) { return GetEndOffset(index); }
-        internal int c_LA7(string author) { return GetOrAddName(author); }
         internal void c_HA7(AnnotationRecord entry, int position, int rangeStart, int rangeEnd) { AddEntry(entry, position, rangeStart, rangeEnd); }
     }
 }

@@ -7,23 +7,14 @@ internal partial class c_RWA : WordChunkWriter
     /// <summary>How two values compare.</summary>
     internal enum CompareResult { A, B, C }
 
-    internal static UnitsConvertor c_S9W { get { return Units; } }
-
     /// <summary>The document being filled.</summary>
     protected WordDocument c_Q9W { get { return document; } }
 
     /// <summary>The paragraph being filled.</summary>
     protected Paragraph c_R9W { get { return CurrentParagraph; } }
 
-    /// <summary>The pictures met so far.</summary>
-    protected List<Picture> c_T9W { get { return Pictures; } }
-
     protected void c_AEC(WordDocument target) { Initialize(target); }
-    protected void c_U9W(Word97ReaderBase reader, Body body) { ConvertBody(reader, body); }
-    protected void c_MCX(Word97ReaderBase reader, ListFormat listFormat) { ApplyListFormat(reader, listFormat); }
     protected void c_MBX(Word97ReaderBase reader, CharacterFormat format) { ApplyCharacterFormat(reader, format); }
-    protected void c_LCX(Word97ReaderBase reader, Paragraph paragraph) { ApplyParagraphFormat(reader, paragraph); }
-    protected void c_NCX(Paragraph paragraph, Word97ReaderBase reader) { ApplyParagraphStyle(paragraph, reader); }
 
     // The hooks the readers override, under their names; the readable hooks call them.
     protected virtual bool c_V9W(Word97ReaderBase reader, ReaderElementType chunkType) { return base.IsEndOfBody(reader, chunkType); }

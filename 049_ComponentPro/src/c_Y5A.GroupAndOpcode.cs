@@ -10,8 +10,4 @@ internal partial class c_Y5A
     }
 
     // The opcode as a number.
-    internal int c_LW5
-    {
-        get { return OpcodeValue; }
-    }
 }

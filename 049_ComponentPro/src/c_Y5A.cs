@@ -37,10 +37,6 @@ internal partial class c_Y5A : Sprm
     }
 
     // The opcode as a number (the sprm's key in a grpprl).
-    internal int c_WTY
-    {
-        get { return OpcodeValue; }
-    }
 
     // A copy of the sprm.
     internal c_Y5A c_HBC()
@@ -50,43 +46,17 @@ internal partial class c_Y5A : Sprm
         return copy;
     }
 
-    // The operand bytes (also named c_X23).
-    internal byte[] c_X23
-    {
-        get { return Operand; }
-    }
+    // The operand bytes (also named Operand).
 
     // The operand as a toggle.
-    internal bool c_O72
-    {
-        get { return ToggleValue; }
-    }
 
     // The operand as a byte.
-    internal byte c_FU2
-    {
-        get { return ByteValue; }
-    }
 
     // The operand as a signed 16-bit value.
-    internal short c_X8W
-    {
-        get { return ShortValue; }
-        set { ShortValue = value; }
-    }
 
     // The operand as an unsigned 16-bit value.
-    internal ushort c_VY3
-    {
-        get { return UShortValue; }
-    }
 
     // The operand as a 32-bit value.
-    internal int c_CDN
-    {
-        get { return IntValue; }
-        set { IntValue = value; }
-    }
 
     // The operand as a number of its own size (two or four bytes).
     internal int c_DW5

@@ -549,7 +549,7 @@ internal partial class WordPdfRenderer : RendererBase
 			if (parentWidget.ChildWidgets.Count == 1 && parentWidget.TextTag != "Splitted" && !paragraph.IsInCell
 			                                           && paragraph.ParagraphFormat.IsFrame &&
 			                                           paragraph.ParagraphFormat.FrameWidth == 0 && !paragraph.ParagraphFormat.c_5f142db3()
-			                                           && !paragraph.ParagraphFormat.c_5e9323c6())
+			                                           && !paragraph.ParagraphFormat.HasBackColor())
 			{
 				// A single-line frame with no set width is made as wide as its only line.
 				paragraphRecBounds.Width = parentWidget.ChildWidgets[0].Bounds.Width;

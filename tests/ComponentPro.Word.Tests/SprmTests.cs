@@ -99,7 +99,7 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(5, sprms.Count);
             Assert.True(sprms.GetToggle(0x835, false));
             Assert.Equal((ushort)24, sprms.GetUInt16(0x4A43, 0));
-            Assert.Equal(0x332211, sprms[0x6870].c_CDN);
+            Assert.Equal(0x332211, sprms[0x6870].IntValue);
             Assert.Equal(new byte[] { 0xAA, 0xBB }, sprms[0xD608].Operand);
             Assert.Equal(new byte[] { 0x05, 0x06 }, sprms[0xC634].Operand);
             Assert.Equal(grpprl.Length, sprms.c_QYB);
@@ -226,7 +226,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(0, normal.c_OQW);
                 Assert.Equal(StyleKind.A, normal.c_GYE);
                 Assert.Equal(0xFFF, normal.c_P4W);
-                Assert.Equal(0, normal.c_B16.c_AN6);
+                Assert.Equal(0, normal.c_B16.Header);
                 Assert.Equal((ushort)24, normal.c_A16.c_NY2.GetUInt16(0x4A43, 0));
                 StyleDefinition heading = styles.Single(s => s.c_TWX == "Heading");
                 Assert.Equal(0, heading.c_P4W);

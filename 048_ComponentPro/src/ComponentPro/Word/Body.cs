@@ -633,7 +633,7 @@ namespace ComponentPro.Word
 
 		internal override void c_LU1()
 		{
-			this.c_K1A.c_SNH("paragraphs", this.itemCollection);
+			this.c_K1A.SetStoreValue("paragraphs", this.itemCollection);
 		}
 
 		/// <summary>

@@ -65,7 +65,7 @@ namespace ComponentPro.Word {
     }
 
     internal override void c_LU1() {
-      c_K1A.c_SNH("text-range", m_textRange);
+      c_K1A.SetStoreValue("text-range", m_textRange);
     }
 
     #region Write plan conversion

@@ -314,7 +314,7 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("textbox", "urn:schemas-microsoft-com:vml");
             // The fit-to-text style and the inset are mutually exclusive. When the box fits its
             // text, no inset attribute is written.
-            if (textBox.TextBoxFormat.c_A6X)
+            if (textBox.TextBoxFormat.FitShapeToText)
             {
                 WriteTextBoxFitStyle(textBox);
             }
@@ -382,7 +382,7 @@ namespace ComponentPro.Word
         }
         private void WriteTextBoxFitStyle(TextBox textBox)
         {
-            if (textBox.TextBoxFormat.c_A6X)
+            if (textBox.TextBoxFormat.FitShapeToText)
             {
                 c_VGR.WriteAttributeString("style", "mso-fit-shape-to-text:t");
             }
@@ -476,7 +476,7 @@ namespace ComponentPro.Word
 
             if (format.c_E2Y)
             {
-                foreach (string value in format.c_U6X)
+                foreach (string value in format.CssStyle)
                 {
                     textBoxStyle.Append(";" + value);
                 }
@@ -906,7 +906,7 @@ namespace ComponentPro.Word
 
         private void WritePicture(ParagraphItem item)
         {
-            if (item.c_B0Y)
+            if (item.IsProcessed)
             {
                 return;
             }

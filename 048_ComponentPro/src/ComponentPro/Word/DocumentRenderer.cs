@@ -1235,8 +1235,8 @@ namespace ComponentPro.Word
             if (border.BorderType != ComponentPro.Word.BorderStyle.Cleared)
             {
                 // Cleared is never drawn. None is still drawn with a pen of that border's width
-                // unless c_WWX is set.
-                if (border.BorderType == BorderStyle.None && border.c_WWX == false || border.BorderType != BorderStyle.None)
+                // unless HasExplicitNone is set.
+                if (border.BorderType == BorderStyle.None && border.HasExplicitNone == false || border.BorderType != BorderStyle.None)
                 {
                     System.Drawing.Pen pen = CreateBorderPen(border);
                     c_U3O.DrawLine(pen, start, end);
@@ -1284,7 +1284,7 @@ namespace ComponentPro.Word
                 target.LineWidth = source.LineWidth;
                 target.Shadow = source.Shadow;
                 target.Space = source.Space;
-                target.c_WWX = source.c_WWX;
+                target.HasExplicitNone = source.HasExplicitNone;
             }
         }
 
@@ -1358,12 +1358,12 @@ namespace ComponentPro.Word
 
             // The table's picture fill is drawn last, over the shading and borders.
             if (c_NG4(cell))
-                c_U3O.DrawImage((Image)((cell.Owner.Owner) as ComponentPro.Word.Table).c_PM2.FillEfects.c_XYA, widget.c_XON);
+                c_U3O.DrawImage((Image)((cell.Owner.Owner) as ComponentPro.Word.Table).SourceTextBoxFormat.FillEfects.c_XYA, widget.c_XON);
         }
 
         internal bool c_NG4(TableCell cell)
         {
-            if ((cell.Owner != null && cell.Owner.Owner != null && (cell.Owner.Owner as ComponentPro.Word.Table) != null && (cell.Owner.Owner as ComponentPro.Word.Table).c_NM2 && (cell.Owner.Owner as ComponentPro.Word.Table).c_PM2 != null && (cell.Owner.Owner as ComponentPro.Word.Table).c_PM2.FillEfects.Picture != null))
+            if ((cell.Owner != null && cell.Owner.Owner != null && (cell.Owner.Owner as ComponentPro.Word.Table) != null && (cell.Owner.Owner as ComponentPro.Word.Table).IsTextBoxTable && (cell.Owner.Owner as ComponentPro.Word.Table).SourceTextBoxFormat != null && (cell.Owner.Owner as ComponentPro.Word.Table).SourceTextBoxFormat.FillEfects.Picture != null))
                 return true;
             return false;
         }

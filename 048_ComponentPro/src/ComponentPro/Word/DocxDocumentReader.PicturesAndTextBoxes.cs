@@ -791,7 +791,7 @@ namespace ComponentPro.Word
 						textBox.TextBoxFormat.HorizontalOrigin = this.ParseHorizontalOrigin(value);
 						break;
 					default:
-						textBox.TextBoxFormat.c_U6X.Add(key + ":" + value);
+						textBox.TextBoxFormat.CssStyle.Add(key + ":" + value);
 						break;
 				}
 			}
@@ -965,7 +965,7 @@ namespace ComponentPro.Word
 				// Get convert mode.
 				if (style == "mso-fit-shape-to-text:t")
 				{
-					textBox.TextBoxFormat.c_A6X = true;
+					textBox.TextBoxFormat.FitShapeToText = true;
 				}
 			}
 		}

@@ -834,7 +834,7 @@ namespace ComponentPro.Word
                 return;
 
             string outerXml = overrideNode.OuterXml;
-            ListLevel level = overrideLevel.c_LAY;
+            ListLevel level = overrideLevel.OverridedFormat;
 
             XmlTextReader overrideReader = new XmlTextReader(outerXml, XmlNodeType.Element, null);
             overrideReader.Read();
@@ -853,13 +853,13 @@ namespace ComponentPro.Word
 
                 SkipToNamedNode(overrideReader);
                 c_VYZ = true;
-                overrideLevel.c_JAY = true;
+                overrideLevel.IsStart = true;
                 return;
             }
 
             // Without a start override the whole level definition is read into the override.
-            overrideLevel.c_KAY = true;
-            c_T5Z(overrideReader, overrideLevel.c_LAY);
+            overrideLevel.IsOverrideLevel = true;
+            c_T5Z(overrideReader, overrideLevel.OverridedFormat);
             c_VYZ = true;
         }
 

@@ -22,8 +22,8 @@ namespace ComponentPro.Word
                 this.WriteTableGrid(table.Columns);
             }
             // tblGridChange is written inside tblGrid, after the current columns. It is written
-            // only when c_CXY is set and the other boundary list has entries.
-            if (table.c_CXY != null && table.c_OYX.Count != 0)
+            // only when TableGrids is set and the other boundary list has entries.
+            if (table.TableGrids != null && table.c_OYX.Count != 0)
             {
                 c_VGR.WriteStartElement("tblGridChange", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 // Each grid change gets a fresh id from c_DXY.

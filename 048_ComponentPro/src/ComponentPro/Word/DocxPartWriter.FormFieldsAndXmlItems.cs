@@ -270,7 +270,7 @@ namespace ComponentPro.Word
 			this.c_VGR.WriteStartElement("ddList", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			this.c_VGR.WriteStartElement("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// default and result are written as indexes into the list entries that follow.
-			this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", dropDownField.c_Z0X.ToString());
+			this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", dropDownField.DefaultDropDownIndex.ToString());
 			this.c_VGR.WriteEndElement();
 			this.c_VGR.WriteStartElement("result", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			this.c_VGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", dropDownField.DropDownSelectedIndex.ToString());

@@ -347,9 +347,9 @@ namespace ComponentPro.Word
                     end = c_YZY(picture);
                     if (end != null && end is FieldMark && (end as FieldMark).Type == FieldMarkType.FieldEnd)
                     {
-                        separator.c_B0Y = true;
-                        picture.c_B0Y = true;
-                        end.c_B0Y = true;
+                        separator.IsProcessed = true;
+                        picture.IsProcessed = true;
+                        end.IsProcessed = true;
                     }
                 }
             }
@@ -783,7 +783,7 @@ namespace ComponentPro.Word
 
         void c_XB0(FieldMark mark)
         {
-            if (mark.c_B0Y)
+            if (mark.IsProcessed)
                 return;
             // Marks belonging to an included picture are skipped; only the end mark pops the stack
             // kept for that field.

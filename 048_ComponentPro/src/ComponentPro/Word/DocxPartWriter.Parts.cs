@@ -173,7 +173,7 @@ namespace ComponentPro.Word
                 {
                     WriteCellFormat(tableStyle.c_QCY);
                 }
-                foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> condition in tableStyle.c_EVY)
+                foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> condition in tableStyle.ConditionalStyles)
                 {
                     WriteStyle(condition.Key, condition.Value);
                 }

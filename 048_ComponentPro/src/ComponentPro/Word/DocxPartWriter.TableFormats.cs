@@ -22,7 +22,7 @@ namespace ComponentPro.Word
     {    
       IStyle style = c_U7Q.Styles.FindByName(row.c_APW.StyleName);
 
-      if(style != null && (style as c_A1A).c_EVY.Count > 0)
+      if(style != null && (style as c_A1A).ConditionalStyles.Count > 0)
       {
         int rowIndex = row.GetRowIndex();
         Table table = row.c_APW;
@@ -41,19 +41,19 @@ namespace ComponentPro.Word
 
         // Only keys that exist in the style's condition map can set a flag, so a table switch with
         // no matching style condition has no effect.
-        foreach(TableStyleOverrideType conditionType in (style as c_A1A).c_EVY.Keys)
+        foreach(TableStyleOverrideType conditionType in (style as c_A1A).ConditionalStyles.Keys)
         {
           switch(conditionType)
           {
             case TableStyleOverrideType.A:
-              if(rowIndex == 0 && table.c_QXX == true)
+              if(rowIndex == 0 && table.ApplyFirstRowFormat == true)
               {
                 firstRow = "1";
               }
               break;
             // A one-row table counts only as a first row, never as a last row.
             case TableStyleOverrideType.B:
-              if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.c_RXX == true )
+              if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.ApplyLastRowFormat == true )
               {
                 lastRow = "1";
               }
@@ -62,13 +62,13 @@ namespace ComponentPro.Word
             // and so on, never the first or last. Example with 5 rows: rows 1 and 3 are odd, row 2
             // is even, row 0 is the first row and row 4 is the last.
             case TableStyleOverrideType.C:
-              if(rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 1 && table.c_UXX == true)
+              if(rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 1 && table.ApplyHorizontalBandingFormat == true)
               {
                 oddHBand = "1";
               }
               break;
             case TableStyleOverrideType.D:
-              if(rowIndex != 0 && rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 0 && table.c_UXX == true)
+              if(rowIndex != 0 && rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 0 && table.ApplyHorizontalBandingFormat == true)
               {
                 evenHBand = "1";
               }
@@ -122,7 +122,7 @@ namespace ComponentPro.Word
     {
       IStyle style = c_U7Q.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
 
-      if(style != null && (style as c_A1A).c_EVY.Count > 0)
+      if(style != null && (style as c_A1A).ConditionalStyles.Count > 0)
       {
         int cellIndex = cell.GetCellIndex();
         int rowIndex = cell.OwnerRow.GetRowIndex();
@@ -141,12 +141,12 @@ namespace ComponentPro.Word
         string lastRowFirstColumn = "0";
         string lastRowLastColumn = "0";
 
-        foreach(TableStyleOverrideType conditionType in (style as c_A1A).c_EVY.Keys)
+        foreach(TableStyleOverrideType conditionType in (style as c_A1A).ConditionalStyles.Keys)
         {
           switch(conditionType)
           {
             case TableStyleOverrideType.E:
-              if(cellIndex == 0 && table.c_SXX == true)
+              if(cellIndex == 0 && table.ApplyFirstColumnFormat == true)
               {
                 firstColumn = "1";
               }
@@ -154,43 +154,43 @@ namespace ComponentPro.Word
             case TableStyleOverrideType.F:
               // A single-cell row counts only as a first column. The same cellIndex != 0 rule
               // keeps the last-column corners off in that case.
-              if(cellIndex != 0 && cellIndex ==  cell.OwnerRow.Cells.Count - 1 && table.c_TXX == true)
+              if(cellIndex != 0 && cellIndex ==  cell.OwnerRow.Cells.Count - 1 && table.ApplyLastColumnFormat == true)
               {
                 lastColumn = "1";
               }
               break;
             case TableStyleOverrideType.G:
-              if(cellIndex != cell.OwnerRow.Cells.Count - 1 && (cellIndex % 2) == 1 && table.c_VXX == true)
+              if(cellIndex != cell.OwnerRow.Cells.Count - 1 && (cellIndex % 2) == 1 && table.ApplyVerticalBandingFormat == true)
               {
                 oddVBand = "1";
               }
               break;
             case TableStyleOverrideType.H:
-              if(cellIndex != 0 && cellIndex != cell.OwnerRow.Cells.Count - 1 && (cellIndex % 2) == 0 && table.c_VXX == true)
+              if(cellIndex != 0 && cellIndex != cell.OwnerRow.Cells.Count - 1 && (cellIndex % 2) == 0 && table.ApplyVerticalBandingFormat == true)
               {
                 evenVBand = "1";
               }
               break;
             case TableStyleOverrideType.J:
-              if(rowIndex == 0 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1 && table.c_QXX == true && table.c_TXX == true)
+              if(rowIndex == 0 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1 && table.ApplyFirstRowFormat == true && table.ApplyLastColumnFormat == true)
               {
                 firstRowLastColumn = "1";
               }
               break;
             case TableStyleOverrideType.K:
-              if(rowIndex == 0 && cellIndex == 0 && table.c_QXX == true && table.c_SXX == true)
+              if(rowIndex == 0 && cellIndex == 0 && table.ApplyFirstRowFormat == true && table.ApplyFirstColumnFormat == true)
               {
                 firstRowFirstColumn = "1";
               }
               break;
             case TableStyleOverrideType.M:
-              if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1 && table.c_RXX == true && table.c_TXX == true)
+              if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1 && table.ApplyLastRowFormat == true && table.ApplyLastColumnFormat == true)
               {
                 lastRowLastColumn = "1";
               }
               break;
             case TableStyleOverrideType.L:
-              if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && cellIndex == 0 && table.c_RXX == true && table.c_SXX == true)
+              if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && cellIndex == 0 && table.ApplyLastRowFormat == true && table.ApplyFirstColumnFormat == true)
               {
                 lastRowFirstColumn = "1";
               }
@@ -251,7 +251,7 @@ namespace ComponentPro.Word
       TableCell cell = paragraph.OwnerBody as TableCell;     
       IStyle style = c_U7Q.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
 
-      if(style != null && (style as c_A1A).c_EVY.Count > 0)
+      if(style != null && (style as c_A1A).ConditionalStyles.Count > 0)
       {
         cell.GetCellIndex();
         int rowIndex = cell.OwnerRow.GetRowIndex();
@@ -275,30 +275,30 @@ namespace ComponentPro.Word
           string lastRowFirstColumn = "0";
           string lastRowLastColumn = "0";
 
-          foreach(TableStyleOverrideType conditionType in (style as c_A1A).c_EVY.Keys)
+          foreach(TableStyleOverrideType conditionType in (style as c_A1A).ConditionalStyles.Keys)
           {
             switch(conditionType)
             {
               case TableStyleOverrideType.A:
-                if(rowIndex == 0 && table.c_QXX == true)
+                if(rowIndex == 0 && table.ApplyFirstRowFormat == true)
                 {
                   firstRow = "1";
                 }
                 break;
               case TableStyleOverrideType.B:
-                if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.c_RXX == true )
+                if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.ApplyLastRowFormat == true )
                 {
                   lastRow = "1";
                 }
                 break;
               case TableStyleOverrideType.C:
-                if(rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 1 && table.c_UXX == true)
+                if(rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 1 && table.ApplyHorizontalBandingFormat == true)
                 {
                   oddHBand = "1";
                 }
                 break;
               case TableStyleOverrideType.D:
-                if(rowIndex != 0 && rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 0 && table.c_UXX == true)
+                if(rowIndex != 0 && rowIndex != table.Rows.Count - 1 && (rowIndex % 2) == 0 && table.ApplyHorizontalBandingFormat == true)
                 {
                   evenHBand = "1";
                 }
@@ -347,32 +347,32 @@ namespace ComponentPro.Word
     /// </summary>
     private bool c_SVY(IStyle style, int rowIndex, Table table) 
     {
-      if((style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.E) == true && table.c_SXX == true)
+      if((style as c_A1A).ConditionalStyles.ContainsKey(TableStyleOverrideType.E) == true && table.ApplyFirstColumnFormat == true)
       {
         return true;
       }
 
-      if((style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.F) == true && table.c_TXX == true)
+      if((style as c_A1A).ConditionalStyles.ContainsKey(TableStyleOverrideType.F) == true && table.ApplyLastColumnFormat == true)
       {
         return true;
       }
 
-      if((style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.G) == true && table.c_VXX == true)
+      if((style as c_A1A).ConditionalStyles.ContainsKey(TableStyleOverrideType.G) == true && table.ApplyVerticalBandingFormat == true)
       {
         return true;
       }
 
-      if((style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.H) == true && table.c_VXX == true)
+      if((style as c_A1A).ConditionalStyles.ContainsKey(TableStyleOverrideType.H) == true && table.ApplyVerticalBandingFormat == true)
       {
         return true;
       }
 
-      if(rowIndex == 0 && (style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.K) == true && table.c_QXX == true && table.c_SXX == true)
+      if(rowIndex == 0 && (style as c_A1A).ConditionalStyles.ContainsKey(TableStyleOverrideType.K) == true && table.ApplyFirstRowFormat == true && table.ApplyFirstColumnFormat == true)
       {
         return true;
       }
 
-      if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && (style as c_A1A).c_EVY.ContainsKey(TableStyleOverrideType.L) == true && table.c_RXX == true && table.c_SXX == true)
+      if(rowIndex != 0 && rowIndex == table.Rows.Count - 1 && (style as c_A1A).ConditionalStyles.ContainsKey(TableStyleOverrideType.L) == true && table.ApplyLastRowFormat == true && table.ApplyFirstColumnFormat == true)
       {
         return true;
       }
@@ -766,7 +766,7 @@ namespace ComponentPro.Word
     }
 
     /// <summary>
-    /// Adds each source property whose c_WTY key is missing from the target. Existing target
+    /// Adds each source property whose OpcodeValue key is missing from the target. Existing target
     /// entries win, and duplicates are never added. If either property set is null, nothing
     /// changes.
     /// </summary>
@@ -784,7 +784,7 @@ namespace ComponentPro.Word
       {
         property = sourceProperties.c_VTY(i);
 
-        if(targetProperties[property.c_WTY] == null)
+        if(targetProperties[property.OpcodeValue] == null)
         {
           // The property object from the source list is added directly to the target's list.
           targetProperties.c_XTY.Add(property);

@@ -365,7 +365,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void WriteNoteReference(Footnote footnote)
         {
-            footnote.c_D2W();
+            footnote.EnsureParagraph();
             bool isEndnote = footnote.FootnoteType == FootnoteType.Endnote;
             if (isEndnote)
             {

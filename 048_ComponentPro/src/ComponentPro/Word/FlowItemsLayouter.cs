@@ -311,8 +311,8 @@ namespace ComponentPro.Word
 
 			if (item is Table) {
                 var table = item as Table;
-				if (table.c_NM2) {
-                    var textBoxFormat = table.c_PM2;
+				if (table.IsTextBoxTable) {
+                    var textBoxFormat = table.SourceTextBoxFormat;
 					if (textBoxFormat.TextWrappingStyle != TextWrappingStyle.Inline) {
 						return;
 					}
@@ -558,11 +558,11 @@ namespace ComponentPro.Word
 
 			if (component.c_P9M is Table) {
                 var table = component.c_P9M as Table;
-				if (table.c_NM2) {
-					if (table.c_PM2.TextWrappingStyle != TextWrappingStyle.Inline) {
+				if (table.IsTextBoxTable) {
+					if (table.SourceTextBoxFormat.TextWrappingStyle != TextWrappingStyle.Inline) {
 						// Store the anchor position
 						PictureBounds.Add(CurrentItem.c_XON);
-						PictureWrappingStyles.Add((CurrentItem.c_P9M as Table).c_PM2.TextWrappingStyle);
+						PictureWrappingStyles.Add((CurrentItem.c_P9M as Table).SourceTextBoxFormat.TextWrappingStyle);
 
 						if (layoutResult.c_P9M is Paragraph) {
 							Paragraph masterParagraph = layoutResult.c_P9M as Paragraph;

@@ -164,7 +164,7 @@ namespace ComponentPro.Word
             {
                 for (int i = 0; i < this.CurrentItem.c_MJ2.Count; i++)
                 {
-                    if (this.CurrentItem.c_MJ2[i].c_P9M is Table && (this.CurrentItem.c_MJ2[i].c_P9M as Table).c_NM2 && ((this.CurrentItem.c_MJ2[i].c_P9M as Table).c_PM2.TextWrappingStyle == TextWrappingStyle.Inline))
+                    if (this.CurrentItem.c_MJ2[i].c_P9M is Table && (this.CurrentItem.c_MJ2[i].c_P9M as Table).IsTextBoxTable && ((this.CurrentItem.c_MJ2[i].c_P9M as Table).SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.Inline))
                     {
                         RectangleF tableBounds = this.CurrentItem.c_MJ2[i].c_XON;
                         maxRight = tableBounds.Right;
@@ -459,7 +459,7 @@ namespace ComponentPro.Word
                 else
                 {
                     this.c_TZ0.Add(listFormat.c_U9X, newValues);
-                    level = listOverride.OverrideLevels[listFormat.ListLevelNumber].c_LAY;
+                    level = listOverride.OverrideLevels[listFormat.ListLevelNumber].OverridedFormat;
                 }
                 // This is the first use of this list, so it starts a new counter table with this
                 // level only.
@@ -482,7 +482,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                startLevel = listOverride.OverrideLevels[listFormat.ListLevelNumber].c_LAY;
+                startLevel = listOverride.OverrideLevels[listFormat.ListLevelNumber].OverridedFormat;
             }
             // The list is known, but this level has not been used yet, so it starts from its own
             // StartAt.

@@ -1720,7 +1720,7 @@ namespace ComponentPro.Word
                 else
                 {
                     ListNumberingState.Add(listFormat.c_U9X, currlistItems);
-                    levelInList = oTC.OverrideLevels[listFormat.ListLevelNumber].c_LAY;
+                    levelInList = oTC.OverrideLevels[listFormat.ListLevelNumber].OverridedFormat;
                 }
                 currlistItems.Add(listFormat.ListLevelNumber, levelInList.StartAt + 1);
                 // The stored value is StartAt + 1 while StartAt - 1 is returned. Later calls
@@ -1744,7 +1744,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                currentListLevel = oTC.OverrideLevels[listFormat.ListLevelNumber].c_LAY;
+                currentListLevel = oTC.OverrideLevels[listFormat.ListLevelNumber].OverridedFormat;
             }
             currlistItems.Add(listFormat.ListLevelNumber, currentListLevel.StartAt + 1);
             return currentListLevel.StartAt - 1;
@@ -1961,7 +1961,7 @@ namespace ComponentPro.Word
                 c_J2W();
 
             }
-            this.c_K1A.c_SNH("toc-field", tocField);
+            this.c_K1A.SetStoreValue("toc-field", tocField);
         }
 
         /// <summary>

@@ -78,11 +78,11 @@ namespace ComponentPro.Word
                 // as AtLeast or Exactly still changes the stored type.
                 if (this.HeightType !=value)
                 {
-                	// When c_CUW is set, the height sign is flipped and c_OYW is marked. This
+                	// When c_CUW is set, the height sign is flipped and IsChanged is marked. This
                 	// keeps the sign in step with the AtLeast/Exactly rule in the getter.
                 	if(rowFormat.c_CUW != null)
                 	{
-                		rowFormat.c_OYW = true;
+                		rowFormat.IsChanged = true;
                 		Height *= -1;
                 	}
 
@@ -314,16 +314,16 @@ namespace ComponentPro.Word
         /// </summary>
         internal void ApplyRevision()
         {
-             // Runs only while c_QYW is set. Clearing c_QYW and c_CUW at the end makes a second
+             // Runs only while TableProperties is set. Clearing TableProperties and c_CUW at the end makes a second
              // call do nothing.
-             if (this.RowFormat.c_QYW != null)
+             if (this.RowFormat.TableProperties != null)
              {
-                 c_B0A.c_JP2(this.RowFormat.c_QYW, this);
-                 c_B0A.c_TFX(this.RowFormat.c_QYW, this, true);
+                 c_B0A.c_JP2(this.RowFormat.TableProperties, this);
+                 c_B0A.c_TFX(this.RowFormat.TableProperties, this, true);
                  this.RowFormat.LoadAllSprmValues();
-                 this.RowFormat.c_OYW = true;
+                 this.RowFormat.IsChanged = true;
                  this.RowFormat.c_CUW = null;
-                 this.RowFormat.c_QYW = null;
+                 this.RowFormat.TableProperties = null;
              }
         }
 
@@ -422,9 +422,9 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
-            this.c_K1A.c_SNH("cells", Cells);
-            this.c_K1A.c_SNH("character-format", RowCharacterFormat);
-            this.c_K1A.c_SNH("table-format", this.RowFormat);
+            this.c_K1A.SetStoreValue("cells", Cells);
+            this.c_K1A.SetStoreValue("character-format", RowCharacterFormat);
+            this.c_K1A.SetStoreValue("table-format", this.RowFormat);
         }
 #endif
 

@@ -499,8 +499,8 @@ namespace ComponentPro.Word {
 
 
         internal override void c_LU1() {
-            this.c_K1A.c_SNH("body", Body);
-            this.c_K1A.c_SNH("textbox-format", TextBoxFormat);
+            this.c_K1A.SetStoreValue("body", Body);
+            this.c_K1A.SetStoreValue("textbox-format", TextBoxFormat);
         }
 
 

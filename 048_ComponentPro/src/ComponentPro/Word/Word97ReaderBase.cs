@@ -124,7 +124,7 @@ namespace ComponentPro.Word
 		public int c_BCX {
 			// Converts between the stream's file position and the CP held by c_VGX, in both
 			// directions.
-			get { int cp = (int) c_PE8.c_VGX.c_VH8( ( uint )c_LE8.c_D57.Position );
+			get { int cp = (int) c_PE8.c_VGX.GetCharacterPosition( ( uint )c_LE8.c_D57.Position );
 				  return cp;
 				}
 			set { uint fc = c_PE8.c_VGX.GetFileOffset( ( uint )value );
@@ -173,7 +173,7 @@ namespace ComponentPro.Word
 			get { return GetDocumentVersion(); }
 		}
 		protected Encoding c_D3B {
-            get { return c_PE8.c_VGX.c_XH8(c_LE8.c_D57.Position); }
+            get { return c_PE8.c_VGX.GetEncoding(c_LE8.c_D57.Position); }
 		}
 
 		/// <summary>
@@ -339,7 +339,7 @@ namespace ComponentPro.Word
 		public bool c_HJ8() {
 			bool result = true ;
 			long position = c_LE8.c_D57.Position ;
-			if ( c_RE8.c_O97( position ) || c_KJ8( position ) < 0L ) {
+			if ( c_RE8.IsAtStoryEnd( position ) || c_KJ8( position ) < 0L ) {
 				result = false ;
 			}
 			return result ;
@@ -397,17 +397,17 @@ namespace ComponentPro.Word
 		protected virtual long c_KJ8( long c_JJ8 ) {
 			// The formats are refreshed only when the position leaves the current range, so
 			// formats are rebuilt once per range and not once per read.
-			if ( ! c_RE8.c_N97( c_JJ8 ) ) {
+			if ( ! c_RE8.IsBeforeRange( c_JJ8 ) ) {
 				c_GG8( c_JJ8 ) ;
 			}
-			return c_RE8.c_O77( c_JJ8 ) ;
+			return c_RE8.GetNextBoundary( c_JJ8 ) ;
 		}
 
 		protected virtual void c_GG8( long c_VS6 ) {
-			if ( c_RE8.c_M97( c_VS6 ) ) {
+			if ( c_RE8.AdvanceCharacterRun( c_VS6 ) ) {
 				c_YE8() ;
 			} 
-			if ( c_RE8.c_L97( c_VS6 ) ) {
+			if ( c_RE8.AdvanceParagraph( c_VS6 ) ) {
 				c_ZE8() ;
 			}
 		}
@@ -520,7 +520,7 @@ namespace ComponentPro.Word
         #endregion
         #region 帧处理
 		protected void c_YE8() {
-			Chpx sprms = c_RE8.c_U87 ;
+			Chpx sprms = c_RE8.CurrentCharacterRun ;
 			paragraphProperties = new c_G4A( sprms, c_MTW);
 		}
 
@@ -563,7 +563,7 @@ namespace ComponentPro.Word
 			if ( hugeSprms == null ) {
 				hugeSprms = pieceSprms ;
 			}
-			c_EH8 = pieceSprms.c_AN6 ;
+			c_EH8 = pieceSprms.Header ;
 			StyleSheetStyle fsFRSID = CurrentParagraphRsid;
 			//piece格式表
 			pieceProperties = new ParagraphFormatCache(hugeSprms);
@@ -590,7 +590,7 @@ namespace ComponentPro.Word
         }
 		protected int c_BG8( int c_VUG , int c_KTB ) {
 			// Gives the CP distance from c_VUG to the current position, less c_KTB.
-			return ( int )( this.c_VGX.c_VH8( ( uint )c_LE8.c_D57.Position ) - this.c_VGX.c_VH8( ( uint )c_VUG ) - c_KTB );
+			return ( int )( this.c_VGX.GetCharacterPosition( ( uint )c_LE8.c_D57.Position ) - this.c_VGX.GetCharacterPosition( ( uint )c_VUG ) - c_KTB );
 		}
         #endregion
         #region 水印
@@ -845,7 +845,7 @@ namespace ComponentPro.Word
                     watermarkPicture.LoadImage(wPicture.c_W7A.c_T0W);
                     wwPictureWatermark.Picture = watermarkPicture;
                     wwPictureWatermark.c_R01 = sdp.c_NJ7;
-                    UnitsConvertor convertor = c_RWA.c_S9W;
+                    UnitsConvertor convertor = c_RWA.Units;
                     _ = wwPictureWatermark.Picture;
                     float imageHeight = 15;
                     // The anchor size is divided by 15 to get pixels, which are then converted to
@@ -956,14 +956,14 @@ namespace ComponentPro.Word
             long lFCPos;
             lCurPos = c_LE8.c_D57.Position ;
             //如果判断开始位置为文档的末尾则返回，并判断类型为到达文档结尾，则开始尾和结束位置相等即数长度为0
-            if ( c_RE8.c_O97( lCurPos ) ) {
+            if ( c_RE8.IsAtStoryEnd( lCurPos ) ) {
 				c_DH8  = ReaderElementType.F ;
                 return 0 ;
 			}
             //取对应c_LE8开始位置的CP范围
             lFCPos = c_KJ8( lCurPos ) ;
             //当前CP范围文件开始位置为文档中CHP的末尾则返回，并判断类型为到达文档结尾，则开始尾和结束位置相等即数长度为0
-            if (c_RE8.c_E87(lCurPos))
+            if (c_RE8.IsRangeContinued(lCurPos))
             {
 				c_DH8  = ReaderElementType.V ;
                 return 0 ;

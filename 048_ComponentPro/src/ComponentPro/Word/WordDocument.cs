@@ -2065,7 +2065,7 @@ namespace ComponentPro.Word
                 else
                 {
                     // Can't find in the paragraph, continue from the next body item
-                    startBodyItem = nextSearchItem.OwnerParagraph.c_N21;
+                    startBodyItem = nextSearchItem.OwnerParagraph.NextItem;
                     // The owner paragraph was the last body item, so nothing is left. The state is
                     // cleared and the next call starts over.
                     if (startBodyItem == null)
@@ -2091,7 +2091,7 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    item = item.c_N21;
+                    item = item.NextItem;
                 }
             } while (item != null);
 
@@ -2113,7 +2113,7 @@ namespace ComponentPro.Word
                 {
                     if (HasSelection(range))
                     {
-                        int currItemEndIndex = range.c_XA2.c_WMW();
+                        int currItemEndIndex = range.EndRange.c_WMW();
                         if (startIndex <= currItemEndIndex)
                         {
                             return range;
@@ -2143,9 +2143,9 @@ namespace ComponentPro.Word
                 }
             }
             BodyItem bodyItem = selection.c_VEZ;
-            while (bodyItem.c_N21 != null)
+            while (bodyItem.NextItem != null)
             {
-                bodyItem = bodyItem.c_N21;
+                bodyItem = bodyItem.NextItem;
                 nextSearchItem = GetFirstItem(bodyItem);
                 if (nextSearchItem != null)
                     break;
@@ -2258,7 +2258,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Searches in this order: from the resume item to the end of its paragraph, then the
         /// remaining paragraphs of the same body, then onward from the body's last item through
-        /// c_N21, recursing into the first later item that holds anything. TextFinder.Instance is
+        /// NextItem, recursing into the first later item that holds anything. TextFinder.Instance is
         /// shared, and its c_QA2 collection is cleared whenever the search enters a body item at
         /// index 0.
         /// </summary>
@@ -2291,8 +2291,8 @@ namespace ComponentPro.Word
                 if (result == null)
                 {
                     BodyItem lastItem = body.c_FTD[body.c_FTD.Count - 1];
-                    BodyItem item = lastItem.c_N21;
-                    for (; item != null; item = item.c_N21)
+                    BodyItem item = lastItem.NextItem;
+                    for (; item != null; item = item.NextItem)
                     {
                         if (item.c_WMW() == 0)
                         {
@@ -2466,7 +2466,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            StoryType blip = textBox.TextBoxFormat.c_M1W ? StoryType.C : StoryType.A;
+            StoryType blip = textBox.TextBoxFormat.IsInHeaderFooter ? StoryType.C : StoryType.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {
@@ -2795,15 +2795,15 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_LU1()
         {
-            this.c_K1A.c_SNH("styles", Styles);
-            this.c_K1A.c_SNH("liststyles", c_SRX);
-            this.c_K1A.c_SNH("sections", Sections);
-            this.c_K1A.c_SNH("view-setup", this.ViewSetup);
-            this.c_K1A.c_SNH("builtin-properties", this.BuiltinDocumentProperties);
-            this.c_K1A.c_SNH("custom-properties", this.CustomDocumentProperties);
-            this.c_K1A.c_SNH("list-overrides",c_CAY);
-            this.c_K1A.c_SNH("background", this.Background);
-            this.c_K1A.c_SNH("watermark", this.Watermark);
+            this.c_K1A.SetStoreValue("styles", Styles);
+            this.c_K1A.SetStoreValue("liststyles", c_SRX);
+            this.c_K1A.SetStoreValue("sections", Sections);
+            this.c_K1A.SetStoreValue("view-setup", this.ViewSetup);
+            this.c_K1A.SetStoreValue("builtin-properties", this.BuiltinDocumentProperties);
+            this.c_K1A.SetStoreValue("custom-properties", this.CustomDocumentProperties);
+            this.c_K1A.SetStoreValue("list-overrides",c_CAY);
+            this.c_K1A.SetStoreValue("background", this.Background);
+            this.c_K1A.SetStoreValue("watermark", this.Watermark);
         }
         /// <summary>
         /// Escher bytes are produced from drawingData on every write and dropped straight

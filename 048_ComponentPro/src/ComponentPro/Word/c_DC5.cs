@@ -154,7 +154,7 @@ namespace ComponentPro.Word
         private void LoadProperty(int propertyId)
         {
             EnsureFormatOwner();
-            this.CellFormat.c_RN2(propertyId);
+            this.CellFormat.EnsurePropertyUpdated(propertyId);
         }
 
         private void StoreProperty(int propertyId, object value)
@@ -325,8 +325,8 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();          
-            this.c_K1A.c_SNH("cell-format", this.CellFormat);
-            this.c_K1A.c_SNH("character-format", CellCharacterFormat);
+            this.c_K1A.SetStoreValue("cell-format", this.CellFormat);
+            this.c_K1A.SetStoreValue("character-format", CellCharacterFormat);
            
         }
         

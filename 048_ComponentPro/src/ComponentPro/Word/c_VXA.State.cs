@@ -526,20 +526,20 @@ namespace ComponentPro.Word
             if (string.IsNullOrEmpty(table.StyleName))
                 return;
             c_A1A style = c_E7Q.Styles.FindByName(table.StyleName) as c_A1A;
-            if (style == null || style.c_EVY.Count == 0)
+            if (style == null || style.ConditionalStyles.Count == 0)
                 return;
             int rowIndex = row.GetRowIndex();
             int last = table.Rows.Count - 1;
             bool firstRow = false, lastRow = false, oddBand = false, evenBand = false;
-            foreach (TableStyleOverrideType type in style.c_EVY.Keys)
+            foreach (TableStyleOverrideType type in style.ConditionalStyles.Keys)
             {
                 switch (type)
                 {
-                    case TableStyleOverrideType.A: firstRow = rowIndex == 0 && table.c_QXX; break;
+                    case TableStyleOverrideType.A: firstRow = rowIndex == 0 && table.ApplyFirstRowFormat; break;
                     // A one-row table's row is a first row, never a last row.
-                    case TableStyleOverrideType.B: lastRow = rowIndex != 0 && rowIndex == last && table.c_RXX; break;
-                    case TableStyleOverrideType.C: oddBand = rowIndex != last && rowIndex % 2 == 1 && table.c_UXX; break;
-                    case TableStyleOverrideType.D: evenBand = rowIndex != 0 && rowIndex != last && rowIndex % 2 == 0 && table.c_UXX; break;
+                    case TableStyleOverrideType.B: lastRow = rowIndex != 0 && rowIndex == last && table.ApplyLastRowFormat; break;
+                    case TableStyleOverrideType.C: oddBand = rowIndex != last && rowIndex % 2 == 1 && table.ApplyHorizontalBandingFormat; break;
+                    case TableStyleOverrideType.D: evenBand = rowIndex != 0 && rowIndex != last && rowIndex % 2 == 0 && table.ApplyHorizontalBandingFormat; break;
                 }
             }
             if (!firstRow && !lastRow && !oddBand && !evenBand)
@@ -557,7 +557,7 @@ namespace ComponentPro.Word
         /// <summary>Copies the row properties kept as read (unknown trPr elements) into trPr as they are.</summary>
         private void WriteKeptRowProperties(RowFormat format)
         {
-            foreach (Stream stream in format.c_YVX)
+            foreach (Stream stream in format.DirectCharacterProps)
             {
                 stream.Position = 0;
                 XmlReader reader = XmlReader.Create(stream);

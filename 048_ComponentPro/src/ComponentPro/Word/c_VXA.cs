@@ -202,7 +202,7 @@ namespace ComponentPro.Word
                 c_FGR.WriteEndElement();
             }
 
-            if (row.IsHeader || row.RowFormat.c_QYW != null && row.RowFormat.c_QYW.c_YUY)
+            if (row.IsHeader || row.RowFormat.TableProperties != null && row.RowFormat.TableProperties.c_YUY)
             {
                 c_FGR.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_FGR.WriteEndElement();
@@ -329,17 +329,17 @@ namespace ComponentPro.Word
 
             c_XC0(cell.CellFormat);
 
-            if (cell.c_QSD.Count > 0)
+            if (cell.ItemCollection.Count > 0)
             {
                 int index = 0;
                 BodyItem item = null;
-                while (index < cell.c_QSD.Count)
+                while (index < cell.ItemCollection.Count)
                 {
-                    item = cell.c_QSD[index];
+                    item = cell.ItemCollection[index];
 
                     // Only the cell's last paragraph has its paragraph break format written with
                     // the cell's character format.
-                    if (item is Paragraph && (index == cell.c_QSD.Count - 1))
+                    if (item is Paragraph && (index == cell.ItemCollection.Count - 1))
                     {
                         Paragraph paragraph = item as Paragraph;
 
@@ -353,10 +353,10 @@ namespace ComponentPro.Word
                     index++;
                     // c_Z8Z receives the index of the next item, already incremented, after the
                     // current item has been written.
-                    c_Z8Z(cell.c_QSD, index);
+                    c_Z8Z(cell.ItemCollection, index);
                 }
 
-                if (cell.c_QSD.LastItem.NodeType == NodeType.Table)
+                if (cell.ItemCollection.LastItem.NodeType == NodeType.Table)
                 {
                     c_FGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     c_FGR.WriteEndElement();
@@ -998,7 +998,7 @@ namespace ComponentPro.Word
 
             c_FGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", id.ToString());
 
-            foreach (BodyItem item in footnote.Body.c_QSD)
+            foreach (BodyItem item in footnote.Body.ItemCollection)
             {
                 WriteBodyItem(item, false);
             }

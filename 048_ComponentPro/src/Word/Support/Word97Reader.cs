@@ -124,7 +124,7 @@ namespace Word.Support {
         }
 
         public bool c_JAX {
-            get { return c_PE8.c_VGX.c_OMX.IsAutoNumbered(c_BCX - c_KBX.Length); }
+            get { return c_PE8.c_VGX.Footnotes.IsAutoNumbered(c_BCX - c_KBX.Length); }
         }
 
         public bool c_HAX {
@@ -152,8 +152,8 @@ namespace Word.Support {
         }
 
         internal byte[] c_S5W {
-            get { return c_PE8.c_VGX.c_SE8; }
-            set { c_PE8.c_VGX.c_SE8 = value; }
+            get { return c_PE8.c_VGX.DocumentOptions; }
+            set { c_PE8.c_VGX.DocumentOptions = value; }
         }
 
         /// <summary>
@@ -234,8 +234,8 @@ namespace Word.Support {
                 c_QWW = new c_D8A(c_LE8.c_C57, c_LE8.c_D57, c_PE8.c_V07.c_VC6, c_PE8.c_V07.c_WC6);
             }
             c_RE8.c_N77();
-            // Leaves the main stream at c_T87, where element reading starts.
-            c_LE8.c_D57.Position = c_RE8.c_T87;
+            // Leaves the main stream at RangeStart, where element reading starts.
+            c_LE8.c_D57.Position = c_RE8.RangeStart;
         }
 
         /// <summary>
@@ -574,13 +574,13 @@ namespace Word.Support {
         }
 
         public override FieldCharacter c_WEX() {
-            int position = c_BG8(c_QE8.c_T87, 1);
+            int position = c_BG8(c_QE8.RangeStart, 1);
             return c_PE8.c_VGX.FieldTables.GetFieldCharacter(c_Z1M, position);
         }
 
         public override FileShapeAddress c_ADX() {
-            int position = c_BG8(c_QE8.c_T87, 1);
-            return c_PE8.c_VGX.c_CG8.c_QD7(c_Z1M, position);
+            int position = c_BG8(c_QE8.RangeStart, 1);
+            return c_PE8.c_VGX.ExistingTextBoxes.c_QD7(c_Z1M, position);
         }
 
         public override void c_DG8() {
@@ -617,7 +617,7 @@ namespace Word.Support {
         /// </summary>
         protected override void c_GG8(long position) {
             base.c_GG8(position);
-            if (c_QE8.c_K77(position)) {
+            if (c_QE8.AdvanceSection(position)) {
                 UpdateSectionProperties();
             }
         }
@@ -634,8 +634,8 @@ namespace Word.Support {
 
         private void ReadFontsAndStyles() {
             c_FDB info = c_PE8.c_VGX;
-            StyleSheetInformation defaults = info.c_JG8;
-            Ffn[] fonts = info.c_MG8.c_TJ6;
+            StyleSheetInformation defaults = info.StyleSheetInfo;
+            Ffn[] fonts = info.Fonts.c_TJ6;
             string[] fontNames = new string[fonts.Length];
             for (int i = 0, count = fontNames.Length; i < count; i++) {
                 fontNames[i] = fonts[i].c_VUN;
@@ -649,7 +649,7 @@ namespace Word.Support {
             for (int i = 0, count = styles.Length; i < 15 && i < count; i++) {
                 StyleDefinition source = styles[i];
                 // A character format whose font is 65535 (with c_P4W at 4095) uses the defaults;
-                // all three font slots are taken from c_JG8.
+                // all three font slots are taken from StyleSheetInfo.
                 if (source.c_A16 != null && source.c_A16.c_QU5 == 65535 && source.c_P4W == 4095) {
                     source.c_A16.c_QU5 = defaults.c_G06[0];
                     source.c_A16.c_U73 = defaults.c_G06[1];
@@ -700,7 +700,7 @@ namespace Word.Support {
             // Style and default data are released once copied; this method cannot run a second
             // time.
             info.c_RG8 = null;
-            info.c_JG8 = null;
+            info.StyleSheetInfo = null;
         }
 
         private void ApplyStyleFormatting(StyleSheetStyle style, StyleDefinition source) {

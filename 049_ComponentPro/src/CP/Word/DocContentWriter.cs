@@ -864,11 +864,11 @@ namespace CP.Word
         {
             //Save the bookmark information into a temp list. Will make the information
             //to paragraph by paragraph in the writestream.
-            this.c_PE8.c_VGX.c_ZQ8.c_JEC(name);
+            this.c_PE8.c_VGX.BookmarkNames.c_JEC(name);
             int position = this.c_L2W();
             this.c_PE8.c_VGX.BookmarkPositionTable.c_JEC(position);
 
-            int index = this.c_PE8.c_VGX.c_ZQ8.c_UUD(name);
+            int index = this.c_PE8.c_VGX.BookmarkNames.c_UUD(name);
             // Applies the extra bookmark values only when c_NRW is 0 or more and the name was
             // found. The stored value is c_NRW plus 1.
             if (bookmark.c_NRW > -1 && index != -1)
@@ -882,7 +882,7 @@ namespace CP.Word
 
         public void c_HYW(string name)
         {
-            int index = this.c_PE8.c_VGX.c_ZQ8.c_UUD(name);
+            int index = this.c_PE8.c_VGX.BookmarkNames.c_UUD(name);
             // An end for an unknown bookmark name is ignored.
             if (index == -1)
                 return;
@@ -976,7 +976,7 @@ namespace CP.Word
         {
             MemoryStream stream = this.c_LE8.c_D57;
             FkpParagraphProperties paragraphFormat = new FkpParagraphProperties(this.c_PL8.c_SP6());
-            paragraphFormat.c_AN6 = (ushort)this.c_DUW;
+            paragraphFormat.Header = (ushort)this.c_DUW;
             this.c_PE8.c_W07.c_ZC8((uint)(stream.Position), paragraphFormat, this.c_LE8.c_ZCG);
         }
 
@@ -1091,7 +1091,7 @@ namespace CP.Word
         internal void c_VQ8(Picture picture, ShapeContainerRecord existing, PictureAnchorLayout watermarkShape)
         {
             if (existing == null || existing.c_M0W == null
-                || (picture.c_YVM && existing.c_M0W.c_W7A is BitmapBlipRecord || (existing != null && existing.c_M0W.c_W7A.c_L0W == true)
+                || (picture.Image_isMetafile && existing.c_M0W.c_W7A is BitmapBlipRecord || (existing != null && existing.c_M0W.c_W7A.c_L0W == true)
                 || picture.Document.c_N0W == true))
             {
                 existing = new ShapeContainerRecord();
@@ -1101,7 +1101,7 @@ namespace CP.Word
             }
             else
             {
-                existing.c_M0W.c_W7A.c_T0W = picture.c_U0W;
+                existing.c_M0W.c_W7A.c_T0W = picture.ImageBytes;
                 c_QWW.c_S6W((int)existing.c_H0W.c_NJ7.c_GBC, existing.c_M0W);
                 c_HR8(existing, watermarkShape);
             }

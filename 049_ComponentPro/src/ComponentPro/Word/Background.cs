@@ -217,7 +217,7 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            this.c_K1A.c_SNH("gradient", gradient);
+            this.c_K1A.SetStoreValue("gradient", gradient);
         }
 
         #endregion

@@ -104,12 +104,6 @@ namespace ComponentPro.Word
             set { this[ExplicitKey] = value; }
         }
 
-        internal bool c_WWX
-        {
-            get { return HasExplicitNone; }
-            set { HasExplicitNone = value; }
-        }
-
         /// <summary>True when the border's style was set on it.</summary>
         internal bool IsValid
         {
@@ -206,16 +200,6 @@ namespace ComponentPro.Word
         public Border DiagonalUp
         {
             get { return (Border)this[DiagonalUpKey]; }
-        }
-
-        internal Border c_WGY
-        {
-            get { return DiagonalDown; }
-        }
-
-        internal Border c_XGY
-        {
-            get { return DiagonalUp; }
         }
 
         private Border[] Sides

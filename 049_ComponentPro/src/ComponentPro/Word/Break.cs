@@ -124,7 +124,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("text-range", textRange);
+            c_K1A.SetStoreValue("text-range", textRange);
         }
 #endif
     }

@@ -10,7 +10,7 @@ namespace ComponentPro.Word
         /// </summary>
         internal System.Collections.Generic.List<System.IO.Stream> OtherAttributes
         {
-            get { return c_YVX; }
+            get { return DirectCharacterProps; }
         }
     }
 }

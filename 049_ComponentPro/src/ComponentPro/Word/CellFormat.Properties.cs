@@ -98,12 +98,6 @@ namespace ComponentPro.Word
             get { return c_NLW; }
         }
 
-        /// <summary>Loads the property before it is read (the cell calls it), and marks it written.</summary>
-        internal void c_RN2(int key)
-        {
-            EnsurePropertyUpdated(key);
-        }
-
         internal void c_SN2(int key)
         {
             SetPropUpdateFlag(key);

@@ -502,40 +502,40 @@ namespace ComponentPro.Word
             {
                 case 3:
                     sprm = c_VT2[0x4A43];
-                    return sprm == null ? null : (object)(sprm.c_VY3 / 2f);
+                    return sprm == null ? null : (object)(sprm.UShortValue / 2f);
                 case 62:
                     sprm = c_VT2[0x4A61];
-                    return sprm == null ? null : (object)(sprm.c_VY3 / 2f);
+                    return sprm == null ? null : (object)(sprm.UShortValue / 2f);
                 case 7:
                     sprm = c_VT2[0x2A3E];
-                    return sprm == null ? null : (object)(UnderlineStyle)sprm.c_FU2;
+                    return sprm == null ? null : (object)(UnderlineStyle)sprm.ByteValue;
                 case 10:
                     sprm = c_VT2[0x2A48];
-                    return sprm == null ? null : (object)(SubSuperScript)sprm.c_FU2;
+                    return sprm == null ? null : (object)(SubSuperScript)sprm.ByteValue;
                 case 11:
                     sprm = c_VT2[0x4845];
-                    return sprm == null ? null : (object)(sprm.c_X8W / 2f);
+                    return sprm == null ? null : (object)(sprm.ShortValue / 2f);
                 case 18:
                     sprm = c_VT2[0x8840];
-                    return sprm == null ? null : (object)(sprm.c_X8W / 20f);
+                    return sprm == null ? null : (object)(sprm.ShortValue / 20f);
                 case 1:
                     sprm = c_VT2[0x6870];
                     if (sprm != null)
                     {
-                        int cv = sprm.c_CDN;
+                        int cv = sprm.IntValue;
                         return (cv & 0xFF000000) != 0 ? Color.Empty : Color.FromArgb(cv & 0xFF, (cv >> 8) & 0xFF, (cv >> 16) & 0xFF);
                     }
                     sprm = c_VT2[0x2A42];
-                    return sprm == null ? null : (object)IcoColor(sprm.c_FU2);
+                    return sprm == null ? null : (object)IcoColor(sprm.ByteValue);
                 case 63:
                     sprm = c_VT2[0x2A0C];
-                    return sprm == null ? null : (object)IcoColor(sprm.c_FU2);
+                    return sprm == null ? null : (object)IcoColor(sprm.ByteValue);
                 case 73:
                     sprm = c_VT2[0x486D];
-                    return sprm == null ? null : (object)(short)sprm.c_VY3;
+                    return sprm == null ? null : (object)(short)sprm.UShortValue;
                 case 75:
                     sprm = c_VT2[0x486E];
-                    return sprm == null ? null : (object)(short)sprm.c_VY3;
+                    return sprm == null ? null : (object)(short)sprm.UShortValue;
             }
             return null;
         }
@@ -545,7 +545,7 @@ namespace ComponentPro.Word
             c_Y5A sprm = c_VT2[sprmCode];
             if (sprm == null)
                 return null;
-            byte operand = sprm.c_FU2;
+            byte operand = sprm.ByteValue;
             return operand >= 128 ? (object)operand : operand != 0;
         }
 

@@ -492,19 +492,19 @@ namespace ComponentPro.Word
 			switch(compareType)
 			{
 				case SprmOperandComparison.A:
-					if(left.c_O72 != right.c_O72)
+					if(left.ToggleValue != right.ToggleValue)
 						return false;
 					return true;
 				case SprmOperandComparison.C:
-					if(left.c_FU2 != right.c_FU2)
+					if(left.ByteValue != right.ByteValue)
 						return false;
 					return true;
 				case SprmOperandComparison.D:
-					if(left.c_CDN != right.c_CDN)
+					if(left.IntValue != right.IntValue)
 						return false;
 					return true;
 				case SprmOperandComparison.E:
-					if(left.c_X8W != right.c_X8W)
+					if(left.ShortValue != right.ShortValue)
 						return false;
 					return true;
 				case SprmOperandComparison.F:
@@ -512,7 +512,7 @@ namespace ComponentPro.Word
 						return false;
 					return true;
 				case SprmOperandComparison.G:
-					if(left.c_VY3 != right.c_VY3)
+					if(left.UShortValue != right.UShortValue)
 						return false;
 					return true;
 				case SprmOperandComparison.B:

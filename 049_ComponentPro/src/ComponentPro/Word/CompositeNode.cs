@@ -214,7 +214,7 @@ namespace ComponentPro.Word
         private void ReadFormatProperty(int propertyKey)
         {
             EnsureFormatOwner();
-            this.CellFormat.c_RN2(propertyKey);
+            this.CellFormat.EnsurePropertyUpdated(propertyKey);
         }
         private void WriteFormatProperty(int propertyKey, object value)
         {
@@ -310,8 +310,8 @@ namespace ComponentPro.Word
 
             // Registers the two formats under the names "cell-format" and "character-format",
             // after the base parts.
-            this.c_K1A.c_SNH("cell-format", this.CellFormat);
-            this.c_K1A.c_SNH("character-format", this.c_FLW);
+            this.c_K1A.SetStoreValue("cell-format", this.CellFormat);
+            this.c_K1A.SetStoreValue("character-format", this.c_FLW);
         }
 #endif
 
@@ -425,7 +425,7 @@ namespace ComponentPro.Word
                 {
                     if (rowFormat.c_CUW != null)
                     {
-                        rowFormat.c_OYW = true;
+                        rowFormat.IsChanged = true;
                         this.Height *= -1;
                     }
                     heightType = value;
@@ -605,22 +605,22 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Runs only while c_QYW is pending. It removes the row using that value and then adds it
-        /// back. Clearing c_CUW and c_QYW afterwards keeps this from repeating.
+        /// Runs only while TableProperties is pending. It removes the row using that value and then adds it
+        /// back. Clearing c_CUW and TableProperties afterwards keeps this from repeating.
         /// </summary>
         internal void c_KRW()
         {
-            if (this.RowFormat.c_QYW != null)
+            if (this.RowFormat.TableProperties != null)
             {
                 // remove
-                c_B0A.c_JP2(this.RowFormat.c_QYW, this);
+                c_B0A.c_JP2(this.RowFormat.TableProperties, this);
 
                 // add
-                c_B0A.c_TFX(this.RowFormat.c_QYW, this, true);
+                c_B0A.c_TFX(this.RowFormat.TableProperties, this, true);
                 this.RowFormat.LoadAllSprmValues();
-                this.RowFormat.c_OYW = true;
+                this.RowFormat.IsChanged = true;
                 this.RowFormat.c_CUW = null;
-                this.RowFormat.c_QYW = null;
+                this.RowFormat.TableProperties = null;
             }
         }
 
@@ -657,9 +657,9 @@ namespace ComponentPro.Word
 
         internal override void c_LU1()
         {
-            this.c_K1A.c_SNH("cells", this.Cells);
-            this.c_K1A.c_SNH("character-format", this.c_FLW);
-            this.c_K1A.c_SNH("table-format", this.RowFormat);
+            this.c_K1A.SetStoreValue("cells", this.Cells);
+            this.c_K1A.SetStoreValue("character-format", this.c_FLW);
+            this.c_K1A.SetStoreValue("table-format", this.RowFormat);
         }
 
         internal override void c_GU1(INodeElementWriter writer)

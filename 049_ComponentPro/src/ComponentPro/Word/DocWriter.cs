@@ -950,11 +950,11 @@ namespace ComponentPro.Word
         }
         private void ProcessRowFormat(c_PBB writer, Word.TableRow row, Word.Table table)
         {
-            // Rows without their own row property set, or flagged c_OYW, get table properties
+            // Rows without their own row property set, or flagged IsChanged, get table properties
             // built from the row. Otherwise the stored properties are applied directly.
-            if (row.RowFormat.c_OYW || row.RowFormat.c_CUW == null)
+            if (row.RowFormat.IsChanged || row.RowFormat.c_CUW == null)
             {
-                bool hasTableProperties = (row.RowFormat.c_QYW == null) ? false : true;
+                bool hasTableProperties = (row.RowFormat.TableProperties == null) ? false : true;
                 ApplyTableRowFormat(Writer, row, table, hasTableProperties);
                 writer.c_H5A.TableDepth = tableNestingLevel;
             }
@@ -971,7 +971,7 @@ namespace ComponentPro.Word
             if (currentPicture.c_VYW)
                 scale = 15;
             else
-                scale = (currentPicture.c_YVM || currentPicture.c_XYW) && !currentPicture.c_YYW ? 20 : 15;
+                scale = (currentPicture.Image_isMetafile || currentPicture.c_XYW) && !currentPicture.c_YYW ? 20 : 15;
             currentPicture.c_AZW = (Writer is HeaderStoryWriter || Writer is HeaderTextBoxStoryWriter) ? true : false;
             // Round to avoid 5.9999999 becoming 5 instead of 6
             int height = (int)Math.Round(c_VSW.ConvertToPixels(picture.Height, PrintUnits.Point) * scale);
@@ -1008,15 +1008,15 @@ namespace ComponentPro.Word
             layout.c_UZW = picture.AlternativeText;
             Writer.c_VZW(picture, layout);
             // Add textbox that may be part of a shape.
-            if (picture.c_WZW != null)
+            if (picture.TextBoxBody != null)
             {
-                AddShapeTextBox(picture.c_WZW, layout.c_RZW);
+                AddShapeTextBox(picture.TextBoxBody, layout.c_RZW);
             }
         }
         private void AddShapeTextBox(Word.Body body, int shapeId)
         {
             TextBox textBox = new TextBox(document);
-            textBox.c_A0W(body);
+            textBox.SetBody(body);
             for (int i = 0, loopTo = body.c_FTD.Count; i < loopTo; i++)
             {
                 BodyItem bodyItem = body.c_FTD[i];
@@ -1061,7 +1061,7 @@ namespace ComponentPro.Word
             if (picture.c_V9A.c_J0W == null
                 || picture.c_V9A.c_J0W.c_K0W == null
                 || (picture.c_V9A.c_J0W != null && picture.c_V9A.c_J0W.c_M0W.c_W7A.c_L0W)
-                || (picture.c_YVM && picture.c_V9A.c_J0W.c_M0W.c_W7A is BitmapBlipRecord)
+                || (picture.Image_isMetafile && picture.c_V9A.c_J0W.c_M0W.c_W7A is BitmapBlipRecord)
                 || picture.Document.c_N0W)
             {
                 Writer.c_O0W(picture, height, width);
@@ -1073,7 +1073,7 @@ namespace ComponentPro.Word
                 layout.c_UZW = picture.AlternativeText;
                 picture.c_V9A.c_J0W.c_Q0W(layout);
                 picture.c_V9A.c_R0W.SetGoalSize(height, width, picture.HeightScale, picture.WidthScale);
-                picture.c_V9A.c_J0W.c_M0W.c_W7A.c_T0W = picture.c_U0W;
+                picture.c_V9A.c_J0W.c_M0W.c_W7A.c_T0W = picture.ImageBytes;
                 (currentWriter as DocContentWriter).c_V0W(picture.c_V9A);
             }
         }
@@ -1177,7 +1177,7 @@ namespace ComponentPro.Word
         {
             // A text box is flagged as being in a header when the current writer is the header
             // writer.
-            textBox.TextBoxFormat.c_M1W = Writer is HeaderStoryWriter ? true : false;
+            textBox.TextBoxFormat.IsInHeaderFooter = Writer is HeaderStoryWriter ? true : false;
             PrepareItem(textBox);
             new c_BBB();
             textBox.c_YUW = Writer.c_N1W(textBox.TextBoxFormat);
@@ -1265,7 +1265,7 @@ namespace ComponentPro.Word
         }
         private void ProcessComment(Word.Comment comment)
         {
-            if (comment.c_Z1W)
+            if (comment.IsMarkupComment)
                 ProcessInlineComment(comment);
             else
                 ProcessRangeComment(comment);
@@ -1279,7 +1279,7 @@ namespace ComponentPro.Word
         {
             // Normal footnotes and endnotes go to separate lists and are written into separate
             // sub-documents after the main text.
-            footnote.c_D2W();
+            footnote.EnsureParagraph();
             //Normal footnotes and endnotes are collected separately.
             if (footnote.FootnoteType == FootnoteType.Normal)
             {
@@ -1398,7 +1398,7 @@ namespace ComponentPro.Word
             TableRowProperties tableProperties = null;
             if (hasTableProperties)
             {
-                tableProperties = row.RowFormat.c_QYW;
+                tableProperties = row.RowFormat.TableProperties;
             }
             else
             {
@@ -1858,13 +1858,13 @@ namespace ComponentPro.Word
         private void ProcessInlineComment(Word.Comment comment)
         {
             int start = 0;
-            if (comment.c_F7W != null)
+            if (comment.CommentedBody != null)
             {
                 //Format paragraph
                 ApplyParagraphFormat(comment.OwnerParagraph);
                 Writer.c_EVW(ReaderElementType.B);
                 start = (Writer as DocFileWriter).c_L2W();
-                ProcessBodyItems(comment.c_F7W.BodyItems, false);
+                ProcessBodyItems(comment.CommentedBody.BodyItems, false);
             }
             else if (comment.CommentedItems.Count > 0)
             {
@@ -2210,7 +2210,7 @@ namespace ComponentPro.Word
                 existingIndex = writer.ListTableBuilder.c_M8W[listStyleName];
                 if (paragraphStyle.ParagraphFormat.c_CUW[17931] == null)
                     paragraphStyle.ParagraphFormat.c_CUW.c_JEC(new c_Y5A(17931));
-                paragraphStyle.ParagraphFormat.c_CUW[17931].c_X8W = listId;
+                paragraphStyle.ParagraphFormat.c_CUW[17931].ShortValue = listId;
                 return;
             }
             Word.ListStyle listStyle = paragraphStyle.ListFormat.CurrentListStyle;
@@ -2224,7 +2224,7 @@ namespace ComponentPro.Word
             int listIndex = writer.ListTableBuilder.c_O8W(list, listFormat, writer.c_MTW, false);
             if (paragraphStyle.ParagraphFormat.c_CUW[17931] == null)
                 paragraphStyle.ParagraphFormat.c_CUW.c_JEC(new c_Y5A(17931));
-            paragraphStyle.ParagraphFormat.c_CUW[17931].c_X8W = (short)listIndex;
+            paragraphStyle.ParagraphFormat.c_CUW[17931].ShortValue = (short)listIndex;
         }
 
         void ResetLists()

@@ -1009,7 +1009,7 @@ namespace ComponentPro.Word
                             break;
                         case "default":
                             int defaultIndex = int.Parse(reader.GetAttribute("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"));
-                            dropDown.c_Z0X = defaultIndex;
+                            dropDown.DefaultDropDownIndex = defaultIndex;
                             break;
                     }
 

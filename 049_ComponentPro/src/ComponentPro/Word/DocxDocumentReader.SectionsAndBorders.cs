@@ -50,8 +50,8 @@ namespace ComponentPro.Word {
                         case "bar":
                         case "insideV":
                             ReadBorderCollection(reader, borders.Vertical); break;
-                        case "tl2br": ReadBorderCollection(reader, borders.c_WGY); break;
-                        case "tr2bl": ReadBorderCollection(reader, borders.c_XGY); break;
+                        case "tl2br": ReadBorderCollection(reader, borders.DiagonalDown); break;
+                        case "tr2bl": ReadBorderCollection(reader, borders.DiagonalUp); break;
                     }
                     reader.Read();
                 } else reader.Read();

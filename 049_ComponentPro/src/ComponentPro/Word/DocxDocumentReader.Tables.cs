@@ -182,11 +182,11 @@ namespace ComponentPro.Word
                             // among the unknown properties.
                             break;
                         default:
-                            // Unrecognised row properties are kept through ReadElementStream in c_YVX rather
+                            // Unrecognised row properties are kept through ReadElementStream in DirectCharacterProps rather
                             // than being discarded.
                             if (reader.LocalName != string.Empty)
                             {
-                                format.c_YVX.Add(ReadElementStream(reader));
+                                format.DirectCharacterProps.Add(ReadElementStream(reader));
                                 mc = true;
                             }
                             break;
@@ -236,22 +236,22 @@ namespace ComponentPro.Word
                     BorderCollection border2 = row.RowFormat.Borders;
 
                     if (border1.Bottom.BorderType == BorderType.None)
-                        border2.Bottom.c_WWX = true;
+                        border2.Bottom.HasExplicitNone = true;
 
                     if (border1.Left.BorderType == BorderType.None)
-                        border2.Left.c_WWX = true;
+                        border2.Left.HasExplicitNone = true;
 
                     if (border1.Right.BorderType == BorderType.None)
-                        border2.Right.c_WWX = true;
+                        border2.Right.HasExplicitNone = true;
 
                     if (border1.Top.BorderType == BorderType.None)
-                        border2.Top.c_WWX = true;
+                        border2.Top.HasExplicitNone = true;
 
                     if (border1.Horizontal.BorderType == BorderType.None)
-                        border2.Horizontal.c_WWX = true;
+                        border2.Horizontal.HasExplicitNone = true;
 
                     if (border1.Vertical.BorderType == BorderType.None)
-                        border2.Vertical.c_WWX = true;
+                        border2.Vertical.HasExplicitNone = true;
                 }
             }
         }
@@ -342,7 +342,7 @@ namespace ComponentPro.Word
                             value = reader.GetAttribute("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                             // The table indent is given in twentieths of a point, so 360 becomes
                             // 18.
-                            format.c_EXX = int.Parse(value, NumberStyles.Integer, CultureInfo.InvariantCulture) / 20f;
+                            format.WidthBefore = int.Parse(value, NumberStyles.Integer, CultureInfo.InvariantCulture) / 20f;
                             break;
                         case "tblLayout":
                             ReadTableLayout(reader, format);
@@ -404,24 +404,24 @@ namespace ComponentPro.Word
         {
             string value = c_PXX(reader, "firstRow");
             if (value != null)
-                table.c_QXX = c_GKT(value);
+                table.ApplyFirstRowFormat = c_GKT(value);
             value = c_PXX(reader, "lastRow");
             if (value != null)
-                table.c_RXX = c_GKT(value);
+                table.ApplyLastRowFormat = c_GKT(value);
             value = c_PXX(reader, "firstColumn");
             if (value != null)
-                table.c_SXX = c_GKT(value);
+                table.ApplyFirstColumnFormat = c_GKT(value);
             value = c_PXX(reader, "lastColumn");
             if (value != null)
-                table.c_TXX = c_GKT(value);
+                table.ApplyLastColumnFormat = c_GKT(value);
             value = c_PXX(reader, "noHBand");
             // noHBand and noVBand are negated, so the stored flags mean banding is on rather than
             // suppressed.
             if (value != null)
-                table.c_UXX = !c_GKT(value);
+                table.ApplyHorizontalBandingFormat = !c_GKT(value);
             value = c_PXX(reader, "noVBand");
             if (value != null)
-                table.c_VXX = !c_GKT(value);
+                table.ApplyVerticalBandingFormat = !c_GKT(value);
         }
 
         private bool c_GKT(string value)
@@ -844,10 +844,10 @@ namespace ComponentPro.Word
                 else
                 {
                     format = table.c_BVX.c_OZE;
-                    // When key 107 is not yet set, c_EXX is given float.MinValue as a marker that
+                    // When key 107 is not yet set, WidthBefore is given float.MinValue as a marker that
                     // no indent was read.
                     if (!format.HasKey(107))
-                        format.c_EXX = float.MinValue;
+                        format.WidthBefore = float.MinValue;
                 }
             }
             else if (node is TableRow)

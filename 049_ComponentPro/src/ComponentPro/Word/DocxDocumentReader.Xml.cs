@@ -162,8 +162,8 @@ namespace ComponentPro.Word
                     case "insideH": border = borders.Horizontal; break;
                     case "bar":
                     case "insideV": border = borders.Vertical; break;
-                    case "tl2br": border = borders.c_WGY; break;
-                    case "tr2bl": border = borders.c_XGY; break;
+                    case "tl2br": border = borders.DiagonalDown; break;
+                    case "tr2bl": border = borders.DiagonalUp; break;
                 }
             }
             if (border != null)

@@ -308,16 +308,16 @@ internal partial class DocxDocumentWriter
                 }
                 this._writer.WriteEndElement();
             }
-            if (row.IsHeader || ((row.RowFormat.c_QYW != null) && row.RowFormat.c_QYW.c_YUY))
+            if (row.IsHeader || ((row.RowFormat.TableProperties != null) && row.RowFormat.TableProperties.c_YUY))
             {
                 this._writer.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 this._writer.WriteEndElement();
             }
             // Each stored raw XML fragment is copied into trPr as it is, after the header flag and
             // before the indent and grid elements.
-            for (int i = 0; i < row.RowFormat.c_YVX.Count; i++)
+            for (int i = 0; i < row.RowFormat.DirectCharacterProps.Count; i++)
             {
-                XmlReader reader = this.c_OTX(row.RowFormat.c_YVX[i]);
+                XmlReader reader = this.c_OTX(row.RowFormat.DirectCharacterProps[i]);
                 this._writer.WriteNode(reader, false);
             }
             // wBefore is written as the gap between the row's indent and the first grid position,
@@ -422,7 +422,7 @@ internal partial class DocxDocumentWriter
         private void SaveCnfStyle(TableRow row)
         {
             IStyle style = this._document.Styles.FindByName(row.c_APW.StyleName);
-            if (style != null && ((c_A1A)style).c_EVY.Count > 0)
+            if (style != null && ((c_A1A)style).ConditionalStyles.Count > 0)
             {
                 var rowIndex = row.GetRowIndex();
                 var table = row.c_APW;
@@ -438,27 +438,27 @@ internal partial class DocxDocumentWriter
                 string fRowLColumn = "0"; //None = 0
                 string lRowFColumn = "0"; //None = 0
                 string lRowLColumn = "0"; //None = 0
-                foreach (var item in ((c_A1A)style).c_EVY.Keys)
+                foreach (var item in ((c_A1A)style).ConditionalStyles.Keys)
                 {
                     switch (item)
                     {
                         case TableStyleOverrideType.A: //FirstRow
-                            if (rowIndex == 0 && table.c_QXX) fRow = "1";
+                            if (rowIndex == 0 && table.ApplyFirstRowFormat) fRow = "1";
                             break;
                         case TableStyleOverrideType.B: //LastRow
                             // A single-row table counts as a first row, never as a last row,
                             // because index 0 is excluded here.
-                            if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.c_RXX) lRow = "1";
+                            if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.ApplyLastRowFormat) lRow = "1";
                             break;
                         case TableStyleOverrideType.C: //OddHBand
                             // Odd bands use the 0-based index, so rows 1, 3 and so on are odd. The
                             // last row is excluded from banding.
-                            if (rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 1 && table.c_UXX) hBand = "1";
+                            if (rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 1 && table.ApplyHorizontalBandingFormat) hBand = "1";
                             break;
                         case TableStyleOverrideType.D: //EvenHBand
                             // Even bands leave out both the first row and the last row, so in a
                             // five-row table only row 2 qualifies.
-                            if (rowIndex != 0 && rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 0 && table.c_UXX) evenHBand = "1";
+                            if (rowIndex != 0 && rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 0 && table.ApplyHorizontalBandingFormat) evenHBand = "1";
                             break;
                     }
                 }
@@ -491,7 +491,7 @@ internal partial class DocxDocumentWriter
         private void SaveCnfStyle(TableCell cell)
         {
             IStyle style = this._document.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
-            if (style != null && ((c_A1A)style).c_EVY.Count > 0)
+            if (style != null && ((c_A1A)style).ConditionalStyles.Count > 0)
             {
                 var cellIndex = cell.GetCellIndex();
                 var rowIndex = cell.OwnerRow.GetRowIndex();
@@ -508,51 +508,51 @@ internal partial class DocxDocumentWriter
                 string fRowLColumn = "0"; //None = 0
                 string lRowFColumn = "0"; //None = 0
                 string lRowLColumn = "0"; //None = 0
-                foreach (var item in ((c_A1A)style).c_EVY.Keys)
+                foreach (var item in ((c_A1A)style).ConditionalStyles.Keys)
                 {
                     switch (item)
                     {
 
                         case TableStyleOverrideType.E://FirstCol
-                            if (cellIndex == 0 && table.c_SXX) fColumn = "1";
+                            if (cellIndex == 0 && table.ApplyFirstColumnFormat) fColumn = "1";
                             break;
                         case TableStyleOverrideType.F://LastCol
                             if (cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1  
-                                    && table.c_TXX)
+                                    && table.ApplyLastColumnFormat)
                                 lColumn = "1";  
                             break;
                         case TableStyleOverrideType.G://OddVband
                             if (cellIndex != cell.OwnerRow.Cells.Count - 1 
                                 && cellIndex % 2 == 1
-                                && table.c_VXX)
+                                && table.ApplyVerticalBandingFormat)
                                 vBand = "1";
                             break;
                         case TableStyleOverrideType.H://EvenVband
                             if (cellIndex != 0 && cellIndex != cell.OwnerRow.Cells.Count - 1   
                                 && cellIndex % 2 == 0
-                                && table.c_VXX)
+                                && table.ApplyVerticalBandingFormat)
                                 evenVBand = "1";
                             break;
                         case TableStyleOverrideType.J://FirstRow_LastCol
                             if (rowIndex == 0 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1 
-                                    && table.c_QXX  && table.c_TXX)
+                                    && table.ApplyFirstRowFormat  && table.ApplyLastColumnFormat)
                                 fRowLColumn = "1";
                             break;
                         case TableStyleOverrideType.K://FirstRow_FirstCol
                             if (rowIndex == 0 && cellIndex == 0
-                                    && table.c_QXX  && table.c_SXX)
+                                    && table.ApplyFirstRowFormat  && table.ApplyFirstColumnFormat)
                                 fRowFColumn = "1";
                             break;
                         case TableStyleOverrideType.M://LastRow_LastCol
                             if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 
                                 && cellIndex != 0 && cellIndex == cell.OwnerRow.Cells.Count - 1
-                                && table.c_RXX && table.c_TXX)
+                                && table.ApplyLastRowFormat && table.ApplyLastColumnFormat)
                                 lRowLColumn = "1";
                             break;
 
                         case TableStyleOverrideType.L://LastRow_FirstCol
                             if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 && cellIndex == 0   
-                                && table.c_RXX  && table.c_SXX)
+                                && table.ApplyLastRowFormat  && table.ApplyFirstColumnFormat)
                                 lRowFColumn = "1";
                             break;
                     }
@@ -597,7 +597,7 @@ internal partial class DocxDocumentWriter
         {
             var cell = paragraph.OwnerBody as TableCell;
             IStyle style = this._document.Styles.FindByName(cell.OwnerRow.c_APW.StyleName);
-            if (style != null && ((c_A1A)style).c_EVY.Count > 0)
+            if (style != null && ((c_A1A)style).ConditionalStyles.Count > 0)
             {
                 var cellIndex = cell.GetCellIndex();
                 var rowIndex = cell.OwnerRow.GetRowIndex();
@@ -616,21 +616,21 @@ internal partial class DocxDocumentWriter
                     string fRowLColumn = "0"; //None = 0
                     string lRowFColumn = "0"; //None = 0
                     string lRowLColumn = "0"; //None = 0
-                    foreach (var item in ((c_A1A)style).c_EVY.Keys)
+                    foreach (var item in ((c_A1A)style).ConditionalStyles.Keys)
                     {
                         switch (item)
                         {
                             case TableStyleOverrideType.A: //FirstRow
-                                if (rowIndex == 0 && table.c_QXX) fRow = "1";
+                                if (rowIndex == 0 && table.ApplyFirstRowFormat) fRow = "1";
                                 break;
                             case TableStyleOverrideType.B: //LastRow
-                                if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.c_RXX) lRow = "1";
+                                if (rowIndex != 0 && rowIndex == table.Rows.Count - 1 && table.ApplyLastRowFormat) lRow = "1";
                                 break;
                             case TableStyleOverrideType.C: //OddHBand
-                                if (rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 1 && table.c_UXX) hBand = "1";
+                                if (rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 1 && table.ApplyHorizontalBandingFormat) hBand = "1";
                                 break;
                             case TableStyleOverrideType.D: //EvenHBand
-                                if (rowIndex != 0 && rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 0 && table.c_UXX) evenHBand = "1";
+                                if (rowIndex != 0 && rowIndex != table.Rows.Count - 1 && rowIndex % 2 == 0 && table.ApplyHorizontalBandingFormat) evenHBand = "1";
                                 break;
  
                         }
@@ -661,15 +661,15 @@ internal partial class DocxDocumentWriter
         /// </summary>
         private bool HasColumnConditionalFormat(IStyle style, int rowIndex, ComponentPro.Word.Table table)
         {
-            if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.E) && table.c_SXX) return true;
-            if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.F) && table.c_TXX) return true;
-            if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.G) && table.c_VXX) return true;
-            if (((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.H) && table.c_VXX) return true;
+            if (((c_A1A)style).ConditionalStyles.ContainsKey(TableStyleOverrideType.E) && table.ApplyFirstColumnFormat) return true;
+            if (((c_A1A)style).ConditionalStyles.ContainsKey(TableStyleOverrideType.F) && table.ApplyLastColumnFormat) return true;
+            if (((c_A1A)style).ConditionalStyles.ContainsKey(TableStyleOverrideType.G) && table.ApplyVerticalBandingFormat) return true;
+            if (((c_A1A)style).ConditionalStyles.ContainsKey(TableStyleOverrideType.H) && table.ApplyVerticalBandingFormat) return true;
             // The first-row-first-column check needs both the first-row switch and the
             // first-column switch on the table.
-            if (rowIndex == 0 && ((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.K) && table.c_QXX && table.c_SXX) return true;
-            if (rowIndex != 0  && rowIndex == table.Rows.Count - 1 && ((c_A1A)style).c_EVY.ContainsKey(TableStyleOverrideType.L)
-             && table.c_RXX && table.c_SXX) return true;
+            if (rowIndex == 0 && ((c_A1A)style).ConditionalStyles.ContainsKey(TableStyleOverrideType.K) && table.ApplyFirstRowFormat && table.ApplyFirstColumnFormat) return true;
+            if (rowIndex != 0  && rowIndex == table.Rows.Count - 1 && ((c_A1A)style).ConditionalStyles.ContainsKey(TableStyleOverrideType.L)
+             && table.ApplyLastRowFormat && table.ApplyFirstColumnFormat) return true;
             return false;
 
         }

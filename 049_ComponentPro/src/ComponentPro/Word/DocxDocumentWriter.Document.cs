@@ -78,12 +78,12 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes one paragraph item by its kind. Items hidden by a field already written (c_B0Y), or inside a field
+        /// Writes one paragraph item by its kind. Items hidden by a field already written (IsProcessed), or inside a field
         /// whose result is not written (c_PXY), are left out; an inserted or deleted item is wrapped in its revision.
         /// </summary>
         private void saveParagraphItem(ParagraphItem item)
         {
-            if (item == null || item.c_B0Y)
+            if (item == null || item.IsProcessed)
             {
                 return;
             }
@@ -242,7 +242,7 @@ namespace ComponentPro.Word
                 SaveTextBoxStroke(format);
             }
             _writer.WriteStartElement("v", "textbox", "urn:schemas-microsoft-com:vml");
-            if (format.c_A6X)
+            if (format.FitShapeToText)
             {
                 _writer.WriteAttributeString("style", "mso-fit-shape-to-text:t");
             }

@@ -445,7 +445,7 @@ namespace ComponentPro.Word
 			{
 				SaveTableStyleCellProperties(tableStyle.c_QCY);
 			}
-			foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> current in tableStyle.c_EVY)
+			foreach (KeyValuePair<TableStyleOverrideType, ConditionalTableStyle> current in tableStyle.ConditionalStyles)
 			{
 				SaveTableStyleOverride(current.Key, current.Value);
 			}

@@ -238,13 +238,13 @@ namespace ComponentPro.Word
                     OverrideLevelFormat format = overrides.OverrideLevels[i];
                     _writer.WriteStartElement("lvlOverride", WordprocessingNamespace);
                     _writer.WriteAttributeString("ilvl", WordprocessingNamespace, i.ToString(CultureInfo.InvariantCulture));
-                    if (format.c_JAY)
+                    if (format.IsStart)
                     {
                         WriteValue("startOverride", format.c_HAY.ToString(CultureInfo.InvariantCulture));
                     }
-                    if (format.c_KAY)
+                    if (format.IsOverrideLevel)
                     {
-                        SaveListLevel(format.c_LAY, i);
+                        SaveListLevel(format.OverridedFormat, i);
                     }
                     _writer.WriteEndElement();
                 }

@@ -133,8 +133,8 @@ namespace ComponentPro.Word
             _writer.WriteEndElement();
             if (table != null)
             {
-                int look = (table.c_QXX ? 0x20 : 0) | (table.c_RXX ? 0x40 : 0) | (table.c_SXX ? 0x80 : 0)
-                    | (table.c_TXX ? 0x100 : 0) | (table.c_UXX ? 0 : 0x200) | (table.c_VXX ? 0 : 0x400);
+                int look = (table.ApplyFirstRowFormat ? 0x20 : 0) | (table.ApplyLastRowFormat ? 0x40 : 0) | (table.ApplyFirstColumnFormat ? 0x80 : 0)
+                    | (table.ApplyLastColumnFormat ? 0x100 : 0) | (table.ApplyHorizontalBandingFormat ? 0 : 0x200) | (table.ApplyVerticalBandingFormat ? 0 : 0x400);
                 _writer.WriteStartElement("tblLook", WordprocessingNamespace);
                 _writer.WriteAttributeString("val", WordprocessingNamespace, look.ToString("X4", CultureInfo.InvariantCulture));
                 _writer.WriteEndElement();

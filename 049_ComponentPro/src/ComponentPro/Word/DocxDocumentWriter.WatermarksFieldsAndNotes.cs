@@ -363,9 +363,9 @@ namespace ComponentPro.Word
                     {
                         // The start mark, picture and end mark are flagged together, and only when
                         // all three sit in this exact order right after the field.
-                        start.c_B0Y = true;
-                        picture.c_B0Y = true;
-                        end.c_B0Y = true;
+                        start.IsProcessed = true;
+                        picture.IsProcessed = true;
+                        end.IsProcessed = true;
                     }
                 }
             }
@@ -715,7 +715,7 @@ namespace ComponentPro.Word
 
         private void SaveNoteReference(Footnote footnote)
         {
-            footnote.c_D2W();
+            footnote.EnsureParagraph();
 
             bool isEndnote = footnote.FootnoteType == FootnoteType.Endnote;
             if (isEndnote)

@@ -38,12 +38,6 @@ namespace ComponentPro.Word
             }
         }
 
-        /// <summary>Properties a reader kept as streams, as it found them.</summary>
-        internal System.Collections.Generic.List<System.IO.Stream> c_YVX
-        {
-            get { return DirectCharacterProps; }
-        }
-
         internal bool c_VDZ()
         {
             return preservedElements != null && preservedElements.Count > 0;
@@ -71,11 +65,6 @@ namespace ComponentPro.Word
         {
             get { return IsDefault; }
             set { IsDefault = value; }
-        }
-
-        internal bool c_WUX
-        {
-            get { return IsDefault; }
         }
 
         internal bool ContainsKey(int key)

@@ -72,7 +72,7 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            c_K1A.c_SNH("border", Border);
+            c_K1A.SetStoreValue("border", Border);
         }
     }
 
@@ -104,14 +104,14 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            c_K1A.c_SNH("left", Left);
-            c_K1A.c_SNH("top", Top);
-            c_K1A.c_SNH("right", Right);
-            c_K1A.c_SNH("bottom", Bottom);
-            c_K1A.c_SNH("horizontal", Horizontal);
-            c_K1A.c_SNH("vertical", Vertical);
-            c_K1A.c_SNH("diagonal-down", DiagonalDown);
-            c_K1A.c_SNH("diagonal-up", DiagonalUp);
+            c_K1A.SetStoreValue("left", Left);
+            c_K1A.SetStoreValue("top", Top);
+            c_K1A.SetStoreValue("right", Right);
+            c_K1A.SetStoreValue("bottom", Bottom);
+            c_K1A.SetStoreValue("horizontal", Horizontal);
+            c_K1A.SetStoreValue("vertical", Vertical);
+            c_K1A.SetStoreValue("diagonal-down", DiagonalDown);
+            c_K1A.SetStoreValue("diagonal-up", DiagonalUp);
         }
     }
 
@@ -170,7 +170,7 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            c_K1A.c_SNH("character-format", characterFormat);
+            c_K1A.SetStoreValue("character-format", characterFormat);
         }
     }
 
@@ -193,8 +193,8 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            c_K1A.c_SNH("paragraph-format", paragraphFormat);
-            c_K1A.c_SNH("list-format", ListFormat);
+            c_K1A.SetStoreValue("paragraph-format", paragraphFormat);
+            c_K1A.SetStoreValue("list-format", ListFormat);
         }
     }
 
@@ -262,8 +262,8 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            c_K1A.c_SNH("character-format", characterFormat);
-            c_K1A.c_SNH("paragraph-format", paragraphFormat);
+            c_K1A.SetStoreValue("character-format", characterFormat);
+            c_K1A.SetStoreValue("paragraph-format", paragraphFormat);
         }
     }
 
@@ -317,7 +317,7 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            c_K1A.c_SNH("borders", Borders);
+            c_K1A.SetStoreValue("borders", Borders);
         }
     }
 
@@ -406,7 +406,7 @@ namespace ComponentPro.Word
         {
             base.c_LU1();
             if (picture != null)
-                c_K1A.c_SNH("picture", picture);
+                c_K1A.SetStoreValue("picture", picture);
         }
     }
 }

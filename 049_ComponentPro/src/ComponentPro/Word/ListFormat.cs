@@ -46,23 +46,11 @@ namespace ComponentPro.Word
             set { this[StyleNameKey] = value; }
         }
 
-        internal string c_YH2
-        {
-            get { return CustomStyleName; }
-            set { CustomStyleName = value; }
-        }
-
         /// <summary>The level of the list (0 to 8).</summary>
         public int ListLevelNumber
         {
             get { return (int)this[LevelNumberKey]; }
             set { this[LevelNumberKey] = value; }
-        }
-
-        internal int c_ZH2
-        {
-            get { return ListLevelNumber; }
-            set { ListLevelNumber = value; }
         }
 
         /// <summary>True when the list's numbers start again at this paragraph.</summary>
@@ -527,18 +515,6 @@ namespace ComponentPro.Word
         internal int c_JV2;
         internal int c_KV2;
 
-        internal bool c_JAY
-        {
-            get { return IsStart; }
-            set { IsStart = value; }
-        }
-
-        internal bool c_KAY
-        {
-            get { return IsOverrideLevel; }
-            set { IsOverrideLevel = value; }
-        }
-
         internal int c_HAY
         {
             get { return StartAt; }
@@ -554,11 +530,6 @@ namespace ComponentPro.Word
                     level = new ListLevel(null);
                 return level;
             }
-        }
-
-        internal ListLevel c_LAY
-        {
-            get { return OverridedFormat; }
         }
 
         internal void SetOwner(ListOverrideStyle style)

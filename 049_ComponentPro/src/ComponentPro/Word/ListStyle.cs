@@ -185,7 +185,7 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            this.c_K1A.c_SNH("levels", Levels);
+            this.c_K1A.SetStoreValue("levels", Levels);
         }
 
         /// <summary>

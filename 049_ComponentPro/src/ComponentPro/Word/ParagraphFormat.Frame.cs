@@ -76,11 +76,6 @@ namespace ComponentPro.Word
             return Borders == null || Borders.NoBorder;
         }
 
-        internal bool c_5e9323c6()
-        {
-            return HasBackColor();
-        }
-
         internal HorizontalAlignment c_84ae2b1c()
         {
             return HorizontalAlignment;

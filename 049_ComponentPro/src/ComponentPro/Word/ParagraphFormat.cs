@@ -577,8 +577,8 @@ namespace ComponentPro.Word {
 		/// </summary>
 		internal override void c_LU1() {
 			if(c_VT2==null){
-				c_K1A.c_SNH("borders",Borders);
-				c_K1A.c_SNH("Tabs",Tabs);
+				c_K1A.SetStoreValue("borders",Borders);
+				c_K1A.SetStoreValue("Tabs",Tabs);
 			}
 		}
 
@@ -699,7 +699,7 @@ namespace ComponentPro.Word {
 		}
 
 		/// <summary>
-		/// The parent's value counts only when its record exists and its c_O72 is set.
+		/// The parent's value counts only when its record exists and its ToggleValue is set.
 		/// </summary>
 		internal bool c_UL1(int key) {
 			bool flag=c_L72(key);
@@ -708,7 +708,7 @@ namespace ComponentPro.Word {
 					int num=GetSprmOption(key);
 					c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
 					if(c_NF0.c_CUW.c_S3W(key)){
-						bool hasValue=c_NF0.c_CUW[num].c_O72;
+						bool hasValue=c_NF0.c_CUW[num].ToggleValue;
 						if(c_NF0.IsSet(num)){
 							if(hasValue)
 								return true;

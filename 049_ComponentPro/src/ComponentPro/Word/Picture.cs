@@ -889,8 +889,8 @@ namespace ComponentPro.Word
 		/// </summary>
 		internal override void c_LU1()
 		{
-			this.c_K1A.c_SNH("character-format", charFormat);
-			this.c_K1A.c_SNH("shape-format", shapeFormat);
+			this.c_K1A.SetStoreValue("character-format", charFormat);
+			this.c_K1A.SetStoreValue("shape-format", shapeFormat);
 		}
 
 		/// <summary>

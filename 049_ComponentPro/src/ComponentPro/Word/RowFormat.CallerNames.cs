@@ -61,11 +61,6 @@ namespace ComponentPro.Word
             get { return Row == null ? null : Row.PreviousSibling; }
         }
 
-        /// <summary>The row the format belongs to.</summary>
-        internal TableRow c_KWY
-        {
-            get { return Row; }
-        }
     }
 
     public partial class TablePositioning

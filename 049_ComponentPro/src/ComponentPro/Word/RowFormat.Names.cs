@@ -4,31 +4,10 @@ namespace ComponentPro.Word
 {
     public partial class RowFormat
     {
-        /// <summary>The row's table properties (TAP) as parsed from its sprms.</summary>
-        internal TableRowProperties c_QYW
-        {
-            get { return TableProperties; }
-            set { TableProperties = value; }
-        }
-
-        /// <summary>Whether the row's values were changed in memory, so that the writers make its sprms anew.</summary>
-        internal bool c_OYW
-        {
-            get { return IsChanged; }
-            set { IsChanged = value; }
-        }
-
         /// <summary>Whether the row is backed by its sprms (the node XML writes them as they are).</summary>
         internal bool c_UN2()
         {
             return HasSprms();
-        }
-
-        /// <summary>The table's indent (key 107, read from sprmTWidthIndent), in points.</summary>
-        internal float c_EXX
-        {
-            get { return WidthBefore; }
-            set { WidthBefore = value; }
         }
 
         /// <summary>Loads every value the sprms hold into memory, so that the row keeps them when its sprms are

@@ -554,8 +554,8 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             if (c_VT2 == null) {
-                c_K1A.c_SNH("borders", this.Borders);
-                c_K1A.c_SNH("Paddings", this.Paddings);
+                c_K1A.SetStoreValue("borders", this.Borders);
+                c_K1A.SetStoreValue("Paddings", this.Paddings);
             }
         }
 

@@ -61,7 +61,7 @@ namespace ComponentPro.Word
             for (int i = 0; i < count; i++)
             {
                 c_Y5A entry = entries[i];
-                int key = (int)entry.c_WTY;
+                int key = (int)entry.OpcodeValue;
                 switch (key)
                 {
                     case SectionBreakTypeWord:
@@ -246,7 +246,7 @@ namespace ComponentPro.Word
                 for (int i = 0, entryCount = rawProps.Count; i < entryCount; i++)
                 {
                     entry = rawProps.c_VTY(i);
-                    if (!props.c_QZ3(entry.c_WTY))
+                    if (!props.c_QZ3(entry.OpcodeValue))
                     {
                         props.c_CUW.c_XTY.Add(entry);
                     }

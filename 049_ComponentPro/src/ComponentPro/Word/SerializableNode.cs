@@ -34,9 +34,9 @@ namespace ComponentPro.Word
                 }
                 // The flag is cleared before c_LU1 runs. c_LU1 may read this property again, as
                 // Background does, and clearing the flag first stops that from recursing.
-                if (storage.c_F74)
+                if (storage.Cleared)
                 {
-                    storage.c_F74 = false;
+                    storage.Cleared = false;
                     c_LU1();
                 }
 

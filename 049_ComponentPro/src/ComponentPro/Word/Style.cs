@@ -187,11 +187,6 @@ namespace ComponentPro.Word
             SetBaseStyle(null);
         }
 
-        internal void c_XHX()
-        {
-            RemoveBaseStyle();
-        }
-
         /// <summary>The name of a built-in style.</summary>
         internal static string GetBuiltInStyleName(StyleIdentifier identifier)
         {

@@ -102,7 +102,7 @@ namespace ComponentPro.Word
 		{
 			// The base formats are listed first, then this symbol's character format.
 			base.c_LU1();
-			this.c_K1A.c_SNH("character-format", charFormat);
+			this.c_K1A.SetStoreValue("character-format", charFormat);
 		}
 
 		/// <summary>

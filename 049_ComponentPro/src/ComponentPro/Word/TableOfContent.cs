@@ -700,7 +700,7 @@ namespace ComponentPro.Word
             if (switchesChanged)
                 c_J2W();
 
-            base.c_K1A.c_SNH("toc-field", this.tocField);
+            base.c_K1A.SetStoreValue("toc-field", this.tocField);
         }
 #endif
 

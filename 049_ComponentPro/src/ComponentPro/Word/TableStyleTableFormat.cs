@@ -105,9 +105,6 @@ namespace ComponentPro.Word
     {
         internal c_A1A(WordDocument document) : base(document) { }
 
-        /// <summary>The conditional styles by the part of the table they format.</summary>
-        internal Dictionary<TableStyleOverrideType, ConditionalTableStyle> c_EVY { get { return ConditionalStyles; } }
-
         /// <summary>The conditional style of the part, added when the style has none.</summary>
         internal ConditionalTableStyle GetOrAddConditionalStyle(TableStyleOverrideType type)
         {

@@ -73,19 +73,7 @@ namespace ComponentPro.Word
             set { FitShapeToText = value; }
         }
 
-        internal bool c_A6X
-        {
-            get { return FitShapeToText; }
-            set { FitShapeToText = value; }
-        }
-
         internal bool IsHeader
-        {
-            get { return IsInHeaderFooter; }
-            set { IsInHeaderFooter = value; }
-        }
-
-        internal bool c_M1W
         {
             get { return IsInHeaderFooter; }
             set { IsInHeaderFooter = value; }
@@ -119,11 +107,6 @@ namespace ComponentPro.Word
         }
 
         internal List<string> everyItemStyles
-        {
-            get { return CssStyle; }
-        }
-
-        internal List<string> c_U6X
         {
             get { return CssStyle; }
         }

@@ -198,7 +198,7 @@ namespace ComponentPro.Word
 
 		internal override void c_LU1()
 		{
-            this.c_K1A.c_SNH("character-format", c_LF2);
+            this.c_K1A.SetStoreValue("character-format", c_LF2);
 		}
 
 		#region Write

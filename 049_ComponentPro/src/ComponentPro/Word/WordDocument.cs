@@ -2489,7 +2489,7 @@ namespace ComponentPro.Word
                 {
                     // When the cursor's paragraph has no following item, the search is over. The
                     // cursor is cleared so the next call starts again from the start item.
-                    startBodyItem = _findNextItem.OwnerParagraph.c_N21;
+                    startBodyItem = _findNextItem.OwnerParagraph.NextItem;
                     if (startBodyItem == null)
                     {
                         _findNextItem = null;
@@ -2510,7 +2510,7 @@ namespace ComponentPro.Word
                     _UpdateFindNextInfo(textSelection);
                     return textSelection;
                 }
-                matchBodyItem = matchBodyItem.c_N21;
+                matchBodyItem = matchBodyItem.NextItem;
             } while (matchBodyItem != null);
 
             return null;
@@ -2532,7 +2532,7 @@ namespace ComponentPro.Word
                 {
                     if (_IsMatched(selection))
                     {
-                        int endIndex = selection.c_XA2.c_WMW();
+                        int endIndex = selection.EndRange.c_WMW();
                         if (itemIndex <= endIndex)
                         {
                             return selection;
@@ -2563,9 +2563,9 @@ namespace ComponentPro.Word
             }
 
             BodyItem matchBodyItem = textSelection.c_VEZ;
-            while (matchBodyItem.c_N21 != null)
+            while (matchBodyItem.NextItem != null)
             {
-                matchBodyItem = matchBodyItem.c_N21;
+                matchBodyItem = matchBodyItem.NextItem;
                 _findNextItem = _GetFirstParagraphItem(matchBodyItem);
                 if (_findNextItem != null)
                 {
@@ -2689,7 +2689,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Searches from the cursor item to the end of its paragraph, then through the rest of the
-        /// body. After that it moves across body boundaries through c_N21 and recurses. The RegexFinder
+        /// body. After that it moves across body boundaries through NextItem and recurses. The RegexFinder
         /// buffer is cleared whenever the search enters the first item of a body.
         /// </summary>
         private TextSelection[] _FindNextInSameLine(Regex pattern)
@@ -2716,7 +2716,7 @@ namespace ComponentPro.Word
                 if (textSelection == null)//after last match, there is no match in current paragraph
                 {
                     BodyItem matchBodyItem = body.c_FTD[body.c_FTD.Count - 1];
-                    BodyItem nextBodyItem = matchBodyItem.c_N21;
+                    BodyItem nextBodyItem = matchBodyItem.NextItem;
                     while (nextBodyItem != null)
                     {
                         if (nextBodyItem.c_WMW() == 0)
@@ -2726,7 +2726,7 @@ namespace ComponentPro.Word
                         _findNextItem = _GetFirstParagraphItem(nextBodyItem);
                         if (_findNextItem != null)
                             break;
-                        nextBodyItem = nextBodyItem.c_N21;
+                        nextBodyItem = nextBodyItem.NextItem;
                     }
                     if (nextBodyItem != null)
                     {
@@ -3033,7 +3033,7 @@ namespace ComponentPro.Word
             int oldId = textBox.TextBoxFormat.c_CC2;
             if (!_IsShapeOfType(c_BAB.UE, oldId))
                 return;
-            StoryType containerType = textBox.TextBoxFormat.c_M1W ? StoryType.C : StoryType.A;
+            StoryType containerType = textBox.TextBoxFormat.IsInHeaderFooter ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
                 textBox.TextBoxFormat.c_CC2 = _shapeId;
@@ -3067,15 +3067,15 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("styles", Styles);
-            c_K1A.c_SNH("liststyles", c_SRX);
-            c_K1A.c_SNH("sections", Sections);
-            c_K1A.c_SNH("view-setup", ViewSetup);
-            c_K1A.c_SNH("builtin-properties", BuiltinDocumentProperties);
-            c_K1A.c_SNH("custom-properties", CustomDocumentProperties);
-            c_K1A.c_SNH("list-overrides", c_CAY);
-            c_K1A.c_SNH("background", Background);
-            c_K1A.c_SNH("watermark", Watermark);
+            c_K1A.SetStoreValue("styles", Styles);
+            c_K1A.SetStoreValue("liststyles", c_SRX);
+            c_K1A.SetStoreValue("sections", Sections);
+            c_K1A.SetStoreValue("view-setup", ViewSetup);
+            c_K1A.SetStoreValue("builtin-properties", BuiltinDocumentProperties);
+            c_K1A.SetStoreValue("custom-properties", CustomDocumentProperties);
+            c_K1A.SetStoreValue("list-overrides", c_CAY);
+            c_K1A.SetStoreValue("background", Background);
+            c_K1A.SetStoreValue("watermark", Watermark);
         }
 #endif
 

@@ -76,7 +76,7 @@ namespace ComponentPro.Word.Deserialization
             do
             {
                 Section section = document.AddSection();
-                c_U9W( state, section.Body );
+                ConvertBody( state, section.Body );
 
                 FinishSection( state, section );
             }
@@ -93,7 +93,7 @@ namespace ComponentPro.Word.Deserialization
 			// in the first section too.
 			RemoveUnusedWatermark(document.Sections[0]);
 
-            // Picture bullets are bound only after all pictures have been collected into c_T9W
+            // Picture bullets are bound only after all pictures have been collected into Pictures
             // during the body and sub-document reads.
             if(c_Q9W.c_HHX())
             {
@@ -236,11 +236,11 @@ namespace ComponentPro.Word.Deserialization
                     else
                     {
                         // A paragraph style with no base style and a non-null c_P4W is passed to
-                        // c_XHX instead of ApplyBaseStyle.
+                        // RemoveBaseStyle instead of ApplyBaseStyle.
                         if ( ( ( current.c_P4W != null ) &&
                             ( current as ComponentPro.Word.ParagraphStyle ) != null ) )
                         {
-                            current.c_XHX();
+                            current.RemoveBaseStyle();
                         }
                     }
 
@@ -321,14 +321,14 @@ namespace ComponentPro.Word.Deserialization
             if ( state.c_EBX != ReaderElementType.F )
             {
                 // list format.
-                c_MCX( state, c_R9W.ListFormat );
+                ApplyListFormat( state, c_R9W.ListFormat );
 
                 // symbol's format.
                 c_MBX( state, c_R9W.ParagraphBreakFormat );
 
-                c_LCX( state, c_R9W );
+                ApplyParagraphFormat( state, c_R9W );
 
-                c_NCX( c_R9W, state );
+                ApplyParagraphStyle( c_R9W, state );
             }
 
             // section property.
@@ -535,7 +535,7 @@ namespace ComponentPro.Word.Deserialization
                     }
 
                     c_MBX(state, note.MarkerCharacterFormat);
-                    c_LCX(state, c_R9W);
+                    ApplyParagraphFormat(state, c_R9W);
                 }
             }
         }
@@ -575,7 +575,7 @@ namespace ComponentPro.Word.Deserialization
             if (textBox == null)
                 return;
 
-            picture.c_WZW = textBox.Body;
+            picture.TextBoxBody = textBox.Body;
         }
 
         /// <summary>
@@ -739,11 +739,11 @@ namespace ComponentPro.Word.Deserialization
                     ListLevel level = listStyle.Levels[i];
                     int pictureIndex = level.c_JKX;
                     // int.MaxValue and negative values mean no picture bullet. Indices past the
-                    // end of c_T9W are ignored.
+                    // end of Pictures are ignored.
                     if ( pictureIndex >= 0 && pictureIndex != int.MaxValue
-                        && pictureIndex <= c_T9W.Count - 1 )
+                        && pictureIndex <= Pictures.Count - 1 )
                     {
-                        Picture picture = c_T9W[pictureIndex];
+                        Picture picture = Pictures[pictureIndex];
                         level.c_S2W = picture;
                     }
                 }
@@ -823,7 +823,7 @@ namespace ComponentPro.Word.Deserialization
                     while ( !sectionEnded )
                     {
                         Body body = c_Q9W.Sections[i].HeadersFooters[headerFooterIndex];
-                        c_U9W( headerFooterState, body );
+                        ConvertBody( headerFooterState, body );
                     }
 
                     sectionEnded = false;
@@ -902,7 +902,7 @@ namespace ComponentPro.Word.Deserialization
 				if (textBox == null)
 					return;
 
-                picture.c_WZW = textBox.Body;
+                picture.TextBoxBody = textBox.Body;
             }
             
             private void ReadTextBoxes( Word97Reader state, StoryType subDocumentType )
@@ -971,7 +971,7 @@ namespace ComponentPro.Word.Deserialization
 				do
 				{
 					AddComment(commentState);
-					c_U9W(commentState, currentComment.Body);
+					ConvertBody(commentState, currentComment.Body);
 					commentIndex++;
 				}while(commentState.c_EBX != ReaderElementType.F);
 
@@ -1054,7 +1054,7 @@ namespace ComponentPro.Word.Deserialization
                 for ( int i = 0; i < noteCount; i++ )
                 {
                     AddNote( noteState );
-                    c_U9W( noteState, currentNote.Body );
+                    ConvertBody( noteState, currentNote.Body );
                     noteIndex++;
                 }
 
@@ -1072,7 +1072,7 @@ namespace ComponentPro.Word.Deserialization
             {
                 // The note count is one less than c_WLC. The reader always reads exactly that many
                 // notes, each ended by an index change or ReaderElementType.F.
-                noteCount = state.c_VGX.c_OMX.c_WLC - 1;
+                noteCount = state.c_VGX.Footnotes.c_WLC - 1;
                 return state.c_SKX(StoryType.B) as FootnoteStoryReader;
             }
 
@@ -1149,7 +1149,7 @@ namespace ComponentPro.Word.Deserialization
                     if ( CreateTextBox( state ) )
                     {
                         textBoxState.c_XMX( textBoxIndex );
-                        c_U9W( textBoxState, currentTextBox.Body );
+                        ConvertBody( textBoxState, currentTextBox.Body );
                         c_J9W.Clear();
                     }
                         

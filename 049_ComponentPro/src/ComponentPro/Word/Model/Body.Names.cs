@@ -19,11 +19,6 @@ namespace ComponentPro.Word
             set { itemCollection = value; }
         }
 
-        internal BodyItemCollection c_QSD
-        {
-            get { return ItemCollection; }
-        }
-
         internal BodyItemCollection BodyItems
         {
             get { return ItemCollection; }

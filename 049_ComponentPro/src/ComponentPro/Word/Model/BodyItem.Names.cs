@@ -6,14 +6,6 @@ namespace ComponentPro.Word
     public abstract partial class BodyItem
     {
         /// <summary>
-        /// The next body item (in the next section where this is the last).
-        /// </summary>
-        internal BodyItem c_N21
-        {
-            get { return NextItem; }
-        }
-
-        /// <summary>
         /// Every match of the pattern in the item (a paragraph, or a table's cells).
         /// </summary>
         internal SelectionCollection FindCollection(Regex pattern)

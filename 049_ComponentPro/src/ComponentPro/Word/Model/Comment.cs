@@ -54,22 +54,10 @@ namespace ComponentPro.Word
         /// </summary>
         internal TextBodyPart CommentedBody { get; set; }
 
-        internal TextBodyPart c_F7W
-        {
-            get { return CommentedBody; }
-            set { CommentedBody = value; }
-        }
-
         /// <summary>
         /// Gets or sets whether the comment is marked by comment marks (a range) rather than at one point.
         /// </summary>
         internal bool IsMarkupComment { get; set; }
-
-        internal bool c_Z1W
-        {
-            get { return IsMarkupComment; }
-            set { IsMarkupComment = value; }
-        }
 
         /// <summary>
         /// The comment joined a paragraph: the document's comments take it.

@@ -73,11 +73,6 @@ namespace ComponentPro.Word
         /// </summary>
         public int DefaultDropDownIndex { get; set; }
 
-        internal int c_Z0X
-        {
-            get { return DefaultDropDownIndex; }
-            set { DefaultDropDownIndex = value; }
-        }
     }
 
     /// <summary>

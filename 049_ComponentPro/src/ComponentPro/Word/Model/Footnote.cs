@@ -104,11 +104,6 @@ namespace ComponentPro.Word
             }
         }
 
-        internal void c_D2W()
-        {
-            EnsureParagraph();
-        }
-
         /// <summary>
         /// Copies the footnote with a copy of its body.
         /// </summary>

@@ -781,10 +781,10 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("paragraph-format", ParagraphFormat);
-            c_K1A.c_SNH("list-format", ListFormat);
-            c_K1A.c_SNH("character-format", ParagraphBreakFormat);
-            c_K1A.c_SNH("items", items);
+            c_K1A.SetStoreValue("paragraph-format", ParagraphFormat);
+            c_K1A.SetStoreValue("list-format", ListFormat);
+            c_K1A.SetStoreValue("character-format", ParagraphBreakFormat);
+            c_K1A.SetStoreValue("items", items);
         }
 
         internal override void c_EU1(INodeAttributeWriter writer)

@@ -37,15 +37,6 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Set once a writer or reader has handled the item.
-        /// </summary>
-        internal bool c_B0Y
-        {
-            get { return IsProcessed; }
-            set { IsProcessed = value; }
-        }
-
-        /// <summary>
         /// The item's character format, made when first asked for.
         /// </summary>
         internal CharacterFormat c_FLW

@@ -150,13 +150,6 @@ namespace ComponentPro.Word
             get { return InternalCharacterFormat; }
         }
 
-        /// <summary>
-        /// Gives the text box the body.
-        /// </summary>
-        internal void c_A0W(Body body)
-        {
-            SetBody(body);
-        }
     }
     public partial class TableOfContent
     {

@@ -63,12 +63,6 @@ namespace ComponentPro.Word
             get { return Parts; }
         }
 
-        internal Body c_WZW
-        {
-            get { return TextBoxBody; }
-            set { TextBoxBody = value; }
-        }
-
         internal int ShapeIndex
         {
             get { return ShapeID; }
@@ -78,11 +72,6 @@ namespace ComponentPro.Word
         internal byte[] c_HW3
         {
             get { return ImageHashCode; }
-        }
-
-        internal byte[] c_U0W
-        {
-            get { return ImageBytes; }
         }
 
         /// <summary>
@@ -243,15 +232,6 @@ namespace ComponentPro.Word
         {
             get { return ImageSize; }
             set { ImageSize = value; }
-        }
-
-        /// <summary>
-        /// Whether the picture's image is a metafile (the .doc writer gives a metafile a metafile blip, and sizes it
-        /// at 20 units a pixel).
-        /// </summary>
-        internal bool c_YVM
-        {
-            get { return Image_isMetafile; }
         }
 
         /// <summary>

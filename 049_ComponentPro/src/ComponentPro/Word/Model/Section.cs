@@ -253,8 +253,8 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("page-setup", PageSetup);
-            c_K1A.c_SNH("body", body);
+            c_K1A.SetStoreValue("page-setup", PageSetup);
+            c_K1A.SetStoreValue("body", body);
         }
     }
 }

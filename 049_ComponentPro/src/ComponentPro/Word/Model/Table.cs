@@ -144,42 +144,6 @@ namespace ComponentPro.Word
 
         public bool ApplyVerticalBandingFormat { get; set; }
 
-        internal bool c_QXX
-        {
-            get { return ApplyFirstRowFormat; }
-            set { ApplyFirstRowFormat = value; }
-        }
-
-        internal bool c_RXX
-        {
-            get { return ApplyLastRowFormat; }
-            set { ApplyLastRowFormat = value; }
-        }
-
-        internal bool c_SXX
-        {
-            get { return ApplyFirstColumnFormat; }
-            set { ApplyFirstColumnFormat = value; }
-        }
-
-        internal bool c_TXX
-        {
-            get { return ApplyLastColumnFormat; }
-            set { ApplyLastColumnFormat = value; }
-        }
-
-        internal bool c_UXX
-        {
-            get { return ApplyHorizontalBandingFormat; }
-            set { ApplyHorizontalBandingFormat = value; }
-        }
-
-        internal bool c_VXX
-        {
-            get { return ApplyVerticalBandingFormat; }
-            set { ApplyVerticalBandingFormat = value; }
-        }
-
         /// <summary>
         /// The widths of the table grid's columns (twips), as the readers found them.
         /// </summary>
@@ -223,35 +187,11 @@ namespace ComponentPro.Word
         /// </summary>
         internal TextBoxFormat SourceTextBoxFormat { get; set; }
 
-        internal bool c_NM2
-        {
-            get { return IsTextBoxTable; }
-            set { IsTextBoxTable = value; }
-        }
-
-        internal bool c_OM2
-        {
-            get { return IsInsideTable; }
-            set { IsInsideTable = value; }
-        }
-
-        internal TextBoxFormat c_PM2
-        {
-            get { return SourceTextBoxFormat; }
-            set { SourceTextBoxFormat = value; }
-        }
-
         /// <summary>
         /// The tracked change of the table's grid, or null where the grid has none; OriginalColumnWidths then
         /// holds the grid before the change.
         /// </summary>
         internal object TableGrids { get; set; }
-
-        internal object c_CXY
-        {
-            get { return TableGrids; }
-            set { TableGrids = value; }
-        }
 
         internal object m_tblGridChange
         {
@@ -605,8 +545,8 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("rows", rows);
-            c_K1A.c_SNH("table-format", TableFormat);
+            c_K1A.SetStoreValue("rows", rows);
+            c_K1A.SetStoreValue("table-format", TableFormat);
         }
 
         internal override void c_EU1(INodeAttributeWriter writer)

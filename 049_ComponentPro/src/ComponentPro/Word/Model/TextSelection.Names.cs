@@ -23,11 +23,6 @@ namespace ComponentPro.Word
             get { return StartRange; }
         }
 
-        internal TextRange c_XA2
-        {
-            get { return EndRange; }
-        }
-
         internal TextRange FirstItem
         {
             get { return StartRange; }

@@ -136,9 +136,9 @@ namespace ComponentPro.Word.Silverlight
       {
          // Character pages are read before paragraph pages. Each raw page is parsed into a typed
          // page only on first access, in c_V87 or c_X87.
-         chpxRawPages = c_DD8(stream, tables.c_D97);
+         chpxRawPages = c_DD8(stream, tables.CharacterBins);
          chpxPages = new CharacterFkp[chpxRawPages.Length];
-         papxRawPages = c_DD8(stream, tables.c_F97);
+         papxRawPages = c_DD8(stream, tables.ParagraphBins);
          papxPages = new ParagraphFkp[papxRawPages.Length];
          SectionDescriptor[] descriptors = tables.c_J77.c_KZ3;
          sections = new SectionPropertiesRecord[descriptors.Length];
@@ -232,7 +232,7 @@ namespace ComponentPro.Word.Silverlight
             ParagraphFkp page = new ParagraphFkp();
             next = FillPapxPage(page, startPos, next);
             int pageNumber = PadToPage(stream);
-            tables.c_UD8(startPos, pageNumber);
+            tables.AddParagraphBin(startPos, pageNumber);
             page.c_BX5(writer, stream);
             // The next page starts at the last position written on this one, so neighbouring pages
             // share a boundary position.
@@ -293,7 +293,7 @@ namespace ComponentPro.Word.Silverlight
             CharacterFkp page = new CharacterFkp();
             next = FillChpxPage(page, startPos, next);
             int pageNumber = PadToPage(stream);
-            tables.c_BE8(startPos, pageNumber);
+            tables.AddCharacterBin(startPos, pageNumber);
             page.c_BX5(writer, stream);
             startPos = chpxPositions[next - 1];
          }

@@ -28,7 +28,7 @@ namespace ComponentPro.Word.Silverlight
          // index 3, the range starts at 100 + 3×6 = 118, assuming GetTextBoxPosition returns the plain index.
          int start = c_U77 = c_Q77 + c_D77.c_H77.c_YMX.GetTextBoxPosition(true, c_P77) * itemSize;
          c_V77 = c_Q77 + c_D77.c_H77.c_YMX.GetTextBoxPosition(true, c_P77 + 1) * itemSize;
-         c_W77();
+         SynchronizeBoundaries();
          return start;
       }
    }

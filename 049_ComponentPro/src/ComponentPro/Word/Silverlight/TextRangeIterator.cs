@@ -90,7 +90,7 @@ namespace ComponentPro.Word.Silverlight {
       CharacterFkp page = this.CharacterPage;
       if (_characterIndex < page.c_UW5 - 1) {
         _characterIndex = _characterIndex + 1;
-      } else if (_characterPage + 1 > _document.c_H77.c_D97.c_EQ5 - 1) {
+      } else if (_characterPage + 1 > _document.c_H77.CharacterBins.c_EQ5 - 1) {
         _nextCharacterBoundary = -1;
         return false;
       } else {
@@ -105,7 +105,7 @@ namespace ComponentPro.Word.Silverlight {
       ParagraphFkp page = this.ParagraphPage;
       if (_paragraphIndex < page.c_UW5 - 1) {
         _paragraphIndex = _paragraphIndex + 1;
-      } else if (_paragraphPage + 1 > _document.c_H77.c_F97.c_EQ5 - 1) {
+      } else if (_paragraphPage + 1 > _document.c_H77.ParagraphBins.c_EQ5 - 1) {
         _nextParagraphBoundary = -1;
         return false;
       } else {
@@ -122,7 +122,7 @@ namespace ComponentPro.Word.Silverlight {
     /// </summary>
     internal virtual long GetNextBoundary(long position) {
       if (_nextPieceBoundary <= position) {
-        System.Collections.Generic.List<uint> boundaries = Reader.c_H97;
+        System.Collections.Generic.List<uint> boundaries = Reader.PieceOffsets;
         for (System.Int32 i = 0, last = boundaries.Count - 1; i < last; i = i + 1) {
           uint start = boundaries[i];
           uint end = boundaries[i + 1];

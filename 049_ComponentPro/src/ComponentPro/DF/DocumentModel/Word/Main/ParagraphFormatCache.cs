@@ -380,7 +380,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 c_Y5A sprmRawValue = this.c_WY3(0x460b);
                 if (sprmRawValue == null)
                     return 32767;
-                return sprmRawValue.c_X8W;
+                return sprmRawValue.ShortValue;
             }
         }
 
@@ -426,7 +426,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 c_Y5A sprmRawValue = this.c_WY3(0x260a);
                 if (sprmRawValue == null)
                     return 255;
-                return sprmRawValue.c_FU2;
+                return sprmRawValue.ByteValue;
             }
         }
 
@@ -1545,7 +1545,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             for (int k = 0, i = this.c_CUW.c_XTY.Count; k < i; k++)
             {
                 c_Y5A s = this.c_CUW.c_VTY(k);
-                int sprmId = s.c_WTY;
+                int sprmId = s.OpcodeValue;
                 // Entry 0 and the tab, line-spacing, list-related and huge-property entries in
                 // this list are never copied to the result. Entries that are kept are shared by
                 // reference with this set, not cloned.
@@ -1568,7 +1568,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             for (int k = 0, i = this.c_CUW.c_XTY.Count; k < i; k++)
             {
                 c_Y5A s = this.c_CUW.c_VTY(k);
-                int sprmId = s.c_WTY;
+                int sprmId = s.OpcodeValue;
                 // Only entries marked c_M7A.E qualify. This exclusion list differs from the one in
                 // c_R23: 0xc60d, 0xa413, 0xa414, 0x2403 and 0x840e can pass here, while 0x3403,
                 // 0x3615, 0xd670 and 0xd633 are dropped.
@@ -1627,7 +1627,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             // A 2-byte value is taken as a single short; longer values are decoded through c_DV5.
             if (sprmValue.Length == 2)
             {
-                toGet = new ShadingDescriptor(c_G4H.c_X8W);
+                toGet = new ShadingDescriptor(c_G4H.ShortValue);
             }
             else
             {
@@ -1661,7 +1661,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             for (int j = this.c_CUW.c_XTY.Count, i = 0; i < j; i++)
             {
                 c_Y5A c_G4H = this.c_CUW.c_XTY[i];
-                if (c_G4H.c_WTY == 0x460b || c_G4H.c_WTY == 0x260a)
+                if (c_G4H.OpcodeValue == 0x460b || c_G4H.OpcodeValue == 0x260a)
                 {
                     this.c_CUW.c_XTY.Remove(c_G4H);
                     j--;
@@ -1686,14 +1686,14 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             // The list index and list level are both set to 0, creating the entries if needed; 0
             // fails the IsInList test, so the paragraph then reads as not belonging to a numbered
             // list.
-            sprmR.c_X8W = 0;
+            sprmR.ShortValue = 0;
             sprmR = this.c_CUW[0x260a];
             if (sprmR == null)
             {
                 sprmR = new c_Y5A(0x260A);
                 this.c_CUW.c_XTY.Add(sprmR);
             }
-            sprmR.c_X8W = 0;
+            sprmR.ShortValue = 0;
         }
 
         /// <summary>
@@ -1713,9 +1713,9 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 for (int j = 0, i = result.c_JW5; j < i; j++)
                 {
                     c_Y5A c_G4H = result.c_NY2.c_VTY(j);
-                    if (c_G4H.c_WTY != 0xd608 && c_G4H.c_WTY != 0xd605
-                        && c_G4H.c_WTY != 0x9602 && c_G4H.c_WTY != 0x9601 && c_G4H.c_WTY != 0x9407
-                        && c_G4H.c_WTY != 0x2417 && c_G4H.c_WTY != 0x244b && c_G4H.c_WTY != 0x244c)
+                    if (c_G4H.OpcodeValue != 0xd608 && c_G4H.OpcodeValue != 0xd605
+                        && c_G4H.OpcodeValue != 0x9602 && c_G4H.OpcodeValue != 0x9601 && c_G4H.OpcodeValue != 0x9407
+                        && c_G4H.OpcodeValue != 0x2417 && c_G4H.OpcodeValue != 0x244b && c_G4H.OpcodeValue != 0x244c)
                     {
                         c_Y5A toAdd = result.c_NY2.c_VTY(j).c_HBC();
                         if (toAdd != null)
@@ -1758,7 +1758,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             for (int i = first, j = c_QN6.c_JW5; i < j; ++i)
             {
                 cur = c_QN6.c_NY2.c_VTY(i);
-                if (cur.c_LW5 == c_HKV)
+                if (cur.OpcodeValue == c_HKV)
                 {
                     return cur;
                 }
