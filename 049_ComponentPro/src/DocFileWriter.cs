@@ -224,7 +224,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         }
         else
         {
-            c_PE8.c_VGX.c_QMX.c_SS7(pos, footnote.IsAutoNumbered);
+            c_PE8.c_VGX.Comments.c_SS7(pos, footnote.IsAutoNumbered);
         }
 
         if (footnote.IsAutoNumbered)

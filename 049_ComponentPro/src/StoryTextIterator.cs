@@ -44,7 +44,6 @@ internal class MainSectionIterator : SectionIterator
     internal MainSectionIterator(DocTextStream document) : base(document) { }
 
     internal int c_B77 { get { return SectionIndex; } }
-    internal SectionPropertiesRecord c_C77 { get { return CurrentSection; } }
 }
 
 /// <summary>The headers and footers story's iterator: the readable HeaderFooterIterator.</summary>

@@ -11,16 +11,11 @@ internal class c_FDB : TableStream
     }
 
     internal Fib c_WGX { get { return FileInfo; } }
-    /// <summary>The endnotes' tables. TableStream's names of the two note tables are the other way round from the
-    /// FIB fields they read: its Comments (c_Y7A, two-byte entries at fcPlcfendRef/Txt) holds the endnotes, its
-    /// Endnotes (AnnotationTables, 30-byte entries at fcPlcfandRef/Txt) the comments.</summary>
-    internal c_Y7A c_QMX { get { return Comments; } }
     /// <summary>The comments' tables (author names, one AnnotationRecord per comment, the commented ranges): the readers and
     /// writers of the comment story ask them by these names. TableStream's own Comments (a c_Y7A, which has no
     /// authors) stays unused by them.</summary>
     internal c_FDB.Annotations c_PFQ { get { if (annotations == null) annotations = new Annotations(); return annotations; } }
     private Annotations annotations;
-    internal StyleDefinition[] c_RG8 { get { return Styles; } set { Styles = value; } }
     internal DocumentPropertiesRecord c_Q5W { get { return ReferenceData; } set { ReferenceData = value; } }
     internal c_KNA c_KNA { get { return Lists; } set { Lists = value; } }
     internal c_D8A c_QWW { get { return OfficeArt; } set { OfficeArt = value; } }
@@ -50,7 +45,7 @@ internal class c_FDB : TableStream
             annotations.Write(stream, c_WGX);
     }
     // StoryType.E is the comment story and StoryType.D the endnotes' (as the story readers CommentStoryReader and EndnoteStoryReader set them);
-    // TableStream.HasStory answers them from the tables at the matching FIB fields (see c_QMX).
+    // TableStream.HasStory answers them from the tables at the matching FIB fields (see Comments).
     internal bool c_KJX(StoryType story)
     {
         if (story == StoryType.E && annotations != null) return annotations.c_WLC > 0;
@@ -60,8 +55,6 @@ internal class c_FDB : TableStream
     internal Encoding c_XH8(long position) { return GetEncoding(position); }
     internal BookmarkInfo[] c_D27() { return GetBookmarks(); }
 
-    internal SectionTable c_J77 { get { return Sections; } }
-    internal c_Z7A c_YMX { get { return TextBoxes; } }
 
     internal bool c_SFX() { return HasLists(); }
     internal void c_ZNB() { Clear(); annotations = null; }

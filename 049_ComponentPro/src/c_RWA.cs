@@ -10,9 +10,6 @@ internal partial class c_RWA : WordChunkWriter
     /// <summary>The document being filled.</summary>
     protected WordDocument c_Q9W { get { return document; } }
 
-    /// <summary>The paragraph being filled.</summary>
-    protected Paragraph c_R9W { get { return CurrentParagraph; } }
-
     protected void c_AEC(WordDocument target) { Initialize(target); }
     protected void c_MBX(Word97ReaderBase reader, CharacterFormat format) { ApplyCharacterFormat(reader, format); }
 

@@ -438,7 +438,7 @@ namespace ComponentPro.Word
 						}
 					} else {
 						//是单元内的段落 
-						if( Array.BinarySearch( c_PE8.c_VGX.c_J77.c_EZ5 , c_BCX ) > 0 && c_BCX != c_PE8.c_V07.c_E85 ) {
+						if( Array.BinarySearch( c_PE8.c_VGX.Sections.c_EZ5 , c_BCX ) > 0 && c_BCX != c_PE8.c_V07.c_E85 ) {
 							//是单元
 							//最后一个单元跟后续结束符是在同一个PCE中 
 							c_DH8 = ReaderElementType.C ;
@@ -454,7 +454,7 @@ namespace ComponentPro.Word
 					c_DH8 = ReaderElementType.H ;
 					break ;
 				case '\f':
-					int[] fcClx = c_PE8.c_W07.c_H77.c_J77.c_EZ5;
+					int[] fcClx = c_PE8.c_W07.c_H77.Sections.c_EZ5;
 					// The '\f' is classed as C when the next piece boundary, converted back,
 					// equals the stream position. Otherwise it is D.
 					int pos = fcClx[ ( c_RE8 as MainSectionIterator ).c_B77 + 1 ];

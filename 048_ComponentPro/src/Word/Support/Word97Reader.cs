@@ -128,7 +128,7 @@ namespace Word.Support {
         }
 
         public bool c_HAX {
-            get { return c_PE8.c_VGX.c_QMX.IsAutoNumbered(c_BCX - c_KBX.Length); }
+            get { return c_PE8.c_VGX.Comments.IsAutoNumbered(c_BCX - c_KBX.Length); }
         }
 
         public string c_U5W {
@@ -627,7 +627,7 @@ namespace Word.Support {
         /// c_Q5W.
         /// </summary>
         private void UpdateSectionProperties() {
-            sectionProperties = new c_T5A(c_QE8.c_C77);
+            sectionProperties = new c_T5A(c_QE8.CurrentSection);
             this.c_T5A.c_T5W = c_PE8.c_VGX.c_Q5W.c_T5W;
             this.c_T5A.c_KG1 = c_PE8.c_VGX.c_Q5W.c_KG1;
         }
@@ -643,7 +643,7 @@ namespace Word.Support {
             }
             c_MTW.ClearFonts();
             c_MTW.SetFontNames(fontNames);
-            StyleDefinition[] styles = info.c_RG8;
+            StyleDefinition[] styles = info.Styles;
             // The first 15 slots are fixed-index styles; only these are replaced in place by
             // index.
             for (int i = 0, count = styles.Length; i < 15 && i < count; i++) {
@@ -699,7 +699,7 @@ namespace Word.Support {
             }
             // Style and default data are released once copied; this method cannot run a second
             // time.
-            info.c_RG8 = null;
+            info.Styles = null;
             info.StyleSheetInfo = null;
         }
 

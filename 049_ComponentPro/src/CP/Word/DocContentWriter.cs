@@ -730,7 +730,7 @@ namespace CP.Word
                         BytesEqual(candidate.c_M0W.c_W7A.c_HW3, picture.c_HW3))
                     {
                         watermarkShape.c_RZW = keys[i];
-                        this.c_PE8.c_VGX.c_YMX.c_VC7(watermarkShape, c_Z1M, position);
+                        this.c_PE8.c_VGX.TextBoxes.c_VC7(watermarkShape, c_Z1M, position);
                         found = true;
                         break;
                     }
@@ -749,7 +749,7 @@ namespace CP.Word
                 AssignShapeId(watermarkShape);
                 c_VQ8(picture, existing, watermarkShape);
 
-                this.c_PE8.c_VGX.c_YMX.c_VC7(watermarkShape, c_Z1M, position);
+                this.c_PE8.c_VGX.TextBoxes.c_VC7(watermarkShape, c_Z1M, position);
             }
         }
 
@@ -774,7 +774,7 @@ namespace CP.Word
             int position = c_L2W();
             FileShapeAddress shape = new FileShapeAddress();
             c_C0A.c_QTW(shape, format);
-            this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.c_VC7(shape, c_Z1M, position);
             c_EVW(ReaderElementType.H);
 
             return format.c_CC2;
@@ -793,7 +793,7 @@ namespace CP.Word
             shape.c_TZW = 0;
             shape.c_BM7 = true;//don't have fill in copy since textbock has a fill element
             shape.c_OZW = TextWrappingStyle.InFrontOfText;
-            this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.c_VC7(shape, c_Z1M, position);
             c_EVW(ReaderElementType.H);
             this.c_UP8 = (int)c_LE8.c_ZCG.Position;
             this.c_G4A.c_UXW = this.c_UP8;
@@ -827,7 +827,7 @@ namespace CP.Word
             }
 
             int position = c_L2W();
-            this.c_PE8.c_VGX.c_YMX.c_VC7(shapeObject.c_WDX, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.c_VC7(shapeObject.c_WDX, c_Z1M, position);
             // The value 0x08 after the para chr is used to insert an inline shape-
             // currently sidelog,watermark and others.
             c_EVW(ReaderElementType.H);
@@ -909,7 +909,7 @@ namespace CP.Word
             this.c_QWW.c_MG7(StoryType.C, watermarkData);
 
             int position = c_L2W();
-            this.c_PE8.c_VGX.c_YMX.c_VC7(shape, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.c_VC7(shape, c_Z1M, position);
 
             // The value 0x08 after the para chr is used to insert a watermark
             c_EVW(ReaderElementType.H);

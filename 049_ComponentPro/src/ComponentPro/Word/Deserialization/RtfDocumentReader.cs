@@ -321,14 +321,14 @@ namespace ComponentPro.Word.Deserialization
             if ( state.c_EBX != ReaderElementType.F )
             {
                 // list format.
-                ApplyListFormat( state, c_R9W.ListFormat );
+                ApplyListFormat( state, CurrentParagraph.ListFormat );
 
                 // symbol's format.
-                c_MBX( state, c_R9W.ParagraphBreakFormat );
+                c_MBX( state, CurrentParagraph.ParagraphBreakFormat );
 
-                ApplyParagraphFormat( state, c_R9W );
+                ApplyParagraphFormat( state, CurrentParagraph );
 
-                ApplyParagraphStyle( c_R9W, state );
+                ApplyParagraphStyle( CurrentParagraph, state );
             }
 
             // section property.
@@ -490,7 +490,7 @@ namespace ComponentPro.Word.Deserialization
                         comment.Format.AssignUniqueId();
 
                     InsertCommentMarks(comment);
-                    c_R9W.Items.Add(comment);
+                    CurrentParagraph.Items.Add(comment);
                 }
             }
         }
@@ -514,7 +514,7 @@ namespace ComponentPro.Word.Deserialization
 
                 if (note != null)
                 {
-                    c_R9W.Items.Add(note);
+                    CurrentParagraph.Items.Add(note);
 
                     // Any marker type other than ReaderElementType.L turns off auto numbering and keeps the
                     // text of state.c_KBX as a custom marker.
@@ -535,7 +535,7 @@ namespace ComponentPro.Word.Deserialization
                     }
 
                     c_MBX(state, note.MarkerCharacterFormat);
-                    ApplyParagraphFormat(state, c_R9W);
+                    ApplyParagraphFormat(state, CurrentParagraph);
                 }
             }
         }
@@ -555,7 +555,7 @@ namespace ComponentPro.Word.Deserialization
 			if ( textBox != null )
 			{
 				c_YZA.c_MEX( ( ( c_MBB ) ( state ) ), textBox.c_FLW );
-				c_R9W.Items.Add( textBox );
+				CurrentParagraph.Items.Add( textBox );
 			}
         }
 
@@ -859,7 +859,7 @@ namespace ComponentPro.Word.Deserialization
                 if ( textBox != null )
                 {
                     c_YZA.c_MEX( ( ( c_MBB ) ( state ) ), textBox.c_FLW );
-                    c_R9W.Items.Add( textBox );
+                    CurrentParagraph.Items.Add( textBox );
                 }
             }
 
@@ -1108,7 +1108,7 @@ namespace ComponentPro.Word.Deserialization
 
             protected override StoryReader GetState( Word97Reader state )
             {
-                noteCount = state.c_VGX.c_QMX.c_WLC - 1;
+                noteCount = state.c_VGX.Comments.c_WLC - 1;
                 return state.c_SKX(StoryType.D) as EndnoteStoryReader;
             }
 
@@ -1172,8 +1172,8 @@ namespace ComponentPro.Word.Deserialization
 
             protected virtual StoryReader GetState( Word97Reader state )
             {
-                if ( state.c_VGX.c_YMX.c_ZMX != null )
-                    textBoxCount = state.c_VGX.c_YMX.c_ZMX.Count;
+                if ( state.c_VGX.TextBoxes.c_ZMX != null )
+                    textBoxCount = state.c_VGX.TextBoxes.c_ZMX.Count;
                 
                 subDocumentType = StoryType.F;
 
@@ -1184,7 +1184,7 @@ namespace ComponentPro.Word.Deserialization
             {
                 bool created = false;
 
-                int shapeId = state.c_VGX.c_YMX.
+                int shapeId = state.c_VGX.TextBoxes.
                     c_CLX( subDocumentType, textBoxIndex );
 
                 // A shape id of 0 means there is no shape for this index. No text box is created
@@ -1241,8 +1241,8 @@ namespace ComponentPro.Word.Deserialization
 
             protected override StoryReader GetState( Word97Reader state )
             {
-                if ( state.c_VGX.c_YMX.c_ELX != null )
-                    textBoxCount = state.c_VGX.c_YMX.c_ELX.Count;
+                if ( state.c_VGX.TextBoxes.c_ELX != null )
+                    textBoxCount = state.c_VGX.TextBoxes.c_ELX.Count;
 
                 subDocumentType = StoryType.G;
                 return state.c_SKX(StoryType.G) as HeaderTextBoxStoryReader;

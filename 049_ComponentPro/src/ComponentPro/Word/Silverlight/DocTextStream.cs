@@ -140,7 +140,7 @@ namespace ComponentPro.Word.Silverlight
          chpxPages = new CharacterFkp[chpxRawPages.Length];
          papxRawPages = c_DD8(stream, tables.ParagraphBins);
          papxPages = new ParagraphFkp[papxRawPages.Length];
-         SectionDescriptor[] descriptors = tables.c_J77.c_KZ3;
+         SectionDescriptor[] descriptors = tables.Sections.c_KZ3;
          sections = new SectionPropertiesRecord[descriptors.Length];
          for (int i = 0, count = descriptors.Length; i < count; i++)
          {

@@ -17,8 +17,8 @@ namespace ComponentPro.Word.Silverlight {
       }
       System.Int32 charSize = _document.c_WGX.c_T77;
       // Example: with character size 2, endnote position 7 begins 14 bytes after the story start.
-      _rangeStart = _storyStart + _document.c_H77.c_QMX.c_AT7(index) * charSize;
-      _rangeEnd = _storyStart + _document.c_H77.c_QMX.c_AT7(index + 1) * charSize;
+      _rangeStart = _storyStart + _document.c_H77.Comments.c_AT7(index) * charSize;
+      _rangeEnd = _storyStart + _document.c_H77.Comments.c_AT7(index + 1) * charSize;
       SynchronizeBoundaries();
       return _rangeStart;
     }
@@ -28,7 +28,7 @@ namespace ComponentPro.Word.Silverlight {
         _rangeIndex = _rangeIndex + 1;
         // The next end is the story offset plus endnote position _rangeIndex + 1, mapped through
         // GetFileOffset.
-        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_QMX.c_AT7(_rangeIndex + 1))));
+        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.Comments.c_AT7(_rangeIndex + 1))));
         return true;
       }
       return false;

@@ -26,8 +26,8 @@ namespace ComponentPro.Word.Silverlight
          int itemSize = c_D77.c_WGX.c_T77;
          // The item's byte range is base plus index times the item size. With base 100, size 6 and
          // index 3, the range starts at 100 + 3×6 = 118, assuming GetTextBoxPosition returns the plain index.
-         int start = c_U77 = c_Q77 + c_D77.c_H77.c_YMX.GetTextBoxPosition(true, c_P77) * itemSize;
-         c_V77 = c_Q77 + c_D77.c_H77.c_YMX.GetTextBoxPosition(true, c_P77 + 1) * itemSize;
+         int start = c_U77 = c_Q77 + c_D77.c_H77.TextBoxes.GetTextBoxPosition(true, c_P77) * itemSize;
+         c_V77 = c_Q77 + c_D77.c_H77.TextBoxes.GetTextBoxPosition(true, c_P77 + 1) * itemSize;
          SynchronizeBoundaries();
          return start;
       }

@@ -13,12 +13,12 @@ namespace ComponentPro.Word.Silverlight {
     /// </summary>
     internal bool MoveToNextSection(out int sectionEnd) {
       bool moved = true;
-      if (_sectionIndex < this.Reader.c_J77.c_EZ5.Length - 2) {
+      if (_sectionIndex < this.Reader.Sections.c_EZ5.Length - 2) {
         _sectionIndex = _sectionIndex + 1;
       } else {
         moved = false;
       }
-      sectionEnd = (System.Int32)Reader.c_J77.c_EZ5[_sectionIndex + 1];
+      sectionEnd = (System.Int32)Reader.Sections.c_EZ5[_sectionIndex + 1];
       return moved;
     }
     internal bool AdvanceSection(long position) {
@@ -39,7 +39,7 @@ namespace ComponentPro.Word.Silverlight {
     internal override void Initialize() {
       base.Initialize();
       // The first section boundary is entry 1, because entry 0 is the start of section 0.
-      _nextSectionBoundary = System.Convert.ToInt32(this.Reader.GetFileOffset((System.UInt32)Reader.c_J77.c_EZ5[1]));
+      _nextSectionBoundary = System.Convert.ToInt32(this.Reader.GetFileOffset((System.UInt32)Reader.Sections.c_EZ5[1]));
     }
     internal override long GetNextBoundary(long position) {
       return System.Math.Min(base.GetNextBoundary(position), _nextSectionBoundary);

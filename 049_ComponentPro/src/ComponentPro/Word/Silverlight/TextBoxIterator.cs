@@ -17,8 +17,8 @@ namespace ComponentPro.Word.Silverlight {
       }
       System.Int32 start;
       // Reads the range start and end from the main text-box table by passing false to GetTextBoxPosition.
-      _rangeStart = (System.Int32)(start = (System.Int32)(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(false, _rangeIndex)))));
-      _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(false, _rangeIndex + 1))));
+      _rangeStart = (System.Int32)(start = (System.Int32)(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.TextBoxes.GetTextBoxPosition(false, _rangeIndex)))));
+      _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.TextBoxes.GetTextBoxPosition(false, _rangeIndex + 1))));
       SynchronizeBoundaries();
       return start;
     }
@@ -32,7 +32,7 @@ namespace ComponentPro.Word.Silverlight {
           storyOffset = storyOffset + (System.UInt32)_document.c_WGX.c_M85;
         }
         _rangeIndex = _rangeIndex + 1;
-        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_YMX.GetTextBoxPosition(isHeaderTextBox, _rangeIndex + 1))));
+        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.TextBoxes.GetTextBoxPosition(isHeaderTextBox, _rangeIndex + 1))));
         return true;
       }
       return false;
