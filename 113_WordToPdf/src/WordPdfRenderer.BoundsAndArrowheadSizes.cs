@@ -213,14 +213,14 @@ internal partial class WordPdfRenderer : RendererBase
             }
 
 
-            if (p_paragraph.ParagraphFormat.c_340a940e())
+            if (p_paragraph.ParagraphFormat.HasFrame)
             {
 
                 System.Drawing.RectangleF firChildrenBounds = GetContentBounds(p_boundsOfParagraph.ChildWidgets[0]);
                 // A zero frame width falls back to the widget's own width.
                 float frameWidth = p_paragraph.ParagraphFormat.FrameWidth != 0 ? p_paragraph.ParagraphFormat.FrameWidth : p_boundsOfParagraph.Bounds.Width;
 
-                float space = p_paragraph.ParagraphFormat.c_5f142db3() ? 0 : p_paragraph.ParagraphFormat.Borders.Bottom.GetLineWidth();
+                float space = p_paragraph.ParagraphFormat.HasNoBorder() ? 0 : p_paragraph.ParagraphFormat.Borders.Bottom.GetLineWidth();
 
                 float y = firChildrenBounds.Y;
                 boundsOfContent = new System.Drawing.RectangleF(p_boundsOfParagraph.Bounds.X, y, frameWidth, p_boundsOfParagraph.Bounds.Height - space);
@@ -819,9 +819,9 @@ internal partial class WordPdfRenderer : RendererBase
     }
     internal Font CreateNonFarEastFont(Font font, ComponentPro.Word.CharacterFormat cf)
     {
-        if (cf.c_d618f17f(72))
+        if (cf.IsSet(72))
         {
-            string s = cf.c_378a9403();
+            string s = cf.FontName;
             // A new font is created only when the non-East-Asian name differs from the name that
             // method returns; otherwise the font passed in is returned.
             if (cf.FontNameNonFarEast != s)
@@ -933,9 +933,9 @@ internal partial class WordPdfRenderer : RendererBase
                 }
             }
         }
-        if (cf.c_d618f17f(72) && ContainsEastAsianChars(character))
+        if (cf.IsSet(72) && ContainsEastAsianChars(character))
         {
-            fontFamilyName = cf.c_378a9403();
+            fontFamilyName = cf.FontName;
         }
 
         if (fontFamilyName == "Times New Roman Bold")

@@ -68,8 +68,8 @@ internal partial class WordPdfRenderer : RendererBase {
         }
         // East Asian characters switch to the format's East Asian font name, and only when that
         // flag is set on the format.
-        if (charFormat.c_d618f17f(72) && ContainsEastAsianChars(text)) {
-            fontName = charFormat.c_378a9403();
+        if (charFormat.IsSet(72) && ContainsEastAsianChars(text)) {
+            fontName = charFormat.FontName;
         }
         // GDI+ looks fonts up by family name, so a face name that includes its weight is mapped
         // back to the family. The Bold flag in style still carries the weight.

@@ -548,7 +548,7 @@ internal partial class WordPdfRenderer : RendererBase
 			paragraphRecBounds.Width = paragraphRecBounds.Width - (lLayoutInfo as LayoutInfoWithMargins).Margins.Left - paragraphFormat.RightIndent;
 			if (parentWidget.ChildWidgets.Count == 1 && parentWidget.TextTag != "Splitted" && !paragraph.IsInCell
 			                                           && paragraph.ParagraphFormat.IsFrame &&
-			                                           paragraph.ParagraphFormat.FrameWidth == 0 && !paragraph.ParagraphFormat.c_5f142db3()
+			                                           paragraph.ParagraphFormat.FrameWidth == 0 && !paragraph.ParagraphFormat.HasNoBorder()
 			                                           && !paragraph.ParagraphFormat.HasBackColor())
 			{
 				// A single-line frame with no set width is made as wide as its only line.

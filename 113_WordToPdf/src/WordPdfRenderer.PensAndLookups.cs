@@ -772,7 +772,7 @@ internal partial class WordPdfRenderer : RendererBase  {
     private StringAlignment GetStringAlignment(ParagraphFormat paragraphFormat) {
         StringAlignment alignment = StringAlignment.Near;
         // Alignments other than Right and Center map to Near.
-        HorizontalAlignment hAlig = paragraphFormat.c_84ae2b1c();
+        HorizontalAlignment hAlig = paragraphFormat.HorizontalAlignment;
         if (hAlig == HorizontalAlignment.Right)
             alignment = StringAlignment.Far;
         else if (hAlig == HorizontalAlignment.Center)

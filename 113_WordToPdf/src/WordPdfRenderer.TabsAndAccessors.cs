@@ -190,7 +190,7 @@ internal partial class WordPdfRenderer : RendererBase
                                     bool exceedsRightMargin = false;
                                     // For a right-aligned paragraph, the shift is skipped if it
                                     // would push the next tab widget to or past the right margin.
-                                    if (curParagraph != null && curParagraph.ParagraphFormat.c_84ae2b1c() == ComponentPro.Word.HorizontalAlignment.Right)
+                                    if (curParagraph != null && curParagraph.ParagraphFormat.HorizontalAlignment == ComponentPro.Word.HorizontalAlignment.Right)
                                     {
                                         System.Drawing.RectangleF nextTabWidgetWidth1 = block.ChildWidgets[nextTabIdx].Bounds;
                                         exceedsRightMargin = !(nextTabWidgetWidth1.Right + prevParaToCurTabIndent - startToNextWidgetCenter <

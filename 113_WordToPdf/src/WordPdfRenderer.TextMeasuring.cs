@@ -326,7 +326,7 @@ internal partial class WordPdfRenderer : RendererBase
                     limit += textBox.TextBoxFormat.InternalMargin.Right;
                 }
             }
-            else if (this.CurrentParagraph.ParagraphFormat.c_340a940e())
+            else if (this.CurrentParagraph.ParagraphFormat.HasFrame)
             {
                 limit = bounds.Right;
             }

@@ -317,16 +317,6 @@ namespace ComponentPro.Word
             set { this[123] = value; }
         }
 
-        internal bool c_d618f17f(int key)
-        {
-            return IsSet(key);
-        }
-
-        internal string c_378a9403()
-        {
-            return FontName;
-        }
-
         /// <summary>True when a run with the other format is underlined the same way (one underline goes on).</summary>
         internal bool HasSameUnderline(CharacterFormat other)
         {

@@ -65,20 +65,10 @@ namespace ComponentPro.Word
             set { this[FrameHeightKey] = value; HasFrame = true; }
         }
 
-        // The names 113's renderer calls: a frame, a paragraph without borders, a shaded one, its alignment.
-        internal bool c_340a940e()
-        {
-            return HasFrame;
-        }
-
-        internal bool c_5f142db3()
+        /// <summary>True when the paragraph has no borders.</summary>
+        internal bool HasNoBorder()
         {
             return Borders == null || Borders.NoBorder;
-        }
-
-        internal HorizontalAlignment c_84ae2b1c()
-        {
-            return HorizontalAlignment;
         }
 
         /// <summary>The frame's horizontal position in twips, or (negative) its alignment (PageNumberAlignment).</summary>
