@@ -9,8 +9,8 @@ using System;
 /// </summary>
 internal class ListFormatConverter {
         public static void ToListFormat(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source) {
-        int istd = source.c_H5A.c_R8W;
-        int listLID = source.c_H5A.c_THX;
+        int istd = source.c_H5A.ListOverrideIndex;
+        int listLID = source.c_H5A.ListLevel;
         ToListFormat(istd, listLID, listFormat, source);
     }
     /// <summary>

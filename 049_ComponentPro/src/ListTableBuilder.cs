@@ -44,8 +44,8 @@ internal class ListTableBuilder
     private void Apply(short index, ListFormat listFormat)
     {
         if (paragraph == null) return;
-        paragraph.c_R8W = index;
-        paragraph.c_THX = (byte)listFormat.ListLevelNumber;
+        paragraph.ListOverrideIndex = index;
+        paragraph.ListLevel = (byte)listFormat.ListLevelNumber;
     }
 }
 

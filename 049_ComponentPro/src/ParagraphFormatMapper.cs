@@ -108,7 +108,7 @@ class ParagraphFormatMapper
 			}
 		}
 
-		// When IsInList is set and a paragraph is given, the value for c_QF0 is looked up in order of
+		// When IsInList is set and a paragraph is given, the value for Alignment is looked up in order of
 		// priority. The order is this format's c_NF0, then the paragraph's own format, then its
 		// c_JZX's format. Within each level 9219 is checked before 9313, and the format's own
 		// c_LK2 is the final fallback.
@@ -118,38 +118,38 @@ class ParagraphFormatMapper
 			{
 				if (format.c_NF0.c_CUW.c_OF0(9219))
 				{
-					target.c_QF0 = format.c_NF0.c_LK2;
+					target.Alignment = format.c_NF0.c_LK2;
 				}
 				else if (format.c_NF0.c_CUW.c_OF0(9313))
 				{
-					target.c_QF0 = format.c_NF0.c_QF0;
+					target.Alignment = format.c_NF0.Alignment;
 				}
 				else if (paragraph.ParagraphFormat.c_CUW.c_OF0(9219))
 				{
-					target.c_QF0 = paragraph.ParagraphFormat.c_NF0.c_LK2;
+					target.Alignment = paragraph.ParagraphFormat.c_NF0.c_LK2;
 				}
 				else if (paragraph.ParagraphFormat.c_CUW.c_OF0(9313))
 				{
-					target.c_QF0 = paragraph.ParagraphFormat.c_NF0.c_QF0;
+					target.Alignment = paragraph.ParagraphFormat.c_NF0.Alignment;
 				}
 				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.c_CUW.c_OF0(9219))
 				{
-					target.c_QF0 = paragraph.c_JZX.ParagraphFormat.c_NF0.c_LK2;
+					target.Alignment = paragraph.c_JZX.ParagraphFormat.c_NF0.c_LK2;
 				}
 				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.c_CUW.c_OF0(9313))
 				{
-					target.c_QF0 = paragraph.c_JZX.ParagraphFormat.c_NF0.c_QF0;
+					target.Alignment = paragraph.c_JZX.ParagraphFormat.c_NF0.Alignment;
 				}
 				else
 				{
-					target.c_QF0 = format.c_NF0.c_LK2;
+					target.Alignment = format.c_NF0.c_LK2;
 				}
 			}
 
 		}
 		else if (!(format.Bidi) && !(target.c_CUW.c_OF0(9313))) 
 		{
-			target.c_QF0 = format.c_NF0.c_LK2;
+			target.Alignment = format.c_NF0.c_LK2;
 		}
 		
 		// Once both 9219 and 9313 are present on a non-Bidi row in this case, 9313 is dropped.
@@ -237,69 +237,69 @@ class ParagraphFormatMapper
 					if ((int)(ComponentPro.Word.HorizontalAlignment)value == 0)
 					{
 						target.c_LK2 = JustificationCode.C;
-						target.c_QF0 = JustificationCode.C;
+						target.Alignment = JustificationCode.C;
 					}
 					else if ((ComponentPro.Word.HorizontalAlignment)value == ComponentPro.Word.HorizontalAlignment.Right)
 					{
 						target.c_LK2 = JustificationCode.A;
-						target.c_QF0 = JustificationCode.A;
+						target.Alignment = JustificationCode.A;
 					}
 					else
 					{
 						target.c_LK2 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
-						target.c_QF0 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
+						target.Alignment = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
 					}
 				}
 				else
 				{
 					target.c_LK2 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
-					target.c_QF0 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
+					target.Alignment = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
 				}
 				break;
 			case 6:
 				
-				target.c_S82 = ((bool) value);
+				target.KeepLinesTogether = ((bool) value);
 				break;
 			case 10:
 				
-				target.c_T82 = ((bool) value);
+				target.KeepWithNext = ((bool) value);
 				break;
 			case 12:
 				
-				target.c_U82 = ((bool) value);
+				target.PageBreakBefore = ((bool) value);
 				break;
 			case 11:
 				
-				target.c_V82 = ((bool) value);
+				target.WidowControl = ((bool) value);
 				break;
 			case 2: 
 				// Each indent is written into two fields with the same value in twentieths. Ids 68
 				// to 70 set only the second field.
-				target.c_Z82 = (short)(System.Math.Round((double)((float)value * 20f)));
-				target.c_A92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				target.LeftIndent80 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.LeftIndent = (short)(System.Math.Round((double)( ((float)value * 20f))));
 				break;
 			case 3: 
-				target.c_B92 = (short)(System.Math.Round((double)((float)value * 20f)));
-				target.c_C92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				target.RightIndent80 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.RightIndent = (short)(System.Math.Round((double)( ((float)value * 20f))));
 				break;
 			case 5:
-				target.c_D92 = (short)(System.Math.Round((double)((float)value * 20f)));
-				target.c_E92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				target.FirstLineIndent80 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.FirstLineIndent = (short)(System.Math.Round((double)( ((float)value * 20f))));
 				break;
 			case 68:
-				target.c_A92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.LeftIndent = (short)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 69: 
-				target.c_C92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.RightIndent = (short)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 70:
-				target.c_E92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.FirstLineIndent = (short)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 8:
-				target.c_F92 = (ushort)(System.Math.Round((double)((float)value * 20f)));
+				target.SpaceBefore = (ushort)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 9:
-				target.c_G92 = (ushort)(System.Math.Round((double)((float)value * 20f)));
+				target.SpaceAfter = (ushort)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 52:
 				spacing = new LineSpacingDescriptor();
@@ -326,10 +326,10 @@ class ParagraphFormatMapper
 				break;
 			case 54:
 				// The flags are stored as a byte, 1 or 0.
-				target.c_W82 = (byte)(((bool) value)? 1 :0);
+				target.SpaceBeforeAuto = (byte)(((bool) value)? 1 :0);
 				break;
 			case 55: 
-				target.c_X82 = (byte)(((bool) value)? 1 :0);
+				target.SpaceAfterAuto = (byte)(((bool) value)? 1 :0);
 				break;
 			case 71:
 				target.c_YFY = ((bool) value);

@@ -2173,12 +2173,12 @@ namespace ComponentPro.Word
             int styleIndex = writer.c_DUW;
             StyleSheetStyle paragraphStyle = writer.c_MTW.c_F4W(styleIndex);
             short currentListId = -1;
-            currentListId = paragraphStyle.c_H5A.c_R8W;
+            currentListId = paragraphStyle.c_H5A.ListOverrideIndex;
             // The style's list id is replaced only when the style already has one (not -1) and it
             // differs.
             if (currentListId != listId && currentListId != -1)
             {
-                paragraphStyle.c_H5A.c_R8W = (short)listId;
+                paragraphStyle.c_H5A.ListOverrideIndex = (short)listId;
             }
         }
 

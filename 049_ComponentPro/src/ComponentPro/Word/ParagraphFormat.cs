@@ -258,13 +258,13 @@ namespace ComponentPro.Word {
 		}
 
 		internal short c_KGY {
-			get {EnsureParaProps(); return paraProps.c_K62;}
-			set {EnsureParaProps(); paraProps.c_K62=value;}
+			get {EnsureParaProps(); return paraProps.FrameX;}
+			set {EnsureParaProps(); paraProps.FrameX=value;}
 		}
 
 		internal short c_LGY {
-			get {EnsureParaProps(); return paraProps.c_M62;}
-			set {EnsureParaProps(); paraProps.c_M62=value;}
+			get {EnsureParaProps(); return paraProps.FrameY;}
+			set {EnsureParaProps(); paraProps.FrameY=value;}
 		}
 		internal bool c_WEZ {
 			get{
@@ -820,48 +820,48 @@ namespace ComponentPro.Word {
 				case ParagraphFormat.c_FDZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_FDZ]=paraProps.c_S82;
+					this[ParagraphFormat.c_FDZ]=paraProps.KeepLinesTogether;
 					break;
 				case ParagraphFormat.c_EDZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_EDZ]=paraProps.c_T82;
+					this[ParagraphFormat.c_EDZ]=paraProps.KeepWithNext;
 					break;
 				case ParagraphFormat.c_GDZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_GDZ]=paraProps.c_U82;
+					this[ParagraphFormat.c_GDZ]=paraProps.PageBreakBefore;
 					break;
 				case ParagraphFormat.c_KDZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_KDZ]=paraProps.c_V82;
+					this[ParagraphFormat.c_KDZ]=paraProps.WidowControl;
 					break;
 				case ParagraphFormat.c_UBZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
 					// Record values are divided by 20 into floats, e.g. 720 becomes 36.
-					this[ParagraphFormat.c_UBZ]=paraProps.c_Z82/20f;
+					this[ParagraphFormat.c_UBZ]=paraProps.LeftIndent80/20f;
 					break;
 				case ParagraphFormat.c_YDZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_YDZ]=paraProps.c_B92/20f;
+					this[ParagraphFormat.c_YDZ]=paraProps.RightIndent80/20f;
 					break;
 				case ParagraphFormat.c_ZDZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_ZDZ]=paraProps.c_D92/20f;
+					this[ParagraphFormat.c_ZDZ]=paraProps.FirstLineIndent80/20f;
 					break;
 				case ParagraphFormat.c_AEZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_AEZ]=paraProps.c_F92/20f;
+					this[ParagraphFormat.c_AEZ]=paraProps.SpaceBefore/20f;
 					break;
 				case ParagraphFormat.c_CEZ :
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_CEZ]=paraProps.c_G92/20f;
+					this[ParagraphFormat.c_CEZ]=paraProps.SpaceAfter/20f;
 					break;
 				case ParagraphFormat.c_PBZ :
 					LoadBorders();
@@ -883,12 +883,12 @@ namespace ComponentPro.Word {
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
 					// Stored as a number, and only 1 reads as true.
-					this[ParagraphFormat.c_BEZ]=paraProps.c_W82==1;
+					this[ParagraphFormat.c_BEZ]=paraProps.SpaceBeforeAuto==1;
 					break;
 				case ParagraphFormat.c_DEZ:
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_DEZ]=paraProps.c_X82==1;
+					this[ParagraphFormat.c_DEZ]=paraProps.SpaceAfterAuto==1;
 					break;
 				case ParagraphFormat.c_QX2:
 					LoadSideBySide();
@@ -910,17 +910,17 @@ namespace ComponentPro.Word {
 				case ParagraphFormat.c_E62:
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_E62]=paraProps.c_A92/20f;
+					this[ParagraphFormat.c_E62]=paraProps.LeftIndent/20f;
 					break;
 				case ParagraphFormat.c_F62:
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_F62]=paraProps.c_C92/20f;
+					this[ParagraphFormat.c_F62]=paraProps.RightIndent/20f;
 					break;
 				case ParagraphFormat.c_YD1:
 					if(paraProps.c_CUW[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_YD1]=paraProps.c_E92/20f;
+					this[ParagraphFormat.c_YD1]=paraProps.FirstLineIndent/20f;
 					break;
 			}
 		}
@@ -934,7 +934,7 @@ namespace ComponentPro.Word {
 			if(sprm==null){
 				sprm=paraProps.c_CUW[0x2461];
 				if(sprm!=null)
-					this[ParagraphFormat.c_WDZ]=paraProps.c_QF0;					
+					this[ParagraphFormat.c_WDZ]=paraProps.Alignment;					
 			}
 			else{
 				this[ParagraphFormat.c_WDZ]=paraProps.c_LK2;

@@ -177,10 +177,10 @@ namespace ComponentPro.Word.Deserialization
 
                         // A list id of 0 or less means the style is not in a list. The list level
                         // then gets the style name with spaces removed.
-                        if ( styleInfo.c_H5A.c_R8W > 0 )
+                        if ( styleInfo.c_H5A.ListOverrideIndex > 0 )
                         {
-                            int listId = styleInfo.c_H5A.c_R8W;
-                            int listLevel = styleInfo.c_H5A.c_THX;
+                            int listId = styleInfo.c_H5A.ListOverrideIndex;
+                            int listLevel = styleInfo.c_H5A.ListLevel;
                             c_D0A.c_TFX( listId, listLevel, paragraphStyle.ListFormat, state );
 
                             if ( paragraphStyle.ListFormat.CurrentListLevel != null )

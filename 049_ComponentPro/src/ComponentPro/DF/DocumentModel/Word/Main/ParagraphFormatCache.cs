@@ -119,11 +119,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 绘制带句号省略号
         /// </summary>
-        internal bool c_S82
+        internal bool KeepLinesTogether
         {
             get
             {
-                bool toGet = this.parent != null ? this.parent.c_S82 : false;
+                bool toGet = this.parent != null ? this.parent.KeepLinesTogether : false;
                 return this.c_CUW.GetToggle(0x2405, toGet);
             }
             set
@@ -135,11 +135,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// WordART, 属性1
         /// </summary>
-        internal bool c_T82
+        internal bool KeepWithNext
         {
             get
             {
-                bool toGet = this.parent != null ? this.parent.c_T82 : false;
+                bool toGet = this.parent != null ? this.parent.KeepWithNext : false;
                 return this.c_CUW.GetToggle(0x2406, toGet);
             }
             set
@@ -151,11 +151,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 使用汉语语法行距
         /// </summary>
-        internal bool c_U82
+        internal bool PageBreakBefore
         {
             get
             {
-                bool toGet = this.parent != null ? this.parent.c_U82 : false;
+                bool toGet = this.parent != null ? this.parent.PageBreakBefore : false;
                 return this.c_CUW.GetToggle(0x2407, toGet);
             }
             set
@@ -167,11 +167,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 左侧覆盖不同列表的缩进值（单位：Twip）
         /// </summary>
-        internal Int16 c_D92
+        internal Int16 FirstLineIndent80
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_D92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.FirstLineIndent80 : (Int16)0;
                 return this.c_CUW.GetInt16(0x8411, toGet);
             }
             set
@@ -185,11 +185,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 使用列表的左缩进
         /// </summary>
-        internal Int16 c_Z82
+        internal Int16 LeftIndent80
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_Z82 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.LeftIndent80 : (Int16)0;
                 return this.c_CUW.GetInt16(0x840f, toGet);
             }
             set
@@ -201,11 +201,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 右侧覆盖不同列表的缩进值（单位: Twip）
         /// </summary>
-        internal Int16 c_B92
+        internal Int16 RightIndent80
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_B92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.RightIndent80 : (Int16)0;
                 Int16 result = this.c_CUW.GetInt16(0x840e, toGet);
                 return result;
             }
@@ -218,11 +218,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 右侧空格（单位：Twip）
         /// </summary>
-        internal UInt16 c_F92
+        internal UInt16 SpaceBefore
         {
             get
             {
-                UInt16 toGet = this.parent != null ? this.parent.c_F92 : (UInt16)0;
+                UInt16 toGet = this.parent != null ? this.parent.SpaceBefore : (UInt16)0;
                 return this.c_CUW.GetUInt16(0xa413, toGet);
             }
             set
@@ -234,11 +234,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 段前自动空格
         /// </summary>
-        internal UInt16 c_G92
+        internal UInt16 SpaceAfter
         {
             get
             {
-                UInt16 toGet = this.parent != null ? this.parent.c_G92 : (UInt16)0;
+                UInt16 toGet = this.parent != null ? this.parent.SpaceAfter : (UInt16)0;
                 return this.c_CUW.GetUInt16(0xa414, toGet);
             }
             set
@@ -322,11 +322,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         ///  自动设定段落字符前段间距
         /// </summary>
-        internal bool c_V82
+        internal bool WidowControl
         {
             get
             {
-                bool toGet = this.parent != null ? this.parent.c_V82 : false;
+                bool toGet = this.parent != null ? this.parent.WidowControl : false;
                 return this.c_CUW.GetToggle(0x2431, toGet);
             }
             set
@@ -353,12 +353,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 列表索引
         /// </summary>
-        internal Int16 c_R8W
+        internal Int16 ListOverrideIndex
         {
             get
             {
                 // -1 marks "no list" when nothing is set on this object or any parent.
-                Int16 toGet = this.parent != null ? this.parent.c_R8W : (Int16)(-1);
+                Int16 toGet = this.parent != null ? this.parent.ListOverrideIndex : (Int16)(-1);
                 return this.c_CUW.GetInt16(0x460b, toGet);
             }
             set
@@ -401,11 +401,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 列表索引
         /// </summary>
-        internal byte c_THX
+        internal byte ListLevel
         {
             get
             {
-                byte toGet = this.parent != null ? this.parent.c_THX : (byte)0;
+                byte toGet = this.parent != null ? this.parent.ListLevel : (byte)0;
                 return this.c_CUW.GetByte(0x260a, toGet);
             }
             set
@@ -438,10 +438,10 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                // Because c_THX is a byte, the second test always holds, so membership depends
+                // Because ListLevel is a byte, the second test always holds, so membership depends
                 // only on a list index above 0; 0 and the -1 default both count as "not in a
                 // list".
-                return this.c_R8W > 0 && this.c_THX >= 0;
+                return this.ListOverrideIndex > 0 && this.ListLevel >= 0;
             }
         }
 
@@ -528,11 +528,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 行首自动应用首字体下沉（Drop Capital Letter，DCL）
         /// </summary>
-        internal byte c_W82
+        internal byte SpaceBeforeAuto
         {
             get
             {
-                byte toGet = this.parent != null ? this.parent.c_W82 : (byte)0;
+                byte toGet = this.parent != null ? this.parent.SpaceBeforeAuto : (byte)0;
                 return this.c_CUW.GetByte(0x245b, toGet);
             }
             set
@@ -544,11 +544,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 行首自动应用首字体下沉的下沉行数
         /// </summary>
-        internal byte c_X82
+        internal byte SpaceAfterAuto
         {
             get
             {
-                byte toGet = this.parent != null ? this.parent.c_X82 : (byte)0;
+                byte toGet = this.parent != null ? this.parent.SpaceAfterAuto : (byte)0;
                 return this.c_CUW.GetByte(0x245c, toGet);
             }
             set
@@ -632,12 +632,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 段落主文本方向（Ltr, Rtl，TopToBot, TopToBotRotated90, BottomToTopRotated90, TopToBotFarEast, AllRotated180, TopToBotRotated180, TopToBotRotated270, BottomToTopRotated270, FarEastLO, TopToBotFarEastLO, VertFirst180, RtlPara110, Mixed）
         /// </summary>
-        internal JustificationCode c_QF0
+        internal JustificationCode Alignment
         {
             get
             {
                 // The top-of-chain default is 2, not 0 as for most other properties here.
-                byte toGet = this.parent != null ? (byte)this.parent.c_QF0 : (byte)2;
+                byte toGet = this.parent != null ? (byte)this.parent.Alignment : (byte)2;
                 return (JustificationCode)this.c_CUW.GetByte(0x2461, toGet);
             }
             set
@@ -649,11 +649,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 左缩进偏移
         /// </summary>
-        internal Int16 c_E92
+        internal Int16 FirstLineIndent
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_E92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.FirstLineIndent : (Int16)0;
                 return this.c_CUW.GetInt16(0x8460, toGet);
             }
             set
@@ -665,11 +665,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 右缩进偏移
         /// </summary>
-        internal Int16 c_A92
+        internal Int16 LeftIndent
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_A92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.LeftIndent : (Int16)0;
                 return this.c_CUW.GetInt16(0x845e, toGet);
             }
             set
@@ -681,11 +681,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 首行缩进偏移
         /// </summary>
-        internal Int16 c_C92
+        internal Int16 RightIndent
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_C92 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.RightIndent : (Int16)0;
                 Int16 result = this.c_CUW.GetInt16(0x845d, toGet);
                 return result;
             }
@@ -1315,11 +1315,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// Indentation change from numbering
         /// </summary>
-        internal Int16 c_K62
+        internal Int16 FrameX
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_K62 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.FrameX : (Int16)0;
                 return this.c_CUW.GetInt16(0x8418, toGet);
             }
             set
@@ -1331,11 +1331,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// Left indentation
         /// </summary>
-        internal Int16 c_M62
+        internal Int16 FrameY
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_M62 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.FrameY : (Int16)0;
                 return this.c_CUW.GetInt16(0x8419, toGet);
             }
             set
@@ -1347,11 +1347,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// Right index
         /// </summary>
-        internal Int16 c_RO6
+        internal Int16 FrameWidth
         {
             get
             {
-                Int16 toGet = this.parent != null ? this.parent.c_RO6 : (Int16)0;
+                Int16 toGet = this.parent != null ? this.parent.FrameWidth : (Int16)0;
                 return this.c_CUW.GetInt16(0x841a, toGet);
             }
             set
@@ -1363,11 +1363,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// Paragraph border options
         /// </summary>
-        internal byte c_TO6
+        internal byte FramePositionCode
         {
             get
             {
-                byte toGet = this.parent != null ? this.parent.c_TO6 : (byte)0;
+                byte toGet = this.parent != null ? this.parent.FramePositionCode : (byte)0;
                 return this.c_CUW.GetByte(0x261b, toGet);
             }
             set
@@ -1383,17 +1383,17 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte result = this.c_TO6;
+                Byte result = this.FramePositionCode;
                 // Bits 4 and 5 of the border options byte; for example 0x30 reads as 3.
                 return (byte)((result >> 4) & 0x3);
             }
             set
             {
-                Byte result = this.c_TO6;
+                Byte result = this.FramePositionCode;
                 Byte receive = (byte)(value << 4);
                 // The new bits are ORed in without clearing the old ones, so a field that was 3
                 // stays 3 when 1 is assigned.
-                this.c_TO6 = (byte)(result | receive);
+                this.FramePositionCode = (byte)(result | receive);
             }
         }
 
@@ -1404,15 +1404,15 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte result = this.c_TO6;
+                Byte result = this.FramePositionCode;
                 // Bits 6 and 7 of the border options byte; the shift alone isolates them.
                 return (byte)(result >> 6);
             }
             set
             {
-                Byte result = this.c_TO6;
+                Byte result = this.FramePositionCode;
                 Byte receive = (byte)(value << 6);
-                this.c_TO6 = (byte)(result | receive);
+                this.FramePositionCode = (byte)(result | receive);
             }
         }
 
@@ -1437,11 +1437,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// Virtual paragraph indent in twip (used for display only).
         /// </summary>
-        internal short c_VO6
+        internal short FrameHeight
         {
             get
             {
-                short toGet = this.parent != null ? this.parent.c_VO6 : (short)0;
+                short toGet = this.parent != null ? this.parent.FrameHeight : (short)0;
                 return this.c_CUW.GetInt16(0x442b, toGet);
             }
             set
@@ -1453,11 +1453,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// Left indentation from numbering.
         /// </summary>
-        internal short c_XO6
+        internal short FrameHorizontalDistance
         {
             get
             {
-                short toGet = this.parent != null ? this.parent.c_XO6 : (short)0;
+                short toGet = this.parent != null ? this.parent.FrameHorizontalDistance : (short)0;
                 return this.c_CUW.GetInt16(0x842f, toGet);
             }
             set
@@ -1469,7 +1469,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// SPRM value associated with XPath tracking.
         /// </summary>
-        internal ushort c_YO6
+        internal ushort StyleIndex
         {
             get
             {
@@ -1479,7 +1479,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             set
             {
                 // Assigning has no effect; the value is only read back and then dropped.
-                ushort n = c_YO6;
+                ushort n = StyleIndex;
             }
         }
 
