@@ -117,7 +117,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 绘制带句号省略号
+        /// Whether the paragraph's lines stay on one page (sprmPFKeep, 0x2405).
         /// </summary>
         internal bool KeepLinesTogether
         {
@@ -133,7 +133,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// WordART, 属性1
+        /// Whether the paragraph stays on the page of the next one (sprmPFKeepFollow, 0x2406).
         /// </summary>
         internal bool KeepWithNext
         {
@@ -149,7 +149,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 使用汉语语法行距
+        /// Whether the paragraph starts a new page (sprmPFPageBreakBefore, 0x2407).
         /// </summary>
         internal bool PageBreakBefore
         {
@@ -165,7 +165,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 左侧覆盖不同列表的缩进值（单位：Twip）
+        /// The first line's indent in twips, Word 97 form (sprmPDxaLeft180, 0x8411).
         /// </summary>
         internal Int16 FirstLineIndent80
         {
@@ -183,7 +183,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 使用列表的左缩进
+        /// The left indent in twips, Word 97 form (sprmPDxaLeft80, 0x840F).
         /// </summary>
         internal Int16 LeftIndent80
         {
@@ -199,7 +199,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 右侧覆盖不同列表的缩进值（单位: Twip）
+        /// The right indent in twips, Word 97 form (sprmPDxaRight80, 0x840E).
         /// </summary>
         internal Int16 RightIndent80
         {
@@ -216,7 +216,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 右侧空格（单位：Twip）
+        /// The space before the paragraph in twips (sprmPDyaBefore, 0xA413).
         /// </summary>
         internal UInt16 SpaceBefore
         {
@@ -232,7 +232,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 段前自动空格
+        /// The space after the paragraph in twips (sprmPDyaAfter, 0xA414).
         /// </summary>
         internal UInt16 SpaceAfter
         {
@@ -320,7 +320,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        ///  自动设定段落字符前段间距
+        /// Whether widow and orphan control is on (sprmPFWidowControl, 0x2431).
         /// </summary>
         internal bool WidowControl
         {
@@ -351,7 +351,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 列表索引
+        /// The index of the paragraph's list override (sprmPIlfo, 0x460B).
         /// </summary>
         internal Int16 ListOverrideIndex
         {
@@ -399,7 +399,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 列表索引
+        /// The paragraph's list level (sprmPIlvl, 0x260A).
         /// </summary>
         internal byte ListLevel
         {
@@ -526,7 +526,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 行首自动应用首字体下沉（Drop Capital Letter，DCL）
+        /// Whether the space before is automatic (sprmPFDyaBeforeAuto, 0x245B).
         /// </summary>
         internal byte SpaceBeforeAuto
         {
@@ -542,7 +542,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 行首自动应用首字体下沉的下沉行数
+        /// Whether the space after is automatic (sprmPFDyaAfterAuto, 0x245C).
         /// </summary>
         internal byte SpaceAfterAuto
         {
@@ -630,7 +630,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 段落主文本方向（Ltr, Rtl，TopToBot, TopToBotRotated90, BottomToTopRotated90, TopToBotFarEast, AllRotated180, TopToBotRotated180, TopToBotRotated270, BottomToTopRotated270, FarEastLO, TopToBotFarEastLO, VertFirst180, RtlPara110, Mixed）
+        /// The paragraph's alignment (sprmPJc, 0x2461).
         /// </summary>
         internal JustificationCode Alignment
         {
@@ -647,7 +647,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 左缩进偏移
+        /// The first line's indent in twips (sprmPDxaLeft1, 0x8460).
         /// </summary>
         internal Int16 FirstLineIndent
         {
@@ -663,7 +663,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 右缩进偏移
+        /// The left indent in twips (sprmPDxaLeft, 0x845E).
         /// </summary>
         internal Int16 LeftIndent
         {
@@ -679,7 +679,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// 首行缩进偏移
+        /// The right indent in twips (sprmPDxaRight, 0x845D).
         /// </summary>
         internal Int16 RightIndent
         {
@@ -1313,7 +1313,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// Indentation change from numbering
+        /// The frame's horizontal position (sprmPDxaAbs, 0x8418).
         /// </summary>
         internal Int16 FrameX
         {
@@ -1329,7 +1329,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// Left indentation
+        /// The frame's vertical position (sprmPDyaAbs, 0x8419).
         /// </summary>
         internal Int16 FrameY
         {
@@ -1345,7 +1345,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// Right index
+        /// The frame's width (sprmPDxaWidth, 0x841A).
         /// </summary>
         internal Int16 FrameWidth
         {
@@ -1361,7 +1361,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// Paragraph border options
+        /// What the frame's position is measured from (sprmPPc, 0x261B).
         /// </summary>
         internal byte FramePositionCode
         {
@@ -1435,7 +1435,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// Virtual paragraph indent in twip (used for display only).
+        /// The frame's height (sprmPWHeightAbs, 0x442B).
         /// </summary>
         internal short FrameHeight
         {
@@ -1451,7 +1451,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// Left indentation from numbering.
+        /// The frame's horizontal distance from the text (sprmPDxaFromText, 0x842F).
         /// </summary>
         internal short FrameHorizontalDistance
         {
@@ -1467,7 +1467,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         }
 
         /// <summary>
-        /// SPRM value associated with XPath tracking.
+        /// The paragraph style's index (sprmPIstd, 0x4600).
         /// </summary>
         internal ushort StyleIndex
         {
