@@ -10,8 +10,6 @@ internal partial class c_RWA : WordChunkWriter
     /// <summary>The document being filled.</summary>
     protected WordDocument c_Q9W { get { return document; } }
 
-    protected void c_AEC(WordDocument target) { Initialize(target); }
-    protected void c_MBX(Word97ReaderBase reader, CharacterFormat format) { ApplyCharacterFormat(reader, format); }
 
     // The hooks the readers override, under their names; the readable hooks call them.
     protected virtual bool c_V9W(Word97ReaderBase reader, ReaderElementType chunkType) { return base.IsEndOfBody(reader, chunkType); }

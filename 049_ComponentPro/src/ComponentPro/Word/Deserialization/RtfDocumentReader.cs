@@ -32,7 +32,7 @@ namespace ComponentPro.Word.Deserialization
             // not carry over into this document.
             DocListStyles.c_XBG.c_TSW.Clear();
 
-            base.c_AEC( document );
+            base.Initialize( document );
 
             // password.
             AttachPasswordHandler( state );
@@ -324,7 +324,7 @@ namespace ComponentPro.Word.Deserialization
                 ApplyListFormat( state, CurrentParagraph.ListFormat );
 
                 // symbol's format.
-                c_MBX( state, CurrentParagraph.ParagraphBreakFormat );
+                ApplyCharacterFormat( state, CurrentParagraph.ParagraphBreakFormat );
 
                 ApplyParagraphFormat( state, CurrentParagraph );
 
@@ -534,7 +534,7 @@ namespace ComponentPro.Word.Deserialization
                             c_QCX[( int ) symbol.c_H1W];
                     }
 
-                    c_MBX(state, note.MarkerCharacterFormat);
+                    ApplyCharacterFormat(state, note.MarkerCharacterFormat);
                     ApplyParagraphFormat(state, CurrentParagraph);
                 }
             }
@@ -771,7 +771,7 @@ namespace ComponentPro.Word.Deserialization
         internal void Read( Word97Reader state, WordDocument document )
             {
                 // Binds the reader to the document before reading. c_LKX runs after the content.
-                c_AEC( document );
+                Initialize( document );
 
                 ReadContent( state );
                 state.c_LKX();
