@@ -334,7 +334,7 @@ namespace ComponentPro.Word.Deserialization
             // section property.
 			c_A0A.c_TFX(state.c_T5A, section,true);
 
-            c_VKW = null;
+            currentItem = null;
         }
 
         private void ReadDocumentSettings( Word97Reader state )
@@ -812,7 +812,7 @@ namespace ComponentPro.Word.Deserialization
 				// When we deserialize header/footer in the first time, all
 				// possible type(FPH, EH, EH) should be read. At this time, we
                 // clear this flag.
-                c_L9W = false;
+                finishAtEnd = false;
                 
                 for ( int i = 0; i < sectionCount; i++ )
                 {
@@ -1150,7 +1150,7 @@ namespace ComponentPro.Word.Deserialization
                     {
                         textBoxState.c_XMX( textBoxIndex );
                         ConvertBody( textBoxState, currentTextBox.Body );
-                        c_J9W.Clear();
+                        bodyStack.Clear();
                     }
                         
                     // The index advances even when no text box is created, so it stays aligned
