@@ -8,7 +8,7 @@ internal partial class c_RWA : WordChunkWriter
     internal enum CompareResult { A, B, C }
 
     /// <summary>The document being filled.</summary>
-    protected WordDocument c_Q9W { get { return document; } }
+    protected WordDocument Document { get { return document; } }
 
 
     // The hooks the readers override, under their names; the readable hooks call them.

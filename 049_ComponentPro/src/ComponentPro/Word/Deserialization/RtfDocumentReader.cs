@@ -95,7 +95,7 @@ namespace ComponentPro.Word.Deserialization
 
             // Picture bullets are bound only after all pictures have been collected into Pictures
             // during the body and sub-document reads.
-            if(c_Q9W.c_HHX())
+            if(Document.c_HHX())
             {
                 AssignPictureBullets();
             }
@@ -108,8 +108,8 @@ namespace ComponentPro.Word.Deserialization
         private void AttachPasswordHandler( Word97Reader state )
         {
             // A handler is attached only when the document provides one.
-            if ( c_Q9W.c_KHX() != null )
-                state.NeedPassword += new c_JCB(c_Q9W.c_KHX);
+            if ( Document.c_KHX() != null )
+                state.NeedPassword += new c_JCB(Document.c_KHX);
         }
 
         #region ReadStyleSheet
@@ -148,7 +148,7 @@ namespace ComponentPro.Word.Deserialization
                     // construct style.
                     if ( !styleInfo.c_CGX )
                     {
-                        IStyle style = c_Q9W.c_PHX( StyleType.ParagraphStyle, styleInfo.c_OZ );
+                        IStyle style = Document.c_PHX( StyleType.ParagraphStyle, styleInfo.c_OZ );
                         ParagraphStyle paragraphStyle = style as ParagraphStyle;
 
                         paragraphStyle.c_OQW = styleInfo.c_PMF;
@@ -190,7 +190,7 @@ namespace ComponentPro.Word.Deserialization
                     }
                     else
                     {
-                        c_X0A characterStyle = c_Q9W.c_PHX( StyleType.CharacterStyle,
+                        c_X0A characterStyle = Document.c_PHX( StyleType.CharacterStyle,
                             styleInfo.c_OZ ) as c_X0A;
 
                         characterStyle.c_OQW = styleInfo.c_PMF;
@@ -216,9 +216,9 @@ namespace ComponentPro.Word.Deserialization
             }
 
             // process link and base style.
-            for ( int j = 0, styleCount = c_Q9W.Styles.Count; j < styleCount; j++ )
+            for ( int j = 0, styleCount = Document.Styles.Count; j < styleCount; j++ )
             {
-                ComponentPro.Word.Style current = c_Q9W.Styles[j] as ComponentPro.Word.Style;
+                ComponentPro.Word.Style current = Document.Styles[j] as ComponentPro.Word.Style;
                 if ( !String.IsNullOrEmpty( current.Name ) )
                 {
                     int infoIndex = styleSheet.FindStyleIndex( current.Name,
@@ -262,10 +262,10 @@ namespace ComponentPro.Word.Deserialization
                 }         
             }
 
-            c_Q9W.Styles.FixedIndex13HasStyle = styleSheet.c_MHX;
-            c_Q9W.Styles.FixedIndex14HasStyle = styleSheet.c_NHX;
-            c_Q9W.Styles.FixedIndex13StyleName = styleSheet.c_LHX;
-            c_Q9W.Styles.FixedIndex14StyleName = styleSheet.c_OHX;
+            Document.Styles.FixedIndex13HasStyle = styleSheet.c_MHX;
+            Document.Styles.FixedIndex14HasStyle = styleSheet.c_NHX;
+            Document.Styles.FixedIndex13StyleName = styleSheet.c_LHX;
+            Document.Styles.FixedIndex14StyleName = styleSheet.c_OHX;
         }
 
         #endregion
@@ -275,12 +275,12 @@ namespace ComponentPro.Word.Deserialization
         private void ReadLists( Word97Reader state )
         {
             if ( state.c_QWW != null )
-                c_Q9W.c_QWW = state.c_QWW;
+                Document.c_QWW = state.c_QWW;
         }
 
         private void CreateStyles()
         {
-                c_Q9W.c_CHX();
+                Document.c_CHX();
         }
         
         #endregion
@@ -312,7 +312,7 @@ namespace ComponentPro.Word.Deserialization
             }
 
             if ( reader != null )
-                reader.Read( state, c_Q9W );
+                reader.Read( state, Document );
         }
 
         private void FinishSection( Word97Reader state, Section section )
@@ -341,106 +341,106 @@ namespace ComponentPro.Word.Deserialization
         {
             ReadBuiltinProperties( state );
 
-            c_Q9W.c_EJX = state.c_G5W;
-            c_Q9W.c_YTD = state.c_YTD;
+            Document.c_EJX = state.c_G5W;
+            Document.c_YTD = state.c_YTD;
 
             if ( state.c_M5W != null )
-                c_Q9W.c_K5W = state.c_M5W.GetBuffer();
+                Document.c_K5W = state.c_M5W.GetBuffer();
             if ( state.c_B6W != null )
-                c_Q9W.Variables.ReadVariables( state.c_B6W );
+                Document.Variables.ReadVariables( state.c_B6W );
             if ( state.c_L5W != null )
-                c_Q9W.c_L5W = state.c_L5W;
+                Document.c_L5W = state.c_L5W;
             if ( state.c_S5W != null )
-                c_Q9W.c_S5W = state.c_S5W;
+                Document.c_S5W = state.c_S5W;
 
             if ( state.c_O5W != null )
-                c_Q9W.c_N5W = state.c_O5W.GetBuffer();
+                Document.c_N5W = state.c_O5W.GetBuffer();
             if ( state.c_P5W != null )
-                c_Q9W.c_P5W = state.c_P5W;
+                Document.c_P5W = state.c_P5W;
 
             if ( state.c_Q5W != null )
             {
                 if ( state.c_Q5W.c_GJX != ProtectionType.NoProtection )
-                    c_Q9W.ProtectionType = state.c_Q5W.c_GJX;
+                    Document.ProtectionType = state.c_Q5W.c_GJX;
 
-                c_Q9W.Sections[0].PageSetup.DifferentOddAndEvenPages = state.c_Q5W.c_T5W;
+                Document.Sections[0].PageSetup.DifferentOddAndEvenPages = state.c_Q5W.c_T5W;
             }
 
             // A view type of 1 and a zoom of 0 or 100 are the defaults, so they are not written.
             if ( state.c_Q5W != null && state.c_Q5W.c_Y5W != 1 )
-                c_Q9W.ViewSetup.DocumentViewType = ( DocumentLayout ) state.c_Q5W.c_Y5W;
+                Document.ViewSetup.DocumentViewType = ( DocumentLayout ) state.c_Q5W.c_Y5W;
             if ( state.c_Q5W != null && state.c_Q5W.c_Z5W != 0 )
-                c_Q9W.ViewSetup.ZoomType = ( ZoomType ) state.c_Q5W.c_Z5W;
+                Document.ViewSetup.ZoomType = ( ZoomType ) state.c_Q5W.c_Z5W;
             if ( state.c_Q5W != null && state.c_Q5W.c_A6W != 0 && state.c_Q5W.c_A6W != 100 )
-                c_Q9W.ViewSetup.ZoomPercent = state.c_Q5W.c_A6W;
+                Document.ViewSetup.ZoomPercent = state.c_Q5W.c_A6W;
 
-            c_Q9W.c_U5W = state.c_U5W;
-            c_Q9W.c_V5W = state.c_V5W;
-            c_Q9W.c_W5W = state.c_W5W;
-            c_Q9W.c_X5W = state.c_X5W;
+            Document.c_U5W = state.c_U5W;
+            Document.c_V5W = state.c_V5W;
+            Document.c_W5W = state.c_W5W;
+            Document.c_X5W = state.c_X5W;
 
-            c_Q9W.Properties.c_HJX( state.c_HUD );
+            Document.Properties.c_HJX( state.c_HUD );
         }
 
         private void ReadBuiltinProperties( Word97Reader state )
         {
             if ( ( ( Object ) ( state.c_F5W.ApplicationName ) ) != null )
-                c_Q9W.c_JJX.ApplicationName = ( ( Object ) ( state.c_F5W.ApplicationName ) ).ToString();
+                Document.c_JJX.ApplicationName = ( ( Object ) ( state.c_F5W.ApplicationName ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Author ) ) != null )
-                c_Q9W.c_JJX.Author = ( ( Object ) ( state.c_F5W.Author ) ).ToString();
+                Document.c_JJX.Author = ( ( Object ) ( state.c_F5W.Author ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Category ) ) != null )
-                c_Q9W.c_JJX.Category = ( ( Object ) ( state.c_F5W.Category ) ).ToString();
+                Document.c_JJX.Category = ( ( Object ) ( state.c_F5W.Category ) ).ToString();
 
-            c_Q9W.c_JJX.CharCount = state.c_F5W.CharCount;
+            Document.c_JJX.CharCount = state.c_F5W.CharCount;
             if ( ( ( Object ) ( state.c_F5W.Comments ) ) != null )
-                c_Q9W.c_JJX.Comments = ( ( Object ) ( state.c_F5W.Comments ) ).ToString();
+                Document.c_JJX.Comments = ( ( Object ) ( state.c_F5W.Comments ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Company ) ) != null )
-                c_Q9W.c_JJX.Company = ( ( Object ) ( state.c_F5W.Company ) ).ToString();
+                Document.c_JJX.Company = ( ( Object ) ( state.c_F5W.Company ) ).ToString();
 
             // Dates on or before 31 Dec 1900 are treated as unset and are not copied.
             if ( state.c_F5W.CreateDate.CompareTo(
                 new DateTime( 1900, 12, 31 ) ) > 0 )
             {
-                c_Q9W.c_JJX.CreateDate = state.c_F5W.CreateDate;
+                Document.c_JJX.CreateDate = state.c_F5W.CreateDate;
             }
             if ( state.c_F5W.LastPrinted.CompareTo(
                 new DateTime( 1900, 12, 31 ) ) > 0 )
             {
-                c_Q9W.c_JJX.LastPrinted = state.c_F5W.LastPrinted;
+                Document.c_JJX.LastPrinted = state.c_F5W.LastPrinted;
             }
             if ( state.c_F5W.LastSaveDate.CompareTo(
                 new DateTime( 1900, 12, 31 ) ) > 0 )
             {
-                c_Q9W.c_JJX.LastSaveDate = state.c_F5W.LastSaveDate;
+                Document.c_JJX.LastSaveDate = state.c_F5W.LastSaveDate;
             }
 
-            c_Q9W.c_JJX.DocSecurity = state.c_F5W.DocSecurity;
+            Document.c_JJX.DocSecurity = state.c_F5W.DocSecurity;
             if ( ( ( Object ) ( state.c_F5W.Keywords ) ) != null )
-                c_Q9W.c_JJX.Keywords = ( ( Object ) ( state.c_F5W.Keywords ) ).ToString();
+                Document.c_JJX.Keywords = ( ( Object ) ( state.c_F5W.Keywords ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.LastAuthor ) ) != null )
-                c_Q9W.c_JJX.LastAuthor = ( ( Object ) ( state.c_F5W.LastAuthor ) ).ToString();
+                Document.c_JJX.LastAuthor = ( ( Object ) ( state.c_F5W.LastAuthor ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Manager ) ) != null )
-                c_Q9W.c_JJX.Manager = ( ( Object ) ( state.c_F5W.Manager ) ).ToString();
-            c_Q9W.c_JJX.ParagraphCount = state.c_F5W.ParagraphCount;
+                Document.c_JJX.Manager = ( ( Object ) ( state.c_F5W.Manager ) ).ToString();
+            Document.c_JJX.ParagraphCount = state.c_F5W.ParagraphCount;
             if ( ( ( Object ) ( state.c_F5W.RevisionNumber ) ) != null )
-                c_Q9W.c_JJX.RevisionNumber = ( ( Object ) ( state.c_F5W.RevisionNumber ) ).ToString();
+                Document.c_JJX.RevisionNumber = ( ( Object ) ( state.c_F5W.RevisionNumber ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Subject ) ) != null )
-                c_Q9W.c_JJX.Subject = ( ( Object ) ( state.c_F5W.Subject ) ).ToString();
+                Document.c_JJX.Subject = ( ( Object ) ( state.c_F5W.Subject ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Template ) ) != null )
-                c_Q9W.c_JJX.Template = ( ( Object ) ( state.c_F5W.Template ) ).ToString();
+                Document.c_JJX.Template = ( ( Object ) ( state.c_F5W.Template ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Thumbnail ) ) != null )
-                c_Q9W.c_JJX.Thumbnail = state.c_F5W.Thumbnail;
+                Document.c_JJX.Thumbnail = state.c_F5W.Thumbnail;
             if ( ( ( Object ) ( state.c_F5W.Title ) ) != null )
-                c_Q9W.c_JJX.Title = ( ( Object ) ( state.c_F5W.Title ) ).ToString();
-            c_Q9W.c_JJX.TotalEditingTime = state.c_F5W.TotalEditingTime;
-            c_Q9W.c_JJX.WordCount = state.c_F5W.WordCount;
+                Document.c_JJX.Title = ( ( Object ) ( state.c_F5W.Title ) ).ToString();
+            Document.c_JJX.TotalEditingTime = state.c_F5W.TotalEditingTime;
+            Document.c_JJX.WordCount = state.c_F5W.WordCount;
 
-            c_Q9W.c_JJX.BytesCount = state.c_F5W.BytesCount;
-            c_Q9W.c_JJX.HiddenCount = state.c_F5W.HiddenCount;
-            c_Q9W.c_JJX.LinesCount = state.c_F5W.LinesCount;
-            c_Q9W.c_JJX.NoteCount = state.c_F5W.NoteCount;
-            c_Q9W.c_JJX.PageCount = state.c_F5W.PageCount;
-            c_Q9W.c_JJX.SlideCount = state.c_F5W.SlideCount;
+            Document.c_JJX.BytesCount = state.c_F5W.BytesCount;
+            Document.c_JJX.HiddenCount = state.c_F5W.HiddenCount;
+            Document.c_JJX.LinesCount = state.c_F5W.LinesCount;
+            Document.c_JJX.NoteCount = state.c_F5W.NoteCount;
+            Document.c_JJX.PageCount = state.c_F5W.PageCount;
+            Document.c_JJX.SlideCount = state.c_F5W.SlideCount;
         }
 
         #region ReadDocumentOptions
@@ -448,7 +448,7 @@ namespace ComponentPro.Word.Deserialization
         private void ReadDocumentOptions( Word97Reader state )
         {
             if ( state.c_Q5W != null )
-                c_Q9W.c_Q5W = state.c_Q5W;
+                Document.c_Q5W = state.c_Q5W;
         }
 
         #endregion
@@ -701,8 +701,8 @@ namespace ComponentPro.Word.Deserialization
             if ( comment.CommentedItems.Count == 0 )
                 return;
 
-            CommentMark startMark = new CommentMark( c_Q9W, comment.Format.c_K7W );
-            CommentMark endMark = new CommentMark( c_Q9W, comment.Format.c_K7W,
+            CommentMark startMark = new CommentMark( Document, comment.Format.c_K7W );
+            CommentMark endMark = new CommentMark( Document, comment.Format.c_K7W,
                 CommentMarkType.CommentEnd );
 
             ParagraphItem firstItem = comment.CommentedItems[0];
@@ -732,7 +732,7 @@ namespace ComponentPro.Word.Deserialization
         
         private void AssignPictureBullets()
         {
-            foreach ( ListStyle listStyle in c_Q9W.ListStyles )
+            foreach ( ListStyle listStyle in Document.ListStyles )
             {
                 for ( int i = 0, levelCount = listStyle.Levels.Count; i < levelCount; i++ )
                 {
@@ -806,7 +806,7 @@ namespace ComponentPro.Word.Deserialization
                 if ( state.c_VGX.c_KJX( StoryType.G ) )
                     ReadTextBoxes( state, StoryType.G );
 
-                int sectionCount = c_Q9W.Sections.Count;
+                int sectionCount = Document.Sections.Count;
                 Section section = null;
 
 				// When we deserialize header/footer in the first time, all
@@ -822,14 +822,14 @@ namespace ComponentPro.Word.Deserialization
                     // and flag are then reset for the next section.
                     while ( !sectionEnded )
                     {
-                        Body body = c_Q9W.Sections[i].HeadersFooters[headerFooterIndex];
+                        Body body = Document.Sections[i].HeadersFooters[headerFooterIndex];
                         ConvertBody( headerFooterState, body );
                     }
 
                     sectionEnded = false;
                     headerFooterIndex = 0;
 
-                    section = c_Q9W.Sections[ i];
+                    section = Document.Sections[ i];
                     RemoveEmptyLastParagraphs( section );
                 }
             }
@@ -865,7 +865,7 @@ namespace ComponentPro.Word.Deserialization
 
             protected override bool c_YCX( Word97ReaderBase state )
             {
-                return state.c_YCX( c_Q9W );
+                return state.c_YCX( Document );
             }
 
             /// <summary>
@@ -917,7 +917,7 @@ namespace ComponentPro.Word.Deserialization
                 }
 
                 if ( reader != null )
-                    reader.Read( state, c_Q9W );
+                    reader.Read( state, Document );
             }
 
             /// <summary>
@@ -987,7 +987,7 @@ namespace ComponentPro.Word.Deserialization
 
 			private void AddComment(CommentStoryReader state)
 			{
-				currentComment = new Comment(c_Q9W);
+				currentComment = new Comment(Document);
 		
 				// comment info.
 				ReadCommentFormat(state, currentComment.Format);
@@ -1078,7 +1078,7 @@ namespace ComponentPro.Word.Deserialization
 
             protected virtual void AddNote( c_NBB state )
             {
-                currentNote = new Footnote( c_Q9W );
+                currentNote = new Footnote( Document );
                 currentNote.FootnoteType = FootnoteType.Footnote;
                 notes.Add( currentNote );
             }
@@ -1114,7 +1114,7 @@ namespace ComponentPro.Word.Deserialization
 
             protected override void AddNote( c_NBB state )
             {
-                currentNote = new Footnote( c_Q9W );
+                currentNote = new Footnote( Document );
                 currentNote.FootnoteType = FootnoteType.Endnote;
                 notes.Add( currentNote );
             }
@@ -1191,7 +1191,7 @@ namespace ComponentPro.Word.Deserialization
                 // and its content is not read.
                 if ( shapeId != 0 )
                 {
-                    currentTextBox = new TextBox( c_Q9W );
+                    currentTextBox = new TextBox( Document );
                     textBoxes.AddTextBox( shapeId, currentTextBox );
                     created = true;
                 }
@@ -1212,8 +1212,8 @@ namespace ComponentPro.Word.Deserialization
                     return null;
 
                 ShapeContainerRecord shapeInfo = null;
-                if ( c_Q9W.c_QWW.c_N6W.ContainsKey( textBoxInfo.c_RZW ) )
-                    shapeInfo = c_Q9W.c_QWW.c_N6W[
+                if ( Document.c_QWW.c_N6W.ContainsKey( textBoxInfo.c_RZW ) )
+                    shapeInfo = Document.c_QWW.c_N6W[
                         textBoxInfo.c_RZW] as ShapeContainerRecord;
 
                 c_C0A.c_TFX( shapeInfo, textBoxInfo,
