@@ -650,7 +650,7 @@ internal partial class DocxDocumentReader
             string pText = reader.ReadString();
             if (symFont != null && hexVal != null)
             {
-                footnote.c_RJX = symFont;
+                footnote.SymbolFontName = symFont;
                 // Removes a leading "F0" from the code. For example "F0A7" becomes "A7" and
                 // parses as 0xA7 ("F0F0" gives 0xF0).
                 if (hexVal.Length > 2 && hexVal.StartsWith("F0", StringComparison.OrdinalIgnoreCase))

@@ -230,7 +230,7 @@ internal partial class DocxDocumentReader
         string customData = reader.ReadString();
         if (strFont != null && strChar != null)
         {
-            footnote.c_RJX = strFont;
+            footnote.SymbolFontName = strFont;
             // A symbol code such as "F0A7" becomes "A7", which then parses as 0xA7 = 167; a code
             // that still has more than two hex digits after this overflows byte and throws.
             if (strChar.Length > 2 && strChar.StartsWith("F0", StringComparison.OrdinalIgnoreCase))

@@ -738,7 +738,7 @@ internal class TableLayouter : ElementLayouter
 			}
 		}
 		ComponentPro.Word.Paddings paddings = ((layoutElement as ComponentPro.Word.Table).TableFormat.Paddings);
-		if (paddings.c_LVX && table.c_BVX.c_TWX != string.Empty)
+		if (paddings.c_LVX && table.XmlFormat.c_TWX != string.Empty)
 		{
 			paddings.Left = 5.4f;
 			paddings.Right = 5.4f;

@@ -15,19 +15,19 @@ internal class CommentStoryWriter : StoryWriter
     {
         // Two positions are recorded, the current one and one 3 further on, before the terminator
         // is written.
-        c_PE8.c_VGX.c_PFQ.c_ZS7(c_PE8.c_V07.c_J85);
-        c_PE8.c_VGX.c_PFQ.c_ZS7(c_PE8.c_V07.c_J85 + 3);
+        c_PE8.c_VGX.c_PFQ.c_ZS7(c_PE8.FileInfo.c_J85);
+        c_PE8.c_VGX.c_PFQ.c_ZS7(c_PE8.FileInfo.c_J85 + 3);
         c_YN8('\r'); //结束符
     }
     public override void c_FVW()
     {
-        c_PE8.c_VGX.c_PFQ.c_ZS7(c_PE8.c_V07.c_J85);
+        c_PE8.c_VGX.c_PFQ.c_ZS7(c_PE8.FileInfo.c_J85);
         c_EVW(ReaderElementType.R);
     }
 
     //在当前文件结构中增加指定的长度
     protected override void c_ZN8(int length)
     {
-        c_PE8.c_V07.c_J85 += length;
+        c_PE8.FileInfo.c_J85 += length;
     }
 }

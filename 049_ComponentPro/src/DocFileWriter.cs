@@ -162,9 +162,9 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
     /// </summary>
     public void c_JTW(string signatureInfo, bool sign)
     {
-        c_PE8.c_V07.c_WO8 = hasTextBoxes;
-        c_PE8.c_V07.c_XGX = c_H5W;
-        c_PE8.c_V07.c_YGX = c_J5W;
+        c_PE8.FileInfo.c_WO8 = hasTextBoxes;
+        c_PE8.FileInfo.c_XGX = c_H5W;
+        c_PE8.FileInfo.c_YGX = c_J5W;
 
         WriteFileHeader();
         //写入签名
@@ -177,7 +177,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
                 byte[] copiedData = new byte[52];
                 c_LE8.c_C57.Position = 0;
                 c_LE8.c_C57.Write(copiedData, 0, copiedData.Length); //写入等长度的0
-                c_PE8.c_V07.c_T57 = true;
+                c_PE8.FileInfo.c_T57 = true;
             }
         }
 
@@ -189,7 +189,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         {
             if (sign)
             {
-                DocRc4Encryption signer = new DocRc4Encryption(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.c_V07);
+                DocRc4Encryption signer = new DocRc4Encryption(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.FileInfo);
                 signer.Encrypt(signatureInfo);
                 c_LE8.ReplaceStreams(signer.c_D57, signer.c_C57, signer.c_ZCG);
             }
@@ -231,13 +231,13 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         {
             c_EVW(ReaderElementType.L);
         }
-        else if (footnote.c_BP1)
+        else if (footnote.IsSymbolMarker)
         {
             //使用符号作为脚注标记
-            this.c_G4A.c_E1W = footnote.c_RJX;
+            this.c_G4A.c_E1W = footnote.SymbolFontName;
             SymbolCharacter symbol = new SymbolCharacter();
             symbol.c_XKO = footnote.SymbolCode;
-            symbol.c_H1W = (short)c_MTW.GetFontIndex(footnote.c_RJX);
+            symbol.c_H1W = (short)c_MTW.GetFontIndex(footnote.SymbolFontName);
             this.c_G4A.c_VAL = symbol;
             c_EVW(ReaderElementType.T);
         }
@@ -250,7 +250,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
     public void c_D1W()
     {
         System.IO.Stream stream = c_LE8.c_D57;
-        byte[] bytes = c_PE8.c_V07.c_D3B.GetBytes(ComponentPro.Word.DocSpecialCharacters.c_CP8);
+        byte[] bytes = c_PE8.FileInfo.c_D3B.GetBytes(ComponentPro.Word.DocSpecialCharacters.c_CP8);
         stream.Write(bytes, 0, bytes.Length);
         c_YC8(false);
         c_ZN8(1);
@@ -271,20 +271,20 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
             mainDocumentStarted = true;
         }
 
-        c_PE8.c_V07.c_DP8();
+        c_PE8.FileInfo.c_DP8();
         //写sepx
         //处理没有SEPX的段落块,至少写入一个空的节描述符
-        while (c_LE8.c_D57.Position < c_PE8.c_V07.c_H75)
+        while (c_LE8.c_D57.Position < c_PE8.FileInfo.c_H75)
         {
             c_LE8.c_AB8.Write((byte)0);
         }
 
         //写fib
         //由于此时已经写入SED、SEPX，所以可以获取文档总长度
-        uint documentLength = (uint)(c_U77 + c_PE8.c_V07.c_E85 * c_PE8.c_V07.c_T77);
-        c_PE8.c_W07.c_JD8(documentLength);
-        c_PE8.c_W07.c_KD8(documentLength);
-        c_PE8.c_W07.c_FOB(c_LE8.c_D57);
+        uint documentLength = (uint)(c_U77 + c_PE8.FileInfo.c_E85 * c_PE8.FileInfo.c_T77);
+        c_PE8.Tables.c_JD8(documentLength);
+        c_PE8.Tables.c_KD8(documentLength);
+        c_PE8.Tables.c_FOB(c_LE8.c_D57);
 
         if (c_QWW != null)
         {
@@ -292,7 +292,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         }
 
         //设置更新位置索引，用于修复文档所用，FIB结束的位置用于覆盖此属性
-        c_PE8.c_V07.c_B85 = (int)c_LE8.c_D57.Position;
+        c_PE8.FileInfo.c_B85 = (int)c_LE8.c_D57.Position;
     }
 
 
@@ -318,7 +318,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         // The FIB is written a second time at offset 0 because the table offsets are known only
         // now.
         c_LE8.c_D57.Position = 0;
-        c_PE8.c_V07.c_FOB(c_LE8.c_D57);
+        c_PE8.FileInfo.c_FOB(c_LE8.c_D57);
     }
 
     private void WritePropertySets()
@@ -377,7 +377,7 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         // A fresh layout replaces the old one after saving, so later changes apply only to the
         // next section.
         SectionPropertiesRecord layout = c_T5A.c_NS6();
-        c_PE8.c_W07.c_CD8(position, layout);
+        c_PE8.Tables.c_CD8(position, layout);
         currentLayout = new c_T5A();
     }
 
@@ -390,13 +390,13 @@ internal class DocFileWriter : DocContentWriter, c_QBB, c_PBB, IDisposable
         c_PE8 = new TableLoadData(c_LE8);
         // Writing begins at offset c_G75, which leaves room for the FIB, and c_U77 records where
         // the text starts.
-        c_LE8.c_D57.Seek(c_PE8.c_V07.c_G75, System.IO.SeekOrigin.Begin);
+        c_LE8.c_D57.Seek(c_PE8.FileInfo.c_G75, System.IO.SeekOrigin.Begin);
         c_U77 = (int)c_LE8.c_D57.Position;
     }
 
     protected override void c_ZN8(int length)
     {
-        c_PE8.c_V07.c_E85 += length;
+        c_PE8.FileInfo.c_E85 += length;
     }
 
     public void Dispose()

@@ -14,18 +14,18 @@ internal class EndnoteStoryWriter : StoryWriter
 
     public override void c_FVW()
     {
-        c_PE8.c_VGX.Comments.c_ZS7(c_PE8.c_V07.c_K85);
+        c_PE8.c_VGX.Comments.c_ZS7(c_PE8.FileInfo.c_K85);
     }
     public override void c_JTW()
     {
-        c_PE8.c_VGX.Comments.c_ZS7(c_PE8.c_V07.c_K85);
+        c_PE8.c_VGX.Comments.c_ZS7(c_PE8.FileInfo.c_K85);
         // The second entry is offset by 3 because a cp field takes 3 bytes.
-        c_PE8.c_VGX.Comments.c_ZS7(c_PE8.c_V07.c_K85 + 3);//cp字段占3字节长度
+        c_PE8.c_VGX.Comments.c_ZS7(c_PE8.FileInfo.c_K85 + 3);//cp字段占3字节长度
         c_YN8('\r'); //结束符
     }
     //在当前文件结构中增加指定的长度
     protected override void c_ZN8(int length)
     {
-        c_PE8.c_V07.c_K85 += length;
+        c_PE8.FileInfo.c_K85 += length;
     }
 }

@@ -71,7 +71,7 @@ internal class HeaderStoryReader : StoryReader
         // Keeps an existing c_RE8 so repeated c_YXB calls reuse it.
         if (c_RE8 == null)
         {
-            c_RE8 = new HeaderFooterStoryIterator(c_PE8.c_W07);
+            c_RE8 = new HeaderFooterStoryIterator(c_PE8.Tables);
         }
     }
 

@@ -80,14 +80,14 @@ internal class HeaderStoryWriter : StoryWriter
     //在当前文件结构中增加指定的长度
     protected override void c_ZN8(int length)
     {
-        c_PE8.c_V07.c_G85 += length;
+        c_PE8.FileInfo.c_G85 += length;
     }
 
 
     protected override void c_NE8()
     {
         base.c_NE8();
-        int rowCount = c_PE8.c_W07.c_XC8;
+        int rowCount = c_PE8.Tables.c_XC8;
         //表头长度+数据长度+文件结尾长度（1）
         c_PE8.c_VGX.HeaderPositions = new int[HeaderLength + rowCount * 6 + 1];
         ResetHeader();

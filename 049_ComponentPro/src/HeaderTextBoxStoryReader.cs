@@ -16,7 +16,7 @@ internal class HeaderTextBoxStoryReader : StoryReader
 	/// </summary>
 	protected override void c_LN8()
     {
-        c_RE8 = new HeaderTextBoxStoryIterator(c_PE8.c_W07);
+        c_RE8 = new HeaderTextBoxStoryIterator(c_PE8.Tables);
         base.c_LN8();
     }
 

@@ -22,7 +22,7 @@ internal class HeaderTextBoxStoryWriter : TextBoxStoryWriter
 
     protected override void c_ZN8(int length)
     {
-        c_PE8.c_V07.c_L85 += length;
+        c_PE8.FileInfo.c_L85 += length;
     }
 
     /// <summary>
@@ -49,7 +49,7 @@ internal class HeaderTextBoxStoryWriter : TextBoxStoryWriter
         }
         c_PE8.c_VGX.TextBoxes.c_WC7(StoryType.C, cpRecord, tbfRecord, c_JO8);
 
-        c_JO8 = c_PE8.c_V07.c_L85; //设置此索引为下一个CP值的偏移量
+        c_JO8 = c_PE8.FileInfo.c_L85; //设置此索引为下一个CP值的偏移量
         c_KO8++;
     }
 }

@@ -13,7 +13,7 @@ internal class SttbfFfn
     /// <summary>
     /// Gets or sets the number of fonts; setting it makes room for as many records, keeping those that fit.
     /// </summary>
-    internal int c_VUO
+    internal int FontCount
     {
         get { return fonts.Length; }
         set { Array.Resize(ref fonts, value); }
@@ -22,7 +22,7 @@ internal class SttbfFfn
     /// <summary>
     /// Gets the fonts.
     /// </summary>
-    internal Ffn[] c_TJ6
+    internal Ffn[] Fonts
     {
         get { return fonts; }
     }

@@ -3,8 +3,8 @@ using System.IO;
 
 /// <summary>
 /// The style sheet information of a .doc file (STSHI, after its 2-byte length at the start of the style sheet in the
-/// table stream): the number of styles (c_D4W), the default fonts for ASCII, East Asian and other text (c_G06) and
-/// for complex scripts (c_H06), and the rest of the record kept as read, so that it is written back unchanged.
+/// table stream): the number of styles (c_D4W), the default fonts for ASCII, East Asian and other text (DefaultFonts) and
+/// for complex scripts (DefaultComplexFont), and the rest of the record kept as read, so that it is written back unchanged.
 /// </summary>
 internal class StyleSheetInformation
 {
@@ -63,7 +63,7 @@ internal class StyleSheetInformation
     /// <summary>
     /// Gets or sets the default fonts (indexes into the font table) for ASCII, East Asian and other text.
     /// </summary>
-    internal ushort[] c_G06
+    internal ushort[] DefaultFonts
     {
         get { return fonts; }
         set { fonts = value; }
@@ -72,7 +72,7 @@ internal class StyleSheetInformation
     /// <summary>
     /// Gets or sets the default font for complex scripts (0 when the record is too short to hold it; not kept then).
     /// </summary>
-    internal ushort c_H06
+    internal ushort DefaultComplexFont
     {
         get { return data.Length >= ComplexFontOffset + 2 ? BitConverter.ToUInt16(data, ComplexFontOffset) : (ushort)0; }
         set

@@ -25,7 +25,7 @@ internal class TableLoadData
     /// <summary>
     /// Obtém o header da tabela atual.
     /// </summary>
-    internal Fib c_V07
+    internal Fib FileInfo
     {
         get
         {
@@ -45,7 +45,7 @@ internal class TableLoadData
     /// <summary>
     /// Obtém a lista de tabelas da tabela atual.
     /// </summary>
-    internal DocTextStream c_W07
+    internal DocTextStream Tables
     {
         get
         {
@@ -55,7 +55,7 @@ internal class TableLoadData
     /// <summary>
     /// Obtém o PLCF da tabela atual.
     /// </summary>
-    internal c_MAB c_X07
+    internal c_MAB Plcf
     {
         get
         {

@@ -448,9 +448,9 @@ using System.Collections.Generic;
 			defaultFonts[2] = (ushort)source.GetFontIndex(defaultOtherFont);
 		}
 		if(defaultComplexFont != null) {
-			StyleSheetInfo.c_H06 = (ushort)source.GetFontIndex(defaultComplexFont);
+			StyleSheetInfo.DefaultComplexFont = (ushort)source.GetFontIndex(defaultComplexFont);
 		}
-		StyleSheetInfo.c_G06 = defaultFonts;
+		StyleSheetInfo.DefaultFonts = defaultFonts;
 		BuildFontTable(source);
 	}
 	internal void Clear() {
@@ -537,8 +537,8 @@ using System.Collections.Generic;
 	}
 	private void BuildFontTable(StyleSheet source) {
 		SttbfFfn table = new SttbfFfn();
-		table.c_VUO = source.c_QCX.Count;
-		for(int i = 0,count = table.c_TJ6.Length;i < count;i++) {
+		table.FontCount = source.c_QCX.Count;
+		for(int i = 0,count = table.Fonts.Length;i < count;i++) {
 			Ffn font = new Ffn();
 			if(source.c_LTW.ContainsKey(source.c_QCX[i])) {
 				font.c_KJ6 = source.c_LTW[source.c_QCX[i]];
@@ -548,7 +548,7 @@ using System.Collections.Generic;
 			font.c_XOO = true;
 			font.c_EJ6 = 1;
 			font.c_NCE = 400;
-			table.c_TJ6[i] = font;
+			table.Fonts[i] = font;
 		}
 		Fonts = table;
 	}
@@ -583,17 +583,17 @@ using System.Collections.Generic;
 	private void ReadStyleSheet(Stream stream) {
 		long end = ReadStyleSheetInfo(stream);
 		ReadStyles(stream,end);
-		if(StyleSheetInfo.c_G06[0] < fonts.c_TJ6.Length) {
-			defaultAsciiFont = fonts.c_TJ6[StyleSheetInfo.c_G06[0]].c_VUN;
+		if(StyleSheetInfo.DefaultFonts[0] < fonts.Fonts.Length) {
+			defaultAsciiFont = fonts.Fonts[StyleSheetInfo.DefaultFonts[0]].c_VUN;
 		}
-		if(StyleSheetInfo.c_G06[1] < fonts.c_TJ6.Length) {
-			defaultEastAsianFont = fonts.c_TJ6[StyleSheetInfo.c_G06[1]].c_VUN;
+		if(StyleSheetInfo.DefaultFonts[1] < fonts.Fonts.Length) {
+			defaultEastAsianFont = fonts.Fonts[StyleSheetInfo.DefaultFonts[1]].c_VUN;
 		}
-		if(StyleSheetInfo.c_G06[2] < fonts.c_TJ6.Length) {
-			defaultOtherFont = fonts.c_TJ6[StyleSheetInfo.c_G06[2]].c_VUN;
+		if(StyleSheetInfo.DefaultFonts[2] < fonts.Fonts.Length) {
+			defaultOtherFont = fonts.Fonts[StyleSheetInfo.DefaultFonts[2]].c_VUN;
 		}
-		if(StyleSheetInfo.c_H06 < fonts.c_TJ6.Length) {
-			defaultComplexFont = fonts.c_TJ6[StyleSheetInfo.c_H06].c_VUN;
+		if(StyleSheetInfo.DefaultComplexFont < fonts.Fonts.Length) {
+			defaultComplexFont = fonts.Fonts[StyleSheetInfo.DefaultComplexFont].c_VUN;
 		}
 		if(string.IsNullOrEmpty(defaultAsciiFont)) {
 			defaultAsciiFont = "Times New Roman";

@@ -15,7 +15,7 @@ internal class TextBoxStoryReader : StoryReader
     /// </summary>
     protected override void c_LN8()
     {
-        c_RE8 = new TextBoxStoryIterator(c_PE8.c_W07);
+        c_RE8 = new TextBoxStoryIterator(c_PE8.Tables);
         base.c_LN8();
     }
 

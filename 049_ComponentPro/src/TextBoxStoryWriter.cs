@@ -54,7 +54,7 @@ internal class TextBoxStoryWriter : StoryWriter
     //在当前文件结构中增加指定的长度
     protected override void c_ZN8(int length)
     {
-        c_PE8.c_V07.c_M85 += length;
+        c_PE8.FileInfo.c_M85 += length;
     }
 
 
@@ -85,7 +85,7 @@ internal class TextBoxStoryWriter : StoryWriter
         }
         c_PE8.c_VGX.TextBoxes.c_WC7(StoryType.A, cpRecord, tbfRecord, c_JO8);
 
-        c_JO8 = c_PE8.c_V07.c_M85; //设置此索引为下一个CP值的偏移量
+        c_JO8 = c_PE8.FileInfo.c_M85; //设置此索引为下一个CP值的偏移量
         c_KO8++;
     }
 }

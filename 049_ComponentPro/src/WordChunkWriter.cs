@@ -865,18 +865,18 @@ internal class WordChunkWriter
     {
 
         ComponentPro.Word.ShapeObject shapeObject = new ComponentPro.Word.ShapeObject(document);
-        shapeObject.c_WDX = reader.c_ADX();
+        shapeObject.ShapeAddress = reader.c_ADX();
         ApplyCharacterFormat(reader, shapeObject.c_FLW);
         if (reader is HeaderStoryReader)
         {
-            shapeObject.c_XDX = true;
+            shapeObject.IsInHeaderFooter = true;
         }
         // The shape object is added only when its id is in the shape table; otherwise it is
         // dropped.
-        if (document.c_QWW.c_N6W.ContainsKey(shapeObject.c_WDX.c_RZW))
+        if (document.c_QWW.c_N6W.ContainsKey(shapeObject.ShapeAddress.c_RZW))
         {             
                 CurrentParagraph.Items.Add(shapeObject);
-                ProcessShapeChildren(document.c_QWW.c_N6W[shapeObject.c_WDX.c_RZW], shapeObject);
+                ProcessShapeChildren(document.c_QWW.c_N6W[shapeObject.ShapeAddress.c_RZW], shapeObject);
         }
       
     }
@@ -1057,7 +1057,7 @@ internal class WordChunkWriter
             {
                 if (CurrentParagraph.Items.Count > 0)
                 {
-                    if (CurrentParagraph.c_ZEX == ActiveField)
+                    if (CurrentParagraph.LastItem == ActiveField)
                     {
                         AppendFieldSeparator(reader);
                     }

@@ -244,7 +244,7 @@ namespace ComponentPro.Word.Tests
                 stream.Position = fib.c_GA6;
                 SttbfFfn fonts = new SttbfFfn();
                 fonts.c_ZCC(stream, fib.c_HA6);
-                Ffn serif = fonts.c_TJ6.Single(f => f.c_VUN == "Liberation Serif");
+                Ffn serif = fonts.Fonts.Single(f => f.c_VUN == "Liberation Serif");
                 Assert.Equal("Times New Roman", serif.c_KJ6);
                 Assert.True(serif.c_XOO);
                 Assert.Equal(400, serif.c_NCE);
@@ -252,7 +252,7 @@ namespace ComponentPro.Word.Tests
                 stream.Position = fib.c_D95;
                 ushort length = BinaryRecord.c_DEG(stream);
                 StyleSheetInformation info = new StyleSheetInformation(stream, length);
-                Assert.Equal("Times New Roman", fonts.c_TJ6[info.c_G06[0]].c_VUN);
+                Assert.Equal("Times New Roman", fonts.Fonts[info.DefaultFonts[0]].c_VUN);
 
                 MemoryStream written = new MemoryStream();
                 fonts.c_CBC(written);

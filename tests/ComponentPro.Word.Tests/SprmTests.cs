@@ -71,7 +71,7 @@ namespace ComponentPro.Word.Tests
                             boldRuns++;
                         if (chpx.c_NY2.c_S3W(0x4A4F))
                         {
-                            fontNames.Add(fonts.c_TJ6[chpx.c_QU5].c_VUN);
+                            fontNames.Add(fonts.Fonts[chpx.c_QU5].c_VUN);
                             Assert.Equal((ushort)32, chpx.c_NY2.GetUInt16(0x4A43, 0));
                         }
                     }
@@ -179,13 +179,13 @@ namespace ComponentPro.Word.Tests
                     FontFamilyName font = new FontFamilyName();
                     font.c_ZCC(table, position, length);
                     names.Add(font.FontName);
-                    Assert.Equal(fonts.c_TJ6[i].c_KJ6 ?? "", font.AlternateName ?? "");
+                    Assert.Equal(fonts.Fonts[i].c_KJ6 ?? "", font.AlternateName ?? "");
                     byte[] written = new byte[length];
                     Assert.Equal(length, font.c_CBC(written, 0));
                     Assert.Equal(table.Skip(position).Take(length).ToArray(), written);
                     position += length;
                 }
-                Assert.Equal(fonts.c_TJ6.Select(f => f.c_VUN), names);
+                Assert.Equal(fonts.Fonts.Select(f => f.c_VUN), names);
                 Assert.Contains("Liberation Mono", names);
             }
         }

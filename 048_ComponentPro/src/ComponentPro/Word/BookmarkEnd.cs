@@ -62,14 +62,14 @@ namespace ComponentPro.Word
 #endif
 
         /// <summary>
-        /// With c_UNW set, registration is deferred until c_XNW. Otherwise the end registers with
+        /// With IsOutsideDocument set, registration is deferred until c_XNW. Otherwise the end registers with
         /// the document's bookmarks at once.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 Document.Bookmarks.OnBookmarkEndAdded(this);
                 m_pendingRegistration = false;
@@ -85,7 +85,7 @@ namespace ComponentPro.Word
         internal override void c_WPW()
         {
             base.c_WPW();
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 var bookmarks = Document.Bookmarks;
                 Bookmark bookmark = bookmarks.FindByName(Name);
@@ -135,7 +135,7 @@ namespace ComponentPro.Word
         {
             base.c_XT1(reader);
             // The stored name is taken as it is, without going through c_YYM again. It is
-            // registered right away, whatever c_UNW says.
+            // registered right away, whatever IsOutsideDocument says.
             m_name = reader.c_YHE("BookmarkName");
             Document.Bookmarks.OnBookmarkEndAdded(this);
             // The flag is written only when true, so a missing key leaves it false.

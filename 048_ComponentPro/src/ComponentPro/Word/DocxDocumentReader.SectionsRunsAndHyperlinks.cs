@@ -145,10 +145,10 @@ namespace ComponentPro.Word {
 			}
 
 			if(IsEqualWidth(reader) == false) {
-				section.Columns.c_CNW.PageSetup.c_KJY = false;
+				section.Columns.OwnerSection.PageSetup.c_KJY = false;
 				c_J0Z(reader, new c_VXA(ReadColumn), section);
 			} else {
-				section.Columns.c_CNW.PageSetup.c_KJY = true;
+				section.Columns.OwnerSection.PageSetup.c_KJY = true;
 				ReadEqualColumns(reader, section);
 			}
 		}

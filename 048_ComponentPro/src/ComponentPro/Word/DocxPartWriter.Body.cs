@@ -91,8 +91,8 @@ namespace ComponentPro.Word
             this.c_BB0(paragraph);
             #region 可以跳过的段落
 
-            // A paragraph is left out only when its text is empty and c_KVW is set.
-            if (paragraph.Text == string.Empty && paragraph.c_KVW)
+            // A paragraph is left out only when its text is empty and IsEmptiedByMerge is set.
+            if (paragraph.Text == string.Empty && paragraph.IsEmptiedByMerge)
             {
                 return;
             }
@@ -357,7 +357,7 @@ namespace ComponentPro.Word
                         c_VNY = (this.c_CYY(item.OwnerParagraph) as HeaderFooter).c_RJA;
                         c_WNY = true;
                     }
-                    TextBoxList a_shapes = (item as mod.ShapeObject).c_Z0W;
+                    TextBoxList a_shapes = (item as mod.ShapeObject).TextBoxes;
                     this.c_RB0(a_shapes);
                     c_WNY = false;
                     break;

@@ -392,7 +392,7 @@ namespace ComponentPro.Word
                 {
                     c_VGR.WriteStartElement("sym", WordNamespace);
                     c_VGR.WriteAttributeString("w", "char", WordNamespace, "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
-                    c_VGR.WriteAttributeString("w", "font", WordNamespace, footnote.c_RJX);
+                    c_VGR.WriteAttributeString("w", "font", WordNamespace, footnote.SymbolFontName);
                     c_VGR.WriteEndElement();
                 }
                 else if (footnote.CustomMarker != string.Empty)

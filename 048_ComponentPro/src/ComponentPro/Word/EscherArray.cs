@@ -257,7 +257,7 @@ namespace ComponentPro.Word
                     if (((ShapeContainerRecord)this).c_H0W.c_QE7 != null || ((ShapeContainerRecord)this).c_K0W.c_GXA == c_BAB.YC)
                         if (bookmarks.Count > 0)
                         {
-                            bookmarks[bookmark_recno].c_YUW = data.c_SZW;
+                            bookmarks[bookmark_recno].ShapeId = data.c_SZW;
                             bookmark_recno = bookmark_recno + 1;
                         }
         }

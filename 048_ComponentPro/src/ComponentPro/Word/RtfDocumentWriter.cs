@@ -39,8 +39,8 @@ namespace ComponentPro.Word
                 Paragraph paragraph = node as Paragraph;
                 if (paragraph != null)
                 {
-                    // A paragraph the merge removed (c_KVW, left empty) is not written, as in the .doc and .docx writers.
-                    if (!paragraph.c_KVW || paragraph.Text != string.Empty)
+                    // A paragraph the merge removed (IsEmptiedByMerge, left empty) is not written, as in the .doc and .docx writers.
+                    if (!paragraph.IsEmptiedByMerge || paragraph.Text != string.Empty)
                         WriteParagraph(writer, paragraph, inTable);
                     continue;
                 }

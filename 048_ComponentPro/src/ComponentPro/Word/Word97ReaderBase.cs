@@ -438,7 +438,7 @@ namespace ComponentPro.Word
 						}
 					} else {
 						//是单元内的段落 
-						if( Array.BinarySearch( c_PE8.c_VGX.Sections.c_EZ5 , c_BCX ) > 0 && c_BCX != c_PE8.c_V07.c_E85 ) {
+						if( Array.BinarySearch( c_PE8.c_VGX.Sections.c_EZ5 , c_BCX ) > 0 && c_BCX != c_PE8.FileInfo.c_E85 ) {
 							//是单元
 							//最后一个单元跟后续结束符是在同一个PCE中 
 							c_DH8 = ReaderElementType.C ;
@@ -454,11 +454,11 @@ namespace ComponentPro.Word
 					c_DH8 = ReaderElementType.H ;
 					break ;
 				case '\f':
-					int[] fcClx = c_PE8.c_W07.c_H77.Sections.c_EZ5;
+					int[] fcClx = c_PE8.Tables.c_H77.Sections.c_EZ5;
 					// The '\f' is classed as C when the next piece boundary, converted back,
 					// equals the stream position. Otherwise it is D.
 					int pos = fcClx[ ( c_RE8 as MainSectionIterator ).c_B77 + 1 ];
-					uint cpPos = c_PE8.c_W07.c_H77.GetFileOffset( ( uint )pos );
+					uint cpPos = c_PE8.Tables.c_H77.GetFileOffset( ( uint )pos );
 					
 					if( cpPos == c_LE8.c_D57.Position ) {
 						c_DH8 = ReaderElementType.C ;
@@ -1216,7 +1216,7 @@ namespace ComponentPro.Word
         /// Word版本的判断
         /// </summary>
         private DocumentVersion GetDocumentVersion() {
-			int fib  = c_PE8.c_V07.c_JB6 ;
+			int fib  = c_PE8.FileInfo.c_JB6 ;
 			// A FIB below 544 maps to Word97, exactly 544 to Word2000, up to 594 to Word2002, up
 			// to 616 to Word2003, and anything higher to Word2007.
 			if( fib < FibWord2000 ) {

@@ -2479,12 +2479,12 @@ namespace ComponentPro.Word
         /// </summary>
         private void ImportShape(WordDocument targetDoc, ShapeObject shape)
         {
-            int num = shape.c_WDX.c_RZW;
-            StoryType blip = shape.c_XDX ? StoryType.C : StoryType.A;
+            int num = shape.ShapeAddress.c_RZW;
+            StoryType blip = shape.IsInHeaderFooter ? StoryType.C : StoryType.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {
-                shape.c_WDX.c_RZW = this.shapeIndex;
+                shape.ShapeAddress.c_RZW = this.shapeIndex;
             }
         }
         /// <summary>

@@ -148,7 +148,7 @@ namespace Word.Support {
         }
 
         public bool c_YTD {
-            get { return c_PE8.c_V07.c_T57; }
+            get { return c_PE8.FileInfo.c_T57; }
         }
 
         internal byte[] c_S5W {
@@ -193,14 +193,14 @@ namespace Word.Support {
             }
             // Set before any reading, so a header that fails part-way still blocks a second call.
             headerRead = true;
-            c_PE8.c_V07.c_TYB(c_LE8.c_D57);
-            if (c_PE8.c_V07.c_Y47) {
+            c_PE8.FileInfo.c_TYB(c_LE8.c_D57);
+            if (c_PE8.FileInfo.c_Y47) {
                 throw new NotImplementedException("Complex format is not supported");
             }
             // Has to run before the encryption check, because the decryptor below reads the
             // streams that this call prepares.
-            c_LE8.SelectTableStream(c_PE8.c_V07.c_TE8);
-            if (c_PE8.c_V07.c_T57) {
+            c_LE8.SelectTableStream(c_PE8.FileInfo.c_TE8);
+            if (c_PE8.FileInfo.c_T57) {
                 // With no NeedPassword subscriber an encrypted file cannot be opened, so the
                 // failure is reported before any decryption starts.
                 if (needPassword == null) {
@@ -208,7 +208,7 @@ namespace Word.Support {
                 }
                 // With several subscribers, only the return value of the last handler is used.
                 string password = needPassword();
-                DocRc4Encryption decryptor = new DocRc4Encryption(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.c_V07);
+                DocRc4Encryption decryptor = new DocRc4Encryption(c_LE8.c_C57, c_LE8.c_D57, c_LE8.c_ZCG, c_PE8.FileInfo);
                 bool passwordValid = decryptor.CheckPassword(password);
                 if (passwordValid) {
                     decryptor.Decrypt();
@@ -224,14 +224,14 @@ namespace Word.Support {
             // Fonts are registered before styles because the character formats built for styles
             // take the font table as input.
             ReadFontsAndStyles();
-            c_PE8.c_W07.c_TYB(c_LE8.c_D57);
+            c_PE8.Tables.c_TYB(c_LE8.c_D57);
             c_YE8();
             c_ZE8();
             UpdateSectionProperties();
             ReadDocumentProperties();
             // A zero length means the document has no such table, and c_QWW stays unset.
-            if (c_PE8.c_V07.c_WC6 != 0) {
-                c_QWW = new c_D8A(c_LE8.c_C57, c_LE8.c_D57, c_PE8.c_V07.c_VC6, c_PE8.c_V07.c_WC6);
+            if (c_PE8.FileInfo.c_WC6 != 0) {
+                c_QWW = new c_D8A(c_LE8.c_C57, c_LE8.c_D57, c_PE8.FileInfo.c_VC6, c_PE8.FileInfo.c_WC6);
             }
             c_RE8.c_N77();
             // Leaves the main stream at RangeStart, where element reading starts.
@@ -606,7 +606,7 @@ namespace Word.Support {
             sectionProperties = new c_T5A();
             base.c_NE8();
             c_PE8 = new TableLoadData(c_LE8);
-            c_RE8 = new MainSectionIterator(c_PE8.c_W07);
+            c_RE8 = new MainSectionIterator(c_PE8.Tables);
             c_Z1M = StoryType.A;
             c_EG8 = 0;
             c_FG8 = 0;
@@ -635,7 +635,7 @@ namespace Word.Support {
         private void ReadFontsAndStyles() {
             c_FDB info = c_PE8.c_VGX;
             StyleSheetInformation defaults = info.StyleSheetInfo;
-            Ffn[] fonts = info.Fonts.c_TJ6;
+            Ffn[] fonts = info.Fonts.Fonts;
             string[] fontNames = new string[fonts.Length];
             for (int i = 0, count = fontNames.Length; i < count; i++) {
                 fontNames[i] = fonts[i].c_VUN;
@@ -651,9 +651,9 @@ namespace Word.Support {
                 // A character format whose font is 65535 (with c_P4W at 4095) uses the defaults;
                 // all three font slots are taken from StyleSheetInfo.
                 if (source.c_A16 != null && source.c_A16.c_QU5 == 65535 && source.c_P4W == 4095) {
-                    source.c_A16.c_QU5 = defaults.c_G06[0];
-                    source.c_A16.c_U73 = defaults.c_G06[1];
-                    source.c_A16.c_V73 = defaults.c_G06[2];
+                    source.c_A16.c_QU5 = defaults.DefaultFonts[0];
+                    source.c_A16.c_U73 = defaults.DefaultFonts[1];
+                    source.c_A16.c_V73 = defaults.DefaultFonts[2];
                 }
                 if (source.c_TWX != null) {
                     StyleSheetStyle style = c_MTW.AddStyleAt(i, source.c_TWX);

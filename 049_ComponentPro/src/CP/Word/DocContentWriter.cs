@@ -195,7 +195,7 @@ namespace CP.Word
             get
             {
                 if (c_ZP8 == null)
-                    c_ZP8 = new BinaryWriter(c_LE8.c_D57, c_PE8.c_V07.c_D3B);
+                    c_ZP8 = new BinaryWriter(c_LE8.c_D57, c_PE8.FileInfo.c_D3B);
                 return c_ZP8;
             }
         }
@@ -692,7 +692,7 @@ namespace CP.Word
                 this.c_UP8 = (int)c_LE8.c_ZCG.Position;
                 this.c_G4A.c_UXW = this.c_UP8;
                 this.c_G4A.c_DY2 = true;
-                this.c_PE8.c_X07.c_CWW(picture, height, width);
+                this.c_PE8.Plcf.c_CWW(picture, height, width);
                 c_EVW(ReaderElementType.G);
                 this.c_G4A.c_DY2 = false;
             }
@@ -800,7 +800,7 @@ namespace CP.Word
             this.c_G4A.c_DY2 = true;
             // c_UP8 now holds the value returned by c_ZT7, not the stream offset that was stored
             // in c_UXW.
-            this.c_UP8 = this.c_PE8.c_X07.c_ZT7(format);
+            this.c_UP8 = this.c_PE8.Plcf.c_ZT7(format);
             c_EVW(ReaderElementType.G);
             this.c_G4A.c_DY2 = false;
             this.c_QXW();
@@ -812,22 +812,22 @@ namespace CP.Word
         {
             int newId = -1;
             EscherContainerRecord shape;
-            if (this.c_QWW.c_N6W.ContainsKey(shapeObject.c_WDX.c_RZW))
+            if (this.c_QWW.c_N6W.ContainsKey(shapeObject.ShapeAddress.c_RZW))
             {
-                shape = this.c_QWW.c_N6W[shapeObject.c_WDX.c_RZW];
-                TextBoxList shapeData = shapeObject.c_Z0W;
+                shape = this.c_QWW.c_N6W[shapeObject.ShapeAddress.c_RZW];
+                TextBoxList shapeData = shapeObject.TextBoxes;
                 this.c_YP8 = 0;
                 // The id counters are passed by ref, so the copied shape takes fresh ids and the
                 // counters move past them.
                 shape.c_HE7(shapeData, ref this.c_GO8, ref this.c_HO8, ref this.m_shapeIdBase, ref this.c_YP8);
                 newId = shape.c_RE7();
-                shapeObject.c_WDX.c_RZW = newId;
+                shapeObject.ShapeAddress.c_RZW = newId;
 
                 this.c_QWW.c_EG7(shape);
             }
 
             int position = c_L2W();
-            this.c_PE8.c_VGX.TextBoxes.c_VC7(shapeObject.c_WDX, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.c_VC7(shapeObject.ShapeAddress, c_Z1M, position);
             // The value 0x08 after the para chr is used to insert an inline shape-
             // currently sidelog,watermark and others.
             c_EVW(ReaderElementType.H);
@@ -847,7 +847,7 @@ namespace CP.Word
                 int position = (int)c_LE8.c_ZCG.Position;
                 this.c_UP8 = position;
                 this.c_G4A.c_UXW = this.c_UP8;
-                this.c_UP8 = this.c_PE8.c_X07.c_YT7(inlineShape);
+                this.c_UP8 = this.c_PE8.Plcf.c_YT7(inlineShape);
                 // When c_YT7 reports no change in position, the stream is moved on by one byte, so
                 // the next shape's offset differs from this one.
                 if (position == this.c_UP8)
@@ -950,7 +950,7 @@ namespace CP.Word
                 // Writes the encoded bytes, then the character format at the new position, then
                 // advances the count by the number of characters. The byte count may differ from
                 // the character count.
-                byte[] bytes = this.c_PE8.c_V07.c_D3B.GetBytes(text);
+                byte[] bytes = this.c_PE8.FileInfo.c_D3B.GetBytes(text);
                 this.c_LE8.c_D57.Write(bytes, 0, bytes.Length);
                 this.c_YC8(false);
                 this.c_ZN8(text.Length);
@@ -969,7 +969,7 @@ namespace CP.Word
             }
             // The format record is keyed by the stream position after the written text, so it ends
             // the run just written.
-            this.c_PE8.c_W07.c_YC8((uint)(this.c_LE8.c_D57.Position), format);
+            this.c_PE8.Tables.c_YC8((uint)(this.c_LE8.c_D57.Position), format);
         }
 
         protected void c_ZC8()
@@ -977,13 +977,13 @@ namespace CP.Word
             MemoryStream stream = this.c_LE8.c_D57;
             FkpParagraphProperties paragraphFormat = new FkpParagraphProperties(this.c_PL8.c_SP6());
             paragraphFormat.Header = (ushort)this.c_DUW;
-            this.c_PE8.c_W07.c_ZC8((uint)(stream.Position), paragraphFormat, this.c_LE8.c_ZCG);
+            this.c_PE8.Tables.c_ZC8((uint)(stream.Position), paragraphFormat, this.c_LE8.c_ZCG);
         }
 
         protected void c_FWW(char character)
         {
             MemoryStream stream = this.c_LE8.c_D57;
-            byte[] bytes = this.c_PE8.c_V07.c_D3B.GetBytes(character.ToString());
+            byte[] bytes = this.c_PE8.FileInfo.c_D3B.GetBytes(character.ToString());
             stream.Write(bytes, 0, bytes.Length);
         }
 
@@ -1014,7 +1014,7 @@ namespace CP.Word
             int offset = (int)(this.c_LE8.c_D57.Position - this.c_U77);
             // Character position = bytes written since c_U77 divided by bytes per character. For
             // example, 20 bytes at 2 bytes per character gives position 10.
-            return (int)(offset / this.c_PE8.c_V07.c_T77);
+            return (int)(offset / this.c_PE8.FileInfo.c_T77);
         }
 
         private void AssignShapeId(c_U7A shape)

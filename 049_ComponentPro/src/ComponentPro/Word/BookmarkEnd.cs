@@ -66,9 +66,9 @@ namespace ComponentPro.Word
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
-            // When c_UNW is set, registration is deferred to c_XNW instead of happening on
+            // When IsOutsideDocument is set, registration is deferred to c_XNW instead of happening on
             // insertion.
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 Document.Bookmarks.OnBookmarkEndAdded(this);
                 pendingRegistration = false;
@@ -84,7 +84,7 @@ namespace ComponentPro.Word
             base.c_WPW();
             // This only clears the end reference on the bookmark found by Name. The bookmark
             // itself stays in the collection until its BookmarkStart is removed.
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 Bookmark bookmark = Document.Bookmarks.FindByName(Name);
                 if (bookmark != null)
@@ -132,7 +132,7 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             // This sets the name directly, so no hyphen replacement is applied to loaded names.
             bookmarkName = reader.c_YHE("BookmarkName");
-            // Loading registers immediately, whatever the state of c_UNW.
+            // Loading registers immediately, whatever the state of IsOutsideDocument.
             Document.Bookmarks.OnBookmarkEndAdded(this);
             if (reader.HasAttribute("IsCellGroupBkmk"))
             {

@@ -80,8 +80,8 @@ namespace ComponentPro.Word
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
-            // When c_UNW is set, registration waits for c_XNW instead of happening on insertion.
-            if (!c_UNW)
+            // When IsOutsideDocument is set, registration waits for c_XNW instead of happening on insertion.
+            if (!IsOutsideDocument)
             {
                 Document.Bookmarks.OnBookmarkStartAdded(this);
                 pendingRegistration = false;
@@ -97,7 +97,7 @@ namespace ComponentPro.Word
             base.c_WPW();
             // Removing the start both clears the start reference and removes the whole bookmark
             // from the collection. Removing a BookmarkEnd only clears its end reference.
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 BookmarkCollection bookmarks = Document.Bookmarks;
                 Bookmark bookmark = bookmarks.FindByName(Name);
@@ -148,7 +148,7 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
             // The loaded name bypasses c_YYM, so hyphens are kept as read.
             bookmarkName = reader.c_YHE("BookmarkName");
-            // Loading registers immediately, whatever the state of c_UNW.
+            // Loading registers immediately, whatever the state of IsOutsideDocument.
             Document.Bookmarks.OnBookmarkStartAdded(this);
             if (reader.HasAttribute("IsCellGroupBkmk"))
             {

@@ -346,11 +346,11 @@ namespace ComponentPro.Word
             ProcessBodyItems((BodyItemCollection)textBox.Body.ChildNodes, false);
             if (writer is HeaderTextBoxStoryWriter)
             {
-                (writer as HeaderTextBoxStoryWriter).c_XUW(textBox.c_YUW);
+                (writer as HeaderTextBoxStoryWriter).c_XUW(textBox.ShapeId);
             }
             else
             {
-                (writer as TextBoxStoryWriter).c_ZUW(textBox.c_YUW);
+                (writer as TextBoxStoryWriter).c_ZUW(textBox.ShapeId);
             }
         }
         private void ProcessFootnotes()
@@ -443,10 +443,10 @@ namespace ComponentPro.Word
                     if (previous is Paragraph)
                     {
                         Paragraph paragraph = previous as Paragraph;
-                        // A paragraph flagged c_KVW with empty text is neither written nor
+                        // A paragraph flagged IsEmptiedByMerge with empty text is neither written nor
                         // followed by a paragraph mark. Every other paragraph gets its mark before
                         // the next item.
-                        if (!paragraph.c_KVW || !(paragraph.Text == string.Empty))//if not Empty
+                        if (!paragraph.IsEmptiedByMerge || !(paragraph.Text == string.Empty))//if not Empty
                         {
                             writer.c_EVW(ReaderElementType.B);
                         }
@@ -476,7 +476,7 @@ namespace ComponentPro.Word
                 {
                     //if current item is Paragraph then process it
                     Paragraph paragraph = previous as Paragraph;
-                    if (!paragraph.c_KVW || !(paragraph.Text == string.Empty))
+                    if (!paragraph.IsEmptiedByMerge || !(paragraph.Text == string.Empty))
                     {
                         ProcessParagraph(previous as Paragraph);
                         // The last paragraph of a body gets its paragraph mark and page break
@@ -1038,7 +1038,7 @@ namespace ComponentPro.Word
                     }
                 }
             }
-            textBox.c_YUW = shapeId;
+            textBox.ShapeId = shapeId;
             textBox.TextBoxFormat.c_C0W = (currentWriter as DocContentWriter).c_D0W;
 
             AddTextBox(textBox);
@@ -1095,16 +1095,16 @@ namespace ComponentPro.Word
             // boxes, because the two go into different sub-documents.
             if (currentWriter is HeaderStoryWriter)
             {
-                for (int i = 0, loopTo = shape.c_Z0W.Count; i < loopTo; i++)
+                for (int i = 0, loopTo = shape.TextBoxes.Count; i < loopTo; i++)
                 {
-                    HeaderTextBoxes.c_JEC(shape.c_Z0W[i]);
+                    HeaderTextBoxes.c_JEC(shape.TextBoxes[i]);
                 }
             }
             else
             {
-                for (int i = 0, loopTo = shape.c_Z0W.Count; i < loopTo; i++)
+                for (int i = 0, loopTo = shape.TextBoxes.Count; i < loopTo; i++)
                 {
-                    MainTextBoxes.c_JEC(shape.c_Z0W[i]);
+                    MainTextBoxes.c_JEC(shape.TextBoxes[i]);
                 }
             }
         }
@@ -1180,7 +1180,7 @@ namespace ComponentPro.Word
             textBox.TextBoxFormat.IsInHeaderFooter = Writer is HeaderStoryWriter ? true : false;
             PrepareItem(textBox);
             new c_BBB();
-            textBox.c_YUW = Writer.c_N1W(textBox.TextBoxFormat);
+            textBox.ShapeId = Writer.c_N1W(textBox.TextBoxFormat);
             AddTextBox(textBox);
         }
         private void AddTextBox(Word.TextBox textBox)

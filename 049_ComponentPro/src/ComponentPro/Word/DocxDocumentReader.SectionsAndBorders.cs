@@ -16,8 +16,8 @@ namespace ComponentPro.Word {
         void ReadBorders(XmlReader reader, INode node) {
             BorderCollection borders = null;
             if (node is Table)
-                if (c_GRX) borders = (node as Table).c_NXX.c_OZE.Borders;
-                else borders = (node as Table).c_BVX.c_OZE.Borders;
+                if (c_GRX) borders = (node as Table).PreviousXmlFormat.c_OZE.Borders;
+                else borders = (node as Table).XmlFormat.c_OZE.Borders;
             else if (node is TableRow)
                 if (c_ERX) borders = (node as TableRow).c_AYX.Borders;
                 else borders = (node as TableRow).RowFormat.Borders;
@@ -367,10 +367,10 @@ namespace ComponentPro.Word {
             if (separator != null && separator == "1")
                 section.PageSetup.c_HJY=true;
             if (HasEqualWidthColumns(reader)) {
-                section.Columns.c_CNW.PageSetup.c_KJY=true;
+                section.Columns.OwnerSection.PageSetup.c_KJY=true;
                 ReadEqualColumns(reader, section);
             } else {
-                section.Columns.c_CNW.PageSetup.c_KJY=false;
+                section.Columns.OwnerSection.PageSetup.c_KJY=false;
                 ReadColumnList(reader, section);
             }
         }

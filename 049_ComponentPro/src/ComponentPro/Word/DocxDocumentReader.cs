@@ -222,7 +222,7 @@ namespace ComponentPro.Word
             // element is used as the custom mark text.
             if (fontName != null && symbol != null)
             {
-                note.c_RJX = fontName;
+                note.SymbolFontName = fontName;
                 // Symbol codes in the private-use range are written with an "F0" prefix, as in
                 // "F0A7"; the leading prefix is dropped so the remaining two hex digits fit in a
                 // byte, giving 0xA7 ("F0F0" gives 0xF0).

@@ -756,7 +756,7 @@ namespace ComponentPro.Word
                     // The symbol is written as "F0" plus the code in upper-case hex. For example,
                     // SymbolCode 0x2A gives "F02A".
                     _writer.WriteAttributeString("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
-                    _writer.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.c_RJX);
+                    _writer.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.SymbolFontName);
                     _writer.WriteEndElement();
                 }
                 else if (footnote.CustomMarker != string.Empty && footnote.CustomMarker != "(")

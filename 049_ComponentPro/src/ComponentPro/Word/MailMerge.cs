@@ -1725,7 +1725,7 @@ namespace ComponentPro.Word
 		private void RemoveEmptyParagraph(Paragraph para)
 		{
 			if (para.Items.Count > 0 && para.Items[0] is MergeField)
-				para.c_KVW = true;
+				para.IsEmptiedByMerge = true;
 		}
 
 		private void RemoveEmptyParagraph(TableRow row)

@@ -171,13 +171,13 @@ namespace ComponentPro.Word
         /// True when the owner chain ends without reaching a Document node. A Document itself
         /// always gives false.
         /// </summary>
-        internal bool c_UNW
+        internal bool IsOutsideDocument
         {
             get
             {
                 if (NodeType == NodeType.Document)
                     return false;
-                return Owner == null || Owner.c_UNW;
+                return Owner == null || Owner.IsOutsideDocument;
             }
         }
         #endregion

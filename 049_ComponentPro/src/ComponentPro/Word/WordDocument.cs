@@ -3041,11 +3041,11 @@ namespace ComponentPro.Word
 
         private void _UpdateShapeObjectShapeId(WordDocument newDoc, ShapeObject shape)
         {
-            int oldId = shape.c_WDX.c_RZW;
-            StoryType containerType = shape.c_XDX ? StoryType.C : StoryType.A;
+            int oldId = shape.ShapeAddress.c_RZW;
+            StoryType containerType = shape.IsInHeaderFooter ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
-                shape.c_WDX.c_RZW = _shapeId;
+                shape.ShapeAddress.c_RZW = _shapeId;
         }
 
         /// <summary>

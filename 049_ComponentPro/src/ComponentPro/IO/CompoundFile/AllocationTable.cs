@@ -50,7 +50,7 @@ namespace ComponentPro.IO.CompoundFile
             if (stream == null)
                 throw new ArgumentNullException("stream");
 
-            dataStream = file.c_ATO;
+            dataStream = file.SourceStream;
             List<int> sectIds = dif.c_QBW;
 
             int sectSize = header.SectorSize;

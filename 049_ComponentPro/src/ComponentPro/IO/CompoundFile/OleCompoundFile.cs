@@ -87,7 +87,7 @@ internal class OleCompoundFile : IDisposable
     /// <summary>
     /// Gets the stream the file was read from.
     /// </summary>
-    public Stream c_ATO
+    public Stream SourceStream
     {
         get { return data; }
     }

@@ -524,13 +524,13 @@ namespace ComponentPro.Word.Deserialization
                         note.IsAutoNumbered = false;
                     }
 
-                    // A symbol marker also takes its symbol code, and c_RJX is looked up from the
+                    // A symbol marker also takes its symbol code, and SymbolFontName is looked up from the
                     // style sheet's c_QCX, indexed by the symbol's c_H1W.
                     if (state.c_EBX == ReaderElementType.T)
                     {
                         SymbolCharacter symbol = state.c_G4A.c_VAL;
                         note.SymbolCode = symbol.c_XKO;
-                        note.c_RJX = state.c_MTW.
+                        note.SymbolFontName = state.c_MTW.
                             c_QCX[( int ) symbol.c_H1W];
                     }
 
@@ -591,8 +591,8 @@ namespace ComponentPro.Word.Deserialization
             TextBox textBox = textBoxReader.GetTextBox( shapeId );
             if ( textBox != null )
             {
-                shape.c_XDX = false;
-                shape.c_Z0W.c_JEC( textBox );
+                shape.IsInHeaderFooter = false;
+                shape.TextBoxes.c_JEC( textBox );
             }
         }
 
@@ -622,12 +622,12 @@ namespace ComponentPro.Word.Deserialization
                 if ( state.c_WJX >= comment.Format.c_WJX
                     && state.c_WBX <= comment.Format.c_FCC )
                 {
-                    comment.CommentedItems.Add( paragraph.c_ZEX );
+                    comment.CommentedItems.Add( paragraph.LastItem );
                     return;
                 }
 
                 // 需要拆分 
-                if ( paragraph.c_ZEX is TextRange
+                if ( paragraph.LastItem is TextRange
                     && comment.Format.c_WJX <= state.c_WBX )
                 {
                     // Case 2: the paragraph starts before the comment and ends inside it. Example:
@@ -639,7 +639,7 @@ namespace ComponentPro.Word.Deserialization
                         SplitTextRange( paragraph, state.c_WJX,
                             comment.Format.c_WJX );
 
-                        comment.CommentedItems.Add( paragraph.c_ZEX );
+                        comment.CommentedItems.Add( paragraph.LastItem );
                         return;
                     }
                     else if ( state.c_WJX > comment.Format.c_WJX
@@ -648,7 +648,7 @@ namespace ComponentPro.Word.Deserialization
                         SplitTextRange( paragraph, state.c_WJX,
                             comment.Format.c_FCC );
 
-                        comment.CommentedItems.Add( paragraph.c_ZEX.PreviousSibling as ParagraphItem );
+                        comment.CommentedItems.Add( paragraph.LastItem.PreviousSibling as ParagraphItem );
                         return;
                     }
                     else if ( state.c_WJX < comment.Format.c_WJX
@@ -660,14 +660,14 @@ namespace ComponentPro.Word.Deserialization
                         SplitTextRange( paragraph, comment.Format.c_WJX,
                             comment.Format.c_FCC );
 
-                        comment.CommentedItems.Add( paragraph.c_ZEX.PreviousSibling as ParagraphItem );
+                        comment.CommentedItems.Add( paragraph.LastItem.PreviousSibling as ParagraphItem );
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Keeps the first (end - start) characters in the paragraph's c_ZEX TextRange and appends
+        /// Keeps the first (end - start) characters in the paragraph's LastItem TextRange and appends
         /// the rest as a new TextRange with the same character format. Nothing happens when end
         /// &lt;= start. The length must not exceed the text length, or Substring throws.
         /// </summary>
@@ -675,7 +675,7 @@ namespace ComponentPro.Word.Deserialization
         {
             if ( end > start )
             {
-                TextRange range = ( paragraph.c_ZEX as TextRange );
+                TextRange range = ( paragraph.LastItem as TextRange );
 
                 String text = range.Text;
 
@@ -883,8 +883,8 @@ namespace ComponentPro.Word.Deserialization
                 {
                     // This is true only for shapes inside headers and footers. The body reader
                     // sets false.
-                    shape.c_XDX = true;
-                    shape.c_Z0W.c_JEC( textBox );
+                    shape.IsInHeaderFooter = true;
+                    shape.TextBoxes.c_JEC( textBox );
                 }
             }
 

@@ -40,7 +40,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The section whose columns these are.
         /// </summary>
-        internal Section c_CNW
+        internal Section OwnerSection
         {
             get { return (Section)c_NLW; }
         }

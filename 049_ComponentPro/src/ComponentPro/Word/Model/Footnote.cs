@@ -58,7 +58,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The font of a symbol marker.
         /// </summary>
-        internal string c_RJX
+        internal string SymbolFontName
         {
             get { return symbolFontName; }
             set { symbolFontName = value ?? string.Empty; }
@@ -66,13 +66,13 @@ namespace ComponentPro.Word
 
         internal string c_BJX
         {
-            get { return c_RJX; }
+            get { return SymbolFontName; }
         }
 
         /// <summary>
         /// True when the marker is a symbol.
         /// </summary>
-        internal bool c_BP1
+        internal bool IsSymbolMarker
         {
             get { return !IsAutoNumbered && SymbolCode != 0; }
         }

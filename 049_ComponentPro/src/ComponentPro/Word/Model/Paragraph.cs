@@ -248,7 +248,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the last item, or null.
         /// </summary>
-        internal ParagraphItem c_ZEX
+        internal ParagraphItem LastItem
         {
             get { return items.Count > 0 ? items[items.Count - 1] : null; }
         }
@@ -256,7 +256,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Set on a paragraph a merge emptied, which the writers leave out while its text is empty.
         /// </summary>
-        internal bool c_KVW { get; set; }
+        internal bool IsEmptiedByMerge { get; set; }
 
         /// <summary>
         /// Tells whether the paragraph has no items.

@@ -140,7 +140,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The shape id the .doc writer gives the text box.
         /// </summary>
-        internal int c_YUW { get; set; }
+        internal int ShapeId { get; set; }
 
         /// <summary>
         /// The character format of the text box's run.

@@ -22,7 +22,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The shape's anchor record (FSPA: shape id, bounds, wrapping), made when first asked for.
         /// </summary>
-        internal FileShapeAddress c_WDX
+        internal FileShapeAddress ShapeAddress
         {
             get { return anchor ?? (anchor = new FileShapeAddress()); }
             set { anchor = value; }
@@ -31,7 +31,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// True when the shape is in a header or footer (its drawing is the header document's).
         /// </summary>
-        internal bool c_XDX { get; set; }
+        internal bool IsInHeaderFooter { get; set; }
 
         private TextBoxList textBoxes;
 
@@ -39,7 +39,7 @@ namespace ComponentPro.Word
         /// The text boxes the shape holds (the RTF reader adds them as it meets them; the writers walk them), made
         /// when first asked for.
         /// </summary>
-        internal TextBoxList c_Z0W
+        internal TextBoxList TextBoxes
         {
             get { return textBoxes ?? (textBoxes = new TextBoxList(Document)); }
         }

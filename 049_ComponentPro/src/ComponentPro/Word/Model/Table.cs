@@ -207,7 +207,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The table's properties that the DOCX reader kept as XML, written back as read.
         /// </summary>
-        internal XmlTableFormat c_BVX
+        internal XmlTableFormat XmlFormat
         {
             get { return xmlTableFormat ?? (xmlTableFormat = new XmlTableFormat(this)); }
         }
@@ -216,7 +216,7 @@ namespace ComponentPro.Word
         /// The table's properties before a tracked change (the DOCX reader's tblPrChange), kept apart from the
         /// current ones.
         /// </summary>
-        internal XmlTableFormat c_NXX
+        internal XmlTableFormat PreviousXmlFormat
         {
             get { return previousXmlTableFormat ?? (previousXmlTableFormat = new XmlTableFormat(this)); }
         }
