@@ -853,7 +853,7 @@ class ShapeOptionsRecord : EscherRecord {
 	}
 }
 
-class c_O9A : c_EWA<int, c_H8A> {
+class c_O9A : OrderedMap<int, c_H8A> {
 	public const int c_X53 = 0x0080;
 	public const uint c_V53 = 12700;
 	public const float c_QD3 = 0.75f;

@@ -54,7 +54,7 @@ internal class FieldCharacter
 /// </summary>
 internal class FieldTables
 {
-    private readonly c_EWA<StoryType, c_EWA<int, FieldCharacter>> stories = new c_EWA<StoryType, c_EWA<int, FieldCharacter>>();
+    private readonly OrderedMap<StoryType, OrderedMap<int, FieldCharacter>> stories = new OrderedMap<StoryType, OrderedMap<int, FieldCharacter>>();
 
     internal FieldTables()
     {
@@ -77,7 +77,7 @@ internal class FieldTables
             int[] positions = new int[count + 1];
             for (int i = 0; i <= count; i++)
                 positions[i] = reader.ReadInt32();
-            c_EWA<int, FieldCharacter> fields = new c_EWA<int, FieldCharacter>();
+            OrderedMap<int, FieldCharacter> fields = new OrderedMap<int, FieldCharacter>();
             for (int i = 0; i < count; i++)
             {
                 byte character = reader.ReadByte();
@@ -90,9 +90,9 @@ internal class FieldTables
     /// <summary>
     /// Gets a story's field characters by position, or null when it has none.
     /// </summary>
-    internal c_EWA<int, FieldCharacter> GetFieldCharacters(StoryType story)
+    internal OrderedMap<int, FieldCharacter> GetFieldCharacters(StoryType story)
     {
-        c_EWA<int, FieldCharacter> fields;
+        OrderedMap<int, FieldCharacter> fields;
         return stories.TryGetValue(story, out fields) ? fields : null;
     }
 
@@ -101,7 +101,7 @@ internal class FieldTables
     /// </summary>
     internal FieldCharacter GetFieldCharacter(StoryType story, int position)
     {
-        c_EWA<int, FieldCharacter> fields = GetFieldCharacters(story);
+        OrderedMap<int, FieldCharacter> fields = GetFieldCharacters(story);
         FieldCharacter field;
         return fields != null && fields.TryGetValue(position, out field) ? field : null;
     }
@@ -111,9 +111,9 @@ internal class FieldTables
     /// </summary>
     internal void SetFieldCharacter(StoryType story, FieldCharacter field, int position)
     {
-        c_EWA<int, FieldCharacter> fields = GetFieldCharacters(story);
+        OrderedMap<int, FieldCharacter> fields = GetFieldCharacters(story);
         if (fields == null)
-            stories[story] = fields = new c_EWA<int, FieldCharacter>();
+            stories[story] = fields = new OrderedMap<int, FieldCharacter>();
         fields[position] = field;
     }
 
@@ -126,7 +126,7 @@ internal class FieldTables
         BinaryWriter writer = new BinaryWriter(stream);
         foreach (StoryType story in Stories)
         {
-            c_EWA<int, FieldCharacter> fields = GetFieldCharacters(story);
+            OrderedMap<int, FieldCharacter> fields = GetFieldCharacters(story);
             int start = (int)stream.Position;
             if (fields != null && fields.Count > 0)
             {

@@ -1000,7 +1000,7 @@ namespace ComponentPro.Word
         private int GetControlLength(int start, int end)
         {
             int length = end - start;
-            c_EWA<int, FieldCharacter> plcf = c_PE8.c_VGX.FieldTables.GetFieldCharacters(c_Z1M);
+            OrderedMap<int, FieldCharacter> plcf = c_PE8.c_VGX.FieldTables.GetFieldCharacters(c_Z1M);
             if (plcf != null)
             {
                 int cp = c_BCX;

@@ -12,14 +12,14 @@ namespace ComponentPro.Word
     internal class c_Z7A : BinaryRecord
     {
         Stream documentStream;//文档流
-        c_EWA<StoryType, c_EWA<int, FileShapeAddress>> shapeAnchors;
-        c_EWA<StoryType, c_EWA<int, TextBoxEntry>> textBoxes;
-        c_EWA<StoryType, c_EWA<int, c_D4A>> textBoxBreaks;
+        OrderedMap<StoryType, OrderedMap<int, FileShapeAddress>> shapeAnchors;
+        OrderedMap<StoryType, OrderedMap<int, TextBoxEntry>> textBoxes;
+        OrderedMap<StoryType, OrderedMap<int, c_D4A>> textBoxBreaks;
         int mainLastPosition;
         int headerLastPosition;
         int headerTextBoxEnd;
 
-        internal c_EWA<int, FileShapeAddress> c_QC7
+        internal OrderedMap<int, FileShapeAddress> c_QC7
         {
             get
             {
@@ -31,7 +31,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_EWA<int, TextBoxEntry> c_ZMX
+        internal OrderedMap<int, TextBoxEntry> c_ZMX
         {
             get
             {
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_EWA<int, c_D4A> c_RC7
+        internal OrderedMap<int, c_D4A> c_RC7
         {
             get
             {
@@ -55,7 +55,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_EWA<int, FileShapeAddress> c_SC7
+        internal OrderedMap<int, FileShapeAddress> c_SC7
         {
             get
             {
@@ -67,7 +67,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_EWA<int, TextBoxEntry> c_ELX
+        internal OrderedMap<int, TextBoxEntry> c_ELX
         {
             get
             {
@@ -79,7 +79,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal c_EWA<int, c_D4A> c_TC7
+        internal OrderedMap<int, c_D4A> c_TC7
         {
             get
             {
@@ -115,9 +115,9 @@ namespace ComponentPro.Word
 
         internal c_Z7A()
         {
-            shapeAnchors = new c_EWA<StoryType, c_EWA<int, FileShapeAddress>>();
-            textBoxBreaks = new c_EWA<StoryType, c_EWA<int, c_D4A>>();
-            textBoxes = new c_EWA<StoryType, c_EWA<int, TextBoxEntry>>();
+            shapeAnchors = new OrderedMap<StoryType, OrderedMap<int, FileShapeAddress>>();
+            textBoxBreaks = new OrderedMap<StoryType, OrderedMap<int, c_D4A>>();
+            textBoxes = new OrderedMap<StoryType, OrderedMap<int, TextBoxEntry>>();
         }
 
         #region count
@@ -129,7 +129,7 @@ namespace ComponentPro.Word
         {
             if (!shapeAnchors.ContainsKey(documentPart))
             {
-                c_EWA<int, FileShapeAddress> shps = new c_EWA<int, FileShapeAddress>();
+                OrderedMap<int, FileShapeAddress> shps = new OrderedMap<int, FileShapeAddress>();
                 shapeAnchors.Add(documentPart, shps);
             }
             shapeAnchors[documentPart].Add(position, anchor);
@@ -139,13 +139,13 @@ namespace ComponentPro.Word
         {
             if (!textBoxes.ContainsKey(documentPart))
             {
-                c_EWA<int, TextBoxEntry> shps = new c_EWA<int, TextBoxEntry>();
+                OrderedMap<int, TextBoxEntry> shps = new OrderedMap<int, TextBoxEntry>();
                 textBoxes.Add(documentPart, shps);
             }
             textBoxes[documentPart].Add(position, textBox);
             if (!textBoxBreaks.ContainsKey(documentPart))
             {
-                c_EWA<int, c_D4A> shps = new c_EWA<int, c_D4A>();
+                OrderedMap<int, c_D4A> shps = new OrderedMap<int, c_D4A>();
                 textBoxBreaks.Add(documentPart, shps);
             }
             textBoxBreaks[documentPart].Add(position, textBoxBreak);
@@ -235,14 +235,14 @@ namespace ComponentPro.Word
         }
         internal FileShapeAddress c_QD7(StoryType documentPart,int key)
         {
-            c_EWA<int, FileShapeAddress> anchors = shapeAnchors[documentPart];
+            OrderedMap<int, FileShapeAddress> anchors = shapeAnchors[documentPart];
             FileShapeAddress anchor = anchors[key];
             return anchor;
         }
         private void ReadShapeAnchors(StoryType documentPart, int offset, int length)
         {
             documentStream.Position = offset;
-            c_EWA<int, FileShapeAddress> shps = new c_EWA<int, FileShapeAddress>();
+            OrderedMap<int, FileShapeAddress> shps = new OrderedMap<int, FileShapeAddress>();
             // The part always gets an entry, even when empty, so the getters return an empty table
             // rather than null after reading.
             shapeAnchors[documentPart] = shps;
@@ -262,7 +262,7 @@ namespace ComponentPro.Word
         {
             if (length > 0)
             {
-                c_EWA<int, TextBoxEntry> items = new c_EWA<int, TextBoxEntry>();
+                OrderedMap<int, TextBoxEntry> items = new OrderedMap<int, TextBoxEntry>();
                 textBoxes[documentPart] = items;
                 documentStream.Position = offset;
                 int[] shpIds = ReadPositions(TextBoxEntry.c_R56, length);
@@ -277,7 +277,7 @@ namespace ComponentPro.Word
         {
             if (length > 0)
             {
-                c_EWA<int, c_D4A> breaks = new c_EWA<int, c_D4A>();
+                OrderedMap<int, c_D4A> breaks = new OrderedMap<int, c_D4A>();
                 textBoxBreaks[documentPart] = breaks;
                 documentStream.Position = offset;
                 int[] shpIds = ReadPositions(6, length);
@@ -363,7 +363,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Same layout as on read: all keys, the closing position, then the records in key order.
         /// </summary>
-        private void WriteBreakTable(c_EWA<int, c_D4A> items, int lastPosition)
+        private void WriteBreakTable(OrderedMap<int, c_D4A> items, int lastPosition)
         {
             foreach (int key in items.Keys)
             {
@@ -375,7 +375,7 @@ namespace ComponentPro.Word
                 obj.c_FOB(documentStream);
             }
         }
-        private void WriteTextBoxTable(c_EWA<int, TextBoxEntry> items, int lastPosition)
+        private void WriteTextBoxTable(OrderedMap<int, TextBoxEntry> items, int lastPosition)
         {
             foreach (int key in items.Keys)
             {
@@ -388,7 +388,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private void WriteAnchorTable(c_EWA<int, FileShapeAddress> items, int lastPosition)
+        private void WriteAnchorTable(OrderedMap<int, FileShapeAddress> items, int lastPosition)
         {
             foreach (int key in items.Keys)
             {
@@ -401,7 +401,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private TextBoxEntry GetTextBox(c_EWA<int, TextBoxEntry> items, int index)
+        private TextBoxEntry GetTextBox(OrderedMap<int, TextBoxEntry> items, int index)
         {
             if (index > items.Count - 1 || index < 0)
             {
@@ -410,7 +410,7 @@ namespace ComponentPro.Word
             return items.Values[index];
         }
 
-        private int GetTextBoxKey(c_EWA<int, TextBoxEntry> items, int index)
+        private int GetTextBoxKey(OrderedMap<int, TextBoxEntry> items, int index)
         {
             if (index > items.Count - 1 || index < 0)
             {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// A map kept in key order (character position to a record, story to such a map), as the .doc tables read and write
 /// it: the writers walk Keys and Values in order, and the text box tables take them by index.
 /// </summary>
-internal class c_EWA<TKey, TValue> : SortedList<TKey, TValue>
+internal class OrderedMap<TKey, TValue> : SortedList<TKey, TValue>
 {
     /// <summary>The value under the key, or the default (null) where the key is missing: the callers test the
     /// value for null (a shape's options, c_O9A, looked up by property id).</summary>
