@@ -539,34 +539,34 @@ internal partial class DocxDocumentReader
         format.c_ZEY = true;
         SprmList extObj = null;
 
-        if (format.c_CUW != null && format.c_CUW.Count > 0)
+        if (format.PropertySprms != null && format.PropertySprms.Count > 0)
         {
             extObj = new SprmList();
-            foreach (c_Y5A obj in format.c_CUW)
+            foreach (c_Y5A obj in format.PropertySprms)
             {
                 extObj.c_JEC(obj);
             }
-            format.c_CUW.c_KXB();
+            format.PropertySprms.c_KXB();
         }
 
         c_J0Z(reader, new c_WXA(ReadCharacterProperty), format);
         // Runs only if entries existed before reading, so a format that had none gets no 10883
         // entry.
-        if (format.c_CUW != null && extObj != null)
+        if (format.PropertySprms != null && extObj != null)
         {
             c_Y5A data = extObj[51849];
             if (data != null)
             {
-                format.c_CUW.c_JEC(data);
+                format.PropertySprms.c_JEC(data);
             }
             c_Y5A newData = new c_Y5A(10883);
-            format.c_CUW.c_JEC(newData);
+            format.PropertySprms.c_JEC(newData);
 
             foreach (c_Y5A oldData in extObj)
             {
-                if (format.c_CUW.c_S3W(oldData.c_XFB) == false)
+                if (format.PropertySprms.c_S3W(oldData.c_XFB) == false)
                 {
-                    format.c_CUW.c_JEC(oldData);
+                    format.PropertySprms.c_JEC(oldData);
                 }
             }
         }
@@ -580,31 +580,31 @@ internal partial class DocxDocumentReader
         format.c_ZEY = true;
         SprmList extObj = null;
 
-        if (format.c_CUW != null && format.c_CUW.Count > 0)
+        if (format.PropertySprms != null && format.PropertySprms.Count > 0)
         {
             extObj = new SprmList();
-            foreach (c_Y5A obj in format.c_CUW)
+            foreach (c_Y5A obj in format.PropertySprms)
             {
                 extObj.c_JEC(obj);
             }
-            format.c_CUW.c_KXB();
+            format.PropertySprms.c_KXB();
         }
 
         c_J0Z(reader, new c_WXA(ReadParagraphProperty), format);
-        if (format.c_CUW != null && extObj != null)
+        if (format.PropertySprms != null && extObj != null)
         {
             c_Y5A data = extObj[50799];
             if (data != null)
             {
-                format.c_CUW.c_JEC(data);
+                format.PropertySprms.c_JEC(data);
             }
             c_Y5A newData = new c_Y5A(9828);
-            format.c_CUW.c_JEC(newData);
+            format.PropertySprms.c_JEC(newData);
             foreach (c_Y5A oldData in extObj)
             {
-                if (format.c_CUW.c_S3W(oldData.c_XFB) == false)
+                if (format.PropertySprms.c_S3W(oldData.c_XFB) == false)
                 {
-                    format.c_CUW.c_JEC(oldData);
+                    format.PropertySprms.c_JEC(oldData);
                 }
             }
         }

@@ -162,14 +162,14 @@ class CharacterFormatMapper
 		lock (SyncRoot)
 		{
 			// Without both lists there is nothing to read, and the format is left untouched.
-			if (source.Chpx == null || source.c_CUW == null)
+			if (source.Chpx == null || source.PropertySprms == null)
 			{
 				return;
 			}
 			
 			// The format takes the source's own attribute list rather than a copy, so later edits
 			// through the format reach the source.
-			format.c_CUW = source.c_CUW;
+			format.PropertySprms = source.PropertySprms;
 			format.ReadRunFonts(source);
 			format.c_TY2(source);
 			format.c_XY2(source);
@@ -178,7 +178,7 @@ class CharacterFormatMapper
 			
 			// The indexer reads the style code straight from this run's list. The c_WY3 call below
 			// reads the same code into a different field, so the two results are kept apart.
-			attribute = source.c_CUW[18992];
+			attribute = source.PropertySprms[18992];
 			if (attribute != null)
 			{
 				format.CharStyleName = source.c_MTW.c_F4W(attribute.UShortValue).c_OZ;
@@ -192,11 +192,11 @@ class CharacterFormatMapper
 			
 			// When both 2101 and 2140 are present, a fixed 26646 attribute is added with the value
 			// shown.
-			if (format.c_CUW.c_S3W(2101) && format.c_CUW.c_S3W(2140))
+			if (format.PropertySprms.c_S3W(2101) && format.PropertySprms.c_S3W(2140))
 			{
 				attribute = new c_Y5A(26646);
 				attribute.IntValue = 13531259;
-				format.c_CUW.c_JEC(attribute);
+				format.PropertySprms.c_JEC(attribute);
 			}
 		}		
 	}
@@ -208,21 +208,21 @@ class CharacterFormatMapper
 			// This runs first so that the removal steps below act on the list it produces.
 			format.PrepareForDocWriter(target.c_MTW);
 			
-			if (format.c_CUW != null)
+			if (format.PropertySprms != null)
 			{
 				// Code 27139 is dropped before the filtering pass below.
-				RemoveObsoleteAttribute(format.c_CUW);
-				RemoveUnsupportedAttributes(format.c_CUW);
+				RemoveObsoleteAttribute(format.PropertySprms);
+				RemoveUnsupportedAttributes(format.PropertySprms);
 			}
 			c_Y5A attribute = null;
 			// An attribute is copied only when the target has no entry for its code yet, so the
 			// target's existing values win over the format's.
-			for (int i = 0, loopTo = format.c_E50.c_CUW.Count; i < loopTo; i++)
+			for (int i = 0, loopTo = format.c_E50.PropertySprms.Count; i < loopTo; i++)
 			{
-				attribute = format.c_E50.c_CUW.c_VTY(i);
-				if (target.c_CUW[attribute.OpcodeValue] == null)
+				attribute = format.c_E50.PropertySprms.c_VTY(i);
+				if (target.PropertySprms[attribute.OpcodeValue] == null)
 				{
-					target.c_CUW.c_XTY.Add(attribute);
+					target.PropertySprms.c_XTY.Add(attribute);
 				}
 			}
 			// 32767 is left in place unless the document has no c_P5W. In that case it is swapped

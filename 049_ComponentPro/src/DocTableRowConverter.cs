@@ -13,12 +13,12 @@ internal static class DocTableRowConverter
     #region ** Export
     public static void Export(ParagraphFormatCache source, RowFormat format)
     {
-        format.c_CUW = source.c_CUW;
-        if (format.c_CUW != null && format.c_CUW.c_S3W(13316) && format.c_CUW[13316].ToggleValue && format.Row != null)
+        format.PropertySprms = source.PropertySprms;
+        if (format.PropertySprms != null && format.PropertySprms.c_S3W(13316) && format.PropertySprms[13316].ToggleValue && format.Row != null)
             format.Row.IsHeader = true;
-        if (format.c_CUW != null && format.c_CUW.c_S3W(62996))
+        if (format.PropertySprms != null && format.PropertySprms.c_S3W(62996))
         {
-            c_Y5A sprm = format.c_CUW[62996];
+            c_Y5A sprm = format.PropertySprms[62996];
             byte[] spArr = sprm.Operand;
             // The operand's first byte selects the mode and the next two bytes hold a
             // little-endian 16-bit value. Example: bytes {2, 0x2C, 0x01} give mode 2 with val =
@@ -41,15 +41,15 @@ internal static class DocTableRowConverter
     #region ** Import
     public static void Import(ParagraphFormatCache target, RowFormat format)
     {
-        if (format.c_CUW == null)
+        if (format.PropertySprms == null)
             return;
         // Strips these four sprm codes from the row's list before it is appended to the target.
         // Without this step, those codes would be copied into the target together with the rest.
-        format.c_CUW.c_K4W(25707);
-        format.c_CUW.c_K4W(9238);
-        format.c_CUW.c_K4W(26185);
-        format.c_CUW.c_K4W(9239);
-        target.c_CUW.c_XTY.AddRange(format.c_CUW.c_XTY);
+        format.PropertySprms.c_K4W(25707);
+        format.PropertySprms.c_K4W(9238);
+        format.PropertySprms.c_K4W(26185);
+        format.PropertySprms.c_K4W(9239);
+        target.PropertySprms.c_XTY.AddRange(format.PropertySprms.c_XTY);
     }
 
     internal static void CopyBorders(BorderSet descriptor, BorderCollection borders)

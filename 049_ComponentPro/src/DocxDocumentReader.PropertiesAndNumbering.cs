@@ -367,12 +367,12 @@ internal partial class DocxDocumentReader {
 		bool isStyle = false;
 		c_Y5A property = new c_Y5A (9738);
 		SprmList properties;
-		if (paragraphFormat.c_CUW == null) {
+		if (paragraphFormat.PropertySprms == null) {
 			properties = new SprmList ();
-			paragraphFormat.c_CUW = properties;
+			paragraphFormat.PropertySprms = properties;
 		}
 		// Marks the format as carrying numbering before the list format is read.
-		paragraphFormat.c_CUW.c_JEC (property);
+		paragraphFormat.PropertySprms.c_JEC (property);
 		ComponentPro.Word.ListFormat listFormat = null;
 		if (paragraphFormat.c_NLW is ComponentPro.Word.Paragraph) {
 			listFormat = (paragraphFormat.c_NLW as ComponentPro.Word.Paragraph).ListFormat;

@@ -287,7 +287,7 @@ internal class ListFormatConverter {
     }
     private static bool HasNoListSprm(c_MBB source) {
         bool flag = false;
-        c_Y5A data = source.c_H5A.c_CUW[0x460B];
+        c_Y5A data = source.c_H5A.PropertySprms[0x460B];
         if (data == null) {
             flag = true;
         }

@@ -86,25 +86,25 @@ class ParagraphFormatMapper
 	/// <param name="source">The wplib paragraph format to get the attribute values from.</param>
 	public static void ReadParagraphFormat(ParagraphFormatCache source, ComponentPro.Word.ParagraphFormat format)
 	{
-		format.c_CUW = source.c_CUW;
+		format.PropertySprms = source.PropertySprms;
 	}
 	
 	public static void WriteFormat(ParagraphFormatCache target, ComponentPro.Word.ParagraphFormat format, ComponentPro.Word.Paragraph paragraph)
 	{
-		if (format.c_CUW == null)
+		if (format.PropertySprms == null)
 		{
-			format.c_CUW = new SprmList();
+			format.PropertySprms = new SprmList();
 		}
 		c_Y5A attribute = null;
 		// Code 25703 is handled before the attributes are copied, so it is never copied into the
 		// target.
-		format.c_CUW.c_K4W(25703);
-		for (int i = 0, loopTo = format.c_CUW.Count; i < loopTo; i++)
+		format.PropertySprms.c_K4W(25703);
+		for (int i = 0, loopTo = format.PropertySprms.Count; i < loopTo; i++)
 		{
-			attribute = format.c_CUW.c_VTY(i);
+			attribute = format.PropertySprms.c_VTY(i);
 			if (!(target.c_QZ3(attribute.OpcodeValue)))
 			{
-				target.c_CUW.c_XTY.Add(attribute);
+				target.PropertySprms.c_XTY.Add(attribute);
 			}
 		}
 
@@ -114,29 +114,29 @@ class ParagraphFormatMapper
 		// c_LK2 is the final fallback.
 		if (target.IsInList && paragraph != null)
 		{
-			if (!(format.Bidi) && !(target.c_CUW.c_OF0(9313)))
+			if (!(format.Bidi) && !(target.PropertySprms.c_OF0(9313)))
 			{
-				if (format.c_NF0.c_CUW.c_OF0(9219))
+				if (format.c_NF0.PropertySprms.c_OF0(9219))
 				{
 					target.Alignment = format.c_NF0.c_LK2;
 				}
-				else if (format.c_NF0.c_CUW.c_OF0(9313))
+				else if (format.c_NF0.PropertySprms.c_OF0(9313))
 				{
 					target.Alignment = format.c_NF0.Alignment;
 				}
-				else if (paragraph.ParagraphFormat.c_CUW.c_OF0(9219))
+				else if (paragraph.ParagraphFormat.PropertySprms.c_OF0(9219))
 				{
 					target.Alignment = paragraph.ParagraphFormat.c_NF0.c_LK2;
 				}
-				else if (paragraph.ParagraphFormat.c_CUW.c_OF0(9313))
+				else if (paragraph.ParagraphFormat.PropertySprms.c_OF0(9313))
 				{
 					target.Alignment = paragraph.ParagraphFormat.c_NF0.Alignment;
 				}
-				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.c_CUW.c_OF0(9219))
+				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.PropertySprms.c_OF0(9219))
 				{
 					target.Alignment = paragraph.c_JZX.ParagraphFormat.c_NF0.c_LK2;
 				}
-				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.c_CUW.c_OF0(9313))
+				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.PropertySprms.c_OF0(9313))
 				{
 					target.Alignment = paragraph.c_JZX.ParagraphFormat.c_NF0.Alignment;
 				}
@@ -147,18 +147,18 @@ class ParagraphFormatMapper
 			}
 
 		}
-		else if (!(format.Bidi) && !(target.c_CUW.c_OF0(9313))) 
+		else if (!(format.Bidi) && !(target.PropertySprms.c_OF0(9313))) 
 		{
 			target.Alignment = format.c_NF0.c_LK2;
 		}
 		
 		// Once both 9219 and 9313 are present on a non-Bidi row in this case, 9313 is dropped.
-		if (!(format.Bidi) && target.IsInList && paragraph != null && target.c_CUW.c_OF0(9219) && target.c_CUW.c_OF0(9313))
+		if (!(format.Bidi) && target.IsInList && paragraph != null && target.PropertySprms.c_OF0(9219) && target.PropertySprms.c_OF0(9313))
 		{
-			target.c_CUW.c_K4W(9313);
+			target.PropertySprms.c_K4W(9313);
 		}
 		
-		if (target.c_CUW.c_OF0(9281) && !(target.c_CUW.c_S3W(9219)) && target.c_CUW[9281].ToggleValue)
+		if (target.PropertySprms.c_OF0(9281) && !(target.PropertySprms.c_S3W(9219)) && target.PropertySprms[9281].ToggleValue)
 		{
 			switch (format.HorizontalAlignment)
 			{
@@ -189,7 +189,7 @@ class ParagraphFormatMapper
 			{
 				if (!(target.c_QZ3(attributes[i].OpcodeValue)))
 				{
-					target.c_CUW.c_XTY.Add(attributes[i]);
+					target.PropertySprms.c_XTY.Add(attributes[i]);
 				}
 			}
 		}

@@ -209,7 +209,7 @@ internal class c_G4A : Chpx
     {
     }
 
-    internal SprmList c_CUW { get { return c_NY2; } }
+    internal SprmList PropertySprms { get { return c_NY2; } }
 
     internal Chpx Chpx { get { return this; } }
 

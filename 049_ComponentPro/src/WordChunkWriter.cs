@@ -607,7 +607,7 @@ internal class WordChunkWriter
             formField.TextRange.Text = reader.c_KBX;
             ApplyCharacterFormat(reader, formField.TextRange.CharacterFormat);            
 
-            formField.TextRange.CharacterFormat.c_CUW.c_K4W(2133);
+            formField.TextRange.CharacterFormat.PropertySprms.c_K4W(2133);
             return;
         }
 
@@ -716,7 +716,7 @@ internal class WordChunkWriter
             ComponentPro.Word.Symbol symbol = CurrentParagraph.AppendSymbol(7);
 
             ApplyCharacterFormat(reader, symbol.CharacterFormat);
-            symbol.FontName = reader.c_G4A.c_CUW.c_S3W(19038) ? reader.c_G4A.c_VCX : reader.c_G4A.c_VUN;
+            symbol.FontName = reader.c_G4A.PropertySprms.c_S3W(19038) ? reader.c_G4A.c_VCX : reader.c_G4A.c_VUN;
             rowEnded = false;
         }
 

@@ -99,7 +99,7 @@ internal class c_T5A
         sprms = properties == null ? new SprmList() : properties.c_NY2;
     }
 
-    internal SprmList c_CUW { get { return sprms; } }
+    internal SprmList PropertySprms { get { return sprms; } }
 
     /// <summary>Whether the sprm is set.</summary>
     internal bool c_QZ3(int sprmCode) { return sprms.c_S3W(sprmCode); }

@@ -527,12 +527,12 @@ namespace ComponentPro.Word
 
             bool isStyle = false;
             c_Y5A entry = new c_Y5A(9738);
-            if (paragraphFormat.c_CUW == null)
+            if (paragraphFormat.PropertySprms == null)
             {
-                paragraphFormat.c_CUW = new SprmList();
+                paragraphFormat.PropertySprms = new SprmList();
             }
             // The entry is added before the list properties are read.
-            paragraphFormat.c_CUW.c_JEC(entry);
+            paragraphFormat.PropertySprms.c_JEC(entry);
 
             ListFormat listFormat = null;
             if (paragraphFormat.c_NLW is Paragraph)

@@ -773,8 +773,8 @@ namespace ComponentPro.Word
     private void MergeMissingProperties(CharacterFormat target, CharacterFormat source)
     {
 
-      SprmList targetProperties = target.c_CUW;
-      SprmList sourceProperties = source.c_CUW;
+      SprmList targetProperties = target.PropertySprms;
+      SprmList sourceProperties = source.PropertySprms;
       c_Y5A property = null;
 
       if(sourceProperties == null || targetProperties == null)

@@ -160,7 +160,7 @@ internal class ListLevelRecord
         byte[] papx = new byte[papxLength];
         stream.Read(papx, 0, papxLength);
         c_R73 = new ParagraphFormatCache();
-        c_R73.c_CUW.c_ZCC(papx, 0, papxLength);
+        c_R73.PropertySprms.c_ZCC(papx, 0, papxLength);
         byte[] chpx = new byte[chpxLength];
         stream.Read(chpx, 0, chpxLength);
         SprmList chpSprms = new SprmList();
@@ -172,8 +172,8 @@ internal class ListLevelRecord
     /// <summary>Writes the level as the constructor reads it.</summary>
     internal void c_FOB(Stream stream)
     {
-        SprmList papx = c_R73 == null ? new SprmList() : c_R73.c_CUW;
-        SprmList chpx = c_PW2 == null ? new SprmList() : c_PW2.c_CUW;
+        SprmList papx = c_R73 == null ? new SprmList() : c_R73.PropertySprms;
+        SprmList chpx = c_PW2 == null ? new SprmList() : c_PW2.PropertySprms;
         byte[] papxData = new byte[papx.c_QYB];
         papx.c_CBC(papxData, 0);
         byte[] chpxData = new byte[chpx.c_QYB];

@@ -78,9 +78,9 @@ namespace ComponentPro.Word
                 // as AtLeast or Exactly still changes the stored type.
                 if (this.HeightType !=value)
                 {
-                	// When c_CUW is set, the height sign is flipped and IsChanged is marked. This
+                	// When PropertySprms is set, the height sign is flipped and IsChanged is marked. This
                 	// keeps the sign in step with the AtLeast/Exactly rule in the getter.
-                	if(rowFormat.c_CUW != null)
+                	if(rowFormat.PropertySprms != null)
                 	{
                 		rowFormat.IsChanged = true;
                 		Height *= -1;
@@ -314,7 +314,7 @@ namespace ComponentPro.Word
         /// </summary>
         internal void ApplyRevision()
         {
-             // Runs only while TableProperties is set. Clearing TableProperties and c_CUW at the end makes a second
+             // Runs only while TableProperties is set. Clearing TableProperties and PropertySprms at the end makes a second
              // call do nothing.
              if (this.RowFormat.TableProperties != null)
              {
@@ -322,7 +322,7 @@ namespace ComponentPro.Word
                  c_B0A.c_TFX(this.RowFormat.TableProperties, this, true);
                  this.RowFormat.LoadAllSprmValues();
                  this.RowFormat.IsChanged = true;
-                 this.RowFormat.c_CUW = null;
+                 this.RowFormat.PropertySprms = null;
                  this.RowFormat.TableProperties = null;
              }
         }

@@ -471,7 +471,7 @@ namespace ComponentPro.Word
 					break ;
 				case '\x007' :
 					//由于可能存在字段内嵌套的问题，因此不能判断字段的开始和结束 
-					if( this.c_H5A.IsTableRowEnd || this.c_H5A.c_CUW.GetOperand(29706)!=null ) {
+					if( this.c_H5A.IsTableRowEnd || this.c_H5A.PropertySprms.GetOperand(29706)!=null ) {
 						//目录中有TOC域类型URL需要特别处理 
 						c_DH8 = ReaderElementType.K ;
 					} else if( this.c_H5A.InTable ) {
@@ -499,7 +499,7 @@ namespace ComponentPro.Word
 					break ;
 				case '\x028' :
 					//doc的注释问题 
-					if( this.c_G4A.c_CUW[27145] != null ) {
+					if( this.c_G4A.PropertySprms[27145] != null ) {
 						c_DH8 = ReaderElementType.T ;
 					} else {
 						c_DH8 = ReaderElementType.A ;
@@ -882,7 +882,7 @@ namespace ComponentPro.Word
 			if ( c_CH8.Length > 1 ) {
 				int index  = -1 ;
 				//括号
-				if( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.c_CUW[27139] == null) {
+				if( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.PropertySprms[27139] == null) {
 					c_CH8  = string.Empty ;
 					return length ;
 				}
@@ -1034,7 +1034,7 @@ namespace ComponentPro.Word
 			} else if ( c_DH8 == ReaderElementType.K ) {
 				tableLevel  = 0 ;
 			}
-			if ( c_CH8 == string.Empty || IsRepeatedFiller() || ( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.c_CUW[27139]==null) ) {
+			if ( c_CH8 == string.Empty || IsRepeatedFiller() || ( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.PropertySprms[27139]==null) ) {
 				c_CH8  = string.Empty ;
 				return false ;
 			}
@@ -1179,7 +1179,7 @@ namespace ComponentPro.Word
 				tableLevel  = 0 ;
 			}
 			if ( c_CH8 == string.Empty || IsRepeatedFiller()
-				|| ( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.c_CUW[27139]==null) ) {
+				|| ( c_CH8.Length > 10 && this.c_G4A.c_DY2 && this.c_G4A.PropertySprms[27139]==null) ) {
 				textLength  = NotFound ;
 			} else {
 				TrimAtTerminator( length ) ;
@@ -1199,7 +1199,7 @@ namespace ComponentPro.Word
 			int result  = length ;
 			// When property 27145 is present and the text starts with '(', the length is cut to
 			// that single character. The stream position is restored afterwards.
-			if( this.c_G4A.c_CUW[27145] != null && length > 1 ) {
+			if( this.c_G4A.PropertySprms[27145] != null && length > 1 ) {
 				long position  = c_LE8.c_D57.Position ;
 				c_AK8( length ) ;
 				if( c_CH8[ 0 ] == '(' ) {

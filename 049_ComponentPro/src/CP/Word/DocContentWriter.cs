@@ -248,9 +248,9 @@ namespace CP.Word
                 this.c_Y2W.c_NTW = true;
 
                 if (hadHeader)
-                    this.c_H5A.c_CUW.c_K4W(9291);
+                    this.c_H5A.PropertySprms.c_K4W(9291);
                 if (hadFooter)
-                    this.c_H5A.c_CUW.c_K4W(9292);
+                    this.c_H5A.PropertySprms.c_K4W(9292);
             }
 
             // A '\r' goes between entries only, never after the last one. "a\rb" writes "a", '\r',
@@ -267,7 +267,7 @@ namespace CP.Word
                 // If the caller had the flag cleared, this finishes the pending paragraph
                 // formatting once the run of paragraphs is done.
                 if (!oldParagraphFlag)
-                    this.c_G4A.c_CUW.c_KXB();
+                    this.c_G4A.PropertySprms.c_KXB();
                 if (hadHeader)
                     this.c_H5A.InInnerTableCell = true;
                 if (hadFooter)
@@ -295,7 +295,7 @@ namespace CP.Word
             // Finishes the paragraph formatting now unless the caller has set c_NTW to postpone
             // it, as the field and multi-line writers do.
             if (!this.c_G4A.c_NTW)
-                this.c_G4A.c_CUW.c_KXB();
+                this.c_G4A.PropertySprms.c_KXB();
 
             if (oldBreak)
                 this.c_H5A.InTable = oldBreak;
@@ -581,7 +581,7 @@ namespace CP.Word
             this.c_EVW(ReaderElementType.N);
             this.c_BXW(hiddenText);
             this.c_EVW(ReaderElementType.P);
-            this.c_G4A.c_CUW.c_KXB();
+            this.c_G4A.PropertySprms.c_KXB();
             this.c_G4A.c_NTW = oldFlag;
         }
 

@@ -717,7 +717,7 @@ namespace ComponentPro.Word
             {
                 if (c_VT2 == null)
                     c_VT2 = new SprmList();
-                if (runProperties == null || runProperties.c_CUW != c_VT2)
+                if (runProperties == null || runProperties.PropertySprms != c_VT2)
                     runProperties = new c_G4A(c_VT2, runProperties == null ? null : runProperties.c_MTW);
                 return runProperties;
             }

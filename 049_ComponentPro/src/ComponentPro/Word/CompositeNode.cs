@@ -408,7 +408,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// A stored Auto is never reported. It reads as AtLeast when Height is positive and as
         /// Exactly otherwise. The setter compares against this reported value, so setting AtLeast
-        /// on an Auto row of height 12 changes nothing. When c_CUW is set, a change also negates
+        /// on an Auto row of height 12 changes nothing. When PropertySprms is set, a change also negates
         /// Height, so 12 becomes -12.
         /// </summary>
         public TableRowHeightType HeightType
@@ -423,7 +423,7 @@ namespace ComponentPro.Word
             {
                 if (HeightType != value)
                 {
-                    if (rowFormat.c_CUW != null)
+                    if (rowFormat.PropertySprms != null)
                     {
                         rowFormat.IsChanged = true;
                         this.Height *= -1;
@@ -606,7 +606,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Runs only while TableProperties is pending. It removes the row using that value and then adds it
-        /// back. Clearing c_CUW and TableProperties afterwards keeps this from repeating.
+        /// back. Clearing PropertySprms and TableProperties afterwards keeps this from repeating.
         /// </summary>
         internal void c_KRW()
         {
@@ -619,7 +619,7 @@ namespace ComponentPro.Word
                 c_B0A.c_TFX(this.RowFormat.TableProperties, this, true);
                 this.RowFormat.LoadAllSprmValues();
                 this.RowFormat.IsChanged = true;
-                this.RowFormat.c_CUW = null;
+                this.RowFormat.PropertySprms = null;
                 this.RowFormat.TableProperties = null;
             }
         }

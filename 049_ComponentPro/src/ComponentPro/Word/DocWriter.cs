@@ -214,7 +214,7 @@ namespace ComponentPro.Word
                 {
                     // An empty section body still needs its paragraph properties reset and the
                     // style set to 0.
-                    documentWriter.c_H5A.c_CUW.c_KXB();
+                    documentWriter.c_H5A.PropertySprms.c_KXB();
                     documentWriter.c_DUW = 0;
                 }
             }
@@ -659,7 +659,7 @@ namespace ComponentPro.Word
                 else
                     Writer.c_EVW(ReaderElementType.L);
             }
-            Writer.c_G4A.c_CUW.c_KXB();
+            Writer.c_G4A.PropertySprms.c_KXB();
         }
 
         private bool WriteUpdatedField(TextRange textRange)
@@ -899,7 +899,7 @@ namespace ComponentPro.Word
         }
         private void ProcessTable(Table table)
         {
-            Writer.c_H5A.c_CUW.c_KXB();
+            Writer.c_H5A.PropertySprms.c_KXB();
             if (table != null)
             {
                 for (int i = 0, loopTo = table.Rows.Count; i < loopTo; i++)
@@ -912,7 +912,7 @@ namespace ComponentPro.Word
                     for (int j = 0; j < cellCount; j++)
                     {
                         TableCell cell = row.Cells[j];
-                        Writer.c_G4A.c_CUW.c_KXB();
+                        Writer.c_G4A.PropertySprms.c_KXB();
                         Writer.c_H5A.TableDepth = tableNestingLevel;
                         ProcessBodyItems((BodyItemCollection)cell.ChildNodes, true);
                         c_YZA.c_TWW(cell.c_FLW, Writer.c_G4A);
@@ -946,13 +946,13 @@ namespace ComponentPro.Word
                     tableNestingLevel--;
                 }
             }
-            Writer.c_H5A.c_CUW.c_KXB();
+            Writer.c_H5A.PropertySprms.c_KXB();
         }
         private void ProcessRowFormat(c_PBB writer, Word.TableRow row, Word.Table table)
         {
             // Rows without their own row property set, or flagged IsChanged, get table properties
             // built from the row. Otherwise the stored properties are applied directly.
-            if (row.RowFormat.IsChanged || row.RowFormat.c_CUW == null)
+            if (row.RowFormat.IsChanged || row.RowFormat.PropertySprms == null)
             {
                 bool hasTableProperties = (row.RowFormat.TableProperties == null) ? false : true;
                 ApplyTableRowFormat(Writer, row, table, hasTableProperties);
@@ -1368,7 +1368,7 @@ namespace ComponentPro.Word
         {
             ApplyListFormat(paragraph.ListFormat, Writer as DocContentWriter);
             c_ZZA.c_QTW(Writer.c_H5A, paragraph.ParagraphFormat, paragraph);
-            Writer.c_Y2W.c_CUW.c_KXB();
+            Writer.c_Y2W.PropertySprms.c_KXB();
             ApplyCharacterStyle(paragraph.ParagraphBreakFormat.CharStyleName, true);
             c_YZA.c_TWW(paragraph.ParagraphBreakFormat, Writer.c_Y2W);
             ApplyParagraphStyle(Writer, paragraph);
@@ -1429,9 +1429,9 @@ namespace ComponentPro.Word
         }
         private void CopyRowProperty(ParagraphFormatCache paragraphProperties, ComponentPro.Word.RowFormat rowFormat)
         {
-            if (rowFormat.c_CUW != null && rowFormat.c_CUW.c_S3W(29801))
+            if (rowFormat.PropertySprms != null && rowFormat.PropertySprms.c_S3W(29801))
             {
-                paragraphProperties.c_CUW.c_JEC(rowFormat.c_CUW[29801]);
+                paragraphProperties.PropertySprms.c_JEC(rowFormat.PropertySprms[29801]);
             }
         }
         void ProcessStyles(c_QBB writer)
@@ -1572,9 +1572,9 @@ namespace ComponentPro.Word
                 // When key 68 is set on the character format, or property 19023 is present,
                 // property 19023 is passed to c_K4W on the target style before the character
                 // format is copied onto it.
-                if (style.CharacterFormat.HasKey(68) || (style.CharacterFormat.c_CUW != null) && style.CharacterFormat.c_CUW[19023] != null)
+                if (style.CharacterFormat.HasKey(68) || (style.CharacterFormat.PropertySprms != null) && style.CharacterFormat.PropertySprms[19023] != null)
                 {
-                    targetStyle.c_G4A.c_CUW.c_K4W(19023);
+                    targetStyle.c_G4A.PropertySprms.c_K4W(19023);
                 }
                 c_YZA.c_TWW(style.CharacterFormat, targetStyle.c_G4A);
                 targetStyle.c_M4W = style.c_M4W;
@@ -1641,31 +1641,31 @@ namespace ComponentPro.Word
             {
                 // An empty Normal paragraph format takes the defaults whole. Otherwise only
                 // properties Normal lacks are added, so Normal's own values win.
-                if (normalStyle.ParagraphFormat.c_CUW == null || normalStyle.ParagraphFormat.c_CUW.Count == 0)
+                if (normalStyle.ParagraphFormat.PropertySprms == null || normalStyle.ParagraphFormat.PropertySprms.Count == 0)
                 {
                     normalStyle.ParagraphFormat.c_MMW(document.c_Y4W);
                 }
                 else
                 {
-                    foreach (c_Y5A property in document.c_Y4W.c_CUW)
+                    foreach (c_Y5A property in document.c_Y4W.PropertySprms)
                     {
-                        if (normalStyle.ParagraphFormat.c_CUW[property.c_XFB] == null)
-                            normalStyle.ParagraphFormat.c_CUW.c_JEC(property);
+                        if (normalStyle.ParagraphFormat.PropertySprms[property.c_XFB] == null)
+                            normalStyle.ParagraphFormat.PropertySprms.c_JEC(property);
                     }
                 }
             }
-            if (document.c_Z4W != null && document.c_Z4W.c_CUW != null)
+            if (document.c_Z4W != null && document.c_Z4W.PropertySprms != null)
             {
-                if (normalStyle.CharacterFormat.c_CUW == null || normalStyle.CharacterFormat.c_CUW.Count == 0)
+                if (normalStyle.CharacterFormat.PropertySprms == null || normalStyle.CharacterFormat.PropertySprms.Count == 0)
                 {
                     normalStyle.CharacterFormat.c_MMW(document.c_Z4W);
                 }
                 else
                 {
-                    foreach (c_Y5A property in document.c_Z4W.c_CUW)
+                    foreach (c_Y5A property in document.c_Z4W.PropertySprms)
                     {
-                        if (normalStyle.CharacterFormat.c_CUW[property.c_XFB] == null)
-                            normalStyle.CharacterFormat.c_CUW.c_JEC(property);
+                        if (normalStyle.CharacterFormat.PropertySprms[property.c_XFB] == null)
+                            normalStyle.CharacterFormat.PropertySprms.c_JEC(property);
                     }
                     // Font names and the character style name are copied one by one, and only
                     // where Normal does not set them. Keys 68, 61, 69 and 70 are the per-font
@@ -2208,9 +2208,9 @@ namespace ComponentPro.Word
                 // existing id from c_M8W, and no new list is created.
                 short listId = writer.ListTableBuilder.c_M8W[listStyleName];
                 existingIndex = writer.ListTableBuilder.c_M8W[listStyleName];
-                if (paragraphStyle.ParagraphFormat.c_CUW[17931] == null)
-                    paragraphStyle.ParagraphFormat.c_CUW.c_JEC(new c_Y5A(17931));
-                paragraphStyle.ParagraphFormat.c_CUW[17931].ShortValue = listId;
+                if (paragraphStyle.ParagraphFormat.PropertySprms[17931] == null)
+                    paragraphStyle.ParagraphFormat.PropertySprms.c_JEC(new c_Y5A(17931));
+                paragraphStyle.ParagraphFormat.PropertySprms[17931].ShortValue = listId;
                 return;
             }
             Word.ListStyle listStyle = paragraphStyle.ListFormat.CurrentListStyle;
@@ -2222,9 +2222,9 @@ namespace ComponentPro.Word
             // The index returned by c_O8W is written into property 17931 of the style, so the
             // style refers to this list.
             int listIndex = writer.ListTableBuilder.c_O8W(list, listFormat, writer.c_MTW, false);
-            if (paragraphStyle.ParagraphFormat.c_CUW[17931] == null)
-                paragraphStyle.ParagraphFormat.c_CUW.c_JEC(new c_Y5A(17931));
-            paragraphStyle.ParagraphFormat.c_CUW[17931].ShortValue = (short)listIndex;
+            if (paragraphStyle.ParagraphFormat.PropertySprms[17931] == null)
+                paragraphStyle.ParagraphFormat.PropertySprms.c_JEC(new c_Y5A(17931));
+            paragraphStyle.ParagraphFormat.PropertySprms[17931].ShortValue = (short)listIndex;
         }
 
         void ResetLists()

@@ -14,7 +14,7 @@ namespace ComponentPro.Word
             get { return c_VT2; }
         }
 
-        internal SprmList c_CUW
+        internal SprmList PropertySprms
         {
             get { return c_VT2; }
             set

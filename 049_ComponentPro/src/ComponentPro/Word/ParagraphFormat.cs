@@ -185,7 +185,7 @@ namespace ComponentPro.Word {
 		/// Replacing the record set drops paraProps, so the next access rebuilds it over the new
 		/// records instead of the old ones.
 		/// </summary>
-		internal SprmList c_CUW {
+		internal SprmList PropertySprms {
 			get { return base.c_VT2; }
 			set{
 				paraProps=null;
@@ -322,7 +322,7 @@ namespace ComponentPro.Word {
 			if(paraProps==null){
 				if(c_VT2==null){
 					paraProps=new ParagraphFormatCache();
-					c_VT2=paraProps.c_CUW;
+					c_VT2=paraProps.PropertySprms;
 				}
 				else{
 					paraProps=new ParagraphFormatCache();
@@ -439,15 +439,15 @@ namespace ComponentPro.Word {
 			ParagraphFormat source=format as ParagraphFormat;
 			if(source!=null){
 				if(Document.c_W41 || Document.c_X41){
-					if(source.c_CUW!=null){
-						c_VT2=source.c_CUW.c_HBC();
+					if(source.PropertySprms!=null){
+						c_VT2=source.PropertySprms.c_HBC();
 						copySprmsOnWrite=true;
 					}
 				}
 				else{
-					if(source.c_CUW!=null){
+					if(source.PropertySprms!=null){
 						paraProps=null;
-						c_VT2=source.c_CUW.c_HBC();
+						c_VT2=source.PropertySprms.c_HBC();
 					}
 					c_ST2=null;
 				}
@@ -550,8 +550,8 @@ namespace ComponentPro.Word {
 		internal override void c_GU1(INodeElementWriter writer) {
 			base.c_GU1(writer);
 			if(c_VT2!=null){
-				byte[] data=new byte[c_CUW.c_QYB];
-				c_CUW.c_CBC(data,0);
+				byte[] data=new byte[PropertySprms.c_QYB];
+				PropertySprms.c_CBC(data,0);
 				writer.WriteBase64("internal-data",data);
 			}
 		}
@@ -707,8 +707,8 @@ namespace ComponentPro.Word {
 				if(BaseFormat!=null){
 					int num=GetSprmOption(key);
 					c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
-					if(c_NF0.c_CUW.c_S3W(key)){
-						bool hasValue=c_NF0.c_CUW[num].ToggleValue;
+					if(c_NF0.PropertySprms.c_S3W(key)){
+						bool hasValue=c_NF0.PropertySprms[num].ToggleValue;
 						if(c_NF0.IsSet(num)){
 							if(hasValue)
 								return true;
@@ -724,7 +724,7 @@ namespace ComponentPro.Word {
 		/// format's.
 		/// </summary>
 		internal bool c_HEZ() {
-			if(paraProps.c_CUW[0xC64D]!=null || paraProps.c_CUW[0x442D]!=null)
+			if(paraProps.PropertySprms[0xC64D]!=null || paraProps.PropertySprms[0x442D]!=null)
 				return true;
 			if(BaseFormat!=null){
 				c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
@@ -818,48 +818,48 @@ namespace ComponentPro.Word {
 					LoadAlignment();
 					break;
 				case ParagraphFormat.c_FDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_FDZ]=paraProps.KeepLinesTogether;
 					break;
 				case ParagraphFormat.c_EDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_EDZ]=paraProps.KeepWithNext;
 					break;
 				case ParagraphFormat.c_GDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_GDZ]=paraProps.PageBreakBefore;
 					break;
 				case ParagraphFormat.c_KDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_KDZ]=paraProps.WidowControl;
 					break;
 				case ParagraphFormat.c_UBZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					// Record values are divided by 20 into floats, e.g. 720 becomes 36.
 					this[ParagraphFormat.c_UBZ]=paraProps.LeftIndent80/20f;
 					break;
 				case ParagraphFormat.c_YDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_YDZ]=paraProps.RightIndent80/20f;
 					break;
 				case ParagraphFormat.c_ZDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_ZDZ]=paraProps.FirstLineIndent80/20f;
 					break;
 				case ParagraphFormat.c_AEZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_AEZ]=paraProps.SpaceBefore/20f;
 					break;
 				case ParagraphFormat.c_CEZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_CEZ]=paraProps.SpaceAfter/20f;
 					break;
@@ -875,18 +875,18 @@ namespace ComponentPro.Word {
 					this.LoadTabs();
 					break;
 				case ParagraphFormat.c_NEY :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_NEY]=paraProps.c_OF1;
 					break;
 				case ParagraphFormat.c_BEZ:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					// Stored as a number, and only 1 reads as true.
 					this[ParagraphFormat.c_BEZ]=paraProps.SpaceBeforeAuto==1;
 					break;
 				case ParagraphFormat.c_DEZ:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_DEZ]=paraProps.SpaceAfterAuto==1;
 					break;
@@ -898,27 +898,27 @@ namespace ComponentPro.Word {
 					LoadLineSpacing();
 					break;
 				case ParagraphFormat.c_TDZ:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_TDZ]=paraProps.OutlineLevel;
 					break;
 				case ParagraphFormat.c_RDZ:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_RDZ]=paraProps.c_YFY;
 					break;
 				case ParagraphFormat.c_E62:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_E62]=paraProps.LeftIndent/20f;
 					break;
 				case ParagraphFormat.c_F62:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_F62]=paraProps.RightIndent/20f;
 					break;
 				case ParagraphFormat.c_YD1:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_YD1]=paraProps.FirstLineIndent/20f;
 					break;
@@ -930,9 +930,9 @@ namespace ComponentPro.Word {
 		/// Each code supplies its own alignment value.
 		/// </summary>
 		private void LoadAlignment() {
-			c_Y5A sprm=paraProps.c_CUW[0x2403];
+			c_Y5A sprm=paraProps.PropertySprms[0x2403];
 			if(sprm==null){
-				sprm=paraProps.c_CUW[0x2461];
+				sprm=paraProps.PropertySprms[0x2461];
 				if(sprm!=null)
 					this[ParagraphFormat.c_WDZ]=paraProps.Alignment;					
 			}
@@ -945,9 +945,9 @@ namespace ComponentPro.Word {
 		/// Either of the two codes makes c_ZEY load. With neither present, the default false stays.
 		/// </summary>
 		private void LoadSideBySide() {
-			c_Y5A sprm=paraProps.c_CUW[0xC63F];
+			c_Y5A sprm=paraProps.PropertySprms[0xC63F];
 			if(sprm==null){
-				sprm=paraProps.c_CUW[0xC66F];
+				sprm=paraProps.PropertySprms[0xC66F];
 			}
 			if(sprm!=null)
 				this[ParagraphFormat.c_QX2]=paraProps.c_ZEY;
@@ -959,7 +959,7 @@ namespace ComponentPro.Word {
 		/// measure is divided by 20.
 		/// </summary>
 		private void LoadLineSpacing() {
-			c_Y5A sprm=paraProps.c_CUW[0x6412];
+			c_Y5A sprm=paraProps.PropertySprms[0x6412];
 			if(sprm==null && c_NLW is Paragraph) {
 				Paragraph para=c_NLW as Paragraph;
 				ParagraphStyle pStyle=para.c_JZX;
@@ -979,9 +979,9 @@ namespace ComponentPro.Word {
 		/// </summary>
 		private void LoadTabs() {
 			bool flag=false;
-			c_Y5A sprm=paraProps.c_CUW[0xC60D];
+			c_Y5A sprm=paraProps.PropertySprms[0xC60D];
 			if(sprm==null){
-				sprm=paraProps.c_CUW[0xC615];
+				sprm=paraProps.PropertySprms[0xC615];
 				flag=true;
 			}
 			if(sprm!=null){
@@ -1036,9 +1036,9 @@ namespace ComponentPro.Word {
 		/// </summary>
 		private void LoadBorder(int sprmCode, int altSprmCode, ParagraphBorderSide side) {
 			BorderCollection borders=null;
-			c_Y5A sprm=paraProps.c_CUW[altSprmCode];
+			c_Y5A sprm=paraProps.PropertySprms[altSprmCode];
 			if(sprm==null)
-				sprm=paraProps.c_CUW[sprmCode];
+				sprm=paraProps.PropertySprms[sprmCode];
 			if(sprm!=null){
 				borders=this[(int)ParagraphFormat.c_PBZ] as BorderCollection;
 				BorderRecord border=paraProps.c_FQQ(sprm);
@@ -1070,7 +1070,7 @@ namespace ComponentPro.Word {
 		/// the chain has it.
 		/// </summary>
 		private void FindStyleLineSpacing(ParagraphStyle style,out c_Y5A sprm){			
-			sprm=style.ParagraphFormat.c_NF0.c_CUW[0x6412];
+			sprm=style.ParagraphFormat.c_NF0.PropertySprms[0x6412];
 			if(sprm==null && style.BaseStyle!=null){
 				FindStyleLineSpacing(style.BaseStyle,out sprm);
 			}

@@ -53,11 +53,11 @@ namespace ComponentPro.Word
             // Raw values are in twips, which are twentieths of a point. Dividing by 20 gives
             // points, for example 720 / 20 = 36.
             pageSetup.DefaultTabWidth = (float)(props.c_KG1 / 20f);
-            List<c_Y5A> entries = props.c_CUW.c_XTY;
+            List<c_Y5A> entries = props.PropertySprms.c_XTY;
             int count = entries.Count;
             // This must run before the loop. When no orientation entry exists, the page is forced
             // to portrait, and the OrientationWord case is never reached to override it.
-            ResetOrientation(props.c_CUW, pageSetup);
+            ResetOrientation(props.PropertySprms, pageSetup);
             for (int i = 0; i < count; i++)
             {
                 c_Y5A entry = entries[i];
@@ -248,7 +248,7 @@ namespace ComponentPro.Word
                     entry = rawProps.c_VTY(i);
                     if (!props.c_QZ3(entry.OpcodeValue))
                     {
-                        props.c_CUW.c_XTY.Add(entry);
+                        props.PropertySprms.c_XTY.Add(entry);
                     }
                 }
             }
@@ -351,8 +351,8 @@ namespace ComponentPro.Word
             else
             {
                 //默认为，整张文档页码计数
-                props.c_CUW.c_K4W(RestartPageNumberingWord);
-                props.c_CUW.c_K4W(PageStartingNumberWord);
+                props.PropertySprms.c_K4W(RestartPageNumberingWord);
+                props.PropertySprms.c_K4W(PageStartingNumberWord);
             }
 
             //分栏
@@ -378,7 +378,7 @@ namespace ComponentPro.Word
             {
                 // With no columns, the default column setting entry is written as 720 twips, which
                 // is half an inch.
-                props.c_CUW.c_TMG(DefaultColumnSettingWord, (short)720);//默认720
+                props.PropertySprms.c_TMG(DefaultColumnSettingWord, (short)720);//默认720
             }
             props.c_HJY = section.PageSetup.c_HJY;
             props.c_H13 = (byte)(section.BreakType);//分节符类型

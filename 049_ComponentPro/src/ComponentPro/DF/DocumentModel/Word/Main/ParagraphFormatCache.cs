@@ -77,7 +77,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <summary>
         /// 属性集
         /// </summary>
-        internal SprmList c_CUW
+        internal SprmList PropertySprms
         {
             get
             {
@@ -108,11 +108,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // Unset alignment falls back to the parent's value, or 0 at the top of the chain;
                 // the value goes through a byte, so only the low 8 bits of the enum are kept.
                 byte toGet = this.parent != null ? (byte)this.parent.c_LK2 : (byte)0;
-                return (JustificationCode)this.c_CUW.GetByte(0x2403, toGet);
+                return (JustificationCode)this.PropertySprms.GetByte(0x2403, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2403, (byte)value);
+                this.PropertySprms.c_TMG(0x2403, (byte)value);
             }
         }
 
@@ -124,11 +124,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.KeepLinesTogether : false;
-                return this.c_CUW.GetToggle(0x2405, toGet);
+                return this.PropertySprms.GetToggle(0x2405, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2405, value);
+                this.PropertySprms.c_TMG(0x2405, value);
             }
         }
 
@@ -140,11 +140,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.KeepWithNext : false;
-                return this.c_CUW.GetToggle(0x2406, toGet);
+                return this.PropertySprms.GetToggle(0x2406, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2406, value);
+                this.PropertySprms.c_TMG(0x2406, value);
             }
         }
 
@@ -156,11 +156,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.PageBreakBefore : false;
-                return this.c_CUW.GetToggle(0x2407, toGet);
+                return this.PropertySprms.GetToggle(0x2407, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2407, value);
+                this.PropertySprms.c_TMG(0x2407, value);
             }
         }
 
@@ -172,13 +172,13 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.FirstLineIndent80 : (Int16)0;
-                return this.c_CUW.GetInt16(0x8411, toGet);
+                return this.PropertySprms.GetInt16(0x8411, toGet);
             }
             set
             {
                 // Writing always stores an explicit property, even when the value equals the
                 // inherited one, so later reads stop consulting the parent.
-                Int16 @Current = value; this.c_CUW.c_TMG(0x8411, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x8411, @Current);
             }
         }
 
@@ -190,11 +190,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.LeftIndent80 : (Int16)0;
-                return this.c_CUW.GetInt16(0x840f, toGet);
+                return this.PropertySprms.GetInt16(0x840f, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x840f, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x840f, @Current);
             }
         }
 
@@ -206,12 +206,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.RightIndent80 : (Int16)0;
-                Int16 result = this.c_CUW.GetInt16(0x840e, toGet);
+                Int16 result = this.PropertySprms.GetInt16(0x840e, toGet);
                 return result;
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x840e, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x840e, @Current);
             }
         }
 
@@ -223,11 +223,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 UInt16 toGet = this.parent != null ? this.parent.SpaceBefore : (UInt16)0;
-                return this.c_CUW.GetUInt16(0xa413, toGet);
+                return this.PropertySprms.GetUInt16(0xa413, toGet);
             }
             set
             {
-                UInt16 @Current = value; this.c_CUW.c_TMG(0xa413, @Current);
+                UInt16 @Current = value; this.PropertySprms.c_TMG(0xa413, @Current);
             }
         }
 
@@ -239,11 +239,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 UInt16 toGet = this.parent != null ? this.parent.SpaceAfter : (UInt16)0;
-                return this.c_CUW.GetUInt16(0xa414, toGet);
+                return this.PropertySprms.GetUInt16(0xa414, toGet);
             }
             set
             {
-                UInt16 @Current = value; this.c_CUW.c_TMG(0xa414, @Current);
+                UInt16 @Current = value; this.PropertySprms.c_TMG(0xa414, @Current);
             }
         }
 
@@ -255,7 +255,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.c_W92 : (Int16)0;
-                return this.c_CUW.GetInt16(0x442d, toGet);
+                return this.PropertySprms.GetInt16(0x442d, toGet);
             }
         }
 
@@ -274,7 +274,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             set
             {
                 //将缩进转换成short
-                Int16 @Current = value.c_CBC(); this.c_CUW.c_TMG(0x442d, @Current);
+                Int16 @Current = value.c_CBC(); this.PropertySprms.c_TMG(0x442d, @Current);
             }
         }
 
@@ -288,7 +288,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 Byte[] toGet = this.parent != null ? this.parent.c_U92 : null;
                 // A stored byte array replaces the parent's array as a whole; the two are never
                 // merged.
-                Byte[] result = this.c_CUW.GetOperand(0xc64d);
+                Byte[] result = this.PropertySprms.GetOperand(0xc64d);
                 if (result == null)
                 {
                     return toGet;
@@ -315,7 +315,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             set
             {
                 Byte[] arr = value.ToBytes();
-                this.c_CUW.c_TMG(0xc64d, arr);
+                this.PropertySprms.c_TMG(0xc64d, arr);
             }
         }
 
@@ -327,11 +327,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.WidowControl : false;
-                return this.c_CUW.GetToggle(0x2431, toGet);
+                return this.PropertySprms.GetToggle(0x2431, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2431, value);
+                this.PropertySprms.c_TMG(0x2431, value);
             }
         }
 
@@ -359,11 +359,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // -1 marks "no list" when nothing is set on this object or any parent.
                 Int16 toGet = this.parent != null ? this.parent.ListOverrideIndex : (Int16)(-1);
-                return this.c_CUW.GetInt16(0x460b, toGet);
+                return this.PropertySprms.GetInt16(0x460b, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x460b, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x460b, @Current);
             }
         }
 
@@ -394,7 +394,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // The "not set" default is 255, and the same property ID 0x2640 is read by a
                 // second getter further down.
                 byte toGet = this.parent != null ? this.parent.c_YN6 : (byte)255;
-                return this.c_CUW.GetByte(0x2640, toGet);
+                return this.PropertySprms.GetByte(0x2640, toGet);
             }
         }
 
@@ -406,11 +406,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.parent != null ? this.parent.ListLevel : (byte)0;
-                return this.c_CUW.GetByte(0x260a, toGet);
+                return this.PropertySprms.GetByte(0x260a, toGet);
             }
             set
             {
-                Byte @Current = value; this.c_CUW.c_TMG(0x260a, @Current);
+                Byte @Current = value; this.PropertySprms.c_TMG(0x260a, @Current);
             }
         }
 
@@ -454,11 +454,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // Not inherited: returns null when this object has no entry, even if a parent has
                 // one.
-                return this.c_CUW.GetOperand(0xc60d);
+                return this.PropertySprms.GetOperand(0xc60d);
             }
             set
             {
-                this.c_CUW.c_TMG(0xc60d, value);
+                this.PropertySprms.c_TMG(0xc60d, value);
             }
         }
 
@@ -469,11 +469,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW.GetOperand(0xc615);
+                return this.PropertySprms.GetOperand(0xc615);
             }
             set
             {
-                this.c_CUW.c_TMG(0xc615, value);
+                this.PropertySprms.c_TMG(0xc615, value);
             }
         }
 
@@ -484,11 +484,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return new TabStopChanges(c_CUW, 0xc60d);
+                return new TabStopChanges(PropertySprms, 0xc60d);
             }
             set
             {
-                value.c_CBC(c_CUW, 0xc60d);
+                value.c_CBC(PropertySprms, 0xc60d);
             }
         }
 
@@ -499,7 +499,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return new TabStopChanges(c_CUW, 0xc615);
+                return new TabStopChanges(PropertySprms, 0xc615);
             }
         }
 
@@ -510,7 +510,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] arr = this.c_CUW.GetOperand(0x6412);
+                Byte[] arr = this.PropertySprms.GetOperand(0x6412);
                 LineSpacingDescriptor d = new LineSpacingDescriptor();
                 if (arr != null)
                 {
@@ -521,7 +521,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             set
             {
                 Byte[] arr = value.c_CBC();
-                this.c_CUW.c_TMG(0x6412, arr);
+                this.PropertySprms.c_TMG(0x6412, arr);
             }
         }
 
@@ -533,11 +533,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.parent != null ? this.parent.SpaceBeforeAuto : (byte)0;
-                return this.c_CUW.GetByte(0x245b, toGet);
+                return this.PropertySprms.GetByte(0x245b, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x245b, value);
+                this.PropertySprms.c_TMG(0x245b, value);
             }
         }
 
@@ -549,11 +549,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.parent != null ? this.parent.SpaceAfterAuto : (byte)0;
-                return this.c_CUW.GetByte(0x245c, toGet);
+                return this.PropertySprms.GetByte(0x245c, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x245c, value);
+                this.PropertySprms.c_TMG(0x245c, value);
             }
         }
 
@@ -565,11 +565,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.parent != null ? this.parent.OutlineLevel : (byte)255;
-                return this.c_CUW.GetByte(0x2640, toGet);
+                return this.PropertySprms.GetByte(0x2640, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2640, value);
+                this.PropertySprms.c_TMG(0x2640, value);
             }
         }
 
@@ -582,10 +582,10 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // Either entry ID counts; 0xc63f is checked first. The setter writes only 0xc66f
                 // as a 7-byte value whose first byte is 1, and does so whatever value is assigned.
-                byte[] arr = this.c_CUW.GetOperand(0xc63f);
+                byte[] arr = this.PropertySprms.GetOperand(0xc63f);
                 if (arr == null)
                 {
-                    arr = this.c_CUW.GetOperand(0xc66f);
+                    arr = this.PropertySprms.GetOperand(0xc66f);
                 }
                 return (arr != null && (arr[0] == 0x01));
             }
@@ -593,7 +593,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 Byte[] arr = new Byte[7];
                 arr[0] = 0x01;
-                this.c_CUW.c_TMG(0xc66f, arr);
+                this.PropertySprms.c_TMG(0xc66f, arr);
             }
         }
 
@@ -605,11 +605,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.c_YFY : false;
-                return this.c_CUW.GetToggle(0x246d, toGet);
+                return this.PropertySprms.GetToggle(0x246d, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x246d, value);
+                this.PropertySprms.c_TMG(0x246d, value);
             }
         }
 
@@ -621,11 +621,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.c_OF1 : false;
-                return this.c_CUW.GetToggle(0x2441, toGet);
+                return this.PropertySprms.GetToggle(0x2441, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2441, value);
+                this.PropertySprms.c_TMG(0x2441, value);
             }
         }
 
@@ -638,11 +638,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // The top-of-chain default is 2, not 0 as for most other properties here.
                 byte toGet = this.parent != null ? (byte)this.parent.Alignment : (byte)2;
-                return (JustificationCode)this.c_CUW.GetByte(0x2461, toGet);
+                return (JustificationCode)this.PropertySprms.GetByte(0x2461, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2461, (byte)value);
+                this.PropertySprms.c_TMG(0x2461, (byte)value);
             }
         }
 
@@ -654,11 +654,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.FirstLineIndent : (Int16)0;
-                return this.c_CUW.GetInt16(0x8460, toGet);
+                return this.PropertySprms.GetInt16(0x8460, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x8460, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x8460, @Current);
             }
         }
 
@@ -670,11 +670,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.LeftIndent : (Int16)0;
-                return this.c_CUW.GetInt16(0x845e, toGet);
+                return this.PropertySprms.GetInt16(0x845e, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x845e, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x845e, @Current);
             }
         }
 
@@ -686,12 +686,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.RightIndent : (Int16)0;
-                Int16 result = this.c_CUW.GetInt16(0x845d, toGet);
+                Int16 result = this.PropertySprms.GetInt16(0x845d, toGet);
                 return result;
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x845d, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x845d, @Current);
             }
         }
 
@@ -707,7 +707,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // result means the property is absent, and the getter then returns a
                 // default-constructed indent.
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.GetOperand(0x6424);     //“0x6424”
+                value = this.PropertySprms.GetOperand(0x6424);     //“0x6424”
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord(value, 0);
@@ -727,7 +727,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_RN6 = value;
                     Byte[] toSet = new Byte[4];
                     value.c_CBC(toSet, 0);
-                    this.c_CUW.c_TMG(0x6424, toSet);//“0x6424”
+                    this.PropertySprms.c_TMG(0x6424, toSet);//“0x6424”
                 }
             }
         }
@@ -740,7 +740,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.GetOperand(0x6428);      // “0x6428”
+                value = this.PropertySprms.GetOperand(0x6428);      // “0x6428”
                 if (value != null)
                 {
                     c_VN6 = new BorderRecord(value, 0);
@@ -758,7 +758,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_VN6 = value;
                     Byte[] toSet = new Byte[4];
                     value.c_CBC(toSet, 0);
-                    this.c_CUW.c_TMG(0x6428, toSet);// “0x6428”
+                    this.PropertySprms.c_TMG(0x6428, toSet);// “0x6428”
                 }
             }
         }
@@ -771,7 +771,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.GetOperand(0x6629); // “0x6629”
+                value = this.PropertySprms.GetOperand(0x6629); // “0x6629”
                 if (value != null)
                 {
                     c_WN6 = new BorderRecord(value, 0);
@@ -789,7 +789,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_WN6 = value;
                     Byte[] toSet = new Byte[4];
                     value.c_CBC(toSet, 0);
-                    this.c_CUW.c_TMG(0x6629, toSet);// “0x6629”
+                    this.PropertySprms.c_TMG(0x6629, toSet);// “0x6629”
                 }
             }
         }
@@ -802,7 +802,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.GetOperand(0x6426);// “0x6426”
+                value = this.PropertySprms.GetOperand(0x6426);// “0x6426”
                 if (value != null)
                 {
                     c_TN6 = new BorderRecord(value, 0);
@@ -820,7 +820,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_TN6 = value;
                     Byte[] toSet = new Byte[4];
                     value.c_CBC(toSet, 0);
-                    this.c_CUW.c_TMG(0x6426, toSet); // “0x6426”
+                    this.PropertySprms.c_TMG(0x6426, toSet); // “0x6426”
                 }
             }
         }
@@ -833,7 +833,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.GetOperand(0x6425); // “0x6425”
+                value = this.PropertySprms.GetOperand(0x6425); // “0x6425”
                 if (value != null)
                 {
                     c_SN6 = new BorderRecord(value, 0);
@@ -851,7 +851,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_SN6 = value;
                     Byte[] toSet = new Byte[4];
                     value.c_CBC(toSet, 0);
-                    this.c_CUW.c_TMG(0x6425, toSet); // “0x6425”
+                    this.PropertySprms.c_TMG(0x6425, toSet); // “0x6425”
                 }
             }
         }
@@ -864,7 +864,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Byte[] value = new Byte[4];//,Int->4
-                value = this.c_CUW.GetOperand(0x6427);   // “0x6427”
+                value = this.PropertySprms.GetOperand(0x6427);   // “0x6427”
                 if (value != null)
                 {
                     c_UN6 = new BorderRecord(value, 0);
@@ -882,7 +882,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_UN6 = value;
                     Byte[] toSet = new Byte[4];
                     value.c_CBC(toSet, 0);
-                    this.c_CUW.c_TMG(0x6427, toSet); // “0x6427”
+                    this.PropertySprms.c_TMG(0x6427, toSet); // “0x6427”
                 }
             }
         }
@@ -894,7 +894,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] value = this.c_CUW.GetOperand(0xc64e); // “0xC64E”
+                Byte[] value = this.PropertySprms.GetOperand(0xc64e); // “0xC64E”
                 if (value != null)
                 {
                     // This group of getters shares the c_RN6 cache field with the 0x6424 getter,
@@ -917,7 +917,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     // above.
                     Byte[] toSet = new byte[8];
                     value.WriteBrc(toSet, 0);
-                    this.c_CUW.c_TMG(0xc64e, toSet); //“0xC64E”
+                    this.PropertySprms.c_TMG(0xc64e, toSet); //“0xC64E”
                 }
             }
         }
@@ -929,7 +929,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] value = this.c_CUW.GetOperand(0xc650); //“0xC650”
+                Byte[] value = this.PropertySprms.GetOperand(0xc650); //“0xC650”
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
@@ -948,7 +948,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_RN6 = value;
                     Byte[] toSet = new byte[8];
                     value.WriteBrc(toSet, 0);
-                    this.c_CUW.c_TMG(0xc650, toSet); //“0xC650”
+                    this.PropertySprms.c_TMG(0xc650, toSet); //“0xC650”
                 }
             }
         }
@@ -960,7 +960,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] value = this.c_CUW.GetOperand(0xc64f); // "0xC64F"
+                Byte[] value = this.PropertySprms.GetOperand(0xc64f); // "0xC64F"
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
@@ -979,7 +979,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_RN6 = value;
                     Byte[] toSet = new byte[8];
                     value.WriteBrc(toSet, 0);
-                    this.c_CUW.c_TMG(0xc64f, toSet); // "0xC64F"
+                    this.PropertySprms.c_TMG(0xc64f, toSet); // "0xC64F"
                 }
             }
         }
@@ -991,7 +991,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] value = this.c_CUW.GetOperand(0xc651);   // "0xC651"
+                Byte[] value = this.PropertySprms.GetOperand(0xc651);   // "0xC651"
                 if (value != null)
                 {
                     c_RN6 = new BorderRecord();
@@ -1010,7 +1010,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_RN6 = value;
                     Byte[] toSet = new byte[8];
                     value.WriteBrc(toSet, 0);
-                    this.c_CUW.c_TMG(0xc651, toSet); // "0xC651"
+                    this.PropertySprms.c_TMG(0xc651, toSet); // "0xC651"
                 }
             }
         }
@@ -1024,16 +1024,16 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.InTable : false;
-                return this.c_CUW.GetToggle(0x2416, toGet);
+                return this.PropertySprms.GetToggle(0x2416, toGet);
             }
             set
             {
                 // Only true is stored; false removes the entry so that the value is inherited
                 // again, and the parent's value is not overridden with an explicit false.
                 if (value == true)
-                    this.c_CUW.c_TMG(0x2416, value);// value == True 时，才增加一个修改
+                    this.PropertySprms.c_TMG(0x2416, value);// value == True 时，才增加一个修改
                 else
-                    this.c_CUW.c_K4W(0x2416);
+                    this.PropertySprms.c_K4W(0x2416);
             }
         }
 
@@ -1048,11 +1048,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // Both entries fall back to the same inherited value, and the result is true only
                 // when 0x2417 and 0x2416 are both in effect; setting 0x2417 alone can still read
                 // back false.
-                return this.c_CUW.GetToggle(0x2417, toGet) && this.c_CUW.GetToggle(0x2416, toGet);
+                return this.PropertySprms.GetToggle(0x2417, toGet) && this.PropertySprms.GetToggle(0x2416, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x2417, value);
+                this.PropertySprms.c_TMG(0x2417, value);
             }
         }
 
@@ -1064,11 +1064,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 UInt16 toGet = this.parent != null ? this.parent.c_EO6 : (UInt16)0;
-                return this.c_CUW.GetUInt16(0x9601, toGet);
+                return this.PropertySprms.GetUInt16(0x9601, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x9601, value);
+                this.PropertySprms.c_TMG(0x9601, value);
             }
         }
 
@@ -1083,12 +1083,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 // The stored unsigned value is read as signed and its magnitude returned; for
                 // example a stored 0xFFF6 (-10) reads back as 10. A stored 0x8000 overflows the
                 // negation and comes back as 0x8000.
-                Int16 result = (Int16)this.c_CUW.GetUInt16(0x9407, toGet);
+                Int16 result = (Int16)this.PropertySprms.GetUInt16(0x9407, toGet);
                 return (UInt16)((result < 0) ? (-result) : (result));
             }
             set
             {
-                this.c_CUW.c_TMG(0x9407, value);
+                this.PropertySprms.c_TMG(0x9407, value);
             }
         }
 
@@ -1100,11 +1100,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 UInt16 toGet = this.parent != null ? this.parent.c_GO6 : (UInt16)0;
-                return this.c_CUW.GetUInt16(0x9602, toGet);
+                return this.PropertySprms.GetUInt16(0x9602, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x9602, value);
+                this.PropertySprms.c_TMG(0x9602, value);
             }
         }
 
@@ -1115,7 +1115,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return new BorderSet(this.c_CUW);
+                return new BorderSet(this.PropertySprms);
             }
             set
             {
@@ -1127,7 +1127,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 {
                     src[i].c_CBC(toSet, i * 4);
                 }
-                this.c_CUW.c_TMG(0xd605, toSet);
+                this.PropertySprms.c_TMG(0xd605, toSet);
             }
         }
 
@@ -1138,7 +1138,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                Byte[] src = this.c_CUW.GetOperand(0xd613);
+                Byte[] src = this.PropertySprms.GetOperand(0xd613);
                 BorderSet toGet = new BorderSet();
                 if (src == null)
                 {
@@ -1161,7 +1161,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 {
                     src[i].WriteBrc(toSet, i * 8);
                 }
-                this.c_CUW.c_TMG(0xd613, toSet);
+                this.PropertySprms.c_TMG(0xd613, toSet);
             }
         }
 
@@ -1169,11 +1169,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW.GetTableRowProperties();
+                return this.PropertySprms.GetTableRowProperties();
             }
             set
             {
-                this.c_CUW.SetTableRowProperties(value);
+                this.PropertySprms.SetTableRowProperties(value);
             }
         }
 
@@ -1185,15 +1185,15 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 int toGet = (int)1;
-                return this.c_CUW.GetInt32(0x6649, toGet);
+                return this.PropertySprms.GetInt32(0x6649, toGet);
             }
             set
             {
                 // A value of 0 or below removes the entry, and the getter then reports 1.
                 if (value > 0)
-                    this.c_CUW.c_TMG(0x6649, value);
+                    this.PropertySprms.c_TMG(0x6649, value);
                 else
-                    this.c_CUW.c_K4W(0x6649);
+                    this.PropertySprms.c_K4W(0x6649);
             }
         }
 
@@ -1205,11 +1205,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = (byte)0;
-                return this.c_CUW.GetByte(0x244b, toGet) == (byte)1;
+                return this.PropertySprms.GetByte(0x244b, toGet) == (byte)1;
             }
             set
             {
-                this.c_CUW.c_TMG(0x244b, value);
+                this.PropertySprms.c_TMG(0x244b, value);
             }
         }
 
@@ -1220,11 +1220,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW.GetToggle(0x244c, false);
+                return this.PropertySprms.GetToggle(0x244c, false);
             }
             set
             {
-                this.c_CUW.c_TMG(0x244c, value);
+                this.PropertySprms.c_TMG(0x244c, value);
             }
         }
 
@@ -1236,12 +1236,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.c_VZ3 : false;
-                return this.c_CUW.GetToggle(0x3403, toGet);
+                return this.PropertySprms.GetToggle(0x3403, toGet);
             }
 
             set
             {
-                this.c_CUW.c_TMG(0x3403, value);
+                this.PropertySprms.c_TMG(0x3403, value);
             }
         }
 
@@ -1253,12 +1253,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 bool toGet = this.parent != null ? this.parent.c_WZ3 : false;
-                return this.c_CUW.GetToggle(0x3466, toGet);
+                return this.PropertySprms.GetToggle(0x3466, toGet);
             }
 
             set
             {
-                this.c_CUW.c_TMG(0x3466, value);
+                this.PropertySprms.c_TMG(0x3466, value);
             }
         }
 
@@ -1270,11 +1270,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = (Int16)(this.parent != null ? (int)this.parent.c_UZ3 : 0);
-                return (JustificationCode)this.c_CUW.GetInt16(0x5400, toGet);
+                return (JustificationCode)this.PropertySprms.GetInt16(0x5400, toGet);
             }
             set
             {
-                this.c_CUW.c_TMG(0x5400, (Int16)value);
+                this.PropertySprms.c_TMG(0x5400, (Int16)value);
             }
         }
 
@@ -1286,7 +1286,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = (Int16)0;
-                Byte[] sprmRawValue = this.c_CUW.GetOperand(0xf661);
+                Byte[] sprmRawValue = this.PropertySprms.GetOperand(0xf661);
                 // The stored form is 3 bytes: a length byte of 3 followed by the Int16 in
                 // BitConverter byte order. Any other length counts as absent and falls back to the
                 // parent, then to 0.
@@ -1308,7 +1308,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 @Current[0] = (Byte)3;
                 @Current[1] = sprmRawValue[0];
                 @Current[2] = sprmRawValue[1];
-                this.c_CUW.c_TMG(0xf661, @Current);
+                this.PropertySprms.c_TMG(0xf661, @Current);
             }
         }
 
@@ -1320,11 +1320,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.FrameX : (Int16)0;
-                return this.c_CUW.GetInt16(0x8418, toGet);
+                return this.PropertySprms.GetInt16(0x8418, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x8418, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x8418, @Current);
             }
         }
 
@@ -1336,11 +1336,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.FrameY : (Int16)0;
-                return this.c_CUW.GetInt16(0x8419, toGet);
+                return this.PropertySprms.GetInt16(0x8419, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x8419, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x8419, @Current);
             }
         }
 
@@ -1352,11 +1352,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 Int16 toGet = this.parent != null ? this.parent.FrameWidth : (Int16)0;
-                return this.c_CUW.GetInt16(0x841a, toGet);
+                return this.PropertySprms.GetInt16(0x841a, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x841a, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x841a, @Current);
             }
         }
 
@@ -1368,11 +1368,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 byte toGet = this.parent != null ? this.parent.FramePositionCode : (byte)0;
-                return this.c_CUW.GetByte(0x261b, toGet);
+                return this.PropertySprms.GetByte(0x261b, toGet);
             }
             set
             {
-                Byte @Current = value; this.c_CUW.c_TMG(0x261b, @Current);
+                Byte @Current = value; this.PropertySprms.c_TMG(0x261b, @Current);
             }
         }
 
@@ -1425,12 +1425,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 byte toGet = (byte)0;
                 // Only the stored byte 2 means true; a 1 or any other value reads as false.
-                return (this.c_CUW.GetByte(0x2423, toGet) == (byte)2);
+                return (this.PropertySprms.GetByte(0x2423, toGet) == (byte)2);
             }
             set
             {
                 byte toSet = (value) ? (byte)2 : (byte)0;
-                this.c_CUW.c_TMG(0x2423, toSet);
+                this.PropertySprms.c_TMG(0x2423, toSet);
             }
         }
 
@@ -1442,11 +1442,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 short toGet = this.parent != null ? this.parent.FrameHeight : (short)0;
-                return this.c_CUW.GetInt16(0x442b, toGet);
+                return this.PropertySprms.GetInt16(0x442b, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x442b, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x442b, @Current);
             }
         }
 
@@ -1458,11 +1458,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             get
             {
                 short toGet = this.parent != null ? this.parent.FrameHorizontalDistance : (short)0;
-                return this.c_CUW.GetInt16(0x842f, toGet);
+                return this.PropertySprms.GetInt16(0x842f, toGet);
             }
             set
             {
-                Int16 @Current = value; this.c_CUW.c_TMG(0x842f, @Current);
+                Int16 @Current = value; this.PropertySprms.c_TMG(0x842f, @Current);
             }
         }
 
@@ -1473,7 +1473,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW.GetUInt16(0x4600, 0);
+                return this.PropertySprms.GetUInt16(0x4600, 0);
 
             }
             set
@@ -1490,7 +1490,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW[0xd608] != null;
+                return this.PropertySprms[0xd608] != null;
             }
         }
 
@@ -1501,7 +1501,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return this.c_CUW[0xd605] != null;
+                return this.PropertySprms[0xd605] != null;
             }
         }
 
@@ -1515,7 +1515,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             {
                 // int.MaxValue is the "absent" sentinel, so the setter rejects it to keep a stored
                 // value from being read as missing.
-                return this.c_CUW.GetInt32(0x646b, int.MaxValue);
+                return this.PropertySprms.GetInt32(0x646b, int.MaxValue);
             }
             set
             {
@@ -1523,7 +1523,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 {
                     throw new ArgumentOutOfRangeException("HugePapx3 value is Max.");
                 }
-                this.c_CUW.c_TMG(0x646b, value);
+                this.PropertySprms.c_TMG(0x646b, value);
             }
         }
 
@@ -1533,7 +1533,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// <param name="c_ZGC">属性值</param>
         internal bool c_QZ3(int c_ZGC)
         {
-            return this.c_CUW[c_ZGC] != null;
+            return this.PropertySprms[c_ZGC] != null;
         }
 
         /// <summary>
@@ -1542,9 +1542,9 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         internal SprmList c_R23()
         {
             SprmList result = new SprmList();
-            for (int k = 0, i = this.c_CUW.c_XTY.Count; k < i; k++)
+            for (int k = 0, i = this.PropertySprms.c_XTY.Count; k < i; k++)
             {
-                c_Y5A s = this.c_CUW.c_VTY(k);
+                c_Y5A s = this.PropertySprms.c_VTY(k);
                 int sprmId = s.OpcodeValue;
                 // Entry 0 and the tab, line-spacing, list-related and huge-property entries in
                 // this list are never copied to the result. Entries that are kept are shared by
@@ -1565,9 +1565,9 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         internal SprmList c_OP6()
         {
             SprmList result = new SprmList();
-            for (int k = 0, i = this.c_CUW.c_XTY.Count; k < i; k++)
+            for (int k = 0, i = this.PropertySprms.c_XTY.Count; k < i; k++)
             {
-                c_Y5A s = this.c_CUW.c_VTY(k);
+                c_Y5A s = this.PropertySprms.c_VTY(k);
                 int sprmId = s.OpcodeValue;
                 // Only entries marked c_M7A.E qualify. This exclusion list differs from the one in
                 // c_R23: 0xc60d, 0xa413, 0xa414, 0x2403 and 0x840e can pass here, while 0x3403,
@@ -1658,12 +1658,12 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// </summary>
         internal void RemoveListNumbering()
         {
-            for (int j = this.c_CUW.c_XTY.Count, i = 0; i < j; i++)
+            for (int j = this.PropertySprms.c_XTY.Count, i = 0; i < j; i++)
             {
-                c_Y5A c_G4H = this.c_CUW.c_XTY[i];
+                c_Y5A c_G4H = this.PropertySprms.c_XTY[i];
                 if (c_G4H.OpcodeValue == 0x460b || c_G4H.OpcodeValue == 0x260a)
                 {
-                    this.c_CUW.c_XTY.Remove(c_G4H);
+                    this.PropertySprms.c_XTY.Remove(c_G4H);
                     j--;
                     // Both counters step back after a removal, so the element that shifts into
                     // index i is checked next and no adjacent match is skipped.
@@ -1677,21 +1677,21 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// </summary>
         internal void SetNoListNumbering()
         {
-            c_Y5A sprmR = this.c_CUW[0x460b];
+            c_Y5A sprmR = this.PropertySprms[0x460b];
             if (sprmR == null)
             {
                 sprmR = new c_Y5A(0x460B);
-                this.c_CUW.c_XTY.Add(sprmR);
+                this.PropertySprms.c_XTY.Add(sprmR);
             }
             // The list index and list level are both set to 0, creating the entries if needed; 0
             // fails the IsInList test, so the paragraph then reads as not belonging to a numbered
             // list.
             sprmR.ShortValue = 0;
-            sprmR = this.c_CUW[0x260a];
+            sprmR = this.PropertySprms[0x260a];
             if (sprmR == null)
             {
                 sprmR = new c_Y5A(0x260A);
-                this.c_CUW.c_XTY.Add(sprmR);
+                this.PropertySprms.c_XTY.Add(sprmR);
             }
             sprmR.ShortValue = 0;
         }
@@ -1737,7 +1737,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             // The parent is queried even when a local entry exists; the result is true if this
             // object or any ancestor holds the property.
             bool toGet = this.parent != null ? this.parent.IsSet(c_HKV) : false;
-            if (this.c_CUW[c_HKV] == null)
+            if (this.PropertySprms[c_HKV] == null)
             {
                 return toGet;
             }
