@@ -450,13 +450,13 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Loads a key's value from the run's sprms (c_VT2) before the store is read, once per key: the .doc reader
+        /// Loads a key's value from the run's sprms (sprmList) before the store is read, once per key: the .doc reader
         /// hands a format its sprms, and the values are taken from them when first asked for. A toggle keeps its
         /// operand (0, 1, or 128/129 against the inherited value).
         /// </summary>
         internal void LoadProperty(int key)
         {
-            if (c_VT2 == null || c_VT2.Count == 0 || IsPropertyUpdated(key))
+            if (sprmList == null || sprmList.Count == 0 || IsPropertyUpdated(key))
                 return;
             SetPropUpdateFlag(key);
             int fullKey = GetFullKey(key);
@@ -491,40 +491,40 @@ namespace ComponentPro.Word
             switch (key)
             {
                 case 3:
-                    sprm = c_VT2[0x4A43];
+                    sprm = sprmList[0x4A43];
                     return sprm == null ? null : (object)(sprm.UShortValue / 2f);
                 case 62:
-                    sprm = c_VT2[0x4A61];
+                    sprm = sprmList[0x4A61];
                     return sprm == null ? null : (object)(sprm.UShortValue / 2f);
                 case 7:
-                    sprm = c_VT2[0x2A3E];
+                    sprm = sprmList[0x2A3E];
                     return sprm == null ? null : (object)(UnderlineStyle)sprm.ByteValue;
                 case 10:
-                    sprm = c_VT2[0x2A48];
+                    sprm = sprmList[0x2A48];
                     return sprm == null ? null : (object)(SubSuperScript)sprm.ByteValue;
                 case 11:
-                    sprm = c_VT2[0x4845];
+                    sprm = sprmList[0x4845];
                     return sprm == null ? null : (object)(sprm.ShortValue / 2f);
                 case 18:
-                    sprm = c_VT2[0x8840];
+                    sprm = sprmList[0x8840];
                     return sprm == null ? null : (object)(sprm.ShortValue / 20f);
                 case 1:
-                    sprm = c_VT2[0x6870];
+                    sprm = sprmList[0x6870];
                     if (sprm != null)
                     {
                         int cv = sprm.IntValue;
                         return (cv & 0xFF000000) != 0 ? Color.Empty : Color.FromArgb(cv & 0xFF, (cv >> 8) & 0xFF, (cv >> 16) & 0xFF);
                     }
-                    sprm = c_VT2[0x2A42];
+                    sprm = sprmList[0x2A42];
                     return sprm == null ? null : (object)IcoColor(sprm.ByteValue);
                 case 63:
-                    sprm = c_VT2[0x2A0C];
+                    sprm = sprmList[0x2A0C];
                     return sprm == null ? null : (object)IcoColor(sprm.ByteValue);
                 case 73:
-                    sprm = c_VT2[0x486D];
+                    sprm = sprmList[0x486D];
                     return sprm == null ? null : (object)(short)sprm.UShortValue;
                 case 75:
-                    sprm = c_VT2[0x486E];
+                    sprm = sprmList[0x486E];
                     return sprm == null ? null : (object)(short)sprm.UShortValue;
             }
             return null;
@@ -532,7 +532,7 @@ namespace ComponentPro.Word
 
         private object ReadToggle(int sprmCode)
         {
-            c_Y5A sprm = c_VT2[sprmCode];
+            c_Y5A sprm = sprmList[sprmCode];
             if (sprm == null)
                 return null;
             byte operand = sprm.ByteValue;
@@ -708,17 +708,17 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The run record of the format for the .doc writer: its sprms are the format's (c_VT2), its fonts are looked up
+        /// The run record of the format for the .doc writer: its sprms are the format's (sprmList), its fonts are looked up
         /// in the style sheet PrepareForDocWriter gives it.
         /// </summary>
         internal c_G4A c_E50
         {
             get
             {
-                if (c_VT2 == null)
-                    c_VT2 = new SprmList();
-                if (runProperties == null || runProperties.PropertySprms != c_VT2)
-                    runProperties = new c_G4A(c_VT2, runProperties == null ? null : runProperties.c_MTW);
+                if (sprmList == null)
+                    sprmList = new SprmList();
+                if (runProperties == null || runProperties.PropertySprms != sprmList)
+                    runProperties = new c_G4A(sprmList, runProperties == null ? null : runProperties.c_MTW);
                 return runProperties;
             }
         }
@@ -772,7 +772,7 @@ namespace ComponentPro.Word
         /// <summary>The run's sprms, as the WordML writer asks for them (null while the format has none).</summary>
         internal SprmList c_NTW
         {
-            get { return c_VT2; }
+            get { return sprmList; }
         }
 
         /// <summary>The name of the run's style as the record's own sprm gives it.</summary>
@@ -790,8 +790,8 @@ namespace ComponentPro.Word
             {
                 CopyValues(format);
                 charStyle = format.charStyle;
-                if (format.c_VT2 != null)
-                    c_VT2 = format.c_VT2.c_HBC();
+                if (format.sprmList != null)
+                    sprmList = format.sprmList.c_HBC();
             }
         }
 

@@ -5,21 +5,21 @@ namespace ComponentPro.Word
     public abstract partial class FormatBase
     {
         /// <summary>The sprms the format was read with from a .doc, or will be written with.</summary>
-        internal SprmList c_VT2;
+        internal SprmList sprmList;
 
         /// <summary>The format's sprms; new sprms make the values load from them again.</summary>
         /// <summary>The format's sprms as the WordML reader names them.</summary>
         internal SprmList _unParsedFormats
         {
-            get { return c_VT2; }
+            get { return sprmList; }
         }
 
         internal SprmList PropertySprms
         {
-            get { return c_VT2; }
+            get { return sprmList; }
             set
             {
-                c_VT2 = value;
+                sprmList = value;
                 if (updateFlags != null)
                     updateFlags.Clear();
             }

@@ -186,10 +186,10 @@ namespace ComponentPro.Word {
 		/// records instead of the old ones.
 		/// </summary>
 		internal SprmList PropertySprms {
-			get { return base.c_VT2; }
+			get { return base.sprmList; }
 			set{
 				paraProps=null;
-				base.c_VT2=value;
+				base.sprmList=value;
 			}
 		}
 
@@ -268,8 +268,8 @@ namespace ComponentPro.Word {
 		}
 		internal bool c_WEZ {
 			get{
-				if(c_VT2!=null){
-					if(c_VT2[0x460B]!=null)
+				if(sprmList!=null){
+					if(sprmList[0x460B]!=null)
 						return true;
 					return false;
 				}
@@ -315,18 +315,18 @@ namespace ComponentPro.Word {
 
 		/// <summary>
 		/// Builds paraProps on first use. With no record set, a fresh one is created and adopted as
-		/// c_VT2. Otherwise the existing c_VT2 is attached to the new ParagraphFormatCache, so reads and writes
+		/// sprmList. Otherwise the existing sprmList is attached to the new ParagraphFormatCache, so reads and writes
 		/// share one record set.
 		/// </summary>
 		private void EnsureParaProps(){
 			if(paraProps==null){
-				if(c_VT2==null){
+				if(sprmList==null){
 					paraProps=new ParagraphFormatCache();
-					c_VT2=paraProps.PropertySprms;
+					sprmList=paraProps.PropertySprms;
 				}
 				else{
 					paraProps=new ParagraphFormatCache();
-					paraProps.Papx.c_NY2=c_VT2;
+					paraProps.Papx.c_NY2=sprmList;
 				}
 			}
 		}
@@ -338,15 +338,15 @@ namespace ComponentPro.Word {
 
 		/// <summary>
 		/// Every setter funnels through here. If c_TS2 set copySprmsOnWrite, the first write
-		/// replaces c_VT2 with the result of c_HBC and clears the flag. All later writes then go
+		/// replaces sprmList with the result of c_HBC and clears the flag. All later writes then go
 		/// straight to that record set.
 		/// </summary>
 		private void UpdateSprms(int key, object value) {
-			if(copySprmsOnWrite && c_VT2!=null){
-				c_VT2=c_VT2.c_HBC();
+			if(copySprmsOnWrite && sprmList!=null){
+				sprmList=sprmList.c_HBC();
 				copySprmsOnWrite=false;
 				if(paraProps!=null)
-					paraProps.Papx.c_NY2=c_VT2;
+					paraProps.Papx.c_NY2=sprmList;
 			}
 			EnsureParaProps();
 			this.SetPropUpdateFlag(key);
@@ -440,14 +440,14 @@ namespace ComponentPro.Word {
 			if(source!=null){
 				if(Document.c_W41 || Document.c_X41){
 					if(source.PropertySprms!=null){
-						c_VT2=source.PropertySprms.c_HBC();
+						sprmList=source.PropertySprms.c_HBC();
 						copySprmsOnWrite=true;
 					}
 				}
 				else{
 					if(source.PropertySprms!=null){
 						paraProps=null;
-						c_VT2=source.PropertySprms.c_HBC();
+						sprmList=source.PropertySprms.c_HBC();
 					}
 					c_ST2=null;
 				}
@@ -508,7 +508,7 @@ namespace ComponentPro.Word {
 				writer.WriteAttribute("PageBreakAfter",PageBreakAfter);
 			if(HasKey(ParagraphFormat.c_XD1))
 				writer.WriteAttribute("ColumnBreakAfter",this.ColumnBreakAfter);
-			if(c_VT2!=null)
+			if(sprmList!=null)
 				return;
 			if(IsSet(ParagraphFormat.c_NEY))
 				writer.WriteAttribute("Bidi",Bidi);
@@ -549,7 +549,7 @@ namespace ComponentPro.Word {
 		/// </summary>
 		internal override void c_GU1(INodeElementWriter writer) {
 			base.c_GU1(writer);
-			if(c_VT2!=null){
+			if(sprmList!=null){
 				byte[] data=new byte[PropertySprms.c_QYB];
 				PropertySprms.c_CBC(data,0);
 				writer.WriteBase64("internal-data",data);
@@ -564,10 +564,10 @@ namespace ComponentPro.Word {
 			bool flag=base.c_JU1(reader);
 			if(reader.LocalName=="internal-data"){
 				byte[] tmpArray=reader.ReadBase64();
-				c_VT2=new SprmList(tmpArray);
+				sprmList=new SprmList(tmpArray);
 				flag=true;
 				if(paraProps!=null)
-					paraProps.Papx.c_NY2=c_VT2;
+					paraProps.Papx.c_NY2=sprmList;
 			}
 			return flag;
 		}
@@ -576,7 +576,7 @@ namespace ComponentPro.Word {
 		/// Borders and Tabs are handed to c_K1A only when no record set exists.
 		/// </summary>
 		internal override void c_LU1() {
-			if(c_VT2==null){
+			if(sprmList==null){
 				c_K1A.SetStoreValue("borders",Borders);
 				c_K1A.SetStoreValue("Tabs",Tabs);
 			}
@@ -606,10 +606,10 @@ namespace ComponentPro.Word {
 		/// </summary>
 		internal override void AcceptChanges() {
 			this[65]=false;
-			if(c_VT2!=null && c_VT2.c_QYB>0){
-				c_VT2.c_K4W(0x2664);
-				c_VT2.c_K4W(0xC63F);
-				c_VT2.c_K4W(0xC66F);
+			if(sprmList!=null && sprmList.c_QYB>0){
+				sprmList.c_K4W(0x2664);
+				sprmList.c_K4W(0xC63F);
+				sprmList.c_K4W(0xC66F);
 				base.AcceptChanges();
 			}
 		}
@@ -618,13 +618,13 @@ namespace ComponentPro.Word {
 		/// Does nothing when there are no records or the set is empty.
 		/// </summary>
 		internal override void c_TF2(){
-			if(c_VT2!=null && c_VT2.Count>0){
-				c_VT2.c_K4W(0x261B); 
-				c_VT2.c_K4W(0x2423); 
-				c_VT2.c_K4W(0x8418);
-				c_VT2.c_K4W(0x8419); 
-				c_VT2.c_K4W(0x842F);
-				c_VT2.c_K4W(0x4622);
+			if(sprmList!=null && sprmList.Count>0){
+				sprmList.c_K4W(0x261B); 
+				sprmList.c_K4W(0x2423); 
+				sprmList.c_K4W(0x8418);
+				sprmList.c_K4W(0x8419); 
+				sprmList.c_K4W(0x842F);
+				sprmList.c_K4W(0x4622);
 			}
 		}
 
@@ -651,14 +651,14 @@ namespace ComponentPro.Word {
 			if(HasKey(key)){
 				return true;
 			}
-			if(c_VT2==null || c_VT2.Count==0){
+			if(sprmList==null || sprmList.Count==0){
 				return false;
 			}
 			int num=GetSprmOption(key);
 			if(num==int.MaxValue){
 				return false;
 			}
-			c_Y5A sprm=c_VT2[num];
+			c_Y5A sprm=sprmList[num];
 			if(sprm==null){
 				return false;
 			}
@@ -669,7 +669,7 @@ namespace ComponentPro.Word {
 			if(HasBoolKey(key)){
 				return true;
 			}
-			if(c_VT2==null || c_VT2.Count==0){
+			if(sprmList==null || sprmList.Count==0){
 				return false;
 			}
 			int num=GetSprmOption(key);
@@ -677,7 +677,7 @@ namespace ComponentPro.Word {
 			if(num==int.MaxValue){
 				return false;
 			}
-			c_Y5A sprm=c_VT2[num];
+			c_Y5A sprm=sprmList[num];
 			return sprm!=null;
 		}
 

@@ -14,7 +14,7 @@ namespace ComponentPro.Word
         /// dropped.</summary>
         internal void LoadAllSprmValues()
         {
-            if (c_VT2 == null)
+            if (sprmList == null)
                 return;
             int[] keys = { BordersKey, PaddingsKey, CellSpacingKey, LeftIndentKey, HeightKey, IsAutoResizedKey,
                 IsBreakAcrossPagesKey, BidiKey, HorizontalAlignmentKey, BackColorKey, PositioningKey };

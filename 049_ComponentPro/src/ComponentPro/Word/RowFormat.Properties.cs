@@ -155,8 +155,8 @@ namespace ComponentPro.Word
         {
             // The raw property list. A null list means the format lives only in memory, so loading
             // and writing back are skipped.
-            get { return c_VT2; }
-            set { c_VT2 = value; }
+            get { return sprmList; }
+            set { sprmList = value; }
         }
         internal TableRowProperties TableProperties
         {
@@ -242,11 +242,11 @@ namespace ComponentPro.Word
         {
             // Without a property list there is nothing to parse, and an existing parse is kept
             // rather than rebuilt.
-            if (c_VT2 == null)
+            if (sprmList == null)
                 return;
             if (tableProps != null)
                 return;
-            tableProps = new TableRowProperties(c_VT2);
+            tableProps = new TableRowProperties(sprmList);
         }
 
         internal object GetValue(int key)
@@ -285,8 +285,8 @@ namespace ComponentPro.Word
         {
             // A list shared with another row by c_TS2 is cloned before the first write so the
             // other row keeps its values.
-            if (isSharedSprms && (c_VT2 != null)) {
-                c_VT2 = c_VT2.c_HBC();
+            if (isSharedSprms && (sprmList != null)) {
+                sprmList = sprmList.c_HBC();
             }
             EnsureTableProperties();
             SetPropUpdateFlag(key);
@@ -300,17 +300,17 @@ namespace ComponentPro.Word
 
         internal bool HasSprms()
         {
-            return (c_VT2 != null);
+            return (sprmList != null);
         }
         #endregion
         #region Custom props
 
         private Int16 ReadWidthBefore()
         {
-            if (c_VT2 == null) {
+            if (sprmList == null) {
                 return Int16.MinValue;
             }
-            c_Y5A sprm = c_VT2[63073];
+            c_Y5A sprm = sprmList[63073];
             // Only a 3-byte payload is read; the width sits in bytes 1 and 2, and any other size
             // is treated as absent.
             if (sprm == null || sprm.Operand == null) {
@@ -336,7 +336,7 @@ namespace ComponentPro.Word
                     }
                     break;
             }
-            if (c_VT2 == null || c_VT2.Count == 0) {
+            if (sprmList == null || sprmList.Count == 0) {
                 return false;
             }
             int num = GetSprmOption(key);
@@ -344,7 +344,7 @@ namespace ComponentPro.Word
             if (num == Int32.MaxValue) {
                 return false;
             }
-            c_Y5A sprm = c_VT2[num];
+            c_Y5A sprm = sprmList[num];
             if (sprm == null) {
                 return false;
             }
@@ -365,10 +365,10 @@ namespace ComponentPro.Word
         }
         private bool ReadRowMarker()
         {
-            if (c_VT2 == null || (c_VT2 != null && c_VT2.Count == 0)) {
+            if (sprmList == null || (sprmList != null && sprmList.Count == 0)) {
                 return false;
             }
-            c_Y5A sprm = c_VT2[54887];
+            c_Y5A sprm = sprmList[54887];
             if (sprm != null) {
                 byte[] data = sprm.Operand;
                 // A present marker property must carry at least one byte; the first byte equal to
@@ -379,8 +379,8 @@ namespace ComponentPro.Word
         }
         private void WriteRowMarker()
         {
-            if (c_VT2 != null) {
-                c_Y5A sprm = c_VT2[54887];
+            if (sprmList != null) {
+                c_Y5A sprm = sprmList[54887];
                 // A new marker gets an 8-byte payload with only the first byte set.
                 if (sprm == null) {
                     sprm = new c_Y5A(54887);
@@ -388,25 +388,25 @@ namespace ComponentPro.Word
                 }
                 byte[] data = sprm.Operand;
                 data[0] = 0x1;
-                c_VT2.c_JEC(sprm);
+                sprmList.c_JEC(sprm);
             }
             else {
                 // With no list yet, one is created holding just the marker, so the row stops being
                 // memory-only.
-                c_VT2 = new SprmList();
+                sprmList = new SprmList();
                 c_Y5A sprm = new c_Y5A(54887);
                 sprm.Operand = new byte[8];
                 sprm.Operand[0] = 0x1;
-                c_VT2.c_JEC(sprm);
+                sprmList.c_JEC(sprm);
             }
         }
         /// <summary>clear the formatting settings in the collection</summary>
         internal override void AcceptChanges()
         {
             // Only runs when the list holds data; an empty or missing list is left unchanged.
-            if (c_VT2 != null && this.c_VT2.c_QYB > 0) {
-                c_VT2.c_K4W(54887);
-                c_VT2.c_K4W(13928);
+            if (sprmList != null && this.sprmList.c_QYB > 0) {
+                sprmList.c_K4W(54887);
+                sprmList.c_K4W(13928);
                 base.AcceptChanges();
             }
         }
@@ -524,7 +524,7 @@ namespace ComponentPro.Word
         {
             // Rows backed by a property list are written as raw bytes by c_GU1, so the named
             // fields are skipped.
-            if(c_VT2 != null) {
+            if(sprmList != null) {
                 return;
             }
             base.c_EU1(writer);
@@ -553,7 +553,7 @@ namespace ComponentPro.Word
 
         internal override void c_LU1()
         {
-            if (c_VT2 == null) {
+            if (sprmList == null) {
                 c_K1A.SetStoreValue("borders", this.Borders);
                 c_K1A.SetStoreValue("Paddings", this.Paddings);
             }
@@ -562,10 +562,10 @@ namespace ComponentPro.Word
         internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
-            if (this.c_VT2 != null) {
+            if (this.sprmList != null) {
                 // The buffer is sized from c_QYB, the same size that AcceptChanges checks before clearing.
-                byte[] arr = new byte[c_VT2.c_QYB];
-                c_VT2.c_CBC(arr, 0);
+                byte[] arr = new byte[sprmList.c_QYB];
+                sprmList.c_CBC(arr, 0);
                 writer.WriteBase64("internal-data", arr);
             }
         }
@@ -576,7 +576,7 @@ namespace ComponentPro.Word
 
             if (reader.LocalName == "internal-data") {
                 byte[] data = reader.ReadBase64();
-                c_VT2 = new SprmList(data);
+                sprmList = new SprmList(data);
                 rez = true;
             }
 
@@ -598,7 +598,7 @@ namespace ComponentPro.Word
             if (c_NLW != null && c_NLW is Table) {
                 (c_NLW as Table).OnFormatChanged(format, propKey);
             }
-            if (c_VT2 == null) {
+            if (sprmList == null) {
                 return;
             }
             int key = int.MinValue;
@@ -629,7 +629,7 @@ namespace ComponentPro.Word
                 // it.
                 if ((Document != null) && (Document.c_W41 || Document.c_X41) && (rf.IsChanged == false)) {
                     if (rf.Sprms != null) {
-                        c_VT2 = rf.Sprms;
+                        sprmList = rf.Sprms;
                         isSharedSprms = true;
                         rf.isSharedSprms = true;
                         return;
@@ -637,7 +637,7 @@ namespace ComponentPro.Word
                 }
                 // An unchanged source is copied as a clone of its list, with no parsing.
                 if (rf.IsChanged == false && rf.Sprms != null) {
-                    c_VT2 = rf.c_VT2.c_HBC();
+                    sprmList = rf.sprmList.c_HBC();
                     return;
                 }
                 else {
@@ -645,13 +645,13 @@ namespace ComponentPro.Word
                     // list. The borders property 54803 is then copied again from the source list,
                     // after the parsed properties are written.
                     if (rf.tableProps != null) {
-                        if (rf.c_VT2 != null)
-                            c_VT2 = rf.c_VT2.c_HBC();
+                        if (rf.sprmList != null)
+                            sprmList = rf.sprmList.c_HBC();
                         else
-                            c_VT2 = new SprmList();
-                        rf.tableProps.c_CBC(c_VT2);
-                        if (rf.c_VT2 != null && rf.c_VT2.c_S3W(54803)) {
-                            c_VT2.c_JEC(rf.c_VT2[54803].c_HBC());
+                            sprmList = new SprmList();
+                        rf.tableProps.c_CBC(sprmList);
+                        if (rf.sprmList != null && rf.sprmList.c_S3W(54803)) {
+                            sprmList.c_JEC(rf.sprmList[54803].c_HBC());
                         }
                     }
                     else {
@@ -667,14 +667,14 @@ namespace ComponentPro.Word
 
         internal override void c_TF2()
         {
-            if (c_VT2 != null && c_VT2.Count > 0) {
-                c_VT2.c_K4W(13837);
-                c_VT2.c_K4W(37902);
-                c_VT2.c_K4W(37903);
-                c_VT2.c_K4W(37919);
-                c_VT2.c_K4W(37904);
-                c_VT2.c_K4W(37918);
-                c_VT2.c_K4W(37905);
+            if (sprmList != null && sprmList.Count > 0) {
+                sprmList.c_K4W(13837);
+                sprmList.c_K4W(37902);
+                sprmList.c_K4W(37903);
+                sprmList.c_K4W(37919);
+                sprmList.c_K4W(37904);
+                sprmList.c_K4W(37918);
+                sprmList.c_K4W(37905);
             }
         }
 
@@ -703,20 +703,20 @@ namespace ComponentPro.Word
                     this[LeftIndentKey] = tableProps.c_FDY / 20f;
                     break;
                 case HeightKey:
-                    this[HeightKey] = c_VT2.GetInt16(37895, 0) / 20f;
+                    this[HeightKey] = sprmList.GetInt16(37895, 0) / 20f;
                     break;
                 case IsAutoResizedKey:
-                    this[IsAutoResizedKey] = c_VT2.GetToggle(13845, false);
+                    this[IsAutoResizedKey] = sprmList.GetToggle(13845, false);
                     break;
                 case IsBreakAcrossPagesKey:
                     // The stored flag means "do not break", hence the negation.
-                    this[IsBreakAcrossPagesKey] = !c_VT2.GetToggle(13315, false);
+                    this[IsBreakAcrossPagesKey] = !sprmList.GetToggle(13315, false);
                     break;
                 case BidiKey:
-                    this[BidiKey] = c_VT2.GetToggle(22027, false);
+                    this[BidiKey] = sprmList.GetToggle(22027, false);
                     break;
                 case HorizontalAlignmentKey:
-                    this[HorizontalAlignmentKey] = (RowAlignment)c_VT2.GetInt16(21504, 0);
+                    this[HorizontalAlignmentKey] = (RowAlignment)sprmList.GetInt16(21504, 0);
                     break;
                 case BackColorKey:
                     // No stored shading leaves the default Color.Empty in place.
@@ -756,7 +756,7 @@ namespace ComponentPro.Word
 
         private void LoadPaddings()
         {
-            tableProps.ReadCellPaddings(c_VT2);
+            tableProps.ReadCellPaddings(sprmList);
             isUpdating = true;
             c_B0A.c_BT2(tableProps.c_LC3, this[PaddingsKey] as Paddings);
             isUpdating = false;
@@ -764,7 +764,7 @@ namespace ComponentPro.Word
 
         private void LoadPositioning()
         {
-            tableProps.ReadPositioning(c_VT2);
+            tableProps.ReadPositioning(sprmList);
             isUpdating = true;
             c_B0A.c_OC3(tableProps, Positioning);
             isUpdating = false;
@@ -772,7 +772,7 @@ namespace ComponentPro.Word
 
         private void LoadCellSpacing()
         {
-            byte[] data = c_VT2.GetOperand(54835);
+            byte[] data = sprmList.GetOperand(54835);
 
             // Only a 6-byte payload is used; the spacing is the unsigned 16-bit value at byte
             // offset 4, in twentieths, e.g. 108 gives 5.4.
