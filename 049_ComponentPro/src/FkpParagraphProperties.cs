@@ -20,10 +20,10 @@ internal class FkpParagraphProperties : Papx
     {
         if (source == null) return;
         Header = source.Header;
-        Grpprl = source.c_NY2;
+        Grpprl = source.Sprms;
     }
 
-    private int DataLength { get { return 2 + c_NY2.c_QYB; } }
+    private int DataLength { get { return 2 + Sprms.c_QYB; } }
 
     /// <summary>The bytes taken on the page: even, counting the count bytes.</summary>
     internal override int c_QYB
@@ -36,7 +36,7 @@ internal class FkpParagraphProperties : Papx
         int cb = page[offset++];
         int length = cb != 0 ? cb * 2 - 1 : page[offset++] * 2;
         Header = BitConverter.ToUInt16(page, offset);
-        c_NY2.c_ZCC(page, offset + 2, length - 2);
+        Sprms.c_ZCC(page, offset + 2, length - 2);
     }
 
     internal override int c_CBC(byte[] page, int offset)
@@ -49,7 +49,7 @@ internal class FkpParagraphProperties : Papx
             page[offset++] = (byte)(DataLength / 2);
         }
         BitConverter.GetBytes(Header).CopyTo(page, offset);
-        c_NY2.c_CBC(page, offset + 2);
+        Sprms.c_CBC(page, offset + 2);
         return c_QYB;
     }
 
@@ -167,7 +167,7 @@ internal class SectionPropertiesRecord : BinaryRecord
         if (data.Length > 0) sprms.c_ZCC(data, 0, data.Length);
     }
 
-    internal SprmList c_NY2 { get { return sprms; } }
+    internal SprmList Sprms { get { return sprms; } }
 
     internal override int c_QYB { get { return 2 + sprms.c_QYB; } }
 

@@ -4,7 +4,7 @@ using ComponentPro.Word;
 
 /// <summary>
 /// A paragraph's (or a style's) property record under the names the .doc reader uses: the style index as its
-/// header (Header), then its sprms (c_NY2). The same thing as 049's GrpprlRecord, which reads and writes it.
+/// header (Header), then its sprms (Sprms). The same thing as 049's GrpprlRecord, which reads and writes it.
 /// </summary>
 [CLSCompliant(false)]
 internal class Papx : GrpprlRecord
@@ -23,7 +23,7 @@ internal class Papx : GrpprlRecord
     {
     }
 
-    internal SprmList c_NY2
+    internal SprmList Sprms
     {
         get { return Grpprl; }
         set { Grpprl = value; }

@@ -130,8 +130,8 @@ internal partial class StyleDefinition
         }
         if (c_A16 == null)
             return new byte[0];
-        byte[] chpx = new byte[c_A16.c_NY2.c_QYB];
-        c_A16.c_NY2.c_CBC(chpx, 0);
+        byte[] chpx = new byte[c_A16.Sprms.c_QYB];
+        c_A16.Sprms.c_CBC(chpx, 0);
         return chpx;
     }
 

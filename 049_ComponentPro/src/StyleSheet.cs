@@ -202,14 +202,14 @@ internal class c_G4A : Chpx
 
     internal c_G4A(SprmList sprms, StyleSheet styleSheet) : this(styleSheet)
     {
-        if (sprms != null) c_NY2 = sprms;
+        if (sprms != null) Sprms = sprms;
     }
 
-    internal c_G4A(Chpx source, StyleSheet styleSheet) : this(source == null ? null : source.c_NY2, styleSheet)
+    internal c_G4A(Chpx source, StyleSheet styleSheet) : this(source == null ? null : source.Sprms, styleSheet)
     {
     }
 
-    internal SprmList PropertySprms { get { return c_NY2; } }
+    internal SprmList PropertySprms { get { return Sprms; } }
 
     internal Chpx Chpx { get { return this; } }
 
@@ -220,34 +220,34 @@ internal class c_G4A : Chpx
     internal Chpx TakeRunRecord()
     {
         Chpx result = new Chpx();
-        result.c_NY2 = c_NY2;
+        result.Sprms = Sprms;
         SprmList next = new SprmList();
         if (c_NTW)
         {
-            byte[] data = new byte[c_NY2.c_QYB];
-            c_NY2.c_CBC(data, 0);
+            byte[] data = new byte[Sprms.c_QYB];
+            Sprms.c_CBC(data, 0);
             if (data.Length > 0) next.c_ZCC(data, 0, data.Length);
         }
-        c_NY2 = next;
+        Sprms = next;
         return result;
     }
 
     /// <summary>The sprm with the opcode, or null.</summary>
-    internal c_Y5A c_WY3(int sprmCode) { return c_NY2[sprmCode]; }
+    internal c_Y5A c_WY3(int sprmCode) { return Sprms[sprmCode]; }
 
     private string Font(int sprmCode)
     {
-        c_Y5A sprm = c_NY2[sprmCode];
+        c_Y5A sprm = Sprms[sprmCode];
         return sprm == null || c_MTW == null ? null : c_MTW.GetFontName(sprm.UShortValue);
     }
 
     private void Font(int sprmCode, string name)
     {
-        if (c_MTW != null) c_NY2.c_TMG(sprmCode, (ushort)c_MTW.GetFontIndex(name));
+        if (c_MTW != null) Sprms.c_TMG(sprmCode, (ushort)c_MTW.GetFontIndex(name));
     }
 
-    private short Short(int sprmCode, short defaultValue) { return (short)c_NY2.GetUInt16(sprmCode, (ushort)defaultValue); }
-    private void SetShort(int sprmCode, short value) { c_NY2.c_TMG(sprmCode, (ushort)value); }
+    private short Short(int sprmCode, short defaultValue) { return (short)Sprms.GetUInt16(sprmCode, (ushort)defaultValue); }
+    private void SetShort(int sprmCode, short value) { Sprms.c_TMG(sprmCode, (ushort)value); }
 
     internal string c_VUN { get { return Font(0x4A4F); } set { Font(0x4A4F, value); } }
     internal string c_E1W { get { return Font(0x4A4F); } set { Font(0x4A4F, value); } }
@@ -255,54 +255,54 @@ internal class c_G4A : Chpx
     internal string c_E5W { get { return Font(0x4A51); } set { Font(0x4A51, value); } }
     internal string c_VCX { get { return Font(0x4A5E); } set { Font(0x4A5E, value); } }
 
-    internal bool c_V32 { get { return c_NY2.GetToggle(0x0858, false); } set { c_NY2.c_TMG(0x0858, value); } }
-    internal bool c_W32 { get { return c_NY2.GetToggle(0x0854, false); } set { c_NY2.c_TMG(0x0854, value); } }
-    internal bool c_OEX { get { return c_NY2.GetToggle(0x083C, false); } set { c_NY2.c_TMG(0x083C, value); } }
-    internal bool c_X32 { get { return c_NY2.GetToggle(0x083B, false); } set { c_NY2.c_TMG(0x083B, value); } }
-    internal bool c_Y32 { get { return c_NY2.GetToggle(0x083A, false); } set { c_NY2.c_TMG(0x083A, value); } }
-    internal bool c_OF1 { get { return c_NY2.GetToggle(0x085A, false); } set { c_NY2.c_TMG(0x085A, value); } }
-    internal bool c_Z32 { get { return c_NY2.GetToggle(0x085C, false); } set { c_NY2.c_TMG(0x085C, value); } }
-    internal bool c_A42 { get { return c_NY2.GetToggle(0x085D, false); } set { c_NY2.c_TMG(0x085D, value); } }
-    internal bool c_YX2 { get { return c_NY2.GetToggle(0x0875, false); } set { c_NY2.c_TMG(0x0875, value); } }
-    internal bool c_O3W { get { return c_NY2.GetToggle(0x0800, false); } set { c_NY2.c_TMG(0x0800, value); } }
-    internal bool c_P3W { get { return c_NY2.GetToggle(0x0801, false); } set { c_NY2.c_TMG(0x0801, value); } }
-    internal bool c_ZEY { get { return c_NY2.GetToggle(0x0802, false); } set { c_NY2.c_TMG(0x0802, value); } }
-    internal bool c_D42 { get { return c_NY2.GetToggle(0x0856, false); } set { c_NY2.c_TMG(0x0856, value); } }
-    internal bool c_VXW { get { return c_NY2.GetToggle(0x080A, false); } set { c_NY2.c_TMG(0x080A, value); } }
+    internal bool c_V32 { get { return Sprms.GetToggle(0x0858, false); } set { Sprms.c_TMG(0x0858, value); } }
+    internal bool c_W32 { get { return Sprms.GetToggle(0x0854, false); } set { Sprms.c_TMG(0x0854, value); } }
+    internal bool c_OEX { get { return Sprms.GetToggle(0x083C, false); } set { Sprms.c_TMG(0x083C, value); } }
+    internal bool c_X32 { get { return Sprms.GetToggle(0x083B, false); } set { Sprms.c_TMG(0x083B, value); } }
+    internal bool c_Y32 { get { return Sprms.GetToggle(0x083A, false); } set { Sprms.c_TMG(0x083A, value); } }
+    internal bool c_OF1 { get { return Sprms.GetToggle(0x085A, false); } set { Sprms.c_TMG(0x085A, value); } }
+    internal bool c_Z32 { get { return Sprms.GetToggle(0x085C, false); } set { Sprms.c_TMG(0x085C, value); } }
+    internal bool c_A42 { get { return Sprms.GetToggle(0x085D, false); } set { Sprms.c_TMG(0x085D, value); } }
+    internal bool c_YX2 { get { return Sprms.GetToggle(0x0875, false); } set { Sprms.c_TMG(0x0875, value); } }
+    internal bool c_O3W { get { return Sprms.GetToggle(0x0800, false); } set { Sprms.c_TMG(0x0800, value); } }
+    internal bool c_P3W { get { return Sprms.GetToggle(0x0801, false); } set { Sprms.c_TMG(0x0801, value); } }
+    internal bool c_ZEY { get { return Sprms.GetToggle(0x0802, false); } set { Sprms.c_TMG(0x0802, value); } }
+    internal bool c_D42 { get { return Sprms.GetToggle(0x0856, false); } set { Sprms.c_TMG(0x0856, value); } }
+    internal bool c_VXW { get { return Sprms.GetToggle(0x080A, false); } set { Sprms.c_TMG(0x080A, value); } }
     /// <summary>The run's mark has data in the data stream (sprmCFData: a form field's data), over Chpx's stand-in.</summary>
-    internal new bool c_ZJV { get { return c_NY2.GetToggle(0x0806, false); } set { c_NY2.c_TMG(0x0806, value); } }
+    internal new bool c_ZJV { get { return Sprms.GetToggle(0x0806, false); } set { Sprms.c_TMG(0x0806, value); } }
     /// <summary>The run's character is a special one (sprmCFSpec: field marks, pictures, note references), over Chpx's stand-in.</summary>
-    internal new bool c_DY2 { get { return c_NY2.GetToggle(0x0855, false); } set { c_NY2.c_TMG(0x0855, value); } }
-    internal bool c_ZY2 { get { return c_NY2.GetToggle(0x0882, false); } set { c_NY2.c_TMG(0x0882, value); } }
-    internal bool c_H42 { get { return c_NY2.GetToggle(0x2A53, false); } set { c_NY2.c_TMG(0x2A53, value); } }
+    internal new bool c_DY2 { get { return Sprms.GetToggle(0x0855, false); } set { Sprms.c_TMG(0x0855, value); } }
+    internal bool c_ZY2 { get { return Sprms.GetToggle(0x0882, false); } set { Sprms.c_TMG(0x0882, value); } }
+    internal bool c_H42 { get { return Sprms.GetToggle(0x2A53, false); } set { Sprms.c_TMG(0x2A53, value); } }
 
     /// <summary>The position of the picture's data (sprmCPicLocation).</summary>
     internal int c_UXW
     {
-        get { c_Y5A sprm = c_NY2[0x6A03]; return sprm == null ? 0 : sprm.IntValue; }
-        set { c_NY2.c_TMG(0x6A03, BitConverter.GetBytes(value)); }
+        get { c_Y5A sprm = Sprms[0x6A03]; return sprm == null ? 0 : sprm.IntValue; }
+        set { Sprms.c_TMG(0x6A03, BitConverter.GetBytes(value)); }
     }
 
     /// <summary>The colour value (sprmCCv).</summary>
     internal uint c_CZ3
     {
-        get { c_Y5A sprm = c_NY2[0x6870]; return sprm == null ? 0xFF000000u : (uint)sprm.IntValue; }
-        set { c_NY2.c_TMG(0x6870, BitConverter.GetBytes(value)); }
+        get { c_Y5A sprm = Sprms[0x6870]; return sprm == null ? 0xFF000000u : (uint)sprm.IntValue; }
+        set { Sprms.c_TMG(0x6870, BitConverter.GetBytes(value)); }
     }
 
     /// <summary>The font size in points (sprmCHps, half-points).</summary>
     internal float c_JRH
     {
-        get { return c_NY2.GetUInt16(0x4A43, 20) / 2f; }
-        set { c_NY2.c_TMG(0x4A43, (ushort)Math.Round(value * 2)); }
+        get { return Sprms.GetUInt16(0x4A43, 20) / 2f; }
+        set { Sprms.c_TMG(0x4A43, (ushort)Math.Round(value * 2)); }
     }
 
-    internal byte c_LS0 { get { return c_NY2.GetByte(0x2A48, 0); } set { c_NY2.c_TMG(0x2A48, value); } }
-    internal byte c_M42 { get { return c_NY2.GetByte(0x2A0C, 0); } set { c_NY2.c_TMG(0x2A0C, value); } }
-    internal byte c_Q42 { get { return c_NY2.GetByte(0x286F, 0); } set { c_NY2.c_TMG(0x286F, value); } }
+    internal byte c_LS0 { get { return Sprms.GetByte(0x2A48, 0); } set { Sprms.c_TMG(0x2A48, value); } }
+    internal byte c_M42 { get { return Sprms.GetByte(0x2A0C, 0); } set { Sprms.c_TMG(0x2A0C, value); } }
+    internal byte c_Q42 { get { return Sprms.GetByte(0x286F, 0); } set { Sprms.c_TMG(0x286F, value); } }
     internal short c_FCC { get { return Short(0x4845, 0); } set { SetShort(0x4845, value); } }
     internal short c_MK2 { get { return Short(0x8840, 0); } set { SetShort(0x8840, value); } }
-    internal ushort c_J42 { get { return c_NY2.GetUInt16(0x4A61, 20); } set { c_NY2.c_TMG(0x4A61, value); } }
+    internal ushort c_J42 { get { return Sprms.GetUInt16(0x4A61, 20); } set { Sprms.c_TMG(0x4A61, value); } }
     internal short c_O42 { get { return Short(0x486D, 32767); } set { SetShort(0x486D, value); } }
     internal short c_P42 { get { return Short(0x486E, 32767); } set { SetShort(0x486E, value); } }
     internal short c_AY2 { get { return Short(0x4873, 32767); } set { SetShort(0x4873, value); } }
@@ -310,13 +310,13 @@ internal class c_G4A : Chpx
 
     internal short c_KGH { get { return Short(0x484B, 0); } set { SetShort(0x484B, value); } }
     internal short c_CY2 { get { return Short(0x4852, 100); } set { SetShort(0x4852, value); } }
-    internal bool c_MEY { get { return c_NY2.GetToggle(0x0811, false); } set { c_NY2.c_TMG(0x0811, value); } }
-    internal bool c_C42 { get { return c_NY2.GetToggle(0x0818, false); } set { c_NY2.c_TMG(0x0818, value); } }
+    internal bool c_MEY { get { return Sprms.GetToggle(0x0811, false); } set { Sprms.c_TMG(0x0811, value); } }
+    internal bool c_C42 { get { return Sprms.GetToggle(0x0818, false); } set { Sprms.c_TMG(0x0818, value); } }
 
     internal int c_T2W
     {
-        get { c_Y5A sprm = c_NY2[0x6816]; return sprm == null ? 0 : sprm.IntValue; }
-        set { c_NY2.c_TMG(0x6816, BitConverter.GetBytes(value)); }
+        get { c_Y5A sprm = Sprms[0x6816]; return sprm == null ? 0 : sprm.IntValue; }
+        set { Sprms.c_TMG(0x6816, BitConverter.GetBytes(value)); }
     }
 
     /// <summary>The run's symbol (sprmCSymbol: the font index, then the character).</summary>
@@ -324,7 +324,7 @@ internal class c_G4A : Chpx
     {
         get
         {
-            byte[] data = c_NY2.GetOperand(0x6A09);
+            byte[] data = Sprms.GetOperand(0x6A09);
             if (data == null || data.Length < 4) return null;
             return new SymbolCharacter { c_H1W = BitConverter.ToInt16(data, 0), c_XKO = (byte)BitConverter.ToUInt16(data, 2) };
         }
@@ -333,7 +333,7 @@ internal class c_G4A : Chpx
             byte[] data = new byte[4];
             BitConverter.GetBytes(value.c_H1W).CopyTo(data, 0);
             BitConverter.GetBytes((ushort)(0xF000 | value.c_XKO)).CopyTo(data, 2);
-            c_NY2.c_TMG(0x6A09, data);
+            Sprms.c_TMG(0x6A09, data);
         }
     }
 
@@ -343,22 +343,22 @@ internal class c_G4A : Chpx
         get
         {
             ShadingDescriptor shading = new ShadingDescriptor();
-            byte[] data = c_NY2.GetOperand(0xCA71);
+            byte[] data = Sprms.GetOperand(0xCA71);
             if (data != null && data.Length >= 10) shading.c_DV5(data, data.Length - 10);
             return shading;
         }
-        set { c_NY2.c_TMG(0xCA71, value.ToBytes()); }
+        set { Sprms.c_TMG(0xCA71, value.ToBytes()); }
     }
 
     /// <summary>The run's border (sprmCBrc80).</summary>
     internal BorderRecord c_O7M
     {
-        get { byte[] data = c_NY2.GetOperand(0x6865); return data == null || data.Length < 4 ? null : new BorderRecord(data, 0); }
+        get { byte[] data = Sprms.GetOperand(0x6865); return data == null || data.Length < 4 ? null : new BorderRecord(data, 0); }
         set
         {
             byte[] data = new byte[4];
             value.c_CBC(data, 0);
-            c_NY2.c_TMG(0x6865, data);
+            Sprms.c_TMG(0x6865, data);
         }
     }
 }

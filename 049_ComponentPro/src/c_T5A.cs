@@ -96,7 +96,7 @@ internal class c_T5A
 
     internal c_T5A(SectionPropertiesRecord properties)
     {
-        sprms = properties == null ? new SprmList() : properties.c_NY2;
+        sprms = properties == null ? new SprmList() : properties.Sprms;
     }
 
     internal SprmList PropertySprms { get { return sprms; } }

@@ -63,16 +63,16 @@ namespace ComponentPro.Word.Tests
                         int length = page[offset];
                         Chpx chpx = new Chpx(page, offset);
                         Assert.Equal(length + 1, chpx.c_QYB);
-                        Assert.Equal(length, chpx.c_NY2.Cast<c_Y5A>().Sum(s => s.Length));
+                        Assert.Equal(length, chpx.Sprms.Cast<c_Y5A>().Sum(s => s.Length));
                         byte[] written = new byte[chpx.c_QYB];
                         Assert.Equal(length + 1, chpx.c_CBC(written, 0));
                         Assert.Equal(page.Skip(offset).Take(length + 1).ToArray(), written);
                         if (chpx.c_NRH)
                             boldRuns++;
-                        if (chpx.c_NY2.c_S3W(0x4A4F))
+                        if (chpx.Sprms.c_S3W(0x4A4F))
                         {
                             fontNames.Add(fonts.Fonts[chpx.c_QU5].c_VUN);
-                            Assert.Equal((ushort)32, chpx.c_NY2.GetUInt16(0x4A43, 0));
+                            Assert.Equal((ushort)32, chpx.Sprms.GetUInt16(0x4A43, 0));
                         }
                     }
                 }
@@ -227,7 +227,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(StyleKind.A, normal.c_GYE);
                 Assert.Equal(0xFFF, normal.c_P4W);
                 Assert.Equal(0, normal.c_B16.Header);
-                Assert.Equal((ushort)24, normal.c_A16.c_NY2.GetUInt16(0x4A43, 0));
+                Assert.Equal((ushort)24, normal.c_A16.Sprms.GetUInt16(0x4A43, 0));
                 StyleDefinition heading = styles.Single(s => s.c_TWX == "Heading");
                 Assert.Equal(0, heading.c_P4W);
                 Assert.Equal("Text Body", styles[heading.c_PZ6].c_TWX);

@@ -527,17 +527,17 @@ namespace ComponentPro.Word
 		protected void c_ZE8() {
 			Papx pieceSprms = c_RE8.c_W87 ;
 			Papx hugeSprms = null ;
-			_ = pieceSprms.c_NY2.c_XTY;
+			_ = pieceSprms.Sprms.c_XTY;
 
-            if (pieceSprms.c_NY2[26181] != null || pieceSprms.c_NY2[26182] != null )
+            if (pieceSprms.Sprms[26181] != null || pieceSprms.Sprms[26182] != null )
             {
                 byte[] bufPiecesGrpprl;
                 int sepxOffset;
                 short sepxLengthTemp;
 				{
-					bufPiecesGrpprl = pieceSprms.c_NY2.GetOperand(26182);
+					bufPiecesGrpprl = pieceSprms.Sprms.GetOperand(26182);
 					if ( bufPiecesGrpprl == null ) {
-						bufPiecesGrpprl = pieceSprms.c_NY2.GetOperand(26181);
+						bufPiecesGrpprl = pieceSprms.Sprms.GetOperand(26181);
 					}					
 					if ( bufPiecesGrpprl != null && bufPiecesGrpprl.Length >= 4 ) {
 						sepxOffset  = BitConverter.ToInt32(bufPiecesGrpprl, 0);

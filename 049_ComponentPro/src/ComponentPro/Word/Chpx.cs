@@ -12,7 +12,7 @@ namespace ComponentPro.Word
 		private byte _cb;
 		protected SprmList c_MX5 = null;
 
-		internal SprmList c_NY2
+		internal SprmList Sprms
 		{
 			get
 			{
@@ -33,7 +33,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.Count;
+				return Sprms.Count;
 			}
 		}
 
@@ -42,7 +42,7 @@ namespace ComponentPro.Word
 			get
 			{
 				// The one byte added is the length byte written ahead of the operands.
-				return 1 + c_NY2.c_QYB;
+				return 1 + Sprms.c_QYB;
 			}
 		}
 
@@ -87,13 +87,13 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return(c_NY2.GetUInt16(18992, 0));
+				return(Sprms.GetUInt16(18992, 0));
 			}
 			set
 			{
 				// Zero is never stored; a run that already holds this operand keeps its old value.
 				if(value != 0)
-					c_NY2.c_TMG(18992, value);
+					Sprms.c_TMG(18992, value);
 			}
 		}
 
@@ -101,11 +101,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetToggle(2101, false);
+				return Sprms.GetToggle(2101, false);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x835, value);
+				Sprms.c_TMG(0x835, value);
 			}
 		}
 
@@ -113,11 +113,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetToggle(2102, false);
+				return Sprms.GetToggle(2102, false);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x836, value);
+				Sprms.c_TMG(0x836, value);
 			}
 		}
 
@@ -125,11 +125,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetToggle(2103, false);
+				return Sprms.GetToggle(2103, false);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x837, value);
+				Sprms.c_TMG(0x837, value);
 			}
 		}
 
@@ -137,11 +137,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetByte(0x2A3E, 0);
+				return Sprms.GetByte(0x2A3E, 0);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x2A3E, value);
+				Sprms.c_TMG(0x2A3E, value);
 			}
 		}
 
@@ -150,11 +150,11 @@ namespace ComponentPro.Word
 			get
 			{
 				// When the operand is absent this reads as 0xFFFF, not zero.
-				return c_NY2.GetUInt16(0x4A4F, 0xFFFF);
+				return Sprms.GetUInt16(0x4A4F, 0xFFFF);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x4A4F, value);
+				Sprms.c_TMG(0x4A4F, value);
 			}
 		}
 
@@ -162,11 +162,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetUInt16(0x4A50, 0);
+				return Sprms.GetUInt16(0x4A50, 0);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x4A50, value);
+				Sprms.c_TMG(0x4A50, value);
 			}
 		}
 
@@ -174,11 +174,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetUInt16(0x4A51, 0);
+				return Sprms.GetUInt16(0x4A51, 0);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x4A51, value);
+				Sprms.c_TMG(0x4A51, value);
 			}
 		}
 
@@ -187,11 +187,11 @@ namespace ComponentPro.Word
 			get
 			{
 				// When the operand is absent this reads as 1.
-				return c_NY2.GetUInt16(19011, 1);
+				return Sprms.GetUInt16(19011, 1);
 			}
 			set
 			{
-				c_NY2.c_TMG(19011, value);
+				Sprms.c_TMG(19011, value);
 			}
 		}
 
@@ -199,11 +199,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetByte(0x2A42, 0);
+				return Sprms.GetByte(0x2A42, 0);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x2A42, value);
+				Sprms.c_TMG(0x2A42, value);
 			}
 		}
 
@@ -250,11 +250,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetToggle(0x838, false);
+				return Sprms.GetToggle(0x838, false);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x838, value);
+				Sprms.c_TMG(0x838, value);
 			}
 		}
 
@@ -262,11 +262,11 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_NY2.GetToggle(0x839, false);
+				return Sprms.GetToggle(0x839, false);
 			}
 			set
 			{
-				c_NY2.c_TMG(0x839, value);
+				Sprms.c_TMG(0x839, value);
 			}
 		}
 
@@ -286,12 +286,12 @@ namespace ComponentPro.Word
 
 		internal Chpx(GrpprlBytes source)
 		{
-			c_NY2.c_ZCC(source.c_KMD, 0, source.c_KMD.Length);
+			Sprms.c_ZCC(source.c_KMD, 0, source.c_KMD.Length);
 		}
 
         internal Chpx(byte[] arrData)
 		{
-				c_NY2.c_ZCC(arrData, 0, arrData.Length);
+				Sprms.c_ZCC(arrData, 0, arrData.Length);
 		}
 
 		/// <summary>
@@ -302,7 +302,7 @@ namespace ComponentPro.Word
 			// The first byte holds the operand length, and the operands start right after it; the
 			// length argument is not used.
 			_cb = arrData[iOffset++];
-			c_NY2.c_ZCC(arrData, iOffset, _cb);
+			Sprms.c_ZCC(arrData, iOffset, _cb);
 		}
 
 		/// <summary>
@@ -367,7 +367,7 @@ namespace ComponentPro.Word
 		public bool c_YRG(Chpx otherChpx)
 		{
 			bool matches = false;
-            foreach (c_Y5A operand in c_NY2)
+            foreach (c_Y5A operand in Sprms)
 			{
                 // The operand code picks the comparison kind; any code not listed falls back to a
                 // byte-by-byte comparison of the operand data.
@@ -442,8 +442,8 @@ namespace ComponentPro.Word
 				}
 
 				// An operand missing from the other run ends the loop at once with no match.
-				if (otherChpx.c_NY2.c_S3W(sprm))
-					matches = this.MatchOperand(operand, otherChpx.c_NY2[sprm], compareType);
+				if (otherChpx.Sprms.c_S3W(sprm))
+					matches = this.MatchOperand(operand, otherChpx.Sprms[sprm], compareType);
 				else
 					matches = false;
 

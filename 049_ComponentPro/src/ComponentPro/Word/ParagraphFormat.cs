@@ -326,7 +326,7 @@ namespace ComponentPro.Word {
 				}
 				else{
 					paraProps=new ParagraphFormatCache();
-					paraProps.Papx.c_NY2=sprmList;
+					paraProps.Papx.Sprms=sprmList;
 				}
 			}
 		}
@@ -346,7 +346,7 @@ namespace ComponentPro.Word {
 				sprmList=sprmList.c_HBC();
 				copySprmsOnWrite=false;
 				if(paraProps!=null)
-					paraProps.Papx.c_NY2=sprmList;
+					paraProps.Papx.Sprms=sprmList;
 			}
 			EnsureParaProps();
 			this.SetPropUpdateFlag(key);
@@ -567,7 +567,7 @@ namespace ComponentPro.Word {
 				sprmList=new SprmList(tmpArray);
 				flag=true;
 				if(paraProps!=null)
-					paraProps.Papx.c_NY2=sprmList;
+					paraProps.Papx.Sprms=sprmList;
 			}
 			return flag;
 		}

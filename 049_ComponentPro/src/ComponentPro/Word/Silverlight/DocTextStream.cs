@@ -115,12 +115,12 @@ namespace ComponentPro.Word.Silverlight
             // Take the offset before writing, so the substitute record points at the start of the
             // length prefix.
             int offset = (int)(dataStream.Position);
-            short length = (short)papx.c_NY2.c_QYB;
+            short length = (short)papx.Sprms.c_QYB;
             byte[] bytes = System.BitConverter.GetBytes(length);
             dataStream.Write(bytes, 0, bytes.Length);
             papx.WriteSprms(dataStream);
             papx = new FkpParagraphProperties();
-            papx.c_NY2.c_TMG(26182, System.BitConverter.GetBytes(offset));
+            papx.Sprms.c_TMG(26182, System.BitConverter.GetBytes(offset));
             papxList.Add(papx);
          }
       }

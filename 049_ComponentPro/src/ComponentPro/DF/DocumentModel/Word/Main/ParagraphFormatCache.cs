@@ -81,7 +81,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         {
             get
             {
-                return c_QN6.c_NY2;
+                return c_QN6.Sprms;
             }
         }
 
@@ -1712,15 +1712,15 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                 //属性缓存中不包含以下属性：
                 for (int j = 0, i = result.c_JW5; j < i; j++)
                 {
-                    c_Y5A c_G4H = result.c_NY2.c_VTY(j);
+                    c_Y5A c_G4H = result.Sprms.c_VTY(j);
                     if (c_G4H.OpcodeValue != 0xd608 && c_G4H.OpcodeValue != 0xd605
                         && c_G4H.OpcodeValue != 0x9602 && c_G4H.OpcodeValue != 0x9601 && c_G4H.OpcodeValue != 0x9407
                         && c_G4H.OpcodeValue != 0x2417 && c_G4H.OpcodeValue != 0x244b && c_G4H.OpcodeValue != 0x244c)
                     {
-                        c_Y5A toAdd = result.c_NY2.c_VTY(j).c_HBC();
+                        c_Y5A toAdd = result.Sprms.c_VTY(j).c_HBC();
                         if (toAdd != null)
                         {
-                            this.c_QN6.c_NY2.c_JEC(toAdd);
+                            this.c_QN6.Sprms.c_JEC(toAdd);
                         }
                     }
                 }
@@ -1757,7 +1757,7 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             if (first == -1) return cur;
             for (int i = first, j = c_QN6.c_JW5; i < j; ++i)
             {
-                cur = c_QN6.c_NY2.c_VTY(i);
+                cur = c_QN6.Sprms.c_VTY(i);
                 if (cur.OpcodeValue == c_HKV)
                 {
                     return cur;
@@ -1771,11 +1771,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
         /// </summary>
         private int c_MW5()
         {
-            c_Y5A cur = c_QN6.c_NY2[0x2664];
+            c_Y5A cur = c_QN6.Sprms[0x2664];
             if (cur != null)
             {
                 // 后面是开始
-                return c_QN6.c_NY2.c_XTY.IndexOf(cur) + 1;
+                return c_QN6.Sprms.c_XTY.IndexOf(cur) + 1;
             }
             return -1;
         }
