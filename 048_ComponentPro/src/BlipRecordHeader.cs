@@ -69,11 +69,11 @@ internal class BlipRecordHeader : BinaryRecord
     
     public void c_TYB(System.IO.Stream stream)
     {
-        uint value = BinaryRecord.c_THE(stream);
+        uint value = BinaryRecord.ReadUInt32(stream);
         this.version = value & 15;
         this.instance = (value & 65520) >> 4;
         this.type = (OfficeArtRecordType)((int)((value & 4294901760) >> 16));
-        this.length = BinaryRecord.c_THE(stream);
+        this.length = BinaryRecord.ReadUInt32(stream);
         return;
     }
     
@@ -82,8 +82,8 @@ internal class BlipRecordHeader : BinaryRecord
         uint value = this.version;
         value = value + (this.instance << 4);
         value = value + (((uint)((int)this.type)) << 16);
-        BinaryRecord.c_UED(stream, value);
-        BinaryRecord.c_UED(stream, this.length);
+        BinaryRecord.WriteUInt32(stream, value);
+        BinaryRecord.WriteUInt32(stream, this.length);
         return;
     }
 }

@@ -163,10 +163,10 @@ internal class BlipStoreEntry : BinaryRecord
         this.windowsBlipType = (BlipType)stream.ReadByte();
         this.macBlipType = (BlipType)stream.ReadByte();
         this.uid = c_VHE(stream, 16);
-        this.tag = BinaryRecord.c_DEG(stream);
-        this.size = BinaryRecord.c_THE(stream);
-        this.referenceCount = BinaryRecord.c_THE(stream);
-        this.delayOffset = BinaryRecord.c_THE(stream);
+        this.tag = BinaryRecord.ReadUInt16(stream);
+        this.size = BinaryRecord.ReadUInt32(stream);
+        this.referenceCount = BinaryRecord.ReadUInt32(stream);
+        this.delayOffset = BinaryRecord.ReadUInt32(stream);
         this.usage = (BlipUsage)stream.ReadByte();
         this.nameLength = (byte)stream.ReadByte();
         this.unused1 = (byte)stream.ReadByte();
@@ -184,10 +184,10 @@ internal class BlipStoreEntry : BinaryRecord
             stream.WriteByte(this.uid[index]);
         }
         
-        BinaryRecord.c_HDG(stream, this.tag);
-        BinaryRecord.c_UED(stream, this.size);
-        BinaryRecord.c_UED(stream, this.referenceCount);
-        BinaryRecord.c_UED(stream, this.delayOffset);
+        BinaryRecord.WriteUInt16(stream, this.tag);
+        BinaryRecord.WriteUInt32(stream, this.size);
+        BinaryRecord.WriteUInt32(stream, this.referenceCount);
+        BinaryRecord.WriteUInt32(stream, this.delayOffset);
         stream.WriteByte((byte)((int)this.usage));
         stream.WriteByte(this.nameLength);
         stream.WriteByte(this.unused1);

@@ -38,7 +38,7 @@ internal class MetafileBlip : BlipData
         this.boundsBottom = BinaryRecord.c_SKE(stream);
         this.widthEmu = BinaryRecord.c_SKE(stream);
         this.heightEmu = BinaryRecord.c_SKE(stream);
-        this.compressedSize = BinaryRecord.c_THE(stream);
+        this.compressedSize = BinaryRecord.ReadUInt32(stream);
         this.compression = (byte)stream.ReadByte();
         this.filter = (byte)stream.ReadByte();
         long available = stream.CanSeek ? System.Math.Max(0L, stream.Length - stream.Position) : (long)this.compressedSize;

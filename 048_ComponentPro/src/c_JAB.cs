@@ -99,11 +99,11 @@ internal class c_JAB : BinaryRecord
     public int c_TYB(System.IO.Stream stream)
     {
         int bytesRead;
-        ushort header = BinaryRecord.c_DEG(stream);
+        ushort header = BinaryRecord.ReadUInt16(stream);
         this.propertyId = (ushort)(header & 16383);
         this.blipIdFlag = (ushort)((header & 16384) >> 14);
         this.complexFlag = (ushort)((header & 32768) >> 15);
-        this.propertyValue = BinaryRecord.c_THE(stream);
+        this.propertyValue = BinaryRecord.ReadUInt32(stream);
         bytesRead = 6;
         if (this.c_HFZ)
         {
@@ -120,8 +120,8 @@ internal class c_JAB : BinaryRecord
         int header = this.propertyId;
         header = header + (this.blipIdFlag << 14);
         header = header + (this.complexFlag << 15);
-        BinaryRecord.c_HDG(stream, (ushort)header);
-        BinaryRecord.c_UED(stream, this.propertyValue);
+        BinaryRecord.WriteUInt16(stream, (ushort)header);
+        BinaryRecord.WriteUInt32(stream, this.propertyValue);
         return;
     }
 }

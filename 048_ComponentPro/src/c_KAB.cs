@@ -136,15 +136,15 @@ internal class c_KAB : BinaryRecord
     
     public void c_TYB(System.IO.Stream stream)
     {
-        this.shapeId = BinaryRecord.c_THE(stream);
-        this.flags = BinaryRecord.c_THE(stream);
+        this.shapeId = BinaryRecord.ReadUInt32(stream);
+        this.flags = BinaryRecord.ReadUInt32(stream);
         return;
     }
     
     public void c_FOB(System.IO.Stream stream)
     {
-        BinaryRecord.c_UED(stream, this.shapeId);
-        BinaryRecord.c_UED(stream, this.flags);
+        BinaryRecord.WriteUInt32(stream, this.shapeId);
+        BinaryRecord.WriteUInt32(stream, this.flags);
         return;
     }
 }

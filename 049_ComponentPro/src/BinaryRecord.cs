@@ -29,13 +29,13 @@ internal abstract partial class BinaryRecord
     }
 
     // Reads a UInt32.
-    internal static uint c_THE(Stream stream)
+    internal static uint ReadUInt32(Stream stream)
     {
         return BitConverter.ToUInt32(ReadBytes(stream, 4), 0);
     }
 
     // Reads a UInt16.
-    internal static ushort c_DEG(Stream stream)
+    internal static ushort ReadUInt16(Stream stream)
     {
         return BitConverter.ToUInt16(ReadBytes(stream, 2), 0);
     }
@@ -53,13 +53,13 @@ internal abstract partial class BinaryRecord
     }
 
     // Writes a UInt32.
-    internal static void c_UED(Stream stream, uint value)
+    internal static void WriteUInt32(Stream stream, uint value)
     {
         stream.Write(BitConverter.GetBytes(value), 0, 4);
     }
 
     // Writes a UInt16.
-    internal static void c_HDG(Stream stream, ushort value)
+    internal static void WriteUInt16(Stream stream, ushort value)
     {
         stream.Write(BitConverter.GetBytes(value), 0, 2);
     }
@@ -73,7 +73,7 @@ internal abstract partial class BinaryRecord
     // Reads a string stored as a UInt16 character count and that many UTF-16 characters (a list level's number text).
     internal static string ReadCountedString(Stream stream)
     {
-        int length = c_DEG(stream);
+        int length = ReadUInt16(stream);
         return Encoding.Unicode.GetString(ReadBytes(stream, length * 2));
     }
 
@@ -82,7 +82,7 @@ internal abstract partial class BinaryRecord
     {
         if (value == null)
             value = string.Empty;
-        c_HDG(stream, (ushort)value.Length);
+        WriteUInt16(stream, (ushort)value.Length);
         byte[] bytes = Encoding.Unicode.GetBytes(value);
         stream.Write(bytes, 0, bytes.Length);
     }
@@ -94,13 +94,13 @@ internal abstract partial class BinaryRecord
     }
 
     // Reads a UInt16 of data at offset.
-    internal static ushort c_DEG(byte[] data, int offset)
+    internal static ushort ReadUInt16(byte[] data, int offset)
     {
         return BitConverter.ToUInt16(data, offset);
     }
 
     // Reads a UInt16 of data at offset, moving offset past it.
-    internal static ushort c_DEG(byte[] data, ref int offset)
+    internal static ushort ReadUInt16(byte[] data, ref int offset)
     {
         ushort value = BitConverter.ToUInt16(data, offset);
         offset += 2;
@@ -108,7 +108,7 @@ internal abstract partial class BinaryRecord
     }
 
     // Writes a UInt16 into data at offset, moving offset past it.
-    internal static void c_HDG(byte[] data, ushort value, ref int offset)
+    internal static void WriteUInt16(byte[] data, ushort value, ref int offset)
     {
         data[offset++] = (byte)value;
         data[offset++] = (byte)(value >> 8);

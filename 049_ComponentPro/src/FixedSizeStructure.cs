@@ -23,7 +23,7 @@ internal abstract class FixedSizeStructure
     }
 
     // Reads a UInt16.
-    internal static ushort c_DEG(byte[] data, ref int offset)
+    internal static ushort ReadUInt16(byte[] data, ref int offset)
     {
         ushort value = BitConverter.ToUInt16(data, offset);
         offset += 2;
@@ -39,7 +39,7 @@ internal abstract class FixedSizeStructure
     }
 
     // Reads a UInt32.
-    internal static uint c_THE(byte[] data, ref int offset)
+    internal static uint ReadUInt32(byte[] data, ref int offset)
     {
         uint value = BitConverter.ToUInt32(data, offset);
         offset += 4;
@@ -70,7 +70,7 @@ internal abstract class FixedSizeStructure
     }
 
     // Writes a UInt16.
-    internal static void c_HDG(byte[] data, ref int offset, ushort value)
+    internal static void WriteUInt16(byte[] data, ref int offset, ushort value)
     {
         c_B05(data, ref offset, BitConverter.GetBytes(value));
     }
@@ -88,7 +88,7 @@ internal abstract class FixedSizeStructure
     }
 
     // Writes a UInt32.
-    internal static void c_UED(byte[] data, ref int offset, uint value)
+    internal static void WriteUInt32(byte[] data, ref int offset, uint value)
     {
         c_B05(data, ref offset, BitConverter.GetBytes(value));
     }

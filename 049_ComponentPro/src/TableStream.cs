@@ -615,7 +615,7 @@ using System.Collections.Generic;
 			throw new Exception("Length of StyleSheetInfo record can not be less 0!");
 		}
 		stream.Position = start;
-		ushort infoLength = BinaryRecord.c_DEG(stream);
+		ushort infoLength = BinaryRecord.ReadUInt16(stream);
 		styleSheetInfo = new StyleSheetInformation(stream,infoLength);
 		return start + length;
 	}
@@ -624,7 +624,7 @@ using System.Collections.Generic;
 		ushort styleLength;
 		StyleDefinition[] result = new StyleDefinition[count];
 		for(int i = 0;i < count;i++) {
-			styleLength = BinaryRecord.c_DEG(stream);
+			styleLength = BinaryRecord.ReadUInt16(stream);
 			StyleDefinition style = new StyleDefinition(stream,styleLength,styleSheetInfo);
 			result[i] = style;
 			if(stream.Position > end) {

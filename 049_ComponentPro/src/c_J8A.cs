@@ -18,7 +18,7 @@ using ComponentPro.Word;
          int header = c_QZB;
          header |= c_EM7 ? 0x4000 : 0x0000;
          c_TKE(stream, (short)header);
-         c_UED(stream, _value);
+         WriteUInt32(stream, _value);
       }
 
       internal override c_H8A c_HBC()

@@ -212,12 +212,12 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
                 stream.Position = fib.c_D95;
-                ushort length = BinaryRecord.c_DEG(stream);
+                ushort length = BinaryRecord.ReadUInt16(stream);
                 StyleSheetInformation info = new StyleSheetInformation(stream, length);
                 Assert.True(info.c_D4W > 0);
                 for (int i = 0; i < info.c_D4W; i++)
                 {
-                    int styleLength = BinaryRecord.c_DEG(stream);
+                    int styleLength = BinaryRecord.ReadUInt16(stream);
                     stream.Position += styleLength;
                 }
                 Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
@@ -250,7 +250,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(400, serif.c_NCE);
 
                 stream.Position = fib.c_D95;
-                ushort length = BinaryRecord.c_DEG(stream);
+                ushort length = BinaryRecord.ReadUInt16(stream);
                 StyleSheetInformation info = new StyleSheetInformation(stream, length);
                 Assert.Equal("Times New Roman", fonts.Fonts[info.DefaultFonts[0]].c_VUN);
 

@@ -205,11 +205,11 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
                 stream.Position = fib.c_D95;
-                StyleSheetInformation info = new StyleSheetInformation(stream, BinaryRecord.c_DEG(stream));
+                StyleSheetInformation info = new StyleSheetInformation(stream, BinaryRecord.ReadUInt16(stream));
                 var styles = new List<StyleDefinition>();
                 for (int i = 0; i < info.c_D4W; i++)
                 {
-                    ushort length = BinaryRecord.c_DEG(stream);
+                    ushort length = BinaryRecord.ReadUInt16(stream);
                     long start = stream.Position;
                     StyleDefinition style = new StyleDefinition(stream, length, info);
                     styles.Add(style);

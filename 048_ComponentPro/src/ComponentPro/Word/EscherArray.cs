@@ -1122,7 +1122,7 @@ namespace ComponentPro.Word
 			// Bit 0x4000 marks a property whose value refers to a picture.
 			prop_flags |= (this.IsBlip == (bool)true) ? 0x4000 : 0x0000;
 			BinaryRecord.c_TKE(stream, (short)prop_flags);
-			BinaryRecord.c_UED(stream, this.value);
+			BinaryRecord.WriteUInt32(stream, this.value);
 		}
 
 		internal override EscherProperty Clone()

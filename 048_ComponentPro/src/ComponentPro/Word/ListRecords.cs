@@ -121,7 +121,7 @@ namespace ComponentPro.Word
 			for (int i = 0; i < styleIds.Length; ++i)
 				c_TKE(stream, (Int16)styleIds[i]);
 
-			c_HDG(stream, (UInt16)flags);
+			WriteUInt16(stream, (UInt16)flags);
 		}
 
 		internal void Read(Stream stream)
@@ -133,7 +133,7 @@ namespace ComponentPro.Word
 			for (int i = 0; i < styleIds.Length; ++i)
 				styleIds[i] = c_UKE(stream);
 
-			flags = c_DEG(stream);
+			flags = ReadUInt16(stream);
 		}
 
 		internal void WriteLevels(Stream stream)
@@ -204,7 +204,7 @@ namespace ComponentPro.Word
 		{
 			// Levels are preceded by a 32-bit value of all ones, which ReadLevels consumes and
 			// ignores.
-			c_UED(stream, uint.MaxValue);
+			WriteUInt32(stream, uint.MaxValue);
 			ListFormatOverrideLevel level = null;
 			for (int i = 0, count = levels.Count; i < count; ++i)
 			{
@@ -218,7 +218,7 @@ namespace ComponentPro.Word
 
 		internal void ReadLevels(Stream stream)
 		{
-			c_THE(stream);
+			ReadUInt32(stream);
 
 			// ReadLevels relies on the count from Read, so Read must come first.
 			for (int i = 0; i < levelCount; ++i)
@@ -247,7 +247,7 @@ namespace ComponentPro.Word
 
 		internal ListFormatOverrideLevel(Stream stream)
 		{
-			StartAt = (int)c_THE(stream);
+			StartAt = (int)ReadUInt32(stream);
 
 			int bits = stream.ReadByte();
 			// The low four bits give the level number and bits 4 and 5 are flags. A level number
@@ -267,7 +267,7 @@ namespace ComponentPro.Word
 
 		internal void Write(Stream stream)
 		{
-			c_UED(stream, (uint)StartAt);
+			WriteUInt32(stream, (uint)StartAt);
 
 			int bits = 0;
 			bits |= Level;
@@ -387,14 +387,14 @@ namespace ComponentPro.Word
 			if (c_CVM.Length < 2)
 				return;
 
-			fontCount = storedCount = c_DEG(c_CVM, c_E6V);
+			fontCount = storedCount = ReadUInt16(c_CVM, c_E6V);
 			c_E6V += 2;
 
 			// A stored count of 0xFFFF means the real count follows in the next two bytes.
 			if (storedCount == extendedMarker)
-				fontCount = c_DEG(c_CVM, ref c_E6V);
+				fontCount = ReadUInt16(c_CVM, ref c_E6V);
 
-			extraDataLength = c_DEG(c_CVM, ref c_E6V);
+			extraDataLength = ReadUInt16(c_CVM, ref c_E6V);
 
 			// All remaining bytes are treated as font data, regardless of the length passed in.
 			c_PXN = c_CVM.Length - c_E6V;
@@ -416,8 +416,8 @@ namespace ComponentPro.Word
 			// written in the short form without the 0xFFFF marker.
 			int result = 0;
 			fontCount = (UInt16)fonts.Length;
-			c_HDG(c_CVM, fontCount, ref c_E6V);
-			c_HDG(c_CVM, extraDataLength, ref c_E6V);
+			WriteUInt16(c_CVM, fontCount, ref c_E6V);
+			WriteUInt16(c_CVM, extraDataLength, ref c_E6V);
 			for (int i = 0; i < fonts.Length; ++i)
 			{
 				c_E6V = fonts[i].c_CBC(c_CVM, c_E6V);

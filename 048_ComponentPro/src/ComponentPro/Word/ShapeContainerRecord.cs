@@ -201,8 +201,8 @@ internal partial class TertiaryOptionsRecord : EscherRecord
         long end = stream.Position + c_J5O.c_QYB;
         while (stream.Position + 6 <= end)
         {
-            ushort id = BinaryRecord.c_DEG(stream);
-            values[(ushort)(id & 0x3FFF)] = BinaryRecord.c_THE(stream);
+            ushort id = BinaryRecord.ReadUInt16(stream);
+            values[(ushort)(id & 0x3FFF)] = BinaryRecord.ReadUInt32(stream);
         }
         stream.Position = end;
     }
@@ -211,8 +211,8 @@ internal partial class TertiaryOptionsRecord : EscherRecord
     {
         foreach (KeyValuePair<ushort, uint> entry in values)
         {
-            BinaryRecord.c_HDG(stream, entry.Key);
-            BinaryRecord.c_UED(stream, entry.Value);
+            BinaryRecord.WriteUInt16(stream, entry.Key);
+            BinaryRecord.WriteUInt32(stream, entry.Value);
         }
     }
 

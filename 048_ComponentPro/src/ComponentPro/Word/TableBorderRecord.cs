@@ -92,7 +92,7 @@ namespace ComponentPro.Word
 			offsetY = c_SKE(stream);
 			// Only a flag of exactly 1 counts as visible.
 			isVisible = c_UKE(stream) == 1 ? true : false;
-			borderColor = c_THE(stream);
+			borderColor = ReadUInt32(stream);
 			spacing = c_SKE(stream);
 			// reserved is kept only so Write can echo it back.
 			reserved = c_SKE(stream);

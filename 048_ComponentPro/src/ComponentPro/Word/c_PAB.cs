@@ -174,7 +174,7 @@ namespace ComponentPro.Word
 			}
 			// This four-byte value is read even when the user type was empty, which keeps the
 			// offsets aligned with the layout.
-			uint marker = FixedSizeStructure.c_THE(buffer, ref offset);
+			uint marker = FixedSizeStructure.ReadUInt32(buffer, ref offset);
 
 			if (length > 0)
 			{
@@ -203,7 +203,7 @@ namespace ComponentPro.Word
 
 			}
 
-			this.unicodeMarker = FixedSizeStructure.c_THE(buffer, ref offset);
+			this.unicodeMarker = FixedSizeStructure.ReadUInt32(buffer, ref offset);
 
 			// Streams without the marker keep the Unicode fields as empty strings.
 			if (this.unicodeMarker == UnicodeMarker)
@@ -217,7 +217,7 @@ namespace ComponentPro.Word
 					this.unicodeUserType = unicode.GetString(unicodeUserTypeBytes);
 				}
 
-				marker = FixedSizeStructure.c_THE(buffer, ref offset);
+				marker = FixedSizeStructure.ReadUInt32(buffer, ref offset);
 
 				if (marker > 0)
 				{

@@ -301,7 +301,7 @@ namespace ComponentPro.Word
             int[] shpIds = new int[len];
             for (int i = 0; i < len; i++)
             {
-                shpIds[i] = (int)c_THE(documentStream);
+                shpIds[i] = (int)ReadUInt32(documentStream);
             }
             return shpIds;
         }

@@ -101,23 +101,23 @@ namespace ComponentPro.Win32
 		/// </summary>
 		internal override void c_ZCC(byte[] arrData, int iOffset)
 		{
-			c_D65 = c_DEG(arrData, ref iOffset);
-			c_E65 = c_DEG(arrData, ref iOffset);
-			c_F65 = c_DEG(arrData, ref iOffset);
-			c_KFH = c_DEG(arrData, ref iOffset);
+			c_D65 = ReadUInt16(arrData, ref iOffset);
+			c_E65 = ReadUInt16(arrData, ref iOffset);
+			c_F65 = ReadUInt16(arrData, ref iOffset);
+			c_KFH = ReadUInt16(arrData, ref iOffset);
 			c_G65 = c_UKE(arrData, ref iOffset);
-			c_J65 = c_DEG(arrData, ref iOffset);
-			c_U65 = c_DEG(arrData, ref iOffset);
+			c_J65 = ReadUInt16(arrData, ref iOffset);
+			c_U65 = ReadUInt16(arrData, ref iOffset);
 			c_V65 = c_SKE(arrData, ref iOffset);
 			c_W65 = arrData[iOffset];
 			iOffset++;
 			c_Y65 = arrData[iOffset];
 			iOffset++;
-			c_E75 = c_DEG(arrData, ref iOffset);
-			c_F75 = c_DEG(arrData, ref iOffset);
-			c_G75 = c_THE(arrData, ref iOffset);
-			c_H75 = c_THE(arrData, ref iOffset);
-			c_J75 = c_DEG(arrData, ref iOffset);
+			c_E75 = ReadUInt16(arrData, ref iOffset);
+			c_F75 = ReadUInt16(arrData, ref iOffset);
+			c_G75 = ReadUInt32(arrData, ref iOffset);
+			c_H75 = ReadUInt32(arrData, ref iOffset);
+			c_J75 = ReadUInt16(arrData, ref iOffset);
 		} // end of ZCC
 
 		#endregion
@@ -129,23 +129,23 @@ namespace ComponentPro.Win32
 		/// </summary>
 		internal override int c_CBC(byte[] arrData, int iOffset)
 		{
-			c_HDG(arrData, ref iOffset, c_D65);
-			c_HDG(arrData, ref iOffset, c_E65);
-			c_HDG(arrData, ref iOffset, c_F65);
-			c_HDG(arrData, ref iOffset, c_KFH);
+			WriteUInt16(arrData, ref iOffset, c_D65);
+			WriteUInt16(arrData, ref iOffset, c_E65);
+			WriteUInt16(arrData, ref iOffset, c_F65);
+			WriteUInt16(arrData, ref iOffset, c_KFH);
 			c_TKE(arrData, ref iOffset, c_G65);
-			c_HDG(arrData, ref iOffset, c_J65);
-			c_HDG(arrData, ref iOffset, c_U65);
+			WriteUInt16(arrData, ref iOffset, c_J65);
+			WriteUInt16(arrData, ref iOffset, c_U65);
 			c_KRC(arrData, ref iOffset, c_V65);
 			arrData[iOffset] = c_W65;
 			iOffset++;
 			arrData[iOffset] = c_Y65;
 			iOffset++;
-			c_HDG(arrData, ref iOffset, c_E75);
-			c_HDG(arrData, ref iOffset, c_F75);
-			c_UED(arrData, ref iOffset, c_G75);
-			c_UED(arrData, ref iOffset, c_H75);
-			c_HDG(arrData, ref iOffset, c_J75);
+			WriteUInt16(arrData, ref iOffset, c_E75);
+			WriteUInt16(arrData, ref iOffset, c_F75);
+			WriteUInt32(arrData, ref iOffset, c_G75);
+			WriteUInt32(arrData, ref iOffset, c_H75);
+			WriteUInt16(arrData, ref iOffset, c_J75);
 
 			return c_PX6;
 		} // end of CBC

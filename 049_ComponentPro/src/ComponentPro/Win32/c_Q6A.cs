@@ -34,7 +34,7 @@ namespace ComponentPro.Win32
 		/// </summary>
 		internal override void c_ZCC(byte[] arrData, int iOffset)
 		{
-			c_XFB = c_THE(arrData, ref iOffset);
+			c_XFB = ReadUInt32(arrData, ref iOffset);
 			c_VQH = c_SKE(arrData, ref iOffset);
 			c_PYL = c_SKE(arrData, ref iOffset);
 		} // end of ZCC
@@ -44,7 +44,7 @@ namespace ComponentPro.Win32
 
 		internal override int c_CBC(byte[] arrData, int iOffset)
 		{
-			c_UED(arrData, ref iOffset, c_XFB);
+			WriteUInt32(arrData, ref iOffset, c_XFB);
 			c_KRC(arrData, ref iOffset, c_VQH);
 			c_KRC(arrData, ref iOffset, c_PYL);
 

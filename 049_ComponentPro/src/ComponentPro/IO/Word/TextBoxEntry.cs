@@ -29,7 +29,7 @@ namespace ComponentPro.IO.Word
             chainCount = c_SKE(stream);
             reuseCount = c_SKE(stream);
             reusable = c_UKE(stream);
-            reserved = c_THE(stream);
+            reserved = ReadUInt32(stream);
             shapeId = c_SKE(stream);
             undoId = c_SKE(stream);
         }
@@ -57,7 +57,7 @@ namespace ComponentPro.IO.Word
             c_KRC(stream, chainCount);
             c_KRC(stream, reuseCount);
             c_TKE(stream, reusable);
-            c_UED(stream, reserved);
+            WriteUInt32(stream, reserved);
             c_KRC(stream, shapeId);
             c_KRC(stream, undoId);
         }
