@@ -109,47 +109,47 @@ class ParagraphFormatMapper
 		}
 
 		// When IsInList is set and a paragraph is given, the value for Alignment is looked up in order of
-		// priority. The order is this format's c_NF0, then the paragraph's own format, then its
+		// priority. The order is this format's PropertyCache, then the paragraph's own format, then its
 		// c_JZX's format. Within each level 9219 is checked before 9313, and the format's own
 		// c_LK2 is the final fallback.
 		if (target.IsInList && paragraph != null)
 		{
 			if (!(format.Bidi) && !(target.PropertySprms.c_OF0(9313)))
 			{
-				if (format.c_NF0.PropertySprms.c_OF0(9219))
+				if (format.PropertyCache.PropertySprms.c_OF0(9219))
 				{
-					target.Alignment = format.c_NF0.c_LK2;
+					target.Alignment = format.PropertyCache.c_LK2;
 				}
-				else if (format.c_NF0.PropertySprms.c_OF0(9313))
+				else if (format.PropertyCache.PropertySprms.c_OF0(9313))
 				{
-					target.Alignment = format.c_NF0.Alignment;
+					target.Alignment = format.PropertyCache.Alignment;
 				}
 				else if (paragraph.ParagraphFormat.PropertySprms.c_OF0(9219))
 				{
-					target.Alignment = paragraph.ParagraphFormat.c_NF0.c_LK2;
+					target.Alignment = paragraph.ParagraphFormat.PropertyCache.c_LK2;
 				}
 				else if (paragraph.ParagraphFormat.PropertySprms.c_OF0(9313))
 				{
-					target.Alignment = paragraph.ParagraphFormat.c_NF0.Alignment;
+					target.Alignment = paragraph.ParagraphFormat.PropertyCache.Alignment;
 				}
 				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.PropertySprms.c_OF0(9219))
 				{
-					target.Alignment = paragraph.c_JZX.ParagraphFormat.c_NF0.c_LK2;
+					target.Alignment = paragraph.c_JZX.ParagraphFormat.PropertyCache.c_LK2;
 				}
 				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.PropertySprms.c_OF0(9313))
 				{
-					target.Alignment = paragraph.c_JZX.ParagraphFormat.c_NF0.Alignment;
+					target.Alignment = paragraph.c_JZX.ParagraphFormat.PropertyCache.Alignment;
 				}
 				else
 				{
-					target.Alignment = format.c_NF0.c_LK2;
+					target.Alignment = format.PropertyCache.c_LK2;
 				}
 			}
 
 		}
 		else if (!(format.Bidi) && !(target.PropertySprms.c_OF0(9313))) 
 		{
-			target.Alignment = format.c_NF0.c_LK2;
+			target.Alignment = format.PropertyCache.c_LK2;
 		}
 		
 		// Once both 9219 and 9313 are present on a non-Bidi row in this case, 9313 is dropped.

@@ -213,7 +213,7 @@ namespace ComponentPro.Word {
 			set { SetPropValue(ParagraphFormat.c_XBZ, value);}
 		}
 
-		internal ParagraphFormatCache c_NF0 {
+		internal ParagraphFormatCache PropertyCache {
 			get { EnsureParaProps(); return paraProps; }
 		}
 
@@ -636,9 +636,9 @@ namespace ComponentPro.Word {
 			base.c_KZX(format);
 			if(Document.c_YNW){
 				ParagraphFormat source=format as ParagraphFormat;
-				if(source.c_NF0==null)
+				if(source.PropertyCache==null)
 					return;
-				c_NF0.Parent=source.c_NF0;
+				PropertyCache.Parent=source.PropertyCache;
 			}
 		}
 
@@ -685,13 +685,13 @@ namespace ComponentPro.Word {
 		/// On a local miss, the parent format's props are linked through Parent and queried by
 		/// record code.
 		/// </summary>
-		internal bool c_VL1(int key) {
+		internal bool IsSetOrInherited(int key) {
 			bool flag=IsSet(key);
 			if(!flag){
 				if(BaseFormat!=null){
 					int num=GetSprmOption(key);
-					c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
-					if(c_NF0.IsSet(num))
+					PropertyCache.Parent=(BaseFormat as ParagraphFormat).PropertyCache;
+					if(PropertyCache.IsSet(num))
 						return true;
 				}
 			}
@@ -701,15 +701,15 @@ namespace ComponentPro.Word {
 		/// <summary>
 		/// The parent's value counts only when its record exists and its ToggleValue is set.
 		/// </summary>
-		internal bool c_UL1(int key) {
+		internal bool IsToggleSetOrInherited(int key) {
 			bool flag=c_L72(key);
 			if(!flag){
 				if(BaseFormat!=null){
 					int num=GetSprmOption(key);
-					c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
-					if(c_NF0.PropertySprms.c_S3W(key)){
-						bool hasValue=c_NF0.PropertySprms[num].ToggleValue;
-						if(c_NF0.IsSet(num)){
+					PropertyCache.Parent=(BaseFormat as ParagraphFormat).PropertyCache;
+					if(PropertyCache.PropertySprms.c_S3W(key)){
+						bool hasValue=PropertyCache.PropertySprms[num].ToggleValue;
+						if(PropertyCache.IsSet(num)){
 							if(hasValue)
 								return true;
 						}
@@ -723,12 +723,12 @@ namespace ComponentPro.Word {
 		/// paraProps must already exist here. Own records are checked first, then the parent
 		/// format's.
 		/// </summary>
-		internal bool c_HEZ() {
+		internal bool HasShadingSprm() {
 			if(paraProps.PropertySprms[0xC64D]!=null || paraProps.PropertySprms[0x442D]!=null)
 				return true;
 			if(BaseFormat!=null){
-				c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
-				if(c_NF0.IsSet(0xC64D) || c_NF0.IsSet(0x442D))
+				PropertyCache.Parent=(BaseFormat as ParagraphFormat).PropertyCache;
+				if(PropertyCache.IsSet(0xC64D) || PropertyCache.IsSet(0x442D))
 					return true;
 			}
 			return false;
@@ -811,7 +811,7 @@ namespace ComponentPro.Word {
 		/// </summary>
 		private void LoadProperty(int key){					
 			if(BaseFormat!=null){
-				c_NF0.Parent=(BaseFormat as ParagraphFormat).c_NF0;
+				PropertyCache.Parent=(BaseFormat as ParagraphFormat).PropertyCache;
 			}
 			switch(key){
 				case ParagraphFormat.c_WDZ :
@@ -1070,7 +1070,7 @@ namespace ComponentPro.Word {
 		/// the chain has it.
 		/// </summary>
 		private void FindStyleLineSpacing(ParagraphStyle style,out c_Y5A sprm){			
-			sprm=style.ParagraphFormat.c_NF0.PropertySprms[0x6412];
+			sprm=style.ParagraphFormat.PropertyCache.PropertySprms[0x6412];
 			if(sprm==null && style.BaseStyle!=null){
 				FindStyleLineSpacing(style.BaseStyle,out sprm);
 			}
