@@ -270,34 +270,34 @@ class CharacterFormatMapper
 					target.c_PF1 = ((bool)(value));
 					break;
 				case 51:
-					target.c_V32 = ((bool)(value));
+					target.Emboss = ((bool)(value));
 					break;
 				case 52:
-					target.c_W32 = ((bool)(value));
+					target.Imprint = ((bool)(value));
 					break;
 				case 53:
-					target.c_OEX = ((bool)(value));
+					target.Hidden = ((bool)(value));
 					break;
 				case 54:
-					target.c_X32 = ((bool)(value));
+					target.AllCaps = ((bool)(value));
 					break;
 				case 55:
-					target.c_Y32 = ((bool)(value));
+					target.SmallCaps = ((bool)(value));
 					break;
 				case 58:
 					target.c_OF1 = ((bool)(value));
 					break;
 				case 59:
-					target.c_Z32 = ((bool)(value));
+					target.BoldBi = ((bool)(value));
 					break;
 				case 60:
-					target.c_A42 = ((bool)(value));
+					target.ItalicBi = ((bool)(value));
 					break;
 				case 71:
 					target.c_B42 = ((bool)(value));
 					break;
 				case 72:
-					target.c_YX2 = ((bool)(value));
+					target.NoProof = ((bool)(value));
 					break;
 				case 106:
 					target.c_DY2 = ((bool)(value));
@@ -312,16 +312,16 @@ class CharacterFormatMapper
 					target.c_ZEY = ((bool)(value));
 					break;
 				case 109:
-					target.c_D42 = ((bool)(value));
+					target.IsEmbeddedObject = ((bool)(value));
 					break;
 				case 111:
 					target.c_UXW = ((int)(value));
 					break;
 				case 110:
-					target.c_Q42 = ((byte)(value));
+					target.FontHint = ((byte)(value));
 					break;
 				case 99: 
-					target.c_ZY2 = ((bool)(value));
+					target.ComplexScripts = ((bool)(value));
 					break;
 				case 1:
 					// One colour sets two fields, a byte from c_BZ3 and the full packed value.
@@ -359,10 +359,10 @@ class CharacterFormatMapper
 					format.c_E50.c_V92 = shading;
 					break;
 				case 10:
-					target.c_LS0 = (byte)((ComponentPro.Word.SubSuperScript)(value));
+					target.SubSuperScript = (byte)((ComponentPro.Word.SubSuperScript)(value));
 					break;
 				case 14:
-					target.c_H42 = ((bool)(value));
+					target.DoubleStrike = ((bool)(value));
 					break;
 				case 17:
 					// Points become twentieths of a point. For example, 1.5 becomes 30. The short
@@ -375,10 +375,10 @@ class CharacterFormatMapper
 				case 62:
 					// The float is truncated straight into a ushort with no scaling, so any
 					// fraction is lost.
-					target.c_J42 = ((ushort)((float)(value)));
+					target.FontSizeBi = ((ushort)((float)(value)));
 					break;
 				case 63:
-					target.c_M42 = (byte)(DocColors.GetNearestColorIndex(((System.Drawing.Color)(value))));
+					target.Highlight = (byte)(DocColors.GetNearestColorIndex(((System.Drawing.Color)(value))));
 					break;
 				case 67:
 					BorderRecord border = new BorderRecord();
@@ -409,7 +409,7 @@ class CharacterFormatMapper
 					target.c_MEY = ((bool)(value));
 					break;
 				case 108:
-					target.c_C42 = ((bool)(value));
+					target.UsePageGridSettings = ((bool)(value));
 					break;
 				case 107:
 					target.c_T2W = ((int)(value));

@@ -255,26 +255,26 @@ internal class c_G4A : Chpx
     internal string c_E5W { get { return Font(0x4A51); } set { Font(0x4A51, value); } }
     internal string c_VCX { get { return Font(0x4A5E); } set { Font(0x4A5E, value); } }
 
-    internal bool c_V32 { get { return Sprms.GetToggle(0x0858, false); } set { Sprms.c_TMG(0x0858, value); } }
-    internal bool c_W32 { get { return Sprms.GetToggle(0x0854, false); } set { Sprms.c_TMG(0x0854, value); } }
-    internal bool c_OEX { get { return Sprms.GetToggle(0x083C, false); } set { Sprms.c_TMG(0x083C, value); } }
-    internal bool c_X32 { get { return Sprms.GetToggle(0x083B, false); } set { Sprms.c_TMG(0x083B, value); } }
-    internal bool c_Y32 { get { return Sprms.GetToggle(0x083A, false); } set { Sprms.c_TMG(0x083A, value); } }
+    internal bool Emboss { get { return Sprms.GetToggle(0x0858, false); } set { Sprms.c_TMG(0x0858, value); } }
+    internal bool Imprint { get { return Sprms.GetToggle(0x0854, false); } set { Sprms.c_TMG(0x0854, value); } }
+    internal bool Hidden { get { return Sprms.GetToggle(0x083C, false); } set { Sprms.c_TMG(0x083C, value); } }
+    internal bool AllCaps { get { return Sprms.GetToggle(0x083B, false); } set { Sprms.c_TMG(0x083B, value); } }
+    internal bool SmallCaps { get { return Sprms.GetToggle(0x083A, false); } set { Sprms.c_TMG(0x083A, value); } }
     internal bool c_OF1 { get { return Sprms.GetToggle(0x085A, false); } set { Sprms.c_TMG(0x085A, value); } }
-    internal bool c_Z32 { get { return Sprms.GetToggle(0x085C, false); } set { Sprms.c_TMG(0x085C, value); } }
-    internal bool c_A42 { get { return Sprms.GetToggle(0x085D, false); } set { Sprms.c_TMG(0x085D, value); } }
-    internal bool c_YX2 { get { return Sprms.GetToggle(0x0875, false); } set { Sprms.c_TMG(0x0875, value); } }
+    internal bool BoldBi { get { return Sprms.GetToggle(0x085C, false); } set { Sprms.c_TMG(0x085C, value); } }
+    internal bool ItalicBi { get { return Sprms.GetToggle(0x085D, false); } set { Sprms.c_TMG(0x085D, value); } }
+    internal bool NoProof { get { return Sprms.GetToggle(0x0875, false); } set { Sprms.c_TMG(0x0875, value); } }
     internal bool c_O3W { get { return Sprms.GetToggle(0x0800, false); } set { Sprms.c_TMG(0x0800, value); } }
     internal bool c_P3W { get { return Sprms.GetToggle(0x0801, false); } set { Sprms.c_TMG(0x0801, value); } }
     internal bool c_ZEY { get { return Sprms.GetToggle(0x0802, false); } set { Sprms.c_TMG(0x0802, value); } }
-    internal bool c_D42 { get { return Sprms.GetToggle(0x0856, false); } set { Sprms.c_TMG(0x0856, value); } }
+    internal bool IsEmbeddedObject { get { return Sprms.GetToggle(0x0856, false); } set { Sprms.c_TMG(0x0856, value); } }
     internal bool c_VXW { get { return Sprms.GetToggle(0x080A, false); } set { Sprms.c_TMG(0x080A, value); } }
     /// <summary>The run's mark has data in the data stream (sprmCFData: a form field's data), over Chpx's stand-in.</summary>
     internal new bool c_ZJV { get { return Sprms.GetToggle(0x0806, false); } set { Sprms.c_TMG(0x0806, value); } }
     /// <summary>The run's character is a special one (sprmCFSpec: field marks, pictures, note references), over Chpx's stand-in.</summary>
     internal new bool c_DY2 { get { return Sprms.GetToggle(0x0855, false); } set { Sprms.c_TMG(0x0855, value); } }
-    internal bool c_ZY2 { get { return Sprms.GetToggle(0x0882, false); } set { Sprms.c_TMG(0x0882, value); } }
-    internal bool c_H42 { get { return Sprms.GetToggle(0x2A53, false); } set { Sprms.c_TMG(0x2A53, value); } }
+    internal bool ComplexScripts { get { return Sprms.GetToggle(0x0882, false); } set { Sprms.c_TMG(0x0882, value); } }
+    internal bool DoubleStrike { get { return Sprms.GetToggle(0x2A53, false); } set { Sprms.c_TMG(0x2A53, value); } }
 
     /// <summary>The position of the picture's data (sprmCPicLocation).</summary>
     internal int c_UXW
@@ -297,12 +297,12 @@ internal class c_G4A : Chpx
         set { Sprms.c_TMG(0x4A43, (ushort)Math.Round(value * 2)); }
     }
 
-    internal byte c_LS0 { get { return Sprms.GetByte(0x2A48, 0); } set { Sprms.c_TMG(0x2A48, value); } }
-    internal byte c_M42 { get { return Sprms.GetByte(0x2A0C, 0); } set { Sprms.c_TMG(0x2A0C, value); } }
-    internal byte c_Q42 { get { return Sprms.GetByte(0x286F, 0); } set { Sprms.c_TMG(0x286F, value); } }
+    internal byte SubSuperScript { get { return Sprms.GetByte(0x2A48, 0); } set { Sprms.c_TMG(0x2A48, value); } }
+    internal byte Highlight { get { return Sprms.GetByte(0x2A0C, 0); } set { Sprms.c_TMG(0x2A0C, value); } }
+    internal byte FontHint { get { return Sprms.GetByte(0x286F, 0); } set { Sprms.c_TMG(0x286F, value); } }
     internal short c_FCC { get { return Short(0x4845, 0); } set { SetShort(0x4845, value); } }
     internal short c_MK2 { get { return Short(0x8840, 0); } set { SetShort(0x8840, value); } }
-    internal ushort c_J42 { get { return Sprms.GetUInt16(0x4A61, 20); } set { Sprms.c_TMG(0x4A61, value); } }
+    internal ushort FontSizeBi { get { return Sprms.GetUInt16(0x4A61, 20); } set { Sprms.c_TMG(0x4A61, value); } }
     internal short c_O42 { get { return Short(0x486D, 32767); } set { SetShort(0x486D, value); } }
     internal short c_P42 { get { return Short(0x486E, 32767); } set { SetShort(0x486E, value); } }
     internal short c_AY2 { get { return Short(0x4873, 32767); } set { SetShort(0x4873, value); } }
@@ -311,7 +311,7 @@ internal class c_G4A : Chpx
     internal short c_KGH { get { return Short(0x484B, 0); } set { SetShort(0x484B, value); } }
     internal short c_CY2 { get { return Short(0x4852, 100); } set { SetShort(0x4852, value); } }
     internal bool c_MEY { get { return Sprms.GetToggle(0x0811, false); } set { Sprms.c_TMG(0x0811, value); } }
-    internal bool c_C42 { get { return Sprms.GetToggle(0x0818, false); } set { Sprms.c_TMG(0x0818, value); } }
+    internal bool UsePageGridSettings { get { return Sprms.GetToggle(0x0818, false); } set { Sprms.c_TMG(0x0818, value); } }
 
     internal int c_T2W
     {

@@ -968,8 +968,8 @@ internal class WordChunkWriter
                 (shape as InlineShapeObject).c_LEX = true;
                 (shape as InlineShapeObject).c_NEX = reader.c_G4A.c_UXW;
             }
-            // When c_OEX is set, the shape is not added to the paragraph.
-            if (reader.c_G4A.c_OEX == false)
+            // When Hidden is set, the shape is not added to the paragraph.
+            if (reader.c_G4A.Hidden == false)
             {
                 CurrentParagraph.Items.Add(shape as InlineShapeObject);
             }
@@ -979,7 +979,7 @@ internal class WordChunkWriter
             ComponentPro.Word.Picture picture = null;
             // In this mode the picture is loaded on its own and collected in Pictures, not placed
             // in the paragraph.
-            if (reader.c_G4A.c_OEX == true && fieldShape.c_T0W.Length > 0)
+            if (reader.c_G4A.Hidden == true && fieldShape.c_T0W.Length > 0)
             {
                 picture = new ComponentPro.Word.Picture(document);
                 picture.LoadImage(fieldShape.c_T0W);

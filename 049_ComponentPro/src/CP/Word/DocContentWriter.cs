@@ -639,7 +639,7 @@ namespace CP.Word
             // written next carries this offset in c_UXW.
             int dataPosition = (int)c_LE8.c_ZCG.Position;
             formField.c_FOB(c_LE8.c_ZCG);
-            this.c_G4A.c_D42 = true;
+            this.c_G4A.IsEmbeddedObject = true;
             this.c_G4A.c_UXW = dataPosition;
             this.c_G4A.c_ZJV = true;
             this.c_G4A.c_DY2 = true;
