@@ -133,26 +133,26 @@ internal class c_T5A
     private void Border80(int code, BorderRecord value) { byte[] d = new byte[4]; value.c_CBC(d, 0); sprms.c_TMG(code, d); }
     private void Border(int code, BorderRecord value) { byte[] d = new byte[8]; value.WriteBrc(d, 0); sprms.c_TMG(code, d); }
 
-    internal byte c_H13 { get { return sprms.GetByte(0x3009, 2); } set { sprms.c_TMG(0x3009, value); } }
-    internal bool c_K13 { get { return sprms.GetToggle(0x300A, false); } set { sprms.c_TMG(0x300A, value); } }
-    internal bool c_M23 { get { return sprms.GetToggle(0x3006, false); } set { sprms.c_TMG(0x3006, value); } }
-    internal byte c_N23 { get { return sprms.GetByte(0x300E, 0); } set { sprms.c_TMG(0x300E, value); } }
-    internal bool c_O23 { get { return sprms.GetToggle(0x3011, false); } set { sprms.c_TMG(0x3011, value); } }
-    internal int c_P23 { get { return sprms.GetUInt16(0x501C, 1); } set { sprms.c_TMG(0x501C, (ushort)value); } }
-    internal LineNumberRestartMode c_P13 { get { return (LineNumberRestartMode)sprms.GetByte(0x3013, 0); } set { sprms.c_TMG(0x3013, (byte)value); } }
-    internal ushort c_Q13 { get { return sprms.GetUInt16(0x5015, 0); } set { sprms.c_TMG(0x5015, value); } }
-    internal short c_R13 { get { return Short(0x501B, 0); } set { SetShort(0x501B, value); } }
-    internal short c_S13 { get { return Short(0x9016, 0); } set { SetShort(0x9016, value); } }
+    internal byte BreakType { get { return sprms.GetByte(0x3009, 2); } set { sprms.c_TMG(0x3009, value); } }
+    internal bool TitlePage { get { return sprms.GetToggle(0x300A, false); } set { sprms.c_TMG(0x300A, value); } }
+    internal bool IsProtected { get { return sprms.GetToggle(0x3006, false); } set { sprms.c_TMG(0x3006, value); } }
+    internal byte PageNumberFormat { get { return sprms.GetByte(0x300E, 0); } set { sprms.c_TMG(0x300E, value); } }
+    internal bool RestartPageNumbering { get { return sprms.GetToggle(0x3011, false); } set { sprms.c_TMG(0x3011, value); } }
+    internal int PageNumberStart { get { return sprms.GetUInt16(0x501C, 1); } set { sprms.c_TMG(0x501C, (ushort)value); } }
+    internal LineNumberRestartMode LineNumberRestart { get { return (LineNumberRestartMode)sprms.GetByte(0x3013, 0); } set { sprms.c_TMG(0x3013, (byte)value); } }
+    internal ushort LineNumberInterval { get { return sprms.GetUInt16(0x5015, 0); } set { sprms.c_TMG(0x5015, value); } }
+    internal short LineNumberStart { get { return Short(0x501B, 0); } set { SetShort(0x501B, value); } }
+    internal short LineNumberDistance { get { return Short(0x9016, 0); } set { SetShort(0x9016, value); } }
     internal byte c_QZW { get { return sprms.GetByte(0x301A, 0); } set { sprms.c_TMG(0x301A, value); } }
-    internal byte c_SFQ { get { return sprms.GetByte(0x301D, 1); } set { sprms.c_TMG(0x301D, value); } }
-    internal ushort c_S03 { get { return sprms.GetUInt16(0xB01F, 12240); } set { sprms.c_TMG(0xB01F, value); } }
-    internal ushort c_U03 { get { return sprms.GetUInt16(0xB020, 15840); } set { sprms.c_TMG(0xB020, value); } }
+    internal byte Orientation { get { return sprms.GetByte(0x301D, 1); } set { sprms.c_TMG(0x301D, value); } }
+    internal ushort PageWidth { get { return sprms.GetUInt16(0xB01F, 12240); } set { sprms.c_TMG(0xB01F, value); } }
+    internal ushort PageHeight { get { return sprms.GetUInt16(0xB020, 15840); } set { sprms.c_TMG(0xB020, value); } }
     internal short c_M2Y { get { return Short(0xB021, 1800); } set { SetShort(0xB021, value); } }
     internal short c_L2Y { get { return Short(0xB022, 1800); } set { SetShort(0xB022, value); } }
     internal short c_N2Y { get { return Short(0x9023, 1440); } set { SetShort(0x9023, value); } }
     internal short c_O2Y { get { return Short(0x9024, 1440); } set { SetShort(0x9024, value); } }
-    internal short c_W03 { get { return Short(0xB017, 720); } set { SetShort(0xB017, value); } }
-    internal short c_Y03 { get { return Short(0xB018, 720); } set { SetShort(0xB018, value); } }
+    internal short HeaderDistance { get { return Short(0xB017, 720); } set { SetShort(0xB017, value); } }
+    internal short FooterDistance { get { return Short(0xB018, 720); } set { SetShort(0xB018, value); } }
     internal short c_RJY { get { return Short(0xB025, 0); } set { SetShort(0xB025, value); } }
     internal bool c_OF1 { get { return sprms.GetToggle(0x3228, false); } set { sprms.c_TMG(0x3228, value); } }
     internal bool c_HJY { get { return sprms.GetToggle(0x3019, false); } set { sprms.c_TMG(0x3019, value); } }
@@ -161,9 +161,9 @@ internal class c_T5A
 
     /// <summary>The page border options (sprmSPgbProp): applies to (3 bits), in front (bits 3-4), measured from (bits 5-7).</summary>
     private ushort PageBorderOptions { get { return sprms.GetUInt16(0x522F, 0); } set { sprms.c_TMG(0x522F, value); } }
-    internal PageBorderAppliesTo c_U13 { get { return (PageBorderAppliesTo)(PageBorderOptions & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~7) | ((int)value & 7)); } }
-    internal bool c_V13 { get { return (PageBorderOptions & 0x18) == 0; } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0x18) | (value ? 0 : 0x08)); } }
-    internal PageBorderDistanceFrom c_W13 { get { return (PageBorderDistanceFrom)((PageBorderOptions >> 5) & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0xE0) | (((int)value & 7) << 5)); } }
+    internal PageBorderAppliesTo BorderAppliesTo { get { return (PageBorderAppliesTo)(PageBorderOptions & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~7) | ((int)value & 7)); } }
+    internal bool BorderInFront { get { return (PageBorderOptions & 0x18) == 0; } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0x18) | (value ? 0 : 0x08)); } }
+    internal PageBorderDistanceFrom BorderDistanceFrom { get { return (PageBorderDistanceFrom)((PageBorderOptions >> 5) & 7); } set { PageBorderOptions = (ushort)((PageBorderOptions & ~0xE0) | (((int)value & 7) << 5)); } }
 
     internal BorderRecord c_NQH { get { return Border(0x702B); } set { Border80(0x702B, value); } }
     internal BorderRecord c_QQH { get { return Border(0x702C); } set { Border80(0x702C, value); } }

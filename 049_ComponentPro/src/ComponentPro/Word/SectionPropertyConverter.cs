@@ -65,10 +65,10 @@ namespace ComponentPro.Word
                 switch (key)
                 {
                     case SectionBreakTypeWord:
-                        section.BreakType = (SectionBreakType)props.c_H13;
+                        section.BreakType = (SectionBreakType)props.BreakType;
                         break;
                     case TitlePageWord:
-                        pageSetup.DifferentFirstPage = props.c_K13;
+                        pageSetup.DifferentFirstPage = props.TitlePage;
                         break;
                     case LineNumberingWord:
                         //决定是否显示行号
@@ -76,21 +76,21 @@ namespace ComponentPro.Word
                             && props.c_QZ3(LineNumberStartValueWord)
                             && props.c_QZ3(LineNumberDistanceWord))
                         {
-                            pageSetup.LineNumberingMode = props.c_P13;
-                            pageSetup.LineNumberingStep = props.c_Q13;
-                            pageSetup.LineNumberingStartValue = props.c_R13;
-                            pageSetup.LineNumberingDistanceFromText = (float)(props.c_S13 / 20f);
+                            pageSetup.LineNumberingMode = props.LineNumberRestart;
+                            pageSetup.LineNumberingStep = props.LineNumberInterval;
+                            pageSetup.LineNumberingStartValue = props.LineNumberStart;
+                            pageSetup.LineNumberingDistanceFromText = (float)(props.LineNumberDistance / 20f);
                         }
                         break;
                     case SectionUnlockedWord:
                         // The raw flag means the section is unlocked, so protection for forms is
                         // its negation.
-                        section.ProtectedForForms = !props.c_M23;//可以编辑的不受保护
+                        section.ProtectedForForms = !props.IsProtected;//可以编辑的不受保护
                         break;
                     case PageBordersApplyTypeWord:
-                        pageSetup.PageBordersApplyType = props.c_U13;
-                        pageSetup.IsFrontPageBorder = props.c_V13;
-                        pageSetup.PageBorderDistanceFrom = props.c_W13;
+                        pageSetup.PageBordersApplyType = props.BorderAppliesTo;
+                        pageSetup.IsFrontPageBorder = props.BorderInFront;
+                        pageSetup.PageBorderDistanceFrom = props.BorderDistanceFrom;
                         break;
                     case PageBordersTopWord:
                         borders = EnsureBorders(borders, pageSetup);
@@ -113,7 +113,7 @@ namespace ComponentPro.Word
                         ApplyBorder(rightBorder, borders.Right);
                         break;
                     case OrientationWord:
-                        pageSetup.Orientation = (PageOrientation)props.c_SFQ;
+                        pageSetup.Orientation = (PageOrientation)props.Orientation;
                         break;
                     case PageBottomMarginWord:
                         pageSetup.Margins.Bottom = (float)(props.c_O2Y / 20f);
@@ -124,10 +124,10 @@ namespace ComponentPro.Word
                     case PageWidthWord:
                         // Only the width is replaced; the current height is kept. Width and height
                         // entries can therefore arrive in either order.
-                        pageSetup.PageSize = new SizeF((float)(props.c_S03 / 20f), pageSetup.PageSize.Height);
+                        pageSetup.PageSize = new SizeF((float)(props.PageWidth / 20f), pageSetup.PageSize.Height);
                         break;
                     case PageHeightWord:
-                        pageSetup.PageSize = new SizeF(pageSetup.PageSize.Width, (float)(props.c_U03 / 20f));
+                        pageSetup.PageSize = new SizeF(pageSetup.PageSize.Width, (float)(props.PageHeight / 20f));
                         break;
                     case LeftMarginWord:
                         pageSetup.Margins.Left = (float)(props.c_M2Y / 20f);
@@ -136,10 +136,10 @@ namespace ComponentPro.Word
                         pageSetup.Margins.Right = (float)(props.c_L2Y / 20f);
                         break;
                     case HeaderYWord:
-                        pageSetup.HeaderDistance = (float)(props.c_W03 / 20f);
+                        pageSetup.HeaderDistance = (float)(props.HeaderDistance / 20f);
                         break;
                     case FooterYWord:
-                        pageSetup.FooterDistance = (float)(props.c_Y03 / 20f);
+                        pageSetup.FooterDistance = (float)(props.FooterDistance / 20f);
                         break;
                     case GutterMarginWord:
                         pageSetup.Margins.c_RJY = (float)(props.c_RJY / 20f);
@@ -184,13 +184,13 @@ namespace ComponentPro.Word
                 }
             }
             section.PageSetup.c_KJY = props.c_MVH.c_L23;
-            section.PageSetup.PageNumberStyle = (PageNumberStyle)(props.c_N23);
-            section.PageSetup.RestartPageNumbering = props.c_O23;
+            section.PageSetup.PageNumberStyle = (PageNumberStyle)(props.PageNumberFormat);
+            section.PageSetup.RestartPageNumbering = props.RestartPageNumbering;
             // The starting page number is read only when restarting is set. Otherwise the page
             // setup keeps its previous starting number.
-            if (props.c_O23)
+            if (props.RestartPageNumbering)
             {
-                section.PageSetup.PageStartingNumber = props.c_P23;
+                section.PageSetup.PageStartingNumber = props.PageNumberStart;
             }
             SectionColumn columnInfo = null;
             for (int i = 0, columnCount = props.c_MVH.Count; i < columnCount; i++)
@@ -259,12 +259,12 @@ namespace ComponentPro.Word
             //处理页面大小
             if (section.PageSetup.PageSize.Width != 0)
             {
-                props.c_S03 = (ushort)(Math.Round(section.PageSetup.PageSize.Width * 20));
+                props.PageWidth = (ushort)(Math.Round(section.PageSetup.PageSize.Width * 20));
             }
 
             if (section.PageSetup.PageSize.Height != 0)
             {
-                props.c_U03 = (ushort)Math.Round(section.PageSetup.PageSize.Height * 20);
+                props.PageHeight = (ushort)Math.Round(section.PageSetup.PageSize.Height * 20);
             }
 
             // Top alignment and portrait orientation are treated as defaults and are not written.
@@ -276,7 +276,7 @@ namespace ComponentPro.Word
 
             if (section.PageSetup.Orientation != PageOrientation.Portrait)
             {
-                props.c_SFQ = (byte)section.PageSetup.Orientation;
+                props.Orientation = (byte)section.PageSetup.Orientation;
             }
 
             // Margins and header/footer distances are cast to short, so values beyond about 1638
@@ -287,27 +287,27 @@ namespace ComponentPro.Word
             props.c_O2Y = (short)Math.Round(section.PageSetup.Margins.Bottom * 20);
             props.c_RJY = (short)Math.Round(section.PageSetup.Margins.c_RJY * 20);
 
-            props.c_W03 = (short)Math.Round(section.PageSetup.HeaderDistance * 20);
-            props.c_Y03 = (short)Math.Round(section.PageSetup.FooterDistance * 20);
+            props.HeaderDistance = (short)Math.Round(section.PageSetup.HeaderDistance * 20);
+            props.FooterDistance = (short)Math.Round(section.PageSetup.FooterDistance * 20);
 
             if (section.PageSetup.DifferentFirstPage)
             {
-                props.c_K13 = section.PageSetup.DifferentFirstPage;
+                props.TitlePage = section.PageSetup.DifferentFirstPage;
             }
 
             if (section.PageSetup.LineNumberingMode != LineNumberRestartMode.None)
             {
-                props.c_P13 = section.PageSetup.LineNumberingMode;
+                props.LineNumberRestart = section.PageSetup.LineNumberingMode;
                 // A step of zero is not written, and the same holds for a distance of zero. The
                 // start value is always written.
                 if (section.PageSetup.LineNumberingStep != 0)
                 {
-                    props.c_Q13 = (ushort)section.PageSetup.LineNumberingStep;
+                    props.LineNumberInterval = (ushort)section.PageSetup.LineNumberingStep;
                 }
-                props.c_R13 = (short)section.PageSetup.LineNumberingStartValue;
+                props.LineNumberStart = (short)section.PageSetup.LineNumberingStartValue;
                 if (section.PageSetup.LineNumberingDistanceFromText != 0)
                 {
-                    props.c_S13 = (short)Math.Round(section.PageSetup.LineNumberingDistanceFromText * 20);
+                    props.LineNumberDistance = (short)Math.Round(section.PageSetup.LineNumberingDistanceFromText * 20);
                 }
             }
 
@@ -337,16 +337,16 @@ namespace ComponentPro.Word
                 props.c_OQH = borderInfo;
                 props.c_L03 = borderInfo;
             }
-            props.c_U13 = section.PageSetup.PageBordersApplyType;
-            props.c_V13 = section.PageSetup.IsFrontPageBorder;
-            props.c_W13 = section.PageSetup.PageBorderDistanceFrom;
+            props.BorderAppliesTo = section.PageSetup.PageBordersApplyType;
+            props.BorderInFront = section.PageSetup.IsFrontPageBorder;
+            props.BorderDistanceFrom = section.PageSetup.PageBorderDistanceFrom;
 
             //页码
             if (section.PageSetup.RestartPageNumbering)
             {
-                props.c_O23 = section.PageSetup.RestartPageNumbering;
-                props.c_P23 = (ushort)section.PageSetup.PageStartingNumber;
-                props.c_N23 = (byte)(section.PageSetup.PageNumberStyle);
+                props.RestartPageNumbering = section.PageSetup.RestartPageNumbering;
+                props.PageNumberStart = (ushort)section.PageSetup.PageStartingNumber;
+                props.PageNumberFormat = (byte)(section.PageSetup.PageNumberStyle);
             }
             else
             {
@@ -381,8 +381,8 @@ namespace ComponentPro.Word
                 props.PropertySprms.c_TMG(DefaultColumnSettingWord, (short)720);//默认720
             }
             props.c_HJY = section.PageSetup.c_HJY;
-            props.c_H13 = (byte)(section.BreakType);//分节符类型
-            props.c_M23 = !section.ProtectedForForms;
+            props.BreakType = (byte)(section.BreakType);//分节符类型
+            props.IsProtected = !section.ProtectedForForms;
         }
         /// <summary>
         /// 用内部边框信息设置边框对象的值
