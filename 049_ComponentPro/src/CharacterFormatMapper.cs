@@ -227,11 +227,11 @@ class CharacterFormatMapper
 			}
 			// 32767 is left in place unless the document has no c_P5W. In that case it is swapped
 			// for 1033 in all three fields together, so they stay consistent.
-			if (format.Document.c_P5W == null && target.c_O42 == 32767)
+			if (format.Document.c_P5W == null && target.LanguageId80 == 32767)
 			{
-				target.c_O42 = 1033;
-				target.c_AY2 = 1033;
-				target.c_BY2 = 1033;
+				target.LanguageId80 = 1033;
+				target.LanguageId = 1033;
+				target.EastAsianLanguageId = 1033;
 			}
 		}
 	}
@@ -246,7 +246,7 @@ class CharacterFormatMapper
 					target.c_VUN = ((string)(value));
 					break;
 				case 61:
-					target.c_VCX = ((string)(value));
+					target.BidiFontName = ((string)(value));
 					break;
 				case 69:
 					target.c_C5W = ((string)(value));
@@ -388,22 +388,22 @@ class CharacterFormatMapper
 					target.c_O7M = border;
 					break;
 				case 73:
-					target.c_O42 = ((short)(value));
+					target.LanguageId80 = ((short)(value));
 					break;
 				case 74:
-					target.c_P42 = ((short)(value));
+					target.EastAsianLanguageId80 = ((short)(value));
 					break;
 				case 75:
-					target.c_AY2 = ((short)(value));
+					target.LanguageId = ((short)(value));
 					break;
 				case 76: 
-					target.c_BY2 = ((short)(value));
+					target.EastAsianLanguageId = ((short)(value));
 					break;
 				case 77:
-					target.c_KGH = ((short)(value));
+					target.Kerning = ((short)(value));
 					break;
 				case 78:
-					target.c_CY2 = ((short)(value));
+					target.CharacterScale = ((short)(value));
 					break;
 				case 79:
 					target.c_MEY = ((bool)(value));

@@ -253,7 +253,7 @@ internal class c_G4A : Chpx
     internal string c_E1W { get { return Font(0x4A4F); } set { Font(0x4A4F, value); } }
     internal string c_C5W { get { return Font(0x4A50); } set { Font(0x4A50, value); } }
     internal string c_E5W { get { return Font(0x4A51); } set { Font(0x4A51, value); } }
-    internal string c_VCX { get { return Font(0x4A5E); } set { Font(0x4A5E, value); } }
+    internal string BidiFontName { get { return Font(0x4A5E); } set { Font(0x4A5E, value); } }
 
     internal bool Emboss { get { return Sprms.GetToggle(0x0858, false); } set { Sprms.c_TMG(0x0858, value); } }
     internal bool Imprint { get { return Sprms.GetToggle(0x0854, false); } set { Sprms.c_TMG(0x0854, value); } }
@@ -303,13 +303,13 @@ internal class c_G4A : Chpx
     internal short c_FCC { get { return Short(0x4845, 0); } set { SetShort(0x4845, value); } }
     internal short c_MK2 { get { return Short(0x8840, 0); } set { SetShort(0x8840, value); } }
     internal ushort FontSizeBi { get { return Sprms.GetUInt16(0x4A61, 20); } set { Sprms.c_TMG(0x4A61, value); } }
-    internal short c_O42 { get { return Short(0x486D, 32767); } set { SetShort(0x486D, value); } }
-    internal short c_P42 { get { return Short(0x486E, 32767); } set { SetShort(0x486E, value); } }
-    internal short c_AY2 { get { return Short(0x4873, 32767); } set { SetShort(0x4873, value); } }
-    internal short c_BY2 { get { return Short(0x4874, 32767); } set { SetShort(0x4874, value); } }
+    internal short LanguageId80 { get { return Short(0x486D, 32767); } set { SetShort(0x486D, value); } }
+    internal short EastAsianLanguageId80 { get { return Short(0x486E, 32767); } set { SetShort(0x486E, value); } }
+    internal short LanguageId { get { return Short(0x4873, 32767); } set { SetShort(0x4873, value); } }
+    internal short EastAsianLanguageId { get { return Short(0x4874, 32767); } set { SetShort(0x4874, value); } }
 
-    internal short c_KGH { get { return Short(0x484B, 0); } set { SetShort(0x484B, value); } }
-    internal short c_CY2 { get { return Short(0x4852, 100); } set { SetShort(0x4852, value); } }
+    internal short Kerning { get { return Short(0x484B, 0); } set { SetShort(0x484B, value); } }
+    internal short CharacterScale { get { return Short(0x4852, 100); } set { SetShort(0x4852, value); } }
     internal bool c_MEY { get { return Sprms.GetToggle(0x0811, false); } set { Sprms.c_TMG(0x0811, value); } }
     internal bool UsePageGridSettings { get { return Sprms.GetToggle(0x0818, false); } set { Sprms.c_TMG(0x0818, value); } }
 

@@ -716,7 +716,7 @@ internal class WordChunkWriter
             ComponentPro.Word.Symbol symbol = CurrentParagraph.AppendSymbol(7);
 
             ApplyCharacterFormat(reader, symbol.CharacterFormat);
-            symbol.FontName = reader.c_G4A.PropertySprms.c_S3W(19038) ? reader.c_G4A.c_VCX : reader.c_G4A.c_VUN;
+            symbol.FontName = reader.c_G4A.PropertySprms.c_S3W(19038) ? reader.c_G4A.BidiFontName : reader.c_G4A.c_VUN;
             rowEnded = false;
         }
 

@@ -749,7 +749,7 @@ namespace ComponentPro.Word
         internal void c_TY2(c_G4A source)
         {
             SetFont(69, source.c_C5W);
-            SetFont(61, source.c_VCX);
+            SetFont(61, source.BidiFontName);
         }
 
         internal void c_XY2(c_G4A source)
