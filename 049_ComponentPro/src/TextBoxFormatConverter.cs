@@ -28,15 +28,15 @@ internal class TextBoxFormatConverter {
         format.VerticalAlignment = textBox.c_QZW;
         format.HorizontalOrigin = textBox.c_HZW;
         format.VerticalOrigin = textBox.c_JZW;
-        format.FillColor= textBox.c_N53;
+        format.FillColor= textBox.FillColor;
         format.LineColor = textBox.c_JZ3;
-        format.LineDashing = textBox.c_O53;
-        format.LineStyle = textBox.c_P53;
-        format.LineWidth = textBox.c_Q53;
+        format.LineDashing = textBox.LineDashing;
+        format.LineStyle = textBox.LineStyle;
+        format.LineWidth = textBox.LineWidth;
         format.NoLine = textBox.c_R53;
         format.TextWrappingStyle = textBox.c_OZW;
         format.TextWrappingType = textBox.c_LZW;
-        format.c_RD3 = textBox.c_S53;
+        format.c_RD3 = textBox.WrappingStyle;
         format.c_NZW = textBox.c_NZW;
             format.c_C0W = textBox.c_T53;
         format.IsInHeaderFooter = textBox.c_BDX;
@@ -74,15 +74,15 @@ internal class TextBoxFormatConverter {
         {
             textBox.c_O2Y =  (uint)System.Math.Round((double)(format.InternalMargin.Bottom * 12700f));
         }
-        textBox.c_N53 = format.FillColor;
+        textBox.FillColor = format.FillColor;
         textBox.c_JZ3 = format.LineColor;
-        textBox.c_O53 = format.LineDashing;
-        textBox.c_P53 = format.LineStyle;
-        textBox.c_Q53 = format.LineWidth;
+        textBox.LineDashing = format.LineDashing;
+        textBox.LineStyle = format.LineStyle;
+        textBox.LineWidth = format.LineWidth;
         textBox.c_R53 = format.NoLine;
         textBox.c_OZW = format.TextWrappingStyle;
         textBox.c_LZW = format.TextWrappingType;
-        textBox.c_S53 = format.c_RD3;
+        textBox.WrappingStyle = format.c_RD3;
         textBox.c_NZW = format.c_NZW;
             textBox.c_RZW = format.c_CC2;
         textBox.c_T53 = format.c_C0W;

@@ -34,7 +34,7 @@ internal class c_BBB : c_U7A
     /// <summary>
     /// Estilo de quebra do banner.
     /// </summary>
-    internal WrapType c_S53
+    internal WrapType WrappingStyle
     {
         get
         {
@@ -48,7 +48,7 @@ internal class c_BBB : c_U7A
     /// <summary>
     /// Estilo do perímetro do banner.
     /// </summary>
-    internal TextBoxLineStyle c_P53
+    internal TextBoxLineStyle LineStyle
     {
         get
         {
@@ -62,7 +62,7 @@ internal class c_BBB : c_U7A
     /// <summary>
     /// Cor de fundo do banner.
     /// </summary>
-    internal Color c_N53
+    internal Color FillColor
     {
         get
         {
@@ -90,7 +90,7 @@ internal class c_BBB : c_U7A
     /// <summary>
     /// Espessura do perímetro do banner.
     /// </summary>
-    internal float c_Q53
+    internal float LineWidth
     {
         get
         {
@@ -104,7 +104,7 @@ internal class c_BBB : c_U7A
     /// <summary>
     /// estilo das linhas do banner.
     /// </summary>
-    internal DashStyle c_O53
+    internal DashStyle LineDashing
     {
         get
         {

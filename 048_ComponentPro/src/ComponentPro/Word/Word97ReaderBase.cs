@@ -707,27 +707,27 @@ namespace ComponentPro.Word
             if (value != uint.MaxValue)
             {
                 // For example, a raw value of 25400 gives 2.0.
-                shape.c_BBB.c_Q53 = (float)value / 12700f;
+                shape.c_BBB.LineWidth = (float)value / 12700f;
             }
             value = sdp.c_R6W(461);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.c_P53 = (TextBoxLineStyle)value;
+                shape.c_BBB.LineStyle = (TextBoxLineStyle)value;
             }
             value = sdp.c_R6W(462);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.c_O53 = (DashStyle)value;
+                shape.c_BBB.LineDashing = (DashStyle)value;
             }
             value = sdp.c_R6W(133);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.c_S53 = (WrapType)value;
+                shape.c_BBB.WrappingStyle = (WrapType)value;
             }
             value = sdp.c_R6W(385);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.c_N53 = DocColors.FromColorRef(value);
+                shape.c_BBB.FillColor = DocColors.FromColorRef(value);
             }
             value = sdp.c_R6W(448);
             if (value != uint.MaxValue)
@@ -740,7 +740,7 @@ namespace ComponentPro.Word
             bool filled = (value & 0x00000010) == 0x00000010;
             if (!filled)
             {
-                shape.c_BBB.c_N53 = System.Drawing.Color.Empty;
+                shape.c_BBB.FillColor = System.Drawing.Color.Empty;
             }
             value = sdp.c_R6W(511);
             if (value != uint.MaxValue)
