@@ -194,9 +194,9 @@ internal class ShapeContainer : EscherContainerRecord
 	internal System.Drawing.Image GetFillImage(c_D8A escherData)
 	{
 		uint num = this.GetPropertyValue(390);
-		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.ChildRecords.Count)
+		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.c_X7A.ChildRecords.Count)
 		{
-			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.c_T6W.c_X7A.ChildRecords[(int)num - 1];
+			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.c_X7A.ChildRecords[(int)num - 1];
 			if (entry.c_W7A != null)
 			{
 				// Any failure to build the image is swallowed, and the method then returns null.
@@ -217,9 +217,9 @@ internal class ShapeContainer : EscherContainerRecord
 	internal byte[] GetFillImageBytes(c_D8A escherData)
 	{
 		uint num = this.GetPropertyValue(390);
-		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.ChildRecords.Count)
+		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.c_X7A.ChildRecords.Count)
 		{
-			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.c_T6W.c_X7A.ChildRecords[(int)num - 1];
+			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.c_X7A.ChildRecords[(int)num - 1];
 			if (entry.c_W7A != null)
 			{
 				try
@@ -386,10 +386,10 @@ internal class ShapeContainer : EscherContainerRecord
 			// fresh ones.
 			this.Options.c_SMG.Remove(390);
 			this.Options.c_SMG.Remove(384);
-			escherData.c_T6W.c_X7A.ChildRecords.Add(this.blipEntry);
+			escherData.DrawingGroup.c_X7A.ChildRecords.Add(this.blipEntry);
 			// The entry was just appended, so the store count is its 1-based index. For example,
 			// an empty store gives index 1.
-			int blipCount = escherData.c_T6W.c_X7A.ChildRecords.Count;
+			int blipCount = escherData.DrawingGroup.c_X7A.ChildRecords.Count;
 			this.ApplyPictureFill(background, blipCount);
 			break;
 		}
@@ -1084,16 +1084,16 @@ internal class ShapeContainer : EscherContainerRecord
 			return;
 		}
 		c_D8A escherData = document.c_QWW;
-		if ((escherData != null && escherData.c_V6W.Count == 0) || escherData == null)
+		if ((escherData != null && escherData.Drawings.Count == 0) || escherData == null)
 		{
 			escherData = new c_D8A();
 			escherData.c_W6W();
 			document.c_QWW = escherData;
 			return;
 		}
-		if (escherData.c_T6W.c_X7A == null)
+		if (escherData.DrawingGroup.c_X7A == null)
 		{
-			escherData.c_T6W.ChildRecords.Add(new BlipStoreContainerRecord());
+			escherData.DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord());
 		}
 	}
 	/// <summary>

@@ -766,8 +766,8 @@ internal class WordChunkWriter
             shapeInfo.c_BDX = reader is HeaderStoryReader;
 
             ShapeContainerRecord textBox = null;
-            if (document.c_QWW.c_N6W.ContainsKey(shapeInfo.c_RZW))
-                textBox = document.c_QWW.c_N6W[shapeInfo.c_RZW] as ShapeContainerRecord;
+            if (document.c_QWW.ShapesById.ContainsKey(shapeInfo.c_RZW))
+                textBox = document.c_QWW.ShapesById[shapeInfo.c_RZW] as ShapeContainerRecord;
 
             if (textBox != null && textBox.c_K0W.c_GXA == c_BAB.UE)
             {
@@ -873,10 +873,10 @@ internal class WordChunkWriter
         }
         // The shape object is added only when its id is in the shape table; otherwise it is
         // dropped.
-        if (document.c_QWW.c_N6W.ContainsKey(shapeObject.ShapeAddress.c_RZW))
+        if (document.c_QWW.ShapesById.ContainsKey(shapeObject.ShapeAddress.c_RZW))
         {             
                 CurrentParagraph.Items.Add(shapeObject);
-                ProcessShapeChildren(document.c_QWW.c_N6W[shapeObject.ShapeAddress.c_RZW], shapeObject);
+                ProcessShapeChildren(document.c_QWW.ShapesById[shapeObject.ShapeAddress.c_RZW], shapeObject);
         }
       
     }

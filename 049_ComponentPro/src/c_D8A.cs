@@ -4,7 +4,7 @@ using System.IO;
 
 internal class c_D8A
 {
-   internal Dictionary<int, EscherContainerRecord> c_N6W
+   internal Dictionary<int, EscherContainerRecord> ShapesById
    {
       get
       {
@@ -13,7 +13,7 @@ internal class c_D8A
       }
    }
 
-   internal DrawingGroupContainerRecord c_T6W;
+   internal DrawingGroupContainerRecord DrawingGroup;
    const int MainDrawingId = 1;
    const int HeaderDrawingId = 2;
    const int MainShapeIdBase = 1024;
@@ -21,11 +21,11 @@ internal class c_D8A
    const int HeaderFirstFreeShapeId = 2050;
    const int NextShapeIdBase = 3074;
 
-   internal DrawingContainerList c_V6W;
+   internal DrawingContainerList Drawings;
    Dictionary<int, EscherContainerRecord> _shapesById;
    ShapeContainerRecord _firstMainShape;
 
-   internal ShapeContainerRecord c_ST1
+   internal ShapeContainerRecord FirstMainShape
    {
       get
       {
@@ -36,7 +36,7 @@ internal class c_D8A
 
    internal c_D8A()
    {
-      c_V6W = new DrawingContainerList();
+      Drawings = new DrawingContainerList();
       InitializeRecords();
    }
 
@@ -49,15 +49,15 @@ internal class c_D8A
    internal void c_TYB(Stream stream, int length, Stream blipStream)
    {
       long end = stream.Position + length;
-      c_T6W = EscherRecordHeader.c_RF7(stream) as DrawingGroupContainerRecord;
-      if (c_T6W == null) { throw new System.ArgumentException("First Escher record is not DggContainer."); }
+      DrawingGroup = EscherRecordHeader.c_RF7(stream) as DrawingGroupContainerRecord;
+      if (DrawingGroup == null) { throw new System.ArgumentException("First Escher record is not DggContainer."); }
       while (stream.Position < end)
       {
          int kind = stream.ReadByte();
          DrawingContainerRecord drawing = EscherRecordHeader.c_RF7(stream) as DrawingContainerRecord;
          if (drawing == null) { throw new System.ArgumentException("Expected DgContainer records only."); }
          drawing.DrawingPart = (DrawingPart)kind;
-         c_V6W.Add(drawing);
+         Drawings.Add(drawing);
       }
 
       RegisterAllShapes();
@@ -65,17 +65,17 @@ internal class c_D8A
    }
 
    internal void c_FG7(Stream blipStream) {
-      foreach (DrawingContainerRecord drawing in c_V6W) {
+      foreach (DrawingContainerRecord drawing in Drawings) {
          LoadBlips(drawing, blipStream);
       }
    }
 
    internal void c_SC2(Stream stream)
    {
-      if (c_T6W != null && c_T6W.c_X7A != null) {
+      if (DrawingGroup != null && DrawingGroup.c_X7A != null) {
          EscherRecord record = null;
-         for (int i = 0, count = c_T6W.c_X7A.ChildRecords.Count; i < count; i++) {
-            record = (c_T6W.c_X7A.ChildRecords[i]) as EscherRecord;
+         for (int i = 0, count = DrawingGroup.c_X7A.ChildRecords.Count; i < count; i++) {
+            record = (DrawingGroup.c_X7A.ChildRecords[i]) as EscherRecord;
             if (record is BlipStoreEntryRecord) {
                (record as BlipStoreEntryRecord).c_FOB(stream);
             } else {
@@ -87,7 +87,7 @@ internal class c_D8A
 
    internal uint c_VC2(Stream stream)
    {
-      if (c_T6W == null) { return 0; }
+      if (DrawingGroup == null) { return 0; }
       long start = stream.Position;
       UpdateDrawingGroup();
       WriteDrawingGroup(stream);
@@ -98,7 +98,7 @@ internal class c_D8A
 
    internal void c_MG7(StoryType documentType, EscherRecord record)
    {
-      if (c_T6W == null) { InitializeRecords(); }
+      if (DrawingGroup == null) { InitializeRecords(); }
       c_W6W();
       DrawingPart kind = c_OG7(documentType);
       DrawingContainerRecord drawing = c_L6W(kind);
@@ -109,7 +109,7 @@ internal class c_D8A
 
    internal DrawingContainerRecord c_L6W(DrawingPart kind)
    {
-      foreach (DrawingContainerRecord drawing in c_V6W)
+      foreach (DrawingContainerRecord drawing in Drawings)
       {
          if (drawing.DrawingPart == kind) { return drawing; }
       }
@@ -123,11 +123,11 @@ internal class c_D8A
 
    internal void c_SG7()
    {
-      if (c_V6W.Count > 1)
+      if (Drawings.Count > 1)
       {
-         DrawingContainerRecord drawing = c_V6W[1] as DrawingContainerRecord;
+         DrawingContainerRecord drawing = Drawings[1] as DrawingContainerRecord;
          if (drawing.DrawingPart == DrawingPart.B)
-         { c_V6W.RemoveAt(1); }
+         { Drawings.RemoveAt(1); }
          else
          { throw new System.ArgumentException("Expected header drawing, but got something else."); }
       }
@@ -135,7 +135,7 @@ internal class c_D8A
 
    internal EscherContainerRecord c_XE7(EscherContainerRecord container)
    {
-      foreach (EscherContainerRecord drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in Drawings)
       {
          EscherContainerRecord found = drawing.c_XE7(container);
          if (found != null) { return found; }
@@ -168,7 +168,7 @@ internal class c_D8A
 
    internal ShapeContainerRecord c_WG7(int shapeId)
    {
-      foreach (EscherContainerRecord drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in Drawings)
       {
          ShapeContainerRecord shape = FindShapeContainer(drawing, shapeId);
          if (shape != null) { return shape; }
@@ -185,21 +185,21 @@ internal class c_D8A
    {
       EscherContainerRecord existing = null;
 
-      if (document.c_QWW.c_N6W.ContainsKey(newShapeId)) { existing = document.c_QWW.c_N6W[newShapeId]; }
+      if (document.c_QWW.ShapesById.ContainsKey(newShapeId)) { existing = document.c_QWW.ShapesById[newShapeId]; }
 
       while (existing != null)
       {
-         if (document.c_QWW.c_N6W.ContainsKey(newShapeId))
+         if (document.c_QWW.ShapesById.ContainsKey(newShapeId))
          {
-            existing = document.c_QWW.c_N6W[newShapeId];
+            existing = document.c_QWW.ShapesById[newShapeId];
             newShapeId += 1;
          }
          else
          { break; }
       }
-      if (c_N6W.ContainsKey(shapeId))
+      if (ShapesById.ContainsKey(shapeId))
       {
-         EscherContainerRecord copy = (EscherContainerRecord)c_N6W[shapeId].c_HBC();
+         EscherContainerRecord copy = (EscherContainerRecord)ShapesById[shapeId].c_HBC();
          copy.c_SE7(newShapeId);
          document.c_QWW.c_MG7(documentType, copy);
       }
@@ -211,7 +211,7 @@ internal class c_D8A
 
    internal void c_GH7()
    {
-      foreach (EscherContainerRecord drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in Drawings)
       { drawing.c_EF7(); }
    }
 
@@ -220,7 +220,7 @@ internal class c_D8A
       DrawingContainerRecord drawing = c_L6W(isHeader ? DrawingPart.B : DrawingPart.A);
       bool removed = false;
       EscherRecord record = null;
-      c_N6W.Remove(shapeId);
+      ShapesById.Remove(shapeId);
       for (int i = 0, count = drawing.ChildRecords.Count; i < count; i++)
       {
          if (removed) { return; }
@@ -240,7 +240,7 @@ internal class c_D8A
 
    internal void c_JH7(int index)
    {
-      foreach (EscherRecord record in c_T6W.ChildRecords) {
+      foreach (EscherRecord record in DrawingGroup.ChildRecords) {
          if (record is BlipStoreContainerRecord && index <= (record as BlipStoreContainerRecord).ChildRecords.Count) {
             (record as BlipStoreContainerRecord).ChildRecords.RemoveAt(index - 1); //Since index starts from 0
             break;
@@ -249,7 +249,7 @@ internal class c_D8A
    }
    internal void c_S6W(int index, BlipStoreEntryRecord blip)
    {
-      foreach (EscherRecord record in c_T6W.ChildRecords) {
+      foreach (EscherRecord record in DrawingGroup.ChildRecords) {
          if (record is BlipStoreContainerRecord && index <= (record as BlipStoreContainerRecord).ChildRecords.Count) {
             
             ((record as BlipStoreContainerRecord).ChildRecords[index - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = blip.c_W7A.c_T0W;
@@ -271,8 +271,8 @@ internal class c_D8A
    internal bool c_MH7(int index)
    {
       bool hasBlip = false;
-      if (c_T6W.c_X7A != null) {
-         BlipStoreContainerRecord store = c_T6W.c_X7A as BlipStoreContainerRecord;
+      if (DrawingGroup.c_X7A != null) {
+         BlipStoreContainerRecord store = DrawingGroup.c_X7A as BlipStoreContainerRecord;
          if (store.ChildRecords.Count >= index) {
             BlipStoreEntryRecord entry = (BlipStoreEntryRecord)(store.ChildRecords[index - 1]);
             if (entry.c_W7A != null)
@@ -291,8 +291,8 @@ internal class c_D8A
             ShapeContainerRecord shape= record as ShapeContainerRecord;
             if (shape.c_K0W != null) {
                int index = GetBlipIndex(record as ShapeContainerRecord);
-               if (index >= 0 && c_T6W.c_X7A != null && index < c_T6W.c_X7A.ChildRecords.Count) {
-                  BlipStoreEntryRecord entry = c_T6W.c_X7A.ChildRecords[index] as BlipStoreEntryRecord;
+               if (index >= 0 && DrawingGroup.c_X7A != null && index < DrawingGroup.c_X7A.ChildRecords.Count) {
+                  BlipStoreEntryRecord entry = DrawingGroup.c_X7A.ChildRecords[index] as BlipStoreEntryRecord;
                   if (entry != null) {
                      entry.c_TYB(stream);
                      shape.c_M0W = entry;
@@ -308,42 +308,42 @@ internal class c_D8A
 
    private void UpdateDrawingGroup()
    {
-      DrawingGroupRecord header = c_T6W.c_SH7;
+      DrawingGroupRecord header = DrawingGroup.c_SH7;
       int shapeCount = 0;
       header.c_UH7.Clear();
 
-      for (int i = 0; i < c_V6W.Count; i++)
+      for (int i = 0; i < Drawings.Count; i++)
       {
-         DrawingContainerRecord drawing = c_V6W[i] as DrawingContainerRecord;
+         DrawingContainerRecord drawing = Drawings[i] as DrawingContainerRecord;
          drawing.c_HG7();
          if (drawing.DrawingPart == DrawingPart.B && drawing.c_VH7.ShapeCount <= 1)
          {
             c_FE7(HeaderShapeIdBase, true);
-            c_V6W.RemoveAt(i);
+            Drawings.RemoveAt(i);
             i--;
             shapeCount--;
          }
          else
          {
             int count = CountShapes(drawing.c_PG7);
-            c_T6W.c_SH7.c_UH7.Add(new c_F8A(drawing.c_VH7.DrawingId, count + 1));
+            DrawingGroup.c_SH7.c_UH7.Add(new c_F8A(drawing.c_VH7.DrawingId, count + 1));
             shapeCount += count + 1;
          }
       }
 
-      header.c_AJ7 = c_V6W.Count;
+      header.c_AJ7 = Drawings.Count;
       header.c_WH7 = shapeCount;
-      header.c_BJ7 = (c_V6W.Count + 1) * MainShapeIdBase + 2;
+      header.c_BJ7 = (Drawings.Count + 1) * MainShapeIdBase + 2;
    }
 
    private void WriteDrawingGroup(Stream stream)
    {
-      c_T6W.GetDataLength(stream);
+      DrawingGroup.GetDataLength(stream);
    }
 
    private void WriteDrawings(Stream stream)
    {
-      foreach (DrawingContainerRecord drawing in c_V6W)
+      foreach (DrawingContainerRecord drawing in Drawings)
       {
          stream.WriteByte((byte)drawing.DrawingPart);
          drawing.GetDataLength(stream);
@@ -361,17 +361,17 @@ internal class c_D8A
 
    private void InitializeRecords()
    {
-      c_T6W = new DrawingGroupContainerRecord();
+      DrawingGroup = new DrawingGroupContainerRecord();
       DrawingGroupRecord header = new DrawingGroupRecord();
-      c_T6W.ChildRecords.Add(header);
-      c_T6W.ChildRecords.Add(new BlipStoreContainerRecord());
+      DrawingGroup.ChildRecords.Add(header);
+      DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord());
    }
 
    private void CreateDrawing(DrawingPart kind, int drawingId, int shapeId)
    {
       DrawingContainerRecord drawing = new DrawingContainerRecord();
       drawing.DrawingPart = kind;
-      c_V6W.Add(drawing);
+      Drawings.Add(drawing);
       DrawingRecord drawingRecord = new DrawingRecord();
       drawingRecord.DrawingId = drawingId;
       drawingRecord.ShapeCount = 1;
@@ -389,11 +389,11 @@ internal class c_D8A
       shapeRecord.c_KJ7 = true;
       shapeRecord.c_GXA = c_BAB.OD;
       groupShape.ChildRecords.Add(shapeRecord);
-      c_N6W.Add(groupShape.c_K0W.c_SZW, groupShape);
+      ShapesById.Add(groupShape.c_K0W.c_SZW, groupShape);
       if (kind == DrawingPart.A) {
          ShapeContainerRecord background = new ShapeContainerRecord();
          drawing.ChildRecords.Add(background.c_F6W());
-         c_N6W.Add(background.c_K0W.c_SZW, background);
+         ShapesById.Add(background.c_K0W.c_SZW, background);
       } 
       drawing.ChildRecords.Add(new c_Q9A());
    }
@@ -424,16 +424,16 @@ internal class c_D8A
 
       if (shape.c_M0W != null)
       {
-         if (c_T6W.c_X7A == null) { c_T6W.ChildRecords.Add(new BlipStoreContainerRecord()); }
-         c_T6W.c_X7A.ChildRecords.Add(shape.c_M0W as EscherRecord);
+         if (DrawingGroup.c_X7A == null) { DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord()); }
+         DrawingGroup.c_X7A.ChildRecords.Add(shape.c_M0W as EscherRecord);
          if (shape.c_K0W.c_GXA == c_BAB.ZC)
          {
-            shape.c_NJ7 = c_T6W.c_X7A.ChildRecords.Count;
+            shape.c_NJ7 = DrawingGroup.c_X7A.ChildRecords.Count;
          }
          else
          {
             c_J8A blipId = shape.c_H0W.c_SMG[PictureShapePropertyIds.c_GBC] as c_J8A;
-            if (blipId != null) { blipId.c_GBC = (uint)c_T6W.c_X7A.ChildRecords.Count; }
+            if (blipId != null) { blipId.c_GBC = (uint)DrawingGroup.c_X7A.ChildRecords.Count; }
          }
       }
    }
@@ -467,20 +467,20 @@ internal class c_D8A
    private void SetIdCluster(int drawingId, int count)
    {
       c_F8A cluster = new c_F8A(drawingId, count);
-      if (c_T6W.c_SH7.c_UH7.Count == 0 || !ReplaceIdCluster(drawingId, cluster))
+      if (DrawingGroup.c_SH7.c_UH7.Count == 0 || !ReplaceIdCluster(drawingId, cluster))
       {
-         c_T6W.c_SH7.c_UH7.Add(cluster);
+         DrawingGroup.c_SH7.c_UH7.Add(cluster);
       }
    } 
 
    private bool ReplaceIdCluster(int drawingId, c_F8A cluster)
    {
       int i = 0;
-      foreach (c_F8A existing in c_T6W.c_SH7.c_UH7)
+      foreach (c_F8A existing in DrawingGroup.c_SH7.c_UH7)
       {
          if (existing.c_YJ7 == drawingId)
          {
-            c_T6W.c_SH7.c_UH7[i] = cluster;
+            DrawingGroup.c_SH7.c_UH7[i] = cluster;
             return true;
          }
          i++;
@@ -514,7 +514,7 @@ internal class c_D8A
 
    private void RegisterAllShapes()
    {
-      foreach (DrawingContainerRecord drawing in c_V6W)
+      foreach (DrawingContainerRecord drawing in Drawings)
       { c_EG7(drawing as EscherContainerRecord); }
    }
 
@@ -535,9 +535,9 @@ internal class c_D8A
          if ((record is ShapeGroupContainerRecord))
          {
             ShapeGroupContainerRecord group = record as ShapeGroupContainerRecord;
-            if (!c_N6W.ContainsKey(group.c_K0W.c_SZW))
+            if (!ShapesById.ContainsKey(group.c_K0W.c_SZW))
             {
-               c_N6W.Add(group.c_K0W.c_SZW, group);
+               ShapesById.Add(group.c_K0W.c_SZW, group);
             }
          }
       }
@@ -545,15 +545,15 @@ internal class c_D8A
 
    private void RegisterShape(ShapeContainerRecord shape)
    {
-      if (!c_N6W.ContainsKey(shape.c_K0W.c_SZW))
+      if (!ShapesById.ContainsKey(shape.c_K0W.c_SZW))
       {
          if (shape.c_K0W.c_QVG)
          {
-            c_N6W.Add(shape.c_K0W.c_SZW, c_XE7(shape));
+            ShapesById.Add(shape.c_K0W.c_SZW, c_XE7(shape));
          }
          else
          {
-            c_N6W.Add(shape.c_K0W.c_SZW, shape);
+            ShapesById.Add(shape.c_K0W.c_SZW, shape);
          }
       }
    }
@@ -563,13 +563,13 @@ internal class c_D8A
       if (_shapesById != null) { _shapesById.Clear(); _shapesById = null; }
 
       DrawingContainerRecord drawing = null;
-      for (int i = 0, count = c_V6W.Count; i < count; i++)
+      for (int i = 0, count = Drawings.Count; i < count; i++)
       {
-         drawing = c_V6W[i] as DrawingContainerRecord;
+         drawing = Drawings[i] as DrawingContainerRecord;
          drawing.c_ZNB();
          drawing = null;
       }
 
-      if (c_T6W != null) { c_T6W.c_ZNB(); }
+      if (DrawingGroup != null) { DrawingGroup.c_ZNB(); }
    }
 }

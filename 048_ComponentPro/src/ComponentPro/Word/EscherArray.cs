@@ -530,15 +530,15 @@ namespace ComponentPro.Word
 		internal int CopyShape(WordDocument wb, StoryType pt, int ID, int MasterIDNew)
 		{
 			EscherContainer original = null;
-			if (wb.c_QWW.c_N6W.ContainsKey(MasterIDNew))
+			if (wb.c_QWW.ShapesById.ContainsKey(MasterIDNew))
 			{
-				original = wb.c_QWW.c_N6W[MasterIDNew];
+				original = wb.c_QWW.ShapesById[MasterIDNew];
 			}
 
 			while (original != null)
 			{
-				if (!wb.c_QWW.c_N6W.ContainsKey(MasterIDNew)) break;
-				original = wb.c_QWW.c_N6W[MasterIDNew];
+				if (!wb.c_QWW.ShapesById.ContainsKey(MasterIDNew)) break;
+				original = wb.c_QWW.ShapesById[MasterIDNew];
 				MasterIDNew++;
 			}
 

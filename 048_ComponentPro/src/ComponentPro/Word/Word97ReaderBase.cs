@@ -259,8 +259,8 @@ namespace ComponentPro.Word
 
             c_W9A shape = null;
 			// An unknown shape id or an unhandled shape kind returns null.
-			if ( c_QWW.c_N6W.ContainsKey( fspa.c_RZW ) ){
-				ShapeContainerRecord sdp = c_QWW.c_N6W[ fspa.c_RZW ] as ShapeContainerRecord ;
+			if ( c_QWW.ShapesById.ContainsKey( fspa.c_RZW ) ){
+				ShapeContainerRecord sdp = c_QWW.ShapesById[ fspa.c_RZW ] as ShapeContainerRecord ;
 				if ( sdp != null ) {
 					switch( sdp.c_K0W.c_GXA ) {
 					case c_BAB.UE :
@@ -299,9 +299,9 @@ namespace ComponentPro.Word
                     return false;
 
                 ShapeContainerRecord sdp = null;
-                if (c_QWW.c_N6W.ContainsKey(fspa.c_RZW))
+                if (c_QWW.ShapesById.ContainsKey(fspa.c_RZW))
                 {
-                    sdp = c_QWW.c_N6W[fspa.c_RZW] as ShapeContainerRecord;
+                    sdp = c_QWW.ShapesById[fspa.c_RZW] as ShapeContainerRecord;
                 }
                 if (sdp != null && IsWatermark(sdp))
                 {
@@ -838,7 +838,7 @@ namespace ComponentPro.Word
             if (sdp.c_NJ7 > 0)
             {
                 int nImageSegment = sdp.c_NJ7 - 1;
-                BlipStoreEntryRecord wPicture = c_QWW.c_T6W.c_X7A.ChildRecords[nImageSegment] as BlipStoreEntryRecord;
+                BlipStoreEntryRecord wPicture = c_QWW.DrawingGroup.c_X7A.ChildRecords[nImageSegment] as BlipStoreEntryRecord;
                 if (wPicture != null && wPicture.c_W7A != null)
                 {
                     Picture watermarkPicture = new Picture(document);

@@ -2494,9 +2494,9 @@ namespace ComponentPro.Word
         /// </summary>
         bool CheckBlipType(c_BAB type, int shapeId)
         {
-            if (c_QWW.c_N6W.ContainsKey(shapeId))
+            if (c_QWW.ShapesById.ContainsKey(shapeId))
             {
-                ShapeContainerRecord pic = c_QWW.c_N6W[shapeId] as ShapeContainerRecord;
+                ShapeContainerRecord pic = c_QWW.ShapesById[shapeId] as ShapeContainerRecord;
                 if (pic == null || pic.c_K0W.c_GXA == type)
                 {
                     return true;

@@ -713,18 +713,18 @@ namespace CP.Word
             ShapeContainerRecord existing = null;
 
             // Looks up the shape already stored under this id. c_VQ8 reuses it or replaces it.
-            if (this.c_QWW.c_N6W.ContainsKey(watermarkShape.c_RZW))
-                existing = this.c_QWW.c_N6W[watermarkShape.c_RZW] as ShapeContainerRecord;
+            if (this.c_QWW.ShapesById.ContainsKey(watermarkShape.c_RZW))
+                existing = this.c_QWW.ShapesById[watermarkShape.c_RZW] as ShapeContainerRecord;
 
-            int[] keys = new int[this.c_QWW.c_N6W.Count];
-            this.c_QWW.c_N6W.Keys.CopyTo(keys, 0);
+            int[] keys = new int[this.c_QWW.ShapesById.Count];
+            this.c_QWW.ShapesById.Keys.CopyTo(keys, 0);
             // Looks for stored picture data whose byte length and c_HW3 bytes match. If one is
             // found, its id is reused instead of storing the image again.
             for (int i = 0; i < keys.Length; i++)
             {
-                if (this.c_QWW.c_N6W[keys[i]] is ShapeContainerRecord)
+                if (this.c_QWW.ShapesById[keys[i]] is ShapeContainerRecord)
                 {
-                    ShapeContainerRecord candidate = this.c_QWW.c_N6W[keys[i]] as ShapeContainerRecord;
+                    ShapeContainerRecord candidate = this.c_QWW.ShapesById[keys[i]] as ShapeContainerRecord;
 
                     if (candidate.c_M0W != null && candidate.c_M0W.c_W7A.c_T0W.Length == picture.ImageBytes.Length &&
                         BytesEqual(candidate.c_M0W.c_W7A.c_HW3, picture.c_HW3))
@@ -759,8 +759,8 @@ namespace CP.Word
         public int c_N1W(TextBoxFormat format)
         {
             ShapeContainerRecord textBox = null;
-            if (this.c_QWW.c_N6W.ContainsKey(format.c_CC2))
-                textBox = this.c_QWW.c_N6W[format.c_CC2] as ShapeContainerRecord;
+            if (this.c_QWW.ShapesById.ContainsKey(format.c_CC2))
+                textBox = this.c_QWW.ShapesById[format.c_CC2] as ShapeContainerRecord;
             // With no existing data and no text wrapping, the box is written inline as a SHAPE
             // field instead.
             if (textBox == null && format.TextWrappingStyle == TextWrappingStyle.Inline)
@@ -812,9 +812,9 @@ namespace CP.Word
         {
             int newId = -1;
             EscherContainerRecord shape;
-            if (this.c_QWW.c_N6W.ContainsKey(shapeObject.ShapeAddress.c_RZW))
+            if (this.c_QWW.ShapesById.ContainsKey(shapeObject.ShapeAddress.c_RZW))
             {
-                shape = this.c_QWW.c_N6W[shapeObject.ShapeAddress.c_RZW];
+                shape = this.c_QWW.ShapesById[shapeObject.ShapeAddress.c_RZW];
                 TextBoxList shapeData = shapeObject.TextBoxes;
                 this.c_YP8 = 0;
                 // The id counters are passed by ref, so the copied shape takes fresh ids and the
@@ -1125,7 +1125,7 @@ namespace CP.Word
             {
                 // Add throws when the id is already present. The throw is swallowed, so the first
                 // registration under an id is kept.
-                c_QWW.c_N6W.Add(newId, shape);
+                c_QWW.ShapesById.Add(newId, shape);
             }
             catch
             {

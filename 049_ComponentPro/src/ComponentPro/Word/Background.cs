@@ -26,7 +26,7 @@ namespace ComponentPro.Word
         internal Background(WordDocument document) : base(document, null)
         {
             container = document.c_QWW;
-            Initialize(container.c_ST1, true);
+            Initialize(container.FirstMainShape, true);
         }
 
         /// <summary>

@@ -1776,9 +1776,9 @@ namespace ComponentPro.Word
                 // the same shape id. Both the container list and the id map are updated, so
                 // lookups by id find the new shape.
                 container.ChildRecords.Remove(oldShape);
-                drawingGroup.c_N6W.Remove(shapeId);
+                drawingGroup.ShapesById.Remove(shapeId);
                 container.ChildRecords.Add(backgroundShape);
-                drawingGroup.c_N6W.Add(shapeId, backgroundShape);//add here
+                drawingGroup.ShapesById.Add(shapeId, backgroundShape);//add here
             }
         }
         //Process Background.
@@ -1800,8 +1800,8 @@ namespace ComponentPro.Word
             else
 
             {
-                drawingGroup.c_T6W.c_X7A.ChildRecords.Add(image);
-                position = (uint)drawingGroup.c_T6W.c_X7A.ChildRecords.Count;
+                drawingGroup.DrawingGroup.c_X7A.ChildRecords.Add(image);
+                position = (uint)drawingGroup.DrawingGroup.c_X7A.ChildRecords.Count;
             }
             backgroundShape.c_U6W(background, (int)position);
 
@@ -1811,7 +1811,7 @@ namespace ComponentPro.Word
             c_D8A drawingGroup = document.c_QWW;
             // A missing or empty drawing group is replaced by a new one. Otherwise an entry is
             // added only when c_X7A is null, because the background must come first.
-            if ((drawingGroup != null && drawingGroup.c_V6W.Count == 0) || drawingGroup == null)
+            if ((drawingGroup != null && drawingGroup.Drawings.Count == 0) || drawingGroup == null)
             {
                 drawingGroup = new c_D8A();
                 drawingGroup.c_W6W();
@@ -1819,9 +1819,9 @@ namespace ComponentPro.Word
             }
             else
             {
-                if (drawingGroup.c_T6W.c_X7A == null)
+                if (drawingGroup.DrawingGroup.c_X7A == null)
                     // Background must be the first.
-                    drawingGroup.c_T6W.ChildRecords.Add(new BlipStoreContainerRecord());
+                    drawingGroup.DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord());
             }
         }
         private void UpdateDocumentPropertyData(DocumentPropertiesRecord properties)

@@ -3054,9 +3054,9 @@ namespace ComponentPro.Word
         /// </summary>
         private bool _IsShapeOfType(c_BAB shapeType, int shapeId)
         {
-            if (c_QWW.c_N6W.ContainsKey(shapeId))
+            if (c_QWW.ShapesById.ContainsKey(shapeId))
             {
-                ShapeContainerRecord shape = c_QWW.c_N6W[shapeId] as ShapeContainerRecord;
+                ShapeContainerRecord shape = c_QWW.ShapesById[shapeId] as ShapeContainerRecord;
                 if (shape == null || shape.c_K0W.c_GXA == shapeType)
                     return true;
             }

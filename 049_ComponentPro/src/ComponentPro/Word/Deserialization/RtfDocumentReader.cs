@@ -1212,8 +1212,8 @@ namespace ComponentPro.Word.Deserialization
                     return null;
 
                 ShapeContainerRecord shapeInfo = null;
-                if ( Document.c_QWW.c_N6W.ContainsKey( textBoxInfo.c_RZW ) )
-                    shapeInfo = Document.c_QWW.c_N6W[
+                if ( Document.c_QWW.ShapesById.ContainsKey( textBoxInfo.c_RZW ) )
+                    shapeInfo = Document.c_QWW.ShapesById[
                         textBoxInfo.c_RZW] as ShapeContainerRecord;
 
                 c_C0A.c_TFX( shapeInfo, textBoxInfo,
