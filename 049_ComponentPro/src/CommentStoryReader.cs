@@ -9,7 +9,7 @@ internal class CommentStoryReader : StoryReader
         get
         {
             var offset = c_BG8(c_QE8.RangeStart, c_CH8.Length);
-            return c_PE8.Tables.c_H77.c_PFQ.c_YS7(offset);
+            return c_PE8.Tables.Tables.c_PFQ.c_YS7(offset);
         }
     }
 
@@ -52,7 +52,7 @@ internal class CommentStoryReader : StoryReader
     {
         base.c_W9W();
         // State F is forced at the last entry: with c_WLC = 4, c_S04 = 3 ends the section.
-        if (c_PE8.Tables.c_H77.c_PFQ.c_WLC == c_S04 + 1)
+        if (c_PE8.Tables.Tables.c_PFQ.c_WLC == c_S04 + 1)
         {
             c_DH8 = ReaderElementType.F;
         }

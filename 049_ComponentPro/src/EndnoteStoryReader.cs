@@ -13,7 +13,7 @@ internal class EndnoteStoryReader : FootnoteStoryReader
     {
         var offset = c_BG8(c_QE8.RangeStart, c_CH8.Length);
         // An offset of 0 counts as unavailable.
-        return c_PE8.Tables.c_H77.Comments.c_YS7(offset) && offset != 0;
+        return c_PE8.Tables.Tables.Comments.c_YS7(offset) && offset != 0;
     }
 
     protected override void c_AEC()
@@ -28,7 +28,7 @@ internal class EndnoteStoryReader : FootnoteStoryReader
 
     protected override bool c_VN8()
     {
-        if (c_PE8.Tables.c_H77.Comments.c_WLC != c_S04 + 1)
+        if (c_PE8.Tables.Tables.Comments.c_WLC != c_S04 + 1)
         {
             return false;
         }

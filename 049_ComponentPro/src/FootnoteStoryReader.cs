@@ -43,7 +43,7 @@ internal class FootnoteStoryReader : StoryReader
     {
         var offset = c_BG8(c_QE8.RangeStart, c_CH8.Length);
         // An offset of 0 counts as unavailable even when c_YS7 accepts it.
-        return c_PE8.Tables.c_H77.Footnotes.c_YS7(offset) && offset != 0;
+        return c_PE8.Tables.Tables.Footnotes.c_YS7(offset) && offset != 0;
     }
 
     protected virtual void c_AEC()
@@ -61,7 +61,7 @@ internal class FootnoteStoryReader : StoryReader
     /// </summary>
     protected virtual bool c_VN8()
     {
-        if (c_PE8.Tables.c_H77.Footnotes.c_WLC != c_S04 + 1)
+        if (c_PE8.Tables.Tables.Footnotes.c_WLC != c_S04 + 1)
         {
             return false;
         }

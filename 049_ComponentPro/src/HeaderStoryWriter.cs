@@ -87,7 +87,7 @@ internal class HeaderStoryWriter : StoryWriter
     protected override void c_NE8()
     {
         base.c_NE8();
-        int rowCount = c_PE8.Tables.c_XC8;
+        int rowCount = c_PE8.Tables.SectionCount;
         //表头长度+数据长度+文件结尾长度（1）
         c_PE8.c_VGX.HeaderPositions = new int[HeaderLength + rowCount * 6 + 1];
         ResetHeader();

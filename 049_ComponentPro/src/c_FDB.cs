@@ -10,7 +10,6 @@ internal class c_FDB : TableStream
     {
     }
 
-    internal Fib c_WGX { get { return FileInfo; } }
     /// <summary>The comments' tables (author names, one AnnotationRecord per comment, the commented ranges): the readers and
     /// writers of the comment story ask them by these names. TableStream's own Comments (a c_Y7A, which has no
     /// authors) stays unused by them.</summary>
@@ -34,7 +33,7 @@ internal class c_FDB : TableStream
     internal void c_TYB(Stream stream)
     {
         Read(stream);
-        annotations = (c_WGX.c_M95 > 0 || c_WGX.c_N95 > 0) ? new Annotations(stream, c_WGX) : null;
+        annotations = (FileInfo.c_M95 > 0 || FileInfo.c_N95 > 0) ? new Annotations(stream, FileInfo) : null;
     }
 
     // The comments' tables follow the others; the FIB keeps where they are.
@@ -42,7 +41,7 @@ internal class c_FDB : TableStream
     {
         Write(stream, includeStories);
         if (includeStories && annotations != null && annotations.c_WLC > 0)
-            annotations.Write(stream, c_WGX);
+            annotations.Write(stream, FileInfo);
     }
     // StoryType.E is the comment story and StoryType.D the endnotes' (as the story readers CommentStoryReader and EndnoteStoryReader set them);
     // TableStream.HasStory answers them from the tables at the matching FIB fields (see Comments).

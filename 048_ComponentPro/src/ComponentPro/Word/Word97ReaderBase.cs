@@ -454,11 +454,11 @@ namespace ComponentPro.Word
 					c_DH8 = ReaderElementType.H ;
 					break ;
 				case '\f':
-					int[] fcClx = c_PE8.Tables.c_H77.Sections.c_EZ5;
+					int[] fcClx = c_PE8.Tables.Tables.Sections.c_EZ5;
 					// The '\f' is classed as C when the next piece boundary, converted back,
 					// equals the stream position. Otherwise it is D.
 					int pos = fcClx[ ( c_RE8 as MainSectionIterator ).c_B77 + 1 ];
-					uint cpPos = c_PE8.Tables.c_H77.GetFileOffset( ( uint )pos );
+					uint cpPos = c_PE8.Tables.Tables.GetFileOffset( ( uint )pos );
 					
 					if( cpPos == c_LE8.c_D57.Position ) {
 						c_DH8 = ReaderElementType.C ;

@@ -40,8 +40,8 @@ namespace ComponentPro.Word.Deserialization
             state.c_UGX();
 
             // default tab stop width.
-            document.c_H5W = state.c_VGX.c_WGX.c_XGX;
-			document.c_J5W = state.c_VGX.c_WGX.c_YGX;
+            document.c_H5W = state.c_VGX.FileInfo.c_XGX;
+			document.c_J5W = state.c_VGX.FileInfo.c_YGX;
 
             // document property.
             ReadDocumentOptions( state );

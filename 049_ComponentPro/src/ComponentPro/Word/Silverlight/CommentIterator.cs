@@ -11,15 +11,15 @@ namespace ComponentPro.Word.Silverlight {
     internal override int StartRange(int index) {
       _rangeIndex = index;
       if (_storyStart == 0) {
-        System.Int32 storyOffset = _document.c_WGX.c_E85 + _document.c_WGX.c_F85 + _document.c_WGX.c_G85;
-        _storyStart = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)storyOffset));
-        _storyEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_WGX.c_J85)));
+        System.Int32 storyOffset = _document.FileInfo.c_E85 + _document.FileInfo.c_F85 + _document.FileInfo.c_G85;
+        _storyStart = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)storyOffset));
+        _storyEnd = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)(storyOffset + _document.FileInfo.c_J85)));
       }
-      System.Int32 charSize = _document.c_WGX.c_T77;
+      System.Int32 charSize = _document.FileInfo.c_T77;
       // Offsets are scaled by character size; with size 2, comment position 5 starts 10 bytes into
       // the story.
-      _rangeStart = _storyStart + _document.c_H77.c_PFQ.c_AT7(index) * charSize;
-      _rangeEnd = _storyStart + _document.c_H77.c_PFQ.c_AT7(index + 1) * charSize;
+      _rangeStart = _storyStart + _document.Tables.c_PFQ.c_AT7(index) * charSize;
+      _rangeEnd = _storyStart + _document.Tables.c_PFQ.c_AT7(index + 1) * charSize;
       SynchronizeBoundaries();
       return _rangeStart;
     }
@@ -29,9 +29,9 @@ namespace ComponentPro.Word.Silverlight {
     /// </summary>
     internal override bool AdvanceRange(long position) {
       if (position >= _rangeEnd) {
-        System.UInt32 storyOffset = (System.UInt32)(_document.c_WGX.c_E85 + _document.c_WGX.c_F85 + _document.c_WGX.c_G85);
+        System.UInt32 storyOffset = (System.UInt32)(_document.FileInfo.c_E85 + _document.FileInfo.c_F85 + _document.FileInfo.c_G85);
         _rangeIndex = _rangeIndex + 1;
-        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.c_PFQ.c_AT7(_rangeIndex + 1))));
+        _rangeEnd = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)(storyOffset + _document.Tables.c_PFQ.c_AT7(_rangeIndex + 1))));
         return true;
       }
       return false;

@@ -37,15 +37,15 @@ namespace ComponentPro.Word.Silverlight
          tables = documentTables;
       }
 
-      internal Fib c_WGX
+      internal Fib FileInfo
       {
          get
          {
             return fib;
          }
       }
-      #region c_WC8
-      internal long c_WC8
+      #region EndPosition
+      internal long EndPosition
       {
          get
          {
@@ -53,14 +53,14 @@ namespace ComponentPro.Word.Silverlight
          }
       }
       #endregion
-      internal int c_XC8
+      internal int SectionCount
       {
          get
          {
             return sectionList.Count;
          }
       }
-      internal c_FDB c_H77
+      internal c_FDB Tables
       {
          get
          {
@@ -157,7 +157,7 @@ namespace ComponentPro.Word.Silverlight
                sections[i] = new SectionPropertiesRecord(true);
             }
          }
-         // Afterwards, c_WC8 gives the stream position where the last section read ended.
+         // Afterwards, EndPosition gives the stream position where the last section read ended.
          endPosition = stream.Position;
       }
 

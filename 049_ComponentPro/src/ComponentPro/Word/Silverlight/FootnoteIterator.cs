@@ -11,24 +11,24 @@ namespace ComponentPro.Word.Silverlight {
     internal override int StartRange(int index) {
       _rangeIndex = index;
       if (_storyStart == 0) {
-        System.Int32 storyOffset = _document.c_WGX.c_E85;
-        _storyStart = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)storyOffset));
-        _storyEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_WGX.c_F85)));
+        System.Int32 storyOffset = _document.FileInfo.c_E85;
+        _storyStart = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)storyOffset));
+        _storyEnd = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)(storyOffset + _document.FileInfo.c_F85)));
       }
-      System.Int32 charSize = _document.c_WGX.c_T77;
+      System.Int32 charSize = _document.FileInfo.c_T77;
       // Text positions are scaled by the character size. For example, position 10 at size 2 lies
       // 20 bytes past the story start.
-      _rangeStart = _storyStart + _document.c_H77.Footnotes.c_AT7(index) * charSize;
-      _rangeEnd = _storyStart + _document.c_H77.Footnotes.c_AT7(index + 1) * charSize;
+      _rangeStart = _storyStart + _document.Tables.Footnotes.c_AT7(index) * charSize;
+      _rangeEnd = _storyStart + _document.Tables.Footnotes.c_AT7(index + 1) * charSize;
       SynchronizeBoundaries();
       return _rangeStart;
     }
     internal override bool AdvanceRange(long position) {
       if (position >= _rangeEnd) {
-        System.UInt32 storyOffset = (System.UInt32)_document.c_WGX.c_E85;
+        System.UInt32 storyOffset = (System.UInt32)_document.FileInfo.c_E85;
         _rangeIndex = _rangeIndex + 1;
         // Unlike StartRange, the next end is mapped through GetFileOffset with no character-size scaling.
-        _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.Footnotes.c_AT7(_rangeIndex + 1))));
+        _rangeEnd = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)(storyOffset + _document.Tables.Footnotes.c_AT7(_rangeIndex + 1))));
         return true;
       }
       return false;

@@ -14,20 +14,20 @@ namespace ComponentPro.Word.Silverlight {
     internal override int StartRange(int index) {
       _rangeIndex = 6 + _sectionIndex * 6 + index;
       // Header text follows the main and footnote stories.
-      System.Int32 storyOffset = _document.c_WGX.c_E85 + _document.c_WGX.c_F85;
+      System.Int32 storyOffset = _document.FileInfo.c_E85 + _document.FileInfo.c_F85;
       if (_storyStart == 0) {
-        _storyStart = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)storyOffset));
-        _storyEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_WGX.c_G85)));
+        _storyStart = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)storyOffset));
+        _storyEnd = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)(storyOffset + _document.FileInfo.c_G85)));
       }
-      _rangeStart = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.Headers.c_EZ5[_rangeIndex])));
-      _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.Headers.c_EZ5[_rangeIndex + 1])));
+      _rangeStart = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)(storyOffset + _document.Tables.Headers.c_EZ5[_rangeIndex])));
+      _rangeEnd = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)(storyOffset + _document.Tables.Headers.c_EZ5[_rangeIndex + 1])));
       SynchronizeBoundaries();
       return _rangeStart;
     }
     internal void MoveToNextRange() {
       _rangeIndex = _rangeIndex + 1;
-      System.Int32 storyOffset = _document.c_WGX.c_E85 + _document.c_WGX.c_F85;
-      _rangeEnd = System.Convert.ToInt32(_document.c_H77.GetFileOffset((System.UInt32)(storyOffset + _document.c_H77.Headers.c_EZ5[_rangeIndex + 1])));
+      System.Int32 storyOffset = _document.FileInfo.c_E85 + _document.FileInfo.c_F85;
+      _rangeEnd = System.Convert.ToInt32(_document.Tables.GetFileOffset((System.UInt32)(storyOffset + _document.Tables.Headers.c_EZ5[_rangeIndex + 1])));
     }
     /// <summary>
     /// Continues into the next range only when the position has passed the range end and kind is

@@ -16,18 +16,18 @@ namespace ComponentPro.Word.Silverlight
          // done yet.
          if (c_Q77 == 0)
          {
-            int offset = c_D77.c_WGX.c_E85 + c_D77.c_WGX.c_F85 +
-               c_D77.c_WGX.c_J85 + c_D77.c_WGX.c_G85 +
-               c_D77.c_WGX.c_K85 + c_D77.c_WGX.c_M85;
-            c_Q77 = (int)c_D77.c_H77.GetFileOffset((uint)offset);
-            c_R77 = (int)c_D77.c_H77.GetFileOffset((uint)(offset + c_D77.c_WGX.c_L85));
+            int offset = c_D77.FileInfo.c_E85 + c_D77.FileInfo.c_F85 +
+               c_D77.FileInfo.c_J85 + c_D77.FileInfo.c_G85 +
+               c_D77.FileInfo.c_K85 + c_D77.FileInfo.c_M85;
+            c_Q77 = (int)c_D77.Tables.GetFileOffset((uint)offset);
+            c_R77 = (int)c_D77.Tables.GetFileOffset((uint)(offset + c_D77.FileInfo.c_L85));
          }
 
-         int itemSize = c_D77.c_WGX.c_T77;
+         int itemSize = c_D77.FileInfo.c_T77;
          // The item's byte range is base plus index times the item size. With base 100, size 6 and
          // index 3, the range starts at 100 + 3×6 = 118, assuming GetTextBoxPosition returns the plain index.
-         int start = c_U77 = c_Q77 + c_D77.c_H77.TextBoxes.GetTextBoxPosition(true, c_P77) * itemSize;
-         c_V77 = c_Q77 + c_D77.c_H77.TextBoxes.GetTextBoxPosition(true, c_P77 + 1) * itemSize;
+         int start = c_U77 = c_Q77 + c_D77.Tables.TextBoxes.GetTextBoxPosition(true, c_P77) * itemSize;
+         c_V77 = c_Q77 + c_D77.Tables.TextBoxes.GetTextBoxPosition(true, c_P77 + 1) * itemSize;
          SynchronizeBoundaries();
          return start;
       }

@@ -37,7 +37,7 @@ namespace ComponentPro.Word.Silverlight {
     }
     protected BookmarkInfo[] _items;
     internal int State { get { return _state; } set { _state = value; } }
-    protected c_FDB Reader { get { return _document.c_H77; } }
+    protected c_FDB Reader { get { return _document.Tables; } }
     /// <summary>
     /// True when the range start lies within the current paragraph's bounds, inclusive at both
     /// ends. Entry i spans c_TW5[i] to c_TW5[i + 1], so the table needs one more entry than there
@@ -78,7 +78,7 @@ namespace ComponentPro.Word.Silverlight {
     /// </summary>
     internal virtual void Initialize() {
       _rangeStart = System.Convert.ToInt32(Reader.GetFileOffset(0));
-      _storyEnd = System.Convert.ToInt32(Reader.GetFileOffset((System.UInt32)_document.c_WGX.c_E85));
+      _storyEnd = System.Convert.ToInt32(Reader.GetFileOffset((System.UInt32)_document.FileInfo.c_E85));
       _nextParagraphBoundary = (System.Int32)_document.c_X87(0).c_TW5[1];
       _nextCharacterBoundary = (System.Int32)_document.c_V87(0).c_TW5[1];
     }
@@ -90,7 +90,7 @@ namespace ComponentPro.Word.Silverlight {
       CharacterFkp page = this.CharacterPage;
       if (_characterIndex < page.c_UW5 - 1) {
         _characterIndex = _characterIndex + 1;
-      } else if (_characterPage + 1 > _document.c_H77.CharacterBins.c_EQ5 - 1) {
+      } else if (_characterPage + 1 > _document.Tables.CharacterBins.c_EQ5 - 1) {
         _nextCharacterBoundary = -1;
         return false;
       } else {
@@ -105,7 +105,7 @@ namespace ComponentPro.Word.Silverlight {
       ParagraphFkp page = this.ParagraphPage;
       if (_paragraphIndex < page.c_UW5 - 1) {
         _paragraphIndex = _paragraphIndex + 1;
-      } else if (_paragraphPage + 1 > _document.c_H77.ParagraphBins.c_EQ5 - 1) {
+      } else if (_paragraphPage + 1 > _document.Tables.ParagraphBins.c_EQ5 - 1) {
         _nextParagraphBoundary = -1;
         return false;
       } else {
