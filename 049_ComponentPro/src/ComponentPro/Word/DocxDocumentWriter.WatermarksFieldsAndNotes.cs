@@ -293,7 +293,7 @@ namespace ComponentPro.Word
                             field.c_P2W = c_KMY + field.FieldValue + c_KMY;
 
                         SaveFieldText(field.FieldValue);
-                        SaveFieldText(field.c_NFX);
+                        SaveFieldText(field.FieldPattern);
                     }
 
                     _writer.WriteEndElement();
