@@ -433,7 +433,7 @@ internal class DocumentLayouter : IPageLayouter
                 int i = CurrentPage.Widgets.Count;
                 // For example, a last root with Bottom 300 and a body top of 72 gives an offset of
                 // 228.
-                this.sectionOffset = this.CurrentPage.Widgets[i - 1].c_XON.Bottom - this.bodyTop;
+                this.sectionOffset = this.CurrentPage.Widgets[i - 1].Bounds.Bottom - this.bodyTop;
                 this.maxColumnHeight = this.sectionOffset;
             }
             if (!forcePageBreak)//not is page of EvenPage or OddPage
@@ -460,12 +460,12 @@ internal class DocumentLayouter : IPageLayouter
             int i = CurrentPage.Widgets.Count;
             LaidOutWidget node1 = CurrentPage.Widgets[i - 1];
             // Follows the last child at each level down to the final leaf.
-            while (node1.c_MJ2.Count != 0)
+            while (node1.Children.Count != 0)
             {
-                node1 = node1.c_MJ2[node1.c_MJ2.Count - 1];
+                node1 = node1.Children[node1.Children.Count - 1];
             }
-            if (node1.c_P9M is ComponentPro.Word.Break
-                && ((ComponentPro.Word.Break)node1.c_P9M).BreakType == BreakType.PageBreak)
+            if (node1.Widget is ComponentPro.Word.Break
+                && ((ComponentPro.Word.Break)node1.Widget).BreakType == BreakType.PageBreak)
             {
                 this.forcePageBreak = true;
             }
@@ -710,24 +710,24 @@ internal class DocumentLayouter : IPageLayouter
     /// <param name="node">current tree node</param>
     private void OnLeafLayoutAfter(object sender, LaidOutWidget node)
     {
-        if (node.c_P9M is ComponentPro.Word.WordField)
+        if (node.Widget is ComponentPro.Word.WordField)
         {
-            ComponentPro.Word.WordField field = node.c_P9M as ComponentPro.Word.WordField;
+            ComponentPro.Word.WordField field = node.Widget as ComponentPro.Word.WordField;
             if (field.FieldType == FieldType.FieldPage)
             {
                 DocumentRenderer painter = new DocumentRenderer();
                 // The page field shows the one-based number of the current page, and the node is
                 // resized to the measured size of that text.
-                node.c_BPZ = (CurrentPage.PageIndex + 1).ToString();
+                node.Text = (CurrentPage.PageIndex + 1).ToString();
                 // The cast throws if the field is not a TextRange, so the null check below only
                 // covers a null result.
                 TextRange range = (TextRange)field;
                 if (range != null)
                 {
-                    range.Text = node.c_BPZ;
+                    range.Text = node.Text;
                 }
                 SizeF textSize = painter.c_RF3(range, range.Text);
-                node.c_XON = new RectangleF(node.c_XON.Location, textSize);
+                node.Bounds = new RectangleF(node.Bounds.Location, textSize);
             }
             else if (field.FieldType == FieldType.FieldNumPages)
             {
@@ -750,7 +750,7 @@ internal class DocumentLayouter : IPageLayouter
         {
             if (c_QA4)
             {
-                if (this.HasText(node.c_P9M))
+                if (this.HasText(node.Widget))
                 {
                     this.c_SK3.Add(this.CurrentPage.PageIndex + 1);
                 }
@@ -948,20 +948,20 @@ internal class DocumentLayouter : IPageLayouter
     // seperate former 2 column
     private void MarkSectionTables(LaidOutWidget root)
     {
-        for (int index = 0; index < root.c_MJ2.Count; index++)
+        for (int index = 0; index < root.Children.Count; index++)
         {
-            LaidOutWidget child = root.c_MJ2[index];
+            LaidOutWidget child = root.Children[index];
             if (child != null)
             {
-                Section section = child.c_P9M as ComponentPro.Word.Section;
-                if ((section != null) || ((child.c_P9M is SplitContainerRest) && (((SplitContainerRest)child.c_P9M).Container is ComponentPro.Word.Section)))
+                Section section = child.Widget as ComponentPro.Word.Section;
+                if ((section != null) || ((child.Widget is SplitContainerRest) && (((SplitContainerRest)child.Widget).Container is ComponentPro.Word.Section)))
                 {
-                    if (child.c_MJ2.Count > 0)
+                    if (child.Children.Count > 0)
                     {
-                        LaidOutWidget child2 = child.c_MJ2[child.c_MJ2.Count - 1];
-                        if ((child2.c_P9M is ComponentPro.Word.Table) && (child2.c_MJ2.Count > 0))
+                        LaidOutWidget child2 = child.Children[child.Children.Count - 1];
+                        if ((child2.Widget is ComponentPro.Word.Table) && (child2.Children.Count > 0))
                         {
-                            LaidOutWidget child3 = child2.c_MJ2[child2.c_MJ2.Count - 1];
+                            LaidOutWidget child3 = child2.Children[child2.Children.Count - 1];
                             // Only the last row of the last table in a section is marked.
                             MarkTableCells(child3);
                         }
@@ -973,12 +973,12 @@ internal class DocumentLayouter : IPageLayouter
 
     private void MarkTableCells(LaidOutWidget row)
     {
-        for (int i = 0; i < row.c_MJ2.Count; i++)
+        for (int i = 0; i < row.Children.Count; i++)
         {
-            LaidOutWidget node = row.c_MJ2[i];
-            if ((node != null) && (node.c_P9M is ComponentPro.Word.TableCell))
+            LaidOutWidget node = row.Children[i];
+            if ((node != null) && (node.Widget is ComponentPro.Word.TableCell))
             {
-                (row.c_MJ2[i].c_P9M.c_N2A as TableLayoutInfoBase).DrawsBottomBorder = true;
+                (row.Children[i].Widget.c_N2A as TableLayoutInfoBase).DrawsBottomBorder = true;
             }
         }
     }
@@ -1064,7 +1064,7 @@ internal class DocumentLayouter : IPageLayouter
                 {
                     // The resumed column is appended with its height and the offset it had before
                     // the reset, and is marked as not ending in a break.
-                    this.columnHeights.Insert(this.columnHeights.Count, node.c_XON.Height);
+                    this.columnHeights.Insert(this.columnHeights.Count, node.Bounds.Height);
                     this.columnBreaks.Insert(this.columnBreaks.Count, false);
                     this.columnOffsets.Insert(this.columnOffsets.Count, tempHeight);
                     UpdateMaxColumnHeight();
@@ -1082,29 +1082,29 @@ internal class DocumentLayouter : IPageLayouter
         {
             columnBreak = false;
             LaidOutWidget node1 = node;
-            while (node1.c_MJ2.Count != 0)
+            while (node1.Children.Count != 0)
             {
-                node1 = node1.c_MJ2[node1.c_MJ2.Count - 1];
+                node1 = node1.Children[node1.Children.Count - 1];
             }
-            if (node1.c_P9M is ComponentPro.Word.Break)
+            if (node1.Widget is ComponentPro.Word.Break)
             {
-                if (((ComponentPro.Word.Break)node1.c_P9M).BreakType == BreakType.PageBreak
-                    || ((ComponentPro.Word.Break)node1.c_P9M).BreakType == BreakType.ColumnBreak)
+                if (((ComponentPro.Word.Break)node1.Widget).BreakType == BreakType.PageBreak
+                    || ((ComponentPro.Word.Break)node1.Widget).BreakType == BreakType.ColumnBreak)
                 {
                     columnBreak = true;
                     // Entries go at columnIndex - 1 because c_FC4 has already advanced the index
                     // past this column.
-                    columnHeights.Insert(columnIndex - 1, node.c_XON.Height);
+                    columnHeights.Insert(columnIndex - 1, node.Bounds.Height);
                     columnBreaks.Insert(columnIndex - 1, true);
                     columnOffsets.Insert(columnIndex - 1, columnOffset);
                     // A page break also forces a new page. A column break only moves to the next
                     // column.
-                    this.forcePageBreak = (((ComponentPro.Word.Break)node1.c_P9M).BreakType == BreakType.PageBreak);
+                    this.forcePageBreak = (((ComponentPro.Word.Break)node1.Widget).BreakType == BreakType.PageBreak);
                 }
             }
             else
             {
-                columnHeights.Insert(columnIndex - 1, node.c_XON.Height);
+                columnHeights.Insert(columnIndex - 1, node.Bounds.Height);
                 columnBreaks.Insert(columnIndex - 1, false);
                 columnOffsets.Insert(columnIndex - 1, columnOffset);
             }
@@ -1135,24 +1135,24 @@ internal class DocumentLayouter : IPageLayouter
     {
         // The total height of the roots is the amount that balancing later divides over the
         // columns.
-        accumulatedHeight += newRoot.c_XON.Height;
-        for (int index = 0; index < newRoot.c_MJ2.Count; index++)
+        accumulatedHeight += newRoot.Bounds.Height;
+        for (int index = 0; index < newRoot.Children.Count; index++)
         {
-            this.CollectLineHeights(newRoot.c_MJ2[index]);
+            this.CollectLineHeights(newRoot.Children[index]);
         }
     }
 
     private void CollectLineHeights(LaidOutWidget newRoot)
     {
-        for (int index = 0; index < newRoot.c_MJ2.Count; index++)
+        for (int index = 0; index < newRoot.Children.Count; index++)
         {
             // Only lines inside paragraphs and tables, two levels below the root, count toward
             // balancing.
-            if ((newRoot.c_MJ2[index].c_P9M is ComponentPro.Word.Paragraph) || (newRoot.c_MJ2[index].c_P9M is ComponentPro.Word.Table))
+            if ((newRoot.Children[index].Widget is ComponentPro.Word.Paragraph) || (newRoot.Children[index].Widget is ComponentPro.Word.Table))
             {
-                for (int index2 = 0; index2 < newRoot.c_MJ2[index].c_MJ2.Count; index2++)
+                for (int index2 = 0; index2 < newRoot.Children[index].Children.Count; index2++)
                 {
-                    this.lineHeights.Insert(this.lineHeights.Count, newRoot.c_MJ2[index].c_MJ2[index2].c_XON.Height);
+                    this.lineHeights.Insert(this.lineHeights.Count, newRoot.Children[index].Children[index2].Bounds.Height);
                 }
             }
         }
@@ -1195,19 +1195,19 @@ internal class DocumentLayouter : IPageLayouter
     {
         c_SD4(newRoot);
         // The footer root is moved by minus its own height before it is stored.
-        newRoot.Offset(0.0, -newRoot.c_XON.Height);
+        newRoot.Offset(0.0, -newRoot.Bounds.Height);
         CurrentPage.Widgets.Add(newRoot);
     }
     internal void c_SD4(LaidOutWidget root)
     {
-        for (int i = 0; i < root.c_MJ2.Count; i++)
+        for (int i = 0; i < root.Children.Count; i++)
         {
-            LaidOutWidget node = root.c_MJ2[i];
+            LaidOutWidget node = root.Children[i];
             if (node != null)
             {
-                if (node.c_P9M is ComponentPro.Word.Table)
+                if (node.Widget is ComponentPro.Word.Table)
                 {
-                    ComponentPro.Word.Table table = node.c_P9M as ComponentPro.Word.Table;
+                    ComponentPro.Word.Table table = node.Widget as ComponentPro.Word.Table;
                     // Inside headers and footers, tables lose text wrapping, and behind or
                     // in-front wrapping becomes Square.
                     if (table.TableFormat.WrapTextAround)
@@ -1220,9 +1220,9 @@ internal class DocumentLayouter : IPageLayouter
                         }
                     }
                 }
-                if (node.c_P9M is ComponentPro.Word.Picture)
+                if (node.Widget is ComponentPro.Word.Picture)
                 {
-                    ComponentPro.Word.Picture pic = node.c_P9M as ComponentPro.Word.Picture;
+                    ComponentPro.Word.Picture pic = node.Widget as ComponentPro.Word.Picture;
                     if (pic.TextWrappingStyle != TextWrappingStyle.Inline)
                     {
                         pic.TextWrappingStyle = TextWrappingStyle.Square;

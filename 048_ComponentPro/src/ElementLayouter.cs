@@ -63,7 +63,7 @@ internal abstract class ElementLayouter
             return layoutElement.c_N2A.c_GDY.c_P5L + layoutElement.c_N2A.c_WJ2.c_P5L;
         }
     }
-    public ILayoutWidget c_P9M
+    public ILayoutWidget Widget
     {
         get { return layoutElement; }
     }
@@ -120,11 +120,11 @@ internal abstract class ElementLayouter
     protected void c_TE5(PointF location)
     {
         layoutResult = new LaidOutWidget(layoutElement);
-        RectangleF t = layoutResult.c_XON;
+        RectangleF t = layoutResult.Bounds;
         location.X += (float)this.c_N2A.c_WJ2.c_YBG;
         location.Y += (float)this.c_N2A.c_WJ2.c_O5L;
         t.Location = location;
-        layoutResult.c_XON = t;
+        layoutResult.Bounds = t;
     }
 
     /// <summary>

@@ -23,12 +23,12 @@ internal class LaidOutWidget
 
     #endregion
     #region Properties
-    internal TabStopAlignment c_PE4
+    internal TabStopAlignment TabAlignment
     {
         get { return extraData; }
         set { extraData = value; }
     }
-    public int c_JCO
+    public int SpaceCount
     {
         get { return spaceCount; }
         set { spaceCount = value; }
@@ -38,7 +38,7 @@ internal class LaidOutWidget
         get { return flag; }
         set { flag = value; }
     }
-    public float c_OE4
+    public float ExtraWidth
     {
         get { return extraWidth; }
         set { extraWidth = value; }
@@ -48,27 +48,27 @@ internal class LaidOutWidget
         get { return lineInfo; }
         set { lineInfo = value; }
     }
-    public float c_LE4
+    public float WordSpacing
     {
         get { return wordSpacing; }
         // Only the magnitude is stored, so a negative value passed in reads back as positive.
         set { wordSpacing = Math.Abs(Convert.ToSingle(value)); }
     }
-    public string c_BPZ
+    public string Text
     {
         get { return text; }
         set { text = value; }
     }
-    public RectangleF c_XON
+    public RectangleF Bounds
     {
         get { return bounds; }
         set { bounds = value; }
     }
-    internal ILayoutWidget c_P9M
+    internal ILayoutWidget Widget
     {
         get { return element; }
     }
-    public LaidOutWidgetList c_MJ2
+    public LaidOutWidgetList Children
     {
         get { return children; }
     }
@@ -114,22 +114,22 @@ internal class LaidOutWidget
     public void Offset(double dx, double dy)
     {
         bounds = new RectangleF(new PointF((float)(bounds.X + dx), (float)(bounds.Y + dy)), this.bounds.Size);
-        for (int i = 0; i < c_MJ2.Count; i++)
+        for (int i = 0; i < Children.Count; i++)
         {
-            var col = c_MJ2[i];
+            var col = Children[i];
             if (col != null)
             {
-                if (col.c_P9M is Table)
+                if (col.Widget is Table)
                 {
-                    var table = col.c_P9M as Table;
+                    var table = col.Widget as Table;
                     if (table.TableFormat.WrapTextAround == true ||
                         (table.IsTextBoxTable == true && (table.SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.Behind || table.SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.InFrontOfText)))
                         continue;
                 }
 
-                if (col.c_P9M is Picture)
+                if (col.Widget is Picture)
                 {
-                    var pic = col.c_P9M as Picture;
+                    var pic = col.Widget as Picture;
                     if (pic.TextWrappingStyle != TextWrappingStyle.Inline)
                         continue;
                 }
@@ -152,18 +152,18 @@ internal class LaidOutWidget
             lineHeight = bounds.Height;
         if (collumnsHeight > lineHeight)
             collumnsHeight = lineHeight;
-        for (int i = 0; i < c_MJ2.Count; i++)
+        for (int i = 0; i < Children.Count; i++)
         {
-            var w = c_MJ2[i];
-            // Children flagged by c_P9M.c_N2A.c_KF3 are not shifted; MeasureLineHeights skips them too. A
+            var w = Children[i];
+            // Children flagged by Widget.c_N2A.c_KF3 are not shifted; MeasureLineHeights skips them too. A
             // non-null child must have a non-null element.
-            if (w != null && !w.c_P9M.c_N2A.c_KF3)
+            if (w != null && !w.Widget.c_N2A.c_KF3)
             {
                 double corrY = 0;
-                ITextWidget textWidget = w.c_P9M as ITextWidget; 
+                ITextWidget textWidget = w.Widget as ITextWidget; 
                 if (textWidget == null)
                 {
-                    TextWidgetPiece textRange = w.c_P9M as TextWidgetPiece;
+                    TextWidgetPiece textRange = w.Widget as TextWidgetPiece;
                     if (textRange != null)
                         textWidget = textRange.TextWidget;
                 }
@@ -176,7 +176,7 @@ internal class LaidOutWidget
                 }
                 else
                 { 
-                    corrY = collumnsHeight > w.c_XON.Height ? collumnsHeight - w.c_XON.Height : 0;
+                    corrY = collumnsHeight > w.Bounds.Height ? collumnsHeight - w.Bounds.Height : 0;
                 }
 
                 corrY += GetSubscriptOffset(renderer, w);
@@ -193,11 +193,11 @@ internal class LaidOutWidget
     private float GetSubscriptOffset(DocumentRenderer renderer, LaidOutWidget item)
     {
         float corrY = 0;
-        if (item.c_P9M is TextRange && (item.c_P9M as TextRange).CharacterFormat.SubSuperScript == SubSuperScript.SubScript)
+        if (item.Widget is TextRange && (item.Widget as TextRange).CharacterFormat.SubSuperScript == SubSuperScript.SubScript)
         {
-            SizeF curSize = renderer.c_GF3((item.c_P9M as TextRange).Text, (item.c_P9M as TextRange).CharacterFormat.Font, null);
+            SizeF curSize = renderer.c_GF3((item.Widget as TextRange).Text, (item.Widget as TextRange).CharacterFormat.Font, null);
             // The height is an int, but dividing by a float keeps the fraction.
-            int fontHeight = (item.c_P9M as TextRange).CharacterFormat.Font.Height;
+            int fontHeight = (item.Widget as TextRange).CharacterFormat.Font.Height;
             corrY += curSize.Height + (fontHeight / (float)1.7 - fontHeight);
         }
         return corrY;
@@ -210,12 +210,12 @@ internal class LaidOutWidget
     /// </summary>
     public void AlignRight(DocumentRenderer renderer, double offset)
     {
-        if (c_MJ2.Count > 0)
+        if (Children.Count > 0)
         {
-            int lastItemId = c_MJ2.Count;
+            int lastItemId = Children.Count;
             // Only the last child is examined, and it must not be null.
-            var lastW = c_MJ2[lastItemId - 1];
-            var textRange = lastW.c_P9M as TextWidgetPiece;
+            var lastW = Children[lastItemId - 1];
+            var textRange = lastW.Widget as TextWidgetPiece;
             if (textRange != null && textRange.PieceText != null)
             {
                 int textLength = textRange.PieceText.Length;
@@ -224,9 +224,9 @@ internal class LaidOutWidget
                 if (lengthDif > 0)
                 {
                     SizeF lastSize = textRange.c_K4S(renderer);
-                    double addLastOb = lastW.c_XON.Width - lastSize.Width;
+                    double addLastOb = lastW.Bounds.Width - lastSize.Width;
                     offset += addLastOb;
-                    lastW.c_XON = new RectangleF(lastW.c_XON.X, lastW.c_XON.Y, lastSize.Width, lastW.c_XON.Height);
+                    lastW.Bounds = new RectangleF(lastW.Bounds.X, lastW.Bounds.Y, lastSize.Width, lastW.Bounds.Height);
                 }
             }
         }
@@ -244,19 +244,19 @@ internal class LaidOutWidget
     {
         this.bounds.Width += (float)offset;
 
-        int[] collsCount = new int[c_MJ2.Count];
+        int[] collsCount = new int[Children.Count];
         int collsSum = 0;
         int deltaCollsCount = 0;
-        string[] textValues = new string[c_MJ2.Count];
+        string[] textValues = new string[Children.Count];
 
         for (int j = 0; j < collsCount.Length; j++)
         {
-            var w = c_MJ2[j];
-            var textWidget = w.c_P9M as ITextWidget;
+            var w = Children[j];
+            var textWidget = w.Widget as ITextWidget;
             string ws = null;
             if (textWidget == null)
             {
-                var textRange = w.c_P9M as TextWidgetPiece;
+                var textRange = w.Widget as TextWidgetPiece;
                 if (textRange != null && textRange.PieceText != null)
                 {
                     // A lone child is both first and last, so both of its ends are trimmed.
@@ -272,9 +272,9 @@ internal class LaidOutWidget
                         if (deltaCollsCount > 0)
                         {
                             SizeF newSize = textRange.c_K4S(renderer);
-                            double delta = (w.c_XON.Width - newSize.Width);
+                            double delta = (w.Bounds.Width - newSize.Width);
                             offset += delta;
-                            w.c_XON = new RectangleF(w.c_XON.X, w.c_XON.Y, newSize.Width, w.c_XON.Height);
+                            w.Bounds = new RectangleF(w.Bounds.X, w.Bounds.Y, newSize.Width, w.Bounds.Height);
                         }
                     }
                     else
@@ -291,9 +291,9 @@ internal class LaidOutWidget
                             if (deltaCollsCount > 0)
                             {
                                 SizeF newSize = textRange.c_K4S(renderer);
-                                double delta = (w.c_XON.Width - newSize.Width);
+                                double delta = (w.Bounds.Width - newSize.Width);
                                 offset += delta;
-                                w.c_XON = new RectangleF(w.c_XON.X, w.c_XON.Y, newSize.Width, w.c_XON.Height);
+                                w.Bounds = new RectangleF(w.Bounds.X, w.Bounds.Y, newSize.Width, w.Bounds.Height);
                             }
                         }
                     }
@@ -303,8 +303,8 @@ internal class LaidOutWidget
             else
             {
                 TextRange textRange = null;
-                if (w.c_P9M is TextRange)
-                    textRange = w.c_P9M as TextRange;
+                if (w.Widget is TextRange)
+                    textRange = w.Widget as TextRange;
                 if (textRange != null)
                 {
                     if (j == 0)
@@ -330,7 +330,7 @@ internal class LaidOutWidget
                 int acountSymbols = words.Length - 1;
                 // Children without text keep 0 gaps and receive no extra width.
                 collsCount[j] = acountSymbols;
-                this.c_MJ2[j].c_JCO = acountSymbols;
+                this.Children[j].SpaceCount = acountSymbols;
                 collsSum += acountSymbols;
                 textValues[j] = ws;
             }
@@ -340,16 +340,16 @@ internal class LaidOutWidget
         // spread.
         float collDelta = collsSum != 0 ?  Convert.ToSingle(offset) / collsSum : 0;
 
-        this.c_OE4 = Convert.ToSingle(offset);
-        for (int i = 0; i < this.c_MJ2.Count; i++)
+        this.ExtraWidth = Convert.ToSingle(offset);
+        for (int i = 0; i < this.Children.Count; i++)
         {
-            // The c_LE4 setter drops the sign, so below 1 this stores the share's magnitude. From
+            // The WordSpacing setter drops the sign, so below 1 this stores the share's magnitude. From
             // 1 upward the share is added to the existing value.
             if (collDelta < 1)
-                c_MJ2[i].c_LE4 = Convert.ToSingle(collDelta) * -1;
+                Children[i].WordSpacing = Convert.ToSingle(collDelta) * -1;
             else
-                c_MJ2[i].c_LE4 += Convert.ToSingle(collDelta);
-            c_MJ2[i].c_OE4 = collsCount[i] * collDelta;
+                Children[i].WordSpacing += Convert.ToSingle(collDelta);
+            Children[i].ExtraWidth = collsCount[i] * collDelta;
         }
 
         // Running extra width of earlier children. Each child is moved by what its predecessors
@@ -358,19 +358,19 @@ internal class LaidOutWidget
         double lastX = 0;
         for (int i = 0; i < collsCount.Length; i++)
         {
-            var col = c_MJ2[i];
-            var textWidget = col.c_P9M as ITextWidget;
+            var col = Children[i];
+            var textWidget = col.Widget as ITextWidget;
             var textRange = (TextWidgetPiece)null;
             col.Offset(lastX, 0);
             if (textWidget == null)
-                textRange = col.c_P9M as TextWidgetPiece;
+                textRange = col.Widget as TextWidgetPiece;
             if (textWidget != null || textRange != null)
             {
 
-                RectangleF newReact = col.c_XON;
+                RectangleF newReact = col.Bounds;
                 double newWidth = collDelta * collsCount[i];
                 newReact.Width += (float)newWidth;
-                col.c_XON = newReact;
+                col.Bounds = newReact;
 
                 lastX += newWidth;
             }
@@ -386,19 +386,19 @@ internal class LaidOutWidget
     {
         lineHeight = 0;
         columnsHeight = 0;
-        for (int i = 0; i < c_MJ2.Count; i++)
+        for (int i = 0; i < Children.Count; i++)
         {
-            var lw = c_MJ2[i];
-            if (lw != null && !lw.c_P9M.c_N2A.c_KF3)
+            var lw = Children[i];
+            if (lw != null && !lw.Widget.c_N2A.c_KF3)
             {
                 // With a single child, its height is taken unconditionally.
-                if (children.Count == 1 || lineHeight < lw.c_XON.Height)
-                    lineHeight = lw.c_XON.Height;
+                if (children.Count == 1 || lineHeight < lw.Bounds.Height)
+                    lineHeight = lw.Bounds.Height;
 
-                var textWidget = lw.c_P9M as ITextWidget;
+                var textWidget = lw.Widget as ITextWidget;
                 if (textWidget == null)
                 {
-                    var textRange = lw.c_P9M as TextWidgetPiece;
+                    var textRange = lw.Widget as TextWidgetPiece;
                     if (textRange != null)
                         textWidget = textRange.TextWidget;
                 }
@@ -408,9 +408,9 @@ internal class LaidOutWidget
                     if (children.Count == 1 || columnsHeight < paragraphHeight)
                         columnsHeight = paragraphHeight;
                 }
-                else if (!(lw.c_P9M is BookmarkEnd) &&
-                  !(lw.c_P9M is BookmarkStart) &&
-                  !(lw.c_P9M is FieldMark))
+                else if (!(lw.Widget is BookmarkEnd) &&
+                  !(lw.Widget is BookmarkStart) &&
+                  !(lw.Widget is FieldMark))
                     columnsHeight = lineHeight;
             }
         }

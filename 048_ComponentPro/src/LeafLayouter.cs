@@ -1032,17 +1032,17 @@ internal class LeafLayouter : ElementLayouter {
         }
         layoutResult = new LaidOutWidget(item);
         if (!isFloating) {
-            layoutResult.c_XON = new RectangleF((float)(layoutArea.ContentArea.X - c_N2A.c_GDY.c_YBG + left),
+            layoutResult.Bounds = new RectangleF((float)(layoutArea.ContentArea.X - c_N2A.c_GDY.c_YBG + left),
                                        (float)(layoutArea.ContentArea.Y - c_N2A.c_GDY.c_O5L + top), (float)width, (float)height);
         }
         else {
             // Floating pictures use the absolute left and top computed above, not the area origin.
-            layoutResult.c_XON = new RectangleF((float)(left - c_N2A.c_GDY.c_YBG),
+            layoutResult.Bounds = new RectangleF((float)(left - c_N2A.c_GDY.c_YBG),
                                        (float)(top - c_N2A.c_GDY.c_O5L), (float)width, (float)height);
         }
 
         // Records the alignment of the last tab formatted, which may belong to an earlier item.
-        layoutResult.c_PE4 = c_GG5.c_LK2;
+        layoutResult.TabAlignment = c_GG5.c_LK2;
     }
 
     private void SplitItem(ISplittableWidget item) {

@@ -215,7 +215,7 @@ internal class TableLayouter : ElementLayouter
 			cellIndex = -1;
 			AdvanceRow();
 			rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
-			rowLayout.c_XON = new RectangleF(layoutArea.FreeArea.Location, default(SizeF));
+			rowLayout.Bounds = new RectangleF(layoutArea.FreeArea.Location, default(SizeF));
 			return true;
 		}
 		return false;
@@ -232,7 +232,7 @@ internal class TableLayouter : ElementLayouter
 			{
 				break;
 			}
-			TableLayoutInfoBase cellFormat = cellLayouter.c_P9M.c_N2A as TableLayoutInfoBase;
+			TableLayoutInfoBase cellFormat = cellLayouter.Widget.c_N2A as TableLayoutInfoBase;
 			cellBounds = GetCellBounds(cellFormat != null && cellFormat.StartsVerticalMerge);
 			// A cell whose top lies below the free area's height cannot fit, so the row is marked
 			// as overflowing and no layout is attempted.
@@ -280,12 +280,12 @@ internal class TableLayouter : ElementLayouter
 			}
 			if (addRow)
 			{
-				layoutResult.c_MJ2.Add(rowLayout);
+				layoutResult.Children.Add(rowLayout);
 				UpdateTableBounds();
 				ConsumeRowHeight();
 			}
 		}
-		else if (layoutResult.c_MJ2.Count > 0)
+		else if (layoutResult.Children.Count > 0)
 		{
 			nextContent = new SplitTableRest(c_EK5, c_GK5 + 1);
 			layoutState = LayoutState.C;
@@ -294,15 +294,15 @@ internal class TableLayouter : ElementLayouter
 
 	private void ExtendRowBounds(ElementLayouter cellLayouter)
 	{
-		RectangleF rowBounds = rowLayout.c_XON;
-		RectangleF cellBounds = cellLayout.c_XON;
+		RectangleF rowBounds = rowLayout.Bounds;
+		RectangleF cellBounds = cellLayout.Bounds;
 		// Cell spacing is left out of the row size when c_JE5 is set.
 		double rightSpacing = (c_JE5 ? 0.0 : cellLayouter.c_OE5);
 		double bottomSpacing = (c_JE5 ? 0.0 : cellLayouter.c_PE5);
 		double right = Math.Max((double)cellBounds.Right + rightSpacing, rowBounds.Right);
 		double bottom = Math.Max((double)cellBounds.Bottom + bottomSpacing, rowBounds.Bottom);
 		SizeF size = new SizeF((float)(right - (double)rowBounds.Left), (float)(bottom - (double)rowBounds.Top));
-		rowLayout.c_XON = new RectangleF(rowBounds.Location, size);
+		rowLayout.Bounds = new RectangleF(rowBounds.Location, size);
 	}
 
 	private void AdvanceRow()
@@ -317,14 +317,14 @@ internal class TableLayouter : ElementLayouter
 				if (rowIndex != headerRowIndex)
 				{
 					rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
-					rowLayout.c_XON = new RectangleF(layoutArea.FreeArea.Location, default(SizeF));
-					for (int i = 0; i < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells.Count; i++)
+					rowLayout.Bounds = new RectangleF(layoutArea.FreeArea.Location, default(SizeF));
+					for (int i = 0; i < (rowLayout.Widget as ComponentPro.Word.TableRow).Cells.Count; i++)
 					{
-						for (int j = 0; j < (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells[i].c_FTD.Count; j++)
+						for (int j = 0; j < (rowLayout.Widget as ComponentPro.Word.TableRow).Cells[i].c_FTD.Count; j++)
 						{
-							if ((rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells[i].c_FTD[j] is ComponentPro.Word.Paragraph)
+							if ((rowLayout.Widget as ComponentPro.Word.TableRow).Cells[i].c_FTD[j] is ComponentPro.Word.Paragraph)
 							{
-								ComponentPro.Word.Paragraph paragraph = (rowLayout.c_P9M as ComponentPro.Word.TableRow).Cells[i].c_FTD[j] as ComponentPro.Word.Paragraph;
+								ComponentPro.Word.Paragraph paragraph = (rowLayout.Widget as ComponentPro.Word.TableRow).Cells[i].c_FTD[j] as ComponentPro.Word.Paragraph;
 								if (paragraph != null)
 								{
 									for (int k = 0; k < paragraph.Items.Count; k++)
@@ -361,15 +361,15 @@ internal class TableLayouter : ElementLayouter
 
 	private void UpdateRowBounds()
 	{
-		RectangleF rowBounds = rowLayout.c_XON;
+		RectangleF rowBounds = rowLayout.Bounds;
 		double maxVerticalPadding = 0.0;
-		for (int i = 0; i < rowLayout.c_MJ2.Count; i++)
+		for (int i = 0; i < rowLayout.Children.Count; i++)
 		{
-			LaidOutWidget cell = rowLayout.c_MJ2[i];
-			TableLayoutInfoBase cellFormat = cell.c_P9M.c_N2A as TableLayoutInfoBase;
+			LaidOutWidget cell = rowLayout.Children[i];
+			TableLayoutInfoBase cellFormat = cell.Widget.c_N2A as TableLayoutInfoBase;
 			bool mergedWithPrevious = cellFormat.ContinuesVerticalMerge;
 			bool cellContinued = false;
-			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.c_P9M.c_N2A.c_GDY.c_P5L + cell.c_P9M.c_N2A.c_GDY.c_O5L);
+			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.Widget.c_N2A.c_GDY.c_P5L + cell.Widget.c_N2A.c_GDY.c_O5L);
 			// The last row has no row below to continue the merge, so its cells always count as
 			// ending it.
 			if (c_GK5 != c_EK5.c_ZM2 - 1 && i < table.Rows[c_GK5 + 1].Cells.Count)
@@ -383,7 +383,7 @@ internal class TableLayouter : ElementLayouter
 				rowBounds.Height = (float)Math.Max(pendingHeights[i], rowBounds.Height);
 			}
 		}
-		TableLayoutInfoBase rowFormat = rowLayout.c_P9M.c_N2A as TableLayoutInfoBase;
+		TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
 		// A negative row height is used as its absolute value.
 		if (rowFormat.c_BSH < 0.0)
 		{
@@ -407,7 +407,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			rowBounds.Height = (float)Math.Max(rowBounds.Height, rowHeight);
 		}
-		rowLayout.c_XON = rowBounds;
+		rowLayout.Bounds = rowBounds;
 	}
 
 	private void ArrangeCell(int column)
@@ -418,8 +418,8 @@ internal class TableLayouter : ElementLayouter
 
 	private void ArrangeCellWidth(int column)
 	{
-		LaidOutWidget cell = rowLayout.c_MJ2[column];
-		RectangleF cellBounds = cell.c_XON;
+		LaidOutWidget cell = rowLayout.Children[column];
+		RectangleF cellBounds = cell.Bounds;
 		cellIndex = column;
 		if (spannedColumns > 0)
 		{
@@ -444,25 +444,25 @@ internal class TableLayouter : ElementLayouter
 		}
 		// A cell is never made narrower than its own width; a split cell uses its owner cell's
 		// width.
-		if (cell.c_P9M is ComponentPro.Word.TableCell tableCell && !(cellBounds.Width >= tableCell.Width))
+		if (cell.Widget is ComponentPro.Word.TableCell tableCell && !(cellBounds.Width >= tableCell.Width))
 		{
 			cellBounds.Width = tableCell.Width;
 		}
-		else if (cell.c_P9M is SplitContainerRest splitCell && splitCell.Container is ComponentPro.Word.TableCell ownerCell && !(cellBounds.Width >= ownerCell.Width))
+		else if (cell.Widget is SplitContainerRest splitCell && splitCell.Container is ComponentPro.Word.TableCell ownerCell && !(cellBounds.Width >= ownerCell.Width))
 		{
 			cellBounds.Width = ownerCell.Width;
 		}
 		// Horizontal padding is subtracted after the minimum width is applied.
-		cellBounds.Width -= (float)(cell.c_P9M.c_N2A.c_WJ2.c_YBG + cell.c_P9M.c_N2A.c_WJ2.c_ZBG);
-		cell.c_XON = cellBounds;
+		cellBounds.Width -= (float)(cell.Widget.c_N2A.c_WJ2.c_YBG + cell.Widget.c_N2A.c_WJ2.c_ZBG);
+		cell.Bounds = cellBounds;
 	}
 
 	private void ArrangeCellHeight(int column)
 	{
-		LaidOutWidget cell = rowLayout.c_MJ2[column];
-		RectangleF cellBounds = cell.c_XON;
-		RectangleF rowBounds = rowLayout.c_XON;
-		bool continuesMerge = (cell.c_P9M.c_N2A as TableLayoutInfoBase).ContinuesVerticalMerge;
+		LaidOutWidget cell = rowLayout.Children[column];
+		RectangleF cellBounds = cell.Bounds;
+		RectangleF rowBounds = rowLayout.Bounds;
+		bool continuesMerge = (cell.Widget.c_N2A as TableLayoutInfoBase).ContinuesVerticalMerge;
 		// On a continued table the first merged cell is treated as a new start, because its
 		// starting row was laid out on the previous page.
 		if (isContinuedTable && !mergeHandled)
@@ -474,8 +474,8 @@ internal class TableLayouter : ElementLayouter
 		{
 			ExtendMergedCell(column);
 		}
-		cellBounds.Height = rowBounds.Height - (float)(cell.c_P9M.c_N2A.c_WJ2.c_O5L + cell.c_P9M.c_N2A.c_WJ2.c_P5L);
-		cell.c_XON = cellBounds;
+		cellBounds.Height = rowBounds.Height - (float)(cell.Widget.c_N2A.c_WJ2.c_O5L + cell.Widget.c_N2A.c_WJ2.c_P5L);
+		cell.Bounds = cellBounds;
 		// Carries the rest of a vertically merged cell's height into the next row: pending 90 and
 		// a 40-high row leave 50.
 		double remaining = pendingHeights[column] - (double)rowBounds.Height;
@@ -513,7 +513,7 @@ internal class TableLayouter : ElementLayouter
 		int originalColumn = column;
 		int row = c_GK5 - 1;
 		int currentRow = 0;
-		RectangleF rowBounds = rowLayout.c_XON;
+		RectangleF rowBounds = rowLayout.Bounds;
 		while (row > -1)
 		{
 			column = FindMatchingCellIndex(row, originalColumn);
@@ -526,34 +526,34 @@ internal class TableLayouter : ElementLayouter
 				currentRow = c_GK5;
 				mergeStartRow = row;
 			}
-			if (cellFormat.StartsHorizontalMerge && layoutResult.c_MJ2.Count + currentRow > row)
+			if (cellFormat.StartsHorizontalMerge && layoutResult.Children.Count + currentRow > row)
 			{
-				if (layoutResult.c_MJ2.Count == 0)
+				if (layoutResult.Children.Count == 0)
 				{
 					break;
 				}
 				LaidOutWidget mergeStart;
 				if (currentRow != 0)
 				{
-					mergeStart = layoutResult.c_MJ2[0].c_MJ2[column];
+					mergeStart = layoutResult.Children[0].Children[column];
 				}
 				else
 				{
-					mergeStart = layoutResult.c_MJ2[row].c_MJ2[column];
+					mergeStart = layoutResult.Children[row].Children[column];
 				}
-				RectangleF mergeBounds = mergeStart.c_XON;
-				mergeBounds.Height = rowBounds.Bottom - mergeStart.c_XON.Top;
-				mergeBounds.Height -= (float)mergeStart.c_P9M.c_N2A.c_WJ2.c_P5L;
-				mergeStart.c_XON = mergeBounds;
+				RectangleF mergeBounds = mergeStart.Bounds;
+				mergeBounds.Height = rowBounds.Bottom - mergeStart.Bounds.Top;
+				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.c_WJ2.c_P5L;
+				mergeStart.Bounds = mergeBounds;
 				break;
 			}
-			if (cellFormat.StartsHorizontalMerge && layoutResult.c_MJ2.Count <= row)
+			if (cellFormat.StartsHorizontalMerge && layoutResult.Children.Count <= row)
 			{
 				LaidOutWidget mergeStart = new LaidOutWidget((ILayoutWidget)c_EK5.c_HL2(row, column));
-				RectangleF mergeBounds = mergeStart.c_XON;
-				mergeBounds.Height = rowBounds.Bottom - mergeStart.c_XON.Top;
-				mergeBounds.Height -= (float)mergeStart.c_P9M.c_N2A.c_WJ2.c_P5L;
-				mergeStart.c_XON = mergeBounds;
+				RectangleF mergeBounds = mergeStart.Bounds;
+				mergeBounds.Height = rowBounds.Bottom - mergeStart.Bounds.Top;
+				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.c_WJ2.c_P5L;
+				mergeStart.Bounds = mergeBounds;
 				break;
 			}
 			row--;
@@ -562,14 +562,14 @@ internal class TableLayouter : ElementLayouter
 
 	private void AlignCellContents()
 	{
-		for (int i = 0; i < layoutResult.c_MJ2.Count; i++)
+		for (int i = 0; i < layoutResult.Children.Count; i++)
 		{
-			LaidOutWidget row = layoutResult.c_MJ2[i];
+			LaidOutWidget row = layoutResult.Children[i];
 			// Walks backwards so RemoveAt does not shift cells still to be visited.
-			for (int j = row.c_MJ2.Count - 1; j > -1; j--)
+			for (int j = row.Children.Count - 1; j > -1; j--)
 			{
-				LaidOutWidget cell = row.c_MJ2[j];
-				TableLayoutInfoBase cellFormat = cell.c_P9M.c_N2A as TableLayoutInfoBase;
+				LaidOutWidget cell = row.Children[j];
+				TableLayoutInfoBase cellFormat = cell.Widget.c_N2A as TableLayoutInfoBase;
 				bool hidden = cellFormat.c_EO2;
 				if (cellFormat.ContinuesVerticalMerge || hidden)
 				{
@@ -577,38 +577,38 @@ internal class TableLayouter : ElementLayouter
 					// output; merge cells not covered stay but are not aligned.
 					if (IsCoveredByMergeAbove(i, j) || hidden)
 					{
-						layoutResult.c_MJ2[i].c_MJ2.RemoveAt(j);
+						layoutResult.Children[i].Children.RemoveAt(j);
 					}
 					continue;
 				}
-				if (cell.c_MJ2.Count <= 0)
+				if (cell.Children.Count <= 0)
 				{
 					continue;
 				}
-				RectangleF cellBounds = cell.c_XON;
-				LaidOutWidget content = cell.c_MJ2[0];
+				RectangleF cellBounds = cell.Bounds;
+				LaidOutWidget content = cell.Children[0];
 				float offset = 0f;
-				bool isHeader = cell.c_P9M is ComponentPro.Word.TableCell tableCell && tableCell.OwnerRow.IsHeader;
-				switch ((content.c_P9M.c_N2A as TableLayoutInfoBase).c_QZW)
+				bool isHeader = cell.Widget is ComponentPro.Word.TableCell tableCell && tableCell.OwnerRow.IsHeader;
+				switch ((content.Widget.c_N2A as TableLayoutInfoBase).c_QZW)
 				{
 				case 1:
 				{
 					if (isContinuedTable && !isHeader)
 					{
-						if (content.c_MJ2.Count != 0 && content.c_MJ2[0].c_P9M is ComponentPro.Word.Paragraph)
+						if (content.Children.Count != 0 && content.Children[0].Widget is ComponentPro.Word.Paragraph)
 						{
-							LaidOutWidget firstLine = content.c_MJ2[0];
-							RectangleF contentBounds = content.c_XON;
+							LaidOutWidget firstLine = content.Children[0];
+							RectangleF contentBounds = content.Bounds;
 							// On a continued page only the first line is centred within the
 							// content, e.g. content 60 and line 20 give an offset of 20.
-							offset = (contentBounds.Height - firstLine.c_XON.Height) / 2f;
+							offset = (contentBounds.Height - firstLine.Bounds.Height) / 2f;
 						}
 						isContinuedTable = false;
 					}
 					else
 					{
 						// Centres content in the cell: cell 100 and content 40 give 30.
-						offset = (cellBounds.Height - content.c_XON.Height) / 2f;
+						offset = (cellBounds.Height - content.Bounds.Height) / 2f;
 						isContinuedTable = false;
 					}
 					break;
@@ -617,17 +617,17 @@ internal class TableLayouter : ElementLayouter
 				{
 					if (isContinuedTable && !isHeader)
 					{
-						if (content.c_MJ2.Count != 0 && content.c_MJ2[0].c_P9M is ComponentPro.Word.Paragraph)
+						if (content.Children.Count != 0 && content.Children[0].Widget is ComponentPro.Word.Paragraph)
 						{
-							LaidOutWidget firstLine = content.c_MJ2[0];
-							RectangleF contentBounds = content.c_XON;
-							offset = contentBounds.Height - firstLine.c_XON.Height;
+							LaidOutWidget firstLine = content.Children[0];
+							RectangleF contentBounds = content.Bounds;
+							offset = contentBounds.Height - firstLine.Bounds.Height;
 						}
 						isContinuedTable = false;
 					}
 					else
 					{
-						offset = cellBounds.Height - content.c_XON.Height;
+						offset = cellBounds.Height - content.Bounds.Height;
 						isContinuedTable = false;
 					}
 					break;
@@ -639,7 +639,7 @@ internal class TableLayouter : ElementLayouter
 				}
 				// Content bounds are cleared once their position has been shifted.
 				RectangleF emptyBounds = RectangleF.Empty;
-				content.c_XON = emptyBounds;
+				content.Bounds = emptyBounds;
 			}
 		}
 	}
@@ -755,12 +755,12 @@ internal class TableLayouter : ElementLayouter
 
 	private void LayoutCell(ElementLayouter cellLayouter, RectangleF cellBounds)
 	{
-		(cellLayouter.c_N2A as TableLayoutInfoBase).HasExactHeight = (rowLayout.c_P9M.c_N2A as TableLayoutInfoBase).HasExactHeight;
+		(cellLayouter.c_N2A as TableLayoutInfoBase).HasExactHeight = (rowLayout.Widget.c_N2A as TableLayoutInfoBase).HasExactHeight;
 		(cellLayouter.c_N2A as TableLayoutInfoBase).CellLeft = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.c_YBG + cellLayouter.c_N2A.c_WJ2.c_YBG);
 		LaidOutWidget contentLayout = cellLayouter.c_P0N(cellBounds);
-		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.c_P9M, contentLayout.c_XON.Location);
-		wrapper.c_MJ2.Add(contentLayout);
-		wrapper.c_XON = contentLayout.c_XON;
+		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.Widget, contentLayout.Bounds.Location);
+		wrapper.Children.Add(contentLayout);
+		wrapper.Bounds = contentLayout.Bounds;
 		cellLayout = wrapper;
 	}
 
@@ -828,7 +828,7 @@ internal class TableLayouter : ElementLayouter
 		switch (cellLayouter.State)
 		{
 		case LayoutState.A:
-			rowLayout.c_MJ2.Add(cellLayout);
+			rowLayout.Children.Add(cellLayout);
 			c_VJ5 = true;
 			break;
 		case LayoutState.B:
@@ -845,14 +845,14 @@ internal class TableLayouter : ElementLayouter
 
 	private void HandleCellSplit(ElementLayouter cellLayouter)
 	{
-		TableLayoutInfoBase rowFormat = rowLayout.c_P9M.c_N2A as TableLayoutInfoBase;
+		TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
 		if (rowFormat.HasExactHeight)
 		{
 			AddCellLayout(cellLayouter);
 			layoutState = LayoutState.A;
 			return;
 		}
-		(cellLayout.c_P9M.c_N2A as TableLayoutInfoBase).IsSplit = true;
+		(cellLayout.Widget.c_N2A as TableLayoutInfoBase).IsSplit = true;
 		rowFormat.IsSplit = true;
 		AddCellLayout(cellLayouter);
 		if (rowSplitState == default(LayoutState))
@@ -865,14 +865,14 @@ internal class TableLayouter : ElementLayouter
 	{
 		if (cellLayouter.c_QE5)
 		{
-			TableLayoutInfoBase rowFormat = rowLayout.c_P9M.c_N2A as TableLayoutInfoBase;
+			TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
 			if (rowFormat.HasExactHeight)
 			{
-				if (cellLayout.c_XON.Height == 0f)
+				if (cellLayout.Bounds.Height == 0f)
 				{
-					RectangleF cellBounds = cellLayout.c_XON;
+					RectangleF cellBounds = cellLayout.Bounds;
 					cellBounds.Height = (float)Math.Abs(rowFormat.c_BSH);
-					cellLayout.c_XON = cellBounds;
+					cellLayout.Bounds = cellBounds;
 				}
 				AddCellLayout(cellLayouter);
 			}
@@ -894,18 +894,18 @@ internal class TableLayouter : ElementLayouter
 
 	private void AddCellLayout(ElementLayouter cellLayouter)
 	{
-		if (!(rowLayout.c_P9M.c_N2A as TableLayoutInfoBase).HasExactHeight)
+		if (!(rowLayout.Widget.c_N2A as TableLayoutInfoBase).HasExactHeight)
 		{
-			splitCells[cellIndex] = ((cellLayouter.NextContent is SplitContainerRest) ? (cellLayouter.NextContent as SplitContainerRest) : new SplitContainerRest(cellLayouter.c_P9M as ILayoutWidgetContainer));
+			splitCells[cellIndex] = ((cellLayouter.NextContent is SplitContainerRest) ? (cellLayouter.NextContent as SplitContainerRest) : new SplitContainerRest(cellLayouter.Widget as ILayoutWidgetContainer));
 			(splitCells[cellIndex].c_N2A as TableLayoutInfoBase).IsSplit = true;
 		}
-		rowLayout.c_MJ2.Add(cellLayout);
-		TableLayoutInfoBase cellFormat = cellLayout.c_P9M.c_N2A as TableLayoutInfoBase;
+		rowLayout.Children.Add(cellLayout);
+		TableLayoutInfoBase cellFormat = cellLayout.Widget.c_N2A as TableLayoutInfoBase;
 		if (cellFormat.StartsHorizontalMerge)
 		{
 			// The merge's first cell records its full content height plus padding, to be paid off
 			// row by row in ArrangeCellHeight.
-			pendingHeights[cellIndex] = (double)cellLayout.c_XON.Height + cellFormat.c_WJ2.c_P5L + cellFormat.c_GDY.c_P5L + cellFormat.c_GDY.c_O5L;
+			pendingHeights[cellIndex] = (double)cellLayout.Bounds.Height + cellFormat.c_WJ2.c_P5L + cellFormat.c_GDY.c_P5L + cellFormat.c_GDY.c_O5L;
 		}
 		else if (!cellFormat.ContinuesVerticalMerge)
 		{
@@ -916,7 +916,7 @@ internal class TableLayouter : ElementLayouter
 
 	private void ConsumeRowHeight()
 	{
-		layoutArea.c_NA5(rowLayout.c_XON.Bottom);
+		layoutArea.c_NA5(rowLayout.Bounds.Bottom);
 	}
 
 	private WidgetLayoutArea GetCellBounds(bool mergeHorizontally)
@@ -1011,7 +1011,7 @@ internal class TableLayouter : ElementLayouter
 				width = table.Rows[c_GK5].Cells[cellIndex].Width;
 			}
 		}
-		TableLayoutInfoBase rowFormat = rowLayout.c_P9M.c_N2A as TableLayoutInfoBase;
+		TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
 		bool exactHeight = rowFormat.HasExactHeight;
 		if (exactHeight)
 		{
@@ -1077,12 +1077,12 @@ internal class TableLayouter : ElementLayouter
 
 	private void UpdateTableBounds()
 	{
-		RectangleF tableBounds = layoutResult.c_XON;
-		RectangleF rowBounds = rowLayout.c_XON;
+		RectangleF tableBounds = layoutResult.Bounds;
+		RectangleF rowBounds = rowLayout.Bounds;
 		tableBounds.Width = rowBounds.Width + (float)(c_EK5.c_N2A.c_GDY.c_YBG + c_EK5.c_N2A.c_GDY.c_ZBG);
 		// Table height runs to the last row's bottom plus the table's bottom padding.
-		tableBounds.Height = rowLayout.c_XON.Bottom - tableBounds.Top + (float)c_EK5.c_N2A.c_GDY.c_P5L;
-		layoutResult.c_XON = tableBounds;
+		tableBounds.Height = rowLayout.Bounds.Bottom - tableBounds.Top + (float)c_EK5.c_N2A.c_GDY.c_P5L;
+		layoutResult.Bounds = tableBounds;
 	}
 
 	private bool IsCoveredByMergeAbove(int row, int column)
@@ -1091,8 +1091,8 @@ internal class TableLayouter : ElementLayouter
 		// there.
 		for (bool hasPrevious = row > 0; hasPrevious; hasPrevious = row > 0)
 		{
-			LaidOutWidget previousRow = layoutResult.c_MJ2[row - 1];
-			if (previousRow.c_MJ2.Count - 1 <= column || (previousRow.c_MJ2[column].c_P9M.c_N2A as TableLayoutInfoBase).StartsHorizontalMerge)
+			LaidOutWidget previousRow = layoutResult.Children[row - 1];
+			if (previousRow.Children.Count - 1 <= column || (previousRow.Children[column].Widget.c_N2A as TableLayoutInfoBase).StartsHorizontalMerge)
 			{
 				return true;
 			}

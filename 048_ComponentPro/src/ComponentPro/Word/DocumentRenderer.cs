@@ -99,7 +99,7 @@ namespace ComponentPro.Word
             ParagraphStyle style = paragraph.GetStyle();
             ComponentPro.Word.ListFormat listFormat = null;
             c_ZD4 = paragraph;
-            c_BE4 = widget.c_XON;
+            c_BE4 = widget.Bounds;
             if (style != null && style.ListFormat.CurrentListLevel != null && style.ListFormat.IsSet(0))
             {      
                 listFormat = style.ListFormat;
@@ -117,49 +117,49 @@ namespace ComponentPro.Word
                 c_JE4(paragraph, widget);           
             }
 
-            if (widget.c_BPZ != "Splitted")
+            if (widget.Text != "Splitted")
             {
-                if (widget.c_MJ2.Count > 0)
+                if (widget.Children.Count > 0)
                 {
-                    line = widget.c_MJ2[widget.c_MJ2.Count - 1];
+                    line = widget.Children[widget.Children.Count - 1];
                     // Only the paragraph's last line gets this treatment, and only when its first
                     // widget has alignment kind D. Every widget on that line is marked so c_NF4
                     // does not insert stretched spaces.
-                    if (line.c_MJ2.Count > 0 && line.c_MJ2[0].c_KE4 == LineAlignment.D)
+                    if (line.Children.Count > 0 && line.Children[0].c_KE4 == LineAlignment.D)
                     {
-                        for (int i = 0; i < line.c_MJ2.Count; i++)
+                        for (int i = 0; i < line.Children.Count; i++)
                         {
-                            line.c_MJ2[i].c_ME4 = true;
+                            line.Children[i].c_ME4 = true;
                         }
-                        // The first widget loses its stretch, c_JCO times c_LE4. For example, 4
+                        // The first widget loses its stretch, SpaceCount times WordSpacing. For example, 4
                         // gaps at 1.5 each take 6 off its width.
-                        line.c_MJ2[0].c_XON = new RectangleF(line.c_MJ2[0].c_XON.X, line.c_MJ2[0].c_XON.Y, line.c_MJ2[0].c_XON.Width - Convert.ToSingle(line.c_MJ2[0].c_JCO * line.c_MJ2[0].c_LE4), line.c_MJ2[0].c_XON.Height);
-                        for (int j = 1; j < line.c_MJ2.Count; j++)
+                        line.Children[0].Bounds = new RectangleF(line.Children[0].Bounds.X, line.Children[0].Bounds.Y, line.Children[0].Bounds.Width - Convert.ToSingle(line.Children[0].SpaceCount * line.Children[0].WordSpacing), line.Children[0].Bounds.Height);
+                        for (int j = 1; j < line.Children.Count; j++)
                         {
-                            global::LaidOutWidget previous = line.c_MJ2[j - 1];
-                            global::LaidOutWidget current = line.c_MJ2[j];
-                            // The stretch is removed only when c_OE4 is non-zero. A widget with no
+                            global::LaidOutWidget previous = line.Children[j - 1];
+                            global::LaidOutWidget current = line.Children[j];
+                            // The stretch is removed only when ExtraWidth is non-zero. A widget with no
                             // extra space keeps its width.
-                            float justifiedWidth = current.c_XON.Width - (current.c_OE4 != 0 ? Convert.ToSingle(current.c_JCO * current.c_LE4) : 0);
+                            float justifiedWidth = current.Bounds.Width - (current.ExtraWidth != 0 ? Convert.ToSingle(current.SpaceCount * current.WordSpacing) : 0);
                             // Pictures keep both their width and their position.
-                            if (current.c_P9M as ComponentPro.Word.Picture == null)
+                            if (current.Widget as ComponentPro.Word.Picture == null)
                             {
-                                justifiedWidth = current.c_XON.Width - (current.c_OE4 != 0 ? Convert.ToSingle(current.c_JCO * current.c_LE4) : 0);
+                                justifiedWidth = current.Bounds.Width - (current.ExtraWidth != 0 ? Convert.ToSingle(current.SpaceCount * current.WordSpacing) : 0);
                                 // Each later widget is moved to sit right after the previous one,
                                 // so shrinking the first does not leave gaps. Widgets in
                                 // right-aligned or centered runs keep their own X, because AlignTabRuns
                                 // positions them.
-                                if (current.c_PE4 != TabStopAlignment.C && current.c_PE4 != TabStopAlignment.B)
-                                    current.c_XON = new RectangleF(previous.c_XON.X + previous.c_XON.Width, current.c_XON.Y, justifiedWidth, current.c_XON.Height);
+                                if (current.TabAlignment != TabStopAlignment.C && current.TabAlignment != TabStopAlignment.B)
+                                    current.Bounds = new RectangleF(previous.Bounds.X + previous.Bounds.Width, current.Bounds.Y, justifiedWidth, current.Bounds.Height);
                             }
                         }
                     }
                 }
             }
 
-            for (int k = 0; k < widget.c_MJ2.Count; k++)
+            for (int k = 0; k < widget.Children.Count; k++)
             {
-                line = widget.c_MJ2[k];
+                line = widget.Children[k];
                 AlignTabRuns(line);
             }
 
@@ -210,13 +210,13 @@ namespace ComponentPro.Word
                 // Only paragraphs directly in a section are shaded here, across the full client
                 // width from the left margin. Paragraphs inside a table cell are left to the cell
                 // drawing.
-                c_U3O.FillRectangle(new SolidBrush(paragraph.ParagraphFormat.BackColor), new RectangleF(section.PageSetup.Margins.Left, widget.c_XON.Y, section.PageSetup.ClientWidth, widget.c_XON.Height));
+                c_U3O.FillRectangle(new SolidBrush(paragraph.ParagraphFormat.BackColor), new RectangleF(section.PageSetup.Margins.Left, widget.Bounds.Y, section.PageSetup.ClientWidth, widget.Bounds.Height));
             }
         }
 
         internal bool c_SE4(LaidOutWidget widget)
         {
-            if (widget != null && widget.c_MJ2.Count > 0 && widget.c_MJ2[0].c_MJ2.Count > 0 && widget.c_MJ2[0].c_MJ2[0].c_P9M != null && widget.c_MJ2[0].c_MJ2[0].c_P9M as Break != null)
+            if (widget != null && widget.Children.Count > 0 && widget.Children[0].Children.Count > 0 && widget.Children[0].Children[0].Widget != null && widget.Children[0].Children[0].Widget as Break != null)
                 return true;
             return false;
         }
@@ -238,9 +238,9 @@ namespace ComponentPro.Word
                 int alignedStart = 0;
                 bool newAlignedRun = true;
 
-                for (int i = 0; i < line.c_MJ2.Count; i++)
+                for (int i = 0; i < line.Children.Count; i++)
                 {
-                    if (line.c_MJ2[i].c_PE4 == TabStopAlignment.C && !(line.c_MJ2[i].c_P9M.c_N2A is TabStopLayoutInfo))    
+                    if (line.Children[i].TabAlignment == TabStopAlignment.C && !(line.Children[i].Widget.c_N2A is TabStopLayoutInfo))    
                     {
                         if (newAlignedRun)
                         {
@@ -250,51 +250,51 @@ namespace ComponentPro.Word
                         // Widths add up over consecutive kind-C widgets. As each one is placed,
                         // its own width is subtracted, so the next one moves less. For example,
                         // run widths 10 and 20 move the first 30 left and the second 20 left.
-                        alignedWidth = alignedWidth + line.c_MJ2[i].c_XON.Width;
+                        alignedWidth = alignedWidth + line.Children[i].Bounds.Width;
                     }
                     else
                     {
                         while (alignedStart <= i)
                         {
-                            if (line.c_MJ2[alignedStart].c_PE4 == TabStopAlignment.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is TabStopLayoutInfo))    
+                            if (line.Children[alignedStart].TabAlignment == TabStopAlignment.C && !(line.Children[alignedStart].Widget.c_N2A is TabStopLayoutInfo))    
                             {
                                 // Among the first two widgets, a shift that would start before the
                                 // line's left edge is clamped to the line's X.
-                                if (alignedStart < 2 && line.c_MJ2[alignedStart].c_XON.X - alignedWidth < line.c_XON.X)
+                                if (alignedStart < 2 && line.Children[alignedStart].Bounds.X - alignedWidth < line.Bounds.X)
                                 {
-                                    line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_XON.X, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                    alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                    line.Children[alignedStart].Bounds = new RectangleF(line.Bounds.X, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                    alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
                                 else
                                 {
                                     if (alignedStart < 2)
                                     {
-                                        line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                        alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                        line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                        alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                     }
                                 }
                                 // From the third widget on, the shift is applied only if it still
                                 // clears the right edge of the widget two places back. Otherwise
                                 // the widget is butted against that edge.
-                                if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo))
+                                if (alignedStart > 1 && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth && !(line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo))
                                 {
-                                    line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                    alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                    line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                    alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo))
+                                else if (alignedStart > 1 && !(line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo))
                                 {
-                                    line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart - 2].c_XON.Right, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                    alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                    line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart - 2].Bounds.Right, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                    alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth)
+                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth)
                                 {
-                                    line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                    alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                    line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                    alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo)
+                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo)
                                 {
-                                    line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart - 1].c_XON.Right, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                    alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                    line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart - 1].Bounds.Right, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                    alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
                             }
                             newAlignedRun = true;
@@ -304,46 +304,46 @@ namespace ComponentPro.Word
 
                     // A run that reaches the end of the line is never closed by a following
                     // widget, so it is placed here on the last iteration.
-                    if (i == line.c_MJ2.Count - 1)
+                    if (i == line.Children.Count - 1)
                     {
                         for (; alignedStart <= i; alignedStart++)
                         {
-                            if (line.c_MJ2[alignedStart].c_PE4 == TabStopAlignment.C && !(line.c_MJ2[alignedStart].c_P9M.c_N2A is TabStopLayoutInfo))
+                            if (line.Children[alignedStart].TabAlignment == TabStopAlignment.C && !(line.Children[alignedStart].Widget.c_N2A is TabStopLayoutInfo))
                             {
-                                if (alignedStart < 2 && line.c_MJ2[alignedStart].c_XON.X - alignedWidth < line.c_XON.X)
+                                if (alignedStart < 2 && line.Children[alignedStart].Bounds.X - alignedWidth < line.Bounds.X)
                                 {
-                                    line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_XON.X, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                    alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                    line.Children[alignedStart].Bounds = new RectangleF(line.Bounds.X, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                    alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
                                 else
                                 {
                                     if (alignedStart < 2)
                                     {
-                                        line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                        alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                        line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                        alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                     }
                                 }
-                                if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo))
+                                if (alignedStart > 1 && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth && !(line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo))
                                 {
-                                    line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                    alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                    line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                    alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && !(line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo))
+                                else if (alignedStart > 1 && !(line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo))
                                 {
-                                    line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart - 2].c_XON.Right, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                    alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                    line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart - 2].Bounds.Right, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                    alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && line.c_MJ2[alignedStart - 2].c_P9M.c_N2A is TabStopLayoutInfo)
+                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo)
                                 {
-                                    if (line.c_MJ2[alignedStart - 2].c_XON.Right < line.c_MJ2[alignedStart].c_XON.X - alignedWidth)
+                                    if (line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth)
                                     {
-                                        line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart].c_XON.X - alignedWidth, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                        alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                        line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                        alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                     }
                                     else
                                     {
-                                        line.c_MJ2[alignedStart].c_XON = new RectangleF(line.c_MJ2[alignedStart - 1].c_XON.Right, line.c_MJ2[alignedStart].c_XON.Y, line.c_MJ2[alignedStart].c_XON.Width, line.c_MJ2[alignedStart].c_XON.Height);
-                                        alignedWidth = alignedWidth - line.c_MJ2[alignedStart].c_XON.Width;
+                                        line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart - 1].Bounds.Right, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
+                                        alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                     }
                                 }
                             }
@@ -356,41 +356,41 @@ namespace ComponentPro.Word
                 bool newCenteredRun = true;
                 int centeredStart = 0;
 
-                for (int i = 0; i < line.c_MJ2.Count; i++)
+                for (int i = 0; i < line.Children.Count; i++)
                 {
-                    if (line.c_MJ2[i].c_PE4 == TabStopAlignment.B && !(line.c_MJ2[i].c_P9M.c_N2A is TabStopLayoutInfo))    
+                    if (line.Children[i].TabAlignment == TabStopAlignment.B && !(line.Children[i].Widget.c_N2A is TabStopLayoutInfo))    
                     {
                         if (newCenteredRun)
                         {
                             centeredStart = i;
                             newCenteredRun = false;
                         }
-                        centeredWidth = centeredWidth + line.c_MJ2[i].c_XON.Width;
+                        centeredWidth = centeredWidth + line.Children[i].Bounds.Width;
                     }
                     else
                     {
                         while (centeredStart <= i)
                         {
-                            if (line.c_MJ2[centeredStart].c_PE4 == TabStopAlignment.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is TabStopLayoutInfo))    
+                            if (line.Children[centeredStart].TabAlignment == TabStopAlignment.B && !(line.Children[centeredStart].Widget.c_N2A is TabStopLayoutInfo))    
                             {
                                 // Centered runs move left by half of the width still remaining.
                                 // With widths 10 and 20, the first moves 15 and the second 10.
-                                line.c_MJ2[centeredStart].c_XON = new RectangleF(line.c_MJ2[centeredStart].c_XON.X - centeredWidth / 2, line.c_MJ2[centeredStart].c_XON.Y, line.c_MJ2[centeredStart].c_XON.Width, line.c_MJ2[centeredStart].c_XON.Height);
-                                centeredWidth = centeredWidth - line.c_MJ2[centeredStart].c_XON.Width;
+                                line.Children[centeredStart].Bounds = new RectangleF(line.Children[centeredStart].Bounds.X - centeredWidth / 2, line.Children[centeredStart].Bounds.Y, line.Children[centeredStart].Bounds.Width, line.Children[centeredStart].Bounds.Height);
+                                centeredWidth = centeredWidth - line.Children[centeredStart].Bounds.Width;
                             }
                             centeredStart = centeredStart + 1;
                         }
                         newCenteredRun = true;
                     }
 
-                    if (i == line.c_MJ2.Count - 1)
+                    if (i == line.Children.Count - 1)
                     {
                         for (; centeredStart <= i; centeredStart++)
                         {
-                            if (line.c_MJ2[centeredStart].c_PE4 == TabStopAlignment.B && !(line.c_MJ2[centeredStart].c_P9M.c_N2A is TabStopLayoutInfo))
+                            if (line.Children[centeredStart].TabAlignment == TabStopAlignment.B && !(line.Children[centeredStart].Widget.c_N2A is TabStopLayoutInfo))
                             {
-                                line.c_MJ2[centeredStart].c_XON = new RectangleF(line.c_MJ2[centeredStart].c_XON.X - centeredWidth / 2, line.c_MJ2[centeredStart].c_XON.Y, line.c_MJ2[centeredStart].c_XON.Width, line.c_MJ2[centeredStart].c_XON.Height);
-                                centeredWidth = centeredWidth - line.c_MJ2[centeredStart].c_XON.Width;
+                                line.Children[centeredStart].Bounds = new RectangleF(line.Children[centeredStart].Bounds.X - centeredWidth / 2, line.Children[centeredStart].Bounds.Y, line.Children[centeredStart].Bounds.Width, line.Children[centeredStart].Bounds.Height);
+                                centeredWidth = centeredWidth - line.Children[centeredStart].Bounds.Width;
                             }
                         }
                         newCenteredRun = true;
@@ -455,7 +455,7 @@ namespace ComponentPro.Word
                         listStyle = listStyles.FindByName(paragraph.ListFormat.CustomStyleName);
                     }
                     ComponentPro.Word.ListLevel level = listStyle.GetNearLevel(levelNumber);
-                    LineLayoutInfo listInfo = widget.c_P9M.c_N2A as LineLayoutInfo;
+                    LineLayoutInfo listInfo = widget.Widget.c_N2A as LineLayoutInfo;
 
                     text = level.GetListItemText(listInfo.c_CF4);
                     // This must run once per list paragraph, because each call advances the shared
@@ -527,8 +527,8 @@ namespace ComponentPro.Word
                             else
                                 offset = level.NumberPosition;
                             
-                            float x = widget.c_XON.X + offset;
-                            float y = widget.c_XON.Y;
+                            float x = widget.Bounds.X + offset;
+                            float y = widget.Bounds.Y;
                             ComponentPro.Word.CharacterFormat format;
                             switch (level.PatternType)
                             {
@@ -675,7 +675,7 @@ namespace ComponentPro.Word
                         {
                             if (entry.Key == bookmarkStart.Name)
                             {
-                                entry.Value.c_HF4 = widget.c_XON;
+                                entry.Value.c_HF4 = widget.Bounds;
                                 entry.Value.c_JF4 = DocumentLayouter.c_RA4;    
                             }
 
@@ -694,12 +694,12 @@ namespace ComponentPro.Word
                 ComponentPro.Word.CharacterFormat characterFormat;
                 bool justified;
 
-                left = widget.c_XON.Left;
-                top = widget.c_XON.Top; 
-                height = widget.c_XON.Height;
+                left = widget.Bounds.Left;
+                top = widget.Bounds.Top; 
+                height = widget.Bounds.Height;
                 stringFormat = CreateStringFormat(textRange.CharacterFormat);
-                size = c_GF3(text, c_GNP(textRange, textRange.CharacterFormat, widget.c_XON), stringFormat);
-                bounds = new RectangleF(left, top, size.Width + widget.c_OE4, height);
+                size = c_GF3(text, c_GNP(textRange, textRange.CharacterFormat, widget.Bounds), stringFormat);
+                bounds = new RectangleF(left, top, size.Width + widget.ExtraWidth, height);
                 paragraphFormat = null;
 
                 if (textRange.OwnerParagraph != null)
@@ -759,9 +759,9 @@ namespace ComponentPro.Word
 
                     format = hyperlink.c_NKL.OwnerParagraph.c_JZX.CharacterFormat;
                 }
-                c_ZJP(text, format, paragraphFormat, widget.c_XON);
+                c_ZJP(text, format, paragraphFormat, widget.Bounds);
             }
-            RegisterHyperlinkArea(hyperlink, widget.c_XON);
+            RegisterHyperlinkArea(hyperlink, widget.Bounds);
         }
 
         internal void c_MR3(ComponentPro.Word.MergeField mergeField, LaidOutWidget widget)
@@ -771,7 +771,7 @@ namespace ComponentPro.Word
             ComponentPro.Word.CharacterFormat format = mergeField.CharacterFormat;
             ParagraphFormat paragraphFormat = mergeField.OwnerParagraph.ParagraphFormat;
             c_AE4 = mergeField;
-            c_ZJP(text, format, paragraphFormat, widget.c_XON);
+            c_ZJP(text, format, paragraphFormat, widget.Bounds);
         }
 
         internal void c_DJ3(ComponentPro.Word.Picture picture, LaidOutWidget widget, bool useNaturalSize)
@@ -779,7 +779,7 @@ namespace ComponentPro.Word
             if (picture != null)
             {
                 SizeF size = c_HR3(picture);
-                RectangleF bounds = widget.c_XON;
+                RectangleF bounds = widget.Bounds;
                 if (float.IsNaN(bounds.X))
                     bounds.X = 0f;
                 // Natural-size pictures are clipped to the widget, so a scaled picture larger than
@@ -978,13 +978,13 @@ namespace ComponentPro.Word
                         }
                         SizeF textSize = c_GF3(text, font, stringFormat);
                         // The widget's extra space is recomputed so that its width equals the
-                        // measured text plus c_OE4. c_LE4 becomes that extra space per gap, or 0
+                        // measured text plus ExtraWidth. WordSpacing becomes that extra space per gap, or 0
                         // when there are no gaps, which avoids dividing by zero.
-                        if ((widget.c_XON.Width != Convert.ToSingle(textSize.Width + widget.c_OE4)) && text != string.Empty)
+                        if ((widget.Bounds.Width != Convert.ToSingle(textSize.Width + widget.ExtraWidth)) && text != string.Empty)
                         {
-                           float difference = widget.c_XON.Width - Convert.ToSingle(textSize.Width + widget.c_OE4);
-                            widget.c_OE4 += difference;
-                            widget.c_LE4 = widget.c_JCO != 0 ? Convert.ToSingle(widget.c_OE4 / widget.c_JCO) : 0;
+                           float difference = widget.Bounds.Width - Convert.ToSingle(textSize.Width + widget.ExtraWidth);
+                            widget.ExtraWidth += difference;
+                            widget.WordSpacing = widget.SpaceCount != 0 ? Convert.ToSingle(widget.ExtraWidth / widget.SpaceCount) : 0;
                         }
 
                         StringFormat typographic = new StringFormat(StringFormat.GenericTypographic);
@@ -995,7 +995,7 @@ namespace ComponentPro.Word
                         // This is the natural width of one space, taken as (full width - width
                         // without spaces) / gap count. For example, 100 and 88 with 3 gaps give 4
                         // per space.
-                        float spaceWidth = (fullWidth - compactWidth) / widget.c_JCO;
+                        float spaceWidth = (fullWidth - compactWidth) / widget.SpaceCount;
 
                         for (int i = 0; i < words.Length; i++)
                         {
@@ -1005,14 +1005,14 @@ namespace ComponentPro.Word
                             // per-word advance.
                             if (i == words.Length -1  )
                             {
-                                if (bounds.X + wordWidth > widget.c_XON.Right)
+                                if (bounds.X + wordWidth > widget.Bounds.Right)
                                 {
-                                    float overflow = (bounds.X + wordWidth) - widget.c_XON.Right;
+                                    float overflow = (bounds.X + wordWidth) - widget.Bounds.Right;
                                     bounds.X -= overflow;
                                 }
-                                else if (bounds.X + wordWidth < widget.c_XON.Right)
+                                else if (bounds.X + wordWidth < widget.Bounds.Right)
                                 {
-                                    float remaining = widget.c_XON.Right - (bounds.X + wordWidth);
+                                    float remaining = widget.Bounds.Right - (bounds.X + wordWidth);
                                     bounds.X += remaining;
                                 }
                             }
@@ -1025,12 +1025,12 @@ namespace ComponentPro.Word
                                 c_U3O.DrawString(words[i], font, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), typographic);
                             }
                             // On lines marked c_ME4, the words advance by the natural space width
-                            // only, without the stretch c_LE4 or a drawn space.
+                            // only, without the stretch WordSpacing or a drawn space.
                             if (!widget.c_ME4)
                             {
                                 // Each advance subtracts a fixed 0.4600067 from the typographic
                                 // word width before adding the stretched gap.
-                                bounds.X = bounds.X + wordWidth - 0.4600067f + widget.c_LE4;
+                                bounds.X = bounds.X + wordWidth - 0.4600067f + widget.WordSpacing;
                                 RectangleF spaceBounds = new RectangleF(bounds.X, bounds.Y, spaceWidth, bounds.Height);
                                 c_U3O.DrawString(" ", font, brush, spaceBounds);
                                 bounds.X += spaceWidth;
@@ -1044,7 +1044,7 @@ namespace ComponentPro.Word
         
         private void DrawParagraphBorders(ComponentPro.Word.Paragraph paragraph, ParagraphFormat format, LaidOutWidget widget)
         {
-            RectangleF bounds = widget.c_XON;
+            RectangleF bounds = widget.Bounds;
             Section section = null;
             bool nextHasBorder = false, previousHasBorder = false;
             // If the next paragraph, or the first style up its base chain that has borders, has a
@@ -1223,7 +1223,7 @@ namespace ComponentPro.Word
         }
         private void DrawBorders(BorderCollection borders, LaidOutWidget widget)
         {
-            RectangleF bounds = widget.c_XON;
+            RectangleF bounds = widget.Bounds;
             DrawBorderLine(borders.Left, new System.Drawing.PointF(bounds.Left, bounds.Top), new System.Drawing.PointF(bounds.Left, bounds.Bottom));
             DrawBorderLine(borders.Top, new System.Drawing.PointF(bounds.Left, bounds.Top), new System.Drawing.PointF(bounds.Right, bounds.Top));
             DrawBorderLine(borders.Right, new System.Drawing.PointF(bounds.Right, bounds.Top), new PointF(bounds.Right, bounds.Bottom));
@@ -1321,7 +1321,7 @@ namespace ComponentPro.Word
            if (!cell.CellFormat.BackColor.IsEmpty)
             {
 
-                c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), widget.c_XON);
+                c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), widget.Bounds);
                 // When the outer border of an edge cell is Cleared, the fill is widened by half
                 // the thicker of the top and bottom line widths. This covers the gap the border
                 // would have filled.
@@ -1331,34 +1331,34 @@ namespace ComponentPro.Word
                 {
                     if (cell.CellFormat.Borders.Left.BorderType == BorderStyle.Cleared)
                     {
-                        c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), new RectangleF(widget.c_XON.X - halfBorderWidth, widget.c_XON.Y, halfBorderWidth, widget.c_XON.Height));
+                        c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), new RectangleF(widget.Bounds.X - halfBorderWidth, widget.Bounds.Y, halfBorderWidth, widget.Bounds.Height));
                     }
                 }
                 if (cellIndex == (cell.OwnerRow.Cells.Count - 1))
                 {
                     if (cell.CellFormat.Borders.Right.BorderType == BorderStyle.Cleared)
                     {
-                        c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), new RectangleF(widget.c_XON.Right, widget.c_XON.Y, halfBorderWidth, widget.c_XON.Height));
+                        c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), new RectangleF(widget.Bounds.Right, widget.Bounds.Y, halfBorderWidth, widget.Bounds.Height));
                     }
                 }
             }
             c_E6S(cell, widget);
-            if (widget.c_MJ2.Count > 0)
+            if (widget.Children.Count > 0)
             {
-                for (var i = 0; i < widget.c_MJ2[0].c_MJ2.Count; i++)
+                for (var i = 0; i < widget.Children[0].Children.Count; i++)
                 {
-                    ComponentPro.Word.Paragraph paragraph = widget.c_MJ2[0].c_MJ2[i].c_P9M as ComponentPro.Word.Paragraph;
+                    ComponentPro.Word.Paragraph paragraph = widget.Children[0].Children[i].Widget as ComponentPro.Word.Paragraph;
                     if (paragraph != null)
                     {
                         if (!paragraph.ParagraphFormat.BackColor.IsEmpty)
-                            c_U3O.FillRectangle(new SolidBrush(paragraph.ParagraphFormat.BackColor), new RectangleF((widget.c_XON.X + 0.5f), widget.c_MJ2[0].c_MJ2[i].c_XON.Y, widget.c_XON.Width, widget.c_MJ2[0].c_MJ2[i].c_XON.Height));
+                            c_U3O.FillRectangle(new SolidBrush(paragraph.ParagraphFormat.BackColor), new RectangleF((widget.Bounds.X + 0.5f), widget.Children[0].Children[i].Bounds.Y, widget.Bounds.Width, widget.Children[0].Children[i].Bounds.Height));
                     }
                 }
             }
 
             // The table's picture fill is drawn last, over the shading and borders.
             if (c_NG4(cell))
-                c_U3O.DrawImage((Image)((cell.Owner.Owner) as ComponentPro.Word.Table).SourceTextBoxFormat.FillEfects.c_XYA, widget.c_XON);
+                c_U3O.DrawImage((Image)((cell.Owner.Owner) as ComponentPro.Word.Table).SourceTextBoxFormat.FillEfects.c_XYA, widget.Bounds);
         }
 
         internal bool c_NG4(TableCell cell)
@@ -1388,69 +1388,69 @@ namespace ComponentPro.Word
                 // decimal point, and each percent darkens the grey by 2 levels. For example, 12.5
                 // percent gives 255 - 25 = 230.
                 int shade = (int)(255 - (2 * percent));
-                c_U3O.FillRectangle(new SolidBrush(Color.FromArgb(shade, shade, shade)), widget.c_XON);
+                c_U3O.FillRectangle(new SolidBrush(Color.FromArgb(shade, shade, shade)), widget.Bounds);
             }
             if (cell.c_AWX == TextureStyle.TextureSolid)
             {
-                c_U3O.FillRectangle(new SolidBrush(Color.FromArgb(0, 0, 0)), widget.c_XON);
+                c_U3O.FillRectangle(new SolidBrush(Color.FromArgb(0, 0, 0)), widget.Bounds);
             }
             switch (cell.c_AWX)
             {
                 case TextureStyle.TextureCross:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.Cross, Color.Black, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.Cross, Color.Black, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkDiagonalCross:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DiagonalCross, Color.Black, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DiagonalCross, Color.Black, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkDiagonalDown:
                     {
                         // The hatch brushes given only one colour use it as the foreground, so the
                         // back colour becomes the line colour on the default background.
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkDownwardDiagonal, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkDownwardDiagonal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkDiagonalUp:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkUpwardDiagonal, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkUpwardDiagonal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkHorizontal:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.Horizontal, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.Horizontal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkVertical:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkVertical, Color.Black, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkVertical, Color.Black, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDiagonalCross:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DiagonalCross, Color.Black, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DiagonalCross, Color.Black, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDiagonalDown:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightDownwardDiagonal, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightDownwardDiagonal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDiagonalUp:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightUpwardDiagonal, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightUpwardDiagonal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureHorizontal:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightHorizontal, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightHorizontal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureVertical:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightVertical, Color.Black, backColor), widget.c_XON);
+                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightVertical, Color.Black, backColor), widget.Bounds);
                         break;
                     }
 
@@ -1458,7 +1458,7 @@ namespace ComponentPro.Word
         }
         internal virtual void c_E6S(TableCell cell, LaidOutWidget widget)
         {
-            RectangleF bounds = widget.c_XON;
+            RectangleF bounds = widget.Bounds;
             BorderCollection cellBorders = cell.CellFormat.Borders;       
             RowFormat rowFormat = cell.OwnerRow.RowFormat;    
             BorderCollection rowBorders = rowFormat.Borders;    
@@ -1516,7 +1516,7 @@ namespace ComponentPro.Word
             }
             ComponentPro.Word.Border nextLeft = cell.OwnerRow.Cells[nextCellIndex].CellFormat.Borders.Left;      
             bool collapsed = rowFormat.CellSpacing < 0;
-            TableLayoutInfoBase layoutInfo = widget.c_P9M.c_N2A as TableLayoutInfoBase;
+            TableLayoutInfoBase layoutInfo = widget.Widget.c_N2A as TableLayoutInfoBase;
             bool skipLeft = IsLeftBorderOverridden(cell, innerBorders, cellIndex);       
             bool skipRight = IsRightBorderOverridden(cell, innerBorders, cellIndex, lastCellIndex, nextCellIndex);
             bool skipTop = IsTopBorderOverridden(cell, innerBorders, cellIndex, rowIndex);
@@ -1944,7 +1944,7 @@ namespace ComponentPro.Word
         {
             // The box is truncated to whole units. A checked box gets both diagonals drawn with
             // the same 0.6 pen.
-            Rectangle box = new Rectangle((int)widget.c_XON.X, (int)widget.c_XON.Y, (int)widget.c_XON.Width, (int)widget.c_XON.Height);
+            Rectangle box = new Rectangle((int)widget.Bounds.X, (int)widget.Bounds.Y, (int)widget.Bounds.Width, (int)widget.Bounds.Height);
             Pen pen = new Pen(checkBox.CharacterFormat.TextColor);
             pen.Width = 0.6f;
             c_U3O.DrawRectangle(pen, box);

@@ -219,13 +219,13 @@ namespace ComponentPro.Word
 				c_LF5(CurrentWidget);
 				layoutState = LayoutState.C;
 			}
-			else if (component.c_N2A.c_PF3 && !IsBreakInCell(component.c_P9M)) {
+			else if (component.c_N2A.c_PF3 && !IsBreakInCell(component.Widget)) {
 				if (CurrentWidget != null) {
 					c_LF5(CurrentWidget);
 				} else {
 					// c_JF5 has already set CurrentIndex to -1 here, so the last valid index is given
 					// explicitly.
-					nextContent = new SplitContainerRest(OwnerContainer, component.c_P9M, OwnerContainer.Count - 1);
+					nextContent = new SplitContainerRest(OwnerContainer, component.Widget, OwnerContainer.Count - 1);
 				}
 				layoutState = LayoutState.E;
 			} else {
@@ -267,14 +267,14 @@ namespace ComponentPro.Word
 		{
 			c_QF5(component);
             // c_QF5 has just appended CurrentItem, so this list is never empty here.
-            LaidOutWidget lastChild = layoutResult.c_MJ2[layoutResult.c_MJ2.Count - 1];
+            LaidOutWidget lastChild = layoutResult.Children[layoutResult.Children.Count - 1];
 			if (lastChild != null) {
-                LaidOutWidget lastGrandChild = lastChild.c_MJ2[lastChild.c_MJ2.Count - 1];
+                LaidOutWidget lastGrandChild = lastChild.Children[lastChild.Children.Count - 1];
 				if (lastGrandChild != null) {				
 					// If the last grandchild's format has c_PF3 set, the index moves to that
 					// child's last grandchild position. Otherwise it stays put. Either way, c_JF5
 					// then steps forward from it.
-					CurrentIndex = (lastGrandChild.c_P9M as ILayoutWidget).c_N2A.c_PF3 ? (lastChild.c_MJ2.Count - 1) : CurrentIndex;
+					CurrentIndex = (lastGrandChild.Widget as ILayoutWidget).c_N2A.c_PF3 ? (lastChild.Children.Count - 1) : CurrentIndex;
 				}
 			}
 
@@ -294,10 +294,10 @@ namespace ComponentPro.Word
 		protected virtual void c_GA5()
 		{
 			bool isCentered = false;
-			ILayoutWidget item = CurrentItem.c_P9M;
+			ILayoutWidget item = CurrentItem.Widget;
 			TabStopLayoutInfo alignment = item.c_N2A as TabStopLayoutInfo;
 
-			if (item is TextRange && (item as TextRange).Text != string.Empty && CurrentItem.c_PE4 == TabStopAlignment.B && alignment == null) {
+			if (item is TextRange && (item as TextRange).Text != string.Empty && CurrentItem.TabAlignment == TabStopAlignment.B && alignment == null) {
 				isCentered = true;
 			}
 
@@ -322,7 +322,7 @@ namespace ComponentPro.Word
 			}
 
             Spacings margins = item.c_N2A.c_WJ2;
-			RectangleF content = CurrentItem.c_XON;
+			RectangleF content = CurrentItem.Bounds;
 
 			// Adjust the content bounds to get the margins
             content.X -= (float)margins.c_YBG;
@@ -389,7 +389,7 @@ namespace ComponentPro.Word
 					break;
 				case LayoutState.B:
 					c_KF5(component);
-					layoutResult.c_BPZ = "Splitted";
+					layoutResult.Text = "Splitted";
 					break;
 				case LayoutState.C:
 					c_RF5(component);
@@ -416,11 +416,11 @@ namespace ComponentPro.Word
 		protected void c_QF5(ElementLayouter component)
 		{
 			// This is appended first because c_SF5 and TryRestartLine read the last child.
-			layoutResult.c_MJ2.Add(CurrentItem);
+			layoutResult.Children.Add(CurrentItem);
 
-			// The anchor is skipped only for non-empty text with c_PE4 equal to C and no TabStopLayoutInfo
+			// The anchor is skipped only for non-empty text with TabAlignment equal to C and no TabStopLayoutInfo
 			// format.
-			if ((CurrentItem.c_P9M is TextRange && (CurrentItem.c_P9M as TextRange).Text != string.Empty && CurrentItem.c_PE4 == TabStopAlignment.C && !(CurrentItem.c_P9M.c_N2A is TabStopLayoutInfo)) == false) {
+			if ((CurrentItem.Widget is TextRange && (CurrentItem.Widget as TextRange).Text != string.Empty && CurrentItem.TabAlignment == TabStopAlignment.C && !(CurrentItem.Widget.c_N2A is TabStopLayoutInfo)) == false) {
 				c_GA5();
 			}
 			UpdateLayoutSize(component);
@@ -433,23 +433,23 @@ namespace ComponentPro.Word
 		private void UpdateLayoutSize(ElementLayouter component)
 		{
 			float lineSpacing = 0f;
-            RectangleF bounds = layoutResult.c_XON;
+            RectangleF bounds = layoutResult.Bounds;
 			// When c_JE5 is set, the component's extra width and height are ignored.
 			double extraWidth = c_JE5 ? 0 : component.c_OE5;
 			double extraHeight = c_JE5 ? 0.0f : component.c_PE5;
 
 			c_WF5();
 
-			if (component.c_P9M is Paragraph) {
-				Paragraph paragraph = component.c_P9M as Paragraph;
+			if (component.Widget is Paragraph) {
+				Paragraph paragraph = component.Widget as Paragraph;
 				lineSpacing = GetLineSpacing(paragraph);
 				// An empty cell paragraph still needs at least one space's height, or it would
 				// collapse. c_EF4 also counts bookmarks, field marks and blank text as empty.
 				if (paragraph.IsInCell && paragraph.Text == string.Empty) {
 					if (c_EF4() == true) {
 						float height = c_J0A.c_GF3(" ", paragraph.ParagraphBreakFormat.Font, null).Height;
-						if (height > CurrentItem.c_XON.Height) {
-							CurrentItem.c_XON = new RectangleF(CurrentItem.c_XON.Location, new SizeF(CurrentItem.c_XON.Width, height));
+						if (height > CurrentItem.Bounds.Height) {
+							CurrentItem.Bounds = new RectangleF(CurrentItem.Bounds.Location, new SizeF(CurrentItem.Bounds.Width, height));
 						}
 
 						if (paragraph.Owner != null && paragraph.Owner is TableCell) {
@@ -457,20 +457,20 @@ namespace ComponentPro.Word
 								// For the cell's last paragraph, the height from the cell's own
 								// font replaces the measured one, even if it is smaller.
 								height = c_J0A.c_GF3(" ", (paragraph.Owner as TableCell).c_FLW.Font, null).Height;
-								CurrentItem.c_XON = new RectangleF(CurrentItem.c_XON.Location, new SizeF(CurrentItem.c_XON.Width, height));
+								CurrentItem.Bounds = new RectangleF(CurrentItem.Bounds.Location, new SizeF(CurrentItem.Bounds.Width, height));
 							}
 						}
 					}
 				}
-			} else if (component.c_P9M is TextRange) {
-				TextRange textRange = component.c_P9M as TextRange;
+			} else if (component.Widget is TextRange) {
+				TextRange textRange = component.Widget as TextRange;
 				if (textRange.Owner != null) {
                     Paragraph ownerParagraph = textRange.Owner as Paragraph;
 					lineSpacing = GetLineSpacing(ownerParagraph);
 				}
 			}
 
-            RectangleF itemBounds = CurrentItem.c_XON;
+            RectangleF itemBounds = CurrentItem.Bounds;
 			// The right edge only ever grows.
 			double right = Math.Max(itemBounds.Right + extraWidth, bounds.Right);
 			double bottom = 0.0;
@@ -479,7 +479,7 @@ namespace ComponentPro.Word
 			// the bottom unchanged apart from the extra height.
 			if (bounds.Bottom > itemBounds.Bottom && bounds.X < itemBounds.X) {
 				bottom = Math.Max(itemBounds.Bottom + extraHeight, bounds.Bottom);
-			} else if (this.c_N2A.c_MK2 != 0 && lineSpacing > bounds.Height && !component.c_P9M.c_N2A.c_RP2) {
+			} else if (this.c_N2A.c_MK2 != 0 && lineSpacing > bounds.Height && !component.Widget.c_N2A.c_RP2) {
 				bottom = Math.Max(itemBounds.Bottom + extraHeight, bounds.Bottom + lineSpacing);
 			}
 			else if (lineSpacing > bounds.Height) {
@@ -491,8 +491,8 @@ namespace ComponentPro.Word
 
             var size = new SizeF((float)(right - bounds.Left), (float)(bottom - bounds.Top));
 
-			if (component.c_P9M is Paragraph) {
-                Paragraph borderedParagraph = component.c_P9M as Paragraph;
+			if (component.Widget is Paragraph) {
+                Paragraph borderedParagraph = component.Widget as Paragraph;
                 var paragraphStyle = borderedParagraph.GetStyle();
 
 				// A border on the paragraph, its style or the style's base style makes the item
@@ -504,8 +504,8 @@ namespace ComponentPro.Word
 			}
 
 			// Set height in some cases
-			if (component.c_P9M is Picture) {
-                var picture = component.c_P9M as Picture;
+			if (component.Widget is Picture) {
+                var picture = component.Widget as Picture;
 				if ((picture.TextWrappingStyle != TextWrappingStyle.Inline) && picture.TextWrappingStyle != TextWrappingStyle.Behind && picture.TextWrappingStyle != TextWrappingStyle.InFrontOfText) {
 					// This changes the document item itself: wrapped pictures inside a header or
 					// footer become InFrontOfText.
@@ -522,20 +522,20 @@ namespace ComponentPro.Word
 					// A lone picture in an empty area gets the height of one space in the
 					// paragraph style's font. Otherwise the area keeps its current height, so the
 					// picture adds none.
-					if (pictureParagraph != null && pictureParagraph.ChildNodes.Count == 1 && layoutResult.c_XON.Height == 0) {
+					if (pictureParagraph != null && pictureParagraph.ChildNodes.Count == 1 && layoutResult.Bounds.Height == 0) {
                         var style = pictureParagraph.GetStyle();
 						if (style != null) {
 							size.Height = c_J0A.c_GF3(" ", style.CharacterFormat.Font, null).Height;
 						}
 					}
 					else {
-						RectangleF layoutBounds = layoutResult.c_XON;
+						RectangleF layoutBounds = layoutResult.Bounds;
 						size.Height = layoutBounds.Height;
 					}
 				}
 
 				if ((picture.TextWrappingStyle != TextWrappingStyle.Inline)) {
-					PictureBounds.Add(CurrentItem.c_XON);		// Save the page position
+					PictureBounds.Add(CurrentItem.Bounds);		// Save the page position
 					PictureWrappingStyles.Add(picture.TextWrappingStyle);
 				}
 
@@ -556,37 +556,37 @@ namespace ComponentPro.Word
 			// not this one.
 			c_AF5 = bottom;
 
-			if (component.c_P9M is Table) {
-                var table = component.c_P9M as Table;
+			if (component.Widget is Table) {
+                var table = component.Widget as Table;
 				if (table.IsTextBoxTable) {
 					if (table.SourceTextBoxFormat.TextWrappingStyle != TextWrappingStyle.Inline) {
 						// Store the anchor position
-						PictureBounds.Add(CurrentItem.c_XON);
-						PictureWrappingStyles.Add((CurrentItem.c_P9M as Table).SourceTextBoxFormat.TextWrappingStyle);
+						PictureBounds.Add(CurrentItem.Bounds);
+						PictureWrappingStyles.Add((CurrentItem.Widget as Table).SourceTextBoxFormat.TextWrappingStyle);
 
-						if (layoutResult.c_P9M is Paragraph) {
-							Paragraph masterParagraph = layoutResult.c_P9M as Paragraph;
+						if (layoutResult.Widget is Paragraph) {
+							Paragraph masterParagraph = layoutResult.Widget as Paragraph;
 
-							if (masterParagraph != null && layoutResult.c_XON.Height == 0 && masterParagraph.Text == string.Empty) {
+							if (masterParagraph != null && layoutResult.Bounds.Height == 0 && masterParagraph.Text == string.Empty) {
                                 var style = masterParagraph.GetStyle();
 								if (style != null) {
 									size.Height = c_J0A.c_GF3(" ", style.CharacterFormat.Font, null).Height;
 								}
 							} else {
-								size.Height = layoutResult.c_XON.Height;														
+								size.Height = layoutResult.Bounds.Height;														
 							}
 						} else {
-							size.Height = layoutResult.c_XON.Height;
+							size.Height = layoutResult.Bounds.Height;
 						}
 					}
-				} else if ((component.c_P9M as ITableWidget).c_FZA.c_XL2) {
-					PictureBounds.Add(CurrentItem.c_XON);				// Save the page position
+				} else if ((component.Widget as ITableWidget).c_FZA.c_XL2) {
+					PictureBounds.Add(CurrentItem.Bounds);				// Save the page position
 					PictureWrappingStyles.Add(TextWrappingStyle.Square);
 				}
 			}
 
 			// The area keeps its location; only its size changes.
-			layoutResult.c_XON = new RectangleF(bounds.Location, size);
+			layoutResult.Bounds = new RectangleF(bounds.Location, size);
 		}
 
 		private float GetLineSpacing(Paragraph paragraph)
@@ -607,10 +607,10 @@ namespace ComponentPro.Word
 		internal bool c_EF4()
 		{
 
-			if (CurrentItem.c_P9M != null && CurrentItem.c_MJ2.Count > 0) {
-				for (int i = 0; i < CurrentItem.c_MJ2.Count; i++) {
-					if (!(CurrentItem.c_MJ2[i].c_P9M is BookmarkStart) && !(CurrentItem.c_MJ2[i].c_P9M is BookmarkEnd) && !(CurrentItem.c_MJ2[i].c_P9M is FieldMark)) {
-						if (!((CurrentItem.c_MJ2[i].c_P9M is TextRange && (CurrentItem.c_MJ2[i].c_P9M as TextRange).Text.Trim() == string.Empty))) {
+			if (CurrentItem.Widget != null && CurrentItem.Children.Count > 0) {
+				for (int i = 0; i < CurrentItem.Children.Count; i++) {
+					if (!(CurrentItem.Children[i].Widget is BookmarkStart) && !(CurrentItem.Children[i].Widget is BookmarkEnd) && !(CurrentItem.Children[i].Widget is FieldMark)) {
+						if (!((CurrentItem.Children[i].Widget is TextRange && (CurrentItem.Children[i].Widget as TextRange).Text.Trim() == string.Empty))) {
 							return false;
 						}
 					}
@@ -627,14 +627,14 @@ namespace ComponentPro.Word
 		/// <returns></returns>
 		private bool TryRestartLine()
 		{
-			if (layoutResult.c_MJ2.Count > 0) {
-                var item = layoutResult.c_MJ2[layoutResult.c_MJ2.Count - 1].c_P9M;
+			if (layoutResult.Children.Count > 0) {
+                var item = layoutResult.Children[layoutResult.Children.Count - 1].Widget;
 				LineLayoutInfo lineFormat = item.c_N2A as LineLayoutInfo;
 				// This applies only once the end of the run has been reached (PageEndLaidOut). The last
 				// laid-out child is dropped and the index steps back, so that item is laid out
 				// again on the continuation.
 				if (lineFormat != null && lineFormat.c_KK2 && (PageEndLaidOut == true)) {
-					layoutResult.c_MJ2.RemoveAt(layoutResult.c_MJ2.Count - 1);
+					layoutResult.Children.RemoveAt(layoutResult.Children.Count - 1);
 					CurrentIndex--;
 
 					if (lineFormat.c_X3N < 0) {

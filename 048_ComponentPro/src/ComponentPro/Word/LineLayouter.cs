@@ -27,25 +27,25 @@ namespace ComponentPro.Word
             }
             // A non-list split continuation that is not a sub-widget is shifted by c_X3N, and its
             // width is reduced to match.
-            if (layoutResult.c_MJ2.Count == 0 && Splitted && !(childWidget.c_P9M is SplitContainerRest) && lineInfo.c_ZAY < 0)
+            if (layoutResult.Children.Count == 0 && Splitted && !(childWidget.Widget is SplitContainerRest) && lineInfo.c_ZAY < 0)
             {
                 bounds.X += lineInfo.c_X3N;
                 bounds.Width -= lineInfo.c_X3N;
             }
-            if (layoutResult.c_MJ2.Count == 0 && lineInfo.c_ZAY<0)
+            if (layoutResult.Children.Count == 0 && lineInfo.c_ZAY<0)
             {
                 bounds.X += lineInfo.c_ZJ2;
                 bounds.Width -= lineInfo.c_ZJ2;
             }
             // For a sub-widget, the c_ZJ2 offset applies only when its paragraph has a current
             // list level.
-            if (layoutResult.c_MJ2.Count == 0 && lineInfo.c_ZAY != -1)
+            if (layoutResult.Children.Count == 0 && lineInfo.c_ZAY != -1)
             {
-                if (layoutResult.c_P9M is SplitContainerRest)
+                if (layoutResult.Widget is SplitContainerRest)
                 {
-                    if ((layoutResult.c_P9M as SplitContainerRest).Container is Paragraph)
+                    if ((layoutResult.Widget as SplitContainerRest).Container is Paragraph)
                     {
-                        Paragraph para = (layoutResult.c_P9M as SplitContainerRest).Container as Paragraph;
+                        Paragraph para = (layoutResult.Widget as SplitContainerRest).Container as Paragraph;
                         if (para.ListFormat != null && para.ListFormat.CurrentListLevel != null)
                             bounds.X += lineInfo.c_ZJ2;
                     }
@@ -56,15 +56,15 @@ namespace ComponentPro.Word
             // If a sub-widget starts right after a text-wrapping break, it is indented by c_X3N.
             // The node is found by counting back from the paragraph end by the number of children
             // the sub-widget holds.
-            if (layoutResult.c_MJ2.Count == 0 && childWidget.c_P9M is SplitContainerRest && (childWidget.c_P9M as SplitContainerRest).Container is Paragraph)
+            if (layoutResult.Children.Count == 0 && childWidget.Widget is SplitContainerRest && (childWidget.Widget as SplitContainerRest).Container is Paragraph)
             {
-                Paragraph para = (childWidget.c_P9M as SplitContainerRest).Container as Paragraph;
+                Paragraph para = (childWidget.Widget as SplitContainerRest).Container as Paragraph;
                 int cn = para.ChildNodes.Count;
-                if (cn != (childWidget.c_P9M as SplitContainerRest).Count)
+                if (cn != (childWidget.Widget as SplitContainerRest).Count)
                 {
-                    if (para.ChildNodes[cn-1-(childWidget.c_P9M as SplitContainerRest).Count].NodeType.ToString() == "Break")
+                    if (para.ChildNodes[cn-1-(childWidget.Widget as SplitContainerRest).Count].NodeType.ToString() == "Break")
                     {
-                        Node nd = para.ChildNodes[cn-1-(childWidget.c_P9M as SplitContainerRest).Count];
+                        Node nd = para.ChildNodes[cn-1-(childWidget.Widget as SplitContainerRest).Count];
                         Break b = nd as Break;
                         if (b.BreakType == BreakType.TextWrapping)
                         {
@@ -139,8 +139,8 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_GA5()
         {
-            RectangleF lineBounds = this.CurrentItem.c_XON;
-            lineBounds.Height -= (float)this.CurrentItem.c_P9M.c_N2A.c_WJ2.c_O5L;
+            RectangleF lineBounds = this.CurrentItem.Bounds;
+            lineBounds.Height -= (float)this.CurrentItem.Widget.c_N2A.c_WJ2.c_O5L;
             layoutArea.c_NA5((double)lineBounds.Bottom);
         }
         /// <summary>
@@ -153,38 +153,38 @@ namespace ComponentPro.Word
         {
             this.CurrentItem.AlignBaselines(this.c_J0A);
             bool isJustified = false;
-            LineLayoutInfo lineInfo = this.CurrentItem.c_P9M.c_N2A as LineLayoutInfo;
+            LineLayoutInfo lineInfo = this.CurrentItem.Widget.c_N2A as LineLayoutInfo;
 
             LineAlignment alignment = (LineAlignment)(lineInfo != null ? (int)lineInfo.c_LK2 : 0);
             double lineSpace = 0;
             float maxRight = 0;
             // With several children, the last matching inline table, picture or text-like item
             // sets the right edge. An item with negative width contributes its Left edge instead.
-            if (this.CurrentItem.c_MJ2.Count > 1)
+            if (this.CurrentItem.Children.Count > 1)
             {
-                for (int i = 0; i < this.CurrentItem.c_MJ2.Count; i++)
+                for (int i = 0; i < this.CurrentItem.Children.Count; i++)
                 {
-                    if (this.CurrentItem.c_MJ2[i].c_P9M is Table && (this.CurrentItem.c_MJ2[i].c_P9M as Table).IsTextBoxTable && ((this.CurrentItem.c_MJ2[i].c_P9M as Table).SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.Inline))
+                    if (this.CurrentItem.Children[i].Widget is Table && (this.CurrentItem.Children[i].Widget as Table).IsTextBoxTable && ((this.CurrentItem.Children[i].Widget as Table).SourceTextBoxFormat.TextWrappingStyle == TextWrappingStyle.Inline))
                     {
-                        RectangleF tableBounds = this.CurrentItem.c_MJ2[i].c_XON;
+                        RectangleF tableBounds = this.CurrentItem.Children[i].Bounds;
                         maxRight = tableBounds.Right;
                     }
-                    if (this.CurrentItem.c_MJ2[i].c_P9M is Picture && ((this.CurrentItem.c_MJ2[i].c_P9M as Picture).TextWrappingStyle == TextWrappingStyle.Inline))
+                    if (this.CurrentItem.Children[i].Widget is Picture && ((this.CurrentItem.Children[i].Widget as Picture).TextWrappingStyle == TextWrappingStyle.Inline))
                     {
-                        RectangleF pictureBounds = this.CurrentItem.c_MJ2[i].c_XON;
+                        RectangleF pictureBounds = this.CurrentItem.Children[i].Bounds;
                         maxRight = pictureBounds.Right;
                     }
-                    if (this.CurrentItem.c_MJ2[i].c_P9M is TextRange || this.CurrentItem.c_MJ2[i].c_P9M is TextWidgetPiece || this.CurrentItem.c_MJ2[i].c_P9M is OleObject)
+                    if (this.CurrentItem.Children[i].Widget is TextRange || this.CurrentItem.Children[i].Widget is TextWidgetPiece || this.CurrentItem.Children[i].Widget is OleObject)
                     {
-                        RectangleF itemBounds = this.CurrentItem.c_MJ2[i].c_XON;
+                        RectangleF itemBounds = this.CurrentItem.Children[i].Bounds;
                         if (itemBounds.Width < 0)
                         {
-                            RectangleF leftBounds = this.CurrentItem.c_MJ2[i].c_XON;
+                            RectangleF leftBounds = this.CurrentItem.Children[i].Bounds;
                             maxRight = leftBounds.Left;
                         }
                         else
                         {
-                            RectangleF rightBounds = this.CurrentItem.c_MJ2[i].c_XON;
+                            RectangleF rightBounds = this.CurrentItem.Children[i].Bounds;
                             maxRight = rightBounds.Right;
                         }
                     }
@@ -195,7 +195,7 @@ namespace ComponentPro.Word
             else
             {
                 RectangleF clientArea = layoutArea.FreeArea;
-                lineSpace = clientArea.Right - CurrentItem.c_XON.Right - lineInfo.c_WJ2.c_ZBG;
+                lineSpace = clientArea.Right - CurrentItem.Bounds.Right - lineInfo.c_WJ2.c_ZBG;
             }
             if (lineSpace < 0)
             {
@@ -204,9 +204,9 @@ namespace ComponentPro.Word
             // The justified flag is set only for non-empty paragraph lines not tagged "Splitted".
             // While the flag is set, the switch below is skipped, so D is distributed only on
             // other lines.
-            if (this.CurrentItem.c_P9M is Paragraph && CurrentItem.c_BPZ != "Splitted" && this.CurrentItem.c_MJ2.Count > 0 || this.CurrentItem.c_P9M is SplitContainerRest && (this.CurrentItem.c_P9M as SplitContainerRest).Container is Paragraph && CurrentItem.c_BPZ != "Splitted" && this.CurrentItem.c_MJ2.Count > 0)
+            if (this.CurrentItem.Widget is Paragraph && CurrentItem.Text != "Splitted" && this.CurrentItem.Children.Count > 0 || this.CurrentItem.Widget is SplitContainerRest && (this.CurrentItem.Widget as SplitContainerRest).Container is Paragraph && CurrentItem.Text != "Splitted" && this.CurrentItem.Children.Count > 0)
             {
-                if (this.CurrentItem.c_MJ2.Count > 0)
+                if (this.CurrentItem.Children.Count > 0)
                 {
                     if (alignment == LineAlignment.D)
                     {
@@ -215,7 +215,7 @@ namespace ComponentPro.Word
                 }
             }
             // Table-of-contents paragraphs keep their layout as placed and get no alignment shift.
-            if (!(this.CurrentItem.c_P9M is Paragraph && c_RF4(this.CurrentItem.c_P9M as Paragraph)))
+            if (!(this.CurrentItem.Widget is Paragraph && c_RF4(this.CurrentItem.Widget as Paragraph)))
             {
                 if (!isJustified)
                 {
@@ -231,12 +231,12 @@ namespace ComponentPro.Word
                         case LineAlignment.D:
                         case LineAlignment.E:
                             this.CurrentItem.Justify(this.c_J0A, lineSpace);
-                            for (int i = 0; i < this.CurrentItem.c_MJ2.Count; i++)
+                            for (int i = 0; i < this.CurrentItem.Children.Count; i++)
                             {
-                                this.CurrentItem.c_MJ2[i].c_KE4 = alignment;
-                                this.CurrentItem.c_MJ2[i].c_XON = new RectangleF(this.CurrentItem.c_MJ2[i].c_XON.X, this.CurrentItem.c_MJ2[i].c_XON.Y, this.CurrentItem.c_MJ2[i].c_XON.Width, this.CurrentItem.c_MJ2[i].c_XON.Height);
-                                if (i < this.CurrentItem.c_MJ2.Count - 1)
-                                    this.CurrentItem.c_MJ2[i + 1].c_XON = new RectangleF(this.CurrentItem.c_MJ2[i + 1].c_XON.Location.X, this.CurrentItem.c_MJ2[i + 1].c_XON.Location.Y, this.CurrentItem.c_MJ2[i + 1].c_XON.Width, this.CurrentItem.c_MJ2[i + 1].c_XON.Height);
+                                this.CurrentItem.Children[i].c_KE4 = alignment;
+                                this.CurrentItem.Children[i].Bounds = new RectangleF(this.CurrentItem.Children[i].Bounds.X, this.CurrentItem.Children[i].Bounds.Y, this.CurrentItem.Children[i].Bounds.Width, this.CurrentItem.Children[i].Bounds.Height);
+                                if (i < this.CurrentItem.Children.Count - 1)
+                                    this.CurrentItem.Children[i + 1].Bounds = new RectangleF(this.CurrentItem.Children[i + 1].Bounds.Location.X, this.CurrentItem.Children[i + 1].Bounds.Location.Y, this.CurrentItem.Children[i + 1].Bounds.Width, this.CurrentItem.Children[i + 1].Bounds.Height);
 
                             }
                             break;
@@ -277,14 +277,14 @@ namespace ComponentPro.Word
         {
             LineLayoutInfo lineInfo = this.c_N2A as LineLayoutInfo;
             Paragraph para = null;
-            if (CurrentItem.c_P9M is Paragraph)
+            if (CurrentItem.Widget is Paragraph)
             {
-                para = CurrentItem.c_P9M as Paragraph;
+                para = CurrentItem.Widget as Paragraph;
 
             }
-            else if (CurrentItem.c_P9M is SplitContainerRest)
+            else if (CurrentItem.Widget is SplitContainerRest)
             {
-                SplitContainerRest sub = CurrentItem.c_P9M as SplitContainerRest;
+                SplitContainerRest sub = CurrentItem.Widget as SplitContainerRest;
                 if (sub.Container is Paragraph)
                 {
                     para = sub.Container as Paragraph;
@@ -360,7 +360,7 @@ namespace ComponentPro.Word
                         = entry.Value.ToLower().Replace(" ", "");
                     if (headingStyle == styleName)
                     {
-                        if (this.layoutResult.c_XON.Width > 0)
+                        if (this.layoutResult.Bounds.Width > 0)
                         {
                             this.layoutOwner.c_PC5(this.layoutResult);
                         }

@@ -81,9 +81,9 @@ namespace ComponentPro.Word
                 // The watermark spans from the top of Lines[2] down to the top of Lines[1], at the
                 // client width of the page.
                 renderer.c_MH4(section.Document.Watermark, new System.Drawing.RectangleF(
-                    lines[2].c_XON.X, lines[2].c_XON.Y,
+                    lines[2].Bounds.X, lines[2].Bounds.Y,
                     Setup.ClientWidth,
-                    lines[1].c_XON.Y - lines[2].c_XON.Y));
+                    lines[1].Bounds.Y - lines[2].Bounds.Y));
             }
 
             for (int index = 0; index < lines.Count; index++)
@@ -185,11 +185,11 @@ namespace ComponentPro.Word
             // distance; for example 14 + 36 = 50, so the body top becomes Max(72, 50) = 72 with a
             // 72 top margin.
             float headerTop = !headersFooters.IsEmpty ?
-                lines[0].c_XON.Height +
+                lines[0].Bounds.Height +
                 (pageSetup.HeaderDistance != -0.05f ?
                 pageSetup.HeaderDistance : 36.0f) : 0.0f;
             float footerBottom = !headersFooters.IsEmpty ?
-                lines[1].c_XON.Height +
+                lines[1].Bounds.Height +
                 (pageSetup.FooterDistance != -0.05f ?
                 pageSetup.FooterDistance : 36.0f) : 0.0f;
 

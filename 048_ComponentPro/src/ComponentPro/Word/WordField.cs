@@ -1135,20 +1135,20 @@ namespace ComponentPro.Word
 
                 case FieldType.FieldPage:
                     WordField pf = this;
-                    helper.c_ZJP(drawInfo.c_BPZ, pf.CharacterFormat, pf.OwnerParagraph.ParagraphFormat, drawInfo.c_XON);
+                    helper.c_ZJP(drawInfo.Text, pf.CharacterFormat, pf.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
                 case FieldType.FieldDocVariable:
                     WordField df = this;
                     // The variable's current value is put into drawInfo before drawing, so it is
                     // read again on every draw.
-                    drawInfo.c_BPZ = Document.Variables[df.FieldValue];
-                    helper.c_ZJP(drawInfo.c_BPZ, df.CharacterFormat, df.OwnerParagraph.ParagraphFormat, drawInfo.c_XON);
+                    drawInfo.Text = Document.Variables[df.FieldValue];
+                    helper.c_ZJP(drawInfo.Text, df.CharacterFormat, df.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
                 case FieldType.FieldNumPages:
                     WordField nmf = this;
                     TextRange wordText = this;
-                    RectangleF r = new RectangleF(drawInfo.c_XON.Location, helper.c_GF3(wordText.Text, wordText.CharacterFormat.Font, null));
-                    helper.c_ZJP(wordText.Text, nmf.CharacterFormat, nmf.OwnerParagraph.ParagraphFormat, drawInfo.c_XON);
+                    RectangleF r = new RectangleF(drawInfo.Bounds.Location, helper.c_GF3(wordText.Text, wordText.CharacterFormat.Font, null));
+                    helper.c_ZJP(wordText.Text, nmf.CharacterFormat, nmf.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
             }
         }
