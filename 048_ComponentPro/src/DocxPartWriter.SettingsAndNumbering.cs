@@ -22,7 +22,7 @@ internal partial class DocxPartWriter
         StartPart(stream);
 
         c_VGR.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/custom-properties");
-        c_VGR.WriteAttributeString(c_T8Z, "vt", null,
+        c_VGR.WriteAttributeString(XmlnsPrefix, "vt", null,
             "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
 
 
@@ -123,19 +123,19 @@ internal partial class DocxPartWriter
 
         // The root and its namespace declarations are written even when properties is null, so the
         // part is always well formed.
-        c_VGR.WriteStartElement(c_Q8Z, "coreProperties",
+        c_VGR.WriteStartElement(CpPrefix, "coreProperties",
                    "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
-        c_VGR.WriteAttributeString(c_T8Z, c_Q8Z, null,
+        c_VGR.WriteAttributeString(XmlnsPrefix, CpPrefix, null,
                     "http://schemas.openxmlformats.org/package/2006/metadata/core-properties");
-        c_VGR.WriteAttributeString(c_T8Z, c_P8Z, null, "http://purl.org/dc/elements/1.1/");
-        c_VGR.WriteAttributeString(c_T8Z, c_R8Z, null, "http://purl.org/dc/terms/");
-        c_VGR.WriteAttributeString(c_T8Z, "dcmitype", null, "http://purl.org/dc/dcmitype/");
-        c_VGR.WriteAttributeString(c_T8Z, c_S8Z, null, "http://www.w3.org/2001/XMLSchema-instance");
+        c_VGR.WriteAttributeString(XmlnsPrefix, DcPrefix, null, "http://purl.org/dc/elements/1.1/");
+        c_VGR.WriteAttributeString(XmlnsPrefix, DctermsPrefix, null, "http://purl.org/dc/terms/");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "dcmitype", null, "http://purl.org/dc/dcmitype/");
+        c_VGR.WriteAttributeString(XmlnsPrefix, XsiPrefix, null, "http://www.w3.org/2001/XMLSchema-instance");
         if (properties != null)
         {
             if (properties.Title != null)
             {
-                c_VGR.WriteStartElement(c_P8Z, "title", "http://purl.org/dc/elements/1.1/");
+                c_VGR.WriteStartElement(DcPrefix, "title", "http://purl.org/dc/elements/1.1/");
                 c_VGR.WriteString(properties.Title);
                 c_VGR.WriteEndElement();
             }
@@ -143,7 +143,7 @@ internal partial class DocxPartWriter
 
             if (properties.Subject != null)
             {
-                c_VGR.WriteStartElement(c_P8Z, "subject", "http://purl.org/dc/elements/1.1/");
+                c_VGR.WriteStartElement(DcPrefix, "subject", "http://purl.org/dc/elements/1.1/");
                 c_VGR.WriteString(properties.Subject);
                 c_VGR.WriteEndElement();
             }
@@ -151,7 +151,7 @@ internal partial class DocxPartWriter
 
             if (properties.Author != null)
             {
-                c_VGR.WriteStartElement(c_P8Z, "creator", "http://purl.org/dc/elements/1.1/");
+                c_VGR.WriteStartElement(DcPrefix, "creator", "http://purl.org/dc/elements/1.1/");
                 c_VGR.WriteString(properties.Author);
                 c_VGR.WriteEndElement();
             }
@@ -167,7 +167,7 @@ internal partial class DocxPartWriter
 
             if (properties.Comments != null)
             {
-                c_VGR.WriteStartElement(c_P8Z, "description", "http://purl.org/dc/elements/1.1/");
+                c_VGR.WriteStartElement(DcPrefix, "description", "http://purl.org/dc/elements/1.1/");
                 c_VGR.WriteString(properties.Comments);
                 c_VGR.WriteEndElement();
             }
@@ -206,8 +206,8 @@ internal partial class DocxPartWriter
             // at this comparison. Otherwise the value is written in UTC.
             if (properties.CreateDate != DateTime.Now)
             {
-                c_VGR.WriteStartElement(c_R8Z, "created", "http://purl.org/dc/terms/");
-                c_VGR.WriteAttributeString(c_S8Z, "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
+                c_VGR.WriteStartElement(DctermsPrefix, "created", "http://purl.org/dc/terms/");
+                c_VGR.WriteAttributeString(XsiPrefix, "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
                 date = null;
                 date = XmlConvert.ToString(properties.CreateDate, XmlDateTimeSerializationMode.Utc);
                 c_VGR.WriteString(date);
@@ -218,8 +218,8 @@ internal partial class DocxPartWriter
             // comparison.
             if (properties.LastSaveDate != DateTime.Now)
             {
-                c_VGR.WriteStartElement(c_R8Z, "modified", "http://purl.org/dc/terms/");
-                c_VGR.WriteAttributeString(c_S8Z, "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
+                c_VGR.WriteStartElement(DctermsPrefix, "modified", "http://purl.org/dc/terms/");
+                c_VGR.WriteAttributeString(XsiPrefix, "type", "http://www.w3.org/2001/XMLSchema-instance", "dcterms:W3CDTF");
                 date = XmlConvert.ToString(properties.LastSaveDate, XmlDateTimeSerializationMode.Utc);
                 c_VGR.WriteString(date);
                 c_VGR.WriteEndElement();
@@ -449,14 +449,14 @@ internal partial class DocxPartWriter
             c_VGR.WriteStartElement("footnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_JE0();
             // Ids 0 and 1 are always written first. Each note node then gets a fresh id from
-            // c_RNZ, in node order.
+            // NextCounterId, in node order.
             WriteNoteEntry(true, 0);
             WriteNoteEntry(true, 1);
             if (c_U7Q.FootnoteNodes.Count > 0)
             {
                 for (int i = 0, s = c_U7Q.FootnoteNodes.Count; i < s; i++)
                 {
-                    int x = c_RNZ();
+                    int x = NextCounterId();
                     // The id is kept in c_WOY as well as written here, so the list and the
                     // settings entries stay in step.
                     c_WOY.Add(x);
@@ -471,14 +471,14 @@ internal partial class DocxPartWriter
             c_VGR.WriteStartElement("endnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_N9Y();
             // Endnotes follow the same rule as footnotes: ids 0 and 1 first, then one id from
-            // c_RNZ per node, recorded in c_XOY.
+            // NextCounterId per node, recorded in c_XOY.
             WriteNoteEntry(false, 0);
             WriteNoteEntry(false, 1);
             if (c_U7Q.EndnoteNodes.Count > 0)
             {
                 for (int i = 0, s = c_U7Q.EndnoteNodes.Count; i < s; i++)
                 {
-                    int x = c_RNZ();
+                    int x = NextCounterId();
                     c_XOY.Add(x);
                     WriteNoteEntry(false, x);
                 }
@@ -571,7 +571,7 @@ internal partial class DocxPartWriter
         StartPart(stream);
 
         c_VGR.WriteStartElement("w", "fonts", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
 
         foreach (string fontName in c_MLY)
         {
@@ -633,15 +633,15 @@ internal partial class DocxPartWriter
 
         // Start numbering
         c_VGR.WriteStartElement("w", "numbering", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-        c_VGR.WriteAttributeString(c_T8Z, "o", null, "urn:schemas-microsoft-com:office:office");
-        c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-        c_VGR.WriteAttributeString(c_T8Z, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-        c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
-        c_VGR.WriteAttributeString(c_T8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-        c_VGR.WriteAttributeString(c_T8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
-        c_VGR.WriteAttributeString(c_T8Z, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "o", null, "urn:schemas-microsoft-com:office:office");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "v", null, "urn:schemas-microsoft-com:vml");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "w10", null, "urn:schemas-microsoft-com:office:word");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
 
 
         // When there are no list styles the numbering part holds only its root element, even if

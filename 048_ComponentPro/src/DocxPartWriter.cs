@@ -154,16 +154,16 @@ internal partial class DocxPartWriter
         MemoryStream stream = new MemoryStream();
         StartPart(stream);
         c_VGR.WriteStartElement("w", "hdr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
-        c_VGR.WriteAttributeString(c_T8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
-        c_VGR.WriteAttributeString(c_T8Z, "o", null, "urn:schemas-microsoft-com:office:office");
-        c_VGR.WriteAttributeString(c_T8Z, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-        c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-        c_VGR.WriteAttributeString(c_T8Z, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-        c_VGR.WriteAttributeString(c_T8Z, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
-        c_VGR.WriteAttributeString(c_T8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
-        c_VGR.WriteAttributeString(c_T8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "v", null, "urn:schemas-microsoft-com:vml");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "w10", null, "urn:schemas-microsoft-com:office:word");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "o", null, "urn:schemas-microsoft-com:office:office");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
 
         if (document.Watermark.Type != WatermarkType.NoWatermark && header.c_MUW)
         {
@@ -275,16 +275,16 @@ internal partial class DocxPartWriter
         MemoryStream stream = new MemoryStream();
         StartPart(stream);
         c_VGR.WriteStartElement("w", "ftr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
-        c_VGR.WriteAttributeString(c_T8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
-        c_VGR.WriteAttributeString(c_T8Z, "o", null, "urn:schemas-microsoft-com:office:office");
-        c_VGR.WriteAttributeString(c_T8Z, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-        c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-        c_VGR.WriteAttributeString(c_T8Z, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-        c_VGR.WriteAttributeString(c_T8Z, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
-        c_VGR.WriteAttributeString(c_T8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
-        c_VGR.WriteAttributeString(c_T8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "v", null, "urn:schemas-microsoft-com:vml");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "w10", null, "urn:schemas-microsoft-com:office:word");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "o", null, "urn:schemas-microsoft-com:office:office");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
         WriteBodyItems(footer.c_FTD, true);
         c_VGR.WriteEndElement(); //end ftr
         c_VGR.Flush();
@@ -335,11 +335,11 @@ internal partial class DocxPartWriter
         c_VGR.WriteStartElement("textpath", "urn:schemas-microsoft-com:vml");
 
         builder.Remove(0, builder.Length);
-        builder.Append("font-family:" + c_V7Z);
-        // c_W7Z is removed from the font name and the text, so it cannot break the attribute value
-        // that wraps them in c_V7Z.
-        builder.Append(watermark.FontName.Replace(c_W7Z, string.Empty));
-        builder.Append(c_V7Z);
+        builder.Append("font-family:" + quote);
+        // nullChar is removed from the font name and the text, so it cannot break the attribute value
+        // that wraps them in quote.
+        builder.Append(watermark.FontName.Replace(nullChar, string.Empty));
+        builder.Append(quote);
         // Sizes 36 and 144 are both written as 2in; any other size is written in points, for
         // example 48 gives 48pt.
         if (watermark.Size == 36 || watermark.Size == 144)
@@ -353,7 +353,7 @@ internal partial class DocxPartWriter
             builder.Append("pt");
         }
         c_VGR.WriteAttributeString("style", builder.ToString());
-        c_VGR.WriteAttributeString("string", watermark.Text.Replace(c_W7Z, string.Empty));
+        c_VGR.WriteAttributeString("string", watermark.Text.Replace(nullChar, string.Empty));
         c_VGR.WriteEndElement();//end textpath
         c_VGR.WriteEndElement();//end shape
         c_VGR.WriteEndElement(); //end pict
@@ -378,7 +378,7 @@ internal partial class DocxPartWriter
         // header points at the same image id.
         if (c_ONY == "")
         {
-            c_ONY = c_UXZ();
+            c_ONY = NextRelationshipId();
         }
         c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", c_ONY);
 
@@ -622,7 +622,7 @@ internal partial class DocxPartWriter
 
     /// <summary>
     /// Writes the comment's reference run. It reuses an id already mapped for this comment's c_K7W,
-    /// or else takes a new one from c_RNZ. The comment is stored under that id so CreateCommentsStream can write
+    /// or else takes a new one from NextCounterId. The comment is stored under that id so CreateCommentsStream can write
     /// its body later. Setting c_ALY records that a comments part is needed.
     /// </summary>
     private void WriteCommentReference(Comment comment)
@@ -634,7 +634,7 @@ internal partial class DocxPartWriter
         }
         else
         {
-            id = c_RNZ().ToString();
+            id = NextCounterId().ToString();
         }
         c_ATW.Add(id, comment);
         c_ALY = true;
@@ -713,16 +713,16 @@ internal partial class DocxPartWriter
         StartPart(stream);
 
         c_VGR.WriteStartElement("w", "comments", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
-        c_VGR.WriteAttributeString(c_T8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
-        c_VGR.WriteAttributeString(c_T8Z, "o", null, "urn:schemas-microsoft-com:office:office");
-        c_VGR.WriteAttributeString(c_T8Z, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-        c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-        c_VGR.WriteAttributeString(c_T8Z, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-        c_VGR.WriteAttributeString(c_T8Z, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
-        c_VGR.WriteAttributeString(c_T8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-        c_VGR.WriteAttributeString(c_T8Z, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
-        c_VGR.WriteAttributeString(c_T8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "v", null, "urn:schemas-microsoft-com:vml");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "w10", null, "urn:schemas-microsoft-com:office:word");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "o", null, "urn:schemas-microsoft-com:office:office");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
 
         foreach (string commentId in c_ATW.Keys)
         {
@@ -773,7 +773,7 @@ internal partial class DocxPartWriter
         if (mark.Type == CommentMarkType.CommentBegin)
         {
             CommentIds.c_A7Y.Add(mark.c_N2W);
-            id = c_RNZ().ToString();
+            id = NextCounterId().ToString();
             c_KOY.Add(mark.c_N2W, id);
             WriteCommentRangeStart(id);
         }
@@ -796,7 +796,7 @@ internal partial class DocxPartWriter
         MemoryStream stream = new MemoryStream();
         StartPart(stream);
         c_VGR.WriteStartElement("Properties", "http://schemas.openxmlformats.org/officeDocument/2006/extended-properties");
-        c_VGR.WriteAttributeString(c_T8Z, "vt", null, "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
+        c_VGR.WriteAttributeString(XmlnsPrefix, "vt", null, "http://schemas.openxmlformats.org/officeDocument/2006/docPropsVTypes");
         if (properties != null)
         {
             if (properties.Template != null)

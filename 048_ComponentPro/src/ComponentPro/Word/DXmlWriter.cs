@@ -66,28 +66,28 @@ namespace ComponentPro.Word
             if (textRange.Text != string.Empty)
             {
                 string text = NormalizeLineBreaks(textRange.Text);
-                // The text is split at the first c_X7Z, which is the same character that
+                // The text is split at the first carriageReturn, which is the same character that
                 // NormalizeLineBreaks puts in place of CR/LF and LF. The part before it is written
                 // first.
-                int index = text.IndexOf(c_X7Z);
+                int index = text.IndexOf(carriageReturn);
                 if (index != -1)
                 {
                     string str = text.Substring(0, index);
                     WriteRunText(str, deleted);
                     // This records whether more runs follow in the paragraph, for use by code that
                     // handles the rest of the text.
-                    c_G8Z = (textRange.NextSibling == null ? false : true);
+                    runsFollowSplit = (textRange.NextSibling == null ? false : true);
                     string str2 = text.Substring(index);
                     if (str2.Length > 0 && c_CB0(textRange))
                     {
-                        c_F8Z = textRange;
+                        splitRun = textRange;
                         // The remaining text is kept with its normalized line breaks and stored in
-                        // c_F8Z, so it can be emitted later instead of here.
+                        // splitRun, so it can be emitted later instead of here.
                         textRange.Text = text;
                         return;
                     }
                     // Not split after its paragraph: the rest of the run is written here, its line breaks as breaks.
-                    WriteRunText(str2.Replace(c_X7Z, '\v'), deleted);
+                    WriteRunText(str2.Replace(carriageReturn, '\v'), deleted);
                 }
                 else
                 {
@@ -123,9 +123,9 @@ namespace ComponentPro.Word
             string value = null;
             if (fieldType == FieldType.FieldDocVariable)
             {
-                // c_V7Z is removed from the field value before the variable lookup, so the quoted
+                // quote is removed from the field value before the variable lookup, so the quoted
                 // and unquoted forms of a name find the same variable.
-                value = c_U7Q.Variables[c_XSW.FieldValue.Replace(c_V7Z, string.Empty)];
+                value = c_U7Q.Variables[c_XSW.FieldValue.Replace(quote, string.Empty)];
             }
             // If the variable lookup gives null, no text is written for the field result.
             if (value != null)
@@ -159,7 +159,7 @@ namespace ComponentPro.Word
             // "&" must be replaced first. If it came later, the ampersands inside "&quot;", "&gt;"
             // and "&lt;" would be escaped a second time.
             text = text.Replace("&", "&amp;");
-            text = text.Replace(c_V7Z, "&quot;");
+            text = text.Replace(quote, "&quot;");
             text = text.Replace(">", "&gt;");
             text = text.Replace("<", "&lt;");
 
@@ -287,8 +287,8 @@ namespace ComponentPro.Word
             char lineFeed = '\n';
             // Environment.NewLine is replaced before bare '\n'. Otherwise a CR/LF pair would leave
             // a stray '\r' in front of the break character.
-            text = text.Replace(Environment.NewLine, c_X7Z.ToString());
-            text = text.Replace(lineFeed, c_X7Z);
+            text = text.Replace(Environment.NewLine, carriageReturn.ToString());
+            text = text.Replace(lineFeed, carriageReturn);
             return text;
         }
         private string ReplaceControlChars(string text)
@@ -600,7 +600,7 @@ namespace ComponentPro.Word
             XmlAttribute attribute = fillEfects.c_R1Y.Attributes["id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships"];
             // A new relationship id is generated even when the preserved fill has no id attribute
             // or no image to rename.
-            string newRelation = c_UXZ();
+            string newRelation = NextRelationshipId();
             if (attribute != null && fillEfects.c_X5X != null)
             {
                 // The preserved fill's relationship id is rewritten so that it points to the image
@@ -628,7 +628,7 @@ namespace ComponentPro.Word
         {
             Node topParent = GetTopOwner(textBox);
             Background fillEfects = textBox.TextBoxFormat.FillEfects;
-            string newId = c_UXZ();
+            string newId = NextRelationshipId();
             Picture p = new Picture(textBox.Document);
             p.LoadImage(fillEfects.c_T0W);
             c_TQY(p);
@@ -755,7 +755,7 @@ namespace ComponentPro.Word
                             c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(background.Color));
                             c_VGR.WriteStartElement("background", "urn:schemas-microsoft-com:vml");
                             c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
-                            string newId = c_UXZ();
+                            string newId = NextRelationshipId();
                             c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", newId);
                             Picture picture = new Picture(background.Document);
                             picture.LoadImage(background.c_T0W);

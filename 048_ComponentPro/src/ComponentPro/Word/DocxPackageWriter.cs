@@ -494,7 +494,7 @@ namespace ComponentPro.Word
         /// </summary>
         private string NextRelationshipId()
         {
-            return partWriter.c_UXZ();
+            return partWriter.NextRelationshipId();
         }
 
         private void WriteExternalRelationships(MemoryStream stream, Dictionary<string, string> targets)

@@ -125,9 +125,9 @@ namespace ComponentPro.Word
 
                     if (a_section != null)
                     {
-                        // When the text contains the c_X7Z separator, sectPr is not written here.
+                        // When the text contains the carriageReturn separator, sectPr is not written here.
                         // The text is split and written by c_GB0 once this paragraph is closed.
-                        if (!a_text.Contains(c_X7Z.ToString()))
+                        if (!a_text.Contains(carriageReturn.ToString()))
                         {
                             this.WriteSectionProperties(a_section);
                         }
@@ -143,11 +143,11 @@ namespace ComponentPro.Word
 
             c_VGR.WriteEndElement();
 
-            // c_F8Z is cleared after use, so the split runs at most once for each pending run.
-            if (c_F8Z != null)
+            // splitRun is cleared after use, so the split runs at most once for each pending run.
+            if (splitRun != null)
             {
                 this.c_GB0();
-                c_F8Z = null;
+                splitRun = null;
             }
 
             // Column-break handling runs after the paragraph element is closed, because it may
@@ -171,7 +171,7 @@ namespace ComponentPro.Word
                     this.c_H9Z(section);
                 }
 
-                if (c_C8Z)
+                if (endnotesWritten)
                 {
                     this.c_J9Z(section);
                 }
@@ -209,27 +209,27 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// This splits the pending run c_F8Z at the c_X7Z separator. Everything before the first
+        /// This splits the pending run splitRun at the carriageReturn separator. Everything before the first
         /// separator stays in the run. Each later piece except the last is written at once as its
-        /// own paragraph. The last piece goes into a new paragraph held in c_H8Z. Writing the
-        /// separator as |, the text "a|b|c" writes "b" now, holds "c" in c_H8Z, and cuts the run's
+        /// own paragraph. The last piece goes into a new paragraph held in splitRunParagraph. Writing the
+        /// separator as |, the text "a|b|c" writes "b" now, holds "c" in splitRunParagraph, and cuts the run's
         /// text to "a|b".
         /// </summary>
         private void c_GB0()
         {
-            string a_text = c_F8Z.Text;
+            string a_text = splitRun.Text;
             // IndexOf returns -1 when the separator is missing, so the index becomes 0 and the
             // whole text is split.
-            int index = a_text.IndexOf(c_X7Z) + 1;
+            int index = a_text.IndexOf(carriageReturn) + 1;
 
             string s_end = a_text.Substring(index);
 
-            string[] e_string = s_end.Split(c_X7Z);
+            string[] e_string = s_end.Split(carriageReturn);
 
-            Paragraph a_paragraph = c_F8Z.OwnerParagraph;
+            Paragraph a_paragraph = splitRun.OwnerParagraph;
             Paragraph s_paragraph = a_paragraph.Clone() as Paragraph;
 
-            CharacterFormat a_format = c_F8Z.CharacterFormat;
+            CharacterFormat a_format = splitRun.CharacterFormat;
 
             // The clone keeps the source paragraph's break format for the paragraphs written in
             // between.
@@ -244,27 +244,27 @@ namespace ComponentPro.Word
                 {
                     // The held paragraph copies the format, style, break format and list format of
                     // the source paragraph, so it reads as a continuation.
-                    c_H8Z = new mod.Paragraph(a_paragraph.Document);
-                    c_H8Z.ParagraphFormat.c_MMW(a_paragraph.ParagraphFormat);
+                    splitRunParagraph = new mod.Paragraph(a_paragraph.Document);
+                    splitRunParagraph.ParagraphFormat.c_MMW(a_paragraph.ParagraphFormat);
 
                     if (a_paragraph.StyleName != null)
                     {
-                        c_H8Z.ApplyStyle(a_paragraph.StyleName);
+                        splitRunParagraph.ApplyStyle(a_paragraph.StyleName);
                     }
-                    c_H8Z.ParagraphBreakFormat.c_MMW(a_paragraph.ParagraphBreakFormat);
+                    splitRunParagraph.ParagraphBreakFormat.c_MMW(a_paragraph.ParagraphBreakFormat);
                     if (a_paragraph.ListFormat != null)
                     {
-                        c_H8Z.ListFormat.c_MMW(a_paragraph.ListFormat);
+                        splitRunParagraph.ListFormat.c_MMW(a_paragraph.ListFormat);
                     }
 
-                    TextRange a_range = c_F8Z.Clone() as TextRange;
+                    TextRange a_range = splitRun.Clone() as TextRange;
                     a_range.Text = txt;
-                    c_H8Z.Items.Add(a_range);
+                    splitRunParagraph.Items.Add(a_range);
 
                     // The run is truncated at the last separator, which drops the final piece now
-                    // held in c_H8Z.
-                    int last = a_text.LastIndexOf(c_X7Z.ToString());
-                    c_F8Z.Text = c_F8Z.Text.Substring(0, last);
+                    // held in splitRunParagraph.
+                    int last = a_text.LastIndexOf(carriageReturn.ToString());
+                    splitRun.Text = splitRun.Text.Substring(0, last);
                 }
                 else
                 {
@@ -281,7 +281,7 @@ namespace ComponentPro.Word
                     c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     this.c_MB0(a_format);
                     // A piece equal to the tab marker becomes a w:tab element, not literal text.
-                    if (txt == c_NQZ + "t")
+                    if (txt == backslash + "t")
                     {
                         c_VGR.WriteStartElement("tab", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                         c_VGR.WriteEndElement();
@@ -521,7 +521,7 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             this.c_MB0(a_range.CharacterFormat);
             // A text equal to the tab marker is written as w:tab.
-            if (a_range.Text == c_NQZ + "t")
+            if (a_range.Text == backslash + "t")
             {
                 c_VGR.WriteStartElement("tab", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_VGR.WriteEndElement();
@@ -688,13 +688,13 @@ namespace ComponentPro.Word
             switch (textFormat)
             {
                 case TextFormat.Uppercase:
-                    return c_NQZ + "* Upper";
+                    return backslash + "* Upper";
                 case TextFormat.Lowercase:
-                    return c_NQZ + "* Lower";
+                    return backslash + "* Lower";
                 case TextFormat.FirstCapital:
-                    return c_NQZ + "* FirstCap";
+                    return backslash + "* FirstCap";
                 case TextFormat.Titlecase:
-                    return c_NQZ + "* Caps";
+                    return backslash + "* Caps";
             }
             return string.Empty;
         }
@@ -855,7 +855,7 @@ namespace ComponentPro.Word
                     return;
                 }
                 c_VGR.WriteStartElement("hlinkClick", "http://schemas.openxmlformats.org/drawingml/2006/main");
-                c_VGR.WriteAttributeString(c_T8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+                c_VGR.WriteAttributeString(XmlnsPrefix, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
                 this.c_WC0(field);
                 c_VGR.WriteEndElement();
             }

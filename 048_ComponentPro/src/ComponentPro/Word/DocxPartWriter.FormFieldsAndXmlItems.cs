@@ -48,11 +48,11 @@ namespace ComponentPro.Word
 			switch (numberingFormat)
 			{
 				case ComponentPro.Word.NumberingFormat.Number:
-        			return this.c_NQZ + "* ARABIC";
+        			return this.backslash + "* ARABIC";
 				case ComponentPro.Word.NumberingFormat.Alphabetic:
-		        	return this.c_NQZ + "* ALPHABETIC";
+		        	return this.backslash + "* ALPHABETIC";
 				case ComponentPro.Word.NumberingFormat.Roman:
-			        return this.c_NQZ + "* Roman";
+			        return this.backslash + "* Roman";
 	        }
 			// Other numbering formats add no switch, leaving only a separating space in the
 			// instruction.
@@ -66,7 +66,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		private string c_UZY(string value, ComponentPro.Word.WordField field)
 		{
-			string empty = this.c_UXZ();
+			string empty = this.NextRelationshipId();
 			if (field.OwnerParagraph.OwnerBody is ComponentPro.Word.HeaderFooter)
 			{
 				string key = string.Empty;
@@ -569,7 +569,7 @@ namespace ComponentPro.Word
 					}
 					if (xmlAttribute != null)
 					{
-						xmlAttribute.Value = this.c_UXZ();
+						xmlAttribute.Value = this.NextRelationshipId();
 						ids.Add(xmlAttribute.Value);
 					}
 					if (xmlAttribute2 != null)
@@ -578,7 +578,7 @@ namespace ComponentPro.Word
 						// then it gets a fresh id. Any other href is removed.
 						if (item.c_Y7X == xmlAttribute2.Value)
 						{
-							xmlAttribute2.Value = this.c_UXZ();
+							xmlAttribute2.Value = this.NextRelationshipId();
 							ids.Add(xmlAttribute2.Value);
 						}
 						else
@@ -700,7 +700,7 @@ namespace ComponentPro.Word
 					// count matches the old ids that are present.
 					if (reader.Value != null && reader.Value.Length > 0)
 					{
-						string text2 = this.c_UXZ();
+						string text2 = this.NextRelationshipId();
 						writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, text2);
 						ids.Add(text2);
 					}
@@ -753,7 +753,7 @@ namespace ComponentPro.Word
 					// list in attribute order.
 					if (reader.Value != null && reader.Value.Length > 0)
 					{
-						string text2 = this.c_UXZ();
+						string text2 = this.NextRelationshipId();
 						writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, text2);
 						ids.Add(text2);
 					}
@@ -779,7 +779,7 @@ namespace ComponentPro.Word
 				{
 					if (reader.Value != null && reader.Value.Length > 0)
 					{
-						text2 = this.c_UXZ();
+						text2 = this.NextRelationshipId();
 						writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, text2);
 						ids.Add(text2);
 					}
@@ -819,7 +819,7 @@ namespace ComponentPro.Word
 				}
 				if (xmlAttribute != null)
 				{
-					xmlAttribute.Value = this.c_UXZ();
+					xmlAttribute.Value = this.NextRelationshipId();
 					ids.Add(xmlAttribute.Value);
 				}
 			}

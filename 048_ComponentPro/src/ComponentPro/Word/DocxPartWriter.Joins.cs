@@ -79,9 +79,9 @@ namespace ComponentPro.Word
         private string c_JXW(string code) { return ReplaceControlChars(code); }
 
         // And, the other way, the writer's members under the names CoderDocumentWriter's parts call.
-        private int GetNextId() { return c_RNZ(); }
+        private int GetNextId() { return NextCounterId(); }
 
-        private string GetNextRelationshipId() { return c_UXZ(); }
+        private string GetNextRelationshipId() { return NextRelationshipId(); }
 
         private int GetNextShapeId() { return c_T3Y(); }
 

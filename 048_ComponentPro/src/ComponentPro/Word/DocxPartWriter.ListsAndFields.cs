@@ -221,7 +221,7 @@ namespace ComponentPro.Word
                 {
                     // The flag is set before writing the hyperlink so that other code can tell a
                     // hyperlink field is open.
-                    c_B8Z = true;
+                    hyperlinkWritten = true;
                     this.WriteHyperlinkField(field);
                     return;
                 }
@@ -275,11 +275,11 @@ namespace ComponentPro.Word
                     // quote, or is a formula or expression. Note c_P2W is updated but the unquoted
                     // FieldValue is what gets written next.
                     if (field.FieldValue == " ")
-                        field.c_P2W = this.c_V7Z;
+                        field.c_P2W = this.quote;
                     else if (field.FieldValue != string.Empty && field.FieldValue.Contains(" ") && field.FieldValue.Length > 1 && !field.FieldValue.StartsWith("_") &&
-                        !field.FieldValue.Contains(this.c_V7Z) &&
+                        !field.FieldValue.Contains(this.quote) &&
                         field.FieldType != FieldType.FieldFormula && field.FieldType != FieldType.FieldExpression)
-                        field.c_P2W = this.c_V7Z + field.FieldValue + this.c_V7Z;
+                        field.c_P2W = this.quote + field.FieldValue + this.quote;
                     this.c_PH0(field.FieldValue);
                     this.c_PH0(field.FieldPattern);
                     #endregion
@@ -423,7 +423,7 @@ namespace ComponentPro.Word
         void c_PH0(string value)
         {
             if (value == null || value == string.Empty) return;
-            value = value.Replace(this.c_NQZ + "v", string.Empty);
+            value = value.Replace(this.backslash + "v", string.Empty);
             int index = value.IndexOf('\u0001');
             if (index == -1)
                 this.c_VGR.WriteString(value);
@@ -445,8 +445,8 @@ namespace ComponentPro.Word
 
         void c_WC0(WordField field)
         {
-            string relationId = this.c_UXZ();
-            string target = field.FieldValue.Replace(this.c_V7Z, string.Empty);
+            string relationId = this.NextRelationshipId();
+            string target = field.FieldValue.Replace(this.quote, string.Empty);
             Node owner = field.OwnerParagraph.OwnerBody.Owner;
             // Spaces are percent-encoded so the relationship target is a valid URI, e.g. "my
             // file.doc" becomes "my%20file.doc".
@@ -455,11 +455,11 @@ namespace ComponentPro.Word
             if (target.IndexOf("http") == -1 && target.IndexOf("www") == -1 && target.IndexOf("mailto") == -1 &&
                 target.IndexOf("javascript") == -1 && target.IndexOf("ftp:") == -1)
             {
-                target = target.Replace(this.c_NQZ + this.c_NQZ, "/");
+                target = target.Replace(this.backslash + this.backslash, "/");
                 // The length check guards Substring, which needs at least three characters.
                 if (target.Length > 2 && target.Substring(0, 3) == "../")
                     target = target.Remove(0, 3);
-                else if (field.c_CMV || field.c_QFX.IndexOf(this.c_NQZ + this.c_NQZ + "l") != -1)
+                else if (field.c_CMV || field.c_QFX.IndexOf(this.backslash + this.backslash + "l") != -1)
                     target = target.Insert(0, "#");
                 else
                 {
@@ -519,7 +519,7 @@ namespace ComponentPro.Word
                 }
             }
             if (isTocAnchor)
-                this.c_VGR.WriteAttributeString("anchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", field.FieldValue.Replace(this.c_V7Z, string.Empty));
+                this.c_VGR.WriteAttributeString("anchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", field.FieldValue.Replace(this.quote, string.Empty));
             else
                 this.c_VGR.WriteAttributeString("r", "id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", relationId);
         }
@@ -571,22 +571,22 @@ namespace ComponentPro.Word
             instruction.Append(mergeField.FieldName);
             if (mergeField.TextBefore != string.Empty)
             {
-                instruction.Append(" " + this.c_NQZ + "b ");
+                instruction.Append(" " + this.backslash + "b ");
                 instruction.Append(mergeField.TextBefore);
             }
             if (mergeField.TextAfter != string.Empty)
             {
-                instruction.Append(" " + this.c_NQZ + "f ");
+                instruction.Append(" " + this.backslash + "f ");
                 instruction.Append(mergeField.TextAfter);
             }
             if (!string.IsNullOrEmpty(mergeField.DateFormat))
             {
-                instruction.Append(" " + this.c_NQZ + "@ ");
-                instruction.Append(this.c_V7Z + mergeField.DateFormat + this.c_V7Z);
+                instruction.Append(" " + this.backslash + "@ ");
+                instruction.Append(this.quote + mergeField.DateFormat + this.quote);
             }
             if (mergeField.TextFormat != TextFormat.None)
             {
-                instruction.Append(" " + this.c_NQZ + "* ");
+                instruction.Append(" " + this.backslash + "* ");
                 instruction.Append(this.c_B1X(mergeField.TextFormat));
             }
             instruction.Append(mergeField.c_QFX);

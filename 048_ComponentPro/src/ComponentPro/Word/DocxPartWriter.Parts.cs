@@ -29,16 +29,16 @@ namespace ComponentPro.Word
             MemoryStream stream = new MemoryStream();
             StartPart(stream);
             c_VGR.WriteStartElement("w", "document", WordNamespace);
-            c_VGR.WriteAttributeString(c_T8Z, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-            c_VGR.WriteAttributeString(c_T8Z, "o", null, "urn:schemas-microsoft-com:office:office");
-            c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-            c_VGR.WriteAttributeString(c_T8Z, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-            c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
-            c_VGR.WriteAttributeString(c_T8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-            c_VGR.WriteAttributeString(c_T8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
-            c_VGR.WriteAttributeString(c_T8Z, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
-            c_VGR.WriteAttributeString(c_T8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-            c_VGR.WriteAttributeString(c_T8Z, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "o", null, "urn:schemas-microsoft-com:office:office");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "v", null, "urn:schemas-microsoft-com:vml");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "w10", null, "urn:schemas-microsoft-com:office:word");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
             if (document.Background != null)
             {
                 WriteDocumentBackground(document.Background);
@@ -64,7 +64,7 @@ namespace ComponentPro.Word
             MemoryStream stream = new MemoryStream();
             StartPart(stream);
             c_VGR.WriteStartElement("w", "styles", WordNamespace);
-            c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
             foreach (Style style in document.Styles)
             {
                 WriteStyleDefinition(style, document);
@@ -218,12 +218,12 @@ namespace ComponentPro.Word
             StartPart(stream);
             string itemName = isEndnote ? "endnote" : "footnote";
             c_VGR.WriteStartElement("w", isEndnote ? "endnotes" : "footnotes", WordNamespace);
-            c_VGR.WriteAttributeString(c_T8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-            c_VGR.WriteAttributeString(c_T8Z, "v", null, "urn:schemas-microsoft-com:vml");
-            c_VGR.WriteAttributeString(c_T8Z, "o", null, "urn:schemas-microsoft-com:office:office");
-            c_VGR.WriteAttributeString(c_T8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
-            c_VGR.WriteAttributeString(c_T8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-            c_VGR.WriteAttributeString(c_T8Z, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "v", null, "urn:schemas-microsoft-com:vml");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "o", null, "urn:schemas-microsoft-com:office:office");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+            c_VGR.WriteAttributeString(XmlnsPrefix, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
             WriteSeparatorNote(itemName, "separator", 0);
             WriteSeparatorNote(itemName, "continuationSeparator", 1);
             List<Stream> kept = isEndnote ? c_U7Q.c_L1X : c_U7Q.c_M1X;

@@ -11,10 +11,10 @@ namespace ComponentPro.Word
     #region DocxPartWriter
 	partial class DocxPartWriter
 	{
-        private readonly string c_NQZ = '\\'.ToString();
-        private readonly string c_V7Z = '"'.ToString();
-        private readonly string c_W7Z = '\0'.ToString();
-        private readonly char c_X7Z = '\r';
+        private readonly string backslash = '\\'.ToString();
+        private readonly string quote = '"'.ToString();
+        private readonly string nullChar = '\0'.ToString();
+        private readonly char carriageReturn = '\r';
 
         private int c_SAR = 2;
         private int c_ZLY = 2;
@@ -40,7 +40,7 @@ namespace ComponentPro.Word
         {
             // The picture is registered under a new relation id before the element that refers to
             // it is written.
-            string relationId = c_UXZ();
+            string relationId = NextRelationshipId();
             c_VKZ.Add(relationId, picture);
             c_VGR.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
             c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships",
@@ -94,7 +94,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                relationId = c_UXZ();
+                relationId = NextRelationshipId();
                 c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships",
                     relationId);
                 if (oleObject.LinkType == OleLinkType.Embed)
@@ -208,16 +208,16 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
 
             c_VGR.WriteStartElement("FieldCodes", "urn:schemas-microsoft-com:office:office");
-            // c_NQZ is a backslash, so the field code text is two backslash characters followed by
+            // backslash is a backslash, so the field code text is two backslash characters followed by
             // "f 0".
-            c_VGR.WriteString(c_NQZ + c_NQZ + "f 0");
+            c_VGR.WriteString(backslash + backslash + "f 0");
             c_VGR.WriteEndElement();
         }
         private string c_F4Y(OleObjectType objectType)
         {
             string result = null;
             string progId = OleProgIds.c_EQC(objectType, false);
-            // The file name carries the c_RNZ() value, so it changes with each embedding. Any type
+            // The file name carries the NextCounterId() value, so it changes with each embedding. Any type
             // not listed falls back to oleObjectN.bin.
             switch (progId)
             {
@@ -225,43 +225,43 @@ namespace ComponentPro.Word
                 case "Excel.Sheet.8":
                     // Excel charts in the 97-2003 format are stored with the .xls extension, the
                     // same as worksheets.
-                    result = ("Microsoft_Office_Excel_97-2003_Worksheet" + c_RNZ().ToString() + ".xls");
+                    result = ("Microsoft_Office_Excel_97-2003_Worksheet" + NextCounterId().ToString() + ".xls");
                     break;
                 case "Excel.Sheet.12":
-                    result = ("Microsoft_Office_Excel_Worksheet" + c_RNZ().ToString() + ".xlsx");
+                    result = ("Microsoft_Office_Excel_Worksheet" + NextCounterId().ToString() + ".xlsx");
                     break;
                 case "Excel.SheetMacroEnabled.12":
-                    result = ("Microsoft_Office_Excel_Macro-Enabled_Worksheet" + c_RNZ().ToString() + ".xlsm");
+                    result = ("Microsoft_Office_Excel_Macro-Enabled_Worksheet" + NextCounterId().ToString() + ".xlsm");
                     break;
                 case "Excel.SheetBinaryMacroEnabled.12":
-                    result = ("Microsoft_Office_Excel_Binary_Worksheet" + c_RNZ().ToString() + ".xlsb");
+                    result = ("Microsoft_Office_Excel_Binary_Worksheet" + NextCounterId().ToString() + ".xlsb");
                     break;
                 case "PowerPoint.Show.8":
-                    result = ("Microsoft_Office_PowerPoint_97-2003_Presentation" + c_RNZ().ToString() + ".ppt");
+                    result = ("Microsoft_Office_PowerPoint_97-2003_Presentation" + NextCounterId().ToString() + ".ppt");
                     break;
                 case "PowerPoint.Show.12":
-                    result = ("Microsoft_Office_PowerPoint_Presentation" + c_RNZ().ToString() + ".pptx");
+                    result = ("Microsoft_Office_PowerPoint_Presentation" + NextCounterId().ToString() + ".pptx");
                     break;
                 case "Word.Document.8":
-                    result = ("Microsoft_Office_Word_97-2003_Document" + c_RNZ().ToString() + ".doc");
+                    result = ("Microsoft_Office_Word_97-2003_Document" + NextCounterId().ToString() + ".doc");
                     break;
                 case "Word.Document.12":
-                    result = ("Microsoft_Office_Word_Document" + c_RNZ().ToString() + ".docx");
+                    result = ("Microsoft_Office_Word_Document" + NextCounterId().ToString() + ".docx");
                     break;
                 case "Word.DocumentMacroEnabled.12":
-                    result = ("Microsoft_Office_Word_Macro-Enabled_Document" + c_RNZ().ToString() + ".docm");
+                    result = ("Microsoft_Office_Word_Macro-Enabled_Document" + NextCounterId().ToString() + ".docm");
                     break;
                 case "PowerPoint.ShowMacroEnabled.12":
-                    result = ("Microsoft_Office_PowerPoint_Macro-Enabled_Presentation" + c_RNZ().ToString() + ".pptm");
+                    result = ("Microsoft_Office_PowerPoint_Macro-Enabled_Presentation" + NextCounterId().ToString() + ".pptm");
                     break;
                 case "PowerPoint.SlideMacroEnabled.12":
-                    result = ("Microsoft_Office_PowerPoint_Macro-Enabled_Slide" + c_RNZ().ToString() + ".sldm");
+                    result = ("Microsoft_Office_PowerPoint_Macro-Enabled_Slide" + NextCounterId().ToString() + ".sldm");
                     break;
                 case "PowerPoint.Slide.12":
-                    result = ("Microsoft_Office_PowerPoint_Slide" + c_RNZ().ToString() + ".sldx");
+                    result = ("Microsoft_Office_PowerPoint_Slide" + NextCounterId().ToString() + ".sldx");
                     break;
                 default:
-                    result = ("oleObject" + c_RNZ().ToString() + ".bin");
+                    result = ("oleObject" + NextCounterId().ToString() + ".bin");
                     break;
             }
             return result;

@@ -13,11 +13,11 @@ namespace ComponentPro.Word
     internal partial class DocxPartWriter
     {
         // Prefixes of the namespace declarations and of the core properties' elements.
-        private const string c_T8Z = "xmlns";
-        private const string c_P8Z = "dc";
-        private const string c_Q8Z = "cp";
-        private const string c_R8Z = "dcterms";
-        private const string c_S8Z = "xsi";
+        private const string XmlnsPrefix = "xmlns";
+        private const string DcPrefix = "dc";
+        private const string CpPrefix = "cp";
+        private const string DctermsPrefix = "dcterms";
+        private const string XsiPrefix = "xsi";
 
         // The writer of the part being made (StartPart sets it over the part's stream) and the document written.
         private XmlWriter c_VGR;
@@ -71,14 +71,14 @@ namespace ComponentPro.Word
         private HeaderFooterType c_VNY;
         private bool c_WNY;
 
-        // The paragraph writer's state: the run whose text is split at c_X7Z (c_F8Z) and the paragraph that holds
-        // its last piece (c_H8Z), whether more runs follow it (c_G8Z); a hyperlink was written (c_B8Z); the section
-        // takes endnote (c_C8Z) and footnote (c_D8Z) properties; a cell had no conditional format (c_E8Z).
-        private TextRange c_F8Z;
-        private bool c_G8Z;
-        private Paragraph c_H8Z;
-        private bool c_B8Z;
-        private bool c_C8Z;
+        // The paragraph writer's state: the run whose text is split at carriageReturn (splitRun) and the paragraph that holds
+        // its last piece (splitRunParagraph), whether more runs follow it (runsFollowSplit); a hyperlink was written (hyperlinkWritten); the section
+        // takes endnote (endnotesWritten) and footnote (c_D8Z) properties; a cell had no conditional format (c_E8Z).
+        private TextRange splitRun;
+        private bool runsFollowSplit;
+        private Paragraph splitRunParagraph;
+        private bool hyperlinkWritten;
+        private bool endnotesWritten;
         private bool c_D8Z;
         private bool c_E8Z;
 
@@ -450,10 +450,10 @@ namespace ComponentPro.Word
             get { return c_SMY; }
             set { c_SMY = value; }
         }
-        // Hyperlinks were written (c_UB0 sets c_B8Z before a hyperlink field, where the twin DocxDocumentWriter sets its c_ANY).
+        // Hyperlinks were written (c_UB0 sets hyperlinkWritten before a hyperlink field, where the twin DocxDocumentWriter sets its c_ANY).
         internal bool c_ANY
         {
-            get { return c_B8Z; }
+            get { return hyperlinkWritten; }
         }
         // Comments were written (WriteCommentReference sets c_ALY).
         internal bool c_KWZ
@@ -492,7 +492,7 @@ namespace ComponentPro.Word
         /// The next number of the writer's counter (comment, note and embedding ids); the first is 3, as ids 0 to 2
         /// are the separators' and the first note's.
         /// </summary>
-        private int c_RNZ()
+        private int NextCounterId()
         {
             return ++c_SAR;
         }
@@ -501,7 +501,7 @@ namespace ComponentPro.Word
         /// The next relationship id: "rId" and the writer's relationship counter, shared by every part the writer and
         /// DocxPackageWriter write, so no two ids clash.
         /// </summary>
-        internal string c_UXZ()
+        internal string NextRelationshipId()
         {
             c_LMY++;
             return "rId" + c_LMY.ToString();

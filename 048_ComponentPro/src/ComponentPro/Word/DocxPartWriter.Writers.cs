@@ -336,10 +336,10 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_P9Z(BodyItemCollection items, int index)
         {
-            if (c_H8Z != null)
+            if (splitRunParagraph != null)
             {
-                Paragraph held = c_H8Z;
-                c_H8Z = null;
+                Paragraph held = splitRunParagraph;
+                splitRunParagraph = null;
                 items.Insert(index, held);
             }
         }
@@ -351,7 +351,7 @@ namespace ComponentPro.Word
         }
 
         // A run whose text goes on past a line break is split after its paragraph (c_GB0) where the paragraph is
-        // a body's item and the run its last item, so the pieces can follow it (the one run c_F8Z holds; items
+        // a body's item and the run its last item, so the pieces can follow it (the one run splitRun holds; items
         // after it would come before its pieces).
         private bool c_CB0(TextRange textRange)
         {
@@ -370,7 +370,7 @@ namespace ComponentPro.Word
             if (isEndnote)
             {
                 c_UOY = true;
-                c_C8Z = true;
+                endnotesWritten = true;
                 c_CTW.Add(c_ZLY, footnote);
             }
             else
@@ -440,7 +440,7 @@ namespace ComponentPro.Word
             c_VGR.WriteEndElement();
         }
 
-        // A section's note properties, written once its body has written notes (WriteNoteReference sets c_D8Z and c_C8Z).
+        // A section's note properties, written once its body has written notes (WriteNoteReference sets c_D8Z and endnotesWritten).
         private void c_H9Z(Section section)
         {
             c_VGR.WriteStartElement("footnotePr", WordNamespace);
@@ -475,7 +475,7 @@ namespace ComponentPro.Word
                 }
                 bool isHeader = type == HeaderFooterType.EvenHeader || type == HeaderFooterType.OddHeader
                     || type == HeaderFooterType.FirstPageHeader;
-                string id = c_UXZ();
+                string id = NextRelationshipId();
                 RegisterHeaderFooter(headerFooter, type, id);
                 c_VGR.WriteStartElement(isHeader ? "headerReference" : "footerReference", WordNamespace);
                 c_VGR.WriteAttributeString("w", "type", WordNamespace, type == HeaderFooterType.EvenHeader || type == HeaderFooterType.EvenFooter

@@ -641,9 +641,9 @@ namespace ComponentPro.Word
 				{
 					currentTextRange = pItem as TextRange;
 					controlledTextRangeText = c_BZX(currentTextRange.Text);
-					// The marker is the one character c_X7Z ("\r", which c_BZX makes of every line
+					// The marker is the one character carriageReturn ("\r", which c_BZX makes of every line
 					// break), searched in the corrected text rather than the raw text.
-					controlCharater = controlledTextRangeText.IndexOf(c_X7Z);
+					controlCharater = controlledTextRangeText.IndexOf(carriageReturn);
 					if (controlCharater != -1)
 					{
 						// The paragraph is first split after this text range, so that the range is
