@@ -46,21 +46,21 @@ internal abstract class ElementLayouter
         get { return layoutOwner.c_J0A; }
     }
     /// <summary>
-    /// Right extent of c_GDY plus c_WJ2, as c_SE5 stores Right in c_ZBG. For example, 4 + 6 gives
+    /// Right extent of c_GDY plus c_WJ2, as c_SE5 stores Right in Right. For example, 4 + 6 gives
     /// 10. c_PE5 is the bottom counterpart.
     /// </summary>
     public double c_OE5
     {
         get
         {
-            return layoutElement.c_N2A.c_GDY.c_ZBG + layoutElement.c_N2A.c_WJ2.c_ZBG;
+            return layoutElement.c_N2A.c_GDY.Right + layoutElement.c_N2A.c_WJ2.Right;
         }
     }
     public double c_PE5
     {
         get
         {
-            return layoutElement.c_N2A.c_GDY.c_P5L + layoutElement.c_N2A.c_WJ2.c_P5L;
+            return layoutElement.c_N2A.c_GDY.Bottom + layoutElement.c_N2A.c_WJ2.Bottom;
         }
     }
     public ILayoutWidget Widget
@@ -106,10 +106,10 @@ internal abstract class ElementLayouter
     /// </summary>
     protected void c_SE5(RectangleF bounds, Paddings paddings)
     {
-        this.c_N2A.c_GDY.c_YBG = paddings.Left;
-        this.c_N2A.c_GDY.c_ZBG = paddings.Right;
-        this.c_N2A.c_GDY.c_O5L = paddings.Top;
-        this.c_N2A.c_GDY.c_P5L = paddings.Bottom;
+        this.c_N2A.c_GDY.Left = paddings.Left;
+        this.c_N2A.c_GDY.Right = paddings.Right;
+        this.c_N2A.c_GDY.Top = paddings.Top;
+        this.c_N2A.c_GDY.Bottom = paddings.Bottom;
         layoutArea = new WidgetLayoutArea(bounds, this.c_N2A);
     }
 
@@ -121,8 +121,8 @@ internal abstract class ElementLayouter
     {
         layoutResult = new LaidOutWidget(layoutElement);
         RectangleF t = layoutResult.Bounds;
-        location.X += (float)this.c_N2A.c_WJ2.c_YBG;
-        location.Y += (float)this.c_N2A.c_WJ2.c_O5L;
+        location.X += (float)this.c_N2A.c_WJ2.Left;
+        location.Y += (float)this.c_N2A.c_WJ2.Top;
         t.Location = location;
         layoutResult.Bounds = t;
     }

@@ -55,15 +55,15 @@ internal interface IPageLayouter
 /// <summary>Spacing on four sides (margins, paddings) in points.</summary>
 internal class Spacings
 {
-    internal double c_YBG;
-    internal double c_ZBG;
-    internal double c_O5L;
-    internal double c_P5L;
+    internal double Left;
+    internal double Right;
+    internal double Top;
+    internal double Bottom;
 
     /// <summary>Whether no side is set.</summary>
     internal bool c_LVX
     {
-        get { return c_YBG == 0 && c_ZBG == 0 && c_O5L == 0 && c_P5L == 0; }
+        get { return Left == 0 && Right == 0 && Top == 0 && Bottom == 0; }
     }
 }
 

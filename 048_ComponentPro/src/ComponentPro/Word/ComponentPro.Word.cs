@@ -652,10 +652,10 @@ namespace ComponentPro.Word
       if (m_owner!=null) {
         // The client area is inset by margins plus paddings on the left, top and right. The bottom
         // is inset by padding only.
-        left=Margins.c_YBG+Paddings.c_YBG;
-        top=Margins.c_O5L+Paddings.c_O5L;
-        right=Margins.c_ZBG+Paddings.c_ZBG;
-        bottom=Paddings.c_P5L;
+        left=Margins.Left+Paddings.Left;
+        top=Margins.Top+Paddings.Top;
+        right=Margins.Right+Paddings.Right;
+        bottom=Paddings.Bottom;
       }
       float extraWidth=0;
       LineLayoutInfo owner;

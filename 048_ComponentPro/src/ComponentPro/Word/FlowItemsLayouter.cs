@@ -325,10 +325,10 @@ namespace ComponentPro.Word
 			RectangleF content = CurrentItem.Bounds;
 
 			// Adjust the content bounds to get the margins
-            content.X -= (float)margins.c_YBG;
-            content.Y -= (float)margins.c_O5L;
-            content.Width += (float)(margins.c_YBG + margins.c_ZBG);
-            content.Height += (float)(margins.c_O5L + margins.c_P5L);
+            content.X -= (float)margins.Left;
+            content.Y -= (float)margins.Top;
+            content.Width += (float)(margins.Left + margins.Right);
+            content.Height += (float)(margins.Top + margins.Bottom);
 
 			switch (this.c_N2A.c_Q3A) {
 				case c_Q3A.A:

@@ -134,19 +134,19 @@ namespace ComponentPro.Word
             PageEndLaidOut = true;
         }
         /// <summary>
-        /// Advances the client area to the line bottom, less c_O5L, so that this spacing is not
+        /// Advances the client area to the line bottom, less Top, so that this spacing is not
         /// counted into the next line's start.
         /// </summary>
         protected override void c_GA5()
         {
             RectangleF lineBounds = this.CurrentItem.Bounds;
-            lineBounds.Height -= (float)this.CurrentItem.Widget.c_N2A.c_WJ2.c_O5L;
+            lineBounds.Height -= (float)this.CurrentItem.Widget.c_N2A.c_WJ2.Top;
             layoutArea.c_NA5((double)lineBounds.Bottom);
         }
         /// <summary>
         /// Aligns a finished line inside the client area. Free space is the client right edge minus
-        /// the rightmost item's right edge minus c_ZBG, and it is clamped at 0. For example, a
-        /// right edge of 500, items ending at 420 and c_ZBG of 10 give 70; centring then shifts the
+        /// the rightmost item's right edge minus Right, and it is clamped at 0. For example, a
+        /// right edge of 500, items ending at 420 and Right of 10 give 70; centring then shifts the
         /// line by 35.
         /// </summary>
         protected override void c_WF5()
@@ -190,12 +190,12 @@ namespace ComponentPro.Word
                     }
                 }
                 RectangleF clientArea = layoutArea.FreeArea;
-                lineSpace = clientArea.Right - maxRight - lineInfo.c_WJ2.c_ZBG;
+                lineSpace = clientArea.Right - maxRight - lineInfo.c_WJ2.Right;
             }
             else
             {
                 RectangleF clientArea = layoutArea.FreeArea;
-                lineSpace = clientArea.Right - CurrentItem.Bounds.Right - lineInfo.c_WJ2.c_ZBG;
+                lineSpace = clientArea.Right - CurrentItem.Bounds.Right - lineInfo.c_WJ2.Right;
             }
             if (lineSpace < 0)
             {

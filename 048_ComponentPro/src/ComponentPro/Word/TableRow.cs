@@ -525,20 +525,20 @@ namespace ComponentPro.Word
                 float right = borders.Right.LineWidth/2;
                 float bottom = borders.Bottom.LineWidth/2;
                 Spacings padding = c_T41.c_GDY;
-                padding.c_YBG = left + spacing;
-                padding.c_O5L = top + spacing;
-                padding.c_ZBG = right + spacing;
-                padding.c_P5L = bottom + spacing;
+                padding.Left = left + spacing;
+                padding.Top = top + spacing;
+                padding.Right = right + spacing;
+                padding.Bottom = bottom + spacing;
 
                 Spacings margin = c_T41.c_WJ2;
-                margin.c_YBG = left;
-                margin.c_O5L = top;
-                margin.c_ZBG = right;
-                margin.c_P5L = bottom;
+                margin.Left = left;
+                margin.Top = top;
+                margin.Right = right;
+                margin.Bottom = bottom;
             }      
              
             // The left indent is added to the left margin whether or not the spacing block ran.
-            c_T41.c_WJ2.c_YBG += leftIndent;
+            c_T41.c_WJ2.Left += leftIndent;
             
              c_T41.c_RP2 = true;
         }

@@ -324,16 +324,16 @@ namespace ComponentPro.Word
                 c_T41.c_RP2 = true;
             }
 
-            // A raised position goes to c_P5L, and a lowered one is stored in c_O5L as its size,
+            // A raised position goes to Bottom, and a lowered one is stored in Top as its size,
             // e.g. -3 stores 3. A position of zero sets neither.
             if (CharacterFormat.Position > 0)
             {
-                c_T41.c_WJ2.c_P5L = CharacterFormat.Position;
+                c_T41.c_WJ2.Bottom = CharacterFormat.Position;
             }
 
             if (CharacterFormat.Position < 0)
             {
-                c_T41.c_WJ2.c_O5L = -CharacterFormat.Position;
+                c_T41.c_WJ2.Top = -CharacterFormat.Position;
             }
 
             c_L2A fieldMarkLayoutInfo = c_T41 as c_L2A;

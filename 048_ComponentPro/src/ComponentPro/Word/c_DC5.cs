@@ -401,54 +401,54 @@ namespace ComponentPro.Word
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Left))
                     {
-                        c_GDY.c_YBG = cell.OwnerRow.RowFormat.Paddings.Left;
+                        c_GDY.Left = cell.OwnerRow.RowFormat.Paddings.Left;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Left))
                     {
-                        c_GDY.c_YBG = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Left;
+                        c_GDY.Left = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Left;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.c_YBG = 5.4f;
+                        c_GDY.Left = 5.4f;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Right))
                     {
-                        c_GDY.c_ZBG = cell.OwnerRow.RowFormat.Paddings.Right;
+                        c_GDY.Right = cell.OwnerRow.RowFormat.Paddings.Right;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Right))
                     {
-                        c_GDY.c_ZBG = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Right;
+                        c_GDY.Right = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Right;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.c_ZBG = 5.4f;
+                        c_GDY.Right = 5.4f;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Top))
                     {
-                        c_GDY.c_O5L = cell.OwnerRow.RowFormat.Paddings.Top;
+                        c_GDY.Top = cell.OwnerRow.RowFormat.Paddings.Top;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Top))
                     {
-                        c_GDY.c_O5L = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Top;
+                        c_GDY.Top = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Top;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.c_O5L = 0;
+                        c_GDY.Top = 0;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Bottom))
                     {
-                        c_GDY.c_P5L = cell.OwnerRow.RowFormat.Paddings.Bottom;
+                        c_GDY.Bottom = cell.OwnerRow.RowFormat.Paddings.Bottom;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Bottom))
                     {
-                        c_GDY.c_P5L = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Bottom;
+                        c_GDY.Bottom = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Bottom;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.c_P5L = 0;
+                        c_GDY.Bottom = 0;
                     }
                 }
             }
@@ -463,21 +463,21 @@ namespace ComponentPro.Word
                 int rowIndex = cell.OwnerRow.GetRowIndex();
                  
                 if( cellIndex != 0)
-                    c_WJ2.c_YBG = 0;
+                    c_WJ2.Left = 0;
 
                 if (cellIndex != cell.OwnerRow.Cells.Count - 1)
-                    c_WJ2.c_ZBG = 0;
+                    c_WJ2.Right = 0;
                 
                 if (rowIndex != 0)
                 {
                     // For rows after the first, a negative top spacing becomes 0. A positive one
                     // is kept.
-                    if (c_WJ2.c_O5L <= 0d)
-                        c_WJ2.c_O5L = 0;
+                    if (c_WJ2.Top <= 0d)
+                        c_WJ2.Top = 0;
                 }
 
                 if (rowIndex != cell.OwnerRow.OwnerTable.Rows.Count - 1)
-                    c_WJ2.c_P5L = 0;
+                    c_WJ2.Bottom = 0;
             }
 
             private void InitMergeFlags()
@@ -529,17 +529,17 @@ namespace ComponentPro.Word
                     bottomPadding = GetBottomPadding();
                 }
 
-                c_GDY.c_YBG = leftBorder + leftPadding;
+                c_GDY.Left = leftBorder + leftPadding;
                 // A top or bottom padding of 0 or less falls back to the row's padding for that
                 // side.
-                c_GDY.c_O5L = topBorder + (topPadding > 0 ? topPadding : cell.OwnerRow.RowFormat.Paddings.Top);
-                c_GDY.c_ZBG = rightBorder + rightPadding;
-                c_GDY.c_P5L = bottomBorder + (bottomPadding > 0 ? bottomPadding : cell.OwnerRow.RowFormat.Paddings.Bottom);
+                c_GDY.Top = topBorder + (topPadding > 0 ? topPadding : cell.OwnerRow.RowFormat.Paddings.Top);
+                c_GDY.Right = rightBorder + rightPadding;
+                c_GDY.Bottom = bottomBorder + (bottomPadding > 0 ? bottomPadding : cell.OwnerRow.RowFormat.Paddings.Bottom);
                 
-                c_WJ2.c_YBG = spacing + leftBorder;
-                c_WJ2.c_O5L = spacing + topBorder;
-                c_WJ2.c_ZBG = spacing + rightBorder;
-                c_WJ2.c_P5L = spacing + bottomBorder;
+                c_WJ2.Left = spacing + leftBorder;
+                c_WJ2.Top = spacing + topBorder;
+                c_WJ2.Right = spacing + rightBorder;
+                c_WJ2.Bottom = spacing + bottomBorder;
 
                 if (spacing < 0.0f)
                     ResetInnerSpacing();
