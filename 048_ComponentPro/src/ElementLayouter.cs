@@ -46,21 +46,21 @@ internal abstract class ElementLayouter
         get { return layoutOwner.c_J0A; }
     }
     /// <summary>
-    /// Right extent of c_GDY plus c_WJ2, as c_SE5 stores Right in Right. For example, 4 + 6 gives
+    /// Right extent of Paddings plus Margins, as c_SE5 stores Right in Right. For example, 4 + 6 gives
     /// 10. c_PE5 is the bottom counterpart.
     /// </summary>
     public double c_OE5
     {
         get
         {
-            return layoutElement.c_N2A.c_GDY.Right + layoutElement.c_N2A.c_WJ2.Right;
+            return layoutElement.c_N2A.Paddings.Right + layoutElement.c_N2A.Margins.Right;
         }
     }
     public double c_PE5
     {
         get
         {
-            return layoutElement.c_N2A.c_GDY.Bottom + layoutElement.c_N2A.c_WJ2.Bottom;
+            return layoutElement.c_N2A.Paddings.Bottom + layoutElement.c_N2A.Margins.Bottom;
         }
     }
     public ILayoutWidget Widget
@@ -102,27 +102,27 @@ internal abstract class ElementLayouter
     }
 
     /// <summary>
-    /// Overwrites c_GDY with the given paddings before building the area.
+    /// Overwrites Paddings with the given paddings before building the area.
     /// </summary>
     protected void c_SE5(RectangleF bounds, Paddings paddings)
     {
-        this.c_N2A.c_GDY.Left = paddings.Left;
-        this.c_N2A.c_GDY.Right = paddings.Right;
-        this.c_N2A.c_GDY.Top = paddings.Top;
-        this.c_N2A.c_GDY.Bottom = paddings.Bottom;
+        this.c_N2A.Paddings.Left = paddings.Left;
+        this.c_N2A.Paddings.Right = paddings.Right;
+        this.c_N2A.Paddings.Top = paddings.Top;
+        this.c_N2A.Paddings.Bottom = paddings.Bottom;
         layoutArea = new WidgetLayoutArea(bounds, this.c_N2A);
     }
 
     /// <summary>
-    /// Places the result node at location shifted by the c_WJ2 left and top values, with an empty
+    /// Places the result node at location shifted by the Margins left and top values, with an empty
     /// size. For example, (100, 50) with 10 and 5 gives (110, 55).
     /// </summary>
     protected void c_TE5(PointF location)
     {
         layoutResult = new LaidOutWidget(layoutElement);
         RectangleF t = layoutResult.Bounds;
-        location.X += (float)this.c_N2A.c_WJ2.Left;
-        location.Y += (float)this.c_N2A.c_WJ2.Top;
+        location.X += (float)this.c_N2A.Margins.Left;
+        location.Y += (float)this.c_N2A.Margins.Top;
         t.Location = location;
         layoutResult.Bounds = t;
     }

@@ -810,10 +810,10 @@ internal class LeafLayouter : ElementLayouter {
 
     private void CreateFormattingResult(SizeF size, ILayoutWidget item) {
         var widthLocked = false;
-        // Size includes c_GDY spacing on both sides (Left and Right horizontally, Top and Bottom
+        // Size includes Paddings spacing on both sides (Left and Right horizontally, Top and Bottom
         // vertically). The position later subtracts the leading parts.
-        double width = size.Width + c_N2A.c_GDY.Left + c_N2A.c_GDY.Right;
-        double height = size.Height + c_N2A.c_GDY.Top + c_N2A.c_GDY.Bottom;
+        double width = size.Width + c_N2A.Paddings.Left + c_N2A.Paddings.Right;
+        double height = size.Height + c_N2A.Paddings.Top + c_N2A.Paddings.Bottom;
         var left = 0d;
         var top = 0d;
         var isFloating = false;
@@ -880,19 +880,19 @@ internal class LeafLayouter : ElementLayouter {
                     top = marginArea.Y + picture.VerticalPosition;
                     switch (picture.VerticalAlignment) {
                     case WordVerticalAlignment.Top:
-                        top = picture.VerticalPosition + marginTop - c_N2A.c_GDY.Top;
+                        top = picture.VerticalPosition + marginTop - c_N2A.Paddings.Top;
                         break;
                     case WordVerticalAlignment.Center:
-                        top = marginTop + (areaHeight - picture.Height) / 2f - c_N2A.c_GDY.Top;
+                        top = marginTop + (areaHeight - picture.Height) / 2f - c_N2A.Paddings.Top;
                         break;
                     case WordVerticalAlignment.Bottom:
-                        top = areaHeight - picture.Height - c_N2A.c_GDY.Top;
+                        top = areaHeight - picture.Height - c_N2A.Paddings.Top;
                         break;
                     }
                     break;
                 default:
                     var lineArea = layoutArea.ContentArea;
-                    top = lineArea.Y - c_N2A.c_GDY.Top + picture.VerticalPosition;
+                    top = lineArea.Y - c_N2A.Paddings.Top + picture.VerticalPosition;
                     break;
                 }
                 switch (picture.HorizontalOrigin) {
@@ -1032,13 +1032,13 @@ internal class LeafLayouter : ElementLayouter {
         }
         layoutResult = new LaidOutWidget(item);
         if (!isFloating) {
-            layoutResult.Bounds = new RectangleF((float)(layoutArea.ContentArea.X - c_N2A.c_GDY.Left + left),
-                                       (float)(layoutArea.ContentArea.Y - c_N2A.c_GDY.Top + top), (float)width, (float)height);
+            layoutResult.Bounds = new RectangleF((float)(layoutArea.ContentArea.X - c_N2A.Paddings.Left + left),
+                                       (float)(layoutArea.ContentArea.Y - c_N2A.Paddings.Top + top), (float)width, (float)height);
         }
         else {
             // Floating pictures use the absolute left and top computed above, not the area origin.
-            layoutResult.Bounds = new RectangleF((float)(left - c_N2A.c_GDY.Left),
-                                       (float)(top - c_N2A.c_GDY.Top), (float)width, (float)height);
+            layoutResult.Bounds = new RectangleF((float)(left - c_N2A.Paddings.Left),
+                                       (float)(top - c_N2A.Paddings.Top), (float)width, (float)height);
         }
 
         // Records the alignment of the last tab formatted, which may belong to an earlier item.

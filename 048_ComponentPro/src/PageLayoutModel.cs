@@ -87,8 +87,8 @@ internal class BoxLayoutInfo : LayoutInfo, c_P2A
     {
     }
 
-    public Spacings c_GDY { get { return paddings; } }
-    public Spacings c_WJ2 { get { return margins; } }
+    public Spacings Paddings { get { return paddings; } }
+    public Spacings Margins { get { return margins; } }
     public bool c_UJ2 { get; set; }
     public bool c_VK3 { get; set; }
     public bool c_KF3 { get; set; }

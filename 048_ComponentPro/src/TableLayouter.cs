@@ -369,7 +369,7 @@ internal class TableLayouter : ElementLayouter
 			TableLayoutInfoBase cellFormat = cell.Widget.c_N2A as TableLayoutInfoBase;
 			bool mergedWithPrevious = cellFormat.ContinuesVerticalMerge;
 			bool cellContinued = false;
-			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.Widget.c_N2A.c_GDY.Bottom + cell.Widget.c_N2A.c_GDY.Top);
+			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.Widget.c_N2A.Paddings.Bottom + cell.Widget.c_N2A.Paddings.Top);
 			// The last row has no row below to continue the merge, so its cells always count as
 			// ending it.
 			if (c_GK5 != c_EK5.c_ZM2 - 1 && i < table.Rows[c_GK5 + 1].Cells.Count)
@@ -453,7 +453,7 @@ internal class TableLayouter : ElementLayouter
 			cellBounds.Width = ownerCell.Width;
 		}
 		// Horizontal padding is subtracted after the minimum width is applied.
-		cellBounds.Width -= (float)(cell.Widget.c_N2A.c_WJ2.Left + cell.Widget.c_N2A.c_WJ2.Right);
+		cellBounds.Width -= (float)(cell.Widget.c_N2A.Margins.Left + cell.Widget.c_N2A.Margins.Right);
 		cell.Bounds = cellBounds;
 	}
 
@@ -474,7 +474,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			ExtendMergedCell(column);
 		}
-		cellBounds.Height = rowBounds.Height - (float)(cell.Widget.c_N2A.c_WJ2.Top + cell.Widget.c_N2A.c_WJ2.Bottom);
+		cellBounds.Height = rowBounds.Height - (float)(cell.Widget.c_N2A.Margins.Top + cell.Widget.c_N2A.Margins.Bottom);
 		cell.Bounds = cellBounds;
 		// Carries the rest of a vertically merged cell's height into the next row: pending 90 and
 		// a 40-high row leave 50.
@@ -543,7 +543,7 @@ internal class TableLayouter : ElementLayouter
 				}
 				RectangleF mergeBounds = mergeStart.Bounds;
 				mergeBounds.Height = rowBounds.Bottom - mergeStart.Bounds.Top;
-				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.c_WJ2.Bottom;
+				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.Margins.Bottom;
 				mergeStart.Bounds = mergeBounds;
 				break;
 			}
@@ -552,7 +552,7 @@ internal class TableLayouter : ElementLayouter
 				LaidOutWidget mergeStart = new LaidOutWidget((ILayoutWidget)c_EK5.c_HL2(row, column));
 				RectangleF mergeBounds = mergeStart.Bounds;
 				mergeBounds.Height = rowBounds.Bottom - mergeStart.Bounds.Top;
-				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.c_WJ2.Bottom;
+				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.Margins.Bottom;
 				mergeStart.Bounds = mergeBounds;
 				break;
 			}
@@ -756,7 +756,7 @@ internal class TableLayouter : ElementLayouter
 	private void LayoutCell(ElementLayouter cellLayouter, RectangleF cellBounds)
 	{
 		(cellLayouter.c_N2A as TableLayoutInfoBase).HasExactHeight = (rowLayout.Widget.c_N2A as TableLayoutInfoBase).HasExactHeight;
-		(cellLayouter.c_N2A as TableLayoutInfoBase).CellLeft = (float)((double)cellBounds.X + cellLayouter.c_N2A.c_GDY.Left + cellLayouter.c_N2A.c_WJ2.Left);
+		(cellLayouter.c_N2A as TableLayoutInfoBase).CellLeft = (float)((double)cellBounds.X + cellLayouter.c_N2A.Paddings.Left + cellLayouter.c_N2A.Margins.Left);
 		LaidOutWidget contentLayout = cellLayouter.c_P0N(cellBounds);
 		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.Widget, contentLayout.Bounds.Location);
 		wrapper.Children.Add(contentLayout);
@@ -905,7 +905,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			// The merge's first cell records its full content height plus padding, to be paid off
 			// row by row in ArrangeCellHeight.
-			pendingHeights[cellIndex] = (double)cellLayout.Bounds.Height + cellFormat.c_WJ2.Bottom + cellFormat.c_GDY.Bottom + cellFormat.c_GDY.Top;
+			pendingHeights[cellIndex] = (double)cellLayout.Bounds.Height + cellFormat.Margins.Bottom + cellFormat.Paddings.Bottom + cellFormat.Paddings.Top;
 		}
 		else if (!cellFormat.ContinuesVerticalMerge)
 		{
@@ -1079,9 +1079,9 @@ internal class TableLayouter : ElementLayouter
 	{
 		RectangleF tableBounds = layoutResult.Bounds;
 		RectangleF rowBounds = rowLayout.Bounds;
-		tableBounds.Width = rowBounds.Width + (float)(c_EK5.c_N2A.c_GDY.Left + c_EK5.c_N2A.c_GDY.Right);
+		tableBounds.Width = rowBounds.Width + (float)(c_EK5.c_N2A.Paddings.Left + c_EK5.c_N2A.Paddings.Right);
 		// Table height runs to the last row's bottom plus the table's bottom padding.
-		tableBounds.Height = rowLayout.Bounds.Bottom - tableBounds.Top + (float)c_EK5.c_N2A.c_GDY.Bottom;
+		tableBounds.Height = rowLayout.Bounds.Bottom - tableBounds.Top + (float)c_EK5.c_N2A.Paddings.Bottom;
 		layoutResult.Bounds = tableBounds;
 	}
 

@@ -530,7 +530,7 @@ namespace ComponentPro.Word
     {
       get
       {
-        return m_owner.c_WJ2;
+        return m_owner.Margins;
       }
     }
 
@@ -538,7 +538,7 @@ namespace ComponentPro.Word
     {
       get
       {
-        return m_owner.c_GDY;
+        return m_owner.Paddings;
       }
     }
 

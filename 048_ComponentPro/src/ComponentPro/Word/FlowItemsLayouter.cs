@@ -321,7 +321,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-            Spacings margins = item.c_N2A.c_WJ2;
+            Spacings margins = item.c_N2A.Margins;
 			RectangleF content = CurrentItem.Bounds;
 
 			// Adjust the content bounds to get the margins

@@ -140,7 +140,7 @@ namespace ComponentPro.Word
         protected override void c_GA5()
         {
             RectangleF lineBounds = this.CurrentItem.Bounds;
-            lineBounds.Height -= (float)this.CurrentItem.Widget.c_N2A.c_WJ2.Top;
+            lineBounds.Height -= (float)this.CurrentItem.Widget.c_N2A.Margins.Top;
             layoutArea.c_NA5((double)lineBounds.Bottom);
         }
         /// <summary>
@@ -190,12 +190,12 @@ namespace ComponentPro.Word
                     }
                 }
                 RectangleF clientArea = layoutArea.FreeArea;
-                lineSpace = clientArea.Right - maxRight - lineInfo.c_WJ2.Right;
+                lineSpace = clientArea.Right - maxRight - lineInfo.Margins.Right;
             }
             else
             {
                 RectangleF clientArea = layoutArea.FreeArea;
-                lineSpace = clientArea.Right - CurrentItem.Bounds.Right - lineInfo.c_WJ2.Right;
+                lineSpace = clientArea.Right - CurrentItem.Bounds.Right - lineInfo.Margins.Right;
             }
             if (lineSpace < 0)
             {

@@ -2093,7 +2093,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the border boundary.
         /// </summary>
-        Spacings c_O2A.c_GDY
+        Spacings c_O2A.Paddings
         {
             get { throw new NotSupportedException(); }
         }
@@ -2101,7 +2101,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the renderable bounds.
         /// </summary>
-        Spacings c_O2A.c_WJ2
+        Spacings c_O2A.Margins
         {
             get { throw new NotSupportedException(); }
         }

@@ -524,13 +524,13 @@ namespace ComponentPro.Word
                 float top = borders.Top.LineWidth/2;
                 float right = borders.Right.LineWidth/2;
                 float bottom = borders.Bottom.LineWidth/2;
-                Spacings padding = c_T41.c_GDY;
+                Spacings padding = c_T41.Paddings;
                 padding.Left = left + spacing;
                 padding.Top = top + spacing;
                 padding.Right = right + spacing;
                 padding.Bottom = bottom + spacing;
 
-                Spacings margin = c_T41.c_WJ2;
+                Spacings margin = c_T41.Margins;
                 margin.Left = left;
                 margin.Top = top;
                 margin.Right = right;
@@ -538,7 +538,7 @@ namespace ComponentPro.Word
             }      
              
             // The left indent is added to the left margin whether or not the spacing block ran.
-            c_T41.c_WJ2.Left += leftIndent;
+            c_T41.Margins.Left += leftIndent;
             
              c_T41.c_RP2 = true;
         }

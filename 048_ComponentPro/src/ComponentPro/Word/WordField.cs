@@ -328,12 +328,12 @@ namespace ComponentPro.Word
             // e.g. -3 stores 3. A position of zero sets neither.
             if (CharacterFormat.Position > 0)
             {
-                c_T41.c_WJ2.Bottom = CharacterFormat.Position;
+                c_T41.Margins.Bottom = CharacterFormat.Position;
             }
 
             if (CharacterFormat.Position < 0)
             {
-                c_T41.c_WJ2.Top = -CharacterFormat.Position;
+                c_T41.Margins.Top = -CharacterFormat.Position;
             }
 
             c_L2A fieldMarkLayoutInfo = c_T41 as c_L2A;

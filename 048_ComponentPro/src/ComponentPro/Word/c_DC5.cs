@@ -376,8 +376,8 @@ namespace ComponentPro.Word
         }
         
         /// <summary>
-        /// Layout data for one cell. c_GDY holds the inner padding (border offset plus padding) and
-        /// c_WJ2 the outer spacing (half the cell spacing plus border offset).
+        /// Layout data for one cell. Paddings holds the inner padding (border offset plus padding) and
+        /// Margins the outer spacing (half the cell spacing plus border offset).
         /// </summary>
         internal class CellLayoutInfo : TableLayoutInfo
         {
@@ -401,54 +401,54 @@ namespace ComponentPro.Word
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Left))
                     {
-                        c_GDY.Left = cell.OwnerRow.RowFormat.Paddings.Left;
+                        Paddings.Left = cell.OwnerRow.RowFormat.Paddings.Left;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Left))
                     {
-                        c_GDY.Left = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Left;
+                        Paddings.Left = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Left;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.Left = 5.4f;
+                        Paddings.Left = 5.4f;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Right))
                     {
-                        c_GDY.Right = cell.OwnerRow.RowFormat.Paddings.Right;
+                        Paddings.Right = cell.OwnerRow.RowFormat.Paddings.Right;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Right))
                     {
-                        c_GDY.Right = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Right;
+                        Paddings.Right = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Right;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.Right = 5.4f;
+                        Paddings.Right = 5.4f;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Top))
                     {
-                        c_GDY.Top = cell.OwnerRow.RowFormat.Paddings.Top;
+                        Paddings.Top = cell.OwnerRow.RowFormat.Paddings.Top;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Top))
                     {
-                        c_GDY.Top = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Top;
+                        Paddings.Top = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Top;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.Top = 0;
+                        Paddings.Top = 0;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Bottom))
                     {
-                        c_GDY.Bottom = cell.OwnerRow.RowFormat.Paddings.Bottom;
+                        Paddings.Bottom = cell.OwnerRow.RowFormat.Paddings.Bottom;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Bottom))
                     {
-                        c_GDY.Bottom = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Bottom;
+                        Paddings.Bottom = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Bottom;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.Bottom = 0;
+                        Paddings.Bottom = 0;
                     }
                 }
             }
@@ -463,21 +463,21 @@ namespace ComponentPro.Word
                 int rowIndex = cell.OwnerRow.GetRowIndex();
                  
                 if( cellIndex != 0)
-                    c_WJ2.Left = 0;
+                    Margins.Left = 0;
 
                 if (cellIndex != cell.OwnerRow.Cells.Count - 1)
-                    c_WJ2.Right = 0;
+                    Margins.Right = 0;
                 
                 if (rowIndex != 0)
                 {
                     // For rows after the first, a negative top spacing becomes 0. A positive one
                     // is kept.
-                    if (c_WJ2.Top <= 0d)
-                        c_WJ2.Top = 0;
+                    if (Margins.Top <= 0d)
+                        Margins.Top = 0;
                 }
 
                 if (rowIndex != cell.OwnerRow.OwnerTable.Rows.Count - 1)
-                    c_WJ2.Bottom = 0;
+                    Margins.Bottom = 0;
             }
 
             private void InitMergeFlags()
@@ -492,8 +492,8 @@ namespace ComponentPro.Word
             }
 
             /// <summary>
-            /// Example: left border 1 pt, left padding 5.4 pt and CellSpacing 2 pt give c_GDY left
-            /// = 0.5 + 5.4 = 5.9 and c_WJ2 left = 1 + 0.5 = 1.5.
+            /// Example: left border 1 pt, left padding 5.4 pt and CellSpacing 2 pt give Paddings left
+            /// = 0.5 + 5.4 = 5.9 and Margins left = 1 + 0.5 = 1.5.
             /// </summary>
             private void InitBorderSpacing()
             {
@@ -529,17 +529,17 @@ namespace ComponentPro.Word
                     bottomPadding = GetBottomPadding();
                 }
 
-                c_GDY.Left = leftBorder + leftPadding;
+                Paddings.Left = leftBorder + leftPadding;
                 // A top or bottom padding of 0 or less falls back to the row's padding for that
                 // side.
-                c_GDY.Top = topBorder + (topPadding > 0 ? topPadding : cell.OwnerRow.RowFormat.Paddings.Top);
-                c_GDY.Right = rightBorder + rightPadding;
-                c_GDY.Bottom = bottomBorder + (bottomPadding > 0 ? bottomPadding : cell.OwnerRow.RowFormat.Paddings.Bottom);
+                Paddings.Top = topBorder + (topPadding > 0 ? topPadding : cell.OwnerRow.RowFormat.Paddings.Top);
+                Paddings.Right = rightBorder + rightPadding;
+                Paddings.Bottom = bottomBorder + (bottomPadding > 0 ? bottomPadding : cell.OwnerRow.RowFormat.Paddings.Bottom);
                 
-                c_WJ2.Left = spacing + leftBorder;
-                c_WJ2.Top = spacing + topBorder;
-                c_WJ2.Right = spacing + rightBorder;
-                c_WJ2.Bottom = spacing + bottomBorder;
+                Margins.Left = spacing + leftBorder;
+                Margins.Top = spacing + topBorder;
+                Margins.Right = spacing + rightBorder;
+                Margins.Bottom = spacing + bottomBorder;
 
                 if (spacing < 0.0f)
                     ResetInnerSpacing();

@@ -6,8 +6,8 @@ namespace ComponentPro.Word
     /// </summary>
     internal interface c_O2A
     {
-        Spacings c_GDY { get; }
+        Spacings Paddings { get; }
 
-        Spacings c_WJ2 { get; }
+        Spacings Margins { get; }
     }
 }
