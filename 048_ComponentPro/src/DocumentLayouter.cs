@@ -13,7 +13,7 @@ internal class DocumentLayouter : IPageLayouter
     /// </summary>
     public LaidOutPages c_FLL
     {
-        // Pages produced by the last layout pass; c_P0N clears and refills this same collection
+        // Pages produced by the last layout pass; Layout clears and refills this same collection
         // rather than replacing it.
         get { return this.pages; }
     }
@@ -184,7 +184,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <summary>
     /// ReLayout document
     /// </summary>
-    public LaidOutPages c_P0N(ComponentPro.Word.WordDocument document)
+    public LaidOutPages Layout(ComponentPro.Word.WordDocument document)
     {
         // A document with no sections yields null rather than an empty page collection.
         if (document.Sections.Count < 1)
@@ -350,7 +350,7 @@ internal class DocumentLayouter : IPageLayouter
             isFirstPage = false;
             ParagraphFlowLayouter wordLayout = new ParagraphFlowLayouter();
             wordLayout.LeafLayoutAfter += new ParagraphFlowLayouter.LeafLayoutHandler(OnLeafLayoutAfter);
-            wordLayout.c_P0N(widgetContainer, this, layoutPainter);
+            wordLayout.Layout(widgetContainer, this, layoutPainter);
             wordLayout.LeafLayoutAfter -= new ParagraphFlowLayouter.LeafLayoutHandler(OnLeafLayoutAfter);
             graphics.Dispose();
         }
@@ -483,12 +483,12 @@ internal class DocumentLayouter : IPageLayouter
         
         ParagraphFlowLayouter wordLayout = new ParagraphFlowLayouter();
         wordLayout.LeafLayoutAfter += new ParagraphFlowLayouter.LeafLayoutHandler(this.OnLeafLayoutAfter);
-        wordLayout.c_P0N(headerBody, headerContainer, layoutPainter);
+        wordLayout.Layout(headerBody, headerContainer, layoutPainter);
         wordLayout.LeafLayoutAfter -= new ParagraphFlowLayouter.LeafLayoutHandler(this.OnLeafLayoutAfter);
 
         ParagraphFlowLayouter wordLayoutB = new ParagraphFlowLayouter();
         wordLayoutB.LeafLayoutAfter += new ParagraphFlowLayouter.LeafLayoutHandler(this.OnLeafLayoutAfter);
-        wordLayoutB.c_P0N(footerBody, footerContainer, layoutPainter);
+        wordLayoutB.Layout(footerBody, footerContainer, layoutPainter);
         wordLayoutB.LeafLayoutAfter -= new ParagraphFlowLayouter.LeafLayoutHandler(this.OnLeafLayoutAfter);
 
     }

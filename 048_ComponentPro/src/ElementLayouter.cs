@@ -14,10 +14,10 @@ internal abstract class ElementLayouter
     protected ILayoutWidget layoutElement;
     protected LayoutState layoutState;
     protected LaidOutWidget layoutResult;
-    protected bool c_JE5;
+    protected bool ignoreSpacing;
     protected WidgetLayoutArea layoutArea;
     protected IWidgetLayoutReceiver layoutOwner;
-    protected bool c_LE5 = false;
+    protected bool tallerThanArea = false;
     #endregion
     #region Properties
     public ILayoutWidget NextContent
@@ -41,22 +41,22 @@ internal abstract class ElementLayouter
     {
         get { return layoutArea; }
     }
-    public DocumentRenderer c_J0A
+    public DocumentRenderer Renderer
     {
-        get { return layoutOwner.c_J0A; }
+        get { return layoutOwner.Renderer; }
     }
     /// <summary>
-    /// Right extent of Paddings plus Margins, as c_SE5 stores Right in Right. For example, 4 + 6 gives
-    /// 10. c_PE5 is the bottom counterpart.
+    /// Right extent of Paddings plus Margins, as CreateLayoutArea stores Right in Right. For example, 4 + 6 gives
+    /// 10. BottomSpacing is the bottom counterpart.
     /// </summary>
-    public double c_OE5
+    public double RightSpacing
     {
         get
         {
             return layoutElement.c_N2A.Paddings.Right + layoutElement.c_N2A.Margins.Right;
         }
     }
-    public double c_PE5
+    public double BottomSpacing
     {
         get
         {
@@ -68,9 +68,9 @@ internal abstract class ElementLayouter
         get { return layoutElement; }
     }
 
-    public bool c_QE5
+    public bool IsTallerThanArea
     {
-        get { return c_LE5; }
+        get { return tallerThanArea; }
     }
     #endregion
     #region Constructors
@@ -82,7 +82,7 @@ internal abstract class ElementLayouter
     }
     #endregion
     #region Methods
-    public abstract LaidOutWidget c_P0N(RectangleF bounds);
+    public abstract LaidOutWidget Layout(RectangleF bounds);
     
     public bool c_MC5()
     {
@@ -93,9 +93,9 @@ internal abstract class ElementLayouter
     {
     }
 
-    protected void c_SE5(RectangleF bounds)
+    protected void CreateLayoutArea(RectangleF bounds)
     {
-        if (c_JE5)
+        if (ignoreSpacing)
             layoutArea = new WidgetLayoutArea(bounds);
         else
             layoutArea = new WidgetLayoutArea(bounds, this.c_N2A);
@@ -104,7 +104,7 @@ internal abstract class ElementLayouter
     /// <summary>
     /// Overwrites Paddings with the given paddings before building the area.
     /// </summary>
-    protected void c_SE5(RectangleF bounds, Paddings paddings)
+    protected void CreateLayoutArea(RectangleF bounds, Paddings paddings)
     {
         this.c_N2A.Paddings.Left = paddings.Left;
         this.c_N2A.Paddings.Right = paddings.Right;
@@ -117,7 +117,7 @@ internal abstract class ElementLayouter
     /// Places the result node at location shifted by the Margins left and top values, with an empty
     /// size. For example, (100, 50) with 10 and 5 gives (110, 55).
     /// </summary>
-    protected void c_TE5(PointF location)
+    protected void CreateResult(PointF location)
     {
         layoutResult = new LaidOutWidget(layoutElement);
         RectangleF t = layoutResult.Bounds;

@@ -31,11 +31,11 @@ internal class LeafLayouter : ElementLayouter {
     ///     Formats the specified _ source region and prepares a formatting result showing where
     ///     to split the block.
     /// </summary>
-    public override LaidOutWidget c_P0N(RectangleF rect) {
-        c_SE5(rect);
+    public override LaidOutWidget Layout(RectangleF rect) {
+        CreateLayoutArea(rect);
         SplitAtTab(c_OF5);
         var item = c_OF5;
-        var size = item.c_K4S(c_J0A);
+        var size = item.c_K4S(Renderer);
         c_SG5(item, size, ref rect);
         // Only text that does not fit inside a table cell gets the extra room. The table's right
         // padding is added to the rect width.
@@ -97,12 +97,12 @@ internal class LeafLayouter : ElementLayouter {
                 else {
                     layoutState = LayoutState.B;
                     // Always true in this branch, because the height already exceeds ContentArea.
-                    c_LE5 = size.Height > layoutArea.ContentArea.Height;
+                    tallerThanArea = size.Height > layoutArea.ContentArea.Height;
                 }
             }
             else {
                 layoutState = LayoutState.B;
-                c_LE5 = size.Height > layoutArea.ContentArea.Height;
+                tallerThanArea = size.Height > layoutArea.ContentArea.Height;
             }
         }
         // Passes the result to layoutOwner only when c_N2A is a c_L2A with c_FQ3 of -1 or more and a
@@ -330,7 +330,7 @@ internal class LeafLayouter : ElementLayouter {
         if (size.Width != 0f && (!c_DH5() || ((TextRange)c_OF5).OwnerParagraph == null) && c_TH5() &&
             !c_KMG(((TextRange)c_OF5).Text) && c_UH5(size, rect) &&
             !c_KMG((next = (TextRange)((TextRange)c_OF5).NextSibling).Text) && size.Width <= rect.Width) {
-            var nextSize = c_J0A.c_RF3(next, next.Text);
+            var nextSize = Renderer.c_RF3(next, next.Text);
             if ((size + nextSize).Width > rect.Width) {
                 var splittable = c_OF5 as ISplittableWidget;
                 SplitAtLastSpace(splittable, size);
@@ -385,7 +385,7 @@ internal class LeafLayouter : ElementLayouter {
                 }
                 layoutState = LayoutState.B;
                 if (parts != null) {
-                    size = parts[0].c_K4S(c_J0A);
+                    size = parts[0].c_K4S(Renderer);
                     // A head still too wide for the area is clamped to the area width, so the
                     // result never overflows ContentArea.
                     if (!layoutArea.c_OA5(size)) {
@@ -408,12 +408,12 @@ internal class LeafLayouter : ElementLayouter {
             }
             else {
                 layoutState = LayoutState.B;
-                c_LE5 = size.Height > layoutArea.ContentArea.Height;
+                tallerThanArea = size.Height > layoutArea.ContentArea.Height;
             }
         }
         else {
             layoutState = LayoutState.B;
-            c_LE5 = size.Height > layoutArea.ContentArea.Height;
+            tallerThanArea = size.Height > layoutArea.ContentArea.Height;
         }
     }
 
@@ -447,7 +447,7 @@ internal class LeafLayouter : ElementLayouter {
                 var spaceIndex = ((TextRange)((TextRange)c_OF5).NextSibling).Text.IndexOf(" ");
                 if (spaceIndex != -1) {
                     var next = (TextRange)((TextRange)c_OF5).NextSibling;
-                    var headSize = c_J0A.c_RF3(next, next.Text.Substring(0, next.Text.IndexOf(" ") + 1));
+                    var headSize = Renderer.c_RF3(next, next.Text.Substring(0, next.Text.IndexOf(" ") + 1));
                     if (size.Width <= rect.Width && (size + headSize).Width > rect.Width) {
                         result = true;
                     }
@@ -529,7 +529,7 @@ internal class LeafLayouter : ElementLayouter {
                                         rect.Y = FlowItemsLayouter.PictureBounds[i].Bottom;
                                         rect.Height = rect.Height - FlowItemsLayouter.PictureBounds[i].Height;
 
-                                        c_SE5(rect);
+                                        CreateLayoutArea(rect);
                                         continue;
                                     }
                                 }
@@ -551,18 +551,18 @@ internal class LeafLayouter : ElementLayouter {
                                             rect.Height = rect.Height - (FlowItemsLayouter.PictureBounds[i].Bottom - rect.Y);
                                             rect.Y = FlowItemsLayouter.PictureBounds[i].Bottom;
                                             rect.Width = layoutArea.ContentArea.Width;
-                                            c_SE5(rect);
+                                            CreateLayoutArea(rect);
                                             continue;
                                         }
                                         else {
                                             rect.X = FlowItemsLayouter.PictureBounds[i].Right;
-                                            c_SE5(rect);
+                                            CreateLayoutArea(rect);
                                             continue;
                                         }
                                     }
                                     else {
                                         rect.X = FlowItemsLayouter.PictureBounds[i].Right;
-                                        c_SE5(rect);
+                                        CreateLayoutArea(rect);
                                         continue;
                                     }
                                 }
@@ -579,17 +579,17 @@ internal class LeafLayouter : ElementLayouter {
                                     if (rect.Width < WrapTolerance) {
                                         rect.Y = FlowItemsLayouter.PictureBounds[i].Bottom;
                                         rect.Height = rect.Height - FlowItemsLayouter.PictureBounds[i].Height;
-                                        c_SE5(rect);
+                                        CreateLayoutArea(rect);
                                         continue;
                                     }
                                     else {
                                         rect.X = FlowItemsLayouter.PictureBounds[i].Right;
-                                        c_SE5(rect);
+                                        CreateLayoutArea(rect);
                                         continue;
                                     }
                                 }
                                 else {
-                                    c_SE5(rect);
+                                    CreateLayoutArea(rect);
                                     continue;
                                 }
                             }
@@ -600,7 +600,7 @@ internal class LeafLayouter : ElementLayouter {
                                         // restored.
                                         rect.Width = layoutArea.ContentArea.Width;
 
-                                        c_SE5(rect);
+                                        CreateLayoutArea(rect);
                                         continue;
                                     }
                                 }
@@ -610,7 +610,7 @@ internal class LeafLayouter : ElementLayouter {
                                         rect.Width = rect.Width - (FlowItemsLayouter.PictureBounds[i].Right - rect.X);
                                         rect.X = FlowItemsLayouter.PictureBounds[i].Right;
 
-                                        c_SE5(rect);
+                                        CreateLayoutArea(rect);
                                         continue;
                                     }
                                 }
@@ -629,7 +629,7 @@ internal class LeafLayouter : ElementLayouter {
                                     && FlowItemsLayouter.PictureWrappingStyles[i] == TextWrappingStyle.TopAndBottom) {
                                     rect.Y = FlowItemsLayouter.PictureBounds[i].Bottom;
                                     rect.Height = rect.Height - FlowItemsLayouter.PictureBounds[i].Height;
-                                    c_SE5(rect);
+                                    CreateLayoutArea(rect);
                                 }
                             }
                         }
@@ -655,7 +655,7 @@ internal class LeafLayouter : ElementLayouter {
                     // The cell's owner's owner is taken as the table.
                     var padding = ((Table)paragraph.Owner.Owner.Owner).TableFormat.Paddings.Right;
                     rect = new RectangleF(rect.X, rect.Y, rect.Width + padding, rect.Height);
-                    c_SE5(rect);
+                    CreateLayoutArea(rect);
                 }
             }
         }
@@ -707,7 +707,7 @@ internal class LeafLayouter : ElementLayouter {
             else {
                 range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
             }
-            var charSize = c_J0A.c_GF3(".", range.CharacterFormat.Font, null);
+            var charSize = Renderer.c_GF3(".", range.CharacterFormat.Font, null);
             // Whole dots only. Example: width 50 with dot width 3 gives 16 dots, and a zero width
             // leaves the text empty.
             var count = (int)Math.Floor(width / charSize.Width);
@@ -733,7 +733,7 @@ internal class LeafLayouter : ElementLayouter {
             else {
                 range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
             }
-            var charSize = c_J0A.c_GF3("_", range.CharacterFormat.Font, null);
+            var charSize = Renderer.c_GF3("_", range.CharacterFormat.Font, null);
             var count = (int)Math.Floor(width / charSize.Width);
 
             for (var i = 0; i < count; i++) {
@@ -758,7 +758,7 @@ internal class LeafLayouter : ElementLayouter {
             else {
                 range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
             }
-            var charSize = c_J0A.c_GF3("-", range.CharacterFormat.Font, null);
+            var charSize = Renderer.c_GF3("-", range.CharacterFormat.Font, null);
 
             var count = (int)Math.Floor(width / charSize.Width);
             for (var i = 0; i < count; i++) {
@@ -775,7 +775,7 @@ internal class LeafLayouter : ElementLayouter {
 
             // Adds spaces until the text is wider than the target, so the result overshoots by at
             // most one space. A zero target still yields one space.
-            while (c_J0A.c_GF3(range.Text, range.CharacterFormat.Font, null).Width <= width) {
+            while (Renderer.c_GF3(range.Text, range.CharacterFormat.Font, null).Width <= width) {
                 range.Text = range.Text + " ";
             }
         }
@@ -1053,12 +1053,12 @@ internal class LeafLayouter : ElementLayouter {
         else {
             // Tab items are not split: the same item is used as both parts. Other items are split
             // to the area size, and a null result leaves state B.
-            parts = item.c_OY3(c_J0A, layoutArea.ContentArea.Size);
+            parts = item.c_OY3(Renderer, layoutArea.ContentArea.Size);
         }
 
         layoutState = LayoutState.B;
         if (parts != null) {
-            var size = parts[0].c_K4S(c_J0A);
+            var size = parts[0].c_K4S(Renderer);
             if (!layoutArea.c_OA5(size)) {
                 size.Width = layoutArea.ContentArea.Width;
             }

@@ -39,7 +39,7 @@ internal interface ITableWidget : ILayoutWidget
 /// <summary>What a widget layouter reports to: the renderer and the place for each laid-out widget.</summary>
 internal interface IWidgetLayoutReceiver
 {
-    DocumentRenderer c_J0A { get; }
+    DocumentRenderer Renderer { get; }
     void c_PC5(LaidOutWidget widget);
 }
 

@@ -17,7 +17,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
 
     #endregion
     #region Properties
-    public DocumentRenderer c_J0A { get { return context; } }
+    public DocumentRenderer Renderer { get { return context; } }
 
     internal RectangleF c_EC5 { get { return currentBounds; } }
 
@@ -58,7 +58,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
     /// at once; continued ones are queued until the page layouter accepts what follows. A rejection
     /// discards the result and restarts from the first queued paragraph.
     /// </summary>
-    public void c_P0N(ILayoutWidgetContainer paragraph, IPageLayouter pageLayouter, DocumentRenderer context)
+    public void Layout(ILayoutWidgetContainer paragraph, IPageLayouter pageLayouter, DocumentRenderer context)
     {
         RectangleF area;
         bool continued = false;
@@ -75,7 +75,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
             }
             this.currentBounds = area;
             ElementLayouter widgetLayouter = ElementLayouter.c_WUB(current, this);
-            var layouted = widgetLayouter.c_P0N(area);
+            var layouted = widgetLayouter.Layout(area);
 
             if (!continued)
             {

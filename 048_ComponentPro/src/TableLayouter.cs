@@ -87,7 +87,7 @@ internal class TableLayouter : ElementLayouter
 	{
 	}
 
-	public override LaidOutWidget c_P0N(RectangleF bounds)
+	public override LaidOutWidget Layout(RectangleF bounds)
 	{
 		table = layoutElement as ComponentPro.Word.Table;
 		ComponentPro.Word.MarginsF margins = GetSectionMargins();
@@ -142,7 +142,7 @@ internal class TableLayouter : ElementLayouter
 		}
 		PrepareTable(bounds);
 		InitColumnWidths();
-		c_TE5(bounds.Location);
+		CreateResult(bounds.Location);
 		// One pending height per cell of row c_XM2, indexed by cell position in later rows.
 		pendingHeights = new double[table.Rows[c_EK5.c_XM2].Cells.Count];
 		// Rows are laid out until none remain or a row sets a non-default state, which stops the
@@ -296,9 +296,9 @@ internal class TableLayouter : ElementLayouter
 	{
 		RectangleF rowBounds = rowLayout.Bounds;
 		RectangleF cellBounds = cellLayout.Bounds;
-		// Cell spacing is left out of the row size when c_JE5 is set.
-		double rightSpacing = (c_JE5 ? 0.0 : cellLayouter.c_OE5);
-		double bottomSpacing = (c_JE5 ? 0.0 : cellLayouter.c_PE5);
+		// Cell spacing is left out of the row size when ignoreSpacing is set.
+		double rightSpacing = (ignoreSpacing ? 0.0 : cellLayouter.RightSpacing);
+		double bottomSpacing = (ignoreSpacing ? 0.0 : cellLayouter.BottomSpacing);
 		double right = Math.Max((double)cellBounds.Right + rightSpacing, rowBounds.Right);
 		double bottom = Math.Max((double)cellBounds.Bottom + bottomSpacing, rowBounds.Bottom);
 		SizeF size = new SizeF((float)(right - (double)rowBounds.Left), (float)(bottom - (double)rowBounds.Top));
@@ -750,14 +750,14 @@ internal class TableLayouter : ElementLayouter
 		{
 			bounds.Height = format.c_PYL;
 		}
-		c_SE5(bounds, paddings);
+		CreateLayoutArea(bounds, paddings);
 	}
 
 	private void LayoutCell(ElementLayouter cellLayouter, RectangleF cellBounds)
 	{
 		(cellLayouter.c_N2A as TableLayoutInfoBase).HasExactHeight = (rowLayout.Widget.c_N2A as TableLayoutInfoBase).HasExactHeight;
 		(cellLayouter.c_N2A as TableLayoutInfoBase).CellLeft = (float)((double)cellBounds.X + cellLayouter.c_N2A.Paddings.Left + cellLayouter.c_N2A.Margins.Left);
-		LaidOutWidget contentLayout = cellLayouter.c_P0N(cellBounds);
+		LaidOutWidget contentLayout = cellLayouter.Layout(cellBounds);
 		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.Widget, contentLayout.Bounds.Location);
 		wrapper.Children.Add(contentLayout);
 		wrapper.Bounds = contentLayout.Bounds;
@@ -863,7 +863,7 @@ internal class TableLayouter : ElementLayouter
 
 	private void HandleCellOverflow(ElementLayouter cellLayouter)
 	{
-		if (cellLayouter.c_QE5)
+		if (cellLayouter.IsTallerThanArea)
 		{
 			TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
 			if (rowFormat.HasExactHeight)

@@ -96,11 +96,11 @@ namespace ComponentPro.Word
 		/// </summary>
 		/// <param name="bounds">The current layouting place.</param>
 		/// <returns></returns>
-		public override LaidOutWidget c_P0N(RectangleF bounds)
+		public override LaidOutWidget Layout(RectangleF bounds)
 		{
-			c_SE5(bounds);
+			CreateLayoutArea(bounds);
 
-            c_TE5(bounds.Location);
+            CreateResult(bounds.Location);
 
 			// Items are laid out until a component leaves the state at something other than A.
 			do {
@@ -171,7 +171,7 @@ namespace ComponentPro.Word
 		/// <param name="component"></param>
 		protected virtual void c_KF5(ElementLayouter component)
 		{
-			c_LE5 = component.c_QE5;
+			tallerThanArea = component.IsTallerThanArea;
 
 			// The restart check runs first because it rewinds the index and sets the state itself.
 			if (TryRestartLine()) {
@@ -241,7 +241,7 @@ namespace ComponentPro.Word
 		/// <param name="component"></param>
 		protected virtual void c_RF5(ElementLayouter component)
 		{
-			c_LE5 = component.c_QE5;	
+			tallerThanArea = component.IsTallerThanArea;	
 			LineLayoutInfo lineFormat = this.c_N2A as LineLayoutInfo;
 			if (lineFormat != null) {
 				// When c_X3N is positive, c_ND5 runs before c_MK2 is copied.
@@ -406,7 +406,7 @@ namespace ComponentPro.Word
 		/// <param name="component">the Component.</param>
 		protected virtual void c_GF5(ElementLayouter component)
 		{
-			CurrentItem = component.c_P0N(layoutArea.FreeArea);
+			CurrentItem = component.Layout(layoutArea.FreeArea);
 		}
 
 		/// <summary>
@@ -434,9 +434,9 @@ namespace ComponentPro.Word
 		{
 			float lineSpacing = 0f;
             RectangleF bounds = layoutResult.Bounds;
-			// When c_JE5 is set, the component's extra width and height are ignored.
-			double extraWidth = c_JE5 ? 0 : component.c_OE5;
-			double extraHeight = c_JE5 ? 0.0f : component.c_PE5;
+			// When ignoreSpacing is set, the component's extra width and height are ignored.
+			double extraWidth = ignoreSpacing ? 0 : component.RightSpacing;
+			double extraHeight = ignoreSpacing ? 0.0f : component.BottomSpacing;
 
 			c_WF5();
 
@@ -447,7 +447,7 @@ namespace ComponentPro.Word
 				// collapse. c_EF4 also counts bookmarks, field marks and blank text as empty.
 				if (paragraph.IsInCell && paragraph.Text == string.Empty) {
 					if (c_EF4() == true) {
-						float height = c_J0A.c_GF3(" ", paragraph.ParagraphBreakFormat.Font, null).Height;
+						float height = Renderer.c_GF3(" ", paragraph.ParagraphBreakFormat.Font, null).Height;
 						if (height > CurrentItem.Bounds.Height) {
 							CurrentItem.Bounds = new RectangleF(CurrentItem.Bounds.Location, new SizeF(CurrentItem.Bounds.Width, height));
 						}
@@ -456,7 +456,7 @@ namespace ComponentPro.Word
 							if ((paragraph.Owner as TableCell).LastParagraph.Equals(paragraph)) {
 								// For the cell's last paragraph, the height from the cell's own
 								// font replaces the measured one, even if it is smaller.
-								height = c_J0A.c_GF3(" ", (paragraph.Owner as TableCell).c_FLW.Font, null).Height;
+								height = Renderer.c_GF3(" ", (paragraph.Owner as TableCell).c_FLW.Font, null).Height;
 								CurrentItem.Bounds = new RectangleF(CurrentItem.Bounds.Location, new SizeF(CurrentItem.Bounds.Width, height));
 							}
 						}
@@ -525,7 +525,7 @@ namespace ComponentPro.Word
 					if (pictureParagraph != null && pictureParagraph.ChildNodes.Count == 1 && layoutResult.Bounds.Height == 0) {
                         var style = pictureParagraph.GetStyle();
 						if (style != null) {
-							size.Height = c_J0A.c_GF3(" ", style.CharacterFormat.Font, null).Height;
+							size.Height = Renderer.c_GF3(" ", style.CharacterFormat.Font, null).Height;
 						}
 					}
 					else {
@@ -547,7 +547,7 @@ namespace ComponentPro.Word
 					// paragraph-break font.
 					size.Height = (float)c_AF5 - bounds.Y < 0 ? 0 : (float)c_AF5 - bounds.Y;
 					if (size.Height == 0) {
-						size.Height = c_J0A.c_GF3(" ", picture.OwnerParagraph.ParagraphBreakFormat.Font, null).Height;
+						size.Height = Renderer.c_GF3(" ", picture.OwnerParagraph.ParagraphBreakFormat.Font, null).Height;
 					}
 				}
 			}
@@ -570,7 +570,7 @@ namespace ComponentPro.Word
 							if (masterParagraph != null && layoutResult.Bounds.Height == 0 && masterParagraph.Text == string.Empty) {
                                 var style = masterParagraph.GetStyle();
 								if (style != null) {
-									size.Height = c_J0A.c_GF3(" ", style.CharacterFormat.Font, null).Height;
+									size.Height = Renderer.c_GF3(" ", style.CharacterFormat.Font, null).Height;
 								}
 							} else {
 								size.Height = layoutResult.Bounds.Height;														
@@ -593,7 +593,7 @@ namespace ComponentPro.Word
 		{
 			float lineSpacing = 0;
 			if (paragraph.ParagraphFormat.LineSpacingRule == LineSpacingRule.Multiple) {
-                var metrics = new FontLineMetrics(paragraph.ParagraphBreakFormat.Font, c_J0A.c_U3O);
+                var metrics = new FontLineMetrics(paragraph.ParagraphBreakFormat.Font, Renderer.c_U3O);
 				// A LineSpacing of 12 means one times the font's Ascent plus Descent. With
 				// LineSpacing 18 and a sum of 14, the spacing is 21. Other rules use LineSpacing
 				// as is.

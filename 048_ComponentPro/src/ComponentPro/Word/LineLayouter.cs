@@ -10,7 +10,7 @@ namespace ComponentPro.Word
         public LineLayouter(ILayoutWidgetContainer widget, IWidgetLayoutReceiver layouter)
             : base(widget, layouter)
         {
-            c_JE5 = true;
+            ignoreSpacing = true;
         }
         /// <summary>
         /// Works out the area for a child line. The indents apply only while no child has been
@@ -78,7 +78,7 @@ namespace ComponentPro.Word
             }
             // Per-line state is reset after each placement, so that it does not carry into the
             // next line.
-            CurrentItem = childWidget.c_P0N(bounds);
+            CurrentItem = childWidget.Layout(bounds);
             LeafLayouter.c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
             LeafLayouter.c_HG5 = 0;
         }
@@ -96,7 +96,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_KF5(ElementLayouter childWidget)
         {
-            c_LE5 = childWidget.c_QE5;
+            tallerThanArea = childWidget.IsTallerThanArea;
             if (PageEndLaidOut)
             {
                 LineLayoutInfo lineInfo = this.c_N2A as LineLayoutInfo;
@@ -151,7 +151,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_WF5()
         {
-            this.CurrentItem.AlignBaselines(this.c_J0A);
+            this.CurrentItem.AlignBaselines(this.Renderer);
             bool isJustified = false;
             LineLayoutInfo lineInfo = this.CurrentItem.Widget.c_N2A as LineLayoutInfo;
 
@@ -226,11 +226,11 @@ namespace ComponentPro.Word
                             this.CurrentItem.Offset(lineSpace, 0);
                             break;
                         case LineAlignment.C:
-                            this.CurrentItem.AlignRight(this.c_J0A, lineSpace);
+                            this.CurrentItem.AlignRight(this.Renderer, lineSpace);
                             break;
                         case LineAlignment.D:
                         case LineAlignment.E:
-                            this.CurrentItem.Justify(this.c_J0A, lineSpace);
+                            this.CurrentItem.Justify(this.Renderer, lineSpace);
                             for (int i = 0; i < this.CurrentItem.Children.Count; i++)
                             {
                                 this.CurrentItem.Children[i].c_KE4 = alignment;
