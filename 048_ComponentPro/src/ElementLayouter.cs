@@ -131,7 +131,7 @@ internal abstract class ElementLayouter
     /// Picks the layouter for an element. Paragraphs are checked first, and a text box is converted
     /// with c_CX3. Unknown types throw ArgumentException; a null widget throws on GetType.
     /// </summary>
-    public static ElementLayouter c_WUB(ILayoutWidget widget, IWidgetLayoutReceiver owner)
+    public static ElementLayouter CreateLayouter(ILayoutWidget widget, IWidgetLayoutReceiver owner)
     {
         if (widget is ILayoutWidgetContainer)
         {

@@ -74,7 +74,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
                 return;
             }
             this.currentBounds = area;
-            ElementLayouter widgetLayouter = ElementLayouter.c_WUB(current, this);
+            ElementLayouter widgetLayouter = ElementLayouter.CreateLayouter(current, this);
             var layouted = widgetLayouter.Layout(area);
 
             if (!continued)

@@ -818,7 +818,7 @@ internal class TableLayouter : ElementLayouter
 			{
 				cell = c_EK5.c_HL2(c_GK5, cellIndex);
 			}
-			return ElementLayouter.c_WUB(cell, layoutOwner);
+			return ElementLayouter.CreateLayouter(cell, layoutOwner);
 		}
 		return null;
 	}

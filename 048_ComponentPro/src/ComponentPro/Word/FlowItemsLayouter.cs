@@ -160,7 +160,7 @@ namespace ComponentPro.Word
 						current.c_N2A.c_UJ2 = this.c_N2A.c_UJ2;
 					}
 				}
-				return ElementLayouter.c_WUB(current, this.layoutOwner);
+				return ElementLayouter.CreateLayouter(current, this.layoutOwner);
 			}
 			return null;
 		}
