@@ -23,7 +23,7 @@ internal class LeafLayouter : ElementLayouter {
         : base(item, context) {
     }
 
-    public IMeasurableWidget c_OF5 {
+    public IMeasurableWidget MeasurableWidget {
         get { return layoutElement as IMeasurableWidget; }
     }
 
@@ -33,8 +33,8 @@ internal class LeafLayouter : ElementLayouter {
     /// </summary>
     public override LaidOutWidget Layout(RectangleF rect) {
         CreateLayoutArea(rect);
-        SplitAtTab(c_OF5);
-        var item = c_OF5;
+        SplitAtTab(MeasurableWidget);
+        var item = MeasurableWidget;
         var size = item.c_K4S(Renderer);
         c_SG5(item, size, ref rect);
         // Only text that does not fit inside a table cell gets the extra room. The table's right
@@ -42,7 +42,7 @@ internal class LeafLayouter : ElementLayouter {
         ExtendForCellPadding(item, size, ref rect);
 
         //如果段落结尾的textrange的宽度不够
-        if (c_OF5 is TextRange) {
+        if (MeasurableWidget is TextRange) {
             layoutResult = KeepLastWordWithNext(rect, size);
             if (layoutResult != null) {
                 return layoutResult;
@@ -73,7 +73,7 @@ internal class LeafLayouter : ElementLayouter {
             CreateFormattingResult(size, item);
 
             var lineNode = c_N2A as LineLayoutInfo;
-            var hasFlag = lineNode != null ? lineNode.c_GK2 : false;
+            var hasFlag = lineNode != null ? lineNode.RightToLeft : false;
             if (!hasFlag) {
                 layoutState = LayoutState.D;
             }
@@ -81,13 +81,13 @@ internal class LeafLayouter : ElementLayouter {
                 layoutState = LayoutState.E;
             }
 
-            // c_PF3 overrides the choice made from c_GK2.
+            // c_PF3 overrides the choice made from RightToLeft.
             if (c_N2A.c_PF3) {
                 layoutState = LayoutState.D;
             }
         }
         else {
-            var splittable = c_OF5 as ISplittableWidget;
+            var splittable = MeasurableWidget as ISplittableWidget;
 
             if (splittable != null) {
                 //如果本身可以放下，那么就分割
@@ -113,7 +113,7 @@ internal class LeafLayouter : ElementLayouter {
     }
 
     private void ApplyTabWidth(float x, ref SizeF size) {
-        var item = c_OF5;
+        var item = MeasurableWidget;
 
         var tab = item.c_N2A as TabStopLayoutInfo;
         var leftIndent = 0f;
@@ -154,7 +154,7 @@ internal class LeafLayouter : ElementLayouter {
 
     private void FillTabLeader() {
         var width = c_HG5;
-        var item = c_OF5;
+        var item = MeasurableWidget;
         var tab = item.c_N2A as TabStopLayoutInfo;
         // These are independent ifs and each fill first clears the text, so the last one that
         // applies wins. For example, an underlined run with a dot leader ends up filled with
@@ -190,9 +190,9 @@ internal class LeafLayouter : ElementLayouter {
         // Returns false, meaning place it here, if it fits the area, if it is oversized, if the
         // current tab alignment is C, or if text fits c_VQH. Oversized objects are placed here
         // rather than pushed on.
-        if (((c_OF5 is Picture) ? PictureFits(size) && layoutArea.c_VQH != 0 : layoutArea.c_OA5(size)) || oversized ||
+        if (((MeasurableWidget is Picture) ? PictureFits(size) && layoutArea.c_VQH != 0 : layoutArea.c_OA5(size)) || oversized ||
             c_GG5.c_LK2 == TabStopAlignment.C ||
-            ((c_OF5 is TextRange || c_OF5 is TextWidgetPiece) ? FitsAvailableWidth(size) : false)) {
+            ((MeasurableWidget is TextRange || MeasurableWidget is TextWidgetPiece) ? FitsAvailableWidth(size) : false)) {
             result = false;
         }
         else {
@@ -202,9 +202,9 @@ internal class LeafLayouter : ElementLayouter {
     }
 
     private bool ContainsLineBreak() {
-        return (c_OF5 is TextRange && ((((TextRange)c_OF5).Text.Contains("\n") || ((TextRange)c_OF5).Text.Contains("\r")))) ||
-               (c_OF5 is TextWidgetPiece && (c_OF5 as TextWidgetPiece).PieceText != null &&
-                ((((TextWidgetPiece)c_OF5).PieceText.Contains("\n") || (((TextWidgetPiece)c_OF5).PieceText.Contains("\r")))));
+        return (MeasurableWidget is TextRange && ((((TextRange)MeasurableWidget).Text.Contains("\n") || ((TextRange)MeasurableWidget).Text.Contains("\r")))) ||
+               (MeasurableWidget is TextWidgetPiece && (MeasurableWidget as TextWidgetPiece).PieceText != null &&
+                ((((TextWidgetPiece)MeasurableWidget).PieceText.Contains("\n") || (((TextWidgetPiece)MeasurableWidget).PieceText.Contains("\r")))));
     }
 
     private bool IsOversizedObject(SizeF size) {
@@ -213,10 +213,10 @@ internal class LeafLayouter : ElementLayouter {
         // Only applies to non-text items when c_N2A.c_UJ2 is set and both c_PYL and c_VQH are
         // non-zero. Under these conditions a non-picture item always counts as oversized.
         if (c_N2A.c_UJ2 &&
-            !(c_OF5 is TextRange) && !(c_OF5 is TextWidgetPiece) && layoutArea.c_PYL != 0 && layoutArea.c_VQH != 0) {
-            if (c_OF5 is Picture) {
-                if (((Picture)c_OF5).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline) {
-                    if (size.Height > layoutArea.FreeArea.Height && ((ILayoutWidget)((Picture)c_OF5).OwnerParagraph).c_N2A.c_UJ2) {
+            !(MeasurableWidget is TextRange) && !(MeasurableWidget is TextWidgetPiece) && layoutArea.c_PYL != 0 && layoutArea.c_VQH != 0) {
+            if (MeasurableWidget is Picture) {
+                if (((Picture)MeasurableWidget).c_SDX || ((Picture)MeasurableWidget).TextWrappingStyle == TextWrappingStyle.Inline) {
+                    if (size.Height > layoutArea.FreeArea.Height && ((ILayoutWidget)((Picture)MeasurableWidget).OwnerParagraph).c_N2A.c_UJ2) {
                         result = true;
                     }
 
@@ -226,7 +226,7 @@ internal class LeafLayouter : ElementLayouter {
                 }
             }
 
-            if (!(c_OF5 is Picture)) {
+            if (!(MeasurableWidget is Picture)) {
                 result = true;
             }
         }
@@ -240,10 +240,10 @@ internal class LeafLayouter : ElementLayouter {
     /// </summary>
     private bool PictureFits(SizeF size) {
         var result = false;
-        if (((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline) {
+        if (((Picture)MeasurableWidget).TextWrappingStyle == TextWrappingStyle.Inline) {
             var pageHeight = 0f;
             var clientWidth = 0f;
-            var container = FindContainer(c_OF5 as Node);
+            var container = FindContainer(MeasurableWidget as Node);
             if (container is Section) {
                 // Body height, e.g. page 842 with margins 72 and 72 gives 698.
                 pageHeight = ((Section)container).PageSetup.PageSize.Height
@@ -275,13 +275,13 @@ internal class LeafLayouter : ElementLayouter {
     }
 
     /// <summary>
-    /// Valid only for pictures, since c_OF5 is cast to Picture. It stops at a Section, at a Table
+    /// Valid only for pictures, since MeasurableWidget is cast to Picture. It stops at a Section, at a Table
     /// when the picture is inline or c_SDX, or at the root node when there is no Section.
     /// </summary>
     private Node FindContainer(Node node) {
         var current = node;
         while (!(current is Section)) {
-            if ((current is Table) && (((Picture)c_OF5).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline)
+            if ((current is Table) && (((Picture)MeasurableWidget).c_SDX || ((Picture)MeasurableWidget).TextWrappingStyle == TextWrappingStyle.Inline)
                 || current.Owner == null) {
                 break;
             }
@@ -327,12 +327,12 @@ internal class LeafLayouter : ElementLayouter {
         TextRange next;
         // The && chain is evaluated left to right, and c_TH5 must come before every NextSibling
         // cast here and inside c_UH5, since those casts assume the next sibling is a TextRange.
-        if (size.Width != 0f && (!c_DH5() || ((TextRange)c_OF5).OwnerParagraph == null) && c_TH5() &&
-            !c_KMG(((TextRange)c_OF5).Text) && c_UH5(size, rect) &&
-            !c_KMG((next = (TextRange)((TextRange)c_OF5).NextSibling).Text) && size.Width <= rect.Width) {
+        if (size.Width != 0f && (!c_DH5() || ((TextRange)MeasurableWidget).OwnerParagraph == null) && c_TH5() &&
+            !c_KMG(((TextRange)MeasurableWidget).Text) && c_UH5(size, rect) &&
+            !c_KMG((next = (TextRange)((TextRange)MeasurableWidget).NextSibling).Text) && size.Width <= rect.Width) {
             var nextSize = Renderer.c_RF3(next, next.Text);
             if ((size + nextSize).Width > rect.Width) {
-                var splittable = c_OF5 as ISplittableWidget;
+                var splittable = MeasurableWidget as ISplittableWidget;
                 SplitAtLastSpace(splittable, size);
                 c_RE5();
                 return layoutResult;
@@ -343,7 +343,7 @@ internal class LeafLayouter : ElementLayouter {
 
     internal bool c_DH5() {
         var result = false;
-        if (c_OF5 is TextRange && ((TextRange)c_OF5).OwnerParagraph != null && ((TextRange)c_OF5).OwnerParagraph.IsInCell) {
+        if (MeasurableWidget is TextRange && ((TextRange)MeasurableWidget).OwnerParagraph != null && ((TextRange)MeasurableWidget).OwnerParagraph.IsInCell) {
             result = true;
         }
         return result;
@@ -351,7 +351,7 @@ internal class LeafLayouter : ElementLayouter {
 
     internal bool c_TH5() {
         var result = false;
-        if (c_OF5 is TextRange && ((TextRange)c_OF5).NextSibling != null && ((TextRange)c_OF5).NextSibling is TextRange) {
+        if (MeasurableWidget is TextRange && ((TextRange)MeasurableWidget).NextSibling != null && ((TextRange)MeasurableWidget).NextSibling is TextRange) {
             result = true;
         }
         return result;
@@ -370,10 +370,10 @@ internal class LeafLayouter : ElementLayouter {
                     parts = new ISplittableWidget[] {item, item};
                 }
                 else {
-                    var source = c_OF5 as ITextWidget;
+                    var source = MeasurableWidget as ITextWidget;
                     var head = "";
 
-                    var words = ((TextRange)c_OF5).Text.Split(' ');
+                    var words = ((TextRange)MeasurableWidget).Text.Split(' ');
 
                     for (var i = 0; i < words.Length - 1; i++) {
                         head = head + words[i] + " ";
@@ -439,14 +439,14 @@ internal class LeafLayouter : ElementLayouter {
     /// </summary>
     internal bool c_UH5(SizeF size, RectangleF rect) {
         var result = c_UH5();
-        if ((((TextRange)c_OF5).PreviousSibling != null && ((TextRange)c_OF5).PreviousSibling is TextRange &&
-             ((((TextRange)c_OF5).PreviousSibling as TextRange).Text.EndsWith("《")) || ((TextRange)c_OF5).PreviousSibling == null)) {
-            if (((TextRange)c_OF5).Text.StartsWith("《") && ((TextRange)c_OF5).Text.EndsWith("》") &&
-                ((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith("《") &&
-                ((TextRange)((TextRange)c_OF5).NextSibling).Text.EndsWith("》")) {
-                var spaceIndex = ((TextRange)((TextRange)c_OF5).NextSibling).Text.IndexOf(" ");
+        if ((((TextRange)MeasurableWidget).PreviousSibling != null && ((TextRange)MeasurableWidget).PreviousSibling is TextRange &&
+             ((((TextRange)MeasurableWidget).PreviousSibling as TextRange).Text.EndsWith("《")) || ((TextRange)MeasurableWidget).PreviousSibling == null)) {
+            if (((TextRange)MeasurableWidget).Text.StartsWith("《") && ((TextRange)MeasurableWidget).Text.EndsWith("》") &&
+                ((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.StartsWith("《") &&
+                ((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.EndsWith("》")) {
+                var spaceIndex = ((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.IndexOf(" ");
                 if (spaceIndex != -1) {
-                    var next = (TextRange)((TextRange)c_OF5).NextSibling;
+                    var next = (TextRange)((TextRange)MeasurableWidget).NextSibling;
                     var headSize = Renderer.c_RF3(next, next.Text.Substring(0, next.Text.IndexOf(" ") + 1));
                     if (size.Width <= rect.Width && (size + headSize).Width > rect.Width) {
                         result = true;
@@ -468,16 +468,16 @@ internal class LeafLayouter : ElementLayouter {
     /// </summary>
     internal bool c_UH5() {
         var result = true;
-        if (((TextRange)c_OF5).Text.EndsWith(" ")
-            || ((TextRange)c_OF5).Text.EndsWith(".") || ((TextRange)c_OF5).Text.EndsWith(",")
-            || ((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith(" ")
-            || ((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith(".")
-            || ((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith(",") ||
-            ((((TextRange)c_OF5).PreviousSibling != null && ((TextRange)c_OF5).PreviousSibling is TextRange &&
-              ((((TextRange)c_OF5).PreviousSibling as TextRange).Text.EndsWith("《")) && ((TextRange)c_OF5).Text.StartsWith("《") &&
-              ((TextRange)c_OF5).Text.EndsWith("》")) &&
-             (!((TextRange)((TextRange)c_OF5).NextSibling).Text.StartsWith("《") ||
-              !((TextRange)((TextRange)c_OF5).NextSibling).Text.EndsWith("》")))) {
+        if (((TextRange)MeasurableWidget).Text.EndsWith(" ")
+            || ((TextRange)MeasurableWidget).Text.EndsWith(".") || ((TextRange)MeasurableWidget).Text.EndsWith(",")
+            || ((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.StartsWith(" ")
+            || ((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.StartsWith(".")
+            || ((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.StartsWith(",") ||
+            ((((TextRange)MeasurableWidget).PreviousSibling != null && ((TextRange)MeasurableWidget).PreviousSibling is TextRange &&
+              ((((TextRange)MeasurableWidget).PreviousSibling as TextRange).Text.EndsWith("《")) && ((TextRange)MeasurableWidget).Text.StartsWith("《") &&
+              ((TextRange)MeasurableWidget).Text.EndsWith("》")) &&
+             (!((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.StartsWith("《") ||
+              !((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.EndsWith("》")))) {
             result = false;
         }
         return result;
@@ -662,8 +662,8 @@ internal class LeafLayouter : ElementLayouter {
     }
 
     private void SplitAtTab(IMeasurableWidget item) {
-        if (c_OF5 is TextRange) {
-            var range = c_OF5 as TextRange;
+        if (MeasurableWidget is TextRange) {
+            var range = MeasurableWidget as TextRange;
             var paragraph = range.OwnerParagraph;
             var text = string.Empty;
             if (range.Text.Contains("\t")) {
@@ -1024,7 +1024,7 @@ internal class LeafLayouter : ElementLayouter {
         // Height is clamped for non-pictures and for inline or c_SDX pictures in a cell. Other
         // pictures keep their full height.
         if (!(item is Picture)
-            || (((item as Picture).OwnerParagraph.IsInCell) && (((Picture)item).c_SDX || ((Picture)c_OF5).TextWrappingStyle == TextWrappingStyle.Inline))) {
+            || (((item as Picture).OwnerParagraph.IsInCell) && (((Picture)item).c_SDX || ((Picture)MeasurableWidget).TextWrappingStyle == TextWrappingStyle.Inline))) {
             if (height > layoutArea.ContentArea.Height) {
                 var heightArea = layoutArea.ContentArea;
                 height = heightArea.Height;

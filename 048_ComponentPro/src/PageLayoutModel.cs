@@ -103,13 +103,13 @@ internal class BoxLayoutInfo : LayoutInfo, c_P2A
 /// <summary>The layout information of a paragraph's lines: list numbering, alignment, direction and extra widths.</summary>
 internal class LineLayoutInfo : BoxLayoutInfo
 {
-    internal int c_CF4;
-    internal bool c_GK2;
+    internal int ListValue;
+    internal bool RightToLeft;
     internal bool c_JK2;
     internal bool c_KK2;
     internal int c_LK2;
     internal bool c_MD5 = true;
-    internal float c_X3N;
+    internal float PendingOffset;
     internal int c_ZAY = -1;
     internal float c_ZJ2;
 
@@ -123,13 +123,13 @@ internal class LineLayoutInfo : BoxLayoutInfo
 
     internal LineLayoutInfo(c_Q3A owner, bool rightToLeft) : base(owner)
     {
-        c_GK2 = rightToLeft;
+        RightToLeft = rightToLeft;
     }
 
     /// <summary>Takes the pending extra spacing as done.</summary>
-    internal void c_ND5()
+    internal void ClearPendingOffset()
     {
-        c_X3N = 0;
+        PendingOffset = 0;
     }
 }
 

@@ -457,7 +457,7 @@ namespace ComponentPro.Word
                     ComponentPro.Word.ListLevel level = listStyle.GetNearLevel(levelNumber);
                     LineLayoutInfo listInfo = widget.Widget.c_N2A as LineLayoutInfo;
 
-                    text = level.GetListItemText(listInfo.c_CF4);
+                    text = level.GetListItemText(listInfo.ListValue);
                     // This must run once per list paragraph, because each call advances the shared
                     // counter for the level.
                     number = c_QN3(listFormat);

@@ -244,9 +244,9 @@ namespace ComponentPro.Word
 			tallerThanArea = component.IsTallerThanArea;	
 			LineLayoutInfo lineFormat = this.c_N2A as LineLayoutInfo;
 			if (lineFormat != null) {
-				// When c_X3N is positive, c_ND5 runs before c_MK2 is copied.
-				if (lineFormat.c_X3N > 0) {
-					lineFormat.c_ND5();
+				// When PendingOffset is positive, ClearPendingOffset runs before c_MK2 is copied.
+				if (lineFormat.PendingOffset > 0) {
+					lineFormat.ClearPendingOffset();
 				}
 				this.c_N2A.c_MK2 = lineFormat.c_MK2;
 			}
@@ -637,8 +637,8 @@ namespace ComponentPro.Word
 					layoutResult.Children.RemoveAt(layoutResult.Children.Count - 1);
 					CurrentIndex--;
 
-					if (lineFormat.c_X3N < 0) {
-						lineFormat.c_ND5();
+					if (lineFormat.PendingOffset < 0) {
+						lineFormat.ClearPendingOffset();
 					}
 					
 					c_LF5(item);

@@ -23,14 +23,14 @@ namespace ComponentPro.Word
             bool Splitted = false;
             if (lineInfo != null)
             {
-                Splitted = lineInfo.c_X3N != 0;
+                Splitted = lineInfo.PendingOffset != 0;
             }
-            // A non-list split continuation that is not a sub-widget is shifted by c_X3N, and its
+            // A non-list split continuation that is not a sub-widget is shifted by PendingOffset, and its
             // width is reduced to match.
             if (layoutResult.Children.Count == 0 && Splitted && !(childWidget.Widget is SplitContainerRest) && lineInfo.c_ZAY < 0)
             {
-                bounds.X += lineInfo.c_X3N;
-                bounds.Width -= lineInfo.c_X3N;
+                bounds.X += lineInfo.PendingOffset;
+                bounds.Width -= lineInfo.PendingOffset;
             }
             if (layoutResult.Children.Count == 0 && lineInfo.c_ZAY<0)
             {
@@ -53,7 +53,7 @@ namespace ComponentPro.Word
                 else
                     bounds.X += lineInfo.c_ZJ2;
             }
-            // If a sub-widget starts right after a text-wrapping break, it is indented by c_X3N.
+            // If a sub-widget starts right after a text-wrapping break, it is indented by PendingOffset.
             // The node is found by counting back from the paragraph end by the number of children
             // the sub-widget holds.
             if (layoutResult.Children.Count == 0 && childWidget.Widget is SplitContainerRest && (childWidget.Widget as SplitContainerRest).Container is Paragraph)
@@ -68,8 +68,8 @@ namespace ComponentPro.Word
                         Break b = nd as Break;
                         if (b.BreakType == BreakType.TextWrapping)
                         {
-                            bounds.X += lineInfo.c_X3N;
-                            bounds.Width -= lineInfo.c_X3N;
+                            bounds.X += lineInfo.PendingOffset;
+                            bounds.Width -= lineInfo.PendingOffset;
                         }
 
                     }
@@ -120,7 +120,7 @@ namespace ComponentPro.Word
             c_QF5(childWidget);
             layoutState = LayoutState.D;
             LineLayoutInfo lineInfo = childWidget.c_N2A as LineLayoutInfo;
-            bool isRTL = lineInfo != null ? lineInfo.c_GK2 : false;
+            bool isRTL = lineInfo != null ? lineInfo.RightToLeft : false;
             if (isRTL)
             {
                 layoutArea.c_NA5();
@@ -318,13 +318,13 @@ namespace ComponentPro.Word
                             }
                             else
                             {
-                                lineInfo.c_CF4 = this.GetNextListValue(currStyle.ListFormat);
+                                lineInfo.ListValue = this.GetNextListValue(currStyle.ListFormat);
                                 lineInfo.c_MD5 = true;
                             }
                     }
                     else
                     {
-                        lineInfo.c_CF4 = this.GetNextListValue(para.ListFormat);
+                        lineInfo.ListValue = this.GetNextListValue(para.ListFormat);
                         lineInfo.c_MD5 = true;
                     }
                 }
