@@ -139,7 +139,7 @@ internal class LeafLayouter : ElementLayouter {
         if (width <= layoutArea.FreeArea.Width) {
             size.Width = width;
         }
-        else if (layoutArea.FreeArea.Width == 0f && c_GG5.c_LK2 != TabStopAlignment.C) {
+        else if (layoutArea.FreeArea.Width == 0f && c_GG5.Alignment != TabStopAlignment.C) {
             size.Width = width;
         }
 
@@ -191,7 +191,7 @@ internal class LeafLayouter : ElementLayouter {
         // current tab alignment is C, or if text fits c_VQH. Oversized objects are placed here
         // rather than pushed on.
         if (((MeasurableWidget is Picture) ? PictureFits(size) && layoutArea.c_VQH != 0 : layoutArea.c_OA5(size)) || oversized ||
-            c_GG5.c_LK2 == TabStopAlignment.C ||
+            c_GG5.Alignment == TabStopAlignment.C ||
             ((MeasurableWidget is TextRange || MeasurableWidget is TextWidgetPiece) ? FitsAvailableWidth(size) : false)) {
             result = false;
         }
@@ -1016,7 +1016,7 @@ internal class LeafLayouter : ElementLayouter {
         if (!(item is Picture) || c_N2A.c_UJ2) {
             // Width is clamped to the area except under tab alignment C. Pictures are clamped only
             // when c_N2A.c_UJ2 is set.
-            if (width > layoutArea.ContentArea.Width && !widthLocked && c_GG5.c_LK2 != TabStopAlignment.C) {
+            if (width > layoutArea.ContentArea.Width && !widthLocked && c_GG5.Alignment != TabStopAlignment.C) {
                 var fullArea = layoutArea.ContentArea;
                 width = fullArea.Width;
             }
@@ -1042,7 +1042,7 @@ internal class LeafLayouter : ElementLayouter {
         }
 
         // Records the alignment of the last tab formatted, which may belong to an earlier item.
-        layoutResult.TabAlignment = c_GG5.c_LK2;
+        layoutResult.TabAlignment = c_GG5.Alignment;
     }
 
     private void SplitItem(ISplittableWidget item) {

@@ -107,7 +107,7 @@ internal class LineLayoutInfo : BoxLayoutInfo
     internal bool RightToLeft;
     internal bool c_JK2;
     internal bool c_KK2;
-    internal int c_LK2;
+    internal int Alignment;
     internal bool c_MD5 = true;
     internal float PendingOffset;
     internal int c_ZAY = -1;
@@ -187,7 +187,7 @@ internal class TabStopLayoutInfo : BoxLayoutInfo
     internal class LayoutTabStop
     {
         internal float Position;
-        internal TabStopAlignment c_LK2;
+        internal TabStopAlignment Alignment;
         internal c_P3A Leader;
     }
 
@@ -205,7 +205,7 @@ internal class TabStopLayoutInfo : BoxLayoutInfo
 
     /// <summary>The stop the tab went to.</summary>
     internal LayoutTabStop CurrentStop { get { return current; } }
-    internal TabStopAlignment c_CE5 { get { return current.c_LK2; } }
+    internal TabStopAlignment c_CE5 { get { return current.Alignment; } }
     internal c_P3A c_BE5 { get { return current.Leader; } }
 
     /// <summary>The width from x to the next stop (a default stop where none is set right of x).</summary>

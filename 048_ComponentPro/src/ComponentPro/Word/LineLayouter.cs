@@ -155,7 +155,7 @@ namespace ComponentPro.Word
             bool isJustified = false;
             LineLayoutInfo lineInfo = this.CurrentItem.Widget.c_N2A as LineLayoutInfo;
 
-            LineAlignment alignment = (LineAlignment)(lineInfo != null ? (int)lineInfo.c_LK2 : 0);
+            LineAlignment alignment = (LineAlignment)(lineInfo != null ? (int)lineInfo.Alignment : 0);
             double lineSpace = 0;
             float maxRight = 0;
             // With several children, the last matching inline table, picture or text-like item
