@@ -9,13 +9,13 @@ internal class LeafLayouter : ElementLayouter {
     /// </summary>
     private const float WrapTolerance = 10f;
 
-    public static TabStopLayoutInfo.LayoutTabStop c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
+    public static TabStopLayoutInfo.LayoutTabStop LastTabStop = new TabStopLayoutInfo.LayoutTabStop();
 
     /// <summary>
     /// Static tab width written by ApplyTabWidth and read by FillTabLeader. ApplyTabWidth must run
     /// before the leader fill, or the leader uses the previous tab's width.
     /// </summary>
-    public static float c_HG5;
+    public static float TabWidth;
 
     private bool tabAlignFlag;
 
@@ -36,7 +36,7 @@ internal class LeafLayouter : ElementLayouter {
         SplitAtTab(MeasurableWidget);
         var item = MeasurableWidget;
         var size = item.c_K4S(Renderer);
-        c_SG5(item, size, ref rect);
+        MoveAroundFloats(item, size, ref rect);
         // Only text that does not fit inside a table cell gets the extra room. The table's right
         // padding is added to the rect width.
         ExtendForCellPadding(item, size, ref rect);
@@ -117,7 +117,7 @@ internal class LeafLayouter : ElementLayouter {
 
         var tab = item.c_N2A as TabStopLayoutInfo;
         var leftIndent = 0f;
-        var inCell = c_DH5();
+        var inCell = IsTextInCell();
         TableCell cell;
 
         if (inCell && item is TextRange) {
@@ -133,43 +133,43 @@ internal class LeafLayouter : ElementLayouter {
         if (leftIndent != 0f && x < leftIndent + tab.StopsOffset) {
             width = leftIndent - (x - (float)tab.StopsOffset);
         }
-        c_HG5 = width;
+        TabWidth = width;
         // The measured width is replaced only when the tab fits in FreeArea, or when FreeArea has zero
         // width and the alignment is not C. Otherwise the item keeps its measured width.
         if (width <= layoutArea.FreeArea.Width) {
             size.Width = width;
         }
-        else if (layoutArea.FreeArea.Width == 0f && c_GG5.Alignment != TabStopAlignment.C) {
+        else if (layoutArea.FreeArea.Width == 0f && LastTabStop.Alignment != TabStopAlignment.C) {
             size.Width = width;
         }
 
-        if (tab.c_CE5 != TabStopAlignment.C) {
+        if (tab.CurrentAlignment != TabStopAlignment.C) {
             tabAlignFlag = false;
         }
         else {
             tabAlignFlag = true;
         }
-        c_GG5 = tab.CurrentStop;
+        LastTabStop = tab.CurrentStop;
     }
 
     private void FillTabLeader() {
-        var width = c_HG5;
+        var width = TabWidth;
         var item = MeasurableWidget;
         var tab = item.c_N2A as TabStopLayoutInfo;
         // These are independent ifs and each fill first clears the text, so the last one that
         // applies wins. For example, an underlined run with a dot leader ends up filled with
         // spaces.
-        if (tab.c_BE5 == c_P3A.B) {
+        if (tab.CurrentLeader == c_P3A.B) {
             FillWithDots(item, width);
         }
-        if (tab.c_BE5 == c_P3A.D) {
+        if (tab.CurrentLeader == c_P3A.D) {
             FillWithUnderscores(item, width);
         }
         if (item is TextRange && ((TextRange)item).CharacterFormat != null &&
             ((TextRange)item).CharacterFormat.Font.Underline) {
             FillWithSpaces(item, width);
         }
-        if (tab.c_BE5 == c_P3A.C) {
+        if (tab.CurrentLeader == c_P3A.C) {
             FillWithHyphens(item, width);
         }
     }
@@ -191,7 +191,7 @@ internal class LeafLayouter : ElementLayouter {
         // current tab alignment is C, or if text fits c_VQH. Oversized objects are placed here
         // rather than pushed on.
         if (((MeasurableWidget is Picture) ? PictureFits(size) && layoutArea.c_VQH != 0 : layoutArea.c_OA5(size)) || oversized ||
-            c_GG5.Alignment == TabStopAlignment.C ||
+            LastTabStop.Alignment == TabStopAlignment.C ||
             ((MeasurableWidget is TextRange || MeasurableWidget is TextWidgetPiece) ? FitsAvailableWidth(size) : false)) {
             result = false;
         }
@@ -325,9 +325,9 @@ internal class LeafLayouter : ElementLayouter {
     /// </summary>
     internal LaidOutWidget KeepLastWordWithNext(RectangleF rect, SizeF size) {
         TextRange next;
-        // The && chain is evaluated left to right, and c_TH5 must come before every NextSibling
+        // The && chain is evaluated left to right, and NextIsTextRange must come before every NextSibling
         // cast here and inside c_UH5, since those casts assume the next sibling is a TextRange.
-        if (size.Width != 0f && (!c_DH5() || ((TextRange)MeasurableWidget).OwnerParagraph == null) && c_TH5() &&
+        if (size.Width != 0f && (!IsTextInCell() || ((TextRange)MeasurableWidget).OwnerParagraph == null) && NextIsTextRange() &&
             !c_KMG(((TextRange)MeasurableWidget).Text) && c_UH5(size, rect) &&
             !c_KMG((next = (TextRange)((TextRange)MeasurableWidget).NextSibling).Text) && size.Width <= rect.Width) {
             var nextSize = Renderer.c_RF3(next, next.Text);
@@ -341,7 +341,7 @@ internal class LeafLayouter : ElementLayouter {
         return layoutResult = null;
     }
 
-    internal bool c_DH5() {
+    internal bool IsTextInCell() {
         var result = false;
         if (MeasurableWidget is TextRange && ((TextRange)MeasurableWidget).OwnerParagraph != null && ((TextRange)MeasurableWidget).OwnerParagraph.IsInCell) {
             result = true;
@@ -349,7 +349,7 @@ internal class LeafLayouter : ElementLayouter {
         return result;
     }
 
-    internal bool c_TH5() {
+    internal bool NextIsTextRange() {
         var result = false;
         if (MeasurableWidget is TextRange && ((TextRange)MeasurableWidget).NextSibling != null && ((TextRange)MeasurableWidget).NextSibling is TextRange) {
             result = true;
@@ -486,7 +486,7 @@ internal class LeafLayouter : ElementLayouter {
     /// <summary>
     ///     移动rect位置
     /// </summary>
-    internal void c_SG5(IMeasurableWidget item, SizeF size, ref RectangleF rect) {
+    internal void MoveAroundFloats(IMeasurableWidget item, SizeF size, ref RectangleF rect) {
         // PictureBounds holds the floating rectangles and PictureWrappingStyles holds their wrapping styles at the same
         // index. Each step works on the rect left by the previous float, so the list order affects
         // the result.
@@ -1016,7 +1016,7 @@ internal class LeafLayouter : ElementLayouter {
         if (!(item is Picture) || c_N2A.c_UJ2) {
             // Width is clamped to the area except under tab alignment C. Pictures are clamped only
             // when c_N2A.c_UJ2 is set.
-            if (width > layoutArea.ContentArea.Width && !widthLocked && c_GG5.Alignment != TabStopAlignment.C) {
+            if (width > layoutArea.ContentArea.Width && !widthLocked && LastTabStop.Alignment != TabStopAlignment.C) {
                 var fullArea = layoutArea.ContentArea;
                 width = fullArea.Width;
             }
@@ -1042,7 +1042,7 @@ internal class LeafLayouter : ElementLayouter {
         }
 
         // Records the alignment of the last tab formatted, which may belong to an earlier item.
-        layoutResult.TabAlignment = c_GG5.Alignment;
+        layoutResult.TabAlignment = LastTabStop.Alignment;
     }
 
     private void SplitItem(ISplittableWidget item) {

@@ -205,8 +205,8 @@ internal class TabStopLayoutInfo : BoxLayoutInfo
 
     /// <summary>The stop the tab went to.</summary>
     internal LayoutTabStop CurrentStop { get { return current; } }
-    internal TabStopAlignment c_CE5 { get { return current.Alignment; } }
-    internal c_P3A c_BE5 { get { return current.Leader; } }
+    internal TabStopAlignment CurrentAlignment { get { return current.Alignment; } }
+    internal c_P3A CurrentLeader { get { return current.Leader; } }
 
     /// <summary>The width from x to the next stop (a default stop where none is set right of x).</summary>
     internal double GetWidthToNextStop(double x)

@@ -79,8 +79,8 @@ namespace ComponentPro.Word
             // Per-line state is reset after each placement, so that it does not carry into the
             // next line.
             CurrentItem = childWidget.Layout(bounds);
-            LeafLayouter.c_GG5 = new TabStopLayoutInfo.LayoutTabStop();
-            LeafLayouter.c_HG5 = 0;
+            LeafLayouter.LastTabStop = new TabStopLayoutInfo.LayoutTabStop();
+            LeafLayouter.TabWidth = 0;
         }
         protected override ElementLayouter c_FF5()
         {
