@@ -76,7 +76,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <summary>
     /// Set true paginating sections whose PageBreak is Evenpage or Oddpage
     /// </summary>
-    internal bool c_VA4
+    internal bool ForcePageBreak
     {
         set
         {
@@ -107,7 +107,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <summary>
     /// PageNumber collection.
     /// </summary>
-    internal System.Collections.Generic.List<int> c_SK3
+    internal System.Collections.Generic.List<int> PageNumbers
     {
         get
         {
@@ -121,7 +121,7 @@ internal class DocumentLayouter : IPageLayouter
         }
     }
 
-    internal bool c_FL3
+    internal bool IncludeTocEntries
     {
         get
         {
@@ -199,11 +199,11 @@ internal class DocumentLayouter : IPageLayouter
         currentSection = document.Sections[0];
         // First pass. OnLeafLayoutAfter sets needsRelayout for every field, so any field in the
         // document forces the second pass below.
-        c_JR3 = true;
+        IsFirstPass = true;
         if (!LayoutPass())
         {
             isFirstPage = true;
-            c_JR3 = false;
+            IsFirstPass = false;
             // Each page is told the total page count from the first pass before the layout is
             // repeated, so fields that depend on the page count can be resolved on the second
             // pass.
@@ -218,7 +218,7 @@ internal class DocumentLayouter : IPageLayouter
             currentSection = document.Sections[0];
             LayoutPass();
             // The result of the second pass is not checked; layout runs at most twice.
-            c_JR3 = true;
+            IsFirstPass = true;
         }
         return this.pages;
     }
@@ -231,7 +231,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <param name="imageType">image type</param>
     /// <param name="output">output stream, cuted image file</param>
     /// <returns>image collection</returns>
-    public System.Drawing.Image[] c_GS1(int startPage, int count, ComponentPro.Word.ImageType imageType, System.IO.MemoryStream output)
+    public System.Drawing.Image[] GetPageImages(int startPage, int count, ComponentPro.Word.ImageType imageType, System.IO.MemoryStream output)
     {
         // startPage equal to the page count passes this check, and then the loop below runs zero
         // times.
@@ -253,7 +253,7 @@ internal class DocumentLayouter : IPageLayouter
         {
             System.Drawing.Image image = CreatePageImage(this.pages[i].c_BB4, imageType, output, resolution);
             // Set to the one-based number of the page before it is painted.
-            c_RA4 = i + 1;
+            CurrentPageNumber = i + 1;
             using (Graphics graphics = Graphics.FromImage(image))
             {
                 graphics.PageUnit = GraphicsUnit.Point;
@@ -278,7 +278,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <param name="imageType">image type</param>
     /// <param name="output">output stream, cuted image file</param>
     /// <returns></returns>
-    public System.IO.Stream c_HS1(int startPage, int count, ComponentPro.Word.ImageType imageType, System.IO.MemoryStream output)
+    public System.IO.Stream GetPageImageStream(int startPage, int count, ComponentPro.Word.ImageType imageType, System.IO.MemoryStream output)
     {
         if ((this.pages.Count < startPage) || (startPage < 0))
         {
@@ -288,7 +288,7 @@ internal class DocumentLayouter : IPageLayouter
         {
             count = this.pages.Count - startPage;
         }
-        // Same range rules as c_GS1: -1 means all pages, and the end index is clamped to the page
+        // Same range rules as GetPageImages: -1 means all pages, and the end index is clamped to the page
         // count.
         int num2 = (count == -1) ? this.pages.Count : (startPage + count);
         System.Drawing.Image[] imageArray = new System.Drawing.Image[num2];
@@ -298,7 +298,7 @@ internal class DocumentLayouter : IPageLayouter
             // rendered. The caller's stream is never written.
             output = new System.IO.MemoryStream();
             System.Drawing.Image image = CreatePageImage(this.pages[i].c_BB4, imageType, output, resolution);
-            c_RA4 = i + 1;
+            CurrentPageNumber = i + 1;
             using (Graphics graphics = Graphics.FromImage(image))
             {
                 graphics.PageUnit = GraphicsUnit.Point;
@@ -341,8 +341,8 @@ internal class DocumentLayouter : IPageLayouter
             graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, (int)currentPage.c_BB4.PageSize.Width, (int)currentPage.c_BB4.PageSize.Height));
             DocumentRenderer painter = new DocumentRenderer(graphics, GraphicsUnit.Point);
             layoutPainter = painter;
-            // The header and footer of the first page are laid out before the body. c_LD4 and
-            // c_PD4 depend on this order, because they check how many roots the page already
+            // The header and footer of the first page are laid out before the body. GetHeaderArea and
+            // GetFooterArea depend on this order, because they check how many roots the page already
             // holds.
             LayoutHeaderFooter();
             // isFirstPage stays true only while the first header and footer are chosen, so only
@@ -473,8 +473,8 @@ internal class DocumentLayouter : IPageLayouter
     }
 
     /// <summary>
-    /// The header must be laid out before the footer; c_LD4 gives an area only to an empty page,
-    /// and c_PD4 only to a page holding exactly one root.
+    /// The header must be laid out before the footer; GetHeaderArea gives an area only to an empty page,
+    /// and GetFooterArea only to a page holding exactly one root.
     /// </summary>
     private void LayoutHeaderFooter()
     {
@@ -620,13 +620,13 @@ internal class DocumentLayouter : IPageLayouter
     {
         widgetContainer = document;
         currentSection = document.Sections[0];
-        // Turns on page recording in OnLeafLayoutAfter. TOC entries are recorded only when c_FL3
+        // Turns on page recording in OnLeafLayoutAfter. TOC entries are recorded only when IncludeTocEntries
         // is also set.
-        c_QA4 = true;
+        RecordsPages = true;
         LayoutPass();
         // Pages are added once per matching leaf, so the list can hold the same page number
         // several times.
-        return c_SK3;
+        return PageNumbers;
     }
 
     /// <summary>
@@ -737,9 +737,9 @@ internal class DocumentLayouter : IPageLayouter
             }
             else if (field.FieldType == FieldType.FieldTOCEntry)
             {
-                if (c_QA4 && c_FL3)
+                if (RecordsPages && IncludeTocEntries)
                 {
-                    c_SK3.Add(CurrentPage.PageIndex + 1);
+                    PageNumbers.Add(CurrentPage.PageIndex + 1);
                 }
             }
             // Every field leaf, of any type, requests a second layout pass.
@@ -748,11 +748,11 @@ internal class DocumentLayouter : IPageLayouter
         }
         else
         {
-            if (c_QA4)
+            if (RecordsPages)
             {
                 if (this.HasText(node.Widget))
                 {
-                    this.c_SK3.Add(this.CurrentPage.PageIndex + 1);
+                    this.PageNumbers.Add(this.CurrentPage.PageIndex + 1);
                 }
             }
         }
@@ -763,7 +763,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <param name="bounds">bounds of the next layout area</param>
     /// <param name="splitColumns">whether the following section continues in the columns of this one</param>
     /// <returns>if a layout area was found,return true,otherwise return false</returns>
-    bool IPageLayouter.c_FC4(out System.Drawing.RectangleF bounds, ref bool splitColumns)
+    bool IPageLayouter.GetNextArea(out System.Drawing.RectangleF bounds, ref bool splitColumns)
     {
         int colCount = CurrentSection.Columns.Count;
         // Columns are used up when the index has passed the last column. A section without columns
@@ -937,7 +937,7 @@ internal class DocumentLayouter : IPageLayouter
         }
         return splitColumns;
     }
-    void IPageLayouter.c_RC4(LaidOutWidget newRoot)
+    void IPageLayouter.AddRoot(LaidOutWidget newRoot)
     {
         // reset section, seperate former 2 column.
         MarkSectionTables(newRoot);
@@ -991,7 +991,7 @@ internal class DocumentLayouter : IPageLayouter
     /// <param name="node"></param>
     /// <param name="columnBreak">column break state, updated on return</param>
     /// <returns></returns>
-    bool IPageLayouter.c_YC4(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak)
+    bool IPageLayouter.AcceptSplit(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak)
     {
         if (splitContainer == null)
         {
@@ -1092,7 +1092,7 @@ internal class DocumentLayouter : IPageLayouter
                     || ((ComponentPro.Word.Break)node1.Widget).BreakType == BreakType.ColumnBreak)
                 {
                     columnBreak = true;
-                    // Entries go at columnIndex - 1 because c_FC4 has already advanced the index
+                    // Entries go at columnIndex - 1 because GetNextArea has already advanced the index
                     // past this column.
                     columnHeights.Insert(columnIndex - 1, node.Bounds.Height);
                     columnBreaks.Insert(columnIndex - 1, true);
@@ -1131,7 +1131,7 @@ internal class DocumentLayouter : IPageLayouter
             forcePageBreak = true;
         }
     }
-    void IPageLayouter.c_JD4(LaidOutWidget newRoot)
+    void IPageLayouter.RecordHeights(LaidOutWidget newRoot)
     {
         // The total height of the roots is the amount that balancing later divides over the
         // columns.
@@ -1158,7 +1158,7 @@ internal class DocumentLayouter : IPageLayouter
         }
     }
     #region inner class
-    internal bool c_LD4(out RectangleF bounds)
+    internal bool GetHeaderArea(out RectangleF bounds)
     {
         // The header gets an area only on a page that holds no roots yet.
         if (this.CurrentPage.Widgets.Count != 0)
@@ -1172,12 +1172,12 @@ internal class DocumentLayouter : IPageLayouter
         return !bounds.Equals(RectangleF.Empty);
     }
 
-    internal void c_OD4(LaidOutWidget node)
+    internal void AddHeader(LaidOutWidget node)
     {
         CurrentPage.Widgets.Add(node);
     }
 
-    internal bool c_PD4(out RectangleF bounds)
+    internal bool GetFooterArea(out RectangleF bounds)
     {
         // The footer gets an area only when the page holds exactly one root, the header.
         if (this.CurrentPage.Widgets.Count != 1)
@@ -1191,14 +1191,14 @@ internal class DocumentLayouter : IPageLayouter
         return !bounds.Equals(RectangleF.Empty);
     }
 
-    internal void c_RD4(LaidOutWidget newRoot)
+    internal void AddFooter(LaidOutWidget newRoot)
     {
-        c_SD4(newRoot);
+        RemoveTextWrapping(newRoot);
         // The footer root is moved by minus its own height before it is stored.
         newRoot.Offset(0.0, -newRoot.Bounds.Height);
         CurrentPage.Widgets.Add(newRoot);
     }
-    internal void c_SD4(LaidOutWidget root)
+    internal void RemoveTextWrapping(LaidOutWidget root)
     {
         for (int i = 0; i < root.Children.Count; i++)
         {
@@ -1228,7 +1228,7 @@ internal class DocumentLayouter : IPageLayouter
                         pic.TextWrappingStyle = TextWrappingStyle.Square;
                     }
                 }
-                c_SD4(node);
+                RemoveTextWrapping(node);
             }
         }
     }
@@ -1246,48 +1246,48 @@ internal class DocumentLayouter : IPageLayouter
             this.owner = owner;
             this.isFooter = isFooter;
         }
-        public bool c_FC4(out System.Drawing.RectangleF bounds, ref bool splitColumns)
+        public bool GetNextArea(out System.Drawing.RectangleF bounds, ref bool splitColumns)
         {
             if (!this.isFooter)
             {
-                return this.owner.c_LD4(out bounds);
+                return this.owner.GetHeaderArea(out bounds);
             }
-            return this.owner.c_PD4(out bounds);
+            return this.owner.GetFooterArea(out bounds);
         }
 
-        public void c_RC4(LaidOutWidget newRoot)
+        public void AddRoot(LaidOutWidget newRoot)
         {
             if (!this.isFooter)
             {
-                this.owner.c_OD4(newRoot);
+                this.owner.AddHeader(newRoot);
             }
             else
             {
-                this.owner.c_RD4(newRoot);
+                this.owner.AddFooter(newRoot);
             }
         }
 
         /// <summary>
         /// Header and footer content is never split across areas.
         /// </summary>
-        public bool c_YC4(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak)
+        public bool AcceptSplit(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak)
         {
             return false;
         }
 
-        public void c_JD4(LaidOutWidget newRoot)
+        public void RecordHeights(LaidOutWidget newRoot)
         {
         }
     }
     #endregion inner class
     // Fields
-    internal static bool c_JR3 = true;
+    internal static bool IsFirstPass = true;
     // Page number accompolised information
-    internal static int c_RA4 = 0;
-    internal static List<Dictionary<string, PageBookmark>> c_SA4 = new List<Dictionary<string, PageBookmark>>();
+    internal static int CurrentPageNumber = 0;
+    internal static List<Dictionary<string, PageBookmark>> PageBookmarks = new List<Dictionary<string, PageBookmark>>();
     private System.Collections.Generic.Dictionary<int, string> pageNumberTexts;
     private System.Collections.Generic.List<int> pageNumbers;
     private bool includeTocEntries;
-    internal bool c_QA4;
+    internal bool RecordsPages;
 
 }

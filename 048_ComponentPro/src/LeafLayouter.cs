@@ -56,9 +56,9 @@ internal class LeafLayouter : ElementLayouter {
             //如果是tab，就替换成为「\t」，以便计算tab的位置
             var x = rect.X;
             ApplyTabWidth(x, ref size);
-            // With c_FC5 the tab stays a literal tab; otherwise its text is replaced by leader
+            // With RecordsPages the tab stays a literal tab; otherwise its text is replaced by leader
             // characters of the tab width.
-            if (((ParagraphFlowLayouter)layoutOwner).c_FC5) {
+            if (((ParagraphFlowLayouter)layoutOwner).RecordsPages) {
                 ((TextRange)item).Text = "\t";
             }
             else {

@@ -46,10 +46,10 @@ internal interface IWidgetLayoutReceiver
 /// <summary>The page layouter as the paragraph layouter sees it: the next free area, and the laid-out widgets it takes.</summary>
 internal interface IPageLayouter
 {
-    bool c_FC4(out RectangleF bounds, ref bool splitColumns);
-    void c_RC4(LaidOutWidget newRoot);
-    bool c_YC4(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak);
-    void c_JD4(LaidOutWidget newRoot);
+    bool GetNextArea(out RectangleF bounds, ref bool splitColumns);
+    void AddRoot(LaidOutWidget newRoot);
+    bool AcceptSplit(SplitContainerRest splitContainer, LayoutState splitInfo, LaidOutWidget node, ref bool columnBreak);
+    void RecordHeights(LaidOutWidget newRoot);
 }
 
 /// <summary>Spacing on four sides (margins, paddings) in points.</summary>

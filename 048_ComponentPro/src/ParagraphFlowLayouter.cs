@@ -39,10 +39,10 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
 
     public event LeafLayoutHandler LeafLayoutAfter;
     /// <summary>
-    /// This and c_FC5 require a subscriber whose target is a DocumentLayouter; otherwise they throw.
+    /// This and RecordsPages require a subscriber whose target is a DocumentLayouter; otherwise they throw.
     /// </summary>
     internal Dictionary<int, string> c_RK3 { get { return (LeafLayoutAfter.Target as DocumentLayouter).c_RK3; } }
-    internal bool c_FC5 { get { return (LeafLayoutAfter.Target as DocumentLayouter).c_QA4; } }
+    internal bool RecordsPages { get { return (LeafLayoutAfter.Target as DocumentLayouter).RecordsPages; } }
     #endregion
     #region Public Static Methods
     public static void c_EB4()
@@ -66,7 +66,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
         List<ILayoutWidgetContainer> paragraphs = new List<ILayoutWidgetContainer>();
         List<LaidOutWidget> paragraphsLO = new List<LaidOutWidget>();
         this.context = context;
-        while (pageLayouter.c_FC4(out area, ref continued))
+        while (pageLayouter.GetNextArea(out area, ref continued))
         {
             // An empty area ends layout with nothing committed for this pass.
             if (area.Equals(RectangleF.Empty))
@@ -81,7 +81,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
             {
                 paragraphs.Clear();
                 paragraphsLO.Clear();
-                pageLayouter.c_RC4(layouted);
+                pageLayouter.AddRoot(layouted);
             }
             else
             {
@@ -94,11 +94,11 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
             {
                 if (widgetLayouter.State == LayoutState.B && widgetLayouter.NextContent != null)
                 {
-                    (LeafLayoutAfter.Target as DocumentLayouter).c_VA4 = true;
+                    (LeafLayoutAfter.Target as DocumentLayouter).ForcePageBreak = true;
                 }
                 var next = widgetLayouter.NextContent as SplitContainerRest;
                 var nextContinued = continued;
-                var accepted = pageLayouter.c_YC4(next, widgetLayouter.State, layouted, ref nextContinued);
+                var accepted = pageLayouter.AcceptSplit(next, widgetLayouter.State, layouted, ref nextContinued);
                 if (accepted)
                 {
                     if (nextContinued == true && continued != false)
@@ -107,18 +107,18 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
                         // drops the head, so the queue is emptied in order.
                         for (int i = paragraphsLO.Count, j = 0; j < i; ++j)
                         {
-                            pageLayouter.c_RC4(paragraphsLO[0]);
+                            pageLayouter.AddRoot(paragraphsLO[0]);
                             paragraphs.RemoveAt(0);
                             paragraphsLO.RemoveAt(0);
                         }
                     }
                     else if (continued)
-                        pageLayouter.c_JD4(layouted);
+                        pageLayouter.RecordHeights(layouted);
                     current = next;
                 }
                 else
                 {
-                    pageLayouter.c_JD4(layouted);
+                    pageLayouter.RecordHeights(layouted);
                     current = paragraphs[0];
                 }
             }

@@ -62,7 +62,7 @@ namespace ComponentPro.Word
 
         public List<Dictionary<string, PageBookmark>> c_DB4
         {
-            get { return DocumentLayouter.c_SA4; }
+            get { return DocumentLayouter.PageBookmarks; }
         }
        
         #endregion
@@ -668,15 +668,15 @@ namespace ComponentPro.Word
                 {
                     BookmarkStart bookmarkStart = node.PreviousSibling as BookmarkStart;
                     // A text range lying directly between a bookmark start and end records its
-                    // bounds and c_RA4 on every matching entry, in every map.
-                    for (int i = 0; i < DocumentLayouter.c_SA4.Count; i++)     
+                    // bounds and CurrentPageNumber on every matching entry, in every map.
+                    for (int i = 0; i < DocumentLayouter.PageBookmarks.Count; i++)     
                     {
-                        foreach (KeyValuePair<string, PageBookmark> entry in DocumentLayouter.c_SA4[i])
+                        foreach (KeyValuePair<string, PageBookmark> entry in DocumentLayouter.PageBookmarks[i])
                         {
                             if (entry.Key == bookmarkStart.Name)
                             {
                                 entry.Value.c_HF4 = widget.Bounds;
-                                entry.Value.c_JF4 = DocumentLayouter.c_RA4;    
+                                entry.Value.c_JF4 = DocumentLayouter.CurrentPageNumber;    
                             }
 
                         }
@@ -2467,11 +2467,11 @@ namespace ComponentPro.Word
                     { 
                         bookmarkInfo.c_VJ4 = bounds;
                     }
-                    // Bookmark entries go into the shared DocumentLayouter.c_SA4 with the current c_RA4
+                    // Bookmark entries go into the shared DocumentLayouter.PageBookmarks with the current CurrentPageNumber
                     // value, not into this instance's link list.
-                    bookmarkInfo.c_WJ4 = DocumentLayouter.c_RA4;
+                    bookmarkInfo.c_WJ4 = DocumentLayouter.CurrentPageNumber;
                     bookmarks.Add(bookmarkInfo.c_UJ4, bookmarkInfo);
-                    DocumentLayouter.c_SA4.Add(bookmarks);
+                    DocumentLayouter.PageBookmarks.Add(bookmarks);
                     return;
             }
             Dictionary<string, RectangleF> area = new Dictionary<string, RectangleF>();

@@ -329,7 +329,7 @@ namespace ComponentPro.Word
                     }
                 }
             }
-            if ((this.layoutOwner as ParagraphFlowLayouter).c_FC5)
+            if ((this.layoutOwner as ParagraphFlowLayouter).RecordsPages)
             {
                 this.AddHeadingForStyle(para);
             }

@@ -897,7 +897,7 @@ namespace ComponentPro.Word
             {
                 DocumentLayouter pageNumberImpl = new DocumentLayouter();
                 pageNumberImpl.c_RK3 = this.HeadingStyleNames;
-                pageNumberImpl.c_FL3 = this.UseTableEntryFields;
+                pageNumberImpl.IncludeTocEntries = this.UseTableEntryFields;
                 // The page numbers come back in entry order from a separate computation over the
                 // same styles.
                 this.PageNumbers = pageNumberImpl.FindPageNumbers(this.Document);

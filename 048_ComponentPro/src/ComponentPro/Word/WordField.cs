@@ -1085,9 +1085,9 @@ namespace ComponentPro.Word
                 case FieldType.FieldNumPages:
                     {
                         string resultText = string.Empty;
-                        // When DocumentLayouter.c_JR3 is set, the stored text and the run two siblings on are
+                        // When DocumentLayouter.IsFirstPass is set, the stored text and the run two siblings on are
                         // cleared, and an empty string is measured.
-                        if (DocumentLayouter.c_JR3)
+                        if (DocumentLayouter.IsFirstPass)
                         {
                             Text = "";
                             if ((NextSibling.NextSibling as TextRange) != null)
