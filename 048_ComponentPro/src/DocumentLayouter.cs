@@ -263,7 +263,7 @@ internal class DocumentLayouter : IPageLayouter
                 this.pages[i].c_PQL(painter);
                 // Every call appends to the layout cache, so rendering the same pages twice caches
                 // them twice.
-                this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.c_CB4, painter.c_DB4));
+                this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.LinkAreas, painter.c_DB4));
                 graphics.Dispose();
             }
             imageArray[i] = image;
@@ -306,7 +306,7 @@ internal class DocumentLayouter : IPageLayouter
                 graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, (int)this.pages[i].c_BB4.PageSize.Width, (int)this.pages[i].c_BB4.PageSize.Height));
                 DocumentRenderer painter = new DocumentRenderer(graphics, GraphicsUnit.Point);
                 this.pages[i].c_PQL(painter);
-                this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.c_CB4, painter.c_DB4));
+                this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.LinkAreas, painter.c_DB4));
                 graphics.Dispose();
             }
             imageArray[i] = image;
@@ -726,7 +726,7 @@ internal class DocumentLayouter : IPageLayouter
                 {
                     range.Text = node.Text;
                 }
-                SizeF textSize = painter.c_RF3(range, range.Text);
+                SizeF textSize = painter.MeasureTextRange(range, range.Text);
                 node.Bounds = new RectangleF(node.Bounds.Location, textSize);
             }
             else if (field.FieldType == FieldType.FieldNumPages)

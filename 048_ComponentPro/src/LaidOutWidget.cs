@@ -195,7 +195,7 @@ internal class LaidOutWidget
         float corrY = 0;
         if (item.Widget is TextRange && (item.Widget as TextRange).CharacterFormat.SubSuperScript == SubSuperScript.SubScript)
         {
-            SizeF curSize = renderer.c_GF3((item.Widget as TextRange).Text, (item.Widget as TextRange).CharacterFormat.Font, null);
+            SizeF curSize = renderer.MeasureString((item.Widget as TextRange).Text, (item.Widget as TextRange).CharacterFormat.Font, null);
             // The height is an int, but dividing by a float keeps the fraction.
             int fontHeight = (item.Widget as TextRange).CharacterFormat.Font.Height;
             corrY += curSize.Height + (fontHeight / (float)1.7 - fontHeight);

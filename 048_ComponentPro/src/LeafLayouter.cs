@@ -330,7 +330,7 @@ internal class LeafLayouter : ElementLayouter {
         if (size.Width != 0f && (!IsTextInCell() || ((TextRange)MeasurableWidget).OwnerParagraph == null) && NextIsTextRange() &&
             !c_KMG(((TextRange)MeasurableWidget).Text) && c_UH5(size, rect) &&
             !c_KMG((next = (TextRange)((TextRange)MeasurableWidget).NextSibling).Text) && size.Width <= rect.Width) {
-            var nextSize = Renderer.c_RF3(next, next.Text);
+            var nextSize = Renderer.MeasureTextRange(next, next.Text);
             if ((size + nextSize).Width > rect.Width) {
                 var splittable = MeasurableWidget as ISplittableWidget;
                 SplitAtLastSpace(splittable, size);
@@ -447,7 +447,7 @@ internal class LeafLayouter : ElementLayouter {
                 var spaceIndex = ((TextRange)((TextRange)MeasurableWidget).NextSibling).Text.IndexOf(" ");
                 if (spaceIndex != -1) {
                     var next = (TextRange)((TextRange)MeasurableWidget).NextSibling;
-                    var headSize = Renderer.c_RF3(next, next.Text.Substring(0, next.Text.IndexOf(" ") + 1));
+                    var headSize = Renderer.MeasureTextRange(next, next.Text.Substring(0, next.Text.IndexOf(" ") + 1));
                     if (size.Width <= rect.Width && (size + headSize).Width > rect.Width) {
                         result = true;
                     }
@@ -707,7 +707,7 @@ internal class LeafLayouter : ElementLayouter {
             else {
                 range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
             }
-            var charSize = Renderer.c_GF3(".", range.CharacterFormat.Font, null);
+            var charSize = Renderer.MeasureString(".", range.CharacterFormat.Font, null);
             // Whole dots only. Example: width 50 with dot width 3 gives 16 dots, and a zero width
             // leaves the text empty.
             var count = (int)Math.Floor(width / charSize.Width);
@@ -733,7 +733,7 @@ internal class LeafLayouter : ElementLayouter {
             else {
                 range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
             }
-            var charSize = Renderer.c_GF3("_", range.CharacterFormat.Font, null);
+            var charSize = Renderer.MeasureString("_", range.CharacterFormat.Font, null);
             var count = (int)Math.Floor(width / charSize.Width);
 
             for (var i = 0; i < count; i++) {
@@ -758,7 +758,7 @@ internal class LeafLayouter : ElementLayouter {
             else {
                 range.ApplyCharacterFormat(range.OwnerParagraph.c_JZX.CharacterFormat);
             }
-            var charSize = Renderer.c_GF3("-", range.CharacterFormat.Font, null);
+            var charSize = Renderer.MeasureString("-", range.CharacterFormat.Font, null);
 
             var count = (int)Math.Floor(width / charSize.Width);
             for (var i = 0; i < count; i++) {
@@ -775,7 +775,7 @@ internal class LeafLayouter : ElementLayouter {
 
             // Adds spaces until the text is wider than the target, so the result overshoots by at
             // most one space. A zero target still yields one space.
-            while (Renderer.c_GF3(range.Text, range.CharacterFormat.Font, null).Width <= width) {
+            while (Renderer.MeasureString(range.Text, range.CharacterFormat.Font, null).Width <= width) {
                 range.Text = range.Text + " ";
             }
         }

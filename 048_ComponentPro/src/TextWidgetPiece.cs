@@ -12,7 +12,7 @@ internal interface ITextWidget : IMeasurableText, ILayoutWidget
     double GetAscent(DocumentRenderer renderer);
 
     /// <summary>Draws the text (the widget's own or a piece of it) in the layout's bounds.</summary>
-    void c_VX3(DocumentRenderer renderer, LaidOutWidget layout, string text);
+    void DrawText(DocumentRenderer renderer, LaidOutWidget layout, string text);
 }
 
 /// <summary>A piece of a text widget's text (<c>PieceText</c>) laid out on a line of its own: measured and drawn with the
@@ -70,6 +70,6 @@ internal class TextWidgetPiece : ISplittableWidget
 
     public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {
-        source.c_VX3(renderer, layout, text);
+        source.DrawText(renderer, layout, text);
     }
 }

@@ -153,7 +153,7 @@ namespace ComponentPro.Word
         SizeF IMeasurableWidget.c_K4S(DocumentRenderer measurer)
         {
             // The size has zero width and the height of one space in the paragraph-break font.
-            return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
+            return new SizeF { Height = measurer.MeasureString(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
         }
 
         #endregion

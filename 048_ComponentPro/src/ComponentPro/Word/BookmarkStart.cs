@@ -177,7 +177,7 @@ namespace ComponentPro.Word
         #endregion Create Layout Info Node
         SizeF IMeasurableWidget.c_K4S(DocumentRenderer measurer)
         {
-            return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
+            return new SizeF { Height = measurer.MeasureString(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
         }
 
         #endregion

@@ -110,7 +110,7 @@ namespace ComponentPro.Word {
               }
             }
             if (textRange != null) {
-              size = measurer.c_RF3(textRange, ".");
+              size = measurer.MeasureTextRange(textRange, ".");
             }
             else {
               size = new SizeF();
@@ -122,7 +122,7 @@ namespace ComponentPro.Word {
       // break, the height of one space in its own font replaces any measured height.
       if (this != null && this.BreakType == BreakType.LineBreak && index < paragraph.Items.Count - 1) {
         if (index == 0 || paragraph.Items[index - 1] is Break) {
-          size.Height = measurer.c_GF3(" ", c_C1W.CharacterFormat.Font, null).Height;
+          size.Height = measurer.MeasureString(" ", c_C1W.CharacterFormat.Font, null).Height;
         }
       }
       return size;

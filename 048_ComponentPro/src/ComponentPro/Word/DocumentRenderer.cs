@@ -15,8 +15,8 @@ namespace ComponentPro.Word
         const float ScriptSizeDivisor = 1.7f;
         const float EffectFactor = 0.2f;
         private Graphics m_graphics;
-        internal Paragraph c_ZD4;
-        internal TextRange c_AE4;
+        internal Paragraph CurrentParagraph;
+        internal TextRange CurrentTextRange;
         private List<Dictionary<string, RectangleF>> m_linkAreas = new List<Dictionary<string, RectangleF>>();
         /// <summary>
         /// This is static, so list counters survive across instances and across documents. Counters
@@ -33,7 +33,7 @@ namespace ComponentPro.Word
                 return c_TY0;
             }
         }
-        internal RectangleF c_BE4 = new RectangleF();
+        internal RectangleF ParagraphBounds = new RectangleF();
         bool m_drawingListPrefix;
         /// <summary>
         /// These exact ARGB values trigger white text in GetTextColor. A shade not in the list
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
             Color.FromArgb(255,23,54,93),Color.FromArgb(255,15,36,62),Color.FromArgb(255,36,64,97),Color.FromArgb(255,99,36,35),Color.FromArgb(255,64,49,82),
             Color.FromArgb(255,192,0,0),Color.FromArgb(255,0,32,96),Color.FromArgb(255,0,0,255),Color.FromArgb(255,0,0,0)});
         
-        internal Graphics c_U3O
+        internal Graphics Graphics
         {
             get { return m_graphics; }
             set
@@ -55,7 +55,7 @@ namespace ComponentPro.Word
             }
         }
 
-        public List<Dictionary<string,RectangleF>> c_CB4
+        public List<Dictionary<string,RectangleF>> LinkAreas
         {
             get { return m_linkAreas; }
         }
@@ -76,9 +76,9 @@ namespace ComponentPro.Word
         internal DocumentRenderer()
         {
             Bitmap bitmap = new Bitmap(1, 1);
-            c_U3O = Graphics.FromImage(bitmap);
+            Graphics = Graphics.FromImage(bitmap);
             bitmap.SetResolution(120.0F, 120.0F);
-            c_U3O.PageUnit = GraphicsUnit.Point;
+            Graphics.PageUnit = GraphicsUnit.Point;
         }
 
         /// <summary>
@@ -98,8 +98,8 @@ namespace ComponentPro.Word
         {
             ParagraphStyle style = paragraph.GetStyle();
             ComponentPro.Word.ListFormat listFormat = null;
-            c_ZD4 = paragraph;
-            c_BE4 = widget.Bounds;
+            CurrentParagraph = paragraph;
+            ParagraphBounds = widget.Bounds;
             if (style != null && style.ListFormat.CurrentListLevel != null && style.ListFormat.IsSet(0))
             {      
                 listFormat = style.ListFormat;
@@ -123,7 +123,7 @@ namespace ComponentPro.Word
                 {
                     line = widget.Children[widget.Children.Count - 1];
                     // Only the paragraph's last line gets this treatment, and only when its first
-                    // widget has alignment kind D. Every widget on that line is marked so c_NF4
+                    // widget has alignment kind D. Every widget on that line is marked so DrawJustified
                     // does not insert stretched spaces.
                     if (line.Children.Count > 0 && line.Children[0].c_KE4 == LineAlignment.D)
                     {
@@ -210,7 +210,7 @@ namespace ComponentPro.Word
                 // Only paragraphs directly in a section are shaded here, across the full client
                 // width from the left margin. Paragraphs inside a table cell are left to the cell
                 // drawing.
-                c_U3O.FillRectangle(new SolidBrush(paragraph.ParagraphFormat.BackColor), new RectangleF(section.PageSetup.Margins.Left, widget.Bounds.Y, section.PageSetup.ClientWidth, widget.Bounds.Height));
+                Graphics.FillRectangle(new SolidBrush(paragraph.ParagraphFormat.BackColor), new RectangleF(section.PageSetup.Margins.Left, widget.Bounds.Y, section.PageSetup.ClientWidth, widget.Bounds.Height));
             }
         }
 
@@ -555,14 +555,14 @@ namespace ComponentPro.Word
                                     format = paragraph.ParagraphBreakFormat;
                                     break;
                             }
-                            // Setting this flag makes c_ZJP pick the format-only font overload and
-                            // apply the list level's underline rule. c_ZJP clears it again when it
+                            // Setting this flag makes DrawString pick the format-only font overload and
+                            // apply the list level's underline rule. DrawString clears it again when it
                             // finishes.
                             m_drawingListPrefix = true;
                             // A list prefix is not drawn for a paragraph with no text and no
                             // items, even though its counter has already been advanced above.
                             if (text != "" && !c_EF4(paragraph))
-                                c_ZJP(text, format, paragraph.ParagraphFormat, new RectangleF(x, y, float.MaxValue, float.MaxValue));
+                                DrawString(text, format, paragraph.ParagraphFormat, new RectangleF(x, y, float.MaxValue, float.MaxValue));
                             m_drawingListPrefix = false;
                         }
                     }
@@ -658,10 +658,10 @@ namespace ComponentPro.Word
         }
 
 
-        internal void c_VX3(ComponentPro.Word.TextRange textRange, LaidOutWidget widget, string text)
+        internal void DrawText(ComponentPro.Word.TextRange textRange, LaidOutWidget widget, string text)
         {
             ComponentPro.Word.INode node = textRange;
-            c_AE4 = textRange;
+            CurrentTextRange = textRange;
             if (node.PreviousSibling is BookmarkStart)
             {
                 if (node.NextSibling is ComponentPro.Word.BookmarkEnd)
@@ -698,7 +698,7 @@ namespace ComponentPro.Word
                 top = widget.Bounds.Top; 
                 height = widget.Bounds.Height;
                 stringFormat = CreateStringFormat(textRange.CharacterFormat);
-                size = c_GF3(text, c_GNP(textRange, textRange.CharacterFormat, widget.Bounds), stringFormat);
+                size = MeasureString(text, c_GNP(textRange, textRange.CharacterFormat, widget.Bounds), stringFormat);
                 bounds = new RectangleF(left, top, size.Width + widget.ExtraWidth, height);
                 paragraphFormat = null;
 
@@ -708,30 +708,30 @@ namespace ComponentPro.Word
                 }
                 characterFormat = textRange.CharacterFormat;
                 justified = widget.c_KE4 == LineAlignment.E || widget.c_KE4 == LineAlignment.D;
-                // Justified widgets are passed to c_NF4 unless they are c_ME4 lines of kind D.
+                // Justified widgets are passed to DrawJustified unless they are c_ME4 lines of kind D.
                 // Those, like unjustified text, take the plain path.
                 if (!justified || widget.c_ME4)
                 {
                     // Kind E widgets always take the stretched path.
-                    if (widget.c_KE4 != LineAlignment.E && !c_LF4(text))
+                    if (widget.c_KE4 != LineAlignment.E && !IsSpaceOfEmptyParagraph(text))
                     {
-                        c_ZJP(text, characterFormat, paragraphFormat, bounds);
+                        DrawString(text, characterFormat, paragraphFormat, bounds);
                         return;
                     }
                 }
                 if (justified)
                 {
-                    c_NF4(text, characterFormat, paragraphFormat, bounds, widget);
+                    DrawJustified(text, characterFormat, paragraphFormat, bounds, widget);
                 }
 
         }
 
         internal void c_KR3(ComponentPro.Word.Hyperlink hyperlink, LaidOutWidget widget)
         {
-            c_AE4 = null;
+            CurrentTextRange = null;
             if (hyperlink.PictureToDisplay != null)
             {
-                c_DJ3(hyperlink.PictureToDisplay, widget,true);
+                DrawPicture(hyperlink.PictureToDisplay, widget,true);
             }
             else
             {
@@ -759,7 +759,7 @@ namespace ComponentPro.Word
 
                     format = hyperlink.c_NKL.OwnerParagraph.c_JZX.CharacterFormat;
                 }
-                c_ZJP(text, format, paragraphFormat, widget.Bounds);
+                DrawString(text, format, paragraphFormat, widget.Bounds);
             }
             RegisterHyperlinkArea(hyperlink, widget.Bounds);
         }
@@ -770,11 +770,11 @@ namespace ComponentPro.Word
             string text = mergeField.FieldValue == string.Empty ? mergeField.Text : mergeField.FieldValue;
             ComponentPro.Word.CharacterFormat format = mergeField.CharacterFormat;
             ParagraphFormat paragraphFormat = mergeField.OwnerParagraph.ParagraphFormat;
-            c_AE4 = mergeField;
-            c_ZJP(text, format, paragraphFormat, widget.Bounds);
+            CurrentTextRange = mergeField;
+            DrawString(text, format, paragraphFormat, widget.Bounds);
         }
 
-        internal void c_DJ3(ComponentPro.Word.Picture picture, LaidOutWidget widget, bool useNaturalSize)
+        internal void DrawPicture(ComponentPro.Word.Picture picture, LaidOutWidget widget, bool useNaturalSize)
         {
             if (picture != null)
             {
@@ -787,33 +787,33 @@ namespace ComponentPro.Word
                 if (useNaturalSize)
                 {
 
-                    c_U3O.SetClip(bounds);
-                    c_U3O.DrawImage(picture.Image, bounds.X, bounds.Y, size.Width, size.Height);
-                    c_U3O.ResetClip();
+                    Graphics.SetClip(bounds);
+                    Graphics.DrawImage(picture.Image, bounds.X, bounds.Y, size.Width, size.Height);
+                    Graphics.ResetClip();
                 }
                 else
                 {
                     // Metafiles are drawn directly at the target bounds and never rasterised.
                     System.Drawing.Image scaled = picture.Image is Metafile ? null : ScaleImage(picture.Image, bounds.Width, bounds.Height);
-                    c_U3O.DrawImage(scaled ?? picture.Image, bounds.X, bounds.Y, bounds.Width, bounds.Height);
+                    Graphics.DrawImage(scaled ?? picture.Image, bounds.X, bounds.Y, bounds.Width, bounds.Height);
                 }
             }
         }
 
 
-        internal void c_ZJP(string text, ComponentPro.Word.CharacterFormat format, ParagraphFormat paragraphFormat, RectangleF bounds)
+        internal void DrawString(string text, ComponentPro.Word.CharacterFormat format, ParagraphFormat paragraphFormat, RectangleF bounds)
         {
             if (text == null)
                 return;
             Font font = null;
             if (!m_drawingListPrefix)
-                font = c_GNP(c_AE4, format, bounds);
+                font = c_GNP(CurrentTextRange, format, bounds);
             else
                 font = c_GNP(format);
             StringFormat stringFormat = CreateStringFormat(format);
             System.Drawing.Color textColor = System.Drawing.Color.Black;
             // Table-of-contents runs are always drawn in black.
-            if (c_AE4 == null || (c_AE4 != null && !c_RF4(c_AE4)))
+            if (CurrentTextRange == null || (CurrentTextRange != null && !c_RF4(CurrentTextRange)))
             {
                 textColor = GetTextColor(format);
             }
@@ -821,7 +821,7 @@ namespace ComponentPro.Word
                         if (format.TextBackgroundColor != System.Drawing.Color.Empty && format.TextBackgroundColor != System.Drawing.Color.White)
                         {
                             System.Drawing.SolidBrush backgroundBrush = CreateBrush(format.TextBackgroundColor);
-                            c_U3O.FillRectangle(backgroundBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
+                            Graphics.FillRectangle(backgroundBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
                         }
                         if (format.HighlightColor != System.Drawing.Color.Empty && format.HighlightColor != System.Drawing.Color.White)
                         {
@@ -837,7 +837,7 @@ namespace ComponentPro.Word
                             if (highlight.Name == "808080")
                                 highlight = System.Drawing.Color.FromArgb(255, 128, 128, 128);
                             SolidBrush highlightBrush = new SolidBrush(highlight);
-                            c_U3O.FillRectangle(highlightBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
+                            Graphics.FillRectangle(highlightBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
                         }
 
                         if (format.Emboss)
@@ -847,11 +847,11 @@ namespace ComponentPro.Word
                             // into a rectangle, so it is never wrapped or trimmed by the box.
                             if (c_KMG(text))
                             {
-                                c_U3O.DrawString(text, format.Font, embossBrush, bounds.X + EffectFactor, bounds.Y + EffectFactor, stringFormat);
+                                Graphics.DrawString(text, format.Font, embossBrush, bounds.X + EffectFactor, bounds.Y + EffectFactor, stringFormat);
                             }
                             else
                             {
-                                c_U3O.DrawString(text, format.Font, embossBrush, new RectangleF(bounds.X + EffectFactor, bounds.Y + EffectFactor, bounds.Width, bounds.Height), stringFormat);
+                                Graphics.DrawString(text, format.Font, embossBrush, new RectangleF(bounds.X + EffectFactor, bounds.Y + EffectFactor, bounds.Width, bounds.Height), stringFormat);
                             }
                         }
                         if (format.Engrave)
@@ -859,11 +859,11 @@ namespace ComponentPro.Word
                             SolidBrush engraveBrush = new SolidBrush(System.Drawing.Color.Gray);
                             if (c_KMG(text))
                             {
-                                c_U3O.DrawString(text, format.Font, engraveBrush, bounds.X - EffectFactor, bounds.Y - EffectFactor, stringFormat);
+                                Graphics.DrawString(text, format.Font, engraveBrush, bounds.X - EffectFactor, bounds.Y - EffectFactor, stringFormat);
                             }
                             else
                             {
-                                c_U3O.DrawString(text, format.Font, engraveBrush, new RectangleF(bounds.X - EffectFactor, bounds.Y - EffectFactor, bounds.Width, bounds.Height), stringFormat);
+                                Graphics.DrawString(text, format.Font, engraveBrush, new RectangleF(bounds.X - EffectFactor, bounds.Y - EffectFactor, bounds.Width, bounds.Height), stringFormat);
                             }
                         }
                         // SmallCaps is drawn fully upper-case at the same size.
@@ -873,40 +873,40 @@ namespace ComponentPro.Word
                         }
                         // A lone space that stands for an empty paragraph is drawn as an empty
                         // string. The call still runs, but nothing is painted.
-                        if (c_LF4(text))
+                        if (IsSpaceOfEmptyParagraph(text))
                         {
                             if (c_KMG(text))
                             {
-                                c_U3O.DrawString("", font, brush, bounds.X, bounds.Y, stringFormat);
+                                Graphics.DrawString("", font, brush, bounds.X, bounds.Y, stringFormat);
                             }
                             else
                             {
-                                c_U3O.DrawString("", font, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), stringFormat);
+                                Graphics.DrawString("", font, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), stringFormat);
                             }
                         }
                         else if (c_KMG(text))
                         {
-                            c_U3O.DrawString(text, font, brush, bounds.X, bounds.Y, stringFormat);
+                            Graphics.DrawString(text, font, brush, bounds.X, bounds.Y, stringFormat);
                         }
                         else
                         {
-                            c_U3O.DrawString(text, font, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), stringFormat);
+                            Graphics.DrawString(text, font, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), stringFormat);
                         }
             m_drawingListPrefix = false;
         }
         
-        internal bool c_LF4(string text)
+        internal bool IsSpaceOfEmptyParagraph(string text)
         {
             bool result = false;
             // This is true only for a single space in a paragraph that has no text and no items.
-            if (text == " " && c_ZD4 != null && c_ZD4.Text == "" && c_ZD4.Items.Count == 0)
+            if (text == " " && CurrentParagraph != null && CurrentParagraph.Text == "" && CurrentParagraph.Items.Count == 0)
             {
                 result = true;
             }
             return result;
         }
 
-        internal void c_NF4(string text, ComponentPro.Word.CharacterFormat format, ParagraphFormat paragraphFormat, RectangleF bounds, LaidOutWidget widget)
+        internal void DrawJustified(string text, ComponentPro.Word.CharacterFormat format, ParagraphFormat paragraphFormat, RectangleF bounds, LaidOutWidget widget)
         {
             if (text == null)
                 return;
@@ -914,15 +914,15 @@ namespace ComponentPro.Word
             // advance by a gap each.
             string[] words = text.Split(new char[] { ' ' });
 
-                        Font font = c_GNP(c_AE4, format, bounds);
+                        Font font = c_GNP(CurrentTextRange, format, bounds);
                         StringFormat stringFormat = CreateStringFormat(format);
                         System.Drawing.Color textColor = format.TextColor;
                         ComponentPro.Word.TableCell cell;
-                        if (c_ZD4 != null)
+                        if (CurrentParagraph != null)
                         {
-                            if (c_ZD4.IsInCell)
+                            if (CurrentParagraph.IsInCell)
                             {
-                                cell = c_ZD4.Owner as ComponentPro.Word.TableCell;
+                                cell = CurrentParagraph.Owner as ComponentPro.Word.TableCell;
                                 if (cell != null)
                                 {
                                     if (cell.CellFormat.BackColor != System.Drawing.Color.Empty || cell.CellFormat.c_WUN != System.Drawing.Color.Empty || cell.c_AWX != ComponentPro.Word.TextureStyle.TextureNone)
@@ -938,13 +938,13 @@ namespace ComponentPro.Word
                         if (format.TextBackgroundColor != System.Drawing.Color.Empty && format.TextBackgroundColor != System.Drawing.Color.White)
                         {
                             System.Drawing.Brush backgroundBrush = CreateBrush(format.TextBackgroundColor);
-                            c_U3O.FillRectangle(backgroundBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
+                            Graphics.FillRectangle(backgroundBrush, bounds.X, bounds.Y, bounds.Width, bounds.Height);
                         }
                         if (format.HighlightColor != System.Drawing.Color.Empty && format.HighlightColor != System.Drawing.Color.White)
                         {
                             System.Drawing.Brush highlightBrush = new SolidBrush(format.HighlightColor);
-                            SizeF highlightSize = c_GF3(text, format.Font, stringFormat);
-                            c_U3O.FillRectangle(highlightBrush, bounds.X, bounds.Y, highlightSize.Width, highlightSize.Height);
+                            SizeF highlightSize = MeasureString(text, format.Font, stringFormat);
+                            Graphics.FillRectangle(highlightBrush, bounds.X, bounds.Y, highlightSize.Width, highlightSize.Height);
 
                         }
                         if (format.Emboss)
@@ -952,11 +952,11 @@ namespace ComponentPro.Word
                             System.Drawing.SolidBrush embossBrush = new SolidBrush(System.Drawing.Color.Gray);
                             if (c_KMG(text))
                             {
-                                c_U3O.DrawString(text, format.Font, embossBrush, bounds.X + EffectFactor, bounds.Y + EffectFactor, stringFormat);
+                                Graphics.DrawString(text, format.Font, embossBrush, bounds.X + EffectFactor, bounds.Y + EffectFactor, stringFormat);
                             }
                             else
                             {
-                                c_U3O.DrawString(text, format.Font, embossBrush, new RectangleF(bounds.X + EffectFactor, bounds.Y + EffectFactor, bounds.Width, bounds.Height), stringFormat);
+                                Graphics.DrawString(text, format.Font, embossBrush, new RectangleF(bounds.X + EffectFactor, bounds.Y + EffectFactor, bounds.Width, bounds.Height), stringFormat);
                             }
                         }
                         if (format.Engrave)
@@ -964,11 +964,11 @@ namespace ComponentPro.Word
                             System.Drawing.SolidBrush engraveBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Gray);
                             if (c_KMG(text))
                             {
-                                c_U3O.DrawString(text, format.Font, engraveBrush, bounds.X - EffectFactor, bounds.Y - EffectFactor, stringFormat);
+                                Graphics.DrawString(text, format.Font, engraveBrush, bounds.X - EffectFactor, bounds.Y - EffectFactor, stringFormat);
                             }
                             else
                             {
-                                c_U3O.DrawString(text, format.Font, engraveBrush, new RectangleF(bounds.X - EffectFactor, bounds.Y - EffectFactor, bounds.Width, bounds.Height), stringFormat);
+                                Graphics.DrawString(text, format.Font, engraveBrush, new RectangleF(bounds.X - EffectFactor, bounds.Y - EffectFactor, bounds.Width, bounds.Height), stringFormat);
                             }
 
                         }
@@ -976,7 +976,7 @@ namespace ComponentPro.Word
                         {
                             text = text.ToUpper();
                         }
-                        SizeF textSize = c_GF3(text, font, stringFormat);
+                        SizeF textSize = MeasureString(text, font, stringFormat);
                         // The widget's extra space is recomputed so that its width equals the
                         // measured text plus ExtraWidth. WordSpacing becomes that extra space per gap, or 0
                         // when there are no gaps, which avoids dividing by zero.
@@ -990,8 +990,8 @@ namespace ComponentPro.Word
                         StringFormat typographic = new StringFormat(StringFormat.GenericTypographic);
                         typographic.FormatFlags |= StringFormatFlags.NoClip;
                         string compactText = text.Replace(" ", string.Empty);
-                        float fullWidth = c_GF3(text, font, stringFormat).Width;
-                        float compactWidth = c_GF3(compactText, font, stringFormat).Width;
+                        float fullWidth = MeasureString(text, font, stringFormat).Width;
+                        float compactWidth = MeasureString(compactText, font, stringFormat).Width;
                         // This is the natural width of one space, taken as (full width - width
                         // without spaces) / gap count. For example, 100 and 88 with 3 gaps give 4
                         // per space.
@@ -999,7 +999,7 @@ namespace ComponentPro.Word
 
                         for (int i = 0; i < words.Length; i++)
                         {
-                            float wordWidth = c_GF3(words[i], font, typographic).Width;
+                            float wordWidth = MeasureString(words[i], font, typographic).Width;
                             // The last word is snapped so its right edge lands exactly on the
                             // widget's right edge. This absorbs any rounding drift from the
                             // per-word advance.
@@ -1018,11 +1018,11 @@ namespace ComponentPro.Word
                             }
                             if (c_KMG(words[i]))
                             {
-                                c_U3O.DrawString(words[i], font, brush, bounds.Location, typographic);
+                                Graphics.DrawString(words[i], font, brush, bounds.Location, typographic);
                             }
                             else
                             {
-                                c_U3O.DrawString(words[i], font, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), typographic);
+                                Graphics.DrawString(words[i], font, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), typographic);
                             }
                             // On lines marked c_ME4, the words advance by the natural space width
                             // only, without the stretch WordSpacing or a drawn space.
@@ -1032,7 +1032,7 @@ namespace ComponentPro.Word
                                 // word width before adding the stretched gap.
                                 bounds.X = bounds.X + wordWidth - 0.4600067f + widget.WordSpacing;
                                 RectangleF spaceBounds = new RectangleF(bounds.X, bounds.Y, spaceWidth, bounds.Height);
-                                c_U3O.DrawString(" ", font, brush, spaceBounds);
+                                Graphics.DrawString(" ", font, brush, spaceBounds);
                                 bounds.X += spaceWidth;
                             }
                             else
@@ -1239,7 +1239,7 @@ namespace ComponentPro.Word
                 if (border.BorderType == BorderStyle.None && border.HasExplicitNone == false || border.BorderType != BorderStyle.None)
                 {
                     System.Drawing.Pen pen = CreateBorderPen(border);
-                    c_U3O.DrawLine(pen, start, end);
+                    Graphics.DrawLine(pen, start, end);
                 }
             }
         }
@@ -1247,7 +1247,7 @@ namespace ComponentPro.Word
         {
             using (System.Drawing.Pen pen = new System.Drawing.Pen(color))
             {
-                c_U3O.DrawRectangle(pen, Rectangle.Ceiling(bounds));
+                Graphics.DrawRectangle(pen, Rectangle.Ceiling(bounds));
             }
         }
         internal class InnerBorderFormat : ComponentPro.Word.RowFormat
@@ -1321,7 +1321,7 @@ namespace ComponentPro.Word
            if (!cell.CellFormat.BackColor.IsEmpty)
             {
 
-                c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), widget.Bounds);
+                Graphics.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), widget.Bounds);
                 // When the outer border of an edge cell is Cleared, the fill is widened by half
                 // the thicker of the top and bottom line widths. This covers the gap the border
                 // would have filled.
@@ -1331,14 +1331,14 @@ namespace ComponentPro.Word
                 {
                     if (cell.CellFormat.Borders.Left.BorderType == BorderStyle.Cleared)
                     {
-                        c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), new RectangleF(widget.Bounds.X - halfBorderWidth, widget.Bounds.Y, halfBorderWidth, widget.Bounds.Height));
+                        Graphics.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), new RectangleF(widget.Bounds.X - halfBorderWidth, widget.Bounds.Y, halfBorderWidth, widget.Bounds.Height));
                     }
                 }
                 if (cellIndex == (cell.OwnerRow.Cells.Count - 1))
                 {
                     if (cell.CellFormat.Borders.Right.BorderType == BorderStyle.Cleared)
                     {
-                        c_U3O.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), new RectangleF(widget.Bounds.Right, widget.Bounds.Y, halfBorderWidth, widget.Bounds.Height));
+                        Graphics.FillRectangle(new SolidBrush(cell.CellFormat.BackColor), new RectangleF(widget.Bounds.Right, widget.Bounds.Y, halfBorderWidth, widget.Bounds.Height));
                     }
                 }
             }
@@ -1351,14 +1351,14 @@ namespace ComponentPro.Word
                     if (paragraph != null)
                     {
                         if (!paragraph.ParagraphFormat.BackColor.IsEmpty)
-                            c_U3O.FillRectangle(new SolidBrush(paragraph.ParagraphFormat.BackColor), new RectangleF((widget.Bounds.X + 0.5f), widget.Children[0].Children[i].Bounds.Y, widget.Bounds.Width, widget.Children[0].Children[i].Bounds.Height));
+                            Graphics.FillRectangle(new SolidBrush(paragraph.ParagraphFormat.BackColor), new RectangleF((widget.Bounds.X + 0.5f), widget.Children[0].Children[i].Bounds.Y, widget.Bounds.Width, widget.Children[0].Children[i].Bounds.Height));
                     }
                 }
             }
 
             // The table's picture fill is drawn last, over the shading and borders.
             if (c_NG4(cell))
-                c_U3O.DrawImage((Image)((cell.Owner.Owner) as ComponentPro.Word.Table).SourceTextBoxFormat.FillEfects.c_XYA, widget.Bounds);
+                Graphics.DrawImage((Image)((cell.Owner.Owner) as ComponentPro.Word.Table).SourceTextBoxFormat.FillEfects.c_XYA, widget.Bounds);
         }
 
         internal bool c_NG4(TableCell cell)
@@ -1388,69 +1388,69 @@ namespace ComponentPro.Word
                 // decimal point, and each percent darkens the grey by 2 levels. For example, 12.5
                 // percent gives 255 - 25 = 230.
                 int shade = (int)(255 - (2 * percent));
-                c_U3O.FillRectangle(new SolidBrush(Color.FromArgb(shade, shade, shade)), widget.Bounds);
+                Graphics.FillRectangle(new SolidBrush(Color.FromArgb(shade, shade, shade)), widget.Bounds);
             }
             if (cell.c_AWX == TextureStyle.TextureSolid)
             {
-                c_U3O.FillRectangle(new SolidBrush(Color.FromArgb(0, 0, 0)), widget.Bounds);
+                Graphics.FillRectangle(new SolidBrush(Color.FromArgb(0, 0, 0)), widget.Bounds);
             }
             switch (cell.c_AWX)
             {
                 case TextureStyle.TextureCross:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.Cross, Color.Black, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.Cross, Color.Black, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkDiagonalCross:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DiagonalCross, Color.Black, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DiagonalCross, Color.Black, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkDiagonalDown:
                     {
                         // The hatch brushes given only one colour use it as the foreground, so the
                         // back colour becomes the line colour on the default background.
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkDownwardDiagonal, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkDownwardDiagonal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkDiagonalUp:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkUpwardDiagonal, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkUpwardDiagonal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkHorizontal:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.Horizontal, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.Horizontal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDarkVertical:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkVertical, Color.Black, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DarkVertical, Color.Black, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDiagonalCross:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DiagonalCross, Color.Black, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.DiagonalCross, Color.Black, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDiagonalDown:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightDownwardDiagonal, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightDownwardDiagonal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureDiagonalUp:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightUpwardDiagonal, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightUpwardDiagonal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureHorizontal:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightHorizontal, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightHorizontal, backColor), widget.Bounds);
                         break;
                     }
                 case TextureStyle.TextureVertical:
                     {
-                        c_U3O.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightVertical, Color.Black, backColor), widget.Bounds);
+                        Graphics.FillRectangle(new HatchBrush(System.Drawing.Drawing2D.HatchStyle.LightVertical, Color.Black, backColor), widget.Bounds);
                         break;
                     }
 
@@ -1683,14 +1683,14 @@ namespace ComponentPro.Word
         {
             using (SolidBrush brush = new SolidBrush(color))
             {
-                c_U3O.FillRectangle(brush, new Rectangle(0, 0, width, height));    
+                Graphics.FillRectangle(brush, new Rectangle(0, 0, width, height));    
                 brush.Dispose();
             }
         }
 
         internal void c_KH4(System.Drawing.Image image, PageSetup pageSetup)
         {
-            c_U3O.DrawImage(image, (float)0, (float)0, (float)pageSetup.PageSize.Width, (float)pageSetup.PageSize.Height); 
+            Graphics.DrawImage(image, (float)0, (float)0, (float)pageSetup.PageSize.Width, (float)pageSetup.PageSize.Height); 
         }
 
         internal void c_MH4(Watermark watermark, RectangleF bounds)
@@ -1772,26 +1772,26 @@ namespace ComponentPro.Word
                     matrix.Matrix33 = EffectFactor;
                     System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes();
                     attributes.SetColorMatrix(matrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
-                    System.Drawing.Drawing2D.GraphicsState state = c_U3O.Save();
-                    c_U3O.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                    System.Drawing.Drawing2D.GraphicsState state = Graphics.Save();
+                    Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                     float centerX = bounds.X + bounds.Width / 2;
 
                     // The rotation and translation happen inside a Save/Restore pair, so later
                     // drawing is not tilted.
-                    c_U3O.RotateTransform(-45);
+                    Graphics.RotateTransform(-45);
                     if (isPortrait)
                     {
-                        c_U3O.TranslateTransform(-centerX, -50);
+                        Graphics.TranslateTransform(-centerX, -50);
                         bounds.Width = (float)(bounds.Width * 0.83);
                     }
                     else
                     {
-                        c_U3O.TranslateTransform(-(3 * diagonal / 4) / 2, 50);
+                        Graphics.TranslateTransform(-(3 * diagonal / 4) / 2, 50);
                         bounds.Width = 3 * bounds.Width / 4;
                     }
-                    c_U3O.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
+                    Graphics.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
                                     0, 0, bounds.Width, bounds.Height, GraphicsUnit.Pixel, attributes);
-                    c_U3O.Restore(state);
+                    Graphics.Restore(state);
                 }
                 else
                 {
@@ -1811,24 +1811,24 @@ namespace ComponentPro.Word
                     matrix.Matrix33 = 0.5f;
                     System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes();
                     attributes.SetColorMatrix(matrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
-                    System.Drawing.Drawing2D.GraphicsState state = c_U3O.Save();
-                    c_U3O.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                    System.Drawing.Drawing2D.GraphicsState state = Graphics.Save();
+                    Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                     float centerX = bounds.X + bounds.Width / 2;
 
-                    c_U3O.RotateTransform(-45);
+                    Graphics.RotateTransform(-45);
                     if (isPortrait)
                     {
-                        c_U3O.TranslateTransform(-centerX, -50);
+                        Graphics.TranslateTransform(-centerX, -50);
                         bounds.Width = (float)(bounds.Width * 0.83);
                     }
                     else
                     {
-                        c_U3O.TranslateTransform(-(3 * diagonal / 4) / 2, 50);
+                        Graphics.TranslateTransform(-(3 * diagonal / 4) / 2, 50);
                         bounds.Width = 3 * bounds.Width / 4;
                     }
-                    c_U3O.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
+                    Graphics.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
                         0, 0, bounds.Width, bounds.Height, GraphicsUnit.Pixel, attributes);
-                    c_U3O.Restore(state);
+                    Graphics.Restore(state);
                 }
             }
             else
@@ -1852,7 +1852,7 @@ namespace ComponentPro.Word
                     System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes();
                     attributes.SetColorMatrix(matrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
 
-                    c_U3O.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
+                    Graphics.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
                         0, 0, bounds.Width, bounds.Height, GraphicsUnit.Pixel, attributes);
                 }
                 else
@@ -1873,7 +1873,7 @@ namespace ComponentPro.Word
                     System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes();
                     attributes.SetColorMatrix(matrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
 
-                    c_U3O.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
+                    Graphics.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
                         0, 0, bounds.Width, bounds.Height, GraphicsUnit.Pixel, attributes);
                 }
             }
@@ -1925,7 +1925,7 @@ namespace ComponentPro.Word
                 System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes();
                 attributes.SetColorMatrix(matrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
 
-                c_U3O.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
+                Graphics.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
                     0, 0, bounds.Width, bounds.Height, GraphicsUnit.Pixel, attributes);
             }
             else
@@ -1935,7 +1935,7 @@ namespace ComponentPro.Word
                 matrix.Matrix33 = 0.5f;
                 System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes();
                 attributes.SetColorMatrix(matrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
-                c_U3O.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
+                Graphics.DrawImage(bitmap, new Rectangle((int)bounds.X, (int)bounds.Y, (int)bounds.Width, (int)bounds.Height),
                     0, 0, bounds.Width, bounds.Height, GraphicsUnit.Pixel, attributes);
             }
         }
@@ -1947,15 +1947,15 @@ namespace ComponentPro.Word
             Rectangle box = new Rectangle((int)widget.Bounds.X, (int)widget.Bounds.Y, (int)widget.Bounds.Width, (int)widget.Bounds.Height);
             Pen pen = new Pen(checkBox.CharacterFormat.TextColor);
             pen.Width = 0.6f;
-            c_U3O.DrawRectangle(pen, box);
+            Graphics.DrawRectangle(pen, box);
             if (checkBox.Checked)
             {
                 Point start = new Point(box.X, box.Y);
                 Point end = new Point(box.Right, box.Bottom);
-                c_U3O.DrawLine(pen, start, end);
+                Graphics.DrawLine(pen, start, end);
                 start = new Point(box.Right, box.Top);
                 end = new Point(box.Left, box.Bottom);
-                c_U3O.DrawLine(pen, start, end);
+                Graphics.DrawLine(pen, start, end);
             }
         }
 
@@ -1968,7 +1968,7 @@ namespace ComponentPro.Word
         }
 
         
-        internal SizeF c_GF3(string text, Font font, StringFormat format)
+        internal SizeF MeasureString(string text, Font font, StringFormat format)
         {
             if (text == null || text.Length == 0)
                 return SizeF.Empty;
@@ -1984,8 +1984,8 @@ namespace ComponentPro.Word
                 format.Trimming = StringTrimming.Word;
             }
             format.SetMeasurableCharacterRanges(ranges);
-            regions = c_U3O.MeasureCharacterRanges(text, font, new System.Drawing.Rectangle(0, 0, int.MaxValue, int.MaxValue), format);
-            RectangleF measured = regions[0].GetBounds(c_U3O);
+            regions = Graphics.MeasureCharacterRanges(text, font, new System.Drawing.Rectangle(0, 0, int.MaxValue, int.MaxValue), format);
+            RectangleF measured = regions[0].GetBounds(Graphics);
             // The measured region starts at an inset, so twice that inset is added to count the
             // padding on both sides. For example, X = 1.5 and Width = 20 give a returned width of
             // 23.
@@ -1994,7 +1994,7 @@ namespace ComponentPro.Word
             return measured.Size;
          }
 
-         internal SizeF c_RF3(ComponentPro.Word.TextRange textRange, string text)
+         internal SizeF MeasureTextRange(ComponentPro.Word.TextRange textRange, string text)
          {
              ComponentPro.Word.Paragraph paragraph = textRange.OwnerParagraph;
              ComponentPro.Word.CharacterFormat format = textRange.CharacterFormat;
@@ -2004,27 +2004,27 @@ namespace ComponentPro.Word
              // the paragraph mark's format.
              if (trimmedText == string.Empty && paragraph != null && paragraph.Text == textRange.Text)
                  format = paragraph.ParagraphBreakFormat;
-             Font font = c_GNP(textRange, format, c_BE4);
+             Font font = c_GNP(textRange, format, ParagraphBounds);
              StringFormat stringFormat = CreateStringFormat(format);
              SizeF size;
              if (text != null && format.AllCaps)
-                 size = c_GF3(text.ToUpper(), font, stringFormat);
+                 size = MeasureString(text.ToUpper(), font, stringFormat);
              else if (text != null && format.SmallCaps)
-                 size = c_GF3(text.ToUpper(), font, stringFormat);
+                 size = MeasureString(text.ToUpper(), font, stringFormat);
              else
-                 size = c_GF3(text, font, stringFormat);
+                 size = MeasureString(text, font, stringFormat);
              return size;
          }
 
          internal float c_HY3(ComponentPro.Word.TextRange textRange)
          {
-             FontLineMetrics metrics = new FontLineMetrics(textRange.CharacterFormat.Font, c_U3O);
+             FontLineMetrics metrics = new FontLineMetrics(textRange.CharacterFormat.Font, Graphics);
 
              return (float)(metrics.Ascent);
          }
         internal float c_FJ4(ComponentPro.Word.Symbol symbol)
          {
-             FontLineMetrics metrics = new FontLineMetrics(symbol.CharacterFormat.Font, c_U3O);
+             FontLineMetrics metrics = new FontLineMetrics(symbol.CharacterFormat.Font, Graphics);
 
              return (float)(metrics.Ascent);
          }
@@ -2072,9 +2072,9 @@ namespace ComponentPro.Word
             {
                 textColor = format.c_Z30.CharacterFormat.TextColor;
             }
-            else if (!format.IsSet(1) && c_AE4 != null && c_AE4.OwnerParagraph != null && c_AE4.OwnerParagraph.Document.c_ZSX.ContainsValue("Normal"))
+            else if (!format.IsSet(1) && CurrentTextRange != null && CurrentTextRange.OwnerParagraph != null && CurrentTextRange.OwnerParagraph.Document.c_ZSX.ContainsValue("Normal"))
             {
-                ComponentPro.Word.IStyle normalStyle = c_AE4.OwnerParagraph.Document.Styles.FindByName("Normal");
+                ComponentPro.Word.IStyle normalStyle = CurrentTextRange.OwnerParagraph.Document.Styles.FindByName("Normal");
 
                 ComponentPro.Word.CharacterFormat normalFormat = (normalStyle as ComponentPro.Word.Style).CharacterFormat;
                 if (normalFormat != null && normalFormat.IsSet(1))
@@ -2085,17 +2085,17 @@ namespace ComponentPro.Word
             else
                 checkBackground = true;
 
-            if (checkBackground && c_AE4 != null && c_AE4.OwnerParagraph != null)
+            if (checkBackground && CurrentTextRange != null && CurrentTextRange.OwnerParagraph != null)
             {
                 System.Drawing.Color backColor = System.Drawing.Color.Empty;
-                if (c_AE4.OwnerParagraph.IsInCell)
+                if (CurrentTextRange.OwnerParagraph.IsInCell)
                 {
-                    if (!((c_AE4.OwnerParagraph.OwnerBody as ComponentPro.Word.TableCell).c_WUN).IsEmpty)
-                        backColor = (c_AE4.OwnerParagraph.OwnerBody as ComponentPro.Word.TableCell).c_WUN;
+                    if (!((CurrentTextRange.OwnerParagraph.OwnerBody as ComponentPro.Word.TableCell).c_WUN).IsEmpty)
+                        backColor = (CurrentTextRange.OwnerParagraph.OwnerBody as ComponentPro.Word.TableCell).c_WUN;
                 }
 
-                if (!c_AE4.OwnerParagraph.ParagraphFormat.BackColor.IsEmpty)
-                    backColor = c_AE4.OwnerParagraph.ParagraphFormat.BackColor;
+                if (!CurrentTextRange.OwnerParagraph.ParagraphFormat.BackColor.IsEmpty)
+                    backColor = CurrentTextRange.OwnerParagraph.ParagraphFormat.BackColor;
 
                 // Text is switched to white only when the background matches one of the listed
                 // dark colours exactly. Paragraph shading takes priority over cell shading.
@@ -2259,7 +2259,7 @@ namespace ComponentPro.Word
 
                  if (format.CharStyleName != null && format.CharStyleName.ToLower().Equals("hyperlink"))
                  {
-                     if (c_AE4 == null || (c_AE4 != null && !c_RF4(c_AE4)))
+                     if (CurrentTextRange == null || (CurrentTextRange != null && !c_RF4(CurrentTextRange)))
                      {
                          // A hyperlink-styled run gets an underline unless format key 7 is set or
                          // the run is part of a table of contents.
@@ -2277,9 +2277,9 @@ namespace ComponentPro.Word
                      // While a list prefix is drawn, the level's underline setting overrides the
                      // format's. It is added or removed only when the paragraph's list type is
                      // NoList but a level is present.
-                     if (c_ZD4 != null && c_ZD4.ListFormat.ListType == ComponentPro.Word.ListType.NoList && c_ZD4.ListFormat.CurrentListLevel != null)
+                     if (CurrentParagraph != null && CurrentParagraph.ListFormat.ListType == ComponentPro.Word.ListType.NoList && CurrentParagraph.ListFormat.CurrentListLevel != null)
                      {
-                         if (c_ZD4.ListFormat.CurrentListLevel.CharacterFormat.Font.Underline)
+                         if (CurrentParagraph.ListFormat.CurrentListLevel.CharacterFormat.Font.Underline)
                          {
                              if (!((fontStyle & System.Drawing.FontStyle.Underline) == System.Drawing.FontStyle.Underline))
                                  fontStyle |= System.Drawing.FontStyle.Underline;
@@ -2457,11 +2457,11 @@ namespace ComponentPro.Word
                     Dictionary<string, PageBookmark> bookmarks = new Dictionary<string, PageBookmark>();
                     PageBookmark bookmarkInfo = new PageBookmark();
                     bookmarkInfo.c_UJ4 = hyperlink.c_NKL.FieldValue.Replace("\"", string.Empty);
-                    // Table-of-contents bookmark links record the paragraph's bounds (c_BE4)
+                    // Table-of-contents bookmark links record the paragraph's bounds (ParagraphBounds)
                     // rather than the text's.
                     if (hyperlink.BookmarkName.ToLower().StartsWith("_toc"))
                     {
-                        bookmarkInfo.c_VJ4 = c_BE4;
+                        bookmarkInfo.c_VJ4 = ParagraphBounds;
                     }
                     else
                     { 

@@ -447,7 +447,7 @@ namespace ComponentPro.Word
 				// collapse. c_EF4 also counts bookmarks, field marks and blank text as empty.
 				if (paragraph.IsInCell && paragraph.Text == string.Empty) {
 					if (c_EF4() == true) {
-						float height = Renderer.c_GF3(" ", paragraph.ParagraphBreakFormat.Font, null).Height;
+						float height = Renderer.MeasureString(" ", paragraph.ParagraphBreakFormat.Font, null).Height;
 						if (height > CurrentItem.Bounds.Height) {
 							CurrentItem.Bounds = new RectangleF(CurrentItem.Bounds.Location, new SizeF(CurrentItem.Bounds.Width, height));
 						}
@@ -456,7 +456,7 @@ namespace ComponentPro.Word
 							if ((paragraph.Owner as TableCell).LastParagraph.Equals(paragraph)) {
 								// For the cell's last paragraph, the height from the cell's own
 								// font replaces the measured one, even if it is smaller.
-								height = Renderer.c_GF3(" ", (paragraph.Owner as TableCell).c_FLW.Font, null).Height;
+								height = Renderer.MeasureString(" ", (paragraph.Owner as TableCell).c_FLW.Font, null).Height;
 								CurrentItem.Bounds = new RectangleF(CurrentItem.Bounds.Location, new SizeF(CurrentItem.Bounds.Width, height));
 							}
 						}
@@ -525,7 +525,7 @@ namespace ComponentPro.Word
 					if (pictureParagraph != null && pictureParagraph.ChildNodes.Count == 1 && layoutResult.Bounds.Height == 0) {
                         var style = pictureParagraph.GetStyle();
 						if (style != null) {
-							size.Height = Renderer.c_GF3(" ", style.CharacterFormat.Font, null).Height;
+							size.Height = Renderer.MeasureString(" ", style.CharacterFormat.Font, null).Height;
 						}
 					}
 					else {
@@ -547,7 +547,7 @@ namespace ComponentPro.Word
 					// paragraph-break font.
 					size.Height = (float)c_AF5 - bounds.Y < 0 ? 0 : (float)c_AF5 - bounds.Y;
 					if (size.Height == 0) {
-						size.Height = Renderer.c_GF3(" ", picture.OwnerParagraph.ParagraphBreakFormat.Font, null).Height;
+						size.Height = Renderer.MeasureString(" ", picture.OwnerParagraph.ParagraphBreakFormat.Font, null).Height;
 					}
 				}
 			}
@@ -570,7 +570,7 @@ namespace ComponentPro.Word
 							if (masterParagraph != null && layoutResult.Bounds.Height == 0 && masterParagraph.Text == string.Empty) {
                                 var style = masterParagraph.GetStyle();
 								if (style != null) {
-									size.Height = Renderer.c_GF3(" ", style.CharacterFormat.Font, null).Height;
+									size.Height = Renderer.MeasureString(" ", style.CharacterFormat.Font, null).Height;
 								}
 							} else {
 								size.Height = layoutResult.Bounds.Height;														
@@ -593,7 +593,7 @@ namespace ComponentPro.Word
 		{
 			float lineSpacing = 0;
 			if (paragraph.ParagraphFormat.LineSpacingRule == LineSpacingRule.Multiple) {
-                var metrics = new FontLineMetrics(paragraph.ParagraphBreakFormat.Font, Renderer.c_U3O);
+                var metrics = new FontLineMetrics(paragraph.ParagraphBreakFormat.Font, Renderer.Graphics);
 				// A LineSpacing of 12 means one times the font's Ascent plus Descent. With
 				// LineSpacing 18 and a sum of 14, the spacing is 21. Other rules use LineSpacing
 				// as is.

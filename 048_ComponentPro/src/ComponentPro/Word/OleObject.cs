@@ -603,7 +603,7 @@ namespace ComponentPro.Word
         void ILayoutWidget.c_PQL(DocumentRenderer context, LaidOutWidget layout)
         {
             if (this.c_O01 != null)
-                context.c_DJ3(c_O01, layout, true);
+                context.DrawPicture(c_O01, layout, true);
         }
     }
 

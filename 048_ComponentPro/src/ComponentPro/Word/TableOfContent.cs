@@ -1624,7 +1624,7 @@ namespace ComponentPro.Word
                 paraLeftIndent = (int)(entryParagraph.ParagraphFormat.BaseFormat as ParagraphFormat).LeftIndent;
             }
             DocumentRenderer measurer = new DocumentRenderer();
-            double bulletLenght = measurer.c_RF3(range, range.Text).Width;
+            double bulletLenght = measurer.MeasureTextRange(range, range.Text).Width;
             paraLeftIndent += (int)bulletLenght;
             // A fixed 14-point gap is kept between the list text and the entry text.
             paraLeftIndent += 14;

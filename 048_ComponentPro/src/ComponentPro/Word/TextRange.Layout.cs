@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     {
         SizeF IMeasurableText.c_K4S(DocumentRenderer renderer, string text)
         {
-            return renderer.c_RF3(this, text);
+            return renderer.MeasureTextRange(this, text);
         }
 
         double ITextWidget.GetAscent(DocumentRenderer renderer)
@@ -16,9 +16,9 @@ namespace ComponentPro.Word
             return renderer.c_HY3(this);
         }
 
-        void ITextWidget.c_VX3(DocumentRenderer renderer, LaidOutWidget layout, string text)
+        void ITextWidget.DrawText(DocumentRenderer renderer, LaidOutWidget layout, string text)
         {
-            renderer.c_VX3(this, layout, text);
+            renderer.DrawText(this, layout, text);
         }
     }
 }

@@ -1065,7 +1065,7 @@ namespace ComponentPro.Word
                                 charFormat = this.GetFieldCharacterFormat();
                             }
 
-                            size = helper.c_GF3(link.TextToDisplay, charFormat.Font, null);
+                            size = helper.MeasureString(link.TextToDisplay, charFormat.Font, null);
                             Text = text != null ? text : string.Empty;
                         }
                     }
@@ -1075,12 +1075,12 @@ namespace ComponentPro.Word
                 case FieldType.FieldMergeField:
                     // A merge field with an empty FieldValue is measured by its own Text.
                     text = FieldValue == string.Empty ? Text : FieldValue;
-                    size = helper.c_GF3(text, this.GetFieldCharacterFormat().Font, null);
+                    size = helper.MeasureString(text, this.GetFieldCharacterFormat().Font, null);
                     break;
 
                 case FieldType.FieldDocVariable:
                     text = Document.Variables[FieldValue];
-                    size = helper.c_GF3(text, this.GetFieldCharacterFormat().Font, null);
+                    size = helper.MeasureString(text, this.GetFieldCharacterFormat().Font, null);
                     break;
                 case FieldType.FieldNumPages:
                     {
@@ -1096,7 +1096,7 @@ namespace ComponentPro.Word
                         else
                             resultText = Text;
 
-                        size = helper.c_GF3(resultText, this.GetFieldCharacterFormat().Font, null);
+                        size = helper.MeasureString(resultText, this.GetFieldCharacterFormat().Font, null);
 
                         break;
                     }
@@ -1135,20 +1135,20 @@ namespace ComponentPro.Word
 
                 case FieldType.FieldPage:
                     WordField pf = this;
-                    helper.c_ZJP(drawInfo.Text, pf.CharacterFormat, pf.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
+                    helper.DrawString(drawInfo.Text, pf.CharacterFormat, pf.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
                 case FieldType.FieldDocVariable:
                     WordField df = this;
                     // The variable's current value is put into drawInfo before drawing, so it is
                     // read again on every draw.
                     drawInfo.Text = Document.Variables[df.FieldValue];
-                    helper.c_ZJP(drawInfo.Text, df.CharacterFormat, df.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
+                    helper.DrawString(drawInfo.Text, df.CharacterFormat, df.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
                 case FieldType.FieldNumPages:
                     WordField nmf = this;
                     TextRange wordText = this;
-                    RectangleF r = new RectangleF(drawInfo.Bounds.Location, helper.c_GF3(wordText.Text, wordText.CharacterFormat.Font, null));
-                    helper.c_ZJP(wordText.Text, nmf.CharacterFormat, nmf.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
+                    RectangleF r = new RectangleF(drawInfo.Bounds.Location, helper.MeasureString(wordText.Text, wordText.CharacterFormat.Font, null));
+                    helper.DrawString(wordText.Text, nmf.CharacterFormat, nmf.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
             }
         }
