@@ -24,7 +24,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
     /// <summary>
     /// Created on first access.
     /// </summary>
-    internal HybridDictionary c_TZ0
+    internal HybridDictionary ListCounters
     {
         get
         {
@@ -48,7 +48,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
     public static void c_EB4()
     {
         TextMeasureCache.c_XBG.c_GC5();
-        if (ComponentPro.Word.DocumentRenderer.c_TY0 != null) ComponentPro.Word.DocumentRenderer.c_TY0.Clear();
+        if (ComponentPro.Word.DocumentRenderer.SharedListCounters != null) ComponentPro.Word.DocumentRenderer.SharedListCounters.Clear();
     }
     #endregion
 

@@ -23,14 +23,14 @@ namespace ComponentPro.Word
         /// are keyed by custom list style name and then by level number, and are only ever added or
         /// advanced here.
         /// </summary>
-        internal static Dictionary<string, Dictionary<int, int>> c_TY0;
-        internal Dictionary<string, Dictionary<int, int>> c_TZ0
+        internal static Dictionary<string, Dictionary<int, int>> SharedListCounters;
+        internal Dictionary<string, Dictionary<int, int>> ListCounters
         {
             get
             {
-                if (c_TY0 == null)
-                    c_TY0 = new Dictionary<string, Dictionary<int, int>>();
-                return c_TY0;
+                if (SharedListCounters == null)
+                    SharedListCounters = new Dictionary<string, Dictionary<int, int>>();
+                return SharedListCounters;
             }
         }
         internal RectangleF ParagraphBounds = new RectangleF();
@@ -466,11 +466,11 @@ namespace ComponentPro.Word
                     if ((listFormat.CurrentListLevel.NumberPrefix != null && listFormat.CurrentListLevel.NumberPrefix.StartsWith("\0.")))
                     {
                         int currentLevel = listFormat.CurrentListLevel.c_ZAY;
-                        if (c_TZ0.ContainsKey(listFormat.CustomStyleName))
+                        if (ListCounters.ContainsKey(listFormat.CustomStyleName))
                         {
                             string prefix = string.Empty;
 
-                            Dictionary<int, int> counters = c_TZ0[listFormat.CustomStyleName];
+                            Dictionary<int, int> counters = ListCounters[listFormat.CustomStyleName];
                             int[] levels = new int[counters.Count];
                             counters.Keys.CopyTo(levels, 0);
                             // Sorting puts the lowest level first, so levels[0] is the outermost
@@ -612,10 +612,10 @@ namespace ComponentPro.Word
                 result = 1;
                 return result;
             }
-            if (!c_TZ0.ContainsKey(listFormat.CustomStyleName))
+            if (!ListCounters.ContainsKey(listFormat.CustomStyleName))
             {
                 Dictionary<int, int> counters = new Dictionary<int, int>();
-                c_TZ0.Add(listFormat.CustomStyleName, counters);
+                ListCounters.Add(listFormat.CustomStyleName, counters);
                 if (listFormat.CurrentListStyle != null)
                 {
                     ComponentPro.Word.ListLevel level = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
@@ -632,7 +632,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                Dictionary<int, int> counters = c_TZ0[listFormat.CustomStyleName];
+                Dictionary<int, int> counters = ListCounters[listFormat.CustomStyleName];
                 if (counters.ContainsKey(listFormat.ListLevelNumber))
                 {
                     // The stored value is handed out and then advanced. With StartAt 1, the first

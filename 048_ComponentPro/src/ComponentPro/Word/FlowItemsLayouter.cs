@@ -41,10 +41,10 @@ namespace ComponentPro.Word
 
 		#region Protected Property
 
-		internal HybridDictionary c_TZ0
+		internal HybridDictionary ListCounters
 		{
 			get {
-				return (this.layoutOwner as ParagraphFlowLayouter).c_TZ0;
+				return (this.layoutOwner as ParagraphFlowLayouter).ListCounters;
 			}
 		}
 		/// <summary>

@@ -376,7 +376,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void ResetListLevels(ListFormat listFormat, bool restartAll)
         {
-            if (this.c_TZ0.Count == 0)
+            if (this.ListCounters.Count == 0)
             {
                 return;
             }
@@ -389,11 +389,11 @@ namespace ComponentPro.Word
             HybridDictionary levelValues = null;
             if (listOverride == null || listOverride.OverrideLevels.Count == 0)
             {
-                levelValues = this.c_TZ0[listFormat.CustomStyleName] as HybridDictionary;
+                levelValues = this.ListCounters[listFormat.CustomStyleName] as HybridDictionary;
             }
             else
             {
-                levelValues = this.c_TZ0[listFormat.c_U9X] as HybridDictionary;
+                levelValues = this.ListCounters[listFormat.c_U9X] as HybridDictionary;
             }
             if (levelValues == null)
             {
@@ -440,11 +440,11 @@ namespace ComponentPro.Word
             // numbering shared with the style's counters.
             if (listOverride == null|| listOverride.OverrideLevels.Count==0)
             {
-                levelValues = this.c_TZ0[listFormat.CustomStyleName] as HybridDictionary;
+                levelValues = this.ListCounters[listFormat.CustomStyleName] as HybridDictionary;
             }
             else
             {
-                levelValues = this.c_TZ0[listFormat.c_U9X] as HybridDictionary;
+                levelValues = this.ListCounters[listFormat.c_U9X] as HybridDictionary;
             }
             HybridDictionary newValues = null;
             ListLevel level;
@@ -453,12 +453,12 @@ namespace ComponentPro.Word
                 newValues = new HybridDictionary();
                 if (listOverride == null || listOverride.OverrideLevels.Count == 0)
                 {
-                    this.c_TZ0.Add(listFormat.CustomStyleName, newValues);
+                    this.ListCounters.Add(listFormat.CustomStyleName, newValues);
                     level = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
                 }
                 else
                 {
-                    this.c_TZ0.Add(listFormat.c_U9X, newValues);
+                    this.ListCounters.Add(listFormat.c_U9X, newValues);
                     level = listOverride.OverrideLevels[listFormat.ListLevelNumber].OverridedFormat;
                 }
                 // This is the first use of this list, so it starts a new counter table with this
