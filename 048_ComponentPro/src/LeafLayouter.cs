@@ -328,8 +328,8 @@ internal class LeafLayouter : ElementLayouter {
         // The && chain is evaluated left to right, and NextIsTextRange must come before every NextSibling
         // cast here and inside c_UH5, since those casts assume the next sibling is a TextRange.
         if (size.Width != 0f && (!IsTextInCell() || ((TextRange)MeasurableWidget).OwnerParagraph == null) && NextIsTextRange() &&
-            !c_KMG(((TextRange)MeasurableWidget).Text) && c_UH5(size, rect) &&
-            !c_KMG((next = (TextRange)((TextRange)MeasurableWidget).NextSibling).Text) && size.Width <= rect.Width) {
+            !HasWideChars(((TextRange)MeasurableWidget).Text) && c_UH5(size, rect) &&
+            !HasWideChars((next = (TextRange)((TextRange)MeasurableWidget).NextSibling).Text) && size.Width <= rect.Width) {
             var nextSize = Renderer.MeasureTextRange(next, next.Text);
             if ((size + nextSize).Width > rect.Width) {
                 var splittable = MeasurableWidget as ISplittableWidget;
@@ -420,7 +420,7 @@ internal class LeafLayouter : ElementLayouter {
     /// <summary>
     /// True when any character is above 255, i.e. outside Latin-1. Empty text gives false.
     /// </summary>
-    internal bool c_KMG(string text) {
+    internal bool HasWideChars(string text) {
         var chars = text.ToCharArray();
         var hasWideChar = false;
         for (var i = 0; i < chars.Length; i++) {

@@ -698,7 +698,7 @@ namespace ComponentPro.Word
                 top = widget.Bounds.Top; 
                 height = widget.Bounds.Height;
                 stringFormat = CreateStringFormat(textRange.CharacterFormat);
-                size = MeasureString(text, c_GNP(textRange, textRange.CharacterFormat, widget.Bounds), stringFormat);
+                size = MeasureString(text, GetFont(textRange, textRange.CharacterFormat, widget.Bounds), stringFormat);
                 bounds = new RectangleF(left, top, size.Width + widget.ExtraWidth, height);
                 paragraphFormat = null;
 
@@ -807,13 +807,13 @@ namespace ComponentPro.Word
                 return;
             Font font = null;
             if (!m_drawingListPrefix)
-                font = c_GNP(CurrentTextRange, format, bounds);
+                font = GetFont(CurrentTextRange, format, bounds);
             else
-                font = c_GNP(format);
+                font = GetFont(format);
             StringFormat stringFormat = CreateStringFormat(format);
             System.Drawing.Color textColor = System.Drawing.Color.Black;
             // Table-of-contents runs are always drawn in black.
-            if (CurrentTextRange == null || (CurrentTextRange != null && !c_RF4(CurrentTextRange)))
+            if (CurrentTextRange == null || (CurrentTextRange != null && !IsTocEntry(CurrentTextRange)))
             {
                 textColor = GetTextColor(format);
             }
@@ -845,7 +845,7 @@ namespace ComponentPro.Word
                             SolidBrush embossBrush = new SolidBrush(System.Drawing.Color.Gray);
                             // Text with any character above U+00FF is drawn from a point and not
                             // into a rectangle, so it is never wrapped or trimmed by the box.
-                            if (c_KMG(text))
+                            if (HasWideChars(text))
                             {
                                 Graphics.DrawString(text, format.Font, embossBrush, bounds.X + EffectFactor, bounds.Y + EffectFactor, stringFormat);
                             }
@@ -857,7 +857,7 @@ namespace ComponentPro.Word
                         if (format.Engrave)
                         {
                             SolidBrush engraveBrush = new SolidBrush(System.Drawing.Color.Gray);
-                            if (c_KMG(text))
+                            if (HasWideChars(text))
                             {
                                 Graphics.DrawString(text, format.Font, engraveBrush, bounds.X - EffectFactor, bounds.Y - EffectFactor, stringFormat);
                             }
@@ -875,7 +875,7 @@ namespace ComponentPro.Word
                         // string. The call still runs, but nothing is painted.
                         if (IsSpaceOfEmptyParagraph(text))
                         {
-                            if (c_KMG(text))
+                            if (HasWideChars(text))
                             {
                                 Graphics.DrawString("", font, brush, bounds.X, bounds.Y, stringFormat);
                             }
@@ -884,7 +884,7 @@ namespace ComponentPro.Word
                                 Graphics.DrawString("", font, brush, new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height), stringFormat);
                             }
                         }
-                        else if (c_KMG(text))
+                        else if (HasWideChars(text))
                         {
                             Graphics.DrawString(text, font, brush, bounds.X, bounds.Y, stringFormat);
                         }
@@ -914,7 +914,7 @@ namespace ComponentPro.Word
             // advance by a gap each.
             string[] words = text.Split(new char[] { ' ' });
 
-                        Font font = c_GNP(CurrentTextRange, format, bounds);
+                        Font font = GetFont(CurrentTextRange, format, bounds);
                         StringFormat stringFormat = CreateStringFormat(format);
                         System.Drawing.Color textColor = format.TextColor;
                         ComponentPro.Word.TableCell cell;
@@ -950,7 +950,7 @@ namespace ComponentPro.Word
                         if (format.Emboss)
                         {
                             System.Drawing.SolidBrush embossBrush = new SolidBrush(System.Drawing.Color.Gray);
-                            if (c_KMG(text))
+                            if (HasWideChars(text))
                             {
                                 Graphics.DrawString(text, format.Font, embossBrush, bounds.X + EffectFactor, bounds.Y + EffectFactor, stringFormat);
                             }
@@ -962,7 +962,7 @@ namespace ComponentPro.Word
                         if (format.Engrave)
                         {
                             System.Drawing.SolidBrush engraveBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Gray);
-                            if (c_KMG(text))
+                            if (HasWideChars(text))
                             {
                                 Graphics.DrawString(text, format.Font, engraveBrush, bounds.X - EffectFactor, bounds.Y - EffectFactor, stringFormat);
                             }
@@ -1016,7 +1016,7 @@ namespace ComponentPro.Word
                                     bounds.X += remaining;
                                 }
                             }
-                            if (c_KMG(words[i]))
+                            if (HasWideChars(words[i]))
                             {
                                 Graphics.DrawString(words[i], font, brush, bounds.Location, typographic);
                             }
@@ -1252,7 +1252,7 @@ namespace ComponentPro.Word
         }
         internal class InnerBorderFormat : ComponentPro.Word.RowFormat
         {
-            public ComponentPro.Word.Border c_CH4
+            public ComponentPro.Word.Border VerticalBorder
             {
                 get
                 {
@@ -1261,7 +1261,7 @@ namespace ComponentPro.Word
             }
 
 
-            public ComponentPro.Word.Border c_DH4
+            public ComponentPro.Word.Border HorizontalBorder
             {
                 get
                 {
@@ -1342,7 +1342,7 @@ namespace ComponentPro.Word
                     }
                 }
             }
-            c_E6S(cell, widget);
+            DrawCellBorders(cell, widget);
             if (widget.Children.Count > 0)
             {
                 for (var i = 0; i < widget.Children[0].Children.Count; i++)
@@ -1456,7 +1456,7 @@ namespace ComponentPro.Word
 
             }
         }
-        internal virtual void c_E6S(TableCell cell, LaidOutWidget widget)
+        internal virtual void DrawCellBorders(TableCell cell, LaidOutWidget widget)
         {
             RectangleF bounds = widget.Bounds;
             BorderCollection cellBorders = cell.CellFormat.Borders;       
@@ -1548,21 +1548,21 @@ namespace ComponentPro.Word
             {
                 // Border precedence is the cell's own side, then the row's outer border for an
                 // edge cell, then the row's inner border.
-                ComponentPro.Word.Border leftBorder = cellBorders.Left.BorderType != ComponentPro.Word.BorderStyle.None ? cellBorders.Left : cellIndex == 0 ? rowBorders.Left : innerBorders.c_CH4;    
+                ComponentPro.Word.Border leftBorder = cellBorders.Left.BorderType != ComponentPro.Word.BorderStyle.None ? cellBorders.Left : cellIndex == 0 ? rowBorders.Left : innerBorders.VerticalBorder;    
                 System.Drawing.PointF pointOne = new System.Drawing.PointF(bounds.Left, bounds.Top);
                 System.Drawing.PointF pointTwo = new System.Drawing.PointF(bounds.Left, bounds.Bottom);
                 DrawBorderLine(leftBorder, pointOne, pointTwo);
             }
             if (!skipTop)
             {
-                ComponentPro.Word.Border topBorder = cellBorders.Top.BorderType != ComponentPro.Word.BorderStyle.None ? cellBorders.Top : rowIndex == 0 ? rowBorders.Top : innerBorders.c_DH4;     
+                ComponentPro.Word.Border topBorder = cellBorders.Top.BorderType != ComponentPro.Word.BorderStyle.None ? cellBorders.Top : rowIndex == 0 ? rowBorders.Top : innerBorders.HorizontalBorder;     
                 System.Drawing.PointF start = new System.Drawing.PointF(bounds.Left, bounds.Top);
                 System.Drawing.PointF end = new PointF(bounds.Right, bounds.Top);
                 DrawBorderLine(topBorder, start, end);
             }
             if (!skipRight)
             {
-                ComponentPro.Word.Border rightBorder = cellBorders.Right.BorderType != ComponentPro.Word.BorderStyle.None ? cellBorders.Right : cellIndex == lastCellIndex ? rowBorders.Right : innerBorders.c_CH4;    
+                ComponentPro.Word.Border rightBorder = cellBorders.Right.BorderType != ComponentPro.Word.BorderStyle.None ? cellBorders.Right : cellIndex == lastCellIndex ? rowBorders.Right : innerBorders.VerticalBorder;    
                 System.Drawing.PointF start = new System.Drawing.PointF(bounds.Right, bounds.Top);
                 System.Drawing.PointF end = new PointF(bounds.Right, bounds.Bottom);
                 DrawBorderLine(rightBorder, start, end);
@@ -1574,7 +1574,7 @@ namespace ComponentPro.Word
             {
                 // The bottom edge falls back to the merged span's bottom border only when the cell
                 // is neither last-row nor given its own bottom.
-                ComponentPro.Word.Border bottomBorder = cellBorders.Bottom.BorderType != ComponentPro.Word.BorderStyle.None ? cellBorders.Bottom : rowIndex == lastRowIndex ? rowBorders.Bottom : isVerticallyMerged ? mergedBottom : innerBorders.c_DH4;
+                ComponentPro.Word.Border bottomBorder = cellBorders.Bottom.BorderType != ComponentPro.Word.BorderStyle.None ? cellBorders.Bottom : rowIndex == lastRowIndex ? rowBorders.Bottom : isVerticallyMerged ? mergedBottom : innerBorders.HorizontalBorder;
                 System.Drawing.PointF start = new System.Drawing.PointF(bounds.Left, bounds.Bottom);
                 System.Drawing.PointF end = new PointF(bounds.Right, bounds.Bottom);
                 DrawBorderLine(bottomBorder, start, end);
@@ -1598,11 +1598,11 @@ namespace ComponentPro.Word
                 {
                     // A side set to None stands in with the row's inner vertical border width when
                     // the widths are compared.
-                    result = innerBorders.c_CH4.LineWidth < cell.OwnerRow.Cells[cellIndex - 1].CellFormat.Borders.Right.LineWidth;    
+                    result = innerBorders.VerticalBorder.LineWidth < cell.OwnerRow.Cells[cellIndex - 1].CellFormat.Borders.Right.LineWidth;    
                 }
                 else if (cell.OwnerRow.Cells[cellIndex - 1].CellFormat.Borders.Right.BorderType == ComponentPro.Word.BorderStyle.None)
                 {
-                    result = borders.Left.LineWidth < innerBorders.c_CH4.LineWidth;   
+                    result = borders.Left.LineWidth < innerBorders.VerticalBorder.LineWidth;   
                 }
             }
             return result;
@@ -1623,11 +1623,11 @@ namespace ComponentPro.Word
                 }
                 else if (borders.Right.BorderType == ComponentPro.Word.BorderStyle.None)
                 {
-                    result = innerBorders.c_CH4.LineWidth <= cell.OwnerRow.Cells[nextCellIndex].CellFormat.Borders.Left.LineWidth;   
+                    result = innerBorders.VerticalBorder.LineWidth <= cell.OwnerRow.Cells[nextCellIndex].CellFormat.Borders.Left.LineWidth;   
                 }
                 else if (cell.OwnerRow.Cells[nextCellIndex].CellFormat.Borders.Left.BorderType == ComponentPro.Word.BorderStyle.None)
                 {
-                    result = borders.Right.LineWidth <= innerBorders.c_CH4.LineWidth;    
+                    result = borders.Right.LineWidth <= innerBorders.VerticalBorder.LineWidth;    
                 }
             }
             return result;
@@ -1645,11 +1645,11 @@ namespace ComponentPro.Word
                 }
                 else if (borders.Top.BorderType == ComponentPro.Word.BorderStyle.None)
                 {
-                    result = innerBorders.c_DH4.LineWidth < cell.OwnerRow.c_APW.Rows[rowIndex - 1].Cells[cellIndex].CellFormat.Borders.Bottom.LineWidth;   
+                    result = innerBorders.HorizontalBorder.LineWidth < cell.OwnerRow.c_APW.Rows[rowIndex - 1].Cells[cellIndex].CellFormat.Borders.Bottom.LineWidth;   
                 }
                 else if (cell.OwnerRow.c_APW.Rows[rowIndex - 1].Cells[cellIndex].CellFormat.Borders.Bottom.BorderType == ComponentPro.Word.BorderStyle.None)
                 {
-                    result = borders.Top.LineWidth < innerBorders.c_DH4.LineWidth;    
+                    result = borders.Top.LineWidth < innerBorders.HorizontalBorder.LineWidth;    
                 }
             }
             return result;
@@ -1669,11 +1669,11 @@ namespace ComponentPro.Word
                 }
                 else if (borders.Bottom.BorderType == ComponentPro.Word.BorderStyle.None)
                 {
-                    result = innerBorders.c_DH4.LineWidth <= cell.OwnerRow.c_APW.Rows[nextRowIndex].Cells[cellIndex].CellFormat.Borders.Top.LineWidth; 
+                    result = innerBorders.HorizontalBorder.LineWidth <= cell.OwnerRow.c_APW.Rows[nextRowIndex].Cells[cellIndex].CellFormat.Borders.Top.LineWidth; 
                 }
                 else if (cell.OwnerRow.c_APW.Rows[nextRowIndex].Cells[cellIndex].CellFormat.Borders.Top.BorderType == ComponentPro.Word.BorderStyle.None)
                 {
-                    result = borders.Bottom.LineWidth <= innerBorders.c_DH4.LineWidth;    
+                    result = borders.Bottom.LineWidth <= innerBorders.HorizontalBorder.LineWidth;    
                 }
             }
             return result;
@@ -2004,7 +2004,7 @@ namespace ComponentPro.Word
              // the paragraph mark's format.
              if (trimmedText == string.Empty && paragraph != null && paragraph.Text == textRange.Text)
                  format = paragraph.ParagraphBreakFormat;
-             Font font = c_GNP(textRange, format, ParagraphBounds);
+             Font font = GetFont(textRange, format, ParagraphBounds);
              StringFormat stringFormat = CreateStringFormat(format);
              SizeF size;
              if (text != null && format.AllCaps)
@@ -2016,7 +2016,7 @@ namespace ComponentPro.Word
              return size;
          }
 
-         internal float c_HY3(ComponentPro.Word.TextRange textRange)
+         internal float GetTextAscent(ComponentPro.Word.TextRange textRange)
          {
              FontLineMetrics metrics = new FontLineMetrics(textRange.CharacterFormat.Font, Graphics);
 
@@ -2106,19 +2106,19 @@ namespace ComponentPro.Word
             return textColor;
         }
 
-        internal System.Drawing.Font c_GNP(ComponentPro.Word.TextRange textRange, ComponentPro.Word.CharacterFormat format, System.Drawing.RectangleF bounds)
+        internal System.Drawing.Font GetFont(ComponentPro.Word.TextRange textRange, ComponentPro.Word.CharacterFormat format, System.Drawing.RectangleF bounds)
          {
              Font font = null;
              string fontName = null;
              float fontSize = 0f;
              FontStyle fontStyle = FontStyle.Regular;
              if (textRange == null)
-                 return c_GNP(format);
+                 return GetFont(format);
 
              fontSize = c_HJ4(textRange, format, bounds);
              Paragraph paragraph = textRange.OwnerParagraph;
              if (paragraph == null)
-                 return c_GNP(format);
+                 return GetFont(format);
              ParagraphStyle style = paragraph.GetStyle();
              // Font precedence, lowest to highest, is the document default, the paragraph style
              // (Normal if none), the character style, and then the run's own values.
@@ -2143,7 +2143,7 @@ namespace ComponentPro.Word
                  string charStyleName = textRange.CharacterFormat.CharStyleName;
                  // Table-of-contents hyperlink runs skip character-level overrides and keep the
                  // style's font.
-                 if (!(charStyleName == "Hyperlink" && c_RF4(textRange)))
+                 if (!(charStyleName == "Hyperlink" && IsTocEntry(textRange)))
                  {
                      if (textRange.CharacterFormat.c_Z30 != null)
                      {
@@ -2160,7 +2160,7 @@ namespace ComponentPro.Word
                          fontName = textRange.CharacterFormat.FontName;
                  }
              }
-             if (!(textRange != null && textRange.CharacterFormat != null && textRange.CharacterFormat.CharStyleName != null && textRange.CharacterFormat.CharStyleName == "Hyperlink" && c_RF4(textRange)))
+             if (!(textRange != null && textRange.CharacterFormat != null && textRange.CharacterFormat.CharStyleName != null && textRange.CharacterFormat.CharStyleName == "Hyperlink" && IsTocEntry(textRange)))
              {
                  if (format.SubSuperScript != ComponentPro.Word.SubSuperScript.None)
                  {
@@ -2169,7 +2169,7 @@ namespace ComponentPro.Word
                  }
              }
 
-             if (textRange.CharacterFormat.CharStyleName != null && textRange.CharacterFormat.CharStyleName.ToLower().Equals("hyperlink") && !c_RF4(textRange))
+             if (textRange.CharacterFormat.CharStyleName != null && textRange.CharacterFormat.CharStyleName.ToLower().Equals("hyperlink") && !IsTocEntry(textRange))
              {
                  fontStyle |= System.Drawing.FontStyle.Underline;
              }
@@ -2197,7 +2197,7 @@ namespace ComponentPro.Word
              return font;
          }
 
-         internal bool c_RF4(ComponentPro.Word.TextRange textRange)
+         internal bool IsTocEntry(ComponentPro.Word.TextRange textRange)
          {
              if (textRange != null)
                  if (textRange.OwnerParagraph != null)
@@ -2222,7 +2222,7 @@ namespace ComponentPro.Word
              switch (format.SubSuperScript)
              {
                  case SubSuperScript.SubScript:
-                     double ascent = c_HY3(textRange);
+                     double ascent = GetTextAscent(textRange);
                      // Script text uses the base size divided by 1.7. For example, 12 pt becomes
                      // about 7.06 pt.
                      size = size / ScriptSizeDivisor;
@@ -2231,7 +2231,7 @@ namespace ComponentPro.Word
                      bounds.Y = (float)(top + ascent + ((height / ScriptSizeDivisor) - height));
                      break;
                  case SubSuperScript.SuperScript:
-                     bounds.Y = (float)(top + (c_HY3(textRange) * 0.1f));
+                     bounds.Y = (float)(top + (GetTextAscent(textRange) * 0.1f));
                      size = size / ScriptSizeDivisor;
                      break;
                  case SubSuperScript.None:
@@ -2241,7 +2241,7 @@ namespace ComponentPro.Word
              return size;
          }
 
-         internal System.Drawing.Font c_GNP(ComponentPro.Word.CharacterFormat format)
+         internal System.Drawing.Font GetFont(ComponentPro.Word.CharacterFormat format)
          {
              Font font = null;
              float fontSize = (format.Font.Size < 0.1 ? 0.1f : format.Font.Size);
@@ -2259,7 +2259,7 @@ namespace ComponentPro.Word
 
                  if (format.CharStyleName != null && format.CharStyleName.ToLower().Equals("hyperlink"))
                  {
-                     if (CurrentTextRange == null || (CurrentTextRange != null && !c_RF4(CurrentTextRange)))
+                     if (CurrentTextRange == null || (CurrentTextRange != null && !IsTocEntry(CurrentTextRange)))
                      {
                          // A hyperlink-styled run gets an underline unless format key 7 is set or
                          // the run is part of a table of contents.
@@ -2547,7 +2547,7 @@ namespace ComponentPro.Word
                 }
                 string[] words = text.Split(' ');
                 int remaining = splitIndex;
-                if (!c_KMG(text) && !splitByChar)
+                if (!HasWideChars(text) && !splitByChar)
                 {
                     if (wordLength != 1)
                     {
@@ -2588,7 +2588,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Any character above 255 counts, including Latin Extended letters.
         /// </summary>
-        internal bool c_KMG(string text)
+        internal bool HasWideChars(string text)
         {
             char[] chars = text.ToCharArray();
             bool hasWideChars = false;

@@ -215,7 +215,7 @@ namespace ComponentPro.Word
                 }
             }
             // Table-of-contents paragraphs keep their layout as placed and get no alignment shift.
-            if (!(this.CurrentItem.Widget is Paragraph && c_RF4(this.CurrentItem.Widget as Paragraph)))
+            if (!(this.CurrentItem.Widget is Paragraph && IsTocEntry(this.CurrentItem.Widget as Paragraph)))
             {
                 if (!isJustified)
                 {
@@ -248,7 +248,7 @@ namespace ComponentPro.Word
         /// Treats a paragraph as a table-of-contents entry when its first child is a
         /// TableOfContent, or a hyperlink field whose bookmark name starts with "_Toc".
         /// </summary>
-        internal bool c_RF4(Paragraph paragraph)
+        internal bool IsTocEntry(Paragraph paragraph)
         {
             if (paragraph != null)
             {

@@ -13,7 +13,7 @@ namespace ComponentPro.Word
 
         double ITextWidget.GetAscent(DocumentRenderer renderer)
         {
-            return renderer.c_HY3(this);
+            return renderer.GetTextAscent(this);
         }
 
         void ITextWidget.DrawText(DocumentRenderer renderer, LaidOutWidget layout, string text)
