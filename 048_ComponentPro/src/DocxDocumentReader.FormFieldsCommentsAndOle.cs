@@ -351,9 +351,9 @@ internal partial class DocxDocumentReader
             // Only the exact value Link gives a link. Any other Type value gives embed. When Type
             // is absent, the link type is left unchanged.
             if (linkType == "Link")
-                oleObject.c_OFX(OleLinkType.Link);
+                oleObject.SetLinkType(OleLinkType.Link);
             else
-                oleObject.c_OFX(OleLinkType.Embed);
+                oleObject.SetLinkType(OleLinkType.Embed);
         }
 
         attrib = oleNode.Attributes["ProgID"];
@@ -387,7 +387,7 @@ internal partial class DocxDocumentReader
             zipEntry.c_ZCG.Position = 0;
             // Office document types take the whole part as raw bytes. Other types are unwrapped
             // from a compound file, and only Package objects also get the two values from OleObjectData.
-            if (c_N2X(oleObject.c_O2X))
+            if (c_N2X(oleObject.OleType))
             {
                 rawData = new byte[zipEntry.c_ZCG.Length];
                 zipEntry.c_ZCG.Read(rawData, 0, rawData.Length);
@@ -399,14 +399,14 @@ internal partial class DocxDocumentReader
                 OleObjectData format = new OleObjectData();
                 format.c_ZCC(csf.c_YUV);
                 rawData = format.c_R2X;
-                if (oleObject.c_O2X == OleObjectType.Package)
-                    oleObject.c_S2X(format.c_T2X, format.c_U2X);
+                if (oleObject.OleType == OleObjectType.Package)
+                    oleObject.SetPackageName(format.c_T2X, format.c_U2X);
             }
             // Rewinds the stream afterwards so later readers of the same part start at the
             // beginning.
             zipEntry.c_ZCG.Position = 0;
-            oleObject.c_V2X(rawData);
-            oleObject.c_W2X(rawData, string.Empty);
+            oleObject.SetNativeData(rawData);
+            oleObject.CreateObjectData(rawData, string.Empty);
         }
         else
         {
@@ -457,7 +457,7 @@ internal partial class DocxDocumentReader
         Picture picture = new Picture(c_U7Q);
         picture.c_DNW(oleObject);
         picture.LoadImage(rawData);
-        oleObject.c_PEX(picture);
+        oleObject.SetPicture(picture);
 
         // Style from the shape, if present, sets the picture's size and position.
         attrib = DocxXmlHelper.FindElementAttribute(xmlNode, "shape", "style", null );

@@ -352,7 +352,7 @@ internal partial class DocxDocumentReader
             // image data is applied.
             imgBar.c_DNW(oleObject);
             imgBar.LoadImage(buf);
-            oleObject.c_PEX(imgBar);
+            oleObject.SetPicture(imgBar);
         }
         if (style != null)
         {
@@ -375,11 +375,11 @@ internal partial class DocxDocumentReader
             // no Type attribute the link type keeps its default.
             if (type == "Link")
             {
-                oleObject.c_OFX(OleLinkType.Link);
+                oleObject.SetLinkType(OleLinkType.Link);
             }
             else
             {
-                oleObject.c_OFX(OleLinkType.Embed);
+                oleObject.SetLinkType(OleLinkType.Embed);
             }
         }
 
@@ -397,7 +397,7 @@ internal partial class DocxDocumentReader
         }
 
         string relId = reader.GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-        // LinkType is read after c_OFX, so the branch follows the Type attribute when present.
+        // LinkType is read after SetLinkType, so the branch follows the Type attribute when present.
         if (oleObject.LinkType == OleLinkType.Embed)
         {
             PackageFile embedPart = GetEmbeddingPart(relId);
@@ -411,7 +411,7 @@ internal partial class DocxDocumentReader
             // For the listed Office document types the part bytes are kept as they are; all other
             // types are unpacked through OleCompoundFile and OleObjectData, and a Package object also takes the extra
             // values c_T2X and c_U2X.
-            if (c_N2X(oleObject.c_O2X))
+            if (c_N2X(oleObject.OleType))
             {
                 objData = new byte[embedPart.c_ZCG.Length];
                 embedPart.c_ZCG.Read(objData, 0, objData.Length);
@@ -422,15 +422,15 @@ internal partial class DocxDocumentReader
                 OleObjectData ds = new OleObjectData();
                 ds.c_ZCC(srcNLf.c_YUV);
                 objData = ds.c_R2X;
-                if (oleObject.c_O2X == OleObjectType.Package)
+                if (oleObject.OleType == OleObjectType.Package)
                 {
-                    oleObject.c_S2X(ds.c_T2X, ds.c_U2X);
+                    oleObject.SetPackageName(ds.c_T2X, ds.c_U2X);
                 }
             }
             embedPart.c_ZCG.Position = 0;
 
-            oleObject.c_V2X(objData);
-            oleObject.c_W2X(objData, string.Empty);
+            oleObject.SetNativeData(objData);
+            oleObject.CreateObjectData(objData, string.Empty);
         }
         else
         {

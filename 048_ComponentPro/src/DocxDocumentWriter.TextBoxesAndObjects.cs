@@ -715,13 +715,13 @@ internal partial class DocxDocumentWriter
         return picture;
     }
     /// <summary>
-    /// An object with c_Y3Y set is written from its kept markup. A stored object with no container
+    /// An object with XmlItem set is written from its kept markup. A stored object with no container
     /// is skipped. Otherwise a new object run is built inside a pushed embed field.
     /// </summary>
     private void SaveOleObject(OleObject oleObject)
     {
 
-        if (oleObject.c_Y3Y != null)
+        if (oleObject.XmlItem != null)
         {
             oleObject.c_Y3Y.c_DNW(oleObject.Owner);
             this.SaveKeptXmlItem(oleObject.c_Y3Y);
@@ -794,7 +794,7 @@ internal partial class DocxDocumentWriter
                 // The embedded file is kept per header or footer when the object lives in one, and
                 // otherwise with the body. Dictionary.Add throws if the same file name is added
                 // twice to one map.
-                string keyValue = this.c_F4Y(oleObject.c_O2X);
+                string keyValue = this.c_F4Y(oleObject.OleType);
                 INode iNode = this.c_CYY(oleObject);
                 if (iNode.NodeType == NodeType.HeaderFooter)
                 {
@@ -828,7 +828,7 @@ internal partial class DocxDocumentWriter
                     }
                 }
             }
-            string relationshipType = this.c_K4Y(oleObject.c_O2X);
+            string relationshipType = this.c_K4Y(oleObject.OleType);
             DictionaryEntry relationship = new DictionaryEntry(relationshipType, text2);
             this.AddItemRelationship(oleObject, text, relationship);
             // The content type is registered from the object's ProgID.
@@ -861,7 +861,7 @@ internal partial class DocxDocumentWriter
     /// </summary>
     private Stream c_H4Y(OleObject oleObject)
     {
-        switch (oleObject.c_O2X)
+        switch (oleObject.OleType)
         {
 
             case OleObjectType.Excel_97_2003_Worksheet:
@@ -891,7 +891,7 @@ internal partial class DocxDocumentWriter
         OleCompoundFile sourceStorage = new OleCompoundFile(oleObject.Container);
         IPartStorage sourceEntry = sourceStorage.c_YUV.c_EVV("_" + oleObject.OleStorageName);
         OleCompoundFile targetStorage = new OleCompoundFile("_" + oleObject.OleStorageName, true);
-        targetStorage.CompoundFileDirectory.c_O7V[0].c_T7V = OleProgIds.GetClassId(oleObject.c_O2X);
+        targetStorage.CompoundFileDirectory.c_O7V[0].c_T7V = OleProgIds.GetClassId(oleObject.OleType);
         for (int i = 0, length = sourceEntry.c_MVV.Length; i < length; i++)
         {
             CompoundFileStream targetStream = targetStorage.c_YUV.c_NZQ(sourceEntry.c_MVV[i]);

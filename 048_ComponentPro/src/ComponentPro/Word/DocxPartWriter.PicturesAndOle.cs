@@ -110,7 +110,7 @@ namespace ComponentPro.Word
                     // The "_" prefix matches the storage name that c_L4Y reads and creates, so
                     // ObjectID and the embedded storage agree.
                     c_VGR.WriteAttributeString("ObjectID", "_" + oleObject.OleStorageName);
-                    string fileName = c_F4Y(oleObject.c_O2X);
+                    string fileName = c_F4Y(oleObject.OleType);
                     c_MOY.Add(fileName, c_H4Y(oleObject));
                     target = ("embeddings/" + fileName.ToString());
                     
@@ -129,9 +129,9 @@ namespace ComponentPro.Word
                     }
                 }
                 // The content type comes from ObjectType, but the file name and relation type come
-                // from c_O2X. Both must name the same format, or the part's extension and content
+                // from OleType. Both must name the same format, or the part's extension and content
                 // type will disagree.
-                String relationType = c_K4Y(oleObject.c_O2X);
+                String relationType = c_K4Y(oleObject.OleType);
                 DictionaryEntry relation = new DictionaryEntry(relationType, target);
                 c_C3Y(oleObject, relationId, relation);
                 c_E3Y(oleObject.ObjectType);
@@ -144,7 +144,7 @@ namespace ComponentPro.Word
             Stream stream;
             // These formats are written from NativeData as they are. Every other type, PowerPoint
             // 97-2003 slides included, has its storage rebuilt by c_L4Y.
-            switch (oleObject.c_O2X)
+            switch (oleObject.OleType)
             {
                 case OleObjectType.Excel_97_2003_Worksheet:
                 case OleObjectType.ExcelBinaryWorksheet:
@@ -177,7 +177,7 @@ namespace ComponentPro.Word
             var container = new OleCompoundFile(oleObject.Container);
             var sourceStorage = container.c_YUV.c_EVV("_" + oleObject.OleStorageName);
             var targetContainer = new OleCompoundFile("_" + oleObject.OleStorageName, true);
-            targetContainer.CompoundFileDirectory.c_O7V[0].c_T7V = OleProgIds.GetClassId(oleObject.c_O2X);
+            targetContainer.CompoundFileDirectory.c_O7V[0].c_T7V = OleProgIds.GetClassId(oleObject.OleType);
             for (int i = 0, n = sourceStorage.c_MVV.Length; i < n; i++)
             {
                 var output = targetContainer.c_YUV.c_NZQ(sourceStorage.c_MVV[i]);

@@ -11,7 +11,7 @@ namespace ComponentPro.Word
     {
         const string ObjectPoolName = "ObjectPool";
 
-        internal Picture c_O01;
+        internal Picture picture;
 
 
         private Stream m_Container;
@@ -21,7 +21,7 @@ namespace ComponentPro.Word
         private string linkPath;
 
         private OleObjectType m_OleType;
-        internal OleLinkType c_VG3;
+        internal OleLinkType linkType;
 
         private KeptXmlItem m_Ole2;
         private OleObjectData m_Ole1;
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
         /// </summary>
         public Picture OlePicture
         {
-            get { return c_O01; }
+            get { return picture; }
         }
 
         /// <summary>
@@ -77,13 +77,13 @@ namespace ComponentPro.Word
         {
             get
             {
-                // The field must exist before c_FH3 runs, because c_FH3 sets its type without a
+                // The field must exist before SetFieldType runs, because SetFieldType sets its type without a
                 // null check. Each access rebinds the field to this object.
                 if (field == null)
                     field = new WordField(this.c_U7Q);
 
                 if (field.FieldType == FieldType.FieldNone)
-                    this.c_FH3();
+                    this.SetFieldType();
 
                 field.c_DNW(this);
                 return field;
@@ -143,16 +143,16 @@ namespace ComponentPro.Word
         /// </summary>
         public OleLinkType LinkType
         {
-            get { return this.c_VG3; }
+            get { return this.linkType; }
         }
 
-        internal KeptXmlItem c_Y3Y
+        internal KeptXmlItem XmlItem
         {
             get { return m_Ole2; }
             set { m_Ole2 = value; }
         }
 
-        internal OleObjectType c_O2X
+        internal OleObjectType OleType
         {
             get
             {
@@ -176,11 +176,11 @@ namespace ComponentPro.Word
                 if (type != null)
                     return type;
 
-                return OleProgIds.c_EQC(this.c_O2X, false);
+                return OleProgIds.c_EQC(this.OleType, false);
             }
             set
             {
-                // Also updates the stored type, so c_O2X agrees with the new name.
+                // Also updates the stored type, so OleType agrees with the new name.
                 type = value;
                 this.m_OleType = OleProgIds.GetTypeByProgId(value);
             }
@@ -358,30 +358,30 @@ namespace ComponentPro.Word
             this.m_Container = stream;
         }
 
-        internal void c_RH3(OleObjectData ole)
+        internal void SetOleData(OleObjectData ole)
         {
             this.m_Ole1 = ole;
         }
 
-        internal void c_V2X(byte[] data)
+        internal void SetNativeData(byte[] data)
         {
             this.nativeData = data;
         }
 
-        internal void c_PEX(Picture picture)
+        internal void SetPicture(Picture picture)
         {
-            this.c_O01 = picture;
+            this.picture = picture;
         }
 
-        internal void c_OFX(OleLinkType linkType)
+        internal void SetLinkType(OleLinkType linkType)
         {
-            this.c_VG3 = linkType;
+            this.linkType = linkType;
         }
 
-        internal void c_FH3()
+        internal void SetFieldType()
         {
             // Requires field to be set. Anything other than Link is treated as embedded.
-            if (this.c_VG3 == OleLinkType.Link)
+            if (this.linkType == OleLinkType.Link)
                 field.FieldType = FieldType.FieldLink;
             else
                 field.FieldType = FieldType.FieldEmbed;
@@ -426,7 +426,7 @@ namespace ComponentPro.Word
             // CompoundStorageNode.CopyContents with the pool.
             eo2 = new OleCompoundFile("Storage", true);
             eo2.c_YUV.c_CVV(storageName);
-            eo2.CompoundFileDirectory.c_O7V[1].c_T7V = OleProgIds.GetClassId(this.c_O2X);
+            eo2.CompoundFileDirectory.c_O7V[1].c_T7V = OleProgIds.GetClassId(this.OleType);
             MemoryStream mms = new MemoryStream();
             eo2.c_BOB();
             eo2.c_CBC(mms);
@@ -466,27 +466,27 @@ namespace ComponentPro.Word
             return this.c_U7Q.c_N5W;
         }
 
-        internal void c_W2X(string source)
+        internal void CreateObjectData(string source)
         {
             this.storgeName = OleObject.NextStorageId.ToString();
             // The new storage is created empty first. OleObjectData then fills it from the source, using
             // the current link type and object type.
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
             this.m_Ole1 = new OleObjectData();
-            this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, source, "_" + this.storgeName, this.c_VG3, this.m_OleType);
+            this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, source, "_" + this.storgeName, this.linkType, this.m_OleType);
         }
 
 
-        internal void c_W2X(byte[] data, string name)
+        internal void CreateObjectData(byte[] data, string name)
         {
             // A null name is stored as empty. The package name and extension set earlier through
-            // c_S2X go into the package.
+            // SetPackageName go into the package.
             name = name == null ? string.Empty : name;
             this.storgeName = OleObject.NextStorageId.ToString();
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
             this.m_Ole1 = new OleObjectData();
             this.m_Ole1.c_ZH3(this.packageFileName, this.packageExtension);
-            this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.c_VG3, this.m_OleType);
+            this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.linkType, this.m_OleType);
             // Takes the type detected from the data.
             this.m_OleType = this.m_Ole1.c_JH3;
         }
@@ -496,7 +496,7 @@ namespace ComponentPro.Word
         {
         }
 
-        internal void c_S2X(string fileName, string extension)
+        internal void SetPackageName(string fileName, string extension)
         {
             this.packageFileName = fileName;
             this.packageExtension = extension;
@@ -512,9 +512,9 @@ namespace ComponentPro.Word
         {
             OleObject newObject = (OleObject)base.c_NV1();
 
-            if (this.c_O01 != null)
+            if (this.picture != null)
             {
-                newObject.c_PEX(this.c_O01.Clone() as Picture);
+                newObject.SetPicture(this.picture.Clone() as Picture);
                 newObject.OlePicture.c_DNW(newObject);
             }
 
@@ -531,13 +531,13 @@ namespace ComponentPro.Word
             }
 
             // Stores the resolved type, so the copy keeps it even before its own OLE data loads.
-            newObject.m_OleType = this.c_O2X;
+            newObject.m_OleType = this.OleType;
 
             if (this.field != null)
                 newObject.c_NKL = this.field.Clone() as WordField;
 
             if (this.m_Ole2 != null)
-                newObject.c_Y3Y = this.m_Ole2.Clone() as KeptXmlItem;
+                newObject.XmlItem = this.m_Ole2.Clone() as KeptXmlItem;
 
             newObject.c_P1W = true;
 
@@ -563,10 +563,10 @@ namespace ComponentPro.Word
 
         internal override void c_ZNB()
         {
-            if (c_O01 != null)
+            if (picture != null)
             {
-                c_O01.Clone();
-                c_O01 = null;
+                picture.Clone();
+                picture = null;
             }
 
             nativeData = null;
@@ -576,22 +576,22 @@ namespace ComponentPro.Word
 
         SizeF IMeasurableWidget.c_K4S(DocumentRenderer context)
         {
-            if (c_O01 != null)
+            if (picture != null)
             {
                 // Folds the scale percentages into the size so repeat calls don't rescale. Height
                 // 200 at HeightScale 50 becomes Height 100 at scale 100.
-                if (c_O01.HeightScale != 100)
+                if (picture.HeightScale != 100)
                 {
-                    c_O01.Height = c_O01.Height * c_O01.HeightScale / 100;
-                    c_O01.HeightScale = 100;
+                    picture.Height = picture.Height * picture.HeightScale / 100;
+                    picture.HeightScale = 100;
                 }
-                if (c_O01.WidthScale != 100)
+                if (picture.WidthScale != 100)
                 {
-                    c_O01.Width = c_O01.Width * c_O01.WidthScale / 100;
-                    c_O01.WidthScale = 100;
+                    picture.Width = picture.Width * picture.WidthScale / 100;
+                    picture.WidthScale = 100;
                 }
 
-                return c_O01.c_RYL;
+                return picture.c_RYL;
             }
             else
             {
@@ -602,8 +602,8 @@ namespace ComponentPro.Word
 
         void ILayoutWidget.c_PQL(DocumentRenderer context, LaidOutWidget layout)
         {
-            if (this.c_O01 != null)
-                context.DrawPicture(c_O01, layout, true);
+            if (this.picture != null)
+                context.DrawPicture(picture, layout, true);
         }
     }
 

@@ -779,13 +779,13 @@ namespace ComponentPro.Word
 		private void WriteField(OleObject oleObject)
 		{
 			// If there is an Excel generated field then write it and exit this method immediately.
-			if (oleObject.c_Y3Y != null)
+			if (oleObject.XmlItem != null)
 			{
 				// The Excel field is given the object's owner before it is written in the object's
 				// place.
-				oleObject.c_Y3Y.SetOwner(oleObject.Owner);
+				oleObject.XmlItem.SetOwner(oleObject.Owner);
 
-				c_FC0(oleObject.c_Y3Y);
+				c_FC0(oleObject.XmlItem);
 				return;
 			}
 
