@@ -522,9 +522,9 @@ using System.Collections.Generic;
 			case StoryType.B:
 				return footnotes != null && footnotes.c_WLC > 0;
 			case StoryType.F:
-				return textBoxes != null && textBoxes.c_ZMX != null && textBoxes.c_ZMX.Count > 0;
+				return textBoxes != null && textBoxes.MainTextBoxes != null && textBoxes.MainTextBoxes.Count > 0;
 			case StoryType.G:
-				return textBoxes != null && textBoxes.c_ELX != null && textBoxes.c_ELX.Count > 0;
+				return textBoxes != null && textBoxes.HeaderTextBoxes != null && textBoxes.HeaderTextBoxes.Count > 0;
 			default:
 				return true;
 		}
@@ -843,10 +843,10 @@ using System.Collections.Generic;
 			return;
 		}
 		if(textBoxes != null) {
-			if(textBoxes.c_QC7 != null) {
+			if(textBoxes.MainShapeAnchors != null) {
 				EscherChildRecords mainShapes = mainDrawing.c_PG7.ChildRecords;
 			}
-			if(textBoxes.c_SC7 != null) {
+			if(textBoxes.HeaderShapeAnchors != null) {
 				EscherChildRecords headerShapes = headerDrawing.c_PG7.ChildRecords;
 			}
 			int count = pieceTable.c_EQ5;

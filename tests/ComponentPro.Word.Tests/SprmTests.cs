@@ -387,14 +387,14 @@ namespace ComponentPro.Word.Tests
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
 
                 c_Z7A boxes = new c_Z7A(fib, new MemoryStream(table));
-                Assert.Equal(new[] { 0, 10 }, boxes.c_ZMX.Keys);
-                Assert.Single(boxes.c_QC7);
-                Assert.Equal(boxes.c_QC7.Values[0].c_RZW, boxes.c_CLX(StoryType.F, 0));
+                Assert.Equal(new[] { 0, 10 }, boxes.MainTextBoxes.Keys);
+                Assert.Single(boxes.MainShapeAnchors);
+                Assert.Equal(boxes.MainShapeAnchors.Values[0].c_RZW, boxes.c_CLX(StoryType.F, 0));
 
                 byte[] boxTable = table.Skip(fib.c_HD6).Take(fib.c_JD6).ToArray();
                 Fib written = new Fib();
                 MemoryStream output = new MemoryStream();
-                boxes.c_FOB(output, written, BitConverter.ToInt32(boxTable, 4 * boxes.c_ZMX.Count), 0);
+                boxes.c_FOB(output, written, BitConverter.ToInt32(boxTable, 4 * boxes.MainTextBoxes.Count), 0);
                 Assert.Equal(boxTable, output.ToArray().Skip(written.c_HD6).Take(written.c_JD6).ToArray());
             }
         }

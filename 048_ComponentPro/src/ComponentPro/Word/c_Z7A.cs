@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         int headerLastPosition;
         int headerTextBoxEnd;
 
-        internal OrderedMap<int, FileShapeAddress> c_QC7
+        internal OrderedMap<int, FileShapeAddress> MainShapeAnchors
         {
             get
             {
@@ -31,7 +31,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal OrderedMap<int, TextBoxEntry> c_ZMX
+        internal OrderedMap<int, TextBoxEntry> MainTextBoxes
         {
             get
             {
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal OrderedMap<int, c_D4A> c_RC7
+        internal OrderedMap<int, c_D4A> MainTextBoxBreaks
         {
             get
             {
@@ -55,7 +55,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal OrderedMap<int, FileShapeAddress> c_SC7
+        internal OrderedMap<int, FileShapeAddress> HeaderShapeAnchors
         {
             get
             {
@@ -67,7 +67,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal OrderedMap<int, TextBoxEntry> c_ELX
+        internal OrderedMap<int, TextBoxEntry> HeaderTextBoxes
         {
             get
             {
@@ -79,7 +79,7 @@ namespace ComponentPro.Word
             }
         }
 
-        internal OrderedMap<int, c_D4A> c_TC7
+        internal OrderedMap<int, c_D4A> HeaderTextBoxBreaks
         {
             get
             {
@@ -99,10 +99,10 @@ namespace ComponentPro.Word
         {
             get
             {
-                int rs = c_QC7 == null ? 0 : c_QC7.Count;
-                rs += c_SC7 == null ? 0 : c_SC7.Count;
-                rs += c_ELX == null ? 0 : c_ELX.Count;
-                rs += c_ZMX == null ? 0 : c_ZMX.Count;
+                int rs = MainShapeAnchors == null ? 0 : MainShapeAnchors.Count;
+                rs += HeaderShapeAnchors == null ? 0 : HeaderShapeAnchors.Count;
+                rs += HeaderTextBoxes == null ? 0 : HeaderTextBoxes.Count;
+                rs += MainTextBoxes == null ? 0 : MainTextBoxes.Count;
                 return rs;
             }
         }
@@ -125,7 +125,7 @@ namespace ComponentPro.Word
         /// Throws if this part already has an anchor at the same position, because keys must be
         /// unique.
         /// </summary>
-        internal void c_VC7(FileShapeAddress anchor, StoryType documentPart, int position)
+        internal void AddShapeAnchor(FileShapeAddress anchor, StoryType documentPart, int position)
         {
             if (!shapeAnchors.ContainsKey(documentPart))
             {
@@ -135,7 +135,7 @@ namespace ComponentPro.Word
             shapeAnchors[documentPart].Add(position, anchor);
         }
 
-        internal void c_WC7(StoryType documentPart, TextBoxEntry textBox, c_D4A textBoxBreak, int position)
+        internal void AddTextBox(StoryType documentPart, TextBoxEntry textBox, c_D4A textBoxBreak, int position)
         {
             if (!textBoxes.ContainsKey(documentPart))
             {
@@ -201,21 +201,21 @@ namespace ComponentPro.Word
         /// </summary>
         internal int GetTextBoxPosition(bool isHeader, int index)
         {
-            if (isHeader && c_ELX != null)
+            if (isHeader && HeaderTextBoxes != null)
             {
-                if (index != c_ELX.Count)
+                if (index != HeaderTextBoxes.Count)
                 {
-                    return GetTextBoxKey(c_ELX, index);
+                    return GetTextBoxKey(HeaderTextBoxes, index);
                 }
-                return GetTextBoxKey(c_ELX, index - 1) + 3;
+                return GetTextBoxKey(HeaderTextBoxes, index - 1) + 3;
             }
-            if (c_ZMX != null)
+            if (MainTextBoxes != null)
             {
-                if (index != c_ZMX.Count)
+                if (index != MainTextBoxes.Count)
                 {
-                    return GetTextBoxKey(c_ZMX, index);
+                    return GetTextBoxKey(MainTextBoxes, index);
                 }
-                return GetTextBoxKey(c_ZMX, index - 1) + 3;
+                return GetTextBoxKey(MainTextBoxes, index - 1) + 3;
             }
             return 0;
         }
@@ -224,16 +224,16 @@ namespace ComponentPro.Word
             TextBoxEntry textBox;
             if(documentPart == StoryType.F)
             {
-                textBox = GetTextBox(c_ZMX, index);
+                textBox = GetTextBox(MainTextBoxes, index);
             }
             else
             {
-                textBox = GetTextBox(c_ELX, index);
+                textBox = GetTextBox(HeaderTextBoxes, index);
             }
             // Throws when the index is out of range, because GetTextBox returns null.
             return textBox.c_A66;
         }
-        internal FileShapeAddress c_QD7(StoryType documentPart,int key)
+        internal FileShapeAddress GetShapeAnchor(StoryType documentPart,int key)
         {
             OrderedMap<int, FileShapeAddress> anchors = shapeAnchors[documentPart];
             FileShapeAddress anchor = anchors[key];
@@ -307,54 +307,54 @@ namespace ComponentPro.Word
         }
         private void WriteShapeAnchors(Fib fib, int mainEnd, int headerEnd)
         {
-            if (c_QC7 != null || c_SC7 != null)
+            if (MainShapeAnchors != null || HeaderShapeAnchors != null)
             {
-                if (c_QC7 != null)
+                if (MainShapeAnchors != null)
                 {
                     fib.c_AC6 = (int)documentStream.Position;
-                    WriteAnchorTable(c_QC7, mainEnd);
+                    WriteAnchorTable(MainShapeAnchors, mainEnd);
                     fib.c_BC6 = (int)(documentStream.Position - fib.c_AC6);
                 }
-                if (c_SC7 != null)
+                if (HeaderShapeAnchors != null)
                 {
                     fib.c_CC6 = (int)documentStream.Position;
-                    WriteAnchorTable(c_SC7, headerEnd);
+                    WriteAnchorTable(HeaderShapeAnchors, headerEnd);
                     fib.c_DC6 = (int)(documentStream.Position - fib.c_CC6);
                 }
             }
         }
         private void WriteTextBoxes(Fib fib, int lastPosition)
         {
-            if (c_ZMX != null || c_ELX != null)
+            if (MainTextBoxes != null || HeaderTextBoxes != null)
             {
-                if (c_ZMX != null)
+                if (MainTextBoxes != null)
                 {
                     fib.c_HD6 = (int)documentStream.Position;
-                    WriteTextBoxTable(c_ZMX, lastPosition);
+                    WriteTextBoxTable(MainTextBoxes, lastPosition);
                     fib.c_JD6 = (int)(documentStream.Position - fib.c_HD6);
                 }
-                if (c_ELX != null)
+                if (HeaderTextBoxes != null)
                 {
                     fib.c_BD7 = (int)documentStream.Position;
-                    WriteTextBoxTable(c_ELX, headerTextBoxEnd);
+                    WriteTextBoxTable(HeaderTextBoxes, headerTextBoxEnd);
                     fib.c_CD7 = (int)(documentStream.Position - fib.c_BD7);
                 }
             }
         }
         private void WriteTextBoxBreaks(Fib fib)
         {
-            if (c_RC7 != null || c_TC7 != null)
+            if (MainTextBoxBreaks != null || HeaderTextBoxBreaks != null)
             {
-                if (c_RC7 != null)
+                if (MainTextBoxBreaks != null)
                 {
                     fib.c_VE6 = (int)documentStream.Position;
-                    WriteBreakTable(c_RC7, mainLastPosition);
+                    WriteBreakTable(MainTextBoxBreaks, mainLastPosition);
                     fib.c_WE6 = (int)(documentStream.Position - fib.c_VE6);
                 }
-                if (c_TC7 != null)
+                if (HeaderTextBoxBreaks != null)
                 {
                     fib.c_ED7 = (int)documentStream.Position;
-                    WriteBreakTable(c_TC7, headerLastPosition);
+                    WriteBreakTable(HeaderTextBoxBreaks, headerLastPosition);
                     fib.c_FD7 = (int)(documentStream.Position - fib.c_ED7);
                 }
             }
