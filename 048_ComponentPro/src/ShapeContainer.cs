@@ -673,9 +673,9 @@ internal class ShapeContainer : EscherContainerRecord
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		this.ChildRecords.Add(anchor);
 		this.Anchor.HorizontalPosition = (uint)format.c_PZW;
-		this.Anchor.HorizontalRelativeTo = (uint)format.c_HZW;
+		this.Anchor.HorizontalRelativeTo = (uint)format.HorizontalOrigin;
 		this.Anchor.VerticalPosition = (uint)format.c_QZW;
-		this.Anchor.VerticalRelativeTo = (uint)format.c_JZW;
+		this.Anchor.VerticalRelativeTo = (uint)format.VerticalOrigin;
 		return this;
 	}
 	/// <summary>

@@ -6,8 +6,8 @@ using ComponentPro.Word;
 /// </summary>
 internal class TextBoxFormatConverter {
     public static void ToTextBoxFormat(c_BBB textBox, ComponentPro.Word.TextBoxFormat format) {
-        format.HorizontalPosition = textBox.c_KZW / 20f;
-            format.VerticalPosition = textBox.c_MZW / 20f;
+        format.HorizontalPosition = textBox.Left / 20f;
+            format.VerticalPosition = textBox.Top / 20f;
         format.Width = textBox.c_VQH / 20f;
         format.Height = textBox.c_PYL / 20f;
         // uint.MaxValue marks an unset margin, which leaves the model's existing value alone. For
@@ -26,31 +26,31 @@ internal class TextBoxFormatConverter {
         }
         format.HorizontalAlignment = textBox.c_PZW;
         format.VerticalAlignment = textBox.c_QZW;
-        format.HorizontalOrigin = textBox.c_HZW;
-        format.VerticalOrigin = textBox.c_JZW;
+        format.HorizontalOrigin = textBox.HorizontalOrigin;
+        format.VerticalOrigin = textBox.VerticalOrigin;
         format.FillColor= textBox.FillColor;
         format.LineColor = textBox.c_JZ3;
         format.LineDashing = textBox.LineDashing;
         format.LineStyle = textBox.LineStyle;
         format.LineWidth = textBox.LineWidth;
         format.NoLine = textBox.c_R53;
-        format.TextWrappingStyle = textBox.c_OZW;
-        format.TextWrappingType = textBox.c_LZW;
+        format.TextWrappingStyle = textBox.WrappingStyle;
+        format.TextWrappingType = textBox.WrappingType;
         format.c_RD3 = textBox.WrappingStyle;
         format.c_NZW = textBox.c_NZW;
             format.c_C0W = textBox.c_T53;
-        format.IsInHeaderFooter = textBox.c_BDX;
+        format.IsInHeaderFooter = textBox.IsHeader;
         format.c_CC2 = textBox.c_RZW;
     }
     public static void FromTextBoxFormat(ComponentPro.Word.TextBoxFormat format, c_BBB textBox) {
         // Points go back to whole twentieths with rounding, so 10.03 points gives 200.6, stored as
         // 201, and a round trip can shift a value by up to half a twip.
-        textBox.c_KZW = (int)System.Math.Round((double)(format.HorizontalPosition * 20f));
-            textBox.c_MZW = (int)System.Math.Round((double)(format.VerticalPosition * 20f));
+        textBox.Left = (int)System.Math.Round((double)(format.HorizontalPosition * 20f));
+            textBox.Top = (int)System.Math.Round((double)(format.VerticalPosition * 20f));
         textBox.c_VQH = (int)System.Math.Round((double)(format.Width * 20f));
         textBox.c_PYL = (int)System.Math.Round((double)(format.Height * 20f));
-        textBox.c_HZW = format.HorizontalOrigin;
-        textBox.c_JZW = format.VerticalOrigin;
+        textBox.HorizontalOrigin = format.HorizontalOrigin;
+        textBox.VerticalOrigin = format.VerticalOrigin;
         textBox.c_PZW = format.HorizontalAlignment;
         textBox.c_QZW = format.VerticalAlignment;
             // A margin equal to 7.087 or 3.685 points is not written, so the record keeps whatever
@@ -80,8 +80,8 @@ internal class TextBoxFormatConverter {
         textBox.LineStyle = format.LineStyle;
         textBox.LineWidth = format.LineWidth;
         textBox.c_R53 = format.NoLine;
-        textBox.c_OZW = format.TextWrappingStyle;
-        textBox.c_LZW = format.TextWrappingType;
+        textBox.WrappingStyle = format.TextWrappingStyle;
+        textBox.WrappingType = format.TextWrappingType;
         textBox.WrappingStyle = format.c_RD3;
         textBox.c_NZW = format.c_NZW;
             textBox.c_RZW = format.c_CC2;
@@ -95,15 +95,15 @@ internal class TextBoxFormatConverter {
     /// <param name="format"></param>
     internal static void ToTextBoxFormat(ShapeContainerRecord shape, FileShapeAddress anchor, ComponentPro.Word.TextBoxFormat format)
     {
-        format.HorizontalPosition = anchor.c_KZW / 20f;
-            format.VerticalPosition = anchor.c_MZW / 20f;
-        format.HorizontalOrigin= anchor.c_HZW;
-        format.VerticalOrigin = anchor.c_JZW;
+        format.HorizontalPosition = anchor.Left / 20f;
+            format.VerticalPosition = anchor.Top / 20f;
+        format.HorizontalOrigin= anchor.HorizontalOrigin;
+        format.VerticalOrigin = anchor.VerticalOrigin;
         format.Width = anchor.c_VQH / 20f;
         format.Height = anchor.c_PYL / 20f;
-        format.TextWrappingStyle = anchor.c_OZW;
-            format.TextWrappingType = anchor.c_LZW;
-        format.IsInHeaderFooter = anchor.c_BDX;
+        format.TextWrappingStyle = anchor.WrappingStyle;
+            format.TextWrappingType = anchor.WrappingType;
+        format.IsInHeaderFooter = anchor.IsHeader;
         format.c_CC2 = anchor.c_RZW;
         
 
@@ -188,14 +188,14 @@ internal class TextBoxFormatConverter {
     /// </summary>
     internal static void FromTextBoxFormat(FileShapeAddress anchor, ComponentPro.Word.TextBoxFormat format)
     {
-        anchor.c_KZW = (int)System.Math.Round(format.HorizontalPosition * 20f);
-            anchor.c_MZW = (int)System.Math.Round( format.VerticalPosition * 20f);
+        anchor.Left = (int)System.Math.Round(format.HorizontalPosition * 20f);
+            anchor.Top = (int)System.Math.Round( format.VerticalPosition * 20f);
         anchor.c_VQH = (int)System.Math.Round(format.Width * 20f);
         anchor.c_PYL = (int)System.Math.Round( format.Height * 20f);
-        anchor.c_HZW = format.HorizontalOrigin;
-        anchor.c_JZW = format.VerticalOrigin;
-        anchor.c_OZW = format.TextWrappingStyle;
-            anchor.c_LZW = format.TextWrappingType;
+        anchor.HorizontalOrigin = format.HorizontalOrigin;
+        anchor.VerticalOrigin = format.VerticalOrigin;
+        anchor.WrappingStyle = format.TextWrappingStyle;
+            anchor.WrappingType = format.TextWrappingType;
         anchor.c_NZW = format.c_NZW;
             anchor.c_RZW = format.c_CC2;
     }

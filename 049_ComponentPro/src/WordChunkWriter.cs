@@ -763,7 +763,7 @@ internal class WordChunkWriter
         else
         {
             FileShapeAddress shapeInfo = reader.c_ADX();
-            shapeInfo.c_BDX = reader is HeaderStoryReader;
+            shapeInfo.IsHeader = reader is HeaderStoryReader;
 
             ShapeContainerRecord textBox = null;
             if (document.c_QWW.ShapesById.ContainsKey(shapeInfo.c_RZW))
@@ -818,10 +818,10 @@ internal class WordChunkWriter
             float widthPixels = (float)pictureShape.c_NDX.c_VQH / divisor;
             float width = Units.ConvertFromPixels(widthPixels, ComponentPro.Word.PrintUnits.Point);
 
-            float verticalPixels = (float)pictureShape.c_NDX.c_MZW / divisor;
+            float verticalPixels = (float)pictureShape.c_NDX.Top / divisor;
             float verticalPosition = Units.ConvertFromPixels(verticalPixels, ComponentPro.Word.PrintUnits.Point);
 
-            float horizontalPixels = (float)pictureShape.c_NDX.c_KZW / divisor;
+            float horizontalPixels = (float)pictureShape.c_NDX.Left / divisor;
             float horizontalPosition = Units.ConvertFromPixels(horizontalPixels, ComponentPro.Word.PrintUnits.Point);
 
             SizeF s = new SizeF(width, height);
@@ -831,19 +831,19 @@ internal class WordChunkWriter
             picture.HeightScale = 100;
             picture.WidthScale = 100;
 
-            picture.VerticalOrigin = pictureShape.c_NDX.c_JZW;
-            picture.HorizontalOrigin = pictureShape.c_NDX.c_HZW;
+            picture.VerticalOrigin = pictureShape.c_NDX.VerticalOrigin;
+            picture.HorizontalOrigin = pictureShape.c_NDX.HorizontalOrigin;
 
             picture.VerticalPosition = verticalPosition;
             picture.HorizontalPosition = horizontalPosition;
 
-            picture.TextWrappingStyle = pictureShape.c_NDX.c_OZW;
-            picture.TextWrappingType = pictureShape.c_NDX.c_LZW;
+            picture.TextWrappingStyle = pictureShape.c_NDX.WrappingStyle;
+            picture.TextWrappingType = pictureShape.c_NDX.WrappingType;
             picture.IsBelowText = pictureShape.c_NDX.c_NZW;
             picture.HorizontalAlignment = pictureShape.c_NDX.c_PZW;
             picture.VerticalAlignment = pictureShape.c_NDX.c_QZW;
             picture.c_SZW = pictureShape.c_NDX.c_RZW;
-            picture.c_AZW = pictureShape.c_NDX.c_BDX;
+            picture.c_AZW = pictureShape.c_NDX.IsHeader;
             picture.AlternativeText = pictureShape.c_QDX.c_UZW;
 
             if (shape.c_RDX != null)

@@ -181,8 +181,8 @@ internal class c_BBB : c_U7A
         _fillColor = Color.White;
         _lineColor = Color.Black;
         _lineWidth = 0.75f;
-        c_HZW = HorizontalOrigin.Column;
-        c_JZW = VerticalOrigin.Paragraph;
+        HorizontalOrigin = HorizontalOrigin.Column;
+        VerticalOrigin = VerticalOrigin.Paragraph;
         _lineStyle = TextBoxLineStyle.Simple;
         _dashStyle = DashStyle.Solid;
         _wrapType = WrapType.None;

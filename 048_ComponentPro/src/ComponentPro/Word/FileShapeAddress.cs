@@ -23,70 +23,70 @@ namespace ComponentPro.Word
         }
         int left;
 
-        internal int c_KZW
+        internal int Left
         {
             get { return left; }
             set { left = value; }
         }
         int top;
 
-        internal int c_MZW
+        internal int Top
         {
             get { return top; }
             set { top = value; }
         }
         int right;
 
-        internal int c_YK7
+        internal int Right
         {
             get { return right; }
             set { right = value; }
         }
         int bottom;
 
-        internal int c_ZK7
+        internal int Bottom
         {
             get { return bottom; }
             set { bottom = value; }
         }
         bool isHeader;
 
-        internal bool c_BDX
+        internal bool IsHeader
         {
             get { return isHeader; }
             set { isHeader = value; }
         }
         int horizontalOrigin;
 
-        internal ComponentPro.Word.HorizontalOrigin c_HZW
+        internal ComponentPro.Word.HorizontalOrigin HorizontalOrigin
         {
             get { return (ComponentPro.Word.HorizontalOrigin)horizontalOrigin; }
             set { horizontalOrigin = (int)value; }
         }
         int verticalOrigin;
 
-        internal ComponentPro.Word.VerticalOrigin c_JZW
+        internal ComponentPro.Word.VerticalOrigin VerticalOrigin
         {
             get { return (ComponentPro.Word.VerticalOrigin)verticalOrigin; }
             set { verticalOrigin = (int)value; }
         }
         int wrappingStyle;
 
-        internal ComponentPro.Word.TextWrappingStyle c_OZW
+        internal ComponentPro.Word.TextWrappingStyle WrappingStyle
         {
             get { return (ComponentPro.Word.TextWrappingStyle)wrappingStyle; }
             set { wrappingStyle = (int)value; }
         }
         int wrappingType;
 
-        internal ComponentPro.Word.TextWrappingType c_LZW
+        internal ComponentPro.Word.TextWrappingType WrappingType
         {
             get { return (ComponentPro.Word.TextWrappingType)wrappingType; }
             set { wrappingType = (int)value; }
         }
         bool isRcaSimple;
 
-        internal bool c_AM7
+        internal bool IsRcaSimple
         {
             get { return isRcaSimple; }
             set { isRcaSimple = value; }
@@ -100,14 +100,14 @@ namespace ComponentPro.Word
         }
         bool isAnchorLocked;
 
-        internal bool c_BM7
+        internal bool IsAnchorLocked
         {
             get { return isAnchorLocked; }
             set { isAnchorLocked = value; }
         }
         int textBoxCount;
 
-        internal int c_TZW
+        internal int TextBoxCount
         {
             get { return textBoxCount; }
             set { textBoxCount = value; }
@@ -166,9 +166,9 @@ namespace ComponentPro.Word
             isAnchorLocked = (flag & 0x8000) == 0 ? false : true;
             // A shape marked below text that reads as in-front wrapping is shown as Behind in
             // memory; writing turns this back.
-            if (isBelowText && c_OZW == TextWrappingStyle.InFrontOfText)
+            if (isBelowText && WrappingStyle == TextWrappingStyle.InFrontOfText)
             {
-                c_OZW = TextWrappingStyle.Behind;
+                WrappingStyle = TextWrappingStyle.Behind;
             }
             textBoxCount = c_SKE(stream);
         }
@@ -184,9 +184,9 @@ namespace ComponentPro.Word
             // Inverse of the mapping done on read, so that a Behind shape with the below-text bit
             // set is written as in-front wrapping plus that bit. This changes the wrapping style
             // of this object as a side effect.
-            if (c_OZW == TextWrappingStyle.Behind && isBelowText)
+            if (WrappingStyle == TextWrappingStyle.Behind && isBelowText)
             {
-                c_OZW = TextWrappingStyle.InFrontOfText;
+                WrappingStyle = TextWrappingStyle.InFrontOfText;
             }
             int flag = 0;
             flag |= isHeader ? 0x1 : 0x0;

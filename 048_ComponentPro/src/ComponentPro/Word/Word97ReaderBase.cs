@@ -660,18 +660,18 @@ namespace ComponentPro.Word
         /// <param name="sdp"></param>
         private void SetFloatingProperties(FileShapeAddress fspa, c_W9A shape , ShapeContainerRecord sdp ) {
 			shape.c_NDX.c_PYL = fspa.c_PYL ;
-			shape.c_NDX.c_HZW = fspa.c_HZW ;
-			shape.c_NDX.c_JZW = fspa.c_JZW ;
+			shape.c_NDX.HorizontalOrigin = fspa.HorizontalOrigin ;
+			shape.c_NDX.VerticalOrigin = fspa.VerticalOrigin ;
 			shape.c_NDX.c_RZW = fspa.c_RZW ;
-			shape.c_NDX.c_OZW = fspa.c_OZW ;
-			shape.c_NDX.c_LZW = fspa.c_LZW ;
+			shape.c_NDX.WrappingStyle = fspa.WrappingStyle ;
+			shape.c_NDX.WrappingType = fspa.WrappingType ;
 			shape.c_NDX.c_VQH = fspa.c_VQH ;
-			shape.c_NDX.c_KZW = fspa.c_KZW ;
-			shape.c_NDX.c_YK7 = fspa.c_YK7 ;
-			shape.c_NDX.c_ZK7 = fspa.c_ZK7 ;
-			shape.c_NDX.c_MZW = fspa.c_MZW ;
+			shape.c_NDX.Left = fspa.Left ;
+			shape.c_NDX.Right = fspa.Right ;
+			shape.c_NDX.Bottom = fspa.Bottom ;
+			shape.c_NDX.Top = fspa.Top ;
 			shape.c_NDX.c_RZW = fspa.c_RZW ;
-			shape.c_NDX.c_BDX = ( this is HeaderStoryReader ) ? true : false ;
+			shape.c_NDX.IsHeader = ( this is HeaderStoryReader ) ? true : false ;
 			if( sdp.c_RDX != null ) {
 				// Values other than 1 to 3 leave the alignment unchanged.
 				switch( sdp.c_RDX.HorizontalPosition ) {
@@ -761,11 +761,11 @@ namespace ComponentPro.Word
                 }
                 if (sdp.c_RDX.HorizontalRelativeTo != uint.MaxValue)
                 {
-                    shape.c_BBB.c_HZW = (HorizontalOrigin)sdp.c_RDX.HorizontalRelativeTo;
+                    shape.c_BBB.HorizontalOrigin = (HorizontalOrigin)sdp.c_RDX.HorizontalRelativeTo;
                 }
                 if (sdp.c_RDX.VerticalRelativeTo != uint.MaxValue)
                 {
-                    shape.c_BBB.c_JZW = (VerticalOrigin)sdp.c_RDX.VerticalRelativeTo;
+                    shape.c_BBB.VerticalOrigin = (VerticalOrigin)sdp.c_RDX.VerticalRelativeTo;
                 }
             }
             value = sdp.c_R6W(129);

@@ -788,11 +788,11 @@ namespace CP.Word
             InsertTextBox(format);
             c_OXW(" SHAPE \\*MERGEFORMAT ", true);
             int position = c_L2W();
-            // c_TZW is set to 0 and the wrap is forced to in front of text for the field form of
+            // TextBoxCount is set to 0 and the wrap is forced to in front of text for the field form of
             // the text box.
-            shape.c_TZW = 0;
-            shape.c_BM7 = true;//don't have fill in copy since textbock has a fill element
-            shape.c_OZW = TextWrappingStyle.InFrontOfText;
+            shape.TextBoxCount = 0;
+            shape.IsAnchorLocked = true;//don't have fill in copy since textbock has a fill element
+            shape.WrappingStyle = TextWrappingStyle.InFrontOfText;
             this.c_PE8.c_VGX.TextBoxes.c_VC7(shape, c_Z1M, position);
             c_EVW(ReaderElementType.H);
             this.c_UP8 = (int)c_LE8.c_ZCG.Position;
@@ -1137,10 +1137,10 @@ namespace CP.Word
             FileShapeAddress shape = new FileShapeAddress();
             shape.c_PYL = 2000;
             shape.c_VQH = 2000;
-            shape.c_HZW = HorizontalOrigin.Column;
-            shape.c_JZW = VerticalOrigin.Paragraph;
-            shape.c_OZW = TextWrappingStyle.InFrontOfText;
-            shape.c_LZW = TextWrappingType.Both;
+            shape.HorizontalOrigin = HorizontalOrigin.Column;
+            shape.VerticalOrigin = VerticalOrigin.Paragraph;
+            shape.WrappingStyle = TextWrappingStyle.InFrontOfText;
+            shape.WrappingType = TextWrappingType.Both;
             return shape;
         }
 

@@ -987,24 +987,24 @@ namespace ComponentPro.Word
             int top = (int)Math.Round(c_VSW.ConvertToPixels(picture.VerticalPosition, PrintUnits.Point) * scale);
             int left = (int)Math.Round(c_VSW.ConvertToPixels(picture.HorizontalPosition, PrintUnits.Point) * scale);
             PictureAnchorLayout layout = new PictureAnchorLayout();
-            layout.c_HZW = picture.HorizontalOrigin;
-            layout.c_JZW = picture.VerticalOrigin;
-            layout.c_KZW = left;
-            layout.c_MZW = top;
+            layout.HorizontalOrigin = picture.HorizontalOrigin;
+            layout.VerticalOrigin = picture.VerticalOrigin;
+            layout.Left = left;
+            layout.Top = top;
             // Scale percentages are applied to the scaled size. For example, width 1500 at 50
             // percent gives 750.
             layout.c_VQH = (int)(width / 100.0f * picture.WidthScale);
             layout.c_PYL = (int)(height / 100.0f * picture.HeightScale);
-            layout.c_LZW = picture.TextWrappingType;
+            layout.WrappingType = picture.TextWrappingType;
             if (picture.TextWrappingStyle == ComponentPro.Word.TextWrappingStyle.Behind)
                 layout.c_NZW = true;
             else
                 layout.c_NZW = picture.IsBelowText;
-            layout.c_OZW = picture.TextWrappingStyle;
+            layout.WrappingStyle = picture.TextWrappingStyle;
             layout.c_PZW = picture.HorizontalAlignment;
             layout.c_QZW = picture.VerticalAlignment;
             layout.c_RZW = picture.c_SZW;
-            layout.c_TZW = 0;
+            layout.TextBoxCount = 0;
             layout.c_UZW = picture.AlternativeText;
             Writer.c_VZW(picture, layout);
             // Add textbox that may be part of a shape.
