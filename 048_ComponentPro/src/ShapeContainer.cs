@@ -669,7 +669,7 @@ internal class ShapeContainer : EscherContainerRecord
 		this.ChildRecords.Add(anchorData);
 		// ShapeRecord and Anchor resolve by type lookup, so the shape and anchor records must
 		// already be in ChildRecords at this point.
-		this.ShapeRecord.c_SZW = format.c_RZW;
+		this.ShapeRecord.c_SZW = format.ShapeId;
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
 		this.ChildRecords.Add(anchor);
 		this.Anchor.HorizontalPosition = (uint)format.c_PZW;

@@ -5,7 +5,7 @@ internal class c_KAB : BinaryRecord
     private uint flags;
     
     // Properties
-    public uint c_RZW
+    public uint ShapeId
     {
         get
         {

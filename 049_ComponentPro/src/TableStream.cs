@@ -883,7 +883,7 @@ using System.Collections.Generic;
 			shape = item as ShapeContainerRecord;
 			if(shape != null && shape.c_K0W.c_GXA == c_BAB.ZC) {
 				enumerator.MoveNext();
-				(enumerator.Value as FileShapeAddress).c_RZW = shape.c_K0W.c_SZW;
+				(enumerator.Value as FileShapeAddress).ShapeId = shape.c_K0W.c_SZW;
 			}
 		}
 	}

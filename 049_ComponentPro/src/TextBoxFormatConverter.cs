@@ -40,7 +40,7 @@ internal class TextBoxFormatConverter {
         format.c_NZW = textBox.c_NZW;
             format.c_C0W = textBox.c_T53;
         format.IsInHeaderFooter = textBox.IsHeader;
-        format.c_CC2 = textBox.c_RZW;
+        format.c_CC2 = textBox.ShapeId;
     }
     public static void FromTextBoxFormat(ComponentPro.Word.TextBoxFormat format, c_BBB textBox) {
         // Points go back to whole twentieths with rounding, so 10.03 points gives 200.6, stored as
@@ -84,7 +84,7 @@ internal class TextBoxFormatConverter {
         textBox.WrappingType = format.TextWrappingType;
         textBox.WrappingStyle = format.c_RD3;
         textBox.c_NZW = format.c_NZW;
-            textBox.c_RZW = format.c_CC2;
+            textBox.ShapeId = format.c_CC2;
         textBox.c_T53 = format.c_C0W;
     }
     /// <summary>
@@ -104,7 +104,7 @@ internal class TextBoxFormatConverter {
         format.TextWrappingStyle = anchor.WrappingStyle;
             format.TextWrappingType = anchor.WrappingType;
         format.IsInHeaderFooter = anchor.IsHeader;
-        format.c_CC2 = anchor.c_RZW;
+        format.c_CC2 = anchor.ShapeId;
         
 
         // This call runs before the shape properties below. FillColor at 124 depends on the fill
@@ -197,7 +197,7 @@ internal class TextBoxFormatConverter {
         anchor.WrappingStyle = format.TextWrappingStyle;
             anchor.WrappingType = format.TextWrappingType;
         anchor.c_NZW = format.c_NZW;
-            anchor.c_RZW = format.c_CC2;
+            anchor.ShapeId = format.c_CC2;
     }
     private static void ReadAlignment(ShapeContainerRecord shape, ComponentPro.Word.TextBoxFormat format)
     {

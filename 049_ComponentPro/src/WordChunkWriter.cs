@@ -766,8 +766,8 @@ internal class WordChunkWriter
             shapeInfo.IsHeader = reader is HeaderStoryReader;
 
             ShapeContainerRecord textBox = null;
-            if (document.c_QWW.ShapesById.ContainsKey(shapeInfo.c_RZW))
-                textBox = document.c_QWW.ShapesById[shapeInfo.c_RZW] as ShapeContainerRecord;
+            if (document.c_QWW.ShapesById.ContainsKey(shapeInfo.ShapeId))
+                textBox = document.c_QWW.ShapesById[shapeInfo.ShapeId] as ShapeContainerRecord;
 
             if (textBox != null && textBox.c_K0W.c_GXA == c_BAB.UE)
             {
@@ -842,7 +842,7 @@ internal class WordChunkWriter
             picture.IsBelowText = pictureShape.c_NDX.c_NZW;
             picture.HorizontalAlignment = pictureShape.c_NDX.c_PZW;
             picture.VerticalAlignment = pictureShape.c_NDX.c_QZW;
-            picture.c_SZW = pictureShape.c_NDX.c_RZW;
+            picture.c_SZW = pictureShape.c_NDX.ShapeId;
             picture.c_AZW = pictureShape.c_NDX.IsHeader;
             picture.AlternativeText = pictureShape.c_QDX.c_UZW;
 

@@ -389,7 +389,7 @@ namespace ComponentPro.Word.Tests
                 c_Z7A boxes = new c_Z7A(fib, new MemoryStream(table));
                 Assert.Equal(new[] { 0, 10 }, boxes.MainTextBoxes.Keys);
                 Assert.Single(boxes.MainShapeAnchors);
-                Assert.Equal(boxes.MainShapeAnchors.Values[0].c_RZW, boxes.c_CLX(StoryType.F, 0));
+                Assert.Equal(boxes.MainShapeAnchors.Values[0].ShapeId, boxes.c_CLX(StoryType.F, 0));
 
                 byte[] boxTable = table.Skip(fib.c_HD6).Take(fib.c_JD6).ToArray();
                 Fib written = new Fib();

@@ -16,7 +16,7 @@ namespace ComponentPro.Word
         internal const int RecordSize = 26;
         int shapeId;
 
-        internal int c_RZW
+        internal int ShapeId
         {
             get { return shapeId; }
             set { shapeId = value; }

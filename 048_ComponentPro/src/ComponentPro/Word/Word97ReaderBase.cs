@@ -259,8 +259,8 @@ namespace ComponentPro.Word
 
             c_W9A shape = null;
 			// An unknown shape id or an unhandled shape kind returns null.
-			if ( c_QWW.ShapesById.ContainsKey( fspa.c_RZW ) ){
-				ShapeContainerRecord sdp = c_QWW.ShapesById[ fspa.c_RZW ] as ShapeContainerRecord ;
+			if ( c_QWW.ShapesById.ContainsKey( fspa.ShapeId ) ){
+				ShapeContainerRecord sdp = c_QWW.ShapesById[ fspa.ShapeId ] as ShapeContainerRecord ;
 				if ( sdp != null ) {
 					switch( sdp.c_K0W.c_GXA ) {
 					case c_BAB.UE :
@@ -299,9 +299,9 @@ namespace ComponentPro.Word
                     return false;
 
                 ShapeContainerRecord sdp = null;
-                if (c_QWW.ShapesById.ContainsKey(fspa.c_RZW))
+                if (c_QWW.ShapesById.ContainsKey(fspa.ShapeId))
                 {
-                    sdp = c_QWW.ShapesById[fspa.c_RZW] as ShapeContainerRecord;
+                    sdp = c_QWW.ShapesById[fspa.ShapeId] as ShapeContainerRecord;
                 }
                 if (sdp != null && IsWatermark(sdp))
                 {
@@ -662,7 +662,7 @@ namespace ComponentPro.Word
 			shape.c_NDX.c_PYL = fspa.c_PYL ;
 			shape.c_NDX.HorizontalOrigin = fspa.HorizontalOrigin ;
 			shape.c_NDX.VerticalOrigin = fspa.VerticalOrigin ;
-			shape.c_NDX.c_RZW = fspa.c_RZW ;
+			shape.c_NDX.ShapeId = fspa.ShapeId ;
 			shape.c_NDX.WrappingStyle = fspa.WrappingStyle ;
 			shape.c_NDX.WrappingType = fspa.WrappingType ;
 			shape.c_NDX.c_VQH = fspa.c_VQH ;
@@ -670,7 +670,7 @@ namespace ComponentPro.Word
 			shape.c_NDX.Right = fspa.Right ;
 			shape.c_NDX.Bottom = fspa.Bottom ;
 			shape.c_NDX.Top = fspa.Top ;
-			shape.c_NDX.c_RZW = fspa.c_RZW ;
+			shape.c_NDX.ShapeId = fspa.ShapeId ;
 			shape.c_NDX.IsHeader = ( this is HeaderStoryReader ) ? true : false ;
 			if( sdp.c_RDX != null ) {
 				// Values other than 1 to 3 leave the alignment unchanged.

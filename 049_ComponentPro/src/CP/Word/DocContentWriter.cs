@@ -713,8 +713,8 @@ namespace CP.Word
             ShapeContainerRecord existing = null;
 
             // Looks up the shape already stored under this id. c_VQ8 reuses it or replaces it.
-            if (this.c_QWW.ShapesById.ContainsKey(watermarkShape.c_RZW))
-                existing = this.c_QWW.ShapesById[watermarkShape.c_RZW] as ShapeContainerRecord;
+            if (this.c_QWW.ShapesById.ContainsKey(watermarkShape.ShapeId))
+                existing = this.c_QWW.ShapesById[watermarkShape.ShapeId] as ShapeContainerRecord;
 
             int[] keys = new int[this.c_QWW.ShapesById.Count];
             this.c_QWW.ShapesById.Keys.CopyTo(keys, 0);
@@ -729,7 +729,7 @@ namespace CP.Word
                     if (candidate.c_M0W != null && candidate.c_M0W.c_W7A.c_T0W.Length == picture.ImageBytes.Length &&
                         BytesEqual(candidate.c_M0W.c_W7A.c_HW3, picture.c_HW3))
                     {
-                        watermarkShape.c_RZW = keys[i];
+                        watermarkShape.ShapeId = keys[i];
                         this.c_PE8.c_VGX.TextBoxes.c_VC7(watermarkShape, c_Z1M, position);
                         found = true;
                         break;
@@ -1021,11 +1021,11 @@ namespace CP.Word
         {
             if (shape is PictureAnchorLayout)
             {
-                shape.c_RZW = this.c_HO8;
+                shape.ShapeId = this.c_HO8;
             }
             else
             {
-                shape.c_RZW = this.c_GO8;
+                shape.ShapeId = this.c_GO8;
             }
         }
 
@@ -1163,7 +1163,7 @@ namespace CP.Word
                 shape.c_PYL = (int)(textWatermark.c_BZY.Height * (float)13.43);
                 shape.c_VQH = (int)(textWatermark.c_BZY.Width * (float)13.88);
             }
-            shape.c_RZW = c_GO8;
+            shape.ShapeId = c_GO8;
             result.c_K0W.c_SZW = c_GO8;
             c_GO8++;
             //to set watermarkfill as not supported.
@@ -1186,7 +1186,7 @@ namespace CP.Word
             float width = convertor.ConvertToPixels(size.Width, PrintUnits.Point) * factor;
             shape.c_VQH = (int)(width / 100 * pictureWatermark.Scaling);
             shape.c_PYL = (int)(height / 100 * pictureWatermark.Scaling);
-            shape.c_RZW = c_HO8;
+            shape.ShapeId = c_HO8;
             result.c_K0W.c_SZW = c_HO8;
             c_HO8++;
             //to set watermarkfill as not supported.

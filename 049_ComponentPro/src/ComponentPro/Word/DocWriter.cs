@@ -1003,14 +1003,14 @@ namespace ComponentPro.Word
             layout.WrappingStyle = picture.TextWrappingStyle;
             layout.c_PZW = picture.HorizontalAlignment;
             layout.c_QZW = picture.VerticalAlignment;
-            layout.c_RZW = picture.c_SZW;
+            layout.ShapeId = picture.c_SZW;
             layout.TextBoxCount = 0;
             layout.c_UZW = picture.AlternativeText;
             Writer.c_VZW(picture, layout);
             // Add textbox that may be part of a shape.
             if (picture.TextBoxBody != null)
             {
-                AddShapeTextBox(picture.TextBoxBody, layout.c_RZW);
+                AddShapeTextBox(picture.TextBoxBody, layout.ShapeId);
             }
         }
         private void AddShapeTextBox(Word.Body body, int shapeId)

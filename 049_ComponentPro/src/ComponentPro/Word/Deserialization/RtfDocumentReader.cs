@@ -571,7 +571,7 @@ namespace ComponentPro.Word.Deserialization
             if ( textBoxReader == null )
                 return;
 
-            TextBox textBox = textBoxReader.GetTextBox(pictureInfo.c_NDX.c_RZW);
+            TextBox textBox = textBoxReader.GetTextBox(pictureInfo.c_NDX.ShapeId);
             if (textBox == null)
                 return;
 
@@ -898,7 +898,7 @@ namespace ComponentPro.Word.Deserialization
                 if ( textBoxReader == null )
                     return;
 
-				TextBox textBox=textBoxReader.GetTextBox(pictureInfo.c_NDX.c_RZW);
+				TextBox textBox=textBoxReader.GetTextBox(pictureInfo.c_NDX.ShapeId);
 				if (textBox == null)
 					return;
 
@@ -1207,14 +1207,14 @@ namespace ComponentPro.Word.Deserialization
             {
                 // Returns null when no text box was registered under this shape id. shapeInfo may
                 // also stay null if the list data has no entry for the id.
-                TextBox textBox = textBoxes.GetTextBox( textBoxInfo.c_RZW );
+                TextBox textBox = textBoxes.GetTextBox( textBoxInfo.ShapeId );
                 if ( textBox == null )
                     return null;
 
                 ShapeContainerRecord shapeInfo = null;
-                if ( Document.c_QWW.ShapesById.ContainsKey( textBoxInfo.c_RZW ) )
+                if ( Document.c_QWW.ShapesById.ContainsKey( textBoxInfo.ShapeId ) )
                     shapeInfo = Document.c_QWW.ShapesById[
-                        textBoxInfo.c_RZW] as ShapeContainerRecord;
+                        textBoxInfo.ShapeId] as ShapeContainerRecord;
 
                 c_C0A.c_TFX( shapeInfo, textBoxInfo,
                     textBox.TextBoxFormat );
