@@ -374,10 +374,10 @@ internal class DrawnPage
 /// <summary>A bookmark on a drawn page: its name, where it is and the page.</summary>
 internal class PageBookmark
 {
-    internal string c_UJ4;
-    internal RectangleF c_VJ4;
-    internal int c_WJ4;
+    internal string Name;
+    internal RectangleF Bounds;
+    internal int PageNumber;
 
-    internal RectangleF c_HF4 { get { return c_VJ4; } set { c_VJ4 = value; } }
-    internal int c_JF4 { get { return c_WJ4; } set { c_WJ4 = value; } }
+    internal RectangleF c_HF4 { get { return Bounds; } set { Bounds = value; } }
+    internal int c_JF4 { get { return PageNumber; } set { PageNumber = value; } }
 }

@@ -2456,21 +2456,21 @@ namespace ComponentPro.Word
                 case HyperlinkType.Bookmark:
                     Dictionary<string, PageBookmark> bookmarks = new Dictionary<string, PageBookmark>();
                     PageBookmark bookmarkInfo = new PageBookmark();
-                    bookmarkInfo.c_UJ4 = hyperlink.c_NKL.FieldValue.Replace("\"", string.Empty);
+                    bookmarkInfo.Name = hyperlink.c_NKL.FieldValue.Replace("\"", string.Empty);
                     // Table-of-contents bookmark links record the paragraph's bounds (ParagraphBounds)
                     // rather than the text's.
                     if (hyperlink.BookmarkName.ToLower().StartsWith("_toc"))
                     {
-                        bookmarkInfo.c_VJ4 = ParagraphBounds;
+                        bookmarkInfo.Bounds = ParagraphBounds;
                     }
                     else
                     { 
-                        bookmarkInfo.c_VJ4 = bounds;
+                        bookmarkInfo.Bounds = bounds;
                     }
                     // Bookmark entries go into the shared DocumentLayouter.PageBookmarks with the current CurrentPageNumber
                     // value, not into this instance's link list.
-                    bookmarkInfo.c_WJ4 = DocumentLayouter.CurrentPageNumber;
-                    bookmarks.Add(bookmarkInfo.c_UJ4, bookmarkInfo);
+                    bookmarkInfo.PageNumber = DocumentLayouter.CurrentPageNumber;
+                    bookmarks.Add(bookmarkInfo.Name, bookmarkInfo);
                     DocumentLayouter.PageBookmarks.Add(bookmarks);
                     return;
             }
