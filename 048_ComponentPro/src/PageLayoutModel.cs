@@ -222,13 +222,13 @@ internal class TabStopLayoutInfo : BoxLayoutInfo
 /// <summary>The layout information of a table: column widths, which are fixed, and its size.</summary>
 internal class TableGridLayoutInfo : BoxLayoutInfo
 {
-    internal bool c_XL2;
-    internal float[] c_UL2 = new float[0];
-    internal bool[] c_WL2 = new bool[0];
+    internal bool WrapTextAround;
+    internal float[] ColumnWidths = new float[0];
+    internal bool[] FixedColumns = new bool[0];
     internal float c_VQH;
     internal float c_PYL;
     internal double c_YL2;
-    internal double c_AN2;
+    internal double RightPadding;
 
     internal TableGridLayoutInfo() : base(c_Q3A.A)
     {

@@ -91,7 +91,7 @@ internal class TableLayouter : ElementLayouter
 	{
 		table = layoutElement as ComponentPro.Word.Table;
 		ComponentPro.Word.MarginsF margins = GetSectionMargins();
-		if (c_FZA.c_XL2)
+		if (c_FZA.WrapTextAround)
 		{
 			float originalTop = bounds.Y;
 			if (table.Owner != null && table.Owner.Owner != null && table.Owner.Owner.Owner != null && table.Owner.Owner.Owner is ComponentPro.Word.Table)
@@ -1107,51 +1107,51 @@ internal class TableLayouter : ElementLayouter
 		bool hasFixedWidths = false;
 		float fixedWidth = 0f;
 		int fixedCount = 0;
-		for (int i = 0; i < format.c_WL2.Length; i++)
+		for (int i = 0; i < format.FixedColumns.Length; i++)
 		{
-			if (format.c_WL2[i])
+			if (format.FixedColumns[i])
 			{
 				hasFixedWidths = true;
-				fixedWidth += format.c_UL2[i];
+				fixedWidth += format.ColumnWidths[i];
 				fixedCount++;
 			}
 		}
 		if (!hasFixedWidths && (double)format.c_VQH > (double)bounds.Width)
 		{
-			format.c_VQH = bounds.Width - (float)format.c_YL2 - (float)format.c_AN2;
+			format.c_VQH = bounds.Width - (float)format.c_YL2 - (float)format.RightPadding;
 		}
 		else if (fixedCount == table.Rows[c_GK5 + 1].Cells.Count)
 		{
 			format.c_VQH = 0f;
 			for (int j = 0; j < fixedCount; j++)
 			{
-				format.c_VQH += format.c_UL2[j];
+				format.c_VQH += format.ColumnWidths[j];
 			}
 		}
 		ComponentPro.Word.RowFormat rowFormat = table.LastRow.RowFormat;
-		if (table.IndentFromLeft != float.MinValue && rowFormat.HorizontalAlignment == default(ComponentPro.Word.RowAlignment) && !c_FZA.c_XL2 && !table.IsTextBoxTable)
+		if (table.IndentFromLeft != float.MinValue && rowFormat.HorizontalAlignment == default(ComponentPro.Word.RowAlignment) && !c_FZA.WrapTextAround && !table.IsTextBoxTable)
 		{
 			bounds.X += table.IndentFromLeft - rowFormat.Paddings.Left;
 		}
-		if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Right || (c_FZA.c_XL2 && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Right)) && !table.IsTextBoxTable)
+		if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Right || (c_FZA.WrapTextAround && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Right)) && !table.IsTextBoxTable)
 		{
 			// Right alignment moves the table so its right edge sits at the bounds' right minus
 			// the row's right padding; centre uses half that gap.
 			bounds.X += bounds.Width - format.c_VQH - rowFormat.Paddings.Right;
 		}
-		else if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Center || (c_FZA.c_XL2 && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Center)) && !table.IsTextBoxTable)
+		else if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Center || (c_FZA.WrapTextAround && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Center)) && !table.IsTextBoxTable)
 		{
 			bounds.X += (bounds.Width - format.c_VQH - rowFormat.Paddings.Right) / 2f;
 		}
 		bounds.Width = format.c_VQH;
 		// Free width is shared among non-fixed columns, e.g. width 300, fixed 100, two free
 		// columns give 100 each.
-		float sharedWidth = (format.c_VQH - fixedWidth) / (float)(format.c_UL2.Length - fixedCount);
-		for (int k = 0; k < format.c_WL2.Length; k++)
+		float sharedWidth = (format.c_VQH - fixedWidth) / (float)(format.ColumnWidths.Length - fixedCount);
+		for (int k = 0; k < format.FixedColumns.Length; k++)
 		{
-			if (!format.c_WL2[k])
+			if (!format.FixedColumns[k])
 			{
-				format.c_UL2[k] = sharedWidth;
+				format.ColumnWidths[k] = sharedWidth;
 			}
 		}
 	}

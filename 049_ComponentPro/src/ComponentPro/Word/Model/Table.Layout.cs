@@ -11,22 +11,22 @@ namespace ComponentPro.Word
         protected override void CreateLayoutInfo()
         {
             TableGridLayoutInfo info = new TableGridLayoutInfo();
-            info.c_XL2 = TableFormat.WrapTextAround;
+            info.WrapTextAround = TableFormat.WrapTextAround;
             int widest = ((ITableWidget)this).c_XM2;
             if (widest >= 0)
             {
                 CellCollection cells = Rows[widest].Cells;
-                info.c_UL2 = new float[cells.Count];
-                info.c_WL2 = new bool[cells.Count];
+                info.ColumnWidths = new float[cells.Count];
+                info.FixedColumns = new bool[cells.Count];
                 for (int i = 0; i < cells.Count; i++)
                 {
-                    info.c_WL2[i] = cells[i].HasWidth;
-                    info.c_UL2[i] = cells[i].HasWidth ? cells[i].Width : 0f;
-                    info.c_VQH += info.c_UL2[i];
+                    info.FixedColumns[i] = cells[i].HasWidth;
+                    info.ColumnWidths[i] = cells[i].HasWidth ? cells[i].Width : 0f;
+                    info.c_VQH += info.ColumnWidths[i];
                 }
             }
             info.c_YL2 = TableFormat.Paddings.Left;
-            info.c_AN2 = TableFormat.Paddings.Right;
+            info.RightPadding = TableFormat.Paddings.Right;
             c_T41 = info;
         }
 
