@@ -227,7 +227,7 @@ internal class TableGridLayoutInfo : BoxLayoutInfo
     internal bool[] FixedColumns = new bool[0];
     internal float c_VQH;
     internal float c_PYL;
-    internal double c_YL2;
+    internal double LeftPadding;
     internal double RightPadding;
 
     internal TableGridLayoutInfo() : base(c_Q3A.A)

@@ -1118,7 +1118,7 @@ internal class TableLayouter : ElementLayouter
 		}
 		if (!hasFixedWidths && (double)format.c_VQH > (double)bounds.Width)
 		{
-			format.c_VQH = bounds.Width - (float)format.c_YL2 - (float)format.RightPadding;
+			format.c_VQH = bounds.Width - (float)format.LeftPadding - (float)format.RightPadding;
 		}
 		else if (fixedCount == table.Rows[c_GK5 + 1].Cells.Count)
 		{

@@ -25,7 +25,7 @@ namespace ComponentPro.Word
                     info.c_VQH += info.ColumnWidths[i];
                 }
             }
-            info.c_YL2 = TableFormat.Paddings.Left;
+            info.LeftPadding = TableFormat.Paddings.Left;
             info.RightPadding = TableFormat.Paddings.Right;
             c_T41 = info;
         }
