@@ -144,25 +144,25 @@ internal class ListFormatConverter {
     }
     private static void ToListLevel(ListLevelRecord levelData, ComponentPro.Word. ListLevel level,Word97ReaderBase source,int levelNumber) {
         level.PatternType = levelData.c_F73;
-        level.UsePrevLevelPattern = levelData.c_G73;
+        level.UsePrevLevelPattern = levelData.UsePrevious;
         level.StartAt = levelData.c_DV2;
-        level.NumberAlignment = levelData.c_Y11;
-        level.FollowCharacter = levelData.c_H73;
-        level.IsLegalStyleNumbering = levelData.c_J73;
-        level.NoRestartByHigher = levelData.c_K73;
-        level.c_M73 = levelData.c_L73;
-            level.c_LQ1 = levelData.c_N73;
-        level.c_NQ1 = levelData.c_O73;
+        level.NumberAlignment = levelData.Alignment;
+        level.FollowCharacter = levelData.FollowCharacter;
+        level.IsLegalStyleNumbering = levelData.IsLegal;
+        level.NoRestartByHigher = levelData.NoRestart;
+        level.c_M73 = levelData.IndentSaved;
+            level.c_LQ1 = levelData.SavedIndent;
+        level.c_NQ1 = levelData.IsTentative;
         if (level.PatternType == ComponentPro.Word.ListNumberType.Bullet)
             {
-                level.BulletCharacter = levelData.c_P73;
+                level.BulletCharacter = levelData.NumberText;
             }
         else {
             // In the number text, the placeholder for level n is the character with code n.
             // Splitting on it, and on a backslash, divides the text into prefix and suffix. For
             // example, "(" + char 0 + ")" gives the prefix "(" and the suffix ")".
             char[] seps = { '\\', Convert.ToChar(levelNumber) };
-            string[] list = levelData.c_P73.Split(seps);
+            string[] list = levelData.NumberText.Split(seps);
             if (list.Length > 1) {
                 level.NumberPrefix = list[0];
             level.NumberSufix = list[1];
@@ -179,7 +179,7 @@ internal class ListFormatConverter {
             // may not have been set when the record was read.
             levelData.c_PW2.c_MTW = source.c_MTW;
         c_YZA.c_MEX(levelData.c_PW2, level.CharacterFormat);
-        c_ZZA.c_TFX(levelData.c_R73, level.ParagraphFormat);
+        c_ZZA.c_TFX(levelData.ParagraphProperties, level.ParagraphFormat);
         }
     /// <summary>
     /// Convertes a ComponentPro.Word.ListLevel into ListLevelRecord
@@ -190,35 +190,35 @@ internal class ListFormatConverter {
     /// <param name="levelNumber"></param>
     internal static void FromListLevel(ComponentPro.Word.ListLevel  level,ListLevelRecord levelData,StyleSheet  writer,int levelNumber){
         levelData.c_F73 = level.PatternType;
-        levelData.c_G73 = level.UsePrevLevelPattern;
+        levelData.UsePrevious = level.UsePrevLevelPattern;
         levelData.c_DV2 = level.StartAt;
-        levelData.c_Y11 = level.NumberAlignment;
-        levelData.c_H73 = level.FollowCharacter;
-        levelData.c_J73 = level.IsLegalStyleNumbering;
-        levelData.c_K73 = level.NoRestartByHigher;
-        levelData.c_L73 = level.c_M73;
-        levelData.c_N73 = level.c_LQ1;
-            levelData.c_O73 = level.c_NQ1;
+        levelData.Alignment = level.NumberAlignment;
+        levelData.FollowCharacter = level.FollowCharacter;
+        levelData.IsLegal = level.IsLegalStyleNumbering;
+        levelData.NoRestart = level.NoRestartByHigher;
+        levelData.IndentSaved = level.c_M73;
+        levelData.SavedIndent = level.c_LQ1;
+            levelData.IsTentative = level.c_NQ1;
         if (level.PatternType != ComponentPro.Word.ListNumberType.Bullet) {
             // This is the same placeholder the reader splits on: the character whose code is the
             // level number.
             char _chr = Convert.ToChar(levelNumber);
             if (level.NumberPrefix == null && level.NumberSufix == null) {
-                levelData.c_P73 = string.Empty;
+                levelData.NumberText = string.Empty;
             } else {
-                levelData.c_P73 = level.NumberPrefix;
+                levelData.NumberText = level.NumberPrefix;
                 if (!level.c_OAZ)
                 {
-                        levelData.c_P73 += _chr.ToString() + level.NumberSufix;
+                        levelData.NumberText += _chr.ToString() + level.NumberSufix;
                 }
             }
                 // Placeholder positions are computed from the final number text. For bullets this
                 // array is never filled.
-                FillLevelNumberPositions(levelData.c_P73, ref levelData.c_T73);
+                FillLevelNumberPositions(levelData.NumberText, ref levelData.LevelNumberPositions);
         }
         else
         {
-            levelData.c_P73 = level.BulletCharacter;
+            levelData.NumberText = level.BulletCharacter;
         }
         if (levelData.c_PW2 == null) {
             levelData.c_PW2 = new c_G4A(writer);
@@ -231,10 +231,10 @@ internal class ListFormatConverter {
             levelData.c_PW2.c_U73 = val16;
             levelData.c_PW2.c_V73 = val16;
         }
-        if (levelData.c_R73 == null) {
-            levelData.c_R73 = new ParagraphFormatCache();
+        if (levelData.ParagraphProperties == null) {
+            levelData.ParagraphProperties = new ParagraphFormatCache();
         }
-        c_ZZA.c_QTW(levelData.c_R73, level.ParagraphFormat, null);
+        c_ZZA.c_QTW(levelData.ParagraphProperties, level.ParagraphFormat, null);
     }
 
     /// <summary>

@@ -119,20 +119,20 @@ internal class ListLevelRecord
 {
     internal int c_DV2 = 1;
     internal ListNumberType c_F73;
-    internal ListNumberAlignment c_Y11;
-    internal bool c_J73;           // legal numbering
-    internal bool c_K73;           // no restart after a higher level
-    internal bool c_L73;           // indent kept (fIndentSav)
-    internal bool c_G73;           // previous level's pattern used (fPrev)
-    internal bool c_O73;           // tentative
-    internal int c_N73;            // saved indent (dxaIndentSav)
-    internal byte[] c_T73 = new byte[9];
-    internal FollowCharacterType c_H73;
-    internal byte c_RestartLimit;
-    internal byte c_Hic;
-    internal ParagraphFormatCache c_R73;
+    internal ListNumberAlignment Alignment;
+    internal bool IsLegal;           // legal numbering
+    internal bool NoRestart;           // no restart after a higher level
+    internal bool IndentSaved;           // indent kept (fIndentSav)
+    internal bool UsePrevious;           // previous level's pattern used (fPrev)
+    internal bool IsTentative;           // tentative
+    internal int SavedIndent;            // saved indent (dxaIndentSav)
+    internal byte[] LevelNumberPositions = new byte[9];
+    internal FollowCharacterType FollowCharacter;
+    internal byte RestartLimit;
+    internal byte Hic;
+    internal ParagraphFormatCache ParagraphProperties;
     internal c_G4A c_PW2;
-    internal string c_P73 = string.Empty;
+    internal string NumberText = string.Empty;
 
     internal ListLevelRecord()
     {
@@ -143,36 +143,36 @@ internal class ListLevelRecord
         c_DV2 = BinaryRecord.c_SKE(stream);
         c_F73 = (ListNumberType)stream.ReadByte();
         int flags = stream.ReadByte();
-        c_Y11 = (ListNumberAlignment)(flags & 3);
-        c_J73 = (flags & 4) != 0;
-        c_K73 = (flags & 8) != 0;
-        c_L73 = (flags & 0x10) != 0;
-        c_G73 = (flags & 0x20) != 0;
-        c_O73 = (flags & 0x80) != 0;
-        stream.Read(c_T73, 0, 9);
-        c_H73 = (FollowCharacterType)stream.ReadByte();
-        c_N73 = BinaryRecord.c_SKE(stream);
+        Alignment = (ListNumberAlignment)(flags & 3);
+        IsLegal = (flags & 4) != 0;
+        NoRestart = (flags & 8) != 0;
+        IndentSaved = (flags & 0x10) != 0;
+        UsePrevious = (flags & 0x20) != 0;
+        IsTentative = (flags & 0x80) != 0;
+        stream.Read(LevelNumberPositions, 0, 9);
+        FollowCharacter = (FollowCharacterType)stream.ReadByte();
+        SavedIndent = BinaryRecord.c_SKE(stream);
         BinaryRecord.c_SKE(stream);
         int chpxLength = stream.ReadByte();
         int papxLength = stream.ReadByte();
-        c_RestartLimit = (byte)stream.ReadByte();
-        c_Hic = (byte)stream.ReadByte();
+        RestartLimit = (byte)stream.ReadByte();
+        Hic = (byte)stream.ReadByte();
         byte[] papx = new byte[papxLength];
         stream.Read(papx, 0, papxLength);
-        c_R73 = new ParagraphFormatCache();
+        ParagraphProperties = new ParagraphFormatCache();
         c_R73.PropertySprms.c_ZCC(papx, 0, papxLength);
         byte[] chpx = new byte[chpxLength];
         stream.Read(chpx, 0, chpxLength);
         SprmList chpSprms = new SprmList();
         chpSprms.c_ZCC(chpx, 0, chpxLength);
         c_PW2 = new c_G4A(chpSprms, null);
-        c_P73 = BinaryRecord.ReadCountedString(stream);
+        NumberText = BinaryRecord.ReadCountedString(stream);
     }
 
     /// <summary>Writes the level as the constructor reads it.</summary>
     internal void c_FOB(Stream stream)
     {
-        SprmList papx = c_R73 == null ? new SprmList() : c_R73.PropertySprms;
+        SprmList papx = ParagraphProperties == null ? new SprmList() : c_R73.PropertySprms;
         SprmList chpx = c_PW2 == null ? new SprmList() : c_PW2.PropertySprms;
         byte[] papxData = new byte[papx.c_QYB];
         papx.c_CBC(papxData, 0);
@@ -180,18 +180,18 @@ internal class ListLevelRecord
         chpx.c_CBC(chpxData, 0);
         BinaryRecord.c_KRC(stream, c_DV2);
         stream.WriteByte((byte)c_F73);
-        int flags = ((int)c_Y11 & 3) | (c_J73 ? 4 : 0) | (c_K73 ? 8 : 0) | (c_L73 ? 0x10 : 0) | (c_G73 ? 0x20 : 0) | (c_O73 ? 0x80 : 0);
+        int flags = ((int)Alignment & 3) | (IsLegal ? 4 : 0) | (NoRestart ? 8 : 0) | (IndentSaved ? 0x10 : 0) | (UsePrevious ? 0x20 : 0) | (IsTentative ? 0x80 : 0);
         stream.WriteByte((byte)flags);
-        stream.Write(c_T73, 0, 9);
-        stream.WriteByte((byte)c_H73);
-        BinaryRecord.c_KRC(stream, c_N73);
+        stream.Write(LevelNumberPositions, 0, 9);
+        stream.WriteByte((byte)FollowCharacter);
+        BinaryRecord.c_KRC(stream, SavedIndent);
         BinaryRecord.c_KRC(stream, 0);
         stream.WriteByte((byte)chpxData.Length);
         stream.WriteByte((byte)papxData.Length);
-        stream.WriteByte(c_RestartLimit);
-        stream.WriteByte(c_Hic);
+        stream.WriteByte(RestartLimit);
+        stream.WriteByte(Hic);
         stream.Write(papxData, 0, papxData.Length);
         stream.Write(chpxData, 0, chpxData.Length);
-        BinaryRecord.c_QKW(stream, c_P73);
+        BinaryRecord.c_QKW(stream, NumberText);
     }
 }
