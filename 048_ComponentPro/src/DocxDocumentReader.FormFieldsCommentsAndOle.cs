@@ -398,9 +398,9 @@ internal partial class DocxDocumentReader
                 csf = new OleCompoundFile(zipEntry.c_ZCG);
                 OleObjectData format = new OleObjectData();
                 format.c_ZCC(csf.c_YUV);
-                rawData = format.c_R2X;
+                rawData = format.NativeData;
                 if (oleObject.OleType == OleObjectType.Package)
-                    oleObject.SetPackageName(format.c_T2X, format.c_U2X);
+                    oleObject.SetPackageName(format.PackageFileName, format.PackageExtension);
             }
             // Rewinds the stream afterwards so later readers of the same part start at the
             // beginning.

@@ -410,7 +410,7 @@ internal partial class DocxDocumentReader
             embedPart.c_ZCG.Position = 0;
             // For the listed Office document types the part bytes are kept as they are; all other
             // types are unpacked through OleCompoundFile and OleObjectData, and a Package object also takes the extra
-            // values c_T2X and c_U2X.
+            // values PackageFileName and PackageExtension.
             if (c_N2X(oleObject.OleType))
             {
                 objData = new byte[embedPart.c_ZCG.Length];
@@ -421,10 +421,10 @@ internal partial class DocxDocumentReader
                 OleCompoundFile srcNLf = new OleCompoundFile(embedPart.c_ZCG);
                 OleObjectData ds = new OleObjectData();
                 ds.c_ZCC(srcNLf.c_YUV);
-                objData = ds.c_R2X;
+                objData = ds.NativeData;
                 if (oleObject.OleType == OleObjectType.Package)
                 {
-                    oleObject.SetPackageName(ds.c_T2X, ds.c_U2X);
+                    oleObject.SetPackageName(ds.PackageFileName, ds.PackageExtension);
                 }
             }
             embedPart.c_ZCG.Position = 0;

@@ -143,10 +143,10 @@ internal class OleObjectData
     private const string OleStreamName = "\u0001Ole";
     private const string ObjInfoStreamName = "\u0003ObjInfo";
 
-    internal OleObjectType c_JH3 = OleObjectType.Unknown;
-    internal byte[] c_R2X;
-    internal string c_T2X;
-    internal string c_U2X;
+    internal OleObjectType ObjectType = OleObjectType.Unknown;
+    internal byte[] NativeData;
+    internal string PackageFileName;
+    internal string PackageExtension;
 
     internal OleObjectData()
     {
@@ -206,7 +206,7 @@ internal class OleObjectData
             string candidate;
             try { candidate = new c_PAB(type).c_DV7; }
             catch (Exception) { continue; }
-            if (candidate != null && candidate.TrimEnd('\0') == key) { c_JH3 = type; return; }
+            if (candidate != null && candidate.TrimEnd('\0') == key) { ObjectType = type; return; }
         }
     }
 
@@ -218,21 +218,21 @@ internal class OleObjectData
         byte[] data = copy.ToArray();
         if (name != NativeStreamName || data.Length < 4)
         {
-            c_R2X = data;
+            NativeData = data;
             return;
         }
         int length = Math.Min(BitConverter.ToInt32(data, 0), data.Length - 4);
-        c_R2X = new byte[Math.Max(0, length)];
-        Buffer.BlockCopy(data, 4, c_R2X, 0, c_R2X.Length);
+        NativeData = new byte[Math.Max(0, length)];
+        Buffer.BlockCopy(data, 4, NativeData, 0, NativeData.Length);
         // A packaged file: a two-byte type, then its label and its path, each ending with a zero.
-        if (c_R2X.Length > 2 && BitConverter.ToUInt16(c_R2X, 0) == 2)
+        if (NativeData.Length > 2 && BitConverter.ToUInt16(NativeData, 0) == 2)
         {
-            int end = Array.IndexOf(c_R2X, (byte)0, 2);
+            int end = Array.IndexOf(NativeData, (byte)0, 2);
             if (end > 2)
             {
-                string label = Encoding.Default.GetString(c_R2X, 2, end - 2);
-                c_T2X = Path.GetFileNameWithoutExtension(label);
-                c_U2X = Path.GetExtension(label);
+                string label = Encoding.Default.GetString(NativeData, 2, end - 2);
+                PackageFileName = Path.GetFileNameWithoutExtension(label);
+                PackageExtension = Path.GetExtension(label);
             }
         }
     }
@@ -240,8 +240,8 @@ internal class OleObjectData
     /// <summary>The file name and extension a packaged file is stored under.</summary>
     internal void c_ZH3(string fileName, string extension)
     {
-        c_T2X = fileName;
-        c_U2X = extension;
+        PackageFileName = fileName;
+        PackageExtension = extension;
     }
 
     /// <summary>Writes the object for the file at the path (linked or embedded) into the pool's storage; returns the pool.</summary>
@@ -254,14 +254,14 @@ internal class OleObjectData
     /// <summary>Writes the object for the data under the name into the pool's storage; returns the pool.</summary>
     internal byte[] c_CBC(byte[] objectPool, byte[] data, string name, string storageName, OleLinkType linkType, OleObjectType objectType)
     {
-        c_JH3 = objectType;
+        ObjectType = objectType;
         return Write(objectPool, data ?? new byte[0], name, storageName, linkType, objectType);
     }
 
     private byte[] Write(byte[] objectPool, byte[] data, string path, string storageName, OleLinkType linkType, OleObjectType objectType)
     {
-        c_JH3 = objectType;
-        c_R2X = data;
+        ObjectType = objectType;
+        NativeData = data;
         using (CompoundStorageNode document = new CompoundStorageNode(new MemoryStream(objectPool)))
         {
             using (CompoundStorageNode pool = document.c_C3V(ObjectPoolName))

@@ -158,8 +158,8 @@ namespace ComponentPro.Word
             {
                 // A type found in the loaded OLE data wins over the stored one. Reading this
                 // property may trigger loading.
-                if (this.OleData != null && this.OleData.c_JH3 != OleObjectType.Unknown)
-                    return this.m_Ole1.c_JH3;
+                if (this.OleData != null && this.OleData.ObjectType != OleObjectType.Unknown)
+                    return this.m_Ole1.ObjectType;
 
                 return this.m_OleType;
             }
@@ -202,7 +202,7 @@ namespace ComponentPro.Word
                 }
 
                 if (this.OleData != null)
-                    return this.m_Ole1.c_R2X;
+                    return this.m_Ole1.NativeData;
 
                 return this.nativeData;
             }
@@ -229,7 +229,7 @@ namespace ComponentPro.Word
             get
             {
                 if (this.OleData != null)
-                    return this.OleData.c_T2X;
+                    return this.OleData.PackageFileName;
 
                 return this.packageFileName;
             }
@@ -488,7 +488,7 @@ namespace ComponentPro.Word
             this.m_Ole1.c_ZH3(this.packageFileName, this.packageExtension);
             this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.linkType, this.m_OleType);
             // Takes the type detected from the data.
-            this.m_OleType = this.m_Ole1.c_JH3;
+            this.m_OleType = this.m_Ole1.ObjectType;
         }
 
 
