@@ -96,10 +96,10 @@ class BlipStoreEntryRecord : EscherRecord {
 		c_GC7.c_JB7 = newBlip.c_WB7.ToByteArray ();
 		c_GC7.c_ERS = 255;
 		c_GC7.c_EK7 = 1;
-		c_W7A = newBlip;
+		Blip = newBlip;
 	}
 
-	internal BlipRecord c_W7A {
+	internal BlipRecord Blip {
 		get { return blip; }
 		set { blip = value; }
 	}
@@ -314,7 +314,7 @@ class DrawingGroupRecord : EscherRecord {
 		set { drawingsSaved = value; }
 	}
 
-	internal System.Collections.Generic.List<c_F8A> c_UH7 {
+	internal System.Collections.Generic.List<c_F8A> Clusters {
 		get { return clusters; }
 	}
 
@@ -369,7 +369,7 @@ class DrawingGroupContainerRecord : EscherContainerRecord {
 		get { return c_WE7 (typeof (BlipStoreContainerRecord)) as BlipStoreContainerRecord; }
 	}
 
-	internal DrawingGroupRecord c_SH7 {
+	internal DrawingGroupRecord DrawingGroup {
 		get { return c_WE7 (typeof (DrawingGroupRecord)) as DrawingGroupRecord; }
 	}
 

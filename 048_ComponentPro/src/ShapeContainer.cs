@@ -197,12 +197,12 @@ internal class ShapeContainer : EscherContainerRecord
 		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.c_X7A.ChildRecords.Count)
 		{
 			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.c_X7A.ChildRecords[(int)num - 1];
-			if (entry.c_W7A != null)
+			if (entry.Blip != null)
 			{
 				// Any failure to build the image is swallowed, and the method then returns null.
 				try
 				{
-					return entry.c_W7A.c_XYA;
+					return entry.Blip.c_XYA;
 				}
 				catch
 				{
@@ -220,11 +220,11 @@ internal class ShapeContainer : EscherContainerRecord
 		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.c_X7A.ChildRecords.Count)
 		{
 			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.c_X7A.ChildRecords[(int)num - 1];
-			if (entry.c_W7A != null)
+			if (entry.Blip != null)
 			{
 				try
 				{
-					return entry.c_W7A.c_T0W;
+					return entry.Blip.c_T0W;
 				}
 				catch
 				{
@@ -589,7 +589,7 @@ internal class ShapeContainer : EscherContainerRecord
 			entry.c_GC7.c_JB7 = uid.ToByteArray();
 			entry.c_GC7.c_ERS = 255;
 			entry.c_GC7.c_EK7 = 1;
-			entry.c_W7A = blip;
+			entry.Blip = blip;
 			this.BlipEntry = entry;
 		}
 		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
@@ -653,7 +653,7 @@ internal class ShapeContainer : EscherContainerRecord
 		entry.c_GC7.c_JB7 = blip.c_WB7.ToByteArray();
 		entry.c_GC7.c_ERS = 255;
 		entry.c_GC7.c_EK7 = 1;
-		entry.c_W7A = blip;
+		entry.Blip = blip;
 		this.BlipEntry = entry;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.Data = new byte[4];
@@ -722,7 +722,7 @@ internal class ShapeContainer : EscherContainerRecord
 		entry.c_GC7.c_ERS = 255;
 		entry.c_GC7.c_EK7 = 1;
 		entry.c_MM7 = true;
-		entry.c_W7A = blip;
+		entry.Blip = blip;
 		ClientAnchorRecord clientData = new ClientAnchorRecord();
 		clientData.Data = new byte[]
 		{
@@ -878,7 +878,7 @@ internal class ShapeContainer : EscherContainerRecord
 		{
 			return null;
 		}
-		return container.BlipEntry.c_W7A;
+		return container.BlipEntry.Blip;
 	}
 	/// <summary>
 	/// The blip entry is cloned as well, so the copy does not share it with this container.
@@ -1075,7 +1075,7 @@ internal class ShapeContainer : EscherContainerRecord
 	}
 	/// <summary>
 	/// A missing or empty drawing store is replaced with a new one. An existing store without a
-	/// blip store c_X7A gets one added.
+	/// blip store BlipStore gets one added.
 	/// </summary>
 	private void EnsureDrawingGroup(ComponentPro.Word.WordDocument document)
 	{

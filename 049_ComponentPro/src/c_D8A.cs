@@ -252,7 +252,7 @@ internal class c_D8A
       foreach (EscherRecord record in DrawingGroup.ChildRecords) {
          if (record is BlipStoreContainerRecord && index <= (record as BlipStoreContainerRecord).ChildRecords.Count) {
             
-            ((record as BlipStoreContainerRecord).ChildRecords[index - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = blip.c_W7A.c_T0W;
+            ((record as BlipStoreContainerRecord).ChildRecords[index - 1] as BlipStoreEntryRecord).Blip.c_T0W = blip.Blip.c_T0W;
             break;
          }
       }
@@ -275,7 +275,7 @@ internal class c_D8A
          BlipStoreContainerRecord store = DrawingGroup.c_X7A as BlipStoreContainerRecord;
          if (store.ChildRecords.Count >= index) {
             BlipStoreEntryRecord entry = (BlipStoreEntryRecord)(store.ChildRecords[index - 1]);
-            if (entry.c_W7A != null)
+            if (entry.Blip != null)
                hasBlip = true;
          }
       }
@@ -310,7 +310,7 @@ internal class c_D8A
    {
       DrawingGroupRecord header = DrawingGroup.c_SH7;
       int shapeCount = 0;
-      header.c_UH7.Clear();
+      header.Clusters.Clear();
 
       for (int i = 0; i < Drawings.Count; i++)
       {

@@ -402,12 +402,12 @@ namespace ComponentPro.Word
 
 		internal void WriteBlips(Stream data)
 		{
-			if (this.GroupContainer != null && this.GroupContainer.c_X7A != null)
+			if (this.GroupContainer != null && this.GroupContainer.BlipStore != null)
 			{
 				EscherRecord e = null;
-				for (int c = 0, tmp = this.GroupContainer.c_X7A.Children.Count; c < tmp; c++)
+				for (int c = 0, tmp = this.GroupContainer.BlipStore.Children.Count; c < tmp; c++)
 				{
-					e = this.GroupContainer.c_X7A.Children[c] as EscherRecord;
+					e = this.GroupContainer.BlipStore.Children[c] as EscherRecord;
 					if (e is BlipStoreEntryRecord) (e as BlipStoreEntryRecord).c_FOB(data);
 					else e.GetDataLength(data);
 				}
@@ -609,7 +609,7 @@ namespace ComponentPro.Word
 			{
 				if (shape is BlipStoreContainerRecord && id <= (shape as BlipStoreContainerRecord).Children.Count)
 				{
-					(((BlipStoreContainerRecord)shape).Children[id - 1] as BlipStoreEntryRecord).c_W7A.c_T0W = bse.c_W7A.c_T0W;
+					(((BlipStoreContainerRecord)shape).Children[id - 1] as BlipStoreEntryRecord).Blip.c_T0W = bse.Blip.c_T0W;
 					break;
 				}
 			}
@@ -634,14 +634,14 @@ namespace ComponentPro.Word
 		{
 			bool isPresent = false;
 
-			if (this.GroupContainer.c_X7A != null)
+			if (this.GroupContainer.BlipStore != null)
 			{
-				BlipStoreContainerRecord List = this.GroupContainer.c_X7A;
+				BlipStoreContainerRecord List = this.GroupContainer.BlipStore;
 				// Assumes id is at least 1; an id of 0 would index -1.
 				if (List.Children.Count >= id)
 				{
 					BlipStoreEntryRecord it = (BlipStoreEntryRecord)List.Children[id - 1];
-					if (it.c_W7A != null)
+					if (it.Blip != null)
 					{
 						isPresent = true;
 					}
@@ -668,7 +668,7 @@ namespace ComponentPro.Word
 						{
 							// Each picture is loaded from the picture stream once for each shape
 							// that refers to it.
-							BlipStoreEntryRecord bse = this.GroupContainer.c_X7A.Children[idx] as BlipStoreEntryRecord;
+							BlipStoreEntryRecord bse = this.GroupContainer.BlipStore.Children[idx] as BlipStoreEntryRecord;
 							// Load BLIP data
 							bse.c_TYB(stream);
 							shape.c_M0W = bse;
@@ -685,9 +685,9 @@ namespace ComponentPro.Word
 		// Rebuild DGG
 		private void RebuildDgg()
 		{
-			DrawingGroupRecord s = this.GroupContainer.c_SH7;
+			DrawingGroupRecord s = this.GroupContainer.DrawingGroup;
 			int Save = 0;
-			s.c_UH7.Clear();
+			s.Clusters.Clear();
 
 			for (int i = 0; i < Drawings.Count; i++)
 			{
@@ -710,7 +710,7 @@ namespace ComponentPro.Word
 					int cluster = CountShapes(draw.c_PG7);
 					// The cluster count is the shape count plus one, and the same amount is added
 					// to the running total written as the group's shape total below.
-					this.GroupContainer.c_SH7.c_UH7.Add(new c_F8A(draw.c_VH7.DrawingId, cluster + 1));
+					this.GroupContainer.DrawingGroup.Clusters.Add(new c_F8A(draw.c_VH7.DrawingId, cluster + 1));
 					Save += cluster + 1;
 				}
 			}
@@ -830,18 +830,18 @@ namespace ComponentPro.Word
 
 			if (shape.c_M0W != null)
 			{
-				if (this.GroupContainer.c_X7A == null) this.GroupContainer.Children.Add(new BlipStoreContainerRecord());
-				this.GroupContainer.c_X7A.Children.Add(shape.c_M0W);
+				if (this.GroupContainer.BlipStore == null) this.GroupContainer.Children.Add(new BlipStoreContainerRecord());
+				this.GroupContainer.BlipStore.Children.Add(shape.c_M0W);
 				if (shape.c_K0W.c_GXA == c_BAB.ZC)
 				{
 					// ZC shapes keep the 1-based store position on the shape; others store it in
 					// property 0x0186.
-					shape.c_NJ7 = this.GroupContainer.c_X7A.Children.Count;
+					shape.c_NJ7 = this.GroupContainer.BlipStore.Children.Count;
 				}
 				else
 				{
 					c_J8A xa = shape.c_H0W.c_SMG[0x0186] as c_J8A;
-					if (xa != null) xa.c_GBC = (uint)this.GroupContainer.c_X7A.Children.Count;
+					if (xa != null) xa.c_GBC = (uint)this.GroupContainer.BlipStore.Children.Count;
 				}
 			}
 		}
@@ -887,18 +887,18 @@ namespace ComponentPro.Word
 		{
 			c_F8A entry = new c_F8A(drawingId, shapeIdCount);
 			// Replaces the cluster for the same drawing id if present, otherwise appends one.
-			if (this.GroupContainer.c_SH7.c_UH7.Count == 0 || !this.ReplaceFileIdCluster(drawingId, entry))
-				this.GroupContainer.c_SH7.c_UH7.Add(entry);
+			if (this.GroupContainer.DrawingGroup.Clusters.Count == 0 || !this.ReplaceFileIdCluster(drawingId, entry))
+				this.GroupContainer.DrawingGroup.Clusters.Add(entry);
 		}
 
 		private bool ReplaceFileIdCluster(int id, c_F8A replacement)
 		{
 			int i = 0;
-			foreach (c_F8A entry in this.GroupContainer.c_SH7.c_UH7)
+			foreach (c_F8A entry in this.GroupContainer.DrawingGroup.Clusters)
 			{
 				if (entry.c_YJ7 == id)
 				{
-					this.GroupContainer.c_SH7.c_UH7[i] = replacement;
+					this.GroupContainer.DrawingGroup.Clusters[i] = replacement;
 					return true;
 				}
 				i++;

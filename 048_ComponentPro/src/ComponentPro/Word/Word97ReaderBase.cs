@@ -839,10 +839,10 @@ namespace ComponentPro.Word
             {
                 int nImageSegment = sdp.c_NJ7 - 1;
                 BlipStoreEntryRecord wPicture = c_QWW.DrawingGroup.c_X7A.ChildRecords[nImageSegment] as BlipStoreEntryRecord;
-                if (wPicture != null && wPicture.c_W7A != null)
+                if (wPicture != null && wPicture.Blip != null)
                 {
                     Picture watermarkPicture = new Picture(document);
-                    watermarkPicture.LoadImage(wPicture.c_W7A.c_T0W);
+                    watermarkPicture.LoadImage(wPicture.Blip.c_T0W);
                     wwPictureWatermark.Picture = watermarkPicture;
                     wwPictureWatermark.c_R01 = sdp.c_NJ7;
                     UnitsConvertor convertor = c_RWA.Units;

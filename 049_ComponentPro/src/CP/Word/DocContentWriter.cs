@@ -726,8 +726,8 @@ namespace CP.Word
                 {
                     ShapeContainerRecord candidate = this.c_QWW.ShapesById[keys[i]] as ShapeContainerRecord;
 
-                    if (candidate.c_M0W != null && candidate.c_M0W.c_W7A.c_T0W.Length == picture.ImageBytes.Length &&
-                        BytesEqual(candidate.c_M0W.c_W7A.c_HW3, picture.c_HW3))
+                    if (candidate.c_M0W != null && candidate.c_M0W.Blip.c_T0W.Length == picture.ImageBytes.Length &&
+                        BytesEqual(candidate.c_M0W.Blip.c_HW3, picture.c_HW3))
                     {
                         watermarkShape.ShapeId = keys[i];
                         this.c_PE8.c_VGX.TextBoxes.c_VC7(watermarkShape, c_Z1M, position);
@@ -1091,7 +1091,7 @@ namespace CP.Word
         internal void c_VQ8(Picture picture, ShapeContainerRecord existing, PictureAnchorLayout watermarkShape)
         {
             if (existing == null || existing.c_M0W == null
-                || (picture.Image_isMetafile && existing.c_M0W.c_W7A is BitmapBlipRecord || (existing != null && existing.c_M0W.c_W7A.c_L0W == true)
+                || (picture.Image_isMetafile && existing.c_M0W.Blip is BitmapBlipRecord || (existing != null && existing.c_M0W.Blip.c_L0W == true)
                 || picture.Document.c_N0W == true))
             {
                 existing = new ShapeContainerRecord();
@@ -1101,7 +1101,7 @@ namespace CP.Word
             }
             else
             {
-                existing.c_M0W.c_W7A.c_T0W = picture.ImageBytes;
+                existing.c_M0W.Blip.c_T0W = picture.ImageBytes;
                 c_QWW.c_S6W((int)existing.c_H0W.c_NJ7.c_GBC, existing.c_M0W);
                 c_HR8(existing, watermarkShape);
             }

@@ -1060,8 +1060,8 @@ namespace ComponentPro.Word
             // through the writer.
             if (picture.c_V9A.c_J0W == null
                 || picture.c_V9A.c_J0W.c_K0W == null
-                || (picture.c_V9A.c_J0W != null && picture.c_V9A.c_J0W.c_M0W.c_W7A.c_L0W)
-                || (picture.Image_isMetafile && picture.c_V9A.c_J0W.c_M0W.c_W7A is BitmapBlipRecord)
+                || (picture.c_V9A.c_J0W != null && picture.c_V9A.c_J0W.c_M0W.Blip.c_L0W)
+                || (picture.Image_isMetafile && picture.c_V9A.c_J0W.c_M0W.Blip is BitmapBlipRecord)
                 || picture.Document.c_N0W)
             {
                 Writer.c_O0W(picture, height, width);
@@ -1073,7 +1073,7 @@ namespace ComponentPro.Word
                 layout.c_UZW = picture.AlternativeText;
                 picture.c_V9A.c_J0W.c_Q0W(layout);
                 picture.c_V9A.c_R0W.SetGoalSize(height, width, picture.HeightScale, picture.WidthScale);
-                picture.c_V9A.c_J0W.c_M0W.c_W7A.c_T0W = picture.ImageBytes;
+                picture.c_V9A.c_J0W.c_M0W.Blip.c_T0W = picture.ImageBytes;
                 (currentWriter as DocContentWriter).c_V0W(picture.c_V9A);
             }
         }
@@ -1810,7 +1810,7 @@ namespace ComponentPro.Word
         {
             c_D8A drawingGroup = document.c_QWW;
             // A missing or empty drawing group is replaced by a new one. Otherwise an entry is
-            // added only when c_X7A is null, because the background must come first.
+            // added only when BlipStore is null, because the background must come first.
             if ((drawingGroup != null && drawingGroup.Drawings.Count == 0) || drawingGroup == null)
             {
                 drawingGroup = new c_D8A();
