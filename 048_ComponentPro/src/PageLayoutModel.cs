@@ -28,7 +28,7 @@ internal interface ILayoutWidgetContainer : IElementList
 /// <summary>A table widget: its rows and cells and its layout information.</summary>
 internal interface ITableWidget : ILayoutWidget
 {
-    TableGridLayoutInfo c_FZA { get; }
+    TableGridLayoutInfo GridLayoutInfo { get; }
     int c_XM2 { get; }
     int c_YM2 { get; }
     int c_ZM2 { get; }
@@ -291,14 +291,14 @@ internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
 /// <summary>Where a table goes on after a page break: the table, the row and the cells split.</summary>
 internal class SplitTableRest : ILayoutWidget
 {
-    public c_P2A c_N2A { get { return c_EK5 == null ? null : c_EK5.c_N2A; } }
+    public c_P2A c_N2A { get { return TableWidget == null ? null : TableWidget.c_N2A; } }
 
     public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {
-        if (c_EK5 != null) c_EK5.c_PQL(renderer, layout);
+        if (TableWidget != null) TableWidget.c_PQL(renderer, layout);
     }
 
-    internal ITableWidget c_EK5;
+    internal ITableWidget TableWidget;
     internal int c_FK5;
     internal SplitContainerRest[] c_GL5;
 
@@ -308,7 +308,7 @@ internal class SplitTableRest : ILayoutWidget
 
     internal SplitTableRest(ITableWidget table, int row, SplitContainerRest[] splitCells)
     {
-        c_EK5 = table;
+        TableWidget = table;
         c_FK5 = row;
         c_GL5 = splitCells;
     }

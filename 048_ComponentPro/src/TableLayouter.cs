@@ -45,15 +45,15 @@ internal class TableLayouter : ElementLayouter
 
 	private int cellIndex = -1;
 
-	public TableGridLayoutInfo c_FZA
+	public TableGridLayoutInfo GridLayoutInfo
 	{
 		get
 		{
-			return c_EK5.c_FZA;
+			return TableWidget.GridLayoutInfo;
 		}
 	}
 
-	public ITableWidget c_EK5
+	public ITableWidget TableWidget
 	{
 		get
 		{
@@ -61,7 +61,7 @@ internal class TableLayouter : ElementLayouter
 		}
 	}
 
-	public int c_GK5
+	public int CurrentRowIndex
 	{
 		get
 		{
@@ -74,7 +74,7 @@ internal class TableLayouter : ElementLayouter
 	}
 
 	public TableLayouter(SplitTableRest splitInfo, IWidgetLayoutReceiver context)
-		: base(splitInfo.c_EK5, context)
+		: base(splitInfo.TableWidget, context)
 	{
 		layoutHeader = true;
 		rowIndex = splitInfo.c_FK5 - 1;
@@ -91,7 +91,7 @@ internal class TableLayouter : ElementLayouter
 	{
 		table = layoutElement as ComponentPro.Word.Table;
 		ComponentPro.Word.MarginsF margins = GetSectionMargins();
-		if (c_FZA.WrapTextAround)
+		if (GridLayoutInfo.WrapTextAround)
 		{
 			float originalTop = bounds.Y;
 			if (table.Owner != null && table.Owner.Owner != null && table.Owner.Owner.Owner != null && table.Owner.Owner.Owner is ComponentPro.Word.Table)
@@ -144,7 +144,7 @@ internal class TableLayouter : ElementLayouter
 		InitColumnWidths();
 		CreateResult(bounds.Location);
 		// One pending height per cell of row c_XM2, indexed by cell position in later rows.
-		pendingHeights = new double[table.Rows[c_EK5.c_XM2].Cells.Count];
+		pendingHeights = new double[table.Rows[TableWidget.c_XM2].Cells.Count];
 		// Rows are laid out until none remain or a row sets a non-default state, which stops the
 		// table on this page.
 		while (true)
@@ -193,7 +193,7 @@ internal class TableLayouter : ElementLayouter
 
 	private void InitColumnWidths()
 	{
-		int columnCount = c_EK5.c_YM2;
+		int columnCount = TableWidget.c_YM2;
 		columnWidths = new double[columnCount];
 		columnOffsets = new double[columnCount];
 		ArrayList boundaries = GetColumnBoundaries(table);
@@ -210,11 +210,11 @@ internal class TableLayouter : ElementLayouter
 
 	private bool MoveToNextRow()
 	{
-		if (c_GK5 + 1 < c_EK5.c_ZM2)
+		if (CurrentRowIndex + 1 < TableWidget.c_ZM2)
 		{
 			cellIndex = -1;
 			AdvanceRow();
-			rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
+			rowLayout = new LaidOutWidget(TableWidget.c_JL2(CurrentRowIndex));
 			rowLayout.Bounds = new RectangleF(layoutArea.FreeArea.Location, default(SizeF));
 			return true;
 		}
@@ -223,7 +223,7 @@ internal class TableLayouter : ElementLayouter
 
 	private void LayoutCells()
 	{
-		splitCells = new SplitContainerRest[table.Rows[c_GK5].Cells.Count];
+		splitCells = new SplitContainerRest[table.Rows[CurrentRowIndex].Cells.Count];
 		do
 		{
 			ElementLayouter cellLayouter = CreateNextCellLayouter();
@@ -254,11 +254,11 @@ internal class TableLayouter : ElementLayouter
 		gridColumnIndex = 0;
 		spannedColumns = 0;
 		bool addRow = true;
-		ComponentPro.Word.TableRow tableRow = c_EK5.c_JL2(c_GK5) as ComponentPro.Word.TableRow;
+		ComponentPro.Word.TableRow tableRow = TableWidget.c_JL2(CurrentRowIndex) as ComponentPro.Word.TableRow;
 		if (layoutState == default(LayoutState) && c_VJ5)
 		{
 			UpdateRowBounds();
-			for (int i = 0; i < table.Rows[c_GK5].Cells.Count; i++)
+			for (int i = 0; i < table.Rows[CurrentRowIndex].Cells.Count; i++)
 			{
 				ArrangeCell(i);
 			}
@@ -268,11 +268,11 @@ internal class TableLayouter : ElementLayouter
 			{
 				if (tableRow.RowFormat.IsBreakAcrossPages)
 				{
-					nextContent = new SplitTableRest(c_EK5, c_GK5 + 1, splitCells);
+					nextContent = new SplitTableRest(TableWidget, CurrentRowIndex + 1, splitCells);
 				}
 				else
 				{
-					nextContent = new SplitTableRest(c_EK5, c_GK5 + 1);
+					nextContent = new SplitTableRest(TableWidget, CurrentRowIndex + 1);
 					tableRow.c_FP2 = false;
 					addRow = false;
 				}
@@ -287,7 +287,7 @@ internal class TableLayouter : ElementLayouter
 		}
 		else if (layoutResult.Children.Count > 0)
 		{
-			nextContent = new SplitTableRest(c_EK5, c_GK5 + 1);
+			nextContent = new SplitTableRest(TableWidget, CurrentRowIndex + 1);
 			layoutState = LayoutState.C;
 		}
 	}
@@ -309,14 +309,14 @@ internal class TableLayouter : ElementLayouter
 	{
 		if (layoutHeader)
 		{
-			ComponentPro.Word.Table ownerTable = c_EK5 as ComponentPro.Word.Table;
+			ComponentPro.Word.Table ownerTable = TableWidget as ComponentPro.Word.Table;
 			ComponentPro.Word.TableRow firstRow = ownerTable.Rows[0];
 			if (firstRow.IsHeader)
 			{
 				headerRowIndex++;
 				if (rowIndex != headerRowIndex)
 				{
-					rowLayout = new LaidOutWidget(c_EK5.c_JL2(c_GK5));
+					rowLayout = new LaidOutWidget(TableWidget.c_JL2(CurrentRowIndex));
 					rowLayout.Bounds = new RectangleF(layoutArea.FreeArea.Location, default(SizeF));
 					for (int i = 0; i < (rowLayout.Widget as ComponentPro.Word.TableRow).Cells.Count; i++)
 					{
@@ -372,9 +372,9 @@ internal class TableLayouter : ElementLayouter
 			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.Widget.c_N2A.Paddings.Bottom + cell.Widget.c_N2A.Paddings.Top);
 			// The last row has no row below to continue the merge, so its cells always count as
 			// ending it.
-			if (c_GK5 != c_EK5.c_ZM2 - 1 && i < table.Rows[c_GK5 + 1].Cells.Count)
+			if (CurrentRowIndex != TableWidget.c_ZM2 - 1 && i < table.Rows[CurrentRowIndex + 1].Cells.Count)
 			{
-				cellContinued = (c_EK5.c_HL2(c_GK5 + 1, i).c_N2A as TableLayoutInfoBase).ContinuesVerticalMerge;
+				cellContinued = (TableWidget.c_HL2(CurrentRowIndex + 1, i).c_N2A as TableLayoutInfoBase).ContinuesVerticalMerge;
 			}
 			// The row that closes a vertical merge grows to hold whatever merged height is still
 			// pending.
@@ -431,14 +431,14 @@ internal class TableLayouter : ElementLayouter
 			// cell.
 			if (column - spannedColumns == columnWidths.Length - 1)
 			{
-				cellBounds.Width = table.Rows[c_GK5].Cells[cellIndex].Width;
+				cellBounds.Width = table.Rows[CurrentRowIndex].Cells[cellIndex].Width;
 			}
 		}
 		else
 		{
 			cellBounds.Width = (float)(columnWidths[column] + GetMergedWidth());
 		}
-		if (table.Rows[c_GK5].Cells[cellIndex].GridSpan > 1 && table.Rows[c_GK5].Cells[cellIndex].GridSpan <= columnWidths.Length && table.Rows[c_GK5].Cells.Count < columnWidths.Length)
+		if (table.Rows[CurrentRowIndex].Cells[cellIndex].GridSpan > 1 && table.Rows[CurrentRowIndex].Cells[cellIndex].GridSpan <= columnWidths.Length && table.Rows[CurrentRowIndex].Cells.Count < columnWidths.Length)
 		{
 			cellBounds.Width = (float)GetSpannedWidth();
 		}
@@ -492,7 +492,7 @@ internal class TableLayouter : ElementLayouter
 		}
 		for (int i = 0; i < column; i++)
 		{
-			currentOffset += table.Rows[c_GK5].Cells[i].Width;
+			currentOffset += table.Rows[CurrentRowIndex].Cells[i].Width;
 		}
 		for (int j = 0; j < table.Rows[otherRow].Cells.Count; j++)
 		{
@@ -511,19 +511,19 @@ internal class TableLayouter : ElementLayouter
 	private void ExtendMergedCell(int column)
 	{
 		int originalColumn = column;
-		int row = c_GK5 - 1;
+		int row = CurrentRowIndex - 1;
 		int currentRow = 0;
 		RectangleF rowBounds = rowLayout.Bounds;
 		while (row > -1)
 		{
 			column = FindMatchingCellIndex(row, originalColumn);
-			TableLayoutInfoBase cellFormat = c_EK5.c_HL2(row, column).c_N2A as TableLayoutInfoBase;
+			TableLayoutInfoBase cellFormat = TableWidget.c_HL2(row, column).c_N2A as TableLayoutInfoBase;
 			// After the first continued merge, the earlier row is marked as the merge start and
 			// the search uses the first row on this page.
 			if (mergeHandled || (mergeStartRow == row && isContinuedTable))
 			{
 				cellFormat.StartsHorizontalMerge = true;
-				currentRow = c_GK5;
+				currentRow = CurrentRowIndex;
 				mergeStartRow = row;
 			}
 			if (cellFormat.StartsHorizontalMerge && layoutResult.Children.Count + currentRow > row)
@@ -549,7 +549,7 @@ internal class TableLayouter : ElementLayouter
 			}
 			if (cellFormat.StartsHorizontalMerge && layoutResult.Children.Count <= row)
 			{
-				LaidOutWidget mergeStart = new LaidOutWidget((ILayoutWidget)c_EK5.c_HL2(row, column));
+				LaidOutWidget mergeStart = new LaidOutWidget((ILayoutWidget)TableWidget.c_HL2(row, column));
 				RectangleF mergeBounds = mergeStart.Bounds;
 				mergeBounds.Height = rowBounds.Bottom - mergeStart.Bounds.Top;
 				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.Margins.Bottom;
@@ -722,7 +722,7 @@ internal class TableLayouter : ElementLayouter
 
 	private void PrepareTable(RectangleF bounds)
 	{
-		TableGridLayoutInfo format = c_FZA;
+		TableGridLayoutInfo format = GridLayoutInfo;
 		ArrayList boundaries = GetColumnBoundaries(table);
 		ComponentPro.Word.TableRow tableRow = null;
 		ComponentPro.Word.TableCell tableCell = null;
@@ -746,7 +746,7 @@ internal class TableLayouter : ElementLayouter
 			paddings.Bottom = 0f;
 		}
 		AdjustTableBounds(ref bounds);
-		if (c_FZA.c_PYL > 0f && format.c_PYL < bounds.Height)
+		if (GridLayoutInfo.c_PYL > 0f && format.c_PYL < bounds.Height)
 		{
 			bounds.Height = format.c_PYL;
 		}
@@ -767,20 +767,20 @@ internal class TableLayouter : ElementLayouter
 	private double GetMergedWidth()
 	{
 		double width = 0.0;
-		ComponentPro.Word.TableCell tableCell = table.Rows[c_GK5].Cells[cellIndex];
+		ComponentPro.Word.TableCell tableCell = table.Rows[CurrentRowIndex].Cells[cellIndex];
 		ComponentPro.Word.TableCell nextCell = null;
 		int next = cellIndex + 1;
-		if (cellIndex < table.Rows[c_GK5].Cells.Count - 1)
+		if (cellIndex < table.Rows[CurrentRowIndex].Cells.Count - 1)
 		{
-			nextCell = table.Rows[c_GK5].Cells[next];
+			nextCell = table.Rows[CurrentRowIndex].Cells[next];
 		}
 		while (nextCell != null && nextCell.CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
 		{
 			width += nextCell.Width;
 			next++;
-			if (next < table.Rows[c_GK5].Cells.Count)
+			if (next < table.Rows[CurrentRowIndex].Cells.Count)
 			{
-				nextCell = table.Rows[c_GK5].Cells[next];
+				nextCell = table.Rows[CurrentRowIndex].Cells[next];
 			}
 			else
 			{
@@ -804,19 +804,19 @@ internal class TableLayouter : ElementLayouter
 
 	private ElementLayouter CreateNextCellLayouter()
 	{
-		if (cellIndex + 1 < table.Rows[c_GK5].Cells.Count)
+		if (cellIndex + 1 < table.Rows[CurrentRowIndex].Cells.Count)
 		{
 			cellIndex++;
 			ILayoutWidgetContainer cell = null;
 			// Saved split cells replace the document cells only in the first row after a page
 			// break.
-			if (continuation != null && continuation.c_GL5 != null && c_GK5 == continuation.c_FK5 - 1)
+			if (continuation != null && continuation.c_GL5 != null && CurrentRowIndex == continuation.c_FK5 - 1)
 			{
 				cell = continuation.c_GL5[cellIndex];
 			}
 			if (cell == null)
 			{
-				cell = c_EK5.c_HL2(c_GK5, cellIndex);
+				cell = TableWidget.c_HL2(CurrentRowIndex, cellIndex);
 			}
 			return ElementLayouter.CreateLayouter(cell, layoutOwner);
 		}
@@ -881,7 +881,7 @@ internal class TableLayouter : ElementLayouter
 				layoutState = LayoutState.B;
 			}
 		}
-		else if (c_GK5 < c_EK5.c_ZM2 - 1)
+		else if (CurrentRowIndex < TableWidget.c_ZM2 - 1)
 		{
 			HandleCellSplit(cellLayouter);
 			layoutState = LayoutState.B;
@@ -925,20 +925,20 @@ internal class TableLayouter : ElementLayouter
 		available.X = AdjustForCellPadding(available.X);
 		float offset = 0f;
 		// Widths are divided by 20 unless the cell's c_JWX is 100.
-		float tableWidth = ((table.Rows[c_GK5].Cells[cellIndex].c_JWX != 100f) ? (table.Width / 20f) : table.Width);
-		double width = table.Rows[c_GK5].Cells[cellIndex].Width;
-		if (table.Rows[c_GK5].Cells[cellIndex].GridSpan > 1 && table.Rows[c_GK5].Cells[cellIndex].GridSpan <= columnWidths.Length && table.Rows[c_GK5].Cells.Count < columnWidths.Length)
+		float tableWidth = ((table.Rows[CurrentRowIndex].Cells[cellIndex].c_JWX != 100f) ? (table.Width / 20f) : table.Width);
+		double width = table.Rows[CurrentRowIndex].Cells[cellIndex].Width;
+		if (table.Rows[CurrentRowIndex].Cells[cellIndex].GridSpan > 1 && table.Rows[CurrentRowIndex].Cells[cellIndex].GridSpan <= columnWidths.Length && table.Rows[CurrentRowIndex].Cells.Count < columnWidths.Length)
 		{
 			width = GetSpannedWidth();
 		}
-		if (table.Rows[c_GK5].Cells[cellIndex].c_JWX != 100f)
+		if (table.Rows[CurrentRowIndex].Cells[cellIndex].c_JWX != 100f)
 		{
 			width /= 20.0;
 		}
 		for (int i = 0; i < cellIndex; i++)
 		{
-			ComponentPro.Word.TableCell tableCell = table.Rows[c_GK5].Cells[i];
-			offset = ((table.Rows[c_GK5].Cells[i].c_JWX != 100f) ? (offset + tableCell.Width / 20f) : (offset + tableCell.Width));
+			ComponentPro.Word.TableCell tableCell = table.Rows[CurrentRowIndex].Cells[i];
+			offset = ((table.Rows[CurrentRowIndex].Cells[i].c_JWX != 100f) ? (offset + tableCell.Width / 20f) : (offset + tableCell.Width));
 		}
 		double x;
 		// The first cell is placed by column offset; later cells by the sum of preceding cell
@@ -950,7 +950,7 @@ internal class TableLayouter : ElementLayouter
 		else
 		{
 			x = offset + available.X;
-			if (table.Rows[c_GK5].Cells.Count == cellIndex + 1)
+			if (table.Rows[CurrentRowIndex].Cells.Count == cellIndex + 1)
 			{
 				if (table.Width < Convert.ToSingle(x) + Convert.ToSingle(width))
 				{
@@ -971,44 +971,44 @@ internal class TableLayouter : ElementLayouter
 		double height = available.Height;
 		if (mergeHorizontally)
 		{
-			if (table.Rows[c_GK5].Cells[cellIndex].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Start)
+			if (table.Rows[CurrentRowIndex].Cells[cellIndex].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Start)
 			{
-				if (table.Rows[c_GK5].Cells.Count == cellIndex + 1)
+				if (table.Rows[CurrentRowIndex].Cells.Count == cellIndex + 1)
 				{
 					float precedingWidth = 0f;
 					for (int j = 0; j < cellIndex; j++)
 					{
-						precedingWidth += table.Rows[c_GK5].Cells[j].Width;
+						precedingWidth += table.Rows[CurrentRowIndex].Cells[j].Width;
 					}
 					// A last cell that starts a horizontal merge takes all width left in the free
 					// area plus the row's left and right padding, and this width is written back
 					// to the cell.
-					width = layoutArea.FreeArea.Width - precedingWidth + table.Rows[c_GK5].RowFormat.Paddings.Left + table.Rows[c_GK5].RowFormat.Paddings.Right;
-					table.Rows[c_GK5].Cells[cellIndex].Width = Convert.ToSingle(width);
+					width = layoutArea.FreeArea.Width - precedingWidth + table.Rows[CurrentRowIndex].RowFormat.Paddings.Left + table.Rows[CurrentRowIndex].RowFormat.Paddings.Right;
+					table.Rows[CurrentRowIndex].Cells[cellIndex].Width = Convert.ToSingle(width);
 				}
-				else if (table.Rows[c_GK5].Cells[cellIndex + 1].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
+				else if (table.Rows[CurrentRowIndex].Cells[cellIndex + 1].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
 				{
 					int last = cellIndex;
 					float mergedWidth = 0f;
-					while (last + 1 < table.Rows[c_GK5].Cells.Count && table.Rows[c_GK5].Cells[last + 1].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
+					while (last + 1 < table.Rows[CurrentRowIndex].Cells.Count && table.Rows[CurrentRowIndex].Cells[last + 1].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
 					{
-						mergedWidth += table.Rows[c_GK5].Cells[last].Width;
+						mergedWidth += table.Rows[CurrentRowIndex].Cells[last].Width;
 						last++;
 					}
-					if (table.Rows[c_GK5].Cells.Count > last && table.Rows[c_GK5].Cells[last].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
+					if (table.Rows[CurrentRowIndex].Cells.Count > last && table.Rows[CurrentRowIndex].Cells[last].CellFormat.HorizontalMerge == ComponentPro.Word.CellMerge.Continue)
 					{
-						mergedWidth += table.Rows[c_GK5].Cells[last].Width;
+						mergedWidth += table.Rows[CurrentRowIndex].Cells[last].Width;
 					}
 					width = mergedWidth;
 				}
 				else
 				{
-					width = table.Rows[c_GK5].Cells[cellIndex].Width;
+					width = table.Rows[CurrentRowIndex].Cells[cellIndex].Width;
 				}
 			}
 			else
 			{
-				width = table.Rows[c_GK5].Cells[cellIndex].Width;
+				width = table.Rows[CurrentRowIndex].Cells[cellIndex].Width;
 			}
 		}
 		TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
@@ -1032,7 +1032,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			for (int i = 0; i < cellIndex; i++)
 			{
-				gridIndex += table.Rows[c_GK5].Cells[i].GridSpan;
+				gridIndex += table.Rows[CurrentRowIndex].Cells[i].GridSpan;
 			}
 		}
 		else
@@ -1041,12 +1041,12 @@ internal class TableLayouter : ElementLayouter
 		}
 		// Width is the distance between the grid offsets at the cell's first grid column and just
 		// past its span, divided by 20.
-		return (table.Columns[gridIndex + table.Rows[c_GK5].Cells[cellIndex].GridSpan] - table.Columns[gridIndex]) / 20f;
+		return (table.Columns[gridIndex + table.Rows[CurrentRowIndex].Cells[cellIndex].GridSpan] - table.Columns[gridIndex]) / 20f;
 	}
 
 	private float AdjustForCellPadding(float x)
 	{
-		ComponentPro.Word.TableCell tableCell = table.Rows[c_GK5].Cells[cellIndex];
+		ComponentPro.Word.TableCell tableCell = table.Rows[CurrentRowIndex].Cells[cellIndex];
 		// The left edge moves left by the padding that applies to the row's first cell: table
 		// padding, row padding, table-format padding or 5.4.
 		if (tableCell.OwnerRow.Cells[0].CellFormat.SamePaddingsAsTable)
@@ -1079,9 +1079,9 @@ internal class TableLayouter : ElementLayouter
 	{
 		RectangleF tableBounds = layoutResult.Bounds;
 		RectangleF rowBounds = rowLayout.Bounds;
-		tableBounds.Width = rowBounds.Width + (float)(c_EK5.c_N2A.Paddings.Left + c_EK5.c_N2A.Paddings.Right);
+		tableBounds.Width = rowBounds.Width + (float)(TableWidget.c_N2A.Paddings.Left + TableWidget.c_N2A.Paddings.Right);
 		// Table height runs to the last row's bottom plus the table's bottom padding.
-		tableBounds.Height = rowLayout.Bounds.Bottom - tableBounds.Top + (float)c_EK5.c_N2A.Paddings.Bottom;
+		tableBounds.Height = rowLayout.Bounds.Bottom - tableBounds.Top + (float)TableWidget.c_N2A.Paddings.Bottom;
 		layoutResult.Bounds = tableBounds;
 	}
 
@@ -1103,7 +1103,7 @@ internal class TableLayouter : ElementLayouter
 
 	private void AdjustTableBounds(ref RectangleF bounds)
 	{
-		TableGridLayoutInfo format = c_FZA;
+		TableGridLayoutInfo format = GridLayoutInfo;
 		bool hasFixedWidths = false;
 		float fixedWidth = 0f;
 		int fixedCount = 0;
@@ -1120,7 +1120,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			format.c_VQH = bounds.Width - (float)format.LeftPadding - (float)format.RightPadding;
 		}
-		else if (fixedCount == table.Rows[c_GK5 + 1].Cells.Count)
+		else if (fixedCount == table.Rows[CurrentRowIndex + 1].Cells.Count)
 		{
 			format.c_VQH = 0f;
 			for (int j = 0; j < fixedCount; j++)
@@ -1129,17 +1129,17 @@ internal class TableLayouter : ElementLayouter
 			}
 		}
 		ComponentPro.Word.RowFormat rowFormat = table.LastRow.RowFormat;
-		if (table.IndentFromLeft != float.MinValue && rowFormat.HorizontalAlignment == default(ComponentPro.Word.RowAlignment) && !c_FZA.WrapTextAround && !table.IsTextBoxTable)
+		if (table.IndentFromLeft != float.MinValue && rowFormat.HorizontalAlignment == default(ComponentPro.Word.RowAlignment) && !GridLayoutInfo.WrapTextAround && !table.IsTextBoxTable)
 		{
 			bounds.X += table.IndentFromLeft - rowFormat.Paddings.Left;
 		}
-		if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Right || (c_FZA.WrapTextAround && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Right)) && !table.IsTextBoxTable)
+		if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Right || (GridLayoutInfo.WrapTextAround && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Right)) && !table.IsTextBoxTable)
 		{
 			// Right alignment moves the table so its right edge sits at the bounds' right minus
 			// the row's right padding; centre uses half that gap.
 			bounds.X += bounds.Width - format.c_VQH - rowFormat.Paddings.Right;
 		}
-		else if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Center || (c_FZA.WrapTextAround && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Center)) && !table.IsTextBoxTable)
+		else if ((rowFormat.HorizontalAlignment == ComponentPro.Word.RowAlignment.Center || (GridLayoutInfo.WrapTextAround && table.TableFormat.Positioning.HorizPositionAbs == ComponentPro.Word.AbsoluteHorizontalPosition.Center)) && !table.IsTextBoxTable)
 		{
 			bounds.X += (bounds.Width - format.c_VQH - rowFormat.Paddings.Right) / 2f;
 		}

@@ -316,7 +316,7 @@ namespace ComponentPro.Word
 					if (textBoxFormat.TextWrappingStyle != TextWrappingStyle.Inline) {
 						return;
 					}
-				} else if ((item as ITableWidget).c_FZA.WrapTextAround) {
+				} else if ((item as ITableWidget).GridLayoutInfo.WrapTextAround) {
 					return;
 				}
 			}
@@ -579,7 +579,7 @@ namespace ComponentPro.Word
 							size.Height = layoutResult.Bounds.Height;
 						}
 					}
-				} else if ((component.Widget as ITableWidget).c_FZA.WrapTextAround) {
+				} else if ((component.Widget as ITableWidget).GridLayoutInfo.WrapTextAround) {
 					PictureBounds.Add(CurrentItem.Bounds);				// Save the page position
 					PictureWrappingStyles.Add(TextWrappingStyle.Square);
 				}

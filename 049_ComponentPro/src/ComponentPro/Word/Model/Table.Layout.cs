@@ -30,7 +30,7 @@ namespace ComponentPro.Word
             c_T41 = info;
         }
 
-        TableGridLayoutInfo ITableWidget.c_FZA
+        TableGridLayoutInfo ITableWidget.GridLayoutInfo
         {
             get { return ((ILayoutWidget)this).c_N2A as TableGridLayoutInfo; }
         }
