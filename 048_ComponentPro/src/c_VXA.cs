@@ -32,7 +32,7 @@ internal partial class c_VXA
 
 	private void WriteFootnoteProperties(Section section)
 	{
-		c_FGR.WriteStartElement("footnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("footnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		// pos, then numFmt, then numStart, then numRestart is the element order the schema gives
 		// footnotePr (CT_FtnProps).
 		WriteFootnotePosition();
@@ -48,16 +48,16 @@ internal partial class c_VXA
 		{
 			WriteValueElement("numRestart", "eachSect");
 		}
-		c_FGR.WriteEndElement();
+		writer.WriteEndElement();
 	}
 
 	private void WriteEndnotePosition()
 	{
-		if (c_E7Q.EndnotePosition == EndnotePosition.DisplayEndOfSection)
+		if (wordDocument.EndnotePosition == EndnotePosition.DisplayEndOfSection)
 		{
-			c_FGR.WriteStartElement("pos", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "sectEnd");
-			c_FGR.WriteEndElement();
+			writer.WriteStartElement("pos", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "sectEnd");
+			writer.WriteEndElement();
 		}
 	}
 
@@ -66,13 +66,13 @@ internal partial class c_VXA
 		// Beneath-text gives pos beneathText. For end of section the work is handed to
 		// WriteEndnotePosition, which writes pos sectEnd only when the endnote position is also
 		// end of section. Any other value writes no pos.
-		if (c_E7Q.FootnotePosition == FootnotePosition.BeneathText)
+		if (wordDocument.FootnotePosition == FootnotePosition.BeneathText)
 		{
-			c_FGR.WriteStartElement("pos", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "beneathText");
-			c_FGR.WriteEndElement();
+			writer.WriteStartElement("pos", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "beneathText");
+			writer.WriteEndElement();
 		}
-		else if (c_E7Q.FootnotePosition == FootnotePosition.DisplayEndOfSection)
+		else if (wordDocument.FootnotePosition == FootnotePosition.DisplayEndOfSection)
 		{
 			WriteEndnotePosition();
 		}
@@ -80,7 +80,7 @@ internal partial class c_VXA
 
 	private void WriteEndnoteProperties(Section section)
 	{
-		c_FGR.WriteStartElement("endnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("endnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		WriteEndnotePosition();
 		WriteNumberFormat(section, isFootnote: false);
 		WriteValueElement("numStart", section.Document.InitialEndnoteNumber.ToString());
@@ -89,47 +89,47 @@ internal partial class c_VXA
 		{
 			WriteValueElement("numRestart", "eachSect");
 		}
-		c_FGR.WriteEndElement();
+		writer.WriteEndElement();
 	}
 
 	private void WriteValueElement(string elementName, string value)
 	{
-		c_FGR.WriteStartElement(elementName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement(elementName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		// Unlike the other writers in this file, this one gives the attribute an explicit "w"
 		// prefix.
-		c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
-		c_FGR.WriteEndElement();
+		writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+		writer.WriteEndElement();
 	}
 
 	internal MemoryStream WriteStyles(WordDocument document)
 	{
 		// The flag stays set only while the styles part is being written.
-		c_U7Z = true;
+		writingStyles = true;
 		MemoryStream memoryStream = new MemoryStream();
 		StartPart(memoryStream);
-		c_FGR.WriteStartElement("w", "styles", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("xmlns", "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
-		c_FGR.WriteAttributeString("xmlns", "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-		c_FGR.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-		c_FGR.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-		c_FGR.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
-		c_FGR.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+		writer.WriteStartElement("w", "styles", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("xmlns", "w", null, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("xmlns", "w10", null, "urn:schemas-microsoft-com:office:word");
+		writer.WriteAttributeString("xmlns", "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+		writer.WriteAttributeString("xmlns", "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+		writer.WriteAttributeString("xmlns", "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+		writer.WriteAttributeString("xmlns", "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+		writer.WriteAttributeString("xmlns", "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
 		// docDefaults comes first, then the c_KBZ content, then the style list. The fallback
 		// styles are written from inside WriteDocDefaults, so they come before the user styles.
 		WriteDocDefaults(document);
 		if (document.c_KBZ != null)
 		{
-			document.c_KBZ.WriteTo(c_FGR);
+			document.c_KBZ.WriteTo(writer);
 		}
 		WriteStyleList(document);
-		c_FGR.WriteEndElement();
+		writer.WriteEndElement();
 		// The flush makes all buffered XML reach the stream before it is rewound. Without it the
 		// returned part could be cut short.
-		c_FGR.Flush();
+		writer.Flush();
 		// The stream is rewound so that the caller reads from the start.
 		memoryStream.Position = 0L;
-		c_U7Z = false;
+		writingStyles = false;
 		return memoryStream;
 	}
 
@@ -140,18 +140,18 @@ internal partial class c_VXA
 		float num = GetDefaultFontSize(document, 3);
 		if (num != 0f)
 		{
-			c_FGR.WriteStartElement("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteStartElement("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// Open XML gives font sizes in half-points, so a 10.5 pt default becomes "21" and an
 			// 11 pt default becomes "22".
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", (num * 2f).ToString());
-			c_FGR.WriteEndElement();
+			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", (num * 2f).ToString());
+			writer.WriteEndElement();
 		}
 		num = GetDefaultFontSize(document, 62);
 		if (num != 0f)
 		{
-			c_FGR.WriteStartElement("szCs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", (num * 2f).ToString());
-			c_FGR.WriteEndElement();
+			writer.WriteStartElement("szCs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", (num * 2f).ToString());
+			writer.WriteEndElement();
 		}
 	}
 
@@ -174,8 +174,8 @@ internal partial class c_VXA
 
 	private void WriteDocDefaults(WordDocument document)
 	{
-		c_FGR.WriteStartElement("docDefaults", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteStartElement("rPrDefault", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("docDefaults", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("rPrDefault", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		// When c_K4W is present it replaces the whole run default, including the font names and
 		// sizes below.
 		if (document.c_K4W != null)
@@ -184,70 +184,70 @@ internal partial class c_VXA
 		}
 		else
 		{
-			c_FGR.WriteStartElement("rPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteStartElement("rFonts", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteStartElement("rPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteStartElement("rFonts", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// Font slots that are null or empty are left out, not written as empty attributes.
 			if (!string.IsNullOrEmpty(document.c_E5W))
 			{
-				c_FGR.WriteAttributeString("ascii", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.c_E5W);
+				writer.WriteAttributeString("ascii", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.c_E5W);
 			}
 			if (!string.IsNullOrEmpty(document.c_F5W))
 			{
-				c_FGR.WriteAttributeString("eastAsia", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.c_F5W);
+				writer.WriteAttributeString("eastAsia", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.c_F5W);
 			}
 			if (!string.IsNullOrEmpty(document.c_G5W))
 			{
-				c_FGR.WriteAttributeString("hAnsi", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.c_G5W);
+				writer.WriteAttributeString("hAnsi", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.c_G5W);
 			}
 			if (!string.IsNullOrEmpty(document.DefaultFontName_CS))
 			{
-				c_FGR.WriteAttributeString("cs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.DefaultFontName_CS);
+				writer.WriteAttributeString("cs", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", document.DefaultFontName_CS);
 			}
-			c_FGR.WriteEndElement();
+			writer.WriteEndElement();
 			WriteDefaultFontSizes(document);
-			c_FGR.WriteEndElement();
+			writer.WriteEndElement();
 		}
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("pPrDefault", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteEndElement();
+		writer.WriteStartElement("pPrDefault", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		if (document.c_J4W != null)
 		{
-			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			WriteParagraphProperties(document.c_J4W, null);
-			c_FGR.WriteEndElement();
+			writer.WriteEndElement();
 		}
-		c_FGR.WriteEndElement();
+		writer.WriteEndElement();
 		// This closes docDefaults. The style elements that follow are siblings of it, not
 		// children.
-		c_FGR.WriteEndElement();
+		writer.WriteEndElement();
 		// Without a "Normal" style, both the default paragraph style and the default character
 		// style are supplied, so there is a default for other styles to base on.
 		if (document.Styles.Count == 0 || document.Styles.FindByName("Normal") == null)
 		{
-			c_FGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "paragraph");
-			c_FGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-			c_FGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
-			c_FGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
-			c_FGR.WriteEndElement();
-			c_FGR.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteEndElement();
-			c_FGR.WriteEndElement();
-			c_FGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "character");
-			c_FGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-			c_FGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "DefaultParagraphFont");
-			c_FGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Default Paragraph Font");
-			c_FGR.WriteEndElement();
-			c_FGR.WriteStartElement("uiPriority", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-			c_FGR.WriteEndElement();
-			c_FGR.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteEndElement();
-			c_FGR.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteEndElement();
-			c_FGR.WriteEndElement();
+			writer.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "paragraph");
+			writer.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+			writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
+			writer.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
+			writer.WriteEndElement();
+			writer.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			writer.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "character");
+			writer.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+			writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "DefaultParagraphFont");
+			writer.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Default Paragraph Font");
+			writer.WriteEndElement();
+			writer.WriteStartElement("uiPriority", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+			writer.WriteEndElement();
+			writer.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteEndElement();
+			writer.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteEndElement();
+			writer.WriteEndElement();
 		}
 		if (!c_PBZ())
 		{
@@ -267,129 +267,129 @@ internal partial class c_VXA
 
 	private void WriteTableNormalStyle()
 	{
-		c_FGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "table");
-		c_FGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-		c_FGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "TableNormal");
-		c_FGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal Table");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("uiPriority", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "99");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "table");
+		writer.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+		writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "TableNormal");
+		writer.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal Table");
+		writer.WriteEndElement();
+		writer.WriteStartElement("uiPriority", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "99");
+		writer.WriteEndElement();
+		writer.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteEndElement();
+		writer.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteEndElement();
+		writer.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteEndElement();
+		writer.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		// Widths are in dxa, twentieths of a point.
-		c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteStartElement("top", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("left", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+		writer.WriteEndElement();
+		writer.WriteStartElement("tblCellMar", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("top", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+		writer.WriteEndElement();
+		writer.WriteStartElement("left", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		// 108 dxa works out to 5.4 pt of left and right cell padding.
-		c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "108");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("bottom", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("right", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "108");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteEndElement();
-		c_FGR.WriteEndElement();
-		c_FGR.WriteEndElement();
+		writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "108");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+		writer.WriteEndElement();
+		writer.WriteStartElement("bottom", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+		writer.WriteEndElement();
+		writer.WriteStartElement("right", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "108");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+		writer.WriteEndElement();
+		writer.WriteEndElement();
+		writer.WriteEndElement();
+		writer.WriteEndElement();
 	}
 
 	private void WriteNoListStyle()
 	{
-		c_FGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "numbering");
-		c_FGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-		c_FGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "NoList");
-		c_FGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "No List");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("uiPriority", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "99");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteEndElement();
+		writer.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "numbering");
+		writer.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+		writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "NoList");
+		writer.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "No List");
+		writer.WriteEndElement();
+		writer.WriteStartElement("uiPriority", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "99");
+		writer.WriteEndElement();
+		writer.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteEndElement();
+		writer.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteEndElement();
+		writer.WriteEndElement();
 	}
 
 	private void WriteTableGridStyle()
 	{
-		c_FGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "table");
-		c_FGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "TableGrid");
-		c_FGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Table Grid");
-		c_FGR.WriteEndElement();
+		writer.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "table");
+		writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "TableGrid");
+		writer.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Table Grid");
+		writer.WriteEndElement();
 		// This relies on a style with id TableNormal existing, either the fallback or a user style
 		// written under that id.
-		c_FGR.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "TableNormal");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("tblBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteStartElement("top", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
+		writer.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "TableNormal");
+		writer.WriteEndElement();
+		writer.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("tblInd", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+		writer.WriteEndElement();
+		writer.WriteStartElement("tblBorders", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteStartElement("top", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
 		// A border sz counts eighths of a point, so 4 draws a 0.5 pt single line.
-		c_FGR.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
-		c_FGR.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("left", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
-		c_FGR.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
-		c_FGR.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("bottom", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
-		c_FGR.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
-		c_FGR.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("right", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
-		c_FGR.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
-		c_FGR.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("insideH", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
-		c_FGR.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
-		c_FGR.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteStartElement("insideV", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
-		c_FGR.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
-		c_FGR.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-		c_FGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
-		c_FGR.WriteEndElement();
-		c_FGR.WriteEndElement();
-		c_FGR.WriteEndElement();
-		c_FGR.WriteEndElement();
+		writer.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
+		writer.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
+		writer.WriteEndElement();
+		writer.WriteStartElement("left", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
+		writer.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
+		writer.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
+		writer.WriteEndElement();
+		writer.WriteStartElement("bottom", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
+		writer.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
+		writer.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
+		writer.WriteEndElement();
+		writer.WriteStartElement("right", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
+		writer.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
+		writer.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
+		writer.WriteEndElement();
+		writer.WriteStartElement("insideH", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
+		writer.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
+		writer.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
+		writer.WriteEndElement();
+		writer.WriteStartElement("insideV", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "single");
+		writer.WriteAttributeString("sz", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "4");
+		writer.WriteAttributeString("space", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+		writer.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "000000");
+		writer.WriteEndElement();
+		writer.WriteEndElement();
+		writer.WriteEndElement();
+		writer.WriteEndElement();
 	}
 
 	private bool IsDefaultStyle(Style style)
@@ -465,28 +465,28 @@ internal partial class c_VXA
 			styleType = ((!(style is c_A1A)) ? ((style is ParagraphStyle) ? "paragraph" : "character") : "table");
 			break;
 		}
-		c_FGR.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", styleType);
+		writer.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", styleType);
 		// customStyle and default exclude each other, and a renamed duplicate always takes customStyle.
 		if (style.c_JAZ)
 		{
-			c_FGR.WriteAttributeString("customStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+			writer.WriteAttributeString("customStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 		}
 		else if (IsDefaultStyle(style))
 		{
-			c_FGR.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+			writer.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 		}
 		string text2 = name;
 		// c_ZSX maps a styleId to a style name. When the name appears as a value, the first key
 		// that matches is written as the id. Otherwise the id is the name with its spaces removed.
-		Dictionary<string, string> styleIds = c_E7Q.c_ZSX;
+		Dictionary<string, string> styleIds = wordDocument.c_ZSX;
 		if (styleIds.ContainsValue(name))
 		{
 			foreach (string key in styleIds.Keys)
 			{
 				if (styleIds[key] == name)
 				{
-					c_FGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", key);
+					writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", key);
 					break;
 				}
 			}
@@ -499,25 +499,25 @@ internal partial class c_VXA
 			{
 				text2 = "TableNormal";
 			}
-			c_FGR.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", text2.Replace(" ", string.Empty));
+			writer.WriteAttributeString("styleId", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", text2.Replace(" ", string.Empty));
 		}
-		c_FGR.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-		c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", name);
-		c_FGR.WriteEndElement();
+		writer.WriteStartElement("name", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+		writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", name);
+		writer.WriteEndElement();
 		// The base style's id is resolved the same way as this style's own id, so basedOn points
 		// at the styleId that was actually written.
 		if (style.c_Z3W != null)
 		{
 			text = style.c_Z3W.Name;
-			c_FGR.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			Dictionary<string, string> styleIds2 = c_E7Q.c_ZSX;
+			writer.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			Dictionary<string, string> styleIds2 = wordDocument.c_ZSX;
 			if (styleIds.ContainsValue(text))
 			{
 				foreach (string key2 in styleIds2.Keys)
 				{
 					if (styleIds[key2] == text)
 					{
-						c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", key2);
+						writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", key2);
 						break;
 					}
 				}
@@ -528,42 +528,42 @@ internal partial class c_VXA
 				{
 					text = "TableNormal";
 				}
-				c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", text.Replace(" ", string.Empty));
+				writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", text.Replace(" ", string.Empty));
 			}
-			c_FGR.WriteEndElement();
+			writer.WriteEndElement();
 		}
 		if (!string.IsNullOrEmpty(style.LinkedStyleName))
 		{
-			c_FGR.WriteStartElement("link", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteStartElement("link", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// The link value only has its spaces removed. It is not looked up in c_ZSX.
-			c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.LinkedStyleName.Replace(" ", string.Empty));
-			c_FGR.WriteEndElement();
+			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.LinkedStyleName.Replace(" ", string.Empty));
+			writer.WriteEndElement();
 		}
 		if (style.c_W3W)
 		{
-			c_FGR.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteEndElement();
+			writer.WriteStartElement("semiHidden", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteEndElement();
 		}
 		if (style.c_X3W)
 		{
-			c_FGR.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteEndElement();
+			writer.WriteStartElement("unhideWhenUsed", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteEndElement();
 		}
 		if (style.c_V3W)
 		{
-			c_FGR.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			c_FGR.WriteEndElement();
+			writer.WriteStartElement("qFormat", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteEndElement();
 		}
 		if (style is ParagraphStyle)
 		{
 			ParagraphStyle paragraphStyle = style as ParagraphStyle;
-			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			// The style's numbering is written by WriteParagraphProperties at its place among the properties
 			// (WriteStyleNumbering).
 			numberingStyle = paragraphStyle;
 			WriteParagraphProperties(paragraphStyle.ParagraphFormat, null);
 			numberingStyle = null;
-			c_FGR.WriteEndElement();
+			writer.WriteEndElement();
 			// Character properties follow pPr, in keeping with the rPr-after-pPr order inside a
 			// style.
 			WriteRunProperties(style.CharacterFormat);
@@ -576,7 +576,7 @@ internal partial class c_VXA
 		{
 			WriteRunProperties(style.CharacterFormat);
 		}
-		c_FGR.WriteEndElement();
+		writer.WriteEndElement();
 	}
 
 	/// <summary>
@@ -615,9 +615,9 @@ internal partial class c_VXA
 		// entries in ConditionalStyles are always written, in the order the collection gives them.
 		if (!tableStyle.c_VCY.IsDefault)
 		{
-			c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+			writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			WriteParagraphProperties(tableStyle.c_VCY, null);
-			c_FGR.WriteEndElement();
+			writer.WriteEndElement();
 		}
 		if (!tableStyle.CharacterFormat.IsDefault)
 		{

@@ -22,13 +22,13 @@ namespace ComponentPro.Word
         private const string c_D8Z = "xmlns";
 
         /// <summary>The writer of the part being made; StartPart opens it on the part's stream.</summary>
-        private XmlWriter c_FGR;
+        private XmlWriter writer;
 
         /// <summary>The document written.</summary>
-        private WordDocument c_E7Q;
+        private WordDocument wordDocument;
 
         /// <summary>Set while the styles part is written (WriteStyles).</summary>
-        private bool c_U7Z;
+        private bool writingStyles;
 
         /// <summary>
         /// The id the next note reference takes (c_PB0). Footnotes and endnotes share it; 0 and 1 are the separator
@@ -36,9 +36,9 @@ namespace ComponentPro.Word
         /// </summary>
         private int c_KLY = 2;
 
-        /// <summary>The document has footnotes (c_GMY) or endnotes (c_HMY): their parts are written.</summary>
-        private bool c_GMY;
-        private bool c_HMY;
+        /// <summary>The document has footnotes (hasFootnotes) or endnotes (hasEndnotes): their parts are written.</summary>
+        private bool hasFootnotes;
+        private bool hasEndnotes;
 
         /// <summary>
         /// The section being written has footnotes (c_N7Z) or endnotes (c_O7Z), so its section properties take
@@ -76,7 +76,7 @@ namespace ComponentPro.Word
 
         internal c_VXA(WordDocument document)
         {
-            c_E7Q = document;
+            wordDocument = document;
         }
 
         private Dictionary<int, Footnote> c_LSW
@@ -100,17 +100,17 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Opens c_FGR on a part's stream. The declaration is written as a processing instruction so that it carries
+        /// Opens writer on a part's stream. The declaration is written as a processing instruction so that it carries
         /// standalone="yes".
         /// </summary>
         private void StartPart(Stream stream)
         {
-            c_FGR = new XmlTextWriter(stream, Encoding.UTF8);
-            c_FGR.WriteProcessingInstruction("xml", "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
+            writer = new XmlTextWriter(stream, Encoding.UTF8);
+            writer.WriteProcessingInstruction("xml", "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
         }
 
         /// <summary>A measure (twips, fiftieths of a percent) rounded to a whole number, in the invariant culture.</summary>
-        private string c_LPC(float value)
+        private string ToMeasureString(float value)
         {
             return ((int)Math.Round(value)).ToString(CultureInfo.InvariantCulture);
         }
@@ -118,10 +118,10 @@ namespace ComponentPro.Word
         /// <summary>Opens a revision mark (ins, del, ...) with its id and author; the caller closes it.</summary>
         private void c_UC0(string elementName)
         {
-            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
-            c_FGR.WriteAttributeString("id", WordprocessingNamespace, (revisionId++).ToString(CultureInfo.InvariantCulture));
-            string author = c_E7Q.BuiltinDocumentProperties != null ? c_E7Q.BuiltinDocumentProperties.Author : string.Empty;
-            c_FGR.WriteAttributeString("author", WordprocessingNamespace, author ?? string.Empty);
+            writer.WriteStartElement(elementName, WordprocessingNamespace);
+            writer.WriteAttributeString("id", WordprocessingNamespace, (revisionId++).ToString(CultureInfo.InvariantCulture));
+            string author = wordDocument.BuiltinDocumentProperties != null ? wordDocument.BuiltinDocumentProperties.Author : string.Empty;
+            writer.WriteAttributeString("author", WordprocessingNamespace, author ?? string.Empty);
         }
 
         /// <summary>True when the document has its own normal table style, so the fallback one is not written.</summary>
@@ -129,7 +129,7 @@ namespace ComponentPro.Word
         {
             foreach (string name in new string[] { "Normal Table", "Table Normal", "NormalTable", "TableNormal" })
             {
-                if (c_E7Q.Styles.FindByName(name) != null)
+                if (wordDocument.Styles.FindByName(name) != null)
                     return true;
             }
             return false;
@@ -154,12 +154,12 @@ namespace ComponentPro.Word
         /// <summary>Writes numPr; -1 leaves out the level (ilvl) or the list (numId).</summary>
         private void c_Y7W(int listId, int level)
         {
-            c_FGR.WriteStartElement("numPr", WordprocessingNamespace);
+            writer.WriteStartElement("numPr", WordprocessingNamespace);
             if (level != -1)
                 WriteValueElement("ilvl", level.ToString(CultureInfo.InvariantCulture));
             if (listId != -1)
                 WriteValueElement("numId", listId.ToString(CultureInfo.InvariantCulture));
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -172,26 +172,26 @@ namespace ComponentPro.Word
         {
             if (format == null)
                 return;
-            c_FGR.WriteStartElement("rPr", WordprocessingNamespace);
+            writer.WriteStartElement("rPr", WordprocessingNamespace);
             if (!string.IsNullOrEmpty(format.CharStyleName))
                 WriteValueElement("rStyle", GetStyleId(format.CharStyleName));
             if (format.IsSet(2) || format.IsSet(68) || format.IsSet(69) || format.IsSet(61))
             {
                 // The ASCII and complex-script fonts fall back on the run's font; the East Asian one is written
                 // only when set.
-                c_FGR.WriteStartElement("rFonts", WordprocessingNamespace);
+                writer.WriteStartElement("rFonts", WordprocessingNamespace);
                 string ascii = format.IsSet(68) ? format.FontNameAscii : format.FontName;
                 if (!string.IsNullOrEmpty(ascii))
                 {
-                    c_FGR.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
-                    c_FGR.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
+                    writer.WriteAttributeString("ascii", WordprocessingNamespace, ascii);
+                    writer.WriteAttributeString("hAnsi", WordprocessingNamespace, ascii);
                 }
                 if (format.IsSet(69) && !string.IsNullOrEmpty(format.FontNameFarEast))
-                    c_FGR.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
+                    writer.WriteAttributeString("eastAsia", WordprocessingNamespace, format.FontNameFarEast);
                 string complex = format.IsSet(61) ? format.FontNameBidi : format.FontName;
                 if (!string.IsNullOrEmpty(complex))
-                    c_FGR.WriteAttributeString("cs", WordprocessingNamespace, complex);
-                c_FGR.WriteEndElement();
+                    writer.WriteAttributeString("cs", WordprocessingNamespace, complex);
+                writer.WriteEndElement();
             }
             WriteSetToggle(format, 4, "b", format.Bold);
             WriteSetToggle(format, 59, "bCs", format.BoldBidi);
@@ -205,22 +205,22 @@ namespace ComponentPro.Word
             if (format.IsSet(1))
                 WriteValueElement("color", format.TextColor.IsEmpty ? "auto" : ColorHandler.ConvertFromColor(format.TextColor));
             if (format.IsSet(18))
-                WriteValueElement("spacing", c_LPC(format.CharacterSpacing * 20));
+                WriteValueElement("spacing", ToMeasureString(format.CharacterSpacing * 20));
             if (format.IsSet(11))
-                WriteValueElement("position", c_LPC(format.Position * 2));
+                WriteValueElement("position", ToMeasureString(format.Position * 2));
             if (format.IsSet(3))
-                WriteValueElement("sz", c_LPC(format.FontSize * 2));
+                WriteValueElement("sz", ToMeasureString(format.FontSize * 2));
             if (format.IsSet(62))
-                WriteValueElement("szCs", c_LPC(format.FontSizeBidi * 2));
+                WriteValueElement("szCs", ToMeasureString(format.FontSizeBidi * 2));
             if (format.IsSet(7))
                 WriteValueElement("u", UnderlineText(format.UnderlineStyle));
             if (format.IsSet(9) && !format.TextBackgroundColor.IsEmpty)
             {
-                c_FGR.WriteStartElement("shd", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("val", WordprocessingNamespace, "clear");
-                c_FGR.WriteAttributeString("color", WordprocessingNamespace, "auto");
-                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, ColorHandler.ConvertFromColor(format.TextBackgroundColor));
-                c_FGR.WriteEndElement();
+                writer.WriteStartElement("shd", WordprocessingNamespace);
+                writer.WriteAttributeString("val", WordprocessingNamespace, "clear");
+                writer.WriteAttributeString("color", WordprocessingNamespace, "auto");
+                writer.WriteAttributeString("fill", WordprocessingNamespace, ColorHandler.ConvertFromColor(format.TextBackgroundColor));
+                writer.WriteEndElement();
             }
             if (format.IsSet(10))
             {
@@ -231,7 +231,7 @@ namespace ComponentPro.Word
                     default: WriteValueElement("vertAlign", "baseline"); break;
                 }
             }
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -259,19 +259,19 @@ namespace ComponentPro.Word
             bool line = format.IsSet(ParagraphFormat.c_EEZ) && format.LineSpacing > 0;
             if (before || after || line)
             {
-                c_FGR.WriteStartElement("spacing", WordprocessingNamespace);
+                writer.WriteStartElement("spacing", WordprocessingNamespace);
                 if (before)
-                    c_FGR.WriteAttributeString("before", WordprocessingNamespace, c_LPC(format.BeforeSpacing * 20));
+                    writer.WriteAttributeString("before", WordprocessingNamespace, ToMeasureString(format.BeforeSpacing * 20));
                 if (after)
-                    c_FGR.WriteAttributeString("after", WordprocessingNamespace, c_LPC(format.AfterSpacing * 20));
+                    writer.WriteAttributeString("after", WordprocessingNamespace, ToMeasureString(format.AfterSpacing * 20));
                 if (line)
                 {
                     // A multiple counts points of a 12-point line: 12 is single spacing, 240 in the markup.
-                    c_FGR.WriteAttributeString("line", WordprocessingNamespace, c_LPC(format.LineSpacing * 20));
-                    c_FGR.WriteAttributeString("lineRule", WordprocessingNamespace,
+                    writer.WriteAttributeString("line", WordprocessingNamespace, ToMeasureString(format.LineSpacing * 20));
+                    writer.WriteAttributeString("lineRule", WordprocessingNamespace,
                         format.LineSpacingRule == LineSpacingRule.Multiple ? "auto" : format.LineSpacingRule == LineSpacingRule.Exactly ? "exact" : "atLeast");
                 }
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
 
             bool left = format.IsSet(ParagraphFormat.c_UBZ);
@@ -279,16 +279,16 @@ namespace ComponentPro.Word
             bool first = format.IsSet(ParagraphFormat.c_ZDZ);
             if (left || right || first)
             {
-                c_FGR.WriteStartElement("ind", WordprocessingNamespace);
+                writer.WriteStartElement("ind", WordprocessingNamespace);
                 if (left)
-                    c_FGR.WriteAttributeString("left", WordprocessingNamespace, c_LPC(format.LeftIndent * 20));
+                    writer.WriteAttributeString("left", WordprocessingNamespace, ToMeasureString(format.LeftIndent * 20));
                 if (right)
-                    c_FGR.WriteAttributeString("right", WordprocessingNamespace, c_LPC(format.RightIndent * 20));
+                    writer.WriteAttributeString("right", WordprocessingNamespace, ToMeasureString(format.RightIndent * 20));
                 if (first && format.FirstLineIndent >= 0)
-                    c_FGR.WriteAttributeString("firstLine", WordprocessingNamespace, c_LPC(format.FirstLineIndent * 20));
+                    writer.WriteAttributeString("firstLine", WordprocessingNamespace, ToMeasureString(format.FirstLineIndent * 20));
                 else if (first)
-                    c_FGR.WriteAttributeString("hanging", WordprocessingNamespace, c_LPC(-format.FirstLineIndent * 20));
-                c_FGR.WriteEndElement();
+                    writer.WriteAttributeString("hanging", WordprocessingNamespace, ToMeasureString(-format.FirstLineIndent * 20));
+                writer.WriteEndElement();
             }
 
             if (format.IsSet(ParagraphFormat.c_WDZ))
@@ -321,13 +321,13 @@ namespace ComponentPro.Word
             if (paragraph.ParagraphFormat.PageBreakAfter)
                 c_HC0(paragraph);
 
-            c_FGR.WriteStartElement("p", WordprocessingNamespace);
-            c_FGR.WriteStartElement("pPr", WordprocessingNamespace);
+            writer.WriteStartElement("p", WordprocessingNamespace);
+            writer.WriteStartElement("pPr", WordprocessingNamespace);
             if (!string.IsNullOrEmpty(paragraph.StyleName))
                 WriteValueElement("pStyle", GetStyleId(paragraph.StyleName));
             WriteParagraphProperties(paragraph.ParagraphFormat, paragraph);
             WriteRunProperties(paragraph.ParagraphBreakFormat);
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
 
             foreach (ParagraphItem paragraphItem in paragraph.Items)
             {
@@ -338,37 +338,37 @@ namespace ComponentPro.Word
                 else if (paragraphItem is TextRange)
                 {
                     TextRange textRange = paragraphItem as TextRange;
-                    c_FGR.WriteStartElement("r", WordprocessingNamespace);
+                    writer.WriteStartElement("r", WordprocessingNamespace);
                     WriteRunProperties(textRange.CharacterFormat);
                     string[] parts = (textRange.Text ?? string.Empty).Split('\t');
                     for (int i = 0; i < parts.Length; i++)
                     {
                         if (i > 0)
                         {
-                            c_FGR.WriteStartElement("tab", WordprocessingNamespace);
-                            c_FGR.WriteEndElement();
+                            writer.WriteStartElement("tab", WordprocessingNamespace);
+                            writer.WriteEndElement();
                         }
                         if (parts[i].Length > 0)
                         {
-                            c_FGR.WriteStartElement("t", WordprocessingNamespace);
-                            c_FGR.WriteAttributeString("xml", "space", null, "preserve");
-                            c_FGR.WriteString(parts[i]);
-                            c_FGR.WriteEndElement();
+                            writer.WriteStartElement("t", WordprocessingNamespace);
+                            writer.WriteAttributeString("xml", "space", null, "preserve");
+                            writer.WriteString(parts[i]);
+                            writer.WriteEndElement();
                         }
                     }
-                    c_FGR.WriteEndElement();
+                    writer.WriteEndElement();
                 }
                 else if (paragraphItem is Symbol)
                 {
                     // The character as "F0" and its code in upper-case hex: 0x2A is "F02A".
                     Symbol symbol = paragraphItem as Symbol;
-                    c_FGR.WriteStartElement("r", WordprocessingNamespace);
+                    writer.WriteStartElement("r", WordprocessingNamespace);
                     WriteRunProperties(symbol.CharacterFormat);
-                    c_FGR.WriteStartElement("sym", WordprocessingNamespace);
-                    c_FGR.WriteAttributeString("font", WordprocessingNamespace, symbol.FontName);
-                    c_FGR.WriteAttributeString("char", WordprocessingNamespace, "F0" + Convert.ToString(symbol.CharacterCode, 16).ToUpper());
-                    c_FGR.WriteEndElement();
-                    c_FGR.WriteEndElement();
+                    writer.WriteStartElement("sym", WordprocessingNamespace);
+                    writer.WriteAttributeString("font", WordprocessingNamespace, symbol.FontName);
+                    writer.WriteAttributeString("char", WordprocessingNamespace, "F0" + Convert.ToString(symbol.CharacterCode, 16).ToUpper());
+                    writer.WriteEndElement();
+                    writer.WriteEndElement();
                 }
                 else if (paragraphItem is BookmarkStart || paragraphItem is BookmarkEnd)
                 {
@@ -380,30 +380,30 @@ namespace ComponentPro.Word
                         id = bookmarkIds.Count;
                         bookmarkIds.Add(name, id);
                     }
-                    c_FGR.WriteStartElement(start ? "bookmarkStart" : "bookmarkEnd", WordprocessingNamespace);
-                    c_FGR.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
+                    writer.WriteStartElement(start ? "bookmarkStart" : "bookmarkEnd", WordprocessingNamespace);
+                    writer.WriteAttributeString("id", WordprocessingNamespace, id.ToString(CultureInfo.InvariantCulture));
                     if (start)
-                        c_FGR.WriteAttributeString("name", WordprocessingNamespace, name);
-                    c_FGR.WriteEndElement();
+                        writer.WriteAttributeString("name", WordprocessingNamespace, name);
+                    writer.WriteEndElement();
                 }
                 else if (paragraphItem is Break)
                 {
-                    c_FGR.WriteStartElement("r", WordprocessingNamespace);
-                    c_FGR.WriteStartElement("br", WordprocessingNamespace);
+                    writer.WriteStartElement("r", WordprocessingNamespace);
+                    writer.WriteStartElement("br", WordprocessingNamespace);
                     switch ((paragraphItem as Break).BreakType)
                     {
                         case BreakType.PageBreak:
-                            c_FGR.WriteAttributeString("type", WordprocessingNamespace, "page");
+                            writer.WriteAttributeString("type", WordprocessingNamespace, "page");
                             break;
                         case BreakType.ColumnBreak:
-                            c_FGR.WriteAttributeString("type", WordprocessingNamespace, "column");
+                            writer.WriteAttributeString("type", WordprocessingNamespace, "column");
                             break;
                     }
-                    c_FGR.WriteEndElement();
-                    c_FGR.WriteEndElement();
+                    writer.WriteEndElement();
+                    writer.WriteEndElement();
                 }
             }
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -466,8 +466,8 @@ namespace ComponentPro.Word
                     c_GD0(format.Positioning);
                 if (format.Bidi)
                 {
-                    c_FGR.WriteStartElement("bidiVisual", WordprocessingNamespace);
-                    c_FGR.WriteEndElement();
+                    writer.WriteStartElement("bidiVisual", WordprocessingNamespace);
+                    writer.WriteEndElement();
                 }
                 c_MC0(table);
             }
@@ -482,15 +482,15 @@ namespace ComponentPro.Word
                 WritePadding("tblCellSpacing", format.CellSpacing);
             if (format.LeftIndent != 0)
                 WritePadding("tblInd", format.LeftIndent);
-            c_FGR.WriteStartElement("tblBorders", WordprocessingNamespace);
+            writer.WriteStartElement("tblBorders", WordprocessingNamespace);
             WriteBorders(format.Borders, true);
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
             WriteShading(format.BackColor, Color.Empty, format.TextureStyle);
             if (!format.Paddings.IsPaddingEmpty)
             {
-                c_FGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
+                writer.WriteStartElement("tblCellMar", WordprocessingNamespace);
                 WritePaddings(format.Paddings);
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
         }
 
@@ -506,14 +506,14 @@ namespace ComponentPro.Word
                 positions = GetCellEdges(table);
                 positions.Insert(0, 0f);
             }
-            c_FGR.WriteStartElement("tblGrid", WordprocessingNamespace);
+            writer.WriteStartElement("tblGrid", WordprocessingNamespace);
             for (int i = 1; i < positions.Count; i++)
             {
-                c_FGR.WriteStartElement("gridCol", WordprocessingNamespace);
-                c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(positions[i] - positions[i - 1]));
-                c_FGR.WriteEndElement();
+                writer.WriteStartElement("gridCol", WordprocessingNamespace);
+                writer.WriteAttributeString("w", WordprocessingNamespace, ToMeasureString(positions[i] - positions[i - 1]));
+                writer.WriteEndElement();
             }
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -525,7 +525,7 @@ namespace ComponentPro.Word
             Table table = row.c_MOW;
             if (string.IsNullOrEmpty(table.StyleName))
                 return;
-            c_A1A style = c_E7Q.Styles.FindByName(table.StyleName) as c_A1A;
+            c_A1A style = wordDocument.Styles.FindByName(table.StyleName) as c_A1A;
             if (style == null || style.ConditionalStyles.Count == 0)
                 return;
             int rowIndex = row.GetRowIndex();
@@ -545,13 +545,13 @@ namespace ComponentPro.Word
             if (!firstRow && !lastRow && !oddBand && !evenBand)
                 return;
             string f = firstRow ? "1" : "0", l = lastRow ? "1" : "0", o = oddBand ? "1" : "0", e = evenBand ? "1" : "0";
-            c_FGR.WriteStartElement("cnfStyle", WordprocessingNamespace);
-            c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace, f + l + "0000" + o + e + "0000");
-            c_FGR.WriteAttributeString("w", "firstRow", WordprocessingNamespace, f);
-            c_FGR.WriteAttributeString("w", "lastRow", WordprocessingNamespace, l);
-            c_FGR.WriteAttributeString("w", "oddHBand", WordprocessingNamespace, o);
-            c_FGR.WriteAttributeString("w", "evenHBand", WordprocessingNamespace, e);
-            c_FGR.WriteEndElement();
+            writer.WriteStartElement("cnfStyle", WordprocessingNamespace);
+            writer.WriteAttributeString("w", "val", WordprocessingNamespace, f + l + "0000" + o + e + "0000");
+            writer.WriteAttributeString("w", "firstRow", WordprocessingNamespace, f);
+            writer.WriteAttributeString("w", "lastRow", WordprocessingNamespace, l);
+            writer.WriteAttributeString("w", "oddHBand", WordprocessingNamespace, o);
+            writer.WriteAttributeString("w", "evenHBand", WordprocessingNamespace, e);
+            writer.WriteEndElement();
         }
 
         /// <summary>Copies the row properties kept as read (unknown trPr elements) into trPr as they are.</summary>
@@ -562,7 +562,7 @@ namespace ComponentPro.Word
                 stream.Position = 0;
                 XmlReader reader = XmlReader.Create(stream);
                 reader.MoveToContent();
-                c_FGR.WriteNode(reader, false);
+                writer.WriteNode(reader, false);
             }
         }
 
@@ -573,7 +573,7 @@ namespace ComponentPro.Word
         private void c_XC0(CellFormat format)
         {
             TableCell cell = format.c_XMW as TableCell;
-            c_FGR.WriteStartElement("tcPr", WordprocessingNamespace);
+            writer.WriteStartElement("tcPr", WordprocessingNamespace);
             if (cell != null)
             {
                 WritePadding("tcW", cell.Width);
@@ -587,20 +587,20 @@ namespace ComponentPro.Word
             }
             WriteMerge("hMerge", format.HorizontalMerge);
             WriteMerge("vMerge", format.VerticalMerge);
-            c_FGR.WriteStartElement("tcBorders", WordprocessingNamespace);
+            writer.WriteStartElement("tcBorders", WordprocessingNamespace);
             WriteBorders(format.Borders, false);
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
             WriteShading(format.BackColor, format.ForeColor, format.TextureStyle);
             if (!format.TextWrap)
             {
-                c_FGR.WriteStartElement("noWrap", WordprocessingNamespace);
-                c_FGR.WriteEndElement();
+                writer.WriteStartElement("noWrap", WordprocessingNamespace);
+                writer.WriteEndElement();
             }
             if (!format.SamePaddingsAsTable)
             {
-                c_FGR.WriteStartElement("tcMar", WordprocessingNamespace);
+                writer.WriteStartElement("tcMar", WordprocessingNamespace);
                 WritePaddings(format.Paddings);
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
             switch (format.TextDirection)
             {
@@ -609,13 +609,13 @@ namespace ComponentPro.Word
             }
             WriteToggle("tcFitText", format.FitText);
             WriteVerticalAlignment(format.VerticalAlignment);
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>A table style's table properties (tblPr): band sizes, alignment, spacing, indent, borders, shading, margins.</summary>
         private void WriteTableStyleTableProperties(TableStyleTableFormat format)
         {
-            c_FGR.WriteStartElement("tblPr", WordprocessingNamespace);
+            writer.WriteStartElement("tblPr", WordprocessingNamespace);
             if (format.IsSet(5))
                 WriteValueElement("tblStyleRowBandSize", format.c_BDY.ToString(CultureInfo.InvariantCulture));
             if (format.IsSet(4))
@@ -628,25 +628,25 @@ namespace ComponentPro.Word
                 WritePadding("tblInd", format.c_FDY);
             if (format.IsSet(1) && !format.c_N4X.c_LVX)
             {
-                c_FGR.WriteStartElement("tblBorders", WordprocessingNamespace);
+                writer.WriteStartElement("tblBorders", WordprocessingNamespace);
                 WriteBorders(format.c_N4X, true);
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
             if (format.IsSet(10) || format.IsSet(11) || format.IsSet(12))
                 WriteShading(format.c_AAL, format.c_WUN, format.c_AWX);
             if (format.IsSet(3) && !format.c_GDY.c_LVX)
             {
-                c_FGR.WriteStartElement("tblCellMar", WordprocessingNamespace);
+                writer.WriteStartElement("tblCellMar", WordprocessingNamespace);
                 WritePaddings(format.c_GDY);
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>A table style's row properties (trPr): hidden, header, cannot split, cell spacing, alignment.</summary>
         private void WriteTableStyleRowProperties(TableStyleRowFormat format)
         {
-            c_FGR.WriteStartElement("trPr", WordprocessingNamespace);
+            writer.WriteStartElement("trPr", WordprocessingNamespace);
             WriteToggle("hidden", format.c_KDY);
             WriteToggle("tblHeader", format.c_MDY);
             WriteToggle("cantSplit", !format.c_LDY);
@@ -654,7 +654,7 @@ namespace ComponentPro.Word
                 WritePadding("tblCellSpacing", format.c_EDY);
             if (format.IsSet(5))
                 WriteValueElement("jc", format.c_PZW == RowAlignment.Right ? "right" : format.c_PZW == RowAlignment.Center ? "center" : "left");
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -669,36 +669,36 @@ namespace ComponentPro.Word
         // A table style's or one of its conditional formats' cell properties; only the latter take borders.
         private void WriteStyleCellProperties(TableStyleCellFormat format, bool borders)
         {
-            c_FGR.WriteStartElement("tcPr", WordprocessingNamespace);
+            writer.WriteStartElement("tcPr", WordprocessingNamespace);
             if (borders && format.IsSet(1) && !format.c_N4X.c_LVX)
             {
-                c_FGR.WriteStartElement("tcBorders", WordprocessingNamespace);
+                writer.WriteStartElement("tcBorders", WordprocessingNamespace);
                 WriteBorders(format.c_N4X, false);
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
             if (format.IsSet(6) || format.IsSet(7) || format.IsSet(8))
                 WriteShading(format.c_AAL, format.c_WUN, format.c_AWX);
             WriteToggle("noWrap", !format.c_NDY);
             if (format.IsSet(3) && !format.c_GDY.c_LVX)
             {
-                c_FGR.WriteStartElement("tcMar", WordprocessingNamespace);
+                writer.WriteStartElement("tcMar", WordprocessingNamespace);
                 WritePaddings(format.c_GDY);
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
             WriteVerticalAlignment(format.c_QZW);
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>One conditional format of a table style (tblStylePr): the part it formats and its properties.</summary>
         private void c_JE0(TableStyleOverrideType type, ConditionalTableStyle conditionalStyle)
         {
-            c_FGR.WriteStartElement("w", "tblStylePr", WordprocessingNamespace);
-            c_FGR.WriteAttributeString("type", WordprocessingNamespace, ConditionText(type));
+            writer.WriteStartElement("w", "tblStylePr", WordprocessingNamespace);
+            writer.WriteAttributeString("type", WordprocessingNamespace, ConditionText(type));
             if (!conditionalStyle.c_VCY.c_LVX)
             {
-                c_FGR.WriteStartElement("pPr", WordprocessingNamespace);
+                writer.WriteStartElement("pPr", WordprocessingNamespace);
                 WriteParagraphProperties(conditionalStyle.c_VCY, null);
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
             if (!conditionalStyle.CharacterFormat.c_LVX)
                 WriteRunProperties(conditionalStyle.CharacterFormat);
@@ -708,7 +708,7 @@ namespace ComponentPro.Word
                 WriteTableStyleRowProperties(conditionalStyle.c_OCY);
             if (!conditionalStyle.c_QCY.c_LVX)
                 WriteStyleCellProperties(conditionalStyle.c_QCY, true);
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         // ST_TblStyleOverrideType of a table part; an unknown one gives an empty type.
@@ -736,7 +736,7 @@ namespace ComponentPro.Word
         // without spaces.
         private string GetStyleId(string name)
         {
-            foreach (KeyValuePair<string, string> pair in c_E7Q.c_ZSX)
+            foreach (KeyValuePair<string, string> pair in wordDocument.c_ZSX)
             {
                 if (pair.Value == name)
                     return pair.Key;
@@ -748,8 +748,8 @@ namespace ComponentPro.Word
         {
             if (on)
             {
-                c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
-                c_FGR.WriteEndElement();
+                writer.WriteStartElement(elementName, WordprocessingNamespace);
+                writer.WriteEndElement();
             }
         }
 
@@ -758,22 +758,22 @@ namespace ComponentPro.Word
         {
             if (!format.IsSet(key))
                 return;
-            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
+            writer.WriteStartElement(elementName, WordprocessingNamespace);
             if (!on)
-                c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace, "0");
-            c_FGR.WriteEndElement();
+                writer.WriteAttributeString("w", "val", WordprocessingNamespace, "0");
+            writer.WriteEndElement();
         }
 
         private void WriteMerge(string elementName, CellMerge merge)
         {
             if (merge == CellMerge.None)
                 return;
-            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
+            writer.WriteStartElement(elementName, WordprocessingNamespace);
             if (merge == CellMerge.Start)
-                c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace, "restart");
+                writer.WriteAttributeString("w", "val", WordprocessingNamespace, "restart");
             else if (merge == CellMerge.Continue)
-                c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace, "continue");
-            c_FGR.WriteEndElement();
+                writer.WriteAttributeString("w", "val", WordprocessingNamespace, "continue");
+            writer.WriteEndElement();
         }
 
         private void WriteVerticalAlignment(VerticalAlignment alignment)
@@ -807,12 +807,12 @@ namespace ComponentPro.Word
         {
             if (border == null || !border.IsBorderDefined)
                 return;
-            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
-            c_FGR.WriteAttributeString("val", WordprocessingNamespace, BorderText(border.BorderType));
-            c_FGR.WriteAttributeString("sz", WordprocessingNamespace, c_LPC(border.LineWidth * 8));
-            c_FGR.WriteAttributeString("space", WordprocessingNamespace, c_LPC(border.Space));
-            c_FGR.WriteAttributeString("color", WordprocessingNamespace, border.Color.IsEmpty ? "auto" : ColorHandler.ConvertFromColor(border.Color));
-            c_FGR.WriteEndElement();
+            writer.WriteStartElement(elementName, WordprocessingNamespace);
+            writer.WriteAttributeString("val", WordprocessingNamespace, BorderText(border.BorderType));
+            writer.WriteAttributeString("sz", WordprocessingNamespace, ToMeasureString(border.LineWidth * 8));
+            writer.WriteAttributeString("space", WordprocessingNamespace, ToMeasureString(border.Space));
+            writer.WriteAttributeString("color", WordprocessingNamespace, border.Color.IsEmpty ? "auto" : ColorHandler.ConvertFromColor(border.Color));
+            writer.WriteEndElement();
         }
 
         // ST_Border of the common line styles; others are written as a single line.
@@ -848,10 +848,10 @@ namespace ComponentPro.Word
         // An element with a length in twips (w, type dxa): a cell margin, and as well a cell spacing, an indent, a width.
         private void WritePadding(string elementName, float points)
         {
-            c_FGR.WriteStartElement(elementName, WordprocessingNamespace);
-            c_FGR.WriteAttributeString("w", WordprocessingNamespace, c_LPC(points * 20));
-            c_FGR.WriteAttributeString("type", WordprocessingNamespace, "dxa");
-            c_FGR.WriteEndElement();
+            writer.WriteStartElement(elementName, WordprocessingNamespace);
+            writer.WriteAttributeString("w", WordprocessingNamespace, ToMeasureString(points * 20));
+            writer.WriteAttributeString("type", WordprocessingNamespace, "dxa");
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -862,14 +862,14 @@ namespace ComponentPro.Word
         {
             if (fill.IsEmpty && color.IsEmpty && texture == TextureStyle.TextureNone)
                 return;
-            c_FGR.WriteStartElement("shd", WordprocessingNamespace);
-            c_FGR.WriteAttributeString("w", "val", WordprocessingNamespace,
+            writer.WriteStartElement("shd", WordprocessingNamespace);
+            writer.WriteAttributeString("w", "val", WordprocessingNamespace,
                 texture == TextureStyle.TextureNone ? "clear" : texture == TextureStyle.TextureSolid ? "solid" : "pct50");
             if (!color.IsEmpty)
-                c_FGR.WriteAttributeString("color", WordprocessingNamespace, color.Name == "ffffff" ? "auto" : ColorHandler.ConvertFromColor(color));
+                writer.WriteAttributeString("color", WordprocessingNamespace, color.Name == "ffffff" ? "auto" : ColorHandler.ConvertFromColor(color));
             if (!fill.IsEmpty)
-                c_FGR.WriteAttributeString("fill", WordprocessingNamespace, fill.Name == "ffffff" ? "auto" : ColorHandler.ConvertFromColor(fill));
-            c_FGR.WriteEndElement();
+                writer.WriteAttributeString("fill", WordprocessingNamespace, fill.Name == "ffffff" ? "auto" : ColorHandler.ConvertFromColor(fill));
+            writer.WriteEndElement();
         }
 
         // ST_Underline's name for the style.

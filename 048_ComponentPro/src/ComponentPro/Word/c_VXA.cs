@@ -58,9 +58,9 @@ namespace ComponentPro.Word
         /// </summary>
         private void WriteTable(Table table)
         {
-            c_FGR.WriteStartElement("tbl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("tbl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-            c_FGR.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("tblPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             if (table.Rows.Count != 0)
             {
@@ -79,17 +79,17 @@ namespace ComponentPro.Word
             {
                 for (int i = 0, count = table.c_LUX.c_TVY.Count; i < count; i++)
                 {
-                    table.c_LUX.c_TVY[i].WriteTo(c_FGR);
+                    table.c_LUX.c_TVY[i].WriteTo(writer);
                 }
             }
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
 
             WriteTableGrid(table);
 
             c_LC0(table.Rows);
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -98,23 +98,23 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_MC0(Table table)
         {
-            c_FGR.WriteStartElement("tblW", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("tblW", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             if (table.TableFormat.IsAutoResized && table.c_LUX.c_WYE.IsAutoResized)
             {
-                c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-                c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
+                writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+                writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "auto");
             }
             else if (table.TableFormat.c_TVX != 100)
             {
                 // Percent widths are stored in fiftieths of a percent. For example, 80 becomes
                 // 4000.
-                c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_LPC(table.TableFormat.c_TVX * 50));
-                c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "pct");
+                writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToMeasureString(table.TableFormat.c_TVX * 50));
+                writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "pct");
             }
             else
             {
-                c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+                writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
 
                 int width = 0;
 
@@ -142,10 +142,10 @@ namespace ComponentPro.Word
                     width = (int)Math.Round(table.Width * 20);
                 }
 
-                c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", width.ToString());
+                writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", width.ToString());
             }
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         private void c_LC0(TableRowCollection rows)
@@ -165,7 +165,7 @@ namespace ComponentPro.Word
 
         private void c_PC0(TableRow row, bool isInserted, bool isDeleted)
         {
-            c_FGR.WriteStartElement("tr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("tr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             // A tblPrEx is written for a row whose table is nested in a table or row, or when
             // c_SCX is set, so the row can carry its own table-level properties.
@@ -173,39 +173,39 @@ namespace ComponentPro.Word
                 (row.c_MOW.Owner.NodeType == NodeType.Table || row.c_MOW.Owner.NodeType == NodeType.TableRow)) ||
                 row.c_SCX)
             {
-                c_FGR.WriteStartElement("tblPrEx", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteStartElement("tblPrEx", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 c_KC0(row.RowFormat, null);
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
 
-            c_FGR.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("trPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             c_SC0(row);
 
             if (row.Height != 0)
             {
-                c_FGR.WriteStartElement("trHeight", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteStartElement("trHeight", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                 // Height is in points, times 20 for twips. For example, 12.5 pt becomes 250.
                 // Math.Abs means the sign never reaches the output, and heights of other types get
                 // no hRule.
-                c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_LPC(Math.Abs(row.Height) * 20));
+                writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ToMeasureString(Math.Abs(row.Height) * 20));
                 switch (row.HeightType)
                 {
                     case TableRowHeightType.AtLeast:
-                        c_FGR.WriteAttributeString("hRule", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "atLeast");
+                        writer.WriteAttributeString("hRule", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "atLeast");
                         break;
                     case TableRowHeightType.Exactly:
-                        c_FGR.WriteAttributeString("hRule", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "exact");
+                        writer.WriteAttributeString("hRule", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "exact");
                         break;
                 }
 
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
 
             if (row.IsHeader || row.RowFormat.TableProperties != null && row.RowFormat.TableProperties.c_YUY)
             {
-                c_FGR.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_FGR.WriteEndElement();
+                writer.WriteStartElement("tblHeader", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteEndElement();
             }
 
             WriteKeptRowProperties(row.RowFormat);
@@ -221,10 +221,10 @@ namespace ComponentPro.Word
 
                 if (widthBefore != 0)
                 {
-                    c_FGR.WriteStartElement("wBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
-                    c_FGR.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", widthBefore.ToString());
-                    c_FGR.WriteEndElement();
+                    writer.WriteStartElement("wBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "dxa");
+                    writer.WriteAttributeString("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", widthBefore.ToString());
+                    writer.WriteEndElement();
                 }
             }
 
@@ -234,17 +234,17 @@ namespace ComponentPro.Word
 
             if (gridBefore > 0)
             {
-                c_FGR.WriteStartElement("gridBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_FGR.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", gridBefore.ToString());
-                c_FGR.WriteEndElement();
+                writer.WriteStartElement("gridBefore", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", gridBefore.ToString());
+                writer.WriteEndElement();
             }
 
             // cantSplit is written only when property 106 is explicitly present on the row format
             // and the row must not break across pages.
             if (row.RowFormat.IsSet(106) && !row.RowFormat.IsBreakAcrossPages)
             {
-                c_FGR.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_FGR.WriteEndElement();
+                writer.WriteStartElement("cantSplit", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteEndElement();
             }
 
             if (row.RowFormat.IsSet(105))
@@ -253,61 +253,61 @@ namespace ComponentPro.Word
                 // "left", and left (the default) as "right". Center is unchanged.
                 if (row.RowFormat.Bidi)
                 {
-                    c_FGR.WriteStartElement("bidiVisual", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    c_FGR.WriteEndElement();
+                    writer.WriteStartElement("bidiVisual", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    writer.WriteEndElement();
 
-                    c_FGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    writer.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
                     RowAlignment alignment = row.RowFormat.HorizontalAlignment;
                     switch (alignment)
                     {
                         case RowAlignment.Right:
-                            c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
+                            writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
                             break;
                         case RowAlignment.Center:
-                            c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+                            writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
                             break;
                         default:
-                            c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
+                            writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
                             break;
                     }
-                    c_FGR.WriteEndElement();
+                    writer.WriteEndElement();
                 }
                 else
                 {
-                    c_FGR.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    writer.WriteStartElement("jc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     switch (row.RowFormat.HorizontalAlignment)
                     {
                         case RowAlignment.Right:
-                            c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
+                            writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "right");
                             break;
                         case RowAlignment.Center:
-                            c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
+                            writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "center");
                             break;
                         default:
-                            c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
+                            writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "left");
                             break;
                     }
-                    c_FGR.WriteEndElement();
+                    writer.WriteEndElement();
                 }
             }
 
             if (row.c_Z2W)
             {
                 c_UC0("ins");
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
 
             if (row.c_Y2W)
             {
                 c_UC0("del");
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
             }
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
 
             c_VC0(row.Cells);
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         private void c_VC0(CellCollection cells)
@@ -325,7 +325,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_WC0(TableCell cell)
         {
-            c_FGR.WriteStartElement("tc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("tc", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             c_XC0(cell.CellFormat);
 
@@ -358,23 +358,23 @@ namespace ComponentPro.Word
 
                 if (cell.ItemCollection.LastItem.NodeType == NodeType.Table)
                 {
-                    c_FGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                    c_FGR.WriteEndElement();
+                    writer.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    writer.WriteEndElement();
                 }
             }
             else
             {
-                c_FGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_FGR.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_FGR.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-                c_FGR.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
-                c_FGR.WriteEndElement();
+                writer.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteStartElement("pPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteStartElement("pStyle", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteAttributeString("w", "val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "Normal");
+                writer.WriteEndElement();
                 WriteRunProperties(cell.c_QMW);
-                c_FGR.WriteEndElement();
-                c_FGR.WriteEndElement();
+                writer.WriteEndElement();
+                writer.WriteEndElement();
             }
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -633,41 +633,41 @@ namespace ComponentPro.Word
 
         private void c_GD0(TablePositioning positioning)
         {
-            c_FGR.WriteStartElement("tblpPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("tblpPr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             string value = null;
 
             if (positioning.HorizPosition != 0f)
             {
-                value = c_LPC(positioning.HorizPosition * 20);
-                c_FGR.WriteAttributeString("tblpX", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+                value = ToMeasureString(positioning.HorizPosition * 20);
+                writer.WriteAttributeString("tblpX", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
             }
 
             if (positioning.VertPosition != 0f)
             {
-                value = c_LPC(positioning.VertPosition * 20);
-                c_FGR.WriteAttributeString("tblpY", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+                value = ToMeasureString(positioning.VertPosition * 20);
+                writer.WriteAttributeString("tblpY", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
             }
 
             if (positioning.DistanceFromTop != 0f)
             {
-                value = c_LPC(positioning.DistanceFromTop * 20);
-                c_FGR.WriteAttributeString("topFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+                value = ToMeasureString(positioning.DistanceFromTop * 20);
+                writer.WriteAttributeString("topFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
             }
 
             if (positioning.DistanceFromBottom != 0f)
             {
-                value = c_LPC(positioning.DistanceFromBottom * 20);
-                c_FGR.WriteAttributeString("bottomFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+                value = ToMeasureString(positioning.DistanceFromBottom * 20);
+                writer.WriteAttributeString("bottomFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
             }
 
             // Left and right distances from text are always written, even when zero, unlike the
             // other offsets.
-            value = c_LPC(positioning.DistanceFromLeft * 20);
-            c_FGR.WriteAttributeString("leftFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+            value = ToMeasureString(positioning.DistanceFromLeft * 20);
+            writer.WriteAttributeString("leftFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
 
-            value = c_LPC(positioning.DistanceFromRight * 20);
-            c_FGR.WriteAttributeString("rightFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+            value = ToMeasureString(positioning.DistanceFromRight * 20);
+            writer.WriteAttributeString("rightFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
 
             c_HD0(positioning.VertRelationTo);
 
@@ -686,7 +686,7 @@ namespace ComponentPro.Word
                 c_MD0(positioning.VertPositionAbs);
             }
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         private void c_KD0(AbsoluteHorizontalPosition position)
@@ -709,7 +709,7 @@ namespace ComponentPro.Word
                     break;
             }
 
-            c_FGR.WriteAttributeString("tblpXSpec", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+            writer.WriteAttributeString("tblpXSpec", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
         }
 
         private void c_MD0(AbsoluteVerticalPosition position)
@@ -735,7 +735,7 @@ namespace ComponentPro.Word
                     break;
             }
 
-            c_FGR.WriteAttributeString("tblpYSpec", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+            writer.WriteAttributeString("tblpYSpec", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
         }
 
         private void c_HD0(RelativeVerticalPosition relation)
@@ -754,7 +754,7 @@ namespace ComponentPro.Word
                     break;
             }
 
-            c_FGR.WriteAttributeString("vertAnchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+            writer.WriteAttributeString("vertAnchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
         }
 
         private void c_JD0(RelativeHorizontalPosition relation)
@@ -773,7 +773,7 @@ namespace ComponentPro.Word
                     break;
             }
 
-            c_FGR.WriteAttributeString("horzAnchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
+            writer.WriteAttributeString("horzAnchor", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
         }
 
         /// <summary>
@@ -789,35 +789,35 @@ namespace ComponentPro.Word
 
             if (isEndnote)
             {
-                c_HMY = true;
+                hasEndnotes = true;
                 c_O7Z = true;
 
                 c_NSW.Add(c_KLY, footnote);
             }
             else
             {
-                c_GMY = true;
+                hasFootnotes = true;
                 c_N7Z = true;
 
                 c_LSW.Add(c_KLY, footnote);
             }
 
-            c_FGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             WriteRunProperties(footnote.MarkerCharacterFormat);
 
             string elementName = isEndnote ? "endnoteReference" : "footnoteReference";
 
-            c_FGR.WriteStartElement(elementName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement(elementName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
             string customMark = footnote.IsAutoNumbered ? "0" : "1";
 
-            c_FGR.WriteAttributeString("customMarkFollows", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", customMark);
+            writer.WriteAttributeString("customMarkFollows", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", customMark);
 
             // Add unique index to be used in parts files
-            c_FGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_KLY.ToString());
+            writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_KLY.ToString());
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
 
             // The id is advanced only after it has been written and recorded, so the reference and
             // the stored note carry the same number.
@@ -827,20 +827,20 @@ namespace ComponentPro.Word
             {
                 if (footnote.SymbolCode != 0)
                 {
-                    c_FGR.WriteStartElement("sym", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                    writer.WriteStartElement("sym", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     // The symbol is written as "F0" followed by the upper-case hex code. For
                     // example, code 0x2A becomes "F02A".
-                    c_FGR.WriteAttributeString("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
-                    c_FGR.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.c_BJX);
-                    c_FGR.WriteEndElement();
+                    writer.WriteAttributeString("char", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "F0" + Convert.ToString(footnote.SymbolCode, 16).ToUpper());
+                    writer.WriteAttributeString("font", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.c_BJX);
+                    writer.WriteEndElement();
                 }
                 else if (footnote.CustomMarker != string.Empty && footnote.CustomMarker != "(")
                 {
-                    c_FGR.WriteElementString("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.CustomMarker);
+                    writer.WriteElementString("t", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", footnote.CustomMarker);
                 }
             }
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -884,7 +884,7 @@ namespace ComponentPro.Word
 
                 c_OD0(rootName, itemName);
 
-                if (c_E7Q.FootnoteNodes.Count > 0 || c_E7Q.EndnoteNodes.Count > 0)
+                if (wordDocument.FootnoteNodes.Count > 0 || wordDocument.EndnoteNodes.Count > 0)
                 {
                     c_PD0(endnotes);
                 }
@@ -895,9 +895,9 @@ namespace ComponentPro.Word
                 }
             }
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
 
-            c_FGR.Flush();
+            writer.Flush();
 
             stream.Position = 0;
 
@@ -917,12 +917,12 @@ namespace ComponentPro.Word
 
             if (endnotes)
             {
-                for (i = 0, count = c_E7Q.EndnoteNodes.Count; i < count; i++)
+                for (i = 0, count = wordDocument.EndnoteNodes.Count; i < count; i++)
                 {
-                    node = c_E7Q.EndnoteNodes[i];
+                    node = wordDocument.EndnoteNodes[i];
                     idAttribute = node.Attributes["id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"];
                     idAttribute.Value = c_LMY[i].ToString();
-                    node.WriteTo(c_FGR);
+                    node.WriteTo(writer);
                 }
             }
             else
@@ -931,12 +931,12 @@ namespace ComponentPro.Word
                 XmlNode footnoteNode;
                 XmlAttribute footnoteId;
 
-                for (j = 0, footnoteCount = c_E7Q.FootnoteNodes.Count; j < footnoteCount; j++)
+                for (j = 0, footnoteCount = wordDocument.FootnoteNodes.Count; j < footnoteCount; j++)
                 {
-                    footnoteNode = c_E7Q.FootnoteNodes[j];
+                    footnoteNode = wordDocument.FootnoteNodes[j];
                     footnoteId = footnoteNode.Attributes["id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main"];
                     footnoteId.Value = c_NMY[j].ToString();
-                    footnoteNode.WriteTo(c_FGR);
+                    footnoteNode.WriteTo(writer);
                 }
             }
         }
@@ -947,39 +947,39 @@ namespace ComponentPro.Word
         /// </summary>
         private void c_OD0(string rootName, string itemName)
         {
-            c_FGR.WriteStartElement("w", rootName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteAttributeString(c_D8Z, "v", null, "urn:schemas-microsoft-com:vml");
-            c_FGR.WriteAttributeString(c_D8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
-            c_FGR.WriteAttributeString(c_D8Z, "o", null, "urn:schemas-microsoft-com:office:office");
-            c_FGR.WriteAttributeString(c_D8Z, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
-            c_FGR.WriteAttributeString(c_D8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
-            c_FGR.WriteAttributeString(c_D8Z, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
-            c_FGR.WriteAttributeString(c_D8Z, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
-            c_FGR.WriteAttributeString(c_D8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
-            c_FGR.WriteAttributeString(c_D8Z, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
-            c_FGR.WriteAttributeString(c_D8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
+            writer.WriteStartElement("w", rootName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteAttributeString(c_D8Z, "v", null, "urn:schemas-microsoft-com:vml");
+            writer.WriteAttributeString(c_D8Z, "w10", null, "urn:schemas-microsoft-com:office:word");
+            writer.WriteAttributeString(c_D8Z, "o", null, "urn:schemas-microsoft-com:office:office");
+            writer.WriteAttributeString(c_D8Z, "ve", null, "http://schemas.openxmlformats.org/markup-compatibility/2006");
+            writer.WriteAttributeString(c_D8Z, "r", null, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
+            writer.WriteAttributeString(c_D8Z, "m", null, "http://schemas.openxmlformats.org/officeDocument/2006/math");
+            writer.WriteAttributeString(c_D8Z, "wne", null, "http://schemas.microsoft.com/office/word/2006/wordml");
+            writer.WriteAttributeString(c_D8Z, "a", null, "http://schemas.openxmlformats.org/drawingml/2006/main");
+            writer.WriteAttributeString(c_D8Z, "pic", null, "http://schemas.openxmlformats.org/drawingml/2006/picture");
+            writer.WriteAttributeString(c_D8Z, "wp", null, "http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing");
 
-            c_FGR.WriteStartElement("w", itemName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "separator");
-            c_FGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
-            c_FGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteStartElement("separator", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteEndElement();
-            c_FGR.WriteEndElement();
-            c_FGR.WriteEndElement();
-            c_FGR.WriteEndElement();
+            writer.WriteStartElement("w", itemName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "separator");
+            writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "0");
+            writer.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("separator", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteEndElement();
+            writer.WriteEndElement();
+            writer.WriteEndElement();
+            writer.WriteEndElement();
 
-            c_FGR.WriteStartElement("w", itemName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "continuationSeparator");
-            c_FGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
-            c_FGR.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteStartElement("continuationSeparator", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-            c_FGR.WriteEndElement();
-            c_FGR.WriteEndElement();
-            c_FGR.WriteEndElement();
-            c_FGR.WriteEndElement();
+            writer.WriteStartElement("w", itemName, "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "continuationSeparator");
+            writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
+            writer.WriteStartElement("p", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteStartElement("continuationSeparator", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+            writer.WriteEndElement();
+            writer.WriteEndElement();
+            writer.WriteEndElement();
+            writer.WriteEndElement();
         }
 
         /// <summary>
@@ -989,21 +989,21 @@ namespace ComponentPro.Word
         {
             if (isEndnote)
             {
-                c_FGR.WriteStartElement("endnote", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteStartElement("endnote", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             }
             else
             {
-                c_FGR.WriteStartElement("footnote", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
+                writer.WriteStartElement("footnote", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             }
 
-            c_FGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", id.ToString());
+            writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", id.ToString());
 
             foreach (BodyItem item in footnote.Body.ItemCollection)
             {
                 WriteBodyItem(item, false);
             }
 
-            c_FGR.WriteEndElement();
+            writer.WriteEndElement();
         }
     }
 }
