@@ -34,7 +34,7 @@ namespace ComponentPro.Word
         /// The id the next note reference takes (c_PB0). Footnotes and endnotes share it; 0 and 1 are the separator
         /// and continuation separator notes c_OD0 writes, so the first note is 2.
         /// </summary>
-        private int c_KLY = 2;
+        private int nextNoteId = 2;
 
         /// <summary>The document has footnotes (hasFootnotes) or endnotes (hasEndnotes): their parts are written.</summary>
         private bool hasFootnotes;

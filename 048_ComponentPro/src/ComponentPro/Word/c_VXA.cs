@@ -777,7 +777,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Writes a note reference run and records the note under the current id (c_KLY). Footnotes
+        /// Writes a note reference run and records the note under the current id (nextNoteId). Footnotes
         /// and endnotes share one counter, so ids are unique across both parts. Dictionary.Add
         /// throws if an id is already used.
         /// </summary>
@@ -792,14 +792,14 @@ namespace ComponentPro.Word
                 hasEndnotes = true;
                 c_O7Z = true;
 
-                c_NSW.Add(c_KLY, footnote);
+                c_NSW.Add(nextNoteId, footnote);
             }
             else
             {
                 hasFootnotes = true;
                 c_N7Z = true;
 
-                c_LSW.Add(c_KLY, footnote);
+                c_LSW.Add(nextNoteId, footnote);
             }
 
             writer.WriteStartElement("r", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
@@ -815,13 +815,13 @@ namespace ComponentPro.Word
             writer.WriteAttributeString("customMarkFollows", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", customMark);
 
             // Add unique index to be used in parts files
-            writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_KLY.ToString());
+            writer.WriteAttributeString("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", nextNoteId.ToString());
 
             writer.WriteEndElement();
 
             // The id is advanced only after it has been written and recorded, so the reference and
             // the stored note carry the same number.
-            c_KLY++;
+            nextNoteId++;
 
             if (!footnote.IsAutoNumbered)
             {
