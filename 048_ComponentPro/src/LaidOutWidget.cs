@@ -223,7 +223,7 @@ internal class LaidOutWidget
                 int lengthDif = textLength - textRange.PieceText.Length;
                 if (lengthDif > 0)
                 {
-                    SizeF lastSize = textRange.c_K4S(renderer);
+                    SizeF lastSize = textRange.Measure(renderer);
                     double addLastOb = lastW.Bounds.Width - lastSize.Width;
                     offset += addLastOb;
                     lastW.Bounds = new RectangleF(lastW.Bounds.X, lastW.Bounds.Y, lastSize.Width, lastW.Bounds.Height);
@@ -271,7 +271,7 @@ internal class LaidOutWidget
                         // The sum only serves as a "something was trimmed" test.
                         if (deltaCollsCount > 0)
                         {
-                            SizeF newSize = textRange.c_K4S(renderer);
+                            SizeF newSize = textRange.Measure(renderer);
                             double delta = (w.Bounds.Width - newSize.Width);
                             offset += delta;
                             w.Bounds = new RectangleF(w.Bounds.X, w.Bounds.Y, newSize.Width, w.Bounds.Height);
@@ -290,7 +290,7 @@ internal class LaidOutWidget
                             deltaCollsCount += lasttLength - textRange.PieceText.Length;
                             if (deltaCollsCount > 0)
                             {
-                                SizeF newSize = textRange.c_K4S(renderer);
+                                SizeF newSize = textRange.Measure(renderer);
                                 double delta = (w.Bounds.Width - newSize.Width);
                                 offset += delta;
                                 w.Bounds = new RectangleF(w.Bounds.X, w.Bounds.Y, newSize.Width, w.Bounds.Height);

@@ -35,7 +35,7 @@ internal class LeafLayouter : ElementLayouter {
         CreateLayoutArea(rect);
         SplitAtTab(MeasurableWidget);
         var item = MeasurableWidget;
-        var size = item.c_K4S(Renderer);
+        var size = item.Measure(Renderer);
         MoveAroundFloats(item, size, ref rect);
         // Only text that does not fit inside a table cell gets the extra room. The table's right
         // padding is added to the rect width.
@@ -385,7 +385,7 @@ internal class LeafLayouter : ElementLayouter {
                 }
                 layoutState = LayoutState.B;
                 if (parts != null) {
-                    size = parts[0].c_K4S(Renderer);
+                    size = parts[0].Measure(Renderer);
                     // A head still too wide for the area is clamped to the area width, so the
                     // result never overflows ContentArea.
                     if (!layoutArea.c_OA5(size)) {
@@ -1058,7 +1058,7 @@ internal class LeafLayouter : ElementLayouter {
 
         layoutState = LayoutState.B;
         if (parts != null) {
-            var size = parts[0].c_K4S(Renderer);
+            var size = parts[0].Measure(Renderer);
             if (!layoutArea.c_OA5(size)) {
                 size.Width = layoutArea.ContentArea.Width;
             }

@@ -9,7 +9,7 @@ namespace ComponentPro.Word
     /// <summary>A run of text the renderer measures piece by piece when it splits the text to a width.</summary>
     internal interface IMeasurableText
     {
-        SizeF c_K4S(DocumentRenderer renderer, string text);
+        SizeF Measure(DocumentRenderer renderer, string text);
     }
 
     /// <summary>A widget: an element the layouter places, with its layout information, that draws itself.</summary>

@@ -52,9 +52,9 @@ internal class TextWidgetPiece : ISplittableWidget
         get { return source.c_N2A; }
     }
 
-    public SizeF c_K4S(DocumentRenderer renderer)
+    public SizeF Measure(DocumentRenderer renderer)
     {
-        return source.c_K4S(renderer, text ?? string.Empty);
+        return source.Measure(renderer, text ?? string.Empty);
     }
 
     /// <summary>The words that fit the width, and the rest; null when no word fits or all of them do.</summary>

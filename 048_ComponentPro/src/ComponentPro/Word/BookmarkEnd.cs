@@ -150,7 +150,7 @@ namespace ComponentPro.Word
         }
 
         #endregion Create Layout Info Node
-        SizeF IMeasurableWidget.c_K4S(DocumentRenderer measurer)
+        SizeF IMeasurableWidget.Measure(DocumentRenderer measurer)
         {
             // The size has zero width and the height of one space in the paragraph-break font.
             return new SizeF { Height = measurer.MeasureString(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };

@@ -175,7 +175,7 @@ namespace ComponentPro.Word
         }
 
         #endregion Create Layout Info Node
-        SizeF IMeasurableWidget.c_K4S(DocumentRenderer measurer)
+        SizeF IMeasurableWidget.Measure(DocumentRenderer measurer)
         {
             return new SizeF { Height = measurer.MeasureString(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
         }

@@ -90,7 +90,7 @@ namespace ComponentPro.Word {
 
     #endregion Create Layout Info Node
 
-    SizeF IMeasurableWidget.c_K4S(DocumentRenderer measurer) {
+    SizeF IMeasurableWidget.Measure(DocumentRenderer measurer) {
       SizeF size = new SizeF();
       Paragraph paragraph = OwnerParagraph;
       TextRange textRange = null;

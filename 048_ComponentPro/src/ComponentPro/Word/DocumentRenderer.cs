@@ -2513,7 +2513,7 @@ namespace ComponentPro.Word
                 // takes over.
                 while ((wordLength = GetNextWordLength(text, start)) > -1)    
                 {
-                    SizeF size = strWidget.c_K4S(this, text.Substring(start, wordLength));
+                    SizeF size = strWidget.Measure(this, text.Substring(start, wordLength));
                     if (size.Width + usedWidth > offset)
                     {
                         start = 0;
@@ -2538,7 +2538,7 @@ namespace ComponentPro.Word
             {
                 for (int i = 0; i < text.Length; i++)
                 {
-                    SizeF size = strWidget.c_K4S(this, text.Substring(0, i + 1));
+                    SizeF size = strWidget.Measure(this, text.Substring(0, i + 1));
                     if (size.Width > offset)
                     {
                         splitIndex = i - 1;
@@ -2568,7 +2568,7 @@ namespace ComponentPro.Word
                     {
                         // A single-character trailing word keeps the whole text whole when it fits
                         // availableWidth.
-                        SizeF size = strWidget.c_K4S(this, text);
+                        SizeF size = strWidget.Measure(this, text);
                         if (size.Width <= availableWidth)
                         {
                             splitIndex = -1;

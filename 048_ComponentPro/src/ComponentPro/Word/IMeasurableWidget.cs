@@ -14,6 +14,6 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="unitsConvertor">The <c>UnitsConvertor</c> object.</param>
         /// <returns>The size of the graphics header.</returns>
-        SizeF c_K4S(DocumentRenderer unitsConvertor);
+        SizeF Measure(DocumentRenderer unitsConvertor);
     }
 }

@@ -574,7 +574,7 @@ namespace ComponentPro.Word
             m_Ole2 = null;
         }
 
-        SizeF IMeasurableWidget.c_K4S(DocumentRenderer context)
+        SizeF IMeasurableWidget.Measure(DocumentRenderer context)
         {
             if (picture != null)
             {

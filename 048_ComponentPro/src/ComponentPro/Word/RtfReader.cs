@@ -1721,13 +1721,13 @@ namespace ComponentPro.Word
             switch (keyword)
             {
                 case "red":
-                    m_color.c_BF1 = Convert.ToInt32(parameter);
+                    m_color.Red = Convert.ToInt32(parameter);
                     break;
                 case "green":
-                    m_color.c_CF1 = Convert.ToInt32(parameter);
+                    m_color.Green = Convert.ToInt32(parameter);
                     break;
                 case "blue":
-                    m_color.c_DF1 = Convert.ToInt32(parameter);
+                    m_color.Blue = Convert.ToInt32(parameter);
                     break;
             }
         }
@@ -2328,7 +2328,7 @@ namespace ComponentPro.Word
                             if (colorEntry.Key == highlightIndex)
                             {
                                 CurrentColor = colorEntry.Value;
-                                m_charFormat.HighlightColor = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                                m_charFormat.HighlightColor = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                             }
                         }
                         break;
@@ -2875,7 +2875,7 @@ namespace ComponentPro.Word
                             if (colorEntry.Key == cellColorIndex)
                             {
                                 CurrentColor = colorEntry.Value;
-                                CurrentCellFormat.BackColor = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                                CurrentCellFormat.BackColor = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                             }
                         }
                         break;
@@ -4064,38 +4064,38 @@ namespace ComponentPro.Word
                     {
                         if (m_borderBottom)
                         {
-                            CurrentCellFormat.Borders.Bottom.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentCellFormat.Borders.Bottom.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderLeft)
                         {
-                            CurrentCellFormat.Borders.Left.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentCellFormat.Borders.Left.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderTop)
                         {
-                            CurrentCellFormat.Borders.Top.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentCellFormat.Borders.Top.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderRight)
                         {
-                            CurrentCellFormat.Borders.Right.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentCellFormat.Borders.Right.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                     }
                     else
                     {
                         if (m_borderBottom)
                         {
-                            CurrentParagraph.ParagraphFormat.Borders.Bottom.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentParagraph.ParagraphFormat.Borders.Bottom.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderLeft)
                         {
-                            CurrentParagraph.ParagraphFormat.Borders.Left.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentParagraph.ParagraphFormat.Borders.Left.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderTop)
                         {
-                            CurrentParagraph.ParagraphFormat.Borders.Top.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentParagraph.ParagraphFormat.Borders.Top.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderRight)
                         {
-                            CurrentParagraph.ParagraphFormat.Borders.Right.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentParagraph.ParagraphFormat.Borders.Right.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                     }
                     break;
@@ -4495,7 +4495,7 @@ namespace ComponentPro.Word
 
         private void SetTextColor(RtfColor color)
         {
-            m_charFormat.TextColor = Color.FromArgb(color.c_BF1, color.c_CF1, color.c_DF1);
+            m_charFormat.TextColor = Color.FromArgb(color.Red, color.Green, color.Blue);
         }
 
         /// <summary>

@@ -4,9 +4,9 @@ namespace ComponentPro.Word
     /// <summary>A colour of the colour table (\red, \green, \blue).</summary>
     internal class RtfColor
     {
-        internal int c_BF1;
-        internal int c_CF1;
-        internal int c_DF1;
+        internal int Red;
+        internal int Green;
+        internal int Blue;
     }
 
     /// <summary>A font of the font table: its key (\fN), character set and name.</summary>

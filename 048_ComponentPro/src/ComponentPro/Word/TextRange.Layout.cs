@@ -6,7 +6,7 @@ namespace ComponentPro.Word
 {
     public partial class TextRange : ITextWidget
     {
-        SizeF IMeasurableText.c_K4S(DocumentRenderer renderer, string text)
+        SizeF IMeasurableText.Measure(DocumentRenderer renderer, string text)
         {
             return renderer.MeasureTextRange(this, text);
         }

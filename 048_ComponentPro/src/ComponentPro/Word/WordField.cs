@@ -1013,7 +1013,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Field types not listed here measure as SizeF.Empty.
         /// </summary>
-        SizeF IMeasurableWidget.c_K4S(DocumentRenderer helper)
+        SizeF IMeasurableWidget.Measure(DocumentRenderer helper)
         {
             SizeF size = SizeF.Empty;
             string text = "";
