@@ -324,9 +324,9 @@ internal class ShapeContainer : EscherContainerRecord
 	{
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.AE;
-		shape.c_WP7 = true;
-		shape.c_YP7 = true;
-		shape.c_XP7 = true;
+		shape.IsChild = true;
+		shape.HasShapeType = true;
+		shape.IsBackground = true;
 		shape.c_SZW = 1025;
 		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(447, false, 1048576u));
@@ -478,8 +478,8 @@ internal class ShapeContainer : EscherContainerRecord
 	{
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.DG;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
+		shape.HasShapeType = true;
+		shape.IsChild = true;
 		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		if (watermark.Layout == ComponentPro.Word.WatermarkLayout.Diagonal)
 		{
@@ -552,8 +552,8 @@ internal class ShapeContainer : EscherContainerRecord
 		BlipRecord blip = null;
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
+		shape.HasShapeType = true;
+		shape.IsChild = true;
 		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 		options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
@@ -639,8 +639,8 @@ internal class ShapeContainer : EscherContainerRecord
 		blip.c_HW3 = picture.c_HW3;
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
+		shape.HasShapeType = true;
+		shape.IsChild = true;
 		this.ChildRecords.Add(shape);
 		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		this.ChildRecords.Add(options);
@@ -686,8 +686,8 @@ internal class ShapeContainer : EscherContainerRecord
 	{
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
+		shape.HasShapeType = true;
+		shape.IsChild = true;
 		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 		options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
@@ -744,8 +744,8 @@ internal class ShapeContainer : EscherContainerRecord
 	{
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.UE;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
+		shape.HasShapeType = true;
+		shape.IsChild = true;
 		this.ChildRecords.Add(shape);
 		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		this.ChildRecords.Add(options);
@@ -809,8 +809,8 @@ internal class ShapeContainer : EscherContainerRecord
 	{
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
+		shape.HasShapeType = true;
+		shape.IsChild = true;
 		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(127, false, 20971840u));
 		options.c_J5O.c_XBG = options.c_SMG.Count;
@@ -893,12 +893,12 @@ internal class ShapeContainer : EscherContainerRecord
 		return clone;
 	}
 	/// <summary>
-	/// Clears shape flag c_FF7, drops property 267, and sets bit 1 of property 319 when that
+	/// Clears shape flag IsOle, drops property 267, and sets bit 1 of property 319 when that
 	/// property exists.
 	/// </summary>
 	internal void ResetPictureProperties()
 	{
-		this.ShapeRecord.c_FF7 = false;
+		this.ShapeRecord.IsOle = false;
 		if (this.Options.c_SMG.ContainsKey(267))
 		{
 			this.Options.c_SMG.Remove(267);

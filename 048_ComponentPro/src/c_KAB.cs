@@ -31,7 +31,7 @@ internal class c_KAB : BinaryRecord
         }
     }
     
-    public bool c_QVG
+    public bool IsGroup
     {
         get
         {
@@ -47,7 +47,7 @@ internal class c_KAB : BinaryRecord
         }
     }
     
-    public bool c_KJ7
+    public bool IsPatriarch
     {
         get
         {
@@ -111,7 +111,7 @@ internal class c_KAB : BinaryRecord
         }
     }
     
-    public bool c_XP7
+    public bool IsBackground
     {
         get
         {

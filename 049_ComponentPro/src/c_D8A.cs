@@ -161,7 +161,7 @@ internal class c_D8A
       ShapeContainerRecord shape = c_WG7(shapeId);
       if (shape == null)
       { return null; }
-      else if (shape.c_K0W.c_GXA == c_BAB.OD && shape.c_K0W.c_QVG == true)
+      else if (shape.c_K0W.c_GXA == c_BAB.OD && shape.c_K0W.IsGroup == true)
       { return c_XE7(shape); }
       return shape;
    }
@@ -385,8 +385,8 @@ internal class c_D8A
       groupShape.ChildRecords.Add(groupInfo);
       OfficeArtShapeRecord shapeRecord = new OfficeArtShapeRecord();
       shapeRecord.c_SZW = shapeId;
-      shapeRecord.c_QVG = true;
-      shapeRecord.c_KJ7 = true;
+      shapeRecord.IsGroup = true;
+      shapeRecord.IsPatriarch = true;
       shapeRecord.c_GXA = c_BAB.OD;
       groupShape.ChildRecords.Add(shapeRecord);
       ShapesById.Add(groupShape.c_K0W.c_SZW, groupShape);
@@ -547,7 +547,7 @@ internal class c_D8A
    {
       if (!ShapesById.ContainsKey(shape.c_K0W.c_SZW))
       {
-         if (shape.c_K0W.c_QVG)
+         if (shape.c_K0W.IsGroup)
          {
             ShapesById.Add(shape.c_K0W.c_SZW, c_XE7(shape));
          }

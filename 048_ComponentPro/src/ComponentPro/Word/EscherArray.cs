@@ -198,7 +198,7 @@ namespace ComponentPro.Word
 				e = this.Children[c] as EscherRecord;
                 if (e is ShapeContainerRecord)
                 {
-                    if (((ShapeContainerRecord)e).c_K0W.c_FF7)
+                    if (((ShapeContainerRecord)e).c_K0W.IsOle)
                     {
                         ShapeContainerRecord a = (ShapeContainerRecord)e;
                         a.c_GF7();
@@ -503,7 +503,7 @@ namespace ComponentPro.Word
 			if (o == null) return null;
 
 			// check if its a canvas so return contained items else return item
-			if (o.c_K0W.c_GXA == 0 && o.c_K0W.c_QVG == true)
+			if (o.c_K0W.c_GXA == 0 && o.c_K0W.IsGroup == true)
 				return FindParent(o);
 
 			return o;
@@ -776,8 +776,8 @@ namespace ComponentPro.Word
 
 			OfficeArtShapeRecord prop = new OfficeArtShapeRecord();
 			prop.c_SZW = master_id;
-			prop.c_QVG = true;
-			prop.c_KJ7 = true;
+			prop.IsGroup = true;
+			prop.IsPatriarch = true;
 			prop.c_GXA = c_BAB.OD;
 			sp.Children.Add(prop);
 
@@ -971,8 +971,8 @@ namespace ComponentPro.Word
 		{
 		    if (false == this.ShapesById.ContainsKey(shape.c_K0W.c_SZW))
 		    {
-		        // Shapes with c_QVG set are indexed under their enclosing container.
-		        if (false == shape.c_K0W.c_QVG)
+		        // Shapes with IsGroup set are indexed under their enclosing container.
+		        if (false == shape.c_K0W.IsGroup)
 		            this.ShapesById.Add(shape.c_K0W.c_SZW, shape);
 		        else
 		            this.ShapesById.Add(shape.c_K0W.c_SZW, this.FindParent(shape));

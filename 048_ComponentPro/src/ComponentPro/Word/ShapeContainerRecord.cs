@@ -140,12 +140,12 @@ internal class OfficeArtShapeRecord : EscherRecord
     private bool Flag(int bit) { return (flags & (1 << bit)) != 0; }
     private void Flag(int bit, bool value) { flags = value ? flags | (1 << bit) : flags & ~(1 << bit); }
 
-    internal bool c_QVG { get { return Flag(0); } set { Flag(0, value); } }   // group
-    internal bool c_WP7 { get { return Flag(1); } set { Flag(1, value); } }   // child
-    internal bool c_KJ7 { get { return Flag(2); } set { Flag(2, value); } }   // patriarch
-    internal bool c_FF7 { get { return Flag(4); } set { Flag(4, value); } }   // OLE shape
-    internal bool c_XP7 { get { return Flag(10); } set { Flag(10, value); } } // background
-    internal bool c_YP7 { get { return Flag(11); } set { Flag(11, value); } } // has shape type
+    internal bool IsGroup { get { return Flag(0); } set { Flag(0, value); } }   // group
+    internal bool IsChild { get { return Flag(1); } set { Flag(1, value); } }   // child
+    internal bool IsPatriarch { get { return Flag(2); } set { Flag(2, value); } }   // patriarch
+    internal bool IsOle { get { return Flag(4); } set { Flag(4, value); } }   // OLE shape
+    internal bool IsBackground { get { return Flag(10); } set { Flag(10, value); } } // background
+    internal bool HasShapeType { get { return Flag(11); } set { Flag(11, value); } } // has shape type
 
     protected override void c_YE7(Stream stream)
     {

@@ -1110,7 +1110,7 @@ namespace CP.Word
         internal void c_HR8(ShapeContainerRecord existing, PictureAnchorLayout watermarkShape)
         {
             RegisterShape(existing.c_K0W.c_SZW, c_HO8, existing);
-            existing.c_K0W.c_WP7 = true;
+            existing.c_K0W.IsChild = true;
             existing.c_K0W.c_SZW = c_HO8;
             c_HO8++;
 
