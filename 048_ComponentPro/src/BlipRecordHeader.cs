@@ -8,7 +8,7 @@ internal class BlipRecordHeader : BinaryRecord
     private uint length;
     
     // Properties
-    public uint c_HUD
+    public uint Version
     {
         get
         {
@@ -21,7 +21,7 @@ internal class BlipRecordHeader : BinaryRecord
         }
     }
     
-    public uint c_SB7
+    public uint Instance
     {
         get
         {
@@ -34,7 +34,7 @@ internal class BlipRecordHeader : BinaryRecord
         }
     }
     
-    internal OfficeArtRecordType c_RB7
+    internal OfficeArtRecordType RecordType
     {
         get
         {

@@ -58,7 +58,7 @@ internal class EscherRecordHeader : BinaryRecord
         }
     }
     
-    internal int c_HUD
+    internal int Version
     {
         get
         {

@@ -109,9 +109,9 @@ internal class MetafileBlip : BlipData
         BlipRecordHeader recordHeader;
         BlipStoreEntry blipEntry;
         recordHeader = new BlipRecordHeader();
-        recordHeader.c_RB7 = OfficeArtRecordType.H;
-        recordHeader.c_SB7 = 2;
-        recordHeader.c_HUD = 2;
+        recordHeader.RecordType = OfficeArtRecordType.H;
+        recordHeader.Instance = 2;
+        recordHeader.Version = 2;
         recordHeader.c_QYB = (uint)(size + ((long)94));
         recordHeader.c_FOB(stream);
         blipEntry = new BlipStoreEntry();
@@ -133,9 +133,9 @@ internal class MetafileBlip : BlipData
         blipEntry.c_FOB(stream);
         recordHeader = new BlipRecordHeader();
         recordHeader.c_QYB = (uint)(size + ((long)50));
-        recordHeader.c_RB7 = OfficeArtRecordType.AA;
-        recordHeader.c_SB7 = 980;
-        recordHeader.c_HUD = 0;
+        recordHeader.RecordType = OfficeArtRecordType.AA;
+        recordHeader.Instance = 980;
+        recordHeader.Version = 0;
         recordHeader.c_FOB(stream);
         return;
     }

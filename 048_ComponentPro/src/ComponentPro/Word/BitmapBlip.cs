@@ -107,9 +107,9 @@ namespace ComponentPro.Word
         private void WriteHeaders(Stream stream, long dataLength, BlipType blipType, byte[] hash)
         {
             BlipRecordHeader recordHeader = new BlipRecordHeader();
-            recordHeader.c_RB7 = OfficeArtRecordType.H;
-            recordHeader.c_SB7 = 6;
-            recordHeader.c_HUD = 2;
+            recordHeader.RecordType = OfficeArtRecordType.H;
+            recordHeader.Instance = 6;
+            recordHeader.Version = 2;
             // 61 = 8-byte inner record header + 36-byte store entry body + 17 bytes of hash and
             // signature, e.g. 1000 image bytes give 1061.
             recordHeader.c_QYB = (uint)(dataLength + 61);
@@ -135,9 +135,9 @@ namespace ComponentPro.Word
             recordHeader.c_QYB = (uint)dataLength + 17;
             // The record type is the picture base type plus the blip type, the inverse of how the
             // reader chooses the subclass.
-            recordHeader.c_RB7 = (OfficeArtRecordType)(0xF018 + (int)blipType);
-            recordHeader.c_SB7 = 1760;
-            recordHeader.c_HUD = 0;
+            recordHeader.RecordType = (OfficeArtRecordType)(0xF018 + (int)blipType);
+            recordHeader.Instance = 1760;
+            recordHeader.Version = 0;
             recordHeader.c_FOB(stream);
             //MD4
             stream.Write(hash, 0, hash.Length);

@@ -41,45 +41,45 @@ namespace ComponentPro.Word
             // The record type minus the picture base type gives the blip type. Each blip type has
             // its own instance value, and that value plus one (XOR yields 1) means a second
             // 16-byte hash is present.
-            switch ((BlipType)((int)recordHeader.c_RB7 - 0xF018))
+            switch ((BlipType)((int)recordHeader.RecordType - 0xF018))
             {
                 case BlipType.G:
-                    if ((recordHeader.c_SB7 ^ 1760u) == 1u)
+                    if ((recordHeader.Instance ^ 1760u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new BitmapBlip();
                     break;
                 case BlipType.F:
-                    if ((recordHeader.c_SB7 ^ 1130u) == 1u)
+                    if ((recordHeader.Instance ^ 1130u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new BitmapBlip();
                     break;
                 case BlipType.H:
-                    if ((recordHeader.c_SB7 ^ 1960u) == 1u)
+                    if ((recordHeader.Instance ^ 1960u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new BitmapBlip();
                     break;
                 case BlipType.D:
-                    if ((recordHeader.c_SB7 ^ 534u) == 1u)
+                    if ((recordHeader.Instance ^ 534u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new MetafileBlip();
                     break;
                 case BlipType.C:
-                    if ((recordHeader.c_SB7 ^ 980u) == 1u)
+                    if ((recordHeader.Instance ^ 980u) == 1u)
                     {
                         hasSecondHash = true;
                     }
                     blip = new MetafileBlip();
                     break;
                 case BlipType.E:
-                    if ((recordHeader.c_SB7 ^ 1346u) == 1u)
+                    if ((recordHeader.Instance ^ 1346u) == 1u)
                     {
                         hasSecondHash = true;
                     }

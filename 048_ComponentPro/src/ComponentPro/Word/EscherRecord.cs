@@ -28,7 +28,7 @@ namespace ComponentPro.Word
             : this()
         {
             header.c_RJA = recordType;
-            header.c_HUD = instance;
+            header.Version = instance;
         }
 
         #endregion

@@ -39,12 +39,12 @@ internal class EscherContainerRecord : EscherContainer
     internal EscherContainerRecord()
     {
         c_J5O.c_EE7 = true;
-        c_J5O.c_HUD = 15;
+        c_J5O.Version = 15;
     }
 
     internal EscherContainerRecord(OfficeArtRecordType recordType) : base(recordType)
     {
-        c_J5O.c_HUD = 15;
+        c_J5O.Version = 15;
     }
 
     /// <summary>The child records.</summary>

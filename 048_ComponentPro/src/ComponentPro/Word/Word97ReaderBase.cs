@@ -169,7 +169,7 @@ namespace ComponentPro.Word
 			get { return markAtStart; }
 		}
 
-		public DocumentVersion c_HUD {
+		public DocumentVersion Version {
 			get { return GetDocumentVersion(); }
 		}
 		protected Encoding c_D3B {

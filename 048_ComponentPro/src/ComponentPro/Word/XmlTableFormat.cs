@@ -5,7 +5,7 @@ using System.Xml;
 namespace ComponentPro.Word {
   public class XmlTableFormat {
     #region Internal Members
-    internal List<Stream> c_OXX {
+    internal List<Stream> Streams {
       get {
         if (m_streams == null) {
           m_streams = new List<Stream>();
@@ -14,7 +14,7 @@ namespace ComponentPro.Word {
       }
       set { m_streams = value; }
     }
-    internal List<XmlNode> c_JWY {
+    internal List<XmlNode> XmlNodes {
       get {
         if (m_xmlNodes == null) {
           m_xmlNodes = new List<XmlNode>();
@@ -27,7 +27,7 @@ namespace ComponentPro.Word {
       get { return m_text; }
       set { m_text = value; }
     }
-    internal RowFormat c_OZE {
+    internal RowFormat RowFormat {
       get {
         if (m_rowFormat == null) {
           m_rowFormat = new RowFormat();
@@ -40,7 +40,7 @@ namespace ComponentPro.Word {
     /// This is true when the row format exists and c_LVX is false, or when XML nodes were
     /// collected. Reading it never creates the row format.
     /// </summary>
-    internal bool c_SWX {
+    internal bool HasContent {
       get {
         if ((m_rowFormat != null && !m_rowFormat.c_LVX) || (m_xmlNodes != null && m_xmlNodes.Count > 0)) {
           return true;
@@ -59,12 +59,12 @@ namespace ComponentPro.Word {
     #endregion
     internal XmlTableFormat c_HBC(Table table) {
       XmlTableFormat clone = new XmlTableFormat(table);
-      clone.c_OZE.c_MMW(m_rowFormat);
+      clone.RowFormat.c_MMW(m_rowFormat);
       clone.c_TWX = m_text;
       clone.c_BDG.c_DNW(table.OwnerBody);
       // The clone gets its own copy of this node list, so c_ZNB on either instance leaves
       // the other's list intact.
-      clone.c_JWY = m_xmlNodes != null ? new List<XmlNode>(m_xmlNodes) : null;
+      clone.XmlNodes = m_xmlNodes != null ? new List<XmlNode>(m_xmlNodes) : null;
       return clone;
     }
     internal void c_ZNB() {

@@ -220,7 +220,7 @@ namespace ComponentPro.Word
 
         private void c_GVX(TableRow row, Table table)
         {
-            // Row formatting is copied from the table's c_OZE only when c_SWX is set. The copy
+            // Row formatting is copied from the table's RowFormat only when HasContent is set. The copy
             // covers the whole format plus c_JWX and c_Q1A.
             if (table.XmlFormat.c_SWX)
             {
@@ -263,9 +263,9 @@ namespace ComponentPro.Word
             if (!string.IsNullOrEmpty(row.c_TWX))
                 return;
 
-            if (row.c_OZE.Borders.c_LVX)
+            if (row.RowFormat.Borders.c_LVX)
             {
-                row.c_OZE.Borders.BorderLineStyle = BorderStyle.None;
+                row.RowFormat.Borders.BorderLineStyle = BorderStyle.None;
             }
         }
 

@@ -379,7 +379,7 @@ namespace ComponentPro.Word.Deserialization
             Document.c_W5W = state.c_W5W;
             Document.c_X5W = state.c_X5W;
 
-            Document.Properties.c_HJX( state.c_HUD );
+            Document.Properties.c_HJX( state.Version );
         }
 
         private void ReadBuiltinProperties( Word97Reader state )
