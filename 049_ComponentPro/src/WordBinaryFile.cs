@@ -157,7 +157,7 @@ internal class WordBinaryFile : IDisposable
         using (CompoundStorageNode source = new CompoundStorageNode(container))
         using (CompoundStorageNode pool = document.c_N5W == null || document.c_N5W.Length == 0 ? CompoundStorageNode.CreateNew() : new CompoundStorageNode(new MemoryStream(document.c_N5W)))
         {
-            CompoundStorageNode objects = pool.c_LVV.Length > 0 && Array.IndexOf(pool.c_LVV, "ObjectPool") >= 0 ? pool.c_C3V("ObjectPool") : pool.CreateStorage("ObjectPool");
+            CompoundStorageNode objects = pool.c_LVV.Length > 0 && Array.IndexOf(pool.c_LVV, "ObjectPool") >= 0 ? pool.OpenStorage("ObjectPool") : pool.CreateStorage("ObjectPool");
             using (objects)
             using (CompoundStorageNode target = objects.CreateStorage("_" + storageId))
                 CompoundStorageNode.CopyContents(source, target);
@@ -173,12 +173,12 @@ internal class WordBinaryFile : IDisposable
     {
         string name = "_" + objectId;
         using (CompoundStorageNode source = new CompoundStorageNode(sourcePool))
-        using (CompoundStorageNode sourceObjects = source.c_C3V("ObjectPool"))
-        using (CompoundStorageNode sourceObject = sourceObjects.c_C3V(name))
+        using (CompoundStorageNode sourceObjects = source.OpenStorage("ObjectPool"))
+        using (CompoundStorageNode sourceObject = sourceObjects.OpenStorage(name))
         using (CompoundStorageNode target = new CompoundStorageNode(targetPool))
         {
-            using (CompoundStorageNode targetObjects = target.c_C3V("ObjectPool"))
-            using (CompoundStorageNode targetObject = Array.IndexOf(targetObjects.c_LVV, name) >= 0 ? targetObjects.c_C3V(name) : targetObjects.CreateStorage(name))
+            using (CompoundStorageNode targetObjects = target.OpenStorage("ObjectPool"))
+            using (CompoundStorageNode targetObject = Array.IndexOf(targetObjects.c_LVV, name) >= 0 ? targetObjects.OpenStorage(name) : targetObjects.CreateStorage(name))
                 CompoundStorageNode.CopyContents(sourceObject, targetObject);
             MemoryStream output = new MemoryStream();
             target.Flush();

@@ -41,14 +41,14 @@ internal class CompoundStorageNode : Stream
     }
 
     /// <summary>The storage with the name inside this one.</summary>
-    internal CompoundStorageNode c_C3V(string name)
+    internal CompoundStorageNode OpenStorage(string name)
     {
         return new CompoundStorageNode(file, ((c_HVA)AsStorage()).c_EVV(name), null);
     }
 
-    internal CompoundStorageNode c_C3V(string name, StorageMode mode)
+    internal CompoundStorageNode OpenStorage(string name, StorageMode mode)
     {
-        return c_C3V(name);
+        return OpenStorage(name);
     }
 
     /// <summary>A new storage with the name inside this one.</summary>
@@ -156,8 +156,8 @@ internal class OleObjectData
     internal OleObjectData(byte[] objectPool, string storageName)
     {
         using (CompoundStorageNode document = new CompoundStorageNode(new MemoryStream(objectPool)))
-        using (CompoundStorageNode pool = document.c_C3V(ObjectPoolName))
-        using (CompoundStorageNode storage = pool.c_C3V(storageName))
+        using (CompoundStorageNode pool = document.OpenStorage(ObjectPoolName))
+        using (CompoundStorageNode storage = pool.OpenStorage(storageName))
             Read(storage);
     }
 
@@ -238,7 +238,7 @@ internal class OleObjectData
     }
 
     /// <summary>The file name and extension a packaged file is stored under.</summary>
-    internal void c_ZH3(string fileName, string extension)
+    internal void SetPackageName(string fileName, string extension)
     {
         PackageFileName = fileName;
         PackageExtension = extension;
@@ -264,8 +264,8 @@ internal class OleObjectData
         NativeData = data;
         using (CompoundStorageNode document = new CompoundStorageNode(new MemoryStream(objectPool)))
         {
-            using (CompoundStorageNode pool = document.c_C3V(ObjectPoolName))
-            using (CompoundStorageNode storage = pool.c_C3V(storageName))
+            using (CompoundStorageNode pool = document.OpenStorage(ObjectPoolName))
+            using (CompoundStorageNode storage = pool.OpenStorage(storageName))
             {
                 using (CompoundStorageNode compObj = storage.OpenStream(CompObjStreamName, true)) new c_PAB(objectType).c_HV7(compObj);
                 using (CompoundStorageNode objInfo = storage.OpenStream(ObjInfoStreamName, true)) new c_SAB().c_HV7(objInfo, linkType, objectType);

@@ -285,8 +285,8 @@ namespace ComponentPro.Word
             {
                 ms = new MemoryStream(this.c_U7Q.c_N5W);
                 doc = new CompoundStorageNode(ms);
-                objectPool = doc.c_C3V(ObjectPoolName);
-                storage = objectPool.c_C3V("_" + this.OleStorageName);
+                objectPool = doc.OpenStorage(ObjectPoolName);
+                storage = objectPool.OpenStorage("_" + this.OleStorageName);
                 OleDocument = CompoundStorageNode.CreateNew();
                 CompoundStorageNode.CopyContents(storage, OleDocument);
                 oleMs = new MemoryStream();
@@ -419,7 +419,7 @@ namespace ComponentPro.Word
             {
                 ms = new MemoryStream(this.c_U7Q.c_N5W);
                 doc = new CompoundStorageNode((Stream)ms, StorageMode.C | StorageMode.G);
-                root = doc.c_C3V(ObjectPoolName, StorageMode.C | StorageMode.G);
+                root = doc.OpenStorage(ObjectPoolName, StorageMode.C | StorageMode.G);
 
             }
             // Builds a one-storage document named storageName, then passes that storage to
@@ -438,7 +438,7 @@ namespace ComponentPro.Word
             mms = new MemoryStream(objData);
             MemoryStream outMs = new MemoryStream();
             CompoundStorageNode objStorage = new CompoundStorageNode((Stream)mms);
-            CompoundStorageNode storage = objStorage.c_C3V(storageName);
+            CompoundStorageNode storage = objStorage.OpenStorage(storageName);
             CompoundStorageNode.CopyContents(storage, root);
             // Flush comes before WriteTo writes the document out. The written bytes replace the pool
             // data and are returned.
@@ -485,7 +485,7 @@ namespace ComponentPro.Word
             this.storgeName = OleObject.NextStorageId.ToString();
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
             this.m_Ole1 = new OleObjectData();
-            this.m_Ole1.c_ZH3(this.packageFileName, this.packageExtension);
+            this.m_Ole1.SetPackageName(this.packageFileName, this.packageExtension);
             this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.linkType, this.m_OleType);
             // Takes the type detected from the data.
             this.m_OleType = this.m_Ole1.ObjectType;

@@ -396,21 +396,21 @@ namespace ComponentPro.Word
         public System.Drawing.Image[] ConvertToImage(ImageType type)
         {
             PlainTextPageRenderer layouter = new PlainTextPageRenderer();
-            return layouter.c_G4N(this, type);
+            return layouter.RenderPages(this, type);
         }
         public Stream ConvertToImage(int pageIndex, System.Drawing.Imaging.ImageFormat imageFormat)
         {
             PlainTextPageRenderer layouter = new PlainTextPageRenderer();
-            return layouter.c_G4N(pageIndex, this, imageFormat);
+            return layouter.RenderPages(pageIndex, this, imageFormat);
         }
         /// <summary>
-        /// The array from c_G4N is indexed with pageIndex, so it must hold at least pageIndex + 1
+        /// The array from RenderPages is indexed with pageIndex, so it must hold at least pageIndex + 1
         /// entries. A null array or a null entry gives null.
         /// </summary>
         public System.Drawing.Image ConvertToImage(int pageIndex, ImageType type)
         {
             PlainTextPageRenderer layouter = new PlainTextPageRenderer();
-            Image[] images = layouter.c_G4N(pageIndex, 1, this, type);
+            Image[] images = layouter.RenderPages(pageIndex, 1, this, type);
             return images != null && images[pageIndex] != null ? images[pageIndex] : null;
         }
         /// <summary>
@@ -420,7 +420,7 @@ namespace ComponentPro.Word
         public Image[] ConvertToImage(int pageIndex, int pages, ImageType type)
         {
             PlainTextPageRenderer layouter = new PlainTextPageRenderer();
-            Image[] images = layouter.c_G4N(pageIndex, pages, this, type);
+            Image[] images = layouter.RenderPages(pageIndex, pages, this, type);
             List<Image> imageList = new List<Image>();
             for (int i = 0; i < images.Length; i++)
             {
@@ -711,7 +711,7 @@ namespace ComponentPro.Word
                 ifor = core.c_LVV[0].Replace("_", string.Empty);
                 if (ifor == "ObjectPool")
                 {
-                    objs = core.c_C3V(ifor);
+                    objs = core.OpenStorage(ifor);
                     for (int i = 0; i < objs.c_LVV.Length; i++)
                     {
                         ifor = objs.c_LVV[i].Replace("_", string.Empty);

@@ -27,7 +27,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>All pages.</summary>
-        internal Image[] c_G4N(WordDocument document, ImageType type)
+        internal Image[] RenderPages(WordDocument document, ImageType type)
         {
             List<PageImage> pages = Layout(document);
             Image[] images = new Image[pages.Count];
@@ -38,7 +38,7 @@ namespace ComponentPro.Word
 
         /// <summary>The pages from pageIndex on (count of them), each at its index of an array as long as the
         /// document has pages; the others stay null.</summary>
-        internal Image[] c_G4N(int pageIndex, int count, WordDocument document, ImageType type)
+        internal Image[] RenderPages(int pageIndex, int count, WordDocument document, ImageType type)
         {
             List<PageImage> pages = Layout(document);
             Image[] images = new Image[Math.Max(pages.Count, pageIndex + 1)];
@@ -48,9 +48,9 @@ namespace ComponentPro.Word
         }
 
         /// <summary>One page saved in the format, or null past the last page.</summary>
-        internal Stream c_G4N(int pageIndex, WordDocument document, ImageFormat format)
+        internal Stream RenderPages(int pageIndex, WordDocument document, ImageFormat format)
         {
-            Image image = c_G4N(pageIndex, 1, document, ImageType.Bitmap)[pageIndex];
+            Image image = RenderPages(pageIndex, 1, document, ImageType.Bitmap)[pageIndex];
             if (image == null)
                 return null;
             MemoryStream stream = new MemoryStream();
