@@ -831,7 +831,7 @@ internal partial class DocxDocumentReader
 
             // Uses c_XSW, so a TOC code with no open field throws here.
             TableOfContent toc = new TableOfContent(c_U7Q, c_XSW.c_QFX);
-            c_U7Q.c_PFX = toc;
+            c_U7Q.TableOfContents = toc;
             toc.c_QFX = c_XSW.c_QFX;
             c_RYX(toc, para);
             // Cleared so later runs are not taken as part of the TOC code.

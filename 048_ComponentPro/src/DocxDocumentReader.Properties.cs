@@ -762,7 +762,7 @@ internal partial class DocxDocumentReader
 
     /// <summary>
     /// Records the font a run uses, at a fixed 11 points and with the style flags that are actually
-    /// set, in c_U7Q.c_AGX. A format without a font name under key 68 is skipped.
+    /// set, in c_U7Q.Fonts. A format without a font name under key 68 is skipped.
     /// </summary>
     private void RegisterUsedFont(ComponentPro.Word.CharacterFormat format)
     {
@@ -800,8 +800,8 @@ internal partial class DocxDocumentReader
         System.Drawing.Font font = new System.Drawing.Font(fontName, 11f, fontStyle);
         // Font equality covers name, size and style, so the same face in another style is stored
         // as a separate entry.
-        if (!c_U7Q.c_AGX.Contains(font)) {
-            c_U7Q.c_AGX.Add(font);
+        if (!c_U7Q.Fonts.Contains(font)) {
+            c_U7Q.Fonts.Add(font);
         }
     }
 

@@ -619,8 +619,8 @@ internal partial class DocxPartWriter
 
     internal MemoryStream CreateNumberingStream(WordDocument document)
     {
-        // This returns null only when there are no list styles and c_CAY is empty.
-        if (document.ListStyles.Count == 0 && document.c_CAY.Count == 0)
+        // This returns null only when there are no list styles and ListOverrides is empty.
+        if (document.ListStyles.Count == 0 && document.ListOverrides.Count == 0)
         {
             return null;
         }
@@ -645,7 +645,7 @@ internal partial class DocxPartWriter
 
 
         // When there are no list styles the numbering part holds only its root element, even if
-        // c_CAY has entries.
+        // ListOverrides has entries.
         if (document.ListStyles.Count > 0)
         {
             // The order here follows the element order of the numbering part. Picture bullets come
@@ -655,7 +655,7 @@ internal partial class DocxPartWriter
             // The num instances map numId i+1 to abstractNumId i. For example the third style gets
             // abstractNumId 2 and numId 3.
             WriteNumInstances(document.ListStyles.Count);
-            WriteOverrideNums(document.c_CAY);
+            WriteOverrideNums(document.ListOverrides);
         }
 
         c_VGR.WriteEndElement();

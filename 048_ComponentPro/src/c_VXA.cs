@@ -477,9 +477,9 @@ internal partial class c_VXA
 			writer.WriteAttributeString("default", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", "1");
 		}
 		string text2 = name;
-		// c_ZSX maps a styleId to a style name. When the name appears as a value, the first key
+		// NameMap maps a styleId to a style name. When the name appears as a value, the first key
 		// that matches is written as the id. Otherwise the id is the name with its spaces removed.
-		Dictionary<string, string> styleIds = wordDocument.c_ZSX;
+		Dictionary<string, string> styleIds = wordDocument.NameMap;
 		if (styleIds.ContainsValue(name))
 		{
 			foreach (string key in styleIds.Keys)
@@ -510,7 +510,7 @@ internal partial class c_VXA
 		{
 			text = style.c_Z3W.Name;
 			writer.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			Dictionary<string, string> styleIds2 = wordDocument.c_ZSX;
+			Dictionary<string, string> styleIds2 = wordDocument.NameMap;
 			if (styleIds.ContainsValue(text))
 			{
 				foreach (string key2 in styleIds2.Keys)
@@ -535,7 +535,7 @@ internal partial class c_VXA
 		if (!string.IsNullOrEmpty(style.LinkedStyleName))
 		{
 			writer.WriteStartElement("link", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-			// The link value only has its spaces removed. It is not looked up in c_ZSX.
+			// The link value only has its spaces removed. It is not looked up in NameMap.
 			writer.WriteAttributeString("val", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", style.LinkedStyleName.Replace(" ", string.Empty));
 			writer.WriteEndElement();
 		}

@@ -560,9 +560,9 @@ internal partial class DocxDocumentReader {
 			overrideStyle = new c_MZA (c_U7Q);
 			overrideStyle.Name = "LfoStyle_" + System.Guid.NewGuid ();
 			c_PSX.Add (numId, overrideStyle.Name);
-			c_U7Q.c_CAY.c_JEC (overrideStyle);
+			c_U7Q.ListOverrides.c_JEC (overrideStyle);
 		} else {
-			overrideStyle = c_U7Q.c_CAY.FindOverrideStyle (c_PSX[numId]);
+			overrideStyle = c_U7Q.ListOverrides.FindOverrideStyle (c_PSX[numId]);
 		}
 		string levelText = reader.GetAttribute ("ilvl", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 		ComponentPro.Word.OverrideLevelFormat levelFormat = new ComponentPro.Word.OverrideLevelFormat (c_U7Q);

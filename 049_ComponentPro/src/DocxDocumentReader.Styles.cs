@@ -509,7 +509,7 @@ internal partial class DocxDocumentReader
 
         private void ReadLatentStyles(XmlReader reader)
         {
-            c_U7Q.c_UCY = ReadElementStream(reader);
+            c_U7Q.DocumentStream = ReadElementStream(reader);
         }
         /// <summary>
         /// Reads default run and paragraph formats into new objects on the document. Each replaces

@@ -259,7 +259,7 @@ internal partial class DocxDocumentReader
 
     private System.Collections.Generic.Dictionary<string, string> c_YSX
     {
-        get { return c_U7Q.c_ZSX; }
+        get { return c_U7Q.NameMap; }
     }
 
     private System.Collections.Generic.Dictionary<string, string> c_ATX

@@ -300,7 +300,7 @@ internal class ListFormatConverter {
             c_MZA lf0Style = new c_MZA(listFormat.Document);
             ToOverrideStyle(overrideData, lf0Style, source, listFormat.Document);
             lf0Style.Name = "LfoStyle_" + Guid.NewGuid().ToString();
-            listFormat.Document.c_CAY.c_JEC(lf0Style);
+            listFormat.Document.ListOverrides.c_JEC(lf0Style);
             DocListStyles.c_XBG.c_B9W.Add(overrideIndex - 1, lf0Style.Name);
             return lf0Style.Name;
         }

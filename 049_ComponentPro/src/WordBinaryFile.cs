@@ -155,7 +155,7 @@ internal class WordBinaryFile : IDisposable
     {
         container.Position = 0;
         using (CompoundStorageNode source = new CompoundStorageNode(container))
-        using (CompoundStorageNode pool = document.c_N5W == null || document.c_N5W.Length == 0 ? CompoundStorageNode.CreateNew() : new CompoundStorageNode(new MemoryStream(document.c_N5W)))
+        using (CompoundStorageNode pool = document.ObjectPool == null || document.ObjectPool.Length == 0 ? CompoundStorageNode.CreateNew() : new CompoundStorageNode(new MemoryStream(document.ObjectPool)))
         {
             CompoundStorageNode objects = pool.c_LVV.Length > 0 && Array.IndexOf(pool.c_LVV, "ObjectPool") >= 0 ? pool.OpenStorage("ObjectPool") : pool.CreateStorage("ObjectPool");
             using (objects)
@@ -164,7 +164,7 @@ internal class WordBinaryFile : IDisposable
             MemoryStream output = new MemoryStream();
             pool.Flush();
             pool.WriteTo(output);
-            document.c_N5W = output.ToArray();
+            document.ObjectPool = output.ToArray();
         }
     }
 

@@ -1266,7 +1266,7 @@ internal class WordChunkWriter
     {
         fieldStack.Push(currentField);
         ComponentPro.Word.TableOfContent tableOfContent = new ComponentPro.Word.TableOfContent(document, currentField.FieldPattern);
-        document.c_PFX = tableOfContent;
+        document.TableOfContents = tableOfContent;
         tableOfContent.c_QFX = currentField.FieldPattern;
 
         c_YZA.c_MEX(reader, tableOfContent.c_K2W.CharacterFormat);

@@ -53,8 +53,8 @@ namespace ComponentPro.Word
             get
             {
                 Dictionary<int, TableOfContent> tocs = new Dictionary<int, TableOfContent>();
-                if (c_PFX != null)
-                    tocs.Add(0, c_PFX);
+                if (TableOfContents != null)
+                    tocs.Add(0, TableOfContents);
                 return tocs;
             }
         }

@@ -2072,7 +2072,7 @@ namespace ComponentPro.Word
             {
                 textColor = format.c_Z30.CharacterFormat.TextColor;
             }
-            else if (!format.IsSet(1) && CurrentTextRange != null && CurrentTextRange.OwnerParagraph != null && CurrentTextRange.OwnerParagraph.Document.c_ZSX.ContainsValue("Normal"))
+            else if (!format.IsSet(1) && CurrentTextRange != null && CurrentTextRange.OwnerParagraph != null && CurrentTextRange.OwnerParagraph.Document.NameMap.ContainsValue("Normal"))
             {
                 ComponentPro.Word.IStyle normalStyle = CurrentTextRange.OwnerParagraph.Document.Styles.FindByName("Normal");
 

@@ -799,11 +799,11 @@ namespace ComponentPro.Word
                 overrides = new c_MZA(c_U7Q);
                 overrides.Name = "LfoStyle_" + Guid.NewGuid().ToString();
                 c_PSX.Add(numId, overrides.Name);
-                c_U7Q.c_CAY.c_JEC(overrides);
+                c_U7Q.ListOverrides.c_JEC(overrides);
             }
             else
             {
-                overrides = c_U7Q.c_CAY.FindOverrideStyle(c_PSX[numId]);
+                overrides = c_U7Q.ListOverrides.FindOverrideStyle(c_PSX[numId]);
             }
 
             OverrideLevelFormat overrideLevel = new OverrideLevelFormat(c_U7Q);

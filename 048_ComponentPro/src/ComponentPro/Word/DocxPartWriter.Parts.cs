@@ -189,7 +189,7 @@ namespace ComponentPro.Word
         // without spaces ("Normal Table" as TableNormal).
         private string GetStyleId(string name, WordDocument document)
         {
-            Dictionary<string, string> styleIds = document.c_ZSX;
+            Dictionary<string, string> styleIds = document.NameMap;
             if (styleIds.ContainsValue(name))
             {
                 foreach (string id in styleIds.Keys)

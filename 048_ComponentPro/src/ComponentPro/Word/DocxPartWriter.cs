@@ -426,7 +426,7 @@ namespace ComponentPro.Word
         // Looks up the display name in the class-name map. When several keys map to the same
         // value, the first key met while iterating the dictionary wins. When no key maps to it,
         // the display name itself is used.
-        Dictionary<string, string> charStyleMap = c_U7Q.c_ZSX;
+        Dictionary<string, string> charStyleMap = c_U7Q.NameMap;
         if (charStyleMap.ContainsValue(p_Pr.CharStyleName))
         {
           foreach (string keyClassName in charStyleMap.Keys)

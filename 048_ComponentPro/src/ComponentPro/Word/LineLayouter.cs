@@ -384,7 +384,7 @@ namespace ComponentPro.Word
             listOverride = null;
             if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
             {
-                listOverride = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
+                listOverride = listFormat.Document.ListOverrides.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary levelValues = null;
             if (listOverride == null || listOverride.OverrideLevels.Count == 0)
@@ -433,7 +433,7 @@ namespace ComponentPro.Word
             listOverride = null;
             if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
             {
-                listOverride = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
+                listOverride = listFormat.Document.ListOverrides.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary levelValues = null;
             // An override with no levels falls back to the list style's counters. This keeps its

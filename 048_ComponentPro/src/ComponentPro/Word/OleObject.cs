@@ -63,8 +63,8 @@ namespace ComponentPro.Word
             {
                 // The container is read lazily from the object pool and cached. A failed read
                 // leaves the field null, so the next access tries again.
-                if (this.m_Container == null && this.c_U7Q.c_N5W != null
-                    && this.c_U7Q.c_N5W.Length > 0)
+                if (this.m_Container == null && this.c_U7Q.ObjectPool != null
+                    && this.c_U7Q.ObjectPool.Length > 0)
                 {
                     this.m_Container = this.ReadContainer();
                 }
@@ -272,7 +272,7 @@ namespace ComponentPro.Word
         /// </summary>
         private Stream ReadContainer()
         {
-            if (this.c_U7Q.c_N5W == null || this.c_U7Q.c_N5W.Length == 0)
+            if (this.c_U7Q.ObjectPool == null || this.c_U7Q.ObjectPool.Length == 0)
                 return null;
 
             MemoryStream ms = null;
@@ -283,7 +283,7 @@ namespace ComponentPro.Word
             MemoryStream oleMs = null;
             try
             {
-                ms = new MemoryStream(this.c_U7Q.c_N5W);
+                ms = new MemoryStream(this.c_U7Q.ObjectPool);
                 doc = new CompoundStorageNode(ms);
                 objectPool = doc.OpenStorage(ObjectPoolName);
                 storage = objectPool.OpenStorage("_" + this.OleStorageName);
@@ -389,12 +389,12 @@ namespace ComponentPro.Word
 
         private void LoadOleData()
         {
-            if (this.c_U7Q.c_N5W != null && this.c_U7Q.c_N5W.Length > 0)
+            if (this.c_U7Q.ObjectPool != null && this.c_U7Q.ObjectPool.Length > 0)
             {
                 try
                 {
                     string storageName = "_" + this.OleStorageName;
-                    this.m_Ole1 = new OleObjectData(this.c_U7Q.c_N5W, storageName);
+                    this.m_Ole1 = new OleObjectData(this.c_U7Q.ObjectPool, storageName);
                 }
                 catch
                 {
@@ -410,14 +410,14 @@ namespace ComponentPro.Word
             CompoundStorageNode root = null;
             // Without pool bytes, a new document with an empty "ObjectPool" is created. Otherwise
             // the existing pool is opened.
-            if (this.c_U7Q.c_N5W == null || this.c_U7Q.c_N5W.Length == 0)
+            if (this.c_U7Q.ObjectPool == null || this.c_U7Q.ObjectPool.Length == 0)
             {
                 doc = CompoundStorageNode.CreateNew();
                 root = doc.CreateStorage(ObjectPoolName);
             }
             else
             {
-                ms = new MemoryStream(this.c_U7Q.c_N5W);
+                ms = new MemoryStream(this.c_U7Q.ObjectPool);
                 doc = new CompoundStorageNode((Stream)ms, StorageMode.C | StorageMode.G);
                 root = doc.OpenStorage(ObjectPoolName, StorageMode.C | StorageMode.G);
 
@@ -445,7 +445,7 @@ namespace ComponentPro.Word
             doc.Flush();
             doc.WriteTo(outMs);
             outMs.Position = 0;
-            this.c_U7Q.c_N5W = outMs.ToArray();
+            this.c_U7Q.ObjectPool = outMs.ToArray();
             objStorage.Close();
             objStorage.Dispose();
             storage.Close();
@@ -463,7 +463,7 @@ namespace ComponentPro.Word
                 ms.Close();
                 ms.Dispose();
             }
-            return this.c_U7Q.c_N5W;
+            return this.c_U7Q.ObjectPool;
         }
 
         internal void CreateObjectData(string source)
@@ -473,7 +473,7 @@ namespace ComponentPro.Word
             // the current link type and object type.
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
             this.m_Ole1 = new OleObjectData();
-            this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, source, "_" + this.storgeName, this.linkType, this.m_OleType);
+            this.c_U7Q.ObjectPool = this.m_Ole1.c_CBC(objData, source, "_" + this.storgeName, this.linkType, this.m_OleType);
         }
 
 
@@ -486,7 +486,7 @@ namespace ComponentPro.Word
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
             this.m_Ole1 = new OleObjectData();
             this.m_Ole1.SetPackageName(this.packageFileName, this.packageExtension);
-            this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.linkType, this.m_OleType);
+            this.c_U7Q.ObjectPool = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.linkType, this.m_OleType);
             // Takes the type detected from the data.
             this.m_OleType = this.m_Ole1.ObjectType;
         }

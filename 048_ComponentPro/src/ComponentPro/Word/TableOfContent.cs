@@ -1650,7 +1650,7 @@ namespace ComponentPro.Word
             c_MZA oTC = null;
             if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
             {
-                oTC = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
+                oTC = listFormat.Document.ListOverrides.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
             if (oTC == null || oTC.OverrideLevels.Count == 0)
@@ -1697,7 +1697,7 @@ namespace ComponentPro.Word
             c_MZA oTC = null;
             if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
             {
-                oTC = listFormat.Document.c_CAY.FindOverrideStyle(listFormat.c_U9X);
+                oTC = listFormat.Document.ListOverrides.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
             if (oTC == null || oTC.OverrideLevels.Count == 0)

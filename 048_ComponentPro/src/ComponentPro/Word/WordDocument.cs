@@ -16,10 +16,10 @@ namespace ComponentPro.Word
     public partial class WordDocument : WidgetContainer, IXmlSerializable
     {
         internal bool c_YNW;
-        internal List<Font> c_AGX { get { return fonts; } set { fonts = value; } }
-        internal bool c_N50 { get { return tableOfContent != null; } }
-        internal TableOfContent c_PFX { get { return c_N50 ? tableOfContent : null; } set { tableOfContent = value; } }
-        internal string c_VP0 { get { return baseUrl; } set { baseUrl = value; } }
+        internal List<Font> Fonts { get { return fonts; } set { fonts = value; } }
+        internal bool HasTableOfContents { get { return tableOfContent != null; } }
+        internal TableOfContent TableOfContents { get { return HasTableOfContents ? tableOfContent : null; } set { tableOfContent = value; } }
+        internal string BaseUrl { get { return baseUrl; } set { baseUrl = value; } }
         internal List<Stream> c_M1X
         {
             get { return footnoteStreams ?? (footnoteStreams = new List<Stream>()); }
@@ -171,25 +171,25 @@ namespace ComponentPro.Word
             get { return partNodes ?? (partNodes = new List<XmlNode>()); }
         }
         internal bool c_E2Y { get { return partNodes != null; } }
-        internal bool c_U71 { get { return closing; } }
-        internal Dictionary<string, string> c_ZSX { get { return nameMap ?? (nameMap = new Dictionary<string, string>()); } }
+        internal bool IsClosing { get { return closing; } }
+        internal Dictionary<string, string> NameMap { get { return nameMap ?? (nameMap = new Dictionary<string, string>()); } }
         public WordDocumentFormat ActualFormatType { get { return actualFormat; } internal set { actualFormat = value; } }
         public WordDocumentFormat ActualWordDocumentFormat { get { return ActualFormatType; } }
         internal Dictionary<string, string> c_LTW { get { return attributeMap ?? (attributeMap = new Dictionary<string, string>()); } set { attributeMap = value; } }
-        internal c_KWA c_CAY { get { return listOverrides; } }
+        internal c_KWA ListOverrides { get { return listOverrides; } }
         internal c_KBB c_P5W { get { return proofingData; } set { proofingData = value; } }
         internal DocumentPropertiesRecord c_Q5W { get { return documentOptions; } set { documentOptions = value; properties = null; } }
         internal c_D8A c_QWW { get { return drawingData; } set { drawingData = value; } }
-        internal Section c_V71 { get { return currentSection; } set { currentSection = value; } }
-        internal byte[] c_N5W { get { return objectPool; } set { objectPool = value; } }
-        internal byte[] c_K5W { get { return macros; } set { macros = value; } }
+        internal Section CurrentSection { get { return currentSection; } set { currentSection = value; } }
+        internal byte[] ObjectPool { get { return objectPool; } set { objectPool = value; } }
+        internal byte[] Macros { get { return macros; } set { macros = value; } }
         internal byte[] c_L5W { get { return macroCommands; } set { macroCommands = value; } }
         internal string c_U5W { get { return standardAsciiFont; } set { standardAsciiFont = value; } }
         internal string c_V5W { get { return standardFarEastFont; } set { standardFarEastFont = value; } }
         internal string c_W5W { get { return standardNonFarEastFont; } set { standardNonFarEastFont = value; } }
         internal string c_X5W { get { return standardOtherFont; } set { standardOtherFont = value; } }
         internal string c_PVB { set { c_HNL = value; } }
-        internal MemoryStream c_UCY { get { return documentStream; } set { documentStream = value; } }
+        internal MemoryStream DocumentStream { get { return documentStream; } set { documentStream = value; } }
         internal System.Xml.XmlNode c_ZBZ { get { return documentNode; } set { documentNode = value; } }
         internal DocxPackage c_CTX { get { return additionalSettings; } set { additionalSettings = value; } }
         internal bool c_Y41 = true;
@@ -619,7 +619,7 @@ namespace ComponentPro.Word
             c_W71 = importStyles;
             doc.Sections.CopyNodesTo(c_BFR);
             if (nameMap == null) nameMap = new Dictionary<string, string>();
-            foreach (KeyValuePair<string, string> pair in doc.c_ZSX)
+            foreach (KeyValuePair<string, string> pair in doc.NameMap)
             {
                 if (!nameMap.ContainsKey(pair.Key))
                     nameMap.Add(pair.Key, pair.Value);
@@ -656,20 +656,20 @@ namespace ComponentPro.Word
                 }
             }
             c_MZA lstOverride;
-            for (int i = 0, count = doc.c_CAY.Count; i < count; i++)
+            for (int i = 0, count = doc.ListOverrides.Count; i < count; i++)
             {
-                lstOverride = doc.c_CAY[i];
-                if (c_CAY.FindOverrideStyle(lstOverride.Name) == null)
-                    c_CAY.c_JEC((c_MZA)lstOverride.Clone());
+                lstOverride = doc.ListOverrides[i];
+                if (ListOverrides.FindOverrideStyle(lstOverride.Name) == null)
+                    ListOverrides.c_JEC((c_MZA)lstOverride.Clone());
             }
-            CopyBytes(doc.c_K5W, ref macros);
+            CopyBytes(doc.Macros, ref macros);
             CopyBytes(doc.c_L5W, ref macroCommands);
             // If both documents have a pool, the entries are merged. Otherwise doc's pool, if
             // present, replaces ours as a copy, and a null pool in doc leaves ours as it is.
-            if (doc.c_N5W != null && c_N5W != null)
+            if (doc.ObjectPool != null && ObjectPool != null)
                 MergeObjectPool(doc);
             else
-                CopyBytes(doc.c_N5W, ref objectPool);
+                CopyBytes(doc.ObjectPool, ref objectPool);
             // Each default format is created on demand and then takes over doc's settings through
             // c_MMW.
             if (doc.c_Z4W != null)
@@ -691,14 +691,14 @@ namespace ComponentPro.Word
         /// <summary>
         /// Merges the object-pool entries of sourceDoc into this document's pool. Entry names have
         /// underscores removed before they are compared and parsed; for example "_12" becomes "12"
-        /// and then 12. Each name is also recorded in c_X71. A new stream over c_N5W is made for
+        /// and then 12. Each name is also recorded in c_X71. A new stream over ObjectPool is made for
         /// every entry, so each CopyPoolObject call sees the pool as the previous call left it. Any
         /// exception, including a name that int.Parse rejects, ends the merge silently, and entries
         /// merged before it remain.
         /// </summary>
         internal void MergeObjectPool(WordDocument sourceDoc)
         {
-            MemoryStream objectPoolStream = new MemoryStream(sourceDoc.c_N5W);
+            MemoryStream objectPoolStream = new MemoryStream(sourceDoc.ObjectPool);
             try
             {
                 objectPoolStream.Position = 0;
@@ -719,9 +719,9 @@ namespace ComponentPro.Word
                         obj = int.Parse(ifor);
                         if (obj != -1)
                         {
-                            byte[] bytes = c_U7Q.c_N5W;
-                            WordBinaryFile.CopyPoolObject(new MemoryStream(sourceDoc.c_N5W), obj, new MemoryStream(c_U7Q.c_N5W), out bytes);
-                            c_U7Q.c_N5W = bytes;
+                            byte[] bytes = c_U7Q.ObjectPool;
+                            WordBinaryFile.CopyPoolObject(new MemoryStream(sourceDoc.ObjectPool), obj, new MemoryStream(c_U7Q.ObjectPool), out bytes);
+                            c_U7Q.ObjectPool = bytes;
                         }
                     }
                 }
@@ -1064,7 +1064,7 @@ namespace ComponentPro.Word
         }
         public void Open(string fileName, WordDocumentFormat formatType, XHTMLValidationType validationType, string baseUrl)
         {  
-            this.c_VP0 = baseUrl; 
+            this.BaseUrl = baseUrl; 
             Open(fileName, formatType, validationType);
         }
         public void Open(string fileName, WordDocumentFormat formatType, XHTMLValidationType validationType)
@@ -1080,7 +1080,7 @@ namespace ComponentPro.Word
                 using (Stream stream = new FileStream(fileName, FileMode.Open))
                 {
                     string dir = Path.GetDirectoryName(fileName);
-                    this.c_VP0 = dir.TrimEnd("\\".ToCharArray());
+                    this.BaseUrl = dir.TrimEnd("\\".ToCharArray());
                     c_N91(stream, validationType);
                 }
             }
@@ -1133,7 +1133,7 @@ namespace ComponentPro.Word
                 case WordDocumentFormat.Html:
                     using (Stream stream = new FileStream(fileName, FileMode.Open))
                     {
-                        this.c_VP0 = System.IO.Path.GetDirectoryName(fileName);
+                        this.BaseUrl = System.IO.Path.GetDirectoryName(fileName);
                         Open(stream, formatType, XHTMLValidationType.Strict);
                     }
                     break;
@@ -1316,7 +1316,7 @@ namespace ComponentPro.Word
         #region Open/Save
         public void Open(Stream stream, WordDocumentFormat formatType, XHTMLValidationType validationType, string baseUrl)
         {
-            this.c_VP0 = baseUrl;
+            this.BaseUrl = baseUrl;
             Open(stream, formatType, validationType);
         }
         /// <summary>
@@ -1484,7 +1484,7 @@ namespace ComponentPro.Word
         }
         #endregion
         /// <summary>
-        /// Leaves the object as a fresh empty document. The closing flag, read through c_U71, is
+        /// Leaves the object as a fresh empty document. The closing flag, read through IsClosing, is
         /// true only while Clear runs. GC.WaitForPendingFinalizers waits for finalizers already
         /// queued and starts no collection. Clear sets the property sets to null, so
         /// InitializeMembers, which fills only null ones, creates new ones.
@@ -1813,12 +1813,12 @@ namespace ComponentPro.Word
                 if (ReplaceFirst && result > 0)
                     break;
             }
-            if (c_U7Q.c_N5W != null && replaceDoc.c_N5W != null)
+            if (c_U7Q.ObjectPool != null && replaceDoc.ObjectPool != null)
             {
                 MergeObjectPool(replaceDoc);
             }
             else
-                CopyBytes(replaceDoc.c_N5W, ref objectPool);
+                CopyBytes(replaceDoc.ObjectPool, ref objectPool);
 
             return result;
         }
@@ -1897,9 +1897,9 @@ namespace ComponentPro.Word
         /// </summary>
         public void UpdateTableOfContents()
         {
-            if (c_N50)
+            if (HasTableOfContents)
             {
-                c_PFX.BuildTableOfContents();
+                TableOfContents.BuildTableOfContents();
             }
         }
         #region ReplaceSingleLine
@@ -2801,7 +2801,7 @@ namespace ComponentPro.Word
             this.c_K1A.SetStoreValue("view-setup", this.ViewSetup);
             this.c_K1A.SetStoreValue("builtin-properties", this.BuiltinDocumentProperties);
             this.c_K1A.SetStoreValue("custom-properties", this.CustomDocumentProperties);
-            this.c_K1A.SetStoreValue("list-overrides",c_CAY);
+            this.c_K1A.SetStoreValue("list-overrides",ListOverrides);
             this.c_K1A.SetStoreValue("background", this.Background);
             this.c_K1A.SetStoreValue("watermark", this.Watermark);
         }
@@ -2813,12 +2813,12 @@ namespace ComponentPro.Word
         internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
-            if (c_K5W != null)
-                writer.WriteBase64("macros", c_K5W);
+            if (Macros != null)
+                writer.WriteBase64("macros", Macros);
             if (c_L5W != null)
                 writer.WriteBase64("macros-commands", c_L5W);
-            if (c_N5W != null)
-                writer.WriteBase64("object-pool", c_N5W);
+            if (ObjectPool != null)
+                writer.WriteBase64("object-pool", ObjectPool);
             if (drawingData != null)
             {
                 MemoryStream data = new MemoryStream();
@@ -2880,11 +2880,11 @@ namespace ComponentPro.Word
         internal override bool c_JU1(INodeXmlReader reader)
         {
             if (reader.LocalName == "macros")
-                c_K5W = reader.ReadBase64();
+                Macros = reader.ReadBase64();
             if (reader.LocalName == "macros-commands")
                 c_L5W = reader.ReadBase64();
             if (reader.LocalName == "object-pool")
-                c_N5W = reader.ReadBase64();
+                ObjectPool = reader.ReadBase64();
 
             if (reader.LocalName == "escher-containers")
                 escherContainers = reader.ReadBase64();

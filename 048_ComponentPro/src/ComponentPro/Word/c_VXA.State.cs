@@ -736,7 +736,7 @@ namespace ComponentPro.Word
         // without spaces.
         private string GetStyleId(string name)
         {
-            foreach (KeyValuePair<string, string> pair in wordDocument.c_ZSX)
+            foreach (KeyValuePair<string, string> pair in wordDocument.NameMap)
             {
                 if (pair.Value == name)
                     return pair.Key;

@@ -42,11 +42,11 @@ namespace ComponentPro.Word
             base.c_WNW(doc, owner);
             // Only a document with no array yet gets one, so an array it already holds is never
             // replaced.
-            if (doc.c_N5W == null)
+            if (doc.ObjectPool == null)
             {
-                // The document gets its own copy, so writes to it do not change c_U7Q.c_N5W.
-                doc.c_N5W = new byte[c_U7Q.c_N5W.Length];
-                c_U7Q.c_N5W.CopyTo(doc.c_N5W, 0);
+                // The document gets its own copy, so writes to it do not change c_U7Q.ObjectPool.
+                doc.ObjectPool = new byte[c_U7Q.ObjectPool.Length];
+                c_U7Q.ObjectPool.CopyTo(doc.ObjectPool, 0);
             }
         }
     }

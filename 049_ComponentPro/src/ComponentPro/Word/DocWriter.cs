@@ -1707,17 +1707,17 @@ namespace ComponentPro.Word
             documentWriter.c_H5W = document.c_H5W;
             documentWriter.c_J5W = document.c_J5W;
             //Add Macro
-            if (document.c_K5W != null)
+            if (document.Macros != null)
             {
-                documentWriter.c_M5W = new System.IO.MemoryStream(document.c_K5W);
+                documentWriter.c_M5W = new System.IO.MemoryStream(document.Macros);
             }
             if (document.c_L5W != null)
             {
                 documentWriter.c_L5W = document.c_L5W;
             }
-            if (document.c_N5W != null)
+            if (document.ObjectPool != null)
             {
-                documentWriter.c_O5W = new System.IO.MemoryStream(document.c_N5W);
+                documentWriter.c_O5W = new System.IO.MemoryStream(document.ObjectPool);
             }
             if (document.c_P5W != null)
             {

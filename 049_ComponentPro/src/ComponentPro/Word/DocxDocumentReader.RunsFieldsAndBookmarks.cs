@@ -616,7 +616,7 @@ namespace ComponentPro.Word
                 // A TOC is added as a TableOfContent item built from the code gathered on c_XSW.
                 // This requires c_XSW to be set here.
                 TableOfContent tableOfContent = new TableOfContent(c_U7Q, c_XSW.c_QFX);
-                c_U7Q.c_PFX = tableOfContent;
+                c_U7Q.TableOfContents = tableOfContent;
                 tableOfContent.c_QFX = c_XSW.c_QFX;
                 c_RYX(tableOfContent, paragraph);
             }

@@ -53,7 +53,7 @@ namespace ComponentPro.Word
         // (as the styles part writes it).
         private string styleIdOf(string name)
         {
-            Dictionary<string, string> styleIds = _document.c_ZSX;
+            Dictionary<string, string> styleIds = _document.NameMap;
             if (styleIds != null && styleIds.ContainsValue(name))
             {
                 foreach (string id in styleIds.Keys)

@@ -277,7 +277,7 @@ namespace ComponentPro.Word
 			_writer.WriteStartElement("w", "style", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 			_writer.WriteAttributeString("type", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", value);
 			string s = name;
-			Dictionary<string, string> styleIds = document.c_ZSX;
+			Dictionary<string, string> styleIds = document.NameMap;
 			// A name found among the document's known style ids reuses the original id key, which
 			// is the first match in key order. Any other name becomes its id with spaces removed,
 			// for example "Heading 1" becomes "Heading1".
@@ -317,7 +317,7 @@ namespace ComponentPro.Word
 			{
 				empty = style.c_P4W.Name;
 				_writer.WriteStartElement("basedOn", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-				Dictionary<string, string> baseStyleIds = document.c_ZSX;
+				Dictionary<string, string> baseStyleIds = document.NameMap;
 				// The basedOn reference is resolved in the same way as styleId, so that it points
 				// at the id actually written for the base style.
 				if (baseStyleIds.ContainsValue(empty))
@@ -731,9 +731,9 @@ namespace ComponentPro.Word
 
 		private void c_YBZ()
 		{
-			if (_document.c_UCY != null)
+			if (_document.DocumentStream != null)
 			{
-				XmlReader reader = c_OTX(_document.c_UCY);
+				XmlReader reader = c_OTX(_document.DocumentStream);
 				// Copies stored XML verbatim into the current output position, and only when such
 				// XML is present.
 				this._writer.WriteNode(reader, false);

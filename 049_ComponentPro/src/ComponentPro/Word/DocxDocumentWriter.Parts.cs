@@ -180,7 +180,7 @@ namespace ComponentPro.Word
         private void SaveNumbering()
         {
             WordDocument document = _document;
-            if (document.ListStyles.Count == 0 && document.c_CAY.Count == 0)
+            if (document.ListStyles.Count == 0 && document.ListOverrides.Count == 0)
             {
                 return;
             }
@@ -215,7 +215,7 @@ namespace ComponentPro.Word
                     Dictionary<int, string> overrides = c_QOY[listIndex];
                     foreach (int id in overrides.Keys)
                     {
-                        saveNumberingInstance(id, listIndex, document.c_CAY.FindOverrideStyle(overrides[id]));
+                        saveNumberingInstance(id, listIndex, document.ListOverrides.FindOverrideStyle(overrides[id]));
                     }
                 }
             }

@@ -238,7 +238,7 @@ namespace ComponentPro.Word
             if (listFormat.c_U9X != null)
             {
                 string key = listFormat.c_U9X;
-                c_MZA style = listFormat.Document.c_CAY.FindOverrideStyle(key);
+                c_MZA style = listFormat.Document.ListOverrides.FindOverrideStyle(key);
 
                 if (style != null)
                 {

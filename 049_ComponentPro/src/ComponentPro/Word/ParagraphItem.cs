@@ -168,8 +168,8 @@ namespace ComponentPro.Word
 
 		internal virtual void ValidateOwner()
 		{
-			// A detached item passes only while the document's c_U71 flag is true.
-			if (IsDetached && !Document.c_U71) {
+			// A detached item passes only while the document's IsClosing flag is true.
+			if (IsDetached && !Document.IsClosing) {
 				throw new InvalidOperationException();
 			}
 		}
@@ -233,7 +233,7 @@ namespace ComponentPro.Word
 			base.c_WNW(doc, ownerHolder);
 			if (CharFormat != null) {
 				// Only a named character style is handled: if the target has no style of that
-				// name, c_OH2 is called with it; if one exists and c_V71 is set, the name of the
+				// name, c_OH2 is called with it; if one exists and CurrentSection is set, the name of the
 				// style c_QH2 returns replaces CharStyleName.
 				if (!string.IsNullOrEmpty(CharFormat.CharStyleName)) {
                     
@@ -248,7 +248,7 @@ namespace ComponentPro.Word
 								style.c_OH2(doc);
 							} 
 							else {
-								if (doc.c_V71 != null) {
+								if (doc.CurrentSection != null) {
 									style = (c_X0A)style.c_QH2(doc, existing);
 									CharFormat.CharStyleName = style.Name;
 								}

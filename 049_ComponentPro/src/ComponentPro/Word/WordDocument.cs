@@ -45,7 +45,7 @@ namespace ComponentPro.Word
 
         private c_KWA _listOverrides;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_KWA c_CAY
+        internal c_KWA ListOverrides
         {
             get { return _listOverrides; }
         }
@@ -123,14 +123,14 @@ namespace ComponentPro.Word
         
         private SaveOptions _saveOptions = new SaveOptions();
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal Section c_V71 {
+        internal Section CurrentSection {
             get { return _currentSection; }
             set { _currentSection = value; }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal byte[] c_N5W
+        internal byte[] ObjectPool
         {
             get { return _objectPool; }
             set { _objectPool = value; }
@@ -138,7 +138,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal byte[] c_K5W
+        internal byte[] Macros
         {
             get { return _macros; }
             set { _macros = value; }
@@ -193,7 +193,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal MemoryStream c_UCY
+        internal MemoryStream DocumentStream
         {
             get { return _memoryStream; }
             set { _memoryStream = value; }
@@ -290,7 +290,7 @@ namespace ComponentPro.Word
 
         #region "properties"
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal List<System.Drawing.Font> c_AGX
+        internal List<System.Drawing.Font> Fonts
         {
             get { return _fonts; }
             set { _fonts = value; }
@@ -298,22 +298,22 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal bool c_N50
+        internal bool HasTableOfContents
         {
             get { return _tableOfContent != null; }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal TableOfContent c_PFX
+        internal TableOfContent TableOfContents
         {
-            get { return c_N50 ? _tableOfContent : null; }
+            get { return HasTableOfContents ? _tableOfContent : null; }
             set { _tableOfContent = value; }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal string c_VP0
+        internal string BaseUrl
         {
             get { return _cachedText; }
             set { _cachedText = value; }
@@ -853,11 +853,11 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal bool c_U71{get{return _isClosing;}}
+        internal bool IsClosing{get{return _isClosing;}}
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal Dictionary<string, string> c_ZSX
+        internal Dictionary<string, string> NameMap
         {
             get
             {
@@ -1266,7 +1266,7 @@ namespace ComponentPro.Word
             if (_sharedEntries == null)
                 _sharedEntries = new Dictionary<string, string>();
 
-            foreach (KeyValuePair<string, string> item in doc.c_ZSX)
+            foreach (KeyValuePair<string, string> item in doc.NameMap)
             {
                 if (!_sharedEntries.ContainsKey(item.Key))
                 {
@@ -1305,23 +1305,23 @@ namespace ComponentPro.Word
             }
 
             c_MZA list;
-            for (int i = 0, iSize = doc.c_CAY.Count; i < iSize; i++)
+            for (int i = 0, iSize = doc.ListOverrides.Count; i < iSize; i++)
             {
-                list = doc.c_CAY[i];
-                if (c_CAY.FindOverrideStyle(list.Name) == null)
-                    c_CAY.c_JEC((c_MZA)list.Clone());
+                list = doc.ListOverrides[i];
+                if (ListOverrides.FindOverrideStyle(list.Name) == null)
+                    ListOverrides.c_JEC((c_MZA)list.Clone());
             }
 
             // Macros and macro commands are replaced by the source's copies whenever the source
             // has them. A null source leaves the target's data unchanged, because _CloneByteData
             // skips null.
-            _CloneByteData(doc.c_K5W, ref _macros);
+            _CloneByteData(doc.Macros, ref _macros);
             _CloneByteData(doc.c_L5W, ref _macroCommands);
             // The object pool is copied only when one side lacks it. If both documents have a
             // pool, the target keeps its own. If only the target has one, the null source leaves
             // it unchanged.
-            if (doc.c_N5W == null || c_N5W == null)
-                _CloneByteData(doc.c_N5W, ref _objectPool);
+            if (doc.ObjectPool == null || ObjectPool == null)
+                _CloneByteData(doc.ObjectPool, ref _objectPool);
 
             // Default formats are merged into the target's defaults through c_MMW. They are
             // created first when missing, so that appending into a blank document still receives
@@ -2177,8 +2177,8 @@ namespace ComponentPro.Word
                     max += childNode.c_MZG(pattern, replaceDoc, saveFormatting);
                     if (ReplaceFirst && max > 0)
                     {
-                        if(c_U7Q.c_N5W==null )
-                            _CloneByteData(replaceDoc.c_N5W, ref _objectPool);
+                        if(c_U7Q.ObjectPool==null )
+                            _CloneByteData(replaceDoc.ObjectPool, ref _objectPool);
                         return max;
                     }
                 }
@@ -2186,8 +2186,8 @@ namespace ComponentPro.Word
             // When this document has no object pool, the replacement document's pool is copied in,
             // so embedded objects it brought along stay resolvable. This runs after a full pass,
             // and the early ReplaceFirst return does the same.
-            if(c_U7Q.c_N5W==null )
-                _CloneByteData(replaceDoc.c_N5W, ref _objectPool);
+            if(c_U7Q.ObjectPool==null )
+                _CloneByteData(replaceDoc.ObjectPool, ref _objectPool);
             return max;
         }
 #endif
@@ -3073,7 +3073,7 @@ namespace ComponentPro.Word
             c_K1A.SetStoreValue("view-setup", ViewSetup);
             c_K1A.SetStoreValue("builtin-properties", BuiltinDocumentProperties);
             c_K1A.SetStoreValue("custom-properties", CustomDocumentProperties);
-            c_K1A.SetStoreValue("list-overrides", c_CAY);
+            c_K1A.SetStoreValue("list-overrides", ListOverrides);
             c_K1A.SetStoreValue("background", Background);
             c_K1A.SetStoreValue("watermark", Watermark);
         }
@@ -3083,12 +3083,12 @@ namespace ComponentPro.Word
         internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
-            if (c_K5W != null)
-                writer.WriteBase64("macros", c_K5W);
+            if (Macros != null)
+                writer.WriteBase64("macros", Macros);
             if  (c_L5W!= null)
                 writer.WriteBase64("macros-commands", c_L5W);
-            if (c_N5W != null)
-                writer.WriteBase64("object-pool", c_N5W);
+            if (ObjectPool != null)
+                writer.WriteBase64("object-pool", ObjectPool);
             // The drawing data is serialized into two byte blocks for the writer. The temporary
             // arrays are cleared afterwards so they do not outlive the call.
             if (_drawingData != null)
@@ -3137,11 +3137,11 @@ namespace ComponentPro.Word
         internal override bool c_JU1(INodeXmlReader reader)
         {
             if (reader.LocalName == "macros")
-                c_K5W = reader.ReadBase64();
+                Macros = reader.ReadBase64();
             if (reader.LocalName == "macros-commands")
                 c_L5W = reader.ReadBase64();
             if (reader.LocalName == "object-pool")
-                c_N5W = reader.ReadBase64();
+                ObjectPool = reader.ReadBase64();
             if (reader.LocalName == "escher-containers")
                 _escherContainers = reader.ReadBase64();
             if (reader.LocalName == "escher-data")
