@@ -33,7 +33,7 @@ internal abstract class ElementLayouter
     {
         get { return layoutState; }
     }
-    public c_P2A c_N2A
+    public IWidgetLayoutInfo c_N2A
     {
         get { return layoutElement.c_N2A; }
     }

@@ -15,7 +15,7 @@ namespace ComponentPro.Word
     /// <summary>A widget: an element the layouter places, with its layout information, that draws itself.</summary>
     internal interface ILayoutWidget
     {
-        c_P2A c_N2A { get; }
+        IWidgetLayoutInfo c_N2A { get; }
         void c_PQL(DocumentRenderer renderer, LaidOutWidget layout);
     }
 }
@@ -68,7 +68,7 @@ internal class Spacings
 }
 
 /// <summary>The layout information of a widget: its margins and paddings and how it sits among pages.</summary>
-internal class BoxLayoutInfo : LayoutInfo, c_P2A
+internal class BoxLayoutInfo : LayoutInfo, IWidgetLayoutInfo
 {
     private readonly c_Q3A owner;
     private readonly Spacings margins = new Spacings();
@@ -242,7 +242,7 @@ internal class WidgetLayoutArea : LayoutArea
     {
     }
 
-    internal WidgetLayoutArea(RectangleF bounds, c_P2A owner) : base(bounds, owner)
+    internal WidgetLayoutArea(RectangleF bounds, IWidgetLayoutInfo owner) : base(bounds, owner)
     {
     }
 
@@ -280,7 +280,7 @@ internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
     /// <summary>The container split.</summary>
     internal ILayoutWidgetContainer Container { get { return source; } }
 
-    public c_P2A c_N2A { get { return source == null ? null : source.c_N2A; } }
+    public IWidgetLayoutInfo c_N2A { get { return source == null ? null : source.c_N2A; } }
 
     public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {
@@ -291,7 +291,7 @@ internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
 /// <summary>Where a table goes on after a page break: the table, the row and the cells split.</summary>
 internal class SplitTableRest : ILayoutWidget
 {
-    public c_P2A c_N2A { get { return TableWidget == null ? null : TableWidget.c_N2A; } }
+    public IWidgetLayoutInfo c_N2A { get { return TableWidget == null ? null : TableWidget.c_N2A; } }
 
     public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {

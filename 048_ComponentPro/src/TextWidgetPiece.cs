@@ -47,7 +47,7 @@ internal class TextWidgetPiece : ISplittableWidget
         return text;
     }
 
-    public c_P2A c_N2A
+    public IWidgetLayoutInfo c_N2A
     {
         get { return source.c_N2A; }
     }

@@ -495,7 +495,7 @@ namespace ComponentPro.Word
     private System.Drawing.RectangleF m_bounds;
     private System.Drawing.RectangleF m_clientBounds;
     private System.Drawing.RectangleF m_availableBounds;
-    private c_O2A m_owner=null;
+    private ISpacingInfo m_owner=null;
 
     public double Width
     {
@@ -577,7 +577,7 @@ namespace ComponentPro.Word
     }
 
     public LayoutArea(System.Drawing.RectangleF bounds,
-        c_O2A owner)
+        ISpacingInfo owner)
     {
       m_bounds=bounds;
       m_owner=owner;

@@ -14,7 +14,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Specifies a table of contents in MS Word doc.
     /// </summary>
-    public partial class TableOfContent : ParagraphItem, c_P2A, c_O2A
+    public partial class TableOfContent : ParagraphItem, IWidgetLayoutInfo, ISpacingInfo
     {
         #region Enums, Variables and Constants
 
@@ -1990,7 +1990,7 @@ namespace ComponentPro.Word
             return toc;
         }
 
-        bool c_P2A.c_UJ2
+        bool IWidgetLayoutInfo.c_UJ2
         {
             get
             {
@@ -2002,7 +2002,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_VK3
+        bool IWidgetLayoutInfo.c_VK3
         {
             get
             {
@@ -2014,7 +2014,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_KF3
+        bool IWidgetLayoutInfo.c_KF3
         {
             get
             {
@@ -2026,7 +2026,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_OJ2
+        bool IWidgetLayoutInfo.c_OJ2
         {
             get
             {
@@ -2034,7 +2034,7 @@ namespace ComponentPro.Word
             }
         }
 
-        c_Q3A c_P2A.c_Q3A
+        c_Q3A IWidgetLayoutInfo.c_Q3A
         {
             get
             {
@@ -2042,19 +2042,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_RP2
-        {
-            get
-            {
-                throw new NotSupportedException();
-            }
-            set
-            {
-                throw new NotSupportedException();
-            }
-        }
-
-        bool c_P2A.c_NDY
+        bool IWidgetLayoutInfo.c_RP2
         {
             get
             {
@@ -2066,7 +2054,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_PF3
+        bool IWidgetLayoutInfo.c_NDY
         {
             get
             {
@@ -2078,7 +2066,19 @@ namespace ComponentPro.Word
             }
         }
 
-        float c_P2A.c_MK2
+        bool IWidgetLayoutInfo.c_PF3
+        {
+            get
+            {
+                throw new NotSupportedException();
+            }
+            set
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        float IWidgetLayoutInfo.c_MK2
         {
             get
             {
@@ -2093,7 +2093,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the border boundary.
         /// </summary>
-        Spacings c_O2A.Paddings
+        Spacings ISpacingInfo.Paddings
         {
             get { throw new NotSupportedException(); }
         }
@@ -2101,7 +2101,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the renderable bounds.
         /// </summary>
-        Spacings c_O2A.Margins
+        Spacings ISpacingInfo.Margins
         {
             get { throw new NotSupportedException(); }
         }

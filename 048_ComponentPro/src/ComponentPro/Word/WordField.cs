@@ -1105,7 +1105,7 @@ namespace ComponentPro.Word
             return size;
         }
 
-        c_P2A ILayoutWidget.c_N2A
+        IWidgetLayoutInfo ILayoutWidget.c_N2A
         {
             get
             {

@@ -17,7 +17,7 @@ namespace ComponentPro.Word
         {
         }
 
-        c_P2A ILayoutWidget.c_N2A
+        IWidgetLayoutInfo ILayoutWidget.c_N2A
         {
             get
             {

@@ -4,7 +4,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Exposes two Spacings values.
     /// </summary>
-    internal interface c_O2A
+    internal interface ISpacingInfo
     {
         Spacings Paddings { get; }
 

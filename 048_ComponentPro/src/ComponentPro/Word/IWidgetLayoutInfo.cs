@@ -6,7 +6,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents the paragraph head.
     /// </summary>
-    internal interface c_P2A : c_O2A
+    internal interface IWidgetLayoutInfo : ISpacingInfo
     {
         /// <summary>
         /// Gets or sets whether to reserve a blank line for the head.
