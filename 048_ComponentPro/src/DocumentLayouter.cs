@@ -978,7 +978,7 @@ internal class DocumentLayouter : IPageLayouter
             LaidOutWidget node = row.Children[i];
             if ((node != null) && (node.Widget is ComponentPro.Word.TableCell))
             {
-                (row.Children[i].Widget.c_N2A as TableLayoutInfoBase).DrawsBottomBorder = true;
+                (row.Children[i].Widget.WidgetLayoutInfo as TableLayoutInfoBase).DrawsBottomBorder = true;
             }
         }
     }

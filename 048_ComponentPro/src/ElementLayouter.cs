@@ -33,9 +33,9 @@ internal abstract class ElementLayouter
     {
         get { return layoutState; }
     }
-    public IWidgetLayoutInfo c_N2A
+    public IWidgetLayoutInfo WidgetLayoutInfo
     {
-        get { return layoutElement.c_N2A; }
+        get { return layoutElement.WidgetLayoutInfo; }
     }
     public WidgetLayoutArea WidgetLayoutArea
     {
@@ -53,14 +53,14 @@ internal abstract class ElementLayouter
     {
         get
         {
-            return layoutElement.c_N2A.Paddings.Right + layoutElement.c_N2A.Margins.Right;
+            return layoutElement.WidgetLayoutInfo.Paddings.Right + layoutElement.WidgetLayoutInfo.Margins.Right;
         }
     }
     public double BottomSpacing
     {
         get
         {
-            return layoutElement.c_N2A.Paddings.Bottom + layoutElement.c_N2A.Margins.Bottom;
+            return layoutElement.WidgetLayoutInfo.Paddings.Bottom + layoutElement.WidgetLayoutInfo.Margins.Bottom;
         }
     }
     public ILayoutWidget Widget
@@ -98,7 +98,7 @@ internal abstract class ElementLayouter
         if (ignoreSpacing)
             layoutArea = new WidgetLayoutArea(bounds);
         else
-            layoutArea = new WidgetLayoutArea(bounds, this.c_N2A);
+            layoutArea = new WidgetLayoutArea(bounds, this.WidgetLayoutInfo);
     }
 
     /// <summary>
@@ -106,11 +106,11 @@ internal abstract class ElementLayouter
     /// </summary>
     protected void CreateLayoutArea(RectangleF bounds, Paddings paddings)
     {
-        this.c_N2A.Paddings.Left = paddings.Left;
-        this.c_N2A.Paddings.Right = paddings.Right;
-        this.c_N2A.Paddings.Top = paddings.Top;
-        this.c_N2A.Paddings.Bottom = paddings.Bottom;
-        layoutArea = new WidgetLayoutArea(bounds, this.c_N2A);
+        this.WidgetLayoutInfo.Paddings.Left = paddings.Left;
+        this.WidgetLayoutInfo.Paddings.Right = paddings.Right;
+        this.WidgetLayoutInfo.Paddings.Top = paddings.Top;
+        this.WidgetLayoutInfo.Paddings.Bottom = paddings.Bottom;
+        layoutArea = new WidgetLayoutArea(bounds, this.WidgetLayoutInfo);
     }
 
     /// <summary>
@@ -121,8 +121,8 @@ internal abstract class ElementLayouter
     {
         layoutResult = new LaidOutWidget(layoutElement);
         RectangleF t = layoutResult.Bounds;
-        location.X += (float)this.c_N2A.Margins.Left;
-        location.Y += (float)this.c_N2A.Margins.Top;
+        location.X += (float)this.WidgetLayoutInfo.Margins.Left;
+        location.Y += (float)this.WidgetLayoutInfo.Margins.Top;
         t.Location = location;
         layoutResult.Bounds = t;
     }
@@ -136,7 +136,7 @@ internal abstract class ElementLayouter
         if (widget is ILayoutWidgetContainer)
         {
             var paragraph = widget as ILayoutWidgetContainer;
-            if (paragraph.c_N2A.c_OJ2)
+            if (paragraph.WidgetLayoutInfo.c_OJ2)
                 return new LineLayouter(paragraph, owner);
             return new FlowItemsLayouter(paragraph, owner);
         }

@@ -155,9 +155,9 @@ internal class LaidOutWidget
         for (int i = 0; i < Children.Count; i++)
         {
             var w = Children[i];
-            // Children flagged by Widget.c_N2A.c_KF3 are not shifted; MeasureLineHeights skips them too. A
+            // Children flagged by Widget.WidgetLayoutInfo.c_KF3 are not shifted; MeasureLineHeights skips them too. A
             // non-null child must have a non-null element.
-            if (w != null && !w.Widget.c_N2A.c_KF3)
+            if (w != null && !w.Widget.WidgetLayoutInfo.c_KF3)
             {
                 double corrY = 0;
                 ITextWidget textWidget = w.Widget as ITextWidget; 
@@ -389,7 +389,7 @@ internal class LaidOutWidget
         for (int i = 0; i < Children.Count; i++)
         {
             var lw = Children[i];
-            if (lw != null && !lw.Widget.c_N2A.c_KF3)
+            if (lw != null && !lw.Widget.WidgetLayoutInfo.c_KF3)
             {
                 // With a single child, its height is taken unconditionally.
                 if (children.Count == 1 || lineHeight < lw.Bounds.Height)

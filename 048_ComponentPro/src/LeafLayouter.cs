@@ -49,7 +49,7 @@ internal class LeafLayouter : ElementLayouter {
             }
         }
 
-        var tab = item.c_N2A as TabStopLayoutInfo;
+        var tab = item.WidgetLayoutInfo as TabStopLayoutInfo;
 
         // 是不是tab
         if (tab != null) {
@@ -72,7 +72,7 @@ internal class LeafLayouter : ElementLayouter {
         if (!NeedsLineBreak(size)) {
             CreateFormattingResult(size, item);
 
-            var lineNode = c_N2A as LineLayoutInfo;
+            var lineNode = WidgetLayoutInfo as LineLayoutInfo;
             var hasFlag = lineNode != null ? lineNode.RightToLeft : false;
             if (!hasFlag) {
                 layoutState = LayoutState.D;
@@ -82,7 +82,7 @@ internal class LeafLayouter : ElementLayouter {
             }
 
             // c_PF3 overrides the choice made from RightToLeft.
-            if (c_N2A.c_PF3) {
+            if (WidgetLayoutInfo.c_PF3) {
                 layoutState = LayoutState.D;
             }
         }
@@ -105,7 +105,7 @@ internal class LeafLayouter : ElementLayouter {
                 tallerThanArea = size.Height > layoutArea.ContentArea.Height;
             }
         }
-        // Passes the result to layoutOwner only when c_N2A is a c_L2A with c_FQ3 of -1 or more and a
+        // Passes the result to layoutOwner only when WidgetLayoutInfo is a c_L2A with c_FQ3 of -1 or more and a
         // result exists.
         c_RE5();
 
@@ -115,7 +115,7 @@ internal class LeafLayouter : ElementLayouter {
     private void ApplyTabWidth(float x, ref SizeF size) {
         var item = MeasurableWidget;
 
-        var tab = item.c_N2A as TabStopLayoutInfo;
+        var tab = item.WidgetLayoutInfo as TabStopLayoutInfo;
         var leftIndent = 0f;
         var inCell = IsTextInCell();
         TableCell cell;
@@ -155,7 +155,7 @@ internal class LeafLayouter : ElementLayouter {
     private void FillTabLeader() {
         var width = TabWidth;
         var item = MeasurableWidget;
-        var tab = item.c_N2A as TabStopLayoutInfo;
+        var tab = item.WidgetLayoutInfo as TabStopLayoutInfo;
         // These are independent ifs and each fill first clears the text, so the last one that
         // applies wins. For example, an underlined run with a dot leader ends up filled with
         // spaces.
@@ -210,13 +210,13 @@ internal class LeafLayouter : ElementLayouter {
     private bool IsOversizedObject(SizeF size) {
         var result = false;
 
-        // Only applies to non-text items when c_N2A.c_UJ2 is set and both c_PYL and c_VQH are
+        // Only applies to non-text items when WidgetLayoutInfo.c_UJ2 is set and both c_PYL and c_VQH are
         // non-zero. Under these conditions a non-picture item always counts as oversized.
-        if (c_N2A.c_UJ2 &&
+        if (WidgetLayoutInfo.c_UJ2 &&
             !(MeasurableWidget is TextRange) && !(MeasurableWidget is TextWidgetPiece) && layoutArea.c_PYL != 0 && layoutArea.c_VQH != 0) {
             if (MeasurableWidget is Picture) {
                 if (((Picture)MeasurableWidget).c_SDX || ((Picture)MeasurableWidget).TextWrappingStyle == TextWrappingStyle.Inline) {
-                    if (size.Height > layoutArea.FreeArea.Height && ((ILayoutWidget)((Picture)MeasurableWidget).OwnerParagraph).c_N2A.c_UJ2) {
+                    if (size.Height > layoutArea.FreeArea.Height && ((ILayoutWidget)((Picture)MeasurableWidget).OwnerParagraph).WidgetLayoutInfo.c_UJ2) {
                         result = true;
                     }
 
@@ -311,7 +311,7 @@ internal class LeafLayouter : ElementLayouter {
 
     private bool FitsAvailableWidth(SizeF size) {
         var result = false;
-        if (c_N2A.c_UJ2 && size.Width <= layoutArea.c_VQH) {
+        if (WidgetLayoutInfo.c_UJ2 && size.Width <= layoutArea.c_VQH) {
             result = true;
         }
         return result;
@@ -366,7 +366,7 @@ internal class LeafLayouter : ElementLayouter {
         if (item != null) {
             if (size.Height <= layoutArea.ContentArea.Height) {
                 ISplittableWidget[] parts;
-                if (c_N2A is TabStopLayoutInfo) {
+                if (WidgetLayoutInfo is TabStopLayoutInfo) {
                     parts = new ISplittableWidget[] {item, item};
                 }
                 else {
@@ -397,7 +397,7 @@ internal class LeafLayouter : ElementLayouter {
 
                     // Without c_NDY the tail is dropped and only the head is placed. With it, the
                     // tail is kept in nextContent for the next line.
-                    if (!c_N2A.c_NDY) {
+                    if (!WidgetLayoutInfo.c_NDY) {
                         layoutState = LayoutState.D;
                     }
                     else {
@@ -640,7 +640,7 @@ internal class LeafLayouter : ElementLayouter {
     }
 
     protected override void c_RE5() {
-        var isTracked = c_N2A is c_L2A && ((c_L2A)c_N2A).c_FQ3 > -1;
+        var isTracked = WidgetLayoutInfo is c_L2A && ((c_L2A)WidgetLayoutInfo).c_FQ3 > -1;
         if (isTracked && layoutResult != null) {
             layoutOwner.c_PC5(layoutResult);
         }
@@ -812,8 +812,8 @@ internal class LeafLayouter : ElementLayouter {
         var widthLocked = false;
         // Size includes Paddings spacing on both sides (Left and Right horizontally, Top and Bottom
         // vertically). The position later subtracts the leading parts.
-        double width = size.Width + c_N2A.Paddings.Left + c_N2A.Paddings.Right;
-        double height = size.Height + c_N2A.Paddings.Top + c_N2A.Paddings.Bottom;
+        double width = size.Width + WidgetLayoutInfo.Paddings.Left + WidgetLayoutInfo.Paddings.Right;
+        double height = size.Height + WidgetLayoutInfo.Paddings.Top + WidgetLayoutInfo.Paddings.Bottom;
         var left = 0d;
         var top = 0d;
         var isFloating = false;
@@ -880,19 +880,19 @@ internal class LeafLayouter : ElementLayouter {
                     top = marginArea.Y + picture.VerticalPosition;
                     switch (picture.VerticalAlignment) {
                     case WordVerticalAlignment.Top:
-                        top = picture.VerticalPosition + marginTop - c_N2A.Paddings.Top;
+                        top = picture.VerticalPosition + marginTop - WidgetLayoutInfo.Paddings.Top;
                         break;
                     case WordVerticalAlignment.Center:
-                        top = marginTop + (areaHeight - picture.Height) / 2f - c_N2A.Paddings.Top;
+                        top = marginTop + (areaHeight - picture.Height) / 2f - WidgetLayoutInfo.Paddings.Top;
                         break;
                     case WordVerticalAlignment.Bottom:
-                        top = areaHeight - picture.Height - c_N2A.Paddings.Top;
+                        top = areaHeight - picture.Height - WidgetLayoutInfo.Paddings.Top;
                         break;
                     }
                     break;
                 default:
                     var lineArea = layoutArea.ContentArea;
-                    top = lineArea.Y - c_N2A.Paddings.Top + picture.VerticalPosition;
+                    top = lineArea.Y - WidgetLayoutInfo.Paddings.Top + picture.VerticalPosition;
                     break;
                 }
                 switch (picture.HorizontalOrigin) {
@@ -1013,9 +1013,9 @@ internal class LeafLayouter : ElementLayouter {
                 isFloating = false;
             }
         }
-        if (!(item is Picture) || c_N2A.c_UJ2) {
+        if (!(item is Picture) || WidgetLayoutInfo.c_UJ2) {
             // Width is clamped to the area except under tab alignment C. Pictures are clamped only
-            // when c_N2A.c_UJ2 is set.
+            // when WidgetLayoutInfo.c_UJ2 is set.
             if (width > layoutArea.ContentArea.Width && !widthLocked && LastTabStop.Alignment != TabStopAlignment.C) {
                 var fullArea = layoutArea.ContentArea;
                 width = fullArea.Width;
@@ -1032,13 +1032,13 @@ internal class LeafLayouter : ElementLayouter {
         }
         layoutResult = new LaidOutWidget(item);
         if (!isFloating) {
-            layoutResult.Bounds = new RectangleF((float)(layoutArea.ContentArea.X - c_N2A.Paddings.Left + left),
-                                       (float)(layoutArea.ContentArea.Y - c_N2A.Paddings.Top + top), (float)width, (float)height);
+            layoutResult.Bounds = new RectangleF((float)(layoutArea.ContentArea.X - WidgetLayoutInfo.Paddings.Left + left),
+                                       (float)(layoutArea.ContentArea.Y - WidgetLayoutInfo.Paddings.Top + top), (float)width, (float)height);
         }
         else {
             // Floating pictures use the absolute left and top computed above, not the area origin.
-            layoutResult.Bounds = new RectangleF((float)(left - c_N2A.Paddings.Left),
-                                       (float)(top - c_N2A.Paddings.Top), (float)width, (float)height);
+            layoutResult.Bounds = new RectangleF((float)(left - WidgetLayoutInfo.Paddings.Left),
+                                       (float)(top - WidgetLayoutInfo.Paddings.Top), (float)width, (float)height);
         }
 
         // Records the alignment of the last tab formatted, which may belong to an earlier item.
@@ -1047,7 +1047,7 @@ internal class LeafLayouter : ElementLayouter {
 
     private void SplitItem(ISplittableWidget item) {
         ISplittableWidget[] parts;
-        if (c_N2A is TabStopLayoutInfo) {
+        if (WidgetLayoutInfo is TabStopLayoutInfo) {
             parts = new ISplittableWidget[] {item, item};
         }
         else {
@@ -1065,7 +1065,7 @@ internal class LeafLayouter : ElementLayouter {
 
             CreateFormattingResult(size, parts[0]);
 
-            if (!c_N2A.c_NDY) {
+            if (!WidgetLayoutInfo.c_NDY) {
                 layoutState = LayoutState.D;
             }
             else {

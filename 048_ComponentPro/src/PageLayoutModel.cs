@@ -15,7 +15,7 @@ namespace ComponentPro.Word
     /// <summary>A widget: an element the layouter places, with its layout information, that draws itself.</summary>
     internal interface ILayoutWidget
     {
-        IWidgetLayoutInfo c_N2A { get; }
+        IWidgetLayoutInfo WidgetLayoutInfo { get; }
         void c_PQL(DocumentRenderer renderer, LaidOutWidget layout);
     }
 }
@@ -280,7 +280,7 @@ internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
     /// <summary>The container split.</summary>
     internal ILayoutWidgetContainer Container { get { return source; } }
 
-    public IWidgetLayoutInfo c_N2A { get { return source == null ? null : source.c_N2A; } }
+    public IWidgetLayoutInfo WidgetLayoutInfo { get { return source == null ? null : source.WidgetLayoutInfo; } }
 
     public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {
@@ -291,7 +291,7 @@ internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
 /// <summary>Where a table goes on after a page break: the table, the row and the cells split.</summary>
 internal class SplitTableRest : ILayoutWidget
 {
-    public IWidgetLayoutInfo c_N2A { get { return TableWidget == null ? null : TableWidget.c_N2A; } }
+    public IWidgetLayoutInfo WidgetLayoutInfo { get { return TableWidget == null ? null : TableWidget.WidgetLayoutInfo; } }
 
     public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
     {

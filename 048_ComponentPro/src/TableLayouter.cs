@@ -100,7 +100,7 @@ internal class TableLayouter : ElementLayouter
 				// current result is returned without laying out rows.
 				if (table.Width > bounds.Width)
 				{
-					layoutElement.c_N2A.c_VK3 = true;
+					layoutElement.WidgetLayoutInfo.c_VK3 = true;
 					return layoutResult;
 				}
 				bounds.Y += table.TableFormat.Positioning.VertPosition;
@@ -232,7 +232,7 @@ internal class TableLayouter : ElementLayouter
 			{
 				break;
 			}
-			TableLayoutInfoBase cellFormat = cellLayouter.Widget.c_N2A as TableLayoutInfoBase;
+			TableLayoutInfoBase cellFormat = cellLayouter.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
 			cellBounds = GetCellBounds(cellFormat != null && cellFormat.StartsVerticalMerge);
 			// A cell whose top lies below the free area's height cannot fit, so the row is marked
 			// as overflowing and no layout is attempted.
@@ -366,15 +366,15 @@ internal class TableLayouter : ElementLayouter
 		for (int i = 0; i < rowLayout.Children.Count; i++)
 		{
 			LaidOutWidget cell = rowLayout.Children[i];
-			TableLayoutInfoBase cellFormat = cell.Widget.c_N2A as TableLayoutInfoBase;
+			TableLayoutInfoBase cellFormat = cell.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
 			bool mergedWithPrevious = cellFormat.ContinuesVerticalMerge;
 			bool cellContinued = false;
-			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.Widget.c_N2A.Paddings.Bottom + cell.Widget.c_N2A.Paddings.Top);
+			maxVerticalPadding = Math.Max(maxVerticalPadding, cell.Widget.WidgetLayoutInfo.Paddings.Bottom + cell.Widget.WidgetLayoutInfo.Paddings.Top);
 			// The last row has no row below to continue the merge, so its cells always count as
 			// ending it.
 			if (CurrentRowIndex != TableWidget.c_ZM2 - 1 && i < table.Rows[CurrentRowIndex + 1].Cells.Count)
 			{
-				cellContinued = (TableWidget.c_HL2(CurrentRowIndex + 1, i).c_N2A as TableLayoutInfoBase).ContinuesVerticalMerge;
+				cellContinued = (TableWidget.c_HL2(CurrentRowIndex + 1, i).WidgetLayoutInfo as TableLayoutInfoBase).ContinuesVerticalMerge;
 			}
 			// The row that closes a vertical merge grows to hold whatever merged height is still
 			// pending.
@@ -383,7 +383,7 @@ internal class TableLayouter : ElementLayouter
 				rowBounds.Height = (float)Math.Max(pendingHeights[i], rowBounds.Height);
 			}
 		}
-		TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
+		TableLayoutInfoBase rowFormat = rowLayout.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
 		// A negative row height is used as its absolute value.
 		if (rowFormat.c_BSH < 0.0)
 		{
@@ -453,7 +453,7 @@ internal class TableLayouter : ElementLayouter
 			cellBounds.Width = ownerCell.Width;
 		}
 		// Horizontal padding is subtracted after the minimum width is applied.
-		cellBounds.Width -= (float)(cell.Widget.c_N2A.Margins.Left + cell.Widget.c_N2A.Margins.Right);
+		cellBounds.Width -= (float)(cell.Widget.WidgetLayoutInfo.Margins.Left + cell.Widget.WidgetLayoutInfo.Margins.Right);
 		cell.Bounds = cellBounds;
 	}
 
@@ -462,7 +462,7 @@ internal class TableLayouter : ElementLayouter
 		LaidOutWidget cell = rowLayout.Children[column];
 		RectangleF cellBounds = cell.Bounds;
 		RectangleF rowBounds = rowLayout.Bounds;
-		bool continuesMerge = (cell.Widget.c_N2A as TableLayoutInfoBase).ContinuesVerticalMerge;
+		bool continuesMerge = (cell.Widget.WidgetLayoutInfo as TableLayoutInfoBase).ContinuesVerticalMerge;
 		// On a continued table the first merged cell is treated as a new start, because its
 		// starting row was laid out on the previous page.
 		if (isContinuedTable && !mergeHandled)
@@ -474,7 +474,7 @@ internal class TableLayouter : ElementLayouter
 		{
 			ExtendMergedCell(column);
 		}
-		cellBounds.Height = rowBounds.Height - (float)(cell.Widget.c_N2A.Margins.Top + cell.Widget.c_N2A.Margins.Bottom);
+		cellBounds.Height = rowBounds.Height - (float)(cell.Widget.WidgetLayoutInfo.Margins.Top + cell.Widget.WidgetLayoutInfo.Margins.Bottom);
 		cell.Bounds = cellBounds;
 		// Carries the rest of a vertically merged cell's height into the next row: pending 90 and
 		// a 40-high row leave 50.
@@ -517,7 +517,7 @@ internal class TableLayouter : ElementLayouter
 		while (row > -1)
 		{
 			column = FindMatchingCellIndex(row, originalColumn);
-			TableLayoutInfoBase cellFormat = TableWidget.c_HL2(row, column).c_N2A as TableLayoutInfoBase;
+			TableLayoutInfoBase cellFormat = TableWidget.c_HL2(row, column).WidgetLayoutInfo as TableLayoutInfoBase;
 			// After the first continued merge, the earlier row is marked as the merge start and
 			// the search uses the first row on this page.
 			if (mergeHandled || (mergeStartRow == row && isContinuedTable))
@@ -543,7 +543,7 @@ internal class TableLayouter : ElementLayouter
 				}
 				RectangleF mergeBounds = mergeStart.Bounds;
 				mergeBounds.Height = rowBounds.Bottom - mergeStart.Bounds.Top;
-				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.Margins.Bottom;
+				mergeBounds.Height -= (float)mergeStart.Widget.WidgetLayoutInfo.Margins.Bottom;
 				mergeStart.Bounds = mergeBounds;
 				break;
 			}
@@ -552,7 +552,7 @@ internal class TableLayouter : ElementLayouter
 				LaidOutWidget mergeStart = new LaidOutWidget((ILayoutWidget)TableWidget.c_HL2(row, column));
 				RectangleF mergeBounds = mergeStart.Bounds;
 				mergeBounds.Height = rowBounds.Bottom - mergeStart.Bounds.Top;
-				mergeBounds.Height -= (float)mergeStart.Widget.c_N2A.Margins.Bottom;
+				mergeBounds.Height -= (float)mergeStart.Widget.WidgetLayoutInfo.Margins.Bottom;
 				mergeStart.Bounds = mergeBounds;
 				break;
 			}
@@ -569,7 +569,7 @@ internal class TableLayouter : ElementLayouter
 			for (int j = row.Children.Count - 1; j > -1; j--)
 			{
 				LaidOutWidget cell = row.Children[j];
-				TableLayoutInfoBase cellFormat = cell.Widget.c_N2A as TableLayoutInfoBase;
+				TableLayoutInfoBase cellFormat = cell.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
 				bool hidden = cellFormat.c_EO2;
 				if (cellFormat.ContinuesVerticalMerge || hidden)
 				{
@@ -589,7 +589,7 @@ internal class TableLayouter : ElementLayouter
 				LaidOutWidget content = cell.Children[0];
 				float offset = 0f;
 				bool isHeader = cell.Widget is ComponentPro.Word.TableCell tableCell && tableCell.OwnerRow.IsHeader;
-				switch ((content.Widget.c_N2A as TableLayoutInfoBase).c_QZW)
+				switch ((content.Widget.WidgetLayoutInfo as TableLayoutInfoBase).c_QZW)
 				{
 				case 1:
 				{
@@ -755,8 +755,8 @@ internal class TableLayouter : ElementLayouter
 
 	private void LayoutCell(ElementLayouter cellLayouter, RectangleF cellBounds)
 	{
-		(cellLayouter.c_N2A as TableLayoutInfoBase).HasExactHeight = (rowLayout.Widget.c_N2A as TableLayoutInfoBase).HasExactHeight;
-		(cellLayouter.c_N2A as TableLayoutInfoBase).CellLeft = (float)((double)cellBounds.X + cellLayouter.c_N2A.Paddings.Left + cellLayouter.c_N2A.Margins.Left);
+		(cellLayouter.WidgetLayoutInfo as TableLayoutInfoBase).HasExactHeight = (rowLayout.Widget.WidgetLayoutInfo as TableLayoutInfoBase).HasExactHeight;
+		(cellLayouter.WidgetLayoutInfo as TableLayoutInfoBase).CellLeft = (float)((double)cellBounds.X + cellLayouter.WidgetLayoutInfo.Paddings.Left + cellLayouter.WidgetLayoutInfo.Margins.Left);
 		LaidOutWidget contentLayout = cellLayouter.Layout(cellBounds);
 		LaidOutWidget wrapper = new LaidOutWidget(cellLayouter.Widget, contentLayout.Bounds.Location);
 		wrapper.Children.Add(contentLayout);
@@ -845,14 +845,14 @@ internal class TableLayouter : ElementLayouter
 
 	private void HandleCellSplit(ElementLayouter cellLayouter)
 	{
-		TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
+		TableLayoutInfoBase rowFormat = rowLayout.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
 		if (rowFormat.HasExactHeight)
 		{
 			AddCellLayout(cellLayouter);
 			layoutState = LayoutState.A;
 			return;
 		}
-		(cellLayout.Widget.c_N2A as TableLayoutInfoBase).IsSplit = true;
+		(cellLayout.Widget.WidgetLayoutInfo as TableLayoutInfoBase).IsSplit = true;
 		rowFormat.IsSplit = true;
 		AddCellLayout(cellLayouter);
 		if (rowSplitState == default(LayoutState))
@@ -865,7 +865,7 @@ internal class TableLayouter : ElementLayouter
 	{
 		if (cellLayouter.IsTallerThanArea)
 		{
-			TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
+			TableLayoutInfoBase rowFormat = rowLayout.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
 			if (rowFormat.HasExactHeight)
 			{
 				if (cellLayout.Bounds.Height == 0f)
@@ -894,13 +894,13 @@ internal class TableLayouter : ElementLayouter
 
 	private void AddCellLayout(ElementLayouter cellLayouter)
 	{
-		if (!(rowLayout.Widget.c_N2A as TableLayoutInfoBase).HasExactHeight)
+		if (!(rowLayout.Widget.WidgetLayoutInfo as TableLayoutInfoBase).HasExactHeight)
 		{
 			splitCells[cellIndex] = ((cellLayouter.NextContent is SplitContainerRest) ? (cellLayouter.NextContent as SplitContainerRest) : new SplitContainerRest(cellLayouter.Widget as ILayoutWidgetContainer));
-			(splitCells[cellIndex].c_N2A as TableLayoutInfoBase).IsSplit = true;
+			(splitCells[cellIndex].WidgetLayoutInfo as TableLayoutInfoBase).IsSplit = true;
 		}
 		rowLayout.Children.Add(cellLayout);
-		TableLayoutInfoBase cellFormat = cellLayout.Widget.c_N2A as TableLayoutInfoBase;
+		TableLayoutInfoBase cellFormat = cellLayout.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
 		if (cellFormat.StartsHorizontalMerge)
 		{
 			// The merge's first cell records its full content height plus padding, to be paid off
@@ -1011,7 +1011,7 @@ internal class TableLayouter : ElementLayouter
 				width = table.Rows[CurrentRowIndex].Cells[cellIndex].Width;
 			}
 		}
-		TableLayoutInfoBase rowFormat = rowLayout.Widget.c_N2A as TableLayoutInfoBase;
+		TableLayoutInfoBase rowFormat = rowLayout.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
 		bool exactHeight = rowFormat.HasExactHeight;
 		if (exactHeight)
 		{
@@ -1079,9 +1079,9 @@ internal class TableLayouter : ElementLayouter
 	{
 		RectangleF tableBounds = layoutResult.Bounds;
 		RectangleF rowBounds = rowLayout.Bounds;
-		tableBounds.Width = rowBounds.Width + (float)(TableWidget.c_N2A.Paddings.Left + TableWidget.c_N2A.Paddings.Right);
+		tableBounds.Width = rowBounds.Width + (float)(TableWidget.WidgetLayoutInfo.Paddings.Left + TableWidget.WidgetLayoutInfo.Paddings.Right);
 		// Table height runs to the last row's bottom plus the table's bottom padding.
-		tableBounds.Height = rowLayout.Bounds.Bottom - tableBounds.Top + (float)TableWidget.c_N2A.Paddings.Bottom;
+		tableBounds.Height = rowLayout.Bounds.Bottom - tableBounds.Top + (float)TableWidget.WidgetLayoutInfo.Paddings.Bottom;
 		layoutResult.Bounds = tableBounds;
 	}
 
@@ -1092,7 +1092,7 @@ internal class TableLayouter : ElementLayouter
 		for (bool hasPrevious = row > 0; hasPrevious; hasPrevious = row > 0)
 		{
 			LaidOutWidget previousRow = layoutResult.Children[row - 1];
-			if (previousRow.Children.Count - 1 <= column || (previousRow.Children[column].Widget.c_N2A as TableLayoutInfoBase).StartsHorizontalMerge)
+			if (previousRow.Children.Count - 1 <= column || (previousRow.Children[column].Widget.WidgetLayoutInfo as TableLayoutInfoBase).StartsHorizontalMerge)
 			{
 				return true;
 			}

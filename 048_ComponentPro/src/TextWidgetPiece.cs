@@ -47,9 +47,9 @@ internal class TextWidgetPiece : ISplittableWidget
         return text;
     }
 
-    public IWidgetLayoutInfo c_N2A
+    public IWidgetLayoutInfo WidgetLayoutInfo
     {
-        get { return source.c_N2A; }
+        get { return source.WidgetLayoutInfo; }
     }
 
     public SizeF Measure(DocumentRenderer renderer)

@@ -223,7 +223,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// This re-positions tab-aligned runs on a line. Kind C runs are shifted left by their
-        /// total width, and kind B runs by half of it. Widgets whose c_N2A is TabStopLayoutInfo are left in
+        /// total width, and kind B runs by half of it. Widgets whose WidgetLayoutInfo is TabStopLayoutInfo are left in
         /// place.
         /// </summary>
         internal void AlignTabRuns(LaidOutWidget line)
@@ -240,7 +240,7 @@ namespace ComponentPro.Word
 
                 for (int i = 0; i < line.Children.Count; i++)
                 {
-                    if (line.Children[i].TabAlignment == TabStopAlignment.C && !(line.Children[i].Widget.c_N2A is TabStopLayoutInfo))    
+                    if (line.Children[i].TabAlignment == TabStopAlignment.C && !(line.Children[i].Widget.WidgetLayoutInfo is TabStopLayoutInfo))    
                     {
                         if (newAlignedRun)
                         {
@@ -256,7 +256,7 @@ namespace ComponentPro.Word
                     {
                         while (alignedStart <= i)
                         {
-                            if (line.Children[alignedStart].TabAlignment == TabStopAlignment.C && !(line.Children[alignedStart].Widget.c_N2A is TabStopLayoutInfo))    
+                            if (line.Children[alignedStart].TabAlignment == TabStopAlignment.C && !(line.Children[alignedStart].Widget.WidgetLayoutInfo is TabStopLayoutInfo))    
                             {
                                 // Among the first two widgets, a shift that would start before the
                                 // line's left edge is clamped to the line's X.
@@ -276,22 +276,22 @@ namespace ComponentPro.Word
                                 // From the third widget on, the shift is applied only if it still
                                 // clears the right edge of the widget two places back. Otherwise
                                 // the widget is butted against that edge.
-                                if (alignedStart > 1 && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth && !(line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo))
+                                if (alignedStart > 1 && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth && !(line.Children[alignedStart - 2].Widget.WidgetLayoutInfo is TabStopLayoutInfo))
                                 {
                                     line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
                                     alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && !(line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo))
+                                else if (alignedStart > 1 && !(line.Children[alignedStart - 2].Widget.WidgetLayoutInfo is TabStopLayoutInfo))
                                 {
                                     line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart - 2].Bounds.Right, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
                                     alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth)
+                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.WidgetLayoutInfo is TabStopLayoutInfo && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth)
                                 {
                                     line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
                                     alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo)
+                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.WidgetLayoutInfo is TabStopLayoutInfo)
                                 {
                                     line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart - 1].Bounds.Right, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
                                     alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
@@ -308,7 +308,7 @@ namespace ComponentPro.Word
                     {
                         for (; alignedStart <= i; alignedStart++)
                         {
-                            if (line.Children[alignedStart].TabAlignment == TabStopAlignment.C && !(line.Children[alignedStart].Widget.c_N2A is TabStopLayoutInfo))
+                            if (line.Children[alignedStart].TabAlignment == TabStopAlignment.C && !(line.Children[alignedStart].Widget.WidgetLayoutInfo is TabStopLayoutInfo))
                             {
                                 if (alignedStart < 2 && line.Children[alignedStart].Bounds.X - alignedWidth < line.Bounds.X)
                                 {
@@ -323,17 +323,17 @@ namespace ComponentPro.Word
                                         alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                     }
                                 }
-                                if (alignedStart > 1 && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth && !(line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo))
+                                if (alignedStart > 1 && line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth && !(line.Children[alignedStart - 2].Widget.WidgetLayoutInfo is TabStopLayoutInfo))
                                 {
                                     line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart].Bounds.X - alignedWidth, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
                                     alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && !(line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo))
+                                else if (alignedStart > 1 && !(line.Children[alignedStart - 2].Widget.WidgetLayoutInfo is TabStopLayoutInfo))
                                 {
                                     line.Children[alignedStart].Bounds = new RectangleF(line.Children[alignedStart - 2].Bounds.Right, line.Children[alignedStart].Bounds.Y, line.Children[alignedStart].Bounds.Width, line.Children[alignedStart].Bounds.Height);
                                     alignedWidth = alignedWidth - line.Children[alignedStart].Bounds.Width;
                                 }
-                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.c_N2A is TabStopLayoutInfo)
+                                else if (alignedStart > 1 && line.Children[alignedStart - 2].Widget.WidgetLayoutInfo is TabStopLayoutInfo)
                                 {
                                     if (line.Children[alignedStart - 2].Bounds.Right < line.Children[alignedStart].Bounds.X - alignedWidth)
                                     {
@@ -358,7 +358,7 @@ namespace ComponentPro.Word
 
                 for (int i = 0; i < line.Children.Count; i++)
                 {
-                    if (line.Children[i].TabAlignment == TabStopAlignment.B && !(line.Children[i].Widget.c_N2A is TabStopLayoutInfo))    
+                    if (line.Children[i].TabAlignment == TabStopAlignment.B && !(line.Children[i].Widget.WidgetLayoutInfo is TabStopLayoutInfo))    
                     {
                         if (newCenteredRun)
                         {
@@ -371,7 +371,7 @@ namespace ComponentPro.Word
                     {
                         while (centeredStart <= i)
                         {
-                            if (line.Children[centeredStart].TabAlignment == TabStopAlignment.B && !(line.Children[centeredStart].Widget.c_N2A is TabStopLayoutInfo))    
+                            if (line.Children[centeredStart].TabAlignment == TabStopAlignment.B && !(line.Children[centeredStart].Widget.WidgetLayoutInfo is TabStopLayoutInfo))    
                             {
                                 // Centered runs move left by half of the width still remaining.
                                 // With widths 10 and 20, the first moves 15 and the second 10.
@@ -387,7 +387,7 @@ namespace ComponentPro.Word
                     {
                         for (; centeredStart <= i; centeredStart++)
                         {
-                            if (line.Children[centeredStart].TabAlignment == TabStopAlignment.B && !(line.Children[centeredStart].Widget.c_N2A is TabStopLayoutInfo))
+                            if (line.Children[centeredStart].TabAlignment == TabStopAlignment.B && !(line.Children[centeredStart].Widget.WidgetLayoutInfo is TabStopLayoutInfo))
                             {
                                 line.Children[centeredStart].Bounds = new RectangleF(line.Children[centeredStart].Bounds.X - centeredWidth / 2, line.Children[centeredStart].Bounds.Y, line.Children[centeredStart].Bounds.Width, line.Children[centeredStart].Bounds.Height);
                                 centeredWidth = centeredWidth - line.Children[centeredStart].Bounds.Width;
@@ -455,7 +455,7 @@ namespace ComponentPro.Word
                         listStyle = listStyles.FindByName(paragraph.ListFormat.CustomStyleName);
                     }
                     ComponentPro.Word.ListLevel level = listStyle.GetNearLevel(levelNumber);
-                    LineLayoutInfo listInfo = widget.Widget.c_N2A as LineLayoutInfo;
+                    LineLayoutInfo listInfo = widget.Widget.WidgetLayoutInfo as LineLayoutInfo;
 
                     text = level.GetListItemText(listInfo.ListValue);
                     // This must run once per list paragraph, because each call advances the shared
@@ -1516,7 +1516,7 @@ namespace ComponentPro.Word
             }
             ComponentPro.Word.Border nextLeft = cell.OwnerRow.Cells[nextCellIndex].CellFormat.Borders.Left;      
             bool collapsed = rowFormat.CellSpacing < 0;
-            TableLayoutInfoBase layoutInfo = widget.Widget.c_N2A as TableLayoutInfoBase;
+            TableLayoutInfoBase layoutInfo = widget.Widget.WidgetLayoutInfo as TableLayoutInfoBase;
             bool skipLeft = IsLeftBorderOverridden(cell, innerBorders, cellIndex);       
             bool skipRight = IsRightBorderOverridden(cell, innerBorders, cellIndex, lastCellIndex, nextCellIndex);
             bool skipTop = IsTopBorderOverridden(cell, innerBorders, cellIndex, rowIndex);

@@ -113,7 +113,7 @@ namespace ComponentPro.Word
 				}
 
 				// Each child takes c_NDY from this layout before it is laid out.
-				component.c_N2A.c_NDY = this.c_N2A.c_NDY;
+				component.WidgetLayoutInfo.c_NDY = this.WidgetLayoutInfo.c_NDY;
 				c_GF5(component);
 				c_HF5(component);
 			} while (State == LayoutState.A);
@@ -137,7 +137,7 @@ namespace ComponentPro.Word
 
 				// Items whose format has c_VK3 set are skipped. Running past the end marks PageEndLaidOut
 				// and returns null.
-				if (item.c_N2A != null && item.c_N2A.c_VK3) {
+				if (item.WidgetLayoutInfo != null && item.WidgetLayoutInfo.c_VK3) {
 					if (c_JF5()) {
 						continue;
 					} else {
@@ -155,9 +155,9 @@ namespace ComponentPro.Word
 					if ((current as TextRange).OwnerParagraph != null) {
 						// A text range inherits c_UJ2 from its owner paragraph, or from this
 						// layout when it has none.
-						current.c_N2A.c_UJ2 = ((ILayoutWidget)(current as TextRange).OwnerParagraph).c_N2A.c_UJ2;
+						current.WidgetLayoutInfo.c_UJ2 = ((ILayoutWidget)(current as TextRange).OwnerParagraph).WidgetLayoutInfo.c_UJ2;
 					} else {
-						current.c_N2A.c_UJ2 = this.c_N2A.c_UJ2;
+						current.WidgetLayoutInfo.c_UJ2 = this.WidgetLayoutInfo.c_UJ2;
 					}
 				}
 				return ElementLayouter.CreateLayouter(current, this.layoutOwner);
@@ -215,11 +215,11 @@ namespace ComponentPro.Word
 
 			c_JF5();
 
-			if (component.c_N2A.c_RP2 && CurrentWidget != null) {
+			if (component.WidgetLayoutInfo.c_RP2 && CurrentWidget != null) {
 				c_LF5(CurrentWidget);
 				layoutState = LayoutState.C;
 			}
-			else if (component.c_N2A.c_PF3 && !IsBreakInCell(component.Widget)) {
+			else if (component.WidgetLayoutInfo.c_PF3 && !IsBreakInCell(component.Widget)) {
 				if (CurrentWidget != null) {
 					c_LF5(CurrentWidget);
 				} else {
@@ -242,13 +242,13 @@ namespace ComponentPro.Word
 		protected virtual void c_RF5(ElementLayouter component)
 		{
 			tallerThanArea = component.IsTallerThanArea;	
-			LineLayoutInfo lineFormat = this.c_N2A as LineLayoutInfo;
+			LineLayoutInfo lineFormat = this.WidgetLayoutInfo as LineLayoutInfo;
 			if (lineFormat != null) {
 				// When PendingOffset is positive, ClearPendingOffset runs before c_MK2 is copied.
 				if (lineFormat.PendingOffset > 0) {
 					lineFormat.ClearPendingOffset();
 				}
-				this.c_N2A.c_MK2 = lineFormat.c_MK2;
+				this.WidgetLayoutInfo.c_MK2 = lineFormat.c_MK2;
 			}
 
 			c_QF5(component);
@@ -274,7 +274,7 @@ namespace ComponentPro.Word
 					// If the last grandchild's format has c_PF3 set, the index moves to that
 					// child's last grandchild position. Otherwise it stays put. Either way, c_JF5
 					// then steps forward from it.
-					CurrentIndex = (lastGrandChild.Widget as ILayoutWidget).c_N2A.c_PF3 ? (lastChild.Children.Count - 1) : CurrentIndex;
+					CurrentIndex = (lastGrandChild.Widget as ILayoutWidget).WidgetLayoutInfo.c_PF3 ? (lastChild.Children.Count - 1) : CurrentIndex;
 				}
 			}
 
@@ -295,7 +295,7 @@ namespace ComponentPro.Word
 		{
 			bool isCentered = false;
 			ILayoutWidget item = CurrentItem.Widget;
-			TabStopLayoutInfo alignment = item.c_N2A as TabStopLayoutInfo;
+			TabStopLayoutInfo alignment = item.WidgetLayoutInfo as TabStopLayoutInfo;
 
 			if (item is TextRange && (item as TextRange).Text != string.Empty && CurrentItem.TabAlignment == TabStopAlignment.B && alignment == null) {
 				isCentered = true;
@@ -321,7 +321,7 @@ namespace ComponentPro.Word
 				}
 			}
 
-            Spacings margins = item.c_N2A.Margins;
+            Spacings margins = item.WidgetLayoutInfo.Margins;
 			RectangleF content = CurrentItem.Bounds;
 
 			// Adjust the content bounds to get the margins
@@ -330,7 +330,7 @@ namespace ComponentPro.Word
             content.Width += (float)(margins.Left + margins.Right);
             content.Height += (float)(margins.Top + margins.Bottom);
 
-			switch (this.c_N2A.c_Q3A) {
+			switch (this.WidgetLayoutInfo.c_Q3A) {
 				case c_Q3A.A:
 					// The anchor goes at the right edge, or at the horizontal middle for centered
 					// text. For the rectangle above, that is 114 or 61.
@@ -420,7 +420,7 @@ namespace ComponentPro.Word
 
 			// The anchor is skipped only for non-empty text with TabAlignment equal to C and no TabStopLayoutInfo
 			// format.
-			if ((CurrentItem.Widget is TextRange && (CurrentItem.Widget as TextRange).Text != string.Empty && CurrentItem.TabAlignment == TabStopAlignment.C && !(CurrentItem.Widget.c_N2A is TabStopLayoutInfo)) == false) {
+			if ((CurrentItem.Widget is TextRange && (CurrentItem.Widget as TextRange).Text != string.Empty && CurrentItem.TabAlignment == TabStopAlignment.C && !(CurrentItem.Widget.WidgetLayoutInfo is TabStopLayoutInfo)) == false) {
 				c_GA5();
 			}
 			UpdateLayoutSize(component);
@@ -479,7 +479,7 @@ namespace ComponentPro.Word
 			// the bottom unchanged apart from the extra height.
 			if (bounds.Bottom > itemBounds.Bottom && bounds.X < itemBounds.X) {
 				bottom = Math.Max(itemBounds.Bottom + extraHeight, bounds.Bottom);
-			} else if (this.c_N2A.c_MK2 != 0 && lineSpacing > bounds.Height && !component.Widget.c_N2A.c_RP2) {
+			} else if (this.WidgetLayoutInfo.c_MK2 != 0 && lineSpacing > bounds.Height && !component.Widget.WidgetLayoutInfo.c_RP2) {
 				bottom = Math.Max(itemBounds.Bottom + extraHeight, bounds.Bottom + lineSpacing);
 			}
 			else if (lineSpacing > bounds.Height) {
@@ -629,7 +629,7 @@ namespace ComponentPro.Word
 		{
 			if (layoutResult.Children.Count > 0) {
                 var item = layoutResult.Children[layoutResult.Children.Count - 1].Widget;
-				LineLayoutInfo lineFormat = item.c_N2A as LineLayoutInfo;
+				LineLayoutInfo lineFormat = item.WidgetLayoutInfo as LineLayoutInfo;
 				// This applies only once the end of the run has been reached (PageEndLaidOut). The last
 				// laid-out child is dropped and the index steps back, so that item is laid out
 				// again on the continuation.

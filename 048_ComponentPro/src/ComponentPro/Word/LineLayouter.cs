@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         protected override void c_GF5(ElementLayouter childWidget)
         {
             RectangleF bounds = layoutArea.FreeArea;
-            LineLayoutInfo lineInfo = c_N2A as LineLayoutInfo;
+            LineLayoutInfo lineInfo = WidgetLayoutInfo as LineLayoutInfo;
             bool Splitted = false;
             if (lineInfo != null)
             {
@@ -99,7 +99,7 @@ namespace ComponentPro.Word
             tallerThanArea = childWidget.IsTallerThanArea;
             if (PageEndLaidOut)
             {
-                LineLayoutInfo lineInfo = this.c_N2A as LineLayoutInfo;
+                LineLayoutInfo lineInfo = this.WidgetLayoutInfo as LineLayoutInfo;
                 bool symmetric = lineInfo != null ? lineInfo.c_JK2 : false;
                 if (!symmetric)
                 {
@@ -119,7 +119,7 @@ namespace ComponentPro.Word
         {
             c_QF5(childWidget);
             layoutState = LayoutState.D;
-            LineLayoutInfo lineInfo = childWidget.c_N2A as LineLayoutInfo;
+            LineLayoutInfo lineInfo = childWidget.WidgetLayoutInfo as LineLayoutInfo;
             bool isRTL = lineInfo != null ? lineInfo.RightToLeft : false;
             if (isRTL)
             {
@@ -140,7 +140,7 @@ namespace ComponentPro.Word
         protected override void c_GA5()
         {
             RectangleF lineBounds = this.CurrentItem.Bounds;
-            lineBounds.Height -= (float)this.CurrentItem.Widget.c_N2A.Margins.Top;
+            lineBounds.Height -= (float)this.CurrentItem.Widget.WidgetLayoutInfo.Margins.Top;
             layoutArea.c_NA5((double)lineBounds.Bottom);
         }
         /// <summary>
@@ -153,7 +153,7 @@ namespace ComponentPro.Word
         {
             this.CurrentItem.AlignBaselines(this.Renderer);
             bool isJustified = false;
-            LineLayoutInfo lineInfo = this.CurrentItem.Widget.c_N2A as LineLayoutInfo;
+            LineLayoutInfo lineInfo = this.CurrentItem.Widget.WidgetLayoutInfo as LineLayoutInfo;
 
             LineAlignment alignment = (LineAlignment)(lineInfo != null ? (int)lineInfo.Alignment : 0);
             double lineSpace = 0;
@@ -275,7 +275,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_RE5()
         {
-            LineLayoutInfo lineInfo = this.c_N2A as LineLayoutInfo;
+            LineLayoutInfo lineInfo = this.WidgetLayoutInfo as LineLayoutInfo;
             Paragraph para = null;
             if (CurrentItem.Widget is Paragraph)
             {

@@ -1105,7 +1105,7 @@ namespace ComponentPro.Word
             return size;
         }
 
-        IWidgetLayoutInfo ILayoutWidget.c_N2A
+        IWidgetLayoutInfo ILayoutWidget.WidgetLayoutInfo
         {
             get
             {

@@ -17,7 +17,7 @@ namespace ComponentPro.Word
         {
         }
 
-        IWidgetLayoutInfo ILayoutWidget.c_N2A
+        IWidgetLayoutInfo ILayoutWidget.WidgetLayoutInfo
         {
             get
             {

@@ -32,7 +32,7 @@ namespace ComponentPro.Word
 
         TableGridLayoutInfo ITableWidget.GridLayoutInfo
         {
-            get { return ((ILayoutWidget)this).c_N2A as TableGridLayoutInfo; }
+            get { return ((ILayoutWidget)this).WidgetLayoutInfo as TableGridLayoutInfo; }
         }
 
         /// <summary>The index of the row with the most cells (-1 for a table with no rows).</summary>
