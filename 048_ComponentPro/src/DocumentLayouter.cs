@@ -260,7 +260,7 @@ internal class DocumentLayouter : IPageLayouter
                 graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                 graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, (int)this.pages[i].c_BB4.PageSize.Width, (int)this.pages[i].c_BB4.PageSize.Height));
                 DocumentRenderer painter = new DocumentRenderer(graphics, GraphicsUnit.Point);
-                this.pages[i].c_PQL(painter);
+                this.pages[i].Draw(painter);
                 // Every call appends to the layout cache, so rendering the same pages twice caches
                 // them twice.
                 this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.LinkAreas, painter.c_DB4));
@@ -305,7 +305,7 @@ internal class DocumentLayouter : IPageLayouter
                 graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
                 graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, (int)this.pages[i].c_BB4.PageSize.Width, (int)this.pages[i].c_BB4.PageSize.Height));
                 DocumentRenderer painter = new DocumentRenderer(graphics, GraphicsUnit.Point);
-                this.pages[i].c_PQL(painter);
+                this.pages[i].Draw(painter);
                 this.layoutCache.c_FLL.Add(new DrawnPage(image, painter.LinkAreas, painter.c_DB4));
                 graphics.Dispose();
             }

@@ -90,15 +90,15 @@ internal class LaidOutWidget
     /// The element draws itself before its children, so children paint on top of it. Null children
     /// are traced and skipped.
     /// </summary>
-    public void c_PQL(DocumentRenderer renderer)
+    public void Draw(DocumentRenderer renderer)
     {
-        element.c_PQL(renderer, this);
+        element.Draw(renderer, this);
         for (int i = 0, count = children.Count; i < count; ++i)
         {
             var widget = children[i];
             if (widget != null)
             {
-                widget.c_PQL(renderer);
+                widget.Draw(renderer);
             }
             else
             {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Entries may be null; c_PQL and Offset check for that.
+/// Entries may be null; Draw and Offset check for that.
 /// </summary>
 internal class LaidOutWidgetList : List<LaidOutWidget>
 {

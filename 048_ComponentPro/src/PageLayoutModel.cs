@@ -16,7 +16,7 @@ namespace ComponentPro.Word
     internal interface ILayoutWidget
     {
         IWidgetLayoutInfo WidgetLayoutInfo { get; }
-        void c_PQL(DocumentRenderer renderer, LaidOutWidget layout);
+        void Draw(DocumentRenderer renderer, LaidOutWidget layout);
     }
 }
 
@@ -282,9 +282,9 @@ internal class SplitContainerRest : List<ILayoutWidget>, ILayoutWidgetContainer
 
     public IWidgetLayoutInfo WidgetLayoutInfo { get { return source == null ? null : source.WidgetLayoutInfo; } }
 
-    public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
+    public void Draw(DocumentRenderer renderer, LaidOutWidget layout)
     {
-        if (source != null) source.c_PQL(renderer, layout);
+        if (source != null) source.Draw(renderer, layout);
     }
 }
 
@@ -293,9 +293,9 @@ internal class SplitTableRest : ILayoutWidget
 {
     public IWidgetLayoutInfo WidgetLayoutInfo { get { return TableWidget == null ? null : TableWidget.WidgetLayoutInfo; } }
 
-    public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
+    public void Draw(DocumentRenderer renderer, LaidOutWidget layout)
     {
-        if (TableWidget != null) TableWidget.c_PQL(renderer, layout);
+        if (TableWidget != null) TableWidget.Draw(renderer, layout);
     }
 
     internal ITableWidget TableWidget;
@@ -342,7 +342,7 @@ internal class LaidOutPage : RenderedPage
     internal RectangleF c_QD4() { return GetFooterBounds(); }
 
     /// <summary>Draws the page.</summary>
-    internal void c_PQL(DocumentRenderer renderer) { Render(renderer); }
+    internal void Draw(DocumentRenderer renderer) { Render(renderer); }
 }
 
 /// <summary>The laid-out pages of a document.</summary>

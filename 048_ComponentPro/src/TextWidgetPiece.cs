@@ -68,7 +68,7 @@ internal class TextWidgetPiece : ISplittableWidget
         return new ISplittableWidget[] { new TextWidgetPiece(source, text.Substring(0, last + 1)), new TextWidgetPiece(source, text.Substring(last + 1)) };
     }
 
-    public void c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
+    public void Draw(DocumentRenderer renderer, LaidOutWidget layout)
     {
         source.DrawText(renderer, layout, text);
     }

@@ -600,7 +600,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void ILayoutWidget.c_PQL(DocumentRenderer context, LaidOutWidget layout)
+        void ILayoutWidget.Draw(DocumentRenderer context, LaidOutWidget layout)
         {
             if (this.picture != null)
                 context.DrawPicture(picture, layout, true);

@@ -89,7 +89,7 @@ namespace ComponentPro.Word
             for (int index = 0; index < lines.Count; index++)
             {
                 LaidOutWidget line = lines[index];
-                line.c_PQL(renderer);
+                line.Draw(renderer);
             }
         }
 

@@ -501,7 +501,7 @@ namespace ComponentPro.Word
 
             InitLayoutSpacing();
         }
-        void ILayoutWidget.c_PQL(DocumentRenderer visitor, LaidOutWidget context)
+        void ILayoutWidget.Draw(DocumentRenderer visitor, LaidOutWidget context)
         {
             visitor.c_QP2(this, context);   
         }

@@ -1119,7 +1119,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void ILayoutWidget.c_PQL(DocumentRenderer helper, LaidOutWidget drawInfo)
+        void ILayoutWidget.Draw(DocumentRenderer helper, LaidOutWidget drawInfo)
         {
             switch (FieldType)
             {

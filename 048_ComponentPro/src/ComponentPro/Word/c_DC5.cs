@@ -810,7 +810,7 @@ namespace ComponentPro.Word
                 return c_DO0;
             }
         }
-        void ILayoutWidget.c_PQL(DocumentRenderer visitor, LaidOutWidget context)
+        void ILayoutWidget.Draw(DocumentRenderer visitor, LaidOutWidget context)
         {
             visitor.c_YN2(this, context);
         }

@@ -27,7 +27,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A node that draws nothing of its own (a bookmark, a break) leaves the drawing to its children.</summary>
-        void ILayoutWidget.c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
+        void ILayoutWidget.Draw(DocumentRenderer renderer, LaidOutWidget layout)
         {
         }
     }

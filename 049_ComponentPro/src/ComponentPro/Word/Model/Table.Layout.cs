@@ -73,7 +73,7 @@ namespace ComponentPro.Word
             return Rows[row];
         }
 
-        void ILayoutWidget.c_PQL(DocumentRenderer renderer, LaidOutWidget layout)
+        void ILayoutWidget.Draw(DocumentRenderer renderer, LaidOutWidget layout)
         {
             renderer.c_KL2(this, layout);
         }
