@@ -65,7 +65,7 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				// An index of -1 is the end marker set by c_JF5.
+				// An index of -1 is the end marker set by MoveToNextItem.
 				bool isInRange = (CurrentIndex > -1) && (CurrentIndex < OwnerContainer.Count);
 				if (!isInRange) {
 					return null;
@@ -114,8 +114,8 @@ namespace ComponentPro.Word
 
 				// Each child takes c_NDY from this layout before it is laid out.
 				component.WidgetLayoutInfo.c_NDY = this.WidgetLayoutInfo.c_NDY;
-				c_GF5(component);
-				c_HF5(component);
+				LayoutComponent(component);
+				HandleLayoutState(component);
 			} while (State == LayoutState.A);
 
 			c_RE5();
@@ -138,7 +138,7 @@ namespace ComponentPro.Word
 				// Items whose format has c_VK3 set are skipped. Running past the end marks PageEndLaidOut
 				// and returns null.
 				if (item.WidgetLayoutInfo != null && item.WidgetLayoutInfo.c_VK3) {
-					if (c_JF5()) {
+					if (MoveToNextItem()) {
 						continue;
 					} else {
 						PageEndLaidOut = true;
@@ -179,7 +179,7 @@ namespace ComponentPro.Word
 			}
 
 			if (PageEndLaidOut) {
-				c_LF5(CurrentWidget);
+				SaveRest(CurrentWidget);
 				layoutState = LayoutState.C;
 			} else {
 				layoutState = LayoutState.B;
@@ -211,19 +211,19 @@ namespace ComponentPro.Word
 		/// <param name="component"></param>
 		protected virtual void c_PF5(ElementLayouter component)
 		{
-			c_QF5(component);
+			CommitCurrentItem(component);
 
-			c_JF5();
+			MoveToNextItem();
 
 			if (component.WidgetLayoutInfo.c_RP2 && CurrentWidget != null) {
-				c_LF5(CurrentWidget);
+				SaveRest(CurrentWidget);
 				layoutState = LayoutState.C;
 			}
 			else if (component.WidgetLayoutInfo.c_PF3 && !IsBreakInCell(component.Widget)) {
 				if (CurrentWidget != null) {
-					c_LF5(CurrentWidget);
+					SaveRest(CurrentWidget);
 				} else {
-					// c_JF5 has already set CurrentIndex to -1 here, so the last valid index is given
+					// MoveToNextItem has already set CurrentIndex to -1 here, so the last valid index is given
 					// explicitly.
 					nextContent = new SplitContainerRest(OwnerContainer, component.Widget, OwnerContainer.Count - 1);
 				}
@@ -251,10 +251,10 @@ namespace ComponentPro.Word
 				this.WidgetLayoutInfo.c_MK2 = lineFormat.c_MK2;
 			}
 
-			c_QF5(component);
+			CommitCurrentItem(component);
 
 			// The saved position is the component's own NextContent, not the current item.
-			c_LF5(component.NextContent);
+			SaveRest(component.NextContent);
 
 			layoutState = LayoutState.C;
 		}
@@ -265,23 +265,23 @@ namespace ComponentPro.Word
 		/// <param name="component"></param>
 		protected virtual void c_SF5(ElementLayouter component)
 		{
-			c_QF5(component);
-            // c_QF5 has just appended CurrentItem, so this list is never empty here.
+			CommitCurrentItem(component);
+            // CommitCurrentItem has just appended CurrentItem, so this list is never empty here.
             LaidOutWidget lastChild = layoutResult.Children[layoutResult.Children.Count - 1];
 			if (lastChild != null) {
                 LaidOutWidget lastGrandChild = lastChild.Children[lastChild.Children.Count - 1];
 				if (lastGrandChild != null) {				
 					// If the last grandchild's format has c_PF3 set, the index moves to that
-					// child's last grandchild position. Otherwise it stays put. Either way, c_JF5
+					// child's last grandchild position. Otherwise it stays put. Either way, MoveToNextItem
 					// then steps forward from it.
 					CurrentIndex = (lastGrandChild.Widget as ILayoutWidget).WidgetLayoutInfo.c_PF3 ? (lastChild.Children.Count - 1) : CurrentIndex;
 				}
 			}
 
-			c_JF5();
+			MoveToNextItem();
 
 			if (CurrentWidget != null) {
-				c_LF5(CurrentWidget);
+				SaveRest(CurrentWidget);
 				layoutState = LayoutState.C;
 			} else {
 				layoutState = LayoutState.E;
@@ -353,7 +353,7 @@ namespace ComponentPro.Word
 		/// It is used in FlowItems Collection ITableWidget. Actually, it mark the position of current(after break or something) at the FlowItems Collection.
 		/// </summary>
 		/// <returns></returns>
-		protected bool c_JF5()
+		protected bool MoveToNextItem()
 		{
 			// This advances only when a next item exists. Otherwise the index becomes -1, so CurrentWidget
 			// returns null and the run counts as finished.
@@ -369,7 +369,7 @@ namespace ComponentPro.Word
 		/// It is used in FlowItems Collection ITableWidget. Actually, it saves the current position at FlowItems Collection.
 		/// </summary>
 		/// <param name="item"></param>
-		protected void c_LF5(ILayoutWidget item)
+		protected void SaveRest(ILayoutWidget item)
 		{
 			nextContent = new SplitContainerRest(OwnerContainer, item, CurrentIndex);
 		}
@@ -378,7 +378,7 @@ namespace ComponentPro.Word
 		/// Judge the state of current FlowItem, and do necessary operation.
 		/// </summary>
 		/// <param name="component">The Component.</param>
-		protected void c_HF5(ElementLayouter component)
+		protected void HandleLayoutState(ElementLayouter component)
 		{
 			switch (component.State) {
 				case LayoutState.A:
@@ -404,7 +404,7 @@ namespace ComponentPro.Word
 		/// Computes the rectangle bounds of the current Node.
 		/// </summary>
 		/// <param name="component">the Component.</param>
-		protected virtual void c_GF5(ElementLayouter component)
+		protected virtual void LayoutComponent(ElementLayouter component)
 		{
 			CurrentItem = component.Layout(layoutArea.FreeArea);
 		}
@@ -413,7 +413,7 @@ namespace ComponentPro.Word
 		/// Called during layout. Update parameters.
 		/// </summary>
 		/// <param name="component"></param>
-		protected void c_QF5(ElementLayouter component)
+		protected void CommitCurrentItem(ElementLayouter component)
 		{
 			// This is appended first because c_SF5 and TryRestartLine read the last child.
 			layoutResult.Children.Add(CurrentItem);
@@ -641,7 +641,7 @@ namespace ComponentPro.Word
 						lineFormat.ClearPendingOffset();
 					}
 					
-					c_LF5(item);
+					SaveRest(item);
 					layoutState = LayoutState.C;
 					return true;
 				}

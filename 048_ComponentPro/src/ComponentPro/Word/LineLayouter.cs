@@ -16,7 +16,7 @@ namespace ComponentPro.Word
         /// Works out the area for a child line. The indents apply only while no child has been
         /// placed yet, that is, for the first line of the widget.
         /// </summary>
-        protected override void c_GF5(ElementLayouter childWidget)
+        protected override void LayoutComponent(ElementLayouter childWidget)
         {
             RectangleF bounds = layoutArea.FreeArea;
             LineLayoutInfo lineInfo = WidgetLayoutInfo as LineLayoutInfo;
@@ -117,7 +117,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void c_PF5(ElementLayouter childWidget)
         {
-            c_QF5(childWidget);
+            CommitCurrentItem(childWidget);
             layoutState = LayoutState.D;
             LineLayoutInfo lineInfo = childWidget.WidgetLayoutInfo as LineLayoutInfo;
             bool isRTL = lineInfo != null ? lineInfo.RightToLeft : false;
@@ -129,7 +129,7 @@ namespace ComponentPro.Word
         }
         protected override void c_RF5(ElementLayouter childWidget)
         {
-            c_QF5(childWidget);
+            CommitCurrentItem(childWidget);
             this.layoutElement = childWidget.NextContent;
             PageEndLaidOut = true;
         }
