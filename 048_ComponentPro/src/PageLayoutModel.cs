@@ -299,8 +299,8 @@ internal class SplitTableRest : ILayoutWidget
     }
 
     internal ITableWidget TableWidget;
-    internal int c_FK5;
-    internal SplitContainerRest[] c_GL5;
+    internal int RowIndex;
+    internal SplitContainerRest[] SplitCells;
 
     internal SplitTableRest(ITableWidget table, int row) : this(table, row, null)
     {
@@ -309,8 +309,8 @@ internal class SplitTableRest : ILayoutWidget
     internal SplitTableRest(ITableWidget table, int row, SplitContainerRest[] splitCells)
     {
         TableWidget = table;
-        c_FK5 = row;
-        c_GL5 = splitCells;
+        RowIndex = row;
+        SplitCells = splitCells;
     }
 }
 

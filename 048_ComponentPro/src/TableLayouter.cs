@@ -77,7 +77,7 @@ internal class TableLayouter : ElementLayouter
 		: base(splitInfo.TableWidget, context)
 	{
 		layoutHeader = true;
-		rowIndex = splitInfo.c_FK5 - 1;
+		rowIndex = splitInfo.RowIndex - 1;
 		continuation = splitInfo;
 		isContinuedTable = true;
 	}
@@ -810,9 +810,9 @@ internal class TableLayouter : ElementLayouter
 			ILayoutWidgetContainer cell = null;
 			// Saved split cells replace the document cells only in the first row after a page
 			// break.
-			if (continuation != null && continuation.c_GL5 != null && CurrentRowIndex == continuation.c_FK5 - 1)
+			if (continuation != null && continuation.SplitCells != null && CurrentRowIndex == continuation.RowIndex - 1)
 			{
-				cell = continuation.c_GL5[cellIndex];
+				cell = continuation.SplitCells[cellIndex];
 			}
 			if (cell == null)
 			{

@@ -405,16 +405,16 @@ namespace ComponentPro.Word
             //zapobiega duplikacji           
             bool exists = false;
             foreach (KeyValuePair<System.String, RtfFont> entry in m_fonts)
-                if (entry.Key == m_font.c_LC1)
+                if (entry.Key == m_font.Key)
                     exists = true;
 
             if (exists == false)
             {
                 if (m_font.c_VUN != null
-                    && m_font.c_LC1 != null)
+                    && m_font.Key != null)
                 {
                     m_font.c_VUN = m_font.c_VUN.Trim();
-                    m_fonts.Add(m_font.c_LC1, m_font);
+                    m_fonts.Add(m_font.Key, m_font);
                 }
             }
         }
@@ -1711,8 +1711,8 @@ namespace ComponentPro.Word
             if (keyword == "f" || keyword == "af")
             {
                 m_font = new RtfFont();
-                m_font.c_LC1 = token;
-                m_font.c_AF1 = Convert.ToInt32(parameter);
+                m_font.Key = token;
+                m_font.Charset = Convert.ToInt32(parameter);
             }
         }
 
@@ -2046,7 +2046,7 @@ namespace ComponentPro.Word
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListLevel != true && m_inListText != true)
                         {
-                            m_tabStop.c_XF1 = TwipsToPoints(parameter);
+                            m_tabStop.Position = TwipsToPoints(parameter);
                             m_tabStops.Add(m_tabCount = m_tabCount + 1, m_tabStop);
                             m_tabStop = new RtfTabStop();
                         }
@@ -2055,29 +2055,29 @@ namespace ComponentPro.Word
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_YF1 = ComponentPro.Word.TabJustification.Centered;
+                            m_tabStop.Justification = ComponentPro.Word.TabJustification.Centered;
                         }
                         break;
                     case "tqr":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_YF1 = ComponentPro.Word.TabJustification.Right;
+                            m_tabStop.Justification = ComponentPro.Word.TabJustification.Right;
                         }
                         break;
                     case "tqdec":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_YF1 = ComponentPro.Word.TabJustification.Decimal;
+                            m_tabStop.Justification = ComponentPro.Word.TabJustification.Decimal;
                         }
                         break;
                     case "tb":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_YF1 = ComponentPro.Word.TabJustification.Bar;
-                            m_tabStop.c_XF1 = TwipsToPoints(parameter);
+                            m_tabStop.Justification = ComponentPro.Word.TabJustification.Bar;
+                            m_tabStop.Position = TwipsToPoints(parameter);
                         }
                         break;
                     case "tlmdot":
@@ -2127,7 +2127,7 @@ namespace ComponentPro.Word
                                     int tabNumber = tabEntry.Key;
                                     if (tabNumber == m_tabIndex)
                                     {
-                                        CurrentParagraph.ParagraphFormat.Tabs.AddTab(tabEntry.Value.c_XF1, tabEntry.Value.c_YF1, tabEntry.Value.c_ZF1);
+                                        CurrentParagraph.ParagraphFormat.Tabs.AddTab(tabEntry.Value.Position, tabEntry.Value.Justification, tabEntry.Value.c_ZF1);
                                         CurrentParagraph.AppendText("\t");
                                     }
                                 }

@@ -12,16 +12,16 @@ namespace ComponentPro.Word
     /// <summary>A font of the font table: its key (\fN), character set and name.</summary>
     internal class RtfFont
     {
-        internal string c_LC1;
-        internal int c_AF1;
+        internal string Key;
+        internal int Charset;
         internal string c_VUN;
     }
 
     /// <summary>A tab stop being read: position in points, justification and leader.</summary>
     internal class RtfTabStop
     {
-        internal float c_XF1;
-        internal TabJustification c_YF1;
+        internal float Position;
+        internal TabJustification Justification;
         internal TabLeader c_ZF1;
     }
 }
