@@ -410,10 +410,10 @@ namespace ComponentPro.Word
 
             if (exists == false)
             {
-                if (m_font.c_VUN != null
+                if (m_font.Name != null
                     && m_font.Key != null)
                 {
-                    m_font.c_VUN = m_font.c_VUN.Trim();
+                    m_font.Name = m_font.Name.Trim();
                     m_fonts.Add(m_font.Key, m_font);
                 }
             }
@@ -719,7 +719,7 @@ namespace ComponentPro.Word
                     && m_inDestination != true)
                 {
                     //nazwa fontu
-                    m_font.c_VUN = m_font.c_VUN + text;
+                    m_font.Name = m_font.Name + text;
                 }
                 else if (m_currentTable == ComponentPro.Word.RtfTableType.StyleSheet)
                 {
@@ -1472,7 +1472,7 @@ namespace ComponentPro.Word
                         if (keyParts[1] == parameter)
                         {
                             CurrentFont = kv.Value;
-                            CurrentListLevel.CharacterFormat.FontName = CurrentFont.c_VUN;
+                            CurrentListLevel.CharacterFormat.FontName = CurrentFont.Name;
                         }
                     }
                     break;
@@ -2004,7 +2004,7 @@ namespace ComponentPro.Word
                             if (fontKey == token)
                             {
                                 CurrentFont = fontEntry.Value;
-                                m_charFormat.FontName = CurrentFont.c_VUN;
+                                m_charFormat.FontName = CurrentFont.Name;
                             }
                         }
                         break;
@@ -2085,7 +2085,7 @@ namespace ComponentPro.Word
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_ZF1 = ComponentPro.Word.TabLeader.Dotted;
+                            m_tabStop.Leader = ComponentPro.Word.TabLeader.Dotted;
                         }
                         break;
                     case "tleq":
@@ -2093,21 +2093,21 @@ namespace ComponentPro.Word
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_ZF1 = ComponentPro.Word.TabLeader.Hyphenated;
+                            m_tabStop.Leader = ComponentPro.Word.TabLeader.Hyphenated;
                         }
                         break;
                     case "tlul":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_ZF1 = ComponentPro.Word.TabLeader.Single;
+                            m_tabStop.Leader = ComponentPro.Word.TabLeader.Single;
                         }
                         break;
                     case "tlth":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_ZF1 = ComponentPro.Word.TabLeader.Heavy;
+                            m_tabStop.Leader = ComponentPro.Word.TabLeader.Heavy;
                         }
                         break;
                     case "tab":
@@ -2127,7 +2127,7 @@ namespace ComponentPro.Word
                                     int tabNumber = tabEntry.Key;
                                     if (tabNumber == m_tabIndex)
                                     {
-                                        CurrentParagraph.ParagraphFormat.Tabs.AddTab(tabEntry.Value.Position, tabEntry.Value.Justification, tabEntry.Value.c_ZF1);
+                                        CurrentParagraph.ParagraphFormat.Tabs.AddTab(tabEntry.Value.Position, tabEntry.Value.Justification, tabEntry.Value.Leader);
                                         CurrentParagraph.AppendText("\t");
                                     }
                                 }
@@ -2430,7 +2430,7 @@ namespace ComponentPro.Word
                             if (pnFontKey == token)
                             {
                                 CurrentFont = fontEntry.Value;
-                                CurrentParagraph.ListFormat.CurrentListLevel.CharacterFormat.FontName = CurrentFont.c_VUN;
+                                CurrentParagraph.ListFormat.CurrentListLevel.CharacterFormat.FontName = CurrentFont.Name;
                             }
                         }
                         break;
@@ -4490,7 +4490,7 @@ namespace ComponentPro.Word
         }
         private void SetFont(RtfFont font)
         {
-            m_charFormat.FontName = font.c_VUN;
+            m_charFormat.FontName = font.Name;
         }
 
         private void SetTextColor(RtfColor color)

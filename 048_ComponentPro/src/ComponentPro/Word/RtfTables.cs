@@ -14,7 +14,7 @@ namespace ComponentPro.Word
     {
         internal string Key;
         internal int Charset;
-        internal string c_VUN;
+        internal string Name;
     }
 
     /// <summary>A tab stop being read: position in points, justification and leader.</summary>
@@ -22,6 +22,6 @@ namespace ComponentPro.Word
     {
         internal float Position;
         internal TabJustification Justification;
-        internal TabLeader c_ZF1;
+        internal TabLeader Leader;
     }
 }
