@@ -1,6 +1,6 @@
 using ComponentPro.Word;
 /// <summary>
-/// One typed property value with its numeric id, optional name, type tag (c_THW) and value (c_KMD);
+/// One typed property value with its numeric id, optional name, type tag (VariantType) and value (c_KMD);
 /// instances sort by id.
 /// </summary>
 internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
@@ -23,11 +23,11 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// </summary>
 	public void c_ZCC(System.IO.Stream stream, int size) {
 		byte[] buffer = new byte[4];
-		c_THW = (VariantType)PropertyStreamHelper.c_SKE(stream, buffer);
-		if ((c_THW & VariantType.K) != 0) {
+		VariantType = (VariantType)PropertyStreamHelper.c_SKE(stream, buffer);
+		if ((VariantType & VariantType.K) != 0) {
 			c_KMD = ReadVector(stream, size);
 		} else {
-			c_KMD = ReadValue(c_THW, stream, size);
+			c_KMD = ReadValue(VariantType, stream, size);
 		}
 	}
 
@@ -39,7 +39,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 		if (count < 0 || count > stream.Length - stream.Position) {
 			throw new System.Exception();
 		}
-		VariantType elementType = (c_THW & ~VariantType.K);
+		VariantType elementType = (VariantType & ~VariantType.K);
 		System.Collections.IList list = CreateList(elementType, count);
 		for (int i = 0; i < count; i++) {
 			// The remaining size passed down drops the 4-byte count; only string readers use it.
@@ -189,8 +189,8 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	/// not pad.
 	/// </summary>
 	public int c_HPC(System.IO.Stream stream) {
-		int written = PropertyStreamHelper.c_KRC(stream, (int)c_THW);
-		if ((c_THW & VariantType.K) == VariantType.K) {
+		int written = PropertyStreamHelper.c_KRC(stream, (int)VariantType);
+		if ((VariantType & VariantType.K) == VariantType.K) {
 			written += WriteVector(stream, (System.Collections.IList)c_KMD);
 		} else if (c_QZB == 0) {
 			// Id 0 is the name table, which has no type tag, so the tag just written is
@@ -199,10 +199,10 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 			written -= 4;
 			written += WriteDictionary(stream, (System.Collections.Generic.Dictionary<int, string>)c_KMD);			
 		} else {
-			written += WriteValue(stream, c_KMD, c_THW);
+			written += WriteValue(stream, c_KMD, VariantType);
 		}
 
-		if (c_THW != VariantType.G) PropertyStreamHelper.PadToMultipleOfFour(stream, ref written);
+		if (VariantType != VariantType.G) PropertyStreamHelper.PadToMultipleOfFour(stream, ref written);
 		return (written);
 	}
 	
@@ -222,7 +222,7 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 		PropertyStreamHelper.c_KRC(stream, count);
 		// Starts at 4 to count the element count written above.
 		int written = 4;
-		VariantType elementType = c_THW & ~VariantType.K;
+		VariantType elementType = VariantType & ~VariantType.K;
 		for (int i = 0; i < count; i++) {
 			written += WriteValue(stream, list[i], elementType);
 		}
@@ -369,8 +369,8 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	}
 
 	public System.Runtime.InteropServices.VarEnum c_RJA {
-		get { return (System.Runtime.InteropServices.VarEnum)c_THW; }
-		set { c_THW = (VariantType)value; }
+		get { return (System.Runtime.InteropServices.VarEnum)VariantType; }
+		set { VariantType = (VariantType)value; }
 	}
 
 	public string c_OZ {
@@ -428,6 +428,6 @@ internal class TypedPropertyValue : IDocumentProperty, System.IComparable {
 	}
 
 	#endregion
-	public VariantType c_THW;
+	public VariantType VariantType;
 	public object c_KMD;
 }

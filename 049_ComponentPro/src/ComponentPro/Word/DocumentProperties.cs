@@ -246,7 +246,7 @@ namespace ComponentPro.Word
         {
             TypedPropertyValue property = (TypedPropertyValue)entry;
             value = property.c_GBC;
-            type = property.c_THW;
+            type = property.VariantType;
             id = (BuiltInProperty)(usePrimaryIds ? property.c_QZB : property.c_QZB + 998);
             name = property.c_OZ;
             if (type == VariantType.L && value is double && id == BuiltInProperty.EditTime)
