@@ -15,17 +15,17 @@ internal class EscherRecordHeader : BinaryRecord
         }
     }
     
-    internal bool c_EE7
+    internal bool IsContainer
     {
         get
         {
-            return this.version == c_DT7;
+            return this.version == ContainerVersion;
         }
         set
         {
             if (value)
             {
-                this.version = c_DT7;
+                this.version = ContainerVersion;
             }
             
             return;
@@ -105,7 +105,7 @@ internal class EscherRecordHeader : BinaryRecord
         return;
     }
     
-    internal EscherRecord c_CF7()
+    internal EscherRecord CreateRecord()
     {
         switch (this.c_RJA)
         {
@@ -151,7 +151,7 @@ internal class EscherRecordHeader : BinaryRecord
             case OfficeArtRecordType.NA:
                 return new TertiaryOptionsRecord();
             default:
-                if (this.c_EE7)
+                if (this.IsContainer)
                 {
                     return new EscherContainerRecord();
                 }
@@ -165,10 +165,10 @@ internal class EscherRecordHeader : BinaryRecord
         return ((EscherRecordHeader)this.MemberwiseClone());
     }
     
-    internal static EscherRecord c_RF7(System.IO.Stream stream)
+    internal static EscherRecord ReadRecord(System.IO.Stream stream)
     {
         EscherRecordHeader header = new EscherRecordHeader(stream);
-        EscherRecord record = header.c_CF7();
+        EscherRecord record = header.CreateRecord();
         if (!record.c_OF7(header, stream))
         {
             return null;
@@ -179,7 +179,7 @@ internal class EscherRecordHeader : BinaryRecord
     
     
     // Fields
-    internal const int c_DT7 = 15;
+    internal const int ContainerVersion = 15;
     private int version;
     private int instance;
     private int type;

@@ -50,7 +50,7 @@ class BlipStoreEntryRecord : EscherRecord {
 		entry.c_TYB (stream);
 		if (c_J5O.c_QYB > 36) {
 			hasBlip = true;
-			blip = EscherRecordHeader.c_RF7 (stream) as BlipRecord;
+			blip = EscherRecordHeader.ReadRecord (stream) as BlipRecord;
 		}
 	}
 
@@ -70,7 +70,7 @@ class BlipStoreEntryRecord : EscherRecord {
 	internal void c_TYB (System.IO.Stream stream) {
 		long pos = stream.Position;
 		stream.Position = entry.c_FK7;
-		blip = EscherRecordHeader.c_RF7 (stream) as BlipRecord;
+		blip = EscherRecordHeader.ReadRecord (stream) as BlipRecord;
 		stream.Position = pos;
 	}
 
@@ -262,7 +262,7 @@ class DrawingContainerRecord : EscherContainerRecord {
 		get { return c_WE7 (typeof (DrawingRecord)) as DrawingRecord; }
 	}
 
-	internal ShapeGroupContainerRecord c_PG7 {
+	internal ShapeGroupContainerRecord ShapeGroup {
 		get { return c_WE7 (typeof (ShapeGroupContainerRecord)) as ShapeGroupContainerRecord; }
 	}
 

@@ -844,10 +844,10 @@ using System.Collections.Generic;
 		}
 		if(textBoxes != null) {
 			if(textBoxes.MainShapeAnchors != null) {
-				EscherChildRecords mainShapes = mainDrawing.c_PG7.ChildRecords;
+				EscherChildRecords mainShapes = mainDrawing.ShapeGroup.ChildRecords;
 			}
 			if(textBoxes.HeaderShapeAnchors != null) {
-				EscherChildRecords headerShapes = headerDrawing.c_PG7.ChildRecords;
+				EscherChildRecords headerShapes = headerDrawing.ShapeGroup.ChildRecords;
 			}
 			int count = pieceTable.c_EQ5;
 			int headerLength = fib.c_G85 + 2;

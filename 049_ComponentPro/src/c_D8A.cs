@@ -49,12 +49,12 @@ internal class c_D8A
    internal void c_TYB(Stream stream, int length, Stream blipStream)
    {
       long end = stream.Position + length;
-      DrawingGroup = EscherRecordHeader.c_RF7(stream) as DrawingGroupContainerRecord;
+      DrawingGroup = EscherRecordHeader.ReadRecord(stream) as DrawingGroupContainerRecord;
       if (DrawingGroup == null) { throw new System.ArgumentException("First Escher record is not DggContainer."); }
       while (stream.Position < end)
       {
          int kind = stream.ReadByte();
-         DrawingContainerRecord drawing = EscherRecordHeader.c_RF7(stream) as DrawingContainerRecord;
+         DrawingContainerRecord drawing = EscherRecordHeader.ReadRecord(stream) as DrawingContainerRecord;
          if (drawing == null) { throw new System.ArgumentException("Expected DgContainer records only."); }
          drawing.DrawingPart = (DrawingPart)kind;
          Drawings.Add(drawing);
@@ -102,7 +102,7 @@ internal class c_D8A
       c_W6W();
       DrawingPart kind = c_OG7(documentType);
       DrawingContainerRecord drawing = c_L6W(kind);
-      drawing.c_PG7.ChildRecords.Add(record);
+      drawing.ShapeGroup.ChildRecords.Add(record);
       RegisterBlips(record as EscherContainerRecord);
       c_EG7(record as EscherContainerRecord);
    }
@@ -325,7 +325,7 @@ internal class c_D8A
          }
          else
          {
-            int count = CountShapes(drawing.c_PG7);
+            int count = CountShapes(drawing.ShapeGroup);
             DrawingGroup.c_SH7.c_UH7.Add(new c_F8A(drawing.c_VH7.DrawingId, count + 1));
             shapeCount += count + 1;
          }

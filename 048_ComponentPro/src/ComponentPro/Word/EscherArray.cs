@@ -18,7 +18,7 @@ namespace ComponentPro.Word
 		internal EscherContainer(OfficeArtRecordType id)
 		{
 			children = new EscherRecordList();
-			c_J5O.c_EE7 = true;
+			c_J5O.IsContainer = true;
 			c_J5O.c_RJA = id;
 		}
 
@@ -177,13 +177,13 @@ namespace ComponentPro.Word
 		internal override EscherRecord c_HBC()
 		{
 			// clone construct independent part of the object like escher
-			EscherRecord clone = c_J5O.c_CF7();
+			EscherRecord clone = c_J5O.CreateRecord();
 			EscherRecord e;
 			// get all subordinated records and clone them as well
 			foreach (object item in this.Children)
 			{
 				EscherRecord o = item as EscherRecord;
-				e = o.c_J5O.c_CF7();
+				e = o.c_J5O.CreateRecord();
 				e.c_J5O = o.c_J5O.c_HBC();
 				((EscherContainer)clone).Children.Add(o.c_HBC());
 			}
@@ -308,7 +308,7 @@ namespace ComponentPro.Word
 			long read = stream.Position + length;
 			while (stream.Position < read && stream.Position < stream.Length)
 			{
-				EscherRecord she = EscherRecordHeader.c_RF7(stream);
+				EscherRecord she = EscherRecordHeader.ReadRecord(stream);
 				if (she != null) this.Add(she);
 			}
 		}
@@ -367,7 +367,7 @@ namespace ComponentPro.Word
 		{
 			long read_sofar_position = ms_mlcpy.Position + length;
 			// Process DGG Container
-			this.GroupContainer = EscherRecordHeader.c_RF7(ms_mlcpy) as DrawingGroupContainerRecord;
+			this.GroupContainer = EscherRecordHeader.ReadRecord(ms_mlcpy) as DrawingGroupContainerRecord;
 			if (this.GroupContainer == null)
 				throw new ArgumentException("First Escher record is not DggContainer.");
 
@@ -378,7 +378,7 @@ namespace ComponentPro.Word
 				// WriteDrawings writes the same byte back before each container, so the two must
 				// stay in step.
 				int di = ms_mlcpy.ReadByte();
-				DrawingContainerRecord dg = EscherRecordHeader.c_RF7(ms_mlcpy) as DrawingContainerRecord;
+				DrawingContainerRecord dg = EscherRecordHeader.ReadRecord(ms_mlcpy) as DrawingContainerRecord;
 				if (dg == null)
 					throw new ArgumentException("Expected DgContainer records only.");
 
@@ -433,7 +433,7 @@ namespace ComponentPro.Word
 			this.EnsureDrawings();
 			DrawingPart drawingType = GetDrawingType(documentPart);
 			DrawingContainerRecord drawing = GetDrawing(drawingType);
-            drawing.c_PG7.Children.Add(shape);
+            drawing.ShapeGroup.Children.Add(shape);
 			this.RegisterBlips(shape as EscherContainer);
             this.IndexShapes(shape as EscherContainer);
         }
@@ -707,7 +707,7 @@ namespace ComponentPro.Word
 				}
 				else
 				{
-					int cluster = CountShapes(draw.c_PG7);
+					int cluster = CountShapes(draw.ShapeGroup);
 					// The cluster count is the shape count plus one, and the same amount is added
 					// to the running total written as the group's shape total below.
 					this.GroupContainer.DrawingGroup.Clusters.Add(new c_F8A(draw.c_VH7.DrawingId, cluster + 1));

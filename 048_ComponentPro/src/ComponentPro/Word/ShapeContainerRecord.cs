@@ -38,7 +38,7 @@ internal class EscherContainerRecord : EscherContainer
 {
     internal EscherContainerRecord()
     {
-        c_J5O.c_EE7 = true;
+        c_J5O.IsContainer = true;
         c_J5O.Version = 15;
     }
 
