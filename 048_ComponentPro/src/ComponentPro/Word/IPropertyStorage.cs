@@ -20,11 +20,11 @@ namespace ComponentPro.Word
         /// The count must not exceed the length of the specs array or the values array. The values
         /// array is marshalled in and out, so results are written back into it.
         /// </summary>
-        void c_ZYV(uint count, [In] [MarshalAs(UnmanagedType.LPArray)] c_LUA[] specs, [In] [Out] [MarshalAs(UnmanagedType.LPArray)] c_NUA[] values);
+        void c_ZYV(uint count, [In] [MarshalAs(UnmanagedType.LPArray)] c_LUA[] specs, [In] [Out] [MarshalAs(UnmanagedType.LPArray)] PropVariant[] values);
         /// <summary>
         /// The count must match the lengths of both arrays.
         /// </summary>
-        void c_DZV(uint count, [In] [MarshalAs(UnmanagedType.LPArray)] c_LUA[] specs, [In] [MarshalAs(UnmanagedType.LPArray)] c_NUA[] values, int firstPropertyId);
+        void c_DZV(uint count, [In] [MarshalAs(UnmanagedType.LPArray)] c_LUA[] specs, [In] [MarshalAs(UnmanagedType.LPArray)] PropVariant[] values, int firstPropertyId);
         /// <summary>
         /// The specs entry is passed by reference as the first element of a block of count entries.
         /// </summary>

@@ -293,10 +293,10 @@ namespace Word.Support {
                     c_LUA[] codePageSpec = new c_LUA[1];
                     codePageSpec[0].c_G0V = new IntPtr(1);
                     codePageSpec[0].c_E0V = new IntPtr(1);
-                    c_NUA[] codePageValue = new c_NUA[1];
+                    PropVariant[] codePageValue = new PropVariant[1];
                     propertyStorage.c_ZYV(1u, codePageSpec, codePageValue);
-                    c_NUA variant = codePageValue[0];
-                    propertyEncoding = Encoding.GetEncoding(variant.c_K0V);
+                    PropVariant variant = codePageValue[0];
+                    propertyEncoding = Encoding.GetEncoding(variant.IntValue);
                     propertyStorage.c_NZV(out enumerator);
                     while (true) {
                         int fetched;
@@ -310,16 +310,16 @@ namespace Word.Support {
                         c_LUA[] spec = new c_LUA[1];
                         spec[0].c_G0V = new IntPtr(1);
                         spec[0].c_E0V = new IntPtr(id);
-                        c_NUA[] values = new c_NUA[1];
+                        PropVariant[] values = new PropVariant[1];
                         propertyStorage.c_ZYV(1u, spec, values);
                         string name = stat[0].c_D0V;
                         object value = null;
                         variant = values[0];
                         // In the built-in sets, ID 10 holds a time value and is scaled down into
                         // minutes. For example, 1,200,000,000 becomes 2.0. Only the low 32 bits in
-                        // c_K0V are read.
+                        // IntValue are read.
                         if (id == 10 && propertyType != PropertyType.Custom) {
-                            value = variant.c_K0V / 600000000f;
+                            value = variant.IntValue / 600000000f;
                         } else {
                             value = ConvertPropertyValue(variant);
                         }
@@ -448,43 +448,43 @@ namespace Word.Support {
         /// Turns a PROPVARIANT into a managed value. Types that are not handled return null, so the
         /// caller drops them.
         /// </summary>
-        private object ConvertPropertyValue(c_NUA variant) {
-            VarEnum type = (VarEnum)variant.c_F0V;
+        private object ConvertPropertyValue(PropVariant variant) {
+            VarEnum type = (VarEnum)variant.VarType;
             switch (type) {
                 case VarEnum.VT_I2:
-                    return variant.c_N0V;
+                    return variant.ShortValue;
                 case VarEnum.VT_I4:
-                    return variant.c_K0V;
+                    return variant.IntValue;
                 case VarEnum.VT_R4:
                     return null;
                 case VarEnum.VT_R8:
-                    return variant.c_L0V;
+                    return variant.DoubleValue;
                 case VarEnum.VT_BOOL:
-                    return variant.c_M0V;
+                    return variant.BoolValue;
                 case VarEnum.VT_INT:
-                    return variant.c_K0V;
+                    return variant.IntValue;
                 case VarEnum.VT_LPSTR:
                     // LPSTR is null-terminated: the length is counted up to the first zero byte
                     // and decoded with the code page read earlier. A null pointer gives an empty
                     // string.
-                    if (variant.c_H0V != IntPtr.Zero) {
+                    if (variant.Pointer != IntPtr.Zero) {
                         int length = 0;
-                        while (Marshal.ReadByte(variant.c_H0V, length) != 0) {
+                        while (Marshal.ReadByte(variant.Pointer, length) != 0) {
                             length++;
                         }
                         byte[] text = new byte[length];
-                        Marshal.Copy(variant.c_H0V, text, 0, length);
+                        Marshal.Copy(variant.Pointer, text, 0, length);
                         return propertyEncoding.GetString(text);
                     }
                     return string.Empty;
                 case VarEnum.VT_LPWSTR:
-                    return Marshal.PtrToStringUni(variant.c_H0V);
+                    return Marshal.PtrToStringUni(variant.Pointer);
                 case VarEnum.VT_FILETIME:
-                    return DateTime.FromFileTime(variant.c_R1L);
+                    return DateTime.FromFileTime(variant.LongValue);
                 case VarEnum.VT_BLOB:
-                    // For a blob, c_K0V holds the byte count and c_O0V points to the data.
-                    byte[] data = new byte[variant.c_K0V];
-                    Marshal.Copy(variant.c_O0V, data, 0, data.Length);
+                    // For a blob, IntValue holds the byte count and BlobData points to the data.
+                    byte[] data = new byte[variant.IntValue];
+                    Marshal.Copy(variant.BlobData, data, 0, data.Length);
                     return data;
                 case VarEnum.VT_CF:
                     return null;

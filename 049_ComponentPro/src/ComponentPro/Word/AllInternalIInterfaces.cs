@@ -20,8 +20,8 @@ namespace ComponentPro.Word
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IComPropertyStorage
     {
-        void ReadMultiple(uint count, [In, MarshalAs(UnmanagedType.LPArray)] ComPropSpec[] specs, [In, Out, MarshalAs(UnmanagedType.LPArray)] c_NUA[] values);
-        void WriteMultiple(uint count, [In, MarshalAs(UnmanagedType.LPArray)] ComPropSpec[] specs, [In, MarshalAs(UnmanagedType.LPArray)] c_NUA[] values, int firstPropertyId);
+        void ReadMultiple(uint count, [In, MarshalAs(UnmanagedType.LPArray)] ComPropSpec[] specs, [In, Out, MarshalAs(UnmanagedType.LPArray)] PropVariant[] values);
+        void WriteMultiple(uint count, [In, MarshalAs(UnmanagedType.LPArray)] ComPropSpec[] specs, [In, MarshalAs(UnmanagedType.LPArray)] PropVariant[] values, int firstPropertyId);
         void DeleteMultiple(uint count, ref ComPropSpec specs);
         void ReadPropertyNames(uint count, ref uint propertyIds, [MarshalAs(UnmanagedType.LPWStr)] out string names);
         void WritePropertyNames(uint count, ref uint propertyIds, [MarshalAs(UnmanagedType.LPWStr)] ref string names);

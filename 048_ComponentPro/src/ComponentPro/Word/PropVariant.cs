@@ -10,31 +10,31 @@ namespace ComponentPro.Word
     /// </summary>
     [CLSCompliant(false)]
     [StructLayout(LayoutKind.Explicit, Pack = 1, Size = 16)]
-    internal struct c_NUA
+    internal struct PropVariant
     {
         /// <summary>
-        /// c_F0V sits at offset 0, ahead of the shared value area.
+        /// VarType sits at offset 0, ahead of the shared value area.
         /// </summary>
         [FieldOffset(0)]
-        public short c_F0V;
+        public short VarType;
         [FieldOffset(8)]
-        public IntPtr c_H0V;
+        public IntPtr Pointer;
         [FieldOffset(8)]
-        public byte c_J0V;
+        public byte ByteValue;
         [FieldOffset(8)]
-        public int c_K0V;
+        public int IntValue;
         [FieldOffset(8)]
-        public bool c_M0V;
+        public bool BoolValue;
         [FieldOffset(8)]
-        public long c_R1L;
+        public long LongValue;
         [FieldOffset(8)]
-        public double c_L0V;
+        public double DoubleValue;
         [FieldOffset(8)]
-        public short c_N0V;
+        public short ShortValue;
         /// <summary>
-        /// c_O0V at offset 12 overlaps the upper half of the 8-byte members at offset 8.
+        /// BlobData at offset 12 overlaps the upper half of the 8-byte members at offset 8.
         /// </summary>
         [FieldOffset(12)]
-        public IntPtr c_O0V;
+        public IntPtr BlobData;
     }
 }
