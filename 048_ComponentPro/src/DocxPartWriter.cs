@@ -738,7 +738,7 @@ internal partial class DocxPartWriter
 
 
     /// <summary>
-    /// Writes one comment element with its author, initials and body items. c_P9Z is passed the
+    /// Writes one comment element with its author, initials and body items. InsertHeldBackParagraph is passed the
     /// next index, so it can act on what follows each item.
     /// </summary>
     internal void WriteComment(Comment comment, string id)
@@ -755,7 +755,7 @@ internal partial class DocxPartWriter
         {
             item = comment.Body.c_FTD[index];
             WriteBodyItem(item, true);
-            c_P9Z(comment.Body.c_FTD, index + 1);
+            InsertHeldBackParagraph(comment.Body.c_FTD, index + 1);
 
         }
 

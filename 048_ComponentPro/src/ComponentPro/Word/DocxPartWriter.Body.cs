@@ -126,7 +126,7 @@ namespace ComponentPro.Word
                     if (a_section != null)
                     {
                         // When the text contains the carriageReturn separator, sectPr is not written here.
-                        // The text is split and written by c_GB0 once this paragraph is closed.
+                        // The text is split and written by SplitPendingRun once this paragraph is closed.
                         if (!a_text.Contains(carriageReturn.ToString()))
                         {
                             this.WriteSectionProperties(a_section);
@@ -146,13 +146,13 @@ namespace ComponentPro.Word
             // splitRun is cleared after use, so the split runs at most once for each pending run.
             if (splitRun != null)
             {
-                this.c_GB0();
+                this.SplitPendingRun();
                 splitRun = null;
             }
 
             // Column-break handling runs after the paragraph element is closed, because it may
             // write a separate paragraph of its own.
-            this.c_HB0(paragraph);
+            this.MoveColumnBreak(paragraph);
 
             c_VGR.Flush();
         }
@@ -215,7 +215,7 @@ namespace ComponentPro.Word
         /// separator as |, the text "a|b|c" writes "b" now, holds "c" in splitRunParagraph, and cuts the run's
         /// text to "a|b".
         /// </summary>
-        private void c_GB0()
+        private void SplitPendingRun()
         {
             string a_text = splitRun.Text;
             // IndexOf returns -1 when the separator is missing, so the index becomes 0 and the
@@ -299,7 +299,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// After each item, c_P9Z is called with the index of the next item. For the last item,
+        /// After each item, InsertHeldBackParagraph is called with the index of the next item. For the last item,
         /// that index equals Count.
         /// </summary>
         private void WriteBodyItems(ComponentPro.Word.BodyItemCollection items, bool isNested)
@@ -310,7 +310,7 @@ namespace ComponentPro.Word
                 ComponentPro.Word.BodyItem bodyItem = items[i];
                 this.WriteBodyItem(bodyItem, isNested);
                 ++i;
-                this.c_P9Z(items, i);
+                this.InsertHeldBackParagraph(items, i);
             }
         }
 
@@ -950,7 +950,7 @@ namespace ComponentPro.Word
         /// paragraph as a leading Break item, which changes the document. With no next paragraph, a
         /// standalone break paragraph is written instead.
         /// </summary>
-        private void c_HB0(ComponentPro.Word.INode node)
+        private void MoveColumnBreak(ComponentPro.Word.INode node)
         {
             if (node as mod.Paragraph != null && (node as mod.Paragraph).ParagraphFormat.ColumnBreakAfter
                 && node.PreviousSibling != null)

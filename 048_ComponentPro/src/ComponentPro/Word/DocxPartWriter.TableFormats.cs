@@ -257,10 +257,10 @@ namespace ComponentPro.Word
         int rowIndex = cell.OwnerRow.GetRowIndex();
         Table table = cell.OwnerRow.c_APW;
 
-        // The paragraph only gets a cnfStyle when c_SVY finds a column, band or corner condition
+        // The paragraph only gets a cnfStyle when HasEnabledCondition finds a column, band or corner condition
         // that the table turns on. When it does, the element is written even if every row flag
         // below stays "0".
-        if(c_SVY(style, rowIndex, table) == true)
+        if(HasEnabledCondition(style, rowIndex, table) == true)
         {
           string firstRow = "0";
           string lastRow = "0";
@@ -345,7 +345,7 @@ namespace ComponentPro.Word
     /// enables. The corner checks also need the row to be the first row or a last row that is not
     /// row 0.
     /// </summary>
-    private bool c_SVY(IStyle style, int rowIndex, Table table) 
+    private bool HasEnabledCondition(IStyle style, int rowIndex, Table table) 
     {
       if((style as c_A1A).ConditionalStyles.ContainsKey(TableStyleOverrideType.E) == true && table.ApplyFirstColumnFormat == true)
       {
@@ -397,9 +397,9 @@ namespace ComponentPro.Word
       // The cell's properties in the schema's order (gridSpan, hMerge, vMerge, tcBorders, shd, noWrap, tcMar,
       // textDirection, tcFitText, vAlign).
       // Columns the row reports past this cell's index are taken off the span, clamped at 0 so the
-      // span never grows. Example: GridSpan 3, c_OUY gives 4 and cell index 3, so the offset is 1
+      // span never grows. Example: GridSpan 3, CountIndentColumns gives 4 and cell index 3, so the offset is 1
       // and gridSpan is written as 2.
-      int spanOffset = c_OUY(cell.OwnerRow) - cell.GetCellIndex();
+      int spanOffset = CountIndentColumns(cell.OwnerRow) - cell.GetCellIndex();
       if(spanOffset < 0)
       {
         spanOffset = 0;

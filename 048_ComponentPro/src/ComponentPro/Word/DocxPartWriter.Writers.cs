@@ -234,7 +234,7 @@ namespace ComponentPro.Word
         /// How many grid columns lie left of the row's indent (its left indent in twips, added up column by
         /// column); an indent beyond the grid appends the rest to the table's grid as one more column.
         /// </summary>
-        private int c_OUY(TableRow row)
+        private int CountIndentColumns(TableRow row)
         {
             float target = 0f;
             int result = 0;
@@ -310,7 +310,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// A paragraph with a page break after it: the break goes into the next paragraph as a leading break item,
-        /// or, with no next paragraph, into a paragraph of its own after this one (as c_HB0 does for a column
+        /// or, with no next paragraph, into a paragraph of its own after this one (as MoveColumnBreak does for a column
         /// break).
         /// </summary>
         private void c_XC0(Paragraph paragraph)
@@ -330,11 +330,11 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// After a body item: the paragraph c_GB0 holds back (the last piece of a run split at line breaks) goes
+        /// After a body item: the paragraph SplitPendingRun holds back (the last piece of a run split at line breaks) goes
         /// into the items at the index of the next item, so the loop writes it next, and it takes the section
         /// properties where it is the body's last paragraph.
         /// </summary>
-        private void c_P9Z(BodyItemCollection items, int index)
+        private void InsertHeldBackParagraph(BodyItemCollection items, int index)
         {
             if (splitRunParagraph != null)
             {
@@ -350,7 +350,7 @@ namespace ComponentPro.Word
             ArrangeParagraphs(paragraph);
         }
 
-        // A run whose text goes on past a line break is split after its paragraph (c_GB0) where the paragraph is
+        // A run whose text goes on past a line break is split after its paragraph (SplitPendingRun) where the paragraph is
         // a body's item and the run its last item, so the pieces can follow it (the one run splitRun holds; items
         // after it would come before its pieces).
         private bool c_CB0(TextRange textRange)
