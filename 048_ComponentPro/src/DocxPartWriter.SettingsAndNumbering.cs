@@ -444,7 +444,7 @@ internal partial class DocxPartWriter
 
     private void WriteNoteProperties()
     {
-        if (c_TOY)
+        if (HasFootnotes)
         {
             c_VGR.WriteStartElement("footnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_JE0();
@@ -466,7 +466,7 @@ internal partial class DocxPartWriter
             c_VGR.WriteEndElement();
         }
 
-        if (c_UOY)
+        if (HasEndnotes)
         {
             c_VGR.WriteStartElement("endnotePr", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             c_N9Y();

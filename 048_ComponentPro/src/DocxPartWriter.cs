@@ -477,12 +477,12 @@ internal partial class DocxPartWriter
     /// </summary>
     private void RegisterHeaderFooter(HeaderFooter headerFooter, HeaderFooterType type, string id)
     {
-        if (!c_YNY.ContainsKey(type))
+        if (!HeaderFooterParts.ContainsKey(type))
         {
             Dictionary<string, HeaderFooter> entries = new Dictionary<string, HeaderFooter>();
-            c_YNY.Add(type, entries);
+            HeaderFooterParts.Add(type, entries);
         }
-        c_YNY[type].Add(id, headerFooter);
+        HeaderFooterParts[type].Add(id, headerFooter);
     }
 
     /// <summary>

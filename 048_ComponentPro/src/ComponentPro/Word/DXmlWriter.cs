@@ -615,10 +615,10 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    // Images in the main body are stored in c_VKZ, and images in headers or
+                    // Images in the main body are stored in BodyPictures, and images in headers or
                     // footers go through c_X1Y. This keeps each relationship with the part that
                     // uses it.
-                    c_VKZ.Add(newRelation, picture);
+                    BodyPictures.Add(newRelation, picture);
                 }
                 c_RMY = true;
             }
@@ -637,7 +637,7 @@ namespace ComponentPro.Word
             // registered, even though the id attribute is still written.
             if (topParent is Section)
             {
-                c_VKZ.Add(newId, p);
+                BodyPictures.Add(newId, p);
             }
             else if (topParent is HeaderFooter)
             {
@@ -760,7 +760,7 @@ namespace ComponentPro.Word
                             Picture picture = new Picture(background.Document);
                             picture.LoadImage(background.c_T0W);
                             c_TQY(picture);
-                            c_VKZ.Add(newId, picture);
+                            BodyPictures.Add(newId, picture);
                             c_VGR.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", "");
                             c_VGR.WriteAttributeString("color2", "#" + ColorToHex(background.Color));
                             c_VGR.WriteAttributeString("type", (background.Type == BackgroundType.Picture) ? "frame" : "tile");

@@ -91,7 +91,7 @@ namespace ComponentPro.Word
                     AddEntry(CommentsRelationshipsPartName, CreateNoteRelationships(NodeType.Comment, false));
                 }
             }
-            if (partWriter.c_TOY)
+            if (partWriter.HasFootnotes)
             {
                 AddEntry(FootnotesPartName, partWriter.CreateNotesStream(false));
                 if (partWriter.c_GOY.Count > 0
@@ -100,7 +100,7 @@ namespace ComponentPro.Word
                     AddEntry(FootnotesRelationshipsPartName, CreateNoteRelationships(NodeType.Footnote, false));
                 }
             }
-            if (partWriter.c_UOY)
+            if (partWriter.HasEndnotes)
             {
                 AddEntry(EndnotesPartName, partWriter.CreateNotesStream(true));
                 if (partWriter.c_HOY.Count > 0
@@ -113,7 +113,7 @@ namespace ComponentPro.Word
             {
                 CopyDiagrams(document.c_CTX);
             }
-            if (partWriter.c_QWZ.Count > 0)
+            if (partWriter.BulletPictures.Count > 0)
             {
                 AddEntry(NumberingRelationshipsPartName, CreatePictureRelationships());
             }
@@ -126,11 +126,11 @@ namespace ComponentPro.Word
             // because that pass fills in the flags and collections that later steps test. It is
             // added to the archive only after the headers, footers and font table are in place.
             AddEntry(DocumentPartName, documentStream);
-            if (partWriter.c_AOY.Count > 0)
+            if (partWriter.ChartParts.Count > 0)
             {
                 CopyCharts(document.c_CTX);
             }
-            if (partWriter.c_ZNY.Count > 0)
+            if (partWriter.ControlParts.Count > 0)
             {
                 CopyActiveX(document.c_CTX);
             }
@@ -221,12 +221,12 @@ namespace ComponentPro.Word
                 WriteRelationship(partStream, NumberingRelationshipType,
                     "numbering.xml", NextRelationshipId());
             }
-            if (partWriter.c_TOY)
+            if (partWriter.HasFootnotes)
             {
                 WriteRelationship(partStream, FootnotesRelationshipType,
                     "footnotes.xml", NextRelationshipId());
             }
-            if (partWriter.c_UOY)
+            if (partWriter.HasEndnotes)
             {
                 WriteRelationship(partStream, EndnotesRelationshipType,
                     "endnotes.xml", NextRelationshipId());
@@ -247,7 +247,7 @@ namespace ComponentPro.Word
             }
             WriteHeaderFooterRelationships(partStream);
             WriteImageRelationships(partStream, partWriter.c_COY);
-            WritePictureRelationships(partStream, partWriter.c_VKZ);
+            WritePictureRelationships(partStream, partWriter.BodyPictures);
             WriteTypedRelationships(partStream, partWriter.c_POY);
             if (document.c_CTX != null)
             {
@@ -322,7 +322,7 @@ namespace ComponentPro.Word
                 "version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"");
             xmlWriter.WriteStartElement(RelationshipsElement, PackageRelationshipsNamespace);
 
-            WritePictureRelationships(partStream, partWriter.c_QWZ);
+            WritePictureRelationships(partStream, partWriter.BulletPictures);
 
             xmlWriter.WriteEndElement();
             xmlWriter.Flush();
@@ -353,11 +353,11 @@ namespace ComponentPro.Word
             {
                 WriteOverride(partStream, NumberingPartName, NumberingContentType);
             }
-            if (partWriter.c_TOY)
+            if (partWriter.HasFootnotes)
             {
                 WriteOverride(partStream, FootnotesPartName, FootnotesContentType);
             }
-            if (partWriter.c_UOY)
+            if (partWriter.HasEndnotes)
             {
                 WriteOverride(partStream, EndnotesPartName, EndnotesContentType);
             }
@@ -603,17 +603,17 @@ namespace ComponentPro.Word
         /// </summary>
         private void AddHeaderFooterParts(HeaderFooterType type, WordDocument document)
         {
-            if (partWriter.c_YNY.Count == 0)
+            if (partWriter.HeaderFooterParts.Count == 0)
             {
                 return;
             }
             string partName, relsName;
             MemoryStream partData = new MemoryStream();
-            if (!partWriter.c_YNY.ContainsKey(type))
+            if (!partWriter.HeaderFooterParts.ContainsKey(type))
             {
                 return;
             }
-            Dictionary<string, HeaderFooter> headerFooters = partWriter.c_YNY[type];
+            Dictionary<string, HeaderFooter> headerFooters = partWriter.HeaderFooterParts[type];
             HeaderFooter headerFooter = null;
             MemoryStream relsStream;
             foreach (String id in headerFooters.Keys)
@@ -659,12 +659,12 @@ namespace ComponentPro.Word
 
         private void WriteHeaderFooterOverrides(HeaderFooterType type, MemoryStream stream)
         {
-            if (!partWriter.c_YNY.ContainsKey(type))
+            if (!partWriter.HeaderFooterParts.ContainsKey(type))
             {
                 return;
             }
             string partName, contentType;
-            Dictionary<string, HeaderFooter> headerFooters = partWriter.c_YNY[type];
+            Dictionary<string, HeaderFooter> headerFooters = partWriter.HeaderFooterParts[type];
             foreach (String id in headerFooters.Keys)
             {
                 switch (type)
@@ -701,12 +701,12 @@ namespace ComponentPro.Word
         private void WriteHeaderFooterRelationships(HeaderFooterType type, MemoryStream stream)
         {
             string target = string.Empty;
-            if (!partWriter.c_YNY.ContainsKey(type))
+            if (!partWriter.HeaderFooterParts.ContainsKey(type))
             {
                 return;
             }
             string relationshipType, id;
-            Dictionary<string, HeaderFooter> headerFooters = partWriter.c_YNY[type];
+            Dictionary<string, HeaderFooter> headerFooters = partWriter.HeaderFooterParts[type];
             foreach (String key in headerFooters.Keys)
             {
                 switch (type)
@@ -1032,7 +1032,7 @@ namespace ComponentPro.Word
             }
             foreach (PackageFolder subFolder in folder.Folders.Values)
             {
-                if (partWriter.c_AOY.Count > 0)
+                if (partWriter.ChartParts.Count > 0)
                 {
                     if (subFolder.c_OZ == "word/"
                         || subFolder.c_OZ == "charts/"
@@ -1049,20 +1049,20 @@ namespace ComponentPro.Word
         {
             // The xlsx Default is asked for here as well as possibly in WriteEmbeddingDefaults;
             // WriteDefault writes it once.
-            if (partWriter.c_AOY.Count > 0)
+            if (partWriter.ChartParts.Count > 0)
             {
                 WriteDefault(stream, "xlsx", SpreadsheetContentType);
-                for (int count = partWriter.c_AOY.Count, i = 0; i < count; i++)
+                for (int count = partWriter.ChartParts.Count, i = 0; i < count; i++)
                 {
-                    WriteOverride(stream, partWriter.c_AOY[i], ChartContentType);
+                    WriteOverride(stream, partWriter.ChartParts[i], ChartContentType);
                 }
             }
-            if (partWriter.c_ZNY.Count > 0)
+            if (partWriter.ControlParts.Count > 0)
             {
                 WriteDefault(stream, "bin", ActiveXBinaryContentType);
-                for (int i = 0, count = partWriter.c_ZNY.Count; i < count; i++)
+                for (int i = 0, count = partWriter.ControlParts.Count; i < count; i++)
                 {
-                    WriteOverride(stream, partWriter.c_ZNY[i], ActiveXContentType);
+                    WriteOverride(stream, partWriter.ControlParts[i], ActiveXContentType);
                 }
             }
         }

@@ -495,7 +495,7 @@ namespace ComponentPro.Word
 			}
 			else
 			{
-				this.c_VKZ.Add(newId, picture);
+				this.BodyPictures.Add(newId, picture);
 			}
 			// Pictures with c_XYW set raise c_YMY and all others raise c_RMY, so only one of the
 			// two flags is set per call.
@@ -829,12 +829,12 @@ namespace ComponentPro.Word
 		{
 			if (relationType == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/chart")
 			{
-				this.c_AOY.Add("word/" + target);
+				this.ChartParts.Add("word/" + target);
 				return;
 			}
 			if (relationType == "http://schemas.openxmlformats.org/officeDocument/2006/relationships/control")
 			{
-				this.c_ZNY.Add("word/" + target);
+				this.ControlParts.Add("word/" + target);
 			}
 		}
 	}

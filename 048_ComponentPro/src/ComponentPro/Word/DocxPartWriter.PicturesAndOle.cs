@@ -41,7 +41,7 @@ namespace ComponentPro.Word
             // The picture is registered under a new relation id before the element that refers to
             // it is written.
             string relationId = NextRelationshipId();
-            c_VKZ.Add(relationId, picture);
+            BodyPictures.Add(relationId, picture);
             c_VGR.WriteStartElement("imagedata", "urn:schemas-microsoft-com:vml");
             c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships",
                 relationId);

@@ -82,7 +82,7 @@ namespace ComponentPro.Word
         private bool c_D8Z;
         private bool c_E8Z;
 
-        internal Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>> c_YNY
+        internal Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>> HeaderFooterParts
         {
             get
             {
@@ -93,7 +93,7 @@ namespace ComponentPro.Word
                 return c_KLY;
             }
         }
-        internal List<string> c_ZNY
+        internal List<string> ControlParts
         {
             get
             {
@@ -104,7 +104,7 @@ namespace ComponentPro.Word
                 return c_LNY;
             }
         }
-        internal List<string> c_AOY
+        internal List<string> ChartParts
         {
             get
             {
@@ -280,8 +280,8 @@ namespace ComponentPro.Word
                 return c_UMY;
             }
         }
-        // The pictures of the body (c_VKZ) and of the list levels' picture bullets (c_QWZ), by relationship id.
-        internal Dictionary<string, Picture> c_VKZ
+        // The pictures of the body (BodyPictures) and of the list levels' picture bullets (BulletPictures), by relationship id.
+        internal Dictionary<string, Picture> BodyPictures
         {
             get
             {
@@ -292,7 +292,7 @@ namespace ComponentPro.Word
                 return c_DLY;
             }
         }
-        internal Dictionary<string, Picture> c_QWZ
+        internal Dictionary<string, Picture> BulletPictures
         {
             get
             {
@@ -435,12 +435,12 @@ namespace ComponentPro.Word
         {
             get { return c_MLY != null; }
         }
-        public bool c_TOY
+        public bool HasFootnotes
         {
             get { return c_WMY; }
             set { c_WMY = value; }
         }
-        public bool c_UOY
+        public bool HasEndnotes
         {
             get { return c_XMY; }
             set { c_XMY = value; }

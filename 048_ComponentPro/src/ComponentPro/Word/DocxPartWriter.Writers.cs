@@ -369,13 +369,13 @@ namespace ComponentPro.Word
             bool isEndnote = footnote.FootnoteType == FootnoteType.Endnote;
             if (isEndnote)
             {
-                c_UOY = true;
+                HasEndnotes = true;
                 endnotesWritten = true;
                 c_CTW.Add(c_ZLY, footnote);
             }
             else
             {
-                c_TOY = true;
+                HasFootnotes = true;
                 c_D8Z = true;
                 c_BTW.Add(c_ZLY, footnote);
             }

@@ -176,9 +176,9 @@ namespace ComponentPro.Word
 			bool updated = false;
 			string pictureID = string.Empty;
 
-			// The keys are copied to an array first, because GetPictureId below may add to c_VKZ.
-			string[] pictures = new string[c_VKZ.Count];
-			c_VKZ.Keys.CopyTo(pictures, 0);
+			// The keys are copied to an array first, because GetPictureId below may add to BodyPictures.
+			string[] pictures = new string[BodyPictures.Count];
+			BodyPictures.Keys.CopyTo(pictures, 0);
 			INode parentNode = GetRootNode(pic);
 			// A body picture that matches one already registered reuses that relationship id and
 			// shape index, so the image is stored once. Header/footer pictures always get a fresh
@@ -188,9 +188,9 @@ namespace ComponentPro.Word
 				// examine pictures and find if something changed!
 				for (int i = 0; i < pictures.Length; i++)
 				{
-					if (pic.IsMatching(c_VKZ[pictures[i]]))
+					if (pic.IsMatching(BodyPictures[pictures[i]]))
 					{
-						pic.ShapeIndex = c_VKZ[pictures[i]].ShapeIndex;
+						pic.ShapeIndex = BodyPictures[pictures[i]].ShapeIndex;
 						updated = true;
 						pictureID = pictures[i];
 						break;
@@ -320,7 +320,7 @@ namespace ComponentPro.Word
 			// written. The numbering-level id comes from the shared GetNextId counter and is
 			// truncated to Int16.
 			string pumpkinPicId = GetNextRelationshipId();
-			c_QWZ.Add(pumpkinPicId, lvlPic);
+			BulletPictures.Add(pumpkinPicId, lvlPic);
 
 			c_RMY = true;
 			int pumpkinIndex = GetNextId();
@@ -374,7 +374,7 @@ namespace ComponentPro.Word
 			else
 			{
 				// A picture whose parent is owned by a header/footer is registered with that
-				// header/footer. It returns here without entering c_VKZ, so the matching in
+				// header/footer. It returns here without entering BodyPictures, so the matching in
 				// WritePictureContent never sees it.
 				if (parentNode.Owner != null && parentNode.Owner is HeaderFooter)
 				{
@@ -384,7 +384,7 @@ namespace ComponentPro.Word
 				}
 				
 				if (parentNode is Section || parentNode is TextBox || parentNode is TableRow || parentNode is Paragraph)
-					c_VKZ.Add(id, pic);
+					BodyPictures.Add(id, pic);
 
 				// Footnotes and endnotes keep separate collections, chosen by FootnoteType. A
 				// parent of none of the listed kinds gets an id but no collection entry.
