@@ -43,7 +43,7 @@ internal class LaidOutWidget
         get { return extraWidth; }
         set { extraWidth = value; }
     }
-    public LineAlignment c_KE4
+    public LineAlignment LineAlignment
     {
         get { return lineInfo; }
         set { lineInfo = value; }

@@ -125,7 +125,7 @@ namespace ComponentPro.Word
                     // Only the paragraph's last line gets this treatment, and only when its first
                     // widget has alignment kind D. Every widget on that line is marked so DrawJustified
                     // does not insert stretched spaces.
-                    if (line.Children.Count > 0 && line.Children[0].c_KE4 == LineAlignment.D)
+                    if (line.Children.Count > 0 && line.Children[0].LineAlignment == LineAlignment.D)
                     {
                         for (int i = 0; i < line.Children.Count; i++)
                         {
@@ -707,13 +707,13 @@ namespace ComponentPro.Word
                     paragraphFormat = textRange.OwnerParagraph.ParagraphFormat;
                 }
                 characterFormat = textRange.CharacterFormat;
-                justified = widget.c_KE4 == LineAlignment.E || widget.c_KE4 == LineAlignment.D;
+                justified = widget.LineAlignment == LineAlignment.E || widget.LineAlignment == LineAlignment.D;
                 // Justified widgets are passed to DrawJustified unless they are c_ME4 lines of kind D.
                 // Those, like unjustified text, take the plain path.
                 if (!justified || widget.c_ME4)
                 {
                     // Kind E widgets always take the stretched path.
-                    if (widget.c_KE4 != LineAlignment.E && !IsSpaceOfEmptyParagraph(text))
+                    if (widget.LineAlignment != LineAlignment.E && !IsSpaceOfEmptyParagraph(text))
                     {
                         DrawString(text, characterFormat, paragraphFormat, bounds);
                         return;

@@ -233,7 +233,7 @@ namespace ComponentPro.Word
                             this.CurrentItem.Justify(this.Renderer, lineSpace);
                             for (int i = 0; i < this.CurrentItem.Children.Count; i++)
                             {
-                                this.CurrentItem.Children[i].c_KE4 = alignment;
+                                this.CurrentItem.Children[i].LineAlignment = alignment;
                                 this.CurrentItem.Children[i].Bounds = new RectangleF(this.CurrentItem.Children[i].Bounds.X, this.CurrentItem.Children[i].Bounds.Y, this.CurrentItem.Children[i].Bounds.Width, this.CurrentItem.Children[i].Bounds.Height);
                                 if (i < this.CurrentItem.Children.Count - 1)
                                     this.CurrentItem.Children[i + 1].Bounds = new RectangleF(this.CurrentItem.Children[i + 1].Bounds.Location.X, this.CurrentItem.Children[i + 1].Bounds.Location.Y, this.CurrentItem.Children[i + 1].Bounds.Width, this.CurrentItem.Children[i + 1].Bounds.Height);
