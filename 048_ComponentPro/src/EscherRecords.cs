@@ -88,7 +88,7 @@ class BlipStoreEntryRecord : EscherRecord {
 			newBlip = new MetafileBlipRecord (bytes, image as System.Drawing.Imaging.Metafile);
 		} else {
 			bool lossless = IsLosslessFormat (image.RawFormat);
-			newBlip = BitmapBlipRecord.c_OM7 (bytes, lossless);
+			newBlip = BitmapBlipRecord.FromBytes (bytes, lossless);
 		}
 		c_J5O.c_XBG = (int)newBlip.c_RJA;
 		c_GC7.c_CK7 = (int)newBlip.c_RJA;
@@ -386,7 +386,7 @@ abstract class BlipRecord : EscherRecord {
 		get { return (BlipType) ((int)c_J5O.c_RJA - 61464); }
 	}
 
-	internal BlipImageKind c_FKB {
+	internal BlipImageKind ImageKind {
 		get {
 		    switch (c_RJA) {
 		    case BlipType.C:
@@ -537,7 +537,7 @@ class BitmapBlipRecord : BlipRecord {
 		imageData = null;
 	}
 
-	internal static BitmapBlipRecord c_OM7 (byte[] bytes, bool lossless) {
+	internal static BitmapBlipRecord FromBytes (byte[] bytes, bool lossless) {
 		BitmapBlipRecord blip = new BitmapBlipRecord ();
 		if (lossless) {
 			blip.c_J5O.c_RJA = OfficeArtRecordType.DA;
@@ -565,7 +565,7 @@ class MetafileBlipRecord : BlipRecord {
 	byte[] savedData;
 	byte[] metafileData;
 
-	internal BlipCompression c_QGB {
+	internal BlipCompression Compression {
 		get { return compression; }
 	}
 	internal override byte[] c_T0W {
@@ -577,7 +577,7 @@ class MetafileBlipRecord : BlipRecord {
 		}
 		set { metafileData = value; }
 	}
-	internal byte[] c_GN7 {
+	internal byte[] SavedData {
 		get { return savedData; }
 	}
 	internal override System.Drawing.Image c_XYA {

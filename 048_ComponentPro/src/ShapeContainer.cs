@@ -579,7 +579,7 @@ internal class ShapeContainer : EscherContainerRecord
 			else
 			{
 				bool lossless = this.IsLosslessBitmap(watermark.Picture.RawFormat);
-				blip = BitmapBlipRecord.c_OM7(watermark.c_O3X.ImageBytes, lossless);
+				blip = BitmapBlipRecord.FromBytes(watermark.c_O3X.ImageBytes, lossless);
 			}
 			System.Guid uid = blip.c_WB7;
 			BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
@@ -634,7 +634,7 @@ internal class ShapeContainer : EscherContainerRecord
 		else
 		{
 			bool lossless = this.IsLosslessBitmap(picture.Image.RawFormat);
-			blip = BitmapBlipRecord.c_OM7(picture.ImageBytes, lossless);
+			blip = BitmapBlipRecord.FromBytes(picture.ImageBytes, lossless);
 		}
 		blip.c_HW3 = picture.c_HW3;
 		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
@@ -711,7 +711,7 @@ internal class ShapeContainer : EscherContainerRecord
 		else
 		{
 			bool lossless = this.IsLosslessBitmap(picture.Image.RawFormat);
-			blip = BitmapBlipRecord.c_OM7(picture.ImageBytes, lossless);
+			blip = BitmapBlipRecord.FromBytes(picture.ImageBytes, lossless);
 		}
 		System.Guid uid = blip.c_WB7;
 		BlipStoreEntryRecord entry = new BlipStoreEntryRecord();

@@ -156,12 +156,12 @@ internal class c_LAB : c_OBB
             this.shape = ShapeContainerRecord.c_VR7(this.header.TotalLength - this.header.HeaderLength, this.buffer);
             this.c_GH3();
             BlipRecord blip = ShapeContainerRecord.c_XR7(this.shape);
-            this.isMetafile = blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Emf) || blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Wmf);
+            this.isMetafile = blip.ImageKind.Equals(System.Drawing.Imaging.ImageFormat.Emf) || blip.ImageKind.Equals(System.Drawing.Imaging.ImageFormat.Wmf);
             if (this.isMetafile)
             {
                 MetafileBlipRecord metafileBlip = blip as MetafileBlipRecord;
-                this.compressionFlag = ((int)metafileBlip.c_QGB) == 0;
-                this.data = metafileBlip.c_GN7;
+                this.compressionFlag = ((int)metafileBlip.Compression) == 0;
+                this.data = metafileBlip.SavedData;
             }
             else
             {

@@ -630,17 +630,17 @@ namespace ComponentPro.Word
             c_V9A picture = null;
 			if ( blip != null ) {
 				try {
-					// A blip of this kind with c_QGB equal to 0 is built from c_GN7, and c_KDX is
+					// A blip of this kind with Compression equal to 0 is built from SavedData, and c_KDX is
 					// set on the picture. All other blips use c_T0W.
-					if( blip is MetafileBlipRecord && ( ( MetafileBlipRecord )blip ).c_QGB == 0 ) {
-						//如果MetafileBlipRecord.c_QGB == 0而MetafileBlipRecord == c_AD2等，在引擎内部会去掉，图片的头，据说
+					if( blip is MetafileBlipRecord && ( ( MetafileBlipRecord )blip ).Compression == 0 ) {
+						//如果MetafileBlipRecord.Compression == 0而MetafileBlipRecord == c_AD2等，在引擎内部会去掉，图片的头，据说
 						//是怕有些图片不能用图片的头解码 
-						picture = new c_V9A( ( ( MetafileBlipRecord )blip ).c_GN7 ) ;
+						picture = new c_V9A( ( ( MetafileBlipRecord )blip ).SavedData ) ;
 						picture.c_KDX  = true ;
 					} else {
 						picture = new c_V9A( blip.c_T0W ) ;
 					}
-                    picture.c_MDX = blip.c_FKB.Equals(BlipImageKind.C) || blip.c_FKB.Equals(BlipImageKind.G);
+                    picture.c_MDX = blip.ImageKind.Equals(BlipImageKind.C) || blip.ImageKind.Equals(BlipImageKind.G);
 				} catch(ArgumentException) {
 					throw new ArgumentException("Document image format is incorrect.");
 				}
