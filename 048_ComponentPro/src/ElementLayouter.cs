@@ -136,7 +136,7 @@ internal abstract class ElementLayouter
         if (widget is ILayoutWidgetContainer)
         {
             var paragraph = widget as ILayoutWidgetContainer;
-            if (paragraph.WidgetLayoutInfo.c_OJ2)
+            if (paragraph.WidgetLayoutInfo.IsLineLayout)
                 return new LineLayouter(paragraph, owner);
             return new FlowItemsLayouter(paragraph, owner);
         }

@@ -92,7 +92,7 @@ internal class BoxLayoutInfo : LayoutInfo, IWidgetLayoutInfo
     public bool c_UJ2 { get; set; }
     public bool c_VK3 { get; set; }
     public bool c_KF3 { get; set; }
-    public bool c_OJ2 { get { return owner != c_Q3A.A; } }
+    public bool IsLineLayout { get { return owner != c_Q3A.A; } }
     public c_Q3A c_Q3A { get { return owner; } }
     public bool c_RP2 { get; set; }
     public bool c_NDY { get; set; }

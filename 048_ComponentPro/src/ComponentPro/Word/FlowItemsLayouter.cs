@@ -30,7 +30,7 @@ namespace ComponentPro.Word
 		/// </summary>
 		protected bool PageEndLaidOut = false;
 		// Used to mark the anchor position.
-		internal double c_AF5;
+		internal double LastBottom;
 		/// <summary>
 		/// These lists are shared by every instance and are always appended in pairs, so entry i of
 		/// PictureBounds pairs with the wrapping style at entry i of PictureWrappingStyles.
@@ -541,11 +541,11 @@ namespace ComponentPro.Word
 
 				// Handle anchored positions
 				if ((picture.TextWrappingStyle != TextWrappingStyle.Inline) && picture.TextWrappingStyle != TextWrappingStyle.InFrontOfText && picture.TextWrappingStyle != TextWrappingStyle.Behind) {
-					// Wrapped pictures take their height from c_AF5, which still holds the
-					// previous item's bottom here. The height is clamped at zero. With c_AF5 120
+					// Wrapped pictures take their height from LastBottom, which still holds the
+					// previous item's bottom here. The height is clamped at zero. With LastBottom 120
 					// and a top of 100 it is 20. A zero result falls back to one space in the
 					// paragraph-break font.
-					size.Height = (float)c_AF5 - bounds.Y < 0 ? 0 : (float)c_AF5 - bounds.Y;
+					size.Height = (float)LastBottom - bounds.Y < 0 ? 0 : (float)LastBottom - bounds.Y;
 					if (size.Height == 0) {
 						size.Height = Renderer.MeasureString(" ", picture.OwnerParagraph.ParagraphBreakFormat.Font, null).Height;
 					}
@@ -554,7 +554,7 @@ namespace ComponentPro.Word
 
 			// This must stay after the picture block so that the block reads the previous bottom,
 			// not this one.
-			c_AF5 = bottom;
+			LastBottom = bottom;
 
 			if (component.Widget is Table) {
                 var table = component.Widget as Table;

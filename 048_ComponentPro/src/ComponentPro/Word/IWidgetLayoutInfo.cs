@@ -27,7 +27,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets a value indicates whether the head belongs to a page header or not.
         /// </summary>
-        bool c_OJ2 { get; }
+        bool IsLineLayout { get; }
 
         /// <summary>
         /// Takes effect only when the head belong to a page header or footer.

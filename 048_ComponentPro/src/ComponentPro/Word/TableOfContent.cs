@@ -2026,7 +2026,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool IWidgetLayoutInfo.c_OJ2
+        bool IWidgetLayoutInfo.IsLineLayout
         {
             get
             {
