@@ -15,7 +15,7 @@ namespace ComponentPro.Word
 {
     public partial class WordDocument : WidgetContainer, IXmlSerializable
     {
-        internal bool c_YNW;
+        internal bool isLoading;
         internal List<Font> Fonts { get { return fonts; } set { fonts = value; } }
         internal bool HasTableOfContents { get { return tableOfContent != null; } }
         internal TableOfContent TableOfContents { get { return HasTableOfContents ? tableOfContent : null; } set { tableOfContent = value; } }
@@ -869,9 +869,9 @@ namespace ComponentPro.Word
         void OpenWord2010(string fileName)
         {
             DocxDocumentReader reader = new DocxDocumentReader();
-            c_YNW = true;
+            isLoading = true;
             reader.c_TYB(fileName, this);
-            c_YNW = false;
+            isLoading = false;
         }
         void OpenWord2010(Stream stream)
         {
@@ -1016,7 +1016,7 @@ namespace ComponentPro.Word
         /// Decodes as Windows-1252 unless the stream starts with a byte order mark, which
         /// StreamReader honours. Closing the reader also closes the caller's stream. It ensures a
         /// section and a paragraph exist, then inserts the markup at position 0 of the last
-        /// section's body. c_YNW is raised only during the insertion, and the validation option
+        /// section's body. isLoading is raised only during the insertion, and the validation option
         /// given here stays on the document afterwards.
         /// </summary>
         internal void c_N91(Stream stream, XHTMLValidationType validationType)
@@ -1028,9 +1028,9 @@ namespace ComponentPro.Word
                 EnsureMinimum();
 
             this.XHTMLValidateOption = validationType;
-            this.c_YNW = true;
+            this.isLoading = true;
             this.LastSection.Body.InsertXHTML(htmlContent, 0);
-            this.c_YNW = false;
+            this.isLoading = false;
         }
         #endregion Open/Save
         #region Word97-2007

@@ -671,11 +671,11 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Every setter except FormattedResult and ResultNestingLevel calls this, so a changed setting drops the cached
-        /// result. While the document's c_YNW flag is set, the cache is kept.
+        /// result. While the document's isLoading flag is set, the cache is kept.
         /// </summary>
         private void ClearOldResult()
         {
-            if (!Document.c_YNW)
+            if (!Document.isLoading)
                 fieldOldResult = string.Empty;
         }
 

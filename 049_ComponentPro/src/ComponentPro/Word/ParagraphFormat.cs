@@ -584,14 +584,14 @@ namespace ComponentPro.Word {
 
 		/// <summary>
 		/// Only border changes are written back here. Other properties write through their own
-		/// setters. Changes are ignored while borders load, or while the owner's document has c_YNW
+		/// setters. Changes are ignored while borders load, or while the owner's document has isLoading
 		/// set.
 		/// </summary>
 		protected override void OnChange(FormatBase format, int propKey) {
 			
 			if(suppressChange)
 				return;			
-			if(c_NLW!=null && c_NLW.Document.c_YNW)
+			if(c_NLW!=null && c_NLW.Document.isLoading)
 				return;
 			int key=int.MinValue;
 			if(format is Border || format is BorderCollection)
@@ -629,12 +629,12 @@ namespace ComponentPro.Word {
 		}
 
 		/// <summary>
-		/// The props link is made only when the document has c_YNW set. source is cast with as and
+		/// The props link is made only when the document has isLoading set. source is cast with as and
 		/// must be a ParagraphFormat.
 		/// </summary>
 		internal override void c_KZX(FormatBase format){
 			base.c_KZX(format);
-			if(Document.c_YNW){
+			if(Document.isLoading){
 				ParagraphFormat source=format as ParagraphFormat;
 				if(source.PropertyCache==null)
 					return;

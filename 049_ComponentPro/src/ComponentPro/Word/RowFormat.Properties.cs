@@ -592,7 +592,7 @@ namespace ComponentPro.Word
             if (isUpdating) {
                 return;
             }
-            if (c_NLW != null && c_NLW.Document.c_YNW) {
+            if (c_NLW != null && c_NLW.Document.isLoading) {
                 return;
             }
             if (c_NLW != null && c_NLW is Table) {

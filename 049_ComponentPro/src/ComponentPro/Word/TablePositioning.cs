@@ -143,7 +143,7 @@ namespace ComponentPro.Word
             // Writing back to the parsed properties is skipped under the document flag, while the
             // row is loading, or when the row has no property list (TableProperties then stays
             // null).
-            if (ownerRowFormat.Document.c_YNW || ownerRowFormat.IsUpdating || ownerRowFormat.TableProperties == null) {
+            if (ownerRowFormat.Document.isLoading || ownerRowFormat.IsUpdating || ownerRowFormat.TableProperties == null) {
                 return;
             }
             c_B0A.c_SC3(ownerRowFormat.TableProperties, this);

@@ -66,8 +66,8 @@ namespace ComponentPro.Word
 					textLength = value.Length;
 				}
 
-				// Every set takes the document's c_YNW flag, even when the text did not change.
-				needResetOrder = Document.c_YNW;
+				// Every set takes the document's isLoading flag, even when the text did not change.
+				needResetOrder = Document.isLoading;
 			}
 		}
 

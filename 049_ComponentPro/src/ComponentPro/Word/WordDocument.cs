@@ -15,7 +15,7 @@ namespace ComponentPro.Word
         #region "Protected varaiables and constants"
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal bool c_YNW = false;
+        internal bool isLoading = false;
 #endif
 
         private WordDocumentFormat _actualFormatType = new WordDocumentFormat();
@@ -1498,11 +1498,11 @@ namespace ComponentPro.Word
 		private void _LoadDocxByFilePath(string filePath)
 		{
 			DocxDocumentReader reader = new DocxDocumentReader();
-			// c_YNW is true only while a path-based DOCX load runs. An exception in c_TYB leaves
+			// isLoading is true only while a path-based DOCX load runs. An exception in c_TYB leaves
 			// it set.
-			c_YNW = true;
+			isLoading = true;
 			reader.c_TYB( filePath, this );
-			c_YNW = false;
+			isLoading = false;
 		}
 		
 		private void _LoadDocxByStream(Stream stream)

@@ -48,7 +48,7 @@ namespace ComponentPro.Word.Deserialization
 
             // The flag stays true for the whole read and is reset only at the end. It is not reset
             // if an exception escapes before that point.
-            document.c_YNW = true;
+            document.isLoading = true;
 
             // style sheet.
             ReadStyleSheet( state );
@@ -102,7 +102,7 @@ namespace ComponentPro.Word.Deserialization
 
             state.c_OAX();
 
-            document.c_YNW = false;
+            document.isLoading = false;
         }
 
         private void AttachPasswordHandler( Word97Reader state )

@@ -18,22 +18,22 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Whether the document is being read: the flag the openers raise while a reader fills the document
-        /// (c_YNW). 048's reader sets it under this name; the rows' cell collections skip their change
+        /// (isLoading). 048's reader sets it under this name; the rows' cell collections skip their change
         /// preparation while it is set.
         /// </summary>
         internal bool IsLoading
         {
-            get { return c_YNW; }
-            set { c_YNW = value; }
+            get { return isLoading; }
+            set { isLoading = value; }
         }
 
         /// <summary>
         /// 049's field's name for the same flag: while it is set, a field keeps its cached result (048's twin,
-        /// ClearOldResult, tests c_YNW itself).
+        /// ClearOldResult, tests isLoading itself).
         /// </summary>
         internal bool IgnoreDataField
         {
-            get { return c_YNW; }
+            get { return isLoading; }
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace ComponentPro.Word
         /// </summary>
         internal bool FromSerializer
         {
-            get { return c_YNW; }
+            get { return isLoading; }
         }
 
         /// <summary>
