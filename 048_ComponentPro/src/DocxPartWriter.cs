@@ -223,13 +223,13 @@ internal partial class DocxPartWriter
 
 
             // A picture watermark also needs its image recorded against this header's relationship
-            // key. If no entry in c_KLY matches the header, the key stays as the empty string.
+            // key. If no entry in headerFooterParts matches the header, the key stays as the empty string.
             if (document.Watermark.Type == WatermarkType.PictureWatermark)
             {
                 string key = string.Empty;
-                foreach (HeaderFooterType type in c_KLY.Keys)
+                foreach (HeaderFooterType type in headerFooterParts.Keys)
                 {
-                    Dictionary<string, HeaderFooter> entries = c_KLY[type];
+                    Dictionary<string, HeaderFooter> entries = headerFooterParts[type];
                     foreach (string entryKey in entries.Keys)
                     {
                         if (entries[entryKey] == header)
@@ -564,7 +564,7 @@ internal partial class DocxPartWriter
 
     /// <summary>
     /// Records a picture under the relationship key of the header or footer that owns it. Every
-    /// matching entry in c_KLY receives the id. A duplicate id for the same key makes
+    /// matching entry in headerFooterParts receives the id. A duplicate id for the same key makes
     /// Dictionary.Add throw.
     /// </summary>
     private void c_X1Y(string id, HeaderFooter headerFooter, Picture picture)
@@ -572,9 +572,9 @@ internal partial class DocxPartWriter
         c_TQY(picture);
 
         string key = string.Empty;
-        foreach (HeaderFooterType type in c_KLY.Keys)
+        foreach (HeaderFooterType type in headerFooterParts.Keys)
         {
-            Dictionary<string, HeaderFooter> entries = c_KLY[type];
+            Dictionary<string, HeaderFooter> entries = headerFooterParts[type];
             foreach (string entryKey in entries.Keys)
             {
                 if (entries[entryKey] == headerFooter)
@@ -605,9 +605,9 @@ internal partial class DocxPartWriter
     private string FindHeaderFooterKey(HeaderFooter headerFooter)
     {
 
-        foreach (HeaderFooterType type in c_KLY.Keys)
+        foreach (HeaderFooterType type in headerFooterParts.Keys)
         {
-            Dictionary<string, HeaderFooter> entries = c_KLY[type];
+            Dictionary<string, HeaderFooter> entries = headerFooterParts[type];
             foreach (string entryKey in entries.Keys)
             {
                 if (entries[entryKey] == headerFooter)

@@ -70,9 +70,9 @@ namespace ComponentPro.Word
 			if (field.OwnerParagraph.OwnerBody is ComponentPro.Word.HeaderFooter)
 			{
 				string key = string.Empty;
-				foreach (ComponentPro.Word.HeaderFooterType hFType in this.c_KLY.Keys)
+				foreach (ComponentPro.Word.HeaderFooterType hFType in this.headerFooterParts.Keys)
 				{
-					System.Collections.Generic.Dictionary<string, ComponentPro.Word.HeaderFooter> dictionary = this.c_KLY[hFType];
+					System.Collections.Generic.Dictionary<string, ComponentPro.Word.HeaderFooter> dictionary = this.headerFooterParts[hFType];
 					// If the same header or footer appears under several ids, the last match wins.
 					foreach (string rid in dictionary.Keys)
 					{

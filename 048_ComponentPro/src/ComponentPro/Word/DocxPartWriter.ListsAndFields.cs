@@ -473,9 +473,9 @@ namespace ComponentPro.Word
             if (c_CYY(field.OwnerParagraph) is HeaderFooter || c_WNY)
             {
                 string headerFooterKey = string.Empty;
-                foreach (ComponentPro.Word.HeaderFooterType type in c_KLY.Keys)
+                foreach (ComponentPro.Word.HeaderFooterType type in headerFooterParts.Keys)
                 {
-                    Dictionary<string, ComponentPro.Word.HeaderFooter> headerFooters = c_KLY[type];
+                    Dictionary<string, ComponentPro.Word.HeaderFooter> headerFooters = headerFooterParts[type];
                     foreach (string key in headerFooters.Keys)
                     {
                         if (headerFooters[key] == c_CYY(field.OwnerParagraph) as HeaderFooter ||

@@ -31,9 +31,9 @@ namespace ComponentPro.Word
         private List<int> c_BLY = new List<int>();
         private List<int> c_CLY = new List<int>();
         private Dictionary<int, Dictionary<int, string>> c_UMY;
-        private Dictionary<string, Picture> c_VMY;
-        private bool c_WMY;
-        private bool c_XMY;
+        private Dictionary<string, Picture> bulletPictures;
+        private bool hasFootnotes;
+        private bool hasEndnotes;
         private bool c_YMY;
         private bool c_ZMY;
         private bool c_ALY;
@@ -42,7 +42,7 @@ namespace ComponentPro.Word
         private Dictionary<string, Picture> c_FLY;
         private Dictionary<string, Picture> c_GLY;
         private Dictionary<string, Dictionary<string, Picture>> c_HLY;
-        private Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>> c_KLY;
+        private Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>> headerFooterParts;
         private List<string> c_MLY;
         private Stack<WordField> c_LLY;
         private Stack<WordField> c_QSW;
@@ -64,8 +64,8 @@ namespace ComponentPro.Word
         private Dictionary<string, Dictionary<string, string>> c_JNY;
         private bool c_KNY;
         private Dictionary<string, Dictionary<string, DictionaryEntry>> c_PRX;
-        private List<string> c_MNY;
-        private List<string> c_LNY;
+        private List<string> chartParts;
+        private List<string> controlParts;
         private int c_NNY;
         private bool c_SNY;
         private HeaderFooterType c_VNY;
@@ -86,33 +86,33 @@ namespace ComponentPro.Word
         {
             get
             {
-                if (c_KLY == null)
+                if (headerFooterParts == null)
                 {
-                    c_KLY = new Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>>();
+                    headerFooterParts = new Dictionary<HeaderFooterType, Dictionary<string, HeaderFooter>>();
                 }
-                return c_KLY;
+                return headerFooterParts;
             }
         }
         internal List<string> ControlParts
         {
             get
             {
-                if (c_LNY == null)
+                if (controlParts == null)
                 {
-                    c_LNY = new List<string>();
+                    controlParts = new List<string>();
                 }
-                return c_LNY;
+                return controlParts;
             }
         }
         internal List<string> ChartParts
         {
             get
             {
-                if (c_MNY == null)
+                if (chartParts == null)
                 {
-                    c_MNY = new List<string>();
+                    chartParts = new List<string>();
                 }
-                return c_MNY;
+                return chartParts;
             }
         }
         internal Dictionary<string, Dictionary<string, DictionaryEntry>> c_WSX
@@ -296,11 +296,11 @@ namespace ComponentPro.Word
         {
             get
             {
-                if (c_VMY == null)
+                if (bulletPictures == null)
                 {
-                    c_VMY = new Dictionary<string, Picture>();
+                    bulletPictures = new Dictionary<string, Picture>();
                 }
-                return c_VMY;
+                return bulletPictures;
             }
         }
         // The pictures of the footnotes (c_ZOY), endnotes (c_APY) and comments (c_BPY), by relationship id.
@@ -437,13 +437,13 @@ namespace ComponentPro.Word
         }
         public bool HasFootnotes
         {
-            get { return c_WMY; }
-            set { c_WMY = value; }
+            get { return hasFootnotes; }
+            set { hasFootnotes = value; }
         }
         public bool HasEndnotes
         {
-            get { return c_XMY; }
-            set { c_XMY = value; }
+            get { return hasEndnotes; }
+            set { hasEndnotes = value; }
         }
         public bool c_VOY
         {
