@@ -329,7 +329,7 @@ internal class DocumentLayouter : IPageLayouter
         accumulatedHeight = 0f;
         this.pages.Clear();
         pageCounter = 0;
-        ParagraphFlowLayouter.c_EB4();
+        ParagraphFlowLayouter.ClearCaches();
         AddNewPage();
         // A metafile page is created only to get a Graphics to measure with during layout. Nothing
         // drawn here is kept.

@@ -491,7 +491,7 @@ internal class LeafLayouter : ElementLayouter {
         // index. Each step works on the rect left by the previous float, so the list order affects
         // the result.
         if (FlowItemsLayouter.PictureBounds.Count > 0) {
-            var lineRect = ((ParagraphFlowLayouter)layoutOwner).c_EC5;
+            var lineRect = ((ParagraphFlowLayouter)layoutOwner).CurrentBounds;
             for (var i = 0; i < FlowItemsLayouter.PictureBounds.Count; i++) {
                 // Floats whose horizontal span misses the line rectangle by more than
                 // WrapTolerance are ignored.
@@ -1053,7 +1053,7 @@ internal class LeafLayouter : ElementLayouter {
         else {
             // Tab items are not split: the same item is used as both parts. Other items are split
             // to the area size, and a null result leaves state B.
-            parts = item.c_OY3(Renderer, layoutArea.ContentArea.Size);
+            parts = item.Split(Renderer, layoutArea.ContentArea.Size);
         }
 
         layoutState = LayoutState.B;

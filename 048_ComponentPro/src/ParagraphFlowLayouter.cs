@@ -19,7 +19,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
     #region Properties
     public DocumentRenderer Renderer { get { return context; } }
 
-    internal RectangleF c_EC5 { get { return currentBounds; } }
+    internal RectangleF CurrentBounds { get { return currentBounds; } }
 
     /// <summary>
     /// Created on first access.
@@ -45,7 +45,7 @@ internal class ParagraphFlowLayouter : IWidgetLayoutReceiver
     internal bool RecordsPages { get { return (LeafLayoutAfter.Target as DocumentLayouter).RecordsPages; } }
     #endregion
     #region Public Static Methods
-    public static void c_EB4()
+    public static void ClearCaches()
     {
         TextMeasureCache.c_XBG.c_GC5();
         if (ComponentPro.Word.DocumentRenderer.SharedListCounters != null) ComponentPro.Word.DocumentRenderer.SharedListCounters.Clear();

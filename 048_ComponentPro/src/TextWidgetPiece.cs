@@ -58,7 +58,7 @@ internal class TextWidgetPiece : ISplittableWidget
     }
 
     /// <summary>The words that fit the width, and the rest; null when no word fits or all of them do.</summary>
-    public ISplittableWidget[] c_OY3(DocumentRenderer renderer, SizeF pageSize)
+    public ISplittableWidget[] Split(DocumentRenderer renderer, SizeF pageSize)
     {
         if (string.IsNullOrEmpty(text))
             return null;

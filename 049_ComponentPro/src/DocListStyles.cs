@@ -49,7 +49,7 @@ internal static class CommentIds
     }
 }
 
-/// <summary>The layouter's cache of measured text, which ParagraphFlowLayouter.c_EB4 empties before a new layout.</summary>
+/// <summary>The layouter's cache of measured text, which ParagraphFlowLayouter.ClearCaches empties before a new layout.</summary>
 internal class TextMeasureCache
 {
     internal static readonly TextMeasureCache c_XBG = new TextMeasureCache();

@@ -263,7 +263,7 @@ namespace ComponentPro.Word
 		/// Update Necessary parameters when Node was split. 
 		/// </summary>
 		/// <param name="component"></param>
-		protected virtual void c_SF5(ElementLayouter component)
+		protected virtual void UpdateAfterSplit(ElementLayouter component)
 		{
 			CommitCurrentItem(component);
             // CommitCurrentItem has just appended CurrentItem, so this list is never empty here.
@@ -395,7 +395,7 @@ namespace ComponentPro.Word
 					c_RF5(component);
 					break;
 				case LayoutState.E:
-					c_SF5(component);
+					UpdateAfterSplit(component);
 					break;
 			}
 		}
@@ -415,7 +415,7 @@ namespace ComponentPro.Word
 		/// <param name="component"></param>
 		protected void CommitCurrentItem(ElementLayouter component)
 		{
-			// This is appended first because c_SF5 and TryRestartLine read the last child.
+			// This is appended first because UpdateAfterSplit and TryRestartLine read the last child.
 			layoutResult.Children.Add(CurrentItem);
 
 			// The anchor is skipped only for non-empty text with TabAlignment equal to C and no TabStopLayoutInfo

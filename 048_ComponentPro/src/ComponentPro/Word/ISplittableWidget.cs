@@ -14,6 +14,6 @@ namespace ComponentPro.Word
         /// <param name="unitsConvertor">The <c>UnitsConvertor</c> object.</param>
         /// <param name="pageSize">The page size.</param>
         /// <returns>An array of graphics header pieces.</returns>
-        ISplittableWidget[] c_OY3(DocumentRenderer unitsConvertor, SizeF pageSize);
+        ISplittableWidget[] Split(DocumentRenderer unitsConvertor, SizeF pageSize);
     }
 }
