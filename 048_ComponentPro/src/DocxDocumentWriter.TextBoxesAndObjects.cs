@@ -723,8 +723,8 @@ internal partial class DocxDocumentWriter
 
         if (oleObject.XmlItem != null)
         {
-            oleObject.c_Y3Y.c_DNW(oleObject.Owner);
-            this.SaveKeptXmlItem(oleObject.c_Y3Y);
+            oleObject.XmlItem.c_DNW(oleObject.Owner);
+            this.SaveKeptXmlItem(oleObject.XmlItem);
         }
         else if (oleObject.Container == null && oleObject.LinkType == OleLinkType.Embed)
         {

@@ -258,7 +258,7 @@ partial class DrawingRecord : EscherRecord {
 class DrawingContainerRecord : EscherContainerRecord {
 	DrawingPart attachedData;
 
-	internal DrawingRecord c_VH7 {
+	internal DrawingRecord Drawing {
 		get { return c_WE7 (typeof (DrawingRecord)) as DrawingRecord; }
 	}
 
@@ -291,9 +291,9 @@ class DrawingContainerRecord : EscherContainerRecord {
 	internal void c_HG7 () {
 		int shapeCount = 0;
 		int maxShapeId = 0;
-		CountShapes (c_PG7, ref shapeCount, ref maxShapeId);
-		c_VH7.ShapeCount = shapeCount;
-		c_VH7.LastShapeId = maxShapeId;
+		CountShapes (ShapeGroup, ref shapeCount, ref maxShapeId);
+		Drawing.ShapeCount = shapeCount;
+		Drawing.LastShapeId = maxShapeId;
 	}
 
 	internal override EscherRecord c_HBC () {
@@ -365,7 +365,7 @@ class DrawingGroupRecord : EscherRecord {
 }
 
 class DrawingGroupContainerRecord : EscherContainerRecord {
-	internal BlipStoreContainerRecord c_X7A {
+	internal BlipStoreContainerRecord BlipStore {
 		get { return c_WE7 (typeof (BlipStoreContainerRecord)) as BlipStoreContainerRecord; }
 	}
 

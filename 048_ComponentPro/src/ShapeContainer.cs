@@ -194,9 +194,9 @@ internal class ShapeContainer : EscherContainerRecord
 	internal System.Drawing.Image GetFillImage(c_D8A escherData)
 	{
 		uint num = this.GetPropertyValue(390);
-		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.c_X7A.ChildRecords.Count)
+		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.BlipStore.ChildRecords.Count)
 		{
-			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.c_X7A.ChildRecords[(int)num - 1];
+			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.BlipStore.ChildRecords[(int)num - 1];
 			if (entry.Blip != null)
 			{
 				// Any failure to build the image is swallowed, and the method then returns null.
@@ -217,9 +217,9 @@ internal class ShapeContainer : EscherContainerRecord
 	internal byte[] GetFillImageBytes(c_D8A escherData)
 	{
 		uint num = this.GetPropertyValue(390);
-		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.c_X7A.ChildRecords.Count)
+		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.BlipStore.ChildRecords.Count)
 		{
-			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.c_X7A.ChildRecords[(int)num - 1];
+			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.BlipStore.ChildRecords[(int)num - 1];
 			if (entry.Blip != null)
 			{
 				try
@@ -386,10 +386,10 @@ internal class ShapeContainer : EscherContainerRecord
 			// fresh ones.
 			this.Options.c_SMG.Remove(390);
 			this.Options.c_SMG.Remove(384);
-			escherData.DrawingGroup.c_X7A.ChildRecords.Add(this.blipEntry);
+			escherData.DrawingGroup.BlipStore.ChildRecords.Add(this.blipEntry);
 			// The entry was just appended, so the store count is its 1-based index. For example,
 			// an empty store gives index 1.
-			int blipCount = escherData.DrawingGroup.c_X7A.ChildRecords.Count;
+			int blipCount = escherData.DrawingGroup.BlipStore.ChildRecords.Count;
 			this.ApplyPictureFill(background, blipCount);
 			break;
 		}
@@ -1091,7 +1091,7 @@ internal class ShapeContainer : EscherContainerRecord
 			document.c_QWW = escherData;
 			return;
 		}
-		if (escherData.DrawingGroup.c_X7A == null)
+		if (escherData.DrawingGroup.BlipStore == null)
 		{
 			escherData.DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord());
 		}

@@ -913,7 +913,7 @@ internal partial class DocxDocumentReader
                     case "tblPr":
                         // A table with tblPr gets c_Q1A.C before its properties are read, so
                         // values read from tblPr can override it.
-                        table.XmlFormat.c_OZE.c_Q1A = c_Q1A.C;
+                        table.XmlFormat.RowFormat.c_Q1A = c_Q1A.C;
                         ReadNodeTableProperties(reader, table);
                         c_DVX(table.XmlFormat);
                         break;

@@ -48,7 +48,7 @@ internal class HeaderStoryReader : StoryReader
     {
         int index = c_BG8(c_QE8.StoryStart, 1);
 
-        return c_PE8.c_VGX.ExistingTextBoxes.c_QD7(c_Z1M, index);
+        return c_PE8.c_VGX.ExistingTextBoxes.GetShapeAnchor(c_Z1M, index);
     }
 
     protected override void c_NN8()

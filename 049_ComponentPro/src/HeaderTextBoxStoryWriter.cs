@@ -47,7 +47,7 @@ internal class HeaderTextBoxStoryWriter : TextBoxStoryWriter
             tbfRecord.c_DT5 = -1;
             tbfRecord.c_XFB = 0;
         }
-        c_PE8.c_VGX.TextBoxes.c_WC7(StoryType.C, cpRecord, tbfRecord, c_JO8);
+        c_PE8.c_VGX.TextBoxes.AddTextBox(StoryType.C, cpRecord, tbfRecord, c_JO8);
 
         c_JO8 = c_PE8.FileInfo.c_L85; //设置此索引为下一个CP值的偏移量
         c_KO8++;

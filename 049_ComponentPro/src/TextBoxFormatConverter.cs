@@ -36,7 +36,7 @@ internal class TextBoxFormatConverter {
         format.NoLine = textBox.c_R53;
         format.TextWrappingStyle = textBox.WrappingStyle;
         format.TextWrappingType = textBox.WrappingType;
-        format.c_RD3 = textBox.WrappingStyle;
+        format.c_RD3 = textBox.WrapType;
         format.c_NZW = textBox.c_NZW;
             format.c_C0W = textBox.c_T53;
         format.IsInHeaderFooter = textBox.IsHeader;
@@ -82,7 +82,7 @@ internal class TextBoxFormatConverter {
         textBox.c_R53 = format.NoLine;
         textBox.WrappingStyle = format.TextWrappingStyle;
         textBox.WrappingType = format.TextWrappingType;
-        textBox.WrappingStyle = format.c_RD3;
+        textBox.WrapType = format.c_RD3;
         textBox.c_NZW = format.c_NZW;
             textBox.ShapeId = format.c_CC2;
         textBox.c_T53 = format.c_C0W;

@@ -83,7 +83,7 @@ internal class TextBoxStoryWriter : StoryWriter
             tbfRecord.c_XFB = 0;
             cpRecord.c_A66 = 0;
         }
-        c_PE8.c_VGX.TextBoxes.c_WC7(StoryType.A, cpRecord, tbfRecord, c_JO8);
+        c_PE8.c_VGX.TextBoxes.AddTextBox(StoryType.A, cpRecord, tbfRecord, c_JO8);
 
         c_JO8 = c_PE8.FileInfo.c_M85; //设置此索引为下一个CP值的偏移量
         c_KO8++;

@@ -873,10 +873,10 @@ internal class WordChunkWriter
         }
         // The shape object is added only when its id is in the shape table; otherwise it is
         // dropped.
-        if (document.c_QWW.ShapesById.ContainsKey(shapeObject.ShapeAddress.c_RZW))
+        if (document.c_QWW.ShapesById.ContainsKey(shapeObject.ShapeAddress.ShapeId))
         {             
                 CurrentParagraph.Items.Add(shapeObject);
-                ProcessShapeChildren(document.c_QWW.ShapesById[shapeObject.ShapeAddress.c_RZW], shapeObject);
+                ProcessShapeChildren(document.c_QWW.ShapesById[shapeObject.ShapeAddress.ShapeId], shapeObject);
         }
       
     }

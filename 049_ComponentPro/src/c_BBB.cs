@@ -34,7 +34,7 @@ internal class c_BBB : c_U7A
     /// <summary>
     /// Estilo de quebra do banner.
     /// </summary>
-    internal WrapType WrappingStyle
+    internal WrapType WrapType
     {
         get
         {

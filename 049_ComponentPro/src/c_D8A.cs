@@ -72,10 +72,10 @@ internal class c_D8A
 
    internal void c_SC2(Stream stream)
    {
-      if (DrawingGroup != null && DrawingGroup.c_X7A != null) {
+      if (DrawingGroup != null && DrawingGroup.BlipStore != null) {
          EscherRecord record = null;
-         for (int i = 0, count = DrawingGroup.c_X7A.ChildRecords.Count; i < count; i++) {
-            record = (DrawingGroup.c_X7A.ChildRecords[i]) as EscherRecord;
+         for (int i = 0, count = DrawingGroup.BlipStore.ChildRecords.Count; i < count; i++) {
+            record = (DrawingGroup.BlipStore.ChildRecords[i]) as EscherRecord;
             if (record is BlipStoreEntryRecord) {
                (record as BlipStoreEntryRecord).c_FOB(stream);
             } else {
@@ -271,8 +271,8 @@ internal class c_D8A
    internal bool c_MH7(int index)
    {
       bool hasBlip = false;
-      if (DrawingGroup.c_X7A != null) {
-         BlipStoreContainerRecord store = DrawingGroup.c_X7A as BlipStoreContainerRecord;
+      if (DrawingGroup.BlipStore != null) {
+         BlipStoreContainerRecord store = DrawingGroup.BlipStore as BlipStoreContainerRecord;
          if (store.ChildRecords.Count >= index) {
             BlipStoreEntryRecord entry = (BlipStoreEntryRecord)(store.ChildRecords[index - 1]);
             if (entry.Blip != null)
@@ -291,8 +291,8 @@ internal class c_D8A
             ShapeContainerRecord shape= record as ShapeContainerRecord;
             if (shape.c_K0W != null) {
                int index = GetBlipIndex(record as ShapeContainerRecord);
-               if (index >= 0 && DrawingGroup.c_X7A != null && index < DrawingGroup.c_X7A.ChildRecords.Count) {
-                  BlipStoreEntryRecord entry = DrawingGroup.c_X7A.ChildRecords[index] as BlipStoreEntryRecord;
+               if (index >= 0 && DrawingGroup.BlipStore != null && index < DrawingGroup.BlipStore.ChildRecords.Count) {
+                  BlipStoreEntryRecord entry = DrawingGroup.BlipStore.ChildRecords[index] as BlipStoreEntryRecord;
                   if (entry != null) {
                      entry.c_TYB(stream);
                      shape.c_M0W = entry;
@@ -308,7 +308,7 @@ internal class c_D8A
 
    private void UpdateDrawingGroup()
    {
-      DrawingGroupRecord header = DrawingGroup.c_SH7;
+      DrawingGroupRecord header = DrawingGroup.DrawingGroup;
       int shapeCount = 0;
       header.Clusters.Clear();
 
@@ -316,7 +316,7 @@ internal class c_D8A
       {
          DrawingContainerRecord drawing = Drawings[i] as DrawingContainerRecord;
          drawing.c_HG7();
-         if (drawing.DrawingPart == DrawingPart.B && drawing.c_VH7.ShapeCount <= 1)
+         if (drawing.DrawingPart == DrawingPart.B && drawing.Drawing.ShapeCount <= 1)
          {
             c_FE7(HeaderShapeIdBase, true);
             Drawings.RemoveAt(i);
@@ -326,7 +326,7 @@ internal class c_D8A
          else
          {
             int count = CountShapes(drawing.ShapeGroup);
-            DrawingGroup.c_SH7.c_UH7.Add(new c_F8A(drawing.c_VH7.DrawingId, count + 1));
+            DrawingGroup.DrawingGroup.Clusters.Add(new c_F8A(drawing.Drawing.DrawingId, count + 1));
             shapeCount += count + 1;
          }
       }
@@ -424,16 +424,16 @@ internal class c_D8A
 
       if (shape.c_M0W != null)
       {
-         if (DrawingGroup.c_X7A == null) { DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord()); }
-         DrawingGroup.c_X7A.ChildRecords.Add(shape.c_M0W as EscherRecord);
+         if (DrawingGroup.BlipStore == null) { DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord()); }
+         DrawingGroup.BlipStore.ChildRecords.Add(shape.c_M0W as EscherRecord);
          if (shape.c_K0W.c_GXA == c_BAB.ZC)
          {
-            shape.c_NJ7 = DrawingGroup.c_X7A.ChildRecords.Count;
+            shape.c_NJ7 = DrawingGroup.BlipStore.ChildRecords.Count;
          }
          else
          {
             c_J8A blipId = shape.c_H0W.c_SMG[PictureShapePropertyIds.c_GBC] as c_J8A;
-            if (blipId != null) { blipId.c_GBC = (uint)DrawingGroup.c_X7A.ChildRecords.Count; }
+            if (blipId != null) { blipId.c_GBC = (uint)DrawingGroup.BlipStore.ChildRecords.Count; }
          }
       }
    }
@@ -467,20 +467,20 @@ internal class c_D8A
    private void SetIdCluster(int drawingId, int count)
    {
       c_F8A cluster = new c_F8A(drawingId, count);
-      if (DrawingGroup.c_SH7.c_UH7.Count == 0 || !ReplaceIdCluster(drawingId, cluster))
+      if (DrawingGroup.DrawingGroup.Clusters.Count == 0 || !ReplaceIdCluster(drawingId, cluster))
       {
-         DrawingGroup.c_SH7.c_UH7.Add(cluster);
+         DrawingGroup.DrawingGroup.Clusters.Add(cluster);
       }
    } 
 
    private bool ReplaceIdCluster(int drawingId, c_F8A cluster)
    {
       int i = 0;
-      foreach (c_F8A existing in DrawingGroup.c_SH7.c_UH7)
+      foreach (c_F8A existing in DrawingGroup.DrawingGroup.Clusters)
       {
          if (existing.c_YJ7 == drawingId)
          {
-            DrawingGroup.c_SH7.c_UH7[i] = cluster;
+            DrawingGroup.DrawingGroup.Clusters[i] = cluster;
             return true;
          }
          i++;

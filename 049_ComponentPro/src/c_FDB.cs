@@ -21,8 +21,6 @@ internal class c_FDB : TableStream
     internal FieldTables FieldTables { get { return Fields; } set { Fields = value; } }
     internal c_KBB c_P5W { get { return HeaderStories; } set { HeaderStories = value; } }
     internal BookmarkPositionTable BookmarkPositionTable { get { return BookmarkPositions; } }
-    internal c_B4A c_ZQ8 { get { return BookmarkNames; } }
-    internal byte[] c_SE8 { get { return DocumentOptions; } set { DocumentOptions = value; } }
     internal byte[] c_L5W { get { return ExtraBlock; } set { ExtraBlock = value; } }
     internal byte[] c_B6W { get { return TrailingBlock; } set { TrailingBlock = value; } }
     internal string c_U5W { get { return DefaultAsciiFont; } set { DefaultAsciiFont = value; } }
@@ -50,8 +48,6 @@ internal class c_FDB : TableStream
         if (story == StoryType.E && annotations != null) return annotations.c_WLC > 0;
         return HasStory(story);
     }
-    internal uint c_VH8(uint fc) { return GetCharacterPosition(fc); }
-    internal Encoding c_XH8(long position) { return GetEncoding(position); }
     internal BookmarkInfo[] c_D27() { return GetBookmarks(); }
 
 

@@ -413,9 +413,9 @@ namespace ComponentPro.Word
       }
 
       TableCell ownerCell = cellFormat.c_NLW as TableCell;
-      // This second gridSpan is driven by GetGridSpan and applies only when the table's XmlFormat.c_SWX is
+      // This second gridSpan is driven by GetGridSpan and applies only when the table's XmlFormat.HasContent is
       // false. It uses the same offset as the first one.
-      if(ownerCell != null && ownerCell.OwnerRow != null && ownerCell.OwnerRow.c_APW != null && ownerCell.OwnerRow.c_APW.XmlFormat.c_SWX == false)
+      if(ownerCell != null && ownerCell.OwnerRow != null && ownerCell.OwnerRow.c_APW != null && ownerCell.OwnerRow.c_APW.XmlFormat.HasContent == false)
       {
         int gridSpan = GetGridSpan(ownerCell);
         if(gridSpan > 1)

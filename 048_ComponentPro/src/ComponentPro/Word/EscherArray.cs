@@ -695,7 +695,7 @@ namespace ComponentPro.Word
 				draw.c_HG7();
 				// Depends on the dg record having just been refreshed by the call above, so its
 				// shape count reflects the current children.
-				if (draw.DrawingPart == DrawingPart.B && draw.c_VH7.ShapeCount <= 1) // header drawing
+				if (draw.DrawingPart == DrawingPart.B && draw.Drawing.ShapeCount <= 1) // header drawing
 				{
 					RemoveShape(SPID_HEAD_DG, true);// remove from DG1
 					Drawings.RemoveAt(i);// table empty - don't save
@@ -710,7 +710,7 @@ namespace ComponentPro.Word
 					int cluster = CountShapes(draw.ShapeGroup);
 					// The cluster count is the shape count plus one, and the same amount is added
 					// to the running total written as the group's shape total below.
-					this.GroupContainer.DrawingGroup.Clusters.Add(new c_F8A(draw.c_VH7.DrawingId, cluster + 1));
+					this.GroupContainer.DrawingGroup.Clusters.Add(new c_F8A(draw.Drawing.DrawingId, cluster + 1));
 					Save += cluster + 1;
 				}
 			}

@@ -160,7 +160,7 @@ internal class ListLevelRecord
         byte[] papx = new byte[papxLength];
         stream.Read(papx, 0, papxLength);
         ParagraphProperties = new ParagraphFormatCache();
-        c_R73.PropertySprms.c_ZCC(papx, 0, papxLength);
+        ParagraphProperties.PropertySprms.c_ZCC(papx, 0, papxLength);
         byte[] chpx = new byte[chpxLength];
         stream.Read(chpx, 0, chpxLength);
         SprmList chpSprms = new SprmList();
@@ -172,7 +172,7 @@ internal class ListLevelRecord
     /// <summary>Writes the level as the constructor reads it.</summary>
     internal void c_FOB(Stream stream)
     {
-        SprmList papx = ParagraphProperties == null ? new SprmList() : c_R73.PropertySprms;
+        SprmList papx = ParagraphProperties == null ? new SprmList() : ParagraphProperties.PropertySprms;
         SprmList chpx = c_PW2 == null ? new SprmList() : c_PW2.PropertySprms;
         byte[] papxData = new byte[papx.c_QYB];
         papx.c_CBC(papxData, 0);

@@ -722,7 +722,7 @@ namespace ComponentPro.Word
             value = sdp.c_R6W(133);
             if (value != uint.MaxValue)
             {
-                shape.c_BBB.WrappingStyle = (WrapType)value;
+                shape.c_BBB.WrapType = (WrapType)value;
             }
             value = sdp.c_R6W(385);
             if (value != uint.MaxValue)
@@ -838,7 +838,7 @@ namespace ComponentPro.Word
             if (sdp.c_NJ7 > 0)
             {
                 int nImageSegment = sdp.c_NJ7 - 1;
-                BlipStoreEntryRecord wPicture = c_QWW.DrawingGroup.c_X7A.ChildRecords[nImageSegment] as BlipStoreEntryRecord;
+                BlipStoreEntryRecord wPicture = c_QWW.DrawingGroup.BlipStore.ChildRecords[nImageSegment] as BlipStoreEntryRecord;
                 if (wPicture != null && wPicture.Blip != null)
                 {
                     Picture watermarkPicture = new Picture(document);

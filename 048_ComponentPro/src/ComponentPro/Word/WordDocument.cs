@@ -2479,12 +2479,12 @@ namespace ComponentPro.Word
         /// </summary>
         private void ImportShape(WordDocument targetDoc, ShapeObject shape)
         {
-            int num = shape.ShapeAddress.c_RZW;
+            int num = shape.ShapeAddress.ShapeId;
             StoryType blip = shape.IsInHeaderFooter ? StoryType.C : StoryType.A;
             this.shapeIndex = this.c_QWW.c_BC2(targetDoc, blip, num, this.shapeIndex);
             if (this.shapeIndex != -1)
             {
-                shape.ShapeAddress.c_RZW = this.shapeIndex;
+                shape.ShapeAddress.ShapeId = this.shapeIndex;
             }
         }
         /// <summary>

@@ -580,7 +580,7 @@ namespace Word.Support {
 
         public override FileShapeAddress c_ADX() {
             int position = c_BG8(c_QE8.RangeStart, 1);
-            return c_PE8.c_VGX.ExistingTextBoxes.c_QD7(c_Z1M, position);
+            return c_PE8.c_VGX.ExistingTextBoxes.GetShapeAnchor(c_Z1M, position);
         }
 
         public override void c_DG8() {

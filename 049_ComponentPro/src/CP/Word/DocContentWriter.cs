@@ -730,7 +730,7 @@ namespace CP.Word
                         BytesEqual(candidate.c_M0W.Blip.c_HW3, picture.c_HW3))
                     {
                         watermarkShape.ShapeId = keys[i];
-                        this.c_PE8.c_VGX.TextBoxes.c_VC7(watermarkShape, c_Z1M, position);
+                        this.c_PE8.c_VGX.TextBoxes.AddShapeAnchor(watermarkShape, c_Z1M, position);
                         found = true;
                         break;
                     }
@@ -749,7 +749,7 @@ namespace CP.Word
                 AssignShapeId(watermarkShape);
                 c_VQ8(picture, existing, watermarkShape);
 
-                this.c_PE8.c_VGX.TextBoxes.c_VC7(watermarkShape, c_Z1M, position);
+                this.c_PE8.c_VGX.TextBoxes.AddShapeAnchor(watermarkShape, c_Z1M, position);
             }
         }
 
@@ -774,7 +774,7 @@ namespace CP.Word
             int position = c_L2W();
             FileShapeAddress shape = new FileShapeAddress();
             c_C0A.c_QTW(shape, format);
-            this.c_PE8.c_VGX.TextBoxes.c_VC7(shape, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.AddShapeAnchor(shape, c_Z1M, position);
             c_EVW(ReaderElementType.H);
 
             return format.c_CC2;
@@ -793,7 +793,7 @@ namespace CP.Word
             shape.TextBoxCount = 0;
             shape.IsAnchorLocked = true;//don't have fill in copy since textbock has a fill element
             shape.WrappingStyle = TextWrappingStyle.InFrontOfText;
-            this.c_PE8.c_VGX.TextBoxes.c_VC7(shape, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.AddShapeAnchor(shape, c_Z1M, position);
             c_EVW(ReaderElementType.H);
             this.c_UP8 = (int)c_LE8.c_ZCG.Position;
             this.c_G4A.c_UXW = this.c_UP8;
@@ -812,22 +812,22 @@ namespace CP.Word
         {
             int newId = -1;
             EscherContainerRecord shape;
-            if (this.c_QWW.ShapesById.ContainsKey(shapeObject.ShapeAddress.c_RZW))
+            if (this.c_QWW.ShapesById.ContainsKey(shapeObject.ShapeAddress.ShapeId))
             {
-                shape = this.c_QWW.ShapesById[shapeObject.ShapeAddress.c_RZW];
+                shape = this.c_QWW.ShapesById[shapeObject.ShapeAddress.ShapeId];
                 TextBoxList shapeData = shapeObject.TextBoxes;
                 this.c_YP8 = 0;
                 // The id counters are passed by ref, so the copied shape takes fresh ids and the
                 // counters move past them.
                 shape.c_HE7(shapeData, ref this.c_GO8, ref this.c_HO8, ref this.m_shapeIdBase, ref this.c_YP8);
                 newId = shape.c_RE7();
-                shapeObject.ShapeAddress.c_RZW = newId;
+                shapeObject.ShapeAddress.ShapeId = newId;
 
                 this.c_QWW.c_EG7(shape);
             }
 
             int position = c_L2W();
-            this.c_PE8.c_VGX.TextBoxes.c_VC7(shapeObject.ShapeAddress, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.AddShapeAnchor(shapeObject.ShapeAddress, c_Z1M, position);
             // The value 0x08 after the para chr is used to insert an inline shape-
             // currently sidelog,watermark and others.
             c_EVW(ReaderElementType.H);
@@ -909,7 +909,7 @@ namespace CP.Word
             this.c_QWW.c_MG7(StoryType.C, watermarkData);
 
             int position = c_L2W();
-            this.c_PE8.c_VGX.TextBoxes.c_VC7(shape, c_Z1M, position);
+            this.c_PE8.c_VGX.TextBoxes.AddShapeAnchor(shape, c_Z1M, position);
 
             // The value 0x08 after the para chr is used to insert a watermark
             c_EVW(ReaderElementType.H);

@@ -1800,8 +1800,8 @@ namespace ComponentPro.Word
             else
 
             {
-                drawingGroup.DrawingGroup.c_X7A.ChildRecords.Add(image);
-                position = (uint)drawingGroup.DrawingGroup.c_X7A.ChildRecords.Count;
+                drawingGroup.DrawingGroup.BlipStore.ChildRecords.Add(image);
+                position = (uint)drawingGroup.DrawingGroup.BlipStore.ChildRecords.Count;
             }
             backgroundShape.c_U6W(background, (int)position);
 
@@ -1819,7 +1819,7 @@ namespace ComponentPro.Word
             }
             else
             {
-                if (drawingGroup.DrawingGroup.c_X7A == null)
+                if (drawingGroup.DrawingGroup.BlipStore == null)
                     // Background must be the first.
                     drawingGroup.DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord());
             }

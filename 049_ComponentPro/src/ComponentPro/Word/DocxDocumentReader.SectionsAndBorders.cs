@@ -16,8 +16,8 @@ namespace ComponentPro.Word {
         void ReadBorders(XmlReader reader, INode node) {
             BorderCollection borders = null;
             if (node is Table)
-                if (c_GRX) borders = (node as Table).PreviousXmlFormat.c_OZE.Borders;
-                else borders = (node as Table).XmlFormat.c_OZE.Borders;
+                if (c_GRX) borders = (node as Table).PreviousXmlFormat.RowFormat.Borders;
+                else borders = (node as Table).XmlFormat.RowFormat.Borders;
             else if (node is TableRow)
                 if (c_ERX) borders = (node as TableRow).c_AYX.Borders;
                 else borders = (node as TableRow).RowFormat.Borders;

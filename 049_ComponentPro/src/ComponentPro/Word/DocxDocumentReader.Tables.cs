@@ -73,7 +73,7 @@ namespace ComponentPro.Word
             float width = grids[grids.Count - 1] / 20f;
 
             // 按表格的百分比宽度换算
-            width = width * cell.OwnerRow.c_APW.XmlFormat.c_OZE.c_JWX / 100f;
+            width = width * cell.OwnerRow.c_APW.XmlFormat.RowFormat.c_JWX / 100f;
 
             // 计算单元格宽度
             if (c_FRX)
@@ -222,17 +222,17 @@ namespace ComponentPro.Word
         {
             // Row formatting is copied from the table's RowFormat only when HasContent is set. The copy
             // covers the whole format plus c_JWX and c_Q1A.
-            if (table.XmlFormat.c_SWX)
+            if (table.XmlFormat.HasContent)
             {
-                row.RowFormat.c_MMW(table.XmlFormat.c_OZE);
-                row.RowFormat.c_JWX = table.XmlFormat.c_OZE.c_JWX;
-                row.RowFormat.c_Q1A = table.XmlFormat.c_OZE.c_Q1A;
+                row.RowFormat.c_MMW(table.XmlFormat.RowFormat);
+                row.RowFormat.c_JWX = table.XmlFormat.RowFormat.c_JWX;
+                row.RowFormat.c_Q1A = table.XmlFormat.RowFormat.c_Q1A;
 
                 // 强制设置表格下级行采用表格样式定义的属性！
 
                 if (string.IsNullOrEmpty(table.XmlFormat.c_TWX))
                 {
-                    BorderCollection border1 = table.XmlFormat.c_OZE.Borders;
+                    BorderCollection border1 = table.XmlFormat.RowFormat.Borders;
                     BorderCollection border2 = row.RowFormat.Borders;
 
                     if (border1.Bottom.BorderType == BorderType.None)
@@ -380,12 +380,12 @@ namespace ComponentPro.Word
                             {
                                 if (c_GRX)
                                 {
-                                    table.PreviousXmlFormat.c_OXX.Add(ReadElementStream(reader));
+                                    table.PreviousXmlFormat.Streams.Add(ReadElementStream(reader));
                                     mc = true;
                                 }
                                 else
                                 {
-                                    table.XmlFormat.c_OXX.Add(ReadElementStream(reader));
+                                    table.XmlFormat.Streams.Add(ReadElementStream(reader));
                                     mc = true;
                                 }
                             }
@@ -591,9 +591,9 @@ namespace ComponentPro.Word
 
             if (node is Table) {
                 if (c_GRX)
-                    paddings = (node as Table).PreviousXmlFormat.c_OZE.Paddings;
+                    paddings = (node as Table).PreviousXmlFormat.RowFormat.Paddings;
                 else
-                    paddings = (node as Table).XmlFormat.c_OZE.Paddings;
+                    paddings = (node as Table).XmlFormat.RowFormat.Paddings;
             }
             else if (node is TableRow) {
                 if (c_ERX)
@@ -637,10 +637,10 @@ namespace ComponentPro.Word
 
         private void ReadTablePositioning(XmlReader reader, Table table)
         {
-            TablePositioning position = table.XmlFormat.c_OZE.Positioning;
+            TablePositioning position = table.XmlFormat.RowFormat.Positioning;
             // The presence of tblpPr alone makes the table floating, even when it has no
             // attributes.
-            table.XmlFormat.c_OZE.WrapTextAround = true;
+            table.XmlFormat.RowFormat.WrapTextAround = true;
             // All distances and offsets here are in twentieths of a point, so 288 becomes 14.4.
             string value = reader.GetAttribute("leftFromText", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
             if (value != null)
@@ -840,10 +840,10 @@ namespace ComponentPro.Word
             {
                 table = node as Table;
                 if (c_GRX)
-                    format = table.PreviousXmlFormat.c_OZE;
+                    format = table.PreviousXmlFormat.RowFormat;
                 else
                 {
-                    format = table.XmlFormat.c_OZE;
+                    format = table.XmlFormat.RowFormat;
                     // When key 107 is not yet set, WidthBefore is given float.MinValue as a marker that
                     // no indent was read.
                     if (!format.HasKey(107))

@@ -137,10 +137,10 @@ internal partial class DocxDocumentWriter
                     (cell.GridSpan - skipped).ToString());
                 this._writer.WriteEndElement();
             }
-            // A span is computed from widths only when the table's XmlFormat.c_SWX flag is false, and
+            // A span is computed from widths only when the table's XmlFormat.HasContent flag is false, and
             // only where no explicit GridSpan above 1 was written (tcPr holds one gridSpan).
             if (cell.GridSpan <= 1 && cell != null && cell.OwnerRow != null && cell.OwnerRow.c_APW != null 
-                && !cell.OwnerRow.c_APW.XmlFormat.c_SWX)
+                && !cell.OwnerRow.c_APW.XmlFormat.HasContent)
             {
                 var span = CalculateGridSpan(cell);
                 if (span > 1)

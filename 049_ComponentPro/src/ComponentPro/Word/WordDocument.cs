@@ -3041,11 +3041,11 @@ namespace ComponentPro.Word
 
         private void _UpdateShapeObjectShapeId(WordDocument newDoc, ShapeObject shape)
         {
-            int oldId = shape.ShapeAddress.c_RZW;
+            int oldId = shape.ShapeAddress.ShapeId;
             StoryType containerType = shape.IsInHeaderFooter ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
-                shape.ShapeAddress.c_RZW = _shapeId;
+                shape.ShapeAddress.ShapeId = _shapeId;
         }
 
         /// <summary>

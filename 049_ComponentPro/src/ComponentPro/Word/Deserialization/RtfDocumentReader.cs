@@ -345,7 +345,7 @@ namespace ComponentPro.Word.Deserialization
             Document.c_YTD = state.c_YTD;
 
             if ( state.c_M5W != null )
-                Document.c_K5W = state.c_M5W.GetBuffer();
+                Document.Macros = state.c_M5W.GetBuffer();
             if ( state.c_B6W != null )
                 Document.Variables.ReadVariables( state.c_B6W );
             if ( state.c_L5W != null )
@@ -354,7 +354,7 @@ namespace ComponentPro.Word.Deserialization
                 Document.c_S5W = state.c_S5W;
 
             if ( state.c_O5W != null )
-                Document.c_N5W = state.c_O5W.GetBuffer();
+                Document.ObjectPool = state.c_O5W.GetBuffer();
             if ( state.c_P5W != null )
                 Document.c_P5W = state.c_P5W;
 
@@ -1172,8 +1172,8 @@ namespace ComponentPro.Word.Deserialization
 
             protected virtual StoryReader GetState( Word97Reader state )
             {
-                if ( state.c_VGX.TextBoxes.c_ZMX != null )
-                    textBoxCount = state.c_VGX.TextBoxes.c_ZMX.Count;
+                if ( state.c_VGX.TextBoxes.MainTextBoxes != null )
+                    textBoxCount = state.c_VGX.TextBoxes.MainTextBoxes.Count;
                 
                 subDocumentType = StoryType.F;
 
@@ -1241,8 +1241,8 @@ namespace ComponentPro.Word.Deserialization
 
             protected override StoryReader GetState( Word97Reader state )
             {
-                if ( state.c_VGX.TextBoxes.c_ELX != null )
-                    textBoxCount = state.c_VGX.TextBoxes.c_ELX.Count;
+                if ( state.c_VGX.TextBoxes.HeaderTextBoxes != null )
+                    textBoxCount = state.c_VGX.TextBoxes.HeaderTextBoxes.Count;
 
                 subDocumentType = StoryType.G;
                 return state.c_SKX(StoryType.G) as HeaderTextBoxStoryReader;
