@@ -1,83 +1,83 @@
 using System;
 using ComponentPro.Net;
-internal class Socks5ProxySocket : c_CH {
+internal class Socks5ProxySocket : ProxyChannel {
     private byte command;
     private int destinationPort;
     private string destinationHost;
-    public override IAsyncResult c_T8C(string host, int port, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginConnect(string host, int port, AsyncCallback callback, object state) {
         command = 1;
         destinationAddress = 16777216;
         destinationPort = port;
         destinationHost = host;
-        c_P8C("Connect", callback, state);
+        StartOperation("Connect", callback, state);
         try {
-            var proxyEndPoint = ProxySocket.c_S3C(c_Z7C, c_A8C);
+            var proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
-                c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
-                c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+                AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
             }
             else {
-                string proxyHost = c_Z7C;
-                proxyHost = ProxySocket.c_S9C(proxyHost);
-                System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
+                string proxyHost = ProxyHost;
+                proxyHost = ProxySocket.ToAsciiHostName(proxyHost);
+                System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, null);
             }
-            return c_E8C;
+            return CurrentResult;
         }
         catch (Exception ex) {
-            throw c_R8C(ex);
+            throw WrapError(ex);
         }
     }
-    public override IAsyncResult c_T8C(System.Net.IPEndPoint remoteEndPoint, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginConnect(System.Net.IPEndPoint remoteEndPoint, AsyncCallback callback, object state) {
         if (remoteEndPoint.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork) {
             throw new NotSupportedException("Socks4/Socks5 does not support IPv6 protocol.");
         }
         command = 1;
-        destinationAddress = ProxySocket.c_ACD(remoteEndPoint.Address);
+        destinationAddress = ProxySocket.ToAddressLong(remoteEndPoint.Address);
         destinationPort = remoteEndPoint.Port;
         destinationHost = null;
-        c_P8C("Connect", callback, state);
+        StartOperation("Connect", callback, state);
         try {
-            var proxyEndPoint = ProxySocket.c_S3C(c_Z7C, c_A8C);
+            var proxyEndPoint = ProxySocket.GetEndPoint(ProxyHost, ProxyPort);
             if ((object)proxyEndPoint != null) {
-                c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
-                c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+                AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+                InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
             }
             else {
-                string proxyHost = c_Z7C;
-                proxyHost = ProxySocket.c_S9C(proxyHost);
-                System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, (object)null);
+                string proxyHost = ProxyHost;
+                proxyHost = ProxySocket.ToAsciiHostName(proxyHost);
+                System.Net.Dns.BeginGetHostEntry(proxyHost, OnHostResolved, null);
             }
-            return c_E8C;
+            return CurrentResult;
         }
         catch (Exception ex) {
-            throw c_R8C(ex);
+            throw WrapError(ex);
         }
     }
-    public override IAsyncResult c_V8C(c_CH controlSocket, AsyncCallback callback, object state) {
+    public override IAsyncResult BeginListen(ProxyChannel controlSocket, AsyncCallback callback, object state) {
         var control = (Socks5ProxySocket)controlSocket;
         command = 2;
         destinationAddress = control.destinationAddress;
         destinationPort = control.destinationPort;
         destinationHost = control.destinationHost;
-        c_P8C("Listen", callback, state);
+        StartOperation("Listen", callback, state);
         try {
-            var remoteEndPoint = (System.Net.IPEndPoint)control.c_OUB.RemoteEndPoint;
-            c_J8C(c_NDB(remoteEndPoint.AddressFamily), true);
-            c_OUB.BeginConnect(remoteEndPoint, OnConnected, (object)null);
-            return c_E8C;
+            var remoteEndPoint = (System.Net.IPEndPoint)control.InnerSocket.RemoteEndPoint;
+            AttachSocket(CreateSocket(remoteEndPoint.AddressFamily), true);
+            InnerSocket.BeginConnect(remoteEndPoint, OnConnected, null);
+            return CurrentResult;
         }
         catch (Exception ex) {
-            throw c_R8C(ex);
+            throw WrapError(ex);
         }
     }
-    public override IAsyncResult c_W8C(AsyncCallback callback, object state) {
-        c_P8C("Accept", callback, state);
+    public override IAsyncResult BeginAccept(AsyncCallback callback, object state) {
+        StartOperation("Accept", callback, state);
         try {
             BeginReceiveReply();
-            return c_E8C;
+            return CurrentResult;
         }
         catch (Exception ex) {
-            throw c_R8C(ex);
+            throw WrapError(ex);
         }
     }
     private void OnHostResolved(IAsyncResult result) {
@@ -89,22 +89,22 @@ internal class Socks5ProxySocket : c_CH {
             catch (System.Net.Sockets.SocketException socketException) {
                 throw new ComponentPro.Net.ProxySocketException("Unable to resolve hostname.", ComponentPro.Net.ProxySocketExceptionStatus.UnknownProxyHost, socketException);
             }
-            var proxyEndPoint = ProxySocket.c_S3C(hostEntry, c_A8C);
-            c_J8C(c_NDB(proxyEndPoint.AddressFamily), true);
-            c_OUB.BeginConnect(proxyEndPoint, OnConnected, (object)null);
+            var proxyEndPoint = ProxySocket.GetEndPoint(hostEntry, ProxyPort);
+            AttachSocket(CreateSocket(proxyEndPoint.AddressFamily), true);
+            InnerSocket.BeginConnect(proxyEndPoint, OnConnected, null);
         }
         catch (Exception ex) {
-            c_V7C(ex);
-            c_ZBB();
+            SetError(ex);
+            CompleteOperation();
         }
     }
     private void OnConnected(IAsyncResult result) {
         try {
-            c_OUB.EndConnect(result);
+            InnerSocket.EndConnect(result);
         }
         catch (Exception e) {
-            c_V7C(new ComponentPro.Net.ProxySocketException(e.Message, ComponentPro.Net.ProxySocketExceptionStatus.ConnectionFailed, e));
-            c_ZBB();
+            SetError(new ComponentPro.Net.ProxySocketException(e.Message, ComponentPro.Net.ProxySocketExceptionStatus.ConnectionFailed, e));
+            CompleteOperation();
             return;
         }
         try {
@@ -113,8 +113,8 @@ internal class Socks5ProxySocket : c_CH {
             BeginReceiveReply();
         }
         catch (Exception ex) {
-            c_V7C(ex);
-            c_ZBB();
+            SetError(ex);
+            CompleteOperation();
         }
     }
     private void NegotiateAuthentication() {
@@ -125,7 +125,7 @@ internal class Socks5ProxySocket : c_CH {
             (byte)0x00,
             (byte)0x02
         };
-        c_OUB.Send(greeting);
+        InnerSocket.Send(greeting);
         var response = new byte[2];
         ReceiveExact(response, 0, 2);
         switch (response[0]) {
@@ -136,13 +136,13 @@ internal class Socks5ProxySocket : c_CH {
             case 0x05:
                 switch (response[1]) {
                     case 0x02: {
-                        var authRequest = new byte[3 + c_W7C.Length + Password.Length];
-                        c_M9B.GetBytes(c_W7C, 0, c_W7C.Length, authRequest, 2);
-                        c_M9B.GetBytes(Password, 0, Password.Length, authRequest, 3 + c_W7C.Length);
+                        var authRequest = new byte[3 + UserName.Length + Password.Length];
+                        TextEncoding.GetBytes(UserName, 0, UserName.Length, authRequest, 2);
+                        TextEncoding.GetBytes(Password, 0, Password.Length, authRequest, 3 + UserName.Length);
                         authRequest[0] = 0x01;
-                        authRequest[1] = (byte)c_W7C.Length;
-                        authRequest[2 + c_W7C.Length] = (byte)Password.Length;
-                        c_OUB.Send(authRequest);
+                        authRequest[1] = (byte)UserName.Length;
+                        authRequest[2 + UserName.Length] = (byte)Password.Length;
+                        InnerSocket.Send(authRequest);
                         var authResponse = new byte[2];
                         ReceiveExact(authResponse, 0, 2);
                         if (authResponse[0] != 0x01) {
@@ -176,24 +176,24 @@ internal class Socks5ProxySocket : c_CH {
             request = new byte[7 + destinationHost.Length];
             request[3] = (byte)0x03;
             request[4] = (byte)destinationHost.Length;
-            c_M9B.GetBytes(destinationHost, 0, destinationHost.Length, request, 5);
+            TextEncoding.GetBytes(destinationHost, 0, destinationHost.Length, request, 5);
         }
         request[0] = (byte)0x05;
         request[1] = command;
         request[2] = (byte)0x00;
         request[request.Length - 2] = (byte)(destinationPort >> 8);
         request[request.Length - 1] = (byte)((destinationPort)&0xff);
-        c_OUB.Send(request);
+        InnerSocket.Send(request);
     }
     private void BeginReceiveReply() {
         var reply = new byte[4];
-        c_OUB.BeginReceive(reply, 0, 4, System.Net.Sockets.SocketFlags.None, OnReplyReceived, reply);
+        InnerSocket.BeginReceive(reply, 0, 4, System.Net.Sockets.SocketFlags.None, OnReplyReceived, reply);
     }
     private void OnReplyReceived(IAsyncResult result) {
         try {
             try {
                 var reply = (byte[])result.AsyncState;
-                var received = c_OUB.EndReceive(result);
+                var received = InnerSocket.EndReceive(result);
                 if (received < 4) {
                     ReceiveExact(reply, received, 4 - received);
                 }
@@ -232,7 +232,7 @@ internal class Socks5ProxySocket : c_CH {
                                 var addressBytes = new byte[6];
                                 ReceiveExact(addressBytes, 0, 6);
                                 var boundEndPoint = ParseEndPoint(addressBytes, 0);
-                                c_U7C(boundEndPoint);
+                                SetBoundEndPoint(boundEndPoint);
                                 break;
                             }
                         }
@@ -240,11 +240,11 @@ internal class Socks5ProxySocket : c_CH {
                 }
             }
             catch (Exception ex) {
-                c_V7C(ex);
+                SetError(ex);
             }
         }
         finally {
-            c_ZBB();
+            CompleteOperation();
         }
     }
     private System.Net.IPEndPoint ParseEndPoint(byte[] buffer, int offset) {
@@ -253,7 +253,7 @@ internal class Socks5ProxySocket : c_CH {
         if (address != 0) {
             return new System.Net.IPEndPoint(address, port);
         }
-        return new System.Net.IPEndPoint(((System.Net.IPEndPoint)c_OUB.RemoteEndPoint).Address, port);
+        return new System.Net.IPEndPoint(((System.Net.IPEndPoint)InnerSocket.RemoteEndPoint).Address, port);
     }
     private long destinationAddress = 16777216;
 }

@@ -15,9 +15,9 @@ internal abstract class TlsRecordLayer {
 
 	internal ITraceSource TraceOwner;
 	private TlsSocket owner;
-	private c_SA socket;
+	private IStreamSocket socket;
 	private int timeout;
-	private ComponentPro.Net.c_GD state;
+	private ComponentPro.Net.TlsRecordLayerState state;
 	private ComponentPro.Net.SslConfig config;
 	private RecordCipher pendingReadCipher;
 	private RecordCipher pendingWriteCipher;
@@ -30,20 +30,20 @@ internal abstract class TlsRecordLayer {
 	private int protocolVersion;
 	private bool closeNotified;
 
-	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, c_TF category, string message) {
+	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message) {
 		XTrace.WriteLine(this.TraceOwner, eventType, category.ToString(), message);
 	}
 	
-	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, c_TF category, string message, byte[] buffer, int offset, int count) {
+	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message, byte[] buffer, int offset, int count) {
 		XTrace.WriteLine(this.TraceOwner, eventType, category.ToString(), message, buffer, offset, count);
 	}
 	
-	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, c_TF category, string format, params object[] args) {
+	internal void WriteTrace(ComponentPro.Diagnostics.TraceEventType eventType, SocketTraceCategory category, string format, params object[] args) {
 		XTrace.WriteLine(this.TraceOwner, eventType, category.ToString(), format, args);
 	}
 	
 	
-	public c_SA Socket {
+	public IStreamSocket Socket {
 		get {
 			return this.socket;
 		}
@@ -61,7 +61,7 @@ internal abstract class TlsRecordLayer {
 			return this.config;
 		}
 	}
-	public ComponentPro.Net.c_GD State {
+	public ComponentPro.Net.TlsRecordLayerState State {
 		get {
 			return this.state;
 		}
@@ -69,17 +69,17 @@ internal abstract class TlsRecordLayer {
 	
 	protected bool BeginNegotiation() {
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.c_GD.B) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Negotiating) {
 				return false;
 			}
-			this.state = ComponentPro.Net.c_GD.B;
+			this.state = ComponentPro.Net.TlsRecordLayerState.Negotiating;
 			return true;
 		}
 	}
 	public bool CanRead {
 		get {
 			lock (this.syncRoot) {
-				return (this.state == ComponentPro.Net.c_GD.D) ? (this.applicationData.Length > 0) : true;
+				return (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) ? (this.applicationData.Length > 0) : true;
 			}
 		}
 	}
@@ -130,7 +130,7 @@ internal abstract class TlsRecordLayer {
 	private readonly object writeLock = new object();
 	private readonly object readLock = new object();
 
-	protected TlsRecordLayer(TlsSocket owner, c_SA socket, ComponentPro.Net.SslConfig config) {
+	protected TlsRecordLayer(TlsSocket owner, IStreamSocket socket, ComponentPro.Net.SslConfig config) {
 		this.owner = owner;
 		this.socket = socket;
 		this.config = config;
@@ -162,7 +162,7 @@ internal abstract class TlsRecordLayer {
 		}
 		this.readCipher = this.pendingReadCipher;
 		this.pendingReadCipher = null;
-		this.owner.OnEvent(c_KB.T, c_MB.C, c_LB.C, buffer, offset, count);
+		this.owner.OnEvent(TlsRecordEvent.ChangeCipherSpecReceived, TlsEventDirection.Received, TlsEventLevel.Verbose, buffer, offset, count);
 	}
 	
 	private void ProcessSsl2Handshake(byte[] buffer, int offset, int count) {
@@ -217,12 +217,12 @@ internal abstract class TlsRecordLayer {
 		if (this.receivedLength >= minLength) {
 			return true;
 		}
-		if (this.state == ComponentPro.Net.c_GD.D) {
+		if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 			return false;
 		}
 		int start = System.Environment.TickCount;
 		while (true) {
-			if (!this.socket.c_ODB(1000000, SelectMode.SelectRead)) {
+			if (!this.socket.Poll(1000000, SelectMode.SelectRead)) {
 				if (waitForever) {
 					continue;
 				}
@@ -232,7 +232,7 @@ internal abstract class TlsRecordLayer {
 				}
 				throw new TlsException("The operation was not completed within the specified time limit.");
 			}
-			int received = this.socket.c_WDB(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
+			int received = this.socket.Receive(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
 			if (received == 0) {
 				this.CloseSocket();
 				this.NotifyClosed();
@@ -247,7 +247,7 @@ internal abstract class TlsRecordLayer {
 	}
 	
 	private int ReadRecord() {
-		if (!this.FillReceiveBuffer(5, this.state == ComponentPro.Net.c_GD.C)) {
+		if (!this.FillReceiveBuffer(5, this.state == ComponentPro.Net.TlsRecordLayerState.Secured)) {
 			return 0;
 		}
 		int length = 0;
@@ -256,7 +256,7 @@ internal abstract class TlsRecordLayer {
 			length = (this.receiveBuffer[3] << 8) + this.receiveBuffer[4] + 5;
 		}
 		else {
-			if (this.state == ComponentPro.Net.c_GD.B) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Negotiating) {
 				length = ((this.receiveBuffer[0] & 63) << 8) + this.receiveBuffer[1];
 				if (length > 0) {
 					byte messageType;
@@ -287,7 +287,7 @@ internal abstract class TlsRecordLayer {
 				}
 			}
 			if (length == 0) {
-				string data = c_BB.c_GHB.GetString(this.receiveBuffer, 0, 4);
+				string data = ProtocolEncoding.Latin1.GetString(this.receiveBuffer, 0, 4);
 				TlsException error = new TlsException(AlertDescription.ProtocolVersion);
 				error.Data["TlsData"] = data;
 				throw error;
@@ -298,12 +298,12 @@ internal abstract class TlsRecordLayer {
 		}
 		lock (this.syncRoot) {
 			if (this.protocolVersion != version) {
-				if (this.state != ComponentPro.Net.c_GD.B) {
+				if (this.state != ComponentPro.Net.TlsRecordLayerState.Negotiating) {
 					throw new TlsException(AlertDescription.ProtocolVersion);
 				}
 				if (version < 768) {
 					byte[] reject = new byte[5] { 128, 3, 0, 0, 1 };
-					this.socket.c_UDB(reject, 0, reject.Length, SocketFlags.None);
+					this.socket.Send(reject, 0, reject.Length, SocketFlags.None);
 				}
 				this.protocolVersion = version;
 			}
@@ -328,7 +328,7 @@ internal abstract class TlsRecordLayer {
 				return ;
 			}
 			int length = this.ReadRecord();
-			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, c_TF.Info, "<- packet", this.recordBuffer, 0, length);
+			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, SocketTraceCategory.Info, "<- packet", this.recordBuffer, 0, length);
 			if (length == 0) {
 				return ;
 			}
@@ -350,7 +350,7 @@ internal abstract class TlsRecordLayer {
 						this.ProcessApplicationData(this.recordBuffer, 5, length - 5);
 						break;
 					default:
-						this.owner.OnEvent(c_KB.B, c_MB.C, c_LB.C, this.recordBuffer, 5, length - 5);
+						this.owner.OnEvent(TlsRecordEvent.UnknownRecordReceived, TlsEventDirection.Received, TlsEventLevel.Verbose, this.recordBuffer, 5, length - 5);
 						break;
 				}
 			}
@@ -386,11 +386,11 @@ internal abstract class TlsRecordLayer {
 				this.emptyRecordBuffer[2] = this.sendBuffer[2];
 				this.emptyRecordBuffer[3] = 0;
 				this.emptyRecordBuffer[4] = 0;
-				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, c_TF.Info, "-> packet", this.emptyRecordBuffer, 0, 5);
+				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, SocketTraceCategory.Info, "-> packet", this.emptyRecordBuffer, 0, 5);
 				int emptyLength = this.writeCipher.Process(this.emptyRecordBuffer, 5);
 				this.outgoing.Write(this.emptyRecordBuffer, 0, emptyLength);
 			}
-			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, c_TF.Info, "-> packet", this.sendBuffer, 0, count + 5);
+			this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Transfer, SocketTraceCategory.Info, "-> packet", this.sendBuffer, 0, count + 5);
 			count = this.writeCipher.Process(this.sendBuffer, count + 5);
 			if (contentType == ContentType.ChangeCipherSpec) {
 				this.writeCipher = this.pendingWriteCipher;
@@ -409,7 +409,7 @@ internal abstract class TlsRecordLayer {
 				return ;
 			}
 			try {
-				this.socket.c_UDB(this.outgoing.GetBuffer(), 0, (int)this.outgoing.Length, SocketFlags.None);
+				this.socket.Send(this.outgoing.GetBuffer(), 0, (int)this.outgoing.Length, SocketFlags.None);
 			}
 			finally {
 				this.outgoing.SetLength(0L);
@@ -422,12 +422,12 @@ internal abstract class TlsRecordLayer {
 	
 	internal void CompleteNegotiation() {
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.c_GD.B) {
-				this.state = ComponentPro.Net.c_GD.C;
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Negotiating) {
+				this.state = ComponentPro.Net.TlsRecordLayerState.Secured;
 			}
 			this.negotiating = false;
 		}
-		this.owner.OnEvent(c_KB.R, c_MB.A, c_LB.B);
+		this.owner.OnEvent(TlsRecordEvent.Secured, TlsEventDirection.None, TlsEventLevel.Information);
 	}
 	
 	protected void SendAlert(byte level, byte description, bool keepOpen) {
@@ -437,12 +437,12 @@ internal abstract class TlsRecordLayer {
 		bool closing = fatal || description == 0;
 		if (this.unprotecting) {
 			if (!keepOpen) {
-				this.state = ComponentPro.Net.c_GD.A;
+				this.state = ComponentPro.Net.TlsRecordLayerState.NotSecured;
 				return;
 			}
 			closing = false;
 		}
-		this.owner.OnEvent(c_KB.P, c_MB.B, c_LB.B, data, 0, data.Length);
+		this.owner.OnEvent(TlsRecordEvent.AlertSent, TlsEventDirection.Sent, TlsEventLevel.Information, data, 0, data.Length);
 		if (closing) {
 			this.NotifyClosed();
 		}
@@ -451,8 +451,8 @@ internal abstract class TlsRecordLayer {
 			this.Flush();
 			if (closing) {
 				lock (this.syncRoot) {
-					this.state = ComponentPro.Net.c_GD.D;
-					this.socket.c_XDB(SocketShutdown.Send);
+					this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
+					this.socket.Shutdown(SocketShutdown.Send);
 				}
 				if (!keepOpen) {
 					this.CloseSocket();
@@ -477,7 +477,7 @@ internal abstract class TlsRecordLayer {
 				if (this.state == 0) {
 					throw new TlsException("Socket has not been secured yet.");
 				}
-				if (this.state == ComponentPro.Net.c_GD.D) {
+				if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 					throw new System.InvalidOperationException("Socket was closed.");
 				}
 				busy = this.negotiating;
@@ -504,7 +504,7 @@ internal abstract class TlsRecordLayer {
 				if (this.state == 0) {
 					throw new TlsException("Socket has not been secured yet.");
 				}
-				if (this.applicationData.Length == 0L && this.state == ComponentPro.Net.c_GD.D) {
+				if (this.applicationData.Length == 0L && this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 					return 0;
 				}
 			}
@@ -514,7 +514,7 @@ internal abstract class TlsRecordLayer {
 						if (this.applicationData.Length > 0L) {
 							break;
 						}
-						if (this.state == ComponentPro.Net.c_GD.D) {
+						if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 							return 0;
 						}
 					}
@@ -537,20 +537,20 @@ internal abstract class TlsRecordLayer {
 			}
 			this.negotiating = true;
 		}
-		if (this.state == 0 && this.socket.c_ODB(10, SelectMode.SelectRead)) {
-			int received = this.socket.c_WDB(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
+		if (this.state == 0 && this.socket.Poll(10, SelectMode.SelectRead)) {
+			int received = this.socket.Receive(this.receiveBuffer, this.receivedLength, MaxRecordLength - this.receivedLength, SocketFlags.None);
 			this.receivedLength += received;
 		}
 		this.StartNegotiation();
 		try {
 		while (this.negotiating) {
 			this.ReceiveRecord();
-			if (this.state == ComponentPro.Net.c_GD.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 				if ((this.Config.Flags & ComponentPro.Net.SslFlags.IgnoreClosureDuringNegotiation) != 0) {
 					this.negotiating = false;
 					return;
 				}
-				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, c_TF.Info, "Negotiation canceled due to TLS socket closure.");
+				this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, SocketTraceCategory.Info, "Negotiation canceled due to TLS socket closure.");
 				throw new TlsException("Secure connection was closed by the remote connection end.");
 			}
 		}
@@ -588,7 +588,7 @@ internal abstract class TlsRecordLayer {
 			if (this.negotiating || this.unprotecting) {
 				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
-			if (this.state != ComponentPro.Net.c_GD.C) {
+			if (this.state != ComponentPro.Net.TlsRecordLayerState.Secured) {
 				return ;
 			}
 			this.unprotecting = true;
@@ -597,14 +597,14 @@ internal abstract class TlsRecordLayer {
 			if (this.receiving || this.sendPending) {
 				throw new TlsException("Silent unprotect is not possible at the moment, because sending or receiving is in progress.");
 			}
-			this.state = ComponentPro.Net.c_GD.A;
+			this.state = ComponentPro.Net.TlsRecordLayerState.NotSecured;
 		}
 		else {
 			this.SendAlert(1, 0, true);
-			while (this.state == ComponentPro.Net.c_GD.C) {
+			while (this.state == ComponentPro.Net.TlsRecordLayerState.Secured) {
 				this.ReceiveRecord();
 			}
-			if (this.state == ComponentPro.Net.c_GD.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 				throw new TlsException("Secure connection was closed by the remote connection end.");
 			}
 		}
@@ -613,32 +613,32 @@ internal abstract class TlsRecordLayer {
 	private void NotifyClosed() {
 		if (!this.closeNotified) {
 			this.closeNotified = true;
-			this.owner.OnEvent(c_KB.S, c_MB.A, c_LB.B);
+			this.owner.OnEvent(TlsRecordEvent.Closed, TlsEventDirection.None, TlsEventLevel.Information);
 		}
 	}
 	
 	private System.Exception HandleError(System.Exception ex, string message) {
-		this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, c_TF.Info, message + ": {0}", new object[] { ex });
+		this.WriteTrace(ComponentPro.Diagnostics.TraceEventType.Verbose, SocketTraceCategory.Info, message + ": {0}", new object[] { ex });
 		bool wrap = true;
 		TlsException tlsError = ex as TlsException;
 		SocketException socketError = ex as SocketException;
 		if (socketError != null) {
 			if (socketError.ErrorCode == 10038 || socketError.ErrorCode == 10053 || socketError.ErrorCode == 10054) {
 				tlsError = new TlsException("Secure connection was closed by the remote connection end.", ex);
-				tlsError.c_KWB(ComponentPro.Net.NetworkExceptionStatus.ConnectionClosed);
+				tlsError.SetStatus(ComponentPro.Net.NetworkExceptionStatus.ConnectionClosed);
 				wrap = false;
 				ex = tlsError;
 			}
 		}
-		if (this.state != ComponentPro.Net.c_GD.D) {
-			this.state = ComponentPro.Net.c_GD.D;
+		if (this.state != ComponentPro.Net.TlsRecordLayerState.Closed) {
+			this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
 			if (tlsError != null && tlsError.IsRemote) {
 				this.CloseSocket();
 			}
 			else {
 				byte description;
 				if (tlsError != null && tlsError.Alert != null) {
-					description = tlsError.Alert.c_MLE;
+					description = tlsError.Alert.DescriptionCode;
 				}
 				else {
 					description = 80;
@@ -659,9 +659,9 @@ internal abstract class TlsRecordLayer {
 	
 	private void CloseSocket() {
 		lock (this.syncRoot) {
-			this.state = ComponentPro.Net.c_GD.D;
+			this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
 			try {
-				this.socket.c_ZDB();
+				this.socket.Close();
 			}
 			catch { 
 			}
@@ -669,14 +669,14 @@ internal abstract class TlsRecordLayer {
 	}
 	
 	public void Close() {
-		ComponentPro.Net.c_GD previousState;
+		ComponentPro.Net.TlsRecordLayerState previousState;
 		lock (this.syncRoot) {
-			if (this.state == ComponentPro.Net.c_GD.D) {
+			if (this.state == ComponentPro.Net.TlsRecordLayerState.Closed) {
 				this.CloseSocket();
 				return ;
 			}
 			previousState = this.state;
-			this.state = ComponentPro.Net.c_GD.D;
+			this.state = ComponentPro.Net.TlsRecordLayerState.Closed;
 		}
 		try {
 			if (previousState != 0 && (this.Config.Flags & ComponentPro.Net.SslFlags.NoCloseNotify) == 0) {

@@ -1,6 +1,6 @@
-internal class AttributeValueCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
+internal class AttributeValueCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-    internal AttributeValueCollection() : base(c_B1B.c_HSA)
+    internal AttributeValueCollection() : base(Asn1ElementTag.Set)
     {
     }
 
@@ -13,10 +13,10 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     /// <summary>
     /// Each parsed value is kept as raw encoded bytes.
     /// </summary>
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_A1B value = new c_LXB();
-        this.c_OE(value);
+        IAsn1Node value = new Asn1RawElement();
+        this.AddItem(value);
         return value;
     }
 
@@ -24,7 +24,7 @@ internal class AttributeValueCollection : ComponentPro.Security.Cryptography.Cry
     {
         get
         {
-            return ((c_LXB)base[index]).c_ZEA;
+            return ((Asn1RawElement)base[index]).Encoded;
         }
     }
 }

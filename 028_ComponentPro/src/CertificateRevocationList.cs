@@ -2,7 +2,7 @@ using ComponentPro.Security.Cryptography;
 
 using System;
 
-internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pkcs.PkcsCore, c_A1B
+internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pkcs.PkcsCore, IAsn1Node
 {
     [NonSerialized]
     private int? crlNumber;
@@ -17,22 +17,22 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     private ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier signatureAlgorithm;
 
     [NonSerialized]
-    private c_LXB tbsCertList;
+    private Asn1RawElement tbsCertList;
 
     [NonSerialized]
-    private c_K5H content;
+    private TbsCertificateList content;
 
     internal CertificateRevocationList()
     {
     }
 
     /// <summary>
-    /// Parses DER bytes into this object; the parser calls back through the c_A1B members below to
+    /// Parses DER bytes into this object; the parser calls back through the IAsn1Node members below to
     /// fill the three top-level fields.
     /// </summary>
     public CertificateRevocationList(byte[] data)
     {
-        c_LYB.c_NYB(this, data);
+        Asn1Decoder.Decode(this, data);
     }
 
     /// <summary>
@@ -42,12 +42,12 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     internal CertificateRevocationList(Signer signer, ComponentPro.Security.Certificates.X509Certificate issuerCertificate, DateTime thisUpdate, DateTime nextUpdate, System.Collections.IEnumerable revokedCertificates)
     {
         signatureAlgorithm = signer.Algorithm;
-        content = new c_K5H(issuerCertificate, signatureAlgorithm, thisUpdate, nextUpdate);
+        content = new TbsCertificateList(issuerCertificate, signatureAlgorithm, thisUpdate, nextUpdate);
 
         byte[] keyIdentifier = issuerCertificate.GetSubjectKeyIdentifier();
         if (keyIdentifier != null && keyIdentifier.Length > 0)
         {
-            content.c_AKG.c_OE(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, c_E1B.c_Z1E(new AuthorityKeyIdentifier(keyIdentifier))));
+            content.Extensions.AddItem(new ComponentPro.Security.Certificates.CertificateExtension(new ComponentPro.Security.Cryptography.ObjectIdentifier("2.5.29.35"), false, Asn1Writer.Encode(new AuthorityKeyIdentifier(keyIdentifier))));
         }
 
         // Certificates passed in directly are stamped with the current local time truncated to the
@@ -55,14 +55,14 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         DateTime now = DateTime.Now;
         now = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
 
-        // Items may be ready-made c_UDD entries, which are added as is, or ComponentPro.Security.Certificates.X509Certificate certificates,
+        // Items may be ready-made RevokedCertificate entries, which are added as is, or ComponentPro.Security.Certificates.X509Certificate certificates,
         // which get an entry with reason Unspecified; any other type throws.
         foreach (object item in revokedCertificates)
         {
-            c_UDD entry = item as c_UDD;
+            RevokedCertificate entry = item as RevokedCertificate;
             if (entry != null)
             {
-                content.c_Q5H.c_OE(entry);
+                content.RevokedCertificates.AddItem(entry);
                 continue;
             }
 
@@ -71,27 +71,27 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
             {
                 throw new System.Security.Cryptography.CryptographicException("Invalid object in revoked certificates collection.");
             }
-            entry = new c_UDD(certificate.GetSerialNumber(), now, ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason.Unspecified);
-            content.c_Q5H.c_OE(entry);
+            entry = new RevokedCertificate(certificate.GetSerialNumber(), now, ComponentPro.Security.Cryptography.Pkcs.CertificateRevocationReason.Unspecified);
+            content.RevokedCertificates.AddItem(entry);
         }
 
         // The entry list is frozen before encoding so the signed bytes match what is stored
         // afterwards.
-        content.c_Q5H.c_FWD();
+        content.RevokedCertificates.Complete();
         System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
-        c_E1B writer = new c_E1B(memoryStream);
-        writer.c_E7C();
-        writer.c_JW(content);
-        writer.c_F7C();
-        writer.c_E0C();
+        Asn1Writer writer = new Asn1Writer(memoryStream);
+        writer.BeginGroup();
+        writer.Write(content);
+        writer.EndGroup();
+        writer.Flush();
         // These exact bytes are both signed and kept as tbsCertList, so the signature covers
         // precisely what GetEncoded writes out.
         byte[] tbsData = memoryStream.ToArray();
         byte[] signatureValue = signer.Sign(tbsData);
         // The raw signature is re-encoded for the key algorithm before it is stored as the
         // signature value.
-        signatureValue = ComponentPro.Security.SecuritySettings.EncodeSignature(signatureValue, signer.Algorithm.c_NCH());
-        tbsCertList = new c_LXB(tbsData);
+        signatureValue = ComponentPro.Security.SecuritySettings.EncodeSignature(signatureValue, signer.Algorithm.GetKeyAlgorithm());
+        tbsCertList = new Asn1RawElement(tbsData);
         signature = new AsnBitString(signatureValue, 0);
     }
 
@@ -101,35 +101,35 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// </summary>
     public byte[] ComputeTbsHash()
     {
-        System.Security.Cryptography.HashAlgorithm hash = this.signatureAlgorithm.c_WJG();
+        System.Security.Cryptography.HashAlgorithm hash = this.signatureAlgorithm.CreateHashAlgorithm();
         if (hash == null)
         {
             throw new System.Security.Cryptography.CryptographicException("Unsupported hash algorithm.");
         }
-        return hash.ComputeHash(this.tbsCertList.c_ZEA);
+        return hash.ComputeHash(this.tbsCertList.Encoded);
     }
 
     public byte[] GetSignature()
     {
         // Returns a copy so callers cannot alter the stored signature.
-        return (byte[])this.signature.c_ZEA.Clone();
+        return (byte[])this.signature.Value.Clone();
     }
 
-    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+    void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
     }
 
     /// <summary>
     /// Child order follows the CRL structure: 0 is the to-be-signed bytes, 1 the algorithm, 2 the
     /// signature; any further element is ignored.
     /// </summary>
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         switch (index)
         {
             case 0:
-                this.tbsCertList = new c_LXB();
+                this.tbsCertList = new Asn1RawElement();
                 return this.tbsCertList;
             case 1:
                 this.signatureAlgorithm = new ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier();
@@ -146,7 +146,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// Runs after parsing: all three parts must be present, then the to-be-signed bytes are decoded
     /// and frozen.
     /// </summary>
-    void c_A1B.c_KLB()
+    void IAsn1Node.EndElement()
     {
         if (this.tbsCertList == null)
         {
@@ -160,27 +160,27 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         {
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certificate.");
         }
-        this.content = new c_K5H();
-        c_LYB.c_NYB(this.content, this.tbsCertList.c_ZEA);
-        this.content.c_AKG.c_FWD();
-        this.content.c_Q5H.c_FWD();
+        this.content = new TbsCertificateList();
+        Asn1Decoder.Decode(this.content, this.tbsCertList.Encoded);
+        this.content.Extensions.Complete();
+        this.content.RevokedCertificates.Complete();
         // The outer algorithm must encode byte-for-byte the same as the one inside the signed
         // content, otherwise the CRL is rejected.
-        byte[] outerAlgorithm = c_E1B.c_Z1E(this.signatureAlgorithm);
-        byte[] innerAlgorithm = c_E1B.c_Z1E(this.content.c_G6D);
+        byte[] outerAlgorithm = Asn1Writer.Encode(this.signatureAlgorithm);
+        byte[] innerAlgorithm = Asn1Writer.Encode(this.content.SignatureAlgorithm);
         if (!DerInteger.ArrayEquals(outerAlgorithm, innerAlgorithm))
         {
             throw new System.Security.Cryptography.CryptographicException("Signature algorithms do not match.");
         }
     }
 
-    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+    void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_A1B.c_H1B(c_E1B writer)
+    void IAsn1Node.WriteTo(Asn1Writer writer)
     {
-        writer.c_B9B(new c_A1B[]
+        writer.WriteSequence(new IAsn1Node[]
         {
             this.tbsCertList,
             this.signatureAlgorithm,
@@ -194,13 +194,13 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     /// </summary>
     internal void Freeze()
     {
-        this.content.c_AKG.c_FWD();
-        this.content.c_Q5H.c_FWD();
+        this.content.Extensions.Complete();
+        this.content.RevokedCertificates.Complete();
     }
 
     public byte[] GetEncoded()
     {
-        return c_E1B.c_Z1E(this);
+        return Asn1Writer.Encode(this);
     }
 
     public int? CrlNumber
@@ -209,14 +209,14 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
         {
             if (!this.crlNumberLoaded)
             {
-                ComponentPro.Security.Certificates.CertificateExtension extension = this.content.c_AKG["2.5.29.20"];
+                ComponentPro.Security.Certificates.CertificateExtension extension = this.content.Extensions["2.5.29.20"];
                 if (extension == null)
                 {
                     this.crlNumber = null;
                 }
                 else
                 {
-                    this.crlNumber = new int?(DerInteger.Decode(extension.RawData).c_LKC());
+                    this.crlNumber = new int?(DerInteger.Decode(extension.RawData).ToInt32());
                 }
                 this.crlNumberLoaded = true;
             }
@@ -228,7 +228,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_AKG;
+            return this.content.Extensions;
         }
     }
 
@@ -236,7 +236,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_NKG;
+            return this.content.Issuer;
         }
     }
 
@@ -244,7 +244,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.signatureAlgorithm.c_NCH();
+            return this.signatureAlgorithm.GetKeyAlgorithm();
         }
     }
 
@@ -252,15 +252,15 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_J5H;
+            return this.content.NextUpdate;
         }
     }
 
-    public c_VDD RevokedCertificates
+    public RevokedCertificateCollection RevokedCertificates
     {
         get
         {
-            return this.content.c_Q5H;
+            return this.content.RevokedCertificates;
         }
     }
 
@@ -268,7 +268,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.signatureAlgorithm.c_VVE();
+            return this.signatureAlgorithm.GetHashAlgorithm();
         }
     }
 
@@ -276,7 +276,7 @@ internal class CertificateRevocationList : ComponentPro.Security.Cryptography.Pk
     {
         get
         {
-            return this.content.c_G5H;
+            return this.content.ThisUpdate;
         }
     }
 }

@@ -1,10 +1,10 @@
 using ComponentPro.Security.Cryptography;
 
-internal class CertificationRequest : c_A1B
+internal class CertificationRequest : IAsn1Node
 {
     private ComponentPro.Security.Certificates.CertificateExtensionCollection extensions;
 
-    private c_LXB requestInfoData;
+    private Asn1RawElement requestInfoData;
 
     private CertificationRequestInfo requestInfo;
 
@@ -32,10 +32,10 @@ internal class CertificationRequest : c_A1B
         {
             request = CertificationRequest.DecodePem(request);
         }
-        c_LYB.c_NYB(this, request);
+        Asn1Decoder.Decode(this, request);
     }
 
-    public CertificationRequest(DistinguishedName subject, c_LCH publicKey)
+    public CertificationRequest(DistinguishedName subject, Asn1SubjectPublicKeyInfo publicKey)
     {
         if (subject == null)
         {
@@ -101,7 +101,7 @@ internal class CertificationRequest : c_A1B
         {
             throw new System.InvalidOperationException("The request has not been signed yet.");
         }
-        return c_E1B.c_Z1E(this);
+        return Asn1Writer.Encode(this);
     }
 
     public string[] GetSubjectAlternativeNames()
@@ -124,7 +124,7 @@ internal class CertificationRequest : c_A1B
             return null;
         }
         AlternativeName names = new AlternativeName();
-        c_LYB.c_NYB(names, extension.RawData);
+        Asn1Decoder.Decode(names, extension.RawData);
         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
         string[] values = names.GetNames(AlternativeNameType.Dns);
         foreach (string value in values)
@@ -144,9 +144,9 @@ internal class CertificationRequest : c_A1B
     /// </summary>
     private System.Security.Cryptography.HashAlgorithm GetHashAlgorithm(out ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm)
     {
-        hashAlgorithm = this.signatureAlgorithm.c_VVE();
-        ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier hashIdentifier = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_K0H(hashAlgorithm);
-        System.Security.Cryptography.HashAlgorithm hash = hashIdentifier.c_WJG();
+        hashAlgorithm = this.signatureAlgorithm.GetHashAlgorithm();
+        ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier hashIdentifier = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForDigest(hashAlgorithm);
+        System.Security.Cryptography.HashAlgorithm hash = hashIdentifier.CreateHashAlgorithm();
         if (hash == null)
         {
             throw new System.Security.Cryptography.CryptographicException("Unsupported hash algorithm.");
@@ -154,17 +154,17 @@ internal class CertificationRequest : c_A1B
         return hash;
     }
 
-    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+    void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
     }
 
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         switch (index)
         {
             case 0:
-                this.requestInfoData = new c_LXB();
+                this.requestInfoData = new Asn1RawElement();
                 return this.requestInfoData;
             case 1:
                 this.signatureAlgorithm = new ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier();
@@ -181,7 +181,7 @@ internal class CertificationRequest : c_A1B
     /// After parsing, the request info is decoded from its exact bytes, and extensions come from
     /// the first value of the 1.2.840.113549.1.9.14 attribute.
     /// </summary>
-    void c_A1B.c_KLB()
+    void IAsn1Node.EndElement()
     {
         if (this.requestInfoData == null)
         {
@@ -196,7 +196,7 @@ internal class CertificationRequest : c_A1B
             throw new System.Security.Cryptography.CryptographicException("Signature not found in certification request.");
         }
         this.requestInfo = new CertificationRequestInfo();
-        c_LYB.c_NYB(this.requestInfo, this.requestInfoData.c_ZEA);
+        Asn1Decoder.Decode(this.requestInfo, this.requestInfoData.Encoded);
         this.subject = this.requestInfo.Subject.Clone();
         foreach (CryptographicAttribute attribute in this.requestInfo.Attributes)
         {
@@ -204,18 +204,18 @@ internal class CertificationRequest : c_A1B
             {
                 byte[] encodedExtensions = attribute.Values[0];
                 this.extensions = new ComponentPro.Security.Certificates.CertificateExtensionCollection(encodedExtensions);
-                this.extensions.c_FWD();
+                this.extensions.Complete();
             }
         }
     }
 
-    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+    void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_A1B.c_H1B(c_E1B writer)
+    void IAsn1Node.WriteTo(Asn1Writer writer)
     {
-        writer.c_B9B(new c_A1B[]
+        writer.WriteSequence(new IAsn1Node[]
         {
             this.requestInfoData,
             this.signatureAlgorithm,
@@ -233,18 +233,18 @@ internal class CertificationRequest : c_A1B
         System.Security.Cryptography.HashAlgorithm hash = this.GetHashAlgorithm(out hashAlgorithm);
         if (this.extensions.Count > 0)
         {
-            byte[] encodedExtensions = c_E1B.c_Z1E(this.extensions);
+            byte[] encodedExtensions = Asn1Writer.Encode(this.extensions);
             CryptographicAttribute item = new CryptographicAttribute(new ComponentPro.Security.Cryptography.ObjectIdentifier("1.2.840.113549.1.9.14"), new byte[][]
             {
                 encodedExtensions
             });
             this.requestInfo.Attributes.Add(item);
         }
-        this.extensions.c_FWD();
-        this.requestInfo.Attributes.c_FWD();
-        byte[] encoded = c_E1B.c_Z1E(this.requestInfo);
+        this.extensions.Complete();
+        this.requestInfo.Attributes.Complete();
+        byte[] encoded = Asn1Writer.Encode(this.requestInfo);
         // The encoded bytes are kept so that verification later hashes exactly what was signed.
-        this.requestInfoData = new c_LXB(encoded);
+        this.requestInfoData = new Asn1RawElement(encoded);
         byte[] digest = hash.ComputeHash(encoded);
         byte[] signatureValue = key.SignHash(digest, hashAlgorithm);
         this.signature = new AsnBitString(signatureValue, 0);
@@ -264,7 +264,7 @@ internal class CertificationRequest : c_A1B
         {
             throw new System.InvalidOperationException("The request has already been signed.");
         }
-        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, this.requestInfo.PublicKey.c_G6H());
+        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForSignature(hashAlgorithm, this.requestInfo.PublicKey.GetKeyAlgorithm());
         using (RSADSAKeyPair key = new RSADSAKeyPair())
         {
             key.SetKey(privateKey);
@@ -282,7 +282,7 @@ internal class CertificationRequest : c_A1B
         {
             throw new System.InvalidOperationException("The request has already been signed.");
         }
-        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, this.requestInfo.PublicKey.c_G6H());
+        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForSignature(hashAlgorithm, this.requestInfo.PublicKey.GetKeyAlgorithm());
         this.Sign(algorithm);
     }
 
@@ -296,7 +296,7 @@ internal class CertificationRequest : c_A1B
         {
             throw new System.InvalidOperationException("The request has already been signed.");
         }
-        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, this.requestInfo.PublicKey.c_G6H());
+        this.signatureAlgorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForSignature(hashAlgorithm, this.requestInfo.PublicKey.GetKeyAlgorithm());
         using (RSADSAKeyPair key = RSADSAKeyPair.GetKeyPair(algorithm, false))
         {
             this.Sign(key);
@@ -320,11 +320,11 @@ internal class CertificationRequest : c_A1B
         }
         ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm;
         System.Security.Cryptography.HashAlgorithm hash = this.GetHashAlgorithm(out hashAlgorithm);
-        byte[] digest = hash.ComputeHash(this.requestInfoData.c_ZEA);
+        byte[] digest = hash.ComputeHash(this.requestInfoData.Encoded);
         using (RSADSAKeyPair key = new RSADSAKeyPair())
         {
             key.SetKey(this.requestInfo.PublicKey);
-            if (!key.VerifySignatureData(digest, hashAlgorithm, this.signature.c_ZEA))
+            if (!key.VerifySignatureData(digest, hashAlgorithm, this.signature.Value))
             {
                 return false;
             }
@@ -352,7 +352,7 @@ internal class CertificationRequest : c_A1B
     {
         get
         {
-            return this.signatureAlgorithm.c_VVE();
+            return this.signatureAlgorithm.GetHashAlgorithm();
         }
     }
 

@@ -1,10 +1,10 @@
 using ComponentPro.Security.Cryptography;
 
-internal class CertificationRequestInfo : c_A1B
+internal class CertificationRequestInfo : IAsn1Node
 {
-    private c_LCH publicKey;
+    private Asn1SubjectPublicKeyInfo publicKey;
 
-    private c_Y6H subject;
+    private Asn1DistinguishedName subject;
 
     private DerInteger version;
 
@@ -16,12 +16,12 @@ internal class CertificationRequestInfo : c_A1B
         this.version = new DerInteger(1);
     }
 
-    void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+    void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+        Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
     }
 
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
         switch (index)
         {
@@ -29,14 +29,14 @@ internal class CertificationRequestInfo : c_A1B
                 this.version = new DerInteger();
                 return this.version;
             case 1:
-                this.subject = new c_Y6H();
+                this.subject = new Asn1DistinguishedName();
                 return this.subject;
             case 2:
-                this.publicKey = new c_LCH();
+                this.publicKey = new Asn1SubjectPublicKeyInfo();
                 return this.publicKey;
             // 65536 denotes the context-specific [0] element holding the attribute set.
             case 65536:
-                return new c_DAD(this.attributes, 0, c_B1B.c_HSA);
+                return new Asn1ImplicitTag(this.attributes, 0, Asn1ElementTag.Set);
             default:
                 return null;
         }
@@ -45,7 +45,7 @@ internal class CertificationRequestInfo : c_A1B
     /// <summary>
     /// Version, subject and public key are required; attributes may be empty.
     /// </summary>
-    void c_A1B.c_KLB()
+    void IAsn1Node.EndElement()
     {
         if (this.version == null)
         {
@@ -59,23 +59,23 @@ internal class CertificationRequestInfo : c_A1B
         {
             throw new System.Security.Cryptography.CryptographicException("Public key info not found in public key and challenge.");
         }
-        this.publicKey.c_FWD();
-        this.attributes.c_FWD();
+        this.publicKey.Complete();
+        this.attributes.Complete();
     }
 
-    void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+    void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
     {
     }
 
-    void c_A1B.c_H1B(c_E1B writer)
+    void IAsn1Node.WriteTo(Asn1Writer writer)
     {
         // Attributes are always written as the [0] set, even when the set is empty.
-        writer.c_B9B(new c_A1B[]
+        writer.WriteSequence(new IAsn1Node[]
         {
             version,
             this.subject,
             this.publicKey,
-            new c_DAD(this.attributes, 0, c_B1B.c_HSA)
+            new Asn1ImplicitTag(this.attributes, 0, Asn1ElementTag.Set)
         });
     }
 
@@ -87,7 +87,7 @@ internal class CertificationRequestInfo : c_A1B
         }
     }
 
-    public c_LCH PublicKey
+    public Asn1SubjectPublicKeyInfo PublicKey
     {
         get
         {
@@ -104,7 +104,7 @@ internal class CertificationRequestInfo : c_A1B
         get
         {
             // Throws NullReferenceException if no subject has been set.
-            return this.subject.c_ZEA;
+            return this.subject.Value;
         }
         set
         {
@@ -113,7 +113,7 @@ internal class CertificationRequestInfo : c_A1B
                 this.subject = null;
                 return;
             }
-            this.subject = new c_Y6H(value);
+            this.subject = new Asn1DistinguishedName(value);
         }
     }
 }

@@ -1,6 +1,6 @@
-internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptography.CryptographicCollection, c_A1B
+internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptography.CryptographicCollection, IAsn1Node
 {
-    internal CryptographicAttributeCollection() : base(c_B1B.c_HSA)
+    internal CryptographicAttributeCollection() : base(Asn1ElementTag.Set)
     {
     }
 
@@ -10,7 +10,7 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         {
             throw new System.ArgumentNullException("attribute");
         }
-        base.c_OE(attribute);
+        base.AddItem(attribute);
     }
 
     public void CopyTo(CryptographicAttribute[] array, int index)
@@ -18,10 +18,10 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         base.CopyTo(array, index);
     }
 
-    c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+    IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
     {
-        c_A1B attribute = new CryptographicAttribute();
-        base.c_OE(attribute);
+        IAsn1Node attribute = new CryptographicAttribute();
+        base.AddItem(attribute);
         return attribute;
     }
 
@@ -31,7 +31,7 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         {
             throw new System.ArgumentNullException("attribute");
         }
-        base.c_EF(attribute);
+        base.RemoveItem(attribute);
     }
 
     /// <summary>
@@ -48,7 +48,7 @@ internal class CryptographicAttributeCollection : ComponentPro.Security.Cryptogr
         {
             if (this[i].Oid.Value == oid)
             {
-                this.c_U9G(i);
+                this.RemoveItemAt(i);
                 i--;
             }
         }

@@ -14,7 +14,7 @@ internal class Signer
 
     private Signer(ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm)
     {
-        this.algorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.c_L0H(hashAlgorithm, keyAlgorithm);
+        this.algorithm = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier.ForSignature(hashAlgorithm, keyAlgorithm);
     }
 
     /// <summary>
@@ -36,19 +36,19 @@ internal class Signer
     public Signer(ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm, ComponentPro.Security.Certificates.KeyAlgorithm keyAlgorithm, int keySize) : this(hashAlgorithm, keyAlgorithm)
     {
         this.key = new RSADSAKeyPair();
-        c_RBH algorithmKind;
+        KeyAlgorithmKind algorithmKind;
         switch (keyAlgorithm)
         {
             case ComponentPro.Security.Certificates.KeyAlgorithm.RSA:
-                algorithmKind = c_RBH.c_FCH;
+                algorithmKind = KeyAlgorithmKind.Rsa;
                 break;
             case ComponentPro.Security.Certificates.KeyAlgorithm.DSA:
-                algorithmKind = c_RBH.c_ECH;
+                algorithmKind = KeyAlgorithmKind.Dsa;
                 break;
             default:
                 throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");
         }
-        this.key.c_QDH(algorithmKind, keySize);
+        this.key.Generate(algorithmKind, keySize);
     }
 
     private static ComponentPro.Security.Certificates.KeyAlgorithm GetKeyAlgorithm(RSADSAKeyPair key)
@@ -57,11 +57,11 @@ internal class Signer
         {
             throw new System.ArgumentNullException("key");
         }
-        switch (key.c_UDH)
+        switch (key.Kind)
         {
-            case c_RBH.c_FCH:
+            case KeyAlgorithmKind.Rsa:
                 return ComponentPro.Security.Certificates.KeyAlgorithm.RSA;
-            case c_RBH.c_ECH:
+            case KeyAlgorithmKind.Dsa:
                 return ComponentPro.Security.Certificates.KeyAlgorithm.DSA;
             default:
                 throw new System.ArgumentOutOfRangeException("keyAlgorithm", "Unsupported key algorithm.");
@@ -73,8 +73,8 @@ internal class Signer
     /// </summary>
     public byte[] Sign(byte[] data)
     {
-        byte[] hash = this.algorithm.c_C0H().c_WJG().ComputeHash(data);
-        ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm = this.algorithm.c_VVE();
+        byte[] hash = this.algorithm.GetDigestAlgorithm().CreateHashAlgorithm().ComputeHash(data);
+        ComponentPro.Security.Certificates.HashAlgorithmType hashAlgorithm = this.algorithm.GetHashAlgorithm();
         if (this.certificate != null)
         {
             return this.certificate.SignDigest(hash, hashAlgorithm, true);
@@ -87,12 +87,12 @@ internal class Signer
     /// </summary>
     public RSADSAPrivateKey GetPrivateKey()
     {
-        return this.key.c_HZG();
+        return this.key.GetPrivateKey();
     }
 
-    public c_LCH GetPublicKey()
+    public Asn1SubjectPublicKeyInfo GetPublicKey()
     {
-        return this.key.c_VJG();
+        return this.key.GetPublicKeyInfo();
     }
 
     public ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier Algorithm

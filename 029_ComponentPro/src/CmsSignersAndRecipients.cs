@@ -12,7 +12,7 @@ using X509Certificate = ComponentPro.Security.Certificates.X509Certificate;
 /// (content type, signing time, message digest) by the private key of its certificate, and
 /// verifies them. The element is read and written through BouncyCastle's SignerInfo.
 /// </summary>
-internal class c_KTD : c_A1B, c_JXB
+internal class CmsSigner : IAsn1Node, IAsn1RawNode
 {
 	private const string RsaEncryption = "1.2.840.113549.1.1.1";
 	private SignedMessage _owner;
@@ -24,21 +24,21 @@ internal class c_KTD : c_A1B, c_JXB
 	private byte[] _signature;
 	private Bc.Asn1Set _unsignedAttributes;
 
-	internal c_KTD()
+	internal CmsSigner()
 	{
 	}
 
 	/// <summary>A signer with the certificate (and its private key), digesting with SHA-256.</summary>
-	public c_KTD(X509Certificate certificate) : this(certificate, HashAlgorithmType.SHA256)
+	public CmsSigner(X509Certificate certificate) : this(certificate, HashAlgorithmType.SHA256)
 	{
 	}
 
-	public c_KTD(X509Certificate certificate, HashAlgorithmType hashAlgorithm)
+	public CmsSigner(X509Certificate certificate, HashAlgorithmType hashAlgorithm)
 	{
 		if (certificate == null)
 			throw new ArgumentNullException("certificate");
 		_certificate = certificate;
-		_digestAlgorithm = AlgorithmIdentifier.c_K0H(hashAlgorithm);
+		_digestAlgorithm = AlgorithmIdentifier.ForDigest(hashAlgorithm);
 	}
 
 	public X509Certificate Certificate
@@ -47,15 +47,15 @@ internal class c_KTD : c_A1B, c_JXB
 	}
 
 	/// <summary>A copy bound to another message.</summary>
-	internal c_KTD c_L7C(SignedMessage owner)
+	internal CmsSigner Clone(SignedMessage owner)
 	{
-		c_KTD copy = (c_KTD)MemberwiseClone();
+		CmsSigner copy = (CmsSigner)MemberwiseClone();
 		copy._owner = owner;
 		return copy;
 	}
 
 	/// <summary>Binds the signer to a message (null unbinds it).</summary>
-	internal void c_SVB(SignedMessage owner)
+	internal void SetOwner(SignedMessage owner)
 	{
 		_owner = owner;
 	}
@@ -64,7 +64,7 @@ internal class c_KTD : c_A1B, c_JXB
 	/// Finds the signer's certificate in the message's certificates when it is not known, and
 	/// names an unsigned signer's certificate the given way.
 	/// </summary>
-	internal void c_XJD(c_NXB certificates, c_LBD identifierType)
+	internal void ResolveCertificate(CmsCertificateLookup certificates, SubjectIdentifierKind identifierType)
 	{
 		if (_certificate == null && certificates != null && _identifier != null)
 			_certificate = certificates.Find(_identifier);
@@ -73,19 +73,19 @@ internal class c_KTD : c_A1B, c_JXB
 	}
 
 	/// <summary>The SignerInfo version: 3 for a key identifier, 1 otherwise.</summary>
-	internal int c_TA
+	internal int Version
 	{
 		get { return _identifier != null && _identifier.Type == SubjectIdentifierType.SubjectKeyIdentifier ? 3 : 1; }
 	}
 
 	/// <summary>True once signed (or read from a message).</summary>
-	internal bool c_VTD
+	internal bool IsSigned
 	{
 		get { return _signature != null; }
 	}
 
 	/// <summary>Adds the signer's certificate to the message's certificates.</summary>
-	internal void c_MTD(c_O8B certificates, CertIncludeOption option)
+	internal void AddCertificate(CmsCertificateSet certificates, CertIncludeOption option)
 	{
 		if (_certificate == null)
 			return;
@@ -93,28 +93,28 @@ internal class c_KTD : c_A1B, c_JXB
 		foreach (X509Certificate present in certificates)
 			if (DerInteger.ArrayEquals(present.GetRawCertData(), raw))
 				return;
-		certificates.c_KE(_certificate);
+		certificates.Add(_certificate);
 	}
 
 	/// <summary>True when the signer digests with the algorithm.</summary>
-	internal bool c_LTD(AlgorithmIdentifier algorithm)
+	internal bool DigestsWith(AlgorithmIdentifier algorithm)
 	{
 		return _digestAlgorithm != null && _digestAlgorithm.Oid.Value == algorithm.Oid.Value;
 	}
 
 	private HashAlgorithmType HashType
 	{
-		get { return _digestAlgorithm.c_VVE(); }
+		get { return _digestAlgorithm.GetHashAlgorithm(); }
 	}
 
 	private byte[] Hash(byte[] data)
 	{
-		using (HashAlgorithm hash = _digestAlgorithm.c_WJG())
+		using (HashAlgorithm hash = _digestAlgorithm.CreateHashAlgorithm())
 			return hash.ComputeHash(data);
 	}
 
 	/// <summary>Signs the message content.</summary>
-	internal void c_OAD(SigningFlags flags)
+	internal void Sign(SigningFlags flags)
 	{
 		if (_owner == null)
 			throw new CryptographicException("The signer is not associated with a message.");
@@ -137,7 +137,7 @@ internal class c_KTD : c_A1B, c_JXB
 	/// Checks the signature over the content digest (through the signed attributes when there
 	/// are any) and, unless signatureOnly, the certificate's chain.
 	/// </summary>
-	internal SignatureValidationResult c_JJB(bool signatureOnly, ChainPolicyFlags flags, CertificateChainEngine chainEngine)
+	internal SignatureValidationResult CheckSignature(bool signatureOnly, ChainPolicyFlags flags, CertificateChainEngine chainEngine)
 	{
 		SignatureValidationResult result = new SignatureValidationResult();
 		if (_certificate == null)
@@ -178,17 +178,17 @@ internal class c_KTD : c_A1B, c_JXB
 		return result;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 		byte[] encoded = new byte[count];
 		Array.Copy(buffer, offset, encoded, 0, count);
@@ -199,7 +199,7 @@ internal class c_KTD : c_A1B, c_JXB
 		else
 		{
 			_identifier = new SubjectIdentifier(SubjectIdentifierType.IssuerAndSerialNumber);
-			c_LYB.c_NYB(_identifier.c_ULD(), id.GetDerEncoded());
+			Asn1Decoder.Decode(_identifier.GetIssuerAndSerialNumber(), id.GetDerEncoded());
 		}
 		_digestAlgorithm = AlgorithmIdentifier.FromStructure(info.DigestAlgorithm);
 		_signedAttributes = info.SignedAttrs;
@@ -208,53 +208,53 @@ internal class c_KTD : c_A1B, c_JXB
 		_unsignedAttributes = info.UnsignedAttrs;
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		Bc.Cms.SignerIdentifier id;
 		if (_identifier.Type == SubjectIdentifierType.SubjectKeyIdentifier)
 			id = new Bc.Cms.SignerIdentifier(new Bc.DerOctetString(_identifier.KeyIdentifier));
 		else
 			id = new Bc.Cms.SignerIdentifier(Bc.Cms.IssuerAndSerialNumber.GetInstance(Bc.Asn1Object.FromByteArray(_identifier.IssuerAndSerialNumber)));
-		Bc.X509.AlgorithmIdentifier digest = Bc.X509.AlgorithmIdentifier.GetInstance(Bc.Asn1Object.FromByteArray(c_E1B.c_Z1E(_digestAlgorithm)));
+		Bc.X509.AlgorithmIdentifier digest = Bc.X509.AlgorithmIdentifier.GetInstance(Bc.Asn1Object.FromByteArray(Asn1Writer.Encode(_digestAlgorithm)));
 		Bc.Cms.SignerInfo info = new Bc.Cms.SignerInfo(id, digest, _signedAttributes, _signatureAlgorithm,
 			new Bc.DerOctetString(_signature), _unsignedAttributes);
-		writer.c_BAD(info.GetEncoded(Bc.Asn1Encodable.Der));
+		writer.WriteEncoded(info.GetEncoded(Bc.Asn1Encodable.Der));
 	}
 }
 
 /// <summary>The signers of a SignedMessage.</summary>
-internal class c_JTD : c_P8B, c_A1B
+internal class CmsSignerCollection : Asn1NodeCollection, IAsn1Node
 {
 	private readonly SignedMessage _owner;
 
-	internal c_JTD(SignedMessage owner) : base(c_B1B.c_HSA)
+	internal CmsSignerCollection(SignedMessage owner) : base(Asn1ElementTag.Set)
 	{
 		_owner = owner;
 	}
 
-	public new c_KTD this[int index]
+	public new CmsSigner this[int index]
 	{
-		get { return (c_KTD)base[index]; }
+		get { return (CmsSigner)base[index]; }
 	}
 
 	/// <summary>Adds a signer and binds it to the message.</summary>
-	public void Add(c_KTD signer)
+	public void Add(CmsSigner signer)
 	{
 		if (signer == null)
 			throw new ArgumentNullException("signer");
-		c_KE(signer);
-		signer.c_SVB(_owner);
-		signer.c_XJD(null, _owner.SignerIdentifierType);
+		base.Add(signer);
+		signer.SetOwner(_owner);
+		signer.ResolveCertificate(null, _owner.SignerIdentifierType);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_KTD signer = new c_KTD();
-		c_KE(signer);
+		CmsSigner signer = new CmsSigner();
+		base.Add(signer);
 		return signer;
 	}
 }
@@ -264,7 +264,7 @@ internal class c_JTD : c_P8B, c_A1B
 /// with the RSA key of the recipient's certificate (PKCS#1 v1.5). The element is read and
 /// written through BouncyCastle's KeyTransRecipientInfo.
 /// </summary>
-internal class c_TLD : c_NJD, c_A1B, c_JXB
+internal class CmsKeyTransRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 {
 	private const string RsaEncryption = "1.2.840.113549.1.1.1";
 	private X509Certificate _certificate;
@@ -272,18 +272,18 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 	private AlgorithmIdentifier _algorithm;
 	private byte[] _encryptedKey;
 
-	internal c_TLD()
+	internal CmsKeyTransRecipient()
 	{
 	}
 
 	/// <summary>A recipient for the certificate, named by issuer and serial number.</summary>
-	public c_TLD(X509Certificate certificate)
+	public CmsKeyTransRecipient(X509Certificate certificate)
 	{
 		if (certificate == null)
 			throw new ArgumentNullException("certificate");
 		_certificate = certificate;
 		_identifier = new SubjectIdentifier(certificate, SubjectIdentifierType.IssuerAndSerialNumber);
-		_algorithm = new AlgorithmIdentifier(new ObjectIdentifier(RsaEncryption), new c_C7C().c_X8B());
+		_algorithm = new AlgorithmIdentifier(new ObjectIdentifier(RsaEncryption), new Asn1Null().ToDer());
 	}
 
 	/// <summary>
@@ -322,14 +322,14 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		return null;
 	}
 
-	internal override bool c_OJD(bool useKeyStore)
+	internal override bool CanDecryptKey(bool useKeyStore)
 	{
 		return FindKeyCertificate(useKeyStore) != null;
 	}
 
-	internal override c_NJD c_L7C()
+	internal override CmsRecipient Clone()
 	{
-		c_TLD copy = new c_TLD();
+		CmsKeyTransRecipient copy = new CmsKeyTransRecipient();
 		copy._certificate = _certificate;
 		copy._identifier = _identifier;
 		copy._algorithm = _algorithm;
@@ -337,14 +337,14 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		return copy;
 	}
 
-	internal override void c_XJD(c_NXB certificates, c_LBD settings)
+	internal override void ResolveCertificate(CmsCertificateLookup certificates, SubjectIdentifierKind settings)
 	{
 		if (_certificate == null && certificates != null && _identifier != null)
 			_certificate = certificates.Find(_identifier);
 	}
 
 	/// <summary>The decrypted content-encryption key, or null without the private key.</summary>
-	internal override byte[] c_CZB(bool useKeyStore)
+	internal override byte[] GetContentEncryptionKey(bool useKeyStore)
 	{
 		X509Certificate certificate = FindKeyCertificate(useKeyStore);
 		if (certificate == null || _encryptedKey == null)
@@ -352,53 +352,53 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		return certificate.DecryptRawData(_encryptedKey, false);
 	}
 
-	public override X509Certificate c_OLD
+	public override X509Certificate Certificate
 	{
 		get { return _certificate; }
 	}
 
 	/// <summary>The engine the recipient certificate is checked with.</summary>
-	public override CertificateChainEngine c_BLD
+	public override CertificateChainEngine ChainEngine
 	{
 		get { return CertificateValidator.DefaultEngine; }
 	}
 
-	public override byte[] c_QLD
+	public override byte[] EncryptedKey
 	{
 		get { return _encryptedKey; }
 	}
 
-	internal override bool c_W0B
+	internal override bool IsKeyAvailable
 	{
 		get { return FindKeyCertificate(false) != null; }
 	}
 
-	public override AlgorithmIdentifier c_RLD
+	public override AlgorithmIdentifier KeyEncryptionAlgorithm
 	{
 		get { return _algorithm; }
 	}
 
-	public override SubjectIdentifier c_NLD
+	public override SubjectIdentifier RecipientIdentifier
 	{
 		get { return _identifier; }
 	}
 
-	internal override int c_TA
+	internal override int Version
 	{
 		get { return _identifier != null && _identifier.Type == SubjectIdentifierType.SubjectKeyIdentifier ? 2 : 0; }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 		byte[] encoded = new byte[count];
 		Array.Copy(buffer, offset, encoded, 0, count);
@@ -409,22 +409,22 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		else
 		{
 			_identifier = new SubjectIdentifier(SubjectIdentifierType.IssuerAndSerialNumber);
-			c_LYB.c_NYB(_identifier.c_ULD(), id.GetDerEncoded());
+			Asn1Decoder.Decode(_identifier.GetIssuerAndSerialNumber(), id.GetDerEncoded());
 		}
 		_algorithm = AlgorithmIdentifier.FromStructure(info.KeyEncryptionAlgorithm);
 		_encryptedKey = info.EncryptedKey.GetOctets();
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
 	/// <summary>Writes the entry; a new recipient encrypts the message's content key first.</summary>
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		if (_encryptedKey == null)
 		{
-			EnvelopedMessage message = c_YRD as EnvelopedMessage;
+			EnvelopedMessage message = Owner as EnvelopedMessage;
 			if (message == null)
 				throw new CryptographicException("The recipient is not associated with a message.");
 			_encryptedKey = _certificate.EncryptRawData(message.GetContentEncryptionKey());
@@ -435,9 +435,9 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 		else
 			id = new Bc.Cms.RecipientIdentifier(Bc.Cms.IssuerAndSerialNumber.GetInstance(Bc.Asn1Object.FromByteArray(_identifier.IssuerAndSerialNumber)));
 		Bc.Cms.KeyTransRecipientInfo info = new Bc.Cms.KeyTransRecipientInfo(id,
-			Bc.X509.AlgorithmIdentifier.GetInstance(Bc.Asn1Object.FromByteArray(c_E1B.c_Z1E(_algorithm))),
+			Bc.X509.AlgorithmIdentifier.GetInstance(Bc.Asn1Object.FromByteArray(Asn1Writer.Encode(_algorithm))),
 			new Bc.DerOctetString(_encryptedKey));
-		writer.c_BAD(info.GetEncoded(Bc.Asn1Encodable.Der));
+		writer.WriteEncoded(info.GetEncoded(Bc.Asn1Encodable.Der));
 	}
 }
 
@@ -445,89 +445,89 @@ internal class c_TLD : c_NJD, c_A1B, c_JXB
 /// A key-agreement recipient ([1] KeyAgreeRecipientInfo). This build keeps it as read and writes
 /// it back; it yields no key.
 /// </summary>
-internal class c_VMD : c_NJD, c_A1B, c_JXB
+internal class CmsKeyAgreeRecipient : CmsRecipient, IAsn1Node, IAsn1RawNode
 {
 	private byte[] _encoded;
 
-	internal override bool c_OJD(bool useKeyStore)
+	internal override bool CanDecryptKey(bool useKeyStore)
 	{
 		return false;
 	}
 
-	internal override c_NJD c_L7C()
+	internal override CmsRecipient Clone()
 	{
-		c_VMD copy = new c_VMD();
+		CmsKeyAgreeRecipient copy = new CmsKeyAgreeRecipient();
 		copy._encoded = _encoded;
 		return copy;
 	}
 
-	internal override void c_XJD(c_NXB certificates, c_LBD settings)
+	internal override void ResolveCertificate(CmsCertificateLookup certificates, SubjectIdentifierKind settings)
 	{
 	}
 
-	internal override byte[] c_CZB(bool useKeyStore)
+	internal override byte[] GetContentEncryptionKey(bool useKeyStore)
 	{
 		return null;
 	}
 
-	public override X509Certificate c_OLD
+	public override X509Certificate Certificate
 	{
 		get { return null; }
 	}
 
-	public override CertificateChainEngine c_BLD
+	public override CertificateChainEngine ChainEngine
 	{
 		get { return CertificateValidator.DefaultEngine; }
 	}
 
-	public override byte[] c_QLD
+	public override byte[] EncryptedKey
 	{
 		get { return null; }
 	}
 
-	internal override bool c_W0B
+	internal override bool IsKeyAvailable
 	{
 		get { return false; }
 	}
 
-	public override AlgorithmIdentifier c_RLD
+	public override AlgorithmIdentifier KeyEncryptionAlgorithm
 	{
 		get { return null; }
 	}
 
-	public override SubjectIdentifier c_NLD
+	public override SubjectIdentifier RecipientIdentifier
 	{
 		get { return null; }
 	}
 
-	internal override int c_TA
+	internal override int Version
 	{
 		get { return 3; }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return null;
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 		_encoded = new byte[count];
 		Array.Copy(buffer, offset, _encoded, 0, count);
-		// Kept with its SEQUENCE identifier; c_LJD writes it under the [1] tag again.
+		// Kept with its SEQUENCE identifier; CmsRecipientCollection writes it under the [1] tag again.
 		_encoded[0] = 0x30;
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_BAD(_encoded);
+		writer.WriteEncoded(_encoded);
 	}
 }

@@ -14,12 +14,12 @@ using X509Certificate = ComponentPro.Security.Certificates.X509Certificate;
 /// <summary>
 /// The decoder as a stream: the bytes written to it are decoded into the node when it is closed.
 /// </summary>
-internal partial class c_LYB
+internal partial class Asn1Decoder
 {
-	private readonly c_A1B _node;
+	private readonly IAsn1Node _node;
 	private bool _decoded;
 
-	public c_LYB(c_A1B node)
+	public Asn1Decoder(IAsn1Node node)
 	{
 		_node = node;
 	}
@@ -27,7 +27,7 @@ internal partial class c_LYB
 	/// <summary>
 	/// True when the bytes hold exactly one DER element (identifier, length, contents).
 	/// </summary>
-	public static bool c_L9C(byte[] data, int offset, int count)
+	public static bool IsSingleElement(byte[] data, int offset, int count)
 	{
 		if (data == null || count < 2 || offset < 0 || offset + count > data.Length)
 			return false;
@@ -51,26 +51,26 @@ internal partial class c_LYB
 		if (disposing && !_decoded && _node != null)
 		{
 			_decoded = true;
-			c_NYB(_node, ToArray());
+			Decode(_node, ToArray());
 		}
 		base.Dispose(disposing);
 	}
 }
 
-/// <summary>The encoder's output: a memory stream whose bytes c_TJD returns.</summary>
-internal class c_SJD : MemoryStream
+/// <summary>The encoder's output: a memory stream whose bytes GetBytes returns.</summary>
+internal class Asn1OutputStream : MemoryStream
 {
-	public byte[] c_TJD()
+	public byte[] GetBytes()
 	{
 		return ToArray();
 	}
 }
 
 /// <summary>The ASN.1 NULL value.</summary>
-internal class c_C7C
+internal class Asn1Null
 {
 	/// <summary>The DER encoding of NULL.</summary>
-	public byte[] c_X8B()
+	public byte[] ToDer()
 	{
 		return new byte[] { 0x05, 0x00 };
 	}
@@ -79,54 +79,54 @@ internal class c_C7C
 /// <summary>
 /// An EXPLICIT context-specific tag [n]: a constructed element holding one inner element.
 /// </summary>
-internal sealed class ExplicitTag : c_A1B
+internal sealed class ExplicitTag : IAsn1Node
 {
-	private readonly c_A1B _inner;
+	private readonly IAsn1Node _inner;
 	private readonly int _tagNumber;
 
-	public ExplicitTag(c_A1B inner, int tagNumber)
+	public ExplicitTag(IAsn1Node inner, int tagNumber)
 	{
 		_inner = inner;
 		_tagNumber = tagNumber;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
 		if ((int)tag != (0x80 | _tagNumber) || !constructed)
 			throw new CryptographicException(string.Format("Expected the context-specific tag [{0}].", _tagNumber));
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		return index == 0 ? _inner : null;
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_K0C((c_B1B)(0x80 | _tagNumber), new c_A1B[] { _inner });
+		writer.WriteConstructed((Asn1ElementTag)(0x80 | _tagNumber), new IAsn1Node[] { _inner });
 	}
 }
 
 /// <summary>Message content: its content type and bytes.</summary>
-internal class c_MFD
+internal class CmsContent
 {
 	private readonly ObjectIdentifier _type;
 	private readonly byte[] _data;
 
 	/// <summary>Plain data content (id-data).</summary>
-	public c_MFD(byte[] data) : this(new ObjectIdentifier("1.2.840.113549.1.7.1"), data)
+	public CmsContent(byte[] data) : this(new ObjectIdentifier("1.2.840.113549.1.7.1"), data)
 	{
 	}
 
-	public c_MFD(ObjectIdentifier type, byte[] data)
+	public CmsContent(ObjectIdentifier type, byte[] data)
 	{
 		if (type == null)
 			throw new ArgumentNullException("type");
@@ -135,13 +135,13 @@ internal class c_MFD
 	}
 
 	/// <summary>The content type.</summary>
-	public ObjectIdentifier c_PFD
+	public ObjectIdentifier ContentType
 	{
 		get { return _type; }
 	}
 
 	/// <summary>The content bytes.</summary>
-	public byte[] c_TQA
+	public byte[] Bytes
 	{
 		get { return _data; }
 	}
@@ -151,39 +151,39 @@ internal class c_MFD
 /// ContentInfo: the content type and, tagged [0], the content of that type. Made with
 /// typeOnly, it reads the type and skips the content.
 /// </summary>
-internal class c_KJD : c_A1B
+internal class CmsContentInfo : IAsn1Node
 {
-	private readonly c_A1B _content;
+	private readonly IAsn1Node _content;
 	private readonly bool _typeOnly;
-	private c_V6G _type;
+	private Asn1Oid _type;
 
-	public c_KJD(c_A1B content, ObjectIdentifier type)
+	public CmsContentInfo(IAsn1Node content, ObjectIdentifier type)
 	{
 		_content = content;
-		_type = new c_V6G(type);
+		_type = new Asn1Oid(type);
 	}
 
-	public c_KJD(bool typeOnly)
+	public CmsContentInfo(bool typeOnly)
 	{
 		_typeOnly = typeOnly;
 	}
 
-	public ObjectIdentifier c_PFD
+	public ObjectIdentifier ContentType
 	{
-		get { return _type == null ? null : _type.c_N7G; }
+		get { return _type == null ? null : _type.Value; }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
 			case 0:
-				_type = new c_V6G();
+				_type = new Asn1Oid();
 				return _type;
 			case 65536:
 				return _typeOnly ? null : new ExplicitTag(_content, 0);
@@ -192,19 +192,19 @@ internal class c_KJD : c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		if (_type == null)
 			throw new CryptographicException("Content info without a content type.");
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_B9B(new c_A1B[] { _type, new ExplicitTag(_content, 0) });
+		writer.WriteSequence(new IAsn1Node[] { _type, new ExplicitTag(_content, 0) });
 	}
 }
 
@@ -212,52 +212,52 @@ internal class c_KJD : c_A1B
 /// EncapsulatedContentInfo: the content type and, unless detached, the content as an OCTET
 /// STRING tagged [0].
 /// </summary>
-internal class c_SGD : c_A1B
+internal class CmsEncapsulatedContentInfo : IAsn1Node
 {
-	private c_V6G _type;
+	private Asn1Oid _type;
 	private byte[] _data;
 
-	public c_SGD()
+	public CmsEncapsulatedContentInfo()
 	{
 	}
 
-	public c_SGD(c_MFD content, bool detached)
+	public CmsEncapsulatedContentInfo(CmsContent content, bool detached)
 	{
-		_type = new c_V6G(content == null ? new ObjectIdentifier("1.2.840.113549.1.7.1") : content.c_PFD);
-		_data = content == null || detached ? null : content.c_TQA;
+		_type = new Asn1Oid(content == null ? new ObjectIdentifier("1.2.840.113549.1.7.1") : content.ContentType);
+		_data = content == null || detached ? null : content.Bytes;
 	}
 
-	public c_V6G c_PFD
+	public Asn1Oid ContentType
 	{
 		get { return _type; }
 	}
 
 	/// <summary>The encapsulated bytes; null when detached.</summary>
-	public byte[] c_TQA
+	public byte[] Bytes
 	{
 		get { return _data; }
 		set { _data = value; }
 	}
 
-	public c_SGD c_L7C()
+	public CmsEncapsulatedContentInfo Clone()
 	{
-		c_SGD copy = new c_SGD();
+		CmsEncapsulatedContentInfo copy = new CmsEncapsulatedContentInfo();
 		copy._type = _type;
 		copy._data = _data == null ? null : (byte[])_data.Clone();
 		return copy;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
 			case 0:
-				_type = new c_V6G();
+				_type = new Asn1Oid();
 				return _type;
 			case 65536:
 				return new ExplicitTag(new OctetStringTarget(this), 0);
@@ -266,56 +266,56 @@ internal class c_SGD : c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		if (_data == null)
-			writer.c_B9B(new c_A1B[] { _type });
+			writer.WriteSequence(new IAsn1Node[] { _type });
 		else
-			writer.c_B9B(new c_A1B[] { _type, new ExplicitTag(new DerOctetString(_data), 0) });
+			writer.WriteSequence(new IAsn1Node[] { _type, new ExplicitTag(new DerOctetString(_data), 0) });
 	}
 
-	/// <summary>Takes the OCTET STRING content into c_TQA (a constructed string is joined).</summary>
-	private sealed class OctetStringTarget : c_A1B
+	/// <summary>Takes the OCTET STRING content into Bytes (a constructed string is joined).</summary>
+	private sealed class OctetStringTarget : IAsn1Node
 	{
-		private readonly c_SGD _owner;
+		private readonly CmsEncapsulatedContentInfo _owner;
 		private readonly MemoryStream _bytes = new MemoryStream();
 
-		public OctetStringTarget(c_SGD owner)
+		public OctetStringTarget(CmsEncapsulatedContentInfo owner)
 		{
 			_owner = owner;
 		}
 
-		void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+		void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 		{
-			c_LYB.c_Z8B(c_B1B.OctetString, tag, false);
+			Asn1Decoder.CheckTag(Asn1ElementTag.OctetString, tag, false);
 		}
 
-		c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+		IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 		{
 			return this;
 		}
 
-		void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+		void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 		{
 			_bytes.Write(buffer, offset, count);
 		}
 
-		void c_A1B.c_KLB()
+		void IAsn1Node.EndElement()
 		{
 			_owner._data = _bytes.ToArray();
 		}
 
-		void c_A1B.c_H1B(c_E1B writer)
+		void IAsn1Node.WriteTo(Asn1Writer writer)
 		{
-			writer.WritePrimitive(c_B1B.OctetString, _bytes.ToArray());
+			writer.WritePrimitive(Asn1ElementTag.OctetString, _bytes.ToArray());
 		}
 	}
 }
@@ -324,65 +324,65 @@ internal class c_SGD : c_A1B
 /// EncryptedContentInfo: content type, content-encryption algorithm and, tagged [0], the
 /// (encrypted) content.
 /// </summary>
-internal class c_WGD : c_A1B
+internal class CmsEncryptedContentInfo : IAsn1Node
 {
-	private c_V6G _type;
+	private Asn1Oid _type;
 	private AlgorithmIdentifier _algorithm;
 	private byte[] _data;
 
-	public c_WGD()
+	public CmsEncryptedContentInfo()
 	{
 	}
 
-	public c_WGD(c_MFD content, AlgorithmIdentifier algorithm)
+	public CmsEncryptedContentInfo(CmsContent content, AlgorithmIdentifier algorithm)
 	{
-		_type = new c_V6G(content.c_PFD);
-		_data = content.c_TQA;
+		_type = new Asn1Oid(content.ContentType);
+		_data = content.Bytes;
 		_algorithm = algorithm;
 	}
 
-	public c_V6G c_PFD
+	public Asn1Oid ContentType
 	{
 		get { return _type; }
 	}
 
-	public AlgorithmIdentifier c_HZC
+	public AlgorithmIdentifier ContentEncryptionAlgorithm
 	{
 		get { return _algorithm; }
 	}
 
-	public byte[] c_TQA
+	public byte[] Bytes
 	{
 		get { return _data; }
 		set { _data = value; }
 	}
 
 	/// <summary>The cipher of the content-encryption algorithm, its IV taken from the parameters.</summary>
-	public c_T6C c_BHD()
+	public CmsContentCipher CreateCipher()
 	{
-		return c_T6C.FromAlgorithm(_algorithm);
+		return CmsContentCipher.FromAlgorithm(_algorithm);
 	}
 
-	public c_WGD c_L7C()
+	public CmsEncryptedContentInfo Clone()
 	{
-		c_WGD copy = new c_WGD();
+		CmsEncryptedContentInfo copy = new CmsEncryptedContentInfo();
 		copy._type = _type;
-		copy._algorithm = _algorithm == null ? null : _algorithm.c_L7C();
+		copy._algorithm = _algorithm == null ? null : _algorithm.Clone();
 		copy._data = _data == null ? null : (byte[])_data.Clone();
 		return copy;
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
 			case 0:
-				_type = new c_V6G();
+				_type = new Asn1Oid();
 				return _type;
 			case 1:
 				_algorithm = new AlgorithmIdentifier();
@@ -394,52 +394,52 @@ internal class c_WGD : c_A1B
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		if (_data == null)
 			_data = new byte[0];
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
-		writer.c_B9B(new c_A1B[] { _type, _algorithm, new c_DAD(new DerOctetString(_data), 0, c_B1B.OctetString) });
+		writer.WriteSequence(new IAsn1Node[] { _type, _algorithm, new Asn1ImplicitTag(new DerOctetString(_data), 0, Asn1ElementTag.OctetString) });
 	}
 
 	/// <summary>The [0] IMPLICIT OCTET STRING (primitive or constructed) of the encrypted content.</summary>
-	private sealed class EncryptedContent : c_A1B
+	private sealed class EncryptedContent : IAsn1Node
 	{
-		private readonly c_WGD _owner;
+		private readonly CmsEncryptedContentInfo _owner;
 		private readonly MemoryStream _bytes = new MemoryStream();
 
-		public EncryptedContent(c_WGD owner)
+		public EncryptedContent(CmsEncryptedContentInfo owner)
 		{
 			_owner = owner;
 		}
 
-		void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+		void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 		{
 		}
 
-		c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+		IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 		{
 			return this;
 		}
 
-		void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+		void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 		{
 			_bytes.Write(buffer, offset, count);
 		}
 
-		void c_A1B.c_KLB()
+		void IAsn1Node.EndElement()
 		{
 			_owner._data = _bytes.ToArray();
 		}
 
-		void c_A1B.c_H1B(c_E1B writer)
+		void IAsn1Node.WriteTo(Asn1Writer writer)
 		{
 		}
 	}
@@ -448,13 +448,13 @@ internal class c_WGD : c_A1B
 /// <summary>
 /// A content-encryption cipher named by its OID: DES-EDE3-CBC or AES-CBC (128, 192, 256).
 /// </summary>
-internal class c_T6C : IDisposable
+internal class CmsContentCipher : IDisposable
 {
 	private readonly string _oid;
 	private readonly SymmetricAlgorithm _algorithm;
 	private int _keyLength;
 
-	public c_T6C(string oid)
+	public CmsContentCipher(string oid)
 	{
 		_oid = oid;
 		switch (oid)
@@ -482,13 +482,13 @@ internal class c_T6C : IDisposable
 		_algorithm.Padding = PaddingMode.PKCS7;
 	}
 
-	internal static c_T6C FromAlgorithm(AlgorithmIdentifier algorithm)
+	internal static CmsContentCipher FromAlgorithm(AlgorithmIdentifier algorithm)
 	{
-		c_T6C cipher = new c_T6C(algorithm.Oid.Value);
+		CmsContentCipher cipher = new CmsContentCipher(algorithm.Oid.Value);
 		byte[] parameters = algorithm.Parameters;
 		if (parameters.Length == 0)
 			throw new CryptographicException("The content encryption algorithm has no IV.");
-		cipher._algorithm.IV = DerOctetString.Decode(parameters).c_ZEA;
+		cipher._algorithm.IV = DerOctetString.Decode(parameters).Value;
 		return cipher;
 	}
 
@@ -498,31 +498,31 @@ internal class c_T6C : IDisposable
 	}
 
 	/// <summary>The key length in bits.</summary>
-	public int c_J7C
+	public int KeyLength
 	{
 		get { return _keyLength; }
 		set { _keyLength = value; }
 	}
 
 	/// <summary>Makes a random key of the key length.</summary>
-	public void c_EHD()
+	public void GenerateKey()
 	{
 		_algorithm.KeySize = _keyLength;
 		_algorithm.GenerateKey();
 	}
 
 	/// <summary>Makes a random IV.</summary>
-	public void c_VGC()
+	public void GenerateIV()
 	{
 		_algorithm.GenerateIV();
 	}
 
-	public byte[] c_W3C()
+	public byte[] GetKey()
 	{
 		return _algorithm.Key;
 	}
 
-	public void c_Z3C(byte[] key)
+	public void SetKey(byte[] key)
 	{
 		_algorithm.Key = key;
 	}
@@ -530,20 +530,20 @@ internal class c_T6C : IDisposable
 	/// <summary>The DER of the algorithm parameters: the IV as an OCTET STRING.</summary>
 	public byte[] GetParameters()
 	{
-		return c_E1B.c_Z1E(new DerOctetString(_algorithm.IV));
+		return Asn1Writer.Encode(new DerOctetString(_algorithm.IV));
 	}
 
-	public ICryptoTransform c_RJD()
+	public ICryptoTransform CreateDecryptor()
 	{
 		return _algorithm.CreateDecryptor();
 	}
 
-	public ICryptoTransform c_HHD()
+	public ICryptoTransform CreateEncryptor()
 	{
 		return _algorithm.CreateEncryptor();
 	}
 
-	public SymmetricAlgorithm c_UJD()
+	public SymmetricAlgorithm GetAlgorithm()
 	{
 		return _algorithm;
 	}
@@ -556,87 +556,87 @@ internal class c_T6C : IDisposable
 /// <summary>
 /// The list base of this build's SET OF and SEQUENCE OF structures, in its member names.
 /// </summary>
-internal abstract class c_P8B : CryptographicCollection
+internal abstract class Asn1NodeCollection : CryptographicCollection
 {
-	protected c_P8B(c_B1B tag) : base(tag)
+	protected Asn1NodeCollection(Asn1ElementTag tag) : base(tag)
 	{
 	}
 
 	/// <summary>Adds an item.</summary>
-	public void c_KE(object item)
+	public void Add(object item)
 	{
-		c_OE(item);
+		AddItem(item);
 	}
 
 	/// <summary>The items as a list.</summary>
-	public IList c_FK
+	public IList InnerList
 	{
 		get { return Items; }
 	}
 
 	/// <summary>Removes the item at an index.</summary>
-	public void c_NCC(int index)
+	public void RemoveAt(int index)
 	{
-		c_U9G(index);
+		RemoveItemAt(index);
 	}
 
 	/// <summary>Removes all items.</summary>
-	public void c_TE()
+	public void Clear()
 	{
-		c_Q8B();
+		ClearItems();
 	}
 
 	/// <summary>Starts the list empty.</summary>
-	public void c_UYB()
+	public void Reset()
 	{
-		c_Q8B();
+		ClearItems();
 	}
 }
 
 /// <summary>The certificate set of a message.</summary>
-internal class c_O8B : c_P8B, c_A1B
+internal class CmsCertificateSet : Asn1NodeCollection, IAsn1Node
 {
-	public c_O8B() : base(c_B1B.c_HSA)
+	public CmsCertificateSet() : base(Asn1ElementTag.Set)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		if (tag != c_B1B.c_Y8B)
+		if (tag != Asn1ElementTag.Sequence)
 			return null;
 		X509Certificate certificate = new X509Certificate();
-		c_KE(certificate);
+		Add(certificate);
 		return certificate;
 	}
 }
 
 /// <summary>The CRL set of a message; the CRLs are kept as their encodings.</summary>
-internal class c_GED : c_P8B, c_A1B
+internal class CmsCrlSet : Asn1NodeCollection, IAsn1Node
 {
-	public c_GED() : base(c_B1B.c_HSA)
+	public CmsCrlSet() : base(Asn1ElementTag.Set)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LXB crl = new c_LXB();
-		c_KE(crl);
+		Asn1RawElement crl = new Asn1RawElement();
+		Add(crl);
 		return crl;
 	}
 
-	public c_GED c_L7C()
+	public CmsCrlSet Clone()
 	{
-		c_GED copy = new c_GED();
-		foreach (c_LXB crl in this)
-			copy.c_KE(crl.c_L7C());
+		CmsCrlSet copy = new CmsCrlSet();
+		foreach (Asn1RawElement crl in this)
+			copy.Add(crl.Clone());
 		return copy;
 	}
 }
 
 /// <summary>The digest algorithm set of a signed message.</summary>
-internal class c_Z7C : c_P8B, c_A1B
+internal class CmsDigestAlgorithmSet : Asn1NodeCollection, IAsn1Node
 {
-	public c_Z7C() : base(c_B1B.c_HSA)
+	public CmsDigestAlgorithmSet() : base(Asn1ElementTag.Set)
 	{
 	}
 
@@ -645,95 +645,95 @@ internal class c_Z7C : c_P8B, c_A1B
 		get { return (AlgorithmIdentifier)base[index]; }
 	}
 
-	public void c_A8C(int index)
+	public new void RemoveAt(int index)
 	{
-		c_NCC(index);
+		base.RemoveAt(index);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		AlgorithmIdentifier algorithm = new AlgorithmIdentifier();
-		c_KE(algorithm);
+		Add(algorithm);
 		return algorithm;
 	}
 }
 
 /// <summary>An attribute set (kept as the attributes' encodings).</summary>
-internal class c_RED : c_P8B, c_A1B
+internal class CmsAttributeSet : Asn1NodeCollection, IAsn1Node
 {
-	public c_RED() : base(c_B1B.c_HSA)
+	public CmsAttributeSet() : base(Asn1ElementTag.Set)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LXB attribute = new c_LXB();
-		c_KE(attribute);
+		Asn1RawElement attribute = new Asn1RawElement();
+		Add(attribute);
 		return attribute;
 	}
 }
 
 /// <summary>OriginatorInfo: certificates [0] and CRLs [1] of an enveloped message.</summary>
-internal class c_MJD : c_A1B
+internal class CmsOriginatorInfo : IAsn1Node
 {
-	private readonly c_O8B _certificates = new c_O8B();
-	private readonly c_GED _crls = new c_GED();
+	private readonly CmsCertificateSet _certificates = new CmsCertificateSet();
+	private readonly CmsCrlSet _crls = new CmsCrlSet();
 
-	public c_O8B c_V7B
+	public CmsCertificateSet Certificates
 	{
 		get { return _certificates; }
 	}
 
-	public c_GED c_BKD
+	public CmsCrlSet Crls
 	{
 		get { return _crls; }
 	}
 
 	/// <summary>True when there is neither a certificate nor a CRL.</summary>
-	public bool c_XKD
+	public bool IsEmpty
 	{
 		get { return _certificates.Count == 0 && _crls.Count == 0; }
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
-			case 65536: return new c_DAD(_certificates, 0, c_B1B.c_HSA);
-			case 65537: return new c_DAD(_crls, 1, c_B1B.c_HSA);
+			case 65536: return new Asn1ImplicitTag(_certificates, 0, Asn1ElementTag.Set);
+			case 65537: return new Asn1ImplicitTag(_crls, 1, Asn1ElementTag.Set);
 			default: return null;
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		ArrayList members = new ArrayList();
 		if (_certificates.Count > 0)
-			members.Add(new c_DAD(_certificates, 0, c_B1B.c_HSA));
+			members.Add(new Asn1ImplicitTag(_certificates, 0, Asn1ElementTag.Set));
 		if (_crls.Count > 0)
-			members.Add(new c_DAD(_crls, 1, c_B1B.c_HSA));
-		writer.c_K0C(c_B1B.c_Y8B, members);
+			members.Add(new Asn1ImplicitTag(_crls, 1, Asn1ElementTag.Set));
+		writer.WriteConstructed(Asn1ElementTag.Sequence, members);
 	}
 }
 
 /// <summary>How a signer or recipient names its certificate.</summary>
-internal sealed class c_LBD
+internal sealed class SubjectIdentifierKind
 {
 	private readonly SubjectIdentifierType _type;
 
-	internal c_LBD(SubjectIdentifierType type)
+	internal SubjectIdentifierKind(SubjectIdentifierType type)
 	{
 		_type = type;
 	}
@@ -744,21 +744,21 @@ internal sealed class c_LBD
 	}
 }
 
-internal static class c_KBD
+internal static class SubjectIdentifierKinds
 {
 	/// <summary>By issuer and serial number.</summary>
-	internal static readonly c_LBD c_XYA = new c_LBD(SubjectIdentifierType.IssuerAndSerialNumber);
+	internal static readonly SubjectIdentifierKind IssuerAndSerialNumber = new SubjectIdentifierKind(SubjectIdentifierType.IssuerAndSerialNumber);
 
 	/// <summary>By subject key identifier.</summary>
-	internal static readonly c_LBD c_YYA = new c_LBD(SubjectIdentifierType.SubjectKeyIdentifier);
+	internal static readonly SubjectIdentifierKind SubjectKeyIdentifier = new SubjectIdentifierKind(SubjectIdentifierType.SubjectKeyIdentifier);
 }
 
 /// <summary>The certificates of a message, searched by subject identifier.</summary>
-internal class c_NXB : IDisposable
+internal class CmsCertificateLookup : IDisposable
 {
 	private readonly ArrayList _certificates = new ArrayList();
 
-	public c_NXB(c_O8B certificates)
+	public CmsCertificateLookup(CmsCertificateSet certificates)
 	{
 		foreach (X509Certificate certificate in certificates)
 			_certificates.Add(certificate);
@@ -810,7 +810,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 	internal sealed class SubjectIdentifier
 	{
 		private readonly SubjectIdentifierType _type;
-		private c_LXB _issuerAndSerialNumber;
+		private Asn1RawElement _issuerAndSerialNumber;
 		private readonly byte[] _keyIdentifier;
 
 		public SubjectIdentifier(SubjectIdentifierType type)
@@ -821,7 +821,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 		public SubjectIdentifier(DerOctetString keyIdentifier)
 		{
 			_type = SubjectIdentifierType.SubjectKeyIdentifier;
-			_keyIdentifier = keyIdentifier.c_ZEA;
+			_keyIdentifier = keyIdentifier.Value;
 		}
 
 		/// <summary>The identifier of a certificate.</summary>
@@ -837,7 +837,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 			else
 			{
 				Org.BouncyCastle.Asn1.X509.X509CertificateStructure structure = Parse(certificate);
-				_issuerAndSerialNumber = new c_LXB(new Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber(structure.Issuer, structure.SerialNumber.Value).GetDerEncoded());
+				_issuerAndSerialNumber = new Asn1RawElement(new Org.BouncyCastle.Asn1.Cms.IssuerAndSerialNumber(structure.Issuer, structure.SerialNumber.Value).GetDerEncoded());
 			}
 		}
 
@@ -852,16 +852,16 @@ namespace ComponentPro.Security.Cryptography.Pkcs
 		}
 
 		/// <summary>The IssuerAndSerialNumber element, to read or to write.</summary>
-		public c_A1B c_ULD()
+		public IAsn1Node GetIssuerAndSerialNumber()
 		{
 			if (_issuerAndSerialNumber == null)
-				_issuerAndSerialNumber = new c_LXB();
+				_issuerAndSerialNumber = new Asn1RawElement();
 			return _issuerAndSerialNumber;
 		}
 
 		internal byte[] IssuerAndSerialNumber
 		{
-			get { return _issuerAndSerialNumber == null ? null : _issuerAndSerialNumber.c_ZEA; }
+			get { return _issuerAndSerialNumber == null ? null : _issuerAndSerialNumber.Encoded; }
 		}
 
 		private static Org.BouncyCastle.Asn1.X509.X509CertificateStructure Parse(X509Certificate certificate)

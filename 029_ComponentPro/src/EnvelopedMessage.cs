@@ -8,29 +8,29 @@ using ComponentPro.Security.Cryptography;
 using ComponentPro.Security.Cryptography.Pkcs;
 using ComponentPro;
 
-internal class EnvelopedMessage: PkcsCore, c_A1B {
+internal class EnvelopedMessage: PkcsCore, IAsn1Node {
       [NonSerialized]
-      private c_MFD content;
+      private CmsContent content;
       [NonSerialized]
       private bool encrypted;
       [NonSerialized]
-      private c_WGD encryptedContentInfo;
+      private CmsEncryptedContentInfo encryptedContentInfo;
       [NonSerialized]
       private AlgorithmIdentifier contentEncryptionAlgorithm;
       [NonSerialized]
-      private c_LBD recipientMatching;
+      private SubjectIdentifierKind recipientMatching;
       [NonSerialized]
-      private c_MJD originatorInfo;
+      private CmsOriginatorInfo originatorInfo;
       [NonSerialized]
-      private c_KJD contentInfo;
+      private CmsContentInfo contentInfo;
       [NonSerialized]
       private byte[] contentEncryptionKey;
       [NonSerialized]
-      private c_LJD recipients;
+      private CmsRecipientCollection recipients;
       [NonSerialized]
       private bool useKeyStore;
       [NonSerialized]
-      private c_RED unprotectedAttributes;
+      private CmsAttributeSet unprotectedAttributes;
       [NonSerialized]
       private DerInteger version;
 
@@ -49,20 +49,20 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
       /// </summary>
       private EnvelopedMessage(EnvelopedMessage source) {
             version = new DerInteger(0);
-            contentInfo = new c_KJD (this, new ObjectIdentifier("1.2.840.113549.1.7.3"));
-            originatorInfo = new c_MJD();
-            foreach(ComponentPro.Security.Certificates.X509Certificate certificate in source.originatorInfo.c_V7B)
-                  originatorInfo.c_V7B.c_KE(certificate);
-            foreach(c_LXB crl in source.originatorInfo.c_BKD)
-                  originatorInfo.c_BKD.c_KE(crl);
-            recipients = new c_LJD(this);
-            foreach(c_NJD recipient in source.recipients)
-                  recipients.c_KE(recipient.c_L7C());
+            contentInfo = new CmsContentInfo (this, new ObjectIdentifier("1.2.840.113549.1.7.3"));
+            originatorInfo = new CmsOriginatorInfo();
+            foreach(ComponentPro.Security.Certificates.X509Certificate certificate in source.originatorInfo.Certificates)
+                  originatorInfo.Certificates.Add(certificate);
+            foreach(Asn1RawElement crl in source.originatorInfo.Crls)
+                  originatorInfo.Crls.Add(crl);
+            recipients = new CmsRecipientCollection(this);
+            foreach(CmsRecipient recipient in source.recipients)
+                  recipients.Add(recipient.Clone());
             if (source.encryptedContentInfo != null)
-                  encryptedContentInfo = source.encryptedContentInfo.c_L7C();
-            unprotectedAttributes = new c_RED();
-            foreach(c_LXB attribute in source.unprotectedAttributes)
-                  unprotectedAttributes.c_KE(attribute.c_L7C());
+                  encryptedContentInfo = source.encryptedContentInfo.Clone();
+            unprotectedAttributes = new CmsAttributeSet();
+            foreach(Asn1RawElement attribute in source.unprotectedAttributes)
+                  unprotectedAttributes.Add(attribute.Clone());
             if (source.contentEncryptionKey != null)
                   contentEncryptionKey = (byte[]) source.contentEncryptionKey.Clone();
             encrypted = source.encrypted;
@@ -71,48 +71,48 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             useKeyStore = source.useKeyStore;
       }
 
-      public EnvelopedMessage(c_MFD content) : this(content,
+      public EnvelopedMessage(CmsContent content) : this(content,
                                  new ObjectIdentifier (
                                  "1.2.840.113549.3.7")) {
       }
 
-      public EnvelopedMessage(c_MFD content, 
+      public EnvelopedMessage(CmsContent content, 
                      ObjectIdentifier algorithm) : this(content, 
                                               algorithm, 0) {
       }
 
-      public EnvelopedMessage(c_MFD content, 
+      public EnvelopedMessage(CmsContent content, 
             ObjectIdentifier algorithm, 
             int keyLength) {
             // These two fields are set before Reset because Reset leaves them alone and
             // initialises everything else.
             useKeyStore = true;
-            recipientMatching = c_KBD.c_XYA;
+            recipientMatching = SubjectIdentifierKinds.IssuerAndSerialNumber;
             Reset(null);
             if (content == null)
-                  content = new c_MFD(new byte[0]);
+                  content = new CmsContent(new byte[0]);
             if (algorithm == null)
                   algorithm = new ObjectIdentifier("1.2.840.113549.3.7");
             string algorithmOid = algorithm.Value;
-            using(c_T6C cipher = new c_T6C(algorithmOid)) {
+            using(CmsContentCipher cipher = new CmsContentCipher(algorithmOid)) {
                   // Only this cipher takes the key length. For any other cipher keyLength is
                   // ignored, and 0 keeps the cipher's default.
                   if (algorithmOid == "1.2.840.113549.3.2" && 
                   keyLength > 0)
-                        cipher.c_J7C = keyLength;
-                  cipher.c_EHD();
-                  cipher.c_VGC();
+                        cipher.KeyLength = keyLength;
+                  cipher.GenerateKey();
+                  cipher.GenerateIV();
                   AlgorithmIdentifier algorithmIdentifier = new AlgorithmIdentifier(cipher);
                   // The key is taken out before the using block disposes the cipher. The message
                   // stays unencrypted until Encrypt is called.
-                  contentEncryptionKey = cipher.c_W3C();
+                  contentEncryptionKey = cipher.GetKey();
                   this.content = content;
-                  encryptedContentInfo = new c_WGD(this.content, algorithmIdentifier);
+                  encryptedContentInfo = new CmsEncryptedContentInfo(this.content, algorithmIdentifier);
             }
       }
       public bool CanDecryptKey() {
             foreach(Object item in recipients)
-                  if (((c_NJD) item).c_OJD(useKeyStore))
+                  if (((CmsRecipient) item).CanDecryptKey(useKeyStore))
                         return true;
             return false;
       }
@@ -124,14 +124,14 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             // Decoding always starts from a cleared message, dropping recipients, keys and
             // attributes from the previous one.
             Reset(null);
-            return new c_LYB(contentInfo);
+            return new Asn1Decoder(contentInfo);
       }
 
       public void Decode(byte[] encodedMessage) {
             if (encodedMessage == null)
                   throw new ArgumentNullException("encodedMessage");
             Stream stream = CreateDecoderStream();
-            // Closing the stream finishes parsing and triggers the final checks in c_KLB.
+            // Closing the stream finishes parsing and triggers the final checks in EndElement.
             stream.Write(encodedMessage, 0, encodedMessage.Length);
             stream.Close();
       }
@@ -141,43 +141,43 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                   throw new CryptographicException(
                   "The message is already decrypted.");
             byte[] data;
-            using(c_T6C cipher = GetCipher()) {
+            using(CmsContentCipher cipher = GetCipher()) {
                   if (cipher == null)
                         throw new CryptographicException(
                         "Cannot retrieve the symmetric key.");
-                  using(ICryptoTransform transform = cipher.c_RJD()) {
+                  using(ICryptoTransform transform = cipher.CreateDecryptor()) {
                         // If the transform throws, the stored data and the encrypted flag stay as
                         // they were.
-                        data = encryptedContentInfo.c_TQA;
+                        data = encryptedContentInfo.Bytes;
                         data = transform.TransformFinalBlock(
                         data, 0, data.Length);
                   }
             }
-            encryptedContentInfo.c_TQA = data;
+            encryptedContentInfo.Bytes = data;
             // Clearing content makes the Content getter rebuild it from the plaintext bytes.
             content = null;
             encrypted = false;
       }
 
       public byte[] GetEncoded() {
-            c_SJD stream = new c_SJD();
+            Asn1OutputStream stream = new Asn1OutputStream();
             Save(stream);
-            return stream.c_TJD();
+            return stream.GetBytes();
       }
 
       public void Encrypt() {
             if (encrypted)
                   throw new CryptographicException(
                     "The message is already encrypted.");
-            using(c_T6C cipher = GetCipher()) {
+            using(CmsContentCipher cipher = GetCipher()) {
                   if (cipher == null)
                         throw new CryptographicException(
                           "Cannot retrieve the symmetric key.");
-                  using(ICryptoTransform transform = cipher.c_HHD()) {
-                        byte[] data = encryptedContentInfo.c_TQA;
+                  using(ICryptoTransform transform = cipher.CreateEncryptor()) {
+                        byte[] data = encryptedContentInfo.Bytes;
                         data = transform.TransformFinalBlock(data,
                                  0, data.Length);
-                        encryptedContentInfo.c_TQA = data;
+                        encryptedContentInfo.Bytes = data;
                         // Clearing content makes the Content getter rebuild it from the
                         // ciphertext.
                         content = null;
@@ -188,10 +188,10 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
       }
 
       public SymmetricAlgorithm GetSymmetricAlgorithm() {
-            c_T6C cipher = GetCipher();
+            CmsContentCipher cipher = GetCipher();
             if (cipher == null)
                   return null;
-            return cipher.c_UJD();
+            return cipher.GetAlgorithm();
       }
 
       public byte[] GetContentEncryptionKey() {
@@ -201,7 +201,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                   return contentEncryptionKey;
             foreach(Object item in recipients) {
                   byte[] key =
-                  ((c_NJD) item).c_CZB(useKeyStore);
+                  ((CmsRecipient) item).GetContentEncryptionKey(useKeyStore);
                   if (key != null) {
                         contentEncryptionKey = key;
                         return key;
@@ -210,7 +210,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             return null;
       }
 
-      internal c_T6C GetCipher() {
+      internal CmsContentCipher GetCipher() {
             // The key is checked first, so no key gives null, while a key with no loaded content
             // info throws.
             byte[] key = GetContentEncryptionKey();
@@ -220,31 +220,31 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                   throw new 
                     CryptographicException(
                     "No message has been loaded yet.");
-            c_T6C cipher = encryptedContentInfo.c_BHD();
-            cipher.c_Z3C(key);
+            CmsContentCipher cipher = encryptedContentInfo.CreateCipher();
+            cipher.SetKey(key);
             return cipher;
       }
 
-      internal void Reset(c_KJD info) {
+      internal void Reset(CmsContentInfo info) {
             if (info == null) {
-                  info = new c_KJD(this,
+                  info = new CmsContentInfo(this,
                         new ObjectIdentifier("1.2.840.113549.1.7.3"));
             }
             if (recipients != null) {
                   // Old recipients are detached from this message before the list is replaced.
-                  // Reading sets c_SVB(this) again.
+                  // Reading sets SetOwner(this) again.
                   for(int i = 0; 
                         i < recipients.Count; 
                         i++)
-                        recipients[i].c_SVB(null);
+                        recipients[i].SetOwner(null);
             }
             
             version = new DerInteger(0);
-            originatorInfo = new c_MJD();
-            recipients = new c_LJD(this);
+            originatorInfo = new CmsOriginatorInfo();
+            recipients = new CmsRecipientCollection(this);
             encryptedContentInfo = null;
             contentEncryptionAlgorithm = null;
-            unprotectedAttributes = new c_RED();
+            unprotectedAttributes = new CmsAttributeSet();
             contentEncryptionKey = null;
             encrypted = false;
             content = null;
@@ -256,11 +256,11 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                                  int offset, 
                                  int count) {
             // Data that fails this check returns false before any parsing is tried.
-            if (!c_LYB.c_L9C (data, offset, count))
+            if (!Asn1Decoder.IsSingleElement (data, offset, count))
                   return false;
-            c_KJD info = new c_KJD(true);
-            c_LYB.c_NYB(info, data, offset, count);
-            return info.c_PFD.Value ==
+            CmsContentInfo info = new CmsContentInfo(true);
+            Asn1Decoder.Decode(info, data, offset, count);
+            return info.ContentType.Value ==
                                "1.2.840.113549.1.7.3";
       }
 
@@ -268,19 +268,19 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             if (input == null)
                   throw new ArgumentNullException("input");
             Stream stream = CreateDecoderStream();
-            c_WJD(input, stream);
+            CopyStream(input, stream);
             stream.Close();
             // The caller's stream is closed here as well.
             input.Close();
       }
 
-      void c_A1B.c_XRA(c_B1B tag, 
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, 
                        bool constructed, 
                        int index) {
-            c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+            Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, 
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, 
                         bool constructed, 
                         int index) {
             // Indexes 0 to 2 are the untagged fields in order. 0x10000 and 0x10001 are the fields
@@ -288,19 +288,19 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             switch(index) {
                   case 0 : return version;
                   case 1 : return recipients;
-                  // A new instance is made on each decode, so c_KLB can tell whether the field was
+                  // A new instance is made on each decode, so EndElement can tell whether the field was
                   // present at all.
-                  case 2 :encryptedContentInfo = new c_WGD();
+                  case 2 :encryptedContentInfo = new CmsEncryptedContentInfo();
                                return encryptedContentInfo;
                   case 0x10000 : return originatorInfo;
                   case 0x10001 :
-                        return new c_DAD(unprotectedAttributes, 1, 
-                              c_B1B.c_HSA);
+                        return new Asn1ImplicitTag(unprotectedAttributes, 1, 
+                              Asn1ElementTag.Set);
                   default: return null;
             }
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
             if (encryptedContentInfo == null)
                   throw new 
                     CryptographicException(
@@ -308,7 +308,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                     "an encrypted content info.");
             // Negative versions mark content saved unencrypted, using the same folding as the
             // writer. For example, -3 gives -1 - (-3) = 2.
-            int versionNumber = version.c_LKC();
+            int versionNumber = version.ToInt32();
             if (versionNumber < 0) {
                   versionNumber = -1 - versionNumber;
                   version = new DerInteger(versionNumber);
@@ -318,34 +318,34 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                   encrypted = true;
             // Recipients are attached to this message and matched against the originator
             // certificates only after the whole structure is decoded.
-            using(c_NXB certificates = new 
-                  c_NXB(originatorInfo.c_V7B)) {
-                  foreach(c_NJD recipient in recipients) {
-                        recipient.c_SVB(this);
-                        recipient.c_XJD(certificates, recipientMatching);
+            using(CmsCertificateLookup certificates = new 
+                  CmsCertificateLookup(originatorInfo.Certificates)) {
+                  foreach(CmsRecipient recipient in recipients) {
+                        recipient.SetOwner(this);
+                        recipient.ResolveCertificate(certificates, recipientMatching);
                   }
             }
       }
 
-      void c_A1B.c_D1B(byte[] data, 
+      void IAsn1Node.SetContent(byte[] data, 
                          int offset, 
                          int count) {
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
             int versionNumber;
-            // Version is 3 if the recipient list reports c_WKD. It is 2 when originator info is
-            // written, unprotected attributes exist or some recipient has a nonzero c_TA.
+            // Version is 3 if the recipient list reports HasSpecialRecipients. It is 2 when originator info is
+            // written, unprotected attributes exist or some recipient has a nonzero Version.
             // Otherwise it is 0.
-            if (recipients.c_WKD)
+            if (recipients.HasSpecialRecipients)
                   versionNumber = 3;
-            else if (!(originatorInfo.c_XKD && unprotectedAttributes.Count == 0))
+            else if (!(originatorInfo.IsEmpty && unprotectedAttributes.Count == 0))
                   versionNumber = 2;
             else {
                   versionNumber = 0;
                   IEnumerator enumerator = recipients.GetEnumerator();
                   while(enumerator.MoveNext() )
-                        if(((c_NJD) enumerator.Current).c_TA != 0) {
+                        if(((CmsRecipient) enumerator.Current).Version != 0) {
                               versionNumber = 2;
                               break;
                         }
@@ -357,16 +357,16 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             version = new DerInteger(versionNumber);
             ArrayList array = new ArrayList();
             array.Add(version);
-            if (!originatorInfo.c_XKD)
-                  array.Add(new c_DAD(originatorInfo, 0, 
-                        c_B1B.c_Y8B));
+            if (!originatorInfo.IsEmpty)
+                  array.Add(new Asn1ImplicitTag(originatorInfo, 0, 
+                        Asn1ElementTag.Sequence));
             array.Add(recipients);
             array.Add(encryptedContentInfo);
             if (unprotectedAttributes.Count > 0)
-                  array.Add(new c_DAD(unprotectedAttributes, 1, 
-                        c_B1B.c_HSA));
+                  array.Add(new Asn1ImplicitTag(unprotectedAttributes, 1, 
+                        Asn1ElementTag.Set));
             
-            writer.c_K0C(c_B1B.c_Y8B, array);
+            writer.WriteConstructed(Asn1ElementTag.Sequence, array);
       }
 
       public void Save(Stream output) {
@@ -377,15 +377,15 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                   throw new CryptographicException(
                     "The message is not encrypted. " +
                     "Call the Encrypt method first.");
-            c_E1B writer = new c_E1B(output);
-            writer.c_JW(contentInfo);
-            writer.c_E0C();
+            Asn1Writer writer = new Asn1Writer(output);
+            writer.Write(contentInfo);
+            writer.Flush();
       }
 
       // 
       // public properties
       //
-      public c_LBD RecipientMatching {
+      public SubjectIdentifierKind RecipientMatching {
             get {
                   return recipientMatching;
             }
@@ -395,25 +395,25 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                   if ((object)recipientMatching == (object)value)
                         return;
                   recipientMatching = value;
-                  using(c_NXB certificates = new 
-                        c_NXB(originatorInfo.c_V7B)) {
+                  using(CmsCertificateLookup certificates = new 
+                        CmsCertificateLookup(originatorInfo.Certificates)) {
                         foreach(Object item in recipients) {
-                              ((c_NJD) item).
-                                    c_XJD(certificates, recipientMatching);
+                              ((CmsRecipient) item).
+                                    ResolveCertificate(certificates, recipientMatching);
                         }
                   }
             }
       }
 
-      public c_GED Crls {
+      public CmsCrlSet Crls {
             get {
-                  return originatorInfo.c_BKD;
+                  return originatorInfo.Crls;
             }
       }
 
-      public c_O8B Certificates {
+      public CmsCertificateSet Certificates {
             get {
-                  return originatorInfo.c_V7B;
+                  return originatorInfo.Certificates;
             }
       }
 
@@ -421,22 +421,22 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             get {
                   // This returns null until some content info with an algorithm exists.
                   if (encryptedContentInfo != null &&
-                        encryptedContentInfo.c_HZC != null) {
-                        contentEncryptionAlgorithm = encryptedContentInfo.c_HZC.c_L7C();
+                        encryptedContentInfo.ContentEncryptionAlgorithm != null) {
+                        contentEncryptionAlgorithm = encryptedContentInfo.ContentEncryptionAlgorithm.Clone();
                         return contentEncryptionAlgorithm;
                   }
                   return null;
             }
       }
 
-      public c_MFD Content {
+      public CmsContent Content {
             get {
                   if (encryptedContentInfo == null)
                         return null;
                   if (content == null) {
                         content = new 
-                              c_MFD(encryptedContentInfo.c_PFD.c_N7G,
-                              encryptedContentInfo.c_TQA);
+                              CmsContent(encryptedContentInfo.ContentType.Value,
+                              encryptedContentInfo.Bytes);
                   }
                   return content;
             }
@@ -448,15 +448,15 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
                   content = value;
                   // New content keeps the current cipher algorithm and is stored unencrypted.
                   AlgorithmIdentifier algorithm =
-                        encryptedContentInfo.c_HZC;
-                  encryptedContentInfo = new c_WGD(content, algorithm);
+                        encryptedContentInfo.ContentEncryptionAlgorithm;
+                  encryptedContentInfo = new CmsEncryptedContentInfo(content, algorithm);
             }
       }
 
       public bool IsKeyAvailable {
             get {
                   foreach(Object item in recipients)
-                        if (((c_NJD) item).c_W0B)
+                        if (((CmsRecipient) item).IsKeyAvailable)
                               return true;
                   return false;
             }
@@ -468,7 +468,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             }
       }
 
-      public c_LJD Recipients {
+      public CmsRecipientCollection Recipients {
             get {
                   return recipients;
             }
@@ -483,7 +483,7 @@ internal class EnvelopedMessage: PkcsCore, c_A1B {
             }
       }
 
-      public c_RED UnprotectedAttributes {
+      public CmsAttributeSet UnprotectedAttributes {
             get {
                   return unprotectedAttributes;
             }

@@ -9,30 +9,30 @@ using ComponentPro.Security.Cryptography.Pkcs;
 /// <summary>
 /// Signed message; the constructors use WholeChain as the certificate include option.
 /// </summary>
-internal class SignedMessage : PkcsCore, c_A1B
+internal class SignedMessage : PkcsCore, IAsn1Node
 {
 	[NonSerialized]
-	private c_O8B certificates;
+	private CmsCertificateSet certificates;
 	[NonSerialized]
-	private c_MFD content;
+	private CmsContent content;
 	[NonSerialized]
-	private c_GED crls;
+	private CmsCrlSet crls;
 	[NonSerialized]
 	private bool detached;
 	[NonSerialized]
-	private c_Z7C digestAlgorithms;
+	private CmsDigestAlgorithmSet digestAlgorithms;
 	[NonSerialized]
 	private ArrayList digests;
 	[NonSerialized]
-	private c_SGD encapsulatedContent;
+	private CmsEncapsulatedContentInfo encapsulatedContent;
 	[NonSerialized]
-	private c_LBD signerIdentifierType;
+	private SubjectIdentifierKind signerIdentifierType;
 	[NonSerialized]
 	private CertIncludeOption includeOption;
 	[NonSerialized]
-	private c_KJD contentInfo;
+	private CmsContentInfo contentInfo;
 	[NonSerialized]
-	private c_JTD signers;
+	private CmsSignerCollection signers;
 	[NonSerialized]
 	private bool extendedMode;
 	[NonSerialized]
@@ -42,18 +42,18 @@ internal class SignedMessage : PkcsCore, c_A1B
 	{
 	}
 
-	public SignedMessage(c_MFD messageContent) : this(messageContent, false)
+	public SignedMessage(CmsContent messageContent) : this(messageContent, false)
 	{
 	}
 
-	public SignedMessage(c_MFD messageContent, bool isDetached)
+	public SignedMessage(CmsContent messageContent, bool isDetached)
 	{
 		includeOption = CertIncludeOption.WholeChain;
-		signerIdentifierType = c_KBD.c_XYA;
+		signerIdentifierType = SubjectIdentifierKinds.IssuerAndSerialNumber;
 		// Reset leaves content untouched, so content is assigned after it.
 		Reset(null);
 		content = messageContent;
-		encapsulatedContent = new c_SGD(content, isDetached);
+		encapsulatedContent = new CmsEncapsulatedContentInfo(content, isDetached);
 		detached = isDetached;
 	}
 
@@ -64,34 +64,34 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// digest arrays are shared by reference.
 		foreach (X509Certificate certificate in certificates)
 		{
-			copy.certificates.c_KE(certificate);
+			copy.certificates.Add(certificate);
 		}
 		copy.includeOption = includeOption;
-		copy.crls = crls.c_L7C();
-		copy.encapsulatedContent = encapsulatedContent.c_L7C();
+		copy.crls = crls.Clone();
+		copy.encapsulatedContent = encapsulatedContent.Clone();
 		if (content != null)
 		{
-			if (encapsulatedContent.c_TQA != null)
+			if (encapsulatedContent.Bytes != null)
 			{
 				// Encapsulated bytes come from the copy's own encapsulated content; detached bytes
 				// are cloned.
-				copy.content = new c_MFD(content.c_PFD, copy.encapsulatedContent.c_TQA);
+				copy.content = new CmsContent(content.ContentType, copy.encapsulatedContent.Bytes);
 			}
 			else
 			{
-				copy.content = new c_MFD(content.c_PFD, (byte[])content.c_TQA.Clone());
+				copy.content = new CmsContent(content.ContentType, (byte[])content.Bytes.Clone());
 			}
 		}
-		foreach (c_KTD signer in signers)
+		foreach (CmsSigner signer in signers)
 		{
-			copy.signers.c_FK.Add(signer.c_L7C(copy));
+			copy.signers.InnerList.Add(signer.Clone(copy));
 		}
 		copy.detached = detached;
 		copy.signerIdentifierType = signerIdentifierType;
 		copy.extendedMode = extendedMode;
 		foreach (AlgorithmIdentifier value in digestAlgorithms)
 		{
-			copy.digestAlgorithms.c_KE(value);
+			copy.digestAlgorithms.Add(value);
 		}
 		foreach (byte[] value2 in digests)
 		{
@@ -105,7 +105,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// Decoding always starts from a fresh state, so nothing from an earlier decode or build
 		// survives.
 		Reset(null);
-		return new c_LYB(contentInfo);
+		return new Asn1Decoder(contentInfo);
 	}
 
 	public void Decode(byte[] encodedMessage)
@@ -121,9 +121,9 @@ internal class SignedMessage : PkcsCore, c_A1B
 
 	public byte[] Encode()
 	{
-		c_SJD output = new c_SJD();
+		Asn1OutputStream output = new Asn1OutputStream();
 		Encode(output);
-		return output.c_TJD();
+		return output.GetBytes();
 	}
 
 	internal byte[] GetContentDigest(AlgorithmIdentifier algorithm)
@@ -140,59 +140,59 @@ internal class SignedMessage : PkcsCore, c_A1B
 			}
 			return (byte[])digests[i];
 		}
-		algorithm = new AlgorithmIdentifier(algorithm.Oid, new c_C7C().c_X8B());
-		HashAlgorithm hashAlgorithm = algorithm.c_WJG();
+		algorithm = new AlgorithmIdentifier(algorithm.Oid, new Asn1Null().ToDer());
+		HashAlgorithm hashAlgorithm = algorithm.CreateHashAlgorithm();
 		byte[] result;
 		// No hash implementation gives a null digest, which is still cached so the two lists stay
 		// the same length.
 		if (hashAlgorithm != null)
 		{
-			byte[] data = content.c_TQA;
+			byte[] data = content.Bytes;
 			result = hashAlgorithm.ComputeHash(data, 0, data.Length);
 		}
 		else
 		{
 			result = null;
 		}
-		digestAlgorithms.c_KE(algorithm);
+		digestAlgorithms.Add(algorithm);
 		digests.Add(result);
 		return result;
 	}
 
-	internal void Reset(c_KJD info)
+	internal void Reset(CmsContentInfo info)
 	{
 		if (info == null)
 		{
-			info = new c_KJD(this, new ObjectIdentifier("1.2.840.113549.1.7.2"));
+			info = new CmsContentInfo(this, new ObjectIdentifier("1.2.840.113549.1.7.2"));
 		}
 		// Signers being replaced are unbound from this message first.
 		if (signers != null)
 		{
 			for (int i = 0; i < signers.Count; i++)
 			{
-				signers[i].c_SVB(null);
+				signers[i].SetOwner(null);
 			}
 		}
 		version = new DerInteger(0);
-		signers = new c_JTD(this);
-		digestAlgorithms = new c_Z7C();
+		signers = new CmsSignerCollection(this);
+		digestAlgorithms = new CmsDigestAlgorithmSet();
 		digests = new ArrayList();
-		crls = new c_GED();
-		certificates = new c_O8B();
+		crls = new CmsCrlSet();
+		certificates = new CmsCertificateSet();
 		contentInfo = info;
 	}
 
 	public static bool IsSignedData(byte[] data, int offset, int count)
 	{
-		if (!c_LYB.c_L9C(data, offset, count))
+		if (!Asn1Decoder.IsSingleElement(data, offset, count))
 		{
 			return false;
 		}
 		// Only the outer content type is decoded and compared; the inner signed data is not
 		// parsed.
-		c_KJD info = new c_KJD(true);
-		c_LYB.c_NYB(info, data, offset, count);
-		return info.c_PFD.Value == "1.2.840.113549.1.7.2";
+		CmsContentInfo info = new CmsContentInfo(true);
+		Asn1Decoder.Decode(info, data, offset, count);
+		return info.ContentType.Value == "1.2.840.113549.1.7.2";
 	}
 
 	public void Decode(Stream input)
@@ -202,18 +202,18 @@ internal class SignedMessage : PkcsCore, c_A1B
 			throw new ArgumentNullException("input");
 		}
 		Stream stream = CreateDecodingStream();
-		PkcsCore.c_WJD(input, stream);
+		PkcsCore.CopyStream(input, stream);
 		stream.Close();
 		// The caller's input stream is closed as well.
 		input.Close();
 	}
 
-	void c_A1B.c_XRA(c_B1B tag, bool constructed, int index)
+	void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)
 	{
-		c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+		Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
 	}
 
-	c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index)
+	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
 	{
 		switch (index)
 		{
@@ -222,7 +222,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 		case 1:
 			return digestAlgorithms;
 		case 2:
-			return encapsulatedContent = new c_SGD();
+			return encapsulatedContent = new CmsEncapsulatedContentInfo();
 		case 3:
 			return signers;
 		default:
@@ -231,26 +231,26 @@ internal class SignedMessage : PkcsCore, c_A1B
 			// These indexes carry the certificate and CRL sets, tagged 0 and 1 as Encode writes
 			// them; the CRL set is replaced, while certificates are filled in place.
 			case 65536:
-				return new c_DAD(certificates, 0, c_B1B.c_HSA);
+				return new Asn1ImplicitTag(certificates, 0, Asn1ElementTag.Set);
 			case 65537:
-				return new c_DAD(crls = new c_GED(), 1, c_B1B.c_HSA);
+				return new Asn1ImplicitTag(crls = new CmsCrlSet(), 1, Asn1ElementTag.Set);
 			default:
 				return null;
 			}
 		}
 	}
 
-	void c_A1B.c_KLB()
+	void IAsn1Node.EndElement()
 	{
 		// Empty encapsulated content means detached: content set beforehand is kept (empty if
 		// none) and its type must match the encapsulated type.
-		if (encapsulatedContent.c_TQA == null)
+		if (encapsulatedContent.Bytes == null)
 		{
 			if (content == null)
 			{
-				content = new c_MFD(new byte[0]);
+				content = new CmsContent(new byte[0]);
 			}
-			if (content.c_PFD.Value != encapsulatedContent.c_PFD.c_N7G.Value)
+			if (content.ContentType.Value != encapsulatedContent.ContentType.Value.Value)
 			{
 				throw new CryptographicException("Detached content type does not correspond to encapsulated content type.");
 			}
@@ -259,16 +259,16 @@ internal class SignedMessage : PkcsCore, c_A1B
 		else
 		{
 			detached = false;
-			content = new c_MFD(encapsulatedContent.c_PFD.c_N7G, encapsulatedContent.c_TQA);
+			content = new CmsContent(encapsulatedContent.ContentType.Value, encapsulatedContent.Bytes);
 		}
 		// Digests are computed in digestAlgorithms order so their indexes line up.
 		for (int i = 0; i < digestAlgorithms.Count; i++)
 		{
-			HashAlgorithm hashAlgorithm = digestAlgorithms[i].c_WJG();
+			HashAlgorithm hashAlgorithm = digestAlgorithms[i].CreateHashAlgorithm();
 			byte[] value;
 			if (hashAlgorithm != null)
 			{
-				byte[] data = content.c_TQA;
+				byte[] data = content.Bytes;
 				value = hashAlgorithm.ComputeHash(data, 0, data.Length);
 			}
 			else
@@ -278,26 +278,26 @@ internal class SignedMessage : PkcsCore, c_A1B
 			digests.Add(value);
 		}
 		// Signers are bound to this message and resolved against the message's own certificates.
-		using (c_NXB certificateStore = new c_NXB(certificates))
+		using (CmsCertificateLookup certificateStore = new CmsCertificateLookup(certificates))
 		{
-			foreach (c_KTD signer in signers)
+			foreach (CmsSigner signer in signers)
 			{
-				signer.c_SVB(this);
-				signer.c_XJD(certificateStore, signerIdentifierType);
+				signer.SetOwner(this);
+				signer.ResolveCertificate(certificateStore, signerIdentifierType);
 			}
 		}
 	}
 
-	void c_A1B.c_D1B(byte[] buffer, int offset, int count)
+	void IAsn1Node.SetContent(byte[] buffer, int offset, int count)
 	{
 	}
 
-	void c_A1B.c_H1B(c_E1B writer)
+	void IAsn1Node.WriteTo(Asn1Writer writer)
 	{
 		int versionNumber;
 		// Version is 1 only for plain data content with no signer reporting version 3; otherwise
 		// 3.
-		if (encapsulatedContent.c_PFD.c_N7G.Value != "1.2.840.113549.1.7.1")
+		if (encapsulatedContent.ContentType.Value.Value != "1.2.840.113549.1.7.1")
 		{
 			versionNumber = 3;
 		}
@@ -309,7 +309,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 			{
 				while (enumerator.MoveNext())
 				{
-					if (((c_KTD)enumerator.Current).c_TA == 3)
+					if (((CmsSigner)enumerator.Current).Version == 3)
 					{
 						versionNumber = 3;
 						break;
@@ -329,11 +329,11 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// Encapsulated bytes are written only when the message is not detached and has content.
 		if (!detached && content != null)
 		{
-			encapsulatedContent.c_TQA = content.c_TQA;
+			encapsulatedContent.Bytes = content.Bytes;
 		}
 		else
 		{
-			encapsulatedContent.c_TQA = null;
+			encapsulatedContent.Bytes = null;
 		}
 		ArrayList arrayList = new ArrayList();
 		arrayList.Add(version);
@@ -342,14 +342,14 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// Empty certificate or CRL sets are left out of the encoding entirely.
 		if (certificates != null && certificates.Count > 0)
 		{
-			arrayList.Add(new c_DAD(certificates, 0, c_B1B.c_HSA));
+			arrayList.Add(new Asn1ImplicitTag(certificates, 0, Asn1ElementTag.Set));
 		}
 		if (crls != null && crls.Count > 0)
 		{
-			arrayList.Add(new c_DAD(crls, 1, c_B1B.c_HSA));
+			arrayList.Add(new Asn1ImplicitTag(crls, 1, Asn1ElementTag.Set));
 		}
 		arrayList.Add(signers);
-		writer.c_K0C(c_B1B.c_Y8B, arrayList);
+		writer.WriteConstructed(Asn1ElementTag.Sequence, arrayList);
 	}
 
 	public void Encode(Stream output)
@@ -361,8 +361,8 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// Every signer must be signed before anything, including the certificate set, is changed.
 		for (int i = 0; i < signers.Count; i++)
 		{
-			c_KTD signer = signers[i];
-			if (!signer.c_VTD)
+			CmsSigner signer = signers[i];
+			if (!signer.IsSigned)
 			{
 				throw new CryptographicException("Some of the signers don't have a signature. Please call the Sign method prior to encoding the data.");
 			}
@@ -370,12 +370,12 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// With no signers the certificate set is kept; None clears it and adds nothing back.
 		if (includeOption != CertIncludeOption.LeaveExisting && signers.Count > 0)
 		{
-			certificates.c_TE();
+			certificates.Clear();
 			if (includeOption != CertIncludeOption.None)
 			{
 				for (int j = 0; j < signers.Count; j++)
 				{
-					signers[j].c_MTD(certificates, includeOption);
+					signers[j].AddCertificate(certificates, includeOption);
 				}
 			}
 		}
@@ -387,7 +387,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 			bool flag = false;
 			for (int l = 0; l < signers.Count; l++)
 			{
-				if (signers[l].c_LTD(algorithm))
+				if (signers[l].DigestsWith(algorithm))
 				{
 					flag = true;
 					break;
@@ -395,14 +395,14 @@ internal class SignedMessage : PkcsCore, c_A1B
 			}
 			if (!flag)
 			{
-				digestAlgorithms.c_A8C(k);
+				digestAlgorithms.RemoveAt(k);
 				digests.RemoveAt(k);
 				k--;
 			}
 		}
-		c_E1B writer = new c_E1B(output);
-		writer.c_JW(contentInfo);
-		writer.c_E0C();
+		Asn1Writer writer = new Asn1Writer(output);
+		writer.Write(contentInfo);
+		writer.Flush();
 	}
 
 	public void Sign() { Sign(SigningFlags.None); }
@@ -411,10 +411,10 @@ internal class SignedMessage : PkcsCore, c_A1B
 		// Already-signed signers are skipped, so a second call signs only those added since.
 		for (int i = 0; i < signers.Count; i++)
 		{
-			c_KTD signer = signers[i];
-			if (!signer.c_VTD)
+			CmsSigner signer = signers[i];
+			if (!signer.IsSigned)
 			{
-				signer.c_OAD(flags);
+				signer.Sign(flags);
 			}
 		}
 	}
@@ -442,8 +442,8 @@ internal class SignedMessage : PkcsCore, c_A1B
 		{
 			while (enumerator.MoveNext())
 			{
-				c_KTD signer = (c_KTD)enumerator.Current;
-				SignatureValidationResult signatureValidationResult2 = signer.c_JJB(signatureOnly, flags, chainEngine);
+				CmsSigner signer = (CmsSigner)enumerator.Current;
+				SignatureValidationResult signatureValidationResult2 = signer.CheckSignature(signatureOnly, flags, chainEngine);
 				signatureValidationResult.Merge(signatureValidationResult2);
 			}
 		}
@@ -458,7 +458,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 		return signatureValidationResult;
 	}
 
-	public c_LBD SignerIdentifierType
+	public SubjectIdentifierKind SignerIdentifierType
 	{
 		get { return signerIdentifierType; }
 		set
@@ -470,27 +470,27 @@ internal class SignedMessage : PkcsCore, c_A1B
 				return;
 			}
 			signerIdentifierType = value;
-			using (c_NXB certificateStore = new c_NXB(certificates))
+			using (CmsCertificateLookup certificateStore = new CmsCertificateLookup(certificates))
 			{
-				foreach (c_KTD signer in signers)
+				foreach (CmsSigner signer in signers)
 				{
-					signer.c_XJD(certificateStore, signerIdentifierType);
+					signer.ResolveCertificate(certificateStore, signerIdentifierType);
 				}
 			}
 		}
 	}
 
-	public c_GED Crls
+	public CmsCrlSet Crls
 	{
 		get { return crls; }
 	}
 
-	public c_O8B Certificates
+	public CmsCertificateSet Certificates
 	{
 		get { return certificates; }
 	}
 
-	public c_MFD Content
+	public CmsContent Content
 	{
 		get { return content; }
 		set
@@ -499,22 +499,22 @@ internal class SignedMessage : PkcsCore, c_A1B
 			// they belonged to the old content.
 			for (int i = 0; i < signers.Count; i++)
 			{
-				c_KTD signer = signers[i];
-				if (signer.c_VTD)
+				CmsSigner signer = signers[i];
+				if (signer.IsSigned)
 				{
 					throw new CryptographicException("Cannot change content of a message that was already signed.");
 				}
 			}
-			encapsulatedContent = new c_SGD(value, detached);
+			encapsulatedContent = new CmsEncapsulatedContentInfo(value, detached);
 			content = value;
-			digestAlgorithms.c_FK.Clear();
+			digestAlgorithms.InnerList.Clear();
 			digests.Clear();
 		}
 	}
 
 	internal ObjectIdentifier ContentType
 	{
-		get { return encapsulatedContent.c_PFD.c_N7G; }
+		get { return encapsulatedContent.ContentType.Value; }
 	}
 
 	public bool Detached
@@ -530,7 +530,7 @@ internal class SignedMessage : PkcsCore, c_A1B
 		set { includeOption = value; }
 	}
 
-	public c_JTD Signers
+	public CmsSignerCollection Signers
 	{
 		get { return signers; }
 	}

@@ -14,10 +14,10 @@ using System.Drawing.Imaging;
 internal class NamedPositionTable : PositionTableBase {
 	private List<string> names;
 	private RangeTable rangeTable;
-	private c_X3A cachedEntry;
+	private AnnotationRecord cachedEntry;
 	private int cachedIndex = -1;
 
-	internal NamedPositionTable(Stream stream, c_DDB info)
+	internal NamedPositionTable(Stream stream, Fib info)
 		: base(stream, info) {
 	}
 
@@ -29,20 +29,20 @@ internal class NamedPositionTable : PositionTableBase {
 		rangeTable = new RangeTable();
 	}
 
-	internal override void Read(Stream stream, c_DDB info) {
+	internal override void Read(Stream stream, Fib info) {
 		base.Read(stream, info);
 		ReadNames(info.c_SB6, info.c_TB6);
 		// The range table is read after the names. It sets its own stream positions from info.
 		rangeTable = new RangeTable(reader, info);
 	}
 
-	internal override void Write(Stream stream, c_DDB info) {
+	internal override void Write(Stream stream, Fib info) {
 		base.Write(stream, info);
 		WriteNames();
 		rangeTable.Write(writer, info);
 	}
 
-	internal void AddEntry(c_X3A entry, int position, int rangeStart, int rangeEnd) {
+	internal void AddEntry(AnnotationRecord entry, int position, int rangeStart, int rangeEnd) {
 		AddEntry(entry, position);
 		// An id of -1 means the entry has no range, so nothing is added to the range table.
 		int rangeId = entry.c_K7W;
@@ -51,7 +51,7 @@ internal class NamedPositionTable : PositionTableBase {
 		}
 	}
 
-	internal void AddEntry(c_X3A entry, int position) {
+	internal void AddEntry(AnnotationRecord entry, int position) {
 		entries.Add(entry);
 		AddStart(position);
 	}
@@ -69,7 +69,7 @@ internal class NamedPositionTable : PositionTableBase {
 		return nameIndex;
 	}
 
-	internal c_X3A GetEntry(int index) {
+	internal AnnotationRecord GetEntry(int index) {
 		// An index at or past the end leaves the cache alone. The previous entry, or null before
 		// any hit, is returned instead.
 		if ((index != cachedIndex)
@@ -81,7 +81,7 @@ internal class NamedPositionTable : PositionTableBase {
 	}
 
 	internal string GetName(int index) {
-		c_X3A entry = GetEntry(index);
+		AnnotationRecord entry = GetEntry(index);
 
 		if (entry == null) {
 			return "";
@@ -95,7 +95,7 @@ internal class NamedPositionTable : PositionTableBase {
 	}
 
 	internal int GetStartOffset(int index) {
-		c_X3A entry = GetEntry(index);
+		AnnotationRecord entry = GetEntry(index);
 		if (entry.c_K7W == -1) {
 			return 0;
 		}
@@ -109,7 +109,7 @@ internal class NamedPositionTable : PositionTableBase {
 	}
 
 	internal int GetEndOffset(int index) {
-		c_X3A entry = GetEntry(index);
+		AnnotationRecord entry = GetEntry(index);
 		if (entry.c_K7W == -1) {
 			return 0;
 		}
@@ -186,14 +186,14 @@ internal class NamedPositionTable : PositionTableBase {
 
 	protected override void OnEntryRead(BinaryReader entryReader, int position, int nextPosition) {
 		base.OnEntryRead(entryReader, position, nextPosition);
-		entries.Add(new c_X3A(entryReader));
+		entries.Add(new AnnotationRecord(entryReader));
 	}
 
 	protected override void WriteEntries() {
 		fileInfo.c_K95 = (int)writer.BaseStream.Position;
 		// The start list is closed with totalLength, which Write computed from info beforehand.
 		WriteStarts(totalLength);
-		foreach (c_X3A entry in entries) {
+		foreach (AnnotationRecord entry in entries) {
 			entry.c_FOB(writer);
 		}
 		// This length covers both the start positions and the entry records.
@@ -229,30 +229,30 @@ internal class NamedPositionTable : PositionTableBase {
 	}
 
 	internal class RangeTable {
-		private c_Z3A positions;
+		private BookmarkPositionTable positions;
 		private int count;
 		private List<int> ids = new List<int>();
 
-		internal RangeTable(BinaryReader reader, c_DDB info) {
+		internal RangeTable(BinaryReader reader, Fib info) {
 			Read(reader, info);
 		}
 
 		internal RangeTable() {
-			positions = new c_Z3A();
+			positions = new BookmarkPositionTable();
 		}
 
-		internal void Read(BinaryReader reader, c_DDB info) {
+		internal void Read(BinaryReader reader, Fib info) {
 			ReadHeader(reader, info.c_UB6, info.c_VB6);
 			// A table without ranges (comments on a point) still gets its empty position list, which Add and
 			// Write use.
-			positions = count > 0 ? new c_Z3A(reader.BaseStream, count, info.c_EC6, info.c_FC6, info.c_GC6, info.c_HC6) : new c_Z3A();
+			positions = count > 0 ? new BookmarkPositionTable(reader.BaseStream, count, info.c_EC6, info.c_FC6, info.c_GC6, info.c_HC6) : new BookmarkPositionTable();
 		}
 
 		internal void Add(int id, PositionRange range) {
 			ids.Add(id);
 			positions.c_JEC(range.Start);
 			// Add appends the start first, then sets the end on that same new last slot.
-			positions.c_FR5((positions.c_ZQ5 - 1), range.End);
+			positions.SetEnd((positions.c_ZQ5 - 1), range.End);
 		}
 
 		internal PositionRange this[int id] {
@@ -261,7 +261,7 @@ internal class NamedPositionTable : PositionTableBase {
 					int idIndex = ids.IndexOf(id);
 					// A new range object is built on every call, so changing it does not change
 					// the table. An unknown id gives null.
-					PositionRange range = new PositionRange(positions.c_AR5(idIndex), positions.c_DR5(idIndex));
+					PositionRange range = new PositionRange(positions.GetStart(idIndex), positions.GetEnd(idIndex));
 					return range;
 				} else {
 					return null;
@@ -269,7 +269,7 @@ internal class NamedPositionTable : PositionTableBase {
 			}
 		}
 
-		internal void Write(BinaryWriter writer, c_DDB info) {
+		internal void Write(BinaryWriter writer, Fib info) {
 			if (positions.c_ZQ5 == 0) {
 				return;
 			}
@@ -278,7 +278,7 @@ internal class NamedPositionTable : PositionTableBase {
 			int[] sortedIds = new int[(total)];
 			int wp;
 			for (wp = 0; wp < positions.c_ZQ5; wp++) {
-				starts[wp] = positions.c_AR5(wp);
+				starts[wp] = positions.GetStart(wp);
 				sortedIds[wp] = ids[wp];
 			}
 
@@ -346,7 +346,7 @@ internal class NamedPositionTable : PositionTableBase {
 		private void WriteEndPositions(BinaryWriter writer, int terminator) {
 			// Ends are written in insertion order, not in the sorted order used for the starts.
 			for (int i = 0; i < positions.c_ZQ5; i++) {
-				writer.Write(positions.c_DR5(i));
+				writer.Write(positions.GetEnd(i));
 			}
 			writer.Write(terminator);
 		}

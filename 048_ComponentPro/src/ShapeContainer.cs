@@ -1,11 +1,11 @@
 using ComponentPro.Word;
 /// <summary>
 /// Container for one drawing shape. It holds its child records (shape, options, anchor, client
-/// data) in c_YCG, plus an optional blip entry that is written right after the container. Members
-/// such as Options and Anchor look their record up by type, so a record must be added to c_YCG
+/// data) in ChildRecords, plus an optional blip entry that is written right after the container. Members
+/// such as Options and Anchor look their record up by type, so a record must be added to ChildRecords
 /// before its property is used.
 /// </summary>
-internal class ShapeContainer : c_A8A
+internal class ShapeContainer : EscherContainerRecord
 {
 	/// <summary>
 	/// 1.0 in 16.16 fixed point. Fill-rect values of 65536 mean a whole edge, and 32768 means half.
@@ -13,9 +13,9 @@ internal class ShapeContainer : c_A8A
 	public const int FixedOne = 65536;
 	public const string PictureWatermarkName = "WordPictureWatermark";
 	public const string TextWatermarkName = "PowerPlusWaterMarkObject";
-	private c_M8A blipEntry;
+	private BlipStoreEntryRecord blipEntry;
 	private bool isProcessed;
-	internal c_M8A BlipEntry
+	internal BlipStoreEntryRecord BlipEntry
 	{
 		get
 		{
@@ -45,22 +45,22 @@ internal class ShapeContainer : c_A8A
 			this.Options.c_NJ7.c_GBC = (uint)value;
 		}
 	}
-	internal c_R9A ShapeRecord
+	internal OfficeArtShapeRecord ShapeRecord
 	{
 		get
 		{
-			return this.c_WE7(typeof(c_R9A)) as c_R9A;
+			return this.c_WE7(typeof(OfficeArtShapeRecord)) as OfficeArtShapeRecord;
 		}
 		set
 		{
-			c_R9A current = (c_R9A)this.c_WE7(typeof(c_R9A));
+			OfficeArtShapeRecord current = (OfficeArtShapeRecord)this.c_WE7(typeof(OfficeArtShapeRecord));
 		}
 	}
-	internal c_X8A Options
+	internal ShapeOptionsRecord Options
 	{
 		get
 		{
-			return this.c_WE7(typeof(c_X8A)) as c_X8A;
+			return this.c_WE7(typeof(ShapeOptionsRecord)) as ShapeOptionsRecord;
 		}
 	}
 	/// <summary>
@@ -91,11 +91,11 @@ internal class ShapeContainer : c_A8A
 			property.c_GBC = (uint)value;
 		}
 	}
-	internal c_P9A Anchor
+	internal TertiaryOptionsRecord Anchor
 	{
 		get
 		{
-			return this.c_WE7(typeof(c_P9A)) as c_P9A;
+			return this.c_WE7(typeof(TertiaryOptionsRecord)) as TertiaryOptionsRecord;
 		}
 	}
 	internal bool IsProcessed
@@ -109,7 +109,7 @@ internal class ShapeContainer : c_A8A
 			this.isProcessed = value;
 		}
 	}
-	internal ShapeContainer() : base(c_GBB.E)
+	internal ShapeContainer() : base(OfficeArtRecordType.E)
 	{
 	}
 	/// <summary>
@@ -118,7 +118,7 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public uint GetPropertyValue(int propertyId)
 	{
-		c_X8A options = this.Options;
+		ShapeOptionsRecord options = this.Options;
 		if (options != null)
 		{
 			return options.c_R6W(propertyId);
@@ -127,7 +127,7 @@ internal class ShapeContainer : c_A8A
 	}
 	public byte[] GetComplexPropertyData(int propertyId)
 	{
-		c_X8A options = this.Options;
+		ShapeOptionsRecord options = this.Options;
 		if (options != null)
 		{
 			return options.c_WN7(propertyId);
@@ -152,16 +152,16 @@ internal class ShapeContainer : c_A8A
 		return result;
 	}
 	/// <summary>
-	/// With no fill-type property, this falls back to c_EAB.A.
+	/// With no fill-type property, this falls back to EscherFillType.A.
 	/// </summary>
-	internal c_EAB GetFillType()
+	internal EscherFillType GetFillType()
 	{
 		uint num = this.GetPropertyValue(384);
 		if (num != 4294967295u)
 		{
-			return (c_EAB)num;
+			return (EscherFillType)num;
 		}
-		return c_EAB.A;
+		return EscherFillType.A;
 	}
 	/// <summary>
 	/// Any fill type other than C, D or B, including the gradient codes, reads back as Gradient. A
@@ -172,14 +172,14 @@ internal class ShapeContainer : c_A8A
 		uint num = this.GetPropertyValue(384);
 		if (num != 4294967295u)
 		{
-			c_EAB fillType = (c_EAB)num;
+			EscherFillType fillType = (EscherFillType)num;
 			switch (fillType)
 			{
-			case c_EAB.C:
+			case EscherFillType.C:
 				return ComponentPro.Word.BackgroundType.Texture;
-			case c_EAB.D:
+			case EscherFillType.D:
 				return ComponentPro.Word.BackgroundType.Picture;
-			case c_EAB.B:
+			case EscherFillType.B:
 				return ComponentPro.Word.BackgroundType.NoBackground;
 			default:
 				return ComponentPro.Word.BackgroundType.Gradient;
@@ -194,15 +194,15 @@ internal class ShapeContainer : c_A8A
 	internal System.Drawing.Image GetFillImage(c_D8A escherData)
 	{
 		uint num = this.GetPropertyValue(390);
-		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.c_YCG.Count)
+		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.BlipStore.ChildRecords.Count)
 		{
-			c_M8A entry = (c_M8A)escherData.c_T6W.c_X7A.c_YCG[(int)num - 1];
-			if (entry.c_W7A != null)
+			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.BlipStore.ChildRecords[(int)num - 1];
+			if (entry.Blip != null)
 			{
 				// Any failure to build the image is swallowed, and the method then returns null.
 				try
 				{
-					return entry.c_W7A.c_XYA;
+					return entry.Blip.c_XYA;
 				}
 				catch
 				{
@@ -217,14 +217,14 @@ internal class ShapeContainer : c_A8A
 	internal byte[] GetFillImageBytes(c_D8A escherData)
 	{
 		uint num = this.GetPropertyValue(390);
-		if (num != 4294967295u && (long)(num - 1u) < escherData.c_T6W.c_X7A.c_YCG.Count)
+		if (num != 4294967295u && (long)(num - 1u) < escherData.DrawingGroup.BlipStore.ChildRecords.Count)
 		{
-			c_M8A entry = (c_M8A)escherData.c_T6W.c_X7A.c_YCG[(int)num - 1];
-			if (entry.c_W7A != null)
+			BlipStoreEntryRecord entry = (BlipStoreEntryRecord)escherData.DrawingGroup.BlipStore.ChildRecords[(int)num - 1];
+			if (entry.Blip != null)
 			{
 				try
 				{
-					return entry.c_W7A.c_T0W;
+					return entry.Blip.c_T0W;
 				}
 				catch
 				{
@@ -244,7 +244,7 @@ internal class ShapeContainer : c_A8A
 		uint num = this.GetPropertyValue(propertyId);
 		if (num != 4294967295u)
 		{
-			result = c_KDB.c_A43(num);
+			result = DocColors.FromColorRef(num);
 		}
 		return result;
 	}
@@ -253,13 +253,13 @@ internal class ShapeContainer : c_A8A
 	/// angle in property 395, using the same three values that ApplyShadingAngle writes, with
 	/// Horizontal as the fallback.
 	/// </summary>
-	internal ComponentPro.Word.GradientShadingStyle GetGradientShadingStyle(c_EAB fillType)
+	internal ComponentPro.Word.GradientShadingStyle GetGradientShadingStyle(EscherFillType fillType)
 	{
-		if (fillType == c_EAB.F)
+		if (fillType == EscherFillType.F)
 		{
 			return ComponentPro.Word.GradientShadingStyle.FromCorner;
 		}
-		if (fillType == c_EAB.G)
+		if (fillType == EscherFillType.G)
 		{
 			return ComponentPro.Word.GradientShadingStyle.FromCenter;
 		}
@@ -322,33 +322,33 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	internal ShapeContainer CreateBackground()
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.AE;
-		shape.c_WP7 = true;
-		shape.c_YP7 = true;
-		shape.c_XP7 = true;
+		shape.IsChild = true;
+		shape.HasShapeType = true;
+		shape.IsBackground = true;
 		shape.c_SZW = 1025;
-		c_X8A options = new c_X8A();
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(447, false, 1048576u));
 		options.c_SMG.c_JEC(new c_J8A(459, false, 0u));
 		options.c_SMG.c_JEC(new c_J8A(511, false, 524288u));
 		options.c_SMG.c_JEC(new c_J8A(772, false, 9u));
 		options.c_SMG.c_JEC(new c_J8A(831, false, 65537u));
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_O8A anchorData = new c_O8A();
-		anchorData.c_KMD = new byte[]
+		ClientDataRecord anchorData = new ClientDataRecord();
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
 			0,
 			0
 		};
-		c_P9A anchor = new c_P9A();
-		anchor.c_FP7 = 6291520u;
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(anchor);
-		this.c_YCG.Add(anchorData);
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
+		anchor.GroupShapeFlags = 6291520u;
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(anchor);
+		this.ChildRecords.Add(anchorData);
 		return this;
 	}
 	/// <summary>
@@ -380,16 +380,16 @@ internal class ShapeContainer : c_A8A
 			{
 				break;
 			}
-			this.blipEntry = new c_M8A();
+			this.blipEntry = new BlipStoreEntryRecord();
 			this.blipEntry.c_DYB(background.c_XYA, background.c_T0W);
 			// The old blip index and fill type are removed first, so ApplyPictureFill inserts
 			// fresh ones.
 			this.Options.c_SMG.Remove(390);
 			this.Options.c_SMG.Remove(384);
-			escherData.c_T6W.c_X7A.c_YCG.Add(this.blipEntry);
+			escherData.DrawingGroup.BlipStore.ChildRecords.Add(this.blipEntry);
 			// The entry was just appended, so the store count is its 1-based index. For example,
 			// an empty store gives index 1.
-			int blipCount = escherData.c_T6W.c_X7A.c_YCG.Count;
+			int blipCount = escherData.DrawingGroup.BlipStore.ChildRecords.Count;
 			this.ApplyPictureFill(background, blipCount);
 			break;
 		}
@@ -408,12 +408,12 @@ internal class ShapeContainer : c_A8A
 	{
 		if (gradient.Color1 != System.Drawing.Color.White)
 		{
-			uint value = c_KDB.c_AZ3(gradient.Color1);
+			uint value = DocColors.ToColorRef(gradient.Color1);
 			this.SetProperty(this.Options.c_SMG, value, 385, false);
 		}
 		if (gradient.Color2 != System.Drawing.Color.White)
 		{
-			uint value2 = c_KDB.c_AZ3(gradient.Color2);
+			uint value2 = DocColors.ToColorRef(gradient.Color2);
 			this.SetProperty(this.Options.c_SMG, value2, 387, false);
 		}
 		this.ApplyShadingAngle(gradient.ShadingStyle);
@@ -437,7 +437,7 @@ internal class ShapeContainer : c_A8A
 		}
 		if (background.c_WT1 != System.Drawing.Color.White)
 		{
-			uint value = c_KDB.c_AZ3(background.c_WT1);
+			uint value = DocColors.ToColorRef(background.c_WT1);
 			this.SetProperty(this.Options.c_SMG, value, 387, false);
 		}
 		this.SetProperty(this.Options.c_SMG, (uint)blipIndex, 390, true);
@@ -450,13 +450,13 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	internal void ApplyColor(System.Drawing.Color color)
 	{
-		uint num = c_KDB.c_AZ3(color);
+		uint num = DocColors.ToColorRef(color);
 		if (num == 4278190080u)
 		{
 			this.SetPropertyBit(this.Options.c_SMG, 447, 16, 4, 0, 1048576u);
 			return;
 		}
-		uint num2 = c_KDB.c_AZ3(System.Drawing.Color.White, true);
+		uint num2 = DocColors.ToColorRef(System.Drawing.Color.White, true);
 		this.SetPropertyBit(this.Options.c_SMG, 447, 16, 4, 1, 1048592u);
 		if (num != num2)
 		{
@@ -476,11 +476,11 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	internal void CreateTextWatermark(int index, ComponentPro.Word.TextWatermark watermark)
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.DG;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
-		c_X8A options = new c_X8A();
+		shape.HasShapeType = true;
+		shape.IsChild = true;
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		if (watermark.Layout == ComponentPro.Word.WatermarkLayout.Diagonal)
 		{
 			options.c_SMG.c_JEC(new c_J8A(4, false, 20643840u));
@@ -488,7 +488,7 @@ internal class ShapeContainer : c_A8A
 		// Text and font name are stored as UTF-16 with a terminating NUL. The name property below
 		// has no terminator.
 		byte[] bytes = System.Text.Encoding.Unicode.GetBytes(watermark.Text + "\0");
-		c_K8A textProperty = new c_K8A(192, false, bytes.Length);
+		ComplexProperty textProperty = new ComplexProperty(192, false, bytes.Length);
 		textProperty.c_GBC = bytes;
 		options.c_SMG.c_JEC(textProperty);
 		// The font size goes into the high 16 bits. For example, a size of 36 stores 36 << 16 =
@@ -496,10 +496,10 @@ internal class ShapeContainer : c_A8A
 		uint num = (uint)((int)watermark.Size << 16);
 		options.c_SMG.c_JEC(new c_J8A(195, false, num));
 		byte[] bytes2 = System.Text.Encoding.Unicode.GetBytes(watermark.FontName + "\0");
-		c_K8A fontProperty = new c_K8A(197, false, bytes2.Length);
+		ComplexProperty fontProperty = new ComplexProperty(197, false, bytes2.Length);
 		fontProperty.c_GBC = bytes2;
 		options.c_SMG.c_JEC(fontProperty);
-		uint num2 = c_KDB.c_AZ3(watermark.Color);
+		uint num2 = DocColors.ToColorRef(watermark.Color);
 		options.c_SMG.c_JEC(new c_J8A(385, false, num2));
 		if (watermark.Semitransparent)
 		{
@@ -510,38 +510,38 @@ internal class ShapeContainer : c_A8A
 		options.c_SMG.c_JEC(new c_J8A(959, false, 2097184u));
 		string s = TextWatermarkName + index.ToString();
 		byte[] bytes3 = System.Text.Encoding.Unicode.GetBytes(s);
-		c_K8A nameProperty = new c_K8A(896, false, bytes3.Length);
+		ComplexProperty nameProperty = new ComplexProperty(896, false, bytes3.Length);
 		nameProperty.c_GBC = bytes3;
 		options.c_SMG.c_JEC(nameProperty);
 		// Set after the last property is added, so the count covers all of them.
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_P9A anchor = new c_P9A();
-		anchor.c_A63 = 2u;
-		anchor.c_B63 = 2u;
-		anchor.c_C63 = 0u;
-		anchor.c_D63 = 0u;
-		anchor.c_TDX = false;
-		c_N8A clientData = new c_N8A();
-		clientData.c_KMD = new byte[]
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
+		anchor.HorizontalPosition = 2u;
+		anchor.VerticalPosition = 2u;
+		anchor.HorizontalRelativeTo = 0u;
+		anchor.VerticalRelativeTo = 0u;
+		anchor.AllowOverlap = false;
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
+		clientData.Data = new byte[]
 		{
 			2,
 			0,
 			0,
 			0
 		};
-		c_O8A anchorData = new c_O8A();
-		anchorData.c_KMD = new byte[]
+		ClientDataRecord anchorData = new ClientDataRecord();
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
 			0,
 			0
 		};
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(anchor);
-		this.c_YCG.Add(clientData);
-		this.c_YCG.Add(anchorData);
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(anchor);
+		this.ChildRecords.Add(clientData);
+		this.ChildRecords.Add(anchorData);
 	}
 	/// <summary>
 	/// A blip entry is built only when c_R01 is -1. Otherwise the container carries no blip of its
@@ -549,12 +549,12 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	internal void CreatePictureWatermark(int index, ComponentPro.Word.PictureWatermark watermark)
 	{
-		c_AAB blip = null;
-		c_R9A shape = new c_R9A();
+		BlipRecord blip = null;
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
-		c_X8A options = new c_X8A();
+		shape.HasShapeType = true;
+		shape.IsChild = true;
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 		options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
 		if (watermark.Washout)
@@ -566,7 +566,7 @@ internal class ShapeContainer : c_A8A
 		options.c_SMG.c_JEC(new c_J8A(959, false, 2097184u));
 		string s = PictureWatermarkName + index.ToString();
 		byte[] bytes = System.Text.Encoding.Unicode.GetBytes(s);
-		c_K8A nameProperty = new c_K8A(896, false, bytes.Length);
+		ComplexProperty nameProperty = new ComplexProperty(896, false, bytes.Length);
 		nameProperty.c_GBC = bytes;
 		options.c_SMG.c_JEC(nameProperty);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
@@ -574,108 +574,108 @@ internal class ShapeContainer : c_A8A
 		{
 			if (this.IsMetafile(watermark.Picture.RawFormat))
 			{
-				blip = new c_W8A(watermark.c_O3X.ImageBytes, watermark.c_O3X.Image as System.Drawing.Imaging.Metafile);
+				blip = new MetafileBlipRecord(watermark.c_O3X.ImageBytes, watermark.c_O3X.Image as System.Drawing.Imaging.Metafile);
 			}
 			else
 			{
 				bool lossless = this.IsLosslessBitmap(watermark.Picture.RawFormat);
-				blip = c_V8A.c_OM7(watermark.c_O3X.ImageBytes, lossless);
+				blip = BitmapBlipRecord.FromBytes(watermark.c_O3X.ImageBytes, lossless);
 			}
 			System.Guid uid = blip.c_WB7;
-			c_M8A entry = new c_M8A();
+			BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
 			entry.c_J5O.c_XBG = (int)blip.c_RJA;
 			entry.c_GC7.c_CK7 = (int)blip.c_RJA;
 			entry.c_GC7.c_DK7 = (int)blip.c_RJA;
 			entry.c_GC7.c_JB7 = uid.ToByteArray();
 			entry.c_GC7.c_ERS = 255;
 			entry.c_GC7.c_EK7 = 1;
-			entry.c_W7A = blip;
+			entry.Blip = blip;
 			this.BlipEntry = entry;
 		}
-		c_P9A anchor = new c_P9A();
-		anchor.c_A63 = 2u;
-		anchor.c_B63 = 2u;
-		anchor.c_C63 = 0u;
-		anchor.c_D63 = 0u;
-		anchor.c_TDX = false;
-		c_N8A clientData = new c_N8A();
-		clientData.c_KMD = new byte[]
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
+		anchor.HorizontalPosition = 2u;
+		anchor.VerticalPosition = 2u;
+		anchor.HorizontalRelativeTo = 0u;
+		anchor.VerticalRelativeTo = 0u;
+		anchor.AllowOverlap = false;
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
+		clientData.Data = new byte[]
 		{
 			2,
 			0,
 			0,
 			0
 		};
-		c_O8A anchorData = new c_O8A();
-		anchorData.c_KMD = new byte[]
+		ClientDataRecord anchorData = new ClientDataRecord();
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
 			0,
 			0
 		};
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(clientData);
-		this.c_YCG.Add(anchorData);
-		this.c_YCG.Add(anchor);
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(clientData);
+		this.ChildRecords.Add(anchorData);
+		this.ChildRecords.Add(anchor);
 	}
 	/// <summary>
-	/// Options are added to c_YCG before ApplyPictureFormat, because that method reaches them
+	/// Options are added to ChildRecords before ApplyPictureFormat, because that method reaches them
 	/// through this.Options. The count in c_XBG is taken after formatting for the same reason.
 	/// </summary>
-	public ShapeContainer CreatePicture(ComponentPro.Word.Picture picture, c_YAB format)
+	public ShapeContainer CreatePicture(ComponentPro.Word.Picture picture, PictureAnchorLayout format)
 	{
-		c_AAB blip;
+		BlipRecord blip;
 		if (this.IsMetafile(picture.Image.RawFormat))
 		{
-			blip = new c_W8A(picture.ImageBytes, picture.Image as System.Drawing.Imaging.Metafile);
+			blip = new MetafileBlipRecord(picture.ImageBytes, picture.Image as System.Drawing.Imaging.Metafile);
 		}
 		else
 		{
 			bool lossless = this.IsLosslessBitmap(picture.Image.RawFormat);
-			blip = c_V8A.c_OM7(picture.ImageBytes, lossless);
+			blip = BitmapBlipRecord.FromBytes(picture.ImageBytes, lossless);
 		}
 		blip.c_HW3 = picture.c_HW3;
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
-		this.c_YCG.Add(shape);
-		c_X8A options = new c_X8A();
-		this.c_YCG.Add(options);
+		shape.HasShapeType = true;
+		shape.IsChild = true;
+		this.ChildRecords.Add(shape);
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
+		this.ChildRecords.Add(options);
 		this.ApplyPictureFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_M8A entry = new c_M8A();
+		BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
 		entry.c_J5O.c_XBG = (int)blip.c_RJA;
 		entry.c_GC7.c_CK7 = (int)blip.c_RJA;
 		entry.c_GC7.c_DK7 = (int)blip.c_RJA;
 		entry.c_GC7.c_JB7 = blip.c_WB7.ToByteArray();
 		entry.c_GC7.c_ERS = 255;
 		entry.c_GC7.c_EK7 = 1;
-		entry.c_W7A = blip;
+		entry.Blip = blip;
 		this.BlipEntry = entry;
-		c_N8A clientData = new c_N8A();
-		clientData.c_KMD = new byte[4];
-		c_O8A anchorData = new c_O8A();
-		anchorData.c_KMD = new byte[]
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
+		clientData.Data = new byte[4];
+		ClientDataRecord anchorData = new ClientDataRecord();
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
 			0,
 			0
 		};
-		this.c_YCG.Add(clientData);
-		this.c_YCG.Add(anchorData);
+		this.ChildRecords.Add(clientData);
+		this.ChildRecords.Add(anchorData);
 		// ShapeRecord and Anchor resolve by type lookup, so the shape and anchor records must
-		// already be in c_YCG at this point.
-		this.ShapeRecord.c_SZW = format.c_RZW;
-		c_P9A anchor = new c_P9A();
-		this.c_YCG.Add(anchor);
-		this.Anchor.c_A63 = (uint)format.c_PZW;
-		this.Anchor.c_C63 = (uint)format.c_HZW;
-		this.Anchor.c_B63 = (uint)format.c_QZW;
-		this.Anchor.c_D63 = (uint)format.c_JZW;
+		// already be in ChildRecords at this point.
+		this.ShapeRecord.c_SZW = format.ShapeId;
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
+		this.ChildRecords.Add(anchor);
+		this.Anchor.HorizontalPosition = (uint)format.c_PZW;
+		this.Anchor.HorizontalRelativeTo = (uint)format.HorizontalOrigin;
+		this.Anchor.VerticalPosition = (uint)format.c_QZW;
+		this.Anchor.VerticalRelativeTo = (uint)format.VerticalOrigin;
 		return this;
 	}
 	/// <summary>
@@ -684,11 +684,11 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public ShapeContainer CreateInlinePicture(ComponentPro.Word.Picture picture)
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
-		c_X8A options = new c_X8A();
+		shape.HasShapeType = true;
+		shape.IsChild = true;
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 		options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
 		if (!string.IsNullOrEmpty(picture.AlternativeText))
@@ -698,23 +698,23 @@ internal class ShapeContainer : c_A8A
 				options.c_SMG.Remove(897);
 			}
 			byte[] bytes = System.Text.Encoding.Unicode.GetBytes(picture.AlternativeText + "\0");
-			c_K8A textProperty = new c_K8A(897, false, bytes.Length);
+			ComplexProperty textProperty = new ComplexProperty(897, false, bytes.Length);
 			textProperty.c_GBC = bytes;
 			options.c_SMG.c_JEC(textProperty);
 		}
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_AAB blip;
+		BlipRecord blip;
 		if (this.IsMetafile(picture.Image.RawFormat))
 		{
-			blip = new c_W8A(picture.ImageBytes, picture.Image as System.Drawing.Imaging.Metafile);
+			blip = new MetafileBlipRecord(picture.ImageBytes, picture.Image as System.Drawing.Imaging.Metafile);
 		}
 		else
 		{
 			bool lossless = this.IsLosslessBitmap(picture.Image.RawFormat);
-			blip = c_V8A.c_OM7(picture.ImageBytes, lossless);
+			blip = BitmapBlipRecord.FromBytes(picture.ImageBytes, lossless);
 		}
 		System.Guid uid = blip.c_WB7;
-		c_M8A entry = new c_M8A();
+		BlipStoreEntryRecord entry = new BlipStoreEntryRecord();
 		entry.c_J5O.c_XBG = (int)blip.c_RJA;
 		entry.c_GC7.c_CK7 = (int)blip.c_RJA;
 		entry.c_GC7.c_DK7 = (int)blip.c_RJA;
@@ -722,18 +722,18 @@ internal class ShapeContainer : c_A8A
 		entry.c_GC7.c_ERS = 255;
 		entry.c_GC7.c_EK7 = 1;
 		entry.c_MM7 = true;
-		entry.c_W7A = blip;
-		c_N8A clientData = new c_N8A();
-		clientData.c_KMD = new byte[]
+		entry.Blip = blip;
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
+		clientData.Data = new byte[]
 		{
 			0,
 			0,
 			0,
 			128
 		};
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(clientData);
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(clientData);
 		this.BlipEntry = entry;
 		return this;
 	}
@@ -742,46 +742,46 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public ShapeContainer CreateTextBox(ComponentPro.Word.TextBoxFormat format)
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.UE;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
-		this.c_YCG.Add(shape);
-		c_X8A options = new c_X8A();
-		this.c_YCG.Add(options);
+		shape.HasShapeType = true;
+		shape.IsChild = true;
+		this.ChildRecords.Add(shape);
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
+		this.ChildRecords.Add(options);
 		this.ApplyTextBoxFormat(format);
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_N8A clientData = new c_N8A();
-		clientData.c_KMD = new byte[4];
-		c_O8A anchorData = new c_O8A();
-		anchorData.c_KMD = new byte[]
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
+		clientData.Data = new byte[4];
+		ClientDataRecord anchorData = new ClientDataRecord();
+		anchorData.Data = new byte[]
 		{
 			1,
 			0,
 			0,
 			0
 		};
-		c_P8A textbox = new c_P8A();
+		ClientTextboxRecord textbox = new ClientTextboxRecord();
 		textbox.c_QE7 = (int)format.c_C0W;
-		this.c_YCG.Add(clientData);
-		this.c_YCG.Add(anchorData);
-		this.c_YCG.Add(textbox);
-		c_P9A anchor = new c_P9A();
-		this.c_YCG.Add(anchor);
-		this.Anchor.c_A63 = (uint)format.HorizontalAlignment;
-		this.Anchor.c_B63 = (uint)format.VerticalAlignment;
+		this.ChildRecords.Add(clientData);
+		this.ChildRecords.Add(anchorData);
+		this.ChildRecords.Add(textbox);
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
+		this.ChildRecords.Add(anchor);
+		this.Anchor.HorizontalPosition = (uint)format.HorizontalAlignment;
+		this.Anchor.VerticalPosition = (uint)format.VerticalAlignment;
 		// Inline text boxes get fixed origins of 3 in place of the format's origins.
 		if (format.TextWrappingStyle == ComponentPro.Word.TextWrappingStyle.Inline)
 		{
-			this.Anchor.c_C63 = 3u;
-			this.Anchor.c_D63 = 3u;
-			this.Anchor.c_FP7 = 6291456u;
-			this.Anchor.c_GP7 = 65537u;
+			this.Anchor.HorizontalRelativeTo = 3u;
+			this.Anchor.VerticalRelativeTo = 3u;
+			this.Anchor.GroupShapeFlags = 6291456u;
+			this.Anchor.DiagramFlags = 65537u;
 		}
 		else
 		{
-			this.Anchor.c_C63 = (uint)format.HorizontalOrigin;
-			this.Anchor.c_D63 = (uint)format.VerticalOrigin;
+			this.Anchor.HorizontalRelativeTo = (uint)format.HorizontalOrigin;
+			this.Anchor.VerticalRelativeTo = (uint)format.VerticalOrigin;
 		}
 		this.ShapeRecord.c_SZW = format.c_CC2;
 		return this;
@@ -799,35 +799,35 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public void WriteTo(System.IO.Stream stream)
 	{
-		this.c_CG3(stream);
+		this.GetDataLength(stream);
 		if (this.BlipEntry != null)
 		{
-			this.BlipEntry.c_CG3(stream);
+			this.BlipEntry.GetDataLength(stream);
 		}
 	}
 	internal ShapeContainer CreateInlineShape()
 	{
-		c_R9A shape = new c_R9A();
+		OfficeArtShapeRecord shape = new OfficeArtShapeRecord();
 		shape.c_GXA = c_BAB.ZC;
-		shape.c_YP7 = true;
-		shape.c_WP7 = true;
-		c_X8A options = new c_X8A();
+		shape.HasShapeType = true;
+		shape.IsChild = true;
+		ShapeOptionsRecord options = new ShapeOptionsRecord();
 		options.c_SMG.c_JEC(new c_J8A(127, false, 20971840u));
 		options.c_J5O.c_XBG = options.c_SMG.Count;
-		c_N8A clientData = new c_N8A();
-		clientData.c_KMD = new byte[]
+		ClientAnchorRecord clientData = new ClientAnchorRecord();
+		clientData.Data = new byte[]
 		{
 			0,
 			0,
 			0,
 			128
 		};
-		c_P9A anchor = new c_P9A();
-		anchor.c_GP7 = 65537u;
-		this.c_YCG.Add(shape);
-		this.c_YCG.Add(options);
-		this.c_YCG.Add(anchor);
-		this.c_YCG.Add(clientData);
+		TertiaryOptionsRecord anchor = new TertiaryOptionsRecord();
+		anchor.DiagramFlags = 65537u;
+		this.ChildRecords.Add(shape);
+		this.ChildRecords.Add(options);
+		this.ChildRecords.Add(anchor);
+		this.ChildRecords.Add(clientData);
 		return this;
 	}
 	/// <summary>
@@ -837,11 +837,11 @@ internal class ShapeContainer : c_A8A
 	{
 		if (this.Options == null)
 		{
-			c_X8A options = new c_X8A();
+			ShapeOptionsRecord options = new ShapeOptionsRecord();
 			options.c_SMG.c_JEC(new c_J8A(260, true, 1u));
 			options.c_SMG.c_JEC(new c_J8A(262, false, 2u));
 			options.c_J5O.c_XBG = options.c_SMG.Count;
-			this.c_YCG.Add(options);
+			this.ChildRecords.Add(options);
 		}
 	}
 	/// <summary>
@@ -850,19 +850,19 @@ internal class ShapeContainer : c_A8A
 	/// </summary>
 	public static ShapeContainer Read(int length, System.IO.Stream stream)
 	{
-		c_C8A records = new c_C8A();
+		DrawingContainerList records = new DrawingContainerList();
 		records.c_TYB(stream, length);
 		ShapeContainer container = records[0] as ShapeContainer;
 		if (container != null && records.Count > 1)
 		{
-			container.BlipEntry = (records[1] as c_M8A);
+			container.BlipEntry = (records[1] as BlipStoreEntryRecord);
 		}
 		return container;
 	}
 	/// <summary>
 	/// Only c_BAB.ZC shapes yield a blip. Other shapes, and shapes without an entry, return null.
 	/// </summary>
-	public static c_AAB GetBlip(c_B8A record)
+	public static BlipRecord GetBlip(EscherRecord record)
 	{
 		if (record == null)
 		{
@@ -873,32 +873,32 @@ internal class ShapeContainer : c_A8A
 		{
 			throw new System.ArgumentException("Container is not a shape container.");
 		}
-		c_R9A shape = container.ShapeRecord;
+		OfficeArtShapeRecord shape = container.ShapeRecord;
 		if (shape.c_GXA != c_BAB.ZC || container.BlipEntry == null)
 		{
 			return null;
 		}
-		return container.BlipEntry.c_W7A;
+		return container.BlipEntry.Blip;
 	}
 	/// <summary>
 	/// The blip entry is cloned as well, so the copy does not share it with this container.
 	/// </summary>
-	internal override c_B8A c_HBC()
+	internal override EscherRecord c_HBC()
 	{
 		ShapeContainer clone = (ShapeContainer)base.c_HBC();
 		if (this.blipEntry != null)
 		{
-			clone.BlipEntry = (c_M8A)this.blipEntry.c_HBC();
+			clone.BlipEntry = (BlipStoreEntryRecord)this.blipEntry.c_HBC();
 		}
 		return clone;
 	}
 	/// <summary>
-	/// Clears shape flag c_FF7, drops property 267, and sets bit 1 of property 319 when that
+	/// Clears shape flag IsOle, drops property 267, and sets bit 1 of property 319 when that
 	/// property exists.
 	/// </summary>
 	internal void ResetPictureProperties()
 	{
-		this.ShapeRecord.c_FF7 = false;
+		this.ShapeRecord.IsOle = false;
 		if (this.Options.c_SMG.ContainsKey(267))
 		{
 			this.Options.c_SMG.Remove(267);
@@ -906,7 +906,7 @@ internal class ShapeContainer : c_A8A
 		c_J8A property = (c_J8A)this.Options.c_SMG[319];
 		if (property != null)
 		{
-			property.c_GBC = (uint)c_J7A.c_D7W((int)property.c_GBC, 1, 1, 0);
+			property.c_GBC = (uint)BinaryRecord.ReplaceBits((int)property.c_GBC, 1, 1, 0);
 		}
 	}
 	/// <summary>
@@ -945,11 +945,11 @@ internal class ShapeContainer : c_A8A
 		{
 			this.SetProperty(properties, (uint)format.LineStyle, 461, false);
 		}
-		uint num2 = c_KDB.c_AZ3(format.LineColor);
-		uint num3 = c_KDB.c_AZ3(System.Drawing.Color.Black);
+		uint num2 = DocColors.ToColorRef(format.LineColor);
+		uint num3 = DocColors.ToColorRef(System.Drawing.Color.Black);
 		if (num2 != num3)
 		{
-			num2 = c_KDB.c_AZ3(format.LineColor, true);
+			num2 = DocColors.ToColorRef(format.LineColor, true);
 			this.SetProperty(properties, num2, 448, false);
 			uint num4 = this.GetOpacity(format.LineColor.A);
 			if (num4 != 4294967295u)
@@ -998,7 +998,7 @@ internal class ShapeContainer : c_A8A
 			this.ApplyBackground(format.Document, format.FillEfects);
 		}
 	}
-	internal void ApplyPictureFormat(c_YAB format)
+	internal void ApplyPictureFormat(PictureAnchorLayout format)
 	{
 		c_O9A properties = this.Options.c_SMG;
 		if (!properties.ContainsKey(260))
@@ -1016,7 +1016,7 @@ internal class ShapeContainer : c_A8A
 				properties.Remove(897);
 			}
 			byte[] bytes = System.Text.Encoding.Unicode.GetBytes(format.c_UZW + "\0");
-			c_K8A textProperty = new c_K8A(897, false, bytes.Length);
+			ComplexProperty textProperty = new ComplexProperty(897, false, bytes.Length);
 			textProperty.c_GBC = bytes;
 			properties.c_JEC(textProperty);
 		}
@@ -1054,10 +1054,10 @@ internal class ShapeContainer : c_A8A
 			return;
 		}
 		c_J8A property = (c_J8A)properties[propertyId];
-		int num = (int)c_J7A.c_L65(property.c_GBC, mask, shift);
+		int num = (int)BinaryRecord.ExtractBits(property.c_GBC, mask, shift);
 		if (num != bitValue)
 		{
-			property.c_GBC = (uint)c_J7A.c_D7W((int)property.c_GBC, mask, shift, bitValue);
+			property.c_GBC = (uint)BinaryRecord.ReplaceBits((int)property.c_GBC, mask, shift, bitValue);
 		}
 	}
 	/// <summary>
@@ -1075,7 +1075,7 @@ internal class ShapeContainer : c_A8A
 	}
 	/// <summary>
 	/// A missing or empty drawing store is replaced with a new one. An existing store without a
-	/// blip store c_X7A gets one added.
+	/// blip store BlipStore gets one added.
 	/// </summary>
 	private void EnsureDrawingGroup(ComponentPro.Word.WordDocument document)
 	{
@@ -1084,16 +1084,16 @@ internal class ShapeContainer : c_A8A
 			return;
 		}
 		c_D8A escherData = document.c_QWW;
-		if ((escherData != null && escherData.c_V6W.Count == 0) || escherData == null)
+		if ((escherData != null && escherData.Drawings.Count == 0) || escherData == null)
 		{
 			escherData = new c_D8A();
 			escherData.c_W6W();
 			document.c_QWW = escherData;
 			return;
 		}
-		if (escherData.c_T6W.c_X7A == null)
+		if (escherData.DrawingGroup.BlipStore == null)
 		{
-			escherData.c_T6W.c_YCG.Add(new c_L8A());
+			escherData.DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord());
 		}
 	}
 	/// <summary>

@@ -1,11 +1,11 @@
-internal class c_KAB : c_J7A
+internal class c_KAB : BinaryRecord
 {
     // Fields
     private uint shapeId;
     private uint flags;
     
     // Properties
-    public uint c_RZW
+    public uint ShapeId
     {
         get
         {
@@ -31,7 +31,7 @@ internal class c_KAB : c_J7A
         }
     }
     
-    public bool c_QVG
+    public bool IsGroup
     {
         get
         {
@@ -47,7 +47,7 @@ internal class c_KAB : c_J7A
         }
     }
     
-    public bool c_KJ7
+    public bool IsPatriarch
     {
         get
         {
@@ -111,7 +111,7 @@ internal class c_KAB : c_J7A
         }
     }
     
-    public bool c_XP7
+    public bool IsBackground
     {
         get
         {
@@ -136,15 +136,15 @@ internal class c_KAB : c_J7A
     
     public void c_TYB(System.IO.Stream stream)
     {
-        this.shapeId = c_J7A.c_THE(stream);
-        this.flags = c_J7A.c_THE(stream);
+        this.shapeId = BinaryRecord.ReadUInt32(stream);
+        this.flags = BinaryRecord.ReadUInt32(stream);
         return;
     }
     
     public void c_FOB(System.IO.Stream stream)
     {
-        c_J7A.c_UED(stream, this.shapeId);
-        c_J7A.c_UED(stream, this.flags);
+        BinaryRecord.WriteUInt32(stream, this.shapeId);
+        BinaryRecord.WriteUInt32(stream, this.flags);
         return;
     }
 }

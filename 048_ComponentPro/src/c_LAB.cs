@@ -4,11 +4,11 @@ internal class c_LAB : c_OBB
 {
     // Fields
     private string caption = string.Empty;
-    private c_M5A header = new c_M5A();
+    private PictureDescriptor header = new PictureDescriptor();
     private readonly System.IO.MemoryStream buffer;
     private int offset;
     private System.Drawing.Image image;
-    private c_S9A shape;
+    private ShapeContainerRecord shape;
     private byte[] data;
     private bool isMetafile;
     private bool compressionFlag;
@@ -29,11 +29,11 @@ internal class c_LAB : c_OBB
     {
         get
         {
-            return this.header.c_LQ6;
+            return this.header.GoalWidth;
         }
         set
         {
-            this.header.c_LQ6 = value;
+            this.header.GoalWidth = value;
             return;
         }
     }
@@ -42,11 +42,11 @@ internal class c_LAB : c_OBB
     {
         get
         {
-            return this.header.c_NQ6;
+            return this.header.GoalHeight;
         }
         set
         {
-            this.header.c_NQ6 = value;
+            this.header.GoalHeight = value;
             return;
         }
     }
@@ -63,7 +63,7 @@ internal class c_LAB : c_OBB
     {
         get
         {
-            return this.header.c_OQ6;
+            return this.header.ScaleX;
         }
     }
     
@@ -71,11 +71,11 @@ internal class c_LAB : c_OBB
     {
         get
         {
-            return this.header.c_V9E;
+            return this.header.ScaleY;
         }
     }
     
-    internal c_S9A c_JEX
+    internal ShapeContainerRecord c_JEX
     {
         get
         {
@@ -83,7 +83,7 @@ internal class c_LAB : c_OBB
         }
     }
     
-    internal c_M5A c_R0W
+    internal PictureDescriptor c_R0W
     {
         get
         {
@@ -153,15 +153,15 @@ internal class c_LAB : c_OBB
             System.IO.BinaryReader reader = new System.IO.BinaryReader(source);
             this.header.c_TYB(reader);
             this.dataOffset = (int)this.buffer.Position;
-            this.shape = c_S9A.c_VR7(this.header.c_AK6 - this.header.c_CQ6, this.buffer);
+            this.shape = ShapeContainerRecord.c_VR7(this.header.TotalLength - this.header.HeaderLength, this.buffer);
             this.c_GH3();
-            c_AAB blip = c_S9A.c_XR7(this.shape);
-            this.isMetafile = blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Emf) || blip.c_FKB.Equals(System.Drawing.Imaging.ImageFormat.Wmf);
+            BlipRecord blip = ShapeContainerRecord.c_XR7(this.shape);
+            this.isMetafile = blip.ImageKind.Equals(System.Drawing.Imaging.ImageFormat.Emf) || blip.ImageKind.Equals(System.Drawing.Imaging.ImageFormat.Wmf);
             if (this.isMetafile)
             {
-                c_W8A metafileBlip = blip as c_W8A;
-                this.compressionFlag = ((int)metafileBlip.c_QGB) == 0;
-                this.data = metafileBlip.c_GN7;
+                MetafileBlipRecord metafileBlip = blip as MetafileBlipRecord;
+                this.compressionFlag = ((int)metafileBlip.Compression) == 0;
+                this.data = metafileBlip.SavedData;
             }
             else
             {
@@ -172,7 +172,7 @@ internal class c_LAB : c_OBB
         {
             if (this.shape == null)
             {
-                int size = this.header.c_AK6 - this.header.c_CQ6;
+                int size = this.header.TotalLength - this.header.HeaderLength;
                 if (size > 0)
                 {
                     this.buffer.Position = (long)0;

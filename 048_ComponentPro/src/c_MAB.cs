@@ -9,7 +9,7 @@ internal class c_MAB
         }
     }
     
-    internal c_M5A c_XT7
+    internal PictureDescriptor c_XT7
     {
         get
         {
@@ -21,7 +21,7 @@ internal class c_MAB
     // Methods
     internal c_MAB(System.IO.MemoryStream source)
     {
-        c_M5A newHeader = new c_M5A();
+        PictureDescriptor newHeader = new PictureDescriptor();
         this.header = newHeader;
         this.stream = source;
         return;
@@ -31,19 +31,19 @@ internal class c_MAB
     {
         long start;
         int end;
-        c_S9A shape;
-        this.header.c_S0W(height, width, picture.HeightScale, picture.WidthScale);
+        ShapeContainerRecord shape;
+        this.header.SetGoalSize(height, width, picture.HeightScale, picture.WidthScale);
         this.header.c_ER6 = 0;
-        this.header.c_L8C = 100;
+        this.header.MappingMode = 100;
         this.header.c_EQ6 = 8;
-        shape = new c_S9A();
+        shape = new ShapeContainerRecord();
         shape.c_QR7(picture);
         start = this.stream.Position;
         this.stream.Position = this.stream.Position + 68;
         shape.c_TR7(this.stream);
         end = (int)this.stream.Position;
-        this.header.c_AK6 = (int)(end - start);
-        this.header.c_CQ6 = 68;
+        this.header.TotalLength = (int)(end - start);
+        this.header.HeaderLength = 68;
         this.stream.Position = start;
         this.header.c_FOB(this.stream);
         this.stream.Position = end;
@@ -52,25 +52,25 @@ internal class c_MAB
     
     internal int c_YT7(ComponentPro.Word.InlineShapeObject shapeObject)
     {
-        c_S9A shape = shapeObject.c_J0W;
+        ShapeContainerRecord shape = shapeObject.c_J0W;
         if (shape != null)
         {
-            if (shapeObject.c_R0W.c_CQ6 == 68)
+            if (shapeObject.c_R0W.HeaderLength == 68)
             {
                 long start = this.stream.Position;
                 this.stream.Position = this.stream.Position + 68;
                 shape.c_TR7(this.stream);
                 int end = (int)this.stream.Position;
-                c_M5A shapeHeader = shapeObject.c_R0W;
-                shapeHeader.c_AK6 = (int)(end - start);
-                shapeHeader.c_CQ6 = 68;
+                PictureDescriptor shapeHeader = shapeObject.c_R0W;
+                shapeHeader.TotalLength = (int)(end - start);
+                shapeHeader.HeaderLength = 68;
                 this.stream.Position = start;
                 shapeHeader.c_FOB(this.stream);
                 this.stream.Position = end;
             }
             else
             {
-                c_M5A shapeHeader = shapeObject.c_R0W;
+                PictureDescriptor shapeHeader = shapeObject.c_R0W;
                 shapeHeader.c_FOB(this.stream);
                 shape.c_TR7(this.stream);
             }
@@ -82,9 +82,9 @@ internal class c_MAB
             System.IO.BinaryWriter writer = new System.IO.BinaryWriter(this.stream);
             writer.Write(shapeObject.c_KEX);
             int end = (int)this.stream.Position;
-            c_M5A shapeHeader = shapeObject.c_R0W;
-            shapeHeader.c_AK6 = (int)(end - start);
-            shapeHeader.c_CQ6 = 68;
+            PictureDescriptor shapeHeader = shapeObject.c_R0W;
+            shapeHeader.TotalLength = (int)(end - start);
+            shapeHeader.HeaderLength = 68;
             this.stream.Position = start;
             shapeHeader.c_FOB(this.stream);
             this.stream.Position = end;
@@ -95,23 +95,23 @@ internal class c_MAB
     
     internal int c_ZT7(ComponentPro.Word.TextBoxFormat textBox)
     {
-        c_S9A shape;
+        ShapeContainerRecord shape;
         int height;
         int width;
         int end;
         int start;
-        shape = new c_S9A();
+        shape = new ShapeContainerRecord();
         shape.c_UR7();
         height = (int)System.Math.Round((double)(textBox.Height * ((float)20)));
         width = (int)System.Math.Round((double)(textBox.Width * ((float)20)));
-        this.header.c_S0W(height, width, 100, 100);
+        this.header.SetGoalSize(height, width, 100, 100);
         start = (int)this.stream.Position;
         this.stream.Position = this.stream.Position + 68;
         shape.c_TR7(this.stream);
         end = (int)this.stream.Position;
-        this.header.c_AK6 = (int)(end - start);
-        this.header.c_CQ6 = 68;
-        this.header.c_L8C = 100;
+        this.header.TotalLength = (int)(end - start);
+        this.header.HeaderLength = 68;
+        this.header.MappingMode = 100;
         this.header.c_EQ6 = 2;
         this.stream.Position = start;
         this.header.c_FOB(this.stream);
@@ -122,5 +122,5 @@ internal class c_MAB
     
     // Fields
     private System.IO.MemoryStream stream;
-    private c_M5A header;
+    private PictureDescriptor header;
 }

@@ -162,15 +162,15 @@ class CharacterFormatMapper
 		lock (SyncRoot)
 		{
 			// Without both lists there is nothing to read, and the format is left untouched.
-			if (source.c_J4A == null || source.c_CUW == null)
+			if (source.Chpx == null || source.PropertySprms == null)
 			{
 				return;
 			}
 			
 			// The format takes the source's own attribute list rather than a copy, so later edits
 			// through the format reach the source.
-			format.c_CUW = source.c_CUW;
-			format.c_AZ2(source);
+			format.PropertySprms = source.PropertySprms;
+			format.ReadRunFonts(source);
 			format.c_TY2(source);
 			format.c_XY2(source);
 			
@@ -178,25 +178,25 @@ class CharacterFormatMapper
 			
 			// The indexer reads the style code straight from this run's list. The c_WY3 call below
 			// reads the same code into a different field, so the two results are kept apart.
-			attribute = source.c_CUW[18992];
+			attribute = source.PropertySprms[18992];
 			if (attribute != null)
 			{
-				format.CharStyleName = source.c_MTW.c_F4W(attribute.c_VY3).c_OZ;
+				format.CharStyleName = source.c_MTW.c_F4W(attribute.UShortValue).c_OZ;
 			}
 			
 			attribute = source.c_WY3(18992);
 			if (attribute != null)
 			{
-				format.c_EY2 = source.c_MTW.c_F4W(attribute.c_VY3).c_OZ;
+				format.c_EY2 = source.c_MTW.c_F4W(attribute.UShortValue).c_OZ;
 			}
 			
 			// When both 2101 and 2140 are present, a fixed 26646 attribute is added with the value
 			// shown.
-			if (format.c_CUW.c_S3W(2101) && format.c_CUW.c_S3W(2140))
+			if (format.PropertySprms.c_S3W(2101) && format.PropertySprms.c_S3W(2140))
 			{
 				attribute = new c_Y5A(26646);
-				attribute.c_CDN = 13531259;
-				format.c_CUW.c_JEC(attribute);
+				attribute.IntValue = 13531259;
+				format.PropertySprms.c_JEC(attribute);
 			}
 		}		
 	}
@@ -206,32 +206,32 @@ class CharacterFormatMapper
 		lock (SyncRoot)
 		{
 			// This runs first so that the removal steps below act on the list it produces.
-			format.c_FZ2(target.c_MTW);
+			format.PrepareForDocWriter(target.c_MTW);
 			
-			if (format.c_CUW != null)
+			if (format.PropertySprms != null)
 			{
 				// Code 27139 is dropped before the filtering pass below.
-				RemoveObsoleteAttribute(format.c_CUW);
-				RemoveUnsupportedAttributes(format.c_CUW);
+				RemoveObsoleteAttribute(format.PropertySprms);
+				RemoveUnsupportedAttributes(format.PropertySprms);
 			}
 			c_Y5A attribute = null;
 			// An attribute is copied only when the target has no entry for its code yet, so the
 			// target's existing values win over the format's.
-			for (int i = 0, loopTo = format.c_E50.c_CUW.Count; i < loopTo; i++)
+			for (int i = 0, loopTo = format.c_E50.PropertySprms.Count; i < loopTo; i++)
 			{
-				attribute = format.c_E50.c_CUW.c_VTY(i);
-				if (target.c_CUW[attribute.c_WTY] == null)
+				attribute = format.c_E50.PropertySprms.c_VTY(i);
+				if (target.PropertySprms[attribute.OpcodeValue] == null)
 				{
-					target.c_CUW.c_XTY.Add(attribute);
+					target.PropertySprms.c_XTY.Add(attribute);
 				}
 			}
 			// 32767 is left in place unless the document has no c_P5W. In that case it is swapped
 			// for 1033 in all three fields together, so they stay consistent.
-			if (format.Document.c_P5W == null && target.c_O42 == 32767)
+			if (format.Document.c_P5W == null && target.LanguageId80 == 32767)
 			{
-				target.c_O42 = 1033;
-				target.c_AY2 = 1033;
-				target.c_BY2 = 1033;
+				target.LanguageId80 = 1033;
+				target.LanguageId = 1033;
+				target.EastAsianLanguageId = 1033;
 			}
 		}
 	}
@@ -246,7 +246,7 @@ class CharacterFormatMapper
 					target.c_VUN = ((string)(value));
 					break;
 				case 61:
-					target.c_VCX = ((string)(value));
+					target.BidiFontName = ((string)(value));
 					break;
 				case 69:
 					target.c_C5W = ((string)(value));
@@ -270,34 +270,34 @@ class CharacterFormatMapper
 					target.c_PF1 = ((bool)(value));
 					break;
 				case 51:
-					target.c_V32 = ((bool)(value));
+					target.Emboss = ((bool)(value));
 					break;
 				case 52:
-					target.c_W32 = ((bool)(value));
+					target.Imprint = ((bool)(value));
 					break;
 				case 53:
-					target.c_OEX = ((bool)(value));
+					target.Hidden = ((bool)(value));
 					break;
 				case 54:
-					target.c_X32 = ((bool)(value));
+					target.AllCaps = ((bool)(value));
 					break;
 				case 55:
-					target.c_Y32 = ((bool)(value));
+					target.SmallCaps = ((bool)(value));
 					break;
 				case 58:
 					target.c_OF1 = ((bool)(value));
 					break;
 				case 59:
-					target.c_Z32 = ((bool)(value));
+					target.BoldBi = ((bool)(value));
 					break;
 				case 60:
-					target.c_A42 = ((bool)(value));
+					target.ItalicBi = ((bool)(value));
 					break;
 				case 71:
 					target.c_B42 = ((bool)(value));
 					break;
 				case 72:
-					target.c_YX2 = ((bool)(value));
+					target.NoProof = ((bool)(value));
 					break;
 				case 106:
 					target.c_DY2 = ((bool)(value));
@@ -312,23 +312,23 @@ class CharacterFormatMapper
 					target.c_ZEY = ((bool)(value));
 					break;
 				case 109:
-					target.c_D42 = ((bool)(value));
+					target.IsEmbeddedObject = ((bool)(value));
 					break;
 				case 111:
 					target.c_UXW = ((int)(value));
 					break;
 				case 110:
-					target.c_Q42 = ((byte)(value));
+					target.FontHint = ((byte)(value));
 					break;
 				case 99: 
-					target.c_ZY2 = ((bool)(value));
+					target.ComplexScripts = ((bool)(value));
 					break;
 				case 1:
 					// One colour sets two fields, a byte from c_BZ3 and the full packed value.
-					// Both come from the same c_AZ3 result, so they cannot disagree.
+					// Both come from the same ToColorRef result, so they cannot disagree.
 					System.Drawing.Color color = ((System.Drawing.Color)(value));
-					uint colorValue = c_KDB.c_AZ3(color);
-					target.c_ERH = (byte)(c_KDB.c_BZ3(colorValue));
+					uint colorValue = DocColors.ToColorRef(color);
+					target.c_ERH = (byte)(DocColors.c_BZ3(colorValue));
 					target.c_CZ3 = colorValue;
 					break;
 				case 3:
@@ -343,7 +343,7 @@ class CharacterFormatMapper
 				// 80/101, 81/102), so setting one part keeps the others.
 				case 80: 
 				case 81: 
-					c_V5A shading = new c_V5A();
+					ShadingDescriptor shading = new ShadingDescriptor();
 					if (format.HasKey(9) || format.HasKey(100)) 
 					{
 						shading.c_AAL = format.TextBackgroundColor;
@@ -359,10 +359,10 @@ class CharacterFormatMapper
 					format.c_E50.c_V92 = shading;
 					break;
 				case 10:
-					target.c_LS0 = (byte)((ComponentPro.Word.SubSuperScript)(value));
+					target.SubSuperScript = (byte)((ComponentPro.Word.SubSuperScript)(value));
 					break;
 				case 14:
-					target.c_H42 = ((bool)(value));
+					target.DoubleStrike = ((bool)(value));
 					break;
 				case 17:
 					// Points become twentieths of a point. For example, 1.5 becomes 30. The short
@@ -375,41 +375,41 @@ class CharacterFormatMapper
 				case 62:
 					// The float is truncated straight into a ushort with no scaling, so any
 					// fraction is lost.
-					target.c_J42 = ((ushort)((float)(value)));
+					target.FontSizeBi = ((ushort)((float)(value)));
 					break;
 				case 63:
-					target.c_M42 = (byte)(c_KDB.c_EZ3(((System.Drawing.Color)(value))));
+					target.Highlight = (byte)(DocColors.GetNearestColorIndex(((System.Drawing.Color)(value))));
 					break;
 				case 67:
-					c_C4A border = new c_C4A();
+					BorderRecord border = new BorderRecord();
 					// A new border is built each time, so the target never shares a border object
 					// with an earlier call.
 					ParagraphFormatMapper.WriteBorder(border, ((ComponentPro.Word.Border)(value)));
 					target.c_O7M = border;
 					break;
 				case 73:
-					target.c_O42 = ((short)(value));
+					target.LanguageId80 = ((short)(value));
 					break;
 				case 74:
-					target.c_P42 = ((short)(value));
+					target.EastAsianLanguageId80 = ((short)(value));
 					break;
 				case 75:
-					target.c_AY2 = ((short)(value));
+					target.LanguageId = ((short)(value));
 					break;
 				case 76: 
-					target.c_BY2 = ((short)(value));
+					target.EastAsianLanguageId = ((short)(value));
 					break;
 				case 77:
-					target.c_KGH = ((short)(value));
+					target.Kerning = ((short)(value));
 					break;
 				case 78:
-					target.c_CY2 = ((short)(value));
+					target.CharacterScale = ((short)(value));
 					break;
 				case 79:
 					target.c_MEY = ((bool)(value));
 					break;
 				case 108:
-					target.c_C42 = ((bool)(value));
+					target.UsePageGridSettings = ((bool)(value));
 					break;
 				case 107:
 					target.c_T2W = ((int)(value));
@@ -418,7 +418,7 @@ class CharacterFormatMapper
 		}
 	}
 	
-	private static void RemoveObsoleteAttribute(c_W5A attributes)
+	private static void RemoveObsoleteAttribute(SprmList attributes)
 	{
 		lock (SyncRoot)
 		{
@@ -434,11 +434,11 @@ class CharacterFormatMapper
 	/// <summary>
 	/// Removes unnecessary attributes.
 	/// </summary>
-	private static void RemoveUnsupportedAttributes(c_W5A attributes)
+	private static void RemoveUnsupportedAttributes(SprmList attributes)
 	{
 		lock (SyncRoot)
 		{
-			c_W5A copy;
+			SprmList copy;
 			int i;
 			int count;
 			c_Y5A attribute;

@@ -11,48 +11,48 @@ using System;
 internal static class DocTableRowConverter
 {
     #region ** Export
-    public static void Export(c_H5A source, RowFormat format)
+    public static void Export(ParagraphFormatCache source, RowFormat format)
     {
-        format.c_CUW = source.c_CUW;
-        if (format.c_CUW != null && format.c_CUW.c_S3W(13316) && format.c_CUW[13316].c_O72 && format.c_KWY != null)
-            format.c_KWY.IsHeader = true;
-        if (format.c_CUW != null && format.c_CUW.c_S3W(62996))
+        format.PropertySprms = source.PropertySprms;
+        if (format.PropertySprms != null && format.PropertySprms.c_S3W(13316) && format.PropertySprms[13316].ToggleValue && format.Row != null)
+            format.Row.IsHeader = true;
+        if (format.PropertySprms != null && format.PropertySprms.c_S3W(62996))
         {
-            c_Y5A sprm = format.c_CUW[62996];
-            byte[] spArr = sprm.c_X23;
+            c_Y5A sprm = format.PropertySprms[62996];
+            byte[] spArr = sprm.Operand;
             // The operand's first byte selects the mode and the next two bytes hold a
             // little-endian 16-bit value. Example: bytes {2, 0x2C, 0x01} give mode 2 with val =
             // 0x2C + (0x01 << 8) = 300. Any mode other than 2 or 3 leaves the owning table
             // untouched.
             int val = spArr[1] + (spArr[2] << 8);
-            if (Convert.ToInt32(sprm.c_X23[0]) == 2)
+            if (Convert.ToInt32(sprm.Operand[0]) == 2)
             {
-                ((Table)format.c_KWY.Owner).c_RWY.c_E30 = c_UDB.B;
-                ((Table)format.c_KWY.Owner).c_RWY.c_VQH = val;
+                ((Table)format.Row.Owner).c_RWY.c_E30 = TableWidthUnit.B;
+                ((Table)format.Row.Owner).c_RWY.c_VQH = val;
             }
-            else if (Convert.ToInt32(sprm.c_X23[0]) == 3)
+            else if (Convert.ToInt32(sprm.Operand[0]) == 3)
             {
-                ((Table)format.c_KWY.Owner).c_RWY.c_E30 = c_UDB.A;
-                ((Table)format.c_KWY.Owner).c_RWY.c_VQH = val;
+                ((Table)format.Row.Owner).c_RWY.c_E30 = TableWidthUnit.A;
+                ((Table)format.Row.Owner).c_RWY.c_VQH = val;
             }
         }
     }
     #endregion
     #region ** Import
-    public static void Import(c_H5A target, RowFormat format)
+    public static void Import(ParagraphFormatCache target, RowFormat format)
     {
-        if (format.c_CUW == null)
+        if (format.PropertySprms == null)
             return;
         // Strips these four sprm codes from the row's list before it is appended to the target.
         // Without this step, those codes would be copied into the target together with the rest.
-        format.c_CUW.c_K4W(25707);
-        format.c_CUW.c_K4W(9238);
-        format.c_CUW.c_K4W(26185);
-        format.c_CUW.c_K4W(9239);
-        target.c_CUW.c_XTY.AddRange(format.c_CUW.c_XTY);
+        format.PropertySprms.c_K4W(25707);
+        format.PropertySprms.c_K4W(9238);
+        format.PropertySprms.c_K4W(26185);
+        format.PropertySprms.c_K4W(9239);
+        target.PropertySprms.c_XTY.AddRange(format.PropertySprms.c_XTY);
     }
 
-    internal static void CopyBorders(c_EYA descriptor, BorderCollection borders)
+    internal static void CopyBorders(BorderSet descriptor, BorderCollection borders)
     {
         ExportBorder(descriptor.c_QQH, borders.Left);
         ExportBorder(descriptor.c_OQH, borders.Right);
@@ -63,7 +63,7 @@ internal static class DocTableRowConverter
         ExportBorder(descriptor.c_F33, borders.Vertical);
     }
 
-    internal static void ImportProperty(int key, RowFormat format, c_W5A sprms)
+    internal static void ImportProperty(int key, RowFormat format, SprmList sprms)
     {
         switch (key)
         {
@@ -93,7 +93,7 @@ internal static class DocTableRowConverter
                 break;
         }
     }
-    internal static void ImportProperty(int key, RowFormat format, c_E7A descriptor)
+    internal static void ImportProperty(int key, RowFormat format, TableRowProperties descriptor)
     {
         switch (key)
         {
@@ -135,7 +135,7 @@ internal static class DocTableRowConverter
         }
     }
 
-    internal static void ImportProperty(int key, CellFormat format, c_E7A descriptor, int index)
+    internal static void ImportProperty(int key, CellFormat format, TableRowProperties descriptor, int index)
     {
         TableCell cell = null;
         TableRow row;
@@ -205,7 +205,7 @@ internal static class DocTableRowConverter
                 // row are rewritten.
                 row = cell.OwnerRow;
                 for (int i = 0; i < descriptor.c_M33; i++)
-                    descriptor.c_N33(i, (short)(Math.Round(row.Cells[i].Width * 20)));
+                    descriptor.SetCellWidth(i, (short)(Math.Round(row.Cells[i].Width * 20)));
                 break;
         }
     }
@@ -213,7 +213,7 @@ internal static class DocTableRowConverter
     #endregion
 
     #region ** Cell width methods
-    public static void ImportCellWidths(c_E7A descriptor, TableRow row, Section section)
+    public static void ImportCellWidths(TableRowProperties descriptor, TableRow row, Section section)
     {
         short gridPointer = 0;
         bool isFirstSpan = false;
@@ -225,37 +225,37 @@ internal static class DocTableRowConverter
             if (width > 1638f)
             {
                 gridPointer++;
-                descriptor.c_N33(i, (short)Math.Round(row.Cells[i].Width));
+                descriptor.SetCellWidth(i, (short)Math.Round(row.Cells[i].Width));
             }
-            else if ((width == 0 || row.Cells[i].GridSpan > 1) && row.c_APW.c_QXA.Count != 0)
+            else if ((width == 0 || row.Cells[i].GridSpan > 1) && row.c_APW.Columns.Count != 0)
             {
                 short w = 0;
 
                 if (row.Cells[i].GridSpan != 1)
                 {
-                    if (row.c_APW.c_QXA.Count > row.Cells[i].GridSpan + gridPointer)
+                    if (row.c_APW.Columns.Count > row.Cells[i].GridSpan + gridPointer)
                     {
-                        w = (short)Math.Round(row.c_APW.c_QXA[row.Cells[i].GridSpan + gridPointer] - row.c_APW.c_QXA[gridPointer]);
+                        w = (short)Math.Round(row.c_APW.Columns[row.Cells[i].GridSpan + gridPointer] - row.c_APW.Columns[gridPointer]);
                         isFirstSpan = true;
                     }
                 }
                 else if (isFirstSpan)
                 {
-                    if (row.c_APW.c_QXA.Count > gridPointer + 1)
-                        w = (short)Math.Round(row.c_APW.c_QXA[gridPointer + 1] - row.c_APW.c_QXA[gridPointer]);
+                    if (row.c_APW.Columns.Count > gridPointer + 1)
+                        w = (short)Math.Round(row.c_APW.Columns[gridPointer + 1] - row.c_APW.Columns[gridPointer]);
                 }
-                else if (row.c_APW.c_QXA.Count > i + 1)
-                    w = (short)Math.Round(row.c_APW.c_QXA[i + 1] - row.c_APW.c_QXA[i]);
+                else if (row.c_APW.Columns.Count > i + 1)
+                    w = (short)Math.Round(row.c_APW.Columns[i + 1] - row.c_APW.Columns[i]);
 
                 // Moves the pointer by the span so the next cell starts at the correct grid
                 // column.
                 gridPointer += row.Cells[i].GridSpan;
-                descriptor.c_N33(i, w);
+                descriptor.SetCellWidth(i, w);
             }
             else
             {
                 gridPointer++;
-                descriptor.c_N33(i, (short)Math.Round(width * 20));
+                descriptor.SetCellWidth(i, (short)Math.Round(width * 20));
             }
         }
     }
@@ -264,10 +264,10 @@ internal static class DocTableRowConverter
 
     #region ** Border and padding methods
 
-    private static void ImportBorder(Border border, c_C4A target)
+    private static void ImportBorder(Border border, BorderRecord target)
     {
         // A cleared border is written as Single while keeping its colour and width. A None border
-        // without c_WWX, and a Hairline border, are also written as Single.
+        // without HasExplicitNone, and a Hairline border, are also written as Single.
         if (border.BorderType == BorderStyle.Cleared)
         {
             System.Drawing.Color color = border.Color;
@@ -276,7 +276,7 @@ internal static class DocTableRowConverter
             border.Color = color;
             border.LineWidth = width;
         }
-        else if (border.BorderType == BorderStyle.None && !border.c_WWX)
+        else if (border.BorderType == BorderStyle.None && !border.HasExplicitNone)
             border.BorderType = BorderStyle.Single;
         else if (border.BorderType == BorderStyle.Hairline)
             border.BorderType = BorderStyle.Single;
@@ -284,7 +284,7 @@ internal static class DocTableRowConverter
         if (!border.c_LVX && border.BorderType != BorderStyle.None)
         {
             target.c_RYA = (byte)border.BorderType;
-            target.c_JZ3 = (byte)c_KDB.c_EZ3(border.Color);
+            target.c_JZ3 = (byte)DocColors.GetNearestColorIndex(border.Color);
             target.c_GZ3 = border.Color;
             // Line width is stored in eighths of a point. Example: 1.5pt gives 12. The cast to
             // byte wraps for widths of 32pt or more.
@@ -316,11 +316,11 @@ internal static class DocTableRowConverter
             target.c_RYA = (byte)border.BorderType;
             target.c_HZ3 = (byte)(8 * border.LineWidth);
             target.c_PF1 = border.Shadow;
-            target.c_JZ3 = (byte)c_KDB.c_U33(border.Color);
+            target.c_JZ3 = (byte)DocColors.GetNearestColorIndex(border.Color);
         }
     }
 
-    internal static void ExportBorder(c_C4A source, Border border)
+    internal static void ExportBorder(BorderRecord source, Border border)
     {
         System.Drawing.Color color = source.c_GZ3;
         // Converts eighths of a point back to points. Example: 12 gives 1.5pt.
@@ -333,10 +333,10 @@ internal static class DocTableRowConverter
     private static void ExportBorder(c_J6A source, Border border)
     {
         if (IsEmptyBorder(source))
-            border.c_WWX = true;
+            border.HasExplicitNone = true;
         else if (source.c_V33 == false)
         {
-            System.Drawing.Color color = c_KDB.c_W33(source.c_JZ3);
+            System.Drawing.Color color = DocColors.GetIndexedColor(source.c_JZ3);
             float lineWidth = source.c_HZ3 / 8.0f;
             BorderStyle borderType = (BorderStyle)source.c_RYA;
             bool shadow = source.c_PF1;
@@ -345,7 +345,7 @@ internal static class DocTableRowConverter
         else
         {
             border.BorderType = BorderStyle.Cleared;
-            border.c_WWX = false;
+            border.HasExplicitNone = false;
         }
     }
 
@@ -359,7 +359,7 @@ internal static class DocTableRowConverter
         return false;
     }
 
-    public static void ImportPaddings(c_Z5A target, Paddings paddings)
+    public static void ImportPaddings(CellPaddings target, Paddings paddings)
     {
         // unchecked lets paddings beyond the short range wrap instead of throwing.
         unchecked
@@ -370,7 +370,7 @@ internal static class DocTableRowConverter
             target.c_P5L = (short)Math.Round(paddings.Bottom * 20);
         }
     }
-    public static void ExportPaddings(c_Z5A source, Paddings paddings)
+    public static void ExportPaddings(CellPaddings source, Paddings paddings)
     {
         if (source != null)
         {
@@ -381,24 +381,24 @@ internal static class DocTableRowConverter
         }
     }
 
-    private static void ExportBorderColors(c_D7A cell, BorderCollection borders)
+    private static void ExportBorderColors(CellDescriptor cell, BorderCollection borders)
     {
         // 0xFF000000 serves as the "no colour set" value, and such entries leave the border colour
         // unchanged.
         if (cell.c_Z33 != 0xFF000000)
-            borders.Bottom.Color = (c_KDB.c_A43(cell.c_Z33));
+            borders.Bottom.Color = (DocColors.FromColorRef(cell.c_Z33));
 
         if (cell.c_B43 != 0xFF000000)
-            borders.Left.Color = (c_KDB.c_A43(cell.c_B43));
+            borders.Left.Color = (DocColors.FromColorRef(cell.c_B43));
 
         if (cell.c_C43 != 0xFF000000)
-            borders.Top.Color = (c_KDB.c_A43(cell.c_C43));
+            borders.Top.Color = (DocColors.FromColorRef(cell.c_C43));
 
         if (cell.c_D43 != 0xFF000000)
-            borders.Right.Color = (c_KDB.c_A43(cell.c_D43));
+            borders.Right.Color = (DocColors.FromColorRef(cell.c_D43));
     }
 
-    internal static void ExportCellBorders(c_D7A cell, BorderCollection borders)
+    internal static void ExportCellBorders(CellDescriptor cell, BorderCollection borders)
     {
         ExportBorder(cell.c_E43, borders.Left);
         ExportBorder(cell.c_F43, borders.Top);
@@ -420,21 +420,21 @@ internal static class DocTableRowConverter
         }
     }
 
-    private static void ImportCellBorders(c_D7A cell, BorderCollection borders)
+    private static void ImportCellBorders(CellDescriptor cell, BorderCollection borders)
     {
         // When no side has a border, only a white colour marker is written for sides flagged
-        // c_WWX. This happens only where the side has a colour that is non-empty and not black.
+        // HasExplicitNone. This happens only where the side has a colour that is non-empty and not black.
         if (borders.Left.BorderType != BorderStyle.None || borders.Right.BorderType != BorderStyle.None ||
             borders.Top.BorderType != BorderStyle.None || borders.Bottom.BorderType != BorderStyle.None)
         {
 
-            if (borders.Left.BorderType != BorderStyle.None && !borders.Left.c_WWX)
+            if (borders.Left.BorderType != BorderStyle.None && !borders.Left.HasExplicitNone)
                 ImportBorder(borders.Left, cell.c_E43);
-            if (borders.Right.BorderType != BorderStyle.None && !borders.Right.c_WWX)
+            if (borders.Right.BorderType != BorderStyle.None && !borders.Right.HasExplicitNone)
                 ImportBorder(borders.Right, cell.c_G43);
-            if (borders.Top.BorderType != BorderStyle.None && !borders.Top.c_WWX)
+            if (borders.Top.BorderType != BorderStyle.None && !borders.Top.HasExplicitNone)
                 ImportBorder(borders.Top, cell.c_F43);
-            if (borders.Bottom.BorderType != BorderStyle.None && !borders.Bottom.c_WWX)
+            if (borders.Bottom.BorderType != BorderStyle.None && !borders.Bottom.HasExplicitNone)
                 ImportBorder(borders.Bottom, cell.c_H43);
             // Colours are written after the border types so that explicitly set colours take
             // effect.
@@ -442,46 +442,46 @@ internal static class DocTableRowConverter
         }
         else
         {
-            if (borders.Left.c_WWX == true && borders.Left.BorderType == BorderStyle.None)
+            if (borders.Left.HasExplicitNone == true && borders.Left.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res1 = borders.Left.Color;
                 if (!res1.IsEmpty && borders.Left.Color != System.Drawing.Color.Black)
-                    cell.c_B43 = c_KDB.c_AZ3(System.Drawing.Color.White);
+                    cell.c_B43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
-            if (borders.Right.c_WWX == true && borders.Right.BorderType == BorderStyle.None)
+            if (borders.Right.HasExplicitNone == true && borders.Right.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res2 = borders.Right.Color;
                 if (!res2.IsEmpty && borders.Right.Color != System.Drawing.Color.Black)
-                    cell.c_D43 = c_KDB.c_AZ3(System.Drawing.Color.White);
+                    cell.c_D43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
-            if (borders.Top.c_WWX == true && borders.Top.BorderType == BorderStyle.None)
+            if (borders.Top.HasExplicitNone == true && borders.Top.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res3 = borders.Top.Color;
                 if (!res3.IsEmpty && borders.Top.Color != System.Drawing.Color.Black)
-                    cell.c_C43 = c_KDB.c_AZ3(System.Drawing.Color.White);
+                    cell.c_C43 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
 
-            if (borders.Bottom.c_WWX == true && borders.Bottom.BorderType == BorderStyle.None)
+            if (borders.Bottom.HasExplicitNone == true && borders.Bottom.BorderType == BorderStyle.None)
             {
                 System.Drawing.Color res4 = borders.Bottom.Color;
                 if (!res4.IsEmpty && borders.Bottom.Color != System.Drawing.Color.Black)
-                    cell.c_Z33 = c_KDB.c_AZ3(System.Drawing.Color.White);
+                    cell.c_Z33 = DocColors.ToColorRef(System.Drawing.Color.White);
             }
         }
     }
 
-    private static void ImportBorderColors(c_D7A cell, BorderCollection borders)
+    private static void ImportBorderColors(CellDescriptor cell, BorderCollection borders)
     {
         if (borders.Bottom.HasKey(1))
-            cell.c_Z33 = (c_KDB.c_AZ3(borders.Bottom.Color));
+            cell.c_Z33 = (DocColors.ToColorRef(borders.Bottom.Color));
         if (borders.Left.HasKey(1))
-            cell.c_B43 = (c_KDB.c_AZ3(borders.Left.Color));
+            cell.c_B43 = (DocColors.ToColorRef(borders.Left.Color));
         if (borders.Top.HasKey(1))
-            cell.c_C43 = (c_KDB.c_AZ3(borders.Top.Color));
+            cell.c_C43 = (DocColors.ToColorRef(borders.Top.Color));
         if (borders.Right.HasKey(1))
-            cell.c_D43 = (c_KDB.c_AZ3(borders.Right.Color));
+            cell.c_D43 = (DocColors.ToColorRef(borders.Right.Color));
     }
 
     #endregion
@@ -489,7 +489,7 @@ internal static class DocTableRowConverter
     
     #region ** Sprm methods
 
-    private static void ImportCellSpacing(float spacing, c_W5A sprms)
+    private static void ImportCellSpacing(float spacing, SprmList sprms)
     {
         unchecked
         {
@@ -507,21 +507,21 @@ internal static class DocTableRowConverter
         }
     }
 
-    private static void ImportLeftIndent(float indent, c_W5A sprms)
+    private static void ImportLeftIndent(float indent, SprmList sprms)
     {
         unchecked
         {
             short r = (short)Math.Round(indent * 20);
-            c_E7A prop = new c_E7A();
+            TableRowProperties prop = new TableRowProperties();
             // Loads the existing sprms into a temporary descriptor, sets the indent on it, and
             // writes it back. This preserves the other properties already in the list.
-            prop.c_N43(sprms);
+            prop.ReadFromSprms(sprms);
             prop.c_FDY = r;
-            prop.c_O43(sprms);
+            prop.WriteToSprms(sprms);
         }
     }
 
-    private static void ImportRowHeight(RowFormat format, c_W5A sprms)
+    private static void ImportRowHeight(RowFormat format, SprmList sprms)
     {
         TableRow row = format.c_NLW as TableRow;
         unchecked
@@ -537,7 +537,7 @@ internal static class DocTableRowConverter
     /// <summary>
     /// Returns the sprm with this code, creating and adding it first when the list lacks it.
     /// </summary>
-    private static c_Y5A GetOrAddSprm(int code, c_W5A sprms)
+    private static c_Y5A GetOrAddSprm(int code, SprmList sprms)
     {
         c_Y5A prop = sprms[code];
         if (prop == null)
@@ -550,7 +550,7 @@ internal static class DocTableRowConverter
     #endregion
 
     #region ** Positioning
-    internal static void ImportPositioning(c_E7A descriptor, TablePositioning positioning)
+    internal static void ImportPositioning(TableRowProperties descriptor, TablePositioning positioning)
     {
         descriptor.c_R43 = positioning.c_RR2.WrapTextAround;
         // These casts truncate toward zero, whereas other lengths in this class are rounded.
@@ -566,7 +566,7 @@ internal static class DocTableRowConverter
         descriptor.c_Z43 = positioning.VertRelationTo;
     }
 
-    internal static void ExportPositioning(c_E7A descriptor, TablePositioning positioning)
+    internal static void ExportPositioning(TableRowProperties descriptor, TablePositioning positioning)
     {
         positioning.c_RR2.WrapTextAround = descriptor.c_R43;
         positioning.DistanceFromTop = descriptor.c_S43 / 20f;
@@ -584,7 +584,7 @@ internal static class DocTableRowConverter
 
     #region ** Export method's
 
-    public static void Export(c_E7A descriptor, TableRow row, bool option)
+    public static void Export(TableRowProperties descriptor, TableRow row, bool option)
     {
         for (int count = 0; count < descriptor.c_M33; count++)
         {
@@ -602,7 +602,7 @@ internal static class DocTableRowConverter
             CellFormat format = cell.CellFormat;
             BorderCollection borders = format.Borders;
 
-            c_D7A descr = descriptor[count];
+            CellDescriptor descr = descriptor[count];
 
             if (descriptor.c_WS2[count].c_AAL != System.Drawing.Color.Empty)
                 format.BackColor = descriptor.c_WS2[count].c_AAL;
@@ -613,7 +613,7 @@ internal static class DocTableRowConverter
             // copy borders.
             ExportCellBorders(descr, borders);
 
-            c_Z5A paddings = descriptor.c_YL2[count];
+            CellPaddings paddings = descriptor.c_YL2[count];
 
             if (paddings != null)
             {
@@ -666,7 +666,7 @@ internal static class DocTableRowConverter
         row.RowFormat.Bidi = descriptor.c_OF1;
     }
 
-    public static void Export(c_EYA descriptor, RowFormat format, TableRow row)
+    public static void Export(BorderSet descriptor, RowFormat format, TableRow row)
     {
         BorderCollection borders = format.Borders;
 
@@ -688,16 +688,16 @@ internal static class DocTableRowConverter
     /// </summary>
     /// <param name="descriptor">TAPX of the row.</param>
     /// <param name="row">Row.</param>
-    public static void ExportCellWidths(c_E7A descriptor, TableRow row)
+    public static void ExportCellWidths(TableRowProperties descriptor, TableRow row)
     {
         // TAPX contain table grid width with another widtn than cells.
         // So need to set cell width to TAPX grid.
         
         for (int i = 0; i < row.Cells.Count && i < descriptor.c_M33; i++)
-            row.Cells[i].Width = descriptor.c_ZCT(i) / 20f;
+            row.Cells[i].Width = descriptor.GetCellWidth(i) / 20f;
     }
 
-    public static void Import(c_E7A descriptor, TableRow row)
+    public static void Import(TableRowProperties descriptor, TableRow row)
     {
         for (int i = 0; i < row.Cells.Count; i++)
         {
@@ -705,7 +705,7 @@ internal static class DocTableRowConverter
             CellFormat format = cell.CellFormat;
             BorderCollection borders = format.Borders;
 
-            c_D7A descr = descriptor[i];
+            CellDescriptor descr = descriptor[i];
             // Cell shading takes precedence over row shading, which in turn takes precedence over
             // table shading. Cells without any of these keep the descriptor's existing shading.
             if (format.HasKey(4))
@@ -788,7 +788,7 @@ internal static class DocTableRowConverter
         descriptor.c_OF1 = row.RowFormat.Bidi;
     }
 
-    public static void Import(c_EYA descriptor, RowFormat format)
+    public static void Import(BorderSet descriptor, RowFormat format)
     {
         BorderCollection border = format.Borders;
 

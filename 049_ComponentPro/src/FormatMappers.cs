@@ -7,32 +7,32 @@ using ComponentPro.Word;
 
 internal static class c_ZZA
 {
-    internal static void c_TFX(c_H5A source, ParagraphFormat format)
+    internal static void c_TFX(ParagraphFormatCache source, ParagraphFormat format)
     {
         ParagraphFormatMapper.ReadParagraphFormat(source, format);
     }
 
-    internal static void c_QTW(c_H5A target, ParagraphFormat format, Paragraph paragraph)
+    internal static void c_QTW(ParagraphFormatCache target, ParagraphFormat format, Paragraph paragraph)
     {
         ParagraphFormatMapper.WriteFormat(target, format, paragraph);
     }
 
-    internal static void c_QTW(c_H5A target, TableRow row)
+    internal static void c_QTW(ParagraphFormatCache target, TableRow row)
     {
         ParagraphFormatMapper.WriteFormat(target, row);
     }
 
-    internal static void c_N42(c_C4A source, Border border)
+    internal static void c_N42(BorderRecord source, Border border)
     {
         ParagraphFormatMapper.ReadBorder(source, border);
     }
 
-    internal static void c_JS2(int key, object value, c_H5A target, ParagraphFormat format)
+    internal static void c_JS2(int key, object value, ParagraphFormatCache target, ParagraphFormat format)
     {
         ParagraphFormatMapper.SetProperty(key, value, target, format);
     }
 
-    internal static void c_T92(c_F7A source, TabCollection tabs)
+    internal static void c_T92(TabStopChanges source, TabCollection tabs)
     {
         ParagraphFormatMapper.ReadTabs(source, tabs);
     }
@@ -58,22 +58,22 @@ internal static class c_YZA
 
 internal static class c_D0A
 {
-    internal static void c_TFX(int listIndex, int levelNumber, ListFormat listFormat, c_HCB source)
+    internal static void c_TFX(int listIndex, int levelNumber, ListFormat listFormat, Word97ReaderBase source)
     {
         ListFormatConverter.ToListFormat(listIndex, levelNumber, listFormat, source);
     }
 
-    internal static void c_TFX(ListFormat listFormat, c_HCB source)
+    internal static void c_TFX(ListFormat listFormat, Word97ReaderBase source)
     {
         ListFormatConverter.ToListFormat(listFormat, source);
     }
 
-    internal static void c_QTW(ListStyle style, c_X4A listData, c_LCB writer)
+    internal static void c_QTW(ListStyle style, ListDefinitionRecord listData, StyleSheet writer)
     {
         ListFormatConverter.FromListStyle(style, listData, writer);
     }
 
-    internal static void c_H83(c_MZA overrideStyle, c_Y4A overrideData, c_LCB writer)
+    internal static void c_H83(c_MZA overrideStyle, ListOverrideRecord overrideData, StyleSheet writer)
     {
         ListFormatConverter.FromOverrideStyle(overrideStyle, overrideData, writer);
     }

@@ -8,9 +8,9 @@ using System;
 /// references reuse one model style.
 /// </summary>
 internal class ListFormatConverter {
-        public static void ToListFormat(ComponentPro.Word.ListFormat listFormat, c_HCB source) {
-        int istd = source.c_H5A.c_R8W;
-        int listLID = source.c_H5A.c_THX;
+        public static void ToListFormat(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source) {
+        int istd = source.c_H5A.ListOverrideIndex;
+        int listLID = source.c_H5A.ListLevel;
         ToListFormat(istd, listLID, listFormat, source);
     }
     /// <summary>
@@ -20,7 +20,7 @@ internal class ListFormatConverter {
     /// <param name="levelNumber"></param>
     /// <param name="listFormat"></param>
     /// <param name="source"></param>
-    public static void ToListFormat(int listIndex, int levelNumber, ComponentPro.Word.ListFormat listFormat, c_HCB source) {
+    public static void ToListFormat(int listIndex, int levelNumber, ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source) {
             // Index 0 means the paragraph carries no list. The flag is set and no style is
             // applied.
             if (listIndex == 0) {
@@ -33,8 +33,8 @@ internal class ListFormatConverter {
                 return;
             }
             int lsfLvc = lst.c_A5A[listIndex - 1].c_E63;
-            c_X4A styl = lst.c_B5A.c_F63(lsfLvc);
-            c_Y4A lsfInstance=lst.c_A5A[listIndex - 1];
+            ListDefinitionRecord styl = lst.c_B5A.FindDefinition(lsfLvc);
+            ListOverrideRecord lsfInstance=lst.c_A5A[listIndex - 1];
             if (lsfInstance.c_H63.Count > 0) {
                 listFormat.c_U9X = GetOverrideStyleName(listIndex, source, lsfInstance, listFormat);
             }
@@ -50,12 +50,12 @@ internal class ListFormatConverter {
     /// <param name="style"></param>
     /// <param name="listData"></param>
     /// <param name="writer"></param>
-    public static void FromListStyle(ComponentPro.Word.ListStyle style, c_X4A listData, c_LCB writer) {
+    public static void FromListStyle(ComponentPro.Word.ListStyle style, ListDefinitionRecord listData, StyleSheet writer) {
         int num = 0;
         int num2 = style.Levels.Count;
         while (num < num2) {
             ComponentPro.Word.ListLevel level = style.Levels[num];
-            c_C5A item = new c_C5A();
+            ListLevelRecord item = new ListLevelRecord();
             FromListLevel(level, item, writer, num);
             listData.c_H63.Add(item);
             num++;
@@ -66,7 +66,7 @@ internal class ListFormatConverter {
     /// <param name="listId">istd </param>
     /// <param name="listData">LS structure</param>
     /// <param name="levelNumber">specifies the Level </param>
-    private static void ApplyListStyle(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, c_X4A listData, int levelNumber) {
+    private static void ApplyListStyle(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source, int listId, ListDefinitionRecord listData, int levelNumber) {
         // A level greater than the level count falls back to 0. A level exactly equal to the count
         // fails the next check, so no style is applied.
         if (levelNumber > listData.c_H63.Count) {
@@ -87,33 +87,33 @@ internal class ListFormatConverter {
     /// </summary>
     /// <param name="listFormat"></param>
     /// <param name="source"></param>
-    private static void ApplyListOverride(ComponentPro.Word.ListFormat listFormat, c_HCB  source) {
+    private static void ApplyListOverride(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase  source) {
         int ls = source.c_H5A.c_T63;
         // 32767 and values of 0 or less mean there is no override index to resolve.
         if (ls != 32767 && ls>0 && ls <= source.c_KNA.c_A5A.Count) {
             c_KNA lst = source.c_KNA;
             int lsfLvc = lst.c_A5A[ls - 1].c_E63;
-            c_X4A wLS = (c_X4A)lst.c_B5A.c_F63(lsfLvc);
-            c_Y4A lsf=lst.c_A5A[ls-1];
+            ListDefinitionRecord wLS = (ListDefinitionRecord)lst.c_B5A.FindDefinition(lsfLvc);
+            ListOverrideRecord lsf=lst.c_A5A[ls-1];
             if (lsf.c_H63.Count > 0) {
                 listFormat.c_AJ2 = GetOverrideStyleName(ls, source, lsf, listFormat);
             }
-            listFormat.c_YH2 = GetListStyleName(listFormat, source, lsfLvc, wLS);
+            listFormat.CustomStyleName = GetListStyleName(listFormat, source, lsfLvc, wLS);
         }
         int level = source.c_H5A.c_V63;
         // 0xff means "no level given". The override level is left unchanged.
         if (level != 0xff) {
-            listFormat.c_ZH2 = level;
+            listFormat.ListLevelNumber = level;
         }
     }
     /// <param name="listFormat"></param>
     /// <param name="source"></param>
     /// <param name="listId">istd</param>
     /// <param name="listData">LSTStyle</param>
-    private static string GetListStyleName(ComponentPro.Word.ListFormat listFormat, c_HCB source, int listId, c_X4A listData) {
+    private static string GetListStyleName(ComponentPro.Word.ListFormat listFormat, Word97ReaderBase source, int listId, ListDefinitionRecord listData) {
         // Each list id is converted only once. Later paragraphs get the cached name, and only the
         // first one turns on RestartNumbering.
-        if (!c_QWA.c_XBG.c_TSW.ContainsKey(listId)) {
+        if (!DocListStyles.c_XBG.c_TSW.ContainsKey(listId)) {
             bool bulleted = IsBulleted(listData.c_H63);
             ComponentPro.Word.ListType lstType = bulleted ? ComponentPro.Word.ListType.Bulleted : ComponentPro.Word.ListType.Numbered;
             ComponentPro.Word.ListStyle lstStyle = ComponentPro.Word.ListStyle.CreateEmptyListStyle(listFormat.Document, lstType, listData.c_Z63);
@@ -123,7 +123,7 @@ internal class ListFormatConverter {
             listFormat.RestartNumbering = true;
             // The name is cached before the style is added to the document. If the add throws, a
             // cache entry is left that RemoveMissingListStyle later discards.
-            c_QWA.c_XBG.c_TSW.Add(listId, lstStyle.Name);
+            DocListStyles.c_XBG.c_TSW.Add(listId, lstStyle.Name);
             listFormat.Document.ListStyles.Add(lstStyle);
             lstStyle.c_U8W = listData.c_B73;
             if (listData.c_Z63) {
@@ -131,38 +131,38 @@ internal class ListFormatConverter {
             }
             return lstStyle.Name;
         }
-        return c_QWA.c_XBG.c_TSW[listId];
+        return DocListStyles.c_XBG.c_TSW[listId];
     }
-    private static void CopyLevels(c_D5A levels, ComponentPro.Word.ListLevelCollection targetLevels, c_HCB  source) {
+    private static void CopyLevels(ListLevelRecordList levels, ComponentPro.Word.ListLevelCollection targetLevels, Word97ReaderBase  source) {
         int num = 0;
         int num2 = levels.Count;
         while (num < num2) {
-            c_C5A level = levels[num];
+            ListLevelRecord level = levels[num];
             ToListLevel(level, targetLevels[num], source, num);
             num++;
         }
     }
-    private static void ToListLevel(c_C5A levelData, ComponentPro.Word. ListLevel level,c_HCB source,int levelNumber) {
+    private static void ToListLevel(ListLevelRecord levelData, ComponentPro.Word. ListLevel level,Word97ReaderBase source,int levelNumber) {
         level.PatternType = levelData.c_F73;
-        level.UsePrevLevelPattern = levelData.c_G73;
+        level.UsePrevLevelPattern = levelData.UsePrevious;
         level.StartAt = levelData.c_DV2;
-        level.NumberAlignment = levelData.c_Y11;
-        level.FollowCharacter = levelData.c_H73;
-        level.IsLegalStyleNumbering = levelData.c_J73;
-        level.NoRestartByHigher = levelData.c_K73;
-        level.c_M73 = levelData.c_L73;
-            level.c_LQ1 = levelData.c_N73;
-        level.c_NQ1 = levelData.c_O73;
+        level.NumberAlignment = levelData.Alignment;
+        level.FollowCharacter = levelData.FollowCharacter;
+        level.IsLegalStyleNumbering = levelData.IsLegal;
+        level.NoRestartByHigher = levelData.NoRestart;
+        level.c_M73 = levelData.IndentSaved;
+            level.c_LQ1 = levelData.SavedIndent;
+        level.c_NQ1 = levelData.IsTentative;
         if (level.PatternType == ComponentPro.Word.ListNumberType.Bullet)
             {
-                level.BulletCharacter = levelData.c_P73;
+                level.BulletCharacter = levelData.NumberText;
             }
         else {
             // In the number text, the placeholder for level n is the character with code n.
             // Splitting on it, and on a backslash, divides the text into prefix and suffix. For
             // example, "(" + char 0 + ")" gives the prefix "(" and the suffix ")".
             char[] seps = { '\\', Convert.ToChar(levelNumber) };
-            string[] list = levelData.c_P73.Split(seps);
+            string[] list = levelData.NumberText.Split(seps);
             if (list.Length > 1) {
                 level.NumberPrefix = list[0];
             level.NumberSufix = list[1];
@@ -179,46 +179,46 @@ internal class ListFormatConverter {
             // may not have been set when the record was read.
             levelData.c_PW2.c_MTW = source.c_MTW;
         c_YZA.c_MEX(levelData.c_PW2, level.CharacterFormat);
-        c_ZZA.c_TFX(levelData.c_R73, level.ParagraphFormat);
+        c_ZZA.c_TFX(levelData.ParagraphProperties, level.ParagraphFormat);
         }
     /// <summary>
-    /// Convertes a ComponentPro.Word.ListLevel into c_C5A
+    /// Convertes a ComponentPro.Word.ListLevel into ListLevelRecord
     /// </summary>
     /// <param name="level"></param>
     /// <param name="levelData"></param>
     /// <param name="writer"></param>
     /// <param name="levelNumber"></param>
-    internal static void FromListLevel(ComponentPro.Word.ListLevel  level,c_C5A levelData,c_LCB  writer,int levelNumber){
+    internal static void FromListLevel(ComponentPro.Word.ListLevel  level,ListLevelRecord levelData,StyleSheet  writer,int levelNumber){
         levelData.c_F73 = level.PatternType;
-        levelData.c_G73 = level.UsePrevLevelPattern;
+        levelData.UsePrevious = level.UsePrevLevelPattern;
         levelData.c_DV2 = level.StartAt;
-        levelData.c_Y11 = level.NumberAlignment;
-        levelData.c_H73 = level.FollowCharacter;
-        levelData.c_J73 = level.IsLegalStyleNumbering;
-        levelData.c_K73 = level.NoRestartByHigher;
-        levelData.c_L73 = level.c_M73;
-        levelData.c_N73 = level.c_LQ1;
-            levelData.c_O73 = level.c_NQ1;
+        levelData.Alignment = level.NumberAlignment;
+        levelData.FollowCharacter = level.FollowCharacter;
+        levelData.IsLegal = level.IsLegalStyleNumbering;
+        levelData.NoRestart = level.NoRestartByHigher;
+        levelData.IndentSaved = level.c_M73;
+        levelData.SavedIndent = level.c_LQ1;
+            levelData.IsTentative = level.c_NQ1;
         if (level.PatternType != ComponentPro.Word.ListNumberType.Bullet) {
             // This is the same placeholder the reader splits on: the character whose code is the
             // level number.
             char _chr = Convert.ToChar(levelNumber);
             if (level.NumberPrefix == null && level.NumberSufix == null) {
-                levelData.c_P73 = string.Empty;
+                levelData.NumberText = string.Empty;
             } else {
-                levelData.c_P73 = level.NumberPrefix;
+                levelData.NumberText = level.NumberPrefix;
                 if (!level.c_OAZ)
                 {
-                        levelData.c_P73 += _chr.ToString() + level.NumberSufix;
+                        levelData.NumberText += _chr.ToString() + level.NumberSufix;
                 }
             }
                 // Placeholder positions are computed from the final number text. For bullets this
                 // array is never filled.
-                FillLevelNumberPositions(levelData.c_P73, ref levelData.c_T73);
+                FillLevelNumberPositions(levelData.NumberText, ref levelData.LevelNumberPositions);
         }
         else
         {
-            levelData.c_P73 = level.BulletCharacter;
+            levelData.NumberText = level.BulletCharacter;
         }
         if (levelData.c_PW2 == null) {
             levelData.c_PW2 = new c_G4A(writer);
@@ -227,14 +227,14 @@ internal class ListFormatConverter {
         if (level.CharacterFormat.HasKey(2)) {
             // A font set on the level is stored as a font index, and both font index fields take
             // the same value.
-            ushort val16 = (ushort)levelData.c_PW2.c_MTW.c_J1W(level.CharacterFormat.FontName);
+            ushort val16 = (ushort)levelData.c_PW2.c_MTW.GetFontIndex(level.CharacterFormat.FontName);
             levelData.c_PW2.c_U73 = val16;
             levelData.c_PW2.c_V73 = val16;
         }
-        if (levelData.c_R73 == null) {
-            levelData.c_R73 = new c_H5A();
+        if (levelData.ParagraphProperties == null) {
+            levelData.ParagraphProperties = new ParagraphFormatCache();
         }
-        c_ZZA.c_QTW(levelData.c_R73, level.ParagraphFormat, null);
+        c_ZZA.c_QTW(levelData.ParagraphProperties, level.ParagraphFormat, null);
     }
 
     /// <summary>
@@ -261,12 +261,12 @@ internal class ListFormatConverter {
         }
     }
     /// <param name="levels"></param>
-    private static bool IsBulleted(c_D5A levels)
+    private static bool IsBulleted(ListLevelRecordList levels)
         {
             // A list counts as bulleted only if every level is a bullet. An empty level list also
             // counts as bulleted.
             bool flag = true;
-        foreach (c_C5A level in levels) {
+        foreach (ListLevelRecord level in levels) {
                 if (level.c_F73 != ComponentPro.Word.ListNumberType.Bullet) {
                     flag = false;
                     break;
@@ -277,44 +277,44 @@ internal class ListFormatConverter {
     /// <param name="listId">istd</param>
     /// <param name="listFormat"></param>
     private static void RemoveMissingListStyle(int listId, ComponentPro.Word.ListFormat listFormat) {
-        if (c_QWA.c_XBG.c_TSW.ContainsKey(listId)) {
-            string lstStyleName = c_QWA.c_XBG.c_TSW[(int)listId];
+        if (DocListStyles.c_XBG.c_TSW.ContainsKey(listId)) {
+            string lstStyleName = DocListStyles.c_XBG.c_TSW[(int)listId];
             ComponentPro.Word.ListStyle lstStyle = listFormat.Document.ListStyles.FindByName(lstStyleName);
             if (lstStyle == null) {
-                c_QWA.c_XBG.c_TSW.Remove(listId);
+                DocListStyles.c_XBG.c_TSW.Remove(listId);
             }
         }
     }
     private static bool HasNoListSprm(c_MBB source) {
         bool flag = false;
-        c_Y5A data = source.c_H5A.c_CUW[0x460B];
+        c_Y5A data = source.c_H5A.PropertySprms[0x460B];
         if (data == null) {
             flag = true;
         }
         return flag;
     }
 
-    private static string GetOverrideStyleName(int overrideIndex,c_HCB source,c_Y4A overrideData,ComponentPro. Word.ListFormat listFormat) {
+    private static string GetOverrideStyleName(int overrideIndex,Word97ReaderBase source,ListOverrideRecord overrideData,ComponentPro. Word.ListFormat listFormat) {
         // The override cache key is 0-based, one less than the 1-based override index.
-        if (!c_QWA.c_XBG.c_B9W.ContainsKey(overrideIndex - 1)) {
+        if (!DocListStyles.c_XBG.c_B9W.ContainsKey(overrideIndex - 1)) {
             c_MZA lf0Style = new c_MZA(listFormat.Document);
             ToOverrideStyle(overrideData, lf0Style, source, listFormat.Document);
             lf0Style.Name = "LfoStyle_" + Guid.NewGuid().ToString();
-            listFormat.Document.c_CAY.c_JEC(lf0Style);
-            c_QWA.c_XBG.c_B9W.Add(overrideIndex - 1, lf0Style.Name);
+            listFormat.Document.ListOverrides.c_JEC(lf0Style);
+            DocListStyles.c_XBG.c_B9W.Add(overrideIndex - 1, lf0Style.Name);
             return lf0Style.Name;
         }
-        return c_QWA.c_XBG.c_B9W[overrideIndex - 1];
+        return DocListStyles.c_XBG.c_B9W[overrideIndex - 1];
     }
 
-    internal static void ToOverrideStyle(c_Y4A overrideData,c_MZA overrideStyle,c_HCB source,ComponentPro. Word.WordDocument document) {
+    internal static void ToOverrideStyle(ListOverrideRecord overrideData,c_MZA overrideStyle,Word97ReaderBase source,ComponentPro. Word.WordDocument document) {
             overrideStyle.c_TU2 = overrideData.c_TU2;
             overrideStyle.c_UU2 = overrideData.c_UU2;
             for (int ilvl = 0; ilvl < overrideData.c_H63.Count; ilvl++) {
-                c_Z4A lsfDataRecord = overrideData.c_H63[ilvl] as c_Z4A;
+                ListOverrideLevelRecord lsfDataRecord = overrideData.c_H63[ilvl] as ListOverrideLevelRecord;
                 ComponentPro.Word.OverrideLevelFormat  OverRideLevel = new ComponentPro.Word.OverrideLevelFormat(document);
-            OverRideLevel.c_KAY = lsfDataRecord.c_FV2;
-                OverRideLevel.c_JAY = lsfDataRecord.c_EV2;
+            OverRideLevel.IsOverrideLevel = lsfDataRecord.c_FV2;
+                OverRideLevel.IsStart = lsfDataRecord.c_EV2;
                 OverRideLevel.c_HAY = lsfDataRecord.c_DV2;
                 OverRideLevel.c_HV2 = lsfDataRecord.c_HV2;
                 OverRideLevel.c_JV2 = lsfDataRecord.c_JV2;
@@ -322,27 +322,27 @@ internal class ListFormatConverter {
             // A level's full list-level data is converted only when the record has it and the
             // c_FV2 flag is set.
             if (lsfDataRecord.c_G83 != null && lsfDataRecord.c_FV2) {
-                ToListLevel(lsfDataRecord.c_G83,OverRideLevel.c_LAY, source, ilvl);
+                ToListLevel(lsfDataRecord.c_G83,OverRideLevel.OverridedFormat, source, ilvl);
                 }
-                overrideStyle.c_FAY.c_JEC(OverRideLevel);
+                overrideStyle.OverrideLevels.c_JEC(OverRideLevel);
             }
         }
-    internal static void FromOverrideStyle(c_MZA overrideStyle,c_Y4A overrideData,c_LCB  writer) {
+    internal static void FromOverrideStyle(c_MZA overrideStyle,ListOverrideRecord overrideData,StyleSheet  writer) {
             overrideData.c_TU2 = overrideStyle.c_TU2;
             overrideData.c_UU2 = overrideStyle.c_UU2;
-            for (int ilvl = 0; ilvl < overrideStyle.c_FAY.Count; ilvl++) {
-                ComponentPro.Word.OverrideLevelFormat OverRideLevel =overrideStyle.c_FAY[ilvl];
+            for (int ilvl = 0; ilvl < overrideStyle.OverrideLevels.Count; ilvl++) {
+                ComponentPro.Word.OverrideLevelFormat OverRideLevel =overrideStyle.OverrideLevels[ilvl];
                 // The new record is built with the flag that says whether it carries level data,
                 // and the flag is then stored again in c_FV2.
-                c_Z4A lsfDataRecord = new c_Z4A(OverRideLevel.c_KAY);
-                lsfDataRecord.c_FV2 = OverRideLevel.c_KAY;
-                lsfDataRecord.c_EV2 = OverRideLevel.c_JAY;
+                ListOverrideLevelRecord lsfDataRecord = new ListOverrideLevelRecord(OverRideLevel.IsOverrideLevel);
+                lsfDataRecord.c_FV2 = OverRideLevel.IsOverrideLevel;
+                lsfDataRecord.c_EV2 = OverRideLevel.IsStart;
                 lsfDataRecord.c_DV2 = OverRideLevel.c_HAY;
                 lsfDataRecord.c_HV2 = OverRideLevel.c_HV2;
                 lsfDataRecord.c_JV2 = OverRideLevel.c_JV2;
                 lsfDataRecord.c_KV2 = OverRideLevel.c_KV2;
-            if (OverRideLevel.c_LAY != null && OverRideLevel.c_KAY) {
-                FromListLevel(OverRideLevel.c_LAY, lsfDataRecord.c_G83,writer,ilvl);
+            if (OverRideLevel.OverridedFormat != null && OverRideLevel.IsOverrideLevel) {
+                FromListLevel(OverRideLevel.OverridedFormat, lsfDataRecord.c_G83,writer,ilvl);
                 }
                 overrideData.c_H63.Add(lsfDataRecord);
             }

@@ -6,7 +6,7 @@ using ComponentPro.Word;
 /// </summary>
 class ParagraphFormatMapper
 {
-	internal static void ReadBorder(c_C4A source, ComponentPro.Word.Border border)
+	internal static void ReadBorder(BorderRecord source, ComponentPro.Word.Border border)
 	{
 		border.BorderType = (ComponentPro.Word.BorderStyle)(source.c_RYA);
 		border.Color = source.c_GZ3;
@@ -16,13 +16,13 @@ class ParagraphFormatMapper
 		border.Shadow = source.c_PF1;
 	}
 	
-	internal static void WriteBorder(c_C4A target, ComponentPro.Word.Border border)
+	internal static void WriteBorder(BorderRecord target, ComponentPro.Word.Border border)
 	{
 		// When c_LVX is set, every field is reset to zero or Empty. This stops values left from an
 		// earlier border written into the same target from leaking through.
 		if (!border.c_LVX)
 		{
-			target.c_JZ3 = (byte)(c_KDB.c_EZ3(border.Color));
+			target.c_JZ3 = (byte)(DocColors.GetNearestColorIndex(border.Color));
 			target.c_GZ3 = border.Color;
 			target.c_RYA = (byte)((int)border.BorderType);
 			// The byte casts cap the range. A width of 12.75 points gives 255, and anything larger
@@ -42,16 +42,16 @@ class ParagraphFormatMapper
 		}
 	}
 	
-	internal static void ReadTabs(c_F7A source, ComponentPro.Word.TabCollection tabs)
+	internal static void ReadTabs(TabStopChanges source, ComponentPro.Word.TabCollection tabs)
 	{
 		for (int i = 0; i < source.c_LZ3; i++)
 		{
-			c_C7A descriptor = source.c_KZ3[i];
+			TabStopDescriptor descriptor = source.c_KZ3[i];
 			if (descriptor == null)
 			{
 				// A tab stop with no descriptor is given a default one built from 0, so each
 				// position still yields a tab.
-				descriptor = new c_C7A((byte)0);
+				descriptor = new TabStopDescriptor((byte)0);
 			}
 			ComponentPro.Word.Tab tab = tabs.AddTab();
 			tab.Position = source.c_MZ3[i] / 20f;
@@ -84,91 +84,91 @@ class ParagraphFormatMapper
 	/// </remarks>
 	/// <param name="format">The document paragraph format to which the attributes are set.</param>
 	/// <param name="source">The wplib paragraph format to get the attribute values from.</param>
-	public static void ReadParagraphFormat(c_H5A source, ComponentPro.Word.ParagraphFormat format)
+	public static void ReadParagraphFormat(ParagraphFormatCache source, ComponentPro.Word.ParagraphFormat format)
 	{
-		format.c_CUW = source.c_CUW;
+		format.PropertySprms = source.PropertySprms;
 	}
 	
-	public static void WriteFormat(c_H5A target, ComponentPro.Word.ParagraphFormat format, ComponentPro.Word.Paragraph paragraph)
+	public static void WriteFormat(ParagraphFormatCache target, ComponentPro.Word.ParagraphFormat format, ComponentPro.Word.Paragraph paragraph)
 	{
-		if (format.c_CUW == null)
+		if (format.PropertySprms == null)
 		{
-			format.c_CUW = new c_W5A();
+			format.PropertySprms = new SprmList();
 		}
 		c_Y5A attribute = null;
 		// Code 25703 is handled before the attributes are copied, so it is never copied into the
 		// target.
-		format.c_CUW.c_K4W(25703);
-		for (int i = 0, loopTo = format.c_CUW.Count; i < loopTo; i++)
+		format.PropertySprms.c_K4W(25703);
+		for (int i = 0, loopTo = format.PropertySprms.Count; i < loopTo; i++)
 		{
-			attribute = format.c_CUW.c_VTY(i);
-			if (!(target.c_QZ3(attribute.c_WTY)))
+			attribute = format.PropertySprms.c_VTY(i);
+			if (!(target.c_QZ3(attribute.OpcodeValue)))
 			{
-				target.c_CUW.c_XTY.Add(attribute);
+				target.PropertySprms.c_XTY.Add(attribute);
 			}
 		}
 
-		// When c_RZ3 is set and a paragraph is given, the value for c_QF0 is looked up in order of
-		// priority. The order is this format's c_NF0, then the paragraph's own format, then its
+		// When IsInList is set and a paragraph is given, the value for Alignment is looked up in order of
+		// priority. The order is this format's PropertyCache, then the paragraph's own format, then its
 		// c_JZX's format. Within each level 9219 is checked before 9313, and the format's own
 		// c_LK2 is the final fallback.
-		if (target.c_RZ3 && paragraph != null)
+		if (target.IsInList && paragraph != null)
 		{
-			if (!(format.Bidi) && !(target.c_CUW.c_OF0(9313)))
+			if (!(format.Bidi) && !(target.PropertySprms.c_OF0(9313)))
 			{
-				if (format.c_NF0.c_CUW.c_OF0(9219))
+				if (format.PropertyCache.PropertySprms.c_OF0(9219))
 				{
-					target.c_QF0 = format.c_NF0.c_LK2;
+					target.Alignment = format.PropertyCache.c_LK2;
 				}
-				else if (format.c_NF0.c_CUW.c_OF0(9313))
+				else if (format.PropertyCache.PropertySprms.c_OF0(9313))
 				{
-					target.c_QF0 = format.c_NF0.c_QF0;
+					target.Alignment = format.PropertyCache.Alignment;
 				}
-				else if (paragraph.ParagraphFormat.c_CUW.c_OF0(9219))
+				else if (paragraph.ParagraphFormat.PropertySprms.c_OF0(9219))
 				{
-					target.c_QF0 = paragraph.ParagraphFormat.c_NF0.c_LK2;
+					target.Alignment = paragraph.ParagraphFormat.PropertyCache.c_LK2;
 				}
-				else if (paragraph.ParagraphFormat.c_CUW.c_OF0(9313))
+				else if (paragraph.ParagraphFormat.PropertySprms.c_OF0(9313))
 				{
-					target.c_QF0 = paragraph.ParagraphFormat.c_NF0.c_QF0;
+					target.Alignment = paragraph.ParagraphFormat.PropertyCache.Alignment;
 				}
-				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.c_CUW.c_OF0(9219))
+				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.PropertySprms.c_OF0(9219))
 				{
-					target.c_QF0 = paragraph.c_JZX.ParagraphFormat.c_NF0.c_LK2;
+					target.Alignment = paragraph.c_JZX.ParagraphFormat.PropertyCache.c_LK2;
 				}
-				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.c_CUW.c_OF0(9313))
+				else if (paragraph.c_JZX != null && paragraph.c_JZX.ParagraphFormat.PropertySprms.c_OF0(9313))
 				{
-					target.c_QF0 = paragraph.c_JZX.ParagraphFormat.c_NF0.c_QF0;
+					target.Alignment = paragraph.c_JZX.ParagraphFormat.PropertyCache.Alignment;
 				}
 				else
 				{
-					target.c_QF0 = format.c_NF0.c_LK2;
+					target.Alignment = format.PropertyCache.c_LK2;
 				}
 			}
 
 		}
-		else if (!(format.Bidi) && !(target.c_CUW.c_OF0(9313))) 
+		else if (!(format.Bidi) && !(target.PropertySprms.c_OF0(9313))) 
 		{
-			target.c_QF0 = format.c_NF0.c_LK2;
+			target.Alignment = format.PropertyCache.c_LK2;
 		}
 		
 		// Once both 9219 and 9313 are present on a non-Bidi row in this case, 9313 is dropped.
-		if (!(format.Bidi) && target.c_RZ3 && paragraph != null && target.c_CUW.c_OF0(9219) && target.c_CUW.c_OF0(9313))
+		if (!(format.Bidi) && target.IsInList && paragraph != null && target.PropertySprms.c_OF0(9219) && target.PropertySprms.c_OF0(9313))
 		{
-			target.c_CUW.c_K4W(9313);
+			target.PropertySprms.c_K4W(9313);
 		}
 		
-		if (target.c_CUW.c_OF0(9281) && !(target.c_CUW.c_S3W(9219)) && target.c_CUW[9281].c_O72)
+		if (target.PropertySprms.c_OF0(9281) && !(target.PropertySprms.c_S3W(9219)) && target.PropertySprms[9281].ToggleValue)
 		{
 			switch (format.HorizontalAlignment)
 			{
 				case ComponentPro.Word.HorizontalAlignment.Center:
 					break;
 				case ComponentPro.Word.HorizontalAlignment.Left:
-					target.c_LK2 = c_Q7A.C;
+					target.c_LK2 = JustificationCode.C;
 					break;
 				case ComponentPro.Word.HorizontalAlignment.Right:
-					target.c_LK2 = c_Q7A.A;
+					target.c_LK2 = JustificationCode.A;
 					break;
 				default:
 					// Any other alignment returns from the method early. Centre keeps its existing
@@ -178,18 +178,18 @@ class ParagraphFormatMapper
 		}
 	}
 	
-	public static void WriteFormat(c_H5A target, ComponentPro.Word.TableRow row)
+	public static void WriteFormat(ParagraphFormatCache target, ComponentPro.Word.TableRow row)
 	{
 		// Raw row data is parsed only when it holds 1 to 399 bytes. Anything else is ignored, and
 		// only the explicit row properties below apply.
 		if (row.c_AM2 != null && row.c_AM2.Length < 400 && row.c_AM2.Length > 0)
 		{
-			c_W5A attributes = new c_W5A(row.c_AM2, 0);
+			SprmList attributes = new SprmList(row.c_AM2, 0);
 			for (int i = 0, loopTo = attributes.Count; i < loopTo; i++)
 			{
-				if (!(target.c_QZ3(attributes[i].c_WTY)))
+				if (!(target.c_QZ3(attributes[i].OpcodeValue)))
 				{
-					target.c_CUW.c_XTY.Add(attributes[i]);
+					target.PropertySprms.c_XTY.Add(attributes[i]);
 				}
 			}
 		}
@@ -203,18 +203,18 @@ class ParagraphFormatMapper
 		}
 		if ((int)(row.RowFormat.HorizontalAlignment) != 0 )
 		{
-			target.c_UZ3 = (c_Q7A)(row.RowFormat.HorizontalAlignment);
+			target.c_UZ3 = (JustificationCode)(row.RowFormat.HorizontalAlignment);
 		}
 		if (!(row.RowFormat.IsBreakAcrossPages)) 
 		{
 			target.c_VZ3  = true;
 			target.c_WZ3 = true;
 		}
-		// The value is written when c_EXX is non-zero, or when LeftIndent is 0 (in which case the
+		// The value is written when WidthBefore is non-zero, or when LeftIndent is 0 (in which case the
 		// zero is written too).
-		if (row.RowFormat.c_EXX != 0f || row.RowFormat.LeftIndent == 0)
+		if (row.RowFormat.WidthBefore != 0f || row.RowFormat.LeftIndent == 0)
 		{
-			target.c_XZ3 = (short)(row.RowFormat.c_EXX * 20f);
+			target.c_XZ3 = (short)(row.RowFormat.WidthBefore * 20f);
 		}
 
 	}
@@ -222,10 +222,10 @@ class ParagraphFormatMapper
 	/// <remarks>
 	///   Paragraph format property mapping between Wplib and Doc model.
 	/// </remarks>
-	internal static void SetProperty(int propertyId, object value, c_H5A target, ComponentPro.Word.ParagraphFormat format)
+	internal static void SetProperty(int propertyId, object value, ParagraphFormatCache target, ComponentPro.Word.ParagraphFormat format)
 	{
-		c_W4A spacing;
-		c_W4A ruleSpacing;
+		LineSpacingDescriptor spacing;
+		LineSpacingDescriptor ruleSpacing;
 		switch (propertyId)
 		{
 			case 0:
@@ -236,87 +236,87 @@ class ParagraphFormatMapper
 					// alignment fields are always kept equal.
 					if ((int)(ComponentPro.Word.HorizontalAlignment)value == 0)
 					{
-						target.c_LK2 = c_Q7A.C;
-						target.c_QF0 = c_Q7A.C;
+						target.c_LK2 = JustificationCode.C;
+						target.Alignment = JustificationCode.C;
 					}
 					else if ((ComponentPro.Word.HorizontalAlignment)value == ComponentPro.Word.HorizontalAlignment.Right)
 					{
-						target.c_LK2 = c_Q7A.A;
-						target.c_QF0 = c_Q7A.A;
+						target.c_LK2 = JustificationCode.A;
+						target.Alignment = JustificationCode.A;
 					}
 					else
 					{
-						target.c_LK2 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
-						target.c_QF0 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
+						target.c_LK2 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
+						target.Alignment = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
 					}
 				}
 				else
 				{
-					target.c_LK2 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
-					target.c_QF0 = (c_Q7A)((ComponentPro.Word.HorizontalAlignment)value);
+					target.c_LK2 = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
+					target.Alignment = (JustificationCode)((ComponentPro.Word.HorizontalAlignment)value);
 				}
 				break;
 			case 6:
 				
-				target.c_S82 = ((bool) value);
+				target.KeepLinesTogether = ((bool) value);
 				break;
 			case 10:
 				
-				target.c_T82 = ((bool) value);
+				target.KeepWithNext = ((bool) value);
 				break;
 			case 12:
 				
-				target.c_U82 = ((bool) value);
+				target.PageBreakBefore = ((bool) value);
 				break;
 			case 11:
 				
-				target.c_V82 = ((bool) value);
+				target.WidowControl = ((bool) value);
 				break;
 			case 2: 
 				// Each indent is written into two fields with the same value in twentieths. Ids 68
 				// to 70 set only the second field.
-				target.c_Z82 = (short)(System.Math.Round((double)((float)value * 20f)));
-				target.c_A92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				target.LeftIndent80 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.LeftIndent = (short)(System.Math.Round((double)( ((float)value * 20f))));
 				break;
 			case 3: 
-				target.c_B92 = (short)(System.Math.Round((double)((float)value * 20f)));
-				target.c_C92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				target.RightIndent80 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.RightIndent = (short)(System.Math.Round((double)( ((float)value * 20f))));
 				break;
 			case 5:
-				target.c_D92 = (short)(System.Math.Round((double)((float)value * 20f)));
-				target.c_E92 = (short)(System.Math.Round((double)( ((float)value * 20f))));
+				target.FirstLineIndent80 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.FirstLineIndent = (short)(System.Math.Round((double)( ((float)value * 20f))));
 				break;
 			case 68:
-				target.c_A92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.LeftIndent = (short)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 69: 
-				target.c_C92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.RightIndent = (short)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 70:
-				target.c_E92 = (short)(System.Math.Round((double)((float)value * 20f)));
+				target.FirstLineIndent = (short)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 8:
-				target.c_F92 = (ushort)(System.Math.Round((double)((float)value * 20f)));
+				target.SpaceBefore = (ushort)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 9:
-				target.c_G92 = (ushort)(System.Math.Round((double)((float)value * 20f)));
+				target.SpaceAfter = (ushort)(System.Math.Round((double)((float)value * 20f)));
 				break;
 			case 52:
-				spacing = new c_W4A();
+				spacing = new LineSpacingDescriptor();
 				spacing.c_MK2 = (short)(System.Math.Round((double)((float)value * 20f)));
 				spacing.c_P92 = format.LineSpacingRule;
-				target.c_W4A = spacing;
+				target.LineSpacingDescriptor = spacing;
 				break;
 			case 56:
-				target.c_L92 = (byte)(value);
+				target.OutlineLevel = (byte)(value);
 				break;
 			case 53:
-				ruleSpacing = new c_W4A();
+				ruleSpacing = new LineSpacingDescriptor();
 				// Both the spacing value and the rule live in one object, so changing either one
 				// rebuilds it from the format's current value of the other.
 				ruleSpacing.c_MK2 = (short)(System.Math.Round((double)((float)format.LineSpacing * 20f)));
 				ruleSpacing.c_P92 = ((ComponentPro.Word.LineSpacingRule)value);
-				target.c_W4A = ruleSpacing;
+				target.LineSpacingDescriptor = ruleSpacing;
 				break;
 			case 30:
 				WriteTabs(value as ComponentPro.Word.TabCollection, target);
@@ -326,10 +326,10 @@ class ParagraphFormatMapper
 				break;
 			case 54:
 				// The flags are stored as a byte, 1 or 0.
-				target.c_W82 = (byte)(((bool) value)? 1 :0);
+				target.SpaceBeforeAuto = (byte)(((bool) value)? 1 :0);
 				break;
 			case 55: 
-				target.c_X82 = (byte)(((bool) value)? 1 :0);
+				target.SpaceAfterAuto = (byte)(((bool) value)? 1 :0);
 				break;
 			case 71:
 				target.c_YFY = ((bool) value);
@@ -344,7 +344,7 @@ class ParagraphFormatMapper
 				WriteBorders(value as ComponentPro.Word.BorderCollection, target);
 				break;
 			case 33:
-				var shading = new c_V5A();
+				var shading = new ShadingDescriptor();
 				shading.c_AAL = format.BackColor;
 				shading.c_WUN = format.c_WUN;
 				shading.c_LWR = format.c_AWX;
@@ -354,7 +354,7 @@ class ParagraphFormatMapper
 		}
 	}
 
-	private static void WriteTabs(ComponentPro.Word.TabCollection tabs, c_H5A target)
+	private static void WriteTabs(ComponentPro.Word.TabCollection tabs, ParagraphFormatCache target)
 	{
 		if (tabs.Count > 0)
 		{
@@ -371,7 +371,7 @@ class ParagraphFormatMapper
 				}
 			}
 			
-			c_F7A tabStops = new c_F7A((byte)tabCount);
+			TabStopChanges tabStops = new TabStopChanges((byte)tabCount);
 			// The (byte) cast applies to tabs.Count alone, so a count above 255 wraps before
 			// tabCount is subtracted.
 			short[] deletedPositions = new short[(byte)tabs.Count - tabCount];
@@ -388,7 +388,7 @@ class ParagraphFormatMapper
 				{
 					// Positions are rounded to twentieths. For example, 36 points becomes 720.
 					tabStops.c_MZ3[tabIndex] = (short)((System.Math.Round((double)((tab.Position) * 20f))));
-					tabStops.c_KZ3[tabIndex] = new c_C7A(tab.Justification, tab.TabLeader);
+					tabStops.c_KZ3[tabIndex] = new TabStopDescriptor(tab.Justification, tab.TabLeader);
 					tabIndex++;
 				}
 			}
@@ -397,16 +397,16 @@ class ParagraphFormatMapper
 			{
 				tabStops.c_NZ3 = deletedPositions;
 			}
-			target.c_F7A = tabStops;
+			target.TabStopChanges = tabStops;
 		}
 	}
 
-	private static void WriteBackColor(ComponentPro.Word.ParagraphFormat format, c_H5A target)
+	private static void WriteBackColor(ComponentPro.Word.ParagraphFormat format, ParagraphFormatCache target)
 	{
 		// When the colour is Empty, nothing is written and any existing shading is left as it is.
 		if (format.BackColor != System.Drawing.Color.Empty)
 		{
-			var shading = new c_V5A();
+			var shading = new ShadingDescriptor();
 			shading.c_AAL = format.BackColor;
 			shading.c_WUN = format.c_WUN;
 			shading.c_LWR = format.c_AWX;
@@ -415,12 +415,12 @@ class ParagraphFormatMapper
 		}
 	}
 
-	private static void WriteBorders(ComponentPro.Word.BorderCollection borders, c_H5A target)
+	private static void WriteBorders(ComponentPro.Word.BorderCollection borders, ParagraphFormatCache target)
 	{
 		// A single border object is reused across all sides and assigned to each one by reference,
 		// so every side ends up pointing at the same object. That object holds the values from the
 		// last WriteBorder call, Vertical.
-		c_C4A border = new c_C4A();
+		BorderRecord border = new BorderRecord();
 		WriteBorder(border, borders.Top);
 		target.c_NQH = border;
 		target.c_J03 = border;

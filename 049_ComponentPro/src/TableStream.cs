@@ -8,43 +8,43 @@ using System.Collections.Generic;
 	internal const string StreamName = "1Table";
 	private const string NotReadMessage = "You can not get \"table\" object without calling the Read() method!";
 	internal c_D8A officeArt;
-	private c_DDB fileInfo;
-	private c_S5A sections;
-	private c_N5A pieceTable;
-	private c_U4A fonts;
+	private Fib fileInfo;
+	private SectionTable sections;
+	private PieceTable pieceTable;
+	private SttbfFfn fonts;
 	private c_B4A bookmarkNames;
-	private c_Z3A bookmarkPositions;
-	private c_Y3A characterBins;
-	private c_Y3A paragraphBins;
+	private BookmarkPositionTable bookmarkPositions;
+	private BinTable characterBins;
+	private BinTable paragraphBins;
 	private c_KNA lists;
-	private c_K4A headers;
-	private c_Z6A[] styles;
+	private HeaderStoryTable headers;
+	private StyleDefinition[] styles;
 	private c_Z7A textBoxes;
-	private c_R7A endnotes;
+	private AnnotationTables endnotes;
 	private c_X9A footnotes;
 	private c_Y7A comments;
-	private c_R4A fields;
+	private FieldTables fields;
 	private byte[] documentOptions;
 	private byte[] extraBlock;
 	private byte[] trailingBlock;
-	private c_W5A propertyModifiers;
+	private SprmList propertyModifiers;
 	private int[] headerPositions;
 	private string defaultAsciiFont;
 	private string defaultEastAsianFont;
 	private string defaultOtherFont;
 	private string defaultComplexFont;
 	private c_KBB headerStories;
-	private c_A7A styleSheetInfo = new c_A7A((ushort)18);
+	private StyleSheetInformation styleSheetInfo = new StyleSheetInformation((ushort)18);
 	private List<uint> pieceOffsets = new List<uint>();
 	private List<Encoding> pieceEncodings = new List<Encoding>();
-	private c_O4A referenceData = new c_O4A();
+	private DocumentPropertiesRecord referenceData = new DocumentPropertiesRecord();
 	private List<int> sectionPositions = new List<int>();
 	private List<int> sectionPages = new List<int>();
 	private List<uint> paragraphBinOffsets = new List<uint>();
 	private List<int> paragraphBinPages = new List<int>();
 	private List<uint> characterBinOffsets = new List<uint>();
 	private List<int> characterBinPages = new List<int>();
-	internal TableStream(c_DDB fib) {
+	internal TableStream(Fib fib) {
 		fileInfo = fib;
 	}
 	internal c_Z7A TextBoxes {
@@ -55,10 +55,10 @@ using System.Collections.Generic;
 			return textBoxes;
 		}
 	}
-	internal c_R7A Endnotes {
+	internal AnnotationTables Endnotes {
 		get {
 			if(endnotes == null) {
-				endnotes = new c_R7A();
+				endnotes = new AnnotationTables();
 			}
 			return endnotes;
 		}
@@ -79,7 +79,7 @@ using System.Collections.Generic;
 			return comments;
 		}
 	}
-	internal c_S5A Sections {
+	internal SectionTable Sections {
 		get {
 			if(sections == null) {
 				throw new InvalidOperationException(NotReadMessage);
@@ -87,7 +87,7 @@ using System.Collections.Generic;
 			return sections;
 		}
 	}
-	internal c_U4A Fonts {
+	internal SttbfFfn Fonts {
 		get {
 			if(fonts == null) {
 				throw new InvalidOperationException(NotReadMessage);
@@ -97,31 +97,31 @@ using System.Collections.Generic;
 			fonts = value;
 		}
 	}
-	internal c_A7A StyleSheetInfo {
+	internal StyleSheetInformation StyleSheetInfo {
 		get {
 			return styleSheetInfo;
 		} set {
 			styleSheetInfo = value;
 		}
 	}
-	internal c_Z6A[] Styles {
+	internal StyleDefinition[] Styles {
 		get {
 			return styles;
 		} set {
 			styles = value;
 		}
 	}
-	internal c_K4A Headers {
+	internal HeaderStoryTable Headers {
 		get {
 			return headers;
 		}
 	}
-	internal c_Y3A CharacterBins {
+	internal BinTable CharacterBins {
 		get {
 			return characterBins;
 		}
 	}
-	internal c_Y3A ParagraphBins {
+	internal BinTable ParagraphBins {
 		get {
 			return paragraphBins;
 		}
@@ -146,15 +146,15 @@ using System.Collections.Generic;
 			return bookmarkNames;
 		}
 	}
-	internal c_Z3A BookmarkPositions {
+	internal BookmarkPositionTable BookmarkPositions {
 		get {
 			if(bookmarkPositions == null) {
-				bookmarkPositions = new c_Z3A();
+				bookmarkPositions = new BookmarkPositionTable();
 			}
 			return bookmarkPositions;
 		}
 	}
-	internal c_O4A ReferenceData {
+	internal DocumentPropertiesRecord ReferenceData {
 		get {
 			return referenceData;
 		} set {
@@ -191,10 +191,10 @@ using System.Collections.Generic;
 			officeArt = value;
 		}
 	}
-	internal c_R4A Fields {
+	internal FieldTables Fields {
 		get {
 			if(fields == null) {
-				fields = new c_R4A();
+				fields = new FieldTables();
 			}
 			return fields;
 		} set {
@@ -208,7 +208,7 @@ using System.Collections.Generic;
 			documentOptions = value;
 		}
 	}
-	internal c_DDB FileInfo {
+	internal Fib FileInfo {
 		get {
 			return fileInfo;
 		}
@@ -266,21 +266,21 @@ using System.Collections.Generic;
 		if(stream == null) {
 			throw new ArgumentNullException("stream");
 		}
-		c_DDB fib = fileInfo;
+		Fib fib = fileInfo;
 		stream.Position = fib.c_O95;
-		sections = new c_S5A(stream,fib.c_P95);
+		sections = new SectionTable(stream,fib.c_P95);
 		ReadFonts(stream,fib);
 		ReadBookmarks(fib,stream);
 		stream.Position = fib.c_HD6;
 		ReadFields(fib,stream);
 		stream.Position = fib.c_AA6;
-		characterBins = new c_Y3A(stream,fib.c_BA6);
+		characterBins = new BinTable(stream,fib.c_BA6);
 		stream.Position = fib.c_CA6;
-		paragraphBins = new c_Y3A(stream,fib.c_DA6);
+		paragraphBins = new BinTable(stream,fib.c_DA6);
 		ReadStyleSheet(stream);
 		if(fib.c_Z95 > 0) {
 			stream.Position = fib.c_Y95;
-			headers = new c_K4A(stream,fib.c_Z95);
+			headers = new HeaderStoryTable(stream,fib.c_Z95);
 		}
 		ReadLists(fib,stream);
 		ReadReferenceData(fib,stream);
@@ -296,7 +296,7 @@ using System.Collections.Generic;
 		ReadTrailingBlock(fib,stream);
 	}
 	internal void Write(Stream stream,bool includeStories) {
-		c_DDB fib = fileInfo;
+		Fib fib = fileInfo;
 		PrepareTables(includeStories);
 		fib.c_GA6 = (int)stream.Position;
 		WriteFonts(stream);
@@ -339,7 +339,7 @@ using System.Collections.Generic;
 	}
 	internal uint GetFileOffset(uint cp) {
 		uint offset = uint.MaxValue;
-		c_N5A pieces = pieceTable;
+		PieceTable pieces = pieceTable;
 		for(int i = 0,count = pieces.c_EQ5;i < count;i++) {
 			if(cp >= pieces.c_DQ5[i] && cp < pieces.c_DQ5[i + 1]) {
 				bool isUnicode;
@@ -368,17 +368,17 @@ using System.Collections.Generic;
 		}
 		return offset;
 	}
-	internal c_A4A[] GetBookmarks() {
+	internal BookmarkInfo[] GetBookmarks() {
 		if(bookmarkNames == null || bookmarkNames.c_ZQ5 == 0) {
 			return null;
 		}
 		int count = bookmarkNames.c_ZQ5;
-		c_A4A[] result = new c_A4A[count];
+		BookmarkInfo[] result = new BookmarkInfo[count];
 		for(int i = 0;i < count;i++) {
-			result[i] = new c_A4A(bookmarkNames[i],
-			bookmarkPositions.c_AR5(i),bookmarkPositions.c_DR5(i),bookmarkPositions.c_MR5(i),
-			bookmarkPositions.c_PR5(i),bookmarkPositions.c_RR5(i));
-			result[i].c_W6G = i;
+			result[i] = new BookmarkInfo(bookmarkNames[i],
+			bookmarkPositions.GetStart(i),bookmarkPositions.GetEnd(i),bookmarkPositions.IsColumnBookmark(i),
+			bookmarkPositions.GetFirstColumn(i),bookmarkPositions.GetLastColumn(i));
+			result[i].Index = i;
 		}
 		return result;
 	}
@@ -394,17 +394,17 @@ using System.Collections.Generic;
 		characterBinOffsets.Add(fc);
 		characterBinPages.Add(page);
 	}
-	internal void ApplyStyles(c_LCB source) {
+	internal void ApplyStyles(StyleSheet source) {
 		int count = source.c_D4W;
 		StyleSheetInfo.c_D4W = (ushort)count;
-		c_Z6A[] result = new c_Z6A[count];
+		StyleDefinition[] result = new StyleDefinition[count];
 		ushort defaultId = 4094;
 		for(int i = 0;i < count;i++) {
-			c_MCB sourceStyle = source.c_F4W(i);
-			c_Z6A style = null;
-			if(sourceStyle != c_MCB.c_WOE) {
+			StyleSheetStyle sourceStyle = source.c_F4W(i);
+			StyleDefinition style = null;
+			if(sourceStyle != StyleSheetStyle.c_WOE) {
 				ushort styleId = (ushort)(sourceStyle.c_PMF > - 1?sourceStyle.c_PMF:defaultId);
-				style = new c_Z6A(sourceStyle.c_OZ,styleId,StyleSheetInfo);
+				style = new StyleDefinition(sourceStyle.c_OZ,styleId,StyleSheetInfo);
 				if(styleId > 0 && styleId < 10) {
 					style.c_SZ6 = true;
 					style.c_N4W = true;
@@ -421,17 +421,17 @@ using System.Collections.Generic;
 					style.c_RZ6 = (ushort)sourceStyle.c_X4W;
 				}
 				if(sourceStyle.c_CGX) {
-					style.c_GYE = c_P7A.B;
-					style.c_A16 = sourceStyle.c_G4A.c_J4A;
+					style.c_GYE = StyleKind.B;
+					style.c_A16 = sourceStyle.c_G4A.Chpx;
 					style.c_B16 = null;
-				} else if(style.c_GYE == c_P7A.C && sourceStyle.c_O4W != null) {
+				} else if(style.c_GYE == StyleKind.C && sourceStyle.c_O4W != null) {
 					style.c_OZ6 = 3;
 					style.c_Y06 = new byte[sourceStyle.c_O4W.Length];
 					Buffer.BlockCopy(sourceStyle.c_O4W,0,style.c_Y06,0,sourceStyle.c_O4W.Length);
 				} else {
-					style.c_GYE = c_P7A.A;
-					style.c_B16 = sourceStyle.c_H5A.c_K5A;
-					style.c_A16 = sourceStyle.c_G4A.c_J4A;
+					style.c_GYE = StyleKind.A;
+					style.c_B16 = sourceStyle.c_H5A.Papx;
+					style.c_A16 = sourceStyle.c_G4A.Chpx;
 				}
 			}
 			result[i] = style;
@@ -439,18 +439,18 @@ using System.Collections.Generic;
 		Styles = result;
 		ushort[] defaultFonts = new ushort[3];
 		if(defaultAsciiFont != null) {
-			defaultFonts[0] = (ushort)source.c_J1W(defaultAsciiFont);
+			defaultFonts[0] = (ushort)source.GetFontIndex(defaultAsciiFont);
 		}
 		if(defaultEastAsianFont != null) {
-			defaultFonts[1] = (ushort)source.c_J1W(defaultEastAsianFont);
+			defaultFonts[1] = (ushort)source.GetFontIndex(defaultEastAsianFont);
 		}
 		if(defaultOtherFont != null) {
-			defaultFonts[2] = (ushort)source.c_J1W(defaultOtherFont);
+			defaultFonts[2] = (ushort)source.GetFontIndex(defaultOtherFont);
 		}
 		if(defaultComplexFont != null) {
-			StyleSheetInfo.c_H06 = (ushort)source.c_J1W(defaultComplexFont);
+			StyleSheetInfo.DefaultComplexFont = (ushort)source.GetFontIndex(defaultComplexFont);
 		}
-		StyleSheetInfo.c_G06 = defaultFonts;
+		StyleSheetInfo.DefaultFonts = defaultFonts;
 		BuildFontTable(source);
 	}
 	internal void Clear() {
@@ -484,8 +484,8 @@ using System.Collections.Generic;
 		characterBinPages = null;
 		headerStories = null;
 	}
-	private void ReadFonts(Stream stream,c_DDB fib) {
-		fonts = new c_U4A();
+	private void ReadFonts(Stream stream,Fib fib) {
+		fonts = new SttbfFfn();
 		stream.Position = fib.c_GA6;
 		fonts.c_ZCC(stream,fib.c_HA6);
 	}
@@ -512,19 +512,19 @@ using System.Collections.Generic;
 		}
 		return cp;
 	}
-	internal bool HasStory(c_RDB story) {
-		c_RDB kind = story;
+	internal bool HasStory(StoryType story) {
+		StoryType kind = story;
 		switch(kind) {
-			case c_RDB.E:
+			case StoryType.E:
 				return endnotes != null && endnotes.c_WLC > 0;
-			case c_RDB.D:
+			case StoryType.D:
 				return comments != null && comments.c_WLC > 0;
-			case c_RDB.B:
+			case StoryType.B:
 				return footnotes != null && footnotes.c_WLC > 0;
-			case c_RDB.F:
-				return textBoxes != null && textBoxes.c_ZMX != null && textBoxes.c_ZMX.Count > 0;
-			case c_RDB.G:
-				return textBoxes != null && textBoxes.c_ELX != null && textBoxes.c_ELX.Count > 0;
+			case StoryType.F:
+				return textBoxes != null && textBoxes.MainTextBoxes != null && textBoxes.MainTextBoxes.Count > 0;
+			case StoryType.G:
+				return textBoxes != null && textBoxes.HeaderTextBoxes != null && textBoxes.HeaderTextBoxes.Count > 0;
 			default:
 				return true;
 		}
@@ -535,11 +535,11 @@ using System.Collections.Generic;
 		}
 		return false;
 	}
-	private void BuildFontTable(c_LCB source) {
-		c_U4A table = new c_U4A();
-		table.c_VUO = source.c_QCX.Count;
-		for(int i = 0,count = table.c_TJ6.Length;i < count;i++) {
-			c_T4A font = new c_T4A();
+	private void BuildFontTable(StyleSheet source) {
+		SttbfFfn table = new SttbfFfn();
+		table.FontCount = source.c_QCX.Count;
+		for(int i = 0,count = table.Fonts.Length;i < count;i++) {
+			Ffn font = new Ffn();
 			if(source.c_LTW.ContainsKey(source.c_QCX[i])) {
 				font.c_KJ6 = source.c_LTW[source.c_QCX[i]];
 			}
@@ -548,7 +548,7 @@ using System.Collections.Generic;
 			font.c_XOO = true;
 			font.c_EJ6 = 1;
 			font.c_NCE = 400;
-			table.c_TJ6[i] = font;
+			table.Fonts[i] = font;
 		}
 		Fonts = table;
 	}
@@ -563,7 +563,7 @@ using System.Collections.Generic;
 		styleSheetInfo.c_D4W = styleCount;
 		styleSheetInfo.c_CBC(stream);
 		for(int i = 0,count = styles.Length;i < count;i++) {
-			c_Z6A style = styles[i];
+			StyleDefinition style = styles[i];
 			if(style == null || style.c_TWX == null) {
 				stream.Write(new byte[] {0,0},0,2);
 			} else {
@@ -583,17 +583,17 @@ using System.Collections.Generic;
 	private void ReadStyleSheet(Stream stream) {
 		long end = ReadStyleSheetInfo(stream);
 		ReadStyles(stream,end);
-		if(StyleSheetInfo.c_G06[0] < fonts.c_TJ6.Length) {
-			defaultAsciiFont = fonts.c_TJ6[StyleSheetInfo.c_G06[0]].c_VUN;
+		if(StyleSheetInfo.DefaultFonts[0] < fonts.Fonts.Length) {
+			defaultAsciiFont = fonts.Fonts[StyleSheetInfo.DefaultFonts[0]].c_VUN;
 		}
-		if(StyleSheetInfo.c_G06[1] < fonts.c_TJ6.Length) {
-			defaultEastAsianFont = fonts.c_TJ6[StyleSheetInfo.c_G06[1]].c_VUN;
+		if(StyleSheetInfo.DefaultFonts[1] < fonts.Fonts.Length) {
+			defaultEastAsianFont = fonts.Fonts[StyleSheetInfo.DefaultFonts[1]].c_VUN;
 		}
-		if(StyleSheetInfo.c_G06[2] < fonts.c_TJ6.Length) {
-			defaultOtherFont = fonts.c_TJ6[StyleSheetInfo.c_G06[2]].c_VUN;
+		if(StyleSheetInfo.DefaultFonts[2] < fonts.Fonts.Length) {
+			defaultOtherFont = fonts.Fonts[StyleSheetInfo.DefaultFonts[2]].c_VUN;
 		}
-		if(StyleSheetInfo.c_H06 < fonts.c_TJ6.Length) {
-			defaultComplexFont = fonts.c_TJ6[StyleSheetInfo.c_H06].c_VUN;
+		if(StyleSheetInfo.DefaultComplexFont < fonts.Fonts.Length) {
+			defaultComplexFont = fonts.Fonts[StyleSheetInfo.DefaultComplexFont].c_VUN;
 		}
 		if(string.IsNullOrEmpty(defaultAsciiFont)) {
 			defaultAsciiFont = "Times New Roman";
@@ -615,17 +615,17 @@ using System.Collections.Generic;
 			throw new Exception("Length of StyleSheetInfo record can not be less 0!");
 		}
 		stream.Position = start;
-		ushort infoLength = c_J7A.c_DEG(stream);
-		styleSheetInfo = new c_A7A(stream,infoLength);
+		ushort infoLength = BinaryRecord.ReadUInt16(stream);
+		styleSheetInfo = new StyleSheetInformation(stream,infoLength);
 		return start + length;
 	}
 	private void ReadStyles(Stream stream,long end) {
 		int count = styleSheetInfo.c_D4W;
 		ushort styleLength;
-		c_Z6A[] result = new c_Z6A[count];
+		StyleDefinition[] result = new StyleDefinition[count];
 		for(int i = 0;i < count;i++) {
-			styleLength = c_J7A.c_DEG(stream);
-			c_Z6A style = new c_Z6A(stream,styleLength,styleSheetInfo);
+			styleLength = BinaryRecord.ReadUInt16(stream);
+			StyleDefinition style = new StyleDefinition(stream,styleLength,styleSheetInfo);
 			result[i] = style;
 			if(stream.Position > end) {
 				throw new Exception("Stream position is too big.");
@@ -634,7 +634,7 @@ using System.Collections.Generic;
 		styles = result;
 	}
 	private void PrepareTables(bool includeStories) {
-		sections = new c_S5A();
+		sections = new SectionTable();
 		sections.c_EQ5 = sectionPositions.Count;
 		int i, count;
 		for(i = 0,count = sectionPositions.Count;i < count;i++) {
@@ -644,32 +644,32 @@ using System.Collections.Generic;
 		}
 		int textLength = fileInfo.c_E85 + fileInfo.c_F85 + fileInfo.c_G85 + fileInfo.c_J85 + fileInfo.c_K85 + fileInfo.c_M85 + fileInfo.c_L85;
 		sections.c_EZ5[sectionPositions.Count] = textLength;
-		characterBins = new c_Y3A();
+		characterBins = new BinTable();
 		characterBins.c_EQ5 = characterBinOffsets.Count;
 		for(int j = 0,binCount = characterBinOffsets.Count;j < binCount;j++) {
 			characterBins.c_DQ5[j] = characterBinOffsets[j];
-			c_G6A characterEntry = new c_G6A();
+			BinTableEntry characterEntry = new BinTableEntry();
 			characterEntry.c_GBC = characterBinPages[j];
 			characterBins.c_O7V[j] = characterEntry;
 		}
 		characterBins.c_DQ5[characterBins.c_EQ5] = (uint)fileInfo.c_H75;
-		paragraphBins = new c_Y3A();
+		paragraphBins = new BinTable();
 		paragraphBins.c_EQ5 = paragraphBinOffsets.Count;
 		for(int k = 0,binCount = paragraphBinOffsets.Count;k < binCount;k++) {
 			paragraphBins.c_DQ5[k] = paragraphBinOffsets[k];
-			c_G6A paragraphEntry = new c_G6A();
+			BinTableEntry paragraphEntry = new BinTableEntry();
 			paragraphEntry.c_GBC = paragraphBinPages[k];
 			paragraphBins.c_O7V[k] = paragraphEntry;
 		}
 		paragraphBins.c_DQ5[paragraphBins.c_EQ5] = (uint)fileInfo.c_H75;
-		pieceTable = new c_N5A();
+		pieceTable = new PieceTable();
 		pieceTable.c_EQ5 = 1;
 		pieceTable.c_DQ5[0] = 0;
 		pieceTable.c_DQ5[1] = (uint)textLength;
 		pieceTable.c_O7V[0].c_QR6 = (uint)(fileInfo.c_D3B == Encoding.Unicode?0x800:0x40001000);
 		pieceTable.c_O7V[0].c_PR6 = true;
 		if(includeStories) {
-			headers = new c_K4A();
+			headers = new HeaderStoryTable();
 			headers.c_EZ5 = headerPositions;
 		}
 	}
@@ -699,7 +699,7 @@ using System.Collections.Generic;
 					if(read != size) {
 						throw new Exception("Was unable to read specified number of bytes");
 					}
-					propertyModifiers = new c_W5A();
+					propertyModifiers = new SprmList();
 					propertyModifiers.c_ZCC(buffer,0,size);
 					break;
 				case c_O7A.B:
@@ -716,7 +716,7 @@ using System.Collections.Generic;
 					if(size != stream.Read(buffer,0,size)) {
 						throw new Exception("Was unable to read bytes from the stream");
 					}
-					pieceTable = new c_N5A(buffer);
+					pieceTable = new PieceTable(buffer);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException("Unknown block type.");
@@ -756,21 +756,21 @@ using System.Collections.Generic;
 		fileInfo.c_AG6 = (int)stream.Position;
 		fileInfo.c_BG6 += 2 + lists.c_UM6(stream);
 	}
-	private void ReadLists(c_DDB fib,Stream stream) {
+	private void ReadLists(Fib fib,Stream stream) {
 		if(fib.c_SE6 != 0 && fib.c_UE6 != 0) {
 			lists = new c_KNA(fib,stream);
 		}
 	}
-	private void WriteReferenceData(Stream stream,c_DDB fib) {
+	private void WriteReferenceData(Stream stream,Fib fib) {
 		fib.c_HB6 = (int)stream.Position;
 		fib.c_JB6 = referenceData.c_FOB(stream);
 	}
-	private void ReadReferenceData(c_DDB fib,Stream stream) {
+	private void ReadReferenceData(Fib fib,Stream stream) {
 		stream.Position = fib.c_HB6;
 		int length = fib.c_JB6;
-		referenceData = new c_O4A(stream,fib.c_HB6,length,fib.c_WO8);
+		referenceData = new DocumentPropertiesRecord(stream,fib.c_HB6,length,fib.c_WO8);
 	}
-	private void WriteFields(Stream stream,c_DDB fib) {
+	private void WriteFields(Stream stream,Fib fib) {
 		if(fields == null) {
 			return;
 		}
@@ -778,10 +778,10 @@ using System.Collections.Generic;
 		int textEnd = (int)pieceTable.c_DQ5[count] + 1;
 		fields.c_FOB(stream,fib,textEnd);
 	}
-	private void ReadFields(c_DDB fib,Stream stream) {
-		fields = new c_R4A(fib,new BinaryReader(stream));
+	private void ReadFields(Fib fib,Stream stream) {
+		fields = new FieldTables(fib,new BinaryReader(stream));
 	}
-	private void WriteBookmarks(Stream stream,c_DDB fib) {
+	private void WriteBookmarks(Stream stream,Fib fib) {
 		if(bookmarkNames == null) {
 			return;
 		}
@@ -793,7 +793,7 @@ using System.Collections.Generic;
 		int textEnd = (int)pieceTable.c_DQ5[count] + 2;
 		bookmarkPositions.c_CBC(stream,fib,textEnd);
 	}
-	private void ReadBookmarks(c_DDB fib,Stream stream) {
+	private void ReadBookmarks(Fib fib,Stream stream) {
 		stream.Position = fib.c_RS5;
 		int namesLength = fib.c_SS5;
 		int startsOffset = fib.c_YR5;
@@ -802,7 +802,7 @@ using System.Collections.Generic;
 		int endsLength = fib.c_DS5;
 		if(namesLength > 0 && startsLength > 0 && endsLength > 0) {
 			bookmarkNames = new c_B4A(stream,namesLength);
-			bookmarkPositions = new c_Z3A(stream,bookmarkNames.c_ZQ5,startsOffset,startsLength,endsOffset,endsLength);
+			bookmarkPositions = new BookmarkPositionTable(stream,bookmarkNames.c_ZQ5,startsOffset,startsLength,endsOffset,endsLength);
 		}
 	}
 	private void BuildPieceOffsets() {
@@ -816,38 +816,38 @@ using System.Collections.Generic;
 		}
 		pieceOffsets.Add(GetFileOffset(pieceTable.c_DQ5[pieceTable.c_EQ5]));
 	}
-	private void ReadTextBoxes(c_DDB fib,Stream stream) {
+	private void ReadTextBoxes(Fib fib,Stream stream) {
 		if(HasTextBoxes(fib)) {
 			textBoxes = new c_Z7A(fib,stream);
 		}
 	}
-	private void ReadEndnotes(c_DDB fib,Stream stream) {
+	private void ReadEndnotes(Fib fib,Stream stream) {
 		if(fib.c_N95 > 0 || fib.c_M95 > 0) {
-			endnotes = new c_R7A(stream,fib);
+			endnotes = new AnnotationTables(stream,fib);
 		}
 	}
-	private void ReadFootnotes(c_DDB fib,Stream stream) {
+	private void ReadFootnotes(Fib fib,Stream stream) {
 		if(fib.c_J95 > 0 || fib.c_G95 > 0) {
 			footnotes = new c_X9A(stream,fib);
 		}
 	}
-	private void ReadComments(c_DDB fib,Stream stream) {
+	private void ReadComments(Fib fib,Stream stream) {
 		if(fib.c_QC6 > 0 || fib.c_OC6 > 0) {
 			comments = new c_Y7A(stream,fib);
 		}
 	}
-	private void WriteOfficeArt(Stream stream,c_DDB fib) {
-		c_R8A mainDrawing = officeArt.c_L6W(c_CAB.A);
-		c_R8A headerDrawing = officeArt.c_L6W(c_CAB.B);
+	private void WriteOfficeArt(Stream stream,Fib fib) {
+		DrawingContainerRecord mainDrawing = officeArt.c_L6W(DrawingPart.A);
+		DrawingContainerRecord headerDrawing = officeArt.c_L6W(DrawingPart.B);
 		if(mainDrawing == null && headerDrawing == null) {
 			return;
 		}
 		if(textBoxes != null) {
-			if(textBoxes.c_QC7 != null) {
-				c_XAE mainShapes = mainDrawing.c_PG7.c_YCG;
+			if(textBoxes.MainShapeAnchors != null) {
+				EscherChildRecords mainShapes = mainDrawing.ShapeGroup.ChildRecords;
 			}
-			if(textBoxes.c_SC7 != null) {
-				c_XAE headerShapes = headerDrawing.c_PG7.c_YCG;
+			if(textBoxes.HeaderShapeAnchors != null) {
+				EscherChildRecords headerShapes = headerDrawing.ShapeGroup.ChildRecords;
 			}
 			int count = pieceTable.c_EQ5;
 			int headerLength = fib.c_G85 + 2;
@@ -857,85 +857,85 @@ using System.Collections.Generic;
 		fib.c_VC6 = (int)stream.Position;
 		fib.c_WC6 = (int)officeArt.c_VC2(stream);
 	}
-	private void WriteEndnotes(c_DDB fib,Stream stream) {
+	private void WriteEndnotes(Fib fib,Stream stream) {
 		if(endnotes == null) {
 			return;
 		}
 		endnotes.c_FOB(stream,fib);
 	}
-	private void WriteFootnotes(c_DDB fib,Stream stream) {
+	private void WriteFootnotes(Fib fib,Stream stream) {
 		if(footnotes == null) {
 			return;
 		}
 		footnotes.c_QS7 = ReferenceData.c_P71;
 		footnotes.c_FOB(stream,fib);
 	}
-	private void WriteComments(c_DDB fib,Stream stream) {
+	private void WriteComments(Fib fib,Stream stream) {
 		if(comments == null) {
 			return;
 		}
 		comments.c_QS7 = ReferenceData.c_Q71;
 		comments.c_FOB(stream,fib);
 	}
-	private static void CopyShapeReferences(c_C8A shapes,System.Collections.IDictionaryEnumerator enumerator) {
-		c_S9A shape;
-		foreach(c_B8A item in shapes) {
-			shape = item as c_S9A;
+	private static void CopyShapeReferences(DrawingContainerList shapes,System.Collections.IDictionaryEnumerator enumerator) {
+		ShapeContainerRecord shape;
+		foreach(EscherRecord item in shapes) {
+			shape = item as ShapeContainerRecord;
 			if(shape != null && shape.c_K0W.c_GXA == c_BAB.ZC) {
 				enumerator.MoveNext();
-				(enumerator.Value as c_G8A).c_RZW = shape.c_K0W.c_SZW;
+				(enumerator.Value as FileShapeAddress).ShapeId = shape.c_K0W.c_SZW;
 			}
 		}
 	}
-	private void ReadDocumentOptions(c_DDB fib,Stream stream) {
+	private void ReadDocumentOptions(Fib fib,Stream stream) {
 		stream.Position = fib.c_TA6;
 		documentOptions = new byte[fib.c_UA6];
 		stream.Read(documentOptions,0,documentOptions.Length);
 	}
-	private void WriteDocumentOptions(c_DDB fib,Stream stream) {
+	private void WriteDocumentOptions(Fib fib,Stream stream) {
 		if(documentOptions != null) {
 			fib.c_TA6 = (int)stream.Position;
 			stream.Write(documentOptions,0,documentOptions.Length);
 			fib.c_UA6 = documentOptions.Length;
 		}
 	}
-	private void ReadHeaderStories(c_DDB fib,Stream stream) {
+	private void ReadHeaderStories(Fib fib,Stream stream) {
 		headerStories = new c_KBB(fib,stream,headers);
 	}
-	private void WriteHeaderStories(c_DDB fib,Stream stream) {
+	private void WriteHeaderStories(Fib fib,Stream stream) {
 		if(headerStories != null) {
 			headerStories.c_FOB(fib,stream);
 		}
 	}
-	private bool HasTextBoxes(c_DDB fib) {
+	private bool HasTextBoxes(Fib fib) {
 		bool result = false;
 		if(fib.c_BC6 > 0 || fib.c_DC6 > 0 || fib.c_JD6 > 0 || fib.c_CD7 > 0 || fib.c_WE6 > 0 || fib.c_FD7 > 0) {
 			result = true;
 		}
 		return result;
 	}
-	private void ReadExtraBlock(c_DDB fib,Stream stream) {
+	private void ReadExtraBlock(Fib fib,Stream stream) {
 		if(fib.c_RD6 > 0) {
 			stream.Position = fib.c_QD6;
 			extraBlock = new byte[fib.c_RD6];
 			stream.Read(extraBlock,0,extraBlock.Length);
 		}
 	}
-	private void WriteExtraBlock(c_DDB fib,Stream stream) {
+	private void WriteExtraBlock(Fib fib,Stream stream) {
 		if(extraBlock != null) {
 			fib.c_QD6 = (int)stream.Position;
 			stream.Write(extraBlock,0,extraBlock.Length);
 			fib.c_RD6 = extraBlock.Length;
 		}
 	}
-	private void ReadTrailingBlock(c_DDB fib,Stream stream) {
+	private void ReadTrailingBlock(Fib fib,Stream stream) {
 		if(fib.c_MB6 > 0) {
 			stream.Position = fib.c_KB6;
 			trailingBlock = new byte[fib.c_MB6];
 			stream.Read(trailingBlock,0,trailingBlock.Length);
 		}
 	}
-	private void WriteTrailingBlock(c_DDB fib,Stream stream) {
+	private void WriteTrailingBlock(Fib fib,Stream stream) {
 		if(trailingBlock != null) {
 			fib.c_KB6 = (int)stream.Position;
 			stream.Write(trailingBlock,0,trailingBlock.Length);

@@ -6,8 +6,8 @@ using ComponentPro.Word;
 /// </summary>
 internal class TextBoxFormatConverter {
     public static void ToTextBoxFormat(c_BBB textBox, ComponentPro.Word.TextBoxFormat format) {
-        format.HorizontalPosition = textBox.c_KZW / 20f;
-            format.VerticalPosition = textBox.c_MZW / 20f;
+        format.HorizontalPosition = textBox.Left / 20f;
+            format.VerticalPosition = textBox.Top / 20f;
         format.Width = textBox.c_VQH / 20f;
         format.Height = textBox.c_PYL / 20f;
         // uint.MaxValue marks an unset margin, which leaves the model's existing value alone. For
@@ -26,31 +26,31 @@ internal class TextBoxFormatConverter {
         }
         format.HorizontalAlignment = textBox.c_PZW;
         format.VerticalAlignment = textBox.c_QZW;
-        format.HorizontalOrigin = textBox.c_HZW;
-        format.VerticalOrigin = textBox.c_JZW;
-        format.FillColor= textBox.c_N53;
+        format.HorizontalOrigin = textBox.HorizontalOrigin;
+        format.VerticalOrigin = textBox.VerticalOrigin;
+        format.FillColor= textBox.FillColor;
         format.LineColor = textBox.c_JZ3;
-        format.LineDashing = textBox.c_O53;
-        format.LineStyle = textBox.c_P53;
-        format.LineWidth = textBox.c_Q53;
+        format.LineDashing = textBox.LineDashing;
+        format.LineStyle = textBox.LineStyle;
+        format.LineWidth = textBox.LineWidth;
         format.NoLine = textBox.c_R53;
-        format.TextWrappingStyle = textBox.c_OZW;
-        format.TextWrappingType = textBox.c_LZW;
-        format.c_RD3 = textBox.c_S53;
+        format.TextWrappingStyle = textBox.WrappingStyle;
+        format.TextWrappingType = textBox.WrappingType;
+        format.c_RD3 = textBox.WrapType;
         format.c_NZW = textBox.c_NZW;
             format.c_C0W = textBox.c_T53;
-        format.c_M1W = textBox.c_BDX;
-        format.c_CC2 = textBox.c_RZW;
+        format.IsInHeaderFooter = textBox.IsHeader;
+        format.c_CC2 = textBox.ShapeId;
     }
     public static void FromTextBoxFormat(ComponentPro.Word.TextBoxFormat format, c_BBB textBox) {
         // Points go back to whole twentieths with rounding, so 10.03 points gives 200.6, stored as
         // 201, and a round trip can shift a value by up to half a twip.
-        textBox.c_KZW = (int)System.Math.Round((double)(format.HorizontalPosition * 20f));
-            textBox.c_MZW = (int)System.Math.Round((double)(format.VerticalPosition * 20f));
+        textBox.Left = (int)System.Math.Round((double)(format.HorizontalPosition * 20f));
+            textBox.Top = (int)System.Math.Round((double)(format.VerticalPosition * 20f));
         textBox.c_VQH = (int)System.Math.Round((double)(format.Width * 20f));
         textBox.c_PYL = (int)System.Math.Round((double)(format.Height * 20f));
-        textBox.c_HZW = format.HorizontalOrigin;
-        textBox.c_JZW = format.VerticalOrigin;
+        textBox.HorizontalOrigin = format.HorizontalOrigin;
+        textBox.VerticalOrigin = format.VerticalOrigin;
         textBox.c_PZW = format.HorizontalAlignment;
         textBox.c_QZW = format.VerticalAlignment;
             // A margin equal to 7.087 or 3.685 points is not written, so the record keeps whatever
@@ -74,17 +74,17 @@ internal class TextBoxFormatConverter {
         {
             textBox.c_O2Y =  (uint)System.Math.Round((double)(format.InternalMargin.Bottom * 12700f));
         }
-        textBox.c_N53 = format.FillColor;
+        textBox.FillColor = format.FillColor;
         textBox.c_JZ3 = format.LineColor;
-        textBox.c_O53 = format.LineDashing;
-        textBox.c_P53 = format.LineStyle;
-        textBox.c_Q53 = format.LineWidth;
+        textBox.LineDashing = format.LineDashing;
+        textBox.LineStyle = format.LineStyle;
+        textBox.LineWidth = format.LineWidth;
         textBox.c_R53 = format.NoLine;
-        textBox.c_OZW = format.TextWrappingStyle;
-        textBox.c_LZW = format.TextWrappingType;
-        textBox.c_S53 = format.c_RD3;
+        textBox.WrappingStyle = format.TextWrappingStyle;
+        textBox.WrappingType = format.TextWrappingType;
+        textBox.WrapType = format.c_RD3;
         textBox.c_NZW = format.c_NZW;
-            textBox.c_RZW = format.c_CC2;
+            textBox.ShapeId = format.c_CC2;
         textBox.c_T53 = format.c_C0W;
     }
     /// <summary>
@@ -93,23 +93,23 @@ internal class TextBoxFormatConverter {
     /// <param name="shape"></param>
     /// <param name="anchor"></param>
     /// <param name="format"></param>
-    internal static void ToTextBoxFormat(c_S9A shape, c_G8A anchor, ComponentPro.Word.TextBoxFormat format)
+    internal static void ToTextBoxFormat(ShapeContainerRecord shape, FileShapeAddress anchor, ComponentPro.Word.TextBoxFormat format)
     {
-        format.HorizontalPosition = anchor.c_KZW / 20f;
-            format.VerticalPosition = anchor.c_MZW / 20f;
-        format.HorizontalOrigin= anchor.c_HZW;
-        format.VerticalOrigin = anchor.c_JZW;
+        format.HorizontalPosition = anchor.Left / 20f;
+            format.VerticalPosition = anchor.Top / 20f;
+        format.HorizontalOrigin= anchor.HorizontalOrigin;
+        format.VerticalOrigin = anchor.VerticalOrigin;
         format.Width = anchor.c_VQH / 20f;
         format.Height = anchor.c_PYL / 20f;
-        format.TextWrappingStyle = anchor.c_OZW;
-            format.TextWrappingType = anchor.c_LZW;
-        format.c_M1W = anchor.c_BDX;
-        format.c_CC2 = anchor.c_RZW;
+        format.TextWrappingStyle = anchor.WrappingStyle;
+            format.TextWrappingType = anchor.WrappingType;
+        format.IsInHeaderFooter = anchor.IsHeader;
+        format.c_CC2 = anchor.ShapeId;
         
 
         // This call runs before the shape properties below. FillColor at 124 depends on the fill
         // effect type, so that type has to be set first.
-        format.c_OE3(shape, format.Document);
+        format.TakeShapeFill(shape, format.Document);
 
         // Each numbered property returns uint.MaxValue when the shape does not have it. An absent
         // property leaves the field at its current value.
@@ -138,12 +138,12 @@ internal class TextBoxFormatConverter {
         // is not replaced by a plain color.
         if (val != uint.MaxValue && format.FillEfects.Type == ComponentPro.Word.BackgroundType.NoBackground)
         {
-            format.FillColor = c_KDB.c_A43(val);
+            format.FillColor = DocColors.FromColorRef(val);
         }
         val = shape.c_R6W(448);
         if (val != uint.MaxValue)
         {
-            format.LineColor = c_KDB.c_A43(val);
+            format.LineColor = DocColors.FromColorRef(val);
         }
         // This check has no uint.MaxValue guard. An absent property (all bits set) has the 0x10
         // bit set and counts as filled. When the bit is clear, the fill color is removed even if
@@ -186,41 +186,41 @@ internal class TextBoxFormatConverter {
     /// Only the anchor's geometry, origin and wrapping are written here. Alignment, margins, colors
     /// and line settings are not carried to the anchor.
     /// </summary>
-    internal static void FromTextBoxFormat(c_G8A anchor, ComponentPro.Word.TextBoxFormat format)
+    internal static void FromTextBoxFormat(FileShapeAddress anchor, ComponentPro.Word.TextBoxFormat format)
     {
-        anchor.c_KZW = (int)System.Math.Round(format.HorizontalPosition * 20f);
-            anchor.c_MZW = (int)System.Math.Round( format.VerticalPosition * 20f);
+        anchor.Left = (int)System.Math.Round(format.HorizontalPosition * 20f);
+            anchor.Top = (int)System.Math.Round( format.VerticalPosition * 20f);
         anchor.c_VQH = (int)System.Math.Round(format.Width * 20f);
         anchor.c_PYL = (int)System.Math.Round( format.Height * 20f);
-        anchor.c_HZW = format.HorizontalOrigin;
-        anchor.c_JZW = format.VerticalOrigin;
-        anchor.c_OZW = format.TextWrappingStyle;
-            anchor.c_LZW = format.TextWrappingType;
+        anchor.HorizontalOrigin = format.HorizontalOrigin;
+        anchor.VerticalOrigin = format.VerticalOrigin;
+        anchor.WrappingStyle = format.TextWrappingStyle;
+            anchor.WrappingType = format.TextWrappingType;
         anchor.c_NZW = format.c_NZW;
-            anchor.c_RZW = format.c_CC2;
+            anchor.ShapeId = format.c_CC2;
     }
-    private static void ReadAlignment(c_S9A shape, ComponentPro.Word.TextBoxFormat format)
+    private static void ReadAlignment(ShapeContainerRecord shape, ComponentPro.Word.TextBoxFormat format)
     {
         // uint.MaxValue means "not set" for each alignment and origin field. Present values are
         // cast straight to the model enums.
-        if (shape.c_RDX.c_A63 != uint.MaxValue)
+        if (shape.c_RDX.HorizontalPosition != uint.MaxValue)
         {
-            format.HorizontalAlignment = (ComponentPro.Word.WordHorizontalAlignment)(int)shape.c_RDX.c_A63;
+            format.HorizontalAlignment = (ComponentPro.Word.WordHorizontalAlignment)(int)shape.c_RDX.HorizontalPosition;
         }
-        if (shape.c_RDX.c_B63 != uint.MaxValue)
+        if (shape.c_RDX.VerticalPosition != uint.MaxValue)
         {
-            format.VerticalAlignment = (ComponentPro.Word.WordVerticalAlignment)(int)shape.c_RDX.c_B63;
+            format.VerticalAlignment = (ComponentPro.Word.WordVerticalAlignment)(int)shape.c_RDX.VerticalPosition;
         }
-        if (shape.c_RDX.c_C63 != uint.MaxValue)
+        if (shape.c_RDX.HorizontalRelativeTo != uint.MaxValue)
         {
-            format.HorizontalOrigin = (ComponentPro.Word.HorizontalOrigin)(int)shape.c_RDX.c_C63;
+            format.HorizontalOrigin = (ComponentPro.Word.HorizontalOrigin)(int)shape.c_RDX.HorizontalRelativeTo;
         }
-        if (shape.c_RDX.c_D63 != uint.MaxValue)
+        if (shape.c_RDX.VerticalRelativeTo != uint.MaxValue)
         {
-            format.VerticalOrigin = (ComponentPro.Word.VerticalOrigin)(int)shape.c_RDX.c_D63;
+            format.VerticalOrigin = (ComponentPro.Word.VerticalOrigin)(int)shape.c_RDX.VerticalRelativeTo;
         }
     }
-    private static void ReadInternalMargin(c_S9A shape, ComponentPro.Word.TextBoxFormat format)
+    private static void ReadInternalMargin(ShapeContainerRecord shape, ComponentPro.Word.TextBoxFormat format)
     {
         uint val = shape.c_R6W(129);
         if (val != uint.MaxValue)

@@ -17,11 +17,11 @@ internal class WordChunkWriter
     protected Stack<ComponentPro.Word.Body> bodyStack = new Stack<ComponentPro.Word.Body>();
     internal struct TableLevelInfo
     {
-        public TableLevelInfo(c_HCB reader, int level)
+        public TableLevelInfo(Word97ReaderBase reader, int level)
         {
             InTable = reader.c_FGX;
             CurrentLevel = level;
-            TargetLevel = InTable ? reader.c_H5A.c_JVW : 0;
+            TargetLevel = InTable ? reader.c_H5A.TableDepth : 0;
             if (TargetLevel > CurrentLevel)
                 Change = LevelChange.Deeper;
             else if (TargetLevel < CurrentLevel)
@@ -68,7 +68,7 @@ internal class WordChunkWriter
         Deeper,
         Shallower,
     }
-    private c_QDB previousChunkType;
+    private ReaderElementType previousChunkType;
     private bool skipField = false;
     protected WordField ActiveField
     {
@@ -83,7 +83,7 @@ internal class WordChunkWriter
         }
     }
     private Stack<WordField> fieldStack = new Stack<WordField>();
-    private c_A4A pendingBookmark;
+    private BookmarkInfo pendingBookmark;
     private bool pendingBookmarkIsStart = false;
     protected bool finishAtEnd = false;
     public WordChunkWriter()
@@ -121,7 +121,7 @@ internal class WordChunkWriter
         currentBody = null;
         finishAtEnd = true;
     }
-    protected void ConvertBody(c_HCB reader, ComponentPro.Word.Body body)
+    protected void ConvertBody(Word97ReaderBase reader, ComponentPro.Word.Body body)
     {
         currentBody = body;
         currentItem = null;
@@ -135,11 +135,11 @@ internal class WordChunkWriter
             FinishBody(reader);
         }
     }
-    protected virtual bool IsEndOfBody(c_HCB reader, c_QDB chunkType)
+    protected virtual bool IsEndOfBody(Word97ReaderBase reader, ReaderElementType chunkType)
     {
         throw new Exception("The method or operation is not implemented.");
     }
-    protected virtual void PrepareChunk(c_HCB reader)
+    protected virtual void PrepareChunk(Word97ReaderBase reader)
     {
         // Nesting depth this writer is at: 0 in the main body, otherwise one more than the count
         // of enclosing tables held on the stack.
@@ -147,8 +147,8 @@ internal class WordChunkWriter
         // Raises the reader's table depth to the current depth so a chunk never closes tables it
         // is still inside; after an end-of-row chunk the reader's own depth is kept, which lets
         // the row end close tables.
-        if (previousChunkType != c_QDB.K &&  level > reader.c_H5A.c_JVW)
-            reader.c_H5A.c_JVW = level;
+        if (previousChunkType != ReaderElementType.K &&  level > reader.c_H5A.TableDepth)
+            reader.c_H5A.TableDepth = level;
 
         TableLevelInfo levelInfo = new TableLevelInfo(reader, level);
         BeforeTableLevelChange(reader, ref levelInfo);
@@ -159,12 +159,12 @@ internal class WordChunkWriter
         // changes, so it goes into the body that is current for this chunk.
         AppendPendingBookmark();
     }
-    private void ProcessChunk(c_HCB reader)
+    private void ProcessChunk(Word97ReaderBase reader)
     {
         FlushPendingBookmark(reader);
         switch (reader.c_EBX)
         {
-            case c_QDB.A:
+            case ReaderElementType.A:
                 {
                     if (reader is c_LBB)
                     {
@@ -179,59 +179,59 @@ internal class WordChunkWriter
                     AppendText(reader);
                     break;
                 }
-            case c_QDB.B:
+            case ReaderElementType.B:
                 {
                     EndParagraph(reader);
                     break;
                 }
-            case c_QDB.D:
+            case ReaderElementType.D:
                 {
                     AppendBreak(reader, ComponentPro.Word.BreakType.PageBreak);
                     break;
                 }
-            case c_QDB.E:
+            case ReaderElementType.E:
                 {
                     AppendBreak(reader, ComponentPro.Word.BreakType.ColumnBreak);
                     break;
                 }
-            case c_QDB.S:
+            case ReaderElementType.S:
                 {
                     AppendBreak(reader, ComponentPro.Word.BreakType.LineBreak);
                     break;
                 }
-            case c_QDB.F:
+            case ReaderElementType.F:
                 {
                     ProcessSpecialChunk(reader);
                     break;
                 }
-            case c_QDB.G:
+            case ReaderElementType.G:
                 {
                     ProcessFormFieldChunk(reader);
                     break;
                 }
-            case c_QDB.H:
+            case ReaderElementType.H:
                 {
                     ProcessShapeChunk(reader);
                     break;
                 }
-            case c_QDB.J:
+            case ReaderElementType.J:
                 {
                     EndTableRow(reader);
                     break;
                 }
-            case c_QDB.K:
+            case ReaderElementType.K:
                 {
                     EndRow(reader);
                     break;
                 }
-            case c_QDB.M:
+            case ReaderElementType.M:
                 {
                     EndCell(reader);
                     break;
                 }
-            case c_QDB.L:
+            case ReaderElementType.L:
                 {
-                    if (reader is c_PCB || reader is c_RCB)
+                    if (reader is FootnoteStoryReader || reader is EndnoteStoryReader)
                     {
                         AppendPlainText(reader);
                     }
@@ -241,7 +241,7 @@ internal class WordChunkWriter
                     }
                     break;
                 }
-            case c_QDB.N:
+            case ReaderElementType.N:
                 {
                     if (reader.c_UAX != null)
                     {
@@ -250,27 +250,27 @@ internal class WordChunkWriter
                     BeginField(reader);
                     break;
                 }
-            case c_QDB.O:
+            case ReaderElementType.O:
                 {
                     AppendFieldSeparator(reader);
                     break;
                 }
-            case c_QDB.P:
+            case ReaderElementType.P:
                 {
                     EndField(reader);
                     break;
                 }
-            case c_QDB.Q:
+            case ReaderElementType.Q:
                 {
                     ProcessIgnoredChunk(reader);
                     break;
                 }
-            case c_QDB.R:
+            case ReaderElementType.R:
                 {
                     ProcessCustomChunk(reader);
                     break;
                 }
-            case c_QDB.T:
+            case ReaderElementType.T:
                 {
                     if (reader is c_LBB)
                     {
@@ -284,7 +284,7 @@ internal class WordChunkWriter
                     AppendSymbolChunk(reader);
                     break;
                 }
-            case c_QDB.U:
+            case ReaderElementType.U:
                 {
                     AppendPageNumber(reader);
                     break;
@@ -299,20 +299,20 @@ internal class WordChunkWriter
         ProcessBookmark(reader);
         previousChunkType = reader.c_EBX;
     }
-    private void FlushPendingBookmark(c_HCB reader)
+    private void FlushPendingBookmark(Word97ReaderBase reader)
     {
         if (reader.c_HBX != null)
         {
-            AppendBookmark(reader.c_HBX, reader.c_JBX);
+            AppendBookmark(reader.c_HBX, reader.IsTableCreated);
             reader.c_HBX = null;
         }
     }
-    private void AppendPlainText(c_HCB reader)
+    private void AppendPlainText(Word97ReaderBase reader)
     {
         ComponentPro.Word.TextRange textRange = CurrentParagraph.AppendText(reader.c_KBX);
         ApplyCharacterFormat(reader, textRange.CharacterFormat);
     }
-    private void BeforeTableLevelChange(c_HCB reader, ref TableLevelInfo levelInfo)
+    private void BeforeTableLevelChange(Word97ReaderBase reader, ref TableLevelInfo levelInfo)
     {
     }
     /// <summary>
@@ -325,7 +325,7 @@ internal class WordChunkWriter
         {
             // The end-of-row chunk is excluded because the row end itself closes the row, so a new
             // cell here would leave an empty trailing cell.
-            if (cellEnded && reader.c_EBX != c_QDB.K)
+            if (cellEnded && reader.c_EBX != ReaderElementType.K)
             {
                 StartNewCell(ref levelInfo);
             }
@@ -379,7 +379,7 @@ internal class WordChunkWriter
     /// the saved main body; otherwise the inner table is added to the last cell of its parent
     /// table, and writing continues in that cell.
     /// </summary>
-    private void CloseTables(int level, c_QDB chunkType)
+    private void CloseTables(int level, ReaderElementType chunkType)
     {
         // The loop leaves tableStack.Count equal to level; at level 0 it empties the stack.
         while (tableStack.Count > level)
@@ -412,7 +412,7 @@ internal class WordChunkWriter
     /// it creates the outer table, pushes it, creates the middle one, pushes it, then creates the
     /// inner one, and stops once tableStack.Count is 2.
     /// </summary>
-    private void OpenTables(int level, c_QDB chunkType)
+    private void OpenTables(int level, ReaderElementType chunkType)
     {
         // A do-while so that at least one table is always opened, even when level is 1 and the
         // stack is empty.
@@ -440,12 +440,12 @@ internal class WordChunkWriter
     /// Closes any tables still open at the end of the body. A bookmark still pending is then
     /// written or dropped, depending on the reader type and the last chunk.
     /// </summary>
-    protected virtual void FinishBody(c_HCB reader)
+    protected virtual void FinishBody(Word97ReaderBase reader)
     {
         int level = (bodyStack.Count == 0) ? 0 : (tableStack.Count + 1);
         TableLevelInfo levelInfo = new TableLevelInfo(reader, level);
         UpdateTableLevel(reader, ref levelInfo);
-        if ((reader is c_SCB) || (reader.c_EBX == c_QDB.C))
+        if ((reader is TextBoxStoryReader) || (reader.c_EBX == ReaderElementType.C))
         {
             reader.c_SBX();
 
@@ -472,34 +472,34 @@ internal class WordChunkWriter
     /// paragraph break it is carried to the next chunk; on any other chunk it is written now. The
     /// "_PictureBullets" bookmark is never written here.
     /// </summary>
-    private void ProcessBookmark(c_HCB reader)
+    private void ProcessBookmark(Word97ReaderBase reader)
     {
         if ((reader.c_UAX != null) && reader.c_UAX.c_OZ != "_PictureBullets")
         {
-            bool bulletStart = reader.c_UAX.c_UBX;
-            if ((reader.c_EBX == c_QDB.B) && IsBookmarkOnParagraphMark(reader) ||
-                    ((reader.c_EBX == c_QDB.M) || (reader.c_EBX == c_QDB.K)))
+            bool bulletStart = reader.c_UAX.HasColumns;
+            if ((reader.c_EBX == ReaderElementType.B) && IsBookmarkOnParagraphMark(reader) ||
+                    ((reader.c_EBX == ReaderElementType.M) || (reader.c_EBX == ReaderElementType.K)))
             {
                 // This bookmark is not placed; the reader is told to do its own handling instead.
-                if (((reader is c_SCB) && reader.c_EBX == c_QDB.B) || (reader.c_UAX.c_UBX && !reader.c_WAX && (reader.c_UAX.c_UPW > reader.c_WBX)))
+                if (((reader is TextBoxStoryReader) && reader.c_EBX == ReaderElementType.B) || (reader.c_UAX.HasColumns && !reader.c_WAX && (reader.c_UAX.c_UPW > reader.c_WBX)))
                 {
 
                     reader.c_SBX();
                 }
                 else
                 {
-                    if (reader.c_UAX.c_UBX && !reader.c_WAX)
+                    if (reader.c_UAX.HasColumns && !reader.c_WAX)
                         {
                             // A bookmark end on a cell or row end is attached to the last
                             // paragraph of the cell it names. If that index is past the last cell,
                             // the last cell is used, and a paragraph is added if the cell has
                             // none.
-                            if (reader.c_EBX == c_QDB.M || reader.c_EBX == c_QDB.K)
+                            if (reader.c_EBX == ReaderElementType.M || reader.c_EBX == ReaderElementType.K)
                             {
                                 ComponentPro.Word.TableRow lastRow = currentTable.LastRow;
                                 ComponentPro.Word.TableCell cell = null;
-                                if (lastRow.Cells.Count > reader.c_UAX.c_YBX)
-                                    cell = lastRow.Cells[reader.c_UAX.c_YBX];
+                                if (lastRow.Cells.Count > reader.c_UAX.LastColumn)
+                                    cell = lastRow.Cells[reader.c_UAX.LastColumn];
                                 else
                                     cell = lastRow.Cells[lastRow.Cells.Count-1];
                                 ComponentPro.Word.Paragraph paragraph = cell.LastParagraph == null ? cell.AddParagraph() : cell.LastParagraph;
@@ -518,9 +518,9 @@ internal class WordChunkWriter
                         pendingBookmarkIsStart = reader.c_WAX;
                     }
             }
-            else if (reader.c_EBX != c_QDB.N)
+            else if (reader.c_EBX != ReaderElementType.N)
             {
-                if (reader.c_EBX != c_QDB.B)
+                if (reader.c_EBX != ReaderElementType.B)
                 {
                     AppendBookmark(reader.c_UAX, reader.c_WAX);
                     reader.c_HBX = null;
@@ -531,7 +531,7 @@ internal class WordChunkWriter
                     // FlushPendingBookmark writes it at the start of the next chunk, in the next
                     // paragraph.
                     reader.c_HBX = reader.c_UAX;
-                    reader.c_JBX = reader.c_WAX;
+                    reader.IsTableCreated = reader.c_WAX;
                 }
             }
             reader.c_UAX = null;
@@ -542,7 +542,7 @@ internal class WordChunkWriter
     /// chunk's text begins, so the prefix up to the bookmark is then just "\r". For example, with
     /// c_BCX 10, text "\rab" (n = 7) and c_DCX 8, the prefix is "\r".
     /// </summary>
-    private bool IsBookmarkOnParagraphMark(c_HCB reader)
+    private bool IsBookmarkOnParagraphMark(Word97ReaderBase reader)
     {
         if (reader.c_WAX)
         {
@@ -557,22 +557,22 @@ internal class WordChunkWriter
         }
         return false;
     }
-    private void AppendBookmark(c_A4A bookmark, bool isStart)
+    private void AppendBookmark(BookmarkInfo bookmark, bool isStart)
     {
         if (isStart)
         {
             ComponentPro.Word.BookmarkStart bookmarkStart = CurrentParagraph.AppendBookmarkStart(bookmark.c_OZ);
-            bookmarkStart.c_LRW = bookmark.c_GCX;
-            bookmarkStart.c_NRW = bookmark.c_YBX;
-            bookmarkStart.c_TVW = bookmark.c_UBX;
+            bookmarkStart.c_LRW = bookmark.FirstColumn;
+            bookmarkStart.c_NRW = bookmark.LastColumn;
+            bookmarkStart.c_TVW = bookmark.HasColumns;
         }
         else 
         { 
             ComponentPro.Word.BookmarkEnd bookmarkEnd = CurrentParagraph.AppendBookmarkEnd(bookmark.c_OZ);
-            bookmarkEnd.c_TVW = bookmark.c_UBX;
+            bookmarkEnd.c_TVW = bookmark.HasColumns;
         }
     }
-    private void AppendText(c_HCB reader)
+    private void AppendText(Word97ReaderBase reader)
     {
         // Skip mode is kept until EndField resets it.
         if (skipField)
@@ -598,7 +598,7 @@ internal class WordChunkWriter
     /// The first piece of text sets the result and takes this chunk's character format; later
     /// pieces are appended and keep that first format.
     /// </summary>
-    private void AppendTextToFormField(c_HCB reader)
+    private void AppendTextToFormField(Word97ReaderBase reader)
     {
         ComponentPro.Word.TextFormField formField = ActiveField as ComponentPro.Word.TextFormField;
 
@@ -607,13 +607,13 @@ internal class WordChunkWriter
             formField.TextRange.Text = reader.c_KBX;
             ApplyCharacterFormat(reader, formField.TextRange.CharacterFormat);            
 
-            formField.TextRange.CharacterFormat.c_CUW.c_K4W(2133);
+            formField.TextRange.CharacterFormat.PropertySprms.c_K4W(2133);
             return;
         }
 
         formField.TextRange.Text += reader.c_KBX;    
     }
-    private void EndParagraph(c_HCB reader)
+    private void EndParagraph(Word97ReaderBase reader)
     {
         // Inside a text form field the paragraph mark becomes a "\r" in the field result; the
         // paragraph stays open.
@@ -640,9 +640,9 @@ internal class WordChunkWriter
         }
         return appended;
     }
-    private void AppendSymbolChunk(c_HCB reader)
+    private void AppendSymbolChunk(Word97ReaderBase reader)
     {
-        c_B7A symbolInfo = reader.c_G4A.c_VAL;
+        SymbolCharacter symbolInfo = reader.c_G4A.c_VAL;
 
         ComponentPro.Word.Symbol symbol = CurrentParagraph.AppendSymbol(symbolInfo.c_XKO);
         symbol.c_G1W = symbolInfo.c_G1W;
@@ -652,18 +652,18 @@ internal class WordChunkWriter
 
         ApplyCharacterFormat(reader, symbol.CharacterFormat);
     }
-    private void AppendPageNumber(c_HCB reader)
+    private void AppendPageNumber(Word97ReaderBase reader)
     {
         CurrentParagraph.AppendField("", ComponentPro.Word.FieldType.FieldPage);
     }
-    private void ProcessIgnoredChunk(c_HCB reader)
+    private void ProcessIgnoredChunk(Word97ReaderBase reader)
     {
     }
     /// <summary>
     /// Marks the cell as ended. The next chunk, unless it is a row end, starts a new cell in
     /// UpdateTableLevel.
     /// </summary>
-    private void EndCell(c_HCB reader)
+    private void EndCell(Word97ReaderBase reader)
     {
 
         cellEnded = true;            
@@ -674,7 +674,7 @@ internal class WordChunkWriter
 
         // Paragraph and list format are applied only when a paragraph is open or was just closed.
         // The format goes to CurrentParagraph, which creates a paragraph if needed.
-        if (currentItem != null || previousChunkType == c_QDB.B || previousChunkType == c_QDB.K || previousChunkType == c_QDB.M)
+        if (currentItem != null || previousChunkType == ReaderElementType.B || previousChunkType == ReaderElementType.K || previousChunkType == ReaderElementType.M)
         {
             ApplyListFormat(reader, CurrentParagraph.ListFormat);
             ApplyParagraphFormat(reader, CurrentParagraph);
@@ -689,13 +689,13 @@ internal class WordChunkWriter
     /// Ends a row. A row end that does not directly follow a cell end removes the last cell, which
     /// was opened after the previous cell end but received no end of its own.
     /// </summary>
-    private void EndRow(c_HCB reader)
+    private void EndRow(Word97ReaderBase reader)
     {
         rowEnded = true;
 
 
         // A row end right after a cell end keeps the cell, because that cell was closed properly.
-        if ((previousChunkType != c_QDB.M) && currentTable != null)
+        if ((previousChunkType != ReaderElementType.M) && currentTable != null)
         {
 
             currentTable.LastRow.Cells.RemoveAt(currentTable.LastRow.Cells.Count - 1);
@@ -716,34 +716,34 @@ internal class WordChunkWriter
             ComponentPro.Word.Symbol symbol = CurrentParagraph.AppendSymbol(7);
 
             ApplyCharacterFormat(reader, symbol.CharacterFormat);
-            symbol.FontName = reader.c_G4A.c_CUW.c_S3W(19038) ? reader.c_G4A.c_VCX : reader.c_G4A.c_VUN;
+            symbol.FontName = reader.c_G4A.PropertySprms.c_S3W(19038) ? reader.c_G4A.BidiFontName : reader.c_G4A.c_VUN;
             rowEnded = false;
         }
 
     }
-    private void EndTableRow(c_HCB reader)
+    private void EndTableRow(Word97ReaderBase reader)
     {
         EndRow(reader);
     }
-    protected virtual void ProcessCustomChunk(c_HCB reader)
+    protected virtual void ProcessCustomChunk(Word97ReaderBase reader)
     {
     }
-    protected virtual void AppendTextFrame(c_HCB reader)
+    protected virtual void AppendTextFrame(Word97ReaderBase reader)
     {
         throw new Exception("The method or operation is not implemented.");
     }
-    private void AppendBreak(c_HCB reader, ComponentPro.Word.BreakType breakType)
+    private void AppendBreak(Word97ReaderBase reader, ComponentPro.Word.BreakType breakType)
     {
         ComponentPro.Word.Break wordBreak = null;
 
         if (breakType == ComponentPro.Word.BreakType.LineBreak)
-            wordBreak = CurrentParagraph.c_XCX(reader.c_KBX);
+            wordBreak = CurrentParagraph.AppendReadLineBreak(reader.c_KBX);
         else
             wordBreak = CurrentParagraph.AppendBreak(breakType);
 
         ApplyCharacterFormat(reader, wordBreak.c_C1W.CharacterFormat);
     }
-    protected virtual void ProcessSpecialChunk(c_HCB reader)
+    protected virtual void ProcessSpecialChunk(Word97ReaderBase reader)
     {
     }
     /// <summary>
@@ -751,7 +751,7 @@ internal class WordChunkWriter
     /// shape is placed according to the kind recorded for its id in the document's shape table: a
     /// group shape, a picture, or a generic shape object.
     /// </summary>
-    protected virtual void ProcessShapeChunk(c_HCB reader)
+    protected virtual void ProcessShapeChunk(Word97ReaderBase reader)
     {
         if (reader.c_YCX(document))
         {
@@ -762,12 +762,12 @@ internal class WordChunkWriter
         }
         else
         {
-            c_G8A shapeInfo = reader.c_ADX();
-            shapeInfo.c_BDX = reader is c_OCB;
+            FileShapeAddress shapeInfo = reader.c_ADX();
+            shapeInfo.IsHeader = reader is HeaderStoryReader;
 
-            c_S9A textBox = null;
-            if (document.c_QWW.c_N6W.ContainsKey(shapeInfo.c_RZW))
-                textBox = document.c_QWW.c_N6W[shapeInfo.c_RZW] as c_S9A;
+            ShapeContainerRecord textBox = null;
+            if (document.c_QWW.ShapesById.ContainsKey(shapeInfo.ShapeId))
+                textBox = document.c_QWW.ShapesById[shapeInfo.ShapeId] as ShapeContainerRecord;
 
             if (textBox != null && textBox.c_K0W.c_GXA == c_BAB.UE)
             {
@@ -790,22 +790,22 @@ internal class WordChunkWriter
         }
     }
     
-    protected virtual bool HasShape(c_HCB reader)
+    protected virtual bool HasShape(Word97ReaderBase reader)
     {
         return false;
     }
 
-    protected virtual void ProcessGroupShape(c_HCB reader, c_G8A shapeInfo)
+    protected virtual void ProcessGroupShape(Word97ReaderBase reader, FileShapeAddress shapeInfo)
     {
     }
-    private void AppendPictureShape(c_HCB reader, c_W9A shapeObject, c_S9A shape)
+    private void AppendPictureShape(Word97ReaderBase reader, c_W9A shapeObject, ShapeContainerRecord shape)
     {
         c_V9A pictureShape = (shapeObject as c_V9A);
 
         if (pictureShape.c_T0W != null)
         {
 
-            ComponentPro.Word.Picture picture = CurrentParagraph.c_JDX(pictureShape.c_T0W, pictureShape.c_KDX, pictureShape.c_MDX);
+            ComponentPro.Word.Picture picture = CurrentParagraph.AppendImagePicture(pictureShape.c_T0W, pictureShape.c_KDX, pictureShape.c_MDX);
 
 
             // Shape geometry arrives in units of 1/20 or 1/15 of a pixel, depending on c_MDX. For
@@ -818,10 +818,10 @@ internal class WordChunkWriter
             float widthPixels = (float)pictureShape.c_NDX.c_VQH / divisor;
             float width = Units.ConvertFromPixels(widthPixels, ComponentPro.Word.PrintUnits.Point);
 
-            float verticalPixels = (float)pictureShape.c_NDX.c_MZW / divisor;
+            float verticalPixels = (float)pictureShape.c_NDX.Top / divisor;
             float verticalPosition = Units.ConvertFromPixels(verticalPixels, ComponentPro.Word.PrintUnits.Point);
 
-            float horizontalPixels = (float)pictureShape.c_NDX.c_KZW / divisor;
+            float horizontalPixels = (float)pictureShape.c_NDX.Left / divisor;
             float horizontalPosition = Units.ConvertFromPixels(horizontalPixels, ComponentPro.Word.PrintUnits.Point);
 
             SizeF s = new SizeF(width, height);
@@ -831,23 +831,23 @@ internal class WordChunkWriter
             picture.HeightScale = 100;
             picture.WidthScale = 100;
 
-            picture.VerticalOrigin = pictureShape.c_NDX.c_JZW;
-            picture.HorizontalOrigin = pictureShape.c_NDX.c_HZW;
+            picture.VerticalOrigin = pictureShape.c_NDX.VerticalOrigin;
+            picture.HorizontalOrigin = pictureShape.c_NDX.HorizontalOrigin;
 
             picture.VerticalPosition = verticalPosition;
             picture.HorizontalPosition = horizontalPosition;
 
-            picture.TextWrappingStyle = pictureShape.c_NDX.c_OZW;
-            picture.TextWrappingType = pictureShape.c_NDX.c_LZW;
+            picture.TextWrappingStyle = pictureShape.c_NDX.WrappingStyle;
+            picture.TextWrappingType = pictureShape.c_NDX.WrappingType;
             picture.IsBelowText = pictureShape.c_NDX.c_NZW;
             picture.HorizontalAlignment = pictureShape.c_NDX.c_PZW;
             picture.VerticalAlignment = pictureShape.c_NDX.c_QZW;
-            picture.c_SZW = pictureShape.c_NDX.c_RZW;
-            picture.c_AZW = pictureShape.c_NDX.c_BDX;
+            picture.c_SZW = pictureShape.c_NDX.ShapeId;
+            picture.c_AZW = pictureShape.c_NDX.IsHeader;
             picture.AlternativeText = pictureShape.c_QDX.c_UZW;
 
             if (shape.c_RDX != null)
-                picture.c_SDX = shape.c_RDX.c_TDX;
+                picture.c_SDX = shape.c_RDX.AllowOverlap;
 
             // A picture wrapped behind text that is not flagged as below text is moved in front of
             // the text.
@@ -861,32 +861,32 @@ internal class WordChunkWriter
     protected virtual void OnPictureShapeAdded(c_W9A shapeObject, ComponentPro.Word.Picture picture)
     {
     }
-    private void AppendShapeObject(c_HCB reader)
+    private void AppendShapeObject(Word97ReaderBase reader)
     {
 
         ComponentPro.Word.ShapeObject shapeObject = new ComponentPro.Word.ShapeObject(document);
-        shapeObject.c_WDX = reader.c_ADX();
+        shapeObject.ShapeAddress = reader.c_ADX();
         ApplyCharacterFormat(reader, shapeObject.c_FLW);
-        if (reader is c_OCB)
+        if (reader is HeaderStoryReader)
         {
-            shapeObject.c_XDX = true;
+            shapeObject.IsInHeaderFooter = true;
         }
         // The shape object is added only when its id is in the shape table; otherwise it is
         // dropped.
-        if (document.c_QWW.c_N6W.ContainsKey(shapeObject.c_WDX.c_RZW))
+        if (document.c_QWW.ShapesById.ContainsKey(shapeObject.ShapeAddress.ShapeId))
         {             
                 CurrentParagraph.Items.Add(shapeObject);
-                ProcessShapeChildren(document.c_QWW.c_N6W[shapeObject.c_WDX.c_RZW], shapeObject);
+                ProcessShapeChildren(document.c_QWW.ShapesById[shapeObject.ShapeAddress.ShapeId], shapeObject);
         }
       
     }
-    private bool IsTextBoxContainer(c_A8A shape)
+    private bool IsTextBoxContainer(EscherContainerRecord shape)
     {
         bool isContainer = false;
-        if (shape is c_S9A)
+        if (shape is ShapeContainerRecord)
         {
 
-            c_BAB shapeKind = (shape as c_S9A).c_K0W.c_GXA;
+            c_BAB shapeKind = (shape as ShapeContainerRecord).c_K0W.c_GXA;
             if (shapeKind == c_BAB.YC)
             {
                 isContainer = true;
@@ -898,24 +898,24 @@ internal class WordChunkWriter
     /// Walks the child tree depth first and reports every non-picture leaf shape by its id. Nested
     /// containers are entered through recursion.
     /// </summary>
-    private void ProcessShapeChildren(c_A8A shape, ComponentPro.Word.ShapeObject shapeObject)
+    private void ProcessShapeChildren(EscherContainerRecord shape, ComponentPro.Word.ShapeObject shapeObject)
     {
-        c_B8A child = null;
-        for (int index = 0, count = shape.c_YCG.Count; index < count; ++index)
+        EscherRecord child = null;
+        for (int index = 0, count = shape.ChildRecords.Count; index < count; ++index)
         {
-            child = shape.c_YCG[index] as c_B8A;
-            if (child is c_R9A)
+            child = shape.ChildRecords[index] as EscherRecord;
+            if (child is OfficeArtShapeRecord)
             {
-                c_R9A childShape = child as c_R9A;
+                OfficeArtShapeRecord childShape = child as OfficeArtShapeRecord;
                 if (childShape.c_GXA != c_BAB.ZC)
                 {
                     ProcessShapeChild(childShape.c_SZW, shapeObject);
                 }
 
             }
-            else if (child is c_A8A)
+            else if (child is EscherContainerRecord)
             { 
-                ProcessShapeChildren(child as c_A8A, shapeObject);
+                ProcessShapeChildren(child as EscherContainerRecord, shapeObject);
             }
         }
     }
@@ -928,7 +928,7 @@ internal class WordChunkWriter
     /// supplies those properties. Otherwise it becomes an inline shape, or a picture when it
     /// carries image data.
     /// </summary>
-    private void ProcessFormFieldChunk(c_HCB reader)
+    private void ProcessFormFieldChunk(Word97ReaderBase reader)
     {
         c_V4A fieldProperties;
 
@@ -936,7 +936,7 @@ internal class WordChunkWriter
         if (ActiveField is ComponentPro.Word.MergeField)
         {
             fieldProperties = reader.c_EEX(ActiveField.FieldType);
-            c_E0A.c_FEX((ActiveField as ComponentPro.Word.FormField), fieldProperties);
+            FormFieldDataConverter.ReadFormFieldData((ActiveField as ComponentPro.Word.FormField), fieldProperties);
             return;
         }
 
@@ -944,7 +944,7 @@ internal class WordChunkWriter
         if (ActiveField is FormField && reader.c_G4A.c_ZJV == true)
         {
             fieldProperties = reader.c_EEX(ActiveField.FieldType);
-            c_E0A.c_FEX((ActiveField as ComponentPro.Word.FormField), fieldProperties);
+            FormFieldDataConverter.ReadFormFieldData((ActiveField as ComponentPro.Word.FormField), fieldProperties);
             return;
         }
 
@@ -968,8 +968,8 @@ internal class WordChunkWriter
                 (shape as InlineShapeObject).c_LEX = true;
                 (shape as InlineShapeObject).c_NEX = reader.c_G4A.c_UXW;
             }
-            // When c_OEX is set, the shape is not added to the paragraph.
-            if (reader.c_G4A.c_OEX == false)
+            // When Hidden is set, the shape is not added to the paragraph.
+            if (reader.c_G4A.Hidden == false)
             {
                 CurrentParagraph.Items.Add(shape as InlineShapeObject);
             }
@@ -979,7 +979,7 @@ internal class WordChunkWriter
             ComponentPro.Word.Picture picture = null;
             // In this mode the picture is loaded on its own and collected in Pictures, not placed
             // in the paragraph.
-            if (reader.c_G4A.c_OEX == true && fieldShape.c_T0W.Length > 0)
+            if (reader.c_G4A.Hidden == true && fieldShape.c_T0W.Length > 0)
             {
                 picture = new ComponentPro.Word.Picture(document);
                 picture.LoadImage(fieldShape.c_T0W);
@@ -987,7 +987,7 @@ internal class WordChunkWriter
             }
             else
             {
-                picture = CurrentParagraph.c_JDX(fieldShape.c_T0W, fieldShape.c_KDX, fieldShape.c_MDX);
+                picture = CurrentParagraph.AppendImagePicture(fieldShape.c_T0W, fieldShape.c_KDX, fieldShape.c_MDX);
             }
             // Same divisor rule as for picture shapes. The scale values arrive as tenths, so 1000
             // becomes 100.
@@ -1014,7 +1014,7 @@ internal class WordChunkWriter
 
             //Making TF positon as per configuration
             if (picture.c_V9A != null && picture.c_V9A.c_J0W != null && picture.c_V9A.c_J0W.c_RDX != null)
-                picture.c_SDX = picture.c_V9A.c_J0W.c_RDX.c_TDX;
+                picture.c_SDX = picture.c_V9A.c_J0W.c_RDX.AllowOverlap;
         }
     }
 
@@ -1022,12 +1022,12 @@ internal class WordChunkWriter
     /// Reads the field code up to the separator, end or next field, then builds and inserts the
     /// field.
     /// </summary>
-    private void BeginField(c_HCB reader)
+    private void BeginField(Word97ReaderBase reader)
     {
-        c_Q4A fieldInfo = reader.c_WEX();
+        FieldCharacter fieldInfo = reader.c_WEX();
         BeginField(reader, fieldInfo);
     }
-    private void AppendFieldSeparator(c_HCB reader)
+    private void AppendFieldSeparator(Word97ReaderBase reader)
     {
         if (skipField)
         {
@@ -1037,11 +1037,11 @@ internal class WordChunkWriter
         {
             (ActiveField as ComponentPro.Word.ControlField).c_W1W = reader.c_G4A.c_UXW;
         }
-        ComponentPro.Word.FieldMark fieldMark = CurrentParagraph.c_YEX(ComponentPro.Word.ParagraphItemType.FieldMark) as ComponentPro.Word.FieldMark;
+        ComponentPro.Word.FieldMark fieldMark = CurrentParagraph.AppendItemOfType(ComponentPro.Word.ParagraphItemType.FieldMark) as ComponentPro.Word.FieldMark;
         fieldMark.Type = ComponentPro.Word.FieldMarkType.FieldSeparator;
         c_YZA.c_MEX(reader, fieldMark.c_FLW);
     }
-    private void EndField(c_HCB reader)
+    private void EndField(Word97ReaderBase reader)
     {
         if (skipField)
         {
@@ -1057,7 +1057,7 @@ internal class WordChunkWriter
             {
                 if (CurrentParagraph.Items.Count > 0)
                 {
-                    if (CurrentParagraph.c_ZEX == ActiveField)
+                    if (CurrentParagraph.LastItem == ActiveField)
                     {
                         AppendFieldSeparator(reader);
                     }
@@ -1067,7 +1067,7 @@ internal class WordChunkWriter
             // A TOC entry field gets no end mark.
             if (ActiveField.FieldType != ComponentPro.Word.FieldType.FieldTOCEntry)
             {
-                ComponentPro.Word.FieldMark fieldMark = CurrentParagraph.c_YEX(ComponentPro.Word.ParagraphItemType.FieldMark) as ComponentPro.Word.FieldMark;
+                ComponentPro.Word.FieldMark fieldMark = CurrentParagraph.AppendItemOfType(ComponentPro.Word.ParagraphItemType.FieldMark) as ComponentPro.Word.FieldMark;
                 fieldMark.Type = ComponentPro.Word.FieldMarkType.FieldEnd;
                 c_YZA.c_MEX(reader, fieldMark.c_FLW);
             }
@@ -1083,17 +1083,17 @@ internal class WordChunkWriter
     /// Merge, next, TOC, link and embed fields are inserted by ProcessFieldByType; every other
     /// field is inserted here. A form field without a name is not inserted and is never pushed.
     /// </summary>
-    private void BeginField(c_HCB reader, c_Q4A fieldInfo)
+    private void BeginField(Word97ReaderBase reader, FieldCharacter fieldInfo)
     {
         c_V4A formFieldProperties = null;
         string fieldCode = ReadFieldCode(reader, fieldInfo, ref formFieldProperties);
         currentField = CreateField(fieldCode);
         if (currentField.FieldType == ComponentPro.Word.FieldType.FieldUnknown)
         {
-            currentField.c_EFX = (int)fieldInfo.c_RJA;
+            currentField.ResultNestingLevel = (int)fieldInfo.c_RJA;
         }
 
-        c_QDB chunkType = reader.c_EBX;
+        ReaderElementType chunkType = reader.c_EBX;
         ProcessFieldByType(reader, fieldInfo, fieldCode);
         if (currentField.FieldType != ComponentPro.Word.FieldType.FieldMergeField && currentField.FieldType != ComponentPro.Word.FieldType.FieldNext
             && currentField.FieldType != ComponentPro.Word.FieldType.FieldTOC && currentField.FieldType != ComponentPro.Word.FieldType.FieldLink
@@ -1101,7 +1101,7 @@ internal class WordChunkWriter
         {
             if (formFieldProperties != null)
             {
-                c_E0A.c_FEX((currentField as ComponentPro.Word.FormField), formFieldProperties);
+                FormFieldDataConverter.ReadFormFieldData((currentField as ComponentPro.Word.FormField), formFieldProperties);
                 if ((currentField as ComponentPro.Word.FormField).Name == null)
                 {
                     return;
@@ -1110,7 +1110,7 @@ internal class WordChunkWriter
             InsertField(reader);
             // The chunk that stopped the field code (a separator, a nested field start or the end)
             // has not been processed yet, so it is handled now.
-            if (chunkType == c_QDB.O || chunkType == c_QDB.N || chunkType == c_QDB.P)
+            if (chunkType == ReaderElementType.O || chunkType == ReaderElementType.N || chunkType == ReaderElementType.P)
             {
                 ProcessChunk(reader);
             }
@@ -1121,26 +1121,26 @@ internal class WordChunkWriter
     /// special chunk. Form-field property chunks are read as properties and are not added to the
     /// code.
     /// </summary>
-    private string ReadFieldCode(c_HCB reader, c_Q4A fieldInfo, ref c_V4A formFieldProperties)
+    private string ReadFieldCode(Word97ReaderBase reader, FieldCharacter fieldInfo, ref c_V4A formFieldProperties)
     {
-        bool isFormField = c_S4A.c_HFX(fieldInfo);
+        bool isFormField = FieldCodes.c_HFX(fieldInfo);
 
         string fieldCode = string.Empty;
-        c_QDB chunkType;
+        ReaderElementType chunkType;
         do
         {
             chunkType = reader.c_W9W();
-            if ((chunkType == c_QDB.O) || (chunkType == c_QDB.N) || (chunkType == c_QDB.P) || (chunkType == c_QDB.F))
+            if ((chunkType == ReaderElementType.O) || (chunkType == ReaderElementType.N) || (chunkType == ReaderElementType.P) || (chunkType == ReaderElementType.F))
             {
                 break;
             }
-            if (isFormField && chunkType == c_QDB.G && reader.c_G4A.c_ZJV)
+            if (isFormField && chunkType == ReaderElementType.G && reader.c_G4A.c_ZJV)
             {
                 formFieldProperties = reader.c_EEX(fieldInfo.c_RJA);
             }
             else
             {
-                if (chunkType != c_QDB.G)
+                if (chunkType != ReaderElementType.G)
                 {
                     fieldCode += reader.c_KBX;
                 }
@@ -1157,11 +1157,11 @@ internal class WordChunkWriter
                 AppendBookmark(reader.c_UAX, reader.c_WAX);
             }
         }
-        while (chunkType != c_QDB.P);
+        while (chunkType != ReaderElementType.P);
 
         return fieldCode;
     }
-    private void ProcessFieldByType(c_HCB reader, c_Q4A fieldInfo, string fieldCode)
+    private void ProcessFieldByType(Word97ReaderBase reader, FieldCharacter fieldInfo, string fieldCode)
     {
 
         switch (currentField.FieldType)
@@ -1203,14 +1203,14 @@ internal class WordChunkWriter
                 }
         }
     }
-    private void InsertField(c_HCB reader)
+    private void InsertField(Word97ReaderBase reader)
     {
         fieldStack.Push(currentField);
             CurrentParagraph.Items.Insert(CurrentParagraph.Items.Count, currentField);
 
         c_YZA.c_MEX(reader, currentField.CharacterFormat);
     }
-    private void ApplyExpressionField(string fieldCode, c_Q4A fieldInfo)
+    private void ApplyExpressionField(string fieldCode, FieldCharacter fieldInfo)
     {
         if ((fieldInfo.c_RJA == ComponentPro.Word.FieldType.FieldExpression) || (fieldInfo.c_RJA == ComponentPro.Word.FieldType.FieldFormula))
         {
@@ -1219,7 +1219,7 @@ internal class WordChunkWriter
         if (fieldInfo.c_RJA == ComponentPro.Word.FieldType.FieldExpression)
         {
             currentField.c_P2W = fieldCode;
-            currentField.c_NFX = "";
+            currentField.FieldPattern = "";
             currentField.FieldType = ComponentPro.Word.FieldType.FieldExpression;
         }
     }
@@ -1228,14 +1228,14 @@ internal class WordChunkWriter
     /// kept as formatted text ranges. The field is popped before returning, so EndField gets no
     /// matching entry.
     /// </summary>
-    private void ReadMergeField(c_HCB reader)
+    private void ReadMergeField(Word97ReaderBase reader)
     {
         fieldStack.Push(currentField);
        
         CurrentParagraph.Items.Insert(CurrentParagraph.Items.Count, currentField);
 
         string fieldText = string.Empty;
-        while ((reader.c_EBX != c_QDB.P) && (reader.c_W9W() != c_QDB.P))
+        while ((reader.c_EBX != ReaderElementType.P) && (reader.c_W9W() != ReaderElementType.P))
         {
             if ((fieldText == string.Empty) || (fieldText == "�"))
             {
@@ -1243,7 +1243,7 @@ internal class WordChunkWriter
             }
             fieldText += reader.c_KBX;
 
-            if (reader.c_EBX == c_QDB.A && currentField is ComponentPro.Word.MergeField)
+            if (reader.c_EBX == ReaderElementType.A && currentField is ComponentPro.Word.MergeField)
             {
                 ComponentPro.Word.TextRange textRange = new ComponentPro.Word.TextRange(document);
                 textRange.Text = reader.c_KBX;
@@ -1255,19 +1255,19 @@ internal class WordChunkWriter
         currentField.Text = fieldText;
         fieldStack.Pop();
     }
-    private void InsertLinkField(c_HCB reader, ComponentPro.Word.FieldType fieldType)
+    private void InsertLinkField(Word97ReaderBase reader, ComponentPro.Word.FieldType fieldType)
     {
         
         fieldStack.Push(currentField);
         CurrentParagraph.Items.Insert(CurrentParagraph.Items.Count, currentField);
         
     }
-    private void InsertTableOfContents(c_HCB reader)
+    private void InsertTableOfContents(Word97ReaderBase reader)
     {
         fieldStack.Push(currentField);
-        ComponentPro.Word.TableOfContent tableOfContent = new ComponentPro.Word.TableOfContent(document, currentField.c_NFX);
-        document.c_PFX = tableOfContent;
-        tableOfContent.c_QFX = currentField.c_NFX;
+        ComponentPro.Word.TableOfContent tableOfContent = new ComponentPro.Word.TableOfContent(document, currentField.FieldPattern);
+        document.TableOfContents = tableOfContent;
+        tableOfContent.c_QFX = currentField.FieldPattern;
 
         c_YZA.c_MEX(reader, tableOfContent.c_K2W.CharacterFormat);
         CurrentParagraph.Items.Insert(CurrentParagraph.Items.Count, tableOfContent);
@@ -1283,7 +1283,7 @@ internal class WordChunkWriter
         string originalFieldCode = fieldCode;
         fieldCode = fieldCode.Trim();
 
-        ComponentPro.Word.FieldType fieldType = c_S4A.c_JVQ(fieldCode);
+        ComponentPro.Word.FieldType fieldType = FieldCodes.GetFieldType(fieldCode);
         switch (fieldType)
         {
             case ComponentPro.Word.FieldType.FieldMergeField:
@@ -1334,11 +1334,11 @@ internal class WordChunkWriter
         field.ParseFieldCode(fieldCode);
         // parse the whole field first, to check which type
         field.FieldType = fieldType;
-        field.c_KXW = originalFieldCode;
+        field.FormattedResult = originalFieldCode;
         // this is the string that needs to be used as Original field text
         return field;
     }
-    protected void ApplyListFormat(c_HCB reader, ComponentPro.Word.ListFormat listFormat)
+    protected void ApplyListFormat(Word97ReaderBase reader, ComponentPro.Word.ListFormat listFormat)
     {
         if (reader.c_SFX())
         {
@@ -1346,11 +1346,11 @@ internal class WordChunkWriter
             c_D0A.c_TFX(listFormat, reader);
         }
     }
-    protected void ApplyCharacterFormat(c_HCB reader, ComponentPro.Word.CharacterFormat characterFormat)
+    protected void ApplyCharacterFormat(Word97ReaderBase reader, ComponentPro.Word.CharacterFormat characterFormat)
     {
         c_YZA.c_MEX(reader, characterFormat);
     }
-    protected void ApplyParagraphFormat(c_HCB reader, ComponentPro.Word.Paragraph paragraph)
+    protected void ApplyParagraphFormat(Word97ReaderBase reader, ComponentPro.Word.Paragraph paragraph)
     {
         c_ZZA.c_TFX(reader.c_H5A, paragraph.ParagraphFormat);
         ApplyParagraphStyle(paragraph, reader);
@@ -1359,11 +1359,11 @@ internal class WordChunkWriter
     /// A style marked by c_CGX maps to "Normal"; otherwise the style is looked up by name, and the
     /// result can be null.
     /// </summary>
-    protected void ApplyParagraphStyle(ComponentPro.Word.Paragraph paragraph, c_HCB reader)
+    protected void ApplyParagraphStyle(ComponentPro.Word.Paragraph paragraph, Word97ReaderBase reader)
     {
         int styleIndex = reader.c_DUW;
 
-        c_MCB styleInfo = reader.c_MTW.c_F4W(styleIndex);
+        StyleSheetStyle styleInfo = reader.c_MTW.c_F4W(styleIndex);
 
         ComponentPro.Word.ParagraphStyle style = null;
         //prestyle is indicated by a pl_ but from the conversion side we do not care what
@@ -1383,7 +1383,7 @@ internal class WordChunkWriter
         paragraph.c_DGX(style);
     }
 
-    private void ApplyRowFormat(c_HCB reader, ComponentPro.Word.Table table)
+    private void ApplyRowFormat(Word97ReaderBase reader, ComponentPro.Word.Table table)
     {
         c_B0A.c_TFX(reader.c_H5A, table.LastRow.RowFormat);
         ComponentPro.Word.TableRow lastRow = table.LastRow;
@@ -1391,7 +1391,7 @@ internal class WordChunkWriter
     }
     // End Methods
 
-    protected virtual void OnParagraphChunkProcessed(c_HCB reader, ComponentPro.Word.Paragraph paragraph)
+    protected virtual void OnParagraphChunkProcessed(Word97ReaderBase reader, ComponentPro.Word.Paragraph paragraph)
     {
     }
 }

@@ -4,16 +4,16 @@ using System.IO;
 
 internal class c_D8A
 {
-   internal Dictionary<int, c_A8A> c_N6W
+   internal Dictionary<int, EscherContainerRecord> ShapesById
    {
       get
       {
-         if (_shapesById == null) { _shapesById = new Dictionary<int, c_A8A>(); }
+         if (_shapesById == null) { _shapesById = new Dictionary<int, EscherContainerRecord>(); }
          return _shapesById;
       }
    }
 
-   internal c_T8A c_T6W;
+   internal DrawingGroupContainerRecord DrawingGroup;
    const int MainDrawingId = 1;
    const int HeaderDrawingId = 2;
    const int MainShapeIdBase = 1024;
@@ -21,11 +21,11 @@ internal class c_D8A
    const int HeaderFirstFreeShapeId = 2050;
    const int NextShapeIdBase = 3074;
 
-   internal c_C8A c_V6W;
-   Dictionary<int, c_A8A> _shapesById;
-   c_S9A _firstMainShape;
+   internal DrawingContainerList Drawings;
+   Dictionary<int, EscherContainerRecord> _shapesById;
+   ShapeContainerRecord _firstMainShape;
 
-   internal c_S9A c_ST1
+   internal ShapeContainerRecord FirstMainShape
    {
       get
       {
@@ -36,7 +36,7 @@ internal class c_D8A
 
    internal c_D8A()
    {
-      c_V6W = new c_C8A();
+      Drawings = new DrawingContainerList();
       InitializeRecords();
    }
 
@@ -49,15 +49,15 @@ internal class c_D8A
    internal void c_TYB(Stream stream, int length, Stream blipStream)
    {
       long end = stream.Position + length;
-      c_T6W = c_GAB.c_RF7(stream) as c_T8A;
-      if (c_T6W == null) { throw new System.ArgumentException("First Escher record is not DggContainer."); }
+      DrawingGroup = EscherRecordHeader.ReadRecord(stream) as DrawingGroupContainerRecord;
+      if (DrawingGroup == null) { throw new System.ArgumentException("First Escher record is not DggContainer."); }
       while (stream.Position < end)
       {
          int kind = stream.ReadByte();
-         c_R8A drawing = c_GAB.c_RF7(stream) as c_R8A;
+         DrawingContainerRecord drawing = EscherRecordHeader.ReadRecord(stream) as DrawingContainerRecord;
          if (drawing == null) { throw new System.ArgumentException("Expected DgContainer records only."); }
-         drawing.c_CAB = (c_CAB)kind;
-         c_V6W.Add(drawing);
+         drawing.DrawingPart = (DrawingPart)kind;
+         Drawings.Add(drawing);
       }
 
       RegisterAllShapes();
@@ -65,21 +65,21 @@ internal class c_D8A
    }
 
    internal void c_FG7(Stream blipStream) {
-      foreach (c_R8A drawing in c_V6W) {
+      foreach (DrawingContainerRecord drawing in Drawings) {
          LoadBlips(drawing, blipStream);
       }
    }
 
    internal void c_SC2(Stream stream)
    {
-      if (c_T6W != null && c_T6W.c_X7A != null) {
-         c_B8A record = null;
-         for (int i = 0, count = c_T6W.c_X7A.c_YCG.Count; i < count; i++) {
-            record = (c_T6W.c_X7A.c_YCG[i]) as c_B8A;
-            if (record is c_M8A) {
-               (record as c_M8A).c_FOB(stream);
+      if (DrawingGroup != null && DrawingGroup.BlipStore != null) {
+         EscherRecord record = null;
+         for (int i = 0, count = DrawingGroup.BlipStore.ChildRecords.Count; i < count; i++) {
+            record = (DrawingGroup.BlipStore.ChildRecords[i]) as EscherRecord;
+            if (record is BlipStoreEntryRecord) {
+               (record as BlipStoreEntryRecord).c_FOB(stream);
             } else {
-               record.c_CG3(stream);
+               record.GetDataLength(stream);
             }
          }
       }
@@ -87,7 +87,7 @@ internal class c_D8A
 
    internal uint c_VC2(Stream stream)
    {
-      if (c_T6W == null) { return 0; }
+      if (DrawingGroup == null) { return 0; }
       long start = stream.Position;
       UpdateDrawingGroup();
       WriteDrawingGroup(stream);
@@ -96,22 +96,22 @@ internal class c_D8A
       return (uint)(stream.Position - start);
    }
 
-   internal void c_MG7(c_RDB documentType, c_B8A record)
+   internal void c_MG7(StoryType documentType, EscherRecord record)
    {
-      if (c_T6W == null) { InitializeRecords(); }
+      if (DrawingGroup == null) { InitializeRecords(); }
       c_W6W();
-      c_CAB kind = c_OG7(documentType);
-      c_R8A drawing = c_L6W(kind);
-      drawing.c_PG7.c_YCG.Add(record);
-      RegisterBlips(record as c_A8A);
-      c_EG7(record as c_A8A);
+      DrawingPart kind = c_OG7(documentType);
+      DrawingContainerRecord drawing = c_L6W(kind);
+      drawing.ShapeGroup.ChildRecords.Add(record);
+      RegisterBlips(record as EscherContainerRecord);
+      c_EG7(record as EscherContainerRecord);
    }
 
-   internal c_R8A c_L6W(c_CAB kind)
+   internal DrawingContainerRecord c_L6W(DrawingPart kind)
    {
-      foreach (c_R8A drawing in c_V6W)
+      foreach (DrawingContainerRecord drawing in Drawings)
       {
-         if (drawing.c_CAB == kind) { return drawing; }
+         if (drawing.DrawingPart == kind) { return drawing; }
       }
 
       return null;
@@ -123,21 +123,21 @@ internal class c_D8A
 
    internal void c_SG7()
    {
-      if (c_V6W.Count > 1)
+      if (Drawings.Count > 1)
       {
-         c_R8A drawing = c_V6W[1] as c_R8A;
-         if (drawing.c_CAB == c_CAB.B)
-         { c_V6W.RemoveAt(1); }
+         DrawingContainerRecord drawing = Drawings[1] as DrawingContainerRecord;
+         if (drawing.DrawingPart == DrawingPart.B)
+         { Drawings.RemoveAt(1); }
          else
          { throw new System.ArgumentException("Expected header drawing, but got something else."); }
       }
    }
 
-   internal c_A8A c_XE7(c_A8A container)
+   internal EscherContainerRecord c_XE7(EscherContainerRecord container)
    {
-      foreach (c_A8A drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in Drawings)
       {
-         c_A8A found = drawing.c_XE7(container);
+         EscherContainerRecord found = drawing.c_XE7(container);
          if (found != null) { return found; }
       }
       return null;
@@ -150,56 +150,56 @@ internal class c_D8A
 
    internal void c_XG7(int shapeId, int value)
    {
-      c_S9A shape = c_WG7(shapeId);
+      ShapeContainerRecord shape = c_WG7(shapeId);
       shape.c_QE7 = value;
-      c_P8A record = shape.c_TE7(c_GBB.O) as c_P8A;
+      ClientTextboxRecord record = shape.FindChild(OfficeArtRecordType.O) as ClientTextboxRecord;
       if (record != null) { record.c_QE7 = value; }
    }
 
-   internal c_A8A c_G0W(int shapeId)
+   internal EscherContainerRecord c_G0W(int shapeId)
    {
-      c_S9A shape = c_WG7(shapeId);
+      ShapeContainerRecord shape = c_WG7(shapeId);
       if (shape == null)
       { return null; }
-      else if (shape.c_K0W.c_GXA == c_BAB.OD && shape.c_K0W.c_QVG == true)
+      else if (shape.c_K0W.c_GXA == c_BAB.OD && shape.c_K0W.IsGroup == true)
       { return c_XE7(shape); }
       return shape;
    }
 
-   internal c_S9A c_WG7(int shapeId)
+   internal ShapeContainerRecord c_WG7(int shapeId)
    {
-      foreach (c_A8A drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in Drawings)
       {
-         c_S9A shape = FindShapeContainer(drawing, shapeId);
+         ShapeContainerRecord shape = FindShapeContainer(drawing, shapeId);
          if (shape != null) { return shape; }
       }
       return null;
    }
 
-   internal c_BAB c_BH7(c_S9A shape)
+   internal c_BAB c_BH7(ShapeContainerRecord shape)
    {
       return shape.c_K0W.c_GXA;
    }
 
-   internal int c_BC2(ComponentPro.Word.WordDocument document, c_RDB documentType, int shapeId, int newShapeId)
+   internal int c_BC2(ComponentPro.Word.WordDocument document, StoryType documentType, int shapeId, int newShapeId)
    {
-      c_A8A existing = null;
+      EscherContainerRecord existing = null;
 
-      if (document.c_QWW.c_N6W.ContainsKey(newShapeId)) { existing = document.c_QWW.c_N6W[newShapeId]; }
+      if (document.c_QWW.ShapesById.ContainsKey(newShapeId)) { existing = document.c_QWW.ShapesById[newShapeId]; }
 
       while (existing != null)
       {
-         if (document.c_QWW.c_N6W.ContainsKey(newShapeId))
+         if (document.c_QWW.ShapesById.ContainsKey(newShapeId))
          {
-            existing = document.c_QWW.c_N6W[newShapeId];
+            existing = document.c_QWW.ShapesById[newShapeId];
             newShapeId += 1;
          }
          else
          { break; }
       }
-      if (c_N6W.ContainsKey(shapeId))
+      if (ShapesById.ContainsKey(shapeId))
       {
-         c_A8A copy = (c_A8A)c_N6W[shapeId].c_HBC();
+         EscherContainerRecord copy = (EscherContainerRecord)ShapesById[shapeId].c_HBC();
          copy.c_SE7(newShapeId);
          document.c_QWW.c_MG7(documentType, copy);
       }
@@ -211,58 +211,58 @@ internal class c_D8A
 
    internal void c_GH7()
    {
-      foreach (c_A8A drawing in c_V6W)
+      foreach (EscherContainerRecord drawing in Drawings)
       { drawing.c_EF7(); }
    }
 
    internal void c_FE7(int shapeId, bool isHeader)
    {
-      c_R8A drawing = c_L6W(isHeader ? c_CAB.B : c_CAB.A);
+      DrawingContainerRecord drawing = c_L6W(isHeader ? DrawingPart.B : DrawingPart.A);
       bool removed = false;
-      c_B8A record = null;
-      c_N6W.Remove(shapeId);
-      for (int i = 0, count = drawing.c_YCG.Count; i < count; i++)
+      EscherRecord record = null;
+      ShapesById.Remove(shapeId);
+      for (int i = 0, count = drawing.ChildRecords.Count; i < count; i++)
       {
          if (removed) { return; }
-         record = drawing.c_YCG[i] as c_B8A;
-         if (record is c_S9A)
+         record = drawing.ChildRecords[i] as EscherRecord;
+         if (record is ShapeContainerRecord)
          {
-            if (((record as c_S9A).c_K0W.c_SZW == shapeId))
+            if (((record as ShapeContainerRecord).c_K0W.c_SZW == shapeId))
             {
-               drawing.c_YCG.Remove(record);
+               drawing.ChildRecords.Remove(record);
                removed = true;
             }
          }
-         else if (record is c_A8A)
-         { removed = c_A8A.c_FE7(record as c_A8A, shapeId); }
+         else if (record is EscherContainerRecord)
+         { removed = EscherContainerRecord.c_FE7(record as EscherContainerRecord, shapeId); }
       }
    }
 
    internal void c_JH7(int index)
    {
-      foreach (c_B8A record in c_T6W.c_YCG) {
-         if (record is c_L8A && index <= (record as c_L8A).c_YCG.Count) {
-            (record as c_L8A).c_YCG.RemoveAt(index - 1); //Since index starts from 0
+      foreach (EscherRecord record in DrawingGroup.ChildRecords) {
+         if (record is BlipStoreContainerRecord && index <= (record as BlipStoreContainerRecord).ChildRecords.Count) {
+            (record as BlipStoreContainerRecord).ChildRecords.RemoveAt(index - 1); //Since index starts from 0
             break;
          }
       }
    }
-   internal void c_S6W(int index, c_M8A blip)
+   internal void c_S6W(int index, BlipStoreEntryRecord blip)
    {
-      foreach (c_B8A record in c_T6W.c_YCG) {
-         if (record is c_L8A && index <= (record as c_L8A).c_YCG.Count) {
+      foreach (EscherRecord record in DrawingGroup.ChildRecords) {
+         if (record is BlipStoreContainerRecord && index <= (record as BlipStoreContainerRecord).ChildRecords.Count) {
             
-            ((record as c_L8A).c_YCG[index - 1] as c_M8A).c_W7A.c_T0W = blip.c_W7A.c_T0W;
+            ((record as BlipStoreContainerRecord).ChildRecords[index - 1] as BlipStoreEntryRecord).Blip.c_T0W = blip.Blip.c_T0W;
             break;
          }
       }
    }
-   internal c_S9A c_H6W()
+   internal ShapeContainerRecord c_H6W()
    {
-      c_R8A drawing = c_L6W(c_CAB.A);
+      DrawingContainerRecord drawing = c_L6W(DrawingPart.A);
       if (drawing != null) {
-         foreach (c_B8A record in drawing.c_YCG) {
-            if (record is c_S9A) { return record as c_S9A; }
+         foreach (EscherRecord record in drawing.ChildRecords) {
+            if (record is ShapeContainerRecord) { return record as ShapeContainerRecord; }
          }
       }
       return null;
@@ -271,28 +271,28 @@ internal class c_D8A
    internal bool c_MH7(int index)
    {
       bool hasBlip = false;
-      if (c_T6W.c_X7A != null) {
-         c_L8A store = c_T6W.c_X7A as c_L8A;
-         if (store.c_YCG.Count >= index) {
-            c_M8A entry = (c_M8A)(store.c_YCG[index - 1]);
-            if (entry.c_W7A != null)
+      if (DrawingGroup.BlipStore != null) {
+         BlipStoreContainerRecord store = DrawingGroup.BlipStore as BlipStoreContainerRecord;
+         if (store.ChildRecords.Count >= index) {
+            BlipStoreEntryRecord entry = (BlipStoreEntryRecord)(store.ChildRecords[index - 1]);
+            if (entry.Blip != null)
                hasBlip = true;
          }
       }
       return hasBlip;
    }
 
-   private void LoadBlips(c_A8A container, Stream stream) {
+   private void LoadBlips(EscherContainerRecord container, Stream stream) {
 
-      for (int i = 0; i < container.c_YCG.Count; i++) {
+      for (int i = 0; i < container.ChildRecords.Count; i++) {
 
-         c_B8A record = container.c_YCG[i] as c_B8A;
-         if (record is c_S9A) {
-            c_S9A shape= record as c_S9A;
+         EscherRecord record = container.ChildRecords[i] as EscherRecord;
+         if (record is ShapeContainerRecord) {
+            ShapeContainerRecord shape= record as ShapeContainerRecord;
             if (shape.c_K0W != null) {
-               int index = GetBlipIndex(record as c_S9A);
-               if (index >= 0 && c_T6W.c_X7A != null && index < c_T6W.c_X7A.c_YCG.Count) {
-                  c_M8A entry = c_T6W.c_X7A.c_YCG[index] as c_M8A;
+               int index = GetBlipIndex(record as ShapeContainerRecord);
+               if (index >= 0 && DrawingGroup.BlipStore != null && index < DrawingGroup.BlipStore.ChildRecords.Count) {
+                  BlipStoreEntryRecord entry = DrawingGroup.BlipStore.ChildRecords[index] as BlipStoreEntryRecord;
                   if (entry != null) {
                      entry.c_TYB(stream);
                      shape.c_M0W = entry;
@@ -300,187 +300,187 @@ internal class c_D8A
                }
             }
          }
-         if (record is c_A8A)  {
-            LoadBlips(record as c_A8A, stream);
+         if (record is EscherContainerRecord)  {
+            LoadBlips(record as EscherContainerRecord, stream);
          }
       }
    }
 
    private void UpdateDrawingGroup()
    {
-      c_S8A header = c_T6W.c_SH7;
+      DrawingGroupRecord header = DrawingGroup.DrawingGroup;
       int shapeCount = 0;
-      header.c_UH7.Clear();
+      header.Clusters.Clear();
 
-      for (int i = 0; i < c_V6W.Count; i++)
+      for (int i = 0; i < Drawings.Count; i++)
       {
-         c_R8A drawing = c_V6W[i] as c_R8A;
+         DrawingContainerRecord drawing = Drawings[i] as DrawingContainerRecord;
          drawing.c_HG7();
-         if (drawing.c_CAB == c_CAB.B && drawing.c_VH7.c_WH7 <= 1)
+         if (drawing.DrawingPart == DrawingPart.B && drawing.Drawing.ShapeCount <= 1)
          {
             c_FE7(HeaderShapeIdBase, true);
-            c_V6W.RemoveAt(i);
+            Drawings.RemoveAt(i);
             i--;
             shapeCount--;
          }
          else
          {
-            int count = CountShapes(drawing.c_PG7);
-            c_T6W.c_SH7.c_UH7.Add(new c_F8A(drawing.c_VH7.c_ZH7, count + 1));
+            int count = CountShapes(drawing.ShapeGroup);
+            DrawingGroup.DrawingGroup.Clusters.Add(new c_F8A(drawing.Drawing.DrawingId, count + 1));
             shapeCount += count + 1;
          }
       }
 
-      header.c_AJ7 = c_V6W.Count;
+      header.c_AJ7 = Drawings.Count;
       header.c_WH7 = shapeCount;
-      header.c_BJ7 = (c_V6W.Count + 1) * MainShapeIdBase + 2;
+      header.c_BJ7 = (Drawings.Count + 1) * MainShapeIdBase + 2;
    }
 
    private void WriteDrawingGroup(Stream stream)
    {
-      c_T6W.c_CG3(stream);
+      DrawingGroup.GetDataLength(stream);
    }
 
    private void WriteDrawings(Stream stream)
    {
-      foreach (c_R8A drawing in c_V6W)
+      foreach (DrawingContainerRecord drawing in Drawings)
       {
-         stream.WriteByte((byte)drawing.c_CAB);
-         drawing.c_CG3(stream);
+         stream.WriteByte((byte)drawing.DrawingPart);
+         drawing.GetDataLength(stream);
       }
    }
 
    internal void c_W6W()
    {
-      if (c_L6W(c_CAB.A) == null)
-      { CreateDrawing(c_CAB.A, MainDrawingId, MainShapeIdBase); }
+      if (c_L6W(DrawingPart.A) == null)
+      { CreateDrawing(DrawingPart.A, MainDrawingId, MainShapeIdBase); }
 
-      if (c_L6W(c_CAB.B) == null)
-      { CreateDrawing(c_CAB.B, HeaderDrawingId, HeaderShapeIdBase); }
+      if (c_L6W(DrawingPart.B) == null)
+      { CreateDrawing(DrawingPart.B, HeaderDrawingId, HeaderShapeIdBase); }
    }
 
    private void InitializeRecords()
    {
-      c_T6W = new c_T8A();
-      c_S8A header = new c_S8A();
-      c_T6W.c_YCG.Add(header);
-      c_T6W.c_YCG.Add(new c_L8A());
+      DrawingGroup = new DrawingGroupContainerRecord();
+      DrawingGroupRecord header = new DrawingGroupRecord();
+      DrawingGroup.ChildRecords.Add(header);
+      DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord());
    }
 
-   private void CreateDrawing(c_CAB kind, int drawingId, int shapeId)
+   private void CreateDrawing(DrawingPart kind, int drawingId, int shapeId)
    {
-      c_R8A drawing = new c_R8A();
-      drawing.c_CAB = kind;
-      c_V6W.Add(drawing);
-      c_Q8A drawingRecord = new c_Q8A();
-      drawingRecord.c_ZH7 = drawingId;
-      drawingRecord.c_WH7 = 1;
-      drawingRecord.c_GJ7 = shapeId;
-      drawing.c_YCG.Add(drawingRecord);
-      c_U9A groupContainer = new c_U9A();
-      drawing.c_YCG.Add(groupContainer);
-      c_S9A groupShape = new c_S9A();
-      groupContainer.c_YCG.Add(groupShape);
-      c_T9A groupInfo = new c_T9A();
-      groupShape.c_YCG.Add(groupInfo);
-      c_R9A shapeRecord = new c_R9A();
+      DrawingContainerRecord drawing = new DrawingContainerRecord();
+      drawing.DrawingPart = kind;
+      Drawings.Add(drawing);
+      DrawingRecord drawingRecord = new DrawingRecord();
+      drawingRecord.DrawingId = drawingId;
+      drawingRecord.ShapeCount = 1;
+      drawingRecord.LastShapeId = shapeId;
+      drawing.ChildRecords.Add(drawingRecord);
+      ShapeGroupContainerRecord groupContainer = new ShapeGroupContainerRecord();
+      drawing.ChildRecords.Add(groupContainer);
+      ShapeContainerRecord groupShape = new ShapeContainerRecord();
+      groupContainer.ChildRecords.Add(groupShape);
+      ShapeGroupRecord groupInfo = new ShapeGroupRecord();
+      groupShape.ChildRecords.Add(groupInfo);
+      OfficeArtShapeRecord shapeRecord = new OfficeArtShapeRecord();
       shapeRecord.c_SZW = shapeId;
-      shapeRecord.c_QVG = true;
-      shapeRecord.c_KJ7 = true;
+      shapeRecord.IsGroup = true;
+      shapeRecord.IsPatriarch = true;
       shapeRecord.c_GXA = c_BAB.OD;
-      groupShape.c_YCG.Add(shapeRecord);
-      c_N6W.Add(groupShape.c_K0W.c_SZW, groupShape);
-      if (kind == c_CAB.A) {
-         c_S9A background = new c_S9A();
-         drawing.c_YCG.Add(background.c_F6W());
-         c_N6W.Add(background.c_K0W.c_SZW, background);
+      groupShape.ChildRecords.Add(shapeRecord);
+      ShapesById.Add(groupShape.c_K0W.c_SZW, groupShape);
+      if (kind == DrawingPart.A) {
+         ShapeContainerRecord background = new ShapeContainerRecord();
+         drawing.ChildRecords.Add(background.c_F6W());
+         ShapesById.Add(background.c_K0W.c_SZW, background);
       } 
-      drawing.c_YCG.Add(new c_Q9A());
+      drawing.ChildRecords.Add(new c_Q9A());
    }
 
-   private static c_S9A FindShapeContainer(c_A8A container, int shapeId)
+   private static ShapeContainerRecord FindShapeContainer(EscherContainerRecord container, int shapeId)
    {
-      c_B8A record = null;
-      for (int i = 0, count = container.c_YCG.Count; i < count; i++)
+      EscherRecord record = null;
+      for (int i = 0, count = container.ChildRecords.Count; i < count; i++)
       {
-         record = container.c_YCG[i] as c_B8A;
-         if (record is c_R9A)
+         record = container.ChildRecords[i] as EscherRecord;
+         if (record is OfficeArtShapeRecord)
          {
-            c_R9A shapeRecord = record as c_R9A;
-            if (shapeRecord.c_SZW == shapeId) { return container as c_S9A; }
+            OfficeArtShapeRecord shapeRecord = record as OfficeArtShapeRecord;
+            if (shapeRecord.c_SZW == shapeId) { return container as ShapeContainerRecord; }
          }
-         else if (record is c_A8A)
+         else if (record is EscherContainerRecord)
          {
-            c_S9A found = FindShapeContainer(record as c_A8A, shapeId);
+            ShapeContainerRecord found = FindShapeContainer(record as EscherContainerRecord, shapeId);
             if (found != null) { return found; }
          }
       }
       return null;
    }
 
-   private void RegisterBlip(c_S9A shape)
+   private void RegisterBlip(ShapeContainerRecord shape)
    {
       if (shape.c_F5Z && shape.c_NJ7 != -1) { return; }
 
       if (shape.c_M0W != null)
       {
-         if (c_T6W.c_X7A == null) { c_T6W.c_YCG.Add(new c_L8A()); }
-         c_T6W.c_X7A.c_YCG.Add(shape.c_M0W as c_B8A);
+         if (DrawingGroup.BlipStore == null) { DrawingGroup.ChildRecords.Add(new BlipStoreContainerRecord()); }
+         DrawingGroup.BlipStore.ChildRecords.Add(shape.c_M0W as EscherRecord);
          if (shape.c_K0W.c_GXA == c_BAB.ZC)
          {
-            shape.c_NJ7 = c_T6W.c_X7A.c_YCG.Count;
+            shape.c_NJ7 = DrawingGroup.BlipStore.ChildRecords.Count;
          }
          else
          {
-            c_J8A blipId = shape.c_H0W.c_SMG[c_C2U.c_GBC] as c_J8A;
-            if (blipId != null) { blipId.c_GBC = (uint)c_T6W.c_X7A.c_YCG.Count; }
+            c_J8A blipId = shape.c_H0W.c_SMG[PictureShapePropertyIds.c_GBC] as c_J8A;
+            if (blipId != null) { blipId.c_GBC = (uint)DrawingGroup.BlipStore.ChildRecords.Count; }
          }
       }
    }
 
-   internal static c_CAB c_OG7(c_RDB documentType)
+   internal static DrawingPart c_OG7(StoryType documentType)
    {
       switch (documentType) {
-      case c_RDB.A:return c_CAB.A;
-      case c_RDB.C:return c_CAB.B;
+      case StoryType.A:return DrawingPart.A;
+      case StoryType.C:return DrawingPart.B;
       default:throw new System.Exception("Windows.Media for " + documentType.ToString() + " document is not available");
     }
 
    }
 
-   private void RegisterBlips(c_A8A container)
+   private void RegisterBlips(EscherContainerRecord container)
    {
-      if (container is c_S9A) { RegisterBlip(container as c_S9A); }
-      for (int i = 0; i < container.c_YCG.Count; i++)
+      if (container is ShapeContainerRecord) { RegisterBlip(container as ShapeContainerRecord); }
+      for (int i = 0; i < container.ChildRecords.Count; i++)
       {
-         c_B8A record = container.c_YCG[i] as c_B8A;
-         if (record is c_S9A) { RegisterBlip(record as c_S9A); }
-         else if (record is c_A8A) { RegisterBlips(record as c_A8A); }
+         EscherRecord record = container.ChildRecords[i] as EscherRecord;
+         if (record is ShapeContainerRecord) { RegisterBlip(record as ShapeContainerRecord); }
+         else if (record is EscherContainerRecord) { RegisterBlips(record as EscherContainerRecord); }
       }
    }
 
-   private c_U8A CreateDefaultBackgroundBlip()
+   private RawDataRecord CreateDefaultBackgroundBlip()
    {
-      return new c_U8A { c_KMD = new byte[] { 255, 255, 0, 0, 0, 0, 255, 0, 128, 128, 128, 0, 247, 0, 0, 16 } };
+      return new RawDataRecord { Data = new byte[] { 255, 255, 0, 0, 0, 0, 255, 0, 128, 128, 128, 0, 247, 0, 0, 16 } };
    }
 
    private void SetIdCluster(int drawingId, int count)
    {
       c_F8A cluster = new c_F8A(drawingId, count);
-      if (c_T6W.c_SH7.c_UH7.Count == 0 || !ReplaceIdCluster(drawingId, cluster))
+      if (DrawingGroup.DrawingGroup.Clusters.Count == 0 || !ReplaceIdCluster(drawingId, cluster))
       {
-         c_T6W.c_SH7.c_UH7.Add(cluster);
+         DrawingGroup.DrawingGroup.Clusters.Add(cluster);
       }
    } 
 
    private bool ReplaceIdCluster(int drawingId, c_F8A cluster)
    {
       int i = 0;
-      foreach (c_F8A existing in c_T6W.c_SH7.c_UH7)
+      foreach (c_F8A existing in DrawingGroup.DrawingGroup.Clusters)
       {
          if (existing.c_YJ7 == drawingId)
          {
-            c_T6W.c_SH7.c_UH7[i] = cluster;
+            DrawingGroup.DrawingGroup.Clusters[i] = cluster;
             return true;
          }
          i++;
@@ -488,25 +488,25 @@ internal class c_D8A
       return false;
    }
 
-   private int CountShapes(c_A8A container)
+   private int CountShapes(EscherContainerRecord container)
    {
       int count = 0;
-      foreach (c_B8A record in container.c_YCG)
+      foreach (EscherRecord record in container.ChildRecords)
       {
-         if (record is c_S9A) { count++; }
-         else if (record is c_A8A) { count += CountShapes(record as c_A8A); }
+         if (record is ShapeContainerRecord) { count++; }
+         else if (record is EscherContainerRecord) { count += CountShapes(record as EscherContainerRecord); }
       }
       return count;
    }
 
    //again header numbering from 1
-   private int GetBlipIndex(c_S9A shape)
+   private int GetBlipIndex(ShapeContainerRecord shape)
    {
-      uint blipId = shape.c_R6W(c_C2U.c_GBC);
+      uint blipId = shape.c_R6W(PictureShapePropertyIds.c_GBC);
       if (blipId != uint.MaxValue)
       { return (int)(blipId - 1); }
 
-      blipId = shape.c_R6W(c_C2U.R);
+      blipId = shape.c_R6W(PictureShapePropertyIds.R);
       if (blipId != uint.MaxValue)
       { return (int)(blipId - 1); }
       return -1;
@@ -514,46 +514,46 @@ internal class c_D8A
 
    private void RegisterAllShapes()
    {
-      foreach (c_R8A drawing in c_V6W)
-      { c_EG7(drawing as c_A8A); }
+      foreach (DrawingContainerRecord drawing in Drawings)
+      { c_EG7(drawing as EscherContainerRecord); }
    }
 
-   internal void c_EG7(c_A8A container)
+   internal void c_EG7(EscherContainerRecord container)
    {
-      if (container is c_S9A)
+      if (container is ShapeContainerRecord)
       {
-         RegisterShape(container as c_S9A);
+         RegisterShape(container as ShapeContainerRecord);
          return;
       }
 
-      foreach (c_B8A record in container.c_YCG)
+      foreach (EscherRecord record in container.ChildRecords)
       {
-         if (record is c_A8A)
+         if (record is EscherContainerRecord)
          {
-            c_EG7(record as c_A8A);
+            c_EG7(record as EscherContainerRecord);
          }
-         if ((record is c_U9A))
+         if ((record is ShapeGroupContainerRecord))
          {
-            c_U9A group = record as c_U9A;
-            if (!c_N6W.ContainsKey(group.c_K0W.c_SZW))
+            ShapeGroupContainerRecord group = record as ShapeGroupContainerRecord;
+            if (!ShapesById.ContainsKey(group.c_K0W.c_SZW))
             {
-               c_N6W.Add(group.c_K0W.c_SZW, group);
+               ShapesById.Add(group.c_K0W.c_SZW, group);
             }
          }
       }
    }
 
-   private void RegisterShape(c_S9A shape)
+   private void RegisterShape(ShapeContainerRecord shape)
    {
-      if (!c_N6W.ContainsKey(shape.c_K0W.c_SZW))
+      if (!ShapesById.ContainsKey(shape.c_K0W.c_SZW))
       {
-         if (shape.c_K0W.c_QVG)
+         if (shape.c_K0W.IsGroup)
          {
-            c_N6W.Add(shape.c_K0W.c_SZW, c_XE7(shape));
+            ShapesById.Add(shape.c_K0W.c_SZW, c_XE7(shape));
          }
          else
          {
-            c_N6W.Add(shape.c_K0W.c_SZW, shape);
+            ShapesById.Add(shape.c_K0W.c_SZW, shape);
          }
       }
    }
@@ -562,14 +562,14 @@ internal class c_D8A
    {
       if (_shapesById != null) { _shapesById.Clear(); _shapesById = null; }
 
-      c_R8A drawing = null;
-      for (int i = 0, count = c_V6W.Count; i < count; i++)
+      DrawingContainerRecord drawing = null;
+      for (int i = 0, count = Drawings.Count; i < count; i++)
       {
-         drawing = c_V6W[i] as c_R8A;
+         drawing = Drawings[i] as DrawingContainerRecord;
          drawing.c_ZNB();
          drawing = null;
       }
 
-      if (c_T6W != null) { c_T6W.c_ZNB(); }
+      if (DrawingGroup != null) { DrawingGroup.c_ZNB(); }
    }
 }

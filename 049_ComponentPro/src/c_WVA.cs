@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Sorted map kept as a red-black tree with one sentinel header node. The header is marked by
-/// c_ABW, stands in for every empty child and for "past the end", and holds the root in c_B0D, the
-/// leftmost node in c_YBG and the rightmost in c_ZBG. Equal keys are allowed side by side, since
+/// IsHeader, stands in for every empty child and for "past the end", and holds the root in ParentNode, the
+/// leftmost node in LeftNode and the rightmost in RightNode. Equal keys are allowed side by side, since
 /// Add never checks for a match.
 /// </summary>
 internal class RedBlackTree : IEnumerable
@@ -30,10 +30,10 @@ internal class RedBlackTree : IEnumerable
     protected void Initialize()
     {
         // The header is a black sentinel whose links all point at itself, so the empty tree needs
-        // no null checks: every loop stops on c_ABW.
-        header = new c_VVA(null, null, null, null, null, c_ZVA.B);
-        header.c_ABW = true;
-        header.c_B0D = header.c_YBG = header.c_ZBG = header;
+        // no null checks: every loop stops on IsHeader.
+        header = new RedBlackTreeNode(null, null, null, null, null, RedBlackNodeColor.B);
+        header.IsHeader = true;
+        header.ParentNode = header.LeftNode = header.RightNode = header;
         count = 0;
         return;
     }
@@ -42,8 +42,8 @@ internal class RedBlackTree : IEnumerable
     {
         // Detaches all nodes in one step by resetting the header links; EraseSubtree changes
         // nothing.
-        EraseSubtree(header.c_B0D);
-        header.c_B0D = header.c_YBG = header.c_ZBG = header;
+        EraseSubtree(header.ParentNode);
+        header.ParentNode = header.LeftNode = header.RightNode = header;
         count = 0;
         return;
     }
@@ -54,19 +54,19 @@ internal class RedBlackTree : IEnumerable
     /// </summary>
     public void Add(object key, object value)
     {
-        c_VVA current = header.c_B0D;
-        c_VVA parent = header;
+        RedBlackTreeNode current = header.ParentNode;
+        RedBlackTreeNode parent = header;
         bool goLeft = true;
-        while (!current.c_ABW)
+        while (!current.IsHeader)
         {
             parent = current;
-            goLeft = comparer.Compare(key, current.c_TZB) < 0;
-            current = goLeft ? current.c_YBG : current.c_ZBG;
+            goLeft = comparer.Compare(key, current.NodeKey) < 0;
+            current = goLeft ? current.LeftNode : current.RightNode;
         }
 
         // previous is worked out but never passed on; InsertNode receives only parent and the
         // direction.
-        c_VVA previous = parent;
+        RedBlackTreeNode previous = parent;
         if (goLeft)
         {
             if ((object)parent == (object)GetLeftmost())
@@ -85,67 +85,67 @@ internal class RedBlackTree : IEnumerable
     {
         // LowerBound returns the first node whose key is not less than key, or the header when
         // there is none, so one comparison then settles whether key is present.
-        c_VVA node = LowerBound(key);
-        return (object)node != (object)header && comparer.Compare(node.c_TZB, key) == 0;
+        RedBlackTreeNode node = LowerBound(key);
+        return (object)node != (object)header && comparer.Compare(node.NodeKey, key) == 0;
     }
 
     public void Remove(object key)
     {
         // The first node with a matching key is removed; if key is missing nothing is removed.
-        c_VVA node = LowerBound(key);
-        if (node.c_ABW || comparer.Compare(node.c_TZB, key) != 0)
+        RedBlackTreeNode node = LowerBound(key);
+        if (node.IsHeader || comparer.Compare(node.NodeKey, key) != 0)
         {
             return;
         }
 
-        c_VVA child;
-        c_VVA parent;
-        c_VVA other = node;
-        if (other.c_YBG.c_ABW)
+        RedBlackTreeNode child;
+        RedBlackTreeNode parent;
+        RedBlackTreeNode other = node;
+        if (other.LeftNode.IsHeader)
         {
-            child = other.c_ZBG;
+            child = other.RightNode;
         }
-        else if (other.c_ZBG.c_ABW)
+        else if (other.RightNode.IsHeader)
         {
-            child = other.c_YBG;
+            child = other.LeftNode;
         }
         else
         {
             other = Successor(node);
-            child = other.c_ZBG;
+            child = other.RightNode;
         }
 
         // Simple case: the removed node has at most one real child, which takes its place; the
         // leftmost and rightmost links on the header are moved to the nearest surviving node.
         if ((object)other == (object)node)
         {
-            parent = node.c_B0D;
-            if (!child.c_ABW)
+            parent = node.ParentNode;
+            if (!child.IsHeader)
             {
-                child.c_B0D = parent;
+                child.ParentNode = parent;
             }
 
-            if ((object)header.c_B0D == (object)node)
+            if ((object)header.ParentNode == (object)node)
             {
-                header.c_B0D = child;
+                header.ParentNode = child;
             }
-            else if ((object)parent.c_YBG == (object)node)
+            else if ((object)parent.LeftNode == (object)node)
             {
-                parent.c_YBG = child;
+                parent.LeftNode = child;
             }
             else
             {
-                parent.c_ZBG = child;
+                parent.RightNode = child;
             }
 
-            if ((object)header.c_YBG == (object)node)
+            if ((object)header.LeftNode == (object)node)
             {
-                header.c_YBG = child.c_ABW ? parent : Minimum(child);
+                header.LeftNode = child.IsHeader ? parent : Minimum(child);
             }
 
-            if ((object)header.c_ZBG == (object)node)
+            if ((object)header.RightNode == (object)node)
             {
-                header.c_ZBG = child.c_ABW ? parent : Maximum(child);
+                header.RightNode = child.IsHeader ? parent : Maximum(child);
             }
         }
         else
@@ -153,134 +153,134 @@ internal class RedBlackTree : IEnumerable
             // Two-child case: the in-order successor (which has no left child) is moved into
             // node's position and their colours are swapped, so the fix-up below still checks the
             // colour that actually left the tree.
-            node.c_YBG.c_B0D = other;
-            other.c_YBG = node.c_YBG;
-            if ((object)other == (object)node.c_ZBG)
+            node.LeftNode.ParentNode = other;
+            other.LeftNode = node.LeftNode;
+            if ((object)other == (object)node.RightNode)
             {
                 parent = other;
             }
             else
             {
-                parent = other.c_B0D;
-                if (!child.c_ABW)
+                parent = other.ParentNode;
+                if (!child.IsHeader)
                 {
-                    child.c_B0D = parent;
+                    child.ParentNode = parent;
                 }
 
-                parent.c_YBG = child;
-                other.c_ZBG = node.c_ZBG;
-                node.c_ZBG.c_B0D = other;
+                parent.LeftNode = child;
+                other.RightNode = node.RightNode;
+                node.RightNode.ParentNode = other;
             }
 
-            if ((object)header.c_B0D == (object)node)
+            if ((object)header.ParentNode == (object)node)
             {
-                header.c_B0D = other;
+                header.ParentNode = other;
             }
-            else if ((object)node.c_B0D.c_YBG == (object)node)
+            else if ((object)node.ParentNode.LeftNode == (object)node)
             {
-                node.c_B0D.c_YBG = other;
+                node.ParentNode.LeftNode = other;
             }
             else
             {
-                node.c_B0D.c_ZBG = other;
+                node.ParentNode.RightNode = other;
             }
 
-            other.c_B0D = node.c_B0D;
-            c_ZVA color = node.c_AXU;
-            node.c_AXU = other.c_AXU;
-            other.c_AXU = color;
+            other.ParentNode = node.ParentNode;
+            RedBlackNodeColor color = node.NodeColor;
+            node.NodeColor = other.NodeColor;
+            other.NodeColor = color;
         }
 
         // Only removing a black node breaks the equal-black-height rule; removing a red node needs
         // no rebalancing.
-        if (node.c_AXU == c_ZVA.B)
+        if (node.NodeColor == RedBlackNodeColor.B)
         {
             // Deletion fix-up: child carries an extra black; the loop pushes it upward or ends it
             // by recolouring and rotating around the sibling, stopping at the root or at a red
             // node.
-            while ((object)child != (object)header.c_B0D && child.c_AXU == c_ZVA.B)
+            while ((object)child != (object)header.ParentNode && child.NodeColor == RedBlackNodeColor.B)
             {
-                if ((object)child == (object)parent.c_YBG)
+                if ((object)child == (object)parent.LeftNode)
                 {
-                    other = parent.c_ZBG;
-                    if (other.c_AXU == c_ZVA.A)
+                    other = parent.RightNode;
+                    if (other.NodeColor == RedBlackNodeColor.A)
                     {
-                        other.c_AXU = c_ZVA.B;
-                        parent.c_AXU = c_ZVA.A;
+                        other.NodeColor = RedBlackNodeColor.B;
+                        parent.NodeColor = RedBlackNodeColor.A;
                         RotateLeft(parent);
-                        other = parent.c_ZBG;
+                        other = parent.RightNode;
                     }
 
                     // A sibling that is the header means there is nothing to recolour on this
                     // side, so the extra black moves up to the parent.
-                    if (other.c_ABW)
+                    if (other.IsHeader)
                     {
                         child = parent;
                     }
-                    else if (other.c_YBG.c_AXU == c_ZVA.B && other.c_ZBG.c_AXU == c_ZVA.B)
+                    else if (other.LeftNode.NodeColor == RedBlackNodeColor.B && other.RightNode.NodeColor == RedBlackNodeColor.B)
                     {
-                        other.c_AXU = c_ZVA.A;
+                        other.NodeColor = RedBlackNodeColor.A;
                         child = parent;
                     }
                     else
                     {
-                        if (other.c_ZBG.c_AXU == c_ZVA.B)
+                        if (other.RightNode.NodeColor == RedBlackNodeColor.B)
                         {
-                            other.c_YBG.c_AXU = c_ZVA.B;
-                            other.c_AXU = c_ZVA.A;
+                            other.LeftNode.NodeColor = RedBlackNodeColor.B;
+                            other.NodeColor = RedBlackNodeColor.A;
                             RotateRight(other);
-                            other = parent.c_ZBG;
+                            other = parent.RightNode;
                         }
 
-                        other.c_AXU = parent.c_AXU;
-                        parent.c_AXU = c_ZVA.B;
-                        other.c_ZBG.c_AXU = c_ZVA.B;
+                        other.NodeColor = parent.NodeColor;
+                        parent.NodeColor = RedBlackNodeColor.B;
+                        other.RightNode.NodeColor = RedBlackNodeColor.B;
                         RotateLeft(parent);
                         break;
                     }
                 }
                 else
                 {
-                    other = parent.c_YBG;
-                    if (other.c_AXU == c_ZVA.A)
+                    other = parent.LeftNode;
+                    if (other.NodeColor == RedBlackNodeColor.A)
                     {
-                        other.c_AXU = c_ZVA.B;
-                        parent.c_AXU = c_ZVA.A;
+                        other.NodeColor = RedBlackNodeColor.B;
+                        parent.NodeColor = RedBlackNodeColor.A;
                         RotateRight(parent);
-                        other = parent.c_YBG;
+                        other = parent.LeftNode;
                     }
 
-                    if (other.c_ABW)
+                    if (other.IsHeader)
                     {
                         child = parent;
                     }
-                    else if (other.c_ZBG.c_AXU == c_ZVA.B && other.c_YBG.c_AXU == c_ZVA.B)
+                    else if (other.RightNode.NodeColor == RedBlackNodeColor.B && other.LeftNode.NodeColor == RedBlackNodeColor.B)
                     {
-                        other.c_AXU = c_ZVA.A;
+                        other.NodeColor = RedBlackNodeColor.A;
                         child = parent;
                     }
                     else
                     {
-                        if (other.c_YBG.c_AXU == c_ZVA.B)
+                        if (other.LeftNode.NodeColor == RedBlackNodeColor.B)
                         {
-                            other.c_ZBG.c_AXU = c_ZVA.B;
-                            other.c_AXU = c_ZVA.A;
+                            other.RightNode.NodeColor = RedBlackNodeColor.B;
+                            other.NodeColor = RedBlackNodeColor.A;
                             RotateLeft(other);
-                            other = parent.c_YBG;
+                            other = parent.LeftNode;
                         }
 
-                        other.c_AXU = parent.c_AXU;
-                        parent.c_AXU = c_ZVA.B;
-                        other.c_YBG.c_AXU = c_ZVA.B;
+                        other.NodeColor = parent.NodeColor;
+                        parent.NodeColor = RedBlackNodeColor.B;
+                        other.LeftNode.NodeColor = RedBlackNodeColor.B;
                         RotateRight(parent);
                         break;
                     }
                 }
 
-                parent = child.c_B0D;
+                parent = child.ParentNode;
             }
 
-            child.c_AXU = c_ZVA.B;
+            child.NodeColor = RedBlackNodeColor.B;
         }
 
         // Guard keeps count from going below zero.
@@ -292,32 +292,32 @@ internal class RedBlackTree : IEnumerable
         return;
     }
 
-    private c_VVA GetLeftmost()
+    private RedBlackTreeNode GetLeftmost()
     {
-        return header.c_YBG;
+        return header.LeftNode;
     }
 
-    public static c_VVA Minimum(c_VVA node)
+    public static RedBlackTreeNode Minimum(RedBlackTreeNode node)
     {
-        while (!node.c_YBG.c_ABW)
+        while (!node.LeftNode.IsHeader)
         {
-            node = node.c_YBG;
+            node = node.LeftNode;
         }
 
         return node;
     }
 
-    public static c_VVA Maximum(c_VVA node)
+    public static RedBlackTreeNode Maximum(RedBlackTreeNode node)
     {
-        while (!node.c_ZBG.c_ABW)
+        while (!node.RightNode.IsHeader)
         {
-            node = node.c_ZBG;
+            node = node.RightNode;
         }
 
         return node;
     }
 
-    public static c_VVA Successor(c_VVA node)
+    public static RedBlackTreeNode Successor(RedBlackTreeNode node)
     {
         if (node == null)
         {
@@ -326,22 +326,22 @@ internal class RedBlackTree : IEnumerable
 
         // Past the end stays past the end: the successor of the header is the header, which is how
         // enumeration stops.
-        if (node.c_ABW)
+        if (node.IsHeader)
         {
             return node;
         }
 
-        if (!node.c_ZBG.c_ABW)
+        if (!node.RightNode.IsHeader)
         {
-            node = Minimum(node.c_ZBG);
+            node = Minimum(node.RightNode);
         }
         else
         {
-            c_VVA parent = node.c_B0D;
-            while (!parent.c_ABW && (object)node == (object)parent.c_ZBG)
+            RedBlackTreeNode parent = node.ParentNode;
+            while (!parent.IsHeader && (object)node == (object)parent.RightNode)
             {
                 node = parent;
-                parent = node.c_B0D;
+                parent = node.ParentNode;
             }
 
             node = parent;
@@ -350,31 +350,31 @@ internal class RedBlackTree : IEnumerable
         return node;
     }
 
-    public static c_VVA Predecessor(c_VVA node)
+    public static RedBlackTreeNode Predecessor(RedBlackTreeNode node)
     {
         if (node == null)
         {
             throw new ArgumentNullException("node");
         }
 
-        if (!node.c_ABW)
+        if (!node.IsHeader)
         {
-            if (!node.c_YBG.c_ABW)
+            if (!node.LeftNode.IsHeader)
             {
-                node = Maximum(node.c_YBG);
+                node = Maximum(node.LeftNode);
             }
             else
             {
-                c_VVA parent = node.c_B0D;
-                while (!parent.c_ABW && (object)node == (object)parent.c_YBG)
+                RedBlackTreeNode parent = node.ParentNode;
+                while (!parent.IsHeader && (object)node == (object)parent.LeftNode)
                 {
                     node = parent;
-                    parent = node.c_B0D;
+                    parent = node.ParentNode;
                 }
 
                 // From the leftmost node there is no predecessor, so the node itself is returned
                 // instead of the header.
-                if (!parent.c_ABW)
+                if (!parent.IsHeader)
                 {
                     node = parent;
                 }
@@ -384,46 +384,46 @@ internal class RedBlackTree : IEnumerable
         {
             // Stepping back from the header gives the rightmost node, so a reverse walk can start
             // from the end.
-            node = node.c_ZBG;
+            node = node.RightNode;
         }
 
         return node;
     }
 
-    protected c_VVA LowerBound(object key)
+    protected RedBlackTreeNode LowerBound(object key)
     {
-        c_VVA current = header.c_B0D;
-        c_VVA result = header;
-        while (!current.c_ABW)
+        RedBlackTreeNode current = header.ParentNode;
+        RedBlackTreeNode result = header;
+        while (!current.IsHeader)
         {
-            if (comparer.Compare(current.c_TZB, key) < 0)
+            if (comparer.Compare(current.NodeKey, key) < 0)
             {
-                current = current.c_ZBG;
+                current = current.RightNode;
             }
             else
             {
                 result = current;
-                current = current.c_YBG;
+                current = current.LeftNode;
             }
         }
 
         return result;
     }
 
-    protected c_VVA UpperBound(object key)
+    protected RedBlackTreeNode UpperBound(object key)
     {
-        c_VVA current = header.c_B0D;
-        c_VVA result = header;
-        while (!current.c_ABW)
+        RedBlackTreeNode current = header.ParentNode;
+        RedBlackTreeNode result = header;
+        while (!current.IsHeader)
         {
-            if (comparer.Compare(key, current.c_TZB) < 0)
+            if (comparer.Compare(key, current.NodeKey) < 0)
             {
                 result = current;
-                current = current.c_YBG;
+                current = current.LeftNode;
             }
             else
             {
-                current = current.c_ZBG;
+                current = current.RightNode;
             }
         }
 
@@ -434,12 +434,12 @@ internal class RedBlackTree : IEnumerable
     {
         get
         {
-            c_VVA node = LowerBound(key);
+            RedBlackTreeNode node = LowerBound(key);
             // A miss compares the header's key against key; the getter returns null both for a
             // missing key and for a stored null value.
-            if (comparer.Compare(node.c_TZB, key) == 0)
+            if (comparer.Compare(node.NodeKey, key) == 0)
             {
-                return node.c_GBC;
+                return node.NodeValue;
             }
 
             return null;
@@ -447,175 +447,175 @@ internal class RedBlackTree : IEnumerable
 
         set
         {
-            c_VVA node = LowerBound(key);
+            RedBlackTreeNode node = LowerBound(key);
             // Replaces the value of the first matching entry in place; otherwise inserts a new
             // entry.
-            if (node.c_ABW || comparer.Compare(node.c_TZB, key) != 0)
+            if (node.IsHeader || comparer.Compare(node.NodeKey, key) != 0)
             {
                 Add(key, value);
             }
             else
             {
-                node.c_GBC = value;
+                node.NodeValue = value;
             }
 
             return;
         }
     }
 
-    protected void RotateLeft(c_VVA node)
+    protected void RotateLeft(RedBlackTreeNode node)
     {
-        c_VVA pivot = node.c_ZBG;
-        node.c_ZBG = pivot.c_YBG;
-        if (!pivot.c_YBG.c_ABW)
+        RedBlackTreeNode pivot = node.RightNode;
+        node.RightNode = pivot.LeftNode;
+        if (!pivot.LeftNode.IsHeader)
         {
-            pivot.c_YBG.c_B0D = node;
+            pivot.LeftNode.ParentNode = node;
         }
 
-        pivot.c_B0D = node.c_B0D;
-        // The header's c_B0D is the root link, so a rotation at the root has to update the header
+        pivot.ParentNode = node.ParentNode;
+        // The header's ParentNode is the root link, so a rotation at the root has to update the header
         // and not the parent's child pointers.
-        if ((object)node == (object)(header.c_B0D))
+        if ((object)node == (object)(header.ParentNode))
         {
-            header.c_B0D = pivot;
+            header.ParentNode = pivot;
         }
-        else if ((object)node == (object)(node.c_B0D.c_YBG))
+        else if ((object)node == (object)(node.ParentNode.LeftNode))
         {
-            node.c_B0D.c_YBG = pivot;
-        }
-        else
-        {
-            node.c_B0D.c_ZBG = pivot;
-        }
-
-        pivot.c_YBG = node;
-        node.c_B0D = pivot;
-        return;
-    }
-
-    protected void RotateRight(c_VVA node)
-    {
-        c_VVA pivot = node.c_YBG;
-        node.c_YBG = pivot.c_ZBG;
-        if (!pivot.c_ZBG.c_ABW)
-        {
-            pivot.c_ZBG.c_B0D = node;
-        }
-
-        pivot.c_B0D = node.c_B0D;
-        if ((object)node == (object)(header.c_B0D))
-        {
-            header.c_B0D = pivot;
-        }
-        else if ((object)node == (object)(node.c_B0D.c_ZBG))
-        {
-            node.c_B0D.c_ZBG = pivot;
+            node.ParentNode.LeftNode = pivot;
         }
         else
         {
-            node.c_B0D.c_YBG = pivot;
+            node.ParentNode.RightNode = pivot;
         }
 
-        pivot.c_ZBG = node;
-        node.c_B0D = pivot;
+        pivot.LeftNode = node;
+        node.ParentNode = pivot;
         return;
     }
 
-    protected void EraseSubtree(c_VVA node)
+    protected void RotateRight(RedBlackTreeNode node)
     {
-        c_VVA current = node;
-        while (!current.c_ABW)
+        RedBlackTreeNode pivot = node.LeftNode;
+        node.LeftNode = pivot.RightNode;
+        if (!pivot.RightNode.IsHeader)
         {
-            EraseSubtree(current.c_ZBG);
-            current = current.c_YBG;
+            pivot.RightNode.ParentNode = node;
+        }
+
+        pivot.ParentNode = node.ParentNode;
+        if ((object)node == (object)(header.ParentNode))
+        {
+            header.ParentNode = pivot;
+        }
+        else if ((object)node == (object)(node.ParentNode.RightNode))
+        {
+            node.ParentNode.RightNode = pivot;
+        }
+        else
+        {
+            node.ParentNode.LeftNode = pivot;
+        }
+
+        pivot.RightNode = node;
+        node.ParentNode = pivot;
+        return;
+    }
+
+    protected void EraseSubtree(RedBlackTreeNode node)
+    {
+        RedBlackTreeNode current = node;
+        while (!current.IsHeader)
+        {
+            EraseSubtree(current.RightNode);
+            current = current.LeftNode;
             node = current;
         }
 
         return;
     }
 
-    protected void InsertNode(bool insertLeft, c_VVA parent, object key, object value)
+    protected void InsertNode(bool insertLeft, RedBlackTreeNode parent, object key, object value)
     {
         // A new node starts with both children set to the header, so it is a leaf; it is assumed
-        // to start red (c_ZVA.A) for the fix-up below to hold.
-        c_VVA newNode = new c_VVA(header, parent, header, key, value);
+        // to start red (RedBlackNodeColor.A) for the fix-up below to hold.
+        RedBlackTreeNode newNode = new RedBlackTreeNode(header, parent, header, key, value);
         count++;
         if ((object)parent == (object)header)
         {
-            header.c_B0D = header.c_YBG = header.c_ZBG = newNode;
+            header.ParentNode = header.LeftNode = header.RightNode = newNode;
         }
         else if (insertLeft)
         {
-            parent.c_YBG = newNode;
-            if ((object)parent == (object)header.c_YBG)
+            parent.LeftNode = newNode;
+            if ((object)parent == (object)header.LeftNode)
             {
-                header.c_YBG = newNode;
+                header.LeftNode = newNode;
             }
         }
         else
         {
-            parent.c_ZBG = newNode;
-            if ((object)parent == (object)header.c_ZBG)
+            parent.RightNode = newNode;
+            if ((object)parent == (object)header.RightNode)
             {
-                header.c_ZBG = newNode;
+                header.RightNode = newNode;
             }
         }
 
-        c_VVA current = newNode;
+        RedBlackTreeNode current = newNode;
         // Insertion fix-up: repeats while a red node has a red parent. A red uncle is recoloured
         // and the check moves up two levels; a black uncle ends it with one or two rotations.
-        while (current.c_B0D.c_AXU == c_ZVA.A)
+        while (current.ParentNode.NodeColor == RedBlackNodeColor.A)
         {
-            if ((object)current.c_B0D == (object)(current.c_B0D.c_B0D.c_YBG))
+            if ((object)current.ParentNode == (object)(current.ParentNode.ParentNode.LeftNode))
             {
-                parent = current.c_B0D.c_B0D.c_ZBG;
-                if (parent.c_AXU == c_ZVA.A)
+                parent = current.ParentNode.ParentNode.RightNode;
+                if (parent.NodeColor == RedBlackNodeColor.A)
                 {
-                    current.c_B0D.c_AXU = c_ZVA.B;
-                    parent.c_AXU = c_ZVA.B;
-                    current.c_B0D.c_B0D.c_AXU = c_ZVA.A;
-                    current = current.c_B0D.c_B0D;
+                    current.ParentNode.NodeColor = RedBlackNodeColor.B;
+                    parent.NodeColor = RedBlackNodeColor.B;
+                    current.ParentNode.ParentNode.NodeColor = RedBlackNodeColor.A;
+                    current = current.ParentNode.ParentNode;
                 }
                 else
                 {
-                    if ((object)current == (object)(current.c_B0D.c_ZBG))
+                    if ((object)current == (object)(current.ParentNode.RightNode))
                     {
-                        current = current.c_B0D;
+                        current = current.ParentNode;
                         RotateLeft(current);
                     }
 
-                    current.c_B0D.c_AXU = c_ZVA.B;
-                    current.c_B0D.c_B0D.c_AXU = c_ZVA.A;
-                    RotateRight(current.c_B0D.c_B0D);
+                    current.ParentNode.NodeColor = RedBlackNodeColor.B;
+                    current.ParentNode.ParentNode.NodeColor = RedBlackNodeColor.A;
+                    RotateRight(current.ParentNode.ParentNode);
                 }
             }
             else
             {
-                parent = current.c_B0D.c_B0D.c_YBG;
-                if (parent.c_AXU == c_ZVA.A)
+                parent = current.ParentNode.ParentNode.LeftNode;
+                if (parent.NodeColor == RedBlackNodeColor.A)
                 {
-                    current.c_B0D.c_AXU = c_ZVA.B;
-                    parent.c_AXU = c_ZVA.B;
-                    current.c_B0D.c_B0D.c_AXU = c_ZVA.A;
-                    current = current.c_B0D.c_B0D;
+                    current.ParentNode.NodeColor = RedBlackNodeColor.B;
+                    parent.NodeColor = RedBlackNodeColor.B;
+                    current.ParentNode.ParentNode.NodeColor = RedBlackNodeColor.A;
+                    current = current.ParentNode.ParentNode;
                 }
                 else
                 {
-                    if ((object)current == (object)(current.c_B0D.c_YBG))
+                    if ((object)current == (object)(current.ParentNode.LeftNode))
                     {
-                        current = current.c_B0D;
+                        current = current.ParentNode;
                         RotateRight(current);
                     }
 
-                    current.c_B0D.c_AXU = c_ZVA.B;
-                    current.c_B0D.c_B0D.c_AXU = c_ZVA.A;
-                    RotateLeft(current.c_B0D.c_B0D);
+                    current.ParentNode.NodeColor = RedBlackNodeColor.B;
+                    current.ParentNode.ParentNode.NodeColor = RedBlackNodeColor.A;
+                    RotateLeft(current.ParentNode.ParentNode);
                 }
             }
         }
 
         // The root is always made black, which also covers recolouring that reached the top.
-        header.c_B0D.c_AXU = c_ZVA.B;
+        header.ParentNode.NodeColor = RedBlackNodeColor.B;
         return;
     }
 
@@ -623,12 +623,12 @@ internal class RedBlackTree : IEnumerable
     {
         // Enumeration runs in key order, starting at the leftmost node and moving by Successor
         // until it reaches the header.
-        return new RedBlackTreeEnumerator(header.c_YBG);
+        return new RedBlackTreeEnumerator(header.LeftNode);
     }
 
-    c_VVA header;
+    RedBlackTreeNode header;
     int count;
-    public c_VVA Header
+    public RedBlackTreeNode Header
     {
         get
         {
@@ -644,44 +644,44 @@ internal class RedBlackTree : IEnumerable
         }
     }
 
-    internal delegate void NodeVisitor(c_VVA node);
+    internal delegate void NodeVisitor(RedBlackTreeNode node);
     internal void Traverse(NodeVisitor visitor)
     {
-        Traverse(header.c_B0D, visitor);
+        Traverse(header.ParentNode, visitor);
     }
 
     /// <summary>
     /// Pre-order walk of the real nodes starting at the root; it returns at once on reaching the
     /// header, which stands for every empty child and for the root of an empty tree.
     /// </summary>
-    void Traverse(c_VVA node, NodeVisitor visitor)
+    void Traverse(RedBlackTreeNode node, NodeVisitor visitor)
     {
         if (node == null)
         {
             return;
         }
 
-        if (node.c_ABW)
+        if (node.IsHeader)
         {
             return;
         }
 
-        if (!node.c_ABW)
+        if (!node.IsHeader)
         {
             visitor(node);
         }
 
         // The walk starts from the root and follows real children only.
-        Traverse(node.c_YBG, visitor);
-        Traverse(node.c_ZBG, visitor);
+        Traverse(node.LeftNode, visitor);
+        Traverse(node.RightNode, visitor);
         return;
     }
 }
 
 internal class RedBlackTreeEnumerator : IEnumerator
 {
-    private c_VVA first;
-    public RedBlackTreeEnumerator(c_VVA parent)
+    private RedBlackTreeNode first;
+    public RedBlackTreeEnumerator(RedBlackTreeNode parent)
     {
         if (parent == null)
         {
@@ -692,7 +692,7 @@ internal class RedBlackTreeEnumerator : IEnumerator
         return;
     }
 
-    public c_VVA Current
+    public RedBlackTreeNode Current
     {
         get
         {
@@ -708,7 +708,7 @@ internal class RedBlackTreeEnumerator : IEnumerator
         }
     }
 
-    c_VVA current;
+    RedBlackTreeNode current;
     public void Reset()
     {
         current = null;
@@ -730,6 +730,6 @@ internal class RedBlackTreeEnumerator : IEnumerator
             current = RedBlackTree.Successor(current);
         }
 
-        return current != null && !current.c_ABW;
+        return current != null && !current.IsHeader;
     }
 }

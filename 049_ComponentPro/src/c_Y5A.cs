@@ -37,63 +37,26 @@ internal partial class c_Y5A : Sprm
     }
 
     // The opcode as a number (the sprm's key in a grpprl).
-    internal int c_WTY
-    {
-        get { return OpcodeValue; }
-    }
 
     // A copy of the sprm.
     internal c_Y5A c_HBC()
     {
         c_Y5A copy = new c_Y5A(OpcodeValue);
-        copy.c_JT2 = c_JT2 == null ? null : (byte[])c_JT2.Clone();
+        copy.Operand = Operand == null ? null : (byte[])Operand.Clone();
         return copy;
     }
 
-    // The operand bytes (also named c_X23).
-    internal byte[] c_X23
-    {
-        get { return Operand; }
-    }
-
-    // The operand bytes.
-    internal byte[] c_JT2
-    {
-        get { return Operand; }
-        set { Operand = value; }
-    }
+    // The operand bytes (also named Operand).
 
     // The operand as a toggle.
-    internal bool c_O72
-    {
-        get { return ToggleValue; }
-    }
 
     // The operand as a byte.
-    internal byte c_FU2
-    {
-        get { return ByteValue; }
-    }
 
     // The operand as a signed 16-bit value.
-    internal short c_X8W
-    {
-        get { return ShortValue; }
-        set { ShortValue = value; }
-    }
 
     // The operand as an unsigned 16-bit value.
-    internal ushort c_VY3
-    {
-        get { return UShortValue; }
-    }
 
     // The operand as a 32-bit value.
-    internal int c_CDN
-    {
-        get { return IntValue; }
-        set { IntValue = value; }
-    }
 
     // The operand as a number of its own size (two or four bytes).
     internal int c_DW5

@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 
 /// <summary>
 /// AES scheme. Keys are derived by PasswordKeyDerivation from the password and salt with 1000 iterations, data is
-/// run through c_fp, and an HMAC-SHA1 over the ciphertext is cut to 10 bytes.
+/// run through WinZipAesTransform, and an HMAC-SHA1 over the ciphertext is cut to 10 bytes.
 /// </summary>
 internal class AesCipher : EntryCipher
 {
@@ -13,13 +13,13 @@ internal class AesCipher : EntryCipher
     /// Length of the stored authentication code. The HMAC-SHA1 hash is 20 bytes, and only its first
     /// 10 are kept.
     /// </summary>
-    public const int a = 10;
+    public const int AuthenticationCodeLength = 10;
 
     private PasswordKeyDerivation keyDerivation;
 
     private HMACSHA1 hmac;
 
-    private c_fp cipher;
+    private WinZipAesTransform cipher;
 
     private ushort keyLength;
 
@@ -78,8 +78,8 @@ internal class AesCipher : EntryCipher
         this.encryptionKey = this.keyDerivation.GetBytes(this.keyLength);
         this.hmacKey = this.keyDerivation.GetBytes(this.keyLength);
         this.hmac = new HMACSHA1(this.hmacKey);
-        this.cipher = new c_fp(this.encryptionKey);
-        this.cipher.Mode = c_u.b;
+        this.cipher = new WinZipAesTransform(this.encryptionKey);
+        this.cipher.Mode = AesTransformMode.WinZipCounter;
         this.passwordVerifier = this.keyDerivation.GetBytes(2);
     }
 
@@ -113,7 +113,7 @@ internal class AesCipher : EntryCipher
         // Finishes the HMAC over all ciphertext seen, so this only gives a meaningful result after
         // the whole entry has passed through Decrypt.
         this.hmac.TransformFinalBlock(new byte[0], 0, 0);
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < AuthenticationCodeLength; i++)
         {
             if (this.hmac.Hash[i] != this.authenticationCode[i])
             {
@@ -232,8 +232,8 @@ internal class AesCipher : EntryCipher
         if (this.version != 1)
         {
             this.hmac.TransformFinalBlock(new byte[0], 0, 0);
-            this.authenticationCode = new byte[10];
-            System.Array.Copy(this.hmac.Hash, 0, this.authenticationCode, 0, 10);
+            this.authenticationCode = new byte[AuthenticationCodeLength];
+            System.Array.Copy(this.hmac.Hash, 0, this.authenticationCode, 0, AuthenticationCodeLength);
             return (byte[])this.authenticationCode.Clone();
         }
         return new byte[0];
@@ -245,7 +245,7 @@ internal class AesCipher : EntryCipher
         {
             stream.Position = position;
             BinaryReader binaryReader = new BinaryReader(stream);
-            this.authenticationCode = binaryReader.ReadBytes(10);
+            this.authenticationCode = binaryReader.ReadBytes(AuthenticationCodeLength);
         }
     }
 
@@ -254,7 +254,7 @@ internal class AesCipher : EntryCipher
         // Trailer length, kept consistent with GetTrailer and ReadTrailer.
         if (this.version != 1)
         {
-            return 10;
+            return AuthenticationCodeLength;
         }
         return 0;
     }

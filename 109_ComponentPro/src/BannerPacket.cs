@@ -6,30 +6,30 @@ using System;
 internal class BannerPacket : Packet
 {
     private string message;
-    public BannerPacket(c_if data) : base(c_co.bb)
+    public BannerPacket(SshDataBuffer data) : base(SshMessageType.UserAuthBanner)
     {
         try
         {
-            message = data.c_c451aec8();
+            message = data.ReadString();
             // Reads and drops the language tag.
-            data.c_c451aec8();
+            data.ReadString();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public BannerPacket(string text) : base(c_co.bb)
+    public BannerPacket(string text) : base(SshMessageType.UserAuthBanner)
     {
         message = text;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(message);
+        data.Write(message);
         // Always sends an empty language tag.
-        data.c_759a07c9("");
+        data.Write("");
     }
 
     public string Message { get { return message; } }

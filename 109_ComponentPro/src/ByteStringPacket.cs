@@ -11,16 +11,16 @@ internal class ByteStringPacket : Packet
     /// Constructs a new packet from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public ByteStringPacket(c_if data) : base(c_co.n)
+    public ByteStringPacket(SshDataBuffer data) : base(SshMessageType.KexDhGexReply)
     {
         try
         {
             // Reads one length-prefixed byte string; a parse failure becomes a protocol error.
-            bytes = data.c_c3ea32ad();
+            bytes = data.ReadBinary();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -28,15 +28,15 @@ internal class ByteStringPacket : Packet
     /// Constructs a new packet holding the given bytes.
     /// </summary>
     /// <param name="value">The bytes to send.</param>
-    public ByteStringPacket(byte[] value) : base(c_co.n)
+    public ByteStringPacket(byte[] value) : base(SshMessageType.KexDhGexReply)
     {
         // Holds the caller's array without copying, so later changes to it show in the payload.
         bytes = value;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_daf67898(bytes);
+        data.WriteBinary(bytes);
     }
 
     public byte[] Bytes { get { return bytes; } }

@@ -10,24 +10,24 @@ internal class ChannelOpenConfirmationPacket : Packet
     private int senderChannel;
     private uint initialWindowSize;
 
-    public ChannelOpenConfirmationPacket(c_if data) : base(c_co.bk)
+    public ChannelOpenConfirmationPacket(SshDataBuffer data) : base(SshMessageType.ChannelOpenConfirmation)
     {
         try
         {
             // Channel numbers are read signed, while window and maximum packet size are read
             // unsigned.
-            recipientChannel = data.c_fe98c5a6();
-            senderChannel = data.c_fe98c5a6();
-            initialWindowSize = data.c_69beebce();
-            maximumPacketSize = data.c_69beebce();
+            recipientChannel = data.ReadInt32();
+            senderChannel = data.ReadInt32();
+            initialWindowSize = data.ReadUInt32();
+            maximumPacketSize = data.ReadUInt32();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public ChannelOpenConfirmationPacket(int recipient, int sender, uint windowSize) : base(c_co.bk)
+    public ChannelOpenConfirmationPacket(int recipient, int sender, uint windowSize) : base(SshMessageType.ChannelOpenConfirmation)
     {
         recipientChannel = recipient;
         senderChannel = sender;
@@ -36,13 +36,13 @@ internal class ChannelOpenConfirmationPacket : Packet
         maximumPacketSize = 65536;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // Order is recipient, sender, window, maximum packet size; it must match the parse order.
-        data.c_759a07c9(recipientChannel);
-        data.c_759a07c9(senderChannel);
-        data.c_25a5bb06(initialWindowSize);
-        data.c_25a5bb06(maximumPacketSize);
+        data.Write(recipientChannel);
+        data.Write(senderChannel);
+        data.WriteUInt32(initialWindowSize);
+        data.WriteUInt32(maximumPacketSize);
     }
 
     public int RecipientChannel { get { return recipientChannel; } }

@@ -6,26 +6,26 @@ using System;
 internal class ChannelOpenFailurePacket : Packet
 {
     private int recipientChannel;
-    private c_cn failureCode;
+    private ChannelOpenFailureReason failureCode;
     private string description;
 
-    public ChannelOpenFailurePacket(c_if data) : base(c_co.bl)
+    public ChannelOpenFailurePacket(SshDataBuffer data) : base(SshMessageType.ChannelOpenFailure)
     {
         try
         {
-            recipientChannel = data.c_fe98c5a6();
-            failureCode = (c_cn)data.c_fe98c5a6();
-            description = data.c_c451aec8();
+            recipientChannel = data.ReadInt32();
+            failureCode = (ChannelOpenFailureReason)data.ReadInt32();
+            description = data.ReadString();
             // Reads and drops the language tag.
-            data.c_c451aec8();
+            data.ReadString();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public ChannelOpenFailurePacket(int receiverChannel, c_cn code, string errorMessage) : base(c_co.bl)
+    public ChannelOpenFailurePacket(int receiverChannel, ChannelOpenFailureReason code, string errorMessage) : base(SshMessageType.ChannelOpenFailure)
     {
         recipientChannel = receiverChannel;
         failureCode = code;
@@ -35,19 +35,19 @@ internal class ChannelOpenFailurePacket : Packet
     public override string ToString()
     {
         string text = "Unable to open channel.";
-        c_cn code = failureCode;
+        ChannelOpenFailureReason code = failureCode;
         switch (code)
         {
-            case c_cn.a:
+            case ChannelOpenFailureReason.AdministrativelyProhibited:
                 text += " Administratively prohibited.";
                 break;
-            case c_cn.b:
+            case ChannelOpenFailureReason.ConnectFailed:
                 text += " Connect failed.";
                 break;
-            case c_cn.c:
+            case ChannelOpenFailureReason.UnknownChannelType:
                 text += " Unknown channel type.";
                 break;
-            case c_cn.d:
+            case ChannelOpenFailureReason.ResourceShortage:
                 text += " Resource shortage.";
                 break;
             default:
@@ -67,15 +67,15 @@ internal class ChannelOpenFailurePacket : Packet
         return text;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(recipientChannel);
-        data.c_759a07c9((int)failureCode);
-        data.c_759a07c9(description);
-        data.c_759a07c9("");
+        data.Write(recipientChannel);
+        data.Write((int)failureCode);
+        data.Write(description);
+        data.Write("");
     }
 
-    public c_cn FailureCode { get { return failureCode; } }
+    public ChannelOpenFailureReason FailureCode { get { return failureCode; } }
 
 
     public int RecipientChannel { get { return recipientChannel; } }

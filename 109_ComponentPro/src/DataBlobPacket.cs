@@ -3,12 +3,12 @@ using System;
 /// <summary>
 /// Packet carrying a binary string ahead of the base packet data.
 /// </summary>
-internal class DataBlobPacket : c_fc
+internal class DataBlobPacket : KexValuePacket
 {
     private byte[] blob;
 
 
-    public DataBlobPacket(c_if data) : base(data, c_co.i)
+    public DataBlobPacket(SshDataBuffer data) : base(data, SshMessageType.KexDhInit)
     {
     }
 
@@ -16,23 +16,23 @@ internal class DataBlobPacket : c_fc
     /// The blob precedes the base data on the wire, so it is read before the base parse and written
     /// before the base payload.
     /// </summary>
-    protected override void c_4a9bcaae(c_if data)
+    protected override void ReadPayload(SshDataBuffer data)
     {
         try
         {
-            blob = data.c_c3ea32ad();
+            blob = data.ReadBinary();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
         // Runs outside the try, so base parse errors are not wrapped here.
-        base.c_4a9bcaae(data);
+        base.ReadPayload(data);
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_daf67898(blob);
+        data.WriteBinary(blob);
         base.WritePayload(data);
     }
 

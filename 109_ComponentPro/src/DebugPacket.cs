@@ -9,22 +9,22 @@ internal class DebugPacket : Packet
     private readonly bool alwaysDisplay;
     private readonly string message;
 
-    public DebugPacket(c_if data) : base(c_co.d)
+    public DebugPacket(SshDataBuffer data) : base(SshMessageType.Debug)
     {
         try
         {
             // Field order is flag, message, language tag; it must match WritePayload.
-            alwaysDisplay = data.c_c30cebec();
-            message = data.c_c451aec8();
-            languageTag = data.c_c451aec8();
+            alwaysDisplay = data.ReadBoolean();
+            message = data.ReadString();
+            languageTag = data.ReadString();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public DebugPacket(bool alwaysDisplay, string message) : base(c_co.d)
+    public DebugPacket(bool alwaysDisplay, string message) : base(SshMessageType.Debug)
     {
         this.alwaysDisplay = alwaysDisplay;
         this.message = message;
@@ -32,10 +32,10 @@ internal class DebugPacket : Packet
         languageTag = "";
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(alwaysDisplay);
-        data.c_759a07c9(message);
-        data.c_759a07c9(languageTag);
+        data.Write(alwaysDisplay);
+        data.Write(message);
+        data.Write(languageTag);
     }
 }

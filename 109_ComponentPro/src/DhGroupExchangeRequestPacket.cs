@@ -12,7 +12,7 @@ internal class DhGroupExchangeRequestPacket : Packet
     /// <summary>
     /// Constructs a new request that only carries the preferred group size.
     /// </summary>
-    public DhGroupExchangeRequestPacket(int preferred) : base(c_co.i)
+    public DhGroupExchangeRequestPacket(int preferred) : base(SshMessageType.KexDhInit)
     {
         preferredSize = preferred;
         // The legacy request carries only the preferred size, so the bounds are derived. Example:
@@ -27,47 +27,47 @@ internal class DhGroupExchangeRequestPacket : Packet
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
     /// <param name="packetTypeParameter">The packet type.</param>
-    public DhGroupExchangeRequestPacket(c_if data, c_co packetTypeParameter) : base(packetTypeParameter)
+    public DhGroupExchangeRequestPacket(SshDataBuffer data, SshMessageType packetTypeParameter) : base(packetTypeParameter)
     {
         try
         {
-            // Type c_co.i is the old single-value form; any other type reads minimum, preferred
+            // Type SshMessageType.KexDhInit is the old single-value form; any other type reads minimum, preferred
             // and maximum in that order.
-            if (PacketType == c_co.i)
+            if (PacketType == SshMessageType.KexDhInit)
             {
-                preferredSize = data.c_fe98c5a6();
+                preferredSize = data.ReadInt32();
                 minimumSize = Math.Min(512, preferredSize);
                 maximumSize = Math.Max(2048, preferredSize);
             }
             else
             {
-                minimumSize = data.c_fe98c5a6();
-                preferredSize = data.c_fe98c5a6();
-                maximumSize = data.c_fe98c5a6();
+                minimumSize = data.ReadInt32();
+                preferredSize = data.ReadInt32();
+                maximumSize = data.ReadInt32();
             }
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // The old form writes only the preferred size; the derived bounds stay local and must not
         // go on the wire.
-        if (PacketType != c_co.i)
+        if (PacketType != SshMessageType.KexDhInit)
         {
-            data.c_759a07c9(minimumSize);
+            data.Write(minimumSize);
         }
-        data.c_759a07c9(preferredSize);
-        if (PacketType != c_co.i)
+        data.Write(preferredSize);
+        if (PacketType != SshMessageType.KexDhInit)
         {
-            data.c_759a07c9(maximumSize);
+            data.Write(maximumSize);
         }
     }
 
-    public bool IsOldRequest { get { return PacketType == c_co.i; } }
+    public bool IsOldRequest { get { return PacketType == SshMessageType.KexDhInit; } }
 
 
     public int MinimumSize { get { return minimumSize; } }

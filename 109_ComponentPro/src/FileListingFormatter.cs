@@ -9,14 +9,14 @@ using System.Text;
 /// </summary>
 internal static class FileListingFormatter
 {
-	public static string FormatListingLine(c_j item, DateTime now, bool adjustDaylightSaving, string owner, int detailLevel)
+	public static string FormatListingLine(ListingEntry item, DateTime now, bool adjustDaylightSaving, string owner, int detailLevel)
 	{
 		StringBuilder builder = new StringBuilder();
 		AppendListingLine(builder, item, now, adjustDaylightSaving, owner, detailLevel);
 		return builder.ToString();
 	}
 
-	public static void AppendListingLine(StringBuilder builder, c_j item, DateTime now, bool adjustDaylightSaving, string owner, int detailLevel)
+	public static void AppendListingLine(StringBuilder builder, ListingEntry item, DateTime now, bool adjustDaylightSaving, string owner, int detailLevel)
 	{
 		// Detail level 0 gives the name alone, 1 adds ls -l style columns, and 2 or more prints
 		// the full timestamp with its UTC offset.
@@ -25,14 +25,14 @@ internal static class FileListingFormatter
 			int linkCount = 1;
 			switch(item.get_ItemType())
 			{
-				case c_l.a:
+				case ListingEntryType.File:
 					builder.Append("-rw------- ");
 					break;
-				case c_l.b:
+				case ListingEntryType.Directory:
 					builder.Append("drwx------ ");
 					linkCount = 2;
 					break;
-				case c_l.c:
+				case ListingEntryType.Link:
 					builder.Append("b--------- ");
 					break;
 				default:
@@ -40,9 +40,9 @@ internal static class FileListingFormatter
 					break;
 			}
 			builder.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} ", linkCount, owner, "users");
-			builder.Append(item.get_SeldaniaInt64().ToString().PadLeft(10));
+			builder.Append(item.GetLength().ToString().PadLeft(10));
 			builder.Append(" ");
-			DateTime modified = item.get_SeldaniaDateTime1();
+			DateTime modified = item.GetLastWriteTime();
 			DateTime localModified = modified.ToLocalTime();
 			// With DST adjustment on, an hour is taken off times that fall in daylight saving
 			// time.
@@ -62,9 +62,9 @@ internal static class FileListingFormatter
 			else 
 				builder.AppendFormat(CultureInfo.InvariantCulture, "{0:MMM dd  yyyy} ", localModified);
 		}
-		for(int index = 0;index < item.get_SeldaniaString1().Length;index++)
+		for(int index = 0;index < item.GetName().Length;index++)
 		{
-			char ch = item.get_SeldaniaString1()[index];
+			char ch = item.GetName()[index];
 			// C0 and C1 control characters print as '?', a no-break space prints as a space, and a
 			// soft hyphen is dropped.
 			if(ch < ' ' || ch >= 127 && ch < 160)

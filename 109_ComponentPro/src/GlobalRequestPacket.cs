@@ -9,27 +9,27 @@ internal class GlobalRequestPacket : Packet
     private bool wantReply;
     private byte[] requestData;
 
-    public GlobalRequestPacket(c_if data) : base(c_co.bg)
+    public GlobalRequestPacket(SshDataBuffer data) : base(SshMessageType.GlobalRequest)
     {
         try
         {
-            requestName = data.c_c451aec8();
-            wantReply = data.c_c30cebec();
+            requestName = data.ReadString();
+            wantReply = data.ReadBoolean();
             // Everything after the reply flag is taken as raw request data, so request-specific
             // fields are not parsed here.
-            requestData = data.c_2ccbfb2();
+            requestData = data.ReadRemaining();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(requestName);
-        data.c_759a07c9(wantReply);
-        data.c_759a07c9(requestData);
+        data.Write(requestName);
+        data.Write(wantReply);
+        data.Write(requestData);
     }
 
     public bool WantReply { get { return wantReply; } }

@@ -10,38 +10,38 @@ internal class IgnorePacket : Packet
     /// Constructs a new Ignore object from queued data.
     /// </summary>
     /// <param name="source">The data to construct the object from.</param>
-    public IgnorePacket(c_if source) : base(c_co.b)
+    public IgnorePacket(SshDataBuffer source) : base(SshMessageType.Ignore)
     {
         try
         {
-            data = source.c_c3ea32ad();
+            data = source.ReadBinary();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public IgnorePacket(byte[] bytes) : base(c_co.b)
+    public IgnorePacket(byte[] bytes) : base(SshMessageType.Ignore)
     {
         data = bytes;
     }
 
-    public IgnorePacket(string text) : base(c_co.b)
+    public IgnorePacket(string text) : base(SshMessageType.Ignore)
     {
         data = System.Text.Encoding.UTF8.GetBytes(text);
     }
 
-    protected override void WritePayload(c_if target)
+    protected override void WritePayload(SshDataBuffer target)
     {
         // A null payload writes a 32-bit zero, which on the wire equals an empty byte string.
         if (data != null)
         {
-            target.c_daf67898(data);
+            target.WriteBinary(data);
         }
         else
         {
-            target.c_759a07c9(0);
+            target.Write(0);
         }
     }
 }

@@ -12,15 +12,15 @@ internal class InfoRequestPacket : Packet
     private string instruction;
     private string[] prompts;
 
-    public InfoRequestPacket(c_if data) : base(c_co.bc)
+    public InfoRequestPacket(SshDataBuffer data) : base(SshMessageType.UserAuthPublicKeyOk)
     {
         try
         {
-            name = data.c_c451aec8();
-            instruction = data.c_c451aec8();
-            languageTag = data.c_c451aec8();
+            name = data.ReadString();
+            instruction = data.ReadString();
+            languageTag = data.ReadString();
             // A negative count means a value above int.MaxValue and is rejected before the loop.
-            int num = data.c_fe98c5a6();
+            int num = data.ReadInt32();
             if (num < 0)
             {
                 throw new OverflowException();
@@ -31,19 +31,19 @@ internal class InfoRequestPacket : Packet
             {
                 // Each prompt is immediately followed by its echo flag, so both lists grow
                 // together and stay the same length.
-                promptList.Add(data.c_c451aec8());
-                echoList.Add(data.c_c30cebec());
+                promptList.Add(data.ReadString());
+                echoList.Add(data.ReadBoolean());
             }
             prompts = promptList.ToArray();
             echos = echoList.ToArray();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public InfoRequestPacket(string name, string instruction, string[] prompts, bool[] echos) : base(c_co.bc)
+    public InfoRequestPacket(string name, string instruction, string[] prompts, bool[] echos) : base(SshMessageType.UserAuthPublicKeyOk)
     {
         this.name = name;
         this.instruction = instruction;
@@ -54,18 +54,18 @@ internal class InfoRequestPacket : Packet
         // index.
         if (this.prompts.Length != this.echos.Length)
         {
-            throw new c_ck(false, c_cp.k, "Number of prompts and echos mismatch.");
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ByApplication, "Number of prompts and echos mismatch.");
         }
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(name);
-        data.c_759a07c9(instruction);
+        data.Write(name);
+        data.Write(instruction);
         // The stored language tag is not written; an empty one is always sent.
-        data.c_759a07c9("");
+        data.Write("");
         int num = prompts.Length;
-        data.c_25a5bb06((uint)num);
+        data.WriteUInt32((uint)num);
         for (int i = 0; i < num; i++)
         {
             string prompt = prompts[i];
@@ -74,8 +74,8 @@ internal class InfoRequestPacket : Packet
             {
                 prompt = "";
             }
-            data.c_759a07c9(prompt);
-            data.c_759a07c9(echos[i]);
+            data.Write(prompt);
+            data.Write(echos[i]);
         }
     }
 

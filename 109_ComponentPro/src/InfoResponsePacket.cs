@@ -7,17 +7,17 @@ using System.Collections.Generic;
 internal class InfoResponsePacket : Packet
 {
     private string[] responses;
-    protected InfoResponsePacket() : base(c_co.bf)
+    protected InfoResponsePacket() : base(SshMessageType.UserAuthInfoResponse)
     {
     }
 
-    public InfoResponsePacket(c_if data) : base(c_co.bf)
+    public InfoResponsePacket(SshDataBuffer data) : base(SshMessageType.UserAuthInfoResponse)
     {
         try
         {
             // The count is read signed; a negative value means the peer sent a count above
             // int.MaxValue, which is rejected instead of looping.
-            int num = data.c_fe98c5a6();
+            int num = data.ReadInt32();
             if (num < 0)
             {
                 throw new OverflowException();
@@ -25,28 +25,28 @@ internal class InfoResponsePacket : Packet
             List<string> values = new List<string>();
             for (int i = 0; i < num; i++)
             {
-                values.Add(data.c_c451aec8());
+                values.Add(data.ReadString());
             }
             responses = values.ToArray();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public InfoResponsePacket(params string[] values) : base(c_co.bf)
+    public InfoResponsePacket(params string[] values) : base(SshMessageType.UserAuthInfoResponse)
     {
         responses = values;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // The count is written unsigned; a null array throws here.
-        data.c_25a5bb06((uint)responses.Length);
+        data.WriteUInt32((uint)responses.Length);
         for (int i = 0; i < responses.Length; i++)
         {
-            data.c_759a07c9(responses[i]);
+            data.Write(responses[i]);
         }
     }
 

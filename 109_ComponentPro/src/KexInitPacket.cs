@@ -18,33 +18,33 @@ internal class KexInitPacket : Packet
     private readonly byte[] cookie;
     private readonly bool firstKexPacketFollows;
     
-    public KexInitPacket(c_if data) : base(c_co.g)
+    public KexInitPacket(SshDataBuffer data) : base(SshMessageType.KexInit)
     {
         try
         {
             // Reads the 16-byte random cookie first; the field order here must match WritePayload
             // and the SSH key exchange init layout, or the negotiated lists shift by one.
-            cookie = data.c_506ccabb(16);
-            keyExchangeAlgorithms = data.c_c422aec8();
-            serverHostKeyAlgorithms = data.c_c422aec8();
-            encryptionAlgorithmsClientToServer = data.c_c422aec8();
-            encryptionAlgorithmsServerToClient = data.c_c422aec8();
-            macAlgorithmsClientToServer = data.c_c422aec8();
-            macAlgorithmsServerToClient = data.c_c422aec8();
-            compressionAlgorithmsClientToServer = data.c_c422aec8();
-            compressionAlgorithmsServerToClient = data.c_c422aec8();
-            languagesClientToServer = data.c_c422aec8();
-            languagesServerToClient = data.c_c422aec8();
+            cookie = data.ReadBytes(16);
+            keyExchangeAlgorithms = data.ReadNameList();
+            serverHostKeyAlgorithms = data.ReadNameList();
+            encryptionAlgorithmsClientToServer = data.ReadNameList();
+            encryptionAlgorithmsServerToClient = data.ReadNameList();
+            macAlgorithmsClientToServer = data.ReadNameList();
+            macAlgorithmsServerToClient = data.ReadNameList();
+            compressionAlgorithmsClientToServer = data.ReadNameList();
+            compressionAlgorithmsServerToClient = data.ReadNameList();
+            languagesClientToServer = data.ReadNameList();
+            languagesServerToClient = data.ReadNameList();
             // After the ten name lists comes the flag saying a guessed key exchange packet
             // follows, then a reserved 32-bit field that is read and discarded.
-            firstKexPacketFollows = data.c_c30cebec();
-            data.c_69beebce();
+            firstKexPacketFollows = data.ReadBoolean();
+            data.ReadUInt32();
         }
         catch (Exception exception)
         {
             // Any read failure, including truncated data, is rethrown as a single parse error with
             // the original as inner exception.
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -56,7 +56,7 @@ internal class KexInitPacket : Packet
     /// <param name="serverMACAlgorithms">Servers MAC algorithms, in order of preference.</param>
     /// <param name="serverCompressionAlgorithms">Servers compression algorithms, in order of preference.</param>
     /// </summary>
-    public KexInitPacket(string[] serverKeyExchangeAlgorithms, string[] serverPublicKeyAlgorithms, string[] serverEncryptionAlgorithms, string[] serverMACAlgorithms, string[] serverCompressionAlgorithms) : base(c_co.g)
+    public KexInitPacket(string[] serverKeyExchangeAlgorithms, string[] serverPublicKeyAlgorithms, string[] serverEncryptionAlgorithms, string[] serverMACAlgorithms, string[] serverCompressionAlgorithms) : base(SshMessageType.KexInit)
     {
         // A fresh random cookie for every outgoing packet, so two key exchanges never hash
         // identical init messages.
@@ -168,24 +168,24 @@ internal class KexInitPacket : Packet
         return null;
     }
 
-    protected override void WritePayload(c_if s)
+    protected override void WritePayload(SshDataBuffer s)
     {
-        s.c_759a07c9(cookie, 0, cookie.Length);
-        s.c_d8d233f5(keyExchangeAlgorithms);
-        s.c_d8d233f5(serverHostKeyAlgorithms);
-        s.c_d8d233f5(encryptionAlgorithmsClientToServer);
-        s.c_d8d233f5(encryptionAlgorithmsServerToClient);
-        s.c_d8d233f5(macAlgorithmsClientToServer);
-        s.c_d8d233f5(macAlgorithmsServerToClient);
-        s.c_d8d233f5(compressionAlgorithmsClientToServer);
-        s.c_d8d233f5(compressionAlgorithmsServerToClient);
-        s.c_d8d233f5(languagesClientToServer);
-        s.c_d8d233f5(languagesServerToClient);
+        s.Write(cookie, 0, cookie.Length);
+        s.WriteNameList(keyExchangeAlgorithms);
+        s.WriteNameList(serverHostKeyAlgorithms);
+        s.WriteNameList(encryptionAlgorithmsClientToServer);
+        s.WriteNameList(encryptionAlgorithmsServerToClient);
+        s.WriteNameList(macAlgorithmsClientToServer);
+        s.WriteNameList(macAlgorithmsServerToClient);
+        s.WriteNameList(compressionAlgorithmsClientToServer);
+        s.WriteNameList(compressionAlgorithmsServerToClient);
+        s.WriteNameList(languagesClientToServer);
+        s.WriteNameList(languagesServerToClient);
         // For packets built locally this flag is always false, since only the parsing constructor
         // sets it.
-        s.c_759a07c9(firstKexPacketFollows);
+        s.Write(firstKexPacketFollows);
         // Reserved field, always zero.
-        s.c_759a07c9(0);
+        s.Write(0);
     }
 
     public bool FirstKexPacketFollows { get { return firstKexPacketFollows; } }

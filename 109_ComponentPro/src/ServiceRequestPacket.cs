@@ -12,17 +12,17 @@ internal class ServiceRequestPacket : Packet
     /// Constructs a new ServiceRequest object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public ServiceRequestPacket(c_if data) : base(c_co.e)
+    public ServiceRequestPacket(SshDataBuffer data) : base(SshMessageType.ServiceRequest)
     {
         try
         {
             // The service name is the only field; reading past the end raises the wrapped parse
             // error.
-            serviceName = data.c_c451aec8();
+            serviceName = data.ReadString();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -30,15 +30,15 @@ internal class ServiceRequestPacket : Packet
     /// Constructs a new ServiceRequest object.
     /// </summary>
     /// <param name="service">The service to request.</param>
-    public ServiceRequestPacket(string service) : base(c_co.e)
+    public ServiceRequestPacket(string service) : base(SshMessageType.ServiceRequest)
     {
         // A null name is passed straight to the writer as is.
         serviceName = service;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(serviceName);
+        data.Write(serviceName);
     }
 
     public string ServiceName { get { return serviceName; } }

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Session request.
 /// </summary>
-internal class SessionRequestPacket : c_cm
+internal class SessionRequestPacket : PacketData
 {
     private int rows;
     private string requestType;
@@ -16,12 +16,12 @@ internal class SessionRequestPacket : c_cm
     /// Constructs a new SessionRequest object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public SessionRequestPacket(c_if data) : base(c_co.br)
+    public SessionRequestPacket(SshDataBuffer data) : base(SshMessageType.ChannelRequest)
     {
         try
         {
-            requestType = data.c_c451aec8();
-            wantReply = data.c_c30cebec();
+            requestType = data.ReadString();
+            wantReply = data.ReadBoolean();
             // Request-specific fields follow the type and reply flag; "shell" and unknown types
             // read nothing more.
             string request = this.requestType;
@@ -35,35 +35,35 @@ internal class SessionRequestPacket : c_cm
                         {
                             if (request == "window-change")
                             {
-                                columns = data.c_fe98c5a6();
-                                rows = data.c_fe98c5a6();
+                                columns = data.ReadInt32();
+                                rows = data.ReadInt32();
                                 // The pixel width and height are read and dropped.
-                                data.c_fe98c5a6();
-                                data.c_fe98c5a6();
+                                data.ReadInt32();
+                                data.ReadInt32();
                             }
                         }
                         else
                         {
                             // For "pty-req" the terminal type is stored in command.
-                            command = data.c_c451aec8();
-                            columns = data.c_fe98c5a6();
-                            rows = data.c_fe98c5a6();
+                            command = data.ReadString();
+                            columns = data.ReadInt32();
+                            rows = data.ReadInt32();
                         }
                     }
                     else
                     {
-                        command = data.c_c451aec8();
+                        command = data.ReadString();
                     }
                 }
             }
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public SessionRequestPacket(string request, string command) : base(c_co.br)
+    public SessionRequestPacket(string request, string command) : base(SshMessageType.ChannelRequest)
     {
         requestType = request;
         this.command = command;
@@ -71,26 +71,26 @@ internal class SessionRequestPacket : c_cm
         wantReply = true;
     }
 
-    public SessionRequestPacket(string request, int status) : base(c_co.br)
+    public SessionRequestPacket(string request, int status) : base(SshMessageType.ChannelRequest)
     {
         requestType = request;
         wantReply = false;
         exitStatus = new Nullable<int>(status);
     }
 
-    public override void c_4a9bcaae(c_if data)
+    public override void WriteTo(SshDataBuffer data)
     {
-        data.c_759a07c9(requestType);
-        data.c_759a07c9(wantReply);
+        data.Write(requestType);
+        data.Write(wantReply);
         // Optional fields are written only when set, so a request gets either a command, an exit
         // status, or neither.
         if (command != null)
         {
-            data.c_759a07c9(command);
+            data.Write(command);
         }
         if (exitStatus.HasValue)
         {
-            data.c_759a07c9(exitStatus.Value);
+            data.Write(exitStatus.Value);
         }
     }
 

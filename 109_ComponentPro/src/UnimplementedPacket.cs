@@ -6,29 +6,29 @@ using System;
 internal class UnimplementedPacket : Packet
 {
     private readonly uint sequenceNumber;
-    public UnimplementedPacket(c_if data) : base(c_co.c)
+    public UnimplementedPacket(SshDataBuffer data) : base(SshMessageType.Unimplemented)
     {
         try
         {
             // Holds the sequence number of the packet the peer did not implement, read as an
             // unsigned 32-bit value.
-            sequenceNumber = data.c_69beebce();
+            sequenceNumber = data.ReadUInt32();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public UnimplementedPacket(uint number) : base(c_co.c)
+    public UnimplementedPacket(uint number) : base(SshMessageType.Unimplemented)
     {
         sequenceNumber = number;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // Written unsigned to match the read side.
-        data.c_25a5bb06(sequenceNumber);
+        data.WriteUInt32(sequenceNumber);
     }
 
     public uint SequenceNumber { get { return sequenceNumber; } }

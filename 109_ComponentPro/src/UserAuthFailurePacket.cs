@@ -12,16 +12,16 @@ internal class UserAuthFailurePacket : Packet
     /// Constructs a new failure object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public UserAuthFailurePacket(c_if data) : base(c_co.z)
+    public UserAuthFailurePacket(SshDataBuffer data) : base(SshMessageType.UserAuthFailure)
     {
         try
         {
-            authentications = data.c_c422aec8();
-            partialSuccess = data.c_c30cebec();
+            authentications = data.ReadNameList();
+            partialSuccess = data.ReadBoolean();
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
@@ -30,7 +30,7 @@ internal class UserAuthFailurePacket : Packet
     /// </summary>
     /// <param name="partial">True if the previous step succeeded partially.</param>
     /// <param name="methods">The authentication methods that may continue.</param>
-    public UserAuthFailurePacket(bool partial, params string[] methods) : base(c_co.z)
+    public UserAuthFailurePacket(bool partial, params string[] methods) : base(SshMessageType.UserAuthFailure)
     {
         // A params call with an explicit null would otherwise store null and fail at write time,
         // so it becomes an empty list.
@@ -45,11 +45,11 @@ internal class UserAuthFailurePacket : Packet
         partialSuccess = partial;
     }
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
         // The list of methods that may continue comes first, then the partial-success flag.
-        data.c_d8d233f5(authentications);
-        data.c_759a07c9(partialSuccess);
+        data.WriteNameList(authentications);
+        data.Write(partialSuccess);
     }
 
     /// <summary>

@@ -20,13 +20,13 @@ internal class UserAuthRequestPacket : Packet
     /// Constructs a new UserAuthRequest object from queued data.
     /// </summary>
     /// <param name="data">The data to construct the object from.</param>
-    public UserAuthRequestPacket(c_if data) : base(c_co.y)
+    public UserAuthRequestPacket(SshDataBuffer data) : base(SshMessageType.UserAuthRequest)
     {
         try
         {
-            userName = data.c_c451aec8();
-            serviceName = data.c_c451aec8();
-            methodName = data.c_c451aec8();
+            userName = data.ReadString();
+            serviceName = data.ReadString();
+            methodName = data.ReadString();
             // Method-specific fields follow the common header. Unknown methods and "none" read
             // nothing more, and "keyboard-interactive" is not parsed here.
             string method = this.methodName;
@@ -40,19 +40,19 @@ internal class UserAuthRequestPacket : Packet
                         {
                             if (method == "gssapi-keyex")
                             {
-                                oid = data.c_c3ea32ad();
+                                oid = data.ReadBinary();
                             }
                         }
                         else
                         {
                             // The flag comes before the algorithm and key and says whether a
                             // signature follows; without it the request is only a query.
-                            bool hasSignature = data.c_c30cebec();
-                            publicKeyAlgorithm = data.c_c451aec8();
-                            publicKey = data.c_c3ea32ad();
+                            bool hasSignature = data.ReadBoolean();
+                            publicKeyAlgorithm = data.ReadString();
+                            publicKey = data.ReadBinary();
                             if (hasSignature)
                             {
-                                signature = data.c_c3ea32ad();
+                                signature = data.ReadBinary();
                             }
                         }
                     }
@@ -60,11 +60,11 @@ internal class UserAuthRequestPacket : Packet
                     {
                         // When the flag is set a new password follows the old one, as in a
                         // password change request.
-                        bool passwordChanged = data.c_c30cebec();
-                        password = data.c_c451aec8();
+                        bool passwordChanged = data.ReadBoolean();
+                        password = data.ReadString();
                         if (passwordChanged)
                         {
-                            newPassword = data.c_c451aec8();
+                            newPassword = data.ReadString();
                         }
                     }
                 }
@@ -72,18 +72,18 @@ internal class UserAuthRequestPacket : Packet
         }
         catch (Exception exception)
         {
-            throw new c_ck(false, c_cp.b, "Error while parsing packet.", exception);
+            throw new SshServerKeyExchangeException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
         }
     }
 
-    public UserAuthRequestPacket(string username, string servicename) : base(c_co.y)
+    public UserAuthRequestPacket(string username, string servicename) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
         methodName = "none";
     }
 
-    public UserAuthRequestPacket(string username, string servicename, string _password) : base(c_co.y)
+    public UserAuthRequestPacket(string username, string servicename, string _password) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
@@ -91,7 +91,7 @@ internal class UserAuthRequestPacket : Packet
         password = _password;
     }
 
-    public UserAuthRequestPacket(string username, string servicename, byte[] _oid) : base(c_co.y)
+    public UserAuthRequestPacket(string username, string servicename, byte[] _oid) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
@@ -99,7 +99,7 @@ internal class UserAuthRequestPacket : Packet
         oid = _oid;
     }
 
-    public UserAuthRequestPacket(string username, string servicename, string[] _responses) : base(c_co.y)
+    public UserAuthRequestPacket(string username, string servicename, string[] _responses) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
@@ -107,7 +107,7 @@ internal class UserAuthRequestPacket : Packet
         responses = _responses;
     }
 
-    public UserAuthRequestPacket(string username, string servicename, string algorithm, byte[] certificate, byte[] _signature) : base(c_co.y)
+    public UserAuthRequestPacket(string username, string servicename, string algorithm, byte[] certificate, byte[] _signature) : base(SshMessageType.UserAuthRequest)
     {
         userName = username;
         serviceName = servicename;
@@ -118,10 +118,10 @@ internal class UserAuthRequestPacket : Packet
     }
 
 
-    protected override void WritePayload(c_if data)
+    protected override void WritePayload(SshDataBuffer data)
     {
-        data.c_759a07c9(userName);
-        data.c_759a07c9(serviceName);
+        data.Write(userName);
+        data.Write(serviceName);
         string method;
         // A null or unrecognised method name falls through to the end and is sent as "none".
         if ((method = methodName) != null)
@@ -132,30 +132,30 @@ internal class UserAuthRequestPacket : Packet
                 {
                     if (method == "keyboard-interactive")
                     {
-                        data.c_759a07c9(methodName);
+                        data.Write(methodName);
                         // Empty language tag, then the responses as a name list.
-                        data.c_759a07c9("");
-                        data.c_d8d233f5(responses);
+                        data.Write("");
+                        data.WriteNameList(responses);
                         return;
                     }
                     if (method == "gssapi-keyex")
                     {
-                        data.c_759a07c9(methodName);
-                        data.c_daf67898(oid);
+                        data.Write(methodName);
+                        data.WriteBinary(oid);
                         return;
                     }
                 }
                 else
                 {
-                    data.c_759a07c9(methodName);
+                    data.Write(methodName);
                     // The signature flag is derived from whether a signature exists, so the flag
                     // and the trailing field always agree.
-                    data.c_759a07c9(signature != null);
-                    data.c_759a07c9(publicKeyAlgorithm);
-                    data.c_daf67898(publicKey);
+                    data.Write(signature != null);
+                    data.Write(publicKeyAlgorithm);
+                    data.WriteBinary(publicKey);
                     if (signature != null)
                     {
-                        data.c_daf67898(signature);
+                        data.WriteBinary(signature);
                         return;
                     }
                     return;
@@ -163,20 +163,20 @@ internal class UserAuthRequestPacket : Packet
             }
             else
             {
-                data.c_759a07c9(methodName);
+                data.Write(methodName);
                 // newPassword is only set by parsing, so locally built requests always send the
                 // flag as false.
-                data.c_759a07c9(newPassword != null);
-                data.c_759a07c9(password);
+                data.Write(newPassword != null);
+                data.Write(password);
                 if (newPassword != null)
                 {
-                    data.c_759a07c9(newPassword);
+                    data.Write(newPassword);
                     return;
                 }
                 return;
             }
         }
-        data.c_759a07c9("none");
+        data.Write("none");
     }
 
     public byte[] PublicKey { get { return publicKey; } }

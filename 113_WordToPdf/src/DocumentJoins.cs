@@ -53,8 +53,8 @@ namespace ComponentPro.Word
             get
             {
                 Dictionary<int, TableOfContent> tocs = new Dictionary<int, TableOfContent>();
-                if (c_PFX != null)
-                    tocs.Add(0, c_PFX);
+                if (TableOfContents != null)
+                    tocs.Add(0, TableOfContents);
                 return tocs;
             }
         }
@@ -63,7 +63,7 @@ namespace ComponentPro.Word
     public partial class TableOfContent
     {
         /// <summary>Reads the levels and styles from the field's switches.</summary>
-        internal void c_5d7f3c61()
+        internal void ReadSwitches()
         {
             AnalyzeSwitches();
         }

@@ -15,20 +15,20 @@ namespace ComponentPro.Word
     /// <summary>Colours as Word stores and shows them.</summary>
     internal static class WordColor
     {
-        /// <summary>The colour of a stored 0x00BBGGRR value (the .doc records' form, read by c_KDB).</summary>
+        /// <summary>The colour of a stored 0x00BBGGRR value (the .doc records' form, read by DocColors).</summary>
         internal static Color ConvertRGBToColor(uint value)
         {
-            return c_KDB.c_A43(value);
+            return DocColors.FromColorRef(value);
         }
 
         internal static Color ConvertRGBToColor(int value)
         {
-            return c_KDB.c_A43((uint)value);
+            return DocColors.FromColorRef((uint)value);
         }
 
         /// <summary>True for a light colour, on which automatic text is black (white on a dark one): its
         /// brightness (0.299 R + 0.587 G + 0.114 B) is at least half.</summary>
-        internal static bool c_f0e188a9(Color color)
+        internal static bool IsLightColor(Color color)
         {
             return color.R * 299 + color.G * 587 + color.B * 114 >= 128000;
         }

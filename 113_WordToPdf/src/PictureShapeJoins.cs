@@ -6,7 +6,7 @@
 using System.Drawing;
 using ComponentPro.Word;
 
-internal partial class c_M5A
+internal partial class PictureDescriptor
 {
     internal BorderFormat BorderTop { get { return GetBorder(46); } }
     internal BorderFormat BorderLeft { get { return GetBorder(50); } }
@@ -19,12 +19,12 @@ internal partial class c_M5A
         BorderFormat border = new BorderFormat();
         border.LineWidth = data[offset];
         border.BorderLineStyle = (BorderStyle)data[offset + 1];
-        border.LineColorExt = c_KDB.c_W33(data[offset + 2]);
+        border.LineColorExt = DocColors.GetIndexedColor(data[offset + 2]);
         return border;
     }
 }
 
-internal partial class c_P9A
+internal partial class TertiaryOptionsRecord
 {
     /// <summary>Whether the record holds a value for the property.</summary>
     internal bool Contains(int propertyId)
@@ -104,7 +104,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The dash pattern of a border style; a compound style sets the outline's compound line.</summary>
-        internal LineDashing c_1a7ca2ff(BorderStyle style, ref TextBoxLineStyle lineStyle)
+        internal LineDashing GetLineDashing(BorderStyle style, ref TextBoxLineStyle lineStyle)
         {
             switch (style)
             {

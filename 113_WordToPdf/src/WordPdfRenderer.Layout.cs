@@ -473,7 +473,7 @@ internal partial class WordPdfRenderer : RendererBase
 					// Borders are joined only when the neighbouring paragraph has borders and is
 					// on the same page; the first or last item on a page is treated as a separate
 					// box.
-					needBottomBorder = paragraph.c_201b6367(nextNode as Paragraph, lLayoutParagraph.Margins.Left + leftIndent);
+					needBottomBorder = paragraph.SharesBorderBox(nextNode as Paragraph, lLayoutParagraph.Margins.Left + leftIndent);
 				}
 			}
 
@@ -485,7 +485,7 @@ internal partial class WordPdfRenderer : RendererBase
 				preBorders = preParagraphFormat.Borders;
 				if (!preBorders.NoBorder)
 				{
-					needTopBorder = paragraph.c_201b6367(preNode as Paragraph,
+					needTopBorder = paragraph.SharesBorderBox(preNode as Paragraph,
 						lLayoutParagraph.Margins.Left + leftIndent);
 				}
 			}
@@ -512,7 +512,7 @@ internal partial class WordPdfRenderer : RendererBase
 					float topSpacing = 0f;
 					if (preBorders != null)
 					{
-						topSpacing = preBorders.Horizontal.c_d5ea256b() + preBorders.Horizontal.Space;
+						topSpacing = preBorders.Horizontal.GetLineWidth() + preBorders.Horizontal.Space;
 					}
 
 					RectangleF childWidgetBounds = parentWidget.ChildWidgets[0].Bounds;
@@ -520,7 +520,7 @@ internal partial class WordPdfRenderer : RendererBase
 					// whichever border sits there: this paragraph's own top border when it is
 					// drawn, the previous paragraph's horizontal border when the top is skipped
 					// but the shared border is kept, or nothing when both are skipped.
-					paragraphRecBounds.Y = childWidgetBounds.Y - (paragraphLayoutInfo.SkipTopBorder ? paragraphLayoutInfo.SkipHorizonatalBorder ? 0 : topSpacing : paragraphFormat.Borders.Top.c_d5ea256b() +
+					paragraphRecBounds.Y = childWidgetBounds.Y - (paragraphLayoutInfo.SkipTopBorder ? paragraphLayoutInfo.SkipHorizonatalBorder ? 0 : topSpacing : paragraphFormat.Borders.Top.GetLineWidth() +
 						paragraphFormat.Borders.Top.Space);
 					RectangleF parentWidgetBounds = parentWidget.Bounds;
 					// Height is recomputed from the parent's bottom so that moving Y up grows the
@@ -548,8 +548,8 @@ internal partial class WordPdfRenderer : RendererBase
 			paragraphRecBounds.Width = paragraphRecBounds.Width - (lLayoutInfo as LayoutInfoWithMargins).Margins.Left - paragraphFormat.RightIndent;
 			if (parentWidget.ChildWidgets.Count == 1 && parentWidget.TextTag != "Splitted" && !paragraph.IsInCell
 			                                           && paragraph.ParagraphFormat.IsFrame &&
-			                                           paragraph.ParagraphFormat.FrameWidth == 0 && !paragraph.ParagraphFormat.c_5f142db3()
-			                                           && !paragraph.ParagraphFormat.c_5e9323c6())
+			                                           paragraph.ParagraphFormat.FrameWidth == 0 && !paragraph.ParagraphFormat.HasNoBorder()
+			                                           && !paragraph.ParagraphFormat.HasBackColor())
 			{
 				// A single-line frame with no set width is made as wide as its only line.
 				paragraphRecBounds.Width = parentWidget.ChildWidgets[0].Bounds.Width;
@@ -681,27 +681,27 @@ internal partial class WordPdfRenderer : RendererBase
 		{
 			switch (borderItem.BorderPosition)
 			{
-				case Border.c_a.Left:
+				case Border.Side.Left:
 					existLeftBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
 					// Half the line width is used because a stroke is centred on its path; an edge
 					// must move in by this much to meet the next edge.
-					leftOffset = borderItem.c_d5ea256b() / 2f;
+					leftOffset = borderItem.GetLineWidth() / 2f;
 					break;
-				case Border.c_a.Top:
+				case Border.Side.Top:
 					existTopBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
-					topOffset = borderItem.c_d5ea256b() / 2f;
+					topOffset = borderItem.GetLineWidth() / 2f;
 					break;
-				case Border.c_a.Right:
+				case Border.Side.Right:
 					existRightBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
-					rightOffset = borderItem.c_d5ea256b() / 2f;
+					rightOffset = borderItem.GetLineWidth() / 2f;
 					break;
-				case Border.c_a.Bottom:
+				case Border.Side.Bottom:
 					existBottomBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
-					bottomOffset = borderItem.c_d5ea256b() / 2f;
+					bottomOffset = borderItem.GetLineWidth() / 2f;
 					break;
-				case Border.c_a.Horizontal:
+				case Border.Side.Horizontal:
 					existHorizontalBorder = this.IsSupportedBorderStyle(borderItem.BorderLineStyle);
-					horizontalOffset = borderItem.c_d5ea256b() / 2f;
+					horizontalOffset = borderItem.GetLineWidth() / 2f;
 					break;
 			}
 		}
@@ -710,19 +710,19 @@ internal partial class WordPdfRenderer : RendererBase
 		{
 			switch (boderItem.BorderPosition)
 			{
-				case Border.c_a.Left:
+				case Border.Side.Left:
 					this.DrawLeftBorderEdge(listBorder, widgetBoundsRec, border, boderItem, preBorders, existTopBorder, existBottomBorder, existLeftBorder, existHorizontalBorder, leftOffset, topOffset, horizontalOffset, bottomOffset);
 					break;
-				case Border.c_a.Top:
+				case Border.Side.Top:
 					this.DrawTopBorder(listBorder, widgetBoundsRec, border, boderItem, existTopBorder, topOffset, leftOffset, rightOffset);
 					break;
-				case Border.c_a.Right:
+				case Border.Side.Right:
 					this.DrawRightBorder(listBorder, widgetBoundsRec, border, boderItem, preBorders, existTopBorder, existHorizontalBorder, existRightBorder, existBottomBorder, rightOffset, topOffset, horizontalOffset, bottomOffset);
 					break;
-				case Border.c_a.Bottom:
+				case Border.Side.Bottom:
 					this.DrawBorderJoin(listBorder, widgetBoundsRec, border, boderItem, existBottomBorder, leftOffset, bottomOffset, rightOffset);
 					break;
-				case Border.c_a.Horizontal:
+				case Border.Side.Horizontal:
 					this.DrawHorizontalBorderSegment(listBorder, widgetBoundsRec, border, boderItem, existLeftBorder, existRightBorder, existHorizontalBorder, horizontalOffset, leftOffset, rightOffset);
 					break;
 			}

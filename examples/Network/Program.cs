@@ -187,7 +187,7 @@ namespace NetworkExample
             RSADSAPrivateKey key = ReadKey(keyFile, password);
             RSADSAKeyPair pair = new RSADSAKeyPair();
             pair.SetKey(key);
-            CertificationRequest request = new CertificationRequest(new DistinguishedName(subject), pair.c_VJG());
+            CertificationRequest request = new CertificationRequest(new DistinguishedName(subject), pair.GetPublicKeyInfo());
             request.Sign(key, HashAlgorithmType.SHA256);
             File.WriteAllBytes(outFile, request.GetEncoded());
             Console.WriteLine("Wrote a request for " + request.Subject + " to " + outFile);
@@ -202,7 +202,7 @@ namespace NetworkExample
                 for (int i = 4; i < args.Length; i++)
                 {
                     byte[] serial = new Org.BouncyCastle.Math.BigInteger(args[i], 16).ToByteArray();
-                    revoked[i - 4] = new c_UDD(serial, DateTime.UtcNow, CertificateRevocationReason.Unspecified);
+                    revoked[i - 4] = new RevokedCertificate(serial, DateTime.UtcNow, CertificateRevocationReason.Unspecified);
                 }
                 DateTime now = DateTime.UtcNow;
                 CertificateRevocationList crl = new CertificateRevocationList(new Signer(HashAlgorithmType.SHA256, ca), ca, now, now.AddDays(30), revoked);
@@ -215,7 +215,7 @@ namespace NetworkExample
         {
             StringBuilder line = new StringBuilder();
             byte[] buffer = new byte[1];
-            while (socket.c_WDB(buffer, 0, 1, System.Net.Sockets.SocketFlags.None) == 1 && buffer[0] != (byte)'\n')
+            while (socket.Receive(buffer, 0, 1, System.Net.Sockets.SocketFlags.None) == 1 && buffer[0] != (byte)'\n')
             {
                 line.Append((char)buffer[0]);
             }
@@ -239,7 +239,7 @@ namespace NetworkExample
                 {
                     socket.Parameters.Certificates = new Pkcs7CertChain(Certificate.FromPFX(args[5], args[6]));
                 }
-                socket.c_QDB(args[1], int.Parse(args[2]));
+                socket.Connect(args[1], int.Parse(args[2]));
                 try
                 {
                     socket.Secure();
@@ -251,12 +251,12 @@ namespace NetworkExample
                 }
                 Console.WriteLine("Secured: " + socket.Cipher);
                 byte[] request = Encoding.ASCII.GetBytes(args[3] + "\n");
-                socket.c_UDB(request, 0, request.Length, System.Net.Sockets.SocketFlags.None);
+                socket.Send(request, 0, request.Length, System.Net.Sockets.SocketFlags.None);
                 Console.WriteLine(ReadLine(socket));
             }
             finally
             {
-                socket.c_ZDB();
+                socket.Close();
             }
             return 0;
         }
@@ -275,19 +275,19 @@ namespace NetworkExample
                 string line = ReadLine(socket);
                 Console.WriteLine("Received: " + line);
                 byte[] reply = Encoding.ASCII.GetBytes(line.ToUpperInvariant() + "\n");
-                socket.c_UDB(reply, 0, reply.Length, System.Net.Sockets.SocketFlags.None);
+                socket.Send(reply, 0, reply.Length, System.Net.Sockets.SocketFlags.None);
             }
             finally
             {
-                socket.c_ZDB();
+                socket.Close();
             }
             return 0;
         }
 
         static int Sign(string pfx, string password, string inFile, string outFile)
         {
-            SignedMessage message = new SignedMessage(new c_MFD(File.ReadAllBytes(inFile)));
-            message.Signers.Add(new c_KTD(Certificate.FromPFX(pfx, password)));
+            SignedMessage message = new SignedMessage(new CmsContent(File.ReadAllBytes(inFile)));
+            message.Signers.Add(new CmsSigner(Certificate.FromPFX(pfx, password)));
             message.Sign();
             File.WriteAllBytes(outFile, message.Encode());
             Console.WriteLine("Wrote the signed message to " + outFile);
@@ -302,14 +302,14 @@ namespace NetworkExample
             SignatureValidationResult chain = message.Verify(false, ChainPolicyFlags.None);
             Console.WriteLine("Signature: " + (signature.IsValid ? "valid" : signature.Status.ToString()));
             Console.WriteLine("Chain:     " + (chain.IsValid ? "valid" : chain.CertificateStatus.ToString()));
-            Console.WriteLine("Content:   " + Encoding.UTF8.GetString(message.Content.c_TQA));
+            Console.WriteLine("Content:   " + Encoding.UTF8.GetString(message.Content.Bytes));
             return signature.IsValid ? 0 : 1;
         }
 
         static int Encrypt(string certFile, string inFile, string outFile)
         {
-            EnvelopedMessage message = new EnvelopedMessage(new c_MFD(File.ReadAllBytes(inFile)), new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
-            message.Recipients.c_KE(new c_TLD(Certificate.FromCER(certFile)));
+            EnvelopedMessage message = new EnvelopedMessage(new CmsContent(File.ReadAllBytes(inFile)), new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
+            message.Recipients.Add(new CmsKeyTransRecipient(Certificate.FromCER(certFile)));
             message.Encrypt();
             File.WriteAllBytes(outFile, message.GetEncoded());
             Console.WriteLine("Wrote the enveloped message to " + outFile);
@@ -320,17 +320,17 @@ namespace NetworkExample
         {
             EnvelopedMessage message = new EnvelopedMessage();
             message.Decode(File.ReadAllBytes(inFile));
-            c_O8B keys = new c_O8B();
-            keys.c_KE(Certificate.FromPFX(pfx, password));
-            using (c_NXB store = new c_NXB(keys))
+            CmsCertificateSet keys = new CmsCertificateSet();
+            keys.Add(Certificate.FromPFX(pfx, password));
+            using (CmsCertificateLookup store = new CmsCertificateLookup(keys))
             {
-                foreach (c_NJD recipient in message.Recipients)
+                foreach (CmsRecipient recipient in message.Recipients)
                 {
-                    recipient.c_XJD(store, message.RecipientMatching);
+                    recipient.ResolveCertificate(store, message.RecipientMatching);
                 }
             }
             message.Decrypt();
-            Console.WriteLine(Encoding.UTF8.GetString(message.Content.c_TQA));
+            Console.WriteLine(Encoding.UTF8.GetString(message.Content.Bytes));
             return 0;
         }
     }

@@ -29,8 +29,8 @@ namespace ComponentPro.Network.Tests
         [Fact]
         public void SignedMessageIsVerifiedByOpenSslAndVerifiesOpenSslSignatures()
         {
-            SignedMessage message = new SignedMessage(new c_MFD(Encoding.ASCII.GetBytes("signed text")));
-            message.Signers.Add(new c_KTD(LoadWithKey()));
+            SignedMessage message = new SignedMessage(new CmsContent(Encoding.ASCII.GetBytes("signed text")));
+            message.Signers.Add(new CmsSigner(LoadWithKey()));
             message.Sign();
             File.WriteAllBytes(files["signed.der"], message.Encode());
             files.OpenSsl("cms -verify -inform DER -in signed.der -CAfile ca.pem -purpose any -out verified.txt");
@@ -40,7 +40,7 @@ namespace ComponentPro.Network.Tests
             files.OpenSsl("cms -sign -binary -in data.txt -signer server.pem -inkey server.plain.key -outform DER -nodetach -out openssl.der");
             SignedMessage read = new SignedMessage();
             read.Decode(File.ReadAllBytes(files["openssl.der"]));
-            Assert.Equal("from openssl", Encoding.ASCII.GetString(read.Content.c_TQA));
+            Assert.Equal("from openssl", Encoding.ASCII.GetString(read.Content.Bytes));
             Assert.True(read.Verify(true, ChainPolicyFlags.None).IsValid);
             SignatureValidationResult chained = read.Verify(false, ChainPolicyFlags.None);
             Assert.Equal(SignatureValidationStatus.CertificateNotValid, chained.Status);
@@ -75,9 +75,9 @@ namespace ComponentPro.Network.Tests
         [Fact]
         public void EnvelopedMessageIsDecryptedByOpenSsl()
         {
-            EnvelopedMessage message = new EnvelopedMessage(new c_MFD(Encoding.ASCII.GetBytes("secret text")),
+            EnvelopedMessage message = new EnvelopedMessage(new CmsContent(Encoding.ASCII.GetBytes("secret text")),
                 new ObjectIdentifier("2.16.840.1.101.3.4.1.42"));
-            message.Recipients.c_KE(new c_TLD(X509Certificate.FromCER(files["server.pem"])));
+            message.Recipients.Add(new CmsKeyTransRecipient(X509Certificate.FromCER(files["server.pem"])));
             message.Encrypt();
             File.WriteAllBytes(files["enveloped.der"], message.GetEncoded());
             files.OpenSsl("cms -decrypt -inform DER -in enveloped.der -recip server.pem -inkey server.plain.key -out decrypted.txt");
@@ -95,16 +95,16 @@ namespace ComponentPro.Network.Tests
             Assert.True(message.IsEncrypted);
             Assert.False(message.CanDecryptKey());
 
-            c_O8B certificates = new c_O8B();
-            certificates.c_KE(LoadWithKey());
-            using (c_NXB store = new c_NXB(certificates))
+            CmsCertificateSet certificates = new CmsCertificateSet();
+            certificates.Add(LoadWithKey());
+            using (CmsCertificateLookup store = new CmsCertificateLookup(certificates))
             {
-                message.Recipients[0].c_XJD(store, message.RecipientMatching);
+                message.Recipients[0].ResolveCertificate(store, message.RecipientMatching);
             }
             Assert.True(message.CanDecryptKey());
             message.Decrypt();
             Assert.False(message.IsEncrypted);
-            Assert.Equal("for the recipient", Encoding.ASCII.GetString(message.Content.c_TQA));
+            Assert.Equal("for the recipient", Encoding.ASCII.GetString(message.Content.Bytes));
         }
     }
 }

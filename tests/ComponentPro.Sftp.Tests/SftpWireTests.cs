@@ -40,7 +40,7 @@ namespace ComponentPro.Sftp.Tests
             Assert.Equal(new DateTime(1970, 1, 1).AddSeconds(mtime).ToLocalTime(), attributes.LastWriteTime);
             Assert.Equal(0x81A4u, attributes.RawPermissions);
             byte[] version = { 2, 0, 0, 0, 3 };
-            byte[] written = Packet(w => attributes.c_759a07c9(w, new SftpVersionResponse(version, 0, 5, Encoding.UTF8)));
+            byte[] written = Packet(w => attributes.Write(w, new SftpVersionResponse(version, 0, 5, Encoding.UTF8)));
             Assert.Equal(data, written);
         }
 
@@ -69,7 +69,7 @@ namespace ComponentPro.Sftp.Tests
             Assert.True(name.Items[0].IsFile);
             Assert.Equal(42, name.Items[0].Length);
             Assert.True(name.Items[1].IsDirectory);
-            Assert.StartsWith("drwxr-xr-x", name.Items[1].c_db2ad44(DateTime.Now));
+            Assert.StartsWith("drwxr-xr-x", name.Items[1].GetListingLine(DateTime.Now));
         }
 
         [Fact]

@@ -7,11 +7,11 @@ namespace ComponentPro.SftpServer.Tests
     // A user's paths stand under the user's root folder and never leave it.
     public class PathRootingTests
     {
-        private static readonly c_i Local = new c_i(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, false, Path.GetInvalidPathChars());
+        private static readonly PathRules Local = new PathRules(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, false, Path.GetInvalidPathChars());
 
         private static string Physical(string path, string root)
         {
-            return new c_p(path, root, Local).CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace;
+            return new RootedPath(path, root, Local).FullPath;
         }
 
         [Fact]
@@ -35,26 +35,26 @@ namespace ComponentPro.SftpServer.Tests
         [Fact]
         public void TheShellsCurrentDirectoryStopsAtTheVirtualRoot()
         {
-            Assert.Equal("/home/docs", Local.c_41794192("/home", "docs/./"));
-            Assert.Equal("/", Local.c_41794192("/home", "../../.."));
-            Assert.Equal("/etc", Local.c_41794192("/home/docs", "/tmp/../etc"));
+            Assert.Equal("/home/docs", Local.CombinePath("/home", "docs/./"));
+            Assert.Equal("/", Local.CombinePath("/home", "../../.."));
+            Assert.Equal("/etc", Local.CombinePath("/home/docs", "/tmp/../etc"));
         }
 
         [Fact]
         public void APathAccessCheckGrantsOnlyOperationsAllowedAndNoneDenied()
         {
             Func<ComponentPro.Net.Servers.FileSystemOperation, ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs> request = operations =>
-                new ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs(null, null, new c_p("/a", "/tmp", Local), operations,
+                new ComponentPro.Net.Servers.PathAccessAuthorizationEventArgs(null, null, new RootedPath("/a", "/tmp", Local), operations,
                     ComponentPro.Net.Servers.FileServerAction.OpenFile);
             var readWrite = request(ComponentPro.Net.Servers.FileSystemOperation.Read | ComponentPro.Net.Servers.FileSystemOperation.Write);
-            Assert.True(readWrite.SeldaniaBoolean);
+            Assert.True(readWrite.IsAllowed);
             readWrite.Allow(ComponentPro.Net.Servers.FileSystemOperation.Read);
-            Assert.False(readWrite.SeldaniaBoolean);
+            Assert.False(readWrite.IsAllowed);
             var read = request(ComponentPro.Net.Servers.FileSystemOperation.Read);
             read.Deny(ComponentPro.Net.Servers.FileSystemOperation.Write);
-            Assert.True(read.SeldaniaBoolean);
+            Assert.True(read.IsAllowed);
             read.Deny(ComponentPro.Net.Servers.FileSystemOperation.Read | ComponentPro.Net.Servers.FileSystemOperation.Delete);
-            Assert.False(read.SeldaniaBoolean);
+            Assert.False(read.IsAllowed);
         }
     }
 }

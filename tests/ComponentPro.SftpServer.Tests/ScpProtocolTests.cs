@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ComponentPro.SftpServer.Tests
 {
-    // The rules the legacy SCP and shell jobs rest on, through the shell channel handler c_ei as an exec or shell
+    // The rules the legacy SCP and shell jobs rest on, through the shell channel handler ShellChannelHandler as an exec or shell
     // request starts it: the SCP line protocol of ScpCommand (T, C, D and E lines, the status bytes and messages
     // of its errors) and the rooting of scp's and the shell's paths in the user's folder.
     public class ScpProtocolTests : IDisposable
@@ -16,19 +16,19 @@ namespace ComponentPro.SftpServer.Tests
         private readonly string folder = Path.Combine(Path.GetTempPath(), "scpprotocol-" + Guid.NewGuid().ToString("N"));
         private readonly string root;
 
-        private class Channel : c_cf
+        private class Channel : IChannel
         {
             public readonly MemoryStream Sent = new MemoryStream();
             public readonly ManualResetEvent Closed = new ManualResetEvent(false);
             public int? ExitStatus;
             public string ClientName { get { return "SSH-2.0-Test"; } }
-            public bool SeldaniaBoolean { get { return false; } }
-            public int SeldaniaInt321 { get { return 0; } }
-            public int c_88c2cb15(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
-            public int c_dac03bca(int dataType, byte[] buffer, int offset, int count) { return c_88c2cb15(buffer, offset, count); }
-            public void c_fb56414b(int? exitStatus) { ExitStatus = exitStatus; Closed.Set(); }
-            public void c_8db45fd4() { }
-            public void c_8db45fd6() { }
+            public bool IsClosed { get { return false; } }
+            public int ChannelId { get { return 0; } }
+            public int Send(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
+            public int SendExtended(int dataType, byte[] buffer, int offset, int count) { return Send(buffer, offset, count); }
+            public void Exit(int? exitStatus) { ExitStatus = exitStatus; Closed.Set(); }
+            public void AdjustWindow() { }
+            public void SendEof() { }
         }
 
         public ScpProtocolTests()
@@ -46,14 +46,14 @@ namespace ComponentPro.SftpServer.Tests
         private string Run(string command, string input, int expectedExitStatus = 0)
         {
             FileServerUser user = new FileServerUser("test", "secret", root);
-            c_ch handler = new c_ei(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
+            IChannelHandler handler = new ShellChannelHandler(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
             Channel channel = new Channel();
-            handler.c_cfbb6ac(null, 0, 0);
-            handler.c_97690b88(channel, command);
-            handler.c_8db45fd7();
+            handler.SetTerminal(null, 0, 0);
+            handler.Initialize(channel, command);
+            handler.Start();
             byte[] data = Encoding.GetEncoding("iso-8859-1").GetBytes(input);
-            handler.c_31c59141(data, 0, data.Length);
-            handler.c_8db45fd9();
+            handler.OnData(data, 0, data.Length);
+            handler.OnEof();
             Assert.True(channel.Closed.WaitOne(10000), "the command did not end");
             Assert.Equal(expectedExitStatus, channel.ExitStatus);
             lock (channel.Sent)

@@ -10,25 +10,25 @@ using Xunit;
 
 namespace ComponentPro.SftpServer.Tests
 {
-    // The shell's file commands (107's FileCommandProcess) as an ssh shell request runs them through c_ei, and the
+    // The shell's file commands (107's FileCommandProcess) as an ssh shell request runs them through ShellChannelHandler, and the
     // server's user list as a program reads it.
     public class ShellFileCommandsAndUsersTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "shellcommands-" + Guid.NewGuid().ToString("N"));
         private readonly string root;
 
-        private class Channel : c_cf
+        private class Channel : IChannel
         {
             public readonly MemoryStream Sent = new MemoryStream();
             public readonly ManualResetEvent Closed = new ManualResetEvent(false);
             public string ClientName { get { return "SSH-2.0-Test"; } }
-            public bool SeldaniaBoolean { get { return false; } }
-            public int SeldaniaInt321 { get { return 0; } }
-            public int c_88c2cb15(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
-            public int c_dac03bca(int dataType, byte[] buffer, int offset, int count) { return c_88c2cb15(buffer, offset, count); }
-            public void c_fb56414b(int? exitStatus) { Closed.Set(); }
-            public void c_8db45fd4() { }
-            public void c_8db45fd6() { }
+            public bool IsClosed { get { return false; } }
+            public int ChannelId { get { return 0; } }
+            public int Send(byte[] buffer, int offset, int count) { lock (Sent) Sent.Write(buffer, offset, count); return count; }
+            public int SendExtended(int dataType, byte[] buffer, int offset, int count) { return Send(buffer, offset, count); }
+            public void Exit(int? exitStatus) { Closed.Set(); }
+            public void AdjustWindow() { }
+            public void SendEof() { }
         }
 
         public ShellFileCommandsAndUsersTests()
@@ -46,14 +46,14 @@ namespace ComponentPro.SftpServer.Tests
         private string Shell(string input)
         {
             FileServerUser user = new FileServerUser("test", "secret", root);
-            c_ch handler = new c_ei(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
+            IChannelHandler handler = new ShellChannelHandler(new ShellFileServer(null, null, user, new FilesystemHandler(root, null, null, user)), ShellType.Scp);
             Channel channel = new Channel();
-            handler.c_cfbb6ac(null, 0, 0);
-            handler.c_97690b88(channel, null);
-            handler.c_8db45fd7();
+            handler.SetTerminal(null, 0, 0);
+            handler.Initialize(channel, null);
+            handler.Start();
             byte[] data = Encoding.UTF8.GetBytes(input);
-            handler.c_31c59141(data, 0, data.Length);
-            handler.c_8db45fd9();
+            handler.OnData(data, 0, data.Length);
+            handler.OnEof();
             Assert.True(channel.Closed.WaitOne(10000), "the shell did not end");
             lock (channel.Sent)
                 return Encoding.UTF8.GetString(channel.Sent.ToArray());

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The RC4 encryption of a .doc (c_UBB, which the .doc writer encrypts with and the .doc reader decrypts with):
+    // The RC4 encryption of a .doc (DocRc4Encryption, which the .doc writer encrypts with and the .doc reader decrypts with):
     // Data/hello.doc's streams are encrypted the way the writer lays them out (the table stream starting with 52 free
     // bytes for the header, the FIB marked encrypted), then read back with the password, and decrypted by another
     // implementation (msoffcrypto-tool), whose output LibreOffice reads as the same document.
@@ -15,7 +15,7 @@ namespace ComponentPro.Word.Tests
     {
         private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 
-        private static byte[] ReadStream(c_ETA storage, string name)
+        private static byte[] ReadStream(IPartStorage storage, string name)
         {
             using (Stream s = storage.c_ZUV(name))
             {
@@ -34,9 +34,9 @@ namespace ComponentPro.Word.Tests
             string encrypted = Path.Combine(dir, "encrypted.doc");
             byte[] main, table;
             string tableName;
-            c_DDB fib = new c_DDB();
+            Fib fib = new Fib();
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "hello.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 main = ReadStream(compound.c_YUV, "WordDocument");
                 fib.c_TYB(new MemoryStream(main));
@@ -56,16 +56,16 @@ namespace ComponentPro.Word.Tests
                 BitConverter.GetBytes((ushort)((BitConverter.ToUInt16(main, 0x0A) | 0x0100) & ~0x8000)).CopyTo(main, 0x0A);
                 BitConverter.GetBytes(52u).CopyTo(main, 0x0E);
 
-                c_UBB encryptor = new c_UBB(new MemoryStream(table), new MemoryStream(main), null, fib);
-                encryptor.c_AMC("secret");
+                DocRc4Encryption encryptor = new DocRc4Encryption(new MemoryStream(table), new MemoryStream(main), null, fib);
+                encryptor.Encrypt("secret");
                 Assert.Equal(main.Take(68), encryptor.c_D57.ToArray().Take(68));
                 Assert.NotEqual(main.Skip(68), encryptor.c_D57.ToArray().Skip(68));
 
                 // Read back: a wrong password is refused, the right one gives the streams as they were.
-                c_UBB decryptor = new c_UBB(encryptor.c_C57, encryptor.c_D57, null, fib);
-                Assert.False(decryptor.c_UHN("Secret"));
-                Assert.True(decryptor.c_UHN("secret"));
-                decryptor.c_CMC();
+                DocRc4Encryption decryptor = new DocRc4Encryption(encryptor.c_C57, encryptor.c_D57, null, fib);
+                Assert.False(decryptor.CheckPassword("Secret"));
+                Assert.True(decryptor.CheckPassword("secret"));
+                decryptor.Decrypt();
                 Assert.Equal(main, decryptor.c_D57.ToArray());
                 Assert.Equal(table.Skip(52), decryptor.c_C57.ToArray().Skip(52));
 

@@ -134,10 +134,10 @@ namespace ComponentPro.Word.Tests
             document.Save(decrypted, WordDocumentFormat.Doc);
             document.Close();
             using (FileStream file = File.OpenRead(decrypted))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             using (Stream main = compound.c_YUV.c_ZUV("WordDocument"))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(main);
                 Assert.True(fib.c_T57, "the document opened with its password was saved unencrypted");
             }
@@ -1080,8 +1080,8 @@ namespace ComponentPro.Word.Tests
         }
 
         // A custom property whose name is not plain ASCII, added to a .doc from LibreOffice (hello.doc, which holds
-        // none), survives a save as .doc: the name's length is counted in the bytes written (c_AX), and the code page
-        // of the file read is not taken for a property (c_BWA).
+        // none), survives a save as .doc: the name's length is counted in the bytes written (PropertyStreamHelper), and the code page
+        // of the file read is not taken for a property (PropertySection).
         [Fact]
         public void CustomPropertyWithANonAsciiNameSurvivesADocSave()
         {

@@ -7,14 +7,14 @@ using Xunit;
 
 namespace ComponentPro.Word.Tests
 {
-    // The sprms (property modifiers) of the .doc format: c_Y5A/Sprm one opcode and operand, c_W5A a run's or
-    // paragraph's list of them (grpprl), c_J4A a run's character properties (CHPX) read from the formatting pages
+    // The sprms (property modifiers) of the .doc format: c_Y5A/Sprm one opcode and operand, SprmList a run's or
+    // paragraph's list of them (grpprl), Chpx a run's character properties (CHPX) read from the formatting pages
     // the character bin table points at.
     public class SprmTests
     {
         private static readonly string DataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 
-        private static byte[] ReadStream(c_ETA storage, string name)
+        private static byte[] ReadStream(IPartStorage storage, string name)
         {
             using (Stream s = storage.c_ZUV(name))
             {
@@ -35,18 +35,18 @@ namespace ComponentPro.Word.Tests
         public void CharacterPropertiesOfEachRunAreReadAsSprmsAndWrittenBack()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream tableStream = new MemoryStream(table);
                 tableStream.Position = fib.c_GA6;
-                c_U4A fonts = new c_U4A();
+                SttbfFfn fonts = new SttbfFfn();
                 fonts.c_ZCC(tableStream, fib.c_HA6);
                 tableStream.Position = fib.c_AA6;
-                c_Y3A bins = new c_Y3A(tableStream, fib.c_BA6);
+                BinTable bins = new BinTable(tableStream, fib.c_BA6);
 
                 var fontNames = new List<string>();
                 int boldRuns = 0;
@@ -61,18 +61,18 @@ namespace ComponentPro.Word.Tests
                         if (offset == 0)
                             continue;
                         int length = page[offset];
-                        c_J4A chpx = new c_J4A(page, offset);
+                        Chpx chpx = new Chpx(page, offset);
                         Assert.Equal(length + 1, chpx.c_QYB);
-                        Assert.Equal(length, chpx.c_NY2.Cast<c_Y5A>().Sum(s => s.Length));
+                        Assert.Equal(length, chpx.Sprms.Cast<c_Y5A>().Sum(s => s.Length));
                         byte[] written = new byte[chpx.c_QYB];
                         Assert.Equal(length + 1, chpx.c_CBC(written, 0));
                         Assert.Equal(page.Skip(offset).Take(length + 1).ToArray(), written);
                         if (chpx.c_NRH)
                             boldRuns++;
-                        if (chpx.c_NY2.c_S3W(0x4A4F))
+                        if (chpx.Sprms.c_S3W(0x4A4F))
                         {
-                            fontNames.Add(fonts.c_TJ6[chpx.c_QU5].c_VUN);
-                            Assert.Equal((ushort)32, chpx.c_NY2.c_TU5(0x4A43, 0));
+                            fontNames.Add(fonts.Fonts[chpx.c_QU5].c_VUN);
+                            Assert.Equal((ushort)32, chpx.Sprms.GetUInt16(0x4A43, 0));
                         }
                     }
                 }
@@ -94,14 +94,14 @@ namespace ComponentPro.Word.Tests
                 0x08, 0xD6, 0x03, 0x00, 0xAA, 0xBB, // sprmTDefTable: length 3 = 2 operand bytes
                 0x34, 0xC6, 0x02, 0x05, 0x06        // variable: one length byte
             };
-            c_W5A sprms = new c_W5A();
+            SprmList sprms = new SprmList();
             sprms.c_ZCC(grpprl, 0, grpprl.Length);
             Assert.Equal(5, sprms.Count);
-            Assert.True(sprms.c_AC3(0x835, false));
-            Assert.Equal((ushort)24, sprms.c_TU5(0x4A43, 0));
-            Assert.Equal(0x332211, sprms[0x6870].c_CDN);
-            Assert.Equal(new byte[] { 0xAA, 0xBB }, sprms[0xD608].c_JT2);
-            Assert.Equal(new byte[] { 0x05, 0x06 }, sprms[0xC634].c_JT2);
+            Assert.True(sprms.GetToggle(0x835, false));
+            Assert.Equal((ushort)24, sprms.GetUInt16(0x4A43, 0));
+            Assert.Equal(0x332211, sprms[0x6870].IntValue);
+            Assert.Equal(new byte[] { 0xAA, 0xBB }, sprms[0xD608].Operand);
+            Assert.Equal(new byte[] { 0x05, 0x06 }, sprms[0xC634].Operand);
             Assert.Equal(grpprl.Length, sprms.c_QYB);
             byte[] written = new byte[sprms.c_QYB];
             Assert.Equal(grpprl.Length, sprms.c_CBC(written, 0));
@@ -113,7 +113,7 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void SettingAnAbsentSprmAppendsItAndAbsentOnesReadAsTheDefault()
         {
-            c_J4A chpx = new c_J4A(new byte[] { 0 }, 0);
+            Chpx chpx = new Chpx(new byte[] { 0 }, 0);
             Assert.Equal((ushort)0xFFFF, chpx.c_QU5);
             Assert.False(chpx.c_NRH);
             chpx.c_QU5 = 3;
@@ -132,21 +132,21 @@ namespace ComponentPro.Word.Tests
         public void SectionPropertiesAreReadAsAGrpprlRecord()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 MemoryStream tableStream = new MemoryStream(ReadStream(compound.c_YUV, fib.c_TE8));
                 tableStream.Position = fib.c_O95;
-                int offset = (int)new c_S5A(tableStream, fib.c_P95).c_KZ3[0].c_AS6;
+                int offset = (int)new SectionTable(tableStream, fib.c_P95).c_KZ3[0].c_AS6;
                 int length = BitConverter.ToUInt16(wordDocument, offset);
                 byte[] sepx = wordDocument.Skip(offset).Take(length + 2).ToArray();
 
                 GrpprlRecord record = new GrpprlRecord(sepx);
                 Assert.Equal(length, record.Header);
                 Assert.Equal(length + 2, record.c_QYB);
-                ushort width = record.Grpprl.c_TU5(0xB01F, 0), height = record.Grpprl.c_TU5(0xB020, 0);
+                ushort width = record.Grpprl.GetUInt16(0xB01F, 0), height = record.Grpprl.GetUInt16(0xB020, 0);
                 Assert.Contains(new[] { (int)width, height }, new[] { new[] { 11906, 16838 }, new[] { 12240, 15840 } });
                 MemoryStream written = new MemoryStream();
                 Assert.Equal(length + 2, record.c_CBC(written));
@@ -161,14 +161,14 @@ namespace ComponentPro.Word.Tests
         public void FontRecordsAreReadAndWrittenBackOneByOne()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream tableStream = new MemoryStream(table);
                 tableStream.Position = fib.c_GA6;
-                c_U4A fonts = new c_U4A();
+                SttbfFfn fonts = new SttbfFfn();
                 fonts.c_ZCC(tableStream, fib.c_HA6);
 
                 int position = fib.c_GA6 + 4;
@@ -179,18 +179,18 @@ namespace ComponentPro.Word.Tests
                     FontFamilyName font = new FontFamilyName();
                     font.c_ZCC(table, position, length);
                     names.Add(font.FontName);
-                    Assert.Equal(fonts.c_TJ6[i].c_KJ6 ?? "", font.AlternateName ?? "");
+                    Assert.Equal(fonts.Fonts[i].c_KJ6 ?? "", font.AlternateName ?? "");
                     byte[] written = new byte[length];
                     Assert.Equal(length, font.c_CBC(written, 0));
                     Assert.Equal(table.Skip(position).Take(length).ToArray(), written);
                     position += length;
                 }
-                Assert.Equal(fonts.c_TJ6.Select(f => f.c_VUN), names);
+                Assert.Equal(fonts.Fonts.Select(f => f.c_VUN), names);
                 Assert.Contains("Liberation Mono", names);
             }
         }
     
-        // The style sheet of Data/runs.doc read style by style (c_Z6A, each behind its length, after the style sheet
+        // The style sheet of Data/runs.doc read style by style (StyleDefinition, each behind its length, after the style sheet
         // information): the Normal style (identifier 0) is a paragraph style based on none whose paragraph properties
         // carry its own index and whose character properties its 12 pt size; the Heading style is based on Normal and
         // followed by Text Body; every style's base is a style of the sheet; each style is written back as read.
@@ -198,20 +198,20 @@ namespace ComponentPro.Word.Tests
         public void StylesAreReadWithTheirFormattingAndWrittenBack()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "runs.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 MemoryStream stream = new MemoryStream(table);
                 stream.Position = fib.c_D95;
-                c_A7A info = new c_A7A(stream, c_J7A.c_DEG(stream));
-                var styles = new List<c_Z6A>();
+                StyleSheetInformation info = new StyleSheetInformation(stream, BinaryRecord.ReadUInt16(stream));
+                var styles = new List<StyleDefinition>();
                 for (int i = 0; i < info.c_D4W; i++)
                 {
-                    ushort length = c_J7A.c_DEG(stream);
+                    ushort length = BinaryRecord.ReadUInt16(stream);
                     long start = stream.Position;
-                    c_Z6A style = new c_Z6A(stream, length, info);
+                    StyleDefinition style = new StyleDefinition(stream, length, info);
                     styles.Add(style);
                     if (style.c_TWX == null)
                         continue;
@@ -222,13 +222,13 @@ namespace ComponentPro.Word.Tests
                     Assert.True(style.c_P4W == 0xFFF || style.c_P4W < info.c_D4W);
                 }
                 Assert.Equal(fib.c_D95 + fib.c_E95, stream.Position);
-                c_Z6A normal = styles[0];
+                StyleDefinition normal = styles[0];
                 Assert.Equal(0, normal.c_OQW);
-                Assert.Equal(c_P7A.A, normal.c_GYE);
+                Assert.Equal(StyleKind.A, normal.c_GYE);
                 Assert.Equal(0xFFF, normal.c_P4W);
-                Assert.Equal(0, normal.c_B16.c_AN6);
-                Assert.Equal((ushort)24, normal.c_A16.c_NY2.c_TU5(0x4A43, 0));
-                c_Z6A heading = styles.Single(s => s.c_TWX == "Heading");
+                Assert.Equal(0, normal.c_B16.Header);
+                Assert.Equal((ushort)24, normal.c_A16.Sprms.GetUInt16(0x4A43, 0));
+                StyleDefinition heading = styles.Single(s => s.c_TWX == "Heading");
                 Assert.Equal(0, heading.c_P4W);
                 Assert.Equal("Text Body", styles[heading.c_PZ6].c_TWX);
             }
@@ -237,16 +237,16 @@ namespace ComponentPro.Word.Tests
         // Data/notes.doc (LibreOffice, from RTF): "Text" and " more" each followed by an auto-numbered footnote. The
         // footnote tables at the FIB's offsets give two references, each at the reference mark (character 2) in the
         // main text and auto-numbered, and the positions of the notes' texts in the footnote story (two notes, the
-        // end, and one more), which the story readers ask by position (c_YS7, c_XS7) and index (c_AT7); both
+        // end, and one more), which the story readers ask by position (c_YS7, IsAutoNumbered) and index (c_AT7); both
         // tables are written back as read, at offsets the FIB is given.
         [Fact]
         public void FootnoteTablesPlaceTheReferencesAndTheNotes()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "notes.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
@@ -260,13 +260,13 @@ namespace ComponentPro.Word.Tests
                     Assert.Equal('\x02', text[BitConverter.ToInt32(references, i * 4)]);
                     Assert.NotEqual(0, footnotes.c_OA7(i));
                     Assert.True(footnotes.c_YS7(BitConverter.ToInt32(references, i * 4)));
-                    Assert.True(footnotes.c_XS7(BitConverter.ToInt32(references, i * 4)));
+                    Assert.True(footnotes.IsAutoNumbered(BitConverter.ToInt32(references, i * 4)));
                     Assert.Equal(BitConverter.ToInt32(table, fib.c_H95 + i * 4), footnotes.c_AT7(i));
                 }
                 Assert.False(footnotes.c_YS7(0));
                 Assert.Equal(16, fib.c_J95);
 
-                c_DDB written = new c_DDB();
+                Fib written = new Fib();
                 MemoryStream output = new MemoryStream();
                 footnotes.c_FOB(output, written);
                 byte[] bytes = output.ToArray();
@@ -282,15 +282,15 @@ namespace ComponentPro.Word.Tests
         public void AnnotationTablesPlaceTheCommentAndItsAuthor()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
 
-                c_R7A comments = new c_R7A(new MemoryStream(table), fib);
+                AnnotationTables comments = new AnnotationTables(new MemoryStream(table), fib);
                 // The one comment and the end.
                 Assert.Equal(2, comments.c_WLC);
                 byte[] references = table.Skip(fib.c_K95).Take(fib.c_M95).ToArray();
@@ -298,7 +298,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal(2, BitConverter.ToUInt16(references, 8));
                 Assert.Equal("AB", System.Text.Encoding.Unicode.GetString(references, 10, 4));
 
-                c_DDB written = new c_DDB();
+                Fib written = new Fib();
                 MemoryStream output = new MemoryStream();
                 comments.c_FOB(output, written);
                 byte[] bytes = output.ToArray();
@@ -308,16 +308,16 @@ namespace ComponentPro.Word.Tests
         }
     
         // Data/comment.doc again, through the table the comment story's reader and writer ask (c_FDB.c_PFQ, a
-        // NamedPositionTable read entry by entry through c_O5A): the comment's author, initials and reference; a
+        // NamedPositionTable read entry by entry through PlcReader): the comment's author, initials and reference; a
         // table written out and read again gives the same.
         [Fact]
         public void CommentTableGivesTheAuthorAndInitials()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
                 string text = DocReaderTests.PieceText(DocReaderTests.ReadPieces(fib, table), wordDocument);
@@ -327,7 +327,7 @@ namespace ComponentPro.Word.Tests
                 Assert.Equal("AB", comments.GetEntry(0).c_HMX);
                 Assert.Equal('\x05', text[comments.GetStart(0)]);
 
-                c_DDB written = new c_DDB();
+                Fib written = new Fib();
                 written.c_TYB(new MemoryStream(wordDocument));
                 MemoryStream output = new MemoryStream();
                 comments.Write(output, written);
@@ -339,15 +339,15 @@ namespace ComponentPro.Word.Tests
         }
 
         // The FIB record c_O6A (base, words, longs, offset/length pairs, each after its count) reads the WordDocument
-        // stream's FIB and writes it back byte for byte; its pairs are where c_DDB finds the comments' tables.
+        // stream's FIB and writes it back byte for byte; its pairs are where Fib finds the comments' tables.
         [Fact]
         public void FibRecordIsWrittenBackAsRead()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "comment.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
                 byte[] wordDocument = ReadStream(compound.c_YUV, "WordDocument");
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(wordDocument));
 
                 c_O6A record = new c_O6A();
@@ -365,11 +365,11 @@ namespace ComponentPro.Word.Tests
         [Fact]
         public void FieldCodeNamesItsType()
         {
-            Assert.Equal(ComponentPro.Word.FieldType.FieldPage, c_S4A.c_JVQ(" PAGE \\* MERGEFORMAT "));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldPageRef, c_S4A.c_JVQ("PAGEREF _Toc1 \\h"));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldExpression, c_S4A.c_JVQ("=2+3"));
-            Assert.Equal(ComponentPro.Word.FieldType.FieldUnknown, c_S4A.c_JVQ("NOSUCHFIELD"));
-            Assert.Equal("MERGEFIELD", c_S4A.c_AYW(ComponentPro.Word.FieldType.FieldMergeField));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldPage, FieldCodes.GetFieldType(" PAGE \\* MERGEFORMAT "));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldPageRef, FieldCodes.GetFieldType("PAGEREF _Toc1 \\h"));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldExpression, FieldCodes.GetFieldType("=2+3"));
+            Assert.Equal(ComponentPro.Word.FieldType.FieldUnknown, FieldCodes.GetFieldType("NOSUCHFIELD"));
+            Assert.Equal("MERGEFIELD", FieldCodes.GetCodeWord(ComponentPro.Word.FieldType.FieldMergeField));
         }
 
         // Data/box.doc (LibreOffice, from RTF): "Before", a text box holding "Box text", " After". The text box tables
@@ -380,27 +380,27 @@ namespace ComponentPro.Word.Tests
         public void TextBoxTablesJoinTheTextBoxToItsShape()
         {
             using (FileStream file = File.OpenRead(Path.Combine(DataDir, "box.doc")))
-            using (c_QQ compound = new c_QQ(file))
+            using (OleCompoundFile compound = new OleCompoundFile(file))
             {
-                c_DDB fib = new c_DDB();
+                Fib fib = new Fib();
                 fib.c_TYB(new MemoryStream(ReadStream(compound.c_YUV, "WordDocument")));
                 byte[] table = ReadStream(compound.c_YUV, fib.c_TE8);
 
                 c_Z7A boxes = new c_Z7A(fib, new MemoryStream(table));
-                Assert.Equal(new[] { 0, 10 }, boxes.c_ZMX.Keys);
-                Assert.Single(boxes.c_QC7);
-                Assert.Equal(boxes.c_QC7.Values[0].c_RZW, boxes.c_CLX(c_RDB.F, 0));
+                Assert.Equal(new[] { 0, 10 }, boxes.MainTextBoxes.Keys);
+                Assert.Single(boxes.MainShapeAnchors);
+                Assert.Equal(boxes.MainShapeAnchors.Values[0].ShapeId, boxes.c_CLX(StoryType.F, 0));
 
                 byte[] boxTable = table.Skip(fib.c_HD6).Take(fib.c_JD6).ToArray();
-                c_DDB written = new c_DDB();
+                Fib written = new Fib();
                 MemoryStream output = new MemoryStream();
-                boxes.c_FOB(output, written, BitConverter.ToInt32(boxTable, 4 * boxes.c_ZMX.Count), 0);
+                boxes.c_FOB(output, written, BitConverter.ToInt32(boxTable, 4 * boxes.MainTextBoxes.Count), 0);
                 Assert.Equal(boxTable, output.ToArray().Skip(written.c_HD6).Take(written.c_JD6).ToArray());
             }
         }
 
         // A font record given an alternative name after its name and the TrueType flag is written twice alike, and
-        // the font table's reader (c_T4A) and FontFamilyName read both names and the flag back from it.
+        // the font table's reader (Ffn) and FontFamilyName read both names and the flag back from it.
         [Fact]
         public void FontRecordWithAnAlternativeNameAndTheTrueTypeFlagIsWrittenAndReadBack()
         {
@@ -414,7 +414,7 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(second.Length, font.c_CBC(second, 0));
             Assert.Equal(first, second);
 
-            c_T4A record = new c_T4A();
+            Ffn record = new Ffn();
             record.c_ZCC(first, 0, first.Length);
             Assert.Equal("Liberation Serif", record.c_VUN);
             Assert.Equal("Times New Roman", record.c_KJ6);

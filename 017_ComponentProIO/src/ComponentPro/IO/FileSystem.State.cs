@@ -41,31 +41,31 @@ namespace ComponentPro.IO
     public abstract partial class FileSystem
     {
         // Handlers of the events declared in the other parts of this class.
-        private EventHandler<TransferConfirmEventArgs> ac;
-        private EventHandler<FileSystemProgressEventArgs> ad;
-        private EventHandler<TransferThreadStateChangedEventArgs> ae;
-        private ExtendedAsyncCompletedEventHandler<string[]> ap;
-        private AsyncCompletedEventHandler aq;
-        private AsyncCompletedEventHandler ar;
-        private ExtendedAsyncCompletedEventHandler<Checksum> at;
-        private ExtendedAsyncCompletedEventHandler<long> u;
-        private AsyncCompletedEventHandler v;
-        private ExtendedAsyncCompletedEventHandler<FileInfoCollection> w;
+        private EventHandler<TransferConfirmEventArgs> transferConfirmHandler;
+        private EventHandler<FileSystemProgressEventArgs> progressHandler;
+        private EventHandler<TransferThreadStateChangedEventArgs> threadStateChangedHandler;
+        private ExtendedAsyncCompletedEventHandler<string[]> listNameCompletedHandler;
+        private AsyncCompletedEventHandler renameCompletedHandler;
+        private AsyncCompletedEventHandler setLastWriteTimeCompletedHandler;
+        private ExtendedAsyncCompletedEventHandler<Checksum> getFileChecksumCompletedHandler;
+        private ExtendedAsyncCompletedEventHandler<long> getDirectorySizeCompletedHandler;
+        private AsyncCompletedEventHandler quickSynchronizeCompletedHandler;
+        private ExtendedAsyncCompletedEventHandler<FileInfoCollection> searchCompletedHandler;
 
         /// <summary>The item info parts fetched before a transfer when progress or confirm handlers exist.</summary>
-        private GetItemInfoParts c_MMM = GetItemInfoParts.All;
+        private GetItemInfoParts fileInfoPartsBeforeTransfer = GetItemInfoParts.All;
 
         /// <summary>The number of TransferConfirm handlers; with none, a failed item is not offered for retry.</summary>
-        internal int c_L4K;
+        internal int transferConfirmHandlerCount;
 
         private AbortState abortState;
 
         /// <summary>The cancel requests of the operations running on this file system.</summary>
         private readonly List<CancelStateInfo> cancelInfos = new List<CancelStateInfo>();
 
-        private bool c_L2E;
-        private char[] c_D2K;
-        private int c_BLK;
+        private bool invokeFromCurrentThreads;
+        private char[] invalidNameChars;
+        private int threadId;
         private int loopsTotal;
         private LoopState loopState;
 

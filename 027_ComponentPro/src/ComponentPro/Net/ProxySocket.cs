@@ -7,46 +7,46 @@ using System.Net.Sockets;
 using System.Diagnostics;
 
 namespace ComponentPro.Net {
-    internal partial class ProxySocket: c_SA, ISocket {
-        private c_CH proxyChannel;
+    internal partial class ProxySocket: IStreamSocket, ISocket {
+        private ProxyChannel proxyChannel;
         private Socket innerSocket;
         private int receiveBufferSize= 8192;
         private int sendBufferSize= 8192;
         private int socketTimeout= int.MaxValue;
         private WebProxyEx proxy;
-        public string c_GBD {
+        public string ProxyHost {
             get { return proxy.Server; }
         }
-        public int c_HBD {
+        public int ProxyPort {
             get { return proxy.Port; }
         }
-        public PortRange c_JBD {
+        public PortRange LocalPortRange {
             get { return proxy.LocalPortRange; }
         }
-        public ProxyType c_KBD {
+        public ProxyType ProxyType {
             get { return proxy.ProxyType; }
         }
-        public ProxyHttpConnectAuthMethod c_MBD {
+        public ProxyHttpConnectAuthMethod AuthenticationMethod {
             get { return proxy.AuthenticationMethod; }
         }
-        public string c_EDB {
+        public string UserName {
             get { return proxy.UserName; }
         }
-        public string c_FDB {
+        public string Password {
             get { return proxy.Password; }
         }
-        public string c_U4 {
+        public string Domain {
             get { return proxy.Domain; }
         }
-        public int c_F8C {
+        public int ReceiveBufferSize {
             get { return receiveBufferSize; }
             set { receiveBufferSize= Math.Max(1024, value); }
         }
-        public int c_G8C {
+        public int SendBufferSize {
             get { return sendBufferSize; }
             set { sendBufferSize= Math.Max(1024, value); }
         }
-        public int c_Q7A {
+        public int Timeout {
             get {
                 if (socketTimeout == int.MaxValue) {
                     return -1;
@@ -69,19 +69,19 @@ namespace ComponentPro.Net {
                     socket.SendTimeout= socketTimeout;
                     socket.ReceiveTimeout= socketTimeout;
                 }
-                c_CH controlChannel= proxyChannel;
+                ProxyChannel controlChannel= proxyChannel;
                 if (controlChannel != null) {
-                    controlChannel.c_Q7A= socketTimeout;
+                    controlChannel.Timeout= socketTimeout;
                 }
             }
         }
-        public Socket c_OUB {
+        public Socket InnerSocket {
             get { return innerSocket; }
         }
-        c_RA c_SA.c_AEB {
+        IStreamSocketFactory IStreamSocket.Factory {
             get { return proxy; }
         }
-        public EndPoint c_DEB {
+        public EndPoint RemoteEndPoint {
             get {
                 if (innerSocket == null) {
                     return null;
@@ -90,7 +90,7 @@ namespace ComponentPro.Net {
                 }
             }
         }
-        public EndPoint c_CEB {
+        public EndPoint LocalEndPoint {
             get {
                 if (innerSocket == null) {
                     return null;
@@ -99,7 +99,7 @@ namespace ComponentPro.Net {
                 }
             }
         }
-        public int c_SUB {
+        public int Available {
             get {
                 if (innerSocket == null) {
                     return 0;
@@ -108,7 +108,7 @@ namespace ComponentPro.Net {
                 }
             }
         }
-        public bool c_BEB {
+        public bool Connected {
             get {
                 if (innerSocket == null) {
                     return false;
@@ -117,7 +117,7 @@ namespace ComponentPro.Net {
                 }
             }
         }
-        public bool c_ODB(int microSeconds, SelectMode mode) {
+        public bool Poll(int microSeconds, SelectMode mode) {
             if (innerSocket == null) {
                 return true;
             }
@@ -126,14 +126,14 @@ namespace ComponentPro.Net {
             } catch (SocketException excp) {
                 int errorCode = excp.ErrorCode;
                 if (errorCode == 10038) {
-                    c_ZDB();
+                    Close();
                     return true;
                 } else {
                     throw;
                 }
             }
         }
-        public IntPtr c_NBD {
+        public IntPtr Handle {
             get {
                 if (innerSocket == null) {
                     return IntPtr.Zero;
@@ -165,7 +165,7 @@ namespace ComponentPro.Net {
             if (socket.ProtocolType != ProtocolType.Tcp) {
                 throw new ArgumentException("Only TCP sockets are supported.", "socket");
             }
-            proxyChannel.c_J8C(socket);
+            proxyChannel.AttachSocket(socket);
             innerSocket= socket;
         }
         public ProxySocket(WebProxyEx proxySettings) {
@@ -180,10 +180,10 @@ namespace ComponentPro.Net {
             proxy.Encoding= proxySettings.Encoding;
             proxy.SendRetryTimeout= proxySettings.SendRetryTimeout;
             proxy.LocalPortRange= proxySettings.LocalPortRange;
-            proxyChannel= c_CH.c_OCB(proxySettings, socketTimeout, false);
+            proxyChannel= ProxyChannel.Create(proxySettings, socketTimeout, false);
             InitBufferSizes();
         }
-        private ProxySocket(WebProxyEx proxySettings, c_CH channel) {
+        private ProxySocket(WebProxyEx proxySettings, ProxyChannel channel) {
             proxy= new WebProxyEx();
             proxy.ProxyType= proxySettings.ProxyType;
             proxy.AuthenticationMethod= proxySettings.AuthenticationMethod;
@@ -195,7 +195,7 @@ namespace ComponentPro.Net {
             proxy.Encoding= proxySettings.Encoding;
             proxy.SendRetryTimeout= proxySettings.SendRetryTimeout;
             proxyChannel= channel;
-            innerSocket= proxyChannel.c_OUB;
+            innerSocket= proxyChannel.InnerSocket;
         }
         public ProxySocket(ProxyType proxyType, ProxyHttpConnectAuthMethod authMethod, string proxyHost, int proxyPort, string userName, string password, string domain): this() {
             proxy= new WebProxyEx();
@@ -212,13 +212,13 @@ namespace ComponentPro.Net {
             proxy.Password= password;
             proxy.Domain= domain;
             proxy.AuthenticationMethod= authMethod;
-            proxyChannel= c_CH.c_OCB(proxy, socketTimeout, false);
-            innerSocket= proxyChannel.c_OUB;
+            proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
+            innerSocket= proxyChannel.InnerSocket;
             InitBufferSizes();
         }
         private void CheckConnected() {
             if (innerSocket == null) {
-                throw new InvalidOperationException(c_LH.c_QBD);
+                throw new InvalidOperationException(ProxyMessages.SocketNotConnected);
             }
         }
         private void CheckNotDisposed() {
@@ -232,19 +232,19 @@ namespace ComponentPro.Net {
                 proxySettings.SendRetryTimeout= proxy.SendRetryTimeout;
                 proxySettings.LocalPortRange= proxy.LocalPortRange;
                 proxy= proxySettings;
-                proxyChannel= c_CH.c_OCB(proxy, socketTimeout, true);
+                proxyChannel= ProxyChannel.Create(proxy, socketTimeout, true);
             }
         }
-        public int c_UDB(byte[] buffer) {
-            return c_UDB(buffer, 0, buffer.Length, SocketFlags.None);
+        public int Send(byte[] buffer) {
+            return Send(buffer, 0, buffer.Length, SocketFlags.None);
         }
-        public int c_UDB(byte[] buffer, SocketFlags socketFlags) {
-            return c_UDB(buffer, 0, buffer.Length, socketFlags);
+        public int Send(byte[] buffer, SocketFlags socketFlags) {
+            return Send(buffer, 0, buffer.Length, socketFlags);
         }
-        public int c_UDB(byte[] buffer, int size, SocketFlags socketFlags) {
-            return c_UDB(buffer, 0, size, socketFlags);
+        public int Send(byte[] buffer, int size, SocketFlags socketFlags) {
+            return Send(buffer, 0, size, socketFlags);
         }
-        public int c_UDB(byte[] buffer, int offset, int size, SocketFlags socketFlags) {
+        public int Send(byte[] buffer, int offset, int size, SocketFlags socketFlags) {
             CheckConnected();
             int sizeToSend= size;
             int sendResult= innerSocket.Send(buffer, offset, sizeToSend, socketFlags);
@@ -278,43 +278,43 @@ namespace ComponentPro.Net {
                 }
             }
             // Throw an exception to indicate that not all data has been sent.
-            throw new ProxySocketException(c_LH.c_UBD, ProxySocketExceptionStatus.SendRetryTimeout);
+            throw new ProxySocketException(ProxyMessages.IncompleteBlockSent, ProxySocketExceptionStatus.SendRetryTimeout);
         }
-        public IAsyncResult c_V9C(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
+        public IAsyncResult BeginSend(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
             CheckConnected();
             return innerSocket.BeginSend(buffer, offset, size, socketFlags, callback, state);
         }
-        public int c_VBD(IAsyncResult asyncResult) {
+        public int EndSend(IAsyncResult asyncResult) {
             CheckConnected();
             return innerSocket.EndSend(asyncResult);
         }
-        public int c_WDB(byte[] buffer) {
+        public int Receive(byte[] buffer) {
             CheckConnected();
             return innerSocket.Receive(buffer, 0, buffer.Length, SocketFlags.None);
         }
-        public int c_WDB(byte[] buffer, SocketFlags socketFlags) {
+        public int Receive(byte[] buffer, SocketFlags socketFlags) {
             CheckConnected();
             return innerSocket.Receive(buffer, 0, buffer.Length, socketFlags);
         }
-        public int c_WDB(byte[] buffer, int size, SocketFlags socketFlags) {
+        public int Receive(byte[] buffer, int size, SocketFlags socketFlags) {
             CheckConnected();
             return innerSocket.Receive(buffer, 0, size, socketFlags);
         }
-        public int c_WDB(byte[] buffer, int offset, int size, SocketFlags socketFlags) {
+        public int Receive(byte[] buffer, int offset, int size, SocketFlags socketFlags) {
             CheckConnected();
             return innerSocket.Receive(buffer, offset, size, socketFlags);
         }
-        public IAsyncResult c_WBD(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
+        public IAsyncResult BeginReceive(byte[] buffer, int offset, int size, SocketFlags socketFlags, AsyncCallback callback, object state) {
             CheckConnected();
             return innerSocket.BeginReceive(buffer, offset, size, socketFlags, callback, state);
         }
-        public int c_XBD(IAsyncResult asyncResult) {
+        public int EndReceive(IAsyncResult asyncResult) {
             CheckConnected();
             return innerSocket.EndReceive(asyncResult);
         }
-        public void c_ZDB() {
+        public void Close() {
             if (proxyChannel != null) {
-                proxyChannel.c_ZDB();
+                proxyChannel.Close();
                 proxyChannel= null;
             }
             if (innerSocket != null) {
@@ -322,11 +322,11 @@ namespace ComponentPro.Net {
                 innerSocket= null;
             }
         }
-        public void c_XDB(SocketShutdown how) {
+        public void Shutdown(SocketShutdown how) {
             CheckConnected();
             innerSocket.Shutdown(how);
         }
-        internal static string c_S9C(string hostName) {
+        internal static string ToAsciiHostName(string hostName) {
             // Return the hostname if it doesn't contain non-ASCII characters.
             for (int i= 0; i < hostName.Length; i++) {
                 int charCode= hostName[i];
@@ -337,81 +337,81 @@ namespace ComponentPro.Net {
             }
             return hostName;
         }
-        public static bool c_W3C(string hostName) {
-            return c_QG.c_W3C(hostName);
+        public static bool IsValidHostName(string hostName) {
+            return NetworkHelpers.IsValidHostName(hostName);
         }
-        public static IPEndPoint c_S3C(string hostName, int port) {
-            return c_QG.c_S3C(hostName, port);
+        public static IPEndPoint GetEndPoint(string hostName, int port) {
+            return NetworkHelpers.GetEndPoint(hostName, port);
         }
-        public static IPEndPoint c_S3C(IPHostEntry hostEntry, int port) {
+        public static IPEndPoint GetEndPoint(IPHostEntry hostEntry, int port) {
             foreach (IPAddress address in hostEntry.AddressList) {
                 if (address.AddressFamily == AddressFamily.InterNetwork) {
                     return new IPEndPoint(address, port);
                 }
             }
             if (hostEntry.AddressList[0].AddressFamily != AddressFamily.InterNetworkV6) {
-                throw new InvalidOperationException(c_LH.c_YBD);
+                throw new InvalidOperationException(ProxyMessages.UnsupportedAddressFamily);
             }
             return new IPEndPoint(hostEntry.AddressList[0], port);
         }
         [Obsolete("The GetAddressLong method is obsolete, use GetAddressBytes instead.")]
-        public static long c_ZBD(IPAddress address) {
-            return c_ACD(address);
+        public static long GetAddressLong(IPAddress address) {
+            return ToAddressLong(address);
         }
-        internal static long c_ACD(IPAddress address) {
+        internal static long ToAddressLong(IPAddress address) {
             byte[] addressBytes= address.GetAddressBytes();
             if (addressBytes.Length != 4) {
                 throw new ArgumentOutOfRangeException("address");
             }
             return ((uint)addressBytes[0] + ((uint)addressBytes[1] << 8) + ((uint)addressBytes[2] << 16) + ((uint)addressBytes[3] << 24));
         }
-        public static byte[] c_BCD(IPAddress address) {
+        public static byte[] GetAddressBytes(IPAddress address) {
             return address.GetAddressBytes();
         }
-        public EndPoint c_AKC(c_SA controlSocket) {
+        public EndPoint Listen(IStreamSocket controlSocket) {
             if (controlSocket == null) {
                 throw new ArgumentNullException("controlSocket");
             }
-            IAsyncResult ar= proxyChannel.c_V8C(((ProxySocket) controlSocket).proxyChannel, null, null);
-            IPEndPoint endPoint= proxyChannel.c_Y8C(ar);
-            innerSocket= proxyChannel.c_OUB;
+            IAsyncResult ar= proxyChannel.BeginListen(((ProxySocket) controlSocket).proxyChannel, null, null);
+            IPEndPoint endPoint= proxyChannel.EndListen(ar);
+            innerSocket= proxyChannel.InnerSocket;
             return endPoint;
         }
-        public void c_QDB(string serverName, int serverPort) {
-            IAsyncResult ar= c_T8C(serverName, serverPort, null, null);
-            proxyChannel.c_X8C(ar);
-            innerSocket= proxyChannel.c_OUB;
+        public void Connect(string serverName, int serverPort) {
+            IAsyncResult ar= BeginConnect(serverName, serverPort, null, null);
+            proxyChannel.EndConnect(ar);
+            innerSocket= proxyChannel.InnerSocket;
         }
-        public void c_QDB(EndPoint remoteEP) {
-            IAsyncResult ar= c_T8C(remoteEP, null, null);
-            proxyChannel.c_X8C(ar);
-            innerSocket= proxyChannel.c_OUB;
+        public void Connect(EndPoint remoteEP) {
+            IAsyncResult ar= BeginConnect(remoteEP, null, null);
+            proxyChannel.EndConnect(ar);
+            innerSocket= proxyChannel.InnerSocket;
         }
-        public c_SA c_CKC() {
-            IAsyncResult ar= c_W8C(null, null);
-            proxyChannel.c_Z8C(ar);
+        public IStreamSocket Accept() {
+            IAsyncResult ar= BeginAccept(null, null);
+            proxyChannel.EndAccept(ar);
             ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
-            proxyChannel= c_CH.c_OCB(proxy, socketTimeout, false);
-            proxyChannel.c_G8C= sendBufferSize;
-            proxyChannel.c_F8C= receiveBufferSize;
+            proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
+            proxyChannel.SendBufferSize= sendBufferSize;
+            proxyChannel.ReceiveBufferSize= receiveBufferSize;
             return passiveInfo;
         }
-        public IAsyncResult c_V8C(c_SA controlSocket, AsyncCallback callback, Object state) {
+        public IAsyncResult BeginListen(IStreamSocket controlSocket, AsyncCallback callback, Object state) {
             if (controlSocket == null) {
                 throw new ArgumentNullException("controlSocket");
             }
             CheckNotDisposed();
             ProxySocket controlInfo= controlSocket as ProxySocket;
-            if (controlInfo == null || controlInfo.c_KBD != c_KBD) {
-                throw new ProxySocketException(c_LH.c_CCD, ProxySocketExceptionStatus.UnknownError);
+            if (controlInfo == null || controlInfo.ProxyType != ProxyType) {
+                throw new ProxySocketException(ProxyMessages.ControlSocketMismatch, ProxySocketExceptionStatus.UnknownError);
             }
-            return proxyChannel.c_V8C(controlInfo.proxyChannel, callback, state);
+            return proxyChannel.BeginListen(controlInfo.proxyChannel, callback, state);
         }
-        public IAsyncResult c_W8C(AsyncCallback callback, Object state) {
+        public IAsyncResult BeginAccept(AsyncCallback callback, Object state) {
             CheckNotDisposed();
-            return proxyChannel.c_W8C(callback, state);
+            return proxyChannel.BeginAccept(callback, state);
         }
-        public IAsyncResult c_T8C(string serverName, int serverPort, AsyncCallback callback, Object state) {
+        public IAsyncResult BeginConnect(string serverName, int serverPort, AsyncCallback callback, Object state) {
             if (serverName == null) {
                 throw new ArgumentNullException("serverName");
             }
@@ -420,35 +420,35 @@ namespace ComponentPro.Net {
             }
             CheckNotDisposed();
             ApplyBypass(serverName, serverPort);
-            proxyChannel.c_G8C= sendBufferSize;
-            proxyChannel.c_F8C= receiveBufferSize;
-            IPEndPoint remoteEP= c_S3C(serverName, serverPort);
+            proxyChannel.SendBufferSize= sendBufferSize;
+            proxyChannel.ReceiveBufferSize= receiveBufferSize;
+            IPEndPoint remoteEP= GetEndPoint(serverName, serverPort);
             if (remoteEP != null) {
-                return proxyChannel.c_T8C(remoteEP, callback, state);
+                return proxyChannel.BeginConnect(remoteEP, callback, state);
             } else {
-                return proxyChannel.c_T8C(serverName, serverPort, callback, state);
+                return proxyChannel.BeginConnect(serverName, serverPort, callback, state);
             }
         }
-        public IAsyncResult c_T8C(EndPoint remoteEndPoint, AsyncCallback callback, Object state) {
+        public IAsyncResult BeginConnect(EndPoint remoteEndPoint, AsyncCallback callback, Object state) {
             if (remoteEndPoint == null) {
                 throw new ArgumentNullException("remoteEP");
             }
             IPEndPoint remoteEP= remoteEndPoint as IPEndPoint;
             if (remoteEP == null) {
-                throw new ProxySocketException(c_LH.c_NNB, ProxySocketExceptionStatus.UnknownError);
+                throw new ProxySocketException(ProxyMessages.UnsupportedProtocol, ProxySocketExceptionStatus.UnknownError);
             }
             CheckNotDisposed();
             ApplyBypass(remoteEP.Address.ToString(), remoteEP.Port);
-            proxyChannel.c_G8C= sendBufferSize;
-            proxyChannel.c_F8C= receiveBufferSize;
-            return proxyChannel.c_T8C(remoteEP, callback, state);
+            proxyChannel.SendBufferSize= sendBufferSize;
+            proxyChannel.ReceiveBufferSize= receiveBufferSize;
+            return proxyChannel.BeginConnect(remoteEP, callback, state);
         }
-        public void c_X8C(IAsyncResult asyncResult) {
-            proxyChannel.c_X8C(asyncResult);
-            innerSocket= proxyChannel.c_OUB;
+        public void EndConnect(IAsyncResult asyncResult) {
+            proxyChannel.EndConnect(asyncResult);
+            innerSocket= proxyChannel.InnerSocket;
         }
-        public c_SA c_Z8C(IAsyncResult asyncResult) {
-            proxyChannel.c_Z8C(asyncResult);
+        public IStreamSocket EndAccept(IAsyncResult asyncResult) {
+            proxyChannel.EndAccept(asyncResult);
             ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
             switch (proxy.ProxyType) {
                 case ProxyType.Socks4:
@@ -458,23 +458,23 @@ namespace ComponentPro.Net {
                     break;
                 }
             }
-            proxyChannel= c_CH.c_OCB(proxy, socketTimeout, false);
-            proxyChannel.c_G8C= sendBufferSize;
-            proxyChannel.c_F8C= receiveBufferSize;
+            proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
+            proxyChannel.SendBufferSize= sendBufferSize;
+            proxyChannel.ReceiveBufferSize= receiveBufferSize;
             return passiveInfo;
         }
-        public EndPoint c_Y8C(IAsyncResult asyncResult) {
-            EndPoint endPoint= proxyChannel.c_Y8C(asyncResult);
-            innerSocket= proxyChannel.c_OUB;
+        public EndPoint EndListen(IAsyncResult asyncResult) {
+            EndPoint endPoint= proxyChannel.EndListen(asyncResult);
+            innerSocket= proxyChannel.InnerSocket;
             return endPoint;
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string message) {
+        internal static void WriteTrace(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), message);
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string message, byte[] buffer, int offset, int length) {
+        internal static void WriteTrace(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string message, byte[] buffer, int offset, int length) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), message, buffer, offset, length);
         }
-        internal static void c_TUB(object source, Diagnostics.TraceEventType eventType, c_TF category, string format, params object[] args) {
+        internal static void WriteTrace(object source, Diagnostics.TraceEventType eventType, SocketTraceCategory category, string format, params object[] args) {
             Diagnostics.XTrace.Default.WriteLine(source, eventType, category.ToString(), format, args);
         }
     }

@@ -142,8 +142,6 @@ namespace ComponentPro.Net
 		/// failure ends with status ProtocolError.
 		/// </summary>
 		internal TlsException(bool isRemote, string message) : this(message, null) { this.IsRemote = isRemote; }
-		/// <summary>Sets the network status of the failure.</summary>
-		internal void c_KWB(NetworkExceptionStatus status) { this.Status = status; }
 		/// <summary>
 		/// Wrapping another TlsException keeps its alert, remote flag and side data, so status and
 		/// protocol fields survive being rethrown with a new message.
@@ -178,7 +176,7 @@ namespace ComponentPro.Net
 			: base(message, inner)
 		{
 			// Set protocol error information.
-			this.Alert = new c_ELE(level, description);
+			this.Alert = new TlsAlertInfo(level, description);
 
 			// Test whether the exception has been caused by the remote end.
 			this.IsRemote = false;
@@ -286,11 +284,11 @@ namespace ComponentPro.Net
 		}
 
 		// Protocol information.
-		internal c_ELE Alert
+		internal TlsAlertInfo Alert
 		{
 			get
 			{
-				return this.Data[AlertKey] as c_ELE;
+				return this.Data[AlertKey] as TlsAlertInfo;
 			}
 
 			set
@@ -298,12 +296,12 @@ namespace ComponentPro.Net
 				if (value != null)
 				{
 					this.Data[AlertKey] = value;
-					this.Data[IsFatalKey] = value.c_NLE;
+					this.Data[IsFatalKey] = value.IsFatal;
 
 					// The numeric alert value is formatted with the invariant culture so the code
 					// string does not vary with the device locale.
-					this.ProtocolCode = value.c_MLE.ToString(CultureInfo.InvariantCulture);
-					this.ProtocolMessage = TlsException.GetAlertName((AlertDescription)value.c_MLE);
+					this.ProtocolCode = value.DescriptionCode.ToString(CultureInfo.InvariantCulture);
+					this.ProtocolMessage = TlsException.GetAlertName((AlertDescription)value.DescriptionCode);
 				}
 				else
 				{
@@ -354,16 +352,16 @@ namespace ComponentPro.Net
 	{
 		// Instance members
 
-		private c_YUE secondParameters;
+		private TlsSessionParameters secondParameters;
 		private int creationTime;
 		private string key;
 		private byte[] id;
 		private int lastAccessTime;
 		private byte[] secret;
 		private int code;
-		private c_YUE firstParameters;
+		private TlsSessionParameters firstParameters;
 		private int useCount = 0;
-		internal TlsSession(string key, byte[] id, byte[] secret, c_YUE first, c_YUE second, int code)
+		internal TlsSession(string key, byte[] id, byte[] secret, TlsSessionParameters first, TlsSessionParameters second, int code)
 		{
 			this.key = key;
 			// Both stamps take the same tick, so a new entry starts with zero idle time and zero
@@ -493,7 +491,7 @@ namespace ComponentPro.Net
 			return Convert.ToBase64String(id, 0, id.Length).TrimEnd('=');
 		}
 
-		internal c_YUE SecondParameters
+		internal TlsSessionParameters SecondParameters
 		{
 			get
 			{
@@ -535,7 +533,7 @@ namespace ComponentPro.Net
 				return this.code;
 			}
 		}
-		internal c_YUE FirstParameters
+		internal TlsSessionParameters FirstParameters
 		{
 			get
 			{
@@ -663,7 +661,7 @@ namespace ComponentPro.Net
 
 				if (socket != null)
 				{
-					socket.c_ZDB();
+					socket.Close();
 					socket = null;
 				}
 				throw;
@@ -685,7 +683,7 @@ namespace ComponentPro.Net
 			this.Disconnect();
 
 			CreateSocket();
-			socket.c_QDB(remoteEndPoint);
+			socket.Connect(remoteEndPoint);
 			active = true;
 		}
 
@@ -720,7 +718,7 @@ namespace ComponentPro.Net
 				Disconnect();
 
 				CreateSocket();
-				socket.c_QDB(hostname, port);
+				socket.Connect(hostname, port);
 				active = true;
 			}
 			catch (Exception ex)
@@ -755,7 +753,7 @@ namespace ComponentPro.Net
 			}
 			if (socket != null)
 			{
-				socket.c_ZDB();
+				socket.Close();
 				socket = null;
 			}
 			// With nothing open, this only clears the active flag.
@@ -787,14 +785,14 @@ namespace ComponentPro.Net
 			if (socket == null)
 				throw new InvalidOperationException("ProxyClient is not connected to a remote host.");
 
-			if (!socket.c_BEB)
+			if (!socket.Connected)
 				throw new InvalidOperationException("ProxyClient is not connected to a remote host.");
 
 			if (stream == null)
 			{
 				// The stream is created once and reused. Because it owns the socket, closing it
 				// closes the socket too.
-				stream = new NetworkStream(socket.c_OUB, true);
+				stream = new NetworkStream(socket.InnerSocket, true);
 			}
 
 			return stream;
@@ -805,7 +803,7 @@ namespace ComponentPro.Net
 			// The new socket captures the current proxy settings. The setters below throw while a
 			// socket exists, so these settings cannot change under a live connection.
 			socket = new ProxySocket(proxyType, authenticationMethod, proxyHost, proxyPort, userName, password, domain);
-			socket.c_Q7A = timeout;
+			socket.Timeout = timeout;
 		}
 
 		#region Async
@@ -923,7 +921,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return 0;
 
-				return socket.c_SUB;
+				return socket.Available;
 			}
 		}
 
@@ -934,7 +932,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return null;
 
-				return socket.c_OUB;
+				return socket.InnerSocket;
 			}
 		}
 
@@ -958,7 +956,7 @@ namespace ComponentPro.Net
 				if (socket == null)
 					return false;
 
-				return socket.c_BEB;
+				return socket.Connected;
 			}
 		}
 
@@ -987,7 +985,7 @@ namespace ComponentPro.Net
 
 				if (socket != null)
 				{
-					socket.c_Q7A = value;
+					socket.Timeout = value;
 				}
 			}
 		}

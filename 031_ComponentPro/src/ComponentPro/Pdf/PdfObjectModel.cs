@@ -2,21 +2,21 @@ using System.Collections.Generic;
 using ComponentPro.Pdf.Graphics;
 using Writer = PdfSharp.Pdf;
 
-// The PDF object model that 031's imported form fields and widget annotations call (c_ names as they spell them),
+// The PDF object model that 031's imported form fields and widget annotations call,
 // written over the objects of PDFsharp: each wraps the PDFsharp item of a loaded document, so edits land in the file
 // that is saved; a new object gives the item it is written as to the document it is stored in.
 namespace ComponentPro.Pdf
 {
     /// <summary>A PDF object.</summary>
-    internal class c_Z5L
+    internal class PdfObject
     {
         private Writer.PdfItem m_item;
 
-        internal c_Z5L()
+        internal PdfObject()
         {
         }
 
-        internal c_Z5L(Writer.PdfItem item)
+        internal PdfObject(Writer.PdfItem item)
         {
             m_item = item;
         }
@@ -24,105 +24,105 @@ namespace ComponentPro.Pdf
         /// <summary>The PDFsharp item: the one read, or the one this object writes itself as.</summary>
         internal Writer.PdfItem Item
         {
-            get { return m_item ?? (m_item = c_ItemFor(null)); }
+            get { return m_item ?? (m_item = ItemFor(null)); }
             set { m_item = value; }
         }
 
         /// <summary>The item to store in a container of the given document; a read object is stored as it is.</summary>
-        internal virtual Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        internal virtual Writer.PdfItem ItemFor(Writer.PdfDocument owner)
         {
             return m_item;
         }
 
         /// <summary>Wraps a PDFsharp item as the model's object of its kind.</summary>
-        internal static c_Z5L Wrap(Writer.PdfItem item)
+        internal static PdfObject Wrap(Writer.PdfItem item)
         {
             if (item == null) { return null; }
-            if (item is Writer.Advanced.PdfReference) { return new c_X5L((Writer.Advanced.PdfReference)item); }
-            if (item is Writer.PdfString || item is Writer.PdfLiteral) { return c_T6L.c_Read(item) ?? new c_Z5L(item); }
-            if (item is Writer.PdfInteger) { return new c_W8L(item); }
-            if (item is Writer.PdfDictionary) { return ((Writer.PdfDictionary)item).Stream != null ? new c_NON((Writer.PdfDictionary)item) : new c_T5L((Writer.PdfDictionary)item); }
-            if (item is Writer.PdfArray) { return new c_E6L((Writer.PdfArray)item); }
-            if (item is Writer.PdfName) { return new c_V5L(((Writer.PdfName)item).Value.Substring(1)); }
-            return new c_Z5L(item);
+            if (item is Writer.Advanced.PdfReference) { return new PdfReferenceHolderObject((Writer.Advanced.PdfReference)item); }
+            if (item is Writer.PdfString || item is Writer.PdfLiteral) { return PdfStringObject.Read(item) ?? new PdfObject(item); }
+            if (item is Writer.PdfInteger) { return new PdfIntegerObject(item); }
+            if (item is Writer.PdfDictionary) { return ((Writer.PdfDictionary)item).Stream != null ? new PdfStreamObject((Writer.PdfDictionary)item) : new PdfDictionaryObject((Writer.PdfDictionary)item); }
+            if (item is Writer.PdfArray) { return new PdfArrayObject((Writer.PdfArray)item); }
+            if (item is Writer.PdfName) { return new PdfNameObject(((Writer.PdfName)item).Value.Substring(1)); }
+            return new PdfObject(item);
         }
     }
 
     /// <summary>An object that holds a PDF object (a dictionary) of its own.</summary>
-    internal interface c_S5L
+    internal interface IPdfObjectHolder
     {
-        c_Z5L c_D6L { get; }
+        PdfObject HeldObject { get; }
     }
 
     /// <summary>An indirect reference.</summary>
-    internal class c_T5O : c_Z5L
+    internal class PdfReferenceObject : PdfObject
     {
-        internal c_T5O(Writer.PdfItem item) : base(item) { }
+        internal PdfReferenceObject(Writer.PdfItem item) : base(item) { }
     }
 
     /// <summary>A dictionary; keys are given without their slash.</summary>
-    internal class c_T5L : c_Z5L
+    internal class PdfDictionaryObject : PdfObject
     {
-        internal c_T5L() : this(new Writer.PdfDictionary()) { }
+        internal PdfDictionaryObject() : this(new Writer.PdfDictionary()) { }
 
-        internal c_T5L(Writer.PdfDictionary dictionary) : base(dictionary) { }
+        internal PdfDictionaryObject(Writer.PdfDictionary dictionary) : base(dictionary) { }
 
         internal Writer.PdfDictionary Dictionary { get { return (Writer.PdfDictionary)Item; } }
 
-        internal c_Z5L this[string key]
+        internal PdfObject this[string key]
         {
             get { return Wrap(Dictionary.Elements["/" + key]); }
-            set { c_W5L(key, value); }
+            set { SetEntry(key, value); }
         }
 
-        internal bool c_ZD(string key) { return Dictionary.Elements.ContainsKey("/" + key); }
+        internal bool ContainsKey(string key) { return Dictionary.Elements.ContainsKey("/" + key); }
 
         /// <summary>Sets an entry; null removes it.</summary>
-        internal void c_W5L(string key, c_Z5L value)
+        internal void SetEntry(string key, PdfObject value)
         {
-            c_NE(key);
+            RemoveEntry(key);
             if (value == null) { }
-            else if (Dictionary.Owner == null && value is c_X5L && ((c_X5L)value).c_NeedsOwner)
+            else if (Dictionary.Owner == null && value is PdfReferenceHolderObject && ((PdfReferenceHolderObject)value).NeedsOwner)
             {
                 // A new dictionary writes its templates once it is stored in a document.
-                c_Pending[key] = value;
+                Pending[key] = value;
             }
-            else { Dictionary.Elements["/" + key] = value.c_ItemFor(Dictionary.Owner); }
+            else { Dictionary.Elements["/" + key] = value.ItemFor(Dictionary.Owner); }
         }
 
         /// <summary>Sets an entry to the object another holds.</summary>
-        internal void c_W5L(string key, c_S5L value)
+        internal void SetEntry(string key, IPdfObjectHolder value)
         {
-            c_W5L(key, value == null ? null : value.c_D6L);
+            SetEntry(key, value == null ? null : value.HeldObject);
         }
 
         /// <summary>Sets an entry to one of the component's PDF objects, written with the document.</summary>
-        internal void c_W5L(string key, IPdfPrimitive value)
+        internal void SetEntry(string key, IPdfPrimitive value)
         {
-            c_NE(key);
-            if (value != null) { c_Pending[key] = value; }
+            RemoveEntry(key);
+            if (value != null) { Pending[key] = value; }
         }
 
         /// <summary>The entries written once the dictionary is stored in a document.</summary>
         private Dictionary<string, object> m_pending;
 
-        private Dictionary<string, object> c_Pending { get { return m_pending ?? (m_pending = new Dictionary<string, object>()); } }
+        private Dictionary<string, object> Pending { get { return m_pending ?? (m_pending = new Dictionary<string, object>()); } }
 
-        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        internal override Writer.PdfItem ItemFor(Writer.PdfDocument owner)
         {
             if (owner != null && m_pending != null)
             {
                 foreach (KeyValuePair<string, object> entry in m_pending)
                 {
-                    Dictionary.Elements["/" + entry.Key] = ((c_Z5L)entry.Value).c_ItemFor(owner);
+                    Dictionary.Elements["/" + entry.Key] = ((PdfObject)entry.Value).ItemFor(owner);
                 }
                 m_pending = null;
             }
-            return base.c_ItemFor(owner);
+            return base.ItemFor(owner);
         }
 
         /// <summary>Copies the entries into a dictionary being written, the component's objects written by the writer.</summary>
-        internal void c_WriteInto(Writer.PdfDictionary target, PdfPrimitiveWriter writer)
+        internal void WriteInto(Writer.PdfDictionary target, PdfPrimitiveWriter writer)
         {
             foreach (string key in Dictionary.Elements.Keys)
             {
@@ -132,138 +132,138 @@ namespace ComponentPro.Pdf
             {
                 foreach (KeyValuePair<string, object> entry in m_pending)
                 {
-                    target.Elements["/" + entry.Key] = entry.Value is c_Z5L ? ((c_Z5L)entry.Value).c_ItemFor(writer.Output) : writer.Write(entry.Value);
+                    target.Elements["/" + entry.Key] = entry.Value is PdfObject ? ((PdfObject)entry.Value).ItemFor(writer.Output) : writer.Write(entry.Value);
                 }
             }
         }
 
         /// <summary>Sets a string value.</summary>
-        internal void c_ZXH(string key, string text) { c_W5L(key, new c_T6L(text)); }
+        internal void SetString(string key, string text) { SetEntry(key, new PdfStringObject(text)); }
 
         /// <summary>Sets a number value.</summary>
-        internal void c_M8L(string key, int number) { c_W5L(key, new c_W8L(number)); }
+        internal void SetNumber(string key, int number) { SetEntry(key, new PdfIntegerObject(number)); }
 
         /// <summary>Sets a name value.</summary>
-        internal void c_B7L(string key, string name) { c_W5L(key, new c_V5L(name)); }
+        internal void SetName(string key, string name) { SetEntry(key, new PdfNameObject(name)); }
 
-        internal void c_NE(string key)
+        internal void RemoveEntry(string key)
         {
             Dictionary.Elements.Remove("/" + key);
             if (m_pending != null) { m_pending.Remove(key); }
         }
 
-        internal IEnumerable<c_V5L> c_ZSS
+        internal IEnumerable<PdfNameObject> Keys
         {
-            get { foreach (string key in Dictionary.Elements.Keys) { yield return new c_V5L(key.Substring(1)); } }
+            get { foreach (string key in Dictionary.Elements.Keys) { yield return new PdfNameObject(key.Substring(1)); } }
         }
     }
 
     /// <summary>A stream.</summary>
-    internal class c_NON : c_T5L
+    internal class PdfStreamObject : PdfDictionaryObject
     {
-        internal c_NON(Writer.PdfDictionary dictionary) : base(dictionary) { }
+        internal PdfStreamObject(Writer.PdfDictionary dictionary) : base(dictionary) { }
 
         /// <summary>The bytes written to a memory stream.</summary>
-        internal static byte[] c_VAN(System.IO.MemoryStream stream) { return stream.ToArray(); }
+        internal static byte[] ToBytes(System.IO.MemoryStream stream) { return stream.ToArray(); }
     }
 
     /// <summary>An integer number.</summary>
-    internal class c_W8L : c_Z5L
+    internal class PdfIntegerObject : PdfObject
     {
-        internal c_W8L(Writer.PdfItem item) : base(item) { }
+        internal PdfIntegerObject(Writer.PdfItem item) : base(item) { }
 
-        internal c_W8L(int value) : base(new Writer.PdfInteger(value)) { }
+        internal PdfIntegerObject(int value) : base(new Writer.PdfInteger(value)) { }
 
-        internal int c_N3O { get { return ((Writer.PdfInteger)Item).Value; } }
+        internal int Value { get { return ((Writer.PdfInteger)Item).Value; } }
     }
 
     /// <summary>An array.</summary>
-    internal class c_E6L : c_Z5L
+    internal class PdfArrayObject : PdfObject
     {
-        internal c_E6L() : base(new Writer.PdfArray()) { }
+        internal PdfArrayObject() : base(new Writer.PdfArray()) { }
 
-        internal c_E6L(Writer.PdfArray array) : base(array) { }
+        internal PdfArrayObject(Writer.PdfArray array) : base(array) { }
 
         private Writer.PdfArray.ArrayElements Elements { get { return ((Writer.PdfArray)Item).Elements; } }
 
-        internal void c_WD(c_Z5L value) { Elements.Add(value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+        internal void Add(PdfObject value) { Elements.Add(value.ItemFor(((Writer.PdfArray)Item).Owner)); }
 
-        internal void c_CD(int index, c_Z5L value) { Elements.Insert(index, value.c_ItemFor(((Writer.PdfArray)Item).Owner)); }
+        internal void Insert(int index, PdfObject value) { Elements.Insert(index, value.ItemFor(((Writer.PdfArray)Item).Owner)); }
 
-        internal void c_XQB(int index) { Elements.RemoveAt(index); }
+        internal void RemoveAt(int index) { Elements.RemoveAt(index); }
 
-        internal void c_FE() { Elements.Clear(); }
+        internal void Clear() { Elements.Clear(); }
 
-        internal c_E6L(int[] values) : base(new Writer.PdfArray())
+        internal PdfArrayObject(int[] values) : base(new Writer.PdfArray())
         {
             foreach (int value in values) { ((Writer.PdfArray)Item).Elements.Add(new Writer.PdfInteger(value)); }
         }
 
-        internal int c_OE { get { return ((Writer.PdfArray)Item).Elements.Count; } }
+        internal int Count { get { return ((Writer.PdfArray)Item).Elements.Count; } }
 
-        internal c_Z5L this[int index] { get { return Wrap(((Writer.PdfArray)Item).Elements[index]); } }
+        internal PdfObject this[int index] { get { return Wrap(((Writer.PdfArray)Item).Elements[index]); } }
     }
 
-    /// <summary>A name; c_OMA is its text without the slash.</summary>
-    internal class c_V5L : c_Z5L
+    /// <summary>A name; Value is its text without the slash.</summary>
+    internal class PdfNameObject : PdfObject
     {
-        internal c_V5L(string name) : base(new Writer.PdfName("/" + name)) { c_OMA = name; }
+        internal PdfNameObject(string name) : base(new Writer.PdfName("/" + name)) { Value = name; }
 
-        internal string c_OMA { get; private set; }
+        internal string Value { get; private set; }
     }
 
     /// <summary>A reference holder: a reference read from the file, a dictionary held directly, or a template
     /// written as a form XObject (an appearance stream) of the document it is stored in.</summary>
-    internal class c_X5L : c_T5O
+    internal class PdfReferenceHolderObject : PdfReferenceObject
     {
         private readonly PdfTemplate m_template;
 
-        internal c_X5L(Writer.Advanced.PdfReference reference) : base(reference) { }
+        internal PdfReferenceHolderObject(Writer.Advanced.PdfReference reference) : base(reference) { }
 
-        private readonly c_T5L m_dictionary;
+        private readonly PdfDictionaryObject m_dictionary;
 
-        internal c_X5L(c_T5L dictionary) : base(dictionary.Item) { m_dictionary = dictionary; }
+        internal PdfReferenceHolderObject(PdfDictionaryObject dictionary) : base(dictionary.Item) { m_dictionary = dictionary; }
 
-        internal c_X5L(c_S5L holder) : this((c_T5L)holder.c_D6L) { }
+        internal PdfReferenceHolderObject(IPdfObjectHolder holder) : this((PdfDictionaryObject)holder.HeldObject) { }
 
         /// <summary>Set when what is held can only be written into a document.</summary>
-        internal bool c_NeedsOwner { get { return m_template != null || m_dictionary != null && m_dictionary.Dictionary.Owner == null; } }
+        internal bool NeedsOwner { get { return m_template != null || m_dictionary != null && m_dictionary.Dictionary.Owner == null; } }
 
-        internal c_X5L(PdfTemplate template) : base(null)
+        internal PdfReferenceHolderObject(PdfTemplate template) : base(null)
         {
             m_template = template;
         }
 
         /// <summary>The object held.</summary>
-        internal c_Z5L c_OSN { get { return c_GSN.c_B4O(this); } }
+        internal PdfObject Target { get { return PdfCrossTable.Resolve(this); } }
 
-        internal override Writer.PdfItem c_ItemFor(Writer.PdfDocument owner)
+        internal override Writer.PdfItem ItemFor(Writer.PdfDocument owner)
         {
-            if (m_dictionary != null) { return m_dictionary.c_ItemFor(owner); }
-            return m_template == null ? base.c_ItemFor(owner) : PdfReferenceHolder.WriteForm(m_template, owner, 1, 1);
+            if (m_dictionary != null) { return m_dictionary.ItemFor(owner); }
+            return m_template == null ? base.ItemFor(owner) : PdfReferenceHolder.WriteForm(m_template, owner, 1, 1);
         }
     }
 
     /// <summary>The cross-reference table of a loaded document: resolves references to their objects.</summary>
-    internal class c_GSN
+    internal class PdfCrossTable
     {
-        internal c_GSN(PdfImportedDocument document)
+        internal PdfCrossTable(PdfImportedDocument document)
         {
             Document = document;
         }
 
         internal PdfImportedDocument Document { get; private set; }
 
-        internal c_Z5L c_GSE(c_Z5L value) { return c_B4O(value); }
+        internal PdfObject GetObject(PdfObject value) { return Resolve(value); }
 
-        internal static c_Z5L c_B4O(c_Z5L value)
+        internal static PdfObject Resolve(PdfObject value)
         {
             Writer.Advanced.PdfReference reference = value == null ? null : value.Item as Writer.Advanced.PdfReference;
-            return reference != null ? Wrap(reference.Value) : value is c_T5O ? Wrap(value.Item) : value;
+            return reference != null ? Wrap(reference.Value) : value is PdfReferenceObject ? Wrap(value.Item) : value;
         }
 
-        internal c_T5O c_TUS(c_Z5L value) { return new c_T5O(value.Item); }
+        internal PdfReferenceObject ToReference(PdfObject value) { return new PdfReferenceObject(value.Item); }
 
-        private static c_Z5L Wrap(Writer.PdfItem item) { return c_Z5L.Wrap(item); }
+        private static PdfObject Wrap(Writer.PdfItem item) { return PdfObject.Wrap(item); }
     }
 }

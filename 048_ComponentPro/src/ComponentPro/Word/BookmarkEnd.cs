@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    public partial class BookmarkEnd : ParagraphItem, c_E2A, c_C2A
+    public partial class BookmarkEnd : ParagraphItem, IMeasurableWidget, ILayoutWidget
     {
         // This copy's fields under its names: the other copy (049) declares them.
         private bool m_isCellGroupBookmark { get { return isCellGroupBookmark; } set { isCellGroupBookmark = value; } }
@@ -62,16 +62,16 @@ namespace ComponentPro.Word
 #endif
 
         /// <summary>
-        /// With c_UNW set, registration is deferred until c_XNW. Otherwise the end registers with
+        /// With IsOutsideDocument set, registration is deferred until c_XNW. Otherwise the end registers with
         /// the document's bookmarks at once.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
-                Document.Bookmarks.c_XLW(this);
+                Document.Bookmarks.OnBookmarkEndAdded(this);
                 m_pendingRegistration = false;
             }
             else
@@ -85,7 +85,7 @@ namespace ComponentPro.Word
         internal override void c_WPW()
         {
             base.c_WPW();
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 var bookmarks = Document.Bookmarks;
                 Bookmark bookmark = bookmarks.FindByName(Name);
@@ -104,7 +104,7 @@ namespace ComponentPro.Word
         {
             if (m_pendingRegistration)
             {
-                Document.Bookmarks.c_XLW(this);
+                Document.Bookmarks.OnBookmarkEndAdded(this);
                 m_pendingRegistration = false;
             }
         }
@@ -120,40 +120,40 @@ namespace ComponentPro.Word
         }
 #endif
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.BookmarkEnd);
-            writer.c_FU1("BookmarkName", m_name);
+            writer.WriteAttribute("type", ParagraphItemType.BookmarkEnd);
+            writer.WriteAttribute("BookmarkName", m_name);
             if (c_TVW)
             {
-                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+                writer.WriteAttribute("IsCellGroupBkmk", c_TVW);
             }
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // The stored name is taken as it is, without going through c_YYM again. It is
-            // registered right away, whatever c_UNW says.
+            // registered right away, whatever IsOutsideDocument says.
             m_name = reader.c_YHE("BookmarkName");
-            Document.Bookmarks.c_XLW(this);
+            Document.Bookmarks.OnBookmarkEndAdded(this);
             // The flag is written only when true, so a missing key leaves it false.
-            if (reader.c_YT1("IsCellGroupBkmk")) { c_TVW = reader.c_SHE("IsCellGroupBkmk"); }
+            if (reader.HasAttribute("IsCellGroupBkmk")) { c_TVW = reader.ReadBoolean("IsCellGroupBkmk"); }
         }
 
         #region Write plan conversion
         #region Create Layout Info Node
         protected override void CreateLayoutInfo()
         {
-            c_T41 = new c_N2A(c_Q3A.A);
+            c_T41 = new BoxLayoutInfo(c_Q3A.A);
         }
 
         #endregion Create Layout Info Node
-        SizeF c_E2A.c_K4S(c_J0A measurer)
+        SizeF IMeasurableWidget.Measure(DocumentRenderer measurer)
         {
             // The size has zero width and the height of one space in the paragraph-break font.
-            return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
+            return new SizeF { Height = measurer.MeasureString(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
         }
 
         #endregion

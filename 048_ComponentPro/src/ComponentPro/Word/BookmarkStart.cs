@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace ComponentPro.Word
 {
-    public partial class BookmarkStart : ParagraphItem, c_E2A, c_C2A
+    public partial class BookmarkStart : ParagraphItem, IMeasurableWidget, ILayoutWidget
     {
         // This copy's fields under its names: the other copy (049) declares them.
         private bool m_isCellGroupBookmark { get { return isCellGroupBookmark; } set { isCellGroupBookmark = value; } }
@@ -83,16 +83,16 @@ namespace ComponentPro.Word
 #endif
 
         /// <summary>
-        /// With c_UNW set, registration is deferred until c_XNW. Otherwise the start registers with
+        /// With IsOutsideDocument set, registration is deferred until c_XNW. Otherwise the start registers with
         /// the document's bookmarks at once.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
-                Document.Bookmarks.c_VLW(this);
+                Document.Bookmarks.OnBookmarkStartAdded(this);
                 m_pendingRegistration = false;
             }
             else
@@ -106,7 +106,7 @@ namespace ComponentPro.Word
         internal override void c_WPW()
         {
             base.c_WPW();
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 BookmarkCollection bookmarks = Document.Bookmarks;
                 Bookmark bookmark = bookmarks.FindByName(Name);
@@ -114,7 +114,7 @@ namespace ComponentPro.Word
                 {
                     // The start is detached and the whole bookmark is removed from the collection.
                     // Any end that is still present then has no entry to find.
-                    bookmark.c_UV1(null);
+                    bookmark.ReplaceStartUnchecked(null);
                     bookmarks.Remove(bookmark);
                 }
             }
@@ -126,7 +126,7 @@ namespace ComponentPro.Word
         {
             if (m_pendingRegistration)
             {
-                Document.Bookmarks.c_VLW(this);
+                Document.Bookmarks.OnBookmarkStartAdded(this);
                 m_pendingRegistration = false;
             }
         }
@@ -142,26 +142,26 @@ namespace ComponentPro.Word
         }
 #endif
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.BookmarkStart);
-            writer.c_FU1("BookmarkName", m_name);
+            writer.WriteAttribute("type", ParagraphItemType.BookmarkStart);
+            writer.WriteAttribute("BookmarkName", m_name);
             if (c_TVW)
             {
-                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+                writer.WriteAttribute("IsCellGroupBkmk", c_TVW);
             }
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // The stored name is taken as it is, without going through c_YYM again. It is
-            // registered right away, whatever c_UNW says.
+            // registered right away, whatever IsOutsideDocument says.
             m_name = reader.c_YHE("BookmarkName");
-            Document.Bookmarks.c_VLW(this);
+            Document.Bookmarks.OnBookmarkStartAdded(this);
             // The flag is written only when true, so a missing key leaves it false.
-            if (reader.c_YT1("IsCellGroupBkmk")) { c_TVW = reader.c_SHE("IsCellGroupBkmk"); }
+            if (reader.HasAttribute("IsCellGroupBkmk")) { c_TVW = reader.ReadBoolean("IsCellGroupBkmk"); }
         }
 
         #region Write plan conversion
@@ -169,15 +169,15 @@ namespace ComponentPro.Word
         #region Create Layout Info Node
         protected override void CreateLayoutInfo()
         {
-            c_T41 = new c_N2A(c_Q3A.A);
+            c_T41 = new BoxLayoutInfo(c_Q3A.A);
             // Unlike BookmarkEnd, the start marker's layout node also sets c_KF3.
             c_T41.c_KF3 = true;
         }
 
         #endregion Create Layout Info Node
-        SizeF c_E2A.c_K4S(c_J0A measurer)
+        SizeF IMeasurableWidget.Measure(DocumentRenderer measurer)
         {
-            return new SizeF { Height = measurer.c_GF3(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
+            return new SizeF { Height = measurer.MeasureString(" ", OwnerParagraph.ParagraphBreakFormat.Font, null).Height };
         }
 
         #endregion

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 
 namespace ComponentPro.Word {
-  public partial class Break : ParagraphItem, c_E2A, c_C2A {
+  public partial class Break : ParagraphItem, IMeasurableWidget, ILayoutWidget {
     public override NodeType NodeType {
       get { return NodeType.Break; }
     }
@@ -36,10 +36,10 @@ namespace ComponentPro.Word {
 
     internal override void c_VPW(Paragraph owner, int index) {
       base.c_VPW(owner, index);
-      // Only line breaks push their text into the paragraph through c_DP1, at offset 0. Page and
+      // Only line breaks push their text into the paragraph through ReplaceRangeText, at offset 0. Page and
       // column breaks contribute nothing.
       if (OwnerParagraph != null && m_breakType == BreakType.LineBreak) {
-        OwnerParagraph.c_DP1(this, 0, m_textRange.Text);
+        OwnerParagraph.ReplaceRangeText(this, 0, m_textRange.Text);
       }
     }
 
@@ -48,24 +48,24 @@ namespace ComponentPro.Word {
       if (OwnerParagraph != null && m_breakType == BreakType.LineBreak) {
         // On removal, the previously inserted length is replaced by an empty string, undoing the
         // insert made in c_VPW.
-        OwnerParagraph.c_DP1(this, m_textRange.Text.Length, string.Empty);
+        OwnerParagraph.ReplaceRangeText(this, m_textRange.Text.Length, string.Empty);
       }
     }
 
-    internal override void c_EU1(c_C1A writer) {
+    internal override void c_EU1(INodeAttributeWriter writer) {
       base.c_EU1(writer);
-      writer.c_FU1("type", ParagraphItemType.Break);
-      writer.c_FU1("BreakType", BreakType);
+      writer.WriteAttribute("type", ParagraphItemType.Break);
+      writer.WriteAttribute("BreakType", BreakType);
     }
 
-    internal override void c_XT1(c_D1A reader) {
+    internal override void c_XT1(INodeAttributeReader reader) {
       base.c_XT1(reader);
       // Only the type is read. Layout info and the text range are not rebuilt here.
-      m_breakType = (BreakType)reader.c_AU1("BreakType", typeof(BreakType));
+      m_breakType = (BreakType)reader.ReadEnum("BreakType", typeof(BreakType));
     }
 
     internal override void c_LU1() {
-      c_K1A.c_SNH("text-range", m_textRange);
+      c_K1A.SetStoreValue("text-range", m_textRange);
     }
 
     #region Write plan conversion
@@ -74,15 +74,15 @@ namespace ComponentPro.Word {
       // Any other BreakType value leaves c_T41 as it was.
       switch (m_breakType) {
         case BreakType.PageBreak:
-          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41 = new LineLayoutInfo(c_Q3A.B, false);
           c_T41.c_PF3 = true;
           break;
         case BreakType.LineBreak:
-          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41 = new LineLayoutInfo(c_Q3A.B, false);
           c_T41.c_RP2 = true;
           break;
         case BreakType.ColumnBreak:
-          c_T41 = new c_Q2A(c_Q3A.B, false);
+          c_T41 = new LineLayoutInfo(c_Q3A.B, false);
           c_T41.c_PF3 = true;
           break;
       }
@@ -90,7 +90,7 @@ namespace ComponentPro.Word {
 
     #endregion Create Layout Info Node
 
-    SizeF c_E2A.c_K4S(c_J0A measurer) {
+    SizeF IMeasurableWidget.Measure(DocumentRenderer measurer) {
       SizeF size = new SizeF();
       Paragraph paragraph = OwnerParagraph;
       TextRange textRange = null;
@@ -110,7 +110,7 @@ namespace ComponentPro.Word {
               }
             }
             if (textRange != null) {
-              size = measurer.c_RF3(textRange, ".");
+              size = measurer.MeasureTextRange(textRange, ".");
             }
             else {
               size = new SizeF();
@@ -122,7 +122,7 @@ namespace ComponentPro.Word {
       // break, the height of one space in its own font replaces any measured height.
       if (this != null && this.BreakType == BreakType.LineBreak && index < paragraph.Items.Count - 1) {
         if (index == 0 || paragraph.Items[index - 1] is Break) {
-          size.Height = measurer.c_GF3(" ", c_C1W.CharacterFormat.Font, null).Height;
+          size.Height = measurer.MeasureString(" ", c_C1W.CharacterFormat.Font, null).Height;
         }
       }
       return size;

@@ -52,24 +52,24 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             // The base call runs before the column's own values are written, and c_XT1 keeps the
             // same order when reading.
             base.c_EU1(writer);
-            writer.c_FU1("Width", Width);
+            writer.WriteAttribute("Width", Width);
             // Space is stored under the name "Spacing", not "Space"; c_XT1 reads the same key, so
             // renaming either side alone would leave stored values unread.
-            writer.c_FU1("Spacing", Space);
+            writer.WriteAttribute("Spacing", Space);
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            Width = reader.c_RW1("Width");
-            Space = reader.c_RW1("Spacing");
+            Width = reader.ReadSingle("Width");
+            Space = reader.ReadSingle("Spacing");
         }
 #endif
 

@@ -77,7 +77,7 @@ namespace ComponentPro.Word
               break;
             }
             else {
-              c_GDB found=body.c_P21(pattern);
+              c_GDB found=body.FindMatches(pattern);
               if (found!=null&&found.Count>0) {
                 selections.AddRange(found);
               }
@@ -303,11 +303,11 @@ namespace ComponentPro.Word
           start=match.Index+offset;
           length=match.Length;
           delta=replacementLength-match.Length;
-          paragraph.c_HH2(start,length,replacement);
+          paragraph.ReplaceCharacters(start,length,replacement);
           TextRange range;
           // start+1 looks up the range holding the first replaced character, so a range that ends
           // exactly at start is not picked.
-          int rangeIndex=c_S1A.c_Z84(paragraph,start+1,out range);
+          int rangeIndex=TextSearchHelper.FindTextRange(paragraph,start+1,out range);
           int rangeEnd=range.c_DCX+range.c_EH2;
           range.c_YWW=false;
           // If this range already covers the whole match, only its length changes, by delta.
@@ -391,7 +391,7 @@ namespace ComponentPro.Word
       // replaced as one range.
       for(int i=last;i>0;i--) {
         selection=selections[i];
-        selection.c_UG2();
+        selection.CutSelectedText();
         RemoveParagraphIfEmpty(selection);
       }
       selection=selections[0];
@@ -410,10 +410,10 @@ namespace ComponentPro.Word
         selection=selections[i];
         // Each selection is cleared, and the position it returns marks where the first selection's
         // replacement goes.
-        int position=selection.c_UG2();
+        int position=selection.CutSelectedText();
         if (i==0) {
           Paragraph paragraph=selection.c_VEZ;
-          replacement.c_HLC(paragraph,position,false,null);
+          replacement.InsertSelectedCopies(paragraph,position,false,null);
         }
         else {
           RemoveParagraphIfEmpty(selection);
@@ -430,7 +430,7 @@ namespace ComponentPro.Word
       int last=selections.Length-1;
       for(int i=last;i>=0;i--) {
         selection=selections[i];
-        int position=selection.c_UG2();
+        int position=selection.CutSelectedText();
         if (i==0) {
           Paragraph paragraph=selection.c_VEZ;
           replacement.PasteAt(paragraph.OwnerBody,paragraph.c_WMW(),position);
@@ -470,7 +470,7 @@ namespace ComponentPro.Word
             reachedEnd=true;
           }
         }
-        paragraph.Items.c_SPW(i);
+        paragraph.Items.RemoveItemAt(i);
         if (reachedEnd) {
           // After removing the range that ended exactly at endPosition, the item now at index i is
           // the one after it, or there is none.
@@ -495,7 +495,7 @@ namespace ComponentPro.Word
     private System.Drawing.RectangleF m_bounds;
     private System.Drawing.RectangleF m_clientBounds;
     private System.Drawing.RectangleF m_availableBounds;
-    private c_O2A m_owner=null;
+    private ISpacingInfo m_owner=null;
 
     public double Width
     {
@@ -526,19 +526,19 @@ namespace ComponentPro.Word
     }
     private bool m_clampToBounds=true;
 
-    public c_M3A Margins
+    public Spacings Margins
     {
       get
       {
-        return m_owner.c_WJ2;
+        return m_owner.Margins;
       }
     }
 
-    public c_M3A Paddings
+    public Spacings Paddings
     {
       get
       {
-        return m_owner.c_GDY;
+        return m_owner.Paddings;
       }
     }
 
@@ -577,7 +577,7 @@ namespace ComponentPro.Word
     }
 
     public LayoutArea(System.Drawing.RectangleF bounds,
-        c_O2A owner)
+        ISpacingInfo owner)
     {
       m_bounds=bounds;
       m_owner=owner;
@@ -652,15 +652,15 @@ namespace ComponentPro.Word
       if (m_owner!=null) {
         // The client area is inset by margins plus paddings on the left, top and right. The bottom
         // is inset by padding only.
-        left=Margins.c_YBG+Paddings.c_YBG;
-        top=Margins.c_O5L+Paddings.c_O5L;
-        right=Margins.c_ZBG+Paddings.c_ZBG;
-        bottom=Paddings.c_P5L;
+        left=Margins.Left+Paddings.Left;
+        top=Margins.Top+Paddings.Top;
+        right=Margins.Right+Paddings.Right;
+        bottom=Paddings.Bottom;
       }
       float extraWidth=0;
-      c_Q2A owner;
-      if (m_owner is c_Q2A) {
-        owner=m_owner as c_Q2A;
+      LineLayoutInfo owner;
+      if (m_owner is LineLayoutInfo) {
+        owner=m_owner as LineLayoutInfo;
         if (owner.c_ZAY!=-1) {
           extraWidth=owner.c_ZJ2;
         }

@@ -7,7 +7,7 @@ using System.Drawing.Imaging;
 
 namespace ComponentPro.Word
 {
-    internal partial class c_YXA
+    internal partial class DocxPartWriter
     {
         private void WritePreservedElements(FormatBase format)
         {
@@ -66,28 +66,28 @@ namespace ComponentPro.Word
             if (textRange.Text != string.Empty)
             {
                 string text = NormalizeLineBreaks(textRange.Text);
-                // The text is split at the first c_X7Z, which is the same character that
+                // The text is split at the first carriageReturn, which is the same character that
                 // NormalizeLineBreaks puts in place of CR/LF and LF. The part before it is written
                 // first.
-                int index = text.IndexOf(c_X7Z);
+                int index = text.IndexOf(carriageReturn);
                 if (index != -1)
                 {
                     string str = text.Substring(0, index);
                     WriteRunText(str, deleted);
                     // This records whether more runs follow in the paragraph, for use by code that
                     // handles the rest of the text.
-                    c_G8Z = (textRange.NextSibling == null ? false : true);
+                    runsFollowSplit = (textRange.NextSibling == null ? false : true);
                     string str2 = text.Substring(index);
                     if (str2.Length > 0 && c_CB0(textRange))
                     {
-                        c_F8Z = textRange;
+                        splitRun = textRange;
                         // The remaining text is kept with its normalized line breaks and stored in
-                        // c_F8Z, so it can be emitted later instead of here.
+                        // splitRun, so it can be emitted later instead of here.
                         textRange.Text = text;
                         return;
                     }
                     // Not split after its paragraph: the rest of the run is written here, its line breaks as breaks.
-                    WriteRunText(str2.Replace(c_X7Z, '\v'), deleted);
+                    WriteRunText(str2.Replace(carriageReturn, '\v'), deleted);
                 }
                 else
                 {
@@ -123,9 +123,9 @@ namespace ComponentPro.Word
             string value = null;
             if (fieldType == FieldType.FieldDocVariable)
             {
-                // c_V7Z is removed from the field value before the variable lookup, so the quoted
+                // quote is removed from the field value before the variable lookup, so the quoted
                 // and unquoted forms of a name find the same variable.
-                value = c_U7Q.Variables[c_XSW.FieldValue.Replace(c_V7Z, string.Empty)];
+                value = c_U7Q.Variables[c_XSW.FieldValue.Replace(quote, string.Empty)];
             }
             // If the variable lookup gives null, no text is written for the field result.
             if (value != null)
@@ -159,7 +159,7 @@ namespace ComponentPro.Word
             // "&" must be replaced first. If it came later, the ampersands inside "&quot;", "&gt;"
             // and "&lt;" would be escaped a second time.
             text = text.Replace("&", "&amp;");
-            text = text.Replace(c_V7Z, "&quot;");
+            text = text.Replace(quote, "&quot;");
             text = text.Replace(">", "&gt;");
             text = text.Replace("<", "&lt;");
 
@@ -287,8 +287,8 @@ namespace ComponentPro.Word
             char lineFeed = '\n';
             // Environment.NewLine is replaced before bare '\n'. Otherwise a CR/LF pair would leave
             // a stray '\r' in front of the break character.
-            text = text.Replace(Environment.NewLine, c_X7Z.ToString());
-            text = text.Replace(lineFeed, c_X7Z);
+            text = text.Replace(Environment.NewLine, carriageReturn.ToString());
+            text = text.Replace(lineFeed, carriageReturn);
             return text;
         }
         private string ReplaceControlChars(string text)
@@ -314,7 +314,7 @@ namespace ComponentPro.Word
             c_VGR.WriteStartElement("textbox", "urn:schemas-microsoft-com:vml");
             // The fit-to-text style and the inset are mutually exclusive. When the box fits its
             // text, no inset attribute is written.
-            if (textBox.TextBoxFormat.c_A6X)
+            if (textBox.TextBoxFormat.FitShapeToText)
             {
                 WriteTextBoxFitStyle(textBox);
             }
@@ -331,7 +331,7 @@ namespace ComponentPro.Word
                     !(textBox.Body.c_FTD[i] is Paragraph) ||
                     ((textBox.Body.c_FTD[i] as Paragraph).Items.Count != 0))
                 {
-                    c_YA0(textBox.Body.c_FTD[i], false);
+                    WriteBodyItem(textBox.Body.c_FTD[i], false);
                 }
             }
             // These closing calls end, in order, txbxContent, textbox, shape, pict and the run.
@@ -382,7 +382,7 @@ namespace ComponentPro.Word
         }
         private void WriteTextBoxFitStyle(TextBox textBox)
         {
-            if (textBox.TextBoxFormat.c_A6X)
+            if (textBox.TextBoxFormat.FitShapeToText)
             {
                 c_VGR.WriteAttributeString("style", "mso-fit-shape-to-text:t");
             }
@@ -476,7 +476,7 @@ namespace ComponentPro.Word
 
             if (format.c_E2Y)
             {
-                foreach (string value in format.c_U6X)
+                foreach (string value in format.CssStyle)
                 {
                     textBoxStyle.Append(";" + value);
                 }
@@ -504,13 +504,13 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    c_VGR.WriteAttributeString("fillcolor", "#" + c_HOH(color));
+                    c_VGR.WriteAttributeString("fillcolor", "#" + ColorToHex(color));
                 }
             }
 
             if (format.LineColor != Color.Empty)
             {
-                c_VGR.WriteAttributeString("strokecolor", "#" + c_HOH(format.LineColor));
+                c_VGR.WriteAttributeString("strokecolor", "#" + ColorToHex(format.LineColor));
             }
 
             if (format.LineWidth > 0)
@@ -600,7 +600,7 @@ namespace ComponentPro.Word
             XmlAttribute attribute = fillEfects.c_R1Y.Attributes["id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships"];
             // A new relationship id is generated even when the preserved fill has no id attribute
             // or no image to rename.
-            string newRelation = c_UXZ();
+            string newRelation = NextRelationshipId();
             if (attribute != null && fillEfects.c_X5X != null)
             {
                 // The preserved fill's relationship id is rewritten so that it points to the image
@@ -615,10 +615,10 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    // Images in the main body are stored in c_VKZ, and images in headers or
+                    // Images in the main body are stored in BodyPictures, and images in headers or
                     // footers go through c_X1Y. This keeps each relationship with the part that
                     // uses it.
-                    c_VKZ.Add(newRelation, picture);
+                    BodyPictures.Add(newRelation, picture);
                 }
                 c_RMY = true;
             }
@@ -628,7 +628,7 @@ namespace ComponentPro.Word
         {
             Node topParent = GetTopOwner(textBox);
             Background fillEfects = textBox.TextBoxFormat.FillEfects;
-            string newId = c_UXZ();
+            string newId = NextRelationshipId();
             Picture p = new Picture(textBox.Document);
             p.LoadImage(fillEfects.c_T0W);
             c_TQY(p);
@@ -637,7 +637,7 @@ namespace ComponentPro.Word
             // registered, even though the id attribute is still written.
             if (topParent is Section)
             {
-                c_VKZ.Add(newId, p);
+                BodyPictures.Add(newId, p);
             }
             else if (topParent is HeaderFooter)
             {
@@ -739,11 +739,11 @@ namespace ComponentPro.Word
                 switch (background.Type)
                 {
                     case BackgroundType.Color:
-                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(background.Color));
+                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(background.Color));
                         break;
                     case BackgroundType.Gradient:
                         BackgroundGradient gradient = background.Gradient;
-                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(gradient.Color1));
+                        c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(gradient.Color1));
                         WriteBackgroundGradient(gradient);
                         break;
                     case BackgroundType.Picture:
@@ -752,17 +752,17 @@ namespace ComponentPro.Word
                         // background element, with no colour.
                         if (background.c_T0W != null)
                         {
-                            c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", c_HOH(background.Color));
+                            c_VGR.WriteAttributeString("color", "http://schemas.openxmlformats.org/wordprocessingml/2006/main", ColorToHex(background.Color));
                             c_VGR.WriteStartElement("background", "urn:schemas-microsoft-com:vml");
                             c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
-                            string newId = c_UXZ();
+                            string newId = NextRelationshipId();
                             c_VGR.WriteAttributeString("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships", newId);
                             Picture picture = new Picture(background.Document);
                             picture.LoadImage(background.c_T0W);
                             c_TQY(picture);
-                            c_VKZ.Add(newId, picture);
+                            BodyPictures.Add(newId, picture);
                             c_VGR.WriteAttributeString("title", "urn:schemas-microsoft-com:office:office", "");
-                            c_VGR.WriteAttributeString("color2", "#" + c_HOH(background.Color));
+                            c_VGR.WriteAttributeString("color2", "#" + ColorToHex(background.Color));
                             c_VGR.WriteAttributeString("type", (background.Type == BackgroundType.Picture) ? "frame" : "tile");
                             c_VGR.WriteEndElement();
                             c_VGR.WriteEndElement();
@@ -781,7 +781,7 @@ namespace ComponentPro.Word
             // fillcolor.
             if (gradient.Color1 != Color.White)
             {
-                c_VGR.WriteAttributeString("fillcolor", "#" + c_HOH(gradient.Color1));
+                c_VGR.WriteAttributeString("fillcolor", "#" + ColorToHex(gradient.Color1));
             }
             c_VGR.WriteStartElement("fill", "urn:schemas-microsoft-com:vml");
             WriteGradientSecondColor(gradient);
@@ -811,7 +811,7 @@ namespace ComponentPro.Word
                 }
                 else
                 {
-                    c_VGR.WriteAttributeString("color2", "#" + c_HOH(gradient.Color2));
+                    c_VGR.WriteAttributeString("color2", "#" + ColorToHex(gradient.Color2));
                 }
             }
         }
@@ -906,7 +906,7 @@ namespace ComponentPro.Word
 
         private void WritePicture(ParagraphItem item)
         {
-            if (item.c_B0Y)
+            if (item.IsProcessed)
             {
                 return;
             }
@@ -941,7 +941,7 @@ namespace ComponentPro.Word
             }
         }
 
-        private Picture GetMediaPicture(string relationId, c_F0A writer)
+        private Picture GetMediaPicture(string relationId, KeptXmlItem writer)
         {
             if (writer.Document.c_CTX == null)
             {
@@ -953,14 +953,14 @@ namespace ComponentPro.Word
             // Passing null to Replace removes "media/" from the relationship target, which leaves
             // the plain file name used as the key in the media folder.
             value = value.Replace("media/", null);
-            c_VYA mediaFolder = writer.Document.c_CTX.c_HTX("word/media/");
-            if (mediaFolder != null && mediaFolder.c_JTX.ContainsKey(value))
+            PackageFolder mediaFolder = writer.Document.c_CTX.FindFolder("word/media/");
+            if (mediaFolder != null && mediaFolder.Files.ContainsKey(value))
             {
-                return LoadPicture(mediaFolder.c_JTX[value]);
+                return LoadPicture(mediaFolder.Files[value]);
             }
             return null;
         }
-        private Picture LoadPicture(c_UYA file)
+        private Picture LoadPicture(PackageFile file)
         {
             // The stream is rewound before reading because earlier reads may have left its
             // position at the end.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace ComponentPro.Word
 {
-	internal class EscherContainer : c_B8A
+	internal class EscherContainer : EscherRecord
 	{
 		private EscherRecordList children;
 
@@ -15,28 +15,28 @@ namespace ComponentPro.Word
 			this.children = new EscherRecordList();
 		}
 
-		internal EscherContainer(c_GBB id)
+		internal EscherContainer(OfficeArtRecordType id)
 		{
 			children = new EscherRecordList();
-			c_J5O.c_EE7 = true;
+			c_J5O.IsContainer = true;
 			c_J5O.c_RJA = id;
 		}
 
 		/// <summary>
-		/// Depth-first removal of the first c_S9A whose id matches; stops at the first match and
+		/// Depth-first removal of the first ShapeContainerRecord whose id matches; stops at the first match and
 		/// returns whether anything was removed.
 		/// </summary>
 		internal static bool RemoveShape(EscherContainer container, int shape_id)
 		{
 			bool found = false;
-			c_B8A shape = null;
+			EscherRecord shape = null;
 			for (int c = 0, tmp = container.Children.Count; c < tmp; c++)
 			{
-				shape = container.Children[c] as c_B8A;
+				shape = container.Children[c] as EscherRecord;
 				if (found) break;
-                if (shape is c_S9A)
+                if (shape is ShapeContainerRecord)
                 {
-                    if (((c_S9A)shape).c_K0W.c_SZW != shape_id) continue;
+                    if (((ShapeContainerRecord)shape).c_K0W.c_SZW != shape_id) continue;
                     // Removing inside the loop is safe only because the loop breaks at once; the
                     // cached count would otherwise run past the end.
                     container.Children.Remove(shape);
@@ -48,41 +48,41 @@ namespace ComponentPro.Word
             return found;
         }
 
-		internal void RenumberShapes(c_OWA bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int drawing_ptr, ref int bookmark_recno)
+		internal void RenumberShapes(TextBoxList bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int drawing_ptr, ref int bookmark_recno)
 		{
-			c_B8A e = null;
+			EscherRecord e = null;
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
-                e = this.Children[c] as c_B8A;
+                e = this.Children[c] as EscherRecord;
                 // Ids are assigned before drawing pointers on the same level, and children are
                 // renumbered depth-first, so counter values follow document order.
-                if (e is c_R9A)
+                if (e is OfficeArtShapeRecord)
                 {
-                    c_R9A a = (c_R9A)e;
+                    OfficeArtShapeRecord a = (OfficeArtShapeRecord)e;
                     this.AssignShapeId(a, bookmarks, ref sp_recno, ref textbox_scr_recno, ref bookmark_recno);
                 }
-                if (e is c_X8A) this.UpdateDrawingPointers((c_X8A)e, ref drawing_ptr);
-                if (e is c_P8A) ((c_P8A)e).c_QE7 = drawing_ptr;
+                if (e is ShapeOptionsRecord) this.UpdateDrawingPointers((ShapeOptionsRecord)e, ref drawing_ptr);
+                if (e is ClientTextboxRecord) ((ClientTextboxRecord)e).c_QE7 = drawing_ptr;
                 if (e is EscherContainer) ((EscherContainer)e).RenumberShapes(bookmarks, ref sp_recno, ref textbox_scr_recno, ref drawing_ptr, ref bookmark_recno);
             }
         }
 
 		/// <summary>
-		/// Returns the id from the first c_R9A found depth-first, or 0 when none exists, so an id
+		/// Returns the id from the first OfficeArtShapeRecord found depth-first, or 0 when none exists, so an id
 		/// of 0 cannot be told apart from no shape.
 		/// </summary>
 		internal int GetFirstShapeId()
 		{
 			int shape_id = 0;
-			c_B8A e = null;
+			EscherRecord e = null;
 
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
-				e = this.Children[c] as c_B8A;
+				e = this.Children[c] as EscherRecord;
 				if (shape_id != 0) break;
-                if (e is c_R9A)
+                if (e is OfficeArtShapeRecord)
                 {
-                    shape_id = ((c_R9A)e).c_SZW;
+                    shape_id = ((OfficeArtShapeRecord)e).c_SZW;
                     break;
                 }
                 if (e is EscherContainer) shape_id = ((EscherContainer)e).GetFirstShapeId();
@@ -98,15 +98,15 @@ namespace ComponentPro.Word
 		internal bool SetFirstShapeId(int new_id)
 		{
 			bool fixed_ = false;
-			c_B8A e = null;
+			EscherRecord e = null;
 
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
-				e = this.Children[c] as c_B8A;
+				e = this.Children[c] as EscherRecord;
 				if (fixed_) break;
-                if (e is c_R9A)
+                if (e is OfficeArtShapeRecord)
                 {
-                    ((c_R9A)e).c_SZW = new_id;
+                    ((OfficeArtShapeRecord)e).c_SZW = new_id;
                     fixed_ = true;
                     break;
                 }
@@ -116,22 +116,22 @@ namespace ComponentPro.Word
 			return fixed_;
 		}
 
-		internal c_B8A FindRecord(c_GBB recordType)
+		internal EscherRecord FindRecord(OfficeArtRecordType recordType)
 		{
 			for(int x = 0; x < this.children.Count; x++)
 			{
-				c_B8A o = this.children[x] as c_B8A;
+				EscherRecord o = this.children[x] as EscherRecord;
 				if (o.c_J5O.c_RJA == recordType) return o;
 			}
 
 			return null;
 		}
 
-        internal c_B8A FindRecordOfType(Type type)
+        internal EscherRecord FindRecordOfType(Type type)
 		{
 			for(int x = 0; x < this.children.Count; x++)
 			{
-				c_B8A o = this.children[x] as c_B8A;
+				EscherRecord o = this.children[x] as EscherRecord;
 				if (o.GetType() == type) return o;
 			}
 
@@ -174,16 +174,16 @@ namespace ComponentPro.Word
 		/// Each child is cloned through its own c_HBC; the header copy built in the loop is not
 		/// attached to the clone.
 		/// </summary>
-		internal override c_B8A c_HBC()
+		internal override EscherRecord c_HBC()
 		{
 			// clone construct independent part of the object like escher
-			c_B8A clone = c_J5O.c_CF7();
-			c_B8A e;
+			EscherRecord clone = c_J5O.CreateRecord();
+			EscherRecord e;
 			// get all subordinated records and clone them as well
 			foreach (object item in this.Children)
 			{
-				c_B8A o = item as c_B8A;
-				e = o.c_J5O.c_CF7();
+				EscherRecord o = item as EscherRecord;
+				e = o.c_J5O.CreateRecord();
 				e.c_J5O = o.c_J5O.c_HBC();
 				((EscherContainer)clone).Children.Add(o.c_HBC());
 			}
@@ -192,15 +192,15 @@ namespace ComponentPro.Word
 
 		internal void UpdateShapes()
 		{
-			c_B8A e = null;
+			EscherRecord e = null;
 			for (int c = 0, tmp = this.Children.Count; c < tmp; c++)
 			{
-				e = this.Children[c] as c_B8A;
-                if (e is c_S9A)
+				e = this.Children[c] as EscherRecord;
+                if (e is ShapeContainerRecord)
                 {
-                    if (((c_S9A)e).c_K0W.c_FF7)
+                    if (((ShapeContainerRecord)e).c_K0W.IsOle)
                     {
-                        c_S9A a = (c_S9A)e;
+                        ShapeContainerRecord a = (ShapeContainerRecord)e;
                         a.c_GF7();
                     }
                 }
@@ -209,7 +209,7 @@ namespace ComponentPro.Word
             }
         }
 
-		private void UpdateDrawingPointers(c_X8A properties, ref int drawing_ptr)
+		private void UpdateDrawingPointers(ShapeOptionsRecord properties, ref int drawing_ptr)
 		{
 			int prev = drawing_ptr;
 			c_J8A pid = null;
@@ -221,9 +221,9 @@ namespace ComponentPro.Word
 				drawing_ptr = drawing_ptr + 0x10000; // spdata id scr
 				pid.c_GBC = (uint)drawing_ptr;
 			}
-			// The cast to c_S9A yields null on other containers, so this branch assumes
-			// RenumberShapes runs on a c_S9A whenever 0x010B is present.
-			if (properties.c_SMG.ContainsKey(0x010B) && ((this as c_S9A).c_K0W.c_GXA == c_BAB.YC))
+			// The cast to ShapeContainerRecord yields null on other containers, so this branch assumes
+			// RenumberShapes runs on a ShapeContainerRecord whenever 0x010B is present.
+			if (properties.c_SMG.ContainsKey(0x010B) && ((this as ShapeContainerRecord).c_K0W.c_GXA == c_BAB.YC))
 			{
 				pid = properties.c_SMG[0x010B] as c_J8A;
 				// Property 0x010B reuses the pointer just assigned to 0x0080 on the same shape,
@@ -238,7 +238,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void AssignShapeId(c_R9A data, c_OWA bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int bookmark_recno)
+		private void AssignShapeId(OfficeArtShapeRecord data, TextBoxList bookmarks, ref int sp_recno, ref int textbox_scr_recno, ref int bookmark_recno)
 		{
             // Shapes of type ZC draw ids from their own counter and never consume a bookmark slot.
             if (data.c_GXA == c_BAB.ZC)
@@ -249,15 +249,15 @@ namespace ComponentPro.Word
             }
             data.c_SZW = sp_recno;
             sp_recno = sp_recno + 1;
-            // A bookmark slot is consumed only for a c_S9A that has a c_H0W record and either a
+            // A bookmark slot is consumed only for a ShapeContainerRecord that has a c_H0W record and either a
             // non-null c_QE7 on it or type YC; bookmark_recno must stay below the bookmark count
             // or the indexer fails.
             if (bookmarks != null)
-                if (this is c_S9A && ((c_S9A)this).c_H0W != null)
-                    if (((c_S9A)this).c_H0W.c_QE7 != null || ((c_S9A)this).c_K0W.c_GXA == c_BAB.YC)
+                if (this is ShapeContainerRecord && ((ShapeContainerRecord)this).c_H0W != null)
+                    if (((ShapeContainerRecord)this).c_H0W.c_QE7 != null || ((ShapeContainerRecord)this).c_K0W.c_GXA == c_BAB.YC)
                         if (bookmarks.Count > 0)
                         {
-                            bookmarks[bookmark_recno].c_YUW = data.c_SZW;
+                            bookmarks[bookmark_recno].ShapeId = data.c_SZW;
                             bookmark_recno = bookmark_recno + 1;
                         }
         }
@@ -277,8 +277,8 @@ namespace ComponentPro.Word
 			{
 				e = this.children[c];
 				if (e is EscherContainer) (e as EscherContainer).c_ZNB();
-				else if (e is c_B8A) (e as c_B8A).c_ZNB();
-				else if (e is c_J7A) (e as c_J7A).c_ZNB();
+				else if (e is EscherRecord) (e as EscherRecord).c_ZNB();
+				else if (e is BinaryRecord) (e as BinaryRecord).c_ZNB();
 			}
 		}
 	}
@@ -292,9 +292,9 @@ namespace ComponentPro.Word
 		internal int Write(Stream stream)
 		{
 			long pos = stream.Position;
-			foreach (c_B8A os in this)
+			foreach (EscherRecord os in this)
 			{
-				os.c_CG3(stream);
+				os.GetDataLength(stream);
 			}
 			return (int)(stream.Position - pos);
 		}
@@ -308,7 +308,7 @@ namespace ComponentPro.Word
 			long read = stream.Position + length;
 			while (stream.Position < read && stream.Position < stream.Length)
 			{
-				c_B8A she = c_GAB.c_RF7(stream);
+				EscherRecord she = EscherRecordHeader.ReadRecord(stream);
 				if (she != null) this.Add(she);
 			}
 		}
@@ -324,9 +324,9 @@ namespace ComponentPro.Word
 		const int SPID_MAX = SPID_HEAD_DG_NEXT + 1024;
 
 		private Dictionary<int, EscherContainer> shapesById;
-		internal c_T8A GroupContainer;
+		internal DrawingGroupContainerRecord GroupContainer;
 		internal EscherRecordList Drawings;
-		private c_S9A firstShape;
+		private ShapeContainerRecord firstShape;
 		internal Dictionary<int, EscherContainer> ShapesById
 		{
 			get
@@ -339,7 +339,7 @@ namespace ComponentPro.Word
 			}
 		}
 
-		internal c_S9A FirstShape
+		internal ShapeContainerRecord FirstShape
 		{
 			get
 			{
@@ -367,7 +367,7 @@ namespace ComponentPro.Word
 		{
 			long read_sofar_position = ms_mlcpy.Position + length;
 			// Process DGG Container
-			this.GroupContainer = c_GAB.c_RF7(ms_mlcpy) as c_T8A;
+			this.GroupContainer = EscherRecordHeader.ReadRecord(ms_mlcpy) as DrawingGroupContainerRecord;
 			if (this.GroupContainer == null)
 				throw new ArgumentException("First Escher record is not DggContainer.");
 
@@ -378,11 +378,11 @@ namespace ComponentPro.Word
 				// WriteDrawings writes the same byte back before each container, so the two must
 				// stay in step.
 				int di = ms_mlcpy.ReadByte();
-				c_R8A dg = c_GAB.c_RF7(ms_mlcpy) as c_R8A;
+				DrawingContainerRecord dg = EscherRecordHeader.ReadRecord(ms_mlcpy) as DrawingContainerRecord;
 				if (dg == null)
 					throw new ArgumentException("Expected DgContainer records only.");
 
-				dg.c_CAB = (c_CAB)di;
+				dg.DrawingPart = (DrawingPart)di;
 				this.Drawings.Add(dg);
 			}
 
@@ -394,7 +394,7 @@ namespace ComponentPro.Word
 
 		internal void LoadBlips(Stream blipStream)
 		{
-			foreach (c_R8A subdraw in this.Drawings)
+			foreach (DrawingContainerRecord subdraw in this.Drawings)
 			{
 				LoadBlips(subdraw, blipStream);
 			}
@@ -402,14 +402,14 @@ namespace ComponentPro.Word
 
 		internal void WriteBlips(Stream data)
 		{
-			if (this.GroupContainer != null && this.GroupContainer.c_X7A != null)
+			if (this.GroupContainer != null && this.GroupContainer.BlipStore != null)
 			{
-				c_B8A e = null;
-				for (int c = 0, tmp = this.GroupContainer.c_X7A.Children.Count; c < tmp; c++)
+				EscherRecord e = null;
+				for (int c = 0, tmp = this.GroupContainer.BlipStore.Children.Count; c < tmp; c++)
 				{
-					e = this.GroupContainer.c_X7A.Children[c] as c_B8A;
-					if (e is c_M8A) (e as c_M8A).c_FOB(data);
-					else e.c_CG3(data);
+					e = this.GroupContainer.BlipStore.Children[c] as EscherRecord;
+					if (e is BlipStoreEntryRecord) (e as BlipStoreEntryRecord).c_FOB(data);
+					else e.GetDataLength(data);
 				}
 			}
 		}
@@ -426,25 +426,25 @@ namespace ComponentPro.Word
 			return (uint)(stream.Position - pos);
 		}
 
-		internal void AddShape(c_RDB documentPart, c_B8A shape)
+		internal void AddShape(StoryType documentPart, EscherRecord shape)
 		{
 			// init drawing_dgg if its not set once
 			if (this.GroupContainer == null) this.CreateDgg();
 			this.EnsureDrawings();
-			c_CAB drawingType = GetDrawingType(documentPart);
-			c_R8A drawing = GetDrawing(drawingType);
-            drawing.c_PG7.Children.Add(shape);
+			DrawingPart drawingType = GetDrawingType(documentPart);
+			DrawingContainerRecord drawing = GetDrawing(drawingType);
+            drawing.ShapeGroup.Children.Add(shape);
 			this.RegisterBlips(shape as EscherContainer);
             this.IndexShapes(shape as EscherContainer);
         }
 
-        internal c_R8A GetDrawing(c_CAB drawingType)
+        internal DrawingContainerRecord GetDrawing(DrawingPart drawingType)
 		{
-			c_R8A draw = null;
+			DrawingContainerRecord draw = null;
 			// iterate over all subordinated Drawings to find desired one
-			foreach (c_R8A drawing in this.Drawings)
+			foreach (DrawingContainerRecord drawing in this.Drawings)
 			{
-				if (drawing.c_CAB == drawingType)
+				if (drawing.DrawingPart == drawingType)
 				{
 					draw = drawing;
 					break;
@@ -462,8 +462,8 @@ namespace ComponentPro.Word
 		{
 			if (this.Drawings.Count > 1)
 			{
-				c_R8A draw = Drawings[1] as c_R8A;
-				if (draw.c_CAB == c_CAB.B)
+				DrawingContainerRecord draw = Drawings[1] as DrawingContainerRecord;
+				if (draw.DrawingPart == DrawingPart.B)
 				{
 					this.Drawings.RemoveAt(1);
 				}
@@ -491,27 +491,27 @@ namespace ComponentPro.Word
 
 		internal void SetBreakCode(int id, int break_code)
 		{
-			c_S9A o = FindShape(id);
+			ShapeContainerRecord o = FindShape(id);
 			o.c_QE7 = break_code;
-		    c_P8A secondary = o.FindRecord(c_GBB.O) as c_P8A;
+		    ClientTextboxRecord secondary = o.FindRecord(OfficeArtRecordType.O) as ClientTextboxRecord;
 			if (secondary != null) secondary.c_QE7 = break_code;
 		}
 
 		internal EscherContainer GetShape(int id)
 		{
-			c_S9A o = FindShape(id);
+			ShapeContainerRecord o = FindShape(id);
 			if (o == null) return null;
 
 			// check if its a canvas so return contained items else return item
-			if (o.c_K0W.c_GXA == 0 && o.c_K0W.c_QVG == true)
+			if (o.c_K0W.c_GXA == 0 && o.c_K0W.IsGroup == true)
 				return FindParent(o);
 
 			return o;
 		}
 
-		internal c_S9A FindShape(int id)
+		internal ShapeContainerRecord FindShape(int id)
 		{
-			c_S9A result = null;
+			ShapeContainerRecord result = null;
 
 			foreach (EscherContainer dg in this.Drawings)
 			{
@@ -522,23 +522,23 @@ namespace ComponentPro.Word
 			return result;
 		}
 
-		internal c_BAB GetShapeType(c_S9A shape)
+		internal c_BAB GetShapeType(ShapeContainerRecord shape)
 		{
 			return shape.c_K0W.c_GXA;
 		}
 
-		internal int CopyShape(WordDocument wb, c_RDB pt, int ID, int MasterIDNew)
+		internal int CopyShape(WordDocument wb, StoryType pt, int ID, int MasterIDNew)
 		{
 			EscherContainer original = null;
-			if (wb.c_QWW.c_N6W.ContainsKey(MasterIDNew))
+			if (wb.c_QWW.ShapesById.ContainsKey(MasterIDNew))
 			{
-				original = wb.c_QWW.c_N6W[MasterIDNew];
+				original = wb.c_QWW.ShapesById[MasterIDNew];
 			}
 
 			while (original != null)
 			{
-				if (!wb.c_QWW.c_N6W.ContainsKey(MasterIDNew)) break;
-				original = wb.c_QWW.c_N6W[MasterIDNew];
+				if (!wb.c_QWW.ShapesById.ContainsKey(MasterIDNew)) break;
+				original = wb.c_QWW.ShapesById[MasterIDNew];
 				MasterIDNew++;
 			}
 
@@ -566,20 +566,20 @@ namespace ComponentPro.Word
 		// Unlink external drawing object
 		internal void RemoveShape(int id, bool headers)
 		{
-			c_R8A draw = GetDrawing((headers == false) ? c_CAB.A : c_CAB.B);
+			DrawingContainerRecord draw = GetDrawing((headers == false) ? DrawingPart.A : DrawingPart.B);
 			bool found = false;
-			c_B8A shape = null;
+			EscherRecord shape = null;
 			ShapesById.Remove(id);
 
-			// Only top-level c_S9A children are compared here; nested containers are searched
+			// Only top-level ShapeContainerRecord children are compared here; nested containers are searched
 			// through EscherContainer.RemoveShape.
 			for (int c = 0, tmp = draw.Children.Count; c < tmp; c++)
 			{
 				if (found == true)return;
-				shape = draw.Children[c] as c_B8A;
-                if (shape is c_S9A)
+				shape = draw.Children[c] as EscherRecord;
+                if (shape is ShapeContainerRecord)
                 {
-                    if (((c_S9A)shape).c_K0W.c_SZW == id)
+                    if (((ShapeContainerRecord)shape).c_K0W.c_SZW == id)
                     {
                         draw.Children.Remove(shape);
                         found = true;
@@ -592,39 +592,39 @@ namespace ComponentPro.Word
 
 		internal void RemoveBlip(int id)
 		{
-			foreach (c_B8A shape in this.GroupContainer.Children)
+			foreach (EscherRecord shape in this.GroupContainer.Children)
 			{
 				// Picture ids are 1-based; id 1 is element 0 of the store.
-				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
+				if (shape is BlipStoreContainerRecord && id <= (shape as BlipStoreContainerRecord).Children.Count)
 				{
-					(shape as c_L8A).Children.RemoveAt(id - 1);
+					(shape as BlipStoreContainerRecord).Children.RemoveAt(id - 1);
 					break;
 				}
 			}
 		}
 
-		internal void ReplaceBlip(int id, c_M8A bse)
+		internal void ReplaceBlip(int id, BlipStoreEntryRecord bse)
 		{
-			foreach (c_B8A shape in this.GroupContainer.Children)
+			foreach (EscherRecord shape in this.GroupContainer.Children)
 			{
-				if (shape is c_L8A && id <= (shape as c_L8A).Children.Count)
+				if (shape is BlipStoreContainerRecord && id <= (shape as BlipStoreContainerRecord).Children.Count)
 				{
-					(((c_L8A)shape).Children[id - 1] as c_M8A).c_W7A.c_T0W = bse.c_W7A.c_T0W;
+					(((BlipStoreContainerRecord)shape).Children[id - 1] as BlipStoreEntryRecord).Blip.c_T0W = bse.Blip.c_T0W;
 					break;
 				}
 			}
 		}
 
 		// Return the first top-level shape of the main drawing
-		internal c_S9A GetFirstShape()
+		internal ShapeContainerRecord GetFirstShape()
 		{
-			c_R8A draw = GetDrawing(c_CAB.A);
+			DrawingContainerRecord draw = GetDrawing(DrawingPart.A);
 			if (draw != null)
 			{
-				foreach (c_B8A shape in draw.Children)
+				foreach (EscherRecord shape in draw.Children)
 				{
-                    if (shape is c_S9A)
-                        return (shape as c_S9A);
+                    if (shape is ShapeContainerRecord)
+                        return (shape as ShapeContainerRecord);
                 }
 			}
 			return null;
@@ -634,14 +634,14 @@ namespace ComponentPro.Word
 		{
 			bool isPresent = false;
 
-			if (this.GroupContainer.c_X7A != null)
+			if (this.GroupContainer.BlipStore != null)
 			{
-				c_L8A List = this.GroupContainer.c_X7A;
+				BlipStoreContainerRecord List = this.GroupContainer.BlipStore;
 				// Assumes id is at least 1; an id of 0 would index -1.
 				if (List.Children.Count >= id)
 				{
-					c_M8A it = (c_M8A)List.Children[id - 1];
-					if (it.c_W7A != null)
+					BlipStoreEntryRecord it = (BlipStoreEntryRecord)List.Children[id - 1];
+					if (it.Blip != null)
 					{
 						isPresent = true;
 					}
@@ -655,10 +655,10 @@ namespace ComponentPro.Word
 		{
 			for (int i = 0; i < container.Children.Count; ++i)
 			{
-				c_B8A obj = container.Children[i] as c_B8A;
-				if (obj is c_S9A)
+				EscherRecord obj = container.Children[i] as EscherRecord;
+				if (obj is ShapeContainerRecord)
 				{
-					c_S9A shape = obj as c_S9A;
+					ShapeContainerRecord shape = obj as ShapeContainerRecord;
 					if (shape.c_K0W != null)
 					{
 						int idx = this.GetBlipIndex(shape);
@@ -668,7 +668,7 @@ namespace ComponentPro.Word
 						{
 							// Each picture is loaded from the picture stream once for each shape
 							// that refers to it.
-							c_M8A bse = this.GroupContainer.c_X7A.Children[idx] as c_M8A;
+							BlipStoreEntryRecord bse = this.GroupContainer.BlipStore.Children[idx] as BlipStoreEntryRecord;
 							// Load BLIP data
 							bse.c_TYB(stream);
 							shape.c_M0W = bse;
@@ -685,17 +685,17 @@ namespace ComponentPro.Word
 		// Rebuild DGG
 		private void RebuildDgg()
 		{
-			c_S8A s = this.GroupContainer.c_SH7;
+			DrawingGroupRecord s = this.GroupContainer.DrawingGroup;
 			int Save = 0;
-			s.c_UH7.Clear();
+			s.Clusters.Clear();
 
 			for (int i = 0; i < Drawings.Count; i++)
 			{
-				c_R8A draw = Drawings[i] as c_R8A;
+				DrawingContainerRecord draw = Drawings[i] as DrawingContainerRecord;
 				draw.c_HG7();
 				// Depends on the dg record having just been refreshed by the call above, so its
 				// shape count reflects the current children.
-				if (draw.c_CAB == c_CAB.B && draw.c_VH7.c_WH7 <= 1) // header drawing
+				if (draw.DrawingPart == DrawingPart.B && draw.Drawing.ShapeCount <= 1) // header drawing
 				{
 					RemoveShape(SPID_HEAD_DG, true);// remove from DG1
 					Drawings.RemoveAt(i);// table empty - don't save
@@ -707,10 +707,10 @@ namespace ComponentPro.Word
 				}
 				else
 				{
-					int cluster = CountShapes(draw.c_PG7);
+					int cluster = CountShapes(draw.ShapeGroup);
 					// The cluster count is the shape count plus one, and the same amount is added
 					// to the running total written as the group's shape total below.
-					this.GroupContainer.c_SH7.c_UH7.Add(new c_F8A(draw.c_VH7.c_ZH7, cluster + 1));
+					this.GroupContainer.DrawingGroup.Clusters.Add(new c_F8A(draw.Drawing.DrawingId, cluster + 1));
 					Save += cluster + 1;
 				}
 			}
@@ -724,60 +724,60 @@ namespace ComponentPro.Word
 
 		private void WriteDgg(Stream stream)
 		{
-			this.GroupContainer.c_CG3(stream);
+			this.GroupContainer.GetDataLength(stream);
 		}
 
 		private void WriteDrawings(Stream stream)
 		{
-			foreach (c_R8A MainDrawing in this.Drawings)
+			foreach (DrawingContainerRecord MainDrawing in this.Drawings)
 			{
-				stream.WriteByte((byte)MainDrawing.c_CAB);
-				MainDrawing.c_CG3(stream);
+				stream.WriteByte((byte)MainDrawing.DrawingPart);
+				MainDrawing.GetDataLength(stream);
 			}
 		}
 
 		internal void EnsureDrawings()
 		{
-			if (GetDrawing(c_CAB.A) == null)
-				CreateDrawing(c_CAB.A, 1, SPID_BLOCK);
-			if (GetDrawing(c_CAB.B) == null)
-				CreateDrawing(c_CAB.B, 2, SPID_HEAD_DG);
+			if (GetDrawing(DrawingPart.A) == null)
+				CreateDrawing(DrawingPart.A, 1, SPID_BLOCK);
+			if (GetDrawing(DrawingPart.B) == null)
+				CreateDrawing(DrawingPart.B, 2, SPID_HEAD_DG);
 		}
 
 		private void CreateDgg()
 		{
-			this.GroupContainer = new c_T8A();
-			c_S8A dgg = new c_S8A();
+			this.GroupContainer = new DrawingGroupContainerRecord();
+			DrawingGroupRecord dgg = new DrawingGroupRecord();
 			this.GroupContainer.Children.Add(dgg);
-			this.GroupContainer.Children.Add(new c_L8A());
+			this.GroupContainer.Children.Add(new BlipStoreContainerRecord());
 		}
 
 		// New minimal drawing container
-		private void CreateDrawing(c_CAB drawingType, int count, int master_id)
+		private void CreateDrawing(DrawingPart drawingType, int count, int master_id)
 		{
-			c_R8A drawing = new c_R8A();
-			drawing.c_CAB = drawingType;
+			DrawingContainerRecord drawing = new DrawingContainerRecord();
+			drawing.DrawingPart = drawingType;
 			this.Drawings.Add(drawing);
 
-			c_Q8A dg = new c_Q8A();
-			dg.c_ZH7 = count;
-			dg.c_WH7 = 1;
-			dg.c_GJ7 = master_id;
+			DrawingRecord dg = new DrawingRecord();
+			dg.DrawingId = count;
+			dg.ShapeCount = 1;
+			dg.LastShapeId = master_id;
 			drawing.Children.Add(dg);
 
-			c_U9A spgr = new c_U9A();
+			ShapeGroupContainerRecord spgr = new ShapeGroupContainerRecord();
 			drawing.Children.Add(spgr);
 
-			c_S9A sp = new c_S9A();
+			ShapeContainerRecord sp = new ShapeContainerRecord();
 			spgr.Children.Add(sp);
 
-			c_T9A spd = new c_T9A();
+			ShapeGroupRecord spd = new ShapeGroupRecord();
 			sp.Children.Add(spd);
 
-			c_R9A prop = new c_R9A();
+			OfficeArtShapeRecord prop = new OfficeArtShapeRecord();
 			prop.c_SZW = master_id;
-			prop.c_QVG = true;
-			prop.c_KJ7 = true;
+			prop.IsGroup = true;
+			prop.IsPatriarch = true;
 			prop.c_GXA = c_BAB.OD;
 			sp.Children.Add(prop);
 
@@ -787,7 +787,7 @@ namespace ComponentPro.Word
 
 			if (drawingType == 0)
 			{
-				c_S9A background = new c_S9A();
+				ShapeContainerRecord background = new ShapeContainerRecord();
 				drawing.Children.Add(background.c_F6W());
 				// The background shape is indexed under its own id.
 				this.ShapesById.Add(background.c_K0W.c_SZW, background);
@@ -797,22 +797,22 @@ namespace ComponentPro.Word
 			drawing.Children.Add(new c_Q9A());
 		}
 
-		private static c_S9A FindShapeIn(EscherContainer container, int id)
+		private static ShapeContainerRecord FindShapeIn(EscherContainer container, int id)
 		{
-			c_B8A shape = null;
+			EscherRecord shape = null;
 
 			for (int c = 0, tmp = container.Children.Count; c < tmp; c++)
 			{
-				shape = container.Children[c] as c_B8A;
-                if (shape is c_R9A)
+				shape = container.Children[c] as EscherRecord;
+                if (shape is OfficeArtShapeRecord)
                 {
-                    c_R9A prop = shape as c_R9A;
+                    OfficeArtShapeRecord prop = shape as OfficeArtShapeRecord;
                     if (prop.c_SZW == id)
-                        return container as c_S9A;
+                        return container as ShapeContainerRecord;
                 }
                 else if (shape is EscherContainer)
                 {
-                    c_S9A result = FindShapeIn(shape as EscherContainer, id);
+                    ShapeContainerRecord result = FindShapeIn(shape as EscherContainer, id);
                     if (result != null) return result;
                 }
             }
@@ -821,7 +821,7 @@ namespace ComponentPro.Word
 		}
 
 		// Add the shape's BLIP to the global picture store
-		private void RegisterBlip(c_S9A shape)
+		private void RegisterBlip(ShapeContainerRecord shape)
 		{
 			// A shape already holding a picture index is not added again, so the store gains no
 			// duplicate.
@@ -830,30 +830,30 @@ namespace ComponentPro.Word
 
 			if (shape.c_M0W != null)
 			{
-				if (this.GroupContainer.c_X7A == null) this.GroupContainer.Children.Add(new c_L8A());
-				this.GroupContainer.c_X7A.Children.Add(shape.c_M0W);
+				if (this.GroupContainer.BlipStore == null) this.GroupContainer.Children.Add(new BlipStoreContainerRecord());
+				this.GroupContainer.BlipStore.Children.Add(shape.c_M0W);
 				if (shape.c_K0W.c_GXA == c_BAB.ZC)
 				{
 					// ZC shapes keep the 1-based store position on the shape; others store it in
 					// property 0x0186.
-					shape.c_NJ7 = this.GroupContainer.c_X7A.Children.Count;
+					shape.c_NJ7 = this.GroupContainer.BlipStore.Children.Count;
 				}
 				else
 				{
 					c_J8A xa = shape.c_H0W.c_SMG[0x0186] as c_J8A;
-					if (xa != null) xa.c_GBC = (uint)this.GroupContainer.c_X7A.Children.Count;
+					if (xa != null) xa.c_GBC = (uint)this.GroupContainer.BlipStore.Children.Count;
 				}
 			}
 		}
 
-		internal static c_CAB GetDrawingType(c_RDB documentPart)
+		internal static DrawingPart GetDrawingType(StoryType documentPart)
 		{
             switch(documentPart)
             {
-                case c_RDB.A:
-                return c_CAB.A;
-                case c_RDB.C:
-                return c_CAB.B;
+                case StoryType.A:
+                return DrawingPart.A;
+                case StoryType.C:
+                return DrawingPart.B;
                 default:
                 throw new Exception("Windows.Media for " + documentPart.ToString() +" document is not available");
 			}
@@ -861,21 +861,21 @@ namespace ComponentPro.Word
 
 		private void RegisterBlips(EscherContainer container)
 		{
-            if (container is c_S9A) this.RegisterBlip(container as c_S9A);
+            if (container is ShapeContainerRecord) this.RegisterBlip(container as ShapeContainerRecord);
             for (int c = 0; c < container.Children.Count; c++)
 			{
-				c_B8A e = container.Children[c] as c_B8A;
-                if (e is c_S9A)
-                    this.RegisterBlip(e as c_S9A);
+				EscherRecord e = container.Children[c] as EscherRecord;
+                if (e is ShapeContainerRecord)
+                    this.RegisterBlip(e as ShapeContainerRecord);
                 else if (e is EscherContainer)
                     this.RegisterBlips(e as EscherContainer);
             }
         }
 
-		private c_U8A CreateColorRecord()
+		private RawDataRecord CreateColorRecord()
 		{
-			c_U8A o = new c_U8A();
-			o.c_KMD = new byte[] {
+			RawDataRecord o = new RawDataRecord();
+			o.Data = new byte[] {
 									255, 255, 0, 0,
 									0, 0, 255, 0,
 									128, 128, 128, 0,
@@ -887,18 +887,18 @@ namespace ComponentPro.Word
 		{
 			c_F8A entry = new c_F8A(drawingId, shapeIdCount);
 			// Replaces the cluster for the same drawing id if present, otherwise appends one.
-			if (this.GroupContainer.c_SH7.c_UH7.Count == 0 || !this.ReplaceFileIdCluster(drawingId, entry))
-				this.GroupContainer.c_SH7.c_UH7.Add(entry);
+			if (this.GroupContainer.DrawingGroup.Clusters.Count == 0 || !this.ReplaceFileIdCluster(drawingId, entry))
+				this.GroupContainer.DrawingGroup.Clusters.Add(entry);
 		}
 
 		private bool ReplaceFileIdCluster(int id, c_F8A replacement)
 		{
 			int i = 0;
-			foreach (c_F8A entry in this.GroupContainer.c_SH7.c_UH7)
+			foreach (c_F8A entry in this.GroupContainer.DrawingGroup.Clusters)
 			{
 				if (entry.c_YJ7 == id)
 				{
-					this.GroupContainer.c_SH7.c_UH7[i] = replacement;
+					this.GroupContainer.DrawingGroup.Clusters[i] = replacement;
 					return true;
 				}
 				i++;
@@ -910,9 +910,9 @@ namespace ComponentPro.Word
 		private int CountShapes(EscherContainer container)
 		{
 			int n = 0;
-			foreach (c_B8A o in container.Children)
+			foreach (EscherRecord o in container.Children)
 			{
-                if (o is c_S9A)
+                if (o is ShapeContainerRecord)
                     n++;
                 else if (o is EscherContainer)
                     n += this.CountShapes(o as EscherContainer);
@@ -920,7 +920,7 @@ namespace ComponentPro.Word
 			return n;
 		}
 
-		private int GetBlipIndex(c_S9A shape)
+		private int GetBlipIndex(ShapeContainerRecord shape)
 		{
 			uint data;
 			data = shape.c_R6W(0x0186);      // filled fill.pib
@@ -937,7 +937,7 @@ namespace ComponentPro.Word
 
 		private void IndexShapes()
 		{
-			foreach (c_R8A tmp in this.Drawings)
+			foreach (DrawingContainerRecord tmp in this.Drawings)
 			{
 				this.IndexShapes((EscherContainer)tmp);
 			}
@@ -945,19 +945,19 @@ namespace ComponentPro.Word
 
 		internal void IndexShapes(EscherContainer container)
 		{
-			if (container is c_S9A)
+			if (container is ShapeContainerRecord)
 			{
-				this.IndexShape(container as c_S9A);
+				this.IndexShape(container as ShapeContainerRecord);
 			}
 			else
 			{
-				c_U9A e;
-				foreach (c_B8A TempEscherRecord2 in container.Children)
+				ShapeGroupContainerRecord e;
+				foreach (EscherRecord TempEscherRecord2 in container.Children)
 				{
 					if (TempEscherRecord2 is EscherContainer) this.IndexShapes(TempEscherRecord2 as EscherContainer);
-					if (TempEscherRecord2 is c_U9A)
+					if (TempEscherRecord2 is ShapeGroupContainerRecord)
 					{
-						e = (c_U9A)TempEscherRecord2;
+						e = (ShapeGroupContainerRecord)TempEscherRecord2;
 						// The first container indexed under an id wins; later ones with the same
 						// id are ignored.
 						if (false == this.ShapesById.ContainsKey(e.c_K0W.c_SZW))
@@ -967,12 +967,12 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void IndexShape(c_S9A shape)
+		private void IndexShape(ShapeContainerRecord shape)
 		{
 		    if (false == this.ShapesById.ContainsKey(shape.c_K0W.c_SZW))
 		    {
-		        // Shapes with c_QVG set are indexed under their enclosing container.
-		        if (false == shape.c_K0W.c_QVG)
+		        // Shapes with IsGroup set are indexed under their enclosing container.
+		        if (false == shape.c_K0W.IsGroup)
 		            this.ShapesById.Add(shape.c_K0W.c_SZW, shape);
 		        else
 		            this.ShapesById.Add(shape.c_K0W.c_SZW, this.FindParent(shape));
@@ -986,10 +986,10 @@ namespace ComponentPro.Word
 				this.shapesById.Clear();
 				this.shapesById = null;
 			}
-			c_R8A drawing = null;
+			DrawingContainerRecord drawing = null;
 			for (int c = 0, tmp = this.Drawings.Count; c < tmp; c++)
 			{
-				drawing = this.Drawings[c] as c_R8A;
+				drawing = this.Drawings[c] as DrawingContainerRecord;
 				drawing.c_ZNB();
 				drawing = (null);
 			}
@@ -998,7 +998,7 @@ namespace ComponentPro.Word
 		}
 	}
 
-	internal class EscherBlipHeader : c_J7A
+	internal class EscherBlipHeader : BinaryRecord
 	{
 		public const int UidLength = 16;
 		/// <summary>
@@ -1021,10 +1021,10 @@ namespace ComponentPro.Word
 			BlipTypeWin32 = stream.ReadByte();
 			BlipTypeMac = stream.ReadByte();
 			Uid = this.c_VHE(stream, UidLength);
-			Tag = c_J7A.c_UKE(stream);
-			Size = c_J7A.c_SKE(stream);
-			RefCount = c_J7A.c_SKE(stream);
-			Offset = c_J7A.c_SKE(stream);
+			Tag = BinaryRecord.c_UKE(stream);
+			Size = BinaryRecord.c_SKE(stream);
+			RefCount = BinaryRecord.c_SKE(stream);
+			Offset = BinaryRecord.c_SKE(stream);
 			Usage = stream.ReadByte();
 			NameLength = stream.ReadByte();
 			Unused2 = stream.ReadByte();
@@ -1040,10 +1040,10 @@ namespace ComponentPro.Word
 			stream.WriteByte((byte)BlipTypeMac);
 			stream.Write(Uid, 0, UidLength);
 			// Tag is written as 16 bits, matching the 2-byte read.
-			c_J7A.c_TKE(stream, (short)Tag);
-			c_J7A.c_KRC(stream, Size);
-			c_J7A.c_KRC(stream, RefCount);
-			c_J7A.c_KRC(stream, Offset);
+			BinaryRecord.c_TKE(stream, (short)Tag);
+			BinaryRecord.c_KRC(stream, Size);
+			BinaryRecord.c_KRC(stream, RefCount);
+			BinaryRecord.c_KRC(stream, Offset);
 			stream.WriteByte((byte)Usage);
 			stream.WriteByte((byte)NameLength);
 			stream.WriteByte((byte)Unused2);
@@ -1060,7 +1060,7 @@ namespace ComponentPro.Word
 		}
 	}
 
-	internal class EscherFileIdCluster : c_J7A
+	internal class EscherFileIdCluster : BinaryRecord
 	{
 		internal int DrawingId;
 		internal int ShapeIdCount;
@@ -1077,18 +1077,18 @@ namespace ComponentPro.Word
 
 		internal void Write(Stream stream)
 		{
-			c_J7A.c_KRC(stream, this.DrawingId);
-			c_J7A.c_KRC(stream, this.ShapeIdCount);
+			BinaryRecord.c_KRC(stream, this.DrawingId);
+			BinaryRecord.c_KRC(stream, this.ShapeIdCount);
 		}
 
 		internal void Read(Stream stream)
 		{
-			this.DrawingId = c_J7A.c_SKE(stream);
-			this.ShapeIdCount = c_J7A.c_SKE(stream);
+			this.DrawingId = BinaryRecord.c_SKE(stream);
+			this.ShapeIdCount = BinaryRecord.c_SKE(stream);
 		}
 	}
 
-	internal abstract class EscherProperty : c_J7A
+	internal abstract class EscherProperty : BinaryRecord
 	{
 		private int propertyId;
 		private bool isBlip;
@@ -1121,8 +1121,8 @@ namespace ComponentPro.Word
 			int prop_flags = this.PropertyId;
 			// Bit 0x4000 marks a property whose value refers to a picture.
 			prop_flags |= (this.IsBlip == (bool)true) ? 0x4000 : 0x0000;
-			c_J7A.c_TKE(stream, (short)prop_flags);
-			c_J7A.c_UED(stream, this.value);
+			BinaryRecord.c_TKE(stream, (short)prop_flags);
+			BinaryRecord.WriteUInt32(stream, this.value);
 		}
 
 		internal override EscherProperty Clone()

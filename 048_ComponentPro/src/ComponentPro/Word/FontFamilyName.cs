@@ -7,7 +7,7 @@ using ComponentPro.Word;
 namespace ComponentPro.Word
 {
 	[CLSCompliant(false)]
-	internal class FontFamilyName : c_J7A
+	internal class FontFamilyName : BinaryRecord
 	{
 		/// <summary>
 		/// Font name and alternate name together may hold at most 65 characters.
@@ -21,7 +21,7 @@ namespace ComponentPro.Word
 		byte[] rawName = null;
 		c_L6A header = new c_L6A();
 
-		protected override c_N4A c_DU5
+		protected override FixedSizeStructure c_DU5
 		{
 			get
 			{
@@ -45,12 +45,12 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return (byte)c_L65(header.c_XFB, 0x3, 0);
+				return (byte)ExtractBits(header.c_XFB, 0x3, 0);
 			}
 			set
 			{
 				if (Pitch != value)
-					header.c_XFB = (byte)c_D7W(header.c_XFB, 0x3, value);
+					header.c_XFB = (byte)ReplaceBits(header.c_XFB, 0x3, value);
 			}
 		}
 
@@ -58,12 +58,12 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return c_XT5(header.c_XFB, TrueTypeBit) ? true : false;
+				return IsBitSet(header.c_XFB, TrueTypeBit) ? true : false;
 			}
 			set
 			{
 				if (IsTrueType != value)
-					header.c_XFB = (byte)c_YT5(header.c_XFB, TrueTypeBit, value);
+					header.c_XFB = (byte)WithBit(header.c_XFB, TrueTypeBit, value);
 			}
 		}
 
@@ -71,12 +71,12 @@ namespace ComponentPro.Word
 		{
 			get
 			{
-				return (byte)c_L65(header.c_XFB, FamilyMask, 4);
+				return (byte)ExtractBits(header.c_XFB, FamilyMask, 4);
 			}
 			set
 			{
 				if (Family != value)
-					header.c_XFB = (byte)c_D7W(header.c_XFB, FamilyMask, value);
+					header.c_XFB = (byte)ReplaceBits(header.c_XFB, FamilyMask, value);
 			}
 		}
 
@@ -172,7 +172,7 @@ namespace ComponentPro.Word
 			Array.Copy(c_CVM, c_E6V, rawName, 0, nameLength);
 
 			//String block
-			fontName = c_YHE(c_CVM, c_E6V, (ushort)(nameLength - 2));
+			fontName = ReadCountedString(c_CVM, c_E6V, (ushort)(nameLength - 2));
 
 			// A non-zero header offset gives the start of the alternate name in characters; the
 			// character before it is the separating null.

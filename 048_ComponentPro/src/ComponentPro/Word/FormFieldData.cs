@@ -17,7 +17,7 @@ namespace ComponentPro.Word
 
 		FieldType fieldType;
 
-		c_M5A header = null;
+		PictureDescriptor header = null;
 
 		ushort flags;
 		ushort maxLength;
@@ -194,19 +194,19 @@ namespace ComponentPro.Word
 		internal bool CalculateOnExit
 		{
 			get { return ((flags & (int)0x4000) != 0); }
-			set { flags = (ushort)c_J7A.c_D7W((int)flags, 0x4000, 14, value ? 1 : 0); }
+			set { flags = (ushort)BinaryRecord.ReplaceBits((int)flags, 0x4000, 14, value ? 1 : 0); }
 		}
 
 		internal bool ExactSize
 		{
 			get { return ((flags & (int)0x0400) != 0); }
-			set { flags = (ushort)c_J7A.c_D7W((int)flags, 0x0400, 10, value ? 1 : 0); }
+			set { flags = (ushort)BinaryRecord.ReplaceBits((int)flags, 0x0400, 10, value ? 1 : 0); }
 		}
 
 		internal bool IsProtected
 		{
 			get { return ((flags & (int)0x0200) != 0); }
-			set { flags = (ushort)c_J7A.c_D7W((int)flags, 0x0200, 9, value ? 1 : 0); }
+			set { flags = (ushort)BinaryRecord.ReplaceBits((int)flags, 0x0200, 9, value ? 1 : 0); }
 		}
 
 		internal TextFormFieldType TextType
@@ -238,7 +238,7 @@ namespace ComponentPro.Word
 					throw new Exception("Unknown field type.");
 			}
 
-			header = new c_M5A();
+			header = new PictureDescriptor();
 			// A new field starts with no result, so Checked and SelectedIndex report the defaults.
 			ResultCode = NoResult;
 		}
@@ -249,13 +249,13 @@ namespace ComponentPro.Word
 
 			long start = reader.BaseStream.Position;
 
-			header = new c_M5A(reader);
+			header = new PictureDescriptor(reader);
 
 			byte firstByte = 0;
 
 			// Records whose declared length is 68 or less carry no settings; every field keeps its
 			// default value.
-			if (header.c_AK6 > 68)
+			if (header.TotalLength > 68)
 			{
 
 				firstByte = reader.ReadByte();
@@ -326,9 +326,9 @@ namespace ComponentPro.Word
 				// Bytes left over up to the declared length are skipped. Reading past the declared
 				// length means the layout was misread.
 				long readLength = reader.BaseStream.Position - start;
-				if (header.c_AK6 > readLength)
-					reader.BaseStream.Position = start + header.c_AK6;
-				else if(header.c_AK6 != readLength)
+				if (header.TotalLength > readLength)
+					reader.BaseStream.Position = start + header.TotalLength;
+				else if(header.TotalLength != readLength)
 					throw new ArgumentException("Unrecognized format of the form field.");
 			}
 		}
@@ -398,7 +398,7 @@ namespace ComponentPro.Word
 			long end = writer.BaseStream.Position;
 
 			// The length covers the header itself, as the reader counts from the header start.
-			header.c_AK6 = (int)(end - start);
+			header.TotalLength = (int)(end - start);
 
 			writer.BaseStream.Position = start;
 
@@ -432,7 +432,7 @@ namespace ComponentPro.Word
 			byte[] bytes = reader.ReadBytes(length);
 			String text = string.Empty;
 			if (!isExtended)
-				text = c_HDB.c_BEH(bytes);
+				text = Windows1252Text.c_BEH(bytes);
 			else text = System.Text.Encoding.Unicode.GetString(bytes);
 
 			if (hasTerminator)

@@ -13,26 +13,26 @@ namespace ComponentPro.Word
         /// </summary>
         internal InlineShapeObject(WordDocument doc) : base(doc)
         {
-            this.m_ShapeContainer = new c_M5A();
-            this.m_PictureDescriptor = new c_S9A();
+            this.m_ShapeContainer = new PictureDescriptor();
+            this.m_PictureDescriptor = new ShapeContainerRecord();
         }
 
-        private c_M5A m_ShapeContainer ;
-        internal c_M5A c_R0W
+        private PictureDescriptor m_ShapeContainer ;
+        internal PictureDescriptor c_R0W
         {
             get { return m_ShapeContainer; }
             set { m_ShapeContainer = value; }
         }
 
 
-        private c_S9A m_PictureDescriptor;
-        internal c_S9A c_J0W
+        private ShapeContainerRecord m_PictureDescriptor;
+        internal ShapeContainerRecord c_J0W
         {
             get { return m_PictureDescriptor; }
             set { m_PictureDescriptor = value; }
         }
 
-        private c_M8A shapeBlip = new c_M8A();
+        private BlipStoreEntryRecord shapeBlip = new BlipStoreEntryRecord();
 
         private bool b_IsOle = false;
         internal bool c_LEX
@@ -69,16 +69,16 @@ namespace ComponentPro.Word
         internal override object c_NV1()
         {
             InlineShapeObject ShapeObj = (InlineShapeObject)base.c_NV1();
-            ShapeObj.m_ShapeContainer = (c_M5A)this.m_ShapeContainer.c_HBC();
+            ShapeObj.m_ShapeContainer = (PictureDescriptor)this.m_ShapeContainer.c_HBC();
             if (this.m_PictureDescriptor != null)
             {
-                ShapeObj.m_PictureDescriptor = (c_S9A)(object)this.m_PictureDescriptor.c_HBC();
+                ShapeObj.m_PictureDescriptor = (ShapeContainerRecord)(object)this.m_PictureDescriptor.c_HBC();
             }
             ShapeObj.c_P1W = true;
             return ShapeObj;
         }
 
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             // The key names are crossed: "PictureDescriptor" carries m_ShapeContainer and
             // "ShapeContainer" carries m_PictureDescriptor. c_JU1 uses the same pairing, so rename
@@ -92,7 +92,7 @@ namespace ComponentPro.Word
                 this.c_R0W.c_FOB(DesMs);
                 picDesData = DesMs.ToArray();
                 DesMs.Close();
-                writer.c_HU1("PictureDescriptor", picDesData);
+                writer.WriteBase64("PictureDescriptor", picDesData);
             }
 
             byte[] ShapeContainerBytes = null;
@@ -100,10 +100,10 @@ namespace ComponentPro.Word
             {
                 MemoryStream Ms;
                 Ms = new MemoryStream();
-                this.m_PictureDescriptor.c_CG3(Ms);
+                this.m_PictureDescriptor.GetDataLength(Ms);
                 ShapeContainerBytes = Ms.ToArray();
                 Ms.Close();
-                writer.c_HU1("ShapeContainer", ShapeContainerBytes);
+                writer.WriteBase64("ShapeContainer", ShapeContainerBytes);
 
                 // The blip is saved in two formats, one per key. Nothing is written for it when
                 // the descriptor has no blip.
@@ -113,14 +113,14 @@ namespace ComponentPro.Word
                     MemoryStream LEMs = new MemoryStream();
                     shapeBlip.c_FOB(LEMs);
                     byte[] ArrayBlib = LEMs.ToArray();
-                    writer.c_HU1("ShapeBlip", ArrayBlib);
+                    writer.WriteBase64("ShapeBlip", ArrayBlib);
 
                     // "ShapeFbse" must follow "ShapeBlip". Reading applies it onto the blip loaded
                     // from "ShapeBlip", or onto the empty initial blip when that key is missing.
                     MemoryStream fbseMs = new MemoryStream();
-                    shapeBlip.c_CG3(fbseMs);
+                    shapeBlip.GetDataLength(fbseMs);
                     byte[] arrayFbse = fbseMs.ToArray();
-                    writer.c_HU1("ShapeFbse", arrayFbse);
+                    writer.WriteBase64("ShapeFbse", arrayFbse);
 
                     LEMs.Close();
                     fbseMs.Close();
@@ -128,12 +128,12 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool bReturn = base.c_JU1(reader);
-            if (reader.c_KU1 == "PictureDescriptor")
+            if (reader.LocalName == "PictureDescriptor")
             {
-                byte[] picDesData = reader.c_MU1();
+                byte[] picDesData = reader.ReadBase64();
                 // An empty payload leaves the container built by the constructor.
                 if (picDesData.Length != 0)
                 {
@@ -144,15 +144,15 @@ namespace ComponentPro.Word
                 }
             }
 
-            if (reader.c_KU1 == "ShapeContainer")
+            if (reader.LocalName == "ShapeContainer")
             {
-                byte[] shapeContainerBytes = reader.c_MU1();
+                byte[] shapeContainerBytes = reader.ReadBase64();
                 // An empty payload keeps the current descriptor, and the result stays whatever the
                 // base reader returned.
                 if (shapeContainerBytes.Length != 0)
                 {
                     MemoryStream ShapeContainerStream = new MemoryStream(shapeContainerBytes, 0, shapeContainerBytes.Length);
-                    this.m_PictureDescriptor = new c_S9A();
+                    this.m_PictureDescriptor = new ShapeContainerRecord();
                     ShapeContainerStream.Position = 0;
                     this.m_PictureDescriptor.c_MG3(ShapeContainerStream);
                     ShapeContainerStream.Close();
@@ -160,23 +160,23 @@ namespace ComponentPro.Word
                 }
             }
 
-            if (reader.c_KU1 == "ShapeBlip")
+            if (reader.LocalName == "ShapeBlip")
             {
-                byte[] blipBytes = reader.c_MU1();
+                byte[] blipBytes = reader.ReadBase64();
                 MemoryStream blipStream = new MemoryStream(blipBytes, 0, blipBytes.Length);
-                c_M8A Blip = new c_M8A();
+                BlipStoreEntryRecord Blip = new BlipStoreEntryRecord();
                 Blip.c_TYB(blipStream);
                 this.shapeBlip = Blip;
             }
-            if (reader.c_KU1 == "ShapeFbse")
+            if (reader.LocalName == "ShapeFbse")
             {
-                byte[] fbseBytes = reader.c_MU1();
+                byte[] fbseBytes = reader.ReadBase64();
                 MemoryStream fbseStream = new MemoryStream(fbseBytes, 0, fbseBytes.Length);
                 shapeBlip.c_MG3(fbseStream);
 
                 // Reattaches the blip to the descriptor, replacing any blip the descriptor loaded
                 // itself.
-                this.m_PictureDescriptor.c_M0W = new c_M8A();
+                this.m_PictureDescriptor.c_M0W = new BlipStoreEntryRecord();
                 this.m_PictureDescriptor.c_M0W = this.shapeBlip;
             }
             return bReturn;
@@ -185,27 +185,27 @@ namespace ComponentPro.Word
         /// <summary>
         /// Missing attributes keep the defaults: not OLE, and container id -1.
         /// </summary>
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
-            if (reader.c_YT1("IsOLE"))
+            if (reader.HasAttribute("IsOLE"))
             {
-                this.b_IsOle = reader.c_SHE("IsOLE");
+                this.b_IsOle = reader.ReadBoolean("IsOLE");
             }
-            if (reader.c_YT1("OLEContainerId"))
+            if (reader.HasAttribute("OLEContainerId"))
             {
-                this.m_OLEContainerId = reader.c_LW1("OLEContainerId");
+                this.m_OLEContainerId = reader.ReadInt32("OLEContainerId");
             }
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
-            writer.c_FU1("type", ParagraphItemType.InlineShapeObject);
+            writer.WriteAttribute("type", ParagraphItemType.InlineShapeObject);
             // OLE attributes are written only for OLE shapes. c_XT1 falls back to the defaults
             // when they are absent.
             if (c_LEX)
             {
-                writer.c_FU1("IsOLE", c_LEX);
-                writer.c_FU1("OLEContainerId", m_OLEContainerId);
+                writer.WriteAttribute("IsOLE", c_LEX);
+                writer.WriteAttribute("OLEContainerId", m_OLEContainerId);
             }
         }
 

@@ -7,11 +7,11 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents OLE (Object Linking and Embedding) object in a document.
     /// </summary>
-    public class OleObject : ParagraphItem, c_E2A, c_C2A
+    public class OleObject : ParagraphItem, IMeasurableWidget, ILayoutWidget
     {
         const string ObjectPoolName = "ObjectPool";
 
-        internal Picture c_O01;
+        internal Picture picture;
 
 
         private Stream m_Container;
@@ -21,10 +21,10 @@ namespace ComponentPro.Word
         private string linkPath;
 
         private OleObjectType m_OleType;
-        internal OleLinkType c_VG3;
+        internal OleLinkType linkType;
 
-        private c_F0A m_Ole2;
-        private c_TAB m_Ole1;
+        private KeptXmlItem m_Ole2;
+        private OleObjectData m_Ole1;
         private static Random random;
         private byte[] nativeData;
 
@@ -43,7 +43,7 @@ namespace ComponentPro.Word
         /// </summary>
         public Picture OlePicture
         {
-            get { return c_O01; }
+            get { return picture; }
         }
 
         /// <summary>
@@ -63,8 +63,8 @@ namespace ComponentPro.Word
             {
                 // The container is read lazily from the object pool and cached. A failed read
                 // leaves the field null, so the next access tries again.
-                if (this.m_Container == null && this.c_U7Q.c_N5W != null
-                    && this.c_U7Q.c_N5W.Length > 0)
+                if (this.m_Container == null && this.c_U7Q.ObjectPool != null
+                    && this.c_U7Q.ObjectPool.Length > 0)
                 {
                     this.m_Container = this.ReadContainer();
                 }
@@ -77,13 +77,13 @@ namespace ComponentPro.Word
         {
             get
             {
-                // The field must exist before c_FH3 runs, because c_FH3 sets its type without a
+                // The field must exist before SetFieldType runs, because SetFieldType sets its type without a
                 // null check. Each access rebinds the field to this object.
                 if (field == null)
                     field = new WordField(this.c_U7Q);
 
                 if (field.FieldType == FieldType.FieldNone)
-                    this.c_FH3();
+                    this.SetFieldType();
 
                 field.c_DNW(this);
                 return field;
@@ -143,23 +143,23 @@ namespace ComponentPro.Word
         /// </summary>
         public OleLinkType LinkType
         {
-            get { return this.c_VG3; }
+            get { return this.linkType; }
         }
 
-        internal c_F0A c_Y3Y
+        internal KeptXmlItem XmlItem
         {
             get { return m_Ole2; }
             set { m_Ole2 = value; }
         }
 
-        internal OleObjectType c_O2X
+        internal OleObjectType OleType
         {
             get
             {
                 // A type found in the loaded OLE data wins over the stored one. Reading this
                 // property may trigger loading.
-                if (this.OleData != null && this.OleData.c_JH3 != OleObjectType.Unknown)
-                    return this.m_Ole1.c_JH3;
+                if (this.OleData != null && this.OleData.ObjectType != OleObjectType.Unknown)
+                    return this.m_Ole1.ObjectType;
 
                 return this.m_OleType;
             }
@@ -176,13 +176,13 @@ namespace ComponentPro.Word
                 if (type != null)
                     return type;
 
-                return c_UAB.c_EQC(this.c_O2X, false);
+                return OleProgIds.c_EQC(this.OleType, false);
             }
             set
             {
-                // Also updates the stored type, so c_O2X agrees with the new name.
+                // Also updates the stored type, so OleType agrees with the new name.
                 type = value;
-                this.m_OleType = c_UAB.c_KH3(value);
+                this.m_OleType = OleProgIds.GetTypeByProgId(value);
             }
         }
 
@@ -202,13 +202,13 @@ namespace ComponentPro.Word
                 }
 
                 if (this.OleData != null)
-                    return this.m_Ole1.c_R2X;
+                    return this.m_Ole1.NativeData;
 
                 return this.nativeData;
             }
         }
 
-        private c_TAB OleData
+        private OleObjectData OleData
         {
             get
             {
@@ -229,7 +229,7 @@ namespace ComponentPro.Word
             get
             {
                 if (this.OleData != null)
-                    return this.OleData.c_T2X;
+                    return this.OleData.PackageFileName;
 
                 return this.packageFileName;
             }
@@ -266,31 +266,31 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Opens storage "_" + OleStorageName inside "ObjectPool" and writes it, via c_BVA.c_L3V,
+        /// Opens storage "_" + OleStorageName inside "ObjectPool" and writes it, via CompoundStorageNode.CopyContents,
         /// as a standalone document stream positioned at 0. Errors before that stream is created
         /// return null.
         /// </summary>
         private Stream ReadContainer()
         {
-            if (this.c_U7Q.c_N5W == null || this.c_U7Q.c_N5W.Length == 0)
+            if (this.c_U7Q.ObjectPool == null || this.c_U7Q.ObjectPool.Length == 0)
                 return null;
 
             MemoryStream ms = null;
-            c_BVA doc = null;
-            c_BVA objectPool = null;
-            c_BVA storage = null;
-            c_BVA OleDocument = null;
+            CompoundStorageNode doc = null;
+            CompoundStorageNode objectPool = null;
+            CompoundStorageNode storage = null;
+            CompoundStorageNode OleDocument = null;
             MemoryStream oleMs = null;
             try
             {
-                ms = new MemoryStream(this.c_U7Q.c_N5W);
-                doc = new c_BVA(ms);
-                objectPool = doc.c_C3V(ObjectPoolName);
-                storage = objectPool.c_C3V("_" + this.OleStorageName);
-                OleDocument = c_BVA.c_CWV();
-                c_BVA.c_L3V(storage, OleDocument);
+                ms = new MemoryStream(this.c_U7Q.ObjectPool);
+                doc = new CompoundStorageNode(ms);
+                objectPool = doc.OpenStorage(ObjectPoolName);
+                storage = objectPool.OpenStorage("_" + this.OleStorageName);
+                OleDocument = CompoundStorageNode.CreateNew();
+                CompoundStorageNode.CopyContents(storage, OleDocument);
                 oleMs = new MemoryStream();
-                OleDocument.c_FWV(oleMs);
+                OleDocument.WriteTo(oleMs);
                 oleMs.Position = 0;
             }
             catch (Exception)
@@ -342,7 +342,7 @@ namespace ComponentPro.Word
                 string[] nodeArray = fieldDataStr.Split(splitor);
                 if (this.m_OleType == OleObjectType.Unknown)
                 {
-                    this.m_OleType = c_UAB.c_KH3(nodeArray[0].Trim());
+                    this.m_OleType = OleProgIds.GetTypeByProgId(nodeArray[0].Trim());
                 }
                 if (string.IsNullOrEmpty(this.linkPath))
                     if (nodeArray.Length > 1)
@@ -358,30 +358,30 @@ namespace ComponentPro.Word
             this.m_Container = stream;
         }
 
-        internal void c_RH3(c_TAB ole)
+        internal void SetOleData(OleObjectData ole)
         {
             this.m_Ole1 = ole;
         }
 
-        internal void c_V2X(byte[] data)
+        internal void SetNativeData(byte[] data)
         {
             this.nativeData = data;
         }
 
-        internal void c_PEX(Picture picture)
+        internal void SetPicture(Picture picture)
         {
-            this.c_O01 = picture;
+            this.picture = picture;
         }
 
-        internal void c_OFX(OleLinkType linkType)
+        internal void SetLinkType(OleLinkType linkType)
         {
-            this.c_VG3 = linkType;
+            this.linkType = linkType;
         }
 
-        internal void c_FH3()
+        internal void SetFieldType()
         {
             // Requires field to be set. Anything other than Link is treated as embedded.
-            if (this.c_VG3 == OleLinkType.Link)
+            if (this.linkType == OleLinkType.Link)
                 field.FieldType = FieldType.FieldLink;
             else
                 field.FieldType = FieldType.FieldEmbed;
@@ -389,12 +389,12 @@ namespace ComponentPro.Word
 
         private void LoadOleData()
         {
-            if (this.c_U7Q.c_N5W != null && this.c_U7Q.c_N5W.Length > 0)
+            if (this.c_U7Q.ObjectPool != null && this.c_U7Q.ObjectPool.Length > 0)
             {
                 try
                 {
                     string storageName = "_" + this.OleStorageName;
-                    this.m_Ole1 = new c_TAB(this.c_U7Q.c_N5W, storageName);
+                    this.m_Ole1 = new OleObjectData(this.c_U7Q.ObjectPool, storageName);
                 }
                 catch
                 {
@@ -405,28 +405,28 @@ namespace ComponentPro.Word
         private byte[] CreateObjectStorage(string storageName)
         {
             MemoryStream ms = null;
-            c_QQ eo2 = null;
-            c_BVA doc = null;
-            c_BVA root = null;
+            OleCompoundFile eo2 = null;
+            CompoundStorageNode doc = null;
+            CompoundStorageNode root = null;
             // Without pool bytes, a new document with an empty "ObjectPool" is created. Otherwise
             // the existing pool is opened.
-            if (this.c_U7Q.c_N5W == null || this.c_U7Q.c_N5W.Length == 0)
+            if (this.c_U7Q.ObjectPool == null || this.c_U7Q.ObjectPool.Length == 0)
             {
-                doc = c_BVA.c_CWV();
-                root = doc.c_E3V(ObjectPoolName);
+                doc = CompoundStorageNode.CreateNew();
+                root = doc.CreateStorage(ObjectPoolName);
             }
             else
             {
-                ms = new MemoryStream(this.c_U7Q.c_N5W);
-                doc = new c_BVA((Stream)ms, c_RTA.C | c_RTA.G);
-                root = doc.c_C3V(ObjectPoolName, c_RTA.C | c_RTA.G);
+                ms = new MemoryStream(this.c_U7Q.ObjectPool);
+                doc = new CompoundStorageNode((Stream)ms, StorageMode.C | StorageMode.G);
+                root = doc.OpenStorage(ObjectPoolName, StorageMode.C | StorageMode.G);
 
             }
             // Builds a one-storage document named storageName, then passes that storage to
-            // c_BVA.c_L3V with the pool.
-            eo2 = new c_QQ("Storage", true);
+            // CompoundStorageNode.CopyContents with the pool.
+            eo2 = new OleCompoundFile("Storage", true);
             eo2.c_YUV.c_CVV(storageName);
-            eo2.c_NVA.c_O7V[1].c_T7V = c_UAB.c_O4Y(this.c_O2X);
+            eo2.CompoundFileDirectory.c_O7V[1].c_T7V = OleProgIds.GetClassId(this.OleType);
             MemoryStream mms = new MemoryStream();
             eo2.c_BOB();
             eo2.c_CBC(mms);
@@ -437,15 +437,15 @@ namespace ComponentPro.Word
 
             mms = new MemoryStream(objData);
             MemoryStream outMs = new MemoryStream();
-            c_BVA objStorage = new c_BVA((Stream)mms);
-            c_BVA storage = objStorage.c_C3V(storageName);
-            c_BVA.c_L3V(storage, root);
-            // Flush comes before c_FWV writes the document out. The written bytes replace the pool
+            CompoundStorageNode objStorage = new CompoundStorageNode((Stream)mms);
+            CompoundStorageNode storage = objStorage.OpenStorage(storageName);
+            CompoundStorageNode.CopyContents(storage, root);
+            // Flush comes before WriteTo writes the document out. The written bytes replace the pool
             // data and are returned.
             doc.Flush();
-            doc.c_FWV(outMs);
+            doc.WriteTo(outMs);
             outMs.Position = 0;
-            this.c_U7Q.c_N5W = outMs.ToArray();
+            this.c_U7Q.ObjectPool = outMs.ToArray();
             objStorage.Close();
             objStorage.Dispose();
             storage.Close();
@@ -463,32 +463,32 @@ namespace ComponentPro.Word
                 ms.Close();
                 ms.Dispose();
             }
-            return this.c_U7Q.c_N5W;
+            return this.c_U7Q.ObjectPool;
         }
 
-        internal void c_W2X(string source)
+        internal void CreateObjectData(string source)
         {
             this.storgeName = OleObject.NextStorageId.ToString();
-            // The new storage is created empty first. c_TAB then fills it from the source, using
+            // The new storage is created empty first. OleObjectData then fills it from the source, using
             // the current link type and object type.
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
-            this.m_Ole1 = new c_TAB();
-            this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, source, "_" + this.storgeName, this.c_VG3, this.m_OleType);
+            this.m_Ole1 = new OleObjectData();
+            this.c_U7Q.ObjectPool = this.m_Ole1.c_CBC(objData, source, "_" + this.storgeName, this.linkType, this.m_OleType);
         }
 
 
-        internal void c_W2X(byte[] data, string name)
+        internal void CreateObjectData(byte[] data, string name)
         {
             // A null name is stored as empty. The package name and extension set earlier through
-            // c_S2X go into the package.
+            // SetPackageName go into the package.
             name = name == null ? string.Empty : name;
             this.storgeName = OleObject.NextStorageId.ToString();
             byte[] objData = CreateObjectStorage("_" + this.storgeName);
-            this.m_Ole1 = new c_TAB();
-            this.m_Ole1.c_ZH3(this.packageFileName, this.packageExtension);
-            this.c_U7Q.c_N5W = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.c_VG3, this.m_OleType);
+            this.m_Ole1 = new OleObjectData();
+            this.m_Ole1.SetPackageName(this.packageFileName, this.packageExtension);
+            this.c_U7Q.ObjectPool = this.m_Ole1.c_CBC(objData, data, name, "_" + this.storgeName, this.linkType, this.m_OleType);
             // Takes the type detected from the data.
-            this.m_OleType = this.m_Ole1.c_JH3;
+            this.m_OleType = this.m_Ole1.ObjectType;
         }
 
 
@@ -496,7 +496,7 @@ namespace ComponentPro.Word
         {
         }
 
-        internal void c_S2X(string fileName, string extension)
+        internal void SetPackageName(string fileName, string extension)
         {
             this.packageFileName = fileName;
             this.packageExtension = extension;
@@ -504,7 +504,7 @@ namespace ComponentPro.Word
 
         protected override void CreateLayoutInfo()
         {
-            this.c_T41 = new c_N2A(c_Q3A.A);
+            this.c_T41 = new BoxLayoutInfo(c_Q3A.A);
             this.c_T41.c_UJ2 = true;
         }
 
@@ -512,9 +512,9 @@ namespace ComponentPro.Word
         {
             OleObject newObject = (OleObject)base.c_NV1();
 
-            if (this.c_O01 != null)
+            if (this.picture != null)
             {
-                newObject.c_PEX(this.c_O01.Clone() as Picture);
+                newObject.SetPicture(this.picture.Clone() as Picture);
                 newObject.OlePicture.c_DNW(newObject);
             }
 
@@ -531,13 +531,13 @@ namespace ComponentPro.Word
             }
 
             // Stores the resolved type, so the copy keeps it even before its own OLE data loads.
-            newObject.m_OleType = this.c_O2X;
+            newObject.m_OleType = this.OleType;
 
             if (this.field != null)
                 newObject.c_NKL = this.field.Clone() as WordField;
 
             if (this.m_Ole2 != null)
-                newObject.c_Y3Y = this.m_Ole2.Clone() as c_F0A;
+                newObject.XmlItem = this.m_Ole2.Clone() as KeptXmlItem;
 
             newObject.c_P1W = true;
 
@@ -551,9 +551,9 @@ namespace ComponentPro.Word
             int storgeId = int.Parse(this.OleStorageName);
             if (this.Container != null)
             {
-                // The container is handed to c_ECB.c_GG2 with the storage id, then closed.
+                // The container is handed to WordBinaryFile.AddObjectToPool with the storage id, then closed.
                 // Container later re-reads from the pool bytes.
-                c_ECB.c_GG2(this.Container, storgeId, doc);
+                WordBinaryFile.AddObjectToPool(this.Container, storgeId, doc);
                 m_Container.Close();
                 m_Container = null;
             }
@@ -563,10 +563,10 @@ namespace ComponentPro.Word
 
         internal override void c_ZNB()
         {
-            if (c_O01 != null)
+            if (picture != null)
             {
-                c_O01.Clone();
-                c_O01 = null;
+                picture.Clone();
+                picture = null;
             }
 
             nativeData = null;
@@ -574,24 +574,24 @@ namespace ComponentPro.Word
             m_Ole2 = null;
         }
 
-        SizeF c_E2A.c_K4S(c_J0A context)
+        SizeF IMeasurableWidget.Measure(DocumentRenderer context)
         {
-            if (c_O01 != null)
+            if (picture != null)
             {
                 // Folds the scale percentages into the size so repeat calls don't rescale. Height
                 // 200 at HeightScale 50 becomes Height 100 at scale 100.
-                if (c_O01.HeightScale != 100)
+                if (picture.HeightScale != 100)
                 {
-                    c_O01.Height = c_O01.Height * c_O01.HeightScale / 100;
-                    c_O01.HeightScale = 100;
+                    picture.Height = picture.Height * picture.HeightScale / 100;
+                    picture.HeightScale = 100;
                 }
-                if (c_O01.WidthScale != 100)
+                if (picture.WidthScale != 100)
                 {
-                    c_O01.Width = c_O01.Width * c_O01.WidthScale / 100;
-                    c_O01.WidthScale = 100;
+                    picture.Width = picture.Width * picture.WidthScale / 100;
+                    picture.WidthScale = 100;
                 }
 
-                return c_O01.c_RYL;
+                return picture.c_RYL;
             }
             else
             {
@@ -600,10 +600,10 @@ namespace ComponentPro.Word
             }
         }
 
-        void c_C2A.c_PQL(c_J0A context, c_H2A layout)
+        void ILayoutWidget.Draw(DocumentRenderer context, LaidOutWidget layout)
         {
-            if (this.c_O01 != null)
-                context.c_DJ3(c_O01, layout, true);
+            if (this.picture != null)
+                context.DrawPicture(picture, layout, true);
         }
     }
 

@@ -22,11 +22,11 @@ namespace ComponentPro.Word
         /// <summary>
         /// Obiekt odczytuje jeden znak z pliku Rtf
         /// </summary>
-        private c_HYA m_tokenizer;
+        private RtfTokenizer m_tokenizer;
         /// <summary>
         /// Klasa bufora
         /// </summary>
-        private c_RV m_buffer;
+        private RtfCharacterBuffer m_buffer;
 
         /// <summary>
         /// Obecnie przeczytany ciąg,
@@ -43,15 +43,15 @@ namespace ComponentPro.Word
         private string m_previousToken;
 
         private ComponentPro.Word.RtfTableType m_currentTable = ComponentPro.Word.RtfTableType.None;
-        private System.Collections.Generic.Dictionary<String, c_OYA> m_fonts = new Dictionary<String, c_OYA>();
-        private Dictionary<int, c_QYA> m_colors = new Dictionary<int, c_QYA>();
+        private System.Collections.Generic.Dictionary<String, RtfFont> m_fonts = new Dictionary<String, RtfFont>();
+        private Dictionary<int, RtfColor> m_colors = new Dictionary<int, RtfColor>();
         private RtfReader.CharacterState m_charFormat;
         private RtfReader.CharacterState m_savedCharFormat;
         private RtfReader.PictureInfo m_pictureFormat;
 
-        private c_OYA m_font;
-        private ComponentPro.Word.c_R1A m_tokenType;
-        private c_QYA m_color;
+        private RtfFont m_font;
+        private ComponentPro.Word.RtfTokenKind m_tokenType;
+        private RtfColor m_color;
 
         private bool m_borderTop;
         private bool m_borderBottom;
@@ -98,12 +98,12 @@ namespace ComponentPro.Word
         private ComponentPro.Word.CellFormat m_cellFormat;
         private ComponentPro.Word.RowFormat m_rowFormat = null;
         private Boolean m_bookmarkStart = false;
-        private c_PYA m_tabStop;
+        private RtfTabStop m_tabStop;
         private int m_tabIndex;
         private int m_tabCount;
         private bool m_lineSpacingSet;
         private Boolean m_afterHexChar = false;
-        private System.Collections.Generic.Dictionary<int, c_PYA> m_tabStops = new System.Collections.Generic.Dictionary<int, c_PYA>();
+        private System.Collections.Generic.Dictionary<int, RtfTabStop> m_tabStops = new System.Collections.Generic.Dictionary<int, RtfTabStop>();
         private Boolean m_bookmarkEnd = false;
         private Boolean m_inHeader = false;
         private Boolean m_inFooter = false;
@@ -135,7 +135,7 @@ namespace ComponentPro.Word
         private Boolean m_inUserProps = false;
         private string m_propertyName;
         private object m_propertyValue;
-        private c_LU m_propertyType;
+        private VariantType m_propertyType;
 
         private ComponentPro.Word.Section m_section;
         private ComponentPro.Word.WordDocument m_document;
@@ -241,8 +241,8 @@ namespace ComponentPro.Word
                                  "AUTHOR", "COMMENTS", "KEYWORD", "AUTONUM", "NUMWORD", "INFO", "AUTOTEXT", "SAVEDATE", "IF",
                                  "DATE", "FORMTEXT", "FORMDROPDOWN" };
 
-        public c_OYA CurrentFont { get { return m_font; } set { m_font = value; } }
-        public c_QYA CurrentColor { get { return m_color; } set { m_color = value; } }
+        public RtfFont CurrentFont { get { return m_font; } set { m_font = value; } }
+        public RtfColor CurrentColor { get { return m_color; } set { m_color = value; } }
         public ComponentPro.Word.Table CurrentTable { get { return m_table; } set { m_table = value; } }
         public ComponentPro.Word.TableRow CurrentRow { get { return m_row; } set { m_row = value; } }
         public ComponentPro.Word.TableCell CurrentCell { get { return m_cell; } set { m_cell = value; } }
@@ -266,8 +266,8 @@ namespace ComponentPro.Word
         /// <param name="stream">strumień z danymi Rtf</param>
         public RtfReader( ComponentPro.Word.WordDocument document, System.IO.Stream stream)
         {
-            m_buffer = new c_RV(stream);
-           m_tokenizer = new c_HYA(m_buffer);          
+            m_buffer = new RtfCharacterBuffer(stream);
+           m_tokenizer = new RtfTokenizer(m_buffer);          
             m_document = document;
             m_charFormat = new RtfReader.CharacterState();
             CurrentTable=null;
@@ -282,17 +282,17 @@ namespace ComponentPro.Word
         {
             m_token = m_tokenizer.c_R60();
 
-            while (m_buffer.c_FCC <= m_buffer.c_ZB1)
+            while (m_buffer.c_FCC <= m_buffer.CharacterCount)
             {
                
                 if (m_token == OpenBrace)
                 {
-                    m_tokenType = ComponentPro.Word.c_R1A.A;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.A;
                     OnGroupStart();
                 }
                 else if (m_token == CloseBrace)
                 {
-                    m_tokenType = ComponentPro.Word.c_R1A.B;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.B;
                     OnGroupEnd();
                 }
                 else if (m_token == Semicolon)
@@ -300,8 +300,8 @@ namespace ComponentPro.Word
                     if (m_inLevelText == true)
                         m_inLevelText = false;
 
-                    m_tokenType = ComponentPro.Word.c_R1A.F;
-                    m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.F;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.F;
+                    m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.F;
                     if (m_currentTable == ComponentPro.Word.RtfTableType.ColorTable &&
                         m_lastKeyword == "blue")
                     {
@@ -328,7 +328,7 @@ namespace ComponentPro.Word
                 }
                 else if (m_token.StartsWith(Backslash))
                 {
-                    m_tokenType = ComponentPro.Word.c_R1A.C;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.C;
 
 
                     if (m_inPnText != true)
@@ -340,9 +340,9 @@ namespace ComponentPro.Word
                 }
                 else if (m_token == CarriageReturn || m_token == LineFeed || m_token == String.Empty)
                 {
-                    m_tokenType = ComponentPro.Word.c_R1A.F;
+                    m_tokenType = ComponentPro.Word.RtfTokenKind.F;
                     // A line break ends a control word: a space after it is text.
-                    m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.F;
+                    m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.F;
                 }
                 else
                 {
@@ -354,7 +354,7 @@ namespace ComponentPro.Word
                 {
                     m_previousToken = m_token;
                 }
-                if (m_token != null && m_tokenType == ComponentPro.Word.c_R1A.C && m_token != Space)
+                if (m_token != null && m_tokenType == ComponentPro.Word.RtfTokenKind.C && m_token != Space)
                 {
                     m_lastControlWord = m_token;
                 }
@@ -394,7 +394,7 @@ namespace ComponentPro.Word
             int count = 0;
             count = m_colors.Count;
             m_colors.Add(count + 1, m_color);
-            m_color = new c_QYA();
+            m_color = new RtfColor();
         }
 
         /// <summary>
@@ -404,17 +404,17 @@ namespace ComponentPro.Word
         {
             //zapobiega duplikacji           
             bool exists = false;
-            foreach (KeyValuePair<System.String, c_OYA> entry in m_fonts)
-                if (entry.Key == m_font.c_LC1)
+            foreach (KeyValuePair<System.String, RtfFont> entry in m_fonts)
+                if (entry.Key == m_font.Key)
                     exists = true;
 
             if (exists == false)
             {
-                if (m_font.c_VUN != null
-                    && m_font.c_LC1 != null)
+                if (m_font.Name != null
+                    && m_font.Key != null)
                 {
-                    m_font.c_VUN = m_font.c_VUN.Trim();
-                    m_fonts.Add(m_font.c_LC1, m_font);
+                    m_font.Name = m_font.Name.Trim();
+                    m_fonts.Add(m_font.Key, m_font);
                 }
             }
         }
@@ -441,7 +441,7 @@ namespace ComponentPro.Word
         private void ParseControlWord()
         {
             m_afterHexChar = false;
-            m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.C;
+            m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.C;
             m_token = m_token.Trim();
             m_token = m_token.Substring(1);
 
@@ -485,7 +485,7 @@ namespace ComponentPro.Word
         private void OnGroupStart()
         {
            
-            m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.A;
+            m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.A;
 
             if (IsCountingGroups() == true)
                 m_groupStack.Push(OpenBrace);
@@ -509,7 +509,7 @@ namespace ComponentPro.Word
         /// </summary>
         private void OnGroupEnd()
         {
-            m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.B;
+            m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.B;
             m_formFieldText = null;
             //Czyścimy Wszystko 
             if (IsCountingGroups() == true)
@@ -614,7 +614,7 @@ namespace ComponentPro.Word
         /// <returns></returns>
         private string TrimLeadingSpace(string text)
         {
-            if (m_previousToken == "}" || m_tokenizer.c_Q60 != ComponentPro.Word.c_R1A.C)
+            if (m_previousToken == "}" || m_tokenizer.c_Q60 != ComponentPro.Word.RtfTokenKind.C)
             {
                 return text;
             }
@@ -656,8 +656,8 @@ namespace ComponentPro.Word
 
             if (m_inListText == false && text != null && m_inPnText != true)
             {
-                m_tokenType = ComponentPro.Word.c_R1A.D;
-                m_tokenizer.c_Q60 = ComponentPro.Word.c_R1A.D;
+                m_tokenType = ComponentPro.Word.RtfTokenKind.D;
+                m_tokenizer.c_Q60 = ComponentPro.Word.RtfTokenKind.D;
 
                 if (IsPictureData() == true) //jest to obrazek Rtf
                 {
@@ -719,7 +719,7 @@ namespace ComponentPro.Word
                     && m_inDestination != true)
                 {
                     //nazwa fontu
-                    m_font.c_VUN = m_font.c_VUN + text;
+                    m_font.Name = m_font.Name + text;
                 }
                 else if (m_currentTable == ComponentPro.Word.RtfTableType.StyleSheet)
                 {
@@ -768,18 +768,18 @@ namespace ComponentPro.Word
                 case "staticval":
                     switch (m_propertyType)
                     {
-                        case c_LU.D:
-                        case c_LU.C:
-                        case c_LU.B:
+                        case VariantType.D:
+                        case VariantType.C:
+                        case VariantType.B:
                             m_propertyValue = System.Convert.ToInt32(m_token);
                             break;
-                        case c_LU.L:
+                        case VariantType.L:
                             m_propertyValue = System.Convert.ToDouble(m_token);
                             break;
-                        case c_LU.H:
+                        case VariantType.H:
                             m_propertyValue = System.Convert.ToDateTime(m_token);
                             break;
-                        case c_LU.A:
+                        case VariantType.A:
                             m_propertyValue = System.Convert.ToBoolean(System.Convert.ToInt32(m_token));
                             break;
 
@@ -927,7 +927,7 @@ namespace ComponentPro.Word
             }
             if (field != null)
             {
-                field.c_KXW = fieldCode;
+                field.FormattedResult = fieldCode;
                 ApplyCharacterFormat(field.CharacterFormat, m_charFormat);
             }
 
@@ -936,7 +936,7 @@ namespace ComponentPro.Word
         {
             MergeField mergeField = CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldMergeField) as MergeField;
             mergeField.Text = fieldResult;
-            mergeField.c_KXW = fieldCode;
+            mergeField.FormattedResult = fieldCode;
             mergeField.ParseFieldCode(fieldCode);
             ApplyCharacterFormat(mergeField.CharacterFormat, m_charFormat);
         }
@@ -948,7 +948,7 @@ namespace ComponentPro.Word
             int end = fieldCode.LastIndexOf('"');
             string target = fieldCode.Substring(start, (end - start));
             WordField field = CurrentParagraph.AppendField(fieldResult, ComponentPro.Word.FieldType.FieldHyperlink);
-            field.c_KXW = fieldCode;
+            field.FormattedResult = fieldCode;
             ComponentPro.Word.Hyperlink hyperlink = new ComponentPro.Word.Hyperlink(field);
 
             if (target.StartsWith("mailto:"))
@@ -1085,56 +1085,56 @@ namespace ComponentPro.Word
 
         private void CopyParagraphFormat(ComponentPro.Word.ParagraphFormat source, ComponentPro.Word.ParagraphFormat target)
         {
-            if (source.c_VFX(21))
+            if (source.IsSet(21))
             {
                 target.BackColor = source.BackColor;
             }
-            if (source.c_VFX(8))
+            if (source.IsSet(8))
             {
                 target.BeforeSpacing = source.BeforeSpacing;
             }
-            if (source.c_VFX(9))
+            if (source.IsSet(9))
             {
                 target.AfterSpacing = source.AfterSpacing;
             }
-            if (source.c_VFX(31) && source.Bidi == true)
+            if (source.IsSet(31) && source.Bidi == true)
             {
                 target.Bidi = true;
             }
             target.Borders.c_MMW(source.Borders);
-            if (source.c_VFX(22) && source.ColumnBreakAfter == true)
+            if (source.IsSet(22) && source.ColumnBreakAfter == true)
             {
                 target.ColumnBreakAfter = true;
             }
-            if (source.c_VFX(71) && source.c_YFY == true)
+            if (source.IsSet(71) && source.c_YFY == true)
             {
                 target.c_YFY = true;
             }
-            if (source.c_VFX(5))
+            if (source.IsSet(5))
             {
                 target.FirstLineIndent = source.FirstLineIndent;
             }
-            if (source.c_VFX(70))
+            if (source.IsSet(70))
             {
                 target.c_ZD1 = source.c_ZD1;
             }
-            if (source.c_VFX(32))
+            if (source.IsSet(32))
             {
                 target.c_WUN = source.c_WUN;
             }            
-            if (source.c_VFX(0))
+            if (source.IsSet(0))
             {
                 target.HorizontalAlignment = source.HorizontalAlignment;
             }
-            if (source.c_VFX(6) && source.Keep == true)
+            if (source.IsSet(6) && source.Keep == true)
             {
                 target.Keep = true;
             }
-            if (source.c_VFX(10) && source.KeepFollow == true)
+            if (source.IsSet(10) && source.KeepFollow == true)
             {
                 target.KeepFollow = true;
             }
-            if (source.c_VFX(2))
+            if (source.IsSet(2))
             {
                 target.LeftIndent = source.LeftIndent;
             }
@@ -1147,19 +1147,19 @@ namespace ComponentPro.Word
                 target.LineSpacingRule = source.LineSpacingRule;
 
             }
-            if (source.c_VFX(56) && source.OutlineLevel != ComponentPro.Word.OutlineLevel.BodyText)
+            if (source.IsSet(56) && source.OutlineLevel != ComponentPro.Word.OutlineLevel.BodyText)
             {
                 target.OutlineLevel = source.OutlineLevel;
             }
-            if (source.c_VFX(13) && source.PageBreakAfter == true)
+            if (source.IsSet(13) && source.PageBreakAfter == true)
             {
                 target.PageBreakAfter = true;
             }
-            if (source.c_VFX(12) && source.PageBreakBefore == true)
+            if (source.IsSet(12) && source.PageBreakBefore == true)
             {
                 target.PageBreakBefore = true;
             }
-            if (source.c_VFX(3))
+            if (source.IsSet(3))
             {
                 target.RightIndent = source.RightIndent;
             }
@@ -1168,19 +1168,19 @@ namespace ComponentPro.Word
                 target.c_XS0 = source.c_XS0;
                 target.c_BE1 = source.c_BE1;
             }
-            if (source.c_VFX(55) && source.SpaceAfterAuto == true)
+            if (source.IsSet(55) && source.SpaceAfterAuto == true)
             {
                 target.SpaceAfterAuto = true;
             }
-            if (source.c_VFX(54) && source.SpaceBeforeAuto == true)
+            if (source.IsSet(54) && source.SpaceBeforeAuto == true)
             {
                 target.SpaceBeforeAuto = true;
             }
-            if (source.c_VFX(33))
+            if (source.IsSet(33))
             {
                 target.c_AWX = source.c_AWX;
             }
-            if (source.c_VFX(11) && source.WidowControl == true)
+            if (source.IsSet(11) && source.WidowControl == true)
             {
                 target.WidowControl = true;
             }
@@ -1188,7 +1188,7 @@ namespace ComponentPro.Word
             {
                 target.c_OGY = true;
             }
-            if (source.c_VFX(33))
+            if (source.IsSet(33))
             {
                 target.c_AWX = source.c_AWX;
             }
@@ -1220,7 +1220,7 @@ namespace ComponentPro.Word
                 switch (keyword)
                 {
                     case "fonttbl":
-                        m_font = new c_OYA();
+                        m_font = new RtfFont();
                         m_currentTable = ComponentPro.Word.RtfTableType.FontTable;
                         m_tokenizer.c_P60 = ComponentPro.Word.RtfTableType.FontTable;
                         m_groupStack.Push(OpenBrace);
@@ -1243,7 +1243,7 @@ namespace ComponentPro.Word
                     case "colortbl":
                         m_currentTable = ComponentPro.Word.RtfTableType.ColorTable;
                         m_tokenizer.c_P60 = ComponentPro.Word.RtfTableType.ColorTable;
-                        m_color = new c_QYA();
+                        m_color = new RtfColor();
                         m_groupStack.Push(OpenBrace);
                         break;
                     case "info":
@@ -1472,7 +1472,7 @@ namespace ComponentPro.Word
                         if (keyParts[1] == parameter)
                         {
                             CurrentFont = kv.Value;
-                            CurrentListLevel.CharacterFormat.FontName = CurrentFont.c_VUN;
+                            CurrentListLevel.CharacterFormat.FontName = CurrentFont.Name;
                         }
                     }
                     break;
@@ -1531,64 +1531,64 @@ namespace ComponentPro.Word
         private void CopyCharacterFormat(ComponentPro.Word.CharacterFormat source, ComponentPro.Word.CharacterFormat target)
         {
 
-            if (source.c_VFX(3))
+            if (source.IsSet(3))
             {
                 target.FontSize = source.FontSize;
             }
-            if (source.c_VFX(1))
+            if (source.IsSet(1))
             {
                 target.TextColor = source.TextColor;
             }
-            if (source.c_VFX(2) && source.FontName != "Times New Roman")
+            if (source.IsSet(2) && source.FontName != "Times New Roman")
             {
                 target.FontName = source.FontName;
             }
 
-            if (source.c_VFX(4))
+            if (source.IsSet(4))
             {
                 target.Bold = source.Bold;
             }
-            if (source.c_VFX(5))
+            if (source.IsSet(5))
             {
                 target.Italic = source.Italic;
             }
-            if (source.c_VFX(7) && source.UnderlineStyle != ComponentPro.Word.UnderlineStyle.None)
+            if (source.IsSet(7) && source.UnderlineStyle != ComponentPro.Word.UnderlineStyle.None)
             {
                 target.UnderlineStyle = source.UnderlineStyle;
             }
-            if (source.c_VFX(63))
+            if (source.IsSet(63))
             {
                 target.HighlightColor = source.HighlightColor;
             }
-            if (source.c_VFX(50))
+            if (source.IsSet(50))
             {
                 target.Shadow = source.Shadow;
             }
-            if (source.c_VFX(18))
+            if (source.IsSet(18))
             {
                 target.CharacterSpacing = source.CharacterSpacing;
             }
-            if (source.c_VFX(14))
+            if (source.IsSet(14))
             {
                 target.DoubleStrike = source.DoubleStrike;
             }
-            if (source.c_VFX(51))
+            if (source.IsSet(51))
             {
                 target.Emboss = source.Emboss;
             }
-            if (source.c_VFX(52))
+            if (source.IsSet(52))
             {
                 target.Engrave = source.Engrave;
             }
-            if (source.c_VFX(10))
+            if (source.IsSet(10))
             {
                 target.SubSuperScript = source.SubSuperScript;
             }
-            if (source.c_VFX(9))
+            if (source.IsSet(9))
             {
                 target.TextBackgroundColor = source.TextBackgroundColor;
             }
-            if (source.c_VFX(54))
+            if (source.IsSet(54))
             {
                 target.AllCaps = source.AllCaps;
             }
@@ -1598,19 +1598,19 @@ namespace ComponentPro.Word
                 target.FontNameBidi = source.FontNameBidi;
                 target.FontSizeBidi = source.FontSizeBidi;
             }
-            if (source.c_VFX(59))
+            if (source.IsSet(59))
             {
                 target.BoldBidi = source.BoldBidi;
             }
-            if (source.c_VFX(109))
+            if (source.IsSet(109))
             {
                 target.c_VE1 = source.c_VE1;
             }
-            if (source.c_VFX(53))
+            if (source.IsSet(53))
             {
                 target.Hidden = source.Hidden;
             }
-            if (source.c_VFX(55))
+            if (source.IsSet(55))
             {
                 target.SmallCaps = source.SmallCaps;
             }
@@ -1710,9 +1710,9 @@ namespace ComponentPro.Word
         {
             if (keyword == "f" || keyword == "af")
             {
-                m_font = new c_OYA();
-                m_font.c_LC1 = token;
-                m_font.c_AF1 = Convert.ToInt32(parameter);
+                m_font = new RtfFont();
+                m_font.Key = token;
+                m_font.Charset = Convert.ToInt32(parameter);
             }
         }
 
@@ -1721,13 +1721,13 @@ namespace ComponentPro.Word
             switch (keyword)
             {
                 case "red":
-                    m_color.c_BF1 = Convert.ToInt32(parameter);
+                    m_color.Red = Convert.ToInt32(parameter);
                     break;
                 case "green":
-                    m_color.c_CF1 = Convert.ToInt32(parameter);
+                    m_color.Green = Convert.ToInt32(parameter);
                     break;
                 case "blue":
-                    m_color.c_DF1 = Convert.ToInt32(parameter);
+                    m_color.Blue = Convert.ToInt32(parameter);
                     break;
             }
         }
@@ -1759,7 +1759,7 @@ namespace ComponentPro.Word
             {
                 if (m_token.StartsWith("proptype"))
                 {
-                    m_propertyType = (c_LU)System.Convert.ToInt64(parameter);
+                    m_propertyType = (VariantType)System.Convert.ToInt64(parameter);
                 }
             }
             else if (token.StartsWith("'") && m_inDestination != true)
@@ -2004,7 +2004,7 @@ namespace ComponentPro.Word
                             if (fontKey == token)
                             {
                                 CurrentFont = fontEntry.Value;
-                                m_charFormat.FontName = CurrentFont.c_VUN;
+                                m_charFormat.FontName = CurrentFont.Name;
                             }
                         }
                         break;
@@ -2046,38 +2046,38 @@ namespace ComponentPro.Word
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListLevel != true && m_inListText != true)
                         {
-                            m_tabStop.c_XF1 = TwipsToPoints(parameter);
+                            m_tabStop.Position = TwipsToPoints(parameter);
                             m_tabStops.Add(m_tabCount = m_tabCount + 1, m_tabStop);
-                            m_tabStop = new c_PYA();
+                            m_tabStop = new RtfTabStop();
                         }
                         break;
                     case "tqc":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_YF1 = ComponentPro.Word.TabJustification.Centered;
+                            m_tabStop.Justification = ComponentPro.Word.TabJustification.Centered;
                         }
                         break;
                     case "tqr":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_YF1 = ComponentPro.Word.TabJustification.Right;
+                            m_tabStop.Justification = ComponentPro.Word.TabJustification.Right;
                         }
                         break;
                     case "tqdec":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_YF1 = ComponentPro.Word.TabJustification.Decimal;
+                            m_tabStop.Justification = ComponentPro.Word.TabJustification.Decimal;
                         }
                         break;
                     case "tb":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_YF1 = ComponentPro.Word.TabJustification.Bar;
-                            m_tabStop.c_XF1 = TwipsToPoints(parameter);
+                            m_tabStop.Justification = ComponentPro.Word.TabJustification.Bar;
+                            m_tabStop.Position = TwipsToPoints(parameter);
                         }
                         break;
                     case "tlmdot":
@@ -2085,7 +2085,7 @@ namespace ComponentPro.Word
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_ZF1 = ComponentPro.Word.TabLeader.Dotted;
+                            m_tabStop.Leader = ComponentPro.Word.TabLeader.Dotted;
                         }
                         break;
                     case "tleq":
@@ -2093,21 +2093,21 @@ namespace ComponentPro.Word
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_ZF1 = ComponentPro.Word.TabLeader.Hyphenated;
+                            m_tabStop.Leader = ComponentPro.Word.TabLeader.Hyphenated;
                         }
                         break;
                     case "tlul":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_ZF1 = ComponentPro.Word.TabLeader.Single;
+                            m_tabStop.Leader = ComponentPro.Word.TabLeader.Single;
                         }
                         break;
                     case "tlth":
                         if (m_currentTable != ComponentPro.Word.RtfTableType.StyleSheet
                             && m_inListText != true && m_inListLevel != true)
                         {
-                            m_tabStop.c_ZF1 = ComponentPro.Word.TabLeader.Heavy;
+                            m_tabStop.Leader = ComponentPro.Word.TabLeader.Heavy;
                         }
                         break;
                     case "tab":
@@ -2127,7 +2127,7 @@ namespace ComponentPro.Word
                                     int tabNumber = tabEntry.Key;
                                     if (tabNumber == m_tabIndex)
                                     {
-                                        CurrentParagraph.ParagraphFormat.Tabs.AddTab(tabEntry.Value.c_XF1, tabEntry.Value.c_YF1, tabEntry.Value.c_ZF1);
+                                        CurrentParagraph.ParagraphFormat.Tabs.AddTab(tabEntry.Value.Position, tabEntry.Value.Justification, tabEntry.Value.Leader);
                                         CurrentParagraph.AppendText("\t");
                                     }
                                 }
@@ -2328,7 +2328,7 @@ namespace ComponentPro.Word
                             if (colorEntry.Key == highlightIndex)
                             {
                                 CurrentColor = colorEntry.Value;
-                                m_charFormat.HighlightColor = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                                m_charFormat.HighlightColor = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                             }
                         }
                         break;
@@ -2430,7 +2430,7 @@ namespace ComponentPro.Word
                             if (pnFontKey == token)
                             {
                                 CurrentFont = fontEntry.Value;
-                                CurrentParagraph.ListFormat.CurrentListLevel.CharacterFormat.FontName = CurrentFont.c_VUN;
+                                CurrentParagraph.ListFormat.CurrentListLevel.CharacterFormat.FontName = CurrentFont.Name;
                             }
                         }
                         break;
@@ -2875,7 +2875,7 @@ namespace ComponentPro.Word
                             if (colorEntry.Key == cellColorIndex)
                             {
                                 CurrentColor = colorEntry.Value;
-                                CurrentCellFormat.BackColor = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                                CurrentCellFormat.BackColor = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                             }
                         }
                         break;
@@ -3076,7 +3076,7 @@ namespace ComponentPro.Word
             m_tabCount = 0;
             m_tabIndex = 0;
             m_tabStops.Clear();
-            m_tabStop = new c_PYA();
+            m_tabStop = new RtfTabStop();
             m_inTable = false;
             m_hasListOverride = false;
             //new paragraph so that inherit from current paragraph properties
@@ -3346,7 +3346,7 @@ namespace ComponentPro.Word
             }
             ValueComparison tableState = new ValueComparison(m_inTable, m_nestingLevel, m_tableLevel);
             ComponentPro.Word.Body currentBody = (m_body != null) ? m_body : CurrentSection.Body;
-            if (tableState.Flag && tableState.Result != c_RWA.c_SWA.C)
+            if (tableState.Flag && tableState.Result != c_RWA.CompareResult.C)
             {
                 if (m_row == null)
                 {
@@ -3370,14 +3370,14 @@ namespace ComponentPro.Word
             }
             switch (tableState.Result)
             {
-                case c_RWA.c_SWA.B:
+                case c_RWA.CompareResult.B:
                     if (tableState.Reference == 0)
                     {
                         m_bodyStack.Push(currentBody);
                     }
                     OpenNestedTables(tableState.Current);
                     break;
-                case c_RWA.c_SWA.C:
+                case c_RWA.CompareResult.C:
                     CloseNestedTables(tableState.Current);
                     break;
             }
@@ -4064,38 +4064,38 @@ namespace ComponentPro.Word
                     {
                         if (m_borderBottom)
                         {
-                            CurrentCellFormat.Borders.Bottom.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentCellFormat.Borders.Bottom.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderLeft)
                         {
-                            CurrentCellFormat.Borders.Left.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentCellFormat.Borders.Left.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderTop)
                         {
-                            CurrentCellFormat.Borders.Top.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentCellFormat.Borders.Top.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderRight)
                         {
-                            CurrentCellFormat.Borders.Right.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentCellFormat.Borders.Right.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                     }
                     else
                     {
                         if (m_borderBottom)
                         {
-                            CurrentParagraph.ParagraphFormat.Borders.Bottom.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentParagraph.ParagraphFormat.Borders.Bottom.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderLeft)
                         {
-                            CurrentParagraph.ParagraphFormat.Borders.Left.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentParagraph.ParagraphFormat.Borders.Left.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderTop)
                         {
-                            CurrentParagraph.ParagraphFormat.Borders.Top.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentParagraph.ParagraphFormat.Borders.Top.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                         if (m_borderRight)
                         {
-                            CurrentParagraph.ParagraphFormat.Borders.Right.Color = Color.FromArgb(CurrentColor.c_BF1, CurrentColor.c_CF1, CurrentColor.c_DF1);
+                            CurrentParagraph.ParagraphFormat.Borders.Right.Color = Color.FromArgb(CurrentColor.Red, CurrentColor.Green, CurrentColor.Blue);
                         }
                     }
                     break;
@@ -4488,14 +4488,14 @@ namespace ComponentPro.Word
             }
 
         }
-        private void SetFont(c_OYA font)
+        private void SetFont(RtfFont font)
         {
-            m_charFormat.FontName = font.c_VUN;
+            m_charFormat.FontName = font.Name;
         }
 
-        private void SetTextColor(c_QYA color)
+        private void SetTextColor(RtfColor color)
         {
-            m_charFormat.TextColor = Color.FromArgb(color.c_BF1, color.c_CF1, color.c_DF1);
+            m_charFormat.TextColor = Color.FromArgb(color.Red, color.Green, color.Blue);
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Specifies a table of contents in MS Word doc.
     /// </summary>
-    public partial class TableOfContent : ParagraphItem, c_P2A, c_O2A
+    public partial class TableOfContent : ParagraphItem, IWidgetLayoutInfo, ISpacingInfo
     {
         #region Enums, Variables and Constants
 
@@ -337,11 +337,11 @@ namespace ComponentPro.Word
         {
             get
             {
-                return tocField.c_NFX;
+                return tocField.FieldPattern;
             }
             set
             {
-                tocField.c_NFX = value;
+                tocField.FieldPattern = value;
             }
         }
 
@@ -423,7 +423,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the list numbering state of the list items.
         /// </summary>
-        internal HybridDictionary c_UK3
+        internal HybridDictionary ListNumberingState
         {
             get
             {
@@ -473,7 +473,7 @@ namespace ComponentPro.Word
         public TableOfContent(WordDocument doc, string switches)
             : this(doc)
         {
-            this.c_K2W.c_NFX = switches;
+            this.c_K2W.FieldPattern = switches;
             this.AnalyzeSwitches(); // Analyzes the properties.
         }
 
@@ -535,7 +535,7 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            string tocContent = this.c_K2W.c_NFX;
+            string tocContent = this.c_K2W.FieldPattern;
             // Splitting on backslash gives one token per switch. The first character of each token
             // is the switch letter.
             string[] fieldTokens = tocContent.Split(new char[] { '\\' });
@@ -587,7 +587,7 @@ namespace ComponentPro.Word
         /// </summary>
         private ParagraphStyle GetBuiltinParagraphStyle(StyleIdentifier builtInStyle)
         {
-            string name = Style.c_R81(builtInStyle);
+            string name = Style.GetBuiltInStyleName(builtInStyle);
             ParagraphStyle paragraphStyle = this.c_U7Q.Styles.FindByName(name, StyleType.ParagraphStyle)
                 as ParagraphStyle;
             if (paragraphStyle == null)
@@ -622,7 +622,7 @@ namespace ComponentPro.Word
                 return;
             }
             // The parameters are changed...
-            this.c_K2W.c_NFX = string.Empty;
+            this.c_K2W.FieldPattern = string.Empty;
             if (useHeadingStyles)
             {
                 AppendOutlineSwitch();
@@ -643,7 +643,7 @@ namespace ComponentPro.Word
         {
             // Writes the levels as a quoted range, for example \o "1-3".
             string r = string.Format("\\o \"{0}-{1}\" ", this.lowerHeadingLevel, this.upperHeadingLevel);
-            this.c_K2W.c_NFX += r;
+            this.c_K2W.FieldPattern += r;
         }
 
         /// <summary>
@@ -653,7 +653,7 @@ namespace ComponentPro.Word
         {
             if (this.useHyperlinks)
             {
-                this.c_K2W.c_NFX += "\\h \\z ";
+                this.c_K2W.FieldPattern += "\\h \\z ";
             }
         }
 
@@ -664,7 +664,7 @@ namespace ComponentPro.Word
         {
             if (!this.includePageNumbers)
             {
-                this.c_K2W.c_NFX += ("\\" + NoPageNumbersSwitch + " ");
+                this.c_K2W.FieldPattern += ("\\" + NoPageNumbersSwitch + " ");
             }
         }
 
@@ -675,7 +675,7 @@ namespace ComponentPro.Word
         {
             if (!this.rightAlignPageNumbers)
             {
-                this.c_K2W.c_NFX += ("\\" + SeparatorSwitch + " \" \" ");
+                this.c_K2W.FieldPattern += ("\\" + SeparatorSwitch + " \" \" ");
             }
         }
 
@@ -686,7 +686,7 @@ namespace ComponentPro.Word
         {
             if (this.useOutlineLevels)
             {
-                this.c_K2W.c_NFX += ("\\" + OutlineLevelsSwitch + " ");
+                this.c_K2W.FieldPattern += ("\\" + OutlineLevelsSwitch + " ");
             }
         }
 
@@ -698,7 +698,7 @@ namespace ComponentPro.Word
             if (this.useTableEntryFields)
             {
                 // The table id is appended with no space or quotes of its own.
-                this.c_K2W.c_NFX += ("\\" + EntryFieldsSwitch + " " + tableId);
+                this.c_K2W.FieldPattern += ("\\" + EntryFieldsSwitch + " " + tableId);
             }
         }
 
@@ -711,17 +711,17 @@ namespace ComponentPro.Word
             {
                 return;
             }
-            this.c_K2W.c_NFX += ("\\" + StylesSwitch + " \"");
+            this.c_K2W.FieldPattern += ("\\" + StylesSwitch + " \"");
             for (int i = lowerHeadingLevel; i <= upperHeadingLevel; i++)
             {
                 // Only levels whose style differs from the default name at that index are written.
                 // The pairs are written as name, separator, level, separator.
-                if (this.c_O50.ContainsKey(i) && Style.c_Z0A.c_PM3[i] != c_O50[i].Name)
+                if (this.c_O50.ContainsKey(i) && Style.TocStyleNames.c_PM3[i] != c_O50[i].Name)
                 {
-                    this.c_K2W.c_NFX += (this.c_O50[i].Name + separator + i + separator);
+                    this.c_K2W.FieldPattern += (this.c_O50[i].Name + separator + i + separator);
                 }
             }
-            this.c_K2W.c_NFX += ("\"");
+            this.c_K2W.FieldPattern += ("\"");
         }
 
         /// <summary>
@@ -867,7 +867,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Builds the table of contents in the document.
         /// </summary>
-        internal void c_KA2()
+        internal void BuildTableOfContents()
         {
             // Creats a list of heading styles. There will be the heading
             // styles on which the TOC will be based.
@@ -895,12 +895,12 @@ namespace ComponentPro.Word
 
             if (this.IncludePageNumbers)
             {
-                c_G0A pageNumberImpl = new c_G0A();
+                DocumentLayouter pageNumberImpl = new DocumentLayouter();
                 pageNumberImpl.c_RK3 = this.HeadingStyleNames;
-                pageNumberImpl.c_FL3 = this.UseTableEntryFields;
+                pageNumberImpl.IncludeTocEntries = this.UseTableEntryFields;
                 // The page numbers come back in entry order from a separate computation over the
                 // same styles.
-                this.PageNumbers = pageNumberImpl.c_GL3(this.Document);
+                this.PageNumbers = pageNumberImpl.FindPageNumbers(this.Document);
                 this.UpdatePageNumbers();
             }
         }
@@ -1379,7 +1379,7 @@ namespace ComponentPro.Word
             WordField wordField = new WordField(this.Document);
             wordField.FieldType = FieldType.FieldHyperlink;
             entryParagraph.Items.Add(wordField);
-            entryParagraph.c_VF2(FieldMarkType.FieldSeparator);
+            entryParagraph.AppendFieldMarkOfType(FieldMarkType.FieldSeparator);
             TextRange range;
             if (!string.IsNullOrEmpty(entryText))
             {
@@ -1396,11 +1396,11 @@ namespace ComponentPro.Word
                         range = entryParagraph.AppendText((item as TextRange).Text);
                         // Bold and italic are copied only when the source format sets them
                         // explicitly.
-                        if ((item as TextRange).CharacterFormat.c_VFX(4))
+                        if ((item as TextRange).CharacterFormat.IsSet(4))
                         {
                             range.CharacterFormat.Bold = (item as TextRange).CharacterFormat.Bold;
                         }
-                        if ((item as TextRange).CharacterFormat.c_VFX(5))
+                        if ((item as TextRange).CharacterFormat.IsSet(5))
                         {
                             range.CharacterFormat.Italic = (item as TextRange).CharacterFormat.Italic;
                         }
@@ -1437,7 +1437,7 @@ namespace ComponentPro.Word
             }
             WordField wordField = new WordField(this.Document);
             wordField.FieldType = FieldType.FieldPageRef;
-            wordField.c_KXW = "PAGEREF " + bookmarkName + " \\h";
+            wordField.FormattedResult = "PAGEREF " + bookmarkName + " \\h";
             wordField.c_P2W = bookmarkName + " \\h";
             paragraph.Items.Insert((paragraph.Items.Count - 1), wordField);
             FieldMark fieldMark = new FieldMark(this.Document, FieldMarkType.FieldSeparator);
@@ -1605,26 +1605,26 @@ namespace ComponentPro.Word
         private void AppendListText(Paragraph paragraph, Paragraph entryParagraph, string listText)
         {
             TextRange range = entryParagraph.AppendText(listText);
-            if (paragraph.ParagraphBreakFormat.c_VFX(4))
+            if (paragraph.ParagraphBreakFormat.IsSet(4))
             {
                 range.CharacterFormat.Bold = paragraph.ParagraphBreakFormat.Bold;
             }
-            if (paragraph.ParagraphBreakFormat.c_VFX(5))
+            if (paragraph.ParagraphBreakFormat.IsSet(5))
             {
                 range.CharacterFormat.Italic = paragraph.ParagraphBreakFormat.Italic;
             }
             range.CharacterFormat.CharStyleName = "Hyperlink";
             int paraLeftIndent = 0;
-            if (entryParagraph.ParagraphFormat.c_VFX(2))
+            if (entryParagraph.ParagraphFormat.IsSet(2))
             {
                 paraLeftIndent = (int)entryParagraph.ParagraphFormat.LeftIndent;
             }
-            else if (entryParagraph.ParagraphFormat.c_UEY != null && entryParagraph.ParagraphFormat.c_UEY.c_VFX(2))
+            else if (entryParagraph.ParagraphFormat.BaseFormat != null && entryParagraph.ParagraphFormat.BaseFormat.IsSet(2))
             {
-                paraLeftIndent = (int)(entryParagraph.ParagraphFormat.c_UEY as ParagraphFormat).LeftIndent;
+                paraLeftIndent = (int)(entryParagraph.ParagraphFormat.BaseFormat as ParagraphFormat).LeftIndent;
             }
-            c_J0A measurer = new c_J0A();
-            double bulletLenght = measurer.c_RF3(range, range.Text).Width;
+            DocumentRenderer measurer = new DocumentRenderer();
+            double bulletLenght = measurer.MeasureTextRange(range, range.Text).Width;
             paraLeftIndent += (int)bulletLenght;
             // A fixed 14-point gap is kept between the list text and the entry text.
             paraLeftIndent += 14;
@@ -1650,16 +1650,16 @@ namespace ComponentPro.Word
             c_MZA oTC = null;
             if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
             {
-                oTC = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
+                oTC = listFormat.Document.ListOverrides.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
-            if (oTC == null || oTC.c_FAY.Count == 0)
+            if (oTC == null || oTC.OverrideLevels.Count == 0)
             {
-                currlistItems = c_UK3[listFormat.CustomStyleName] as HybridDictionary;
+                currlistItems = ListNumberingState[listFormat.CustomStyleName] as HybridDictionary;
             }
             else
             {
-                currlistItems = this.c_UK3[listFormat.c_U9X] as HybridDictionary;
+                currlistItems = this.ListNumberingState[listFormat.c_U9X] as HybridDictionary;
             }
             if (currlistItems == null)
             {
@@ -1697,30 +1697,30 @@ namespace ComponentPro.Word
             c_MZA oTC = null;
             if (listFormat.c_U9X != null && listFormat.c_U9X.Length > 0)
             {
-                oTC = listFormat.Document.c_CAY.c_LPW(listFormat.c_U9X);
+                oTC = listFormat.Document.ListOverrides.FindOverrideStyle(listFormat.c_U9X);
             }
             HybridDictionary currlistItems;
-            if (oTC == null || oTC.c_FAY.Count == 0)
+            if (oTC == null || oTC.OverrideLevels.Count == 0)
             {
-                currlistItems = c_UK3[listFormat.CustomStyleName] as HybridDictionary;
+                currlistItems = ListNumberingState[listFormat.CustomStyleName] as HybridDictionary;
             }
             else
             {
-                currlistItems = this.c_UK3[listFormat.c_U9X] as HybridDictionary;
+                currlistItems = this.ListNumberingState[listFormat.c_U9X] as HybridDictionary;
             }
             if (currlistItems == null)
             {
                 currlistItems = new HybridDictionary();
                 ListLevel levelInList;
-                if (oTC == null || oTC.c_FAY.Count == 0)
+                if (oTC == null || oTC.OverrideLevels.Count == 0)
                 {
-                    c_UK3.Add(listFormat.CustomStyleName, currlistItems);
+                    ListNumberingState.Add(listFormat.CustomStyleName, currlistItems);
                     levelInList = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
                 }
                 else
                 {
-                    c_UK3.Add(listFormat.c_U9X, currlistItems);
-                    levelInList = oTC.c_FAY[listFormat.ListLevelNumber].c_LAY;
+                    ListNumberingState.Add(listFormat.c_U9X, currlistItems);
+                    levelInList = oTC.OverrideLevels[listFormat.ListLevelNumber].OverridedFormat;
                 }
                 currlistItems.Add(listFormat.ListLevelNumber, levelInList.StartAt + 1);
                 // The stored value is StartAt + 1 while StartAt - 1 is returned. Later calls
@@ -1738,13 +1738,13 @@ namespace ComponentPro.Word
                 return ret - 1;
             }
             ListLevel currentListLevel;
-            if (oTC == null || oTC.c_FAY.Count == 0)
+            if (oTC == null || oTC.OverrideLevels.Count == 0)
             {
                 currentListLevel = listFormat.CurrentListStyle.Levels[listFormat.ListLevelNumber];
             }
             else
             {
-                currentListLevel = oTC.c_FAY[listFormat.ListLevelNumber].c_LAY;
+                currentListLevel = oTC.OverrideLevels[listFormat.ListLevelNumber].OverridedFormat;
             }
             currlistItems.Add(listFormat.ListLevelNumber, currentListLevel.StartAt + 1);
             return currentListLevel.StartAt - 1;
@@ -1946,7 +1946,7 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void CreateLayoutInfo()
         {
-            c_T41 = new c_N2A();
+            c_T41 = new BoxLayoutInfo();
         }
 
         /// <summary>
@@ -1961,17 +1961,17 @@ namespace ComponentPro.Word
                 c_J2W();
 
             }
-            this.c_K1A.c_SNH("toc-field", tocField);
+            this.c_K1A.SetStoreValue("toc-field", tocField);
         }
 
         /// <summary>
         /// Implements proxy method of <see cref="Node.c_EU1"/> method. Serializes the data into the xml output writer.
         /// </summary>
         /// <param name="writer">Xml output writer to serialize the data.</param>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.TOC);
+            writer.WriteAttribute("type", ParagraphItemType.TOC);
         }
 
         /// <summary>
@@ -1990,7 +1990,7 @@ namespace ComponentPro.Word
             return toc;
         }
 
-        bool c_P2A.c_UJ2
+        bool IWidgetLayoutInfo.c_UJ2
         {
             get
             {
@@ -2002,7 +2002,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_VK3
+        bool IWidgetLayoutInfo.c_VK3
         {
             get
             {
@@ -2014,7 +2014,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_KF3
+        bool IWidgetLayoutInfo.c_KF3
         {
             get
             {
@@ -2026,7 +2026,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_OJ2
+        bool IWidgetLayoutInfo.IsLineLayout
         {
             get
             {
@@ -2034,7 +2034,7 @@ namespace ComponentPro.Word
             }
         }
 
-        c_Q3A c_P2A.c_Q3A
+        c_Q3A IWidgetLayoutInfo.c_Q3A
         {
             get
             {
@@ -2042,19 +2042,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_RP2
-        {
-            get
-            {
-                throw new NotSupportedException();
-            }
-            set
-            {
-                throw new NotSupportedException();
-            }
-        }
-
-        bool c_P2A.c_NDY
+        bool IWidgetLayoutInfo.c_RP2
         {
             get
             {
@@ -2066,7 +2054,7 @@ namespace ComponentPro.Word
             }
         }
 
-        bool c_P2A.c_PF3
+        bool IWidgetLayoutInfo.c_NDY
         {
             get
             {
@@ -2078,7 +2066,19 @@ namespace ComponentPro.Word
             }
         }
 
-        float c_P2A.c_MK2
+        bool IWidgetLayoutInfo.c_PF3
+        {
+            get
+            {
+                throw new NotSupportedException();
+            }
+            set
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        float IWidgetLayoutInfo.c_MK2
         {
             get
             {
@@ -2093,7 +2093,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the border boundary.
         /// </summary>
-        c_M3A c_O2A.c_GDY
+        Spacings ISpacingInfo.Paddings
         {
             get { throw new NotSupportedException(); }
         }
@@ -2101,7 +2101,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the renderable bounds.
         /// </summary>
-        c_M3A c_O2A.c_WJ2
+        Spacings ISpacingInfo.Margins
         {
             get { throw new NotSupportedException(); }
         }

@@ -6,7 +6,7 @@ namespace ComponentPro.Word
        /// <summary>
 		/// Represents a row of a table in a Word document.
 		/// </summary>
-		public partial class TableRow : WidgetBase, ICompositeNode, INode, c_C2A
+		public partial class TableRow : WidgetBase, ICompositeNode, INode, ILayoutWidget
 		{
         /// <summary>
         /// Defaults to true, from the field initializer.
@@ -78,11 +78,11 @@ namespace ComponentPro.Word
                 // as AtLeast or Exactly still changes the stored type.
                 if (this.HeightType !=value)
                 {
-                	// When c_CUW is set, the height sign is flipped and c_OYW is marked. This
+                	// When PropertySprms is set, the height sign is flipped and IsChanged is marked. This
                 	// keeps the sign in step with the AtLeast/Exactly rule in the getter.
-                	if(rowFormat.c_CUW != null)
+                	if(rowFormat.PropertySprms != null)
                 	{
-                		rowFormat.c_OYW = true;
+                		rowFormat.IsChanged = true;
                 		Height *= -1;
                 	}
 
@@ -283,7 +283,7 @@ namespace ComponentPro.Word
             }
             clone.cells = new CellCollection(clone);
             // The cells are copied into a new collection owned by the clone.
-            Cells.c_ENW(clone.cells);
+            Cells.CopyNodesTo(clone.cells);
             return clone;
         }
 #endif
@@ -314,16 +314,16 @@ namespace ComponentPro.Word
         /// </summary>
         internal void ApplyRevision()
         {
-             // Runs only while c_QYW is set. Clearing c_QYW and c_CUW at the end makes a second
+             // Runs only while TableProperties is set. Clearing TableProperties and PropertySprms at the end makes a second
              // call do nothing.
-             if (this.RowFormat.c_QYW != null)
+             if (this.RowFormat.TableProperties != null)
              {
-                 c_B0A.c_JP2(this.RowFormat.c_QYW, this);
-                 c_B0A.c_TFX(this.RowFormat.c_QYW, this, true);
-                 this.RowFormat.c_KP2();
-                 this.RowFormat.c_OYW = true;
-                 this.RowFormat.c_CUW = null;
-                 this.RowFormat.c_QYW = null;
+                 c_B0A.c_JP2(this.RowFormat.TableProperties, this);
+                 c_B0A.c_TFX(this.RowFormat.TableProperties, this, true);
+                 this.RowFormat.LoadAllSprmValues();
+                 this.RowFormat.IsChanged = true;
+                 this.RowFormat.PropertySprms = null;
+                 this.RowFormat.TableProperties = null;
              }
         }
 
@@ -422,27 +422,27 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
-            this.c_K1A.c_SNH("cells", Cells);
-            this.c_K1A.c_SNH("character-format", RowCharacterFormat);
-            this.c_K1A.c_SNH("table-format", this.RowFormat);
+            this.c_K1A.SetStoreValue("cells", Cells);
+            this.c_K1A.SetStoreValue("character-format", RowCharacterFormat);
+            this.c_K1A.SetStoreValue("table-format", this.RowFormat);
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             if (InternalData != null)
-                writer.c_HU1("internal-data", InternalData);
+                writer.WriteBase64("internal-data", InternalData);
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool b = base.c_JU1(reader);
-            if (reader.c_KU1 == "internal-data")
+            if (reader.LocalName == "internal-data")
             {
-                InternalData = reader.c_MU1();
+                InternalData = reader.ReadBase64();
                 b= true;
             }
             return b;
@@ -450,12 +450,12 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             // IsHeader is written before the c_UN2 check, so it is kept even when the rest of the
             // row format is skipped.
             if (IsHeader)
-                writer.c_FU1("IsHeader", IsHeader);
+                writer.WriteAttribute("IsHeader", IsHeader);
 
             if (rowFormat.c_UN2())
                 return;
@@ -464,28 +464,28 @@ namespace ComponentPro.Word
             // so the type can be rebuilt from it.
             if (this.Height != 0)
             {
-                writer.c_FU1("RowHeight", this.Height);
+                writer.WriteAttribute("RowHeight", this.Height);
             }
-            writer.c_FU1("HeightType", this.HeightType);
+            writer.WriteAttribute("HeightType", this.HeightType);
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             // Height has to be read before HeightType, because the HeightType setter may negate
             // the height that is already loaded.
-            if (reader.c_YT1("RowHeight"))
+            if (reader.HasAttribute("RowHeight"))
             {
-                this.Height = reader.c_RW1("RowHeight");
+                this.Height = reader.ReadSingle("RowHeight");
             }
-            if (reader.c_YT1("IsHeader"))
+            if (reader.HasAttribute("IsHeader"))
             {
-                this.IsHeader = reader.c_SHE("IsHeader");
+                this.IsHeader = reader.ReadBoolean("IsHeader");
             }
-            if (reader.c_YT1("HeightType"))
+            if (reader.HasAttribute("HeightType"))
             {
-                HeightType = (TableRowHeightType)reader.c_AU1("HeightType", typeof(TableRowHeightType));
+                HeightType = (TableRowHeightType)reader.ReadEnum("HeightType", typeof(TableRowHeightType));
             }
         }
 #endif
@@ -501,7 +501,7 @@ namespace ComponentPro.Word
 
             InitLayoutSpacing();
         }
-        void c_C2A.c_PQL(c_J0A visitor, c_H2A context)
+        void ILayoutWidget.Draw(DocumentRenderer visitor, LaidOutWidget context)
         {
             visitor.c_QP2(this, context);   
         }
@@ -524,21 +524,21 @@ namespace ComponentPro.Word
                 float top = borders.Top.LineWidth/2;
                 float right = borders.Right.LineWidth/2;
                 float bottom = borders.Bottom.LineWidth/2;
-                c_M3A padding = c_T41.c_GDY;
-                padding.c_YBG = left + spacing;
-                padding.c_O5L = top + spacing;
-                padding.c_ZBG = right + spacing;
-                padding.c_P5L = bottom + spacing;
+                Spacings padding = c_T41.Paddings;
+                padding.Left = left + spacing;
+                padding.Top = top + spacing;
+                padding.Right = right + spacing;
+                padding.Bottom = bottom + spacing;
 
-                c_M3A margin = c_T41.c_WJ2;
-                margin.c_YBG = left;
-                margin.c_O5L = top;
-                margin.c_ZBG = right;
-                margin.c_P5L = bottom;
+                Spacings margin = c_T41.Margins;
+                margin.Left = left;
+                margin.Top = top;
+                margin.Right = right;
+                margin.Bottom = bottom;
             }      
              
             // The left indent is added to the left margin whether or not the spacing block ran.
-            c_T41.c_WJ2.c_YBG += leftIndent;
+            c_T41.Margins.Left += leftIndent;
             
              c_T41.c_RP2 = true;
         }

@@ -499,14 +499,14 @@ namespace ComponentPro.Word {
 
 
         internal override void c_LU1() {
-            this.c_K1A.c_SNH("body", Body);
-            this.c_K1A.c_SNH("textbox-format", TextBoxFormat);
+            this.c_K1A.SetStoreValue("body", Body);
+            this.c_K1A.SetStoreValue("textbox-format", TextBoxFormat);
         }
 
 
-        internal override void c_EU1(c_C1A writer) {
+        internal override void c_EU1(INodeAttributeWriter writer) {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.TextBox);
+            writer.WriteAttribute("type", ParagraphItemType.TextBox);
         }
 
 

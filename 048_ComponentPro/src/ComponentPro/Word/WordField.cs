@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// <summary>
     /// Represents information about field.
     /// </summary>
-    public partial class WordField : TextRange, c_C2A, c_E2A
+    public partial class WordField : TextRange, ILayoutWidget, IMeasurableWidget
     {
         private FieldType fieldtype;
 
@@ -189,7 +189,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets the bookmark taken from the hyperlink switches.
         /// </summary>
-        internal string c_S7W
+        internal string HyperlinkBookmark
         {
             get
             {
@@ -206,7 +206,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets formatted field result.
         /// </summary>
-        internal string c_KXW
+        internal string FormattedResult
         {
             get
             {
@@ -224,7 +224,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets result Nesting level.
         /// </summary>
-        internal int c_EFX
+        internal int ResultNestingLevel
         {
             get
             {
@@ -247,7 +247,7 @@ namespace ComponentPro.Word
         /// Reads custom properties, which are specific for object.
         /// </summary>
         /// <param name="reader">Current Xml reader.</param>
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             // Assigns the fields directly instead of the properties, so loading does not clear the
             // cached result. Optional values that are absent keep their defaults: false, or an
@@ -255,25 +255,25 @@ namespace ComponentPro.Word
             base.c_XT1(reader);
 
             // read properties
-            fieldtype = (FieldType)reader.c_AU1("FieldType", typeof(FieldType));
-            convertedToText = reader.c_SHE("ConvertedToText");
+            fieldtype = (FieldType)reader.ReadEnum("FieldType", typeof(FieldType));
+            convertedToText = reader.ReadBoolean("ConvertedToText");
 
-            if (reader.c_YT1("TextFormat"))
+            if (reader.HasAttribute("TextFormat"))
             {
-                textformat = (TextFormat)reader.c_AU1("TextFormat", typeof(TextFormat));
+                textformat = (TextFormat)reader.ReadEnum("TextFormat", typeof(TextFormat));
             }
 
-            if (reader.c_YT1("IsLocal"))
+            if (reader.HasAttribute("IsLocal"))
             {
-                isLocal = reader.c_SHE("IsLocal");
+                isLocal = reader.ReadBoolean("IsLocal");
             }
 
-            if (reader.c_YT1("FieldFormatting"))
+            if (reader.HasAttribute("FieldFormatting"))
             {
                 fieldFormatting = reader.c_YHE("FieldFormatting");
             }
 
-            if (reader.c_YT1("FieldValue"))
+            if (reader.HasAttribute("FieldValue"))
             {
                 fieldValue = reader.c_YHE("FieldValue");
             }
@@ -283,30 +283,30 @@ namespace ComponentPro.Word
         /// Writes custom attributes and elements of this object to Xml stream.
         /// </summary>
         /// <param name="writer">Current Xml writer.</param>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             // IsLocal, FieldFormatting and FieldValue are written only when they are set, which
             // matches the presence checks in c_XT1. The "type" value is written here but not read
             // back.
             base.c_EU1(writer);
 
-            writer.c_FU1("type", (Enum)parentItemType);
-            writer.c_FU1("FieldType", (Enum)FieldType);
-            writer.c_FU1("ConvertedToText", convertedToText);
-            writer.c_FU1("TextFormat", (Enum)textformat);
+            writer.WriteAttribute("type", (Enum)parentItemType);
+            writer.WriteAttribute("FieldType", (Enum)FieldType);
+            writer.WriteAttribute("ConvertedToText", convertedToText);
+            writer.WriteAttribute("TextFormat", (Enum)textformat);
             if (isLocal)
             {
-                writer.c_FU1("IsLocal", isLocal);
+                writer.WriteAttribute("IsLocal", isLocal);
             }
 
             if (fieldFormatting != string.Empty)
             {
-                writer.c_FU1("FieldFormatting", fieldFormatting);
+                writer.WriteAttribute("FieldFormatting", fieldFormatting);
             }
 
             if (fieldValue != null && fieldValue != "")
             {
-                writer.c_FU1("FieldValue", fieldValue);
+                writer.WriteAttribute("FieldValue", fieldValue);
             }
         }
 
@@ -324,16 +324,16 @@ namespace ComponentPro.Word
                 c_T41.c_RP2 = true;
             }
 
-            // A raised position goes to c_P5L, and a lowered one is stored in c_O5L as its size,
+            // A raised position goes to Bottom, and a lowered one is stored in Top as its size,
             // e.g. -3 stores 3. A position of zero sets neither.
             if (CharacterFormat.Position > 0)
             {
-                c_T41.c_WJ2.c_P5L = CharacterFormat.Position;
+                c_T41.Margins.Bottom = CharacterFormat.Position;
             }
 
             if (CharacterFormat.Position < 0)
             {
-                c_T41.c_WJ2.c_O5L = -CharacterFormat.Position;
+                c_T41.Margins.Top = -CharacterFormat.Position;
             }
 
             c_L2A fieldMarkLayoutInfo = c_T41 as c_L2A;
@@ -370,7 +370,7 @@ namespace ComponentPro.Word
         /// <param name="fieldCode">Field Code</param>
         protected internal virtual void ParseFieldCode(string fieldCode)
         {
-            fieldtype = c_S4A.c_JVQ(fieldCode);
+            fieldtype = FieldCodes.GetFieldType(fieldCode);
 
             switch (fieldtype)
             {
@@ -670,12 +670,12 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Every setter except c_KXW and c_EFX calls this, so a changed setting drops the cached
-        /// result. While the document's c_YNW flag is set, the cache is kept.
+        /// Every setter except FormattedResult and ResultNestingLevel calls this, so a changed setting drops the cached
+        /// result. While the document's isLoading flag is set, the cache is kept.
         /// </summary>
         private void ClearOldResult()
         {
-            if (!Document.c_YNW)
+            if (!Document.isLoading)
                 fieldOldResult = string.Empty;
         }
 
@@ -1013,7 +1013,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Field types not listed here measure as SizeF.Empty.
         /// </summary>
-        SizeF c_E2A.c_K4S(c_J0A helper)
+        SizeF IMeasurableWidget.Measure(DocumentRenderer helper)
         {
             SizeF size = SizeF.Empty;
             string text = "";
@@ -1053,7 +1053,7 @@ namespace ComponentPro.Word
                                         if (nextNode is TextRange)
                                         {
                                             TextRange txtRange = nextNode as TextRange;
-                                            txtRange.c_T41 = new c_N2A();
+                                            txtRange.c_T41 = new BoxLayoutInfo();
                                             txtRange.c_T41.c_VK3 = true;
                                         }
                                     }
@@ -1062,10 +1062,10 @@ namespace ComponentPro.Word
                             }
                             else
                             {
-                                charFormat = this.c_YZ2();
+                                charFormat = this.GetFieldCharacterFormat();
                             }
 
-                            size = helper.c_GF3(link.TextToDisplay, charFormat.Font, null);
+                            size = helper.MeasureString(link.TextToDisplay, charFormat.Font, null);
                             Text = text != null ? text : string.Empty;
                         }
                     }
@@ -1075,19 +1075,19 @@ namespace ComponentPro.Word
                 case FieldType.FieldMergeField:
                     // A merge field with an empty FieldValue is measured by its own Text.
                     text = FieldValue == string.Empty ? Text : FieldValue;
-                    size = helper.c_GF3(text, this.c_YZ2().Font, null);
+                    size = helper.MeasureString(text, this.GetFieldCharacterFormat().Font, null);
                     break;
 
                 case FieldType.FieldDocVariable:
                     text = Document.Variables[FieldValue];
-                    size = helper.c_GF3(text, this.c_YZ2().Font, null);
+                    size = helper.MeasureString(text, this.GetFieldCharacterFormat().Font, null);
                     break;
                 case FieldType.FieldNumPages:
                     {
                         string resultText = string.Empty;
-                        // When c_G0A.c_JR3 is set, the stored text and the run two siblings on are
+                        // When DocumentLayouter.IsFirstPass is set, the stored text and the run two siblings on are
                         // cleared, and an empty string is measured.
-                        if (c_G0A.c_JR3)
+                        if (DocumentLayouter.IsFirstPass)
                         {
                             Text = "";
                             if ((NextSibling.NextSibling as TextRange) != null)
@@ -1096,7 +1096,7 @@ namespace ComponentPro.Word
                         else
                             resultText = Text;
 
-                        size = helper.c_GF3(resultText, this.c_YZ2().Font, null);
+                        size = helper.MeasureString(resultText, this.GetFieldCharacterFormat().Font, null);
 
                         break;
                     }
@@ -1105,7 +1105,7 @@ namespace ComponentPro.Word
             return size;
         }
 
-        c_P2A c_C2A.c_N2A
+        IWidgetLayoutInfo ILayoutWidget.WidgetLayoutInfo
         {
             get
             {
@@ -1119,7 +1119,7 @@ namespace ComponentPro.Word
             }
         }
 
-        void c_C2A.c_PQL(c_J0A helper, c_H2A drawInfo)
+        void ILayoutWidget.Draw(DocumentRenderer helper, LaidOutWidget drawInfo)
         {
             switch (FieldType)
             {
@@ -1135,20 +1135,20 @@ namespace ComponentPro.Word
 
                 case FieldType.FieldPage:
                     WordField pf = this;
-                    helper.c_ZJP(drawInfo.c_BPZ, pf.CharacterFormat, pf.OwnerParagraph.ParagraphFormat, drawInfo.c_XON);
+                    helper.DrawString(drawInfo.Text, pf.CharacterFormat, pf.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
                 case FieldType.FieldDocVariable:
                     WordField df = this;
                     // The variable's current value is put into drawInfo before drawing, so it is
                     // read again on every draw.
-                    drawInfo.c_BPZ = Document.Variables[df.FieldValue];
-                    helper.c_ZJP(drawInfo.c_BPZ, df.CharacterFormat, df.OwnerParagraph.ParagraphFormat, drawInfo.c_XON);
+                    drawInfo.Text = Document.Variables[df.FieldValue];
+                    helper.DrawString(drawInfo.Text, df.CharacterFormat, df.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
                 case FieldType.FieldNumPages:
                     WordField nmf = this;
                     TextRange wordText = this;
-                    RectangleF r = new RectangleF(drawInfo.c_XON.Location, helper.c_GF3(wordText.Text, wordText.CharacterFormat.Font, null));
-                    helper.c_ZJP(wordText.Text, nmf.CharacterFormat, nmf.OwnerParagraph.ParagraphFormat, drawInfo.c_XON);
+                    RectangleF r = new RectangleF(drawInfo.Bounds.Location, helper.MeasureString(wordText.Text, wordText.CharacterFormat.Font, null));
+                    helper.DrawString(wordText.Text, nmf.CharacterFormat, nmf.OwnerParagraph.ParagraphFormat, drawInfo.Bounds);
                     break;
             }
         }

@@ -7,7 +7,7 @@ namespace ComponentPro.Word
  	/// <summary>
 	/// Represents a cell of a table.
 	/// </summary>
-    public partial class TableCell : Body, ICompositeNode, INode, c_C2A
+    public partial class TableCell : Body, ICompositeNode, INode, ILayoutWidget
     {
         
         /// <summary>
@@ -154,7 +154,7 @@ namespace ComponentPro.Word
         private void LoadProperty(int propertyId)
         {
             EnsureFormatOwner();
-            this.CellFormat.c_RN2(propertyId);
+            this.CellFormat.EnsurePropertyUpdated(propertyId);
         }
 
         private void StoreProperty(int propertyId, object value)
@@ -325,8 +325,8 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();          
-            this.c_K1A.c_SNH("cell-format", this.CellFormat);
-            this.c_K1A.c_SNH("character-format", CellCharacterFormat);
+            this.c_K1A.SetStoreValue("cell-format", this.CellFormat);
+            this.c_K1A.SetStoreValue("character-format", CellCharacterFormat);
            
         }
         
@@ -334,7 +334,7 @@ namespace ComponentPro.Word
         /// Once c_D3Z.c_UN2() is true, none of this cell's own attributes are written; only the
         /// base data is kept.
         /// </summary>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
 
@@ -345,39 +345,39 @@ namespace ComponentPro.Word
             {
                 // Width is written only when set (above -1), so a missing key on reading means the
                 // width stays unset.
-                writer.c_FU1("Width", Width);
+                writer.WriteAttribute("Width", Width);
             }
             if (BackgroundColor != Color.Empty)
             {
                 // The background color is stored under the key "ForeColor". The reader uses the
                 // same key, so both sides must be renamed together.
-                writer.c_FU1("ForeColor", BackgroundColor);
+                writer.WriteAttribute("ForeColor", BackgroundColor);
             }
-            writer.c_FU1("Texture", BackgroundTexture);
+            writer.WriteAttribute("Texture", BackgroundTexture);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // Each attribute is applied only when its key is present. Otherwise the value from
             // construction stays.
-            if (reader.c_YT1("Width"))
+            if (reader.HasAttribute("Width"))
             {
-                Width = reader.c_RW1("Width");
+                Width = reader.ReadSingle("Width");
             }
-            if (reader.c_YT1("ForeColor"))
+            if (reader.HasAttribute("ForeColor"))
             {
-                BackgroundColor = reader.c_RLP("ForeColor");
+                BackgroundColor = reader.ReadColor("ForeColor");
             }
-            if (reader.c_YT1("Texture"))
+            if (reader.HasAttribute("Texture"))
             {
-                BackgroundTexture = (TextureStyle)reader.c_AU1("Texture", typeof(TextureStyle));
+                BackgroundTexture = (TextureStyle)reader.ReadEnum("Texture", typeof(TextureStyle));
             }
         }
         
         /// <summary>
-        /// Layout data for one cell. c_GDY holds the inner padding (border offset plus padding) and
-        /// c_WJ2 the outer spacing (half the cell spacing plus border offset).
+        /// Layout data for one cell. Paddings holds the inner padding (border offset plus padding) and
+        /// Margins the outer spacing (half the cell spacing plus border offset).
         /// </summary>
         internal class CellLayoutInfo : TableLayoutInfo
         {
@@ -401,54 +401,54 @@ namespace ComponentPro.Word
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Left))
                     {
-                        c_GDY.c_YBG = cell.OwnerRow.RowFormat.Paddings.Left;
+                        Paddings.Left = cell.OwnerRow.RowFormat.Paddings.Left;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Left))
                     {
-                        c_GDY.c_YBG = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Left;
+                        Paddings.Left = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Left;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.c_YBG = 5.4f;
+                        Paddings.Left = 5.4f;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Right))
                     {
-                        c_GDY.c_ZBG = cell.OwnerRow.RowFormat.Paddings.Right;
+                        Paddings.Right = cell.OwnerRow.RowFormat.Paddings.Right;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Right))
                     {
-                        c_GDY.c_ZBG = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Right;
+                        Paddings.Right = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Right;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.c_ZBG = 5.4f;
+                        Paddings.Right = 5.4f;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Top))
                     {
-                        c_GDY.c_O5L = cell.OwnerRow.RowFormat.Paddings.Top;
+                        Paddings.Top = cell.OwnerRow.RowFormat.Paddings.Top;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Top))
                     {
-                        c_GDY.c_O5L = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Top;
+                        Paddings.Top = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Top;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.c_O5L = 0;
+                        Paddings.Top = 0;
                     }
 
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Bottom))
                     {
-                        c_GDY.c_P5L = cell.OwnerRow.RowFormat.Paddings.Bottom;
+                        Paddings.Bottom = cell.OwnerRow.RowFormat.Paddings.Bottom;
                     }
                     else if (cell.OwnerRow.OwnerTable.TableFormat.Paddings.HasKey(PaddingMargin.Bottom))
                     {
-                        c_GDY.c_P5L = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Bottom;
+                        Paddings.Bottom = cell.OwnerRow.OwnerTable.TableFormat.Paddings.Bottom;
                     }
                     else
                     {//default value for Microsoft word
-                        c_GDY.c_P5L = 0;
+                        Paddings.Bottom = 0;
                     }
                 }
             }
@@ -463,21 +463,21 @@ namespace ComponentPro.Word
                 int rowIndex = cell.OwnerRow.GetRowIndex();
                  
                 if( cellIndex != 0)
-                    c_WJ2.c_YBG = 0;
+                    Margins.Left = 0;
 
                 if (cellIndex != cell.OwnerRow.Cells.Count - 1)
-                    c_WJ2.c_ZBG = 0;
+                    Margins.Right = 0;
                 
                 if (rowIndex != 0)
                 {
                     // For rows after the first, a negative top spacing becomes 0. A positive one
                     // is kept.
-                    if (c_WJ2.c_O5L <= 0d)
-                        c_WJ2.c_O5L = 0;
+                    if (Margins.Top <= 0d)
+                        Margins.Top = 0;
                 }
 
                 if (rowIndex != cell.OwnerRow.OwnerTable.Rows.Count - 1)
-                    c_WJ2.c_P5L = 0;
+                    Margins.Bottom = 0;
             }
 
             private void InitMergeFlags()
@@ -492,8 +492,8 @@ namespace ComponentPro.Word
             }
 
             /// <summary>
-            /// Example: left border 1 pt, left padding 5.4 pt and CellSpacing 2 pt give c_GDY left
-            /// = 0.5 + 5.4 = 5.9 and c_WJ2 left = 1 + 0.5 = 1.5.
+            /// Example: left border 1 pt, left padding 5.4 pt and CellSpacing 2 pt give Paddings left
+            /// = 0.5 + 5.4 = 5.9 and Margins left = 1 + 0.5 = 1.5.
             /// </summary>
             private void InitBorderSpacing()
             {
@@ -529,17 +529,17 @@ namespace ComponentPro.Word
                     bottomPadding = GetBottomPadding();
                 }
 
-                c_GDY.c_YBG = leftBorder + leftPadding;
+                Paddings.Left = leftBorder + leftPadding;
                 // A top or bottom padding of 0 or less falls back to the row's padding for that
                 // side.
-                c_GDY.c_O5L = topBorder + (topPadding > 0 ? topPadding : cell.OwnerRow.RowFormat.Paddings.Top);
-                c_GDY.c_ZBG = rightBorder + rightPadding;
-                c_GDY.c_P5L = bottomBorder + (bottomPadding > 0 ? bottomPadding : cell.OwnerRow.RowFormat.Paddings.Bottom);
+                Paddings.Top = topBorder + (topPadding > 0 ? topPadding : cell.OwnerRow.RowFormat.Paddings.Top);
+                Paddings.Right = rightBorder + rightPadding;
+                Paddings.Bottom = bottomBorder + (bottomPadding > 0 ? bottomPadding : cell.OwnerRow.RowFormat.Paddings.Bottom);
                 
-                c_WJ2.c_YBG = spacing + leftBorder;
-                c_WJ2.c_O5L = spacing + topBorder;
-                c_WJ2.c_ZBG = spacing + rightBorder;
-                c_WJ2.c_P5L = spacing + bottomBorder;
+                Margins.Left = spacing + leftBorder;
+                Margins.Top = spacing + topBorder;
+                Margins.Right = spacing + rightBorder;
+                Margins.Bottom = spacing + bottomBorder;
 
                 if (spacing < 0.0f)
                     ResetInnerSpacing();
@@ -708,7 +708,7 @@ namespace ComponentPro.Word
             }
 
             /// <summary>
-            /// A padding of -0.05 is a marker, and a value equal to the default that c_VFX reports
+            /// A padding of -0.05 is a marker, and a value equal to the default that IsSet reports
             /// as not set also counts as unset. Either one means inherit from the row, then the
             /// table, then 5.4 pt. Any other value is used as it is.
             /// </summary>
@@ -716,7 +716,7 @@ namespace ComponentPro.Word
             {
                 float leftPadding = cell.CellFormat.Paddings.Left;
 
-                if (cell.CellFormat.Paddings.Left == -0.05f || (cell.CellFormat.Paddings.Left == 5.4f && !cell.CellFormat.Paddings.c_VFX(PaddingMargin.Left)))
+                if (cell.CellFormat.Paddings.Left == -0.05f || (cell.CellFormat.Paddings.Left == 5.4f && !cell.CellFormat.Paddings.IsSet(PaddingMargin.Left)))
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Left))
                     {
@@ -738,7 +738,7 @@ namespace ComponentPro.Word
             private float GetRightPadding()
             {
                 float rightPadding = cell.CellFormat.Paddings.Right;
-                if (cell.CellFormat.Paddings.Right == -0.05f || (cell.CellFormat.Paddings.Right == 5.4f && !cell.CellFormat.Paddings.c_VFX(PaddingMargin.Right)))
+                if (cell.CellFormat.Paddings.Right == -0.05f || (cell.CellFormat.Paddings.Right == 5.4f && !cell.CellFormat.Paddings.IsSet(PaddingMargin.Right)))
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Right))
                     {
@@ -762,7 +762,7 @@ namespace ComponentPro.Word
             private float GetTopPadding()
             {
                 float topPadding = cell.CellFormat.Paddings.Top;
-                if (cell.CellFormat.Paddings.Top == -0.05f || (cell.CellFormat.Paddings.Top == 0 && !cell.CellFormat.Paddings.c_VFX(PaddingMargin.Top)))
+                if (cell.CellFormat.Paddings.Top == -0.05f || (cell.CellFormat.Paddings.Top == 0 && !cell.CellFormat.Paddings.IsSet(PaddingMargin.Top)))
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Top))
                     {
@@ -784,7 +784,7 @@ namespace ComponentPro.Word
             private float GetBottomPadding()
             {
                 float bottomPadding = cell.CellFormat.Paddings.Bottom;
-                if (cell.CellFormat.Paddings.Bottom == -0.05f || (cell.CellFormat.Paddings.Bottom == 0f && !cell.CellFormat.Paddings.c_VFX(PaddingMargin.Bottom)))
+                if (cell.CellFormat.Paddings.Bottom == -0.05f || (cell.CellFormat.Paddings.Bottom == 0f && !cell.CellFormat.Paddings.IsSet(PaddingMargin.Bottom)))
                 {
                     if (cell.OwnerRow.RowFormat.Paddings.HasKey(PaddingMargin.Bottom))
                     {
@@ -810,7 +810,7 @@ namespace ComponentPro.Word
                 return c_DO0;
             }
         }
-        void c_C2A.c_PQL(c_J0A visitor, c_H2A context)
+        void ILayoutWidget.Draw(DocumentRenderer visitor, LaidOutWidget context)
         {
             visitor.c_YN2(this, context);
         }
@@ -834,7 +834,7 @@ namespace ComponentPro.Word
 /// Layout data shared by rows and cells: merge flags, vertical alignment, row height and height
 /// mode.
 /// </summary>
-internal class TableLayoutInfo : c_FZA
+internal class TableLayoutInfo : TableLayoutInfoBase
 {
     byte verticalAlignment;
     double rowHeight;

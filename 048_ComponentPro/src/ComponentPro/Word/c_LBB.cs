@@ -47,14 +47,14 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets a collection of document bookmarks.
         /// </summary>
-        c_O4A c_Q5W { get; }
+        DocumentPropertiesRecord c_Q5W { get; }
 
         /// <summary>
         /// Gets the section of the specified index.
         /// </summary>
         /// <param name="index">The index of the section to get. Index starts with 0.</param>
         /// <returns>The related section.</returns>
-        c_NBB c_SKX(c_RDB index);
+        c_NBB c_SKX(StoryType index);
 
         /// <summary>
         /// Accepts all changes.
@@ -70,6 +70,6 @@ namespace ComponentPro.Word
         /// Gets the tables of the section.
         /// </summary>
         /// <returns>Tables of the section.</returns>
-        c_A4A[] c_D27();
+        BookmarkInfo[] c_D27();
     }
 }

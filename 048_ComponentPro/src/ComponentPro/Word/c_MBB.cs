@@ -12,25 +12,25 @@ namespace ComponentPro.Word
         /// </summary>
         bool c_FGX { get; }
 
-        c_LCB c_MTW { get; }
+        StyleSheet c_MTW { get; }
 
         int c_DUW { get; }
 
-        c_QDB c_EBX { get; }
+        ReaderElementType c_EBX { get; }
 
         string c_KBX { get; set; }
 
         c_G4A c_G4A { get; }
 
-        c_H5A c_H5A { get; }
+        ParagraphFormatCache c_H5A { get; }
 
-        c_H5A c_B27 { get; }
+        ParagraphFormatCache c_B27 { get; }
 
         int c_BCX { get; set; }
 
-        c_A4A[] c_TKX { get; }
+        BookmarkInfo[] c_TKX { get; }
 
-        c_QDB c_W9W();
+        ReaderElementType c_W9W();
 
         c_OBB c_HEX();
 

@@ -13,7 +13,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the font information.
         /// </summary>
-        c_LCB c_MTW { get; }
+        StyleSheet c_MTW { get; }
 
         /// <summary>
         /// Gets or sets font size in half-points.
@@ -28,7 +28,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets or sets the highlight color of the OMath.
         /// </summary>
-        c_H5A c_H5A { get; set; }
+        ParagraphFormatCache c_H5A { get; set; }
 
         /// <summary>
         /// Gets or sets the text underline color of the OMath.
@@ -38,7 +38,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the watermark setting of the OMath.
         /// </summary>
-        c_E5A c_E5A { get; }
+        ListTableBuilder ListTableBuilder { get; }
 
         /// <summary>
         /// Adds text.
@@ -50,7 +50,7 @@ namespace ComponentPro.Word
         /// Applies font information.
         /// </summary>
         /// <param name="font">The font information to apply.</param>
-        void c_EVW(c_QDB font);
+        void c_EVW(ReaderElementType font);
 
         /// <summary>
         /// Superscripts the specified text.
@@ -109,7 +109,7 @@ namespace ComponentPro.Word
         /// </summary>
         /// <param name="picture">The picture to add.</param>
         /// <param name="floating">Floating format of the picture.</param>
-        void c_VZW(Picture picture, c_YAB floating);
+        void c_VZW(Picture picture, PictureAnchorLayout floating);
 
         /// <summary>
         /// Adds an anchored text box.

@@ -11,9 +11,9 @@ namespace ComponentPro.Word
 {
 	#region OleObjectHeader
 
-	internal class OleObjectHeader : c_N4A
+	internal class OleObjectHeader : FixedSizeStructure
 	{
-		class MonikerData : c_N4A
+		class MonikerData : FixedSizeStructure
 		{
 			internal MonikerData(string path)
 			{
@@ -52,7 +52,7 @@ namespace ComponentPro.Word
 				return 0;
 			}
 
-			internal void Save(c_BVA stream, bool useShortPath)
+			internal void Save(CompoundStorageNode stream, bool useShortPath)
 			{
 				// A new ClassId has all fields zero, so the 16 class-ID bytes written here are
 				// always zero.
@@ -113,7 +113,7 @@ namespace ComponentPro.Word
 			public static extern int GetShortPathName([MarshalAs(UnmanagedType.LPTStr)] string path, [MarshalAs(UnmanagedType.LPTStr)] StringBuilder shortPath, int shortPathLength);
 
 		}
-		class ClassId : c_N4A
+		class ClassId : FixedSizeStructure
 		{
 			internal override int c_QYB
 			{
@@ -132,7 +132,7 @@ namespace ComponentPro.Word
 				Data1 = c_SKE(data, ref offset);
 				Data2 = c_UKE(data, ref offset);
 				Data3 = c_UKE(data, ref offset);
-				Data4 = c_UHE(data, ref offset);
+				Data4 = ReadInt64(data, ref offset);
 			}
 
 			internal override int c_CBC(byte[] data, int offset)
@@ -140,7 +140,7 @@ namespace ComponentPro.Word
 				c_KRC(data, ref offset, Data1);
 				c_TKE(data, ref offset, Data2);
 				c_TKE(data, ref offset, Data3);
-				c_RKE(data, ref offset, Data4);
+				WriteInt64(data, ref offset, Data4);
 				// 4 + 2 + 2 + 8 bytes from Data1 to Data4 make 16.
 				return Size;
 			}
@@ -169,7 +169,7 @@ namespace ComponentPro.Word
 
 
 
-		internal OleObjectHeader(c_CTA stream)
+		internal OleObjectHeader(CompoundFileStream stream)
 		{
 			byte[] data = new byte[stream.Length];
 			stream.Read(data, 0, data.Length);
@@ -318,7 +318,7 @@ namespace ComponentPro.Word
 			return data.Length;
 		}
 
-		internal void Save(c_CTA stream)
+		internal void Save(CompoundFileStream stream)
 		{
 			int offset = 0;
 			byte[] data = new byte[HeaderSize];
@@ -336,7 +336,7 @@ namespace ComponentPro.Word
 			}
 		}
 		
-		internal void Save(c_BVA stream)
+		internal void Save(CompoundStorageNode stream)
 		{
 			int offset = 0;
 			byte[] data = new byte[HeaderSize];
@@ -386,13 +386,13 @@ namespace ComponentPro.Word
 			}
 		}
 
-		private void WritePadding(c_BVA stream, int count)
+		private void WritePadding(CompoundStorageNode stream, int count)
 		{
 			byte[] data = new byte[count];
 			stream.Write(data, 0, count);
 		}
 
-		private void WriteAnsiString(c_BVA stream, string text)
+		private void WriteAnsiString(CompoundStorageNode stream, string text)
 		{
 			byte[] data = new byte[4];
 			ASCIIEncoding ascii = new ASCIIEncoding();
@@ -494,7 +494,7 @@ namespace ComponentPro.Word
 	#endregion
 
 	#region ByteQuad
-	internal class ByteQuad : c_J7A
+	internal class ByteQuad : BinaryRecord
 	{
 		#region Constructors
 

@@ -4,7 +4,7 @@ using System;
 using System.IO;
 
 [CLSCompliant(false)]
-internal class c_X9A : c_Y9A
+internal class c_X9A : NoteTables
 {
     internal int c_QS7
     {
@@ -23,7 +23,7 @@ internal class c_X9A : c_Y9A
     {
     }
 
-    internal c_X9A(Stream stream, c_DDB header)
+    internal c_X9A(Stream stream, Fib header)
         : base(stream, header)
     {
     }
@@ -53,10 +53,10 @@ internal class c_X9A : c_Y9A
     {
         if (c_CB7.Count > 0)
         {
-            // The start offset is recorded first so the length below is exactly the bytes c_DB7
+            // The start offset is recorded first so the length below is exactly the bytes WriteTextPositions
             // wrote.
             c_UA7.c_H95 = (int)c_VGR.BaseStream.Position;
-            c_DB7();
+            WriteTextPositions();
             c_UA7.c_J95 = (int)(c_VGR.BaseStream.Position - c_UA7.c_H95);
         }
     }
@@ -66,7 +66,7 @@ internal class c_X9A : c_Y9A
         if (c_KC7.Count > 0)
         {
             c_UA7.c_F95 = (int)c_VGR.BaseStream.Position;
-            c_ZA7(c_AB7);
+            WriteReferencePositions(c_AB7);
             foreach (short value in c_KC7)
             {
                 c_VGR.Write(value);

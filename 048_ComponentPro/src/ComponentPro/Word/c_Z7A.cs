@@ -9,83 +9,83 @@ namespace ComponentPro.Word
     /// https://msdn.microsoft.com/en-us/library/dd926369(v=office.12).aspx
     /// </summary>
     [System.CLSCompliant(false)]
-    internal class c_Z7A : c_J7A
+    internal class c_Z7A : BinaryRecord
     {
         Stream documentStream;//文档流
-        c_EWA<c_RDB, c_EWA<int, c_G8A>> shapeAnchors;
-        c_EWA<c_RDB, c_EWA<int, c_G7A>> textBoxes;
-        c_EWA<c_RDB, c_EWA<int, c_D4A>> textBoxBreaks;
+        OrderedMap<StoryType, OrderedMap<int, FileShapeAddress>> shapeAnchors;
+        OrderedMap<StoryType, OrderedMap<int, TextBoxEntry>> textBoxes;
+        OrderedMap<StoryType, OrderedMap<int, c_D4A>> textBoxBreaks;
         int mainLastPosition;
         int headerLastPosition;
         int headerTextBoxEnd;
 
-        internal c_EWA<int, c_G8A> c_QC7
+        internal OrderedMap<int, FileShapeAddress> MainShapeAnchors
         {
             get
             {
-                if (shapeAnchors.ContainsKey(c_RDB.A))
+                if (shapeAnchors.ContainsKey(StoryType.A))
                 {
-                    return shapeAnchors[c_RDB.A];
+                    return shapeAnchors[StoryType.A];
                 }
                 return null;
             }
         }
 
-        internal c_EWA<int, c_G7A> c_ZMX
+        internal OrderedMap<int, TextBoxEntry> MainTextBoxes
         {
             get
             {
-                if (textBoxes.ContainsKey(c_RDB.A))
+                if (textBoxes.ContainsKey(StoryType.A))
                 {
-                    return textBoxes[c_RDB.A];
+                    return textBoxes[StoryType.A];
                 }
                 return null;
             }
         }
 
-        internal c_EWA<int, c_D4A> c_RC7
+        internal OrderedMap<int, c_D4A> MainTextBoxBreaks
         {
             get
             {
-                if (textBoxBreaks.ContainsKey(c_RDB.A))
+                if (textBoxBreaks.ContainsKey(StoryType.A))
                 {
-                    return textBoxBreaks[c_RDB.A];
+                    return textBoxBreaks[StoryType.A];
                 }
                 return null;
             }
         }
 
-        internal c_EWA<int, c_G8A> c_SC7
+        internal OrderedMap<int, FileShapeAddress> HeaderShapeAnchors
         {
             get
             {
-                if (shapeAnchors.ContainsKey(c_RDB.C))
+                if (shapeAnchors.ContainsKey(StoryType.C))
                 {
-                    return shapeAnchors[c_RDB.C];
+                    return shapeAnchors[StoryType.C];
                 }
                 return null;
             }
         }
 
-        internal c_EWA<int, c_G7A> c_ELX
+        internal OrderedMap<int, TextBoxEntry> HeaderTextBoxes
         {
             get
             {
-                if (textBoxes.ContainsKey(c_RDB.C))
+                if (textBoxes.ContainsKey(StoryType.C))
                 {
-                    return textBoxes[c_RDB.C];
+                    return textBoxes[StoryType.C];
                 }
                 return null;
             }
         }
 
-        internal c_EWA<int, c_D4A> c_TC7
+        internal OrderedMap<int, c_D4A> HeaderTextBoxBreaks
         {
             get
             {
-                if (textBoxBreaks.ContainsKey(c_RDB.C))
+                if (textBoxBreaks.ContainsKey(StoryType.C))
                 {
-                    return textBoxBreaks[c_RDB.C];
+                    return textBoxBreaks[StoryType.C];
                 }
                 return null;
             }
@@ -95,19 +95,19 @@ namespace ComponentPro.Word
         /// Total of shape anchors and text boxes for the main and header parts; break tables are
         /// not counted.
         /// </summary>
-        internal int c_UC7
+        internal int AnchorAndTextBoxCount
         {
             get
             {
-                int rs = c_QC7 == null ? 0 : c_QC7.Count;
-                rs += c_SC7 == null ? 0 : c_SC7.Count;
-                rs += c_ELX == null ? 0 : c_ELX.Count;
-                rs += c_ZMX == null ? 0 : c_ZMX.Count;
+                int rs = MainShapeAnchors == null ? 0 : MainShapeAnchors.Count;
+                rs += HeaderShapeAnchors == null ? 0 : HeaderShapeAnchors.Count;
+                rs += HeaderTextBoxes == null ? 0 : HeaderTextBoxes.Count;
+                rs += MainTextBoxes == null ? 0 : MainTextBoxes.Count;
                 return rs;
             }
         }
 
-        internal c_Z7A(c_DDB fib, Stream stream)
+        internal c_Z7A(Fib fib, Stream stream)
             : this()
         {
             c_TYB(stream, fib);
@@ -115,9 +115,9 @@ namespace ComponentPro.Word
 
         internal c_Z7A()
         {
-            shapeAnchors = new c_EWA<c_RDB, c_EWA<int, c_G8A>>();
-            textBoxBreaks = new c_EWA<c_RDB, c_EWA<int, c_D4A>>();
-            textBoxes = new c_EWA<c_RDB, c_EWA<int, c_G7A>>();
+            shapeAnchors = new OrderedMap<StoryType, OrderedMap<int, FileShapeAddress>>();
+            textBoxBreaks = new OrderedMap<StoryType, OrderedMap<int, c_D4A>>();
+            textBoxes = new OrderedMap<StoryType, OrderedMap<int, TextBoxEntry>>();
         }
 
         #region count
@@ -125,37 +125,37 @@ namespace ComponentPro.Word
         /// Throws if this part already has an anchor at the same position, because keys must be
         /// unique.
         /// </summary>
-        internal void c_VC7(c_G8A anchor, c_RDB documentPart, int position)
+        internal void AddShapeAnchor(FileShapeAddress anchor, StoryType documentPart, int position)
         {
             if (!shapeAnchors.ContainsKey(documentPart))
             {
-                c_EWA<int, c_G8A> shps = new c_EWA<int, c_G8A>();
+                OrderedMap<int, FileShapeAddress> shps = new OrderedMap<int, FileShapeAddress>();
                 shapeAnchors.Add(documentPart, shps);
             }
             shapeAnchors[documentPart].Add(position, anchor);
         }
 
-        internal void c_WC7(c_RDB documentPart, c_G7A textBox, c_D4A textBoxBreak, int position)
+        internal void AddTextBox(StoryType documentPart, TextBoxEntry textBox, c_D4A textBoxBreak, int position)
         {
             if (!textBoxes.ContainsKey(documentPart))
             {
-                c_EWA<int, c_G7A> shps = new c_EWA<int, c_G7A>();
+                OrderedMap<int, TextBoxEntry> shps = new OrderedMap<int, TextBoxEntry>();
                 textBoxes.Add(documentPart, shps);
             }
             textBoxes[documentPart].Add(position, textBox);
             if (!textBoxBreaks.ContainsKey(documentPart))
             {
-                c_EWA<int, c_D4A> shps = new c_EWA<int, c_D4A>();
+                OrderedMap<int, c_D4A> shps = new OrderedMap<int, c_D4A>();
                 textBoxBreaks.Add(documentPart, shps);
             }
             textBoxBreaks[documentPart].Add(position, textBoxBreak);
-            if (documentPart == c_RDB.A)
+            if (documentPart == StoryType.A)
             {
                 // The closing position of a table is the last position added plus 3; this assumes
                 // text boxes are added in ascending position order.
                 mainLastPosition = position + 3;
             }
-            if (documentPart == c_RDB.C)
+            if (documentPart == StoryType.C)
             {
                 headerLastPosition = position + 3;
             }
@@ -167,15 +167,15 @@ namespace ComponentPro.Word
         /// The tables are read in this order, and each read seeks to the offset stored in the fib,
         /// so the order of these calls does not matter.
         /// </summary>
-        internal void c_TYB(Stream stream, c_DDB fib)
+        internal void c_TYB(Stream stream, Fib fib)
         {
             documentStream = stream;
-            ReadShapeAnchors(c_RDB.A, fib.c_AC6, fib.c_BC6);
-            ReadShapeAnchors(c_RDB.C, fib.c_CC6, fib.c_DC6);
-            ReadTextBoxes(c_RDB.A, fib.c_HD6, fib.c_JD6);
-            ReadTextBoxes(c_RDB.C, fib.c_BD7, fib.c_CD7);
-            ReadTextBoxBreaks(c_RDB.A, fib.c_VE6, fib.c_WE6);
-            ReadTextBoxBreaks(c_RDB.C, fib.c_ED7, fib.c_FD7);
+            ReadShapeAnchors(StoryType.A, fib.c_AC6, fib.c_BC6);
+            ReadShapeAnchors(StoryType.C, fib.c_CC6, fib.c_DC6);
+            ReadTextBoxes(StoryType.A, fib.c_HD6, fib.c_JD6);
+            ReadTextBoxes(StoryType.C, fib.c_BD7, fib.c_CD7);
+            ReadTextBoxBreaks(StoryType.A, fib.c_VE6, fib.c_WE6);
+            ReadTextBoxBreaks(StoryType.C, fib.c_ED7, fib.c_FD7);
         }
         #endregion
 
@@ -184,7 +184,7 @@ namespace ComponentPro.Word
         /// Each table is written at the current stream position, and its offset and length are
         /// stored back into the fib, so the fib must be saved after this call.
         /// </summary>
-        internal void c_FOB(Stream stream, c_DDB fib, int mainEnd, int headerEnd)
+        internal void c_FOB(Stream stream, Fib fib, int mainEnd, int headerEnd)
         {
             documentStream = stream;
             WriteShapeAnchors(fib, mainEnd, headerEnd);
@@ -199,50 +199,50 @@ namespace ComponentPro.Word
         /// Gives the position of the text box at index; an index equal to the count gives the
         /// closing position (last key + 3). An empty table gives -1 + 3 = 2.
         /// </summary>
-        internal int c_LD7(bool isHeader, int index)
+        internal int GetTextBoxPosition(bool isHeader, int index)
         {
-            if (isHeader && c_ELX != null)
+            if (isHeader && HeaderTextBoxes != null)
             {
-                if (index != c_ELX.Count)
+                if (index != HeaderTextBoxes.Count)
                 {
-                    return GetTextBoxKey(c_ELX, index);
+                    return GetTextBoxKey(HeaderTextBoxes, index);
                 }
-                return GetTextBoxKey(c_ELX, index - 1) + 3;
+                return GetTextBoxKey(HeaderTextBoxes, index - 1) + 3;
             }
-            if (c_ZMX != null)
+            if (MainTextBoxes != null)
             {
-                if (index != c_ZMX.Count)
+                if (index != MainTextBoxes.Count)
                 {
-                    return GetTextBoxKey(c_ZMX, index);
+                    return GetTextBoxKey(MainTextBoxes, index);
                 }
-                return GetTextBoxKey(c_ZMX, index - 1) + 3;
+                return GetTextBoxKey(MainTextBoxes, index - 1) + 3;
             }
             return 0;
         }
-        internal int c_CLX(c_RDB documentPart, int index)
+        internal int c_CLX(StoryType documentPart, int index)
         {
-            c_G7A textBox;
-            if(documentPart == c_RDB.F)
+            TextBoxEntry textBox;
+            if(documentPart == StoryType.F)
             {
-                textBox = GetTextBox(c_ZMX, index);
+                textBox = GetTextBox(MainTextBoxes, index);
             }
             else
             {
-                textBox = GetTextBox(c_ELX, index);
+                textBox = GetTextBox(HeaderTextBoxes, index);
             }
             // Throws when the index is out of range, because GetTextBox returns null.
             return textBox.c_A66;
         }
-        internal c_G8A c_QD7(c_RDB documentPart,int key)
+        internal FileShapeAddress GetShapeAnchor(StoryType documentPart,int key)
         {
-            c_EWA<int, c_G8A> anchors = shapeAnchors[documentPart];
-            c_G8A anchor = anchors[key];
+            OrderedMap<int, FileShapeAddress> anchors = shapeAnchors[documentPart];
+            FileShapeAddress anchor = anchors[key];
             return anchor;
         }
-        private void ReadShapeAnchors(c_RDB documentPart, int offset, int length)
+        private void ReadShapeAnchors(StoryType documentPart, int offset, int length)
         {
             documentStream.Position = offset;
-            c_EWA<int, c_G8A> shps = new c_EWA<int, c_G8A>();
+            OrderedMap<int, FileShapeAddress> shps = new OrderedMap<int, FileShapeAddress>();
             // The part always gets an entry, even when empty, so the getters return an empty table
             // rather than null after reading.
             shapeAnchors[documentPart] = shps;
@@ -253,31 +253,31 @@ namespace ComponentPro.Word
                 int[] shpIds = ReadPositions(26, length);
                 for (int i = 0, len = shpIds.Length - 1; i < len; i++)
                 {
-                    c_G8A anchor = new c_G8A(documentStream);
+                    FileShapeAddress anchor = new FileShapeAddress(documentStream);
                     shps.Add(shpIds[i], anchor);
                 }
             }
         }
-        private void ReadTextBoxes(c_RDB documentPart, int offset, int length)
+        private void ReadTextBoxes(StoryType documentPart, int offset, int length)
         {
             if (length > 0)
             {
-                c_EWA<int, c_G7A> items = new c_EWA<int, c_G7A>();
+                OrderedMap<int, TextBoxEntry> items = new OrderedMap<int, TextBoxEntry>();
                 textBoxes[documentPart] = items;
                 documentStream.Position = offset;
-                int[] shpIds = ReadPositions(c_G7A.c_R56, length);
+                int[] shpIds = ReadPositions(TextBoxEntry.c_R56, length);
                 for (int i = 0; i < shpIds.Length - 1; i++)
                 {
-                    c_G7A textBox = new c_G7A(documentStream);
+                    TextBoxEntry textBox = new TextBoxEntry(documentStream);
                     items.Add(shpIds[i], textBox);
                 }
             }
         }
-        private void ReadTextBoxBreaks(c_RDB documentPart, int offset, int length)
+        private void ReadTextBoxBreaks(StoryType documentPart, int offset, int length)
         {
             if (length > 0)
             {
-                c_EWA<int, c_D4A> breaks = new c_EWA<int, c_D4A>();
+                OrderedMap<int, c_D4A> breaks = new OrderedMap<int, c_D4A>();
                 textBoxBreaks[documentPart] = breaks;
                 documentStream.Position = offset;
                 int[] shpIds = ReadPositions(6, length);
@@ -301,60 +301,60 @@ namespace ComponentPro.Word
             int[] shpIds = new int[len];
             for (int i = 0; i < len; i++)
             {
-                shpIds[i] = (int)c_THE(documentStream);
+                shpIds[i] = (int)ReadUInt32(documentStream);
             }
             return shpIds;
         }
-        private void WriteShapeAnchors(c_DDB fib, int mainEnd, int headerEnd)
+        private void WriteShapeAnchors(Fib fib, int mainEnd, int headerEnd)
         {
-            if (c_QC7 != null || c_SC7 != null)
+            if (MainShapeAnchors != null || HeaderShapeAnchors != null)
             {
-                if (c_QC7 != null)
+                if (MainShapeAnchors != null)
                 {
                     fib.c_AC6 = (int)documentStream.Position;
-                    WriteAnchorTable(c_QC7, mainEnd);
+                    WriteAnchorTable(MainShapeAnchors, mainEnd);
                     fib.c_BC6 = (int)(documentStream.Position - fib.c_AC6);
                 }
-                if (c_SC7 != null)
+                if (HeaderShapeAnchors != null)
                 {
                     fib.c_CC6 = (int)documentStream.Position;
-                    WriteAnchorTable(c_SC7, headerEnd);
+                    WriteAnchorTable(HeaderShapeAnchors, headerEnd);
                     fib.c_DC6 = (int)(documentStream.Position - fib.c_CC6);
                 }
             }
         }
-        private void WriteTextBoxes(c_DDB fib, int lastPosition)
+        private void WriteTextBoxes(Fib fib, int lastPosition)
         {
-            if (c_ZMX != null || c_ELX != null)
+            if (MainTextBoxes != null || HeaderTextBoxes != null)
             {
-                if (c_ZMX != null)
+                if (MainTextBoxes != null)
                 {
                     fib.c_HD6 = (int)documentStream.Position;
-                    WriteTextBoxTable(c_ZMX, lastPosition);
+                    WriteTextBoxTable(MainTextBoxes, lastPosition);
                     fib.c_JD6 = (int)(documentStream.Position - fib.c_HD6);
                 }
-                if (c_ELX != null)
+                if (HeaderTextBoxes != null)
                 {
                     fib.c_BD7 = (int)documentStream.Position;
-                    WriteTextBoxTable(c_ELX, headerTextBoxEnd);
+                    WriteTextBoxTable(HeaderTextBoxes, headerTextBoxEnd);
                     fib.c_CD7 = (int)(documentStream.Position - fib.c_BD7);
                 }
             }
         }
-        private void WriteTextBoxBreaks(c_DDB fib)
+        private void WriteTextBoxBreaks(Fib fib)
         {
-            if (c_RC7 != null || c_TC7 != null)
+            if (MainTextBoxBreaks != null || HeaderTextBoxBreaks != null)
             {
-                if (c_RC7 != null)
+                if (MainTextBoxBreaks != null)
                 {
                     fib.c_VE6 = (int)documentStream.Position;
-                    WriteBreakTable(c_RC7, mainLastPosition);
+                    WriteBreakTable(MainTextBoxBreaks, mainLastPosition);
                     fib.c_WE6 = (int)(documentStream.Position - fib.c_VE6);
                 }
-                if (c_TC7 != null)
+                if (HeaderTextBoxBreaks != null)
                 {
                     fib.c_ED7 = (int)documentStream.Position;
-                    WriteBreakTable(c_TC7, headerLastPosition);
+                    WriteBreakTable(HeaderTextBoxBreaks, headerLastPosition);
                     fib.c_FD7 = (int)(documentStream.Position - fib.c_ED7);
                 }
             }
@@ -363,7 +363,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Same layout as on read: all keys, the closing position, then the records in key order.
         /// </summary>
-        private void WriteBreakTable(c_EWA<int, c_D4A> items, int lastPosition)
+        private void WriteBreakTable(OrderedMap<int, c_D4A> items, int lastPosition)
         {
             foreach (int key in items.Keys)
             {
@@ -375,33 +375,33 @@ namespace ComponentPro.Word
                 obj.c_FOB(documentStream);
             }
         }
-        private void WriteTextBoxTable(c_EWA<int, c_G7A> items, int lastPosition)
+        private void WriteTextBoxTable(OrderedMap<int, TextBoxEntry> items, int lastPosition)
         {
             foreach (int key in items.Keys)
             {
                 c_KRC(documentStream, key);
             }
             c_KRC(documentStream, lastPosition);
-            foreach (c_G7A obj in items.Values)
+            foreach (TextBoxEntry obj in items.Values)
             {
                 obj.c_FOB(documentStream);
             }
         }
 
-        private void WriteAnchorTable(c_EWA<int, c_G8A> items, int lastPosition)
+        private void WriteAnchorTable(OrderedMap<int, FileShapeAddress> items, int lastPosition)
         {
             foreach (int key in items.Keys)
             {
                 c_KRC(documentStream, key);
             }
             c_KRC(documentStream, lastPosition);
-            foreach (c_G8A obj in items.Values)
+            foreach (FileShapeAddress obj in items.Values)
             {
                 obj.c_FOB(documentStream);
             }
         }
 
-        private c_G7A GetTextBox(c_EWA<int, c_G7A> items, int index)
+        private TextBoxEntry GetTextBox(OrderedMap<int, TextBoxEntry> items, int index)
         {
             if (index > items.Count - 1 || index < 0)
             {
@@ -410,7 +410,7 @@ namespace ComponentPro.Word
             return items.Values[index];
         }
 
-        private int GetTextBoxKey(c_EWA<int, c_G7A> items, int index)
+        private int GetTextBoxKey(OrderedMap<int, TextBoxEntry> items, int index)
         {
             if (index > items.Count - 1 || index < 0)
             {

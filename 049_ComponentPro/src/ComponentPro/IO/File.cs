@@ -9,13 +9,13 @@ using ComponentPro.Word;
 
 namespace ComponentPro.IO
 {
-    internal class c_KVA : c_CTA, c_FVA
+    internal class c_KVA : CompoundFileStream, c_FVA
     {
-        private c_QQ _file;
-        private c_OVA _entry;
+        private OleCompoundFile _file;
+        private DirectoryEntry _entry;
         private Stream _stream;
 
-        public c_OVA c_ZX
+        public DirectoryEntry c_ZX
         {
             get { return _entry; }
         }
@@ -26,17 +26,17 @@ namespace ComponentPro.IO
             set { _stream = value; }
         }
 
-        public c_QQ c_FBW
+        public OleCompoundFile c_FBW
         {
             get { return _file; }
         }
 
-        public c_KVA(c_QQ file, c_OVA entry)
+        public c_KVA(OleCompoundFile file, DirectoryEntry entry)
             : base(entry.c_OZ)
         {
             if (file == null) throw new ArgumentNullException("file");
             if (entry == null) throw new ArgumentNullException("entry");
-            if (entry.c_RJA != c_OVA.c_PVA.C)
+            if (entry.c_RJA != DirectoryEntry.EntryType.C)
                 throw new ArgumentOutOfRangeException("entry");
             _file = file;
             _entry = entry;
@@ -45,7 +45,7 @@ namespace ComponentPro.IO
         public virtual void c_FBG()
         {
             if (_stream == null)
-                _stream = _file.c_S8V(_entry);
+                _stream = _file.GetStreamData(_entry);
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -101,7 +101,7 @@ namespace ComponentPro.IO
         public override void Flush()
         {
             if (_stream != null)
-                _file.c_W8V(_entry, _stream);
+                _file.SetStreamData(_entry, _stream);
         }
 
 
@@ -137,7 +137,7 @@ namespace ComponentPro.IO
     {
         private const int MaxBufferedSize = 0x00008000;
         private long _position;
-        public c_JVA(c_QQ file, c_OVA entry)
+        public c_JVA(OleCompoundFile file, DirectoryEntry entry)
             : base(file, entry)
         {
         }
@@ -178,7 +178,7 @@ namespace ComponentPro.IO
                 base.Write(buffer, offset, count);
                 if (c_O2M.Length > MaxBufferedSize)
                 {
-                    c_FBW.c_W8V(c_ZX, c_O2M);
+                    c_FBW.SetStreamData(c_ZX, c_O2M);
                     c_O2M = null;
                 }
             }
@@ -250,9 +250,9 @@ namespace ComponentPro.IO
         }
     }
 
-    internal class c_MVA : c_CTA
+    internal class c_MVA : CompoundFileStream
     {
-        private c_CTA _inner;
+        private CompoundFileStream _inner;
         public override bool CanRead
         {
             get { return _inner.CanRead; }
@@ -285,7 +285,7 @@ namespace ComponentPro.IO
             }
         }
 
-        public c_MVA(c_CTA inner)
+        public c_MVA(CompoundFileStream inner)
             : base(inner.c_OZ)
         {
             _inner = inner;

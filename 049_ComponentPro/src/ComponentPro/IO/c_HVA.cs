@@ -5,11 +5,11 @@ using ComponentPro.Word;
 
 namespace ComponentPro.IO
 {
-    internal class c_HVA : c_ETA, IDisposable
+    internal class c_HVA : IPartStorage, IDisposable
     {
-        private c_GVA _inner;
+        private CompoundFileStorage _inner;
 
-        public c_HVA(c_GVA inner)
+        public c_HVA(CompoundFileStorage inner)
         {
             _inner = inner;
         }
@@ -28,11 +28,11 @@ namespace ComponentPro.IO
         }
 
         #endregion
-        public c_CTA c_NZQ(string name)
+        public CompoundFileStream c_NZQ(string name)
         {
             return _inner.c_NZQ(name);
         }
-        public c_CTA c_ZUV(string name)
+        public CompoundFileStream c_ZUV(string name)
         {
             return _inner.c_ZUV(name);
         }
@@ -46,11 +46,11 @@ namespace ComponentPro.IO
             return _inner.c_BVV(name);
         }
 
-        public c_ETA c_CVV(string name)
+        public IPartStorage c_CVV(string name)
         {
             return _inner.c_CVV(name);
         }
-        public c_ETA c_EVV(string name)
+        public IPartStorage c_EVV(string name)
         {
             return _inner.c_EVV(name);
         }
@@ -82,12 +82,12 @@ namespace ComponentPro.IO
         public string c_OZ { get { return _inner.c_OZ; } }
 
 
-        public void c_HVV(c_ETA storage)
+        public void c_HVV(IPartStorage storage)
         {
             _inner.c_HVV(storage);
         }
 
-        public void c_HVV(c_CTA stream)
+        public void c_HVV(CompoundFileStream stream)
         {
             _inner.c_HVV(stream);
         }

@@ -20,8 +20,8 @@ namespace ComponentPro.Word
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IComPropertyStorage
     {
-        void ReadMultiple(uint count, [In, MarshalAs(UnmanagedType.LPArray)] ComPropSpec[] specs, [In, Out, MarshalAs(UnmanagedType.LPArray)] c_NUA[] values);
-        void WriteMultiple(uint count, [In, MarshalAs(UnmanagedType.LPArray)] ComPropSpec[] specs, [In, MarshalAs(UnmanagedType.LPArray)] c_NUA[] values, int firstPropertyId);
+        void ReadMultiple(uint count, [In, MarshalAs(UnmanagedType.LPArray)] ComPropSpec[] specs, [In, Out, MarshalAs(UnmanagedType.LPArray)] PropVariant[] values);
+        void WriteMultiple(uint count, [In, MarshalAs(UnmanagedType.LPArray)] ComPropSpec[] specs, [In, MarshalAs(UnmanagedType.LPArray)] PropVariant[] values, int firstPropertyId);
         void DeleteMultiple(uint count, ref ComPropSpec specs);
         void ReadPropertyNames(uint count, ref uint propertyIds, [MarshalAs(UnmanagedType.LPWStr)] out string names);
         void WritePropertyNames(uint count, ref uint propertyIds, [MarshalAs(UnmanagedType.LPWStr)] ref string names);
@@ -37,7 +37,7 @@ namespace ComponentPro.Word
         /// </summary>
         void ReadMultiple(uint count, ref ComPropSpec specs, IntPtr values);
         void WriteMultiple(uint count, ref ComPropSpec specs, IntPtr values, c_XTA firstPropertyId);
-        void Commit(c_UTA commitFlags);
+        void Commit(STGC commitFlags);
     }
 
     [CLSCompliant(false)]
@@ -60,14 +60,14 @@ namespace ComponentPro.Word
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IComPropertySetStorage
     {
-        void Create(ref Guid formatId, ref Guid classId, uint flags, c_RTA mode, out IComPropertyStorage storage);
+        void Create(ref Guid formatId, ref Guid classId, uint flags, StorageMode mode, out IComPropertyStorage storage);
 
         /// <summary>
         /// Returns the HRESULT rather than throwing, so the caller must test for failure and must
         /// not use storage then.
         /// </summary>
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        int Open(ref Guid formatId, c_RTA mode, out IComPropertyStorage storage);
+        int Open(ref Guid formatId, StorageMode mode, out IComPropertyStorage storage);
         void Delete(ref Guid formatId);
         void EnumeratePropertySets(out IComEnumStatPropSetStg enumerator);
     }
@@ -170,7 +170,7 @@ namespace ComponentPro.Word
 
     internal interface IPartWriter
     {
-        c_OVA Part {get;} 
+        DirectoryEntry Part {get;} 
 
         void Flush();
     }
@@ -182,7 +182,7 @@ namespace ComponentPro.Word
     internal interface IStorageFile : IDisposable
     {
         IStorageNode RootStorage {get;}
-        c_NVA Properties {get;}
+        CompoundFileDirectory Properties {get;}
         void Flush();
         void Save(string path);
         void Save(Stream stream);
@@ -193,8 +193,8 @@ namespace ComponentPro.Word
     /// </summary>
     internal interface IStorageNode : IDisposable
     {
-        c_CTA OpenElementForRead(string key);
-        c_CTA OpenElementForWrite(string key);
+        CompoundFileStream OpenElementForRead(string key);
+        CompoundFileStream OpenElementForWrite(string key);
         void DeleteElement(string key);
         bool ElementExists(string key);
         IStorageNode OpenStorageForRead(string name);
@@ -206,7 +206,7 @@ namespace ComponentPro.Word
         /// Copies this node into target, keeping its child storages and elements.
         /// </summary>
         void CopyTo(IStorageNode target);
-        void CopyTo(c_CTA target);
+        void CopyTo(CompoundFileStream target);
 
         void Flush();
 
@@ -265,10 +265,10 @@ namespace ComponentPro.Word
     /// <summary>
     /// A list that is itself an element, so lists can nest.
     /// </summary>
-    internal interface IElementList : c_C2A
+    internal interface IElementList : ILayoutWidget
     {
         int Count {get;}
-        c_C2A this[int index] {get;}
+        ILayoutWidget this[int index] {get;}
     }
 
     internal interface ITextTranslator
@@ -295,27 +295,27 @@ namespace ComponentPro.Word
         event PasswordRequestHandler NeedPassword;
         int Version { get; }
         c_T5A Properties { get; }
-        c_O4A Summary { get; }
-        c_NBB OpenPart(c_RDB part);
+        DocumentPropertiesRecord Summary { get; }
+        c_NBB OpenPart(StoryType part);
         void Read();
         void Close();
-        c_A4A[] GetItems();
+        BookmarkInfo[] GetItems();
     }
 
     [CLSCompliant(false)]
     internal interface IDocumentSource
     {
         bool IsEmpty { get; }
-        c_LCB Settings { get; }
+        StyleSheet Settings { get; }
         int ItemCount { get; }
-        c_QDB Body { get; }
+        ReaderElementType Body { get; }
         string Title { get; set; }
         c_G4A Info { get; }
-        c_H5A PrimaryList { get; }
-        c_H5A SecondaryList { get; }
+        ParagraphFormatCache PrimaryList { get; }
+        ParagraphFormatCache SecondaryList { get; }
         int CurrentIndex { get; set; }
-        c_A4A[] Items { get; }
-        c_QDB CreateBody();
+        BookmarkInfo[] Items { get; }
+        ReaderElementType CreateBody();
         c_OBB CreateReader();
         c_W9A CreateTable();
         c_V4A CreateField(FieldType fieldType);

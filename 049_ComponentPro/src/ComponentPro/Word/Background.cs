@@ -26,13 +26,13 @@ namespace ComponentPro.Word
         internal Background(WordDocument document) : base(document, null)
         {
             container = document.c_QWW;
-            Initialize(container.c_ST1, true);
+            Initialize(container.FirstMainShape, true);
         }
 
         /// <summary>
         /// Explicit properties never fall back to the document default.
         /// </summary>
-        internal Background(WordDocument document, c_S9A properties) : base(document, null)
+        internal Background(WordDocument document, ShapeContainerRecord properties) : base(document, null)
         {
             container = document.c_QWW;
             Initialize(properties, false);
@@ -76,7 +76,7 @@ namespace ComponentPro.Word
             set
             {
                 // A null array makes the MemoryStream constructor throw ArgumentNullException.
-                blipType = c_EAB.D;
+                blipType = EscherFillType.D;
                 c_XYA image = new c_XYA(new MemoryStream(value));
                 SetPicture(image);
             }
@@ -145,71 +145,71 @@ namespace ComponentPro.Word
             return clone;
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // Only keys that are present are read; absent keys keep the field defaults.
-            if (reader.c_YT1("Type"))
+            if (reader.HasAttribute("Type"))
             {
-                backgroundType = (BackgroundType)reader.c_AU1("Type", typeof(BackgroundType));
+                backgroundType = (BackgroundType)reader.ReadEnum("Type", typeof(BackgroundType));
             }
-            if (reader.c_YT1("IsMetafile"))
+            if (reader.HasAttribute("IsMetafile"))
             {
-                isMetafile = reader.c_SHE("IsMetafile");
+                isMetafile = reader.ReadBoolean("IsMetafile");
             }
-            if (reader.c_YT1("FillColor"))
+            if (reader.HasAttribute("FillColor"))
             {
-                color = reader.c_RLP("FillColor");
+                color = reader.ReadColor("FillColor");
             }
-            if (reader.c_YT1("FillBackgroundColor"))
+            if (reader.HasAttribute("FillBackgroundColor"))
             {
-                fillBackgroundColor = reader.c_RLP("FillBackgroundColor");
+                fillBackgroundColor = reader.ReadColor("FillBackgroundColor");
             }
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             // Type is always written. The other values are written only when they differ from the
             // field defaults (false, White), which matches the reader keeping defaults for absent
             // keys.
-            writer.c_FU1("Type", this.backgroundType);
+            writer.WriteAttribute("Type", this.backgroundType);
             if (this.isMetafile)
             {
-                writer.c_FU1("IsMetafile", this.isMetafile);
+                writer.WriteAttribute("IsMetafile", this.isMetafile);
             }
             if (this.color != Color.White)
             {
-                writer.c_FU1("FillColor", this.color);
+                writer.WriteAttribute("FillColor", this.color);
             }
             if (this.fillBackgroundColor != Color.White)
             {
-                writer.c_FU1("FillBackgroundColor", this.fillBackgroundColor);
+                writer.WriteAttribute("FillBackgroundColor", this.fillBackgroundColor);
             }
         }
 
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             // Raw bytes are preferred. Without them the decoded picture goes to the writer, which
-            // must then be a c_L1A.
+            // must then be a XmlDocumentSerializer.
             if (pictureBytes != null)
             {
-                writer.c_HU1("image", pictureBytes);
+                writer.WriteBase64("image", pictureBytes);
             }
             else
             {
-                (writer as c_L1A).c_CWW(picture);
+                (writer as XmlDocumentSerializer).c_CWW(picture);
             }
         }
 
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool flag = base.c_JU1(reader);
-            if (reader.c_KU1 == "image")
+            if (reader.LocalName == "image")
             {
                 // Only the bytes are kept here; they are decoded later, on first read.
-                pictureBytes = reader.c_MU1();
+                pictureBytes = reader.ReadBase64();
             }
             return flag;
         }
@@ -217,14 +217,14 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            this.c_K1A.c_SNH("gradient", gradient);
+            this.c_K1A.SetStoreValue("gradient", gradient);
         }
 
         #endregion
 
         #region Private Methods
 
-        private void Initialize(c_S9A properties, bool useDocumentDefault)
+        private void Initialize(ShapeContainerRecord properties, bool useDocumentDefault)
         {
             // Null properties, or c_PU1 returning false, leave every field at its default.
             if (properties != null && properties.c_PU1())
@@ -310,7 +310,7 @@ namespace ComponentPro.Word
         /// Arrays of 98 bytes or fewer give NoBackground. Otherwise bit 0x80 of byte 98 selects
         /// Color.
         /// </summary>
-        private BackgroundType GetDefaultType(c_O4A source)
+        private BackgroundType GetDefaultType(DocumentPropertiesRecord source)
         {
             if (source.c_Y6W == null || source.c_Y6W.Length <= 98)
             {
@@ -337,7 +337,7 @@ namespace ComponentPro.Word
 
         private c_XYA picture;
 
-        private c_EAB blipType;
+        private EscherFillType blipType;
 
         private byte[] pictureBytes;
 
@@ -360,7 +360,7 @@ namespace ComponentPro.Word
             set { pictureBytes = value; }
         }
 
-        internal c_EAB c_VT1 {
+        internal EscherFillType c_VT1 {
             get { return blipType; }
             set { blipType = value; }
         }

@@ -66,11 +66,11 @@ namespace ComponentPro.Word
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
-            // When c_UNW is set, registration is deferred to c_XNW instead of happening on
+            // When IsOutsideDocument is set, registration is deferred to c_XNW instead of happening on
             // insertion.
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
-                Document.Bookmarks.c_XLW(this);
+                Document.Bookmarks.OnBookmarkEndAdded(this);
                 pendingRegistration = false;
             }
             else
@@ -84,7 +84,7 @@ namespace ComponentPro.Word
             base.c_WPW();
             // This only clears the end reference on the bookmark found by Name. The bookmark
             // itself stays in the collection until its BookmarkStart is removed.
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 Bookmark bookmark = Document.Bookmarks.FindByName(Name);
                 if (bookmark != null)
@@ -99,7 +99,7 @@ namespace ComponentPro.Word
             // The flag is cleared after registering, so repeated calls register only once.
             if (pendingRegistration)
             {
-                Document.Bookmarks.c_XLW(this);
+                Document.Bookmarks.OnBookmarkEndAdded(this);
                 pendingRegistration = false;
             }
         }
@@ -114,29 +114,29 @@ namespace ComponentPro.Word
         }
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.BookmarkEnd);
-            writer.c_FU1("BookmarkName", Name);
+            writer.WriteAttribute("type", ParagraphItemType.BookmarkEnd);
+            writer.WriteAttribute("BookmarkName", Name);
             if (c_TVW)
             {
-                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+                writer.WriteAttribute("IsCellGroupBkmk", c_TVW);
             }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // This sets the name directly, so no hyphen replacement is applied to loaded names.
             bookmarkName = reader.c_YHE("BookmarkName");
-            // Loading registers immediately, whatever the state of c_UNW.
-            Document.Bookmarks.c_XLW(this);
-            if (reader.c_YT1("IsCellGroupBkmk"))
+            // Loading registers immediately, whatever the state of IsOutsideDocument.
+            Document.Bookmarks.OnBookmarkEndAdded(this);
+            if (reader.HasAttribute("IsCellGroupBkmk"))
             {
-                c_TVW = reader.c_SHE("IsCellGroupBkmk");
+                c_TVW = reader.ReadBoolean("IsCellGroupBkmk");
             }
         }
 #endif

@@ -80,10 +80,10 @@ namespace ComponentPro.Word
         internal override void c_VPW(Paragraph owner, int index)
         {
             base.c_VPW(owner, index);
-            // When c_UNW is set, registration waits for c_XNW instead of happening on insertion.
-            if (!c_UNW)
+            // When IsOutsideDocument is set, registration waits for c_XNW instead of happening on insertion.
+            if (!IsOutsideDocument)
             {
-                Document.Bookmarks.c_VLW(this);
+                Document.Bookmarks.OnBookmarkStartAdded(this);
                 pendingRegistration = false;
             }
             else
@@ -97,13 +97,13 @@ namespace ComponentPro.Word
             base.c_WPW();
             // Removing the start both clears the start reference and removes the whole bookmark
             // from the collection. Removing a BookmarkEnd only clears its end reference.
-            if (!c_UNW)
+            if (!IsOutsideDocument)
             {
                 BookmarkCollection bookmarks = Document.Bookmarks;
                 Bookmark bookmark = bookmarks.FindByName(Name);
                 if (bookmark != null)
                 {
-                    bookmark.c_UV1(null);
+                    bookmark.ReplaceStartUnchecked(null);
                     bookmarks.Remove(bookmark);
                 }
             }
@@ -114,7 +114,7 @@ namespace ComponentPro.Word
             // The flag is cleared after registering, so repeated calls add the start only once.
             if (pendingRegistration)
             {
-                Document.Bookmarks.c_VLW(this);
+                Document.Bookmarks.OnBookmarkStartAdded(this);
                 pendingRegistration = false;
             }
         }
@@ -129,30 +129,30 @@ namespace ComponentPro.Word
         }
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.BookmarkStart);
-            writer.c_FU1("BookmarkName", Name);
+            writer.WriteAttribute("type", ParagraphItemType.BookmarkStart);
+            writer.WriteAttribute("BookmarkName", Name);
             // IsCellGroupBkmk is written only when true; on load an absent key leaves it false.
             if (c_TVW)
             {
-                writer.c_FU1("IsCellGroupBkmk", c_TVW);
+                writer.WriteAttribute("IsCellGroupBkmk", c_TVW);
             }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // The loaded name bypasses c_YYM, so hyphens are kept as read.
             bookmarkName = reader.c_YHE("BookmarkName");
-            // Loading registers immediately, whatever the state of c_UNW.
-            Document.Bookmarks.c_VLW(this);
-            if (reader.c_YT1("IsCellGroupBkmk"))
+            // Loading registers immediately, whatever the state of IsOutsideDocument.
+            Document.Bookmarks.OnBookmarkStartAdded(this);
+            if (reader.HasAttribute("IsCellGroupBkmk"))
             {
-                c_TVW = reader.c_SHE("IsCellGroupBkmk");
+                c_TVW = reader.ReadBoolean("IsCellGroupBkmk");
             }
         }
 #endif

@@ -17,7 +17,7 @@ namespace ComponentPro.Word
         internal const int ExplicitKey = 6;
 
         /// <summary>The side of its collection a border stands on (the collection's keys).</summary>
-        internal enum c_a
+        internal enum Side
         {
             None = 0,
             Left = 1,
@@ -33,14 +33,14 @@ namespace ComponentPro.Word
         /// <summary>Set while a reader fills the border.</summary>
         internal bool IsReading;
 
-        private readonly c_a position;
+        private readonly Side position;
 
         internal Border(FormatBase parent, int key) : base(parent, key)
         {
-            position = parent is BorderCollection ? (c_a)key : c_a.None;
+            position = parent is BorderCollection ? (Side)key : Side.None;
         }
 
-        internal c_a BorderPosition
+        internal Side BorderPosition
         {
             get { return position; }
         }
@@ -62,7 +62,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The line's width in points.</summary>
-        internal float c_d5ea256b()
+        internal float GetLineWidth()
         {
             return LineWidth;
         }
@@ -104,12 +104,6 @@ namespace ComponentPro.Word
             set { this[ExplicitKey] = value; }
         }
 
-        internal bool c_WWX
-        {
-            get { return HasExplicitNone; }
-            set { HasExplicitNone = value; }
-        }
-
         /// <summary>True when the border's style was set on it.</summary>
         internal bool IsValid
         {
@@ -124,12 +118,12 @@ namespace ComponentPro.Word
             Shadow = shadow;
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key)
             {
@@ -208,16 +202,6 @@ namespace ComponentPro.Word
             get { return (Border)this[DiagonalUpKey]; }
         }
 
-        internal Border c_WGY
-        {
-            get { return DiagonalDown; }
-        }
-
-        internal Border c_XGY
-        {
-            get { return DiagonalUp; }
-        }
-
         private Border[] Sides
         {
             get { return new Border[] { Left, Top, Right, Bottom, Horizontal, Vertical }; }
@@ -268,12 +252,12 @@ namespace ComponentPro.Word
             }
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return null;
         }
@@ -333,12 +317,12 @@ namespace ComponentPro.Word
             get { return IsEmpty; }
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return 0f;
         }

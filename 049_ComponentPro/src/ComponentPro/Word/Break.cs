@@ -83,7 +83,7 @@ namespace ComponentPro.Word
             if (OwnerParagraph != null && type == BreakType.LineBreak)
             {
                 // Insertion passes offset 0 and the break's text.
-                OwnerParagraph.c_DP1(this, 0, textRange.Text);
+                OwnerParagraph.ReplaceRangeText(this, 0, textRange.Text);
             }
         }
 #endif
@@ -96,35 +96,35 @@ namespace ComponentPro.Word
             {
                 // Removal passes the length of that same text and an empty string, mirroring the
                 // insertion call.
-                OwnerParagraph.c_DP1(this, textRange.Text.Length, string.Empty);
+                OwnerParagraph.ReplaceRangeText(this, textRange.Text.Length, string.Empty);
             }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", ParagraphItemType.Break);
+            writer.WriteAttribute("type", ParagraphItemType.Break);
             // Only the break type is saved. The text range is not written here.
-            writer.c_FU1("BreakType", this.BreakType);
+            writer.WriteAttribute("BreakType", this.BreakType);
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             // Loading restores only the type and keeps the empty text range created by the
             // constructor.
-            type = (BreakType)reader.c_AU1("BreakType", typeof(BreakType));
+            type = (BreakType)reader.ReadEnum("BreakType", typeof(BreakType));
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("text-range", textRange);
+            c_K1A.SetStoreValue("text-range", textRange);
         }
 #endif
     }

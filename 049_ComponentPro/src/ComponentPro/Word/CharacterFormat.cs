@@ -1,5 +1,5 @@
 // Written from its callers in 048, 049 and 113 (no part holds it). The keys are those of 049's CharacterFormatMapper,
-// which turns each into a field of the .doc run record, and of the callers' c_VFX/HasKey tests: 1 colour, 2 font,
+// which turns each into a field of the .doc run record, and of the callers' IsSet/HasKey tests: 1 colour, 2 font,
 // 3 size, 4 bold, 5 italic, 6 strike, 7 underline, 9 background, 10 sub/superscript, 14 double strike, 18 spacing,
 // 50-55 shadow to small caps, 58-60 the bidi toggles, 61 bidi font, 62 bidi size, 63 highlight, 67 border, 68-70
 // the ASCII, East Asian and other fonts, 71 outline, 73/75 languages, 79, 80 shading colour, 81 texture, 99 complex
@@ -317,18 +317,8 @@ namespace ComponentPro.Word
             set { this[123] = value; }
         }
 
-        internal bool c_d618f17f(int key)
-        {
-            return c_VFX(key);
-        }
-
-        internal string c_378a9403()
-        {
-            return FontName;
-        }
-
         /// <summary>True when a run with the other format is underlined the same way (one underline goes on).</summary>
-        internal bool c_2533c14(CharacterFormat other)
+        internal bool HasSameUnderline(CharacterFormat other)
         {
             return other != null && UnderlineStyle == other.UnderlineStyle && TextColor == other.TextColor
                 && SubSuperScript == other.SubSuperScript && Position == other.Position;
@@ -460,13 +450,13 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Loads a key's value from the run's sprms (c_VT2) before the store is read, once per key: the .doc reader
+        /// Loads a key's value from the run's sprms (sprmList) before the store is read, once per key: the .doc reader
         /// hands a format its sprms, and the values are taken from them when first asked for. A toggle keeps its
         /// operand (0, 1, or 128/129 against the inherited value).
         /// </summary>
         internal void LoadProperty(int key)
         {
-            if (c_VT2 == null || c_VT2.Count == 0 || IsPropertyUpdated(key))
+            if (sprmList == null || sprmList.Count == 0 || IsPropertyUpdated(key))
                 return;
             SetPropUpdateFlag(key);
             int fullKey = GetFullKey(key);
@@ -501,57 +491,57 @@ namespace ComponentPro.Word
             switch (key)
             {
                 case 3:
-                    sprm = c_VT2[0x4A43];
-                    return sprm == null ? null : (object)(sprm.c_VY3 / 2f);
+                    sprm = sprmList[0x4A43];
+                    return sprm == null ? null : (object)(sprm.UShortValue / 2f);
                 case 62:
-                    sprm = c_VT2[0x4A61];
-                    return sprm == null ? null : (object)(sprm.c_VY3 / 2f);
+                    sprm = sprmList[0x4A61];
+                    return sprm == null ? null : (object)(sprm.UShortValue / 2f);
                 case 7:
-                    sprm = c_VT2[0x2A3E];
-                    return sprm == null ? null : (object)(UnderlineStyle)sprm.c_FU2;
+                    sprm = sprmList[0x2A3E];
+                    return sprm == null ? null : (object)(UnderlineStyle)sprm.ByteValue;
                 case 10:
-                    sprm = c_VT2[0x2A48];
-                    return sprm == null ? null : (object)(SubSuperScript)sprm.c_FU2;
+                    sprm = sprmList[0x2A48];
+                    return sprm == null ? null : (object)(SubSuperScript)sprm.ByteValue;
                 case 11:
-                    sprm = c_VT2[0x4845];
-                    return sprm == null ? null : (object)(sprm.c_X8W / 2f);
+                    sprm = sprmList[0x4845];
+                    return sprm == null ? null : (object)(sprm.ShortValue / 2f);
                 case 18:
-                    sprm = c_VT2[0x8840];
-                    return sprm == null ? null : (object)(sprm.c_X8W / 20f);
+                    sprm = sprmList[0x8840];
+                    return sprm == null ? null : (object)(sprm.ShortValue / 20f);
                 case 1:
-                    sprm = c_VT2[0x6870];
+                    sprm = sprmList[0x6870];
                     if (sprm != null)
                     {
-                        int cv = sprm.c_CDN;
+                        int cv = sprm.IntValue;
                         return (cv & 0xFF000000) != 0 ? Color.Empty : Color.FromArgb(cv & 0xFF, (cv >> 8) & 0xFF, (cv >> 16) & 0xFF);
                     }
-                    sprm = c_VT2[0x2A42];
-                    return sprm == null ? null : (object)IcoColor(sprm.c_FU2);
+                    sprm = sprmList[0x2A42];
+                    return sprm == null ? null : (object)IcoColor(sprm.ByteValue);
                 case 63:
-                    sprm = c_VT2[0x2A0C];
-                    return sprm == null ? null : (object)IcoColor(sprm.c_FU2);
+                    sprm = sprmList[0x2A0C];
+                    return sprm == null ? null : (object)IcoColor(sprm.ByteValue);
                 case 73:
-                    sprm = c_VT2[0x486D];
-                    return sprm == null ? null : (object)(short)sprm.c_VY3;
+                    sprm = sprmList[0x486D];
+                    return sprm == null ? null : (object)(short)sprm.UShortValue;
                 case 75:
-                    sprm = c_VT2[0x486E];
-                    return sprm == null ? null : (object)(short)sprm.c_VY3;
+                    sprm = sprmList[0x486E];
+                    return sprm == null ? null : (object)(short)sprm.UShortValue;
             }
             return null;
         }
 
         private object ReadToggle(int sprmCode)
         {
-            c_Y5A sprm = c_VT2[sprmCode];
+            c_Y5A sprm = sprmList[sprmCode];
             if (sprm == null)
                 return null;
-            byte operand = sprm.c_FU2;
+            byte operand = sprm.ByteValue;
             return operand >= 128 ? (object)operand : operand != 0;
         }
 
         private static Color IcoColor(byte ico)
         {
-            return c_KDB.c_W33(ico);
+            return DocColors.GetIndexedColor(ico);
         }
 
         internal object GetPropertyValue(int key)
@@ -569,9 +559,9 @@ namespace ComponentPro.Word
             if (!(value is byte))
                 return value is bool && (bool)value;
             bool inherited = false;
-            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.c_VFX(key))
+            if (c_Z30 != null && c_Z30.CharacterFormat != this && c_Z30.CharacterFormat.IsSet(key))
                 inherited = c_Z30.CharacterFormat.GetToggle(key);
-            else if (BaseFormat is CharacterFormat && BaseFormat.c_VFX(key))
+            else if (BaseFormat is CharacterFormat && BaseFormat.IsSet(key))
                 inherited = ((CharacterFormat)BaseFormat).GetToggle(key);
             return (byte)value == 129 ? !inherited : inherited;
         }
@@ -582,13 +572,13 @@ namespace ComponentPro.Word
         }
 
         /// <summary>A string value of the key, or null.</summary>
-        internal string c_YOO(int key)
+        internal string GetStringValue(int key)
         {
             return this[key] as string;
         }
 
         /// <summary>True when the toggle is set on in this format.</summary>
-        internal bool c_GFZ(int key)
+        internal bool IsToggleOn(int key)
         {
             return HasKey(key) && GetBoolValue(key);
         }
@@ -600,13 +590,13 @@ namespace ComponentPro.Word
         }
 
         /// <summary>True when the run sets the key: in its store, or in the sprms a .doc gave it (loaded now).</summary>
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             LoadProperty(key);
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             // A run's or paragraph mark's value that neither it nor its character style sets is its paragraph
             // style's (a .doc run holds only its own sprms); the defaults below stand after it.
@@ -718,17 +708,17 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The run record of the format for the .doc writer: its sprms are the format's (c_VT2), its fonts are looked up
-        /// in the style sheet c_FZ2 gives it.
+        /// The run record of the format for the .doc writer: its sprms are the format's (sprmList), its fonts are looked up
+        /// in the style sheet PrepareForDocWriter gives it.
         /// </summary>
         internal c_G4A c_E50
         {
             get
             {
-                if (c_VT2 == null)
-                    c_VT2 = new c_W5A();
-                if (runProperties == null || runProperties.c_CUW != c_VT2)
-                    runProperties = new c_G4A(c_VT2, runProperties == null ? null : runProperties.c_MTW);
+                if (sprmList == null)
+                    sprmList = new SprmList();
+                if (runProperties == null || runProperties.PropertySprms != sprmList)
+                    runProperties = new c_G4A(sprmList, runProperties == null ? null : runProperties.c_MTW);
                 return runProperties;
             }
         }
@@ -737,7 +727,7 @@ namespace ComponentPro.Word
         /// Readies the format for the .doc writer: the values set on it (not the toggles kept as a .doc stored them)
         /// become sprms of its run record, whose fonts go into the writer's style sheet.
         /// </summary>
-        internal void c_FZ2(c_LCB styleSheet)
+        internal void PrepareForDocWriter(StyleSheet styleSheet)
         {
             c_E50.c_MTW = styleSheet;
             foreach (int key in new List<int>(Properties.Keys))
@@ -750,7 +740,7 @@ namespace ComponentPro.Word
 
         // The three steps of reading a run record's fonts: the ASCII font, then the East Asian and bidi fonts, then the
         // other (high ANSI) font; a font the record does not give is left unset.
-        internal void c_AZ2(c_G4A source)
+        internal void ReadRunFonts(c_G4A source)
         {
             SetFont(2, source.c_VUN);
             SetFont(68, source.c_E1W);
@@ -759,7 +749,7 @@ namespace ComponentPro.Word
         internal void c_TY2(c_G4A source)
         {
             SetFont(69, source.c_C5W);
-            SetFont(61, source.c_VCX);
+            SetFont(61, source.BidiFontName);
         }
 
         internal void c_XY2(c_G4A source)
@@ -777,12 +767,12 @@ namespace ComponentPro.Word
         /// The revision sprms a paragraph mark or cell had in the original document (the DOCX writer merges a cell's into
         /// its last paragraph mark); no reader sets them yet, so they stay null.
         /// </summary>
-        internal c_W5A RevisionsOriginalIds;
+        internal SprmList RevisionsOriginalIds;
 
         /// <summary>The run's sprms, as the WordML writer asks for them (null while the format has none).</summary>
-        internal c_W5A c_NTW
+        internal SprmList c_NTW
         {
-            get { return c_VT2; }
+            get { return sprmList; }
         }
 
         /// <summary>The name of the run's style as the record's own sprm gives it.</summary>
@@ -800,21 +790,21 @@ namespace ComponentPro.Word
             {
                 CopyValues(format);
                 charStyle = format.charStyle;
-                if (format.c_VT2 != null)
-                    c_VT2 = format.c_VT2.c_HBC();
+                if (format.sprmList != null)
+                    sprmList = format.sprmList.c_HBC();
             }
         }
 
         /// <summary>Accepts the format's tracked changes: the deletion and insertion marks go.</summary>
-        internal override void c_CJ2()
+        internal override void AcceptChanges()
         {
             c_O3W = false;
             c_P3W = false;
-            base.c_CJ2();
+            base.AcceptChanges();
         }
 
         /// <summary>Rejects the format's tracked changes.</summary>
-        internal void c_BJ2()
+        internal void RejectChanges()
         {
             c_O3W = false;
             c_P3W = false;

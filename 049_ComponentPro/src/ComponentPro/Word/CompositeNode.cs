@@ -214,7 +214,7 @@ namespace ComponentPro.Word
         private void ReadFormatProperty(int propertyKey)
         {
             EnsureFormatOwner();
-            this.CellFormat.c_RN2(propertyKey);
+            this.CellFormat.EnsurePropertyUpdated(propertyKey);
         }
         private void WriteFormatProperty(int propertyKey, object value)
         {
@@ -310,8 +310,8 @@ namespace ComponentPro.Word
 
             // Registers the two formats under the names "cell-format" and "character-format",
             // after the base parts.
-            this.c_K1A.c_SNH("cell-format", this.CellFormat);
-            this.c_K1A.c_SNH("character-format", this.c_FLW);
+            this.c_K1A.SetStoreValue("cell-format", this.CellFormat);
+            this.c_K1A.SetStoreValue("character-format", this.c_FLW);
         }
 #endif
 
@@ -320,17 +320,17 @@ namespace ComponentPro.Word
         /// ForeColor is skipped when it is Color.Empty, but Texture is always written.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
 
             if (this.CellFormat.c_D3Z.c_UN2()) return;
 
             if (this.c_RL2)
-                writer.c_FU1("Width", this.Width);
+                writer.WriteAttribute("Width", this.Width);
             if (this.c_WUN != Color.Empty)
-                writer.c_FU1("ForeColor", this.c_WUN);
-            writer.c_FU1("Texture", (Enum)this.c_AWX);
+                writer.WriteAttribute("ForeColor", this.c_WUN);
+            writer.WriteAttribute("Texture", (Enum)this.c_AWX);
         }
 #endif
 
@@ -339,18 +339,18 @@ namespace ComponentPro.Word
         /// values.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
 
-            if (reader.c_YT1("Width"))
-                this.Width = reader.c_RW1("Width");
+            if (reader.HasAttribute("Width"))
+                this.Width = reader.ReadSingle("Width");
 
-            if (reader.c_YT1("ForeColor"))
-                this.c_WUN = reader.c_RLP("ForeColor");
+            if (reader.HasAttribute("ForeColor"))
+                this.c_WUN = reader.ReadColor("ForeColor");
 
-            if (reader.c_YT1("Texture"))
-                this.c_AWX = (TextureStyle)reader.c_AU1("Texture", typeof(TextureStyle));
+            if (reader.HasAttribute("Texture"))
+                this.c_AWX = (TextureStyle)reader.ReadEnum("Texture", typeof(TextureStyle));
         }
 #endif
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
@@ -408,7 +408,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// A stored Auto is never reported. It reads as AtLeast when Height is positive and as
         /// Exactly otherwise. The setter compares against this reported value, so setting AtLeast
-        /// on an Auto row of height 12 changes nothing. When c_CUW is set, a change also negates
+        /// on an Auto row of height 12 changes nothing. When PropertySprms is set, a change also negates
         /// Height, so 12 becomes -12.
         /// </summary>
         public TableRowHeightType HeightType
@@ -423,9 +423,9 @@ namespace ComponentPro.Word
             {
                 if (HeightType != value)
                 {
-                    if (rowFormat.c_CUW != null)
+                    if (rowFormat.PropertySprms != null)
                     {
-                        rowFormat.c_OYW = true;
+                        rowFormat.IsChanged = true;
                         this.Height *= -1;
                     }
                     heightType = value;
@@ -582,7 +582,7 @@ namespace ComponentPro.Word
             }
 
             row.cells = new CellCollection(row);
-            Cells.c_ENW(row.cells);
+            Cells.CopyNodesTo(row.cells);
             return row;
         }
 
@@ -605,22 +605,22 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// Runs only while c_QYW is pending. It removes the row using that value and then adds it
-        /// back. Clearing c_CUW and c_QYW afterwards keeps this from repeating.
+        /// Runs only while TableProperties is pending. It removes the row using that value and then adds it
+        /// back. Clearing PropertySprms and TableProperties afterwards keeps this from repeating.
         /// </summary>
         internal void c_KRW()
         {
-            if (this.RowFormat.c_QYW != null)
+            if (this.RowFormat.TableProperties != null)
             {
                 // remove
-                c_B0A.c_JP2(this.RowFormat.c_QYW, this);
+                c_B0A.c_JP2(this.RowFormat.TableProperties, this);
 
                 // add
-                c_B0A.c_TFX(this.RowFormat.c_QYW, this, true);
-                this.RowFormat.c_KP2();
-                this.RowFormat.c_OYW = true;
-                this.RowFormat.c_CUW = null;
-                this.RowFormat.c_QYW = null;
+                c_B0A.c_TFX(this.RowFormat.TableProperties, this, true);
+                this.RowFormat.LoadAllSprmValues();
+                this.RowFormat.IsChanged = true;
+                this.RowFormat.PropertySprms = null;
+                this.RowFormat.TableProperties = null;
             }
         }
 
@@ -657,26 +657,26 @@ namespace ComponentPro.Word
 
         internal override void c_LU1()
         {
-            this.c_K1A.c_SNH("cells", this.Cells);
-            this.c_K1A.c_SNH("character-format", this.c_FLW);
-            this.c_K1A.c_SNH("table-format", this.RowFormat);
+            this.c_K1A.SetStoreValue("cells", this.Cells);
+            this.c_K1A.SetStoreValue("character-format", this.c_FLW);
+            this.c_K1A.SetStoreValue("table-format", this.RowFormat);
         }
 
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             if (c_AM2 != null)
-                writer.c_HU1("internal-data", c_AM2);
+                writer.WriteBase64("internal-data", c_AM2);
         }
 
         /// <summary>
         /// Returns true when either the base handled the element or the element is "internal-data".
         /// </summary>
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool ok = base.c_JU1(reader);
-            if (reader.c_KU1 == "internal-data")
+            if (reader.LocalName == "internal-data")
             {
-                c_AM2 = reader.c_MU1();
+                c_AM2 = reader.ReadBase64();
                 ok = true;
             }
             return ok;
@@ -686,16 +686,16 @@ namespace ComponentPro.Word
         /// IsHeader is written only when true, and before the c_UN2 early return, so it survives
         /// that return. HeightType goes through its getter, so Auto is never written.
         /// </summary>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             if (this.IsHeader)
-                writer.c_FU1("IsHeader", this.IsHeader);
+                writer.WriteAttribute("IsHeader", this.IsHeader);
 
             if (this.rowFormat.c_UN2()) return;
 
             if (Height != 0)
-                writer.c_FU1("RowHeight", this.Height);
-            writer.c_FU1("HeightType", (Enum)this.HeightType);
+                writer.WriteAttribute("RowHeight", this.Height);
+            writer.WriteAttribute("HeightType", (Enum)this.HeightType);
 
         }
 
@@ -703,16 +703,16 @@ namespace ComponentPro.Word
         /// RowHeight is read before HeightType because the HeightType setter decides through the
         /// getter, which depends on Height, and may negate Height.
         /// </summary>
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
-            if (reader.c_YT1("RowHeight"))
-                this.Height = reader.c_RW1("RowHeight");
+            if (reader.HasAttribute("RowHeight"))
+                this.Height = reader.ReadSingle("RowHeight");
 
-            if (reader.c_YT1("IsHeader"))
-                this.IsHeader = reader.c_SHE("IsHeader");
+            if (reader.HasAttribute("IsHeader"))
+                this.IsHeader = reader.ReadBoolean("IsHeader");
 
-            if (reader.c_YT1("HeightType"))
-                this.HeightType = (TableRowHeightType)reader.c_AU1("HeightType", typeof(TableRowHeightType));
+            if (reader.HasAttribute("HeightType"))
+                this.HeightType = (TableRowHeightType)reader.ReadEnum("HeightType", typeof(TableRowHeightType));
         }
     }
 

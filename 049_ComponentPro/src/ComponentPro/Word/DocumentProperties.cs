@@ -109,7 +109,7 @@ namespace ComponentPro.Word
             get
             {
                 object value = Get(BuiltInProperty.EditTime);
-                // A .doc's summary information stores the time as a FILETIME, which its reader (c_GCB) hands on as
+                // A .doc's summary information stores the time as a FILETIME, which its reader (Word97Reader) hands on as
                 // the DateTime of that many 100 ns ticks.
                 if (value is DateTime)
                     return TimeSpan.FromTicks(((DateTime)value).ToFileTime());
@@ -143,7 +143,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Sets a summary property by its property set id.</summary>
-        internal void c_H9X(c_VTA id, int value)
+        internal void SetSummaryProperty(SummaryInformationPropertyId id, int value)
         {
             Set((BuiltInProperty)(int)id, value);
         }
@@ -211,14 +211,14 @@ namespace ComponentPro.Word
 
     /// <summary>
     /// One document property: a built-in one (its BuiltInProperty id) or a custom one (its name), its value and the
-    /// type the property sets store the value as (c_LU, the VARENUM codes).
+    /// type the property sets store the value as (VariantType, the VARENUM codes).
     /// </summary>
     public partial class DocumentProperty
     {
         private string name;
         private BuiltInProperty id;
         private object value;
-        private c_LU type;
+        private VariantType type;
         /// <summary>The name of the bookmark a linked custom property takes its value from.</summary>
         internal string c_YX1;
 
@@ -226,14 +226,14 @@ namespace ComponentPro.Word
         {
             this.id = id;
             this.value = value;
-            type = c_UW1(value);
+            type = GetStoredType(value);
         }
 
-        public DocumentProperty(string name, object value) : this(name, value, c_UW1(value))
+        public DocumentProperty(string name, object value) : this(name, value, GetStoredType(value))
         {
         }
 
-        internal DocumentProperty(string name, object value, c_LU type)
+        internal DocumentProperty(string name, object value, VariantType type)
         {
             this.name = name;
             this.value = value;
@@ -242,14 +242,14 @@ namespace ComponentPro.Word
 
         /// <summary>A property read from a property set entry: its name if it has one, and its id (as the summary and
         /// custom sets give it when usePrimaryIds, else a document summary id, which BuiltInProperty holds as 998 + it).</summary>
-        internal DocumentProperty(c_TVA entry, bool usePrimaryIds)
+        internal DocumentProperty(IDocumentProperty entry, bool usePrimaryIds)
         {
-            c_SOLLETRO property = (c_SOLLETRO)entry;
+            TypedPropertyValue property = (TypedPropertyValue)entry;
             value = property.c_GBC;
-            type = property.c_THW;
+            type = property.VariantType;
             id = (BuiltInProperty)(usePrimaryIds ? property.c_QZB : property.c_QZB + 998);
             name = property.c_OZ;
-            if (type == c_LU.L && value is double && id == BuiltInProperty.EditTime)
+            if (type == VariantType.L && value is double && id == BuiltInProperty.EditTime)
                 value = TimeSpan.FromMinutes((double)value);
         }
 
@@ -261,7 +261,7 @@ namespace ComponentPro.Word
         public object Value
         {
             get { return value; }
-            set { this.value = value; type = c_UW1(value); }
+            set { this.value = value; type = GetStoredType(value); }
         }
 
         internal BuiltInProperty c_QX1
@@ -269,7 +269,7 @@ namespace ComponentPro.Word
             get { return id; }
         }
 
-        internal c_LU c_LU
+        internal VariantType c_LU
         {
             get { return type; }
             set { type = value; }
@@ -310,31 +310,31 @@ namespace ComponentPro.Word
             return Convert.ToDateTime(value);
         }
 
-        /// <summary>The type a value is stored as: 4-byte integer, double (a time span as its minutes, as c_BY1 writes it), bool, date or (by default) a string.</summary>
-        internal static c_LU c_UW1(object value)
+        /// <summary>The type a value is stored as: 4-byte integer, double (a time span as its minutes, as FillEntry writes it), bool, date or (by default) a string.</summary>
+        internal static VariantType GetStoredType(object value)
         {
             if (value is int || value is short || value is byte)
-                return c_LU.C;
+                return VariantType.C;
             if (value is double || value is float || value is TimeSpan)
-                return c_LU.L;
+                return VariantType.L;
             if (value is bool)
-                return c_LU.A;
+                return VariantType.A;
             if (value is DateTime)
-                return c_LU.H;
+                return VariantType.H;
             if (value is byte[])
-                return c_LU.J;
-            return c_LU.F;
+                return VariantType.J;
+            return VariantType.F;
         }
 
         /// <summary>A link entry that follows the property: the name of its source.</summary>
-        internal void c_EY1(c_SOLLETRO entry)
+        internal void SetLinkSource(TypedPropertyValue entry)
         {
             c_YX1 = entry.c_GBC as string;
         }
 
         /// <summary>Fills a property set entry with the property's id and value: a custom (named) property takes
         /// entryId, a built-in one its own id in its set (a document summary one BuiltInProperty - 998).</summary>
-        internal void c_BY1(c_SOLLETRO entry, int entryId)
+        internal void FillEntry(TypedPropertyValue entry, int entryId)
         {
             entry.c_QZB = name != null ? entryId : (int)id < (int)BuiltInProperty.Category ? (int)id : (int)id - 998;
             entry.c_TMG(value is TimeSpan ? (object)((TimeSpan)value).TotalMinutes : value, type);
@@ -387,8 +387,8 @@ namespace ComponentPro.Word
             set { variables[name] = value; }
         }
 
-        /// <summary>Reads the variables from their .doc form (as c_QYJ writes it); other bytes leave them as they are.</summary>
-        internal void c_FJX(byte[] data)
+        /// <summary>Reads the variables from their .doc form (as GetStwUserBytes writes it); other bytes leave them as they are.</summary>
+        internal void ReadVariables(byte[] data)
         {
             if (data == null || data.Length < 6 || data[0] != 0xFF || data[1] != 0xFF)
                 return;
@@ -423,7 +423,7 @@ namespace ComponentPro.Word
         /// The variables as a .doc stores them (StwUser): an extended string table of the names (0xFFFF, count,
         /// no extra data, each name with its UTF-16 length), then each value with its length.
         /// </summary>
-        internal byte[] c_QYJ()
+        internal byte[] GetStwUserBytes()
         {
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream, Encoding.Unicode);
@@ -449,10 +449,10 @@ namespace ComponentPro.Word
     /// <summary>The document options (the .doc DOP) seen as document properties, and the Word version that wrote it.</summary>
     public partial class DocumentProperties
     {
-        private readonly c_O4A options;
+        private readonly DocumentPropertiesRecord options;
         private DocumentVersion version = DocumentVersion.Word2007;
 
-        internal DocumentProperties(c_O4A options)
+        internal DocumentProperties(DocumentPropertiesRecord options)
         {
             this.options = options;
         }
@@ -482,7 +482,7 @@ namespace ComponentPro.Word
         /// <summary>The character positions where the commented text starts and ends.</summary>
         internal int c_WJX;
         internal int c_FCC;
-        /// <summary>The comment's identifier (-1: none yet; c_NJX gives one).</summary>
+        /// <summary>The comment's identifier (-1: none yet; AssignUniqueId gives one).</summary>
         internal int c_K7W = -1;
 
         internal int Id
@@ -491,7 +491,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Gives the comment an identifier no other comment has.</summary>
-        internal void c_NJX()
+        internal void AssignUniqueId()
         {
             c_K7W = System.Threading.Interlocked.Increment(ref lastId);
         }
@@ -499,7 +499,7 @@ namespace ComponentPro.Word
 }
 
 /// <summary>The ids of the summary information property set (PIDSI), as the .doc and XML readers name them.</summary>
-internal enum c_VTA
+internal enum SummaryInformationPropertyId
 {
     A = 2,
     B = 3,

@@ -13,12 +13,12 @@ namespace ComponentPro.Word
 		/// <summary>
 		/// Stores picture descriptor.
 		/// </summary>
-		private c_M5A pictureDescriptor;
+		private PictureDescriptor pictureDescriptor;
 
 		/// <summary>
 		/// Stores shape container object.
 		/// </summary>
-		private c_S9A shapeContainer;
+		private ShapeContainerRecord shapeContainer;
 
 		/// <summary>
 		/// Used to check wether this shape is OLEObject or not.
@@ -29,7 +29,7 @@ namespace ComponentPro.Word
 		/// Blip shape object when shape is DrawingObject.
 		/// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-		private c_M8A shapeBlip = new c_M8A();
+		private BlipStoreEntryRecord shapeBlip = new BlipStoreEntryRecord();
 #endif
 
 		/// <summary>
@@ -47,7 +47,7 @@ namespace ComponentPro.Word
         #region Internal Properties
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_M5A c_R0W
+        internal PictureDescriptor c_R0W
         {
             get
             {
@@ -61,7 +61,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_S9A c_J0W
+        internal ShapeContainerRecord c_J0W
         {
             get { return shapeContainer; }
             set { shapeContainer = value; }
@@ -100,8 +100,8 @@ namespace ComponentPro.Word
         internal InlineShapeObject(WordDocument doc)
             : base(doc)
         {
-            shapeContainer = new c_S9A();
-            this.pictureDescriptor = new c_M5A();
+            shapeContainer = new ShapeContainerRecord();
+            this.pictureDescriptor = new PictureDescriptor();
         }
 #endif
 
@@ -119,7 +119,7 @@ namespace ComponentPro.Word
             InlineShapeObject sc = (InlineShapeObject)base.c_NV1();
             sc.pictureDescriptor = c_R0W.c_HBC();
             if (c_J0W != null)
-                sc.c_J0W = (c_S9A)c_J0W.c_HBC();
+                sc.c_J0W = (ShapeContainerRecord)c_J0W.c_HBC();
 
             // The copy is flagged with c_P1W; c_WNW later clears that flag once the copy has been
             // registered with a document.
@@ -135,7 +135,7 @@ namespace ComponentPro.Word
         /// matches these same names on reload.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
             Byte[] data = null;
@@ -145,16 +145,16 @@ namespace ComponentPro.Word
                 pictureDescriptor.c_FOB(memory);
                 data = memory.ToArray();
                 memory.Close();
-                writer.c_HU1("PictureDescriptor", data);
+                writer.WriteBase64("PictureDescriptor", data);
             }
 
             if (c_J0W != null)
             {
                 MemoryStream memory = new MemoryStream();
-                c_J0W.c_CG3(memory);
+                c_J0W.GetDataLength(memory);
                 data = memory.ToArray();
                 memory.Close();
-                writer.c_HU1("ShapeContainer", data);
+                writer.WriteBase64("ShapeContainer", data);
 
                 // The blip is taken from the current container, so the saved "ShapeBlip" and
                 // "ShapeFbse" entries always describe the container just written.
@@ -164,12 +164,12 @@ namespace ComponentPro.Word
                     MemoryStream memory1 = new MemoryStream();
                     shapeBlip.c_FOB(memory1);
                     byte[] shpblipData = memory1.ToArray();
-                    writer.c_HU1("ShapeBlip", shpblipData);
+                    writer.WriteBase64("ShapeBlip", shpblipData);
 
                     MemoryStream memory2 = new MemoryStream();
-                    shapeBlip.c_CG3(memory2);
+                    shapeBlip.GetDataLength(memory2);
                     byte[] shpfbseData = memory2.ToArray();
-                    writer.c_HU1("ShapeFbse", shpfbseData);
+                    writer.WriteBase64("ShapeFbse", shpfbseData);
 
                     memory1.Close();
                     memory2.Close();
@@ -187,12 +187,12 @@ namespace ComponentPro.Word
         /// "ShapeBlip" and into an existing container, so it has to arrive after those entries.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
             bool read = base.c_JU1(reader);
-            if (reader.c_KU1 == "PictureDescriptor")
+            if (reader.LocalName == "PictureDescriptor")
             {
-                byte[] data = reader.c_MU1();
+                byte[] data = reader.ReadBase64();
                 // An empty entry keeps the descriptor made by the constructor, not a blank one.
                 if (data.Length != 0)
                 {
@@ -203,36 +203,36 @@ namespace ComponentPro.Word
                 }
             }
 
-            if (reader.c_KU1 == "ShapeContainer")
+            if (reader.LocalName == "ShapeContainer")
             {
-                byte[] data = reader.c_MU1();
+                byte[] data = reader.ReadBase64();
                 // An empty container entry keeps the existing container and leaves the result as
                 // the base class reported.
                 if (data.Length != 0)
                 {
                     MemoryStream memory = new MemoryStream(data, 0, data.Length);
-                    c_J0W = new c_S9A();
+                    c_J0W = new ShapeContainerRecord();
                     memory.Position = 0;
                     c_J0W.c_MG3(memory);
                     memory.Close();
                     read = true;
                 }
             }
-            if (reader.c_KU1 == "ShapeBlip")
+            if (reader.LocalName == "ShapeBlip")
             {
-                byte[] data = reader.c_MU1();
+                byte[] data = reader.ReadBase64();
                 MemoryStream memory = new MemoryStream(data, 0, data.Length);
-                c_M8A ds = new c_M8A();
+                BlipStoreEntryRecord ds = new BlipStoreEntryRecord();
                 ds.c_TYB(memory);
                 shapeBlip = ds;
             }
-            if (reader.c_KU1 == "ShapeFbse")
+            if (reader.LocalName == "ShapeFbse")
             {
-                byte[] data = reader.c_MU1();
+                byte[] data = reader.ReadBase64();
                 MemoryStream memory = new MemoryStream(data, 0, data.Length);
                 shapeBlip.c_MG3(memory);
                 // The container gets the same blip instance, not a copy.
-                c_J0W.c_M0W = new c_M8A();
+                c_J0W.c_M0W = new BlipStoreEntryRecord();
                 c_J0W.c_M0W = shapeBlip;
             }
             return read;
@@ -242,12 +242,12 @@ namespace ComponentPro.Word
         #endregion
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
-            if (reader.c_YT1("IsOLE"))
-                isOle = reader.c_SHE("IsOLE");
-            if (reader.c_YT1("OLEContainerId"))
-                oleContainerId = reader.c_LW1("OLEContainerId");
+            if (reader.HasAttribute("IsOLE"))
+                isOle = reader.ReadBoolean("IsOLE");
+            if (reader.HasAttribute("OLEContainerId"))
+                oleContainerId = reader.ReadInt32("OLEContainerId");
         }
 #endif
 
@@ -256,13 +256,13 @@ namespace ComponentPro.Word
         /// plain pictures keep false and -1.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
-            writer.c_FU1("type", ParagraphItemType.InlineShapeObject);
+            writer.WriteAttribute("type", ParagraphItemType.InlineShapeObject);
             if (c_LEX)
             {
-                writer.c_FU1("IsOLE", c_LEX);
-                writer.c_FU1("OLEContainerId", c_NEX);
+                writer.WriteAttribute("IsOLE", c_LEX);
+                writer.WriteAttribute("OLEContainerId", c_NEX);
             }
         }
 #endif

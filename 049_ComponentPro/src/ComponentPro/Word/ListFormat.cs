@@ -1,6 +1,6 @@
 // Written from its callers in 048, 049 and 113 (no part holds them): a paragraph's or paragraph style's list
 // format, the list level of the document model, and the override list styles with their level overrides. The
-// name ListLevel is also that of 049's .doc LVL record (ListLevel.cs; the obfuscated callers name that record c_C5A,
+// name ListLevel is also that of 049's .doc LVL record (ListLevel.cs; the obfuscated callers name that record ListLevelRecord,
 // which ListTable now makes; ListDefinition, ListOverride and ListOverrideLevel, which nothing calls, use it): those
 // stay out of the build, and ListLevel here is the model's level that the readers, writers and ListStyle use.
 using System;
@@ -46,23 +46,11 @@ namespace ComponentPro.Word
             set { this[StyleNameKey] = value; }
         }
 
-        internal string c_YH2
-        {
-            get { return CustomStyleName; }
-            set { CustomStyleName = value; }
-        }
-
         /// <summary>The level of the list (0 to 8).</summary>
         public int ListLevelNumber
         {
             get { return (int)this[LevelNumberKey]; }
             set { this[LevelNumberKey] = value; }
-        }
-
-        internal int c_ZH2
-        {
-            get { return ListLevelNumber; }
-            set { ListLevelNumber = value; }
         }
 
         /// <summary>True when the list's numbers start again at this paragraph.</summary>
@@ -191,12 +179,12 @@ namespace ComponentPro.Word
             c_Y7W = false;
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             switch (key)
             {
@@ -333,8 +321,8 @@ namespace ComponentPro.Word
             set { ParagraphStyleName = value; }
         }
 
-        /// <summary>A numbered level (c_BU4) or a bulleted one (c_AU4) at an indent in points.</summary>
-        internal static ListLevel c_BU4(int indent, int levelIndex, ListNumberType type, ListNumberAlignment alignment, ListStyle owner)
+        /// <summary>A numbered level (CreateNumberedLevel) or a bulleted one (CreateBulletedLevel) at an indent in points.</summary>
+        internal static ListLevel CreateNumberedLevel(int indent, int levelIndex, ListNumberType type, ListNumberAlignment alignment, ListStyle owner)
         {
             ListLevel level = new ListLevel(owner);
             level.levelIndex = levelIndex;
@@ -347,7 +335,7 @@ namespace ComponentPro.Word
             return level;
         }
 
-        internal static ListLevel c_AU4(int indent, string bullet, ListStyle owner)
+        internal static ListLevel CreateBulletedLevel(int indent, string bullet, ListStyle owner)
         {
             ListLevel level = new ListLevel(owner);
             level.PatternType = ListNumberType.Bullet;
@@ -527,18 +515,6 @@ namespace ComponentPro.Word
         internal int c_JV2;
         internal int c_KV2;
 
-        internal bool c_JAY
-        {
-            get { return IsStart; }
-            set { IsStart = value; }
-        }
-
-        internal bool c_KAY
-        {
-            get { return IsOverrideLevel; }
-            set { IsOverrideLevel = value; }
-        }
-
         internal int c_HAY
         {
             get { return StartAt; }
@@ -554,11 +530,6 @@ namespace ComponentPro.Word
                     level = new ListLevel(null);
                 return level;
             }
-        }
-
-        internal ListLevel c_LAY
-        {
-            get { return OverridedFormat; }
         }
 
         internal void SetOwner(ListOverrideStyle style)

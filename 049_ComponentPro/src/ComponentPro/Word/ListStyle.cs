@@ -185,24 +185,24 @@ namespace ComponentPro.Word
         internal override void c_LU1()
         {
             base.c_LU1();
-            this.c_K1A.c_SNH("levels", Levels);
+            this.c_K1A.SetStoreValue("levels", Levels);
         }
 
         /// <summary>
         /// These keys must match the ones read back in c_XT1.
         /// </summary>
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("Name", Name);
-            writer.c_FU1("ListType", (Enum)ListType);
+            writer.WriteAttribute("Name", Name);
+            writer.WriteAttribute("ListType", (Enum)ListType);
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
             _name = reader.c_YHE("Name");
-            this.ListType = (ListType)reader.c_AU1("ListType", typeof(ListType));
+            this.ListType = (ListType)reader.ReadEnum("ListType", typeof(ListType));
         }
 
         /// <summary>
@@ -218,9 +218,9 @@ namespace ComponentPro.Word
                 // Bullet levels cycle through the three bullet strings.
                 for (float x = 0.5f; x < 4.5f; x += 1.5f)
                 {
-                    Levels.c_JEC(ListLevel.c_AU4((int)(PointsPerInch * x), BulletSymbol, this));
-                    Levels.c_JEC(ListLevel.c_AU4((int)(PointsPerInch * (x + 0.5)), BulletCircle, this));
-                    Levels.c_JEC(ListLevel.c_AU4((int)(PointsPerInch * (x + 1)), BulletSquare, this));
+                    Levels.c_JEC(ListLevel.CreateBulletedLevel((int)(PointsPerInch * x), BulletSymbol, this));
+                    Levels.c_JEC(ListLevel.CreateBulletedLevel((int)(PointsPerInch * (x + 0.5)), BulletCircle, this));
+                    Levels.c_JEC(ListLevel.CreateBulletedLevel((int)(PointsPerInch * (x + 1)), BulletSquare, this));
                 }
             }
             else
@@ -230,9 +230,9 @@ namespace ComponentPro.Word
                 var id = 0;
                 for (float x = 0.5f; x < 4.5f; x += 1.5f)
                 {
-                    Levels.c_JEC(ListLevel.c_BU4((int)(PointsPerInch * x), id++, ListNumberType.Arabic, ListNumberAlignment.Left, this));
-                    Levels.c_JEC(ListLevel.c_BU4((int)(PointsPerInch * (x + 0.5)), id++, ListNumberType.LowercaseLetter, ListNumberAlignment.Right, this));
-                    Levels.c_JEC(ListLevel.c_BU4((int)(PointsPerInch * (x + 1)), id++, ListNumberType.LowercaseRoman, ListNumberAlignment.Left, this));
+                    Levels.c_JEC(ListLevel.CreateNumberedLevel((int)(PointsPerInch * x), id++, ListNumberType.Arabic, ListNumberAlignment.Left, this));
+                    Levels.c_JEC(ListLevel.CreateNumberedLevel((int)(PointsPerInch * (x + 0.5)), id++, ListNumberType.LowercaseLetter, ListNumberAlignment.Right, this));
+                    Levels.c_JEC(ListLevel.CreateNumberedLevel((int)(PointsPerInch * (x + 1)), id++, ListNumberType.LowercaseRoman, ListNumberAlignment.Left, this));
                 }
             }
         }

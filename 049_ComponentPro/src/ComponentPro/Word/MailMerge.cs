@@ -458,7 +458,7 @@ namespace ComponentPro.Word
 				{
 					paragraphItemIndex = (bodyData.BodyItems[0] as Paragraph).Items.Count - 1;
 				}
-				bodySelecton.c_AP4(bodyData.BodyItems.Count - 1, paragraphItemIndex);
+				bodySelecton.MoveEndPastPasted(bodyData.BodyItems.Count - 1, paragraphItemIndex);
 			}
 		}
 		#endregion
@@ -644,9 +644,9 @@ namespace ComponentPro.Word
 												this.ClearField(mergeField);
 											}
 
-											// c_UP4 on TempDataSet is called with the group name
+											// RemoveTables on TempDataSet is called with the group name
 											// once its nested merge is done.
-											this.TempDataSet.c_UP4(groupName);
+											this.TempDataSet.RemoveTables(groupName);
 
 											this.m_EntityCommand = this.EntityCommandStack.Pop();
 
@@ -727,7 +727,7 @@ namespace ComponentPro.Word
 
 						this.m_EntityCommand.Locate(table, fromRowIndex, lastRowIndex, subCommand);
 
-						this.TempDataSet.c_UP4(groupName);
+						this.TempDataSet.RemoveTables(groupName);
 
 						this.m_EntityCommand = this.EntityCommandStack.Pop();
 					}
@@ -777,7 +777,7 @@ namespace ComponentPro.Word
 				this.ExecuteGroupCommand(section, command);
 			}
 
-			this.TempDataSet.c_UP4(groupName);
+			this.TempDataSet.RemoveTables(groupName);
 		}
 		#endregion
 
@@ -814,7 +814,7 @@ namespace ComponentPro.Word
 		#region GetGroupTable(string groupName)
 		private MailMergeDataTable GetGroupTable(string groupName)
 		{
-			MailMergeDataTable dataSource = m_ExecuteNestedGroup_MmDataSet.c_BQ4(groupName);
+			MailMergeDataTable dataSource = m_ExecuteNestedGroup_MmDataSet.FindTable(groupName);
 
 			if (dataSource == null)
 			{
@@ -823,13 +823,13 @@ namespace ComponentPro.Word
 
 			string relation = this.GetRelation(groupName);
 			// An empty relation returns the unfiltered table. A non-empty one filters it through
-			// c_FQ4.
+			// FilterByRelation.
 			if (relation == string.Empty)
 			{
 				return dataSource;
 			}
 
-			return dataSource.c_FQ4(relation);
+			return dataSource.FilterByRelation(relation);
 		}
 		#endregion
 
@@ -1478,7 +1478,7 @@ namespace ComponentPro.Word
 
 			this.m_TempCollection_Sections.Clear();
 
-			document.Sections.c_ENW(this.m_TempCollection_Sections);
+			document.Sections.CopyNodesTo(this.m_TempCollection_Sections);
 		}
 		#endregion
 
@@ -1725,7 +1725,7 @@ namespace ComponentPro.Word
 		private void RemoveEmptyParagraph(Paragraph para)
 		{
 			if (para.Items.Count > 0 && para.Items[0] is MergeField)
-				para.c_KVW = true;
+				para.IsEmptiedByMerge = true;
 		}
 
 		private void RemoveEmptyParagraph(TableRow row)

@@ -109,17 +109,17 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The page size.</summary>
-        internal SizeF c_C81()
+        internal SizeF GetPageSize()
         {
             return pageSize;
         }
 
-        internal override bool c_VFX(int key)
+        internal override bool IsSet(int key)
         {
             return HasKey(key);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             return null;
         }

@@ -46,7 +46,7 @@ namespace ComponentPro.Word {
 		internal const short c_XEZ = 72;
 		internal const short c_AFZ = 73;
 		internal const short c_CFZ = 74;
-		private c_H5A paraProps;
+		private ParagraphFormatCache paraProps;
 		private bool suppressChange;
 		private bool copySprmsOnWrite;
 		private bool extraFlag;
@@ -62,7 +62,7 @@ namespace ComponentPro.Word {
 			get {
 				// With no local value and no record, c_U1Z stores an empty collection locally
 				// without writing records, so repeated reads return the same instance.
-				if(!c_VFX(ParagraphFormat.c_T1Z))
+				if(!IsSet(ParagraphFormat.c_T1Z))
 					c_U1Z(); 
 				return (TabCollection) GetPropValue(ParagraphFormat.c_T1Z); 
 			}
@@ -185,11 +185,11 @@ namespace ComponentPro.Word {
 		/// Replacing the record set drops paraProps, so the next access rebuilds it over the new
 		/// records instead of the old ones.
 		/// </summary>
-		internal c_W5A c_CUW {
-			get { return base.c_VT2; }
+		internal SprmList PropertySprms {
+			get { return base.sprmList; }
 			set{
 				paraProps=null;
-				base.c_VT2=value;
+				base.sprmList=value;
 			}
 		}
 
@@ -213,7 +213,7 @@ namespace ComponentPro.Word {
 			set { SetPropValue(ParagraphFormat.c_XBZ, value);}
 		}
 
-		internal c_H5A c_NF0 {
+		internal ParagraphFormatCache PropertyCache {
 			get { EnsureParaProps(); return paraProps; }
 		}
 
@@ -229,11 +229,11 @@ namespace ComponentPro.Word {
 
 		/// <summary>
 		/// Any missing key or stored value outside 0 to 9 reads as BodyText. This includes the 255
-		/// default from c_ZQ2.
+		/// default from GetDefaultValue.
 		/// </summary>
 		public OutlineLevel OutlineLevel {
 			get {
-				if(!c_VFX(ParagraphFormat.c_TDZ)) return OutlineLevel.BodyText;
+				if(!IsSet(ParagraphFormat.c_TDZ)) return OutlineLevel.BodyText;
 				byte val=(byte)GetPropValue(ParagraphFormat.c_TDZ);
 				if(val>=(byte)0 && val<=(byte)9)
 					return (OutlineLevel)Enum.ToObject(typeof(OutlineLevel),val);
@@ -258,18 +258,18 @@ namespace ComponentPro.Word {
 		}
 
 		internal short c_KGY {
-			get {EnsureParaProps(); return paraProps.c_K62;}
-			set {EnsureParaProps(); paraProps.c_K62=value;}
+			get {EnsureParaProps(); return paraProps.FrameX;}
+			set {EnsureParaProps(); paraProps.FrameX=value;}
 		}
 
 		internal short c_LGY {
-			get {EnsureParaProps(); return paraProps.c_M62;}
-			set {EnsureParaProps(); paraProps.c_M62=value;}
+			get {EnsureParaProps(); return paraProps.FrameY;}
+			set {EnsureParaProps(); paraProps.FrameY=value;}
 		}
 		internal bool c_WEZ {
 			get{
-				if(c_VT2!=null){
-					if(c_VT2[0x460B]!=null)
+				if(sprmList!=null){
+					if(sprmList[0x460B]!=null)
 						return true;
 					return false;
 				}
@@ -296,7 +296,7 @@ namespace ComponentPro.Word {
 		public ParagraphFormat(WordDocument document) : base(document) {}
 
 		private object GetPropValue(int key) {
-			c_DT0(key);
+			LoadPropertyOnce(key);
 			return this[key];
 		}
 
@@ -305,7 +305,7 @@ namespace ComponentPro.Word {
 		/// exists for the key, nothing is stored, and the record lookup is still not repeated on
 		/// later reads.
 		/// </summary>
-		internal void c_DT0(int key){
+		internal void LoadPropertyOnce(int key){
 			if(IsPropertyUpdated(key))
 				return;
 			EnsureParaProps();
@@ -315,18 +315,18 @@ namespace ComponentPro.Word {
 
 		/// <summary>
 		/// Builds paraProps on first use. With no record set, a fresh one is created and adopted as
-		/// c_VT2. Otherwise the existing c_VT2 is attached to the new c_H5A, so reads and writes
+		/// sprmList. Otherwise the existing sprmList is attached to the new ParagraphFormatCache, so reads and writes
 		/// share one record set.
 		/// </summary>
 		private void EnsureParaProps(){
 			if(paraProps==null){
-				if(c_VT2==null){
-					paraProps=new c_H5A();
-					c_VT2=paraProps.c_CUW;
+				if(sprmList==null){
+					paraProps=new ParagraphFormatCache();
+					sprmList=paraProps.PropertySprms;
 				}
 				else{
-					paraProps=new c_H5A();
-					paraProps.c_K5A.c_NY2=c_VT2;
+					paraProps=new ParagraphFormatCache();
+					paraProps.Papx.Sprms=sprmList;
 				}
 			}
 		}
@@ -338,15 +338,15 @@ namespace ComponentPro.Word {
 
 		/// <summary>
 		/// Every setter funnels through here. If c_TS2 set copySprmsOnWrite, the first write
-		/// replaces c_VT2 with the result of c_HBC and clears the flag. All later writes then go
+		/// replaces sprmList with the result of c_HBC and clears the flag. All later writes then go
 		/// straight to that record set.
 		/// </summary>
 		private void UpdateSprms(int key, object value) {
-			if(copySprmsOnWrite && c_VT2!=null){
-				c_VT2=c_VT2.c_HBC();
+			if(copySprmsOnWrite && sprmList!=null){
+				sprmList=sprmList.c_HBC();
 				copySprmsOnWrite=false;
 				if(paraProps!=null)
-					paraProps.c_K5A.c_NY2=c_VT2;
+					paraProps.Papx.Sprms=sprmList;
 			}
 			EnsureParaProps();
 			this.SetPropUpdateFlag(key);
@@ -373,7 +373,7 @@ namespace ComponentPro.Word {
 		/// Defaults for keys with no stored value. Keys not listed here, including the border key,
 		/// throw ArgumentException.
 		/// </summary>
-		internal override object c_ZQ2(int key) {
+		internal override object GetDefaultValue(int key) {
 			switch(key){ 
 				case ParagraphFormat.c_WDZ :
 					return ComponentPro.Word.HorizontalAlignment.Left;
@@ -439,15 +439,15 @@ namespace ComponentPro.Word {
 			ParagraphFormat source=format as ParagraphFormat;
 			if(source!=null){
 				if(Document.c_W41 || Document.c_X41){
-					if(source.c_CUW!=null){
-						c_VT2=source.c_CUW.c_HBC();
+					if(source.PropertySprms!=null){
+						sprmList=source.PropertySprms.c_HBC();
 						copySprmsOnWrite=true;
 					}
 				}
 				else{
-					if(source.c_CUW!=null){
+					if(source.PropertySprms!=null){
 						paraProps=null;
-						c_VT2=source.c_CUW.c_HBC();
+						sprmList=source.PropertySprms.c_HBC();
 					}
 					c_ST2=null;
 				}
@@ -458,101 +458,101 @@ namespace ComponentPro.Word {
 			}
 		}
 		 
-		internal override void c_XT1(c_D1A reader) {
+		internal override void c_XT1(INodeAttributeReader reader) {
 			base.c_XT1(reader);
-			if(reader.c_YT1("Bidi"))
-				this.Bidi=reader.c_SHE("Bidi");
-			if(reader.c_YT1("HrAlignment"))
-				this.HorizontalAlignment=(HorizontalAlignment)reader.c_AU1("HrAlignment",typeof(HorizontalAlignment));
-			if(reader.c_YT1("LeftIndent"))
-				this.LeftIndent=reader.c_RW1("LeftIndent");
-			if(reader.c_YT1("RightIndent"))
-				this.RightIndent=reader.c_RW1("RightIndent");
-			if(reader.c_YT1("FirstLineIndent"))
-				this.FirstLineIndent=reader.c_RW1("FirstLineIndent");
-			if(reader.c_YT1("Keep"))
-				this.Keep=reader.c_SHE("Keep");
-			if(reader.c_YT1("BeforeSpacing"))
-				this.BeforeSpacing=reader.c_RW1("BeforeSpacing");
-			if(reader.c_YT1("AfterSpacing"))
-				this.AfterSpacing=reader.c_RW1("AfterSpacing");
-			if(reader.c_YT1("KeepFollow"))
-				this.KeepFollow=reader.c_SHE("KeepFollow");
-			if(reader.c_YT1("WidowControl"))
-				this.WidowControl=reader.c_SHE("WidowControl");
-			if(reader.c_YT1("PageBreakBefore"))
-				this.PageBreakBefore=reader.c_SHE("PageBreakBefore");
-			if(reader.c_YT1("PageBreakAfter"))
-				this.PageBreakAfter=reader.c_SHE("PageBreakAfter");
-			if(reader.c_YT1("BackColor"))
-				this.BackColor=reader.c_RLP("BackColor");
-			if (reader.c_YT1("ColumnBreakAfter"))
-				this.ColumnBreakAfter=reader.c_SHE("ColumnBreakAfter");
-			if (reader.c_YT1("LineSpacing"))
-				this.LineSpacing = reader.c_RW1("LineSpacing");
-			if (reader.c_YT1("LineSpacingRule"))
-				this.LineSpacingRule = (LineSpacingRule)reader.c_AU1("LineSpacingRule", typeof(LineSpacingRule));
-			if (reader.c_YT1("ForeColor"))
-				this.c_WUN = reader.c_RLP("ForeColor");
-			if (reader.c_YT1("Texture"))
-				this.c_AWX= (TextureStyle) reader.c_AU1("Texture", typeof(TextureStyle));
+			if(reader.HasAttribute("Bidi"))
+				this.Bidi=reader.ReadBoolean("Bidi");
+			if(reader.HasAttribute("HrAlignment"))
+				this.HorizontalAlignment=(HorizontalAlignment)reader.ReadEnum("HrAlignment",typeof(HorizontalAlignment));
+			if(reader.HasAttribute("LeftIndent"))
+				this.LeftIndent=reader.ReadSingle("LeftIndent");
+			if(reader.HasAttribute("RightIndent"))
+				this.RightIndent=reader.ReadSingle("RightIndent");
+			if(reader.HasAttribute("FirstLineIndent"))
+				this.FirstLineIndent=reader.ReadSingle("FirstLineIndent");
+			if(reader.HasAttribute("Keep"))
+				this.Keep=reader.ReadBoolean("Keep");
+			if(reader.HasAttribute("BeforeSpacing"))
+				this.BeforeSpacing=reader.ReadSingle("BeforeSpacing");
+			if(reader.HasAttribute("AfterSpacing"))
+				this.AfterSpacing=reader.ReadSingle("AfterSpacing");
+			if(reader.HasAttribute("KeepFollow"))
+				this.KeepFollow=reader.ReadBoolean("KeepFollow");
+			if(reader.HasAttribute("WidowControl"))
+				this.WidowControl=reader.ReadBoolean("WidowControl");
+			if(reader.HasAttribute("PageBreakBefore"))
+				this.PageBreakBefore=reader.ReadBoolean("PageBreakBefore");
+			if(reader.HasAttribute("PageBreakAfter"))
+				this.PageBreakAfter=reader.ReadBoolean("PageBreakAfter");
+			if(reader.HasAttribute("BackColor"))
+				this.BackColor=reader.ReadColor("BackColor");
+			if (reader.HasAttribute("ColumnBreakAfter"))
+				this.ColumnBreakAfter=reader.ReadBoolean("ColumnBreakAfter");
+			if (reader.HasAttribute("LineSpacing"))
+				this.LineSpacing = reader.ReadSingle("LineSpacing");
+			if (reader.HasAttribute("LineSpacingRule"))
+				this.LineSpacingRule = (LineSpacingRule)reader.ReadEnum("LineSpacingRule", typeof(LineSpacingRule));
+			if (reader.HasAttribute("ForeColor"))
+				this.c_WUN = reader.ReadColor("ForeColor");
+			if (reader.HasAttribute("Texture"))
+				this.c_AWX= (TextureStyle) reader.ReadEnum("Texture", typeof(TextureStyle));
 		}
 		
 		/// <summary>
 		/// The break-after flags are always saved when set. The other properties are saved by name
 		/// only when there is no record set. Otherwise c_GU1 saves the records as "internal-data".
 		/// </summary>
-		internal override void c_EU1(c_C1A writer) {
+		internal override void c_EU1(INodeAttributeWriter writer) {
 			base.c_EU1(writer);
 			if(HasKey(ParagraphFormat.c_AE1))
-				writer.c_FU1("PageBreakAfter",PageBreakAfter);
+				writer.WriteAttribute("PageBreakAfter",PageBreakAfter);
 			if(HasKey(ParagraphFormat.c_XD1))
-				writer.c_FU1("ColumnBreakAfter",this.ColumnBreakAfter);
-			if(c_VT2!=null)
+				writer.WriteAttribute("ColumnBreakAfter",this.ColumnBreakAfter);
+			if(sprmList!=null)
 				return;
-			if(c_VFX(ParagraphFormat.c_NEY))
-				writer.c_FU1("Bidi",Bidi);
-			if(c_VFX(ParagraphFormat.c_WDZ))
-				writer.c_FU1("HrAlignment",this.HorizontalAlignment);
-			if(c_VFX(ParagraphFormat.c_UBZ))
-				writer.c_FU1("LeftIndent",LeftIndent);
-			if(c_VFX(ParagraphFormat.c_YDZ))
-				writer.c_FU1("RightIndent",RightIndent);
-			if(c_VFX(ParagraphFormat.c_ZDZ))
-				writer.c_FU1("FirstLineIndent",FirstLineIndent);
-			if(c_VFX(ParagraphFormat.c_FDZ))
-				writer.c_FU1("Keep",Keep);
-			if(c_VFX(ParagraphFormat.c_AEZ))
-				writer.c_FU1("BeforeSpacing",BeforeSpacing);
-			if(c_VFX(ParagraphFormat.c_CEZ))
-				writer.c_FU1("AfterSpacing",AfterSpacing);
-			if(c_VFX(ParagraphFormat.c_EDZ))
-				writer.c_FU1("KeepFollow",KeepFollow);
-			if(c_VFX(ParagraphFormat.c_KDZ))
-				writer.c_FU1("WidowControl",WidowControl);
-			if(c_VFX(ParagraphFormat.c_GDZ))
-				writer.c_FU1("PageBreakBefore",PageBreakBefore);
+			if(IsSet(ParagraphFormat.c_NEY))
+				writer.WriteAttribute("Bidi",Bidi);
+			if(IsSet(ParagraphFormat.c_WDZ))
+				writer.WriteAttribute("HrAlignment",this.HorizontalAlignment);
+			if(IsSet(ParagraphFormat.c_UBZ))
+				writer.WriteAttribute("LeftIndent",LeftIndent);
+			if(IsSet(ParagraphFormat.c_YDZ))
+				writer.WriteAttribute("RightIndent",RightIndent);
+			if(IsSet(ParagraphFormat.c_ZDZ))
+				writer.WriteAttribute("FirstLineIndent",FirstLineIndent);
+			if(IsSet(ParagraphFormat.c_FDZ))
+				writer.WriteAttribute("Keep",Keep);
+			if(IsSet(ParagraphFormat.c_AEZ))
+				writer.WriteAttribute("BeforeSpacing",BeforeSpacing);
+			if(IsSet(ParagraphFormat.c_CEZ))
+				writer.WriteAttribute("AfterSpacing",AfterSpacing);
+			if(IsSet(ParagraphFormat.c_EDZ))
+				writer.WriteAttribute("KeepFollow",KeepFollow);
+			if(IsSet(ParagraphFormat.c_KDZ))
+				writer.WriteAttribute("WidowControl",WidowControl);
+			if(IsSet(ParagraphFormat.c_GDZ))
+				writer.WriteAttribute("PageBreakBefore",PageBreakBefore);
 			if (!BackColor.IsEmpty)
-				writer.c_FU1("BackColor",BackColor);
-			if(c_VFX(ParagraphFormat.c_EEZ))
-				writer.c_FU1("LineSpacing",LineSpacing);
-			if(c_VFX(ParagraphFormat.c_H62))
-				writer.c_FU1("LineSpacingRule",LineSpacingRule);
+				writer.WriteAttribute("BackColor",BackColor);
+			if(IsSet(ParagraphFormat.c_EEZ))
+				writer.WriteAttribute("LineSpacing",LineSpacing);
+			if(IsSet(ParagraphFormat.c_H62))
+				writer.WriteAttribute("LineSpacingRule",LineSpacingRule);
 			if (c_WUN!=System.Drawing.Color.Empty)
-				writer.c_FU1("ForeColor",c_WUN);
+				writer.WriteAttribute("ForeColor",c_WUN);
 			if(c_AWX!=default(TextureStyle))
-				writer.c_FU1("Texture", this.c_AWX);
+				writer.WriteAttribute("Texture", this.c_AWX);
 		}
 		
 		/// <summary>
 		/// The buffer is sized from c_QYB before c_CBC fills it from offset 0.
 		/// </summary>
-		internal override void c_GU1(c_E1A writer) {
+		internal override void c_GU1(INodeElementWriter writer) {
 			base.c_GU1(writer);
-			if(c_VT2!=null){
-				byte[] data=new byte[c_CUW.c_QYB];
-				c_CUW.c_CBC(data,0);
-				writer.c_HU1("internal-data",data);
+			if(sprmList!=null){
+				byte[] data=new byte[PropertySprms.c_QYB];
+				PropertySprms.c_CBC(data,0);
+				writer.WriteBase64("internal-data",data);
 			}
 		}
 		
@@ -560,14 +560,14 @@ namespace ComponentPro.Word {
 		/// A loaded "internal-data" block replaces the record set. An existing paraProps is
 		/// re-pointed at it so it does not keep reading the old records.
 		/// </summary>
-		internal override bool c_JU1(c_F1A  reader) {
+		internal override bool c_JU1(INodeXmlReader  reader) {
 			bool flag=base.c_JU1(reader);
-			if(reader.c_KU1=="internal-data"){
-				byte[] tmpArray=reader.c_MU1();
-				c_VT2=new c_W5A(tmpArray);
+			if(reader.LocalName=="internal-data"){
+				byte[] tmpArray=reader.ReadBase64();
+				sprmList=new SprmList(tmpArray);
 				flag=true;
 				if(paraProps!=null)
-					paraProps.c_K5A.c_NY2=c_VT2;
+					paraProps.Papx.Sprms=sprmList;
 			}
 			return flag;
 		}
@@ -576,22 +576,22 @@ namespace ComponentPro.Word {
 		/// Borders and Tabs are handed to c_K1A only when no record set exists.
 		/// </summary>
 		internal override void c_LU1() {
-			if(c_VT2==null){
-				c_K1A.c_SNH("borders",Borders);
-				c_K1A.c_SNH("Tabs",Tabs);
+			if(sprmList==null){
+				c_K1A.SetStoreValue("borders",Borders);
+				c_K1A.SetStoreValue("Tabs",Tabs);
 			}
 		}
 
 		/// <summary>
 		/// Only border changes are written back here. Other properties write through their own
-		/// setters. Changes are ignored while borders load, or while the owner's document has c_YNW
+		/// setters. Changes are ignored while borders load, or while the owner's document has isLoading
 		/// set.
 		/// </summary>
 		protected override void OnChange(FormatBase format, int propKey) {
 			
 			if(suppressChange)
 				return;			
-			if(c_NLW!=null && c_NLW.Document.c_YNW)
+			if(c_NLW!=null && c_NLW.Document.isLoading)
 				return;
 			int key=int.MinValue;
 			if(format is Border || format is BorderCollection)
@@ -601,16 +601,16 @@ namespace ComponentPro.Word {
 		}
 
 		/// <summary>
-		/// Key 65 is c_QX2 and is reset to false. The records are edited, and base.c_CJ2 runs, only
+		/// Key 65 is c_QX2 and is reset to false. The records are edited, and base.AcceptChanges runs, only
 		/// when a non-empty record set exists.
 		/// </summary>
-		internal override void c_CJ2() {
+		internal override void AcceptChanges() {
 			this[65]=false;
-			if(c_VT2!=null && c_VT2.c_QYB>0){
-				c_VT2.c_K4W(0x2664);
-				c_VT2.c_K4W(0xC63F);
-				c_VT2.c_K4W(0xC66F);
-				base.c_CJ2();
+			if(sprmList!=null && sprmList.c_QYB>0){
+				sprmList.c_K4W(0x2664);
+				sprmList.c_K4W(0xC63F);
+				sprmList.c_K4W(0xC66F);
+				base.AcceptChanges();
 			}
 		}
 
@@ -618,27 +618,27 @@ namespace ComponentPro.Word {
 		/// Does nothing when there are no records or the set is empty.
 		/// </summary>
 		internal override void c_TF2(){
-			if(c_VT2!=null && c_VT2.Count>0){
-				c_VT2.c_K4W(0x261B); 
-				c_VT2.c_K4W(0x2423); 
-				c_VT2.c_K4W(0x8418);
-				c_VT2.c_K4W(0x8419); 
-				c_VT2.c_K4W(0x842F);
-				c_VT2.c_K4W(0x4622);
+			if(sprmList!=null && sprmList.Count>0){
+				sprmList.c_K4W(0x261B); 
+				sprmList.c_K4W(0x2423); 
+				sprmList.c_K4W(0x8418);
+				sprmList.c_K4W(0x8419); 
+				sprmList.c_K4W(0x842F);
+				sprmList.c_K4W(0x4622);
 			}
 		}
 
 		/// <summary>
-		/// The props link is made only when the document has c_YNW set. source is cast with as and
+		/// The props link is made only when the document has isLoading set. source is cast with as and
 		/// must be a ParagraphFormat.
 		/// </summary>
 		internal override void c_KZX(FormatBase format){
 			base.c_KZX(format);
-			if(Document.c_YNW){
+			if(Document.isLoading){
 				ParagraphFormat source=format as ParagraphFormat;
-				if(source.c_NF0==null)
+				if(source.PropertyCache==null)
 					return;
-				c_NF0.c_T32=source.c_NF0;
+				PropertyCache.Parent=source.PropertyCache;
 			}
 		}
 
@@ -646,19 +646,19 @@ namespace ComponentPro.Word {
 		/// True when the key is held locally or its record exists. Keys that GetSprmOption maps to
 		/// int.MaxValue can only be found locally.
 		/// </summary>
-		internal override bool c_VFX(int key) {
+		internal override bool IsSet(int key) {
 			
 			if(HasKey(key)){
 				return true;
 			}
-			if(c_VT2==null || c_VT2.Count==0){
+			if(sprmList==null || sprmList.Count==0){
 				return false;
 			}
 			int num=GetSprmOption(key);
 			if(num==int.MaxValue){
 				return false;
 			}
-			c_Y5A sprm=c_VT2[num];
+			c_Y5A sprm=sprmList[num];
 			if(sprm==null){
 				return false;
 			}
@@ -669,7 +669,7 @@ namespace ComponentPro.Word {
 			if(HasBoolKey(key)){
 				return true;
 			}
-			if(c_VT2==null || c_VT2.Count==0){
+			if(sprmList==null || sprmList.Count==0){
 				return false;
 			}
 			int num=GetSprmOption(key);
@@ -677,21 +677,21 @@ namespace ComponentPro.Word {
 			if(num==int.MaxValue){
 				return false;
 			}
-			c_Y5A sprm=c_VT2[num];
+			c_Y5A sprm=sprmList[num];
 			return sprm!=null;
 		}
 
 		/// <summary>
-		/// On a local miss, the parent format's props are linked through c_T32 and queried by
+		/// On a local miss, the parent format's props are linked through Parent and queried by
 		/// record code.
 		/// </summary>
-		internal bool c_VL1(int key) {
-			bool flag=c_VFX(key);
+		internal bool IsSetOrInherited(int key) {
+			bool flag=IsSet(key);
 			if(!flag){
-				if(c_UEY!=null){
+				if(BaseFormat!=null){
 					int num=GetSprmOption(key);
-					c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
-					if(c_NF0.c_VFX(num))
+					PropertyCache.Parent=(BaseFormat as ParagraphFormat).PropertyCache;
+					if(PropertyCache.IsSet(num))
 						return true;
 				}
 			}
@@ -699,17 +699,17 @@ namespace ComponentPro.Word {
 		}
 
 		/// <summary>
-		/// The parent's value counts only when its record exists and its c_O72 is set.
+		/// The parent's value counts only when its record exists and its ToggleValue is set.
 		/// </summary>
-		internal bool c_UL1(int key) {
+		internal bool IsToggleSetOrInherited(int key) {
 			bool flag=c_L72(key);
 			if(!flag){
-				if(c_UEY!=null){
+				if(BaseFormat!=null){
 					int num=GetSprmOption(key);
-					c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
-					if(c_NF0.c_CUW.c_S3W(key)){
-						bool hasValue=c_NF0.c_CUW[num].c_O72;
-						if(c_NF0.c_VFX(num)){
+					PropertyCache.Parent=(BaseFormat as ParagraphFormat).PropertyCache;
+					if(PropertyCache.PropertySprms.c_S3W(key)){
+						bool hasValue=PropertyCache.PropertySprms[num].ToggleValue;
+						if(PropertyCache.IsSet(num)){
 							if(hasValue)
 								return true;
 						}
@@ -723,12 +723,12 @@ namespace ComponentPro.Word {
 		/// paraProps must already exist here. Own records are checked first, then the parent
 		/// format's.
 		/// </summary>
-		internal bool c_HEZ() {
-			if(paraProps.c_CUW[0xC64D]!=null || paraProps.c_CUW[0x442D]!=null)
+		internal bool HasShadingSprm() {
+			if(paraProps.PropertySprms[0xC64D]!=null || paraProps.PropertySprms[0x442D]!=null)
 				return true;
-			if(c_UEY!=null){
-				c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
-				if(c_NF0.c_VFX(0xC64D) || c_NF0.c_VFX(0x442D))
+			if(BaseFormat!=null){
+				PropertyCache.Parent=(BaseFormat as ParagraphFormat).PropertyCache;
+				if(PropertyCache.IsSet(0xC64D) || PropertyCache.IsSet(0x442D))
 					return true;
 			}
 			return false;
@@ -805,63 +805,63 @@ namespace ComponentPro.Word {
 		}
 
 		/// <summary>
-		/// When a parent format exists, its props are linked through c_T32 before any lookup. Each
+		/// When a parent format exists, its props are linked through Parent before any lookup. Each
 		/// simple case returns without storing anything when its record is absent, so the default
-		/// from c_ZQ2 stays in effect.
+		/// from GetDefaultValue stays in effect.
 		/// </summary>
 		private void LoadProperty(int key){					
-			if(c_UEY!=null){
-				c_NF0.c_T32=(c_UEY as ParagraphFormat).c_NF0;
+			if(BaseFormat!=null){
+				PropertyCache.Parent=(BaseFormat as ParagraphFormat).PropertyCache;
 			}
 			switch(key){
 				case ParagraphFormat.c_WDZ :
 					LoadAlignment();
 					break;
 				case ParagraphFormat.c_FDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_FDZ]=paraProps.c_S82;
+					this[ParagraphFormat.c_FDZ]=paraProps.KeepLinesTogether;
 					break;
 				case ParagraphFormat.c_EDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_EDZ]=paraProps.c_T82;
+					this[ParagraphFormat.c_EDZ]=paraProps.KeepWithNext;
 					break;
 				case ParagraphFormat.c_GDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_GDZ]=paraProps.c_U82;
+					this[ParagraphFormat.c_GDZ]=paraProps.PageBreakBefore;
 					break;
 				case ParagraphFormat.c_KDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_KDZ]=paraProps.c_V82;
+					this[ParagraphFormat.c_KDZ]=paraProps.WidowControl;
 					break;
 				case ParagraphFormat.c_UBZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					// Record values are divided by 20 into floats, e.g. 720 becomes 36.
-					this[ParagraphFormat.c_UBZ]=paraProps.c_Z82/20f;
+					this[ParagraphFormat.c_UBZ]=paraProps.LeftIndent80/20f;
 					break;
 				case ParagraphFormat.c_YDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_YDZ]=paraProps.c_B92/20f;
+					this[ParagraphFormat.c_YDZ]=paraProps.RightIndent80/20f;
 					break;
 				case ParagraphFormat.c_ZDZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_ZDZ]=paraProps.c_D92/20f;
+					this[ParagraphFormat.c_ZDZ]=paraProps.FirstLineIndent80/20f;
 					break;
 				case ParagraphFormat.c_AEZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_AEZ]=paraProps.c_F92/20f;
+					this[ParagraphFormat.c_AEZ]=paraProps.SpaceBefore/20f;
 					break;
 				case ParagraphFormat.c_CEZ :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_CEZ]=paraProps.c_G92/20f;
+					this[ParagraphFormat.c_CEZ]=paraProps.SpaceAfter/20f;
 					break;
 				case ParagraphFormat.c_PBZ :
 					LoadBorders();
@@ -875,20 +875,20 @@ namespace ComponentPro.Word {
 					this.LoadTabs();
 					break;
 				case ParagraphFormat.c_NEY :
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_NEY]=paraProps.c_OF1;
 					break;
 				case ParagraphFormat.c_BEZ:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					// Stored as a number, and only 1 reads as true.
-					this[ParagraphFormat.c_BEZ]=paraProps.c_W82==1;
+					this[ParagraphFormat.c_BEZ]=paraProps.SpaceBeforeAuto==1;
 					break;
 				case ParagraphFormat.c_DEZ:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_DEZ]=paraProps.c_X82==1;
+					this[ParagraphFormat.c_DEZ]=paraProps.SpaceAfterAuto==1;
 					break;
 				case ParagraphFormat.c_QX2:
 					LoadSideBySide();
@@ -898,29 +898,29 @@ namespace ComponentPro.Word {
 					LoadLineSpacing();
 					break;
 				case ParagraphFormat.c_TDZ:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_TDZ]=paraProps.c_L92;
+					this[ParagraphFormat.c_TDZ]=paraProps.OutlineLevel;
 					break;
 				case ParagraphFormat.c_RDZ:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
 					this[ParagraphFormat.c_RDZ]=paraProps.c_YFY;
 					break;
 				case ParagraphFormat.c_E62:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_E62]=paraProps.c_A92/20f;
+					this[ParagraphFormat.c_E62]=paraProps.LeftIndent/20f;
 					break;
 				case ParagraphFormat.c_F62:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_F62]=paraProps.c_C92/20f;
+					this[ParagraphFormat.c_F62]=paraProps.RightIndent/20f;
 					break;
 				case ParagraphFormat.c_YD1:
-					if(paraProps.c_CUW[GetSprmOption(key)]==null)
+					if(paraProps.PropertySprms[GetSprmOption(key)]==null)
 						return;
-					this[ParagraphFormat.c_YD1]=paraProps.c_E92/20f;
+					this[ParagraphFormat.c_YD1]=paraProps.FirstLineIndent/20f;
 					break;
 			}
 		}
@@ -930,11 +930,11 @@ namespace ComponentPro.Word {
 		/// Each code supplies its own alignment value.
 		/// </summary>
 		private void LoadAlignment() {
-			c_Y5A sprm=paraProps.c_CUW[0x2403];
+			c_Y5A sprm=paraProps.PropertySprms[0x2403];
 			if(sprm==null){
-				sprm=paraProps.c_CUW[0x2461];
+				sprm=paraProps.PropertySprms[0x2461];
 				if(sprm!=null)
-					this[ParagraphFormat.c_WDZ]=paraProps.c_QF0;					
+					this[ParagraphFormat.c_WDZ]=paraProps.Alignment;					
 			}
 			else{
 				this[ParagraphFormat.c_WDZ]=paraProps.c_LK2;
@@ -945,9 +945,9 @@ namespace ComponentPro.Word {
 		/// Either of the two codes makes c_ZEY load. With neither present, the default false stays.
 		/// </summary>
 		private void LoadSideBySide() {
-			c_Y5A sprm=paraProps.c_CUW[0xC63F];
+			c_Y5A sprm=paraProps.PropertySprms[0xC63F];
 			if(sprm==null){
-				sprm=paraProps.c_CUW[0xC66F];
+				sprm=paraProps.PropertySprms[0xC66F];
 			}
 			if(sprm!=null)
 				this[ParagraphFormat.c_QX2]=paraProps.c_ZEY;
@@ -959,7 +959,7 @@ namespace ComponentPro.Word {
 		/// measure is divided by 20.
 		/// </summary>
 		private void LoadLineSpacing() {
-			c_Y5A sprm=paraProps.c_CUW[0x6412];
+			c_Y5A sprm=paraProps.PropertySprms[0x6412];
 			if(sprm==null && c_NLW is Paragraph) {
 				Paragraph para=c_NLW as Paragraph;
 				ParagraphStyle pStyle=para.c_JZX;
@@ -967,7 +967,7 @@ namespace ComponentPro.Word {
 					FindStyleLineSpacing(pStyle,out sprm);
 			}
 			if(sprm!=null){
-				c_W4A lineSpacing=paraProps.c_O92(sprm);
+				LineSpacingDescriptor lineSpacing=paraProps.c_O92(sprm);
 				this[ParagraphFormat.c_EEZ]=lineSpacing.c_MK2/20f;
 				this[ParagraphFormat.c_H62]=lineSpacing.c_P92;
 			}
@@ -979,13 +979,13 @@ namespace ComponentPro.Word {
 		/// </summary>
 		private void LoadTabs() {
 			bool flag=false;
-			c_Y5A sprm=paraProps.c_CUW[0xC60D];
+			c_Y5A sprm=paraProps.PropertySprms[0xC60D];
 			if(sprm==null){
-				sprm=paraProps.c_CUW[0xC615];
+				sprm=paraProps.PropertySprms[0xC615];
 				flag=true;
 			}
 			if(sprm!=null){
-				c_F7A tabData=flag?paraProps.c_DZA:paraProps.c_F7A;
+				TabStopChanges tabData=flag?paraProps.c_DZA:paraProps.TabStopChanges;
 				TabCollection tabs=new TabCollection(Document,this);
 				// c_QQW stays true only while the collection is filled from record data, and is
 				// reset before returning.
@@ -1001,7 +1001,7 @@ namespace ComponentPro.Word {
 		/// record, so loading any of them fills the others.
 		/// </summary>
 		private void LoadShading() {
-			c_V5A shading=null;
+			ShadingDescriptor shading=null;
 			if(paraProps.c_U92!=null){
 				shading=paraProps.c_V92;
 			}
@@ -1021,12 +1021,12 @@ namespace ComponentPro.Word {
 		/// </summary>
 		private void LoadBorders() {
 			suppressChange=true;
-			LoadBorder(0x6424,0xC64E,c_P1A.A);
-			LoadBorder(0x6426,0xC650,c_P1A.B);
-			LoadBorder(0x6427,0xC651,c_P1A.D);
-			LoadBorder(0x6425,0xC64F,c_P1A.C);
-			LoadBorder(0x6428,0x4620,c_P1A.E);
-			LoadBorder(0x6629,0x4621,c_P1A.F);
+			LoadBorder(0x6424,0xC64E,ParagraphBorderSide.A);
+			LoadBorder(0x6426,0xC650,ParagraphBorderSide.B);
+			LoadBorder(0x6427,0xC651,ParagraphBorderSide.D);
+			LoadBorder(0x6425,0xC64F,ParagraphBorderSide.C);
+			LoadBorder(0x6428,0x4620,ParagraphBorderSide.E);
+			LoadBorder(0x6629,0x4621,ParagraphBorderSide.F);
 			suppressChange=false;
 		}
 
@@ -1034,31 +1034,31 @@ namespace ComponentPro.Word {
 		/// The alternate code is checked first, and the primary code is used only when the
 		/// alternate is absent.
 		/// </summary>
-		private void LoadBorder(int sprmCode, int altSprmCode, c_P1A side) {
+		private void LoadBorder(int sprmCode, int altSprmCode, ParagraphBorderSide side) {
 			BorderCollection borders=null;
-			c_Y5A sprm=paraProps.c_CUW[altSprmCode];
+			c_Y5A sprm=paraProps.PropertySprms[altSprmCode];
 			if(sprm==null)
-				sprm=paraProps.c_CUW[sprmCode];
+				sprm=paraProps.PropertySprms[sprmCode];
 			if(sprm!=null){
 				borders=this[(int)ParagraphFormat.c_PBZ] as BorderCollection;
-				c_C4A border=paraProps.c_FQQ(sprm);
+				BorderRecord border=paraProps.c_FQQ(sprm);
 				switch(side){
-					case c_P1A.A:
+					case ParagraphBorderSide.A:
 						c_ZZA.c_N42(border,borders.Top);
 						break;
-					case c_P1A.B:
+					case ParagraphBorderSide.B:
 						c_ZZA.c_N42(border,borders.Bottom);
 						break;
-					case c_P1A.C:
+					case ParagraphBorderSide.C:
 						c_ZZA.c_N42(border,borders.Left);
 						break;
-					case c_P1A.D:
+					case ParagraphBorderSide.D:
 						c_ZZA.c_N42(border,borders.Right);
 						break;
-					case c_P1A.E:
+					case ParagraphBorderSide.E:
 						c_ZZA.c_N42(border,borders.Horizontal);
 						break;
-					case c_P1A.F:
+					case ParagraphBorderSide.F:
 						c_ZZA.c_N42(border,borders.Vertical);
 						break;
 				}
@@ -1070,7 +1070,7 @@ namespace ComponentPro.Word {
 		/// the chain has it.
 		/// </summary>
 		private void FindStyleLineSpacing(ParagraphStyle style,out c_Y5A sprm){			
-			sprm=style.ParagraphFormat.c_NF0.c_CUW[0x6412];
+			sprm=style.ParagraphFormat.PropertyCache.PropertySprms[0x6412];
 			if(sprm==null && style.BaseStyle!=null){
 				FindStyleLineSpacing(style.BaseStyle,out sprm);
 			}

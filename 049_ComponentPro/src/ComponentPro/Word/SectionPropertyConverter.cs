@@ -53,22 +53,22 @@ namespace ComponentPro.Word
             // Raw values are in twips, which are twentieths of a point. Dividing by 20 gives
             // points, for example 720 / 20 = 36.
             pageSetup.DefaultTabWidth = (float)(props.c_KG1 / 20f);
-            List<c_Y5A> entries = props.c_CUW.c_XTY;
+            List<c_Y5A> entries = props.PropertySprms.c_XTY;
             int count = entries.Count;
             // This must run before the loop. When no orientation entry exists, the page is forced
             // to portrait, and the OrientationWord case is never reached to override it.
-            ResetOrientation(props.c_CUW, pageSetup);
+            ResetOrientation(props.PropertySprms, pageSetup);
             for (int i = 0; i < count; i++)
             {
                 c_Y5A entry = entries[i];
-                int key = (int)entry.c_WTY;
+                int key = (int)entry.OpcodeValue;
                 switch (key)
                 {
                     case SectionBreakTypeWord:
-                        section.BreakType = (SectionBreakType)props.c_H13;
+                        section.BreakType = (SectionBreakType)props.BreakType;
                         break;
                     case TitlePageWord:
-                        pageSetup.DifferentFirstPage = props.c_K13;
+                        pageSetup.DifferentFirstPage = props.TitlePage;
                         break;
                     case LineNumberingWord:
                         //决定是否显示行号
@@ -76,44 +76,44 @@ namespace ComponentPro.Word
                             && props.c_QZ3(LineNumberStartValueWord)
                             && props.c_QZ3(LineNumberDistanceWord))
                         {
-                            pageSetup.LineNumberingMode = props.c_P13;
-                            pageSetup.LineNumberingStep = props.c_Q13;
-                            pageSetup.LineNumberingStartValue = props.c_R13;
-                            pageSetup.LineNumberingDistanceFromText = (float)(props.c_S13 / 20f);
+                            pageSetup.LineNumberingMode = props.LineNumberRestart;
+                            pageSetup.LineNumberingStep = props.LineNumberInterval;
+                            pageSetup.LineNumberingStartValue = props.LineNumberStart;
+                            pageSetup.LineNumberingDistanceFromText = (float)(props.LineNumberDistance / 20f);
                         }
                         break;
                     case SectionUnlockedWord:
                         // The raw flag means the section is unlocked, so protection for forms is
                         // its negation.
-                        section.ProtectedForForms = !props.c_M23;//可以编辑的不受保护
+                        section.ProtectedForForms = !props.IsProtected;//可以编辑的不受保护
                         break;
                     case PageBordersApplyTypeWord:
-                        pageSetup.PageBordersApplyType = props.c_U13;
-                        pageSetup.IsFrontPageBorder = props.c_V13;
-                        pageSetup.PageBorderDistanceFrom = props.c_W13;
+                        pageSetup.PageBordersApplyType = props.BorderAppliesTo;
+                        pageSetup.IsFrontPageBorder = props.BorderInFront;
+                        pageSetup.PageBorderDistanceFrom = props.BorderDistanceFrom;
                         break;
                     case PageBordersTopWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A topBorder = props.c_FQQ(entry);
+                        BorderRecord topBorder = props.c_FQQ(entry);
                         ApplyBorder(topBorder, borders.Top);
                         break;
                     case PageBordersBottomWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A bottomBorder = props.c_FQQ(entry);
+                        BorderRecord bottomBorder = props.c_FQQ(entry);
                         ApplyBorder(bottomBorder, borders.Bottom);
                         break;
                     case PageBordersLeftWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A leftBorder = props.c_FQQ(entry);
+                        BorderRecord leftBorder = props.c_FQQ(entry);
                         ApplyBorder(leftBorder, borders.Left);
                         break;
                     case PageBordersRightWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A rightBorder = props.c_FQQ(entry);
+                        BorderRecord rightBorder = props.c_FQQ(entry);
                         ApplyBorder(rightBorder, borders.Right);
                         break;
                     case OrientationWord:
-                        pageSetup.Orientation = (PageOrientation)props.c_SFQ;
+                        pageSetup.Orientation = (PageOrientation)props.Orientation;
                         break;
                     case PageBottomMarginWord:
                         pageSetup.Margins.Bottom = (float)(props.c_O2Y / 20f);
@@ -124,10 +124,10 @@ namespace ComponentPro.Word
                     case PageWidthWord:
                         // Only the width is replaced; the current height is kept. Width and height
                         // entries can therefore arrive in either order.
-                        pageSetup.PageSize = new SizeF((float)(props.c_S03 / 20f), pageSetup.PageSize.Height);
+                        pageSetup.PageSize = new SizeF((float)(props.PageWidth / 20f), pageSetup.PageSize.Height);
                         break;
                     case PageHeightWord:
-                        pageSetup.PageSize = new SizeF(pageSetup.PageSize.Width, (float)(props.c_U03 / 20f));
+                        pageSetup.PageSize = new SizeF(pageSetup.PageSize.Width, (float)(props.PageHeight / 20f));
                         break;
                     case LeftMarginWord:
                         pageSetup.Margins.Left = (float)(props.c_M2Y / 20f);
@@ -136,10 +136,10 @@ namespace ComponentPro.Word
                         pageSetup.Margins.Right = (float)(props.c_L2Y / 20f);
                         break;
                     case HeaderYWord:
-                        pageSetup.HeaderDistance = (float)(props.c_W03 / 20f);
+                        pageSetup.HeaderDistance = (float)(props.HeaderDistance / 20f);
                         break;
                     case FooterYWord:
-                        pageSetup.FooterDistance = (float)(props.c_Y03 / 20f);
+                        pageSetup.FooterDistance = (float)(props.FooterDistance / 20f);
                         break;
                     case GutterMarginWord:
                         pageSetup.Margins.c_RJY = (float)(props.c_RJY / 20f);
@@ -154,22 +154,22 @@ namespace ComponentPro.Word
                     // Whichever entry comes later in the list wins.
                     case AltPageBordersTopWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A altTopBorder = props.c_FQQ(entry);
+                        BorderRecord altTopBorder = props.c_FQQ(entry);
                         ApplyBorder(altTopBorder, borders.Top);
                         break;
                     case AltPageBordersBottomWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A altBottomBorder = props.c_FQQ(entry);
+                        BorderRecord altBottomBorder = props.c_FQQ(entry);
                         ApplyBorder(altBottomBorder, borders.Bottom);
                         break;
                     case AltPageBordersLeftWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A altLeftBorder = props.c_FQQ(entry);
+                        BorderRecord altLeftBorder = props.c_FQQ(entry);
                         ApplyBorder(altLeftBorder, borders.Left);
                         break;
                     case AltPageBordersRightWord:
                         borders = EnsureBorders(borders, pageSetup);
-                        c_C4A altRightBorder = props.c_FQQ(entry);
+                        BorderRecord altRightBorder = props.c_FQQ(entry);
                         ApplyBorder(altRightBorder, borders.Right);
                         break;
                     case DefaultTableGridWidthWord:
@@ -184,15 +184,15 @@ namespace ComponentPro.Word
                 }
             }
             section.PageSetup.c_KJY = props.c_MVH.c_L23;
-            section.PageSetup.PageNumberStyle = (PageNumberStyle)(props.c_N23);
-            section.PageSetup.RestartPageNumbering = props.c_O23;
+            section.PageSetup.PageNumberStyle = (PageNumberStyle)(props.PageNumberFormat);
+            section.PageSetup.RestartPageNumbering = props.RestartPageNumbering;
             // The starting page number is read only when restarting is set. Otherwise the page
             // setup keeps its previous starting number.
-            if (props.c_O23)
+            if (props.RestartPageNumbering)
             {
-                section.PageSetup.PageStartingNumber = props.c_P23;
+                section.PageSetup.PageStartingNumber = props.PageNumberStart;
             }
-            c_L4A columnInfo = null;
+            SectionColumn columnInfo = null;
             for (int i = 0, columnCount = props.c_MVH.Count; i < columnCount; i++)
             {
                 columnInfo = props.c_MVH[i];
@@ -208,7 +208,7 @@ namespace ComponentPro.Word
             {
                 // The full raw property list is serialized into a byte array sized from its
                 // reported length. ExportSection can later merge it back in.
-                c_W5A rawProps = props.c_R23();
+                SprmList rawProps = props.c_R23();
                 section.c_AM2 = new byte[rawProps.c_QYB];
                 rawProps.c_CBC(section.c_AM2, 0);
             }
@@ -217,7 +217,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// 如果没有设置方向则强制改为纵向
         /// </summary>
-        private static void ResetOrientation(c_W5A propertyList, PageSetup pageSetup)
+        private static void ResetOrientation(SprmList propertyList, PageSetup pageSetup)
         {
             if (propertyList != null
                 && !propertyList.c_S3W(OrientationWord))
@@ -241,30 +241,30 @@ namespace ComponentPro.Word
             // below from the object model take precedence over the kept copy.
             if (section.c_AM2 != null && section.c_AM2.Length < 300 && section.c_AM2.Length > 0)
             {
-                c_W5A rawProps = new c_W5A(section.c_AM2, 0);
+                SprmList rawProps = new SprmList(section.c_AM2, 0);
                 c_Y5A entry = null;
                 for (int i = 0, entryCount = rawProps.Count; i < entryCount; i++)
                 {
                     entry = rawProps.c_VTY(i);
-                    if (!props.c_QZ3(entry.c_WTY))
+                    if (!props.c_QZ3(entry.OpcodeValue))
                     {
-                        props.c_CUW.c_XTY.Add(entry);
+                        props.PropertySprms.c_XTY.Add(entry);
                     }
                 }
             }
 
             BorderCollection borders = null;
-            c_C4A borderInfo = null;
+            BorderRecord borderInfo = null;
 
             //处理页面大小
             if (section.PageSetup.PageSize.Width != 0)
             {
-                props.c_S03 = (ushort)(Math.Round(section.PageSetup.PageSize.Width * 20));
+                props.PageWidth = (ushort)(Math.Round(section.PageSetup.PageSize.Width * 20));
             }
 
             if (section.PageSetup.PageSize.Height != 0)
             {
-                props.c_U03 = (ushort)Math.Round(section.PageSetup.PageSize.Height * 20);
+                props.PageHeight = (ushort)Math.Round(section.PageSetup.PageSize.Height * 20);
             }
 
             // Top alignment and portrait orientation are treated as defaults and are not written.
@@ -276,7 +276,7 @@ namespace ComponentPro.Word
 
             if (section.PageSetup.Orientation != PageOrientation.Portrait)
             {
-                props.c_SFQ = (byte)section.PageSetup.Orientation;
+                props.Orientation = (byte)section.PageSetup.Orientation;
             }
 
             // Margins and header/footer distances are cast to short, so values beyond about 1638
@@ -287,27 +287,27 @@ namespace ComponentPro.Word
             props.c_O2Y = (short)Math.Round(section.PageSetup.Margins.Bottom * 20);
             props.c_RJY = (short)Math.Round(section.PageSetup.Margins.c_RJY * 20);
 
-            props.c_W03 = (short)Math.Round(section.PageSetup.HeaderDistance * 20);
-            props.c_Y03 = (short)Math.Round(section.PageSetup.FooterDistance * 20);
+            props.HeaderDistance = (short)Math.Round(section.PageSetup.HeaderDistance * 20);
+            props.FooterDistance = (short)Math.Round(section.PageSetup.FooterDistance * 20);
 
             if (section.PageSetup.DifferentFirstPage)
             {
-                props.c_K13 = section.PageSetup.DifferentFirstPage;
+                props.TitlePage = section.PageSetup.DifferentFirstPage;
             }
 
             if (section.PageSetup.LineNumberingMode != LineNumberRestartMode.None)
             {
-                props.c_P13 = section.PageSetup.LineNumberingMode;
+                props.LineNumberRestart = section.PageSetup.LineNumberingMode;
                 // A step of zero is not written, and the same holds for a distance of zero. The
                 // start value is always written.
                 if (section.PageSetup.LineNumberingStep != 0)
                 {
-                    props.c_Q13 = (ushort)section.PageSetup.LineNumberingStep;
+                    props.LineNumberInterval = (ushort)section.PageSetup.LineNumberingStep;
                 }
-                props.c_R13 = (short)section.PageSetup.LineNumberingStartValue;
+                props.LineNumberStart = (short)section.PageSetup.LineNumberingStartValue;
                 if (section.PageSetup.LineNumberingDistanceFromText != 0)
                 {
-                    props.c_S13 = (short)Math.Round(section.PageSetup.LineNumberingDistanceFromText * 20);
+                    props.LineNumberDistance = (short)Math.Round(section.PageSetup.LineNumberingDistanceFromText * 20);
                 }
             }
 
@@ -316,14 +316,14 @@ namespace ComponentPro.Word
                 props.c_OF1 = section.PageSetup.Bidi;
             }
 
-            // One c_C4A instance is reused for all four sides and assigned to both property pairs
+            // One BorderRecord instance is reused for all four sides and assigned to both property pairs
             // after each side. Each StoreBorder call overwrites every field of it, so the order
             // Top, Left, Bottom, Right decides what each assignment receives at the moment it is
             // made.
             if (!section.PageSetup.Borders.c_LVX)
             {
                 borders = section.PageSetup.Borders;
-                borderInfo = new c_C4A();
+                borderInfo = new BorderRecord();
                 StoreBorder(borderInfo, borders.Top);
                 props.c_NQH = borderInfo;
                 props.c_J03 = borderInfo;
@@ -337,22 +337,22 @@ namespace ComponentPro.Word
                 props.c_OQH = borderInfo;
                 props.c_L03 = borderInfo;
             }
-            props.c_U13 = section.PageSetup.PageBordersApplyType;
-            props.c_V13 = section.PageSetup.IsFrontPageBorder;
-            props.c_W13 = section.PageSetup.PageBorderDistanceFrom;
+            props.BorderAppliesTo = section.PageSetup.PageBordersApplyType;
+            props.BorderInFront = section.PageSetup.IsFrontPageBorder;
+            props.BorderDistanceFrom = section.PageSetup.PageBorderDistanceFrom;
 
             //页码
             if (section.PageSetup.RestartPageNumbering)
             {
-                props.c_O23 = section.PageSetup.RestartPageNumbering;
-                props.c_P23 = (ushort)section.PageSetup.PageStartingNumber;
-                props.c_N23 = (byte)(section.PageSetup.PageNumberStyle);
+                props.RestartPageNumbering = section.PageSetup.RestartPageNumbering;
+                props.PageNumberStart = (ushort)section.PageSetup.PageStartingNumber;
+                props.PageNumberFormat = (byte)(section.PageSetup.PageNumberStyle);
             }
             else
             {
                 //默认为，整张文档页码计数
-                props.c_CUW.c_K4W(RestartPageNumberingWord);
-                props.c_CUW.c_K4W(PageStartingNumberWord);
+                props.PropertySprms.c_K4W(RestartPageNumberingWord);
+                props.PropertySprms.c_K4W(PageStartingNumberWord);
             }
 
             //分栏
@@ -363,7 +363,7 @@ namespace ComponentPro.Word
                 for (int i = 0, columnCount = section.Columns.Count; i < columnCount; i++)
                 {
                     column = section.Columns[i];
-                    c_L4A columnInfo = props.c_MVH.c_ZV0();
+                    SectionColumn columnInfo = props.c_MVH.AddColumn();
                     columnInfo.c_VQH = (ushort)Math.Round(column.Width * 20);
                     columnInfo.c_ATH = (ushort)Math.Round(column.Space * 20);
                 }
@@ -378,16 +378,16 @@ namespace ComponentPro.Word
             {
                 // With no columns, the default column setting entry is written as 720 twips, which
                 // is half an inch.
-                props.c_CUW.c_TMG(DefaultColumnSettingWord, (short)720);//默认720
+                props.PropertySprms.c_TMG(DefaultColumnSettingWord, (short)720);//默认720
             }
             props.c_HJY = section.PageSetup.c_HJY;
-            props.c_H13 = (byte)(section.BreakType);//分节符类型
-            props.c_M23 = !section.ProtectedForForms;
+            props.BreakType = (byte)(section.BreakType);//分节符类型
+            props.IsProtected = !section.ProtectedForForms;
         }
         /// <summary>
         /// 用内部边框信息设置边框对象的值
         /// </summary>
-        private static void ApplyBorder(c_C4A info, Border border)
+        private static void ApplyBorder(BorderRecord info, Border border)
         {
             // A border whose c_LVX flag is set is ignored, and the target border keeps its current
             // values.
@@ -403,11 +403,11 @@ namespace ComponentPro.Word
         /// <summary>
         /// 利用客户端页面边框的属性信息设置内部页面边框的属性信息
         /// </summary>
-        private static void StoreBorder(c_C4A info, Border border)
+        private static void StoreBorder(BorderRecord info, Border border)
         {
             if (!border.c_LVX)
             {
-                info.c_JZ3 = (byte)c_KDB.c_EZ3(border.Color);
+                info.c_JZ3 = (byte)DocColors.GetNearestColorIndex(border.Color);
                 info.c_GZ3 = border.Color;
                 info.c_RYA = (byte)(border.BorderType);
                 // Width and space are stored as bytes in twips, so values above 12.75 points,

@@ -23,7 +23,7 @@ namespace ComponentPro.Word
     public abstract partial class Style : SerializableNode, IStyle
     {
         /// <summary>The default names of the built-in styles the table of contents uses, by level.</summary>
-        internal static class c_Z0A
+        internal static class TocStyleNames
         {
             internal static readonly string[] c_PM3 = new string[]
             {
@@ -39,7 +39,7 @@ namespace ComponentPro.Word
         private int identifier = (int)ComponentPro.Word.StyleIdentifier.User;
 
         /// <summary>The style's kind as the .doc style sheet stores it (sgc: paragraph, character, table, list).</summary>
-        internal c_P7A c_GYE;
+        internal StyleKind c_GYE;
         internal byte[] c_O4W;
         internal string c_S4W;
         internal string c_V4W;
@@ -92,7 +92,7 @@ namespace ComponentPro.Word
             set { identifier = value; }
         }
 
-        internal c_P7A c_PXE
+        internal StyleKind c_PXE
         {
             get { return c_GYE; }
         }
@@ -153,7 +153,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Renames the style.</summary>
-        internal void c_CE0(string newName)
+        internal void Rename(string newName)
         {
             name = newName;
         }
@@ -187,17 +187,12 @@ namespace ComponentPro.Word
             SetBaseStyle(null);
         }
 
-        internal void c_XHX()
-        {
-            RemoveBaseStyle();
-        }
-
         /// <summary>The name of a built-in style.</summary>
-        internal static string c_R81(StyleIdentifier identifier)
+        internal static string GetBuiltInStyleName(StyleIdentifier identifier)
         {
             int index = (int)identifier;
-            if (index >= 0 && index < c_Z0A.c_PM3.Length)
-                return c_Z0A.c_PM3[index];
+            if (index >= 0 && index < TocStyleNames.c_PM3.Length)
+                return TocStyleNames.c_PM3[index];
             switch (identifier)
             {
                 case ComponentPro.Word.StyleIdentifier.MacroText:
@@ -218,7 +213,7 @@ namespace ComponentPro.Word
         {
             foreach (StyleIdentifier identifier in Enum.GetValues(typeof(StyleIdentifier)))
                 if (identifier != ComponentPro.Word.StyleIdentifier.User &&
-                    string.Equals(c_R81(identifier), styleName, StringComparison.OrdinalIgnoreCase))
+                    string.Equals(GetBuiltInStyleName(identifier), styleName, StringComparison.OrdinalIgnoreCase))
                     return identifier;
             return ComponentPro.Word.StyleIdentifier.User;
         }
@@ -245,7 +240,7 @@ namespace ComponentPro.Word
                 else if (identifier == ComponentPro.Word.StyleIdentifier.Title)
                     style.CharacterFormat.FontSize = 26f;
             }
-            style.name = c_R81(identifier);
+            style.name = GetBuiltInStyleName(identifier);
             style.identifier = (int)identifier;
             return style;
         }

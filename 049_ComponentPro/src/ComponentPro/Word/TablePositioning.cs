@@ -19,7 +19,7 @@ namespace ComponentPro.Word
         internal const int DistanceFromRightKey = 118;
 
         /// <summary>
-        /// Matches the 9-point left and right default that RowFormat.c_ZQ2 returns.
+        /// Matches the 9-point left and right default that RowFormat.GetDefaultValue returns.
         /// </summary>
         internal const float DefaultDistance = 9;
         
@@ -143,16 +143,16 @@ namespace ComponentPro.Word
             // Writing back to the parsed properties is skipped under the document flag, while the
             // row is loading, or when the row has no property list (TableProperties then stays
             // null).
-            if (ownerRowFormat.Document.c_YNW || ownerRowFormat.IsUpdating || ownerRowFormat.TableProperties == null) {
+            if (ownerRowFormat.Document.isLoading || ownerRowFormat.IsUpdating || ownerRowFormat.TableProperties == null) {
                 return;
             }
             c_B0A.c_SC3(ownerRowFormat.TableProperties, this);
         }
 
-        internal override object c_ZQ2(int key)
+        internal override object GetDefaultValue(int key)
         {
             // Defaults come from the owner so both classes report the same values.
-            return ownerRowFormat.c_ZQ2(key);
+            return ownerRowFormat.GetDefaultValue(key);
         }
     }
 }

@@ -73,19 +73,7 @@ namespace ComponentPro.Word
             set { FitShapeToText = value; }
         }
 
-        internal bool c_A6X
-        {
-            get { return FitShapeToText; }
-            set { FitShapeToText = value; }
-        }
-
         internal bool IsHeader
-        {
-            get { return IsInHeaderFooter; }
-            set { IsInHeaderFooter = value; }
-        }
-
-        internal bool c_M1W
         {
             get { return IsInHeaderFooter; }
             set { IsInHeaderFooter = value; }
@@ -123,11 +111,6 @@ namespace ComponentPro.Word
             get { return CssStyle; }
         }
 
-        internal List<string> c_U6X
-        {
-            get { return CssStyle; }
-        }
-
         internal bool _hasCssStyle
         {
             get { return CssStyle.Count > 0; }
@@ -147,7 +130,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>Takes the fill of a .doc shape.</summary>
-        internal void c_OE3(c_S9A shape, WordDocument doc)
+        internal void TakeShapeFill(ShapeContainerRecord shape, WordDocument doc)
         {
             fillEffects = new Background(doc, shape);
         }
@@ -180,7 +163,7 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The gradient of a .doc shape's fill: its fill colour and its back colour.</summary>
-        internal BackgroundGradient(WordDocument doc, c_S9A properties) : base(doc, null)
+        internal BackgroundGradient(WordDocument doc, ShapeContainerRecord properties) : base(doc, null)
         {
             Color1 = properties.c_TU1(false);
             Color2 = properties.c_TU1(true);

@@ -62,12 +62,12 @@ namespace ComponentPro.Word
 					textValue = value;
 				else if (value != Text)
 				{
-					OwnerParagraph.c_DP1(this, value);
+					OwnerParagraph.ReplaceRangeText(this, value);
 					textLength = value.Length;
 				}
 
-				// Every set takes the document's c_YNW flag, even when the text did not change.
-				needResetOrder = Document.c_YNW;
+				// Every set takes the document's isLoading flag, even when the text did not change.
+				needResetOrder = Document.isLoading;
 			}
 		}
 
@@ -159,7 +159,7 @@ namespace ComponentPro.Word
 			if (OwnerParagraph != null)
 			{
 				textValue = Text;
-				OwnerParagraph.c_DP1(this, string.Empty);
+				OwnerParagraph.ReplaceRangeText(this, string.Empty);
 			}
 		}
 
@@ -198,30 +198,30 @@ namespace ComponentPro.Word
 
 		internal override void c_LU1()
 		{
-            this.c_K1A.c_SNH("character-format", c_LF2);
+            this.c_K1A.SetStoreValue("character-format", c_LF2);
 		}
 
 		#region Write
 
-		internal override void c_GU1(c_E1A writer)
+		internal override void c_GU1(INodeElementWriter writer)
 		{
 			base.c_GU1(writer);
 
-			writer.c_DY3("text", Text);
+			writer.WriteElementString("text", Text);
 		}
 		#endregion
 
-		internal override bool c_JU1(c_F1A reader)
+		internal override bool c_JU1(INodeXmlReader reader)
 		{
-			if (reader.c_KU1 == "text")
+			if (reader.LocalName == "text")
 			{
 				// The new text is placed at the current end of the owner paragraph's text.
 				if (OwnerParagraph != null)
 					c_DCX = OwnerParagraph.Text.Length;
-				Text = reader.c_EY3();
+				Text = reader.ReadElementText();
 				// An empty text entry makes the underlying XML reader advance one extra node.
 				if (Text == "")
-					reader.c_DX1.Read();
+					reader.BaseReader.Read();
 				needResetOrder = true;
 				return true;
 			}

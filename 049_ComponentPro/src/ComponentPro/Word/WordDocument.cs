@@ -15,7 +15,7 @@ namespace ComponentPro.Word
         #region "Protected varaiables and constants"
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal bool c_YNW = false;
+        internal bool isLoading = false;
 #endif
 
         private WordDocumentFormat _actualFormatType = new WordDocumentFormat();
@@ -45,7 +45,7 @@ namespace ComponentPro.Word
 
         private c_KWA _listOverrides;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_KWA c_CAY
+        internal c_KWA ListOverrides
         {
             get { return _listOverrides; }
         }
@@ -78,7 +78,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_O4A c_Q5W
+        internal DocumentPropertiesRecord c_Q5W
         {
             get { return _documentOptions; }
             set { _documentOptions = value; _properties = null; }
@@ -89,7 +89,7 @@ namespace ComponentPro.Word
         private ViewSetup _viewSetup;
         private Watermark _watermark;
         private Background _background;
-        private c_O4A _documentOptions;
+        private DocumentPropertiesRecord _documentOptions;
         private c_KBB _proofingData;
         private c_D8A _drawingData;
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
@@ -123,14 +123,14 @@ namespace ComponentPro.Word
         
         private SaveOptions _saveOptions = new SaveOptions();
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal Section c_V71 {
+        internal Section CurrentSection {
             get { return _currentSection; }
             set { _currentSection = value; }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal byte[] c_N5W
+        internal byte[] ObjectPool
         {
             get { return _objectPool; }
             set { _objectPool = value; }
@@ -138,7 +138,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal byte[] c_K5W
+        internal byte[] Macros
         {
             get { return _macros; }
             set { _macros = value; }
@@ -193,7 +193,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal MemoryStream c_UCY
+        internal MemoryStream DocumentStream
         {
             get { return _memoryStream; }
             set { _memoryStream = value; }
@@ -209,7 +209,7 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_TYA c_CTX
+        internal DocxPackage c_CTX
         {
             get { return _contextData; }
             set { _contextData = value; }
@@ -246,7 +246,7 @@ namespace ComponentPro.Word
         }
 #endif
 
-        private c_TYA _contextData;
+        private DocxPackage _contextData;
         private bool _importStyles = true;
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
@@ -290,7 +290,7 @@ namespace ComponentPro.Word
 
         #region "properties"
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal List<System.Drawing.Font> c_AGX
+        internal List<System.Drawing.Font> Fonts
         {
             get { return _fonts; }
             set { _fonts = value; }
@@ -298,22 +298,22 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal bool c_N50
+        internal bool HasTableOfContents
         {
             get { return _tableOfContent != null; }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal TableOfContent c_PFX
+        internal TableOfContent TableOfContents
         {
-            get { return c_N50 ? _tableOfContent : null; }
+            get { return HasTableOfContents ? _tableOfContent : null; }
             set { _tableOfContent = value; }
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal string c_VP0
+        internal string BaseUrl
         {
             get { return _cachedText; }
             set { _cachedText = value; }
@@ -853,11 +853,11 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal bool c_U71{get{return _isClosing;}}
+        internal bool IsClosing{get{return _isClosing;}}
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal Dictionary<string, string> c_ZSX
+        internal Dictionary<string, string> NameMap
         {
             get
             {
@@ -1259,14 +1259,14 @@ namespace ComponentPro.Word
             // This setting is stored on this document and outlives the call. Later operations that
             // read c_W71 see the last value passed here.
             _importStyles = importStyles;
-            doc.Sections.c_ENW(c_BFR);
+            doc.Sections.CopyNodesTo(c_BFR);
 
             // Shared entries from the source are added only when their key is absent. On a
             // duplicate key this document's existing value wins.
             if (_sharedEntries == null)
                 _sharedEntries = new Dictionary<string, string>();
 
-            foreach (KeyValuePair<string, string> item in doc.c_ZSX)
+            foreach (KeyValuePair<string, string> item in doc.NameMap)
             {
                 if (!_sharedEntries.ContainsKey(item.Key))
                 {
@@ -1305,23 +1305,23 @@ namespace ComponentPro.Word
             }
 
             c_MZA list;
-            for (int i = 0, iSize = doc.c_CAY.Count; i < iSize; i++)
+            for (int i = 0, iSize = doc.ListOverrides.Count; i < iSize; i++)
             {
-                list = doc.c_CAY[i];
-                if (c_CAY.c_LPW(list.Name) == null)
-                    c_CAY.c_JEC((c_MZA)list.Clone());
+                list = doc.ListOverrides[i];
+                if (ListOverrides.FindOverrideStyle(list.Name) == null)
+                    ListOverrides.c_JEC((c_MZA)list.Clone());
             }
 
             // Macros and macro commands are replaced by the source's copies whenever the source
             // has them. A null source leaves the target's data unchanged, because _CloneByteData
             // skips null.
-            _CloneByteData(doc.c_K5W, ref _macros);
+            _CloneByteData(doc.Macros, ref _macros);
             _CloneByteData(doc.c_L5W, ref _macroCommands);
             // The object pool is copied only when one side lacks it. If both documents have a
             // pool, the target keeps its own. If only the target has one, the null source leaves
             // it unchanged.
-            if (doc.c_N5W == null || c_N5W == null)
-                _CloneByteData(doc.c_N5W, ref _objectPool);
+            if (doc.ObjectPool == null || ObjectPool == null)
+                _CloneByteData(doc.ObjectPool, ref _objectPool);
 
             // Default formats are merged into the target's defaults through c_MMW. They are
             // created first when missing, so that appending into a blank document still receives
@@ -1359,7 +1359,7 @@ namespace ComponentPro.Word
             _EnsureNormalStyle();
             // An existing style with the built-in name is returned as is. Its base style is not
             // reapplied and it is not replaced.
-            string sname = Style.c_R81(builtinStyle);
+            string sname = Style.GetBuiltInStyleName(builtinStyle);
             IStyle st = Document.Styles.FindByName(sname);
             if (st == null)
             {
@@ -1383,7 +1383,7 @@ namespace ComponentPro.Word
         {
             foreach (Section section in Sections)
             {
-                section.c_Q21(true);
+                section.ApplyTrackedChanges(true);
             }
         }
 #endif
@@ -1396,7 +1396,7 @@ namespace ComponentPro.Word
         {
             foreach (Section section in Sections)
             {
-                section.c_Q21(false);
+                section.ApplyTrackedChanges(false);
             }
         }
 #endif
@@ -1424,7 +1424,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Protect(ProtectionType type, string password)
         {
-            _documentOptions.c_T81(type, password);
+            _documentOptions.SetProtection(type, password);
         }
 #endif
 
@@ -1497,30 +1497,30 @@ namespace ComponentPro.Word
 		
 		private void _LoadDocxByFilePath(string filePath)
 		{
-			c_EXA reader = new c_EXA();
-			// c_YNW is true only while a path-based DOCX load runs. An exception in c_TYB leaves
+			DocxDocumentReader reader = new DocxDocumentReader();
+			// isLoading is true only while a path-based DOCX load runs. An exception in c_TYB leaves
 			// it set.
-			c_YNW = true;
+			isLoading = true;
 			reader.c_TYB( filePath, this );
-			c_YNW = false;
+			isLoading = false;
 		}
 		
 		private void _LoadDocxByStream(Stream stream)
 		{
-			c_EXA reader = new c_EXA();
+			DocxDocumentReader reader = new DocxDocumentReader();
 			reader.c_TYB( stream, this );
 		}
 		
 		private void _WriteDocxByFilePath(string filePath)
 		{
-			c_JXA writer = new c_JXA();
-			writer.c_HPC( filePath, this );
+			DocxDocumentWriter writer = new DocxDocumentWriter();
+			writer.Save( filePath, this );
 		}
 		
 		private void _WriteDocxByStream(Stream stream)
 		{
-			c_JXA writer = new c_JXA();
-			writer.c_HPC( stream, this );
+			DocxDocumentWriter writer = new DocxDocumentWriter();
+			writer.Save( stream, this );
 		}
 		
         /// <summary>
@@ -1560,8 +1560,8 @@ namespace ComponentPro.Word
                 case WordDocumentFormat.Doc:
                 case WordDocumentFormat.Dot:
                     // The DOC reader wrapper is disposed when reading ends. The caller's stream
-                    // may be disposed with it, depending on c_GCB.
-                    using (c_GCB reader = new c_GCB(stream))
+                    // may be disposed with it, depending on Word97Reader.
+                    using (Word97Reader reader = new Word97Reader(stream))
                     {
                         documentReader.c_TYB(reader, this);
                     }
@@ -1587,7 +1587,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public void Save(Stream stream, WordDocumentFormat formatType)
         {
-            c_PWA documentWriter = new c_PWA();
+            DocWriter documentWriter = new DocWriter();
 
             WordDocumentFormat doctype = formatType;
             // Any format outside these cases makes Save return without writing anything and
@@ -1596,7 +1596,7 @@ namespace ComponentPro.Word
             {
                 case WordDocumentFormat.Doc:
                 case WordDocumentFormat.Dot:
-                    using (c_BDB writer = new c_BDB(stream))
+                    using (DocFileWriter writer = new DocFileWriter(stream))
                     {
                         // Dot and Doc share the binary writer. The only difference is the flag set
                         // on the writer for templates.
@@ -1825,7 +1825,7 @@ namespace ComponentPro.Word
             TextSelection[] result = null;
             foreach (Section section in Sections)
             {
-                result = c_T1A.c_XBG.c_CA2(section.Body, pattern);
+                result = RegexFinder.c_XBG.c_CA2(section.Body, pattern);
                 if (result != null)
                 {
                     break;
@@ -1846,7 +1846,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection Find(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return Find(pattern);
         }
 #endif
@@ -1867,7 +1867,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindSingleLine(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return FindSingleLine(pattern);
         }
 #endif
@@ -1887,7 +1887,7 @@ namespace ComponentPro.Word
             {
                 foreach (Body part in section.ChildNodes)
                 {
-                    c_GDB parts = part.c_P21(pattern);
+                    c_GDB parts = part.FindMatches(pattern);
                     if(parts!=null &&parts.Count>0)
                     {
                      if (list == null)
@@ -1916,7 +1916,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindAll(string findWhat, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return FindAll(pattern);
         }
 #endif
@@ -1960,7 +1960,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string findWhat, string replace, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(findWhat, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(findWhat, caseSensitive, wholeWord);
             return Replace(pattern, replace);
         }
 #endif
@@ -1992,7 +1992,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextSelection textSelection, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, textSelection, saveFormatting);
         }
 #endif
@@ -2030,7 +2030,7 @@ namespace ComponentPro.Word
         {
             // The replacement selection is prepared once before any body is processed. Every match
             // reuses the same prepared selection.
-            textSelection.c_FA2();
+            textSelection.CopySelectedRanges();
             int positionCount = 0;
             foreach (Section section in Sections)
             {
@@ -2074,7 +2074,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, TextBodyPart bodyPart, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, bodyPart, saveFormatting);
         }
 #endif
@@ -2151,7 +2151,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int Replace(string given, WordDocument replaceDoc, bool caseSensitive, bool wholeWord, bool saveFormatting)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return Replace(pattern, replaceDoc, saveFormatting);
         }
 #endif
@@ -2177,8 +2177,8 @@ namespace ComponentPro.Word
                     max += childNode.c_MZG(pattern, replaceDoc, saveFormatting);
                     if (ReplaceFirst && max > 0)
                     {
-                        if(c_U7Q.c_N5W==null )
-                            _CloneByteData(replaceDoc.c_N5W, ref _objectPool);
+                        if(c_U7Q.ObjectPool==null )
+                            _CloneByteData(replaceDoc.ObjectPool, ref _objectPool);
                         return max;
                     }
                 }
@@ -2186,8 +2186,8 @@ namespace ComponentPro.Word
             // When this document has no object pool, the replacement document's pool is copied in,
             // so embedded objects it brought along stay resolvable. This runs after a full pass,
             // and the early ReplaceFirst return does the same.
-            if(c_U7Q.c_N5W==null )
-                _CloneByteData(replaceDoc.c_N5W, ref _objectPool);
+            if(c_U7Q.ObjectPool==null )
+                _CloneByteData(replaceDoc.ObjectPool, ref _objectPool);
             return max;
         }
 #endif
@@ -2254,7 +2254,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replace);
         }
 #endif
@@ -2298,7 +2298,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, TextSelection replacement, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
 #endif
@@ -2323,7 +2323,7 @@ namespace ComponentPro.Word
             // when the cursor runs past the last match.
             while (matches != null)
             {
-                c_U1A.c_XBG.c_OA2(matches, replacement);
+                RegexReplacer.c_XBG.ReplaceSelections(matches, replacement);
                 replaceCount++;
                 if (ReplaceFirst)
                 {
@@ -2346,7 +2346,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public int ReplaceSingleLine(string given, TextBodyPart replacement, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return ReplaceSingleLine(pattern, replacement);
         }
 #endif
@@ -2366,7 +2366,7 @@ namespace ComponentPro.Word
 
             while (matches != null)
             {
-                c_U1A.c_XBG.c_OA2(matches, replacement);
+                RegexReplacer.c_XBG.ReplaceSelections(matches, replacement);
                 replaceCount++;
                 if (ReplaceFirst)
                 {
@@ -2380,7 +2380,7 @@ namespace ComponentPro.Word
 
 
         /// <summary>
-        /// Clears the find-next cursor and the c_T1A buffer before the pass, so body search state
+        /// Clears the find-next cursor and the RegexFinder buffer before the pass, so body search state
         /// does not leak into header searches. It clears them again after, so the headers do not
         /// leak into later body searches.
         /// </summary>
@@ -2408,7 +2408,7 @@ namespace ComponentPro.Word
         private void _clearBufferForCtxBroder()
         {
             ResetFindNext();
-            c_T1A.c_XBG.c_QA2.Clear();
+            RegexFinder.c_XBG.c_QA2.Clear();
         }
 
         private int _ReplaceFirstSingleLineBodyItem(Regex byregex, string replaceWith, BodyItem bodyItem)
@@ -2417,7 +2417,7 @@ namespace ComponentPro.Word
             for (TextSelection[] matches = FindNextSingleLine(bodyItem, byregex); matches != null;
                     matches = FindNextSingleLine(bodyItem, byregex))
             {
-                c_U1A.c_XBG.c_OA2(matches, replaceWith);
+                RegexReplacer.c_XBG.ReplaceSelections(matches, replaceWith);
                 replaceCount++;
                 if (ReplaceFirst)
                 {
@@ -2446,7 +2446,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection FindNext(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return FindNext(startTextBodyItem, pattern);
         }
 #endif
@@ -2489,7 +2489,7 @@ namespace ComponentPro.Word
                 {
                     // When the cursor's paragraph has no following item, the search is over. The
                     // cursor is cleared so the next call starts again from the start item.
-                    startBodyItem = _findNextItem.OwnerParagraph.c_N21;
+                    startBodyItem = _findNextItem.OwnerParagraph.NextItem;
                     if (startBodyItem == null)
                     {
                         _findNextItem = null;
@@ -2510,7 +2510,7 @@ namespace ComponentPro.Word
                     _UpdateFindNextInfo(textSelection);
                     return textSelection;
                 }
-                matchBodyItem = matchBodyItem.c_N21;
+                matchBodyItem = matchBodyItem.NextItem;
             } while (matchBodyItem != null);
 
             return null;
@@ -2524,7 +2524,7 @@ namespace ComponentPro.Word
         private TextSelection _FindFromLineStart(Regex pattern)
         {
             Paragraph paragraph = _findNextItem.OwnerParagraph;
-            c_GDB textSelections = paragraph.c_P21(pattern);
+            c_GDB textSelections = paragraph.FindMatches(pattern);
             if (textSelections.Count > 0)
             {
                 int itemIndex = _findNextItem.c_WMW();
@@ -2532,7 +2532,7 @@ namespace ComponentPro.Word
                 {
                     if (_IsMatched(selection))
                     {
-                        int endIndex = selection.c_XA2.c_WMW();
+                        int endIndex = selection.EndRange.c_WMW();
                         if (itemIndex <= endIndex)
                         {
                             return selection;
@@ -2563,9 +2563,9 @@ namespace ComponentPro.Word
             }
 
             BodyItem matchBodyItem = textSelection.c_VEZ;
-            while (matchBodyItem.c_N21 != null)
+            while (matchBodyItem.NextItem != null)
             {
-                matchBodyItem = matchBodyItem.c_N21;
+                matchBodyItem = matchBodyItem.NextItem;
                 _findNextItem = _GetFirstParagraphItem(matchBodyItem);
                 if (_findNextItem != null)
                 {
@@ -2638,7 +2638,7 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         public TextSelection[] FindNextSingleLine(BodyItem startTextBodyItem, string given, bool caseSensitive, bool wholeWord)
         {
-            Regex pattern = c_S1A.c_H1U(given, caseSensitive, wholeWord);
+            Regex pattern = TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord);
             return FindNextSingleLine(startTextBodyItem, pattern);
         }
 #endif
@@ -2689,7 +2689,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// Searches from the cursor item to the end of its paragraph, then through the rest of the
-        /// body. After that it moves across body boundaries through c_N21 and recurses. The c_T1A
+        /// body. After that it moves across body boundaries through NextItem and recurses. The RegexFinder
         /// buffer is cleared whenever the search enters the first item of a body.
         /// </summary>
         private TextSelection[] _FindNextInSameLine(Regex pattern)
@@ -2700,33 +2700,33 @@ namespace ComponentPro.Word
             int itemBodyPosStart = paragraph.c_WMW();
             if (itemBodyPosStart == 0)
             {
-                c_T1A.c_XBG.c_QA2.Clear();
+                RegexFinder.c_XBG.c_QA2.Clear();
             }
             int itemParaPosStart = _findNextItem.c_WMW();
-            TextSelection[] textSelection = c_T1A.c_XBG.c_DB2(paragraph, pattern, itemParaPosStart, paragraph.Items.Count - 1);
+            TextSelection[] textSelection = RegexFinder.c_XBG.c_DB2(paragraph, pattern, itemParaPosStart, paragraph.Items.Count - 1);
             if (textSelection == null)
             {
                 Body body = paragraph.OwnerBody;
                 if (body != null)
                 {
-                    textSelection = c_T1A.c_XBG.c_CA2(body, pattern, itemBodyPosStart + 1, body.c_FTD.Count - 1);
+                    textSelection = RegexFinder.c_XBG.c_CA2(body, pattern, itemBodyPosStart + 1, body.c_FTD.Count - 1);
                 }
                 // body is used without a null check here, although it was checked above. A
                 // paragraph without an owner body throws at this point.
                 if (textSelection == null)//after last match, there is no match in current paragraph
                 {
                     BodyItem matchBodyItem = body.c_FTD[body.c_FTD.Count - 1];
-                    BodyItem nextBodyItem = matchBodyItem.c_N21;
+                    BodyItem nextBodyItem = matchBodyItem.NextItem;
                     while (nextBodyItem != null)
                     {
                         if (nextBodyItem.c_WMW() == 0)
                         {
-                            c_T1A.c_XBG.c_QA2.Clear();
+                            RegexFinder.c_XBG.c_QA2.Clear();
                         }
                         _findNextItem = _GetFirstParagraphItem(nextBodyItem);
                         if (_findNextItem != null)
                             break;
-                        nextBodyItem = nextBodyItem.c_N21;
+                        nextBodyItem = nextBodyItem.NextItem;
                     }
                     if (nextBodyItem != null)
                     {
@@ -2775,7 +2775,7 @@ namespace ComponentPro.Word
 				case ParagraphItemType.MergeField:
 					return new MergeField( this );
 				case ParagraphItemType.EmbedField:
-					return new c_UZA( this );
+					return new EmbeddedField( this );
 				case ParagraphItemType.Symbol:
 					return new Symbol( this );
 				case ParagraphItemType.FieldMark:
@@ -2862,12 +2862,12 @@ namespace ComponentPro.Word
         /// <summary>
         /// Creates a MailMerger instance
         /// </summary>
-        /// <returns>Returns c_OWA type object</returns>
+        /// <returns>Returns TextBoxList type object</returns>
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal c_OWA c_OB2()
+        internal TextBoxList c_OB2()
         {
-            return new c_OWA(this);
+            return new TextBoxList(this);
         }
 #endif
 		
@@ -2964,7 +2964,7 @@ namespace ComponentPro.Word
         {
             _mailMerge = new MailMerge(this);
             _viewSetup = new ViewSetup(this);
-            _documentOptions = new c_O4A();
+            _documentOptions = new DocumentPropertiesRecord();
             c_BFR = new SectionCollection(this);
             c_YGZ = new StyleCollection(this);
             c_SRX = new ListStyleCollection(this);
@@ -3020,7 +3020,7 @@ namespace ComponentPro.Word
             int oldId = picture.c_SZW;
             if (!_IsShapeOfType(c_BAB.ZC, oldId))
                 return;
-            c_RDB containerType = picture.c_AZW ? c_RDB.C : c_RDB.A;
+            StoryType containerType = picture.c_AZW ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             // -1 from c_BC2 means no new id was assigned, so the stored id is kept. _shapeId stays
             // -1 until the next update overwrites it.
@@ -3033,7 +3033,7 @@ namespace ComponentPro.Word
             int oldId = textBox.TextBoxFormat.c_CC2;
             if (!_IsShapeOfType(c_BAB.UE, oldId))
                 return;
-            c_RDB containerType = textBox.TextBoxFormat.c_M1W ? c_RDB.C : c_RDB.A;
+            StoryType containerType = textBox.TextBoxFormat.IsInHeaderFooter ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
                 textBox.TextBoxFormat.c_CC2 = _shapeId;
@@ -3041,22 +3041,22 @@ namespace ComponentPro.Word
 
         private void _UpdateShapeObjectShapeId(WordDocument newDoc, ShapeObject shape)
         {
-            int oldId = shape.c_WDX.c_RZW;
-            c_RDB containerType = shape.c_XDX ? c_RDB.C : c_RDB.A;
+            int oldId = shape.ShapeAddress.ShapeId;
+            StoryType containerType = shape.IsInHeaderFooter ? StoryType.C : StoryType.A;
             _shapeId = c_QWW.c_BC2(newDoc, containerType, oldId, _shapeId);
             if (_shapeId != -1)
-                shape.c_WDX.c_RZW = _shapeId;
+                shape.ShapeAddress.ShapeId = _shapeId;
         }
 
         /// <summary>
         /// An id that is not in the drawing table sets _shapeId to -1 as a side effect and returns
-        /// false. An id whose entry is not a c_S9A counts as a match.
+        /// false. An id whose entry is not a ShapeContainerRecord counts as a match.
         /// </summary>
         private bool _IsShapeOfType(c_BAB shapeType, int shapeId)
         {
-            if (c_QWW.c_N6W.ContainsKey(shapeId))
+            if (c_QWW.ShapesById.ContainsKey(shapeId))
             {
-                c_S9A shape = c_QWW.c_N6W[shapeId] as c_S9A;
+                ShapeContainerRecord shape = c_QWW.ShapesById[shapeId] as ShapeContainerRecord;
                 if (shape == null || shape.c_K0W.c_GXA == shapeType)
                     return true;
             }
@@ -3067,28 +3067,28 @@ namespace ComponentPro.Word
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("styles", Styles);
-            c_K1A.c_SNH("liststyles", c_SRX);
-            c_K1A.c_SNH("sections", Sections);
-            c_K1A.c_SNH("view-setup", ViewSetup);
-            c_K1A.c_SNH("builtin-properties", BuiltinDocumentProperties);
-            c_K1A.c_SNH("custom-properties", CustomDocumentProperties);
-            c_K1A.c_SNH("list-overrides", c_CAY);
-            c_K1A.c_SNH("background", Background);
-            c_K1A.c_SNH("watermark", Watermark);
+            c_K1A.SetStoreValue("styles", Styles);
+            c_K1A.SetStoreValue("liststyles", c_SRX);
+            c_K1A.SetStoreValue("sections", Sections);
+            c_K1A.SetStoreValue("view-setup", ViewSetup);
+            c_K1A.SetStoreValue("builtin-properties", BuiltinDocumentProperties);
+            c_K1A.SetStoreValue("custom-properties", CustomDocumentProperties);
+            c_K1A.SetStoreValue("list-overrides", ListOverrides);
+            c_K1A.SetStoreValue("background", Background);
+            c_K1A.SetStoreValue("watermark", Watermark);
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_GU1(c_E1A writer)
+        internal override void c_GU1(INodeElementWriter writer)
         {
             base.c_GU1(writer);
-            if (c_K5W != null)
-                writer.c_HU1("macros", c_K5W);
+            if (Macros != null)
+                writer.WriteBase64("macros", Macros);
             if  (c_L5W!= null)
-                writer.c_HU1("macros-commands", c_L5W);
-            if (c_N5W != null)
-                writer.c_HU1("object-pool", c_N5W);
+                writer.WriteBase64("macros-commands", c_L5W);
+            if (ObjectPool != null)
+                writer.WriteBase64("object-pool", ObjectPool);
             // The drawing data is serialized into two byte blocks for the writer. The temporary
             // arrays are cleared afterwards so they do not outlive the call.
             if (_drawingData != null)
@@ -3096,13 +3096,13 @@ namespace ComponentPro.Word
                 MemoryStream drawingDataStream = new MemoryStream();
                 _drawingData.c_SC2(drawingDataStream);
                 _escherData = drawingDataStream.ToArray();
-                writer.c_HU1("escher-data", _escherData);
+                writer.WriteBase64("escher-data", _escherData);
                 drawingDataStream.Close();
 
                 MemoryStream drawingcontainersStream = new MemoryStream();
                 _drawingData.c_VC2(drawingcontainersStream);
                 _escherContainers = drawingcontainersStream.ToArray();
-                writer.c_HU1("escher-containers", _escherContainers);
+                writer.WriteBase64("escher-containers", _escherContainers);
                 drawingcontainersStream.Close();
 
                 drawingDataStream = null;
@@ -3117,13 +3117,13 @@ namespace ComponentPro.Word
                 _documentOptions.c_FOB(dopStream);
 
                 byte[] dopData = dopStream.ToArray();
-                writer.c_HU1("dop-internal", dopData);
+                writer.WriteBase64("dop-internal", dopData);
             }
             // Proofing data is written only when both the grammar and spelling parts are present.
             if(_proofingData!=null&& c_P5W.c_W8Y!=null &&c_P5W.c_X8Y!=null )
             {
-                writer.c_HU1("grammar-data", c_P5W.c_W8Y);
-                writer.c_HU1("spelling-data", c_P5W.c_X8Y);
+                writer.WriteBase64("grammar-data", c_P5W.c_W8Y);
+                writer.WriteBase64("spelling-data", c_P5W.c_X8Y);
             }
         }
 #endif
@@ -3134,18 +3134,18 @@ namespace ComponentPro.Word
         /// the next pair.
         /// </summary>
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override bool c_JU1(c_F1A reader)
+        internal override bool c_JU1(INodeXmlReader reader)
         {
-            if (reader.c_KU1 == "macros")
-                c_K5W = reader.c_MU1();
-            if (reader.c_KU1 == "macros-commands")
-                c_L5W = reader.c_MU1();
-            if (reader.c_KU1 == "object-pool")
-                c_N5W = reader.c_MU1();
-            if (reader.c_KU1 == "escher-containers")
-                _escherContainers = reader.c_MU1();
-            if (reader.c_KU1 == "escher-data")
-                _escherData = reader.c_MU1();
+            if (reader.LocalName == "macros")
+                Macros = reader.ReadBase64();
+            if (reader.LocalName == "macros-commands")
+                c_L5W = reader.ReadBase64();
+            if (reader.LocalName == "object-pool")
+                ObjectPool = reader.ReadBase64();
+            if (reader.LocalName == "escher-containers")
+                _escherContainers = reader.ReadBase64();
+            if (reader.LocalName == "escher-data")
+                _escherData = reader.ReadBase64();
             if (_escherData != null && _escherContainers!=null)
             {
                 MemoryStream drawingDataStream = new MemoryStream(_escherData, 0, _escherData.Length);
@@ -3158,11 +3158,11 @@ namespace ComponentPro.Word
                 _escherData = null;
                 _escherContainers = null;
             }
-            if (reader.c_KU1 == "dop-internal")
+            if (reader.LocalName == "dop-internal")
             {
-                byte[] dopData = reader.c_MU1();
+                byte[] dopData = reader.ReadBase64();
                 MemoryStream dopStream = new MemoryStream(dopData);
-                _documentOptions = new c_O4A(dopStream, 0, (int)dopStream.Length, false);
+                _documentOptions = new DocumentPropertiesRecord(dopStream, 0, (int)dopStream.Length, false);
                 _properties = null;
                 dopStream.Close();
                 dopStream = null;
@@ -3171,10 +3171,10 @@ namespace ComponentPro.Word
             // A proofing object is created on the first entry of any kind, so after reading it is
             // never null.
             if (_proofingData == null) _proofingData = new c_KBB();
-            if (reader.c_KU1 == "grammar-data")
-                _proofingData.c_W8Y = reader.c_MU1();
-            if (reader.c_KU1 == "spelling-data")
-                _proofingData.c_X8Y = reader.c_MU1();
+            if (reader.LocalName == "grammar-data")
+                _proofingData.c_W8Y = reader.ReadBase64();
+            if (reader.LocalName == "spelling-data")
+                _proofingData.c_X8Y = reader.ReadBase64();
             
 
             return base.c_JU1(reader);
@@ -3183,35 +3183,35 @@ namespace ComponentPro.Word
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (_standardAsciiFont != null)
-                writer.c_FU1("StandardAscii", _standardAsciiFont);
+                writer.WriteAttribute("StandardAscii", _standardAsciiFont);
             if (_standardFarEastFont != null)
-                writer.c_FU1("StandardFarEast", _standardFarEastFont);
+                writer.WriteAttribute("StandardFarEast", _standardFarEastFont);
             if (_standardNonFarEastFont != null)
-                writer.c_FU1("StandardNonFarEast", _standardNonFarEastFont);
+                writer.WriteAttribute("StandardNonFarEast", _standardNonFarEastFont);
             // Only the watermark type is stored. On read, _SetWatermarkType rebuilds an empty
             // watermark of that type, and other watermark settings are not part of this record.
             if (_watermark != null && _watermark.Type != WatermarkType.NoWatermark)
-                writer.c_FU1("WatermarkType", _watermark.Type);
+                writer.WriteAttribute("WatermarkType", _watermark.Type);
         }
 #endif
 
 #if WORD_DUPLICATE // the same member stands in this class's other copy (048/049), which is kept
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("StandardAscii"))
+            if (reader.HasAttribute("StandardAscii"))
                 _standardAsciiFont = reader.c_YHE("StandardAscii");
-            if (reader.c_YT1("StandardFarEast"))
+            if (reader.HasAttribute("StandardFarEast"))
                 _standardFarEastFont = reader.c_YHE("StandardFarEast");
-            if (reader.c_YT1("StandardNonFarEast"))
+            if (reader.HasAttribute("StandardNonFarEast"))
                 _standardNonFarEastFont = reader.c_YHE("StandardNonFarEast"); 
-            if (reader.c_YT1("WatermarkType"))
+            if (reader.HasAttribute("WatermarkType"))
             {
-                WatermarkType type = (WatermarkType)reader.c_AU1("WatermarkType", typeof(WatermarkType));
+                WatermarkType type = (WatermarkType)reader.ReadEnum("WatermarkType", typeof(WatermarkType));
                 _SetWatermarkType(type);
             }
 
@@ -3289,7 +3289,7 @@ namespace ComponentPro.Word
             }
             foreach (Section sec in c_BFR)
             {
-                if (sec.c_W21())
+                if (sec.HasTrackedChanges())
                 {
                     return true;
                 }

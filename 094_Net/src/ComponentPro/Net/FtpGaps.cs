@@ -4,7 +4,7 @@ using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using ComponentPro.IO;
 
-// Types the built Ftp parts (094's Ftp.cs, Ftp.4.cs, Ftp.8.cs, FtpControlConnection.cs) name and no part holds,
+// Types the built Ftp parts (094's Ftp.cs, Ftp.PropertiesAndMethods.cs, Ftp.ControlChannelAndOptions.cs, FtpControlConnection.cs) name and no part holds,
 // written from their callers.
 namespace ComponentPro.Net
 {
@@ -60,7 +60,7 @@ namespace ComponentPro.Net
 
     enum ConnectionCloseMode { Reconnect }
 
-    /// <summary>The argument checks Ftp.4.cs calls.</summary>
+    /// <summary>The argument checks Ftp.PropertiesAndMethods.cs calls.</summary>
     static class Validate
     {
         internal static void NullOrEmptyString(string value, string paramName)
@@ -114,11 +114,11 @@ namespace ComponentPro.Net
 
     static class SocketHelper
     {
-        /// <summary>The state of a socket of the control connection (c_BEB: the inner socket is connected).</summary>
+        /// <summary>The state of a socket of the control connection (Connected: the inner socket is connected).</summary>
         internal static SocketState GetState(ISocket socket)
         {
-            c_SA inner = socket as c_SA;
-            return inner == null || inner.c_BEB ? SocketState.Connected : SocketState.Closed;
+            IStreamSocket inner = socket as IStreamSocket;
+            return inner == null || inner.Connected ? SocketState.Connected : SocketState.Closed;
         }
     }
 
@@ -156,12 +156,12 @@ namespace ComponentPro.Net
 
     partial class Ftp
     {
-        // 090's TLS debug hook and request option, which FtpWebRequest hands on; the 094 engine has no use for them.
-        internal event c_QF TlsDebug { add { } remove { } }
-        internal c_EZ c_EZ { get; set; }
+        // 090's TLS debug hook and debug mask, which FtpWebRequest hands on; the 094 engine has no use for them.
+        internal event TlsDebugEventHandler TlsDebug { add { } remove { } }
+        internal TlsDebugMask TlsDebugMask { get; set; }
     }
-    internal delegate void c_QF(object sender, c_OF e);
-    internal class c_OF : EventArgs { }
+    internal delegate void TlsDebugEventHandler(object sender, TlsDebugEventArgs e);
+    internal class TlsDebugEventArgs : EventArgs { }
 
     /// <summary>FtpWebRequest's asynchronous call: runs the work on a pool thread, then calls the callback.</summary>
     internal class WebRequestAsyncResult : IAsyncResult
@@ -221,10 +221,10 @@ namespace ComponentPro
     }
 }
 
-/// <summary>090's FtpWebRequest option (its value is handed to Ftp.c_EZ).</summary>
-enum c_EZ { }
+/// <summary>090's TLS debug mask (FtpWebRequest hands its value to Ftp.TlsDebugMask).</summary>
+enum TlsDebugMask { }
 
-/// <summary>The reply parser's member for the text of a reply without its code (Ftp.4.cs's GetSystemName).</summary>
+/// <summary>The reply parser's member for the text of a reply without its code (Ftp.PropertiesAndMethods.cs's GetSystemName).</summary>
 sealed partial class FtpResponseParser
 {
     /// <summary>The name a STOU reply gives the stored file ("150 FILE: name", RFC 1123), else its last word.</summary>

@@ -19,7 +19,7 @@ namespace ComponentPro.Net
 
 	// The members of Sftp that its other files call and no file holds, written from their callers: the trace calls,
 	// the state checks, connect, authenticate and shutdown, the low-level operations the FileSystem overrides run,
-	// and the callback forms of the Task-based methods, which run through the async dispatcher of Sftp.6.cs.
+	// and the callback forms of the Task-based methods, which run through the async dispatcher of Sftp.AsyncMethods.cs.
 	public partial class Sftp
 	{
 		#region Trace
@@ -145,21 +145,21 @@ namespace ComponentPro.Net
 
 		protected virtual void OnReconnectionErrorChecking(ReconnectionErrorCheckingEventArgs e)
 		{
-			EventHandler<ReconnectionErrorCheckingEventArgs> handler = cq;
+			EventHandler<ReconnectionErrorCheckingEventArgs> handler = _reconnectionErrorChecking;
 			if (handler != null)
 				handler(this, e);
 		}
 
 		protected virtual void OnReconnecting(ReconnectingEventArgs e)
 		{
-			EventHandler<ReconnectingEventArgs> handler = cr;
+			EventHandler<ReconnectingEventArgs> handler = _reconnecting;
 			if (handler != null)
 				handler(this, e);
 		}
 
 		protected virtual void OnReconnected(ReconnectedEventArgs e)
 		{
-			EventHandler<ReconnectedEventArgs> handler = cs;
+			EventHandler<ReconnectedEventArgs> handler = _reconnected;
 			if (handler != null)
 				handler(this, e);
 		}
@@ -172,28 +172,28 @@ namespace ComponentPro.Net
 		void Initialize()
 		{
 			ComponentPro.Licensing.Sftp.UltimateLicenseManager.VerifyLicense();
-			du = new SftpConfig();
-			g = _globalCommandTimeoutMs;
-			cf = RemoteFileSystemState.Disconnected;
+			_Config = new SftpConfig();
+			_timeout = _globalCommandTimeoutMs;
+			_state = RemoteFileSystemState.Disconnected;
 		}
 
 		/// <summary>Connects the SSH transport and negotiates the session; authentication is a separate step.</summary>
 		void CommonConnect(string serverNameOrIp, int serverPort, SecureShellConfig config, AsyncOperation asyncOp)
 		{
-			em = new object[] { serverNameOrIp, serverPort, config };
+			connectArgs = new object[] { serverNameOrIp, serverPort, config };
 			SecureShellConnection connection;
-			lock (ds)
+			lock (_lockObj)
 			{
-				if (cf == RemoteFileSystemState.Disposed)
-					throw new ObjectDisposedException(a);
-				if (db || dp != null)
+				if (_state == RemoteFileSystemState.Disposed)
+					throw new ObjectDisposedException(objectName);
+				if (_connected || _driver != null)
 					throw new InvalidOperationException("Already connected to the server.");
 				SetState(RemoteFileSystemState.Connecting, asyncOp);
 			}
 			try
 			{
-				connection = new SecureShellConnection(serverNameOrIp, serverPort, dg);
-				connection.Timeout = g;
+				connection = new SecureShellConnection(serverNameOrIp, serverPort, proxy);
+				connection.Timeout = _timeout;
 				if (config != null)
 					connection.Parameters = config;
 				// The connection's events go to this client's handlers; one that nobody handles stays unset, so that the
@@ -223,14 +223,14 @@ namespace ComponentPro.Net
 				SetState(RemoteFileSystemState.Disconnected, asyncOp);
 				throw;
 			}
-			lock (ds)
+			lock (_lockObj)
 			{
-				dp = connection;
-				dk = true;
-				db = true;
-				c = serverNameOrIp;
-				cj = serverPort;
-				dm = IdentifyServerSynchronously(connection.ServerIdentification);
+				_driver = connection;
+				ownsConnection = true;
+				_connected = true;
+				_ServerName = serverNameOrIp;
+				_ServerPort = serverPort;
+				_serverBrand = IdentifyServerSynchronously(connection.ServerIdentification);
 			}
 			SetState(RemoteFileSystemState.Connected, asyncOp);
 		}
@@ -264,7 +264,7 @@ namespace ComponentPro.Net
 		void OpenSftpSession(AsyncOperation asyncOp)
 		{
 			CommonConnect(asyncOp);
-			dc = true;
+			hasAuthentication = true;
 		}
 
 		/// <summary>The SFTP session is open: the home folder becomes the current one.</summary>
@@ -349,7 +349,7 @@ namespace ComponentPro.Net
 				path = ".";
 			if (!path.StartsWith("/", StringComparison.Ordinal))
 			{
-				string dir = basePath ?? dl ?? "/";
+				string dir = basePath ?? currentDirectory ?? "/";
 				path = dir.EndsWith("/", StringComparison.Ordinal) ? dir + path : dir + "/" + path;
 			}
 			List<string> parts = new List<string>();
@@ -422,10 +422,10 @@ namespace ComponentPro.Net
 		void DeleteFileLowLevel(string path, ProgressFileItem item, AsyncOperation asyncOp)
 		{
 			SftpServerSession transport;
-			lock (ds)
+			lock (_lockObj)
 			{
 				CheckConnected();
-				transport = dh;
+				transport = sftpSession;
 				path = GetAbsolutePath(path);
 			}
 			transport.DeleteFile(path, asyncOp);
@@ -483,13 +483,13 @@ namespace ComponentPro.Net
 			foreach (SftpFileInfo item in ReadDirectoryItems(path, searchCondition, asyncOp))
 			{
 				// A server that repeats an item in its listing has it listed once when SkipDuplicateItems is on.
-				if (du.SkipDuplicateItems && !names.Add(item.Name))
+				if (_Config.SkipDuplicateItems && !names.Add(item.Name))
 					continue;
-				EventHandler<SftpListItemReceivedEventArgs> handler = el;
+				EventHandler<SftpListItemReceivedEventArgs> handler = _listItemReceived;
 				if (handler != null)
 				{
 					// A handler may leave the item out (Skip) or abort the listing (Cancel).
-					SftpListItemReceivedEventArgs e = new SftpListItemReceivedEventArgs(item.c_db2ad44(DateTime.Now), item, asyncOp);
+					SftpListItemReceivedEventArgs e = new SftpListItemReceivedEventArgs(item.GetListingLine(DateTime.Now), item, asyncOp);
 					handler(this, e);
 					if (e.Aborted)
 						throw new FileSystemOperationCanceledException("The operation was canceled.", item);
@@ -521,7 +521,7 @@ namespace ComponentPro.Net
 		{
 			List<string> lines = new List<string>();
 			foreach (SftpFileInfo item in ReadDirectoryItems(path, searchCondition, asyncOp))
-				lines.Add(item.c_db2ad44(DateTime.Now));
+				lines.Add(item.GetListingLine(DateTime.Now));
 			return lines.ToArray();
 		}
 
@@ -531,10 +531,10 @@ namespace ComponentPro.Net
 			{
 				SftpServerSession transport;
 				string canonicalPath;
-				lock (ds)
+				lock (_lockObj)
 				{
 					CheckConnected();
-					transport = dh;
+					transport = sftpSession;
 					canonicalPath = ResolvePath(null, path ?? ".", false);
 				}
 				List<SftpFileInfo> items = new List<SftpFileInfo>();
@@ -552,7 +552,7 @@ namespace ComponentPro.Net
 					{
 						foreach (SftpFileInfo item in batch)
 						{
-							item.c_c3455f5c(dm, du.TreatUnknownItemsAsFiles);
+							item.ApplyServerSettings(_serverBrand, _Config.TreatUnknownItemsAsFiles);
 							items.Add(item);
 						}
 					}
@@ -667,7 +667,7 @@ namespace ComponentPro.Net
 
 		#region Callback forms of the Task-based methods
 
-		/// <summary>The operations the async dispatcher (ExecuteAsyncMethod in Sftp.6.cs) runs.</summary>
+		/// <summary>The operations the async dispatcher (ExecuteAsyncMethod in Sftp.AsyncMethods.cs) runs.</summary>
 		internal enum AsyncMethod
 		{
 			ListDirectory, GetCurrentDirectory, ChangePassword, Authenticate, Connect, Disconnect, ReuseConnection,

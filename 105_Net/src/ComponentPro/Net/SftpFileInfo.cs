@@ -32,23 +32,23 @@ namespace ComponentPro.Net
     /// Adjusts attributes for server quirks. Type-less entries become regular files for the listed
     /// brands, or when implementsSleep is set. The WeOnlyDo brands also get their times shifted.
     /// </summary>
-    internal void c_c3455f5c(SftpServerBrand brand, bool implementsSleep)
+    internal void ApplyServerSettings(SftpServerBrand brand, bool implementsSleep)
     {
       if (implementsSleep || brand == SftpServerBrand.WeOnlyDo1 || brand == SftpServerBrand.WeOnlyDo2 || brand == SftpServerBrand.CoreFTP || brand == SftpServerBrand.PSFTPd)
       {
-        this.data.c_17f84a4b();
+        this.data.TypelessToRegularFile();
       }
 
       if (brand == SftpServerBrand.WeOnlyDo1 || brand == SftpServerBrand.WeOnlyDo2)
       {
-        this.data.c_33696baf();
+        this.data.ShiftTimesToLocalOffset();
       }
     }
 
     /// <summary>
     /// Builds a Unix-style listing line only when the server sent none; a raw line always wins.
     /// </summary>
-    internal string c_db2ad44(DateTime now)
+    internal string GetListingLine(DateTime now)
     {
       if (this.rawPath != null)
       {
@@ -120,10 +120,10 @@ namespace ComponentPro.Net
     /// Reads a long name whose length prefix counts characters, not bytes. For example, a length of
     /// 2 over "é" (2 bytes) and "a" consumes 3 bytes.
     /// </summary>
-    private static string ReadLongNameWithWorkaround(c_ik packet)
+    private static string ReadLongNameWithWorkaround(SftpDataReader packet)
     {
-      uint length = packet.c_b35243b2();
-      byte[] data = packet.c_58f9da8d();
+      uint length = packet.ReadUInt32();
+      byte[] data = packet.GetBuffer();
       int index = packet.Position;
       int remaining = packet.Remaining;
 
@@ -173,7 +173,7 @@ namespace ComponentPro.Net
 
       // Bytes are consumed only here, counted from the original position.
       int filenameLength = index - packet.Position;
-      byte[] filenameData = packet.c_5193cead(filenameLength);
+      byte[] filenameData = packet.ReadBytes(filenameLength);
       return Encoding.UTF8.GetString(filenameData, 0, filenameData.Length);
     }
 
@@ -196,14 +196,14 @@ namespace ComponentPro.Net
     /// Reads the name, then the long listing line for version 3 and earlier, then the attributes.
     /// This order matches the packet layout.
     /// </summary>
-    internal SftpFileInfo(Sftp fileSystem, string path, c_ik packet, int version, bool supportsShortFileNames)
+    internal SftpFileInfo(Sftp fileSystem, string path, SftpDataReader packet, int version, bool supportsShortFileNames)
     {
-      string filename = packet.c_faf71511();
+      string filename = packet.ReadString();
       if (version < 4)
       {
         if (!supportsShortFileNames)
         {
-          this.rawPath = packet.c_faf71511();
+          this.rawPath = packet.ReadString();
         }
         else
         {
@@ -472,7 +472,7 @@ namespace ComponentPro.Net
         else
         {
           // Without a raw line from the server, the line is built using the current time.
-          return this.c_db2ad44(DateTime.Now);
+          return this.GetListingLine(DateTime.Now);
         }
       }
       internal set

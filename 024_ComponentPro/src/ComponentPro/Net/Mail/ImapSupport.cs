@@ -10,7 +10,7 @@ using ComponentPro.Net.Mail.Headers;
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ComponentPro.Mail.Tests")]
 
 // The IMAP helpers that no part holds, written in the product's names from 024's Imap (its obfuscated files call them
-// c_EV, c_CV, c_DV, c_JV, ...), ImapResponse, ImapMessageSet, ImapMessage, cFV.cs (the IMAP channel and list parser)
+// c_EV, c_CV, c_DV, c_JV, ...), ImapResponse, ImapMessageSet, ImapMessage, ImapChannel.cs (the IMAP channel and list parser)
 // and 101's Folder and ImapCriterion: the kinds of response a command waits for, the kinds of message set, the list
 // markers of command arguments, the value helpers (ImapUtil: folder names in modified UTF-7, flags, numbers, dates,
 // quoting), the async method ids, the session fields and checks Imap's files read, and the COMPRESS=DEFLATE filters
@@ -396,33 +396,33 @@ namespace ComponentPro.Net.Mail
     }
 }
 
-/// <summary>The state of a COMPRESS=DEFLATE filter: output waiting (c_FM) or input needed (c_TM).</summary>
-internal enum c_DG
+/// <summary>The state of a COMPRESS=DEFLATE filter: output waiting (OutputReady) or input needed (NeedsInput).</summary>
+internal enum DeflateFilterState
 {
-    c_TM,
-    c_FM,
+    NeedsInput,
+    OutputReady,
 }
 
-/// <summary>How a filter takes its input: inflate what arrived (c_AN), or deflate and flush a command (c_DH).</summary>
-internal enum c_CG
+/// <summary>How a filter takes its input: inflate what arrived (Inflate), or deflate and flush a command (DeflateFlush).</summary>
+internal enum DeflateFilterMode
 {
-    c_AN,
-    c_DH,
+    Inflate,
+    DeflateFlush,
 }
 
 /// <summary>The deflating (outgoing) filter of COMPRESS=DEFLATE (RFC 4978): raw deflate, flushed per write.</summary>
-internal class c_WF
+internal class DeflatingFilter
 {
     private readonly ICSharpCode.SharpZipLib.Zip.Compression.Deflater deflater = new ICSharpCode.SharpZipLib.Zip.Compression.Deflater(6, true);
     private readonly MemoryStream output = new MemoryStream();
     private int readPosition;
 
-    public c_DG c_EM
+    public DeflateFilterState State
     {
-        get { return readPosition < output.Length ? c_DG.c_FM : c_DG.c_TM; }
+        get { return readPosition < output.Length ? DeflateFilterState.OutputReady : DeflateFilterState.NeedsInput; }
     }
 
-    public void c_B3B(byte[] data, int offset, int count, c_CG mode)
+    public void Input(byte[] data, int offset, int count, DeflateFilterMode mode)
     {
         output.SetLength(0);
         readPosition = 0;
@@ -434,7 +434,7 @@ internal class c_WF
             output.Write(buffer, 0, produced);
     }
 
-    public int c_CZA(byte[] buffer, int offset, int count)
+    public int Read(byte[] buffer, int offset, int count)
     {
         int n = (int)Math.Min(count, output.Length - readPosition);
         Array.Copy(output.GetBuffer(), readPosition, buffer, offset, n);
@@ -444,33 +444,33 @@ internal class c_WF
 }
 
 /// <summary>The inflating (incoming) filter of COMPRESS=DEFLATE.</summary>
-internal class c_YF
+internal class InflatingFilter
 {
     private readonly ICSharpCode.SharpZipLib.Zip.Compression.Inflater inflater = new ICSharpCode.SharpZipLib.Zip.Compression.Inflater(true);
     private readonly byte[] pending = new byte[16384];
     private int pendingCount;
     private int pendingOffset;
 
-    public c_DG c_EM
+    public DeflateFilterState State
     {
         get
         {
             if (pendingOffset < pendingCount)
-                return c_DG.c_FM;
+                return DeflateFilterState.OutputReady;
             pendingCount = inflater.IsNeedingInput ? 0 : inflater.Inflate(pending);
             pendingOffset = 0;
-            return pendingCount > 0 ? c_DG.c_FM : c_DG.c_TM;
+            return pendingCount > 0 ? DeflateFilterState.OutputReady : DeflateFilterState.NeedsInput;
         }
     }
 
-    public void c_B3B(byte[] data, int offset, int count, c_CG mode)
+    public void Input(byte[] data, int offset, int count, DeflateFilterMode mode)
     {
         byte[] copy = new byte[count];
         Array.Copy(data, offset, copy, 0, count);
         inflater.SetInput(copy);
     }
 
-    public int c_CZA(byte[] buffer, int offset, int count)
+    public int Read(byte[] buffer, int offset, int count)
     {
         int n = Math.Min(count, pendingCount - pendingOffset);
         Array.Copy(pending, pendingOffset, buffer, offset, n);
@@ -478,7 +478,7 @@ internal class c_YF
         return n;
     }
 
-    public void c_ZBB()
+    public void Release()
     {
     }
 }

@@ -315,7 +315,7 @@ namespace ComponentPro.Net.Mail
             this.envelopedPart = null;
         }
 
-        internal static MailMessage c_K4G(MimeMessage message)
+        internal static MailMessage FromMimeMessage(MimeMessage message)
         {
             return new MailMessage(message);
         }
@@ -334,9 +334,9 @@ namespace ComponentPro.Net.Mail
 
         /// <summary>
         /// Importance is read from Importance or else from X-Importance. Any value containing "low"
-        /// maps to A, and any containing "hi" maps to C. Otherwise the value maps to B.
+        /// maps to Low, and any containing "hi" maps to High. Otherwise the value maps to Normal.
         /// </summary>
-        internal c_WV c_V3G
+        internal ImportanceLevel Importance
         {
             get
             {
@@ -345,37 +345,37 @@ namespace ComponentPro.Net.Mail
                     header = this.headerPart.Headers["X-Importance"];
 
                 if (header == null)
-                    return c_WV.B;
+                    return ImportanceLevel.Normal;
 
                 string value = header.Raw.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                 if (value.IndexOf("low") >= 0)
-                    return c_WV.A;
+                    return ImportanceLevel.Low;
                 else if (value.IndexOf("hi") >= 0)
-                    return c_WV.C;
+                    return ImportanceLevel.High;
                 else if (value.Length == 1)
                 {
                     // A single-character value is read as a numeric importance code.
                     int importance = value[0];
                     if (importance == '2')
-                        return c_WV.C;
+                        return ImportanceLevel.High;
                     else if (importance == '1')
-                        return c_WV.C;
+                        return ImportanceLevel.High;
                 }
 
-                return c_WV.B;
+                return ImportanceLevel.Normal;
             }
             set
             {
                 string importanceValue;
                 switch (value)
                 {
-                    case c_WV.A:
+                    case ImportanceLevel.Low:
                         importanceValue = "Low";
                         break;
-                    case c_WV.B:
+                    case ImportanceLevel.Normal:
                         importanceValue = "Normal";
                         break;
-                    case c_WV.C:
+                    case ImportanceLevel.High:
                         importanceValue = "High";
                         break;
                     default:
@@ -1111,7 +1111,7 @@ namespace ComponentPro.Net.Mail
             // signature used by MSG files. Shorter input always takes the MIME path.
             if ((offset == buffer.Length) && (BitConverter.ToInt64(buffer, 0) == -2226271756974174256L))
             {
-                c_YZ msg = new c_YZ();
+                MsgFile msg = new MsgFile();
                 // The MSG reader starts again at position 0, so the stream must support seeking.
                 // The bytes already peeked are not replayed here.
                 if (!input.CanSeek)
@@ -1329,7 +1329,7 @@ namespace ComponentPro.Net.Mail
                 // name.
                 if (part.Kind != MimeEntityKind.Simple)
                 {
-                    Attachment attachment = new Attachment(c_K4G(part.CloneMessage()), part.FileName, this.attachments);
+                    Attachment attachment = new Attachment(FromMimeMessage(part.CloneMessage()), part.FileName, this.attachments);
                     this.Attachments.Add(attachment);
                 }
                 else
@@ -1401,7 +1401,7 @@ namespace ComponentPro.Net.Mail
                 try { TnefDecoder.Check(this, false); }
                 catch (Exception exception) { if ((this.config & MimeOptions.IgnoreInvalidMime) == 0) { throw new MailException("Invalid TNEF message.", exception); } }
 
-                this.c_W5G(false);
+                this.BuildHtmlViewFromRtf(false);
                 this.ExpandUuencodedAttachments();
 
                 if (wasReadOnly)
@@ -1421,7 +1421,7 @@ namespace ComponentPro.Net.Mail
         /// re-scans an existing HTML view for attachments it references. Either way, referenced
         /// attachments that hold an OLE-wrapped stream are moved into LinkedResources.
         /// </summary>
-        internal void c_W5G(bool force)
+        internal void BuildHtmlViewFromRtf(bool force)
         {
             int pos;
             AlternateView plain;
@@ -1445,17 +1445,17 @@ namespace ComponentPro.Net.Mail
             {
                 Encoding rtfEncoding = CharsetMap.GetEncoding("eightbit");
                 string rtfText = rtf.Entity.GetText(rtfEncoding);
-                c_Q0 rtfParser = new c_Q0(rtfText);
+                MsgRtfBody rtfParser = new MsgRtfBody(rtfText);
                 // RTF that carries encapsulated HTML is unwrapped directly. That result is then
                 // scanned for cid references like any HTML body.
-                if (rtfParser.c_G6G)
+                if (rtfParser.FromHtml)
                 {
-                    body = rtfParser.c_H6G();
+                    body = rtfParser.GetEncapsulatedHtml();
                     rtfBody = true;
                 }
                 else if ((config & MimeOptions.NoRtfConversion) == 0)
                 {
-                    body = rtfParser.c_J6G();
+                    body = rtfParser.GetHtml();
                     if (body == null)
                         return;
 
@@ -1475,7 +1475,7 @@ namespace ComponentPro.Net.Mail
                             bool wrappedByOleStream;
                             using (Stream stream = attachment.GetContentStream())
                             {
-                                wrappedByOleStream = c_VY.c_M6G(stream);
+                                wrappedByOleStream = MsgAttachment.IsOleStream(stream);
                             }
 
                             if (wrappedByOleStream)
@@ -1532,7 +1532,7 @@ namespace ComponentPro.Net.Mail
                             bool wrappedByOleStream;
                             using (Stream stream = attachment.GetContentStream())
                             {
-                                wrappedByOleStream = c_VY.c_M6G(stream);
+                                wrappedByOleStream = MsgAttachment.IsOleStream(stream);
                             }
 
                             if (wrappedByOleStream)
@@ -1733,7 +1733,7 @@ namespace ComponentPro.Net.Mail
 
             // The file is opened only after the format has been checked. An invalid format
             // therefore never creates or truncates the file.
-            Stream output = c_OA.c_U4A(fileName, (message, error) => new MailException(message, error));
+            Stream output = MailFileHelper.CreateFile(fileName, (message, error) => new MailException(message, error));
             try
             {
                 if (parentPart == null)
@@ -1750,10 +1750,10 @@ namespace ComponentPro.Net.Mail
 
         private void SaveMsg(Stream output, MailFormat format)
         {
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (MsgFile, MapiPropertyId, MsgPropertyCollection, MsgAttachment, ...) is not written (see README, Mail)
             try
             {
-                c_YZ msg = this.CreateMsg(format);
+                MsgFile msg = this.CreateMsg(format);
                 msg.Save(output);
             }
             catch (OpenMcdf.FileFormatException exception)
@@ -1769,12 +1769,12 @@ namespace ComponentPro.Net.Mail
 #endif
         }
 
-#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (c_YZ, c_GZ, c_C0, c_VY, ...) is not written (see README, Mail)
-        private c_YZ CreateMsg(MailFormat format)
+#if OUTLOOKMSG // Outlook .msg/TNEF and the RTF body: the MAPI engine (MsgFile, MapiPropertyId, MsgPropertyCollection, MsgAttachment, ...) is not written (see README, Mail)
+        private MsgFile CreateMsg(MailFormat format)
         {
-            c_YZ msg = new c_YZ();
+            MsgFile msg = new MsgFile();
             if (format == MailFormat.OutlookMsg)
-                msg.c_S6G = true;
+                msg.IsMsgFormat = true;
 
             MimeMessage entityModel = this.GetMimeMessage(false);
 
@@ -1822,7 +1822,7 @@ namespace ComponentPro.Net.Mail
                     if (messageClass.Equals("IPM.Post", StringComparison.InvariantCultureIgnoreCase)
                         || messageClass.Equals("REPORT.IPM.Note.IPNRN", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        msg.c_X6G = messageClass;
+                        msg.MessageClass = messageClass;
                     }
                 }
 
@@ -1840,17 +1840,17 @@ namespace ComponentPro.Net.Mail
                     SetMsgCharset(msg, textPart.Charset);
 
                 if (htmlPart != null && htmlPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.DD, htmlPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentId, htmlPart.ContentIdentifier.Id);
                 else if (rtfPart != null && rtfPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.DD, rtfPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentId, rtfPart.ContentIdentifier.Id);
                 else if (textPart != null && textPart.ContentIdentifier != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.DD, textPart.ContentIdentifier.Id);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentId, textPart.ContentIdentifier.Id);
                 if (htmlPart != null && htmlPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.ED, htmlPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentLocation, htmlPart.ContentLocation);
                 else if (rtfPart != null && rtfPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.ED, rtfPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentLocation, rtfPart.ContentLocation);
                 else if (textPart != null && textPart.ContentLocation != null)
-                    msg.c_A7G.c_B7G<string>(c_GZ.ED, textPart.ContentLocation);
+                    msg.Properties.c_B7G<string>(MapiPropertyId.BodyContentLocation, textPart.ContentLocation);
 
                 if (textPart != null)
                 {
@@ -1859,22 +1859,22 @@ namespace ComponentPro.Net.Mail
                     if (htmlPart == null && rtfPart == null)
                         msg.c_C7G(textPart.ContentString);
                     else
-                        msg.c_D7G = textPart.ContentString;
+                        msg.TextBody = textPart.ContentString;
                 }
                 if (htmlPart != null)
                     msg.c_E7G(htmlPart.ContentString);
 
                 if ((this.config & NoOutlookPlainText) != 0)
-                    msg.c_D7G = null;
+                    msg.TextBody = null;
 
                 if (rtfPart != null)
                 {
                     if (htmlPart == null)
                     {
                         if (textPart == null)
-                            msg.c_D7G = String.Empty;
+                            msg.TextBody = String.Empty;
                         if (rtfPart.MediaType == "text/rtf")
-                            msg.c_F7G = rtfPart.ContentString;
+                            msg.RtfText = rtfPart.ContentString;
                         else
                         {
                             // application/rtf bytes are read fully and decoded byte for byte.
@@ -1885,7 +1885,7 @@ namespace ComponentPro.Net.Mail
                                 byte[] rtfText = new byte[rtfTextLength];
                                 while (rtfTextLength > 0)
                                     rtfTextLength -= stream.Read(rtfText, rtfText.Length - rtfTextLength, rtfTextLength);
-                                msg.c_F7G = CharsetMap.GetEncoding("eightbit").GetString(rtfText, 0, rtfText.Length);
+                                msg.RtfText = CharsetMap.GetEncoding("eightbit").GetString(rtfText, 0, rtfText.Length);
                             }
                         }
                     }
@@ -1908,20 +1908,20 @@ namespace ComponentPro.Net.Mail
                         {
                             // Attached messages are converted recursively. Their title falls back
                             // to the name, then the subject, then the description.
-                            c_YZ embeddedPstMsg = embeddedMsg.CreateMsg(format);
+                            MsgFile embeddedPstMsg = embeddedMsg.CreateMsg(format);
                             if (String.IsNullOrEmpty(title))
                             {
                                 title = embeddedPstMsg.Subject;
                                 if (String.IsNullOrEmpty(title))
                                     title = at.ContentDescription;
                             }
-                            c_VY embeddedMessage = msg.c_K7G.Add(embeddedPstMsg, title);
-                            if (!at.c_S0G)
-                                embeddedMessage.c_A7G.Add(c_GZ.AC, at.FileName);
+                            MsgAttachment embeddedMessage = msg.Attachments.Add(embeddedPstMsg, title);
+                            if (!at.WritesFileName)
+                                embeddedMessage.Properties.Add(MapiPropertyId.AttachFileName, at.FileName);
                         }
                         else
                         {
-                            if (at.c_S0G || String.IsNullOrEmpty(title))
+                            if (at.WritesFileName || String.IsNullOrEmpty(title))
                                 title = null;
                             this.AddMsgAttachment(msg, at, at.FileName, title);
                         }
@@ -1933,52 +1933,52 @@ namespace ComponentPro.Net.Mail
             if (this.Headers["subject"] != null)
                 msg.Subject = this.Subject;
             if ((this.Headers["date"] != null) && (this.Date != null))
-                msg.c_N7G = this.Date.UniversalTime;
+                msg.SubmitTime = this.Date.UniversalTime;
             // Delivery time comes from X-Outlook-MessageDeliveryDate when that parses. Otherwise
             // the Received date is used.
-            if (!CopyDateHeaderToProperty(msg, c_GZ.GL, "X-Outlook-MessageDeliveryDate")
+            if (!CopyDateHeaderToProperty(msg, MapiPropertyId.MessageDeliveryTime, "X-Outlook-MessageDeliveryDate")
                 && (this.Headers["received"] != null) && (this.ReceivedDate != null))
-                msg.c_P7G = this.ReceivedDate.UniversalTime;
+                msg.DeliveryTime = this.ReceivedDate.UniversalTime;
             if (this.Sender != null)
             {
-                msg.c_Q7G = this.Sender.Address;
+                msg.SenderAddress = this.Sender.Address;
                 // An empty display name is replaced by the address, so the property is never
                 // blank.
-                msg.c_R7G = (this.Sender.DisplayName.Length == 0) ? this.Sender.Address : this.Sender.DisplayName;
+                msg.SenderName = (this.Sender.DisplayName.Length == 0) ? this.Sender.Address : this.Sender.DisplayName;
             }
             else if (this.From.Count > 0)
             {
-                msg.c_Q7G = this.From[0].Address;
-                msg.c_R7G = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
+                msg.SenderAddress = this.From[0].Address;
+                msg.SenderName = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
             }
             else
             {
-                this.CopyHeaderToProperty(msg, c_GZ.MV, "X-Outlook-SenderName");
-                this.CopyHeaderToProperty(msg, c_GZ.FV, "X-Outlook-SenderAddressType");
-                this.CopyHeaderToProperty(msg, c_GZ.GV, "X-Outlook-SenderEmailAddress");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SenderName, "X-Outlook-SenderName");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SenderAddressType, "X-Outlook-SenderAddressType");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SenderEmailAddress, "X-Outlook-SenderEmailAddress");
             }
             if (this.From.Count > 0)
             {
-                msg.c_T7G = this.From[0].Address;
-                msg.c_U7G = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
+                msg.SentRepresentingAddress = this.From[0].Address;
+                msg.SentRepresentingName = (this.From[0].DisplayName.Length == 0) ? this.From[0].Address : this.From[0].DisplayName;
             }
             else
             {
-                this.CopyHeaderToProperty(msg, c_GZ.YV, "X-Outlook-SentRepresentingName");
-                this.CopyHeaderToProperty(msg, c_GZ.UV, "X-Outlook-SentRepresentingAddressType");
-                this.CopyHeaderToProperty(msg, c_GZ.VV, "X-Outlook-SentRepresentingEmailAddress");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SentRepresentingName, "X-Outlook-SentRepresentingName");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SentRepresentingAddressType, "X-Outlook-SentRepresentingAddressType");
+                this.CopyHeaderToProperty(msg, MapiPropertyId.SentRepresentingEmailAddress, "X-Outlook-SentRepresentingEmailAddress");
             }
             for (int i = 0; i < this.To.Count; i++)
             {
-                msg.c_V7G.Add(c_EZ.B, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.To, this.To[i].Address, (this.To[i].DisplayName.Length == 0) ? null : this.To[i].DisplayName);
             }
             for (int i = 0; i < this.Cc.Count; i++)
             {
-                msg.c_V7G.Add(c_EZ.C, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.Cc, this.Cc[i].Address, (this.Cc[i].DisplayName.Length == 0) ? null : this.Cc[i].DisplayName);
             }
             for (int i = 0; i < this.Bcc.Count; i++)
             {
-                msg.c_V7G.Add(c_EZ.D, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
+                msg.Recipients.Add(MapiRecipientType.Bcc, this.Bcc[i].Address, (this.Bcc[i].DisplayName.Length == 0) ? null : this.Bcc[i].DisplayName);
             }
 
             MemoryStream memory = new MemoryStream();
@@ -2013,29 +2013,29 @@ namespace ComponentPro.Net.Mail
             // Only the header block is kept. index + 4 keeps the closing CRLF CRLF.
             if (index >= 0)
                 transportMessageHeaders = transportMessageHeaders.Substring(0, index + 4);
-            msg.c_Y7G = transportMessageHeaders;
+            msg.TransportHeaders = transportMessageHeaders;
             msg.Priority = (c_RZ)this.Priority;
-            msg.c_V3G = (c_SZ)this.c_V3G;
-            msg.c_Z7G = (this.Headers.GetRaw("X-Unsent") == "1");
+            msg.Importance = (c_SZ)this.Importance;
+            msg.IsUnsent = (this.Headers.GetRaw("X-Unsent") == "1");
 
-            this.CopyIntHeaderToProperty(msg, c_GZ.MM, "X-Outlook-LastVerbExecuted");
-            this.CopyDateHeaderToProperty(msg, c_GZ.LM, "X-Outlook-LastVerbExecutionTime");
-            this.CopyIntHeaderToProperty(msg, c_GZ.HJ, "X-Outlook-IconIndex");
-            this.CopyHeaderToProperty(msg, c_GZ.PO, "X-Outlook-OriginalSubject");
-            this.CopyHeaderToProperty(msg, c_GZ.AS, "X-Outlook-ReportText");
-            this.CopyDateHeaderToProperty(msg, c_GZ.BS, "X-Outlook-ReportTime");
-            this.CopyDateHeaderToProperty(msg, c_GZ.QO, "X-Outlook-OriginalSubmitTime");
-            this.CopyDateHeaderToProperty(msg, c_GZ.UN, "X-Outlook-OriginalDeliveryTime");
-            this.CopyHeaderToProperty(msg, c_GZ.YN, "X-Outlook-OriginalDisplayTo");
-            this.CopyHeaderToProperty(msg, c_GZ.WN, "X-Outlook-OriginalDisplayCc");
-            this.CopyHeaderToProperty(msg, c_GZ.VN, "X-Outlook-OriginalDisplayBcc");
-            this.CopyHeaderToProperty(msg, c_GZ.XN, "X-Outlook-OriginalDisplayName");
-            this.CopyHeaderToProperty(msg, c_GZ.NO, "X-Outlook-OriginalSentRepresentingName");
-            this.CopyHeaderToProperty(msg, c_GZ.KO, "X-Outlook-OriginalRepresentingAddressType");
-            this.CopyHeaderToProperty(msg, c_GZ.MO, "X-Outlook-OriginalRepresentingEmailAddress");
-            this.CopyHeaderToProperty(msg, c_GZ.GO, "X-Outlook-OriginalSenderName");
-            this.CopyHeaderToProperty(msg, c_GZ.DO, "X-Outlook-OriginalSenderAddressType");
-            this.CopyHeaderToProperty(msg, c_GZ.EO, "X-Outlook-OriginalSenderEmailAddress");
+            this.CopyIntHeaderToProperty(msg, MapiPropertyId.LastVerbExecuted, "X-Outlook-LastVerbExecuted");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.LastVerbExecutionTime, "X-Outlook-LastVerbExecutionTime");
+            this.CopyIntHeaderToProperty(msg, MapiPropertyId.IconIndex, "X-Outlook-IconIndex");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSubject, "X-Outlook-OriginalSubject");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.ReportText, "X-Outlook-ReportText");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.ReportTime, "X-Outlook-ReportTime");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.OriginalSubmitTime, "X-Outlook-OriginalSubmitTime");
+            this.CopyDateHeaderToProperty(msg, MapiPropertyId.OriginalDeliveryTime, "X-Outlook-OriginalDeliveryTime");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalDisplayTo, "X-Outlook-OriginalDisplayTo");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalDisplayCc, "X-Outlook-OriginalDisplayCc");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalDisplayBcc, "X-Outlook-OriginalDisplayBcc");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalDisplayName, "X-Outlook-OriginalDisplayName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSentRepresentingName, "X-Outlook-OriginalSentRepresentingName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSentRepresentingAddressType, "X-Outlook-OriginalRepresentingAddressType");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSentRepresentingEmailAddress, "X-Outlook-OriginalRepresentingEmailAddress");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSenderName, "X-Outlook-OriginalSenderName");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSenderAddressType, "X-Outlook-OriginalSenderAddressType");
+            this.CopyHeaderToProperty(msg, MapiPropertyId.OriginalSenderEmailAddress, "X-Outlook-OriginalSenderEmailAddress");
 
             if (this.Headers["Keywords"] != null && this.Headers["Keywords"].Value != null)
             {
@@ -2044,38 +2044,38 @@ namespace ComponentPro.Net.Mail
                 // "a, b,,c" gives [a, b, c].
                 string[] keywords = keywordText.Split(new string[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
                 if (keywords.Length > 0)
-                    msg.c_B8G("Keywords", c_KZ.C, keywords);
+                    msg.c_B8G("Keywords", MapiNameKind.C, keywords);
             }
             return msg;
         }
 
-        private void CopyHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        private void CopyHeaderToProperty(MsgFile msg, MapiPropertyId tag, string headerName)
         {
             string value = this.Headers.GetRaw(headerName);
             if (value != null)
-                msg.c_A7G.Add(tag, value);
+                msg.Properties.Add(tag, value);
         }
 
-        private void CopyIntHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        private void CopyIntHeaderToProperty(MsgFile msg, MapiPropertyId tag, string headerName)
         {
             int value;
             // A missing or non-numeric header is skipped. TryParse returns false for null.
             if (int.TryParse(this.Headers.GetRaw(headerName), out value))
-                msg.c_A7G.Add(tag, value);
+                msg.Properties.Add(tag, value);
         }
 
-        private bool CopyDateHeaderToProperty(c_YZ msg, c_GZ tag, string headerName)
+        private bool CopyDateHeaderToProperty(MsgFile msg, MapiPropertyId tag, string headerName)
         {
             DateTime value;
             if (DateTime.TryParse(this.Headers.GetRaw(headerName), out value))
             {
-                msg.c_A7G.c_C8G(tag, value);
+                msg.Properties.c_C8G(tag, value);
                 return true;
             }
             return false;
         }
 
-        private void AddMsgAttachment(c_YZ msg, AttachmentBase attachment, string fileName, string displayName)
+        private void AddMsgAttachment(MsgFile msg, AttachmentBase attachment, string fileName, string displayName)
         {
             string mediaType = attachment.MediaType;
             string charset = attachment.ContentType.CharSet;
@@ -2092,19 +2092,19 @@ namespace ComponentPro.Net.Mail
                         || mediaType.Equals("text/javascript", StringComparison.OrdinalIgnoreCase)
                         || mediaType.Equals("application/javascript", StringComparison.OrdinalIgnoreCase))
                     {
-                        msg.c_K7G.c_F8G(stream, fileName, mediaType, charset, contentId, contentLocation);
+                        msg.Attachments.c_F8G(stream, fileName, mediaType, charset, contentId, contentLocation);
                         return;
                     }
                 }
-                msg.c_K7G.Add(stream, fileName, displayName, mediaType, charset, contentId, contentLocation);
+                msg.Attachments.Add(stream, fileName, displayName, mediaType, charset, contentId, contentLocation);
             }
         }
 
-        private void SetMsgCharset(c_YZ msg, Encoding charset)
+        private void SetMsgCharset(MsgFile msg, Encoding charset)
         {
             // For the Outlook MSG format the charset is stored as a code page, and for TNEF as an
             // Encoding.
-            if (msg.c_S6G)
+            if (msg.IsMsgFormat)
             {
                 msg.c_G8G(charset.CodePage);
                 return;
@@ -2124,7 +2124,7 @@ namespace ComponentPro.Net.Mail
         {
             // The synthetic header block is placed in front of the secured bytes. The binary CMS
             // data can then be parsed as a MIME part.
-            byte[] headerBytes = c_BB.c_GHB.GetBytes(headers);
+            byte[] headerBytes = ProtocolEncoding.Latin1.GetBytes(headers);
             PrefixedStream stream = new PrefixedStream(headerBytes, new MemoryStream(data, false), 0L);
             MimeEntity part = this.ParseMimePart(stream);
             // Base64 is used unless the MSG gives a transfer encoding the parser recognizes.
@@ -2154,18 +2154,18 @@ namespace ComponentPro.Net.Mail
             return part;
         }
 
-        private void LoadFrom(c_YZ msg)
+        private void LoadFrom(MsgFile msg)
         {
             this.Initialize();
             string messageClass = null;
             // The message class decides the loading path, compared case-insensitively.
-            string lowerClass = msg.c_X6G.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+            string lowerClass = msg.MessageClass.ToLower(System.Globalization.CultureInfo.InvariantCulture);
 
             if (lowerClass == "ipm.note.smime" || lowerClass == "ipm.note.secure")
             {
-                c_VY securedAttachment = this.FindSecuredAttachment(msg);
-                byte[] securedData = (byte[])securedAttachment.c_PUD;
-                string transferEncoding = msg.c_A7G.c_Q8G<string>("content-transfer-encoding");
+                MsgAttachment securedAttachment = this.FindSecuredAttachment(msg);
+                byte[] securedData = (byte[])securedAttachment.Data;
+                string transferEncoding = msg.Properties.GetNamedValue<string>("content-transfer-encoding");
                 // The attachment is checked for signed data first and then for enveloped data.
                 // Anything else is rejected.
                 if (SignedMessage.IsSignedData(securedData, 0, securedData.Length))
@@ -2196,8 +2196,8 @@ namespace ComponentPro.Net.Mail
             }
             else if (lowerClass == "ipm.note.secure.sign" || lowerClass == "ipm.note.smime.multipartsigned")
             {
-                c_VY signedAttachment = this.FindSecuredAttachment(msg);
-                MemoryStream signedStream = new MemoryStream((byte[])signedAttachment.c_PUD, false);
+                MsgAttachment signedAttachment = this.FindSecuredAttachment(msg);
+                MemoryStream signedStream = new MemoryStream((byte[])signedAttachment.Data, false);
                 MimeEntity signedContent = this.ParseMimePart(signedStream);
                 this.ProcessContent(signedContent);
                 this.ApplyMsgHeaders(msg);
@@ -2206,45 +2206,45 @@ namespace ComponentPro.Net.Mail
             {
                 if (lowerClass == "report.ipm.note.ipnrn" && (this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
                 {
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.PO, "X-Outlook-OriginalSubject");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.AS, "X-Outlook-ReportText");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.BS, "X-Outlook-ReportTime");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.QO, "X-Outlook-OriginalSubmitTime");
-                    this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.UN, "X-Outlook-OriginalDeliveryTime");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.YN, "X-Outlook-OriginalDisplayTo");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.WN, "X-Outlook-OriginalDisplayCc");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.VN, "X-Outlook-OriginalDisplayBcc");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.XN, "X-Outlook-OriginalDisplayName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.NO, "X-Outlook-OriginalSentRepresentingName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.KO, "X-Outlook-OriginalRepresentingAddressType");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.MO, "X-Outlook-OriginalRepresentingEmailAddress");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.GO, "X-Outlook-OriginalSenderName");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.DO, "X-Outlook-OriginalSenderAddressType");
-                    this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.EO, "X-Outlook-OriginalSenderEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSubject, "X-Outlook-OriginalSubject");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.ReportText, "X-Outlook-ReportText");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.ReportTime, "X-Outlook-ReportTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.OriginalSubmitTime, "X-Outlook-OriginalSubmitTime");
+                    this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.OriginalDeliveryTime, "X-Outlook-OriginalDeliveryTime");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalDisplayTo, "X-Outlook-OriginalDisplayTo");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalDisplayCc, "X-Outlook-OriginalDisplayCc");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalDisplayBcc, "X-Outlook-OriginalDisplayBcc");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalDisplayName, "X-Outlook-OriginalDisplayName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSentRepresentingName, "X-Outlook-OriginalSentRepresentingName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSentRepresentingAddressType, "X-Outlook-OriginalRepresentingAddressType");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSentRepresentingEmailAddress, "X-Outlook-OriginalRepresentingEmailAddress");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSenderName, "X-Outlook-OriginalSenderName");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSenderAddressType, "X-Outlook-OriginalSenderAddressType");
+                    this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.OriginalSenderEmailAddress, "X-Outlook-OriginalSenderEmailAddress");
                 }
                 if (lowerClass != "ipm.note")
-                    messageClass = msg.c_X6G;
+                    messageClass = msg.MessageClass;
 
                 // Body text uses the MSG's body encoding. UTF-8 is used when that encoding fails
                 // the c_U8G check.
-                Encoding bodyEncoding = msg.c_T8G(true);
+                Encoding bodyEncoding = msg.GetBodyEncoding(true);
                 if (bodyEncoding == null)
                     bodyEncoding = Encoding.UTF8;
                 this.ApplyMsgHeaders(msg);
 
-                string text = msg.c_D7G;
+                string text = msg.TextBody;
                 // Fallbacks run when the plain text is missing or when the format is not MSG.
-                if (!msg.c_S6G || text == null)
+                if (!msg.IsMsgFormat || text == null)
                 {
-                    if (msg.c_A7G.c_V8G<bool>(c_GZ.QS) && msg.c_W8G() != null)
+                    if (msg.Properties.GetValue<bool>(MapiPropertyId.RtfInSync) && msg.GetRtfEncapsulatedText() != null)
                     {
-                        text = msg.c_W8G();
+                        text = msg.GetRtfEncapsulatedText();
                     }
                     else
                     {
-                        byte[] internetBody = msg.c_A7G.c_Q8G<byte[]>("Internet Charset Body");
+                        byte[] internetBody = msg.Properties.GetNamedValue<byte[]>("Internet Charset Body");
                         if (internetBody != null)
-                            text = msg.c_T8G(false).GetString(internetBody, 0, internetBody.Length);
+                            text = msg.GetBodyEncoding(false).GetString(internetBody, 0, internetBody.Length);
                     }
                 }
                 if (text != null)
@@ -2252,68 +2252,68 @@ namespace ComponentPro.Net.Mail
 
                 Dictionary<int, int> rtfOrder = null;
                 string html = string.Empty;
-                if (msg.c_A9G != null)
+                if (msg.HtmlBody != null)
                 {
-                    html = msg.c_A9G;
+                    html = msg.HtmlBody;
                 }
-                else if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && (this.config & MimeOptions.NoRtfConversion) == 0)
+                else if (!string.IsNullOrEmpty(msg.RtfText) && msg.GetRtfEncapsulatedText() == null && (this.config & MimeOptions.NoRtfConversion) == 0)
                 {
-                    html = msg.c_Q0.c_J6G();
+                    html = msg.RtfBody.GetHtml();
                     if (html == null)
                         html = string.Empty;
                     else
                         rtfOrder = GetRtfAttachmentOrder(msg);
                 }
 
-                if (!string.IsNullOrEmpty(msg.c_F7G) && msg.c_W8G() == null && msg.c_C9G() == null)
+                if (!string.IsNullOrEmpty(msg.RtfText) && msg.GetRtfEncapsulatedText() == null && msg.GetRtfEncapsulatedHtml() == null)
                 {
-                    if (msg.c_Q0.c_D9G)
+                    if (msg.RtfBody.IsRichText)
                     {
                         // RTF is kept as an application/rtf attachment unless flag X asks for it
                         // as an alternate view.
                         if ((this.config & MimeOptions.RtfBodyAsAlternateView) == 0)
                         {
-                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.c_A7G.c_V8G<string>(c_GZ.DD), msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                            this.AddAttachment(this.attachments, new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.RtfText), false), new ContentType("application/rtf"), AttachmentBase.EncodeFileName(this.Subject + ".rtf"), msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId), msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation));
                         }
                         else
                         {
-                            AlternateView rtfView = new AlternateView(new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.c_F7G), false), "application/rtf");
-                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.DD)))
-                                rtfView.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(c_GZ.DD));
-                            if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.ED)))
-                                rtfView.ContentLocation = (msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                            AlternateView rtfView = new AlternateView(new MemoryStream(CharsetMap.GetEncoding("eightbit").GetBytes(msg.RtfText), false), "application/rtf");
+                            if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId)))
+                                rtfView.ContentIdentifier = new MessageIdentifier(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId));
+                            if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation)))
+                                rtfView.ContentLocation = (msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation));
                             this.alternateViews.Add(rtfView);
                         }
                     }
                     else
                     {
-                        this.AddAlternateView(this.alternateViews, msg, msg.c_F7G, "text/rtf", bodyEncoding);
+                        this.AddAlternateView(this.alternateViews, msg, msg.RtfText, "text/rtf", bodyEncoding);
                     }
                 }
 
                 int attachmentIndex = 0;
-                for (int i = 0; i < msg.c_K7G.Count; i++)
+                for (int i = 0; i < msg.Attachments.Count; i++)
                 {
-                    c_VY item = msg.c_K7G[i];
-                    if (!item.c_G9G)
+                    MsgAttachment item = msg.Attachments[i];
+                    if (!item.IsEmbeddedMessage)
                     {
-                        if (item.c_H9G != c_JZ.U)
+                        if (item.DataType != MapiValueType.Binary)
                         {
-                            // Attachments of type B, or of type M with no data, are skipped. Any
+                            // Attachments of type None, or of type Object with no data, are skipped. Any
                             // other non-binary attachment is an error.
-                            if (item.c_H9G == c_JZ.B || (item.c_H9G == c_JZ.M && item.c_PUD == null))
+                            if (item.DataType == MapiValueType.None || (item.DataType == MapiValueType.Object && item.Data == null))
                                 continue;
-                            if (item.c_H9G != c_JZ.M || !(item.c_PUD is byte[]))
+                            if (item.DataType != MapiValueType.Object || !(item.Data is byte[]))
                                 throw new MailException("Attachment content is not binary.");
                         }
 
-                        byte[] data = (byte[])item.c_PUD;
-                        bool inline = item.c_A7G.c_V8G<bool>(c_GZ.GC);
-                        string contentId = item.c_A7G.c_V8G<string>(c_GZ.UB);
-                        string contentLocation = item.c_A7G.c_V8G<string>(c_GZ.VB);
+                        byte[] data = (byte[])item.Data;
+                        bool inline = item.Properties.GetValue<bool>(MapiPropertyId.AttachmentHidden);
+                        string contentId = item.Properties.GetValue<string>(MapiPropertyId.AttachContentId);
+                        string contentLocation = item.Properties.GetValue<string>(MapiPropertyId.AttachContentLocation);
                         if (contentLocation != null)
                             contentLocation = (contentLocation);
-                        string mimeTag = item.c_A7G.c_V8G<string>(c_GZ.MC);
+                        string mimeTag = item.Properties.GetValue<string>(MapiPropertyId.AttachMimeTag);
                         ContentType contentType = mimeTag == null ? null : new Header("Content-type", mimeTag).Value as ContentType;
                         // A missing or invalid MIME tag becomes application/octet-stream.
                         if (contentType == null)
@@ -2322,7 +2322,7 @@ namespace ComponentPro.Net.Mail
                             contentType = new ContentType("application/octet-stream");
 
                         string mediaType = contentType.MediaType;
-                        string charset = item.c_A7G.c_V8G<string>(c_GZ.KX);
+                        string charset = item.Properties.GetValue<string>(MapiPropertyId.TextAttachmentCharset);
                         if (charset != null)
                         {
                             contentType.CharSet = charset;
@@ -2353,7 +2353,7 @@ namespace ComponentPro.Net.Mail
                             }
                         }
 
-                        string fileName = GetAttachmentFileName(item.c_A7G, true);
+                        string fileName = GetAttachmentFileName(item.Properties, true);
                         if (string.IsNullOrEmpty(fileName))
                             fileName = "Untitled";
                         else
@@ -2362,7 +2362,7 @@ namespace ComponentPro.Net.Mail
                         if (rtfOrder != null)
                         {
                             contentId = string.Format("embedded-rtf-attachment-id{0}@componentpro.net", rtfOrder[i]);
-                            if (!item.c_N9G)
+                            if (!item.IsPicture)
                                 html = html.Replace(string.Format(RtfImageFormat, contentId), string.Format(" &lt;&lt;{0}&gt;&gt; ", fileName));
                         }
                         else if (string.IsNullOrEmpty(contentId))
@@ -2402,8 +2402,8 @@ namespace ComponentPro.Net.Mail
                     else
                     {
                         MailMessage embeddedMessage = new MailMessage();
-                        embeddedMessage.LoadFrom(item.c_P9G());
-                        string displayName = GetAttachmentDisplayName(item.c_A7G);
+                        embeddedMessage.LoadFrom(item.GetEmbeddedMessage());
+                        string displayName = GetAttachmentDisplayName(item.Properties);
                         if (displayName != null)
                         {
                             string baseName = displayName;
@@ -2415,7 +2415,7 @@ namespace ComponentPro.Net.Mail
                                 displayName = null;
                         }
                         Attachment embeddedAttachment = new Attachment(embeddedMessage, displayName, this.attachments);
-                        if (!embeddedAttachment.c_S0G)
+                        if (!embeddedAttachment.WritesFileName)
                             embeddedAttachment.Entity.FileName = embeddedAttachment.FileName;
                         this.attachments.Add(embeddedAttachment);
                     }
@@ -2431,42 +2431,42 @@ namespace ComponentPro.Net.Mail
             if (this.Headers["X-Outlook-MessageClass"] == null && messageClass != null)
                 this.Headers["X-Outlook-MessageClass"] = new Header("X-Outlook-MessageClass", (object)(messageClass));
 
-            if (msg.c_Z7G)
+            if (msg.IsUnsent)
                 this.Headers["X-Unsent"] = new Header("X-Unsent", "1");
             else
                 this.Headers.Remove("X-Unsent");
 
-            this.CopyPropertyToHeader<int?>(msg.c_A7G, c_GZ.MM, "X-Outlook-LastVerbExecuted");
-            this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.LM, "X-Outlook-LastVerbExecutionTime", "{0:r}");
+            this.CopyPropertyToHeader<int?>(msg.Properties, MapiPropertyId.LastVerbExecuted, "X-Outlook-LastVerbExecuted");
+            this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.LastVerbExecutionTime, "X-Outlook-LastVerbExecutionTime", "{0:r}");
             // An icon index of -1 is treated as absent and produces no header.
-            this.CopyPropertyToHeader<int?>(msg.c_A7G, c_GZ.HJ, "X-Outlook-IconIndex", (object)(-1));
+            this.CopyPropertyToHeader<int?>(msg.Properties, MapiPropertyId.IconIndex, "X-Outlook-IconIndex", (object)(-1));
 
             if ((this.config & MimeOptions.OutlookProperties) == MimeOptions.OutlookProperties)
             {
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.YV, "X-Outlook-SentRepresentingName");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.UV, "X-Outlook-SentRepresentingAddressType");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.VV, "X-Outlook-SentRepresentingEmailAddress");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.MV, "X-Outlook-SenderName");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.FV, "X-Outlook-SenderAddressType");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.GV, "X-Outlook-SenderEmailAddress");
-                this.CopyPropertyToHeader<string>(msg.c_A7G, c_GZ.OV, "X-Outlook-SenderSmtpAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SentRepresentingName, "X-Outlook-SentRepresentingName");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SentRepresentingAddressType, "X-Outlook-SentRepresentingAddressType");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SentRepresentingEmailAddress, "X-Outlook-SentRepresentingEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SenderName, "X-Outlook-SenderName");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SenderAddressType, "X-Outlook-SenderAddressType");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SenderEmailAddress, "X-Outlook-SenderEmailAddress");
+                this.CopyPropertyToHeader<string>(msg.Properties, MapiPropertyId.SenderSmtpAddress, "X-Outlook-SenderSmtpAddress");
 
-                for (int i = 0; i < msg.c_V7G.Count; i++)
+                for (int i = 0; i < msg.Recipients.Count; i++)
                 {
-                    c_F0 recipient = msg.c_V7G[i];
+                    MsgRecipient recipient = msg.Recipients[i];
                     string key = string.Format("X-Outlook-Recipient{0}-Type", i);
-                    this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.c_EZ)));
+                    this.Headers[key] = new Header(key, (object)(this.RecipientTypeName(recipient.RecipientType)));
 
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.QF, string.Format("X-Outlook-Recipient{0}-Name", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.JB, string.Format("X-Outlook-Recipient{0}-AddressType", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.WF, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
-                    this.CopyPropertyToHeader<string>(recipient.c_A7G, c_GZ.QP, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.DisplayName, string.Format("X-Outlook-Recipient{0}-Name", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.AddressType, string.Format("X-Outlook-Recipient{0}-AddressType", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.EmailAddress, string.Format("X-Outlook-Recipient{0}-EmailAddress", i));
+                    this.CopyPropertyToHeader<string>(recipient.Properties, MapiPropertyId.SmtpAddress, string.Format("X-Outlook-Recipient{0}-SmtpAddress", i));
                 }
             }
 
             if (this.Headers["Keywords"] == null)
             {
-                string[] keywords = msg.c_A7G.c_Q8G<string[]>("Keywords");
+                string[] keywords = msg.Properties.GetNamedValue<string[]>("Keywords");
                 if (keywords != null)
                 {
                     StringBuilder headerValue = new StringBuilder();
@@ -2483,18 +2483,18 @@ namespace ComponentPro.Net.Mail
             // Named string properties that do not clash with existing or content headers become
             // headers. Names containing ':' are skipped, because they cannot form a valid header
             // line.
-            foreach (c_D0 property in msg.c_A7G)
+            foreach (MsgProperty property in msg.Properties)
             {
-                if ((property.Kind == c_FZ.C) && (property.c_S9G.c_T9G == c_KZ.D))
+                if ((property.Kind == MapiPropertyKind.Named) && (property.Name.Kind == MapiNameKind.String))
                 {
                     string header = property.FileName.ToLower(System.Globalization.CultureInfo.InvariantCulture);
                     if ((this.Headers[header] == null) && (header.IndexOf(':') < 0) && !header.StartsWith("content-"))
                     {
-                        switch (property.c_H9G)
+                        switch (property.DataType)
                         {
-                            case c_JZ.N:
-                            case c_JZ.O:
-                                this.Headers[header] = new Header(header, (object)(property.c_ZNC.ToString()));
+                            case MapiValueType.String8:
+                            case MapiValueType.Unicode:
+                                this.Headers[header] = new Header(header, (object)(property.Value.ToString()));
                                 break;
                         }
                     }
@@ -2507,14 +2507,14 @@ namespace ComponentPro.Net.Mail
         /// with 3 attachments the keys are MaxValue-3 to MaxValue-1, which never overflows. If two
         /// attachments share a key, the later one replaces the earlier.
         /// </summary>
-        private static Dictionary<int, int> GetRtfAttachmentOrder(c_YZ msg)
+        private static Dictionary<int, int> GetRtfAttachmentOrder(MsgFile msg)
         {
-            int defaultPosition = int.MaxValue - msg.c_K7G.Count;
+            int defaultPosition = int.MaxValue - msg.Attachments.Count;
             SortedList<int, int> list = new SortedList<int, int>();
-            for (int j = 0; j < msg.c_K7G.Count; j++)
+            for (int j = 0; j < msg.Attachments.Count; j++)
             {
-                c_VY item = msg.c_K7G[j];
-                int key = item.c_A7G.c_V8G<int>(c_GZ.PR, defaultPosition++);
+                MsgAttachment item = msg.Attachments[j];
+                int key = item.Properties.GetValue<int>(MapiPropertyId.RenderingPosition, defaultPosition++);
                 list[key] = j;
             }
             Dictionary<int, int> dictionary = new Dictionary<int, int>();
@@ -2526,13 +2526,13 @@ namespace ComponentPro.Net.Mail
             }
             return dictionary;
         }
-        private void ApplyMsgHeaders(c_YZ msg)
+        private void ApplyMsgHeaders(MsgFile msg)
         {
-            if (msg.c_Y7G != null)
+            if (msg.TransportHeaders != null)
             {
                 // Transport headers are parsed as UTF-8 in header-only mode, and only non-content
                 // headers are taken over.
-                byte[] bytes = CharsetMap.GetEncoding("utf-8").GetBytes(msg.c_Y7G);
+                byte[] bytes = CharsetMap.GetEncoding("utf-8").GetBytes(msg.TransportHeaders);
                 MimeMessage headerMessage = new MimeMessage();
                 headerMessage.Silent = this.silent;
                 headerMessage.Logger = this.logger;
@@ -2545,17 +2545,17 @@ namespace ComponentPro.Net.Mail
             // When the represented sender is missing or equal to the sender, only From is set.
             // Otherwise both From and Sender are set. Headers already present are never
             // overwritten.
-            if ((msg.c_T7G == null) || msg.c_T7G.Equals(msg.c_Q7G, StringComparison.InvariantCultureIgnoreCase))
+            if ((msg.SentRepresentingAddress == null) || msg.SentRepresentingAddress.Equals(msg.SenderAddress, StringComparison.InvariantCultureIgnoreCase))
             {
                 if (this.Headers["from"] == null)
                 {
-                    if (msg.c_Q7G != null)
+                    if (msg.SenderAddress != null)
                     {
-                        this.From = new MailAddress(msg.c_Q7G, msg.c_R7G);
+                        this.From = new MailAddress(msg.SenderAddress, msg.SenderName);
                     }
                     else
                     {
-                        string owner = msg.c_A7G.c_V8G<string>(c_GZ.JM);
+                        string owner = msg.Properties.GetValue<string>(MapiPropertyId.CreatorName);
                         if ((owner != null) && (owner.IndexOf('@') > 0))
                             this.From = new MailAddress(owner);
                     }
@@ -2564,9 +2564,9 @@ namespace ComponentPro.Net.Mail
             else
             {
                 if (this.Headers["from"] == null)
-                    this.From = new MailAddress(msg.c_T7G, msg.c_U7G);
+                    this.From = new MailAddress(msg.SentRepresentingAddress, msg.SentRepresentingName);
                 if (this.Headers["sender"] == null)
-                    this.Sender = new MailAddress(msg.c_Q7G, msg.c_R7G);
+                    this.Sender = new MailAddress(msg.SenderAddress, msg.SenderName);
             }
 
             // Recipients from the MSG fill only the address headers that the transport headers did
@@ -2575,23 +2575,23 @@ namespace ComponentPro.Net.Mail
             bool hasCc = Headers["cc"] != null;
             bool hasBcc = Headers["bcc"] != null;
 
-            foreach (c_F0 recipient in msg.c_V7G)
+            foreach (MsgRecipient recipient in msg.Recipients)
             {
-                MailAddress address = new MailAddress(recipient.c_DAH, recipient.c_EAH);
+                MailAddress address = new MailAddress(recipient.Address, recipient.DisplayName);
 
-                switch (recipient.c_EZ)
+                switch (recipient.RecipientType)
                 {
-                    case c_EZ.B:
+                    case MapiRecipientType.To:
                         if (!hasTo)
                             this.To.Add(address);
                         break;
 
-                    case c_EZ.C:
+                    case MapiRecipientType.Cc:
                         if (!hasCc)
                             this.Cc.Add(address);
                         break;
 
-                    case c_EZ.D:
+                    case MapiRecipientType.Bcc:
                         if (!hasBcc)
                             this.Bcc.Add(address);
                         break;
@@ -2600,14 +2600,14 @@ namespace ComponentPro.Net.Mail
 
             if ((Headers["subject"] == null) && (msg.Subject != null))
                 this.Subject = CleanSubject(msg.Subject);
-            if ((Headers["date"] == null) && (msg.c_N7G != null))
-                this.Date = new MailDateTime(msg.c_N7G.Value.ToLocalTime());
-            if ((Headers["received"] == null) && (msg.c_P7G != null))
-                this.CopyPropertyToHeader<DateTime?>(msg.c_A7G, c_GZ.GL, "X-Outlook-MessageDeliveryDate", "{0:r}");
+            if ((Headers["date"] == null) && (msg.SubmitTime != null))
+                this.Date = new MailDateTime(msg.SubmitTime.Value.ToLocalTime());
+            if ((Headers["received"] == null) && (msg.DeliveryTime != null))
+                this.CopyPropertyToHeader<DateTime?>(msg.Properties, MapiPropertyId.MessageDeliveryTime, "X-Outlook-MessageDeliveryDate", "{0:r}");
             if ((Headers["message-id"] == null) && (msg.MessageId != null))
                 this.MessageIdentifier = new MessageIdentifier(msg.MessageId);
             this.Priority = (MailPriority)msg.Priority;
-            this.c_V3G = (c_WV)msg.c_V3G;
+            this.Importance = (ImportanceLevel)msg.Importance;
         }
         private string CleanSubject(string subject)
         {
@@ -2626,54 +2626,54 @@ namespace ComponentPro.Net.Mail
             }
             return builder.ToString().Trim();
         }
-        private string RecipientTypeName(c_EZ type)
+        private string RecipientTypeName(MapiRecipientType type)
         {
             switch (type)
             {
-                case c_EZ.B:
+                case MapiRecipientType.To:
                     return "To";
 
-                case c_EZ.C:
+                case MapiRecipientType.Cc:
                     return "Cc";
 
-                case c_EZ.D:
+                case MapiRecipientType.Bcc:
                     return "Bcc";
             }
             // An unknown recipient type is written as its number.
             return ((int)type).ToString();
         }
-        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName)
+        private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName)
         {
             this.CopyPropertyToHeader<T>(properties, tag, headerName, "{0}", null);
         }
-        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, object ignoredValue)
+        private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName, object ignoredValue)
         {
             this.CopyPropertyToHeader<T>(properties, tag, headerName, "{0}", ignoredValue);
         }
-        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, string format)
+        private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName, string format)
         {
             this.CopyPropertyToHeader<T>(properties, tag, headerName, format, null);
         }
-        private void CopyPropertyToHeader<T>(c_C0 properties, c_GZ tag, string headerName, string format, object ignoredValue)
+        private void CopyPropertyToHeader<T>(MsgPropertyCollection properties, MapiPropertyId tag, string headerName, string format, object ignoredValue)
         {
-            T local = properties.c_V8G<T>(tag);
+            T local = properties.GetValue<T>(tag);
             // A missing value, or one equal to ignoredValue, adds no header.
             if ((local != null) && !local.Equals(ignoredValue))
                 this.Headers[headerName] = new Header(headerName, (object)(string.Format(format, local)));
         }
-        private AlternateView AddAlternateView(AlternateViewCollection views, c_YZ msg, string content, string mediaType, Encoding encoding)
+        private AlternateView AddAlternateView(AlternateViewCollection views, MsgFile msg, string content, string mediaType, Encoding encoding)
         {
             AlternateView item = new AlternateView();
             // Trailing NUL characters from the MSG string are removed.
             item.SetContent(content.TrimEnd(new char[1]), mediaType, encoding);
             // A plain view does not take the body Content-ID or Content-Location when an HTML body
             // is present, because they belong to the HTML view.
-            if ((mediaType != "text/plain") || (msg.c_A9G == null))
+            if ((mediaType != "text/plain") || (msg.HtmlBody == null))
             {
-                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.DD)))
-                    item.ContentIdentifier = new MessageIdentifier(msg.c_A7G.c_V8G<string>(c_GZ.DD));
-                if (!string.IsNullOrEmpty(msg.c_A7G.c_V8G<string>(c_GZ.ED)))
-                    item.ContentLocation = (msg.c_A7G.c_V8G<string>(c_GZ.ED));
+                if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId)))
+                    item.ContentIdentifier = new MessageIdentifier(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentId));
+                if (!string.IsNullOrEmpty(msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation)))
+                    item.ContentLocation = (msg.Properties.GetValue<string>(MapiPropertyId.BodyContentLocation));
             }
             views.Add(item);
             return item;
@@ -2690,25 +2690,25 @@ namespace ComponentPro.Net.Mail
                 item.ContentLocation = contentLocation;
             collection.Add(item);
         }
-        private c_VY FindSecuredAttachment(c_YZ msg)
+        private MsgAttachment FindSecuredAttachment(MsgFile msg)
         {
-            if (msg.c_K7G.Count == 0)
+            if (msg.Attachments.Count == 0)
                 throw new MailException("Secured content not found.");
-            c_VY item = null;
+            MsgAttachment item = null;
             // A single attachment is taken as the secured part. Among several, the first binary
             // part tagged pkcs7-mime or multipart/signed wins. Failing that, the last binary part
             // with no tag is used.
-            if (msg.c_K7G.Count == 1)
+            if (msg.Attachments.Count == 1)
             {
-                item = msg.c_K7G[0];
+                item = msg.Attachments[0];
             }
             else
             {
-                foreach (c_VY candidate in msg.c_K7G)
+                foreach (MsgAttachment candidate in msg.Attachments)
                 {
-                    if (candidate.c_H9G == c_JZ.U)
+                    if (candidate.DataType == MapiValueType.Binary)
                     {
-                        string mimeTag = candidate.c_A7G.c_V8G<string>(c_GZ.MC);
+                        string mimeTag = candidate.Properties.GetValue<string>(MapiPropertyId.AttachMimeTag);
                         if (mimeTag != null)
                         {
                             if (mimeTag.Equals("application/pkcs7-mime", StringComparison.InvariantCultureIgnoreCase) || mimeTag.Equals("multipart/signed", StringComparison.InvariantCultureIgnoreCase))
@@ -2726,51 +2726,51 @@ namespace ComponentPro.Net.Mail
                 if (item == null)
                     throw new MailException("Secured content not found.");
             }
-            if (item.c_H9G != c_JZ.U)
+            if (item.DataType != MapiValueType.Binary)
                 throw new MailException("Secured content is not binary.");
             return item;
         }
-        private static string GetAttachmentFileName(c_C0 properties, bool useDisplayName)
+        private static string GetAttachmentFileName(MsgPropertyCollection properties, bool useDisplayName)
         {
             string fileName = MailMessage.GetRawAttachmentFileName(properties, useDisplayName);
             if (fileName == null)
                 return null;
             return fileName.Trim();
         }
-        private static string GetRawAttachmentFileName(c_C0 properties, bool useDisplayName)
+        private static string GetRawAttachmentFileName(MsgPropertyCollection properties, bool useDisplayName)
         {
-            c_D0 prop = properties[c_GZ.CC];
+            MsgProperty prop = properties[MapiPropertyId.AttachLongFileName];
             if (prop != null)
-                return (string)prop.c_ZNC;
-            prop = properties[c_GZ.DC];
+                return (string)prop.Value;
+            prop = properties[MapiPropertyId.AttachLongPathName];
             if (prop != null)
-                return Path.GetFileName((string)prop.c_ZNC);
-            prop = properties[c_GZ.AC];
+                return Path.GetFileName((string)prop.Value);
+            prop = properties[MapiPropertyId.AttachFileName];
             if (prop != null)
-                return (string)prop.c_ZNC;
-            prop = properties[c_GZ.NC];
+                return (string)prop.Value;
+            prop = properties[MapiPropertyId.AttachPathName];
             if (prop != null)
-                return Path.GetFileName((string)prop.c_ZNC);
-            prop = properties[c_GZ.TC];
+                return Path.GetFileName((string)prop.Value);
+            prop = properties[MapiPropertyId.AttachTransportName];
             if (prop != null)
-                return Path.GetFileName((string)prop.c_ZNC);
+                return Path.GetFileName((string)prop.Value);
             if (useDisplayName)
                 return MailMessage.GetAttachmentDisplayName(properties);
             return null;
         }
-        private static string GetAttachmentDisplayName(c_C0 properties)
+        private static string GetAttachmentDisplayName(MsgPropertyCollection properties)
         {
             string attachmentFriendlyName = MailMessage.GetRawAttachmentDisplayName(properties);
             if (attachmentFriendlyName == null)
                 return null;
             return attachmentFriendlyName.Trim();
         }
-        private static string GetRawAttachmentDisplayName(c_C0 properties)
+        private static string GetRawAttachmentDisplayName(MsgPropertyCollection properties)
         {
-            c_D0 prop = properties[c_GZ.QF];
+            MsgProperty prop = properties[MapiPropertyId.DisplayName];
             if (prop == null)
                 return null;
-            string name = ((string)prop.c_ZNC).Trim();
+            string name = ((string)prop.Value).Trim();
             // A trailing size such as " (12 kB)" is removed. For example, "report.pdf (12 kB)"
             // becomes "report.pdf". A result of only whitespace becomes null.
             if (name.EndsWith(" B)") || name.EndsWith(" kB)") || name.EndsWith(" KB)") || name.EndsWith(" MB)"))
@@ -3185,11 +3185,11 @@ namespace ComponentPro.Net.Mail
         [NonSerialized]
         private bool silent;
 
-        internal enum c_WV
+        internal enum ImportanceLevel
         {
-            A = 0,
-            B = 1,
-            C = 2
+            Low = 0,
+            Normal = 1,
+            High = 2
         }
 
         private enum SecurityState

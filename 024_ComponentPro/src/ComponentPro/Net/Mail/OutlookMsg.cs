@@ -4,158 +4,158 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
-// The Outlook .msg reader MailMessage.Load calls (its c_YZ message with the property bag c_C0, properties c_D0,
-// attachments c_VY, recipients c_F0 and the enums of tags, types and kinds), written from MailMessage's calls: an .msg
+// The Outlook .msg reader MailMessage.Load calls (its MsgFile message with the property bag MsgPropertyCollection, properties MsgProperty,
+// attachments MsgAttachment, recipients MsgRecipient and the enums of tags, types and kinds), written from MailMessage's calls: an .msg
 // file is an OLE compound file (read with OpenMcdf) whose MAPI properties stand in "__properties_version1.0" and
 // "__substg1.0_TTTTPPPP" streams, with storages for recipients, attachments and named properties ([MS-OXMSG]). The
 // property ids are those of [MS-OXPROPS].
 namespace ComponentPro.Net.Mail
 {
     /// <summary>The MAPI properties MailMessage reads (their 16-bit ids).</summary>
-    internal enum c_GZ
+    internal enum MapiPropertyId
     {
-        PO = 0x0049,  // original subject
-        AS = 0x1001,  // report text
-        BS = 0x0032,  // report time
-        QO = 0x004E,  // original submit time
-        UN = 0x0055,  // original delivery time
-        YN = 0x0074,  // original display to
-        WN = 0x0073,  // original display cc
-        VN = 0x0072,  // original display bcc
-        XN = 0x3A13,  // original display name
-        NO = 0x005D,  // original sent representing name
-        KO = 0x0068,  // original sent representing address type
-        MO = 0x0069,  // original sent representing e-mail address
-        GO = 0x005A,  // original sender name
-        DO = 0x0066,  // original sender address type
-        EO = 0x0067,  // original sender e-mail address
-        QS = 0x0E1F,  // RTF in sync
-        DD = 0x1015,  // body content id
-        ED = 0x1014,  // body content location
-        GC = 0x7FFE,  // attachment hidden
-        UB = 0x3712,  // attach content id
-        VB = 0x3713,  // attach content location
-        MC = 0x370E,  // attach mime tag
-        KX = 0x371B,  // text attachment charset
-        MM = 0x1081,  // last verb executed
-        LM = 0x1082,  // last verb execution time
-        HJ = 0x1080,  // icon index
-        YV = 0x0042,  // sent representing name
-        UV = 0x0064,  // sent representing address type
-        VV = 0x0065,  // sent representing e-mail address
-        MV = 0x0C1A,  // sender name
-        FV = 0x0C1E,  // sender address type
-        GV = 0x0C1F,  // sender e-mail address
-        OV = 0x5D01,  // sender SMTP address
-        QF = 0x3001,  // display name
-        JB = 0x3002,  // address type
-        WF = 0x3003,  // e-mail address
-        QP = 0x39FE,  // SMTP address
-        PR = 0x370B,  // rendering position
-        JM = 0x3FF8,  // creator name
-        GL = 0x0E06,  // message delivery time
-        CC = 0x3707,  // attach long file name
-        DC = 0x370D,  // attach long path name
-        AC = 0x3704,  // attach file name
-        NC = 0x3708,  // attach path name
-        TC = 0x370C,  // attach transport name
+        OriginalSubject = 0x0049,  // original subject
+        ReportText = 0x1001,  // report text
+        ReportTime = 0x0032,  // report time
+        OriginalSubmitTime = 0x004E,  // original submit time
+        OriginalDeliveryTime = 0x0055,  // original delivery time
+        OriginalDisplayTo = 0x0074,  // original display to
+        OriginalDisplayCc = 0x0073,  // original display cc
+        OriginalDisplayBcc = 0x0072,  // original display bcc
+        OriginalDisplayName = 0x3A13,  // original display name
+        OriginalSentRepresentingName = 0x005D,  // original sent representing name
+        OriginalSentRepresentingAddressType = 0x0068,  // original sent representing address type
+        OriginalSentRepresentingEmailAddress = 0x0069,  // original sent representing e-mail address
+        OriginalSenderName = 0x005A,  // original sender name
+        OriginalSenderAddressType = 0x0066,  // original sender address type
+        OriginalSenderEmailAddress = 0x0067,  // original sender e-mail address
+        RtfInSync = 0x0E1F,  // RTF in sync
+        BodyContentId = 0x1015,  // body content id
+        BodyContentLocation = 0x1014,  // body content location
+        AttachmentHidden = 0x7FFE,  // attachment hidden
+        AttachContentId = 0x3712,  // attach content id
+        AttachContentLocation = 0x3713,  // attach content location
+        AttachMimeTag = 0x370E,  // attach mime tag
+        TextAttachmentCharset = 0x371B,  // text attachment charset
+        LastVerbExecuted = 0x1081,  // last verb executed
+        LastVerbExecutionTime = 0x1082,  // last verb execution time
+        IconIndex = 0x1080,  // icon index
+        SentRepresentingName = 0x0042,  // sent representing name
+        SentRepresentingAddressType = 0x0064,  // sent representing address type
+        SentRepresentingEmailAddress = 0x0065,  // sent representing e-mail address
+        SenderName = 0x0C1A,  // sender name
+        SenderAddressType = 0x0C1E,  // sender address type
+        SenderEmailAddress = 0x0C1F,  // sender e-mail address
+        SenderSmtpAddress = 0x5D01,  // sender SMTP address
+        DisplayName = 0x3001,  // display name
+        AddressType = 0x3002,  // address type
+        EmailAddress = 0x3003,  // e-mail address
+        SmtpAddress = 0x39FE,  // SMTP address
+        RenderingPosition = 0x370B,  // rendering position
+        CreatorName = 0x3FF8,  // creator name
+        MessageDeliveryTime = 0x0E06,  // message delivery time
+        AttachLongFileName = 0x3707,  // attach long file name
+        AttachLongPathName = 0x370D,  // attach long path name
+        AttachFileName = 0x3704,  // attach file name
+        AttachPathName = 0x3708,  // attach path name
+        AttachTransportName = 0x370C,  // attach transport name
     }
 
     /// <summary>The value types of properties and attachment data: none, object, 8-bit and Unicode string, binary.</summary>
-    internal enum c_JZ
+    internal enum MapiValueType
     {
         A,
-        B,
-        M,
-        N,
-        O,
-        U,
+        None,
+        Object,
+        String8,
+        Unicode,
+        Binary,
     }
 
     /// <summary>Whether a property is a tagged or a named one.</summary>
-    internal enum c_FZ
+    internal enum MapiPropertyKind
     {
-        A,
-        C,
+        Tagged,
+        Named,
     }
 
     /// <summary>The kind of a property name: a number or a string.</summary>
-    internal enum c_KZ
+    internal enum MapiNameKind
     {
-        A,
-        D,
+        Number,
+        String,
     }
 
     /// <summary>The recipient types: originator, To, Cc, Bcc.</summary>
-    internal enum c_EZ
+    internal enum MapiRecipientType
     {
-        A,
-        B,
-        C,
-        D,
+        Originator,
+        To,
+        Cc,
+        Bcc,
     }
 
     /// <summary>The name of a named property.</summary>
-    internal class c_S9G
+    internal class MapiPropertyName
     {
-        public c_KZ c_T9G;
+        public MapiNameKind Kind;
     }
 
     /// <summary>One property: its id, type and value; a named property has its name.</summary>
-    internal class c_D0
+    internal class MsgProperty
     {
         public int Id;
-        public c_FZ Kind;
-        public c_S9G c_S9G = new c_S9G();
+        public MapiPropertyKind Kind;
+        public MapiPropertyName Name = new MapiPropertyName();
         public string FileName;
-        public c_JZ c_H9G;
-        public object c_ZNC;
+        public MapiValueType DataType;
+        public object Value;
     }
 
     /// <summary>The properties of a message, attachment or recipient.</summary>
-    internal class c_C0 : IEnumerable<c_D0>
+    internal class MsgPropertyCollection : IEnumerable<MsgProperty>
     {
-        private readonly Dictionary<int, c_D0> properties = new Dictionary<int, c_D0>();
+        private readonly Dictionary<int, MsgProperty> properties = new Dictionary<int, MsgProperty>();
 
-        public c_D0 this[c_GZ tag]
+        public MsgProperty this[MapiPropertyId tag]
         {
-            get { c_D0 property; return properties.TryGetValue((int)tag, out property) ? property : null; }
+            get { MsgProperty property; return properties.TryGetValue((int)tag, out property) ? property : null; }
         }
 
-        internal void Add(c_D0 property)
+        internal void Add(MsgProperty property)
         {
             properties[property.Id] = property;
         }
 
         internal object Get(int id)
         {
-            c_D0 property;
-            return properties.TryGetValue(id, out property) ? property.c_ZNC : null;
+            MsgProperty property;
+            return properties.TryGetValue(id, out property) ? property.Value : null;
         }
 
-        public T c_V8G<T>(c_GZ tag)
+        public T GetValue<T>(MapiPropertyId tag)
         {
-            return c_V8G<T>(tag, default(T));
+            return GetValue<T>(tag, default(T));
         }
 
-        public T c_V8G<T>(c_GZ tag, T defaultValue)
+        public T GetValue<T>(MapiPropertyId tag, T defaultValue)
         {
             object value = Get((int)tag);
             return value is T ? (T)value : defaultValue;
         }
 
         /// <summary>The value of a named property with a string name.</summary>
-        public T c_Q8G<T>(string name)
+        public T GetNamedValue<T>(string name)
         {
-            foreach (c_D0 property in properties.Values)
+            foreach (MsgProperty property in properties.Values)
             {
-                if (property.Kind == c_FZ.C && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.c_ZNC is T)
-                    return (T)property.c_ZNC;
+                if (property.Kind == MapiPropertyKind.Named && string.Equals(property.FileName, name, StringComparison.OrdinalIgnoreCase) && property.Value is T)
+                    return (T)property.Value;
             }
             return default(T);
         }
 
-        public IEnumerator<c_D0> GetEnumerator()
+        public IEnumerator<MsgProperty> GetEnumerator()
         {
             return properties.Values.GetEnumerator();
         }
@@ -167,45 +167,45 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>The reader options of an .msg file.</summary>
-    internal class c_LY
+    internal class MsgReaderOptions
     {
         public bool c_F5G;
         public bool c_G5G;
     }
 
     /// <summary>An attachment of an .msg file.</summary>
-    internal class c_VY
+    internal class MsgAttachment
     {
-        public c_C0 c_A7G = new c_C0();
+        public MsgPropertyCollection Properties = new MsgPropertyCollection();
         /// <summary>The data: a byte array, or the embedded message.</summary>
-        public object c_PUD;
-        internal c_YZ embedded;
+        public object Data;
+        internal MsgFile embedded;
 
         /// <summary>Whether the attachment is an embedded message (attach method 5).</summary>
-        public bool c_G9G
+        public bool IsEmbeddedMessage
         {
             get { return embedded != null; }
         }
 
         /// <summary>The type of the data.</summary>
-        public c_JZ c_H9G
+        public MapiValueType DataType
         {
-            get { return c_PUD is byte[] ? c_JZ.U : embedded != null ? c_JZ.M : c_JZ.B; }
+            get { return Data is byte[] ? MapiValueType.Binary : embedded != null ? MapiValueType.Object : MapiValueType.None; }
         }
 
         /// <summary>Whether the attachment is a picture.</summary>
-        public bool c_N9G
+        public bool IsPicture
         {
-            get { string tag = c_A7G.c_V8G<string>(c_GZ.MC); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
+            get { string tag = Properties.GetValue<string>(MapiPropertyId.AttachMimeTag); return tag != null && tag.StartsWith("image/", StringComparison.OrdinalIgnoreCase); }
         }
 
-        public c_YZ c_P9G()
+        public MsgFile GetEmbeddedMessage()
         {
             return embedded;
         }
 
         /// <summary>Whether attachment content is an OLE-wrapped stream (a compound file), as RTF pictures are.</summary>
-        public static bool c_M6G(Stream content)
+        public static bool IsOleStream(Stream content)
         {
             byte[] head = new byte[8];
             int read = 0, n;
@@ -216,41 +216,41 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>A recipient of an .msg file.</summary>
-    internal class c_F0
+    internal class MsgRecipient
     {
-        public c_C0 c_A7G = new c_C0();
+        public MsgPropertyCollection Properties = new MsgPropertyCollection();
 
-        public string c_DAH
+        public string Address
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.QP) ?? c_A7G.c_V8G<string>(c_GZ.WF); }
+            get { return Properties.GetValue<string>(MapiPropertyId.SmtpAddress) ?? Properties.GetValue<string>(MapiPropertyId.EmailAddress); }
         }
 
-        public string c_EAH
+        public string DisplayName
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.QF); }
+            get { return Properties.GetValue<string>(MapiPropertyId.DisplayName); }
         }
 
-        public c_EZ c_EZ
+        public MapiRecipientType RecipientType
         {
-            get { return (c_EZ)c_A7G.c_V8G<int>((c_GZ)0x0C15, 1); }
+            get { return (MapiRecipientType)Properties.GetValue<int>((MapiPropertyId)0x0C15, 1); }
         }
     }
 
     /// <summary>
     /// The RTF body of a message: the HTML or plain text it encapsulates (\fromhtml1, \fromtext; [MS-OXRTFEX]) is taken
-    /// out of it; RTF made in a word processor is not converted (c_J6G gives none then).
+    /// out of it; RTF made in a word processor is not converted (GetHtml gives none then).
     /// </summary>
-    internal class c_Q0
+    internal class MsgRtfBody
     {
         private readonly string text;
 
-        public c_Q0(string text)
+        public MsgRtfBody(string text)
         {
             this.text = text ?? string.Empty;
         }
 
         /// <summary>Whether the RTF encapsulates HTML.</summary>
-        public bool c_G6G
+        public bool FromHtml
         {
             get { return text.IndexOf("\\fromhtml1", StringComparison.Ordinal) >= 0; }
         }
@@ -262,19 +262,19 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>The encapsulated HTML.</summary>
-        public string c_H6G()
+        public string GetEncapsulatedHtml()
         {
             return Decapsulate();
         }
 
         /// <summary>HTML of the RTF body: the encapsulated HTML, or none.</summary>
-        public string c_J6G()
+        public string GetHtml()
         {
-            return c_G6G ? Decapsulate() : null;
+            return FromHtml ? Decapsulate() : null;
         }
 
         /// <summary>Whether the RTF holds more than the plain text it was made from: it is then kept as a file.</summary>
-        public bool c_D9G
+        public bool IsRichText
         {
             get { return !FromText; }
         }
@@ -407,15 +407,15 @@ namespace ComponentPro.Net.Mail
     }
 
     /// <summary>An .msg file read into its properties, recipients and attachments.</summary>
-    internal class c_YZ
+    internal class MsgFile
     {
         private const int Message = 0x0001;
-        public c_C0 c_A7G = new c_C0();
-        public c_LY Options = new c_LY();
-        public List<c_VY> c_K7G = new List<c_VY>();
-        public List<c_F0> c_V7G = new List<c_F0>();
-        public bool c_S6G = true;
-        private c_Q0 rtf;
+        public MsgPropertyCollection Properties = new MsgPropertyCollection();
+        public MsgReaderOptions Options = new MsgReaderOptions();
+        public List<MsgAttachment> Attachments = new List<MsgAttachment>();
+        public List<MsgRecipient> Recipients = new List<MsgRecipient>();
+        public bool IsMsgFormat = true;
+        private MsgRtfBody rtf;
 
         public void Load(Stream input)
         {
@@ -427,28 +427,28 @@ namespace ComponentPro.Net.Mail
         {
             if (names == null)
                 names = ReadNames(storage);
-            ReadProperties(storage, c_A7G, names, headerSize);
+            ReadProperties(storage, Properties, names, headerSize);
             foreach (OpenMcdf.EntryInfo entry in storage.EnumerateEntries())
             {
                 if (entry.Name.StartsWith("__recip_version1.0_", StringComparison.Ordinal))
                 {
-                    c_F0 recipient = new c_F0();
-                    ReadProperties(storage.OpenStorage(entry.Name), recipient.c_A7G, names, 8);
-                    c_V7G.Add(recipient);
+                    MsgRecipient recipient = new MsgRecipient();
+                    ReadProperties(storage.OpenStorage(entry.Name), recipient.Properties, names, 8);
+                    Recipients.Add(recipient);
                 }
                 else if (entry.Name.StartsWith("__attach_version1.0_", StringComparison.Ordinal))
                 {
                     OpenMcdf.Storage attachStorage = storage.OpenStorage(entry.Name);
-                    c_VY attachment = new c_VY();
-                    ReadProperties(attachStorage, attachment.c_A7G, names, 8);
-                    attachment.c_PUD = attachment.c_A7G.Get(0x3701) as byte[];
+                    MsgAttachment attachment = new MsgAttachment();
+                    ReadProperties(attachStorage, attachment.Properties, names, 8);
+                    attachment.Data = attachment.Properties.Get(0x3701) as byte[];
                     OpenMcdf.Storage embedded;
-                    if (attachStorage.TryOpenStorage("__substg1.0_3701000D", out embedded) && attachment.c_A7G.c_V8G<int>((c_GZ)0x3705) == 5)
+                    if (attachStorage.TryOpenStorage("__substg1.0_3701000D", out embedded) && attachment.Properties.GetValue<int>((MapiPropertyId)0x3705) == 5)
                     {
-                        attachment.embedded = new c_YZ();
+                        attachment.embedded = new MsgFile();
                         attachment.embedded.Read(embedded, names, 24);
                     }
-                    c_K7G.Add(attachment);
+                    Attachments.Add(attachment);
                 }
             }
         }
@@ -493,7 +493,7 @@ namespace ComponentPro.Net.Mail
 
         /// <summary>Reads the property stream: 16-byte entries (tag, flags, value or size) after the header; strings and
         /// binaries stand in their own streams.</summary>
-        private static void ReadProperties(OpenMcdf.Storage storage, c_C0 bag, Dictionary<int, string> names, int headerSize)
+        private static void ReadProperties(OpenMcdf.Storage storage, MsgPropertyCollection bag, Dictionary<int, string> names, int headerSize)
         {
             byte[] table = ReadStream(storage, "__properties_version1.0");
             if (table == null)
@@ -502,36 +502,36 @@ namespace ComponentPro.Net.Mail
             {
                 int type = BitConverter.ToUInt16(table, i);
                 int id = BitConverter.ToUInt16(table, i + 2);
-                c_D0 property = new c_D0();
+                MsgProperty property = new MsgProperty();
                 property.Id = id;
                 string name;
                 if (id >= 0x8000 && names.TryGetValue(id, out name))
                 {
-                    property.Kind = c_FZ.C;
-                    property.c_S9G.c_T9G = c_KZ.D;
+                    property.Kind = MapiPropertyKind.Named;
+                    property.Name.Kind = MapiNameKind.String;
                     property.FileName = name;
                 }
                 string streamName = string.Format("__substg1.0_{0:X4}{1:X4}", id, type);
                 switch (type)
                 {
-                    case 0x0002: property.c_ZNC = (int)BitConverter.ToInt16(table, i + 8); break;
-                    case 0x0003: property.c_ZNC = BitConverter.ToInt32(table, i + 8); break;
-                    case 0x000B: property.c_ZNC = BitConverter.ToInt16(table, i + 8) != 0; break;
-                    case 0x0014: property.c_ZNC = BitConverter.ToInt64(table, i + 8); break;
-                    case 0x0040: property.c_ZNC = DateTime.FromFileTimeUtc(BitConverter.ToInt64(table, i + 8)); break;
+                    case 0x0002: property.Value = (int)BitConverter.ToInt16(table, i + 8); break;
+                    case 0x0003: property.Value = BitConverter.ToInt32(table, i + 8); break;
+                    case 0x000B: property.Value = BitConverter.ToInt16(table, i + 8) != 0; break;
+                    case 0x0014: property.Value = BitConverter.ToInt64(table, i + 8); break;
+                    case 0x0040: property.Value = DateTime.FromFileTimeUtc(BitConverter.ToInt64(table, i + 8)); break;
                     case 0x001E:
-                        property.c_H9G = c_JZ.N;
+                        property.DataType = MapiValueType.String8;
                         byte[] ansi = ReadStream(storage, streamName);
-                        property.c_ZNC = ansi == null ? null : Encoding.Default.GetString(ansi).TrimEnd('\0');
+                        property.Value = ansi == null ? null : Encoding.Default.GetString(ansi).TrimEnd('\0');
                         break;
                     case 0x001F:
-                        property.c_H9G = c_JZ.O;
+                        property.DataType = MapiValueType.Unicode;
                         byte[] unicode = ReadStream(storage, streamName);
-                        property.c_ZNC = unicode == null ? null : Encoding.Unicode.GetString(unicode).TrimEnd('\0');
+                        property.Value = unicode == null ? null : Encoding.Unicode.GetString(unicode).TrimEnd('\0');
                         break;
                     case 0x0102:
-                        property.c_H9G = c_JZ.U;
-                        property.c_ZNC = ReadStream(storage, streamName);
+                        property.DataType = MapiValueType.Binary;
+                        property.Value = ReadStream(storage, streamName);
                         break;
                     case 0x101F:
                         byte[] lengths = ReadStream(storage, streamName);
@@ -542,7 +542,7 @@ namespace ComponentPro.Net.Mail
                             if (item != null)
                                 values.Add(Encoding.Unicode.GetString(item).TrimEnd('\0'));
                         }
-                        property.c_ZNC = values.ToArray();
+                        property.Value = values.ToArray();
                         break;
                     default:
                         continue;
@@ -552,129 +552,129 @@ namespace ComponentPro.Net.Mail
         }
 
         /// <summary>The message class (IPM.Note, ...).</summary>
-        public string c_X6G
+        public string MessageClass
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x001A) ?? "IPM.Note"; }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x001A) ?? "IPM.Note"; }
         }
 
         public string Subject
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x0037); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x0037); }
         }
 
         /// <summary>The plain text body.</summary>
-        public string c_D7G
+        public string TextBody
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x1000); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x1000); }
         }
 
         /// <summary>The HTML body (a string or the bytes in the body's charset).</summary>
-        public string c_A9G
+        public string HtmlBody
         {
             get
             {
-                object html = c_A7G.Get(0x1013);
+                object html = Properties.Get(0x1013);
                 byte[] bytes = html as byte[];
-                return bytes != null ? c_T8G(false).GetString(bytes) : html as string;
+                return bytes != null ? GetBodyEncoding(false).GetString(bytes) : html as string;
             }
         }
 
         /// <summary>The RTF body, decompressed.</summary>
-        public string c_F7G
+        public string RtfText
         {
             get
             {
-                byte[] compressed = c_A7G.Get(0x1009) as byte[];
+                byte[] compressed = Properties.Get(0x1009) as byte[];
                 if (compressed == null)
                     return null;
                 return Encoding.GetEncoding(28591).GetString(CompressedRtf.Decode(new BinaryReader(new MemoryStream(compressed))));
             }
         }
 
-        public c_Q0 c_Q0
+        public MsgRtfBody RtfBody
         {
-            get { return rtf ?? (rtf = new c_Q0(c_F7G ?? string.Empty)); }
+            get { return rtf ?? (rtf = new MsgRtfBody(RtfText ?? string.Empty)); }
         }
 
         /// <summary>The plain text encapsulated in the RTF body, or null.</summary>
-        public string c_W8G()
+        public string GetRtfEncapsulatedText()
         {
-            return c_F7G != null && c_Q0.FromText ? c_Q0.Decapsulate() : null;
+            return RtfText != null && RtfBody.FromText ? RtfBody.Decapsulate() : null;
         }
 
         /// <summary>The HTML encapsulated in the RTF body, or null.</summary>
-        public string c_C9G()
+        public string GetRtfEncapsulatedHtml()
         {
-            return c_F7G != null && c_Q0.c_G6G ? c_Q0.Decapsulate() : null;
+            return RtfText != null && RtfBody.FromHtml ? RtfBody.Decapsulate() : null;
         }
 
         /// <summary>The charset of the body: the Internet code page, else the message code page, else UTF-8.</summary>
-        public Encoding c_T8G(bool forText)
+        public Encoding GetBodyEncoding(bool forText)
         {
-            int codePage = c_A7G.c_V8G<int>((c_GZ)0x3FDE, c_A7G.c_V8G<int>((c_GZ)0x3FFD, 65001));
+            int codePage = Properties.GetValue<int>((MapiPropertyId)0x3FDE, Properties.GetValue<int>((MapiPropertyId)0x3FFD, 65001));
             return CharsetMap.GetEncoding(codePage);
         }
 
-        public string c_Q7G
+        public string SenderAddress
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.OV) ?? c_A7G.c_V8G<string>(c_GZ.GV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.SenderSmtpAddress) ?? Properties.GetValue<string>(MapiPropertyId.SenderEmailAddress); }
         }
 
-        public string c_R7G
+        public string SenderName
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.MV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.SenderName); }
         }
 
-        public string c_T7G
+        public string SentRepresentingAddress
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x5D02) ?? c_A7G.c_V8G<string>(c_GZ.VV); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x5D02) ?? Properties.GetValue<string>(MapiPropertyId.SentRepresentingEmailAddress); }
         }
 
-        public string c_U7G
+        public string SentRepresentingName
         {
-            get { return c_A7G.c_V8G<string>(c_GZ.YV); }
+            get { return Properties.GetValue<string>(MapiPropertyId.SentRepresentingName); }
         }
 
         /// <summary>The transport headers the message arrived with.</summary>
-        public string c_Y7G
+        public string TransportHeaders
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x007D); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x007D); }
         }
 
-        public DateTime? c_N7G
+        public DateTime? SubmitTime
         {
-            get { object value = c_A7G.Get(0x0039); return value as DateTime?; }
+            get { object value = Properties.Get(0x0039); return value as DateTime?; }
         }
 
-        public DateTime? c_P7G
+        public DateTime? DeliveryTime
         {
-            get { object value = c_A7G.Get(0x0E06); return value as DateTime?; }
+            get { object value = Properties.Get(0x0E06); return value as DateTime?; }
         }
 
         public string MessageId
         {
-            get { return c_A7G.c_V8G<string>((c_GZ)0x1035); }
+            get { return Properties.GetValue<string>((MapiPropertyId)0x1035); }
         }
 
         public MailPriority Priority
         {
             get
             {
-                int priority = c_A7G.c_V8G<int>((c_GZ)0x0026);
+                int priority = Properties.GetValue<int>((MapiPropertyId)0x0026);
                 return priority > 0 ? MailPriority.High : priority < 0 ? MailPriority.Low : MailPriority.Normal;
             }
         }
 
         /// <summary>The importance: 0 low, 1 normal, 2 high.</summary>
-        public int c_V3G
+        public int Importance
         {
-            get { return c_A7G.c_V8G<int>((c_GZ)0x0017, 1); }
+            get { return Properties.GetValue<int>((MapiPropertyId)0x0017, 1); }
         }
 
         /// <summary>Whether the message was never sent (MSGFLAG_UNSENT).</summary>
-        public bool c_Z7G
+        public bool IsUnsent
         {
-            get { return (c_A7G.c_V8G<int>((c_GZ)0x0E07) & 8) != 0; }
+            get { return (Properties.GetValue<int>((MapiPropertyId)0x0E07) & 8) != 0; }
         }
     }
 }

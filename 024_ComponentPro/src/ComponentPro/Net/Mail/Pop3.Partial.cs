@@ -68,7 +68,7 @@ namespace ComponentPro.Net.Mail
     {
         #region Name
 
-        internal const string c_MS = "Pop3";
+        internal const string ObjectName = "Pop3";
         private static int instanceCount;
         private int instanceId;
 
@@ -391,8 +391,8 @@ namespace ComponentPro.Net.Mail
         private object syncRoot = new object();
         private Encoding encoding = Encoding.UTF8;
         private Pop3Config config;
-        private c_RA proxy;
-        private c_N2 connection;
+        private IStreamSocketFactory proxy;
+        private Pop3Channel connection;
         private int timeout = 60000;
         private int abortTimeout = 3000;
         private MailClientState state;
@@ -669,7 +669,7 @@ namespace ComponentPro.Net.Mail
                 lock ( syncRoot )
                 {
                     EnsureConnected();
-                    return connection.c_CEB;
+                    return connection.LocalEndPoint;
                 }
             }
         }
@@ -686,7 +686,7 @@ namespace ComponentPro.Net.Mail
                 lock ( syncRoot )
                 {
                     EnsureConnected();
-                    return connection.c_DEB;
+                    return connection.RemoteEndPoint;
                 }
             }
         }
@@ -699,7 +699,7 @@ namespace ComponentPro.Net.Mail
             get
             {
                 if ( state == MailClientState.Disposed )
-                    throw new ObjectDisposedException( c_MS );
+                    throw new ObjectDisposedException( ObjectName );
                 return connected;
             }
         }
@@ -753,15 +753,15 @@ namespace ComponentPro.Net.Mail
             {
                 if ( !busy )
                 {
-                    c_TUB( TraceEventType.Information, c_TF.A, "Not aborting operation, nothing to abort." );
+                    WriteTrace( TraceEventType.Information, MailTraceSource.A, "Not aborting operation, nothing to abort." );
                     return;
                 }
                 if ( aborting )
                 {
-                    c_TUB( TraceEventType.Information, c_TF.A, "Already aborting operation." );
+                    WriteTrace( TraceEventType.Information, MailTraceSource.A, "Already aborting operation." );
                     return;
                 }
-                c_TUB( TraceEventType.Information, c_TF.A, "Aborting operation." );
+                WriteTrace( TraceEventType.Information, MailTraceSource.A, "Aborting operation." );
                 ResetActivity();
                 aborting = true;
             }
@@ -981,7 +981,7 @@ namespace ComponentPro.Net.Mail
         /// </summary>
         public override string ToString()
         {
-            return string.Format( "{0}: {1}", c_MS, instanceId );
+            return string.Format( "{0}: {1}", ObjectName, instanceId );
         }
 
         /// <summary>
@@ -1059,7 +1059,7 @@ namespace ComponentPro.Net.Mail
                 case AsyncMethod.GetMailboxStat:
                     return pop.GetMailboxStat();
             }
-            throw new ArgumentException( string.Format( "Unexpected async method id: {0} of {1}.", methodId, c_MS ) );
+            throw new ArgumentException( string.Format( "Unexpected async method id: {0} of {1}.", methodId, ObjectName ) );
         }
 
         private enum AsyncMethod

@@ -24,20 +24,20 @@ namespace ComponentPro.Net.Mail
 
         private void RaiseStateChanged( MailClientState oldState, MailClientState newState )
         {
-            c_TUB( TraceEventType.Verbose, c_TF.A, "State changed from '{0}' to '{1}'.", oldState, newState );
+            WriteTrace( TraceEventType.Verbose, MailTraceSource.A, "State changed from '{0}' to '{1}'.", oldState, newState );
             OnStateChanged( this, new MailClientStateChangedEventArgs( asyncOp, oldState, newState ) );
 
 		}
 
         private void RaiseCommandSent( string command )
         {
-            c_TUB( TraceEventType.Information, c_TF.B, command );
+            WriteTrace( TraceEventType.Information, MailTraceSource.B, command );
             OnCommandResponse( this, new CommandResponseEventArgs( command, null, asyncOp ) );
         }
 
-        internal void c_NSE( string response )
+        internal void RaiseResponseReceived( string response )
         {
-            c_TUB( TraceEventType.Information, c_TF.C, response );
+            WriteTrace( TraceEventType.Information, MailTraceSource.C, response );
             OnCommandResponse( this, new CommandResponseEventArgs( null, response, asyncOp ) );
         }
 
@@ -45,17 +45,17 @@ namespace ComponentPro.Net.Mail
 
         #region XTrace Methods
 
-        internal void c_TUB( TraceEventType eventType, c_TF source, string message )
+        internal void WriteTrace( TraceEventType eventType, MailTraceSource source, string message )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), message );
         }
 
-        internal void c_TUB( TraceEventType eventType, c_TF source, string message, byte[] data, int offset, int count )
+        internal void WriteTrace( TraceEventType eventType, MailTraceSource source, string message, byte[] data, int offset, int count )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), message, data, offset, count );
         }
 
-        internal void c_TUB( TraceEventType eventType, c_TF source, string format, params object[] args )
+        internal void WriteTrace( TraceEventType eventType, MailTraceSource source, string format, params object[] args )
         {
             XTrace.Default.WriteLine( this, eventType, source.ToString(), format, args );
         }
@@ -72,11 +72,11 @@ namespace ComponentPro.Net.Mail
 	            Monitor.Enter( syncRoot, ref taken );
 	            if ( busy )
 	            {
-	                c_TUB( TraceEventType.Error, c_TF.A, "Another operation is pending." );
+	                WriteTrace( TraceEventType.Error, MailTraceSource.A, "Another operation is pending." );
 	                throw new Pop3Exception( "Another operation is pending.", MailClientExceptionStatus.NotFinished );
 	            }
 	            if ( state == MailClientState.Disposed )
-	                throw new ObjectDisposedException( c_MS, "Object was disposed." );
+	                throw new ObjectDisposedException( ObjectName, "Object was disposed." );
 	            busy = true;
             }
 			finally
@@ -93,7 +93,7 @@ namespace ComponentPro.Net.Mail
 	            Monitor.Enter( syncRoot, ref taken );
 	            if ( ( !busy ) && ( state != MailClientState.Disconnected ) )
 	            {
-	                c_TUB( TraceEventType.Error, c_TF.A, "Pop3 object is not locked." );
+	                WriteTrace( TraceEventType.Error, MailTraceSource.A, "Pop3 object is not locked." );
 	                throw new InvalidOperationException( "Pop3 object is not locked." );
 	            }
 	            busy = false;
@@ -146,7 +146,7 @@ namespace ComponentPro.Net.Mail
 					break;
 				}
 				case MailClientState.Disposed:
-					throw new ObjectDisposedException( c_MS );
+					throw new ObjectDisposedException( ObjectName );
                 default:
                     switch ( newState )
                     {
@@ -212,9 +212,9 @@ namespace ComponentPro.Net.Mail
 
 		private void CloseConnection()
 		{
-			c_N2 current = connection;
+			Pop3Channel current = connection;
 			if ( current != null )
-				current.c_KPC();
+				current.Close();
 			connected = false;
 			SetTransferState( MailClientTransferState.None );
 			if ( state != MailClientState.Disposed )
@@ -269,7 +269,7 @@ namespace ComponentPro.Net.Mail
 				lastActivity = Environment.TickCount;
 		}
 
-		internal void c_VBC()
+		internal void CheckTimeout()
 		{
 			bool taken = false;
 			int elapsed;
@@ -288,7 +288,7 @@ namespace ComponentPro.Net.Mail
 			}
 		}
 
-		internal bool c_EVJ
+		internal bool IsAborting
 		{
 			get
 			{
@@ -296,15 +296,15 @@ namespace ComponentPro.Net.Mail
 			}
 		}
 
-		internal void c_W6E( IAsyncResult asyncResult )
+		internal void WaitForCompletion( IAsyncResult asyncResult )
 		{
 			while ( !asyncResult.AsyncWaitHandle.WaitOne( 50, true ) )
-				c_VBC();
+				CheckTimeout();
 		}
 
 		private void HandleException( Exception exception )
 		{
-			c_TUB( TraceEventType.Error, c_TF.A, exception.ToString() );
+			WriteTrace( TraceEventType.Error, MailTraceSource.A, exception.ToString() );
 
 			if ( ( state == MailClientState.Disposed ) && ( !( exception is ObjectDisposedException ) ) )
 				throw new Pop3Exception( "The object was disposed while an operation was in progress.", exception, MailClientExceptionStatus.OperationFailure );
@@ -342,7 +342,7 @@ namespace ComponentPro.Net.Mail
 				SetState( MailClientState.Sending );
 				ResetActivity();
 				byte[] data = encoding.GetBytes( command + "\r\n" );
-				connection.c_SVJ( data );
+				connection.Send( data );
 				if ( logText == null )
                     RaiseCommandSent( command );
 				else RaiseCommandSent( logText );
@@ -365,10 +365,10 @@ namespace ComponentPro.Net.Mail
 			try
 			{
 	            if ( state == MailClientState.Disposed )
-		            throw new ObjectDisposedException( c_MS );
+		            throw new ObjectDisposedException( ObjectName );
 	            ResetActivity();
 				int length;
-				string line = connection.c_HOG( out length );
+				string line = connection.ReadLine( out length );
 	            return ( line );
 			}
 			catch ( Pop3Exception ex ) when ( ex.Status == MailClientExceptionStatus.ConnectionClosed )
@@ -386,7 +386,7 @@ namespace ComponentPro.Net.Mail
         private string ReadResponseLine( bool multiline, bool allowError, out string status )
         {
 			string response = ReadLine();
-			c_NSE(response);
+			RaiseResponseReceived(response);
 			if ( response.Length < 2 )
 			    throw new Pop3Exception( "Invalid response.", MailClientExceptionStatus.InvalidResponse );
 			if ( response[ 0 ] == '+' )
@@ -429,13 +429,13 @@ namespace ComponentPro.Net.Mail
         private string ReadDataLine(out int length)
         {
 			if ( state == MailClientState.Disposed )
-				throw new ObjectDisposedException( c_MS );
+				throw new ObjectDisposedException( ObjectName );
 			ResetActivity();
 			string line;
 			try
 			{
-				line = connection.c_HOG( out length );
-                c_TUB( TraceEventType.Verbose, c_TF.C, "{0}", line );
+				line = connection.ReadLine( out length );
+                WriteTrace( TraceEventType.Verbose, MailTraceSource.C, "{0}", line );
 
 			}
 			catch ( Pop3Exception ex ) when ( ex.Status == MailClientExceptionStatus.ConnectionClosed )
@@ -468,24 +468,24 @@ namespace ComponentPro.Net.Mail
 			try
 			{
 				SetTransferState( MailClientTransferState.Downloading );
-				var stream = new c_J2( outerStream );
-				stream.c_ZUJ = isExchange2000;
+				var stream = new Pop3DownloadStream( outerStream );
+				stream.IsExchange2000 = isExchange2000;
 				long count = 0;
 				do
 				{
 					if ( state == MailClientState.Disposed )
-						throw new ObjectDisposedException( c_MS );
+						throw new ObjectDisposedException( ObjectName );
 					ResetActivity();
-					int localCount = connection.c_KVB( stream, isExchangeServer || Config.AcceptInvalidEndings );
+					int localCount = connection.ReadDataLine( stream, isExchangeServer || Config.AcceptInvalidEndings );
 		            count += localCount;
 		            if ( localCount > 0 )
 				        OnProgress( this, new Pop3ProgressEventArgs( asyncOp, transferState, count, localCount ) );
 				}
-				while ( !stream.c_BVJ );
+				while ( !stream.Terminated );
 				SetTransferState( MailClientTransferState.None );
 				SetState( MailClientState.Ready );
 				stream.Flush();
-                stream.c_DVJ();
+                stream.Finish();
                 return ( count );
 			}
 			catch ( Pop3Exception ex ) when ( ex.Status == MailClientExceptionStatus.ConnectionClosed )
@@ -522,7 +522,7 @@ namespace ComponentPro.Net.Mail
 			    if ( security != SecurityMode.Implicit ) serverPort = DefaultPort;
 			    else serverPort = DefaultImplicitSslPort;
 			}
-			if ( !c_QG.c_W3C( serverName ) )
+			if ( !NetworkHelpers.IsValidHostName( serverName ) )
 			    throw new ArgumentException( "Hostname is invalid.", "serverName" );
 			if ( ( serverPort < 1 ) || ( serverPort > 65535 ) )
 			    throw new ArgumentOutOfRangeException( "serverPort", serverPort, "Port is out of range of valid values." );
@@ -537,15 +537,15 @@ namespace ComponentPro.Net.Mail
 				{
 					SetState( MailClientState.Connecting );
 					ResetActivity();
-					c_TUB( TraceEventType.Information, c_TF.A, "Connecting to {0}:{1} through proxy {4} [{2} v{3} (Evaluation Version)].", serverName, serverPort, "UltimateMail", GetType().Assembly.GetName().Version, proxy != null ? proxy.ToString() : "NONE" );
-					connection = new c_N2( this, proxy, serverName, serverPort );
+					WriteTrace( TraceEventType.Information, MailTraceSource.A, "Connecting to {0}:{1} through proxy {4} [{2} v{3} (Evaluation Version)].", serverName, serverPort, "UltimateMail", GetType().Assembly.GetName().Version, proxy != null ? proxy.ToString() : "NONE" );
+					connection = new Pop3Channel( this, proxy, serverName, serverPort );
 	                host = serverName;
 	                port = serverPort;
 
 					if ( security == SecurityMode.Implicit )
 					{
 						sslConfig = PrepareSslConfig( sslConfig, asyncOp );
-						connection.c_DXE( sslConfig );
+						connection.Secure( sslConfig );
                         secured = true;
                     }
 
@@ -710,8 +710,8 @@ namespace ComponentPro.Net.Mail
 			else sslConfig = sslConfig.GetSslConfig();
 			if ( ( sslConfig.CommonName == null ) || ( sslConfig.CommonName.Length == 0 ) )
 			    sslConfig.CommonName = ServerName;
-            sslConfig.CertificateRequestHandler = new c_QC( operation, this, OnCertificateRequired );
-            sslConfig.CertificateVerifier = new c_PC( operation, this, OnCertificateReceived );
+            sslConfig.CertificateRequestHandler = new MailClientCertificateSelector( operation, this, OnCertificateRequired );
+            sslConfig.CertificateVerifier = new MailCertificateVerifier( operation, this, OnCertificateReceived );
 			return sslConfig;
         }
 
@@ -719,7 +719,7 @@ namespace ComponentPro.Net.Mail
         {
 			sslConfig = PrepareSslConfig( sslConfig, asyncOp );
 	        Execute( "STLS", false, false );
-	        connection.c_DXE( sslConfig );
+	        connection.Secure( sslConfig );
 	        DetectCapabilities();
 	        secured = true;
         }
@@ -740,7 +740,7 @@ namespace ComponentPro.Net.Mail
 			}
 		}
 
-		private void Login( string userName, string password, Pop3AuthenticationMethod method, c_QA context )
+		private void Login( string userName, string password, Pop3AuthenticationMethod method, IntegratedLoginContext context )
 		{
 			string digest;
 			string response;
@@ -1188,8 +1188,8 @@ namespace ComponentPro.Net.Mail
 				switch ( responseState )
 				{
 					case 2: responseBytes += line.Length + 2; OnProgress( this, new Pop3ProgressEventArgs( asyncOp, transferState, responseBytes, line.Length + 2 ) ); break;
-					case 1: c_NSE( line ); if ( ( line.Length > 2 ) && ( line[ 0 ] == '+' ) ) { SetState( MailClientState.Downloading ); SetTransferState( MailClientTransferState.Downloading ); responseState = 2; } else { SetState( MailClientState.Ready ); responseState = 3; } return line;
-					case 0: c_NSE( line ); SetState( MailClientState.Ready ); responseState = -1; return line;
+					case 1: RaiseResponseReceived( line ); if ( ( line.Length > 2 ) && ( line[ 0 ] == '+' ) ) { SetState( MailClientState.Downloading ); SetTransferState( MailClientTransferState.Downloading ); responseState = 2; } else { SetState( MailClientState.Ready ); responseState = 3; } return line;
+					case 0: RaiseResponseReceived( line ); SetState( MailClientState.Ready ); responseState = -1; return line;
 					default: break;
 				}
 				if ( ( line.Length > 0 ) && ( line[ 0 ] == '.' ) ) { if ( line.Length == 1 ) { SetTransferState( MailClientTransferState.None ); SetState( MailClientState.Ready ); responseState = -1; return null; } else line = line.Substring( 1 ); }
@@ -1202,7 +1202,7 @@ namespace ComponentPro.Net.Mail
 
 		#region Support functions
 
-		private long DownloadMessageInternal( int messageIndex, string fileName ) { using ( Stream output = c_OA.c_U4A( fileName, CreateFileException ) ) return DownloadMessageInternal( messageIndex, (output) ); }
+		private long DownloadMessageInternal( int messageIndex, string fileName ) { using ( Stream output = MailFileHelper.CreateFile( fileName, CreateFileException ) ) return DownloadMessageInternal( messageIndex, (output) ); }
 
         #region Helper Functions
 

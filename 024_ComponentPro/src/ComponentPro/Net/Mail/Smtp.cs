@@ -55,7 +55,7 @@ namespace ComponentPro.Net.Mail
 
 		// Client state
 		private SmtpConfig _config;
-		private c_RA _proxy;
+		private IStreamSocketFactory _proxy;
 		private string _fromDomain;
 		private DeliveryStatusNotificationReturnMessageMethod _dsnReturnMethod;
 		private SmtpChannel _channel;
@@ -863,7 +863,7 @@ namespace ComponentPro.Net.Mail
 						break;
 				} // switch
 			} // if
-			if (!c_QG.c_W3C(serverName))
+			if (!NetworkHelpers.IsValidHostName(serverName))
 			{
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 			} // if
@@ -1204,8 +1204,8 @@ namespace ComponentPro.Net.Mail
 				// used to connect.
 				sslConfig.CommonName = ServerName;
 			} // if
-			sslConfig.CertificateRequestHandler = new c_QC(asyncOp, this, OnCertificateRequired);
-			sslConfig.CertificateVerifier = new c_PC(asyncOp, this, OnCertificateReceived);
+			sslConfig.CertificateRequestHandler = new MailClientCertificateSelector(asyncOp, this, OnCertificateRequired);
+			sslConfig.CertificateVerifier = new MailCertificateVerifier(asyncOp, this, OnCertificateReceived);
 			return sslConfig;
 		} // PrepareSslConfig
 

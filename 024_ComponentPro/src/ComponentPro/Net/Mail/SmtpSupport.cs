@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 // The SMTP types that no part holds, written from their callers (024's Smtp, SmtpChannel, SmtpRejectedRecipient,
 // SmtpSendOptions and 025's UnstructuredHeader): the reply SmtpResponse, the error SmtpException, the AUTH methods,
-// the trace categories, the progress event args, the send-option flags c_D2, and the header text helpers
+// the trace categories, the progress event args, the send-option flags SmtpSendFlags, and the header text helpers
 // StringChecker, MailEncoding and MimeStringReader.
 namespace ComponentPro.Net.Mail
 {
@@ -32,7 +32,7 @@ namespace ComponentPro.Net.Mail
 
     /// <summary>
     /// One SMTP reply: its code, the text of its lines without the codes, and the raw reply. The channel fills
-    /// it in steps (c_AZA clears it, c_C7E reads the first line, c_E7E the whole of a multi-line reply).
+    /// it in steps (Reset clears it, ParseFirstLine reads the first line, Complete the whole of a multi-line reply).
     /// </summary>
     public class SmtpResponse
     {
@@ -82,7 +82,7 @@ namespace ComponentPro.Net.Mail
             get { return enhancedStatusCode; }
         }
 
-        internal void c_AZA()
+        internal void Reset()
         {
             code = 0;
             rawResponse = null;
@@ -90,15 +90,15 @@ namespace ComponentPro.Net.Mail
             enhancedStatusCode = null;
         }
 
-        internal void c_C7E(string text, int firstLineEnd)
+        internal void ParseFirstLine(string text, int firstLineEnd)
         {
             if (!int.TryParse(text.Substring(0, 3), NumberStyles.None, CultureInfo.InvariantCulture, out code) || code < 100)
                 throw new SmtpException("Invalid response.", MailClientExceptionStatus.InvalidResponse);
-            // A one-line reply is complete here; c_E7E completes a multi-line one.
-            c_E7E(text, firstLineEnd);
+            // A one-line reply is complete here; Complete completes a multi-line one.
+            Complete(text, firstLineEnd);
         }
 
-        internal void c_E7E(string text, int end)
+        internal void Complete(string text, int end)
         {
             rawResponse = text;
             description = SmtpResponseText.GetText(this).TrimEnd('\n');
@@ -290,7 +290,7 @@ namespace ComponentPro.Net.Mail
         /// <summary>The end point of an IP address literal, or null for a host name.</summary>
         public static System.Net.IPEndPoint GetEndPoint(string host, int port)
         {
-            return c_QG.c_S3C(host, port);
+            return NetworkHelpers.GetEndPoint(host, port);
         }
 
         public static System.Net.IPEndPoint GetEndPoint(System.Net.IPHostEntry entry, int port)
@@ -337,11 +337,11 @@ namespace ComponentPro.Net.Mail
     }
 }
 
-/// <summary>The flags of SmtpSendOptions (written from its calls): B and C are two of its boolean options.</summary>
+/// <summary>The flags of SmtpSendOptions (written from its calls): AllowNullSender and SendWithNoBuffer are two of its boolean options.</summary>
 [Flags]
-internal enum c_D2
+internal enum SmtpSendFlags
 {
     A = 1,
-    B = 2,
-    C = 4,
+    AllowNullSender = 2,
+    SendWithNoBuffer = 4,
 }

@@ -4,12 +4,12 @@ namespace ComponentPro.Security.Cryptography {
    using System.Security.Cryptography;
 
    // The universal ASN.1 values the certificate, request and CRL structures are built from, as
-   // c_A1B nodes. The content octets are checked and converted by BouncyCastle's ASN.1 classes.
+   // IAsn1Node nodes. The content octets are checked and converted by BouncyCastle's ASN.1 classes.
 
    /// <summary>
    /// ASN.1 INTEGER.
    /// </summary>
-   internal sealed class DerInteger : c_A1B {
+   internal sealed class DerInteger : IAsn1Node {
       private byte[] value;
 
       public DerInteger() {
@@ -28,18 +28,18 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>Two's complement content octets.</summary>
-      public byte[] c_ZEA {
+      public byte[] Value {
          get { return value; }
       }
 
       /// <summary>The value as a 32-bit integer.</summary>
-      public int c_LKC() {
+      public int ToInt32() {
          return new Org.BouncyCastle.Math.BigInteger(value).IntValueExact;
       }
 
       public static DerInteger Decode(byte[] encoded) {
          DerInteger result = new DerInteger();
-         c_LYB.c_NYB(result, encoded);
+         Asn1Decoder.Decode(result, encoded);
          return result;
       }
 
@@ -69,33 +69,33 @@ namespace ComponentPro.Security.Cryptography {
          return true;
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.Integer, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.Integer, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          return null;
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
          value = new byte[count];
          Array.Copy(buffer, offset, value, 0, count);
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
          // Rejects empty and non-minimal encodings.
          new Org.BouncyCastle.Asn1.DerInteger(value);
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
-         writer.WritePrimitive(c_B1B.Integer, value);
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
+         writer.WritePrimitive(Asn1ElementTag.Integer, value);
       }
    }
 
    /// <summary>
    /// ASN.1 OCTET STRING.
    /// </summary>
-   internal sealed class DerOctetString : c_A1B {
+   internal sealed class DerOctetString : IAsn1Node {
       private byte[] value;
 
       public DerOctetString() {
@@ -108,41 +108,41 @@ namespace ComponentPro.Security.Cryptography {
          this.value = value;
       }
 
-      public byte[] c_ZEA {
+      public byte[] Value {
          get { return value; }
       }
 
       public static DerOctetString Decode(byte[] encoded) {
          DerOctetString result = new DerOctetString();
-         c_LYB.c_NYB(result, encoded);
+         Asn1Decoder.Decode(result, encoded);
          return result;
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.OctetString, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.OctetString, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          return null;
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
          value = new byte[count];
          Array.Copy(buffer, offset, value, 0, count);
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
-         writer.WritePrimitive(c_B1B.OctetString, value);
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
+         writer.WritePrimitive(Asn1ElementTag.OctetString, value);
       }
    }
 
    /// <summary>
    /// ASN.1 BIT STRING of whole octets (the unused-bits count is written first).
    /// </summary>
-   internal sealed class AsnBitString : c_A1B {
+   internal sealed class AsnBitString : IAsn1Node {
       private byte[] value;
       private int unusedBits;
 
@@ -161,19 +161,19 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>The octets after the unused-bits count.</summary>
-      public byte[] c_ZEA {
+      public byte[] Value {
          get { return value; }
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.BitString, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.BitString, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          return null;
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
          if (count == 0 || buffer[offset] > 7) {
             throw new CryptographicException("Invalid BIT STRING.");
          }
@@ -182,25 +182,25 @@ namespace ComponentPro.Security.Cryptography {
          Array.Copy(buffer, offset + 1, value, 0, value.Length);
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
          byte[] content = new byte[value.Length + 1];
          content[0] = (byte) unusedBits;
          Array.Copy(value, 0, content, 1, value.Length);
-         writer.WritePrimitive(c_B1B.BitString, content);
+         writer.WritePrimitive(Asn1ElementTag.BitString, content);
       }
    }
 
    /// <summary>
-   /// A SET OF or SEQUENCE OF elements. c_FWD puts a SET into DER order.
+   /// A SET OF or SEQUENCE OF elements. Complete puts a SET into DER order.
    /// </summary>
-   internal abstract class CryptographicCollection : c_A1B, IEnumerable {
+   internal abstract class CryptographicCollection : IAsn1Node, IEnumerable {
       private readonly ArrayList items = new ArrayList();
-      private readonly c_B1B tag;
+      private readonly Asn1ElementTag tag;
 
-      protected CryptographicCollection(c_B1B tag) {
+      protected CryptographicCollection(Asn1ElementTag tag) {
          this.tag = tag;
       }
 
@@ -218,22 +218,22 @@ namespace ComponentPro.Security.Cryptography {
       }
 
       /// <summary>Adds an item.</summary>
-      internal void c_OE(object item) {
+      internal void AddItem(object item) {
          items.Add(item);
       }
 
       /// <summary>Removes an item.</summary>
-      internal void c_EF(object item) {
+      internal void RemoveItem(object item) {
          items.Remove(item);
       }
 
       /// <summary>Removes all items.</summary>
-      internal void c_Q8B() {
+      internal void ClearItems() {
          items.Clear();
       }
 
       /// <summary>Removes the item at an index.</summary>
-      internal void c_U9G(int index) {
+      internal void RemoveItemAt(int index) {
          items.RemoveAt(index);
       }
 
@@ -241,14 +241,14 @@ namespace ComponentPro.Security.Cryptography {
       /// Completes the collection: the members of a SET are sorted by their encodings, as DER
       /// requires.
       /// </summary>
-      public void c_FWD() {
-         if (tag != c_B1B.c_HSA) {
+      public void Complete() {
+         if (tag != Asn1ElementTag.Set) {
             return;
          }
          object[] sorted = items.ToArray();
          byte[][] keys = new byte[sorted.Length][];
          for (int i = 0; i < sorted.Length; i++) {
-            keys[i] = c_E1B.c_Z1E((c_A1B) sorted[i]);
+            keys[i] = Asn1Writer.Encode((IAsn1Node) sorted[i]);
          }
          Array.Sort(keys, sorted, new EncodingComparer());
          items.Clear();
@@ -263,22 +263,22 @@ namespace ComponentPro.Security.Cryptography {
          return items.GetEnumerator();
       }
 
-      public void c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(this.tag, tag, constructed);
+      public void BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(this.tag, tag, constructed);
       }
 
-      public c_A1B c_C1B(c_B1B tag, bool constructed, int index) {
+      public IAsn1Node GetChild(Asn1ElementTag tag, bool constructed, int index) {
          return null;
       }
 
-      public void c_D1B(byte[] buffer, int offset, int count) {
+      public void SetContent(byte[] buffer, int offset, int count) {
       }
 
-      public void c_KLB() {
+      public void EndElement() {
       }
 
-      public void c_H1B(c_E1B writer) {
-         writer.c_K0C(tag, items);
+      public void WriteTo(Asn1Writer writer) {
+         writer.WriteConstructed(tag, items);
       }
 
       private sealed class EncodingComparer : IComparer {
@@ -305,34 +305,34 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
    /// <summary>
    /// AlgorithmIdentifier: the algorithm OID and the DER encoding of its parameters.
    /// </summary>
-   internal sealed class AlgorithmIdentifier : c_A1B {
-      private c_V6G algorithm;
-      private c_LXB parameters;
+   internal sealed class AlgorithmIdentifier : IAsn1Node {
+      private Asn1Oid algorithm;
+      private Asn1RawElement parameters;
 
       public AlgorithmIdentifier() {
       }
 
       public AlgorithmIdentifier(ObjectIdentifier oid, byte[] parameters) {
-         algorithm = new c_V6G(oid);
-         this.parameters = parameters == null || parameters.Length == 0 ? null : new c_LXB(parameters);
+         algorithm = new Asn1Oid(oid);
+         this.parameters = parameters == null || parameters.Length == 0 ? null : new Asn1RawElement(parameters);
       }
 
       /// <summary>The identifier of a content-encryption cipher, with its IV as parameters.</summary>
-      public AlgorithmIdentifier(c_T6C cipher) : this(new ObjectIdentifier(cipher.Oid), cipher.GetParameters()) {
+      public AlgorithmIdentifier(CmsContentCipher cipher) : this(new ObjectIdentifier(cipher.Oid), cipher.GetParameters()) {
       }
 
       public ObjectIdentifier Oid {
-         get { return algorithm.c_N7G; }
+         get { return algorithm.Value; }
       }
 
       /// <summary>A copy.</summary>
-      public AlgorithmIdentifier c_L7C() {
+      public AlgorithmIdentifier Clone() {
          return new AlgorithmIdentifier(Oid, Parameters);
       }
 
       /// <summary>DER of the parameters; empty when the algorithm has none.</summary>
       public byte[] Parameters {
-         get { return parameters == null ? new byte[0] : parameters.c_ZEA; }
+         get { return parameters == null ? new byte[0] : parameters.Encoded; }
       }
 
       internal static AlgorithmIdentifier FromStructure(Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier algorithm) {
@@ -345,7 +345,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// The hash algorithm of a digest or signature algorithm identifier.
       /// </summary>
-      public HashAlgorithmType c_VVE() {
+      public HashAlgorithmType GetHashAlgorithm() {
          switch (Oid.Value) {
             case "1.2.840.113549.2.5":
             case "1.2.840.113549.1.1.4":
@@ -372,7 +372,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// The digest algorithm identifier of a hash algorithm.
       /// </summary>
-      public static AlgorithmIdentifier c_K0H(HashAlgorithmType hashAlgorithm) {
+      public static AlgorithmIdentifier ForDigest(HashAlgorithmType hashAlgorithm) {
          switch (hashAlgorithm) {
             case HashAlgorithmType.MD5:
                return new AlgorithmIdentifier(new ObjectIdentifier("1.2.840.113549.2.5"), NullParameters);
@@ -392,7 +392,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// The signature algorithm identifier of a hash and key algorithm.
       /// </summary>
-      public static AlgorithmIdentifier c_L0H(HashAlgorithmType hashAlgorithm, KeyAlgorithm keyAlgorithm) {
+      public static AlgorithmIdentifier ForSignature(HashAlgorithmType hashAlgorithm, KeyAlgorithm keyAlgorithm) {
          string oid = null;
          if (keyAlgorithm == KeyAlgorithm.RSA) {
             switch (hashAlgorithm) {
@@ -421,14 +421,14 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// The digest algorithm identifier of this signature algorithm.
       /// </summary>
-      public AlgorithmIdentifier c_C0H() {
-         return c_K0H(c_VVE());
+      public AlgorithmIdentifier GetDigestAlgorithm() {
+         return ForDigest(GetHashAlgorithm());
       }
 
       /// <summary>
       /// The key algorithm of a signature algorithm identifier.
       /// </summary>
-      public KeyAlgorithm c_NCH() {
+      public KeyAlgorithm GetKeyAlgorithm() {
          string oid = Oid.Value;
          if (oid.StartsWith("1.2.840.113549.1.1.", StringComparison.Ordinal)) {
             return KeyAlgorithm.RSA;
@@ -442,8 +442,8 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
       /// <summary>
       /// A hash object of this algorithm, or null when it is not supported.
       /// </summary>
-      public HashAlgorithm c_WJG() {
-         switch (c_VVE()) {
+      public HashAlgorithm CreateHashAlgorithm() {
+         switch (GetHashAlgorithm()) {
             case HashAlgorithmType.MD5: return MD5.Create();
             case HashAlgorithmType.SHA1: return SHA1.Create();
             case HashAlgorithmType.SHA256: return SHA256.Create();
@@ -453,34 +453,34 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
          }
       }
 
-      void c_A1B.c_XRA(c_B1B tag, bool constructed, int index) {
-         c_LYB.c_Z8B(c_B1B.c_Y8B, tag, constructed);
+      void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index) {
+         Asn1Decoder.CheckTag(Asn1ElementTag.Sequence, tag, constructed);
       }
 
-      c_A1B c_A1B.c_C1B(c_B1B tag, bool constructed, int index) {
+      IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index) {
          switch (index) {
             case 0:
-               algorithm = new c_V6G();
+               algorithm = new Asn1Oid();
                return algorithm;
             case 1:
-               parameters = new c_LXB();
+               parameters = new Asn1RawElement();
                return parameters;
             default:
                return null;
          }
       }
 
-      void c_A1B.c_D1B(byte[] buffer, int offset, int count) {
+      void IAsn1Node.SetContent(byte[] buffer, int offset, int count) {
       }
 
-      void c_A1B.c_KLB() {
+      void IAsn1Node.EndElement() {
          if (algorithm == null) {
             throw new CryptographicException("Algorithm identifier without an algorithm.");
          }
       }
 
-      void c_A1B.c_H1B(c_E1B writer) {
-         writer.c_B9B(new c_A1B[] { algorithm, parameters });
+      void IAsn1Node.WriteTo(Asn1Writer writer) {
+         writer.WriteSequence(new IAsn1Node[] { algorithm, parameters });
       }
    }
 }
@@ -491,7 +491,7 @@ namespace ComponentPro.Security.Cryptography.Pkcs {
    /// </summary>
    internal abstract class PkcsCore {
       /// <summary>Copies a stream into another.</summary>
-      internal static void c_WJD(System.IO.Stream input, System.IO.Stream output) {
+      internal static void CopyStream(System.IO.Stream input, System.IO.Stream output) {
          input.CopyTo(output);
       }
    }

@@ -7,12 +7,12 @@ namespace ComponentPro.Security.Cryptography {
    using AlgorithmIdentifier = ComponentPro.Security.Cryptography.Pkcs.AlgorithmIdentifier;
 
    // The certificate structures read by X509Certificate. Each one collects the raw encoding of its
-   // element (c_LXB) and parses it with BouncyCastle's ASN.1 classes when the element ends.
+   // element (Asn1RawElement) and parses it with BouncyCastle's ASN.1 classes when the element ends.
 
    /// <summary>
    /// The AuthorityKeyIdentifier extension (2.5.29.35).
    /// </summary>
-   internal sealed class AuthorityKeyIdentifier : c_LXB {
+   internal sealed class AuthorityKeyIdentifier : Asn1RawElement {
       internal AuthorityKeyIdentifier() {
       }
 
@@ -24,22 +24,22 @@ namespace ComponentPro.Security.Cryptography {
 
       public byte[] KeyIdentifier { get; private set; }
 
-      public override void c_KLB() {
-         base.c_KLB();
-         KeyIdentifier = Org.BouncyCastle.Asn1.X509.AuthorityKeyIdentifier.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetKeyIdentifier();
+      public override void EndElement() {
+         base.EndElement();
+         KeyIdentifier = Org.BouncyCastle.Asn1.X509.AuthorityKeyIdentifier.GetInstance(Asn1Object.FromByteArray(Encoded)).GetKeyIdentifier();
       }
    }
 
    /// <summary>
    /// The CRLDistributionPoints extension (2.5.29.31): the URIs of the full names of its points.
    /// </summary>
-   internal sealed class CrlDistributionPoints : c_LXB {
+   internal sealed class CrlDistributionPoints : Asn1RawElement {
       private readonly List<string> uris = new List<string>();
 
       /// <summary>Reads the distribution point names from the collected encoding.</summary>
       public void Initialize() {
          uris.Clear();
-         foreach (DistributionPoint point in CrlDistPoint.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetDistributionPoints()) {
+         foreach (DistributionPoint point in CrlDistPoint.GetInstance(Asn1Object.FromByteArray(Encoded)).GetDistributionPoints()) {
             DistributionPointName name = point.DistributionPointName;
             if (name == null || name.Type != DistributionPointName.FullName) {
                continue;
@@ -64,12 +64,12 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// Dss-Parms of a DSA public key: P, Q and G.
    /// </summary>
-   internal sealed class DssParameters : c_LXB {
+   internal sealed class DssParameters : Asn1RawElement {
       private DsaParameter parameters;
 
-      public override void c_KLB() {
-         base.c_KLB();
-         parameters = DsaParameter.GetInstance(Asn1Object.FromByteArray(c_ZEA));
+      public override void EndElement() {
+         base.EndElement();
+         parameters = DsaParameter.GetInstance(Asn1Object.FromByteArray(Encoded));
       }
 
       public DSAParameters GetParameters() {
@@ -84,24 +84,24 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// The KeyUsage extension (2.5.29.15): the octets of its BIT STRING.
    /// </summary>
-   internal sealed class KeyUsage : c_LXB {
+   internal sealed class KeyUsage : Asn1RawElement {
       public byte[] Value { get; private set; }
 
-      public override void c_KLB() {
-         base.c_KLB();
-         Value = DerBitString.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetBytes();
+      public override void EndElement() {
+         base.EndElement();
+         Value = DerBitString.GetInstance(Asn1Object.FromByteArray(Encoded)).GetBytes();
       }
    }
 
    /// <summary>
    /// RSAPublicKey: modulus and public exponent.
    /// </summary>
-   internal sealed class RsaKey : c_LXB {
+   internal sealed class RsaKey : Asn1RawElement {
       private RsaPublicKeyStructure key;
 
-      public override void c_KLB() {
-         base.c_KLB();
-         key = RsaPublicKeyStructure.GetInstance(Asn1Object.FromByteArray(c_ZEA));
+      public override void EndElement() {
+         base.EndElement();
+         key = RsaPublicKeyStructure.GetInstance(Asn1Object.FromByteArray(Encoded));
       }
 
       public RSAParameters GetKey() {
@@ -123,12 +123,12 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// The SubjectAltName extension (2.5.29.17).
    /// </summary>
-   internal sealed class AlternativeName : c_LXB {
+   internal sealed class AlternativeName : Asn1RawElement {
       private GeneralName[] names;
 
-      public override void c_KLB() {
-         base.c_KLB();
-         names = GeneralNames.GetInstance(Asn1Object.FromByteArray(c_ZEA)).GetNames();
+      public override void EndElement() {
+         base.EndElement();
+         names = GeneralNames.GetInstance(Asn1Object.FromByteArray(Encoded)).GetNames();
       }
 
       public string[] GetNames(AlternativeNameType type) {
@@ -145,12 +145,12 @@ namespace ComponentPro.Security.Cryptography {
    /// <summary>
    /// The ExtKeyUsage extension (2.5.29.37): a list of purpose OIDs.
    /// </summary>
-   internal sealed class EnhancedKeyUsage : c_LXB {
+   internal sealed class EnhancedKeyUsage : Asn1RawElement {
       private readonly List<Oid> usages = new List<Oid>();
 
-      public override void c_KLB() {
-         base.c_KLB();
-         foreach (Asn1Encodable usage in Asn1Sequence.GetInstance(Asn1Object.FromByteArray(c_ZEA))) {
+      public override void EndElement() {
+         base.EndElement();
+         foreach (Asn1Encodable usage in Asn1Sequence.GetInstance(Asn1Object.FromByteArray(Encoded))) {
             usages.Add(new Oid(DerObjectIdentifier.GetInstance(usage).Id));
          }
       }

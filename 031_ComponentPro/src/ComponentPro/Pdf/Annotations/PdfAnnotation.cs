@@ -11,10 +11,10 @@ namespace ComponentPro.Pdf.Annotations
     /// A subclass adds its entries to the dictionary in <see cref="Save"/>, which runs when the
     /// document is written.
     /// </summary>
-    public abstract class PdfAnnotation : IPdfPrimitive, c_S5L
+    public abstract class PdfAnnotation : IPdfPrimitive, IPdfObjectHolder
     {
         protected readonly PdfDictionary m_dictionary = new PdfDictionary();
-        private readonly c_T5L m_entries = new c_T5L();
+        private readonly PdfDictionaryObject m_entries = new PdfDictionaryObject();
         private RectangleF m_bounds;
 
         protected PdfAnnotation()
@@ -34,18 +34,18 @@ namespace ComponentPro.Pdf.Annotations
         }
 
         /// <summary>The entries that 031's annotations set on their object model; written with the others.</summary>
-        internal c_T5L c_C6L
+        internal PdfDictionaryObject DictionaryObject
         {
             get { return m_entries; }
         }
 
-        c_Z5L c_S5L.c_D6L
+        PdfObject IPdfObjectHolder.HeldObject
         {
             get { return m_entries; }
         }
 
         /// <summary>The annotation's dictionary as the document was last written.</summary>
-        internal PdfSharp.Pdf.PdfDictionary c_Written { get; set; }
+        internal PdfSharp.Pdf.PdfDictionary Written { get; set; }
 
         /// <summary>How the annotation is shown and printed (the F entry).</summary>
         public PdfAnnotationFlags AnnotationFlags { get; set; }
@@ -113,7 +113,7 @@ namespace ComponentPro.Pdf.Annotations
         /// <summary>
         /// The annotation's dictionary, filled for writing.
         /// </summary>
-        internal PdfDictionary c_SaveDictionary()
+        internal PdfDictionary SaveDictionary()
         {
             Save();
             return m_dictionary;

@@ -28,26 +28,26 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         private string GetText()
         {
-            c_T5L widget = c_FJP(c_C6L, c_DVN);
+            PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
             // A field with no separate widget is its own widget, so its dictionary is used
             // directly.
-            if (widget == null) { widget = c_C6L; }
+            if (widget == null) { widget = DictionaryObject; }
             string text = null;
-            if (widget.c_ZD("MK"))
+            if (widget.ContainsKey("MK"))
             {
-                c_T5L characteristics = c_DVN.c_GSE(widget["MK"]) as c_T5L;
-                if (characteristics.c_ZD("CA"))
+                PdfDictionaryObject characteristics = CrossTable.GetObject(widget["MK"]) as PdfDictionaryObject;
+                if (characteristics.ContainsKey("CA"))
                 {
-                    c_T6L caption = c_DVN.c_GSE(characteristics["CA"]) as c_T6L;
-                    text = caption.c_OMA;
+                    PdfStringObject caption = CrossTable.GetObject(characteristics["CA"]) as PdfStringObject;
+                    text = caption.Value;
                 }
             }
             // Only a missing caption falls through to V; an empty CA string is returned as it is.
             if (text == null)
             {
-                c_T6L fieldValue = c_DVN.c_GSE(c_C6L["V"]) as c_T6L;
-                if (fieldValue == null) { fieldValue = PdfImportedField.c_U8(c_C6L, c_DVN, "V", true) as c_T6L; }
-                if (fieldValue != null) { text = fieldValue.c_OMA; }
+                PdfStringObject fieldValue = CrossTable.GetObject(DictionaryObject["V"]) as PdfStringObject;
+                if (fieldValue == null) { fieldValue = PdfImportedField.GetFieldEntry(DictionaryObject, CrossTable, "V", true) as PdfStringObject; }
+                if (fieldValue != null) { text = fieldValue.Value; }
                 else { text = ""; }
             }
             return text;
@@ -59,36 +59,36 @@ namespace ComponentPro.Pdf.Forms
         private void SetText(string text)
         {
             string caption = text;
-            c_T5L widget = c_FJP(c_C6L, c_DVN);
-            if (widget == null) { widget = c_C6L; }
-            if (widget.c_ZD("MK"))
+            PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
+            if (widget == null) { widget = DictionaryObject; }
+            if (widget.ContainsKey("MK"))
             {
-                c_T5L characteristics = c_DVN.c_GSE(widget["MK"]) as c_T5L;
-                characteristics.c_ZXH("CA", caption);
+                PdfDictionaryObject characteristics = CrossTable.GetObject(widget["MK"]) as PdfDictionaryObject;
+                characteristics.SetString("CA", caption);
                 // The MK entry is written back even when it already existed.
-                widget.c_W5L("MK", new c_X5L(characteristics));
+                widget.SetEntry("MK", new PdfReferenceHolderObject(characteristics));
             }
             else
             {
-                c_T5L newCharacteristics = new c_T5L();
-                newCharacteristics.c_ZXH("CA", caption);
-                widget.c_W5L("MK", new c_X5L(newCharacteristics));
+                PdfDictionaryObject newCharacteristics = new PdfDictionaryObject();
+                newCharacteristics.SetString("CA", caption);
+                widget.SetEntry("MK", new PdfReferenceHolderObject(newCharacteristics));
             }
             // Flags the field as modified so its appearance is rebuilt.
-            c_CVS = true;
+            Changed = true;
         }
 
         /// <summary>
         /// Draws the button onto page content. Each widget is drawn on its own page only when there
         /// is more than one kid; a single kid is drawn through the field itself.
         /// </summary>
-        internal override void c_PYN()
+        internal override void DrawOnPage()
         {
-            base.c_PYN();
-            c_E6L kids = c_GVN;
-            if (kids != null && kids.c_OE > 1)
+            base.DrawOnPage();
+            PdfArrayObject kids = Kids;
+            if (kids != null && kids.Count > 1)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
                     // Relies on Items having one entry per kid, in kid order.
                     PdfImportedFieldItem item = Items[i];
@@ -101,21 +101,21 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>
         /// Regenerates the normal (N) and down (D) appearance streams for every widget.
         /// </summary>
-        internal override void c_Q6L()
+        internal override void CompleteAppearances()
         {
-            base.c_Q6L();
-            c_E6L kids = c_GVN;
+            base.CompleteAppearances();
+            PdfArrayObject kids = Kids;
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
-                    c_T5L kidWidget = c_DVN.c_GSE(kids[i]) as c_T5L;
+                    PdfDictionaryObject kidWidget = CrossTable.GetObject(kids[i]) as PdfDictionaryObject;
                     UpdateAppearance(kidWidget, Items[i]);
                 }
             }
             else
             {
-                c_T5L widget = c_FJP(c_C6L, c_DVN);
+                PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
                 UpdateAppearance(widget, null);
             }
         }
@@ -124,12 +124,12 @@ namespace ComponentPro.Pdf.Forms
         /// Does nothing unless the widget already has an AP dictionary with an N entry; appearances
         /// are only replaced, never created here.
         /// </summary>
-        private void UpdateAppearance(c_T5L widget, PdfImportedFieldItem item)
+        private void UpdateAppearance(PdfDictionaryObject widget, PdfImportedFieldItem item)
         {
-            if (widget != null && widget.c_ZD("AP"))
+            if (widget != null && widget.ContainsKey("AP"))
             {
-                c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
-                if (appearance != null && appearance.c_ZD("N"))
+                PdfDictionaryObject appearance = CrossTable.GetObject(widget["AP"]) as PdfDictionaryObject;
+                if (appearance != null && appearance.ContainsKey("N"))
                 {
                     // A null item means the field's own bounds, which is the single-widget case.
                     RectangleF bounds = (item == null ? Bounds : item.Bounds);
@@ -139,9 +139,9 @@ namespace ComponentPro.Pdf.Forms
                     // The down appearance is drawn the same as the normal one, so pressing shows
                     // no visual change.
                     DrawButton(down.Graphics, item);
-                    appearance.c_W5L("N", new c_X5L(normal));
-                    appearance.c_W5L("D", new c_X5L(down));
-                    widget.c_W5L("AP", appearance);
+                    appearance.SetEntry("N", new PdfReferenceHolderObject(normal));
+                    appearance.SetEntry("D", new PdfReferenceHolderObject(down));
+                    widget.SetEntry("AP", appearance);
                 }
             }
         }
@@ -152,14 +152,14 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         private void DrawButton(PdfGraphics graphics, PdfImportedFieldItem item)
         {
-            PdfImportedStyledField.c_M0S properties;
+            PdfImportedStyledField.WidgetGraphicsProperties properties;
             GetGraphicsProperties(out properties, item);
-            if (!Flatten) { properties.c_OSS.Location = new PointF(0, 0); }
-            c_SDP itemProperties = new c_SDP(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
+            if (!Flatten) { properties.Bounds.Location = new PointF(0, 0); }
+            FieldPaintParams itemProperties = new FieldPaintParams(properties.Bounds, properties.BackBrush, properties.ForeBrush, properties.BorderPen, properties.BorderStyle, properties.BorderWidth, properties.ShadowBrush, properties.Rotation);
             // Centered alignment is applied only when flattening and only after the properties are
             // copied, so it affects the string format passed separately.
-            if (Flatten) { properties.c_QGP.Alignment = PdfTextAlignment.Center; }
-            c_RDP.c_NEP(graphics, itemProperties, Text, properties.c_JRG, properties.c_QGP);
+            if (Flatten) { properties.StringFormat.Alignment = PdfTextAlignment.Center; }
+            FieldAppearancePainter.DrawButton(graphics, itemProperties, Text, properties.Font, properties.StringFormat);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         /// <param name="fontFamily">Font family.</param>
         /// <returns>Font size.</returns>
-        internal override float c_R0S(PdfFontFamily fontFamily)
+        internal override float GetFittingFontSize(PdfFontFamily fontFamily)
         {
             // Scales a 12 pt measurement linearly to the usable width, capped at 12. Example: text
             // 200 wide at 12 pt, box width 104, border 2 gives 12*(104-8)/200 = 5.76.
@@ -195,10 +195,10 @@ namespace ComponentPro.Pdf.Forms
             set
             {
                 // Writes are silently ignored when the ReadOnly flag is set.
-                if ((eFieldFlags.ReadOnly & (eFieldFlags)c_Z8) == 0)
+                if ((eFieldFlags.ReadOnly & (eFieldFlags)Flags) == 0)
                 {
                     // Marks the whole form as changed before the caption is written.
-                    Form.c_V6O = true;
+                    Form.Changed = true;
                     SetText(value);
                 }
             }
@@ -213,19 +213,19 @@ namespace ComponentPro.Pdf.Forms
 
         #region .ctor
 
-        internal PdfImportedButtonField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedButtonField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
             : base(dictionary, crossTable)
         {
             // Builds an item only for kid widgets; a field without kids gets an empty Items
             // collection.
-            c_E6L kids = c_GVN; buttonItems = new PdfImportedButtonItemCollection();
+            PdfArrayObject kids = Kids; buttonItems = new PdfImportedButtonItemCollection();
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
-                    c_T5L kidWidget = crossTable.c_GSE(kids[i]) as c_T5L;
+                    PdfDictionaryObject kidWidget = crossTable.GetObject(kids[i]) as PdfDictionaryObject;
                     PdfImportedButtonItem item = new PdfImportedButtonItem(this, i, kidWidget);
-                    buttonItems.c_WD(item);
+                    buttonItems.Add(item);
                 }
             }
         }//end_ctor
@@ -239,19 +239,19 @@ namespace ComponentPro.Pdf.Forms
         public void AddPrintAction()
         {
             // Builds a Named action dictionary whose N entry is Print.
-            c_T5L action = new c_T5L();
-            action.c_W5L("N", new c_V5L("Print"));
-            action.c_W5L("S", new c_V5L("Named"));
-            c_E6L kids = c_C6L["Kids"] as c_E6L;
+            PdfDictionaryObject action = new PdfDictionaryObject();
+            action.SetEntry("N", new PdfNameObject("Print"));
+            action.SetEntry("S", new PdfNameObject("Named"));
+            PdfArrayObject kids = DictionaryObject["Kids"] as PdfArrayObject;
             if (kids != null)
             {
                 // Only the first kid widget receives the action; the rest are untouched. An empty
                 // kid array would fail here.
-                c_X5L firstKid = kids[0] as c_X5L;
-                c_T5L kidDictionary = firstKid.c_OSN as c_T5L;
-                kidDictionary.c_W5L("A", action);
+                PdfReferenceHolderObject firstKid = kids[0] as PdfReferenceHolderObject;
+                PdfDictionaryObject kidDictionary = firstKid.Target as PdfDictionaryObject;
+                kidDictionary.SetEntry("A", action);
             }
-            else { c_C6L.c_W5L("A", action); }
+            else { DictionaryObject.SetEntry("A", action); }
         }
         #endregion
 

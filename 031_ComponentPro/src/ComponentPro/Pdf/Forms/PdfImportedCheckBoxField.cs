@@ -27,18 +27,18 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 bool isChecked = false;
-                // Reads the item at c_M1S, which is assumed to be in range; with no items, the
+                // Reads the item at DefaultWidgetIndex, which is assumed to be in range; with no items, the
                 // result is false.
-                if (Items.Count > 0) { isChecked = Items[c_M1S].Checked; }
+                if (Items.Count > 0) { isChecked = Items[DefaultWidgetIndex].Checked; }
                 return isChecked;
             }
             set
             {
-                if ((eFieldFlags.ReadOnly & (eFieldFlags)c_Z8) == 0)
+                if ((eFieldFlags.ReadOnly & (eFieldFlags)Flags) == 0)
                 {
                     // With items present, the item's setter also syncs the siblings; otherwise the
                     // field dictionary is edited directly.
-                    if (Items.Count > 0) { Items[c_M1S].Checked = value; }
+                    if (Items.Count > 0) { Items[DefaultWidgetIndex].Checked = value; }
                     else { SetCheckedStatus(value); }
                 }
             }
@@ -50,11 +50,11 @@ namespace ComponentPro.Pdf.Forms
         /// <value>A collection of <see cref="PdfImportedCheckBoxItem"/> that represent check box items.</value>
         public new PdfImportedCheckBoxItemCollection Items { get { return base.Items as PdfImportedCheckBoxItemCollection; } }
 
-        internal PdfImportedCheckBoxField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedCheckBoxField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
             : base(dictionary, crossTable, new PdfImportedCheckBoxItemCollection())
         { }
 
-        internal override PdfImportedStateItem c_DVF(int index, c_T5L widget)
+        internal override PdfImportedStateItem CreateItem(int index, PdfDictionaryObject widget)
         {
             PdfImportedCheckBoxItem item = new PdfImportedCheckBoxItem(this, index, widget); return item;
         }
@@ -63,45 +63,45 @@ namespace ComponentPro.Pdf.Forms
         /// Draws each widget's current checked state onto its own page, or the field's single state
         /// when there are no kids.
         /// </summary>
-        internal override void c_PYN()
+        internal override void DrawOnPage()
         {
-            base.c_PYN();
-            c_E6L kids = c_GVN;
+            base.DrawOnPage();
+            PdfArrayObject kids = Kids;
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
                     PdfImportedCheckBoxItem item = Items[i];
-                    c_XDP state = (item.Checked ? c_XDP.c_AEP : c_XDP.c_ZDP);
-                    c_T0S(item.Page.Graphics, state, item);
+                    CheckBoxState state = (item.Checked ? CheckBoxState.Checked : CheckBoxState.Unchecked);
+                    DrawStateAppearance(item.Page.Graphics, state, item);
                 }
             }
             else
             {
-                c_XDP fieldState = (Checked ? c_XDP.c_AEP : c_XDP.c_ZDP);
-                c_T0S(Page.Graphics, fieldState, null);
+                CheckBoxState fieldState = (Checked ? CheckBoxState.Checked : CheckBoxState.Unchecked);
+                DrawStateAppearance(Page.Graphics, fieldState, null);
             }
         }
 
         /// <summary>
         /// Fills in any missing N or D appearances for each kid widget, or for the field's widget.
         /// </summary>
-        internal override void c_Q6L()
+        internal override void CompleteAppearances()
         {
-            base.c_Q6L();
-            c_E6L kids = c_GVN;
+            base.CompleteAppearances();
+            PdfArrayObject kids = Kids;
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
-                    c_T5L kidWidget = c_DVN.c_GSE(kids[i]) as c_T5L;
-                    c_K0S(kidWidget, Items[i]);
+                    PdfDictionaryObject kidWidget = CrossTable.GetObject(kids[i]) as PdfDictionaryObject;
+                    EnsureAppearanceDictionaries(kidWidget, Items[i]);
                 }
             }
             else
             {
-                c_T5L widget = c_FJP(c_C6L, c_DVN);
-                c_K0S(widget, null);
+                PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
+                EnsureAppearanceDictionaries(widget, null);
             }
         }
     }//end_class PdfImportedCheckBoxField

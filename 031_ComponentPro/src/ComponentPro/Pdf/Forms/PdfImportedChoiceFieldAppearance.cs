@@ -7,33 +7,33 @@ namespace ComponentPro.Pdf.Forms
 {
     public partial class PdfImportedChoiceField
     {
-        internal override void c_Q6L()
+        internal override void CompleteAppearances()
         {
-            base.c_Q6L();
-            c_T5L widget = c_FJP(c_C6L, c_DVN);
-            c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
+            base.CompleteAppearances();
+            PdfDictionaryObject widget = FirstWidget(DictionaryObject, CrossTable);
+            PdfDictionaryObject appearance = CrossTable.GetObject(widget["AP"]) as PdfDictionaryObject;
             bool created = appearance == null;
-            if (created) { appearance = new c_T5L(); }
-            PdfImportedStyledField.c_M0S properties;
+            if (created) { appearance = new PdfDictionaryObject(); }
+            PdfImportedStyledField.WidgetGraphicsProperties properties;
             GetGraphicsProperties(out properties, null);
-            PdfTemplate normal = new PdfTemplate(properties.c_OSS.Size);
-            RectangleF area = new RectangleF(PointF.Empty, properties.c_OSS.Size);
-            if (properties.c_UEP != null) { normal.Graphics.DrawRectangle(properties.c_UEP, area); }
-            if (properties.c_F2Q != null) { normal.Graphics.DrawRectangle(properties.c_F2Q, area); }
+            PdfTemplate normal = new PdfTemplate(properties.Bounds.Size);
+            RectangleF area = new RectangleF(PointF.Empty, properties.Bounds.Size);
+            if (properties.BackBrush != null) { normal.Graphics.DrawRectangle(properties.BackBrush, area); }
+            if (properties.BorderPen != null) { normal.Graphics.DrawRectangle(properties.BorderPen, area); }
             // A combo box shows its choice in the middle; a list box its chosen options from the top, a line each.
-            PdfFont font = properties.c_JRG;
+            PdfFont font = properties.Font;
             float lineHeight = font.Size * 1.2f;
-            bool combo = (c_Z8 & (1 << 17)) != 0;
+            bool combo = (Flags & (1 << 17)) != 0;
             float y = combo ? (area.Height - lineHeight) / 2 : 2;
             foreach (PdfImportedListItem item in SelectedItem)
             {
-                normal.Graphics.DrawString(item.Text, font, properties.c_PEP, new RectangleF(2, y, area.Width - 4, lineHeight), properties.c_QGP);
+                normal.Graphics.DrawString(item.Text, font, properties.ForeBrush, new RectangleF(2, y, area.Width - 4, lineHeight), properties.StringFormat);
                 y += lineHeight;
             }
-            appearance.c_W5L("N", new c_X5L(normal));
+            appearance.SetEntry("N", new PdfReferenceHolderObject(normal));
             // A new appearance dictionary goes into the widget once it holds its /N: stored before, the /N stayed
             // pending in it and was never written.
-            if (created) { widget.c_W5L("AP", new c_X5L(appearance)); }
+            if (created) { widget.SetEntry("AP", new PdfReferenceHolderObject(appearance)); }
         }
     }
 }

@@ -31,34 +31,34 @@ namespace ComponentPro.Pdf.Forms
     }
 
     /// <summary>The states a check box or radio button is drawn in: checked, unchecked, pressed checked, pressed unchecked.</summary>
-    internal enum c_XDP
+    internal enum CheckBoxState
     {
-        c_AEP,
-        c_ZDP,
-        c_BEP,
-        c_CEP
+        Checked,
+        Unchecked,
+        PressedChecked,
+        PressedUnchecked
     }
 
     /// <summary>The drawing modes of a field's graphics.</summary>
-    internal enum c_U0S
+    internal enum FieldGraphicsMode
     {
         c_APB
     }
 
     /// <summary>The drawing properties of a field item: 031's paint parameters (PaintParams) under the fields' name.</summary>
-    internal class c_SDP : PaintParams
+    internal class FieldPaintParams : PaintParams
     {
-        internal c_SDP(RectangleF bounds, PdfBrush backBrush, PdfBrush foreBrush, PdfPen borderPen, PdfBorderStyle style, int borderWidth, PdfBrush shadowBrush, int rotation)
+        internal FieldPaintParams(RectangleF bounds, PdfBrush backBrush, PdfBrush foreBrush, PdfPen borderPen, PdfBorderStyle style, int borderWidth, PdfBrush shadowBrush, int rotation)
             : base(bounds, backBrush, foreBrush, borderPen, style, borderWidth, shadowBrush, rotation)
         {
         }
     }
 
     /// <summary>Draws the fields' appearances.</summary>
-    internal class c_RDP
+    internal class FieldAppearancePainter
     {
         /// <summary>Draws a push button: its background, border and the caption centred.</summary>
-        internal static void c_NEP(PdfGraphics graphics, c_SDP properties, string text, PdfFont font, PdfStringFormat format)
+        internal static void DrawButton(PdfGraphics graphics, FieldPaintParams properties, string text, PdfFont font, PdfStringFormat format)
         {
             RectangleF bounds = properties.Bounds;
             if (properties.BackBrush != null) { graphics.DrawRectangle(properties.BackBrush, bounds); }
@@ -75,30 +75,30 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>A field of a loaded PDF's form.</summary>
     public abstract class PdfImportedField
     {
-        private readonly c_T5L m_dictionary;
-        private readonly c_GSN m_crossTable;
+        private readonly PdfDictionaryObject m_dictionary;
+        private readonly PdfCrossTable m_crossTable;
 
-        internal PdfImportedField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
         {
             m_dictionary = dictionary;
             m_crossTable = crossTable;
         }
 
-        internal c_T5L c_C6L { get { return m_dictionary; } }
+        internal PdfDictionaryObject DictionaryObject { get { return m_dictionary; } }
 
-        internal c_GSN c_DVN { get { return m_crossTable; } }
+        internal PdfCrossTable CrossTable { get { return m_crossTable; } }
 
         /// <summary>The form the field belongs to.</summary>
-        internal PdfImportedForm Form { get { return c_DVN.Document.Form; } }
+        internal PdfImportedForm Form { get { return CrossTable.Document.Form; } }
 
         /// <summary>Set when the field's value was changed.</summary>
-        internal bool c_CVS { get; set; }
+        internal bool Changed { get; set; }
 
         /// <summary>The field's widget kids, or null when the field is its own widget.</summary>
-        internal c_E6L c_GVN { get { return c_DVN.c_GSE(c_C6L["Kids"]) as c_E6L; } }
+        internal PdfArrayObject Kids { get { return CrossTable.GetObject(DictionaryObject["Kids"]) as PdfArrayObject; } }
 
         /// <summary>The field flags, inherited from the parents.</summary>
-        internal int c_Z8 { get { return ToInt(c_U8(c_C6L, c_DVN, "Ff", true)); } }
+        internal int Flags { get { return ToInt(GetFieldEntry(DictionaryObject, CrossTable, "Ff", true)); } }
 
         /// <summary>The fully qualified name: the partial names of the field and its parents, joined by dots.</summary>
         public string Name
@@ -106,7 +106,7 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 string name = null;
-                for (c_T5L node = c_C6L; node != null; node = c_DVN.c_GSE(node["Parent"]) as c_T5L)
+                for (PdfDictionaryObject node = DictionaryObject; node != null; node = CrossTable.GetObject(node["Parent"]) as PdfDictionaryObject)
                 {
                     Writer.PdfString part = node.Dictionary.Elements["/T"] as Writer.PdfString;
                     if (part != null) { name = name == null ? part.Value : part.Value + "." + name; }
@@ -117,36 +117,36 @@ namespace ComponentPro.Pdf.Forms
 
         public bool ReadOnly
         {
-            get { return (c_Z8 & (int)eFieldFlags.ReadOnly) != 0; }
-            set { c_C6L.Dictionary.Elements.SetInteger("/Ff", value ? c_Z8 | (int)eFieldFlags.ReadOnly : c_Z8 & ~(int)eFieldFlags.ReadOnly); }
+            get { return (Flags & (int)eFieldFlags.ReadOnly) != 0; }
+            set { DictionaryObject.Dictionary.Elements.SetInteger("/Ff", value ? Flags | (int)eFieldFlags.ReadOnly : Flags & ~(int)eFieldFlags.ReadOnly); }
         }
 
         public bool Flatten { get; set; }
 
         /// <summary>Draws the field onto its page (flattening).</summary>
-        internal virtual void c_PYN() { }
+        internal virtual void DrawOnPage() { }
 
         /// <summary>Fills in missing appearances.</summary>
-        internal virtual void c_Q6L() { }
+        internal virtual void CompleteAppearances() { }
 
         /// <summary>Reads a field entry, from the parents too when inherit is set; null when none has it.</summary>
-        internal static c_Z5L c_U8(c_T5L dictionary, c_GSN crossTable, string key, bool inherit)
+        internal static PdfObject GetFieldEntry(PdfDictionaryObject dictionary, PdfCrossTable crossTable, string key, bool inherit)
         {
-            for (c_T5L field = dictionary; field != null; field = inherit ? crossTable.c_GSE(field["Parent"]) as c_T5L : null)
+            for (PdfDictionaryObject field = dictionary; field != null; field = inherit ? crossTable.GetObject(field["Parent"]) as PdfDictionaryObject : null)
             {
-                if (field.c_ZD(key)) { return crossTable.c_GSE(field[key]); }
+                if (field.ContainsKey(key)) { return crossTable.GetObject(field[key]); }
             }
             return null;
         }
 
         /// <summary>The field's first widget: its first kid, or the field itself.</summary>
-        internal static c_T5L c_FJP(c_T5L dictionary, c_GSN crossTable)
+        internal static PdfDictionaryObject FirstWidget(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
         {
-            c_E6L kids = crossTable.c_GSE(dictionary["Kids"]) as c_E6L;
-            return kids != null && kids.c_OE > 0 ? crossTable.c_GSE(kids[0]) as c_T5L : dictionary;
+            PdfArrayObject kids = crossTable.GetObject(dictionary["Kids"]) as PdfArrayObject;
+            return kids != null && kids.Count > 0 ? crossTable.GetObject(kids[0]) as PdfDictionaryObject : dictionary;
         }
 
-        internal static int ToInt(c_Z5L value)
+        internal static int ToInt(PdfObject value)
         {
             return value == null ? 0 : value.Item is Writer.PdfInteger ? ((Writer.PdfInteger)value.Item).Value : (int)((Writer.PdfReal)value.Item).Value;
         }
@@ -155,18 +155,18 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>A field with widgets drawn on pages: their bounds, border, colours and font.</summary>
     public abstract class PdfImportedStyledField : PdfImportedField
     {
-        internal struct c_M0S
+        internal struct WidgetGraphicsProperties
         {
-            internal RectangleF c_OSS;
-            internal PdfBrush c_UEP, c_PEP, c_TEP;
-            internal PdfPen c_F2Q;
-            internal PdfBorderStyle c_TJN;
-            internal int c_WEP, c_GFP;
-            internal PdfFont c_JRG;
-            internal PdfStringFormat c_QGP;
+            internal RectangleF Bounds;
+            internal PdfBrush BackBrush, ForeBrush, ShadowBrush;
+            internal PdfPen BorderPen;
+            internal PdfBorderStyle BorderStyle;
+            internal int BorderWidth, Rotation;
+            internal PdfFont Font;
+            internal PdfStringFormat StringFormat;
         }
 
-        internal PdfImportedStyledField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedStyledField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
             : base(dictionary, crossTable)
         {
         }
@@ -174,11 +174,11 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>The index of the widget that the field's widget properties read and write.</summary>
         public int DefaultIndex { get; set; }
 
-        internal int c_M1S { get { return DefaultIndex; } }
+        internal int DefaultWidgetIndex { get { return DefaultIndex; } }
 
-        private c_T5L Widget
+        private PdfDictionaryObject Widget
         {
-            get { return c_GVN != null ? c_DVN.c_GSE(c_GVN[DefaultIndex]) as c_T5L : c_C6L; }
+            get { return Kids != null ? CrossTable.GetObject(Kids[DefaultIndex]) as PdfDictionaryObject : DictionaryObject; }
         }
 
         /// <summary>The page that holds the widget: the one whose annotations list it.</summary>
@@ -187,7 +187,7 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 Writer.PdfDictionary widget = Widget.Dictionary;
-                foreach (PdfImportedPage page in c_DVN.Document.Pages)
+                foreach (PdfImportedPage page in CrossTable.Document.Pages)
                 {
                     Writer.PdfArray annotations = page.Target.Elements.GetArray("/Annots");
                     for (int i = 0; annotations != null && i < annotations.Elements.Count; i++)
@@ -220,7 +220,7 @@ namespace ComponentPro.Pdf.Forms
 
         private Writer.PdfDictionary BorderEntry(string key)
         {
-            c_T5L entry = c_DVN.c_GSE(Widget[key]) as c_T5L;
+            PdfDictionaryObject entry = CrossTable.GetObject(Widget[key]) as PdfDictionaryObject;
             return entry != null ? entry.Dictionary : new Writer.PdfDictionary();
         }
 
@@ -245,7 +245,7 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>The dash pattern of a dashed border.</summary>
-        internal float[] c_O2S
+        internal float[] DashPattern
         {
             get
             {
@@ -265,25 +265,25 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>The border pen (MK's BC), or null.</summary>
-        internal PdfPen c_VEP { get { Color? c = Colour("/BC"); return c.HasValue ? new PdfPen(c.Value, BorderWidth) : null; } }
+        internal PdfPen BorderPen { get { Color? c = Colour("/BC"); return c.HasValue ? new PdfPen(c.Value, BorderWidth) : null; } }
 
         /// <summary>The background brush (MK's BG), or null.</summary>
-        internal PdfBrush c_UEP { get { Color? c = Colour("/BG"); return c.HasValue ? new PdfSolidBrush(c.Value) : null; } }
+        internal PdfBrush BackBrush { get { Color? c = Colour("/BG"); return c.HasValue ? new PdfSolidBrush(c.Value) : null; } }
 
         /// <summary>The text brush.</summary>
-        internal PdfBrush c_PEP { get { return new PdfSolidBrush(Color.Black); } }
+        internal PdfBrush ForeBrush { get { return new PdfSolidBrush(Color.Black); } }
 
         /// <summary>The shadow brush of beveled and inset borders.</summary>
-        internal PdfBrush c_TEP { get { return new PdfSolidBrush(Color.Gray); } }
+        internal PdfBrush ShadowBrush { get { return new PdfSolidBrush(Color.Gray); } }
 
-        internal PdfStringFormat c_QGP { get { return new PdfStringFormat(); } }
+        internal PdfStringFormat StringFormat { get { return new PdfStringFormat(); } }
 
         /// <summary>The font of the default appearance (DA), in its size (12 when automatic).</summary>
         public PdfFont Font
         {
             get
             {
-                c_Z5L appearance = c_U8(c_C6L, c_DVN, "DA", true);
+                PdfObject appearance = GetFieldEntry(DictionaryObject, CrossTable, "DA", true);
                 string[] words = appearance == null ? new string[0] : ((Writer.PdfString)appearance.Item).Value.Split(' ');
                 int tf = Array.IndexOf(words, "Tf");
                 float size = tf > 0 ? float.Parse(words[tf - 1], System.Globalization.CultureInfo.InvariantCulture) : 0f;
@@ -291,22 +291,22 @@ namespace ComponentPro.Pdf.Forms
             }
         }
 
-        internal void GetGraphicsProperties(out c_M0S properties, PdfImportedFieldItem item)
+        internal void GetGraphicsProperties(out WidgetGraphicsProperties properties, PdfImportedFieldItem item)
         {
-            properties = new c_M0S();
-            properties.c_OSS = item == null ? Bounds : item.Bounds;
-            properties.c_UEP = item == null ? c_UEP : item.c_UEP;
-            properties.c_PEP = item == null ? c_PEP : item.c_PEP;
-            properties.c_TEP = item == null ? c_TEP : item.c_TEP;
-            properties.c_F2Q = item == null ? c_VEP : item.c_VEP;
-            properties.c_TJN = item == null ? BorderStyle : item.c_SEP;
-            properties.c_WEP = item == null ? BorderWidth : item.c_WEP;
-            properties.c_JRG = item == null ? Font : item.c_JRG;
-            properties.c_QGP = item == null ? c_QGP : item.c_QGP;
+            properties = new WidgetGraphicsProperties();
+            properties.Bounds = item == null ? Bounds : item.Bounds;
+            properties.BackBrush = item == null ? BackBrush : item.BackBrush;
+            properties.ForeBrush = item == null ? ForeBrush : item.ForeBrush;
+            properties.ShadowBrush = item == null ? ShadowBrush : item.ShadowBrush;
+            properties.BorderPen = item == null ? BorderPen : item.BorderPen;
+            properties.BorderStyle = item == null ? BorderStyle : item.BorderStyle;
+            properties.BorderWidth = item == null ? BorderWidth : item.BorderWidth;
+            properties.Font = item == null ? Font : item.Font;
+            properties.StringFormat = item == null ? StringFormat : item.StringFormat;
         }
 
         /// <summary>The largest font size at which the field's text fits its widget.</summary>
-        internal virtual float c_R0S(PdfFontFamily fontFamily)
+        internal virtual float GetFittingFontSize(PdfFontFamily fontFamily)
         {
             return Font.Size;
         }
@@ -315,7 +315,7 @@ namespace ComponentPro.Pdf.Forms
     /// <summary>A text box field: its text is the V entry.</summary>
     public class PdfImportedTextBoxField : PdfImportedStyledField
     {
-        internal PdfImportedTextBoxField(c_T5L dictionary, c_GSN crossTable)
+        internal PdfImportedTextBoxField(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
             : base(dictionary, crossTable)
         {
         }
@@ -325,14 +325,14 @@ namespace ComponentPro.Pdf.Forms
         {
             get
             {
-                c_Z5L value = c_U8(c_C6L, c_DVN, "V", true);
+                PdfObject value = GetFieldEntry(DictionaryObject, CrossTable, "V", true);
                 return value == null ? string.Empty : ((Writer.PdfString)value.Item).Value;
             }
             set
             {
                 if (!ReadOnly)
                 {
-                    Writer.AcroForms.PdfTextField textField = c_C6L.Dictionary as Writer.AcroForms.PdfTextField;
+                    Writer.AcroForms.PdfTextField textField = DictionaryObject.Dictionary as Writer.AcroForms.PdfTextField;
                     if (textField != null)
                     {
                         textField.Text = value;
@@ -340,10 +340,10 @@ namespace ComponentPro.Pdf.Forms
                     else
                     {
                         // A field whose type is inherited: its value is written, and the reader draws it.
-                        c_C6L.Dictionary.Elements.SetString("/V", value);
-                        c_DVN.Document.Output.AcroForm.Elements.SetBoolean("/NeedAppearances", true);
+                        DictionaryObject.Dictionary.Elements.SetString("/V", value);
+                        CrossTable.Document.Output.AcroForm.Elements.SetBoolean("/NeedAppearances", true);
                     }
-                    c_CVS = true;
+                    Changed = true;
                 }
             }
         }
@@ -387,7 +387,7 @@ namespace ComponentPro.Pdf.Forms
         internal PdfImportedForm(PdfImportedDocument document)
         {
             m_document = document;
-            c_GSN crossTable = new c_GSN(document);
+            PdfCrossTable crossTable = new PdfCrossTable(document);
             // PDFsharp reads the fields' fonts as it builds them.
             PdfFontResolver.Register();
             if (document.Output.Internals.Catalog.Elements.ContainsKey("/AcroForm"))
@@ -402,7 +402,7 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>Set when a field of the form was changed.</summary>
-        internal bool c_V6O { get; set; }
+        internal bool Changed { get; set; }
 
         /// <summary>Whether the form asks the reader to draw the fields' appearances.</summary>
         public bool NeedAppearances
@@ -413,19 +413,19 @@ namespace ComponentPro.Pdf.Forms
         /// <summary>The fields added to the document's pages, put into the form when it is saved.</summary>
         private readonly System.Collections.Generic.List<PdfSignatureStyledField> m_added = new System.Collections.Generic.List<PdfSignatureStyledField>();
 
-        internal void c_Add(PdfSignatureStyledField field)
+        internal void Add(PdfSignatureStyledField field)
         {
             m_added.Add(field);
         }
 
         /// <summary>Before the document is saved: flattens the fields marked so, and draws the appearances of
         /// the changed ones and of the added ones.</summary>
-        internal void c_BeforeSave()
+        internal void BeforeSave()
         {
             foreach (PdfImportedField field in m_fields)
             {
-                if (field.Flatten) { field.c_PYN(); }
-                else if (field.c_CVS) { field.c_Q6L(); }
+                if (field.Flatten) { field.DrawOnPage(); }
+                else if (field.Changed) { field.CompleteAppearances(); }
             }
             foreach (PdfSignatureStyledField field in m_added)
             {
@@ -434,7 +434,7 @@ namespace ComponentPro.Pdf.Forms
         }
 
         /// <summary>Once the pages are written: the added fields (their widgets) go into the form's field list.</summary>
-        internal void c_AfterWrite()
+        internal void AfterWrite()
         {
             Writer.PdfDocument output = m_document.Output;
             Writer.PdfDictionary form = output.Internals.Catalog.Elements.GetDictionary("/AcroForm");
@@ -451,13 +451,13 @@ namespace ComponentPro.Pdf.Forms
                 {
                     form.Elements["/Fields"] = fields = new Writer.PdfArray(output);
                 }
-                fields.Elements.Add(field.c_Widget.c_Written.Reference);
+                fields.Elements.Add(field.Widget.Written.Reference);
             }
             m_added.Clear();
         }
 
         /// <summary>Adds the terminal fields; the kids of a field that are named are fields themselves.</summary>
-        private void Add(Writer.AcroForms.PdfAcroField.PdfAcroFieldCollection fields, c_GSN crossTable)
+        private void Add(Writer.AcroForms.PdfAcroField.PdfAcroFieldCollection fields, PdfCrossTable crossTable)
         {
             for (int i = 0; i < fields.Count; i++)
             {
@@ -469,10 +469,10 @@ namespace ComponentPro.Pdf.Forms
                 else
                 {
                     // The type may be inherited from a parent, which PDFsharp's own field types do not read.
-                    c_T5L dictionary = new c_T5L(field);
-                    c_V5L type = PdfImportedField.c_U8(dictionary, crossTable, "FT", true) as c_V5L;
-                    int flags = PdfImportedField.ToInt(PdfImportedField.c_U8(dictionary, crossTable, "Ff", true));
-                    switch (type == null ? null : type.c_OMA)
+                    PdfDictionaryObject dictionary = new PdfDictionaryObject(field);
+                    PdfNameObject type = PdfImportedField.GetFieldEntry(dictionary, crossTable, "FT", true) as PdfNameObject;
+                    int flags = PdfImportedField.ToInt(PdfImportedField.GetFieldEntry(dictionary, crossTable, "Ff", true));
+                    switch (type == null ? null : type.Value)
                     {
                         case "Tx":
                             m_fields.Add(new PdfImportedTextBoxField(dictionary, crossTable));

@@ -9,7 +9,7 @@ namespace ComponentPro.Pdf.Forms
         private readonly string m_text;
         private readonly string m_exportValue;
 
-        internal PdfImportedListItem(string text, string exportValue, PdfImportedChoiceField field, c_GSN crossTable)
+        internal PdfImportedListItem(string text, string exportValue, PdfImportedChoiceField field, PdfCrossTable crossTable)
         {
             m_text = text;
             m_exportValue = exportValue;
@@ -55,7 +55,7 @@ namespace ComponentPro.Pdf.Forms
             List.Add(item);
         }
 
-        internal void c_T0L(PdfImportedListItem item)
+        internal void AddItem(PdfImportedListItem item)
         {
             Add(item);
         }

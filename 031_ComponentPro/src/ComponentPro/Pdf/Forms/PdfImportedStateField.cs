@@ -16,14 +16,14 @@ namespace ComponentPro.Pdf.Forms
         #region Fields
         private PdfImportedStateItemCollection stateItems;
         /// <summary>
-        /// Set while c_B1S updates sibling items, so that Checked setters called from inside the
+        /// Set while SyncSiblingItems updates sibling items, so that Checked setters called from inside the
         /// loop do not start another pass.
         /// </summary>
         private bool isSyncingItems; // no recursive calls for internal itteration and changing state
         #endregion
 
         #region Abstract Methods
-        internal abstract PdfImportedStateItem c_DVF(int index, c_T5L widget);
+        internal abstract PdfImportedStateItem CreateItem(int index, PdfDictionaryObject widget);
         #endregion
 
         #region Public/Protected Properties
@@ -43,7 +43,7 @@ namespace ComponentPro.Pdf.Forms
         /// Unlike button fields, a state field always has at least one item: when there are no
         /// kids, the field dictionary itself becomes item 0.
         /// </summary>
-        internal PdfImportedStateField(c_T5L dictionary, c_GSN crossTable, PdfImportedStateItemCollection items)
+        internal PdfImportedStateField(PdfDictionaryObject dictionary, PdfCrossTable crossTable, PdfImportedStateItemCollection items)
             : base(dictionary, crossTable)
         {
             #region Input Validation
@@ -51,20 +51,20 @@ namespace ComponentPro.Pdf.Forms
             if (dictionary == null) { throw new ArgumentNullException("dictionary"); }
             if (items == null) { throw new ArgumentNullException("items"); }
             #endregion
-            c_E6L kids = c_GVN; stateItems = items;
+            PdfArrayObject kids = Kids; stateItems = items;
             if (kids != null)
             {
-                for (int i = 0; i < kids.c_OE; i++)
+                for (int i = 0; i < kids.Count; i++)
                 {
-                    c_T5L kidWidget = crossTable.c_GSE(kids[i]) as c_T5L;
-                    PdfImportedStateItem item = c_DVF(i, kidWidget);
-                    stateItems.c_WD(item);
+                    PdfDictionaryObject kidWidget = crossTable.GetObject(kids[i]) as PdfDictionaryObject;
+                    PdfImportedStateItem item = CreateItem(i, kidWidget);
+                    stateItems.Add(item);
                 }
             }
             else
             {
-                PdfImportedStateItem singleItem = c_DVF(0, dictionary);
-                stateItems.c_WD(singleItem);
+                PdfImportedStateItem singleItem = CreateItem(0, dictionary);
+                stateItems.Add(singleItem);
             }
         }//end_ctor
         #endregion
@@ -75,14 +75,14 @@ namespace ComponentPro.Pdf.Forms
         /// Returns the stored on-state or Off appearance stream for the widget, or null when that
         /// state has no stream. Missing AP or N entries are not handled here.
         /// </summary>
-        private PdfTemplate GetStateTemplate(c_XDP state, PdfImportedStateItem item)
+        private PdfTemplate GetStateTemplate(CheckBoxState state, PdfImportedStateItem item)
         {
-            c_T5L widget = (item != null ? item.c_C6L : c_C6L);
-            // Only c_AEP selects the on-state name; every other state draws the Off stream.
-            string stateName = (state == c_XDP.c_AEP ? c_S0S(widget, c_DVN) : "Off");
-            c_T5L appearance = c_GSN.c_B4O(widget["AP"]) as c_T5L;
-            c_T5L normal = c_GSN.c_B4O(appearance["N"]) as c_T5L;
-            c_NON stream = (normal != null ? c_GSN.c_B4O(normal[stateName]) as c_NON : null);
+            PdfDictionaryObject widget = (item != null ? item.DictionaryObject : DictionaryObject);
+            // Only Checked selects the on-state name; every other state draws the Off stream.
+            string stateName = (state == CheckBoxState.Checked ? GetOnStateName(widget, CrossTable) : "Off");
+            PdfDictionaryObject appearance = PdfCrossTable.Resolve(widget["AP"]) as PdfDictionaryObject;
+            PdfDictionaryObject normal = PdfCrossTable.Resolve(appearance["N"]) as PdfDictionaryObject;
+            PdfStreamObject stream = (normal != null ? PdfCrossTable.Resolve(normal[stateName]) as PdfStreamObject : null);
             PdfTemplate template = null;
             if (stream != null) { template = new PdfTemplate(stream); }
             return template;
@@ -99,46 +99,46 @@ namespace ComponentPro.Pdf.Forms
             bool isChecked = value;
             if (isChecked)
             {
-                string stateName = c_S0S(c_C6L, c_DVN);
-                c_C6L.c_B7L("V", stateName);
-                c_C6L.c_W5L("AS", new c_V5L(stateName));
+                string stateName = GetOnStateName(DictionaryObject, CrossTable);
+                DictionaryObject.SetName("V", stateName);
+                DictionaryObject.SetEntry("AS", new PdfNameObject(stateName));
             }
             else
             {
-                c_C6L.c_NE("V");
-                c_C6L.c_W5L("AS", new c_V5L("Off"));
+                DictionaryObject.RemoveEntry("V");
+                DictionaryObject.SetEntry("AS", new PdfNameObject("Off"));
             }
-            c_CVS = true;
+            Changed = true;
         }
 
         /// <summary>
         /// Finds the widget's on-state name: first a non-Off AS, then the first non-Off key of the
         /// normal appearance dictionary. Returns an empty string when neither exists.
         /// </summary>
-        internal static string c_S0S(c_T5L dictionary, c_GSN crossTable)
+        internal static string GetOnStateName(PdfDictionaryObject dictionary, PdfCrossTable crossTable)
         {
             string stateName = string.Empty;
-            c_V5L name = null;
-            if (dictionary.c_ZD("AS"))
+            PdfNameObject name = null;
+            if (dictionary.ContainsKey("AS"))
             {
-                name = crossTable.c_GSE(dictionary["AS"]) as c_V5L;
+                name = crossTable.GetObject(dictionary["AS"]) as PdfNameObject;
                 // An Off AS is skipped so the on-name can still be found from the appearance keys.
-                if (name != null && name.c_OMA != "Off") { stateName = name.c_OMA; }
+                if (name != null && name.Value != "Off") { stateName = name.Value; }
             }
-            if (stateName == string.Empty && dictionary.c_ZD("AP"))
+            if (stateName == string.Empty && dictionary.ContainsKey("AP"))
             {
-                c_T5L appearance = crossTable.c_GSE(dictionary["AP"]) as c_T5L;
-                if (appearance.c_ZD("N"))
+                PdfDictionaryObject appearance = crossTable.GetObject(dictionary["AP"]) as PdfDictionaryObject;
+                if (appearance.ContainsKey("N"))
                 {
-                    c_T5O normalReference = crossTable.c_TUS(appearance["N"]);
-                    c_T5L normal = crossTable.c_GSE(normalReference) as c_T5L; List<object> names = new List<object>();
+                    PdfReferenceObject normalReference = crossTable.ToReference(appearance["N"]);
+                    PdfDictionaryObject normal = crossTable.GetObject(normalReference) as PdfDictionaryObject; List<object> names = new List<object>();
                     // Keys are copied into a list first, and the first non-Off key wins, so the
                     // result depends on the dictionary's key order.
-                    foreach (c_V5L key in normal.c_ZSS) { names.Add(key); }
+                    foreach (PdfNameObject key in normal.Keys) { names.Add(key); }
                     for (int i = 0, count = names.Count; i < count; i++)
                     {
-                        name = names[i] as c_V5L;
-                        if (name.c_OMA != "Off") { stateName = name.c_OMA; break; }
+                        name = names[i] as PdfNameObject;
+                        if (name.Value != "Off") { stateName = name.Value; break; }
                     }
                 }
             }
@@ -149,7 +149,7 @@ namespace ComponentPro.Pdf.Forms
         /// Keeps sibling widgets in step: those sharing the on-state name take the new checked
         /// value, and all others are unchecked.
         /// </summary>
-        internal void c_B1S(PdfImportedStateItem source, string stateName, bool isChecked)
+        internal void SyncSiblingItems(PdfImportedStateItem source, string stateName, bool isChecked)
         {
             if (!isSyncingItems)
             {
@@ -159,7 +159,7 @@ namespace ComponentPro.Pdf.Forms
                     PdfImportedStateItem item = Items[i];
                     if (item != source)
                     {
-                        bool sameState = (c_S0S(item.c_C6L, c_DVN) == stateName);
+                        bool sameState = (GetOnStateName(item.DictionaryObject, CrossTable) == stateName);
                         // Sibling setters respect ReadOnly and skip the change when the value is
                         // already equal.
                         item.Checked = !sameState ? false : isChecked;
@@ -173,56 +173,56 @@ namespace ComponentPro.Pdf.Forms
         /// Builds the N and D appearance dictionaries only when they are missing; existing ones are
         /// kept. The pair is keyed as Off plus the widget's on-state name.
         /// </summary>
-        internal void c_K0S(c_T5L widget, PdfImportedCheckBoxItem item)
+        internal void EnsureAppearanceDictionaries(PdfDictionaryObject widget, PdfImportedCheckBoxItem item)
         {
-            if (widget != null && widget.c_ZD("AP"))
+            if (widget != null && widget.ContainsKey("AP"))
             {
-                c_T5L appearance = c_DVN.c_GSE(widget["AP"]) as c_T5L;
-                if (appearance != null && appearance.c_ZD("N"))
+                PdfDictionaryObject appearance = CrossTable.GetObject(widget["AP"]) as PdfDictionaryObject;
+                if (appearance != null && appearance.ContainsKey("N"))
                 {
                     string stateName = string.Empty;
                     if (item != null)
                     {
-                        stateName = c_S0S(item.c_C6L, item.c_DVN);
+                        stateName = GetOnStateName(item.DictionaryObject, item.CrossTable);
                     }
                     else
                     {
-                        stateName = c_S0S(c_C6L, c_DVN);
+                        stateName = GetOnStateName(DictionaryObject, CrossTable);
                     }
 
                     RectangleF bounds = (item == null ? Bounds : item.Bounds);
-                    c_Z5L entry = c_GSN.c_B4O(appearance["N"]);
-                    c_T5L normal = entry as c_T5L; PdfTemplate normalOn; PdfTemplate normalOff;
+                    PdfObject entry = PdfCrossTable.Resolve(appearance["N"]);
+                    PdfDictionaryObject normal = entry as PdfDictionaryObject; PdfTemplate normalOn; PdfTemplate normalOff;
                     if (normal == null)
                     {
-                        normal = new c_T5L();
+                        normal = new PdfDictionaryObject();
                         normalOn = new PdfTemplate(bounds.Size);
                         normalOff = new PdfTemplate(bounds.Size);
-                        c_T0S(normalOn.Graphics, c_XDP.c_AEP, item);
-                        c_T0S(normalOff.Graphics, c_XDP.c_ZDP, item);
-                        normal.c_W5L("Off", new c_X5L(normalOff));
+                        DrawStateAppearance(normalOn.Graphics, CheckBoxState.Checked, item);
+                        DrawStateAppearance(normalOff.Graphics, CheckBoxState.Unchecked, item);
+                        normal.SetEntry("Off", new PdfReferenceHolderObject(normalOff));
                         // With an empty on-state name, the on appearance is stored under an empty
                         // key.
-                        normal.c_W5L(stateName, new c_X5L(normalOn));
-                        appearance["N"] = new c_X5L(normal);
+                        normal.SetEntry(stateName, new PdfReferenceHolderObject(normalOn));
+                        appearance["N"] = new PdfReferenceHolderObject(normal);
                     }
-                    entry = c_GSN.c_B4O(appearance["D"]);
-                    c_T5L down = entry as c_T5L;
+                    entry = PdfCrossTable.Resolve(appearance["D"]);
+                    PdfDictionaryObject down = entry as PdfDictionaryObject;
                     if (down == null)
                     {
-                        down = new c_T5L();
+                        down = new PdfDictionaryObject();
                         PdfTemplate downOn = new PdfTemplate(bounds.Size);
                         PdfTemplate downOff = new PdfTemplate(bounds.Size);
-                        c_T0S(downOn.Graphics, c_XDP.c_BEP, item);
-                        c_T0S(downOff.Graphics, c_XDP.c_CEP, item);
-                        down.c_W5L("Off", new c_X5L(downOff));
-                        down.c_W5L(stateName, new c_X5L(downOn));
-                        appearance["D"] = new c_X5L(down);
+                        DrawStateAppearance(downOn.Graphics, CheckBoxState.PressedChecked, item);
+                        DrawStateAppearance(downOff.Graphics, CheckBoxState.PressedUnchecked, item);
+                        down.SetEntry("Off", new PdfReferenceHolderObject(downOff));
+                        down.SetEntry(stateName, new PdfReferenceHolderObject(downOn));
+                        appearance["D"] = new PdfReferenceHolderObject(down);
                     }
                 }
                 // The AP dictionary is written back whenever the widget has one, even when nothing
                 // was created.
-                widget.c_W5L("AP", appearance);
+                widget.SetEntry("AP", appearance);
             }
         }
 
@@ -230,17 +230,17 @@ namespace ComponentPro.Pdf.Forms
         /// Draws the stored appearance stream for the given state onto the graphics at the item's
         /// or field's location. Nothing is drawn when the state has no stream.
         /// </summary>
-        internal void c_T0S(PdfGraphics graphics, c_XDP state, PdfImportedStateItem item)
+        internal void DrawStateAppearance(PdfGraphics graphics, CheckBoxState state, PdfImportedStateItem item)
         {
-            PdfImportedStyledField.c_M0S properties; GetGraphicsProperties(out properties, item);
-            if (!Flatten) { properties.c_OSS.Location = PointF.Empty; }
-            c_SDP itemProperties = new c_SDP(properties.c_OSS, properties.c_UEP, properties.c_PEP, properties.c_F2Q, properties.c_TJN, properties.c_WEP, properties.c_TEP, properties.c_GFP);
-            graphics.c_G1S.c_V0S(c_U0S.c_APB);
+            PdfImportedStyledField.WidgetGraphicsProperties properties; GetGraphicsProperties(out properties, item);
+            if (!Flatten) { properties.Bounds.Location = PointF.Empty; }
+            FieldPaintParams itemProperties = new FieldPaintParams(properties.Bounds, properties.BackBrush, properties.ForeBrush, properties.BorderPen, properties.BorderStyle, properties.BorderWidth, properties.ShadowBrush, properties.Rotation);
+            graphics.DrawingState.SetMode(FieldGraphicsMode.c_APB);
             PdfTemplate template = GetStateTemplate(state, item);
             if (template != null)
             {
                 RectangleF bounds = (item == null ? Bounds : item.Bounds);
-                graphics.DrawPdfTemplate(template, properties.c_OSS.Location);
+                graphics.DrawPdfTemplate(template, properties.Bounds.Location);
             }
         }
         #endregion
@@ -268,18 +268,18 @@ namespace ComponentPro.Pdf.Forms
             get
             {
                 bool isChecked = false;
-                c_V5L appearanceState = c_GSN.c_B4O(c_C6L["AS"]) as c_V5L;
+                PdfNameObject appearanceState = PdfCrossTable.Resolve(DictionaryObject["AS"]) as PdfNameObject;
                 if (appearanceState == null)
                 {
-                    c_V5L fieldValue = PdfImportedField.c_U8(c_LAC.c_C6L, c_LAC.c_DVN, "V", false) as c_V5L;
-                    if (fieldValue != null) { isChecked = fieldValue.c_OMA == PdfImportedStateField.c_S0S(c_C6L, c_DVN); }
+                    PdfNameObject fieldValue = PdfImportedField.GetFieldEntry(OwnerField.DictionaryObject, OwnerField.CrossTable, "V", false) as PdfNameObject;
+                    if (fieldValue != null) { isChecked = fieldValue.Value == PdfImportedStateField.GetOnStateName(DictionaryObject, CrossTable); }
                 }
-                else { isChecked = appearanceState.c_OMA != "Off"; }
+                else { isChecked = appearanceState.Value != "Off"; }
                 return isChecked;
             }
             set
             {
-                if ((eFieldFlags.ReadOnly & (eFieldFlags)Field.c_Z8) == 0)
+                if ((eFieldFlags.ReadOnly & (eFieldFlags)Field.Flags) == 0)
                 {
                     // Skips the write when the value is unchanged, which also ends the recursion
                     // from sibling syncing.
@@ -288,7 +288,7 @@ namespace ComponentPro.Pdf.Forms
             }
         }
 
-        internal PdfImportedStateItem(PdfImportedStyledField field, int index, c_T5L dictionary) : base(field, index, dictionary) { }
+        internal PdfImportedStateItem(PdfImportedStyledField field, int index, PdfDictionaryObject dictionary) : base(field, index, dictionary) { }
 
         /// <summary>
         /// Syncs the siblings first, then writes this widget. The on-name falls back to Yes when
@@ -297,26 +297,26 @@ namespace ComponentPro.Pdf.Forms
         private void SetChecked(bool value)
         {
             bool isChecked = value;
-            string stateName = PdfImportedStateField.c_S0S(c_C6L, c_DVN);
-            (c_LAC as PdfImportedStateField).c_B1S(this, stateName, value);
+            string stateName = PdfImportedStateField.GetOnStateName(DictionaryObject, CrossTable);
+            (OwnerField as PdfImportedStateField).SyncSiblingItems(this, stateName, value);
             if (isChecked)
             {
-                // The fallback only applies to AS and V here; c_B1S has already been given the
+                // The fallback only applies to AS and V here; SyncSiblingItems has already been given the
                 // empty name.
                 if (stateName == null || stateName == string.Empty) { stateName = "Yes"; }
-                c_LAC.c_C6L.c_B7L("V", stateName);
-                c_C6L.c_W5L("AS", new c_V5L(stateName));
-                c_C6L.c_W5L("V", new c_V5L(stateName));
+                OwnerField.DictionaryObject.SetName("V", stateName);
+                DictionaryObject.SetEntry("AS", new PdfNameObject(stateName));
+                DictionaryObject.SetEntry("V", new PdfNameObject(stateName));
             }
             else
             {
-                c_V5L fieldValue = c_GSN.c_B4O(c_LAC.c_C6L["V"]) as c_V5L;
+                PdfNameObject fieldValue = PdfCrossTable.Resolve(OwnerField.DictionaryObject["V"]) as PdfNameObject;
                 // Clears the field V only when it names this widget's state, so a sibling that is
                 // still checked keeps its value.
-                if (fieldValue != null && stateName == fieldValue.c_OMA) { c_LAC.c_C6L.c_NE("V"); }
-                c_C6L.c_W5L("AS", new c_V5L("Off"));
+                if (fieldValue != null && stateName == fieldValue.Value) { OwnerField.DictionaryObject.RemoveEntry("V"); }
+                DictionaryObject.SetEntry("AS", new PdfNameObject("Off"));
             }
-            c_LAC.c_CVS = true;
+            OwnerField.Changed = true;
         }
     }//end_class PdfImportedStateItem
 
@@ -342,11 +342,11 @@ namespace ComponentPro.Pdf.Forms
         /// </summary>
         /// <param name="item"><see cref="PdfImportedStateItem"/> to locate.</param>
         /// <returns>The index of <paramref name="item"/> if found in the collection; otherwise, -1.</returns>
-        internal int c_TJK(PdfImportedStateItem item) { return List.IndexOf(item); }
+        internal int IndexOf(PdfImportedStateItem item) { return List.IndexOf(item); }
         /// <summary>
         /// Null items are rejected in the same way as in the button collection.
         /// </summary>
-        internal void c_WD(PdfImportedStateItem item)
+        internal void Add(PdfImportedStateItem item)
         {
             if (item == null) { throw new NullReferenceException("item"); }
             List.Add(item);

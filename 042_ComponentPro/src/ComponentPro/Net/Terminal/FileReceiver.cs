@@ -28,8 +28,8 @@ namespace ComponentPro.Net.Terminal
 		private Stream destination;
 		private FileTransferState receiverState;
 
-		internal FileReceiver(FileTransfers server, c_h sender,
-			c_i receiver, IDisposable currentOperation)
+		internal FileReceiver(FileTransfers server, IOutputChannel sender,
+			ITransferInput receiver, IDisposable currentOperation)
 		{
 			seldaniaFileTransfers = server;
 			seldaniaCurrentOperation = currentOperation;

@@ -464,11 +464,11 @@ namespace ComponentPro.Net.Terminal
 /// <summary>
 /// How a channel hands back data it has read ahead (ShellChannel.SeldaniaTerminalPutBackMode); no part defines it.
 /// </summary>
-internal enum c_ca
+internal enum PutBackMode
 {
-	a,
+	None,
 	// Telnet: the YMODEM sender skips the Telnet DM (242) bytes a server sends before the last answer
-	c,
+	Telnet,
 }
 
 namespace ComponentPro.Net.Terminal

@@ -18,13 +18,13 @@ using System.Security.Cryptography;
 #pragma warning disable 0168 // catch variable is never used.
 #pragma warning disable 0219 // variable assigned but never used.
 
-internal static class c_c
+internal static class MathUtil
 {
 	/// <summary>
 	/// Returns the smallest argument by CompareTo. At least one argument is required; an empty
 	/// array throws IndexOutOfRangeException. On ties the first is kept.
 	/// </summary>
-	public static T c_502a2dba<T>(params T[] arg0) where T : IComparable
+	public static T Min<T>(params T[] arg0) where T : IComparable
 	{
 		T minimum = arg0[0];
 		for (int index = 1; index < arg0.Length; index++)
@@ -198,7 +198,7 @@ namespace ComponentPro.Net.Terminal
 		/// Turns the boolean settings into SshOptions flags. RaiseEventsFromCurrentThread and
 		/// SecureShellConfig are not part of the result.
 		/// </summary>
-		internal SshOptions c_fa184885()
+		internal SshOptions ToSshOptions()
 		{
 			SshOptions options = 0;
 			if (WaitForServerWelcomeMessage)
@@ -378,11 +378,11 @@ namespace ComponentPro.Net.Terminal
 				_seldaniaBoolean1 = value;
 			}
 		}
-		internal virtual c_ca SeldaniaTerminalPutBackMode
+		internal virtual PutBackMode SeldaniaTerminalPutBackMode
 		{
 			get
 			{
-				return c_ca.a;
+				return PutBackMode.None;
 			}
 		}
 		/// <summary>
@@ -421,7 +421,7 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
-// The SSH tunnel: SshTunnel is built (TERMINAL_SSH; its constructor, handler c_id and listener are written in
+// The SSH tunnel: SshTunnel is built (TERMINAL_SSH; its constructor, handler TunnelHandler and listener are written in
 // SshTunnel.cs); c_e, an older copy of the relay TerminalShellPortForward on channel states and client members the
 // SSH core has not (Connected channels, IsAlive), is not.
 #if TERMINAL_SSH
@@ -430,29 +430,29 @@ namespace ComponentPro.Net.Terminal
 	/// <summary>
 	/// Represents a Secure Shell port forwarding manager.
 	/// </summary>
-	public partial class SshTunnel : IDisposable, c_je
+	public partial class SshTunnel : IDisposable, ITunnelOwner
 	{
 		/// <summary>
 		/// Shut downs port forwarding over the specified local port.
 		/// </summary>
 		public void Close()
 		{
-			c_cfa1c227(true);
+			Shutdown(true);
 		}
 		private void HandleError(Exception error)
 		{
-			c_aaa2aaab(TraceEventType.Error, "Error while closing socket due to timeout", error);
+			Trace(TraceEventType.Error, "Error while closing socket due to timeout", error);
 		}
-		void c_je.c_aaa2aaab(TraceEventType b, string c, Exception d)
+		void ITunnelOwner.Trace(TraceEventType level, string message, Exception error)
 		{
-			c_aaa2aaab(b, c, d);
+			Trace(level, message, error);
 		}
 		/// <summary>
 		/// Disposal passes false to the shared close routine, while Close passes true.
 		/// </summary>
 		void IDisposable.Dispose()
 		{
-			c_cfa1c227(false);
+			Shutdown(false);
 		}
 		private readonly SshClient _client;
 		private bool _closed;
@@ -461,7 +461,7 @@ namespace ComponentPro.Net.Terminal
 		private readonly string _host;
 		private readonly int _port;
 		private readonly SecureShellConnection _connection;
-		private readonly c_id _handler;
+		private readonly TunnelHandler _handler;
 	}
 }
 #endif
@@ -853,25 +853,25 @@ namespace ComponentPro.Net.Terminal
 		}
 	}
 }
-// The screen model and its GDI drawing surface (c_cn, c_g) are built with the terminal controls.
+// The screen model and its GDI drawing surface (BatchingScreenHost, c_g) are built with the terminal controls.
 #if TERMINAL_SCREEN
 /// <summary>
 /// Wraps a screen and buffers printable characters in _pending so they are written to the screen in
 /// batches. It sets itself as the screen's window; calls it does not handle go on to the previous
 /// window.
 /// </summary>
-internal class c_cn : c_b, c_f
+internal class BatchingScreenHost : IScreenTarget, IScreenWindow
 {
 	private StringBuilder _pending;
 	private bool _carriageReturnPending;
-	private readonly c_ch _screen;
+	private readonly ICellScreen _screen;
 	private readonly object _syncRoot;
 	private bool _redrawRequested;
 	private object _redrawLock;
 	private int _cursorLeft;
-	private readonly c_f _window;
+	private readonly IScreenWindow _window;
 
-	public c_cn(c_ch screen)
+	public BatchingScreenHost(ICellScreen screen)
 	{
 		this._screen = screen;
 		this._syncRoot = this._screen.SyncRoot;
@@ -898,7 +898,7 @@ internal class c_cn : c_b, c_f
 	/// Screen operations flush pending text first so earlier characters are written before the
 	/// change, keeping output in order.
 	/// </summary>
-	public void c_87db2(c_l val1)
+	public void Clear(ScreenClearMode mode)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -907,7 +907,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_87db2(val1);
+			this._screen.Clear(mode);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -918,7 +918,7 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	public void c_c45edcc6(int val1, int val2, int val3, int val4)
+	public void EraseArea(int left, int top, int width, int height)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -927,7 +927,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_c45edcc6(val1, val2, val3, val4);
+			this._screen.EraseArea(left, top, width, height);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -943,9 +943,9 @@ internal class c_cn : c_b, c_f
 	}
 	public void c_7c71ac0c()
 	{
-		this._window.c_fbac9ee1();
+		this._window.Bell();
 	}
-	public void c_f3a4e41a(c_bb val1)
+	public void SetCursorMode(ScreenCursorMode mode)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -954,7 +954,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_f3a4e41a(val1);
+			this._screen.SetCursorMode(mode);
 			OnCaretMoved();
 		}
 		finally
@@ -964,17 +964,17 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	public void c_75173379()
+	public void FlushAndRedraw()
 	{
 		FlushPending();
-		c_edca73bd();
+		RedrawIfRequested();
 	}
 	/// <summary>
 	/// Checks without the lock first so the common no-redraw case costs nothing. The flag is then
 	/// read and cleared under _redrawLock, and the previous window is called outside the lock, so a
 	/// request cannot be lost or run twice.
 	/// </summary>
-	public void c_edca73bd()
+	public void RedrawIfRequested()
 	{
 		if (!this._redrawRequested)
 		{
@@ -997,7 +997,7 @@ internal class c_cn : c_b, c_f
 		}
 		if (requested)
 		{
-			this._window.c_ee83232e();
+			this._window.RequestRedraw();
 		}
 	}
 	/// <summary>
@@ -1013,7 +1013,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			if (this._pending.Length > 0)
 			{
-				this._screen.c_759a07c9(this._pending.ToString());
+				this._screen.WriteText(this._pending.ToString());
 				this._pending.Length = 0;
 				this._cursorLeft = this._screen.RealCursorLeft;
 			}
@@ -1047,15 +1047,15 @@ internal class c_cn : c_b, c_f
 		}
 		return false;
 	}
-	public void c_c2c3dffd()
+	public void SaveCursor()
 	{
-		this._screen.c_2a3cb9c1();
+		this._screen.SaveCursor();
 	}
-	public void c_4e28dffd()
+	public void RestoreCursor()
 	{
-		this._screen.c_db9d262();
+		this._screen.RestoreCursor();
 	}
-	public void c_f76d07ab(int val1, int val2, int val3, int val4, int val5, int val6)
+	public void MoveArea(int left, int top, int width, int height, int targetLeft, int targetTop)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1064,7 +1064,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_f76d07ab(val1, val2, val3, val4, val5, val6);
+			this._screen.MoveArea(left, top, width, height, targetLeft, targetTop);
 			OnDisplayUpdated();
 			OnCaretMoved();
 		}
@@ -1076,37 +1076,37 @@ internal class c_cn : c_b, c_f
 		}
 	}
 
-	void c_b.c_6de1c541(ServerInstructionReceivedEventArgs val1)
+	void IScreenTarget.OnServerInstruction(ServerInstructionReceivedEventArgs e)
 	{
-		this._window.c_3e89be2b(val1);
+		this._window.OnServerInstructionReceived(e);
 	}
 
-	void c_b.c_4451e7fe(int val1, int val2)
+	void IScreenTarget.SetSize(int columns, int rows)
 	{
-		this._screen.c_4451e7fe(val1, val2);
+		this._screen.SetSize(columns, rows);
 	}
 
-	void c_f.c_60e2f633(ref int val1, ref int val2, bool val3, out CursorStyle val4)
+	void IScreenWindow.c_60e2f633(ref int columns, ref int rows, bool query, out CursorStyle style)
 	{
-		this._window.c_60e2f633(ref val1, ref val2, val3, out val4);
+		this._window.c_60e2f633(ref columns, ref rows, query, out style);
 	}
 
-	void c_f.c_fbac9ee1()
-	{
-	}
-
-	void c_f.c_9c016122()
+	void IScreenWindow.Bell()
 	{
 	}
 
-	void c_f.c_3e89be2b(ServerInstructionReceivedEventArgs val1)
+	void IScreenWindow.OnMouseTrackingChanged()
+	{
+	}
+
+	void IScreenWindow.OnServerInstructionReceived(ServerInstructionReceivedEventArgs e)
 	{
 	}
 
 	/// <summary>
-	/// Only records the request; the redraw happens in c_edca73bd.
+	/// Only records the request; the redraw happens in RedrawIfRequested.
 	/// </summary>
-	void c_f.c_ee83232e()
+	void IScreenWindow.RequestRedraw()
 	{
 		var redrawLock = this._redrawLock;
 		bool lockTaken = false;
@@ -1138,11 +1138,11 @@ internal class c_cn : c_b, c_f
 		FlushPending();
 		OnBeforeChange();
 	}
-	public void c_b5679179()
+	public void Bell()
 	{
-		this._screen.c_b5679179();
+		this._screen.Bell();
 	}
-	public void c_3d6a2e13(int val1, int val2)
+	public void SetCursorPosition(int column, int row)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1151,7 +1151,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			this._screen.c_3d6a2e13(val1, val2);
+			this._screen.SetCursorPosition(column, row);
 			this._cursorLeft = this._screen.RealCursorLeft;
 			OnDisplayUpdated();
 			OnCaretMoved();
@@ -1163,11 +1163,11 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	public void c_4595ad50()
+	public void Reset()
 	{
-		this._screen.c_4595ad50();
+		this._screen.Reset();
 	}
-	public void c_92be8792(c_cf val1, bool val2)
+	public void SetCharacterSet(CharacterSetState state, bool value)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1176,7 +1176,7 @@ internal class c_cn : c_b, c_f
 			Monitor.Enter(syncRoot, ref lockTaken);
 			FlushPending();
 			OnBeforeChange();
-			((c_b)this._screen).c_92be8792(val1, val2);
+			this._screen.SetCharacterSet(state, value);
 			this._cursorLeft = this._screen.RealCursorLeft;
 			OnDisplayUpdated();
 			OnCaretMoved();
@@ -1199,7 +1199,7 @@ internal class c_cn : c_b, c_f
 	/// character after a CR, or when the tracked column reaches the width. A lone CR only sets a
 	/// flag so that CR LF is written in one batch.
 	/// </summary>
-	public virtual void c_759a07c9(char val1)
+	public virtual void WriteChar(char value)
 	{
 		var syncRoot = this._syncRoot;
 		bool lockTaken = false;
@@ -1207,10 +1207,10 @@ internal class c_cn : c_b, c_f
 		{
 			Monitor.Enter(syncRoot, ref lockTaken);
 			OnBeforeChange();
-			this._pending.Append(val1);
-			if (IsControlCharacter(val1))
+			this._pending.Append(value);
+			if (IsControlCharacter(value))
 			{
-				if (val1 == (char)13) {
+				if (value == (char)13) {
 					this._carriageReturnPending = true;
 				} else
 				{
@@ -1223,7 +1223,7 @@ internal class c_cn : c_b, c_f
 				OnDisplayUpdated();
 			} else
 			{
-				OnDataComing(val1);
+				OnDataComing(value);
 				// _cursorLeft tracks the column locally without asking the screen. With width 80
 				// and the cursor at 79, one more character makes it 80 and forces a flush, after
 				// which the column is re-read from the screen.
@@ -1235,7 +1235,7 @@ internal class c_cn : c_b, c_f
 				}
 			}
 			OnCaretMoved();
-			switch (val1)
+			switch (value)
 			{
 				case (char)10:
 					OnLineFeed();
@@ -1254,7 +1254,7 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	public c_n SeldaniaConsoleBlink
+	public BlinkState SeldaniaConsoleBlink
 	{
 		get
 		{
@@ -1350,7 +1350,7 @@ internal class c_cn : c_b, c_f
 			this._screen.CursorVisible = value;
 		}
 	}
-	c_cf c_b.FontState
+	CharacterSetState IScreenTarget.FontState
 	{
 		get
 		{
@@ -1364,7 +1364,7 @@ internal class c_cn : c_b, c_f
 			return this._screen.Height;
 		}
 	}
-	c_o c_b.Intensity
+	PenIntensity IScreenTarget.Intensity
 	{
 		get
 		{
@@ -1389,7 +1389,7 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	bool c_b.Italic
+	bool IScreenTarget.Italic
 	{
 		get
 		{
@@ -1414,7 +1414,7 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	c_bg c_b.MouseTracking
+	MouseTrackingState IScreenTarget.MouseTracking
 	{
 		get
 		{
@@ -1427,10 +1427,10 @@ internal class c_cn : c_b, c_f
 				return;
 			}
 			this._screen.MouseTracking = value;
-			this._window.c_9c016122();
+			this._window.OnMouseTrackingChanged();
 		}
 	}
-	int c_b.RealCursorLeft
+	int IScreenTarget.RealCursorLeft
 	{
 		get
 		{
@@ -1457,7 +1457,7 @@ internal class c_cn : c_b, c_f
 			return cursorLeft;
 		}
 	}
-	int c_b.BackgroundColor
+	int IScreenTarget.BackgroundColor
 	{
 		get
 		{
@@ -1482,11 +1482,11 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	int c_b.ForegroundColor
+	int IScreenTarget.ForegroundColor
 	{
 		get
 		{
-			return ((c_b)this._screen).ForegroundColor;
+			return this._screen.ForegroundColor;
 		}
 		set
 		{
@@ -1497,7 +1497,7 @@ internal class c_cn : c_b, c_f
 			{
 				Monitor.Enter(syncRoot, ref lockTaken);
 				FlushPending();
-				((c_b)this._screen).ForegroundColor = value;
+				this._screen.ForegroundColor = value;
 			}
 			finally
 			{
@@ -1507,21 +1507,21 @@ internal class c_cn : c_b, c_f
 			}
 		}
 	}
-	int c_b.ScrollAreaBottom
+	int IScreenTarget.ScrollAreaBottom
 	{
 		get
 		{
 			return this._screen.ScrollAreaBottom;
 		}
 	}
-	int c_b.ScrollAreaTop
+	int IScreenTarget.ScrollAreaTop
 	{
 		get
 		{
 			return this._screen.ScrollAreaTop;
 		}
 	}
-	ConsoleUnderline c_b.Underline
+	ConsoleUnderline IScreenTarget.Underline
 	{
 		get
 		{

@@ -42,7 +42,7 @@ namespace ComponentPro.IO.CompoundFile
             }
         }
 
-        public AllocationTable(c_QQ file, Stream stream, c_LVA dif, CompoundFileHeader header)
+        public AllocationTable(OleCompoundFile file, Stream stream, DifTable dif, CompoundFileHeader header)
         {
             if (file == null)
                 throw new ArgumentNullException("file");
@@ -50,7 +50,7 @@ namespace ComponentPro.IO.CompoundFile
             if (stream == null)
                 throw new ArgumentNullException("stream");
 
-            dataStream = file.c_ATO;
+            dataStream = file.SourceStream;
             List<int> sectIds = dif.c_QBW;
 
             int sectSize = header.SectorSize;
@@ -67,14 +67,14 @@ namespace ComponentPro.IO.CompoundFile
                 int sectId = sectIds[i];
                 if (sectId >= 0)
                 {
-                    file.c_L8V(buf, 0, sectId, header);
+                    file.ReadSector(buf, 0, sectId, header);
                     Buffer.BlockCopy(buf, 0, sects, 0, sectSize);
                     entries.AddRange(sects);
                 }
             }
         }
 
-        public byte[] ReadChain(Stream stream, int startSector, c_QQ file)
+        public byte[] ReadChain(Stream stream, int startSector, OleCompoundFile file)
         {
             if (stream == null)
                 throw new ArgumentNullException("stream");
@@ -250,7 +250,7 @@ namespace ComponentPro.IO.CompoundFile
             return ret;
         }
 
-        public void Write(Stream stream, c_LVA dif, CompoundFileHeader header)
+        public void Write(Stream stream, DifTable dif, CompoundFileHeader header)
         {
             int idCnt = entries.Count;
             int sectSize = header.SectorSize;
@@ -271,14 +271,14 @@ namespace ComponentPro.IO.CompoundFile
             {
                 j = FillBuffer(j, buf);
                 int pos = ids[i];
-                long lpos = c_QQ.c_R8V(pos, sectSzBits);
+                long lpos = OleCompoundFile.GetSectorOffset(pos, sectSzBits);
 
                 stream.Seek(lpos, SeekOrigin.Begin);
                 stream.Write(buf, 0, sectSize);
             }
         }
 
-        private void EnsureFatSectors(int count, c_LVA dif)
+        private void EnsureFatSectors(int count, DifTable dif)
         {
             if (dif == null)
                 throw new ArgumentNullException("dif");
@@ -370,7 +370,7 @@ namespace ComponentPro.IO.CompoundFile
 
         internal long GetSectorOffset(int sector)
         {
-            return c_QQ.c_R8V(sector, sectorShift, dataOffset);
+            return OleCompoundFile.GetSectorOffset(sector, sectorShift, dataOffset);
         }
 
         internal int GetChainLength(int startSector)

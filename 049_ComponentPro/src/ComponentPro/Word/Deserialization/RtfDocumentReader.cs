@@ -24,15 +24,15 @@ namespace ComponentPro.Word.Deserialization
         /// Headers and footers are read after the body, because their reader walks the sections
         /// that only the body loop creates.
         /// </summary>
-        public void Read( c_GCB state, WordDocument document )
+        public void Read( Word97Reader state, WordDocument document )
         {
             // release something used at last time.
-            c_QWA.c_XBG.c_B9W.Clear();
+            DocListStyles.c_XBG.c_B9W.Clear();
             // These shared collections are cleared first so that entries from an earlier read do
             // not carry over into this document.
-            c_QWA.c_XBG.c_TSW.Clear();
+            DocListStyles.c_XBG.c_TSW.Clear();
 
-            base.c_AEC( document );
+            base.Initialize( document );
 
             // password.
             AttachPasswordHandler( state );
@@ -40,15 +40,15 @@ namespace ComponentPro.Word.Deserialization
             state.c_UGX();
 
             // default tab stop width.
-            document.c_H5W = state.c_VGX.c_WGX.c_XGX;
-			document.c_J5W = state.c_VGX.c_WGX.c_YGX;
+            document.c_H5W = state.c_VGX.FileInfo.c_XGX;
+			document.c_J5W = state.c_VGX.FileInfo.c_YGX;
 
             // document property.
             ReadDocumentOptions( state );
 
             // The flag stays true for the whole read and is reset only at the end. It is not reset
             // if an exception escapes before that point.
-            document.c_YNW = true;
+            document.isLoading = true;
 
             // style sheet.
             ReadStyleSheet( state );
@@ -63,29 +63,29 @@ namespace ComponentPro.Word.Deserialization
             CreateStyles();
 
             // deserialize sub documents, such as header, footer, footnote, comment, text box...
-            ReadSubDocument( state, c_RDB.B );
+            ReadSubDocument( state, StoryType.B );
             // Comments are read ahead of the body. c_BBX and c_FBX only attach comments when
             // commentReader is not null, so without this call the body keeps no comment marks.
-            ReadSubDocument( state, c_RDB.E );
-            ReadSubDocument( state, c_RDB.D );
+            ReadSubDocument( state, StoryType.E );
+            ReadSubDocument( state, StoryType.D );
             // Text boxes must be registered by shape id before the body is read. c_CDX, c_UDX and
             // c_DEX look them up by that id while the body is being read.
-            ReadSubDocument( state, c_RDB.F );
+            ReadSubDocument( state, StoryType.F );
 
             // deserialize body.
             do
             {
                 Section section = document.AddSection();
-                c_U9W( state, section.Body );
+                ConvertBody( state, section.Body );
 
                 FinishSection( state, section );
             }
-            while ( state.c_EBX != c_QDB.F );
+            while ( state.c_EBX != ReaderElementType.F );
 
             // This runs only after the body loop has added every section.
             // HeaderFooterReader.ReadContent fills one set of headers and footers for each
             // existing section.
-            ReadSubDocument( state, c_RDB.C );
+            ReadSubDocument( state, StoryType.C );
             ReadDocumentSettings(state);
 
 			// Footnote separators belong to
@@ -93,23 +93,23 @@ namespace ComponentPro.Word.Deserialization
 			// in the first section too.
 			RemoveUnusedWatermark(document.Sections[0]);
 
-            // Picture bullets are bound only after all pictures have been collected into c_T9W
+            // Picture bullets are bound only after all pictures have been collected into Pictures
             // during the body and sub-document reads.
-            if(c_Q9W.c_HHX())
+            if(Document.c_HHX())
             {
                 AssignPictureBullets();
             }
 
             state.c_OAX();
 
-            document.c_YNW = false;
+            document.isLoading = false;
         }
 
-        private void AttachPasswordHandler( c_GCB state )
+        private void AttachPasswordHandler( Word97Reader state )
         {
             // A handler is attached only when the document provides one.
-            if ( c_Q9W.c_KHX() != null )
-                state.NeedPassword += new c_JCB(c_Q9W.c_KHX);
+            if ( Document.c_KHX() != null )
+                state.NeedPassword += new c_JCB(Document.c_KHX);
         }
 
         #region ReadStyleSheet
@@ -118,13 +118,13 @@ namespace ComponentPro.Word.Deserialization
         /// Create style sheet.
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
-        private void ReadStyleSheet( c_GCB state )
+        private void ReadStyleSheet( Word97Reader state )
         {
-            c_LCB styleSheet = state.c_MTW;
+            StyleSheet styleSheet = state.c_MTW;
 
             for ( int count = styleSheet.c_D4W, i = 0; i < count; i++ )
             {
-                c_MCB styleInfo = styleSheet.c_F4W( i );
+                StyleSheetStyle styleInfo = styleSheet.c_F4W( i );
 
                 // remember the styles at the fixed indices 13 and 14.
                 if ( i == 13 )
@@ -148,7 +148,7 @@ namespace ComponentPro.Word.Deserialization
                     // construct style.
                     if ( !styleInfo.c_CGX )
                     {
-                        IStyle style = c_Q9W.c_PHX( StyleType.ParagraphStyle, styleInfo.c_OZ );
+                        IStyle style = Document.c_PHX( StyleType.ParagraphStyle, styleInfo.c_OZ );
                         ParagraphStyle paragraphStyle = style as ParagraphStyle;
 
                         paragraphStyle.c_OQW = styleInfo.c_PMF;
@@ -162,7 +162,7 @@ namespace ComponentPro.Word.Deserialization
 
                         // The bytes are copied into a new array so the style does not share the
                         // style sheet's buffer.
-                        if ( styleInfo.c_GYE == c_P7A.C && styleInfo.c_O4W != null )
+                        if ( styleInfo.c_GYE == StyleKind.C && styleInfo.c_O4W != null )
                         {
                             Style targetStyle = style as Style;
                             targetStyle.c_O4W = new byte[styleInfo.c_O4W.Length];
@@ -177,10 +177,10 @@ namespace ComponentPro.Word.Deserialization
 
                         // A list id of 0 or less means the style is not in a list. The list level
                         // then gets the style name with spaces removed.
-                        if ( styleInfo.c_H5A.c_R8W > 0 )
+                        if ( styleInfo.c_H5A.ListOverrideIndex > 0 )
                         {
-                            int listId = styleInfo.c_H5A.c_R8W;
-                            int listLevel = styleInfo.c_H5A.c_THX;
+                            int listId = styleInfo.c_H5A.ListOverrideIndex;
+                            int listLevel = styleInfo.c_H5A.ListLevel;
                             c_D0A.c_TFX( listId, listLevel, paragraphStyle.ListFormat, state );
 
                             if ( paragraphStyle.ListFormat.CurrentListLevel != null )
@@ -190,7 +190,7 @@ namespace ComponentPro.Word.Deserialization
                     }
                     else
                     {
-                        c_X0A characterStyle = c_Q9W.c_PHX( StyleType.CharacterStyle,
+                        c_X0A characterStyle = Document.c_PHX( StyleType.CharacterStyle,
                             styleInfo.c_OZ ) as c_X0A;
 
                         characterStyle.c_OQW = styleInfo.c_PMF;
@@ -201,7 +201,7 @@ namespace ComponentPro.Word.Deserialization
 
                         characterStyle.c_GYE = styleInfo.c_GYE;
 
-                        if ( styleInfo.c_GYE == c_P7A.C && styleInfo.c_O4W != null )
+                        if ( styleInfo.c_GYE == StyleKind.C && styleInfo.c_O4W != null )
                         {
                             Style targetStyle = characterStyle as Style;
                             targetStyle.c_O4W = new byte[styleInfo.c_O4W.Length];
@@ -216,12 +216,12 @@ namespace ComponentPro.Word.Deserialization
             }
 
             // process link and base style.
-            for ( int j = 0, styleCount = c_Q9W.Styles.Count; j < styleCount; j++ )
+            for ( int j = 0, styleCount = Document.Styles.Count; j < styleCount; j++ )
             {
-                ComponentPro.Word.Style current = c_Q9W.Styles[j] as ComponentPro.Word.Style;
+                ComponentPro.Word.Style current = Document.Styles[j] as ComponentPro.Word.Style;
                 if ( !String.IsNullOrEmpty( current.Name ) )
                 {
-                    int infoIndex = styleSheet.c_C3W( current.Name,
+                    int infoIndex = styleSheet.FindStyleIndex( current.Name,
                         ( current.StyleType == ComponentPro.Word.StyleType.CharacterStyle ) );
 
                     // In the style sheet, 4095 means no base, linked or next style. For the next
@@ -229,25 +229,25 @@ namespace ComponentPro.Word.Deserialization
                     int baseIndex = styleSheet.c_F4W( infoIndex ).c_R4W;
                     if ( baseIndex != 4095 )
                     {
-                        c_MCB baseInfo = styleSheet.c_F4W( baseIndex );
+                        StyleSheetStyle baseInfo = styleSheet.c_F4W( baseIndex );
                         if ( baseInfo.c_OZ != null )
                             current.ApplyBaseStyle( baseInfo.c_OZ );
                     }
                     else
                     {
                         // A paragraph style with no base style and a non-null c_P4W is passed to
-                        // c_XHX instead of ApplyBaseStyle.
+                        // RemoveBaseStyle instead of ApplyBaseStyle.
                         if ( ( ( current.c_P4W != null ) &&
                             ( current as ComponentPro.Word.ParagraphStyle ) != null ) )
                         {
-                            current.c_XHX();
+                            current.RemoveBaseStyle();
                         }
                     }
 
                     int linkedIndex = styleSheet.c_F4W( infoIndex ).c_U4W;
                     if ( linkedIndex != 4095 )
                     {
-                        c_MCB linkedInfo = styleSheet.c_F4W( linkedIndex );
+                        StyleSheetStyle linkedInfo = styleSheet.c_F4W( linkedIndex );
                         if ( linkedInfo != null )
                             current.c_S4W = linkedInfo.c_OZ;
                     }
@@ -255,37 +255,37 @@ namespace ComponentPro.Word.Deserialization
                     int nextIndex = styleSheet.c_F4W( infoIndex ).c_X4W;
                     if ( nextIndex != 4095 && nextIndex != 0 )
                     {
-                        c_MCB nextInfo = styleSheet.c_F4W( nextIndex );
+                        StyleSheetStyle nextInfo = styleSheet.c_F4W( nextIndex );
                         if ( nextInfo != null )
                             current.c_V4W = nextInfo.c_OZ;
                     }
                 }         
             }
 
-            c_Q9W.Styles.FixedIndex13HasStyle = styleSheet.c_MHX;
-            c_Q9W.Styles.FixedIndex14HasStyle = styleSheet.c_NHX;
-            c_Q9W.Styles.FixedIndex13StyleName = styleSheet.c_LHX;
-            c_Q9W.Styles.FixedIndex14StyleName = styleSheet.c_OHX;
+            Document.Styles.FixedIndex13HasStyle = styleSheet.c_MHX;
+            Document.Styles.FixedIndex14HasStyle = styleSheet.c_NHX;
+            Document.Styles.FixedIndex13StyleName = styleSheet.c_LHX;
+            Document.Styles.FixedIndex14StyleName = styleSheet.c_OHX;
         }
 
         #endregion
 
         #region ReadLists
 
-        private void ReadLists( c_GCB state )
+        private void ReadLists( Word97Reader state )
         {
             if ( state.c_QWW != null )
-                c_Q9W.c_QWW = state.c_QWW;
+                Document.c_QWW = state.c_QWW;
         }
 
         private void CreateStyles()
         {
-                c_Q9W.c_CHX();
+                Document.c_CHX();
         }
         
         #endregion
 
-        private void ReadSubDocument( c_GCB state, c_RDB subDocumentType )
+        private void ReadSubDocument( Word97Reader state, StoryType subDocumentType )
         {
             if ( !HasSubDocument( state, subDocumentType ) )
                 return;
@@ -294,161 +294,161 @@ namespace ComponentPro.Word.Deserialization
 
             switch ( subDocumentType )
             {
-                case c_RDB.C:
+                case StoryType.C:
                     reader = headerFooterReader = new HeaderFooterReader();
                     break;
-                case c_RDB.B:
+                case StoryType.B:
                     reader = footnoteReader = new FootnoteReader();
                     break;
-                case c_RDB.D:
+                case StoryType.D:
                     reader = endnoteReader = new EndnoteReader();
                     break;
-                case c_RDB.E:
+                case StoryType.E:
                     reader = commentReader = new CommentReader();
                     break;
-                case c_RDB.F:
+                case StoryType.F:
                     reader = textBoxReader = new TextBoxReader();
                     break;
             }
 
             if ( reader != null )
-                reader.Read( state, c_Q9W );
+                reader.Read( state, Document );
         }
 
-        private void FinishSection( c_GCB state, Section section )
+        private void FinishSection( Word97Reader state, Section section )
         {
             // paragraph property.
-            if ( state.c_EBX != c_QDB.F )
+            if ( state.c_EBX != ReaderElementType.F )
             {
                 // list format.
-                c_MCX( state, c_R9W.ListFormat );
+                ApplyListFormat( state, CurrentParagraph.ListFormat );
 
                 // symbol's format.
-                c_MBX( state, c_R9W.ParagraphBreakFormat );
+                ApplyCharacterFormat( state, CurrentParagraph.ParagraphBreakFormat );
 
-                c_LCX( state, c_R9W );
+                ApplyParagraphFormat( state, CurrentParagraph );
 
-                c_NCX( c_R9W, state );
+                ApplyParagraphStyle( CurrentParagraph, state );
             }
 
             // section property.
 			c_A0A.c_TFX(state.c_T5A, section,true);
 
-            c_VKW = null;
+            currentItem = null;
         }
 
-        private void ReadDocumentSettings( c_GCB state )
+        private void ReadDocumentSettings( Word97Reader state )
         {
             ReadBuiltinProperties( state );
 
-            c_Q9W.c_EJX = state.c_G5W;
-            c_Q9W.c_YTD = state.c_YTD;
+            Document.c_EJX = state.c_G5W;
+            Document.c_YTD = state.c_YTD;
 
             if ( state.c_M5W != null )
-                c_Q9W.c_K5W = state.c_M5W.GetBuffer();
+                Document.Macros = state.c_M5W.GetBuffer();
             if ( state.c_B6W != null )
-                c_Q9W.Variables.c_FJX( state.c_B6W );
+                Document.Variables.ReadVariables( state.c_B6W );
             if ( state.c_L5W != null )
-                c_Q9W.c_L5W = state.c_L5W;
+                Document.c_L5W = state.c_L5W;
             if ( state.c_S5W != null )
-                c_Q9W.c_S5W = state.c_S5W;
+                Document.c_S5W = state.c_S5W;
 
             if ( state.c_O5W != null )
-                c_Q9W.c_N5W = state.c_O5W.GetBuffer();
+                Document.ObjectPool = state.c_O5W.GetBuffer();
             if ( state.c_P5W != null )
-                c_Q9W.c_P5W = state.c_P5W;
+                Document.c_P5W = state.c_P5W;
 
             if ( state.c_Q5W != null )
             {
                 if ( state.c_Q5W.c_GJX != ProtectionType.NoProtection )
-                    c_Q9W.ProtectionType = state.c_Q5W.c_GJX;
+                    Document.ProtectionType = state.c_Q5W.c_GJX;
 
-                c_Q9W.Sections[0].PageSetup.DifferentOddAndEvenPages = state.c_Q5W.c_T5W;
+                Document.Sections[0].PageSetup.DifferentOddAndEvenPages = state.c_Q5W.c_T5W;
             }
 
             // A view type of 1 and a zoom of 0 or 100 are the defaults, so they are not written.
             if ( state.c_Q5W != null && state.c_Q5W.c_Y5W != 1 )
-                c_Q9W.ViewSetup.DocumentViewType = ( DocumentLayout ) state.c_Q5W.c_Y5W;
+                Document.ViewSetup.DocumentViewType = ( DocumentLayout ) state.c_Q5W.c_Y5W;
             if ( state.c_Q5W != null && state.c_Q5W.c_Z5W != 0 )
-                c_Q9W.ViewSetup.ZoomType = ( ZoomType ) state.c_Q5W.c_Z5W;
+                Document.ViewSetup.ZoomType = ( ZoomType ) state.c_Q5W.c_Z5W;
             if ( state.c_Q5W != null && state.c_Q5W.c_A6W != 0 && state.c_Q5W.c_A6W != 100 )
-                c_Q9W.ViewSetup.ZoomPercent = state.c_Q5W.c_A6W;
+                Document.ViewSetup.ZoomPercent = state.c_Q5W.c_A6W;
 
-            c_Q9W.c_U5W = state.c_U5W;
-            c_Q9W.c_V5W = state.c_V5W;
-            c_Q9W.c_W5W = state.c_W5W;
-            c_Q9W.c_X5W = state.c_X5W;
+            Document.c_U5W = state.c_U5W;
+            Document.c_V5W = state.c_V5W;
+            Document.c_W5W = state.c_W5W;
+            Document.c_X5W = state.c_X5W;
 
-            c_Q9W.Properties.c_HJX( state.c_HUD );
+            Document.Properties.c_HJX( state.Version );
         }
 
-        private void ReadBuiltinProperties( c_GCB state )
+        private void ReadBuiltinProperties( Word97Reader state )
         {
             if ( ( ( Object ) ( state.c_F5W.ApplicationName ) ) != null )
-                c_Q9W.c_JJX.ApplicationName = ( ( Object ) ( state.c_F5W.ApplicationName ) ).ToString();
+                Document.c_JJX.ApplicationName = ( ( Object ) ( state.c_F5W.ApplicationName ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Author ) ) != null )
-                c_Q9W.c_JJX.Author = ( ( Object ) ( state.c_F5W.Author ) ).ToString();
+                Document.c_JJX.Author = ( ( Object ) ( state.c_F5W.Author ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Category ) ) != null )
-                c_Q9W.c_JJX.Category = ( ( Object ) ( state.c_F5W.Category ) ).ToString();
+                Document.c_JJX.Category = ( ( Object ) ( state.c_F5W.Category ) ).ToString();
 
-            c_Q9W.c_JJX.CharCount = state.c_F5W.CharCount;
+            Document.c_JJX.CharCount = state.c_F5W.CharCount;
             if ( ( ( Object ) ( state.c_F5W.Comments ) ) != null )
-                c_Q9W.c_JJX.Comments = ( ( Object ) ( state.c_F5W.Comments ) ).ToString();
+                Document.c_JJX.Comments = ( ( Object ) ( state.c_F5W.Comments ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Company ) ) != null )
-                c_Q9W.c_JJX.Company = ( ( Object ) ( state.c_F5W.Company ) ).ToString();
+                Document.c_JJX.Company = ( ( Object ) ( state.c_F5W.Company ) ).ToString();
 
             // Dates on or before 31 Dec 1900 are treated as unset and are not copied.
             if ( state.c_F5W.CreateDate.CompareTo(
                 new DateTime( 1900, 12, 31 ) ) > 0 )
             {
-                c_Q9W.c_JJX.CreateDate = state.c_F5W.CreateDate;
+                Document.c_JJX.CreateDate = state.c_F5W.CreateDate;
             }
             if ( state.c_F5W.LastPrinted.CompareTo(
                 new DateTime( 1900, 12, 31 ) ) > 0 )
             {
-                c_Q9W.c_JJX.LastPrinted = state.c_F5W.LastPrinted;
+                Document.c_JJX.LastPrinted = state.c_F5W.LastPrinted;
             }
             if ( state.c_F5W.LastSaveDate.CompareTo(
                 new DateTime( 1900, 12, 31 ) ) > 0 )
             {
-                c_Q9W.c_JJX.LastSaveDate = state.c_F5W.LastSaveDate;
+                Document.c_JJX.LastSaveDate = state.c_F5W.LastSaveDate;
             }
 
-            c_Q9W.c_JJX.DocSecurity = state.c_F5W.DocSecurity;
+            Document.c_JJX.DocSecurity = state.c_F5W.DocSecurity;
             if ( ( ( Object ) ( state.c_F5W.Keywords ) ) != null )
-                c_Q9W.c_JJX.Keywords = ( ( Object ) ( state.c_F5W.Keywords ) ).ToString();
+                Document.c_JJX.Keywords = ( ( Object ) ( state.c_F5W.Keywords ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.LastAuthor ) ) != null )
-                c_Q9W.c_JJX.LastAuthor = ( ( Object ) ( state.c_F5W.LastAuthor ) ).ToString();
+                Document.c_JJX.LastAuthor = ( ( Object ) ( state.c_F5W.LastAuthor ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Manager ) ) != null )
-                c_Q9W.c_JJX.Manager = ( ( Object ) ( state.c_F5W.Manager ) ).ToString();
-            c_Q9W.c_JJX.ParagraphCount = state.c_F5W.ParagraphCount;
+                Document.c_JJX.Manager = ( ( Object ) ( state.c_F5W.Manager ) ).ToString();
+            Document.c_JJX.ParagraphCount = state.c_F5W.ParagraphCount;
             if ( ( ( Object ) ( state.c_F5W.RevisionNumber ) ) != null )
-                c_Q9W.c_JJX.RevisionNumber = ( ( Object ) ( state.c_F5W.RevisionNumber ) ).ToString();
+                Document.c_JJX.RevisionNumber = ( ( Object ) ( state.c_F5W.RevisionNumber ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Subject ) ) != null )
-                c_Q9W.c_JJX.Subject = ( ( Object ) ( state.c_F5W.Subject ) ).ToString();
+                Document.c_JJX.Subject = ( ( Object ) ( state.c_F5W.Subject ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Template ) ) != null )
-                c_Q9W.c_JJX.Template = ( ( Object ) ( state.c_F5W.Template ) ).ToString();
+                Document.c_JJX.Template = ( ( Object ) ( state.c_F5W.Template ) ).ToString();
             if ( ( ( Object ) ( state.c_F5W.Thumbnail ) ) != null )
-                c_Q9W.c_JJX.Thumbnail = state.c_F5W.Thumbnail;
+                Document.c_JJX.Thumbnail = state.c_F5W.Thumbnail;
             if ( ( ( Object ) ( state.c_F5W.Title ) ) != null )
-                c_Q9W.c_JJX.Title = ( ( Object ) ( state.c_F5W.Title ) ).ToString();
-            c_Q9W.c_JJX.TotalEditingTime = state.c_F5W.TotalEditingTime;
-            c_Q9W.c_JJX.WordCount = state.c_F5W.WordCount;
+                Document.c_JJX.Title = ( ( Object ) ( state.c_F5W.Title ) ).ToString();
+            Document.c_JJX.TotalEditingTime = state.c_F5W.TotalEditingTime;
+            Document.c_JJX.WordCount = state.c_F5W.WordCount;
 
-            c_Q9W.c_JJX.BytesCount = state.c_F5W.BytesCount;
-            c_Q9W.c_JJX.HiddenCount = state.c_F5W.HiddenCount;
-            c_Q9W.c_JJX.LinesCount = state.c_F5W.LinesCount;
-            c_Q9W.c_JJX.NoteCount = state.c_F5W.NoteCount;
-            c_Q9W.c_JJX.PageCount = state.c_F5W.PageCount;
-            c_Q9W.c_JJX.SlideCount = state.c_F5W.SlideCount;
+            Document.c_JJX.BytesCount = state.c_F5W.BytesCount;
+            Document.c_JJX.HiddenCount = state.c_F5W.HiddenCount;
+            Document.c_JJX.LinesCount = state.c_F5W.LinesCount;
+            Document.c_JJX.NoteCount = state.c_F5W.NoteCount;
+            Document.c_JJX.PageCount = state.c_F5W.PageCount;
+            Document.c_JJX.SlideCount = state.c_F5W.SlideCount;
         }
 
         #region ReadDocumentOptions
 
-        private void ReadDocumentOptions( c_GCB state )
+        private void ReadDocumentOptions( Word97Reader state )
         {
             if ( state.c_Q5W != null )
-                c_Q9W.c_Q5W = state.c_Q5W;
+                Document.c_Q5W = state.c_Q5W;
         }
 
         #endregion
@@ -457,7 +457,7 @@ namespace ComponentPro.Word.Deserialization
 
         #region helper methods
         
-        private bool HasSubDocument( c_GCB state, c_RDB subDocumentType )
+        private bool HasSubDocument( Word97Reader state, StoryType subDocumentType )
         {
             return state.c_VGX.c_KJX( subDocumentType );
         }
@@ -466,31 +466,31 @@ namespace ComponentPro.Word.Deserialization
 
         #region base implementation      
 
-        protected override bool c_V9W( c_HCB state, c_QDB charType )
+        protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
         {
-            // The main body treats c_QDB.C as a section end and c_QDB.F as the document end. Read
-            // keeps creating sections until c_QDB.F is seen.
-            return charType == c_QDB.C || charType == c_QDB.F;
+            // The main body treats ReaderElementType.C as a section end and ReaderElementType.F as the document end. Read
+            // keeps creating sections until ReaderElementType.F is seen.
+            return charType == ReaderElementType.C || charType == ReaderElementType.F;
         }
 
         /// <summary>
         /// Deserialize comment mark.
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
-        protected override void c_BBX( c_HCB state )
+        protected override void c_BBX( Word97ReaderBase state )
         {
             if ( commentReader != null)
             {
                 Comment comment = commentReader.NextComment();
                 if (comment != null)
                 {
-                    // When a comment has no c_K7W (-1), c_NJX is called before the marks are
+                    // When a comment has no c_K7W (-1), AssignUniqueId is called before the marks are
                     // built, because both marks take c_K7W.
                     if (comment.Format.c_K7W == -1)
-                        comment.Format.c_NJX();
+                        comment.Format.AssignUniqueId();
 
                     InsertCommentMarks(comment);
-                    c_R9W.Items.Add(comment);
+                    CurrentParagraph.Items.Add(comment);
                 }
             }
         }
@@ -499,9 +499,9 @@ namespace ComponentPro.Word.Deserialization
         /// Deserialize footnote or endnote.
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
-        protected override void c_KAX( c_HCB state )
+        protected override void c_KAX( Word97ReaderBase state )
         {
-            c_GCB documentState = state as c_GCB;
+            Word97Reader documentState = state as Word97Reader;
             if (documentState != null)
             {
                 Footnote note = null;
@@ -514,33 +514,33 @@ namespace ComponentPro.Word.Deserialization
 
                 if (note != null)
                 {
-                    c_R9W.Items.Add(note);
+                    CurrentParagraph.Items.Add(note);
 
-                    // Any marker type other than c_QDB.L turns off auto numbering and keeps the
+                    // Any marker type other than ReaderElementType.L turns off auto numbering and keeps the
                     // text of state.c_KBX as a custom marker.
-                    if (state.c_EBX != c_QDB.L)
+                    if (state.c_EBX != ReaderElementType.L)
                     {
                         note.CustomMarker = state.c_KBX;
                         note.IsAutoNumbered = false;
                     }
 
-                    // A symbol marker also takes its symbol code, and c_RJX is looked up from the
+                    // A symbol marker also takes its symbol code, and SymbolFontName is looked up from the
                     // style sheet's c_QCX, indexed by the symbol's c_H1W.
-                    if (state.c_EBX == c_QDB.T)
+                    if (state.c_EBX == ReaderElementType.T)
                     {
-                        c_B7A symbol = state.c_G4A.c_VAL;
+                        SymbolCharacter symbol = state.c_G4A.c_VAL;
                         note.SymbolCode = symbol.c_XKO;
-                        note.c_RJX = state.c_MTW.
+                        note.SymbolFontName = state.c_MTW.
                             c_QCX[( int ) symbol.c_H1W];
                     }
 
-                    c_MBX(state, note.MarkerCharacterFormat);
-                    c_LCX(state, c_R9W);
+                    ApplyCharacterFormat(state, note.MarkerCharacterFormat);
+                    ApplyParagraphFormat(state, CurrentParagraph);
                 }
             }
         }
 
-        protected override void c_OAX( c_HCB state )
+        protected override void c_OAX( Word97ReaderBase state )
         {
         }
 
@@ -549,13 +549,13 @@ namespace ComponentPro.Word.Deserialization
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
         /// <param name="textBoxInfo">Text box info.</param>
-        protected override void c_CDX( c_HCB state, c_G8A textBoxInfo )
+        protected override void c_CDX( Word97ReaderBase state, FileShapeAddress textBoxInfo )
         {
 			TextBox textBox = textBoxReader.ReadTextBox( textBoxInfo );
 			if ( textBox != null )
 			{
 				c_YZA.c_MEX( ( ( c_MBB ) ( state ) ), textBox.c_FLW );
-				c_R9W.Items.Add( textBox );
+				CurrentParagraph.Items.Add( textBox );
 			}
         }
 
@@ -571,11 +571,11 @@ namespace ComponentPro.Word.Deserialization
             if ( textBoxReader == null )
                 return;
 
-            TextBox textBox = textBoxReader.GetTextBox(pictureInfo.c_NDX.c_RZW);
+            TextBox textBox = textBoxReader.GetTextBox(pictureInfo.c_NDX.ShapeId);
             if (textBox == null)
                 return;
 
-            picture.c_WZW = textBox.Body;
+            picture.TextBoxBody = textBox.Body;
         }
 
         /// <summary>
@@ -591,8 +591,8 @@ namespace ComponentPro.Word.Deserialization
             TextBox textBox = textBoxReader.GetTextBox( shapeId );
             if ( textBox != null )
             {
-                shape.c_XDX = false;
-                shape.c_Z0W.c_JEC( textBox );
+                shape.IsInHeaderFooter = false;
+                shape.TextBoxes.c_JEC( textBox );
             }
         }
 
@@ -601,9 +601,9 @@ namespace ComponentPro.Word.Deserialization
         /// </summary>
         /// <param name="state">Rtf deserialization state.</param>
         /// <param name="paragraph">New paragraph.</param>
-        protected override void c_FBX( c_HCB state, Paragraph paragraph )
+        protected override void c_FBX( Word97ReaderBase state, Paragraph paragraph )
         {
-            if ( !( state is c_GCB ) || commentReader == null || paragraph == null )
+            if ( !( state is Word97Reader ) || commentReader == null || paragraph == null )
                 return;
 
             if ( paragraph.Items.Count == 0 )
@@ -622,12 +622,12 @@ namespace ComponentPro.Word.Deserialization
                 if ( state.c_WJX >= comment.Format.c_WJX
                     && state.c_WBX <= comment.Format.c_FCC )
                 {
-                    comment.CommentedItems.Add( paragraph.c_ZEX );
+                    comment.CommentedItems.Add( paragraph.LastItem );
                     return;
                 }
 
                 // 需要拆分 
-                if ( paragraph.c_ZEX is TextRange
+                if ( paragraph.LastItem is TextRange
                     && comment.Format.c_WJX <= state.c_WBX )
                 {
                     // Case 2: the paragraph starts before the comment and ends inside it. Example:
@@ -639,7 +639,7 @@ namespace ComponentPro.Word.Deserialization
                         SplitTextRange( paragraph, state.c_WJX,
                             comment.Format.c_WJX );
 
-                        comment.CommentedItems.Add( paragraph.c_ZEX );
+                        comment.CommentedItems.Add( paragraph.LastItem );
                         return;
                     }
                     else if ( state.c_WJX > comment.Format.c_WJX
@@ -648,7 +648,7 @@ namespace ComponentPro.Word.Deserialization
                         SplitTextRange( paragraph, state.c_WJX,
                             comment.Format.c_FCC );
 
-                        comment.CommentedItems.Add( paragraph.c_ZEX.PreviousSibling as ParagraphItem );
+                        comment.CommentedItems.Add( paragraph.LastItem.PreviousSibling as ParagraphItem );
                         return;
                     }
                     else if ( state.c_WJX < comment.Format.c_WJX
@@ -660,14 +660,14 @@ namespace ComponentPro.Word.Deserialization
                         SplitTextRange( paragraph, comment.Format.c_WJX,
                             comment.Format.c_FCC );
 
-                        comment.CommentedItems.Add( paragraph.c_ZEX.PreviousSibling as ParagraphItem );
+                        comment.CommentedItems.Add( paragraph.LastItem.PreviousSibling as ParagraphItem );
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Keeps the first (end - start) characters in the paragraph's c_ZEX TextRange and appends
+        /// Keeps the first (end - start) characters in the paragraph's LastItem TextRange and appends
         /// the rest as a new TextRange with the same character format. Nothing happens when end
         /// &lt;= start. The length must not exceed the text length, or Substring throws.
         /// </summary>
@@ -675,7 +675,7 @@ namespace ComponentPro.Word.Deserialization
         {
             if ( end > start )
             {
-                TextRange range = ( paragraph.c_ZEX as TextRange );
+                TextRange range = ( paragraph.LastItem as TextRange );
 
                 String text = range.Text;
 
@@ -701,8 +701,8 @@ namespace ComponentPro.Word.Deserialization
             if ( comment.CommentedItems.Count == 0 )
                 return;
 
-            CommentMark startMark = new CommentMark( c_Q9W, comment.Format.c_K7W );
-            CommentMark endMark = new CommentMark( c_Q9W, comment.Format.c_K7W,
+            CommentMark startMark = new CommentMark( Document, comment.Format.c_K7W );
+            CommentMark endMark = new CommentMark( Document, comment.Format.c_K7W,
                 CommentMarkType.CommentEnd );
 
             ParagraphItem firstItem = comment.CommentedItems[0];
@@ -732,18 +732,18 @@ namespace ComponentPro.Word.Deserialization
         
         private void AssignPictureBullets()
         {
-            foreach ( ListStyle listStyle in c_Q9W.ListStyles )
+            foreach ( ListStyle listStyle in Document.ListStyles )
             {
                 for ( int i = 0, levelCount = listStyle.Levels.Count; i < levelCount; i++ )
                 {
                     ListLevel level = listStyle.Levels[i];
                     int pictureIndex = level.c_JKX;
                     // int.MaxValue and negative values mean no picture bullet. Indices past the
-                    // end of c_T9W are ignored.
+                    // end of Pictures are ignored.
                     if ( pictureIndex >= 0 && pictureIndex != int.MaxValue
-                        && pictureIndex <= c_T9W.Count - 1 )
+                        && pictureIndex <= Pictures.Count - 1 )
                     {
-                        Picture picture = c_T9W[pictureIndex];
+                        Picture picture = Pictures[pictureIndex];
                         level.c_S2W = picture;
                     }
                 }
@@ -766,12 +766,12 @@ namespace ComponentPro.Word.Deserialization
         #region member
 		internal abstract class SubDocumentReader : c_RWA
 		{
-        internal abstract void ReadContent( c_GCB state );
+        internal abstract void ReadContent( Word97Reader state );
 
-        internal void Read( c_GCB state, WordDocument document )
+        internal void Read( Word97Reader state, WordDocument document )
             {
                 // Binds the reader to the document before reading. c_LKX runs after the content.
-                c_AEC( document );
+                Initialize( document );
 
                 ReadContent( state );
                 state.c_LKX();
@@ -796,40 +796,40 @@ namespace ComponentPro.Word.Deserialization
 
             #endregion
 
-            internal override void ReadContent( c_GCB state )
+            internal override void ReadContent( Word97Reader state )
             {
-                c_OCB headerFooterState = state.c_SKX( c_RDB.C ) as c_OCB;
+                HeaderStoryReader headerFooterState = state.c_SKX( StoryType.C ) as HeaderStoryReader;
                 headerFooterState.c_TKX = state.c_TKX;
 
                 // Header/footer text boxes have to be registered before any header body refers to
                 // them by shape id.
-                if ( state.c_VGX.c_KJX( c_RDB.G ) )
-                    ReadTextBoxes( state, c_RDB.G );
+                if ( state.c_VGX.c_KJX( StoryType.G ) )
+                    ReadTextBoxes( state, StoryType.G );
 
-                int sectionCount = c_Q9W.Sections.Count;
+                int sectionCount = Document.Sections.Count;
                 Section section = null;
 
 				// When we deserialize header/footer in the first time, all
 				// possible type(FPH, EH, EH) should be read. At this time, we
                 // clear this flag.
-                c_L9W = false;
+                finishAtEnd = false;
                 
                 for ( int i = 0; i < sectionCount; i++ )
                 {
                     headerFooterState.c_WKX( i + 1 );
 
-                    // Reads slot after slot into the same section until c_QDB.F. The slot index
+                    // Reads slot after slot into the same section until ReaderElementType.F. The slot index
                     // and flag are then reset for the next section.
                     while ( !sectionEnded )
                     {
-                        Body body = c_Q9W.Sections[i].HeadersFooters[headerFooterIndex];
-                        c_U9W( headerFooterState, body );
+                        Body body = Document.Sections[i].HeadersFooters[headerFooterIndex];
+                        ConvertBody( headerFooterState, body );
                     }
 
                     sectionEnded = false;
                     headerFooterIndex = 0;
 
-                    section = c_Q9W.Sections[ i];
+                    section = Document.Sections[ i];
                     RemoveEmptyLastParagraphs( section );
                 }
             }
@@ -837,15 +837,15 @@ namespace ComponentPro.Word.Deserialization
             /// <summary>
             /// Judge if end of this section.
             /// </summary>
-            protected override bool c_V9W( c_HCB state, c_QDB charType )
+            protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
             {
-                // A c_QDB.V mark moves to the next header/footer slot, capped at index 5. That
-                // gives six slots, 0..5, which RemoveEmptyLastParagraphs walks. c_QDB.F ends the
+                // A ReaderElementType.V mark moves to the next header/footer slot, capped at index 5. That
+                // gives six slots, 0..5, which RemoveEmptyLastParagraphs walks. ReaderElementType.F ends the
                 // whole section's set.
-                headerFooterIndex += ( charType == c_QDB.V && headerFooterIndex < 5 ) ? 1 : 0;
-                sectionEnded = ( charType == c_QDB.F ) ? true : false;
+                headerFooterIndex += ( charType == ReaderElementType.V && headerFooterIndex < 5 ) ? 1 : 0;
+                sectionEnded = ( charType == ReaderElementType.F ) ? true : false;
 
-                return charType == c_QDB.F || charType == c_QDB.V;
+                return charType == ReaderElementType.F || charType == ReaderElementType.V;
             }
 
             /// <summary>
@@ -853,19 +853,19 @@ namespace ComponentPro.Word.Deserialization
             /// </summary>
             /// <param name="state">Rtf deserialization state.</param>
             /// <param name="textBoxInfo">Text box info.</param>
-            protected override void c_CDX( c_HCB state, c_G8A textBoxInfo )
+            protected override void c_CDX( Word97ReaderBase state, FileShapeAddress textBoxInfo )
             {
                 TextBox textBox = textBoxReader.ReadTextBox( textBoxInfo );
                 if ( textBox != null )
                 {
                     c_YZA.c_MEX( ( ( c_MBB ) ( state ) ), textBox.c_FLW );
-                    c_R9W.Items.Add( textBox );
+                    CurrentParagraph.Items.Add( textBox );
                 }
             }
 
-            protected override bool c_YCX( c_HCB state )
+            protected override bool c_YCX( Word97ReaderBase state )
             {
-                return state.c_YCX( c_Q9W );
+                return state.c_YCX( Document );
             }
 
             /// <summary>
@@ -883,8 +883,8 @@ namespace ComponentPro.Word.Deserialization
                 {
                     // This is true only for shapes inside headers and footers. The body reader
                     // sets false.
-                    shape.c_XDX = true;
-                    shape.c_Z0W.c_JEC( textBox );
+                    shape.IsInHeaderFooter = true;
+                    shape.TextBoxes.c_JEC( textBox );
                 }
             }
 
@@ -898,26 +898,26 @@ namespace ComponentPro.Word.Deserialization
                 if ( textBoxReader == null )
                     return;
 
-				TextBox textBox=textBoxReader.GetTextBox(pictureInfo.c_NDX.c_RZW);
+				TextBox textBox=textBoxReader.GetTextBox(pictureInfo.c_NDX.ShapeId);
 				if (textBox == null)
 					return;
 
-                picture.c_WZW = textBox.Body;
+                picture.TextBoxBody = textBox.Body;
             }
             
-            private void ReadTextBoxes( c_GCB state, c_RDB subDocumentType )
+            private void ReadTextBoxes( Word97Reader state, StoryType subDocumentType )
             {
                 SubDocumentReader reader = null;
 
                 switch ( subDocumentType )
                 {
-                    case c_RDB.G:
+                    case StoryType.G:
                         reader = textBoxReader = new HeaderFooterTextBoxReader();
                         break;
                 }
 
                 if ( reader != null )
-                    reader.Read( state, c_Q9W );
+                    reader.Read( state, Document );
             }
 
             /// <summary>
@@ -963,17 +963,17 @@ namespace ComponentPro.Word.Deserialization
 
 			#endregion
 			
-			internal override void ReadContent( c_GCB state)
+			internal override void ReadContent( Word97Reader state)
 			{
-				c_QCB commentState = state.c_SKX(c_RDB.E) as c_QCB;
+				CommentStoryReader commentState = state.c_SKX(StoryType.E) as CommentStoryReader;
 				commentState.c_TKX = state.c_TKX;
 
 				do
 				{
 					AddComment(commentState);
-					c_U9W(commentState, currentComment.Body);
+					ConvertBody(commentState, currentComment.Body);
 					commentIndex++;
-				}while(commentState.c_EBX != c_QDB.F);
+				}while(commentState.c_EBX != ReaderElementType.F);
 
 				// The index is reset after reading so that NextComment and CurrentComment hand out
 				// the comments from the first one on.
@@ -985,9 +985,9 @@ namespace ComponentPro.Word.Deserialization
 				return commentIndex < comments.Count ? comments[commentIndex++] : null;
 			}
 
-			private void AddComment(c_QCB state)
+			private void AddComment(CommentStoryReader state)
 			{
-				currentComment = new Comment(c_Q9W);
+				currentComment = new Comment(Document);
 		
 				// comment info.
 				ReadCommentFormat(state, currentComment.Format);
@@ -1001,12 +1001,12 @@ namespace ComponentPro.Word.Deserialization
 			/// <param name="state">Rtf deserialization state.</param>
 			/// <param name="charType">Character type.</param>
 			/// <returns>Judge if end of this comment.</returns>
-			protected override bool c_V9W( c_HCB state, c_QDB charType )
+			protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
 			{
 				// A comment body ends when the state's c_FMX moves away from the current comment's
-				// index, that is, when the next comment begins, or at c_QDB.F.
-				return ( ( c_QCB ) ( state ) ).c_FMX != commentIndex
-					|| charType == c_QDB.F;
+				// index, that is, when the next comment begins, or at ReaderElementType.F.
+				return ( ( CommentStoryReader ) ( state ) ).c_FMX != commentIndex
+					|| charType == ReaderElementType.F;
 			}
 
 			/// <summary>
@@ -1014,9 +1014,9 @@ namespace ComponentPro.Word.Deserialization
 			/// </summary>
 			/// <param name="state">Rtf deserialization state.</param>
 			/// <param name="format">Comment info.</param>
-			private void ReadCommentFormat( c_QCB state, CommentFormat format )
+			private void ReadCommentFormat( CommentStoryReader state, CommentFormat format )
 			{
-				c_X3A info = state.c_GMX;
+				AnnotationRecord info = state.c_GMX;
 				if ( info != null )
 				{
                     format.UserInitials = info.c_HMX;
@@ -1046,15 +1046,15 @@ namespace ComponentPro.Word.Deserialization
 
             #endregion
 
-            internal override void ReadContent( c_GCB state )
+            internal override void ReadContent( Word97Reader state )
             {
-                c_NCB noteState = GetState( state );
+                StoryReader noteState = GetState( state );
                 noteState.c_TKX = state.c_TKX;
 
                 for ( int i = 0; i < noteCount; i++ )
                 {
                     AddNote( noteState );
-                    c_U9W( noteState, currentNote.Body );
+                    ConvertBody( noteState, currentNote.Body );
                     noteIndex++;
                 }
 
@@ -1068,17 +1068,17 @@ namespace ComponentPro.Word.Deserialization
                 return noteIndex < notes.Count ? notes[noteIndex++] : null;
             }
 
-            protected virtual c_NCB GetState( c_GCB state )
+            protected virtual StoryReader GetState( Word97Reader state )
             {
                 // The note count is one less than c_WLC. The reader always reads exactly that many
-                // notes, each ended by an index change or c_QDB.F.
-                noteCount = state.c_VGX.c_OMX.c_WLC - 1;
-                return state.c_SKX(c_RDB.B) as c_PCB;
+                // notes, each ended by an index change or ReaderElementType.F.
+                noteCount = state.c_VGX.Footnotes.c_WLC - 1;
+                return state.c_SKX(StoryType.B) as FootnoteStoryReader;
             }
 
             protected virtual void AddNote( c_NBB state )
             {
-                currentNote = new Footnote( c_Q9W );
+                currentNote = new Footnote( Document );
                 currentNote.FootnoteType = FootnoteType.Footnote;
                 notes.Add( currentNote );
             }
@@ -1089,10 +1089,10 @@ namespace ComponentPro.Word.Deserialization
             /// <param name="state">Rtf deserialization state.</param>
             /// <param name="charType">Character type.</param>
             /// <returns>Judge if end of this foot note.</returns>
-            protected override bool c_V9W( c_HCB state, c_QDB charType )
+            protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
             {
-                return ( ( c_PCB ) ( state ) ).c_FMX != noteIndex
-                    || charType == c_QDB.F;
+                return ( ( FootnoteStoryReader ) ( state ) ).c_FMX != noteIndex
+                    || charType == ReaderElementType.F;
             }
 
             #region member
@@ -1106,15 +1106,15 @@ namespace ComponentPro.Word.Deserialization
         {
             #region FootnoteReader implementation
 
-            protected override c_NCB GetState( c_GCB state )
+            protected override StoryReader GetState( Word97Reader state )
             {
-                noteCount = state.c_VGX.c_QMX.c_WLC - 1;
-                return state.c_SKX(c_RDB.D) as c_RCB;
+                noteCount = state.c_VGX.Comments.c_WLC - 1;
+                return state.c_SKX(StoryType.D) as EndnoteStoryReader;
             }
 
             protected override void AddNote( c_NBB state )
             {
-                currentNote = new Footnote( c_Q9W );
+                currentNote = new Footnote( Document );
                 currentNote.FootnoteType = FootnoteType.Endnote;
                 notes.Add( currentNote );
             }
@@ -1131,15 +1131,15 @@ namespace ComponentPro.Word.Deserialization
             // text boxes count.
             protected int textBoxCount;
 
-            protected c_RDB subDocumentType;
+            protected StoryType subDocumentType;
 
             protected int textBoxIndex;
 
             #endregion
 
-            internal override void ReadContent( c_GCB state )
+            internal override void ReadContent( Word97Reader state )
             {
-                c_NCB textBoxState = GetState( state );
+                StoryReader textBoxState = GetState( state );
                 textBoxState.c_TKX = state.c_TKX;
 
                 // Runs textBoxCount - 1 times. textBoxCount stays 0 if the shape list is null, and
@@ -1149,8 +1149,8 @@ namespace ComponentPro.Word.Deserialization
                     if ( CreateTextBox( state ) )
                     {
                         textBoxState.c_XMX( textBoxIndex );
-                        c_U9W( textBoxState, currentTextBox.Body );
-                        c_J9W.Clear();
+                        ConvertBody( textBoxState, currentTextBox.Body );
+                        bodyStack.Clear();
                     }
                         
                     // The index advances even when no text box is created, so it stays aligned
@@ -1162,36 +1162,36 @@ namespace ComponentPro.Word.Deserialization
             /// <summary>
             /// Judge if end of this section.
             /// </summary>
-            protected override bool c_V9W( c_HCB state, c_QDB charType )
+            protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
             {
-                // A text box body ends at c_QDB.F or when the state's c_FMX no longer matches the
+                // A text box body ends at ReaderElementType.F or when the state's c_FMX no longer matches the
                 // text box being read.
-                return charType == c_QDB.F ||
-                    ! ( textBoxIndex == ( ( c_SCB ) ( state ) ).c_FMX );
+                return charType == ReaderElementType.F ||
+                    ! ( textBoxIndex == ( ( TextBoxStoryReader ) ( state ) ).c_FMX );
             }
 
-            protected virtual c_NCB GetState( c_GCB state )
+            protected virtual StoryReader GetState( Word97Reader state )
             {
-                if ( state.c_VGX.c_YMX.c_ZMX != null )
-                    textBoxCount = state.c_VGX.c_YMX.c_ZMX.Count;
+                if ( state.c_VGX.TextBoxes.MainTextBoxes != null )
+                    textBoxCount = state.c_VGX.TextBoxes.MainTextBoxes.Count;
                 
-                subDocumentType = c_RDB.F;
+                subDocumentType = StoryType.F;
 
-                return state.c_SKX(c_RDB.F) as c_SCB;
+                return state.c_SKX(StoryType.F) as TextBoxStoryReader;
             }
             
-            private bool CreateTextBox( c_HCB state )
+            private bool CreateTextBox( Word97ReaderBase state )
             {
                 bool created = false;
 
-                int shapeId = state.c_VGX.c_YMX.
+                int shapeId = state.c_VGX.TextBoxes.
                     c_CLX( subDocumentType, textBoxIndex );
 
                 // A shape id of 0 means there is no shape for this index. No text box is created
                 // and its content is not read.
                 if ( shapeId != 0 )
                 {
-                    currentTextBox = new TextBox( c_Q9W );
+                    currentTextBox = new TextBox( Document );
                     textBoxes.AddTextBox( shapeId, currentTextBox );
                     created = true;
                 }
@@ -1203,18 +1203,18 @@ namespace ComponentPro.Word.Deserialization
             /// Deserialize text box.
             /// </summary>
             /// <param name="textBoxInfo">Text box info.</param>
-            internal TextBox ReadTextBox( c_G8A textBoxInfo )
+            internal TextBox ReadTextBox( FileShapeAddress textBoxInfo )
             {
                 // Returns null when no text box was registered under this shape id. shapeInfo may
                 // also stay null if the list data has no entry for the id.
-                TextBox textBox = textBoxes.GetTextBox( textBoxInfo.c_RZW );
+                TextBox textBox = textBoxes.GetTextBox( textBoxInfo.ShapeId );
                 if ( textBox == null )
                     return null;
 
-                c_S9A shapeInfo = null;
-                if ( c_Q9W.c_QWW.c_N6W.ContainsKey( textBoxInfo.c_RZW ) )
-                    shapeInfo = c_Q9W.c_QWW.c_N6W[
-                        textBoxInfo.c_RZW] as c_S9A;
+                ShapeContainerRecord shapeInfo = null;
+                if ( Document.c_QWW.ShapesById.ContainsKey( textBoxInfo.ShapeId ) )
+                    shapeInfo = Document.c_QWW.ShapesById[
+                        textBoxInfo.ShapeId] as ShapeContainerRecord;
 
                 c_C0A.c_TFX( shapeInfo, textBoxInfo,
                     textBox.TextBoxFormat );
@@ -1239,19 +1239,19 @@ namespace ComponentPro.Word.Deserialization
         {
             #region TextBoxReader implementation
 
-            protected override c_NCB GetState( c_GCB state )
+            protected override StoryReader GetState( Word97Reader state )
             {
-                if ( state.c_VGX.c_YMX.c_ELX != null )
-                    textBoxCount = state.c_VGX.c_YMX.c_ELX.Count;
+                if ( state.c_VGX.TextBoxes.HeaderTextBoxes != null )
+                    textBoxCount = state.c_VGX.TextBoxes.HeaderTextBoxes.Count;
 
-                subDocumentType = c_RDB.G;
-                return state.c_SKX(c_RDB.G) as c_TCB;
+                subDocumentType = StoryType.G;
+                return state.c_SKX(StoryType.G) as HeaderTextBoxStoryReader;
             }
 
-            protected override bool c_V9W( c_HCB state, c_QDB charType )
+            protected override bool c_V9W( Word97ReaderBase state, ReaderElementType charType )
             {
-                return charType == c_QDB.F ||
-                    ! ( textBoxIndex == ( ( c_TCB ) ( state ) ).c_FMX );
+                return charType == ReaderElementType.F ||
+                    ! ( textBoxIndex == ( ( HeaderTextBoxStoryReader ) ( state ) ).c_FMX );
             }
 
             #endregion

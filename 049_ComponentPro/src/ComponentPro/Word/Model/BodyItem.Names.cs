@@ -6,20 +6,12 @@ namespace ComponentPro.Word
     public abstract partial class BodyItem
     {
         /// <summary>
-        /// The next body item (in the next section where this is the last).
-        /// </summary>
-        internal BodyItem c_N21
-        {
-            get { return NextItem; }
-        }
-
-        /// <summary>
         /// Every match of the pattern in the item (a paragraph, or a table's cells).
         /// </summary>
         internal SelectionCollection FindCollection(Regex pattern)
         {
             Paragraph paragraph = this as Paragraph;
-            c_GDB found = paragraph != null ? paragraph.c_P21(pattern) : ((Table)this).c_P21(pattern);
+            c_GDB found = paragraph != null ? paragraph.FindMatches(pattern) : ((Table)this).FindMatches(pattern);
             SelectionCollection selections = new SelectionCollection();
             if (found != null)
             {
@@ -54,7 +46,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Marks the item a deleted revision.
         /// </summary>
-        internal void c_HXX(bool value)
+        internal void SetDeleted(bool value)
         {
             SetDeleteRevision(value);
         }
@@ -62,7 +54,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Marks the item an inserted revision.
         /// </summary>
-        internal void c_JXX(bool value)
+        internal void SetInserted(bool value)
         {
             SetInsertRevision(value);
         }

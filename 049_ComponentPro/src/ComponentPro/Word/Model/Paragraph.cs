@@ -248,7 +248,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gets the last item, or null.
         /// </summary>
-        internal ParagraphItem c_ZEX
+        internal ParagraphItem LastItem
         {
             get { return items.Count > 0 ? items[items.Count - 1] : null; }
         }
@@ -256,7 +256,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Set on a paragraph a merge emptied, which the writers leave out while its text is empty.
         /// </summary>
-        internal bool c_KVW { get; set; }
+        internal bool IsEmptiedByMerge { get; set; }
 
         /// <summary>
         /// Tells whether the paragraph has no items.
@@ -284,15 +284,15 @@ namespace ComponentPro.Word
         /// <summary>
         /// Every match of the pattern in the paragraph and the bodies its items hold.
         /// </summary>
-        internal c_GDB c_P21(Regex pattern)
+        internal c_GDB FindMatches(Regex pattern)
         {
-            return c_T1A.c_XBG.c_UUD(this, pattern, false);
+            return RegexFinder.c_XBG.c_UUD(this, pattern, false);
         }
 
         /// <summary>
         /// Creates an item of the type, appends it, and returns it.
         /// </summary>
-        internal ParagraphItem c_YEX(ParagraphItemType type)
+        internal ParagraphItem AppendItemOfType(ParagraphItemType type)
         {
             ParagraphItem item = Document.CreateParagraphItem(type);
             items.Add(item);
@@ -328,7 +328,7 @@ namespace ComponentPro.Word
                     itemType = ParagraphItemType.Field;
                     break;
             }
-            WordField field = (WordField)c_YEX(itemType);
+            WordField field = (WordField)AppendItemOfType(itemType);
             field.FieldType = type;
             if (type == FieldType.FieldMergeField || type == FieldType.FieldNext)
             {
@@ -344,7 +344,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Appends a field mark of the type, and returns it.
         /// </summary>
-        internal FieldMark c_VF2(FieldMarkType type)
+        internal FieldMark AppendFieldMarkOfType(FieldMarkType type)
         {
             FieldMark mark = new FieldMark(Document, type);
             items.Add(mark);
@@ -364,7 +364,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Appends a line break whose text is the text the .doc reader found for it, and returns it.
         /// </summary>
-        internal Break c_XCX(string text)
+        internal Break AppendReadLineBreak(string text)
         {
             Break item = new Break(Document, BreakType.LineBreak);
             item.c_C1W.Text = text ?? string.Empty;
@@ -502,7 +502,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Appends a picture of an image (the .doc reader's picture data), and returns it.
         /// </summary>
-        internal Picture c_JDX(byte[] imageBytes, bool isMetafile, bool isBitmap)
+        internal Picture AppendImagePicture(byte[] imageBytes, bool isMetafile, bool isBitmap)
         {
             return AppendPicture(imageBytes);
         }
@@ -543,17 +543,17 @@ namespace ComponentPro.Word
         /// <summary>
         /// Puts new text in place of a text range's slice of the paragraph's text, and moves the later items.
         /// </summary>
-        internal void c_DP1(TextRange range, string value)
+        internal void ReplaceRangeText(TextRange range, string value)
         {
-            c_DP1(range, range.c_EH2, value);
+            ReplaceRangeText(range, range.c_EH2, value);
         }
 
         /// <summary>
         /// Puts new text in place of the given length of text at an item's start, and moves the later items.
         /// </summary>
-        internal void c_DP1(ParagraphItem item, int length, string value)
+        internal void ReplaceRangeText(ParagraphItem item, int length, string value)
         {
-            c_HH2(item.c_DCX, length, value);
+            ReplaceCharacters(item.c_DCX, length, value);
             int delta = value.Length - length;
             int index = items.IndexOf(item);
             for (int i = index + 1; i < items.Count; i++)
@@ -565,7 +565,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Replaces the characters of the text from the index (the items stay where they are).
         /// </summary>
-        internal void c_HH2(int index, int length, string value)
+        internal void ReplaceCharacters(int index, int length, string value)
         {
             text.Remove(index, length);
             text.Insert(index, value);
@@ -620,12 +620,12 @@ namespace ComponentPro.Word
 
         public override int Replace(Regex pattern, string replace)
         {
-            return c_U1A.c_XBG.c_MZG(this, pattern, replace);
+            return RegexReplacer.c_XBG.c_MZG(this, pattern, replace);
         }
 
         public override int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            return Replace(c_S1A.c_H1U(given, caseSensitive, wholeWord), replace);
+            return Replace(TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord), replace);
         }
 
         public override int Replace(Regex pattern, TextSelection textSelection)
@@ -635,18 +635,18 @@ namespace ComponentPro.Word
 
         public override int Replace(Regex pattern, TextSelection textSelection, bool saveFormatting)
         {
-            c_GDB selections = c_T1A.c_XBG.c_UUD(this, pattern, false);
+            c_GDB selections = RegexFinder.c_XBG.c_UUD(this, pattern, false);
             int count = selections.Count;
             for (int i = count - 1; i >= 0; i--)
             {
-                c_U1A.c_XBG.c_OA2(new TextSelection[] { selections[i] }, textSelection);
+                RegexReplacer.c_XBG.ReplaceSelections(new TextSelection[] { selections[i] }, textSelection);
             }
             return count;
         }
 
         internal override c_GDB FindFirst(Regex pattern)
         {
-            return c_T1A.c_XBG.c_UUD(this, pattern, true);
+            return RegexFinder.c_XBG.c_UUD(this, pattern, true);
         }
 
         internal override BodyItem GetNextItem()
@@ -781,25 +781,25 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("paragraph-format", ParagraphFormat);
-            c_K1A.c_SNH("list-format", ListFormat);
-            c_K1A.c_SNH("character-format", ParagraphBreakFormat);
-            c_K1A.c_SNH("items", items);
+            c_K1A.SetStoreValue("paragraph-format", ParagraphFormat);
+            c_K1A.SetStoreValue("list-format", ListFormat);
+            c_K1A.SetStoreValue("character-format", ParagraphBreakFormat);
+            c_K1A.SetStoreValue("items", items);
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
             if (styleName != null)
             {
-                writer.c_FU1("style", styleName);
+                writer.WriteAttribute("style", styleName);
             }
         }
 
-        internal override void c_XT1(c_D1A reader)
+        internal override void c_XT1(INodeAttributeReader reader)
         {
             base.c_XT1(reader);
-            if (reader.c_YT1("style"))
+            if (reader.HasAttribute("style"))
             {
                 styleName = reader.c_YHE("style");
             }

@@ -23,7 +23,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Marks the item a deleted revision.
         /// </summary>
-        internal void c_HXX(bool value)
+        internal void SetDeleted(bool value)
         {
             SetDeleteRevision(value);
         }
@@ -31,18 +31,9 @@ namespace ComponentPro.Word
         /// <summary>
         /// Marks the item an inserted revision.
         /// </summary>
-        internal void c_JXX(bool value)
+        internal void SetInserted(bool value)
         {
             SetInsertRevision(value);
-        }
-
-        /// <summary>
-        /// Set once a writer or reader has handled the item.
-        /// </summary>
-        internal bool c_B0Y
-        {
-            get { return IsProcessed; }
-            set { IsProcessed = value; }
         }
 
         /// <summary>

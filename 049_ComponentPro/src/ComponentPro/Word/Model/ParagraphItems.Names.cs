@@ -18,16 +18,16 @@ namespace ComponentPro.Word
         }
 
         /// <summary>
-        /// The readers' marks of a deleted (start boundary) or inserted (end boundary) run, as c_HXX and c_JXX.
+        /// The readers' marks of a deleted (start boundary) or inserted (end boundary) run, as SetDeleted and SetInserted.
         /// </summary>
         internal void SetBoundaryAtStartOfText(bool value)
         {
-            c_HXX(value);
+            SetDeleted(value);
         }
 
         internal void SetBoundaryAtEndOfText(bool value)
         {
-            c_JXX(value);
+            SetInserted(value);
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace ComponentPro.Word
     {
         /// <summary>
         /// The symbol's 16-bit character code as the .doc reader and writer hand it (sprmCSymbol's xchar, as
-        /// c_B7A.c_G1W): the extended code (SymChar2) in the high byte, the character code in the low.
+        /// SymbolCharacter.c_G1W): the extended code (SymChar2) in the high byte, the character code in the low.
         /// </summary>
         internal ushort c_G1W
         {
@@ -140,7 +140,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The shape id the .doc writer gives the text box.
         /// </summary>
-        internal int c_YUW { get; set; }
+        internal int ShapeId { get; set; }
 
         /// <summary>
         /// The character format of the text box's run.
@@ -150,13 +150,6 @@ namespace ComponentPro.Word
             get { return InternalCharacterFormat; }
         }
 
-        /// <summary>
-        /// Gives the text box the body.
-        /// </summary>
-        internal void c_A0W(Body body)
-        {
-            SetBody(body);
-        }
     }
     public partial class TableOfContent
     {

@@ -145,7 +145,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Accepts (true) or rejects the tracked changes of the body.
         /// </summary>
-        internal void c_Q21(bool accept)
+        internal void ApplyTrackedChanges(bool accept)
         {
             for (int i = body.ChildNodes.Count - 1; i >= 0; i--)
             {
@@ -156,7 +156,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Tells whether the body has tracked changes.
         /// </summary>
-        internal bool c_W21()
+        internal bool HasTrackedChanges()
         {
             foreach (BodyItem item in body.ChildNodes)
             {
@@ -193,7 +193,7 @@ namespace ComponentPro.Word
             section.childNodes = new NodeCollection(Document, section);
             section.body = (Body)body.c_NV1();
             section.childNodes.Add(section.body);
-            section.headersFooters = headersFooters != null ? headersFooters.c_CloneFor(section) : null;
+            section.headersFooters = headersFooters != null ? headersFooters.CloneFor(section) : null;
             section.pageSetup = null;
             if (pageSetup != null)
             {
@@ -220,7 +220,7 @@ namespace ComponentPro.Word
             body.c_WNW(document, this);
             if (headersFooters != null)
             {
-                foreach (HeaderFooter item in headersFooters.c_Existing())
+                foreach (HeaderFooter item in headersFooters.Existing())
                 {
                     item.c_WNW(document, this);
                     NodeCollection.SetDocument(item, document);
@@ -253,8 +253,8 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("page-setup", PageSetup);
-            c_K1A.c_SNH("body", body);
+            c_K1A.SetStoreValue("page-setup", PageSetup);
+            c_K1A.SetStoreValue("body", body);
         }
     }
 }

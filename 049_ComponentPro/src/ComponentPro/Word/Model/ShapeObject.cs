@@ -8,7 +8,7 @@ namespace ComponentPro.Word
     /// </summary>
     public class ShapeObject : ParagraphItem
     {
-        private c_G8A anchor;
+        private FileShapeAddress anchor;
 
         public ShapeObject(WordDocument doc) : base(doc)
         {
@@ -22,26 +22,26 @@ namespace ComponentPro.Word
         /// <summary>
         /// The shape's anchor record (FSPA: shape id, bounds, wrapping), made when first asked for.
         /// </summary>
-        internal c_G8A c_WDX
+        internal FileShapeAddress ShapeAddress
         {
-            get { return anchor ?? (anchor = new c_G8A()); }
+            get { return anchor ?? (anchor = new FileShapeAddress()); }
             set { anchor = value; }
         }
 
         /// <summary>
         /// True when the shape is in a header or footer (its drawing is the header document's).
         /// </summary>
-        internal bool c_XDX { get; set; }
+        internal bool IsInHeaderFooter { get; set; }
 
-        private c_OWA textBoxes;
+        private TextBoxList textBoxes;
 
         /// <summary>
         /// The text boxes the shape holds (the RTF reader adds them as it meets them; the writers walk them), made
         /// when first asked for.
         /// </summary>
-        internal c_OWA c_Z0W
+        internal TextBoxList TextBoxes
         {
-            get { return textBoxes ?? (textBoxes = new c_OWA(Document)); }
+            get { return textBoxes ?? (textBoxes = new TextBoxList(Document)); }
         }
     }
 }

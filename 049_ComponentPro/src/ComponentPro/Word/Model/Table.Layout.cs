@@ -1,8 +1,8 @@
-// Written from its callers (the widget layouters c_T2A, c_V2A, c_Y2A and the renderer c_J0A): the table as the table
+// Written from its callers (the widget layouters ElementLayouter, FlowItemsLayouter, TableLayouter and the renderer DocumentRenderer): the table as the table
 // widget the page layouter lays out, its rows and cells, and its layout information.
 namespace ComponentPro.Word
 {
-    public partial class Table : c_B2A
+    public partial class Table : ITableWidget
     {
         /// <summary>
         /// The table's layout information: whether it floats (text wraps around it), the widths of its columns (those
@@ -10,33 +10,33 @@ namespace ComponentPro.Word
         /// </summary>
         protected override void CreateLayoutInfo()
         {
-            c_A2A info = new c_A2A();
-            info.c_XL2 = TableFormat.WrapTextAround;
-            int widest = ((c_B2A)this).c_XM2;
+            TableGridLayoutInfo info = new TableGridLayoutInfo();
+            info.WrapTextAround = TableFormat.WrapTextAround;
+            int widest = ((ITableWidget)this).c_XM2;
             if (widest >= 0)
             {
                 CellCollection cells = Rows[widest].Cells;
-                info.c_UL2 = new float[cells.Count];
-                info.c_WL2 = new bool[cells.Count];
+                info.ColumnWidths = new float[cells.Count];
+                info.FixedColumns = new bool[cells.Count];
                 for (int i = 0; i < cells.Count; i++)
                 {
-                    info.c_WL2[i] = cells[i].HasWidth;
-                    info.c_UL2[i] = cells[i].HasWidth ? cells[i].Width : 0f;
-                    info.c_VQH += info.c_UL2[i];
+                    info.FixedColumns[i] = cells[i].HasWidth;
+                    info.ColumnWidths[i] = cells[i].HasWidth ? cells[i].Width : 0f;
+                    info.c_VQH += info.ColumnWidths[i];
                 }
             }
-            info.c_YL2 = TableFormat.Paddings.Left;
-            info.c_AN2 = TableFormat.Paddings.Right;
+            info.LeftPadding = TableFormat.Paddings.Left;
+            info.RightPadding = TableFormat.Paddings.Right;
             c_T41 = info;
         }
 
-        c_A2A c_B2A.c_FZA
+        TableGridLayoutInfo ITableWidget.GridLayoutInfo
         {
-            get { return ((c_C2A)this).c_N2A as c_A2A; }
+            get { return ((ILayoutWidget)this).WidgetLayoutInfo as TableGridLayoutInfo; }
         }
 
         /// <summary>The index of the row with the most cells (-1 for a table with no rows).</summary>
-        int c_B2A.c_XM2
+        int ITableWidget.c_XM2
         {
             get
             {
@@ -49,31 +49,31 @@ namespace ComponentPro.Word
         }
 
         /// <summary>The number of columns: the cells of the row with the most.</summary>
-        int c_B2A.c_YM2
+        int ITableWidget.c_YM2
         {
             get
             {
-                int widest = ((c_B2A)this).c_XM2;
+                int widest = ((ITableWidget)this).c_XM2;
                 return widest < 0 ? 0 : Rows[widest].Cells.Count;
             }
         }
 
-        int c_B2A.c_ZM2
+        int ITableWidget.c_ZM2
         {
             get { return Rows.Count; }
         }
 
-        c_D2A c_B2A.c_HL2(int row, int column)
+        ILayoutWidgetContainer ITableWidget.c_HL2(int row, int column)
         {
             return Rows[row].Cells[column];
         }
 
-        c_C2A c_B2A.c_JL2(int row)
+        ILayoutWidget ITableWidget.c_JL2(int row)
         {
             return Rows[row];
         }
 
-        void c_C2A.c_PQL(c_J0A renderer, c_H2A layout)
+        void ILayoutWidget.Draw(DocumentRenderer renderer, LaidOutWidget layout)
         {
             renderer.c_KL2(this, layout);
         }

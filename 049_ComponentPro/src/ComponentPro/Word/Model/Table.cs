@@ -144,51 +144,10 @@ namespace ComponentPro.Word
 
         public bool ApplyVerticalBandingFormat { get; set; }
 
-        internal bool c_QXX
-        {
-            get { return ApplyFirstRowFormat; }
-            set { ApplyFirstRowFormat = value; }
-        }
-
-        internal bool c_RXX
-        {
-            get { return ApplyLastRowFormat; }
-            set { ApplyLastRowFormat = value; }
-        }
-
-        internal bool c_SXX
-        {
-            get { return ApplyFirstColumnFormat; }
-            set { ApplyFirstColumnFormat = value; }
-        }
-
-        internal bool c_TXX
-        {
-            get { return ApplyLastColumnFormat; }
-            set { ApplyLastColumnFormat = value; }
-        }
-
-        internal bool c_UXX
-        {
-            get { return ApplyHorizontalBandingFormat; }
-            set { ApplyHorizontalBandingFormat = value; }
-        }
-
-        internal bool c_VXX
-        {
-            get { return ApplyVerticalBandingFormat; }
-            set { ApplyVerticalBandingFormat = value; }
-        }
-
         /// <summary>
         /// The widths of the table grid's columns (twips), as the readers found them.
         /// </summary>
         internal List<float> Columns
-        {
-            get { return gridColumns; }
-        }
-
-        internal List<float> c_QXA
         {
             get { return gridColumns; }
         }
@@ -228,35 +187,11 @@ namespace ComponentPro.Word
         /// </summary>
         internal TextBoxFormat SourceTextBoxFormat { get; set; }
 
-        internal bool c_NM2
-        {
-            get { return IsTextBoxTable; }
-            set { IsTextBoxTable = value; }
-        }
-
-        internal bool c_OM2
-        {
-            get { return IsInsideTable; }
-            set { IsInsideTable = value; }
-        }
-
-        internal TextBoxFormat c_PM2
-        {
-            get { return SourceTextBoxFormat; }
-            set { SourceTextBoxFormat = value; }
-        }
-
         /// <summary>
         /// The tracked change of the table's grid, or null where the grid has none; OriginalColumnWidths then
         /// holds the grid before the change.
         /// </summary>
         internal object TableGrids { get; set; }
-
-        internal object c_CXY
-        {
-            get { return TableGrids; }
-            set { TableGrids = value; }
-        }
 
         internal object m_tblGridChange
         {
@@ -272,7 +207,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// The table's properties that the DOCX reader kept as XML, written back as read.
         /// </summary>
-        internal XmlTableFormat c_BVX
+        internal XmlTableFormat XmlFormat
         {
             get { return xmlTableFormat ?? (xmlTableFormat = new XmlTableFormat(this)); }
         }
@@ -281,7 +216,7 @@ namespace ComponentPro.Word
         /// The table's properties before a tracked change (the DOCX reader's tblPrChange), kept apart from the
         /// current ones.
         /// </summary>
-        internal XmlTableFormat c_NXX
+        internal XmlTableFormat PreviousXmlFormat
         {
             get { return previousXmlTableFormat ?? (previousXmlTableFormat = new XmlTableFormat(this)); }
         }
@@ -289,7 +224,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Gives the table the style of the name.
         /// </summary>
-        internal void c_F8W(string styleName)
+        internal void SetStyleByName(string styleName)
         {
             StyleName = styleName;
         }
@@ -298,7 +233,7 @@ namespace ComponentPro.Word
         /// Hears of a change of the table's format (the rows read the table's format where they have none of
         /// their own).
         /// </summary>
-        internal void c_FL2(FormatBase format, int propKey)
+        internal void OnFormatChanged(FormatBase format, int propKey)
         {
         }
 
@@ -344,14 +279,14 @@ namespace ComponentPro.Word
         /// <summary>
         /// Every match of the pattern in the table's cells.
         /// </summary>
-        internal c_GDB c_P21(Regex pattern)
+        internal c_GDB FindMatches(Regex pattern)
         {
             c_GDB result = new c_GDB();
             foreach (TableRow row in rows)
             {
                 foreach (TableCell cell in row.Cells)
                 {
-                    result.AddRange(cell.c_P21(pattern));
+                    result.AddRange(cell.FindMatches(pattern));
                 }
             }
             return result;
@@ -460,7 +395,7 @@ namespace ComponentPro.Word
 
         public override int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            return Replace(c_S1A.c_H1U(given, caseSensitive, wholeWord), replace);
+            return Replace(TextSearchHelper.CreateSearchPattern(given, caseSensitive, wholeWord), replace);
         }
 
         public override int Replace(Regex pattern, TextSelection textSelection)
@@ -487,7 +422,7 @@ namespace ComponentPro.Word
             {
                 foreach (TableCell cell in row.Cells)
                 {
-                    c_GDB selections = cell.c_P21(pattern);
+                    c_GDB selections = cell.FindMatches(pattern);
                     if (selections != null && selections.Count > 0)
                     {
                         return selections;
@@ -610,14 +545,14 @@ namespace ComponentPro.Word
         /// </summary>
         internal override void c_LU1()
         {
-            c_K1A.c_SNH("rows", rows);
-            c_K1A.c_SNH("table-format", TableFormat);
+            c_K1A.SetStoreValue("rows", rows);
+            c_K1A.SetStoreValue("table-format", TableFormat);
         }
 
-        internal override void c_EU1(c_C1A writer)
+        internal override void c_EU1(INodeAttributeWriter writer)
         {
             base.c_EU1(writer);
-            writer.c_FU1("type", NodeType.Table);
+            writer.WriteAttribute("type", NodeType.Table);
         }
     }
 }

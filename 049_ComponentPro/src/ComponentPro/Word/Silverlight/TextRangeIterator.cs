@@ -18,7 +18,7 @@ namespace ComponentPro.Word.Silverlight {
     protected long _nextPieceBoundary;
     protected int _rangeStart;
     protected int _storyEnd;
-    protected c_FCB _document;
+    protected DocTextStream _document;
     private int _state;
     private int _paragraphPage;
     private int _characterPage;
@@ -28,16 +28,16 @@ namespace ComponentPro.Word.Silverlight {
     internal int RangeEnd { get { return _rangeEnd; } }
     internal int RangeIndex { get { return _rangeIndex; } set { _rangeIndex = value; } }
     internal int RangeStart { get { return _rangeStart; } set { _rangeStart = value; } }
-    internal c_J4A CurrentCharacterRun { get { return _document.c_V87(_characterPage).c_G4A[_characterIndex]; } }
-    internal c_K5A CurrentParagraph {
+    internal Chpx CurrentCharacterRun { get { return _document.c_V87(_characterPage).c_G4A[_characterIndex]; } }
+    internal Papx CurrentParagraph {
       get {
-        c_K5A paragraph = _document.c_X87(_paragraphPage).c_H5A[_paragraphIndex];
+        Papx paragraph = _document.c_X87(_paragraphPage).c_H5A[_paragraphIndex];
         return paragraph;
       }
     }
-    protected c_A4A[] _items;
+    protected BookmarkInfo[] _items;
     internal int State { get { return _state; } set { _state = value; } }
-    protected c_FDB Reader { get { return _document.c_H77; } }
+    protected c_FDB Reader { get { return _document.Tables; } }
     /// <summary>
     /// True when the range start lies within the current paragraph's bounds, inclusive at both
     /// ends. Entry i spans c_TW5[i] to c_TW5[i + 1], so the table needs one more entry than there
@@ -45,7 +45,7 @@ namespace ComponentPro.Word.Silverlight {
     /// </summary>
     protected bool IsInParagraph {
       get {
-        c_J5A page = this.ParagraphPage;
+        ParagraphFkp page = this.ParagraphPage;
         uint start = page.c_TW5[_paragraphIndex];
         uint end = page.c_TW5[_paragraphIndex + 1];
         if (_rangeStart < (System.Int64)start || _rangeStart > (System.Int64)end) {
@@ -57,7 +57,7 @@ namespace ComponentPro.Word.Silverlight {
     }
     protected bool IsInCharacterRun {
       get {
-        c_H4A page = this.CharacterPage;
+        CharacterFkp page = this.CharacterPage;
         uint start = page.c_TW5[_characterIndex];
         uint end = page.c_TW5[_characterIndex + 1];
         if (_rangeStart < (System.Int64)start || _rangeStart > (System.Int64)end) {
@@ -67,9 +67,9 @@ namespace ComponentPro.Word.Silverlight {
         }
       }
     }
-    private c_H4A CharacterPage { get { return _document.c_V87(_characterPage); } }
-    private c_J5A ParagraphPage { get { return _document.c_X87(_paragraphPage); } }
-    internal TextRangeIterator(c_FCB document) {
+    private CharacterFkp CharacterPage { get { return _document.c_V87(_characterPage); } }
+    private ParagraphFkp ParagraphPage { get { return _document.c_X87(_paragraphPage); } }
+    internal TextRangeIterator(DocTextStream document) {
       this._document = document;
     }
     /// <summary>
@@ -77,8 +77,8 @@ namespace ComponentPro.Word.Silverlight {
     /// position c_E85, and the first boundaries come from entry 1 of page 0.
     /// </summary>
     internal virtual void Initialize() {
-      _rangeStart = System.Convert.ToInt32(Reader.c_L77(0));
-      _storyEnd = System.Convert.ToInt32(Reader.c_L77((System.UInt32)_document.c_WGX.c_E85));
+      _rangeStart = System.Convert.ToInt32(Reader.GetFileOffset(0));
+      _storyEnd = System.Convert.ToInt32(Reader.GetFileOffset((System.UInt32)_document.FileInfo.c_E85));
       _nextParagraphBoundary = (System.Int32)_document.c_X87(0).c_TW5[1];
       _nextCharacterBoundary = (System.Int32)_document.c_V87(0).c_TW5[1];
     }
@@ -87,10 +87,10 @@ namespace ComponentPro.Word.Silverlight {
     /// page it sets the boundary to -1 and returns false without changing the indexes.
     /// </summary>
     internal bool MoveToNextCharacterRun() {
-      c_H4A page = this.CharacterPage;
+      CharacterFkp page = this.CharacterPage;
       if (_characterIndex < page.c_UW5 - 1) {
         _characterIndex = _characterIndex + 1;
-      } else if (_characterPage + 1 > _document.c_H77.c_D97.c_EQ5 - 1) {
+      } else if (_characterPage + 1 > _document.Tables.CharacterBins.c_EQ5 - 1) {
         _nextCharacterBoundary = -1;
         return false;
       } else {
@@ -102,10 +102,10 @@ namespace ComponentPro.Word.Silverlight {
       return true;
     }
     internal bool MoveToNextParagraph() {
-      c_J5A page = this.ParagraphPage;
+      ParagraphFkp page = this.ParagraphPage;
       if (_paragraphIndex < page.c_UW5 - 1) {
         _paragraphIndex = _paragraphIndex + 1;
-      } else if (_paragraphPage + 1 > _document.c_H77.c_F97.c_EQ5 - 1) {
+      } else if (_paragraphPage + 1 > _document.Tables.ParagraphBins.c_EQ5 - 1) {
         _nextParagraphBoundary = -1;
         return false;
       } else {
@@ -122,7 +122,7 @@ namespace ComponentPro.Word.Silverlight {
     /// </summary>
     internal virtual long GetNextBoundary(long position) {
       if (_nextPieceBoundary <= position) {
-        System.Collections.Generic.List<uint> boundaries = Reader.c_H97;
+        System.Collections.Generic.List<uint> boundaries = Reader.PieceOffsets;
         for (System.Int32 i = 0, last = boundaries.Count - 1; i < last; i = i + 1) {
           uint start = boundaries[i];
           uint end = boundaries[i + 1];

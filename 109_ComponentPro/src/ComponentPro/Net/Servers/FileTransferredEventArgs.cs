@@ -14,10 +14,10 @@ namespace ComponentPro.Net.Servers
         /// Keeps the path object itself, not a string; FullPath and Path read two different forms
         /// of it on demand.
         /// </summary>
-        private readonly c_p m_FilePath;
+        private readonly RootedPath m_FilePath;
         private readonly ServerSession m_ServerSession;
 
-        internal FileTransferredEventArgs(ServerSession session, FileServerUser user, c_p filePath, long bytesTransferred)
+        internal FileTransferredEventArgs(ServerSession session, FileServerUser user, RootedPath filePath, long bytesTransferred)
         {
             m_ServerSession = session;
             m_User = user;
@@ -44,7 +44,7 @@ namespace ComponentPro.Net.Servers
         public string FullPath
         {
             // The host form of the path, computed from the stored path on every read.
-            get { return m_FilePath.CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace; }
+            get { return m_FilePath.FullPath; }
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace ComponentPro.Net.Servers
         public string Path
         {
             // The virtual path as the client sees it, with no physical root added.
-            get { return m_FilePath.CproString; }
+            get { return m_FilePath.VirtualPath; }
         }
 
         /// <summary>

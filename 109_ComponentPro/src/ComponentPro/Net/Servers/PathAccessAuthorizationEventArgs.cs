@@ -14,11 +14,11 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         private bool m_Accept;
 		private readonly FileSystemOperation m_RequestedOperations;
-		private readonly c_p m_Path;
+		private readonly RootedPath m_Path;
         private readonly ServerSession m_ServerSession;
 
         internal PathAccessAuthorizationEventArgs(ServerSession session,
-            FileServerUser user, c_p path, FileSystemOperation requestedOperations,
+            FileServerUser user, RootedPath path, FileSystemOperation requestedOperations,
             FileServerAction action)
 		{
             m_ServerSession = session;
@@ -82,7 +82,7 @@ namespace ComponentPro.Net.Servers
 		/// (<see cref="SftpSshServer.PathAccessAuthorization"/>) can allow by calling
 		/// the <see cref="Allow()"/> method.
 		/// </summary>
-		internal bool SeldaniaBoolean
+		internal bool IsAllowed
 		{
 			// The final decision; only the last Allow or Deny call counts.
 			get { return m_Accept; }
@@ -95,7 +95,7 @@ namespace ComponentPro.Net.Servers
 		/// </summary>
 		public string FullPath
 		{
-			get { return m_Path.CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace; }
+			get { return m_Path.FullPath; }
 		}
 
 		/// <summary>
@@ -105,7 +105,7 @@ namespace ComponentPro.Net.Servers
 		/// </summary>
 		public string Path
 		{
-			get { return m_Path.CproString; }
+			get { return m_Path.VirtualPath; }
 		}
 
 		/// <summary>

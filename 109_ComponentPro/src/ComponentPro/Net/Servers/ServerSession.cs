@@ -14,9 +14,9 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         private static readonly ThreadLocal<ServerSession> ts_ActiveSession = new ThreadLocal<ServerSession>();
         private object m_Context;
-        private readonly c_ce m_Connection;
+        private readonly IClientConnection m_Connection;
 
-        internal ServerSession(c_ce connection)
+        internal ServerSession(IClientConnection connection)
         {
             m_Connection = connection;
         }
@@ -35,7 +35,7 @@ namespace ComponentPro.Net.Servers
         public void Close()
         {
             // Asks the connection to close, unlike DestructorClose, which disposes it directly.
-            m_Connection.c_8db45fd7();
+            m_Connection.Close();
         }
 
         internal void DestructorClose()
@@ -49,7 +49,7 @@ namespace ComponentPro.Net.Servers
             // Returns a disposable that clears the slot only when this call filled it; on re-entry
             // it returns null, so the outer scope keeps ownership. A using statement accepts the
             // null.
-            return (ts_ActiveSession.Value == null) ? new c_d<ServerSession>(this, ts_ActiveSession) : null;
+            return (ts_ActiveSession.Value == null) ? new ThreadLocalSwitcher<ServerSession>(this, ts_ActiveSession) : null;
         }
 
         /// <summary>
@@ -82,14 +82,14 @@ namespace ComponentPro.Net.Servers
             internal set { m_Context = value; }
         }
 
-        internal c_ce SeldaniaISftpAuthEventInfo
+        internal IClientConnection Connection
         {
             get { return m_Connection; }
         }
 
-        internal string SeldaniaString
+        internal string ClientVersion
         {
-            get { return m_Connection.SeldaniaString; }
+            get { return m_Connection.ClientVersion; }
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace ComponentPro.Net.Servers
         public TimeSpan Duration
         {
             // Counted from the connection's creation time, in UTC.
-            get { return (DateTime.UtcNow - m_Connection.SeldaniaDateTime); }
+            get { return (DateTime.UtcNow - m_Connection.ConnectedTime); }
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace ComponentPro.Net.Servers
         /// </summary>
         public SessionState State
         {
-            get { return (SessionState)m_Connection.SeldaniaSeldaniaEnumctorSocketTypeInt32Int32; }
+            get { return (SessionState)m_Connection.State; }
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace ComponentPro.Net.Servers
         public ServerUser User
         {
             // Null until the connection has a ServerUser attached, that is, before sign-in.
-            get { return (m_Connection.SeldaniaObject as ServerUser); }
+            get { return (m_Connection.UserContext as ServerUser); }
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace ComponentPro.Net.Servers
     {
         /// <summary>
         /// The base collection is built on the given dictionary; entries are turned into
-        /// FileServerUser objects through c_f486be72.
+        /// FileServerUser objects through CreateUserProxy.
         /// </summary>
         internal UserList(IDictionary<string, ServerUser> dictionary) : base(dictionary)
         {
@@ -23,7 +23,7 @@ namespace ComponentPro.Net.Servers
         /// <exception cref="InvalidOperationException">This collection is read-only while the server is running.</exception>
         public FileServerUser Add(string userName, string password)
         {
-            // Adds a user with no physical root, so per SeldaniaShellType the effective shell is
+            // Adds a user with no physical root, so per EffectiveShellType the effective shell is
             // Empty and GetFileSystem returns null.
             return Add(userName, password, (string)null, (string)null);
         }
@@ -60,7 +60,7 @@ namespace ComponentPro.Net.Servers
         /// <exception cref="InvalidOperationException">This collection is read-only while the server is running.</exception>
         public FileServerUser Add(string userName, string password, ShellType shellType)
         {
-            // No root path: the chosen shell type is still checked, but SeldaniaShellType reports
+            // No root path: the chosen shell type is still checked, but EffectiveShellType reports
             // Empty for this user.
             return Add(userName, password, null, null, shellType);
         }
@@ -107,7 +107,7 @@ namespace ComponentPro.Net.Servers
         /// Entries from the shared dictionary may be plain ServerUser objects; this wraps them, so
         /// a wrapped plain user has no file system.
         /// </summary>
-        internal override FileServerUser c_f486be72(ServerUser user)
+        internal override FileServerUser CreateUserProxy(ServerUser user)
         {
             return FileServerUser.Wrap(user);
         }

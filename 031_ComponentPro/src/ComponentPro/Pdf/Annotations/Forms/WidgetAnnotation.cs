@@ -19,7 +19,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		/// </summary>
 		private PdfField _parentField = null;
 		private PdfExtendedAppearance _extendedAppearance = null;
-		private c_GHN _defaultAppearance = null;
+		private WidgetDefaultAppearance _defaultAppearance = null;
 		private WidgetBorder _border = new WidgetBorder();
 		private WidgetAppearanceCharacteristics _appearanceCharacteristics = new WidgetAppearanceCharacteristics();
 		private PdfHighlightMode _highlightMode = PdfHighlightMode.Invert;
@@ -42,9 +42,9 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				{
 					_parentField = value;
 					if(_parentField != null)
-						c_C6L.c_W5L("Parent",new c_X5L(_parentField));
+						DictionaryObject.SetEntry("Parent",new PdfReferenceHolderObject(_parentField));
 					else
-						c_C6L.c_NE("Parent");
+						DictionaryObject.RemoveEntry("Parent");
 				}	
 			}
 		}
@@ -72,13 +72,13 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		/// Gets the default appearance for text 
 		/// in form field and other free text annotations. 
 		/// </summary>
-		public c_GHN DefaultAppearance
+		public WidgetDefaultAppearance DefaultAppearance
 		{
 			get 
 			{
 				// Once created, Save always writes a DA string from it.
 				if(_defaultAppearance == null)
-					_defaultAppearance = new c_GHN();
+					_defaultAppearance = new WidgetDefaultAppearance();
 				return _defaultAppearance;
 			}
 		}
@@ -114,7 +114,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_highlightMode != value)
 				{
 					_highlightMode = value;
-					c_C6L.c_B7L("H",GetHighlightModeName(_highlightMode));
+					DictionaryObject.SetName("H",GetHighlightModeName(_highlightMode));
 				}
 			}
 		}
@@ -132,7 +132,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 					_textAlignment = value;
 					// Stored as the enum's integer value under Q. The unchanged default is never
 					// written.
-					c_C6L.c_W5L("Q",new c_W8L((int)_textAlignment));
+					DictionaryObject.SetEntry("Q",new PdfIntegerObject((int)_textAlignment));
 				}
 			}
 		}
@@ -148,7 +148,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_actions == null)
 				{
 					_actions = new PdfAnnotationActions();
-					c_C6L.c_W5L("AA",_actions);
+					DictionaryObject.SetEntry("AA",_actions);
 				}
 				return _actions;
 			}
@@ -190,7 +190,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_appearanceState != value)
 				{
 					_appearanceState = value;
-					c_C6L.c_B7L("AS",value);
+					DictionaryObject.SetName("AS",value);
 				}
 			}
 		}
@@ -199,8 +199,8 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		{
 			base.Initialize ();
 			AnnotationFlags |= PdfAnnotationFlags.Print;
-			c_C6L.c_W5L("Subtype",new c_V5L("Widget"));
-			c_C6L.c_W5L("BS",_border);		
+			DictionaryObject.SetEntry("Subtype",new PdfNameObject("Widget"));
+			DictionaryObject.SetEntry("BS",_border);		
 		}		
 
 		private string GetHighlightModeName(PdfHighlightMode mode)
@@ -239,21 +239,21 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			OnBeforeSave(new EventArgs());
 			if(_extendedAppearance!= null)
 			{
-				c_C6L.c_W5L("AP",_extendedAppearance);
-				c_C6L.c_W5L("MK",(c_Z5L)null);
+				DictionaryObject.SetEntry("AP",_extendedAppearance);
+				DictionaryObject.SetEntry("MK",(PdfObject)null);
 			}
 			else
 			{
-				// A created appearance whose c_WEN() gives null is written as a null AP.
-				if(_appearance != null && _appearance.c_WEN() != null)
-					c_C6L.c_W5L("AP",_appearance);
+				// A created appearance whose GetDrawnNormal() gives null is written as a null AP.
+				if(_appearance != null && _appearance.GetDrawnNormal() != null)
+					DictionaryObject.SetEntry("AP",_appearance);
 				else
-					c_C6L.c_W5L("AP",(c_Z5L)null);
-				c_C6L.c_W5L("MK",_appearanceCharacteristics);
-				c_C6L.c_W5L("AS",(c_Z5L)null);
+					DictionaryObject.SetEntry("AP",(PdfObject)null);
+				DictionaryObject.SetEntry("MK",_appearanceCharacteristics);
+				DictionaryObject.SetEntry("AS",(PdfObject)null);
 			}
 			if(_defaultAppearance != null)
-				c_C6L.c_W5L("DA",new c_T6L(_defaultAppearance.ToString()));
+				DictionaryObject.SetEntry("DA",new PdfStringObject(_defaultAppearance.ToString()));
 		}
 		
 		internal PdfAppearance GetAppearance()

@@ -8,12 +8,12 @@ namespace ComponentPro.Pdf.Annotations.Forms
 	/// <summary>
 	/// Represents an MK dictionary for presenting the annotation on the page.
 	/// </summary>
-	internal class WidgetAppearanceCharacteristics:c_S5L
+	internal class WidgetAppearanceCharacteristics:IPdfObjectHolder
 	{
 		private PdfColor _borderColor = new PdfColor(0,0,0);
 		private PdfColor _backgroundColor = new PdfColor(255,255,255);
 		private string _caption = string.Empty;
-		private c_T5L _dictionary = new c_T5L();
+		private PdfDictionaryObject _dictionary = new PdfDictionaryObject();
 
 		/// <summary>
 		/// Gets or sets border color of the widget annotation.
@@ -26,7 +26,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_borderColor != value)
 				{
 					_borderColor = value;
-					_dictionary.c_W5L("BC",_borderColor.c_YEA());
+					_dictionary.SetEntry("BC",_borderColor.ToPdfArray());
 				}
 			}
 		}
@@ -42,7 +42,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_backgroundColor != value)
 				{
 					_backgroundColor = value;
-					_dictionary.c_W5L("BG",_backgroundColor.c_YEA());
+					_dictionary.SetEntry("BG",_backgroundColor.ToPdfArray());
 				}
 			}
 		}
@@ -59,7 +59,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 				if(_caption != value)
 				{
 					_caption = value;
-					_dictionary.c_ZXH("CA",_caption);
+					_dictionary.SetString("CA",_caption);
 				}
 			}
 		}
@@ -68,13 +68,13 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		{
 			// Setters write only on a change. The default black border and white background are
 			// therefore written here so they are present from the start.
-			_dictionary.c_W5L("BC",_borderColor.c_YEA());
-			_dictionary.c_W5L("BG",_backgroundColor.c_YEA());
+			_dictionary.SetEntry("BC",_borderColor.ToPdfArray());
+			_dictionary.SetEntry("BG",_backgroundColor.ToPdfArray());
 		}
 		
-		#region c_S5L Members
+		#region IPdfObjectHolder Members
 
-		c_Z5L c_S5L.c_D6L
+		PdfObject IPdfObjectHolder.HeldObject
 		{
 			get { return _dictionary; }
 		}

@@ -9,7 +9,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 	///		Represents a border dictionary for specifying border style 
 	///		and border thickness of the widget anntoation.
 	/// </summary>
-	internal class WidgetBorder:c_S5L
+	internal class WidgetBorder:IPdfObjectHolder
 	{
 		private ComponentPro.Pdf.Forms.PdfBorderStyle _style;
 		/// <summary>
@@ -17,7 +17,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 		/// writes it.
 		/// </summary>
 		private int _width = 1;
-		private c_T5L _dictionary = new c_T5L();
+		private PdfDictionaryObject _dictionary = new PdfDictionaryObject();
 		/// <summary>
 		/// Gets or sets border width.
 		/// </summary>
@@ -28,7 +28,7 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			{ 
 				// Unlike the other widget setters, this writes even when the value is unchanged.
 				_width = value;
-				_dictionary.c_M8L("W",_width);
+				_dictionary.SetNumber("W",_width);
 			}
 		}
 
@@ -41,14 +41,14 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			set
 			{ 
 				_style = value;
-				_dictionary.c_B7L("S",GetBorderStyleName(_style));
+				_dictionary.SetName("S",GetBorderStyleName(_style));
 			}
 		}
 
 		public WidgetBorder()
 		{
-			_dictionary.c_W5L("Type",new c_V5L("Border"));
-			_dictionary.c_B7L("S",GetBorderStyleName(_style));
+			_dictionary.SetEntry("Type",new PdfNameObject("Border"));
+			_dictionary.SetName("S",GetBorderStyleName(_style));
 		}
 
 		private string GetBorderStyleName(ComponentPro.Pdf.Forms.PdfBorderStyle style)
@@ -71,9 +71,9 @@ namespace ComponentPro.Pdf.Annotations.Forms
 			}
 		}
 
-		#region c_S5L Members
+		#region IPdfObjectHolder Members
 
-		c_Z5L c_S5L.c_D6L
+		PdfObject IPdfObjectHolder.HeldObject
 		{
 			get { return _dictionary; }
 		}

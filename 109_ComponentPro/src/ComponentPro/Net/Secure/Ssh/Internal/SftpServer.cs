@@ -193,14 +193,14 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				SendStatus(requestId, SftpStatus.NoSuchFile, "File not found.");
 				return;
 			}
-			c_bf header = ToFileHeader(fileInfo);
+			SftpFileAttributes header = ToFileHeader(fileInfo);
 			SendMessage(requestId, new SftpAttributesMessage(header));
 		}
 
 		private void HandleFSetStat(Packet buffer, int requestId) {
 			FileBase file;
 			if (GetFileBase(buffer, requestId, out file) != null) {
-				c_bf header = new c_bf(buffer, clientVersion);
+				SftpFileAttributes header = new SftpFileAttributes(buffer, clientVersion);
 				FileSystemInfo fileInfo = ToFileInfo(header);
 				file.SetFileInfo(fileInfo);
 				OnCompleted(requestId);
@@ -255,7 +255,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				return;
 			}
 			DateTime now = DateTime.Now;
-			List<c_be> list = new List<c_be>();
+			List<SftpNameEntry> list = new List<SftpNameEntry>();
 			SftpNameMessage packet2 = new SftpNameMessage(list);
 			int num = 0;
 			// Stops after 65 entries or once the summed entry lengths reach 16384, keeping one
@@ -265,9 +265,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				if (fileSystemInfo == null) {
 					break;
 				}
-				c_be sshPathEntry = GetSshPathEntry(fileSystemInfo, now);
+				SftpNameEntry sshPathEntry = GetSshPathEntry(fileSystemInfo, now);
 				list.Add(sshPathEntry);
-				num += sshPathEntry.get_CproInt32();
+				num += sshPathEntry.GetEstimatedLength();
 			}
 			// An empty batch means the directory is exhausted; the client stops asking on
 			// EndOfFile.
@@ -283,7 +283,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			text = ToFullPath(text);
 			switch (commandType) {
 			case SftpPacketType.SSH_FXP_SETSTAT: {
-					c_bf header = new c_bf(buffer, clientVersion);
+					SftpFileAttributes header = new SftpFileAttributes(buffer, clientVersion);
 					FileSystemInfo fileSystemInfo = ToFileInfo(header);
 					filesystemHandler.SetFileInfo(text, fileSystemInfo);
 					break;
@@ -292,7 +292,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				filesystemHandler.DeleteFile(text);
 				break;
 			case SftpPacketType.SSH_FXP_MKDIR: {
-					c_bf header = new c_bf(buffer, clientVersion);
+					SftpFileAttributes header = new SftpFileAttributes(buffer, clientVersion);
 					FileSystemInfo fileSystemInfo = ToFileInfo(header);
 					// A mkdir that asks for permissions is refused rather than silently creating
 					// the folder without them.
@@ -309,7 +309,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			case SftpPacketType.SSH_FXP_REALPATH:
 				// Replies with the resolved full path and returns before the generic success
 				// status.
-				SendMessage(requestId, new SftpNameMessage(new c_be(clientVersion, text)));
+				SendMessage(requestId, new SftpNameMessage(new SftpNameEntry(clientVersion, text)));
 				return;
 			case SftpPacketType.SSH_FXP_RENAME: {
 					string newPath = ReadString(buffer);
@@ -347,7 +347,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 				SendStatus(requestId, SftpStatus.Failure, "Unsupported file open mode.");
 				return;
 			}
-			c_bf header = new c_bf(buffer, clientVersion);
+			SftpFileAttributes header = new SftpFileAttributes(buffer, clientVersion);
 			FileOpenMode fileMode = ToFileOpenMode(openFlags);
 			if (fileMode == 0) {
 				SendStatus(requestId, SftpStatus.Failure, "Invalid file open mode.");
@@ -368,13 +368,13 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			SendHandle(requestId, openHandleInfo.Handle);
 		}
 
-		private c_bf ToFileHeader(FileSystemInfo fileInfo) {
-			c_bi flags = c_bi.a | c_bi.c;
+		private SftpFileAttributes ToFileHeader(FileSystemInfo fileInfo) {
+			SftpAttributeFlags flags = SftpAttributeFlags.Size | SftpAttributeFlags.Permissions;
 			// Clients below version 4 only get access time, matching the older attribute layout.
 			if (clientVersion < 4) {
-				flags |= c_bi.d;
+				flags |= SftpAttributeFlags.AccessTime;
 			} else {
-				flags |= c_bi.d | c_bi.f | c_bi.g;
+				flags |= SftpAttributeFlags.AccessTime | SftpAttributeFlags.CreateTime | SftpAttributeFlags.ModifyTime;
 			}
 			// 0x100 and 0x80 are owner read and write; write is left off for read-only items.
 			// 0x8000 marks a regular file and 0x4000 a directory, which also gets owner execute
@@ -383,32 +383,32 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			if ((fileInfo.Attributes & FileSystemAttributes.ReadOnly) == 0) {
 				permissions |= 0x80;
 			}
-			c_bj fileType;
+			SftpFileType fileType;
 			switch (fileInfo.ItemType) {
 			case FileSystemItemType.File:
 				permissions |= 0x8000;
-				fileType = c_bj.a;
+				fileType = SftpFileType.Regular;
 				break;
 			case FileSystemItemType.Directory:
 				permissions |= 0x4040;
-				fileType = c_bj.b;
+				fileType = SftpFileType.Directory;
 				break;
 			case FileSystemItemType.Symlink:
 				permissions = 0x6000;
-				fileType = c_bj.d;
+				fileType = SftpFileType.Special;
 				break;
 			default:
 				permissions = 0;
-				fileType = c_bj.e;
+				fileType = SftpFileType.Unknown;
 				break;
 			}
 			DateTime lastAccessTime = fileInfo.LastAccessTime;
 			DateTime lastWriteTime = fileInfo.LastWriteTime;
 			DateTime creationTime = fileInfo.CreationTime;
-			return new c_bf(clientVersion, flags, fileInfo.Length, 0, 0, null, null, permissions, fileType, creationTime, lastAccessTime, lastWriteTime);
+			return new SftpFileAttributes(clientVersion, flags, fileInfo.Length, 0, 0, null, null, permissions, fileType, creationTime, lastAccessTime, lastWriteTime);
 		}
 
-		private c_be GetSshPathEntry(FileSystemInfo fileInfo, DateTime now) {
+		private SftpNameEntry GetSshPathEntry(FileSystemInfo fileInfo, DateTime now) {
 			string longName;
 			// Only clients below version 4 receive a long listing line; newer ones build it from
 			// the attributes.
@@ -417,7 +417,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal {
 			} else {
 				longName = null;
 			}
-			return new c_be(fileInfo.Name, longName, ToFileHeader(fileInfo));
+			return new SftpNameEntry(fileInfo.Name, longName, ToFileHeader(fileInfo));
 		}
 
 		/// <summary>

@@ -6,8 +6,8 @@ using System.Threading;
 using ComponentPro.Net.Servers;
 
 // The types the SFTP engine (SftpServer.cs) names in its own scheme and no part defines, written from its calls: the
-// subsystem base over the framed channel handler c_eg, the buffer it reads requests from and writes replies into,
-// the replies, and the user's file system on this machine, rooted in the user's folder through c_p.
+// subsystem base over the framed channel handler PacketChannelHandler, the buffer it reads requests from and writes replies into,
+// the replies, and the user's file system on this machine, rooted in the user's folder through RootedPath.
 namespace ComponentPro.Net.Secure.Ssh.Internal
 {
     /// <summary>The SFTP packet types (the SSH_FXP_ names of the SFTP drafts).</summary>
@@ -66,8 +66,8 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         None = 0, Size = 1, Permissions = 2, Times = 4
     }
 
-    /// <summary>A request or reply buffer: the SSH data buffer with the reads the engine names.</summary>
-    internal class Packet : c_if
+    /// <summary>A request or reply buffer: the SSH data buffer with the text encoding and the adds the engine names.</summary>
+    internal class Packet : SshDataBuffer
     {
         public Packet(byte[] buffer) : base(buffer)
         {
@@ -75,12 +75,8 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public Encoding Encoding { get; set; }
 
-        public byte[] GetBuffer() { return c_c8421f94(); }
-        public int ReadInt32() { return c_fe98c5a6(); }
-        public uint ReadUInt32() { return c_69beebce(); }
-        public long ReadInt64() { return c_1446a7e1(); }
-        public void Add(byte value) { c_22057165(value); }
-        public void Add(int value) { c_759a07c9(value); }
+        public void Add(byte value) { WriteByte(value); }
+        public void Add(int value) { Write(value); }
     }
 
     /// <summary>Hands out reply buffers of the given size.</summary>
@@ -102,9 +98,9 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
     /// <summary>The channel an SFTP session runs on.</summary>
     internal class SftpChannel
     {
-        private readonly c_cf channel;
+        private readonly IChannel channel;
 
-        public SftpChannel(c_cf channel)
+        public SftpChannel(IChannel channel)
         {
             this.channel = channel;
         }
@@ -164,45 +160,45 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_759a07c9((int)status);
-            packet.c_759a07c9(message);
-            packet.c_759a07c9("en");
+            packet.Write((int)status);
+            packet.Write(message);
+            packet.Write("en");
         }
     }
 
     internal class SftpAttributesMessage : SftpMessage
     {
-        private readonly c_bf attributes;
+        private readonly SftpFileAttributes attributes;
 
-        public SftpAttributesMessage(c_bf attributes) : base(SftpPacketType.SSH_FXP_ATTRS)
+        public SftpAttributesMessage(SftpFileAttributes attributes) : base(SftpPacketType.SSH_FXP_ATTRS)
         {
             this.attributes = attributes;
         }
 
         public override void Serialize(Packet packet)
         {
-            attributes.c_dc0f6ad0(packet);
+            attributes.WriteTo(packet);
         }
     }
 
     internal class SftpNameMessage : SftpMessage
     {
-        private readonly List<c_be> entries;
+        private readonly List<SftpNameEntry> entries;
 
-        public SftpNameMessage(List<c_be> entries) : base(SftpPacketType.SSH_FXP_NAME)
+        public SftpNameMessage(List<SftpNameEntry> entries) : base(SftpPacketType.SSH_FXP_NAME)
         {
             this.entries = entries;
         }
 
-        public SftpNameMessage(c_be entry) : this(new List<c_be> { entry })
+        public SftpNameMessage(SftpNameEntry entry) : this(new List<SftpNameEntry> { entry })
         {
         }
 
         public override void Serialize(Packet packet)
         {
-            packet.c_759a07c9(entries.Count);
-            foreach (c_be entry in entries)
-                entry.c_71d81278(packet);
+            packet.Write(entries.Count);
+            foreach (SftpNameEntry entry in entries)
+                entry.WriteTo(packet);
         }
     }
 
@@ -217,8 +213,8 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_759a07c9(4);
-            packet.c_759a07c9(handle);
+            packet.Write(4);
+            packet.Write(handle);
         }
     }
 
@@ -235,7 +231,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_91e432cf(data, 0, count);
+            packet.WriteBinary(data, 0, count);
         }
     }
 
@@ -250,12 +246,12 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         public override void Serialize(Packet packet)
         {
-            packet.c_759a07c9(version);
+            packet.Write(version);
         }
     }
 
-    /// <summary>An entry of the file system (the listing formatter reads it as c_j).</summary>
-    internal class FileSystemInfo : c_j
+    /// <summary>An entry of the file system (the listing formatter reads it as ListingEntry).</summary>
+    internal class FileSystemInfo : ListingEntry
     {
         public string Name;
         public long Length;
@@ -281,14 +277,14 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
             return result;
         }
 
-        internal override c_l get_ItemType()
+        internal override ListingEntryType get_ItemType()
         {
-            return ItemType == FileSystemItemType.Directory ? c_l.b : ItemType == FileSystemItemType.Symlink ? c_l.c : c_l.a;
+            return ItemType == FileSystemItemType.Directory ? ListingEntryType.Directory : ItemType == FileSystemItemType.Symlink ? ListingEntryType.Link : ListingEntryType.File;
         }
 
-        internal override DateTime get_SeldaniaDateTime1() { return LastWriteTime; }
-        internal override long get_SeldaniaInt64() { return Length; }
-        internal override string get_SeldaniaString1() { return Name; }
+        internal override DateTime GetLastWriteTime() { return LastWriteTime; }
+        internal override long GetLength() { return Length; }
+        internal override string GetName() { return Name; }
     }
 
     /// <summary>An open file or directory handle.</summary>
@@ -370,26 +366,26 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         }
     }
 
-    /// <summary>Joins a virtual path to the current one, "." and ".." resolved, never above "/" (c_i's rule).</summary>
+    /// <summary>Joins a virtual path to the current one, "." and ".." resolved, never above "/" (PathRules's rule).</summary>
     internal class SafePathResolver
     {
-        private static readonly c_i Virtual = new c_i('/', '/', ':', true, new[] { '\0' });
+        private static readonly PathRules Virtual = new PathRules('/', '/', ':', true, new[] { '\0' });
 
         public string Combine(string basePath, string path)
         {
             if (path.IndexOf('\0') >= 0)
                 throw new ArgumentException("Invalid path.");
-            return Virtual.c_41794192(basePath, path);
+            return Virtual.CombinePath(basePath, path);
         }
     }
 
     /// <summary>
-    /// The user's file system on this machine: a virtual path is rooted in the user's folder (c_p refuses a path
+    /// The user's file system on this machine: a virtual path is rooted in the user's folder (RootedPath refuses a path
     /// that leaves it), and each operation is put to the server's PathAccessAuthorization event first.
     /// </summary>
     internal partial class FilesystemHandler
     {
-        private static readonly c_i Local = new c_i(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, true, Path.GetInvalidPathChars());
+        private static readonly PathRules Local = new PathRules(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, Path.VolumeSeparatorChar, true, Path.GetInvalidPathChars());
         private readonly string rootPath;
         private readonly SftpSshServer server;
         private readonly ServerSession session;
@@ -410,10 +406,10 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 
         private string Map(string path, FileSystemOperation operation, FileServerAction action)
         {
-            c_p rooted = new c_p(path, rootPath, Local);
+            RootedPath rooted = new RootedPath(path, rootPath, Local);
             if (server != null && !server.OnPathAccessAuthorization(session, user, rooted, operation, action))
                 throw new UnauthorizedAccessException("Access denied.");
-            return rooted.CproStringStartsWithSubstringCombinegetAltDirectorySeparatorChargetDirectorySeparatorCharReplace;
+            return rooted.FullPath;
         }
 
         public FileSystemInfo GetFileInfo(string path)
@@ -488,7 +484,7 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
                 : mode == FileOpenMode.OpenOrCreate ? FileMode.OpenOrCreate : mode == FileOpenMode.Truncate ? FileMode.Truncate : FileMode.Open;
             FileAccess fileAccess = access == FileAccessMode.Read ? FileAccess.Read : access == FileAccessMode.Write ? FileAccess.Write : FileAccess.ReadWrite;
             FileStream stream = new FileStream(local, fileMode, fileAccess, FileShare.ReadWrite);
-            c_p rooted = new c_p(path, rootPath, Local);
+            RootedPath rooted = new RootedPath(path, rootPath, Local);
             return new FileWrapper(stream, delegate(long bytes, bool uploaded)
             {
                 if (server == null)
@@ -501,24 +497,24 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
         }
     }
 
-    /// <summary>The SFTP subsystem base: the framed channel handler c_eg under the engine's names.</summary>
-    internal abstract class LegacySshSubsystem : c_eg, ComponentPro.Net.Servers.Core.SshSubsystem
+    /// <summary>The SFTP subsystem base: the framed channel handler PacketChannelHandler under the engine's names.</summary>
+    internal abstract class LegacySshSubsystem : PacketChannelHandler, ComponentPro.Net.Servers.Core.SshSubsystem
     {
         protected LegacySshSubsystem(string name) : base(name)
         {
         }
 
-        protected override void c_c7ac52f6(c_cf session)
+        protected override void OnChannelStarted(IChannel session)
         {
             OnOperationCompleted(new SftpChannel(session));
         }
 
-        protected override void c_41e9f7c6(Exception e)
+        protected override void OnChannelError(Exception e)
         {
             OnExceptionOccurred(e);
         }
 
-        protected override void c_8db453da()
+        protected override void OnChannelClosed()
         {
             OnClosed();
         }
@@ -532,16 +528,16 @@ namespace ComponentPro.Net.Secure.Ssh.Internal
 }
 
 /// <summary>An entry as the listing formatter (FileListingFormatter) reads it.</summary>
-internal abstract class c_j
+internal abstract class ListingEntry
 {
-    internal abstract c_l get_ItemType();
-    internal abstract DateTime get_SeldaniaDateTime1();
-    internal abstract long get_SeldaniaInt64();
-    internal abstract string get_SeldaniaString1();
+    internal abstract ListingEntryType get_ItemType();
+    internal abstract DateTime GetLastWriteTime();
+    internal abstract long GetLength();
+    internal abstract string GetName();
 }
 
-/// <summary>The kind of a listed entry: a file, b directory, c link.</summary>
-internal enum c_l
+/// <summary>The kind of a listed entry.</summary>
+internal enum ListingEntryType
 {
-    a, b, c
+    File, Directory, Link
 }
