@@ -6,7 +6,7 @@ internal class CmsRecipientCollection : Asn1NodeCollection, IAsn1Node
 {
 	public CmsRecipientCollection() : base(Asn1ElementTag.Set)
 	{
-		Reset();
+		Clear();
 	}
 
 	internal CmsRecipientCollection(ComponentPro.Security.Cryptography.Pkcs.PkcsCore owner) : base(Asn1ElementTag.Set)

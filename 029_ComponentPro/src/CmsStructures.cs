@@ -585,12 +585,6 @@ internal abstract class Asn1NodeCollection : CryptographicCollection
 	{
 		ClearItems();
 	}
-
-	/// <summary>Starts the list empty.</summary>
-	public void Reset()
-	{
-		ClearItems();
-	}
 }
 
 /// <summary>The certificate set of a message.</summary>
@@ -643,11 +637,6 @@ internal class CmsDigestAlgorithmSet : Asn1NodeCollection, IAsn1Node
 	public new AlgorithmIdentifier this[int index]
 	{
 		get { return (AlgorithmIdentifier)base[index]; }
-	}
-
-	public new void RemoveAt(int index)
-	{
-		base.RemoveAt(index);
 	}
 
 	IAsn1Node IAsn1Node.GetChild(Asn1ElementTag tag, bool constructed, int index)
