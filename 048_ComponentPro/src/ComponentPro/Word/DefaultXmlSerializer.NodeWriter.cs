@@ -1,25 +1,10 @@
-// Written from its callers: the node XML writer under the names the nodes' c_EU1/c_GU1 overrides call (INodeAttributeWriter,
-// INodeElementWriter), each handed on to the writer's own member; XmlDocumentSerializer, which WordDocument creates to save its XML format.
-using System;
+// Written from its callers: XmlDocumentSerializer, which WordDocument creates to save its XML format. The node XML writer
+// implements the names the nodes' c_EU1/c_GU1 overrides call (INodeAttributeWriter, INodeElementWriter) with its own members.
 using System.Drawing;
 using System.Xml;
 
 namespace ComponentPro.Word
 {
-    partial class DefaultXmlSerializer
-    {
-        void INodeAttributeWriter.WriteAttribute(string name, float value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.WriteAttribute(string name, double value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.WriteAttribute(string name, int value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.WriteAttribute(string name, string value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.WriteAttribute(string name, Enum value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.WriteAttribute(string name, bool value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.WriteAttribute(string name, Color value) { WriteAttribute(name, value); }
-        void INodeAttributeWriter.WriteAttribute(string name, DateTime value) { WriteAttribute(name, value); }
-        void INodeElementWriter.WriteBase64(string name, byte[] value) { WriteBase64(name, value); }
-        void INodeElementWriter.WriteElementString(string name, string value) { WriteElementString(name, value); }
-    }
-
     /// <summary>
     /// Writes a document (or any serializable node) as the root element of the XML format.
     /// </summary>

@@ -220,10 +220,6 @@ namespace ComponentPro.Net.Terminal
 
 		void IOutputChannel.Send(string text) { Write(text); }
 
-		void IOutputChannel.Send(byte[] buffer, int offset, int count) { Send(buffer, offset, count); }
-
-		void IOutputChannel.SendBreak(int breakLength) { SendBreak(breakLength); }
-
 		bool IOutputChannel.IsConnected { get { ShellChannel c = channel; return c != null && c.Connected; } }
 
 		public int ExitCode { get { ShellChannel c = channel; return c == null ? 0 : c.ExitCode; } }
