@@ -134,7 +134,7 @@ namespace ComponentPro.Net
                 handler(sender, e);
                 return;
             }
-            e.Accept = true;
+            e.Accept = e.Status == 0;
         }
 
         #endregion

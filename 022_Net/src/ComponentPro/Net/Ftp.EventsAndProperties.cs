@@ -162,7 +162,7 @@ namespace ComponentPro.Net
           { eh(sender, e); }, null);
       }
       else
-        e.Accept = true;
+        e.Accept = e.Status == 0;
     }
 
     /// <summary>
