@@ -191,10 +191,10 @@ namespace ComponentPro.Net.Mail {
 					break;
 				case "EXPUNGE":
 					// A value that cannot be parsed becomes int.MaxValue, so the count is left
-					// unchanged; otherwise the total drops by one only when the index is below the
+					// unchanged; otherwise the total drops by one only when the index is not above the
 					// current total.
 					int index = c_MM.c_Y2C(value, int.MaxValue);
-					if (index < _totalCount)
+					if (index <= _totalCount)
 						_totalCount--;
 					break;
 			}
