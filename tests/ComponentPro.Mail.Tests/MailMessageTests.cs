@@ -111,6 +111,16 @@ namespace ComponentPro.Mail.Tests
         }
 
         [Fact]
+        public void ReplyToMessageWhoseReferencesHoldOneIdentifier()
+        {
+            MailMessage original = Load("From: a@example.com\r\nSubject: question\r\nMessage-ID: <q1@example.com>\r\n\r\nbody\r\n");
+            original.Headers.Add(new Header("References", new ComponentPro.Net.Mail.Headers.MessageIdentifier("root@example.com")));
+            MailMessage reply = original.CreateReply(new ComponentPro.Net.Mail.Headers.MailAddress("me@example.com"), ReplyBodyTransformation.None);
+            Assert.Equal("q1@example.com", reply.InReplyTo[0].Id);
+            Assert.Contains("References: <q1@example.com>", Encoding.UTF8.GetString(reply.ToByteArray()));
+        }
+
+        [Fact]
         public void SmtpSendsMailMessage()
         {
             string[] before = Directory.GetFiles("/tmp/cp-smtp/mail", "*.eml");

@@ -134,15 +134,16 @@ namespace ComponentPro.Net.Mail
                 // drop identifiers after the first while there are more than nine,
                 // then append the original message's Message-ID header value.
                 MessageIdentifierCollection references;
-                // A References header whose value is not an identifier collection leaves
-                // references null. A present but non-collection value therefore fails at the Count
-                // check below.
+                // A References header whose value is not an identifier collection is taken as
+                // an absent one.
                 Header referencesHeader = this.Headers["References"];
                 if (referencesHeader != null)
                 {
                     references = referencesHeader.Value as MessageIdentifierCollection;
                     if (references != null)
                         references = (MessageIdentifierCollection)references.Clone();
+                    else
+                        references = new MessageIdentifierCollection();
                 }
                 else
                 {
