@@ -265,7 +265,7 @@ namespace ComponentPro.Net.Mail
           bool poll = Poll(10000);
           if (stream.IsBroken && !poll)
           {
-            stream.ResetEndSeen();
+            stream.SetEndSeen();
           }
         }
       }
