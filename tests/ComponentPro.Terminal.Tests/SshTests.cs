@@ -40,6 +40,18 @@ namespace ComponentPro.Terminal.Tests
         }
 
         [Fact]
+        public void TerminalControlLeavesTheHostKeyToItsHandler()
+        {
+            using (SshTerminalControl control = new SshTerminalControl())
+            {
+                // the handler accepts only a key it knows, which is not this host's
+                control.HostKeyVerifying += (sender, e) => { if (e.HostKey == "known") e.Accept = true; };
+                SecureShellException error = Assert.Throws<SecureShellException>(() => control.Connect("127.0.0.1", SshPort));
+                Assert.Equal(SecureShellExceptionStatus.HostKeyRejected, error.Status);
+            }
+        }
+
+        [Fact]
         public void ExecRunsACommandWithItsOutputAndExitStatus()
         {
             using (SshClient client = Connect())

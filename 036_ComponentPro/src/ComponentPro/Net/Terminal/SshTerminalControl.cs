@@ -330,13 +330,13 @@ namespace ComponentPro.Net.Terminal {
 		}
 
 		/// <summary>
-		/// Handles the HostKeyVerifying event of the underlying client and accepts the host key.
+		/// Handles the HostKeyVerifying event of the underlying client; the host key is accepted only by a
+		/// <see cref="HostKeyVerifying"/> handler that sets <see cref="HostKeyVerifyingEventArgs.Accept"/>.
 		/// </summary>
 		/// <param name="sender"> An object representing the event sender.
 		///		This parameter is normally set the object which raises the event. </param>
 		/// <param name="e"> A <see cref="HostKeyVerifyingEventArgs"/> that provides information describing the event. </param>
 		protected virtual void OnHostKeyVerifying(object sender, HostKeyVerifyingEventArgs e) {
-			e.Accept = true;
 		}
 
 		/// <summary>
