@@ -154,6 +154,34 @@ namespace ComponentPro.Network.Tests
             }
         }
         [Fact]
+        public void CertificateAcceptedForOneHostIsAskedForAgainForAnother()
+        {
+            int port = StartServer("-tls1_1");
+            TlsSocket accepted = Connect(port, (sender, e) => e.Accept = true);
+            try
+            {
+                accepted.Secure();
+            }
+            finally
+            {
+                accepted.Close();
+            }
+
+            bool asked = false;
+            TlsSocket other = Connect(port, (sender, e) => asked = true);
+            try
+            {
+                other.Parameters.CommonName = "other.test";
+                Assert.Throws<TlsException>(() => other.Secure());
+                Assert.True(asked);
+            }
+            finally
+            {
+                other.Close();
+            }
+        }
+
+        [Fact]
         public void ClientPresentsItsCertificateWhenTheServerAsksForOne()
         {
             int port = StartServer("-tls1_1 -Verify 1 -CAfile ca.pem");

@@ -265,7 +265,7 @@ internal class ServerCertCallbackWrapper : ServerCertValidationCallback
     {
 
         X509Certificate cert = server[0];
-        string certStr = Convert.ToBase64String(cert.GetEncoded());
+        string certStr = hostName + ":" + Convert.ToBase64String(cert.GetEncoded());
 
         if (trustedCerts.Contains(certStr))
         {

@@ -139,7 +139,7 @@ namespace ComponentPro.Security
 
             ComponentPro.Security.Certificates.X509Certificate cert = chain[0];
 
-            String key = Convert.ToBase64String(cert.GetCertHash());
+            String key = hostName + ":" + Convert.ToBase64String(cert.GetCertHash());
 
             if (acceptedCertificates.Contains(key))
             {
