@@ -12,8 +12,8 @@ internal class CertificationRequestInfo : IAsn1Node
 
     internal CertificationRequestInfo()
     {
-        // New requests get version 1 by default.
-        this.version = new DerInteger(1);
+        // New requests get version 1, which PKCS #10 encodes as 0.
+        this.version = new DerInteger(0);
     }
 
     void IAsn1Node.BeginElement(Asn1ElementTag tag, bool constructed, int index)

@@ -38,6 +38,7 @@ namespace ComponentPro.Network.Tests
             CertificationRequest request = new CertificationRequest(new DistinguishedName("CN=made.test, O=Tests"), pair.GetPublicKeyInfo());
             request.Sign(key, HashAlgorithmType.SHA256);
             byte[] encoded = request.GetEncoded();
+            Assert.Equal(0, Org.BouncyCastle.Asn1.Pkcs.CertificationRequest.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(encoded)).GetCertificationRequestInfo().Version.IntValueExact);
 
             File.WriteAllBytes(files["made.der"], encoded);
             files.OpenSsl("req -inform DER -in made.der -verify -noout");
