@@ -4,7 +4,7 @@ using ComponentPro.Security.Certificates;
 
 namespace ComponentPro.Net {
     public class SslConfig {
-        TlsSslVersion supportedProtocols = TlsSslVersion.SSL30 | TlsSslVersion.TLS10;
+        TlsSslVersion supportedProtocols = TlsSslVersion.TLS10 | TlsSslVersion.TLS11;
         SslExtensionsUse extensionsFlags;
         TlsSslCipherSuite supportedCipherSuites = TlsSslCipherSuite.All;
         bool handshake = false;
