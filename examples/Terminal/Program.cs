@@ -106,7 +106,7 @@ namespace TerminalExample
             client.Timeout = 20000;
             bool async = args.Length > 7 && args[7] == "async";
             if (args[0] == "telnet-tls" && args.Length > 7)
-                TrustCertificate(args[7]);
+                TrustCertificate(args[7], args[1]);
             TerminalShell shell = async ? client.CreateShellAsync().Result : client.CreateShell();
             try
             {
@@ -394,14 +394,14 @@ namespace TerminalExample
         }
 
         /// <summary>
-        /// Trusts the certificate as a user accepting it once would: its hash joins the verifier's accepted
-        /// certificates.
+        /// Trusts the certificate for the host as a user accepting it once would: the host name with the
+        /// certificate's hash joins the verifier's accepted certificates.
         /// </summary>
-        private static void TrustCertificate(string path)
+        private static void TrustCertificate(string path, string host)
         {
             byte[] hash = new System.Security.Cryptography.X509Certificates.X509Certificate2(path).GetCertHash();
             Type validator = typeof(ComponentPro.Net.WebProxyEx).Assembly.GetType("ComponentPro.Security.CertificateReceivedValidator");
-            ((System.Collections.Hashtable)validator.GetField("acceptedCertificates", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[Convert.ToBase64String(hash)] = true;
+            ((System.Collections.Hashtable)validator.GetField("acceptedCertificates", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[host + ":" + Convert.ToBase64String(hash)] = true;
         }
 
         /// <summary>

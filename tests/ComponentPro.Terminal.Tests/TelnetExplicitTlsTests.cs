@@ -106,7 +106,7 @@ namespace ComponentPro.Terminal.Tests
         public void NegotiatesAuthenticationThenSecuresTheSession()
         {
             string dir = Dir();
-            Trust.Certificate(Path.Combine(dir, "server.pem"));
+            Trust.Certificate(Path.Combine(dir, "server.pem"), "127.0.0.1");
             TcpListener listener = new TcpListener(IPAddress.Loopback, Port);
             listener.Start();
             Exception failure = null;

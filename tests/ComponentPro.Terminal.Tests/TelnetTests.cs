@@ -297,7 +297,7 @@ namespace ComponentPro.Terminal.Tests
             Exception refused = Assert.ThrowsAny<Exception>(() => client.CreateShell());
             Assert.Contains("unknown certificate authority", refused.ToString());
 
-            Trust.Certificate("/tmp/cp-stunnel/cert.pem");
+            Trust.Certificate("/tmp/cp-stunnel/cert.pem", "127.0.0.1");
             TerminalShell shell = TelnetTests.Login(client);
             try
             {
@@ -310,16 +310,16 @@ namespace ComponentPro.Terminal.Tests
         }
     }
 
-    // The test trusts the host's self-signed certificate as a user accepting it once would: its hash joins the
-    // verifier's accepted certificates (set by reflection from the test's own code).
+    // The test trusts the host's self-signed certificate as a user accepting it once would: the host name with the
+    // certificate's hash joins the verifier's accepted certificates (set by reflection from the test's own code).
     internal static class Trust
     {
-        internal static void Certificate(string path)
+        internal static void Certificate(string path, string host)
         {
             byte[] hash = new System.Security.Cryptography.X509Certificates.X509Certificate2(path).GetCertHash();
             Type validator = typeof(ComponentPro.Net.WebProxyEx).Assembly.GetType("ComponentPro.Security.CertificateReceivedValidator");
             System.Collections.Hashtable accepted = (System.Collections.Hashtable)validator.GetField("acceptedCertificates", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            accepted[Convert.ToBase64String(hash)] = true;
+            accepted[host + ":" + Convert.ToBase64String(hash)] = true;
         }
     }
 }
