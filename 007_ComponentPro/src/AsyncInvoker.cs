@@ -103,6 +103,49 @@ static class AsyncInvoker
 	}
 
 	/// <summary>
+	/// The typed run: the method's return value becomes the task result and the Completed
+	/// event's Result.
+	/// </summary>
+	private static void RunOperation<T>(object state)
+	{
+		var operation = (Operation<T>)state;
+
+		T result = default(T);
+		bool cancelled = false;
+		Exception error = null;
+
+		try
+		{
+			result = (T)operation.Method(operation.Owner, operation.AsyncOp, operation.Id, operation.Args);
+		}
+		catch (OperationCanceledException ex)
+		{
+			error = ex;
+			cancelled = true;
+
+			operation.Completion.TrySetCanceled();
+		}
+		catch (Exception ex)
+		{
+			error = ex;
+
+			operation.Completion.TrySetException(ex);
+		}
+		finally
+		{
+			if (error == null)
+				operation.Completion.TrySetResult(result);
+
+			if (operation.Completed != null)
+			{
+				ComponentPro.ExtendedAsyncCompletedEventArgs<T> args = new ComponentPro.ExtendedAsyncCompletedEventArgs<T>(result, error, cancelled, operation.UserState);
+
+				operation.Completed(operation.Owner, args);
+			}
+		}
+	}
+
+	/// <summary>
 	/// Returns immediately; the method runs on a separate long-running task and completion is
 	/// observed through the returned task or the event.
 	/// </summary>
@@ -125,8 +168,7 @@ static class AsyncInvoker
 	}
 
 	/// <summary>
-	/// Builds an Operation&lt;T&gt;, but RunOperation casts its state to the non-generic Operation,
-	/// so this overload throws InvalidCastException inside the worker thread.
+	/// Builds an Operation&lt;T&gt; and runs it through the typed RunOperation&lt;T&gt;.
 	/// </summary>
 	public static Task<T> StartAsync<T>(c_d owner, ComponentPro.ExtendedAsyncCompletedEventHandler<T> completed, object userState, c_e method, int id, params object[] args)
 	{
@@ -138,7 +180,7 @@ static class AsyncInvoker
 
 		ComponentPro.Thread thread = new ComponentPro.Thread(delegate()
 		{
-			RunOperation(operation);
+			RunOperation<T>(operation);
 		});
 
 		thread.Start();
