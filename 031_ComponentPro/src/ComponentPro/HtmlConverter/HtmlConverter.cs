@@ -2241,7 +2241,7 @@ namespace ComponentPro.HtmlConverter
 
 		int IDocHostUIHandler.GetExternal(ref object ppDispatch)
 		{
-			ppDispatch = this;
+			ppDispatch = null;
 			return 0;
 		}
 
