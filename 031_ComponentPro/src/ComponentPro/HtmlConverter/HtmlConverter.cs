@@ -1146,11 +1146,11 @@ namespace ComponentPro.HtmlConverter
 
             if (imgType == ImageType.Metafile)
             {
-            	retVal = RenderBitmap();
+            	retVal = RenderMetafile();
             }
             else
             {
-            	retVal = RenderMetafile();
+            	retVal = RenderBitmap();
             }
             return retVal;
 		}
@@ -1329,6 +1329,7 @@ namespace ComponentPro.HtmlConverter
 			MemoryStream ms = new MemoryStream();
 			try
 			{
+				Navigate();
 				Size pixelSizeOrig = GetBodySize();
 
 				IntPtr hdc = UnsafeNativeMethods.CreateCompatibleDC(IntPtr.Zero);
