@@ -128,6 +128,48 @@ namespace ComponentPro.FileSync.Tests
             }
         }
 
+        /// <summary>Runs a file sync whose Analysis handler always picks b.txt; cancels after three raises.</summary>
+        static SyncResult SyncWithBAsMaster(Folders f, out int raised)
+        {
+            FileInfoBase[] files = { f.File_("a.txt"), f.File_("b.txt") };
+            Synchronizer synchronizer = new Synchronizer();
+            int count = 0;
+            synchronizer.Analysis += (sender, e) =>
+            {
+                e.Cancel = ++count > 3;
+                e.MasterFileIndex = 1;
+            };
+            SyncResult result = synchronizer.Synchronize(new SyncOptions(), 0, f.Folder("meta"), files, null, null, null);
+            raised = count;
+            return result;
+        }
+
+        [Fact]
+        public void AMasterChosenInTheAnalysisHandlerIsUsed()
+        {
+            using (Folders f = new Folders())
+            {
+                f.Write("a.txt", "old", T0);
+                f.Write("b.txt", "new", T0.AddHours(1));
+                int raised;
+
+                SyncResult result = SyncWithBAsMaster(f, out raised);
+
+                Assert.Equal(2, raised);
+                Assert.Equal(SyncResult.None, result & SyncResult.Canceled);
+                Assert.Equal("new", f.Read("a.txt"));
+
+                // Equal files need no master, so the handler's choice is run once and then stands aside.
+                f.Write("a.txt", "same", T0);
+                f.Write("b.txt", "same", T0);
+                result = SyncWithBAsMaster(f, out raised);
+
+                Assert.Equal(2, raised);
+                Assert.True((result & SyncResult.AllFilesEqual) != 0);
+                Assert.Equal(SyncResult.None, result & SyncResult.Canceled);
+            }
+        }
+
         [Fact]
         public void AMissingMasterDeletesTheCopiesOnlyWhenDeletionsAreAllowedAndOtherwiseSkips()
         {

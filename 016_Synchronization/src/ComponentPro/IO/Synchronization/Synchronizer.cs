@@ -630,6 +630,7 @@ namespace ComponentPro.IO.Synchronization
 				DateTime lastSynchronizationDate;
 				do
 				{
+					bool retried = retry;
 					masterItemIndex = Stage2ConflictResolution(
 						session,
 						progressItem,
@@ -664,6 +665,14 @@ namespace ComponentPro.IO.Synchronization
 						out proceed,
 						out retry
 					);
+
+					// Stages 2 and 3 run once more with the master the Analysis handler chose. If
+					// stage 2 drops it again (all files equal, or a conflict left open), that run stands.
+					retry = retry && !retried;
+					if (retry)
+					{
+						masterItemIndex = session.AnalysisArgs.MasterFileIndex;
+					}
 				}
 				while (!abort && retry != false);
 
