@@ -554,9 +554,6 @@ namespace ComponentPro.IO
 
                 sourceFileSystem.ValidateBatchFileInfo(operationType, transfer.m_stats, asyncOp);                
 
-                // Items are transferred here only when maxErrorCount is zero. For any other value
-                // the statistics object is returned as it stands.
-                if (maxErrorCount == 0)
                 {
                     TransferFilesIntern_SingleThread ss = new TransferFilesIntern_SingleThread();
                     ss.m_multiFileProgressIndex = -1;
@@ -587,8 +584,6 @@ namespace ComponentPro.IO
                     }
                     return transfer.m_stats;
                 }
-                else
-                    return transfer.m_stats;
             }
             catch (Exception ex)
             {
