@@ -131,11 +131,12 @@ namespace ComponentPro.IO
 		/// <summary>
 		/// The _Removed flag keeps the counts from being decremented twice. When the statistics
 		/// belong to a different list, removal is forwarded to that list, which updates the
-		/// statistics and raises ItemRemoved itself.
+		/// statistics and raises ItemRemoved itself. A slot that MarkAsRemoved nulled has nothing
+		/// left to update.
 		/// </summary>
 		private void UpdateListOnRemoval( ProgressFileItem value )
 		{
-			if ( value._Removed == false )
+			if ( value != null && value._Removed == false )
 			{
 				if ( value.Parent != null )
 					value.Parent.ChildrenCount--;

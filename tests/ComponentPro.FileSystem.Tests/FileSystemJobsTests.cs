@@ -98,6 +98,14 @@ namespace ComponentPro.FileSystem.Tests
         }
 
         [Fact]
+        public void FileListOfAFinishedTransferClears()
+        {
+            FileSystemTransferStatistics stats = ComponentPro.IO.FileSystem.TransferFiles(disk, P("src"), new MemoryFileSystem(), "/", new TransferOptions());
+            stats.FileList.Clear();
+            Assert.Equal(0, stats.FileList.Count);
+        }
+
+        [Fact]
         public void CopyToRelativeDestinationResolvesOnceAgainstCurrentDirectory()
         {
             MemoryFileSystem memory = new MemoryFileSystem();
