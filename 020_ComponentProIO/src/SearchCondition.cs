@@ -1039,9 +1039,6 @@ namespace ComponentPro.IO
 				FileSystemPath.IsDirectorySeparator(pattern[pattern.Length - 1], FileSystemPath.WindowsDirectorySeparators))
 			{
 				excludeSearchCondition = new NameSearchCondition(pattern, fileTypes);
-				// This condition's own exclusion reference is replaced here too, as well as the
-				// one on the returned wrapper.
-				this.m_ExcludingFileMasksSearchCondition = excludeSearchCondition;
 				// The new exclusion is joined as "this and not excluded".
 				searchCondition = AndNot(excludeSearchCondition);
 				searchCondition.m_FileMasksSearchCondition = this.m_FileMasksSearchCondition;

@@ -61,6 +61,16 @@ namespace ComponentPro.FileSystem.Tests
         }
 
         [Fact]
+        public void ExcludeMasksTwiceOnOneConditionGivesTwoSeparateExclusions()
+        {
+            SearchCondition all = new NameSearchCondition("*");
+            SearchCondition noText = all.ExcludeMasks("*.txt");
+            SearchCondition noLogs = all.ExcludeMasks("*.log");
+            Assert.Equal(2, Count(noText));
+            Assert.Equal(1, Count(noLogs));
+        }
+
+        [Fact]
         public void OverwriteModesDecideWhetherAnExistingFileIsReplaced()
         {
             MemoryFileSystem target = new MemoryFileSystem();
