@@ -4,7 +4,7 @@ using ComponentPro.Security.Certificates;
 
 namespace ComponentPro.Net {
     public class SslConfig {
-        TlsSslVersion supportedProtocols = TlsSslVersion.SSL30 | TlsSslVersion.TLS10;
+        TlsSslVersion supportedProtocols = TlsSslVersion.TLS10 | TlsSslVersion.TLS11;
         SslExtensionsUse extensionsFlags;
         TlsSslCipherSuite supportedCipherSuites = TlsSslCipherSuite.All;
         bool handshake = false;
@@ -265,7 +265,7 @@ internal class ServerCertCallbackWrapper : ServerCertValidationCallback
     {
 
         X509Certificate cert = server[0];
-        string certStr = Convert.ToBase64String(cert.GetEncoded());
+        string certStr = hostName + ":" + Convert.ToBase64String(cert.GetEncoded());
 
         if (trustedCerts.Contains(certStr))
         {
