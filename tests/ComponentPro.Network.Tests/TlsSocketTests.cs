@@ -153,6 +153,7 @@ namespace ComponentPro.Network.Tests
                 socket.Close();
             }
         }
+
         [Fact]
         public void CertificateAcceptedForOneHostIsAskedForAgainForAnother()
         {
