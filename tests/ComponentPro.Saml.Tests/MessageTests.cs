@@ -137,6 +137,20 @@ namespace ComponentPro.Saml.Tests
         }
 
         [Fact]
+        public void NameIdMappingRequestSignsParsesAndVerifies()
+        {
+            NameIdMappingRequest request = new NameIdMappingRequest();
+            request.Issuer = new Issuer("http://sp.saml.test");
+            request.NameId = new NameId("alice@saml.test");
+            request.Sign(Saml.Sp);
+            string xml = request.GetXml().OuterXml;
+            NameIdMappingRequest parsed = new NameIdMappingRequest(Saml.Load(xml));
+            Assert.Equal("alice@saml.test", parsed.NameId.NameIdentifier);
+            Assert.True(parsed.Validate(Saml.Sp));
+            Assert.False(new NameIdMappingRequest(Saml.Load(xml.Replace("alice@", "mallory@"))).Validate(Saml.Sp));
+        }
+
+        [Fact]
         public void AssertionAdviceRoundTrips()
         {
             Assertion assertion = Saml.Assertion("_req", TimeSpan.FromMinutes(5));

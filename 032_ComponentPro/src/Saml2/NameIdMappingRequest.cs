@@ -86,9 +86,7 @@ namespace ComponentPro.Saml2
                 XmlElement xmlElement = this.GetXml();
                 OwnerDocument = xmlElement.OwnerDocument;
             }
-            // Unlike the other messages, this uses AssertionSignedXml, which looks ids up only in
-            // the assertion namespace.
-            return new AssertionSignedXml(OwnerDocument);
+            return new SamlMessageSignedXml(OwnerDocument);
         }
         /// <summary>
         /// Determines if an XmlElement contains a valid NameIdMappingRequest.

@@ -92,7 +92,7 @@ namespace ComponentPro.Saml2
         _xmlDocument = xmlElement.OwnerDocument;
       }
 
-      return new AssertionSignedXml(_xmlDocument);
+      return new ProtocolSignedXml(_xmlDocument);
     }
 
     #endregion
