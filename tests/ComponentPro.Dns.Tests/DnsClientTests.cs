@@ -151,6 +151,21 @@ namespace ComponentPro.Dns.Tests
             }
         }
 
+        [Fact]
+        public void MailboxInfoRecordReadsTheResponsibleMailboxFirst()
+        {
+            byte[] answer = { 0xC0, 0x0C, 0, 14, 0, 1, 0, 0, 0, 60, 0, 12,
+                4, (byte)'r', (byte)'o', (byte)'o', (byte)'t', 0xC0, 0x0C, 4, (byte)'e', (byte)'r', (byte)'r', (byte)'s', 0xC0, 0x0C };
+            using (FakeDnsServer server = new FakeDnsServer(q => new[] { FakeDnsServer.Reply(q, answer) }))
+            {
+                DnsQueryMessage reply = new DnsClient(server.EndPoint).Lookup("www.dns.test", DnsRecordType.MINFO);
+
+                MINFORecord minfo = Assert.IsType<MINFORecord>(Assert.Single(reply.Answers.Cast<IDnsResourceRecord>()));
+                Assert.Equal("root.www.dns.test", minfo.ResponsibleMailbox);
+                Assert.Equal("errs.www.dns.test", minfo.ErrorMailbox);
+            }
+        }
+
         [Theory]
         [InlineData("self-pointer")]
         [InlineData("data-past-end")]

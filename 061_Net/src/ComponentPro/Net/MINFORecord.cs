@@ -3,8 +3,8 @@ using System;
 namespace ComponentPro.Net
 {
     /// <summary>
-    /// Typed MINFO record with two character strings in its data: first the error mailbox, then the
-    /// responsible mailbox.
+    /// Typed MINFO record with two domain names in its data: first the responsible mailbox, then the
+    /// error mailbox.
     /// </summary>
     public class MINFORecord : IDnsResourceRecord
     {
@@ -35,8 +35,8 @@ namespace ComponentPro.Net
             int oldIndex = index;
             int oldCount = count;
             index -= this._rawData.Length;;
-            this._errorMailbox = DnsDataHelper.ReadCharacterString(buffer, ref index);
-            this._responsibleMailbox = DnsDataHelper.ReadCharacterString(buffer, ref index);
+            this._responsibleMailbox = DnsDataHelper.ReadDomainName(buffer, ref index, ref count);
+            this._errorMailbox = DnsDataHelper.ReadDomainName(buffer, ref index, ref count);
 
             index = oldIndex;
             count = oldCount;

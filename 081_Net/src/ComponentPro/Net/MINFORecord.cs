@@ -29,10 +29,10 @@ namespace ComponentPro.Net
             int num = index;
             int num2 = count;
             index -= this.rawData.Length;
-            // The error mailbox is read first, then the responsible mailbox. Swapping these calls
+            // The responsible mailbox is read first, then the error mailbox. Swapping these calls
             // would swap the two properties.
-            this.errorMailbox = c_c.c_c451aec8(buffer, ref index);
-            this.responsibleMailbox = c_c.c_c451aec8(buffer, ref index);
+            this.responsibleMailbox = c_c.c_358b885e(buffer, ref index, ref count);
+            this.errorMailbox = c_c.c_358b885e(buffer, ref index, ref count);
             index = num;
             count = num2;
         }
