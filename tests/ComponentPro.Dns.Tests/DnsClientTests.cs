@@ -166,6 +166,20 @@ namespace ComponentPro.Dns.Tests
             }
         }
 
+        [Fact]
+        public void IsdnRecordWithoutSubaddressEndsAtItsData()
+        {
+            byte[] answer = { 0xC0, 0x0C, 0, 20, 0, 1, 0, 0, 0, 60, 0, 5, 4, (byte)'1', (byte)'5', (byte)'0', (byte)'8' };
+            using (FakeDnsServer server = new FakeDnsServer(q => new[] { FakeDnsServer.Reply(q, answer) }))
+            {
+                DnsQueryMessage reply = new DnsClient(server.EndPoint).Lookup("www.dns.test", DnsRecordType.ISDN);
+
+                ISDNRecord isdn = Assert.IsType<ISDNRecord>(Assert.Single(reply.Answers.Cast<IDnsResourceRecord>()));
+                Assert.Equal("1508", isdn.Address);
+                Assert.Equal("", isdn.SubAddress);
+            }
+        }
+
         [Theory]
         [InlineData("self-pointer")]
         [InlineData("data-past-end")]

@@ -25,7 +25,7 @@ namespace ComponentPro.Net
             index -= this._rawData.Length;
 
             this._address = DnsDataHelper.ReadCharacterString(buffer, ref index);
-            this._subAddress = DnsDataHelper.ReadCharacterString(buffer, ref index);
+            this._subAddress = index < oldIndex ? DnsDataHelper.ReadCharacterString(buffer, ref index) : string.Empty;
             index = oldIndex;
         }
 

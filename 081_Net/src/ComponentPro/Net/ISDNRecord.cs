@@ -20,10 +20,10 @@ namespace ComponentPro.Net
             RecordHelper.ReadHeader(buffer, ref index, ref count, ref this.name, ref this.type, ref this.recordClass, ref this.ttl, ref this.rawData);
             int num = index;
             index -= this.rawData.Length;
-            // The two strings are read in wire order. The second one is read even if the data
-            // holds only the first, so its result depends on the string reader.
+            // The two strings are read in wire order. The second one is read only if the data
+            // holds more than the first; else it is empty.
             this.address = c_c.c_c451aec8(buffer, ref index);
-            this.subAddress = c_c.c_c451aec8(buffer, ref index);
+            this.subAddress = index < num ? c_c.c_c451aec8(buffer, ref index) : string.Empty;
             index = num;
         }
 
