@@ -130,5 +130,19 @@ namespace ComponentPro.Word.Tests
             Assert.Equal("Plain", doc.Clone().Sections[0].Paragraphs[0].Text);
             Assert.Equal("Plain", new WordDocument(Save(doc, "plain.xml", WordDocumentFormat.Xml)).Sections[0].Paragraphs[0].Text);
         }
+
+        // A text box centred on the margin is laid out on the page height less the header and footer distances
+        // (792 - (36 + 36) - 100 over 2), as the layouter's stand-in table places it.
+        [Fact]
+        public void MarginCentredTextBoxLeavesOutHeaderAndFooterDistances()
+        {
+            WordDocument doc = new WordDocument();
+            TextBox box = new TextBox(doc);
+            doc.AddSection().AddParagraph().Items.Add(box);
+            box.TextBoxFormat.VerticalOrigin = VerticalOrigin.Margin;
+            box.TextBoxFormat.VerticalAlignment = WordVerticalAlignment.Center;
+            box.TextBoxFormat.Height = 100;
+            Assert.Equal(310f, box.ConvertToTable().TableFormat.Positioning.VertPosition);
+        }
     }
 }

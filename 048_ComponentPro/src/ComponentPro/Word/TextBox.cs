@@ -206,9 +206,9 @@ namespace ComponentPro.Word {
                     SizeF pageSize2 = section.PageSetup.PageSize;
                     pageWidth = pageSize2.Width;
                     clientWidth = section.PageSetup.ClientWidth;
-                    marginAreaHeight = section.PageSetup.PageSize.Height - (headerDistance + footerDistance);
                     footerDistance = section.PageSetup.FooterDistance;
                     headerDistance = section.PageSetup.HeaderDistance;
+                    marginAreaHeight = section.PageSetup.PageSize.Height - (headerDistance + footerDistance);
                     // With more than one column, singleColumn stays false, so a Column origin
                     // later keeps its column-relative position.
                     if (section.Columns.Count > 1)
