@@ -94,5 +94,21 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(OleObjectType.Unknown, OleProgIds.GetTypeByProgId("No.Such.Program"));
             Assert.Equal(new System.Guid("00020906-0000-0000-C000-000000000046"), OleProgIds.GetClassId(OleObjectType.Word_97_2003_Document));
         }
+
+        // An object of a type the object info stream lists no flags for is written into the object pool, and read back.
+        [Fact]
+        public void OleObjectOfUnlistedTypeIsWrittenIntoThePool()
+        {
+            MemoryStream pool = new MemoryStream();
+            using (CompoundStorageNode document = CompoundStorageNode.CreateNew())
+            {
+                using (CompoundStorageNode objects = document.CreateStorage("ObjectPool"))
+                    objects.CreateStorage("_1").Dispose();
+                document.Flush();
+                document.WriteTo(pool);
+            }
+            byte[] written = new OleObjectData().c_CBC(pool.ToArray(), new byte[] { 1, 2, 3 }, "", "_1", OleLinkType.Embed, OleObjectType.Unknown);
+            Assert.Equal(new byte[] { 1, 2, 3 }, new OleObjectData(written, "_1").NativeData);
+        }
     }
 }

@@ -198,7 +198,10 @@ namespace ComponentPro.Word
 				default:
 					break;
 			}
-			// Throws if data was never set, either by parsing or by one of the cases above.
+			// Data never set, by parsing or by one of the cases above, takes the plain object's block
+			// (as a bitmap image, a MIDI sequence or a video clip).
+			if (this.data == null)
+				this.data = new byte[] { (byte)(linkType == OleLinkType.Embed ? 0x00 : 0x10), 0x00, 0x03, 0x00, 0x04, 0x00 };
 			writer.Write(data, 0, data.Length);
 		}
 	}
