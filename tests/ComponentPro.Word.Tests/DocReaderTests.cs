@@ -404,5 +404,27 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(0xFC, written[8]);
             Assert.Equal(data.Skip(9).Take(12).ToArray(), written.Skip(9).Take(12).ToArray());
         }
+
+        // A paragraph formatting page whose first paragraph has no properties of its own keeps the second paragraph's
+        // BX entry in the second slot, written as a page or to a stream: the second paragraph reads its own style back.
+        [Fact]
+        public void ParagraphPageKeepsEachBxEntryInItsParagraphsSlot()
+        {
+            var fkp = new ComponentPro.DF.DocumentModel.Word.Main.ParagraphFkp();
+            fkp.c_UW5 = 2;
+            fkp.c_TW5[0] = 0x400;
+            fkp.c_TW5[1] = 0x410;
+            fkp.c_TW5[2] = 0x420;
+            fkp.c_H5A[1] = new FkpParagraphProperties { Header = 5 };
+
+            var read = new ComponentPro.DF.DocumentModel.Word.Main.ParagraphFkp(fkp.c_CBC());
+            Assert.Equal(5, read.c_H5A[1].Header);
+
+            MemoryStream stream = new MemoryStream();
+            fkp.c_BX5(new BinaryWriter(stream), stream);
+            stream.Position = 0;
+            read = new ComponentPro.DF.DocumentModel.Word.Main.ParagraphFkp(new ComponentPro.Win32.c_P6A(stream));
+            Assert.Equal(5, read.c_H5A[1].Header);
+        }
     }
 }

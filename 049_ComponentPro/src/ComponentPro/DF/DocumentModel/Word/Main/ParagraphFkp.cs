@@ -155,8 +155,8 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
             byte value = 0xff;
             for (int j = 0; j < length; j++)
             {
-                // Null entries get no rgbx slot and do not advance the slot position, so the slots
-                // after them shift down.
+                // Null entries keep their rgbx slot, left empty (offset 0), so each slot stays at
+                // its entry's position.
                 if (c_VP6[j] != null)
                 {
                     value -= (byte)(c_VP6[j].c_QYB / 2);
@@ -165,11 +165,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     obj.c_YSO = value;
                     obj.c_CBC(c_A0O.c_VW5, rgb);
 
-                    rgb += 13;
                     offset = (obj.c_YSO << 1);
                     c_VP6[j].c_CBC(c_A0O.c_VW5, offset);
 
                 }
+                rgb += 13;
             }
             return c_A0O;
         }
@@ -222,12 +222,11 @@ namespace ComponentPro.DF.DocumentModel.Word.Main
                     c_OUB.Position = position + rgb;
                     obj.c_CBC(c_HHC);
 
-                    rgb += 13;
-
                     offset = (obj.c_YSO << 1);
                     c_OUB.Position = position + offset;//Fkp中的偏移是按2个字节
                     c_VP6[j].c_CBC(c_HHC, c_OUB);
                 }
+                rgb += 13;
             }
 
             // Written last so that the count byte sits at the page's final byte; data placed near
