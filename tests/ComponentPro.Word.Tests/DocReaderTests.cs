@@ -426,5 +426,43 @@ namespace ComponentPro.Word.Tests
             read = new ComponentPro.DF.DocumentModel.Word.Main.ParagraphFkp(new ComponentPro.Win32.c_P6A(stream));
             Assert.Equal(5, read.c_H5A[1].Header);
         }
+
+        // A property set's statistics as the native property storage hands them (STATPROPSETSTG: format id, class id,
+        // flags, modification, creation and access times, OS version), marshalled into both copies of the record.
+        [Fact]
+        public void PropertySetStatisticsReadInTheNativeOrder()
+        {
+            Guid formatId = new Guid("F29F85E0-4FF9-1068-AB91-08002B27B3D9");
+            Guid classId = new Guid("00020906-0000-0000-C000-000000000046");
+            byte[] record = new byte[64];
+            formatId.ToByteArray().CopyTo(record, 0);
+            classId.ToByteArray().CopyTo(record, 16);
+            BitConverter.GetBytes(1u).CopyTo(record, 32);
+            for (int i = 0; i < 3; i++)
+                BitConverter.GetBytes(0x01D5000000000001L + i).CopyTo(record, 36 + 8 * i);
+            BitConverter.GetBytes(0x00020006u).CopyTo(record, 60);
+            IntPtr native = System.Runtime.InteropServices.Marshal.AllocHGlobal(record.Length);
+            try
+            {
+                System.Runtime.InteropServices.Marshal.Copy(record, 0, native, record.Length);
+                var stat = (ComStatPropSetStg)System.Runtime.InteropServices.Marshal.PtrToStructure(native, typeof(ComStatPropSetStg));
+                Assert.Equal(formatId, stat.FormatId);
+                Assert.Equal(classId, stat.ClassId);
+                Assert.Equal(1u, stat.Flags);
+                Assert.Equal(new[] { 1, 2, 3 }, new[] { stat.ModificationTime.dwLowDateTime, stat.CreationTime.dwLowDateTime, stat.AccessTime.dwLowDateTime });
+                Assert.Equal(0x00020006u, stat.OSVersion);
+
+                var twin = (c_KUA)System.Runtime.InteropServices.Marshal.PtrToStructure(native, typeof(c_KUA));
+                Assert.Equal(formatId, twin.c_C0V);
+                Assert.Equal(classId, twin.c_VYV);
+                Assert.Equal(1u, twin.c_KYV);
+                Assert.Equal(new[] { 1, 2, 3 }, new[] { twin.c_TCU.dwLowDateTime, twin.c_TZV.dwLowDateTime, twin.c_UCU.dwLowDateTime });
+                Assert.Equal(0x00020006u, twin.c_B0V);
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(native);
+            }
+        }
     }
 }

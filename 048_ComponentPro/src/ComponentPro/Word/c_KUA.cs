@@ -10,12 +10,12 @@ namespace ComponentPro.Word
     [CLSCompliant(false)]
     internal struct c_KUA
     {
-        public FILETIME c_UCU;
-        public Guid c_VYV;
-        public FILETIME c_TZV;
-        public uint c_B0V;
         public Guid c_C0V;
+        public Guid c_VYV;
         public uint c_KYV;
         public FILETIME c_TCU;
+        public FILETIME c_TZV;
+        public FILETIME c_UCU;
+        public uint c_B0V;
     }
 }

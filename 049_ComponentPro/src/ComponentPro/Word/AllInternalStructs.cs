@@ -52,13 +52,13 @@ namespace ComponentPro.Word
     [CLSCompliant(false)]
     internal struct ComStatPropSetStg
     {
-        public System.Runtime.InteropServices.ComTypes.FILETIME AccessTime;
-        public Guid ClassId;
-        public System.Runtime.InteropServices.ComTypes.FILETIME CreationTime;
-        public uint OSVersion;
         public Guid FormatId;
+        public Guid ClassId;
         public uint Flags;
         public System.Runtime.InteropServices.ComTypes.FILETIME ModificationTime;
+        public System.Runtime.InteropServices.ComTypes.FILETIME CreationTime;
+        public System.Runtime.InteropServices.ComTypes.FILETIME AccessTime;
+        public uint OSVersion;
     }
 
     [StructLayout(LayoutKind.Sequential)]
