@@ -49,7 +49,7 @@ internal class AesCipher : EntryCipher
 
     public static AesCipher FromExtraField(ZipExtraFieldAes extraField)
     {
-        return new AesCipher(extraField.KeyLength / 8, extraField.VendorVersion, extraField.CompressionMethod);
+        return new AesCipher(extraField.KeyLength, extraField.VendorVersion, extraField.CompressionMethod);
     }
 
     public override void SetPassword(string password)

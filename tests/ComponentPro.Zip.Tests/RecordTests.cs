@@ -41,6 +41,27 @@ namespace ComponentPro.Zip.Tests
 		}
 
 		[Fact]
+		public void AES_cipher_built_from_the_entry_extra_field_decrypts_what_the_archiver_encrypted()
+		{
+			byte[] data = Encoding.ASCII.GetBytes("text under a 256-bit key");
+			var writer = new AesCipher(256, 2, 8);
+			writer.Initialize(ComponentPro.Compression.EncryptMode.Encrypt, null);
+			writer.SetPassword("secret");
+			byte[] header = writer.GetHeader();
+			byte[] stored = new byte[data.Length];
+			writer.Encrypt(data, 0, data.Length, stored, 0);
+
+			var reader = AesCipher.FromExtraField((ComponentPro.Compression.ZipExtraFieldAes)writer.CreateExtraField());
+			reader.Initialize(ComponentPro.Compression.EncryptMode.Decrypt, null);
+			reader.SetPassword("secret");
+			reader.ReadHeader(new MemoryStream(header), 0);
+			Assert.True(reader.CheckPassword("secret", null));
+			byte[] plain = new byte[stored.Length];
+			reader.Decrypt(stored, 0, stored.Length, plain, 0);
+			Assert.Equal(Hex(data), Hex(plain));
+		}
+
+		[Fact]
 		public void Records_read_an_archive_written_by_Debian_zip()
 		{
 			const string zipTool = "/usr/bin/zip";
