@@ -518,7 +518,7 @@ internal class ArchiveEntryCollection
                             {
                                 if(foldersFirst)
                                 {
-                                    if(myInfo.IsFile)
+                                    if(myInfo.IsDirectory)
                                     {
                                         value.Insert(0, myInfo);
                                         ++foldersCount;
