@@ -62,6 +62,22 @@ namespace ComponentPro.Zip.Tests
 		}
 
 		[Fact]
+		public void Entry_reads_a_local_header_at_the_stream_position_given()
+		{
+			var local = new ZipLocalHeader { Signature = 0x04034b50, Method = 8, CompressedSize = 123, UncompressedSize = 456, FileNameLength = 5 };
+			var stream = new MemoryStream();
+			stream.Write(new byte[7], 0, 7);
+			byte[] header = local.ToByteArray();
+			stream.Write(header, 0, header.Length);
+
+			var entry = new ZipEntry();
+			entry.GetLocalHeaderData(stream, 7);
+			Assert.Equal(0x04034b50u, entry.Signature);
+			Assert.Equal(8, entry.CompressionMethod);
+			Assert.Equal(5, entry.NameLengthToRead);
+		}
+
+		[Fact]
 		public void Records_read_an_archive_written_by_Debian_zip()
 		{
 			const string zipTool = "/usr/bin/zip";

@@ -1042,10 +1042,10 @@ namespace ComponentPro.Zip
       public void GetLocalHeaderData(System.IO.Stream stream, int position)
       {
          // Gets the item's local header.
-         byte[] buffer = new byte[ZipLocalHeader.GetLength()];
-         // The position is an offset into the buffer, which is sized exactly to the fixed header.
-         // Any non-zero position overflows it. The read count is not checked.
-         stream.Read(buffer, position, ZipLocalHeader.GetLength());
+         stream.Position = position;
+         // ReadBytes reads until the fixed header is full or the stream ends; a short header
+         // then makes ZipLocalHeader.Read throw instead of parsing zeros.
+         byte[] buffer = new System.IO.BinaryReader(stream).ReadBytes(ZipLocalHeader.GetLength());
          this.GetLocalHeaderData(buffer, 0);
       }
 
