@@ -43,14 +43,16 @@ internal class c_fd : c_cc
         long value2 = -1L;
         long value3 = -1L;
         uint value4 = uint.MaxValue;
-        // A 64-bit value is present only when the matching 32-bit entry value is 4294967295. The
-        // values appear in a fixed order: uncompressed size, compressed size, header offset.
-        if (item.UncompressedSize == 4294967295L)
+        // A 64-bit value is present when the matching 32-bit entry value is 4294967295; 16 bytes
+        // without an escaped offset hold both sizes, as a local header stores them. The values
+        // appear in a fixed order: uncompressed size, compressed size, header offset.
+        bool bothSizes = num == 16 && item.RelativeLocalHeaderOffset != 4294967295L;
+        if (bothSizes || item.UncompressedSize == 4294967295L)
         {
             value = binaryReader.ReadInt64();
             num2 += 8;
         }
-        if (item.CompressedSize == 4294967295L)
+        if (bothSizes || item.CompressedSize == 4294967295L)
         {
             value2 = binaryReader.ReadInt64();
             num2 += 8;

@@ -203,6 +203,24 @@ namespace ComponentPro.Zip.Tests
             }
         }
 
+        [Fact]
+        public void Reads_an_archive_Debian_zip_made_from_its_standard_input()
+        {
+            using (var dir = new TempDir())
+            {
+                string src = dir.MakeSource();
+                // Reading its standard input, zip puts both sizes in a Zip64 field of the local header only.
+                if (Tool("/bin/sh", "-c \"cd '" + src + "' && /usr/bin/zip -q - - < b.bin > ../piped.zip\"") == null || !File.Exists(dir["piped.zip"]))
+                    return;
+                using (var zip = new ComponentPro.Compression.Zip())
+                {
+                    zip.Open(dir["piped.zip"]);
+                    zip.ExtractFile("/-", dir["b.bin"]);
+                }
+                Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.bin")), File.ReadAllBytes(dir["b.bin"]));
+            }
+        }
+
         [Theory]
         [InlineData("/usr/bin/zip -r -q")]
         [InlineData("/usr/bin/7z a -bd")]

@@ -67,15 +67,17 @@ namespace ComponentPro.Compression
                 long compressed = -1L;
                 long offset = -1L;
                 uint diskNumber = uint.MaxValue;
-                // An 8-byte value is present only where the entry's own 32-bit field holds
-                // 4294967295 (uint.MaxValue). The values always come in this order: uncompressed
-                // size, compressed size, local header offset.
-                if (entry.UncompressedSize == 4294967295L)
+                // An 8-byte value is present where the entry's own 32-bit field holds 4294967295
+                // (uint.MaxValue); 16 bytes without an escaped offset hold both sizes, as a local header
+                // stores them. The values always come in this order: uncompressed size, compressed size,
+                // local header offset.
+                bool bothSizes = dataSize == 16 && entry.RelativeLocalHeaderOffset != 4294967295L;
+                if (bothSizes || entry.UncompressedSize == 4294967295L)
                 {
                     uncompressed = binaryReader.ReadInt64();
                     bytesRead += 8;
                 }
-                if (entry.CompressedSize == 4294967295L)
+                if (bothSizes || entry.CompressedSize == 4294967295L)
                 {
                     compressed = binaryReader.ReadInt64();
                     bytesRead += 8;
