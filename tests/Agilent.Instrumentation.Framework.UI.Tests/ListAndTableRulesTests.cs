@@ -11,11 +11,13 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
 {
     using Agilent.Instrumentation.Framework.Core.UIControlBase;
     using Agilent.Instrumentation.Framework.UI.UILayer;
+    using Agilent.Instrumentation.Framework.UI.UIScrollListBox;
     using Agilent.Instrumentation.Framework.UI.UIScrollTable;
     using Agilent.Instrumentation.Framework.UI.UITextBox;
 
     /// <summary>
-    /// The table, text box and layer of 069 built in the test process from layout attributes, as a screen builds them.
+    /// The list, table, text box and layer of 069 built in the test process from layout attributes, as a screen builds
+    /// them.
     /// </summary>
     public class ListAndTableRulesTests
     {
@@ -48,6 +50,18 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             table.SelectedIndex = 1;
             table.ExpandSelectedItem();
             Assert.Equal(new[] { "[+]Run", "[-]Run", "second child" }, table.Items.Select(r => r[0].Trim()).ToArray());
+        }
+
+        [Fact]
+        public void AListItemKeepsItsSubtext()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<control name=\"c1\" form=\"Test\" listitem.itemcount=\"1\" listitem.item1.caption=\"Run 1\" " +
+                "listitem.item1.subtextitemcount=\"1\" listitem.item1.subtext1.caption=\"12 steps\" />");
+            UIScrollListBoxProperties p = new UIScrollListBoxProperties();
+            p.InitializerThis(doc.DocumentElement, "c1");
+            Assert.Equal("Run 1", p.ListBoxItems[0].MainText);
+            Assert.Equal("12 steps", p.ListBoxItems[0].SubText1);
         }
 
         [Fact]

@@ -823,6 +823,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIScrollListBox
                                 {
                                     fontsize = float.Parse(CXML.GetAttributeData(node, "listitem.item" + i + ".subtext" + j + ".size"), System.Globalization.CultureInfo.InvariantCulture);
                                 }
+                                item.Texts.Add(new LBText { ActualText = sliceItem.Text, TextType = sliceItem.TextBoxType });
                             }
                         }
                     }
