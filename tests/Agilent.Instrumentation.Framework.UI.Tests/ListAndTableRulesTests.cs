@@ -14,10 +14,11 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
     using Agilent.Instrumentation.Framework.UI.UIScrollListBox;
     using Agilent.Instrumentation.Framework.UI.UIScrollTable;
     using Agilent.Instrumentation.Framework.UI.UITextBox;
+    using Agilent.Instrumentation.Framework.UI.UIThermalProfile;
 
     /// <summary>
     /// The list, table, text box and layer of 069 built in the test process from layout attributes, as a screen builds
-    /// them.
+    /// them, and the thermal profile's item strip.
     /// </summary>
     public class ListAndTableRulesTests
     {
@@ -52,6 +53,11 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             Assert.Equal(new[] { "[+]Run", "[-]Run", "second child" }, table.Items.Select(r => r[0].Trim()).ToArray());
         }
 
+        private class Strip : UIThermalProfileBase<int>
+        {
+            public Rectangle HBar { get { return HScrollBar.Bounds; } }
+        }
+
         [Fact]
         public void AListItemKeepsItsSubtext()
         {
@@ -62,6 +68,17 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             p.InitializerThis(doc.DocumentElement, "c1");
             Assert.Equal("Run 1", p.ListBoxItems[0].MainText);
             Assert.Equal("12 steps", p.ListBoxItems[0].SubText1);
+        }
+
+        [Fact]
+        public void AStripWithMoreItemsThanFitShowsItsScrollBarAtTheBottom()
+        {
+            using (Strip strip = new Strip { ItemWidth = 50 })
+            {
+                strip.Items.AddRange(Enumerable.Range(0, 10));
+                strip.Size = new Size(200, 150);
+                Assert.Equal(new Rectangle(1, 150 - 34 - 1, 199, 34), strip.HBar);
+            }
         }
 
         [Fact]

@@ -293,7 +293,7 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
             }
 
             m_VScrollbar.Bounds = new Rectangle(this.Width - m_ScrollWidth - 1, 1, m_ScrollWidth, this.Height - (HScrollBar.Visible ? HScrollBar.Height : 0) - 1);
-            m_HScrollbar.Bounds = new Rectangle(1, -m_HScrollbar.Height, Width - (VScrollBar.Visible ? VScrollBar.Width : 0) - 1, HScrollBar.Height);
+            m_HScrollbar.Bounds = new Rectangle(1, this.Height - m_HScrollbar.Height - 1, Width - (VScrollBar.Visible ? VScrollBar.Width : 0) - 1, HScrollBar.Height);
 
             // One step is added when the vertical bar is visible, so the last item can scroll
             // clear of it.
