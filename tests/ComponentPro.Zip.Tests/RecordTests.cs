@@ -41,6 +41,43 @@ namespace ComponentPro.Zip.Tests
 		}
 
 		[Fact]
+		public void AES_cipher_built_from_the_entry_extra_field_decrypts_what_the_archiver_encrypted()
+		{
+			byte[] data = Encoding.ASCII.GetBytes("text under a 256-bit key");
+			var writer = new AesCipher(256, 2, 8);
+			writer.Initialize(ComponentPro.Compression.EncryptMode.Encrypt, null);
+			writer.SetPassword("secret");
+			byte[] header = writer.GetHeader();
+			byte[] stored = new byte[data.Length];
+			writer.Encrypt(data, 0, data.Length, stored, 0);
+
+			var reader = AesCipher.FromExtraField((ComponentPro.Compression.ZipExtraFieldAes)writer.CreateExtraField());
+			reader.Initialize(ComponentPro.Compression.EncryptMode.Decrypt, null);
+			reader.SetPassword("secret");
+			reader.ReadHeader(new MemoryStream(header), 0);
+			Assert.True(reader.CheckPassword("secret", null));
+			byte[] plain = new byte[stored.Length];
+			reader.Decrypt(stored, 0, stored.Length, plain, 0);
+			Assert.Equal(Hex(data), Hex(plain));
+		}
+
+		[Fact]
+		public void Entry_reads_a_local_header_at_the_stream_position_given()
+		{
+			var local = new ZipLocalHeader { Signature = 0x04034b50, Method = 8, CompressedSize = 123, UncompressedSize = 456, FileNameLength = 5 };
+			var stream = new MemoryStream();
+			stream.Write(new byte[7], 0, 7);
+			byte[] header = local.ToByteArray();
+			stream.Write(header, 0, header.Length);
+
+			var entry = new ZipEntry();
+			entry.GetLocalHeaderData(stream, 7);
+			Assert.Equal(0x04034b50u, entry.Signature);
+			Assert.Equal(8, entry.CompressionMethod);
+			Assert.Equal(5, entry.NameLengthToRead);
+		}
+
+		[Fact]
 		public void Records_read_an_archive_written_by_Debian_zip()
 		{
 			const string zipTool = "/usr/bin/zip";
