@@ -84,8 +84,7 @@ namespace ExcelExampleExplorer.Examples.Formatting
         {
             WorkbookManager workbookManager = new WorkbookManager();
             Workbook workbook = 
-                workbookManager.Workbooks.Open(_savedFileName,
-                    _savedFileName.EndsWith(".xls") ? LoadFormat.Excel97To2003 : LoadFormat.Excel2007);
+                workbookManager.Workbooks.Open(_savedFileName);
             Worksheet sheet = workbook.Worksheets[0];
             
             //--------
