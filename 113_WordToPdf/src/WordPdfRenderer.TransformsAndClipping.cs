@@ -431,7 +431,11 @@ internal partial class WordPdfRenderer : RendererBase
     internal RectangleF IntersectClipRectangle(RectangleF rect, RectangleF clipRect)
     {
         if (clipRect.X > rect.X)
+        {
+            // Width is reduced before X moves right, so the right edge stays fixed, as below.
+            rect.Width -= (clipRect.X - rect.X);
             rect.X = clipRect.X;
+        }
         if (clipRect.Right < rect.Right)
             rect.Width = clipRect.Right - rect.X;
         if (clipRect.Y > rect.Y)

@@ -277,6 +277,15 @@ namespace ComponentPro.Word.Tests
             Assert.Contains(",Bold", File.ReadAllText(pdf + ".fonts"));
         }
 
+        // Save as PDF (113's renderer): a cell, frame, text box or shape is clipped to its overlap with the clip around
+        // it. Where that clip begins right of it and ends far right, the overlap keeps the cell's right edge.
+        [Fact]
+        public void PdfClipIsTheOverlapOfTheInnerAndOuterRectangles()
+        {
+            RectangleF clip = new WordPdfRenderer().IntersectClipRectangle(new RectangleF(10, 10, 100, 50), new RectangleF(30, 0, 200, 100));
+            Assert.Equal(new RectangleF(30, 10, 80, 50), clip);
+        }
+
         // 118's form created as .docx: its labels ("Full Name:" and the others, each a run beginning with a line
         // break that other items follow) are written with their text, as LibreOffice reads them.
         [Fact]
