@@ -222,6 +222,8 @@ internal partial class WordPdfRenderer : RendererBase
   {
    bool drawnAsCharacters = false;
    float wordWidth;
+   if (charFormat.AllCaps)
+    words[i] = words[i].ToUpper();
    if (((font.Name != drawFont.Name) && ContainsEastAsianChars(words[i])))
    {
     wordWidth = MeasureText(words[i], font, drawFont, stringFormat, charFormat).Width;
@@ -230,8 +232,6 @@ internal partial class WordPdfRenderer : RendererBase
    {
     wordWidth = MeasureText(words[i], drawFont, stringFormat, charFormat, false, true).Width;
    }
-   if (charFormat.AllCaps)
-    words[i] = words[i].ToUpper();
    if (HasNonAsciiChars(words[i]))
    {
     DrawCharacterText(words[i], charFormat, font, textBrush, new global::System.Drawing.RectangleF(bounds.X, bounds.Y, wordWidth, bounds.Height), typographicFormat);
