@@ -88,5 +88,16 @@ namespace ComponentPro.Word.Tests
             using (StreamReader reader = new StreamReader(zip.GetEntry("word/document.xml").Open()))
                 Assert.Contains(">12500.00<", reader.ReadToEnd());
         }
+
+        // An RTF hex character takes the Unicode value only from a \u word just before it: after \ul or \uc1 it is
+        // the character it names; a negative \u value (its fallback a hex character or a plain '?') counts down from 65536.
+        [Fact]
+        public void RtfHexCharacterAfterAWordStartingWithUKeepsItsCharacter()
+        {
+            const string rtf = "{\\rtf1\\ansi\\ansicpg1252{\\fonttbl{\\f0 Arial;}}\\pard\\plain\\f0 {\\ul\\'84Hi\\'93} \\uc1\\'80 \\u-223\\'3f \\u-223?\\par}";
+            WordDocument document = new WordDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(rtf)));
+            Assert.Equal("\u201EHi\u201C \u20AC \uFF21 \uFF21", document.Sections[0].Paragraphs[0].Text);
+            document.Close();
+        }
     }
 }

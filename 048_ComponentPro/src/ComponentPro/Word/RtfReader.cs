@@ -649,7 +649,7 @@ namespace ComponentPro.Word
                 text = TrimLeadingSpace(text);
             }
             // A \uN's fallback written as a plain '?' stands for the character as its \'3f form does.
-            if (text != null && text.StartsWith("?") && m_previousToken == m_lastControlWord && m_lastKeyword == "u")
+            if (text != null && text.StartsWith("?") && m_previousToken == m_lastControlWord && (m_lastKeyword == "u" || m_lastKeyword == "u-"))
             {
                 text = DecodeHexChar("'3f" + text.Substring(1));
             }
@@ -3224,10 +3224,10 @@ namespace ComponentPro.Word
                 code = int.Parse(hex, System.Globalization.NumberStyles.HexNumber);
                 result = Char.ConvertFromUtf32(code);
             }
-            else if (m_lastControlWord.StartsWith("u"))
+            else if (m_lastKeyword == "u" || m_lastKeyword == "u-")
             {
                 //znak Unicode                         
-                result = ((char)Convert.ToInt32(m_lastParameter)).ToString();
+                result = ((char)(m_lastKeyword == "u-" ? 65536 - Convert.ToInt32(m_lastParameter) : Convert.ToInt32(m_lastParameter))).ToString();
             }
             if (length > 3)
             {
