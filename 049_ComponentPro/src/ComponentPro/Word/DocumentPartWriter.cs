@@ -755,8 +755,12 @@ namespace ComponentPro.Word
                 if (field.NumberFormat != string.Empty)
                 {
                     // Commas become points before parsing with the invariant culture, so "1,5"
-                    // parses as 1.5. If parsing fails, the text is written as it was.
-                    string numberText = field.Text.Replace(",", ".");
+                    // parses as 1.5; commas that group thousands in a number with no point, as in
+                    // "1,000", are read as thousands separators. If parsing fails, the text is
+                    // written as it was.
+                    string numberText = field.Text;
+                    if (numberText.IndexOf('.') >= 0 || !System.Text.RegularExpressions.Regex.IsMatch(numberText, @"^[-+]?\d{1,3}(,\d{3})+$"))
+                        numberText = numberText.Replace(",", ".");
                     double temp = double.Parse(numberText, CultureInfo.InvariantCulture);
                     // A format containing "%" multiplies by 100 when formatting, so the value is
                     // divided first: "25" with "0%" gives 0.25 and then "25%".
