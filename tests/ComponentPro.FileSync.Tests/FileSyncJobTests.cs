@@ -54,5 +54,28 @@ namespace ComponentPro.FileSync.Tests
                 Assert.Equal("edited in b", f.Read("a/x.txt"));
             }
         }
+
+        [Fact]
+        public void AnAbortFromTheFolderProgressionEventStopsTheRunAndIsReportedAsCanceled()
+        {
+            using (Folders f = new Folders())
+            {
+                f.Write("a/x.txt", "x", T0);
+                f.Write("a/sub/deep.txt", "deep", T0);
+                FileInfoBase[] folders = { f.Folder("a"), f.Folder("b") };
+                Synchronizer synchronizer = new Synchronizer();
+                synchronizer.FolderSynchronizationProgression += (sender, e) =>
+                {
+                    if (e.CurrentFile.Name == "x.txt")
+                        e.Abort = true;
+                };
+
+                SyncResult result = synchronizer.Synchronize(new SyncOptions(), -1, f.Folder("meta"), folders, null, null, null);
+
+                Assert.True((result & SyncResult.Canceled) != 0);
+                Assert.False(File.Exists(Path.Combine(f.Root, "b", "x.txt")));
+                Assert.False(File.Exists(Path.Combine(f.Root, "b", "sub", "deep.txt")));
+            }
+        }
     }
 }

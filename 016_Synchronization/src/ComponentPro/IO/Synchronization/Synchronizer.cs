@@ -2155,7 +2155,7 @@ namespace ComponentPro.IO.Synchronization
 				out abort
 			);
 
-			for (int i = 0; i < folders.Count; i++)
+			for (int i = 0; i < folders.Count && !abort; i++)
 			{
 				SynchronizeFolder(
 						session,
@@ -2208,7 +2208,7 @@ namespace ComponentPro.IO.Synchronization
 
 			FolderSyncProgressionEventArgs folderSynchronizationProgressionArgs = session.FolderSynchronizationProgressionArgs;
 
-			for (i = 0, c = files.Length; i < c; i++)
+			for (i = 0, c = files.Length; i < c && !abort; i++)
 			{
 				file = files[i];
 				ProgressFileItem progressItem = progressList[i];
@@ -2276,7 +2276,7 @@ namespace ComponentPro.IO.Synchronization
 				}
 			}
 
-			if (suffix.Length > 0)
+			if (suffix.Length > 0 && !abort)
 			{
 				// This records whether the folder has no files, so that SynchronizeFolderEntities
 				// still raises the analysis event for it.
