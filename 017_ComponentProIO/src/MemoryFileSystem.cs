@@ -87,7 +87,10 @@ namespace Sellaro.compact.framework.IO
 			filePath = FullPath(filePath);
 
 			MemoryFileInfo file;
-			return FileLookupTable.TryGetValue(filePath, out file) && file.IsFile;
+			lock (FileLookupTable)
+			{
+				return FileLookupTable.TryGetValue(filePath, out file) && file.IsFile;
+			}
 		}
 
 		/// <include file='FileSystem.xml' path='csdoc/*[self::FileSystem_Rename or self::file_System_Rename]/*'/>

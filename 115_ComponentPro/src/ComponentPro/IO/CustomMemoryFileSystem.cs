@@ -103,8 +103,10 @@ namespace ComponentPro.IO
 		protected override bool FileExistsSync(string filePath, AsyncOperation asyncOp)
 		{
 			filePath = GetAbsolutePath(filePath);
-			CustomMemoryFileInfo file;
-			return FileLookupTable.TryGetValue(filePath, out file) && file.IsFile;
+			lock(FileLookupTable) {
+				CustomMemoryFileInfo file;
+				return FileLookupTable.TryGetValue(filePath, out file) && file.IsFile;
+			}
 		}
 
 		/// <summary>
