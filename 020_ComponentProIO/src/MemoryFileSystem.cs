@@ -109,11 +109,13 @@ namespace ComponentPro.IO
         /// <inheritdoc/>
         protected internal override bool FileExistsSync( string filePath, AsyncOperation asyncOp )
         {
-            // This reads the table without the lock that the other members take.
             filePath = PrepareFilePath( filePath );
 
-            MemoryFileInfo file;
-            return FileLookupTable.TryGetValue( filePath, out file ) && file.IsFile;
+            lock( FileLookupTable )
+            {
+                MemoryFileInfo file;
+                return FileLookupTable.TryGetValue( filePath, out file ) && file.IsFile;
+            }
         }
 
         /// <inheritdoc/>

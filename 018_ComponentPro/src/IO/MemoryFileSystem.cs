@@ -95,8 +95,14 @@ namespace ComponentPro.IO
             filePath = NormalizePath(filePath);
 
             MemoryFileInfo memoryFile;
-            // This read does not take the lock, unlike the other lookups.
-            return FileLookupTable.TryGetValue(filePath, out memoryFile) && memoryFile.IsFile;
+            bool result;
+
+            lock (FileLookupTable)
+            {
+                result = FileLookupTable.TryGetValue(filePath, out memoryFile) && memoryFile.IsFile;
+            }
+
+            return result;
         }
 
         /// <summary>

@@ -137,9 +137,11 @@ namespace ComponentPro.IO
         {
             filePath = InternalCombineFileName(filePath);
 
-            MemoryFileInfo mfi;
-            // Reads the table without taking the lock, unlike the other lookups in this class.
-            return FileLookupTable.TryGetValue(filePath, out mfi) && mfi.IsFile;
+            lock (FileLookupTable)
+            {
+                MemoryFileInfo mfi;
+                return FileLookupTable.TryGetValue(filePath, out mfi) && mfi.IsFile;
+            }
         }
 
         /// <summary>

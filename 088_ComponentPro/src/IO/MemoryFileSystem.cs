@@ -117,8 +117,12 @@ namespace ComponentPro.IO
             filePath = NormalizePath(filePath);
 
             MemoryFileInfo fi;
-            // This check runs without taking the lock that the other operations hold.
-            return FileLookupTable.TryGetValue(filePath, out fi) && fi.IsFile;
+            bool fileExists;
+            lock (FileLookupTable)
+            {
+                fileExists = (FileLookupTable.TryGetValue(filePath, out fi) && fi.IsFile);
+            }
+            return fileExists;
         }
 
         /// <summary>
