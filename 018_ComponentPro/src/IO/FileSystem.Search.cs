@@ -744,11 +744,11 @@ namespace ComponentPro.IO
 					        list.Add(fileInfo);
 					}
 				}
-				else if (recursive != RecursionMode.None && fileInfo.IsDirectory)
+				else if (fileInfo.IsDirectory)
 				{
-					// A directory is added only when it matches the condition, but it is descended
-					// into in any case. Files inside a non-matching directory can therefore still
-					// be found.
+					// A directory is added only when it matches the condition, but a recursive
+					// search descends into it in any case. Files inside a non-matching directory
+					// can therefore still be found.
 					if (includesDirectories && fileInfo.Matches(searchCondition))
 					{
                         bool addResult = true;
@@ -766,7 +766,8 @@ namespace ComponentPro.IO
 					}
 					// The recursion depth follows the depth of the directory tree. Each level
 					// calls c_LDA, and when c_VDA is set also c_YDA, for every subdirectory.
-					search(list, filePath, recursive, includesFiles, includesDirectories, searchCondition, fileFound, asyncOp);
+					if (recursive != RecursionMode.None)
+						search(list, filePath, recursive, includesFiles, includesDirectories, searchCondition, fileFound, asyncOp);
 				}
 			}
 	    }
