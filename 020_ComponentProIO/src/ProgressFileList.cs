@@ -138,14 +138,14 @@ namespace ComponentPro.IO
 		{
 			if ( value != null && value._Removed == false )
 			{
-				if ( value.Parent != null )
-					value.Parent.ChildrenCount--;
-				value._Removed = true;
-
 				if ( _Statistics.FileList != this && _Statistics.FileList != null )
 					_Statistics.FileList.Remove( value );
 				else
 				{
+					if ( value.Parent != null )
+						value.Parent.ChildrenCount--;
+					value._Removed = true;
+
 					if ( value.SourceFileInfo.IsDirectory )
 						_Statistics.UpdateOnSkipingDirectory2( value );
 					else
