@@ -415,7 +415,7 @@ internal sealed class CreateDirectoryOperation : PathOperation
         EnsureCreated
     }
     private CreateDirectoryOperation.Mode mode;
-    public CreateDirectoryOperation(string path, bool isSource, System.ComponentModel.AsyncOperation asyncOperation, ComponentPro.IO.FileSystem fileSystem, ComponentPro.IO.ProgressFileItem item, CreateDirectoryOperation.Mode mode) : base(path, "Unable to create empty directory '{0}'.", false, isSource, asyncOperation, fileSystem, item, ComponentPro.IO.TransferConfirmNextActions.Rename, ComponentPro.IO.TransferState.CreatingDirectory, ComponentPro.IO.TransferState.DirectoryCreated, ComponentPro.IO.TransferState.DirectoryCreationFailed, ComponentPro.IO.TransferConfirmReason.EmptyDirectoryDeletionFailed, ComponentPro.IO.FileSystemExceptionStatus.CannotCreateDirectory)
+    public CreateDirectoryOperation(string path, bool isSource, System.ComponentModel.AsyncOperation asyncOperation, ComponentPro.IO.FileSystem fileSystem, ComponentPro.IO.ProgressFileItem item, CreateDirectoryOperation.Mode mode) : base(path, "Unable to create empty directory '{0}'.", false, isSource, asyncOperation, fileSystem, item, ComponentPro.IO.TransferConfirmNextActions.Rename, ComponentPro.IO.TransferState.CreatingDirectory, ComponentPro.IO.TransferState.DirectoryCreated, ComponentPro.IO.TransferState.DirectoryCreationFailed, ComponentPro.IO.TransferConfirmReason.DirectoryCreationFailed, ComponentPro.IO.FileSystemExceptionStatus.CannotCreateDirectory)
     {
         this.mode = mode;
     }

@@ -9,10 +9,10 @@ namespace ComponentPro.IO
     internal sealed class CreateDirectoryOperation : SinglePathOperation
     {
         /// <summary>
-        /// The confirm reason passed here is EmptyDirectoryDeletionFailed, even though this
-        /// operation creates a directory.
+        /// The confirm reason passed here is DirectoryCreationFailed, as this operation creates a
+        /// directory.
         /// </summary>
-        public CreateDirectoryOperation(string path, bool isSource, AsyncOperation asyncOperation, FileSystem fileSystem, ProgressFileItem progressItem, bool useFullPath) : base(path, "Unable to create empty directory '{0}'.", false, isSource, asyncOperation, fileSystem, progressItem, TransferConfirmNextActions.Rename, TransferState.CreatingDirectory, TransferState.DirectoryCreated, TransferState.DirectoryCreationFailed, TransferConfirmReason.EmptyDirectoryDeletionFailed, FileSystemExceptionStatus.CannotCreateDirectory)
+        public CreateDirectoryOperation(string path, bool isSource, AsyncOperation asyncOperation, FileSystem fileSystem, ProgressFileItem progressItem, bool useFullPath) : base(path, "Unable to create empty directory '{0}'.", false, isSource, asyncOperation, fileSystem, progressItem, TransferConfirmNextActions.Rename, TransferState.CreatingDirectory, TransferState.DirectoryCreated, TransferState.DirectoryCreationFailed, TransferConfirmReason.DirectoryCreationFailed, FileSystemExceptionStatus.CannotCreateDirectory)
         {
             this.useFullPath = useFullPath;
         }

@@ -144,6 +144,22 @@ namespace ComponentPro.FileSystem.Tests
                 Assert.Equal("0123456789", new StreamReader(s).ReadToEnd());
         }
 
+        [Fact]
+        public void FolderCreationFailureAsksWithTheCreationReason()
+        {
+            Directory.CreateDirectory(P("dst"));
+            File.WriteAllText(P("dst", "sub"), "a file where the folder goes");
+            List<TransferConfirmReason> reasons = new List<TransferConfirmReason>();
+            disk.TransferConfirm += (s, e) =>
+            {
+                reasons.Add(e.ConfirmReason);
+                e.NextAction = TransferConfirmNextActions.Skip;
+            };
+            ComponentPro.IO.FileSystem.TransferFiles(disk, P("src"), disk, P("dst"), new TransferOptions());
+            Assert.Contains(TransferConfirmReason.DirectoryCreationFailed, reasons);
+            Assert.DoesNotContain(TransferConfirmReason.EmptyDirectoryDeletionFailed, reasons);
+        }
+
         // A source that hands out three bytes a read, as a network stream may, and that may not know its length.
         class Trickle : MemoryStream
         {

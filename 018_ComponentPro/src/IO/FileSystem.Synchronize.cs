@@ -1111,7 +1111,7 @@ namespace ComponentPro.IO
 		public CreateDirectoryOperation(string path, bool isSource, AsyncOperation asyncOp, FileSystem fileSystem, ProgressFileItem item, bool createFullPath)
 			: base(path, "Unable to create empty directory '{0}'.", false, isSource, asyncOp, fileSystem, item,
 				TransferConfirmNextActions.Rename, TransferState.CreatingDirectory, TransferState.DirectoryCreated, TransferState.DirectoryCreationFailed,
-				TransferConfirmReason.EmptyDirectoryDeletionFailed, FileSystemExceptionStatus.CannotCreateDirectory)
+				TransferConfirmReason.DirectoryCreationFailed, FileSystemExceptionStatus.CannotCreateDirectory)
 		{
 			this.createFullPath = createFullPath;
 		}

@@ -20,7 +20,7 @@ namespace ComponentPro.IO {
         private CreateMethod _method;
 
         public CreateEmptyDirectoryCommand(string path, bool isAutoRun, AsyncOperation asyncOp, FileSystem fileSys, ProgressFileItem fileProgInfo, CreateMethod method)
-            : base(path, "Unable to create empty directory '{0}'.", false, isAutoRun, asyncOp, fileSys, fileProgInfo, TransferConfirmNextActions.Rename, TransferState.CreatingDirectory, TransferState.DirectoryCreated, TransferState.DirectoryCreationFailed, TransferConfirmReason.EmptyDirectoryDeletionFailed, FileSystemExceptionStatus.CannotCreateDirectory)
+            : base(path, "Unable to create empty directory '{0}'.", false, isAutoRun, asyncOp, fileSys, fileProgInfo, TransferConfirmNextActions.Rename, TransferState.CreatingDirectory, TransferState.DirectoryCreated, TransferState.DirectoryCreationFailed, TransferConfirmReason.DirectoryCreationFailed, FileSystemExceptionStatus.CannotCreateDirectory)
         {
             _method = method;
         }
