@@ -24,6 +24,17 @@ class FtpFileInfoListingStream : FtpListingStream {
       this.actualPath = actualPath;
       this.path = path;
    }
+   /// <summary>
+   /// After the final line is processed, a line still held back is added as the Unix entry it
+   /// parsed as, since no continuation can follow.
+   /// </summary>
+   protected override void Dispose(bool disposing) {
+      var open = CanRead;
+      base.Dispose(disposing);
+      if (disposing && open && !Aborted && this.pendingLine != null) {
+         AddFileInfo(this.pendingLine, pendingInfo);
+      }
+   }
    void AddFileInfo(string line, FtpFileInfo info) {
       var collection = files;
       // UnfilteredCount grows for every parsed entry, even one the filter below then rejects.
