@@ -265,7 +265,7 @@ static class FtpFileUtility
                     case '/': type = FtpFileType.Directory; break;
                     case 'r': type = FtpFileType.File; break;
                     case 's':
-                        size = GetInt(str.Substring(factStart + 1, i - factStart - 1));
+                        size = ParseSign(str.Substring(factStart + 1, i - factStart - 1));
                         break;
                     case 'm':
                         try

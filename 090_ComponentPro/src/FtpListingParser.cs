@@ -279,7 +279,7 @@ internal static class FtpListingParser
                         type = ComponentPro.Net.FtpFileType.File;
                         break;
                     case 's':
-                        size = ParseInt(line.Substring(factStart + 1, i - factStart - 1));
+                        size = ParseLong(line.Substring(factStart + 1, i - factStart - 1));
                         break;
                     case 'm':
                         try

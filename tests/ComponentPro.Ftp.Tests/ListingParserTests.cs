@@ -50,6 +50,14 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void EplfLinesKeepSizesPastTwoGigabytes()
+        {
+            FtpFileInfo file = FtpFileInfo.Parse(Client, "+i8388621.29609,m824255902,r,s3221225472,\tbig.iso");
+            Assert.Equal("big.iso", file.Name);
+            Assert.Equal(3221225472L, file.Length);
+        }
+
+        [Fact]
         public void MlsdLinesAreReadByTheirFactsAndKeepLeadingBlanksOfNames()
         {
             FtpFileInfo file = FtpFileInfo.Parse(Client, "modify=20210305101112;perm=adfrw;size=77;type=file;UNIX.mode=0644;  two spaces.txt", FtpListingType.MachineProcessingList);

@@ -543,9 +543,9 @@ namespace ComponentProInternal
                             break;
 
                         case 's':
-                            // A size that does not fit int, or is not all digits, becomes -1 and
+                            // A size that does not fit long, or is not all digits, becomes -1 and
                             // is reported as 0.
-                            size = ParseInt(line.Substring(factStart + 1, (i - factStart) - 1));
+                            size = ParseLong(line.Substring(factStart + 1, (i - factStart) - 1));
                             break;
 
                         default:
