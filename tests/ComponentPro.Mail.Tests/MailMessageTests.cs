@@ -121,6 +121,16 @@ namespace ComponentPro.Mail.Tests
         }
 
         [Fact]
+        public void ReplyLeavesTheOriginalCcAsItWas()
+        {
+            MailMessage original = Load("From: a@example.com\r\nTo: me@example.com\r\nCc: me@example.com, a@example.com, c@example.com\r\n" +
+                "Subject: question\r\n\r\nbody\r\n");
+            MailMessage all = original.CreateReply(new ComponentPro.Net.Mail.Headers.MailAddress("me@example.com"), ReplyBodyTransformation.None, true);
+            Assert.Equal(new[] { "c@example.com" }, all.Cc.Select(a => a.Address));
+            Assert.Equal(new[] { "me@example.com", "a@example.com", "c@example.com" }, original.Cc.Select(a => a.Address));
+        }
+
+        [Fact]
         public void SmtpSendsMailMessage()
         {
             string[] before = Directory.GetFiles("/tmp/cp-smtp/mail", "*.eml");

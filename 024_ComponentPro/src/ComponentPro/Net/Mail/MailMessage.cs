@@ -190,7 +190,7 @@ namespace ComponentPro.Net.Mail
                 addresses.AddRange(this.From);
             }
 
-            MailAddressCollection cc = this.Cc;
+            MailAddressCollection cc = (MailAddressCollection)this.Cc.Clone();
             // Addresses are compared in lower case using the invariant culture, so the comparison
             // does not depend on the thread culture.
             string senderAddress = sender.Address.ToLower(System.Globalization.CultureInfo.InvariantCulture);
