@@ -144,5 +144,50 @@ namespace ComponentPro.Network.Tests
                 client.ProxyType = ProxyType.Socks5;
             }
         }
+
+        [Fact]
+        public void AcceptedSocks4ConnectionOutlivesTheListeningSocket()
+        {
+            // A SOCKS4 responder of the test's own (dante refuses bind replies): it grants the control connection,
+            // then the BIND twice (bound, then the peer's arrival) and relays "hi" from the peer.
+            TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            try
+            {
+                byte[] granted = { 0, 90, 0, 21, 127, 0, 0, 1 };
+                Task.Run(() =>
+                {
+                    using (TcpClient control = proxy.AcceptTcpClient())
+                    {
+                        control.GetStream().Read(new byte[64], 0, 64);
+                        control.GetStream().Write(granted, 0, 8);
+                        using (TcpClient bind = proxy.AcceptTcpClient())
+                        {
+                            bind.GetStream().Read(new byte[64], 0, 64);
+                            bind.GetStream().Write(granted, 0, 8);
+                            bind.GetStream().Write(granted, 0, 8);
+                            bind.GetStream().Write(Encoding.ASCII.GetBytes("hi"), 0, 2);
+                            bind.GetStream().Read(new byte[64], 0, 64);
+                        }
+                    }
+                });
+                int proxyPort = ((IPEndPoint)proxy.LocalEndpoint).Port;
+                ProxySocket control = new ProxySocket(ProxyType.Socks4, ProxyHttpConnectAuthMethod.Basic, "127.0.0.1", proxyPort, null, null, null);
+                control.Connect("127.0.0.1", 21);
+                ProxySocket listening = new ProxySocket(ProxyType.Socks4, ProxyHttpConnectAuthMethod.Basic, "127.0.0.1", proxyPort, null, null, null);
+                listening.Listen(control);
+                IStreamSocket accepted = listening.Accept();
+                listening.Close();
+                byte[] data = new byte[2];
+                Assert.Equal(2, accepted.Receive(data, 0, 2, SocketFlags.None));
+                Assert.Equal("hi", Encoding.ASCII.GetString(data));
+                accepted.Close();
+                control.Close();
+            }
+            finally
+            {
+                proxy.Stop();
+            }
+        }
     }
 }

@@ -391,6 +391,14 @@ namespace ComponentPro.Net {
             IAsyncResult ar= BeginAccept(null, null);
             proxyChannel.EndAccept(ar);
             ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
+            switch (proxy.ProxyType) {
+                case ProxyType.Socks4:
+                case ProxyType.Socks4A:
+                case ProxyType.Socks5: {
+                    innerSocket= null;
+                    break;
+                }
+            }
             proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
             proxyChannel.SendBufferSize= sendBufferSize;
             proxyChannel.ReceiveBufferSize= receiveBufferSize;
