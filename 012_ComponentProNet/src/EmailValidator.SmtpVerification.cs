@@ -280,8 +280,10 @@ namespace ComponentPro.Net {
                 throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationTimeout);
             }
             int length          = stream.EndRead(result);            
-            // length - 2 drops the CRLF. A read of fewer than 2 bytes makes the count negative and
-            // GetString throws.
+            // length - 2 drops the CRLF. A closed connection (0 bytes) or a reply shorter than the
+            // CRLF counts as a failure.
+            if (length < 2)
+                return null;
             SmtpResponse response    = new SmtpResponse(encoding.GetString(buffer, 0, length - 2));
 
             du(thread, response.Response, false);

@@ -163,7 +163,10 @@ namespace ComponentPro.Net
             Send(st, bytes);
             bytes = new byte[2000];
             int Count = Receive(st, bytes);
-            // If the read returns fewer than 2 bytes, Count - 2 is negative and GetString throws.
+            // A closed connection (0 bytes) or a reply shorter than the CRLF gives an empty
+            // response, which is not a success.
+            if (Count < 2)
+                return new ResponseObject();
             ResponseObject ResponseString = new ResponseObject(ascii.GetString(bytes, 0, Count - 2));
             asyncOpProgress(id, ResponseString.Raw, false, asyncOp);
             return ResponseString;

@@ -182,8 +182,9 @@ namespace ComponentPro.Net {
 
             var received = new byte[c_bufferSize];
             var length = Receive(socket, received);
-            // Drops the last two bytes, assumed to be CRLF. A read shorter than two bytes gives a
-            // negative count and throws.
+            // Drops the last two bytes, assumed to be CRLF. A closed connection (0 bytes) or a
+            // reply shorter than two bytes counts as a failure.
+            if (length < 2) return null;
             var response = new SmtpResponse(encoding.GetString(received, 0, length - 2));
             report(number, response.Raw, false, asyncOp);
             return response;

@@ -113,6 +113,38 @@ namespace ComponentPro.EmailValidator.Tests
         }
 
         [Fact]
+        public void ServerClosingAfterOneByteFailsTheMailboxCheck()
+        {
+            // A server of the test's own greets, then answers HELO with one byte and hangs up.
+            TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Task server = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    byte[] greeting = System.Text.Encoding.ASCII.GetBytes("220 test ESMTP\r\n");
+                    stream.Write(greeting, 0, greeting.Length);
+                    stream.Read(new byte[64], 0, 64);
+                    stream.Write(new byte[] { (byte)'4' }, 0, 1);
+                }
+            });
+            try
+            {
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
+                validator.SmtpPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+
+                EmailValidatedEventArgs result = Validate(validator, "someone@ev.zz");
+                Assert.Equal(ValidationLevel.Mailbox, result.ValidatedLevel);
+                Assert.Null(result.Error);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void ConnectionWithANegativeGreetingIsClosed()
         {
             // A server of the test's own greets with 554: the validator hangs up rather than leave the connection open.
