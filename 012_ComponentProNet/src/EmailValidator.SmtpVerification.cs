@@ -160,6 +160,8 @@ namespace ComponentPro.Net {
             client.SendTimeout      = _timeout;
             client.ReceiveTimeout   = _timeout;
 
+            bool greeted = false;
+            try {
             IAsyncResult result = client.BeginConnect(host, _smtpPort);
 
             // Waiting uses the validator's SmtpTimeout, not the socket timeout set just above.
@@ -172,8 +174,6 @@ namespace ComponentPro.Net {
 
             client.EndConnect(result);
 
-            bool greeted = false;
-            try {
             MyNetworkStream stream  = client.NetworkStream;
 
             // A greeting can arrive in several pieces, so reading goes on while bytes remain

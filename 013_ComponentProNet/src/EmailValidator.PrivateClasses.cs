@@ -83,12 +83,12 @@ namespace ComponentPro.Net
  			// set general socket properties
 			socket.Timeout = m_Timeout;
 			
-			// connect to the host
-			socket.Connect(host, m_SmtpPort);
-
 			bool greeted = false;
 			try
 			{
+			// connect to the host
+			socket.Connect(host, m_SmtpPort);
+
 			// read the response from the server
 			byte[] responseBuffer = new byte[2000];
 			// The greeting may arrive in pieces. Reading continues while more bytes are queued, up

@@ -50,12 +50,12 @@ namespace ComponentPro.Net
             // Set the socket timeout
             st.Timeout = this.timeout;
 
-            // Connect the socket
-            st.Connect(host, this.port);
-
             bool greeted = false;
             try
             {
+            // Connect the socket
+            st.Connect(host, this.port);
+
             // The greeting is read into a fixed 2000-byte buffer. Reads continue while more data
             // is already available, so a greeting split across packets is joined, but anything
             // beyond 2000 bytes is not read here.

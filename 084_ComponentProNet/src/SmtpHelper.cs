@@ -249,12 +249,12 @@ namespace ComponentPro.Net {
                 , eValidator.ProxyDomain);
 
             socket.Timeout = _connectTimeout;
+            var greeted = false;
+            try {
             // The connect timeout applies only to this step; later sends and receives use
             // SmtpTimeout.
             socket.Connect(host, _port);
 
-            var greeted = false;
-            try {
             var tempBuffer = new byte[c_bufferSize];
             var lengthTemp = 0;
             // Reads the greeting until no more bytes are buffered. A greeting longer than 2000

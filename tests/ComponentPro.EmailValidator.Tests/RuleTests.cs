@@ -177,6 +177,40 @@ namespace ComponentPro.EmailValidator.Tests
         }
 
         [Fact]
+        public void ConnectionToAProxyThatRefusesIsClosed()
+        {
+            // A SOCKS5 proxy of the test's own accepts none of the offered methods: the validator hangs up on it.
+            TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Task<int> proxy = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    stream.Read(new byte[16], 0, 16);
+                    stream.Write(new byte[] { 5, 0xFF }, 0, 2);
+                    stream.ReadTimeout = 3000;
+                    try { return stream.Read(new byte[16], 0, 16); }
+                    catch (System.IO.IOException) { return -1; }
+                }
+            });
+            try
+            {
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.SmtpConnection);
+                validator.ProxyType = ComponentPro.Net.Mail.ProxyType.Socks5;
+                validator.ProxyHost = "127.0.0.1";
+                validator.ProxyPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+
+                Assert.Equal(ValidationLevel.SmtpConnection, Validate(validator, "someone@ev.zz").ValidatedLevel);
+                Assert.Equal(0, proxy.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void GreetingLongerThanTheBufferIsRead()
         {
             // A server of the test's own greets with one line of 2100 bytes, more than the 2000 the greeting is read into.

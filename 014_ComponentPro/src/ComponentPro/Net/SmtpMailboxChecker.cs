@@ -61,12 +61,12 @@ namespace ComponentPro.Net
 			ProxySocket socket = new ProxySocket(_validator.ProxyType, _validator.ProxyHttpConnectAuthMethodMethod, _validator.ProxyHost, _validator.ProxyPort, _validator.ProxyUserName, _validator.ProxyPassword, _validator.ProxyDomain);
 			socket.Timeout = _socketTimeout;
 
-			// connect to the SMTP server
-			socket.Connect(host, _port);
-
 			bool greeted = false;
 			try
 			{
+			// connect to the SMTP server
+			socket.Connect(host, _port);
+
 			// The greeting is read into a fixed 2000-byte buffer, and each read is limited to the
 			// space left. Reading continues while socket.Available is above zero and the buffer
 			// is not full.
