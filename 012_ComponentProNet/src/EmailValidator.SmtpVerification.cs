@@ -193,7 +193,7 @@ namespace ComponentPro.Net {
                 {
                     length      += read;
                 }
-            } while (stream.Available > 0);
+            } while (stream.Available > 0 && length < 2000);
             // The trailing CRLF is dropped. Anything of 2 bytes or fewer counts as no greeting.
             if (length > 2) {
                 response    = new SmtpResponse(_encoding.GetString(buffer, 0, length - 2));

@@ -69,7 +69,7 @@ namespace ComponentPro.Net
                 if (chunkBytesRead > 0)
                     bytesRead += chunkBytesRead;
                 #endregion Receive the welcome message
-            } while (st.Available > 0);
+            } while (st.Available > 0 && bytesRead < 2000);
 
             // The last two bytes are taken to be the closing CRLF and are cut off. A reply of two
             // bytes or fewer is treated as a failed greeting and gives null without reporting

@@ -258,11 +258,11 @@ namespace ComponentPro.Net {
             var tempBuffer = new byte[c_bufferSize];
             var lengthTemp = 0;
             // Reads the greeting until no more bytes are buffered. A greeting longer than 2000
-            // bytes fills the buffer, and the next read then asks for zero bytes.
+            // bytes fills the buffer, and reading then stops.
             do {
                 int length = socket.Receive(tempBuffer, lengthTemp, c_bufferSize - lengthTemp, SocketFlags.None);
                 if (length > 0) lengthTemp += length;
-            } while (socket.Available > 0);
+            } while (socket.Available > 0 && lengthTemp < c_bufferSize);
             // A greeting of two bytes or fewer is treated as a failure and null is returned; so is
             // a non-success reply. The socket is then closed.
             if (lengthTemp > 2) {
