@@ -96,6 +96,18 @@ namespace ComponentPro.Saml.Tests
         }
 
         [Fact]
+        public void ArtifactBytesParseAsType0004()
+        {
+            Saml2ArtifactType0004 artifact = new Saml2ArtifactType0004(SamlArtifact.GetSourceId("http://idp.saml.test"), SamlArtifact.GetHandle());
+            byte[] bytes = Convert.FromBase64String(artifact.ToString());
+            Saml2ArtifactType0004 parsed = Saml2ArtifactType0004.Parse(bytes);
+            Assert.Equal(artifact.ToString(), parsed.ToString());
+            // A type 0x0001 artifact is not read as type 0x0004.
+            bytes[1] = 1;
+            Assert.Throws<ArgumentException>(() => Saml2ArtifactType0004.Parse(bytes));
+        }
+
+        [Fact]
         public void ArtifactIsResolvedOverSoap()
         {
             using (LoopbackServer server = new LoopbackServer(16183))

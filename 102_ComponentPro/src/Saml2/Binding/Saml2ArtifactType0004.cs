@@ -123,7 +123,7 @@ namespace ComponentPro.Saml2.Binding
 			byte[] typeCode;
 			typeCode = new byte[] { artifact[0], artifact[1] };
 					
-			if (Utility.AreEqual(typeCode, artifactType))
+			if (!Utility.AreEqual(typeCode, artifactType))
 			{
 				throw new ArgumentException("Illegal artifact type code");
 			}
