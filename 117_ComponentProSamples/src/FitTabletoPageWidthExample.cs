@@ -69,6 +69,10 @@ namespace ComponentPro.Samples
                 }
             }
 
+            // cells with no width have nothing to scale, and the table is left as it is
+            if (tableGridWidth == 0)
+                return;
+
             float availableWidth;
             // A nested table is sized against its containing cell, not the page, so an inner table
             // never gets wider than the cell it sits in.
@@ -94,8 +98,6 @@ namespace ComponentPro.Samples
             {
                 foreach (TableCell cell in row.Cells)
                 {
-                    // With a grid width of 0 this float division gives NaN or infinity rather than
-                    // throwing, and that value is written into the cell width.
                     float percentage = cell.Width / tableGridWidth;
                     cell.Width = percentage * availableWidth;
                 }

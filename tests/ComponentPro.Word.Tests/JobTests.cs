@@ -192,6 +192,23 @@ namespace ComponentPro.Word.Tests
             AssertInOrder(Convert(output), "Product", "Paper", "Net", "Tax", "Pens", "The last paragraph");
         }
 
+        // 117, the program's own example: a table whose cells have no widths (as ResetCells makes them) leaves the grid
+        // width 0; its cells keep their widths, where 0 / 0 wrote NaN into every one.
+        [Fact]
+        public void TableWithoutCellWidthsIsLeftAsItIs()
+        {
+            WordDocument doc = new WordDocument();
+            Section section = doc.AddSection();
+            Table table = section.Body.AddTable();
+            table.ResetCells(1, 2);
+            string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(JobTests).Assembly.Location),
+                "../../../../../build/FitTabletoPageWidth/bin/Debug/net48/FitTabletoPageWidth.exe"));
+            Assembly.LoadFrom(exe).GetType("ComponentPro.Samples.FitTabletoPageWidthExample")
+                .GetMethod("CalculateAndFitTableToPageWidth", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { table });
+            Assert.Equal(new float[] { 0, 0 }, table.Rows[0].Cells.Cast<TableCell>().Select(cell => cell.Width).ToArray());
+            doc.Close();
+        }
+
         // 118: a protected form made as the sample makes it (text, date and drop-down form fields in a table cell,
         // a picture, a gradient background), saved, opened again, filled by index and by name, and saved.
         [Fact]
