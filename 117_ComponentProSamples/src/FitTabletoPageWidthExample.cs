@@ -69,7 +69,7 @@ namespace ComponentPro.Samples
                 }
             }
 
-            // cells with no width have nothing to scale, and the table is left as it is
+            // Cells with no width have nothing to scale, so the table is left as it is.
             if (tableGridWidth == 0)
                 return;
 
