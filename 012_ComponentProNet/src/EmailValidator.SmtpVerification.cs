@@ -160,6 +160,8 @@ namespace ComponentPro.Net {
             client.SendTimeout      = _timeout;
             client.ReceiveTimeout   = _timeout;
 
+            bool greeted = false;
+            try {
             IAsyncResult result = client.BeginConnect(host, _smtpPort);
 
             // Waiting uses the validator's SmtpTimeout, not the socket timeout set just above.
@@ -172,8 +174,6 @@ namespace ComponentPro.Net {
 
             client.EndConnect(result);
 
-            bool greeted = false;
-            try {
             MyNetworkStream stream  = client.NetworkStream;
 
             // A greeting can arrive in several pieces, so reading goes on while bytes remain
@@ -193,7 +193,7 @@ namespace ComponentPro.Net {
                 {
                     length      += read;
                 }
-            } while (stream.Available > 0);
+            } while (stream.Available > 0 && length < 2000);
             // The trailing CRLF is dropped. Anything of 2 bytes or fewer counts as no greeting.
             if (length > 2) {
                 response    = new SmtpResponse(_encoding.GetString(buffer, 0, length - 2));
@@ -280,8 +280,10 @@ namespace ComponentPro.Net {
                 throw new EmailValidatorException(EmailValidatorExceptionStatus.OperationTimeout);
             }
             int length          = stream.EndRead(result);            
-            // length - 2 drops the CRLF. A read of fewer than 2 bytes makes the count negative and
-            // GetString throws.
+            // length - 2 drops the CRLF. A closed connection (0 bytes) or a reply shorter than the
+            // CRLF counts as a failure.
+            if (length < 2)
+                return null;
             SmtpResponse response    = new SmtpResponse(encoding.GetString(buffer, 0, length - 2));
 
             du(thread, response.Response, false);

@@ -50,12 +50,12 @@ namespace ComponentPro.Net
             // Set the socket timeout
             st.Timeout = this.timeout;
 
-            // Connect the socket
-            st.Connect(host, this.port);
-
             bool greeted = false;
             try
             {
+            // Connect the socket
+            st.Connect(host, this.port);
+
             // The greeting is read into a fixed 2000-byte buffer. Reads continue while more data
             // is already available, so a greeting split across packets is joined, but anything
             // beyond 2000 bytes is not read here.
@@ -69,7 +69,7 @@ namespace ComponentPro.Net
                 if (chunkBytesRead > 0)
                     bytesRead += chunkBytesRead;
                 #endregion Receive the welcome message
-            } while (st.Available > 0);
+            } while (st.Available > 0 && bytesRead < 2000);
 
             // The last two bytes are taken to be the closing CRLF and are cut off. A reply of two
             // bytes or fewer is treated as a failed greeting and gives null without reporting
@@ -163,7 +163,10 @@ namespace ComponentPro.Net
             Send(st, bytes);
             bytes = new byte[2000];
             int Count = Receive(st, bytes);
-            // If the read returns fewer than 2 bytes, Count - 2 is negative and GetString throws.
+            // A closed connection (0 bytes) or a reply shorter than the CRLF gives an empty
+            // response, which is not a success.
+            if (Count < 2)
+                return new ResponseObject();
             ResponseObject ResponseString = new ResponseObject(ascii.GetString(bytes, 0, Count - 2));
             asyncOpProgress(id, ResponseString.Raw, false, asyncOp);
             return ResponseString;

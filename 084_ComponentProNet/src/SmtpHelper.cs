@@ -182,8 +182,9 @@ namespace ComponentPro.Net {
 
             var received = new byte[c_bufferSize];
             var length = Receive(socket, received);
-            // Drops the last two bytes, assumed to be CRLF. A read shorter than two bytes gives a
-            // negative count and throws.
+            // Drops the last two bytes, assumed to be CRLF. A closed connection (0 bytes) or a
+            // reply shorter than two bytes counts as a failure.
+            if (length < 2) return null;
             var response = new SmtpResponse(encoding.GetString(received, 0, length - 2));
             report(number, response.Raw, false, asyncOp);
             return response;
@@ -248,20 +249,20 @@ namespace ComponentPro.Net {
                 , eValidator.ProxyDomain);
 
             socket.Timeout = _connectTimeout;
+            var greeted = false;
+            try {
             // The connect timeout applies only to this step; later sends and receives use
             // SmtpTimeout.
             socket.Connect(host, _port);
 
-            var greeted = false;
-            try {
             var tempBuffer = new byte[c_bufferSize];
             var lengthTemp = 0;
             // Reads the greeting until no more bytes are buffered. A greeting longer than 2000
-            // bytes fills the buffer, and the next read then asks for zero bytes.
+            // bytes fills the buffer, and reading then stops.
             do {
                 int length = socket.Receive(tempBuffer, lengthTemp, c_bufferSize - lengthTemp, SocketFlags.None);
                 if (length > 0) lengthTemp += length;
-            } while (socket.Available > 0);
+            } while (socket.Available > 0 && lengthTemp < c_bufferSize);
             // A greeting of two bytes or fewer is treated as a failure and null is returned; so is
             // a non-success reply. The socket is then closed.
             if (lengthTemp > 2) {

@@ -113,6 +113,38 @@ namespace ComponentPro.EmailValidator.Tests
         }
 
         [Fact]
+        public void ServerClosingAfterOneByteFailsTheMailboxCheck()
+        {
+            // A server of the test's own greets, then answers HELO with one byte and hangs up.
+            TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Task server = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    byte[] greeting = System.Text.Encoding.ASCII.GetBytes("220 test ESMTP\r\n");
+                    stream.Write(greeting, 0, greeting.Length);
+                    stream.Read(new byte[64], 0, 64);
+                    stream.Write(new byte[] { (byte)'4' }, 0, 1);
+                }
+            });
+            try
+            {
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.Mailbox);
+                validator.SmtpPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+
+                EmailValidatedEventArgs result = Validate(validator, "someone@ev.zz");
+                Assert.Equal(ValidationLevel.Mailbox, result.ValidatedLevel);
+                Assert.Null(result.Error);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void ConnectionWithANegativeGreetingIsClosed()
         {
             // A server of the test's own greets with 554: the validator hangs up rather than leave the connection open.
@@ -137,6 +169,40 @@ namespace ComponentPro.EmailValidator.Tests
 
                 Assert.Equal(ValidationLevel.SmtpConnection, Validate(validator, "someone@ev.zz").ValidatedLevel);
                 Assert.Equal(0, server.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void ConnectionToAProxyThatRefusesIsClosed()
+        {
+            // A SOCKS5 proxy of the test's own accepts none of the offered methods: the validator hangs up on it.
+            TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Task<int> proxy = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    stream.Read(new byte[16], 0, 16);
+                    stream.Write(new byte[] { 5, 0xFF }, 0, 2);
+                    stream.ReadTimeout = 3000;
+                    try { return stream.Read(new byte[16], 0, 16); }
+                    catch (System.IO.IOException) { return -1; }
+                }
+            });
+            try
+            {
+                ComponentPro.Net.EmailValidator validator = Create(ValidationLevel.SmtpConnection);
+                validator.ProxyType = ComponentPro.Net.Mail.ProxyType.Socks5;
+                validator.ProxyHost = "127.0.0.1";
+                validator.ProxyPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+
+                Assert.Equal(ValidationLevel.SmtpConnection, Validate(validator, "someone@ev.zz").ValidatedLevel);
+                Assert.Equal(0, proxy.Result);
             }
             finally
             {
