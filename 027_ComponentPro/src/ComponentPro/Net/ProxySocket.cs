@@ -389,20 +389,7 @@ namespace ComponentPro.Net {
         }
         public IStreamSocket Accept() {
             IAsyncResult ar= BeginAccept(null, null);
-            proxyChannel.EndAccept(ar);
-            ProxySocket passiveInfo= new ProxySocket(proxy, proxyChannel);
-            switch (proxy.ProxyType) {
-                case ProxyType.Socks4:
-                case ProxyType.Socks4A:
-                case ProxyType.Socks5: {
-                    innerSocket= null;
-                    break;
-                }
-            }
-            proxyChannel= ProxyChannel.Create(proxy, socketTimeout, false);
-            proxyChannel.SendBufferSize= sendBufferSize;
-            proxyChannel.ReceiveBufferSize= receiveBufferSize;
-            return passiveInfo;
+            return EndAccept(ar);
         }
         public IAsyncResult BeginListen(IStreamSocket controlSocket, AsyncCallback callback, Object state) {
             if (controlSocket == null) {
