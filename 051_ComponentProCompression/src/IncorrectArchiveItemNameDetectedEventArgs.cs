@@ -7,7 +7,7 @@ namespace ComponentPro.Compression
     /// </summary>
     public class IncorrectArchiveItemNameDetectedEventArgs : AsyncEventArgs
     {
-        private readonly string _fullName;
+        private string _fullName;
         /// <summary>
         /// Starts as false, so the item is kept unless a handler sets Skip to true.
         /// </summary>
@@ -27,13 +27,17 @@ namespace ComponentPro.Compression
         }
 
         /// <summary>
-        /// Gets the archive item name. This property is read-only.
+        /// Gets or sets the archive item name. A handler sets it to the name the item is to be stored under.
         /// </summary>        
         public string FullName
         {
             get
             {
                 return _fullName;
+            }
+            set
+            {
+                _fullName = value;
             }
         }
 

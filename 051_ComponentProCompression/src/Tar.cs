@@ -124,8 +124,8 @@ namespace ComponentPro.Compression
 
                 newFileName = e.FullName;
             }
-            // The name chosen by the handler is only checked here; the base method still receives
-            // the unchanged itemInfo.
+            // The name chosen by the handler is the one the item is stored under.
+            itemInfo.UpdateFullName(newFileName);
             return base.c_ASK(itemInfo);
         }
 

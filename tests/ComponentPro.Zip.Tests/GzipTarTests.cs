@@ -150,6 +150,23 @@ namespace ComponentPro.Zip.Tests
         }
 
         [Fact]
+        public void Tar_stores_an_item_under_the_name_the_incorrect_name_handler_gives()
+        {
+            using (var dir = new TempDir())
+            {
+                File.WriteAllText(dir["zhe.txt"], "zhe");
+                using (var tar = new Tar())
+                {
+                    tar.Create(dir["out.tar"]);
+                    tar.IncorrectArchiveItemNameDetected += (sender, e) => e.FullName = "/zhe.txt";
+                    tar.AddFile(dir["zhe.txt"], "/\u0436.txt");
+                }
+                using (var tar = new Tar(dir["out.tar"]))
+                    Assert.Equal(new[] { "/zhe.txt" }, tar.ListAll().Cast<ArchiveItem>().Select(i => i.FullName).ToArray());
+            }
+        }
+
+        [Fact]
         public void Tgz_create_and_extract()
         {
             using (var dir = new TempDir())

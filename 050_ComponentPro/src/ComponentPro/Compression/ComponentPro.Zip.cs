@@ -1316,6 +1316,7 @@ namespace ComponentPro.Compression
         newFileName = e.FullName;
       }
 
+      archiveItemFile.UpdateFullName(newFileName);
       return base.CheckApplyEncoding(archiveItemFile);
     }
 

@@ -118,6 +118,7 @@ namespace ComponentPro.Compression
                 }
                 fullName = e.FullName;
             }
+            item.UpdateFullName(fullName);
             return base.AddOrUpdateItem(item);
         }
 
