@@ -132,7 +132,8 @@ namespace ComponentPro.IO
 		/// The _Removed flag keeps the counts from being decremented twice. When the statistics
 		/// belong to a different list, removal is forwarded to that list, which updates the
 		/// statistics and raises ItemRemoved itself. A slot that MarkAsRemoved nulled has nothing
-		/// left to update.
+		/// left to update. An item without SourceFileInfo, which Add left out of the statistics,
+		/// leaves them as they are.
 		/// </summary>
 		private void UpdateListOnRemoval( ProgressFileItem value )
 		{
@@ -146,10 +147,13 @@ namespace ComponentPro.IO
 						value.Parent.ChildrenCount--;
 					value._Removed = true;
 
-					if ( value.SourceFileInfo.IsDirectory )
-						_Statistics.UpdateOnSkipingDirectory2( value );
-					else
-						_Statistics.UpdateOnSkipingDirectory( value );
+					if ( value.SourceFileInfo != null )
+					{
+						if ( value.SourceFileInfo.IsDirectory )
+							_Statistics.UpdateOnSkipingDirectory2( value );
+						else
+							_Statistics.UpdateOnSkipingDirectory( value );
+					}
 
 					if ( _ItemRemoved != null )
 						_ItemRemoved( value );

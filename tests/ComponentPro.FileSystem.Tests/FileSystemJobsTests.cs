@@ -106,6 +106,18 @@ namespace ComponentPro.FileSystem.Tests
         }
 
         [Fact]
+        public void FileListRemovesAnItemWithoutSourceFileInfo()
+        {
+            ProgressFileList list = new FileSystemTransferStatistics().FileList;
+            ProgressFileItem item = new ProgressFileItem(null, null);
+            ProgressFileItem removed = null;
+            list.ItemRemoved += i => removed = i;
+            list.Add(item);
+            Assert.True(list.Remove(item));
+            Assert.Same(item, removed);
+        }
+
+        [Fact]
         public void CopyToRelativeDestinationResolvesOnceAgainstCurrentDirectory()
         {
             MemoryFileSystem memory = new MemoryFileSystem();
