@@ -56,6 +56,7 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
         private class Strip : UIThermalProfileBase<int>
         {
             public Rectangle HBar { get { return HScrollBar.Bounds; } }
+            public Color TextOn(Color back) { return CalcTextColor(back); }
         }
 
         [Fact]
@@ -78,6 +79,16 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
                 strip.Items.AddRange(Enumerable.Range(0, 10));
                 strip.Size = new Size(200, 150);
                 Assert.Equal(new Rectangle(1, 150 - 34 - 1, 199, 34), strip.HBar);
+            }
+        }
+
+        [Fact]
+        public void AStripWritesBlackOnWhiteAndWhiteOnBlack()
+        {
+            using (Strip strip = new Strip())
+            {
+                Assert.Equal(Color.Black, strip.TextOn(Color.White));
+                Assert.Equal(Color.White, strip.TextOn(Color.Black));
             }
         }
 

@@ -765,15 +765,15 @@ public bool EnabledSelectedItem
             else
             {
                 int colorGrader = backgroundColor.R + backgroundColor.G + backgroundColor.B;
-                // The three channels together range from 0 to 765. A sum above 256 picks white
-                // text, otherwise black.
+                // The three channels together range from 0 to 765. A sum above 256 picks black
+                // text, otherwise white.
                 if (colorGrader > (256 * 1))
                 {
-                    return Color.White;
+                    return Color.Black;
                 }
                 else
                 {
-                    return Color.Black;
+                    return Color.White;
                 }
             }
         }

@@ -321,16 +321,16 @@ namespace Agilent.Instrumentation.Framework.UI.UIThermalProfile
             {
 
                 // Picks the text colour from the sum of the three channels, which ranges from 0 to
-                // 765. Only a sum of 256 or less gives black, so a background of (100,100,100),
-                // with a sum of 300, gives white.
+                // 765. Only a sum of 256 or less gives white, so a background of (100,100,100),
+                // with a sum of 300, gives black.
                 int t_count = (backgroundColor.R + backgroundColor.G + backgroundColor.B);
                 if (t_count > 256)
                 {
-                    return Color.White;
+                    return Color.Black;
                 }
                 else
                 {
-                    return Color.Black;
+                    return Color.White;
                 }
             }
         }
