@@ -789,13 +789,13 @@ static class FtpFileUtility
         }
         else
         {
-            // For "used/allocated" the byte size is taken from after the '/'.
+            // For "used/allocated" the size is taken from the block count after the '/'.
             semicolonIndex = name.LastIndexOf('/');
             if (semicolonIndex > 0)
             {
                 eval = ParseSign(name.Substring(semicolonIndex + 1));
                 if (eval > 0)
-                    size = eval;
+                    size = eval * 512;
             }
         }
 

@@ -720,7 +720,7 @@ internal static class Pal
 
         long nsize = FactFileLong(token);
         // A plain number is a block count at 512 bytes per block, so 4 gives 2048. Otherwise a
-        // "used/allocated" pair is read, and the value after '/' is taken as the size.
+        // "used/allocated" pair is read, and the block count after '/' gives the size.
         if (nsize >= 0)
         {
             size = nsize * 512;
@@ -731,7 +731,7 @@ internal static class Pal
             if (pos > 0)
             {
                 nsize = FactFileLong(token.Substring(pos + 1));
-                if (nsize > 0) size = nsize;
+                if (nsize > 0) size = nsize * 512;
             }
         }
 

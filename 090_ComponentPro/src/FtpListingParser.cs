@@ -861,14 +861,14 @@ internal static class FtpListingParser
         }
         else
         {
-            // For the "used/allocated" form, the number after the slash is used as is.
+            // For the "used/allocated" form, the block count after the slash is used.
             separator = token.LastIndexOf('/');
             if (separator > 0)
             {
                 blocks = ParseLong(token.Substring(separator + 1));
                 if (blocks > 0L)
                 {
-                    size = blocks;
+                    size = blocks * 512L;
                 }
             }
         }

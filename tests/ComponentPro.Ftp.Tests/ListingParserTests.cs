@@ -50,6 +50,14 @@ namespace ComponentPro.Ftp.Tests
         }
 
         [Fact]
+        public void VmsLinesWithUsedAndAllocatedBlocksCountBlocksOf512Bytes()
+        {
+            FtpFileInfo file = FtpFileInfo.Parse(Client, "REPORT.TXT;1          5/8       23-JUL-2021 10:15:00  [USER]  (RWED,RWED,RE,)");
+            Assert.Equal("REPORT.TXT", file.Name);
+            Assert.Equal(8 * 512L, file.Length);
+        }
+
+        [Fact]
         public void EplfLinesKeepSizesPastTwoGigabytes()
         {
             FtpFileInfo file = FtpFileInfo.Parse(Client, "+i8388621.29609,m824255902,r,s3221225472,\tbig.iso");

@@ -1428,8 +1428,8 @@ namespace ComponentProInternal
             long blocks = ParseLong(token);
             if (blocks >= 0L)
             {
-                // A plain number counts 512-byte blocks; for "used/allocated" the number after '/'
-                // is taken as is.
+                // A plain number counts 512-byte blocks; for "used/allocated" the block count after
+                // '/' is used.
                 size = blocks * 512L;
             }
             else
@@ -1440,7 +1440,7 @@ namespace ComponentProInternal
                     blocks = ParseLong(token.Substring(separator + 1));
                     if (blocks > 0L)
                     {
-                        size = blocks;
+                        size = blocks * 512L;
                     }
                 }
             }
