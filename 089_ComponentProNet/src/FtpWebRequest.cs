@@ -308,7 +308,7 @@ public partial class FtpWebRequest : WebRequest
 		{
 			hk.Proxy = (FtpProxy)proxy;
 		}
-		hk.Connect(requestUri.Host, requestUri.Port, sslSecurityMode);
+		hk.ConnectSync(requestUri.Host, requestUri.Port, sslConfig, sslSecurityMode, sslExplicitAuthType, null);
 		// Without credentials it logs in as "anonymous" with password "guest".
 		if (credentials == null)
 		{

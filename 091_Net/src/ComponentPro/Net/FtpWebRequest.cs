@@ -201,7 +201,7 @@ namespace ComponentPro.Net
 			// connecting.
 			if (_Proxy is FtpProxy)
 				_ActiveFtp.Proxy = (FtpProxy)_Proxy;
-			_ActiveFtp.Connect(_Uri.Host, _Uri.Port, _SslSecurityMode);
+			_ActiveFtp.Connect(_Uri.Host, _Uri.Port, _Config, _SslSecurityMode, _SslExplicitAuthType, null);
 			string userName;
 			string password;
 			// With no credentials set, the request logs in anonymously.
