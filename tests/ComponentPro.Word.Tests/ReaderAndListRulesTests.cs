@@ -99,5 +99,15 @@ namespace ComponentPro.Word.Tests
             Assert.Equal("\u201EHi\u201C \u20AC \uFF21 \uFF21", document.Sections[0].Paragraphs[0].Text);
             document.Close();
         }
+
+        // Hex characters written in lower case, as word processors write them, name the same letters as in upper case.
+        [Fact]
+        public void RtfHexCharactersInLowerCaseKeepTheirLetters()
+        {
+            const string rtf = "{\\rtf1\\ansi\\ansicpg1252{\\fonttbl{\\f0 Arial;}}\\pard\\plain\\f0 \\'8aa\\'9ce\\par}";
+            WordDocument document = new WordDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(rtf)));
+            Assert.Equal("\u0160a\u0153e", document.Sections[0].Paragraphs[0].Text);
+            document.Close();
+        }
     }
 }

@@ -3216,7 +3216,7 @@ namespace ComponentPro.Word
                 return null;
             }
             string hex = token.Substring(1, 2);
-            result = GetSpecialChar(hex);
+            result = GetSpecialChar(hex.ToUpperInvariant());
 
             if (result == null && hex != "3f")  //to string format has '?' character as default
             {
