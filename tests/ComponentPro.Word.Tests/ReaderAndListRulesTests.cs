@@ -109,5 +109,15 @@ namespace ComponentPro.Word.Tests
             Assert.Equal("\u0160a\u0153e", document.Sections[0].Paragraphs[0].Text);
             document.Close();
         }
+
+        // A \u word's character stands in place of its hex fallback whatever letter the fallback names.
+        [Fact]
+        public void RtfUnicodeCharacterWinsOverItsHexFallback()
+        {
+            const string rtf = "{\\rtf1\\ansi\\ansicpg1251{\\fonttbl{\\f0 Arial;}}\\pard\\plain\\f0 \\uc1\\u1080\\'e8\\u1082\\'ea\\par}";
+            WordDocument document = new WordDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(rtf)));
+            Assert.Equal("\u0438\u043A", document.Sections[0].Paragraphs[0].Text);
+            document.Close();
+        }
     }
 }

@@ -3218,7 +3218,7 @@ namespace ComponentPro.Word
             string hex = token.Substring(1, 2);
             result = GetSpecialChar(hex.ToUpperInvariant());
 
-            if (result == null && hex != "3f")  //to string format has '?' character as default
+            if (result == null && hex != "3f" && m_lastKeyword != "u" && m_lastKeyword != "u-")  //to string format has '?' character as default
             {
                 //jest to inny znak
                 code = int.Parse(hex, System.Globalization.NumberStyles.HexNumber);
