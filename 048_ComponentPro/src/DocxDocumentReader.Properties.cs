@@ -816,9 +816,9 @@ internal partial class DocxDocumentReader
 
         language = reader.GetAttribute("eastAsia", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
         string bidiLanguage = reader.GetAttribute("bidi", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
-        // The eastAsia language is used only when no bidi language is given. When both are given,
-        // bidi wins and also sets LocaleIdFarEast.
-        if (!string.IsNullOrEmpty(language) && string.IsNullOrEmpty(bidiLanguage) && System.Enum.IsDefined(typeof(ComponentPro.Word.c_TDB), language.Replace('-', '_'))) {
+        // The eastAsia language sets LocaleIdFarEast, also when a bidi language is given; the bidi
+        // language sets it only when eastAsia is missing or not a known tag.
+        if (!string.IsNullOrEmpty(language) && System.Enum.IsDefined(typeof(ComponentPro.Word.c_TDB), language.Replace('-', '_'))) {
             format.LocaleIdFarEast = (short)(ComponentPro.Word.c_TDB)System.Enum.Parse(typeof(ComponentPro.Word.c_TDB), language.Replace('-', '_'));
             return;
         }

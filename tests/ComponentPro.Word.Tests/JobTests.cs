@@ -1264,6 +1264,17 @@ namespace ComponentPro.Word.Tests
             Assert.Equal("IF YES", field.TrueResult.Text);
         }
 
+        // A run language giving both an east-Asian and a bidirectional language keeps the east-Asian one as its far-east
+        // locale; the bidirectional one does not take its place.
+        [Fact]
+        public void RunKeepsItsEastAsianLanguageBesideABidiLanguage()
+        {
+            string file = Docx("lang.docx", null, "<w:p><w:r><w:rPr><w:lang w:val=\"en-US\" w:eastAsia=\"ja-JP\" w:bidi=\"ar-SA\"/></w:rPr><w:t>Hi</w:t></w:r></w:p>");
+            CharacterFormat format = ((TextRange)OpenWithin(file).Sections[0].Paragraphs[0].Items[0]).CharacterFormat;
+            Assert.Equal(1033, format.LocaleIdASCII);
+            Assert.Equal(1041, format.LocaleIdFarEast);
+        }
+
         // A section copied after its form fields were listed lists its own fields, not the source's.
         [Fact]
         public void CopiedSectionListsItsOwnFormFields()

@@ -428,14 +428,14 @@ namespace ComponentPro.Word
 
             lang = reader.GetAttribute("eastAsia", _wordMainNamespace);
             string bidiLang = reader.GetAttribute("bidi", _wordMainNamespace);
-            // The eastAsia language is used only when no bidi language is given.
-            if (!string.IsNullOrEmpty(lang) && string.IsNullOrEmpty(bidiLang) && Enum.IsDefined(typeof(LanguageId), lang.Replace('-', '_')))
+            // The eastAsia language is used also when a bidi language is given.
+            if (!string.IsNullOrEmpty(lang) && Enum.IsDefined(typeof(LanguageId), lang.Replace('-', '_')))
             {
                 charFormat.LocaleIdFarEast = (short)(LanguageId)Enum.Parse(typeof(LanguageId), lang.Replace('-', '_'), true);
                 return;
             }
-            // LocaleIdFarEast is filled from bidi when it is present, or when eastAsia could not
-            // be used.
+            // LocaleIdFarEast is filled from bidi only when eastAsia is missing or could not be
+            // used.
             if (!string.IsNullOrEmpty(bidiLang) && Enum.IsDefined(typeof(LanguageId), bidiLang.Replace('-', '_')))
                 charFormat.LocaleIdFarEast = (short)(LanguageId)Enum.Parse(typeof(LanguageId), bidiLang.Replace('-', '_'), true);
         }
