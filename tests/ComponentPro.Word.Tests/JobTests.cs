@@ -1275,6 +1275,31 @@ namespace ComponentPro.Word.Tests
             Assert.Equal(1041, format.LocaleIdFarEast);
         }
 
+        // A row indented past its table's grid (two columns of an inch, the row three inches in) counts the same columns
+        // before it in every save, as .docx and as Word 2010: the grid takes the indent's edge as one more column once.
+        [Fact]
+        public void RowIndentedPastTheGridCountsTheSameColumnsInEverySave()
+        {
+            foreach (WordDocumentFormat format in new[] { WordDocumentFormat.Docx, WordDocumentFormat.Word2010 })
+            {
+                WordDocument document = OpenWithin(Docx(format + ".docx", null, "<w:tbl><w:tblGrid><w:gridCol w:w=\"1440\"/><w:gridCol w:w=\"1440\"/></w:tblGrid><w:tr>"
+                    + "<w:tc><w:p><w:r><w:t>A</w:t></w:r></w:p></w:tc><w:tc><w:p><w:r><w:t>B</w:t></w:r></w:p></w:tc></w:tr></w:tbl><w:p/>"));
+                document.Sections[0].Body.Tables[0].Rows[0].RowFormat.LeftIndent = 216;
+                for (int save = 0; save < 2; save++)
+                {
+                    document.Save(Out("indent.docx"), format);
+                    string xml;
+                    using (ZipArchive zip = ZipFile.OpenRead(Out("indent.docx")))
+                    using (StreamReader reader = new StreamReader(zip.GetEntry("word/document.xml").Open()))
+                        xml = reader.ReadToEnd();
+                    Assert.Equal(format == WordDocumentFormat.Word2010 ? 1 : 0, Regex.Matches(xml, "<w:gridBefore w:val=\"3\" />").Count);
+                    Assert.Equal(save == 0 ? 2 : 3, Regex.Matches(xml, "<w:gridCol w:w=\"1440\" />").Count);
+                    Assert.DoesNotContain("w:w=\"-", xml);
+                }
+                document.Close();
+            }
+        }
+
         // A section copied after its form fields were listed lists its own fields, not the source's.
         [Fact]
         public void CopiedSectionListsItsOwnFormFields()

@@ -232,7 +232,7 @@ namespace ComponentPro.Word
 
         /// <summary>
         /// How many grid columns lie left of the row's indent (its left indent in twips, added up column by
-        /// column); an indent beyond the grid appends the rest to the table's grid as one more column.
+        /// column); an indent beyond the grid appends its position to the table's grid as one more column.
         /// </summary>
         private int CountIndentColumns(TableRow row)
         {
@@ -246,7 +246,7 @@ namespace ComponentPro.Word
                 targetValue = list[i];
                 currentValue = list[i - 1];
                 target += (targetValue - currentValue);
-                if (target >= indent || currentValue == indent)
+                if (target > indent || currentValue == indent)
                 {
                     break;
                 }
@@ -254,7 +254,7 @@ namespace ComponentPro.Word
             }
             if (target < indent && currentValue != indent)
             {
-                list.Add(indent - target);
+                list.Add(indent);
                 result++;
             }
             return result;

@@ -480,7 +480,7 @@ namespace ComponentPro.Word
         /// <summary>
         /// Counts the grid columns that lie entirely inside the row's left indent, used as
         /// gridBefore. For example, grid [0, 100, 200, 400] with an indent of 300 twips gives 2.
-        /// The loop stops at the step where the total reaches 300 or where the column begins at the
+        /// The loop stops at the step where the total passes 300 or where the column begins at the
         /// indent.
         /// </summary>
         private int c_YTY(TableRow row)
@@ -498,7 +498,7 @@ namespace ComponentPro.Word
                 current = grid[i];
                 previous = grid[i - 1];
                 total += current - previous;
-                if (total >= indent || previous == indent)
+                if (total > indent || previous == indent)
                 {
                     break;
                 }
@@ -506,13 +506,13 @@ namespace ComponentPro.Word
                 count++;
             }
 
-            // If the grid ends before the indent is covered, the uncovered remainder is appended
+            // If the grid ends before the indent is covered, the indent's position is appended
             // to the table's shared grid list, and the count includes that added column. This
-            // permanently changes c_NXA for all later rows.
+            // permanently changes c_NXA for all later rows and calls, which count the added column in
+            // the loop where the grid had a column.
             if (total < indent && previous != indent)
             {
-                float remainder = indent - total;
-                grid.Add(remainder);
+                grid.Add(indent);
                 count++;
             }
 

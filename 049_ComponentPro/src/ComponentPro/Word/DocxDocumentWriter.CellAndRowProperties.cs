@@ -677,8 +677,8 @@ internal partial class DocxDocumentWriter
         /// <summary>
         /// Counts how many grid columns lie before the row's left indent. The indent is converted
         /// to twentieths of a point (x20) so it can be compared with the grid column positions. For
-        /// example, with grid positions 0, 1440, 2880 and a 72pt indent (1440), the loop stops at
-        /// i=1 with result 0. With a 144pt indent (2880), it stops at i=2 with result 1.
+        /// example, with grid positions 0, 1440, 2880 and a 36pt indent (720), the loop stops at
+        /// i=1 with result 0. With a 72pt indent (1440), it stops at i=2 with result 1.
         /// </summary>
         private int CountGridBefore(TableRow row)
         {
@@ -692,22 +692,23 @@ internal partial class DocxDocumentWriter
                 targetValue = list[i];
                 currentValue = list[i - 1];
                 // The widths of the grid columns are added up one at a time. The loop stops once
-                // the sum reaches the indent, or once the left edge of a column falls exactly on
+                // the sum passes the indent, or once the left edge of a column falls exactly on
                 // the indent.
                 target += (targetValue - currentValue);
-                if (target >= ds || currentValue == ds)
+                if (target > ds || currentValue == ds)
                 {
                     break;
                 }
                 result++;
             }
-            // When the indent lies beyond every grid column, the leftover distance is appended to
+            // When the indent lies beyond every grid column, the indent's position is appended to
             // the table's grid list, so this call changes Columns. The appended value is one more
-            // skipped column. An empty or one-entry list never enters the loop, so any positive
+            // skipped column; where the grid had a column, later calls count it in the loop and
+            // append nothing. An empty or one-entry list never enters the loop, so any positive
             // indent takes this path.
             if (target < ds && currentValue != ds)
             {
-                var last = ds - target;
+                var last = ds;
                 list.Add(last);
                 result++;
             }
