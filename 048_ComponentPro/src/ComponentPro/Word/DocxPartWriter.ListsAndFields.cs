@@ -272,8 +272,8 @@ namespace ComponentPro.Word
                     this.c_VGR.WriteString(textFormat);
                     // A value of a single space is replaced by just the quote string; a value with
                     // spaces is wrapped in quotes unless it starts with "_", already contains a
-                    // quote, or is a formula or expression. Note c_P2W is updated but the unquoted
-                    // FieldValue is what gets written next.
+                    // quote, or is a formula or expression. c_P2W is FieldValue's own member, so
+                    // the quoted value is what gets written next (and stays on the field).
                     if (field.FieldValue == " ")
                         field.c_P2W = this.quote;
                     else if (field.FieldValue != string.Empty && field.FieldValue.Contains(" ") && field.FieldValue.Length > 1 && !field.FieldValue.StartsWith("_") &&

@@ -283,8 +283,8 @@ namespace ComponentPro.Word
 
                         // A value of a single space becomes c_KMY. A multi-word value is wrapped
                         // in c_KMY on both sides unless it starts with "_", already contains
-                        // c_KMY, or is a formula or expression. Note that the result goes to
-                        // c_P2W, while FieldValue itself is written unchanged below.
+                        // c_KMY, or is a formula or expression. c_P2W is FieldValue's own member,
+                        // so the value written below is the quoted one (and stays quoted).
                         if (field.FieldValue == " ")
                             field.c_P2W = c_KMY;
                         else if (field.FieldValue != string.Empty && field.FieldValue.Contains(" ") && field.FieldValue.Length > 1
