@@ -91,32 +91,17 @@ namespace ComponentPro.Word.Tests
 
         // An RTF hex character takes the Unicode value only from a \u word just before it: after \ul or \uc1 it is
         // the character it names; a negative \u value (its fallback a hex character or a plain '?') counts down from 65536.
-        [Fact]
-        public void RtfHexCharacterAfterAWordStartingWithUKeepsItsCharacter()
+        // Written in lower case, as word processors write it, it names the same letter as in upper case; and a \u word's
+        // character stands in place of its hex fallback whatever letter the fallback names.
+        [Theory]
+        [InlineData("{\\ul\\'84Hi\\'93} \\uc1\\'80 \\u-223\\'3f \\u-223?", "\u201EHi\u201C \u20AC \uFF21 \uFF21")]
+        [InlineData("\\'8aa\\'9ce", "\u0160a\u0153e")]
+        [InlineData("\\uc1\\u1080\\'e8\\u1082\\'ea", "\u0438\u043A")]
+        public void RtfHexCharacterKeepsTheCharacterItOrItsUnicodeWordNames(string text, string expected)
         {
-            const string rtf = "{\\rtf1\\ansi\\ansicpg1252{\\fonttbl{\\f0 Arial;}}\\pard\\plain\\f0 {\\ul\\'84Hi\\'93} \\uc1\\'80 \\u-223\\'3f \\u-223?\\par}";
+            string rtf = "{\\rtf1\\ansi\\ansicpg1252{\\fonttbl{\\f0 Arial;}}\\pard\\plain\\f0 " + text + "\\par}";
             WordDocument document = new WordDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(rtf)));
-            Assert.Equal("\u201EHi\u201C \u20AC \uFF21 \uFF21", document.Sections[0].Paragraphs[0].Text);
-            document.Close();
-        }
-
-        // Hex characters written in lower case, as word processors write them, name the same letters as in upper case.
-        [Fact]
-        public void RtfHexCharactersInLowerCaseKeepTheirLetters()
-        {
-            const string rtf = "{\\rtf1\\ansi\\ansicpg1252{\\fonttbl{\\f0 Arial;}}\\pard\\plain\\f0 \\'8aa\\'9ce\\par}";
-            WordDocument document = new WordDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(rtf)));
-            Assert.Equal("\u0160a\u0153e", document.Sections[0].Paragraphs[0].Text);
-            document.Close();
-        }
-
-        // A \u word's character stands in place of its hex fallback whatever letter the fallback names.
-        [Fact]
-        public void RtfUnicodeCharacterWinsOverItsHexFallback()
-        {
-            const string rtf = "{\\rtf1\\ansi\\ansicpg1251{\\fonttbl{\\f0 Arial;}}\\pard\\plain\\f0 \\uc1\\u1080\\'e8\\u1082\\'ea\\par}";
-            WordDocument document = new WordDocument(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(rtf)));
-            Assert.Equal("\u0438\u043A", document.Sections[0].Paragraphs[0].Text);
+            Assert.Equal(expected, document.Sections[0].Paragraphs[0].Text);
             document.Close();
         }
     }
