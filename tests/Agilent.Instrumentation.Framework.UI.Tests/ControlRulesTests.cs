@@ -9,6 +9,7 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
     /// Rules of the controls' layout reading, run in this process (no control is shown: the example's tests own the
     /// display).
     /// </summary>
+    [Collection(InstrumentUIExample.Collection)]
     public class ControlRulesTests
     {
         [Fact]

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Xunit;
 
 namespace Agilent.Instrumentation.Framework.UI.Tests
 {
@@ -15,6 +16,12 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
     public sealed class InstrumentUIExample : IDisposable
     {
         public const int Port = 16230;
+
+        /// <summary>
+        /// The tests that make controls in this process share one collection with the program: its display is set before
+        /// the first control opens this process's X connection, which the screen pictures are taken through.
+        /// </summary>
+        public const string Collection = "InstrumentUI";
 
         private readonly Process process;
         private readonly Process xvfb;
@@ -115,5 +122,10 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
             xvfb.Kill();
             xvfb.Dispose();
         }
+    }
+
+    [CollectionDefinition(InstrumentUIExample.Collection)]
+    public class InstrumentUICollection : ICollectionFixture<InstrumentUIExample>
+    {
     }
 }

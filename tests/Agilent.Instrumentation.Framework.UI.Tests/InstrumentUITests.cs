@@ -11,7 +11,8 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
     /// The controls of 069 in the example's form: driven by touches, selection and typing, their events reach the
     /// event broker; the remote server of 072 answers for them over a socket on 127.0.0.1.
     /// </summary>
-    public class InstrumentUITests : IClassFixture<InstrumentUIExample>
+    [Collection(InstrumentUIExample.Collection)]
+    public class InstrumentUITests
     {
         private readonly InstrumentUIExample example;
 

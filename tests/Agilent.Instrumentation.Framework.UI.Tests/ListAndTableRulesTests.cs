@@ -20,6 +20,7 @@ namespace Agilent.Instrumentation.Framework.UI.Tests
     /// The list, table, text box and layer of 069 built in the test process from layout attributes, as a screen builds
     /// them, and the thermal profile's item strip.
     /// </summary>
+    [Collection(InstrumentUIExample.Collection)]
     public class ListAndTableRulesTests
     {
         private static T Build<T>(UIPropertiesBase p, string attributes) where T : Control
