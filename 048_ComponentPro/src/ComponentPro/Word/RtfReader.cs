@@ -3217,14 +3217,15 @@ namespace ComponentPro.Word
             }
             string hex = token.Substring(1, 2);
             result = GetSpecialChar(hex.ToUpperInvariant());
+            bool afterUnicodeWord = m_lastKeyword == "u" || m_lastKeyword == "u-";
 
-            if (result == null && hex != "3f" && m_lastKeyword != "u" && m_lastKeyword != "u-")  //to string format has '?' character as default
+            if (result == null && hex != "3f" && !afterUnicodeWord)  //to string format has '?' character as default
             {
                 //jest to inny znak
                 code = int.Parse(hex, System.Globalization.NumberStyles.HexNumber);
                 result = Char.ConvertFromUtf32(code);
             }
-            else if (m_lastKeyword == "u" || m_lastKeyword == "u-")
+            else if (afterUnicodeWord)
             {
                 //znak Unicode                         
                 result = ((char)(m_lastKeyword == "u-" ? 65536 - Convert.ToInt32(m_lastParameter) : Convert.ToInt32(m_lastParameter))).ToString();
