@@ -708,8 +708,7 @@ internal partial class DocxDocumentWriter
             // indent takes this path.
             if (target < ds && currentValue != ds)
             {
-                var last = ds;
-                list.Add(last);
+                list.Add(ds);
                 result++;
             }
             return result;
